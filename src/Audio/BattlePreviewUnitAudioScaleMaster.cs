@@ -1,0 +1,19 @@
+namespace Cyrotor.Mercury.Audio
+{
+	using Mercury.Presentation;
+	using AI.Heuristics;
+	using UnityEngine;
+	using UnityEngine.Scripting;
+	
+	[RequireComponent(typeof(PresentationBattlePreviewUnit))]
+	public class BattlePreviewUnitAudioScaleMaster : AudioScaleMaster<PresentationBattlePreviewUnit>
+	{
+		/// <summary>
+		/// Preview units are never heard through this master.
+		/// </summary>
+		protected override HeuristicFloat ComputeAudioScore(ref AudioScoreHelper.SharedContext sharedContext)
+		{
+			return AudioScoreHelper.LowestScore;
+		}
+	}
+}

@@ -1,0 +1,88 @@
+namespace Cyrotor.Mercury.Audio
+{
+	using Interop;
+	using Mercury.Presentation;
+	using Simulation;
+	using AI.Heuristics;
+	using UnityEngine;
+	using UnityEngine.Scripting;
+	
+	[RequireComponent(typeof(PresentationBattleUnit))]
+	public class BattleUnitAudioScaleMaster : AudioScaleMaster<PresentationBattleUnit>
+	{
+		/// <summary>
+		/// Score starts at 0.5 and is adjusted by distance, focus and selection, then clamped to
+		/// 0..1.
+		/// </summary>
+		protected override HeuristicFloat ComputeAudioScore(ref AudioScoreHelper.SharedContext sharedContext)
+		{
+			if (context.PresentationBattle == null)
+			{
+				return AudioScoreHelper.LowestScore;
+			}
+			Vector3 position = contextTransform.position;
+			if (!AudioScoreHelper.IsVisible(ref position))
+			{
+				return AudioScoreHelper.LowestScore;
+			}
+			HeuristicFloat heuristicFloat = new HeuristicFloat(HeuristicFloat.Type.ValueBased, 0.5f, sharedContext.NoAudioScoreDebug);
+			// On screen the penalty is -0.5 × d², d from 0 to 1: 0 at the centre, -0.5 at the
+			// screen corner.
+			if (AudioScoreHelper.IsInViewport(ref position, ref sharedContext, out var viewportPosition))
+			{
+				HeuristicFloat value = new HeuristicFloat(HeuristicFloat.Type.ValueBased, 0f, sharedContext.NoAudioScoreDebug);
+				value.Add(AudioScoreHelper.GetFrustumNormalizedDistanceFromCameraFocalPoint(ref position, ref sharedContext));
+				value.Power(2f);
+				value.Multiply(-0.5f);
+				heuristicFloat.Boost(value);
+			}
+			else
+			{
+				// Off screen the penalty is -0.5 × (d² + 1), d on the world scale, so it is always
+				// at least -0.5 and at most -1.
+				HeuristicFloat value2 = new HeuristicFloat(HeuristicFloat.Type.ValueBased, 0f, sharedContext.NoAudioScoreDebug);
+				value2.Add(AudioScoreHelper.GetWorldNormalizedDistanceFromCameraFocalPoint(ref position, ref sharedContext));
+				value2.Power(2f);
+				value2.Add(1f);
+				value2.Multiply(-0.5f);
+				heuristicFloat.Boost(value2);
+			}
+			// Target outranks targeted-by; only one of them applies.
+			if (AudioScoreHelper.IsBattleFocused(context.PresentationBattle))
+			{
+				if (AudioScoreHelper.IsUnitSelected(context))
+				{
+					heuristicFloat.Boost(0.4f);
+				}
+				if (context.TargetUnit != null)
+				{
+					heuristicFloat.Boost(0.8f);
+				}
+				else if (context.TargetedByUnit != null)
+				{
+					heuristicFloat.Boost(0.6f);
+				}
+			}
+			else
+			{
+				if (AudioScoreHelper.IsAnythingSelected())
+				{
+					heuristicFloat.Boost(-0.7f);
+				}
+				else
+				{
+					heuristicFloat.Boost(-0.4f);
+				}
+
+				// Battles the local empire has no part in get a further -0.8.
+				if (context.PresentationBattle.GetRoleFor(AudioScoreHelper.LocalEmpireIndex) == BattleGroupRoleType.None)
+				{
+					heuristicFloat.Boost(-0.8f);
+				}
+			}
+			// The boosts can push the value out of range, so the result is clamped.
+			heuristicFloat.Clamp01();
+			return heuristicFloat;
+		}
+	}
+}

@@ -1,0 +1,8 @@
+namespace Cyrotor.Mercury.Avatar
+{
+	public enum Gender
+	{
+		Male,
+		Female
+	}
+}

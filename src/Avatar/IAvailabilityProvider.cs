@@ -1,0 +1,7 @@
+namespace Cyrotor.Mercury.Avatar
+{
+	public interface IAvailabilityProvider
+	{
+		AvatarSettingPrerequisite.AvailabilityStatus Availability { get; }
+	}
+}

@@ -1,0 +1,9 @@
+namespace Cyrotor.Mercury.DigitalDistribution
+{
+	public enum DownloadableContentSharing
+	{
+		None,
+		SharedByServer,
+		SharedByClient
+	}
+}

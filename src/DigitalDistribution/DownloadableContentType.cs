@@ -1,0 +1,10 @@
+namespace Cyrotor.Mercury.DigitalDistribution
+{
+	public enum DownloadableContentType
+	{
+		Undefined,
+		Expansion,
+		Addon,
+		Update
+	}
+}

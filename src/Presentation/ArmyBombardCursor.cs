@@ -1,0 +1,490 @@
+using System;
+using System.Collections.Generic;
+using Cyrotor;
+using Cyrotor.Diagnostics;
+using Cyrotor.Framework;
+using Cyrotor.Mercury.Audio;
+using Cyrotor.Mercury.Data;
+using Cyrotor.Mercury.Data.Audio;
+using Cyrotor.Mercury.Data.Simulation;
+using Cyrotor.Mercury.Interop;
+using Cyrotor.Mercury.Message;
+using Cyrotor.Mercury.Options.Services;
+using Cyrotor.Mercury.Sandbox;
+using Cyrotor.Mercury.Simulation;
+using Cyrotor.Mercury.Terrain.Debugging;
+using Cyrotor.Mercury.UI;
+using Cyrotor.Mercury.UI.Helpers;
+using Cyrotor.Mercury.UI.Utils;
+using UnityEngine;
+
+namespace Cyrotor.Mercury.Presentation
+{
+	public class ArmyBombardCursor : BaseArmyDamageCursor, ICursorWithBombardPreview
+	{
+		public static ArmyActionFailureFlags ValidActionFailureFlags = ArmyActionFailureFlags.EmpireAtWar;
+
+		private static CircleWorldArea circleWorldArea = new CircleWorldArea();
+
+		protected PresentationBattle hoveredBattle;
+
+		protected RequestBombardPreview requestBombardPreview = new RequestBombardPreview();
+
+		protected PostRequestTicket requestBombardPreviewTicket;
+
+		protected BombardPreviewInfo bombardPreviewInfo;
+
+		protected MessageModalWindow.Message declareWarMessage;
+
+		private IDatabase<ConstructibleDefinition> constructibleDatabase;
+
+		private bool feedbackEnabled;
+
+		private int[] feedbackIds = new int[7];
+
+		ref BombardPreviewInfo ICursorWithBombardPreview.BombardPreviewInfo => ref bombardPreviewInfo;
+
+		public event Action<BombardPreviewInfo> RequestBombardPreviewChanged;
+
+		public ArmyBombardCursor()
+		{
+			InitializeModal();
+		}
+
+		public void ForcePreviewRefresh()
+		{
+			UpdatePreviewRequest(worldPosition);
+		}
+
+		public void UpdatePreviewRequest(WorldPosition position)
+		{
+			// A preview still in flight is cancelled first, so its completion cannot recolour
+			// tiles for a position the cursor has left. With no ticket pending, the held preview
+			// is cleared directly.
+			DismissRequestBombardPreview();
+			// Turning the debug layer off and on again wipes every hexagon coloured for the
+			// previous position before the new area is painted.
+			DisplayPositionsDebug(enabled: false);
+			DisplayPositionsDebug(enabled: true);
+			bool isTarget = IsTargetAtPosition(position.ToTileIndex(), out var armyActionFailureFlags);
+			// Only EmpireAtWar may be set for a target to count as valid; any other flag rejects
+			// it. EmpireAtWar alone still passes, and clicking then asks before declaring war.
+			bool isValid = (armyActionFailureFlags & ~ValidActionFailureFlags) == ArmyActionFailureFlags.None;
+			InvokeFailureFlagsChanged(armyActionFailureFlags);
+			if (isTarget & isValid)
+			{
+				Color hexagonColor = new Color(0.5f, 0.5f, 1f, 0.5f);
+				PresentationBattle battleAt = PresentationBattleReportController.GetBattleAt(position);
+				if (battleAt != null)
+				{
+					List<WorldPosition> positions = battleAt.Arena.Area.Positions;
+					for (int num = positions.Count - 1; num >= 0; num--)
+					{
+						WorldPosition position2 = positions[num];
+						// Over an existing battle, only arena tiles at distance 1 from the hovered
+						// tile are tinted, plus the hovered tile itself.
+						if (position2.GetDistance(position) == 1)
+						{
+							terrainDebuggingService.SetHexagonColor(debugLayerID, position2.ToHexagonOffsetCoords(), hexagonColor);
+						}
+					}
+					terrainDebuggingService.SetHexagonColor(debugLayerID, position.ToHexagonOffsetCoords(), hexagonColor);
+				}
+				else
+				{
+					circleWorldArea.Update(position);
+					List<WorldPosition> positions2 = circleWorldArea.Positions;
+					for (int num2 = positions2.Count - 1; num2 >= 0; num2--)
+					{
+						WorldPosition position3 = positions2[num2];
+						// Outside a battle, circle tiles that are off the map or already belong to
+						// a battle are left unpainted.
+						if (position3.IsWorldPositionValid() && PresentationBattleReportController.GetBattleAt(position3) == null)
+						{
+							terrainDebuggingService.SetHexagonColor(debugLayerID, position3.ToHexagonOffsetCoords(), hexagonColor);
+						}
+					}
+				}
+				hoveredBattle = battleAt;
+				// The preview is asked for the single chosen unit only, the same unit
+				// SendStrikeOrder later uses.
+				SendRequestBombardPreview(base.EntityGUID, new SimulationEntityGUID[1] { base.UnitGUID }, BaseArmyDamageCursor.DamageActionType, position.ToTileIndex());
+				BombardmentCursorHelper.StartOrUpdateTileFeedback(ref feedbackIds, ref feedbackEnabled, worldPosition, lastWorldPosition);
+			}
+			else
+			{
+				// On an invalid target these flags are set so that OnDraw and OnRequestCompleted
+				// treat the held request as unusable and draw no stale results.
+				requestBombardPreview.FailureFlags = ArmyActionFailureFlags.CannotBeLand | ArmyActionFailureFlags.CannotAttackWithoutGuns;
+				BombardmentCursorHelper.StopTileFeedback(ref feedbackIds, ref feedbackEnabled);
+			}
+		}
+
+		public void SendRequestBombardPreview(SimulationEntityGUID attackerCollectionGUID, SimulationEntityGUID[] attackerInvolvedUnitGUIDs, DamageActionType damageActionType, int centerTileIndex)
+		{
+			requestBombardPreview.AttackerCollectionGUID = attackerCollectionGUID;
+			requestBombardPreview.AttackerInvolvedUnitGUIDs = attackerInvolvedUnitGUIDs;
+			requestBombardPreview.DamageActionType = damageActionType;
+			requestBombardPreview.CenterTileIndex = centerTileIndex;
+			requestBombardPreviewTicket = SandboxManager.PostAndTrackRequest(requestBombardPreview);
+			requestBombardPreviewTicket.UponCompletion(RequestBombardPreview_UponCompletion);
+			requestBombardPreviewTicket.UponCancel(RequestBombardPreview_UponCancel);
+			requestBombardPreviewTicket.UponException(RequestBombardPreview_UponException);
+		}
+
+		public void DismissRequestBombardPreview()
+		{
+			if (requestBombardPreviewTicket != null)
+			{
+				requestBombardPreviewTicket.Cancel();
+			}
+			else
+			{
+				ResetBombardPreviewRequest();
+			}
+		}
+
+		public void ResetBombardPreviewRequest()
+		{
+			// The event fires only when a preview was actually held, so listeners are not told
+			// about repeated resets of an empty preview.
+			if (bombardPreviewInfo.AttackerCollectionGUID.IsValid)
+			{
+				bombardPreviewInfo = default(BombardPreviewInfo);
+				this.RequestBombardPreviewChanged?.Invoke(bombardPreviewInfo);
+			}
+		}
+
+		public override void OnClick(MouseButton mouseButton)
+		{
+			switch (mouseButton)
+			{
+			case MouseButton.Left:
+			{
+				// Clicking a tile that is not a target does nothing, and the failure flags are not
+				// raised for it.
+				if (!IsTargetAtPosition(worldPosition.ToTileIndex(), out var armyActionFailureFlags))
+				{
+					break;
+				}
+				InvokeFailureFlagsChanged(armyActionFailureFlags);
+				if ((armyActionFailureFlags & ~ValidActionFailureFlags) == ArmyActionFailureFlags.None)
+				{
+					SendOrderOrOpenWarModal(armyActionFailureFlags);
+				}
+				break;
+			}
+			case MouseButton.Right:
+				Back();
+				break;
+			}
+		}
+
+		public override void OnDraw()
+		{
+			base.OnDraw();
+			if (requestBombardPreview == null)
+			{
+				GUILayout.Label("No request received");
+			}
+			else
+			{
+				if (requestBombardPreview.FailureFlags != ArmyActionFailureFlags.None)
+				{
+					GUILayout.Label("Last request was invalid");
+					return;
+				}
+				if (requestBombardPreview.Results == null)
+				{
+					GUILayout.Label("Last request has no Results");
+					return;
+				}
+				GUILayout.Label("TileIndex: " + requestBombardPreview.CenterTileIndex);
+				GUILayout.Label("Result count: " + requestBombardPreview.Results.Length);
+				int num = requestBombardPreview.Results.Length;
+				for (int i = 0; i < num; i++)
+				{
+					RequestBombardPreview.BombardResultPreview bombardResultPreview = requestBombardPreview.Results[i];
+					GUILayout.Label($"  Result #{i}: tileIndex={bombardResultPreview.TileIndex} guid={bombardResultPreview.EntityGUID} damage={bombardResultPreview.TotalMinimumDamage}/{bombardResultPreview.TotalMaximumDamage}");
+				}
+			}
+		}
+
+		public override void OnPositionChanged(WorldPosition newPosition, WorldPosition oldPosition)
+		{
+			base.OnPositionChanged(newPosition, oldPosition);
+			UpdatePreviewRequest(newPosition);
+		}
+
+		protected override void DisplayPossiblePositions()
+		{
+			// Index 19 of ArmyActions is the action slot this cursor reads everywhere; targets,
+			// failure flags and available units all come from it.
+			ArmyActionInfo armyActionInfo = Snapshots.ArmyCursorSnapshot.PresentationData.ArmyActions[19];
+			Color c = new Color(1f, 1f, 1f, 0.3f);
+			Color arg = new Color(1f, 0f, 0f, 0.5f);
+			for (int num = armyActionInfo.TargetsCount - 1; num >= 0; num--)
+			{
+				// Targets the player cannot see are skipped entirely, so they show neither the
+				// valid nor the invalid colour.
+				if (armyActionInfo.TargetsFailureFlags[num] != ArmyActionFailureFlags.TargetNotVisible)
+				{
+					WorldPosition position = new WorldPosition(armyActionInfo.TargetsPositions[num]);
+					bool flag = (armyActionInfo.TargetsFailureFlags[num] & ~ValidActionFailureFlags) == ArmyActionFailureFlags.None;
+					terrainDebuggingService.SetHexagonColor(debugLayerID, position.ToHexagonOffsetCoords(), flag ? c : arg);
+				}
+			}
+		}
+
+		protected bool IsTargetAtPosition(int tileIndex, out ArmyActionFailureFlags armyActionFailureFlags)
+		{
+			ArmyActionInfo armyActionInfo = Snapshots.ArmyCursorSnapshot.PresentationData.ArmyActions[19];
+			WorldPosition p = new WorldPosition(tileIndex);
+			// Hidden tiles are rejected before the target list is searched, so a target on a tile
+			// that is not visible is never matched.
+			if (!PresentationVisibilityController.IsTileVisible(p))
+			{
+				armyActionFailureFlags = ArmyActionFailureFlags.WorldPositionNotVisible;
+				return false;
+			}
+			for (int num = armyActionInfo.TargetsCount - 1; num >= 0; num--)
+			{
+				if (armyActionInfo.TargetsPositions[num] == tileIndex)
+				{
+					armyActionFailureFlags = armyActionInfo.TargetsFailureFlags[num];
+					return true;
+				}
+			}
+			armyActionFailureFlags = ArmyActionFailureFlags.NoValidTarget;
+			return false;
+		}
+
+		protected override void ActivateCursor(SimulationEntityGUID armyGuid)
+		{
+			base.ActivateCursor(armyGuid);
+			constructibleDatabase = Databases.GetDatabase<ConstructibleDefinition>();
+			DisplayPositionsDebug(enabled: true);
+			ShowMouseCursorWindow = false;
+			feedbackEnabled = false;
+			// All feedback slots start at -1, which the feedback helper receives along with
+			// feedbackEnabled set to false.
+			int num = feedbackIds.Length;
+			for (int i = 0; i < num; i++)
+			{
+				feedbackIds[i] = -1;
+			}
+			// With no unit able to bombard, the cursor backs out at once.
+			if (!TrySetNextAvailableUnit())
+			{
+				Back();
+			}
+		}
+
+		protected override void ArmyCursorSnapshot_PresentationDataChanged()
+		{
+			base.ArmyCursorSnapshot_PresentationDataChanged();
+			// New presentation data may remove the current unit, so a unit is picked again and the
+			// preview rebuilt; if none is left the cursor closes.
+			if (TrySetNextAvailableUnit())
+			{
+				UpdatePreviewRequest(worldPosition);
+			}
+			else
+			{
+				Back();
+			}
+		}
+
+		protected override void DeactivateCursor()
+		{
+			BombardmentCursorHelper.StopTileFeedback(ref feedbackIds, ref feedbackEnabled);
+			hoveredBattle = null;
+			base.DeactivateCursor();
+		}
+
+		protected void OnDamageOrderCompleted()
+		{
+			// After a processed strike the next eligible unit takes over so the player can keep
+			// firing; a rejected order, or no unit left, closes the cursor.
+			if (damageOrderTicket != null && damageOrderTicket.Result == PostOrderResponse.Processed)
+			{
+				SelectedPresentationArmy.PlayUnitVoice(UnitVoiceKey.ArtilleryStrike);
+				if (TrySetNextAvailableUnit())
+				{
+					UpdatePreviewRequest(worldPosition);
+					return;
+				}
+			}
+			Back();
+		}
+
+		private void OnRequestCompleted()
+		{
+			if (requestBombardPreview != null && (requestBombardPreview.FailureFlags & ~ValidActionFailureFlags) == ArmyActionFailureFlags.None)
+			{
+				Color arg = new Color(1f, 0.1f, 0.1f, 0.5f);
+				for (int num = requestBombardPreview.AntiAirSourcesCount - 1; num >= 0; num--)
+				{
+					ref RequestBombardPreview.AntiAirDefenderSource reference = ref requestBombardPreview.AntiAirSources[num];
+					WorldPosition position = new WorldPosition(reference.TileIndex);
+					// Opacity follows anti-air strength relative to the attacker, kept between 0.2
+					// and 0.9. For example, 30 against 100 gives 0.3, and 150 against 100 is
+					// capped at 0.9.
+					float num2 = (float)(reference.AntiAirCombatStrength / requestBombardPreview.AttackerCombatStrength);
+					num2 = Mathf.Min(num2, 0.9f);
+					num2 = Mathf.Max(num2, 0.2f);
+					Color hexagonColor = new Color(0.5f, 0f, 1f, num2);
+					terrainDebuggingService.SetHexagonColor(debugLayerID, position.ToHexagonOffsetCoords(), hexagonColor);
+				}
+				for (int num3 = requestBombardPreview.ResultsCount - 1; num3 >= 0; num3--)
+				{
+					ref RequestBombardPreview.BombardResultPreview reference2 = ref requestBombardPreview.Results[num3];
+					int tileIndex = reference2.TileIndex;
+					WorldPosition position2 = new WorldPosition(tileIndex);
+					// Tiles of the local empire are hatched and all other tiles get a border, so
+					// friendly damage can be told apart.
+					if (reference2.EmpireIndex == Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex)
+					{
+						terrainDebuggingService.SetHexagonHatchingColor(debugLayerID, position2.ToHexagonOffsetCoords(), arg);
+						terrainDebuggingService.SetHexagonHatchingWidth(debugLayerID, position2.ToHexagonOffsetCoords(), 0.2f);
+					}
+					else
+					{
+						terrainDebuggingService.SetHexagonBorderColor(debugLayerID, position2.ToHexagonOffsetCoords(), arg);
+						terrainDebuggingService.SetHexagonBorderWidth(debugLayerID, position2.ToHexagonOffsetCoords(), 0.2f);
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Picks the unit with the highest LeaderPriority among the available units, limited to the
+		/// current selection if one exists. Ties go to the smaller GUID, so the choice stays
+		/// stable. Returns false with UnitGUID zero when none qualifies.
+		/// </summary>
+		private bool TrySetNextAvailableUnit()
+		{
+			UnitGUID = SimulationEntityGUID.Zero;
+			ArmyCursorSnapshot.Data presentationData = Snapshots.ArmyCursorSnapshot.PresentationData;
+			int num = 0;
+			int num2 = -1;
+			int num3 = -1;
+			SimulationEntityGUID x = SimulationEntityGUID.Zero;
+			SimulationEntityGUID[] availableUnitsGUIDs = presentationData.ArmyActions[19].AvailableUnitsGUIDs;
+			int availableUnitsCount = presentationData.ArmyActions[19].AvailableUnitsCount;
+			if (availableUnitsCount > 0)
+			{
+				for (int i = 0; i < UnitCount; i++)
+				{
+					ref UnitInfo reference = ref presentationData.UnitInfo[i];
+					if (Array.IndexOf(availableUnitsGUIDs, reference.SimulationEntityGUID, 0, availableUnitsCount) >= 0 && (SelectedUnitCount <= 0 || Array.IndexOf(SelectedUnits, reference.SimulationEntityGUID, 0, SelectedUnitCount) >= 0))
+					{
+						// Counts every eligible unit, not just the chosen one; the total is passed
+						// to the helper.
+						num++;
+						int num4 = (int)reference.LeaderPriority;
+						if (num4 >= num3 && (num4 != num3 || x.CompareTo(reference.SimulationEntityGUID) > 0))
+						{
+							num2 = i;
+							num3 = num4;
+							x = reference.SimulationEntityGUID;
+						}
+					}
+				}
+			}
+			if (num2 < 0)
+			{
+				return false;
+			}
+			UnitGUID = x;
+			BombardmentCursorHelper.ArmyBombardCursor_NextAvailableUnitChanged(num);
+			return true;
+		}
+
+		private void RequestBombardPreview_UponCompletion()
+		{
+			// The ticket is cleared in every outcome so DismissRequestBombardPreview does not
+			// cancel a request that has already finished.
+			requestBombardPreviewTicket = null;
+			bombardPreviewInfo.Synchronize(requestBombardPreview);
+			OnRequestCompleted();
+			this.RequestBombardPreviewChanged?.Invoke(bombardPreviewInfo);
+		}
+
+		private void RequestBombardPreview_UponCancel()
+		{
+			requestBombardPreviewTicket = null;
+			ResetBombardPreviewRequest();
+		}
+
+		private void RequestBombardPreview_UponException(Exception exception)
+		{
+			requestBombardPreviewTicket = null;
+			Diagnostics.LogException(exception);
+			ResetBombardPreviewRequest();
+		}
+
+		private bool MessageModalWindow_AcceptDeclareWarAndPostOrder()
+		{
+			// A negative defender index means there is no empire to declare war on, and the strike
+			// is sent alone.
+			if (requestBombardPreview.DefenderEmpireIndex >= 0)
+			{
+				// War is declared on the defender's diplomatic group leader rather than on the
+				// defender directly.
+				SandboxManager.PostOrder(new OrderDeclareAnyWar
+				{
+					OtherEmpireIndex = Snapshots.DiplomaticSnapshot.PresentationData.GetDiplomaticGroupLeaderEmpireIndex(requestBombardPreview.DefenderEmpireIndex)
+				});
+			}
+			SendStrikeOrder();
+			return true;
+		}
+
+		private void SendOrderOrOpenWarModal(ArmyActionFailureFlags failureFlags)
+		{
+			// Any flag left here can only be EmpireAtWar, since callers filter the others out, so
+			// the player must confirm war first.
+			if (failureFlags != ArmyActionFailureFlags.None)
+			{
+				BombardmentCursorHelper.WorkingStringBuilder.AppendString(TextUtils.Localize("%ModalConfirmDeclareWarAndOrderDescription"));
+				int defenderEmpireIndex = bombardPreviewInfo.DefenderEmpireIndex;
+				if (defenderEmpireIndex >= 0)
+				{
+					BaseArmyCursor.FillDeclarWarDescription(BombardmentCursorHelper.WorkingStringBuilder, defenderEmpireIndex);
+				}
+				declareWarMessage.Description = BombardmentCursorHelper.WorkingStringBuilder.ToString();
+				// The shared builder is cleared after use so the next description does not append
+				// to this one.
+				BombardmentCursorHelper.WorkingStringBuilder.Clear();
+				MessageModalWindow.ShowMessage(ref declareWarMessage);
+			}
+			else
+			{
+				SendStrikeOrder();
+			}
+		}
+
+		private void SendStrikeOrder()
+		{
+			Order order = new OrderArtilleryStrike(base.EntityGUID, base.UnitGUID, worldPosition.ToTileIndex(), BaseArmyDamageCursor.DamageActionType);
+			damageOrderTicket = SandboxManager.PostAndTrackOrder(order);
+			damageOrderTicket.UponCompletion(OnDamageOrderCompleted);
+			SendAudioEvent(AudioEvents.BombardCursorClick);
+		}
+
+		private void InitializeModal()
+		{
+			declareWarMessage = new MessageModalWindow.Message
+			{
+				Title = "%ModalConfirmDeclareWarAndOrderTitle",
+				Description = string.Empty,
+				Buttons = new MessageBoxButton.Data[2]
+				{
+					new MessageBoxButton.Data(MessageBox.Choice.No, null, true),
+					new MessageBoxButton.Data(MessageBox.Choice.Yes, MessageModalWindow_AcceptDeclareWarAndPostOrder, false)
+				}
+			};
+		}
+	}
+}

@@ -1,0 +1,145 @@
+using System;
+using Cyrotor.Mercury.Data;
+using Cyrotor.Mercury.Interop;
+using Cyrotor.Mercury.Terrain;
+
+namespace Cyrotor.Mercury.Presentation
+{
+	/// <summary>
+	/// Applies the display toggles listed in action.Displays. With RestoreAtEnd, the states
+	/// captured at start are put back when the sequence stops. Each overlay type has only one saved
+	/// flag, so a type listed twice keeps the value captured for its last entry.
+	/// </summary>
+	public class CameraSequenceActionProgress_Display : CameraSequenceActionProgress<CameraSequenceAction_Display>
+	{
+		public bool FrontiersWereVisible;
+
+		public bool GridWasVisible;
+
+		public bool ResourcesWereVisible;
+
+		public bool FeedbacksWereVisible;
+
+		public bool HexagonIconWereVisible;
+
+		protected override void OnActionStart()
+		{
+			int num = action.Displays.Length;
+			for (int i = 0; i < num; i++)
+			{
+				ref CameraSequenceAction_Display.DisplayPerType reference = ref action.Displays[i];
+				switch (reference.Type)
+				{
+				case CameraSequenceAction_Display.DisplayType.Frontier:
+					FrontiersWereVisible = PresentationFrontiersController.FrontiersDisplayed;
+					// Toggles are called only when the state actually differs, which avoids
+					// redundant display calls.
+					if (FrontiersWereVisible != reference.Display)
+					{
+						PresentationFrontiersController.DisplayAllFrontiers(reference.Display);
+					}
+					break;
+				case CameraSequenceAction_Display.DisplayType.Grid:
+					GridWasVisible = PresentationGridController.GridDisplayed;
+					if (GridWasVisible != reference.Display)
+					{
+						PresentationGridController.DisplayGrid(reference.Display);
+					}
+					break;
+				case CameraSequenceAction_Display.DisplayType.Resources:
+					ResourcesWereVisible = PresentationFimsController.IsFimsRendererVisible;
+					if (ResourcesWereVisible != reference.Display)
+					{
+						PresentationFimsController.SetOverrallFIMS(reference.Display);
+					}
+					break;
+				case CameraSequenceAction_Display.DisplayType.Feedbacks:
+					// Feedbacks and hexagon icons are stored as "visible", so they are the inverse
+					// of the Hide and hidden-feature flags.
+					FeedbacksWereVisible = !PresentationCursorController.PresentationUnitFeedbackHolderManager.Hide;
+					if (FeedbacksWereVisible != reference.Display)
+					{
+						PresentationCursorController.PresentationUnitFeedbackHolderManager.Hide = !reference.Display;
+					}
+					break;
+				case CameraSequenceAction_Display.DisplayType.HexagonIcons:
+					HexagonIconWereVisible = !PresentationCameraController.IsRenderFeatureHidden(RenderFeatures.AllImprovementTierIcon);
+					if (HexagonIconWereVisible != reference.Display)
+					{
+						PresentationCameraController.SetRenderFeatureHidden(RenderFeatures.AllImprovementTierIcon, !reference.Display);
+					}
+					break;
+				case CameraSequenceAction_Display.DisplayType.FogOfWar:
+					// Fog of war keeps no prior state. On stop it is set to the opposite of the
+					// requested value, not to what it was before.
+					Snapshots.GameSnapshot.SetFogOfWarEnabled(reference.Display);
+					break;
+				default:
+					throw new ArgumentOutOfRangeException();
+				}
+			}
+		}
+
+		protected override void OnActionUpdate()
+		{
+		}
+
+		protected override void OnActionEnd()
+		{
+		}
+
+		protected override void OnActionStop()
+		{
+			if (!action.RestoreAtEnd)
+			{
+				return;
+			}
+			int num = action.Displays.Length;
+			for (int i = 0; i < num; i++)
+			{
+				ref CameraSequenceAction_Display.DisplayPerType reference = ref action.Displays[i];
+				switch (reference.Type)
+				{
+				case CameraSequenceAction_Display.DisplayType.Frontier:
+					// Each overlay is compared with its current state before restoring, so a
+					// change made elsewhere that already matches the saved value triggers no extra
+					// call.
+					if (FrontiersWereVisible != PresentationFrontiersController.FrontiersDisplayed)
+					{
+						PresentationFrontiersController.DisplayAllFrontiers(FrontiersWereVisible);
+					}
+					break;
+				case CameraSequenceAction_Display.DisplayType.Grid:
+					if (GridWasVisible != PresentationGridController.GridDisplayed)
+					{
+						PresentationGridController.DisplayGrid(GridWasVisible);
+					}
+					break;
+				case CameraSequenceAction_Display.DisplayType.Resources:
+					if (ResourcesWereVisible != PresentationFimsController.IsFimsRendererVisible)
+					{
+						PresentationFimsController.SetOverrallFIMS(ResourcesWereVisible);
+					}
+					break;
+				case CameraSequenceAction_Display.DisplayType.Feedbacks:
+					if (FeedbacksWereVisible != !PresentationCursorController.PresentationUnitFeedbackHolderManager.Hide)
+					{
+						PresentationCursorController.PresentationUnitFeedbackHolderManager.Hide = !FeedbacksWereVisible;
+					}
+					break;
+				case CameraSequenceAction_Display.DisplayType.HexagonIcons:
+					if (HexagonIconWereVisible != !PresentationCameraController.IsRenderFeatureHidden(RenderFeatures.AllImprovementTierIcon))
+					{
+						PresentationCameraController.SetRenderFeatureHidden(RenderFeatures.AllImprovementTierIcon, !HexagonIconWereVisible);
+					}
+					break;
+				case CameraSequenceAction_Display.DisplayType.FogOfWar:
+					Snapshots.GameSnapshot.SetFogOfWarEnabled(!reference.Display);
+					break;
+				default:
+					throw new ArgumentOutOfRangeException();
+				}
+			}
+		}
+	}
+}

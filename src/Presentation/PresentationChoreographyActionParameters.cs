@@ -1,0 +1,6 @@
+namespace Cyrotor.Mercury.Presentation
+{
+	public class PresentationChoreographyActionParameters
+	{
+	}
+}

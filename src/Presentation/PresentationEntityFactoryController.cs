@@ -1,0 +1,1438 @@
+using Cyrotor;
+using Cyrotor.Framework;
+using Cyrotor.Mercury;
+using Cyrotor.Mercury.Data;
+using Cyrotor.Mercury.Data.Simulation;
+using Cyrotor.Mercury.Data.World;
+using Cyrotor.Mercury.Game;
+using Cyrotor.Mercury.Interop;
+using Cyrotor.Mercury.PostProcess;
+using Cyrotor.Mercury.Simulation;
+using Cyrotor.Mercury.Terrain.Fx;
+using Cyrotor.Mercury.UI;
+using Cyrotor.Mercury.UI.Helpers;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Cyrotor.Mercury.Presentation
+{
+    public class PresentationEntityFactoryController : PresentationController
+    {
+        /// <summary>
+        /// Each district gets LowFrequencyUpdate once every this many frames.
+        /// </summary>
+        public static readonly int LowFrequencyPresentationDistrictFrameInterval = 10;
+        private static readonly string ArmyNameFormat = "PresentationArmy #{0} of empire {1}";
+        private static readonly string SquadronNameFormat = "PresentationSquadron #{0} of empire {1}";
+        /// <summary>
+        /// Caps the number of district creations and visual changes done in one frame. The
+        /// remainder is spread over the following frames.
+        /// </summary>
+        private static readonly int MaxDistrictChangePerFrame = 25;
+        public bool MonoPawnMode;
+        [System.NonSerialized]
+        private Transform entityFactoryTransform;
+        public IDatabase<ConstructibleDefinition> UnitDefinitionDatabase;
+        [System.NonSerialized]
+        private PresentationEntityAccess<PresentationDistrict> districtPresentationEntities = new PresentationEntityAccess<PresentationDistrict>(128u);
+        [System.NonSerialized]
+        private PresentationArmy[] presentationArmyEntities = new PresentationArmy[0];
+        /// <summary>
+        /// Separate from lastFrame because army sync skips only on an identical frame.
+        /// </summary>
+        private int lastArmyFrame = -1;
+        [System.NonSerialized]
+        private PresentationSquadron[] presentationSquadronEntities = new PresentationSquadron[0];
+        [System.NonSerialized]
+        private PresentationEntityAccess<PresentationConstruction> presentationConstructionEntities = new PresentationEntityAccess<PresentationConstruction>(64u);
+        [System.NonSerialized]
+        private PresentationEntityAccess<PresentationCollectible> presentationCollectibleEntities = new PresentationEntityAccess<PresentationCollectible>(128u);
+        [System.NonSerialized]
+        private PresentationSpawnPoint[] presentationSpawnPointEntities = new PresentationSpawnPoint[0];
+        [System.NonSerialized]
+        private PresentationEntityAccess<PresentationRoundHouse> presentationRoundHouseEntities = new PresentationEntityAccess<PresentationRoundHouse>(64u);
+        [System.NonSerialized]
+        private PresentationEntityAccess<PresentationJetty> presentationJettyEntities = new PresentationEntityAccess<PresentationJetty>(64u);
+        [System.NonSerialized]
+        private PresentationSettlement[] presentationSettlements = new PresentationSettlement[0];
+        private int updateIndex;
+        private IGameplaySettingsService gameplaySettingsService;
+        [System.NonSerialized]
+        private MercuryLight mercuryLight;
+        [System.NonSerialized]
+        private PollutionPostProcessVolumes postProcess;
+        private int lastFrame = -1;
+        private int lastEmpireIndex = -1;
+        private int lastTurn = -1;
+        /// <summary>
+        /// Controls which unstarted constructions of the local empire are shown. Zero means none.
+        /// </summary>
+        private SimulationEntityGUID selectedSettlementGUID = SimulationEntityGUID.Zero;
+        [System.NonSerialized]
+        private bool districtSynchronisationNotFinished;
+
+        public PresentationArmy[] PresentationArmyEntities
+        {
+            get
+            {
+                return this.presentationArmyEntities;
+            }
+        }
+
+        public PresentationEntityAccess<PresentationDistrict>.EntityAccess[] DistrictPresentationEntities
+        {
+            get
+            {
+                return this.districtPresentationEntities.Content;
+            }
+        }
+
+        public PresentationEntityAccess<PresentationConstruction>.EntityAccess[] PresentationConstructionEntities
+        {
+            get
+            {
+                return this.presentationConstructionEntities.Content;
+            }
+        }
+
+        public override IEnumerator DoStart()
+        {
+            // Startup waits, one frame at a time, for each controller this one calls during sync.
+            // The first sync at the end of DoStart would otherwise hit a null controller.
+            while (Presentation.PresentationTerrainController == null)
+            {
+                Diagnostics.Log("{0} is waiting for {1}.", new object[]
+                {
+                    base.GetType(),
+                    typeof(PresentationTerrainController)
+                });
+                yield return null;
+            }
+            while (Presentation.PresentationVisibilityController == null)
+            {
+                Diagnostics.Log("{0} is waiting for {1}.", new object[]
+                {
+                    base.GetType(),
+                    typeof(PresentationVisibilityController)
+                });
+                yield return null;
+            }
+            while (Presentation.PresentationBattleReportController == null)
+            {
+                Diagnostics.Log("{0} is waiting for {1}.", new object[]
+                {
+                    base.GetType(),
+                    typeof(PresentationBattleController)
+                });
+                yield return null;
+            }
+            while (Presentation.PresentationBattlePreviewController == null)
+            {
+                Diagnostics.Log("{0} is waiting for {1}.", new object[]
+                {
+                    base.GetType(),
+                    typeof(PresentationBattlePreviewController)
+                });
+                yield return null;
+            }
+            while (Presentation.PresentationAnimationController == null)
+            {
+                Diagnostics.Log("{0} is waiting for {1}.", new object[]
+                {
+                    base.GetType(),
+                    typeof(PresentationAnimationController)
+                });
+                yield return null;
+            }
+            int warnCount = 0;
+            // MercuryLight and the pollution volumes are polled every frame, but only every tenth
+            // attempt is logged to limit log spam.
+            while (this.mercuryLight == null)
+            {
+                this.mercuryLight = MercuryLight.Instance;
+                warnCount++;
+                if (warnCount % 10 == 0)
+                {
+                    Diagnostics.Log("{0} is waiting for {1}.", new object[]
+                    {
+                        base.GetType(),
+                        typeof(MercuryLight)
+                    });
+                }
+                yield return null;
+            }
+            warnCount = 0;
+            while (this.postProcess == null)
+            {
+                this.postProcess = PollutionPostProcessVolumes.Instance;
+                warnCount++;
+                if (warnCount % 10 == 0)
+                {
+                    Diagnostics.Log("{0} is waiting for {1}.", new object[]
+                    {
+                        base.GetType(),
+                        typeof(PollutionPostProcessVolumes)
+                    });
+                }
+                yield return null;
+            }
+            base.OnPresentationControllerStarting();
+            this.entityFactoryTransform = base.transform;
+            this.UnitDefinitionDatabase = Databases.GetDatabase<ConstructibleDefinition>(false);
+            // The snapshot handler is subscribed before the mesh controller wait, but entity
+            // creation relies on the mesh controller. A notification arriving during that wait is
+            // gated only through the handler calls themselves.
+            Cyrotor.Mercury.Interop.Snapshots.GameSnapshot.PresentationDataChanged += this.GameSnapshot_PresentationDataChanged;
+            this.gameplaySettingsService = Services.GetService<IGameplaySettingsService>();
+            this.MonoPawnMode = this.gameplaySettingsService != null && this.gameplaySettingsService.MonoPawnMode;
+            while (Presentation.PresentationEntityMeshController == null)
+            {
+                Diagnostics.Log("{0} is waiting for {1}.", new object[]
+                {
+                    base.GetType(),
+                    typeof(PresentationEntityMeshController)
+                });
+                yield return null;
+            }
+            // The controller is registered globally only after all dependencies exist, so code
+            // reaching it through Presentation sees a fully started instance.
+            Presentation.PresentationEntityFactoryController = this;
+            base.OnPresentationControllerStarted();
+            Presentation.PresentationVisibilityController.RefreshVisibility();
+            // An initial sync is run directly, because the snapshot may have changed before the
+            // subscription and no further event may come soon. lastFrame is still -1, so every
+            // entity is treated as preexisting.
+            this.GameSnapshot_PresentationDataChanged();
+
+            bool hardUpdate = true;
+            // The lighting is rebuilt with a hard update once the first pollution level has been
+            // pushed.
+            this.mercuryLight.UpdateLighting(hardUpdate);
+            yield break;
+        }
+
+        public override IEnumerator DoShutdown()
+        {
+            // Deregistered first, so other controllers stop reaching this one while its entities
+            // are released with the OnQuit policy.
+            Presentation.PresentationEntityFactoryController = null;
+            base.OnPresentationControllerShutdown();
+            this.districtPresentationEntities.Release(PresentationEntity.ReleasePolicy.OnQuit);
+            this.ReleasePresentationEntityArray<PresentationArmy>(this.presentationArmyEntities);
+            this.ReleasePresentationEntityArray<PresentationSquadron>(this.presentationSquadronEntities);
+            this.presentationCollectibleEntities.Release(PresentationEntity.ReleasePolicy.OnQuit);
+            this.ReleasePresentationEntityArray<PresentationSpawnPoint>(this.presentationSpawnPointEntities);
+            this.presentationRoundHouseEntities.Release(PresentationEntity.ReleasePolicy.OnQuit);
+            this.presentationJettyEntities.Release(PresentationEntity.ReleasePolicy.OnQuit);
+            this.ReleasePresentationEntityArray(this.presentationSettlements);
+            // The snapshot handler is removed last. A notification between the releases and this
+            // line would run the sync against emptied arrays.
+            Cyrotor.Mercury.Interop.Snapshots.GameSnapshot.PresentationDataChanged -= this.GameSnapshot_PresentationDataChanged;
+            yield break;
+        }
+
+        public void SynchronizeSettlementInfo()
+        {
+            GameSnapshot.Data presentationData = Snapshots.GameSnapshot.PresentationData;
+            ArrayWithFrame<SettlementInfo> settlementInfo = presentationData.SettlementInfo;
+            // Skips only when the data is older than the last processed frame. Data stamped with
+            // exactly lastFrame is processed again, so an update that landed on that frame is not
+            // lost. A change of local empire always forces a full pass.
+            if (settlementInfo.Frame < this.lastFrame && presentationData.LocalEmpireInfo.EmpireIndex == this.lastEmpireIndex)
+            {
+                return;
+            }
+            // True on the very first sync or after the local empire changed. In that case every
+            // settlement counts as preexisting, so no capture animation is played for settlements
+            // that merely became known.
+            bool flag = this.lastFrame == -1 || presentationData.LocalEmpireInfo.EmpireIndex != this.lastEmpireIndex;
+            int num = settlementInfo.Length;
+            // The entity array only grows. If the snapshot shrinks, the extra slots keep their
+            // entities, and the loop never visits them again until the snapshot grows back.
+            if (this.presentationSettlements.Length < num)
+            {
+                System.Array.Resize<PresentationSettlement>(ref this.presentationSettlements, num);
+            }
+            for (int i = 0; i < num; i++)
+            {
+                ref SettlementInfo ptr = ref settlementInfo.Data[i];
+                // A negative pool allocation index marks a freed slot. Slot i of the entity array
+                // always mirrors slot i of the snapshot array, so a freed slot is released and
+                // nulled to keep that mapping.
+                if (ptr.PoolAllocationIndex < 0)
+                {
+                    if (this.presentationSettlements[i] != null)
+                    {
+                        this.presentationSettlements[i].Release(PresentationEntity.ReleasePolicy.Default);
+                        this.presentationSettlements[i] = null;
+                    }
+                }
+                else if (this.presentationSettlements[i] == null)
+                {
+                    this.presentationSettlements[i] = PresentationSettlement.CreateFromSettlementInfo(ref ptr);
+                    // The settlement was created in or after the last processed frame. Combined
+                    // with !flag, this limits the capture animation to settlements that appeared
+                    // while the player was watching.
+                    bool flag2 = ptr.CreationFrame >= this.lastFrame;
+                    if (!flag && flag2)
+                    {
+                        PresentationArmy army = this.GetArmy(ptr.InitiatorSimulationEntityGUID);
+                        if (army != null && ptr.SettlementStatus == SettlementStatuses.Captured)
+                        {
+                            army.DoPlayActionAnim(ArmyActionType.CaptureSettlement);
+                        }
+                    }
+                }
+                else
+                {
+                    this.presentationSettlements[i].UpdateFromSettlementInfo(ref ptr);
+                }
+            }
+        }
+
+        public void SynchronizeDistrictInfo()
+        {
+            GameSnapshot.Data presentationData = Snapshots.GameSnapshot.PresentationData;
+            // While a camera sequence hides districts, no district sync happens at all. The
+            // skipped changes are picked up by the first notification after the sequence, since
+            // lastFrame keeps advancing meanwhile.
+            if ((presentationData.CameraSequenceScope & CameraSequenceScopeType.HideDistricts) != CameraSequenceScopeType.None)
+            {
+                return;
+            }
+            ArrayWithFrame<DistrictInfo> districtInfo = presentationData.LocalEmpireInfo.DistrictInfo;
+            // The frame skip is ignored while a previous pass was cut short by the per-frame
+            // change budget. Otherwise districts past the cut-off would stay stale until the next
+            // snapshot change.
+            if (!this.districtSynchronisationNotFinished && districtInfo.Frame < this.lastFrame && presentationData.LocalEmpireInfo.EmpireIndex == this.lastEmpireIndex)
+            {
+                return;
+            }
+            bool flag = this.lastFrame == -1 || presentationData.LocalEmpireInfo.EmpireIndex != this.lastEmpireIndex;
+            int num = districtInfo.Length;
+            this.districtPresentationEntities.ResizeIFN(num);
+            // num2 counts creations and visual updates in this pass. Once it reaches
+            // MaxDistrictChangePerFrame (25), the loop stops and OnUpdate resumes on the following
+            // frames. For example, 60 new districts take three frames: 25, 25, then 10.
+            int num2 = 0;
+            for (int i = 0; i < num; i++)
+            {
+                // Each resumed pass restarts at index 0. Districts already created count again
+                // only if UpdateFromDistrictInfo reports a change, so a resumed pass moves quickly
+                // past finished slots.
+                if (num2 >= MaxDistrictChangePerFrame)
+                {
+                    break;
+                }
+
+                ref DistrictInfo ptr = ref districtInfo.Data[i];
+                ref PresentationEntityAccess<PresentationDistrict>.EntityAccess ptr2 = ref this.districtPresentationEntities.Content[i];
+                PresentationDistrict presentationDistrict = ptr2.Entity;
+                // A district is hidden as soon as a construction covers its tile; the construction
+                // entity is shown instead.
+                if (ptr.PoolAllocationIndex < 0 || ptr.SimulationEntityGUID == 0UL || ptr.HasConstructionOver)
+                {
+                    if (presentationDistrict != null)
+                    {
+                        // This comparison on an unsigned value is always true, so the settlement
+                        // lookup always runs; a GUID with no matching settlement just returns
+                        // null.
+                        if ((ulong)presentationDistrict.SettlementGUID >= 0UL)
+                        {
+                            PresentationSettlement presentationSettlement = this.GetPresentationSettlement((ulong)presentationDistrict.SettlementGUID);
+                            if (presentationSettlement != null)
+                            {
+                                presentationSettlement.UnregisterDistrict(presentationDistrict);
+                            }
+                        }
+                        ptr2.ReleaseEntity(PresentationEntity.ReleasePolicy.Default);
+                    }
+                }
+                else
+                {
+                    // The district was built in or after the last processed frame, so its visual
+                    // is treated as newly changed, for example to play a build effect, rather than
+                    // shown in its final state.
+                    bool hasModifiedVisual = ptr.ConstructionFrame >= this.lastFrame;
+                    if (presentationDistrict == null)
+                    {
+                        presentationDistrict = PresentationDistrict.CreatePresentationDistrict(ref ptr, this.entityFactoryTransform, flag, hasModifiedVisual);
+                        ptr2.Init(presentationDistrict);
+                        if ((ulong)presentationDistrict.SettlementGUID >= 0UL)
+                        {
+                            PresentationSettlement presentationSettlement2 = this.GetPresentationSettlement((ulong)presentationDistrict.SettlementGUID);
+                            if (presentationSettlement2 != null)
+                            {
+                                presentationSettlement2.RegisterDistrict(presentationDistrict);
+                            }
+                        }
+                        num2++;
+                    }
+                    else
+                    {
+                        // The district moved to another settlement. It is unregistered from the
+                        // old owner before UpdateFromDistrictInfo, which changes SettlementGUID,
+                        // and registered with the new owner afterwards. Reversing this order would
+                        // leave it registered with the wrong settlement.
+                        bool flag2 = (SimulationEntityGUID)ptr.SettlementSimulationEntityGUID != presentationDistrict.SettlementGUID;
+                        if (flag2)
+                        {
+                            PresentationSettlement presentationSettlement3 = this.GetPresentationSettlement((ulong)presentationDistrict.SettlementGUID);
+                            if (presentationSettlement3 != null)
+                            {
+                                presentationSettlement3.UnregisterDistrict(presentationDistrict);
+                            }
+                        }
+                        bool flag3 = presentationDistrict.UpdateFromDistrictInfo(ref ptr, flag, hasModifiedVisual);
+                        // TileIndex and Guid are copied into the access slot so FindByPosition and
+                        // FindById keep matching entities whose snapshot slot was reused.
+                        ptr2.TileIndex = ptr.TileIndex;
+                        ptr2.Guid = ptr.SimulationEntityGUID;
+                        if (flag2)
+                        {
+                            PresentationSettlement presentationSettlement4 = this.GetPresentationSettlement((ulong)presentationDistrict.SettlementGUID);
+                            if (presentationSettlement4 != null)
+                            {
+                                presentationSettlement4.RegisterDistrict(presentationDistrict);
+                            }
+                        }
+                        // Only updates that report a visible change use up the per-frame budget;
+                        // unchanged districts cost nothing.
+                        num2 += (flag3 ? 1 : 0);
+                    }
+                }
+            }
+            // When the budget was exhausted, this stays true and OnUpdate calls this method every
+            // frame until a pass finishes under budget.
+            this.districtSynchronisationNotFinished = (num2 >= MaxDistrictChangePerFrame);
+        }
+
+        public void SynchronizeArmyInfo(bool force = false)
+        {
+            GameSnapshot.Data presentationData = Snapshots.GameSnapshot.PresentationData;
+            if ((presentationData.CameraSequenceScope & CameraSequenceScopeType.HideArmy) != CameraSequenceScopeType.None)
+            {
+                return;
+            }
+            ArrayWithFrame<ArmyInfo> armyInfo = presentationData.ArmyInfo;
+            if (!force)
+            {
+                // Armies use an exact frame match, not the "older than lastFrame" test used
+                // elsewhere. Any new army frame, or a change of local empire, is processed, and
+                // force bypasses the test entirely.
+                if (armyInfo.Frame == this.lastArmyFrame && presentationData.LocalEmpireInfo.EmpireIndex == this.lastEmpireIndex)
+                {
+                    return;
+                }
+            }
+            // Recorded before the loop, so a pass counts as done for this frame even if individual
+            // armies are only teleported or hidden.
+            this.lastArmyFrame = presentationData.ArmyInfo.Frame;
+            int num = armyInfo.Data.Length;
+            if (this.presentationArmyEntities.Length < num)
+            {
+                System.Array.Resize<PresentationArmy>(ref this.presentationArmyEntities, num);
+            }
+            CameraSequenceScopeType cameraSequenceScopeType = presentationData.CameraSequenceScope;
+            bool flag = false;
+            CameraSequenceExecuter cameraSequenceExecuter;
+            // flag is true once a running camera sequence has finished its hide-army action. New
+            // armies created then start hidden by the Sequence flag, and moved armies are
+            // teleported instead of animating a path the camera should not show.
+            if ((cameraSequenceScopeType & CameraSequenceScopeType.ShowArmy) != CameraSequenceScopeType.None && Presentation.PresentationCameraSequenceController.TryGetSequenceInProgress(out cameraSequenceExecuter))
+            {
+                flag = cameraSequenceExecuter.DoesHideArmyActionEnded();
+            }
+            // Shared cursor for TryGetIndexForArmyRelease across the loop. It is passed by
+            // reference so successive lookups can continue from the last match rather than
+            // rescanning.
+            int releaseInfoArrayIndex = 0;
+            for (int i = 0; i < num; i++)
+            {
+                ref ArmyInfo ptr = ref armyInfo.Data[i];
+                PresentationArmy presentationArmy = this.presentationArmyEntities[i];
+                // A slot is vacant when freed, holding no GUID, or off-map (negative tile). Any of
+                // these releases the entity.
+                if (ptr.PoolAllocationIndex < 0 || ptr.SimulationEntityGUID == 0UL || ptr.TileIndex < 0)
+                {
+                    if (presentationArmy != null)
+                    {
+                        // If the simulation recorded why this army went away, the matching
+                        // pawn-release effect plays before the entity is released.
+                        if (presentationData.TryGetIndexForArmyRelease(presentationArmy.SimulationEntityGuid, ref releaseInfoArrayIndex))
+                        {
+                            ArmyReleaseInfo armyReleaseInfo = presentationData.ArmyReleaseInfo[releaseInfoArrayIndex];
+                            presentationArmy.TriggerPawnRelease(armyReleaseInfo.ReleaseType);
+                        }
+
+                        presentationArmy.Release(PresentationEntity.ReleasePolicy.Default);
+                        this.presentationArmyEntities[i] = null;
+                    }
+                }
+                else if (presentationArmy == null)
+                {
+                    this.presentationArmyEntities[i] = this.GenerateNewPresentationArmy(ref ptr);
+                    if (flag)
+                    {
+                        this.presentationArmyEntities[i].SetHiddenByFlag(true, PresentationHideFlags.Sequence);
+                    }
+                }
+                else
+                {
+                    presentationArmy.IsLockedByBattle = ptr.IsLockedByBattle;
+
+                    // An inactive army, for example one hidden while engaged in battle, gets no
+                    // other per-field update here; it is only moved when the snapshot reports a
+                    // new move.
+                    if (!presentationArmy.GameObject.activeInHierarchy)
+                    {
+                        if (ptr.MoveFrame != presentationArmy.MoveFrame)
+                        {
+                            presentationArmy.TeleportToPosition(ref ptr);
+                        }
+                    }
+                    else
+                    {
+                        // These values are captured from the previous ArmyInfo before it is
+                        // overwritten below, so the transitions in GoTo action, health, army state
+                        // and awake state can be detected afterwards.
+                        int goToActionIndex = presentationArmy.ArmyInfo.GoToActionIndex;
+                        FixedPoint healthRatio = presentationArmy.ArmyInfo.HealthRatio;
+                        ArmyState armyState = presentationArmy.ArmyInfo.ArmyState;
+                        AwakeState awakeState = presentationArmy.ArmyInfo.AwakeState;
+                        // The same pool slot now holds a different simulation army. The entity is
+                        // reused, so its GUID, position and unit visuals are all reset instead of
+                        // interpolating from the old army.
+                        bool flag2 = presentationArmy.ArmyInfo.SimulationEntityGUID != ptr.SimulationEntityGUID;
+                        bool isEngagedInBattle = ptr.IsEngagedInBattle;
+                        // ArmyInfo is a struct copied by value, so this replaces the stored
+                        // snapshot wholesale; later reads of presentationArmy.ArmyInfo see the new
+                        // values.
+                        presentationArmy.ArmyInfo = ptr;
+                        presentationArmy.IsMovementLocked = ptr.IsLocked;
+                        presentationArmy.EmpireIndex = ptr.EmpireIndex;
+                        if (flag2)
+                        {
+                            presentationArmy.SimulationEntityGuid = ptr.SimulationEntityGUID;
+                            presentationArmy.ResetPositionOnArmyChanged(ref ptr);
+                            if (presentationArmy.PresentationUnit != null)
+                            {
+                                if (ptr.HealthRatio <= FixedPoint.Zero)
+                                {
+                                    Diagnostics.LogError("Trying to generate army #{0} with invalid health ratio {1}", new object[]
+                                    {
+                                        ptr.SimulationEntityGUID,
+                                        ptr.HealthRatio
+                                    });
+                                }
+                                presentationArmy.PresentationUnit.SetUnitDefinition(ptr.LeaderUnitDefinitionName);
+                                presentationArmy.PresentationUnit.VisualAffinityName = ptr.LeaderVisualAffinityName;
+                                presentationArmy.PresentationUnit.SetNavalTransportDefinition(ptr.NavalTransportDefinitionName);
+                                bool hasArmyBeenEmbarkedOrDebarked = (ptr.ArmyFlags & ArmyFlags.HasBeenEmbarkedOrDebarked) != ArmyFlags.None;
+                                presentationArmy.DoUpdateMesh(isEngagedInBattle, hasArmyBeenEmbarkedOrDebarked);
+                            }
+                            else if (isEngagedInBattle)
+                            {
+                                // An army engaged in battle is deactivated instead of getting a
+                                // unit, the same as in GenerateNewPresentationArmy.
+                                presentationArmy.GameObject.SetActive(false);
+                            }
+                            else
+                            {
+                                if (ptr.HealthRatio <= FixedPoint.Zero)
+                                {
+                                    Diagnostics.LogError("Trying to generate army #{0} with invalid health ratio {1}", new object[]
+                                    {
+                                        ptr.SimulationEntityGUID,
+                                        ptr.HealthRatio
+                                    });
+                                }
+                                presentationArmy.CreatePresentationUnit();
+                            }
+                        }
+                        else
+                        {
+                            // flag3 means the leader's visual affinity, unit definition or naval
+                            // transport changed, so the mesh must be rebuilt instead of just
+                            // refreshing pawns.
+                            bool flag3 = false;
+                            if (presentationArmy.PresentationUnit != null)
+                            {
+                                if (ptr.LeaderVisualAffinityName != presentationArmy.PresentationUnit.VisualAffinityName)
+                                {
+                                    flag3 = true;
+                                }
+                                else if (ptr.LeaderUnitDefinitionName != presentationArmy.PresentationUnit.UnitDefinition.Name)
+                                {
+                                    flag3 = true;
+                                }
+                                else if (presentationArmy.PresentationUnit.IsNaval)
+                                {
+                                    ConstructibleDefinition presentationNavalUnitDefinition = presentationArmy.PresentationUnit.UnitDefinition as LandUnitDefinition;
+                                    if (presentationNavalUnitDefinition != null)
+                                    {
+                                        // A missing transport definition compares as an empty
+                                        // name, so a snapshot with no transport name does not
+                                        // count as a change.
+                                        StaticString b = presentationArmy.PresentationUnit.NavalTransportDefinition?.Name ?? StaticString.Empty;
+                                        flag3 = (ptr.NavalTransportDefinitionName != b);
+                                    }
+                                }
+                                presentationArmy.PresentationUnit.SetUnitDefinition(ptr.LeaderUnitDefinitionName);
+                                presentationArmy.PresentationUnit.VisualAffinityName = ptr.LeaderVisualAffinityName;
+                                presentationArmy.PresentationUnit.SetNavalTransportDefinition(ptr.NavalTransportDefinitionName);
+                            }
+                            // An army that is not ready yet is always teleported, since it has no
+                            // prior position to move from.
+                            if (!presentationArmy.IsReady)
+                            {
+                                presentationArmy.TeleportToPosition(ref ptr);
+                            }
+                            else if (presentationArmy.MoveFrame != ptr.MoveFrame)
+                            {
+                                if (flag)
+                                {
+                                    presentationArmy.TeleportToPosition(ref ptr);
+                                }
+                                else
+                                {
+                                    presentationArmy.UpdateMovementHistory(ref ptr);
+                                }
+                            }
+                            else if (flag)
+                            {
+                                // The IsMoving() result is discarded here; only the call itself is
+                                // made before the teleport.
+                                presentationArmy.IsMoving();
+                                presentationArmy.TeleportToPosition(ref ptr);
+                            }
+                            if (flag3)
+                            {
+                                bool hasBeenEmbarkedOrDebarked = presentationArmy.PresentationUnit.IsNaval;
+                                presentationArmy.DoUpdateMesh(isEngagedInBattle, hasBeenEmbarkedOrDebarked);
+                            }
+                            else if (presentationArmy.PresentationUnit != null && presentationArmy.PresentationUnit.IsLoaded)
+                            {
+                                presentationArmy.UpdatePawnsVisibility();
+
+                                // Pawn counts are refreshed only when both the old and the new
+                                // health ratio are nonzero and the army is not in battle. This
+                                // avoids recounting pawns for a dying army or one whose battle
+                                // result has not been shown.
+                                if (healthRatio != FixedPoint.Zero && !isEngagedInBattle && presentationArmy.ArmyInfo.HealthRatio != FixedPoint.Zero)
+                                {
+                                    presentationArmy.PresentationUnit.UpdatePawnsCount();
+                                }
+                            }
+                        }
+                        // Changing the GoTo action can cancel a battle preview. A preview started
+                        // from an active attack that was replaced, or from a new pending attack,
+                        // is cancelled. When both apply, the new pending action's army and target
+                        // win because they are assigned last.
+                        if (ptr.GoToActionIndex != goToActionIndex)
+                        {
+                            bool flag4 = false;
+                            SimulationEntityGUID actionArmy = SimulationEntityGUID.Zero;
+                            SimulationEntityGUID actionTarget = SimulationEntityGUID.Zero;
+
+                            if (goToActionIndex >= 0)
+                            {
+                                ArmyGoToActionInfo armyGoToActionInfo2 = presentationData.ArmyGoToActionInfo.Data[goToActionIndex];
+                                if (armyGoToActionInfo2.ActionType == ArmyGoToActionType.Attack && armyGoToActionInfo2.ActionStatus == ActionStatus.Active)
+                                {
+                                    flag4 = true;
+                                    actionArmy = armyGoToActionInfo2.ActionArmy;
+                                    actionTarget = armyGoToActionInfo2.ActionTarget;
+                                }
+                            }
+
+                            if (ptr.GoToActionIndex >= 0)
+                            {
+                                ArmyGoToActionInfo armyGoToActionInfo3 = presentationData.ArmyGoToActionInfo.Data[ptr.GoToActionIndex];
+                                if (armyGoToActionInfo3.ActionType == ArmyGoToActionType.Attack && armyGoToActionInfo3.ActionStatus == ActionStatus.Pending)
+                                {
+                                    flag4 = true;
+                                    actionArmy = armyGoToActionInfo3.ActionArmy;
+                                    actionTarget = armyGoToActionInfo3.ActionTarget;
+                                }
+                            }
+                            if (flag4)
+                            {
+                                Presentation.PresentationBattlePreviewController.CancelPresentationBattlePreview(actionArmy, actionTarget);
+                            }
+                        }
+
+                        // Animations play only on a state transition, so repeated snapshots in the
+                        // same state do not restart them. States other than those listed play
+                        // nothing.
+                        if (ptr.ArmyState != armyState)
+                        {
+                            switch (ptr.ArmyState)
+                            {
+                                case ArmyState.Loading:
+                                    presentationArmy.DoPlayActionAnim(ArmyActionType.Loading);
+                                    break;
+                                case ArmyState.Launching:
+                                    presentationArmy.DoPlayActionAnim(ArmyActionType.ReorderToLoading);
+                                    break;
+                            }
+                        }
+                        if (ptr.AwakeState != awakeState)
+                        {
+                            switch (ptr.AwakeState)
+                            {
+                                case AwakeState.Switch:
+                                    presentationArmy.DoPlayActionAnim(ArmyActionType.SwitchOn);
+                                    break;
+                                case AwakeState.Awake:
+                                    presentationArmy.DoPlayActionAnim(ArmyActionType.WakeUp);
+                                    break;
+                                case AwakeState.Sleep:
+                                    presentationArmy.DoPlayActionAnim(ArmyActionType.FallAsleep);
+                                    break;
+                                case AwakeState.Rest:
+                                    presentationArmy.DoPlayActionAnim(ArmyActionType.Rest);
+                                    break;
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
+        public void ForceArmyPosition(PresentationArmy army)
+        {
+            ArrayWithFrame<ArmyInfo> armyInfo = Snapshots.GameSnapshot.PresentationData.ArmyInfo;
+            // The array index equals the snapshot slot, so this lookup finds the matching
+            // ArmyInfo. An army not present in the array is ignored.
+            int num = System.Array.IndexOf<PresentationArmy>(this.presentationArmyEntities, army);
+            if (num >= 0)
+            {
+                ref ArmyInfo ptr = ref armyInfo.Data[num];
+                // Teleports when either the move frame or the tile disagrees with the snapshot; a
+                // matching army is left where it is.
+                if (army.MoveFrame != ptr.MoveFrame)
+                {
+                    army.TeleportToPosition(ref ptr);
+                }
+                else if (army.TileIndex != ptr.TileIndex)
+                {
+                    army.TeleportToPosition(ref ptr);
+                }
+            }
+        }
+
+        public void SynchronizeSquadronInfo()
+        {
+            GameSnapshot.Data presentationData = Snapshots.GameSnapshot.PresentationData;
+            if ((presentationData.CameraSequenceScope & CameraSequenceScopeType.HideArmy) != CameraSequenceScopeType.None)
+            {
+                return;
+            }
+            ArrayWithFrame<SquadronInfo> squadronInfo = presentationData.SquadronInfo;
+            if (squadronInfo.Frame < this.lastFrame && presentationData.LocalEmpireInfo.EmpireIndex == this.lastEmpireIndex)
+            {
+                return;
+            }
+            SquadronInfo[] data = squadronInfo.Data;
+            int num = data.Length;
+            int num2 = this.presentationSquadronEntities.Length;
+            // Grows by allocating and copying. The existing squadrons keep their slots and the new
+            // slots start as null.
+            if (num2 < num)
+            {
+                PresentationSquadron[] array = new PresentationSquadron[num];
+                System.Array.Copy(this.presentationSquadronEntities, array, num2);
+                this.presentationSquadronEntities = array;
+            }
+
+            for (int i = 0; i < num; i++)
+            {
+                ref SquadronInfo ptr = ref data[i];
+                PresentationSquadron presentationSquadron = this.presentationSquadronEntities[i];
+                if (ptr.PoolAllocationIndex < 0 || ptr.SimulationEntityGUID == 0UL || ptr.TileIndex < 0)
+                {
+                    // A squadron locked by an air strike, on either the snapshot or the entity
+                    // side, is kept even after its slot is freed. ReleaseSquadronIfNeeded releases
+                    // it later, once the lock clears.
+                    if (presentationSquadron != null && !ptr.IsLockedByAirStrike && !presentationSquadron.IsLockedByAirStrike)
+                    {
+                        Presentation.PresentationAirPatrolController.ReleasePresentationAirFormation(presentationSquadron.SimulationEntityGuid);
+                        presentationSquadron.Release(PresentationEntity.ReleasePolicy.Default);
+                        this.presentationSquadronEntities[i] = null;
+                    }
+                }
+                else if (presentationSquadron == null)
+                {
+                    // The air formation is created right after the squadron, keyed by the same
+                    // GUID, so TryGetPresentationAirFormation can find it in later passes.
+                    this.presentationSquadronEntities[i] = this.GenerateNewPresentationSquadron(ref ptr, i);
+                    Presentation.PresentationAirPatrolController.CreatePresentationAirFormation(ptr.SimulationEntityGUID);
+                }
+                else
+                {
+                    if (presentationSquadron.IsLockedByBattle != ptr.IsLockedByBattle)
+                    {
+                        presentationSquadron.IsLockedByBattle = ptr.IsLockedByBattle;
+                    }
+                    if (presentationSquadron.GameObject.activeInHierarchy)
+                    {
+                        // The previous SquadronInfo is kept so the lock and in-action transitions
+                        // below react only to changes.
+                        SquadronInfo squadronInfo2 = presentationSquadron.SquadronInfo;
+                        presentationSquadron.SquadronInfo = ptr;
+                        presentationSquadron.SimulationEntityGuid = ptr.SimulationEntityGUID;
+                        presentationSquadron.EmpireIndex = ptr.EmpireIndex;
+                        PresentationAirFormation presentationAirFormation = null;
+                        if (Presentation.PresentationAirPatrolController.TryGetPresentationAirFormation(ptr.SimulationEntityGUID, out presentationAirFormation))
+                        {
+                            // While locked for an air strike, the formation is left in
+                            // LockForAirStrike and none of the action, definition or position
+                            // updates below are applied.
+                            if (ptr.IsLockedByAirStrike)
+                            {
+                                if (!squadronInfo2.IsLockedByAirStrike)
+                                {
+                                    presentationAirFormation.CurrentStatus = PresentationAirFormation.Status.LockForAirStrike;
+                                    presentationSquadron.IsLockedByAirStrike = true;
+                                }
+                            }
+                            else
+                            {
+                                if (squadronInfo2.IsLockedByAirStrike)
+                                {
+                                    presentationAirFormation.CurrentStatus = PresentationAirFormation.Status.None;
+                                    presentationSquadron.IsLockedByAirStrike = false;
+                                }
+                                if (squadronInfo2.IsInAction != ptr.IsInAction)
+                                {
+                                    presentationSquadron.SetIsInAction(ptr.IsInAction);
+                                }
+
+                                if (presentationSquadron.PresentationUnit != null && presentationSquadron.PresentationUnit.UnitDefinition.Name != ptr.LeaderUnitDefinitionName)
+                                {
+                                    presentationSquadron.PresentationUnit.SetUnitDefinition(ptr.LeaderUnitDefinitionName);
+                                    presentationSquadron.PresentationUnit.PresentationUnitDefinition = presentationSquadron.PresentationUnit.UnitDefinition.PresentationUnitDefinition;
+                                }
+                                if (presentationSquadron.TileIndex != ptr.TileIndex)
+                                {
+                                    // A tile change always teleports; squadrons are never
+                                    // path-animated here. The formation is told so it can
+                                    // reposition its air units.
+                                    presentationSquadron.TeleportToPosition(new WorldPosition(ptr.TileIndex));
+                                    presentationAirFormation.OnPositionChange();
+                                }
+                                presentationAirFormation.RemoveObsoleteAirUnits();
+                                presentationAirFormation.RefreshAirUnits();
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
+        public void SynchronizeConstructionInfo(bool forceSynchronization = false)
+        {
+            GameSnapshot.Data presentationData = Snapshots.GameSnapshot.PresentationData;
+            if ((presentationData.CameraSequenceScope & CameraSequenceScopeType.HideDistricts) != CameraSequenceScopeType.None)
+            {
+                return;
+            }
+            ref ArrayWithFrame<ConstructionInfo> constructionInfo = ref presentationData.LocalEmpireInfo.ConstructionInfo;
+            if (!forceSynchronization && constructionInfo.Frame < this.lastFrame && presentationData.LocalEmpireInfo.EmpireIndex == this.lastEmpireIndex)
+            {
+                return;
+            }
+            bool flag = this.lastFrame == -1 || presentationData.LocalEmpireInfo.EmpireIndex != this.lastEmpireIndex;
+            int num = constructionInfo.Length;
+            this.presentationConstructionEntities.ResizeIFN(num);
+            int num2 = presentationData.LocalEmpireInfo.EmpireIndex;
+
+            for (int i = 0; i < num; i++)
+            {
+                ref ConstructionInfo ptr = ref constructionInfo.Data[i];
+                ref PresentationEntityAccess<PresentationConstruction>.EntityAccess ptr2 = ref this.presentationConstructionEntities.Content[i];
+                PresentationConstruction presentationConstruction = ptr2.Entity;
+
+                // A construction is shown only if its slot is in use, queued and on a valid tile,
+                // and either already started or belonging to the local empire's currently selected
+                // settlement. So queued but unstarted work appears only while its settlement is
+                // selected.
+                if (ptr.PoolAllocationIndex < 0 || !ptr.IsInQueue || ptr.TileIndex < 0 || !(ptr.IsStarted || (ptr.EmpireIndex == num2 && (SimulationEntityGUID)ptr.SettlementSimulationEntityGUID == this.selectedSettlementGUID)))
+                {
+                    if (presentationConstruction != null)
+                    {
+                        ptr2.ReleaseEntity(PresentationEntity.ReleasePolicy.Default);
+                    }
+                }
+                else
+                {
+                    bool hasModifiedVisual = ptr.ConstructionFrame >= this.lastFrame;
+                    if (presentationConstruction == null)
+                    {
+                        presentationConstruction = PresentationConstruction.CreatePresentationConstruction(ref ptr, this.entityFactoryTransform, flag, hasModifiedVisual);
+                        ptr2.Init(presentationConstruction);
+                    }
+                    else
+                    {
+                        presentationConstruction.UpdateFromConstructionInfo(ref ptr, flag, hasModifiedVisual);
+                        ptr2.TileIndex = ptr.TileIndex;
+                        // The access slot's Guid is the settlement's GUID, not the construction's
+                        // own, so FindById on constructions searches by settlement.
+                        ptr2.Guid = ptr.SettlementSimulationEntityGUID;
+                    }
+                }
+            }
+        }
+
+        public void SynchronizeCuriosityInfo()
+        {
+            GameSnapshot.Data presentationData = Snapshots.GameSnapshot.PresentationData;
+            ArrayWithFrame<CollectibleInfo> collectibleInfo = presentationData.CollectibleInfo;
+            if (collectibleInfo.Frame < this.lastFrame && presentationData.LocalEmpireInfo.EmpireIndex == this.lastEmpireIndex)
+            {
+                return;
+            }
+            int num = collectibleInfo.Length;
+            this.presentationCollectibleEntities.ResizeIFN(num);
+            int empireIndex = presentationData.LocalEmpireInfo.EmpireIndex;
+
+            for (int i = 0; i < num; i++)
+            {
+                ref PresentationEntityAccess<PresentationCollectible>.EntityAccess ptr2 = ref this.presentationCollectibleEntities.Content[i];
+                PresentationCollectible presentationCollectible = ptr2.Entity;
+                ref CollectibleInfo ptr = ref collectibleInfo.Data[i];
+                // A collectible not available to the local empire is released, so switching
+                // empires removes collectibles the new viewpoint cannot use.
+                if (ptr.PoolAllocationIndex < 0 || !ptr.IsAvailableFor(empireIndex))
+                {
+                    if (presentationCollectible != null)
+                    {
+                        ptr2.ReleaseEntity(PresentationEntity.ReleasePolicy.Default);
+                    }
+                }
+                else
+                {
+                    bool hasBeenDetected = ptr.IsDetectedBy(empireIndex);
+                    if (presentationCollectible == null)
+                    {
+                        presentationCollectible = PresentationCollectible.CreatePresentationCollectible(ref ptr, this.entityFactoryTransform, hasBeenDetected);
+                        ptr2.Init(presentationCollectible);
+                    }
+                    else
+                    {
+                        presentationCollectible.UpdateFromCollectibleInfo(ref ptr, hasBeenDetected);
+                        ptr2.Guid = ptr.SimulationEntityGUID;
+                        ptr2.TileIndex = ptr.TileIndex;
+                    }
+                }
+            }
+        }
+
+        public void SynchronizeSpawnPointInfo()
+        {
+            GameSnapshot.Data presentationData = Snapshots.GameSnapshot.PresentationData;
+            ArrayWithFrame<SpawnPointInfo> spawnPointInfo = presentationData.LocalEmpireInfo.SpawnPointInfo;
+            if (spawnPointInfo.Frame < this.lastFrame && presentationData.LocalEmpireInfo.EmpireIndex == this.lastEmpireIndex)
+            {
+                return;
+            }
+            bool flag = this.lastFrame == -1 || presentationData.LocalEmpireInfo.EmpireIndex != this.lastEmpireIndex;
+            int num = spawnPointInfo.Length;
+            if (this.presentationSpawnPointEntities.Length < num)
+            {
+                System.Array.Resize<PresentationSpawnPoint>(ref this.presentationSpawnPointEntities, num);
+            }
+            for (int i = 0; i < num; i++)
+            {
+                ref SpawnPointInfo ptr = ref spawnPointInfo.Data[i];
+                PresentationSpawnPoint presentationSpawnPoint = this.presentationSpawnPointEntities[i];
+                // A spawn point needs an allocated slot, IsAllocated, and a valid tile to be
+                // shown.
+                if (ptr.PoolAllocationIndex < 0 || !ptr.IsAllocated || ptr.TileIndex < 0)
+                {
+                    if (presentationSpawnPoint != null)
+                    {
+                        presentationSpawnPoint.Release(PresentationEntity.ReleasePolicy.Default);
+                        this.presentationSpawnPointEntities[i] = null;
+                    }
+                }
+                else if (presentationSpawnPoint == null)
+                {
+                    presentationSpawnPoint = PresentationSpawnPoint.CreatePresentationSpawnPoint(ref ptr, this.entityFactoryTransform, flag);
+                    this.presentationSpawnPointEntities[i] = presentationSpawnPoint;
+                }
+                else
+                {
+                    presentationSpawnPoint.UpdateFromSpawnPointInfo(ref ptr, flag);
+                }
+            }
+        }
+
+        public void SynchronizeRoundHouseInfo()
+        {
+            GameSnapshot.Data presentationData = Snapshots.GameSnapshot.PresentationData;
+            ArrayWithFrame<RoundHouseInfo> roundHouseInfo = presentationData.LocalEmpireInfo.RoundHouseInfo;
+            if (roundHouseInfo.Frame < this.lastFrame && presentationData.LocalEmpireInfo.EmpireIndex == this.lastEmpireIndex)
+            {
+                return;
+            }
+            bool flag = this.lastFrame == -1 || presentationData.LocalEmpireInfo.EmpireIndex != this.lastEmpireIndex;
+            int num = roundHouseInfo.Length;
+            this.presentationRoundHouseEntities.ResizeIFN(num);
+            for (int i = 0; i < num; i++)
+            {
+                ref RoundHouseInfo ptr = ref roundHouseInfo.Data[i];
+                ref PresentationEntityAccess<PresentationRoundHouse>.EntityAccess ptr2 = ref this.presentationRoundHouseEntities.Content[i];
+                PresentationRoundHouse presentationRoundHouse = ptr2.Entity;
+                if (ptr.PoolAllocationIndex < 0 || !ptr.IsAllocated)
+                {
+                    if (presentationRoundHouse != null)
+                    {
+                        ptr2.ReleaseEntity(PresentationEntity.ReleasePolicy.Default);
+                    }
+                }
+                else if (presentationRoundHouse == null)
+                {
+                    presentationRoundHouse = PresentationRoundHouse.CreatePresentationRoundHouse(ref ptr, this.entityFactoryTransform, flag);
+                    ptr2.Init(presentationRoundHouse);
+                }
+                else
+                {
+                    presentationRoundHouse.UpdateFromRoundHouseInfo(ref ptr, flag);
+                    ptr2.TileIndex = ptr.TileIndex;
+                    ptr2.Guid = ptr.GUID;
+                }
+            }
+        }
+
+        public void SynchronizeJettyInfo()
+        {
+            GameSnapshot.Data data = Snapshots.GameSnapshot.PresentationData;
+            // Jetties reuse the RoundHouseInfo struct, so the same validity rules apply as for
+            // round houses.
+            ArrayWithFrame<RoundHouseInfo> data2 = data.LocalEmpireInfo.JettyInfo;
+            if (data2.Frame < this.lastFrame && data.LocalEmpireInfo.EmpireIndex == this.lastEmpireIndex)
+            {
+                return;
+            }
+            bool force = this.lastFrame == -1 || data.LocalEmpireInfo.EmpireIndex != this.lastEmpireIndex;
+            int num = data2.Length;
+            this.presentationJettyEntities.ResizeIFN(num);
+            for (int i = 0; i < num; i++)
+            {
+                ref RoundHouseInfo ptr = ref data2.Data[i];
+                ref PresentationEntityAccess<PresentationJetty>.EntityAccess ptr2 = ref this.presentationJettyEntities.Content[i];
+                PresentationJetty presentationJetty = ptr2.Entity;
+                if (ptr.PoolAllocationIndex < 0 || !ptr.IsAllocated)
+                {
+                    if (presentationJetty != null)
+                    {
+                        ptr2.ReleaseEntity(PresentationEntity.ReleasePolicy.Default);
+                    }
+                }
+                else if (presentationJetty == null)
+                {
+                    presentationJetty = PresentationJetty.CreatePresentationJetty(ref ptr, this.entityFactoryTransform, force);
+                    ptr2.Init(presentationJetty);
+                }
+                else
+                {
+                    presentationJetty.UpdateFromJettyInfo(ref ptr, force);
+                    ptr2.TileIndex = ptr.TileIndex;
+                    ptr2.Guid = ptr.GUID;
+                }
+            }
+        }
+
+        public void SetSelectedSettlement(SimulationEntityGUID newSelectedSettlementGUID)
+        {
+            // A repeated selection is ignored. Otherwise the construction sync is forced, because
+            // the visible set of unstarted constructions depends on the selected settlement, not
+            // on the frame.
+            if (this.selectedSettlementGUID == newSelectedSettlementGUID)
+            {
+                return;
+            }
+            this.selectedSettlementGUID = newSelectedSettlementGUID;
+            this.SynchronizeConstructionInfo(true);
+        }
+
+        public PresentationArmy GetArmy(ulong guid)
+        {
+            int num = this.presentationArmyEntities.Length;
+            for (int i = 0; i < num; i++)
+            {
+                PresentationArmy presentationArmy = this.presentationArmyEntities[i];
+                // A linear scan by GUID, returning the first match or null when none exists.
+                if (presentationArmy != null && presentationArmy.SimulationEntityGuid == guid)
+                {
+                    return presentationArmy;
+                }
+            }
+            return null;
+        }
+
+        public PresentationEntity GetArmyAtPosition(WorldPosition position)
+        {
+            return this.GetEntityAtPosition(position, this.presentationArmyEntities);
+        }
+
+        public PresentationSquadron GetSquadron(ulong guid)
+        {
+            int num = this.presentationSquadronEntities.Length;
+            for (int i = 0; i < num; i++)
+            {
+                PresentationSquadron presentationSquadron = this.presentationSquadronEntities[i];
+                if (presentationSquadron != null && presentationSquadron.SimulationEntityGuid == guid)
+                {
+                    return presentationSquadron;
+                }
+            }
+            return null;
+        }
+
+        public PresentationEntity GetSquadronAtPosition(WorldPosition position)
+        {
+            return this.GetEntityAtPosition(position, this.presentationSquadronEntities);
+        }
+
+        public void ReleaseSquadronIfNeeded(ulong guid)
+        {
+            int num = this.presentationSquadronEntities.Length;
+            for (int i = 0; i < num; i++)
+            {
+                PresentationSquadron presentationSquadron = this.presentationSquadronEntities[i];
+                if (presentationSquadron != null && presentationSquadron.SimulationEntityGuid == guid)
+                {
+                    int poolAllocationIndex = presentationSquadron.SquadronInfo.PoolAllocationIndex;
+                    // The squadron's stored pool allocation index is reused as the index into the
+                    // current snapshot array. That slot is checked again before anything is
+                    // released.
+                    ref SquadronInfo ptr = ref Snapshots.GameSnapshot.PresentationData.SquadronInfo.Data[poolAllocationIndex];
+                    // The squadron is kept if its slot is valid again or either side is still
+                    // locked by an air strike. In that case the search stops without releasing.
+                    if (ptr.PoolAllocationIndex >= 0 && ptr.SimulationEntityGUID != 0UL&& ptr.TileIndex >= 0 || (ptr.IsLockedByAirStrike || presentationSquadron.IsLockedByAirStrike))
+                    {
+                        break;
+                    }
+                    Presentation.PresentationAirPatrolController.ReleasePresentationAirFormation(presentationSquadron.SimulationEntityGuid);
+                    presentationSquadron.Release(PresentationEntity.ReleasePolicy.Default);
+                    this.presentationSquadronEntities[i] = null;
+                    return;
+                }
+            }
+        }
+
+        public PresentationDistrict GetDistrict(ulong guid)
+        {
+            return this.districtPresentationEntities.FindById(guid);
+        }
+
+        public PresentationDistrict GetDistrictAtPosition(WorldPosition position)
+        {
+            return this.districtPresentationEntities.FindByPosition(position);
+        }
+
+        public void FillDistrictsInPositions(List<WorldPosition> positions, List<PresentationDistrict> districts)
+        {
+            this.districtPresentationEntities.FillEntityInPositions(positions, districts);
+        }
+
+        public PresentationConstruction GetConstructionAtPosition(WorldPosition position)
+        {
+            return this.presentationConstructionEntities.FindByPosition(position);
+        }
+
+        public void FillWithAllEntityAtPosition(WorldPosition position, List<PresentationEntity> entities)
+        {
+            this.FillEntityAtPosition<PresentationArmy>(position, this.presentationArmyEntities, entities);
+            this.FillEntityAtPosition<PresentationSquadron>(position, this.presentationSquadronEntities, entities);
+            this.districtPresentationEntities.FillEntityAtPosition(position, entities);
+            this.presentationConstructionEntities.FillEntityAtPosition(position, entities);
+            this.presentationCollectibleEntities.FillEntityAtPosition(position, entities);
+            this.FillEntityAtPosition<PresentationSpawnPoint>(position, this.presentationSpawnPointEntities, entities);
+            this.presentationRoundHouseEntities.FillEntityAtPosition(position, entities);
+            this.presentationJettyEntities.FillEntityAtPosition(position, entities);
+        }
+
+        public PresentationEntity GetAnyEntityAtPosition(WorldPosition position)
+        {
+            PresentationEntity presentationEntity = this.GetArmyAtPosition(position);
+            if (presentationEntity == null)
+            {
+                presentationEntity = this.GetSquadronAtPosition(position);
+            }
+            if (presentationEntity == null)
+            {
+                presentationEntity = this.GetDistrictAtPosition(position);
+            }
+            if (presentationEntity == null)
+            {
+                presentationEntity = this.GetConstructionAtPosition(position);
+            }
+            return presentationEntity;
+        }
+
+        /// <summary>
+        /// Returns the first settlement with this GUID, or null. Districts call this for every
+        /// register and unregister.
+        /// </summary>
+        public PresentationSettlement GetPresentationSettlement(ulong presentationSettlementGuid)
+        {
+            PresentationSettlement result = null;
+            for (int i = 0; i < this.presentationSettlements.Length; i++)
+            {
+                if (this.presentationSettlements[i] != null && this.presentationSettlements[i].SimulationEntityGUID == presentationSettlementGuid)
+                {
+                    result = this.presentationSettlements[i];
+                    break;
+                }
+            }
+            return result;
+        }
+
+        internal override void OnUpdate()
+        {
+            if (base.Status != PresentationController.PresentationControllerStatusEnum.Started)
+            {
+                return;
+            }
+            for (int i = 0; i < this.presentationArmyEntities.Length; i++)
+            {
+                this.presentationArmyEntities[i]?.OnUpdate();
+            }
+            for (int j = 0; j < this.presentationSquadronEntities.Length; j++)
+            {
+                this.presentationSquadronEntities[j]?.OnUpdate();
+            }
+            // Districts are split into 10 interleaved groups by index, and each frame updates one
+            // group. For example, on the frame where updateIndex % 10 is 3, districts 3, 13, 23
+            // and so on get LowFrequencyUpdate, so each district updates every tenth frame.
+            int num = updateIndex % PresentationEntityFactoryController.LowFrequencyPresentationDistrictFrameInterval;
+            int num2 = this.districtPresentationEntities.Content.Length;
+            for (int k = num; k < num2; k += PresentationEntityFactoryController.LowFrequencyPresentationDistrictFrameInterval)
+            {
+                if (this.districtPresentationEntities.Content[k].Entity != null)
+                {
+                    this.districtPresentationEntities.Content[k].Entity.LowFrequencyUpdate();
+                }
+            }
+            this.updateIndex++;
+            // Continues a district pass cut short by the per-frame change budget. It runs even
+            // when no new snapshot has arrived.
+            if (this.districtSynchronisationNotFinished)
+            {
+                this.SynchronizeDistrictInfo();
+            }
+        }
+
+        internal override void OnLateUpdate()
+        {
+            if (base.Status != PresentationController.PresentationControllerStatusEnum.Started)
+            {
+                return;
+            }
+            for (int i = 0; i < this.presentationArmyEntities.Length; i++)
+            {
+                this.presentationArmyEntities[i]?.OnLateUpdate();
+            }
+            for (int j = 0; j < this.presentationSquadronEntities.Length; j++)
+            {
+                this.presentationSquadronEntities[j]?.OnLateUpdate();
+            }
+        }
+
+        private void ResetArmyInfo()
+        {
+            // The loop bound is the entity array length. This assumes the snapshot's ArmyInfo
+            // array is at least as long, which holds because SynchronizeArmyInfo only ever grows
+            // the entity array to the snapshot length.
+            int presentationArmyEntityCount = this.presentationArmyEntities.Length;
+            ArmyInfo[] data = Snapshots.GameSnapshot.PresentationData.ArmyInfo;
+            for (int i = 0; i < presentationArmyEntityCount; i++)
+            {
+                ref ArmyInfo ptr = ref data[i];
+                if (ptr.PoolAllocationIndex >= 0 && ptr.SimulationEntityGUID != 0UL && ptr.TileIndex >= 0)
+                {
+                    this.presentationArmyEntities[i]?.ResetMovementHistory(ref ptr);
+                }
+            }
+        }
+
+        private PresentationEntity GetEntityAtPosition(WorldPosition position, PresentationEntity[] array)
+        {
+            int num = array.Length;
+            for (int i = 0; i < num; i++)
+            {
+                PresentationEntity presentationEntity = array[i];
+                // Entities with a zero GUID are skipped even if they sit at the position, so
+                // released or unassigned entities are never returned.
+                if (!(presentationEntity == null) && !((SimulationEntityGUID)presentationEntity.SimulationEntityGuid == SimulationEntityGUID.Zero) && presentationEntity.WorldPosition == position)
+                {
+                    return presentationEntity;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Adds every match, not just the first, and returns whether any entity was added.
+        /// </summary>
+        private bool FillEntityAtPosition<T>(WorldPosition position, T[] array, List<PresentationEntity> entities) where T : PresentationEntity
+        {
+            bool result = false;
+            int num = array.Length;
+            for (int i = 0; i < num; i++)
+            {
+                T t = array[i];
+                if (!(t == null) && !((SimulationEntityGUID)t.SimulationEntityGuid == SimulationEntityGUID.Zero) && t.WorldPosition == position)
+                {
+                    entities.Add(t);
+                    result = true;
+                }
+            }
+            return result;
+        }
+
+        private PresentationArmy GenerateNewPresentationArmy(ref ArmyInfo armyInfo)
+        {
+            PresentationArmy presentationArmy = UnityEngine.Object.Instantiate<PresentationArmy>(PresentationEntityFactoryControllerSettings.Instance.PresentationArmyPrefab, this.entityFactoryTransform);
+            presentationArmy.ArmyInfo = armyInfo;
+            presentationArmy.SimulationEntityGuid = armyInfo.SimulationEntityGUID;
+            presentationArmy.EmpireIndex = armyInfo.EmpireIndex;
+            presentationArmy.name = string.Format(PresentationEntityFactoryController.ArmyNameFormat, presentationArmy.SimulationEntityGuid, presentationArmy.EmpireIndex);
+            // The army is placed at its snapshot position before deciding on visuals, so even a
+            // hidden in-battle army has the correct location once it is shown.
+            presentationArmy.TeleportToPosition(ref armyInfo);
+            if (armyInfo.IsEngagedInBattle)
+            {
+                presentationArmy.GameObject.SetActive(false);
+            }
+            else
+            {
+                // Zero or negative health is logged but does not stop the unit from being created.
+                if (armyInfo.HealthRatio <= FixedPoint.Zero)
+                {
+                    Diagnostics.LogError("Trying to generate army #{0} with invalid health ratio {1}", new object[]
+                    {
+                        armyInfo.SimulationEntityGUID,
+                        armyInfo.HealthRatio
+                    });
+                }
+                presentationArmy.CreatePresentationUnit();
+            }
+            return presentationArmy;
+        }
+
+        private PresentationSquadron GenerateNewPresentationSquadron(ref SquadronInfo squadronInfo, int index)
+        {
+            PresentationSquadron presentationSquadron = UnityEngine.Object.Instantiate<PresentationSquadron>(PresentationEntityFactoryControllerSettings.Instance.PresentationSquadronPrefab, this.entityFactoryTransform);
+            presentationSquadron.SquadronInfo = squadronInfo;
+            presentationSquadron.SimulationEntityGuid = squadronInfo.SimulationEntityGUID;
+            presentationSquadron.EmpireIndex = squadronInfo.EmpireIndex;
+            presentationSquadron.name = string.Format(PresentationEntityFactoryController.SquadronNameFormat, presentationSquadron.SimulationEntityGuid, presentationSquadron.EmpireIndex);
+            // A squadron already in action gets neither a position nor a unit here; only its
+            // identity fields are set.
+            if (!squadronInfo.IsInAction)
+            {
+                if (squadronInfo.HealthRatio <= FixedPoint.Zero)
+                {
+                    Diagnostics.LogError("Trying to generate squadron #{0} with invalid health ratio {1}", new object[]
+                    {
+                        squadronInfo.SimulationEntityGUID,
+                        squadronInfo.HealthRatio
+                    });
+                }
+                presentationSquadron.TeleportToPosition(new WorldPosition(squadronInfo.TileIndex));
+                presentationSquadron.CreatePresentationUnit();
+            }
+            return presentationSquadron;
+        }
+
+        private void SynchronizePollutionInfo()
+        {
+            MercuryLight mercuryLight = MercuryLight.Instance;
+            PollutionPostProcessVolumes pollutionPostProcess = PollutionPostProcessVolumes.Instance;
+            // The snapshot's atmosphere pollution level is shifted by one before use. For example,
+            // a snapshot level of 0 becomes 1 for both the light and the post-process volumes.
+            int globalPollutionLevel = Snapshots.PollutionSnapshot.PresentationData.AtmospherePollutionLevel + 1;
+            mercuryLight.GlobalPollutionLevel = globalPollutionLevel;
+            pollutionPostProcess.GlobalPollutionLevel = globalPollutionLevel;
+        }
+
+        private void SynchronizeGlobalEraInfo()
+        {
+            FxEvolverDescriptorLevelBuildSelector.UpdateGlobalEra(Snapshots.GameSnapshot.PresentationData.GlobalEraIndex);
+        }
+
+        private void GameSnapshot_PresentationDataChanged()
+        {
+            // A new turn resets every army's movement history before the army sync runs, so the
+            // MoveFrame comparisons below start from a clean history rather than replaying last
+            // turn's path.
+            if (this.lastTurn != Snapshots.GameSnapshot.PresentationData.CurrentTurn)
+            {
+                this.ResetArmyInfo();
+                this.lastTurn = Snapshots.GameSnapshot.PresentationData.CurrentTurn;
+            }
+            // Settlements are synchronized before districts because district creation looks its
+            // settlement up through GetPresentationSettlement; with the order reversed, a district
+            // created in the same notification as its settlement would never be registered with
+            // it.
+            this.SynchronizeSettlementInfo();
+            // Districts are also synchronized before constructions; a district whose tile has a
+            // construction over it is released here so the construction entity can take its place.
+            this.SynchronizeDistrictInfo();
+            // Armies are synchronized after settlements. The capture animation in
+            // SynchronizeSettlementInfo looks the initiating army up among the entities from the
+            // previous notification, so a newly created army cannot play it.
+            this.SynchronizeArmyInfo(false);
+            this.SynchronizeSquadronInfo();
+            this.SynchronizeConstructionInfo(false);
+            this.SynchronizeCuriosityInfo();
+            this.SynchronizeSpawnPointInfo();
+            this.SynchronizeRoundHouseInfo();
+            this.SynchronizeJettyInfo();
+            this.SynchronizePollutionInfo();
+            this.SynchronizeGlobalEraInfo();
+            // lastFrame is read from the sandbox snapshot, not the game snapshot, and is set only
+            // after every Synchronize* call. Each method therefore compares its data frame against
+            // the frame from the previous notification, so moving this assignment earlier would
+            // make every "Frame < lastFrame" skip test and every "Frame >= lastFrame" freshness
+            // test compare against the current frame.
+            this.lastFrame = Snapshots.SandboxSnapshot.PresentationData.Frame;
+            // Stored last for the same reason as lastFrame: while the sync methods run, a
+            // difference between this value and the current local empire is what marks a hot-seat
+            // style switch of viewpoint, which forces a full refresh and bypasses the frame skip.
+            this.lastEmpireIndex = Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex;
+        }
+
+        private void ReleasePresentationEntityArray<T>(T[] presentationEntityArray) where T : PresentationEntity
+        {
+            int num = presentationEntityArray.Length;
+            for (int i = 0; i < num; i++)
+            {
+                if (presentationEntityArray[i] != null)
+                {
+                    presentationEntityArray[i].Release(PresentationEntity.ReleasePolicy.OnQuit);
+                    presentationEntityArray[i] = default(T);
+                }
+            }
+        }
+
+        private void ReleasePresentationEntityArray(PresentationSettlement[] presentationEntityArray)
+        {
+            int num = presentationEntityArray.Length;
+            for (int i = 0; i < num; i++)
+            {
+                if (presentationEntityArray[i] != null)
+                {
+                    presentationEntityArray[i].Release(PresentationEntity.ReleasePolicy.OnQuit);
+                    presentationEntityArray[i] = null;
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,24 @@
+namespace Cyrotor.Mercury.Runtime
+{
+    /// <summary>
+    /// Scenario name with edition and symlink flags; EnsureSymlink defaults to true.
+    /// </summary>
+    public class RuntimeStateScenarioParameter : RuntimeStateParameter
+    {
+        public readonly string ScenarioName;
+        public readonly bool IsScenarioEdition;
+        public readonly bool EnsureSymlink;
+
+        public RuntimeStateScenarioParameter(string scenarioName, bool isScenarioEdition, bool ensureSymlink = true)
+        {
+            this.ScenarioName = scenarioName;
+            this.IsScenarioEdition = isScenarioEdition;
+            this.EnsureSymlink = ensureSymlink;
+        }
+
+        public override string ToString()
+        {
+            return this.GetType().Name + "('" + ScenarioName + "')";
+        }
+    }
+}

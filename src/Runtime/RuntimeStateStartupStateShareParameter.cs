@@ -1,0 +1,9 @@
+namespace Cyrotor.Mercury.Runtime
+{
+    /// <summary>
+    /// Marker parameter with no data.
+    /// </summary>
+    public class RuntimeStateStartupStateShareParameter : RuntimeStateParameter
+    {
+    }
+}

@@ -1,0 +1,605 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using Cyrotor;
+using Cyrotor.Extensions;
+using Cyrotor.Mercury.Data.AI;
+using Cyrotor.Mercury.Data.Simulation;
+using Cyrotor.Mercury.Interop;
+using Cyrotor.Mercury.Presentation;
+using Cyrotor.Mercury.Simulation;
+using Cyrotor.Mercury.UI.Helpers;
+using Cyrotor.Mercury.UI.Utils;
+using Cyrotor.Mercury.UI.ViewModels;
+using Cyrotor.UI;
+using Cyrotor.UI.Binding;
+using Cyrotor.UI.Interactables;
+using Cyrotor.UI.Renderers;
+using Cyrotor.UI.Tooltips;
+using Cyrotor.UI.Windows;
+using Cyrotor.Utilities.Maths;
+using UnityEngine;
+
+namespace Cyrotor.Mercury.UI
+{
+	public class DiplomaticScreen_HistoryEntryAction : UIComponent, IComparer<DiplomaticScreen_HistoryEntryAction>
+	{
+		[SerializeField]
+		private UILabel actionLabel;
+
+		[SerializeField]
+		private UILabel moraleLabel;
+
+		[SerializeField]
+		private UIAbstractImage portraitBackground;
+
+		[SerializeField]
+		private UIImage portraitPicto;
+
+		[NonSerialized]
+		private int turn = -1;
+
+		[NonSerialized]
+		private int actionIndex = -1;
+
+		public int Turn => turn;
+
+		public int ActionIndex => actionIndex;
+
+		public void Bind(int currentEmpireIndex, int otherEmpireIndex, ref DiplomaticLogEntry entry, int index)
+		{
+			turn = entry.TurnNumber;
+			actionIndex = index;
+			// The flag means the viewing empire started the action; the target is then the other
+			// empire, otherwise the viewing empire itself.
+			bool flag = currentEmpireIndex == entry.InitiatorEmpireIndex;
+			int initiatorEmpireIndex = entry.InitiatorEmpireIndex;
+			int targetEmpireIndex = (flag ? otherEmpireIndex : currentEmpireIndex);
+			actionLabel.Text = GetLogText(initiatorEmpireIndex, targetEmpireIndex, flag, ref entry);
+			// A row with empty text is hidden; the filters below return empty text for entries
+			// that only make sense from one side, and turn grouping ignores hidden rows.
+			UITransform.VisibleSelf = !string.IsNullOrEmpty(actionLabel.Text);
+			if (UITransform.VisibleSelf)
+			{
+				// A zero morale delta shows no morale text at all instead of a formatted zero.
+				moraleLabel.Text = ((entry.InitiatorMoralDelta != 0) ? GameUtils.Diplomacy.FormatMoraleGain(entry.InitiatorMoralDelta) : string.Empty);
+				portraitPicto.Texture = GameUtils.GetEmpireIcon(initiatorEmpireIndex);
+				portraitBackground.Color = GameUtils.GetEmpireColor(initiatorEmpireIndex);
+			}
+		}
+
+		public void Unbind()
+		{
+			turn = -1;
+			actionIndex = -1;
+			UITransform.VisibleSelf = false;
+		}
+
+		int IComparer<DiplomaticScreen_HistoryEntryAction>.Compare(DiplomaticScreen_HistoryEntryAction lhs, DiplomaticScreen_HistoryEntryAction rhs)
+		{
+			// Unbound rows carry -1 for turn and index and sort after bound rows. Index 0 is also
+			// treated as unbound, so the first log entry sorts with them.
+			if (rhs.Turn <= 0 || rhs.actionIndex <= 0)
+			{
+				return 1;
+			}
+			if (lhs.Turn <= 0 || lhs.actionIndex <= 0)
+			{
+				return -1;
+			}
+			int num = lhs.Turn.CompareTo(rhs.Turn);
+			if (num != 0)
+			{
+				return num;
+			}
+			return lhs.actionIndex.CompareTo(rhs.actionIndex);
+		}
+
+		private string GetLogText(int initiatorEmpireIndex, int targetEmpireIndex, bool isLocalEmpireSource, ref DiplomaticLogEntry entry)
+		{
+			// Debug mode replaces the localized text with raw entry data, so every entry stays
+			// visible, including ones the normal path would hide.
+			if (GodMode.Enabled)
+			{
+				GameUtils.StringBuilder.Clear();
+				GameUtils.StringBuilder.AppendInNewLine(string.Format("[{0}] {1} from Empire {2} at turn {3}:", actionIndex, entry.LogEntryType, entry.InitiatorEmpireIndex, entry.TurnNumber));
+				// Only Influence entries print the influence type by name; other types print its
+				// raw integer.
+				string value2 = ((entry.LogEntryType == DiplomaticLogEntryType.Influence) ? entry.InfluenceType.ToString() : ((int)entry.InfluenceType).ToString());
+				string text;
+				if (entry.LogEntryType == DiplomaticLogEntryType.Resource)
+				{
+					ResourceType resourceType = (ResourceType)entry.DiplomaticParameter;
+					UIMapper uIMapper = GameUtils.Resources.GetUIMapper(resourceType);
+					text = ((uIMapper != null) ? (uIMapper.Symbol + " " + TextUtils.Localize(uIMapper.Title)) : resourceType.ToString());
+				}
+				else if (entry.LogEntryType == DiplomaticLogEntryType.DiplomaticAction)
+				{
+					text = ((DiplomaticAction)entry.DiplomaticParameter).ToString();
+				}
+				else if (entry.LogEntryType == DiplomaticLogEntryType.AIMood)
+				{
+					text = ((AIMoodMessage)entry.DiplomaticParameter).ToString();
+				}
+				else
+				{
+					text = entry.DiplomaticParameter.ToString();
+				}
+				GameUtils.StringBuilder.AppendInNewLine(string.Format("{0} | {1} | {2}", text, entry.SecondaryParameter, value2));
+				return TextUtils.DebugInfoText(GameUtils.StringBuilder.ToString());
+			}
+			string empireName = GameUtils.GetEmpireName(initiatorEmpireIndex, EmpireColor.Local);
+			string empireName2 = GameUtils.GetEmpireName(targetEmpireIndex, EmpireColor.Local);
+			DiplomaticLogEntryType logEntryType = entry.LogEntryType;
+			switch (logEntryType)
+			{
+			case DiplomaticLogEntryType.DiplomaticAction:
+				return GetDiplomaticTransactionText(isLocalEmpireSource, ref entry, empireName, empireName2);
+			case DiplomaticLogEntryType.Resource:
+				return GetResourceTradeText(ref entry, empireName, empireName2);
+			case DiplomaticLogEntryType.AIMood:
+				return GetMoodMessageText(isLocalEmpireSource, ref entry, empireName);
+			case DiplomaticLogEntryType.Influence:
+				return GetInfluenceEventText(isLocalEmpireSource, ref entry, empireName, empireName2);
+			}
+			// Any log type not covered above is logged and shown as error text, which keeps the
+			// row visible.
+			string text2 = $"Unhandled enum '{entry.LogEntryType.GetType()}' value: '{entry.LogEntryType}' ";
+			Diagnostics.LogError(text2);
+			return TextUtils.ErrorText(text2);
+		}
+
+		private string GetDiplomaticTransactionText(bool isLocalEmpireSource, ref DiplomaticLogEntry entry, string initiatorName, string targetName)
+		{
+			// An undefined action value is shown as error text rather than cast, so a bad log
+			// value is visible in the list.
+			if (!Enum.IsDefined(typeof(DiplomaticAction), entry.DiplomaticParameter))
+			{
+				string text = $"Enum type '{"DiplomaticAction"}' have no value for '{entry.DiplomaticParameter}'.";
+				Diagnostics.LogError(text);
+				return TextUtils.ErrorText(text);
+			}
+			DiplomaticAction diplomaticAction = (DiplomaticAction)entry.DiplomaticParameter;
+			if (!DataUtils.EnumUIMappers.TryGetEnumUIMapper<DiplomaticActionUIMapper>(diplomaticAction, out var uiMapper))
+			{
+				// Actions without a UI mapper produce empty text and so hide the row.
+				return string.Empty;
+			}
+			string text2 = string.Empty;
+			switch (diplomaticAction)
+			{
+			case DiplomaticAction.PEACEFUL_CONTACT:
+				// Peaceful contact appears only when the viewing empire initiated it.
+				if (!isLocalEmpireSource)
+				{
+					return string.Empty;
+				}
+				break;
+			case DiplomaticAction.DECLARATION_OF_FRIENDSHIP:
+			case DiplomaticAction.DEFENSIVE_PACT:
+			case DiplomaticAction.RESEARCH_EXCHANGE:
+			case DiplomaticAction.ARMISTICE:
+			case DiplomaticAction.COMMERCIAL_PACT:
+			case DiplomaticAction.WALK_THROUGH:
+			case DiplomaticAction.TRADE_DEAL:
+			case DiplomaticAction.FEDERATION:
+			{
+				// For treaty actions the secondary parameter holds the treaty type; for agreement
+				// actions below it holds the agreement category.
+				TreatyType enumValue = (TreatyType)entry.SecondaryParameter;
+				DiplomaticTreatyTypeUIMapper enumUIMapper2 = DataUtils.EnumUIMappers.GetEnumUIMapper<DiplomaticTreatyTypeUIMapper>(enumValue);
+				text2 = ((enumUIMapper2 != null) ? TextUtils.Localize(enumUIMapper2.Title) : TextUtils.ErrorText($"Treaty {enumValue}"));
+				break;
+			}
+			case DiplomaticAction.PROPOSE_AGREEMENT:
+			case DiplomaticAction.ACCEPT_AGREEMENT:
+			case DiplomaticAction.REFUSE_AGREEMENT:
+			case DiplomaticAction.CANCEL_AGREEMENT:
+			case DiplomaticAction.BREAK_AGREEMENT:
+			case DiplomaticAction.BREAK_AGREEMENT_SURRENDER:
+			case DiplomaticAction.BREAK_AGREEMENT_MILITARY_DECLARATION_OF_WAR:
+			case DiplomaticAction.BREAK_AGREEMENT_NOT_MILITARY_DECLARATION_OF_WAR:
+			case DiplomaticAction.COUNTER_PROPOSAL_1:
+			case DiplomaticAction.COUNTER_PROPOSAL_2:
+			case DiplomaticAction.COUNTER_PROPOSAL_3:
+			case DiplomaticAction.COUNTER_PROPOSAL_4:
+			{
+				AgreementCategory enumValue2 = (AgreementCategory)entry.SecondaryParameter;
+				DiplomaticAgreementCategoryUIMapper enumUIMapper = DataUtils.EnumUIMappers.GetEnumUIMapper<DiplomaticAgreementCategoryUIMapper>(enumValue2);
+				text2 = ((enumUIMapper != null) ? TextUtils.Localize(enumUIMapper.Title) : TextUtils.ErrorText($"Agreement {enumValue2}"));
+				break;
+			}
+			}
+			// The localized title receives the treaty or agreement name as a third argument only
+			// when one was resolved.
+			if (!string.IsNullOrEmpty(text2))
+			{
+				return TextUtils.Localize(uiMapper.LogTitle, initiatorName, targetName, text2);
+			}
+			return TextUtils.Localize(uiMapper.LogTitle, initiatorName, targetName);
+		}
+
+		private string GetResourceTradeText(ref DiplomaticLogEntry entry, string initiatorName, string targetName)
+		{
+			// An undefined resource value is only logged; the cast still proceeds and a missing
+			// mapper falls back to error text.
+			if (!Enum.IsDefined(typeof(ResourceType), entry.DiplomaticParameter))
+			{
+				Diagnostics.LogError($"Enum type '{"ResourceType"}' have no value for '{entry.DiplomaticParameter}'.");
+			}
+			ResourceType resourceType = (ResourceType)entry.DiplomaticParameter;
+			UIMapper uIMapper = GameUtils.Resources.GetUIMapper(resourceType);
+			string text = ((uIMapper != null) ? (uIMapper.Symbol + " " + TextUtils.Localize(uIMapper.Title)) : TextUtils.ErrorText($"Resource {resourceType}"));
+			// Argument order is initiator, resource, target, unlike the other titles which pass
+			// both names first.
+			return TextUtils.Localize("%DiplomaticHistoryResourceTradeTitle", initiatorName, text, targetName);
+		}
+
+		private string GetMoodMessageText(bool isLocalEmpireSource, ref DiplomaticLogEntry entry, string initiatorName)
+		{
+			// Mood messages are shown only for moods of the other empire.
+			if (isLocalEmpireSource)
+			{
+				return string.Empty;
+			}
+			AIBehaviourState moodDestinationState = GameUtils.Diplomacy.GetMoodDestinationState(entry.DiplomaticParameter);
+			// Transitions into neutral or unset states carry no message and hide the row.
+			if (moodDestinationState == AIBehaviourState.None || moodDestinationState == AIBehaviourState.Normal || moodDestinationState == AIBehaviourState.Undefined)
+			{
+				return string.Empty;
+			}
+			UIMapper enumUIMapper = DataUtils.EnumUIMappers.GetEnumUIMapper(moodDestinationState);
+			if (enumUIMapper == null)
+			{
+				return TextUtils.ErrorText($"Missing UIMapper for enum '{moodDestinationState.GetType().Name}' value: '{moodDestinationState}'.");
+			}
+			return TextUtils.Localize("%DiplomaticHistoryMoodMessageTitle", initiatorName, enumUIMapper.Title);
+		}
+
+		private string GetInfluenceEventText(bool isLocalEmpireSource, ref DiplomaticLogEntry entry, string initiatorName, string targetName)
+		{
+			switch (entry.InfluenceType)
+			{
+			case DiplomaticMoralInfluenceType.TreatyBreakAbortingDeclarationOfWar:
+			case DiplomaticMoralInfluenceType.RefugePrivileged:
+			case DiplomaticMoralInfluenceType.EnemyAtHomeClearance:
+			case DiplomaticMoralInfluenceType.EnemyMilitaryForCivilianActionClearance:
+			case DiplomaticMoralInfluenceType.DiscussionOtherEmpire:
+			case DiplomaticMoralInfluenceType.RefugeProtection:
+			case DiplomaticMoralInfluenceType.SharesRivals:
+			case DiplomaticMoralInfluenceType.AttackingAggressive:
+			case DiplomaticMoralInfluenceType.PublicOpinionVictory:
+				// These influences are listed only when the viewing empire is the source; the next
+				// group only when the other empire is.
+				if (!isLocalEmpireSource)
+				{
+					return string.Empty;
+				}
+				break;
+			case DiplomaticMoralInfluenceType.MilitaryAction:
+			case DiplomaticMoralInfluenceType.GiftInfluence:
+			case DiplomaticMoralInfluenceType.CaptureVillage:
+			case DiplomaticMoralInfluenceType.RefugeProtectionOtherEmpire:
+			case DiplomaticMoralInfluenceType.InnocentBencheKilled:
+			case DiplomaticMoralInfluenceType.EnemyAtHome:
+			case DiplomaticMoralInfluenceType.EnemyMilitaryForCivilianAction:
+			case DiplomaticMoralInfluenceType.CoveringOtherEmpire:
+			case DiplomaticMoralInfluenceType.InnocentBencheNear:
+				if (isLocalEmpireSource)
+				{
+					return string.Empty;
+				}
+				break;
+			default:
+				// Count is a sentinel past the real values; it is logged but still goes through
+				// the mapper lookup below.
+				if (entry.InfluenceType == DiplomaticMoralInfluenceType.Count)
+				{
+					Diagnostics.LogError($"Invalid enum '{entry.InfluenceType.GetType()}' value: '{entry.InfluenceType}'.");
+				}
+				break;
+			}
+			DiplomaticMoralInfluenceTypeUIMapper enumUIMapper = DataUtils.EnumUIMappers.GetEnumUIMapper<DiplomaticMoralInfluenceTypeUIMapper>(entry.InfluenceType);
+			if (enumUIMapper == null)
+			{
+				return TextUtils.ErrorText($"Missing '{"DiplomaticMoralInfluenceTypeUIMapper"}' for enum '{entry.InfluenceType.GetType().Name}' value: '{entry.InfluenceType}'.");
+			}
+			return TextUtils.Localize(enumUIMapper.LogTitle, initiatorName, targetName);
+		}
+	}
+	public class DiplomaticScreen_HistoryEntryTurn : UIComponent
+	{
+		[SerializeField]
+		private UILabel turnLabel;
+
+		private int turn;
+
+		public int Turn => turn;
+
+		public void Bind(int currentTurn)
+		{
+			turn = currentTurn;
+			turnLabel.Text = TextUtils.Localize("%EndTurnWindowTurnNumberFormat", currentTurn);
+			UITransform.VisibleSelf = true;
+		}
+
+		public void Unbind()
+		{
+			UITransform.VisibleSelf = false;
+			turn = -1;
+		}
+	}
+	public class DiplomaticScreen_HistoryPanel : UIShowable
+	{
+		[SerializeField]
+		private UITransform entriesContainer;
+
+		[SerializeField]
+		private UIButton closeButton;
+
+		[SerializeField]
+		private DiplomaticScreen_HistoryEntryAction entryActionSample;
+
+		[SerializeField]
+		private DiplomaticScreen_HistoryEntryTurn entryTurnSample;
+
+		private Pool<DiplomaticScreen_HistoryEntryAction> entryActionPool;
+
+		private Pool<DiplomaticScreen_HistoryEntryTurn> entryTurnPool;
+
+		private PerformanceList<DiplomaticScreen_HistoryEntryAction> allEntryActions;
+
+		private PerformanceList<DiplomaticScreen_HistoryEntryTurn> allEntryTurns;
+
+		private int currentEmpireIndex = -1;
+
+		private int otherEmpireIndex = -1;
+
+		private int previousActionEntriesCount = -1;
+
+		public IEnumerator OnPresentationStarted()
+		{
+			currentEmpireIndex = -1;
+			otherEmpireIndex = -1;
+			previousActionEntriesCount = -1;
+			// Pre-creates rows and headers over several frames so the first display does not
+			// allocate them all at once.
+			yield return entryActionPool.DoReserveItems(20);
+			yield return entryTurnPool.DoReserveItems(10);
+		}
+
+		public void OnPresentationShuttingDown()
+		{
+			// Releasing from index 0 returns every row and header to the pools; the cached indices
+			// are reset so the next Refresh rebinds fully.
+			ReleaseActionEntries(0);
+			ReleaseTurnEntries(0);
+			currentEmpireIndex = -1;
+			otherEmpireIndex = -1;
+			previousActionEntriesCount = -1;
+		}
+
+		public void Refresh(bool force = false)
+		{
+			ref DiplomaticRelationDetailInfo relationDetails = ref Snapshots.DiplomaticCursorSnapshot.PresentationData.RelationDetails;
+			int num = relationDetails.DiplomaticLogEntries?.Length ?? 0;
+			int num2 = 0;
+			// Skips rebinding only when the same empire pair is shown and the log length is
+			// unchanged; then the loop starts at the end and binds nothing. Any other change, or
+			// force, rebinds from index 0.
+			if (!force && currentEmpireIndex == relationDetails.LocalEmpireIndex && otherEmpireIndex == relationDetails.OtherEmpireIndex && previousActionEntriesCount == num)
+			{
+				num2 = previousActionEntriesCount;
+			}
+			BindActionEntries(num2, ref relationDetails);
+			AddTurnEntries();
+			currentEmpireIndex = relationDetails.LocalEmpireIndex;
+			otherEmpireIndex = relationDetails.OtherEmpireIndex;
+			previousActionEntriesCount = num;
+		}
+
+		protected override void Load()
+		{
+			base.Load();
+			closeButton.LoadIfNecessary();
+			closeButton.LeftClick += CloseButton_LeftClick;
+			entryActionSample.LoadIfNecessary();
+			entryTurnSample.LoadIfNecessary();
+			entryActionPool.Load(entriesContainer, entryActionSample, delegate(DiplomaticScreen_HistoryEntryAction x)
+			{
+				x.UITransform.VisibleSelf = false;
+			}, delegate(DiplomaticScreen_HistoryEntryAction x)
+			{
+				x.UITransform.VisibleSelf = false;
+			});
+			entryTurnPool.Load(entriesContainer, entryTurnSample, delegate(DiplomaticScreen_HistoryEntryTurn x)
+			{
+				x.UITransform.VisibleSelf = false;
+			}, delegate(DiplomaticScreen_HistoryEntryTurn x)
+			{
+				x.UITransform.VisibleSelf = false;
+			});
+		}
+
+		protected override void Unload()
+		{
+			entryActionPool.Unload();
+			entryTurnPool.Unload();
+			closeButton.LeftClick -= CloseButton_LeftClick;
+			base.Unload();
+		}
+
+		protected override void OnBeginShow(bool instant)
+		{
+			base.OnBeginShow(instant);
+			// Subscribed only while shown, so toggling debug mode refreshes a visible panel with
+			// force, since the log length does not change.
+			GodMode.Toggled += GodMode_Toggled;
+			Refresh();
+		}
+
+		protected override void OnBeginHide(bool instant)
+		{
+			GodMode.Toggled -= GodMode_Toggled;
+			base.OnBeginHide(instant);
+		}
+
+		protected override void OnEndHide(bool instant)
+		{
+			base.OnEndHide(instant);
+		}
+
+		private void BindActionEntries(int startingIndex, ref DiplomaticRelationDetailInfo relationInfo)
+		{
+			ListOfStruct<DiplomaticLogEntry> diplomaticLogEntries = relationInfo.DiplomaticLogEntries;
+			int num = diplomaticLogEntries?.Length ?? 0;
+			int num2 = startingIndex;
+			for (int i = startingIndex; i < num; i++)
+			{
+				ref DiplomaticLogEntry entry = ref diplomaticLogEntries.Data[i];
+				DiplomaticScreen_HistoryEntryAction diplomaticScreen_HistoryEntryAction;
+				// Rows are kept index-aligned with the log: row i always shows log entry i, reused
+				// when present and taken from the pool otherwise.
+				if (i < allEntryActions.Count)
+				{
+					diplomaticScreen_HistoryEntryAction = allEntryActions.Data[i];
+				}
+				else
+				{
+					diplomaticScreen_HistoryEntryAction = entryActionPool.GetOrCreateItem();
+					allEntryActions.Add(diplomaticScreen_HistoryEntryAction);
+				}
+				diplomaticScreen_HistoryEntryAction.Bind(relationInfo.LocalEmpireIndex, relationInfo.OtherEmpireIndex, ref entry, i);
+				num2++;
+			}
+			// Entries beyond the current log length are released, so a shorter log after a change
+			// of empire pair leaves no stale rows.
+			ReleaseActionEntries(num2);
+		}
+
+		private void AddTurnEntries()
+		{
+			int count = allEntryActions.Count;
+			int num = ((count > 0) ? allEntryActions.Data[0].Turn : 0);
+			int numberOfTurnEntries = 0;
+			DiplomaticScreen_HistoryEntryAction diplomaticScreen_HistoryEntryAction = null;
+			for (int i = 0; i < count; i++)
+			{
+				DiplomaticScreen_HistoryEntryAction diplomaticScreen_HistoryEntryAction2 = allEntryActions.Data[i];
+				if (!diplomaticScreen_HistoryEntryAction2.UITransform.VisibleSelf)
+				{
+					continue;
+				}
+				// A turn header is emitted only when the turn changes after at least one visible
+				// entry, and it labels the turn just finished, not the new one. Entries hidden by
+				// empty text are skipped, so they never open or close a turn group.
+				if (num != diplomaticScreen_HistoryEntryAction2.Turn && diplomaticScreen_HistoryEntryAction != null)
+				{
+					Transform transform = AddTurnEntry(num, ref numberOfTurnEntries).transform;
+					num = diplomaticScreen_HistoryEntryAction2.Turn;
+					int siblingIndex = transform.GetSiblingIndex();
+					int siblingIndex2 = diplomaticScreen_HistoryEntryAction2.transform.GetSiblingIndex();
+					// Moves the header to sit directly before the first entry of the next turn.
+					// When the header is currently above that entry, removing it shifts the entry
+					// up by one, hence siblingIndex2 - 1; e.g. header at 3 and entry at 7 puts the
+					// header at 6.
+					transform.SetSiblingIndex((siblingIndex < siblingIndex2) ? (siblingIndex2 - 1) : siblingIndex2);
+				}
+				diplomaticScreen_HistoryEntryAction = diplomaticScreen_HistoryEntryAction2;
+			}
+			int currentTurn = Snapshots.GameSnapshot.PresentationData.CurrentTurn;
+			// The last group gets its header only when its turn differs from the current turn, so
+			// actions from the turn in progress stay without a header at the end of the list.
+			if (diplomaticScreen_HistoryEntryAction != null && diplomaticScreen_HistoryEntryAction.Turn != currentTurn)
+			{
+				AddTurnEntry(num, ref numberOfTurnEntries).transform.SetAsLastSibling();
+			}
+			// Every header not reused or created in this pass sits at or after numberOfTurnEntries
+			// and is unbound and returned to the pool.
+			ReleaseTurnEntries(numberOfTurnEntries);
+		}
+
+		private DiplomaticScreen_HistoryEntryTurn AddTurnEntry(int turn, ref int numberOfTurnEntries)
+		{
+			DiplomaticScreen_HistoryEntryTurn diplomaticScreen_HistoryEntryTurn = null;
+			// Reuses an existing header for the same turn so a refresh does not rebind or recreate
+			// it. The slot is nulled so the release pass skips it, while the Insert keeps reused
+			// headers packed at the front of the list.
+			int num = IndexOfTurnEntry(turn, numberOfTurnEntries);
+			if (num >= 0)
+			{
+				diplomaticScreen_HistoryEntryTurn = allEntryTurns.Data[num];
+				allEntryTurns.Data[num] = null;
+			}
+			else
+			{
+				diplomaticScreen_HistoryEntryTurn = entryTurnPool.GetOrCreateItem();
+				diplomaticScreen_HistoryEntryTurn.Bind(turn);
+			}
+			allEntryTurns.Insert(numberOfTurnEntries, diplomaticScreen_HistoryEntryTurn);
+			numberOfTurnEntries++;
+			return diplomaticScreen_HistoryEntryTurn;
+		}
+
+		private int IndexOfTurnEntry(int turn, int startingIndex)
+		{
+			int count = allEntryTurns.Count;
+			for (int i = 0; i < count; i++)
+			{
+				DiplomaticScreen_HistoryEntryTurn diplomaticScreen_HistoryEntryTurn = allEntryTurns.Data[i];
+				if (diplomaticScreen_HistoryEntryTurn != null && diplomaticScreen_HistoryEntryTurn.Turn == turn)
+				{
+					return i;
+				}
+			}
+			return -1;
+		}
+
+		private void ReleaseActionEntries(int startingIndex = 0)
+		{
+			int count = allEntryActions.Count;
+			if (startingIndex != count)
+			{
+				for (int i = startingIndex; i < count; i++)
+				{
+					DiplomaticScreen_HistoryEntryAction diplomaticScreen_HistoryEntryAction = allEntryActions.Data[i];
+					if (diplomaticScreen_HistoryEntryAction != null)
+					{
+						diplomaticScreen_HistoryEntryAction.Unbind();
+						entryActionPool.ReleaseItem(diplomaticScreen_HistoryEntryAction);
+					}
+				}
+				allEntryActions.RemoveRange(startingIndex, count - startingIndex);
+			}
+		}
+
+		private void ReleaseTurnEntries(int startingIndex = 0)
+		{
+			int count = allEntryTurns.Count;
+			if (startingIndex != count)
+			{
+				for (int i = startingIndex; i < count; i++)
+				{
+					DiplomaticScreen_HistoryEntryTurn diplomaticScreen_HistoryEntryTurn = allEntryTurns.Data[i];
+					if (diplomaticScreen_HistoryEntryTurn != null)
+					{
+						diplomaticScreen_HistoryEntryTurn.Unbind();
+						entryTurnPool.ReleaseItem(diplomaticScreen_HistoryEntryTurn);
+					}
+				}
+				allEntryTurns.RemoveRange(startingIndex, count - startingIndex);
+			}
+		}
+
+		private void GodMode_Toggled(bool isGodMode)
+		{
+			Refresh(force: true);
+		}
+
+		private void CloseButton_LeftClick(IUIButton source)
+		{
+			Hide();
+		}
+	}
+}

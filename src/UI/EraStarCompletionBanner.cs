@@ -1,0 +1,250 @@
+using System.Collections;
+using System.Collections.Generic;
+using Cyrotor.Mercury.Data.HelpLayer;
+using Cyrotor.Mercury.Interop;
+using Cyrotor.Mercury.UI.Helpers;
+using Cyrotor.Mercury.UI.Windows;
+using UnityEngine;
+
+namespace Cyrotor.Mercury.UI;
+
+public class EraStarCompletionBanner : GameWindow
+{
+	private const int NumberOfItemsToReserve = 8;
+
+	[SerializeField]
+	private Cyrotor.UI.UITransform itemsTable;
+
+	[SerializeField]
+	private EraStarCompletionBanner_Item itemSample;
+
+	private Pool<EraStarCompletionBanner_Item> itemsPool;
+
+	private float minimumCompletion = 0.7f;
+
+	private List<EraStarCompletionBanner_Item> currentItems = new List<EraStarCompletionBanner_Item>();
+
+	private int lastUpdateFrame = -1;
+
+	public override IEnumerator OnPresentationStarted()
+	{
+		yield return base.OnPresentationStarted();
+		lastUpdateFrame = -1;
+		Snapshots.GameSnapshot.PresentationDataChanged += base.Dirtyfy;
+	}
+
+	public override void OnPresentationShuttingDown()
+	{
+		Snapshots.GameSnapshot.PresentationDataChanged -= base.Dirtyfy;
+		base.OnPresentationShuttingDown();
+	}
+
+	protected override void Load()
+	{
+		itemsTable.LoadIfNecessary();
+		base.Load();
+		itemsTable.PositionOrSizeChange += ItemsTable_PositionOrSizeChange;
+	}
+
+	protected override void Unload()
+	{
+		itemsTable.PositionOrSizeChange -= ItemsTable_PositionOrSizeChange;
+		base.Unload();
+	}
+
+	protected override IEnumerator PostLoad()
+	{
+		yield return base.PostLoad();
+		itemsPool.Load(itemsTable, itemSample, OnItemLoaded, OnItemUnloaded);
+		itemsPool.ReserveItems(8);
+		WindowsUtils.GetWindow<EmpireBanner>().BottomPositionChange += EmpireBanner_BottomPositionChange;
+	}
+
+	protected override void PreUnload()
+	{
+		WindowsUtils.GetWindow<EmpireBanner>().BottomPositionChange -= EmpireBanner_BottomPositionChange;
+		int i = 0;
+		for (int num = currentItems?.Count ?? 0; i < num; i++)
+		{
+			currentItems[i].Unbind();
+			itemsPool.ReleaseItem(currentItems[i]);
+		}
+		currentItems.Clear();
+		itemsPool.Unload();
+		base.PreUnload();
+	}
+
+	protected override void Refresh()
+	{
+		// Skips all work when the era-star array frame has not changed since the last pass.
+		EmpireInfo currentEmpireInfo = Utils.GameUtils.GetCurrentEmpireInfo();
+		ArrayWithFrame<EraStarInfo> eraStarInfo = currentEmpireInfo.EraStarInfo;
+		if (lastUpdateFrame == eraStarInfo.Frame)
+		{
+			return;
+		}
+		int i = 0;
+		for (int length = eraStarInfo.Length; i < length; i++)
+		{
+			ref EraStarInfo reference = ref eraStarInfo.Data[i];
+			// Negative pool indices mark unused slots in the array.
+			if (reference.PoolAllocationIndex < 0)
+			{
+				continue;
+			}
+			Cyrotor.FixedPoint x = Utils.GameUtils.EraStars.FindPreviousThreshold(ref reference);
+			Cyrotor.FixedPoint x2 = Utils.GameUtils.EraStars.FindNextThreshold(ref reference);
+			Cyrotor.FixedPoint right = Cyrotor.FixedPoint.One;
+			// Equal thresholds leave progress at one; otherwise progress is the share of the gap
+			// covered, e.g. score 85 between 70 and 90 gives 0.75.
+			if (x < x2)
+			{
+				right = Cyrotor.FixedPoint.Clamp((reference.Score - x) / (x2 - x), Cyrotor.FixedPoint.Zero, Cyrotor.FixedPoint.One);
+			}
+			// Shown once progress reaches the minimum or the score is exactly one short of the
+			// next threshold, excluding zero scores and stars already past their last threshold.
+			if ((right >= minimumCompletion || x2 - reference.Score == Cyrotor.FixedPoint.One) && reference.Score != Cyrotor.FixedPoint.Zero && reference.Level < reference.Thresholds.Length)
+			{
+				EraStarCompletionBanner_Item eraStarCompletionBanner_Item = null;
+				int insertIndex;
+				int num = ItemIndexOfOrBestSiblingIndex(reference.EraStarDefinitionName, reference.Level, right, out insertIndex);
+				if (num >= 0)
+				{
+					eraStarCompletionBanner_Item = currentItems[num];
+				}
+				else
+				{
+					eraStarCompletionBanner_Item = itemsPool.GetOrCreateItem();
+					eraStarCompletionBanner_Item.Bind(ref reference);
+					eraStarCompletionBanner_Item.transform.SetSiblingIndex(insertIndex);
+					currentItems.Insert(insertIndex, eraStarCompletionBanner_Item);
+					eraStarCompletionBanner_Item.Show(instant: false);
+				}
+				eraStarCompletionBanner_Item.Refresh(ref reference, right, eraStarInfo.Frame, instant: false);
+			}
+			// Lower levels still shown for this star are driven to full, walking down until the
+			// first level that has no item.
+			for (int num2 = reference.Level - 1; num2 >= 0; num2--)
+			{
+				EraStarCompletionBanner_Item eraStarCompletionBanner_Item2 = null;
+				int num3 = ItemIndexOf(reference.EraStarDefinitionName, num2);
+				if (num3 >= 0)
+				{
+					eraStarCompletionBanner_Item2 = currentItems[num3];
+					eraStarCompletionBanner_Item2.Refresh(ref reference, Cyrotor.FixedPoint.One, eraStarInfo.Frame);
+					continue;
+				}
+				break;
+			}
+		}
+		// Items not refreshed with this frame lost their qualifying star and fade out; release
+		// happens when they reach Hidden.
+		int j = 0;
+		for (int num4 = currentItems?.Count ?? 0; j < num4; j++)
+		{
+			EraStarCompletionBanner_Item eraStarCompletionBanner_Item3 = currentItems[j];
+			if (eraStarCompletionBanner_Item3.LastUpdateFrame != eraStarInfo.Frame && eraStarCompletionBanner_Item3.Shown)
+			{
+				eraStarCompletionBanner_Item3.Hide(instant: false);
+			}
+		}
+		RefreshStampTags(currentEmpireInfo);
+	}
+
+	private void RefreshStampTags(EmpireInfo empireInfo)
+	{
+		StampUtils.RefreshTagsIfLoaded(ref base.Stamp, (empireInfo.EraIndex == 0) ? HelpLayerTags.ZeroTag : HelpLayerTags.NotZeroTag);
+	}
+
+	private int ItemIndexOf(Cyrotor.StaticString eraStarDefinitonName, int level)
+	{
+		int i = 0;
+		for (int num = currentItems?.Count ?? 0; i < num; i++)
+		{
+			EraStarCompletionBanner_Item eraStarCompletionBanner_Item = currentItems[i];
+			if (eraStarCompletionBanner_Item.EraStarDefinitionName == eraStarDefinitonName && eraStarCompletionBanner_Item.EraStarLevel == level)
+			{
+				return i;
+			}
+		}
+		return -1;
+	}
+
+	/// <summary>
+	/// Also returns, through the out value, the index just after the last scanned item whose
+	/// progress is at least the given one.
+	/// </summary>
+	private int ItemIndexOfOrBestSiblingIndex(Cyrotor.StaticString eraStarDefinitonName, int level, Cyrotor.FixedPoint scorePercent, out int bestSiblingIndex)
+	{
+		bestSiblingIndex = 0;
+		int i = 0;
+		for (int num = currentItems?.Count ?? 0; i < num; i++)
+		{
+			EraStarCompletionBanner_Item eraStarCompletionBanner_Item = currentItems[i];
+			if (eraStarCompletionBanner_Item.EraStarDefinitionName == eraStarDefinitonName && eraStarCompletionBanner_Item.EraStarLevel == level)
+			{
+				return i;
+			}
+			if (eraStarCompletionBanner_Item.ScorePercent >= scorePercent)
+			{
+				bestSiblingIndex = i + 1;
+			}
+		}
+		return -1;
+	}
+
+	private void OnItemLoaded(EraStarCompletionBanner_Item item)
+	{
+		item.VisibilityChange += Item_VisiblityChange;
+	}
+
+	private void OnItemUnloaded(EraStarCompletionBanner_Item item)
+	{
+		item.VisibilityChange -= Item_VisiblityChange;
+	}
+
+	private void Item_VisiblityChange(Cyrotor.UI.UIAbstractShowable source, Cyrotor.UI.UIAbstractShowable.VisibilityState oldState, Cyrotor.UI.UIAbstractShowable.VisibilityState newState)
+	{
+		EraStarCompletionBanner_Item eraStarCompletionBanner_Item = (EraStarCompletionBanner_Item)(object)source;
+		if (eraStarCompletionBanner_Item == null)
+		{
+			return;
+		}
+		switch (newState)
+		{
+		// Only a fully hidden item is removed and returned to the pool; moving it last keeps shown
+		// items in list order.
+		case Cyrotor.UI.UIAbstractShowable.VisibilityState.Hidden:
+			currentItems.Remove(eraStarCompletionBanner_Item);
+			eraStarCompletionBanner_Item.Unbind();
+			eraStarCompletionBanner_Item.transform.SetAsLastSibling();
+			itemsPool.ReleaseItem(eraStarCompletionBanner_Item);
+			break;
+		case Cyrotor.UI.UIAbstractShowable.VisibilityState.Hiding:
+		case Cyrotor.UI.UIAbstractShowable.VisibilityState.Showing:
+		case Cyrotor.UI.UIAbstractShowable.VisibilityState.Shown:
+			break;
+		}
+	}
+
+	private void ItemsTable_PositionOrSizeChange(bool positionChanged, bool sizeChanged)
+	{
+		if (sizeChanged)
+		{
+			UITransform.Height = itemsTable.Height;
+		}
+	}
+
+	/// <summary>
+	/// Keeps this banner directly below the empire banner; the margin is only rewritten when it
+	/// differs.
+	/// </summary>
+	private void EmpireBanner_BottomPositionChange(float bottomPosition)
+	{
+		Cyrotor.UI.UIBorderAnchor topAnchor = UITransform.TopAnchor;
+		if (topAnchor.Margin != bottomPosition)
+		{
+			UITransform.TopAnchor = topAnchor.SetMargin(bottomPosition);
+		}
+	}
+}

@@ -1,0 +1,167 @@
+using System;
+using Cyrotor.Framework;
+using Cyrotor.Mercury.Data;
+using Cyrotor.Mercury.Data.Simulation;
+using Cyrotor.Mercury.Interop;
+using Cyrotor.Mercury.Presentation;
+using Cyrotor.Mercury.TerrainCommand;
+using Cyrotor.Mercury.UI;
+using Cyrotor.Mercury.UI.Helpers;
+using Cyrotor.UI;
+using Cyrotor.UI.Bindings;
+using Cyrotor.UI.Interactables;
+using Cyrotor.UI.Renderers;
+using Cyrotor.UI.Text;
+using Cyrotor.UI.Translations;
+using Cyrotor.UI.Windows;
+using UnityEngine;
+using UnityEngine.Assertions;
+using UnityEngine.Events;
+
+namespace Cyrotor.Mercury.UI
+{
+	/// <summary>
+	/// Immersive window shown when the player's faction evolves into a new era; names the new
+	/// faction and era, shows its era-star affinity and, in era 1 only, how cities are founded.
+	/// </summary>
+	public class FactionEvolutionImmersiveWindow : IntrusiveWindow
+	{
+		[SerializeField]
+		private UIImage artwork;
+
+		[SerializeField]
+		private UILabel description;
+
+		[SerializeField]
+		private UITransform eraStarGroup;
+
+		[SerializeField]
+		private EmpireScreen_EraStarItem eraStarAffinityItem;
+
+		[SerializeField]
+		private UIButton goToEmpireScreenButton;
+
+		[SerializeField]
+		private UIButton closeButton;
+
+		[Header("City Creation")]
+		[SerializeField]
+		private UITransform cityCreationGroup;
+
+		[SerializeField]
+		private UILabel cityCreationDescription;
+
+		[SerializeField]
+		private ConstructibleItemPortrait cityCreationPortrait;
+
+		[SerializeField]
+		private UITooltip cityCreationTooltip;
+
+		private ConstructibleItemTooltipTarget cityCreationTooltipTarget = new ConstructibleItemTooltipTarget();
+
+		private static readonly StaticString InstantiateExtensionCityCampCenter = new StaticString("Instantiate_Extension_Camp_CityCenter");
+
+		/// <summary>
+		/// Buttons are loaded before base.Load so they exist when the click handlers are attached
+		/// below.
+		/// </summary>
+		protected override void Load()
+		{
+			((UIBehaviour)goToEmpireScreenButton).LoadIfNecessary();
+			((UIBehaviour)closeButton).LoadIfNecessary();
+			base.Load();
+			goToEmpireScreenButton.LeftClick += GoToEmpireScreenButton_LeftClick;
+			closeButton.LeftClick += CloseButton_LeftClick;
+		}
+
+		protected override void Unload()
+		{
+			goToEmpireScreenButton.LeftClick -= GoToEmpireScreenButton_LeftClick;
+			closeButton.LeftClick -= CloseButton_LeftClick;
+			base.Unload();
+		}
+
+		protected override void Bind(ref IntrusiveData data)
+		{
+			// The returned wrapper is not used; this window reads everything from the current
+			// empire instead.
+			WindowsUtils.NotificationsController.FindNotificationDataWrapper(data.Id);
+			ref EmpireInfo currentEmpireInfo = ref global::Utils.GameUtils.GetCurrentEmpireInfo();
+			FactionDefinition factionDefinition = global::Utils.GameUtils.GetFactionDefinition((int)currentEmpireInfo.EmpireIndex);
+			FactionUIMapper uIMapper = global::Utils.DataUtils.GetUIMapper<FactionUIMapper>(((OdinDatatableElement)factionDefinition).Name);
+			EraDefinition eraDefinitionFromEmpireIndex = global::Utils.GameUtils.GetEraDefinitionFromEmpireIndex((int)currentEmpireInfo.EmpireIndex);
+			BindCityCreation(eraDefinitionFromEmpireIndex);
+			EraUIMapper uIMapper2 = global::Utils.DataUtils.GetUIMapper<EraUIMapper>(((DatatableElement)eraDefinitionFromEmpireIndex).Name);
+			// A missing faction or era UI mapper falls back to error text built from the
+			// definition name rather than failing the bind.
+			description.Text = global::Utils.TextUtils.Localize("%FactionEvolutionImmersiveWindowDescription", (UnityEngine.Object)uIMapper != (UnityEngine.Object)null ? global::Utils.TextUtils.Localize(((UIMapper)uIMapper).Title, false) : global::Utils.TextUtils.ErrorText(((OdinDatatableElement)factionDefinition).Name.ToString()), (UnityEngine.Object)uIMapper2 != (UnityEngine.Object)null ? global::Utils.TextUtils.Localize(uIMapper2.EraFullName, false) : global::Utils.TextUtils.ErrorText(((DatatableElement)eraDefinitionFromEmpireIndex).Name.ToString()), false, false);
+			((UIAbstractImage)artwork).Texture = global::Utils.DataUtils.GetUIMapper(((OdinDatatableElement)factionDefinition).Name)?.GetImage(DataUtils.ImageSize.Tooltip) ?? UITexture.None;
+			((Behaviour)artwork).enabled = ((UIAbstractImage)artwork).TextureRef.IsDefined;
+			// Only the era star matching the faction's gameplay orientation is shown; the first
+			// match wins.
+			GameplayOrientation gameplayOrientation = factionDefinition.GameplayOrientation;
+			int num = currentEmpireInfo.EraStarInfo.Length;
+			for (int i = 0; i < num; i++)
+			{
+				ref EraStarInfo reference = ref currentEmpireInfo.EraStarInfo.Data[i];
+				if (reference.GameplayOrientation == gameplayOrientation)
+				{
+					eraStarAffinityItem.Bind(ref reference);
+					break;
+				}
+			}
+			// The star group stays hidden when no star matched and the item kept an empty
+			// definition name.
+			eraStarGroup.VisibleSelf = !StaticString.IsNullOrEmpty(eraStarAffinityItem.EraStarDefinitionName);
+		}
+
+		protected override void Unbind()
+		{
+			cityCreationTooltip.Unbind(true);
+			eraStarAffinityItem.Unbind();
+		}
+
+		/// <summary>
+		/// Shows the city-creation hint only in era index 1, and only when the camp city-center
+		/// constructible still exists; otherwise the group is hidden.
+		/// </summary>
+		private void BindCityCreation(EraDefinition eraDefinition)
+		{
+			bool flag = eraDefinition.EraIndex == 1;
+			ConstructibleDefinition constructibleDefinition = null;
+			// A missing constructible turns the hint off with a warning instead of binding null
+			// data.
+			if (flag && !global::Utils.GameUtils.TryGetConstructibleDefinition(InstantiateExtensionCityCampCenter, ref constructibleDefinition))
+			{
+				Diagnostics.LogWarning($"Constructible '{InstantiateExtensionCityCampCenter}' not longer exists. I therefore, no longer know how to explain how City can be built...");
+				flag = false;
+			}
+			((UIComponent)cityCreationGroup).UITransform.VisibleSelf = flag;
+			if (flag)
+			{
+				UIMapper uIMapper = global::Utils.DataUtils.GetUIMapper(InstantiateExtensionCityCampCenter);
+				((UIComponent)cityCreationGroup).UITransform.VisibleSelf = eraDefinition.EraIndex == 1;
+				// The portrait, tooltip target and tooltip share one definition so the icon and
+				// hover text agree.
+				cityCreationPortrait.Refresh(constructibleDefinition);
+				cityCreationPortrait.ConstructibleTexture = uIMapper.GetImage(DataUtils.ImageSize.Small);
+				cityCreationTooltipTarget.Refresh(constructibleDefinition);
+				cityCreationTooltip.Bind(TooltipUtils.Constructible, (object)cityCreationTooltipTarget, (object)null);
+				cityCreationDescription.Text = global::Utils.TextUtils.Localize("%FactionEvolutionImmersiveWindowCityCreationDescription", (UnityEngine.Object)uIMapper != (UnityEngine.Object)null ? global::Utils.TextUtils.Localize(uIMapper.Title, false) : global::Utils.TextUtils.ErrorText(InstantiateExtensionCityCampCenter.ToString()), false);
+			}
+		}
+
+		private void GoToEmpireScreenButton_LeftClick(IUIButton source)
+		{
+			EmpireScreen window = WindowsUtils.GetWindow<EmpireScreen>();
+			// Set before showing so the Empire screen opens on the current faction.
+			window.NextOpenMethod = EmpireScreen.OpenMethod.CurrentFaction;
+			WindowsUtils.ShowWindow((UIWindow)window, false);
+		}
+
+		private void CloseButton_LeftClick(IUIButton source)
+		{
+			RequestClosure();
+		}
+	}
+}

@@ -1,0 +1,218 @@
+using Cyrotor.Hexagon;
+using Cyrotor.Mercury.Interop;
+using Cyrotor.Mercury.Meta;
+using Cyrotor.Mercury.Presentation;
+using Cyrotor.Mercury.Sandbox;
+using Cyrotor.Mercury.Simulation;
+using Cyrotor.Mercury.Terrain;
+using Cyrotor.UI;
+using Cyrotor.UI.Interactables;
+using Cyrotor.UI.Options;
+using Cyrotor.UI.Renderers;
+using Cyrotor.UI.Space;
+using UnityEngine;
+
+namespace Cyrotor.Mercury.UI.Helpers
+{
+	public static class PositioningUtils
+	{
+		public static void ComputePinPositionData(int tileIndex, Camera camera, ref Vector3 worldPosition, ref float distanceToCamera, ref Vector2 screenPosition)
+		{
+			worldPosition = Presentation.Presentation.PresentationWorldController.GetWorldPositionInUnityWorld(tileIndex, true);
+			screenPosition = ComputeScreenPosition(ref worldPosition, camera);
+			distanceToCamera = Vector3.Distance(((Component)camera).transform.position, worldPosition);
+		}
+		public static Vector3 ComputeWorldPosition(int tileIndex)
+		{
+			return Presentation.Presentation.PresentationWorldController.GetWorldPositionInUnityWorld(tileIndex, true);
+		}
+
+		/// <summary>
+		/// Points behind the camera have negative viewport z. Flipping the whole vector mirrors
+		/// them so they land off-screen on the opposite side. The y flip turns Unity's bottom-up
+		/// viewport into top-down UI space.
+		/// </summary>
+		public static Vector2 ComputeScreenPosition(ref Vector3 worldPosition, Camera camera)
+		{
+			Vector3 val = camera.WorldToViewportPoint(worldPosition);
+			if (val.z < 0f)
+			{
+				val *= -1f;
+			}
+			val.y = 1f - val.y;
+			Rect renderedRect = UIHierarchyManager.Instance.MainFullscreenView.RenderedRect;
+			val.Scale(new Vector2(renderedRect.width, renderedRect.height));
+			val += new Vector3(renderedRect.x, renderedRect.y, 0f);
+			return new Vector2(val.x, val.y);
+		}
+
+		public static Vector2 ComputeScreenPosition(int tileIndex, Camera camera)
+		{
+			Vector3 temp = ComputeWorldPosition(tileIndex);
+			return ComputeScreenPosition(ref temp, camera);
+		}
+
+		public static void ComputeBattlePinPositionData(int attackerTileIndex, int defenderTileIndex, Camera camera, ref Vector2 screenPosition, ref float distanceToCamera)
+		{
+			Vector3 temp = ComputeWorldPosition(attackerTileIndex);
+			Vector3 temp2 = ComputeWorldPosition(defenderTileIndex);
+			// Brings the defender copy next to the attacker across a wrapping map edge, so the
+			// midpoint lies between them and not across the world.
+			Presentation.Presentation.PresentationWorldController.UnifyPositionCyclicity(temp, ref temp2);
+			Vector3 val = (temp + temp2) * 0.5f;
+			distanceToCamera = Vector3.Distance(val, ((Component)camera).transform.position);
+			Vector2 temp3 = ComputeScreenPosition(ref temp, camera);
+			Vector2 temp4 = ComputeScreenPosition(ref temp2, camera);
+			screenPosition = (temp3 + temp4) * 0.5f;
+		}
+
+		/// <summary>
+		/// Average of pawn positions, raised to the tallest pawn top. Returns zero with no holder
+		/// or unit; with no pawns the division by zero yields NaN components.
+		/// </summary>
+		public static Vector3 ComputePawnsPinPosition(PresentationUnitHolder presentationUnitHolder)
+		{
+			Vector3 val = Vector3.zero;
+			if (presentationUnitHolder == null || presentationUnitHolder.PresentationUnit == null)
+			{
+				return val;
+			}
+			PresentationUnit presentationUnit = presentationUnitHolder.PresentationUnit;
+			float num = 0f;
+			int count = presentationUnit.Pawns.Count;
+			for (int i = 0; i < count; i++)
+			{
+				PresentationPawn val2 = presentationUnit.Pawns[i];
+				Transform transform = val2.Transform;
+				val += transform.position;
+				PresentationSubPawn mainSubPawn = val2.MainSubPawn;
+				if (!((Object)mainSubPawn == (Object)null) && !((Object)mainSubPawn.PresentationPawnDefinition == (Object)null))
+				{
+					// Example: a pawn at y 2 with max height 1.5 gives 3.5. The starting height of
+					// 0 means pawns lying wholly below 0 still yield 0.
+					float num2 = ((Component)val2).transform.position.y + mainSubPawn.PresentationPawnDefinition.MaxHeight;
+					if (num2 > num)
+					{
+						num = num2;
+					}
+				}
+			}
+			Vector3 result = val / count;
+			result.y = num;
+			return result;
+		}
+
+		public static bool IsTileInsideScreen(int tileIndex, Camera camera)
+		{
+			Vector3 temp = ComputeWorldPosition(tileIndex);
+			Vector2 temp2 = ComputeScreenPosition(ref temp, camera);
+			return IsInsideScreen(ref temp2);
+		}
+
+		/// <summary>
+		/// Edges count as outside. The standardized rect's size is used with no origin offset.
+		/// </summary>
+		public static bool IsInsideScreen(ref Vector2 screenPosition)
+		{
+			Rect standardizedRect = UIHierarchyManager.Instance.MainFullscreenView.StandardizedRect;
+			if (screenPosition.x <= 0f || screenPosition.x >= standardizedRect.width)
+			{
+				return false;
+			}
+			if (screenPosition.y <= 0f || screenPosition.y >= standardizedRect.height)
+			{
+				return false;
+			}
+			return true;
+		}
+
+		/// <summary>
+		/// The screen is widened by the pin's size on every side, so a pin partly overlapping an
+		/// edge still counts as inside.
+		/// </summary>
+		public static bool IsPinInsideScreen(Vector2 pinBottomPosition, Vector2 widthHeight)
+		{
+			Rect standardizedRect = UIHierarchyManager.Instance.MainFullscreenView.StandardizedRect;
+			if (pinBottomPosition.x <= 0f - widthHeight.x || pinBottomPosition.x >= standardizedRect.width + widthHeight.x)
+			{
+				return false;
+			}
+			if (pinBottomPosition.y <= 0f - widthHeight.y || pinBottomPosition.y >= standardizedRect.height + widthHeight.y)
+			{
+				return false;
+			}
+			return true;
+		}
+
+		public static float GetRightSelectionWindowMaximumHeight(UIBorderAnchor topAnchor, UIBorderAnchor bottomAnchor)
+		{
+			Vector2 standardizedWidthHeight = UIHierarchyManager.Instance.StandardizedWidthHeight;
+			// Example: margin 40 at percent 0.25 reserves 30.
+			float num = topAnchor.Margin - topAnchor.Margin * topAnchor.Percent;
+			float num2 = bottomAnchor.Margin - bottomAnchor.Margin * bottomAnchor.Percent;
+			return standardizedWidthHeight.y - (num + topAnchor.Offset + bottomAnchor.Offset + num2);
+		}
+
+		public static void EnsureItemsVisibilityWithScrollview(UIScrollView scrollview, UITransform item)
+		{
+			UITransform content = scrollview.Content;
+			UITransform viewport = scrollview.Viewport;
+			// Content Top is negative when scrolled down. num is the lowest item Top that is fully
+			// visible at the top edge; num2 is the highest Top whose bottom still fits the
+			// viewport.
+			float num = 0f - content.Top;
+			float num2 = viewport.Height - content.Top - item.Height;
+			float num3 = item.UITransform.Top;
+			float num4 = content.Top;
+			if (num > num3)
+			{
+				num4 += (num - num3);
+			}
+			// When an item is taller than the viewport both checks can apply, and the bottom
+			// adjustment is applied last.
+			if (num2 < num3)
+			{
+				num4 -= (num3 - num2);
+			}
+			content.Top = num4;
+		}
+
+		public static Rect Get2DBoundingBoxFromWorldPosition(WorldPosition worldPosition, Camera camera)
+		{
+			Vector3 val = worldPosition.ToVector3(true);
+			// Underwater tiles are raised to ocean level so the box matches the drawn sea surface.
+			val.y = Mathf.Max(val.y, TerrainHexagonMath.OceanElevation);
+			Vector2 corner2DPosition = GetCorner2DPosition(ref val, (Corner)3, camera);
+			Vector2 corner2DPosition2 = GetCorner2DPosition(ref val, (Corner)2, camera);
+			Vector2 corner2DPosition3 = GetCorner2DPosition(ref val, (Corner)1, camera);
+			Vector2 corner2DPosition4 = GetCorner2DPosition(ref val, 0, camera);
+			Vector2 corner2DPosition5 = GetCorner2DPosition(ref val, (Corner)5, camera);
+			Vector2 corner2DPosition6 = GetCorner2DPosition(ref val, (Corner)4, camera);
+			float num = Mathf.Min(new float[2]
+			{
+				corner2DPosition3.x,
+				corner2DPosition4.x
+			});
+			float num2 = Mathf.Max(new float[2]
+			{
+				corner2DPosition.x,
+				corner2DPosition6.x
+			});
+			// Left and right use two corners each. Top and bottom use one corner each, matching a
+			// hexagon with pointed top and bottom.
+			float y = corner2DPosition2.y;
+			float y2 = corner2DPosition5.y;
+			return new Rect(num, y, num2 - num, y2 - y);
+		}
+
+		private static Vector2 GetCorner2DPosition(ref Vector3 centerGlobalPosition, Corner corner, Camera camera)
+		{
+			Vector2 val = TerrainHexagonMath.TerrainUniformScale * HexagonMath.GetCornerPosition(corner);
+			Vector3 val2 = new Vector3(centerGlobalPosition.x + val.x, centerGlobalPosition.y, centerGlobalPosition.z + val.y);
+			Vector2 val3 = camera.WorldToViewportPoint(val2);
+			val3.y = 1f - val3.y;
+			val3.Scale(UIHierarchyManager.Instance.StandardizedWidthHeight);
+			return val3;
+		}
+	}
+}

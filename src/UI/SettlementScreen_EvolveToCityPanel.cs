@@ -1,0 +1,183 @@
+using Cyrotor;
+using Cyrotor.Mercury.Interop;
+using Cyrotor.Mercury.Presentation;
+using Cyrotor.Mercury.Sandbox;
+using Cyrotor.Mercury.Simulation;
+using Cyrotor.Mercury.UI.Helpers;
+using Cyrotor.UI;
+using Cyrotor.UI.Renderers;
+using Cyrotor.UI.Windows;
+using UnityEngine;
+using Utils;
+namespace Cyrotor.Mercury.UI
+{
+	/// <summary>
+	/// Panel showing the money, influence and population costs of turning an outpost into a city,
+	/// and posting that order.
+	/// </summary>
+	public class SettlementScreen_EvolveToCityPanel : UIPanel, ISettlementScreenPanel
+	{
+		[SerializeField]
+		private SettlementActionButton evolveToCityButton;
+
+		[SerializeField]
+		private UITransform costsGroup;
+
+		[SerializeField]
+		private UILabel moneyCostLabel;
+
+		[SerializeField]
+		private UILabel influenceCostLabel;
+
+		[SerializeField]
+		private UILabel populationCostLabel;
+
+		/// <summary>
+		/// Failures that hide the panel entirely rather than showing a disabled button: already a
+		/// city, at war, or bewildered.
+		/// </summary>
+		private static readonly FailureFlags EvolveToCityHidingFailureFlags = FailureFlags.City | FailureFlags.InWar | FailureFlags.HasBewildered;
+
+		bool ISettlementScreenPanel.Shown => base.Shown;
+
+		void ISettlementScreenPanel.PostLoad(ISettlementScreen settlementScreen)
+		{
+			evolveToCityButton.LeftClick += EvolveToCityButton_LeftClick;
+			evolveToCityButton.Bind(SettlementActionType.SettlementActionTypeEvolveOutpostToCity, TooltipUtils.ActionControlsWithCosts, EvolveToCityHidingFailureFlags, ActionItemTooltipAutoFill.Title);
+		}
+
+		void ISettlementScreenPanel.PreUnload()
+		{
+			evolveToCityButton.LeftClick -= EvolveToCityButton_LeftClick;
+			evolveToCityButton.Unbind();
+		}
+
+		void ISettlementScreenPanel.OnPresentationStarted()
+		{
+		}
+
+		void ISettlementScreenPanel.OnPresentationShuttingDown()
+		{
+		}
+
+		bool ISettlementScreenPanel.ShouldBeShown(SettlementCursorSnapshot.Data settlementData)
+		{
+			// The action-info array is indexed by the action-type enum value, so it must hold an
+			// entry for every action type.
+			ref SettlementActionInfo reference = ref settlementData.SettlementActionInfos[(int)SettlementActionType.SettlementActionTypeEvolveOutpostToCity];
+			return (EvolveToCityHidingFailureFlags & reference.FailureFlags) == FailureFlags.None;
+		}
+
+		void ISettlementScreenPanel.Bind(SettlementCursorSnapshot.Data settlementData)
+		{
+		}
+
+		void ISettlementScreenPanel.Unbind()
+		{
+		}
+
+		void ISettlementScreenPanel.UpdateVisibility(bool visibility, bool instant)
+		{
+			base.UpdateVisibility(visibility, instant);
+		}
+
+		void ISettlementScreenPanel.Dirtyfy()
+		{
+			base.Dirtyfy();
+		}
+
+		protected override void Refresh()
+		{
+			base.Refresh();
+			ref SettlementActionInfo reference = ref Mercury.Interop.Snapshots.SettlementCursorSnapshot.PresentationData.SettlementActionInfos[(int)SettlementActionType.SettlementActionTypeEvolveOutpostToCity];
+			// When the button reports itself hidden, labels, blink and tooltip are left as they
+			// were on the last refresh.
+			if (!evolveToCityButton.UpdateVisibility(reference.FailureFlags))
+			{
+				return;
+			}
+			// A cleared failure bit means that resource is affordable.
+			bool flag = (reference.FailureFlags & FailureFlags.NotEnoughMoney) == 0;
+			bool flag2 = (reference.FailureFlags & FailureFlags.NotEnoughCultureStock) == 0;
+			bool flag3 = (reference.FailureFlags & FailureFlags.NotEnoughPopulation) == 0;
+			// A zero cost hides its label; the cost group hides only when all three costs are
+			// zero.
+			bool flag4 = reference.MoneyCost > FixedPoint.Zero;
+			moneyCostLabel.UITransform.VisibleSelf = flag4;
+			if (flag4)
+			{
+				string text = FormatUtils.FormatMoneyCost(reference.MoneyCost, true);
+				if (!flag)
+				{
+					text = FormatUtils.FormatAsUnaffordable(text);
+				}
+				moneyCostLabel.Text = text;
+			}
+			bool flag5 = reference.InfluenceCost > FixedPoint.Zero;
+			influenceCostLabel.UITransform.VisibleSelf = flag5;
+			if (flag5)
+			{
+				string text2 = FormatUtils.FormatCultureCost(reference.InfluenceCost, true);
+				if (!flag2)
+				{
+					text2 = FormatUtils.FormatAsUnaffordable(text2);
+				}
+				influenceCostLabel.Text = text2;
+			}
+			bool flag6 = reference.PopulationCost > FixedPoint.Zero;
+			populationCostLabel.UITransform.VisibleSelf = flag6;
+			if (flag6)
+			{
+				// Population cost is negated so it reads as a loss, e.g. a cost of 2 is shown as
+				// -2.
+				string text3 = FormatUtils.FormatPopulationCost(-reference.PopulationCost, true);
+				if (!flag3)
+				{
+					text3 = FormatUtils.FormatAsUnaffordable(text3);
+				}
+				populationCostLabel.Text = text3;
+			}
+			costsGroup.VisibleSelf = (flag4 || flag5 || flag6);
+			// The button blinks only while the local empire has at most one settlement and the
+			// action is valid, which covers the first outpost.
+			bool flag7 = Mercury.Interop.Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.SortedSettlementGUIDsLength <= 1 && reference.IsValid;
+			evolveToCityButton.Appendix<ActionItem_Blink>()?.Refresh(flag7);
+			// Each resource failure gets its formatted cost as a parameter, so the failure text
+			// can quote the amount needed.
+			IFailureWorker<FailureFlags> failureWorker = FailureUtils.GenerateFailures(reference.FailureFlags).AppendParam(FailureFlags.NotEnoughMoney, FormatUtils.FormatCost(reference.MoneyCost)).AppendParam(FailureFlags.NotEnoughCultureStock, FormatUtils.FormatCost(reference.InfluenceCost)).AppendParam(FailureFlags.NotEnoughPopulation, FormatUtils.FormatCost(reference.PopulationCost));
+			evolveToCityButton.SetFailures(failureWorker);
+			// The button stays visible but cannot be clicked whenever any failure makes the action
+			// invalid.
+			evolveToCityButton.UITransform.InteractiveSelf = reference.IsValid;
+			evolveToCityButton.TooltipTarget.MoneyInstantCost = reference.MoneyCost;
+			evolveToCityButton.TooltipTarget.CultureInstantCost = reference.InfluenceCost;
+			evolveToCityButton.TooltipTarget.CanAffordCultureCost = flag2;
+			evolveToCityButton.TooltipTarget.PopulationInstantCost = reference.PopulationCost;
+			evolveToCityButton.TooltipTarget.CanAffordPopulationCost = flag3;
+			evolveToCityButton.TooltipTarget.SettlementStartingPackageDefinition = Mercury.Interop.Snapshots.SettlementCursorSnapshot.PresentationData.BestStartingPackage;
+			// The shared builder is cleared first because it may still hold text from other
+			// callers.
+			GameUtils.StringBuilder.Clear();
+			UIMapper enumUIMapper = DataUtils.EnumUIMappers.GetEnumUIMapper(SettlementActionType.SettlementActionTypeEvolveOutpostToCity);
+			GameUtils.StringBuilder.Append((enumUIMapper != null) ? TextUtils.Localize(enumUIMapper.Description) : TextUtils.ErrorText("Missing SettlementActionTypeUIMapper 'SettlementActionTypeEvolveOutpostToCity'"));
+			ref EmpireInfo currentEmpireInfo = ref GameUtils.GetCurrentEmpireInfo();
+			// With no city and none in construction, a zero influence cost means the first city is
+			// free, and that note is added.
+			if (currentEmpireInfo.CityCount == 0 && currentEmpireInfo.CityInConstructionCount == 0 && reference.InfluenceCost == 0)
+			{
+				GameUtils.StringBuilder.AppendLine();
+				GameUtils.StringBuilder.Append(TextUtils.Localize("%SettlementActionTypeEvolveOutpostToCityDescriptionFirstIsFree"));
+			}
+			evolveToCityButton.TooltipTarget.Description = GameUtils.StringBuilder.ToString();
+		}
+
+		private void EvolveToCityButton_LeftClick(SettlementActionType settlementActionType)
+		{
+			OrderSettlementEvolveToCity order = new OrderSettlementEvolveToCity
+			{
+				SettlementGUID = Mercury.Interop.Snapshots.SettlementCursorSnapshot.PresentationData.SettlementGUID
+			};
+			SandboxManager.PostOrder(order);
+		}
+	}
+}

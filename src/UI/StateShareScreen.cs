@@ -1,0 +1,161 @@
+using Cyrotor.Mercury.Data.Simulation;
+using Cyrotor.Mercury.Interop;
+using Cyrotor.Mercury.UI.Helpers;
+using Cyrotor.UI;
+using Cyrotor.UI.Interactables;
+using Cyrotor.UI.Renderers;
+using Cyrotor.UI.Windows;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Cyrotor.Mercury.UI
+{
+	public class StateShareScreen : UIWindow
+	{
+		[Serializable]
+		public struct StateShareToggle
+		{
+			public UITransform Tab;
+
+			public UIToggle Toggle;
+		}
+
+		[SerializeField]
+		private UITransform stateSharePublishedEventsTable;
+
+		[SerializeField]
+		private UITransform stateShareCompletedEventsTable;
+
+		[SerializeField]
+		private PrefabReference stateShareInfoItemPrefab;
+
+		[SerializeField]
+		private UILabel stateShareFameScore;
+
+		[Header("Tabs")]
+		[SerializeField]
+		private List<StateShareToggle> stateShareTabs;
+
+		private Pool<StateShareInfoItem> publishedItemsPool;
+
+		private Pool<StateShareInfoItem> completedItemsPool;
+
+		private List<StateShareInfoItem> stateShareInfoItemsList = new List<StateShareInfoItem>();
+
+		protected override void Load()
+		{
+			base.Load();
+			publishedItemsPool.Load(stateSharePublishedEventsTable, stateShareInfoItemPrefab);
+			completedItemsPool.Load(stateShareCompletedEventsTable, stateShareInfoItemPrefab);
+		}
+
+		protected override void Unload()
+		{
+			publishedItemsPool.Unload();
+			completedItemsPool.Unload();
+			base.Unload();
+		}
+
+		protected override IEnumerator PostLoad()
+		{
+			yield return base.PostLoad();
+			// The first tab is switched on by hand so exactly one tab and its table are visible at
+			// start.
+			for (int i = stateShareTabs.Count, j = 0; j < i; j++)
+			{
+				stateShareTabs[j].Toggle.Switch += StateShareTabToggle_Switch;
+				if (j == 0)
+				{
+					StateShareTabToggle_Switch(stateShareTabs[j].Toggle, state: true);
+				}
+			}
+		}
+
+		protected override void PreUnload()
+		{
+			base.PreUnload();
+			ClearList();
+		}
+
+		protected override bool IsReadyForShowing()
+		{
+			// The window waits until the snapshot has been refreshed at least once, so the lists
+			// below are never built from stale or empty data.
+			return base.IsReadyForShowing() && Snapshots.StateShareSnapshot.HasBeenRefreshedSinceStarted;
+		}
+
+		protected override void OnBeginShow(bool instant)
+		{
+			base.OnBeginShow(instant);
+			StateShareSnapshot.Data data = Snapshots.StateShareSnapshot.PresentationData;
+			ListOfStruct<StateShareInfo> publisherEvents = data.PublisherEvents;
+			for (int i = publisherEvents.Length, j = 0; j < i; j++)
+			{
+				StateShareInfoItem stateShareInfo2 = publishedItemsPool.GetOrCreateItem(false);
+				bool publisherEvent = true;
+				ref StateShareInfo stateShareInfo = ref publisherEvents.Data[j];
+				stateShareInfo2.Bind(ref stateShareInfo, publisherEvent);
+				stateShareInfoItemsList.Add(stateShareInfo2);
+			}
+			publisherEvents = data.SubscriberEvents;
+			for (int k = publisherEvents.Length, l = 0; l < k; l++)
+			{
+				ref StateShareInfo stateShareInfo3 = ref publisherEvents.Data[l];
+				// Only completed treaty events from subscribers go into the completed table; all
+				// publisher events are listed.
+				if (stateShareInfo3.Category != SharedStateEventDefinition.Category.Treaty || !stateShareInfo3.Complete)
+				{
+					continue;
+				}
+				StateShareInfoItem stateShareInfo2 = completedItemsPool.GetOrCreateItem(false);
+				bool publisherEvent = false;
+				stateShareInfo2.Bind(ref stateShareInfo3, publisherEvent);
+				stateShareInfoItemsList.Add(stateShareInfo2);
+			}
+			stateShareFameScore.Text = data.Fame.ToString();
+			Dirtyfy();
+		}
+		/// <summary>
+		/// Items are returned to their pools whenever the window hides, so each show rebuilds the
+		/// lists from fresh data.
+		/// </summary>
+		protected override void OnEndHide(bool instant)
+		{
+			ClearList();
+		}
+
+		private void ClearList()
+		{
+			for (int i = stateShareInfoItemsList.Count, j = 0; j < i; j++)
+			{
+				StateShareInfoItem stateShareInfoItem = stateShareInfoItemsList[j];
+				stateShareInfoItem.Unbind();
+				// Each item must go back to the pool it was taken from, told apart by
+				// PublisherEvent.
+				if (stateShareInfoItem.PublisherEvent)
+				{
+					publishedItemsPool.ReleaseItem(stateShareInfoItem);
+				}
+				else
+				{
+					completedItemsPool.ReleaseItem(stateShareInfoItem);
+				}
+			}
+			stateShareInfoItemsList.Clear();
+		}
+
+		private void StateShareTabToggle_Switch(IUIToggle toggle, bool state)
+		{
+			for (int i = stateShareTabs.Count, j = 0; j < i; j++)
+			{
+				// Exclusive selection: every toggle except the one switched is turned off and its
+				// tab hidden.
+				bool state2 = stateShareTabs[j].Toggle == toggle;
+				stateShareTabs[j].Toggle.State = state2;
+				stateShareTabs[j].Tab.VisibleSelf = state2;
+			}
+		}
+	}
+}

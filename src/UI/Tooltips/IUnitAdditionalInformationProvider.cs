@@ -1,0 +1,10 @@
+namespace Cyrotor.Mercury.UI.Tooltips
+{
+	/// <summary>
+	/// Extra unit details shown in a tooltip.
+	/// </summary>
+	public interface IUnitAdditionalInformationProvider
+	{
+		bool UnitAtSea { get; }
+	}
+}
