@@ -1,0 +1,82 @@
+// Stand-in for the framework's by-name reference to a data table element.
+using System;
+
+namespace Cyrotor.Framework
+{
+	[Serializable]
+	public struct DatatableElementReference
+	{
+		public string DatatableElementName;
+
+		public DatatableElementReference(StaticString elementName)
+		{
+			this.DatatableElementName = elementName?.ToString();
+		}
+
+		public StaticString ElementName
+		{
+			get
+			{
+				return string.IsNullOrEmpty(this.DatatableElementName) ? StaticString.Empty : new StaticString(this.DatatableElementName);
+			}
+		}
+
+		public bool IsNull
+		{
+			get
+			{
+				return string.IsNullOrEmpty(this.DatatableElementName);
+			}
+		}
+
+		public bool IsValid
+		{
+			get
+			{
+				return !this.IsNull;
+			}
+		}
+
+		public T GetDatatableElement<T>() where T : class, IDatatableElement
+		{
+			if (this.IsNull)
+			{
+				return null;
+			}
+			return Databases.GetDatabase<T>(false).GetValue(this.ElementName);
+		}
+
+		public bool TryGetDatatableElement<T>(out T element) where T : class, IDatatableElement
+		{
+			element = this.GetDatatableElement<T>();
+			return element != null;
+		}
+
+		public override string ToString()
+		{
+			return this.DatatableElementName ?? string.Empty;
+		}
+	}
+
+	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property, AllowMultiple = true)]
+	public class DatatableElementReferenceAttribute : Attribute
+	{
+		public DatatableElementReferenceAttribute(Type datatableElementType)
+		{
+			this.DatatableElementType = datatableElementType;
+		}
+
+		public Type DatatableElementType { get; }
+	}
+
+	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property, AllowMultiple = true)]
+	public class DatatableElementReferenceFilterAttribute : Attribute
+	{
+		public DatatableElementReferenceFilterAttribute(params object[] filters)
+		{
+			this.Filters = filters;
+		}
+
+		public object[] Filters { get; }
+	}
+}

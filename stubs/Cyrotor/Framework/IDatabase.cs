@@ -1,0 +1,26 @@
+// Stand-in for the framework's typed database.
+using System.Collections.Generic;
+
+namespace Cyrotor.Framework
+{
+	public interface IDatabase<T> : IEnumerable<T> where T : class, IDatatableElement
+	{
+		int Count { get; }
+
+		void Add(T element);
+
+		bool Remove(StaticString name);
+
+		T GetValue(StaticString name);
+
+		bool TryGetValue(StaticString name, out T value);
+
+		T[] GetValues();
+
+		bool ContainsKey(StaticString name);
+
+		void Touch(T element);
+
+		void Clear();
+	}
+}
