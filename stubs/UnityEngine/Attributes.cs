@@ -1,0 +1,335 @@
+// Stand-in for the engine's script and inspector attributes.
+using System;
+
+namespace UnityEngine
+{
+	[AttributeUsage(AttributeTargets.Field)]
+	public sealed class SerializeField : Attribute
+	{
+	}
+
+	[AttributeUsage(AttributeTargets.Field)]
+	public sealed class SerializeReference : Attribute
+	{
+	}
+
+	[AttributeUsage(AttributeTargets.Field)]
+	public sealed class HideInInspector : Attribute
+	{
+	}
+
+	public abstract class PropertyAttribute : Attribute
+	{
+		public int order { get; set; }
+	}
+
+	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = true)]
+	public class HeaderAttribute : PropertyAttribute
+	{
+		public readonly string header;
+
+		public HeaderAttribute(string header)
+		{
+			this.header = header;
+		}
+	}
+
+	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
+	public class TooltipAttribute : PropertyAttribute
+	{
+		public readonly string tooltip;
+
+		public TooltipAttribute(string tooltip)
+		{
+			this.tooltip = tooltip;
+		}
+	}
+
+	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
+	public sealed class RangeAttribute : PropertyAttribute
+	{
+		public readonly float min;
+		public readonly float max;
+
+		public RangeAttribute(float min, float max)
+		{
+			this.min = min;
+			this.max = max;
+		}
+	}
+
+	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
+	public sealed class MinAttribute : PropertyAttribute
+	{
+		public readonly float min;
+
+		public MinAttribute(float min)
+		{
+			this.min = min;
+		}
+	}
+
+	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Class | AttributeTargets.Struct, Inherited = true, AllowMultiple = true)]
+	public class SpaceAttribute : PropertyAttribute
+	{
+		public readonly float height;
+
+		public SpaceAttribute()
+		{
+			this.height = 8f;
+		}
+
+		public SpaceAttribute(float height)
+		{
+			this.height = height;
+		}
+	}
+
+	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
+	public sealed class TextAreaAttribute : PropertyAttribute
+	{
+		public readonly int minLines;
+		public readonly int maxLines;
+
+		public TextAreaAttribute()
+		{
+			this.minLines = 3;
+			this.maxLines = 3;
+		}
+
+		public TextAreaAttribute(int minLines, int maxLines)
+		{
+			this.minLines = minLines;
+			this.maxLines = maxLines;
+		}
+	}
+
+	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
+	public sealed class MultilineAttribute : PropertyAttribute
+	{
+		public readonly int lines;
+
+		public MultilineAttribute()
+		{
+			this.lines = 3;
+		}
+
+		public MultilineAttribute(int lines)
+		{
+			this.lines = lines;
+		}
+	}
+
+	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
+	public sealed class DelayedAttribute : PropertyAttribute
+	{
+	}
+
+	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
+	public sealed class ColorUsageAttribute : PropertyAttribute
+	{
+		public readonly bool showAlpha;
+		public readonly bool hdr;
+
+		public ColorUsageAttribute(bool showAlpha)
+		{
+			this.showAlpha = showAlpha;
+		}
+
+		public ColorUsageAttribute(bool showAlpha, bool hdr)
+		{
+			this.showAlpha = showAlpha;
+			this.hdr = hdr;
+		}
+	}
+
+	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
+	public sealed class GradientUsageAttribute : PropertyAttribute
+	{
+		public readonly bool hdr;
+
+		public GradientUsageAttribute(bool hdr)
+		{
+			this.hdr = hdr;
+		}
+	}
+
+	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = true)]
+	public class ContextMenuItemAttribute : PropertyAttribute
+	{
+		public readonly string name;
+		public readonly string function;
+
+		public ContextMenuItemAttribute(string name, string function)
+		{
+			this.name = name;
+			this.function = function;
+		}
+	}
+
+	[AttributeUsage(AttributeTargets.Field)]
+	public class InspectorNameAttribute : PropertyAttribute
+	{
+		public readonly string displayName;
+
+		public InspectorNameAttribute(string displayName)
+		{
+			this.displayName = displayName;
+		}
+	}
+
+	[AttributeUsage(AttributeTargets.Field)]
+	public sealed class NonReorderableAttribute : PropertyAttribute
+	{
+	}
+
+	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+	public sealed class RequireComponent : Attribute
+	{
+		public Type m_Type0;
+		public Type m_Type1;
+		public Type m_Type2;
+
+		public RequireComponent(Type requiredComponent)
+		{
+			this.m_Type0 = requiredComponent;
+		}
+
+		public RequireComponent(Type requiredComponent, Type requiredComponent2)
+		{
+			this.m_Type0 = requiredComponent;
+			this.m_Type1 = requiredComponent2;
+		}
+
+		public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3)
+		{
+			this.m_Type0 = requiredComponent;
+			this.m_Type1 = requiredComponent2;
+			this.m_Type2 = requiredComponent3;
+		}
+	}
+
+	[AttributeUsage(AttributeTargets.Class, Inherited = false)]
+	public sealed class DisallowMultipleComponent : Attribute
+	{
+	}
+
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class ExecuteInEditMode : Attribute
+	{
+	}
+
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class ExecuteAlways : Attribute
+	{
+	}
+
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class SelectionBaseAttribute : Attribute
+	{
+	}
+
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class DefaultExecutionOrder : Attribute
+	{
+		public DefaultExecutionOrder(int order)
+		{
+			this.order = order;
+		}
+
+		public int order { get; }
+	}
+
+	[AttributeUsage(AttributeTargets.Class, AllowMultiple = false)]
+	public sealed class AddComponentMenu : Attribute
+	{
+		public AddComponentMenu(string menuName)
+		{
+			this.componentMenu = menuName;
+		}
+
+		public AddComponentMenu(string menuName, int order)
+		{
+			this.componentMenu = menuName;
+			this.componentOrder = order;
+		}
+
+		public string componentMenu { get; }
+		public int componentOrder { get; }
+	}
+
+	[AttributeUsage(AttributeTargets.Class, Inherited = false)]
+	public sealed class CreateAssetMenuAttribute : Attribute
+	{
+		public string menuName { get; set; }
+		public string fileName { get; set; }
+		public int order { get; set; }
+	}
+
+	[AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
+	public sealed class ContextMenu : Attribute
+	{
+		public readonly string menuItem;
+		public readonly bool validate;
+		public readonly int priority;
+
+		public ContextMenu(string itemName)
+		{
+			this.menuItem = itemName;
+		}
+
+		public ContextMenu(string itemName, bool isValidateFunction)
+		{
+			this.menuItem = itemName;
+			this.validate = isValidateFunction;
+		}
+
+		public ContextMenu(string itemName, bool isValidateFunction, int priority)
+		{
+			this.menuItem = itemName;
+			this.validate = isValidateFunction;
+			this.priority = priority;
+		}
+	}
+
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class HelpURLAttribute : Attribute
+	{
+		public HelpURLAttribute(string url)
+		{
+			this.URL = url;
+		}
+
+		public string URL { get; }
+	}
+
+	public enum RuntimeInitializeLoadType
+	{
+		AfterSceneLoad = 0,
+		BeforeSceneLoad = 1,
+		AfterAssembliesLoaded = 2,
+		BeforeSplashScreen = 3,
+		SubsystemRegistration = 4
+	}
+
+	[AttributeUsage(AttributeTargets.Method, AllowMultiple = false)]
+	public class RuntimeInitializeOnLoadMethodAttribute : Attribute
+	{
+		public RuntimeInitializeOnLoadMethodAttribute()
+		{
+			this.loadType = RuntimeInitializeLoadType.AfterSceneLoad;
+		}
+
+		public RuntimeInitializeOnLoadMethodAttribute(RuntimeInitializeLoadType loadType)
+		{
+			this.loadType = loadType;
+		}
+
+		public RuntimeInitializeLoadType loadType { get; set; }
+	}
+
+	[AttributeUsage(AttributeTargets.Method)]
+	public sealed class ImageEffectOpaque : Attribute
+	{
+	}
+}

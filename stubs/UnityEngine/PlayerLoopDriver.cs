@@ -1,0 +1,44 @@
+// Stand-in for the engine's player loop: the start program drives frames through it.
+namespace UnityEngine
+{
+	public static class PlayerLoopDriver
+	{
+		public static float FrameDeltaTime { get; set; } = 1f / 60f;
+
+		public static bool QuitRequested => Application.isQuitting;
+
+		public static void RunFrame()
+		{
+			float delta = Time.captureFramerate > 0 ? 1f / Time.captureFramerate : FrameDeltaTime;
+			Time.Advance(Mathf.Min(delta, Time.maximumDeltaTime));
+			Engine.RunPendingStarts();
+			Engine.RunMessage("FixedUpdate");
+			Engine.RunMessage("Update");
+			Engine.RunInvokes();
+			Engine.RunCoroutines(false);
+			Engine.RunPendingStarts();
+			Engine.RunMessage("LateUpdate");
+			GUI.RunFrame();
+			Engine.RunCoroutines(true);
+			Engine.ProcessDestroyQueue();
+		}
+
+		public static int Run(int frameLimit)
+		{
+			int frames = 0;
+			while (!Application.isQuitting && frames < frameLimit)
+			{
+				RunFrame();
+				frames++;
+			}
+			return frames;
+		}
+
+		public static void Reset()
+		{
+			Engine.Reset();
+			Time.Reset();
+			Application.ResetState();
+		}
+	}
+}

@@ -1,0 +1,22 @@
+// Stand-in for the engine's UnityException.
+using System;
+
+namespace UnityEngine
+{
+	public class UnityException : Exception
+	{
+		public UnityException()
+		{
+		}
+
+		public UnityException(string message)
+			: base(message)
+		{
+		}
+
+		public UnityException(string message, Exception innerException)
+			: base(message, innerException)
+		{
+		}
+	}
+}
