@@ -1,0 +1,59 @@
+// Stand-in for the framework's manager component: binds its services, then starts.
+using System;
+using System.Collections;
+
+namespace Cyrotor.Framework
+{
+	public class Manager : Behaviour
+	{
+		public event EventHandler<EventArgs> ManagerStarted;
+
+		public bool IsStarted { get; private set; }
+
+		public bool IsStarting { get; private set; }
+
+		public bool HasBoundServices { get; private set; }
+
+		public long LastErrorCode { get; private set; }
+
+		public string LastErrorMessage { get; private set; }
+
+		public virtual IEnumerator DoStart()
+		{
+			yield break;
+		}
+
+		public virtual IEnumerator DoShutdown()
+		{
+			this.IsStarted = false;
+			yield break;
+		}
+
+		internal IEnumerator DoStartManager()
+		{
+			this.IsStarting = true;
+			yield return this.DoBindServices();
+			this.HasBoundServices = true;
+			yield return this.DoStart();
+			this.IsStarting = false;
+			this.IsStarted = true;
+			this.OnManagerStarted(EventArgs.Empty);
+		}
+
+		protected virtual IEnumerator DoBindServices()
+		{
+			yield break;
+		}
+
+		protected virtual void OnManagerStarted(EventArgs e)
+		{
+			this.ManagerStarted?.Invoke(this, e);
+		}
+
+		protected void SetLastError(long code, string message)
+		{
+			this.LastErrorCode = code;
+			this.LastErrorMessage = message;
+		}
+	}
+}
