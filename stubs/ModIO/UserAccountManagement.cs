@@ -1,0 +1,18 @@
+// Stand-in for the mod service SDK's sign-in calls; the service is not available here, every sign-in fails.
+using System;
+
+namespace ModIO
+{
+	public static class UserAccountManagement
+	{
+		public static void AuthenticateWithSecurityCode(string securityCode, Action<UserProfile> onSuccess, Action<WebRequestError> onError)
+		{
+			onError?.Invoke(WebRequestError.GenerateLocal(APIClient.UnavailableMessage));
+		}
+
+		public static void AuthenticateWithSteamEncryptedAppTicket(byte[] encryptedAppTicket, bool hasUserAcceptedTerms, Action<UserProfile> onSuccess, Action<WebRequestError> onError)
+		{
+			onError?.Invoke(WebRequestError.GenerateLocal(APIClient.UnavailableMessage));
+		}
+	}
+}
