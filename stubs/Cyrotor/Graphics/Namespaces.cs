@@ -370,13 +370,6 @@ namespace Cyrotor.Graphics.Styling
 	}
 }
 
-namespace Cyrotor.Graphics.Text
-{
-	internal static class NamespaceMarker
-	{
-	}
-}
-
 namespace Cyrotor.Graphics.Text.Extensions
 {
 	internal static class NamespaceMarker
