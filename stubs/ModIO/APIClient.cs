@@ -1,4 +1,4 @@
-// Stand-in for the mod service SDK's web client; the service is not available here, every request fails.
+// Stand-in for the mod service SDK's web client; the service is not available here, every request fails on a later frame.
 using System;
 
 namespace ModIO
@@ -9,12 +9,12 @@ namespace ModIO
 
 		public static void GetTermsOfUse(ExternalAuthenticationProvider authenticationProvider, Action<TermsOfUseInfo> successCallback, Action<WebRequestError> errorCallback)
 		{
-			errorCallback?.Invoke(WebRequestError.GenerateLocal(APIClient.UnavailableMessage));
+			RequestDispatcher.Post(() => errorCallback?.Invoke(WebRequestError.GenerateLocal(APIClient.UnavailableMessage)));
 		}
 
 		public static void SendSecurityCode(string emailAddress, Action<APIMessage> successCallback, Action<WebRequestError> errorCallback)
 		{
-			errorCallback?.Invoke(WebRequestError.GenerateLocal(APIClient.UnavailableMessage));
+			RequestDispatcher.Post(() => errorCallback?.Invoke(WebRequestError.GenerateLocal(APIClient.UnavailableMessage)));
 		}
 	}
 }

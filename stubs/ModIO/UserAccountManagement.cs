@@ -1,4 +1,4 @@
-// Stand-in for the mod service SDK's sign-in calls; the service is not available here, every sign-in fails.
+// Stand-in for the mod service SDK's sign-in calls; the service is not available here, every sign-in fails on a later frame.
 using System;
 
 namespace ModIO
@@ -7,12 +7,12 @@ namespace ModIO
 	{
 		public static void AuthenticateWithSecurityCode(string securityCode, Action<UserProfile> onSuccess, Action<WebRequestError> onError)
 		{
-			onError?.Invoke(WebRequestError.GenerateLocal(APIClient.UnavailableMessage));
+			RequestDispatcher.Post(() => onError?.Invoke(WebRequestError.GenerateLocal(APIClient.UnavailableMessage)));
 		}
 
 		public static void AuthenticateWithSteamEncryptedAppTicket(byte[] encryptedAppTicket, bool hasUserAcceptedTerms, Action<UserProfile> onSuccess, Action<WebRequestError> onError)
 		{
-			onError?.Invoke(WebRequestError.GenerateLocal(APIClient.UnavailableMessage));
+			RequestDispatcher.Post(() => onError?.Invoke(WebRequestError.GenerateLocal(APIClient.UnavailableMessage)));
 		}
 	}
 }
