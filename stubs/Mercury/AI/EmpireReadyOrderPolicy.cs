@@ -1,0 +1,7 @@
+// Stand-in for the game's AI EmpireReadyOrderPolicy.
+namespace Cyrotor.Mercury.AI
+{
+	public class EmpireReadyOrderPolicy
+	{
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for the game's TagPrepared.
+namespace Cyrotor.Mercury.AnimationVariableNames
+{
+	public class TagPrepared
+	{
+	}
+}

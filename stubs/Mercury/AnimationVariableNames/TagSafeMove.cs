@@ -1,0 +1,7 @@
+// Stand-in for the game's TagSafeMove.
+namespace Cyrotor.Mercury.AnimationVariableNames
+{
+	public class TagSafeMove
+	{
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for the game's data AIDiplomaticStateConfiguration.
+namespace Cyrotor.Mercury.Data.AI
+{
+	public class AIDiplomaticStateConfiguration
+	{
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for the game's data AchievementDefinition.
+namespace Cyrotor.Mercury.Data.AI
+{
+	public class AchievementDefinition
+	{
+	}
+}

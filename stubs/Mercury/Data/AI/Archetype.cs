@@ -1,0 +1,7 @@
+// Stand-in for the game's data Archetype.
+namespace Cyrotor.Mercury.Data.AI
+{
+	public class Archetype
+	{
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for the game's data UnitVoiceSet.
+namespace Cyrotor.Mercury.Data.Audio
+{
+	public class UnitVoiceSet
+	{
+	}
+}

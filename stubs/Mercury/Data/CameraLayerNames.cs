@@ -1,0 +1,7 @@
+// Stand-in for the game's data CameraLayerNames.
+namespace Cyrotor.Mercury.Data
+{
+	public class CameraLayerNames
+	{
+	}
+}

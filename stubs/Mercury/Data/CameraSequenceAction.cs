@@ -1,0 +1,7 @@
+// Stand-in for the game's data CameraSequenceAction.
+namespace Cyrotor.Mercury.Data
+{
+	public class CameraSequenceAction
+	{
+	}
+}

@@ -1,0 +1,8 @@
+// Stand-in for the game's data CameraSequenceAction_CinematicMode.
+namespace Cyrotor.Mercury.Data
+{
+	public enum CameraSequenceAction_CinematicMode
+	{
+		None = 0,
+	}
+}

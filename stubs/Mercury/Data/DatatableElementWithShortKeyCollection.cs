@@ -1,0 +1,7 @@
+// Stand-in for the game's data DatatableElementWithShortKeyCollection.
+namespace Cyrotor.Mercury.Data
+{
+	public class DatatableElementWithShortKeyCollection<T>
+	{
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for the game's data FormationBehaviourDefinition.
+namespace Cyrotor.Mercury.Data
+{
+	public class FormationBehaviourDefinition
+	{
+	}
+}

@@ -1,0 +1,11 @@
+// Stand-in for the game's data CameraSequenceRestrictionType.
+namespace Cyrotor.Mercury.Data.GameOptions
+{
+	public enum CameraSequenceRestrictionType
+	{
+		None = 0,
+		Player = 1,
+		Relative = 2,
+		Neutral = 3,
+	}
+}

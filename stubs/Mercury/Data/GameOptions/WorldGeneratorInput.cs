@@ -1,0 +1,7 @@
+// Stand-in for the game's data WorldGeneratorInput.
+namespace Cyrotor.Mercury.Data.GameOptions
+{
+	public class WorldGeneratorInput
+	{
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for the game's data WorldGeneratorOptions.
+namespace Cyrotor.Mercury.Data.GameOptions
+{
+	public class WorldGeneratorOptions
+	{
+	}
+}

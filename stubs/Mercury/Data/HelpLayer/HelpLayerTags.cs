@@ -1,0 +1,7 @@
+// Stand-in for the game's data HelpLayerTags.
+namespace Cyrotor.Mercury.Data.HelpLayer
+{
+	public class HelpLayerTags
+	{
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for the game's data AvailableTargetAt.
+namespace Cyrotor.Mercury.Data.Presentation
+{
+	public struct AvailableTargetAt
+	{
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for the game's data BuildingVisualAffinityDefinition.
+namespace Cyrotor.Mercury.Data.Presentation
+{
+	public class BuildingVisualAffinityDefinition
+	{
+	}
+}

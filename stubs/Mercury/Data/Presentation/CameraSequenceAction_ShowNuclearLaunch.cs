@@ -1,0 +1,7 @@
+// Stand-in for the game's data CameraSequenceAction_ShowNuclearLaunch.
+namespace Cyrotor.Mercury.Data.Presentation
+{
+	public class CameraSequenceAction_ShowNuclearLaunch
+	{
+	}
+}

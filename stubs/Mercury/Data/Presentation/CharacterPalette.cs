@@ -1,0 +1,7 @@
+// Stand-in for the game's data CharacterPalette.
+namespace Cyrotor.Mercury.Data.Presentation
+{
+	public class CharacterPalette
+	{
+	}
+}

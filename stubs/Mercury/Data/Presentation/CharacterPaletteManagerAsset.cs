@@ -1,0 +1,7 @@
+// Stand-in for the game's data CharacterPaletteManagerAsset.
+namespace Cyrotor.Mercury.Data.Presentation
+{
+	public class CharacterPaletteManagerAsset
+	{
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for the game's data ITerrainSaveProvider.
+namespace Cyrotor.Mercury.Data.Presentation
+{
+	public interface ITerrainSaveProvider
+	{
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for the game's data GameScenarioDefinition.
+namespace Cyrotor.Mercury.Data.Scenario
+{
+	public class GameScenarioDefinition
+	{
+	}
+}

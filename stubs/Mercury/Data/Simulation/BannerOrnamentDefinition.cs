@@ -1,0 +1,7 @@
+// Stand-in for the game's data BannerOrnamentDefinition.
+namespace Cyrotor.Mercury.Data.Simulation
+{
+	public struct BannerOrnamentDefinition
+	{
+	}
+}

@@ -1,0 +1,48 @@
+// Stand-in for the game's data DiplomaticStateType.
+namespace Cyrotor.Mercury.Data.Simulation
+{
+	[System.Flags]
+	public enum DiplomaticStateType : long
+	{
+		None = 0,
+		War = 1L << 0,
+		Peace = 1L << 1,
+		Alliance = 1L << 2,
+		Vassalage = 1L << 3,
+		CountBeforeEmbargo = 1L << 4,
+		RepairEmbargo = 1L << 5,
+		Distrust = 1L << 6,
+		Close = 1L << 7,
+		Unmet = 1L << 8,
+		PirateBase = 1L << 9,
+		Annex = 1L << 10,
+		Rivalry = 1L << 11,
+		SelfControl = 1L << 12,
+		NonAggressionPact = 1L << 13,
+		Protectorate = 1L << 14,
+		OpenBorders = 1L << 15,
+		LocalWarDefeat = 1L << 16,
+		LocalWarVictory = 1L << 17,
+		LocalEmpireEliminated = 1L << 18,
+		Negotiation = 1L << 19,
+		WarSuccessor = 1L << 20,
+		Pending = 1L << 21,
+		WarFight = 1L << 22,
+		Vassalization = 1L << 23,
+		NEUTRAL = 1L << 24,
+		FRIEND = 1L << 25,
+		SUBJECT = 1L << 26,
+		ALLIED_VASSAL = 1L << 27,
+		INTEGRATED_LIEGE = 1L << 28,
+		ENEMY = 1L << 29,
+		Unknown = 1L << 30,
+		Friendship = 1L << 31,
+		Nap = 1L << 32,
+		Ceasefire = 1L << 33,
+		DiplomaticStatesCount = 1L << 34,
+		Dependency = 1L << 35,
+		VassalOf = 1L << 36,
+		Dominion = 1L << 37,
+		Defusal = 1L << 38,
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for the game's data DistrictPrerequisite.
+namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
+{
+	public class DistrictPrerequisite
+	{
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for the game's data FactionPrerequisite.
+namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
+{
+	public class FactionPrerequisite
+	{
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for the game's data PathCuriosityPrerequisite.
+namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
+{
+	public class PathCuriosityPrerequisite
+	{
+	}
+}

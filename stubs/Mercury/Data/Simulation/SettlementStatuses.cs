@@ -1,0 +1,47 @@
+// Stand-in for the game's data SettlementStatuses.
+namespace Cyrotor.Mercury.Data.Simulation
+{
+	[System.Flags]
+	public enum SettlementStatuses : long
+	{
+		None = 0,
+		Undefined = 1L << 0,
+		Site = 1L << 1,
+		City = 1L << 2,
+		Town = 1L << 3,
+		Conquerable = 1L << 4,
+		Camp = 1L << 5,
+		DistrictBasedCity = 1L << 6,
+		Captured = 1L << 7,
+		Empire = 1L << 8,
+		BeingSettled = 1L << 9,
+		Camping = 1L << 10,
+		Evolving = 1L << 11,
+		Relocating = 1L << 12,
+		Inactive = 1L << 13,
+		ActiveTownship = 1L << 14,
+		Outpost = 1L << 15,
+		Conquered = 1L << 16,
+		MinorFaction = 1L << 17,
+		BarbarianCamp = 1L << 18,
+		Foundation = 1L << 19,
+		Quarter = 1L << 20,
+		ExtensionDistrict = 1L << 21,
+		Disbanded = 1L << 22,
+		Encamped = 1L << 23,
+		Production = 1L << 24,
+		MobileCapital = 1L << 25,
+		Abandoned = 1L << 26,
+		SafeTradeCampAsset = 1L << 27,
+		Encampment = 1L << 28,
+		Settled = 1L << 29,
+		Invalid = 1L << 30,
+		Colony = 1L << 31,
+		Owned = 1L << 32,
+		Colonized = 1L << 33,
+		District = 1L << 34,
+		CapturedCity = 1L << 35,
+		HoldOut = 1L << 36,
+		SieggedCity = 1L << 37,
+	}
+}

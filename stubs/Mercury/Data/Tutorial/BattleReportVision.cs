@@ -1,0 +1,7 @@
+// Stand-in for the game's data BattleReportVision.
+namespace Cyrotor.Mercury.Data.Tutorial
+{
+	public struct BattleReportVision
+	{
+	}
+}

@@ -1,0 +1,8 @@
+// Stand-in for the game's data BattleVictoryType.
+namespace Cyrotor.Mercury.Data.Tutorial
+{
+	public enum BattleVictoryType
+	{
+		None = 0,
+	}
+}

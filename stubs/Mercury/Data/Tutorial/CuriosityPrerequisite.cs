@@ -1,0 +1,7 @@
+// Stand-in for the game's data CuriosityPrerequisite.
+namespace Cyrotor.Mercury.Data.Tutorial
+{
+	public class CuriosityPrerequisite
+	{
+	}
+}

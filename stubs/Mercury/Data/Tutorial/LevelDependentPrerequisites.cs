@@ -1,0 +1,7 @@
+// Stand-in for the game's data LevelDependentPrerequisites.
+namespace Cyrotor.Mercury.Data.Tutorial
+{
+	public struct LevelDependentPrerequisites
+	{
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for the game's data NarrativeEventCategoryDefinition.
+namespace Cyrotor.Mercury.Data.Tutorial
+{
+	public class NarrativeEventCategoryDefinition
+	{
+	}
+}

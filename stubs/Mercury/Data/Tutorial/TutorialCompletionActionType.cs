@@ -1,0 +1,42 @@
+// Stand-in for the game's data TutorialCompletionActionType.
+namespace Cyrotor.Mercury.Data.Tutorial
+{
+	public enum TutorialCompletionActionType
+	{
+		None = 0,
+		BattleUnitDeployed = 1,
+		BuildDistrict = 2,
+		MoveArmy = 3,
+		SettleArmyCursor = 4,
+		SplitArmy = 5,
+		MergeArmy = 6,
+		DiplomaticCursorExchangeGrievance = 7,
+		BattleUnitSelected = 8,
+		OrderBattleMove = 9,
+		OrderBattleAttack = 10,
+		Acknowledgement = 11,
+		ArmyWreckCursorAppeared = 12,
+		ArmyCursorAppeared = 13,
+		MajorNationArmyCursorAppeared = 14,
+		HordeArmyCursorAppeared = 15,
+		IndependantPeopleArmyCursorAppeared = 16,
+		DecorativeLesserArmyCursorAppeared = 17,
+		MilitaryLesserArmyCursorAppeared = 18,
+		MajorNationCityCursorAppeared = 19,
+		HordeCityCursorAppeared = 20,
+		IndependantPeopleCityCursorAppeared = 21,
+		ScreenChangeAppeared = 22,
+		AttackMajorNationArmy = 23,
+		AttackHordeArmy = 24,
+		AttackIndependantPeopleArmy = 25,
+		AttackDecorativeLesserArmy = 26,
+		AttackMilitaryLesserArmy = 27,
+		LootCollectibleAppeared = 28,
+		LootFoodAppeared = 29,
+		LootScienceAppeared = 30,
+		Religion_TutorialPopup_CreateReligionWindow_Valided = 31,
+		ClickOnBattleResultPin = 32,
+		DisplayRansackReward = 33,
+		NoNegativeInfluence = 34,
+	}
+}

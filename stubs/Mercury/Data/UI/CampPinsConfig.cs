@@ -1,0 +1,7 @@
+// Stand-in for the game's data CampPinsConfig.
+namespace Cyrotor.Mercury.Data.UI
+{
+	public class CampPinsConfig
+	{
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for the game's data PinsConfig.
+namespace Cyrotor.Mercury.Data.UI
+{
+	public class PinsConfig
+	{
+	}
+}

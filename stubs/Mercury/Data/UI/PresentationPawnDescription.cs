@@ -1,0 +1,7 @@
+// Stand-in for the game's data PresentationPawnDescription.
+namespace Cyrotor.Mercury.Data.UI
+{
+	public struct PresentationPawnDescription
+	{
+	}
+}

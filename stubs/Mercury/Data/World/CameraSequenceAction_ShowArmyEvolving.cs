@@ -1,0 +1,7 @@
+// Stand-in for the game's data CameraSequenceAction_ShowArmyEvolving.
+namespace Cyrotor.Mercury.Data.World
+{
+	public class CameraSequenceAction_ShowArmyEvolving
+	{
+	}
+}

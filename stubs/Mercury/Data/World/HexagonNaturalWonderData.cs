@@ -1,0 +1,7 @@
+// Stand-in for the game's data HexagonNaturalWonderData.
+namespace Cyrotor.Mercury.Data.World
+{
+	public struct HexagonNaturalWonderData
+	{
+	}
+}

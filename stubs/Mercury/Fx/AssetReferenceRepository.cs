@@ -1,0 +1,7 @@
+// Stand-in for the game's effects AssetReferenceRepository.
+namespace Cyrotor.Mercury.Fx
+{
+	public class AssetReferenceRepository
+	{
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for the game's Player.
+namespace Cyrotor.Mercury.Interop.AI
+{
+	public class Player
+	{
+	}
+}

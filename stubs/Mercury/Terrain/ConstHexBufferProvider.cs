@@ -1,0 +1,7 @@
+// Stand-in for the game's terrain renderer ConstHexBufferProvider.
+namespace Cyrotor.Mercury.Terrain
+{
+	public class ConstHexBufferProvider
+	{
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for the game's terrain renderer FrontiersRenderer.
+namespace Cyrotor.Mercury.Terrain
+{
+	public class FrontiersRenderer
+	{
+	}
+}

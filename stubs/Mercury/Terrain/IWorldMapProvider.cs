@@ -1,0 +1,7 @@
+// Stand-in for the game's terrain renderer IWorldMapProvider.
+namespace Cyrotor.Mercury.Terrain
+{
+	public interface IWorldMapProvider
+	{
+	}
+}

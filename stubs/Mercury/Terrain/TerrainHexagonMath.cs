@@ -1,0 +1,7 @@
+// Stand-in for the game's terrain renderer TerrainHexagonMath.
+namespace Cyrotor.Mercury.Terrain
+{
+	public class TerrainHexagonMath
+	{
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for the game's terrain renderer WorldFile.
+namespace Cyrotor.Mercury.Terrain
+{
+	public class WorldFile
+	{
+	}
+}

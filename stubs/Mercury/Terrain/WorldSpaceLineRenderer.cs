@@ -1,0 +1,7 @@
+// Stand-in for the game's terrain renderer WorldSpaceLineRenderer.
+namespace Cyrotor.Mercury.Terrain
+{
+	public class WorldSpaceLineRenderer
+	{
+	}
+}
