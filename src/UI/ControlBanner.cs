@@ -166,7 +166,7 @@ namespace Cyrotor.Mercury.UI {
 				// the screen is already opening. NextOpenMethod must be set before ShowWindow so
 				// the screen opens on the next factions when at least one is unlocked.
 				if (cause == Action.Toggle_Empire) {
-					empireScreen.NextOpenMethod = Utils.GameUtils.GetCurrentEmpireInfo().NextUnlockedFactionsCount > 0 ? EmpireScreen.OpenMethod.NextFactions : EmpireScreen.OpenMethod.Default;
+					empireScreen.NextOpenMethod = Utils.GameUtils.GetCurrentEmpireInfo().NextUnlockedFactionsCount > 0 ? EmpireScreen.OpenMethod.NextFactionChoice : EmpireScreen.OpenMethod.Default;
 					WindowsUtils.ShowWindow(empireScreen, false);
 				}
 				break;

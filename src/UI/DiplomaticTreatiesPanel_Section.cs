@@ -250,7 +250,7 @@ namespace Cyrotor.Mercury.UI {
 							// Only the level right above the current one can be the pending
 							// upgrade; the local empire is the receiver when it is the one that
 							// must sign.
-							itemState = (propositionInfo.EmpireIndexWhoNeedToSign == presentationEmpireIndex ? DiplomaticTreatiesPanel_Item.AgreementState.UpgradePending_Receiver : DiplomaticTreatiesPanel_Item.AgreementState.UpgradePending_Sender);
+							itemState = (propositionInfo.EmpireIndexWhoNeedToSign == presentationEmpireIndex ? DiplomaticTreatiesPanel_Item.AgreementState.UpgradeReceived : DiplomaticTreatiesPanel_Item.AgreementState.UpgradeProposed);
 						} else {
 							itemState = DiplomaticTreatiesPanel_Item.AgreementState.Unavailable;
 							ui_failureFlags = UIFailureFlags.ExistingPropositionRunning;

@@ -14,6 +14,21 @@ namespace Cyrotor.Mercury.UI
 		LoadingOutGame,
 		ReadyForOutGame,
 		LoadingInGame,
-		ReadyForInGame
+		ReadyForInGame,
+
+		/// <summary>
+		/// The in-game UI is up: the same stage as ReadyForInGame, under the name the in-game callers compare against.
+		/// </summary>
+		InGame = UIState.ReadyForInGame,
+
+		/// <summary>
+		/// The in-game windows are loaded: the same stage as ReadyForInGame.
+		/// </summary>
+		InGameWindowsLoaded = UIState.ReadyForInGame,
+
+		/// <summary>
+		/// The UI shows the game's presentation: the same stage as ReadyForInGame.
+		/// </summary>
+		Presentation = UIState.ReadyForInGame
 	}
 }

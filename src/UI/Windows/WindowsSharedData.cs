@@ -12,6 +12,11 @@ namespace Cyrotor.Mercury.UI.Windows
 		{
 			Invalid,
 
+			/// <summary>
+			/// No game state yet: the same value as Invalid.
+			/// </summary>
+			None = GameState.Invalid,
+
 			OutGame,
 
 			Staging,

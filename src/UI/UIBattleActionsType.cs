@@ -1,0 +1,56 @@
+namespace Cyrotor.Mercury.UI
+{
+	/// <summary>
+	/// The battle actions that the UI offers, as buttons, shortcuts and failure checks name them.
+	/// </summary>
+	public enum UIBattleActionsType
+	{
+		None,
+		AbandonCity,
+		AbandonSiege,
+		AttackUnit,
+		InstantResolveBattle,
+		Auto,
+		ConfirmBattle,
+		ContinueSiege,
+		EndureSiege,
+		EndPreBattlePhase,
+		EndTurn,
+		DisplayAttackSiege,
+		LaunchSortie,
+		MoveTo,
+		RetreatFromBattle,
+		SelectUnit,
+		SkipOneRound,
+		LocateCapturePoint,
+		AutomaticReinforcementSelection,
+		AutomaticReinforcementDeployment,
+		DeployReinforcementUnit,
+		Fortify,
+		ConfirmDeployment,
+		DeployUnit,
+		SelectDeployedUnit,
+		AutoDeploy,
+		UnitMoveTo,
+		UnitSkipOneRound,
+		AutomaticBattle,
+		EndDeployment,
+		EndRound,
+		LaunchSiegeAttack,
+		LaunchSiegeSortie,
+		SelectNextIdleUnit,
+		MoveToInBattle,
+		End_Round,
+		Confirm,
+		Retreat,
+		InstantResolve,
+		ForceAIControl,
+		End,
+		Siege_AbandonSiege,
+		Siege_AbandonCity,
+		Siege_PlayerTurn_ByPassTurn,
+		Siege_PlayerTurn_Assault,
+		Defend_PlayerTurn_ByPassTurn,
+		Defend_PlayerTurn_Assault
+	}
+}
