@@ -130,7 +130,7 @@ namespace Cyrotor.Mercury.Avatar
         /// is set, it falls back to the full-res Material, and logs an error only when Material is
         /// set and ReductionSettings.LogMissingReducedAssets is on.
         /// </summary>
-        public override void Apply(ref AvatarSummary depiction)
+        public override void Apply(ref Cyrotor.Mercury.Terrain.Avatar.AvatarSummary depiction)
         {
             var materialGuid = Material;
 
@@ -238,7 +238,7 @@ namespace Cyrotor.Mercury.Avatar
             depictionMorph = customisationType;
         }
 
-        public override void Apply(ref AvatarSummary depiction)
+        public override void Apply(ref Cyrotor.Mercury.Terrain.Avatar.AvatarSummary depiction)
         {
             // MorphName is passed through as it stands, with Intensity limited to the range 0 to
             // 1.
@@ -267,7 +267,7 @@ namespace Cyrotor.Mercury.Avatar
         /// <summary>
         /// Costume, Skin and Eye ignore the secondary colours. Eye uses only the primary Color.
         /// </summary>
-        public override void Apply(ref AvatarSummary depiction)
+        public override void Apply(ref Cyrotor.Mercury.Terrain.Avatar.AvatarSummary depiction)
         {
             switch (AvatarColorSlot)
             {

@@ -39,11 +39,11 @@ namespace Cyrotor.Mercury.Session
     /// <summary>
     /// The handler takes the argument string and returns the command's result.
     /// </summary>
-    public Func<string, global::CommandManager.Result> Function { get; private set; }
+    public Func<string, CommandManager.Result> Function { get; private set; }
 
     public CommandDescriptor(
       Command command,
-      Func<string, global::CommandManager.Result> function)
+      Func<string, CommandManager.Result> function)
     {
       // Checked again because a default Command skips its constructor and leaves Name null.
       if (string.IsNullOrEmpty(command.Name))
@@ -58,7 +58,7 @@ namespace Cyrotor.Mercury.Session
 
     public CommandDescriptor(
       Command command,
-      Func<string, global::CommandManager.Result> function,
+      Func<string, CommandManager.Result> function,
       bool alias)
       : this(command, function)
     {

@@ -11,14 +11,14 @@ namespace Cyrotor.Mercury.Session
 		/// Both overloads return success and give details through the out result; the first parses
 		/// a full command line, the second takes the name and the arguments apart.
 		/// </summary>
-		bool Execute(string commandLine, out global::CommandManager.Result result);
+		bool Execute(string commandLine, out CommandManager.Result result);
 
-		bool Execute(string command, string args, out global::CommandManager.Result result);
+		bool Execute(string command, string args, out CommandManager.Result result);
 
 		/// <summary>
 		/// The function gets the argument string and returns the result.
 		/// </summary>
-		bool RegisterCommand(Command command, System.Func<string, global::CommandManager.Result> function);
+		bool RegisterCommand(Command command, System.Func<string, CommandManager.Result> function);
 
 		void UnregisterCommand(string commandName);
 	}
