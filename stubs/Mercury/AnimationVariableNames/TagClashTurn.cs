@@ -1,7 +1,0 @@
-// Stand-in for the game's TagClashTurn.
-namespace Cyrotor.Mercury.AnimationVariableNames
-{
-	public class TagClashTurn
-	{
-	}
-}

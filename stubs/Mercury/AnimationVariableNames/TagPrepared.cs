@@ -1,7 +1,0 @@
-// Stand-in for the game's TagPrepared.
-namespace Cyrotor.Mercury.AnimationVariableNames
-{
-	public class TagPrepared
-	{
-	}
-}

@@ -1,7 +1,0 @@
-// Stand-in for the game's TagPreparedTurn.
-namespace Cyrotor.Mercury.AnimationVariableNames
-{
-	public class TagPreparedTurn
-	{
-	}
-}

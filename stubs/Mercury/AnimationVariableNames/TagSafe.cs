@@ -1,7 +1,0 @@
-// Stand-in for the game's TagSafe.
-namespace Cyrotor.Mercury.AnimationVariableNames
-{
-	public class TagSafe
-	{
-	}
-}

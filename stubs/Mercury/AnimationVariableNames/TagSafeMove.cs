@@ -1,7 +1,0 @@
-// Stand-in for the game's TagSafeMove.
-namespace Cyrotor.Mercury.AnimationVariableNames
-{
-	public class TagSafeMove
-	{
-	}
-}

@@ -1,7 +1,0 @@
-// Stand-in for the game's TagSafeTurn.
-namespace Cyrotor.Mercury.AnimationVariableNames
-{
-	public class TagSafeTurn
-	{
-	}
-}
