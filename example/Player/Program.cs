@@ -1,0 +1,104 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+namespace Mercury.Player
+{
+	/// <summary>
+	/// Plays the engine's part: builds what the start scene of the chosen program holds, then runs frames until the
+	/// program quits or the frame limit passes.
+	/// </summary>
+	/// <remarks>
+	/// Usage: Player [game|worldgenerator|terrain|pawn] [--frames N] [the program's own options...]
+	/// </remarks>
+	public static class Program
+	{
+		/// <summary>
+		/// The application component of each program, and the managers that its scene holds as the application's children.
+		/// </summary>
+		public static readonly Dictionary<string, string[]> Scenes = new Dictionary<string, string[]>
+		{
+			{
+				"game", new[]
+				{
+					"Cyrotor.Mercury.Application",
+					"Cyrotor.Mercury.Runtime.RuntimeManager",
+					"Cyrotor.Mercury.Runtime.ViewManager",
+					"Cyrotor.Mercury.Game.GameManager",
+					"Cyrotor.Mercury.Session.SessionManager",
+					"Cyrotor.Mercury.Session.CommandManager",
+					"Cyrotor.Mercury.Options.GameOptionsManager",
+					"Cyrotor.Mercury.Input.InputManager",
+					"Cyrotor.Mercury.Input.NoAutoDetectInputManager",
+					"Cyrotor.Mercury.Input.InputEmulationManager",
+					"Cyrotor.Mercury.Input.NullClipboardManager",
+					"Cyrotor.Mercury.UI.UIManager",
+					"Cyrotor.Mercury.Overlay.PopupWindowManager",
+					"Cyrotor.Mercury.Persona.PersonaManager",
+					"Cyrotor.Mercury.Avatar.AvatarManager",
+					"Cyrotor.Mercury.Tutorial.TutorialManager",
+					"Cyrotor.Mercury.Tutorial.TutorialRegistry",
+					"Cyrotor.Mercury.EffectMapper.EffectMapperManager",
+					"Cyrotor.Mercury.Animation.MecanimEventManager",
+					"Cyrotor.Mercury.Audio.AudioScaleManager",
+					"Cyrotor.Mercury.Audio.AudioNarratorManager",
+					"Cyrotor.Mercury.Interactions.InteractionManager",
+					"Cyrotor.Mercury.Invitation.InvitationManager",
+					"Cyrotor.Mercury.StateShare.StateShareBufferManager",
+					"Cyrotor.Mercury.WaitForSecondsManager",
+				}
+			},
+			{ "worldgenerator", new[] { "Cyrotor.Mercury.WorldGeneratorApplication" } },
+			{ "terrain", new[] { "Cyrotor.Mercury.ApplicationMercuryTerrain" } },
+			{ "pawn", new[] { "Cyrotor.Mercury.ApplicationPawnIntegration" } },
+		};
+
+		/// <summary>
+		/// Starts the program named by the first argument (the game by default) and runs its frames.
+		/// </summary>
+		public static int Main(string[] arguments)
+		{
+			string program = arguments.Length > 0 && !arguments[0].StartsWith("-") ? arguments[0] : "game";
+			int frameLimit = 10000;
+			int frames = Array.IndexOf(arguments, "--frames");
+			if (frames >= 0 && frames + 1 < arguments.Length)
+			{
+				frameLimit = int.Parse(arguments[frames + 1]);
+			}
+
+			if (!Program.Scenes.ContainsKey(program))
+			{
+				Console.Error.WriteLine("Unknown program '" + program + "'; one of: " + string.Join(", ", Program.Scenes.Keys));
+				return 2;
+			}
+
+			Program.LoadScene(program);
+			int ran = PlayerLoopDriver.Run(frameLimit);
+			Console.WriteLine("[Player] " + program + " ran " + ran + " frames" + (PlayerLoopDriver.QuitRequested ? " and quit." : "."));
+			return 0;
+		}
+
+		/// <summary>
+		/// Builds the scene of a program the way the engine loads it: every object and component first, then Awake and
+		/// OnEnable on all of them.
+		/// </summary>
+		public static GameObject LoadScene(string program)
+		{
+			string[] typeNames = Program.Scenes[program];
+			var assembly = System.Reflection.Assembly.Load("Mercury");
+			GameObject application = new GameObject(typeNames[0].Split('.').Last());
+			application.SetActive(false);
+			application.AddComponent(assembly.GetType(typeNames[0], true));
+			foreach (string typeName in typeNames.Skip(1))
+			{
+				GameObject manager = new GameObject(typeName.Split('.').Last());
+				manager.transform.SetParent(application.transform);
+				manager.AddComponent(assembly.GetType(typeName, true));
+			}
+
+			application.SetActive(true);
+			return application;
+		}
+	}
+}
