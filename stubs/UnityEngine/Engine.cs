@@ -640,6 +640,13 @@ namespace UnityEngine
 				{
 					coroutine.finished = true;
 					coroutines.Remove(coroutine);
+					foreach (Coroutine waiting in coroutines.ToArray())
+					{
+						if (waiting.waitingFor == coroutine && !waiting.finished)
+						{
+							Step(waiting);
+						}
+					}
 					return;
 				}
 				IEnumerator top = coroutine.stack.Peek();
@@ -1086,7 +1093,7 @@ namespace UnityEngine
 
 		private static bool IsSerialized(FieldInfo field)
 		{
-			if (field.IsStatic || field.IsInitOnly || field.IsNotSerialized)
+			if (field.IsStatic || field.IsInitOnly || field.IsDefined(typeof(NonSerializedAttribute), false))
 			{
 				return false;
 			}
@@ -1172,7 +1179,7 @@ namespace UnityEngine
 					}
 					filled = asset;
 				}
-				else if (fieldType.IsClass && !typeof(Object).IsAssignableFrom(fieldType) && !typeof(Delegate).IsAssignableFrom(fieldType) && !fieldType.IsAbstract && fieldType.IsSerializable && !fieldType.IsGenericTypeDefinition)
+				else if (fieldType.IsClass && !typeof(Object).IsAssignableFrom(fieldType) && !typeof(Delegate).IsAssignableFrom(fieldType) && !fieldType.IsAbstract && fieldType.IsDefined(typeof(SerializableAttribute), false) && !fieldType.IsGenericTypeDefinition)
 				{
 					ConstructorInfo constructor = fieldType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
 					if (constructor == null)
