@@ -53,11 +53,18 @@ namespace Cyrotor.Framework
 
 	public enum Accessibility
 	{
+		Debug,
+		DevelopersOnly,
+		StudioInternal,
+		Internal,
+		Experimental,
 		Alpha,
 		Beta,
+		Preview,
 		Demo,
+		Public,
 		Release,
-		Preview
+		Console
 	}
 
 	[Serializable]

@@ -1,0 +1,7 @@
+// Stand-in for the framework's movable overlay window.
+namespace Cyrotor.Framework.Overlay
+{
+	public class FloatingWindow : PopupWindow
+	{
+	}
+}
