@@ -1,0 +1,201 @@
+// Stand-in for the framework's runtime manager: creates the application's runtime and updates its state machine.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Reflection;
+
+namespace Cyrotor.Framework.Runtime
+{
+	public class RuntimeManager : Manager, IRuntimeService
+	{
+		private readonly Dictionary<StaticString, RuntimeModuleInfo> runtimeModuleDatabase = new Dictionary<StaticString, RuntimeModuleInfo>();
+
+		private RuntimeModuleConfiguration[] pendingConfiguration;
+
+		private bool reloadRequested;
+
+		public event EventHandler<RuntimeChangeEventArgs> RuntimeChange;
+
+		public event EventHandler<RuntimeExceptionEventArgs> RuntimeException;
+
+		public static RuntimeModuleFolderCollection RuntimeModuleFolders { get; } = new RuntimeModuleFolderCollection();
+
+		public static Type RuntimeType { get; set; }
+
+		public Runtime Runtime { get; private set; }
+
+		public RuntimeManagerStatus Status { get; private set; }
+
+		public void ReloadRuntime(RuntimeModuleConfiguration[] runtimeModuleConfigurations)
+		{
+			this.pendingConfiguration = runtimeModuleConfigurations;
+			this.reloadRequested = true;
+		}
+
+		public void ReloadRuntimeModuleDatabase()
+		{
+			this.runtimeModuleDatabase.Clear();
+		}
+
+		public ReadOnlyDictionary<StaticString, RuntimeModuleInfo> GetRuntimeModuleDatabase()
+		{
+			return new ReadOnlyDictionary<StaticString, RuntimeModuleInfo>(this.runtimeModuleDatabase);
+		}
+
+		public bool TryGetRuntimeModule(StaticString runtimeModuleName, ref RuntimeModuleInfo runtimeModuleInfo)
+		{
+			if (runtimeModuleName != null && this.runtimeModuleDatabase.TryGetValue(runtimeModuleName, out RuntimeModuleInfo info))
+			{
+				runtimeModuleInfo = info;
+				return true;
+			}
+			return false;
+		}
+
+		protected override IEnumerator DoBindServices()
+		{
+			Services.AddService<IRuntimeService>(this);
+			this.Status = RuntimeManagerStatus.Initialized;
+			yield return base.DoBindServices();
+		}
+
+		public override IEnumerator DoShutdown()
+		{
+			this.UnloadRuntime();
+			yield return base.DoShutdown();
+		}
+
+		protected virtual void Update()
+		{
+			if (this.reloadRequested)
+			{
+				this.reloadRequested = false;
+				this.LoadRuntime(this.pendingConfiguration);
+			}
+			if (this.Runtime != null && this.Runtime.HasBeenLoaded && !this.Runtime.HasBeenUnloaded)
+			{
+				try
+				{
+					this.Runtime.Update();
+				}
+				catch (Exception exception)
+				{
+					this.OnRuntimeException(exception);
+				}
+			}
+		}
+
+		protected virtual Runtime CreateRuntime()
+		{
+			Type type = RuntimeManager.RuntimeType ?? RuntimeManager.FindRuntimeType();
+			return (Runtime)Activator.CreateInstance(type, true);
+		}
+
+		private static Type FindRuntimeType()
+		{
+			Type found = typeof(Runtime);
+			foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+			{
+				Type[] types;
+				try
+				{
+					types = assembly.GetTypes();
+				}
+				catch (ReflectionTypeLoadException exception)
+				{
+					types = exception.Types;
+				}
+				foreach (Type type in types)
+				{
+					if (type != null && !type.IsAbstract && found.IsAssignableFrom(type) && type != found && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+					{
+						found = type;
+					}
+				}
+			}
+			return found;
+		}
+
+		private void LoadRuntime(RuntimeModuleConfiguration[] configuration)
+		{
+			this.UnloadRuntime();
+			this.Status = RuntimeManagerStatus.Loading;
+			try
+			{
+				Runtime runtime = this.CreateRuntime();
+				this.OnRuntimeChange(RuntimeChangeAction.Loading, runtime);
+				runtime.Load(configuration, null);
+				this.Runtime = runtime;
+				this.Status = RuntimeManagerStatus.Initialized;
+				this.OnRuntimeChange(RuntimeChangeAction.Loaded, runtime);
+				this.OnRuntimeChange(RuntimeChangeAction.Available, runtime);
+			}
+			catch (Exception exception)
+			{
+				this.Status = RuntimeManagerStatus.Failed;
+				this.OnRuntimeException(new RuntimeLoadException("The runtime could not be loaded.", configuration, exception));
+			}
+		}
+
+		private void UnloadRuntime()
+		{
+			Runtime runtime = this.Runtime;
+			if (runtime == null)
+			{
+				return;
+			}
+			this.Status = RuntimeManagerStatus.Unloading;
+			this.OnRuntimeChange(RuntimeChangeAction.ShutdownStart, runtime);
+			runtime.Unload();
+			this.Runtime = null;
+			this.OnRuntimeChange(RuntimeChangeAction.Unload, runtime);
+		}
+
+		private void OnRuntimeChange(RuntimeChangeAction action, Runtime runtime)
+		{
+			this.RuntimeChange?.Invoke(this, new RuntimeChangeEventArgs(action, runtime));
+		}
+
+		private void OnRuntimeException(Exception exception)
+		{
+			if (this.RuntimeException != null)
+			{
+				this.RuntimeException(this, new RuntimeExceptionEventArgs(exception));
+			}
+			else
+			{
+				Diagnostics.LogException(exception);
+			}
+		}
+	}
+
+	public class RuntimeModuleFolder
+	{
+		public RuntimeModuleFolder(string affix, string path)
+		{
+			this.Affix = affix;
+			this.Path = path;
+		}
+
+		public string Affix { get; }
+
+		public string Path { get; }
+	}
+
+	public class RuntimeModuleFolderCollection
+	{
+		private readonly List<RuntimeModuleFolder> folders = new List<RuntimeModuleFolder>();
+
+		public void Add(RuntimeModuleFolder folder)
+		{
+			this.folders.Add(folder);
+		}
+
+		public IEnumerable<RuntimeModuleFolder> EnumerateRuntimeModuleFolders()
+		{
+			return this.folders;
+		}
+	}
+}

@@ -1,0 +1,46 @@
+// Stand-in for the framework's runtime module description.
+using UnityEngine;
+
+namespace Cyrotor.Framework.Runtime
+{
+	public enum RuntimeModuleType
+	{
+		Standalone,
+		Extension,
+		Conversion,
+		Mod,
+		Elements,
+		Overlay
+	}
+
+	public class RuntimeModule : ScriptableObject
+	{
+		public RuntimeModuleType RuntimeModuleType;
+
+		public string Author;
+
+		public string Description;
+
+		public string Homepage;
+
+		public string Version;
+	}
+
+	public class RuntimeModuleInfo
+	{
+		public StaticString Name { get; private set; }
+
+		public RuntimeModule RuntimeModule { get; private set; }
+
+		public string File { get; set; }
+
+		public static RuntimeModuleInfo CreateInstance(RuntimeModule runtimeModule)
+		{
+			return new RuntimeModuleInfo
+			{
+				Name = runtimeModule != null ? new StaticString(runtimeModule.name) : StaticString.Empty,
+				RuntimeModule = runtimeModule
+			};
+		}
+	}
+}
