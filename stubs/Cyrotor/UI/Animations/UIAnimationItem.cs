@@ -1,0 +1,20 @@
+// Stand-in for the maker's UI animation item: a named value range on a target.
+namespace Cyrotor.UI.Animations
+{
+	public class UIAnimationItem<T> : IUIAnimationItem<T>
+	{
+		public UIAnimationItem(StaticString identifier, UIComponent target)
+		{
+			this.Identifier = identifier;
+			this.Target = target;
+		}
+
+		public StaticString Identifier { get; }
+
+		public UIComponent Target { get; }
+
+		public T Min { get; set; }
+
+		public T Max { get; set; }
+	}
+}

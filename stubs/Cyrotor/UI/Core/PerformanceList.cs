@@ -1,0 +1,102 @@
+// Stand-in for the maker's growable struct list with direct access to its data.
+using System;
+
+namespace Cyrotor.UI
+{
+	public struct PerformanceList<T>
+	{
+		public T[] Data;
+
+		public int Count;
+
+		public int Length
+		{
+			get
+			{
+				return this.Count;
+			}
+		}
+
+		public T this[int index]
+		{
+			get
+			{
+				return this.Data[index];
+			}
+
+			set
+			{
+				this.Data[index] = value;
+			}
+		}
+
+		public void Add(T item)
+		{
+			if (this.Data == null)
+			{
+				this.Data = new T[4];
+			}
+			else if (this.Count == this.Data.Length)
+			{
+				Array.Resize(ref this.Data, this.Data.Length * 2);
+			}
+
+			this.Data[this.Count++] = item;
+		}
+
+		public void RemoveAt(int index)
+		{
+			if (index < 0 || index >= this.Count)
+			{
+				throw new ArgumentOutOfRangeException(nameof(index));
+			}
+
+			Array.Copy(this.Data, index + 1, this.Data, index, this.Count - index - 1);
+			this.Count--;
+			this.Data[this.Count] = default(T);
+		}
+
+		public bool Remove(T item)
+		{
+			int index = this.IndexOf(item);
+			if (index < 0)
+			{
+				return false;
+			}
+
+			this.RemoveAt(index);
+			return true;
+		}
+
+		public int IndexOf(T item)
+		{
+			return this.Data == null ? -1 : Array.IndexOf(this.Data, item, 0, this.Count);
+		}
+
+		public bool Contains(T item)
+		{
+			return this.IndexOf(item) >= 0;
+		}
+
+		public void Clear()
+		{
+			if (this.Data != null)
+			{
+				Array.Clear(this.Data, 0, this.Count);
+			}
+
+			this.Count = 0;
+		}
+
+		public T[] ToArray()
+		{
+			T[] result = new T[this.Count];
+			if (this.Count > 0)
+			{
+				Array.Copy(this.Data, result, this.Count);
+			}
+
+			return result;
+		}
+	}
+}

@@ -1,0 +1,65 @@
+// Stand-in for the maker's UI border and pivot anchors.
+namespace Cyrotor.UI
+{
+	public struct UIBorderAnchor
+	{
+		public bool Attach;
+
+		public float Percent;
+
+		public float Offset;
+
+		public UIBorderAnchor(bool attach, float percent, float offset)
+		{
+			this.Attach = attach;
+			this.Percent = percent;
+			this.Offset = offset;
+		}
+
+		public UIBorderAnchor SetAttach(bool attach)
+		{
+			return new UIBorderAnchor(attach, this.Percent, this.Offset);
+		}
+
+		public UIBorderAnchor SetPercent(float percent)
+		{
+			return new UIBorderAnchor(this.Attach, percent, this.Offset);
+		}
+
+		public UIBorderAnchor SetOffset(float offset)
+		{
+			return new UIBorderAnchor(this.Attach, this.Percent, offset);
+		}
+	}
+
+	public struct UIPivotAnchor
+	{
+		public bool Attach;
+
+		public float Percent;
+
+		public float Offset;
+
+		public UIPivotAnchor(bool attach, float percent, float offset)
+		{
+			this.Attach = attach;
+			this.Percent = percent;
+			this.Offset = offset;
+		}
+
+		public UIPivotAnchor SetAttach(bool attach)
+		{
+			return new UIPivotAnchor(attach, this.Percent, this.Offset);
+		}
+
+		public UIPivotAnchor SetPercent(float percent)
+		{
+			return new UIPivotAnchor(this.Attach, percent, this.Offset);
+		}
+
+		public UIPivotAnchor SetOffset(float offset)
+		{
+			return new UIPivotAnchor(this.Attach, this.Percent, offset);
+		}
+	}
+}

@@ -1,0 +1,114 @@
+// Stand-in for the maker's UI framework base component.
+using UnityEngine;
+
+namespace Cyrotor.UI
+{
+	public class UIComponent : MonoBehaviour
+	{
+		public UIStamp Stamp;
+
+		private UITransform uiTransform;
+
+		public bool Loaded { get; private set; }
+
+		public UITransform UITransform
+		{
+			get
+			{
+				if (this.uiTransform == null)
+				{
+					this.uiTransform = this as UITransform ?? this.GetComponent<UITransform>();
+				}
+
+				return this.uiTransform;
+			}
+		}
+
+		public bool VisibleGlobally
+		{
+			get
+			{
+				return this.UITransform == null || this.UITransform.VisibleGlobally;
+			}
+		}
+
+		public bool TransformVisibleGlobally
+		{
+			get
+			{
+				return this.VisibleGlobally;
+			}
+		}
+
+		public void LoadIfNecessary()
+		{
+			if (!this.Loaded)
+			{
+				this.Loaded = true;
+				this.Stamp.IsLoaded = true;
+				this.Load();
+			}
+		}
+
+		public void UnloadIfNecessary()
+		{
+			if (this.Loaded)
+			{
+				this.Unload();
+				this.Loaded = false;
+				this.Stamp.IsLoaded = false;
+			}
+		}
+
+		public UITransform GetUITransform()
+		{
+			return this.UITransform;
+		}
+
+		public Interactables.UITooltip GetTooltip()
+		{
+			return this.GetComponent<Interactables.UITooltip>();
+		}
+
+		public T Appendix<T>() where T : Component
+		{
+			return this.GetComponent<T>();
+		}
+
+		protected virtual void Load()
+		{
+		}
+
+		protected virtual void Unload()
+		{
+		}
+
+		protected virtual void OnValidate()
+		{
+		}
+
+		protected virtual void OnTransformGlobalPositionChanged()
+		{
+		}
+
+		protected virtual void OnTransformGlobalSizeChanged()
+		{
+		}
+
+		protected virtual void OnTransformVisibleGloballyChanged(bool previouslyVisible, bool currentlyVisible)
+		{
+		}
+
+		protected virtual void OnTransformPositionOrSizeChanged(bool positionChanged, bool sizeChanged)
+		{
+		}
+
+		protected virtual void OnTransformLayerIdentifierGloballyChanged(int previousLayerIdentifier, int currentLayerIdentifier)
+		{
+		}
+
+		protected virtual void OnTransformGroupIndexGloballyChanged(int previousGroupIndex, int currentGroupIndex)
+		{
+		}
+	}
+}

@@ -1,0 +1,49 @@
+// Stand-in for the maker's UI control interface: a control's input events.
+using System;
+using UnityEngine;
+
+namespace Cyrotor.UI.Interactables
+{
+	public interface IUIControl : IUIInteractable
+	{
+		event Action<IUIControl, Vector2> MouseEnter;
+
+		event Action<IUIControl, Vector2> MouseLeave;
+
+		event Action<IUIControl, Vector2> LeftMouseDown;
+
+		event Action<IUIControl, Vector2> LeftMouseUp;
+
+		event Action<IUIControl, Vector2> RightMouseDown;
+
+		event Action<IUIControl, Vector2> RightMouseUp;
+
+		event Action<IUIControl, Vector2> Tick;
+
+		event Action<IUIControl, float> MouseScroll;
+
+		event Action<IUIControl, Vector2> AxisUpdate2D;
+
+		event Action<IUIControl> FocusGain;
+
+		event Action<IUIControl> FocusLoss;
+
+		event Action<IUIControl, KeyCode> KeyDown;
+
+		event Action<IUIControl, KeyCode> KeyUp;
+
+		bool Hovered { get; }
+
+		bool Focused { get; }
+
+		bool Focusable { get; set; }
+
+		UIEventBlockingMask BlockedEvents { get; set; }
+
+		void Focus(bool focus = true);
+
+		void ResetState();
+
+		bool Contains(Vector2 globalPosition);
+	}
+}

@@ -1,0 +1,22 @@
+// Stand-in for the maker's UI slider interface.
+using System;
+
+namespace Cyrotor.UI.Interactables
+{
+	public interface IUISlider : IUIControl
+	{
+		event Action<IUISlider, float> ValueChange;
+
+		float CurrentValue { get; }
+
+		UITransform Thumb { get; }
+
+		float Min { get; set; }
+
+		float Max { get; set; }
+
+		float Step { get; set; }
+
+		void SetCurrentValue(float value, bool notify, bool instant);
+	}
+}

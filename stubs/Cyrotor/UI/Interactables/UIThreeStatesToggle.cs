@@ -1,0 +1,14 @@
+// Stand-in for the maker's UI toggle with an unspecified third state.
+namespace Cyrotor.UI.Interactables
+{
+	public class UIThreeStatesToggle : UIToggle
+	{
+		public bool Unspecified { get; set; }
+
+		protected override void OnLeftClick()
+		{
+			this.Unspecified = false;
+			base.OnLeftClick();
+		}
+	}
+}

@@ -1,0 +1,39 @@
+// Stand-in for the maker's UI tooltip anchor modes.
+namespace Cyrotor.UI.Interactables
+{
+	public enum UITooltipAnchorMode
+	{
+		None,
+		AroundMouse,
+		AroundWindow,
+		AnchorToBounds,
+		AutoHorizontalPriorityLeft,
+		AutoHorizontalPriorityRight,
+		Top,
+		Bottom,
+		Left,
+		Right,
+		TopOfMouse,
+		BottomOfMouse,
+		LeftOfMouse,
+		RightOfMouse,
+		NW,
+		NC,
+		NE,
+		EN,
+		EC,
+		ES,
+		SE,
+		SC,
+		SW,
+		WS,
+		WC,
+		WN,
+		DoNotAnchor,
+		FlipVertically,
+		LeftOutsideVertical,
+		RightOutsideVertical,
+		RightOutsideHorizontal,
+		UpperCenter,
+	}
+}

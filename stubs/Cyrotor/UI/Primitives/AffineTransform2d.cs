@@ -1,0 +1,37 @@
+// Stand-in for the maker's 2D affine transform.
+using UnityEngine;
+
+namespace Cyrotor.UI
+{
+	public struct AffineTransform2d
+	{
+		public static readonly AffineTransform2d Identity = new AffineTransform2d(1f, 0f, 0f, 1f, 0f, 0f);
+
+		public float M00;
+
+		public float M01;
+
+		public float M10;
+
+		public float M11;
+
+		public float Tx;
+
+		public float Ty;
+
+		public AffineTransform2d(float m00, float m01, float m10, float m11, float tx, float ty)
+		{
+			this.M00 = m00;
+			this.M01 = m01;
+			this.M10 = m10;
+			this.M11 = m11;
+			this.Tx = tx;
+			this.Ty = ty;
+		}
+
+		public Vector2 Transform(Vector2 point)
+		{
+			return new Vector2((this.M00 * point.x) + (this.M01 * point.y) + this.Tx, (this.M10 * point.x) + (this.M11 * point.y) + this.Ty);
+		}
+	}
+}

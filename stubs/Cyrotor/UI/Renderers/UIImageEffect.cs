@@ -1,0 +1,7 @@
+// Stand-in for the maker's UI image effect.
+namespace Cyrotor.UI.Renderers
+{
+	public class UIImageEffect : UIRenderer
+	{
+	}
+}

@@ -1,0 +1,57 @@
+// Stand-in for the maker's processed text: holds the raw text and its layout settings.
+using System;
+using Cyrotor.Graphics.Text;
+using UnityEngine;
+
+namespace Cyrotor.UI.Text
+{
+	public class ProcessedText
+	{
+		public string RawText { get; set; } = string.Empty;
+
+		public Rect UnscaledLocalRect { get; set; }
+
+		public Color DefaultColor { get; set; } = Color.white;
+
+		public FontFamily FontFamily { get; set; }
+
+		public FontFace DefaultFontFace { get; set; }
+
+		public float UnscaledFontSize { get; set; } = 14f;
+
+		public float InterLetterAdditionalSpacing { get; set; }
+
+		public Alignment Alignment { get; set; }
+
+		public FontRenderingMode WantedRenderingMode { get; set; }
+
+		public bool ForceCaps { get; set; }
+
+		public Matrix4x4 LocalToGlobalMatrix { get; private set; }
+
+		public void OnPositioningContextChanged()
+		{
+		}
+
+		public void UpdateLocalToGlobalMatrix(Matrix4x4 localToGlobalMatrix)
+		{
+			this.LocalToGlobalMatrix = localToGlobalMatrix;
+		}
+
+		public float ComputeWidth()
+		{
+			int longest = 0;
+			foreach (string line in (this.RawText ?? string.Empty).Split('\n'))
+			{
+				longest = Math.Max(longest, line.Length);
+			}
+
+			return longest * ((this.UnscaledFontSize * 0.5f) + this.InterLetterAdditionalSpacing);
+		}
+
+		public float ComputeHeight()
+		{
+			return string.IsNullOrEmpty(this.RawText) ? 0f : this.RawText.Split('\n').Length * this.UnscaledFontSize * 1.2f;
+		}
+	}
+}

@@ -1,0 +1,16 @@
+// Stand-in for the maker's UI showable component with show and hide animators.
+using Cyrotor.UI.Animations.Scene;
+
+namespace Cyrotor.UI.Windows
+{
+	public class UIShowable : UIAbstractShowable
+	{
+		public UIAnimatorComponent ShowAnimator { get; set; }
+
+		public UIAnimatorComponent HideAnimator { get; set; }
+
+		public virtual void SpecificUpdate()
+		{
+		}
+	}
+}

@@ -1,0 +1,65 @@
+// Stand-in for the maker's UI window: a panel that a windows group shows and hides.
+using System.Collections;
+
+namespace Cyrotor.UI.Windows
+{
+	public class UIWindow : UIPanel
+	{
+		public bool IsWindowLoaded { get; private set; }
+
+		public void ShowWindow(bool instant = false)
+		{
+			this.Show(instant);
+		}
+
+		public void HideWindow(bool instant = false)
+		{
+			this.Hide(instant);
+		}
+
+		public void UpdateWindowVisibility(bool visible, bool instant = false)
+		{
+			this.UpdateVisibility(visible, instant);
+		}
+
+		public virtual bool CatchInputEvent(ref InputEvent inputEvent)
+		{
+			return false;
+		}
+
+		public IEnumerator DoPostLoad()
+		{
+			this.LoadIfNecessary();
+			IEnumerator postLoad = this.PostLoad();
+			if (postLoad != null)
+			{
+				while (postLoad.MoveNext())
+				{
+					yield return postLoad.Current;
+				}
+			}
+
+			this.IsWindowLoaded = true;
+		}
+
+		public void DoPreUnload()
+		{
+			if (this.IsWindowLoaded)
+			{
+				this.PreUnload();
+				this.IsWindowLoaded = false;
+			}
+
+			this.UnloadIfNecessary();
+		}
+
+		protected virtual IEnumerator PostLoad()
+		{
+			yield break;
+		}
+
+		protected virtual void PreUnload()
+		{
+		}
+	}
+}

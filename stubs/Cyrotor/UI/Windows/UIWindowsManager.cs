@@ -1,0 +1,251 @@
+// Stand-in for the maker's UI windows manager: holds its groups and finds a window by type.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Cyrotor.UI.Windows
+{
+	public abstract class UIWindowsManager<TWindowsGroup, TSharedData> : MonoBehaviour, IUIWindowsService where TWindowsGroup : UIWindowsGroup, IUIWindowGroupUpdatable<TSharedData>
+	{
+		[SerializeField]
+		protected UITransform windowsRoot;
+
+		protected List<TWindowsGroup> groupsStack = new List<TWindowsGroup>();
+
+		private bool dirty;
+
+		private bool loadingPaused;
+
+		public UITransform WindowsRoot
+		{
+			get
+			{
+				if (this.windowsRoot == null)
+				{
+					this.windowsRoot = this.GetComponent<UITransform>();
+				}
+
+				return this.windowsRoot;
+			}
+		}
+
+		public IReadOnlyList<TWindowsGroup> Groups
+		{
+			get
+			{
+				return this.groupsStack;
+			}
+		}
+
+		public virtual bool CatchInputEvent(ref InputEvent inputEvent)
+		{
+			for (int index = this.groupsStack.Count - 1; index >= 0; index--)
+			{
+				if (this.groupsStack[index].Visible && this.groupsStack[index].CatchInputEvent(ref inputEvent))
+				{
+					inputEvent.Catched = true;
+					return true;
+				}
+			}
+
+			return false;
+		}
+
+		public void Dirtyfy()
+		{
+			this.dirty = true;
+		}
+
+		public TWindow GetWindow<TWindow>() where TWindow : UIWindow
+		{
+			for (int index = 0; index < this.groupsStack.Count; index++)
+			{
+				TWindow window = this.groupsStack[index].GetWindow<TWindow>();
+				if (window != null)
+				{
+					return window;
+				}
+			}
+
+			return null;
+		}
+
+		public void ShowWindow(UIWindow window, bool instant)
+		{
+			TWindowsGroup group = this.FindGroupOf(window);
+			if (group != null)
+			{
+				group.ShowWindow(window, instant);
+			}
+			else if (window != null)
+			{
+				window.ShowWindow(instant);
+			}
+		}
+
+		public void HideWindow(UIWindow window, bool instant)
+		{
+			TWindowsGroup group = this.FindGroupOf(window);
+			if (group != null)
+			{
+				group.HideWindow(window, instant);
+			}
+			else if (window != null)
+			{
+				window.HideWindow(instant);
+			}
+		}
+
+		public void UpdateWindowVisibility(UIWindow window, bool visible, bool instant)
+		{
+			if (visible)
+			{
+				this.ShowWindow(window, instant);
+			}
+			else
+			{
+				this.HideWindow(window, instant);
+			}
+		}
+
+		public void UpdateWindowsGroupVisibility(string windowsGroupName, bool visible, bool instant)
+		{
+			for (int index = 0; index < this.groupsStack.Count; index++)
+			{
+				if (this.groupsStack[index].name == windowsGroupName || this.groupsStack[index].GetType().Name == windowsGroupName)
+				{
+					this.groupsStack[index].UpdateVisibility(visible, instant);
+				}
+			}
+		}
+
+		public virtual void SpecificUpdate()
+		{
+			if (this.dirty)
+			{
+				this.dirty = false;
+				this.RefreshWindowsGroups();
+			}
+
+			for (int index = 0; index < this.groupsStack.Count; index++)
+			{
+				this.groupsStack[index].UpdateWindows();
+			}
+		}
+
+		public void InstantiateAllGroups()
+		{
+			this.groupsStack.Clear();
+			this.groupsStack.AddRange(this.GetComponentsInChildren<TWindowsGroup>(true));
+		}
+
+		public IEnumerator DoLoadGroupsAndWindows(int criticity, string criticityName, Action<float> progressChanged)
+		{
+			if (this.groupsStack.Count == 0)
+			{
+				this.InstantiateAllGroups();
+			}
+
+			int count = this.groupsStack.Count;
+			for (int index = 0; index < count; index++)
+			{
+				while (this.loadingPaused)
+				{
+					yield return null;
+				}
+
+				TWindowsGroup group = this.groupsStack[index];
+				for (int windowIndex = 0; windowIndex < group.Length; windowIndex++)
+				{
+					UIWindow window = group.GetWindow(windowIndex);
+					if (window != null)
+					{
+						yield return window.DoPostLoad();
+					}
+				}
+
+				group.PostLoad();
+				progressChanged?.Invoke((float)(index + 1) / count);
+			}
+
+			this.PostLoad(criticity);
+		}
+
+		public void UnloadGroupsAndWindows()
+		{
+			this.PreUnload();
+			for (int index = this.groupsStack.Count - 1; index >= 0; index--)
+			{
+				TWindowsGroup group = this.groupsStack[index];
+				group.PreUnload();
+				for (int windowIndex = 0; windowIndex < group.Length; windowIndex++)
+				{
+					UIWindow window = group.GetWindow(windowIndex);
+					if (window != null)
+					{
+						window.DoPreUnload();
+					}
+				}
+			}
+		}
+
+		public void PauseGroupsAndWindowLoading(bool pause)
+		{
+			this.loadingPaused = pause;
+		}
+
+		public IEnumerator DoReloadGroupsAndWindows(int criticity, string criticityName, Action<float> progressChanged)
+		{
+			this.UnloadGroupsAndWindows();
+			yield return this.DoLoadGroupsAndWindows(criticity, criticityName, progressChanged);
+		}
+
+		protected abstract TSharedData CreateSharedData();
+
+		protected virtual void PostLoad(int criticity)
+		{
+			this.RefreshWindowsGroups();
+		}
+
+		protected virtual void PreUnload()
+		{
+		}
+
+		protected virtual IEnumerator OnGameStarted()
+		{
+			yield break;
+		}
+
+		protected void RefreshWindowsGroups()
+		{
+			TSharedData data = this.CreateSharedData();
+			for (int index = 0; index < this.groupsStack.Count; index++)
+			{
+				this.groupsStack[index].Refresh(data);
+			}
+		}
+
+		private TWindowsGroup FindGroupOf(UIWindow window)
+		{
+			if (window == null)
+			{
+				return null;
+			}
+
+			for (int index = 0; index < this.groupsStack.Count; index++)
+			{
+				TWindowsGroup group = this.groupsStack[index];
+				for (int windowIndex = 0; windowIndex < group.Length; windowIndex++)
+				{
+					if (group.GetWindow(windowIndex) == window)
+					{
+						return group;
+					}
+				}
+			}
+
+			return null;
+		}
+	}
+}
