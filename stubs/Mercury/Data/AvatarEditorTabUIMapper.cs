@@ -1,7 +1,9 @@
 // Stand-in for the game's data AvatarEditorTabUIMapper.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data
 {
-	public class AvatarEditorTabUIMapper
+	public class AvatarEditorTabUIMapper : DatatableElement
 	{
 	}
 }

@@ -1,7 +1,9 @@
 // Stand-in for the game's data CameraSequenceDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data
 {
-	public class CameraSequenceDefinition
+	public class CameraSequenceDefinition : DatatableElement
 	{
 	}
 }

@@ -1,7 +1,9 @@
 // Stand-in for the game's data DatatableElementWithByteKey.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data
 {
-	public class DatatableElementWithByteKey
+	public class DatatableElementWithByteKey : DatatableElement
 	{
 	}
 }

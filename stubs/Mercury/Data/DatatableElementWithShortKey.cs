@@ -1,7 +1,9 @@
 // Stand-in for the game's data DatatableElementWithShortKey.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data
 {
-	public class DatatableElementWithShortKey
+	public class DatatableElementWithShortKey : DatatableElement
 	{
 	}
 }

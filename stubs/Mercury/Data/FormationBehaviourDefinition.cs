@@ -1,7 +1,9 @@
 // Stand-in for the game's data FormationBehaviourDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data
 {
-	public class FormationBehaviourDefinition
+	public class FormationBehaviourDefinition : DatatableElement
 	{
 	}
 }

@@ -1,7 +1,9 @@
 // Stand-in for the game's data OdinDatatableElement.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data
 {
-	public class OdinDatatableElement
+	public class OdinDatatableElement : DatatableElement
 	{
 	}
 }

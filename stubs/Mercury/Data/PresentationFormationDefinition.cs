@@ -1,7 +1,9 @@
 // Stand-in for the game's data PresentationFormationDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data
 {
-	public class PresentationFormationDefinition
+	public class PresentationFormationDefinition : DatatableElement
 	{
 	}
 }

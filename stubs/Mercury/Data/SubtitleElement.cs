@@ -1,7 +1,9 @@
 // Stand-in for the game's data SubtitleElement.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data
 {
-	public class SubtitleElement
+	public class SubtitleElement : DatatableElement
 	{
 	}
 }

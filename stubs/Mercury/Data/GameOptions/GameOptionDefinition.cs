@@ -1,7 +1,9 @@
 // Stand-in for the game's data GameOptionDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.GameOptions
 {
-	public class GameOptionDefinition
+	public class GameOptionDefinition : DatatableElement
 	{
 	}
 }

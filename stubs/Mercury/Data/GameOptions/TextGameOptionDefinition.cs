@@ -1,7 +1,9 @@
 // Stand-in for the game's data TextGameOptionDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.GameOptions
 {
-	public class TextGameOptionDefinition
+	public class TextGameOptionDefinition : DatatableElement
 	{
 	}
 }

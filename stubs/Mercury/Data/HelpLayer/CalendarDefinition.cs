@@ -1,7 +1,9 @@
 // Stand-in for the game's data CalendarDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.HelpLayer
 {
-	public class CalendarDefinition
+	public class CalendarDefinition : DatatableElement
 	{
 	}
 }

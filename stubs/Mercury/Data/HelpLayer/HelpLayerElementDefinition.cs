@@ -1,7 +1,9 @@
 // Stand-in for the game's data HelpLayerElementDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.HelpLayer
 {
-	public class HelpLayerElementDefinition
+	public class HelpLayerElementDefinition : DatatableElement
 	{
 	}
 }

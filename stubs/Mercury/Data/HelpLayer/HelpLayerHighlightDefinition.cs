@@ -1,7 +1,9 @@
 // Stand-in for the game's data HelpLayerHighlightDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.HelpLayer
 {
-	public class HelpLayerHighlightDefinition
+	public class HelpLayerHighlightDefinition : DatatableElement
 	{
 	}
 }

@@ -1,7 +1,9 @@
 // Stand-in for the game's data ArtificialWonderDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class ArtificialWonderDefinition
+	public class ArtificialWonderDefinition : DatatableElement
 	{
 	}
 }

@@ -1,7 +1,9 @@
 // Stand-in for the game's data AvatarCostumeAffinityDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class AvatarCostumeAffinityDefinition
+	public class AvatarCostumeAffinityDefinition : DatatableElement
 	{
 	}
 }

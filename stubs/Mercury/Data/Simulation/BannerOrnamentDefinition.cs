@@ -1,7 +1,9 @@
 // Stand-in for the game's data BannerOrnamentDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public struct BannerOrnamentDefinition
+	public class BannerOrnamentDefinition : DatatableElement
 	{
 	}
 }

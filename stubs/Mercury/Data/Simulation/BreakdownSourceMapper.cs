@@ -1,7 +1,9 @@
 // Stand-in for the game's data BreakdownSourceMapper.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class BreakdownSourceMapper
+	public class BreakdownSourceMapper : DatatableElement
 	{
 	}
 }

@@ -1,7 +1,9 @@
 // Stand-in for the game's data CivicDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class CivicDefinition
+	public class CivicDefinition : DatatableElement
 	{
 	}
 }

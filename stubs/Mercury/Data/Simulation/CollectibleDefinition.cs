@@ -1,7 +1,9 @@
 // Stand-in for the game's data CollectibleDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class CollectibleDefinition
+	public class CollectibleDefinition : DatatableElement
 	{
 	}
 }

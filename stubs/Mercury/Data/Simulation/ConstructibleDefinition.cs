@@ -1,7 +1,9 @@
 // Stand-in for the game's data ConstructibleDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class ConstructibleDefinition
+	public class ConstructibleDefinition : DatatableElement
 	{
 	}
 }

@@ -1,7 +1,9 @@
 // Stand-in for the game's data ConstructibleUIMapper.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class ConstructibleUIMapper
+	public class ConstructibleUIMapper : DatatableElement
 	{
 	}
 }

@@ -1,7 +1,9 @@
 // Stand-in for the game's data CostModifierTargetMapper.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class CostModifierTargetMapper
+	public class CostModifierTargetMapper : DatatableElement
 	{
 	}
 }

@@ -1,7 +1,9 @@
 // Stand-in for the game's data CulturalProximityDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class CulturalProximityDefinition
+	public class CulturalProximityDefinition : DatatableElement
 	{
 	}
 }

@@ -1,7 +1,9 @@
 // Stand-in for the game's data DistrictDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class DistrictDefinition
+	public class DistrictDefinition : DatatableElement
 	{
 	}
 }

@@ -1,7 +1,9 @@
 // Stand-in for the game's data EmpireSymbolDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class EmpireSymbolDefinition
+	public class EmpireSymbolDefinition : DatatableElement
 	{
 	}
 }

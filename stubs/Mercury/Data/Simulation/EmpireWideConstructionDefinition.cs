@@ -1,7 +1,9 @@
 // Stand-in for the game's data EmpireWideConstructionDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class EmpireWideConstructionDefinition
+	public class EmpireWideConstructionDefinition : DatatableElement
 	{
 	}
 }

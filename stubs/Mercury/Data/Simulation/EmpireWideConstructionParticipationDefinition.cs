@@ -1,7 +1,9 @@
 // Stand-in for the game's data EmpireWideConstructionParticipationDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class EmpireWideConstructionParticipationDefinition
+	public class EmpireWideConstructionParticipationDefinition : DatatableElement
 	{
 	}
 }

@@ -1,7 +1,9 @@
 // Stand-in for the game's data ExtensionDistrictDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class ExtensionDistrictDefinition
+	public class ExtensionDistrictDefinition : DatatableElement
 	{
 	}
 }

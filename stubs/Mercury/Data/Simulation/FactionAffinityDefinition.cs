@@ -1,7 +1,9 @@
 // Stand-in for the game's data FactionAffinityDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class FactionAffinityDefinition
+	public class FactionAffinityDefinition : DatatableElement
 	{
 	}
 }

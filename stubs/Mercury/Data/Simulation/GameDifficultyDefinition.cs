@@ -1,7 +1,9 @@
 // Stand-in for the game's data GameDifficultyDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class GameDifficultyDefinition
+	public class GameDifficultyDefinition : DatatableElement
 	{
 	}
 }

@@ -1,7 +1,9 @@
 // Stand-in for the game's data IdeologicalOrientationDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class IdeologicalOrientationDefinition
+	public class IdeologicalOrientationDefinition : DatatableElement
 	{
 	}
 }

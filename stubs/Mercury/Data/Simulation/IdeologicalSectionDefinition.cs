@@ -1,7 +1,9 @@
 // Stand-in for the game's data IdeologicalSectionDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class IdeologicalSectionDefinition
+	public class IdeologicalSectionDefinition : DatatableElement
 	{
 	}
 }

@@ -1,7 +1,9 @@
 // Stand-in for the game's data InfrastructureBuiltNarratorDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class InfrastructureBuiltNarratorDefinition
+	public class InfrastructureBuiltNarratorDefinition : DatatableElement
 	{
 	}
 }

@@ -1,7 +1,9 @@
 // Stand-in for the game's data LuxuryResourceDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class LuxuryResourceDefinition
+	public class LuxuryResourceDefinition : DatatableElement
 	{
 	}
 }

@@ -1,7 +1,9 @@
 // Stand-in for the game's data NarrativeEventDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class NarrativeEventDefinition
+	public class NarrativeEventDefinition : DatatableElement
 	{
 	}
 }

@@ -1,7 +1,9 @@
 // Stand-in for the game's data NarratorCivicDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class NarratorCivicDefinition
+	public class NarratorCivicDefinition : DatatableElement
 	{
 	}
 }

@@ -1,7 +1,9 @@
 // Stand-in for the game's data NarratorNotificationDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class NarratorNotificationDefinition
+	public class NarratorNotificationDefinition : DatatableElement
 	{
 	}
 }

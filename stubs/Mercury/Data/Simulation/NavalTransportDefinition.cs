@@ -1,7 +1,9 @@
 // Stand-in for the game's data NavalTransportDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class NavalTransportDefinition
+	public class NavalTransportDefinition : DatatableElement
 	{
 	}
 }

@@ -1,7 +1,9 @@
 // Stand-in for the game's data NavalUnitDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class NavalUnitDefinition
+	public class NavalUnitDefinition : DatatableElement
 	{
 	}
 }

@@ -1,7 +1,9 @@
 // Stand-in for the game's data PaletteDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class PaletteDefinition
+	public class PaletteDefinition : DatatableElement
 	{
 	}
 }

@@ -1,7 +1,9 @@
 // Stand-in for the game's data PatronageDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class PatronageDefinition
+	public class PatronageDefinition : DatatableElement
 	{
 	}
 }

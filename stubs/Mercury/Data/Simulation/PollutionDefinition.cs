@@ -1,7 +1,9 @@
 // Stand-in for the game's data PollutionDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class PollutionDefinition
+	public class PollutionDefinition : DatatableElement
 	{
 	}
 }

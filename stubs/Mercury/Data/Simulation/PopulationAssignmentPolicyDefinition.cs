@@ -1,7 +1,9 @@
 // Stand-in for the game's data PopulationAssignmentPolicyDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class PopulationAssignmentPolicyDefinition
+	public class PopulationAssignmentPolicyDefinition : DatatableElement
 	{
 	}
 }

@@ -1,7 +1,9 @@
 // Stand-in for the game's data PublicOrderEffectDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class PublicOrderEffectDefinition
+	public class PublicOrderEffectDefinition : DatatableElement
 	{
 	}
 }

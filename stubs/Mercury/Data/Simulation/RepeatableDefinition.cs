@@ -1,7 +1,9 @@
 // Stand-in for the game's data RepeatableDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class RepeatableDefinition
+	public class RepeatableDefinition : DatatableElement
 	{
 	}
 }

@@ -1,7 +1,9 @@
 // Stand-in for the game's data ResourceDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class ResourceDefinition
+	public class ResourceDefinition : DatatableElement
 	{
 	}
 }

@@ -1,7 +1,9 @@
 // Stand-in for the game's data SettlementImprovementFamilyDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class SettlementImprovementFamilyDefinition
+	public class SettlementImprovementFamilyDefinition : DatatableElement
 	{
 	}
 }

@@ -1,7 +1,9 @@
 // Stand-in for the game's data SettlementStartingPackageDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class SettlementStartingPackageDefinition
+	public class SettlementStartingPackageDefinition : DatatableElement
 	{
 	}
 }

@@ -1,7 +1,9 @@
 // Stand-in for the game's data SimpleNarratorMapDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class SimpleNarratorMapDefinition
+	public class SimpleNarratorMapDefinition : DatatableElement
 	{
 	}
 }

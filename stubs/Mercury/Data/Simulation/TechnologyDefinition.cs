@@ -1,7 +1,9 @@
 // Stand-in for the game's data TechnologyDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class TechnologyDefinition
+	public class TechnologyDefinition : DatatableElement
 	{
 	}
 }

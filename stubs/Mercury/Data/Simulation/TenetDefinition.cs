@@ -1,7 +1,9 @@
 // Stand-in for the game's data TenetDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public struct TenetDefinition
+	public class TenetDefinition : DatatableElement
 	{
 	}
 }

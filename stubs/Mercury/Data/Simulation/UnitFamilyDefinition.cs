@@ -1,7 +1,9 @@
 // Stand-in for the game's data UnitFamilyDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class UnitFamilyDefinition
+	public class UnitFamilyDefinition : DatatableElement
 	{
 	}
 }

@@ -1,7 +1,9 @@
 // Stand-in for the game's data VideoSubtitleElement.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public struct VideoSubtitleElement
+	public class VideoSubtitleElement : DatatableElement
 	{
 	}
 }

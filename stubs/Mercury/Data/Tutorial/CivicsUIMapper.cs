@@ -1,7 +1,9 @@
 // Stand-in for the game's data CivicsUIMapper.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.Tutorial
 {
-	public class CivicsUIMapper
+	public class CivicsUIMapper : DatatableElement
 	{
 	}
 }

@@ -1,7 +1,9 @@
 // Stand-in for the game's data CompetitiveDeedDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.Tutorial
 {
-	public class CompetitiveDeedDefinition
+	public class CompetitiveDeedDefinition : DatatableElement
 	{
 	}
 }

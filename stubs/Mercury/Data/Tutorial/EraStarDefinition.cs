@@ -1,7 +1,9 @@
 // Stand-in for the game's data EraStarDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.Tutorial
 {
-	public struct EraStarDefinition
+	public class EraStarDefinition : DatatableElement
 	{
 	}
 }

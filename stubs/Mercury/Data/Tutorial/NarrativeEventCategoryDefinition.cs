@@ -1,7 +1,9 @@
 // Stand-in for the game's data NarrativeEventCategoryDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.Tutorial
 {
-	public class NarrativeEventCategoryDefinition
+	public class NarrativeEventCategoryDefinition : DatatableElement
 	{
 	}
 }

@@ -1,7 +1,9 @@
 // Stand-in for the game's data TechnologyUIMapper.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.Tutorial
 {
-	public class TechnologyUIMapper
+	public class TechnologyUIMapper : DatatableElement
 	{
 	}
 }

@@ -1,7 +1,9 @@
 // Stand-in for the game's data TutorialElementDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.Tutorial
 {
-	public class TutorialElementDefinition
+	public class TutorialElementDefinition : DatatableElement
 	{
 	}
 }

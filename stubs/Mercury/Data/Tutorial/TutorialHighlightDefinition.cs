@@ -1,7 +1,9 @@
 // Stand-in for the game's data TutorialHighlightDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.Tutorial
 {
-	public class TutorialHighlightDefinition
+	public class TutorialHighlightDefinition : DatatableElement
 	{
 	}
 }

@@ -1,7 +1,9 @@
 // Stand-in for the game's data AvatarDialogSubtitleElement.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.UI
 {
-	public class AvatarDialogSubtitleElement
+	public class AvatarDialogSubtitleElement : DatatableElement
 	{
 	}
 }

@@ -1,7 +1,9 @@
 // Stand-in for the game's data PinsSubsetConfigDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.UI
 {
-	public class PinsSubsetConfigDefinition
+	public class PinsSubsetConfigDefinition : DatatableElement
 	{
 	}
 }

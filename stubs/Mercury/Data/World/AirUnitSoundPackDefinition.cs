@@ -1,7 +1,9 @@
 // Stand-in for the game's data AirUnitSoundPackDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.World
 {
-	public class AirUnitSoundPackDefinition
+	public class AirUnitSoundPackDefinition : DatatableElement
 	{
 	}
 }

@@ -1,7 +1,9 @@
 // Stand-in for the game's data BiomeDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.World
 {
-	public class BiomeDefinition
+	public class BiomeDefinition : DatatableElement
 	{
 	}
 }

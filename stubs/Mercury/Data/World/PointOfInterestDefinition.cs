@@ -1,7 +1,9 @@
 // Stand-in for the game's data PointOfInterestDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.World
 {
-	public class PointOfInterestDefinition
+	public class PointOfInterestDefinition : DatatableElement
 	{
 	}
 }

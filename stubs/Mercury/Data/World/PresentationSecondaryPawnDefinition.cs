@@ -1,7 +1,9 @@
 // Stand-in for the game's data PresentationSecondaryPawnDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.World
 {
-	public class PresentationSecondaryPawnDefinition
+	public class PresentationSecondaryPawnDefinition : DatatableElement
 	{
 	}
 }

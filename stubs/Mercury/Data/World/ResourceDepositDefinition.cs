@@ -1,7 +1,9 @@
 // Stand-in for the game's data ResourceDepositDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.World
 {
-	public class ResourceDepositDefinition
+	public class ResourceDepositDefinition : DatatableElement
 	{
 	}
 }

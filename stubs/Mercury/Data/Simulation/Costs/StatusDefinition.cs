@@ -1,7 +1,9 @@
 // Stand-in for the game's data StatusDefinition.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.Simulation.Costs
 {
-	public class StatusDefinition
+	public class StatusDefinition : DatatableElement
 	{
 	}
 }

@@ -1,7 +1,0 @@
-// Stand-in for the game's AI Behavior.
-namespace Cyrotor.Mercury.AI
-{
-	public class Behavior
-	{
-	}
-}

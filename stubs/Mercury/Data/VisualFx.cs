@@ -1,7 +1,0 @@
-// Stand-in for the game's data VisualFx.
-namespace Cyrotor.Mercury.Data
-{
-	public class VisualFx
-	{
-	}
-}

@@ -1,7 +1,0 @@
-// Stand-in for the game's terrain renderer Tools.
-namespace Cyrotor.Mercury.Terrain
-{
-	public class Tools
-	{
-	}
-}

@@ -1,7 +1,0 @@
-// Stand-in for the game's GameUtils.
-namespace Cyrotor.Mercury.Utils
-{
-	public struct GameUtils
-	{
-	}
-}
