@@ -3,5 +3,9 @@ namespace Cyrotor.Mercury.Data
 {
 	public class CameraLayerNames
 	{
+		public enum Enum
+		{
+			None = 0,
+		}
 	}
 }

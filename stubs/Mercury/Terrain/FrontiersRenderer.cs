@@ -3,5 +3,10 @@ namespace Cyrotor.Mercury.Terrain
 {
 	public class FrontiersRenderer
 	{
+		public enum FrontiersLayer
+		{
+			None = 0,
+			InnerCore = 1,
+		}
 	}
 }

@@ -3,5 +3,11 @@ namespace Cyrotor.Mercury.Terrain
 {
 	public class MapValidationReport
 	{
+		public enum ReportLevel
+		{
+			None = 0,
+			Warning = 1,
+			Error = 2,
+		}
 	}
 }

@@ -3,5 +3,8 @@ namespace Cyrotor.Mercury.Terrain
 {
 	public class TradeRoadSettings
 	{
+		public class TradeRoadStyle
+		{
+		}
 	}
 }

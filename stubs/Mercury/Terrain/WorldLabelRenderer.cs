@@ -3,5 +3,10 @@ namespace Cyrotor.Mercury.Terrain
 {
 	public class WorldLabelRenderer
 	{
+		public enum MaterialType
+		{
+			None = 0,
+			DebugTerritoryAxis = 1,
+		}
 	}
 }

@@ -3,5 +3,10 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class CameraSequenceAction_ActionWithPrerequisite
 	{
+		[System.Flags]
+		public enum ActionPrerequisites
+		{
+			None = 0,
+		}
 	}
 }

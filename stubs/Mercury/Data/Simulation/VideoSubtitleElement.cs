@@ -5,5 +5,8 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class VideoSubtitleElement : DatatableElement
 	{
+		public class Subtitle
+		{
+		}
 	}
 }

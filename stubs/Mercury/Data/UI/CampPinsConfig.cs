@@ -3,5 +3,10 @@ namespace Cyrotor.Mercury.Data.UI
 {
 	public class CampPinsConfig
 	{
+		[System.Flags]
+		public enum Flags
+		{
+			None = 0,
+		}
 	}
 }

@@ -3,5 +3,8 @@ namespace Cyrotor.Mercury.Data.UI
 {
 	public struct PresentationPawnDescription
 	{
+		public struct WheelInfo
+		{
+		}
 	}
 }

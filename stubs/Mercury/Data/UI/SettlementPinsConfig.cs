@@ -3,5 +3,12 @@ namespace Cyrotor.Mercury.Data.UI
 {
 	public class SettlementPinsConfig
 	{
+		[System.Flags]
+		public enum Flags
+		{
+			None = 0,
+			ShowDetailsPopulation = 1 << 0,
+			ShowDetailsFortification = 1 << 1,
+		}
 	}
 }

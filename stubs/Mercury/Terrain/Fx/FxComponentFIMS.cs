@@ -3,5 +3,13 @@ namespace Cyrotor.Mercury.Terrain.Fx
 {
 	public class FxComponentFIMS
 	{
+		public enum FIMSIContent
+		{
+			None = 0,
+		}
+
+		public struct DistrictPlacementContent
+		{
+		}
 	}
 }

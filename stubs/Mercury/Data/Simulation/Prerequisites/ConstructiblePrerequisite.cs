@@ -3,5 +3,26 @@ namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
 {
 	public struct ConstructiblePrerequisite
 	{
+		public class ConstraintPrerequisite
+		{
+		}
+
+		public enum TypeConstraint
+		{
+			None = 0,
+			ByName = 1,
+		}
+
+		[System.Flags]
+		public enum BuyoutConstraint
+		{
+			None = 0,
+			MoneyPurchase = 1 << 0,
+			NoMoneyPurchase = 1 << 1,
+			PopulationPurchase = 1 << 2,
+			NoPopulationPurchase = 1 << 3,
+			InfluencePurchase = 1 << 4,
+			InfluenceOnlyPurchase = 1 << 5,
+		}
 	}
 }
