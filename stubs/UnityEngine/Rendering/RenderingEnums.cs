@@ -117,4 +117,22 @@ namespace UnityEngine.Rendering
 		Front = 1,
 		Back = 2
 	}
+
+	public enum GraphicsDeviceType
+	{
+		OpenGL2 = 0,
+		Direct3D9 = 1,
+		Direct3D11 = 2,
+		Null = 4,
+		OpenGLES2 = 8,
+		OpenGLES3 = 11,
+		PlayStation4 = 13,
+		XboxOne = 14,
+		Metal = 16,
+		OpenGLCore = 17,
+		Direct3D12 = 18,
+		Vulkan = 21,
+		Switch = 22,
+		XboxOneD3D12 = 23
+	}
 }
