@@ -85,6 +85,55 @@ namespace UnityEngine
 			return this.min.x <= bounds.max.x && this.max.x >= bounds.min.x && this.min.y <= bounds.max.y && this.max.y >= bounds.min.y && this.min.z <= bounds.max.z && this.max.z >= bounds.min.z;
 		}
 
+		public bool IntersectRay(Ray ray)
+		{
+			return this.IntersectRay(ray, out float distance);
+		}
+
+		public bool IntersectRay(Ray ray, out float distance)
+		{
+			Vector3 mn = this.min;
+			Vector3 mx = this.max;
+			float tMin = float.NegativeInfinity;
+			float tMax = float.PositiveInfinity;
+			for (int i = 0; i < 3; i++)
+			{
+				float origin = ray.origin[i];
+				float direction = ray.direction[i];
+				if (Math.Abs(direction) < 1E-08f)
+				{
+					if (origin < mn[i] || origin > mx[i])
+					{
+						distance = 0f;
+						return false;
+					}
+					continue;
+				}
+				float t1 = (mn[i] - origin) / direction;
+				float t2 = (mx[i] - origin) / direction;
+				if (t1 > t2)
+				{
+					float swap = t1;
+					t1 = t2;
+					t2 = swap;
+				}
+				tMin = Math.Max(tMin, t1);
+				tMax = Math.Min(tMax, t2);
+				if (tMin > tMax)
+				{
+					distance = 0f;
+					return false;
+				}
+			}
+			if (tMax < 0f)
+			{
+				distance = 0f;
+				return false;
+			}
+			distance = tMin < 0f ? 0f : tMin;
+			return true;
+		}
+
 		public Vector3 ClosestPoint(Vector3 point) => Vector3.Min(Vector3.Max(point, this.min), this.max);
 
 		public float SqrDistance(Vector3 point) => (this.ClosestPoint(point) - point).sqrMagnitude;

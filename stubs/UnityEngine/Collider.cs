@@ -1,4 +1,4 @@
-// Stand-in for the engine's Collider, its shapes and Rigidbody.
+// Stand-in for the engine's Collider, its shapes, Rigidbody and Cloth.
 namespace UnityEngine
 {
 	public class Collider : Component
@@ -90,5 +90,14 @@ namespace UnityEngine
 		public void WakeUp()
 		{
 		}
+	}
+
+	public class Cloth : Component
+	{
+		public bool enabled { get; set; } = true;
+		public int clothSolverFrequency { get; set; } = 120;
+		public float stiffnessFrequency { get; set; } = 10f;
+		public float damping { get; set; }
+		public Vector3[] vertices => new Vector3[0];
 	}
 }
