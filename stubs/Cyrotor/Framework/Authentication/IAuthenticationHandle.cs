@@ -1,0 +1,7 @@
+// Stand-in for the framework's authentication handle.
+namespace Cyrotor.Framework.Authentication
+{
+	public interface IAuthenticationHandle
+	{
+	}
+}

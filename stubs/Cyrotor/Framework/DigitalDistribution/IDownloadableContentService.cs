@@ -1,0 +1,7 @@
+// Stand-in for the framework's downloadable content service.
+namespace Cyrotor.Framework.DigitalDistribution
+{
+	public interface IDownloadableContentService : IService
+	{
+	}
+}

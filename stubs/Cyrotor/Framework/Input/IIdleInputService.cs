@@ -1,0 +1,7 @@
+// Stand-in for the framework's idle input service.
+namespace Cyrotor.Framework.Input
+{
+	public interface IIdleInputService : IService
+	{
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for the framework's input service.
+namespace Cyrotor.Framework.Input
+{
+	public interface IInputService : IService
+	{
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for the framework's keyboard service.
+namespace Cyrotor.Framework.Input
+{
+	public interface IKeyboardService : IService
+	{
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for the framework's input virtualisation service.
+namespace Cyrotor.Framework.Interactions
+{
+	public interface IInputVirtualisationService : IService
+	{
+	}
+}

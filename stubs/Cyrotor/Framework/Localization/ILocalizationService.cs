@@ -1,0 +1,7 @@
+// Stand-in for the framework's localization service.
+namespace Cyrotor.Framework.Localization
+{
+	public interface ILocalizationService : IService
+	{
+	}
+}

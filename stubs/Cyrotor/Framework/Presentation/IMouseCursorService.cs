@@ -1,0 +1,7 @@
+// Stand-in for the framework's mouse cursor service.
+namespace Cyrotor.Framework.Presentation
+{
+	public interface IMouseCursorService : IService
+	{
+	}
+}

@@ -1,0 +1,116 @@
+// Stand-in for the framework's session metadata: a key-value store that raises change events.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+
+namespace Cyrotor.Framework.Session
+{
+	public interface IMetadataReader
+	{
+		T GetMetadata<T>(string key, T defaultValue = default(T));
+
+		bool TryGetMetadata<T>(string key, out T value);
+	}
+
+	public class Metadata : IMetadataReader
+	{
+		private readonly Dictionary<string, string> values = new Dictionary<string, string>();
+
+		private readonly Dictionary<string, MetadataPolicy> policies = new Dictionary<string, MetadataPolicy>();
+
+		public event EventHandler<MetadataChangeEventArgs> MetadataChange;
+
+		public string Key { get; private set; }
+
+		public string Value { get; private set; }
+
+		public int Count
+		{
+			get
+			{
+				return this.values.Count;
+			}
+		}
+
+		public string GetMetadata(string key)
+		{
+			return key != null && this.values.TryGetValue(key, out string value) ? value : null;
+		}
+
+		public T GetMetadata<T>(string key, T defaultValue = default(T))
+		{
+			return this.TryGetMetadata(key, out T value) ? value : defaultValue;
+		}
+
+		public bool TryGetMetadata<T>(string key, out T value)
+		{
+			value = default(T);
+			if (key == null || !this.values.TryGetValue(key, out string text))
+			{
+				return false;
+			}
+			try
+			{
+				if (typeof(T) == typeof(string))
+				{
+					value = (T)(object)text;
+				}
+				else if (typeof(T).IsEnum)
+				{
+					value = (T)Enum.Parse(typeof(T), text, true);
+				}
+				else
+				{
+					value = (T)Convert.ChangeType(text, typeof(T), CultureInfo.InvariantCulture);
+				}
+				return true;
+			}
+			catch (Exception)
+			{
+				return false;
+			}
+		}
+
+		public void SetMetadata<T>(string key, T value)
+		{
+			if (key == null)
+			{
+				return;
+			}
+			string text = Convert.ToString(value, CultureInfo.InvariantCulture);
+			if (this.values.TryGetValue(key, out string previous) && previous == text)
+			{
+				return;
+			}
+			this.values[key] = text;
+			this.MetadataChange?.Invoke(this, new MetadataChangeEventArgs(key, text, Networking.NetworkIdentifier.Zero));
+		}
+
+		public bool RemoveMetadata(string key)
+		{
+			return key != null && this.values.Remove(key);
+		}
+
+		public void SetMetadataPolicy(string key, MetadataPolicy policy)
+		{
+			this.policies[key] = policy;
+		}
+
+		public MetadataPolicy GetMetadataPolicy(string key)
+		{
+			return this.policies.TryGetValue(key, out MetadataPolicy policy) ? policy : MetadataPolicy.None;
+		}
+
+		public KeyValuePair<string, string>[] ToArray()
+		{
+			var array = new KeyValuePair<string, string>[this.values.Count];
+			((ICollection<KeyValuePair<string, string>>)this.values).CopyTo(array, 0);
+			return array;
+		}
+
+		public void Clear()
+		{
+			this.values.Clear();
+		}
+	}
+}

@@ -1,0 +1,224 @@
+// Stand-in for the framework's session: members, metadata, chat and a state machine; networking answers unavailable.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Cyrotor.Framework.DigitalDistribution;
+using Cyrotor.Framework.Matchmaking;
+using Cyrotor.Framework.Networking;
+
+namespace Cyrotor.Framework.Session
+{
+	public class Session
+	{
+		private readonly List<Member> members = new List<Member>();
+
+		public Session()
+		{
+			this.FiniteStateMachine = new FiniteStateMachine();
+			this.Metadata = new Metadata();
+			this.Chat = new Chat.Chat(this);
+			this.Metadata.MetadataChange += this.Metadata_MetadataChange;
+			this.LocalMember = new Member(new NetworkIdentifier(1UL), new UserCredentials(Environment.UserName));
+			this.members.Add(this.LocalMember);
+		}
+
+		public event EventHandler<SessionChangeEventArgs> SessionChange;
+
+		public event EventHandler<MetadataChangeEventArgs> MetadataChange;
+
+		public event EventHandler<MemberChangeEventArgs> MemberChange;
+
+		public event EventHandler<HostChangeEventArgs> HostChange;
+
+		public event EventHandler<MemberKickRequestEventArgs> MemberKickRequest;
+
+		public FiniteStateMachine FiniteStateMachine { get; }
+
+		public Metadata Metadata { get; }
+
+		public Chat.Chat Chat { get; }
+
+		public SessionMode SessionMode { get; protected set; }
+
+		public Lobby Lobby { get; protected set; }
+
+		public Member LocalMember { get; }
+
+		public NetworkIdentifier HostIdentifier { get; protected set; }
+
+		public bool IsHosting { get; protected set; } = true;
+
+		public bool IsOpened { get; private set; }
+
+		public bool IsOpening { get; private set; }
+
+		public string LastMessage { get; private set; }
+
+		public IEnumerable<Member> Members
+		{
+			get
+			{
+				return this.members;
+			}
+		}
+
+		public int MemberCount
+		{
+			get
+			{
+				return this.members.Count;
+			}
+		}
+
+		public void Open(EventHandler<CoroutineExceptionEventArgs> exceptionHandler = null)
+		{
+			this.SessionMode = SessionMode.SinglePlayer;
+			this.OnOpened();
+		}
+
+		public void Open(LobbyType lobbyType, EventHandler<CoroutineExceptionEventArgs> exceptionHandler = null)
+		{
+			this.SessionMode = SessionMode.Multiplayer;
+			this.OnOpened();
+		}
+
+		public void Open(NetworkIdentifier lobbyIdentifier, EventHandler<CoroutineExceptionEventArgs> exceptionHandler = null)
+		{
+			this.SessionMode = SessionMode.Multiplayer;
+			this.IsHosting = false;
+			this.OnOpened();
+		}
+
+		public void Reopen(EventHandler<CoroutineExceptionEventArgs> exceptionHandler = null)
+		{
+			this.Open(exceptionHandler);
+		}
+
+		public void Reopen(LobbyType lobbyType, EventHandler<CoroutineExceptionEventArgs> exceptionHandler = null)
+		{
+			this.Open(lobbyType, exceptionHandler);
+		}
+
+		public void Close()
+		{
+			if (this.IsOpened)
+			{
+				this.IsOpened = false;
+				this.OnSessionChange(new SessionChangeEventArgs(SessionChangeAction.Closed, this));
+			}
+		}
+
+		public bool HasMember(NetworkIdentifier networkIdentifier)
+		{
+			return this.TryGetMember(networkIdentifier, out Member member);
+		}
+
+		public bool TryGetMember(NetworkIdentifier networkIdentifier, out Member member)
+		{
+			member = this.members.Find(candidate => candidate.NetworkIdentifier == networkIdentifier);
+			return member != null;
+		}
+
+		public bool TryGetMemberData(NetworkIdentifier networkIdentifier, string key, out string value)
+		{
+			value = null;
+			return this.TryGetMember(networkIdentifier, out Member member) && member.TryGetValue(key, out value);
+		}
+
+		public void SetMemberData(string key, string value)
+		{
+			this.LocalMember[key] = value;
+		}
+
+		public void Kick(NetworkIdentifier networkIdentifier)
+		{
+			this.MemberKickRequest?.Invoke(this, new MemberKickRequestEventArgs(networkIdentifier));
+		}
+
+		public void SetLastMessage(string message)
+		{
+			this.LastMessage = message;
+		}
+
+		public void PostStateChange(Type type, params object[] parameters)
+		{
+			this.FiniteStateMachine.PostStateChange(type, parameters);
+		}
+
+		public void SetMetadataPolicy(string key, MetadataPolicy policy)
+		{
+			this.Metadata.SetMetadataPolicy(key, policy);
+		}
+
+		public virtual void LateUpdate()
+		{
+			this.FiniteStateMachine.Update();
+		}
+
+		internal void Initialize()
+		{
+			this.InitializeMetadataPolicies();
+		}
+
+		internal void Shutdown()
+		{
+			this.FiniteStateMachine.Abort();
+			this.Close();
+		}
+
+		internal IEnumerator DoShutdownSession()
+		{
+			yield return this.DoShutdown();
+		}
+
+		protected virtual void InitializeMetadataPolicies()
+		{
+		}
+
+		protected virtual IEnumerator DoShutdown()
+		{
+			yield break;
+		}
+
+		protected void AddMember(Member member)
+		{
+			if (member != null && !this.members.Contains(member))
+			{
+				this.members.Add(member);
+				this.MemberChange?.Invoke(this, new MemberChangeEventArgs(MemberChangeAction.Added, member));
+			}
+		}
+
+		protected void RemoveMember(Member member)
+		{
+			if (this.members.Remove(member))
+			{
+				this.MemberChange?.Invoke(this, new MemberChangeEventArgs(MemberChangeAction.Removed, member));
+			}
+		}
+
+		protected void OnHostChange(NetworkIdentifier previousHost, NetworkIdentifier newHost)
+		{
+			this.HostIdentifier = newHost;
+			this.HostChange?.Invoke(this, new HostChangeEventArgs(previousHost, newHost));
+		}
+
+		protected virtual void OnSessionChange(SessionChangeEventArgs e)
+		{
+			this.SessionChange?.Invoke(this, e);
+		}
+
+		private void OnOpened()
+		{
+			this.IsOpening = false;
+			this.IsOpened = true;
+			this.HostIdentifier = this.LocalMember.NetworkIdentifier;
+			this.OnSessionChange(new SessionChangeEventArgs(SessionChangeAction.Opened, this));
+		}
+
+		private void Metadata_MetadataChange(object sender, MetadataChangeEventArgs e)
+		{
+			this.MetadataChange?.Invoke(this, new MetadataChangeEventArgs(e.Key, e.Value, this.LocalMember.NetworkIdentifier));
+		}
+	}
+}
