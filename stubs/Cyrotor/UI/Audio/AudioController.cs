@@ -1,21 +1,28 @@
 // Stand-in for the maker's UI audio controller and profile (inert).
+using System;
+
 namespace Cyrotor.UI.Audio
 {
+	[Serializable]
 	public class AudioController
 	{
 		public AudioProfile Profile { get; set; }
 
-		public bool TryTriggerEvent(object audioEvent)
+		public StaticString LastTriggeredEvent { get; private set; }
+
+		public bool TryTriggerEvent(StaticString audioEvent)
 		{
+			this.LastTriggeredEvent = audioEvent;
 			return false;
 		}
 	}
 
+	[Serializable]
 	public class AudioProfile
 	{
-		public object[] Events { get; private set; }
+		public StaticString[] Events { get; private set; }
 
-		public void Initialize(params object[] events)
+		public void Initialize(params StaticString[] events)
 		{
 			this.Events = events;
 		}
@@ -23,6 +30,8 @@ namespace Cyrotor.UI.Audio
 
 	public interface IAudioControllerOwner
 	{
+		AudioController AudioController { get; }
+
 		void InitializeAudioProfile(AudioProfile audioProfile);
 	}
 }

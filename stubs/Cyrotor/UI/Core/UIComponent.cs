@@ -40,6 +40,14 @@ namespace Cyrotor.UI
 			}
 		}
 
+		public bool TransformInteractiveGlobally
+		{
+			get
+			{
+				return this.UITransform == null || this.UITransform.InteractiveGlobally;
+			}
+		}
+
 		public void LoadIfNecessary()
 		{
 			if (!this.Loaded)
@@ -100,6 +108,14 @@ namespace Cyrotor.UI
 		}
 
 		protected virtual void OnTransformPositionOrSizeChanged(bool positionChanged, bool sizeChanged)
+		{
+		}
+
+		protected virtual void OnTransformLocalRectChanged()
+		{
+		}
+
+		protected virtual void OnTransformInteractiveGloballyChanged(bool previouslyInteractive, bool currentlyInteractive)
 		{
 		}
 

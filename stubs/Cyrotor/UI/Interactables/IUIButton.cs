@@ -7,8 +7,14 @@ namespace Cyrotor.UI.Interactables
 	{
 		event Action<IUIButton> LeftClick;
 
+		event Action<IUIButton> MiddleClick;
+
 		event Action<IUIButton> RightClick;
 
-		event Action<IUIButton> MiddleClick;
+		event Action<IUIButton> DoubleLeftClick;
+
+		event Action<IUIButton> DoubleMiddleClick;
+
+		event Action<IUIButton> DoubleRightClick;
 	}
 }

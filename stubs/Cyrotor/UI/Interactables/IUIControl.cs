@@ -6,6 +6,8 @@ namespace Cyrotor.UI.Interactables
 {
 	public interface IUIControl : IUIInteractable
 	{
+		event Action<IUIControl, Vector2> Tick;
+
 		event Action<IUIControl, Vector2> MouseEnter;
 
 		event Action<IUIControl, Vector2> MouseLeave;
@@ -14,36 +16,36 @@ namespace Cyrotor.UI.Interactables
 
 		event Action<IUIControl, Vector2> LeftMouseUp;
 
+		event Action<IUIControl, Vector2> MiddleMouseDown;
+
+		event Action<IUIControl, Vector2> MiddleMouseUp;
+
 		event Action<IUIControl, Vector2> RightMouseDown;
 
 		event Action<IUIControl, Vector2> RightMouseUp;
-
-		event Action<IUIControl, Vector2> Tick;
-
-		event Action<IUIControl, float> MouseScroll;
-
-		event Action<IUIControl, Vector2> AxisUpdate2D;
 
 		event Action<IUIControl> FocusGain;
 
 		event Action<IUIControl> FocusLoss;
 
+		event Action<IUIControl, float> MouseScroll;
+
+		event Action<IUIControl, Vector2> AxisUpdate2D;
+
 		event Action<IUIControl, KeyCode> KeyDown;
 
 		event Action<IUIControl, KeyCode> KeyUp;
 
-		bool Hovered { get; }
-
-		bool Focused { get; }
+		UIEventBlockingMask BlockedEvents { get; set; }
 
 		bool Focusable { get; set; }
 
-		UIEventBlockingMask BlockedEvents { get; set; }
+		bool Focused { get; }
 
-		void Focus(bool focus = true);
+		bool Hovered { get; }
+
+		void TryTriggerAudioEvent(StaticString interactivityEvent);
 
 		void ResetState();
-
-		bool Contains(Vector2 globalPosition);
 	}
 }

@@ -1,13 +1,17 @@
 // Stand-in for the maker's UI interactable interface.
+using UnityEngine;
+
 namespace Cyrotor.UI.Interactables
 {
 	public interface IUIInteractable
 	{
 		UITransform UITransform { get; }
 
-		ref UIStamp Stamp { get; }
+		bool IsVisible { get; }
 
 		bool IsInteractive { get; }
+
+		bool IsMask { get; }
 
 		bool Loaded { get; }
 
@@ -17,8 +21,12 @@ namespace Cyrotor.UI.Interactables
 
 		UITooltip GetTooltip();
 
-		T Appendix<T>() where T : UnityEngine.Component;
+		T Appendix<T>() where T : Component;
 
-		bool TryCatchEvent(ref InputEvent inputEvent, UnityEngine.Vector2 screenPosition);
+		bool Contains(Vector2 pointPosition);
+
+		bool TryCatchEvent(ref InputEvent inputEvent);
+
+		bool TryCatchEvent(ref InputEvent inputEvent, Vector2 mouseScreenPosition);
 	}
 }

@@ -24,5 +24,7 @@ namespace Cyrotor.UI.Interactables
 		void ReplaceText(string text);
 
 		void MoveCaretToTextEnd(bool select);
+
+		void Focus(bool focus = true);
 	}
 }

@@ -1,6 +1,5 @@
 // Stand-in for the maker's UI toggle interface.
 using System;
-using UnityEngine;
 
 namespace Cyrotor.UI.Interactables
 {
@@ -12,8 +11,6 @@ namespace Cyrotor.UI.Interactables
 
 		bool State { get; set; }
 
-		UITexture Icon { get; set; }
-
-		Color IconColor { get; set; }
+		bool ClickDoesntSwitchOff { get; set; }
 	}
 }

@@ -1,192 +1,193 @@
-// Stand-in for the maker's UI control: raises its input events to its handlers.
+// Stand-in for the maker's UI control: its responder raises its input events to its handlers.
 using System;
+using Cyrotor.UI.Audio;
 using UnityEngine;
 
 namespace Cyrotor.UI.Interactables
 {
-	public class UIControl : UIInteractable, IUIControl
+	public class UIControl : UIInteractable, IUIControl, IAudioControllerOwner
 	{
 		public static readonly UIEventBlockingMask EventBlockingMask = UIEventBlockingMask.All;
 
-		private bool leftPressed;
+		private UIControlResponder responder;
 
-		private bool rightPressed;
+		private AudioController audioController = new AudioController();
 
-		private bool middlePressed;
+		public event Action<IUIControl, Vector2> Tick
+		{
+			add { this.Responder.Tick += value; }
+			remove { this.Responder.Tick -= value; }
+		}
 
-		public event Action<IUIControl, Vector2> MouseEnter;
+		public event Action<IUIControl, Vector2> MouseEnter
+		{
+			add { this.Responder.MouseEnter += value; }
+			remove { this.Responder.MouseEnter -= value; }
+		}
 
-		public event Action<IUIControl, Vector2> MouseLeave;
+		public event Action<IUIControl, Vector2> MouseLeave
+		{
+			add { this.Responder.MouseLeave += value; }
+			remove { this.Responder.MouseLeave -= value; }
+		}
 
-		public event Action<IUIControl, Vector2> LeftMouseDown;
+		public event Action<IUIControl, Vector2> LeftMouseDown
+		{
+			add { this.Responder.LeftMouseDown += value; }
+			remove { this.Responder.LeftMouseDown -= value; }
+		}
 
-		public event Action<IUIControl, Vector2> LeftMouseUp;
+		public event Action<IUIControl, Vector2> LeftMouseUp
+		{
+			add { this.Responder.LeftMouseUp += value; }
+			remove { this.Responder.LeftMouseUp -= value; }
+		}
 
-		public event Action<IUIControl, Vector2> RightMouseDown;
+		public event Action<IUIControl, Vector2> MiddleMouseDown
+		{
+			add { this.Responder.MiddleMouseDown += value; }
+			remove { this.Responder.MiddleMouseDown -= value; }
+		}
 
-		public event Action<IUIControl, Vector2> RightMouseUp;
+		public event Action<IUIControl, Vector2> MiddleMouseUp
+		{
+			add { this.Responder.MiddleMouseUp += value; }
+			remove { this.Responder.MiddleMouseUp -= value; }
+		}
 
-		public event Action<IUIControl, Vector2> Tick;
+		public event Action<IUIControl, Vector2> RightMouseDown
+		{
+			add { this.Responder.RightMouseDown += value; }
+			remove { this.Responder.RightMouseDown -= value; }
+		}
 
-		public event Action<IUIControl, float> MouseScroll;
+		public event Action<IUIControl, Vector2> RightMouseUp
+		{
+			add { this.Responder.RightMouseUp += value; }
+			remove { this.Responder.RightMouseUp -= value; }
+		}
 
-		public event Action<IUIControl, Vector2> AxisUpdate2D;
+		public event Action<IUIControl> FocusGain
+		{
+			add { this.Responder.FocusGain += value; }
+			remove { this.Responder.FocusGain -= value; }
+		}
 
-		public event Action<IUIControl> FocusGain;
+		public event Action<IUIControl> FocusLoss
+		{
+			add { this.Responder.FocusLoss += value; }
+			remove { this.Responder.FocusLoss -= value; }
+		}
 
-		public event Action<IUIControl> FocusLoss;
+		public event Action<IUIControl, float> MouseScroll
+		{
+			add { this.Responder.MouseScroll += value; }
+			remove { this.Responder.MouseScroll -= value; }
+		}
 
-		public event Action<IUIControl, KeyCode> KeyDown;
+		public event Action<IUIControl, Vector2> AxisUpdate2D
+		{
+			add { this.Responder.AxisUpdate2D += value; }
+			remove { this.Responder.AxisUpdate2D -= value; }
+		}
 
-		public event Action<IUIControl, KeyCode> KeyUp;
+		public event Action<IUIControl, KeyCode> KeyDown
+		{
+			add { this.Responder.KeyDown += value; }
+			remove { this.Responder.KeyDown -= value; }
+		}
 
-		public bool Hovered { get; private set; }
-
-		public bool Focused { get; private set; }
-
-		public bool Focusable { get; set; } = true;
+		public event Action<IUIControl, KeyCode> KeyUp
+		{
+			add { this.Responder.KeyUp += value; }
+			remove { this.Responder.KeyUp -= value; }
+		}
 
 		public UIEventBlockingMask BlockedEvents { get; set; }
 
-		public Audio.AudioController AudioController { get; } = new Audio.AudioController();
+		public bool Focusable { get; set; } = true;
+
+		public bool Focused
+		{
+			get
+			{
+				return this.Responder.Focused;
+			}
+		}
+
+		public bool Hovered
+		{
+			get
+			{
+				return this.Responder.Hovered;
+			}
+		}
+
+		public AudioController AudioController
+		{
+			get
+			{
+				return this.audioController;
+			}
+		}
+
+		protected UIControlResponder Responder
+		{
+			get
+			{
+				if (this.responder == null)
+				{
+					this.responder = this.InstantiateResponder();
+				}
+
+				return this.responder;
+			}
+		}
 
 		public void Focus(bool focus = true)
 		{
-			if (focus && !this.Focused && this.Focusable)
-			{
-				this.Focused = true;
-				this.FocusGain?.Invoke(this);
-			}
-			else if (!focus && this.Focused)
-			{
-				this.Focused = false;
-				this.FocusLoss?.Invoke(this);
-			}
+			UIInteractivityManager.Instance.SetFocus(focus ? this.Responder : null);
 		}
 
 		public virtual void ResetState()
 		{
-			this.leftPressed = false;
-			this.rightPressed = false;
-			this.middlePressed = false;
-			this.Hovered = false;
+			this.Responder.ResetState();
 		}
 
-		public bool Contains(Vector2 globalPosition)
+		public void SetAudioProfile(AudioProfile audioProfile)
 		{
-			return this.UITransform != null && this.UITransform.Contains(globalPosition);
+			this.audioController.Profile = audioProfile;
 		}
 
-		public void SetAudioProfile(Audio.AudioProfile profile)
+		public virtual void TryTriggerAudioEvent(StaticString interactivityEvent)
 		{
-			this.AudioController.Profile = profile;
+			this.audioController.TryTriggerEvent(interactivityEvent);
 		}
 
-		public bool TryTriggerAudioEvent(StaticString eventIdentifier)
+		public override bool TryCatchEvent(ref InputEvent inputEvent, Vector2 mouseScreenPosition)
 		{
-			return false;
+			return UIInteractivityManager.Instance.TryCatchEventByOneResponder(this.Responder, ref inputEvent, mouseScreenPosition);
 		}
 
-		public void OnMouseEnter(Vector2 position)
-		{
-			this.Hovered = true;
-			this.MouseEnter?.Invoke(this, position);
-		}
-
-		public void OnMouseLeave(Vector2 position)
-		{
-			this.Hovered = false;
-			this.MouseLeave?.Invoke(this, position);
-		}
-
-		protected override bool CatchEvent(ref InputEvent inputEvent, Vector2 screenPosition)
-		{
-			switch (inputEvent.Type)
-			{
-				case InputEvent.EventType.MouseDown:
-					if (inputEvent.Button == MouseButton.Left)
-					{
-						this.leftPressed = true;
-						this.LeftMouseDown?.Invoke(this, screenPosition);
-					}
-					else if (inputEvent.Button == MouseButton.Right)
-					{
-						this.rightPressed = true;
-						this.RightMouseDown?.Invoke(this, screenPosition);
-					}
-					else if (inputEvent.Button == MouseButton.Middle)
-					{
-						this.middlePressed = true;
-					}
-
-					return true;
-				case InputEvent.EventType.MouseUp:
-					if (inputEvent.Button == MouseButton.Left)
-					{
-						this.LeftMouseUp?.Invoke(this, screenPosition);
-						if (this.leftPressed)
-						{
-							this.leftPressed = false;
-							this.OnLeftClick();
-						}
-					}
-					else if (inputEvent.Button == MouseButton.Right)
-					{
-						this.RightMouseUp?.Invoke(this, screenPosition);
-						if (this.rightPressed)
-						{
-							this.rightPressed = false;
-							this.OnRightClick();
-						}
-					}
-					else if (inputEvent.Button == MouseButton.Middle && this.middlePressed)
-					{
-						this.middlePressed = false;
-						this.OnMiddleClick();
-					}
-
-					return true;
-				case InputEvent.EventType.MouseDoubleClick:
-					this.OnDoubleLeftClick();
-					return true;
-				case InputEvent.EventType.MouseScroll:
-					this.MouseScroll?.Invoke(this, inputEvent.CustomData);
-					return true;
-				case InputEvent.EventType.KeyDown:
-					this.KeyDown?.Invoke(this, inputEvent.Key);
-					return this.Focused;
-				case InputEvent.EventType.KeyUp:
-					this.KeyUp?.Invoke(this, inputEvent.Key);
-					return this.Focused;
-			}
-
-			return false;
-		}
-
-		protected virtual void OnLeftClick()
+		void IAudioControllerOwner.InitializeAudioProfile(AudioProfile audioProfile)
 		{
 		}
 
-		protected virtual void OnRightClick()
+		protected virtual UIControlResponder InstantiateResponder()
 		{
+			return new UIControlResponder(this);
 		}
 
-		protected virtual void OnMiddleClick()
+		protected override void Load()
 		{
+			base.Load();
+			UIInteractivityManager.Instance.RegisterResponder(this.Responder);
 		}
 
-		protected virtual void OnDoubleLeftClick()
+		protected override void Unload()
 		{
-		}
-
-		protected void RaiseTick(Vector2 position)
-		{
-			this.Tick?.Invoke(this, position);
-		}
-
-		protected void RaiseAxisUpdate2D(Vector2 axis)
-		{
-			this.AxisUpdate2D?.Invoke(this, axis);
+			UIInteractivityManager.Instance.UnregisterResponder(this.Responder);
+			base.Unload();
 		}
 	}
 }

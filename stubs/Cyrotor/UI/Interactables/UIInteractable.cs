@@ -5,11 +5,11 @@ namespace Cyrotor.UI.Interactables
 {
 	public class UIInteractable : UIComponent, IUIInteractable
 	{
-		ref UIStamp IUIInteractable.Stamp
+		public bool IsVisible
 		{
 			get
 			{
-				return ref this.Stamp;
+				return this.enabled && (this.UITransform == null || this.UITransform.VisibleGlobally);
 			}
 		}
 
@@ -17,21 +17,29 @@ namespace Cyrotor.UI.Interactables
 		{
 			get
 			{
-				return this.enabled && (this.UITransform == null || (this.UITransform.InteractiveGlobally && this.UITransform.VisibleGlobally));
+				return this.IsVisible && (this.UITransform == null || this.UITransform.InteractiveGlobally);
 			}
 		}
 
-		public virtual bool TryCatchEvent(ref InputEvent inputEvent, Vector2 screenPosition)
+		public virtual bool IsMask
 		{
-			if (!this.IsInteractive)
+			get
 			{
 				return false;
 			}
-
-			return this.CatchEvent(ref inputEvent, screenPosition);
 		}
 
-		protected virtual bool CatchEvent(ref InputEvent inputEvent, Vector2 screenPosition)
+		public virtual bool Contains(Vector2 pointPosition)
+		{
+			return this.UITransform != null && this.UITransform.Contains(pointPosition);
+		}
+
+		public bool TryCatchEvent(ref InputEvent inputEvent)
+		{
+			return this.TryCatchEvent(ref inputEvent, UIInteractivityManager.Instance.GetMousePosition());
+		}
+
+		public virtual bool TryCatchEvent(ref InputEvent inputEvent, Vector2 mouseScreenPosition)
 		{
 			return false;
 		}

@@ -62,7 +62,7 @@ namespace Cyrotor.UI.Interactables
 			this.TextCancellation?.Invoke(this, this.text);
 		}
 
-		protected override bool CatchEvent(ref InputEvent inputEvent, Vector2 screenPosition)
+		public override bool TryCatchEvent(ref InputEvent inputEvent, Vector2 mouseScreenPosition)
 		{
 			if (inputEvent.Type == InputEvent.EventType.KeyUp && this.Focused)
 			{
@@ -76,7 +76,7 @@ namespace Cyrotor.UI.Interactables
 				}
 			}
 
-			return base.CatchEvent(ref inputEvent, screenPosition);
+			return base.TryCatchEvent(ref inputEvent, mouseScreenPosition);
 		}
 
 		private string Filter(string value)

@@ -4,11 +4,5 @@ namespace Cyrotor.UI.Interactables
 	public class UIThreeStatesToggle : UIToggle
 	{
 		public bool Unspecified { get; set; }
-
-		protected override void OnLeftClick()
-		{
-			this.Unspecified = false;
-			base.OnLeftClick();
-		}
 	}
 }

@@ -6,11 +6,20 @@ namespace Cyrotor.UI.Interactables
 {
 	public class UIToggle : UIControl, IUIToggle
 	{
+		[SerializeField]
 		private bool state;
 
-		public event Action<IUIToggle, bool> Switch;
+		public event Action<IUIToggle, bool> Switch
+		{
+			add { this.ToggleResponder.Switch += value; }
+			remove { this.ToggleResponder.Switch -= value; }
+		}
 
-		public event Action<IUIToggle, bool> DoubleLeftClick;
+		public event Action<IUIToggle, bool> DoubleLeftClick
+		{
+			add { this.ToggleResponder.DoubleLeftClick += value; }
+			remove { this.ToggleResponder.DoubleLeftClick -= value; }
+		}
 
 		public bool State
 		{
@@ -22,30 +31,35 @@ namespace Cyrotor.UI.Interactables
 			set
 			{
 				this.state = value;
+				this.ToggleResponder.UpdateReactivity(false);
 			}
 		}
+
+		public bool ClickDoesntSwitchOff { get; set; }
 
 		public UITexture Icon { get; set; }
 
 		public Color IconColor { get; set; } = Color.white;
 
-		public void Toggle()
+		private UIToggleResponder ToggleResponder
 		{
-			if (this.IsInteractive)
+			get
 			{
-				this.OnLeftClick();
+				return (UIToggleResponder)this.Responder;
 			}
 		}
 
-		protected override void OnLeftClick()
+		public void Click()
 		{
-			this.state = !this.state;
-			this.Switch?.Invoke(this, this.state);
+			InputEvent mouseDown = new InputEvent(InputEvent.EventType.MouseDown, MouseButton.Left, 0);
+			this.TryCatchEvent(ref mouseDown);
+			InputEvent mouseUp = new InputEvent(InputEvent.EventType.MouseUp, MouseButton.Left, 0);
+			this.TryCatchEvent(ref mouseUp);
 		}
 
-		protected override void OnDoubleLeftClick()
+		protected override UIControlResponder InstantiateResponder()
 		{
-			this.DoubleLeftClick?.Invoke(this, this.state);
+			return new UIToggleResponder(this);
 		}
 	}
 }

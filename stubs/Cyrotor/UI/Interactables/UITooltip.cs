@@ -4,7 +4,7 @@ using Cyrotor.UI.Tooltips;
 
 namespace Cyrotor.UI.Interactables
 {
-	public class UITooltip : UIComponent
+	public class UITooltip : UIInteractable
 	{
 		private UITooltipData data;
 

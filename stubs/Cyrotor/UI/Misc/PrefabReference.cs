@@ -1,0 +1,82 @@
+// Stand-in for the maker's prefab reference: loading yields the placeholder the engine stand-in makes.
+using System;
+using System.Collections;
+using UnityEngine;
+
+namespace Cyrotor.UI
+{
+	[Serializable]
+	public class PrefabReference
+	{
+		[SerializeField]
+		private Framework.Guid guid;
+
+		private GameObject value;
+
+		public PrefabReference()
+		{
+		}
+
+		public PrefabReference(Framework.Guid guid)
+		{
+			this.guid = guid;
+		}
+
+		public PrefabReference(GameObject value)
+		{
+			this.value = value;
+		}
+
+		public Framework.Guid Guid
+		{
+			get
+			{
+				return this.guid;
+			}
+		}
+
+		public bool IsLoaded
+		{
+			get
+			{
+				return this.value != null;
+			}
+		}
+
+		public GameObject Value
+		{
+			get
+			{
+				return this.value;
+			}
+		}
+
+		public Transform Transform
+		{
+			get
+			{
+				return this.value != null ? this.value.transform : null;
+			}
+		}
+
+		public void Load()
+		{
+			if (this.value == null)
+			{
+				this.value = new GameObject("Prefab " + this.guid.ToString());
+				this.value.AddComponent<UITransform>();
+			}
+		}
+
+		public IEnumerator DoLoadAsync()
+		{
+			this.Load();
+			yield break;
+		}
+
+		public void Unload()
+		{
+			this.value = null;
+		}
+	}
+}

@@ -1,0 +1,57 @@
+// Stand-in for the maker's UI mapper: a data element's title, description, colour and images.
+using System;
+using System.Collections.Generic;
+using Cyrotor.Framework;
+using UnityEngine;
+
+namespace Cyrotor.UI
+{
+	[Serializable]
+	public class UIMapper : DatatableElement
+	{
+		private readonly Dictionary<string, UITexture> images = new Dictionary<string, UITexture>();
+
+		public UIMapper()
+		{
+		}
+
+		public UIMapper(StaticString name)
+			: base(name)
+		{
+		}
+
+		public string Title { get; set; } = string.Empty;
+
+		public string ShortTitle { get; set; } = string.Empty;
+
+		public string Description { get; set; } = string.Empty;
+
+		public string LogTitle { get; set; } = string.Empty;
+
+		public string Symbol { get; set; } = string.Empty;
+
+		public Color Color { get; set; } = Color.white;
+
+		public bool Hidden { get; set; }
+
+		public UITexture GetImage(StaticString size)
+		{
+			return size != null && this.images.TryGetValue(size.ToString(), out UITexture image) ? image : UITexture.None;
+		}
+
+		public void SetImage(StaticString size, UITexture image)
+		{
+			this.images[size.ToString()] = image;
+		}
+	}
+
+	[AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct | AttributeTargets.Enum)]
+	public class CanGenerateUIMapperAttribute : Attribute
+	{
+	}
+
+	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
+	public class ExcludeFromUIMapperGenerationAttribute : Attribute
+	{
+	}
+}
