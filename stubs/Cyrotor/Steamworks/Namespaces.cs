@@ -6,13 +6,6 @@ namespace Cyrotor.Steamworks
 	}
 }
 
-namespace Cyrotor.Steamworks.DigitalDistribution
-{
-	internal static class NamespaceMarker
-	{
-	}
-}
-
 namespace Cyrotor.Steamworks.Infrastructure
 {
 	internal static class NamespaceMarker

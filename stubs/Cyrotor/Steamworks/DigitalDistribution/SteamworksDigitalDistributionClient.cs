@@ -1,0 +1,23 @@
+// Stand-in for the store SDK's digital distribution client; the store client is not running here, nothing is owned and no lobby can be reached.
+using System;
+using Cyrotor.Framework;
+using Cyrotor.Framework.DigitalDistribution;
+using Cyrotor.Framework.Networking;
+
+namespace Cyrotor.Steamworks.DigitalDistribution
+{
+	public class SteamworksDigitalDistributionClient : Manager, IDigitalDistributionClient, IDigitalDistributionService
+	{
+		public const string UnavailableMessage = "The store client is not running.";
+
+		public DigitalPlatform GetDigitalPlatform()
+		{
+			return DigitalPlatform.Steam;
+		}
+
+		public AsyncOperation<NetworkIdentifier> TranslateSteamIDLobby(ulong steamIDLobby)
+		{
+			return new AsyncOperation<NetworkIdentifier>(new InvalidOperationException(SteamworksDigitalDistributionClient.UnavailableMessage));
+		}
+	}
+}
