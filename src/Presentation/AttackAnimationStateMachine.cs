@@ -52,14 +52,14 @@ namespace Cyrotor.Mercury.Presentation
       {
         Diagnostics.LogError(string.Format("'{0}' of definition '{1}' cannot use AttackAnimationStateMachine.", (object) this.ownerPawn, (object) this.ownerPawn.Definition.Name));
         if (allStepsCompleted != null)
-          allStepsCompleted((PresentationActor) this.ownerPawn);
+          allStepsCompleted(this.ownerPawn);
         return -1;
       }
       // Zero loops while already in attack idle means nothing to do.
       if (loopCount == 0 && this.IsInAttackIdle)
       {
         if (allStepsCompleted != null)
-          allStepsCompleted((PresentationActor) this.ownerPawn);
+          allStepsCompleted(this.ownerPawn);
         return -1;
       }
       this.wantedLoopCount = loopCount;
@@ -80,7 +80,7 @@ namespace Cyrotor.Mercury.Presentation
         if (loopCount == 0)
         {
           if (allStepsCompleted != null)
-            allStepsCompleted((PresentationActor) this.ownerPawn);
+            allStepsCompleted(this.ownerPawn);
           return -1;
         }
         // A simple attack plays once, so any count above 1 is clamped to 1 after logging.
@@ -242,7 +242,7 @@ namespace Cyrotor.Mercury.Presentation
       // attackStarted fires once per new loop, not once per frame.
       if ((double) normalizeTime > (double) fsm.previousLoopCount)
       {
-        fsm.attackStarted?.Invoke((PresentationActor) fsm.ownerPawn);
+        fsm.attackStarted?.Invoke(fsm.ownerPawn);
         // Loop is released during the last wanted loop, e.g. wanted 3 ends once time reaches 2, so
         // the exit follows the third swing.
         if (fsm.wantedLoopCount - normalizeTime <= 1)
@@ -277,7 +277,7 @@ namespace Cyrotor.Mercury.Presentation
           fsm.SetAnimationValue(AnimationVariableNames.PreparedAttack, false, VariableType.Bool, fsm.requiredCapability);
           // For simple attacks attackStarted fires only here, at the end state, since there are no
           // loops.
-          fsm.attackStarted?.Invoke((PresentationActor) fsm.ownerPawn);
+          fsm.attackStarted?.Invoke(fsm.ownerPawn);
         }
         else
           fsm.IsInAttackIdle = fsm.doStayInIdleAfterLoops;

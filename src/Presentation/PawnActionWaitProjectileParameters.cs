@@ -9,7 +9,7 @@ namespace Cyrotor.Mercury.Presentation
 		/// </summary>
 		public int ProjectileLoopIndex;
 
-		public PawnActionWaitProjectileParameters(bool safeguardFromMissingMecanimEvent, PawnActionRangedStartAttack rangedAttackAction, int projectileLoopIndex)
+		public PawnActionWaitProjectileParameters(bool safeguardFromMissingMecanimEvent, PawnActionRangedStartAttack rangedAttackAction, int projectileLoopIndex = 0)
 		{
 			SafeguardFromMissingMecanimEvent = safeguardFromMissingMecanimEvent;
 			RangedAttackAction = rangedAttackAction;

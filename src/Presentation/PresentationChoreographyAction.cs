@@ -46,6 +46,12 @@ namespace Cyrotor.Mercury.Presentation
 		public PresentationChoreographyActionParameters Parameters { get { return parameters; } }
 
 		/// <summary>
+		/// The choreography controller of the running presentation, which the actions create their
+		/// sub-actions, pairings and kills through.
+		/// </summary>
+		protected static PresentationChoreographyController PresentationChoreographyController { get { return Presentation.PresentationChoreographyController; } }
+
+		/// <summary>
 		/// The creation time uses real time, so it ignores the time scale; lifetime uses scaled
 		/// time.
 		/// </summary>
