@@ -85,7 +85,7 @@ namespace Cyrotor.Mercury
             }
 
             // Outside builds below Alpha the component destroys itself and never hooks the logs.
-            if (Application.Version.Accessibility < ApplicationVersion.BuildAccessibility.Alpha)
+            if (Application.Version.Accessibility < Cyrotor.Framework.Accessibility.Alpha)
             {
                 Diagnostics.MessageLogged += Diagnostics_MessageLogged;
 

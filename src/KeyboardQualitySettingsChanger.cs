@@ -67,7 +67,7 @@ public class KeyboardQualitySettingsChanger : LoadableBehaviour
     }
 
     // Keys do nothing in builds whose accessibility is Final or higher.
-    if(Cyrotor.Framework.Application.Version.Accessibility >= Cyrotor.Framework.AccessibilityType.Final)
+    if(Cyrotor.Framework.Application.Version.Accessibility >= Cyrotor.Framework.Accessibility.Release)
     {
       return;
     }

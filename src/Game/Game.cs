@@ -260,7 +260,7 @@ namespace Cyrotor.Mercury.Game
 
                         // Builds above internal accessibility always start in Era0 and ignore the
                         // era option.
-                        if (Framework.Application.Version.Accessibility > Framework.Application.ApplicationAccessibility.Internal)
+                        if (Framework.Application.Version.Accessibility > Framework.Accessibility.Internal)
                             sandboxStartSettings3.StartingEraName = new StaticString("Era0");
                         else
                             sandboxStartSettings3.StartingEraName = new StaticString(gameOptionsService.GetOption(GameOptionsManager.StartingEraOptionName).CurrentValue);

@@ -19,7 +19,7 @@ namespace Cyrotor.Mercury.Overlay
 		{
 			base.Awake();
 			// On console builds this manager removes itself and never subscribes to interactions.
-			if(global::Cyrotor.Framework.Application.Version.Accessibility >= global::Cyrotor.Framework.Application.ApplicationAccessibility.Console)
+			if(global::Cyrotor.Framework.Application.Version.Accessibility >= global::Cyrotor.Framework.Accessibility.Console)
 			{
 				UnityEngine.Object.Destroy(this);
 				return;

@@ -57,7 +57,7 @@ namespace Cyrotor.Mercury.Presentation
 		{
 			// Cheat keys run only below Game accessibility, so shipped builds never rotate
 			// formations or set health from here.
-			if (Cyrotor.Framework.Application.Version.Accessibility < ApplicationVersion.AccessibilityType.Game)
+			if (Cyrotor.Framework.Application.Version.Accessibility < Cyrotor.Framework.Accessibility.Public)
 			{
 				// Falls back to the hovered unit, so the cheats also work on a unit that is not
 				// selected.

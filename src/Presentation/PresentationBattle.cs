@@ -8,7 +8,7 @@ using Cyrotor.Framework;
 using Cyrotor.Graphics;
 using Cyrotor.Hexagon;
 using Cyrotor.Mercury.AI;
-using Cyrotor.Mercury.Automation.Operations;
+using static Cyrotor.Mercury.Automation.Operations;
 using Cyrotor.Mercury.Data;
 using Cyrotor.Mercury.Data.Presentation;
 using Cyrotor.Mercury.Data.Simulation;

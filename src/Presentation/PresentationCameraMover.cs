@@ -137,7 +137,7 @@ namespace Cyrotor.Mercury.Presentation
                 // The focus key is wired only below the advanced accessibility level and when the
                 // option does not disable it. Otherwise actionFocus stays default and
                 // GetActionFocus returns false.
-                if (Framework.Application.Version.Accessibility < AccessibilityFeatureLevel.Advanced && (this.options & OptionsEnum.DisableFocusKey) == 0)
+                if (Framework.Application.Version.Accessibility < Cyrotor.Framework.Accessibility.Public && (this.options & OptionsEnum.DisableFocusKey) == 0)
                 {
                     this.allowFocus = true;
                     this.actionMappingService.Activate("Presentation.Camera.Internal", (ushort)201, (ushort)1001);

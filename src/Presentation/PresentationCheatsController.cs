@@ -42,7 +42,7 @@ namespace Cyrotor.Mercury.Presentation
             // Cheat bindings are subscribed only when the build accessibility is below Patch. In
             // other builds the subscription IDs stay default, and DoShutdown still unsubscribes
             // them.
-            if (Version.Accessibility < VersionAccessibility.Patch)
+            if (Cyrotor.Framework.Application.Version.Accessibility < Cyrotor.Framework.Accessibility.Public)
             {
                 IActionMappingService actionMappingService = Services.GetService<IActionMappingService>();
                 actionMappingService.Activate("Presentation.Cheats", 200, 20);

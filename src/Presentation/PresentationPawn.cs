@@ -3462,7 +3462,7 @@ namespace Cyrotor.Mercury.Presentation
 			// units also avoid it unless the definition forces it.
 			AvoidPawnFacingStaticRotation = definition.SubPawnComposition != 0 || HalfRadius > 1.5f;
 			AvoidUnitFacingStaticRotation = (AvoidPawnFacingStaticRotation || Definition.AnimationCapabilityProfile != PawnAnimationCapabilityProfileType.Hero) && !Definition.ForceAllowUnitFacingStaticRotation;
-			canRecordAnimStateEvent = Cyrotor.Framework.Application.Version.Accessibility <= AccessibilityType.Alpha;
+			canRecordAnimStateEvent = Cyrotor.Framework.Application.Version.Accessibility <= Cyrotor.Framework.Accessibility.Alpha;
 			base.gameObject.layer = Cyrotor.Mercury.Fx.Rendering.RenderPipelineUtilities.PresentationPawnOpaqueLayer;
 			RegisterSubPawns(subPawns);
 			int num = SubPawns.Length;

@@ -99,7 +99,7 @@ namespace Cyrotor.Mercury.Session {
 			}
 		}
 		public int GetStartingEraIndex() {
-			if (Application.Version.Accessibility > BuildInformation.Accessibilities.Public) {
+			if (Application.Version.Accessibility > Cyrotor.Framework.Accessibility.Public) {
 				return 0;
 			}
 			var behaviourOption = Services.GetService<IGameOptionsService>().GetOption(GameOptionsManager.StartingEraOptionName);

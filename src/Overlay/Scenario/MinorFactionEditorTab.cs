@@ -52,7 +52,7 @@ namespace Cyrotor.Mercury.Overlay.Scenario
 
         public override EmpireTypeFlags AllowedEmpireTypeFlags
         {
-            get { return EmpireTypeFlags.Major | EmpireTypeFlags.Minor; }
+            get { return EmpireTypeFlags.MajorEmpire | EmpireTypeFlags.MinorEmpire; }
         }
 
         public override void Start()

@@ -53,7 +53,7 @@ namespace Cyrotor.Mercury.Overlay.Scenario
 
 		public override string Name => "Settlement";
 
-		public override EmpireTypeFlags AllowedEmpireTypeFlags => EmpireTypeFlags.Playable | EmpireTypeFlags.AiControlled;
+		public override EmpireTypeFlags AllowedEmpireTypeFlags => EmpireTypeFlags.MajorEmpire | EmpireTypeFlags.MinorEmpire;
 
 		public SettlementEditorTab()
 		{
