@@ -6,7 +6,7 @@ using System.Text;
 using Cyrotor.Framework;
 using Cyrotor.Extensions;
 using Cyrotor.Mercury.Interop;
-using Cyrotor.Mercury.UI.EndGameWindow;
+using static Cyrotor.Mercury.UI.EndGameWindow;
 using Cyrotor.Wwise.Audio;
 using Cyrotor.Wwise.Interop;
 using UnityEngine;

@@ -2,7 +2,6 @@ using System.Collections;
 using Cyrotor.Framework;
 using Cyrotor.Framework.Session;
 using Cyrotor.Graphics;
-using Cyrotor.Mercury.Game.Diplomacy.Actions;
 using Cyrotor.Mercury.LevelOfDetails;
 using Cyrotor.Mercury.Session;
 using Cyrotor.Mercury.Simulation;

@@ -8,7 +8,6 @@ using Cyrotor.Mercury.Sound;
 using Cyrotor.Mercury.State;
 using Cyrotor.Mercury.Terrain;
 using Cyrotor.Mercury.UI;
-using Cyrotor.Mercury.UI.Components;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI;
 using Cyrotor.UI.Themes;

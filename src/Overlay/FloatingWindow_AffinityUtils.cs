@@ -8,7 +8,7 @@ using Cyrotor.Mercury.Interop.AI;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Runtime;
 using Cyrotor.Mercury.Sandbox;
-using Cyrotor.Mercury.UI.Utils;
+using static Cyrotor.Mercury.UI.Utils;
 using UnityEngine;
 
 namespace Cyrotor.Mercury.Overlay

@@ -8,7 +8,6 @@ using Cyrotor.Graphics.Text;
 using Cyrotor.Graphics.UI;
 using Cyrotor.Mercury.Audio;
 using Cyrotor.Mercury.Interop;
-using Cyrotor.Mercury.Presentation.Exchanges;
 using Cyrotor.Mercury.Sound;
 using Cyrotor.UI;
 using UnityEngine;

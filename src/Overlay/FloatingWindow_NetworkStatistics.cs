@@ -1,6 +1,6 @@
 using Cyrotor.Framework;
 using Cyrotor.Framework.Overlay;
-using Cyrotor.Framework.Services;
+using static Cyrotor.Framework.Services;
 using Cyrotor.Photon.Networking;
 using System;
 using System.Collections;

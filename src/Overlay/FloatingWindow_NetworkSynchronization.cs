@@ -1,8 +1,8 @@
-using Cyrotor.Diagnostics;
+using static Cyrotor.Diagnostics;
 using Cyrotor.Framework;
 using Cyrotor.Framework.Networking;
 using Cyrotor.Framework.Overlay;
-using Cyrotor.Framework.Services;
+using static Cyrotor.Framework.Services;
 using Cyrotor.Framework.Session;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;

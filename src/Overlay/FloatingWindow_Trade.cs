@@ -4,7 +4,7 @@ using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Sandbox;
 using Cyrotor.Mercury.Presentation;
-using Cyrotor.Mercury.UI.Utils;
+using static Cyrotor.Mercury.UI.Utils;
 using Cyrotor.Framework.Overlay;
 
 namespace Cyrotor.Mercury.Overlay

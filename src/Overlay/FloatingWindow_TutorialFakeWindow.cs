@@ -6,7 +6,7 @@ using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Runtime;
 using Cyrotor.Mercury.Tutorial;
-using Cyrotor.Mercury.UI.Utils;
+using static Cyrotor.Mercury.UI.Utils;
 using UnityEngine;
 
 namespace Cyrotor.Mercury.Overlay;

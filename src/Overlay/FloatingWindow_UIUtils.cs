@@ -1,5 +1,5 @@
 using Cyrotor.Framework;
-using Cyrotor.Framework.Application;
+using static Cyrotor.Framework.Application;
 using Cyrotor.Framework.Options;
 using Cyrotor.Framework.Overlay;
 using Cyrotor.UI;

@@ -1,6 +1,6 @@
 using Cyrotor;
 using Cyrotor.Framework;
-using Cyrotor.Framework.Application;
+using static Cyrotor.Framework.Application;
 using Cyrotor.Framework.Localization;
 using Cyrotor.Framework.Options;
 using Cyrotor.Framework.Overlay;

@@ -6,7 +6,6 @@ using Cyrotor.Mercury.Camera;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Data.Visual;
 using Cyrotor.Mercury.Interop;
-using Cyrotor.Mercury.Presentation.Modding;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI;
 using Cyrotor.Mercury.Utils;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Cyrotor;
-using Cyrotor.Diagnostics;
+using static Cyrotor.Diagnostics;
 using Cyrotor.Framework;
 using Cyrotor.Mercury.Audio;
 using Cyrotor.Mercury.Data;
@@ -9,13 +9,12 @@ using Cyrotor.Mercury.Data.Audio;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Message;
-using Cyrotor.Mercury.Options.Services;
 using Cyrotor.Mercury.Sandbox;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.Terrain.Debugging;
 using Cyrotor.Mercury.UI;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.UI.Utils;
+using static Cyrotor.Mercury.UI.Utils;
 using UnityEngine;
 
 namespace Cyrotor.Mercury.Presentation

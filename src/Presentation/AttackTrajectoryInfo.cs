@@ -1,4 +1,4 @@
-using Cyrotor.Diagnostics;
+using static Cyrotor.Diagnostics;
 using Cyrotor.Diagnostics.TickProfiling;
 using Cyrotor.Hexagon;
 using Cyrotor.Mercury.Data;
@@ -6,10 +6,6 @@ using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Data.World;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
-using Cyrotor.Mercury.Presentation.Chorus;
-using Cyrotor.Mercury.Presentation.RemoteCommands;
-using Cyrotor.Mercury.Presentation.SelectionState;
-using Cyrotor.Mercury.Presentation.Specialist;
 using Cyrotor.Mercury.Sandbox;
 using Cyrotor.Mercury.Terrain;
 using Cyrotor.Mercury.UI.Helpers;

@@ -12,7 +12,7 @@ using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.Sandbox;
 using Cyrotor.Mercury.ScriptableObject;
 using Cyrotor.Mercury.UI;
-using Cyrotor.Mercury.UI.Utils;
+using static Cyrotor.Mercury.UI.Utils;
 using UnityEngine;
 using Cyrotor.IO;
 

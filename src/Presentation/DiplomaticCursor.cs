@@ -4,7 +4,7 @@ namespace Cyrotor.Mercury.Presentation
 	using Cyrotor.Mercury.Data.Tutorial;
     using Cyrotor.Mercury.Interop;
     using Cyrotor.Mercury.Simulation;
-    using Cyrotor.Mercury.UI.Utils;
+    using static Cyrotor.Mercury.UI.Utils;
     using Cyrotor.Mercury.UI;
     using UnityEngine;
 	using Cyrotor.Framework;

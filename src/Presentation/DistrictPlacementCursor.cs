@@ -3,7 +3,7 @@ using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.UI.Utils;
+using static Cyrotor.Mercury.UI.Utils;
 using UnityEngine;
 
 namespace Cyrotor.Mercury.Presentation

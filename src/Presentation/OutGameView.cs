@@ -11,7 +11,7 @@ using System.Collections;
 using UnityEngine;
 using Cyrotor.Wwise.Audio;
 using Cyrotor.Mercury.Audio;
-using Cyrotor.Mercury.Application;
+using static Cyrotor.Mercury.Application;
 
 namespace Cyrotor.Mercury.Presentation
 {

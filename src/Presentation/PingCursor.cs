@@ -4,7 +4,7 @@ using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Sandbox;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.Terrain;
-using Cyrotor.Mercury.UI.Utils;
+using static Cyrotor.Mercury.UI.Utils;
 
 namespace Cyrotor.Mercury.Presentation
 {

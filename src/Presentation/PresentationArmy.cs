@@ -8,8 +8,6 @@ using Cyrotor.Mercury.Fx.Behaviours;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI;
-using Cyrotor.Mercury.UI.AdviceStack;
-using Cyrotor.Mercury.UI.AdviceTray;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Mercury.Wwise.Behaviours;
 using UnityEngine;

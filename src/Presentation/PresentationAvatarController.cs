@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using Cyrotor;
 using Cyrotor.Extensions;
 using Cyrotor.Framework;
-using Cyrotor.Framework.Databases;
+using static Cyrotor.Framework.Databases;
 using Cyrotor.Mercury.Avatar;
 using Cyrotor.Mercury.Data;
 using Cyrotor.Mercury.Data.AI;

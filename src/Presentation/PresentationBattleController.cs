@@ -15,7 +15,6 @@ using Cyrotor.Graphics.Text;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Game;
 using Cyrotor.Mercury.Interop;
-using Cyrotor.Mercury.Presentation.UI;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.Sound;
 using Cyrotor.Mercury.Terrain;
@@ -25,7 +24,6 @@ using Cyrotor.UI;
 namespace Cyrotor.Mercury.Presentation
 {
 	using Session;
-	using UI.Interop;
 
 	public class PresentationBattleController : PresentationController
 	{

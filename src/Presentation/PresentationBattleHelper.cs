@@ -17,9 +17,7 @@ using UnityEngine;
 
 namespace Cyrotor.Mercury.Presentation
 {
-	using Cyrotor.Mercury.Presentation.UI;
 	using Cyrotor.Mercury.Simulation;
-	using UI.Interop;
 
 	public class PresentationBattleHelper
 	{

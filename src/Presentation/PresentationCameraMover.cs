@@ -1,5 +1,5 @@
 using Cyrotor;
-using Cyrotor.Diagnostics;
+using static Cyrotor.Diagnostics;
 using Cyrotor.Framework;
 using Cyrotor.Framework.DigitalDistribution;
 using Cyrotor.Framework.Input;

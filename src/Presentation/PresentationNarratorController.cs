@@ -8,14 +8,9 @@ namespace Cyrotor.Mercury.Presentation
 	using Cyrotor.Mercury.Data.Simulation;
 	using Cyrotor.Mercury.Data;
 	using Cyrotor.Mercury.Game;
-	using Cyrotor.Mercury.Game.Services;
-	using Cyrotor.Mercury.Game.VictoryConditions;
 	using Cyrotor.Mercury.Interop;
-	using Cyrotor.Mercury.Presentation.Animation;
 	using Cyrotor.Mercury.Sandbox;
-	using Cyrotor.Mercury.UI.Commands;
 	using Cyrotor.Mercury.UI.Helpers;
-	using Cyrotor.Mercury.UI.ViewModels.ElementViewModels;
 	using Cyrotor.Mercury.Utilities;
 	using Cyrotor.UI;
 	using Cyrotor.UI.Events;
@@ -25,7 +20,7 @@ namespace Cyrotor.Mercury.Presentation
 	using System.Collections;
 	using System.Collections.Generic;
 	using UnityEngine;
-	using Cyrotor.Mercury.Application;
+	using static Cyrotor.Mercury.Application;
 	using Cyrotor.Mercury.UI;
 
 	public class PresentationNarratorController : PresentationController

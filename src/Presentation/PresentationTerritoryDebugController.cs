@@ -8,7 +8,7 @@ using Cyrotor.Mercury.Terrain;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.UI;
 using Cyrotor.Mercury.Pathfinding;
-using Cyrotor.Mercury.UI.Utils;
+using static Cyrotor.Mercury.UI.Utils;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Graphics.Text;
 

@@ -4,7 +4,7 @@ using Cyrotor.Graphics.Rendering;
 using Cyrotor.Graphics.Text;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Terrain;
-using Cyrotor.Mercury.UI.Utils;
+using static Cyrotor.Mercury.UI.Utils;
 using System;
 using System.ComponentModel;
 using UnityEngine;

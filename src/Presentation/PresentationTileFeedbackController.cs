@@ -9,7 +9,6 @@ using Cyrotor.Mercury.Fx;
 using Cyrotor.Mercury.Fx.GPUType;
 using Cyrotor.Mercury.Fx.HgFx.GPUType;
 using Cyrotor.Mercury.Terrain;
-using Cyrotor.Mercury.Presentation.WorldMapProvider;
 using System;
 using System.Collections;
 using ShurikenNewParticle = Cyrotor.Mercury.Fx.GPUType.ShurikenNewParticle;

@@ -7,7 +7,6 @@ using Cyrotor.Mercury.Data.Tutorial;
 using Cyrotor.Mercury.Game;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Meta.Religion;
-using Cyrotor.Mercury.Presentation.Components;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.Tutorial;
 using Cyrotor.Mercury.UI;

@@ -6,7 +6,7 @@ using Cyrotor.Mercury.Sandbox;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.Terrain;
 using Cyrotor.Mercury.UI;
-using Cyrotor.Mercury.UI.Utils;
+using static Cyrotor.Mercury.UI.Utils;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Data.Audio;

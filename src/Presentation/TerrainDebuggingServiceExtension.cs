@@ -3,7 +3,7 @@ using Cyrotor.Graphics;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Terrain;
 using Cyrotor.Mercury.UI;
-using Cyrotor.Mercury.UI.Utils;
+using static Cyrotor.Mercury.UI.Utils;
 using UnityEngine;
 
 namespace Cyrotor.Mercury.Presentation

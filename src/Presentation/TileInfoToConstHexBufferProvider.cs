@@ -9,7 +9,6 @@ using Cyrotor.Mercury.Data.World;
 
 using Cyrotor.Mercury.Interop;
 
-using Cyrotor.Mercury.Presentation.ProceduralWorldHandling;
 
 using Cyrotor.Mercury.Sandbox;
 

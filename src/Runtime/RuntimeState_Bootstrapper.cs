@@ -9,7 +9,7 @@ using Cyrotor.Framework.Online;
 using Cyrotor.Framework.Platform;
 using Cyrotor.Framework.Presentation;
 using Cyrotor.Framework.Runtime;
-using Cyrotor.Framework.Services;
+using static Cyrotor.Framework.Services;
 using Cyrotor.Framework.Simulation;
 using Cyrotor.Framework.StateShare;
 using Cyrotor.Framework.Storage;
@@ -20,14 +20,11 @@ using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.EffectMapper;
 using Cyrotor.Mercury.Editor;
 using Cyrotor.Mercury.Game;
-using Cyrotor.Mercury.Game.Browser;
 using Cyrotor.Mercury.Options;
 using Cyrotor.Mercury.Sessions;
 using Cyrotor.Mercury.SimStates;
 using Cyrotor.Mercury.StateShare;
 using Cyrotor.Mercury.UI;
-using Cyrotor.Mercury.UI.Presentables;
-using Cyrotor.Mercury.UI.Presenters;
 
 using UnityEngine;
 

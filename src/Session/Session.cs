@@ -32,7 +32,7 @@ using Cyrotor.Mercury.Runtime;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.UI.Utils;
+using static Cyrotor.Mercury.UI.Utils;
 using Cyrotor.Xml.Serialization;
 using UnityEngine;
 using UnityEngine.SceneManagement;

@@ -4,8 +4,7 @@ using Cyrotor.Framework.Session;
 using Cyrotor.Mercury.Avatar;
 using Cyrotor.Mercury.Mp;
 using Cyrotor.Mercury.Persona;
-using Cyrotor.Mercury.UI.Helpers.Utils;
-using Cyrotor.Mercury.UI.Utils;
+using static Cyrotor.Mercury.UI.Utils;
 using Cyrotor.Utilities.Networking;
 using UnityEngine;
 

@@ -5,7 +5,7 @@ namespace Cyrotor.Mercury.Session
     using Cyrotor.Framework.Runtime;
     using Cyrotor.Mercury.Presentation;
     using Cyrotor.Mercury.Runtime;
-    using Cyrotor.Mercury.UI.Utils;
+    using static Cyrotor.Mercury.UI.Utils;
 
     /// <summary>
     /// Shows a "connection lost" popup and returns to RuntimeState_OutGame.

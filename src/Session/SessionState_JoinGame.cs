@@ -9,7 +9,7 @@ using Cyrotor.Mercury.Data.Gameplay;
 using Cyrotor.Mercury.Runtime;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI;
-using Cyrotor.Mercury.UI.Utils;
+using static Cyrotor.Mercury.UI.Utils;
 using Cyrotor.Utilities.Networking;
 using System.Collections;
 using System.Collections.Generic;

@@ -15,7 +15,7 @@ using Cyrotor.Mercury.Runtime;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI;
-using Cyrotor.Mercury.UI.Utils;
+using static Cyrotor.Mercury.UI.Utils;
 using Cyrotor.Utilities.Networking;
 
 namespace Cyrotor.Mercury.Session

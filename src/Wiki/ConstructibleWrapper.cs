@@ -10,7 +10,7 @@ using Cyrotor.Mercury.Effects;
 using Cyrotor.Mercury.EffectMapper;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Simulation;
-using Cyrotor.Mercury.UI.Utils;
+using static Cyrotor.Mercury.UI.Utils;
 using Cyrotor.Mercury.Wiki.Helpers;
 using Cyrotor.UI;
 using Cyrotor.Unity.Framework;

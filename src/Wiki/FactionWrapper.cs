@@ -2,7 +2,7 @@ namespace Cyrotor.Mercury.Wiki
 {
 	using Cyrotor.Framework;
 	using Cyrotor.Mercury.Data.Simulation;
-	using Cyrotor.Mercury.UI.Utils;
+	using static Cyrotor.Mercury.UI.Utils;
 	using Cyrotor.Mercury.Wiki.Helpers;
 	using Cyrotor.UI;
 	using System.Collections.Generic;

@@ -1,7 +1,7 @@
 using Cyrotor.Framework;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Sandbox;
-using Cyrotor.Mercury.UI.Utils;
+using static Cyrotor.Mercury.UI.Utils;
 using System;
 using UnityEngine;
 
