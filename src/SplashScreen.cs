@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace Cyrotor.Mercury
 {
-	public class SplashScreen : Behaviour
+	public class SplashScreen : Cyrotor.Framework.Behaviour
 	{
 		private static SplashScreen instance;
 

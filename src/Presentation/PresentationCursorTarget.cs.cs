@@ -5,7 +5,7 @@ namespace Cyrotor.Mercury.Presentation
 {
     [RequireComponent(typeof(Collider))]
     [RequireComponent(typeof(PresentationEntity))]
-    public class PresentationCursorTarget : Behaviour
+    public class PresentationCursorTarget : Cyrotor.Framework.Behaviour
     {
         /// <summary>
         /// Cached across all instances; zero doubles as "not yet looked up", so a layer that really
