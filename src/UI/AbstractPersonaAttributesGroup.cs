@@ -1,13 +1,12 @@
 using Cyrotor.Mercury.Persona;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.UI.Utils.Extensions;
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// Lays out archetype, bias and strength slots from one of three persona sources and rates the
 	/// persona's difficulty from the summed bias and strength quality.

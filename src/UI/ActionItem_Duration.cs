@@ -1,6 +1,6 @@
 namespace Cyrotor.Mercury.UI
 {
-    using Cyrotor.Mercury.UI.Utils;
+	using static Cyrotor.Mercury.UI.Utils;
     using Cyrotor.UI;
     using Cyrotor.UI.Renderers;
     using Cyrotor.UI.Windows;

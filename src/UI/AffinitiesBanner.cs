@@ -19,6 +19,7 @@ using UnityEngine;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	using static FailureUtils;
 	using static FormatUtils;
 	using static GameUtils;

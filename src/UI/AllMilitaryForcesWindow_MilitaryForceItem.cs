@@ -14,11 +14,12 @@ using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Styles;
 using Cyrotor.UI.Windows;
 using UnityEngine;
-using GameUtils = Cyrotor.Mercury.UI.Utils.GameUtils;
-using TextUtils = Cyrotor.Mercury.UI.Utils.TextUtils;
+using GameUtils = Cyrotor.Mercury.UI.Helpers.GameUtils;
+using TextUtils = Cyrotor.Mercury.UI.Helpers.TextUtils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	public class AllMilitaryForcesWindow_MilitaryForceItem : UIComponent
 	{
 		public struct MilitaryForceCache

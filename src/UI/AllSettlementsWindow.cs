@@ -12,11 +12,10 @@ using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Windows;
 using UnityEngine;
-using Utils;
-using Utils.DataUtils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	public class AllSettlementsWindow : GameWindow
 	{
 		public AllSettlementsWindow.Mode CurrentMode

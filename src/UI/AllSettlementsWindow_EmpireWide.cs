@@ -10,7 +10,6 @@ using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
 using System;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {

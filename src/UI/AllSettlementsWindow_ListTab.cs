@@ -5,7 +5,6 @@ using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
 using System;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {

@@ -15,6 +15,7 @@ using UnityEngine;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
   public class AllSettlementsWindow_SettlementItem : UIComponent
   {
     [NonSerialized]

@@ -16,6 +16,7 @@ using UnityEngine;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// One row of the all-settlements overview; Refresh rebuilds it from an AdvancedSettlementInfo
 	/// and remembers the settlement GUID so orders and tooltips target the right settlement.

@@ -8,6 +8,7 @@ using UnityEngine;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	public class AllSettlementsWindow_SettlementItem_OutputItem : UIComponent
 	{
 		#region Fields

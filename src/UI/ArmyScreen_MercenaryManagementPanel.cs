@@ -8,7 +8,6 @@ using Cyrotor.Mercury.UI;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Mercury.UI.Screens;
 using Cyrotor.Mercury.UI.Tooltips;
-using Cyrotor.Mercury.UI.Utils;
 using Cyrotor.UI;
 using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
@@ -18,6 +17,7 @@ using UnityEngine;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
   public class ArmyScreen_MercenaryManagementPanel : UIPanel
   {
     [Header("Minor Faction Name")]

@@ -8,10 +8,10 @@ using Cyrotor.Mercury.Sandbox;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// Panel on the army screen with one button per army action. Each refresh recomputes
 	/// visibility, interactivity, costs and failure text from the cursor snapshot, and clicks

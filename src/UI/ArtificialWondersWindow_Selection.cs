@@ -9,7 +9,6 @@ using Cyrotor.Framework;
 	using Cyrotor.Mercury.EffectMapper;
 		using Cyrotor.Mercury.Interop;
 	using Cyrotor.Mercury.UI.Helpers;
-	using Cyrotor.Mercury.UI.Utils;
 	using Cyrotor.UI;
 	using Cyrotor.UI.Renderers;
 			using Cyrotor.UI.Windows;
@@ -19,6 +18,7 @@ using UnityEngine;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// Detail panel for the selected monument; it shows only once both effect evaluations have
 	/// finished, so text never appears half built.

@@ -7,7 +7,6 @@ using Cyrotor.Extensions;
 using Cyrotor.Mercury.Data.Simulation;
 	using Cyrotor.Mercury.Interop;
 		using Cyrotor.Mercury.UI.Helpers;
-	using Cyrotor.Mercury.UI.Utils;
 using Cyrotor.UI;
 	using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
@@ -17,6 +16,7 @@ using UnityEngine;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// One card in the wonder list; items sort by era, newest first, then by definition name.
 	/// </summary>

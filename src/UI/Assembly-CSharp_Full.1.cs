@@ -122,7 +122,7 @@ namespace Cyrotor.Mercury.UI
 		private static void RefreshDefault(PopulationManagementPanel_OutputItem item, ref PopulationManagementPanel.OutputData data)
 		{
 			// The value is formatted without a sign; a negative amount is marked by color instead.
-			string text = Utils.FormatUtils.FormatAmount(data.Value, withAmplifier: true, Cyrotor.Mercury.UI.Helpers.Rounding.None, withSign: false);
+			string text = Utils.FormatUtils.FormatAmount(data.Value, colored: true, Cyrotor.Mercury.UI.Helpers.Rounding.None, withSign: false);
 			if (data.Value < FixedPoint.Zero)
 			{
 				text = Utils.TextUtils.ColorizeText(text, Cyrotor.Mercury.UI.Helpers.TextUtils.NegativeCColorHexa);

@@ -1,11 +1,11 @@
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Simulation;
-using Cyrotor.Mercury.UI.Utils;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
   public class AvailableCutForestPin : Pin<AvailableCutForestInfo>
   {
     [SerializeField]

@@ -13,12 +13,12 @@ using Cyrotor.UI.Windows;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.Serialization;
-using Utils;
 using Cyrotor;
 using Cyrotor.UI;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// Map pin previewing a raid that could be started on a tile: its duration and the maximum
 	/// estimated reward of each kind. Reward items are borrowed from the available-ransack pins

@@ -1,5 +1,6 @@
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	using Cyrotor.Mercury.Avatar;
 	using Cyrotor.Mercury.Data;
 	using Cyrotor.Mercury.UI.Helpers;
@@ -16,7 +17,7 @@ namespace Cyrotor.Mercury.UI
 	using UnityEngine;
 
 	using Utils = Cyrotor.Mercury.UI.Utils;
-	using DataUtils = Cyrotor.Mercury.UI.Utils.DataUtils;
+	using DataUtils = Cyrotor.Mercury.UI.Helpers.DataUtils;
 
 	/// <summary>
 	/// A titled table of setting items for one category, tracking a single selected item.

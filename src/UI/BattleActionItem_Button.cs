@@ -10,6 +10,7 @@ using UnityEngine;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	public class BattleActionItem_Button : BattleActionItem
 	{
 		#region Event

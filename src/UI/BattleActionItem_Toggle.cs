@@ -10,6 +10,7 @@ using UnityEngine;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	public class BattleActionItem_Toggle : BattleActionItem
 	{
 		#region Event

@@ -11,10 +11,10 @@ using Cyrotor.UI.Text;
 using Cyrotor.UI.Tooltips;
 using Cyrotor.UI.Translations;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
   /// <summary>
   /// Breakdown for one side of a battle: strength and health drops, units lost per class, destroyed
   /// extensions and spoils, all drawn from pooled breakdown items created once in DoPostLoad.

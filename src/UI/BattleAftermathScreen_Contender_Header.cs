@@ -6,12 +6,12 @@ using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Mercury.UI.Tooltips;
 using Cyrotor.UI;
 using Cyrotor.UI.Interactables;
-using Utils;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
   /// <summary>
   /// Header for one contender: title, portrait, "n / total" position and previous/next buttons
   /// spanning the attacker and defender contenders.

@@ -397,7 +397,7 @@ namespace Cyrotor.Mercury.UI
 			}
 			int numberOfInBattleUnits = contender.GetNumberOfInBattleUnits();
 			RefreshTab(inBattleTab, numberOfInBattleUnits, "%BattleArmyScreenModeInBattleTabFormat");
-			int numberOfExternalSupportMilitaryForces = global::Utils.GameUtils.MilitaryForce.GetNumberOfExternalSupportMilitaryForces(contender.EmpireIndex);
+			int numberOfExternalSupportMilitaryForces = global::Cyrotor.Mercury.UI.Utils.GameUtils.MilitaryForce.GetNumberOfExternalSupportMilitaryForces(contender.EmpireIndex);
 			RefreshTab(externalSupportTab, numberOfExternalSupportMilitaryForces, "%BattleArmyScreenModeExternalSupportTabFormat");
 			int num = 0;
 			// The reinforcement count stays 0 when the scenario disables deploying, which also
@@ -414,11 +414,11 @@ namespace Cyrotor.Mercury.UI
 			string title = string.Empty;
 			if (numberOfEntities > 0)
 			{
-				title = global::Utils.TextUtils.Localize(multipleEntitiesFormat, numberOfEntities, false);
+				title = global::Cyrotor.Mercury.UI.Utils.TextUtils.Localize(multipleEntitiesFormat, numberOfEntities, false);
 			}
 			else
 			{
-				title = tabItem.UIMapper?.Title ?? global::Utils.TextUtils.ErrorText($"Missing UIMapper for BattleArmyScreenMode value '{tabItem.CurrentMode}'.");
+				title = tabItem.UIMapper?.Title ?? global::Cyrotor.Mercury.UI.Utils.TextUtils.ErrorText($"Missing UIMapper for BattleArmyScreenMode value '{tabItem.CurrentMode}'.");
 			}
 			tabItem.RefreshTitle(title);
 			// A tab with nothing to list cannot be clicked. Its title falls back to the mapper

@@ -12,10 +12,11 @@ using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Windows;
 using UnityEngine;
 using KeyBinding = Cyrotor.Framework.Input.ActionMapDefinition.KeyBinding;
-using TextUtils = Cyrotor.Mercury.Utils.TextUtils;
+using TextUtils = Cyrotor.Mercury.UI.Helpers.TextUtils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// Lists the squadrons and armies that can support a battle, tracks ctrl/shift multi-selection
 	/// state, and hosts the unit management panel under the selected support item.

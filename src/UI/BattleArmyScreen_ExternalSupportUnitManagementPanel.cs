@@ -13,6 +13,7 @@ using UnityEngine;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// Detail panel for the selected units of one external support; it reparents itself under the
 	/// list item it is attached to.

@@ -1,6 +1,5 @@
 using System;
 using Cyrotor.Mercury.Presentation.Presentation;
-using Cyrotor.Mercury.UI.Utils;
 using Cyrotor.UI;
 using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
@@ -8,6 +7,7 @@ using UnityEngine;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// Tab that switches the army screen to one mode and reports that mode back through the bound
 	/// callback.

@@ -7,12 +7,12 @@ using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Tutorial;
 using System;
-using Utils;
 using UnityEngine;
 using UnityEngine.UI;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// Capture point marker in the owner's icon and colours; during a battle report it previews a
 	/// takeover when a local unit is hovered over an enemy point.

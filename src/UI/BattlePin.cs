@@ -1,5 +1,6 @@
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     using Cyrotor.Mercury.Data.Simulation;
     using Cyrotor.Mercury.Data.UI;
     using Cyrotor.Mercury.Interop;
@@ -14,7 +15,6 @@ namespace Cyrotor.Mercury.UI
     using Cyrotor.UI.Windows;
     using System;
     using UnityEngine;
-    using Utils;
 
     public class BattlePin : Pin<PresentationBattle>
     {

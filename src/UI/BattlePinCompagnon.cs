@@ -1,5 +1,6 @@
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     using Cyrotor.Graphics.Colors;
     using Cyrotor.Mercury.Data.UI;
     using Cyrotor.Mercury.Interop;
@@ -11,7 +12,6 @@ namespace Cyrotor.Mercury.UI
     using Cyrotor.UI.Renderers;
     using System;
     using UnityEngine;
-    using Utils;
 
     public class BattlePinCompagnon : UIComponent
     {

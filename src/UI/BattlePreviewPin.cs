@@ -11,6 +11,7 @@ using UnityEngine;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     public class BattlePreviewPin : Pin<PresentationBattlePreview>
     {
         [SerializeField]

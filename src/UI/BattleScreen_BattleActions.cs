@@ -19,6 +19,7 @@ using UnityEngine;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	public partial class BattleScreen_BattleActions : UIShowable
 	{
 		// Constructors

@@ -1,5 +1,6 @@
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	using Cyrotor.Framework;
 	using Cyrotor.Mercury.EffectMapper;
 	using Cyrotor.Mercury.Interop;
@@ -10,7 +11,6 @@ namespace Cyrotor.Mercury.UI
 	using Cyrotor.UI.Renderers;
 	using System.Collections;
 	using UnityEngine;
-	using Utils;
 
 	public class BattleScreen_FortificationAttackPreview : UIComponent
 	{

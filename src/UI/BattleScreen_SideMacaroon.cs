@@ -5,10 +5,10 @@ using Cyrotor.Mercury.UI.Widgets;
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// Widget for one side of a battle: leader empire colours, main icon, role title and an
 	/// optional turn timer.

@@ -2,7 +2,6 @@ using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {

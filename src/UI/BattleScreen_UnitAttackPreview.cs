@@ -14,6 +14,7 @@ using UnityEngine;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	public class BattleScreen_UnitAttackPreview : UIComponent
 	{
         #region Properties

@@ -6,10 +6,10 @@ using Cyrotor.UI.Animations;
 using Cyrotor.UI.Animations.Scene;
 using Cyrotor.UI.Styles.Scene;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// Draws a capsule split into three equal round cells by two separators. Played rounds are
 	/// filled from the left, and the current round gets its own squircle in the acting empire's

@@ -7,10 +7,10 @@ using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Windows;
 using System;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// Overflow icon standing in for the status categories that do not fit in the pustule limit;
 	/// its label shows how many it covers.

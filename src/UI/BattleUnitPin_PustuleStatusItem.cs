@@ -8,7 +8,6 @@ using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Windows;
 using System;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {

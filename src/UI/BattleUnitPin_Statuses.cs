@@ -6,10 +6,10 @@ using Cyrotor.UI.Windows;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// Lays out a unit's visible status categories around a circular layout, up to
 	/// maximumNumberOfPustule icons, with the last slot given to an overflow item.

@@ -14,7 +14,6 @@ namespace Cyrotor.Mercury.UI
 	using System;
 	using System.Collections.Generic;
 	using UnityEngine;
-	using Utils;
 
 	/// <summary>
 	/// Lays out one defender list per bombard target kind and sizes them to line up with the

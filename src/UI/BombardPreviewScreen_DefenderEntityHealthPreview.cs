@@ -6,8 +6,6 @@ namespace Cyrotor.Mercury.UI
 	using Cyrotor.UI;
 	using Cyrotor.UI.Renderers;
 	using UnityEngine;
-	using Utils;
-	using Utils.DataUtils;
 
 	public class BombardPreviewScreen_DefenderEntityHealthPreview : UIComponent
 	{

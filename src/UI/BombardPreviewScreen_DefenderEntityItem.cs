@@ -4,7 +4,6 @@ namespace Cyrotor.Mercury.UI
 	using Cyrotor.Mercury.Interop.RequestBombardPreview;
 	using Cyrotor.Mercury.Data.UI;
 	using UnityEngine;
-	using Utils;
 	using Cyrotor.Mercury.Presentation;
 	using Cyrotor.Mercury.Simulation;
 	using Cyrotor.UI.Renderers;

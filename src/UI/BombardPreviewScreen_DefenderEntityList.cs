@@ -1,5 +1,6 @@
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	using Cyrotor;
 	using Cyrotor.Mercury.Interop;
 	using Cyrotor.Mercury.Interop.RequestBombardPreview;
@@ -11,7 +12,6 @@ namespace Cyrotor.Mercury.UI
 	using Cyrotor.UI.Renderers;
 	using System.Collections.Generic;
 	using UnityEngine;
-	using Utils;
 
 	/// <summary>
 	/// A titled column of defender items, padded with ghost rows up to a shared height. Items are

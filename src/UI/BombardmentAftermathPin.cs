@@ -12,10 +12,10 @@ using Cyrotor.UI.Windows;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// Map pin for bombardment aftermaths at one place: the first strike sets the attacker and
 	/// damage type, and the others are shown as stacked items.

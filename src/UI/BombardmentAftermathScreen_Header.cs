@@ -7,10 +7,10 @@ using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     /// <summary>
     /// Header of the bombardment aftermath screen: the striker on the left, the currently selected
     /// target on the right, and one blip per target empire with previous and next buttons to step

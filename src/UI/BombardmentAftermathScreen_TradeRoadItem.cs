@@ -10,10 +10,10 @@ using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
 using System;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     /// <summary>
     /// Row showing how many units of one trade resource were lost, with a resource tooltip.
     /// </summary>

@@ -18,6 +18,7 @@ using DataUtils = Cyrotor.Mercury.UI.Helpers.DataUtils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     /// <summary>
     /// Button for one buyout action type, set by Bind. It shows that action's costs, turns itself
     /// off when the construction cannot be bought out that way, and raises LeftClick with the bound

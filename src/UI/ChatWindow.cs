@@ -18,7 +18,6 @@ namespace Cyrotor.Mercury.UI
     using System;
     using System.Collections;
     using System.Collections.Generic;
-    using Utils;
     using UnityEngine;
 
     public class ChatWindow : UIWindow

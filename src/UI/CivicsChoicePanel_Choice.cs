@@ -8,16 +8,17 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using CivicInfo = Cyrotor.Mercury.Interop.CivicInfo;
-using DataUtils = Cyrotor.Mercury.UI.Utils.DataUtils;
+using DataUtils = Cyrotor.Mercury.UI.Helpers.DataUtils;
 using EmpireInfo = Cyrotor.Mercury.Interop.EmpireInfo;
-using FormatUtils = Cyrotor.Mercury.UI.Utils.FormatUtils;
-using GameUtils = Cyrotor.Mercury.UI.Utils.GameUtils;
+using FormatUtils = Cyrotor.Mercury.UI.Helpers.FormatUtils;
+using GameUtils = Cyrotor.Mercury.UI.Helpers.GameUtils;
 using IdeologicalAxisDefinition = Cyrotor.Mercury.Data.Simulation.IdeologicalAxisDefinition;
 using IdeologicalAxisInfo = Cyrotor.Mercury.Interop.IdeologicalAxisInfo;
-using TextUtils = Cyrotor.Mercury.UI.Utils.TextUtils;
+using TextUtils = Cyrotor.Mercury.UI.Helpers.TextUtils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	public class CivicsChoicePanel_Choice : UIComponent
 	{
 		private struct ConstructibleItem

@@ -1,5 +1,6 @@
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	using Cyrotor.Framework.Localization;
 	using Cyrotor.Mercury.Interop;
 	using Cyrotor.Mercury.UI.Helpers;
@@ -10,7 +11,6 @@ namespace Cyrotor.Mercury.UI
 	using Cyrotor.UI.Windows;
 	using System.Collections.Generic;
 	using UnityEngine;
-	using Utils;
 
 	/// <summary>
 	/// Lists competitive deeds, reusing pooled item widgets across refreshes;

@@ -1,5 +1,6 @@
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	using Cyrotor.Mercury.Interop;
 	using Cyrotor.Mercury.Presentation;
 	using Cyrotor.Mercury.Sandbox;
@@ -10,7 +11,6 @@ namespace Cyrotor.Mercury.UI
 	using Cyrotor.UI.Renderers;
 	using UnityEngine;
 	using UnityEngine.Assertions;
-	using Utils;
 	using Cyrotor.Mercury.UI.Helpers;
 	using Cyrotor.Mercury.UI.UIFx;
 

@@ -1,4 +1,5 @@
 namespace Cyrotor.Mercury.UI;
+	using static Cyrotor.Mercury.UI.Utils;
 
 using Cyrotor;
 using Cyrotor.Mercury.Data.Tutorial;
@@ -6,7 +7,6 @@ using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Mercury.UI.Tooltips;
-using Cyrotor.Mercury.UI.Utils;
 using Cyrotor.Mercury.UI.Windows;
 using Cyrotor.UI;
 using Cyrotor.UI.Interactables;

@@ -6,10 +6,10 @@ using Cyrotor.UI.Layouts;
 using Cyrotor.UI.Renderers;
 using System.Collections.Generic;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     /// <summary>
     /// Lists how the local empire's followers split across religions, in one or two columns, or
     /// shows a single unanimity line when one religion holds every follower.

@@ -5,10 +5,10 @@ using Cyrotor.UI;
 using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     /// <summary>
     /// One line of the repartition: the religion's icon, a gauge and a rounded percentage for its
     /// share of the local followers.

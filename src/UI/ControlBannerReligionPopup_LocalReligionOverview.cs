@@ -6,10 +6,10 @@ using Cyrotor.UI;
 using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     /// <summary>
     /// Header of the popup for the current empire's religion; without a religion it shows the
     /// no-religion title and the optional secularism text instead.

@@ -8,11 +8,11 @@ using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI;
 using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Layouts;
-using Cyrotor.Mercury.UI.Utils;
 using UnityEngine;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	public class ControlBannerReligionPopup_TenetsGroup : UIComponent
 	{
 		[SerializeField]

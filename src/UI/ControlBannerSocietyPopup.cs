@@ -11,7 +11,6 @@ using Cyrotor.Mercury.Presentation.Help;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Mercury.UI.Tooltips;
-using Cyrotor.Mercury.UI.Utils;
 using Cyrotor.Mercury.UI.Windows;
 using Cyrotor.Mercury.Utils;
 using Cyrotor.UI;
@@ -23,6 +22,7 @@ using UnityEngine;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	public class ControlBannerSocietyPopup : GameWindow
 	{
 		[SerializeField]

@@ -17,11 +17,11 @@ using Cyrotor.UI.Events;
 using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Layouts;
 using Cyrotor.UI.Renderers;
-using Utils;
 using UnityEngine;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	public class ControlBannerTechnologyPopup : GameWindow
 	{
 		[Header("Empire Research Net")]

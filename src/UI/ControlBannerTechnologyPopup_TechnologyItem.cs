@@ -1,5 +1,6 @@
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     using System;
     using System.Collections.Generic;
     using Cyrotor.Mercury.Interop;
@@ -14,7 +15,6 @@ namespace Cyrotor.Mercury.UI
     using Cyrotor.UI.Renderers;
     using Cyrotor.UI.Styles.Scene;
     using UnityEngine;
-    using Utils;
     using Assert = Cyrotor.Assert;
 
     /// <summary>

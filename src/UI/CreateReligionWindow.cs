@@ -32,7 +32,6 @@ using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Text;
 using Cyrotor.UI.Windows;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {

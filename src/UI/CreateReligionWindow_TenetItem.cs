@@ -27,11 +27,11 @@ using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Text;
 using Cyrotor.UI.Windows;
 using UnityEngine;
-using Utils;
 
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     /// <summary>
     /// One selectable tenet row; its height feeds the scroll view height of the window.
     /// </summary>

@@ -30,13 +30,13 @@ using Cyrotor.UI.Windows;
 using Cyrotor.UI.Text;
 using UnityEngine;
 using UnityEngine.UI;
-using Utils;
 using Cyrotor.IO.Save;
 using Cyrotor.IO;
 
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     /// <summary>
     /// Panel showing progress toward claiming the next artificial wonder, and the button that
     /// toggles the artificial wonders window.

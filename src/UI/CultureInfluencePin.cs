@@ -6,10 +6,10 @@ using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI;
 using Cyrotor.UI.Interactables;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// Culture variant of the belief influence pin, where belief indices are used directly as
 	/// empire indices for icon, color and name.

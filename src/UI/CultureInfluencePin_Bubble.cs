@@ -30,12 +30,12 @@ namespace Cyrotor.Mercury.UI
 			{
 				return false;
 			}
-			string empireName = global::Utils.GameUtils.GetEmpireName(beliefInfo.ContestantBeliefIndex, EmpireColor.Secondary, false, false);
-			conversionDescription.Text = global::Utils.TextUtils.Localize("%CultureInfluencePinPanelTerritoryConversionDetail", empireName, (float)beliefInfo.NumberOfTurnBeforeConversion);
+			string empireName = global::Cyrotor.Mercury.UI.Utils.GameUtils.GetEmpireName(beliefInfo.ContestantBeliefIndex, EmpireColor.Secondary, false, false);
+			conversionDescription.Text = global::Cyrotor.Mercury.UI.Utils.TextUtils.Localize("%CultureInfluencePinPanelTerritoryConversionDetail", empireName, (float)beliefInfo.NumberOfTurnBeforeConversion);
 			// The gauge fills as turns run out, e.g. 2 turns left of 8 gives 1 - 2/8 = 0.75. A
 			// zero total turn count is shown as a full gauge rather than dividing by zero.
 			conversionGauge.MainValue = ((beliefInfo.NumberOfTurnForConversion != 0) ? (1f - (float)beliefInfo.NumberOfTurnBeforeConversion / (float)beliefInfo.NumberOfTurnForConversion) : 1f);
-			conversionGauge.MainBarColor = global::Utils.GameUtils.GetEmpireColor(beliefInfo.ContestantBeliefIndex, EmpireColor.Secondary, false);
+			conversionGauge.MainBarColor = global::Cyrotor.Mercury.UI.Utils.GameUtils.GetEmpireColor(beliefInfo.ContestantBeliefIndex, EmpireColor.Secondary, false);
 			return true;
 		}
 	}

@@ -8,7 +8,6 @@ using Cyrotor.UI;
 using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {
@@ -46,12 +45,12 @@ namespace Cyrotor.Mercury.UI
 				this.UITransform.VisibleSelf = false;
 				return;
 			}
-			this.picto.Texture = global::Utils.GameUtils.GetEmpireIcon(territoryBeliefInfo.OwnerBeliefIndex, default(ArmyFlags), false);
-			this.picto.Color = global::Utils.GameUtils.GetEmpireColor(territoryBeliefInfo.OwnerBeliefIndex, EmpireColor.Secondary, false);
+			this.picto.Texture = global::Cyrotor.Mercury.UI.Utils.GameUtils.GetEmpireIcon(territoryBeliefInfo.OwnerBeliefIndex, default(ArmyFlags), false);
+			this.picto.Color = global::Cyrotor.Mercury.UI.Utils.GameUtils.GetEmpireColor(territoryBeliefInfo.OwnerBeliefIndex, EmpireColor.Secondary, false);
 			// The amount comes from the snapshot's value for the selected territory's owner, not
 			// from the per-territory belief entry, and is rounded to an integer.
-			this.label.Text = global::Utils.FormatUtils.FormatAmount(Snapshots.SocietyCursorSnapshot.PresentationData.SelectedTerritoryOwnerCultureStrength, false, Rounding.Integer, false, 0, false);
-			this.tooltipTarget.Description = global::Utils.TextUtils.Localize("%CultureInfluencePinPanelCultureProductionDescription", global::Utils.GameUtils.GetEmpireName(territoryBeliefInfo.OwnerBeliefIndex, EmpireColor.Secondary, false, false), false);
+			this.label.Text = global::Cyrotor.Mercury.UI.Utils.FormatUtils.FormatAmount(Snapshots.SocietyCursorSnapshot.PresentationData.SelectedTerritoryOwnerCultureStrength, false, Rounding.Integer, false, 0, false);
+			this.tooltipTarget.Description = global::Cyrotor.Mercury.UI.Utils.TextUtils.Localize("%CultureInfluencePinPanelCultureProductionDescription", global::Cyrotor.Mercury.UI.Utils.GameUtils.GetEmpireName(territoryBeliefInfo.OwnerBeliefIndex, EmpireColor.Secondary, false, false), false);
 			this.tooltipTarget.CultureIndex = territoryBeliefInfo.OwnerBeliefIndex;
 			this.tooltipTarget.TerritoryIndex = Snapshots.SocietyCursorSnapshot.PresentationData.TerritoryIndex;
 			this.UITransform.VisibleSelf = true;
@@ -63,7 +62,7 @@ namespace Cyrotor.Mercury.UI
 			CultureInfluencePin_CultureProductionGroup.TooltipTarget tooltipTarget = this.tooltipTarget;
 			// Falls back to the enum name when the culture resource has no UI mapper or no title,
 			// so the tooltip title is never null.
-			string title = global::Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(UIResourceType.Culture)?.Title;
+			string title = global::Cyrotor.Mercury.UI.Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(UIResourceType.Culture)?.Title;
 			if (title == null)
 			{
 				title = UIResourceType.Culture.ToString();

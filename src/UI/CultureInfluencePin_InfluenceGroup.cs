@@ -77,7 +77,7 @@ namespace Cyrotor.Mercury.UI
 					StringValue = this.currentInfluenceItems.Count.ToString(),
 					FloatValue = (float)this.currentInfluenceItems.Count
 				};
-				this.influenceItemsTitle.Text = global::Utils.TextUtils.Localize("%CultureInfluencePinPanelInfluenceItemsTitle", ref localizedStringParameter);
+				this.influenceItemsTitle.Text = global::Cyrotor.Mercury.UI.Utils.TextUtils.Localize("%CultureInfluencePinPanelInfluenceItemsTitle", ref localizedStringParameter);
 			}
 		}
 
@@ -112,17 +112,17 @@ namespace Cyrotor.Mercury.UI
 			{
 				return;
 			}
-			string empireName = global::Utils.GameUtils.GetEmpireName(beliefInfo.InfluencerBeliefIndex, EmpireColor.Secondary, false, false);
-			this.influencerLabel.Text = global::Utils.GameUtils.GetEmpireName(beliefInfo.InfluencerBeliefIndex, EmpireColor.Secondary, false, false);
-			this.influencerLabel.Color = global::Utils.GameUtils.GetEmpireColor(beliefInfo.InfluencerBeliefIndex, EmpireColor.Secondary, false);
+			string empireName = global::Cyrotor.Mercury.UI.Utils.GameUtils.GetEmpireName(beliefInfo.InfluencerBeliefIndex, EmpireColor.Secondary, false, false);
+			this.influencerLabel.Text = global::Cyrotor.Mercury.UI.Utils.GameUtils.GetEmpireName(beliefInfo.InfluencerBeliefIndex, EmpireColor.Secondary, false, false);
+			this.influencerLabel.Color = global::Cyrotor.Mercury.UI.Utils.GameUtils.GetEmpireColor(beliefInfo.InfluencerBeliefIndex, EmpireColor.Secondary, false);
 			// Reuses the shared one-parameter array. Its contents are overwritten on every call,
 			// so they must be used right away by the Localize call below.
-			global::Utils.TextUtils.LocalizationParametersByLength[1][0] = new LocalizedStringParameter
+			global::Cyrotor.Mercury.UI.Utils.TextUtils.LocalizationParametersByLength[1][0] = new LocalizedStringParameter
 			{
 				StringValue = empireName
 			};
 			// The English text is the fallback shown when the localization key has no entry.
-			this.influencerTooltip.Message = UIServiceAccessManager.LocalizationService.Localize("%CultureInfluencePinPanelTerritoryInfluencerDescription", "This Territory is currently part of " + empireName + " sphere of influence, as they were able to maintain the highest hold over it for several turns in a row. You need to have the biggest sphere of influence on this Territory to maintain or win it.", global::Utils.TextUtils.LocalizationParametersByLength[1]);
+			this.influencerTooltip.Message = UIServiceAccessManager.LocalizationService.Localize("%CultureInfluencePinPanelTerritoryInfluencerDescription", "This Territory is currently part of " + empireName + " sphere of influence, as they were able to maintain the highest hold over it for several turns in a row. You need to have the biggest sphere of influence on this Territory to maintain or win it.", global::Cyrotor.Mercury.UI.Utils.TextUtils.LocalizationParametersByLength[1]);
 		}
 
 		private void RefreshConversionGroup(ref TerritoryBeliefInfo beliefInfo)
@@ -136,10 +136,10 @@ namespace Cyrotor.Mercury.UI
 			}
 			// Progress is 1 - remaining/total, e.g. 3 left of 12 gives 0.75.
 			this.conversionGauge.MainValue = 1f - (float)beliefInfo.NumberOfTurnBeforeConversion / (float)beliefInfo.NumberOfTurnForConversion;
-			this.conversionGauge.MainBarColor = global::Utils.GameUtils.GetEmpireColor(beliefInfo.ContestantBeliefIndex, EmpireColor.Primary, false);
-			string empireName = global::Utils.GameUtils.GetEmpireName(beliefInfo.ContestantBeliefIndex, EmpireColor.Secondary, false, false);
-			this.conversionLabel.Text = global::Utils.TextUtils.Localize("%CultureInfluencePinPanelTerritoryConversionDetail", empireName, (float)beliefInfo.NumberOfTurnBeforeConversion);
-			this.conversionTooltip.Message = global::Utils.TextUtils.Localize("%CultureInfluencePinPanelTerritoryConversionDescription", empireName, (float)beliefInfo.NumberOfTurnBeforeConversion);
+			this.conversionGauge.MainBarColor = global::Cyrotor.Mercury.UI.Utils.GameUtils.GetEmpireColor(beliefInfo.ContestantBeliefIndex, EmpireColor.Primary, false);
+			string empireName = global::Cyrotor.Mercury.UI.Utils.GameUtils.GetEmpireName(beliefInfo.ContestantBeliefIndex, EmpireColor.Secondary, false, false);
+			this.conversionLabel.Text = global::Cyrotor.Mercury.UI.Utils.TextUtils.Localize("%CultureInfluencePinPanelTerritoryConversionDetail", empireName, (float)beliefInfo.NumberOfTurnBeforeConversion);
+			this.conversionTooltip.Message = global::Cyrotor.Mercury.UI.Utils.TextUtils.Localize("%CultureInfluencePinPanelTerritoryConversionDescription", empireName, (float)beliefInfo.NumberOfTurnBeforeConversion);
 			this.conversionGroup.UITransform.VisibleSelf = true;
 		}
 	}

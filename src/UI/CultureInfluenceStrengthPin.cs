@@ -7,12 +7,12 @@ using Cyrotor.UI;
 using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
-using Utils;
 using static Cyrotor.Mercury.Interop.BaseBeliefSnapshotData;
 using static Cyrotor.Mercury.Interop.SocietyCursorSnapshot;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// Shows how strongly one culture influences one territory, with its border colored in that
 	/// empire's secondary color.

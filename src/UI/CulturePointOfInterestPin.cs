@@ -12,10 +12,10 @@ using Cyrotor.UI.Renderers;
 using System;
 using System.Text;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// Map marker for a natural or artificial wonder. It is colored by owner and has a tooltip
 	/// specific to its kind.
@@ -173,7 +173,7 @@ namespace Cyrotor.Mercury.UI
 			// GameUtils.StringBuilder is shared, so it is cleared before the description is built
 			// and read back only at the end of this method.
 			GameUtils.StringBuilder.Clear();
-			UIMapper uiMapper = global::Utils.DataUtils.GetUIMapper(name);
+			UIMapper uiMapper = global::Cyrotor.Mercury.UI.Utils.DataUtils.GetUIMapper(name);
 			if (uiMapper != null)
 			{
 				this.naturalWonderTooltipTarget.Title = uiMapper.Title;

@@ -2,7 +2,6 @@ using System;
 using Cyrotor.Graphics.Text;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Mercury.UI.Styles;
-using Cyrotor.Mercury.UI.Utils;
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Styles;
@@ -12,6 +11,7 @@ using UnityEngine;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
   /// <summary>
   /// Draws a badge whose shape is picked by shapeType, with an icon centred in the shape and an
   /// optional amount label placed to the left of the shape.

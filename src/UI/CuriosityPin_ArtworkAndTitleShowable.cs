@@ -1,5 +1,4 @@
 using Cyrotor.Mercury.Data.Simulation;
-using Cyrotor.Mercury.UI.Utils;
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Windows;
@@ -8,6 +7,7 @@ using UnityEngine;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
   [ExecuteInEditMode]
   public class CuriosityPin_ArtworkAndTitleShowable : UIPanel
   {

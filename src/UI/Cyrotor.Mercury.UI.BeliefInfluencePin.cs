@@ -30,12 +30,12 @@ using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.UI.Utils;
 using Cyrotor.Mercury.UI.Windows;
 using Cyrotor.Mercury.UI.Tooltips;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     public abstract class BeliefInfluencePin : Pin<TerritoryBeliefInfo>, Cyrotor.UI.Styles.Scene.IUIStyleTarget
     {
         #region Nested Types

@@ -29,7 +29,6 @@ using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.UI;
-using Cyrotor.Mercury.UI.Utils;
 using Cyrotor.Mercury.UI.Windows;
 
 namespace Cyrotor.Mercury.UI

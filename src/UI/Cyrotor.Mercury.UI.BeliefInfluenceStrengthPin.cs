@@ -39,7 +39,6 @@ using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI;
 using Cyrotor.Mercury.UI.Overlay.WorldPositionables.Items;
-using Cyrotor.Mercury.UI.Utils;
 using Cyrotor.Mercury.UI.Windows;
 using Cyrotor.Mercury.UI.Windows.Diplomacy;
 using Cyrotor.Mercury.UI.Tooltips;

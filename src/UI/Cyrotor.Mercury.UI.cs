@@ -15,7 +15,6 @@ using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI;
 using Cyrotor.UI.Windows;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {

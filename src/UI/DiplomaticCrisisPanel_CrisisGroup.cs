@@ -15,9 +15,9 @@ using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Windows;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI;
+	using static Cyrotor.Mercury.UI.Utils;
 
 public class DiplomaticCrisisPanel_CrisisGroup : UIShowable
 {

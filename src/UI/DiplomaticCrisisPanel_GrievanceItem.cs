@@ -1,5 +1,6 @@
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     using Cyrotor.Mercury.Data;
     using Cyrotor.Mercury.Data.GameTranslation;
     using Cyrotor.Mercury.Data.Tutorial;
@@ -15,7 +16,6 @@ namespace Cyrotor.Mercury.UI
     using Cyrotor.UI.Renderers;
     using Cyrotor.UI.Timers;
     using System;
-    using Utils;
     using UnityEngine;
 
     /// <summary>

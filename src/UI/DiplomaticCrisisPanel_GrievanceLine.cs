@@ -14,6 +14,7 @@ using UnityEngine.UI;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// One row of the crisis view showing a single grievance; Bind sets the parts that stay fixed,
 	/// Refresh sets the parts that change each turn.

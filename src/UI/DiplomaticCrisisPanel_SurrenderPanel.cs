@@ -18,6 +18,7 @@ using UnityEngine;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	public partial class DiplomaticCrisisPanel_SurrenderPanel : UIShowable, IComparer<ISurrenderTermItem>
 	{
 		/// <summary>

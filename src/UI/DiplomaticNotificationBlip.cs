@@ -25,10 +25,10 @@ using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Text;
 using Cyrotor.UI.Windows;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     /// <summary>
     /// Icon with a tooltip for the current diplomatic notification type.
     /// </summary>

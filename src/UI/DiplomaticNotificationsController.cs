@@ -8,10 +8,10 @@ using System.Collections.ObjectModel;
 
 using UnityEngine;
 
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     /// <summary>
     /// Computes, for each rival major empire and each diplomatic screen mode, the highest alert
     /// level to show on that tab, from unread notifications and active pending obligations, and

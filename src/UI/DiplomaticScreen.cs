@@ -20,6 +20,7 @@ using UnityEngine;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     /// <summary>
     /// Window that shows the local empire's leader next to another empire's leader, with one tab
     /// panel per DiplomaticScreenMode. Changing the other empire replays rebindAnimator, and the

@@ -11,13 +11,14 @@ using Cyrotor.UI;
 using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
-using DataUtils = Cyrotor.Mercury.UI.Utils.DataUtils;
-using FormatUtils = Cyrotor.Mercury.UI.Utils.FormatUtils;
-using GameUtils = Cyrotor.Mercury.UI.Utils.GameUtils;
-using TextUtils = Cyrotor.Mercury.UI.Utils.TextUtils;
+using DataUtils = Cyrotor.Mercury.UI.Helpers.DataUtils;
+using FormatUtils = Cyrotor.Mercury.UI.Helpers.FormatUtils;
+using GameUtils = Cyrotor.Mercury.UI.Helpers.GameUtils;
+using TextUtils = Cyrotor.Mercury.UI.Helpers.TextUtils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// One diplomacy button bound to a single action. It keeps a tooltip target that Refresh
 	/// rebuilds from the diplomacy snapshots each time it runs.

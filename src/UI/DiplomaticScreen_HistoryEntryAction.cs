@@ -10,7 +10,6 @@ using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.UI.Utils;
 using Cyrotor.Mercury.UI.ViewModels;
 using Cyrotor.UI;
 using Cyrotor.UI.Binding;
@@ -23,6 +22,7 @@ using UnityEngine;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	public class DiplomaticScreen_HistoryEntryAction : UIComponent, IComparer<DiplomaticScreen_HistoryEntryAction>
 	{
 		[SerializeField]

@@ -12,7 +12,7 @@ using UnityEngine;
 
 namespace Cyrotor.Mercury.UI
 {
-    using Utils;
+	using static Cyrotor.Mercury.UI.Utils;
 
     /// <summary>
     /// Top strip of the diplomatic screen for the relation with the empire under the diplomatic

@@ -8,7 +8,7 @@ using UnityEngine;
 
 namespace Cyrotor.Mercury.UI
 {
-    using Utils;
+	using static Cyrotor.Mercury.UI.Utils;
 
     /// <summary>
     /// Shows the entries of a SubtitleElement one after another, each for its Seconds, and animates

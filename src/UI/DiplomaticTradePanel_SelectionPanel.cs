@@ -15,13 +15,13 @@ using Cyrotor.UI.Windows;
 
 using UnityEngine;
 
-using Utils;
 
 using static Cyrotor.Mercury.Presentation.Presentation;
 
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// Panel for buying one trade route to a resource deposit; its state is the extractor GUID,
 	/// tile and deposit index taken from the diplomatic cursor snapshot, with -1 meaning nothing is

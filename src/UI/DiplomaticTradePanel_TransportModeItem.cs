@@ -10,11 +10,11 @@ using Cyrotor.UI.Renderers;
 
 using UnityEngine;
 
-using Utils;
 
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// One toggle row for a single transport path type, with its icon, price and a tooltip of
 	/// failure reasons.

@@ -17,7 +17,6 @@ using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.Simulation.Rendering;
 using Cyrotor.Mercury.UI;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.UI.Utils;
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Text;
@@ -25,6 +24,7 @@ using Cyrotor.UI.Windows;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	public class DiplomaticTreatiesPanel : UIShowable, IDiplomaticPanel
 	{
 		[SerializeField]

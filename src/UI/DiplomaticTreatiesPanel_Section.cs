@@ -13,9 +13,9 @@ using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI.Automation;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.UI.Utils;
 
 namespace Cyrotor.Mercury.UI {
+	using static Cyrotor.Mercury.UI.Utils;
 	public class DiplomaticTreatiesPanel_Section : UIComponent {
 		public event Action<AgreementCategory, int> OnAgreementClick;
 

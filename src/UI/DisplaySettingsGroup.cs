@@ -17,6 +17,7 @@ using UnityEngine;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
   /// <summary>
   /// Display options panel. A display mode or resolution change is applied at once and then rolled
   /// back unless it is confirmed within 10 seconds.

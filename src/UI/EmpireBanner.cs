@@ -19,12 +19,12 @@ using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Windows;
 using UnityEngine;
 using UnityEngine.UI;
-using Utils;
 
 #pragma warning disable 1591
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     public class EmpireBanner : GameWindow, IEmpireBanner
     {
         /// <summary>

@@ -11,6 +11,7 @@ using UnityEngine;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     public abstract class EmpireScreen_CulturePanelSection : UIComponent
     {
         #region Fields

@@ -17,6 +17,7 @@ using UnityEngine.UI;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     /// <summary>
     /// One achievement-star card. It shows the medal picto, progress and reward text, one star
     /// image per threshold (or an "unlocked/total" label when there are too few images), and plays

@@ -15,6 +15,7 @@ using Cyrotor.Framework.Localization;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     /// <summary>
     /// The era-stars section of the empire culture panel. Era 0 uses a prehistory layout with its
     /// own item pool and white separators; later eras use regular cards.

@@ -15,6 +15,7 @@ using Cyrotor.Mercury.UI.Modals;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     /// <summary>
     /// A tile showing the trait inherited from one era, or marking it as future or invalid, with
     /// first and last styling for the ends of the row.

@@ -3,7 +3,6 @@ using Cyrotor.Mercury.Simulation;
 using Cyrotor.UI.Bindings;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Presentation;
-using Cyrotor.Mercury.UI.Utils;
 using Cyrotor.UI;
 using Cyrotor.Mercury.UI.UIFx;
 using Cyrotor.Mercury.UI.Helpers;
@@ -11,6 +10,7 @@ using Cyrotor.UI.Windows;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
   /// <summary>
   /// Portrait, name, emblem and running fame total of the empire being presented.
   /// </summary>

@@ -1,8 +1,8 @@
-using Cyrotor.Mercury.UI.Utils;
 using Cyrotor.UI;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
   /// <summary>
   /// Deed entry whose tooltip shows localized title, description and fame reward.
   /// </summary>

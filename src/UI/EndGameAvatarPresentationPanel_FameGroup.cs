@@ -325,7 +325,7 @@ namespace Cyrotor.Mercury.UI
             this.deedsFameValue = FixedPoint.Zero;
             this.eraStarsFameValue = FixedPoint.Zero;
 
-            StaticString eraDefinitionName = Cyrotor.Mercury.Utils.GameUtils.Eras.GetEraDefinition(eraIndex).Name;
+            StaticString eraDefinitionName = Cyrotor.Mercury.UI.Utils.GameUtils.Eras.GetEraDefinition(eraIndex).Name;
             EraUIMapper eraMapper = Utils.DataUtils.GetUIMapper<EraUIMapper>(eraDefinitionName);
             this.eraNameLabel.Text = eraMapper?.EraFullName ?? eraDefinitionName;
             this.eraSymbolLabel.Text = Utils.FormatUtils.ToRoman(eraIndex);

@@ -3,9 +3,9 @@ using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
 using System;
 using UnityEngine;
-using Utils;
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     /// <summary>
     /// One selectable empire entry: shows the empire's color and icon, and reports its index
     /// through SwitchOn whenever the toggle switches.

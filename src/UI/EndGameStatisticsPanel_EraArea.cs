@@ -1,9 +1,9 @@
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
-using Utils;
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     /// <summary>
     /// One shaded era band; the Roman numeral label is shown only when it fits inside the band.
     /// </summary>

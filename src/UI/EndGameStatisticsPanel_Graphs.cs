@@ -6,9 +6,9 @@ using Cyrotor.UI;
 using Cyrotor.UI.Windows;
 using System;
 using UnityEngine;
-using Utils;
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     /// <summary>
     /// One line graph per empire over a shared frame, plus a shadow graph that copies the
     /// highlighted empire.

@@ -3,9 +3,9 @@ using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI.Renderers;
 using Cyrotor.UI;
 using UnityEngine;
-using Utils;
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     /// <summary>
     /// One summary line, such as territories or battles won, for the shown empire.
     /// </summary>

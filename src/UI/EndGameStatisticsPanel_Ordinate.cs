@@ -1,9 +1,9 @@
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
-using Utils;
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     public class EndGameStatisticsPanel_Ordinate : UIComponent
     {
         [SerializeField]

@@ -16,6 +16,7 @@ using Utils = Cyrotor.Mercury.UI.Helpers.UIUtils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
   public class EndGameStatisticsPanel_PlayerInfo : UIShowable
   {
     [SerializeField]

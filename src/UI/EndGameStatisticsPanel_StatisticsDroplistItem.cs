@@ -12,6 +12,7 @@ using Utils = Cyrotor.Mercury.UI.Helpers.UIUtils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
   public class EndGameStatisticsPanel_StatisticsDroplistItem : UIComponent
   {
     [SerializeField]

@@ -1,8 +1,8 @@
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     using Cyrotor.UI;
     using Cyrotor.UI.Renderers;
-    using Utils;
 
     public class EndOfStateShareStatItem : UIComponent
     {

@@ -38,7 +38,6 @@ using Cyrotor.Mercury.Terrain.Fx;
 using Cyrotor.Mercury.UI;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Mercury.UI.UIFx;
-using Cyrotor.Mercury.UI.Utils;
 using Cyrotor.Mercury.UI.Windows;
 using Cyrotor.UI;
 using Cyrotor.UI.Animations;
@@ -60,6 +59,7 @@ using Cyrotor.Xml.Serialization.Descriptor;
 using UnityEngine;
 
 namespace Cyrotor.Mercury.UI {
+	using static Cyrotor.Mercury.UI.Utils;
   public class EndTurnWindow : GameWindow, IMandatoriesListener {
     /// <summary>
     /// Priority values for the built-in overrides, where a lower value takes precedence in

@@ -11,11 +11,11 @@ using Cyrotor.UI.Windows;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Utils;
 using static Cyrotor.Diagnostics;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     /// <summary>
     /// Shows status badges for one entity in a limited width. Categories that do not fit are
     /// counted in a trailing label, and its tooltip lists them.

@@ -22,10 +22,10 @@ using Cyrotor.Mercury.StateShare;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// Last step of onboarding: empire colour and symbol picks, plus buttons that hand every
 	/// navigation request to the IFTUXScreen client set in PostLoad.

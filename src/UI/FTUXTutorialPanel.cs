@@ -13,10 +13,10 @@ using Cyrotor.UI.Tooltips;
 using Cyrotor.UI.Windows;
 using UnityEngine;
 using UnityEngine.UI;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     /// <summary>
     /// First onboarding step: one toggle card per valid profile config, and Next is enabled only
     /// when the current profile has a valid config.

@@ -4,10 +4,10 @@ using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Mappers;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// Card for one profile showing its title, art and tutorial level; toggling it selects that
 	/// profile on the client.

@@ -86,16 +86,16 @@ namespace Cyrotor.Mercury.UI
 			// The returned wrapper is not used; this window reads everything from the current
 			// empire instead.
 			WindowsUtils.NotificationsController.FindNotificationDataWrapper(data.Id);
-			ref EmpireInfo currentEmpireInfo = ref global::Utils.GameUtils.GetCurrentEmpireInfo();
-			FactionDefinition factionDefinition = global::Utils.GameUtils.GetFactionDefinition((int)currentEmpireInfo.EmpireIndex);
-			FactionUIMapper uIMapper = global::Utils.DataUtils.GetUIMapper<FactionUIMapper>(((OdinDatatableElement)factionDefinition).Name);
-			EraDefinition eraDefinitionFromEmpireIndex = global::Utils.GameUtils.GetEraDefinitionFromEmpireIndex((int)currentEmpireInfo.EmpireIndex);
+			ref EmpireInfo currentEmpireInfo = ref global::Cyrotor.Mercury.UI.Utils.GameUtils.GetCurrentEmpireInfo();
+			FactionDefinition factionDefinition = global::Cyrotor.Mercury.UI.Utils.GameUtils.GetFactionDefinition((int)currentEmpireInfo.EmpireIndex);
+			FactionUIMapper uIMapper = global::Cyrotor.Mercury.UI.Utils.DataUtils.GetUIMapper<FactionUIMapper>(((OdinDatatableElement)factionDefinition).Name);
+			EraDefinition eraDefinitionFromEmpireIndex = global::Cyrotor.Mercury.UI.Utils.GameUtils.GetEraDefinitionFromEmpireIndex((int)currentEmpireInfo.EmpireIndex);
 			BindCityCreation(eraDefinitionFromEmpireIndex);
-			EraUIMapper uIMapper2 = global::Utils.DataUtils.GetUIMapper<EraUIMapper>(((DatatableElement)eraDefinitionFromEmpireIndex).Name);
+			EraUIMapper uIMapper2 = global::Cyrotor.Mercury.UI.Utils.DataUtils.GetUIMapper<EraUIMapper>(((DatatableElement)eraDefinitionFromEmpireIndex).Name);
 			// A missing faction or era UI mapper falls back to error text built from the
 			// definition name rather than failing the bind.
-			description.Text = global::Utils.TextUtils.Localize("%FactionEvolutionImmersiveWindowDescription", (UnityEngine.Object)uIMapper != (UnityEngine.Object)null ? global::Utils.TextUtils.Localize(((UIMapper)uIMapper).Title, false) : global::Utils.TextUtils.ErrorText(((OdinDatatableElement)factionDefinition).Name.ToString()), (UnityEngine.Object)uIMapper2 != (UnityEngine.Object)null ? global::Utils.TextUtils.Localize(uIMapper2.EraFullName, false) : global::Utils.TextUtils.ErrorText(((DatatableElement)eraDefinitionFromEmpireIndex).Name.ToString()), false, false);
-			((UIAbstractImage)artwork).Texture = global::Utils.DataUtils.GetUIMapper(((OdinDatatableElement)factionDefinition).Name)?.GetImage(DataUtils.ImageSize.Tooltip) ?? UITexture.None;
+			description.Text = global::Cyrotor.Mercury.UI.Utils.TextUtils.Localize("%FactionEvolutionImmersiveWindowDescription", (UnityEngine.Object)uIMapper != (UnityEngine.Object)null ? global::Cyrotor.Mercury.UI.Utils.TextUtils.Localize(((UIMapper)uIMapper).Title, false) : global::Cyrotor.Mercury.UI.Utils.TextUtils.ErrorText(((OdinDatatableElement)factionDefinition).Name.ToString()), (UnityEngine.Object)uIMapper2 != (UnityEngine.Object)null ? global::Cyrotor.Mercury.UI.Utils.TextUtils.Localize(uIMapper2.EraFullName, false) : global::Cyrotor.Mercury.UI.Utils.TextUtils.ErrorText(((DatatableElement)eraDefinitionFromEmpireIndex).Name.ToString()), false, false);
+			((UIAbstractImage)artwork).Texture = global::Cyrotor.Mercury.UI.Utils.DataUtils.GetUIMapper(((OdinDatatableElement)factionDefinition).Name)?.GetImage(DataUtils.ImageSize.Tooltip) ?? UITexture.None;
 			((Behaviour)artwork).enabled = ((UIAbstractImage)artwork).TextureRef.IsDefined;
 			// Only the era star matching the faction's gameplay orientation is shown; the first
 			// match wins.
@@ -131,7 +131,7 @@ namespace Cyrotor.Mercury.UI
 			ConstructibleDefinition constructibleDefinition = null;
 			// A missing constructible turns the hint off with a warning instead of binding null
 			// data.
-			if (flag && !global::Utils.GameUtils.TryGetConstructibleDefinition(InstantiateExtensionCityCampCenter, ref constructibleDefinition))
+			if (flag && !global::Cyrotor.Mercury.UI.Utils.GameUtils.TryGetConstructibleDefinition(InstantiateExtensionCityCampCenter, ref constructibleDefinition))
 			{
 				Diagnostics.LogWarning($"Constructible '{InstantiateExtensionCityCampCenter}' not longer exists. I therefore, no longer know how to explain how City can be built...");
 				flag = false;
@@ -139,7 +139,7 @@ namespace Cyrotor.Mercury.UI
 			((UIComponent)cityCreationGroup).UITransform.VisibleSelf = flag;
 			if (flag)
 			{
-				UIMapper uIMapper = global::Utils.DataUtils.GetUIMapper(InstantiateExtensionCityCampCenter);
+				UIMapper uIMapper = global::Cyrotor.Mercury.UI.Utils.DataUtils.GetUIMapper(InstantiateExtensionCityCampCenter);
 				((UIComponent)cityCreationGroup).UITransform.VisibleSelf = eraDefinition.EraIndex == 1;
 				// The portrait, tooltip target and tooltip share one definition so the icon and
 				// hover text agree.
@@ -147,7 +147,7 @@ namespace Cyrotor.Mercury.UI
 				cityCreationPortrait.ConstructibleTexture = uIMapper.GetImage(DataUtils.ImageSize.Small);
 				cityCreationTooltipTarget.Refresh(constructibleDefinition);
 				cityCreationTooltip.Bind(TooltipUtils.Constructible, (object)cityCreationTooltipTarget, (object)null);
-				cityCreationDescription.Text = global::Utils.TextUtils.Localize("%FactionEvolutionImmersiveWindowCityCreationDescription", (UnityEngine.Object)uIMapper != (UnityEngine.Object)null ? global::Utils.TextUtils.Localize(uIMapper.Title, false) : global::Utils.TextUtils.ErrorText(InstantiateExtensionCityCampCenter.ToString()), false);
+				cityCreationDescription.Text = global::Cyrotor.Mercury.UI.Utils.TextUtils.Localize("%FactionEvolutionImmersiveWindowCityCreationDescription", (UnityEngine.Object)uIMapper != (UnityEngine.Object)null ? global::Cyrotor.Mercury.UI.Utils.TextUtils.Localize(uIMapper.Title, false) : global::Cyrotor.Mercury.UI.Utils.TextUtils.ErrorText(InstantiateExtensionCityCampCenter.ToString()), false);
 			}
 		}
 

@@ -5,7 +5,6 @@ using Cyrotor.UI.Styles.Scene;
 using Cyrotor.UI.Text;
 using Cyrotor.Mercury.UI.Helpers;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {

@@ -8,8 +8,6 @@ using Cyrotor.Mercury.HttpRequest;
 using Cyrotor.Mercury.PlayerProfile;
 using Cyrotor.Mercury.Runtime;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.UI.Utils;
-using Cyrotor.Mercury.UI.Utils.Extensions;
 using Cyrotor.Steamworks;
 using Cyrotor.UI;
 using Cyrotor.UI.Changesets;
@@ -20,6 +18,7 @@ using UnityEngine;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     public class G2GConnectionScreen : UIWindow
     {
         public override bool CatchInputEvent(ref InputEvent inputEvent)

@@ -8,10 +8,10 @@ using Cyrotor.UI.Animations;
 using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     /// <summary>
     /// Selectable card for one value of a game option; raises Selection when its toggle switches,
     /// in either direction.

@@ -1,4 +1,5 @@
 namespace Cyrotor.Mercury.UI {
+	using static Cyrotor.Mercury.UI.Utils;
     using System.Collections;
     using System.Collections.Generic;
     using Cyrotor;
@@ -17,10 +18,6 @@ namespace Cyrotor.Mercury.UI {
     using Cyrotor.Mercury.Session;
     using System;
 	using Cyrotor.Framework.Profiling;
-    using Utils;
-    using Utils.TextExtension;
-    using Utils.GameExtension;
-    using Utils.TransformExtension;
     using Cyrotor.Framework.Session;
 
     /// <summary>

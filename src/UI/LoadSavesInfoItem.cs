@@ -24,6 +24,7 @@ using Utils = Cyrotor.Mercury.UI.Helpers.UIUtils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
   public class LoadSavesInfoItem : UIComponent
     , IComparable<LoadSavesInfoItem>
   {

@@ -5,7 +5,6 @@
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.UI.Data;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.UI.Utils;
 
 #endregion
 

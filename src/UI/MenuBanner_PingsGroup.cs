@@ -4,10 +4,10 @@ using Cyrotor.UI;
 using Cyrotor.UI.Windows;
 using System;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     public class MenuBanner_PingsGroup : UIPanel
     {
         [SerializeField]

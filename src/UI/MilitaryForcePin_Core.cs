@@ -9,10 +9,11 @@ using Cyrotor.UI.Animations.Scene;
 using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Windows;
 using UnityEngine;
-using GameUtils = Cyrotor.Mercury.UI.Utils.GameUtils;
+using GameUtils = Cyrotor.Mercury.UI.Helpers.GameUtils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// Draws the shared body of an army or squadron pin: empire colours, unit count, health gauge
 	/// and strength badge.

@@ -1,5 +1,6 @@
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	using Cyrotor.Mercury.Data.Simulation;
 	using Cyrotor.Mercury.Interop;
 	using Cyrotor.Mercury.Presentation;
@@ -13,7 +14,6 @@ namespace Cyrotor.Mercury.UI
 	using Cyrotor.UI.Renderers;
 	using Cyrotor.UI.Windows;
 	using UnityEngine;
-	using Utils;
 
 	/// <summary>
 	/// Header panel for the minor faction under the settlement cursor. Content is read from

@@ -1,5 +1,6 @@
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	using Cyrotor.Framework;
 	using Cyrotor.Mercury.Data.Simulation;
 	using Cyrotor.Mercury.Interop;
@@ -13,7 +14,6 @@ namespace Cyrotor.Mercury.UI
 	using System;
 	using System.Collections.Generic;
 	using UnityEngine;
-	using Utils;
 
 	using Cyrotor;
 	using Rounding = Cyrotor.Mercury.UI.Helpers.Rounding;

@@ -1,5 +1,6 @@
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	using Cyrotor;
 	using Cyrotor.Mercury.Data.Simulation;
 	using Cyrotor.Mercury.Interop;
@@ -10,7 +11,6 @@ namespace Cyrotor.Mercury.UI
 	using Cyrotor.UI.Layouts;
 	using Cyrotor.UI.Renderers;
 	using UnityEngine;
-	using Utils;
 
 	/// <summary>
 	/// Draws the local and minor empire cursors on one ideology axis, with graduations spanning the

@@ -13,10 +13,10 @@ using Cyrotor.UI.Layouts;
 using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Windows;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     /// <summary>
     /// Contents for the 'Relations' tab of the <see cref="MinorFactionSelectionPanel"/>
     /// </summary>

@@ -11,10 +11,10 @@ using Cyrotor.UI;
 using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
   /// <summary>
   /// One priced action button in the relations panel; Bind may be called every refresh, so
   /// per-action work is cached on the action type.
@@ -56,7 +56,7 @@ namespace Cyrotor.Mercury.UI
       if (action != this.minorFactionActionType)
       {
         this.minorFactionActionType = action;
-        UIMapper enumUiMapper = global::Utils.DataUtils.EnumUIMappers.GetEnumUIMapper((Enum) action);
+        UIMapper enumUiMapper = global::Cyrotor.Mercury.UI.Utils.DataUtils.EnumUIMappers.GetEnumUIMapper((Enum) action);
         this.icon.Texture = enumUiMapper?.GetImage(Cyrotor.Mercury.UI.Helpers.DataUtils.ImageSize.Picto) ?? UITexture.None;
         this.tooltipTarget.Title = enumUiMapper?.Title ?? TextUtils.ErrorText("Missing UIMapper");
         this.tooltipTarget.Description = enumUiMapper?.Description ?? TextUtils.ErrorText("Missing UIMapper for UIMinorFactionActionType: '" + action.ToString() + "'");

@@ -2,10 +2,10 @@ using Cyrotor.Mercury.Interop;
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
   /// <summary>
   /// Gauge entry for the local empire, adding its icon, stock value and rank.
   /// </summary>
@@ -28,9 +28,9 @@ namespace Cyrotor.Mercury.UI
       string amount = FormatUtils.FormatAmount(relation.PatronageStock);
       GameUtils.StringBuilder.Clear();
       if (fixedPoint != FixedPoint.Zero)
-        global::Utils.TextUtils.StartLocalize("%MinorFactionScreenPatronageStockNet", (byte) 2).AddParam(amount, false).AddParam(FormatUtils.FormatAmount(fixedPoint, false, default(Cyrotor.Mercury.UI.Helpers.Rounding), true), false).Translate(GameUtils.StringBuilder, "{0} ({1}/[Turn])");
+        global::Cyrotor.Mercury.UI.Utils.TextUtils.StartLocalize("%MinorFactionScreenPatronageStockNet", (byte) 2).AddParam(amount, false).AddParam(FormatUtils.FormatAmount(fixedPoint, false, default(Cyrotor.Mercury.UI.Helpers.Rounding), true), false).Translate(GameUtils.StringBuilder, "{0} ({1}/[Turn])");
       else
-        global::Utils.TextUtils.StartLocalize("%MinorFactionScreenPatronageStock", (byte) 1).AddParam(amount, false).Translate(GameUtils.StringBuilder, "{0}");
+        global::Cyrotor.Mercury.UI.Utils.TextUtils.StartLocalize("%MinorFactionScreenPatronageStock", (byte) 1).AddParam(amount, false).Translate(GameUtils.StringBuilder, "{0}");
       this.valueLabel.Text = GameUtils.StringBuilder.ToString();
       // Rank is zero-based, displayed one-based.
       this.rankLabel.Text = FormatUtils.FormatRank(rank + 1);

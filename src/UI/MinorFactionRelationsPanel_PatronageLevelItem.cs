@@ -6,7 +6,6 @@ using Cyrotor.UI;
 using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {
@@ -82,9 +81,9 @@ namespace Cyrotor.Mercury.UI
 
     private void BindTooltip(ref MinorPatronageGaugeLevel level)
     {
-      UIMapper uiMapper = global::Utils.DataUtils.GetUIMapper(level.Descriptor.ElementName);
+      UIMapper uiMapper = global::Cyrotor.Mercury.UI.Utils.DataUtils.GetUIMapper(level.Descriptor.ElementName);
       // Falls back to the descriptor name as error text when no mapper exists.
-      this.tooltipTarget.Title = uiMapper?.Title ?? global::Utils.TextUtils.ErrorText(level.Descriptor.ElementName.ToString());
+      this.tooltipTarget.Title = uiMapper?.Title ?? global::Cyrotor.Mercury.UI.Utils.TextUtils.ErrorText(level.Descriptor.ElementName.ToString());
       this.tooltipTarget.MinorPatronageGaugeLevel = level;
       this.tooltip.Bind(global::Cyrotor.Mercury.UI.Helpers.TooltipUtils.MinorFactionRelationLevel, (object) this.tooltipTarget);
     }

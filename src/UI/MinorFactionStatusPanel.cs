@@ -7,7 +7,6 @@ using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Windows;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {
@@ -71,25 +70,25 @@ namespace Cyrotor.Mercury.UI
 
     private void RefreshFactionType(ref EmpireInfo empireInfo)
     {
-      FactionTypes factionType = global::Utils.GameUtils.GetFactionDefinition((int) empireInfo.EmpireIndex).FactionType;
+      FactionTypes factionType = global::Cyrotor.Mercury.UI.Utils.GameUtils.GetFactionDefinition((int) empireInfo.EmpireIndex).FactionType;
       // Auto has no display mapping of its own, so it is shown as Generic.
       if (factionType == FactionTypes.Auto)
         factionType = FactionTypes.Generic;
-      UIMapper enumUiMapper = global::Utils.DataUtils.EnumUIMappers.GetEnumUIMapper((System.Enum) factionType);
-      string str = enumUiMapper?.Title ?? global::Utils.TextUtils.ErrorText("Missing UIMapper");
+      UIMapper enumUiMapper = global::Cyrotor.Mercury.UI.Utils.DataUtils.EnumUIMappers.GetEnumUIMapper((System.Enum) factionType);
+      string str = enumUiMapper?.Title ?? global::Cyrotor.Mercury.UI.Utils.TextUtils.ErrorText("Missing UIMapper");
       this.factionTypeLabel.Text = str;
       this.factionTypeTooltipTarget.Title = str;
-      this.factionTypeTooltipTarget.Description = enumUiMapper?.Description ?? global::Utils.TextUtils.ErrorText("Missing UIMapper for FactionTypes: '" + factionType.ToString() + "'");
+      this.factionTypeTooltipTarget.Description = enumUiMapper?.Description ?? global::Cyrotor.Mercury.UI.Utils.TextUtils.ErrorText("Missing UIMapper for FactionTypes: '" + factionType.ToString() + "'");
       this.factionTypeTooltipTarget.DebugInfo = factionType.ToString();
     }
 
     private void RefreshMinorFactionLifetime(ref EmpireInfo empireInfo)
     {
-      UIMapper enumUiMapper = global::Utils.DataUtils.EnumUIMappers.GetEnumUIMapper((System.Enum) empireInfo.MinorFactionStatus);
-      string str = enumUiMapper?.Title ?? global::Utils.TextUtils.ErrorText("Missing UIMapper");
+      UIMapper enumUiMapper = global::Cyrotor.Mercury.UI.Utils.DataUtils.EnumUIMappers.GetEnumUIMapper((System.Enum) empireInfo.MinorFactionStatus);
+      string str = enumUiMapper?.Title ?? global::Cyrotor.Mercury.UI.Utils.TextUtils.ErrorText("Missing UIMapper");
       this.minorFactionLifetimeLabel.Text = str;
       this.minorFactionLifetimeTooltipTarget.Title = str;
-      this.minorFactionLifetimeTooltipTarget.Description = enumUiMapper?.Description ?? global::Utils.TextUtils.ErrorText("Missing UIMapper for MinorFactionStatuses: '" + empireInfo.MinorFactionStatus.ToString() + "'");
+      this.minorFactionLifetimeTooltipTarget.Description = enumUiMapper?.Description ?? global::Cyrotor.Mercury.UI.Utils.TextUtils.ErrorText("Missing UIMapper for MinorFactionStatuses: '" + empireInfo.MinorFactionStatus.ToString() + "'");
       this.minorFactionLifetimeTooltipTarget.DebugInfo = empireInfo.MinorFactionStatus.ToString();
     }
   }

@@ -1,5 +1,6 @@
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	using Cyrotor.Graphics;
 	using Cyrotor.Mercury.Data;
 	using Cyrotor.Mercury.Data.Simulation;
@@ -7,8 +8,6 @@ namespace Cyrotor.Mercury.UI
 	using Cyrotor.Mercury.Presentation;
 	using Cyrotor.Mercury.Simulation;
 	using Cyrotor.Mercury.UI.Helpers;
-	using Cyrotor.Mercury.UI.Utils;
-	using Cyrotor.Mercury.UI.Utils.Extensions;
 	using Cyrotor.UI;
 	using Cyrotor.UI.Events;
 	using Cyrotor.UI.Layouts;

@@ -9,7 +9,6 @@ using Cyrotor.UI.Interactables;
 
 namespace Cyrotor.Mercury.UI
 {
-	using Utils;
 
 	/// <summary>
 	/// Panel shown once signed in, offering a return to the mod menu or the mod browser.

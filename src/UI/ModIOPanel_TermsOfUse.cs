@@ -13,7 +13,7 @@ using Cyrotor.UI.Windows;
 
 namespace Cyrotor.Mercury.UI
 {
-	using Utils;
+	using static Cyrotor.Mercury.UI.Utils;
 
 	/// <summary>
 	/// Shows the service's terms, an extra Steam warning, and buttons for the required links.

@@ -13,7 +13,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {

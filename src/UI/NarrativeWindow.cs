@@ -14,10 +14,10 @@ using Cyrotor.UI;
 using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Windows;
-using Cyrotor.Mercury.UI.Utils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	public class NarrativeWindow : IntrusiveWindow
 	{
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID NarrativeEventGUID

@@ -51,8 +51,8 @@ namespace Cyrotor.Mercury.UI
 			StaticString staticString = new StaticString(subtitleLocalizationMarker);
 			// A marker with no UI mapper still shows something, an error text naming the marker,
 			// rather than an empty subtitle that would hide the window.
-			string text = Cyrotor.Mercury.Utils.DataUtils.GetUIMapper(staticString)?.Title ?? Cyrotor.Mercury.Utils.TextUtils.ErrorText("Missing UIMapper " + subtitleLocalizationMarker);
-			string text2 = Cyrotor.Mercury.Utils.TextUtils.DebugInfoText("Audio Key: " + subtitleLocalizationMarker + "\nLoc Key: " + text);
+			string text = Cyrotor.Mercury.UI.Utils.DataUtils.GetUIMapper(staticString)?.Title ?? Cyrotor.Mercury.UI.Utils.TextUtils.ErrorText("Missing UIMapper " + subtitleLocalizationMarker);
+			string text2 = Cyrotor.Mercury.UI.Utils.TextUtils.DebugInfoText("Audio Key: " + subtitleLocalizationMarker + "\nLoc Key: " + text);
 			window.gameSubtitleText = text;
 			window.gameDebugSubtitleText = text2;
 			WindowsUtils.ShowWindow(window);

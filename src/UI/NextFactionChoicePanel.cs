@@ -29,6 +29,7 @@ using UnityEngine;
 
 
 namespace Cyrotor.Mercury.UI {
+	using static Cyrotor.Mercury.UI.Utils;
 	public class NextFactionChoicePanel : UIPanel, IResetInteraction {
 		public static readonly StaticString BeginShowConfirmation = new ("BeginShowConfirmation");
 		public static readonly StaticString BeginHideConfirmation = new ("BeginHideConfirmation");

@@ -8,7 +8,6 @@ namespace Cyrotor.Mercury.UI
     using Cyrotor.UI.Audio;
     using Cyrotor.UI.Interactables;
     using Cyrotor.UI.Renderers;
-    using Utils;
 
     /// <summary>
     /// Banner for one notification wrapper, which may hold several notifications; the listener

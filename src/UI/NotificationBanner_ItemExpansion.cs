@@ -1,10 +1,10 @@
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     using Cyrotor.UI;
     using Cyrotor.UI.Layouts;
     using Cyrotor.UI.Renderers;
     using Cyrotor.UI.Windows;
-    using Utils;
 
     /// <summary>
     /// Expanded detail panel of a banner; the bottom group's height follows bottomContentTable

@@ -13,7 +13,6 @@ using Cyrotor.UI.Translations;
 using Cyrotor.UI.Windows;
 using UnityEngine;
 using UnityEngine.Assertions;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {
@@ -196,12 +195,12 @@ namespace Cyrotor.Mercury.UI
 			// The deed index points into the fame snapshot's deed array; the fame shown includes
 			// the current empire's bonus.
 			ref CompetitiveDeedInfo reference = ref Snapshots.FameSnapshot.PresentationData.CompetitiveDeedInfo.Data[notif.Data.CompetitiveDeedIndex];
-			CompetitiveDeedUIMapper uIMapper = global::Utils.DataUtils.GetUIMapper<CompetitiveDeedUIMapper>(reference.CompetitiveDeedDefinitionName);
+			CompetitiveDeedUIMapper uIMapper = global::Cyrotor.Mercury.UI.Utils.DataUtils.GetUIMapper<CompetitiveDeedUIMapper>(reference.CompetitiveDeedDefinitionName);
 			if ((UnityEngine.Object)uIMapper != (UnityEngine.Object)null && (UnityEngine.Object)uIMapper.ImmersiveAudioController.Profile != (UnityEngine.Object)null)
 			{
 				((UIWindow)this).SetAudioProfile(uIMapper.ImmersiveAudioController.Profile);
 			}
-			fameGain.Bind(global::Utils.GameUtils.GetCurrentEmpireInfo().ComputeFameRewardWithBonus(reference.FameReward));
+			fameGain.Bind(global::Cyrotor.Mercury.UI.Utils.GameUtils.GetCurrentEmpireInfo().ComputeFameRewardWithBonus(reference.FameReward));
 			glowFx?.StartUIFx();
 			((Behaviour)artworkTopFadeOut).enabled = reference.Type == CompetitiveDeedInfo.DeedType.Unique;
 		}
@@ -251,11 +250,11 @@ namespace Cyrotor.Mercury.UI
 			}
 			// Shared builder is cleared first; the tooltip is the resign description followed by
 			// any failure text.
-			global::Utils.GameUtils.StringBuilder.Clear();
-			global::Utils.TextUtils.StartLocalize("%PauseMenuResignToggleDescription").Translate(global::Utils.GameUtils.StringBuilder);
-			((IFailureWorker)FailureUtils.GenerateFailures(uIFailureFlags).AppendParam(UIFailureFlags.IsConnectedWithOtherPlayers, global::Utils.FormatUtils.FormatAmount(num - 1, false))).Translate(global::Utils.GameUtils.StringBuilder, true);
+			global::Cyrotor.Mercury.UI.Utils.GameUtils.StringBuilder.Clear();
+			global::Cyrotor.Mercury.UI.Utils.TextUtils.StartLocalize("%PauseMenuResignToggleDescription").Translate(global::Cyrotor.Mercury.UI.Utils.GameUtils.StringBuilder);
+			((IFailureWorker)FailureUtils.GenerateFailures(uIFailureFlags).AppendParam(UIFailureFlags.IsConnectedWithOtherPlayers, global::Cyrotor.Mercury.UI.Utils.FormatUtils.FormatAmount(num - 1, false))).Translate(global::Cyrotor.Mercury.UI.Utils.GameUtils.StringBuilder, true);
 			((UIComponent)quitGameButton).UITransform.InteractiveSelf = uIFailureFlags == UIFailureFlags.None;
-			quitGameButtonTooltip.Message = global::Utils.GameUtils.StringBuilder.ToString();
+			quitGameButtonTooltip.Message = global::Cyrotor.Mercury.UI.Utils.GameUtils.StringBuilder.ToString();
 			((UIComponent)quitGameButton).UITransform.VisibleSelf = true;
 		}
 

@@ -7,15 +7,15 @@ using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Mercury.UI.Tooltips;
-using Cyrotor.Mercury.UI.Utils;
 using Cyrotor.UI;
 using Cyrotor.UI.UContext;
 using Cyrotor.UI.Windows;
 using UnityEngine;
-using DataUtils = Cyrotor.Mercury.UI.Utils.DataUtils;
+using DataUtils = Cyrotor.Mercury.UI.Helpers.DataUtils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	public partial class NotificationsController : INotificationsController
 	{
 		private sealed partial class ps

@@ -16,6 +16,7 @@ using Context = Cyrotor.Mercury.UI.NotificationContext;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	public partial class NotificationsController : INotificationsController
 	{
 		private sealed partial class NotificationCallbacks

@@ -519,7 +519,7 @@ namespace Cyrotor.Mercury.UI
 				}
 				// The summed total is formatted with isNegative set and rounded to one fractional
 				// digit, so two gains of 1.25 and 2.5 are shown as a single amount of about 3.8.
-				return Utils.TextUtils.Localize(notificationUIMapper.Description, Utils.FormatUtils.FormatAmount(fixedPoint, isNegative: true, Rounding.OneFractionDigit), true);
+				return Utils.TextUtils.Localize(notificationUIMapper.Description, Utils.FormatUtils.FormatAmount(fixedPoint, colored: true, Rounding.OneFractionDigit), true);
 			}
 
 			/// <summary>

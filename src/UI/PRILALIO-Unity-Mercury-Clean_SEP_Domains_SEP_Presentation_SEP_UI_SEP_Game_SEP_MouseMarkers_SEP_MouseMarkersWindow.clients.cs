@@ -11,6 +11,7 @@ using Cyrotor.UI.Interactables;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     partial class MouseMarkersWindow
     {
         /// <summary>

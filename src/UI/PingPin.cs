@@ -10,10 +10,10 @@ using Cyrotor.UI.Layouts;
 using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Windows;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// Map pin for one tile that groups its visible pings into one stack per ping content, plus one
 	/// merged stack holding every visible ping.

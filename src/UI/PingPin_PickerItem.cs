@@ -6,10 +6,10 @@ using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
 using System;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// One ping icon inside a stack. Its picto and outline are only redrawn when the content or
 	/// source empire changes.

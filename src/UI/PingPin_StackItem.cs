@@ -6,10 +6,10 @@ using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Windows;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// Ordered list of pings drawn as a pile of pickers, with a count label and a dismiss button.
 	/// Entry 0 is the front ping.

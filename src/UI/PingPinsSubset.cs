@@ -5,7 +5,6 @@ using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI.Helpers;
 using UnityEngine;
-using Utils;
 using ArrayWithFrame = Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.PingInfo>;
 
 namespace Cyrotor.Mercury.UI

@@ -10,10 +10,10 @@ using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
 using System.Collections.Generic;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// Shows, on one valid placement tile, its resource gains and losses, its build time or buyout
 	/// cost, and a breakdown tooltip. It is highlighted or dimmed while tiles are hovered.

@@ -1,7 +1,6 @@
 using Cyrotor.UI.Montage;
 using UnityEngine;
 using UnityEngine.Serialization;
-using Utils;
 using Cyrotor;
 using Cyrotor.UI;
 using UI.StyleSheets;
@@ -14,10 +13,10 @@ using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Graphics.StyleSheets;
 using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Windows;
-using Utils.Windows;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     /// <summary>
     /// A column of resource lines for a placement's gains or its losses. Lines are created on
     /// demand from lineSample and reused; any footer is kept as the last child.

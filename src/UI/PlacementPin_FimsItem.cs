@@ -1,7 +1,6 @@
 using Cyrotor.UI.Montage;
 using UnityEngine;
 using UnityEngine.Serialization;
-using Utils;
 using Cyrotor;
 using Cyrotor.UI;
 using UI.StyleSheets;
@@ -14,10 +13,10 @@ using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Graphics.StyleSheets;
 using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Windows;
-using Utils.Windows;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// A single resource amount shown with its picto. Every image under pictoGroup gets the same
 	/// texture and colour.

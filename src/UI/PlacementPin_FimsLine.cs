@@ -3,7 +3,6 @@ using Cyrotor.Mercury.UI.Tooltips;
 using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
-using Utils;
 using Cyrotor;
 using Cyrotor.UI;
 

@@ -6,10 +6,10 @@ using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Simulation;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     /// <summary>
     /// Pollution icon for one territory of a settlement; it is shown only for the local empire and
     /// only when net pollution is not zero.

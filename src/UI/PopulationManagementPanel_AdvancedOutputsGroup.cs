@@ -15,12 +15,13 @@ using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
 using EnumUIMappers = Utils.DataUtils.EnumUIMappers;
-using FormatUtils = Utils.FormatUtils;
-using GameUtils = Utils.GameUtils;
-using TextUtils = Utils.TextUtils;
+using FormatUtils = Cyrotor.Mercury.UI.Helpers.FormatUtils;
+using GameUtils = Cyrotor.Mercury.UI.Helpers.GameUtils;
+using TextUtils = Cyrotor.Mercury.UI.Helpers.TextUtils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	public class PopulationManagementPanel_AdvancedOutputsGroup : UIComponent, ISettlementGUIDProvider
 	{
 		SimulationEntityGUID ISettlementGUIDProvider.SettlementGUID
@@ -217,15 +218,15 @@ namespace Cyrotor.Mercury.UI
 			Cyrotor.Mercury.UI.Helpers.TextUtils.SetParametersAsVariableFormat(ref array);
 			// The builder is shared and static, so it is cleared first and read out before any
 			// other code can reuse it.
-			global::Utils.GameUtils.StringBuilder.Clear();
-			global::Utils.GameUtils.StringBuilder.AppendLine(TextUtils.Localize("%WorkplaceTypePublicOrderDescription", false));
-			global::Utils.GameUtils.StringBuilder.Append(TextUtils.Localize("%PopulationManagementPanelPublicOrderGaugeDescription", array));
+			global::Cyrotor.Mercury.UI.Utils.GameUtils.StringBuilder.Clear();
+			global::Cyrotor.Mercury.UI.Utils.GameUtils.StringBuilder.AppendLine(TextUtils.Localize("%WorkplaceTypePublicOrderDescription", false));
+			global::Cyrotor.Mercury.UI.Utils.GameUtils.StringBuilder.Append(TextUtils.Localize("%PopulationManagementPanelPublicOrderGaugeDescription", array));
 			if (useGodMode)
 			{
-				global::Utils.GameUtils.StringBuilder.AppendLine();
-				global::Utils.GameUtils.StringBuilder.Append(TextUtils.ColorizeText(" Using GodMode: Won't follow the trend unless you Middle Click.", Cyrotor.Mercury.UI.Helpers.TextUtils.DebugColorHexa));
+				global::Cyrotor.Mercury.UI.Utils.GameUtils.StringBuilder.AppendLine();
+				global::Cyrotor.Mercury.UI.Utils.GameUtils.StringBuilder.Append(TextUtils.ColorizeText(" Using GodMode: Won't follow the trend unless you Middle Click.", Cyrotor.Mercury.UI.Helpers.TextUtils.DebugColorHexa));
 			}
-			this.publicOrderTooltipTarget.Description = global::Utils.GameUtils.StringBuilder.ToString();
+			this.publicOrderTooltipTarget.Description = global::Cyrotor.Mercury.UI.Utils.GameUtils.StringBuilder.ToString();
 		}
 
 		private void RefreshPublicOrderGauge(float stock, float target)

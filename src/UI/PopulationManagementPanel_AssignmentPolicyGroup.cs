@@ -1,5 +1,6 @@
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	using Cyrotor.Mercury.Data.Simulation;
 	using Cyrotor.Mercury.Interop;
 	using Cyrotor.Mercury.Interop.Snapshots;
@@ -15,7 +16,6 @@ namespace Cyrotor.Mercury.UI
 	using System.Collections.Generic;
 	using System.Linq;
 	using UnityEngine;
-	using Utils;
 	using UILabel = Cyrotor.UI.Renderers.UILabel;
 
 	/// <summary>

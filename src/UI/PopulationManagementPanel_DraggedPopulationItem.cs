@@ -5,7 +5,6 @@ namespace Cyrotor.Mercury.UI
 	using Cyrotor.UI.Windows;
 	using UnityEngine;
 	using UnityEngine.Serialization;
-	using Utils;
 	using UILabel = Cyrotor.UI.Renderers.UILabel;
 	
 	/// <summary>

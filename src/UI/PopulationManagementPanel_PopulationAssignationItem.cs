@@ -18,7 +18,6 @@ using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Mercury.UI.Tooltips;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {

@@ -10,7 +10,6 @@ namespace Cyrotor.Mercury.UI
   using Cyrotor.Mercury.UI.Embedded;
   using Cyrotor.Steamworks.Infrastructure;
   using UnityEngine;
-  using Utils;
 
   public static class Preferences
   {

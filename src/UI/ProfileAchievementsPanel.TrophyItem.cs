@@ -5,7 +5,6 @@ using Cyrotor.Mercury.Persona;
 using Cyrotor.Mercury.PlayerProfile;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Mercury.UI.Tooltips;
-using Cyrotor.Mercury.UI.Utils;
 using Cyrotor.UI;
 using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
@@ -14,6 +13,7 @@ using System;
 using UnityEngine;
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     /// <summary>
     /// One achievement row. Rebind sets up header and reward from the trophy's first unlock,
     /// RefreshCompletion updates progress and lock styling, and Unbind hides the row and releases

@@ -16,10 +16,10 @@ using Cyrotor.UI.Layouts;
 using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Windows;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     /// <summary>
     /// Profile overview page: avatar pieces, persona traits, chest progress and recent trophies.
     /// Data arrives through the providers and services bound in DoPostLoad, which must finish

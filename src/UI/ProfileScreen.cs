@@ -1,5 +1,6 @@
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
   using System;
   using System.Collections;
   using Cyrotor.Graphics.Downloading;
@@ -8,7 +9,6 @@ namespace Cyrotor.Mercury.UI
   using Cyrotor.UI.Interactables;
   using Cyrotor.UI.Windows;
   using UnityEngine;
-  using Utils;
 
   public class ProfileScreen : UIWindow
   {

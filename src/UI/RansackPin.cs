@@ -16,12 +16,12 @@ using Cyrotor.UI.Timer;
 using Cyrotor.UI.Transitions;
 using Cyrotor.UI.Windows;
 using UnityEngine;
-using Utils;
 using Cyrotor;
 using Cyrotor.UI;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// Map pin for a raid that is running or finished on a tile. While it runs it shows the time
 	/// left and the estimated maximum rewards; once finished it shows the rewards actually

@@ -8,12 +8,12 @@ using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Windows;
 using System;
 using UnityEngine;
-using Utils;
 using Cyrotor;
 using Cyrotor.UI;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// One reward line inside a ransack pin, made of an amount and the reward's symbol. Items are
 	/// pooled and reused by different pins and reward types.

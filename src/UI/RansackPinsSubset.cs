@@ -9,6 +9,7 @@ using UnityEngine;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     /// <summary>
     /// Pins that mark raid rewards on tiles; each pin borrows reward item widgets from a shared
     /// pool owned by this subset.

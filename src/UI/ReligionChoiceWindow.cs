@@ -13,9 +13,10 @@ using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Windows;
 using UnityEngine;
 using Diagnostics = Cyrotor.Diagnostics;
-using TextUtils = Cyrotor.Mercury.Utils.TextUtils;
+using TextUtils = Cyrotor.Mercury.UI.Helpers.TextUtils;
 
 namespace Cyrotor.Mercury.UI {
+	using static Cyrotor.Mercury.UI.Utils;
 
     public class ReligionChoiceWindow : GameWindow {
 

@@ -9,7 +9,6 @@ using Cyrotor.Mercury.Simulation;
 using Cyrotor.UI;
 using Cyrotor.UI.Bindings;
 using UnityEngine;
-using Utils;
 using Cyrotor.Mercury.UI.Helpers;
 using System.Text;
 using Cyrotor.Extensions;

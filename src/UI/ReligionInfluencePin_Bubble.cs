@@ -11,7 +11,6 @@ using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Text;
 using Cyrotor.UI.Windows;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {

@@ -13,7 +13,6 @@ using Cyrotor.UI.Layouts;
 using Cyrotor.UI.Mask;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {

@@ -5,11 +5,11 @@ using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
-using Utils;
 using Cyrotor;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// Pin on a territory showing one religion's influence strength there. Clicking it selects that
 	/// territory in the religion cursor.

@@ -15,10 +15,10 @@ using Cyrotor;
 using Cyrotor.Graphics;
 using Cyrotor.Mercury.Session;
 using Cyrotor.Framework;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     /// <summary>
     /// Round badge for a religion: every picto image shows the same religion icon over the
     /// religion's colour.

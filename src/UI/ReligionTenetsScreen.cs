@@ -11,7 +11,6 @@ using System;
 using System.Collections;
 using System.Diagnostics.CodeAnalysis;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {

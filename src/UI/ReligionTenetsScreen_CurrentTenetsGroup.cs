@@ -13,10 +13,10 @@ using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Windows;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// Shows the local religion's active tenets, each item placed in its own slot under the slot
 	/// table.

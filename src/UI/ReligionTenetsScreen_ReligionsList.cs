@@ -12,10 +12,10 @@ using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Windows;
 using System.Collections.Generic;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	// Manages all the religion items
 	public class ReligionTenetsScreen_ReligionsList : UIComponent
 	{

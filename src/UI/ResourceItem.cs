@@ -1,5 +1,6 @@
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
   using System.Diagnostics.CodeAnalysis;
   using Cyrotor.Graphics.Profiler;
   using Cyrotor.Graphics.Themed;
@@ -16,7 +17,6 @@ namespace Cyrotor.Mercury.UI
   using Cyrotor.UI.Renderers;
   using Cyrotor.UI.Styles.Scene;
   using UnityEngine;
-  using Utils;
 
   /// <summary>
   /// Shows one resource as a picto or text symbol beside an amount, with an optional tooltip,

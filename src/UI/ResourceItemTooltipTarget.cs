@@ -1,5 +1,6 @@
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
   using Cyrotor.Framework;
   using Cyrotor.Mercury.Data.Simulation;
   using Cyrotor.Mercury.Data.Simulation.Costs;
@@ -8,7 +9,6 @@ namespace Cyrotor.Mercury.UI
   using Cyrotor.Mercury.UI.Tooltips;
   using Cyrotor.UI;
   using UnityEngine;
-  using Utils;
 
   /// <summary>
   /// Tooltip data for a resource item; the cost and access fields are filled by callers and reset

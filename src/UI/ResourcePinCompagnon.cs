@@ -4,7 +4,6 @@ using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Mercury.UI.Tooltips;
-using Cyrotor.Mercury.UI.Utils;
 using Cyrotor.UI;
 using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
@@ -13,6 +12,7 @@ using DataUtils = Cyrotor.Mercury.UI.Helpers.DataUtils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// Resource icon shown beside a pin, with a tooltip and a style tag for strategic or luxury
 	/// resources.

@@ -12,7 +12,6 @@ using Cyrotor.UI.Translations;
 using Cyrotor.UI.Windows;
 using UnityEngine;
 using UnityEngine.Assertions;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {
@@ -146,13 +145,13 @@ namespace Cyrotor.Mercury.UI
 		private void Refresh(Notification<RevolutionHappeningNotificationData> notif)
 		{
 			// Shows the revolution's duration from the snapshot.
-			effectsDurationLabel.Text = global::Utils.TextUtils.StartLocalize("%RevolutionHappeningNotificationRevolutionDurationFormat", 1).AddParam(global::Utils.FormatUtils.FormatDuration(Snapshots.RevolutionImmersiveSnapshot.PresentationData.RevolutionDuration, false), true).Translate((string)null);
+			effectsDurationLabel.Text = global::Cyrotor.Mercury.UI.Utils.TextUtils.StartLocalize("%RevolutionHappeningNotificationRevolutionDurationFormat", 1).AddParam(global::Cyrotor.Mercury.UI.Utils.FormatUtils.FormatDuration(Snapshots.RevolutionImmersiveSnapshot.PresentationData.RevolutionDuration, false), true).Translate((string)null);
 			// Shared builder is cleared before the effect list is written into it.
-			global::Utils.GameUtils.StringBuilder.Clear();
-			Snapshots.RevolutionImmersiveSnapshot.PresentationData.RevolutionEffectEvaluation.BuildEffectsString(global::Utils.GameUtils.StringBuilder);
-			effectsLabel.Text = global::Utils.GameUtils.StringBuilder.ToString();
+			global::Cyrotor.Mercury.UI.Utils.GameUtils.StringBuilder.Clear();
+			Snapshots.RevolutionImmersiveSnapshot.PresentationData.RevolutionEffectEvaluation.BuildEffectsString(global::Cyrotor.Mercury.UI.Utils.GameUtils.StringBuilder);
+			effectsLabel.Text = global::Cyrotor.Mercury.UI.Utils.GameUtils.StringBuilder.ToString();
 			// The literal passed to Translate is the fallback used without a translation.
-			otherEffectsLabel.Text = global::Utils.TextUtils.StartLocalize("%RevolutionHappeningNotificationRevolutionEffectFormat", 2).AddParam(global::Utils.FormatUtils.FormatAmount(notif.Data.NumberOfCivicsReseted, false), false).AddParam(global::Utils.FormatUtils.FormatAmount(notif.Data.NumberOfCivicsRefunded, false), false).FormatAllParamsAsVariables()
+			otherEffectsLabel.Text = global::Cyrotor.Mercury.UI.Utils.TextUtils.StartLocalize("%RevolutionHappeningNotificationRevolutionEffectFormat", 2).AddParam(global::Cyrotor.Mercury.UI.Utils.FormatUtils.FormatAmount(notif.Data.NumberOfCivicsReseted, false), false).AddParam(global::Cyrotor.Mercury.UI.Utils.FormatUtils.FormatAmount(notif.Data.NumberOfCivicsRefunded, false), false).FormatAllParamsAsVariables()
 				.Translate($"All your {notif.Data.NumberOfCivicsReseted} enacted Civics have been reseted.\n{notif.Data.NumberOfCivicsRefunded} Civics Points have been refunded.");
 			((UIComponent)goToCivicsScreenButton).UITransform.VisibleSelf = false;
 		}
@@ -160,12 +159,12 @@ namespace Cyrotor.Mercury.UI
 		private void Refresh(Notification<RevolutionFinishedNotificationData> notif)
 		{
 			// Post-revolution calm duration, reused in both the localized text and the fallback.
-			string arg = global::Utils.FormatUtils.FormatDuration(Snapshots.RevolutionImmersiveSnapshot.PresentationData.PostRevolutionDuration, false);
-			effectsDurationLabel.Text = global::Utils.TextUtils.StartLocalize("%RevolutionFinishedNotificationRevolutionDurationFormat", 1).AddParam(arg, true).Translate("These times of calm will last " + arg + " [Turn]");
-			global::Utils.GameUtils.StringBuilder.Clear();
-			Snapshots.RevolutionImmersiveSnapshot.PresentationData.PostRevolutionEffectEvaluation.BuildEffectsString(global::Utils.GameUtils.StringBuilder);
-			effectsLabel.Text = global::Utils.GameUtils.StringBuilder.ToString();
-			otherEffectsLabel.Text = global::Utils.TextUtils.StartLocalize("%RevolutionFinishedNotificationRevolutionEffectFormat").Translate("Civics Screen is now available. Your Civic Points may be spent again.");
+			string arg = global::Cyrotor.Mercury.UI.Utils.FormatUtils.FormatDuration(Snapshots.RevolutionImmersiveSnapshot.PresentationData.PostRevolutionDuration, false);
+			effectsDurationLabel.Text = global::Cyrotor.Mercury.UI.Utils.TextUtils.StartLocalize("%RevolutionFinishedNotificationRevolutionDurationFormat", 1).AddParam(arg, true).Translate("These times of calm will last " + arg + " [Turn]");
+			global::Cyrotor.Mercury.UI.Utils.GameUtils.StringBuilder.Clear();
+			Snapshots.RevolutionImmersiveSnapshot.PresentationData.PostRevolutionEffectEvaluation.BuildEffectsString(global::Cyrotor.Mercury.UI.Utils.GameUtils.StringBuilder);
+			effectsLabel.Text = global::Cyrotor.Mercury.UI.Utils.GameUtils.StringBuilder.ToString();
+			otherEffectsLabel.Text = global::Cyrotor.Mercury.UI.Utils.TextUtils.StartLocalize("%RevolutionFinishedNotificationRevolutionEffectFormat").Translate("Civics Screen is now available. Your Civic Points may be spent again.");
 			((UIComponent)goToCivicsScreenButton).UITransform.VisibleSelf = true;
 		}
 

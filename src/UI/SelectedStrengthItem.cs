@@ -1,12 +1,12 @@
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
   using Cyrotor.Mercury.Persona;
   using Cyrotor.Mercury.UI.Helpers;
   using Cyrotor.UI;
   using Cyrotor.UI.Interactables;
   using Cyrotor.UI.Renderers;
   using UnityEngine;
-  using Utils;
 
   public class SelectedStrengthItem : UIComponent
   {

@@ -1,5 +1,6 @@
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
   using System;
   using Cyrotor.Mercury.Data.Simulation;
   using Cyrotor.Mercury.Interop;
@@ -9,7 +10,6 @@ namespace Cyrotor.Mercury.UI
   using Cyrotor.UI.Interactables;
   using Cyrotor.UI.Renderers;
   using UnityEngine;
-  using Utils;
 
   /// <summary>
   /// One slot in a settlement's resource list showing a picto, an access count and a tooltip for

@@ -1,5 +1,6 @@
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
   using System;
   using System.Collections.Generic;
   using System.Text;
@@ -11,7 +12,6 @@ namespace Cyrotor.Mercury.UI
   using Cyrotor.UI.Interactables;
   using Cyrotor.UI.Renderers;
   using UnityEngine;
-  using Utils;
 
   /// <summary>
   /// Lists a settlement's strategic and then luxury resources within the slots the layout fits,

@@ -9,8 +9,7 @@ using Cyrotor.UI.Renderers;
 using System;
 using static Cyrotor.Mercury.UI.Helpers.DataUtils;
 using static Cyrotor.Mercury.UI.Helpers.TooltipUtils;
-using static Cyrotor.Mercury.Utils.DataUtils;
-using static Cyrotor.Mercury.Utils.TextUtils;
+using static Cyrotor.Mercury.UI.Helpers.DataUtils;
 
 namespace Cyrotor.Mercury.UI
 {
@@ -49,13 +48,13 @@ namespace Cyrotor.Mercury.UI
 		public void Bind(ActionType buyoutActionType)
 		{
 			this.buyoutActionType = buyoutActionType;
-			UIMapper actionTypeMapper = EnumUIMappers.GetEnumUIMapper(buyoutActionType);
+			UIMapper actionTypeMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(buyoutActionType);
 			UIResourceType resourceType = GetResourceTypeFromBuyoutActionType(buyoutActionType);
-			UIMapper resourceTypeMapper = EnumUIMappers.GetEnumUIMapper(resourceType);
+			UIMapper resourceTypeMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(resourceType);
 			picto.Texture = resourceTypeMapper?.GetImage(ImageSize.Picto) ?? UITexture.None;
 			picto.Color = resourceTypeMapper?.Color ?? UnityEngine.Color.white;
-			tooltipTarget.Title = actionTypeMapper?.Title ?? ErrorText("Missing UIMapper");
-			tooltipTarget.Description = actionTypeMapper?.Description ?? ErrorText("Missing UIMapper for " + typeof(ActionType).Name + " value '" + buyoutActionType.ToString() + "'.");
+			tooltipTarget.Title = actionTypeMapper?.Title ?? Utils.TextUtils.ErrorText("Missing UIMapper");
+			tooltipTarget.Description = actionTypeMapper?.Description ?? Utils.TextUtils.ErrorText("Missing UIMapper for " + typeof(ActionType).Name + " value '" + buyoutActionType.ToString() + "'.");
 			tooltip.Bind(TooltipUtils.TitleAndDescription, tooltipTarget);
 		}
 

@@ -5,8 +5,7 @@ using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
 using System;
 using static Cyrotor.Mercury.UI.Helpers.DataUtils;
-using static Cyrotor.Mercury.Utils.DataUtils;
-using static Cyrotor.Mercury.Utils.TextUtils;
+using static Cyrotor.Mercury.UI.Helpers.DataUtils;
 
 namespace Cyrotor.Mercury.UI
 {
@@ -52,7 +51,7 @@ namespace Cyrotor.Mercury.UI
 			settlementImprovementDefinitionName = definition.Name;
 			settlementImprovementFamilyName = definition.Family;
 			settlementImprovementLevel = definition.Level;
-			UIMapper uiMapper = GetUIMapper(definition.Name);
+			UIMapper uiMapper = Utils.DataUtils.GetUIMapper(definition.Name);
 			portrait.Refresh(definition);
 			portrait.ConstructibleTexture = uiMapper?.GetImage(ImageSize.Small) ?? UITexture.None;
 			// The category picto group is hidden for Undefined, and magenta marks a category with
@@ -61,12 +60,12 @@ namespace Cyrotor.Mercury.UI
 			constructibleCategoryGroup.UITransform.VisibleSelf = hasCategory;
 			if (hasCategory)
 			{
-				UIMapper categoryMapper = EnumUIMappers.GetEnumUIMapper(definition.Category);
+				UIMapper categoryMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(definition.Category);
 				constructibleCategory.Texture = categoryMapper?.GetImage(ImageSize.Picto) ?? UITexture.None;
 				constructibleCategory.Color = categoryMapper?.Color ?? UnityEngine.Color.magenta;
 			}
-			tooltipTarget.Title = uiMapper?.Title ?? ErrorText(definition.Name.ToString());
-			tooltipTarget.Description = uiMapper?.Description ?? ErrorText("Missing UIMapper");
+			tooltipTarget.Title = uiMapper?.Title ?? Utils.TextUtils.ErrorText(definition.Name.ToString());
+			tooltipTarget.Description = uiMapper?.Description ?? Utils.TextUtils.ErrorText("Missing UIMapper");
 			tooltipTarget.Image = uiMapper?.GetImage(ImageSize.Tooltip) ?? UITexture.None;
 			tooltipTarget.ConstructibleDefinition = definition;
 			tooltipTarget.SettlementGUID = settlementGuid;

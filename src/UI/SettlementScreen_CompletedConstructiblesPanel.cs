@@ -12,11 +12,11 @@ using System;
 using System.Collections.Generic;
 using static Cyrotor.Mercury.UI.Helpers.DataUtils;
 using static Cyrotor.Mercury.UI.Helpers.TooltipUtils;
-using static Cyrotor.Mercury.Utils.DataUtils;
-using static Cyrotor.Mercury.Utils.TextUtils;
+using static Cyrotor.Mercury.UI.Helpers.DataUtils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// Lists the buildings the bound city has finished, filtered by the category chosen in the
 	/// droplist, with a count per category shown in the droplist entries.
@@ -66,7 +66,7 @@ namespace Cyrotor.Mercury.UI
 			this.settlementScreen = settlementScreen;
 			LoadFilterDroplist();
 			itemsPool.ReserveItems(12);
-			UIMapper enumUIMapper = EnumUIMappers.GetEnumUIMapper(ConstructibleSection.CompletedConstructibles);
+			UIMapper enumUIMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(ConstructibleSection.CompletedConstructibles);
 			titlePicto.Texture = enumUIMapper?.GetImage(ImageSize.Picto) ?? UITexture.White;
 		}
 
@@ -228,7 +228,7 @@ namespace Cyrotor.Mercury.UI
 			// Everything past the kept items, including the nulled slots left behind by reused
 			// entries, is released.
 			ReleaseItems(itemCount);
-			title.Text = StartLocalize("%SettlementScreenCompletedConstructiblesPanelTitle").AddParam(itemCount.ToString(), itemCount).Translate();
+			title.Text = Utils.TextUtils.StartLocalize("%SettlementScreenCompletedConstructiblesPanelTitle").AddParam(itemCount.ToString(), itemCount).Translate();
 			// Sorting and reordering siblings only happen when an item was added; reused items are
 			// assumed to be in order from the previous pass.
 			if (!hasNewItems)

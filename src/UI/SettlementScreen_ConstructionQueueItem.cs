@@ -15,11 +15,11 @@ using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
 using Cyrotor.Wwise.Audio;
 using UnityEngine;
-using Utils;
 using Cyrotor.Mercury.Data.Visuals;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     public class SettlementScreen_ConstructionQueueItem : UIComponent, IDraggedItem
     {
         [SerializeField] private ConstructibleItemPortrait constructiblePortrait;
@@ -108,7 +108,7 @@ namespace Cyrotor.Mercury.UI
             this.constructionQueuePanel = constructionQueuePanel;
 
             ConstructibleDefinition constructibleDefinition = GameUtils.GetConstructibleDefinition(constructionInfo.ConstructibleDefinitionName);
-            ConstructibleUIMapper constructibleUIMapper = global::Utils.DataUtils.GetUIMapper<ConstructibleUIMapper>(constructionInfo.ConstructibleDefinitionName);
+            ConstructibleUIMapper constructibleUIMapper = global::Cyrotor.Mercury.UI.Utils.DataUtils.GetUIMapper<ConstructibleUIMapper>(constructionInfo.ConstructibleDefinitionName);
 
             constructiblePortrait.Refresh(constructibleDefinition);
             // Without a UI mapper the portrait falls back to a plain white texture.
@@ -287,7 +287,7 @@ namespace Cyrotor.Mercury.UI
             // No need for a confirmation if there is no production investment
             if (lastProductionInvestedInPercent > FixedPoint.Zero)
             {
-                string constructibleName = global::Utils.DataUtils.GetUIMapper<ConstructibleUIMapper>(lastConstructibleDefinitionName)?.Title ?? TextUtils.ErrorText("Missing UIMapper");
+                string constructibleName = global::Cyrotor.Mercury.UI.Utils.DataUtils.GetUIMapper<ConstructibleUIMapper>(lastConstructibleDefinitionName)?.Title ?? TextUtils.ErrorText("Missing UIMapper");
                 string message = TextUtils.Localize("%SettlementScreenCancelConstructibleMessageBoxTitle", constructibleName, true);
 
                 MessageModalWindow.ShowMessage(new MessageModalWindow.Message()

@@ -5,9 +5,9 @@ using Cyrotor.Mercury.Presentation;
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Windows;
-using Utils;
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// Panel naming the foreign empire that owns the settlement under the cursor, with its
 	/// diplomatic portrait.

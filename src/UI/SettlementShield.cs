@@ -1,7 +1,6 @@
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.UI.Utils;
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
@@ -9,6 +8,7 @@ using UnityEngine.Serialization;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// Shield coloured by empire, built from either custom-shaped or round widgets.
 	/// </summary>

@@ -8,7 +8,6 @@ using Cyrotor.UI.Renderers;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {

@@ -1,11 +1,11 @@
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     using System;
     using Cyrotor.Mercury.Data.Simulation;
     using Cyrotor.Mercury.Interop;
     using Cyrotor.Mercury.Presentation;
     using Cyrotor.Mercury.Simulation;
-    using Cyrotor.Mercury.UI.Utils;
     using Cyrotor.UI;
 
     public class SquadronScreen_SquadronManagementPanel : MilitaryForceManagementPanel<SquadronCursorSnapshot.Data>

@@ -12,6 +12,7 @@ using UnityEngine;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     [Serializable]
     [ExecuteInEditMode]
     public class SquircleControlRenderer : IUIWidgetRenderer

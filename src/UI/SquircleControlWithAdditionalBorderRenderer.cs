@@ -9,7 +9,6 @@ using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Space;
 using Cyrotor.UI.Text;
 using UnityEngine;
-using Utils;
 using Alignment = Cyrotor.UI.Alignment;
 using UIGradient = Cyrotor.UI.UIGradient;
 

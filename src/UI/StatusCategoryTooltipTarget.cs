@@ -4,11 +4,11 @@ using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Mercury.UI.Tooltips;
 using Cyrotor;
-using Utils;
 using ListOfEntityStatusSummaryValues = Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Interop.EntityStatusSummary.StatusCategoryInfo>;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     /// <summary>
     /// Tooltip data for one status category or for a group of them, bound to an entity.
     /// </summary>

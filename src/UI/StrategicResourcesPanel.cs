@@ -14,10 +14,10 @@ using Cyrotor.UI.Windows;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// Lists the strategic resources; when OtherEmpireIndex is -1 no other empire has been chosen,
 	/// and the index is exposed to items through IEmpireIndexProvider.

@@ -5,7 +5,6 @@ using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI.Helpers;
 using System;
 using System.Collections.Generic;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {

@@ -272,8 +272,8 @@ namespace Cyrotor.Mercury.UI
 			// tile does not fill the tooltip without being hovered.
 			if (presentationBattle.Arena.TryGetUnitAt(currentHighlightedPosition, out unit) && Cyrotor.Mercury.Presentation.Presentation.PresentationCursorController.HoveredPresentationEntites.Contains(unit))
 			{
-				Cyrotor.UI.UIMapper uIMapper = Cyrotor.Mercury.Utils.DataUtils.GetUIMapper(((OdinDatatableElement)unit.Definition).Name);
-				battleTerrainTooltipTarget.Title = uIMapper?.Title ?? Cyrotor.Mercury.Utils.TextUtils.ErrorText("Missing UIMapper");
+				Cyrotor.UI.UIMapper uIMapper = Cyrotor.Mercury.UI.Utils.DataUtils.GetUIMapper(((OdinDatatableElement)unit.Definition).Name);
+				battleTerrainTooltipTarget.Title = uIMapper?.Title ?? Cyrotor.Mercury.UI.Utils.TextUtils.ErrorText("Missing UIMapper");
 				// A missing mapper or image falls back to a white texture, so the tooltip image is
 				// never empty.
 				battleTerrainTooltipTarget.Image = uIMapper?.GetImage(Cyrotor.Mercury.UI.Helpers.DataUtils.ImageSize.Tooltip) ?? UITexture.White;

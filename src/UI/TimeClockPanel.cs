@@ -4,7 +4,6 @@ using Cyrotor.UI.Windows;
 using System;
 using System.Globalization;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {

@@ -1,7 +1,6 @@
 using Cyrotor;
 using Cyrotor.Framework.Localization;
 using Cyrotor.Mercury.PlayerProfile;
-using Cyrotor.Mercury.UI.Utils;
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
 using System;
@@ -9,6 +8,7 @@ using UnityEngine;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
   public class ToastBannerItem_Metagame : ToastBannerItem
   {
     [SerializeField]

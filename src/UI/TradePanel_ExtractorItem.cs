@@ -12,10 +12,10 @@ using Cyrotor.UI;
 using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	public class TradePanel_ExtractorItem : UIComponent
 	{
 		public event Action<TradePanel_ExtractorItem> OnBuyButtonLeftClick;

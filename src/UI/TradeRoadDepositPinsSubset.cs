@@ -9,6 +9,7 @@ using UnityEngine;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// Pins for resource deposits the local empire can reach by trade road, one per deposit index;
 	/// clicking one opens the seller's diplomacy view or the minor faction's settlement.

@@ -10,7 +10,6 @@ namespace Cyrotor.Mercury.UI
   using Cyrotor.UI.Renderers;
   using Cyrotor.UI.Windows;
   using UnityEngine;
-  using Utils;
 
   public class TutorialVideosScreen : UIWindow
   {

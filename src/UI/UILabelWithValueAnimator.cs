@@ -1,12 +1,12 @@
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Mercury.UI.UIFx;
-using Cyrotor.Mercury.UI.Utils;
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
   /// <summary>
   /// Label that animates toward a FixedPoint target, optionally bursting an effect on increase or
   /// decrease.

@@ -1,5 +1,6 @@
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     using System;
     using Cyrotor;
     using Cyrotor.Mercury.Data.Presentation;
@@ -16,7 +17,6 @@ namespace Cyrotor.Mercury.UI
     using Cyrotor.UI.Renderers;
     using Cyrotor.UI.Tooltips;
     using UnityEngine;
-    using Utils;
 
     /// <summary>
     /// List-entry appendix offering an upgrade for the unit; shown only for the local empire's own

@@ -1,5 +1,6 @@
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     using System;
     using Cyrotor.Mercury.Data.Presentation;
     using Cyrotor.Mercury.Data.Simulation;
@@ -11,7 +12,6 @@ namespace Cyrotor.Mercury.UI
     using Cyrotor.UI.Renderers;
     using Cyrotor.UI.Tooltips;
     using UnityEngine;
-    using Utils;
 
     /// <summary>
     /// Appendix showing veterancy as pips up to the supported count, and as a "x N" label beyond

@@ -9,10 +9,10 @@ using Cyrotor.UI.Styles.Scene;
 using Cyrotor.UI.Text;
 using Cyrotor.UI.Timeline;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     [ExecuteInEditMode]
     public class UnitItemAttributes : UIWidget, IUIResolutionDependent
     {

@@ -1,12 +1,12 @@
 using System;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
-using Cyrotor.Mercury.UI.Utils;
 using Cyrotor.UI;
 using UnityEngine;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// Shows combat strength, veterancy and upkeep for one outside support unit.
 	/// </summary>

@@ -1,5 +1,6 @@
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	using Cyrotor.Mercury.Interop;
 	using Cyrotor.Mercury.Presentation;
 	using Cyrotor.Mercury.Sandbox;
@@ -8,7 +9,6 @@ namespace Cyrotor.Mercury.UI
 	using System;
 	using System.Collections.Generic;
 	using UnityEngine;
-	using Utils;
 
 	/// <summary>
 	/// Component dedicated to the battle unit actions in the unit management panel.

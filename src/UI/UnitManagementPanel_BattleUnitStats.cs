@@ -1,11 +1,11 @@
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	using Cyrotor.Mercury.Interop;
 	using Cyrotor.Mercury.UI.Helpers;
 	using Cyrotor.UI;
 	using System;
 	using UnityEngine;
-	using Utils;
 
 	/// <summary>
 	/// Component dedicated to the battle unit stats in the unit management panel.

@@ -2,11 +2,11 @@ using Cyrotor.UI.Boards;
 using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
 using Cyrotor.Framework;
-using Cyrotor.Mercury.UI.Utils;
 using UnityEngine;
 
 namespace Cyrotor.Mercury.UI.Boards
 {
+	using static Cyrotor.Mercury.UI.Utils;
     public class BoardSortableHeader : UIBoardHeader
     {
         [SerializeField]

@@ -19,7 +19,6 @@ using Cyrotor.Mercury.Persona;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.TwitchExtension;
-using Cyrotor.Mercury.UI.Utils;
 using Cyrotor.UI;
 using UnityEngine;
 namespace Cyrotor.Mercury.UI.Helpers;
@@ -177,7 +176,7 @@ public static partial class FailureUtils
 			{
 				if (!string.IsNullOrEmpty(item.Value.LocalizationKeyParameterless))
 				{
-					item.Value.TranslationCache = UIServiceAccessManager.LocalizationService.Localize(item.Value.LocalizationKeyParameterless, TextUtils.DebugInfoText(item.Value.LocalizationKeyParameterless));
+					item.Value.TranslationCache = UIServiceAccessManager.LocalizationService.Localize(item.Value.LocalizationKeyParameterless, Utils.TextUtils.DebugInfoText(item.Value.LocalizationKeyParameterless));
 				}
 			}
 		}
@@ -397,9 +396,9 @@ public static partial class FailureUtils
 				{
 					// This is a shared array indexed by parameter count. It is overwritten on each
 					// call, so the result is localized straight away.
-					LocalizedStringParameter[] array = TextUtils.LocalizationParametersByLength[reference.NumberOfParams];
+					LocalizedStringParameter[] array = Utils.TextUtils.LocalizationParametersByLength[reference.NumberOfParams];
 					Array.Copy(reference.Params, array, reference.NumberOfParams);
-					stringBuilder.AppendInNewLine(TextUtils.Localize(reference.LocalizationKey, array));
+					stringBuilder.AppendInNewLine(Utils.TextUtils.Localize(reference.LocalizationKey, array));
 				}
 				else if (!string.IsNullOrEmpty(reference.TranslationCache))
 				{
@@ -408,7 +407,7 @@ public static partial class FailureUtils
 				else
 				{
 					Diagnostics.LogWarning($"Flag '{reference.Flags}' is expected to have {reference.NumberOfParams} parameters but {reference.NextParamsIndex} were provided.");
-					stringBuilder.AppendInNewLine($"Missing parameters: {TextUtils.DebugInfoText(reference.Flags.ToString())} - {reference.LocalizationKey} ({reference.NextParamsIndex}/{reference.NumberOfParams})");
+					stringBuilder.AppendInNewLine($"Missing parameters: {Utils.TextUtils.DebugInfoText(reference.Flags.ToString())} - {reference.LocalizationKey} ({reference.NextParamsIndex}/{reference.NumberOfParams})");
 				}
 			}
 			// No tags are added when nothing was appended. An empty result stays empty.

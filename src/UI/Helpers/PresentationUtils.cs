@@ -11,7 +11,6 @@ using Cyrotor.Mercury.Session;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI;
 using Cyrotor.Mercury.UI.UIFx;
-using Cyrotor.Mercury.UI.Utils;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
 
@@ -398,7 +397,7 @@ namespace Cyrotor.Mercury.UI.Helpers
                 {
                     entityBattleArmyFlags = presentationBattle.Defender.ArmyFlags;
                 }
-                return GameUtils.GetEmpireDiplomaticAttitude(entityEmpireIndex, entityBattleArmyFlags);
+                return Utils.GameUtils.GetEmpireDiplomaticAttitude(entityEmpireIndex, entityBattleArmyFlags);
             }
 
             /// <summary>

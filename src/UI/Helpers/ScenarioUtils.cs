@@ -3,7 +3,6 @@ using Cyrotor.Mercury.Data.Scenario;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
-using Cyrotor.Mercury.UI.Utils;
 using UnityEngine;
 
 namespace Cyrotor.Mercury.UI.Helpers
@@ -227,7 +226,7 @@ namespace Cyrotor.Mercury.UI.Helpers
 		/// </summary>
 		public static bool IsArmyActionEnabled(ArmyActionType armyActionType)
 		{
-			if (!GameUtils.TryGetActionTypeFromArmyActionType(armyActionType, out var actionType))
+			if (!Utils.GameUtils.TryGetActionTypeFromArmyActionType(armyActionType, out var actionType))
 			{
 				return true;
 			}

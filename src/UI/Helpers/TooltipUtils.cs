@@ -1,5 +1,4 @@
 using Cyrotor.Framework;
-using Cyrotor.Mercury.UI.Utils;
 using Cyrotor.UI;
 using Cyrotor.UI.Tooltips;
 using System.Reflection;

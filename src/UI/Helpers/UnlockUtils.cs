@@ -3,7 +3,6 @@ using Cyrotor.Framework;
 using Cyrotor.Framework.Localization;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Interop;
-using Cyrotor.Mercury.UI.Utils;
 using UnityEngine;
 
 namespace Cyrotor.Mercury.UI.Helpers
@@ -32,22 +31,22 @@ namespace Cyrotor.Mercury.UI.Helpers
 		/// </summary>
 		public static bool TryLocalize(Type unlockedByDatatableElementType, StaticString unlockedByDatatableElementName, StaticString unlockedBySubElementName, out string result)
 		{
-            _ = GameUtils.GetCurrentEmpireInfo();
+            _ = Utils.GameUtils.GetCurrentEmpireInfo();
 			if (unlockedByDatatableElementType.IsAssignableFrom(typeof(TechnologyDefinition)))
 			{
-				return TryLocalizeUnlockInfo(GameUtils.GetDefinition<TechnologyDefinition>(unlockedByDatatableElementName), out result);
+				return TryLocalizeUnlockInfo(Utils.GameUtils.GetDefinition<TechnologyDefinition>(unlockedByDatatableElementName), out result);
 			}
 			else if (unlockedByDatatableElementType.IsAssignableFrom(typeof(FactionAffinityDefinition)))
 			{
-				return TryLocalizeUnlockInfo(GameUtils.GetDefinition<FactionAffinityDefinition>(unlockedByDatatableElementName), out result);
+				return TryLocalizeUnlockInfo(Utils.GameUtils.GetDefinition<FactionAffinityDefinition>(unlockedByDatatableElementName), out result);
 			}
 			else if (unlockedByDatatableElementType.IsAssignableFrom(typeof(CivicDefinition)))
 			{
-				return TryLocalizeUnlockInfo(GameUtils.GetDefinition<CivicDefinition>(unlockedByDatatableElementName), unlockedBySubElementName, out result);
+				return TryLocalizeUnlockInfo(Utils.GameUtils.GetDefinition<CivicDefinition>(unlockedByDatatableElementName), unlockedBySubElementName, out result);
 			}
 			else if (unlockedByDatatableElementType.IsAssignableFrom(typeof(FactionTrait)))
 			{
-				return TryLocalizeUnlockInfo(GameUtils.GetDefinition<FactionTrait>(unlockedByDatatableElementName), out result);
+				return TryLocalizeUnlockInfo(Utils.GameUtils.GetDefinition<FactionTrait>(unlockedByDatatableElementName), out result);
 			}
 			else
 			{
@@ -65,22 +64,22 @@ namespace Cyrotor.Mercury.UI.Helpers
 				return false;
 			}
 
-			ref EmpireInfo empireInfo = ref GameUtils.GetCurrentEmpireInfo();
+			ref EmpireInfo empireInfo = ref Utils.GameUtils.GetCurrentEmpireInfo();
 
-			string technologyTitle = DataUtils.GetLocalizedTitle(technologyDefinition.Name);
+			string technologyTitle = Utils.DataUtils.GetLocalizedTitle(technologyDefinition.Name);
 			// A missing era mapper puts error text where the era name goes, and localization still
 			// goes on.
-			string eraName = DataUtils.GetUIMapper<EraUIMapper>(technologyDefinition.EraDefinition.Name)?.EraFullName ?? TextUtils.ErrorText($"Missing UIMapper for EraDefinition: '{technologyDefinition.EraDefinition.Name}'");
+			string eraName = Utils.DataUtils.GetUIMapper<EraUIMapper>(technologyDefinition.EraDefinition.Name)?.EraFullName ?? Utils.TextUtils.ErrorText($"Missing UIMapper for EraDefinition: '{technologyDefinition.EraDefinition.Name}'");
 
 			// The era test compares era indices. A technology in era 3 gets the normal format when
 			// the empire is in era 3 or later, and the wrong-era format when it is in era 2.
 			if (technologyDefinition.EraDefinition.EraIndex <= empireInfo.EraIndex)
 			{
-				result = TextUtils.Localize(unlockInfoTechnologyFormat, technologyTitle, eraName, true, false);
+				result = Utils.TextUtils.Localize(unlockInfoTechnologyFormat, technologyTitle, eraName, true, false);
 			}
 			else
 			{
-				result = TextUtils.Localize(unlockInfoTechnologyWrongEraFormat, technologyTitle, eraName, true, false);
+				result = Utils.TextUtils.Localize(unlockInfoTechnologyWrongEraFormat, technologyTitle, eraName, true, false);
 			}
 
 			// The result is true only when the localized text is not empty.
@@ -95,9 +94,9 @@ namespace Cyrotor.Mercury.UI.Helpers
 				return false;
 			}
 
-			string affinityTitle = DataUtils.GetLocalizedTitle(factionAffinityDefinition.Name);
+			string affinityTitle = Utils.DataUtils.GetLocalizedTitle(factionAffinityDefinition.Name);
 
-			result = TextUtils.Localize(unlockInfoFactionAffinityFormat, affinityTitle, true);
+			result = Utils.TextUtils.Localize(unlockInfoFactionAffinityFormat, affinityTitle, true);
 			return !string.IsNullOrEmpty(result);
 		}
 
@@ -113,11 +112,11 @@ namespace Cyrotor.Mercury.UI.Helpers
 				return false;
 			}
 
-            _ = GameUtils.GetCurrentEmpireInfo();
+            _ = Utils.GameUtils.GetCurrentEmpireInfo();
 			CivicStatuses civicStatus = default(CivicStatuses);
 
 			// A civic with no status logs a warning and returns false.
-			if (!GameUtils.Society.TryGetCivicStatus(civicDefinition.Name, out civicStatus))
+			if (!Utils.GameUtils.Society.TryGetCivicStatus(civicDefinition.Name, out civicStatus))
 			{
 				Diagnostics.LogWarning($"Couldn't find any CivicStatus for the Civics: '{civicDefinition.Name}'");
 				result = string.Empty;
@@ -128,15 +127,15 @@ namespace Cyrotor.Mercury.UI.Helpers
 			// neither the civic nor the choice.
 			if (civicStatus != default(CivicStatuses))
 			{
-				string definitionTitle = DataUtils.GetLocalizedTitle(civicDefinition.Name);
-				string definitionChoiceTitle = DataUtils.GetLocalizedTitle(civicChoiceName);
+				string definitionTitle = Utils.DataUtils.GetLocalizedTitle(civicDefinition.Name);
+				string definitionChoiceTitle = Utils.DataUtils.GetLocalizedTitle(civicChoiceName);
 
 				// The choice title is passed before the civic title.
-				result = TextUtils.Localize(unlockInfoCivicDefinitionFormat, definitionChoiceTitle, definitionTitle, true, true);
+				result = Utils.TextUtils.Localize(unlockInfoCivicDefinitionFormat, definitionChoiceTitle, definitionTitle, true, true);
 			}
 			else
 			{
-				result = TextUtils.Localize(unlockInfoUnknownCivicDefinitionDescription, false);
+				result = Utils.TextUtils.Localize(unlockInfoUnknownCivicDefinitionDescription, false);
 			}
 
             return !string.IsNullOrEmpty(result);
@@ -152,7 +151,7 @@ namespace Cyrotor.Mercury.UI.Helpers
 
 			// The text does not depend on which trait it is. Only the null check uses the
 			// argument.
-			result = TextUtils.Localize(unlockFactionTraitDescription, false);
+			result = Utils.TextUtils.Localize(unlockFactionTraitDescription, false);
 
 			return !string.IsNullOrEmpty(result);
 		}
@@ -189,8 +188,8 @@ namespace Cyrotor.Mercury.UI.Helpers
 					}
 
 					// Technology might be locked
-					ref EmpireInfo empireInfo = ref GameUtils.GetCurrentEmpireInfo();
-					TechnologyDefinition technologyDefinition = GameUtils.GetDefinition<TechnologyDefinition>(actionUnlockInfo.UnlockedByDatatableElementName);
+					ref EmpireInfo empireInfo = ref Utils.GameUtils.GetCurrentEmpireInfo();
+					TechnologyDefinition technologyDefinition = Utils.GameUtils.GetDefinition<TechnologyDefinition>(actionUnlockInfo.UnlockedByDatatableElementName);
 
 					// An unknown technology logs an error and shows as not locked.
 					if (technologyDefinition == null)
@@ -216,10 +215,10 @@ namespace Cyrotor.Mercury.UI.Helpers
 						return false;
 					}
 
-					ref EmpireInfo empireInfo = ref GameUtils.GetCurrentEmpireInfo();
+					ref EmpireInfo empireInfo = ref Utils.GameUtils.GetCurrentEmpireInfo();
 					CivicStatuses civicStatus = default(CivicStatuses);
 
-					if (!GameUtils.Society.TryGetCivicStatus(actionUnlockInfo.UnlockedByDatatableElementName, out civicStatus))
+					if (!Utils.GameUtils.Society.TryGetCivicStatus(actionUnlockInfo.UnlockedByDatatableElementName, out civicStatus))
 					{
 						Diagnostics.LogError($"Couldn't find any CivicStatus for the Civics: '{actionUnlockInfo.UnlockedByDatatableElementName}'");
 						return false;
@@ -263,7 +262,7 @@ namespace Cyrotor.Mercury.UI.Helpers
 				{
 					string errorMessage = $"Couldn't make a valid translation for the ActionUnlockInfo of Action Type: '{actionUnlockInfo.ActionType.ToString()}' DatatableElement: '{actionUnlockInfo.UnlockedByDatatableElementName}' Type: '{actionUnlockInfo.UnlockedByDatatableElementType.Name}'";
 					Diagnostics.LogError(errorMessage);
-					return TextUtils.ErrorText(errorMessage);
+					return Utils.TextUtils.ErrorText(errorMessage);
 				}
 
 				return result;
@@ -295,8 +294,8 @@ namespace Cyrotor.Mercury.UI.Helpers
 				if (resourceUnlockInfo.UnlockedByDatatableElementType.IsAssignableFrom(typeof(TechnologyDefinition)))
 				{
 					// Technology might be locked
-					ref EmpireInfo empireInfo = ref GameUtils.GetCurrentEmpireInfo();
-					TechnologyDefinition technologyDefinition = GameUtils.GetDefinition<TechnologyDefinition>(resourceUnlockInfo.UnlockedByDatatableElementName);
+					ref EmpireInfo empireInfo = ref Utils.GameUtils.GetCurrentEmpireInfo();
+					TechnologyDefinition technologyDefinition = Utils.GameUtils.GetDefinition<TechnologyDefinition>(resourceUnlockInfo.UnlockedByDatatableElementName);
 
 					if (technologyDefinition == null)
 					{
@@ -317,10 +316,10 @@ namespace Cyrotor.Mercury.UI.Helpers
 						return false;
 					}
 
-					ref EmpireInfo empireInfo = ref GameUtils.GetCurrentEmpireInfo();
+					ref EmpireInfo empireInfo = ref Utils.GameUtils.GetCurrentEmpireInfo();
 					CivicStatuses civicStatus = default(CivicStatuses);
 
-					if (!GameUtils.Society.TryGetCivicStatus(resourceUnlockInfo.UnlockedByDatatableElementName, out civicStatus))
+					if (!Utils.GameUtils.Society.TryGetCivicStatus(resourceUnlockInfo.UnlockedByDatatableElementName, out civicStatus))
 					{
 						Diagnostics.LogError($"Couldn't find any CivicStatus for the Civics: '{resourceUnlockInfo.UnlockedByDatatableElementName}'");
 						return false;
@@ -352,7 +351,7 @@ namespace Cyrotor.Mercury.UI.Helpers
 				{
 					string errorMessage = $"Couldn't make a valid translation for the ResourceUnlockInfo of Resource Type: '{resourceUnlockInfo.ResourceType.ToString()}' DatatableElement: '{resourceUnlockInfo.UnlockedByDatatableElementName}' Type: '{resourceUnlockInfo.UnlockedByDatatableElementType.Name}'";
 					Diagnostics.LogError(errorMessage);
-					return TextUtils.ErrorText(errorMessage);
+					return Utils.TextUtils.ErrorText(errorMessage);
 				}
 
 				return result;

@@ -8,10 +8,10 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI.Tooltips
 {
+	using static Cyrotor.Mercury.UI.Utils;
    /// <summary>
    /// Draws one gauge segment per cultural proximity definition, ordered by RangeMin, and places a
    /// cursor at the provider's value inside the segment of its current definition.

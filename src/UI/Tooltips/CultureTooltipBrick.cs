@@ -3,10 +3,10 @@ using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI.Tooltips
 {
+	using static Cyrotor.Mercury.UI.Utils;
    public class CultureTooltipBrick : TooltipBrick
    {
       protected override bool Bind( string message, object target, object context )

@@ -6,10 +6,10 @@ using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
 using UnityEngine.UI;
-using Utils;
 
 namespace Cyrotor.Mercury.UI.Tooltips
 {
+	using static Cyrotor.Mercury.UI.Utils;
    public class DebugInfoTooltipBrick : TooltipBrick
    {
       public override void Unbind()

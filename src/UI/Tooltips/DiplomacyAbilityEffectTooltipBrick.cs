@@ -6,7 +6,6 @@ using Cyrotor.UI.Renderers;
 using System;
 using System.Text;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI.Tooltips
 {

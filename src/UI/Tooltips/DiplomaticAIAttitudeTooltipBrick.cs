@@ -7,9 +7,9 @@ using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Mercury.UI.Tooltips;
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
-using Utils;
 
 namespace Cyrotor.Mercury.UI.Tooltips {
+	using static Cyrotor.Mercury.UI.Utils;
     public class DiplomaticAIAttitudeTooltipBrick: TooltipBrick {
         #region Fields
 

@@ -2,7 +2,6 @@ using System;
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
-using Utils = Cyrotor.Mercury.Utils.Utils;
 
 namespace Cyrotor.Mercury.UI.Tooltips
 {

@@ -3,7 +3,6 @@ using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
-using Utils = Cyrotor.Mercury.Utils.Utils;
 
 namespace Cyrotor.Mercury.UI.Tooltips
 {

@@ -5,7 +5,6 @@ using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
 using System;
 using UnityEngine;
-using Utils = Cyrotor.Mercury.Utils.Utils;
 
 namespace Cyrotor.Mercury.UI.Tooltips
 {

@@ -8,7 +8,6 @@ using Cyrotor.UI.Renderers;
 
 using UnityEngine;
 
-using Utils = Cyrotor.Mercury.Utils.Utils;
 
 namespace Cyrotor.Mercury.UI.Tooltips
 {

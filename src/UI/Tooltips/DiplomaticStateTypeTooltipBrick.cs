@@ -4,7 +4,6 @@ using Cyrotor.UI.Renderers;
 
 using UnityEngine;
 
-using Utils = Cyrotor.Mercury.Utils.Utils;
 
 namespace Cyrotor.Mercury.UI.Tooltips
 {

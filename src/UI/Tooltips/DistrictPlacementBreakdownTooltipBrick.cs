@@ -13,7 +13,6 @@ using Cyrotor.UI.Renderers;
 
 using UnityEngine;
 
-using Utils = Cyrotor.Mercury.Utils.Utils;
 
 namespace Cyrotor.Mercury.UI.Tooltips
 {

@@ -7,13 +7,13 @@ using Cyrotor.UI.Helpers;
 using Cyrotor.UI.Layouts;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
-using Utils;
-using DataUtils = Utils.DataUtils;
+using DataUtils = Cyrotor.Mercury.UI.Helpers.DataUtils;
 
 
 
 namespace Cyrotor.Mercury.UI.Tooltips
 {
+	using static Cyrotor.Mercury.UI.Utils;
 /// <summary>
 /// One row of the fame ranking tooltip: an empire's portrait, fame, era stars and player status.
 /// Rows sort by fame, highest first.

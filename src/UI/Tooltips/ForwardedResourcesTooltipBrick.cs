@@ -9,16 +9,16 @@ using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
-using Utils;
 using LocalizedStringParameter = Cyrotor.Framework.Localization.LocalizedStringParameter;
 using Object = UnityEngine.Object;
-using DataUtils = Utils.DataUtils;
-using TextUtils = Utils.TextUtils;
+using DataUtils = Cyrotor.Mercury.UI.Helpers.DataUtils;
+using TextUtils = Cyrotor.Mercury.UI.Helpers.TextUtils;
 
 
 
 namespace Cyrotor.Mercury.UI.Tooltips
 {
+	using static Cyrotor.Mercury.UI.Utils;
 /// <summary>
 /// Lists the money an empire gains from forwarded strategic and luxury resource access, followed by
 /// a total line.

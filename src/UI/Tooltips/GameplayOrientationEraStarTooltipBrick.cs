@@ -4,12 +4,12 @@ using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
-using Utils;
 
 
 
 namespace Cyrotor.Mercury.UI.Tooltips
 {
+	using static Cyrotor.Mercury.UI.Utils;
 /// <summary>
 /// Shows the fame reward description for a play style and, when present, that style's era star
 /// progress.

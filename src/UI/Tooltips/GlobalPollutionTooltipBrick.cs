@@ -7,14 +7,14 @@ using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
-using Utils;
-using DataUtils = Utils.DataUtils;
-using TextUtils = Utils.TextUtils;
+using DataUtils = Cyrotor.Mercury.UI.Helpers.DataUtils;
+using TextUtils = Cyrotor.Mercury.UI.Helpers.TextUtils;
 
 
 
 namespace Cyrotor.Mercury.UI.Tooltips
 {
+	using static Cyrotor.Mercury.UI.Utils;
 /// <summary>
 /// Shows the world pollution level, stock and net change, with per-empire breakdowns that mark the
 /// top polluter.

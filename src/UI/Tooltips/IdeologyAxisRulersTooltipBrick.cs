@@ -10,13 +10,13 @@ using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
-using Utils;
 using Object = UnityEngine.Object;
 
 
 
 namespace Cyrotor.Mercury.UI.Tooltips
 {
+	using static Cyrotor.Mercury.UI.Utils;
 /// <summary>
 /// Previews how a narrative choice moves each ideology axis, and the effects that would be lost or
 /// gained.

@@ -6,10 +6,10 @@ using Cyrotor.Mercury.EffectMapper;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.UI.Renderers;
-using Utils;
 
 namespace Cyrotor.Mercury.UI.Tooltips
 {
+	using static Cyrotor.Mercury.UI.Utils;
     /// <summary>
     /// Lists influence sources for a culture. The breakdown is narrowed to a territory or
     /// settlement when the target provides one.

@@ -1,5 +1,6 @@
 namespace Cyrotor.Mercury.UI.Tooltips
 {
+	using static Cyrotor.Mercury.UI.Utils;
   using Cyrotor;
   using Cyrotor.Extensions;
   using Cyrotor.Framework;
@@ -15,8 +16,7 @@ namespace Cyrotor.Mercury.UI.Tooltips
   using System.Runtime.CompilerServices;
   using System.Text;
   using UnityEngine;
-  using Utils;
-  using TextUtils = Utils.TextUtils;
+  using TextUtils = Cyrotor.Mercury.UI.Helpers.TextUtils;
 
   /// <summary>
   /// Tooltip section for a raid target: type, district, remaining health, time left, loot and the

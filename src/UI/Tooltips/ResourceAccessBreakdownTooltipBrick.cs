@@ -1,5 +1,6 @@
 namespace Cyrotor.Mercury.UI.Tooltips
 {
+	using static Cyrotor.Mercury.UI.Utils;
   using Cyrotor;
   using Cyrotor.Extensions;
   using Cyrotor.Framework;
@@ -14,8 +15,7 @@ namespace Cyrotor.Mercury.UI.Tooltips
   using System;
   using System.Text;
   using UnityEngine;
-  using Utils;
-  using TextUtils = Utils.TextUtils;
+  using TextUtils = Cyrotor.Mercury.UI.Helpers.TextUtils;
 
   /// <summary>
   /// Lists where an empire's access to a resource comes from: its own settlements, its liege, its

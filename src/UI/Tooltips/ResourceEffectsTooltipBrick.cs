@@ -1,5 +1,6 @@
 namespace Cyrotor.Mercury.UI.Tooltips
 {
+	using static Cyrotor.Mercury.UI.Utils;
   using Cyrotor;
   using Cyrotor.Mercury.Data.Simulation;
   using Cyrotor.Mercury.Interop;
@@ -8,8 +9,7 @@ namespace Cyrotor.Mercury.UI.Tooltips
   using Cyrotor.UI.Renderers;
   using System.Runtime.CompilerServices;
   using UnityEngine;
-  using Utils;
-  using TextUtils = Utils.TextUtils;
+  using TextUtils = Cyrotor.Mercury.UI.Helpers.TextUtils;
 
   /// <summary>
   /// Shows a resource's effects and, in a separate group, its wondrous effects, with either the

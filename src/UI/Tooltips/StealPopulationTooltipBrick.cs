@@ -7,10 +7,10 @@ using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
 using System.Text;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI.Tooltips
 {
+	using static Cyrotor.Mercury.UI.Utils;
     /// <summary>
     /// Tooltip section for the farmer population-stealing action: lists each settlement that would
     /// lose population, the total taken, and what the target settlement gains.

@@ -9,10 +9,10 @@ using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI;
 using UnityEngine;
 using UnityEngine.UI;
-using Utils;
 
 namespace Cyrotor.Mercury.UI.Tooltips
 {
+	using static Cyrotor.Mercury.UI.Utils;
     /// <summary>
     /// Tooltip section for the highlighted tile: movement cost, visible army, zone-of-control
     /// blocks, district health, effects and decay.

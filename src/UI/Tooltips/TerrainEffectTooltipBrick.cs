@@ -7,10 +7,10 @@ using Cyrotor.Mercury.Presentation;
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI.Tooltips
 {
+	using static Cyrotor.Mercury.UI.Utils;
     /// <summary>
     /// Tooltip section listing the highlighted tile's positive yields with their icons, plus
     /// fortification, above the effect description.

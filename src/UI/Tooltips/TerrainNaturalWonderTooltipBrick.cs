@@ -5,10 +5,10 @@ using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
 using System.Text;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI.Tooltips
 {
+	using static Cyrotor.Mercury.UI.Utils;
     /// <summary>
     /// Tooltip section for a natural wonder on the highlighted tile: description, effects, first
     /// discoverer and owner.

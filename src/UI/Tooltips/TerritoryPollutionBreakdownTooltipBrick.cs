@@ -4,7 +4,6 @@ using Cyrotor.Graphics.Tooltips;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
-using Cyrotor.Mercury.UI.Utils;
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Translations;
@@ -12,6 +11,7 @@ using UnityEngine;
 
 namespace Cyrotor.Mercury.UI.Tooltips
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// Shows a territory's pollution level, its net pollution and a line-by-line breakdown returned
 	/// by an async request.

@@ -2,13 +2,13 @@ using System.Text;
 using Cyrotor.Extensions;
 using Cyrotor.Graphics.Tooltips;
 using Cyrotor.Mercury.Interop;
-using Cyrotor.Mercury.UI.Utils;
 using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Translations;
 using UnityEngine;
 
 namespace Cyrotor.Mercury.UI.Tooltips
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// Lists how many trade roads the local empire bought or sold, followed by trades between other
 	/// empires.

@@ -4,10 +4,10 @@ using Cyrotor.Mercury.UI;
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI.Tooltips
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// Shows a unit's class and specialty, each as a localized "Title: description" line, and flags
 	/// land units whose abilities are off at sea. It accepts a raise-army definition or a unit

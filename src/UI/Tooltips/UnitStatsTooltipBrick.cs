@@ -8,10 +8,10 @@ using Cyrotor.Mercury.UI;
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI.Tooltips
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// Shows strength, range, movement, upkeep and, for a live unit, health and regeneration,
 	/// filled in once the effect mapper's async query completes.

@@ -5,10 +5,10 @@ using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI.Tooltips
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// Shows the effects a unit's current veterancy level already grants, its experience toward the
 	/// next level and that level's effects, or a max-level notice.

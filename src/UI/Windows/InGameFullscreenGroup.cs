@@ -8,10 +8,10 @@ using Cyrotor.Framework.Application;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.UI;
 using Cyrotor.UI.Windows;
-using Utils;
 
 namespace Cyrotor.Mercury.UI.Windows
 {
+	using static Cyrotor.Mercury.UI.Utils;
     /// <summary>
     /// Allows one full-screen window at a time and decides when the end-game screen appears.
     /// </summary>

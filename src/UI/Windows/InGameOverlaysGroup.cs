@@ -14,7 +14,6 @@ using Cyrotor.Mercury.PlayerProfile;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Sandbox.Debugging;
 using Cyrotor.Mercury.Path;
-using Cyrotor.Mercury.UI.Utils;
 using Cyrotor.UI;
 using Cyrotor.UI.Helpers;
 using Cyrotor.UI.Renderers;

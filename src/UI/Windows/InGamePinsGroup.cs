@@ -5,7 +5,6 @@ using Cyrotor.Mercury.Audio;
 using Cyrotor.Mercury.Data;
 using Cyrotor.Mercury.Input;
 using Cyrotor.Mercury.UI.Renderers;
-using Cyrotor.Mercury.UI.Utils;
 using Cyrotor.Xml;
 using Cyrotor.Xml.Serialization;
 using Cyrotor.Xml.Serialization.Resolvers;

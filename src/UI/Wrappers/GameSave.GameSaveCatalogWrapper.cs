@@ -8,10 +8,10 @@ using Cyrotor.UI;
 using Cyrotor.Framework.Runtime;
 using Cyrotor.Framework.Storage;
 using Cyrotor.Mercury.Interop;
-using Utils;
 
 namespace Cyrotor.Mercury.UI.Wrappers
 {
+	using static Cyrotor.Mercury.UI.Utils;
     /// <summary>
     /// Wraps one save container for the save/load UI; Bind reads its metadata, rebuilds it from the
     /// save descriptor when fields are missing, and copies the mod list.

@@ -1,10 +1,10 @@
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI;
-using Utils;
 
 namespace Cyrotor.Mercury.UI.Wrappers
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// Displays a resource the local empire can have access to, optionally together with how many
 	/// accesses are needed.

@@ -1,10 +1,10 @@
 using System;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI;
-using Utils;
 
 namespace Cyrotor.Mercury.UI.Wrappers
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// Displays a one-off resource amount such as a cost, with whether the empire can pay it.
 	/// </summary>

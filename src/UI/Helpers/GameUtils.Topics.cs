@@ -1,0 +1,205 @@
+using Cyrotor.Mercury.Data.Simulation;
+using Cyrotor.Mercury.Interop;
+using Cyrotor.UI;
+
+namespace Cyrotor.Mercury.UI.Helpers
+{
+	public partial class GameUtils
+	{
+		/// <summary>
+		/// Whether the owner of the diplomatic summary knows a major empire (itself included).
+		/// </summary>
+		public bool IsMajorEmpireKnown(ref DiplomaticEmpireSummary diplomaticSummary, int empireIndex)
+		{
+			if (diplomaticSummary.OwnerEmpireIndex == empireIndex)
+			{
+				return true;
+			}
+			DiplomaticRelationSummaryInfo[] relationSummaries = diplomaticSummary.RelationSummaries;
+			return relationSummaries != null && empireIndex >= 0 && empireIndex < relationSummaries.Length && relationSummaries[empireIndex].IsFullyKnown();
+		}
+
+		/// <summary>
+		/// Whether the local empire knows a major empire (itself included).
+		/// </summary>
+		public bool IsMajorEmpireKnownByLocalEmpire(int empireIndex)
+		{
+			if (!this.IsMajorEmpire(empireIndex))
+			{
+				return false;
+			}
+			return this.IsMajorEmpireKnown(ref Snapshots.DiplomaticSnapshot.PresentationData.LocalEmpireDiplomaticSummary, empireIndex);
+		}
+
+		/// <summary>
+		/// Era helpers of the UI.
+		/// </summary>
+		public class ErasHelper
+		{
+			private readonly GameUtils gameUtils;
+
+			/// <summary>
+			/// Reads the databases through the game helper.
+			/// </summary>
+			public ErasHelper(GameUtils gameUtils)
+			{
+				this.gameUtils = gameUtils;
+			}
+
+			/// <summary>
+			/// The era definition of that index, in the order of the era database; null out of
+			/// range.
+			/// </summary>
+			public EraDefinition GetEraDefinition(int eraIndex)
+			{
+				Cyrotor.Framework.IDatabase<EraDefinition> database = Cyrotor.Framework.Databases.GetDatabase<EraDefinition>(false);
+				EraDefinition[] eraDefinitions = (database != null) ? database.GetValues() : null;
+				if (eraDefinitions == null || eraIndex < 0 || eraIndex >= eraDefinitions.Length)
+				{
+					return null;
+				}
+				return eraDefinitions[eraIndex];
+			}
+		}
+
+		/// <summary>
+		/// The index of an era in the order of the era database; -1 when unknown.
+		/// </summary>
+		public int GetEraIndex(StaticString eraDefinitionName)
+		{
+			Cyrotor.Framework.IDatabase<EraDefinition> database = Cyrotor.Framework.Databases.GetDatabase<EraDefinition>(false);
+			EraDefinition[] eraDefinitions = (database != null) ? database.GetValues() : null;
+			if (eraDefinitions == null)
+			{
+				return -1;
+			}
+			for (int i = 0; i < eraDefinitions.Length; i++)
+			{
+				if (eraDefinitions[i] != null && eraDefinitions[i].Name == eraDefinitionName)
+				{
+					return i;
+				}
+			}
+			return -1;
+		}
+
+		/// <summary>
+		/// Era star helpers of the UI.
+		/// </summary>
+		public class EraStarsHelper
+		{
+			/// <summary>
+			/// Style tag of an era star that is unlocked.
+			/// </summary>
+			public readonly StaticString EraStarUnlockedTag = new StaticString("EraStarUnlocked");
+
+			private readonly GameUtils gameUtils;
+
+			/// <summary>
+			/// Reads the game through the game helper.
+			/// </summary>
+			public EraStarsHelper(GameUtils gameUtils)
+			{
+				this.gameUtils = gameUtils;
+			}
+		}
+
+		/// <summary>
+		/// Settlement helpers of the UI.
+		/// </summary>
+		public class SettlementHelper
+		{
+			/// <summary>
+			/// Name of the expert population assignment policy, the one used when a settlement has
+			/// none.
+			/// </summary>
+			public readonly StaticString PopulationAssignmentPolicyExpert = new StaticString("PopulationAssignmentPolicyExpert");
+
+			private readonly GameUtils gameUtils;
+
+			/// <summary>
+			/// Reads the game through the game helper.
+			/// </summary>
+			public SettlementHelper(GameUtils gameUtils)
+			{
+				this.gameUtils = gameUtils;
+			}
+		}
+
+		/// <summary>
+		/// Resource helpers of the UI.
+		/// </summary>
+		public class ResourcesHelper
+		{
+			private readonly GameUtils gameUtils;
+
+			/// <summary>
+			/// Reads the game through the game helper.
+			/// </summary>
+			public ResourcesHelper(GameUtils gameUtils)
+			{
+				this.gameUtils = gameUtils;
+			}
+
+			/// <summary>
+			/// The UI mapper of a resource type, or null.
+			/// </summary>
+			public UIMapper GetUIMapper(ResourceType resourceType)
+			{
+				return this.gameUtils.dependencies.DataUtils.EnumUIMappers.GetEnumUIMapper(resourceType);
+			}
+
+			/// <summary>
+			/// The UI mapper of a resource type as an empire sees it, or null.
+			/// </summary>
+			public UIMapper GetUIMapper(ResourceType resourceType, ref EmpireInfo empireInfo)
+			{
+				return this.GetUIMapper(resourceType);
+			}
+
+			/// <summary>
+			/// A resource definition by name, or null.
+			/// </summary>
+			public ResourceDefinition GetDefinition(StaticString resourceDefinitionName)
+			{
+				return this.gameUtils.GetDefinition<ResourceDefinition>(resourceDefinitionName);
+			}
+		}
+
+		/// <summary>
+		/// Diplomacy helpers of the UI.
+		/// </summary>
+		public class DiplomacyHelper
+		{
+			/// <summary>
+			/// The style tags of a diplomatic badge, by badge level (0 is no badge).
+			/// </summary>
+			public readonly StaticString[][] BadgeStyleTagsPerLevel = new StaticString[][]
+			{
+				new StaticString[0],
+				new StaticString[] { new StaticString("BadgeLevel1") },
+				new StaticString[] { new StaticString("BadgeLevel2") },
+				new StaticString[] { new StaticString("BadgeLevel3") }
+			};
+
+			private readonly GameUtils gameUtils;
+
+			/// <summary>
+			/// Reads the game through the game helper.
+			/// </summary>
+			public DiplomacyHelper(GameUtils gameUtils)
+			{
+				this.gameUtils = gameUtils;
+			}
+
+			/// <summary>
+			/// Whether the local empire may trade with a major empire: it must know it and not be
+			/// itself.
+			/// </summary>
+			public bool CanMajorEmpireTradeWith(int otherEmpireIndex)
+			{
+				return otherEmpireIndex != this.gameUtils.GetCurrentEmpireInfo().EmpireIndex && this.gameUtils.IsMajorEmpireKnownByLocalEmpire(otherEmpireIndex);
+			}
+		}
+	}
+}
