@@ -5,7 +5,6 @@ using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
 using System;
 using static Cyrotor.Mercury.UI.Helpers.DataUtils;
-using static Cyrotor.Mercury.UI.Helpers.DataUtils;
 
 namespace Cyrotor.Mercury.UI
 {
