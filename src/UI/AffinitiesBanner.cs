@@ -6,7 +6,6 @@ using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Sandbox;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.UI.Platforms;
 using Cyrotor.Mercury.UI.Tooltips;
 using Cyrotor.Mercury.UI.UIFx;
 using Cyrotor.Mercury.UI.Windows;

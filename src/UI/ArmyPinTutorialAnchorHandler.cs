@@ -1,4 +1,4 @@
-using Cyrotor.Diagnostics;
+using static Cyrotor.Diagnostics;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Sandbox;
 using Cyrotor.Mercury.Simulation;

@@ -7,7 +7,6 @@ using Cyrotor.Mercury.UI;
 using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Windows;
-using Cyrotor.Mercury.UI.Texts;
 
 namespace Cyrotor.Mercury.UI
 {

@@ -6,7 +6,6 @@ using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Sandbox;
 using Cyrotor.Mercury.UI;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.UI.Screens;
 using Cyrotor.Mercury.UI.Tooltips;
 using Cyrotor.UI;
 using Cyrotor.UI.Interactables;

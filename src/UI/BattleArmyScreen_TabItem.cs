@@ -1,5 +1,5 @@
 using System;
-using Cyrotor.Mercury.Presentation.Presentation;
+using static Cyrotor.Mercury.Presentation.Presentation;
 using Cyrotor.UI;
 using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;

@@ -1,7 +1,7 @@
 using System.Collections;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
-using Cyrotor.Mercury.Presentation.Presentation;
+using static Cyrotor.Mercury.Presentation.Presentation;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.UI;
 using Cyrotor.UI.Interactables;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using Cyrotor.Mercury.Presentation;
-using Cyrotor.Mercury.Presentation.Presentation;
+using static Cyrotor.Mercury.Presentation.Presentation;
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Windows;

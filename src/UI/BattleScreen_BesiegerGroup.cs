@@ -8,7 +8,6 @@ using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Mercury.UI.Tooltips;
-using Cyrotor.Mercury.UI.Views;
 using Cyrotor.UI;
 using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;

@@ -1,7 +1,6 @@
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.UI.Widgets;
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
 using UnityEngine;

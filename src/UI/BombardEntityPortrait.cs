@@ -2,8 +2,6 @@ using System;
 using System.Runtime.CompilerServices;
 using Cyrotor.Mercury.Data.Local;
 using Cyrotor.Mercury.Interop;
-using Cyrotor.Mercury.UI.Components;
-using Cyrotor.Mercury.UI.Exposed.Bombard;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;

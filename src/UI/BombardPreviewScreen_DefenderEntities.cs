@@ -7,7 +7,7 @@ namespace Cyrotor.Mercury.UI
 	using Cyrotor.Mercury.Interop.RequestBombardPreview;
 	using Cyrotor.Mercury.Simulation;
 	using Cyrotor.Mercury.UI.Helpers;
-	using Cyrotor.Mercury.UI.Helpers.GameUtils;
+	using static Cyrotor.Mercury.UI.Helpers.GameUtils;
 	using Cyrotor.UI;
 	using Cyrotor.UI.Layouts;
 	using Cyrotor.UI.Renderers;

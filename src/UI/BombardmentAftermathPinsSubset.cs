@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
-using Cyrotor.Mercury.Presentation.Controllers;
 using Cyrotor.Mercury.Sandbox;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI;

@@ -2,7 +2,6 @@ using Cyrotor;
 using Cyrotor.Mercury.App.UI;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
-using Cyrotor.Mercury.UI.Events;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;

@@ -4,7 +4,6 @@ using Cyrotor.Framework;
 using Cyrotor.Framework.Extensions;
 using Cyrotor.Framework.Input;
 using Cyrotor.Mercury.PlayerProfile;
-using Cyrotor.Mercury.UI.Controls;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Mercury.UI.Windows;
 using Cyrotor.UI;

@@ -7,7 +7,6 @@ using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.UI.Presentation;
 using Cyrotor.Mercury.UI.Tooltips;
 using Cyrotor.UI;
 using Cyrotor.UI.Interactables;

@@ -9,7 +9,6 @@ namespace Cyrotor.Mercury.UI
     using Cyrotor.Mercury.Runtime;
     using Cyrotor.Mercury.Session;
     using Cyrotor.Mercury.UI;
-    using Cyrotor.Mercury.UI.Components;
     using Cyrotor.Mercury.UI.Helpers;
     using Cyrotor.UI;
     using Cyrotor.UI.Interactables;

@@ -10,7 +10,6 @@ using Cyrotor.Mercury.Data.UI;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.NarrativeAsset;
 using Cyrotor.Mercury.Presentation;
-using Cyrotor.Mercury.Presentation.Views;
 using Cyrotor.Mercury.Sandbox;
 using Cyrotor.Mercury.Sandbox.Empires;
 using Cyrotor.Mercury.Simulation;

@@ -4,7 +4,6 @@ namespace Cyrotor.Mercury.UI
 	using Cyrotor.Mercury.Data.Simulation;
 	using Cyrotor.Mercury.Interop;
 	using Cyrotor.Mercury.Simulation;
-	using Cyrotor.Mercury.UI.Layout;
 	using Cyrotor.UI;
 	using Cyrotor.UI.Animations.Scene;
 	using Cyrotor.UI.Renderers;

@@ -10,11 +10,9 @@ using Cyrotor.Mercury.UI.Tooltips;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Data.Gameplay;
 using Cyrotor.Mercury.Data;
-using Cyrotor.Mercury.UI.Text;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Simulation;
-using Cyrotor.Mercury.UI.Interactables;
 
 namespace Cyrotor.Mercury.UI
 {

@@ -5,7 +5,6 @@ namespace Cyrotor.Mercury.UI
     using System.Collections.Generic;
     using Cyrotor.Mercury.Interop;
     using Cyrotor.Mercury.Simulation;
-    using Cyrotor.Mercury.UI.Fx;
     using Cyrotor.Mercury.UI.Helpers;
     using Cyrotor.Mercury.UI.Tooltips;
     using Cyrotor.Mercury.UI.UIFx;

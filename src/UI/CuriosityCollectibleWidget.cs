@@ -1,7 +1,6 @@
 using System;
 using Cyrotor.Graphics.Text;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.UI.Styles;
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Styles;

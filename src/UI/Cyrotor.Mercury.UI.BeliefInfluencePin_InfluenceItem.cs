@@ -40,11 +40,9 @@ using Cyrotor.Mercury.Interop.AI.Prey;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI;
-using Cyrotor.Mercury.UI.Overlay.WorldPositionables.Items;
 using Cyrotor.Mercury.UI.Tooltips;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Mercury.UI.Windows;
-using Cyrotor.Mercury.UI.Windows.Diplomacy;
 using Cyrotor.Mercury.Utils;
 using Text = Cyrotor.Mercury.UI.Utils.TextUtils;
 

@@ -38,9 +38,7 @@ using Cyrotor.Mercury.Interop.AI.Prey;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI;
-using Cyrotor.Mercury.UI.Overlay.WorldPositionables.Items;
 using Cyrotor.Mercury.UI.Windows;
-using Cyrotor.Mercury.UI.Windows.Diplomacy;
 using Cyrotor.Mercury.UI.Tooltips;
 using Cyrotor.Mercury.Utils;
 

@@ -41,10 +41,8 @@ using Cyrotor.Mercury.Sandbox;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.UI.Overlay.WorldPositionables.Items;
 using Cyrotor.Mercury.UI.Tooltips;
 using Cyrotor.Mercury.UI.Windows;
-using Cyrotor.Mercury.UI.Windows.Diplomacy;
 using Cyrotor.Mercury.Utils;
 
 namespace Cyrotor.Mercury.UI

@@ -9,7 +9,6 @@ using Cyrotor.Mercury.Interop.AI.Prioni;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Sandbox;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.UI.Tutorials;
 using Cyrotor.UI;
 using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;

@@ -10,7 +10,6 @@ using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Data.WorldPositionning;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
-using Cyrotor.Mercury.Presentation.Camera;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.Simulation.Helpers;
 using Cyrotor.Mercury.Terrain;

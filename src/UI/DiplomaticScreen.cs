@@ -11,7 +11,6 @@ using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.UI.Windows;
 using Cyrotor.UI;
 using Cyrotor.UI.Interactables;
-using Cyrotor.Mercury.Presentation.Sources;
 using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Texts;
 using Cyrotor.UI.Animations.Scene;

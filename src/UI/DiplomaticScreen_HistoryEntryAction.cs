@@ -10,7 +10,6 @@ using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.UI.ViewModels;
 using Cyrotor.UI;
 using Cyrotor.UI.Binding;
 using Cyrotor.UI.Interactables;

@@ -6,7 +6,7 @@ using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Interop;
 using UnityEngine;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.Presentation.Presentation;
+using static Cyrotor.Mercury.Presentation.Presentation;
 using System;
 
 namespace Cyrotor.Mercury.UI

@@ -10,7 +10,6 @@ using Cyrotor.Mercury.Interop;
 using UnityEngine;
 using Cyrotor.Mercury.Localization;
 using Cyrotor.Mercury.Presentation;
-using Cyrotor.Mercury.Presentation.UI.Table;
 using Cyrotor.Mercury.Sandbox;
 using Cyrotor.Mercury.Session;
 using Cyrotor.Mercury.Simulation;

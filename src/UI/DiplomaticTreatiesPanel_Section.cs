@@ -11,7 +11,6 @@ using Cyrotor.Mercury.Data.Automation;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Simulation;
-using Cyrotor.Mercury.UI.Automation;
 using Cyrotor.Mercury.UI.Helpers;
 
 namespace Cyrotor.Mercury.UI {

@@ -1,7 +1,6 @@
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.UI.Tutorials;
 using Cyrotor.Mercury.UI.Windows;
 using Cyrotor.UI.Windows;
 using System;

@@ -10,7 +10,6 @@ using Cyrotor.UI.Renderers;
 using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.UI;
-using Cyrotor.Mercury.Presentation.ReactionFx;
 using Cyrotor.Framework.Localization;
 
 namespace Cyrotor.Mercury.UI

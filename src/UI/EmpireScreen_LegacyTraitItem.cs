@@ -11,7 +11,6 @@ using Cyrotor.UI.Renderers;
 using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.UI;
-using Cyrotor.Mercury.UI.Modals;
 
 namespace Cyrotor.Mercury.UI
 {

@@ -4,7 +4,7 @@ using Cyrotor;
 using Cyrotor.Framework;
 using Cyrotor.Framework.DigitalDistribution;
 using Cyrotor.Framework.Runtime;
-using Cyrotor.Mercury.Application;
+using static Cyrotor.Mercury.Application;
 using Cyrotor.Mercury.Audio;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Interop;

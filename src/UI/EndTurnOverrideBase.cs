@@ -1,4 +1,3 @@
-using Cyrotor.Mercury.UI.Multiplayer;
 using Cyrotor.UI;
 using Cyrotor.UI.Audio;
 using Cyrotor.UI.Multiplayer;

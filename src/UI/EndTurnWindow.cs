@@ -28,8 +28,6 @@ using Cyrotor.Mercury.Lockables;
 using Cyrotor.Mercury.Options;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Runtime;
-using Cyrotor.Mercury.Runtime.Network;
-using Cyrotor.Mercury.Runtime.Orbital;
 using Cyrotor.Mercury.Sandbox;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.Simulation.Entity;

@@ -8,7 +8,6 @@ using Cyrotor.UI.Presentation;
 using Cyrotor.UI;
 using Cyrotor.UI.Windows;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.UI.Collections;
 using Cyrotor.Framework;
 using Cyrotor.Framework.Session;
 using Cyrotor.Mercury.Sandbox;

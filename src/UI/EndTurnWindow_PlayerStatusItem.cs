@@ -3,7 +3,6 @@ using Cyrotor.Graphics.Scheduling;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.UI;
 using Cyrotor.Mercury.Interop;
-using Cyrotor.Mercury.UI.Interactables;
 using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Multiplayer;
 using Cyrotor.UI.Renderers;

@@ -9,7 +9,6 @@ using Cyrotor.Mercury.Game;
 using Cyrotor.Mercury.Options;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.UI.Widgets;
 using Cyrotor.UI;
 using Cyrotor.UI.Animations.Scene;
 using Cyrotor.UI.Interactables;

@@ -3,7 +3,6 @@ using System.Text;
 using Cyrotor;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.UI.Widgets;
 using Cyrotor.UI;
 using Cyrotor.UI.Animations.Scene;
 using Cyrotor.UI.Interactables;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Cyrotor.Mercury.Data.Simulation;
-using Cyrotor.Mercury.UI.Constants;
 using Cyrotor.UI.Windows;
 using UnityEngine;
 using UnityEngine.UI;

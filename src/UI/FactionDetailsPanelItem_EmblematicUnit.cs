@@ -1,7 +1,6 @@
 using System;
 using Cyrotor.Extensions;
 using Cyrotor.Mercury.Data.Simulation;
-using Cyrotor.Mercury.UI.Constants;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI;
 using Cyrotor.UI.Bindings;

@@ -1,5 +1,5 @@
 using Cyrotor.Framework;
-using Cyrotor.Framework.Application;
+using static Cyrotor.Framework.Application;
 using Cyrotor.Framework.Input;
 using Cyrotor.Framework.Input.ActionMapper;
 using Cyrotor.Framework.Interactions;

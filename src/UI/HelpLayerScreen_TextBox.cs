@@ -6,8 +6,6 @@ using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Localization;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.StaticSessionData;
-using Cyrotor.Mercury.UI.GamepadCursor;
-using Cyrotor.Mercury.UI.HelpScreen;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Mercury.UI.Tooltips;
 using Cyrotor.UI;

@@ -6,7 +6,6 @@ using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Layouts;
 using Cyrotor.UI.Renderers;
 using Cyrotor.Mercury.Data.Simulation;
-using Cyrotor.Mercury.UI.Text;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Sandbox;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using Cyrotor.Framework;
-using Cyrotor.Framework.Services;
+using static Cyrotor.Framework.Services;
 using Cyrotor.Framework.Session;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Options;

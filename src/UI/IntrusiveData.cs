@@ -1,6 +1,6 @@
 using System;
 
-using Cyrotor.AllocFreeSorter;
+using static Cyrotor.AllocFreeSorter;
 using Cyrotor.UI.Audio;
 
 

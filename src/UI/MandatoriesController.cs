@@ -3,7 +3,6 @@
 #region Mercury
 
 using Cyrotor.Mercury.Interop;
-using Cyrotor.Mercury.UI.Data;
 using Cyrotor.Mercury.UI.Helpers;
 
 #endregion

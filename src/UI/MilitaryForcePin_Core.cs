@@ -2,7 +2,6 @@ using System;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.Presentation;
-using Cyrotor.Mercury.UI.DataRepository;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI;
 using Cyrotor.UI.Animations.Scene;

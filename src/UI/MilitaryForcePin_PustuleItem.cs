@@ -3,7 +3,6 @@ using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Sandbox;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.UI.Serialization;
 
 using Cyrotor.UI;
 using Cyrotor.UI.Windows;

@@ -1,4 +1,4 @@
-using Cyrotor.Framework.Application;
+using static Cyrotor.Framework.Application;
 using Cyrotor.Framework.Input;
 using Cyrotor.Mercury.Data;
 using Cyrotor.Mercury.UI.Helpers;

@@ -11,7 +11,6 @@ using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Windows;
 using Cyrotor.Graphics.Icons;
-using Cyrotor.Mercury.Presentation.UI;
 
 namespace Cyrotor.Mercury.UI
 {

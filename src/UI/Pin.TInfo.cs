@@ -5,8 +5,6 @@ using Cyrotor.Graphics.Modifiers;
 using Cyrotor.Mercury.Data.UI;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Simulation;
-using Cyrotor.Mercury.UI.Views;
-using Cyrotor.Mercury.UI.Views.Conditions;
 using Cyrotor.UI.Animations;
 using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Views;

@@ -1,8 +1,6 @@
 using UnityEngine;
 using Cyrotor.Mercury.Data.UI;
 using Cyrotor.Mercury.Interop;
-using Cyrotor.Mercury.UI.Views;
-using Cyrotor.Mercury.UI.Views.Conditions;
 using Cyrotor.UI.Animations;
 using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Views;

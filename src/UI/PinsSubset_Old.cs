@@ -18,7 +18,6 @@ using Cyrotor.UI.Renderers;
 using Cyrotor.Mercury.Sandbox.Empires;
 using System;
 using Cyrotor.Mercury.Interop;
-using Cyrotor.Mercury.Presentation.Views;
 using Cyrotor.Mercury.Sandbox;
 using Cyrotor.Mercury.UI.Helpers;
 

@@ -5,7 +5,6 @@ namespace Cyrotor.Mercury.UI
 	using Cyrotor.Mercury.Interop;
 	using Cyrotor.Mercury.Interop.Snapshots;
 	using Cyrotor.Mercury.Sandbox;
-	using Cyrotor.Mercury.UI.DataContainers;
 	using Cyrotor.Mercury.UI.Helpers;
 	using Cyrotor.UI;
 	using Cyrotor.UI.Interactables;

@@ -7,7 +7,6 @@ namespace Cyrotor.Mercury.UI
   using Cyrotor.Mercury.Interop;
   using Cyrotor.Mercury.Sandbox;
   using Cyrotor.Mercury.Sound;
-  using Cyrotor.Mercury.UI.Embedded;
   using Cyrotor.Steamworks.Infrastructure;
   using UnityEngine;
 

@@ -1,11 +1,8 @@
 using Cyrotor.Framework;
 using Cyrotor.Mercury.Persona;
 using Cyrotor.Mercury.Session;
-using Cyrotor.Mercury.UI.Components;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.UI.Helpers.UIProvider;
 using Cyrotor.Mercury.UI.Tooltips;
-using Cyrotor.Mercury.UI.Widgets.Improvements;
 using Cyrotor.UI;
 using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;

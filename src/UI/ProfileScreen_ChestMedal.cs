@@ -1,6 +1,5 @@
 using Cyrotor.Mercury.PlayerProfile;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.UI.SliceStyles;
 using Cyrotor.UI;
 using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;

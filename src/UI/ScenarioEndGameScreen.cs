@@ -3,7 +3,7 @@ using Cyrotor.Framework.DigitalDistribution;
 using Cyrotor.Framework.Runtime;
 using Cyrotor.Mercury.Data.Scenario;
 using Cyrotor.Mercury.Interop;
-using Cyrotor.Mercury.Presentation.Presentation;
+using static Cyrotor.Mercury.Presentation.Presentation;
 using Cyrotor.Mercury.Runtime;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Mercury.UI.Windows;

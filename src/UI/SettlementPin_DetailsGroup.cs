@@ -3,7 +3,6 @@ using Cyrotor.Mercury.Data.UI;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Sandbox;
-using Cyrotor.Mercury.UI.Extensions;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI;
 using Cyrotor.UI.Interactables;

@@ -14,10 +14,8 @@ using Cyrotor.UI.Text.Events;
 using Cyrotor.UI.Events;
 using Cyrotor.UnityEx;
 using Cyrotor.Mercury.Sound;
-using Cyrotor.Mercury.UI.Sound;
 using Cyrotor.Mercury.UI.Helpers;
 using UnityEngine;
-using Cyrotor.Mercury.UI.Panels;
 
 namespace Cyrotor.Mercury.UI
 {

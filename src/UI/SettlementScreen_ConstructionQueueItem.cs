@@ -9,7 +9,6 @@ using Cyrotor.Mercury.Sandbox;
 using Cyrotor.Mercury.Session;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.UI.Tutorial;
 using Cyrotor.UI;
 using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;

@@ -11,18 +11,13 @@ using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Windows;
 using Cyrotor.UI.Panels;
 using Cyrotor.UI.Text.Events;
-using Cyrotor.Mercury.UI.Sound;
 using Cyrotor.Mercury.Sound;
-using Cyrotor.Mercury.UI.Legacy;
 using Cyrotor.Mercury.Data;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.UI;
-using Cyrotor.Mercury.UI.Overlay;
 using Cyrotor.Mercury.Content;
-using Cyrotor.Mercury.UI.HUD;
 using UnityEngine;
 using UnityEngine.Events;
-using Cyrotor.Mercury.UI.Legacy.Overlay;
 
 namespace Cyrotor.Mercury.UI
 {

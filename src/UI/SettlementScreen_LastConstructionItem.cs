@@ -6,7 +6,6 @@ using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Sandbox;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.UI.Modifiers;
 using Cyrotor.Mercury.UI.Tooltips;
 using Cyrotor.Mercury.Utils;
 using Cyrotor.UI;

@@ -2,7 +2,7 @@ using UnityEngine;
 
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
-using Cyrotor.Mercury.Presentation.Presentation;
+using static Cyrotor.Mercury.Presentation.Presentation;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.UI.Windows;
 namespace Cyrotor.Mercury.UI

@@ -3,7 +3,6 @@ using Cyrotor.Graphics.Rendering;
 using Cyrotor.Graphics.Text;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.UI.Text;
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Space;

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Cyrotor.Framework;
-using Cyrotor.Framework.Databases;
+using static Cyrotor.Framework.Databases;
 using Cyrotor.Framework.Options;
 using Cyrotor.Framework.Runtime;
 using Cyrotor.Framework.Session;

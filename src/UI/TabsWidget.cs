@@ -3,7 +3,6 @@ using System.Runtime.CompilerServices;
 using Cyrotor;
 using Cyrotor.Graphics.Text;
 using Cyrotor.Mercury.Data.Simulation;
-using Cyrotor.Mercury.UI.AtomicActions.Actions.App;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Mercury.UI.Tooltips;
 using Cyrotor.UI;

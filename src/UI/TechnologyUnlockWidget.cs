@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.CompilerServices;
-using Cyrotor.Mercury.UI.Decoders;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;

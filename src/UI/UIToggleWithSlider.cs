@@ -1,5 +1,4 @@
 using System;
-using Cyrotor.Mercury.UI.Bindings;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI;
 using Cyrotor.UI.Animations.Scene;

@@ -11,7 +11,6 @@ namespace Cyrotor.Mercury.UI
     using Cyrotor.Mercury.Presentation;
     using Cyrotor.Mercury.UI.Helpers;
     using Cyrotor.Mercury.UI.Tooltips;
-    using Cyrotor.Mercury.UI.Tutorial;
     using Cyrotor.UI;
     using Cyrotor.UI.Interactables;
     using Cyrotor.UI.Renderers;

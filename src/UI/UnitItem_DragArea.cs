@@ -7,7 +7,6 @@ namespace Cyrotor.Mercury.UI
     using Cyrotor.Mercury.Data.Simulation;
     using Cyrotor.Mercury.Interop;
     using Cyrotor.Mercury.Presentation;
-    using Cyrotor.Mercury.UI.DataProviders;
     using Cyrotor.Mercury.UI.Helpers;
     using Cyrotor.UI;
 

@@ -6,7 +6,6 @@ namespace Cyrotor.Mercury.UI
     using Cyrotor.Mercury.Data.Simulation;
     using Cyrotor.Mercury.Interop;
     using Cyrotor.Mercury.Presentation;
-    using Cyrotor.Mercury.UI.DataModels;
     using Cyrotor.Mercury.UI.Helpers;
 
     public class UnitManagementPanel_UnitStats : UIComponent, IUnitStatsPanel<UnitInfo>

@@ -4,7 +4,6 @@ using Cyrotor.Framework;
 using Cyrotor.Framework.Session;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.UI;
-using Cyrotor.Mercury.UI.Data;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;

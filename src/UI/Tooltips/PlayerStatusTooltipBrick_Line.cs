@@ -1,7 +1,6 @@
 using System;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.UI;
-using Cyrotor.Mercury.UI.Data;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;

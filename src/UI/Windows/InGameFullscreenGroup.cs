@@ -4,7 +4,7 @@ using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.UI.Helpers;
 using System;
-using Cyrotor.Framework.Application;
+using static Cyrotor.Framework.Application;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.UI;
 using Cyrotor.UI.Windows;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Cyrotor.Framework;
 using Cyrotor.Framework.Runtime;
 using Cyrotor.Graphics.Text;
-using Cyrotor.Mercury.Application;
+using static Cyrotor.Mercury.Application;
 using Cyrotor.Mercury.Audio;
 using Cyrotor.Mercury.Runtime;
 using Cyrotor.Mercury.Screens;

@@ -2,7 +2,6 @@ using System;
 using Cyrotor.Framework;
 using Cyrotor.Framework.Session;
 using Cyrotor.Mercury.Game;
-using Cyrotor.Mercury.UI.Application.SaveSystem;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI;
 using Cyrotor.Framework.Runtime;
