@@ -7,10 +7,8 @@ namespace Cyrotor.Mercury.UI
   using Cyrotor.Mercury.Interop;
   using Cyrotor.Mercury.Sandbox;
   using Cyrotor.Mercury.Sound;
-  using Cyrotor.Mercury.UI.Embedded;
   using Cyrotor.Steamworks.Infrastructure;
   using UnityEngine;
-  using Utils;
 
   public static class Preferences
   {
