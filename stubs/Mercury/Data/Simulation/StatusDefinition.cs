@@ -1,7 +1,7 @@
 // Stand-in for the game's data StatusDefinition.
 using Cyrotor.Framework;
 
-namespace Cyrotor.Mercury.Data.Simulation.Costs
+namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class StatusDefinition : DatatableElement
 	{

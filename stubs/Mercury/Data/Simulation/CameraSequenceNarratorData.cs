@@ -1,0 +1,7 @@
+// Stand-in for the game's data CameraSequenceNarratorData.
+namespace Cyrotor.Mercury.Data.Simulation
+{
+	public class CameraSequenceNarratorData
+	{
+	}
+}

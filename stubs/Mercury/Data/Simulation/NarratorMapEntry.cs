@@ -1,0 +1,7 @@
+// Stand-in for the game's data NarratorMapEntry.
+namespace Cyrotor.Mercury.Data.Simulation
+{
+	public struct NarratorMapEntry
+	{
+	}
+}

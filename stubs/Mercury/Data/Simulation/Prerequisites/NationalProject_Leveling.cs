@@ -1,0 +1,7 @@
+// Stand-in for the game's data NationalProject_Leveling.
+namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
+{
+	public class NationalProject_Leveling
+	{
+	}
+}

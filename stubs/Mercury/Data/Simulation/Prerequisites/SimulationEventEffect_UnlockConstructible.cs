@@ -1,0 +1,7 @@
+// Stand-in for the game's data SimulationEventEffect_UnlockConstructible.
+namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
+{
+	public class SimulationEventEffect_UnlockConstructible
+	{
+	}
+}

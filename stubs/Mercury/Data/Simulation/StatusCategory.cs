@@ -1,0 +1,9 @@
+// Stand-in for the game's data StatusCategory.
+using Cyrotor.Framework;
+
+namespace Cyrotor.Mercury.Data.Simulation
+{
+	public class StatusCategory : DatatableElement
+	{
+	}
+}

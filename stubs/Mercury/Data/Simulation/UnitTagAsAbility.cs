@@ -1,0 +1,12 @@
+// Stand-in for the game's data UnitTagAsAbility.
+namespace Cyrotor.Mercury.Data.Simulation
+{
+	public enum UnitTagAsAbility
+	{
+		None = 0,
+		CanPatrol = 1,
+		CanAirStrike = 2,
+		CanLaunchNuclearStrike = 3,
+		CanLaunchMissileStrike = 4,
+	}
+}
