@@ -1,7 +1,10 @@
 // Stand-in for the game's AI ControlledByHumanBinding.
 namespace Cyrotor.Mercury.AI
 {
-	public class ControlledByHumanBinding
+	public enum ControlledByHumanBinding
 	{
+		None = 0,
+		HumanImmedialy = 1,
+		IdleAI = 2,
 	}
 }

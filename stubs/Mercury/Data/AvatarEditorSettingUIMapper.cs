@@ -5,5 +5,12 @@ namespace Cyrotor.Mercury.Data
 {
 	public class AvatarEditorSettingUIMapper : DatatableElement
 	{
+		public dynamic Title;
+
+		public bool TryGetImage(object arg0, out Cyrotor.UI.UITexture arg1)
+		{
+			arg1 = default;
+			return default;
+		}
 	}
 }

@@ -5,5 +5,8 @@ namespace Cyrotor.Mercury.Data
 {
 	public class AvatarEditorTabUIMapper : DatatableElement
 	{
+		public Cyrotor.Mercury.Data.AvatarEditorSettingCategory[] Categories;
+		public dynamic Description;
+		public string Title;
 	}
 }

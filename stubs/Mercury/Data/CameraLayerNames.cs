@@ -7,5 +7,7 @@ namespace Cyrotor.Mercury.Data
 		{
 			None = 0,
 		}
+
+		public static float Count;
 	}
 }

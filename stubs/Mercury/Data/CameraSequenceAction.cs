@@ -3,5 +3,8 @@ namespace Cyrotor.Mercury.Data
 {
 	public class CameraSequenceAction
 	{
+		public bool Active;
+		public bool GlobalRestrictionOverride;
+		public dynamic PlayRestriction;
 	}
 }

@@ -4,5 +4,6 @@ namespace Cyrotor.Mercury.Data
 	public enum CameraSequenceAction_CinematicMode
 	{
 		None = 0,
+		RestoreAtEnd = 1,
 	}
 }

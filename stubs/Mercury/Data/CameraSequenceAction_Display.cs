@@ -3,5 +3,18 @@ namespace Cyrotor.Mercury.Data
 {
 	public struct CameraSequenceAction_Display
 	{
+		public enum DisplayType
+		{
+			None = 0,
+			Frontier = 1,
+			Grid = 2,
+			Resources = 3,
+			Feedbacks = 4,
+			HexagonIcons = 5,
+			FogOfWar = 6,
+		}
+
+		public dynamic Displays;
+		public bool RestoreAtEnd;
 	}
 }

@@ -3,5 +3,6 @@ namespace Cyrotor.Mercury.Data
 {
 	public class CameraSequenceAction_HideArmies
 	{
+		public bool RestoreAtEnd;
 	}
 }

@@ -3,5 +3,13 @@ namespace Cyrotor.Mercury.Data
 {
 	public class CameraSequenceAction_PanOverSettlement
 	{
+		public dynamic Duration;
+		public dynamic PanType;
+		public UnityEngine.Vector2 PosOnScreen;
+		public float RevealDistance;
+		public float TileAfter;
+		public float TileBefore;
+		public float WaitAtStart;
+		public float ZoomLevel;
 	}
 }

@@ -3,5 +3,8 @@ namespace Cyrotor.Mercury.Data
 {
 	public class CameraSequenceAction_ShowNuclearTarget
 	{
+		public UnityEngine.Vector2 PosOnScreen;
+		public float ZoomDuration;
+		public float ZoomLevel;
 	}
 }

@@ -3,5 +3,7 @@ namespace Cyrotor.Mercury.Data
 {
 	public class CameraSequenceAction_ShowNuclearTrajectory
 	{
+		public float ZoomDuration;
+		public float ZoomLevel;
 	}
 }

@@ -3,5 +3,18 @@ namespace Cyrotor.Mercury.Data
 {
 	public class CameraSequenceAction_Zoom
 	{
+		public enum FocusTargetType
+		{
+			None = 0,
+			CenterOfScreen = 1,
+			Capital = 2,
+			AttackerPosition = 3,
+			TargetPosition = 4,
+		}
+
+		public dynamic FocusTarget;
+		public UnityEngine.Vector2 PosOnScreen;
+		public float ZoomDuration;
+		public float ZoomLevel;
 	}
 }

@@ -5,5 +5,10 @@ namespace Cyrotor.Mercury.Data
 {
 	public class CameraSequenceDefinition : DatatableElement
 	{
+		public dynamic Actions;
+		public Cyrotor.Mercury.Data.CameraSequenceScopeType Scope;
+		public dynamic SequenceEndAudioEvent;
+		public dynamic SequenceStartAudioEvent;
+		public bool Skippable;
 	}
 }

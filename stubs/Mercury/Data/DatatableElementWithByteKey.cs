@@ -5,5 +5,11 @@ namespace Cyrotor.Mercury.Data
 {
 	public class DatatableElementWithByteKey : DatatableElement
 	{
+		public bool Hidden;
+		public byte Key;
+
+		public static void Initialize()
+		{
+		}
 	}
 }

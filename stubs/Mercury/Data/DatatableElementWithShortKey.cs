@@ -5,5 +5,8 @@ namespace Cyrotor.Mercury.Data
 {
 	public class DatatableElementWithShortKey : DatatableElement
 	{
+		public static void Initialize()
+		{
+		}
 	}
 }

@@ -3,5 +3,13 @@ namespace Cyrotor.Mercury.Data
 {
 	public class FormationAnimationInfo
 	{
+		public Cyrotor.Mercury.Data.FormationAnimationInfo Empty;
+		public Cyrotor.Mercury.Data.AnimationMetaState MetaState;
+		public dynamic SubState;
+
+		public int GetPriority()
+		{
+			return default;
+		}
 	}
 }

@@ -5,5 +5,6 @@ namespace Cyrotor.Mercury.Data
 {
 	public class FormationBehaviourDefinition : DatatableElement
 	{
+		public bool CombatFormationOnly;
 	}
 }

@@ -68,5 +68,14 @@ namespace Cyrotor.Mercury.Data
 		CameraUpAndDownAxisPositive = 1L << 60,
 		CameraUpAndDownAxisNegative = 1L << 61,
 		CameraZoomInAxisPositive = 1L << 62,
+		ToActionName = 1L << 63,
+		ActionId = 1L << 64,
+		IsMandatory = 1L << 65,
+		ActionMapName = 1L << 66,
+		MultiSelectionCtrlBehaviorInputAction = 1L << 67,
+		MultiSelectionShiftBehaviorInputAction = 1L << 68,
+		CameraZoomOutAxisPositive = 1L << 69,
+		CameraRotateRightAndLeftAxisPositive = 1L << 70,
+		CameraRotateRightAndLeftAxisNegative = 1L << 71,
 	}
 }

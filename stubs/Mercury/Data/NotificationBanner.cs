@@ -3,5 +3,8 @@ namespace Cyrotor.Mercury.Data
 {
 	public class NotificationBanner
 	{
+		public void UpdateWindowVisibility(bool arg0, bool arg1)
+		{
+		}
 	}
 }

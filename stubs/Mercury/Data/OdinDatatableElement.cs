@@ -5,5 +5,8 @@ namespace Cyrotor.Mercury.Data
 {
 	public class OdinDatatableElement : DatatableElement
 	{
+		public static void Initialize()
+		{
+		}
 	}
 }

@@ -3,5 +3,8 @@ namespace Cyrotor.Mercury.Data
 {
 	public struct PaletteColor
 	{
+		public UnityEngine.Color PrimaryColor;
+		public UnityEngine.Color SecondaryColor;
+		public UnityEngine.Color TertiaryColor;
 	}
 }

@@ -5,5 +5,7 @@ namespace Cyrotor.Mercury.Data
 {
 	public class PresentationFormationDefinition : DatatableElement
 	{
+		public dynamic Dummies;
+		public Cyrotor.Framework.DatatableElementReference LowSpecFormationDefinition;
 	}
 }

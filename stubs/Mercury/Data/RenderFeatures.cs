@@ -1,7 +1,10 @@
 // Stand-in for the game's data RenderFeatures.
 namespace Cyrotor.Mercury.Data
 {
-	public class RenderFeatures
+	public enum RenderFeatures
 	{
+		None = 0,
+		CityTiles = 1,
+		AllImprovementTierIcon = 2,
 	}
 }

@@ -3,5 +3,15 @@ namespace Cyrotor.Mercury.Data
 {
 	public class RenderFeaturesMetadata
 	{
+		public static dynamic InstanceGuid;
+
+		public void DisplayFeatureSelectionGUI(UnityEngine.Rect arg0, ref dynamic arg1)
+		{
+		}
+
+		public UnityEngine.Vector2 GetFeatureSelectionGUISize(float arg0)
+		{
+			return default;
+		}
 	}
 }

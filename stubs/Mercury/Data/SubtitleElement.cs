@@ -5,5 +5,6 @@ namespace Cyrotor.Mercury.Data
 {
 	public class SubtitleElement : DatatableElement
 	{
+		public dynamic Timings;
 	}
 }

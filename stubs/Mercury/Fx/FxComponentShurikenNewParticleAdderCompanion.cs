@@ -3,5 +3,21 @@ namespace Cyrotor.Mercury.Fx
 {
 	public class FxComponentShurikenNewParticleAdderCompanion
 	{
+		public static void Load()
+		{
+		}
+
+		public static void OnDisable()
+		{
+		}
+
+		public static bool ResolveDependencies()
+		{
+			return default;
+		}
+
+		public static void Unload()
+		{
+		}
 	}
 }

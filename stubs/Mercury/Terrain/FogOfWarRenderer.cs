@@ -3,5 +3,15 @@ namespace Cyrotor.Mercury.Terrain
 {
 	public class FogOfWarRenderer
 	{
+		public float RevealDurationFactor;
+
+		public void AddDataToMaterialPropertyBlock(UnityEngine.MaterialPropertyBlock arg0)
+		{
+		}
+
+		public bool DependenciesResolved()
+		{
+			return default;
+		}
 	}
 }

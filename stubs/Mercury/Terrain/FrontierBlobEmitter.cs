@@ -3,5 +3,13 @@ namespace Cyrotor.Mercury.Terrain
 {
 	public class FrontierBlobEmitter
 	{
+		public void EmitTerritoryBlob(object arg0, int arg1, float arg2)
+		{
+		}
+
+		public static bool DependenciesResolved(int arg0)
+		{
+			return default;
+		}
 	}
 }

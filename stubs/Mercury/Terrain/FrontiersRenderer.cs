@@ -8,5 +8,22 @@ namespace Cyrotor.Mercury.Terrain
 			None = 0,
 			InnerCore = 1,
 		}
+
+		public bool DependenciesResolved()
+		{
+			return default;
+		}
+
+		public void DisplayAllFrontiers(bool arg0, float arg1)
+		{
+		}
+
+		public void LoadIFN()
+		{
+		}
+
+		public void SetFrontiersOpacity(Cyrotor.Mercury.Terrain.FrontiersRenderer.FrontiersLayer arg0, float arg1)
+		{
+		}
 	}
 }

@@ -3,5 +3,9 @@ namespace Cyrotor.Mercury.Terrain
 {
 	public class HatchingInfo
 	{
+		public float AngleIn01;
+		public UnityEngine.Color Color;
+		public float Scale;
+		public float WidthIn01;
 	}
 }

@@ -3,5 +3,6 @@ namespace Cyrotor.Mercury.Terrain
 {
 	public interface IWorldMapBiomeProvider
 	{
+		int GetBiomeIndex(Cyrotor.Hexagon.OffsetCoords arg0);
 	}
 }

@@ -3,5 +3,8 @@ namespace Cyrotor.Mercury.Terrain
 {
 	public interface IWorldMapTerrainTypeProvider
 	{
+		int GetTerrainTypeIndex(Cyrotor.Hexagon.OffsetCoords arg0);
+		string[] GetTerrainTypeNames();
+		void SetTerrainTypeIndex(object arg0, int arg1);
 	}
 }

@@ -3,5 +3,10 @@ namespace Cyrotor.Mercury.Terrain
 {
 	public struct MapValidationContext
 	{
+		public dynamic DebugLayerId;
+		public Cyrotor.Mercury.Terrain.RuntimeTerrainEditor Editor;
+		public dynamic MapValidationReports;
+		public dynamic TerrainDebuggingService;
+		public Cyrotor.Mercury.Terrain.IWorldMapProvider WorldMapProvider;
 	}
 }

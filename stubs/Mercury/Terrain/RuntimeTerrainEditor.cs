@@ -3,5 +3,19 @@ namespace Cyrotor.Mercury.Terrain
 {
 	public class RuntimeTerrainEditor
 	{
+		public dynamic DebugLayerId;
+		public bool Loaded;
+		public dynamic TerrainDebuggingService;
+		public dynamic WorldMapProvider;
+		public bool enabled;
+
+		public bool DependenciesResolved()
+		{
+			return default;
+		}
+
+		public void LoadIFN()
+		{
+		}
 	}
 }

@@ -3,5 +3,17 @@ namespace Cyrotor.Mercury.Terrain
 {
 	public struct TerrainSaveDescriptor
 	{
+		public string Author;
+		public string Description;
+		public int EmpiresCount;
+		public Cyrotor.Mercury.Terrain.MapValidationFailureFlags FailureFlags;
+		public Cyrotor.Framework.Guid Guid;
+		public object Height;
+		public dynamic Location;
+		public dynamic MapFormatRevision;
+		public string Name;
+		public string Path;
+		public byte[] Picture;
+		public object Width;
 	}
 }

@@ -3,5 +3,17 @@ namespace Cyrotor.Mercury.Terrain
 {
 	public class TerritoryDataProvider
 	{
+		public static void Load()
+		{
+		}
+
+		public static bool ResolveDependencies()
+		{
+			return default;
+		}
+
+		public static void Unload()
+		{
+		}
 	}
 }

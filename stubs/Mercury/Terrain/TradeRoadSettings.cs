@@ -6,5 +6,22 @@ namespace Cyrotor.Mercury.Terrain
 		public class TradeRoadStyle
 		{
 		}
+
+		public dynamic Curve;
+		public dynamic CurveSubdivision;
+		public dynamic HideAnimationDuration;
+		public int RevisionIndex;
+		public bool ShowAnimationDuration;
+		public static Cyrotor.Framework.Guid InstanceGuid;
+
+		public bool DependenciesResolved()
+		{
+			return default;
+		}
+
+		public Cyrotor.Mercury.Terrain.TradeRoadSettings.TradeRoadStyle[] GetStyles()
+		{
+			return default;
+		}
 	}
 }

@@ -3,5 +3,7 @@ namespace Cyrotor.Mercury.Data.AI
 {
 	public class AIDiplomaticStateConfiguration
 	{
+		public UnityEngine.Color Color;
+		public int State;
 	}
 }

@@ -1,7 +1,9 @@
 // Stand-in for the game's data Bias.
 namespace Cyrotor.Mercury.Data.AI
 {
-	public class Bias
+	public enum Bias
 	{
+		None = 0,
+
 	}
 }

@@ -3,5 +3,11 @@ namespace Cyrotor.Mercury.Data.AI
 {
 	public struct DiplomaticScoreModifierEntry
 	{
+		public System.Enum Archetype;
+		public float Impact;
+		public bool IsSuperiorityModifier;
+		public Cyrotor.StaticString LogName;
+		public dynamic ModifierType;
+		public int ScoreModifier;
 	}
 }

@@ -3,5 +3,7 @@ namespace Cyrotor.Mercury.Data.AI
 {
 	public struct DiplomaticTransactionCollection
 	{
+		public int Count;
+		public int LastAcknowledgedIndex;
 	}
 }

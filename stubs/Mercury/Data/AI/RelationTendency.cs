@@ -1,7 +1,9 @@
 // Stand-in for the game's data RelationTendency.
 namespace Cyrotor.Mercury.Data.AI
 {
-	public class RelationTendency
+	public enum RelationTendency
 	{
+		None = 0,
+		Stable = 1,
 	}
 }

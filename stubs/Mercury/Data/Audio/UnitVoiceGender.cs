@@ -1,7 +1,9 @@
 // Stand-in for the game's data UnitVoiceGender.
 namespace Cyrotor.Mercury.Data.Audio
 {
-	public class UnitVoiceGender
+	public enum UnitVoiceGender
 	{
+		None = 0,
+		Any = 1,
 	}
 }

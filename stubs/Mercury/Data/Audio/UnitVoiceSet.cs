@@ -3,5 +3,9 @@ namespace Cyrotor.Mercury.Data.Audio
 {
 	public class UnitVoiceSet
 	{
+		public dynamic GetAudioEventHandle(object arg0)
+		{
+			return default;
+		}
 	}
 }

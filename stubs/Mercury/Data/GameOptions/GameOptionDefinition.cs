@@ -5,5 +5,8 @@ namespace Cyrotor.Mercury.Data.GameOptions
 {
 	public class GameOptionDefinition : DatatableElement
 	{
+		public string Default;
+		public string RandomState;
+		public dynamic States;
 	}
 }

@@ -3,5 +3,20 @@ namespace Cyrotor.Mercury.Data.GameOptions
 {
 	public class OptionConstraint
 	{
+		public enum Operators
+		{
+			None = 0,
+			And = 1,
+			Or = 2,
+		}
+
+		public dynamic Conditions;
+		public dynamic Consequences;
+		public dynamic Operator;
+
+		public static bool CheckCondition(object arg0, object arg1)
+		{
+			return default;
+		}
 	}
 }

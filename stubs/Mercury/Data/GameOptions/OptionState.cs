@@ -5,5 +5,6 @@ namespace Cyrotor.Mercury.Data.GameOptions
 	{
 		None = 0,
 		Null = 1,
+		Value = 2,
 	}
 }

@@ -1,7 +1,10 @@
 // Stand-in for the game's data OptionVisibilityState.
 namespace Cyrotor.Mercury.Data.GameOptions
 {
-	public class OptionVisibilityState
+	[System.Flags]
+	public enum OptionVisibilityState
 	{
+		None = 0,
+		Hosting = 1 << 0,
 	}
 }

@@ -5,5 +5,7 @@ namespace Cyrotor.Mercury.Data.GameOptions
 {
 	public class TextGameOptionDefinition : DatatableElement
 	{
+		public string BlackList;
+		public string WhiteList;
 	}
 }

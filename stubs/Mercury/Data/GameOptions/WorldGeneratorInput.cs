@@ -3,5 +3,6 @@ namespace Cyrotor.Mercury.Data.GameOptions
 {
 	public class WorldGeneratorInput
 	{
+		public object Options;
 	}
 }

@@ -5,5 +5,11 @@ namespace Cyrotor.Mercury.Data.HelpLayer
 {
 	public class CalendarDefinition : DatatableElement
 	{
+		public bool HasNegativeCase;
+		public string Localization;
+		public string LocalizationNegative;
+		public dynamic Periods;
+		public float StartingDate;
+		public bool UnsignedNegativeValue;
 	}
 }

@@ -5,5 +5,10 @@ namespace Cyrotor.Mercury.Data.HelpLayer
 {
 	public class HelpLayerCategoryDefinition : DatatableElement
 	{
+		public string DisplayName;
+		public Cyrotor.UI.UIGradient HighlightBorderGradient;
+		public UnityEngine.Color HighlightFillColor;
+		public UnityEngine.Color TextBoxFooterColor;
+		public UnityEngine.Color TextColor;
 	}
 }

@@ -5,5 +5,10 @@ namespace Cyrotor.Mercury.Data.HelpLayer
 {
 	public class HelpLayerElementDefinition : DatatableElement
 	{
+		public Cyrotor.Framework.DatatableElementReference Category;
+		public string Description;
+		public string Instruction;
+		public string Title;
+		public dynamic UITargets;
 	}
 }

@@ -5,5 +5,6 @@ namespace Cyrotor.Mercury.Data.HelpLayer
 {
 	public class HelpLayerHighlightDefinition : DatatableElement
 	{
+		public dynamic Prefab;
 	}
 }

@@ -3,5 +3,41 @@ namespace Cyrotor.Mercury.Data.Presentation
 {
 	public struct AssetReferenceRepositoryRequest
 	{
+		public dynamic CapturePointType;
+		public UnityEngine.Color Color;
+		public dynamic Context;
+		public bool CriteriaIndexResolved;
+		public Cyrotor.StaticString DatabaseName;
+		public Cyrotor.Mercury.Data.Presentation.PresentationEntityLevelBuildEnums.DistrictState DistrictState;
+		public Cyrotor.Mercury.Data.Presentation.PresentationEntityLevelBuildEnums.EntityType EntityType;
+		public int Era;
+		public Cyrotor.Mercury.Fx.HgFx.HgFxAnchorComponent.EventNameEnum EventName;
+		public dynamic FortificationLevel;
+		public dynamic HealthStatus;
+		public Cyrotor.Mercury.Data.Presentation.PresentationEntityLevelBuildEnums.IconTileFeedback IconTileFeedback;
+		public int NumericalValue0;
+		public dynamic Pollution;
+		public Cyrotor.Mercury.Data.Presentation.PresentationEntityLevelBuildEnums.TileFeedback TileFeedback;
+
+		public void Clear()
+		{
+		}
+
+		public void ResolveCriterion(Cyrotor.Mercury.Fx.AssetReferenceRepository arg0)
+		{
+		}
+
+		public void SetCriteriaValue(object arg0, ref Cyrotor.StaticString arg1)
+		{
+		}
+
+		public void WriteToAnchorData(ref Cyrotor.Mercury.Fx.HgFxAnchorData arg0)
+		{
+		}
+
+		public static Cyrotor.Mercury.Data.Presentation.AssetReferenceRepositoryRequest Create(ref Cyrotor.StaticString arg0)
+		{
+			return default;
+		}
 	}
 }

@@ -3,5 +3,7 @@ namespace Cyrotor.Mercury.Data.Presentation
 {
 	public struct AvailableTargetAt
 	{
+		public dynamic TargetGuid;
+		public int TargetTileIndex;
 	}
 }

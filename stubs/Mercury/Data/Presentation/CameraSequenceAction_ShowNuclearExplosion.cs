@@ -3,5 +3,6 @@ namespace Cyrotor.Mercury.Data.Presentation
 {
 	public class CameraSequenceAction_ShowNuclearExplosion
 	{
+		public bool RemainingAtOnce;
 	}
 }

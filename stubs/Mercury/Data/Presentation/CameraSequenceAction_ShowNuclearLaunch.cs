@@ -3,5 +3,8 @@ namespace Cyrotor.Mercury.Data.Presentation
 {
 	public class CameraSequenceAction_ShowNuclearLaunch
 	{
+		public UnityEngine.Vector2 PosOnScreen;
+		public float ZoomDuration;
+		public float ZoomLevel;
 	}
 }

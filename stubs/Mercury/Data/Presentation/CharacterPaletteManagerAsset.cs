@@ -3,5 +3,19 @@ namespace Cyrotor.Mercury.Data.Presentation
 {
 	public class CharacterPaletteManagerAsset
 	{
+		public bool Loaded;
+		public static Cyrotor.Mercury.Data.Presentation.CharacterPaletteManagerAsset Instance;
+
+		public void LoadIFN()
+		{
+		}
+
+		public void RefreshIFN(bool arg0)
+		{
+		}
+
+		public void UnloadIFN()
+		{
+		}
 	}
 }

@@ -3,5 +3,11 @@ namespace Cyrotor.Mercury.Data.Presentation
 {
 	public class HgFxEnumMultiButtonPropertyAttribute : System.Attribute
 	{
+		public enum BehaviourEnum
+		{
+			None = 0,
+			SwitchAndSetField = 1,
+			Switch = 2,
+		}
 	}
 }

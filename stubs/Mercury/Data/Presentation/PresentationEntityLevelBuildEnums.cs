@@ -52,5 +52,39 @@ namespace Cyrotor.Mercury.Data.Presentation
 			CapturePointGained = 22,
 			ArrowNoSynergyNorFims = 23,
 		}
+
+		public enum CapturePointType
+		{
+			None = 0,
+			Flag = 1,
+			FX = 2,
+			Bass = 3,
+			Bonus = 4,
+		}
+
+		public enum HealthStatus
+		{
+			None = 0,
+		}
+
+		public static dynamic GetDistrictStateFromLevel(int arg0)
+		{
+			return default;
+		}
+
+		public static dynamic GetFortificationLevelFromLevel(int arg0)
+		{
+			return default;
+		}
+
+		public static dynamic GetHealthStatusFromHealthProportion(float arg0)
+		{
+			return default;
+		}
+
+		public static dynamic GetPollutionFromNet(float arg0)
+		{
+			return default;
+		}
 	}
 }

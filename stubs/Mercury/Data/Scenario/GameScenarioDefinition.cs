@@ -5,5 +5,41 @@ namespace Cyrotor.Mercury.Data.Scenario
 {
 	public class GameScenarioDefinition : DatatableElement
 	{
+		public enum IntroVideoRestrictions
+		{
+			None = 0,
+			NoIntro = 1,
+			OnlyOnNewGameAndPlayerFirstEra = 2,
+			Always = 3,
+		}
+
+		public dynamic ActionSettings;
+		public bool ActivateNarrator;
+		public bool AreCreationSettingsValid;
+		public dynamic CivicsSettings;
+		public dynamic ConstructibleSettings;
+		public dynamic CultureSettings;
+		public dynamic CuriositySettings;
+		public dynamic DiplomacySettings;
+		public dynamic EditionOrdersGuid;
+		public dynamic EndConditions;
+		public dynamic EraSettings;
+		public dynamic EraStarSettings;
+		public dynamic FactionSettings;
+		public dynamic IdeologySettings;
+		public dynamic IntroVideoRestriction;
+		public bool IsSaveFileValid;
+		public dynamic MajorEmpires;
+		public dynamic NarrativeEventSettings;
+		public string OverrideIntroVideoWith;
+		public dynamic ReligionSettings;
+		public string SaveFolderPath;
+		public dynamic StartingTurn;
+		public dynamic TechnologySettings;
+		public dynamic TerrainGuid;
+		public dynamic TutorialSettings;
+		public dynamic WorldDeedSettings;
+		public dynamic WorldWrap;
+		public string name;
 	}
 }

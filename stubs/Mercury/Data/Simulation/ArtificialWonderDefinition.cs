@@ -5,5 +5,9 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class ArtificialWonderDefinition : DatatableElement
 	{
+		public dynamic Archetypes;
+		public bool Hidden;
+		public bool IsObsolete;
+		public Cyrotor.Mercury.Data.Simulation.SimulationEventEffect[] SimulationEventEffects;
 	}
 }

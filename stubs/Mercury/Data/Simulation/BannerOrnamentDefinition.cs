@@ -5,5 +5,9 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class BannerOrnamentDefinition : DatatableElement
 	{
+		public Cyrotor.UI.UITexture CircleTexture;
+		public Cyrotor.Mercury.Data.Simulation.Prerequisites.DownloadableContentPrerequisite DLCPrerequisite;
+		public Cyrotor.UI.UITexture PreviewTexture;
+		public static Cyrotor.StaticString DefaultBannerOrnamentName;
 	}
 }

@@ -8,5 +8,9 @@ namespace Cyrotor.Mercury.Data.Simulation
 		{
 			None = 0,
 		}
+
+		public Cyrotor.Mercury.Data.CameraSequenceAction Action;
+		public Cyrotor.Mercury.Data.Simulation.CameraSequenceAction_ActionWithPrerequisite.ActionPrerequisites ActionPrerequisite;
+		public string NarratorEntryName;
 	}
 }

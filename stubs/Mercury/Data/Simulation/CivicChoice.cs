@@ -3,5 +3,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class CivicChoice
 	{
+		public Cyrotor.StaticString Name;
+		public Cyrotor.Mercury.Data.Simulation.SimulationEventEffect[] SimulationEventEffects;
 	}
 }

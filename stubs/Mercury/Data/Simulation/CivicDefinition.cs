@@ -5,5 +5,11 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class CivicDefinition : DatatableElement
 	{
+		public Cyrotor.Framework.DatatableElementReference Category;
+		public Cyrotor.Mercury.Data.Simulation.CivicChoice[] Choices;
+		public dynamic CivicPrerequisite;
+		public dynamic DlcPrerequisite;
+		public bool IsInternational;
+		public bool IsObsolete;
 	}
 }

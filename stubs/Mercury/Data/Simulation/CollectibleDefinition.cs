@@ -5,5 +5,8 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class CollectibleDefinition : DatatableElement
 	{
+		public Cyrotor.Framework.DatatableElementReference Category;
+		public bool IsObsolete;
+		public Cyrotor.Framework.DatatableElementReference VisualAffinityReference;
 	}
 }

@@ -5,5 +5,18 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class ConstructibleDefinition : DatatableElement
 	{
+		public Cyrotor.Mercury.Data.Simulation.ConstructibleCategory Category;
+		public Cyrotor.Mercury.Data.Simulation.ConstructibleType ConstructibleType;
+		public Cyrotor.Framework.DatatableElementReference ConstructibleVisualAffinity;
+		public dynamic DistrictCountPrerequisites;
+		public Cyrotor.Mercury.Data.Simulation.EraDefinition EraOfUnlock;
+		public dynamic EraPrerequisite;
+		public dynamic FactionPrerequisite;
+		public Cyrotor.StaticString Family;
+		public bool IsObsolete;
+		public bool IsPositionable;
+		public int Level;
+		public dynamic SettlementStabilityPrerequisite;
+		public string name;
 	}
 }

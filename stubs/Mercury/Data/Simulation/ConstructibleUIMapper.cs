@@ -5,5 +5,8 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class ConstructibleUIMapper : DatatableElement
 	{
+		public string Description;
+		public dynamic SortPriority;
+		public string Title;
 	}
 }

@@ -5,5 +5,8 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class CulturalProximityDefinition : DatatableElement
 	{
+		public float RangeMax;
+		public float RangeMin;
+		public dynamic TerritoryDescriptorReferences;
 	}
 }

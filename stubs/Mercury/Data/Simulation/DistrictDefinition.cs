@@ -5,5 +5,9 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class DistrictDefinition : DatatableElement
 	{
+		public Cyrotor.Mercury.Data.Simulation.ConstructibleCategory Category;
+		public dynamic ConstructibleType;
+		public Cyrotor.Framework.DatatableElementReference[] OwnDescriptorReferences;
+		public string Prototype;
 	}
 }

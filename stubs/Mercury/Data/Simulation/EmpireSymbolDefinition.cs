@@ -5,5 +5,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class EmpireSymbolDefinition : DatatableElement
 	{
+		public Cyrotor.Mercury.Data.Simulation.Prerequisites.DownloadableContentPrerequisite DownloadableContentPrerequisite;
+		public Cyrotor.UI.UITexture Texture;
 	}
 }

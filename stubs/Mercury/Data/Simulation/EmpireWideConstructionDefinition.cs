@@ -5,5 +5,6 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class EmpireWideConstructionDefinition : DatatableElement
 	{
+		public Cyrotor.StaticString ParticipationDefinitionName;
 	}
 }

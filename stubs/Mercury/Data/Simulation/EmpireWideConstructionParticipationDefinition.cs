@@ -5,5 +5,6 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class EmpireWideConstructionParticipationDefinition : DatatableElement
 	{
+		public Cyrotor.Framework.DatatableElementReference EmpireWideConstructionReference;
 	}
 }

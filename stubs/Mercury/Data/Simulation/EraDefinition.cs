@@ -5,5 +5,9 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class EraDefinition : DatatableElement
 	{
+		public int EraIndex;
+		public dynamic EraStarsCountEvolutionRequirement;
+		public Cyrotor.Mercury.Data.Simulation.FactionTrait[] UpgradeTraits;
+		public string name;
 	}
 }

@@ -5,5 +5,13 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class ExtensionDistrictDefinition : DatatableElement
 	{
+		public bool ExtractResource;
+		public bool IsObsolete;
+		public bool IsWondrous;
+		public dynamic PointOfInterestPrerequisite;
+		public Cyrotor.StaticString ReplaceTerrainWith;
+		public dynamic UnitSpawnType;
+		public Cyrotor.Mercury.Data.Simulation.TechnologyDefinition Unlocker;
+		public string name;
 	}
 }

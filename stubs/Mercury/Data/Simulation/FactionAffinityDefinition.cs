@@ -5,5 +5,6 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class FactionAffinityDefinition : DatatableElement
 	{
+		public Cyrotor.Mercury.Data.Simulation.SimulationEventEffect[] SimulationEventEffects;
 	}
 }

@@ -5,5 +5,39 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class FactionDefinition : DatatableElement
 	{
+		public Cyrotor.Framework.DatatableElementReference AvatarCostumeVisualAffinity;
+		public Cyrotor.Mercury.Data.Simulation.Prerequisites.DownloadableContentPrerequisite DLCPrerequisite;
+		public Cyrotor.Mercury.Data.Simulation.ExtensionDistrictDefinition EmblematicExtensionDefinition;
+		public Cyrotor.Mercury.Data.Simulation.UnitDefinition EmblematicUnitDefinition;
+		public bool EraDefinition;
+		public int EraIndex;
+		public Cyrotor.Framework.DatatableElementReference EraReference;
+		public Cyrotor.Framework.DatatableElementReference FactionAffinityReference;
+		public System.Enum FactionType;
+		public Cyrotor.Mercury.Data.Simulation.GameplayOrientation GameplayOrientation;
+		public dynamic HairColorReferences;
+		public dynamic HairColors;
+		public bool IsExclusive;
+		public bool IsHidden;
+		public bool IsUpgradable;
+		public Cyrotor.Framework.DatatableElementReference[] LegacyTraitReferences;
+		public Cyrotor.Mercury.Data.Simulation.FactionTrait[] LegacyTraits;
+		public dynamic LocalizedArmyNames;
+		public dynamic LocalizedSettlementNames;
+		public dynamic LocalizedSquadronNames;
+		public Cyrotor.StaticString MinorFactionMilitiaReference;
+		public Cyrotor.StaticString MinorFactionNavalTransportReference;
+		public Cyrotor.StaticString MinorFactionSiegeWeaponReferences;
+		public dynamic SkinColorReferences;
+		public dynamic SkinColors;
+		public Cyrotor.Framework.DatatableElementReference[] TraitReferences;
+		public dynamic UnitVisualAffinities;
+		public string name;
+		public static Cyrotor.StaticString NoBuildingVisualAffinity;
+
+		public Cyrotor.StaticString GetBuildingVisualAffinityFor(int arg0)
+		{
+			return default;
+		}
 	}
 }

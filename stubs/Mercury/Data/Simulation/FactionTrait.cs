@@ -3,5 +3,9 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class FactionTrait
 	{
+		public bool Hidden;
+		public bool IsPrehistoric;
+		public Cyrotor.StaticString Name;
+		public Cyrotor.Mercury.Data.Simulation.SimulationEventEffect[] SimulationEventEffects;
 	}
 }

@@ -1,7 +1,9 @@
 // Stand-in for the game's data GameEntityLocalizationTag.
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class GameEntityLocalizationTag
+	public enum GameEntityLocalizationTag
 	{
+		None = 0,
+		Capacity_Attack = 1,
 	}
 }

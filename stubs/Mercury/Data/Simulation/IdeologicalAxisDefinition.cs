@@ -5,5 +5,13 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class IdeologicalAxisDefinition : DatatableElement
 	{
+		public float MaxValue;
+		public float MinValue;
+		public dynamic Orientations;
+
+		public int GetOrientationIndex(object arg0)
+		{
+			return default;
+		}
 	}
 }

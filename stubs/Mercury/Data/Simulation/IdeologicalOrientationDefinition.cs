@@ -5,5 +5,8 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class IdeologicalOrientationDefinition : DatatableElement
 	{
+		public int MaxValue;
+		public int MinValue;
+		public Cyrotor.Mercury.Data.Simulation.IdeologicalSectionDefinition[] Sections;
 	}
 }

@@ -5,5 +5,8 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class IdeologicalSectionDefinition : DatatableElement
 	{
+		public Cyrotor.Mercury.Data.Simulation.SimulationEventEffect[] Effects;
+		public int MaxValue;
+		public int MinValue;
 	}
 }

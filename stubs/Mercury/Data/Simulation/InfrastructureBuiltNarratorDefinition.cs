@@ -5,5 +5,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class InfrastructureBuiltNarratorDefinition : DatatableElement
 	{
+		public Cyrotor.Wwise.Audio.AudioEventHandleReference AudioEventHandleReference;
+		public Cyrotor.Framework.DatatableElementReference ImprovementDefinition;
 	}
 }

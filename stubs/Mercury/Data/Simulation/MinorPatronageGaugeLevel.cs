@@ -3,5 +3,8 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public struct MinorPatronageGaugeLevel
 	{
+		public Cyrotor.Framework.DatatableElementReference Descriptor;
+		public dynamic GaugePointToUnlock;
+		public Cyrotor.Mercury.Data.Simulation.MinorGaugePermission Permission;
 	}
 }

@@ -3,5 +3,8 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class NarrativeEventChoice
 	{
+		public string Description;
+		public dynamic NarrativeEventEffects;
+		public string Title;
 	}
 }

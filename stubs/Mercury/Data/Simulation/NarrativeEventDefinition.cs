@@ -5,5 +5,14 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class NarrativeEventDefinition : DatatableElement
 	{
+		public Cyrotor.Framework.DatatableElementReference Category;
+		public Cyrotor.Mercury.Data.Simulation.NarrativeEventChoice[] Choices;
+		public string Description;
+		public dynamic DlcPrerequisite;
+		public System.Collections.Generic.IEnumerable<Cyrotor.Framework.DatatableElementReference> EraDefinitions;
+		public Cyrotor.UI.UITexture Image;
+		public bool IsObsolete;
+		public string Title;
+		public dynamic Trigger;
 	}
 }

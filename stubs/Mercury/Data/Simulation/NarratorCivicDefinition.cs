@@ -5,5 +5,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class NarratorCivicDefinition : DatatableElement
 	{
+		public dynamic Choices;
+		public string CivicName;
 	}
 }

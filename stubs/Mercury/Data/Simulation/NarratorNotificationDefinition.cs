@@ -5,5 +5,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class NarratorNotificationDefinition : DatatableElement
 	{
+		public dynamic Entries;
+		public int NarratorEntryType;
 	}
 }

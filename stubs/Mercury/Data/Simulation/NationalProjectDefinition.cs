@@ -5,5 +5,14 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class NationalProjectDefinition : DatatableElement
 	{
+		public Cyrotor.Framework.DatatableElementReference AdditionalCostRpnReference;
+		public Cyrotor.Mercury.Data.Simulation.SimulationEventEffect[] Effects;
+		public Cyrotor.Framework.DatatableElementReference ExclusionRadiusRpnReference;
+		public Cyrotor.StaticString Family;
+		public bool Hidden;
+		public bool IsObsolete;
+		public dynamic NationalProjectLevel;
+		public Cyrotor.Framework.DatatableElementReference NextProject;
+		public string SerializableFamily;
 	}
 }

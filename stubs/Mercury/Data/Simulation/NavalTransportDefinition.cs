@@ -5,5 +5,6 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class NavalTransportDefinition : DatatableElement
 	{
+		public Cyrotor.Mercury.Data.World.PresentationUnitDefinition PresentationUnitDefinition;
 	}
 }

@@ -5,5 +5,6 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class PaletteDefinition : DatatableElement
 	{
+		public Cyrotor.Mercury.Data.PaletteColor[] MajorEmpiresColors;
 	}
 }

@@ -5,5 +5,14 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class PatronageDefinition : DatatableElement
 	{
+		public enum PatronizeCurrency
+		{
+			None = 0,
+			DiplomaticCurrency = 1,
+			Influence = 2,
+		}
+
+		public dynamic MaximumPatronGauge;
+		public dynamic OrderedPatronageLevels;
 	}
 }

@@ -5,5 +5,6 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class PopulationAssignmentPolicyDefinition : DatatableElement
 	{
+		public System.Array WorkplaceTypes;
 	}
 }

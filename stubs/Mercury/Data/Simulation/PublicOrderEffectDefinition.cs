@@ -5,5 +5,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class PublicOrderEffectDefinition : DatatableElement
 	{
+		public int PublicOrderRangeMax;
+		public int PublicOrderRangeMin;
 	}
 }

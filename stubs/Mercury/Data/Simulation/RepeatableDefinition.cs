@@ -5,5 +5,6 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class RepeatableDefinition : DatatableElement
 	{
+		public Cyrotor.Framework.DatatableElementReference AdditionalCostRpnReference;
 	}
 }

@@ -5,5 +5,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class ResourceDefinition : DatatableElement
 	{
+		public dynamic EraDefinition;
+		public Cyrotor.Mercury.Data.Simulation.ResourceType ResourceType;
 	}
 }

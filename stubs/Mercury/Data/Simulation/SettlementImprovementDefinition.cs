@@ -5,5 +5,8 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class SettlementImprovementDefinition : DatatableElement
 	{
+		public Cyrotor.Mercury.Data.Simulation.ConstructibleCategory Category;
+		public Cyrotor.StaticString Family;
+		public int Level;
 	}
 }

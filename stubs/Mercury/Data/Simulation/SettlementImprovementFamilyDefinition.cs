@@ -5,5 +5,8 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class SettlementImprovementFamilyDefinition : DatatableElement
 	{
+		public dynamic ConstructiblesByLevel;
+		public bool IsObsolete;
+		public int LevelCount;
 	}
 }

@@ -5,5 +5,8 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class SettlementStartingPackageDefinition : DatatableElement
 	{
+		public dynamic Improvements;
+		public dynamic StartingIndustry;
+		public dynamic StartingPopulation;
 	}
 }

@@ -3,5 +3,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class SimulationEventEffect
 	{
+		public bool Hidden;
+		public string UIMapperOverride;
 	}
 }

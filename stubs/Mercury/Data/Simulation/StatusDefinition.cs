@@ -5,5 +5,6 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class StatusDefinition : DatatableElement
 	{
+		public Cyrotor.Framework.DatatableElementReference Category;
 	}
 }

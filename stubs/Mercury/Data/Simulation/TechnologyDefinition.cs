@@ -5,5 +5,19 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class TechnologyDefinition : DatatableElement
 	{
+		public enum VisibilityFlags
+		{
+			None = 0,
+		}
+
+		public dynamic CostRpnReference;
+		public dynamic DlcPrerequisite;
+		public dynamic EraDefinition;
+		public Cyrotor.Framework.DatatableElementReference EraReference;
+		public bool IsExclusiveToEra;
+		public Cyrotor.Mercury.Data.Simulation.SimulationEventEffect[] SimulationEventEffects;
+		public dynamic TechnologyPrerequisite;
+		public dynamic Tier;
+		public dynamic Visibility;
 	}
 }

@@ -5,5 +5,10 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class TenetDefinition : DatatableElement
 	{
+		public Cyrotor.Framework.DatatableElementReference[] CostModifierReferences;
+		public Cyrotor.Framework.DatatableElementReference[] DescriptorReferences;
+		public dynamic DlcPrerequisite;
+		public bool IsObsolete;
+		public Cyrotor.Framework.DatatableElementReference TierReference;
 	}
 }

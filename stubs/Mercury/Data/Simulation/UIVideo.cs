@@ -3,5 +3,27 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class UIVideo
 	{
+		public float Duration;
+		public dynamic FinishedPlaying;
+		public string Path;
+		public dynamic ReadyToPlay;
+		public float Time;
+		public bool enabled;
+
+		public void LoadIfNecessary()
+		{
+		}
+
+		public void Pause()
+		{
+		}
+
+		public void Play()
+		{
+		}
+
+		public void Stop()
+		{
+		}
 	}
 }

@@ -5,5 +5,29 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class UnitDefinition : DatatableElement
 	{
+		public Cyrotor.Framework.DatatableElementReference[] AllDescriptors;
+		public float BaseMovementSpeed;
+		public Cyrotor.StaticString Family;
+		public bool IsObsolete;
+		public int Level;
+		public dynamic MovementSpeedMultiplierPerType;
+		public Cyrotor.Mercury.Data.World.PresentationUnitDefinition PresentationUnitDefinition;
+		public string SerializableFamily;
+		public dynamic SpawnType;
+		public dynamic TagAsAbilities;
+		public Cyrotor.Framework.DatatableElementReference UnitClass;
+		public Cyrotor.StaticString UnitClassName;
+		public Cyrotor.Framework.DatatableElementReference UnitSpecialty;
+		public Cyrotor.Mercury.Data.Simulation.TechnologyDefinition Unlocker;
+		public object[] name;
+
+		public float GetMovementSpeed(Cyrotor.Mercury.Data.World.UnitMovementType arg0)
+		{
+			return default;
+		}
+
+		public static void GetUnitDefinitionsWithClass(Cyrotor.StaticString arg0, ref System.Collections.Generic.List<Cyrotor.Mercury.Data.Simulation.UnitDefinition> arg1)
+		{
+		}
 	}
 }

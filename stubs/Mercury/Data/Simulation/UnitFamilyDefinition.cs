@@ -5,5 +5,8 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class UnitFamilyDefinition : DatatableElement
 	{
+		public dynamic ConstructiblesByLevel;
+		public int LevelCount;
+		public Cyrotor.StaticString NextFamilyName;
 	}
 }

@@ -8,5 +8,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 		public class Subtitle
 		{
 		}
+
+		public System.Array Subtitles;
 	}
 }

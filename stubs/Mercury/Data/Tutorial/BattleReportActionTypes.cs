@@ -68,5 +68,11 @@ namespace Cyrotor.Mercury.Data.Tutorial
 		ParticipantCleaned = 1L << 60,
 		UpdateParticipant = 1L << 61,
 		BattleUnitRemoved = 1L << 62,
+		Undefined = 1L << 63,
+		UpdateBattleUnits = 1L << 64,
+		UpdateBattleUnitsLockingOrderIndex = 1L << 65,
+		UpdateBattleGroupMainArmy = 1L << 66,
+		ActionGroup = 1L << 67,
+		Synchronization = 1L << 68,
 	}
 }

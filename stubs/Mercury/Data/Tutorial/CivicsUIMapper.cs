@@ -5,5 +5,8 @@ namespace Cyrotor.Mercury.Data.Tutorial
 {
 	public class CivicsUIMapper : DatatableElement
 	{
+		public bool Deprecated;
+		public int X;
+		public int Y;
 	}
 }

@@ -5,5 +5,6 @@ namespace Cyrotor.Mercury.Data.Tutorial
 {
 	public class CompetitiveDeedDefinition : DatatableElement
 	{
+		public bool IsObsolete;
 	}
 }

@@ -3,5 +3,13 @@ namespace Cyrotor.Mercury.Data.Tutorial
 {
 	public class CuriosityPrerequisite
 	{
+		public enum CuriosityConstraint
+		{
+			None = 0,
+			AllMustPass = 1,
+		}
+
+		public dynamic Constraint;
+		public dynamic CuriosityNames;
 	}
 }

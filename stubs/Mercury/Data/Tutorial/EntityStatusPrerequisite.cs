@@ -3,5 +3,15 @@ namespace Cyrotor.Mercury.Data.Tutorial
 {
 	public class EntityStatusPrerequisite
 	{
+		public enum StatusConstraint
+		{
+			None = 0,
+			AllMustPass = 1,
+			AtLeastOneMustPass = 2,
+			NoneMustPass = 3,
+		}
+
+		public dynamic Constraint;
+		public dynamic StatusNames;
 	}
 }

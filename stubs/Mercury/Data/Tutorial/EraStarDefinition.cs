@@ -5,5 +5,9 @@ namespace Cyrotor.Mercury.Data.Tutorial
 {
 	public class EraStarDefinition : DatatableElement
 	{
+		public dynamic BaseRpnDefinitionReference;
+		public bool IsObsolete;
+		public System.Array Levels;
+		public dynamic MaxFameReward;
 	}
 }

@@ -3,5 +3,14 @@ namespace Cyrotor.Mercury.Data.Tutorial
 {
 	public struct LevelDependentPrerequisites
 	{
+		public enum Operator
+		{
+			None = 0,
+			Or = 1,
+			And = 2,
+		}
+
+		public dynamic ConditionalOperator;
+		public dynamic ElementPrerequisites;
 	}
 }

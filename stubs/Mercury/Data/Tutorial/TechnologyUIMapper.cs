@@ -5,5 +5,9 @@ namespace Cyrotor.Mercury.Data.Tutorial
 {
 	public class TechnologyUIMapper : DatatableElement
 	{
+		public string Description;
+		public int TechTreeX;
+		public int TechTreeY;
+		public string Title;
 	}
 }

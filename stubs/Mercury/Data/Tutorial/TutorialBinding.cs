@@ -3,5 +3,15 @@ namespace Cyrotor.Mercury.Data.Tutorial
 {
 	public struct TutorialBinding
 	{
+		public enum Type
+		{
+			None = 0,
+			Action = 1,
+			KeyCode = 2,
+		}
+
+		public Cyrotor.Mercury.Data.InputAction Action;
+		public dynamic BindingType;
+		public dynamic KeyCode;
 	}
 }

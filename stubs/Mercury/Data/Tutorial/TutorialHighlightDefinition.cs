@@ -5,5 +5,7 @@ namespace Cyrotor.Mercury.Data.Tutorial
 {
 	public class TutorialHighlightDefinition : DatatableElement
 	{
+		public dynamic Color;
+		public dynamic Prefab;
 	}
 }

@@ -13,5 +13,6 @@ namespace Cyrotor.Mercury.Data.Tutorial
 		BeginnerTop = 7,
 		IntermediateBasics = 8,
 		Intermediate = 9,
+		GenerateFailures = 10,
 	}
 }

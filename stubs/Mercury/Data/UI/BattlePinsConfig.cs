@@ -8,5 +8,12 @@ namespace Cyrotor.Mercury.Data.UI
 		{
 			None = 0,
 		}
+
+		public Cyrotor.Mercury.Data.UI.BattlePinsConfig.Flags ConfigFlags;
+
+		public static bool ContainsFlags(Cyrotor.Mercury.Data.UI.BattlePinsConfig.Flags arg0, object arg1)
+		{
+			return default;
+		}
 	}
 }

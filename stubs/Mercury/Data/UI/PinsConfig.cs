@@ -3,5 +3,8 @@ namespace Cyrotor.Mercury.Data.UI
 {
 	public class PinsConfig
 	{
+		public bool Hide;
+		public dynamic Layers;
+		public dynamic Modifiers;
 	}
 }

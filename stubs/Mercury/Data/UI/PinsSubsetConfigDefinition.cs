@@ -5,5 +5,6 @@ namespace Cyrotor.Mercury.Data.UI
 {
 	public class PinsSubsetConfigDefinition : DatatableElement
 	{
+		public dynamic Configs;
 	}
 }

@@ -6,5 +6,14 @@ namespace Cyrotor.Mercury.Data.UI
 		public struct WheelInfo
 		{
 		}
+
+		public float AudioCutOffDistance;
+		public string AudioEntityName;
+		public UnityEngine.Vector3 Center;
+		public dynamic IdleAudioEvent;
+		public dynamic RotationTransformInfos;
+		public UnityEngine.Vector3 SphereColliderCenter;
+		public float SphereColliderRadius;
+		public dynamic WheelInfos;
 	}
 }

@@ -10,5 +10,10 @@ namespace Cyrotor.Mercury.Data.UI
 			ShowDetailsPopulation = 1 << 0,
 			ShowDetailsFortification = 1 << 1,
 		}
+
+		public static bool ContainsFlags(Cyrotor.Mercury.Data.UI.SettlementPinsConfig.Flags arg0, Cyrotor.Mercury.Data.UI.SettlementPinsConfig.Flags arg1)
+		{
+			return default;
+		}
 	}
 }

@@ -3,5 +3,18 @@ namespace Cyrotor.Mercury.Data.UI
 {
 	public class UnitSpawnPointPinsConfig
 	{
+		public enum Flags
+		{
+			None = 0,
+			ShowLine = 1,
+			Minimize = 2,
+		}
+
+		public dynamic ConfigFlags;
+
+		public static bool ContainsFlags(object arg0, object arg1)
+		{
+			return default;
+		}
 	}
 }

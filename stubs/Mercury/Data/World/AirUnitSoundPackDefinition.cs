@@ -5,5 +5,15 @@ namespace Cyrotor.Mercury.Data.World
 {
 	public class AirUnitSoundPackDefinition : DatatableElement
 	{
+		public dynamic ApparitionEventReference;
+		public dynamic AttackerLandingEventReference;
+		public dynamic AttackerTakeOffEventReference;
+		public dynamic DestructionEventReference;
+		public dynamic DiveEventReference;
+		public dynamic ExtractionEventReference;
+		public dynamic FallEventReference;
+		public dynamic PatrolEnterLoopEventReference;
+		public dynamic PatrolLandingEventReference;
+		public dynamic PatrolTakeOffEventReference;
 	}
 }

@@ -1,7 +1,10 @@
 // Stand-in for the game's data AnimationSubState.
 namespace Cyrotor.Mercury.Data.World
 {
-	public class AnimationSubState
+	public enum AnimationSubState
 	{
+		None = 0,
+		Fighting = 1,
+		NoFighting = 2,
 	}
 }

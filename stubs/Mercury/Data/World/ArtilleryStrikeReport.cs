@@ -3,5 +3,13 @@ namespace Cyrotor.Mercury.Data.World
 {
 	public class ArtilleryStrikeReport
 	{
+		public int ArtilleryStrikeActionCount;
+		public dynamic ArtilleryStrikeGUID;
+		public dynamic AttackerArmyGUID;
+		public dynamic AttackerUnitGUID;
+		public dynamic BattleGUID;
+		public int BattleOrderIndex;
+		public int OriginTileIndex;
+		public int TargetTileIndex;
 	}
 }

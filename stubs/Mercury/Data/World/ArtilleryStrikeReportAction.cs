@@ -3,5 +3,7 @@ namespace Cyrotor.Mercury.Data.World
 {
 	public class ArtilleryStrikeReportAction
 	{
+		public dynamic ArtilleryStrikeEntityInfo;
+		public dynamic Type;
 	}
 }

@@ -5,5 +5,7 @@ namespace Cyrotor.Mercury.Data.World
 {
 	public class BiomeDefinition : DatatableElement
 	{
+		public Cyrotor.Framework.DatatableElementReference DefaultTerrainType;
+		public dynamic name;
 	}
 }

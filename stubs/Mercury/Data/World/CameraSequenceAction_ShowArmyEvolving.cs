@@ -3,5 +3,8 @@ namespace Cyrotor.Mercury.Data.World
 {
 	public class CameraSequenceAction_ShowArmyEvolving
 	{
+		public UnityEngine.Vector2 PosOnScreen;
+		public float WaitAtStart;
+		public float ZoomLevel;
 	}
 }

@@ -3,5 +3,8 @@ namespace Cyrotor.Mercury.Data.World
 {
 	public class CoordinationValues
 	{
+		public dynamic DummyOffsetAngle;
+		public float MinDistanceReformationMultiplier;
+		public bool UseDisciplinedVariation;
 	}
 }

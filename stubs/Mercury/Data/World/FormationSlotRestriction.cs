@@ -1,7 +1,9 @@
 // Stand-in for the game's data FormationSlotRestriction.
 namespace Cyrotor.Mercury.Data.World
 {
-	public class FormationSlotRestriction
+	public enum FormationSlotRestriction
 	{
+		None = 0,
+
 	}
 }

@@ -3,5 +3,8 @@ namespace Cyrotor.Mercury.Data.World
 {
 	public struct HexagonNaturalWonderData
 	{
+		public bool IsANaturalWonder;
+		public int LocalPosition;
+		public byte NaturalWonderIndex;
 	}
 }

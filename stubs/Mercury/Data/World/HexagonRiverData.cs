@@ -3,5 +3,10 @@ namespace Cyrotor.Mercury.Data.World
 {
 	public struct HexagonRiverData
 	{
+		public byte Distance;
+		public byte Downstream;
+		public byte Index;
+		public bool IsARiver;
+		public static Cyrotor.Mercury.Data.World.HexagonRiverData DefaultValue;
 	}
 }

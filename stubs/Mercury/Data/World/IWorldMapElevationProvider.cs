@@ -3,5 +3,6 @@ namespace Cyrotor.Mercury.Data.World
 {
 	public interface IWorldMapElevationProvider
 	{
+		dynamic GetElevation(Cyrotor.Hexagon.OffsetCoords arg0);
 	}
 }

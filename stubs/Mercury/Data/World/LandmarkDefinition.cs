@@ -5,5 +5,10 @@ namespace Cyrotor.Mercury.Data.World
 {
 	public class LandmarkDefinition : DatatableElement
 	{
+		public Cyrotor.Framework.DatatableElementReference[] DescritorReferences;
+		public dynamic LandmarkType;
+		public dynamic MinSize;
+		public Cyrotor.Framework.DatatableElementReference TerrainTypeReference;
+		public string name;
 	}
 }

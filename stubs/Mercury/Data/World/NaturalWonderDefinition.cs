@@ -5,5 +5,12 @@ namespace Cyrotor.Mercury.Data.World
 {
 	public class NaturalWonderDefinition : DatatableElement
 	{
+		public Cyrotor.StaticString AllowedBiomeName;
+		public dynamic BlockVision;
+		public dynamic Constrains;
+		public Cyrotor.Framework.DatatableElementReference[] EffectDescritorReferences;
+		public dynamic Oceanic;
+		public dynamic Positions;
+		public dynamic name;
 	}
 }

@@ -5,5 +5,7 @@ namespace Cyrotor.Mercury.Data.World
 {
 	public class PointOfInterestDefinition : DatatableElement
 	{
+		public bool IsNaturalModifier;
+		public string name;
 	}
 }

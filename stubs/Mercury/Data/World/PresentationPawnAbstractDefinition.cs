@@ -5,5 +5,27 @@ namespace Cyrotor.Mercury.Data.World
 {
 	public class PresentationPawnAbstractDefinition : DatatableElement
 	{
+		public Cyrotor.Mercury.Data.PawnAnimationCapabilityProfileType AnimationCapabilityProfile;
+		public dynamic AnimatorOverrideController;
+		public dynamic Attachements;
+		public dynamic Description;
+		public bool HasRangeWeapon;
+		public bool HaveAssetsBeenLoaded;
+		public float MaxHeight;
+		public Cyrotor.Framework.DatatableElementReference PresentationUnitDefinition;
+		public dynamic Projectile;
+		public Cyrotor.Mercury.Data.World.RLUDSFlag RLUDSRestriction;
+		public dynamic SecondProjectile;
+		public string name;
+
+		public Cyrotor.Mercury.Data.World.PawnAnimationCapability GetAnimationCapabilitiesFromProfile()
+		{
+			return default;
+		}
+
+		public dynamic GetMaterialAudioSwitchHandle(bool arg0)
+		{
+			return default;
+		}
 	}
 }

@@ -5,5 +5,46 @@ namespace Cyrotor.Mercury.Data.World
 {
 	public class PresentationPawnDefinition : DatatableElement
 	{
+		public enum SubPawnCompositionType
+		{
+			None = 0,
+			WithFighters = 1,
+			Mounted = 2,
+			MountedWithCrew = 3,
+			Chariot = 4,
+			Static = 5,
+			WithBending = 6,
+			WithServants = 7,
+		}
+
+		public Cyrotor.Mercury.Data.PawnAnimationCapabilityProfileType AnimationCapabilityProfile;
+		public dynamic AnimatorOverrideController;
+		public bool CanUsePreparedAttack;
+		public string EquipmentTag;
+		public bool ForceAllowUnitFacingStaticRotation;
+		public bool ForceRangedMultiKill;
+		public bool HasRangeWeapon;
+		public bool HaveAssetsBeenLoaded;
+		public bool IgnoreProtectOnRangedAttack;
+		public string MainhandTag;
+		public string OffhandTag;
+		public UnityEngine.Vector3 Offset;
+		public Cyrotor.Framework.DatatableElementReference PresentationUnitDefinition;
+		public int SlotRestriction;
+		public int SubPawnComposition;
+		public dynamic SubPawnDefinitions;
+		public Cyrotor.Mercury.Data.Audio.UnitVoiceGender UnitVoiceGender;
+		public Cyrotor.Wwise.Audio.AudioSwitchHandle WeaponAudioSwitchHandle;
+		public dynamic name;
+
+		public uint AttachementContentHash()
+		{
+			return default;
+		}
+
+		public dynamic GetMaterialAudioSwitchHandle(bool arg0)
+		{
+			return default;
+		}
 	}
 }

@@ -5,5 +5,7 @@ namespace Cyrotor.Mercury.Data.World
 {
 	public class PresentationSecondaryPawnDefinition : DatatableElement
 	{
+		public bool HaveAssetsBeenLoaded;
+		public int SlotRestriction;
 	}
 }

@@ -5,5 +5,19 @@ namespace Cyrotor.Mercury.Data.World
 {
 	public class PresentationUnitDefinition : DatatableElement
 	{
+		public Cyrotor.Mercury.Data.PresentationUnitChoreographyType ChoreographyOverride;
+		public float CoordinationMasterValue;
+		public Cyrotor.Mercury.Data.World.CoordinationValues CoordinationValues;
+		public int FacingAngleOffset;
+		public Cyrotor.Mercury.Data.FormationBehaviourDefinition FormationBehaviour;
+		public float MinDistanceBetweenFormationDummies;
+		public dynamic MountDefinitionsPerVisualAffinities;
+		public dynamic PawnDefinitionsPerVisualAffinities;
+		public Cyrotor.Framework.DatatableElementReference PresentationFormationDefinition;
+		public dynamic RestrictionPerSlot;
+		public Cyrotor.Wwise.Audio.AudioEventHandleReference StealthRevealAudioEvent;
+		public Cyrotor.Framework.DatatableElementReference UnitDefinitionReference;
+		public dynamic UnitSpecification;
+		public Cyrotor.Mercury.Data.Audio.UnitVoiceProvider UnitVoiceProvider;
 	}
 }

@@ -5,5 +5,7 @@ namespace Cyrotor.Mercury.Data.World
 {
 	public class ResourceDepositDefinition : DatatableElement
 	{
+		public dynamic ExploitationDescriptorReferences;
+		public Cyrotor.Mercury.Data.Simulation.ResourceDefinition ResourceDefinition;
 	}
 }

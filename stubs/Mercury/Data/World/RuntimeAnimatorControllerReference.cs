@@ -3,5 +3,7 @@ namespace Cyrotor.Mercury.Data.World
 {
 	public class RuntimeAnimatorControllerReference
 	{
+		public Cyrotor.Framework.Guid Guid;
+		public dynamic Value;
 	}
 }

@@ -1,7 +1,10 @@
 // Stand-in for the game's data UnitSpecification.
 namespace Cyrotor.Mercury.Data.World
 {
-	public class UnitSpecification
+	public enum UnitSpecification
 	{
+		None = 0,
+		Cavalry = 1,
+		Chariot = 2,
 	}
 }

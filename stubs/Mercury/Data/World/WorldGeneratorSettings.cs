@@ -3,5 +3,6 @@ namespace Cyrotor.Mercury.Data.World
 {
 	public class WorldGeneratorSettings
 	{
+		public dynamic PointOfInterests;
 	}
 }

@@ -30,5 +30,24 @@ namespace Cyrotor.Mercury.Fx.HgFx
 			Destroy = 13,
 			Death = 14,
 		}
+
+		public int AnchorIndex;
+		public bool Loaded;
+		public int RevisionIndex;
+		public bool enabled;
+		public dynamic transform;
+
+		public void LoadIFN()
+		{
+		}
+
+		public void SetColors(UnityEngine.Color arg0, UnityEngine.Color arg1, UnityEngine.Color arg2)
+		{
+		}
+
+		public static bool GeneralResolveDependencies(int arg0, ref dynamic arg1)
+		{
+			return default;
+		}
 	}
 }

@@ -3,5 +3,8 @@ namespace Cyrotor.Mercury.Fx.Rendering
 {
 	public class CameraRenderEnvironment
 	{
+		public dynamic Camera;
+		public UnityEngine.Rendering.CullingResults CullResults;
+		public UnityEngine.Rendering.ScriptableRenderContext RenderContext;
 	}
 }

@@ -15,5 +15,7 @@ namespace Cyrotor.Mercury.Terrain.Avatar
 			Stanced = 7,
 			Attentive = 8,
 		}
+
+		public static int Count;
 	}
 }

@@ -1,7 +1,9 @@
 // Stand-in for the game's terrain renderer AvatarAnimationSelectionGesture.
 namespace Cyrotor.Mercury.Terrain.Avatar
 {
-	public class AvatarAnimationSelectionGesture
+	public enum AvatarAnimationSelectionGesture
 	{
+		None = 0,
+		Count = 1,
 	}
 }

@@ -3,5 +3,11 @@ namespace Cyrotor.Mercury.Terrain.Avatar
 {
 	public class AvatarSubDepictionClass
 	{
+		public enum Enum
+		{
+			None = 0,
+			Body = 1,
+			Haircut = 2,
+		}
 	}
 }

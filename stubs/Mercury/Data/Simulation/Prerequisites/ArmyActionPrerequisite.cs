@@ -3,5 +3,15 @@ namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
 {
 	public struct ArmyActionPrerequisite
 	{
+		public enum AvailabilityConstraint
+		{
+			None = 0,
+			NoMatter = 1,
+			Availability = 2,
+			Unavailability = 3,
+		}
+
+		public dynamic ArmyAction;
+		public dynamic Constraint;
 	}
 }

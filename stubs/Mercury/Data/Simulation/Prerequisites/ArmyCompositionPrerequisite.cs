@@ -3,5 +3,8 @@ namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
 {
 	public struct ArmyCompositionPrerequisite
 	{
+		public Cyrotor.Mercury.Data.Simulation.Prerequisites.PropertyOperator Operator;
+		public Cyrotor.Framework.DatatableElementReference UnitDefinition;
+		public dynamic Value;
 	}
 }

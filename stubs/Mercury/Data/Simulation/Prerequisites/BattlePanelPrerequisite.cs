@@ -3,5 +3,39 @@ namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
 {
 	public struct BattlePanelPrerequisite
 	{
+		public enum BattlePhase
+		{
+			None = 0,
+			NoMatter = 1,
+			DeploymentPhase = 2,
+			PlayPhase = 3,
+			ConfirmationPhase = 4,
+			AftermathPhase = 5,
+			Sieging = 6,
+		}
+
+		public enum RoleRequierement
+		{
+			None = 0,
+			NoRole = 1,
+			Attacking = 2,
+			Defending = 3,
+		}
+
+		public enum SiegeStatusRequierement
+		{
+			None = 0,
+			YouBesieger = 1,
+			YouDefender = 2,
+			YouBesieged = 3,
+		}
+
+		public bool IsContinueSiegeGreyedOut;
+		public bool IsSiege;
+		public dynamic LocalEmpireRoleRequierement;
+		public dynamic LocalEmpireSiegeStatusRequierement;
+		public bool ManualBattle;
+		public bool OwnUnitSelected;
+		public int RequieredPhase;
 	}
 }

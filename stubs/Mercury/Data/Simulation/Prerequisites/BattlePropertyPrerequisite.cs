@@ -3,5 +3,20 @@ namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
 {
 	public struct BattlePropertyPrerequisite
 	{
+		public enum Properties
+		{
+			None = 0,
+			AttackerArmyRemainingUnits = 1,
+			AttackerArmyFreeSpace = 2,
+			DefenderArmyRemainingUnits = 3,
+			LocalStrength = 4,
+			ArmyRemainingStrength = 5,
+			AttackerContenderExternalReinforcementFreeUnitSlot = 6,
+			NeedGarrisonEvacuation = 7,
+		}
+
+		public Cyrotor.Mercury.Data.Simulation.Prerequisites.PropertyOperator Operator;
+		public dynamic Property;
+		public dynamic Value;
 	}
 }

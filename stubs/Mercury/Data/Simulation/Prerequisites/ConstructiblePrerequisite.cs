@@ -24,5 +24,28 @@ namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
 			InfluencePurchase = 1 << 4,
 			InfluenceOnlyPurchase = 1 << 5,
 		}
+
+		public enum AvailabilityConstraint
+		{
+			None = 0,
+			NoMatter = 1,
+			IfNoneAvailableFail = 2,
+			IfAnyAvailableFail = 3,
+		}
+
+		public enum SourceType
+		{
+			None = 0,
+			PlacementCursor = 1,
+			QueuePosition = 2,
+			ConstructiblesList = 3,
+		}
+
+		public dynamic ConstructibleAvailabilityConstraint;
+		public Cyrotor.Mercury.Data.Simulation.Prerequisites.ConstructiblePrerequisite.BuyoutConstraint ConstructibleBuyoutConstraint;
+		public dynamic ConstructibleSourceType;
+		public Cyrotor.Mercury.Data.Simulation.Prerequisites.ConstructiblePrerequisite.ConstraintPrerequisite[] ConstructibleStringConstraints;
+		public Cyrotor.Mercury.Data.Simulation.Prerequisites.ConstructiblePrerequisite.TypeConstraint ConstructibleTypeConstraint;
+		public bool Inverted;
 	}
 }

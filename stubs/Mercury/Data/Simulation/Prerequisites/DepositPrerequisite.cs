@@ -3,5 +3,33 @@ namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
 {
 	public struct DepositPrerequisite
 	{
+		public enum ExploitationConstraint
+		{
+			None = 0,
+			Any = 1,
+			NotExploited = 2,
+			Exploited = 3,
+		}
+
+		public enum OwnershipConstraint
+		{
+			None = 0,
+			Any = 1,
+			Ours = 2,
+			OtherMajor = 3,
+			OtherNonMajor = 4,
+		}
+
+		public enum VisibilityConstraint
+		{
+			None = 0,
+			AllMustPass = 1,
+			AtLeastOneOfType = 2,
+		}
+
+		public dynamic DepositExploitationConstraint;
+		public dynamic DepositOwnershipConstraint;
+		public dynamic DepositVisibilityConstraint;
+		public dynamic ResourceTypes;
 	}
 }

@@ -3,5 +3,7 @@ namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
 {
 	public class DistrictPrerequisite
 	{
+		public dynamic TagOperator;
+		public dynamic Tags;
 	}
 }

@@ -3,5 +3,6 @@ namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
 {
 	public struct DownloadableContentPrerequisite
 	{
+		public int DownloadableContent;
 	}
 }

@@ -3,5 +3,16 @@ namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
 {
 	public struct EraPrerequisite
 	{
+		public enum Operators
+		{
+			None = 0,
+			Equal = 1,
+			MoreOrEqual = 2,
+			Exist = 3,
+			Greater = 4,
+		}
+
+		public int EraIndex;
+		public dynamic Operator;
 	}
 }

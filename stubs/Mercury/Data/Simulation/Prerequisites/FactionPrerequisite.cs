@@ -3,5 +3,10 @@ namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
 {
 	public class FactionPrerequisite
 	{
+		public enum Operators
+		{
+			None = 0,
+			Exclusion = 1,
+		}
 	}
 }

@@ -3,5 +3,15 @@ namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
 {
 	public struct MinorFactionPrerequisite
 	{
+		public enum MinorFactionConstraint
+		{
+			None = 0,
+			AllMustPass = 1,
+			MustBeACrisisFaction = 2,
+			MustNotBeACrisisFaction = 3,
+		}
+
+		public dynamic SelectedMinorFactionConstraint;
+		public dynamic StatusesConstraint;
 	}
 }

@@ -3,5 +3,13 @@ namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
 {
 	public struct NotificationPrerequisite
 	{
+		public enum NotificationConstraint
+		{
+			None = 0,
+			AllMustPass = 1,
+		}
+
+		public dynamic Constraint;
+		public int Type;
 	}
 }

@@ -3,5 +3,8 @@ namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
 {
 	public class PathCuriosityPrerequisite
 	{
+		public int PathIndex;
+		public int PathState;
+		public int StepIndex;
 	}
 }
