@@ -816,7 +816,7 @@ namespace UnityEngine
 				}
 				foreach (Component component in gameObject.components)
 				{
-					if (!component.isDestroyed && type.IsInstanceOfType(component) && (includeInactive || !(component is Behaviour behaviour) || behaviour.enabledValue))
+					if (!component.isDestroyed && type.IsInstanceOfType(component))
 					{
 						result.Add(component);
 					}
@@ -1082,7 +1082,15 @@ namespace UnityEngine
 			{
 				return null;
 			}
-			Object created = (Object)constructor.Invoke(null);
+			Object created;
+			try
+			{
+				created = (Object)constructor.Invoke(null);
+			}
+			catch (TargetInvocationException)
+			{
+				return null;
+			}
 			if (created is ScriptableObject scriptable)
 			{
 				CallMessage(scriptable, "Awake");
@@ -1179,7 +1187,11 @@ namespace UnityEngine
 					}
 					filled = asset;
 				}
-				else if (fieldType.IsClass && !typeof(Object).IsAssignableFrom(fieldType) && !typeof(Delegate).IsAssignableFrom(fieldType) && !fieldType.IsAbstract && fieldType.IsDefined(typeof(SerializableAttribute), false) && !fieldType.IsGenericTypeDefinition)
+				else if (typeof(Object).IsAssignableFrom(fieldType) && !typeof(Component).IsAssignableFrom(fieldType) && fieldType != typeof(GameObject))
+				{
+					filled = CreateBlankAsset(fieldType);
+				}
+				else if (fieldType.IsClass && !typeof(Delegate).IsAssignableFrom(fieldType) && !fieldType.IsAbstract && fieldType.IsDefined(typeof(SerializableAttribute), false) && !fieldType.IsGenericType && !(fieldType.Namespace ?? string.Empty).StartsWith("System", StringComparison.Ordinal))
 				{
 					ConstructorInfo constructor = fieldType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
 					if (constructor == null)
