@@ -1,4 +1,4 @@
-// Stand-in for the engine's script and inspector attributes.
+// Stand-in for the engine's SerializeField, SerializeReference, HideInInspector, PropertyAttribute, HeaderAttribute, TooltipAttribute, RangeAttribute, MinAttribute, SpaceAttribute, MultilineAttribute, DelayedAttribute, GradientUsageAttribute, ContextMenuItemAttribute, InspectorNameAttribute, NonReorderableAttribute, DisallowMultipleComponent, ExecuteInEditMode, ExecuteAlways, SelectionBaseAttribute, DefaultExecutionOrder, CreateAssetMenuAttribute, HelpURLAttribute, RuntimeInitializeLoadType, RuntimeInitializeOnLoadMethodAttribute and ImageEffectOpaque.
 using System;
 
 namespace UnityEngine
@@ -86,25 +86,6 @@ namespace UnityEngine
 	}
 
 	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
-	public sealed class TextAreaAttribute : PropertyAttribute
-	{
-		public readonly int minLines;
-		public readonly int maxLines;
-
-		public TextAreaAttribute()
-		{
-			this.minLines = 3;
-			this.maxLines = 3;
-		}
-
-		public TextAreaAttribute(int minLines, int maxLines)
-		{
-			this.minLines = minLines;
-			this.maxLines = maxLines;
-		}
-	}
-
-	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
 	public sealed class MultilineAttribute : PropertyAttribute
 	{
 		public readonly int lines;
@@ -123,24 +104,6 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
 	public sealed class DelayedAttribute : PropertyAttribute
 	{
-	}
-
-	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
-	public sealed class ColorUsageAttribute : PropertyAttribute
-	{
-		public readonly bool showAlpha;
-		public readonly bool hdr;
-
-		public ColorUsageAttribute(bool showAlpha)
-		{
-			this.showAlpha = showAlpha;
-		}
-
-		public ColorUsageAttribute(bool showAlpha, bool hdr)
-		{
-			this.showAlpha = showAlpha;
-			this.hdr = hdr;
-		}
 	}
 
 	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
@@ -183,32 +146,6 @@ namespace UnityEngine
 	{
 	}
 
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-	public sealed class RequireComponent : Attribute
-	{
-		public Type m_Type0;
-		public Type m_Type1;
-		public Type m_Type2;
-
-		public RequireComponent(Type requiredComponent)
-		{
-			this.m_Type0 = requiredComponent;
-		}
-
-		public RequireComponent(Type requiredComponent, Type requiredComponent2)
-		{
-			this.m_Type0 = requiredComponent;
-			this.m_Type1 = requiredComponent2;
-		}
-
-		public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3)
-		{
-			this.m_Type0 = requiredComponent;
-			this.m_Type1 = requiredComponent2;
-			this.m_Type2 = requiredComponent3;
-		}
-	}
-
 	[AttributeUsage(AttributeTargets.Class, Inherited = false)]
 	public sealed class DisallowMultipleComponent : Attribute
 	{
@@ -240,56 +177,12 @@ namespace UnityEngine
 		public int order { get; }
 	}
 
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = false)]
-	public sealed class AddComponentMenu : Attribute
-	{
-		public AddComponentMenu(string menuName)
-		{
-			this.componentMenu = menuName;
-		}
-
-		public AddComponentMenu(string menuName, int order)
-		{
-			this.componentMenu = menuName;
-			this.componentOrder = order;
-		}
-
-		public string componentMenu { get; }
-		public int componentOrder { get; }
-	}
-
 	[AttributeUsage(AttributeTargets.Class, Inherited = false)]
 	public sealed class CreateAssetMenuAttribute : Attribute
 	{
 		public string menuName { get; set; }
 		public string fileName { get; set; }
 		public int order { get; set; }
-	}
-
-	[AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
-	public sealed class ContextMenu : Attribute
-	{
-		public readonly string menuItem;
-		public readonly bool validate;
-		public readonly int priority;
-
-		public ContextMenu(string itemName)
-		{
-			this.menuItem = itemName;
-		}
-
-		public ContextMenu(string itemName, bool isValidateFunction)
-		{
-			this.menuItem = itemName;
-			this.validate = isValidateFunction;
-		}
-
-		public ContextMenu(string itemName, bool isValidateFunction, int priority)
-		{
-			this.menuItem = itemName;
-			this.validate = isValidateFunction;
-			this.priority = priority;
-		}
 	}
 
 	[AttributeUsage(AttributeTargets.Class)]

@@ -1,29 +1,8 @@
-// Stand-in for the engine's immediate-mode GUI drawing: records what was drawn in a frame and hands back scripted input.
+// Stand-in for the engine's GUIRecorder.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public sealed class GUIRecord
-	{
-		public GUIRecord(string kind, string text, string value, string controlName)
-		{
-			this.Kind = kind;
-			this.Text = text;
-			this.Value = value;
-			this.ControlName = controlName;
-		}
-
-		public string Kind { get; }
-		public string Text { get; }
-		public string Value { get; }
-		public string ControlName { get; }
-
-		public override string ToString()
-		{
-			return this.Value == null ? this.Kind + ": " + this.Text : this.Kind + ": " + this.Text + " = " + this.Value;
-		}
-	}
-
 	public static class GUIRecorder
 	{
 		private static readonly List<GUIRecord> current = new List<GUIRecord>();

@@ -1,4 +1,4 @@
-// Stand-in for the engine's Input: no device reports anything pressed.
+// Stand-in for the engine's Input, TouchPhase, TouchType, IMECompositionMode and DeviceOrientation.
 using System;
 
 namespace UnityEngine
@@ -48,24 +48,6 @@ namespace UnityEngine
 		public static void ResetInputAxes()
 		{
 		}
-	}
-
-	public struct Touch
-	{
-		public int fingerId { get; set; }
-		public Vector2 position { get; set; }
-		public Vector2 rawPosition { get; set; }
-		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
-		public TouchPhase phase { get; set; }
-		public float pressure { get; set; }
-		public float maximumPossiblePressure { get; set; }
-		public TouchType type { get; set; }
-		public float altitudeAngle { get; set; }
-		public float azimuthAngle { get; set; }
-		public float radius { get; set; }
-		public float radiusVariance { get; set; }
 	}
 
 	public enum TouchPhase

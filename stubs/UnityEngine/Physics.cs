@@ -1,36 +1,8 @@
-// Stand-in for the engine's Ray, RaycastHit, Plane, Physics and LayerMask.
+// Stand-in for the engine's RaycastHit, Physics and QueryTriggerInteraction.
 using System;
 
 namespace UnityEngine
 {
-	public struct Ray
-	{
-		private Vector3 originValue;
-		private Vector3 directionValue;
-
-		public Ray(Vector3 origin, Vector3 direction)
-		{
-			this.originValue = origin;
-			this.directionValue = direction.normalized;
-		}
-
-		public Vector3 origin
-		{
-			get => this.originValue;
-			set => this.originValue = value;
-		}
-
-		public Vector3 direction
-		{
-			get => this.directionValue;
-			set => this.directionValue = value.normalized;
-		}
-
-		public Vector3 GetPoint(float distance) => this.originValue + this.directionValue * distance;
-
-		public override string ToString() => string.Format("Origin: {0}, Dir: {1}", this.originValue, this.directionValue);
-	}
-
 	public struct RaycastHit
 	{
 		public Vector3 point { get; set; }
@@ -43,73 +15,6 @@ namespace UnityEngine
 		public Collider collider => null;
 		public Rigidbody rigidbody => null;
 		public Transform transform => null;
-	}
-
-	public struct Plane
-	{
-		private Vector3 normalValue;
-		private float distanceValue;
-
-		public Plane(Vector3 inNormal, Vector3 inPoint)
-		{
-			this.normalValue = inNormal.normalized;
-			this.distanceValue = -Vector3.Dot(this.normalValue, inPoint);
-		}
-
-		public Plane(Vector3 inNormal, float d)
-		{
-			this.normalValue = inNormal.normalized;
-			this.distanceValue = d;
-		}
-
-		public Plane(Vector3 a, Vector3 b, Vector3 c)
-		{
-			this.normalValue = Vector3.Normalize(Vector3.Cross(b - a, c - a));
-			this.distanceValue = -Vector3.Dot(this.normalValue, a);
-		}
-
-		public Vector3 normal
-		{
-			get => this.normalValue;
-			set => this.normalValue = value;
-		}
-
-		public float distance
-		{
-			get => this.distanceValue;
-			set => this.distanceValue = value;
-		}
-
-		public Plane flipped => new Plane(-this.normalValue, -this.distanceValue);
-
-		public void SetNormalAndPosition(Vector3 inNormal, Vector3 inPoint)
-		{
-			this.normalValue = inNormal.normalized;
-			this.distanceValue = -Vector3.Dot(this.normalValue, inPoint);
-		}
-
-		public void Set3Points(Vector3 a, Vector3 b, Vector3 c)
-		{
-			this = new Plane(a, b, c);
-		}
-
-		public float GetDistanceToPoint(Vector3 point) => Vector3.Dot(this.normalValue, point) + this.distanceValue;
-		public bool GetSide(Vector3 point) => this.GetDistanceToPoint(point) > 0f;
-		public bool SameSide(Vector3 inPt0, Vector3 inPt1) => this.GetSide(inPt0) == this.GetSide(inPt1);
-		public Vector3 ClosestPointOnPlane(Vector3 point) => point - this.normalValue * this.GetDistanceToPoint(point);
-
-		public bool Raycast(Ray ray, out float enter)
-		{
-			float vdot = Vector3.Dot(ray.direction, this.normalValue);
-			float ndot = -Vector3.Dot(ray.origin, this.normalValue) - this.distanceValue;
-			if (Mathf.Approximately(vdot, 0f))
-			{
-				enter = 0f;
-				return false;
-			}
-			enter = ndot / vdot;
-			return enter > 0f;
-		}
 	}
 
 	public class Physics
@@ -214,49 +119,5 @@ namespace UnityEngine
 		UseGlobal = 0,
 		Ignore = 1,
 		Collide = 2
-	}
-
-	[Serializable]
-	public struct LayerMask
-	{
-		private static readonly string[] builtInNames = { "Default", "TransparentFX", "Ignore Raycast", string.Empty, "Water", "UI" };
-		private int mask;
-
-		public int value
-		{
-			get => this.mask;
-			set => this.mask = value;
-		}
-
-		public static implicit operator int(LayerMask mask) => mask.mask;
-		public static implicit operator LayerMask(int intVal) => new LayerMask { mask = intVal };
-
-		public static int NameToLayer(string layerName)
-		{
-			if (string.IsNullOrEmpty(layerName))
-			{
-				return -1;
-			}
-			return Array.IndexOf(builtInNames, layerName);
-		}
-
-		public static string LayerToName(int layer)
-		{
-			return layer >= 0 && layer < builtInNames.Length ? builtInNames[layer] : string.Empty;
-		}
-
-		public static int GetMask(params string[] layerNames)
-		{
-			int result = 0;
-			foreach (string layerName in layerNames)
-			{
-				int layer = NameToLayer(layerName);
-				if (layer >= 0)
-				{
-					result |= 1 << layer;
-				}
-			}
-			return result;
-		}
 	}
 }

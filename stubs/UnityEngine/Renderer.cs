@@ -1,4 +1,4 @@
-// Stand-in for the engine's Renderer.
+// Stand-in for the engine's Renderer, MeshRenderer, SkinQuality and MotionVectorGenerationMode.
 using System.Collections.Generic;
 using UnityEngine.Rendering;
 
@@ -96,45 +96,6 @@ namespace UnityEngine
 	public class MeshRenderer : Renderer
 	{
 		public Mesh additionalVertexStreams { get; set; }
-	}
-
-	public class SkinnedMeshRenderer : Renderer
-	{
-		public Mesh sharedMesh { get; set; }
-		public Transform[] bones { get; set; } = new Transform[0];
-		public Transform rootBone { get; set; }
-		public bool updateWhenOffscreen { get; set; }
-		public bool skinnedMotionVectors { get; set; }
-		public SkinQuality quality { get; set; }
-		public Bounds localBounds { get; set; }
-
-		public float GetBlendShapeWeight(int index) => 0f;
-
-		public void SetBlendShapeWeight(int index, float value)
-		{
-		}
-
-		public void BakeMesh(Mesh mesh)
-		{
-		}
-	}
-
-	public class MeshFilter : Component
-	{
-		public Mesh sharedMesh { get; set; }
-
-		public Mesh mesh
-		{
-			get
-			{
-				if (this.sharedMesh == null)
-				{
-					this.sharedMesh = new Mesh();
-				}
-				return this.sharedMesh;
-			}
-			set => this.sharedMesh = value;
-		}
 	}
 
 	public enum SkinQuality
