@@ -933,6 +933,11 @@ namespace UnityEngine
 			{
 				Object copy = original.CloneObject();
 				copy.name = original.name + "(Clone)";
+				if (copy is ScriptableObject scriptable)
+				{
+					CallMessage(scriptable, "Awake");
+					CallMessage(scriptable, "OnEnable");
+				}
 				return copy;
 			}
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
@@ -982,6 +987,7 @@ namespace UnityEngine
 		private static GameObject CloneHierarchy(GameObject source, Dictionary<Object, Object> map, List<GameObject> created)
 		{
 			GameObject clone = new GameObject(source.name, source.transformComponent.GetType(), true);
+			clone.isPlaceholder = source.isPlaceholder;
 			created.Add(clone);
 			clone.activeSelfValue = source.activeSelfValue;
 			clone.layer = source.layer;
@@ -1045,7 +1051,9 @@ namespace UnityEngine
 			}
 			if (type == null || type == typeof(Object) || type == typeof(GameObject))
 			{
-				return new GameObject(name, typeof(RectTransform), true);
+				GameObject placeholder = new GameObject(name, typeof(RectTransform), true);
+				placeholder.isPlaceholder = true;
+				return placeholder;
 			}
 			if (typeof(Component).IsAssignableFrom(type))
 			{
@@ -1069,6 +1077,25 @@ namespace UnityEngine
 				FillSerializedFields(asset, null, 1, new List<Type> { type });
 			}
 			return asset;
+		}
+
+		internal static Component AddPlaceholderComponent(GameObject gameObject, Type type)
+		{
+			if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.IsInterface || typeof(Transform).IsAssignableFrom(type))
+			{
+				return null;
+			}
+			Component component = AddComponent(gameObject, type, false);
+			if (component == null)
+			{
+				return null;
+			}
+			FillSerializedFields(component, gameObject, 1, new List<Type> { type });
+			if (component is MonoBehaviour behaviour && !gameObject.isAsset && gameObject.activeInHierarchy)
+			{
+				Awaken(behaviour);
+			}
+			return component;
 		}
 
 		private static Object CreateBlankAsset(Type type)

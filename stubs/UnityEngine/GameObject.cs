@@ -11,6 +11,7 @@ namespace UnityEngine
 		internal Transform transformComponent;
 		internal bool activeSelfValue = true;
 		internal bool isAsset;
+		internal bool isPlaceholder;
 
 		public GameObject()
 			: this("New Game Object")
@@ -121,6 +122,10 @@ namespace UnityEngine
 				{
 					return component;
 				}
+			}
+			if (this.isPlaceholder && !this.isDestroyed)
+			{
+				return Engine.AddPlaceholderComponent(this, type);
 			}
 			return null;
 		}

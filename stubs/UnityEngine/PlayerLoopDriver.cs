@@ -37,6 +37,7 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			Engine.Reset();
+			GUIRecorder.Reset();
 			Time.Reset();
 			Application.ResetState();
 		}
