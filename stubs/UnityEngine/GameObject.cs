@@ -12,6 +12,7 @@ namespace UnityEngine
 		internal bool activeSelfValue = true;
 		internal bool isAsset;
 		internal bool isPlaceholder;
+		internal int sceneHandle = SceneManager.CurrentSceneHandle;
 
 		public GameObject()
 			: this("New Game Object")
@@ -83,7 +84,7 @@ namespace UnityEngine
 		public int layer { get; set; }
 		public string tag { get; set; } = "Untagged";
 		public bool isStatic { get; set; }
-		public Scene scene => SceneManager.GetActiveScene();
+		public Scene scene => new Scene { handleValue = this.transformComponent.root.gameObjectValue.sceneHandle };
 
 		public bool CompareTag(string tag)
 		{

@@ -125,6 +125,11 @@ namespace UnityEngine
 
 		public static void DontDestroyOnLoad(Object target)
 		{
+			GameObject gameObject = target as GameObject ?? (target as Component)?.gameObjectValue;
+			if (gameObject != null)
+			{
+				gameObject.transformComponent.root.gameObjectValue.sceneHandle = -1;
+			}
 		}
 
 		public static Object Instantiate(Object original)

@@ -7,10 +7,13 @@ namespace UnityEngine
 
 		public static bool QuitRequested => Application.isQuitting;
 
+		public static System.Action<string> SceneBuilder { get; set; }
+
 		public static void RunFrame()
 		{
 			float delta = Time.captureFramerate > 0 ? 1f / Time.captureFramerate : FrameDeltaTime;
 			Time.Advance(Mathf.Min(delta, Time.maximumDeltaTime));
+			SceneManagement.SceneManager.ProcessPendingLoads();
 			Engine.RunPendingStarts();
 			Engine.RunMessage("FixedUpdate");
 			Engine.RunMessage("Update");
@@ -38,6 +41,7 @@ namespace UnityEngine
 		{
 			Engine.Reset();
 			GUIRecorder.Reset();
+			SceneManagement.SceneManager.Reset();
 			Time.Reset();
 			Application.ResetState();
 		}

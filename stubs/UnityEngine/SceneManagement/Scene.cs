@@ -7,13 +7,20 @@ namespace UnityEngine.SceneManagement
 	{
 		internal int handleValue;
 
+		private SceneManager.SceneRecord Record => SceneManager.Find(this.handleValue);
+
 		public int handle => this.handleValue;
-		public string name => this.handleValue == 0 ? string.Empty : "Main";
-		public string path => string.Empty;
-		public int buildIndex => this.handleValue == 0 ? -1 : 0;
-		public bool isLoaded => this.handleValue != 0;
-		public bool IsValid() => this.handleValue != 0;
-		public int rootCount => this.handleValue == 0 ? 0 : this.GetRootGameObjects().Length;
+		public string name => this.Record?.name ?? string.Empty;
+		public string path => this.Record != null ? "Assets/Scenes/" + this.Record.name + ".unity" : string.Empty;
+		public int buildIndex => this.Record?.buildIndex ?? -1;
+		public bool isLoaded => this.Record != null && this.Record.isLoaded;
+		public bool isDirty => false;
+		public int rootCount => this.GetRootGameObjects().Length;
+
+		public bool IsValid()
+		{
+			return this.Record != null;
+		}
 
 		public GameObject[] GetRootGameObjects()
 		{
@@ -25,13 +32,9 @@ namespace UnityEngine.SceneManagement
 		public void GetRootGameObjects(List<GameObject> rootGameObjects)
 		{
 			rootGameObjects.Clear();
-			if (this.handleValue == 0)
-			{
-				return;
-			}
 			foreach (GameObject root in Engine.roots)
 			{
-				if (!root.isDestroyed)
+				if (!root.isDestroyed && root.sceneHandle == this.handleValue)
 				{
 					rootGameObjects.Add(root);
 				}
