@@ -1,0 +1,17 @@
+// Stand-in for the framework's listed game save.
+using System;
+
+namespace Cyrotor.Framework.Storage
+{
+	public class GameSaveFile
+	{
+		public StorageContainerInfo StorageContainerInfo { get; set; }
+
+		public DateTime LastWriteTime { get; set; }
+
+		public override string ToString()
+		{
+			return this.StorageContainerInfo.Name ?? string.Empty;
+		}
+	}
+}
