@@ -21,15 +21,4 @@ namespace Cyrotor.Hexagon
 		West,
 		Northwest
 	}
-
-	public enum NeighbourDirection
-	{
-		Invalid = -1,
-		East,
-		SouthEast,
-		SouthWest,
-		West,
-		NorthWest,
-		NorthEast
-	}
 }
