@@ -3,5 +3,12 @@ namespace Cyrotor.Framework.Input
 {
 	public interface IDetectInputTypeService : IService
 	{
+		InputType GetLastInputType();
+
+		bool IsDeviceAvailable(InputDeviceID deviceType);
+
+		void Subscribe(InputTypeChanged callback);
+
+		void Unsubscribe(InputTypeChanged callback);
 	}
 }
