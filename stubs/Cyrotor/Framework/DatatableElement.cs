@@ -18,6 +18,10 @@ namespace Cyrotor.Framework
 
 		public StaticString Name { get; set; }
 
+		public virtual void Initialize()
+		{
+		}
+
 		public override string ToString()
 		{
 			return this.Name?.ToString() ?? string.Empty;
