@@ -14,6 +14,26 @@ namespace Cyrotor.UI
 			this.Horizontal = horizontal;
 			this.Vertical = vertical;
 		}
+
+		public static bool operator ==(Alignment left, Alignment right)
+		{
+			return left.Horizontal == right.Horizontal && left.Vertical == right.Vertical;
+		}
+
+		public static bool operator !=(Alignment left, Alignment right)
+		{
+			return !(left == right);
+		}
+
+		public override bool Equals(object obj)
+		{
+			return obj is Alignment other && this == other;
+		}
+
+		public override int GetHashCode()
+		{
+			return ((int)this.Horizontal * 8) + (int)this.Vertical;
+		}
 	}
 
 	public enum HorizontalAlignment

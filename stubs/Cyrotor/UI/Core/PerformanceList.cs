@@ -7,6 +7,12 @@ namespace Cyrotor.UI
 	{
 		public T[] Data;
 
+		public PerformanceList(int capacity)
+		{
+			this.Data = new T[capacity > 0 ? capacity : 0];
+			this.Count = 0;
+		}
+
 		public int Count;
 
 		public int Length
@@ -42,6 +48,63 @@ namespace Cyrotor.UI
 			}
 
 			this.Data[this.Count++] = item;
+		}
+
+		public void Reserve(int capacity)
+		{
+			if (this.Data == null)
+			{
+				this.Data = new T[capacity];
+			}
+			else if (this.Data.Length < capacity)
+			{
+				Array.Resize(ref this.Data, capacity);
+			}
+		}
+
+		public void Resize(int count)
+		{
+			this.Reserve(count);
+			if (count < this.Count)
+			{
+				Array.Clear(this.Data, count, this.Count - count);
+			}
+
+			this.Count = count;
+		}
+
+		public void Insert(int index, T item)
+		{
+			if (index < 0 || index > this.Count)
+			{
+				throw new ArgumentOutOfRangeException(nameof(index));
+			}
+
+			this.Add(item);
+			Array.Copy(this.Data, index, this.Data, index + 1, this.Count - index - 1);
+			this.Data[index] = item;
+		}
+
+		public void RemoveRange(int index, int count)
+		{
+			if (index < 0 || count < 0 || index + count > this.Count)
+			{
+				throw new ArgumentOutOfRangeException(nameof(index));
+			}
+
+			Array.Copy(this.Data, index + count, this.Data, index, this.Count - index - count);
+			Array.Clear(this.Data, this.Count - count, count);
+			this.Count -= count;
+		}
+
+		public void ClearArray()
+		{
+			if (this.Data != null)
+			{
+				Array.Clear(this.Data, 0, this.Data.Length);
+			}
+
+			this.Count = 0;
 		}
 
 		public void RemoveAt(int index)

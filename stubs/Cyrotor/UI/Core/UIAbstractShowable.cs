@@ -25,6 +25,22 @@ namespace Cyrotor.UI
 			VisibleDone,
 			FadingIn,
 			FadingOut,
+			Show,
+			Showed,
+			ShowInProgress,
+			HideInProgress,
+			InAnimation,
+			OutAnimation,
+			AnimatedIn,
+			AnimatedOut,
+			VisibleIdle,
+			VisibleFull,
+			VisibleFromFocus,
+			Visibility_Shown,
+			WillStartHiding,
+			Dismissed,
+			Disabled,
+			InstantlyVisible,
 		}
 
 		public VisibilityState Visibility

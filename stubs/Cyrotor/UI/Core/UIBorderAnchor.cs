@@ -26,9 +26,22 @@ namespace Cyrotor.UI
 			return new UIBorderAnchor(this.Attach, percent, this.Offset);
 		}
 
+		public float Margin
+		{
+			get
+			{
+				return this.Offset;
+			}
+		}
+
 		public UIBorderAnchor SetOffset(float offset)
 		{
 			return new UIBorderAnchor(this.Attach, this.Percent, offset);
+		}
+
+		public UIBorderAnchor SetMargin(float margin)
+		{
+			return new UIBorderAnchor(this.Attach, this.Percent, margin);
 		}
 	}
 

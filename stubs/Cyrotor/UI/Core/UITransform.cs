@@ -20,7 +20,9 @@ namespace Cyrotor.UI
 
 		public delegate void RefreshChildDelegate<TChild, TData>(TChild child, TData data, int index);
 
-		public delegate void HideChildDelegate<TChild>(TChild child);
+		public delegate void UpdateChildDelegate<TChild>(TChild child);
+
+		private static readonly List<UITransform> roots = new List<UITransform>();
 
 		public event Action<bool, bool> PositionOrSizeChange;
 
@@ -81,7 +83,46 @@ namespace Cyrotor.UI
 			}
 		}
 
+		public static List<UITransform> Roots
+		{
+			get
+			{
+				return roots;
+			}
+		}
+
 		public int GroupIndexGlobally { get; set; }
+
+		public int LayerIdentifierSelf { get; set; }
+
+		public float ResizeWeight { get; set; } = 1f;
+
+		public Vector3 LocalScale
+		{
+			get
+			{
+				return this.Scale;
+			}
+
+			set
+			{
+				this.Scale = value;
+			}
+		}
+
+		public Vector3 Position
+		{
+			get
+			{
+				Vector2 position = this.GlobalPosition;
+				return new Vector3(position.x, position.y, 0f);
+			}
+
+			set
+			{
+				this.SetGlobalPosition(value);
+			}
+		}
 
 		public int LayerIdentifierGlobally { get; set; }
 
@@ -301,6 +342,13 @@ namespace Cyrotor.UI
 
 		public UIPivotAnchor PivotYAnchor { get; set; }
 
+		public void SetGlobalPosition(Vector3 globalPosition)
+		{
+			UITransform parent = this.Parent;
+			Vector2 parentPosition = parent != null ? parent.GlobalPosition : Vector2.zero;
+			this.Position2D = new Vector2(globalPosition.x - parentPosition.x, globalPosition.y - parentPosition.y);
+		}
+
 		public bool Contains(Vector2 globalPosition)
 		{
 			Rect globalRect = this.GlobalRect;
@@ -398,7 +446,7 @@ namespace Cyrotor.UI
 			this.RefreshChildren<UITransform, TData>(data, refreshChild, null);
 		}
 
-		public void RefreshChildren<TChild, TData>(IList<TData> data, RefreshChildDelegate<TChild, TData> refreshChild, HideChildDelegate<TChild> hideChild = null) where TChild : Component
+		public void RefreshChildren<TChild, TData>(IList<TData> data, RefreshChildDelegate<TChild, TData> refreshChild, UpdateChildDelegate<TChild> hideChild = null) where TChild : Component
 		{
 			int count = data != null ? data.Count : 0;
 			UITransform[] all = this.Children.ToArray();
@@ -424,7 +472,7 @@ namespace Cyrotor.UI
 			}
 		}
 
-		public void HideChildren<TChild>(HideChildDelegate<TChild> hideChild = null) where TChild : Component
+		public void HideChildren<TChild>(UpdateChildDelegate<TChild> hideChild = null) where TChild : Component
 		{
 			foreach (UITransform child in this.Children.ToArray())
 			{

@@ -9,7 +9,7 @@ namespace Cyrotor.UI.Interactables
 
 		float CurrentValue { get; }
 
-		UITransform Thumb { get; }
+		UIDragArea Thumb { get; }
 
 		float Min { get; set; }
 

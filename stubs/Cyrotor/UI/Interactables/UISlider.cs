@@ -23,7 +23,7 @@ namespace Cyrotor.UI.Interactables
 
 		public float Step { get; set; }
 
-		public UITransform Thumb { get; set; }
+		public UIDragArea Thumb { get; set; }
 
 		public void SetCurrentValue(float value, bool notify, bool instant)
 		{

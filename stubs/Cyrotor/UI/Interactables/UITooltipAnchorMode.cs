@@ -35,5 +35,9 @@ namespace Cyrotor.UI.Interactables
 		RightOutsideVertical,
 		RightOutsideHorizontal,
 		UpperCenter,
+		MouseCursor,
+		OnDragTooltip_Cursor,
+		Selector,
+		Never,
 	}
 }

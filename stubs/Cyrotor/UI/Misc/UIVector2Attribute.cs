@@ -6,20 +6,20 @@ namespace Cyrotor.UI
 	[AttributeUsage(AttributeTargets.Field)]
 	public class UIVector2Attribute : Attribute
 	{
-		public UIVector2Attribute(string xLabel, string yLabel, float defaultX, float defaultY)
+		public UIVector2Attribute(string nameX, string nameY, float maxX, float maxY)
 		{
-			this.XLabel = xLabel;
-			this.YLabel = yLabel;
-			this.DefaultX = defaultX;
-			this.DefaultY = defaultY;
+			this.XLabel = nameX;
+			this.YLabel = nameY;
+			this.MaxX = maxX;
+			this.MaxY = maxY;
 		}
 
 		public string XLabel { get; }
 
 		public string YLabel { get; }
 
-		public float DefaultX { get; }
+		public float MaxX { get; }
 
-		public float DefaultY { get; }
+		public float MaxY { get; }
 	}
 }

@@ -29,6 +29,18 @@ namespace Cyrotor.UI
 			this.Ty = ty;
 		}
 
+		public AffineTransform2d(Vector2 translation, float rotation, Vector2 scale)
+		{
+			float cos = (float)System.Math.Cos(rotation);
+			float sin = (float)System.Math.Sin(rotation);
+			this.M00 = cos * scale.x;
+			this.M01 = -sin * scale.y;
+			this.M10 = sin * scale.x;
+			this.M11 = cos * scale.y;
+			this.Tx = translation.x;
+			this.Ty = translation.y;
+		}
+
 		public Vector2 Transform(Vector2 point)
 		{
 			return new Vector2((this.M00 * point.x) + (this.M01 * point.y) + this.Tx, (this.M10 * point.x) + (this.M11 * point.y) + this.Ty);

@@ -20,5 +20,45 @@ namespace Cyrotor.UI
 			this.Top = top;
 			this.Bottom = bottom;
 		}
+
+		public static bool operator ==(RectMargins left, RectMargins right)
+		{
+			return left.Left == right.Left && left.Right == right.Right && left.Top == right.Top && left.Bottom == right.Bottom;
+		}
+
+		public static bool operator !=(RectMargins left, RectMargins right)
+		{
+			return !(left == right);
+		}
+
+		public void SetLeft(float left)
+		{
+			this.Left = left;
+		}
+
+		public void SetRight(float right)
+		{
+			this.Right = right;
+		}
+
+		public void SetTop(float top)
+		{
+			this.Top = top;
+		}
+
+		public void SetBottom(float bottom)
+		{
+			this.Bottom = bottom;
+		}
+
+		public override bool Equals(object obj)
+		{
+			return obj is RectMargins other && this == other;
+		}
+
+		public override int GetHashCode()
+		{
+			return this.Left.GetHashCode() ^ this.Right.GetHashCode() ^ this.Top.GetHashCode() ^ this.Bottom.GetHashCode();
+		}
 	}
 }

@@ -21,6 +21,7 @@ namespace Cyrotor.UI
 			Vertical,
 			Line,
 			Radial,
+			GradientLineAngle,
 		}
 
 		public GradientColorKey[] ColorKeys { get; set; }

@@ -23,6 +23,10 @@ namespace Cyrotor.UI
 	[AttributeUsage(AttributeTargets.Field)]
 	public class UIMaterialIdAttribute : Attribute
 	{
+		public UIMaterialIdAttribute()
+		{
+		}
+
 		public UIMaterialIdAttribute(UIPrimitiveType primitiveType)
 		{
 			this.PrimitiveType = primitiveType;

@@ -105,11 +105,23 @@ namespace Cyrotor.UI
 
 	public struct UIPrimitiveCurveData
 	{
+		public CurveType Type;
+
+		public Vector2 Start;
+
+		public Vector2 End;
+
+		public Vector2 Control0;
+
+		public Vector2 Control1;
+
+		public Vector2 Abscissas;
+
 		public Rect Position;
 
 		public Color Color;
 
-		public Rect Texcoords;
+		public Vector4 Texcoords;
 
 		public AffineTransform2d TexTransform;
 

@@ -16,6 +16,15 @@ namespace Cyrotor.UI
 
 		public UIView View { get; private set; }
 
+		public struct CurveAtomIds
+		{
+			public UIAtomId CurveId;
+
+			public UIAtomId SegmentsId;
+
+			public int SegmentCount;
+		}
+
 		public int PrimitivesCount { get; private set; }
 
 		public int CurrentOffsetScreenStackSize { get; private set; }
@@ -88,6 +97,11 @@ namespace Cyrotor.UI
 		public void Curve(ref UIAtomId curveId, UITexture texture, Material material)
 		{
 			this.PrimitivesCount++;
+		}
+
+		public void Path(Matrix4x4 matrix, ref PathBuilder pathBuilder, float thickness, StaticString materialId, UITexture texture, Color color, UIGradient gradient = null, UIBlendType blendType = UIBlendType.Default)
+		{
+			this.PrimitivesCount += pathBuilder.Curves.Count;
 		}
 
 		public void Label(StaticString materialId, ProcessedText processedText)

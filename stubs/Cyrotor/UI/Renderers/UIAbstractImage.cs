@@ -1,13 +1,10 @@
 // Stand-in for the maker's UI image base: holds its texture, colour and gradient.
-using Cyrotor.UI.Styles.Scene;
 using UnityEngine;
 
 namespace Cyrotor.UI.Renderers
 {
 	public abstract class UIAbstractImage : UIRenderer
 	{
-		public UIStyleController StyleController;
-
 		private UITexture texture;
 
 		private UIGradient gradient;

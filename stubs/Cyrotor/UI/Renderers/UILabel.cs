@@ -1,14 +1,11 @@
 // Stand-in for the maker's UI label: holds its text, colour and layout settings.
 using System;
-using Cyrotor.UI.Styles.Scene;
 using UnityEngine;
 
 namespace Cyrotor.UI.Renderers
 {
 	public class UILabel : UIRenderer
 	{
-		public UIStyleController StyleController;
-
 		private string text = string.Empty;
 
 		private RectMargins margins;
