@@ -37,9 +37,11 @@ namespace Cyrotor.Graphics.Fx
 			}
 		}
 
-		private DynamicIndexAllocatorHolder indices = new DynamicIndexAllocatorHolder();
+		private readonly System.Collections.Generic.List<int> oneFrameIndices = new System.Collections.Generic.List<int>();
 
-		private ParticleGPUData[] particleGPUDatas = new ParticleGPUData[0];
+		private Cyrotor.Graphics.Tools.DynamicIndexAllocator indices = new Cyrotor.Graphics.Tools.DynamicIndexAllocator(64);
+
+		private ParticleGPUData[] particleGPUDatas = new ParticleGPUData[64];
 
 		public ParticleGPUData[] ParticleGPUDatas
 		{
@@ -51,10 +53,10 @@ namespace Cyrotor.Graphics.Fx
 
 		public int ReserveIndex()
 		{
-			int index = this.indices.Reserve();
+			int index = this.indices.ReserveIndex();
 			if (index >= this.particleGPUDatas.Length)
 			{
-				System.Array.Resize(ref this.particleGPUDatas, System.Math.Max(index + 1, this.particleGPUDatas.Length * 2));
+				System.Array.Resize(ref this.particleGPUDatas, this.indices.Capacity);
 			}
 			return index;
 		}
@@ -62,33 +64,22 @@ namespace Cyrotor.Graphics.Fx
 		public int ReserveIndexForOneFrame()
 		{
 			int index = this.ReserveIndex();
-			this.indices.Release(index);
+			this.oneFrameIndices.Add(index);
 			return index;
 		}
 
 		public void ReleaseIndex(int index)
 		{
-			this.indices.Release(index);
+			this.indices.ReleaseIndex(index);
 		}
 
-		private class DynamicIndexAllocatorHolder
+		protected virtual void LateUpdate()
 		{
-			private readonly System.Collections.Generic.Stack<int> free = new System.Collections.Generic.Stack<int>();
-
-			private int next;
-
-			public int Reserve()
+			for (int index = 0; index < this.oneFrameIndices.Count; index++)
 			{
-				return this.free.Count > 0 ? this.free.Pop() : this.next++;
+				this.indices.ReleaseIndex(this.oneFrameIndices[index]);
 			}
-
-			public void Release(int index)
-			{
-				if (index >= 0 && index < this.next && !this.free.Contains(index))
-				{
-					this.free.Push(index);
-				}
-			}
+			this.oneFrameIndices.Clear();
 		}
 	}
 }
