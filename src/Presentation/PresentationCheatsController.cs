@@ -1,5 +1,5 @@
 using Cyrotor.Framework;
-using Cyrotor.Framework.Application;
+using static Cyrotor.Framework.Application;
 using Cyrotor.Framework.Input;
 using Cyrotor.Framework.Networking;
 using Cyrotor.Framework.Session;
@@ -42,7 +42,7 @@ namespace Cyrotor.Mercury.Presentation
             // Cheat bindings are subscribed only when the build accessibility is below Patch. In
             // other builds the subscription IDs stay default, and DoShutdown still unsubscribes
             // them.
-            if (Version.Accessibility < VersionAccessibility.Patch)
+            if (Cyrotor.Framework.Application.Version.Accessibility < Cyrotor.Framework.Accessibility.Public)
             {
                 IActionMappingService actionMappingService = Services.GetService<IActionMappingService>();
                 actionMappingService.Activate("Presentation.Cheats", 200, 20);

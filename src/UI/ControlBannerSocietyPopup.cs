@@ -7,11 +7,9 @@ using Cyrotor.Mercury.Data.HelpLayer;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
-using Cyrotor.Mercury.Presentation.Help;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Mercury.UI.Tooltips;
-using Cyrotor.Mercury.UI.Utils;
 using Cyrotor.Mercury.UI.Windows;
 using Cyrotor.Mercury.Utils;
 using Cyrotor.UI;
@@ -23,6 +21,7 @@ using UnityEngine;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	public class ControlBannerSocietyPopup : GameWindow
 	{
 		[SerializeField]

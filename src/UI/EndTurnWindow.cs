@@ -28,8 +28,6 @@ using Cyrotor.Mercury.Lockables;
 using Cyrotor.Mercury.Options;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Runtime;
-using Cyrotor.Mercury.Runtime.Network;
-using Cyrotor.Mercury.Runtime.Orbital;
 using Cyrotor.Mercury.Sandbox;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.Simulation.Entity;
@@ -38,7 +36,6 @@ using Cyrotor.Mercury.Terrain.Fx;
 using Cyrotor.Mercury.UI;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Mercury.UI.UIFx;
-using Cyrotor.Mercury.UI.Utils;
 using Cyrotor.Mercury.UI.Windows;
 using Cyrotor.UI;
 using Cyrotor.UI.Animations;
@@ -60,6 +57,7 @@ using Cyrotor.Xml.Serialization.Descriptor;
 using UnityEngine;
 
 namespace Cyrotor.Mercury.UI {
+	using static Cyrotor.Mercury.UI.Utils;
   public class EndTurnWindow : GameWindow, IMandatoriesListener {
     /// <summary>
     /// Priority values for the built-in overrides, where a lower value takes precedence in
