@@ -10,14 +10,12 @@ using Cyrotor.Mercury.Interop;
 using UnityEngine;
 using Cyrotor.Mercury.Localization;
 using Cyrotor.Mercury.Presentation;
-using Cyrotor.Mercury.Presentation.UI.Table;
 using Cyrotor.Mercury.Sandbox;
 using Cyrotor.Mercury.Session;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.Simulation.Rendering;
 using Cyrotor.Mercury.UI;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.UI.Utils;
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Text;
@@ -25,6 +23,7 @@ using Cyrotor.UI.Windows;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	public class DiplomaticTreatiesPanel : UIShowable, IDiplomaticPanel
 	{
 		[SerializeField]

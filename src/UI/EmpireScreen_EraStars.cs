@@ -10,11 +10,11 @@ using Cyrotor.UI.Renderers;
 using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.UI;
-using Cyrotor.Mercury.Presentation.ReactionFx;
 using Cyrotor.Framework.Localization;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     /// <summary>
     /// The era-stars section of the empire culture panel. Era 0 uses a prehistory layout with its
     /// own item pool and white separators; later eras use regular cards.
