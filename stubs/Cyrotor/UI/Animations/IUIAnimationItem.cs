@@ -6,6 +6,10 @@ namespace Cyrotor.UI.Animations
 		StaticString Identifier { get; }
 
 		UIComponent Target { get; }
+
+		void SetMin(object value);
+
+		void SetMax(object value);
 	}
 
 	public interface IUIAnimationItem<T> : IUIAnimationItem
@@ -21,7 +25,7 @@ namespace Cyrotor.UI.Animations
 
 	public interface IUIAnimationItemsCollection
 	{
-		void Add(IUIAnimationItem item);
+		void Add<TTarget, TValue>(MutatorSet<TTarget, TValue> mutatorSet);
 	}
 
 	public interface IUIAnimationTarget
@@ -31,5 +35,6 @@ namespace Cyrotor.UI.Animations
 
 	public interface IUIAnimationControllerOwner
 	{
+		UIAnimationController AnimationController { get; }
 	}
 }

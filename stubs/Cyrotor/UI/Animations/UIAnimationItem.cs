@@ -16,5 +16,15 @@ namespace Cyrotor.UI.Animations
 		public T Min { get; set; }
 
 		public T Max { get; set; }
+
+		public void SetMin(object value)
+		{
+			this.Min = (T)value;
+		}
+
+		public void SetMax(object value)
+		{
+			this.Max = (T)value;
+		}
 	}
 }

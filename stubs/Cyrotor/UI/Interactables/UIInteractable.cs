@@ -34,6 +34,24 @@ namespace Cyrotor.UI.Interactables
 			return this.UITransform != null && this.UITransform.Contains(pointPosition);
 		}
 
+		public static bool IsContainedWithinInscribedEllipse(UITransform transform, Vector2 position)
+		{
+			if (transform == null)
+			{
+				return false;
+			}
+
+			Rect rect = transform.GlobalRect;
+			if (rect.width <= 0f || rect.height <= 0f)
+			{
+				return false;
+			}
+
+			float dx = (position.x - (rect.x + (rect.width * 0.5f))) / (rect.width * 0.5f);
+			float dy = (position.y - (rect.y + (rect.height * 0.5f))) / (rect.height * 0.5f);
+			return (dx * dx) + (dy * dy) <= 1f;
+		}
+
 		public bool TryCatchEvent(ref InputEvent inputEvent)
 		{
 			return this.TryCatchEvent(ref inputEvent, UIInteractivityManager.Instance.GetMousePosition());

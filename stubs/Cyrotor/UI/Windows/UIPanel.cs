@@ -1,9 +1,26 @@
 // Stand-in for the maker's UI panel: a showable that refreshes when made dirty.
+using Cyrotor.UI.Audio;
+
 namespace Cyrotor.UI.Windows
 {
 	public class UIPanel : UIShowable
 	{
 		private bool dirty;
+
+		private AudioController audioController = new AudioController();
+
+		public AudioController AudioController
+		{
+			get
+			{
+				return this.audioController;
+			}
+		}
+
+		public void SetAudioProfile(AudioProfile audioProfile)
+		{
+			this.audioController.Profile = audioProfile;
+		}
 
 		public bool IsDirty
 		{

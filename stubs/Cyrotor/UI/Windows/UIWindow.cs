@@ -7,6 +7,8 @@ namespace Cyrotor.UI.Windows
 	{
 		public bool IsWindowLoaded { get; private set; }
 
+		public LoadingState LoadingState { get; private set; }
+
 		public void ShowWindow(bool instant = false)
 		{
 			this.Show(instant);
@@ -29,6 +31,7 @@ namespace Cyrotor.UI.Windows
 
 		public IEnumerator DoPostLoad()
 		{
+			this.LoadingState = LoadingState.Loading;
 			this.LoadIfNecessary();
 			IEnumerator postLoad = this.PostLoad();
 			if (postLoad != null)
@@ -40,6 +43,7 @@ namespace Cyrotor.UI.Windows
 			}
 
 			this.IsWindowLoaded = true;
+			this.LoadingState = LoadingState.Loaded;
 		}
 
 		public void DoPreUnload()
@@ -49,6 +53,8 @@ namespace Cyrotor.UI.Windows
 				this.PreUnload();
 				this.IsWindowLoaded = false;
 			}
+
+			this.LoadingState = LoadingState.NotLoaded;
 
 			this.UnloadIfNecessary();
 		}

@@ -1,4 +1,5 @@
 // Stand-in for the maker's UI windows group: holds its windows and finds them by type.
+using Cyrotor.Framework;
 using UnityEngine;
 
 namespace Cyrotor.UI.Windows
@@ -59,6 +60,10 @@ namespace Cyrotor.UI.Windows
 		public virtual void PreUnload()
 		{
 			this.LoadingState = LoadingState.NotLoaded;
+		}
+
+		public virtual void OnRuntimeStateChanged(FiniteState newState)
+		{
 		}
 
 		public virtual bool CatchInputEvent(ref InputEvent inputEvent)

@@ -2,6 +2,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using Cyrotor.Framework;
+using Cyrotor.Framework.Runtime;
 using UnityEngine;
 
 namespace Cyrotor.UI.Windows
@@ -17,6 +19,10 @@ namespace Cyrotor.UI.Windows
 
 		private bool loadingPaused;
 
+		private IRuntimeService runtimeService;
+
+		private Framework.Runtime.Runtime observedRuntime;
+
 		public UITransform WindowsRoot
 		{
 			get
@@ -27,6 +33,19 @@ namespace Cyrotor.UI.Windows
 				}
 
 				return this.windowsRoot;
+			}
+		}
+
+		protected IRuntimeService RuntimeService
+		{
+			get
+			{
+				if (this.runtimeService == null)
+				{
+					Services.TryGetService<IRuntimeService>(out this.runtimeService);
+				}
+
+				return this.runtimeService;
 			}
 		}
 
@@ -122,6 +141,8 @@ namespace Cyrotor.UI.Windows
 
 		public virtual void SpecificUpdate()
 		{
+			this.ObserveRuntime();
+
 			if (this.dirty)
 			{
 				this.dirty = false;
@@ -217,12 +238,48 @@ namespace Cyrotor.UI.Windows
 			yield break;
 		}
 
+		protected virtual void OnRuntimeStateChanged(FiniteState newState)
+		{
+			for (int index = 0; index < this.groupsStack.Count; index++)
+			{
+				this.groupsStack[index].OnRuntimeStateChanged(newState);
+			}
+		}
+
 		protected void RefreshWindowsGroups()
 		{
 			TSharedData data = this.CreateSharedData();
 			for (int index = 0; index < this.groupsStack.Count; index++)
 			{
 				this.groupsStack[index].Refresh(data);
+			}
+		}
+
+		private void ObserveRuntime()
+		{
+			Framework.Runtime.Runtime runtime = this.RuntimeService != null ? this.RuntimeService.Runtime : null;
+			if (runtime == this.observedRuntime)
+			{
+				return;
+			}
+
+			if (this.observedRuntime != null)
+			{
+				this.observedRuntime.FiniteStateMachine.StateChange -= this.FiniteStateMachine_StateChange;
+			}
+
+			this.observedRuntime = runtime;
+			if (runtime != null)
+			{
+				runtime.FiniteStateMachine.StateChange += this.FiniteStateMachine_StateChange;
+			}
+		}
+
+		private void FiniteStateMachine_StateChange(object sender, FiniteStateChangeEventArgs e)
+		{
+			if (e.Action == FiniteStateChangeAction.Begin)
+			{
+				this.OnRuntimeStateChanged(e.State);
 			}
 		}
 
