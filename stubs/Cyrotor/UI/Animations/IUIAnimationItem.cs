@@ -7,9 +7,9 @@ namespace Cyrotor.UI.Animations
 
 		UIComponent Target { get; }
 
-		void SetMin(object value);
+		void SetMin<TValue>(TValue value);
 
-		void SetMax(object value);
+		void SetMax<TValue>(TValue value);
 	}
 
 	public interface IUIAnimationItem<T> : IUIAnimationItem

@@ -17,14 +17,14 @@ namespace Cyrotor.UI.Animations
 
 		public T Max { get; set; }
 
-		public void SetMin(object value)
+		public void SetMin<TValue>(TValue value)
 		{
-			this.Min = (T)value;
+			this.Min = (T)(object)value;
 		}
 
-		public void SetMax(object value)
+		public void SetMax<TValue>(TValue value)
 		{
-			this.Max = (T)value;
+			this.Max = (T)(object)value;
 		}
 	}
 }

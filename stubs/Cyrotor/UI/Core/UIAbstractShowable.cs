@@ -41,6 +41,8 @@ namespace Cyrotor.UI
 			Dismissed,
 			Disabled,
 			InstantlyVisible,
+			ShownIn,
+			ShownOut,
 		}
 
 		public VisibilityState Visibility

@@ -6,6 +6,8 @@ namespace Cyrotor.UI
 {
 	public struct UIStamp
 	{
+		public StaticString Key;
+
 		public bool IsLoaded;
 
 		public int RegistrationId;
@@ -24,6 +26,7 @@ namespace Cyrotor.UI
 			if (!this.tags.Contains(tag))
 			{
 				this.tags.Add(tag);
+				UIStampsManager.NotifyTagChanged(this.KeyGuid, tag, true);
 			}
 		}
 
@@ -40,6 +43,11 @@ namespace Cyrotor.UI
 		public bool HasTags()
 		{
 			return this.tags != null && this.tags.Count > 0;
+		}
+
+		public StaticString[] GetTags()
+		{
+			return this.tags == null ? new StaticString[0] : this.tags.ToArray();
 		}
 
 		public bool HasTag(StaticString tag)

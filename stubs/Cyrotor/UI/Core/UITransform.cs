@@ -240,6 +240,11 @@ namespace Cyrotor.UI
 			{
 				return this.rect.x + this.rect.width;
 			}
+
+			set
+			{
+				this.X = value - this.rect.width;
+			}
 		}
 
 		public float Bottom
@@ -247,6 +252,11 @@ namespace Cyrotor.UI
 			get
 			{
 				return this.rect.y + this.rect.height;
+			}
+
+			set
+			{
+				this.Y = value - this.rect.height;
 			}
 		}
 

@@ -17,6 +17,10 @@ namespace Cyrotor.UI.Interactables
 
 		float Step { get; set; }
 
-		void SetCurrentValue(float value, bool notify, bool instant);
+		bool IsDragging { get; }
+
+		void CancelDrag();
+
+		void SetCurrentValue(float value, bool notify = true, bool instant = false);
 	}
 }

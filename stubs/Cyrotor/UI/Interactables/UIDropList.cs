@@ -52,6 +52,8 @@ namespace Cyrotor.UI.Interactables
 
 		public UITable1D ItemsTable { get; set; }
 
+		public UITransform Popup { get; set; }
+
 		public bool PopupVisible { get; private set; }
 
 		public void Configure(BindItemDelegate bindItem, UnbindItemDelegate unbindItem = null)
@@ -136,9 +138,13 @@ namespace Cyrotor.UI.Interactables
 			}
 		}
 
-		public void UpdatePopupVisibility(bool display)
+		public void UpdatePopupVisibility(bool display = false)
 		{
 			this.PopupVisible = display;
+			if (this.Popup != null)
+			{
+				this.Popup.VisibleSelf = display;
+			}
 		}
 	}
 }

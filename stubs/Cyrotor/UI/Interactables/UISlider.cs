@@ -25,7 +25,14 @@ namespace Cyrotor.UI.Interactables
 
 		public UIDragArea Thumb { get; set; }
 
-		public void SetCurrentValue(float value, bool notify, bool instant)
+		public bool IsDragging { get; private set; }
+
+		public void CancelDrag()
+		{
+			this.IsDragging = false;
+		}
+
+		public void SetCurrentValue(float value, bool notify = true, bool instant = false)
 		{
 			if (value < this.Min)
 			{

@@ -101,5 +101,7 @@ namespace Cyrotor.UI.Interactables
 		public object Target;
 
 		public object Context;
+
+		public UITooltipClassDefinition Class;
 	}
 }

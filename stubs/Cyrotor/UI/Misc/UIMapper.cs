@@ -34,14 +34,14 @@ namespace Cyrotor.UI
 
 		public bool Hidden { get; set; }
 
-		public UITexture GetImage(StaticString size)
+		public UITexture GetImage(StaticString size = null)
 		{
-			return size != null && this.images.TryGetValue(size.ToString(), out UITexture image) ? image : UITexture.None;
+			return this.images.TryGetValue(size != null ? size.ToString() : string.Empty, out UITexture image) ? image : UITexture.None;
 		}
 
 		public void SetImage(StaticString size, UITexture image)
 		{
-			this.images[size.ToString()] = image;
+			this.images[size != null ? size.ToString() : string.Empty] = image;
 		}
 	}
 

@@ -41,6 +41,46 @@ namespace Cyrotor.UI
 			this.Ty = translation.y;
 		}
 
+		public Vector2 Translation
+		{
+			get
+			{
+				return new Vector2(this.Tx, this.Ty);
+			}
+
+			set
+			{
+				this.Tx = value.x;
+				this.Ty = value.y;
+			}
+		}
+
+		public float Rotation
+		{
+			get
+			{
+				return (float)System.Math.Atan2(this.M10, this.M00);
+			}
+
+			set
+			{
+				this = new AffineTransform2d(this.Translation, value, this.Scale);
+			}
+		}
+
+		public Vector2 Scale
+		{
+			get
+			{
+				return new Vector2((float)System.Math.Sqrt((this.M00 * this.M00) + (this.M10 * this.M10)), (float)System.Math.Sqrt((this.M01 * this.M01) + (this.M11 * this.M11)));
+			}
+
+			set
+			{
+				this = new AffineTransform2d(this.Translation, this.Rotation, value);
+			}
+		}
+
 		public Vector2 Transform(Vector2 point)
 		{
 			return new Vector2((this.M00 * point.x) + (this.M01 * point.y) + this.Tx, (this.M10 * point.x) + (this.M11 * point.y) + this.Ty);

@@ -85,12 +85,9 @@ namespace Cyrotor.UI
 			this.EndAbscissa = endAbscissa;
 		}
 
-		public float UpperBoundLength
+		public float UpperBoundLength()
 		{
-			get
-			{
-				return Vector2.Distance(this.Start, this.Control0) + Vector2.Distance(this.Control0, this.Control1) + Vector2.Distance(this.Control1, this.End);
-			}
+			return Vector2.Distance(this.Start, this.Control0) + Vector2.Distance(this.Control0, this.Control1) + Vector2.Distance(this.Control1, this.End);
 		}
 	}
 

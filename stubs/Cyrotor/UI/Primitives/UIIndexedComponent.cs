@@ -5,6 +5,14 @@ namespace Cyrotor.UI
 {
 	public class UIIndexedComponent : UIComponent
 	{
+		public bool IsUpToDate
+		{
+			get
+			{
+				return this.Loaded;
+			}
+		}
+
 		public int GroupIndex { get; set; }
 
 		public int LayerIdentifier { get; set; }

@@ -16,6 +16,14 @@ namespace Cyrotor.UI
 
 		public CommandBuffer CommandBuffer { get; set; }
 
+		public Rect StandardizedRect
+		{
+			get
+			{
+				return new Rect(0f, 0f, this.EditionWidthHeight.x, this.EditionWidthHeight.y);
+			}
+		}
+
 		public bool ShouldBeViewed(int groupIndex, int layerIdentifier)
 		{
 			return true;

@@ -21,6 +21,11 @@ namespace Cyrotor.UI.Styles.Scene
 			this.mutatorSets.Add(mutatorSet);
 		}
 
+		public void Add<TTarget>(MutatorSet<TTarget, UIGradient> mutatorSet)
+		{
+			this.mutatorSets.Add(mutatorSet);
+		}
+
 		public IEnumerable<object> MutatorSets
 		{
 			get
