@@ -3,13 +3,11 @@ using UnityEngine;
 
 namespace Cyrotor.UI
 {
-	public class UIComponent : MonoBehaviour
+	public class UIComponent : UIBehaviour
 	{
 		public UIStamp Stamp;
 
 		private UITransform uiTransform;
-
-		public bool Loaded { get; private set; }
 
 		public UITransform UITransform
 		{
@@ -48,26 +46,6 @@ namespace Cyrotor.UI
 			}
 		}
 
-		public void LoadIfNecessary()
-		{
-			if (!this.Loaded)
-			{
-				this.Loaded = true;
-				this.Stamp.IsLoaded = true;
-				this.Load();
-			}
-		}
-
-		public void UnloadIfNecessary()
-		{
-			if (this.Loaded)
-			{
-				this.Unload();
-				this.Loaded = false;
-				this.Stamp.IsLoaded = false;
-			}
-		}
-
 		public UITransform GetUITransform()
 		{
 			return this.UITransform;
@@ -83,12 +61,9 @@ namespace Cyrotor.UI
 			return this.GetComponent<T>();
 		}
 
-		protected virtual void Load()
+		private protected override void OnLoadedChanged(bool loaded)
 		{
-		}
-
-		protected virtual void Unload()
-		{
+			this.Stamp.IsLoaded = loaded;
 		}
 
 		protected virtual void OnValidate()

@@ -6,6 +6,16 @@ namespace Cyrotor.UI
 {
 	public class UIView : UIComponent
 	{
+		private static readonly System.Collections.Generic.List<UIView> allActiveViews = new System.Collections.Generic.List<UIView>();
+
+		public static System.Collections.Generic.List<UIView> AllActiveViews
+		{
+			get
+			{
+				return allActiveViews;
+			}
+		}
+
 		public int OutputWidth { get; set; } = 1920;
 
 		public int OutputHeight { get; set; } = 1080;

@@ -1,12 +1,10 @@
-// Stand-in for the maker's UI panel: a showable that refreshes when made dirty.
+// Stand-in for the maker's UI panel: a container with its audio controller, refreshed when shown.
 using Cyrotor.UI.Audio;
 
 namespace Cyrotor.UI.Windows
 {
-	public class UIPanel : UIShowable
+	public class UIPanel : UIContainer
 	{
-		private bool dirty;
-
 		private AudioController audioController = new AudioController();
 
 		public AudioController AudioController
@@ -22,25 +20,6 @@ namespace Cyrotor.UI.Windows
 			this.audioController.Profile = audioProfile;
 		}
 
-		public bool IsDirty
-		{
-			get
-			{
-				return this.dirty;
-			}
-		}
-
-		public void Dirtyfy()
-		{
-			this.dirty = true;
-		}
-
-		public void RefreshNow()
-		{
-			this.dirty = false;
-			this.Refresh();
-		}
-
 		internal void UpdatePanel()
 		{
 			this.SpecificUpdate();
@@ -48,14 +27,7 @@ namespace Cyrotor.UI.Windows
 
 		protected new virtual void SpecificUpdate()
 		{
-			if (this.dirty && this.Shown)
-			{
-				this.RefreshNow();
-			}
-		}
-
-		protected virtual void Refresh()
-		{
+			this.RefreshIfDirty();
 		}
 
 		protected override void OnBeginShow(bool instant)
