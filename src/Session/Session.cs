@@ -32,7 +32,7 @@ using Cyrotor.Mercury.Runtime;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.UI.Utils;
+using static Cyrotor.Mercury.UI.Utils;
 using Cyrotor.Xml.Serialization;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -99,7 +99,7 @@ namespace Cyrotor.Mercury.Session {
 			}
 		}
 		public int GetStartingEraIndex() {
-			if (Application.Version.Accessibility > BuildInformation.Accessibilities.Public) {
+			if (Application.Version.Accessibility > Cyrotor.Framework.Accessibility.Public) {
 				return 0;
 			}
 			var behaviourOption = Services.GetService<IGameOptionsService>().GetOption(GameOptionsManager.StartingEraOptionName);

@@ -9,15 +9,14 @@ using Cyrotor.Mercury.Interop.AI.Prioni;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Sandbox;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.UI.Tutorials;
 using Cyrotor.UI;
 using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Windows;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI;
+	using static Cyrotor.Mercury.UI.Utils;
 
 public class DiplomaticCrisisPanel_CrisisGroup : UIShowable
 {

@@ -1,11 +1,9 @@
 using Cyrotor.Mercury.PlayerProfile;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.UI.SliceStyles;
 using Cyrotor.UI;
 using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {
