@@ -9,10 +9,10 @@ namespace Cyrotor.Graphics
 
 		private static readonly Dictionary<(System.Type, int), List<object>> instances = new Dictionary<(System.Type, int), List<object>>();
 
-		public static T GetInstance<T>(int renderContext = 0) where T : class
+		public static T GetInstance<T>(int context = 0) where T : class
 		{
 			List<object> list;
-			if (RenderContextAccess.instances.TryGetValue((typeof(T), renderContext), out list) && list.Count > 0)
+			if (RenderContextAccess.instances.TryGetValue((typeof(T), context), out list) && list.Count > 0)
 			{
 				return list[list.Count - 1] as T;
 			}

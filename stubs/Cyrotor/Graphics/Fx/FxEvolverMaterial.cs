@@ -24,7 +24,7 @@ namespace Cyrotor.Graphics.Fx
 			return ++FxEvolverMaterial.doublonAvoidanceIndex;
 		}
 
-		public static FxEvolverMaterial TryLoad(Cyrotor.Framework.Guid guid)
+		public static FxEvolverMaterial TryLoad(Cyrotor.Framework.Guid guid, bool warnIfMissing = false)
 		{
 			return null;
 		}
