@@ -25,6 +25,7 @@ namespace Cyrotor.Wwise.Audio
 		public override IEnumerator DoShutdown()
 		{
 			this.audioService.ReleaseAudioModules();
+			Services.RemoveService<IMusicService>();
 			Services.RemoveService<IBankService>();
 			Services.RemoveService<IAudioOptionsService>();
 			Services.RemoveService<IAudioManagmentService>();
@@ -46,6 +47,7 @@ namespace Cyrotor.Wwise.Audio
 			Services.AddService<IAudioManagmentService>(this.audioService);
 			Services.AddService<IAudioOptionsService>(this.audioService);
 			Services.AddService<IBankService>(this.audioService);
+			Services.AddService<IMusicService>(this.audioService);
 		}
 	}
 }

@@ -7,7 +7,7 @@ using UnityEngine;
 
 namespace Cyrotor.Wwise.Audio
 {
-	public class AudioService : IAudioService, IAudioModulesService, IAudioManagmentService, IAudioOptionsService, IBankService
+	public class AudioService : IAudioService, IAudioModulesService, IAudioManagmentService, IAudioOptionsService, IBankService, IMusicService
 	{
 		private readonly List<AudioServiceRecord> records = new List<AudioServiceRecord>();
 
@@ -18,6 +18,8 @@ namespace Cyrotor.Wwise.Audio
 		private readonly Dictionary<AudioEntityGUID, Vector3> audioEntityPositions = new Dictionary<AudioEntityGUID, Vector3>();
 
 		private readonly HashSet<AudioBank> loadedBanks = new HashSet<AudioBank>();
+
+		private readonly Dictionary<int, MusicLayer> musicLayers = new Dictionary<int, MusicLayer>();
 
 		private ulong nextAudioEntityGUID = 1UL << 32;
 
@@ -286,6 +288,49 @@ namespace Cyrotor.Wwise.Audio
 			if (audioBank != null)
 			{
 				this.loadedBanks.Remove(audioBank);
+			}
+		}
+
+		public MusicLayer GetOrCreateMusicLayer(int id, string name)
+		{
+			MusicLayer musicLayer;
+			if (!this.musicLayers.TryGetValue(id, out musicLayer))
+			{
+				musicLayer = new MusicLayer(id, name);
+				this.musicLayers.Add(id, musicLayer);
+			}
+			return musicLayer;
+		}
+
+		public void StartMusicLayer(int id)
+		{
+			MusicLayer musicLayer;
+			if (this.musicLayers.TryGetValue(id, out musicLayer) && !musicLayer.IsPlaying)
+			{
+				musicLayer.IsPlaying = true;
+				if (musicLayer.Playlist.Count == 0)
+				{
+					musicLayer.ForceRefillPlaylist();
+				}
+				this.records.Add(new AudioServiceRecord { CallType = AudioServiceCallType.StartMusicLayer, Value = id });
+			}
+		}
+
+		public void StopMusicLayer(int id)
+		{
+			MusicLayer musicLayer;
+			if (this.musicLayers.TryGetValue(id, out musicLayer) && musicLayer.IsPlaying)
+			{
+				musicLayer.IsPlaying = false;
+				this.records.Add(new AudioServiceRecord { CallType = AudioServiceCallType.StopMusicLayer, Value = id });
+			}
+		}
+
+		public void StopAllMusicLayers()
+		{
+			foreach (int id in new List<int>(this.musicLayers.Keys))
+			{
+				this.StopMusicLayer(id);
 			}
 		}
 	}

@@ -10,6 +10,8 @@ namespace Cyrotor.Wwise.Audio
 		SetState,
 		SetRTPCValue,
 		SendAudioEvent,
+		StartMusicLayer,
+		StopMusicLayer,
 	}
 
 	public struct AudioServiceRecord
