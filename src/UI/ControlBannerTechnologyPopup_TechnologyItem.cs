@@ -1,10 +1,10 @@
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     using System;
     using System.Collections.Generic;
     using Cyrotor.Mercury.Interop;
     using Cyrotor.Mercury.Simulation;
-    using Cyrotor.Mercury.UI.Fx;
     using Cyrotor.Mercury.UI.Helpers;
     using Cyrotor.Mercury.UI.Tooltips;
     using Cyrotor.Mercury.UI.UIFx;
@@ -14,7 +14,6 @@ namespace Cyrotor.Mercury.UI
     using Cyrotor.UI.Renderers;
     using Cyrotor.UI.Styles.Scene;
     using UnityEngine;
-    using Utils;
     using Assert = Cyrotor.Assert;
 
     /// <summary>

@@ -11,7 +11,6 @@ using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.UI.Windows;
 using Cyrotor.UI;
 using Cyrotor.UI.Interactables;
-using Cyrotor.Mercury.Presentation.Sources;
 using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Texts;
 using Cyrotor.UI.Animations.Scene;
@@ -20,6 +19,7 @@ using UnityEngine;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     /// <summary>
     /// Window that shows the local empire's leader next to another empire's leader, with one tab
     /// panel per DiplomaticScreenMode. Changing the other empire replays rebindAnimator, and the

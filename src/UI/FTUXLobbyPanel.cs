@@ -9,7 +9,6 @@ using Cyrotor.Mercury.Game;
 using Cyrotor.Mercury.Options;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.UI.Widgets;
 using Cyrotor.UI;
 using Cyrotor.UI.Animations.Scene;
 using Cyrotor.UI.Interactables;
@@ -22,10 +21,10 @@ using Cyrotor.Mercury.StateShare;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// Last step of onboarding: empire colour and symbol picks, plus buttons that hand every
 	/// navigation request to the IFTUXScreen client set in PostLoad.

@@ -3,9 +3,7 @@
 #region Mercury
 
 using Cyrotor.Mercury.Interop;
-using Cyrotor.Mercury.UI.Data;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.UI.Utils;
 
 #endregion
 
