@@ -340,6 +340,9 @@ namespace Cyrotor.Mercury.Session {
 		IEnumerator<SessionSlot> IEnumerable<SessionSlot>.GetEnumerator() {
 			return this.sessionSlots.GetEnumerator();
 		}
+		IEnumerator IEnumerable.GetEnumerator() {
+			return this.sessionSlots.GetEnumerator();
+		}
 		void ISessionSlotController.SetSlotCount(int count) {
 			if (count > this.sessionSlots.Count) {
 				IPersonaListingService personaListingService = Services.GetService<IPersonaListingService>();
