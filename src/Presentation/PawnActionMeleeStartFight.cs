@@ -180,14 +180,14 @@ namespace Cyrotor.Mercury.Presentation
 
 		private void MakePawnsFaceEachOther()
 		{
-			RotationAnimationPolicy rotationAnimationPolicy = (forbidRotationAnimation ? RotationAnimationPolicy.ForceNoAnimation : RotationAnimationPolicy.ForceAnimation);
+			RotationAnimationPolicy rotationAnimationPolicy = (forbidRotationAnimation ? RotationAnimationPolicy.NoAnimation : RotationAnimationPolicy.AlwaysWaitForIdle);
 			if (!striker.AvoidPawnFacingStaticRotation)
 			{
-				striker.SetPositionToLook(receiver.Transform.position, 1f, fast: false, rotationAnimationPolicy);
+				striker.SetPositionToLook(receiver.Transform.position, 1f, false, rotationAnimationPolicy);
 			}
 			if (!receiver.AvoidPawnFacingStaticRotation && fightData.DefenderBattleUnit.CanRetaliate)
 			{
-				receiver.SetPositionToLook(striker.Transform.position, 1f, fast: false, rotationAnimationPolicy);
+				receiver.SetPositionToLook(striker.Transform.position, 1f, false, rotationAnimationPolicy);
 			}
 		}
 
@@ -334,7 +334,7 @@ namespace Cyrotor.Mercury.Presentation
 					Presentation.PresentationChoreographyController.RangedFightSequencesByPawn.Add(striker, value);
 				}
 			}
-			striker.AttackFSM.Start(1, triggerDeath, loop: false, canMove: false, OnStrikeStarted);
+			striker.AttackFSM.Start(1, triggerDeath, false, false, OnStrikeStarted, null);
 		}
 
 		private void OnStrikeStarted(PresentationPawn pawn)
@@ -349,11 +349,11 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				if (PresentationChoreographyController.CanPawnOnlyMultiKillRanged(striker))
 				{
-					Presentation.PresentationChoreographyController.KillExtraPawnsNearby(receiver.Transform.position, striker, fightData, triggerLeaveBattle: true);
+					Presentation.PresentationChoreographyController.KillExtraPawnsNearby(receiver.Transform.position, striker, fightData, true);
 				}
 				else
 				{
-					Presentation.PresentationChoreographyController.KillPawn(receiver, striker, triggerLeaveBattle: true);
+					Presentation.PresentationChoreographyController.KillPawn(receiver, striker, true);
 				}
 				return;
 			}
@@ -379,7 +379,7 @@ namespace Cyrotor.Mercury.Presentation
 					// The exchange cannot end until the hit lands, because UpdatePawnAction checks
 					// isWaitingForReceiverHit.
 					isWaitingForReceiverHit = true;
-					receiver.DoTriggerHit(leftHit: true, rightHit: false, applyPain: true, striker, OnReceiverHit);
+					receiver.DoTriggerHit(true, false, true, striker, OnReceiverHit);
 				}
 				if (allowReceiverChargeAttack && bothStrike)
 				{
@@ -406,7 +406,7 @@ namespace Cyrotor.Mercury.Presentation
 			}
 			if (triggerDeath)
 			{
-				Presentation.PresentationChoreographyController.KillPawn(receiver, striker, triggerLeaveBattle: false);
+				Presentation.PresentationChoreographyController.KillPawn(receiver, striker, false);
 			}
 		}
 
@@ -416,21 +416,21 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				Diagnostics.Log("[PresentationChoreography] PawnActionMeleeStartFight OnDeadlyStrikeStartCompleted.");
 			}
-			Presentation.PresentationChoreographyController.KillPawn(receiver, striker, triggerLeaveBattle: true);
+			Presentation.PresentationChoreographyController.KillPawn(receiver, striker, true);
 			if (currentExtraTargets != null)
 			{
 				int i = 0;
 				for (int num = currentExtraTargets.Length; i < num; i++)
 				{
 					PresentationPawn extraTarget = currentExtraTargets[i];
-					Presentation.PresentationChoreographyController.KillPawn(extraTarget, striker, triggerLeaveBattle: true);
+					Presentation.PresentationChoreographyController.KillPawn(extraTarget, striker, true);
 				}
 			}
 			if (bothStrike)
 			{
 				// If both sides struck, the striker dies as well and the action ends straight
 				// away.
-				Presentation.PresentationChoreographyController.KillPawn(striker, receiver, triggerLeaveBattle: true);
+				Presentation.PresentationChoreographyController.KillPawn(striker, receiver, true);
 				OnPawnActionEnd();
 			}
 		}

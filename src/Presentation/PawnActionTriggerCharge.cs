@@ -158,7 +158,7 @@ namespace Cyrotor.Mercury.Presentation
 				}
 				else
 				{
-					target.AttackFSM.Start(1, checkMeleeRangeBeforeStart: true, useProvidedDirection: false, useProtection: false, OnTargetAttackStarted, OnTargetAttackCompleted);
+					target.AttackFSM.Start(1, true, false, false, OnTargetAttackStarted, OnTargetAttackCompleted);
 				}
 			}
 			// The charge animation plays unless the runner dies on a surviving target; that case
@@ -201,7 +201,7 @@ namespace Cyrotor.Mercury.Presentation
 					}
 					if (flag5)
 					{
-						pawn.AttackFSM.Start(1, checkMeleeRangeBeforeStart: false, useProvidedDirection: false, useProtection: false, null, OnAttackCompleted, fakeHit: false);
+						pawn.AttackFSM.Start(1, false, false, false, null, OnAttackCompleted, false);
 					}
 					else
 					{

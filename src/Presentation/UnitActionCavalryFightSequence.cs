@@ -823,7 +823,7 @@ namespace Cyrotor.Mercury.Presentation
                         if (!defenderDoesNotRetaliate)
                         {
                             var lookAtAction = this.CreatePawnAction<PawnActionLookAt>(defenderPawn, ActionScope.Defender, false, sequenceId);
-                            var rotationAnimationPolicy = (outOfAttackRange ? RotationAnimationPolicy.RotationOnlyNoAnimLoop : RotationAnimationPolicy.LookAtWithAnimLoop);
+                            var rotationAnimationPolicy = (outOfAttackRange ? RotationAnimationPolicy.NoAnimation : RotationAnimationPolicy.WaitForOneCycle);
                             lookAtAction.SetPawnActionParameters(new PawnActionLookAtParameters(firstAttackerPawn, false, false, false, PawnRotationType.LookAtPawn, 1.0f, rotationAnimationPolicy));
                         }
                     }

@@ -621,7 +621,7 @@ namespace Cyrotor.Mercury.Presentation
                     // A defender already closer than fight distance only animates the rollback of
                     // its rotation. One further away animates the full turn.
                     RotationAnimationPolicy policy = pawnsDistance < thresholdDistance ? 
-                        RotationAnimationPolicy.AnimateOnlyRollback : RotationAnimationPolicy.AnimateEverything;
+                        RotationAnimationPolicy.DontWait : RotationAnimationPolicy.WaitForOneCycle;
 
                     lookAtPawn.SetPawnActionParameters(
                         new PawnActionLookAtParameters(attackerPawn.GetCurrentDestinationPoint(true), false, false,
