@@ -155,7 +155,7 @@ namespace Cyrotor.Mercury.Game
         {
             switch (sessionMode)
             {
-                case SessionMode.Singleplayer:
+                case SessionMode.SinglePlayer:
                     this.GameClient.PostStateChange(typeof(GameClientState_StartGame));
                     break;
 

@@ -266,7 +266,7 @@ namespace Cyrotor.Mercury.Runtime
 								case Framework.Session.SessionMode.SinglePlayer:
 									session.Open(ExceptionHandler);
 									break;
-								case Framework.Session.SessionMode.MultiPlayer:
+								case Framework.Session.SessionMode.Multiplayer:
 									// Multiplayer saves flag the session so members know a save is
 									// loading, then open a lobby of the type the save recorded.
 									session.Metadata.SetMetadata("GSD", true);

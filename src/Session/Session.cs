@@ -697,7 +697,7 @@ namespace Cyrotor.Mercury.Session {
 					break;
 				}
 			}
-			if (e.SessionChangeAction == SessionChangeAction.Hosting && base.SessionMode == SessionMode.Singleplayer) {
+			if (e.SessionChangeAction == SessionChangeAction.Hosting && base.SessionMode == SessionMode.SinglePlayer) {
 				IEnumerator<SessionSlot> enumerator = this.Slots.GetEnumerator();
 				try {
 					while (enumerator.MoveNext()) {
