@@ -130,7 +130,7 @@ public abstract class ArmyActionItem : ActionItem
     }
     #endregion
 
-    public Utils.IFailureWorker<ArmyActionFailureFlags_Part1> GenerateFailures(ArmyActionFailureFlags_Part1 failures, ref ActionUnlockInfo actionUnlockInfo)
+    public Helpers.IFailureWorker<ArmyActionFailureFlags_Part1> GenerateFailures(ArmyActionFailureFlags_Part1 failures, ref ActionUnlockInfo actionUnlockInfo)
     {
         if (GodMode.Enabled == false)
         {
@@ -151,7 +151,7 @@ public abstract class ArmyActionItem : ActionItem
 
    
 
-    public Utils.IFailureWorker<ArmyActionFailureFlags_Part2> GenerateFailures(ArmyActionFailureFlags_Part2 failures)
+    public Helpers.IFailureWorker<ArmyActionFailureFlags_Part2> GenerateFailures(ArmyActionFailureFlags_Part2 failures)
     {
         if (GodMode.Enabled == false)
         {

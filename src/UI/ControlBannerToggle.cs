@@ -4,7 +4,6 @@ using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Windows;
 using UnityEngine;
-using static Cyrotor.Mercury.UI.Utils.FormatUtils;
 using Mathf = UnityEngine.Mathf;
 
 namespace Cyrotor.Mercury.UI
@@ -145,7 +144,7 @@ namespace Cyrotor.Mercury.UI
 
         public void RefreshTurnCount(int turnCount)
         {
-            this.turnCount.Text = turnCount.FormatDuration(true);
+            this.turnCount.Text = Utils.FormatUtils.FormatDuration(turnCount, true);
             this.turnCount.UITransform.VisibleSelf = true;
         }
 
@@ -156,7 +155,7 @@ namespace Cyrotor.Mercury.UI
 
         public void SetExtraCountLabel(int value)
         {
-            this.extraCountLabel.Text = value.FormatAmount(false);
+            this.extraCountLabel.Text = Utils.FormatUtils.FormatAmount(value, false);
             this.extraCountLabel.UITransform.VisibleSelf = true;
         }
 

@@ -44,7 +44,6 @@ using Cyrotor.Mercury.UI.Tooltips;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Mercury.UI.Windows;
 using Cyrotor.Mercury.Utils;
-using Text = Cyrotor.Mercury.UI.Utils.TextUtils;
 
 namespace Cyrotor.Mercury.UI
 {
@@ -190,7 +189,7 @@ namespace Cyrotor.Mercury.UI
 
         protected string TranslateInfluenceDetails(int beliefIndex, int territoryIndex, string localizationKey, string localizedBelief)
         {
-            var params2 = Text.LocalizationParametersByLength[6];
+            var params2 = Utils.TextUtils.LocalizationParametersByLength[6];
 
             int index = 0;
             params2[index++] = new Cyrotor.Framework.Localization.LocalizedStringParameter() { StringValue = localizedBelief                       };
@@ -206,7 +205,7 @@ namespace Cyrotor.Mercury.UI
             params2[index++] = new Cyrotor.Framework.Localization.LocalizedStringParameter() { StringValue = this.BeliefSnapshotData.GetTerritoryBeliefStrengthFor(territoryIndex, beliefIndex).Format() };
 
             Cyrotor.Mercury.UI.Helpers.TextUtils.SetParametersAsVariableFormat(ref params2);
-            return Text.Localize(localizationKey, params2);
+            return Utils.TextUtils.Localize(localizationKey, params2);
         }
         #endregion
     }
