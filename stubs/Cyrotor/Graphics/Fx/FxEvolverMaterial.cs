@@ -26,7 +26,7 @@ namespace Cyrotor.Graphics.Fx
 
 		public static FxEvolverMaterial TryLoad(Cyrotor.Framework.Guid guid, bool warnIfMissing = false)
 		{
-			return null;
+			return Cyrotor.Framework.Asset.AssetDatabase.TryLoadAsset<FxEvolverMaterial>(guid);
 		}
 
 		public void LoadIFN(IFxManager fxManager, uint doublonAvoidanceIndex)

@@ -1,4 +1,4 @@
-// Stand-in for the audio layer's serialized references to handles; no sound bank is here, so a reference resolves to nothing unless a caller sets its value.
+// Stand-in for the audio layer's serialized references to handles; a reference resolves through the asset database (a blank handle here) unless a caller sets its value.
 namespace Cyrotor.Wwise.Audio
 {
 	[System.Serializable]
@@ -15,7 +15,20 @@ namespace Cyrotor.Wwise.Audio
 
 		public Cyrotor.Framework.Guid Guid { get; private set; }
 
-		public T Value { get; set; }
+		private T value;
+
+		public T Value
+		{
+			get
+			{
+				this.Synchronize();
+				return this.value;
+			}
+			set
+			{
+				this.value = value;
+			}
+		}
 
 		public bool IsNull
 		{
@@ -27,6 +40,10 @@ namespace Cyrotor.Wwise.Audio
 
 		public void Synchronize()
 		{
+			if (this.value == null && !this.Guid.IsNull)
+			{
+				this.value = Cyrotor.Framework.Asset.AssetDatabase.TryLoadAsset<T>(this.Guid);
+			}
 		}
 	}
 
