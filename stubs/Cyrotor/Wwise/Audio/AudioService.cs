@@ -43,6 +43,8 @@ namespace Cyrotor.Wwise.Audio
 
 		public event EventHandler<MusicIntervalDurationChangeEventArgs> OnMusicIntervalDurationChange;
 
+		public event Action<MusicLayer, string> MarkerReached;
+
 		public IReadOnlyList<AudioServiceRecord> Records
 		{
 			get

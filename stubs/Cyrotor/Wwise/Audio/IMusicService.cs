@@ -3,6 +3,8 @@ namespace Cyrotor.Wwise.Audio
 {
 	public interface IMusicService : Cyrotor.Framework.IService
 	{
+		event System.Action<MusicLayer, string> MarkerReached;
+
 		MusicLayer GetOrCreateMusicLayer(int id, string name);
 
 		void StartMusicLayer(int id);
