@@ -1,0 +1,20 @@
+// Stand-in for the game's FixedPoint: members called by the client.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury
+{
+	public partial struct FixedPoint
+	{
+		public string Format(int arg0, bool arg1, bool arg2)
+		{
+			return default(string);
+		}
+
+		public object FormatAmount()
+		{
+			return default(object);
+		}
+
+	}
+}

@@ -1,0 +1,20 @@
+// Stand-in for the game's interop type ActionUnlockInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct ActionUnlockInfo
+	{
+		public object ActionType;
+
+		public bool NeedToBeUnlocked;
+
+		public object UnlockedByDatatableElementName;
+
+		public System.Type UnlockedByDatatableElementType;
+
+		public object UnlockedBySubElementName;
+
+	}
+}

@@ -1,0 +1,38 @@
+// Stand-in for the game's interop type AdministrativeCenterInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct AdministrativeCenterInfo
+	{
+		public Cyrotor.Mercury.FixedPoint AntiAirCombatStrength;
+
+		public Cyrotor.Mercury.Interop.SettlementActionInfo DetachSettlementActionInfo;
+
+		public Cyrotor.Mercury.FixedPoint FaithProduced;
+
+		public int NumberOfTurnBeforeCultureConversion;
+
+		public int NumberOfTurnBeforeReligionConversion;
+
+		public object SettlementIndex;
+
+		public ulong SimulationEntityGuid;
+
+		public int TerritoryIndex;
+
+		public object TerritoryLocalizedName;
+
+		public int TerritoryOwnerEmpireIndex;
+
+		public int TileIndex;
+
+		public int TradeRoadCount;
+
+		public int[] TradeRoadIndexes;
+
+		public object Type;
+
+	}
+}

@@ -1,0 +1,17 @@
+// Stand-in for the game's interop type AdministrativeCenterSnapshot.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class AdministrativeCenterSnapshot : Snapshot<AdministrativeCenterSnapshot.Data>
+	{
+		public partial class Data
+		{
+			public object AdministrativeCenters;
+
+			public object Frame;
+
+		}
+	}
+}

@@ -1,0 +1,52 @@
+// Stand-in for the game's interop type AdvancedSettlementInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct AdvancedSettlementInfo
+	{
+		public object CityFlags;
+
+		public Cyrotor.Mercury.Interop.ConstructionInfo CurrentConstructionInfo;
+
+		public object EntityName;
+
+		public int ExtensionDistrictsCount;
+
+		public object Fortification;
+
+		public int FoundationTurn;
+
+		public Cyrotor.Mercury.FixedPoint GrowthNet;
+
+		public object IsCapital;
+
+		public object LiberateSettlementInfo;
+
+		public Cyrotor.Mercury.FixedPoint MoneyNet;
+
+		public int Population;
+
+		public object PopulationAssignmentPolicyDefinitionName;
+
+		public object PopulationLimit;
+
+		public object PriorityOrderedWorkplaces;
+
+		public Cyrotor.Mercury.FixedPoint ProductionNet;
+
+		public Cyrotor.Mercury.Interop.SettlementResourceInfo[] ResourceInfo;
+
+		public Cyrotor.Mercury.FixedPoint ScienceNet;
+
+		public object SettlementStatus;
+
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID;
+
+		public Cyrotor.Mercury.Interop.EntityStatusSummary StatusSummary;
+
+		public int TileIndex;
+
+	}
+}

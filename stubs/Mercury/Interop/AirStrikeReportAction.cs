@@ -1,0 +1,29 @@
+// Stand-in for the game's interop type AirStrikeReportAction.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class AirStrikeReportAction
+	{
+		public Cyrotor.Mercury.Interop.AirStrikeReportEntityInfo[] AirStrikeEntityInfo;
+
+		public int AirStrikeTileIndex;
+
+		public object Direction;
+
+		public int EmpireIndex;
+
+		public object MainEntityGUID;
+
+		public object Print()
+		{
+			return default(object);
+		}
+
+		public Cyrotor.Mercury.Interop.BattleGroupRoleType Role;
+
+		public object Type;
+
+	}
+}

@@ -1,0 +1,14 @@
+// Stand-in for the game's interop type AllianceEndedBetweenThirdPartiesNotificationData.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class AllianceEndedBetweenThirdPartiesNotificationData
+	{
+		public object InitiatorEmpireIndex;
+
+		public object OtherEmpireIndex;
+
+	}
+}

@@ -1,0 +1,18 @@
+// Stand-in for the game's interop type AnimalGroupInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct AnimalGroupInfo
+	{
+		public object MinorFactionStatus;
+
+		public object RemainingLifeTimeInTurns;
+
+		public object TileIndex;
+
+		public string UnitDefinitionName;
+
+	}
+}

@@ -1,0 +1,32 @@
+// Stand-in for the game's interop type ArmyActionInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct ArmyActionInfo
+	{
+		public Cyrotor.Mercury.Interop.ActionUnlockInfo ActionUnlockInfo;
+
+		public Cyrotor.Mercury.Interop.ArmyActionFailureFlags ArmyAction;
+
+		public int AvailableUnitsCount;
+
+		public Cyrotor.Mercury.Interop.ArmyActionFailureFlags FailureFlags;
+
+		public object InstantCultureCost;
+
+		public Cyrotor.Mercury.FixedPoint InstantMoneyCost;
+
+		public Cyrotor.Mercury.FixedPoint InstantUnitCost;
+
+		public bool IsValid;
+
+		public int TargetsCount;
+
+		public Cyrotor.Mercury.Interop.ArmyActionFailureFlags[] TargetsFailureFlags;
+
+		public int[] TargetsPositions;
+
+	}
+}

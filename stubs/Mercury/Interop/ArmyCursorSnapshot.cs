@@ -1,0 +1,78 @@
+// Stand-in for the game's interop type ArmyCursorSnapshot.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class ArmyCursorSnapshot : Snapshot<ArmyCursorSnapshot.Data>
+	{
+		public partial class Data
+		{
+			public Cyrotor.Mercury.Interop.ArmyActionInfo[] ArmyActions;
+
+			public int ArmyMissionIndex;
+
+			public bool CanCreateCampInPlace;
+
+			public object CombatStrength;
+
+			public int EmpireIndex;
+
+			public Cyrotor.Mercury.Simulation.SimulationEntityGUID EntityGUID;
+
+			public object EntityName;
+
+			public object FocusState;
+
+			public Cyrotor.Mercury.Interop.ArmyActionInfo GetActionInfo(object arg0)
+		{
+			return default(Cyrotor.Mercury.Interop.ArmyActionInfo);
+		}
+
+			public int GoToActionInfoIndex;
+
+			public Cyrotor.Mercury.FixedPoint GrowthLimit;
+
+			public Cyrotor.Mercury.FixedPoint GrowthStock;
+
+			public Cyrotor.Mercury.FixedPoint GrowthStockFlooredInPercent;
+
+			public Cyrotor.Mercury.FixedPoint HealthRatio;
+
+			public int IndexOfUnitInfo(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0)
+		{
+			return default(int);
+		}
+
+			public object InvisibilityAvailability;
+
+			public bool IsNomadic;
+
+			public object LeaderUnitDefinitionName;
+
+			public float MercenaryDurationInTurns;
+
+			public int MercenaryIndex;
+
+			public object MovementRatio;
+
+			public object NavalTransportDefinitionName;
+
+			public int NumberOfUnits;
+
+			public Cyrotor.Mercury.Interop.EntityStatusSummary StatusSummary;
+
+			public int TileIndex;
+
+			public Cyrotor.Mercury.Interop.UnitInfo[] UnitInfo;
+
+			public object Upkeep;
+
+		}
+
+		public static object Flags;
+
+		public static object Snapshot;
+
+	}
+}

@@ -1,0 +1,95 @@
+// Stand-in for the game's interop type ArmyInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct ArmyInfo
+	{
+		public Cyrotor.Mercury.Simulation.ArmyFlags ArmyFlags;
+
+		public object ArmyPathNodeCancelIndex;
+
+		public int ArmyPathNodeCurrentIndex;
+
+		public string ArmyPathNodeStartIndex;
+
+		public Cyrotor.Mercury.Interop.ArmyState ArmyState;
+
+		public bool AutoExplore;
+
+		public Cyrotor.Mercury.Interop.AwakeState AwakeState;
+
+		public bool CanFurtherGoToAction;
+
+		public Cyrotor.Mercury.FixedPoint CombatStrength;
+
+		public Cyrotor.Mercury.Interop.ArmyCutForestActionInfo CutForestActionInfo;
+
+		public int EmpireIndex;
+
+		public Cyrotor.Mercury.Interop.EntityNameInfo EntityName;
+
+		public static object Flags;
+
+		public int GetNumberOfStripes()
+		{
+			return default(int);
+		}
+
+		public int GoToActionIndex;
+
+		public bool HasGoToAction;
+
+		public Cyrotor.Mercury.FixedPoint HealthRatio;
+
+		public object HealthRatioNotInvisible;
+
+		public Cyrotor.Mercury.FixedPoint HealthRegen;
+
+		public int InvisibilityAvailability;
+
+		public bool IsEngagedInBattle;
+
+		public bool IsLocked;
+
+		public bool IsLockedByBattle;
+
+		public bool IsLostAtSea;
+
+		public bool IsLostAtSeaFatal;
+
+		public bool IsTrespassingFatal;
+
+		public Cyrotor.Mercury.FixedPoint LandSpeed;
+
+		public object LeaderUnitDefinitionName;
+
+		public object LeaderVisualAffinityName;
+
+		public int MercenaryIndex;
+
+		public int MoveFrame;
+
+		public Cyrotor.Mercury.FixedPoint MovementRatio;
+
+		public Cyrotor.Mercury.FixedPoint NavalSpeed;
+
+		public object NavalTransportDefinitionName;
+
+		public int NumberOfUnits;
+
+		public int NumberOfUnitsNotInvisible;
+
+		public int PoolAllocationIndex;
+
+		public int SiegeInfoIndex;
+
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID;
+
+		public int TileIndex;
+
+		public Cyrotor.Mercury.FixedPoint Upkeep;
+
+	}
+}

@@ -1,0 +1,12 @@
+// Stand-in for the game's interop type ArmyLostAtSeaNotificationData.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class ArmyLostAtSeaNotificationData
+	{
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID ArmyGUID;
+
+	}
+}

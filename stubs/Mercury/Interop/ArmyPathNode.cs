@@ -1,0 +1,26 @@
+// Stand-in for the game's interop type ArmyPathNode.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct ArmyPathNode
+	{
+		public Cyrotor.Mercury.Interop.ArmyPathNodeStatus ArmyPathNodeStatus;
+
+		public object LastComputedDestinationFlags;
+
+		public object LastComputedTransition;
+
+		public int NextPathNodeIndex;
+
+		public object PathfindResultTransitionCost;
+
+		public int PreviousPathNodeIndex;
+
+		public int TileIndex;
+
+		public int TurnToReach;
+
+	}
+}

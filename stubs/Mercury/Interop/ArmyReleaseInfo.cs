@@ -1,0 +1,12 @@
+// Stand-in for the game's interop type ArmyReleaseInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct ArmyReleaseInfo
+	{
+		public object ReleaseType;
+
+	}
+}

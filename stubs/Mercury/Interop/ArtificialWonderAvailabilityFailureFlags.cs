@@ -1,0 +1,12 @@
+// Stand-in for the game's interop type ArtificialWonderAvailabilityFailureFlags.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	[Flags]
+	public enum ArtificialWonderAvailabilityFailureFlags
+	{
+		Satisfied = 1 << 0,
+	}
+}

@@ -1,0 +1,14 @@
+// Stand-in for the game's interop type ArtificialWonderCompletedByYouNotificationData.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class ArtificialWonderCompletedByYouNotificationData
+	{
+		public object ArtificialWonderIndex;
+
+		public Cyrotor.Mercury.FixedPoint FameGain;
+
+	}
+}

@@ -1,0 +1,16 @@
+// Stand-in for the game's interop type ArtificialWonderDestroyedNotificationData.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class ArtificialWonderDestroyedNotificationData
+	{
+		public object ArtificialWonderIndex;
+
+		public object DamageSource;
+
+		public int DestroyerEmpireIndex;
+
+	}
+}

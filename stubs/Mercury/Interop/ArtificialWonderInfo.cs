@@ -1,0 +1,22 @@
+// Stand-in for the game's interop type ArtificialWonderInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct ArtificialWonderInfo
+	{
+		public int ClaimerEmpireIndex;
+
+		public int CurrentEmpireIndex;
+
+		public object Definition;
+
+		public Cyrotor.Mercury.Simulation.ArtificialWonderFailureFlags FailureFlags;
+
+		public object Status;
+
+		public Cyrotor.Mercury.WorldPosition TileIndex;
+
+	}
+}

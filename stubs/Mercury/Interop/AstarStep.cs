@@ -1,0 +1,20 @@
+// Stand-in for the game's interop type AstarStep.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct AstarStep
+	{
+		public object TileFlags;
+
+		public int TileIndex;
+
+		public object Transition;
+
+		public float TransitionCost;
+
+		public int Turn;
+
+	}
+}

@@ -1,0 +1,50 @@
+// Stand-in for the game's interop type AvailableConstructionInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct AvailableConstructionInfo
+	{
+		public bool CanAffordInfluenceBuyout;
+
+		public bool CanAffordMoneyBuyout;
+
+		public bool CanAffordPopulationBuyout;
+
+		public bool CanBeBoughtOutWithMoney;
+
+		public bool CanBeBoughtOutWithPopulation;
+
+		public bool CanOnlyBeBoughtOutWithInfluence;
+
+		public Cyrotor.Mercury.Simulation.ConstructionFailureFlags ComputeBuyoutFailureFlags(object arg0)
+		{
+			return default(Cyrotor.Mercury.Simulation.ConstructionFailureFlags);
+		}
+
+		public Cyrotor.Mercury.Simulation.ConstructionFailureFlags ComputeFailureFlagsWithEnqueue()
+		{
+			return default(Cyrotor.Mercury.Simulation.ConstructionFailureFlags);
+		}
+
+		public object ConstructibleDefinitionName;
+
+		public Cyrotor.Mercury.Simulation.ConstructionFailureFlags FailureFlags;
+
+		public object Flag;
+
+		public bool IsTrainStation;
+
+		public int MinimalPopulationPrerequisite;
+
+		public int NumberOfProductionTurns;
+
+		public object ProductionCost;
+
+		public object ProductionCostType;
+
+		public Cyrotor.Mercury.Interop.ResourceAccessInfo[] ResourceAccessInfo;
+
+	}
+}

@@ -1,0 +1,12 @@
+// Stand-in for the game's interop type AvailableGrievanceCollection.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct AvailableGrievanceCollection
+	{
+		public int Count;
+
+	}
+}

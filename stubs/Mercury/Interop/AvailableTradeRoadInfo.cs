@@ -1,0 +1,32 @@
+// Stand-in for the game's interop type AvailableTradeRoadInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct AvailableTradeRoadInfo
+	{
+		public Cyrotor.Mercury.Interop.AvailableTradeRoadPathInfo[] AvailableTradeRoadPathInfoPerPathType;
+
+		public int BuyerIndex;
+
+		public int DepositIndex;
+
+		public int DepositOwnerIndex;
+
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID ExtractorGuid;
+
+		public Cyrotor.Mercury.Interop.TradeFailureFlags FailureFlags;
+
+		public bool IsForward;
+
+		public object LicenseCost;
+
+		public int Resource;
+
+		public int SellerIndex;
+
+		public int TileIndex;
+
+	}
+}

@@ -1,0 +1,18 @@
+// Stand-in for the game's interop type AvailableTradeRoadPathInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct AvailableTradeRoadPathInfo
+	{
+		public Cyrotor.Mercury.Interop.TradeFailureFlags FailureFlags;
+
+		public object Path;
+
+		public Cyrotor.Mercury.FixedPoint PathCost;
+
+		public Cyrotor.Mercury.FixedPoint TotalCost;
+
+	}
+}

@@ -1,0 +1,31 @@
+// Stand-in for the game's interop type BattleAftermathInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct BattleAftermathInfo
+	{
+		public Cyrotor.Mercury.Interop.BattleGroupAftermathInfo Attacker;
+
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID BattleGUID;
+
+		public int ContendersCount;
+
+		public Cyrotor.Mercury.Interop.BattleGroupAftermathInfo Defender;
+
+		public object DefenderTerritoryIndex;
+
+		public bool IsContender(int arg0)
+		{
+			return default(bool);
+		}
+
+		public int NumberOfRounds;
+
+		public object TerritorySettlementIndex;
+
+		public object WasSiege;
+
+	}
+}

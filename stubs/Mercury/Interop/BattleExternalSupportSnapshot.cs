@@ -1,0 +1,43 @@
+// Stand-in for the game's interop type BattleExternalSupportSnapshot.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class BattleExternalSupportSnapshot : Snapshot<BattleExternalSupportSnapshot.Data>
+	{
+		public partial class Data
+		{
+			public int AirSupportCount;
+
+			public Cyrotor.Mercury.Interop.BattleExternalSupport[] AirSupports;
+
+			public int ArmySupportCount;
+
+			public Cyrotor.Mercury.Interop.BattleExternalSupport[] ArmySupports;
+
+			public Cyrotor.Mercury.Simulation.SimulationEntityGUID BattleGuid;
+
+			public int GetBattleExternalAirSupportIndex(object arg0)
+		{
+			return default(int);
+		}
+
+			public int GetBattleExternalArmySupportIndex(object arg0)
+		{
+			return default(int);
+		}
+
+			public Cyrotor.Mercury.Simulation.SimulationEntityGUID SelectedCollectionGUID;
+
+			public int SelectedUnitCount;
+
+			public System.Array SelectedUnitGuids;
+
+			public void TryGetSelectedExternalSupport(ref Cyrotor.Mercury.Interop.BattleExternalSupport arg0)
+		{
+		}
+
+		}
+	}
+}

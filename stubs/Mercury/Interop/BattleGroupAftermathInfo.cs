@@ -1,0 +1,40 @@
+// Stand-in for the game's interop type BattleGroupAftermathInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct BattleGroupAftermathInfo
+	{
+		public Cyrotor.Mercury.Interop.BattleContenderAftermathInfo[] BattleContenderAftermathInfos;
+
+		public Cyrotor.Mercury.Interop.BattleResult BattleResult;
+
+		public Cyrotor.Mercury.FixedPoint CombatStrengthAfterBattle;
+
+		public object CombatStrengthBeforeBattle;
+
+		public object HealthRatioAfterBattle;
+
+		public object HealthRatioBeforeBattle;
+
+		public int IndexOfContender(int arg0)
+		{
+			return default(int);
+		}
+
+		public bool IsLocalEmpireContainedInThisGroup()
+		{
+			return default(bool);
+		}
+
+		public int LeaderEmpireIndex;
+
+		public float NumberOfDeadPopulation;
+
+		public float NumberOfDeadUnits;
+
+		public int NumberOfDestroyedExtensions;
+
+	}
+}

@@ -1,0 +1,26 @@
+// Stand-in for the game's interop type BattleGroupPreview.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct BattleGroupPreview
+	{
+		public Cyrotor.Mercury.Interop.BattleGroupRoleType BattleGroupRole;
+
+		public object BattlePreviewUnitDirections;
+
+		public object BattlePreviewUnitInfos;
+
+		public Cyrotor.Mercury.FixedPoint CombatStrength;
+
+		public Cyrotor.Mercury.Interop.CustomTileIndexArea DeploymentArea;
+
+		public int EmpireIndex;
+
+		public object MainArmyInfoIndex;
+
+		public int[] ReinforcementArmyInfoIndexes;
+
+	}
+}

@@ -1,0 +1,36 @@
+// Stand-in for the game's interop type BattleReport.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class BattleReport
+	{
+		public Cyrotor.Mercury.Interop.BattleReportGroupInfo Attacker;
+
+		public object AttackerTileIndex;
+
+		public int BattleActionCount;
+
+		public Cyrotor.Mercury.Interop.BattleReportAction[] BattleActions;
+
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID BattleGuid;
+
+		public Cyrotor.Mercury.Interop.BattleReportGroupInfo Defender;
+
+		public object DefenderTileIndex;
+
+		public static object GroupModifierAdditionalDataMask;
+
+		public static object GroupRoleAdditionalDataMask;
+
+		public bool HasBeenAutoResolve;
+
+		public int SiegeInfoIndex;
+
+		public object SimulationBattleState;
+
+		public object Timer;
+
+	}
+}

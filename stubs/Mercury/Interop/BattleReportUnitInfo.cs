@@ -1,0 +1,86 @@
+// Stand-in for the game's interop type BattleReportUnitInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct BattleReportUnitInfo
+	{
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID ArmyGuid;
+
+		public bool AtSea;
+
+		public Cyrotor.Mercury.FixedPoint AttackDamage;
+
+		public int AttackRange;
+
+		public Cyrotor.Mercury.FixedPoint BaseStrength;
+
+		public object BattleEntityDefinitionName;
+
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID BattleUnitGuid;
+
+		public object BattleUnitState;
+
+		public bool CanAttack;
+
+		public bool CanMove;
+
+		public Cyrotor.Mercury.FixedPoint CombatStrength;
+
+		public int EmpireIndex;
+
+		public Cyrotor.Mercury.Interop.EntityNameInfo EntityName;
+
+		public Cyrotor.Mercury.FixedPoint HealthMax;
+
+		public Cyrotor.Mercury.FixedPoint HealthRatio;
+
+		public bool IsBreachUnit;
+
+		public bool IsDead;
+
+		public bool IsDeployedAndIdle;
+
+		public bool IsFortified;
+
+		public bool IsImmobile;
+
+		public bool IsRangedUnit;
+
+		public bool IsStealth;
+
+		public bool IsTurnFinished;
+
+		public bool IsUndeployed;
+
+		public object LandSpeed;
+
+		public object LeaderPriority;
+
+		public int LockedByBattleOrderIndex;
+
+		public object MovementRatio;
+
+		public object NavalSpeed;
+
+		public Cyrotor.Mercury.Interop.EntityStatusSummary StatusSummary;
+
+		public object UnitDefinitionName;
+
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID UnitGuid;
+
+		public object UnitNavalTransportDefinitionName;
+
+		public Cyrotor.Mercury.WorldPosition UnstackWorldPosition;
+
+		public object Upkeep;
+
+		public int VeterancyLevel;
+
+		public object VisualAffinityName;
+
+		public Cyrotor.Mercury.WorldPosition WorldPosition;
+
+	}
+}

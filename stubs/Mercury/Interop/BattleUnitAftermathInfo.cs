@@ -1,0 +1,28 @@
+// Stand-in for the game's interop type BattleUnitAftermathInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct BattleUnitAftermathInfo
+	{
+		public int EmpireIndex;
+
+		public Cyrotor.Mercury.Interop.EntityNameInfo EntityName;
+
+		public Cyrotor.Mercury.FixedPoint HealthRatioAfter;
+
+		public Cyrotor.Mercury.FixedPoint HealthRatioBefore;
+
+		public bool IsDead;
+
+		public object UnitDefinitionName;
+
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID UnitGUID;
+
+		public int VeterancyLevelAfter;
+
+		public int VeterancyLevelBefore;
+
+	}
+}

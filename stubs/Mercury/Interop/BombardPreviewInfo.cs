@@ -1,0 +1,48 @@
+// Stand-in for the game's interop type BombardPreviewInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct BombardPreviewInfo
+	{
+		public Cyrotor.Mercury.FixedPoint AntiAirDefenderCombatStrength;
+
+		public int AttackerArmyInfoIndex;
+
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID AttackerCollectionGUID;
+
+		public Cyrotor.Mercury.FixedPoint AttackerCombatStrength;
+
+		public int AttackerEmpireIndex;
+
+		public object AttackerInvolvedUnitGUIDs;
+
+		public Cyrotor.Mercury.Interop.UnitInfo[] AttackerInvolvedUnitInfos;
+
+		public int AttackerInvolvedUnitInfosCount;
+
+		public Cyrotor.Mercury.Simulation.Damage AttackerReceivedDamage;
+
+		public int AttackerSquadronInfoIndex;
+
+		public object CenterTileIndex;
+
+		public object DamageActionType;
+
+		public int DefenderEmpireIndex;
+
+		public bool IsValid;
+
+		public object Results;
+
+		public int ResultsCount;
+
+		public void Synchronize(Cyrotor.Mercury.Interop.RequestBombardPreview arg0)
+		{
+		}
+
+		public bool TargetingABattle;
+
+	}
+}

@@ -1,0 +1,37 @@
+// Stand-in for the game's interop type BombardmentAftermathEmpireInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct BombardmentAftermathEmpireInfo
+	{
+		public int CollectionCount;
+
+		public Cyrotor.Mercury.Interop.BombardmentAftermathUnitCollectionInfo[] Collections;
+
+		public int DistrictCount;
+
+		public Cyrotor.Mercury.Interop.BombardmentAftermathDistrictInfo[] Districts;
+
+		public Cyrotor.Mercury.Simulation.ArmyFlags GetFirstCollectionArmyFlags()
+		{
+			return default(Cyrotor.Mercury.Simulation.ArmyFlags);
+		}
+
+		public object TargetCombatStrengthAfter;
+
+		public object TargetCombatStrengthBefore;
+
+		public int TargetEmpireIndex;
+
+		public object TargetHealthAfter;
+
+		public object TargetHealthBefore;
+
+		public Cyrotor.Mercury.Interop.BombardmentAftermathTradeRoadInfo[] TargetLostTradeRoadInfos;
+
+		public int TargetLostTradeRoadsCount;
+
+	}
+}

@@ -1,0 +1,33 @@
+// Stand-in for the game's interop type BombardmentAftermathInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct BombardmentAftermathInfo
+	{
+		public Cyrotor.Mercury.Interop.BombardmentAftermathEmpireInfo[] AftermathPerEmpire;
+
+		public int AftermathPerEmpireCount;
+
+		public object BombardmentType;
+
+		public bool IsEmpireConcerned(int arg0)
+		{
+			return default(bool);
+		}
+
+		public bool IsStealthy;
+
+		public object StrikeGUID;
+
+		public object StrikerEmpireIndex;
+
+		public object StrikerEntityNameInfo;
+
+		public void TryGetIndexOfAftermathPerTargetEmpire(int arg0, ref int arg1)
+		{
+		}
+
+	}
+}

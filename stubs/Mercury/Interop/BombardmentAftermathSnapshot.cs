@@ -1,0 +1,15 @@
+// Stand-in for the game's interop type BombardmentAftermathSnapshot.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class BombardmentAftermathSnapshot : Snapshot<BombardmentAftermathSnapshot.Data>
+	{
+		public partial class Data
+		{
+			public object BombardmentAftermathStack;
+
+		}
+	}
+}

@@ -1,0 +1,16 @@
+// Stand-in for the game's interop type BombardmentAftermathUnitInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct BombardmentAftermathUnitInfo
+	{
+		public object ConstructibleDefinitionName;
+
+		public object EntityGUID;
+
+		public bool IsDead;
+
+	}
+}

@@ -1,0 +1,16 @@
+// Stand-in for the game's interop type BombardmentSufferedNotificationData.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class BombardmentSufferedNotificationData
+	{
+		public object IsStealthy;
+
+		public int StackPoolAllocationIndex;
+
+		public object StrikerEmpire;
+
+	}
+}

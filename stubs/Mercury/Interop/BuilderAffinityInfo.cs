@@ -1,0 +1,18 @@
+// Stand-in for the game's interop type BuilderAffinityInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct BuilderAffinityInfo
+	{
+		public object CooldownDuration;
+
+		public object IndustryMode;
+
+		public bool IsToggledOn;
+
+		public int RemainingCooldown;
+
+	}
+}

@@ -1,0 +1,24 @@
+// Stand-in for the game's interop type CameraSequenceInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct CameraSequenceInfo
+	{
+		public object CameraSequence;
+
+		public object CameraSequenceAdditionalDatas;
+
+		public object CameraSequenceName;
+
+		public int EmpireIndex;
+
+		public object NarratorData;
+
+		public int PoolAllocationIndex;
+
+		public object State;
+
+	}
+}

@@ -1,0 +1,15 @@
+// Stand-in for the game's interop type CameraSequenceSnapshot.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class CameraSequenceSnapshot : Snapshot<CameraSequenceSnapshot.Data>
+	{
+		public partial class Data
+		{
+			public object CameraSequences;
+
+		}
+	}
+}

@@ -1,0 +1,12 @@
+// Stand-in for the game's interop type CampPlacementEvaluation.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class CampPlacementEvaluation
+	{
+		public static int NumberOfBestCampPlacementToDisplay;
+
+	}
+}

@@ -1,0 +1,16 @@
+// Stand-in for the game's interop type CanceledNuclearStrikeNotificationData.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class CanceledNuclearStrikeNotificationData
+	{
+		public object EmpireIndex;
+
+		public object LaunchSitePosition;
+
+		public object TargetTileIndex;
+
+	}
+}

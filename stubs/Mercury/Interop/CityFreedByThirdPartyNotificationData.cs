@@ -1,0 +1,16 @@
+// Stand-in for the game's interop type CityFreedByThirdPartyNotificationData.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class CityFreedByThirdPartyNotificationData
+	{
+		public object LiberatingEmpireIndex;
+
+		public object OccupyingEmpireIndex;
+
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGUID;
+
+	}
+}

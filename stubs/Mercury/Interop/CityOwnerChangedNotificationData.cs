@@ -1,0 +1,16 @@
+// Stand-in for the game's interop type CityOwnerChangedNotificationData.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class CityOwnerChangedNotificationData
+	{
+		public object CityGUID;
+
+		public object NewEmpireIndex;
+
+		public object TileIndex;
+
+	}
+}

@@ -1,0 +1,20 @@
+// Stand-in for the game's interop type CivicChoiceInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct CivicChoiceInfo
+	{
+		public object CostModifierOutput;
+
+		public object EffectOutput;
+
+		public object ModifiedIdeologicalAxis;
+
+		public int ModifiedIdeologicalAxisDelta;
+
+		public Cyrotor.Mercury.Interop.SimulationEventEffectInfo[] SimulationEventEffectInfo;
+
+	}
+}

@@ -1,0 +1,24 @@
+// Stand-in for the game's interop type CivicInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct CivicInfo
+	{
+		public Cyrotor.Mercury.Interop.CivicActionFailureFlag ActivateCivicFailureFlags;
+
+		public int[] ActiveChoiceIndexPerMajorEmpire;
+
+		public Cyrotor.Mercury.Interop.CivicActionFailureFlag CancelCivicFailureFlags;
+
+		public Cyrotor.Mercury.Interop.CivicChoiceInfo[] Choices;
+
+		public object CivicDefinitionName;
+
+		public object CivicStatusPerMajorEmpire;
+
+		public int NecessaryCivicIndex;
+
+	}
+}

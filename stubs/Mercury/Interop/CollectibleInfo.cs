@@ -1,0 +1,33 @@
+// Stand-in for the game's interop type CollectibleInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct CollectibleInfo
+	{
+		public object CollectibleDefinitionName;
+
+		public bool IsAvailableFor(int arg0)
+		{
+			return default(bool);
+		}
+
+		public bool IsCollectedThisTurnBy(int arg0)
+		{
+			return default(bool);
+		}
+
+		public bool IsDetectedBy(int arg0)
+		{
+			return default(bool);
+		}
+
+		public int PoolAllocationIndex;
+
+		public ulong SimulationEntityGUID;
+
+		public int TileIndex;
+
+	}
+}

@@ -1,0 +1,45 @@
+// Stand-in for the game's interop type CompetitiveDeedInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct CompetitiveDeedInfo
+	{
+		public bool CanBeWonBy(int arg0)
+		{
+			return default(bool);
+		}
+
+		public object CompetitiveDeedDefinitionName;
+
+		public object DeedDefinitionName;
+
+		public static object DeedType;
+
+		public int ElementIndex;
+
+		public object ElementName;
+
+		public Cyrotor.Mercury.FixedPoint FameReward;
+
+		public int FindWinningTurn(int arg0)
+		{
+			return default(int);
+		}
+
+		public bool IsActive;
+
+		public bool IsWonBy(int arg0)
+		{
+			return default(bool);
+		}
+
+		public int NumberOfWinningMajorEmpires;
+
+		public object Type;
+
+		public object WinningMajorEmpireIndices;
+
+	}
+}

@@ -1,0 +1,18 @@
+// Stand-in for the game's interop type CompetitiveDeedWonByYouNotificationData.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class CompetitiveDeedWonByYouNotificationData
+	{
+		public int CompetitiveDeedIndex;
+
+		public object Focus;
+
+		public object FocusMode;
+
+		public Cyrotor.Mercury.WorldPosition WorldPosition;
+
+	}
+}

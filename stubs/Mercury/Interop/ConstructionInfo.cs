@@ -1,0 +1,75 @@
+// Stand-in for the game's interop type ConstructionInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct ConstructionInfo
+	{
+		public Cyrotor.Mercury.FixedPoint BuyoutCost;
+
+		public bool CanAffordInfluenceBuyout;
+
+		public bool CanAffordMoneyBuyout;
+
+		public bool CanAffordPopulationBuyout;
+
+		public bool CanAffordPopulationCost;
+
+		public bool CanBeBoughtOutWithInfluence;
+
+		public bool CanBeBoughtOutWithMoney;
+
+		public bool CanBeBoughtOutWithPopulation;
+
+		public Cyrotor.Mercury.Simulation.ConstructionFailureFlags ComputeBuyoutFailureFlags(object arg0)
+		{
+			return default(Cyrotor.Mercury.Simulation.ConstructionFailureFlags);
+		}
+
+		public object ConstructibleDefinitionName;
+
+		public int ConstructionFrame;
+
+		public int EmpireIndex;
+
+		public object FailureFlags;
+
+		public Cyrotor.Mercury.FixedPoint InfluenceBuyoutCost;
+
+		public object InitialVisualAffinityName;
+
+		public bool IsAllocated;
+
+		public bool IsFrozen;
+
+		public bool IsInQueue;
+
+		public bool IsStarted;
+
+		public int NumberOfProductionTurns;
+
+		public int PoolAllocationIndex;
+
+		public object PopulationBuyoutCost;
+
+		public Cyrotor.Mercury.FixedPoint PopulationCost;
+
+		public Cyrotor.Mercury.FixedPoint ProductionCost;
+
+		public object ProductionCostType;
+
+		public object ProductionGainInPercent;
+
+		public Cyrotor.Mercury.FixedPoint ProductionInvested;
+
+		public Cyrotor.Mercury.FixedPoint ProductionInvestedInPercent;
+
+		public ulong SettlementSimulationEntityGUID;
+
+		public int TileIndex;
+
+		public object VisualAffinityName;
+
+	}
+}

@@ -1,0 +1,16 @@
+// Stand-in for the game's interop type CulturalAffinityInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct CulturalAffinityInfo
+	{
+		public object CulturalAffinityAction;
+
+		public object CultureAffinityActionCost;
+
+		public object CultureAffinityCooldown;
+
+	}
+}

@@ -1,0 +1,16 @@
+// Stand-in for the game's interop type CulturalAgreementsDowngradedNotificationData.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class CulturalAgreementsDowngradedNotificationData
+	{
+		public object NewCulturalAgreementsLevel;
+
+		public object OldCulturalAgreementsLevel;
+
+		public object OtherEmpireIndex;
+
+	}
+}

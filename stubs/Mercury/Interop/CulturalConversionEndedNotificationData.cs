@@ -1,0 +1,14 @@
+// Stand-in for the game's interop type CulturalConversionEndedNotificationData.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class CulturalConversionEndedNotificationData
+	{
+		public object EmpireIndex;
+
+		public int TerritoryIndex;
+
+	}
+}

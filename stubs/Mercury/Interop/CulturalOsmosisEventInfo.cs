@@ -1,0 +1,32 @@
+// Stand-in for the game's interop type CulturalOsmosisEventInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct CulturalOsmosisEventInfo
+	{
+		public object CivicChoiceName;
+
+		public object DiscardScienceBoost;
+
+		public object[] EventType;
+
+		public object ItemName;
+
+		public int PoolAllocationIndex;
+
+		public int ProposingEmpireIndex;
+
+		public Cyrotor.Mercury.Simulation.FailureFlags PurchaseFailureFlags;
+
+		public object PurchaseMoneyCost;
+
+		public int ReceivingEmpireIndex;
+
+		public ulong SettlementSimulationEntityGUID;
+
+		public static object Type;
+
+	}
+}

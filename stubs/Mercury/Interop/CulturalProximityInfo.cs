@@ -1,0 +1,14 @@
+// Stand-in for the game's interop type CulturalProximityInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct CulturalProximityInfo
+	{
+		public object CulturalProximityDefinitionName;
+
+		public Cyrotor.Mercury.FixedPoint Value;
+
+	}
+}

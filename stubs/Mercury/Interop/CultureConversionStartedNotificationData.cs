@@ -1,0 +1,16 @@
+// Stand-in for the game's interop type CultureConversionStartedNotificationData.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class CultureConversionStartedNotificationData
+	{
+		public object ContestantIndex;
+
+		public short NumberOfTurnBeforeConversion;
+
+		public object TerritoryIndex;
+
+	}
+}

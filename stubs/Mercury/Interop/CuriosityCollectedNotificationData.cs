@@ -1,0 +1,18 @@
+// Stand-in for the game's interop type CuriosityCollectedNotificationData.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class CuriosityCollectedNotificationData
+	{
+		public object CuriosityDefinitionName;
+
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID CuriosityGUID;
+
+		public int PoolAllocationIndex;
+
+		public object TileIndex;
+
+	}
+}

@@ -1,0 +1,14 @@
+// Stand-in for the game's interop type DemandsAcceptedNotificationData.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class DemandsAcceptedNotificationData
+	{
+		public object DemandsCount;
+
+		public object OtherEmpireIndex;
+
+	}
+}

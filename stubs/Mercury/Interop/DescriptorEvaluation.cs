@@ -1,0 +1,12 @@
+// Stand-in for the game's interop type DescriptorEvaluation.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class DescriptorEvaluation
+	{
+		public Cyrotor.Mercury.Interop.PropertyEffectEvaluation[] PropertyEffectEvaluations;
+
+	}
+}

@@ -1,0 +1,17 @@
+// Stand-in for the game's interop type DestinationAirportSelectionCursorSnapshot.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class DestinationAirportSelectionCursorSnapshot : Snapshot<DestinationAirportSelectionCursorSnapshot.Data>
+	{
+		public partial class Data
+		{
+			public int AirportCount;
+
+			public object AirportInfos;
+
+		}
+	}
+}

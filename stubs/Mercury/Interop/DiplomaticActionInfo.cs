@@ -1,0 +1,28 @@
+// Stand-in for the game's interop type DiplomaticActionInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct DiplomaticActionInfo
+	{
+		public object Action;
+
+		public System.Array Badges;
+
+		public Cyrotor.Mercury.FixedPoint CostForEmpire;
+
+		public object DestinationAgreements;
+
+		public object DestinationStateType;
+
+		public Cyrotor.Mercury.Interop.DiplomaticActionFailureFlags DiplomaticActionFailureFlags;
+
+		public Cyrotor.Mercury.FixedPoint InfluenceCostForEmpire;
+
+		public Cyrotor.Mercury.FixedPoint MoralGain;
+
+		public Cyrotor.Mercury.FixedPoint OtherEmpireMoralGain;
+
+	}
+}

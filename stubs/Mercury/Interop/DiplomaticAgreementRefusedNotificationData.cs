@@ -1,0 +1,18 @@
+// Stand-in for the game's interop type DiplomaticAgreementRefusedNotificationData.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class DiplomaticAgreementRefusedNotificationData
+	{
+		public string AgreementCategory;
+
+		public object CurrentAgreementsLevel;
+
+		public int InitiatorEmpireIndex;
+
+		public int OtherEmpireIndex;
+
+	}
+}

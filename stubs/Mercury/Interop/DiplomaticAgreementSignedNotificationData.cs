@@ -1,0 +1,18 @@
+// Stand-in for the game's interop type DiplomaticAgreementSignedNotificationData.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class DiplomaticAgreementSignedNotificationData
+	{
+		public int InitiatorEmpireIndex;
+
+		public int OtherEmpireIndex;
+
+		public string SignedAgreementCategory;
+
+		public object SignedAgreementsLevel;
+
+	}
+}

@@ -1,0 +1,40 @@
+// Stand-in for the game's interop type DiplomaticGrievanceInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct DiplomaticGrievanceInfo
+	{
+		public Cyrotor.Mercury.Interop.DiplomaticGrievanceCategory Category;
+
+		public object DemandGain;
+
+		public object DemandGainType;
+
+		public int DemandIndex;
+
+		public object EntityGUID;
+
+		public object GrievanceType;
+
+		public int MaxDuration;
+
+		public int MyEmpireIndex;
+
+		public int OriginalOffenderIndex;
+
+		public int OtherEmpireIndex;
+
+		public bool OverridedByDemand;
+
+		public int PoolAllocationIndex;
+
+		public bool Renounced;
+
+		public int TileIndex;
+
+		public object TurnWhenObserved;
+
+	}
+}

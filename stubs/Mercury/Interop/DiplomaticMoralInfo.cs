@@ -1,0 +1,20 @@
+// Stand-in for the game's interop type DiplomaticMoralInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct DiplomaticMoralInfo
+	{
+		public object DefaultMoral;
+
+		public object IsDefaultMoralActive;
+
+		public object MaxMoral;
+
+		public object Moral;
+
+		public object MoralDelta;
+
+	}
+}

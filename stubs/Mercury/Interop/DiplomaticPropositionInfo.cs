@@ -1,0 +1,16 @@
+// Stand-in for the game's interop type DiplomaticPropositionInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct DiplomaticPropositionInfo
+	{
+		public object Bribe;
+
+		public int EmpireIndexWhoNeedToSign;
+
+		public Cyrotor.Mercury.Interop.TreatyStatus Status;
+
+	}
+}

@@ -1,0 +1,16 @@
+// Stand-in for the game's interop type DiplomaticReactionNotificationData.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class DiplomaticReactionNotificationData
+	{
+		public object DiplomaticAction;
+
+		public int InitiatorEmpireIndex;
+
+		public object OtherEmpireIndex;
+
+	}
+}

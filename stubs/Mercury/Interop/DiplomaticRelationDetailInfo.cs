@@ -1,0 +1,75 @@
+// Stand-in for the game's interop type DiplomaticRelationDetailInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct DiplomaticRelationDetailInfo
+	{
+		public Cyrotor.Mercury.Interop.DiplomaticActionInfo[] ActionInfo;
+
+		public object Agreements;
+
+		public object CrisisInfo;
+
+		public object CurrentState;
+
+		public object DiplomaticLogEntries;
+
+		public Cyrotor.Mercury.Interop.DiplomaticGrievanceActionInfo[] GrievanceActionInfo;
+
+		public object HighestAgreements;
+
+		public int IndexOfLocalAvailableGrievance(int arg0)
+		{
+			return default(int);
+		}
+
+		public bool[] IsLocalDemandValidPerDemandIndex;
+
+		public bool[] IsLocalGrievanceValidPerGrievanceIndex;
+
+		public bool[] IsOtherDemandValidPerDemandIndex;
+
+		public bool[] IsOtherGrievanceValidPerGrievanceIndex;
+
+		public Cyrotor.Mercury.Interop.AvailableGrievanceCollection LocalAvailableGrievances;
+
+		public int LocalCrisisEmpireIndex;
+
+		public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.DiplomaticDemandInfo> LocalDemandInfo;
+
+		public int LocalEmpireIndex;
+
+		public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.DiplomaticGrievanceInfo> LocalGrievanceInfo;
+
+		public Cyrotor.Mercury.FixedPoint LocalOnGoingDemandMoralGain;
+
+		public Cyrotor.Mercury.Interop.OnGoingDemandCollection LocalOnGoingDemands;
+
+		public object LowestAgreements;
+
+		public Cyrotor.Mercury.Interop.AvailableGrievanceCollection OtherAvailableGrievances;
+
+		public int OtherCrisisEmpireIndex;
+
+		public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.DiplomaticDemandInfo> OtherDemandInfo;
+
+		public int OtherEmpireIndex;
+
+		public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.DiplomaticGrievanceInfo> OtherGrievanceInfo;
+
+		public Cyrotor.Mercury.FixedPoint OtherOnGoingDemandMoralGain;
+
+		public Cyrotor.Mercury.Interop.OnGoingDemandCollection OtherOnGoingDemands;
+
+		public Cyrotor.Mercury.Interop.TreatyInfo TreatyInfo;
+
+		public Cyrotor.Mercury.Interop.TreatyUpdateInfo[] TreatyUpdateInfoPerTreatyType;
+
+		public Cyrotor.Mercury.Interop.UpgradeAgreementProposition UpgradeAgreementProposition;
+
+		public object UpgradedAgreementsPerCategory;
+
+	}
+}

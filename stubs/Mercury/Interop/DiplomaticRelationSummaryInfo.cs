@@ -1,0 +1,74 @@
+// Stand-in for the game's interop type DiplomaticRelationSummaryInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct DiplomaticRelationSummaryInfo
+	{
+		public bool AnyDemand;
+
+		public bool AnyEliminated()
+		{
+			return default(bool);
+		}
+
+		public bool AnyGrievance;
+
+		public object CurrentState;
+
+		public object DeclareFormalWarMoralThreshold;
+
+		public object DeclareSurpriseWarMoralThreshold;
+
+		public object FeedbackedStateType;
+
+		public bool IsForcedSurrenderPending;
+
+		public bool IsFullyKnown()
+		{
+			return default(bool);
+		}
+
+		public bool IsKnownByOwner()
+		{
+			return default(bool);
+		}
+
+		public bool IsNearEndWar()
+		{
+			return default(bool);
+		}
+
+		public bool IsOtherSurrenderPropositionPending;
+
+		public int NumberOfTurnsBeforeCanProposeAgain;
+
+		public object OtherAIBehaviourStateChangeDate;
+
+		public int OtherAITransitioningStates;
+
+		public int OtherEmpireIndex;
+
+		public int OtherEmpireLiegeIndex;
+
+		public int OtherEmpireVassalsCount;
+
+		public object OtherEmpireVassalsIndices;
+
+		public bool OtherIsEliminated;
+
+		public object OtherPreviousAIBehaviourState;
+
+		public int OwnerEmpireIndex;
+
+		public bool OwnerIsLiege;
+
+		public bool OwnerKnowsOther;
+
+		public object TreatyInfo;
+
+		public object UpgradeAgreementProposition;
+
+	}
+}

@@ -1,0 +1,15 @@
+// Stand-in for the game's interop type DiplomaticSnapshot.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class DiplomaticSnapshot : Snapshot<DiplomaticSnapshot.Data>
+	{
+		public partial class Data
+		{
+			public Cyrotor.Mercury.Interop.DiplomaticEmpireSummary LocalEmpireDiplomaticSummary;
+
+		}
+	}
+}

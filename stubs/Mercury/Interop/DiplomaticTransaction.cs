@@ -1,0 +1,22 @@
+// Stand-in for the game's interop type DiplomaticTransaction.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct DiplomaticTransaction
+	{
+		public bool InitiateByMe;
+
+		public object MyEmpire;
+
+		public object OtherEmpire;
+
+		public int PrimaryTransactionInfo;
+
+		public int SecondaryTransactionInfo;
+
+		public string Transaction;
+
+	}
+}

@@ -1,0 +1,16 @@
+// Stand-in for the game's interop type DistrictEvaluation.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class DistrictEvaluation
+	{
+		public string PlacementTranslationCache;
+
+		public object ReplacedDistrictDefinitionName;
+
+		public string SpecialEffectsTranslationCache;
+
+	}
+}

@@ -1,0 +1,60 @@
+// Stand-in for the game's interop type DistrictInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct DistrictInfo
+	{
+		public int ConstructionFrame;
+
+		public object DistrictDefinitionName;
+
+		public Cyrotor.Mercury.Interop.DistrictStatus DistrictStatus;
+
+		public Cyrotor.Mercury.Interop.DistrictTypes DistrictType;
+
+		public int EmpireIndex;
+
+		public int EraIndex;
+
+		public object ExploitFIMS;
+
+		public bool ExtractResource;
+
+		public object FortificationBonus;
+
+		public float FortificationHealthRatio;
+
+		public int FortificationLevel;
+
+		public bool HasConstructionOver;
+
+		public float HealthRatio;
+
+		public object InitialVisualAffinityName;
+
+		public bool IsAllocated;
+
+		public bool IsFortified;
+
+		public bool IsMainBorough;
+
+		public float PollutionNet;
+
+		public int PoolAllocationIndex;
+
+		public int SettlementPoolIndex;
+
+		public ulong SettlementSimulationEntityGUID;
+
+		public ulong SimulationEntityGUID;
+
+		public int TileIndex;
+
+		public object VisualAffinityName;
+
+		public int VisualLevel;
+
+	}
+}

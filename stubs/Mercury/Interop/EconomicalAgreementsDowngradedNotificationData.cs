@@ -1,0 +1,16 @@
+// Stand-in for the game's interop type EconomicalAgreementsDowngradedNotificationData.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class EconomicalAgreementsDowngradedNotificationData
+	{
+		public object NewEconomicalAgreementsLevel;
+
+		public object OldEconomicalAgreementsLevel;
+
+		public object OtherEmpireIndex;
+
+	}
+}

@@ -1,0 +1,14 @@
+// Stand-in for the game's interop type EditorOrderAddOrRemovePopulation.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class EditorOrderAddOrRemovePopulation : EditorOrder
+	{
+		public int PopulationDiff;
+
+		public object SettlementTileIndex;
+
+	}
+}

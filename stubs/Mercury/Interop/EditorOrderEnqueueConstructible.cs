@@ -1,0 +1,16 @@
+// Stand-in for the game's interop type EditorOrderEnqueueConstructible.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class EditorOrderEnqueueConstructible : EditorOrder
+	{
+		public object ConstructibleName;
+
+		public int ConstructionTileIndex;
+
+		public object SettlementTileIndex;
+
+	}
+}

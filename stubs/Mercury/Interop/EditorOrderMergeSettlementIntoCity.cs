@@ -1,0 +1,14 @@
+// Stand-in for the game's interop type EditorOrderMergeSettlementIntoCity.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class EditorOrderMergeSettlementIntoCity : EditorOrder
+	{
+		public object CityTileIndex;
+
+		public object SettlementToMergeTileIndex;
+
+	}
+}

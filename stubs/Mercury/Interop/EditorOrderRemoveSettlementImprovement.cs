@@ -1,0 +1,14 @@
+// Stand-in for the game's interop type EditorOrderRemoveSettlementImprovement.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class EditorOrderRemoveSettlementImprovement : EditorOrder
+	{
+		public object SettlementImprovementFamilyName;
+
+		public object SettlementTileIndex;
+
+	}
+}

@@ -1,0 +1,14 @@
+// Stand-in for the game's interop type EditorOrderSetGodCityCap.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class EditorOrderSetGodCityCap : EditorOrder
+	{
+		public object CityCap;
+
+		public object EmpireIndex;
+
+	}
+}

@@ -1,0 +1,14 @@
+// Stand-in for the game's interop type EditorOrderUnlockCivic.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class EditorOrderUnlockCivic : EditorOrder
+	{
+		public object CivicName;
+
+		public int EmpireIndex;
+
+	}
+}

@@ -1,0 +1,14 @@
+// Stand-in for the game's interop type EmpireAggregationStatistics.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct EmpireAggregationStatistics
+	{
+		public object NumberOfMyUnitsKilledByOther;
+
+		public object NumberOfOtherUnitsKilledByMe;
+
+	}
+}

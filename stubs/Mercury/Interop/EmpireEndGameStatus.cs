@@ -1,0 +1,13 @@
+// Stand-in for the game's interop type EmpireEndGameStatus.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public enum EmpireEndGameStatus
+	{
+		AncientEvilVictory = 0,
+		TechnoVictory = 1,
+		Undecided = 2,
+	}
+}

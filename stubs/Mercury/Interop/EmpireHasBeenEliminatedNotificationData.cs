@@ -1,0 +1,14 @@
+// Stand-in for the game's interop type EmpireHasBeenEliminatedNotificationData.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class EmpireHasBeenEliminatedNotificationData
+	{
+		public object EliminatedEmpireIndex;
+
+		public int EliminationInitiator;
+
+	}
+}

@@ -1,0 +1,16 @@
+// Stand-in for the game's interop type EmpireIdeologyStatistics.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct EmpireIdeologyStatistics
+	{
+		public object IdeologicalAxisDefinitionName;
+
+		public object IdeologicalOrientationDefinitionName;
+
+		public object NumberOfTurns;
+
+	}
+}

@@ -1,0 +1,40 @@
+// Stand-in for the game's interop type EmpireStatistics.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct EmpireStatistics
+	{
+		public object AggregationData;
+
+		public string BestCityName;
+
+		public Cyrotor.Mercury.FixedPoint ComputeNumberOfWonBattles()
+		{
+			return default(Cyrotor.Mercury.FixedPoint);
+		}
+
+		public object CurrentWarPeriods;
+
+		public int[] EraStarEarnedByGameplayOrientation;
+
+		public object FirstTurnPerEra;
+
+		public object IdeologyStatistics;
+
+		public int IndexOfLongestCurrentWarPeriods(int arg0)
+		{
+			return default(int);
+		}
+
+		public object LongestAlliancePeriod;
+
+		public object LongestWarPeriod;
+
+		public int NumberOfRecordedEmpireTurns;
+
+		public Cyrotor.Mercury.Interop.EmpireTurnStatistics[] PerTurnData;
+
+	}
+}

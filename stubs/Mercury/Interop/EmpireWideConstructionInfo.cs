@@ -1,0 +1,32 @@
+// Stand-in for the game's interop type EmpireWideConstructionInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct EmpireWideConstructionInfo
+	{
+		public Cyrotor.Mercury.FixedPoint Cost;
+
+		public object Definition;
+
+		public int EmpireIndex;
+
+		public ulong FailureFlags;
+
+		public bool IsAllocated;
+
+		public bool IsFrozen;
+
+		public int NumberOfRemainingProductionTurn;
+
+		public Cyrotor.Mercury.FixedPoint ProductionGainInPercent;
+
+		public Cyrotor.Mercury.FixedPoint ProductionInvestedInPercent;
+
+		public int[] SettlementParticipationIndices;
+
+		public int TileIndex;
+
+	}
+}

@@ -1,0 +1,18 @@
+// Stand-in for the game's interop type EndGameApproachingNotificationData.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class EndGameApproachingNotificationData
+	{
+		public object EmpireIndexes;
+
+		public object EndGameCause;
+
+		public object NotificationType;
+
+		public object TurnUntilEnd;
+
+	}
+}

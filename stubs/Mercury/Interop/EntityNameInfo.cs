@@ -1,0 +1,12 @@
+// Stand-in for the game's interop type EntityNameInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct EntityNameInfo
+	{
+		public object DefinitionName;
+
+	}
+}

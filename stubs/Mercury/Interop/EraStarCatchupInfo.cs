@@ -1,0 +1,22 @@
+// Stand-in for the game's interop type EraStarCatchupInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct EraStarCatchupInfo
+	{
+		public object EraStarCatchupDefinitionName;
+
+		public int Level;
+
+		public Cyrotor.Mercury.FixedPoint PointsPerTurn;
+
+		public object Score;
+
+		public object Threshold;
+
+		public int[] UnlockTurn;
+
+	}
+}

@@ -1,0 +1,28 @@
+// Stand-in for the game's interop type EraStarInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct EraStarInfo
+	{
+		public object CurrentRewardWithFameBonus;
+
+		public object EraStarDefinitionName;
+
+		public object GameplayOrientation;
+
+		public int Level;
+
+		public int PoolAllocationIndex;
+
+		public Cyrotor.Mercury.FixedPoint Score;
+
+		public object Thresholds;
+
+		public int[] UnlockTurn;
+
+		public Cyrotor.Mercury.FixedPoint[] UnlockedRewards;
+
+	}
+}

@@ -1,0 +1,29 @@
+// Stand-in for the game's interop type EraSummaryInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct EraSummaryInfo
+	{
+		public int CountEraStars()
+		{
+			return default(int);
+		}
+
+		public object EraStarCatchupInfo;
+
+		public Cyrotor.Mercury.Interop.EraStarInfo[] EraStarInfos;
+
+		public int EraStarRequirement;
+
+		public object EraStartType;
+
+		public object FactionDefinitionName;
+
+		public object LegacyTraitsName;
+
+		public static object StartType;
+
+	}
+}

@@ -1,0 +1,14 @@
+// Stand-in for the game's interop type EventPublishNotificationData.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class EventPublishNotificationData
+	{
+		public object PostMessage;
+
+		public object SharedStateEventDefinition;
+
+	}
+}

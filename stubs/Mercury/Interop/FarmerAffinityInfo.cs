@@ -1,0 +1,26 @@
+// Stand-in for the game's interop type FarmerAffinityInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct FarmerAffinityInfo
+	{
+		public int FarmerAffinityCooldown;
+
+		public Cyrotor.Mercury.FixedPoint FarmerAffinityInfluenceCost;
+
+		public bool IsCurrentlyActive;
+
+		public object NumberOfSettlementStolenFrom;
+
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID[] SettlementStolenFromGUIDs;
+
+		public Cyrotor.Mercury.FixedPoint[] SettlementStolenFromPopulationStolen;
+
+		public object StealPopulation;
+
+		public object TotalPopulationGain;
+
+	}
+}

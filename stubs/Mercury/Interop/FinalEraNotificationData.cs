@@ -1,0 +1,14 @@
+// Stand-in for the game's interop type FinalEraNotificationData.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class FinalEraNotificationData
+	{
+		public object EmpireIndex;
+
+		public object EndGameDefinition;
+
+	}
+}

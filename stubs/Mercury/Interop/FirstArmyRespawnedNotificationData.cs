@@ -1,0 +1,14 @@
+// Stand-in for the game's interop type FirstArmyRespawnedNotificationData.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class FirstArmyRespawnedNotificationData
+	{
+		public object ArmyGuid;
+
+		public object TileIndex;
+
+	}
+}

@@ -1,0 +1,16 @@
+// Stand-in for the game's interop type ForecastCombatStrength.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct ForecastCombatStrength
+	{
+		public Cyrotor.Mercury.FixedPoint CombatStrength;
+
+		public object CombatStrengthBreakdown;
+
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID;
+
+	}
+}

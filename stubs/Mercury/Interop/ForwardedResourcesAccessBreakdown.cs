@@ -1,0 +1,14 @@
+// Stand-in for the game's interop type ForwardedResourcesAccessBreakdown.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class ForwardedResourcesAccessBreakdown
+	{
+		public int EmpireIndex;
+
+		public object Output;
+
+	}
+}

@@ -1,0 +1,18 @@
+// Stand-in for the game's interop type ForwardedResourcesEvaluationInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct ForwardedResourcesEvaluationInfo
+	{
+		public float MoneyGained;
+
+		public int NumberOfForwardedAccesses;
+
+		public object ResourceCategory;
+
+		public string ResourceDefinitionName;
+
+	}
+}

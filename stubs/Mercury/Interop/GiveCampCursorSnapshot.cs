@@ -1,0 +1,17 @@
+// Stand-in for the game's interop type GiveCampCursorSnapshot.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class GiveCampCursorSnapshot : Snapshot<GiveCampCursorSnapshot.Data>
+	{
+		public partial class Data
+		{
+			public Cyrotor.Mercury.Simulation.SimulationEntityGUID ArmyGUID;
+
+			public object LocalEmpireSortedGiveCampInfo;
+
+		}
+	}
+}

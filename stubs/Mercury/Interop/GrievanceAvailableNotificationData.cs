@@ -1,0 +1,16 @@
+// Stand-in for the game's interop type GrievanceAvailableNotificationData.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class GrievanceAvailableNotificationData
+	{
+		public int GrievanceIndex;
+
+		public object OtherEmpireIndex;
+
+		public object TileIndex;
+
+	}
+}

@@ -1,0 +1,16 @@
+// Stand-in for the game's interop type GrievanceRenouncedNotificationData.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class GrievanceRenouncedNotificationData
+	{
+		public object GrievanceCount;
+
+		public object GrievanceType;
+
+		public object OtherEmpireIndex;
+
+	}
+}

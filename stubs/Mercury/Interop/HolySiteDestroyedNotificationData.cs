@@ -1,0 +1,18 @@
+// Stand-in for the game's interop type HolySiteDestroyedNotificationData.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class HolySiteDestroyedNotificationData
+	{
+		public object DamageSource;
+
+		public int DestroyerEmpireIndex;
+
+		public object HolySiteName;
+
+		public int TileIndex;
+
+	}
+}

@@ -1,0 +1,16 @@
+// Stand-in for the game's interop type IAsyncOperation.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class IAsyncOperation
+	{
+		public void Cancel()
+		{
+		}
+
+		public object Status;
+
+	}
+}

@@ -1,0 +1,12 @@
+// Stand-in for the game's interop type IInfoWithSimulationEntityGUID.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class IInfoWithSimulationEntityGUID
+	{
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID;
+
+	}
+}

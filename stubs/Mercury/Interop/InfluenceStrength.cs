@@ -1,0 +1,14 @@
+// Stand-in for the game's interop type InfluenceStrength.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct InfluenceStrength
+	{
+		public object BeliefIndex;
+
+		public Cyrotor.Mercury.FixedPoint Value;
+
+	}
+}

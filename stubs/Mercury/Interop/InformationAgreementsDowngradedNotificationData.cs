@@ -1,0 +1,16 @@
+// Stand-in for the game's interop type InformationAgreementsDowngradedNotificationData.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class InformationAgreementsDowngradedNotificationData
+	{
+		public object NewInformationAgreementsLevel;
+
+		public object OldInformationAgreementsLevel;
+
+		public object OtherEmpireIndex;
+
+	}
+}

@@ -1,0 +1,13 @@
+// Stand-in for the game's interop type InteractivityEventIdentifiers.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public enum InteractivityEventIdentifiers
+	{
+		LeftClick = 0,
+		SwitchOff = 1,
+		SwitchOn = 2,
+	}
+}

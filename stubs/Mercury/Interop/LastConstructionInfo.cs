@@ -1,0 +1,14 @@
+// Stand-in for the game's interop type LastConstructionInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct LastConstructionInfo
+	{
+		public object ConstructionDefinitionName;
+
+		public object TileIndex;
+
+	}
+}

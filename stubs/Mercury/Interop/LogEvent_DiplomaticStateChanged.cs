@@ -1,0 +1,14 @@
+// Stand-in for the game's interop type LogEvent_DiplomaticStateChanged.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class LogEvent_DiplomaticStateChanged
+	{
+		public object EmpireIndex;
+
+		public int OtherEmpireIndex;
+
+	}
+}

@@ -1,0 +1,16 @@
+// Stand-in for the game's interop type LogEvent_DistrictInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct LogEvent_DistrictInfo
+	{
+		public object DistrictDefinitionName;
+
+		public int EmpireBits;
+
+		public object TileIndex;
+
+	}
+}

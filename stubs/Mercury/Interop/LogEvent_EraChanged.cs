@@ -1,0 +1,16 @@
+// Stand-in for the game's interop type LogEvent_EraChanged.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class LogEvent_EraChanged
+	{
+		public object EmpireIndex;
+
+		public object EraIndex;
+
+		public object FactionDefinitionName;
+
+	}
+}

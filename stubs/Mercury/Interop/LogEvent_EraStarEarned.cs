@@ -1,0 +1,12 @@
+// Stand-in for the game's interop type LogEvent_EraStarEarned.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class LogEvent_EraStarEarned
+	{
+		public object EmpireIndex;
+
+	}
+}

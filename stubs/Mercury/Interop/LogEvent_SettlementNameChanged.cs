@@ -1,0 +1,14 @@
+// Stand-in for the game's interop type LogEvent_SettlementNameChanged.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class LogEvent_SettlementNameChanged
+	{
+		public object Name;
+
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID TargetSimulationEntityGUID;
+
+	}
+}

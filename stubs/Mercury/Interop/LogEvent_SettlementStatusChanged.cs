@@ -1,0 +1,18 @@
+// Stand-in for the game's interop type LogEvent_SettlementStatusChanged.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class LogEvent_SettlementStatusChanged
+	{
+		public int EmpireIndex;
+
+		public object SettlementStatus;
+
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID TargetSimulationEntityGUID;
+
+		public object WorldPosition;
+
+	}
+}

@@ -1,0 +1,16 @@
+// Stand-in for the game's interop type LogEvent_TerritoryOwnerChanged.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class LogEvent_TerritoryOwnerChanged
+	{
+		public int EmpireIndex;
+
+		public int TerritoryIndex;
+
+		public Cyrotor.Mercury.WorldPosition WorldPosition;
+
+	}
+}

@@ -1,0 +1,16 @@
+// Stand-in for the game's interop type LootInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct LootInfo
+	{
+		public object EmpireIndex;
+
+		public object Localization;
+
+		public object SimulationEventEffect;
+
+	}
+}

@@ -1,0 +1,18 @@
+// Stand-in for the game's interop type MilitaristAffinityInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct MilitaristAffinityInfo
+	{
+		public object RaiseReservistArmy;
+
+		public Cyrotor.Mercury.FixedPoint RaiseReservistArmyPopulationInstantCost;
+
+		public object RaiseReservistCooldown;
+
+		public object ReservistArmyUnitDefinition;
+
+	}
+}

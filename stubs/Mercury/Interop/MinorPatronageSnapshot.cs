@@ -1,0 +1,36 @@
+// Stand-in for the game's interop type MinorPatronageSnapshot.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class MinorPatronageSnapshot : Snapshot<MinorPatronageSnapshot.Data>
+	{
+		public partial class Data
+		{
+			public Cyrotor.Mercury.FixedPoint AssimilationCost;
+
+			public object AssimilationCurrency;
+
+			public Cyrotor.Mercury.Simulation.FailureFlags AssimilationFailureFlags;
+
+			public Cyrotor.Mercury.FixedPoint BribeCost;
+
+			public Cyrotor.Mercury.Simulation.FailureFlags BribeFailureFlags;
+
+			public object PatronageDefinition;
+
+			public Cyrotor.Mercury.FixedPoint PraiseCost;
+
+			public Cyrotor.Mercury.Simulation.FailureFlags PraiseFailureFlags;
+
+			public int[] RankedMajorEmpirePatron;
+
+			public Cyrotor.Mercury.Interop.PatronageRelationWithMajor[] RelationWithMajors;
+
+		}
+
+		public static object ActivationFlags;
+
+	}
+}

@@ -1,0 +1,14 @@
+// Stand-in for the game's interop type NarrativeEventNotificationData.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct NarrativeEventNotificationData
+	{
+		public string NarrativeEventDefinitionName;
+
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID;
+
+	}
+}

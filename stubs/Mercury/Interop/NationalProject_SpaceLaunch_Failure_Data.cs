@@ -1,0 +1,14 @@
+// Stand-in for the game's interop type NationalProject_SpaceLaunch_Failure_Data.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class NationalProject_SpaceLaunch_Failure_Data
+	{
+		public object SpaceLaunchProbabilityState;
+
+		public object TileIndex;
+
+	}
+}

@@ -1,0 +1,16 @@
+// Stand-in for the game's interop type NationalProject_SpaceLaunch_Success_Data.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class NationalProject_SpaceLaunch_Success_Data
+	{
+		public bool NotFirstSuccess;
+
+		public object SpaceLaunchProbabilityState;
+
+		public object TileIndex;
+
+	}
+}

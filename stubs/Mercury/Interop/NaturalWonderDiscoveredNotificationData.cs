@@ -1,0 +1,22 @@
+// Stand-in for the game's interop type NaturalWonderDiscoveredNotificationData.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class NaturalWonderDiscoveredNotificationData
+	{
+		public object FameGain;
+
+		public bool IsFirstToDiscover;
+
+		public object NaturalWonderDefinitionName;
+
+		public object NaturalWonderGUID;
+
+		public object NaturalWonderInfoIndex;
+
+		public object ScienceGain;
+
+	}
+}

@@ -1,0 +1,22 @@
+// Stand-in for the game's interop type NaturalWonderInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct NaturalWonderInfo
+	{
+		public object CenterTileIndex;
+
+		public int FirstDiscovererIndex;
+
+		public object NaturalWonderDefinitionName;
+
+		public int OwnerIndex;
+
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID;
+
+		public Cyrotor.Mercury.WorldPosition[] WorldPositions;
+
+	}
+}

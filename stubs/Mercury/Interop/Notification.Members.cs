@@ -1,0 +1,29 @@
+// Stand-in for the game's Notification: members called by the client.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class Notification
+	{
+		public Cyrotor.Mercury.Interop.Notification Clone()
+		{
+			return default(Cyrotor.Mercury.Interop.Notification);
+		}
+
+		public void CopyTo(Cyrotor.Mercury.Interop.Notification arg0)
+		{
+		}
+
+		public static object Flags;
+
+		public System.Type NotificationDataType;
+
+		public object NotificationFlags;
+
+		public int NotificationId;
+
+		public Cyrotor.Mercury.Interop.NotificationStatus NotificationStatus;
+
+	}
+}

@@ -1,0 +1,14 @@
+// Stand-in for the game's interop type NotificationBanner.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class NotificationBanner
+	{
+		public void UpdateWindowVisibility(bool arg0, bool arg1)
+		{
+		}
+
+	}
+}

@@ -1,0 +1,16 @@
+// Stand-in for the game's interop type OpponentBadgeUpdatedNotificationData.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class OpponentBadgeUpdatedNotificationData
+	{
+		public object Badge;
+
+		public object BadgeLevel;
+
+		public int OtherEmpireIndex;
+
+	}
+}

@@ -1,0 +1,14 @@
+// Stand-in for the game's interop type OrderAddUnitToSquadron.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class OrderAddUnitToSquadron : Order
+	{
+		public ulong SquadronGUID;
+
+		public object UnitDefinition;
+
+	}
+}

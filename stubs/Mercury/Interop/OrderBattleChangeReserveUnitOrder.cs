@@ -1,0 +1,18 @@
+// Stand-in for the game's interop type OrderBattleChangeReserveUnitOrder.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class OrderBattleChangeReserveUnitOrder : Order
+	{
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID BattleGUID;
+
+		public object BattleUnitGUID;
+
+		public int IndexToMoveFrom;
+
+		public int IndexToMoveTo;
+
+	}
+}

@@ -1,0 +1,18 @@
+// Stand-in for the game's interop type OrderBattleLaunchCityAssault.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class OrderBattleLaunchCityAssault : Order
+	{
+		public object AssaultDirection;
+
+		public Cyrotor.Mercury.WorldPosition AssaultPosition;
+
+		public object AssaultRole;
+
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID BattleGUID;
+
+	}
+}

@@ -1,0 +1,12 @@
+// Stand-in for the game's interop type OrderBattleRoundAcknowledge.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class OrderBattleRoundAcknowledge : Order
+	{
+		public object EmpireIndex;
+
+	}
+}

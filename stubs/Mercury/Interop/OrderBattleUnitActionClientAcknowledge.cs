@@ -1,0 +1,16 @@
+// Stand-in for the game's interop type OrderBattleUnitActionClientAcknowledge.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class OrderBattleUnitActionClientAcknowledge : Order
+	{
+		public int BattleOrderIndex;
+
+		public int EmpireIndex;
+
+		public object NetworkdId;
+
+	}
+}

@@ -1,0 +1,16 @@
+// Stand-in for the game's interop type OrderBuyoutAvailableConstructionWithPopulation.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class OrderBuyoutAvailableConstructionWithPopulation : Order
+	{
+		public object ConstructibleName;
+
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGUID;
+
+		public Cyrotor.Mercury.WorldPosition WorldPosition;
+
+	}
+}

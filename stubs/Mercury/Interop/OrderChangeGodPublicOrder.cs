@@ -1,0 +1,16 @@
+// Stand-in for the game's interop type OrderChangeGodPublicOrder.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class OrderChangeGodPublicOrder : Order
+	{
+		public bool GiveGodPublicOrder;
+
+		public int PublicOrderDiff;
+
+		public object SettlementGUID;
+
+	}
+}

@@ -1,0 +1,14 @@
+// Stand-in for the game's interop type OrderChangeNotificationFlags.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class OrderChangeNotificationFlags : Order
+	{
+		public object NewNotificationFlags;
+
+		public int NotificationId;
+
+	}
+}

@@ -1,0 +1,14 @@
+// Stand-in for the game's interop type OrderChooseNextTenet.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class OrderChooseNextTenet : Order
+	{
+		public object ReligionAffinity;
+
+		public object TenetName;
+
+	}
+}

@@ -1,0 +1,16 @@
+// Stand-in for the game's interop type OrderDetachTerritoryFromCity.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class OrderDetachTerritoryFromCity : Order
+	{
+		public object CityGUID;
+
+		public bool CreateNewSettlement;
+
+		public object TerritoryToDetach;
+
+	}
+}

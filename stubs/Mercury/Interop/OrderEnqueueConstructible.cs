@@ -1,0 +1,18 @@
+// Stand-in for the game's interop type OrderEnqueueConstructible.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class OrderEnqueueConstructible : Order
+	{
+		public string ConstructibleName;
+
+		public object EnqueuePosition;
+
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGUID;
+
+		public Cyrotor.Mercury.WorldPosition WorldPosition;
+
+	}
+}

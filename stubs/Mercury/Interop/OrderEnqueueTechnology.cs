@@ -1,0 +1,14 @@
+// Stand-in for the game's interop type OrderEnqueueTechnology.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class OrderEnqueueTechnology : Order
+	{
+		public object EnqueuePosition;
+
+		public object TechnologyName;
+
+	}
+}

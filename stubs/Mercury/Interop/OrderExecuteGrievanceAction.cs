@@ -1,0 +1,18 @@
+// Stand-in for the game's interop type OrderExecuteGrievanceAction.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class OrderExecuteGrievanceAction : Order
+	{
+		public object GrievanceAction;
+
+		public object GrievanceIndex;
+
+		public object OtherEmpireIndex;
+
+		public object TargetEntityGUID;
+
+	}
+}

@@ -1,0 +1,14 @@
+// Stand-in for the game's interop type OrderForceCaptureCity.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class OrderForceCaptureCity : Order
+	{
+		public object CityGuid;
+
+		public object NewOwnerIndex;
+
+	}
+}

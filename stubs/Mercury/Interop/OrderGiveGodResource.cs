@@ -1,0 +1,16 @@
+// Stand-in for the game's interop type OrderGiveGodResource.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class OrderGiveGodResource : Order
+	{
+		public bool GiveGodAccess;
+
+		public int QuantityOfAccess;
+
+		public object ResourceType;
+
+	}
+}

@@ -1,0 +1,14 @@
+// Stand-in for the game's interop type OrderParticipateToEmpireWideConstruction.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class OrderParticipateToEmpireWideConstruction : Order
+	{
+		public object ConstructibleName;
+
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGUID;
+
+	}
+}

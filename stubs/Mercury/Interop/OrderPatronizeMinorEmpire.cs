@@ -1,0 +1,14 @@
+// Stand-in for the game's interop type OrderPatronizeMinorEmpire.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class OrderPatronizeMinorEmpire : Order
+	{
+		public object Currency;
+
+		public byte MinorEmpireIndex;
+
+	}
+}

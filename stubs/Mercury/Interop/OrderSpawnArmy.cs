@@ -1,0 +1,14 @@
+// Stand-in for the game's interop type OrderSpawnArmy.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class OrderSpawnArmy : Order
+	{
+		public object UnitDefinitions;
+
+		public Cyrotor.Mercury.WorldPosition WorldPosition;
+
+	}
+}

@@ -1,0 +1,16 @@
+// Stand-in for the game's interop type OrderUpgradeUnits.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class OrderUpgradeUnits : Order
+	{
+		public object EntityGUID;
+
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID[] UnitGUIDs;
+
+		public object UpgradeNames;
+
+	}
+}

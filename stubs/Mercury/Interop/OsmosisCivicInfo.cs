@@ -1,0 +1,20 @@
+// Stand-in for the game's interop type OsmosisCivicInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct OsmosisCivicInfo
+	{
+		public object ChoiceCostModifierOutput;
+
+		public Cyrotor.Mercury.Interop.EffectEvaluation ChoiceEffectOutput;
+
+		public Cyrotor.Mercury.Interop.SimulationEventEffectInfo[] ChoiceEffectsInfo;
+
+		public string CivicDefinitionName;
+
+		public object EffectChoiceName;
+
+	}
+}

@@ -1,0 +1,60 @@
+// Stand-in for the game's interop type ParticipantInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct ParticipantInfo
+	{
+		public bool AreAllUnitsDeployedOrDead()
+		{
+			return default(bool);
+		}
+
+		public Cyrotor.Mercury.Simulation.ArmyFlags ArmyFlags;
+
+		public Cyrotor.Mercury.Interop.BattleReportUnitInfo[] BattleReportUnitInfos;
+
+		public Cyrotor.Mercury.FixedPoint CombatStrength;
+
+		public int ComputeNumberOfAliveUnits()
+		{
+			return default(int);
+		}
+
+		public int ComputeNumberOfUndeployedUnits()
+		{
+			return default(int);
+		}
+
+		public void CopyTo(ref Cyrotor.Mercury.Interop.ParticipantInfo arg0)
+		{
+		}
+
+		public int EmpireIndex;
+
+		public object EntityName;
+
+		public int GetIndexForDeployingUnit()
+		{
+			return default(int);
+		}
+
+		public float HealthRatio;
+
+		public float HealthRegen;
+
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID ParticipantGUID;
+
+		public object ParticipantRole;
+
+		public Cyrotor.Mercury.Interop.ParticipantType ParticipantType;
+
+		public int TileIndex;
+
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID[] UnitsGuids;
+
+		public object Upkeep;
+
+	}
+}

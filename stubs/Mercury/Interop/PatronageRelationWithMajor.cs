@@ -1,0 +1,14 @@
+// Stand-in for the game's interop type PatronageRelationWithMajor.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct PatronageRelationWithMajor
+	{
+		public Cyrotor.Mercury.FixedPoint PatronageNet;
+
+		public Cyrotor.Mercury.FixedPoint PatronageStock;
+
+	}
+}

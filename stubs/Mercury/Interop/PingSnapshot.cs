@@ -1,0 +1,22 @@
+// Stand-in for the game's interop type PingSnapshot.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class PingSnapshot : Snapshot<PingSnapshot.Data>
+	{
+		public partial class Data
+		{
+			public uint[] PingIndexPerContent;
+
+			public object PingPerTile;
+
+			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.PingInfo> Pings;
+
+		}
+
+		public static object ActivationFlags;
+
+	}
+}

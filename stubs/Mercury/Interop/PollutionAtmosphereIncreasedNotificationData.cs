@@ -1,0 +1,14 @@
+// Stand-in for the game's interop type PollutionAtmosphereIncreasedNotificationData.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class PollutionAtmosphereIncreasedNotificationData
+	{
+		public object AppliedStatusName;
+
+		public object TopPolluterIndex;
+
+	}
+}

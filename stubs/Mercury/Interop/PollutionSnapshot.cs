@@ -1,0 +1,29 @@
+// Stand-in for the game's interop type PollutionSnapshot.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class PollutionSnapshot : Snapshot<PollutionSnapshot.Data>
+	{
+		public partial class Data
+		{
+			public Cyrotor.Mercury.Simulation.SimulationEntityGUID AtmosphereGUID;
+
+			public int AtmospherePollutionLevel;
+
+			public object AtmospherePollutionNet;
+
+			public Cyrotor.Mercury.FixedPoint AtmospherePollutionStock;
+
+			public object AtmosphericPollutionStatusCategoryName;
+
+			public object PollutionDefinitionName;
+
+			public object PollutionParticipants;
+
+			public object TopPolluterIndex;
+
+		}
+	}
+}

@@ -1,0 +1,14 @@
+// Stand-in for the game's interop type PollutionTerritoryIncreasedNotificationData.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class PollutionTerritoryIncreasedNotificationData
+	{
+		public object StatusApplied;
+
+		public int TerritoryIndex;
+
+	}
+}

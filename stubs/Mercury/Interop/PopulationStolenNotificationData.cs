@@ -1,0 +1,18 @@
+// Stand-in for the game's interop type PopulationStolenNotificationData.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class PopulationStolenNotificationData
+	{
+		public object PopulationStolen;
+
+		public object StealingSettlement;
+
+		public object TerritoryGUID;
+
+		public object VictimSettlement;
+
+	}
+}

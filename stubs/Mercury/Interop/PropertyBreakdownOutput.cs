@@ -1,0 +1,16 @@
+// Stand-in for the game's interop type PropertyBreakdownOutput.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class PropertyBreakdownOutput
+	{
+		public void FillOutput(System.Text.StringBuilder arg0)
+		{
+		}
+
+		public object Lines;
+
+	}
+}

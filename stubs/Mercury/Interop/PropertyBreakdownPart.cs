@@ -1,0 +1,20 @@
+// Stand-in for the game's interop type PropertyBreakdownPart.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct PropertyBreakdownPart
+	{
+		public Cyrotor.Mercury.FixedPoint Gain;
+
+		public bool IsBaseValue;
+
+		public int SourceCategory;
+
+		public object SourceName;
+
+		public int SourceType;
+
+	}
+}

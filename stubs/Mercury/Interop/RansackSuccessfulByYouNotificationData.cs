@@ -1,0 +1,12 @@
+// Stand-in for the game's interop type RansackSuccessfulByYouNotificationData.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class RansackSuccessfulByYouNotificationData
+	{
+		public object TileIndex;
+
+	}
+}

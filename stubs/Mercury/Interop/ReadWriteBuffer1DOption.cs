@@ -1,0 +1,18 @@
+// Stand-in for the game's interop type ReadWriteBuffer1DOption.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class ReadWriteBuffer1DOption
+	{
+		public static object AsynchronousReadback;
+
+		public static object DoubleBuffered;
+
+		public static object KeepDataInVRAMForReadback;
+
+		public static object None;
+
+	}
+}

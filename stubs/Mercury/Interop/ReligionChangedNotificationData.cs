@@ -1,0 +1,14 @@
+// Stand-in for the game's interop type ReligionChangedNotificationData.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class ReligionChangedNotificationData
+	{
+		public object LeaderIndex;
+
+		public object[] ReligionName;
+
+	}
+}

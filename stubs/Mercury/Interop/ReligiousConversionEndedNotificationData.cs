@@ -1,0 +1,14 @@
+// Stand-in for the game's interop type ReligiousConversionEndedNotificationData.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class ReligiousConversionEndedNotificationData
+	{
+		public object ReligionName;
+
+		public int TerritoryIndex;
+
+	}
+}

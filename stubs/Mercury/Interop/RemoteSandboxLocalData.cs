@@ -1,0 +1,16 @@
+// Stand-in for the game's interop type RemoteSandboxLocalData.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class RemoteSandboxLocalData
+	{
+		public object Identifier;
+
+		public object LastProcessedOrderSerial;
+
+		public object SandboxStateType;
+
+	}
+}

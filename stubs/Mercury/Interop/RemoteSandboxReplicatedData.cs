@@ -1,0 +1,14 @@
+// Stand-in for the game's interop type RemoteSandboxReplicatedData.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct RemoteSandboxReplicatedData
+	{
+		public int NetworkIdentifier;
+
+		public object SandboxStateType;
+
+	}
+}

@@ -1,0 +1,36 @@
+// Stand-in for the game's interop type RequestBattleActionPreview.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class RequestBattleActionPreview : Request
+	{
+		public object AllDamageResults;
+
+		public object AttackerCombatStrength;
+
+		public ulong BattleGUID;
+
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID BattleUnitGUID;
+
+		public void Clear()
+		{
+		}
+
+		public int DamageResultsCount;
+
+		public Cyrotor.Mercury.WorldPosition Destination;
+
+		public int ForcedPenultimateStepIndex;
+
+		public object TargetDistrictCombatStrength;
+
+		public object TargetUnitCombatStrength;
+
+		public object Type;
+
+		public static object TypeFlag;
+
+	}
+}

@@ -1,0 +1,20 @@
+// Stand-in for the game's interop type RequestBattleArea.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class RequestBattleArea : Request
+	{
+		public Cyrotor.Mercury.WorldPosition AttackerPosition;
+
+		public object DeploymentPerGroup;
+
+		public void Reset()
+		{
+		}
+
+		public Cyrotor.Mercury.WorldPosition TargetPosition;
+
+	}
+}

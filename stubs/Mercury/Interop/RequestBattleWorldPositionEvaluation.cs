@@ -1,0 +1,34 @@
+// Stand-in for the game's interop type RequestBattleWorldPositionEvaluation.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class RequestBattleWorldPositionEvaluation : Request
+	{
+		public Cyrotor.Mercury.Interop.DistrictStatus DistrictStatus;
+
+		public Cyrotor.Mercury.FixedPoint EntityHealthRatio;
+
+		public Cyrotor.Mercury.FixedPoint EntityHealthRegen;
+
+		public Cyrotor.Mercury.FixedPoint FortificationHealthRatio;
+
+		public Cyrotor.Mercury.FixedPoint FortificationHealthRegen;
+
+		public bool HasHealthRatio;
+
+		public bool IsFortified;
+
+		public bool IsRiver;
+
+		public object Output;
+
+		public object PropertyBreakdownOutput;
+
+		public Cyrotor.Mercury.WorldPosition TargetPosition;
+
+		public object TerrainTypeDefinitionName;
+
+	}
+}

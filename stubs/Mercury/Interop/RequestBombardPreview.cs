@@ -1,0 +1,54 @@
+// Stand-in for the game's interop type RequestBombardPreview.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct RequestBombardPreview
+	{
+		public object AntiAirSources;
+
+		public int AntiAirSourcesCount;
+
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID AttackerCollectionGUID;
+
+		public object AttackerCombatStrength;
+
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID[] AttackerInvolvedUnitGUIDs;
+
+		public int CenterTileIndex;
+
+		public Cyrotor.Mercury.Interop.DamageActionType DamageActionType;
+
+		public int DefenderEmpireIndex;
+
+		public Cyrotor.Mercury.Interop.ArmyActionFailureFlags FailureFlags;
+
+		public Cyrotor.Mercury.Interop.RequestBombardPreview.BombardResultPreview[] Results;
+
+		public int ResultsCount;
+
+
+		public struct BombardResultPreview
+		{
+			public Cyrotor.Mercury.Interop.BombardTargetEntityType BombardTargetEntityType;
+
+			public object ConstructibleDefinitionName;
+
+			public byte EmpireIndex;
+
+			public object[] EntityGUID;
+
+			public object EntityNameInfo;
+
+			public int TileIndex;
+
+			public object TotalHitPoints;
+
+			public object[] TotalMaximumDamage;
+
+			public object[] TotalMinimumDamage;
+
+		}
+	}
+}

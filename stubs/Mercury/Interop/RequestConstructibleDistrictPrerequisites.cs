@@ -1,0 +1,20 @@
+// Stand-in for the game's interop type RequestConstructibleDistrictPrerequisites.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct RequestConstructibleDistrictPrerequisites
+	{
+		public bool AnyMissingDistricts;
+
+		public object DefinitionName;
+
+		public System.Array DistrictPrerequisiteOutputs;
+
+		public int DistrictPrerequisiteOutputsCount;
+
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGUID;
+
+	}
+}

@@ -1,0 +1,16 @@
+// Stand-in for the game's interop type RequestConstructibleUnlockFailureFlags.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class RequestConstructibleUnlockFailureFlags : Request
+	{
+		public object ConstructibleDefinition;
+
+		public object EmpireIndex;
+
+		public object FailureFlags;
+
+	}
+}

@@ -1,0 +1,16 @@
+// Stand-in for the game's interop type RequestDiplomaticAbilityEffectEvaluation.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class RequestDiplomaticAbilityEffectEvaluation : Request
+	{
+		public object Category;
+
+		public int Level;
+
+		public Cyrotor.Mercury.Interop.WorkingEffectEvaluation Output;
+
+	}
+}

@@ -1,0 +1,32 @@
+// Stand-in for the game's interop type RequestDistrictPlacementBreakdown.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class RequestDistrictPlacementBreakdown : Request
+	{
+		public Cyrotor.Mercury.Interop.FimsInfo DistrictGain;
+
+		public Cyrotor.Mercury.Interop.FimsInfo EmpireGain;
+
+		public Cyrotor.Mercury.Interop.FimsInfo ExploitationGain;
+
+		public object ExtensionDefinition;
+
+		public object FailureFlags;
+
+		public static object RequestDistrictPlacementBreakdownFailureFlags;
+
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGUID;
+
+		public Cyrotor.Mercury.Interop.FimsInfo SettlementGain;
+
+		public Cyrotor.Mercury.Interop.FimsInfo SynergieOnDistrictGain;
+
+		public Cyrotor.Mercury.Interop.FimsInfo SynergieOnNeighbourGain;
+
+		public int TileIndex;
+
+	}
+}

@@ -1,0 +1,20 @@
+// Stand-in for the game's interop type RequestPropertyBreakdownEvaluation.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class RequestPropertyBreakdownEvaluation : Request
+	{
+		public Cyrotor.Mercury.Simulation.BreakdownOptions Options;
+
+		public Cyrotor.Mercury.Interop.PropertyBreakdownOutput PropertyBreakdownOutput;
+
+		public string PropertyName;
+
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGuid;
+
+		public string SubPropertyName;
+
+	}
+}

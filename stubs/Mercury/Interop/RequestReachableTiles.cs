@@ -1,0 +1,20 @@
+// Stand-in for the game's interop type RequestReachableTiles.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class RequestReachableTiles : Request
+	{
+		public object AdditionalPathfindingFlags;
+
+		public object Area;
+
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID EntityGUID;
+
+		public int MaximumNumberOfTurns;
+
+		public object ReachableTileResults;
+
+	}
+}

@@ -1,0 +1,30 @@
+// Stand-in for the game's interop type RequestResourceEffectEvaluation.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class RequestResourceEffectEvaluation : Request
+	{
+		public void Clear()
+		{
+		}
+
+		public object Effects;
+
+		public object NumberOfExploitedDeposit;
+
+		public object NumberOfExploitedDepositForSupremacy;
+
+		public object ResourceDefinition;
+
+		public object TotalNumberOfDeposit;
+
+		public object WondrousEffects;
+
+		public int WondrousOwnerEmpireIndex;
+
+		public object WondrousTechnologyName;
+
+	}
+}

@@ -1,0 +1,36 @@
+// Stand-in for the game's interop type RequestSettlementOutputsPreview.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class RequestSettlementOutputsPreview : Request
+	{
+		public object DestinationWorkplace;
+
+		public Cyrotor.Mercury.FixedPoint GrowthGainInPercent;
+
+		public Cyrotor.Mercury.FixedPoint GrowthNet;
+
+		public Cyrotor.Mercury.FixedPoint MoneyNet;
+
+		public uint MovedPopulationsCount;
+
+		public object OriginWorkplace;
+
+		public int PopulationAssignedToFood;
+
+		public int PopulationAssignedToIndustry;
+
+		public int PopulationAssignedToMoney;
+
+		public int PopulationAssignedToScience;
+
+		public Cyrotor.Mercury.FixedPoint ProductionNet;
+
+		public Cyrotor.Mercury.FixedPoint ScienceNet;
+
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGuid;
+
+	}
+}

@@ -1,0 +1,16 @@
+// Stand-in for the game's interop type RequestSimulationEventEffectsEvaluation.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class RequestSimulationEventEffectsEvaluation : Request
+	{
+		public Cyrotor.Mercury.Interop.WorkingCostModifiersEvaluation CostModifierOutput;
+
+		public Cyrotor.Mercury.Interop.WorkingEffectEvaluation EffectOutput;
+
+		public int EmpireIndex;
+
+	}
+}

@@ -1,0 +1,20 @@
+// Stand-in for the game's interop type RequestUnitPropertiesEvaluation.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class RequestUnitPropertiesEvaluation : Request
+	{
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID ContextGuid;
+
+		public object UnitDefinition;
+
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID UnitGuid;
+
+		public object UnitHealthRegenBreakdown;
+
+		public Cyrotor.Mercury.Interop.UnitPropertiesEvaluation UnitProperties;
+
+	}
+}

@@ -1,0 +1,26 @@
+// Stand-in for the game's interop type RequestVeterancyEvaluation.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class RequestVeterancyEvaluation : Request
+	{
+		public object AlreadyAppliedEffects;
+
+		public Cyrotor.Mercury.FixedPoint CurrentExperience;
+
+		public object CurrentVeterancyLevel;
+
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID Guid;
+
+		public bool IsMaxLevel;
+
+		public object LowerExperienceThreshold;
+
+		public object NextEffectToBeUnlocked;
+
+		public object UpperExperienceThreshold;
+
+	}
+}

@@ -1,0 +1,28 @@
+// Stand-in for the game's interop type ResourceAccessBreakdownEvaluation.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct ResourceAccessBreakdownEvaluation
+	{
+		public object AccessFromLiege;
+
+		public object AccessFromTradeWithOtherEmpire;
+
+		public object AccessesFromSettlements;
+
+		public object AccessesFromTrade;
+
+		public object AccessesFromTradeWithOtherEmpireDetails;
+
+		public object AccessesFromVassals;
+
+		public int NumberOfAccessesFromCheats;
+
+		public object NumberOfAccessesFromSettlements;
+
+		public int NumberOfAccessesFromVassals;
+
+	}
+}

@@ -1,0 +1,14 @@
+// Stand-in for the game's interop type ResourceAccessInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct ResourceAccessInfo
+	{
+		public int LevelAccess;
+
+		public object ResourceDefinitionName;
+
+	}
+}

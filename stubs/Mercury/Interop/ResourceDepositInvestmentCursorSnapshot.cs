@@ -1,0 +1,16 @@
+// Stand-in for the game's interop type ResourceDepositInvestmentCursorSnapshot.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class ResourceDepositInvestmentCursorSnapshot : Snapshot<ResourceDepositInvestmentCursorSnapshot.Data>
+	{
+		public partial class Data
+		{
+		}
+
+		public static object Snapshot;
+
+	}
+}

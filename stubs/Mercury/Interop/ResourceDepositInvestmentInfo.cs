@@ -1,0 +1,28 @@
+// Stand-in for the game's interop type ResourceDepositInvestmentInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct ResourceDepositInvestmentInfo
+	{
+		public Cyrotor.Mercury.Interop.AffinityActionFailureFlags AffinityFailureFlags;
+
+		public object CulturCost;
+
+		public Cyrotor.Mercury.Simulation.FailureFlags FailureFlags;
+
+		public object InvestmentType;
+
+		public object MoneyGainByMerchant;
+
+		public int OtherEmpireIndex;
+
+		public Cyrotor.Mercury.FixedPoint PatronageGain;
+
+		public int ResourceType;
+
+		public int TileIndex;
+
+	}
+}

@@ -1,0 +1,24 @@
+// Stand-in for the game's interop type ResourceInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct ResourceInfo
+	{
+		public int AccessCount;
+
+		public bool HasAppeared;
+
+		public bool IsDiscovered;
+
+		public bool IsExtractionUnlocked;
+
+		public object IsWondrous;
+
+		public int ResourceFailureFlags;
+
+		public object ResourceUnlockInfo;
+
+	}
+}

@@ -1,0 +1,20 @@
+// Stand-in for the game's interop type ResourceUnlockInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct ResourceUnlockInfo
+	{
+		public bool NeedToBeUnlocked;
+
+		public object ResourceType;
+
+		public object UnlockedByDatatableElementName;
+
+		public System.Type UnlockedByDatatableElementType;
+
+		public object UnlockedBySubElementName;
+
+	}
+}

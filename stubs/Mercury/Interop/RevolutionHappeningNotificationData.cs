@@ -1,0 +1,14 @@
+// Stand-in for the game's interop type RevolutionHappeningNotificationData.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class RevolutionHappeningNotificationData
+	{
+		public object NumberOfCivicsRefunded;
+
+		public object NumberOfCivicsReseted;
+
+	}
+}

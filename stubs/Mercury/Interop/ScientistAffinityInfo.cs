@@ -1,0 +1,20 @@
+// Stand-in for the game's interop type ScientistAffinityInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct ScientistAffinityInfo
+	{
+		public float CooldownDuration;
+
+		public bool IsCurrentlyActive;
+
+		public bool IsToggledOn;
+
+		public int RemainingCooldown;
+
+		public object ScienceMode;
+
+	}
+}

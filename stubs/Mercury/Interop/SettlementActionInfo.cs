@@ -1,0 +1,34 @@
+// Stand-in for the game's interop type SettlementActionInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct SettlementActionInfo
+	{
+		public object ActionUnlockInfo;
+
+		public bool AttachWithMoney;
+
+		public object CooldownDuration;
+
+		public Cyrotor.Mercury.Simulation.FailureFlags FailureFlags;
+
+		public Cyrotor.Mercury.FixedPoint InfluenceCost;
+
+		public bool IsToggledOn;
+
+		public bool IsValid;
+
+		public Cyrotor.Mercury.FixedPoint MoneyCost;
+
+		public Cyrotor.Mercury.FixedPoint PopulationCost;
+
+		public int RemainingCooldown;
+
+		public object StatusDefinitionName;
+
+		public int StatusInitialDuration;
+
+	}
+}

@@ -1,0 +1,165 @@
+// Stand-in for the game's interop type SettlementCursorSnapshot.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class SettlementCursorSnapshot : Snapshot<SettlementCursorSnapshot.Data>
+	{
+		public partial class Data
+		{
+			public Cyrotor.Mercury.Interop.MergeSettlementInfo[] AbsorbAdjacentCityInfo;
+
+			public object AllBuiltImprovements;
+
+			public object AvailableConstructionInfos;
+
+			public Cyrotor.Mercury.Interop.BuyoutActionInfo BuyoutWithInfluenceActionInfo;
+
+			public Cyrotor.Mercury.Interop.BuyoutActionInfo BuyoutWithMoneyActionInfo;
+
+			public Cyrotor.Mercury.Interop.BuyoutActionInfo BuyoutWithPopulationActionInfo;
+
+			public object CityFlags;
+
+			public Cyrotor.Mercury.Interop.ConstructionInfo[] CurrentConstructionInfos;
+
+			public int EmpireIndex;
+
+			public object EntityName;
+
+			public object ExtensionDistrictsCount;
+
+			public void ExtractModesInfo(out object arg0, out object arg1, out object arg2)
+		{
+			arg0 = default(object);
+			arg1 = default(object);
+			arg2 = default(object);
+		}
+
+			public int FoodWorkplaceGainPerPopulation;
+
+			public int FoodWorkplaceNumberOfSlots;
+
+			public int Fortification;
+
+			public Cyrotor.Mercury.FixedPoint GetDistrictCountForType(object arg0)
+		{
+			return default(Cyrotor.Mercury.FixedPoint);
+		}
+
+			public int GetSettlementImprovementInfoIndexFor(object arg0)
+		{
+			return default(int);
+		}
+
+			public Cyrotor.Mercury.FixedPoint GodPublicOrderDelta;
+
+			public Cyrotor.Mercury.FixedPoint GrowthGainInPercent;
+
+			public Cyrotor.Mercury.FixedPoint GrowthNet;
+
+			public Cyrotor.Mercury.FixedPoint GrowthStockInPercent;
+
+			public bool[] HasAvailableUnitPerSpawnType;
+
+			public int IndexOfAbsorbAdjacentCityInfo(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0)
+		{
+			return default(int);
+		}
+
+			public int IndexOfAdjacentSettlement(object arg0)
+		{
+			return default(int);
+		}
+
+			public int IndexOfCurrentConstructionInfo(object arg0)
+		{
+			return default(int);
+		}
+
+			public int IndustryWorkplaceGainPerPopulation;
+
+			public int IndustryWorkplaceNumberOfSlots;
+
+			public bool IsCapital;
+
+			public bool IsOwnedByMinorFaction()
+		{
+			return default(bool);
+		}
+
+			public Cyrotor.Mercury.Interop.LastConstructionInfo LastConstructionInfo;
+
+			public Cyrotor.Mercury.FixedPoint MaximumConstructionQueueResourceStock;
+
+			public Cyrotor.Mercury.FixedPoint MoneyNet;
+
+			public int MoneyWorkplaceGainPerPopulation;
+
+			public int MoneyWorkplaceNumberOfSlots;
+
+			public object MostAdvancedBuiltImprovements;
+
+			public object NumberOfTerritoriesConvertedToOwnerStateReligion;
+
+			public Cyrotor.Mercury.FixedPoint OwnerStateCultureOutput;
+
+			public object OwnerStateReligionFollowersInRegion;
+
+			public int Population;
+
+			public int PopulationAssignedToFood;
+
+			public int PopulationAssignedToIndustry;
+
+			public int PopulationAssignedToMoney;
+
+			public int PopulationAssignedToScience;
+
+			public object PopulationAssignmentPolicyDefinitionName;
+
+			public int PopulationLimit;
+
+			public System.Array PriorityOrderedWorkplaces;
+
+			public Cyrotor.Mercury.FixedPoint ProductionNet;
+
+			public object PublicOrderEffectDefinitionName;
+
+			public Cyrotor.Mercury.FixedPoint PublicOrderNetInPercent;
+
+			public Cyrotor.Mercury.FixedPoint PublicOrderStockInPercent;
+
+			public Cyrotor.Mercury.FixedPoint PublicOrderTargetInPercent;
+
+			public object RemainingConstructionQueueResourceStock;
+
+			public Cyrotor.Mercury.FixedPoint ScienceNet;
+
+			public int ScienceWorkplaceGainPerPopulation;
+
+			public int ScienceWorkplaceNumberOfSlots;
+
+			public Cyrotor.Mercury.Interop.SettlementActionInfo[] SettlementActionInfos;
+
+			public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGUID;
+
+			public int SettlementStatus;
+
+			public Cyrotor.Mercury.Interop.EntityStatusSummary StatusSummary;
+
+			public float TerritoryCount;
+
+			public object TotalReligionFollowersInRegion;
+
+			public int[] UnitSpawnCountPerType;
+
+			public object WorldPosition;
+
+		}
+
+		public static Cyrotor.Mercury.Interop.SettlementCursorSnapshot.Data PresentationData;
+
+	}
+}

@@ -1,0 +1,78 @@
+// Stand-in for the game's interop type SettlementInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct SettlementInfo
+	{
+		public object AwakeState;
+
+		public object BestSimulationStatusCategory;
+
+		public Cyrotor.Mercury.Simulation.FailureFlags CanAbsorbAnyCitiesFailures;
+
+		public Cyrotor.Mercury.Simulation.FailureFlags CanAttachAnyTerritoryFailures;
+
+		public object CanBeAttachedToAnyCityFailures;
+
+		public object CityFlags;
+
+		public int CreationFrame;
+
+		public int CulturalOsmosisEventIndex;
+
+		public Cyrotor.Mercury.Interop.ConstructionInfo CurrentConstructionInfo;
+
+		public int EmpireIndex;
+
+		public object EntityName;
+
+		public int ExtensionDistrictsCount;
+
+		public object FactionDefinitionName;
+
+		public static object Flags;
+
+		public Cyrotor.Mercury.FixedPoint Fortification;
+
+		public ulong InitiatorSimulationEntityGUID;
+
+		public bool IsBesieged;
+
+		public bool IsCapital;
+
+		public bool IsCaptured;
+
+		public byte OriginalEmpireIndex;
+
+		public Cyrotor.Mercury.Interop.SettlementPollutionInfo PollutionInfo;
+
+		public int PoolAllocationIndex;
+
+		public Cyrotor.Mercury.FixedPoint Population;
+
+		public object ProductionNet;
+
+		public object SettlementStatus;
+
+		public int SiegeInfoIndex;
+
+		public ulong SimulationEntityGUID;
+
+		public int TerritoryCount;
+
+		public int TileIndex;
+
+		public int TradeRoadCount;
+
+		public int[] TradeRoadIndexes;
+
+		public bool TryGetValidTerritoryPollutionInfoIndex(int arg0, out int arg1)
+		{
+			arg1 = default(int);
+			return default(bool);
+		}
+
+	}
+}

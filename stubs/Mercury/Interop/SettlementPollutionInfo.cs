@@ -1,0 +1,16 @@
+// Stand-in for the game's interop type SettlementPollutionInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct SettlementPollutionInfo
+	{
+		public object PollutionCategoryName;
+
+		public int PollutionNet;
+
+		public object TerritoryPollutionInfos;
+
+	}
+}

@@ -1,0 +1,44 @@
+// Stand-in for the game's interop type SiegeInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct SiegeInfo
+	{
+		public bool AnySiegeEngineUnlocked;
+
+		public int BesiegerEmpireIndex;
+
+		public int DefenderEmpireIndex;
+
+		public object FortificationImprovementDefinitionName;
+
+		public object MilitiaDefinitionName;
+
+		public static Cyrotor.Mercury.FixedPoint MilitiaFatigueMax;
+
+		public Cyrotor.Mercury.FixedPoint MilitiaFatigueNet;
+
+		public Cyrotor.Mercury.FixedPoint MilitiaFatigueStock;
+
+		public static object NoFortificationImprovementDefinitionName;
+
+		public object SettlementEntityName;
+
+		public object SettlementFortification;
+
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGuid;
+
+		public ulong SiegeGuid;
+
+		public object SiegeState;
+
+		public Cyrotor.Mercury.FixedPoint SiegeWorksMax;
+
+		public Cyrotor.Mercury.FixedPoint SiegeWorksNet;
+
+		public Cyrotor.Mercury.FixedPoint SiegeWorksStock;
+
+	}
+}

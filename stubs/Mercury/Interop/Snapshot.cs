@@ -1,0 +1,54 @@
+// Stand-in for the game's interop snapshot base: holds the presentation data that is set and raises its change event.
+namespace Cyrotor.Mercury.Interop
+{
+	using System;
+
+	public abstract partial class Snapshot
+	{
+		public bool Enabled { get; set; }
+
+		public bool HasBeenRefreshedSinceStarted { get; protected set; }
+
+		public bool IsActive { get; protected set; }
+
+		public virtual void Start()
+		{
+			this.IsActive = true;
+			this.Enabled = true;
+			this.HasBeenRefreshedSinceStarted = false;
+		}
+
+		public virtual void Stop()
+		{
+			this.IsActive = false;
+			this.Enabled = false;
+		}
+	}
+
+	public abstract partial class Snapshot<TData> : Snapshot where TData : class
+	{
+		private TData presentationData;
+
+		public event Action PresentationDataChanged;
+
+		public TData PresentationData
+		{
+			get
+			{
+				return this.presentationData;
+			}
+		}
+
+		public void SetPresentationData(TData data)
+		{
+			this.presentationData = data;
+			this.HasBeenRefreshedSinceStarted = true;
+			this.NotifyPresentationDataChanged();
+		}
+
+		public void NotifyPresentationDataChanged()
+		{
+			this.PresentationDataChanged?.Invoke();
+		}
+	}
+}

@@ -1,0 +1,16 @@
+// Stand-in for the game's interop type SquadronInfoWithUnits.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct SquadronInfoWithUnits
+	{
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID;
+
+		public object SquadronInfoIndex;
+
+		public Cyrotor.Mercury.Interop.UnitInfo[] UnitInfo;
+
+	}
+}

@@ -1,0 +1,20 @@
+// Stand-in for the game's interop type StateShareInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct StateShareInfo
+	{
+		public object CalculatedPriority;
+
+		public object Category;
+
+		public bool Complete;
+
+		public object Description;
+
+		public object Title;
+
+	}
+}

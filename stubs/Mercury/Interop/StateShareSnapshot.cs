@@ -1,0 +1,19 @@
+// Stand-in for the game's interop type StateShareSnapshot.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class StateShareSnapshot : Snapshot<StateShareSnapshot.Data>
+	{
+		public partial class Data
+		{
+			public object Fame;
+
+			public Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Interop.StateShareInfo> PublisherEvents;
+
+			public Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Interop.StateShareInfo> SubscriberEvents;
+
+		}
+	}
+}

@@ -1,0 +1,16 @@
+// Stand-in for the game's interop type StatusCategoryCanceledNotificationData.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct StatusCategoryCanceledNotificationData
+	{
+		public string AllEntitiesLocalizedType;
+
+		public object CancelledStatusCategoryDefinitionName;
+
+		public object Entities;
+
+	}
+}

@@ -1,0 +1,18 @@
+// Stand-in for the game's interop type StealTerritoryCursorSnapshot.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class StealTerritoryCursorSnapshot : Snapshot<StealTerritoryCursorSnapshot.Data>
+	{
+		public partial class Data
+		{
+			public System.Array StealTerritoryInfo;
+
+		}
+
+		public static object Snapshot;
+
+	}
+}

@@ -1,0 +1,36 @@
+// Stand-in for the game's interop type SurrenderProposition.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct SurrenderProposition
+	{
+		public object CurrentPropositionStatus;
+
+		public int EmpireToFill;
+
+		public Cyrotor.Mercury.FixedPoint IncludedDemandCost;
+
+		public Cyrotor.Mercury.Interop.SurrenderDemandInfo[] IncludedDemands;
+
+		public Cyrotor.Mercury.FixedPoint IncludedTerritoriesCost;
+
+		public object LoserEmpire;
+
+		public object MoneyRetribution;
+
+		public Cyrotor.Mercury.FixedPoint OverralDemandCost;
+
+		public int PoolAllocationIndex;
+
+		public Cyrotor.Mercury.Interop.SurrenderSubmissionDemand SubmissionDemand;
+
+		public Cyrotor.Mercury.Interop.SurrenderTerritoryInfo[] SurrenderTerritories;
+
+		public int WinnerEmpire;
+
+		public object WinnerWarScore;
+
+	}
+}

@@ -1,0 +1,16 @@
+// Stand-in for the game's interop type SurrenderSubmissionDemand.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct SurrenderSubmissionDemand
+	{
+		public object FailureFlags;
+
+		public bool Included;
+
+		public Cyrotor.Mercury.FixedPoint WarCost;
+
+	}
+}

@@ -1,0 +1,12 @@
+// Stand-in for the game's interop type TechnologicalEraInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct TechnologicalEraInfo
+	{
+		public object EraDefinitionName;
+
+	}
+}

@@ -1,0 +1,14 @@
+// Stand-in for the game's interop type TechnologyCompletedNotificationData.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class TechnologyCompletedNotificationData
+	{
+		public object TechnologyDefinitionName;
+
+		public Cyrotor.Mercury.Interop.UnlockInfo[] UnlockInfo;
+
+	}
+}

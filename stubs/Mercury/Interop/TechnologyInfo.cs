@@ -1,0 +1,32 @@
+// Stand-in for the game's interop type TechnologyInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct TechnologyInfo
+	{
+		public int IndexInQueue;
+
+		public bool IsInQueue;
+
+		public Cyrotor.Mercury.FixedPoint NumberOfRemainingResearchTurn;
+
+		public object PrerequisiteTechnologyNames;
+
+		public object ResearchCost;
+
+		public Cyrotor.Mercury.FixedPoint ResearchGainInPercent;
+
+		public Cyrotor.Mercury.FixedPoint ResearchInvestedInPercent;
+
+		public object TechnologyDefinitionName;
+
+		public int TechnologyEraIndex;
+
+		public Cyrotor.Mercury.Simulation.TechnologyStates TechnologyState;
+
+		public Cyrotor.Mercury.Interop.UnlockInfo[] UnlockInfo;
+
+	}
+}

@@ -1,0 +1,18 @@
+// Stand-in for the game's interop type TenetInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct TenetInfo
+	{
+		public int LockedByReligion;
+
+		public int PreviousTenetIndex;
+
+		public string TenetDefinitionName;
+
+		public int TierIndex;
+
+	}
+}

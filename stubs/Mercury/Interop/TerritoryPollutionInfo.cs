@@ -1,0 +1,16 @@
+// Stand-in for the game's interop type TerritoryPollutionInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct TerritoryPollutionInfo
+	{
+		public object PollutionLevel;
+
+		public object PollutionNet;
+
+		public object TerritoryIndex;
+
+	}
+}

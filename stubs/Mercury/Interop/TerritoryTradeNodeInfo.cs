@@ -1,0 +1,26 @@
+// Stand-in for the game's interop type TerritoryTradeNodeInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct TerritoryTradeNodeInfo
+	{
+		public int AirportTileIndex;
+
+		public int CenterTileIndex;
+
+		public uint Flags;
+
+		public object NodeIndex;
+
+		public int NumberOfTradeRoads;
+
+		public object TerritoryIndex;
+
+		public int[] TradeRoadIndexes;
+
+		public object TradeRoadNodeType;
+
+	}
+}

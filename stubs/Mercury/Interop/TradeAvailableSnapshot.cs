@@ -1,0 +1,27 @@
+// Stand-in for the game's interop type TradeAvailableSnapshot.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class TradeAvailableSnapshot : Snapshot<TradeAvailableSnapshot.Data>
+	{
+		public partial class Data
+		{
+			public Cyrotor.Mercury.Interop.AvailableTradeRoadInfo[] CurrentEmpireAvailableForwardTradeRoads;
+
+			public Cyrotor.Mercury.Interop.AvailableTradeRoadInfo[] CurrentEmpireAvailableTradeRoad;
+
+			public object LastAvailableTradeRoadFrame;
+
+			public object LastDistrictInfoFrame;
+
+			public object LastResourceDepositFrame;
+
+			public object LastRoundHouseAllocatorFrame;
+
+			public object LastTradeRoadAllocatorFrame;
+
+		}
+	}
+}

@@ -1,0 +1,16 @@
+// Stand-in for the game's interop type TradeRansackGainedNotificationData.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class TradeRansackGainedNotificationData
+	{
+		public Cyrotor.Mercury.FixedPoint RansackValue;
+
+		public int RansackedTileIndex;
+
+		public int ResourceTileIndex;
+
+	}
+}

@@ -1,0 +1,14 @@
+// Stand-in for the game's interop type TreatyInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct TreatyInfo
+	{
+		public object PropositionInfo;
+
+		public object TreatyType;
+
+	}
+}

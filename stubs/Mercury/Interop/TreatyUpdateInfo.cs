@@ -1,0 +1,14 @@
+// Stand-in for the game's interop type TreatyUpdateInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct TreatyUpdateInfo
+	{
+		public object AgreementsUpdate;
+
+		public object StateTypeUpdate;
+
+	}
+}

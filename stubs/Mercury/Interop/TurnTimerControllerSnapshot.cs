@@ -1,0 +1,23 @@
+// Stand-in for the game's interop type TurnTimerControllerSnapshot.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class TurnTimerControllerSnapshot : Snapshot<TurnTimerControllerSnapshot.Data>
+	{
+		public partial class Data
+		{
+			public int Frame;
+
+			public object Timer;
+
+			public bool TimerIsRunning;
+
+			public object TimerType;
+
+			public float TotalTimerTime;
+
+		}
+	}
+}

@@ -1,0 +1,18 @@
+// Stand-in for the game's interop type UnlockInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct UnlockInfo
+	{
+		public Cyrotor.Mercury.FixedPoint Amount;
+
+		public object UnlockCategory;
+
+		public object UnlockElementName;
+
+		public object UnlockType;
+
+	}
+}

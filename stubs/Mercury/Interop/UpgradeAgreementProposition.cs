@@ -1,0 +1,14 @@
+// Stand-in for the game's interop type UpgradeAgreementProposition.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct UpgradeAgreementProposition
+	{
+		public int Category;
+
+		public Cyrotor.Mercury.Interop.DiplomaticPropositionInfo PropositionInfo;
+
+	}
+}

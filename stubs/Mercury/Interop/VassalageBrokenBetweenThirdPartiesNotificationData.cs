@@ -1,0 +1,14 @@
+// Stand-in for the game's interop type VassalageBrokenBetweenThirdPartiesNotificationData.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class VassalageBrokenBetweenThirdPartiesNotificationData
+	{
+		public object LiegeEmpireIndex;
+
+		public object VassalEmpireIndex;
+
+	}
+}

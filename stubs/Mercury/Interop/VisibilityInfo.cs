@@ -1,0 +1,14 @@
+// Stand-in for the game's interop type VisibilityInfo.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial struct VisibilityInfo
+	{
+		public int[] ExplorationMap;
+
+		public int[] VisibilityMap;
+
+	}
+}

@@ -1,0 +1,14 @@
+// Stand-in for the game's interop type WarEndedBySubmissionNotificationData.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class WarEndedBySubmissionNotificationData
+	{
+		public object LiegeIndex;
+
+		public object VassalIndex;
+
+	}
+}

@@ -1,0 +1,22 @@
+// Stand-in for the game's interop type WorkingCostModifiersEvaluation.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class WorkingCostModifiersEvaluation
+	{
+		public void Add(object arg0)
+		{
+		}
+
+		public void Clear()
+		{
+		}
+
+		public void FillOutput(ref object arg0)
+		{
+		}
+
+	}
+}

@@ -1,0 +1,12 @@
+// Stand-in for the game's interop type YouCanForceASurrenderNotificationData.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class YouCanForceASurrenderNotificationData
+	{
+		public object OtherEmpireIndex;
+
+	}
+}

@@ -1,0 +1,16 @@
+// Stand-in for the game's simulation type FiniteStateChangeAction.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Sandbox
+{
+	public partial class FiniteStateChangeAction
+	{
+		public static object Abort;
+
+		public static object Begin;
+
+		public static object End;
+
+	}
+}

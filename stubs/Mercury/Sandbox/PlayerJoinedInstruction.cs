@@ -1,0 +1,10 @@
+// Stand-in for the game's simulation type PlayerJoinedInstruction.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Sandbox
+{
+	public partial class PlayerJoinedInstruction
+	{
+	}
+}

@@ -1,0 +1,12 @@
+// Stand-in for the game's simulation type RehostInstruction.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Sandbox
+{
+	public partial class RehostInstruction
+	{
+		public object AsyncOperation;
+
+	}
+}

@@ -1,0 +1,12 @@
+// Stand-in for the game's simulation type SandboxThreadStartSettings.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Sandbox
+{
+	public partial class SandboxThreadStartSettings
+	{
+		public object SerializationFormat;
+
+	}
+}

@@ -1,0 +1,32 @@
+// Stand-in for the game's simulation type AStarResults.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Simulation
+{
+	public partial struct AStarResults
+	{
+		public void Add(object arg0, Cyrotor.Mercury.FixedPoint arg1, int arg2, object arg3, object arg4)
+		{
+		}
+
+		public void AddFront(int arg0, Cyrotor.Mercury.FixedPoint arg1, int arg2, object arg3, object arg4)
+		{
+		}
+
+		public void Clear()
+		{
+		}
+
+		public void CopyTo(ref Cyrotor.Mercury.Simulation.AStarResults arg0, int arg1)
+		{
+		}
+
+		public object ResultStatus;
+
+		public int StepCount;
+
+		public Cyrotor.Mercury.Interop.AstarStep[] Steps;
+
+	}
+}

@@ -1,0 +1,35 @@
+// Stand-in for the game's simulation type SimulationEvaluatorHelper.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Simulation
+{
+	public partial class SimulationEvaluatorHelper
+	{
+		public static void Evaluate(object arg0, ref Cyrotor.Mercury.Interop.EffectEvaluation arg1, ref object arg2)
+		{
+		}
+
+		public static void GenerateCostModifierEvaluations(object arg0)
+		{
+		}
+
+		public static void GenerateDescriptorBreakdownEvaluations(object arg0)
+		{
+		}
+
+		public static void GenerateDescriptorEvaluations(object arg0, object arg1)
+		{
+		}
+
+		public static void InitializeSimulationEventEffectStatics()
+		{
+		}
+
+		public static string LocalizeSimulationEventEffect(object arg0)
+		{
+			return default(string);
+		}
+
+	}
+}
