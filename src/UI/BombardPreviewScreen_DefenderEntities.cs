@@ -7,14 +7,13 @@ namespace Cyrotor.Mercury.UI
 	using Cyrotor.Mercury.Interop.RequestBombardPreview;
 	using Cyrotor.Mercury.Simulation;
 	using Cyrotor.Mercury.UI.Helpers;
-	using Cyrotor.Mercury.UI.Helpers.GameUtils;
+	using static Cyrotor.Mercury.UI.Helpers.GameUtils;
 	using Cyrotor.UI;
 	using Cyrotor.UI.Layouts;
 	using Cyrotor.UI.Renderers;
 	using System;
 	using System.Collections.Generic;
 	using UnityEngine;
-	using Utils;
 
 	/// <summary>
 	/// Lays out one defender list per bombard target kind and sizes them to line up with the

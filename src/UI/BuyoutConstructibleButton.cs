@@ -7,7 +7,6 @@ using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.UI.Presentation;
 using Cyrotor.Mercury.UI.Tooltips;
 using Cyrotor.UI;
 using Cyrotor.UI.Interactables;
@@ -18,6 +17,7 @@ using DataUtils = Cyrotor.Mercury.UI.Helpers.DataUtils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     /// <summary>
     /// Button for one buyout action type, set by Bind. It shows that action's costs, turns itself
     /// off when the construction cannot be bought out that way, and raises LeftClick with the bound

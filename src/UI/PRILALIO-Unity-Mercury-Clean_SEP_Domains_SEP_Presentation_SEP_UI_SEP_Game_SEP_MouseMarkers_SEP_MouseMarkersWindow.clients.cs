@@ -5,12 +5,12 @@ using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.UI.Helpers.Unlock;
 using Cyrotor.Mercury.Utils;
 using Cyrotor.UI.Interactables;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     partial class MouseMarkersWindow
     {
         /// <summary>

@@ -1,0 +1,39 @@
+// Stand-in for the maker's UI panel: a container with its audio controller, refreshed when shown.
+using Cyrotor.UI.Audio;
+
+namespace Cyrotor.UI.Windows
+{
+	public class UIPanel : UIContainer
+	{
+		private AudioController audioController = new AudioController();
+
+		public AudioController AudioController
+		{
+			get
+			{
+				return this.audioController;
+			}
+		}
+
+		public void SetAudioProfile(AudioProfile audioProfile)
+		{
+			this.audioController.Profile = audioProfile;
+		}
+
+		internal void UpdatePanel()
+		{
+			this.SpecificUpdate();
+		}
+
+		protected new virtual void SpecificUpdate()
+		{
+			this.RefreshIfDirty();
+		}
+
+		protected override void OnBeginShow(bool instant)
+		{
+			base.OnBeginShow(instant);
+			this.RefreshNow();
+		}
+	}
+}
