@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Cyrotor.Framework.Matchmaking;
 using Cyrotor.Framework.Session;
 
@@ -13,6 +14,9 @@ namespace Cyrotor.Mercury.Game
 
 		public LobbyType MatchmakingLobbyType;
 
-		public Metadata[] Metadata;
+		/// <summary>
+		/// The session's metadata as it was saved, one key and value a pair.
+		/// </summary>
+		public KeyValuePair<string, string>[] Metadata;
 	}
 }
