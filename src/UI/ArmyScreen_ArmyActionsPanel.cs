@@ -665,7 +665,7 @@ namespace Cyrotor.Mercury.UI
             {
                 ref var unitInfo = ref Snapshots.ArmyCursorSnapshot.PresentationData.UnitInfo[armyUnitInfoIndex];
                 SettlerUnitDefinition settlerUnitDefinition = null;
-                if (Utils.GameUtils.TryGetConstructibleDefinition(unitInfo.UnitDefinitionName, ref settlerUnitDefinition))
+                if (Utils.GameUtils.TryGetConstructibleDefinition(unitInfo.UnitDefinitionName, out settlerUnitDefinition))
                 {
                     settlementStartingPackageDefinition = settlerUnitDefinition.SettlerStartingPack.GetDatatableElement<SettlementStartingPackageDefinition>();
                 }

@@ -406,7 +406,7 @@ namespace Cyrotor.Mercury.UI
 
             var definitionName = culturalProximityInfo.CulturalProximityDefinitionName;
             string translatedName = null;
-            if (DataUtils.TryGetLocalizedTitle(definitionName, ref translatedName))
+            if (DataUtils.TryGetLocalizedTitle(definitionName, out translatedName))
             {
                 culturalProximityField.Text = translatedName;
             }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Cyrotor.UI;
 
 namespace Cyrotor.Mercury.UI.Helpers
@@ -7,13 +8,25 @@ namespace Cyrotor.Mercury.UI.Helpers
 	/// </summary>
 	public static class DataUtilsExtensions
 	{
+		private static readonly Dictionary<DataUtils.ImageSize, StaticString> imageSizeNames = new Dictionary<DataUtils.ImageSize, StaticString>();
+
 		/// <summary>
-		/// The image of that size of the UI mapper. Images are not loaded in this build, so this
-		/// is always the empty texture.
+		/// The image of that size of the UI mapper (images are kept by the name of their size), or
+		/// the empty texture.
 		/// </summary>
 		public static UITexture GetImage(this UIMapper uiMapper, DataUtils.ImageSize imageSize)
 		{
-			return UITexture.None;
+			if (uiMapper == null)
+			{
+				return UITexture.None;
+			}
+			StaticString sizeName;
+			if (!DataUtilsExtensions.imageSizeNames.TryGetValue(imageSize, out sizeName))
+			{
+				sizeName = new StaticString(imageSize.ToString());
+				DataUtilsExtensions.imageSizeNames.Add(imageSize, sizeName);
+			}
+			return uiMapper.GetImage(sizeName);
 		}
 
 		/// <summary>

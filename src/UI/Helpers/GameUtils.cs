@@ -286,21 +286,6 @@ namespace Cyrotor.Mercury.UI.Helpers
 		}
 
 		/// <summary>
-		/// Finds a constructible definition of that type by name; the definition is left as it
-		/// is when none is found.
-		/// </summary>
-		public bool TryGetConstructibleDefinition<T>(StaticString name, ref T definition) where T : ConstructibleDefinition
-		{
-			T found = this.GetConstructibleDefinition(name) as T;
-			if (found == null)
-			{
-				return false;
-			}
-			definition = found;
-			return true;
-		}
-
-		/// <summary>
 		/// A faction definition by name, or null.
 		/// </summary>
 		public FactionDefinition GetFactionDefinition(StaticString name)
