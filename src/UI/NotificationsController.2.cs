@@ -77,6 +77,16 @@ namespace Cyrotor.Mercury.UI
 			{ new StaticString("NationalProjectFamily_SpaceRace"), new StaticString("FirstSpaceRaceNotificationData") }
 		};
 
+		/// <summary>
+		/// The callbacks of the configurations in AllConfigs, held by the pieces of this class. They
+		/// keep no state, so one instance of each serves every configuration.
+		/// </summary>
+		private static readonly ps psCallbacks = new ps();
+
+		private static readonly NotificationCallbacks notificationCallbacks = new NotificationCallbacks();
+
+		private static readonly NotificationHandlers notificationHandlers = new NotificationHandlers();
+
 		public static readonly NotificationDataConfig[] AllConfigs = new NotificationDataConfig[114]
 		{
 			// 0
@@ -84,41 +94,41 @@ namespace Cyrotor.Mercury.UI
 			{
 				IsStackable = true,
 				CanAutoFocus = true,
-				Focus = (Notification<ArmyLostAtSeaNotificationData> x, NotificationContext y) => Focus_Site_City(x.Data, x.GameEntityGUID, y)
+				Focus = (Notification<ArmyLostAtSeaNotificationData> x, NotificationContext y) => NotificationsController.FocusArmyLostAtSea(x, y)
 			}),
 			// 1
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<ArmyLostAtSeaDestroyedNotificationData>
 			{
 				IsStackable = true,
 				CanAutoFocus = true,
-				Focus = (Notification<ArmyLostAtSeaDestroyedNotificationData> x, NotificationContext y) => Focus_Site_City(x.Data, x.GameEntityGUID, y)
+				Focus = (Notification<ArmyLostAtSeaDestroyedNotificationData> x, NotificationContext y) => NotificationsController.FocusArmyLostAtSeaDestroyed(x, y)
 			}),
 			// 2
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<ArmyRetreatDestroyedNotificationData>
 			{
 				CanAutoFocus = true,
-				Focus = (Notification<ArmyRetreatDestroyedNotificationData> x, NotificationContext y) => Focus_Site_City(x.Data, x.GameEntityGUID, y)
+				Focus = (Notification<ArmyRetreatDestroyedNotificationData> x, NotificationContext y) => NotificationsController.FocusArmyRetreatDestroyed(x, y)
 			}),
 			// 3
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<ArmyTrespassingDestroyedNotificationData>
 			{
 				CanAutoFocus = true,
-				Focus = (Notification<ArmyTrespassingDestroyedNotificationData> x, NotificationContext y) => Focus_Site_City(x.Data, x.GameEntityGUID, y)
+				Focus = (Notification<ArmyTrespassingDestroyedNotificationData> x, NotificationContext y) => NotificationsController.FocusArmyTrespassingDestroyed(x, y)
 			}),
 			// 4
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<ArtificialWonderUnlockedNotificationData>
 			{
-				GetIntrusiveWindow = () => Alert_WorldObjectives_Unlocked_Notification,
-				Focus = (Notification<ArtificialWonderUnlockedNotificationData> x, NotificationContext y) => Focus_ArtificialWonder_Unlocked(x.Data, y)
+				GetIntrusiveWindow = () => NotificationsController.GetArtificialWonderUnlockedWindow(),
+				Focus = (Notification<ArtificialWonderUnlockedNotificationData> x, NotificationContext y) => NotificationsController.OpenArtificialWonders(x, y)
 			}),
 			// 5
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<ArtificialWonderCompletedByYouNotificationData>
 			{
-				GetIntrusiveWindow = () => Alert_YouHaveCompletedWorldObjective,
-				GetTitle = (Notification<ArtificialWonderCompletedByYouNotificationData> x, NotificationContext y) => Title_YouHaveCompletedObjective(x.Data, y),
-				GetArtwork = (Notification<ArtificialWonderCompletedByYouNotificationData> x, NotificationContext y) => Artwork_YouHaveCompletedObjective(x.Data, y),
-				GetNarratorData = (Notification<ArtificialWonderCompletedByYouNotificationData> x, NotificationContext y) => NarratorData_WonderByYouCompleted,
-				Focus = (Notification<ArtificialWonderCompletedByYouNotificationData> x, NotificationContext y) => Focus_Wonder_Completed_ByYou(x.Data, y)
+				GetIntrusiveWindow = () => NotificationsController.GetArtificialWonderCompletedWindow(),
+				GetTitle = (Notification<ArtificialWonderCompletedByYouNotificationData> x, NotificationContext y) => NotificationsController.GetArtificialWonderCompletedTitle(x, y),
+				GetArtwork = (Notification<ArtificialWonderCompletedByYouNotificationData> x, NotificationContext y) => NotificationsController.GetArtificialWonderCompletedImage(x, y),
+				GetNarratorData = (Notification<ArtificialWonderCompletedByYouNotificationData> x, NotificationContext y) => NotificationsController.GetArtificialWonderCompletedNarrator(x, y),
+				Focus = (Notification<ArtificialWonderCompletedByYouNotificationData> x, NotificationContext y) => NotificationsController.FocusArtificialWonderCompleted(x, y)
 			}),
 			// 6
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<DroppableChestUnlockedNotificationData>
@@ -129,487 +139,487 @@ namespace Cyrotor.Mercury.UI
 			// 7
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<ForcedToSurrenderNotificationData>
 			{
-				GetIntrusiveWindow = () => Alert_ForcedToSurrender,
-				GetTitle = (Notification<ForcedToSurrenderNotificationData> x, NotificationContext y) => Title_ForcedToSurrender(x.Data, y),
-				GetDescription = (Notification<ForcedToSurrenderNotificationData> x, NotificationContext y) => Description_ForcedToSurrender(x.Data, y),
-				Focus = (Notification<ForcedToSurrenderNotificationData> x, NotificationContext y) => Focus_ForcedToSurrender(x.Data, y)
+				GetIntrusiveWindow = () => NotificationsController.GetForcedToSurrenderWindow(),
+				GetTitle = (Notification<ForcedToSurrenderNotificationData> x, NotificationContext y) => NotificationsController.GetForcedToSurrenderTitle(x, y),
+				GetDescription = (Notification<ForcedToSurrenderNotificationData> x, NotificationContext y) => NotificationsController.GetForcedToSurrenderDescription(x, y),
+				Focus = (Notification<ForcedToSurrenderNotificationData> x, NotificationContext y) => NotificationsController.ShowForcedToSurrenderDiplomacy(x, y)
 			}),
 			// 8
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<ArtificialWonderDestroyedNotificationData>
 			{
-				GetIntrusiveWindow = () => Alert_Artificial_Wonder_Destroyed,
-				GetTitle = (Notification<ArtificialWonderDestroyedNotificationData> x, NotificationContext y) => Title_Artificial_Wonder_Destroyed(x.Data, y),
-				GetDescription = (Notification<ArtificialWonderDestroyedNotificationData> x, NotificationContext y) => Description_Artificial_Wonder_Destroyed(x.Data, y),
-				Focus = (Notification<ArtificialWonderDestroyedNotificationData> x, NotificationContext y) => Focus_ArtificialWonder_Unlocked(x.Data, y)
+				GetIntrusiveWindow = () => NotificationsController.GetArtificialWonderDestroyedWindow(),
+				GetTitle = (Notification<ArtificialWonderDestroyedNotificationData> x, NotificationContext y) => NotificationsController.GetArtificialWonderDestroyedTitle(x, y),
+				GetDescription = (Notification<ArtificialWonderDestroyedNotificationData> x, NotificationContext y) => NotificationsController.GetArtificialWonderDestroyedDescription(x, y),
+				Focus = (Notification<ArtificialWonderDestroyedNotificationData> x, NotificationContext y) => NotificationsController.FocusArtificialWonderDestroyed(x, y)
 			}),
 			// 9
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<HolySiteDestroyedNotificationData>
 			{
-				GetIntrusiveWindow = () => Alert_Holy_Site_Destroyed,
-				GetTitle = (Notification<HolySiteDestroyedNotificationData> x, NotificationContext y) => Title_Holy_Site_Destroyed(x.Data, y),
-				GetDescription = (Notification<HolySiteDestroyedNotificationData> x, NotificationContext y) => Description_Holy_Site_Destroyed(x.Data, y),
-				Focus = (Notification<HolySiteDestroyedNotificationData> x, NotificationContext y) => Focus_Holysite_Destroyed(x.Data, y)
+				GetIntrusiveWindow = () => NotificationsController.GetHolySiteDestroyedWindow(),
+				GetTitle = (Notification<HolySiteDestroyedNotificationData> x, NotificationContext y) => NotificationsController.GetHolySiteDestroyedTitle(x, y),
+				GetDescription = (Notification<HolySiteDestroyedNotificationData> x, NotificationContext y) => NotificationsController.GetHolySiteDestroyedDescription(x, y),
+				Focus = (Notification<HolySiteDestroyedNotificationData> x, NotificationContext y) => NotificationsController.FocusHolySiteDestroyed(x, y)
 			}),
 			// 10
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<ReligionChangedNotificationData>
 			{
-				GetIntrusiveWindow = () => Alert_ReligionChange,
-				GetDescription = (Notification<ReligionChangedNotificationData> x, NotificationContext y) => Description_ReligionChange(x.Data, y),
-				Focus = (Notification<ReligionChangedNotificationData> x, NotificationContext y) => Focus_ReligionChanged(x.Data, y)
+				GetIntrusiveWindow = () => NotificationsController.GetReligionChangedWindow(),
+				GetDescription = (Notification<ReligionChangedNotificationData> x, NotificationContext y) => NotificationsController.GetReligionChangedDescription(x, y),
+				Focus = (Notification<ReligionChangedNotificationData> x, NotificationContext y) => NotificationsController.ShowReligionTenets(x, y)
 			}),
 			// 11
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<BattleWonNotificationData>
 			{
 				IsStackable = false,
-				ShouldIgnore = (Notification<BattleWonNotificationData> notification) => ShouldIgnore_Battle(notification),
-				GetTitle = (Notification<BattleWonNotificationData> x, NotificationContext y) => Title_Battle(x.Data, y),
-				GetDescription = (Notification<BattleWonNotificationData> x, NotificationContext y) => Description_Battle(x.Data, y),
-				Focus = (Notification<BattleWonNotificationData> x, NotificationContext y) => Focus_Battle(x.Data, y)
+				ShouldIgnore = (Notification<BattleWonNotificationData> notification) => NotificationsController.IsBattleWonSiegeWithoutSettlement(notification),
+				GetTitle = (Notification<BattleWonNotificationData> x, NotificationContext y) => NotificationsController.GetBattleWonTitle(x, y),
+				GetDescription = (Notification<BattleWonNotificationData> x, NotificationContext y) => NotificationsController.GetBattleWonDescription(x, y),
+				Focus = (Notification<BattleWonNotificationData> x, NotificationContext y) => NotificationsController.FocusBattleWon(x, y)
 			}),
 			// 12
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<BattleLostNotificationData>
 			{
 				IsStackable = false,
-				GetTitle = (Notification<BattleLostNotificationData> x, NotificationContext y) => Title_Battle(x.Data, y),
-				ShouldIgnore = (Notification<BattleLostNotificationData> notification) => ShouldIgnore_Battle(notification),
-				GetDescription = (Notification<BattleLostNotificationData> x, NotificationContext y) => Description_Battle(x.Data, y),
-				Focus = (Notification<BattleLostNotificationData> x, NotificationContext y) => Focus_Battle(x.Data, y)
+				GetTitle = (Notification<BattleLostNotificationData> x, NotificationContext y) => NotificationsController.GetBattleLostTitle(x, y),
+				ShouldIgnore = (Notification<BattleLostNotificationData> notification) => NotificationsController.IsBattleLostSiegeWithoutSettlement(notification),
+				GetDescription = (Notification<BattleLostNotificationData> x, NotificationContext y) => NotificationsController.GetBattleLostDescription(x, y),
+				Focus = (Notification<BattleLostNotificationData> x, NotificationContext y) => NotificationsController.FocusBattleLost(x, y)
 			}),
 			// 13
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<BombardmentSufferedNotificationData>
 			{
-				GetTitle = (Notification<BombardmentSufferedNotificationData> x, NotificationContext y) => Title_Bombardement(x.Data, y),
-				GetDescription = (Notification<BombardmentSufferedNotificationData> x, NotificationContext y) => Description_Bombardement(x.Data, y),
+				GetTitle = (Notification<BombardmentSufferedNotificationData> x, NotificationContext y) => NotificationsController.GetBombardmentSufferedTitle(x, y),
+				GetDescription = (Notification<BombardmentSufferedNotificationData> x, NotificationContext y) => NotificationsController.GetBombardmentSufferedDescription(x, y),
 				IsStackable = false,
-				Focus = (Notification<BombardmentSufferedNotificationData> x, NotificationContext y) => Focus_Bombardment(x.Data, y)
+				Focus = (Notification<BombardmentSufferedNotificationData> x, NotificationContext y) => NotificationsController.FocusBombardmentSuffered(x, y)
 			}),
 			// 14
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<WarDeclaredNotificationData>
 			{
 				GetTitle = (Notification<WarDeclaredNotificationData> x, NotificationContext y) => "%WarDeclaredNotificationTitle",
-				GetDescription = (Notification<WarDeclaredNotificationData> x, NotificationContext y) => Description_WarDeclared(x.Data, y),
-				GetIntrusiveWindow = () => Alert_WarDeclared,
-				Focus = (Notification<WarDeclaredNotificationData> x, NotificationContext y) => Focus_WarDeclared(x.Data, y)
+				GetDescription = (Notification<WarDeclaredNotificationData> x, NotificationContext y) => NotificationsController.GetWarDeclaredDescription(x, y),
+				GetIntrusiveWindow = () => NotificationsController.psCallbacks.GetWarDeclaredIntrusiveWindow(),
+				Focus = (Notification<WarDeclaredNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.OnWarDeclaredClicked(x, y)
 			}),
 			// 15
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<CanceledNuclearStrikeNotificationData>
 			{
 				IsStackable = true,
 				CanAutoFocus = true,
-				GetTitle = (Notification<CanceledNuclearStrikeNotificationData> x, NotificationContext y) => Title_CanceledNuclearStrike(),
-				GetDescription = (Notification<CanceledNuclearStrikeNotificationData> x, NotificationContext y) => Description_CanceledNuclearStrike(),
-				Focus = (Notification<CanceledNuclearStrikeNotificationData> x, NotificationContext y) => Focus_NuclearLaunchComplex()
+				GetTitle = (Notification<CanceledNuclearStrikeNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.GetCanceledNuclearStrikeTitle(x, y),
+				GetDescription = (Notification<CanceledNuclearStrikeNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.GetCanceledNuclearStrikeDescription(x, y),
+				Focus = (Notification<CanceledNuclearStrikeNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.OnCanceledNuclearStrikeClicked(x, y)
 			}),
 			// 16
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<BankrupcyStartedNotificationData>()),
 			// 17
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<CityCrisisNotificationData>
 			{
-				GetTitle = (Notification<CityCrisisNotificationData> x, NotificationContext y) => Title_CityCrisis(x.Data, y),
-				GetDescription = (Notification<CityCrisisNotificationData> x, NotificationContext y) => Description_CityCrisis(x.Data, y),
+				GetTitle = (Notification<CityCrisisNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.GetCityCrisisTitle(x, y),
+				GetDescription = (Notification<CityCrisisNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.GetCityCrisisDescription(x, y),
 				IsStackable = true,
 				CanAutoFocus = true,
-				Focus = (Notification<CityCrisisNotificationData> x, NotificationContext y) => Focus_CityCrisis(x.Data, y)
+				Focus = (Notification<CityCrisisNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.OnCityCrisisClicked(x, y)
 			}),
 			// 18
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<CityFreedByThirdPartyNotificationData>
 			{
 				IsStackable = true,
-				GetTitle = (Notification<CityFreedByThirdPartyNotificationData> x, NotificationContext y) => Title_CityFreedByThirdParty(x.Data, y),
-				GetDescription = (Notification<CityFreedByThirdPartyNotificationData> x, NotificationContext y) => Description_CityFreedByThirdParty(x.Data, y),
-				Focus = (Notification<CityFreedByThirdPartyNotificationData> x, NotificationContext y) => Focus_CityFreedByThirdParty(x.Data, y)
+				GetTitle = (Notification<CityFreedByThirdPartyNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.GetCityFreedByThirdPartyTitle(x, y),
+				GetDescription = (Notification<CityFreedByThirdPartyNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.GetCityFreedByThirdPartyDescription(x, y),
+				Focus = (Notification<CityFreedByThirdPartyNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.OnCityFreedByThirdPartyClicked(x, y)
 			}),
 			// 19
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<CityOwnerChangedNotificationData>
 			{
-				GetTitle = (Notification<CityOwnerChangedNotificationData> x, NotificationContext y) => Title_CityOwnerChanged(x.Data, y),
+				GetTitle = (Notification<CityOwnerChangedNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.GetCityOwnerChangedTitle(x, y),
 				CanAutoFocus = true,
-				Focus = (Notification<CityOwnerChangedNotificationData> x, NotificationContext y) => Focus_CityOwnerChanged(x.Data, y)
+				Focus = (Notification<CityOwnerChangedNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.OnCityOwnerChangedClicked(x, y)
 			}),
 			// 20
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<CityStagnationNotificationData>
 			{
 				IsStackable = true,
-				GetContextTitle = (Notification<CityStagnationNotificationData> x, NotificationContext y) => ContextTitle_CityStagnationStarvation(x.GameEntityGUID, y),
+				GetContextTitle = (Notification<CityStagnationNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.GetCityStagnationTitle(x, y),
 				CanAutoFocus = true,
-				Focus = (Notification<CityStagnationNotificationData> x, NotificationContext y) => Focus_Notification(x, y)
+				Focus = (Notification<CityStagnationNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.OnCityStagnationClicked(x, y)
 			}),
 			// 21
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<CityStarvationNotificationData>
 			{
 				IsStackable = true,
-				GetContextTitle = (Notification<CityStarvationNotificationData> x, NotificationContext y) => ContextTitle_CityStagnationStarvation(x.GameEntityGUID, y),
-				GetDescription = (Notification<CityStarvationNotificationData> x, NotificationContext y) => Description_CityStarvation(x.GameEntityGUID, y),
+				GetContextTitle = (Notification<CityStarvationNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.GetCityStarvationTitle(x, y),
+				GetDescription = (Notification<CityStarvationNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.GetCityStarvationDescription(x, y),
 				CanAutoFocus = true,
-				Focus = (Notification<CityStarvationNotificationData> x, NotificationContext y) => Focus_Notification(x, y),
-				GetNarratorData = (Notification<CityStarvationNotificationData> x, NotificationContext y) => NarratorData_CityStarvation
+				Focus = (Notification<CityStarvationNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.OnCityStarvationClicked(x, y),
+				GetNarratorData = (Notification<CityStarvationNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.GetCityStarvationNarratorData(x, y)
 			}),
 			// 22
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<CityThreatOfStarvationNotificationData>
 			{
 				IsStackable = true,
-				GetContextTitle = (Notification<CityThreatOfStarvationNotificationData> x, NotificationContext y) => ContextTitle_CityStagnationStarvation(x.GameEntityGUID, y),
+				GetContextTitle = (Notification<CityThreatOfStarvationNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.GetCityThreatOfStarvationTitle(x, y),
 				CanAutoFocus = true,
-				Focus = (Notification<CityThreatOfStarvationNotificationData> x, NotificationContext y) => Focus_Notification(x, y)
+				Focus = (Notification<CityThreatOfStarvationNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.OnCityThreatOfStarvationClicked(x, y)
 			}),
 			// 23
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<CivicsForcedNotificationData>
 			{
-				Focus = (Notification<CivicsForcedNotificationData> x, NotificationContext y) => Focus_Notification(x, y)
+				Focus = (Notification<CivicsForcedNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.OnCivicsForcedClicked(x, y)
 			}),
 			// 24
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<CivicsPointGainNotificationData>
 			{
-				GetDescription = (Notification<CivicsPointGainNotificationData> x, NotificationContext y) => Description_CivicPointGained(x.Data, y),
-				Focus = (Notification<CivicsPointGainNotificationData> x, NotificationContext y) => Focus_CivicPointGained(x.Data, y)
+				GetDescription = (Notification<CivicsPointGainNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.GetCivicsPointGainDescription(x, y),
+				Focus = (Notification<CivicsPointGainNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.OnCivicsPointGainClicked(x, y)
 			}),
 			// 25
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<CompetitiveDeedLockedNotificationData>
 			{
 				GetDescription = (Notification<CompetitiveDeedLockedNotificationData> x, NotificationContext y) => "%CompetitiveDeedLockedNotificationDescription",
-				GetNarratorData = (Notification<CompetitiveDeedLockedNotificationData> x, NotificationContext y) => NarratorData_Deeds,
-				Focus = (Notification<CompetitiveDeedLockedNotificationData> x, NotificationContext y) => Focus_DeedLocked(x.Data, y)
+				GetNarratorData = (Notification<CompetitiveDeedLockedNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.GetCompetitiveDeedLockedNarratorData(x, y),
+				Focus = (Notification<CompetitiveDeedLockedNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.OnCompetitiveDeedLockedClicked(x, y)
 			}),
 			// 26
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<CulturalConversionEndedNotificationData>
 			{
-				GetDescription = (Notification<CulturalConversionEndedNotificationData> x, NotificationContext y) => Description_CulturalConversionEnd(x.Data, y),
+				GetDescription = (Notification<CulturalConversionEndedNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.GetCulturalConversionEndedDescription(x, y),
 				IsStackable = true,
-				Focus = (Notification<CulturalConversionEndedNotificationData> x, NotificationContext y) => Focus_CulturalConversionEnd(x.Data, y)
+				Focus = (Notification<CulturalConversionEndedNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.OnCulturalConversionEndedClicked(x, y)
 			}),
 			// 27
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<YouCanForceASurrenderNotificationData>
 			{
-				GetIntrusiveWindow = () => Alert_AbleToForceEnemySurrender,
-				GetTitle = (Notification<YouCanForceASurrenderNotificationData> x, NotificationContext y) => Title_AbleToForceEnemySurrender(x.Data, y),
-				GetDescription = (Notification<YouCanForceASurrenderNotificationData> x, NotificationContext y) => Description_AbleToForceEnemySurrender(x.Data, y),
-				Focus = (Notification<YouCanForceASurrenderNotificationData> x, NotificationContext y) => Focus_AbleToForceEnemySurrender(x.Data, y)
+				GetIntrusiveWindow = () => NotificationsController.psCallbacks.GetYouCanForceASurrenderIntrusiveWindow(),
+				GetTitle = (Notification<YouCanForceASurrenderNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.GetYouCanForceASurrenderTitle(x, y),
+				GetDescription = (Notification<YouCanForceASurrenderNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.GetYouCanForceASurrenderDescription(x, y),
+				Focus = (Notification<YouCanForceASurrenderNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.OnYouCanForceASurrenderClicked(x, y)
 			}),
 			// 28
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<CompetitiveDeedWonByYouNotificationData>
 			{
-				GetIntrusiveWindow = () => Alert_YouHaveWonDeed,
-				GetNarratorData = (Notification<CompetitiveDeedWonByYouNotificationData> x, NotificationContext y) => NarratorData_YouHaveWonDeed,
-				GetTitle = (Notification<CompetitiveDeedWonByYouNotificationData> x, NotificationContext y) => Title_DeedWon(x.Data, y),
-				GetDescription = (Notification<CompetitiveDeedWonByYouNotificationData> x, NotificationContext y) => Description_DeedWon(x.Data, y),
-				GetArtwork = (Notification<CompetitiveDeedWonByYouNotificationData> x, NotificationContext y) => Artwork_DeedWon(x.Data, y),
-				CanFocus = (Notification<CompetitiveDeedWonByYouNotificationData> x, NotificationContext y) => CanFocus_DeedWon(x.Data, y),
-				Focus = (Notification<CompetitiveDeedWonByYouNotificationData> x, NotificationContext y) => Focus_DeedWon(x.Data, y)
+				GetIntrusiveWindow = () => NotificationsController.psCallbacks.GetCompetitiveDeedWonByYouIntrusiveWindow(),
+				GetNarratorData = (Notification<CompetitiveDeedWonByYouNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.GetCompetitiveDeedWonByYouNarratorData(x, y),
+				GetTitle = (Notification<CompetitiveDeedWonByYouNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.GetCompetitiveDeedWonByYouTitle(x, y),
+				GetDescription = (Notification<CompetitiveDeedWonByYouNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.GetCompetitiveDeedWonByYouDescription(x, y),
+				GetArtwork = (Notification<CompetitiveDeedWonByYouNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.GetCompetitiveDeedWonByYouImage(x, y),
+				CanFocus = (Notification<CompetitiveDeedWonByYouNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.CanFocusCompetitiveDeedWonByYou(x, y),
+				Focus = (Notification<CompetitiveDeedWonByYouNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.OnCompetitiveDeedWonByYouClicked(x, y)
 			}),
 			// 29
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<CultureConversionStartedNotificationData>
 			{
-				GetDescription = (Notification<CultureConversionStartedNotificationData> x, NotificationContext y) => Description_CultureConversion(x.Data, y),
+				GetDescription = (Notification<CultureConversionStartedNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.GetCultureConversionStartedDescription(x, y),
 				CanAutoFocus = true,
-				Focus = (Notification<CultureConversionStartedNotificationData> x, NotificationContext y) => Focus_CultureConversion(x.Data, y)
+				Focus = (Notification<CultureConversionStartedNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.OnCultureConversionStartedClicked(x, y)
 			}),
 			// 30
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<CulturalOsmosisEventTriggeredNotificationData>
 			{
 				CanAutoFocus = true,
-				Focus = (Notification<CulturalOsmosisEventTriggeredNotificationData> x, NotificationContext y) => Focus_CulturalOsmosis()
+				Focus = (Notification<CulturalOsmosisEventTriggeredNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.OnCulturalOsmosisEventTriggeredClicked(x, y)
 			}),
 			// 31
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<CuriosityCollectedNotificationData>
 			{
 				IsStackable = true,
-				GetDescription = (Notification<CuriosityCollectedNotificationData> x, NotificationContext y) => Description_Curiosity(x.Data, y),
+				GetDescription = (Notification<CuriosityCollectedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetCuriosityCollectedDescription(x, y),
 				CanAutoFocus = true,
-				Focus = (Notification<CuriosityCollectedNotificationData> x, NotificationContext y) => Focus_Notification(x, y)
+				Focus = (Notification<CuriosityCollectedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.OnCuriosityCollectedClicked(x, y)
 			}),
 			// 32
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<DiplomaticAgreementRefusedNotificationData>
 			{
-				ShouldIgnore = (Notification<DiplomaticAgreementRefusedNotificationData> notification) => ShouldIgnore_Diplomacy_Notification(notification),
-				GetTitle = (Notification<DiplomaticAgreementRefusedNotificationData> x, NotificationContext y) => Title_DipplomaticAgreementRefused(x.Data, y),
-				GetDescription = (Notification<DiplomaticAgreementRefusedNotificationData> x, NotificationContext y) => Description_DipplomaticAgreementRefused(x.Data, y),
-				Focus = (Notification<DiplomaticAgreementRefusedNotificationData> x, NotificationContext y) => Focus_PlayerDiploRelationScore(x.Data, y)
+				ShouldIgnore = (Notification<DiplomaticAgreementRefusedNotificationData> notification) => NotificationsController.notificationCallbacks.IsDiplomaticAgreementRefusedInitiatedByLocalEmpire(notification),
+				GetTitle = (Notification<DiplomaticAgreementRefusedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetDiplomaticAgreementRefusedTitle(x, y),
+				GetDescription = (Notification<DiplomaticAgreementRefusedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetDiplomaticAgreementRefusedDescription(x, y),
+				Focus = (Notification<DiplomaticAgreementRefusedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.OnDiplomaticAgreementRefusedClicked(x, y)
 			}),
 			// 33
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<DiplomaticAgreementSignedNotificationData>
 			{
-				ShouldIgnore = (Notification<DiplomaticAgreementSignedNotificationData> notification) => ShouldIgnore_Diplomacy_Notification(notification),
-				GetTitle = (Notification<DiplomaticAgreementSignedNotificationData> x, NotificationContext y) => Title_DipplomaticAgreementSigned(x.Data, y),
-				GetDescription = (Notification<DiplomaticAgreementSignedNotificationData> x, NotificationContext y) => Description_DipplomaticAgreementSigned(x.Data, y),
-				Focus = (Notification<DiplomaticAgreementSignedNotificationData> x, NotificationContext y) => Focus_PlayerDiploRelationScore(x.Data, y)
+				ShouldIgnore = (Notification<DiplomaticAgreementSignedNotificationData> notification) => NotificationsController.notificationCallbacks.IsDiplomaticAgreementSignedInitiatedByLocalEmpire(notification),
+				GetTitle = (Notification<DiplomaticAgreementSignedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetDiplomaticAgreementSignedTitle(x, y),
+				GetDescription = (Notification<DiplomaticAgreementSignedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetDiplomaticAgreementSignedDescription(x, y),
+				Focus = (Notification<DiplomaticAgreementSignedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.OnDiplomaticAgreementSignedClicked(x, y)
 			}),
 			// 34
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<DiplomaticFirstMeetNotificationData>
 			{
-				GetDescription = (Notification<DiplomaticFirstMeetNotificationData> x, NotificationContext y) => Description_FirstMeet(x.Data, y),
-				Focus = (Notification<DiplomaticFirstMeetNotificationData> x, NotificationContext y) => Focus_Diplomacy(),
+				GetDescription = (Notification<DiplomaticFirstMeetNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetDiplomaticFirstMeetDescription(x, y),
+				Focus = (Notification<DiplomaticFirstMeetNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.OnDiplomaticFirstMeetClicked(x, y),
 			}),
 			// 35
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<EmpireHasBeenEliminatedNotificationData>
 			{
-				GetIntrusiveWindow = () => Alert_YourEmpireHasBeenEliminated,
+				GetIntrusiveWindow = () => NotificationsController.notificationCallbacks.GetEmpireHasBeenEliminatedImmersiveWindow(),
 				GetTitle = (Notification<EmpireHasBeenEliminatedNotificationData> x, NotificationContext y) => "%EmpireHasBeenEliminatedNotificationTitle",
-				GetDescription = (Notification<EmpireHasBeenEliminatedNotificationData> x, NotificationContext y) => Description_EmpireIsIllForcedToSurrender(x.Data, y),
+				GetDescription = (Notification<EmpireHasBeenEliminatedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetEmpireHasBeenEliminatedDescription(x, y),
 			}),
 			// 36
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<EndGameNotificationData>
 			{
-				GetIntrusiveWindow = () => Alert_EndGame,
-				GetArtwork = (Notification<EndGameNotificationData> x, NotificationContext y) => Artwork_EndGameByScoreAndVictory,
-				GetLongDescription = (Notification<EndGameNotificationData> x, NotificationContext y) => LongDescription_EndGameByScore(x.Data, y),
+				GetIntrusiveWindow = () => NotificationsController.notificationCallbacks.GetEndGameImmersiveWindow(),
+				GetArtwork = (Notification<EndGameNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetEndGameImage(x, y),
+				GetLongDescription = (Notification<EndGameNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetEndGameDescription(x, y),
 			}),
 			// 37
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<FinalEraNotificationData>
 			{
-				GetIntrusiveWindow = () => Alert_FinalEra,
-				GetDescription = (Notification<FinalEraNotificationData> x, NotificationContext y) => Description_FinalEra(x.Data, y),
+				GetIntrusiveWindow = () => NotificationsController.notificationCallbacks.GetFinalEraImmersiveWindow(),
+				GetDescription = (Notification<FinalEraNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetFinalEraDescription(x, y),
 			}),
 			// 38
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<EndGameApproachingNotificationData>
 			{
-				GetIntrusiveWindow = () => Alert_EndGameApproaching,
-				GetArtwork = (Notification<EndGameApproachingNotificationData> x, NotificationContext y) => Artwork_EndGameApproachingByScoreAndVictory,
-				GetLongDescription = (Notification<EndGameApproachingNotificationData> x, NotificationContext y) => LongDescription_EndGameApproachingByScore(x.Data, y),
+				GetIntrusiveWindow = () => NotificationsController.notificationCallbacks.GetEndGameApproachingImmersiveWindow(),
+				GetArtwork = (Notification<EndGameApproachingNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetEndGameApproachingImage(x, y),
+				GetLongDescription = (Notification<EndGameApproachingNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetEndGameApproachingDescription(x, y),
 			}),
 			// 39
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<EraStarUnlockedNotificationData>
 			{
-				GetIntrusiveWindow = () => Alert_EraStarUnlocked,
-				GetContextTitle = (Notification<EraStarUnlockedNotificationData> x, NotificationContext y) => ContextTitle_EraStarUnlocked(x.Data, y),
-				GetTitle = (Notification<EraStarUnlockedNotificationData> x, NotificationContext y) => Title_EraStarUnlocked(x.Data, y),
-				GetDescription = (Notification<EraStarUnlockedNotificationData> x, NotificationContext y) => Description_EraStarUnlocked(x.Data, y),
-				Focus = (Notification<EraStarUnlockedNotificationData> x, NotificationContext y) => Focus_EraStarUnlocked(x.Data, y)
+				GetIntrusiveWindow = () => NotificationsController.GetEraStarUnlockedImmersiveWindow(),
+				GetContextTitle = (Notification<EraStarUnlockedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetEraStarUnlockedName(x, y),
+				GetTitle = (Notification<EraStarUnlockedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetEraStarUnlockedTitle(x, y),
+				GetDescription = (Notification<EraStarUnlockedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetEraStarUnlockedDescription(x, y),
+				Focus = (Notification<EraStarUnlockedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.OnEraStarUnlockedClicked(x, y)
 			}),
 			// 40
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<FactionEvolutionNotification>
 			{
-				GetIntrusiveWindow = () => Alert_FactionEvolution,
-				GetDescription = (Notification<FactionEvolutionNotification> x, NotificationContext y) => Description_FactionEvolution(x.Data, y),
-				Focus = (Notification<FactionEvolutionNotification> x, NotificationContext y) => Focus_FactionEvolution(x.Data, y)
+				GetIntrusiveWindow = () => NotificationsController.notificationCallbacks.GetFactionEvolutionImmersiveWindow(),
+				GetDescription = (Notification<FactionEvolutionNotification> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetFactionEvolutionDescription(x, y),
+				Focus = (Notification<FactionEvolutionNotification> x, NotificationContext y) => NotificationsController.notificationCallbacks.OnFactionEvolutionClicked(x, y)
 			}),
 			// 41
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<FiredNuclearStrikeNotificationData>
 			{
 				IsStackable = true,
 				CanAutoFocus = true,
-				GetTitle = (Notification<FiredNuclearStrikeNotificationData> x, NotificationContext y) => Title_FiredNuclearStrike(x.Data, y),
-				GetDescription = (Notification<FiredNuclearStrikeNotificationData> x, NotificationContext y) => Description_FiredNuclearStrike(x.Data, y),
-				Focus = (Notification<FiredNuclearStrikeNotificationData> x, NotificationContext y) => Focus_NuclearLaunchComplex()
+				GetTitle = (Notification<FiredNuclearStrikeNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetFiredNuclearStrikeTitle(x, y),
+				GetDescription = (Notification<FiredNuclearStrikeNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetFiredNuclearStrikeDescription(x, y),
+				Focus = (Notification<FiredNuclearStrikeNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.OnFiredNuclearStrikeClicked(x, y)
 			}),
 			// 42
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<FirstArmyRespawnedNotificationData>
 			{
-				GetIntrusiveWindow = () => Alert_Respawn,
-				Focus = (Notification<FirstArmyRespawnedNotificationData> x, NotificationContext y) => Focus_FirstArmyRespawned(x.Data, y),
+				GetIntrusiveWindow = () => NotificationsController.notificationCallbacks.GetFirstArmyRespawnedImmersiveWindow(),
+				Focus = (Notification<FirstArmyRespawnedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.OnFirstArmyRespawnedClicked(x, y),
 			}),
 			// 43
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<FirstNationalProjectFinishedNotificationData>
 			{
-				GetIntrusiveWindow = () => Alert_FirstNationalProject,
-				GetArtwork = (Notification<FirstNationalProjectFinishedNotificationData> x, NotificationContext y) => Artwork_FirstNationalProjectFamily(x.Data, y),
-				GetTitle = (Notification<FirstNationalProjectFinishedNotificationData> x, NotificationContext y) => Title_FirstNationalProject(x.Data, y),
-				GetDescription = (Notification<FirstNationalProjectFinishedNotificationData> x, NotificationContext y) => Description_FirstNationalProject(x.Data, y),
-				GetLongDescription = (Notification<FirstNationalProjectFinishedNotificationData> x, NotificationContext y) => LongDescription_FirstNationalProject(x.Data, y),
-				GetPicto = (Notification<FirstNationalProjectFinishedNotificationData> x, NotificationContext y) => Picto_FirstNationalProject(x.Data, y),
+				GetIntrusiveWindow = () => NotificationsController.notificationCallbacks.GetFirstNationalProjectFinishedImmersiveWindow(),
+				GetArtwork = (Notification<FirstNationalProjectFinishedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetFirstNationalProjectFinishedImage(x, y),
+				GetTitle = (Notification<FirstNationalProjectFinishedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetFirstNationalProjectFinishedTitle(x, y),
+				GetDescription = (Notification<FirstNationalProjectFinishedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetFirstNationalProjectFinishedDescription(x, y),
+				GetLongDescription = (Notification<FirstNationalProjectFinishedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetFirstNationalProjectFinishedLongDescription(x, y),
+				GetPicto = (Notification<FirstNationalProjectFinishedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetFirstNationalProjectFinishedIcon(x, y),
 				CanAutoFocus = true,
-				Focus = (Notification<FirstNationalProjectFinishedNotificationData> x, NotificationContext y) => Focus_FirstNationalProject(x.Data, y)
+				Focus = (Notification<FirstNationalProjectFinishedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.OnFirstNationalProjectFinishedClicked(x, y)
 			}),
 			// 44
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<FirstNuclearStrikeNotificationData>
 			{
-				GetIntrusiveWindow = () => Alert_FirstNuclearStrike,
-				GetNarratorData = (Notification<FirstNuclearStrikeNotificationData> x, NotificationContext y) => NarratorData_NuclearStrike,
+				GetIntrusiveWindow = () => NotificationsController.notificationCallbacks.GetFirstNuclearStrikeImmersiveWindow(),
+				GetNarratorData = (Notification<FirstNuclearStrikeNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetFirstNuclearStrikeNarratorData(x, y),
 				CanAutoFocus = true,
-				Focus = (Notification<FirstNuclearStrikeNotificationData> x, NotificationContext y) => Focus_NuclearLaunchComplex()
+				Focus = (Notification<FirstNuclearStrikeNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.OnFirstNuclearStrikeClicked(x, y)
 			}),
 			// 45
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<ForcedToSurrenderNotificationData>
 			{
-				GetIntrusiveWindow = () => Alert_ForcedToSurrender,
-				GetTitle = (Notification<ForcedToSurrenderNotificationData> x, NotificationContext y) => Title_ForcedToSurrender(x.Data, y),
-				GetDescription = (Notification<ForcedToSurrenderNotificationData> x, NotificationContext y) => Description_ForcedToSurrender(x.Data, y),
-				Focus = (Notification<ForcedToSurrenderNotificationData> x, NotificationContext y) => Focus_ForcedToSurrender(x.Data, y)
+				GetIntrusiveWindow = () => NotificationsController.GetForcedToSurrenderWindow(),
+				GetTitle = (Notification<ForcedToSurrenderNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetForcedToSurrenderTitle(x, y),
+				GetDescription = (Notification<ForcedToSurrenderNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetForcedToSurrenderDescription(x, y),
+				Focus = (Notification<ForcedToSurrenderNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.OnForcedToSurrenderClicked(x, y)
 			}),
 			// 46
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<GrievanceAvailableNotificationData>
 			{
-				Focus = (Notification<GrievanceAvailableNotificationData> x, NotificationContext y) => Focus_GrievanceAvailable(x.Data, y)
+				Focus = (Notification<GrievanceAvailableNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.OnGrievanceAvailableClicked(x, y)
 			}),
 			// 47
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<NationalProjectFinishedNotificationData>
 			{
-				GetTitle = (Notification<NationalProjectFinishedNotificationData> x, NotificationContext y) => Title_NationalProject(x.Data, y),
-				GetDescription = (Notification<NationalProjectFinishedNotificationData> x, NotificationContext y) => Description_NationalProject(x.Data, y),
-				Focus = (Notification<NationalProjectFinishedNotificationData> x, NotificationContext y) => Focus_NationalProject(x.Data, y)
+				GetTitle = (Notification<NationalProjectFinishedNotificationData> x, NotificationContext y) => NotificationsController.notificationHandlers.GetNationalProjectFinishedTitle(x, y),
+				GetDescription = (Notification<NationalProjectFinishedNotificationData> x, NotificationContext y) => NotificationsController.notificationHandlers.GetNationalProjectFinishedDescription(x, y),
+				Focus = (Notification<NationalProjectFinishedNotificationData> x, NotificationContext y) => NotificationsController.notificationHandlers.FocusNationalProjectFinished(x, y)
 			}),
 			// 48
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<NationalProjectOwnedFinishedNotificationData>
 			{
-				GetIntrusiveWindow = () => Alert_NationalProjectOwnedFinished,
-				GetTitle = (Notification<NationalProjectOwnedFinishedNotificationData> x, NotificationContext y) => Title_NationalProjectOwnedFinished(x.Data, y),
-				GetDescription = (Notification<NationalProjectOwnedFinishedNotificationData> x, NotificationContext y) => Description_NationalProjectOwnedFinished(x.Data, y),
-				Focus = (Notification<NationalProjectOwnedFinishedNotificationData> x, NotificationContext y) => Focus_NationalProjectOwnedFinished(x.Data, y)
+				GetIntrusiveWindow = () => NotificationsController.notificationHandlers.GetNationalProjectFinishedWindow(),
+				GetTitle = (Notification<NationalProjectOwnedFinishedNotificationData> x, NotificationContext y) => NotificationsController.notificationHandlers.GetNationalProjectOwnedFinishedTitle(x, y),
+				GetDescription = (Notification<NationalProjectOwnedFinishedNotificationData> x, NotificationContext y) => NotificationsController.notificationHandlers.GetNationalProjectOwnedFinishedDescription(x, y),
+				Focus = (Notification<NationalProjectOwnedFinishedNotificationData> x, NotificationContext y) => NotificationsController.notificationHandlers.FocusNationalProjectOwnedFinished(x, y)
 			}),
 			// 49
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<NoRemainingCityOrArmyNotificationData>
 			{
 				IsStackable = true,
-				GetTitle = (Notification<NoRemainingCityOrArmyNotificationData> x, NotificationContext y) => Title_NoRemainingCityOrArmy(x.Data, y),
-				GetDescription = (Notification<NoRemainingCityOrArmyNotificationData> x, NotificationContext y) => Description_NoRemainingCityOrArmy(x.Data, y),
-				Focus = (Notification<NoRemainingCityOrArmyNotificationData> x, NotificationContext y) => Focus_NoRemainingCityOrArmy(x.Data, y)
+				GetTitle = (Notification<NoRemainingCityOrArmyNotificationData> x, NotificationContext y) => NotificationsController.notificationHandlers.GetNoRemainingCityOrArmyTitle(x, y),
+				GetDescription = (Notification<NoRemainingCityOrArmyNotificationData> x, NotificationContext y) => NotificationsController.notificationHandlers.GetNoRemainingCityOrArmyDescription(x, y),
+				Focus = (Notification<NoRemainingCityOrArmyNotificationData> x, NotificationContext y) => NotificationsController.notificationHandlers.OnNoRemainingCityOrArmyClicked(x, y)
 			}),
 			// 50
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<GrievanceForgivenNotificationData>
 			{
-				GetTitle = (Notification<GrievanceForgivenNotificationData> x, NotificationContext y) => Title_DiplomacyAction(x.Data, y),
-				GetDescription = (Notification<GrievanceForgivenNotificationData> x, NotificationContext y) => Description_GrievanceForgiven(x.Data, y),
-				Focus = (Notification<GrievanceForgivenNotificationData> x, NotificationContext y) => Focus_Notification(x, y)
+				GetTitle = (Notification<GrievanceForgivenNotificationData> x, NotificationContext y) => NotificationsController.notificationHandlers.GetGrievanceForgivenTitle(x, y),
+				GetDescription = (Notification<GrievanceForgivenNotificationData> x, NotificationContext y) => NotificationsController.notificationHandlers.GetGrievanceForgivenDescription(x, y),
+				Focus = (Notification<GrievanceForgivenNotificationData> x, NotificationContext y) => NotificationsController.notificationHandlers.FocusGrievanceForgiven(x, y)
 			}),
 			// 51
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<NationalProject_SpaceLaunch_Failure_Data>
 			{
-				GetIntrusiveWindow = () => Alert_SpaceLaunch_Failure,
-				GetDescription = (Notification<NationalProject_SpaceLaunch_Failure_Data> x, NotificationContext y) => Description_SpaceLaunch_Failure(x.Data, y),
+				GetIntrusiveWindow = () => NotificationsController.notificationHandlers.GetSpaceLaunchWindow(),
+				GetDescription = (Notification<NationalProject_SpaceLaunch_Failure_Data> x, NotificationContext y) => NotificationsController.notificationHandlers.GetSpaceLaunchFailureDescription(x, y),
 				CanAutoFocus = true,
-				Focus = (Notification<NationalProject_SpaceLaunch_Failure_Data> x, NotificationContext y) => Focus_Notification(x, y)
+				Focus = (Notification<NationalProject_SpaceLaunch_Failure_Data> x, NotificationContext y) => NotificationsController.notificationHandlers.FocusSpaceLaunchFailure(x, y)
 			}),
 			// 52
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<NationalProject_SpaceLaunch_Success_Data>
 			{
-				GetIntrusiveWindow = () => Alert_SpaceLaunch_Success,
-				GetDescription = (Notification<NationalProject_SpaceLaunch_Success_Data> x, NotificationContext y) => Description_SpaceLaunch_Success(x.Data, y),
+				GetIntrusiveWindow = () => NotificationsController.notificationHandlers.GetSpaceLaunchWindow(),
+				GetDescription = (Notification<NationalProject_SpaceLaunch_Success_Data> x, NotificationContext y) => NotificationsController.notificationHandlers.GetSpaceLaunchSuccessDescription(x, y),
 				CanAutoFocus = true,
-				Focus = (Notification<NationalProject_SpaceLaunch_Success_Data> x, NotificationContext y) => Focus_Notification(x, y)
+				Focus = (Notification<NationalProject_SpaceLaunch_Success_Data> x, NotificationContext y) => NotificationsController.notificationHandlers.FocusSpaceLaunchSuccess(x, y)
 			}),
 			// 53
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<NaturalWonderDiscoveredNotificationData>
 			{
-				GetTitle = (Notification<NaturalWonderDiscoveredNotificationData> x, NotificationContext y) => Title_NaturalWonder(x.Data, y),
-				GetDescription = (Notification<NaturalWonderDiscoveredNotificationData> x, NotificationContext y) => Description_NaturalWonder(x.Data, y),
-				GetNarratorData = (Notification<NaturalWonderDiscoveredNotificationData> x, NotificationContext y) => NarratorData_LandmarkOrNaturalWonderDiscovered(x.Data, y),
+				GetTitle = (Notification<NaturalWonderDiscoveredNotificationData> x, NotificationContext y) => NotificationsController.notificationHandlers.GetNaturalWonderDiscoveredTitle(x, y),
+				GetDescription = (Notification<NaturalWonderDiscoveredNotificationData> x, NotificationContext y) => NotificationsController.notificationHandlers.GetNaturalWonderDiscoveredDescription(x, y),
+				GetNarratorData = (Notification<NaturalWonderDiscoveredNotificationData> x, NotificationContext y) => NotificationsController.notificationHandlers.GetNaturalWonderDiscoveredNarratorData(x, y),
 				CanAutoFocus = true,
-				Focus = (Notification<NaturalWonderDiscoveredNotificationData> x, NotificationContext y) => Focus_NaturalWonder(x.Data, y)
+				Focus = (Notification<NaturalWonderDiscoveredNotificationData> x, NotificationContext y) => NotificationsController.notificationHandlers.FocusNaturalWonderDiscovered(x, y)
 			}),
 			// 54
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<LandmarkDiscoveredNotificationData>
 			{
-				GetTitle = (Notification<LandmarkDiscoveredNotificationData> x, NotificationContext y) => Title_LandmarkDiscovered(x.Data, y),
-				GetDescription = (Notification<LandmarkDiscoveredNotificationData> x, NotificationContext y) => Description_LandmarkDiscovered(x.Data, y),
-				GetArtwork = (Notification<LandmarkDiscoveredNotificationData> x, NotificationContext y) => Artwork_LandmarkDiscovered(x.Data, y),
+				GetTitle = (Notification<LandmarkDiscoveredNotificationData> x, NotificationContext y) => NotificationsController.notificationHandlers.GetLandmarkDiscoveredTitle(x, y),
+				GetDescription = (Notification<LandmarkDiscoveredNotificationData> x, NotificationContext y) => NotificationsController.notificationHandlers.GetLandmarkDiscoveredDescription(x, y),
+				GetArtwork = (Notification<LandmarkDiscoveredNotificationData> x, NotificationContext y) => NotificationsController.notificationHandlers.GetLandmarkDiscoveredBackground(x, y),
 				CanAutoFocus = true,
 				IsStackable = true,
-				Focus = (Notification<LandmarkDiscoveredNotificationData> x, NotificationContext y) => Focus_Landmark(x.Data, y)
+				Focus = (Notification<LandmarkDiscoveredNotificationData> x, NotificationContext y) => NotificationsController.notificationHandlers.FocusLandmarkDiscovered(x, y)
 			}),
 			// 55
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<OtherEmpireInvestedInYourResourceNotificationData>
 			{
-				GetDescription = (Notification<OtherEmpireInvestedInYourResourceNotificationData> x, NotificationContext y) => Description_OtherEmpireInvestedInYourResource(x.Data, y),
-				CanFocus = (Notification<OtherEmpireInvestedInYourResourceNotificationData> x, NotificationContext y) => CanFocus_OtherEmpireInvestedInYourResource(x.Data, y),
-				Focus = (Notification<OtherEmpireInvestedInYourResourceNotificationData> x, NotificationContext y) => Focus_CorporationPanel(x.Data, y)
+				GetDescription = (Notification<OtherEmpireInvestedInYourResourceNotificationData> x, NotificationContext y) => NotificationsController.notificationHandlers.GetResourceInvestmentDescription(x, y),
+				CanFocus = (Notification<OtherEmpireInvestedInYourResourceNotificationData> x, NotificationContext y) => NotificationsController.notificationHandlers.CanFocusResourceInvestment(x, y),
+				Focus = (Notification<OtherEmpireInvestedInYourResourceNotificationData> x, NotificationContext y) => NotificationsController.notificationHandlers.FocusResourceInvestment(x, y)
 			}),
 			// 56
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<OtherEmpireBoughtYouAResourceDepositNotificationData>
 			{
-				GetDescription = (Notification<OtherEmpireBoughtYouAResourceDepositNotificationData> x, NotificationContext y) => Description_OtherEmpireBoughtYouAResourceDeposit(x.Data, y),
-				CanFocus = (Notification<OtherEmpireBoughtYouAResourceDepositNotificationData> x, NotificationContext y) => CanFocus_OtherEmpireBoughtYouAResourceDeposit(x.Data, y),
-				Focus = (Notification<OtherEmpireBoughtYouAResourceDepositNotificationData> x, NotificationContext y) => Focus_CorporationPanel(x.Data, y)
+				GetDescription = (Notification<OtherEmpireBoughtYouAResourceDepositNotificationData> x, NotificationContext y) => NotificationsController.notificationHandlers.GetResourceDepositBoughtDescription(x, y),
+				CanFocus = (Notification<OtherEmpireBoughtYouAResourceDepositNotificationData> x, NotificationContext y) => NotificationsController.notificationHandlers.CanFocusResourceDepositBought(x, y),
+				Focus = (Notification<OtherEmpireBoughtYouAResourceDepositNotificationData> x, NotificationContext y) => NotificationsController.notificationHandlers.FocusResourceDepositBought(x, y)
 			}),
 			// 57
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<OtherEmpireResignedNotificationData>
 			{
-				GetDescription = (Notification<OtherEmpireResignedNotificationData> x, NotificationContext y) => Description_OtherEmpireResigned(x.Data, y),
-				GetIntrusiveWindow = () => Alert_OtherEmpireResigned
+				GetDescription = (Notification<OtherEmpireResignedNotificationData> x, NotificationContext y) => NotificationsController.notificationHandlers.GetOtherEmpireResignedDescription(x, y),
+				GetIntrusiveWindow = () => NotificationsController.notificationHandlers.GetOtherEmpireResignedWindow()
 			}),
 			// 58
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<OtherFactionEvolutionNotification>
 			{
 				IsStackable = true,
-				GetDescription = (Notification<OtherFactionEvolutionNotification> x, NotificationContext y) => Description_OtherFactionEvolution(x.Data, y)
+				GetDescription = (Notification<OtherFactionEvolutionNotification> x, NotificationContext y) => NotificationsController.notificationHandlers.GetOtherFactionEvolutionDescription(x, y)
 			}),
 			// 59
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<PollutionAtmosphereIncreasedFirstTimeNotificationData>
 			{
-				GetIntrusiveWindow = () => Alert_AtmospherePollutionIncreasedFirstTime,
-				GetDescription = (Notification<PollutionAtmosphereIncreasedFirstTimeNotificationData> x, NotificationContext y) => Description_AtmospherePollutionIncreased(x.Data, y),
+				GetIntrusiveWindow = () => NotificationsController.notificationHandlers.GetOtherFactionEvolutionWindow(),
+				GetDescription = (Notification<PollutionAtmosphereIncreasedFirstTimeNotificationData> x, NotificationContext y) => NotificationsController.notificationHandlers.GetPollutionAtmosphereFirstTimeDescription(x, y),
 			}),
 			// 60
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<PollutionAtmosphereIncreasedNotificationData>
 			{
-				GetDescription = (Notification<PollutionAtmosphereIncreasedNotificationData> x, NotificationContext y) => Description_AtmospherePollutionIncreased(x.Data, y),
+				GetDescription = (Notification<PollutionAtmosphereIncreasedNotificationData> x, NotificationContext y) => NotificationsController.notificationHandlers.GetPollutionAtmosphereDescription(x, y),
 			}),
 			// 61
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<PollutionTerritoryIncreasedNotificationData>
 			{
-				CanFocus = (Notification<PollutionTerritoryIncreasedNotificationData> x, NotificationContext y) => CanFocus_Notification(x, y),
-				Focus = (Notification<PollutionTerritoryIncreasedNotificationData> x, NotificationContext y) => Focus_State_Pollution(x.Data, y),
-				GetDescription = (Notification<PollutionTerritoryIncreasedNotificationData> x, NotificationContext y) => Description_TerritoryPollutionIncreased(x.Data, y)
+				CanFocus = (Notification<PollutionTerritoryIncreasedNotificationData> x, NotificationContext y) => NotificationsController.notificationHandlers.CanFocusPollutionTerritory(x, y),
+				Focus = (Notification<PollutionTerritoryIncreasedNotificationData> x, NotificationContext y) => NotificationsController.notificationHandlers.FocusPollutionTerritory(x, y),
+				GetDescription = (Notification<PollutionTerritoryIncreasedNotificationData> x, NotificationContext y) => NotificationsController.notificationHandlers.GetPollutionTerritoryDescription(x, y)
 			}),
 			// 62
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<PopulationGainNotificationData>
 			{
 				IsStackable = true,
-				GetContextTitle = (Notification<PopulationGainNotificationData> x, NotificationContext y) => ContextTitle_Citizens(x.Data, y),
-				GetDescription = (Notification<PopulationGainNotificationData> x, NotificationContext y) => Description_PopulationGain(x.Data, y),
+				GetContextTitle = (Notification<PopulationGainNotificationData> x, NotificationContext y) => NotificationsController.notificationHandlers.GetPopulationGainTitle(x, y),
+				GetDescription = (Notification<PopulationGainNotificationData> x, NotificationContext y) => NotificationsController.notificationHandlers.GetPopulationGainDescription(x, y),
 				CanAutoFocus = true,
-				Focus = (Notification<PopulationGainNotificationData> x, NotificationContext y) => Focus_PopulationGain(x.Data, y)
+				Focus = (Notification<PopulationGainNotificationData> x, NotificationContext y) => NotificationsController.notificationHandlers.FocusPopulationGain(x, y)
 			}),
 			// 63
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<PopulationLossMigrationNotificationData>
 			{
 				IsStackable = true,
-				GetContextTitle = (Notification<PopulationLossMigrationNotificationData> x, NotificationContext y) => ContextTitle_Migration(x.GameEntityGUID, y),
-				GetDescription = (Notification<PopulationLossMigrationNotificationData> x, NotificationContext y) => Description_PopulationLossMigration(x.Data, y),
+				GetContextTitle = (Notification<PopulationLossMigrationNotificationData> x, NotificationContext y) => NotificationsController.notificationHandlers.GetPopulationLossMigrationTitle(x, y),
+				GetDescription = (Notification<PopulationLossMigrationNotificationData> x, NotificationContext y) => NotificationsController.notificationHandlers.GetPopulationLossMigrationDescription(x, y),
 				CanAutoFocus = true,
-				Focus = (Notification<PopulationLossMigrationNotificationData> x, NotificationContext y) => Focus_City(x.Data.CityGUID, y)
+				Focus = (Notification<PopulationLossMigrationNotificationData> x, NotificationContext y) => NotificationsController.notificationHandlers.FocusPopulationLossMigration(x, y)
 			}),
 			// 64
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<PopulationLossStarvationNotificationData>
 			{
 				IsStackable = true,
-				GetContextTitle = (Notification<PopulationLossStarvationNotificationData> x, NotificationContext y) => ContextTitle_Starvation(x.GameEntityGUID, y),
-				GetDescription = (Notification<PopulationLossStarvationNotificationData> x, NotificationContext y) => Description_PopulationLossStarvation(x.Data, y),
+				GetContextTitle = (Notification<PopulationLossStarvationNotificationData> x, NotificationContext y) => NotificationsController.notificationHandlers.GetPopulationLossStarvationTitle(x, y),
+				GetDescription = (Notification<PopulationLossStarvationNotificationData> x, NotificationContext y) => NotificationsController.notificationHandlers.GetPopulationLossStarvationDescription(x, y),
 				CanAutoFocus = true,
-				Focus = (Notification<PopulationLossStarvationNotificationData> x, NotificationContext y) => Focus_City(x.Data.CityGUID, y)
+				Focus = (Notification<PopulationLossStarvationNotificationData> x, NotificationContext y) => NotificationsController.notificationHandlers.FocusPopulationLossStarvation(x, y)
 			}),
 			// 65
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<PopulationStolenNotificationData>
 			{
 				IsStackable = true,
-				GetTitle = (Notification<PopulationStolenNotificationData> x, NotificationContext y) => Title_CitizenStolen(x.Data, y),
-				GetDescription = (Notification<PopulationStolenNotificationData> x, NotificationContext y) => Description_CitizenStolen(x.Data, y),
-				Focus = (Notification<PopulationStolenNotificationData> x, NotificationContext y) => Focus_CentralTile(x.Data.TerritoryGUID.ToArray(), y)
+				GetTitle = (Notification<PopulationStolenNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.deu(x, y),
+				GetDescription = (Notification<PopulationStolenNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dev(x, y),
+				Focus = (Notification<PopulationStolenNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dew(x, y)
 			}),
 			// 66
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<PreparingNuclearStrikeNotificationData>
 			{
 				IsStackable = true,
 				CanAutoFocus = true,
-				GetTitle = (Notification<PreparingNuclearStrikeNotificationData> x, NotificationContext y) => Title_PreparingNuclearStrike(),
-				GetDescription = (Notification<PreparingNuclearStrikeNotificationData> x, NotificationContext y) => Description_PreparingNuclearStrike(),
-				Focus = (Notification<PreparingNuclearStrikeNotificationData> x, NotificationContext y) => Focus_NuclearLaunchComplex()
+				GetTitle = (Notification<PreparingNuclearStrikeNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dex(x, y),
+				GetDescription = (Notification<PreparingNuclearStrikeNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dey(x, y),
+				Focus = (Notification<PreparingNuclearStrikeNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dez(x, y)
 			}),
 			// 67
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<RansackedNotificationData>
 			{
 				CanAutoFocus = true,
-				Focus = (Notification<RansackedNotificationData> x, NotificationContext y) => Focus_PointOfInterest(x.Data, y)
+				Focus = (Notification<RansackedNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dfa(x, y)
 			}),
 			// 68
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<RansackSuccessfulByYouNotificationData>
 			{
 				IsStackable = true,
 				CanAutoFocus = true,
-				Focus = (Notification<RansackSuccessfulByYouNotificationData> x, NotificationContext y) => Focus_PointOfInterest(x.Data, y),
-				GetNarratorData = (Notification<RansackSuccessfulByYouNotificationData> x, NotificationContext y) => NarratorData_RansackSuccesful
+				Focus = (Notification<RansackSuccessfulByYouNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dfb(x, y),
+				GetNarratorData = (Notification<RansackSuccessfulByYouNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dfc(x, y)
 			}),
 			// 69
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<RansackSuccessfulOnYouNotificationData>
 			{
 				IsStackable = true,
 				CanAutoFocus = true,
-				Focus = (Notification<RansackSuccessfulOnYouNotificationData> x, NotificationContext y) => Focus_PointOfInterest(x.Data, y)
+				Focus = (Notification<RansackSuccessfulOnYouNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dfd(x, y)
 			}),
 			// 70
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<ReligiousConversionStartedNotificationData>
 			{
 				IsStackable = true,
-				GetDescription = (Notification<ReligiousConversionStartedNotificationData> x, NotificationContext y) => Description_ReligionConversion(x.Data, y),
-				Focus = (Notification<ReligiousConversionStartedNotificationData> x, NotificationContext y) => Focus_ReligionConversion(x.Data, y)
+				GetDescription = (Notification<ReligiousConversionStartedNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dfe(x, y),
+				Focus = (Notification<ReligiousConversionStartedNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dff(x, y)
 			}),
 			// 71
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<ReligiousConversionEndedNotificationData>
@@ -617,30 +627,30 @@ namespace Cyrotor.Mercury.UI
 				GetTitle = (Notification<ReligiousConversionEndedNotificationData> x, NotificationContext y) => "%ReligionConversionEndedNotificationTitle",
 				GetDescription = (Notification<ReligiousConversionEndedNotificationData> x, NotificationContext y) => "%ReligionConversionEndedNotificationDescription",
 				IsStackable = true,
-				Focus = (Notification<ReligiousConversionEndedNotificationData> x, NotificationContext y) => Focus_City(x.GameEntityGUID, y)
+				Focus = (Notification<ReligiousConversionEndedNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dfi(x, y)
 			}),
 			// 72
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<RentLastTurnNotificationData>
 			{
-				Focus = (Notification<RentLastTurnNotificationData> x, NotificationContext y) => Focus_RentNextTurn(x.Data, y),
+				Focus = (Notification<RentLastTurnNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dfj(x, y),
 			}),
 			// 73
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<RevolutionFinishedNotificationData>
 			{
-				GetIntrusiveWindow = () => Alert_RevolutionFinished,
-				Focus = (Notification<RevolutionFinishedNotificationData> x, NotificationContext y) => Focus_RevolutionFinished(x.Data, y),
+				GetIntrusiveWindow = () => NotificationsController.psCallbacks.dfk(),
+				Focus = (Notification<RevolutionFinishedNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dfl(x, y),
 			}),
 			// 74
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<RevolutionHappeningNotificationData>
 			{
-				GetIntrusiveWindow = () => Alert_RevolutionHappening,
-				GetNarratorData = (Notification<RevolutionHappeningNotificationData> x, NotificationContext y) => NarratorData_RevolutionHappening,
-				Focus = (Notification<RevolutionHappeningNotificationData> x, NotificationContext y) => Focus_RevolutionHappening(x.Data, y)
+				GetIntrusiveWindow = () => NotificationsController.psCallbacks.dfm(),
+				GetNarratorData = (Notification<RevolutionHappeningNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dfn(x, y),
+				Focus = (Notification<RevolutionHappeningNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dfo(x, y)
 			}),
 			// 75
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<RevolutionIsComingNotificationData>
 			{
-				Focus = (Notification<RevolutionIsComingNotificationData> x, NotificationContext y) => Focus_RevolutionIsComing(x.Data, y),
+				Focus = (Notification<RevolutionIsComingNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dfp(x, y),
 			}),
 			// 76
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<StatusCategoryCanceledNotificationData>
@@ -650,20 +660,20 @@ namespace Cyrotor.Mercury.UI
 			// 77
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<TechnologyCompletedNotificationData>
 			{
-				GetIntrusiveWindow = () => Alert_TechnologyCompleted,
-				GetNarratorData = (Notification<TechnologyCompletedNotificationData> x, NotificationContext y) => NarratorData_TechnologyCompleted,
+				GetIntrusiveWindow = () => NotificationsController.psCallbacks.dfq(),
+				GetNarratorData = (Notification<TechnologyCompletedNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dfr(x, y),
 				GetTitle = (Notification<TechnologyCompletedNotificationData> x, NotificationContext y) => "%TechnologyCompletedNotificationTitle",
-				GetLongDescription = (Notification<TechnologyCompletedNotificationData> x, NotificationContext y) => LongDescription_TechnologyCompleted(x.Data, y),
-				GetArtwork = (Notification<TechnologyCompletedNotificationData> x, NotificationContext y) => Artwork_TechnologyCompleted(x.Data, y),
-				Focus = (Notification<TechnologyCompletedNotificationData> x, NotificationContext y) => Focus_TechCompleted(x.Data),
+				GetLongDescription = (Notification<TechnologyCompletedNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dft(x, y),
+				GetArtwork = (Notification<TechnologyCompletedNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dfu(x, y),
+				Focus = (Notification<TechnologyCompletedNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dfv(x, y),
 			}),
 			// 78
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<TenetChosenNotificationData>
 			{
-				GetIntrusiveWindow = () => Alert_TenetChosen,
-				GetTitle = (Notification<TenetChosenNotificationData> x, NotificationContext y) => Title_TechnologyCompleted(x.Data, y),
-				GetDescription = (Notification<TenetChosenNotificationData> x, NotificationContext y) => Description_TechnologyCompleted(x.Data, y),
-				Focus = (Notification<TenetChosenNotificationData> x, NotificationContext y) => Focus_TenetChosen(x.Data, y)
+				GetIntrusiveWindow = () => NotificationsController.psCallbacks.dfw(),
+				GetTitle = (Notification<TenetChosenNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dfx(x, y),
+				GetDescription = (Notification<TenetChosenNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dfy(x, y),
+				Focus = (Notification<TenetChosenNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dfz(x, y)
 			}),
 			// 79
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<TradeNotificationData>
@@ -671,61 +681,61 @@ namespace Cyrotor.Mercury.UI
 				IsStackable = true,
 				GetDescription = (Notification<TradeNotificationData> x, NotificationContext y) => tradeForwardNotificationDataDescription,
 				CanAutoFocus = true,
-				Focus = (Notification<TradeNotificationData> x, NotificationContext y) => Focus_Notification(x, y),
+				Focus = (Notification<TradeNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dgb(x, y),
 			}),
 			// 80
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<TradeRoadDestroyedOriginNotificationData>
 			{
 				IsStackable = true,
 				GetDescription = (Notification<TradeRoadDestroyedOriginNotificationData> x, NotificationContext y) => tradeForwardNotificationDataDescription,
-				Focus = (Notification<TradeRoadDestroyedOriginNotificationData> x, NotificationContext y) => Focus_Notification(x, y)
+				Focus = (Notification<TradeRoadDestroyedOriginNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dgd(x, y)
 			}),
 			// 81
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<TradeRoadDestroyedDestinationNotificationData>
 			{
 				IsStackable = true,
 				GetDescription = (Notification<TradeRoadDestroyedDestinationNotificationData> x, NotificationContext y) => tradeForwardNotificationDataDescription,
-				Focus = (Notification<TradeRoadDestroyedDestinationNotificationData> x, NotificationContext y) => Focus_Notification(x, y)
+				Focus = (Notification<TradeRoadDestroyedDestinationNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dgf(x, y)
 			}),
 			// 82
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<TradeRoadFreezedOriginNotificationData>
 			{
 				IsStackable = true,
 				GetDescription = (Notification<TradeRoadFreezedOriginNotificationData> x, NotificationContext y) => tradeForwardNotificationDataDescription,
-				Focus = (Notification<TradeRoadFreezedOriginNotificationData> x, NotificationContext y) => Focus_Notification(x, y)
+				Focus = (Notification<TradeRoadFreezedOriginNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dgh(x, y)
 			}),
 			// 83
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<TradeRoadFreezedDestinationNotificationData>
 			{
 				IsStackable = true,
 				GetDescription = (Notification<TradeRoadFreezedDestinationNotificationData> x, NotificationContext y) => tradeForwardNotificationDataDescription,
-				Focus = (Notification<TradeRoadFreezedDestinationNotificationData> x, NotificationContext y) => Focus_Notification(x, y)
+				Focus = (Notification<TradeRoadFreezedDestinationNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dgj(x, y)
 			}),
 			// 84
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<TradeRansackGainedNotificationData>
 			{
 				IsStackable = true,
-				GetStackableDescription = (Notification[] x, int y) => Description_StackableRansack(x),
+				GetStackableDescription = (Notification[] x, int y) => NotificationsController.psCallbacks.dgk(x, y),
 				CanAutoFocus = true,
-				Focus = (Notification<TradeRansackGainedNotificationData> x, NotificationContext y) => Focus_PointOfInterest(x.Data, y)
+				Focus = (Notification<TradeRansackGainedNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dgl(x, y)
 			}),
 			// 85
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<YourEmpireHasBeenEliminatedNotificationData>
 			{
-				GetIntrusiveWindow = () => Alert_YourEmpireHasBeenEliminated,
-				GetDescription = (Notification<YourEmpireHasBeenEliminatedNotificationData> x, NotificationContext y) => Description_YourEmpireIsIllForcedToSurrender(x.Data, y),
+				GetIntrusiveWindow = () => NotificationsController.psCallbacks.dgm(),
+				GetDescription = (Notification<YourEmpireHasBeenEliminatedNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dgn(x, y),
 			}),
 			// 86
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<FameChallengeResultNotificationData>
 			{
-				GetDescription = (Notification<FameChallengeResultNotificationData> x, NotificationContext y) => Description_FameChallengeResult(x.Data, y),
-				Focus = (Notification<FameChallengeResultNotificationData> x, NotificationContext y) => Focus_DeedWon(x.Data, y),
+				GetDescription = (Notification<FameChallengeResultNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dgo(x, y),
+				Focus = (Notification<FameChallengeResultNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dgp(x, y),
 			}),
 			// 87
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<MoodMessageNotificationData>
 			{
-				GetDescription = (Notification<MoodMessageNotificationData> x, NotificationContext y) => Description_MoodMessage(x.Data, y),
-				Focus = (Notification<MoodMessageNotificationData> x, NotificationContext y) => Focus_MoodMessage(x.Data, y),
+				GetDescription = (Notification<MoodMessageNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetMoodMessageDescription(x, y),
+				Focus = (Notification<MoodMessageNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.ShowMoodMessageDiplomacy(x, y),
 				IsStackable = true,
 			}),
 			// 88
@@ -745,143 +755,143 @@ namespace Cyrotor.Mercury.UI
 			// 90
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<DemandsReceivedNotificationData>
 			{
-				GetDescription = (Notification<DemandsReceivedNotificationData> x, NotificationContext y) => Description_DemandsReceived(x.Data, y),
-				Focus = ((Notification<DemandsReceivedNotificationData> x, NotificationContext y) => Focus_DemandsReceived(x.Data, y)),
+				GetDescription = (Notification<DemandsReceivedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetDemandsReceivedDescription(x, y),
+				Focus = ((Notification<DemandsReceivedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.ShowDemandsReceivedDiplomacy(x, y),
 			}),
 			// 91
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<VassalageBrokenBetweenThirdPartiesNotificationData>
 			{
-				GetDescription = (Notification<VassalageBrokenBetweenThirdPartiesNotificationData> x, NotificationContext y) => Description_VassalageBrokenBetweenThirdParties(x.Data, y),
+				GetDescription = (Notification<VassalageBrokenBetweenThirdPartiesNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetVassalageBrokenBetweenThirdPartiesDescription(x, y),
 			}),
 			// 92
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<WarEndedByWhitePeaceNotificationData>
 			{
-				Focus = (Notification<WarEndedByWhitePeaceNotificationData> x, NotificationContext y) => Focus_State_Big_5(x.Data, y),
-				GetIntrusiveWindow = () => Alert_WarEndedByWhitePeace,
-				GetTitle = (Notification<WarEndedByWhitePeaceNotificationData> x, NotificationContext y) => Title_WarEndedByWhitePeace(x.Data, y),
-				GetDescription = (Notification<WarEndedByWhitePeaceNotificationData> x, NotificationContext y) => Description_WarEndedByWhitePeace(x.Data, y),
+				Focus = (Notification<WarEndedByWhitePeaceNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.ShowWarEndedByWhitePeaceDiplomacy(x, y),
+				GetIntrusiveWindow = () => NotificationsController.notificationCallbacks.GetWarEndedByWhitePeaceWindow(),
+				GetTitle = (Notification<WarEndedByWhitePeaceNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetWarEndedByWhitePeaceTitle(x, y),
+				GetDescription = (Notification<WarEndedByWhitePeaceNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetWarEndedByWhitePeaceDescription(x, y),
 			}),
 			// 93
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<WarEndedBySurrenderNotificationData>
 			{
-				Focus = (Notification<WarEndedBySurrenderNotificationData> x, NotificationContext y) => Focus_State_Big_5(x.Data, y),
-				GetIntrusiveWindow = () => Alert_WarEndedBySurrender,
-				GetTitle = (Notification<WarEndedBySurrenderNotificationData> x, NotificationContext y) => Title_WarEndedBySurrender(x.Data, y),
-				GetDescription = (Notification<WarEndedBySurrenderNotificationData> x, NotificationContext y) => Description_WarEndedBySurrender(x.Data, y),
+				Focus = (Notification<WarEndedBySurrenderNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.ShowWarEndedBySurrenderDiplomacy(x, y),
+				GetIntrusiveWindow = () => NotificationsController.notificationCallbacks.GetWarEndedBySurrenderWindow(),
+				GetTitle = (Notification<WarEndedBySurrenderNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetWarEndedBySurrenderTitle(x, y),
+				GetDescription = (Notification<WarEndedBySurrenderNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetWarEndedBySurrenderDescription(x, y),
 			}),
 			// 94
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<WarEndedBySubmissionNotificationData>
 			{
-				GetDescription = (Notification<WarEndedBySubmissionNotificationData> x, NotificationContext y) => Description_WarEndedBySubmission(x.Data, y),
+				GetDescription = (Notification<WarEndedBySubmissionNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetWarEndedBySubmissionDescription(x, y),
 			}),
 			// 95
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<WarDeclaredBetweenThirdPartiesNotificationData>
 			{
-				GetDescription = (Notification<WarDeclaredBetweenThirdPartiesNotificationData> x, NotificationContext y) => Description_WarDeclaredBetweenThirdParties(x.Data, y),
+				GetDescription = (Notification<WarDeclaredBetweenThirdPartiesNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetWarDeclaredBetweenThirdPartiesDescription(x, y),
 			}),
 			// 96
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<WarEndedBetweenThirdPartiesNotificationData>
 			{
-				GetDescription = (Notification<WarEndedBetweenThirdPartiesNotificationData> x, NotificationContext y) => Description_WarEndedBetweenThirdParties(x.Data, y),
+				GetDescription = (Notification<WarEndedBetweenThirdPartiesNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetWarEndedBetweenThirdPartiesDescription(x, y),
 			}),
 			// 97
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<AllianceBrokenNotificationData>
 			{
-				GetTitle = (Notification<AllianceBrokenNotificationData> x, NotificationContext y) => Title_AllianceBroken(x.Data, y),
-				GetDescription = (Notification<AllianceBrokenNotificationData> x, NotificationContext y) => Description_AllianceBroken(x.Data, y),
+				GetTitle = (Notification<AllianceBrokenNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetAllianceBrokenTitle(x, y),
+				GetDescription = (Notification<AllianceBrokenNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetAllianceBrokenDescription(x, y),
 			}),
 			// 98
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<AllianceEndedBetweenThirdPartiesNotificationData>
 			{
-				GetDescription = (Notification<AllianceEndedBetweenThirdPartiesNotificationData> x, NotificationContext y) => Description_AllianceEndedBetweenThirdParties(x.Data, y),
+				GetDescription = (Notification<AllianceEndedBetweenThirdPartiesNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetAllianceEndedBetweenThirdPartiesDescription(x, y),
 			}),
 			// 99
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<AllianceStartedNotificationData>
 			{
-				GetDescription = (Notification<AllianceStartedNotificationData> x, NotificationContext y) => Description_AllianceStarted(x.Data, y),
+				GetDescription = (Notification<AllianceStartedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetAllianceStartedDescription(x, y),
 			}),
 			// 100
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<OpponentBadgeUpdatedNotificationData>
 			{
-				GetDescription = (Notification<OpponentBadgeUpdatedNotificationData> x, NotificationContext y) => Description_OpponentBadgeUpdated(x.Data, y),
-				Focus = (Notification<OpponentBadgeUpdatedNotificationData> x, NotificationContext y) => Focus_OpponentBadgeUpdated(x.Data, y)
+				GetDescription = (Notification<OpponentBadgeUpdatedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetOpponentBadgeUpdatedDescription(x, y),
+				Focus = (Notification<OpponentBadgeUpdatedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.ShowOpponentBadgeUpdatedDiplomacy(x, y)
 			}),
 			// 101
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<DemandsAcceptedNotificationData>
 			{
-				GetTitle = (Notification<DemandsAcceptedNotificationData> x, NotificationContext y) => Title_DemandsAccepted(x.Data, y),
-				GetDescription = (Notification<DemandsAcceptedNotificationData> x, NotificationContext y) => Description_DemandsAccepted(x.Data, y),
+				GetTitle = (Notification<DemandsAcceptedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetDemandsAcceptedTitle(x, y),
+				GetDescription = (Notification<DemandsAcceptedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetDemandsAcceptedDescription(x, y),
 			}),
 			// 102
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<MilitaryAgreementsDowngradedNotificationData>
 			{
-				GetTitle = (Notification<MilitaryAgreementsDowngradedNotificationData> x, NotificationContext y) => Title_MilitaryAgreementsDowngraded(x.Data, y),
-				GetDescription = (Notification<MilitaryAgreementsDowngradedNotificationData> x, NotificationContext y) => Description_MilitaryAgreementsDowngraded(x.Data, y),
+				GetTitle = (Notification<MilitaryAgreementsDowngradedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetMilitaryAgreementsDowngradedTitle(x, y),
+				GetDescription = (Notification<MilitaryAgreementsDowngradedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetMilitaryAgreementsDowngradedDescription(x, y),
 			}),
 			// 103
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<EconomicalAgreementsDowngradedNotificationData>
 			{
-				GetTitle = (Notification<EconomicalAgreementsDowngradedNotificationData> x, NotificationContext y) => Title_EconomicalAgreementsDowngraded(x.Data, y),
-				GetDescription = (Notification<EconomicalAgreementsDowngradedNotificationData> x, NotificationContext y) => Description_EconomicalAgreementsDowngraded(x.Data, y),
+				GetTitle = (Notification<EconomicalAgreementsDowngradedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetEconomicalAgreementsDowngradedTitle(x, y),
+				GetDescription = (Notification<EconomicalAgreementsDowngradedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetEconomicalAgreementsDowngradedDescription(x, y),
 			}),
 			// 104
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<CulturalAgreementsDowngradedNotificationData>
 			{
-				GetTitle = (Notification<CulturalAgreementsDowngradedNotificationData> x, NotificationContext y) => Title_CulturalAgreementsDowngraded(x.Data, y),
-				GetDescription = (Notification<CulturalAgreementsDowngradedNotificationData> x, NotificationContext y) => Description_CulturalAgreementsDowngraded(x.Data, y),
+				GetTitle = (Notification<CulturalAgreementsDowngradedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetCulturalAgreementsDowngradedTitle(x, y),
+				GetDescription = (Notification<CulturalAgreementsDowngradedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetCulturalAgreementsDowngradedDescription(x, y),
 			}),
 			// 105
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<InformationAgreementsDowngradedNotificationData>
 			{
-				GetTitle = (Notification<InformationAgreementsDowngradedNotificationData> x, NotificationContext y) => Title_InformationAgreementsDowngraded(x.Data, y),
-				GetDescription = (Notification<InformationAgreementsDowngradedNotificationData> x, NotificationContext y) => Description_InformationAgreementsDowngraded(x.Data, y),
+				GetTitle = (Notification<InformationAgreementsDowngradedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetInformationAgreementsDowngradedTitle(x, y),
+				GetDescription = (Notification<InformationAgreementsDowngradedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetInformationAgreementsDowngradedDescription(x, y),
 			}),
 			// 106
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<DemandsWithdrawnNotificationData>
 			{
-				GetTitle = (Notification<DemandsWithdrawnNotificationData> x, NotificationContext y) => Title_DemandsWithdrawn(x.Data, y),
-				GetDescription = (Notification<DemandsWithdrawnNotificationData> x, NotificationContext y) => Description_DemandsWithdrawn(x.Data, y),
+				GetTitle = (Notification<DemandsWithdrawnNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetDemandsWithdrawnTitle(x, y),
+				GetDescription = (Notification<DemandsWithdrawnNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetDemandsWithdrawnDescription(x, y),
 			}),
 			// 107
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<GrievanceRenouncedNotificationData>
 			{
-				GetTitle = (Notification<GrievanceRenouncedNotificationData> x, NotificationContext y) => Title_GrievanceRenounced(x.Data, y),
-				GetDescription = (Notification<GrievanceRenouncedNotificationData> x, NotificationContext y) => Description_GrievanceRenounced(x.Data, y),
+				GetTitle = (Notification<GrievanceRenouncedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetGrievanceRenouncedTitle(x, y),
+				GetDescription = (Notification<GrievanceRenouncedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetGrievanceRenouncedDescription(x, y),
 			}),
 			// 108
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<OpponentMoraleLowNotificationData>
 			{
-				GetDescription = (Notification<OpponentMoraleLowNotificationData> x, NotificationContext y) => Description_OpponentMoraleLow(x.Data, y),
+				GetDescription = (Notification<OpponentMoraleLowNotificationData> x, NotificationContext y) => NotificationsController.GetOpponentMoraleLowDescription(x, y),
 			}),
 			// 109
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<YourMoraleLowNotificationData>
 			{
-				GetDescription = (Notification<YourMoraleLowNotificationData> x, NotificationContext y) => Description_YourMoraleLow(x.Data, y),
+				GetDescription = (Notification<YourMoraleLowNotificationData> x, NotificationContext y) => NotificationsController.GetYourMoraleLowDescription(x, y),
 			}),
 			// 110
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<StateShareTutorialNotificationData>
 			{
-				GetIntrusiveWindow = () => Alert_StateShareTutorial,
+				GetIntrusiveWindow = () => NotificationsController.GetStateShareTutorialWindow(),
 			}),
 			// 111
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<OtherEmpireInvestedInYourResourceNotificationData>
 			{
-				GetDescription = (Notification<OtherEmpireInvestedInYourResourceNotificationData> x, NotificationContext y) => Description_OtherEmpireInvestedInYourResource(x.Data, y),
-				CanFocus = (Notification<OtherEmpireInvestedInYourResourceNotificationData> x, NotificationContext y) => CanFocus_OtherEmpireInvestedInYourResource(x.Data, y),
-				Focus = (Notification<OtherEmpireInvestedInYourResourceNotificationData> x, NotificationContext y) => Focus_CorporationPanel(x.Data, y)
+				GetDescription = (Notification<OtherEmpireInvestedInYourResourceNotificationData> x, NotificationContext y) => NotificationsController.notificationHandlers.GetResourceInvestmentDescription(x, y),
+				CanFocus = (Notification<OtherEmpireInvestedInYourResourceNotificationData> x, NotificationContext y) => NotificationsController.notificationHandlers.CanFocusResourceInvestment(x, y),
+				Focus = (Notification<OtherEmpireInvestedInYourResourceNotificationData> x, NotificationContext y) => NotificationsController.notificationHandlers.FocusResourceInvestment(x, y)
 			}),
 			// 112
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<OtherEmpireBoughtYouAResourceDepositNotificationData>
 			{
-				GetDescription = (Notification<OtherEmpireBoughtYouAResourceDepositNotificationData> x, NotificationContext y) => Description_OtherEmpireBoughtYouAResourceDeposit(x.Data, y),
-				CanFocus = (Notification<OtherEmpireBoughtYouAResourceDepositNotificationData> x, NotificationContext y) => CanFocus_OtherEmpireBoughtYouAResourceDeposit(x.Data, y),
-				Focus = (Notification<OtherEmpireBoughtYouAResourceDepositNotificationData> x, NotificationContext y) => Focus_CorporationPanel(x.Data, y)
+				GetDescription = (Notification<OtherEmpireBoughtYouAResourceDepositNotificationData> x, NotificationContext y) => NotificationsController.notificationHandlers.GetResourceDepositBoughtDescription(x, y),
+				CanFocus = (Notification<OtherEmpireBoughtYouAResourceDepositNotificationData> x, NotificationContext y) => NotificationsController.notificationHandlers.CanFocusResourceDepositBought(x, y),
+				Focus = (Notification<OtherEmpireBoughtYouAResourceDepositNotificationData> x, NotificationContext y) => NotificationsController.notificationHandlers.FocusResourceDepositBought(x, y)
 			}),
 			// 113
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<ArmyStartsStealingTerritoryNotificationData>
 			{
-				GetDescription = (Notification<ArmyStartsStealingTerritoryNotificationData> x, NotificationContext y) => Description_ArmyStartsStealingTerritory(x.Data, y),
-				CanFocus = (Notification<ArmyStartsStealingTerritoryNotificationData> x, NotificationContext y) => CanFocus_ArmyStartsStealingTerritory(x.Data, y),
+				GetDescription = (Notification<ArmyStartsStealingTerritoryNotificationData> x, NotificationContext y) => NotificationsController.GetArmyStartsStealingTerritoryDescription(x, y),
+				CanFocus = (Notification<ArmyStartsStealingTerritoryNotificationData> x, NotificationContext y) => NotificationsController.CanFocusArmyStartsStealingTerritory(x, y),
 			}),
 		};
 	}

@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.UI
     public partial class NotificationsController : INotificationsController
     {
 		
-		private bool FocusArmyLostAtSea(Interop.Notification<ArmyLostAtSeaNotificationData> notif, NotificationContext context)
+		private static bool FocusArmyLostAtSea(Interop.Notification<ArmyLostAtSeaNotificationData> notif, NotificationContext context)
 		{
 			int num;
 			// The army may already be gone from the presentation snapshot by the time the
@@ -30,7 +30,7 @@ namespace Cyrotor.Mercury.UI
 			return true;
 		}
 
-		private bool FocusArmyLostAtSeaDestroyed(Interop.Notification<ArmyLostAtSeaDestroyedNotificationData> notif, NotificationContext context)
+		private static bool FocusArmyLostAtSeaDestroyed(Interop.Notification<ArmyLostAtSeaDestroyedNotificationData> notif, NotificationContext context)
 		{
 			// A negative tile index means no position was recorded for the destroyed army, so
 			// there is nothing to focus on.
@@ -44,7 +44,7 @@ namespace Cyrotor.Mercury.UI
 			return true;
 		}
 
-		private bool FocusArmyRetreatDestroyed(Interop.Notification<ArmyRetreatDestroyedNotificationData> notif, NotificationContext context)
+		private static bool FocusArmyRetreatDestroyed(Interop.Notification<ArmyRetreatDestroyedNotificationData> notif, NotificationContext context)
 		{
 			if (notif.Data.TileIndex < 0)
 			{
@@ -56,7 +56,7 @@ namespace Cyrotor.Mercury.UI
 			return true;
 		}
 
-		private bool FocusArmyTrespassingDestroyed(Interop.Notification<ArmyTrespassingDestroyedNotificationData> notif, NotificationContext context)
+		private static bool FocusArmyTrespassingDestroyed(Interop.Notification<ArmyTrespassingDestroyedNotificationData> notif, NotificationContext context)
 		{
 			if (notif.Data.TileIndex < 0)
 			{
@@ -68,12 +68,12 @@ namespace Cyrotor.Mercury.UI
 			return true;
 		}
 
-		private IIntrusiveWindow GetArtificialWonderUnlockedWindow()
+		private static IIntrusiveWindow GetArtificialWonderUnlockedWindow()
 		{
 			return WindowsUtils.GetWindow<NotificationImmersiveWindow>();
 		}
 
-		private bool OpenArtificialWonders(Interop.Notification<ArtificialWonderUnlockedNotificationData> notif, NotificationContext context)
+		private static bool OpenArtificialWonders(Interop.Notification<ArtificialWonderUnlockedNotificationData> notif, NotificationContext context)
 		{
 			// The cursor is reset before opening the wonders window so no army or diplomatic
 			// cursor stays active over it.
@@ -82,12 +82,12 @@ namespace Cyrotor.Mercury.UI
 			return true;
 		}
 
-		private IIntrusiveWindow GetArtificialWonderCompletedWindow()
+		private static IIntrusiveWindow GetArtificialWonderCompletedWindow()
 		{
 			return WindowsUtils.GetWindow<NotificationImmersiveWindow>();
 		}
 
-		private string GetArtificialWonderCompletedTitle(Interop.Notification<ArtificialWonderCompletedByYouNotificationData> notif, NotificationContext context)
+		private static string GetArtificialWonderCompletedTitle(Interop.Notification<ArtificialWonderCompletedByYouNotificationData> notif, NotificationContext context)
 		{
 			UIMapper notificationUIMapper = Utils.DataUtils.GetNotificationUIMapper<ArtificialWonderCompletedByYouNotificationData>();
 			// The wonder index is used directly into the snapshot array, so it has to be in range
@@ -96,13 +96,13 @@ namespace Cyrotor.Mercury.UI
 			return Utils.TextUtils.Localize(notificationUIMapper.Title, Utils.DataUtils.GetLocalizedTitle(ptr.Definition.Name), false);
 		}
 
-		private UITexture GetArtificialWonderCompletedImage(Interop.Notification<ArtificialWonderCompletedByYouNotificationData> notif, NotificationContext context)
+		private static UITexture GetArtificialWonderCompletedImage(Interop.Notification<ArtificialWonderCompletedByYouNotificationData> notif, NotificationContext context)
 		{
 			ref ArtificialWonderInfo ptr = ref Snapshots.ArtificialWondersSnapshot.PresentationData.ArtificialWonderInfo[notif.Data.ArtificialWonderIndex];
 			return Utils.DataUtils.GetImage(ptr.Definition.Name, Helpers.DataUtils.ImageSize.Tooltip);
 		}
 
-		private NarratorData GetArtificialWonderCompletedNarrator(Interop.Notification<ArtificialWonderCompletedByYouNotificationData> notif, NotificationContext context)
+		private static NarratorData GetArtificialWonderCompletedNarrator(Interop.Notification<ArtificialWonderCompletedByYouNotificationData> notif, NotificationContext context)
 		{
 			ref ArtificialWonderInfo ptr = ref Snapshots.ArtificialWondersSnapshot.PresentationData.ArtificialWonderInfo[notif.Data.ArtificialWonderIndex];
 			return new NarratorData
@@ -112,26 +112,26 @@ namespace Cyrotor.Mercury.UI
 			};
 		}
 
-		private bool FocusArtificialWonderCompleted(Interop.Notification<ArtificialWonderCompletedByYouNotificationData> notif, NotificationContext context)
+		private static bool FocusArtificialWonderCompleted(Interop.Notification<ArtificialWonderCompletedByYouNotificationData> notif, NotificationContext context)
 		{
 			ref ArtificialWonderInfo ptr = ref Snapshots.ArtificialWondersSnapshot.PresentationData.ArtificialWonderInfo[notif.Data.ArtificialWonderIndex];
 			Cyrotor.Mercury.Presentation.Presentation.PresentationCameraController.CenterCameraAt(ptr.TileIndex);
 			return true;
 		}
 
-		private IIntrusiveWindow GetForcedToSurrenderWindow()
+		private static IIntrusiveWindow GetForcedToSurrenderWindow()
 		{
 			return WindowsUtils.GetWindow<NotificationImmersiveWindow>();
 		}
 
-		private string GetForcedToSurrenderTitle(Interop.Notification<ForcedToSurrenderNotificationData> notif, NotificationContext context)
+		private static string GetForcedToSurrenderTitle(Interop.Notification<ForcedToSurrenderNotificationData> notif, NotificationContext context)
 		{
 			UIMapper notificationUIMapper = Utils.DataUtils.GetNotificationUIMapper<ForcedToSurrenderNotificationData>();
 			string empireName = Utils.GameUtils.GetEmpireName(notif.Data.OtherEmpireIndex, EmpireColor.Highlighted, false, false);
 			return Utils.TextUtils.Localize(notificationUIMapper.Title, empireName, false);
 		}
 
-		private string GetForcedToSurrenderDescription(Interop.Notification<ForcedToSurrenderNotificationData> notif, NotificationContext context)
+		private static string GetForcedToSurrenderDescription(Interop.Notification<ForcedToSurrenderNotificationData> notif, NotificationContext context)
 		{
 			// The shared builder is cleared first because it is a static scratch buffer; without
 			// this, text from an earlier call would leak into this description.
@@ -181,25 +181,25 @@ namespace Cyrotor.Mercury.UI
 			return Utils.TextUtils.Localize(notificationUIMapper.Description, Utils.GameUtils.StringBuilder.ToString(), false);
 		}
 
-		private bool ShowForcedToSurrenderDiplomacy(Interop.Notification<ForcedToSurrenderNotificationData> notif, NotificationContext context)
+		private static bool ShowForcedToSurrenderDiplomacy(Interop.Notification<ForcedToSurrenderNotificationData> notif, NotificationContext context)
 		{
 			Cyrotor.Mercury.Presentation.Presentation.PresentationCursorController.ChangeToDiplomaticCursor(notif.Data.OtherEmpireIndex);
 			return true;
 		}
 
-		private IIntrusiveWindow GetArtificialWonderDestroyedWindow()
+		private static IIntrusiveWindow GetArtificialWonderDestroyedWindow()
 		{
 			return WindowsUtils.GetWindow<NotificationImmersiveWindow>();
 		}
 
-		private string GetArtificialWonderDestroyedTitle(Interop.Notification<ArtificialWonderDestroyedNotificationData> notif, NotificationContext context)
+		private static string GetArtificialWonderDestroyedTitle(Interop.Notification<ArtificialWonderDestroyedNotificationData> notif, NotificationContext context)
 		{
 			UIMapper notificationUIMapper = Utils.DataUtils.GetNotificationUIMapper<ArtificialWonderDestroyedNotificationData>();
 			ref ArtificialWonderInfo ptr = ref Snapshots.ArtificialWondersSnapshot.PresentationData.ArtificialWonderInfo[notif.Data.ArtificialWonderIndex];
 			return Utils.TextUtils.Localize(notificationUIMapper.Title, Utils.DataUtils.GetTitle(ptr.Definition.Name), false);
 		}
 
-		private string GetArtificialWonderDestroyedDescription(Interop.Notification<ArtificialWonderDestroyedNotificationData> notif, NotificationContext context)
+		private static string GetArtificialWonderDestroyedDescription(Interop.Notification<ArtificialWonderDestroyedNotificationData> notif, NotificationContext context)
 		{
 			// Non-empire causes are checked before the destroyer index, so a wonder lost to decay
 			// or an event never reports an empire even if a destroyer index is set.
@@ -225,7 +225,7 @@ namespace Cyrotor.Mercury.UI
 			return Utils.TextUtils.ErrorText("Unknown empire for ArtificialWonder destruction.");
 		}
 
-		private bool FocusArtificialWonderDestroyed(Interop.Notification<ArtificialWonderDestroyedNotificationData> notif, NotificationContext context)
+		private static bool FocusArtificialWonderDestroyed(Interop.Notification<ArtificialWonderDestroyedNotificationData> notif, NotificationContext context)
 		{
 			ref ArtificialWonderInfo ptr = ref Snapshots.ArtificialWondersSnapshot.PresentationData.ArtificialWonderInfo[notif.Data.ArtificialWonderIndex];
 			// The camera only moves to an explored tile so that clicking the notification cannot
@@ -238,12 +238,12 @@ namespace Cyrotor.Mercury.UI
 			return true;
 		}
 
-		private IIntrusiveWindow GetHolySiteDestroyedWindow()
+		private static IIntrusiveWindow GetHolySiteDestroyedWindow()
 		{
 			return WindowsUtils.GetWindow<NotificationImmersiveWindow>();
 		}
 
-		private string GetHolySiteDestroyedTitle(Interop.Notification<HolySiteDestroyedNotificationData> notif, NotificationContext context)
+		private static string GetHolySiteDestroyedTitle(Interop.Notification<HolySiteDestroyedNotificationData> notif, NotificationContext context)
 		{
 			UIMapper notificationUIMapper = Utils.DataUtils.GetNotificationUIMapper<HolySiteDestroyedNotificationData>();
 			// The territory is read through the local empire's tile info, so the notification's
@@ -254,7 +254,7 @@ namespace Cyrotor.Mercury.UI
 			return Utils.TextUtils.Localize(notificationUIMapper.Title, title, territoryName, false, false);
 		}
 
-		private string GetHolySiteDestroyedDescription(Interop.Notification<HolySiteDestroyedNotificationData> notif, NotificationContext context)
+		private static string GetHolySiteDestroyedDescription(Interop.Notification<HolySiteDestroyedNotificationData> notif, NotificationContext context)
 		{
 			// Same ordering as for artificial wonders: natural causes first, then the destroyer
 			// empire, then an error when neither applies.
@@ -278,7 +278,7 @@ namespace Cyrotor.Mercury.UI
 			return Utils.TextUtils.ErrorText("Unknown empire for holy site destruction.");
 		}
 
-		private bool FocusHolySiteDestroyed(Interop.Notification<HolySiteDestroyedNotificationData> notif, NotificationContext context)
+		private static bool FocusHolySiteDestroyed(Interop.Notification<HolySiteDestroyedNotificationData> notif, NotificationContext context)
 		{
 			// Same guard as for wonders: an unexplored holy site tile is not focused.
 			if (!Cyrotor.Mercury.Presentation.Presentation.PresentationVisibilityController.IsTileExplored(notif.Data.TileIndex))
@@ -289,12 +289,12 @@ namespace Cyrotor.Mercury.UI
 			return true;
 		}
 
-		private IIntrusiveWindow GetReligionChangedWindow()
+		private static IIntrusiveWindow GetReligionChangedWindow()
 		{
 			return WindowsUtils.GetWindow<NotificationImmersiveWindow>();
 		}
 
-		private string GetReligionChangedDescription(Interop.Notification<ReligionChangedNotificationData> notif, NotificationContext context)
+		private static string GetReligionChangedDescription(Interop.Notification<ReligionChangedNotificationData> notif, NotificationContext context)
 		{
 			UIMapper notificationUIMapper = Utils.DataUtils.GetNotificationUIMapper<ReligionChangedNotificationData>();
 			string empireName = Utils.GameUtils.GetEmpireName(notif.Data.LeaderIndex, EmpireColor.Highlighted, context == NotificationContext.Immersive, false);
@@ -307,7 +307,7 @@ namespace Cyrotor.Mercury.UI
 			});
 		}
 
-		private bool ShowReligionTenets(Interop.Notification<ReligionChangedNotificationData> notif, NotificationContext context)
+		private static bool ShowReligionTenets(Interop.Notification<ReligionChangedNotificationData> notif, NotificationContext context)
 		{
 			WindowsUtils.ShowWindow(WindowsUtils.GetWindow<ReligionTenetsScreen>(), false);
 			return true;
@@ -317,7 +317,7 @@ namespace Cyrotor.Mercury.UI
 		/// True only for a siege whose territory has no settlement the snapshot can find, since a
 		/// negative settlement index means the lookup failed.
 		/// </summary>
-		private bool IsBattleWonSiegeWithoutSettlement(Interop.Notification<BattleWonNotificationData> notif)
+		private static bool IsBattleWonSiegeWithoutSettlement(Interop.Notification<BattleWonNotificationData> notif)
 		{
 			ref TileInfo ptr = ref Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.TileInfo.Data[notif.Data.BattlePosition.ToTileIndex()];
 			// The territory index from the tile info is cast to int because the tile stores it in
@@ -326,7 +326,7 @@ namespace Cyrotor.Mercury.UI
 			return Snapshots.GameSnapshot.PresentationData.GetIndexForSettlement(ptr2.SettlementGUID) < 0 && notif.Data.IsSiege;
 		}
 
-		private string GetBattleWonTitle(Interop.Notification<BattleWonNotificationData> notif, NotificationContext context)
+		private static string GetBattleWonTitle(Interop.Notification<BattleWonNotificationData> notif, NotificationContext context)
 		{
 			UIMapper notificationUIMapper = Utils.DataUtils.GetNotificationUIMapper<BattleWonNotificationData>();
 			ref TileInfo ptr = ref Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.TileInfo.Data[notif.Data.BattlePosition.ToTileIndex()];
@@ -338,7 +338,7 @@ namespace Cyrotor.Mercury.UI
 			return Utils.TextUtils.Localize(notificationUIMapper.Title, localizedBattleName, false);
 		}
 
-		private string GetBattleWonDescription(Interop.Notification<BattleWonNotificationData> notif, NotificationContext context)
+		private static string GetBattleWonDescription(Interop.Notification<BattleWonNotificationData> notif, NotificationContext context)
 		{
 			UIMapper notificationUIMapper = Utils.DataUtils.GetNotificationUIMapper<BattleWonNotificationData>();
 			ref TileInfo ptr = ref Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.TileInfo.Data[notif.Data.BattlePosition.ToTileIndex()];
@@ -351,13 +351,13 @@ namespace Cyrotor.Mercury.UI
 			return Utils.TextUtils.Localize(notificationUIMapper.Description, localizedBattleName, empireName, (float)notif.Data.MoralGain, false, false, false);
 		}
 
-		private bool FocusBattleWon(Interop.Notification<BattleWonNotificationData> notif, NotificationContext context)
+		private static bool FocusBattleWon(Interop.Notification<BattleWonNotificationData> notif, NotificationContext context)
 		{
 			Cyrotor.Mercury.Presentation.Presentation.PresentationCameraController.FocusCameraAt(notif.Data.BattlePosition);
 			return true;
 		}
 
-		private string GetBattleLostTitle(Interop.Notification<BattleLostNotificationData> notif, NotificationContext context)
+		private static string GetBattleLostTitle(Interop.Notification<BattleLostNotificationData> notif, NotificationContext context)
 		{
 			UIMapper uIMapper;
 			// A retreat uses its own UI mapper, so its title and description differ from those of
@@ -377,14 +377,14 @@ namespace Cyrotor.Mercury.UI
 			return Utils.TextUtils.Localize(uIMapper.Title, localizedBattleName, false);
 		}
 
-		private bool IsBattleLostSiegeWithoutSettlement(Interop.Notification<BattleLostNotificationData> notif)
+		private static bool IsBattleLostSiegeWithoutSettlement(Interop.Notification<BattleLostNotificationData> notif)
 		{
 			ref TileInfo ptr = ref Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.TileInfo.Data[notif.Data.BattlePosition.ToTileIndex()];
 			ref TerritoryInfo ptr2 = ref Snapshots.GameSnapshot.PresentationData.TerritoryInfo.Data[(int)ptr.TerritoryIndex];
 			return Snapshots.GameSnapshot.PresentationData.GetIndexForSettlement(ptr2.SettlementGUID) < 0 && notif.Data.IsSiege;
 		}
 
-		private string GetBattleLostDescription(Interop.Notification<BattleLostNotificationData> notif, NotificationContext context)
+		private static string GetBattleLostDescription(Interop.Notification<BattleLostNotificationData> notif, NotificationContext context)
 		{
 			UIMapper uIMapper;
 			if (notif.Data.IsRetreat)
@@ -401,13 +401,13 @@ namespace Cyrotor.Mercury.UI
 			return Utils.TextUtils.Localize(uIMapper.Description, empireName, (float)notif.Data.MoralLoss);
 		}
 
-		private bool FocusBattleLost(Interop.Notification<BattleLostNotificationData> notif, NotificationContext context)
+		private static bool FocusBattleLost(Interop.Notification<BattleLostNotificationData> notif, NotificationContext context)
 		{
 			Cyrotor.Mercury.Presentation.Presentation.PresentationCameraController.FocusCameraAt(notif.Data.BattlePosition);
 			return true;
 		}
 
-		private string GetBombardmentSufferedTitle(Interop.Notification<BombardmentSufferedNotificationData> notif, NotificationContext context)
+		private static string GetBombardmentSufferedTitle(Interop.Notification<BombardmentSufferedNotificationData> notif, NotificationContext context)
 		{
 			UIMapper notificationUIMapper = Utils.DataUtils.GetNotificationUIMapper<BombardmentSufferedNotificationData>();
 			ref BombardmentAftermathStack ptr = ref Snapshots.BombardmentAftermathSnapshot.PresentationData.BombardmentAftermathStack.Data[notif.Data.StackPoolAllocationIndex];
@@ -416,7 +416,7 @@ namespace Cyrotor.Mercury.UI
 			return Utils.TextUtils.Localize(notificationUIMapper.Title, (float)ptr.AftermathAllocationIndexCount, false);
 		}
 
-		private string GetBombardmentSufferedDescription(Interop.Notification<BombardmentSufferedNotificationData> notif, NotificationContext context)
+		private static string GetBombardmentSufferedDescription(Interop.Notification<BombardmentSufferedNotificationData> notif, NotificationContext context)
 		{
 			UIMapper notificationUIMapper = Utils.DataUtils.GetNotificationUIMapper<BombardmentSufferedNotificationData>();
 			ref BombardmentAftermathStack ptr = ref Snapshots.BombardmentAftermathSnapshot.PresentationData.BombardmentAftermathStack.Data[notif.Data.StackPoolAllocationIndex];
@@ -434,7 +434,7 @@ namespace Cyrotor.Mercury.UI
 			return Utils.TextUtils.Localize(notificationUIMapper.Description, term, false);
 		}
 
-		private bool FocusBombardmentSuffered(Interop.Notification<BombardmentSufferedNotificationData> notif, NotificationContext context)
+		private static bool FocusBombardmentSuffered(Interop.Notification<BombardmentSufferedNotificationData> notif, NotificationContext context)
 		{
 			int stackPoolAllocationIndex = notif.Data.StackPoolAllocationIndex;
 			BombardmentAftermathSnapshot.Data presentationData = Snapshots.BombardmentAftermathSnapshot.PresentationData;
@@ -450,14 +450,14 @@ namespace Cyrotor.Mercury.UI
 			return true;
 		}
 
-		private string GetWarDeclaredTitle(Interop.Notification<WarDeclaredNotificationData> notif, NotificationContext context)
+		private static string GetWarDeclaredTitle(Interop.Notification<WarDeclaredNotificationData> notif, NotificationContext context)
 		{
 			UIMapper notificationUIMapper = Utils.DataUtils.GetNotificationUIMapper<WarDeclaredNotificationData>();
 			string empireName = Utils.GameUtils.GetEmpireName(notif.Data.OtherEmpireIndex, EmpireColor.Highlighted, false, false);
 			return Utils.TextUtils.Localize(notificationUIMapper.Title, empireName, false);
 		}
 
-		private string GetWarDeclaredDescription(Interop.Notification<WarDeclaredNotificationData> notif, NotificationContext context)
+		private static string GetWarDeclaredDescription(Interop.Notification<WarDeclaredNotificationData> notif, NotificationContext context)
 		{
 			UIMapper notificationUIMapper = Utils.DataUtils.GetNotificationUIMapper<WarDeclaredNotificationData>();
 			string empireName = Utils.GameUtils.GetEmpireName(notif.Data.OtherEmpireIndex, EmpireColor.Highlighted, context == NotificationContext.Immersive, false);

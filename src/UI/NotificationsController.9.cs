@@ -11,6 +11,76 @@ using UnityEngine;
 
 namespace Cyrotor.Mercury.UI {
 
+  public partial class NotificationsController : INotificationsController {
+
+    // State share notification
+    private static string GetOpponentMoraleLowDescription(Notification<OpponentMoraleLowNotificationData> notif, NotificationContext context) {
+      var mapper = Utils.DataUtils.GetNotificationUIMapper<OpponentMoraleLowNotificationData>();
+      if(mapper == null) {
+        Diagnostics.LogError("Invalid UIMapper for 'OpponentMoraleLowNotificationData'.");
+        return Utils.TextUtils.ErrorText("Missing NotificationUIMapper 'OpponentMoraleLowNotificationData'");
+      }
+
+      var empireColor = EmpireColor.Secondary;
+      var empireName = Utils.GameUtils.GetEmpireName(notif.Data.OtherEmpireIndex, empireColor, false, false);
+
+      return Utils.TextUtils.Localize(mapper.Description
+        , empireName
+        , notif.Data.MoralAmount.ToString()
+      );
+    }
+
+    private static string GetYourMoraleLowDescription(Notification<YourMoraleLowNotificationData> notif, NotificationContext context) {
+      var mapper = Utils.DataUtils.GetNotificationUIMapper<YourMoraleLowNotificationData>();
+      if(mapper == null) {
+        Diagnostics.LogError("Invalid UIMapper for 'YourMoraleLowNotificationData'.");
+        return Utils.TextUtils.ErrorText("Missing NotificationUIMapper 'YourMoraleLowNotificationData'");
+      }
+
+      var empireColor = EmpireColor.Secondary;
+      var empireName = Utils.GameUtils.GetEmpireName(notif.Data.OtherEmpireIndex, empireColor, false, false);
+
+      return Utils.TextUtils.Localize(mapper.Description
+        , empireName
+        , Utils.FormatUtils.FormatAmount(notif.Data.MoralAmount)
+      );
+    }
+
+    private static IIntrusiveWindow GetStateShareTutorialWindow() {
+      return WindowsUtils.GetWindow<StateShareTutorialWindow>();
+    }
+
+    // Special notification narrated only for attacker when an army starts stealling territory
+    private static string GetArmyStartsStealingTerritoryDescription(Notification<ArmyStartsStealingTerritoryNotificationData> notif, NotificationContext context) {
+      var mapper = Utils.DataUtils.GetNotificationUIMapper<ArmyStartsStealingTerritoryNotificationData>();
+      if (mapper == null) {
+        Diagnostics.LogError("Invalid UIMapper for 'ArmyStartsStealingTerritoryNotificationData'.");
+        return Utils.TextUtils.ErrorText("Missing NotificationUIMapper 'ArmyStartsStealingTerritoryNotificationData'");
+      }
+
+      var notifTerritory = Utils.GameUtils.GetTerritoryName(notif.Data.TerritoryIndex);
+      var empireColor = EmpireColor.Secondary;
+      var empireName = Utils.GameUtils.GetEmpireName(notif.Data.OtherEmpireIndex, empireColor, false, false);
+
+      return Utils.TextUtils.Localize(mapper.Description
+        , empireName
+        , notifTerritory
+      );
+    }
+
+    private static bool CanFocusArmyStartsStealingTerritory(Notification<ArmyStartsStealingTerritoryNotificationData> notif, NotificationContext context) {
+      return true;
+    }
+
+    /// <summary>
+    /// The era star unlocked notification opens in the immersive notification window, like the
+    /// other era notifications.
+    /// </summary>
+    private static IIntrusiveWindow GetEraStarUnlockedImmersiveWindow() {
+      return WindowsUtils.GetWindow<NotificationImmersiveWindow>();
+    }
+  }
+
   /// <summary>
   /// Holds one group of notifications sharing a single NotificationDataConfig, chosen by index into
   /// NotificationsController.AllConfigs. Bind must run before any member that reads Config, because

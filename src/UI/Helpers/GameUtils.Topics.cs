@@ -15,8 +15,12 @@ namespace Cyrotor.Mercury.UI.Helpers
 			{
 				return true;
 			}
-			DiplomaticRelationSummaryInfo[] relationSummaries = diplomaticSummary.RelationSummaries;
-			return relationSummaries != null && empireIndex >= 0 && empireIndex < relationSummaries.Length && relationSummaries[empireIndex].IsFullyKnown();
+			object relationSummaries = diplomaticSummary.RelationSummaries;
+			if (relationSummaries == null || empireIndex < 0 || empireIndex >= diplomaticSummary.RelationSummaries.Length)
+			{
+				return false;
+			}
+			return diplomaticSummary.RelationSummaries[empireIndex].IsFullyKnown();
 		}
 
 		/// <summary>

@@ -118,7 +118,7 @@ namespace Cyrotor.Mercury.UI.Helpers
 		/// </summary>
 		public bool IsLesserEmpire(int empireIndex)
 		{
-			int count = Snapshots.GameSnapshot.PresentationData.EmpireInfo.Length;
+			int count = GameUtils.EmpireCount();
 			return count > 0 && empireIndex == count - 1 && empireIndex >= Snapshots.GameSnapshot.PresentationData.NumberOfMajorEmpires;
 		}
 
@@ -127,8 +127,7 @@ namespace Cyrotor.Mercury.UI.Helpers
 		/// </summary>
 		public ref EmpireInfo GetLesserEmpireInfo()
 		{
-			EmpireInfo[] empireInfos = Snapshots.GameSnapshot.PresentationData.EmpireInfo;
-			return ref empireInfos[empireInfos.Length - 1];
+			return ref Snapshots.GameSnapshot.PresentationData.EmpireInfo[GameUtils.EmpireCount() - 1];
 		}
 
 		/// <summary>
@@ -137,12 +136,11 @@ namespace Cyrotor.Mercury.UI.Helpers
 		/// </summary>
 		public string GetEmpireName(int empireIndex, EmpireColor empireColor = EmpireColor.None, bool forceDarkMode = false, bool separateExtinctEmpires = false, bool isConsideringEmpireColor = true, bool isStealth = false, bool asLocalized = true)
 		{
-			EmpireInfo[] empireInfos = Snapshots.GameSnapshot.PresentationData.EmpireInfo;
-			if (empireInfos == null || empireIndex < 0 || empireIndex >= empireInfos.Length)
+			if (!GameUtils.IsValidEmpireIndex(empireIndex))
 			{
 				return this.dependencies.TextUtils.ErrorText("Empire " + empireIndex);
 			}
-			string name = this.dependencies.DataUtils.GetLocalizedTitle(empireInfos[empireIndex].CurrentFactionDefinitionName);
+			string name = this.dependencies.DataUtils.GetLocalizedTitle(Snapshots.GameSnapshot.PresentationData.EmpireInfo[empireIndex].CurrentFactionDefinitionName);
 			if (empireColor == EmpireColor.None || !isConsideringEmpireColor)
 			{
 				return name;
@@ -164,12 +162,11 @@ namespace Cyrotor.Mercury.UI.Helpers
 		/// </summary>
 		public Color GetEmpireColor(int empireIndex, EmpireColor empireColor = EmpireColor.Primary, bool useAlternativeColor = false)
 		{
-			EmpireInfo[] empireInfos = Snapshots.GameSnapshot.PresentationData.EmpireInfo;
-			if (empireInfos == null || empireIndex < 0 || empireIndex >= empireInfos.Length)
+			if (!GameUtils.IsValidEmpireIndex(empireIndex))
 			{
 				return Color.white;
 			}
-			ref EmpireInfo empireInfo = ref empireInfos[empireIndex];
+			ref EmpireInfo empireInfo = ref Snapshots.GameSnapshot.PresentationData.EmpireInfo[empireIndex];
 			switch (empireColor)
 			{
 			case EmpireColor.Secondary:
@@ -224,12 +221,11 @@ namespace Cyrotor.Mercury.UI.Helpers
 		/// </summary>
 		public UITexture GetEmpireIcon(int empireIndex, ArmyFlags armyFlags = ArmyFlags.None, bool isForEmblem = false, bool isPicto = true)
 		{
-			EmpireInfo[] empireInfos = Snapshots.GameSnapshot.PresentationData.EmpireInfo;
-			if (empireInfos == null || empireIndex < 0 || empireIndex >= empireInfos.Length)
+			if (!GameUtils.IsValidEmpireIndex(empireIndex))
 			{
 				return this.dependencies.DataUtils.GetImage(this.FactionUnknown, DataUtils.ImageSize.Picto);
 			}
-			return this.dependencies.DataUtils.GetImage(empireInfos[empireIndex].CurrentFactionDefinitionName, isPicto ? DataUtils.ImageSize.Picto : DataUtils.ImageSize.Small);
+			return this.dependencies.DataUtils.GetImage(Snapshots.GameSnapshot.PresentationData.EmpireInfo[empireIndex].CurrentFactionDefinitionName, isPicto ? DataUtils.ImageSize.Picto : DataUtils.ImageSize.Small);
 		}
 
 		/// <summary>
@@ -298,12 +294,11 @@ namespace Cyrotor.Mercury.UI.Helpers
 		/// </summary>
 		public FactionDefinition GetFactionDefinition(int empireIndex)
 		{
-			EmpireInfo[] empireInfos = Snapshots.GameSnapshot.PresentationData.EmpireInfo;
-			if (empireInfos == null || empireIndex < 0 || empireIndex >= empireInfos.Length)
+			if (!GameUtils.IsValidEmpireIndex(empireIndex))
 			{
 				return null;
 			}
-			return this.GetFactionDefinition(empireInfos[empireIndex].CurrentFactionDefinitionName);
+			return this.GetFactionDefinition(Snapshots.GameSnapshot.PresentationData.EmpireInfo[empireIndex].CurrentFactionDefinitionName);
 		}
 
 		/// <summary>
@@ -320,12 +315,11 @@ namespace Cyrotor.Mercury.UI.Helpers
 		/// </summary>
 		public EraDefinition GetEraDefinitionFromEmpireIndex(int empireIndex)
 		{
-			EmpireInfo[] empireInfos = Snapshots.GameSnapshot.PresentationData.EmpireInfo;
-			if (empireInfos == null || empireIndex < 0 || empireIndex >= empireInfos.Length)
+			if (!GameUtils.IsValidEmpireIndex(empireIndex))
 			{
 				return null;
 			}
-			return this.GetDefinition<EraDefinition>(empireInfos[empireIndex].CurrentEraDefinitionName);
+			return this.GetDefinition<EraDefinition>(Snapshots.GameSnapshot.PresentationData.EmpireInfo[empireIndex].CurrentEraDefinitionName);
 		}
 
 		/// <summary>
@@ -366,6 +360,37 @@ namespace Cyrotor.Mercury.UI.Helpers
 		public StatusCategory GetStatusCategory(StaticString name)
 		{
 			return this.GetDefinition<StatusCategory>(name);
+		}
+
+		/// <summary>
+		/// The localized name of a territory, in the colour of its owner when a colour is asked;
+		/// an unknown territory gives an error text.
+		/// </summary>
+		public string GetTerritoryName(int territoryIndex, EmpireColor empireColor = EmpireColor.None)
+		{
+			object territoryInfos = Snapshots.GameSnapshot.PresentationData.TerritoryInfo;
+			if (territoryInfos == null || territoryIndex < 0 || territoryIndex >= Snapshots.GameSnapshot.PresentationData.TerritoryInfo.Length)
+			{
+				return this.dependencies.TextUtils.ErrorText("Territory " + territoryIndex);
+			}
+			ref TerritoryInfo territoryInfo = ref Snapshots.GameSnapshot.PresentationData.TerritoryInfo.Data[territoryIndex];
+			string name = territoryInfo.LocalizedName;
+			if (empireColor == EmpireColor.None || !GameUtils.IsValidEmpireIndex(territoryInfo.EmpireIndex))
+			{
+				return name;
+			}
+			return this.dependencies.TextUtils.ColorizeText(name, this.GetEmpireColor(territoryInfo.EmpireIndex, empireColor));
+		}
+
+		private static int EmpireCount()
+		{
+			object empireInfos = Snapshots.GameSnapshot.PresentationData.EmpireInfo;
+			return (empireInfos != null) ? Snapshots.GameSnapshot.PresentationData.EmpireInfo.Length : 0;
+		}
+
+		private static bool IsValidEmpireIndex(int empireIndex)
+		{
+			return empireIndex >= 0 && empireIndex < GameUtils.EmpireCount();
 		}
 
 		/// <summary>
