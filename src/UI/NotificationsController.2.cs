@@ -756,7 +756,7 @@ namespace Cyrotor.Mercury.UI
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<DemandsReceivedNotificationData>
 			{
 				GetDescription = (Notification<DemandsReceivedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetDemandsReceivedDescription(x, y),
-				Focus = ((Notification<DemandsReceivedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.ShowDemandsReceivedDiplomacy(x, y),
+				Focus = ((Notification<DemandsReceivedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.ShowDemandsReceivedDiplomacy(x, y)),
 			}),
 			// 91
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<VassalageBrokenBetweenThirdPartiesNotificationData>
