@@ -81,7 +81,7 @@ namespace Cyrotor.Mercury.UI
         private ICommandService commandService = null;
         private IActionMappingService actionMappingService = null;
 
-        private Session session = null;
+        private Cyrotor.Mercury.Session.Session session = null;
         private ActionSubscriptionID startChattingActionId;
         private LobbyScreen lobbyScreen = null;
         private ControlBanner controlBanner = null;
@@ -330,7 +330,7 @@ namespace Cyrotor.Mercury.UI
             }
         }
 
-        private void SetSession(Session session)
+        private void SetSession(Cyrotor.Mercury.Session.Session session)
         {
             if (this.session != null)
             {
@@ -665,7 +665,7 @@ namespace Cyrotor.Mercury.UI
         {
             if(e.SessionChangeAction == SessionChangeAction.Created)
             {
-                SetSession(this.sessionService.Session as Session);
+                SetSession(this.sessionService.Session as Cyrotor.Mercury.Session.Session);
             }
             else if (e.SessionChangeAction == SessionChangeAction.Stopping)
             {

@@ -288,7 +288,7 @@ namespace Cyrotor.Mercury.UI
 		/// This tooltip target also exposes EmpireInfo so the tooltip can read empire data. Clear
 		/// resets it to default together with the title and description.
 		/// </summary>
-		private class MinorFactionTooltipTarget : TitleAndDescription, IEmpireInfoProvider
+		private class MinorFactionTooltipTarget : TitleAndDescription, Tooltips.IEmpireInfoProvider
 		{
 			public EmpireInfo EmpireInfo
 			{

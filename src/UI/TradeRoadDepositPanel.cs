@@ -21,7 +21,7 @@ namespace Cyrotor.Mercury.UI
 	/// Panel for buying a trade licence on one seller deposit; it is reparented under whichever
 	/// holder it is attached to, so only one holder shows it at a time.
 	/// </summary>
-	public class TradeRoadDepositPanel : UIPanel, IEmpireInfoProvider
+	public class TradeRoadDepositPanel : UIPanel, Tooltips.IEmpireInfoProvider
 	{
 
 		[SerializeField]
@@ -37,7 +37,7 @@ namespace Cyrotor.Mercury.UI
 		/// Resolves the seller empire from the attached holder, so this throws or misreports if
 		/// queried while detached.
 		/// </summary>
-		EmpireInfo IEmpireInfoProvider.EmpireInfo => Snapshots.GameSnapshot.PresentationData.EmpireInfo[TradeRoadPanelHolder.PresentationInfo.SellerIndex];
+		EmpireInfo Tooltips.IEmpireInfoProvider.EmpireInfo => Snapshots.GameSnapshot.PresentationData.EmpireInfo[TradeRoadPanelHolder.PresentationInfo.SellerIndex];
 
 		public void AttachTo(ITradeRoadPanelHolder tradeRoadPanelHolder)
 		{

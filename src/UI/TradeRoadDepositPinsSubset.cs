@@ -37,7 +37,7 @@ namespace Cyrotor.Mercury.UI
 			base.OnPresentationShuttingDown();
 		}
 
-		public override void OnCursorChange(Cursor cursor)
+		public override void OnCursorChange(Cyrotor.Mercury.Presentation.Cursor cursor)
 		{
 			base.OnCursorChange(cursor);
 			DirtyfyForceData();

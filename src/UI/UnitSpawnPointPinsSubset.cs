@@ -39,7 +39,7 @@ namespace Cyrotor.Mercury.UI
 			Dirtyfy();
 		}
 
-		public override void OnCursorChange(Cursor cursor)
+		public override void OnCursorChange(Cyrotor.Mercury.Presentation.Cursor cursor)
 		{
 			base.OnCursorChange(cursor);
 			// Spawn data is reloaded on every cursor change; selection is then reset outside the
