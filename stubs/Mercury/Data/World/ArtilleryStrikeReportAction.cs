@@ -1,7 +1,0 @@
-// Stand-in for the game's data ArtilleryStrikeReportAction.
-namespace Cyrotor.Mercury.Data.World
-{
-	public class ArtilleryStrikeReportAction
-	{
-	}
-}
