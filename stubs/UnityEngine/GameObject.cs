@@ -11,6 +11,8 @@ namespace UnityEngine
 		internal Transform transformComponent;
 		internal bool activeSelfValue = true;
 		internal bool isAsset;
+		internal bool isPlaceholder;
+		internal int sceneHandle = SceneManager.CurrentSceneHandle;
 
 		public GameObject()
 			: this("New Game Object")
@@ -82,7 +84,7 @@ namespace UnityEngine
 		public int layer { get; set; }
 		public string tag { get; set; } = "Untagged";
 		public bool isStatic { get; set; }
-		public Scene scene => SceneManager.GetActiveScene();
+		public Scene scene => new Scene { handleValue = this.transformComponent.root.gameObjectValue.sceneHandle };
 
 		public bool CompareTag(string tag)
 		{
@@ -121,6 +123,10 @@ namespace UnityEngine
 				{
 					return component;
 				}
+			}
+			if (this.isPlaceholder && !this.isDestroyed)
+			{
+				return Engine.AddPlaceholderComponent(this, type);
 			}
 			return null;
 		}

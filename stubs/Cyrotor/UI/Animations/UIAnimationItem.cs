@@ -16,5 +16,15 @@ namespace Cyrotor.UI.Animations
 		public T Min { get; set; }
 
 		public T Max { get; set; }
+
+		public void SetMin<TValue>(TValue value)
+		{
+			this.Min = (T)(object)value;
+		}
+
+		public void SetMax<TValue>(TValue value)
+		{
+			this.Max = (T)(object)value;
+		}
 	}
 }

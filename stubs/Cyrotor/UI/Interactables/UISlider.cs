@@ -23,9 +23,16 @@ namespace Cyrotor.UI.Interactables
 
 		public float Step { get; set; }
 
-		public UITransform Thumb { get; set; }
+		public UIDragArea Thumb { get; set; }
 
-		public void SetCurrentValue(float value, bool notify, bool instant)
+		public bool IsDragging { get; private set; }
+
+		public void CancelDrag()
+		{
+			this.IsDragging = false;
+		}
+
+		public void SetCurrentValue(float value, bool notify = true, bool instant = false)
 		{
 			if (value < this.Min)
 			{

@@ -6,6 +6,16 @@ namespace Cyrotor.UI
 {
 	public class UIView : UIComponent
 	{
+		private static readonly System.Collections.Generic.List<UIView> allActiveViews = new System.Collections.Generic.List<UIView>();
+
+		public static System.Collections.Generic.List<UIView> AllActiveViews
+		{
+			get
+			{
+				return allActiveViews;
+			}
+		}
+
 		public int OutputWidth { get; set; } = 1920;
 
 		public int OutputHeight { get; set; } = 1080;
@@ -15,6 +25,14 @@ namespace Cyrotor.UI
 		public Matrix4x4 ProjectionMatrix { get; set; } = Matrix4x4.identity;
 
 		public CommandBuffer CommandBuffer { get; set; }
+
+		public Rect StandardizedRect
+		{
+			get
+			{
+				return new Rect(0f, 0f, this.EditionWidthHeight.x, this.EditionWidthHeight.y);
+			}
+		}
 
 		public bool ShouldBeViewed(int groupIndex, int layerIdentifier)
 		{

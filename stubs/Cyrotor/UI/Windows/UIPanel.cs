@@ -1,27 +1,23 @@
-// Stand-in for the maker's UI panel: a showable that refreshes when made dirty.
+// Stand-in for the maker's UI panel: a container with its audio controller, refreshed when shown.
+using Cyrotor.UI.Audio;
+
 namespace Cyrotor.UI.Windows
 {
-	public class UIPanel : UIShowable
+	public class UIPanel : UIContainer
 	{
-		private bool dirty;
+		private AudioController audioController = new AudioController();
 
-		public bool IsDirty
+		public AudioController AudioController
 		{
 			get
 			{
-				return this.dirty;
+				return this.audioController;
 			}
 		}
 
-		public void Dirtyfy()
+		public void SetAudioProfile(AudioProfile audioProfile)
 		{
-			this.dirty = true;
-		}
-
-		public void RefreshNow()
-		{
-			this.dirty = false;
-			this.Refresh();
+			this.audioController.Profile = audioProfile;
 		}
 
 		internal void UpdatePanel()
@@ -31,14 +27,7 @@ namespace Cyrotor.UI.Windows
 
 		protected new virtual void SpecificUpdate()
 		{
-			if (this.dirty && this.Shown)
-			{
-				this.RefreshNow();
-			}
-		}
-
-		protected virtual void Refresh()
-		{
+			this.RefreshIfDirty();
 		}
 
 		protected override void OnBeginShow(bool instant)
