@@ -1016,29 +1016,65 @@ namespace UnityEngine
 			return clone;
 		}
 
+		private static readonly MethodInfo memberwiseClone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
+
 		private static void CopyFields(object source, object target, Dictionary<Object, Object> map)
 		{
 			foreach (FieldInfo field in InstanceFields(source.GetType()))
 			{
-				object value = field.GetValue(source);
-				if (value is Object reference && map.TryGetValue(reference, out Object mapped))
+				if (IsSerialized(field))
 				{
-					value = mapped;
+					field.SetValue(target, CopyValue(field.GetValue(source), map, 0));
 				}
-				else if (value is Array array && typeof(Object).IsAssignableFrom(array.GetType().GetElementType()))
-				{
-					Array copy = (Array)array.Clone();
-					for (int i = 0; i < copy.Length; i++)
-					{
-						if (copy.GetValue(i) is Object element && map.TryGetValue(element, out Object mappedElement))
-						{
-							copy.SetValue(mappedElement, i);
-						}
-					}
-					value = copy;
-				}
-				field.SetValue(target, value);
 			}
+		}
+
+		private static object CopyValue(object value, Dictionary<Object, Object> map, int depth)
+		{
+			if (value == null)
+			{
+				return null;
+			}
+			if (value is Object reference)
+			{
+				return map.TryGetValue(reference, out Object mapped) ? mapped : reference;
+			}
+			Type type = value.GetType();
+			if (type.IsPrimitive || type.IsEnum || value is string || depth > 8)
+			{
+				return value;
+			}
+			if (value is Array array)
+			{
+				Array copy = (Array)array.Clone();
+				for (int i = 0; i < copy.Length; i++)
+				{
+					copy.SetValue(CopyValue(copy.GetValue(i), map, depth + 1), i);
+				}
+				return copy;
+			}
+			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+			{
+				System.Collections.IList list = (System.Collections.IList)Activator.CreateInstance(type);
+				foreach (object item in (System.Collections.IList)value)
+				{
+					list.Add(CopyValue(item, map, depth + 1));
+				}
+				return list;
+			}
+			if (type.IsValueType || !type.IsDefined(typeof(SerializableAttribute), false) || (type.Namespace ?? string.Empty).StartsWith("System", StringComparison.Ordinal))
+			{
+				return value;
+			}
+			object clone = memberwiseClone.Invoke(value, null);
+			foreach (FieldInfo field in InstanceFields(type))
+			{
+				if (IsSerialized(field))
+				{
+					field.SetValue(clone, CopyValue(field.GetValue(value), map, depth + 1));
+				}
+			}
+			return clone;
 		}
 
 		internal static Object CreatePlaceholder(Type type, string path)
