@@ -42,6 +42,7 @@ namespace UnityEngine
 			{
 				GUIRecorder.BeginPass(EventType.MouseUp);
 				RunPass(EventType.MouseUp);
+				GUIRecorder.ClearPendingInput();
 				GUIRecorder.BeginPass(EventType.Layout);
 				RunPass(EventType.Layout);
 			}

@@ -156,6 +156,12 @@ namespace UnityEngine
 			return selected;
 		}
 
+		internal static void ClearPendingInput()
+		{
+			pendingClicks.Clear();
+			pendingTexts.Clear();
+		}
+
 		internal static void Reset()
 		{
 			current.Clear();
