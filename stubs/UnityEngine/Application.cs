@@ -49,9 +49,9 @@ namespace UnityEngine
 		public static int targetFrameRate { get; set; } = -1;
 		public static bool runInBackground { get; set; } = true;
 		public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.Normal;
-		public static bool isQuitting { get; private set; }
-		public static int exitCode { get; private set; }
-		public static IReadOnlyList<string> OpenedUrls => openedUrls;
+		internal static bool isQuitting { get; private set; }
+		internal static int exitCode { get; private set; }
+		internal static IReadOnlyList<string> OpenedUrls => openedUrls;
 
 		internal static void RaiseLogMessage(string condition, string stackTrace, LogType type)
 		{

@@ -7,6 +7,10 @@ namespace UnityEngine
 
 		public static bool QuitRequested => Application.isQuitting;
 
+		public static int ExitCode => Application.exitCode;
+
+		public static System.Collections.Generic.IReadOnlyList<string> OpenedUrls => Application.OpenedUrls;
+
 		public static System.Action<string> SceneBuilder { get; set; }
 
 		public static void RunFrame()
