@@ -56,7 +56,7 @@ namespace Cyrotor.Framework
 		{
 			get
 			{
-				string directory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), Application.Name ?? Application.DefaultName);
+				string directory = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), Application.Name ?? Application.DefaultName);
 				Directory.CreateDirectory(directory);
 				return directory;
 			}
@@ -66,7 +66,7 @@ namespace Cyrotor.Framework
 		{
 			get
 			{
-				string directory = Path.Combine(Application.UserDirectory, "Saved Games");
+				string directory = System.IO.Path.Combine(Application.UserDirectory, "Saved Games");
 				Directory.CreateDirectory(directory);
 				return directory;
 			}
@@ -76,7 +76,7 @@ namespace Cyrotor.Framework
 		{
 			get
 			{
-				string directory = Path.Combine(Path.GetTempPath(), Application.Name ?? Application.DefaultName);
+				string directory = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Application.Name ?? Application.DefaultName);
 				Directory.CreateDirectory(directory);
 				return directory;
 			}
@@ -86,7 +86,7 @@ namespace Cyrotor.Framework
 		{
 			get
 			{
-				string directory = Path.Combine(Application.TempDirectory, "Cache");
+				string directory = System.IO.Path.Combine(Application.TempDirectory, "Cache");
 				Directory.CreateDirectory(directory);
 				return directory;
 			}
@@ -96,7 +96,7 @@ namespace Cyrotor.Framework
 		{
 			get
 			{
-				return Path.Combine(Application.UserDirectory, "Registry.xml");
+				return System.IO.Path.Combine(Application.UserDirectory, "Registry.xml");
 			}
 		}
 

@@ -152,7 +152,7 @@ namespace Cyrotor.Framework
 					root.Add(new XElement("Value", new XAttribute("Key", pair.Key), pair.Value));
 				}
 			}
-			Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path)));
+			Directory.CreateDirectory(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(path)));
 			new XDocument(root).Save(path);
 		}
 

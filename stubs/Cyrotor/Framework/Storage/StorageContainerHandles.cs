@@ -38,7 +38,7 @@ namespace Cyrotor.Framework.Storage
 
 		public bool Exists(string entryName)
 		{
-			return File.Exists(Path.Combine(this.StorageContainerInfo.Path, entryName));
+			return File.Exists(System.IO.Path.Combine(this.StorageContainerInfo.Path, entryName));
 		}
 
 		public IEnumerable<string> EnumerateEntries()
@@ -46,18 +46,18 @@ namespace Cyrotor.Framework.Storage
 			string root = this.StorageContainerInfo.Path;
 			foreach (string file in Directory.EnumerateFiles(root, "*", SearchOption.AllDirectories))
 			{
-				yield return Path.GetRelativePath(root, file);
+				yield return System.IO.Path.GetRelativePath(root, file);
 			}
 		}
 
 		public Stream OpenRead(string entryName)
 		{
-			return File.OpenRead(Path.Combine(this.StorageContainerInfo.Path, entryName));
+			return File.OpenRead(System.IO.Path.Combine(this.StorageContainerInfo.Path, entryName));
 		}
 
 		public byte[] ReadAllBytes(string entryName)
 		{
-			return File.ReadAllBytes(Path.Combine(this.StorageContainerInfo.Path, entryName));
+			return File.ReadAllBytes(System.IO.Path.Combine(this.StorageContainerInfo.Path, entryName));
 		}
 	}
 
@@ -80,8 +80,8 @@ namespace Cyrotor.Framework.Storage
 
 		public Stream OpenWrite(string entryName)
 		{
-			string path = Path.Combine(this.stagingPath, entryName);
-			Directory.CreateDirectory(Path.GetDirectoryName(path));
+			string path = System.IO.Path.Combine(this.stagingPath, entryName);
+			Directory.CreateDirectory(System.IO.Path.GetDirectoryName(path));
 			return File.Create(path);
 		}
 

@@ -28,9 +28,9 @@ namespace Cyrotor.Framework.Storage.LocalDrive
 			string root = LocalDriveStorageManager.Directory;
 			if (!string.IsNullOrEmpty(info.Category))
 			{
-				root = Path.Combine(root, LocalDriveStorageManager.Sanitize(info.Category));
+				root = System.IO.Path.Combine(root, LocalDriveStorageManager.Sanitize(info.Category));
 			}
-			return Path.Combine(root, LocalDriveStorageManager.Sanitize(info.Name ?? string.Empty));
+			return System.IO.Path.Combine(root, LocalDriveStorageManager.Sanitize(info.Name ?? string.Empty));
 		}
 
 		public void ChangeDirectory(string path)
@@ -52,7 +52,7 @@ namespace Cyrotor.Framework.Storage.LocalDrive
 			string root = LocalDriveStorageManager.Directory;
 			if (!string.IsNullOrEmpty(category))
 			{
-				root = Path.Combine(root, LocalDriveStorageManager.Sanitize(category));
+				root = System.IO.Path.Combine(root, LocalDriveStorageManager.Sanitize(category));
 			}
 			if (!System.IO.Directory.Exists(root))
 			{
@@ -64,7 +64,7 @@ namespace Cyrotor.Framework.Storage.LocalDrive
 				{
 					continue;
 				}
-				yield return new StorageContainerInfo(Path.GetFileName(folder), category);
+				yield return new StorageContainerInfo(System.IO.Path.GetFileName(folder), category);
 			}
 		}
 
@@ -126,7 +126,7 @@ namespace Cyrotor.Framework.Storage.LocalDrive
 		private static string Sanitize(string name)
 		{
 			var builder = new StringBuilder(name.Length);
-			char[] invalid = Path.GetInvalidFileNameChars();
+			char[] invalid = System.IO.Path.GetInvalidFileNameChars();
 			foreach (char character in name)
 			{
 				builder.Append(Array.IndexOf(invalid, character) >= 0 ? '_' : character);
