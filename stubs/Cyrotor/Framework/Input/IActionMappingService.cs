@@ -1,7 +1,24 @@
 // Stand-in for the framework's input action mapping service.
+using System;
+
 namespace Cyrotor.Framework.Input
 {
+	public delegate void ActionCallback(ActionDefinition actionDefinition, ActionState actionState);
+
 	public interface IActionMappingService : IService
 	{
+		event EventHandler<ActionMapChangeEventArgs> ActionMapChange;
+
+		ActionSubscriptionID Subscribe(ActionCallback callback, StaticString actionName, ActionState actionState);
+
+		void Unsubscribe(ActionSubscriptionID actionSubscriptionID);
+
+		void Activate(StaticString actionMapName, ushort group, ushort priority);
+
+		void Deactivate(StaticString actionMapName);
+
+		bool TryGetAction(StaticString actionName, ref ActionID actionID);
+
+		bool TryGetActionKeyBinding(StaticString actionMapName, StaticString actionName, ref ActionMapDefinition.KeyBinding keyBinding);
 	}
 }

@@ -3,5 +3,10 @@ namespace Cyrotor.Framework.Input
 {
 	public interface IIdleInputService : IService
 	{
+		void BeginIdleInput(string tag, int timeoutInMilliseconds);
+
+		void EndIdleInput(string tag);
+
+		bool IsIdleInputActive(string tag);
 	}
 }

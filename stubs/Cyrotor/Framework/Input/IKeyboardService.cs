@@ -1,7 +1,8 @@
-// Stand-in for the framework's keyboard service.
+// Stand-in for the framework's on-screen keyboard service.
 namespace Cyrotor.Framework.Input
 {
 	public interface IKeyboardService : IService
 	{
+		bool HasAcquiredKeyboard();
 	}
 }

@@ -3,5 +3,6 @@ namespace Cyrotor.Framework.Interactions
 {
 	public interface IInputVirtualisationService : IService
 	{
+		void SetVirtualMousePosition(UnityEngine.Vector2 position);
 	}
 }

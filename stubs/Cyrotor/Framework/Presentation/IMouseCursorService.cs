@@ -3,5 +3,10 @@ namespace Cyrotor.Framework.Presentation
 {
 	public interface IMouseCursorService : IService
 	{
+		void AddKey(StaticString key);
+
+		void RemoveKey(StaticString key);
+
+		bool HasKey(StaticString key);
 	}
 }

@@ -1,0 +1,89 @@
+// Stand-in for the framework's action mapping manager: holds subscriptions and active maps; actions fire when raised.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace Cyrotor.Framework.Input
+{
+	public class ActionMappingManager : Manager, IActionMappingService
+	{
+		private readonly Dictionary<ActionSubscriptionID, KeyValuePair<StaticString, KeyValuePair<ActionState, ActionCallback>>> subscriptions = new Dictionary<ActionSubscriptionID, KeyValuePair<StaticString, KeyValuePair<ActionState, ActionCallback>>>();
+
+		private readonly Dictionary<StaticString, ActionID> actions = new Dictionary<StaticString, ActionID>();
+
+		private readonly HashSet<StaticString> activeMaps = new HashSet<StaticString>();
+
+		public event EventHandler<ActionMapChangeEventArgs> ActionMapChange;
+
+		public ActionSubscriptionID Subscribe(ActionCallback callback, StaticString actionName, ActionState actionState)
+		{
+			ActionSubscriptionID identifier = ActionSubscriptionID.NewID();
+			this.subscriptions[identifier] = new KeyValuePair<StaticString, KeyValuePair<ActionState, ActionCallback>>(actionName, new KeyValuePair<ActionState, ActionCallback>(actionState, callback));
+			return identifier;
+		}
+
+		public void Unsubscribe(ActionSubscriptionID actionSubscriptionID)
+		{
+			this.subscriptions.Remove(actionSubscriptionID);
+		}
+
+		public void Activate(StaticString actionMapName, ushort group, ushort priority)
+		{
+			if (actionMapName != null && this.activeMaps.Add(actionMapName))
+			{
+				this.ActionMapChange?.Invoke(this, new ActionMapChangeEventArgs(ActionMapChangeAction.Added, actionMapName));
+			}
+		}
+
+		public void Deactivate(StaticString actionMapName)
+		{
+			if (actionMapName != null && this.activeMaps.Remove(actionMapName))
+			{
+				this.ActionMapChange?.Invoke(this, new ActionMapChangeEventArgs(ActionMapChangeAction.Removed, actionMapName));
+			}
+		}
+
+		public bool IsActive(StaticString actionMapName)
+		{
+			return actionMapName != null && this.activeMaps.Contains(actionMapName);
+		}
+
+		public bool TryGetAction(StaticString actionName, ref ActionID actionID)
+		{
+			if (StaticString.IsNullOrEmpty(actionName))
+			{
+				return false;
+			}
+			if (!this.actions.TryGetValue(actionName, out ActionID found))
+			{
+				found = new ActionID(actionName);
+				this.actions.Add(actionName, found);
+			}
+			actionID = found;
+			return true;
+		}
+
+		public bool TryGetActionKeyBinding(StaticString actionMapName, StaticString actionName, ref ActionMapDefinition.KeyBinding keyBinding)
+		{
+			return false;
+		}
+
+		public void RaiseAction(StaticString actionName, ActionState actionState)
+		{
+			var definition = new ActionDefinition(actionName);
+			foreach (var pair in new List<KeyValuePair<ActionSubscriptionID, KeyValuePair<StaticString, KeyValuePair<ActionState, ActionCallback>>>>(this.subscriptions))
+			{
+				if (pair.Value.Key == actionName && (pair.Value.Value.Key == actionState || pair.Value.Value.Key == ActionState.All))
+				{
+					pair.Value.Value.Value(definition, actionState);
+				}
+			}
+		}
+
+		protected override IEnumerator DoBindServices()
+		{
+			Services.AddService<IActionMappingService>(this);
+			yield return base.DoBindServices();
+		}
+	}
+}
