@@ -7,9 +7,9 @@ namespace Cyrotor
 	[Serializable]
 	public sealed class StaticString : IEquatable<StaticString>, IComparable<StaticString>, IComparable
 	{
-		public static readonly StaticString Empty = new StaticString(string.Empty);
-
 		private static readonly ConcurrentDictionary<string, string> interned = new ConcurrentDictionary<string, string>();
+
+		public static readonly StaticString Empty = new StaticString(string.Empty);
 
 		private readonly string value;
 
