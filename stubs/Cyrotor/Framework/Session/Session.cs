@@ -119,12 +119,6 @@ namespace Cyrotor.Framework.Session
 			return member != null;
 		}
 
-		public bool TryGetMemberData(NetworkIdentifier networkIdentifier, string key, out string value)
-		{
-			value = null;
-			return this.TryGetMember(networkIdentifier, out Member member) && member.TryGetValue(key, out value);
-		}
-
 		public void SetMemberData(string key, string value)
 		{
 			this.LocalMember[key] = value;

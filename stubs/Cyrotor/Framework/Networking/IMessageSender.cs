@@ -1,7 +1,0 @@
-// Stand-in for the framework's message sender.
-namespace Cyrotor.Framework.Networking
-{
-	public interface IMessageSender
-	{
-	}
-}
