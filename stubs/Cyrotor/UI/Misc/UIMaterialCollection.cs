@@ -6,6 +6,8 @@ namespace Cyrotor.UI
 {
 	public static class UIMaterialCollection
 	{
+		public static readonly StaticString DefaultMaterialNameId = new StaticString("Default");
+
 		private static readonly Dictionary<string, Material> Materials = new Dictionary<string, Material>();
 
 		public static Material ResolveMaterial(UIPrimitiveType primitiveType, UIBlendType blendType, StaticString materialId)

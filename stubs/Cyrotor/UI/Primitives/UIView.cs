@@ -26,6 +26,22 @@ namespace Cyrotor.UI
 
 		public CommandBuffer CommandBuffer { get; set; }
 
+		public Rect RenderedRect
+		{
+			get
+			{
+				return new Rect(0f, 0f, this.OutputWidth, this.OutputHeight);
+			}
+		}
+
+		public Rect Viewport
+		{
+			get
+			{
+				return new Rect(0f, 0f, this.OutputWidth, this.OutputHeight);
+			}
+		}
+
 		public Rect StandardizedRect
 		{
 			get

@@ -1,0 +1,76 @@
+// Stand-in for the maker's UI rendering manager: holds render requests and registered textures, draws nothing.
+using System.Collections.Generic;
+
+namespace Cyrotor.UI
+{
+	public class UIRenderingManager
+	{
+		private static UIRenderingManager instance;
+
+		private readonly List<UIAbstractRenderRequest> renderRequests = new List<UIAbstractRenderRequest>();
+
+		private readonly List<object> textures = new List<object>();
+
+		private readonly List<object> textureSourceGenerators = new List<object>();
+
+		public static UIRenderingManager Instance
+		{
+			get
+			{
+				if (instance == null)
+				{
+					instance = new UIRenderingManager();
+				}
+
+				return instance;
+			}
+		}
+
+		public IReadOnlyList<UIAbstractRenderRequest> RenderRequests
+		{
+			get
+			{
+				return this.renderRequests;
+			}
+		}
+
+		public void RefreshRenderRequest(UIAbstractRenderRequest renderRequest)
+		{
+			if (renderRequest != null && !this.renderRequests.Contains(renderRequest))
+			{
+				this.renderRequests.Add(renderRequest);
+			}
+		}
+
+		public void RemoveRenderRequest(UIAbstractRenderRequest renderRequest)
+		{
+			this.renderRequests.Remove(renderRequest);
+		}
+
+		public void RegisterTexture(object texture)
+		{
+			if (texture != null && !this.textures.Contains(texture))
+			{
+				this.textures.Add(texture);
+			}
+		}
+
+		public void UnregisterTexture(object texture)
+		{
+			this.textures.Remove(texture);
+		}
+
+		public void RegisterTextureSourceGenerator(object generator)
+		{
+			if (generator != null && !this.textureSourceGenerators.Contains(generator))
+			{
+				this.textureSourceGenerators.Add(generator);
+			}
+		}
+
+		public void UnregisterTextureSourceGenerator(object generator)
+		{
+			this.textureSourceGenerators.Remove(generator);
+		}
+	}
+}

@@ -1,0 +1,43 @@
+// Stand-in for the maker's UI blur renderer and its drawer (nothing is blurred).
+using System;
+using UnityEngine;
+
+namespace Cyrotor.UI.Renderers
+{
+	public class UIBlur : UIRenderer
+	{
+		public enum PreserveAlphaPolicyEnum
+		{
+			Auto,
+			Always,
+			Preserve,
+			CombinedWithSiblingRequirement,
+		}
+
+		public PreserveAlphaPolicyEnum PreserveAlphaPolicy { get; set; }
+	}
+
+	public class UIBlurDrawer : IDisposable
+	{
+		public bool InProgress { get; private set; }
+
+		public void Begin(Matrix4x4 localToGlobalMatrix, Rect rect, UIMaterialId material, UIPrimitiveDrawer drawer)
+		{
+			this.InProgress = true;
+		}
+
+		public void End(UIPrimitiveDrawer drawer, bool preserveAlpha)
+		{
+			this.InProgress = false;
+		}
+
+		public void AddToMaterialProperties(ref UIMaterialPropertyOverrides propertyOverrides)
+		{
+		}
+
+		public void Dispose()
+		{
+			this.InProgress = false;
+		}
+	}
+}
