@@ -38,7 +38,7 @@ namespace Cyrotor.UI.Animations
 			this.SetActive(false);
 		}
 
-		public void ResetAnimations(bool toBeginning = true)
+		public void ResetAnimations(bool toBeginning = true, bool silent = false)
 		{
 			this.SetActive(false);
 		}

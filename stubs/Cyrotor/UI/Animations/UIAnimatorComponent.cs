@@ -47,13 +47,13 @@ namespace Cyrotor.UI.Animations.Scene
 			this.SetInProgress(false);
 		}
 
-		public void ResetToBeginning()
+		public void ResetToBeginning(bool silent = false)
 		{
 			this.SetInProgress(false);
 			this.ratio = this.IsReversed ? 1f : 0f;
 		}
 
-		public void ResetToEnd()
+		public void ResetToEnd(bool silent = false)
 		{
 			this.SetInProgress(false);
 			this.ratio = this.IsReversed ? 0f : 1f;

@@ -20,6 +20,11 @@ namespace Cyrotor.UI
 			Console.Error.WriteLine("Error: " + Diagnostics.Format(format, args));
 		}
 
+		public static void LogException(Exception exception, int depth)
+		{
+			Diagnostics.LogException(exception);
+		}
+
 		public static void LogException(Exception exception)
 		{
 			Console.Error.WriteLine(exception);

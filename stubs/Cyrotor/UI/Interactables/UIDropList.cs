@@ -138,7 +138,7 @@ namespace Cyrotor.UI.Interactables
 			}
 		}
 
-		public void UpdatePopupVisibility(bool display = false)
+		public void UpdatePopupVisibility(bool display = false, bool instant = false)
 		{
 			this.PopupVisible = display;
 			if (this.Popup != null)

@@ -76,7 +76,7 @@ namespace Cyrotor.UI.Interactables
 			this.Bind(target, context);
 		}
 
-		public void Unbind()
+		public void Unbind(bool hide = true)
 		{
 			this.data.Target = null;
 			this.data.Context = null;

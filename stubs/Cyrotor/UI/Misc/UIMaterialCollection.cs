@@ -10,6 +10,12 @@ namespace Cyrotor.UI
 
 		private static readonly Dictionary<string, Material> Materials = new Dictionary<string, Material>();
 
+		public static Material ResolveMaterial(UIPrimitiveType primitiveType, UIBlendType blendType, StaticString materialId, out MaterialPropertyFieldInfo[] materialPropertyFieldInfos)
+		{
+			materialPropertyFieldInfos = new MaterialPropertyFieldInfo[0];
+			return UIMaterialCollection.ResolveMaterial(primitiveType, blendType, materialId);
+		}
+
 		public static Material ResolveMaterial(UIPrimitiveType primitiveType, UIBlendType blendType, StaticString materialId)
 		{
 			string key = primitiveType + "/" + blendType + "/" + (materialId != null ? materialId.ToString() : string.Empty);

@@ -69,6 +69,11 @@ namespace Cyrotor.UI
 			this.PrimitivesCount++;
 		}
 
+		public void Circle(UIAtomId matrixId, Rect rect, UITexture texture, Color color)
+		{
+			this.PrimitivesCount++;
+		}
+
 		public void Squircle(ref UIAtomId squircleId)
 		{
 			this.PrimitivesCount++;
@@ -102,6 +107,16 @@ namespace Cyrotor.UI
 		public void Path(Matrix4x4 matrix, ref PathBuilder pathBuilder, float thickness, StaticString materialId, UITexture texture, Color color, UIGradient gradient = null, UIBlendType blendType = UIBlendType.Default)
 		{
 			this.PrimitivesCount += pathBuilder.Curves.Count;
+		}
+
+		public void Rect(ref UIAtomId matrixId, ref Rect rect, UITexture texture, ref AffineTransform2d texTransform, ref Color color)
+		{
+			this.PrimitivesCount++;
+		}
+
+		public void Label(StaticString materialId, ProcessedText processedText, UIBlendType blendType)
+		{
+			this.PrimitivesCount++;
 		}
 
 		public void Label(StaticString materialId, ProcessedText processedText)
