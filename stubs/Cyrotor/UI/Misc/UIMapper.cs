@@ -7,17 +7,24 @@ using UnityEngine;
 namespace Cyrotor.UI
 {
 	[Serializable]
-	public class UIMapper : DatatableElement
+	public class UIMapper : ScriptableObject, IDatatableElement
 	{
 		private readonly Dictionary<string, UITexture> images = new Dictionary<string, UITexture>();
 
-		public UIMapper()
-		{
-		}
+		private StaticString elementName;
 
-		public UIMapper(StaticString name)
-			: base(name)
+		public StaticString Name
 		{
+			get
+			{
+				return this.elementName ?? new StaticString(this.name ?? string.Empty);
+			}
+
+			set
+			{
+				this.elementName = value;
+				this.name = value != null ? value.ToString() : string.Empty;
+			}
 		}
 
 		public string Title { get; set; } = string.Empty;

@@ -94,6 +94,16 @@ namespace Cyrotor.UI
 			this.PrimitivesCount++;
 		}
 
+		public void Curve(ref CurveAtomIds curveAtomIds, UITexture texture, StaticString materialId)
+		{
+			this.PrimitivesCount++;
+		}
+
+		public void Curve(ref CurveAtomIds curveAtomIds, UITexture texture, Material material)
+		{
+			this.PrimitivesCount++;
+		}
+
 		public void Curve(ref UIAtomId curveId, UITexture texture, StaticString materialId)
 		{
 			this.PrimitivesCount++;

@@ -26,6 +26,11 @@ namespace Cyrotor.UI.Styles.Scene
 			this.mutatorSets.Add(mutatorSet);
 		}
 
+		public void Add<TTarget>(MutatorSet<TTarget, Cyrotor.Graphics.Text.FontFamily> mutatorSet)
+		{
+			this.mutatorSets.Add(mutatorSet);
+		}
+
 		public IEnumerable<object> MutatorSets
 		{
 			get
