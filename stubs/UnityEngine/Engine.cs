@@ -816,7 +816,7 @@ namespace UnityEngine
 				}
 				foreach (Component component in gameObject.components)
 				{
-					if (!component.isDestroyed && type.IsInstanceOfType(component) && (includeInactive || !(component is Behaviour behaviour) || behaviour.enabledValue))
+					if (!component.isDestroyed && type.IsInstanceOfType(component))
 					{
 						result.Add(component);
 					}
@@ -933,6 +933,11 @@ namespace UnityEngine
 			{
 				Object copy = original.CloneObject();
 				copy.name = original.name + "(Clone)";
+				if (copy is ScriptableObject scriptable)
+				{
+					CallMessage(scriptable, "Awake");
+					CallMessage(scriptable, "OnEnable");
+				}
 				return copy;
 			}
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
@@ -982,6 +987,7 @@ namespace UnityEngine
 		private static GameObject CloneHierarchy(GameObject source, Dictionary<Object, Object> map, List<GameObject> created)
 		{
 			GameObject clone = new GameObject(source.name, source.transformComponent.GetType(), true);
+			clone.isPlaceholder = source.isPlaceholder;
 			created.Add(clone);
 			clone.activeSelfValue = source.activeSelfValue;
 			clone.layer = source.layer;
@@ -1045,7 +1051,9 @@ namespace UnityEngine
 			}
 			if (type == null || type == typeof(Object) || type == typeof(GameObject))
 			{
-				return new GameObject(name, typeof(RectTransform), true);
+				GameObject placeholder = new GameObject(name, typeof(RectTransform), true);
+				placeholder.isPlaceholder = true;
+				return placeholder;
 			}
 			if (typeof(Component).IsAssignableFrom(type))
 			{
@@ -1071,6 +1079,25 @@ namespace UnityEngine
 			return asset;
 		}
 
+		internal static Component AddPlaceholderComponent(GameObject gameObject, Type type)
+		{
+			if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.IsInterface || typeof(Transform).IsAssignableFrom(type))
+			{
+				return null;
+			}
+			Component component = AddComponent(gameObject, type, false);
+			if (component == null)
+			{
+				return null;
+			}
+			FillSerializedFields(component, gameObject, 1, new List<Type> { type });
+			if (component is MonoBehaviour behaviour && !gameObject.isAsset && gameObject.activeInHierarchy)
+			{
+				Awaken(behaviour);
+			}
+			return component;
+		}
+
 		private static Object CreateBlankAsset(Type type)
 		{
 			if (type.IsAbstract || type.IsInterface)
@@ -1082,7 +1109,15 @@ namespace UnityEngine
 			{
 				return null;
 			}
-			Object created = (Object)constructor.Invoke(null);
+			Object created;
+			try
+			{
+				created = (Object)constructor.Invoke(null);
+			}
+			catch (TargetInvocationException)
+			{
+				return null;
+			}
 			if (created is ScriptableObject scriptable)
 			{
 				CallMessage(scriptable, "Awake");
@@ -1179,7 +1214,11 @@ namespace UnityEngine
 					}
 					filled = asset;
 				}
-				else if (fieldType.IsClass && !typeof(Object).IsAssignableFrom(fieldType) && !typeof(Delegate).IsAssignableFrom(fieldType) && !fieldType.IsAbstract && fieldType.IsDefined(typeof(SerializableAttribute), false) && !fieldType.IsGenericTypeDefinition)
+				else if (typeof(Object).IsAssignableFrom(fieldType) && !typeof(Component).IsAssignableFrom(fieldType) && fieldType != typeof(GameObject))
+				{
+					filled = CreateBlankAsset(fieldType);
+				}
+				else if (fieldType.IsClass && !typeof(Delegate).IsAssignableFrom(fieldType) && !fieldType.IsAbstract && fieldType.IsDefined(typeof(SerializableAttribute), false) && !fieldType.IsGenericType && !(fieldType.Namespace ?? string.Empty).StartsWith("System", StringComparison.Ordinal))
 				{
 					ConstructorInfo constructor = fieldType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
 					if (constructor == null)

@@ -1,9 +1,0 @@
-// Stand-in for the game's data StatusDefinition.
-using Cyrotor.Framework;
-
-namespace Cyrotor.Mercury.Data.Simulation.Costs
-{
-	public class StatusDefinition : DatatableElement
-	{
-	}
-}
