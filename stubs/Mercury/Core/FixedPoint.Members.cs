@@ -11,9 +11,9 @@ namespace Cyrotor.Mercury
 			return default(string);
 		}
 
-		public object FormatAmount()
+		public string FormatAmount()
 		{
-			return default(object);
+			return default(string);
 		}
 
 	}

@@ -11,24 +11,24 @@ namespace Cyrotor.Mercury
 			return default(int);
 		}
 
-		public static int GetAngleFromDirection(object arg0)
+		public static int GetAngleFromDirection(Cyrotor.Hexagon.Direction arg0)
 		{
 			return default(int);
 		}
 
-		public static object GetDirectionFromAngleInDegree(object arg0)
+		public static Cyrotor.Hexagon.Direction GetDirectionFromAngleInDegree(float arg0)
 		{
-			return default(object);
+			return default(Cyrotor.Hexagon.Direction);
 		}
 
-		public object GetDirectionToNeighbour(Cyrotor.Mercury.WorldPosition arg0)
+		public Cyrotor.Hexagon.Direction GetDirectionToNeighbour(Cyrotor.Mercury.WorldPosition arg0)
 		{
-			return default(object);
+			return default(Cyrotor.Hexagon.Direction);
 		}
 
-		public static object GetDirectionToTileIndex(int arg0, int arg1)
+		public static Cyrotor.Hexagon.Direction GetDirectionToTileIndex(int arg0, int arg1)
 		{
-			return default(object);
+			return default(Cyrotor.Hexagon.Direction);
 		}
 
 		public int GetDistance(Cyrotor.Mercury.WorldPosition arg0)
@@ -46,12 +46,12 @@ namespace Cyrotor.Mercury
 			return default(int);
 		}
 
-		public static object GetHexagonOffsetFromTileIndex(int arg0)
+		public static Cyrotor.Hexagon.OffsetCoords GetHexagonOffsetFromTileIndex(int arg0)
 		{
-			return default(object);
+			return default(Cyrotor.Hexagon.OffsetCoords);
 		}
 
-		public Cyrotor.Mercury.WorldPosition GetNeighbour(object arg0)
+		public Cyrotor.Mercury.WorldPosition GetNeighbour(Cyrotor.Hexagon.Direction arg0)
 		{
 			return default(Cyrotor.Mercury.WorldPosition);
 		}
@@ -65,39 +65,39 @@ namespace Cyrotor.Mercury
 			return default(int);
 		}
 
-		public static int GetTileIndexNeighbour(int arg0, object arg1)
+		public static int GetTileIndexNeighbour(int arg0, Cyrotor.Hexagon.Direction arg1)
 		{
 			return default(int);
 		}
 
-		public static object GetVector2FromTileIndex(int arg0)
+		public static UnityEngine.Vector2 GetVector2FromTileIndex(int arg0)
 		{
-			return default(object);
+			return default(UnityEngine.Vector2);
 		}
 
-		public object ToHexagonOffsetCoords()
+		public Cyrotor.Hexagon.OffsetCoords ToHexagonOffsetCoords()
 		{
-			return default(object);
+			return default(Cyrotor.Hexagon.OffsetCoords);
 		}
 
-		public object ToVector2()
+		public UnityEngine.Vector2 ToVector2()
 		{
-			return default(object);
+			return default(UnityEngine.Vector2);
 		}
 
-		public object ToVector3(bool arg0)
+		public UnityEngine.Vector3 ToVector3(bool arg0)
 		{
-			return default(object);
+			return default(UnityEngine.Vector3);
 		}
 
-		public object ToVector3NoCyclicity(bool arg0)
+		public UnityEngine.Vector3 ToVector3NoCyclicity(bool arg0)
 		{
-			return default(object);
+			return default(UnityEngine.Vector3);
 		}
 
-		public object ToVector3SamePatch(object arg0, bool arg1)
+		public UnityEngine.Vector3 ToVector3SamePatch(object arg0, bool arg1)
 		{
-			return default(object);
+			return default(UnityEngine.Vector3);
 		}
 
 		public static bool TryFillNeighboursInRadius(Cyrotor.Mercury.WorldPosition arg0, int arg1, int[] arg2, int arg3)

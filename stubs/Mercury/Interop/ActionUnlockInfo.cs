@@ -10,11 +10,11 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool NeedToBeUnlocked;
 
-		public object UnlockedByDatatableElementName;
+		public Cyrotor.StaticString UnlockedByDatatableElementName;
 
 		public System.Type UnlockedByDatatableElementType;
 
-		public object UnlockedBySubElementName;
+		public Cyrotor.StaticString UnlockedBySubElementName;
 
 	}
 }

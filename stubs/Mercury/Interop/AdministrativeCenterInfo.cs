@@ -22,7 +22,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int TerritoryIndex;
 
-		public object TerritoryLocalizedName;
+		public string TerritoryLocalizedName;
 
 		public int TerritoryOwnerEmpireIndex;
 

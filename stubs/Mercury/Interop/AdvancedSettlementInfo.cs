@@ -20,7 +20,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.FixedPoint GrowthNet;
 
-		public object IsCapital;
+		public bool IsCapital;
 
 		public object LiberateSettlementInfo;
 
@@ -28,11 +28,11 @@ namespace Cyrotor.Mercury.Interop
 
 		public int Population;
 
-		public object PopulationAssignmentPolicyDefinitionName;
+		public Cyrotor.StaticString PopulationAssignmentPolicyDefinitionName;
 
-		public object PopulationLimit;
+		public Cyrotor.Mercury.FixedPoint PopulationLimit;
 
-		public object PriorityOrderedWorkplaces;
+		public Cyrotor.Mercury.Data.Simulation.WorkplaceTypes[] PriorityOrderedWorkplaces;
 
 		public Cyrotor.Mercury.FixedPoint ProductionNet;
 
@@ -40,7 +40,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.FixedPoint ScienceNet;
 
-		public object SettlementStatus;
+		public Cyrotor.Mercury.Data.Simulation.SettlementStatuses SettlementStatus;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID;
 

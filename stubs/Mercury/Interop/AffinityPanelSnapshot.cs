@@ -24,9 +24,9 @@ namespace Cyrotor.Mercury.Interop
 
 			public object MilitaristAffinityInfo;
 
-			public int NumberOfSettlementsInIndustryMode;
+			public bool NumberOfSettlementsInIndustryMode;
 
-			public int NumberOfSettlementsInScienceMode;
+			public bool NumberOfSettlementsInScienceMode;
 
 			public Cyrotor.Mercury.Interop.ScientistAffinityInfo ScientistAffinityInfo;
 

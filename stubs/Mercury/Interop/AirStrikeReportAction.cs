@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int AirStrikeTileIndex;
 
-		public object Direction;
+		public Cyrotor.Hexagon.Direction Direction;
 
 		public int EmpireIndex;
 

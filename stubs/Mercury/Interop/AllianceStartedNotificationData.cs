@@ -6,9 +6,9 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class AllianceStartedNotificationData
 	{
-		public object InitiatorEmpireIndex;
+		public int InitiatorEmpireIndex;
 
-		public object OtherEmpireIndex;
+		public int OtherEmpireIndex;
 
 	}
 }

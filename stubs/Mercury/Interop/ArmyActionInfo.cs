@@ -14,7 +14,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.ArmyActionFailureFlags FailureFlags;
 
-		public object InstantCultureCost;
+		public Cyrotor.Mercury.FixedPoint InstantCultureCost;
 
 		public Cyrotor.Mercury.FixedPoint InstantMoneyCost;
 

@@ -48,15 +48,15 @@ namespace Cyrotor.Mercury.Interop
 
 			public bool IsNomadic;
 
-			public object LeaderUnitDefinitionName;
+			public Cyrotor.StaticString LeaderUnitDefinitionName;
 
-			public float MercenaryDurationInTurns;
+			public Cyrotor.Mercury.FixedPoint MercenaryDurationInTurns;
 
 			public int MercenaryIndex;
 
 			public object MovementRatio;
 
-			public object NavalTransportDefinitionName;
+			public Cyrotor.StaticString NavalTransportDefinitionName;
 
 			public int NumberOfUnits;
 

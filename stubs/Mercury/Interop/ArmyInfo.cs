@@ -63,9 +63,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.FixedPoint LandSpeed;
 
-		public object LeaderUnitDefinitionName;
+		public Cyrotor.StaticString LeaderUnitDefinitionName;
 
-		public object LeaderVisualAffinityName;
+		public Cyrotor.StaticString LeaderVisualAffinityName;
 
 		public int MercenaryIndex;
 
@@ -75,7 +75,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.FixedPoint NavalSpeed;
 
-		public object NavalTransportDefinitionName;
+		public Cyrotor.StaticString NavalTransportDefinitionName;
 
 		public int NumberOfUnits;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct ArmyReleaseInfo
 	{
-		public object ReleaseType;
+		public Cyrotor.Mercury.Data.GameOptions.ReleaseType ReleaseType;
 
 	}
 }

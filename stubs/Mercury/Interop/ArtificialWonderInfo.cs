@@ -10,9 +10,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public int CurrentEmpireIndex;
 
-		public object Definition;
+		public Cyrotor.Mercury.Data.Simulation.ConstructibleDefinition Definition;
 
-		public Cyrotor.Mercury.Simulation.ArtificialWonderFailureFlags FailureFlags;
+		public object FailureFlags;
 
 		public object Status;
 

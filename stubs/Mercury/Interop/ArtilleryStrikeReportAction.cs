@@ -6,9 +6,5 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class ArtilleryStrikeReportAction
 	{
-		public Cyrotor.Mercury.Interop.ArtilleryStrikeReportEntityInfo[] ArtilleryStrikeEntityInfo;
-
-		public object Type;
-
 	}
 }

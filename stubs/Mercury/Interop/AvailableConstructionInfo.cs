@@ -28,7 +28,7 @@ namespace Cyrotor.Mercury.Interop
 			return default(Cyrotor.Mercury.Simulation.ConstructionFailureFlags);
 		}
 
-		public object ConstructibleDefinitionName;
+		public Cyrotor.StaticString ConstructibleDefinitionName;
 
 		public Cyrotor.Mercury.Simulation.ConstructionFailureFlags FailureFlags;
 
@@ -36,13 +36,13 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool IsTrainStation;
 
-		public int MinimalPopulationPrerequisite;
+		public Cyrotor.Mercury.FixedPoint MinimalPopulationPrerequisite;
 
 		public int NumberOfProductionTurns;
 
 		public object ProductionCost;
 
-		public object ProductionCostType;
+		public Cyrotor.Mercury.Data.Simulation.Costs.ProductionCostType ProductionCostType;
 
 		public Cyrotor.Mercury.Interop.ResourceAccessInfo[] ResourceAccessInfo;
 

@@ -20,9 +20,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool IsForward;
 
-		public object LicenseCost;
+		public Cyrotor.Mercury.FixedPoint LicenseCost;
 
-		public int Resource;
+		public Cyrotor.Mercury.Data.Simulation.ResourceType Resource;
 
 		public int SellerIndex;
 

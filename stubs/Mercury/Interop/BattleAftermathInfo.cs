@@ -25,7 +25,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public object TerritorySettlementIndex;
 
-		public object WasSiege;
+		public bool WasSiege;
 
 	}
 }

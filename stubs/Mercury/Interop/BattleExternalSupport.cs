@@ -16,7 +16,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID EntityGuid;
 
-		public object EntityName;
+		public string EntityName;
 
 		public int GetUnitIndex(object arg0)
 		{

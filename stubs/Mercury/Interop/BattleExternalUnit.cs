@@ -22,7 +22,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID UnitCollectionGuid;
 
-		public object UnitDefinition;
+		public Cyrotor.StaticString UnitDefinition;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID UnitGuid;
 

@@ -34,7 +34,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public float NumberOfDeadUnits;
 
-		public int NumberOfDestroyedExtensions;
+		public bool NumberOfDestroyedExtensions;
 
 	}
 }

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Interop.BattleGroupRoleType BattleGroupRole;
 
-		public object BattlePreviewUnitDirections;
+		public Cyrotor.Hexagon.Direction BattlePreviewUnitDirections;
 
 		public object BattlePreviewUnitInfos;
 

@@ -14,7 +14,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public float MoralLoss;
 
-		public object OtherEmpireIndex;
+		public int OtherEmpireIndex;
 
 	}
 }

@@ -10,13 +10,13 @@ namespace Cyrotor.Mercury.Interop
 
 		public int EmpireIndex;
 
-		public Cyrotor.Mercury.FixedPoint HealthRatio;
+		public float HealthRatio;
 
-		public object UnitDefinitionName;
+		public Cyrotor.StaticString UnitDefinitionName;
 
-		public object UnitNavalTransportDefinitionName;
+		public Cyrotor.StaticString UnitNavalTransportDefinitionName;
 
-		public object VisualAffinityName;
+		public Cyrotor.StaticString VisualAffinityName;
 
 		public Cyrotor.Mercury.WorldPosition WorldPosition;
 

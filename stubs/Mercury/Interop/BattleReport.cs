@@ -30,7 +30,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public object SimulationBattleState;
 
-		public object Timer;
+		public Cyrotor.Stopwatch Timer;
 
 	}
 }

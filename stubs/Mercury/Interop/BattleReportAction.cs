@@ -22,7 +22,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int ChildrenCount;
 
-		public object Direction;
+		public Cyrotor.Hexagon.Direction Direction;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID[] DistrictGUIDs;
 
@@ -41,7 +41,7 @@ namespace Cyrotor.Mercury.Interop
 			return default(object);
 		}
 
-		public object Type;
+		public Cyrotor.Mercury.Data.Tutorial.BattleReportActionTypes Type;
 
 	}
 }

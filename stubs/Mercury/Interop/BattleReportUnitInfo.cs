@@ -66,11 +66,11 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.EntityStatusSummary StatusSummary;
 
-		public object UnitDefinitionName;
+		public Cyrotor.StaticString UnitDefinitionName;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID UnitGuid;
 
-		public object UnitNavalTransportDefinitionName;
+		public Cyrotor.StaticString UnitNavalTransportDefinitionName;
 
 		public Cyrotor.Mercury.WorldPosition UnstackWorldPosition;
 
@@ -78,7 +78,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int VeterancyLevel;
 
-		public object VisualAffinityName;
+		public Cyrotor.StaticString VisualAffinityName;
 
 		public Cyrotor.Mercury.WorldPosition WorldPosition;
 

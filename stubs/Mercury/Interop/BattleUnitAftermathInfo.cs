@@ -16,7 +16,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool IsDead;
 
-		public object UnitDefinitionName;
+		public Cyrotor.StaticString UnitDefinitionName;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID UnitGUID;
 

@@ -12,7 +12,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public float MoralGain;
 
-		public object OtherEmpireIndex;
+		public int OtherEmpireIndex;
 
 	}
 }

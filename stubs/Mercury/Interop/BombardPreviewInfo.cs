@@ -28,7 +28,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public object CenterTileIndex;
 
-		public object DamageActionType;
+		public System.Enum DamageActionType;
 
 		public int DefenderEmpireIndex;
 

@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int AftermathPerEmpireCount;
 
-		public object BombardmentType;
+		public System.Enum BombardmentType;
 
 		public bool IsEmpireConcerned(int arg0)
 		{
@@ -19,9 +19,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool IsStealthy;
 
-		public object StrikeGUID;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID StrikeGUID;
 
-		public object StrikerEmpireIndex;
+		public int StrikerEmpireIndex;
 
 		public object StrikerEntityNameInfo;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct BombardmentAftermathUnitInfo
 	{
-		public object ConstructibleDefinitionName;
+		public Cyrotor.StaticString ConstructibleDefinitionName;
 
 		public object EntityGUID;
 

@@ -6,11 +6,11 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class BombardmentSufferedNotificationData
 	{
-		public object IsStealthy;
+		public bool IsStealthy;
 
 		public int StackPoolAllocationIndex;
 
-		public object StrikerEmpire;
+		public int StrikerEmpire;
 
 	}
 }

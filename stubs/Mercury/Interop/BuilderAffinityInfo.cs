@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct BuilderAffinityInfo
 	{
-		public object CooldownDuration;
+		public int CooldownDuration;
 
 		public object IndustryMode;
 

@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public object FailureFlags;
 
-		public object IsValid;
+		public bool IsValid;
 
 	}
 }

@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public object CameraSequenceAdditionalDatas;
 
-		public object CameraSequenceName;
+		public Cyrotor.StaticString CameraSequenceName;
 
 		public int EmpireIndex;
 

@@ -6,9 +6,9 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class CanceledNuclearStrikeNotificationData
 	{
-		public object EmpireIndex;
+		public int EmpireIndex;
 
-		public object LaunchSitePosition;
+		public Cyrotor.Mercury.WorldPosition LaunchSitePosition;
 
 		public object TargetTileIndex;
 

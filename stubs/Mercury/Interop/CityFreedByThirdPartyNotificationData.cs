@@ -6,9 +6,9 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class CityFreedByThirdPartyNotificationData
 	{
-		public object LiberatingEmpireIndex;
+		public int LiberatingEmpireIndex;
 
-		public object OccupyingEmpireIndex;
+		public int OccupyingEmpireIndex;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGUID;
 

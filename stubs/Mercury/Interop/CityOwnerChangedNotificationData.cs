@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public object CityGUID;
 
-		public object NewEmpireIndex;
+		public int NewEmpireIndex;
 
 		public object TileIndex;
 

@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public object EffectOutput;
 
-		public object ModifiedIdeologicalAxis;
+		public Cyrotor.StaticString ModifiedIdeologicalAxis;
 
 		public int ModifiedIdeologicalAxisDelta;
 

@@ -14,7 +14,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.CivicChoiceInfo[] Choices;
 
-		public object CivicDefinitionName;
+		public Cyrotor.StaticString CivicDefinitionName;
 
 		public object CivicStatusPerMajorEmpire;
 

@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 		{
 			public Cyrotor.Mercury.Interop.CivicInfo[] CivicInfo;
 
-			public int IndexOfCivicInfo(object arg0)
+			public int IndexOfCivicInfo(Cyrotor.StaticString arg0)
 		{
 			return default(int);
 		}

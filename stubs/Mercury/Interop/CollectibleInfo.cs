@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct CollectibleInfo
 	{
-		public object CollectibleDefinitionName;
+		public Cyrotor.StaticString CollectibleDefinitionName;
 
 		public bool IsAvailableFor(int arg0)
 		{

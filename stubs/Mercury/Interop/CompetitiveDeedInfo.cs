@@ -11,7 +11,7 @@ namespace Cyrotor.Mercury.Interop
 			return default(bool);
 		}
 
-		public object CompetitiveDeedDefinitionName;
+		public Cyrotor.StaticString CompetitiveDeedDefinitionName;
 
 		public object DeedDefinitionName;
 
@@ -19,7 +19,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int ElementIndex;
 
-		public object ElementName;
+		public Cyrotor.StaticString ElementName;
 
 		public Cyrotor.Mercury.FixedPoint FameReward;
 

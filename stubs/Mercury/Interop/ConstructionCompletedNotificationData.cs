@@ -6,7 +6,5 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class ConstructionCompletedNotificationData
 	{
-		public int ConstructionType;
-
 	}
 }

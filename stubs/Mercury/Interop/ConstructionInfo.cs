@@ -27,7 +27,7 @@ namespace Cyrotor.Mercury.Interop
 			return default(Cyrotor.Mercury.Simulation.ConstructionFailureFlags);
 		}
 
-		public object ConstructibleDefinitionName;
+		public Cyrotor.StaticString ConstructibleDefinitionName;
 
 		public int ConstructionFrame;
 
@@ -37,7 +37,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.FixedPoint InfluenceBuyoutCost;
 
-		public object InitialVisualAffinityName;
+		public Cyrotor.StaticString InitialVisualAffinityName;
 
 		public bool IsAllocated;
 
@@ -57,7 +57,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.FixedPoint ProductionCost;
 
-		public object ProductionCostType;
+		public Cyrotor.Mercury.Data.Simulation.Costs.ProductionCostType ProductionCostType;
 
 		public object ProductionGainInPercent;
 
@@ -69,7 +69,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int TileIndex;
 
-		public object VisualAffinityName;
+		public Cyrotor.StaticString VisualAffinityName;
 
 	}
 }

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class CostModifierEvaluation
 	{
-		public bool[] TranslationCache;
+		public string[] TranslationCache;
 
 	}
 }

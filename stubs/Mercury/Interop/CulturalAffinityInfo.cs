@@ -8,9 +8,9 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public object CulturalAffinityAction;
 
-		public object CultureAffinityActionCost;
+		public Cyrotor.Mercury.FixedPoint CultureAffinityActionCost;
 
-		public object CultureAffinityCooldown;
+		public Cyrotor.Mercury.FixedPoint CultureAffinityCooldown;
 
 	}
 }

@@ -6,11 +6,11 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class CulturalAgreementsDowngradedNotificationData
 	{
-		public object NewCulturalAgreementsLevel;
+		public System.Enum NewCulturalAgreementsLevel;
 
-		public object OldCulturalAgreementsLevel;
+		public System.Enum OldCulturalAgreementsLevel;
 
-		public object OtherEmpireIndex;
+		public int OtherEmpireIndex;
 
 	}
 }

@@ -6,13 +6,13 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct CulturalOsmosisEventInfo
 	{
-		public object CivicChoiceName;
+		public Cyrotor.StaticString CivicChoiceName;
 
-		public object DiscardScienceBoost;
+		public Cyrotor.Mercury.FixedPoint DiscardScienceBoost;
 
-		public object[] EventType;
+		public System.Enum EventType;
 
-		public object ItemName;
+		public Cyrotor.StaticString ItemName;
 
 		public int PoolAllocationIndex;
 

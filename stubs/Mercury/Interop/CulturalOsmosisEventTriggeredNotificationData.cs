@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class CulturalOsmosisEventTriggeredNotificationData
 	{
-		public object WorldPosition;
+		public Cyrotor.Mercury.WorldPosition WorldPosition;
 
 	}
 }

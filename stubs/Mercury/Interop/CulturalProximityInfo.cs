@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct CulturalProximityInfo
 	{
-		public object CulturalProximityDefinitionName;
+		public Cyrotor.StaticString CulturalProximityDefinitionName;
 
 		public Cyrotor.Mercury.FixedPoint Value;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class CultureConversionStartedNotificationData
 	{
-		public object ContestantIndex;
+		public int ContestantIndex;
 
 		public short NumberOfTurnBeforeConversion;
 

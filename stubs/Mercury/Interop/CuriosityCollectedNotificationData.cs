@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class CuriosityCollectedNotificationData
 	{
-		public object CuriosityDefinitionName;
+		public Cyrotor.StaticString CuriosityDefinitionName;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID CuriosityGUID;
 

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public object DemandsCount;
 
-		public object OtherEmpireIndex;
+		public int OtherEmpireIndex;
 
 	}
 }

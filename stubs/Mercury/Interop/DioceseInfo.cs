@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct DioceseInfo
 	{
-		public object FollowerCount;
+		public Cyrotor.Mercury.FixedPoint FollowerCount;
 
 	}
 }

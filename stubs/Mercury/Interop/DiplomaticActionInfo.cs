@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct DiplomaticActionInfo
 	{
-		public object Action;
+		public Cyrotor.Mercury.Data.Simulation.DiplomaticAction Action;
 
 		public System.Array Badges;
 
@@ -14,7 +14,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public object DestinationAgreements;
 
-		public object DestinationStateType;
+		public Cyrotor.Mercury.Data.Simulation.DiplomaticStateType DestinationStateType;
 
 		public Cyrotor.Mercury.Interop.DiplomaticActionFailureFlags DiplomaticActionFailureFlags;
 

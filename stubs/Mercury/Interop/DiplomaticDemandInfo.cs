@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct DiplomaticDemandInfo
 	{
-		public Cyrotor.Mercury.Interop.DiplomaticGrievanceCategory Category;
+		public System.Enum Category;
 
 		public object DemandGain;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class DiplomaticFirstMeetNotificationData
 	{
-		public object OtherEmpireIndex;
+		public int OtherEmpireIndex;
 
 	}
 }

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct DiplomaticGrievanceInfo
 	{
-		public Cyrotor.Mercury.Interop.DiplomaticGrievanceCategory Category;
+		public object Category;
 
 		public object DemandGain;
 
@@ -16,7 +16,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public object EntityGUID;
 
-		public object GrievanceType;
+		public System.Enum GrievanceType;
 
 		public int MaxDuration;
 

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public object DefaultMoral;
 
-		public object IsDefaultMoralActive;
+		public bool IsDefaultMoralActive;
 
 		public object MaxMoral;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct DiplomaticPropositionInfo
 	{
-		public object Bribe;
+		public Cyrotor.Mercury.FixedPoint Bribe;
 
 		public int EmpireIndexWhoNeedToSign;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class DiplomaticReactionNotificationData
 	{
-		public object DiplomaticAction;
+		public Cyrotor.Mercury.Data.Simulation.DiplomaticAction DiplomaticAction;
 
 		public int InitiatorEmpireIndex;
 

@@ -12,7 +12,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public object CrisisInfo;
 
-		public object CurrentState;
+		public Cyrotor.Mercury.Data.Simulation.DiplomaticStateType CurrentState;
 
 		public object DiplomaticLogEntries;
 

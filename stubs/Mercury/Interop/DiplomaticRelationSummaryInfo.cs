@@ -15,13 +15,13 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool AnyGrievance;
 
-		public object CurrentState;
+		public Cyrotor.Mercury.Data.Simulation.DiplomaticStateType CurrentState;
 
 		public object DeclareFormalWarMoralThreshold;
 
 		public object DeclareSurpriseWarMoralThreshold;
 
-		public object FeedbackedStateType;
+		public System.Enum FeedbackedStateType;
 
 		public bool IsForcedSurrenderPending;
 
@@ -54,7 +54,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int OtherEmpireVassalsCount;
 
-		public object OtherEmpireVassalsIndices;
+		public int[] OtherEmpireVassalsIndices;
 
 		public bool OtherIsEliminated;
 

@@ -6,17 +6,5 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct DiplomaticTransaction
 	{
-		public bool InitiateByMe;
-
-		public object MyEmpire;
-
-		public object OtherEmpire;
-
-		public int PrimaryTransactionInfo;
-
-		public int SecondaryTransactionInfo;
-
-		public string Transaction;
-
 	}
 }

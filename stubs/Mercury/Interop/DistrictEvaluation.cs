@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public string PlacementTranslationCache;
 
-		public object ReplacedDistrictDefinitionName;
+		public Cyrotor.StaticString ReplacedDistrictDefinitionName;
 
 		public string SpecialEffectsTranslationCache;
 

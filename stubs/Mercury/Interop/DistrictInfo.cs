@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int ConstructionFrame;
 
-		public object DistrictDefinitionName;
+		public Cyrotor.StaticString DistrictDefinitionName;
 
 		public Cyrotor.Mercury.Interop.DistrictStatus DistrictStatus;
 
@@ -32,7 +32,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public float HealthRatio;
 
-		public object InitialVisualAffinityName;
+		public Cyrotor.StaticString InitialVisualAffinityName;
 
 		public bool IsAllocated;
 
@@ -52,7 +52,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int TileIndex;
 
-		public object VisualAffinityName;
+		public Cyrotor.StaticString VisualAffinityName;
 
 		public int VisualLevel;
 

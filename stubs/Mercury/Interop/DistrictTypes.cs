@@ -6,20 +6,15 @@ namespace Cyrotor.Mercury.Interop
 {
 	public enum DistrictTypes
 	{
-		None = 0,
-		AncientRuins = 1,
-		Camp = 2,
-		Central = 3,
-		City = 4,
-		CityCenter = 5,
-		Exploitation = 6,
-		NationalProject = 7,
-		Religion = 8,
-		Rural = 9,
-		Standard = 10,
-		Undefined = 11,
-		Unknown = 12,
-		Urban = 13,
-		Wonder = 14,
+		AncientRuins = 0,
+		Camp = 1,
+		Central = 2,
+		City = 3,
+		Exploitation = 4,
+		NationalProject = 5,
+		Religion = 6,
+		Rural = 7,
+		Urban = 8,
+		Wonder = 9,
 	}
 }

@@ -6,11 +6,11 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class EconomicalAgreementsDowngradedNotificationData
 	{
-		public object NewEconomicalAgreementsLevel;
+		public System.Enum NewEconomicalAgreementsLevel;
 
-		public object OldEconomicalAgreementsLevel;
+		public System.Enum OldEconomicalAgreementsLevel;
 
-		public object OtherEmpireIndex;
+		public int OtherEmpireIndex;
 
 	}
 }

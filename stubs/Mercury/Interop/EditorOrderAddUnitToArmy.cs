@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int ArmyTileIndex;
 
-		public object UnitDefinitionName;
+		public Cyrotor.StaticString UnitDefinitionName;
 
 	}
 }

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class EditorOrderCreateAnimalGroupAt : EditorOrder
 	{
-		public object AnimalUnitDefinitionName;
+		public Cyrotor.StaticString AnimalUnitDefinitionName;
 
 		public int RequestedAnimalGroupIndex;
 

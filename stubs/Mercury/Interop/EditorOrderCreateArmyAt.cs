@@ -12,7 +12,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int TileIndex;
 
-		public object UnitDefinitionName;
+		public Cyrotor.StaticString UnitDefinitionName;
 
 	}
 }

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class EditorOrderCreateArtificialWonderAt : EditorOrder
 	{
-		public object ArtificialWonderDefinitionName;
+		public Cyrotor.StaticString ArtificialWonderDefinitionName;
 
 		public int TileIndex;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class EditorOrderCreateCuriosityAt : EditorOrder
 	{
-		public object CuriosityDefinitionName;
+		public Cyrotor.StaticString CuriosityDefinitionName;
 
 		public int TileIndex;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class EditorOrderCreateExtensionDistrictAt : EditorOrder
 	{
-		public string DistrictDefinitionName;
+		public Cyrotor.StaticString DistrictDefinitionName;
 
 		public int TileIndex;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class EditorOrderCreateMinorEmpireAt : EditorOrder
 	{
-		public object FactionDefinitionName;
+		public Cyrotor.StaticString FactionDefinitionName;
 
 		public int RequestedEmpireIndex;
 

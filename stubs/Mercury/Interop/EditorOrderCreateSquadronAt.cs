@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class EditorOrderCreateSquadronAt : EditorOrder
 	{
-		public object AirUnitDefinitionName;
+		public Cyrotor.StaticString AirUnitDefinitionName;
 
 		public int EmpireIndex;
 

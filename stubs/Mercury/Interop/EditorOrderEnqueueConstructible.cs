@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class EditorOrderEnqueueConstructible : EditorOrder
 	{
-		public object ConstructibleName;
+		public Cyrotor.StaticString ConstructibleName;
 
 		public int ConstructionTileIndex;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class EditorOrderPathCuriosityAdd : EditorOrder
 	{
-		public object CuriosityDefinition;
+		public Cyrotor.StaticString CuriosityDefinition;
 
 		public int PathCuriosityIndex;
 

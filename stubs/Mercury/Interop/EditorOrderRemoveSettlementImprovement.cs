@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class EditorOrderRemoveSettlementImprovement : EditorOrder
 	{
-		public object SettlementImprovementFamilyName;
+		public Cyrotor.StaticString SettlementImprovementFamilyName;
 
 		public object SettlementTileIndex;
 

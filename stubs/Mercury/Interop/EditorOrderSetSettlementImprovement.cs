@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class EditorOrderSetSettlementImprovement : EditorOrder
 	{
-		public object SettlementImprovementName;
+		public Cyrotor.StaticString SettlementImprovementName;
 
 		public object SettlementTileIndex;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class EditorOrderUnlockCivic : EditorOrder
 	{
-		public object CivicName;
+		public Cyrotor.StaticString CivicName;
 
 		public int EmpireIndex;
 

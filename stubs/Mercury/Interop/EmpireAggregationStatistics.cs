@@ -6,9 +6,9 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct EmpireAggregationStatistics
 	{
-		public object NumberOfMyUnitsKilledByOther;
+		public Cyrotor.Mercury.FixedPoint NumberOfMyUnitsKilledByOther;
 
-		public object NumberOfOtherUnitsKilledByMe;
+		public Cyrotor.Mercury.FixedPoint NumberOfOtherUnitsKilledByMe;
 
 	}
 }

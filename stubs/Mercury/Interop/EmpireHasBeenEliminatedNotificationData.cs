@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class EmpireHasBeenEliminatedNotificationData
 	{
-		public object EliminatedEmpireIndex;
+		public int EliminatedEmpireIndex;
 
 		public int EliminationInitiator;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct EmpireIdeologyStatistics
 	{
-		public object IdeologicalAxisDefinitionName;
+		public Cyrotor.StaticString IdeologicalAxisDefinitionName;
 
 		public object IdeologicalOrientationDefinitionName;
 

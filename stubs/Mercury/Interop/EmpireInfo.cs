@@ -6,49 +6,62 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct EmpireInfo
 	{
-		public object Archetypes;
+		public Cyrotor.Mercury.Data.AI.Archetype Archetypes;
 
 		public Cyrotor.Mercury.FixedPoint ArmyCount;
 
 		public int ArmyMaximumSize;
 
+		public int ArmySettleCampInstantUnitCost;
+
 		public object AvailableSiegeUnit;
 
-		public object Biases;
+		public bool BattleAutoDeploy;
+
+		public Cyrotor.Mercury.Data.AI.Bias Biases;
 
 		public bool CanAffordEnactCivic;
 
-		public object CancelCivicInfluenceCost;
+		public Cyrotor.Mercury.FixedPoint CancelCivicInfluenceCost;
 
 		public int CapitalSettlementIndex;
 
 		public int CityCap;
 
-		public Cyrotor.Mercury.FixedPoint CityCount;
+		public int CityCount;
 
 		public Cyrotor.Mercury.FixedPoint CityCountingTowardCap;
 
 		public int CityInConstructionCount;
 
+		public Cyrotor.Mercury.FixedPoint ComputeFameRewardWithBonus(object arg0)
+		{
+			return default(Cyrotor.Mercury.FixedPoint);
+		}
+
 		public int CrisisInfoIndex;
 
-		public object CulturalInfluenceCityCapUpkeep;
+		public Cyrotor.Mercury.FixedPoint CulturalInfluenceCityCapUpkeep;
 
-		public string CurrentFactionDefinitionName;
+		public Cyrotor.StaticString CurrentEraDefinitionName;
+
+		public Cyrotor.StaticString CurrentFactionDefinitionName;
 
 		public Cyrotor.Mercury.Interop.TechnologyInfo CurrentTechnologyInfo;
 
 		public int DetectionBits;
 
+		public Cyrotor.Mercury.Interop.EmpireEndGameStatus EmpireEndGameStatus;
+
 		public int EmpireIndex;
 
 		public Cyrotor.Mercury.FixedPoint EmpireStability;
 
-		public object EmpireStabilityDefinitionName;
+		public Cyrotor.StaticString EmpireStabilityDefinitionName;
 
 		public Cyrotor.Mercury.FixedPoint EnactCivicInfluenceCost;
 
-		public object EraDefinitionName;
+		public Cyrotor.StaticString EraDefinitionName;
 
 		public int EraIndex;
 
@@ -66,7 +79,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int ExplorationBits;
 
-		public object FactionDefinitionNames;
+		public Cyrotor.StaticString[] FactionDefinitionNames;
 
 		public Cyrotor.Mercury.FixedPoint FameStock;
 
@@ -110,13 +123,13 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.FixedPoint MoneyStock;
 
-		public object NavalTransportName;
+		public Cyrotor.StaticString NavalTransportName;
 
-		public object NextFactionName;
+		public Cyrotor.StaticString NextFactionName;
 
 		public int NextUnlockedFactionsCount;
 
-		public int NumberOfAvailableCivics;
+		public Cyrotor.Mercury.FixedPoint NumberOfAvailableCivics;
 
 		public object PersonaStrengthDefinitions;
 
@@ -124,7 +137,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public object PollutionStock;
 
-		public object PrimaryColor;
+		public UnityEngine.Color PrimaryColor;
 
 		public int ReligionIndex;
 
@@ -142,7 +155,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.FixedPoint RevolutionPointStock;
 
-		public object SecondaryColor;
+		public UnityEngine.Color SecondaryColor;
 
 		public Cyrotor.Mercury.FixedPoint SettlementCount;
 
@@ -152,17 +165,18 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.FixedPoint SumOfPopulation;
 
-		public object TertiaryColor;
+		public UnityEngine.Color TertiaryColor;
 
 		public object TileIndex;
 
-		public void TryGetEraStarInfo(object arg0, ref Cyrotor.Mercury.Interop.EraStarInfo arg1)
+		public bool TryGetEraStarInfo(Cyrotor.Mercury.Data.Simulation.GameplayOrientation arg0, ref Cyrotor.Mercury.Interop.EraStarInfo arg1)
 		{
+			return default(bool);
 		}
 
 		public int VisibilityBits;
 
-		public int WonderCulturalThreshold;
+		public Cyrotor.Mercury.FixedPoint WonderCulturalThreshold;
 
 	}
 }

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.FixedPoint Cost;
 
-		public object Definition;
+		public Cyrotor.Mercury.Data.Simulation.ConstructibleDefinition Definition;
 
 		public int EmpireIndex;
 

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public object EmpireIndexes;
 
-		public object EndGameCause;
+		public System.Enum EndGameCause;
 
 		public object NotificationType;
 

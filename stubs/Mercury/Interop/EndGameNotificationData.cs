@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class EndGameNotificationData
 	{
-		public object EndGameCause;
+		public System.Enum EndGameCause;
 
 	}
 }

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct EntityNameInfo
 	{
-		public object DefinitionName;
+		public Cyrotor.StaticString DefinitionName;
 
 	}
 }

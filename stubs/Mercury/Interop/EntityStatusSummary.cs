@@ -6,6 +6,10 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct EntityStatusSummary
 	{
+		public void CopyTo(ref object arg0)
+		{
+		}
+
 		public int Count;
 
 		public object Data;

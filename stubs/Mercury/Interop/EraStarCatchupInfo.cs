@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct EraStarCatchupInfo
 	{
-		public object EraStarCatchupDefinitionName;
+		public Cyrotor.StaticString EraStarCatchupDefinitionName;
 
 		public int Level;
 

@@ -8,9 +8,9 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public object CurrentRewardWithFameBonus;
 
-		public object EraStarDefinitionName;
+		public Cyrotor.StaticString EraStarDefinitionName;
 
-		public object GameplayOrientation;
+		public Cyrotor.Mercury.Data.Simulation.GameplayOrientation GameplayOrientation;
 
 		public int Level;
 

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int EraIndex;
 
-		public object EraStarDefinitionName;
+		public Cyrotor.StaticString EraStarDefinitionName;
 
 	}
 }

@@ -19,9 +19,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public object EraStartType;
 
-		public object FactionDefinitionName;
+		public Cyrotor.StaticString FactionDefinitionName;
 
-		public object LegacyTraitsName;
+		public Cyrotor.StaticString[] LegacyTraitsName;
 
 		public static object StartType;
 

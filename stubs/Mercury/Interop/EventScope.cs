@@ -6,6 +6,5 @@ namespace Cyrotor.Mercury.Interop
 {
 	public enum EventScope
 	{
-		Session = 0,
 	}
 }

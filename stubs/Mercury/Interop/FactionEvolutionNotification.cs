@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class FactionEvolutionNotification
 	{
-		public object FactionDefinitionName;
+		public Cyrotor.StaticString FactionDefinitionName;
 
 	}
 }

@@ -20,7 +20,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public object StealPopulation;
 
-		public object TotalPopulationGain;
+		public Cyrotor.Mercury.FixedPoint TotalPopulationGain;
 
 	}
 }

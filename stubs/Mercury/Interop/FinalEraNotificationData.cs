@@ -6,9 +6,9 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class FinalEraNotificationData
 	{
-		public object EmpireIndex;
+		public int EmpireIndex;
 
-		public object EndGameDefinition;
+		public Cyrotor.StaticString EndGameDefinition;
 
 	}
 }

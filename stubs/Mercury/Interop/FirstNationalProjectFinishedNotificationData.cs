@@ -6,9 +6,9 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class FirstNationalProjectFinishedNotificationData
 	{
-		public object EmpireIndex;
+		public int EmpireIndex;
 
-		public object Family;
+		public Cyrotor.StaticString Family;
 
 		public bool IsSpaceRaceVictoryActive;
 

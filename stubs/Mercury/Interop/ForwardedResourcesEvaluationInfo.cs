@@ -6,13 +6,13 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct ForwardedResourcesEvaluationInfo
 	{
-		public float MoneyGained;
+		public Cyrotor.Mercury.FixedPoint MoneyGained;
 
 		public int NumberOfForwardedAccesses;
 
 		public object ResourceCategory;
 
-		public string ResourceDefinitionName;
+		public Cyrotor.StaticString ResourceDefinitionName;
 
 	}
 }

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class GrievanceForgivenNotificationData
 	{
-		public object GrievanceType;
+		public System.Enum GrievanceType;
 
 		public int OtherEmpireIndex;
 

@@ -8,9 +8,9 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public object GrievanceCount;
 
-		public object GrievanceType;
+		public System.Enum GrievanceType;
 
-		public object OtherEmpireIndex;
+		public int OtherEmpireIndex;
 
 	}
 }

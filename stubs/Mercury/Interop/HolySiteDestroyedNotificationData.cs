@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int DestroyerEmpireIndex;
 
-		public object HolySiteName;
+		public Cyrotor.StaticString HolySiteName;
 
 		public int TileIndex;
 

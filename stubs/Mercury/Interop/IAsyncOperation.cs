@@ -6,11 +6,5 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class IAsyncOperation
 	{
-		public void Cancel()
-		{
-		}
-
-		public object Status;
-
 	}
 }

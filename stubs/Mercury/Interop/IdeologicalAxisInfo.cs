@@ -6,9 +6,9 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct IdeologicalAxisInfo
 	{
-		public object AxisName;
+		public Cyrotor.StaticString AxisName;
 
-		public object OrientationName;
+		public Cyrotor.StaticString OrientationName;
 
 		public int SectionIndex;
 

@@ -12,7 +12,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.CulturalProximityInfo[] CulturalProximityPerEmpire;
 
-		public object IdeologicalCombination;
+		public Cyrotor.StaticString IdeologicalCombination;
 
 		public bool IsCombinationUnlocked;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct InfluenceStrength
 	{
-		public object BeliefIndex;
+		public int BeliefIndex;
 
 		public Cyrotor.Mercury.FixedPoint Value;
 

@@ -6,11 +6,11 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class InformationAgreementsDowngradedNotificationData
 	{
-		public object NewInformationAgreementsLevel;
+		public System.Enum NewInformationAgreementsLevel;
 
-		public object OldInformationAgreementsLevel;
+		public System.Enum OldInformationAgreementsLevel;
 
-		public object OtherEmpireIndex;
+		public int OtherEmpireIndex;
 
 	}
 }

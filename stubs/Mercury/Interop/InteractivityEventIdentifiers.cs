@@ -6,8 +6,5 @@ namespace Cyrotor.Mercury.Interop
 {
 	public enum InteractivityEventIdentifiers
 	{
-		LeftClick = 0,
-		SwitchOff = 1,
-		SwitchOn = 2,
 	}
 }

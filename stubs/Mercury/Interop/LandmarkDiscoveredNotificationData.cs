@@ -6,17 +6,17 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class LandmarkDiscoveredNotificationData
 	{
-		public object FirstDiscovererEmpireIndex;
+		public int FirstDiscovererEmpireIndex;
 
 		public bool IsFirstToDiscover;
 
 		public object LandmarkIndex;
 
-		public object LocalizedName;
+		public bool LocalizedName;
 
-		public object TerrainTypeName;
+		public Cyrotor.StaticString TerrainTypeName;
 
-		public object Type;
+		public Cyrotor.Mercury.Data.World.LandmarkTypes Type;
 
 	}
 }

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct LastConstructionInfo
 	{
-		public object ConstructionDefinitionName;
+		public Cyrotor.StaticString ConstructionDefinitionName;
 
 		public object TileIndex;
 

@@ -23,9 +23,9 @@ namespace Cyrotor.Mercury.Interop
 			return default(int);
 		}
 
-		public int SortedArmyGUIDsLength;
+		public Cyrotor.Mercury.FixedPoint SortedArmyGUIDsLength;
 
-		public int SortedSquadronGUIDsLength;
+		public Cyrotor.Mercury.FixedPoint SortedSquadronGUIDsLength;
 
 		public object SpawnPointInfo;
 

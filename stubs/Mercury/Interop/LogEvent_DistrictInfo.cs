@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct LogEvent_DistrictInfo
 	{
-		public object DistrictDefinitionName;
+		public Cyrotor.StaticString DistrictDefinitionName;
 
 		public int EmpireBits;
 

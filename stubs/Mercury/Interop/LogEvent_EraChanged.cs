@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public object EraIndex;
 
-		public object FactionDefinitionName;
+		public Cyrotor.StaticString FactionDefinitionName;
 
 	}
 }

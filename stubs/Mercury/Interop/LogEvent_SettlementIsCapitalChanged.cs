@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class LogEvent_SettlementIsCapitalChanged
 	{
-		public object IsCapital;
+		public bool IsCapital;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID TargetSimulationEntityGUID;
 

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int EmpireIndex;
 
-		public object SettlementStatus;
+		public Cyrotor.Mercury.Data.Simulation.SettlementStatuses SettlementStatus;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID TargetSimulationEntityGUID;
 

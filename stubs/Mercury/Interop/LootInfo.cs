@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public object EmpireIndex;
 
-		public object Localization;
+		public string Localization;
 
 		public object SimulationEventEffect;
 

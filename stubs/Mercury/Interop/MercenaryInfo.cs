@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int NumberOfTurnRemaining;
 
-		public object RenterEmpireIndex;
+		public int RenterEmpireIndex;
 
 	}
 }

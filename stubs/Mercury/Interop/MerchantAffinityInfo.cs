@@ -8,11 +8,11 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public object InvestmentActionInfo;
 
-		public object InvestmentCost;
+		public Cyrotor.Mercury.FixedPoint InvestmentCost;
 
 		public bool IsCurrentlyActive;
 
-		public object NumberOfTurnInCooldown;
+		public Cyrotor.Mercury.FixedPoint NumberOfTurnInCooldown;
 
 		public int SumOfForwardedLuxuryResources;
 

@@ -10,9 +10,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.FixedPoint RaiseReservistArmyPopulationInstantCost;
 
-		public object RaiseReservistCooldown;
+		public Cyrotor.Mercury.FixedPoint RaiseReservistCooldown;
 
-		public object ReservistArmyUnitDefinition;
+		public Cyrotor.Mercury.Data.Simulation.ConstructibleDefinition ReservistArmyUnitDefinition;
 
 	}
 }

@@ -6,11 +6,11 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class MilitaryAgreementsDowngradedNotificationData
 	{
-		public object NewMilitaryAgreementsLevel;
+		public System.Enum NewMilitaryAgreementsLevel;
 
-		public object OldMilitaryAgreementsLevel;
+		public System.Enum OldMilitaryAgreementsLevel;
 
-		public object OtherEmpireIndex;
+		public int OtherEmpireIndex;
 
 	}
 }

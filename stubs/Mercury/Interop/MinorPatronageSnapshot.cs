@@ -18,7 +18,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.Mercury.Simulation.FailureFlags BribeFailureFlags;
 
-			public object PatronageDefinition;
+			public Cyrotor.StaticString PatronageDefinition;
 
 			public Cyrotor.Mercury.FixedPoint PraiseCost;
 

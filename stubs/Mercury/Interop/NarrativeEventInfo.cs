@@ -6,9 +6,9 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct NarrativeEventInfo
 	{
-		public object GeoLocalization;
+		public ulong GeoLocalization;
 
-		public object NarrativeEventDefinitionName;
+		public Cyrotor.StaticString NarrativeEventDefinitionName;
 
 		public int PoolAllocationIndex;
 

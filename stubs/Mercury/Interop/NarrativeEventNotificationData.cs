@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct NarrativeEventNotificationData
 	{
-		public string NarrativeEventDefinitionName;
+		public Cyrotor.StaticString NarrativeEventDefinitionName;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID;
 

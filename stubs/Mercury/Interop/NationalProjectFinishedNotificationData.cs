@@ -6,11 +6,11 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class NationalProjectFinishedNotificationData
 	{
-		public object EmpireIndex;
+		public int EmpireIndex;
 
-		public object FameEarned;
+		public Cyrotor.Mercury.FixedPoint FameEarned;
 
-		public object Family;
+		public Cyrotor.StaticString Family;
 
 		public object ProjectLevel;
 

@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int IterationCount;
 
-		public object NationalProjectFamily;
+		public Cyrotor.StaticString NationalProjectFamily;
 
 		public int PoolAllocationIndex;
 

@@ -10,13 +10,13 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool IsFirstToDiscover;
 
-		public object NaturalWonderDefinitionName;
+		public Cyrotor.StaticString NaturalWonderDefinitionName;
 
 		public object NaturalWonderGUID;
 
 		public object NaturalWonderInfoIndex;
 
-		public object ScienceGain;
+		public Cyrotor.Mercury.FixedPoint ScienceGain;
 
 	}
 }

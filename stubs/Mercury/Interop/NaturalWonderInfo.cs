@@ -6,11 +6,11 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct NaturalWonderInfo
 	{
-		public object CenterTileIndex;
+		public int CenterTileIndex;
 
 		public int FirstDiscovererIndex;
 
-		public object NaturalWonderDefinitionName;
+		public Cyrotor.StaticString NaturalWonderDefinitionName;
 
 		public int OwnerIndex;
 

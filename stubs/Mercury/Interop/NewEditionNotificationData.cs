@@ -6,10 +6,5 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class NewEditionNotificationData
 	{
-		public static object GetConfig()
-		{
-			return default(object);
-		}
-
 	}
 }

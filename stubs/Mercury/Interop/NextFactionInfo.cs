@@ -6,9 +6,9 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct NextFactionInfo
 	{
-		public object FactionDefinitionName;
+		public Cyrotor.StaticString FactionDefinitionName;
 
-		public object LockingEmpireIndex;
+		public int LockingEmpireIndex;
 
 		public int PoolAllocationIndex;
 

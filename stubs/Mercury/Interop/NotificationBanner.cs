@@ -6,9 +6,5 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class NotificationBanner
 	{
-		public void UpdateWindowVisibility(bool arg0, bool arg1)
-		{
-		}
-
 	}
 }

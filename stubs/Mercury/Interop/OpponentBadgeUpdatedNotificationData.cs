@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OpponentBadgeUpdatedNotificationData
 	{
-		public object Badge;
+		public System.Enum Badge;
 
 		public object BadgeLevel;
 

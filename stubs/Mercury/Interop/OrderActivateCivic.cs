@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int ChoiceIndex;
 
-		public object CivicName;
+		public Cyrotor.StaticString CivicName;
 
 	}
 }

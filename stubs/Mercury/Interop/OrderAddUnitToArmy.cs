@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool IgnoreArmyFull;
 
-		public object UnitDefinition;
+		public Cyrotor.StaticString UnitDefinition;
 
 	}
 }

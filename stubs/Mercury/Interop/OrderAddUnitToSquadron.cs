@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public ulong SquadronGUID;
 
-		public object UnitDefinition;
+		public Cyrotor.StaticString UnitDefinition;
 
 	}
 }

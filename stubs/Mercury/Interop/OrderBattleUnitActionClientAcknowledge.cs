@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int EmpireIndex;
 
-		public object NetworkdId;
+		public Cyrotor.Framework.Networking.NetworkIdentifier NetworkdId;
 
 	}
 }

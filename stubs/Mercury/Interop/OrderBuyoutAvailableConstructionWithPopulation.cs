@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderBuyoutAvailableConstructionWithPopulation : Order
 	{
-		public object ConstructibleName;
+		public Cyrotor.StaticString ConstructibleName;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGUID;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderCancelCivic : Order
 	{
-		public object CivicName;
+		public Cyrotor.StaticString CivicName;
 
 	}
 }

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderChangeArchetypes : Order
 	{
-		public object Archetypes;
+		public Cyrotor.Mercury.Data.AI.Archetype Archetypes;
 
 	}
 }

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderChangeBiases : Order
 	{
-		public object Biases;
+		public Cyrotor.Mercury.Data.AI.Bias Biases;
 
 	}
 }

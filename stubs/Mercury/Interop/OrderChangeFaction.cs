@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderChangeFaction : Order
 	{
-		public object NextFactionName;
+		public Cyrotor.StaticString NextFactionName;
 
 	}
 }

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderChooseNextTenet : Order
 	{
-		public object ReligionAffinity;
+		public Cyrotor.StaticString ReligionAffinity;
 
 		public object TenetName;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderClaimArtificialWonder : Order
 	{
-		public object ArtificialWonderName;
+		public Cyrotor.StaticString ArtificialWonderName;
 
 	}
 }

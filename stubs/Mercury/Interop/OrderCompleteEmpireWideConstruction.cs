@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderCompleteEmpireWideConstruction : Order
 	{
-		public object EmpireWideConstructionName;
+		public Cyrotor.StaticString EmpireWideConstructionName;
 
 	}
 }

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderCreateBattle : Order
 	{
-		public object UseAutoResolve;
+		public bool UseAutoResolve;
 
 	}
 }

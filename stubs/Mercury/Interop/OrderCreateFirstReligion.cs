@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderCreateFirstReligion : Order
 	{
-		public object TenetName;
+		public Cyrotor.StaticString TenetName;
 
 	}
 }

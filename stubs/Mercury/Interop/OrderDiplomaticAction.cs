@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderDiplomaticAction : Order
 	{
-		public object DiplomaticAction;
+		public Cyrotor.Mercury.Data.Simulation.DiplomaticAction DiplomaticAction;
 
 		public int OtherEmpireIndex;
 

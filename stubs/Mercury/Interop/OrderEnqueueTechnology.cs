@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public object EnqueuePosition;
 
-		public object TechnologyName;
+		public Cyrotor.StaticString TechnologyName;
 
 	}
 }

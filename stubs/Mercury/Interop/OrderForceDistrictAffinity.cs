@@ -6,13 +6,13 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderForceDistrictAffinity : Order
 	{
-		public object Affinity;
+		public Cyrotor.StaticString Affinity;
 
-		public object DistrictDefinition;
+		public Cyrotor.StaticString DistrictDefinition;
 
 		public object DistrictGUID;
 
-		public object InitialAffinity;
+		public Cyrotor.StaticString InitialAffinity;
 
 	}
 }

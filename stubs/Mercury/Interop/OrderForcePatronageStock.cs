@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderForcePatronageStock : Order
 	{
-		public object DesiredPatronageStock;
+		public int DesiredPatronageStock;
 
 		public byte MajorEmpireIndex;
 

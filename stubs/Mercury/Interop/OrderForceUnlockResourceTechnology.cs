@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderForceUnlockResourceTechnology : Order
 	{
-		public object ResourceType;
+		public Cyrotor.Mercury.Data.Simulation.ResourceType ResourceType;
 
 	}
 }

@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int QuantityOfAccess;
 
-		public object ResourceType;
+		public Cyrotor.Mercury.Data.Simulation.ResourceType ResourceType;
 
 	}
 }

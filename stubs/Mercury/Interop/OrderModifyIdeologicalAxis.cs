@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int Delta;
 
-		public object IdeologicalAxisName;
+		public Cyrotor.StaticString IdeologicalAxisName;
 
 	}
 }

@@ -6,9 +6,9 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderMoveWorkplacePopulation : Order
 	{
-		public object DestinationWorkplaceType;
+		public Cyrotor.Mercury.Data.Simulation.WorkplaceTypes DestinationWorkplaceType;
 
-		public object OriginWorkplaceType;
+		public Cyrotor.Mercury.Data.Simulation.WorkplaceTypes OriginWorkplaceType;
 
 		public uint PopulationDiff;
 

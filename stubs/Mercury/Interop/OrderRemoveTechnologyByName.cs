@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderRemoveTechnologyByName : Order
 	{
-		public object TechnologyName;
+		public Cyrotor.StaticString TechnologyName;
 
 	}
 }

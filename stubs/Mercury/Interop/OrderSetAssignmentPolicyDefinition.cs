@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderSetAssignmentPolicyDefinition : Order
 	{
-		public object PopulationAssignmentPolicyDefinitionName;
+		public Cyrotor.StaticString PopulationAssignmentPolicyDefinitionName;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGUID;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderSpawnSquadron : Order
 	{
-		public object UnitDefinitions;
+		public Cyrotor.StaticString[] UnitDefinitions;
 
 		public Cyrotor.Mercury.WorldPosition WorldPosition;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderStartEmpireWideConstruction : Order
 	{
-		public object EmpireWideConstructionName;
+		public Cyrotor.StaticString EmpireWideConstructionName;
 
 		public Cyrotor.Mercury.WorldPosition WorldPosition;
 

@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID[] UnitGUIDs;
 
-		public object UpgradeNames;
+		public Cyrotor.StaticString[] UpgradeNames;
 
 	}
 }

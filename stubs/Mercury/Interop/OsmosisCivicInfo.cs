@@ -14,7 +14,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public string CivicDefinitionName;
 
-		public object EffectChoiceName;
+		public Cyrotor.StaticString EffectChoiceName;
 
 	}
 }

@@ -6,9 +6,9 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OtherEmpireBoughtYouAResourceDepositNotificationData
 	{
-		public object OtherEmpireIndex;
+		public int OtherEmpireIndex;
 
-		public object ResourceType;
+		public Cyrotor.Mercury.Data.Simulation.ResourceType ResourceType;
 
 		public object TileIndex;
 

@@ -6,11 +6,11 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OtherEmpireInvestedInYourResourceNotificationData
 	{
-		public object MoneyGained;
+		public Cyrotor.Mercury.FixedPoint MoneyGained;
 
-		public object OtherEmpireIndex;
+		public int OtherEmpireIndex;
 
-		public object ResourceType;
+		public Cyrotor.Mercury.Data.Simulation.ResourceType ResourceType;
 
 		public object TileIndex;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OtherEmpireResignedNotificationData
 	{
-		public object PlayerName;
+		public bool PlayerName;
 
 	}
 }

@@ -6,9 +6,9 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OtherFactionEvolutionNotification
 	{
-		public object OtherFactionDefinitionName;
+		public Cyrotor.StaticString OtherFactionDefinitionName;
 
-		public object PreviousOtherFactionDefinitionName;
+		public Cyrotor.StaticString PreviousOtherFactionDefinitionName;
 
 	}
 }

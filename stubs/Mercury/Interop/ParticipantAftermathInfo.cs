@@ -14,9 +14,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public object EntityName;
 
-		public object GetNumberOfAliveUnits()
+		public Cyrotor.Mercury.FixedPoint GetNumberOfAliveUnits()
 		{
-			return default(object);
+			return default(Cyrotor.Mercury.FixedPoint);
 		}
 
 		public bool IsDead;

@@ -8,9 +8,6 @@ namespace Cyrotor.Mercury.Interop
 	public enum PathArmyActionConditionFlags
 	{
 		None = 0,
-		AlreadyAtWarAccepted = 1 << 0,
-		IsAction = 1 << 1,
-		RansackDestroyAccepted = 1 << 2,
-		SiegeBreakAccepted = 1 << 3,
+		IsAction = 1 << 0,
 	}
 }

@@ -6,11 +6,11 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class PollutionAtmosphereIncreasedFirstTimeNotificationData
 	{
-		public object AppliedStatusName;
+		public Cyrotor.StaticString AppliedStatusName;
 
-		public object FameGained;
+		public Cyrotor.Mercury.FixedPoint FameGained;
 
-		public object TopPolluterIndex;
+		public int TopPolluterIndex;
 
 	}
 }

@@ -6,9 +6,9 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class PollutionAtmosphereIncreasedNotificationData
 	{
-		public object AppliedStatusName;
+		public Cyrotor.StaticString AppliedStatusName;
 
-		public object TopPolluterIndex;
+		public int TopPolluterIndex;
 
 	}
 }

@@ -12,13 +12,13 @@ namespace Cyrotor.Mercury.Interop
 
 			public int AtmospherePollutionLevel;
 
-			public object AtmospherePollutionNet;
+			public Cyrotor.Mercury.FixedPoint AtmospherePollutionNet;
 
 			public Cyrotor.Mercury.FixedPoint AtmospherePollutionStock;
 
-			public object AtmosphericPollutionStatusCategoryName;
+			public Cyrotor.StaticString AtmosphericPollutionStatusCategoryName;
 
-			public object PollutionDefinitionName;
+			public Cyrotor.StaticString PollutionDefinitionName;
 
 			public object PollutionParticipants;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class PollutionTerritoryIncreasedNotificationData
 	{
-		public object StatusApplied;
+		public Cyrotor.StaticString StatusApplied;
 
 		public int TerritoryIndex;
 

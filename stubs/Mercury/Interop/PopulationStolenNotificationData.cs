@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class PopulationStolenNotificationData
 	{
-		public object PopulationStolen;
+		public bool PopulationStolen;
 
 		public object StealingSettlement;
 

@@ -6,11 +6,5 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class PopupNotificationData
 	{
-		public object Body;
-
-		public object Question;
-
-		public object Title;
-
 	}
 }

@@ -6,13 +6,13 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class PreparingNuclearStrikeNotificationData
 	{
-		public object EmpireIndex;
+		public int EmpireIndex;
 
-		public object TargetEmpireIndex;
+		public int TargetEmpireIndex;
 
 		public object TargetTileIndex;
 
-		public object UnitDefinitionName;
+		public Cyrotor.StaticString UnitDefinitionName;
 
 	}
 }

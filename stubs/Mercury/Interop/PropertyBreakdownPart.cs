@@ -12,7 +12,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int SourceCategory;
 
-		public object SourceName;
+		public Cyrotor.StaticString SourceName;
 
 		public int SourceType;
 

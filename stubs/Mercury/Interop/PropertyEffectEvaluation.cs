@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class PropertyEffectEvaluation
 	{
-		public bool TranslationCache;
+		public string TranslationCache;
 
 	}
 }

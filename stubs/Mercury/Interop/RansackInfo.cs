@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.FixedPoint CurrentDurationRemaining;
 
-		public object DistrictDefinitionName;
+		public Cyrotor.StaticString DistrictDefinitionName;
 
 		public Cyrotor.Mercury.FixedPoint ExtraHealthRatio;
 

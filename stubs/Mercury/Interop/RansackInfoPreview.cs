@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public object ArmyGUID;
 
-		public object DistrictDefinitionName;
+		public Cyrotor.StaticString DistrictDefinitionName;
 
 		public Cyrotor.Mercury.Interop.ArmyActionFailureFlags FailureFlags;
 
@@ -20,7 +20,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public object InfluenceRewards;
 
-		public object InitialDuration;
+		public int InitialDuration;
 
 		public object MoneyRewards;
 

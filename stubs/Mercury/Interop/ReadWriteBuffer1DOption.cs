@@ -6,13 +6,5 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class ReadWriteBuffer1DOption
 	{
-		public static object AsynchronousReadback;
-
-		public static object DoubleBuffered;
-
-		public static object KeepDataInVRAMForReadback;
-
-		public static object None;
-
 	}
 }

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class ReligionChangedNotificationData
 	{
-		public object LeaderIndex;
+		public int LeaderIndex;
 
 		public object[] ReligionName;
 

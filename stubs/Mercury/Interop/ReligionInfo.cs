@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public object CurrentTenetIndex;
 
-		public string CurrentTierIndex;
+		public float CurrentTierIndex;
 
 		public static Cyrotor.Mercury.Interop.ReligionInfo Default;
 
@@ -26,7 +26,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int NumberOfEmpires;
 
-		public object NumberOfTenets;
+		public float NumberOfTenets;
 
 		public object ReligionAffinityReference;
 

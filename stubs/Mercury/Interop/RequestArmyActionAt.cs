@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Interop.ArmyActionFailureFlags ArmyActionFailureFlags;
 
-		public Cyrotor.Mercury.Interop.AvailableAirportFailureFlags AvailableAirportFailureFlags;
+		public object AvailableAirportFailureFlags;
 
 		public Cyrotor.Mercury.Interop.BattleReinforcementFailureFlags BattleReinforcementFailureFlags;
 
@@ -18,9 +18,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.PathArmyAction ForcedPathArmyActionAtPosition;
 
-		public Cyrotor.Mercury.Interop.PathArmyActionConditionFlags PathActionConditionFlags;
+		public object PathActionConditionFlags;
 
-		public Cyrotor.Mercury.Interop.PathArmyActionFailureFlags PathActionFailureFlags;
+		public object PathActionFailureFlags;
 
 		public Cyrotor.Mercury.Interop.PathArmyAction PathArmyActionAtPosition;
 
@@ -31,6 +31,8 @@ namespace Cyrotor.Mercury.Interop
 		public int RansackNumberOfTargetedEmpire;
 
 		public System.Array RansackTargetedEmpireIndexes;
+
+		public System.Array SelectedUnits;
 
 		public int SelectedUnitsCount;
 

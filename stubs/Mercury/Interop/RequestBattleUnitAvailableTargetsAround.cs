@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int AvailableTargetCount;
 
-		public object AvailableTargets;
+		public Cyrotor.Mercury.Data.Presentation.AvailableTargetAt[] AvailableTargets;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID BattleGUID;
 

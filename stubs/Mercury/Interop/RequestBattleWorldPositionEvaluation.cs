@@ -28,7 +28,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.WorldPosition TargetPosition;
 
-		public object TerrainTypeDefinitionName;
+		public Cyrotor.StaticString TerrainTypeDefinitionName;
 
 	}
 }

@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int EmpireIndex;
 
-		public Cyrotor.Mercury.Interop.BattleRetreatFailureFlags FailureFlags;
+		public object FailureFlags;
 
 	}
 }

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public bool AnyMissingDistricts;
 
-		public object DefinitionName;
+		public Cyrotor.StaticString DefinitionName;
 
 		public System.Array DistrictPrerequisiteOutputs;
 

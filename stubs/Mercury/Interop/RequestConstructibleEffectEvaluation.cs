@@ -10,9 +10,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.WorkingCostModifiersEvaluation CostModifierOutput;
 
-		public object DatatableElement;
+		public Cyrotor.Mercury.Data.Simulation.ConstructibleDefinition DatatableElement;
 
-		public object FactionDefinition;
+		public Cyrotor.Mercury.Data.Simulation.FactionDefinition FactionDefinition;
 
 		public Cyrotor.Mercury.Interop.WorkingEffectEvaluation Output;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class RequestConstructibleResourcePrerequisites : Request
 	{
-		public object ConstructibleDefinition;
+		public Cyrotor.Mercury.Data.Simulation.ConstructibleDefinition ConstructibleDefinition;
 
 		public int MajorEmpireIndex;
 

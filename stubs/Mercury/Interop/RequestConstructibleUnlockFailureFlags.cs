@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class RequestConstructibleUnlockFailureFlags : Request
 	{
-		public object ConstructibleDefinition;
+		public Cyrotor.Mercury.Data.Simulation.ConstructibleDefinition ConstructibleDefinition;
 
 		public object EmpireIndex;
 

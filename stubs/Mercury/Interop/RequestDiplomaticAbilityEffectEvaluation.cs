@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class RequestDiplomaticAbilityEffectEvaluation : Request
 	{
-		public object Category;
+		public Cyrotor.Mercury.Data.Simulation.AgreementCategory Category;
 
 		public int Level;
 

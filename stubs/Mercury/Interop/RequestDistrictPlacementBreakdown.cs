@@ -12,7 +12,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.FimsInfo ExploitationGain;
 
-		public object ExtensionDefinition;
+		public Cyrotor.StaticString ExtensionDefinition;
 
 		public object FailureFlags;
 

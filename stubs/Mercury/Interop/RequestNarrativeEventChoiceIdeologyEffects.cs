@@ -14,7 +14,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int MajorEmpireIndex;
 
-		public object NarrativeEventChoice;
+		public Cyrotor.Mercury.Data.Simulation.NarrativeEventChoice NarrativeEventChoice;
 
 		public object NewCostModifierOutput;
 

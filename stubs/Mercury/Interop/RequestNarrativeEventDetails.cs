@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class RequestNarrativeEventDetails : Request
 	{
-		public object LocalizedStringParameters;
+		public bool LocalizedStringParameters;
 
 		public object NarrativeEventChoices;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class RequestNewWorld : Request
 	{
-		public object LandmarkDatabase;
+		public Cyrotor.Mercury.Data.World.LandmarkDatabase LandmarkDatabase;
 
 		public Cyrotor.Mercury.Interop.TileInfo[] TileInfo;
 

@@ -12,9 +12,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool AcceptHostileAtDestination;
 
-		public object AdditionalPathfindingFlags;
+		public Cyrotor.Mercury.Data.World.PathfindingFlags AdditionalPathfindingFlags;
 
-		public object Area;
+		public Cyrotor.Mercury.Data.World.AbstractWorldArea Area;
 
 		public Cyrotor.Mercury.WorldPosition CustomOrigin;
 

@@ -6,9 +6,9 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class RequestReachableTiles : Request
 	{
-		public object AdditionalPathfindingFlags;
+		public Cyrotor.Mercury.Data.World.PathfindingFlags AdditionalPathfindingFlags;
 
-		public object Area;
+		public Cyrotor.Mercury.Data.World.AbstractWorldArea Area;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID EntityGUID;
 

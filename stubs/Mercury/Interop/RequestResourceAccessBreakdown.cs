@@ -17,7 +17,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public object Output;
 
-		public object ResourceType;
+		public Cyrotor.Mercury.Data.Simulation.ResourceType ResourceType;
 
 	}
 }

@@ -16,7 +16,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public object NumberOfExploitedDepositForSupremacy;
 
-		public object ResourceDefinition;
+		public Cyrotor.Mercury.Data.Simulation.ResourceDefinition ResourceDefinition;
 
 		public object TotalNumberOfDeposit;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class RequestSettlementOutputsPreview : Request
 	{
-		public object DestinationWorkplace;
+		public Cyrotor.Mercury.Data.Simulation.WorkplaceTypes DestinationWorkplace;
 
 		public Cyrotor.Mercury.FixedPoint GrowthGainInPercent;
 
@@ -16,7 +16,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public uint MovedPopulationsCount;
 
-		public object OriginWorkplace;
+		public Cyrotor.Mercury.Data.Simulation.WorkplaceTypes OriginWorkplace;
 
 		public int PopulationAssignedToFood;
 

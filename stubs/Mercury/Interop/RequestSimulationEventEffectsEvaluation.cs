@@ -12,5 +12,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int EmpireIndex;
 
+		public System.Array SimulationEventEffects;
+
 	}
 }

@@ -12,7 +12,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.StatusEvaluations[] Outputs;
 
-		public object StatusCategories;
+		public Cyrotor.Mercury.ListOfStruct<Cyrotor.StaticString> StatusCategories;
 
 	}
 }

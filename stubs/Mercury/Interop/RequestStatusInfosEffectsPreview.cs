@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.StatusEvaluations Output;
 
-		public object StatusDefinitionName;
+		public Cyrotor.StaticString StatusDefinitionName;
 
 		public int StatusDuration;
 

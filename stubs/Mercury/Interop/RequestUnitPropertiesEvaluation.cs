@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID ContextGuid;
 
-		public object UnitDefinition;
+		public Cyrotor.Mercury.Data.Simulation.UnitDefinition UnitDefinition;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID UnitGuid;
 

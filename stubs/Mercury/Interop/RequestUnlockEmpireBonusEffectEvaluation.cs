@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class RequestUnlockEmpireBonusEffectEvaluation : Request
 	{
-		public object DescriptorName;
+		public Cyrotor.StaticString DescriptorName;
 
 		public Cyrotor.Mercury.Interop.WorkingEffectEvaluation Output;
 

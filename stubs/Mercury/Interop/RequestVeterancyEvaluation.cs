@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.FixedPoint CurrentExperience;
 
-		public object CurrentVeterancyLevel;
+		public Cyrotor.Mercury.FixedPoint CurrentVeterancyLevel;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID Guid;
 

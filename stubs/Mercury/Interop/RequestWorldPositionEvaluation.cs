@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int CurrentNumberOfTurnBeforeRuin;
 
-		public object DistrictConstructibleDefinitionName;
+		public Cyrotor.StaticString DistrictConstructibleDefinitionName;
 
 		public object DistrictInactiveFlags;
 
@@ -52,15 +52,15 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool MovingOnRoad;
 
-		public object NaturalWonderDefinitionName;
+		public Cyrotor.StaticString NaturalWonderDefinitionName;
 
 		public object Output;
 
 		public object PropertyBreakdownOutput;
 
-		public object ResourceGain;
+		public Cyrotor.StaticString ResourceGain;
 
-		public object SettlementStatus;
+		public Cyrotor.Mercury.Data.Simulation.SettlementStatuses SettlementStatus;
 
 		public Cyrotor.Mercury.WorldPosition TargetPosition;
 

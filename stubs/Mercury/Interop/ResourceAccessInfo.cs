@@ -6,9 +6,9 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct ResourceAccessInfo
 	{
-		public int LevelAccess;
+		public Cyrotor.Mercury.FixedPoint LevelAccess;
 
-		public object ResourceDefinitionName;
+		public Cyrotor.StaticString ResourceDefinitionName;
 
 	}
 }

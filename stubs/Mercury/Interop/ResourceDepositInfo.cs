@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int PoolAllocationIndex;
 
-		public int Resource;
+		public Cyrotor.Mercury.Data.Simulation.ResourceType Resource;
 
 		public int TileIndex;
 

@@ -8,13 +8,13 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Interop.AffinityActionFailureFlags AffinityFailureFlags;
 
-		public object CulturCost;
+		public Cyrotor.Mercury.FixedPoint CulturCost;
 
 		public Cyrotor.Mercury.Simulation.FailureFlags FailureFlags;
 
 		public object InvestmentType;
 
-		public object MoneyGainByMerchant;
+		public Cyrotor.Mercury.FixedPoint MoneyGainByMerchant;
 
 		public int OtherEmpireIndex;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct ResourceInfo
 	{
-		public int AccessCount;
+		public Cyrotor.Mercury.FixedPoint AccessCount;
 
 		public bool HasAppeared;
 
@@ -14,7 +14,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool IsExtractionUnlocked;
 
-		public object IsWondrous;
+		public bool IsWondrous;
 
 		public int ResourceFailureFlags;
 

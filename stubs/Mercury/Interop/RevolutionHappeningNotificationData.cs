@@ -6,9 +6,9 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class RevolutionHappeningNotificationData
 	{
-		public object NumberOfCivicsRefunded;
+		public Cyrotor.Mercury.FixedPoint NumberOfCivicsRefunded;
 
-		public object NumberOfCivicsReseted;
+		public Cyrotor.Mercury.FixedPoint NumberOfCivicsReseted;
 
 	}
 }

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int BuyerEraIndex;
 
-		public object BuyerVisualAffinity;
+		public Cyrotor.StaticString BuyerVisualAffinity;
 
 		public ulong GUID;
 

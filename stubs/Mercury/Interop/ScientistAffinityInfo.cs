@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct ScientistAffinityInfo
 	{
-		public float CooldownDuration;
+		public int CooldownDuration;
 
 		public bool IsCurrentlyActive;
 

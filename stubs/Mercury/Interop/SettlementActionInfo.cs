@@ -26,7 +26,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int RemainingCooldown;
 
-		public object StatusDefinitionName;
+		public Cyrotor.StaticString StatusDefinitionName;
 
 		public int StatusInitialDuration;
 

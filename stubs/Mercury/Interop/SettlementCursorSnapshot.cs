@@ -48,7 +48,7 @@ namespace Cyrotor.Mercury.Interop
 			return default(Cyrotor.Mercury.FixedPoint);
 		}
 
-			public int GetSettlementImprovementInfoIndexFor(object arg0)
+			public int GetSettlementImprovementInfoIndexFor(Cyrotor.StaticString arg0)
 		{
 			return default(int);
 		}
@@ -101,11 +101,11 @@ namespace Cyrotor.Mercury.Interop
 
 			public object MostAdvancedBuiltImprovements;
 
-			public object NumberOfTerritoriesConvertedToOwnerStateReligion;
+			public float NumberOfTerritoriesConvertedToOwnerStateReligion;
 
 			public Cyrotor.Mercury.FixedPoint OwnerStateCultureOutput;
 
-			public object OwnerStateReligionFollowersInRegion;
+			public Cyrotor.Mercury.FixedPoint OwnerStateReligionFollowersInRegion;
 
 			public int Population;
 
@@ -125,7 +125,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.Mercury.FixedPoint ProductionNet;
 
-			public object PublicOrderEffectDefinitionName;
+			public Cyrotor.StaticString PublicOrderEffectDefinitionName;
 
 			public Cyrotor.Mercury.FixedPoint PublicOrderNetInPercent;
 
@@ -133,7 +133,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.Mercury.FixedPoint PublicOrderTargetInPercent;
 
-			public object RemainingConstructionQueueResourceStock;
+			public Cyrotor.Mercury.FixedPoint RemainingConstructionQueueResourceStock;
 
 			public Cyrotor.Mercury.FixedPoint ScienceNet;
 
@@ -145,13 +145,13 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGUID;
 
-			public int SettlementStatus;
+			public Cyrotor.Mercury.Data.Simulation.SettlementStatuses SettlementStatus;
 
 			public Cyrotor.Mercury.Interop.EntityStatusSummary StatusSummary;
 
-			public float TerritoryCount;
+			public Cyrotor.Mercury.FixedPoint TerritoryCount;
 
-			public object TotalReligionFollowersInRegion;
+			public float TotalReligionFollowersInRegion;
 
 			public int[] UnitSpawnCountPerType;
 

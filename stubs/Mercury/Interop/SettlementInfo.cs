@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public object AwakeState;
 
-		public object BestSimulationStatusCategory;
+		public Cyrotor.StaticString BestSimulationStatusCategory;
 
 		public Cyrotor.Mercury.Simulation.FailureFlags CanAbsorbAnyCitiesFailures;
 
@@ -30,7 +30,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int ExtensionDistrictsCount;
 
-		public object FactionDefinitionName;
+		public Cyrotor.StaticString FactionDefinitionName;
 
 		public static object Flags;
 
@@ -54,7 +54,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public object ProductionNet;
 
-		public object SettlementStatus;
+		public Cyrotor.Mercury.Data.Simulation.SettlementStatuses SettlementStatus;
 
 		public int SiegeInfoIndex;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct SettlementPollutionInfo
 	{
-		public object PollutionCategoryName;
+		public Cyrotor.StaticString PollutionCategoryName;
 
 		public int PollutionNet;
 

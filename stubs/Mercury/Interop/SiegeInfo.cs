@@ -12,9 +12,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public int DefenderEmpireIndex;
 
-		public object FortificationImprovementDefinitionName;
+		public Cyrotor.StaticString FortificationImprovementDefinitionName;
 
-		public object MilitiaDefinitionName;
+		public Cyrotor.StaticString MilitiaDefinitionName;
 
 		public static Cyrotor.Mercury.FixedPoint MilitiaFatigueMax;
 
@@ -22,7 +22,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.FixedPoint MilitiaFatigueStock;
 
-		public static object NoFortificationImprovementDefinitionName;
+		public static Cyrotor.StaticString NoFortificationImprovementDefinitionName;
 
 		public object SettlementEntityName;
 

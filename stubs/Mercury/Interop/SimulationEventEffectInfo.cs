@@ -6,31 +6,31 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct SimulationEventEffectInfo
 	{
-		public object Action;
+		public System.Enum Action;
 
-		public object CivicName;
+		public Cyrotor.StaticString CivicName;
 
-		public object EntityName;
+		public Cyrotor.StaticString EntityName;
 
 		public object EntityType;
 
 		public static object EntityTypes;
 
-		public object ExoticDiplomaticAbility;
+		public System.Enum ExoticDiplomaticAbility;
 
 		public bool HasLocalizationOverride;
 
-		public object IdeologicalAxisDefinitionName;
+		public Cyrotor.StaticString IdeologicalAxisDefinitionName;
 
 		public int IdeologicalAxisDelta;
 
-		public object Localization;
+		public string Localization;
 
 		public System.Type SimulationEventEffectDefinitionType;
 
 		public int StatusDuration;
 
-		public object StatusName;
+		public Cyrotor.StaticString StatusName;
 
 	}
 }

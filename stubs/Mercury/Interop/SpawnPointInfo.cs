@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int AnimalGroupIndex;
 
-		public object BuildingVisualAffinity;
+		public Cyrotor.StaticString BuildingVisualAffinity;
 
 		public int EmpireIndex;
 
@@ -18,13 +18,13 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool IsAllocated;
 
-		public object OwnerDefinitionName;
+		public Cyrotor.StaticString OwnerDefinitionName;
 
 		public int PoolAllocationIndex;
 
 		public int TileIndex;
 
-		public object VisualAffinity;
+		public Cyrotor.StaticString VisualAffinity;
 
 	}
 }

@@ -34,7 +34,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.Mercury.Interop.EntityStatusSummary StatusSummary;
 
-			public object TileIndex;
+			public int TileIndex;
 
 			public Cyrotor.Mercury.Interop.UnitInfo[] UnitInfo;
 

@@ -28,7 +28,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool IsLockedByBattle;
 
-		public object LeaderUnitDefinitionName;
+		public Cyrotor.StaticString LeaderUnitDefinitionName;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID LeaderUnitGUID;
 

@@ -12,9 +12,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool Complete;
 
-		public object Description;
+		public string Description;
 
-		public object Title;
+		public string Title;
 
 	}
 }

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public string AllEntitiesLocalizedType;
 
-		public object CancelledStatusCategoryDefinitionName;
+		public Cyrotor.StaticString CancelledStatusCategoryDefinitionName;
 
 		public object Entities;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct TechnologicalEraInfo
 	{
-		public object EraDefinitionName;
+		public Cyrotor.StaticString EraDefinitionName;
 
 	}
 }

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class TechnologyCompletedNotificationData
 	{
-		public object TechnologyDefinitionName;
+		public Cyrotor.StaticString TechnologyDefinitionName;
 
 		public Cyrotor.Mercury.Interop.UnlockInfo[] UnlockInfo;
 

@@ -10,9 +10,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool IsInQueue;
 
-		public Cyrotor.Mercury.FixedPoint NumberOfRemainingResearchTurn;
+		public int NumberOfRemainingResearchTurn;
 
-		public object PrerequisiteTechnologyNames;
+		public Cyrotor.StaticString[] PrerequisiteTechnologyNames;
 
 		public object ResearchCost;
 
@@ -20,11 +20,11 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.FixedPoint ResearchInvestedInPercent;
 
-		public object TechnologyDefinitionName;
+		public Cyrotor.StaticString TechnologyDefinitionName;
 
 		public int TechnologyEraIndex;
 
-		public Cyrotor.Mercury.Simulation.TechnologyStates TechnologyState;
+		public object TechnologyState;
 
 		public Cyrotor.Mercury.Interop.UnlockInfo[] UnlockInfo;
 

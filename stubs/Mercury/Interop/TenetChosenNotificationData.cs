@@ -6,11 +6,11 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class TenetChosenNotificationData
 	{
-		public object LeaderIndex;
+		public int LeaderIndex;
 
 		public object ReligionName;
 
-		public object TenetName;
+		public Cyrotor.StaticString TenetName;
 
 	}
 }

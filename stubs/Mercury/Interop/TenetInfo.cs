@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int PreviousTenetIndex;
 
-		public string TenetDefinitionName;
+		public Cyrotor.StaticString TenetDefinitionName;
 
 		public int TierIndex;
 

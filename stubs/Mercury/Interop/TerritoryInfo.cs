@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int AdministrativeDistrictGUID;
 
-		public object AdministrativeDistrictTileIndex;
+		public Cyrotor.Mercury.WorldPosition AdministrativeDistrictTileIndex;
 
 		public bool Claimed;
 

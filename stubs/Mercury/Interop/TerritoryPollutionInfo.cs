@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public object PollutionLevel;
 
-		public object PollutionNet;
+		public Cyrotor.Mercury.FixedPoint PollutionNet;
 
 		public object TerritoryIndex;
 

@@ -20,7 +20,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int[] TradeRoadIndexes;
 
-		public object TradeRoadNodeType;
+		public System.Enum TradeRoadNodeType;
 
 	}
 }

@@ -12,15 +12,15 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.Mercury.Interop.AvailableTradeRoadInfo[] CurrentEmpireAvailableTradeRoad;
 
-			public object LastAvailableTradeRoadFrame;
+			public float LastAvailableTradeRoadFrame;
 
-			public object LastDistrictInfoFrame;
+			public float LastDistrictInfoFrame;
 
-			public object LastResourceDepositFrame;
+			public float LastResourceDepositFrame;
 
-			public object LastRoundHouseAllocatorFrame;
+			public float LastRoundHouseAllocatorFrame;
 
-			public object LastTradeRoadAllocatorFrame;
+			public float LastTradeRoadAllocatorFrame;
 
 		}
 	}

@@ -8,15 +8,15 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public bool IsForwardingTrade;
 
-		public object OtherEmpireIndex;
+		public int OtherEmpireIndex;
 
-		public object Resource;
+		public Cyrotor.Mercury.Data.Simulation.ResourceType Resource;
 
 		public object ResourceTileIndex;
 
-		public object SellingPrice;
+		public Cyrotor.Mercury.FixedPoint SellingPrice;
 
-		public object SourceForwardedEmpireIndex;
+		public int SourceForwardedEmpireIndex;
 
 	}
 }

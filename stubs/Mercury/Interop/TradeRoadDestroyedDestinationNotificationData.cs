@@ -8,11 +8,11 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID ExtractorGUID;
 
-		public object OriginEmpireIndex;
+		public int OriginEmpireIndex;
 
-		public int ResourceTileIndex;
+		public Cyrotor.Mercury.WorldPosition ResourceTileIndex;
 
-		public object ResourceType;
+		public Cyrotor.Mercury.Data.Simulation.ResourceType ResourceType;
 
 	}
 }

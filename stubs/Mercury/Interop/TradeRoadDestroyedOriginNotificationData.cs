@@ -6,13 +6,13 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class TradeRoadDestroyedOriginNotificationData
 	{
-		public object DestinationEmpireIndex;
+		public int DestinationEmpireIndex;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID ExtractorGUID;
 
-		public int ResourceTileIndex;
+		public Cyrotor.Mercury.WorldPosition ResourceTileIndex;
 
-		public object ResourceType;
+		public Cyrotor.Mercury.Data.Simulation.ResourceType ResourceType;
 
 	}
 }

@@ -8,11 +8,11 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID ExtractorGUID;
 
-		public object OtherEmpireIndex;
+		public int OtherEmpireIndex;
 
-		public object Resource;
+		public Cyrotor.Mercury.Data.Simulation.ResourceType Resource;
 
-		public int ResourceTileIndex;
+		public Cyrotor.Mercury.WorldPosition ResourceTileIndex;
 
 	}
 }

@@ -18,9 +18,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public int ResourceTileIndex;
 
-		public Cyrotor.Mercury.Interop.TradeRoadStatus TradeRoadStatus;
+		public System.Enum TradeRoadStatus;
 
-		public object TradedResource;
+		public Cyrotor.Mercury.Data.Simulation.ResourceType TradedResource;
 
 	}
 }

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public object AgreementsUpdate;
 
-		public object StateTypeUpdate;
+		public Cyrotor.Mercury.Data.Simulation.DiplomaticStateType StateTypeUpdate;
 
 	}
 }

@@ -42,11 +42,11 @@ namespace Cyrotor.Mercury.Interop
 
 		public int StrikeRadius;
 
-		public object UnitDefinitionName;
+		public Cyrotor.StaticString UnitDefinitionName;
 
 		public Cyrotor.Mercury.FixedPoint UpgradeCost;
 
-		public object UpgradeDefinition;
+		public Cyrotor.StaticString UpgradeDefinition;
 
 		public Cyrotor.Mercury.Interop.ResourceAccessInfo[] UpgradeResourceAccessInfo;
 

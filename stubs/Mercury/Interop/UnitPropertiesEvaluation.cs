@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 		{
 		}
 
-		public object AttackRange;
+		public Cyrotor.Mercury.FixedPoint AttackRange;
 
 		public object BaseStrength;
 
@@ -32,13 +32,13 @@ namespace Cyrotor.Mercury.Interop
 
 		public object NavalSpeed;
 
-		public static object PropertyNamesByProperty;
+		public static Cyrotor.StaticString[] PropertyNamesByProperty;
 
-		public object UnitUpkeep;
+		public Cyrotor.Mercury.FixedPoint UnitUpkeep;
 
 		public Cyrotor.Mercury.FixedPoint[] Values;
 
-		public object Veterancy;
+		public Cyrotor.Mercury.FixedPoint Veterancy;
 
 	}
 }

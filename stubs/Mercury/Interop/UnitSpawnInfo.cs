@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool IsSelected;
 
-		public int SpawnType;
+		public System.Enum SpawnType;
 
 		public object WorldPosition;
 

@@ -8,9 +8,9 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.FixedPoint Amount;
 
-		public object UnlockCategory;
+		public Cyrotor.Mercury.Data.Simulation.UnlockCategory UnlockCategory;
 
-		public object UnlockElementName;
+		public Cyrotor.StaticString UnlockElementName;
 
 		public object UnlockType;
 

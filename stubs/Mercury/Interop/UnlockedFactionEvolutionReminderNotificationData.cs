@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class UnlockedFactionEvolutionReminderNotificationData
 	{
-		public static object ReminderPeriod;
+		public static bool ReminderPeriod;
 
 	}
 }

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct UpgradeAgreementProposition
 	{
-		public int Category;
+		public Cyrotor.Mercury.Data.Simulation.AgreementCategory Category;
 
 		public Cyrotor.Mercury.Interop.DiplomaticPropositionInfo PropositionInfo;
 

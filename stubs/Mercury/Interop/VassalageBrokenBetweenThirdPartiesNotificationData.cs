@@ -6,9 +6,9 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class VassalageBrokenBetweenThirdPartiesNotificationData
 	{
-		public object LiegeEmpireIndex;
+		public int LiegeEmpireIndex;
 
-		public object VassalEmpireIndex;
+		public int VassalEmpireIndex;
 
 	}
 }

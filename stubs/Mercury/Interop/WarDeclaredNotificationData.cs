@@ -6,11 +6,11 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class WarDeclaredNotificationData
 	{
-		public object EmpireMoral;
+		public Cyrotor.Mercury.FixedPoint EmpireMoral;
 
-		public object OtherEmpireIndex;
+		public int OtherEmpireIndex;
 
-		public object OtherEmpireMoral;
+		public Cyrotor.Mercury.FixedPoint OtherEmpireMoral;
 
 	}
 }

@@ -6,9 +6,9 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class WarEndedBySubmissionNotificationData
 	{
-		public object LiegeIndex;
+		public int LiegeIndex;
 
-		public object VassalIndex;
+		public int VassalIndex;
 
 	}
 }

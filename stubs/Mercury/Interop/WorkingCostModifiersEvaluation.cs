@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class WorkingCostModifiersEvaluation
 	{
-		public void Add(object arg0)
+		public void Add(Cyrotor.Mercury.Data.Simulation.CostModifierDefinition arg0)
 		{
 		}
 

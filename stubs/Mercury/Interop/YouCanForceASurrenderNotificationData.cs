@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class YouCanForceASurrenderNotificationData
 	{
-		public object OtherEmpireIndex;
+		public int OtherEmpireIndex;
 
 	}
 }

@@ -6,11 +6,5 @@ namespace Cyrotor.Mercury.Sandbox
 {
 	public partial class FiniteStateChangeAction
 	{
-		public static object Abort;
-
-		public static object Begin;
-
-		public static object End;
-
 	}
 }

@@ -22,7 +22,7 @@ namespace Cyrotor.Mercury.Sandbox
 
 		public object Result;
 
-		public object Status;
+		public Cyrotor.AsyncStatus Status;
 
 		public object UponCancel(System.Action arg0)
 		{

@@ -8,11 +8,11 @@ namespace Cyrotor.Mercury.Sandbox
 	{
 		public static bool BreakOnNetworkDesynchronization;
 
-		public static object DropReceivedOrders;
+		public static bool DropReceivedOrders;
 
 		public static bool IsStarted;
 
-		public static object LastException;
+		public static System.Exception LastException;
 
 		public static event System.Action<string> Progress;
 
@@ -30,9 +30,9 @@ namespace Cyrotor.Mercury.Sandbox
 			return default(object);
 		}
 
-		public static bool TryHotJoin(System.Delegate arg0, out object arg1)
+		public static bool TryHotJoin(Cyrotor.Framework.Networking.NetworkIdentifier[] arg0, out Cyrotor.Framework.Storage.StorageContainerInfo arg1)
 		{
-			arg1 = default(object);
+			arg1 = default(Cyrotor.Framework.Storage.StorageContainerInfo);
 			return default(bool);
 		}
 

@@ -8,31 +8,31 @@ namespace Cyrotor.Mercury.Sandbox
 	{
 		public object AvatarSummaries;
 
-		public object EndGameCondition;
+		public Cyrotor.StaticString EndGameCondition;
 
-		public object GameDifficultyNames;
+		public Cyrotor.StaticString[] GameDifficultyNames;
 
 		public Cyrotor.Mercury.Interop.GameOptionSummary GameOptionSummary;
 
-		public object MatchmakingLobbyType;
+		public Cyrotor.Framework.Matchmaking.LobbyType MatchmakingLobbyType;
 
-		public object Metadata;
+		public System.Collections.Generic.KeyValuePair<string, string>[] Metadata;
 
 		public int NumberOfMajorEmpires;
 
 		public object PersonaContents;
 
-		public object SessionMode;
+		public Cyrotor.Framework.Session.SessionMode SessionMode;
 
 		public int[] StartingColors;
 
-		public object StartingEraName;
+		public Cyrotor.StaticString StartingEraName;
 
-		public object StartingFactionNames;
+		public Cyrotor.StaticString[] StartingFactionNames;
 
-		public object StartingOrnamentBanner;
+		public Cyrotor.StaticString[] StartingOrnamentBanner;
 
-		public object StartingSymbols;
+		public Cyrotor.StaticString[] StartingSymbols;
 
 		public object WorldGeneratorOutput;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Sandbox
 {
 	public partial class SandboxThreadStartSettings
 	{
-		public object SerializationFormat;
+		public Cyrotor.Serialization.SerializationFormat SerializationFormat;
 
 	}
 }

@@ -18,7 +18,7 @@ namespace Cyrotor.Mercury.Simulation
 		{
 		}
 
-		public static void GenerateDescriptorEvaluations(object arg0, object arg1)
+		public static void GenerateDescriptorEvaluations(System.Delegate arg0, object arg1)
 		{
 		}
 
@@ -26,7 +26,7 @@ namespace Cyrotor.Mercury.Simulation
 		{
 		}
 
-		public static string LocalizeSimulationEventEffect(object arg0)
+		public static string LocalizeSimulationEventEffect(Cyrotor.Mercury.Data.Simulation.SimulationEventEffect arg0)
 		{
 			return default(string);
 		}
