@@ -11,6 +11,7 @@ namespace Cyrotor.Mercury.Animation
 		[Flags]
 		public enum EventFlags
 		{
+			None = 0x0,
 			SFX = 0x1,
 			VFX = 0x2,
 			DEPRECATED_FREE = 0x4,

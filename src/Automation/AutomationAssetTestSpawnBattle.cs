@@ -380,7 +380,7 @@ namespace Cyrotor.Mercury.Automation
                     yield return null;
                 }
 
-                while (battle.CurrentBattleState < PresentationBattleStatus.WaitingForConfirmation)
+                while (battle.CurrentBattleState < PresentationBattleStatus.WaitingConfirmation)
                 {
                     Assert.CheckTimeout(OrderTimeOutDuration, timer, "Battle failed to get in confirmation status.", battle.OnTimeOut);
                     yield return null;
@@ -444,7 +444,7 @@ namespace Cyrotor.Mercury.Automation
                 SetLastMessage("Battle playing...");
                 if (AutoresolveAfterPresentationDeployment)
                 {
-                    while (battle.CurrentBattleState < PresentationBattleStatus.BattlePlaying)
+                    while (battle.CurrentBattleState < PresentationBattleStatus.ContenderRound)
                     {
                         Assert.CheckTimeout(OrderTimeOutDuration, timer, "Battle failed to get in contender round status.", battle.OnTimeOut);
                         yield return null;
@@ -461,7 +461,7 @@ namespace Cyrotor.Mercury.Automation
                 {
                     // The battle report cursor is only switched while the battle is still running,
                     // after waiting until the battle allows selection.
-                    if (!AutoresolveAfterPresentationDeployment && battle.CurrentBattleState < PresentationBattleStatus.WaitingForCompletion)
+                    if (!AutoresolveAfterPresentationDeployment && battle.CurrentBattleState < PresentationBattleStatus.ResultAcknowledge)
                     {
                         while (!battle.IsBattleStateValidForSelection)
                         {

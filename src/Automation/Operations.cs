@@ -1052,7 +1052,7 @@ namespace Cyrotor.Mercury.Automation
                 sw.Start();
                 // Both the UI state and the loading screen waits share the same timeout stopwatch.
                 // The menu visibility wait has its own 100-second limit.
-                while (uiService.UIState < Cyrotor.Mercury.UI.UIState.MainMenuState.MainMenu)
+                while (uiService.UIState < Cyrotor.Mercury.UI.UIState.ReadyForOutGame)
                 {
                     Assert.CheckTimeout(timeout, sw);
                     yield return null;

@@ -23,6 +23,11 @@ namespace Cyrotor.Mercury.Game
 		public Cyrotor.Framework.Version Version;
 
 		/// <summary>
+		/// The turn the game was saved at.
+		/// </summary>
+		public int Turn;
+
+		/// <summary>
 		/// The storage container that holds the save, or null when it is not stored yet.
 		/// </summary>
 		public StorageContainerInfo StorageContainerInfo;

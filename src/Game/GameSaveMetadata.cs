@@ -55,6 +55,7 @@ namespace Cyrotor.Mercury.Game
 			{
 				this.StorageContainerInfo = gameSaveDescriptor.StorageContainerInfo;
 				this.Title = gameSaveDescriptor.Title;
+				this.Turn = gameSaveDescriptor.Turn;
 				this.ScenarioName = gameSaveDescriptor.ScenarioName != null ? gameSaveDescriptor.ScenarioName.ToString() : string.Empty;
 				this.SerializationToleranceLevel = gameSaveDescriptor.Version.SerializationToleranceLevel;
 				if (gameSaveDescriptor.GameSaveSessionDescriptor != null)

@@ -118,6 +118,7 @@ namespace Cyrotor.Mercury.Game
 					["Accessibility"] = gameSaveDescriptor.Version.Accessibility.ToString(),
 					["SerializationToleranceLevel"] = gameSaveDescriptor.Version.SerializationToleranceLevel
 				},
+				["Turn"] = gameSaveDescriptor.Turn,
 				["ScenarioName"] = gameSaveDescriptor.ScenarioName != null ? gameSaveDescriptor.ScenarioName.ToString() : string.Empty,
 				["OriginatedFromStateShare"] = gameSaveDescriptor.OriginatedFromStateShare,
 				["PublisherName"] = gameSaveDescriptor.PublisherName ?? string.Empty,
@@ -198,6 +199,7 @@ namespace Cyrotor.Mercury.Game
 				gameSaveDescriptor.Version = new Cyrotor.Framework.Version((int?)version["Major"] ?? 0, (int?)version["Minor"] ?? 0, (int?)version["Revision"] ?? 0, accessibility, (int?)version["SerializationToleranceLevel"] ?? 0);
 			}
 
+			gameSaveDescriptor.Turn = (int?)json["Turn"] ?? 0;
 			string scenarioName = (string)json["ScenarioName"];
 			gameSaveDescriptor.ScenarioName = string.IsNullOrEmpty(scenarioName) ? StaticString.Empty : new StaticString(scenarioName);
 			gameSaveDescriptor.OriginatedFromStateShare = (bool?)json["OriginatedFromStateShare"] ?? false;

@@ -107,7 +107,7 @@ namespace Cyrotor.Mercury.Overlay
 						// result is posted as a private command-result message.
 						if (this.commandService.Execute(this.input, out CommandManager.Result commandResult) == true)
 						{
-							if (commandResult.ReturnType != CommandManager.ReturnType.Silent)
+							if (commandResult.ReturnType != CommandManager.ReturnType.None)
 							{
 								this.sessionService.Session.Chat.PostMessage(commandResult.ToString(), ChatMessageFlags.CommandResult | ChatMessageFlags.Private);
 							}

@@ -133,7 +133,7 @@ namespace Cyrotor.Mercury.Presentation
 		{
 			// Target scanning only makes sense from deployment start to the running battle;
 			// outside that range any pending scan is left as is.
-			if (battle.CurrentBattleState < PresentationBattleStatus.DeploymentStarting || battle.CurrentBattleState > PresentationBattleStatus.Battle)
+			if (battle.CurrentBattleState < PresentationBattleStatus.DeployingParticipants || battle.CurrentBattleState > PresentationBattleStatus.ContenderRound)
 			{
 				return;
 			}
@@ -320,7 +320,7 @@ namespace Cyrotor.Mercury.Presentation
 		/// </summary>
 		private void HighlightNextTile(RequestBattleUnitActionAt battleUnitActionAtRequest)
 		{
-			if (battle.CurrentBattleState < PresentationBattleStatus.Battle)
+			if (battle.CurrentBattleState < PresentationBattleStatus.ContenderRound)
 			{
 				return;
 			}

@@ -974,7 +974,7 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				case UnitMovementPhase.Steady:
 					break;
-				case UnitMovementPhase.Started:
+				case UnitMovementPhase.Acceleration:
 					// Nothing, implicit
 					break;
 				case UnitMovementPhase.Finished:

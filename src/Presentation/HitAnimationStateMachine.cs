@@ -71,7 +71,7 @@ namespace Cyrotor.Mercury.Presentation
       // switch into Attack while AttackRLUDS is false.
       if (!flag && (fsm.needsProtection || fsm.ownerPawn.AnimationMetaState != fsm.previousMetaState && fsm.ownerPawn.AnimationMetaState == AnimationMetaState.Attack && !fsm.ownerPawn.MainSubPawn.PawnAnimator.GetBool(AnimationVariableNames.AttackRLUDS)))
       {
-        ProtectAnimationType variableValue = !fsm.isFrontHit ? ProtectAnimationType.BackFirst : ProtectAnimationType.FrontFirst;
+        ProtectAnimationType variableValue = !fsm.isFrontHit ? ProtectAnimationType.Up : ProtectAnimationType.Front;
         fsm.ownerPawn.ProtectFSM.Start((int) variableValue, fsm.ownerPawn.FighterSubPawns);
       }
       // Stored every run, so the checks above react only to changes between frames.

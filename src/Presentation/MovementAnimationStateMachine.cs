@@ -342,7 +342,7 @@ namespace Cyrotor.Mercury.Presentation
                 fsm.ownerPawn.SetMovementLockStatus(PresentationPawn.MovementLockType.LockedAndWaiting);
                 return false;
             }
-            if (fsm.ownerPawn.MovementLock == PresentationPawn.MovementLockType.Unlocked)
+            if (fsm.ownerPawn.MovementLock == PresentationPawn.MovementLockType.None)
             {
                 return true;
             }

@@ -33,7 +33,7 @@ namespace Cyrotor.Mercury.Presentation
 			FightData = fightData;
 			// A new sequence always starts with a normal trajectory, no path and no fast
 			// readiness; callers set these afterwards.
-			TrajectoryType = ChoreographyAttackTrajectory.Normal;
+			TrajectoryType = ChoreographyAttackTrajectory.Straight;
 			AttackerPath = null;
 			DefenderDoesNotRetaliate = defenderDoesNotRetaliate;
 			FastReadiness = false;

@@ -56,7 +56,7 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				// Only strikes at or before Planned are matched, so a strike already under way at
 				// the same position is skipped.
-				if (airStrikes[i].CurrentAirStrikeState <= PresentationAirStrikeStatus.Planned && airStrikes[i].TargetPosition == worldPosition)
+				if (airStrikes[i].CurrentAirStrikeState <= PresentationAirStrikeStatus.Preparation && airStrikes[i].TargetPosition == worldPosition)
 				{
 					return airStrikes[i];
 				}
@@ -70,7 +70,7 @@ namespace Cyrotor.Mercury.Presentation
 			for (int i = 0; i < count; i++)
 			{
 				PresentationAirStrike presentationAirStrike = airStrikes[i];
-				if (presentationAirStrike.CurrentAirStrikeState <= PresentationAirStrikeStatus.Planned && presentationAirStrike.ContainsAttackerAirUnitWithGUID(airUnit.SimulationEntityGuid))
+				if (presentationAirStrike.CurrentAirStrikeState <= PresentationAirStrikeStatus.Preparation && presentationAirStrike.ContainsAttackerAirUnitWithGUID(airUnit.SimulationEntityGuid))
 				{
 					return airStrikes[i];
 				}

@@ -181,7 +181,7 @@ namespace Cyrotor.Mercury.Presentation
 				isLocalOrVisible = false;
 			}
 
-			var visualStatus = isLocalOrVisible ? PresentationVisualStatus.VisualActivated : PresentationVisualStatus.VisualDiminished;
+			var visualStatus = isLocalOrVisible ? PresentationVisualStatus.Standard : PresentationVisualStatus.Preview;
 			this.PresentationUnit.SetVisualStatus(visualStatus);
 		}
 

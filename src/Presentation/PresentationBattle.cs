@@ -860,7 +860,7 @@ namespace Cyrotor.Mercury.Presentation
         {
           Presentation.PresentationEntityFactoryController.ForceArmyPosition(army);
           battleUnit.SwapPresentationUnitOwner(army.PresentationUnit);
-          PresentationVisualStatus visualStatus = this.DoesLocalEmpireHaveSameRole(army.EmpireIndex) ? PresentationVisualStatus.Allied : PresentationVisualStatus.Enemy;
+          PresentationVisualStatus visualStatus = this.DoesLocalEmpireHaveSameRole(army.EmpireIndex) ? PresentationVisualStatus.Deployment : PresentationVisualStatus.OpponentDeployment;
           if (battleUnit.BattleUnitInfo.BattleUnitState == BattleUnitState.Reinforcement)
           {
             visualStatus = PresentationVisualStatus.ReinforcementStandby;
@@ -2807,7 +2807,7 @@ namespace Cyrotor.Mercury.Presentation
         }
         if (presentationUnit != null)
         {
-          PresentationVisualStatus visualStatus = hasSameRole ? PresentationVisualStatus.Allied : PresentationVisualStatus.Enemy;
+          PresentationVisualStatus visualStatus = hasSameRole ? PresentationVisualStatus.Deployment : PresentationVisualStatus.OpponentDeployment;
           if (battleUnit.BattleUnitInfo.BattleUnitState == BattleUnitState.Reinforcement)
           {
             visualStatus = PresentationVisualStatus.ReinforcementStandby;
@@ -2905,7 +2905,7 @@ namespace Cyrotor.Mercury.Presentation
       {
         return;
       }
-      PresentationVisualStatus visualStatus = isFromLocalEmpire ? PresentationVisualStatus.Allied : PresentationVisualStatus.Enemy;
+      PresentationVisualStatus visualStatus = isFromLocalEmpire ? PresentationVisualStatus.Deployment : PresentationVisualStatus.OpponentDeployment;
       if (battleUnit.BattleUnitInfo.BattleUnitState == BattleUnitState.Reinforcement)
       {
         visualStatus = PresentationVisualStatus.ReinforcementStandby;

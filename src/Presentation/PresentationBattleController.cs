@@ -189,7 +189,7 @@ namespace Cyrotor.Mercury.Presentation
 				PresentationBattle presentationBattleReport = this.Battles[iBattle];
 				// Relies on the enum order: every state up to WaitForBattleEnding, plus
 				// WaitForTurnBegin, counts as on the map.
-				if (presentationBattleReport.CurrentBattleState <= PresentationBattleStatus.WaitForBattleEnding ||
+				if (presentationBattleReport.CurrentBattleState <= PresentationBattleStatus.ResultAcknowledge ||
 					presentationBattleReport.CurrentBattleState == PresentationBattleStatus.WaitForTurnBegin)
 				{
 					if (presentationBattleReport.Arena.Contains(worldPosition) == true)

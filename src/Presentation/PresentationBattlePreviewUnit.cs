@@ -161,12 +161,12 @@ namespace Cyrotor.Mercury.Presentation
             else
             {
                 if (isAttacker)
-                    staticVisualStatus = PresentationVisualStatus.MyDeployment;
+                    staticVisualStatus = PresentationVisualStatus.Deployment;
                 else
                     staticVisualStatus = PresentationVisualStatus.OpponentDeployment;
             }
 
-            var pawnsVisibility = isVisible ? staticVisualStatus : PresentationVisualStatus.Invisible;
+            var pawnsVisibility = isVisible ? staticVisualStatus : PresentationVisualStatus.InvisibleButEnabled;
             PresentationUnit.SetVisualStatus(pawnsVisibility);
         }
 

@@ -264,7 +264,7 @@ public class PresentationBattleUnit : PresentationUnitHolder, IPresentationBattl
 
   public override bool CanUnitFaceEnemy()
   {
-    return (this.PresentationBattle.CurrentBattleState == PresentationBattleStatus.ContenderRound || this.PresentationBattle.CurrentBattleState == PresentationBattleStatus.BattleWatched) && this.ChoreographyRole == ChoreographyRoleType.None;
+    return (this.PresentationBattle.CurrentBattleState == PresentationBattleStatus.ContenderRound || this.PresentationBattle.CurrentBattleState == PresentationBattleStatus.ContenderRound) && this.ChoreographyRole == ChoreographyRoleType.None;
   }
 
   public override bool ShouldUseFormationBehaviour()

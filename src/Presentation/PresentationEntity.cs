@@ -170,7 +170,8 @@ namespace Cyrotor.Mercury.Presentation
     public enum ReleasePolicy
     {
       Default = 0,
-      OnQuit = 1
+      OnQuit = 1,
+      LocalOnly = 2
     }
   }
 }

@@ -111,7 +111,8 @@ namespace Cyrotor.Mercury.Presentation
 	{
 		Horizontal,
 		HorizontalVertical,
-		Triangular
+		Triangular,
+		NoDilatation
 	}
 
 	public enum CameraSequenceState

@@ -229,7 +229,7 @@ namespace Cyrotor.Mercury.Presentation
                 // Returns the first live action of the given type for the pawn. Ended or
                 // unavailable actions are passed over, so a newer action of the same pawn can be
                 // found.
-                if (pawnAction.ActionStatus != ActionStatus.Unavailable 
+                if (pawnAction.ActionStatus != ActionStatus.None 
                     && pawnAction.ActionStatus != ActionStatus.Ended
                     && pawnAction.Pawn == pawn)
                 {

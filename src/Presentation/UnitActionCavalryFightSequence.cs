@@ -552,8 +552,8 @@ namespace Cyrotor.Mercury.Presentation
                     }
                     else
                     {
-                        currentPawnPair.FatalitiesFlag |= turnDirectlyToKill ? PawnPair.PawnPairFatalityFlag.AttackerDies : PawnPair.PawnPairFatalityFlag.None;
-                        currentPawnPair.FatalitiesFlag |= turnAndTouch ? PawnPair.PawnPairFatalityFlag.DefenderDies : PawnPair.PawnPairFatalityFlag.None;
+                        currentPawnPair.FatalitiesFlag |= turnDirectlyToKill ? PawnPair.PawnPairFatalityFlag.Attacker : PawnPair.PawnPairFatalityFlag.None;
+                        currentPawnPair.FatalitiesFlag |= turnAndTouch ? PawnPair.PawnPairFatalityFlag.Defender : PawnPair.PawnPairFatalityFlag.None;
                     }
 
                     // If an earlier attacker died against this defender, this fight waits for that

@@ -349,8 +349,8 @@ namespace Cyrotor.Mercury.Presentation
 
                         if (attackerKillsDefender || defenderKillsAttacker)
                         {
-                            pawnPair.FatalitiesFlag |= attackerKillsDefender ? PawnPair.PawnPairFatalityFlag.AttackerKillsDefender : PawnPair.PawnPairFatalityFlag.None;
-                            pawnPair.FatalitiesFlag |= defenderKillsAttacker ? PawnPair.PawnPairFatalityFlag.DefenderKillsAttacker : PawnPair.PawnPairFatalityFlag.None;
+                            pawnPair.FatalitiesFlag |= attackerKillsDefender ? PawnPair.PawnPairFatalityFlag.Defender : PawnPair.PawnPairFatalityFlag.None;
+                            pawnPair.FatalitiesFlag |= defenderKillsAttacker ? PawnPair.PawnPairFatalityFlag.Attacker : PawnPair.PawnPairFatalityFlag.None;
                         }
                         else
                         {
@@ -809,7 +809,7 @@ namespace Cyrotor.Mercury.Presentation
                 }
                 else if (!waitForAttackerMove)
                 {
-                    pawnWaitType &= ~PawnActionMeleeStartFight.PawnWaitType.WaitAttackerMoveEnd;
+                    pawnWaitType &= ~PawnActionMeleeStartFight.PawnWaitType.WaitMovementEnd;
                 }
                 else if (dontWaitForMoveToIdle)
                 {
