@@ -103,7 +103,7 @@ namespace Cyrotor.Mercury.UI
                 ref var tenetInfo = ref tenets.Data[tenetIndex];
 
                 TenetDefinition tenetDefinition = null;
-                if (!Utils.GameUtils.Religion.TryGetTenetDefinition(tenetInfo.TenetDefinitionName, ref tenetDefinition))
+                if (!Utils.GameUtils.Religion.TryGetTenetDefinition(tenetInfo.TenetDefinitionName, out tenetDefinition))
                 {
                     // tenet not defined
                     Diagnostics.LogWarning("TenetDefinition '{0}' does not exist.", tenetInfo.TenetDefinitionName);

@@ -197,6 +197,22 @@ namespace Cyrotor.Mercury.UI.Helpers
 			}
 
 			/// <summary>
+			/// A morale change written with its sign.
+			/// </summary>
+			public string FormatMoraleGain(int moraleGain)
+			{
+				return this.gameUtils.dependencies.FormatUtils.FormatAmount(moraleGain, false, Rounding.Default, true);
+			}
+
+			/// <summary>
+			/// A morale change written with its sign.
+			/// </summary>
+			public string FormatMoraleGain(FixedPoint moraleGain)
+			{
+				return this.gameUtils.dependencies.FormatUtils.FormatAmount(moraleGain, false, Rounding.Default, true);
+			}
+
+			/// <summary>
 			/// Whether the local empire may trade with a major empire: it must know it and not be
 			/// itself.
 			/// </summary>

@@ -167,16 +167,15 @@ namespace Cyrotor.Mercury.UI.Helpers
 				return Color.white;
 			}
 			ref EmpireInfo empireInfo = ref Snapshots.GameSnapshot.PresentationData.EmpireInfo[empireIndex];
-			switch (empireColor)
+			if ((empireColor & EmpireColor.Tertiary) != EmpireColor.None)
 			{
-			case EmpireColor.Secondary:
-			case EmpireColor.SecondaryColor:
-				return empireInfo.SecondaryColor;
-			case EmpireColor.Tertiary:
 				return empireInfo.TertiaryColor;
-			default:
-				return useAlternativeColor ? empireInfo.SecondaryColor : empireInfo.PrimaryColor;
 			}
+			if ((empireColor & (EmpireColor.Secondary | EmpireColor.SecondaryColor)) != EmpireColor.None || useAlternativeColor)
+			{
+				return empireInfo.SecondaryColor;
+			}
+			return empireInfo.PrimaryColor;
 		}
 
 		/// <summary>
