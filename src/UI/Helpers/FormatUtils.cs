@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
+using Cyrotor.Framework;
+using Cyrotor.UI;
 
 namespace Cyrotor.Mercury.UI.Helpers
 {
@@ -42,6 +45,8 @@ namespace Cyrotor.Mercury.UI.Helpers
 		private readonly Dependencies dependencies;
 
 		private readonly StringBuilder workingStringBuilder = new StringBuilder();
+
+		private readonly Dictionary<StaticString, string> translationCache = new Dictionary<StaticString, string>();
 
 		/// <summary>
 		/// The helpers that the format helper uses.
@@ -268,6 +273,60 @@ namespace Cyrotor.Mercury.UI.Helpers
 				}
 			}
 			return this.workingStringBuilder.ToString();
+		}
+
+		/// <summary>
+		/// Appends the localized description of each descriptor (one a line), keeping each
+		/// translation for later calls.
+		/// </summary>
+		public void TranslateDescriptorsFromCache(DatatableElementReference[] descriptorReferences, ref StringBuilder stringBuilder)
+		{
+			this.TranslateReferencesFromCache(descriptorReferences, ref stringBuilder);
+		}
+
+		/// <summary>
+		/// Appends the localized description of each cost modifier (one a line), keeping each
+		/// translation for later calls.
+		/// </summary>
+		public void TranslateCostModifiersFromCache(DatatableElementReference[] costModifierReferences, ref StringBuilder stringBuilder)
+		{
+			this.TranslateReferencesFromCache(costModifierReferences, ref stringBuilder);
+		}
+
+		private void TranslateReferencesFromCache(DatatableElementReference[] references, ref StringBuilder stringBuilder)
+		{
+			if (references == null)
+			{
+				return;
+			}
+			if (stringBuilder == null)
+			{
+				stringBuilder = new StringBuilder();
+			}
+			for (int i = 0; i < references.Length; i++)
+			{
+				if (references[i] == null || StaticString.IsNullOrEmpty(references[i].ElementName))
+				{
+					continue;
+				}
+				StaticString name = references[i].ElementName;
+				string translation;
+				if (!this.translationCache.TryGetValue(name, out translation))
+				{
+					UIMapper uiMapper = this.dependencies.DataUtils.GetUIMapper(name);
+					translation = (uiMapper != null) ? this.dependencies.TextUtils.Localize(uiMapper.Description, false) : string.Empty;
+					this.translationCache.Add(name, translation);
+				}
+				if (string.IsNullOrEmpty(translation))
+				{
+					continue;
+				}
+				if (stringBuilder.Length > 0)
+				{
+					stringBuilder.AppendLine();
+				}
+				stringBuilder.Append(translation);
+			}
 		}
 
 		private static float Round(float value, Rounding rounding)
