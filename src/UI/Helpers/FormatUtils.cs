@@ -305,7 +305,7 @@ namespace Cyrotor.Mercury.UI.Helpers
 			}
 			for (int i = 0; i < references.Length; i++)
 			{
-				if (references[i] == null || StaticString.IsNullOrEmpty(references[i].ElementName))
+				if (StaticString.IsNullOrEmpty(references[i].ElementName))
 				{
 					continue;
 				}
