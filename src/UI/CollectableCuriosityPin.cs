@@ -1,6 +1,7 @@
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Data.Tutorial;
 using Cyrotor.Mercury.Interop;
+using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.UI;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI;

@@ -3,6 +3,7 @@ namespace Cyrotor.Mercury.UI
 	using Cyrotor;
 	using Cyrotor.Mercury.Data.Simulation;
 	using Cyrotor.Mercury.Interop;
+	using Cyrotor.Mercury.Presentation;
 	using Cyrotor.Mercury.Simulation;
 	using Cyrotor.UI;
 	using Cyrotor.UI.Animations.Scene;

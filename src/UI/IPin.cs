@@ -1,4 +1,5 @@
 using System;
+using Cyrotor.Mercury.Presentation;
 using Cyrotor.UI;
 
 namespace Cyrotor.Mercury.UI

@@ -14,6 +14,7 @@ using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.Sound;
 using Cyrotor.Mercury.Terrain;
 using Cyrotor.Mercury.UI.Helpers;
+using Cyrotor.Mercury.UI.Windows;
 using Cyrotor.Mercury.Utils;
 using Cyrotor.UI;
 using Cyrotor.UI.Interactables;

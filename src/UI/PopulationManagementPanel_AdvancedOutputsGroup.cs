@@ -14,7 +14,6 @@ using Cyrotor.UI;
 using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
-using EnumUIMappers = Utils.DataUtils.EnumUIMappers;
 using FormatUtils = Cyrotor.Mercury.UI.Helpers.FormatUtils;
 using GameUtils = Cyrotor.Mercury.UI.Helpers.GameUtils;
 using TextUtils = Cyrotor.Mercury.UI.Helpers.TextUtils;
@@ -96,7 +95,7 @@ namespace Cyrotor.Mercury.UI
 			string text;
 			// If the enum has no UI mapper or no title, the raw enum name is shown so the tooltip
 			// never has an empty title.
-			if ((text = EnumUIMappers.GetEnumUIMapper(UIResourceType.CoreCulture)?.Title) == null)
+			if ((text = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(UIResourceType.CoreCulture)?.Title) == null)
 			{
 				text = UIResourceType.CoreCulture.ToString();
 			}

@@ -13,6 +13,7 @@ namespace Cyrotor.Mercury.UI
     using Cyrotor.Mercury.Sandbox;
     using Cyrotor.Mercury.Simulation;
     using Cyrotor.Mercury.UI.Helpers;
+    using Cyrotor.Mercury.UI.Windows;
     using Cyrotor.Wwise.Audio;
     using UnityEngine;
 
