@@ -98,9 +98,9 @@ namespace Cyrotor.Mercury.UI
             }
         }
 
-        public Cyrotor.Mercury.Presentation.EmpireColor OwnerColor = Cyrotor.Mercury.Presentation.EmpireColor.Primary;
+        public Cyrotor.Mercury.UI.EmpireColor OwnerColor = Cyrotor.Mercury.UI.EmpireColor.Primary;
 
-        public Cyrotor.Mercury.Presentation.EmpireColor SectorColor = Cyrotor.Mercury.Presentation.EmpireColor.Primary;
+        public Cyrotor.Mercury.UI.EmpireColor SectorColor = Cyrotor.Mercury.UI.EmpireColor.Primary;
         public abstract Cyrotor.Mercury.Interop.BaseBeliefSnapshotData BeliefSnapshotData { get; }
         #endregion
 
