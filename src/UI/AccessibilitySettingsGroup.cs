@@ -6,7 +6,6 @@ using Cyrotor.Mercury.Data;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.Utils;
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
 using Cyrotor;

@@ -9,7 +9,6 @@ using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Mercury.UI.Tooltips;
 using Cyrotor.Mercury.UI.UIFx;
 using Cyrotor.Mercury.UI.Windows;
-using Cyrotor.Mercury.Utils;
 using Cyrotor.UI;
 using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;

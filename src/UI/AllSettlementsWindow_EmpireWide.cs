@@ -2,7 +2,6 @@ using Cyrotor.Mercury.Data;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.Utils;
 using Cyrotor.Mercury.WorldGenerator;
 using Cyrotor.UI;
 using Cyrotor.UI.Extensions;

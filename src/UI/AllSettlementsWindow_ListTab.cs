@@ -1,5 +1,4 @@
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.Utils;
 using Cyrotor.UI;
 using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;

@@ -15,7 +15,6 @@ using Cyrotor.Mercury.UndoRedo;
 using Cyrotor.UI;
 using Cyrotor.UI.Audio;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.Utils;
 using Cyrotor.UI.Tooltips;
 using UI = UnityEngine.UI;
 

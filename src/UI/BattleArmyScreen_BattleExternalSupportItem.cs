@@ -6,7 +6,6 @@ using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Mercury.UI.Tooltips;
-using Cyrotor.Mercury.Utils;
 using Cyrotor.UI;
 using Cyrotor.UI.Animations;
 using Cyrotor.UI.Animations.Scene;

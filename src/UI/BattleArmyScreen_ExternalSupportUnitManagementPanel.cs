@@ -3,7 +3,6 @@ using Cyrotor.Mercury.Data;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Simulation;
-using Cyrotor.Mercury.Utils;
 using Cyrotor.UI;
 using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Layouts;

@@ -4,7 +4,6 @@ using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.Terrain;
 using Cyrotor.Mercury.UI.Windows;
-using Cyrotor.Mercury.Utils;
 using Cyrotor.UI;
 using Cyrotor.UI.Windows;
 using UnityEngine;

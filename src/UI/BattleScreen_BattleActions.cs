@@ -6,7 +6,6 @@ using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.Sandbox;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.Utils;
 using Cyrotor.UI;
 using Cyrotor.UI.Binders;
 using Cyrotor.UI.Layouts;

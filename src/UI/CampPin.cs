@@ -7,7 +7,6 @@ using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Mercury.UI.Tooltips;
 using Cyrotor.Mercury.UI.Windows;
-using Cyrotor.Mercury.Utils;
 using Cyrotor.UI;
 using Cyrotor.UI.Windows;
 using Cyrotor.UI.Renderers;

@@ -11,7 +11,6 @@ using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Mercury.UI.Tooltips;
 using Cyrotor.Mercury.UI.Windows;
-using Cyrotor.Mercury.Utils;
 using Cyrotor.UI;
 using Cyrotor.UI.Animations.Scene;
 using Cyrotor.UI.Interactables;

@@ -43,7 +43,6 @@ using Cyrotor.Mercury.UI;
 using Cyrotor.Mercury.UI.Tooltips;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Mercury.UI.Windows;
-using Cyrotor.Mercury.Utils;
 
 namespace Cyrotor.Mercury.UI
 {

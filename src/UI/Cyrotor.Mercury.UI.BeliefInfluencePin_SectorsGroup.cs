@@ -41,7 +41,6 @@ using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI;
 using Cyrotor.Mercury.UI.Windows;
 using Cyrotor.Mercury.UI.Tooltips;
-using Cyrotor.Mercury.Utils;
 
 namespace Cyrotor.Mercury.UI
 {

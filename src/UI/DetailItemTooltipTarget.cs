@@ -1,7 +1,6 @@
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI.Tooltips;
-using Cyrotor.Mercury.Utils;
 using Cyrotor.UI;
 using UnityEngine;
 

@@ -8,7 +8,6 @@ namespace Cyrotor.Mercury.UI
     using Cyrotor.Mercury.UI;
     using Cyrotor.Mercury.UI.Helpers;
     using Cyrotor.Mercury.UI.Tooltips;
-    using Cyrotor.Mercury.Utils;
     using Cyrotor.UI;
     using Cyrotor.UI.Events;
     using Cyrotor.UI.Interactables;

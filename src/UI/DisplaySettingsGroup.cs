@@ -9,7 +9,6 @@ using Cyrotor.Mercury.Fx;
 using Cyrotor.Mercury.Game;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.Utils;
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
 using Cyrotor;

@@ -9,7 +9,6 @@ using Cyrotor.UI.Animations.Scene;
 using Cyrotor.UI.Layouts;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
-using Utils = Cyrotor.Mercury.Utils;
 
 namespace Cyrotor.Mercury.UI
 {

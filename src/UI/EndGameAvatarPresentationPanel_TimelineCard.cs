@@ -5,7 +5,6 @@ using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
-using Utils = Cyrotor.Mercury.Utils;
 using Cyrotor.Mercury.UI.UIFx;
 
 namespace Cyrotor.Mercury.UI

@@ -6,7 +6,6 @@ using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Mercury.UI.Windows;
-using Cyrotor.Mercury.Utils;
 
 #endregion
 

@@ -13,7 +13,6 @@ using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Session;
 using Cyrotor.Mercury.Terrain.Avatar;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.Utils;
 using Cyrotor.UI;
 using Cyrotor.UI.Components;
 using Cyrotor.UI.Extensions;

@@ -4,7 +4,6 @@ using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Windows;
 using UnityEngine;
-using Utils = Cyrotor.Mercury.Utils;
 
 namespace Cyrotor.Mercury.UI {
 

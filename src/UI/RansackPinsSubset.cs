@@ -2,7 +2,6 @@ using Cyrotor.Extensions;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.Utils;
 using Cyrotor.UI;
 using System.Collections;
 using UnityEngine;

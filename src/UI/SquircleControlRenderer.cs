@@ -2,7 +2,6 @@ using System;
 using Cyrotor.Graphics.Rendering;
 using Cyrotor.Graphics.Text;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.Utils;
 using Cyrotor.UI;
 using Cyrotor.UI.Space;
 using Cyrotor.UI.Styles;

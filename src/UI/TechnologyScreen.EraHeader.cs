@@ -1,7 +1,6 @@
 using Cyrotor.Mercury.Data;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.Utils;
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Windows;

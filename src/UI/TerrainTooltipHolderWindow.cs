@@ -11,7 +11,6 @@ using Cyrotor.Mercury.UI.Tooltips;
 using Cyrotor.Mercury.UI.Windows;
 using Cyrotor.UI;
 using Cyrotor.UI.Interactables;
-using Utils = Cyrotor.Mercury.Utils;
 
 namespace Cyrotor.Mercury.UI
 {
