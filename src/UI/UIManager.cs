@@ -1033,7 +1033,6 @@ namespace Cyrotor.Mercury.UI
 
         private void InitializeStatics()
         {
-            Cyrotor.Mercury.Utils.Initialize();
             Cyrotor.Mercury.UI.Utils.Initialize();
 
             TooltipUtils.InitializeStatics();
@@ -1059,7 +1058,6 @@ namespace Cyrotor.Mercury.UI
             FailureUtils.ReleaseStatics();
 
             Cyrotor.Mercury.UI.Utils.Release();
-            Cyrotor.Mercury.Utils.Release();
         }
 
         private IEnumerator DoLoadUI()
