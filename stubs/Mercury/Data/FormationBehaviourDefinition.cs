@@ -6,5 +6,11 @@ namespace Cyrotor.Mercury.Data
 	public class FormationBehaviourDefinition : DatatableElement
 	{
 		public bool CombatFormationOnly;
+
+		public dynamic DummyAnimationInfos;
+		public bool HasPreparedBehaviour;
+		public bool IsUnbreakable;
+		public Cyrotor.Mercury.Data.FormationAnimationInfo[] LineAnimationInfos;
+		public dynamic MinimumPawnsPercentage;
 	}
 }

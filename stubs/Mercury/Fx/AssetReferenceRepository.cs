@@ -12,5 +12,9 @@ namespace Cyrotor.Mercury.Fx
 		{
 			return default;
 		}
+
+		public void GetGuid(ref Cyrotor.Mercury.Data.Presentation.AssetReferenceRepositoryRequest arg0, ref Cyrotor.Framework.Guid arg1)
+		{
+		}
 	}
 }

@@ -18,5 +18,7 @@ namespace Cyrotor.Mercury.Terrain
 		dynamic WorldMapPOIProvider { get; set; }
 		Cyrotor.Mercury.Terrain.IWorldMapTerrainTypeProvider WorldMapTerrainTypeProvider { get; set; }
 		dynamic WorldMapTerritoryProvider { get; set; }
+
+		dynamic WorldMapEntitiesProvider { get; set; }
 	}
 }

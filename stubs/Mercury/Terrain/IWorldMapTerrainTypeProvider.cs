@@ -6,5 +6,7 @@ namespace Cyrotor.Mercury.Terrain
 		int GetTerrainTypeIndex(Cyrotor.Hexagon.OffsetCoords arg0);
 		string[] GetTerrainTypeNames();
 		void SetTerrainTypeIndex(object arg0, int arg1);
+
+		bool IsLake(Cyrotor.Hexagon.OffsetCoords arg0);
 	}
 }

@@ -17,5 +17,11 @@ namespace Cyrotor.Mercury.Terrain
 		public void LoadIFN()
 		{
 		}
+
+		public dynamic Settings;
+
+		public void AddAndExecuteCommand(object arg0, bool arg1)
+		{
+		}
 	}
 }

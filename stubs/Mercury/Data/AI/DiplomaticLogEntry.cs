@@ -3,5 +3,12 @@ namespace Cyrotor.Mercury.Data.AI
 {
 	public struct DiplomaticLogEntry
 	{
+		public Cyrotor.Mercury.Data.Simulation.DiplomaticAction DiplomaticParameter;
+		public int InfluenceType;
+		public int InitiatorEmpireIndex;
+		public int InitiatorMoralDelta;
+		public dynamic LogEntryType;
+		public Cyrotor.Mercury.Data.Simulation.TreatyType SecondaryParameter;
+		public int TurnNumber;
 	}
 }

@@ -17,5 +17,9 @@ namespace Cyrotor.Mercury.Data.Presentation
 		public void UnloadIFN()
 		{
 		}
+
+		public void LoadPaletteIFN(Cyrotor.Mercury.Data.World.PresentationPawnAbstractDefinition arg0)
+		{
+		}
 	}
 }

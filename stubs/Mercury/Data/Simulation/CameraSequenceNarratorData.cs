@@ -3,5 +3,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class CameraSequenceNarratorData
 	{
+		public int EntryType;
+		public Cyrotor.StaticString Name;
 	}
 }

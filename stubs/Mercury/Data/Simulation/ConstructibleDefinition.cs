@@ -18,5 +18,8 @@ namespace Cyrotor.Mercury.Data.Simulation
 		public int Level;
 		public dynamic SettlementStabilityPrerequisite;
 		public string name;
+
+		public Cyrotor.Mercury.Data.Simulation.SimulationEventEffect[] SimulationEventEffects;
+		public dynamic Unlocker;
 	}
 }

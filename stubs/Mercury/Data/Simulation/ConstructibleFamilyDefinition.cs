@@ -5,5 +5,16 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class ConstructibleFamilyDefinition : DatatableElement
 	{
+		public int LevelCount;
+
+		public Cyrotor.Mercury.Data.Simulation.ConstructibleDefinition GetDowngradeOf(Cyrotor.Mercury.Data.Simulation.ConstructibleDefinition arg0)
+		{
+			return default;
+		}
+
+		public Cyrotor.Mercury.Data.Simulation.ConstructibleDefinition GetUpgradeOf(Cyrotor.Mercury.Data.Simulation.ConstructibleDefinition arg0)
+		{
+			return default;
+		}
 	}
 }

@@ -3,5 +3,8 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public struct NarratorMapEntry
 	{
+		public Cyrotor.StaticString Key;
+		public Cyrotor.StaticString TableElementName;
+		public int TileIndex;
 	}
 }

@@ -7,5 +7,8 @@ namespace Cyrotor.Mercury.Data.Simulation
 	{
 		public dynamic EraDefinition;
 		public Cyrotor.Mercury.Data.Simulation.ResourceType ResourceType;
+
+		public int EraOfApparition;
+		public Cyrotor.Framework.DatatableElementReference EraReference;
 	}
 }

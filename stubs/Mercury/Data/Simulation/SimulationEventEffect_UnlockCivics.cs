@@ -3,5 +3,6 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class SimulationEventEffect_UnlockCivics
 	{
+		public Cyrotor.Framework.DatatableElementReference CivicReference;
 	}
 }

@@ -5,5 +5,8 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class StatusCategory : DatatableElement
 	{
+		public dynamic CityBaseLayerAudioEvent;
+		public int CityMutedAudioLayers;
+		public bool Hidden;
 	}
 }

@@ -5,5 +5,6 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class UnitSpecialty : DatatableElement
 	{
+		public dynamic AbilityReferences;
 	}
 }

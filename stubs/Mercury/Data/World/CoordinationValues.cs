@@ -6,5 +6,11 @@ namespace Cyrotor.Mercury.Data.World
 		public dynamic DummyOffsetAngle;
 		public float MinDistanceReformationMultiplier;
 		public bool UseDisciplinedVariation;
+
+		public dynamic AnimationDelay;
+		public bool AveragePathLength;
+		public bool CoordinateAttackMovement;
+		public dynamic DummyOffsetPosition;
+		public bool SameRowAttack;
 	}
 }

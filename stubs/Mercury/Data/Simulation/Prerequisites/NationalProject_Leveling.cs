@@ -3,5 +3,7 @@ namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
 {
 	public class NationalProject_Leveling
 	{
+		public dynamic EffectByLevels;
+		public Cyrotor.Mercury.Data.Simulation.Prerequisites.SimulationEventEffect_UnlockConstructible RepeatingEffect;
 	}
 }

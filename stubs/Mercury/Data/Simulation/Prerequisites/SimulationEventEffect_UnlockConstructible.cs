@@ -3,5 +3,6 @@ namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
 {
 	public class SimulationEventEffect_UnlockConstructible
 	{
+		public dynamic ConstructibleReferences;
 	}
 }
