@@ -5,6 +5,11 @@ namespace Cyrotor.Mercury.Terrain
 	{
 		public class TradeRoadStyle
 		{
+			public StyleCriteria Criteria;
+
+			public struct StyleCriteria
+			{
+			}
 		}
 
 		public dynamic Curve;

@@ -1,0 +1,9 @@
+// Stand-in for the game's effects GPU particle layout ShurikenNewParticle.
+namespace Cyrotor.Mercury.Fx.GPUType
+{
+	public struct ShurikenNewParticle
+	{
+		public const int OneFrameParticleFlag = 1;
+		public const int LocalParticleFlag = 2;
+	}
+}
