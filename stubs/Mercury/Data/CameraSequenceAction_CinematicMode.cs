@@ -1,9 +1,7 @@
 // Stand-in for the game's data CameraSequenceAction_CinematicMode.
 namespace Cyrotor.Mercury.Data
 {
-	public enum CameraSequenceAction_CinematicMode
+	public class CameraSequenceAction_CinematicMode : Cyrotor.Mercury.Data.CameraSequenceAction
 	{
-		None = 0,
-		RestoreAtEnd = 1,
 	}
 }

@@ -1,7 +1,7 @@
 // Stand-in for the game's data CameraSequenceAction_Display.
 namespace Cyrotor.Mercury.Data
 {
-	public struct CameraSequenceAction_Display
+	public class CameraSequenceAction_Display : Cyrotor.Mercury.Data.CameraSequenceAction
 	{
 		public enum DisplayType
 		{

@@ -1,7 +1,7 @@
 // Stand-in for the game's data CameraSequenceAction_PanOverSettlement.
 namespace Cyrotor.Mercury.Data
 {
-	public class CameraSequenceAction_PanOverSettlement
+	public class CameraSequenceAction_PanOverSettlement : Cyrotor.Mercury.Data.CameraSequenceAction
 	{
 		public dynamic Duration;
 		public dynamic PanType;

@@ -1,7 +1,7 @@
 // Stand-in for the game's data CameraSequenceAction_Zoom.
 namespace Cyrotor.Mercury.Data
 {
-	public class CameraSequenceAction_Zoom
+	public class CameraSequenceAction_Zoom : Cyrotor.Mercury.Data.CameraSequenceAction
 	{
 		public enum FocusTargetType
 		{

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Data
 		public bool Hidden;
 		public byte Key;
 
-		public static void Initialize()
+		public virtual void Initialize()
 		{
 		}
 	}

@@ -5,7 +5,7 @@ namespace Cyrotor.Mercury.Data
 {
 	public class OdinDatatableElement : DatatableElement
 	{
-		public static void Initialize()
+		public virtual void Initialize()
 		{
 		}
 	}

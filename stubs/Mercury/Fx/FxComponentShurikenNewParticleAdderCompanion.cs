@@ -1,23 +1,15 @@
 // Stand-in for the game's effects FxComponentShurikenNewParticleAdderCompanion.
 namespace Cyrotor.Mercury.Fx
 {
-	public class FxComponentShurikenNewParticleAdderCompanion
+	public class FxComponentShurikenNewParticleAdderCompanion : Cyrotor.Graphics.LoadableBehaviour
 	{
-		public static void Load()
+		public virtual void AddParticle(FxComponentShurikenNewParticleAdder adder, float dt, int unityFrameCount, int unityQualityLevel)
 		{
 		}
 
-		public static void OnDisable()
-		{
-		}
-
-		public static bool ResolveDependencies()
+		protected virtual bool AutoRegisterOnLoad()
 		{
 			return default;
-		}
-
-		public static void Unload()
-		{
 		}
 	}
 }

@@ -1,7 +1,11 @@
 // Stand-in for the game's terrain renderer ConstHexBufferProvider.
+using Cyrotor.Graphics;
+using Cyrotor.Mercury.Terrain.GPUType;
+using UnityEngine;
+
 namespace Cyrotor.Mercury.Terrain
 {
-	public class ConstHexBufferProvider
+	public class ConstHexBufferProvider : Cyrotor.Graphics.LoadableBehaviour
 	{
 		public enum ShaderStrings
 		{
@@ -10,44 +14,38 @@ namespace Cyrotor.Mercury.Terrain
 		}
 
 		public int ConstHexBufferWidth;
-		public dynamic VisibilityBuffer;
 		public static bool UseMapCycling;
 
-		public void AddDataToMaterialPropertyBlock(UnityEngine.MaterialPropertyBlock arg0)
-		{
-		}
 
 		public void ApplyVisibilityBuffer()
 		{
 		}
 
-		public bool DependenciesResolved()
+		public virtual ReadWriteBuffer1D<VisibilityEntry> VisibilityBuffer => default;
+		public virtual bool ShowFogOfWar { get; set; }
+		public virtual void AddDataToComputeShaderMaterial(ref ComputeShaderMaterial computeShaderMaterial)
+		{
+		}
+
+		public virtual void AddDataToMaterialPropertyBlock(MaterialPropertyBlock materialPropertyBlock)
+		{
+		}
+
+		public virtual string[] GetBiomeNames()
 		{
 			return default;
 		}
 
-		public static void AddDataToComputeShaderMaterial(ref Cyrotor.Graphics.ComputeShaderMaterial arg0)
-		{
-		}
-
-		public static void Load()
-		{
-		}
-
-		public static void OnPreCullEvent(UnityEngine.Camera arg0)
-		{
-		}
-
-		public static bool ResolveDependencies()
+		public virtual string[] GetTerrainTypeNames()
 		{
 			return default;
 		}
 
-		public static void SynchronizeMapData()
+		public virtual void SynchronizeMapData()
 		{
 		}
 
-		public static void Unload()
+		protected virtual void OnPreCullEvent(Camera camera)
 		{
 		}
 	}

@@ -1,4 +1,6 @@
 // Stand-in for the game's terrain renderer ITerrainPickingService.
+using Cyrotor.Hexagon;
+
 namespace Cyrotor.Mercury.Terrain
 {
 	public interface ITerrainPickingService

@@ -1,8 +1,10 @@
 // Stand-in for the game's terrain renderer IWorldMapBiomeProvider.
+using Cyrotor.Hexagon;
+
 namespace Cyrotor.Mercury.Terrain
 {
 	public interface IWorldMapBiomeProvider
 	{
-		int GetBiomeIndex(Cyrotor.Hexagon.OffsetCoords arg0);
+		int GetBiomeIndex(OffsetCoords offsetCoords);
 	}
 }

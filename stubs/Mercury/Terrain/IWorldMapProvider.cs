@@ -6,19 +6,19 @@ namespace Cyrotor.Mercury.Terrain
 		bool DependenciesResolved();
 
 		bool Loaded { get; set; }
-		int MapHeight { get; set; }
-		int MapWidth { get; set; }
+		int MapHeight { get; }
+		int MapWidth { get; }
 		int RevisionIndex { get; set; }
 		bool UseMapCycling { get; set; }
-		dynamic WorldMapBiomeProvider { get; set; }
-		dynamic WorldMapDescriptorProvider { get; set; }
-		dynamic WorldMapElevationProvider { get; set; }
-		Cyrotor.Mercury.Terrain.IWorldMapFeedbackProvider WorldMapFeedbackProvider { get; set; }
-		dynamic WorldMapMountainProvider { get; set; }
-		dynamic WorldMapPOIProvider { get; set; }
-		Cyrotor.Mercury.Terrain.IWorldMapTerrainTypeProvider WorldMapTerrainTypeProvider { get; set; }
-		dynamic WorldMapTerritoryProvider { get; set; }
+		IWorldMapBiomeProvider WorldMapBiomeProvider { get; }
+		IWorldMapDescriptorProvider WorldMapDescriptorProvider { get; }
+		IWorldMapElevationProvider WorldMapElevationProvider { get; }
+		IWorldMapFeedbackProvider WorldMapFeedbackProvider { get; }
+		IWorldMapMountainProvider WorldMapMountainProvider { get; }
+		IWorldMapPOIProvider WorldMapPOIProvider { get; }
+		IWorldMapTerrainTypeProvider WorldMapTerrainTypeProvider { get; }
+		IWorldMapTerritoryProvider WorldMapTerritoryProvider { get; }
 
-		dynamic WorldMapEntitiesProvider { get; set; }
+		IWorldMapEntitiesProvider WorldMapEntitiesProvider { get; }
 	}
 }

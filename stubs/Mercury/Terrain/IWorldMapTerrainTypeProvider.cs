@@ -1,12 +1,14 @@
 // Stand-in for the game's terrain renderer IWorldMapTerrainTypeProvider.
+using Cyrotor.Hexagon;
+
 namespace Cyrotor.Mercury.Terrain
 {
 	public interface IWorldMapTerrainTypeProvider
 	{
-		int GetTerrainTypeIndex(Cyrotor.Hexagon.OffsetCoords arg0);
+		int GetTerrainTypeIndex(OffsetCoords offsetCoords);
 		string[] GetTerrainTypeNames();
-		void SetTerrainTypeIndex(object arg0, int arg1);
+		void SetTerrainTypeIndex(OffsetCoords offsetCoords, int terrainTypeIndex);
 
-		bool IsLake(Cyrotor.Hexagon.OffsetCoords arg0);
+		bool IsLake(OffsetCoords offsetCoords);
 	}
 }

@@ -3,5 +3,25 @@ namespace Cyrotor.Mercury.Terrain
 {
 	public class MapValidation
 	{
+		public virtual void Validate(ref MapValidationContext context)
+		{
+		}
+
+		public virtual bool CanFix => default;
+		public virtual void OnGUI(ref MapValidationContext context)
+		{
+		}
+
+		public virtual void Fix(ref MapValidationContext context)
+		{
+		}
+
+		public virtual void Focus(ref MapValidationContext context)
+		{
+		}
+
+		public virtual void ShowMapFeedback(ref MapValidationContext context)
+		{
+		}
 	}
 }

@@ -9,5 +9,22 @@ namespace Cyrotor.Mercury.Terrain
 			Warning = 1,
 			Error = 2,
 		}
+
+		public virtual bool CanFix => default;
+		public virtual void OnGUI(ref MapValidationContext context)
+		{
+		}
+
+		public virtual void Fix(ref MapValidationContext context)
+		{
+		}
+
+		public virtual void Focus(ref MapValidationContext context)
+		{
+		}
+
+		public virtual void ShowMapFeedback(ref MapValidationContext context)
+		{
+		}
 	}
 }

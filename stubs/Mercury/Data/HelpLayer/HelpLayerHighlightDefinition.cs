@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.HelpLayer
 {
-	public class HelpLayerHighlightDefinition : DatatableElement
+	public class HelpLayerHighlightDefinition : DatatableElement, IPrefabReferenced
 	{
 		public dynamic Prefab;
 	}

@@ -1,7 +1,7 @@
 // Stand-in for the game's data CameraSequenceAction_ShowNuclearLaunch.
 namespace Cyrotor.Mercury.Data.Presentation
 {
-	public class CameraSequenceAction_ShowNuclearLaunch
+	public class CameraSequenceAction_ShowNuclearLaunch : Cyrotor.Mercury.Data.CameraSequenceAction
 	{
 		public UnityEngine.Vector2 PosOnScreen;
 		public float ZoomDuration;

@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class ArtificialWonderDefinition : DatatableElement
+	public class ArtificialWonderDefinition : EmpireWideConstructionDefinition
 	{
 		public dynamic Archetypes;
 		public bool Hidden;

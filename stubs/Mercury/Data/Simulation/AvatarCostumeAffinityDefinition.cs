@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class AvatarCostumeAffinityDefinition : DatatableElement
+	public class AvatarCostumeAffinityDefinition : Cyrotor.Mercury.Data.DatatableElementWithByteKey
 	{
 		public byte Key;
 	}

@@ -1,7 +1,7 @@
 // Stand-in for the game's data CameraSequenceAction_ActionWithPrerequisite.
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class CameraSequenceAction_ActionWithPrerequisite
+	public class CameraSequenceAction_ActionWithPrerequisite : Cyrotor.Mercury.Data.CameraSequenceAction
 	{
 		[System.Flags]
 		public enum ActionPrerequisites

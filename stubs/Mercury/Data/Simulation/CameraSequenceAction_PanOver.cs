@@ -1,7 +1,7 @@
 // Stand-in for the game's data CameraSequenceAction_PanOver.
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class CameraSequenceAction_PanOver
+	public class CameraSequenceAction_PanOver : Cyrotor.Mercury.Data.CameraSequenceAction
 	{
 		public enum PanFocus
 		{

@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class DistrictDefinition : DatatableElement
+	public class DistrictDefinition : ConstructibleDefinition
 	{
 		public Cyrotor.Mercury.Data.Simulation.ConstructibleCategory Category;
 		public dynamic ConstructibleType;

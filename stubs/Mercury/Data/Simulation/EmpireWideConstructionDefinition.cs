@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class EmpireWideConstructionDefinition : DatatableElement
+	public class EmpireWideConstructionDefinition : ConstructibleDefinition
 	{
 		public Cyrotor.StaticString ParticipationDefinitionName;
 	}

@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class ExtensionDistrictDefinition : DatatableElement
+	public class ExtensionDistrictDefinition : DistrictDefinition
 	{
 		public bool ExtractResource;
 		public bool IsObsolete;

@@ -1,7 +1,9 @@
 // Stand-in for the game's data FactionTrait.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class FactionTrait
+	public class FactionTrait : DatatableElement
 	{
 		public bool Hidden;
 		public bool IsPrehistoric;

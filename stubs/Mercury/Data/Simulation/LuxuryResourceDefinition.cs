@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class LuxuryResourceDefinition : DatatableElement
+	public class LuxuryResourceDefinition : ResourceDefinition
 	{
 		public int ResourceType;
 	}

@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class NationalProjectDefinition : DatatableElement
+	public class NationalProjectDefinition : EmpireWideConstructionDefinition
 	{
 		public Cyrotor.Framework.DatatableElementReference AdditionalCostRpnReference;
 		public Cyrotor.Mercury.Data.Simulation.SimulationEventEffect[] Effects;

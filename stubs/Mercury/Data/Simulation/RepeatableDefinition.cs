@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class RepeatableDefinition : DatatableElement
+	public class RepeatableDefinition : ConstructibleDefinition
 	{
 		public Cyrotor.Framework.DatatableElementReference AdditionalCostRpnReference;
 	}

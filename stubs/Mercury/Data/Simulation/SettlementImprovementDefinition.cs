@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class SettlementImprovementDefinition : DatatableElement
+	public class SettlementImprovementDefinition : ConstructibleDefinition
 	{
 		public Cyrotor.Mercury.Data.Simulation.ConstructibleCategory Category;
 		public Cyrotor.StaticString Family;

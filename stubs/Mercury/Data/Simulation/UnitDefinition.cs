@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class UnitDefinition : DatatableElement
+	public class UnitDefinition : ConstructibleDefinition
 	{
 		public Cyrotor.Framework.DatatableElementReference[] AllDescriptors;
 		public float BaseMovementSpeed;

@@ -1,7 +1,7 @@
 // Stand-in for the game's data CameraSequenceAction_ShowArmyEvolving.
 namespace Cyrotor.Mercury.Data.World
 {
-	public class CameraSequenceAction_ShowArmyEvolving
+	public class CameraSequenceAction_ShowArmyEvolving : Cyrotor.Mercury.Data.CameraSequenceAction
 	{
 		public UnityEngine.Vector2 PosOnScreen;
 		public float WaitAtStart;

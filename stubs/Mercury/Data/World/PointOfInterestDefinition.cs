@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.World
 {
-	public class PointOfInterestDefinition : DatatableElement
+	public class PointOfInterestDefinition : TileDefinition
 	{
 		public bool IsNaturalModifier;
 		public string name;

@@ -1,4 +1,7 @@
 // Stand-in for the game's effects CameraRenderPipeline.
+using UnityEngine;
+using UnityEngine.Rendering;
+
 namespace Cyrotor.Mercury.Fx.Rendering
 {
 	public class CameraRenderPipeline
@@ -9,7 +12,17 @@ namespace Cyrotor.Mercury.Fx.Rendering
 			TryGetCullingParameters = 1,
 		}
 
-		public static void Dispose()
+		public virtual CameraRenderPipelineFlags Status()
+		{
+			return default;
+		}
+
+		public virtual bool Render(ScriptableRenderContext context, bool dontNeedAnUpToDateRender)
+		{
+			return default;
+		}
+
+		public virtual void Dispose()
 		{
 		}
 	}

@@ -1,7 +1,0 @@
-// Stand-in for the game's data IWorldMapDescriptorProvider.
-namespace Cyrotor.Mercury.Data.World
-{
-	public interface IWorldMapDescriptorProvider
-	{
-	}
-}

@@ -1,7 +1,0 @@
-// Stand-in for the game's data IWorldMapEntitiesProvider.
-namespace Cyrotor.Mercury.Data.World
-{
-	public interface IWorldMapEntitiesProvider
-	{
-	}
-}

@@ -1,7 +1,0 @@
-// Stand-in for the game's data IWorldMapNaturalWonderProvider.
-namespace Cyrotor.Mercury.Data.World
-{
-	public interface IWorldMapNaturalWonderProvider
-	{
-	}
-}

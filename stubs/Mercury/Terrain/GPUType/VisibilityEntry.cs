@@ -1,0 +1,7 @@
+// Stand-in for the terrain renderer's per-hexagon visibility entry.
+namespace Cyrotor.Mercury.Terrain.GPUType
+{
+	public struct VisibilityEntry
+	{
+	}
+}

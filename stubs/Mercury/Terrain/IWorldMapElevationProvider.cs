@@ -1,0 +1,10 @@
+// Stand-in for the game's terrain renderer IWorldMapElevationProvider.
+using Cyrotor.Hexagon;
+
+namespace Cyrotor.Mercury.Terrain
+{
+	public interface IWorldMapElevationProvider
+	{
+		int GetElevation(OffsetCoords offsetCoords);
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for the game's terrain renderer IWorldMapEntitiesProvider.
+namespace Cyrotor.Mercury.Terrain
+{
+	public interface IWorldMapEntitiesProvider
+	{
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for the game's terrain renderer IWorldMapLandmarkProvider.
+namespace Cyrotor.Mercury.Terrain
+{
+	public interface IWorldMapLandmarkProvider
+	{
+	}
+}

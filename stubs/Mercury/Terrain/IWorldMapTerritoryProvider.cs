@@ -1,0 +1,7 @@
+// Stand-in for the game's terrain renderer IWorldMapTerritoryProvider.
+namespace Cyrotor.Mercury.Terrain
+{
+	public interface IWorldMapTerritoryProvider
+	{
+	}
+}
