@@ -14,7 +14,8 @@ namespace Cyrotor.Mercury.Terrain
 		}
 
 		public int ConstHexBufferWidth;
-		public static bool UseMapCycling;
+		public bool UseMapCycling { get; set; }
+		public int RevisionIndex { get; set; }
 
 
 		public void ApplyVisibilityBuffer()

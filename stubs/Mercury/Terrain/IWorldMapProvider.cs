@@ -5,10 +5,10 @@ namespace Cyrotor.Mercury.Terrain
 	{
 		bool DependenciesResolved();
 
-		bool Loaded { get; set; }
+		bool Loaded { get; }
 		int MapHeight { get; }
 		int MapWidth { get; }
-		int RevisionIndex { get; set; }
+		int RevisionIndex { get; }
 		bool UseMapCycling { get; set; }
 		IWorldMapBiomeProvider WorldMapBiomeProvider { get; }
 		IWorldMapDescriptorProvider WorldMapDescriptorProvider { get; }

@@ -9,5 +9,15 @@ namespace Cyrotor.Mercury.Data.Presentation
 			SwitchAndSetField = 1,
 			Switch = 2,
 		}
+
+		public HgFxEnumMultiButtonPropertyAttribute(System.Type enumType, BehaviourEnum behaviour)
+		{
+			this.EnumType = enumType;
+			this.Behaviour = behaviour;
+		}
+
+		public System.Type EnumType { get; }
+
+		public BehaviourEnum Behaviour { get; }
 	}
 }

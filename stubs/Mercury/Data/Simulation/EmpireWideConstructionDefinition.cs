@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class EmpireWideConstructionDefinition : ConstructibleDefinition
+	public class EmpireWideConstructionDefinition : ExtensionDistrictDefinition
 	{
 		public Cyrotor.StaticString ParticipationDefinitionName;
 	}
