@@ -2,15 +2,14 @@ using Cyrotor;
 using Cyrotor.Mercury.App.UI;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
-using Cyrotor.Mercury.UI.Events;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     /// <summary>
     /// Header of the bombardment aftermath screen: the striker on the left, the currently selected
     /// target on the right, and one blip per target empire with previous and next buttons to step

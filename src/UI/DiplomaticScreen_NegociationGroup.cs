@@ -12,7 +12,7 @@ using UnityEngine;
 
 namespace Cyrotor.Mercury.UI
 {
-    using Utils;
+	using static Cyrotor.Mercury.UI.Utils;
 
     /// <summary>
     /// Top strip of the diplomatic screen for the relation with the empire under the diplomatic
@@ -406,7 +406,7 @@ namespace Cyrotor.Mercury.UI
 
             var definitionName = culturalProximityInfo.CulturalProximityDefinitionName;
             string translatedName = null;
-            if (DataUtils.TryGetLocalizedTitle(definitionName, ref translatedName))
+            if (DataUtils.TryGetLocalizedTitle(definitionName, out translatedName))
             {
                 culturalProximityField.Text = translatedName;
             }

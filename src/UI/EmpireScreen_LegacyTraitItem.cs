@@ -11,10 +11,10 @@ using Cyrotor.UI.Renderers;
 using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.UI;
-using Cyrotor.Mercury.UI.Modals;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     /// <summary>
     /// A tile showing the trait inherited from one era, or marking it as future or invalid, with
     /// first and last styling for the ends of the row.

@@ -1,5 +1,6 @@
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	using Cyrotor.Mercury.Data.Simulation;
 	using Cyrotor.Mercury.Interop;
 	using Cyrotor.Mercury.Presentation;
@@ -13,7 +14,6 @@ namespace Cyrotor.Mercury.UI
 	using Cyrotor.UI.Renderers;
 	using Cyrotor.UI.Windows;
 	using UnityEngine;
-	using Utils;
 
 	/// <summary>
 	/// Header panel for the minor faction under the settlement cursor. Content is read from
@@ -288,7 +288,7 @@ namespace Cyrotor.Mercury.UI
 		/// This tooltip target also exposes EmpireInfo so the tooltip can read empire data. Clear
 		/// resets it to default together with the title and description.
 		/// </summary>
-		private class MinorFactionTooltipTarget : TitleAndDescription, IEmpireInfoProvider
+		private class MinorFactionTooltipTarget : TitleAndDescription, Tooltips.IEmpireInfoProvider
 		{
 			public EmpireInfo EmpireInfo
 			{

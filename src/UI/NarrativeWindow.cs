@@ -9,15 +9,14 @@ using Cyrotor.Mercury.Localization;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.UI.Widgets;
 using Cyrotor.UI;
 using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Windows;
-using Cyrotor.Mercury.UI.Utils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	public class NarrativeWindow : IntrusiveWindow
 	{
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID NarrativeEventGUID

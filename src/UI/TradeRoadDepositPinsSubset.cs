@@ -9,6 +9,7 @@ using UnityEngine;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// Pins for resource deposits the local empire can reach by trade road, one per deposit index;
 	/// clicking one opens the seller's diplomacy view or the minor faction's settlement.
@@ -36,7 +37,7 @@ namespace Cyrotor.Mercury.UI
 			base.OnPresentationShuttingDown();
 		}
 
-		public override void OnCursorChange(Cursor cursor)
+		public override void OnCursorChange(Cyrotor.Mercury.Presentation.Cursor cursor)
 		{
 			base.OnCursorChange(cursor);
 			DirtyfyForceData();

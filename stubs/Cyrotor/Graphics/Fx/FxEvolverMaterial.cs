@@ -24,9 +24,9 @@ namespace Cyrotor.Graphics.Fx
 			return ++FxEvolverMaterial.doublonAvoidanceIndex;
 		}
 
-		public static FxEvolverMaterial TryLoad(Cyrotor.Framework.Guid guid)
+		public static FxEvolverMaterial TryLoad(Cyrotor.Framework.Guid guid, bool warnIfMissing = false)
 		{
-			return null;
+			return Cyrotor.Framework.Asset.AssetDatabase.TryLoadAsset<FxEvolverMaterial>(guid);
 		}
 
 		public void LoadIFN(IFxManager fxManager, uint doublonAvoidanceIndex)

@@ -1,7 +1,0 @@
-// Stand-in for the game's data StatusDefinition.
-namespace Cyrotor.Mercury.Data.Simulation.Costs
-{
-	public class StatusDefinition
-	{
-	}
-}
