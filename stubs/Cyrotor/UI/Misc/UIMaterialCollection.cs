@@ -6,7 +6,15 @@ namespace Cyrotor.UI
 {
 	public static class UIMaterialCollection
 	{
+		public static readonly StaticString DefaultMaterialNameId = new StaticString("Default");
+
 		private static readonly Dictionary<string, Material> Materials = new Dictionary<string, Material>();
+
+		public static Material ResolveMaterial(UIPrimitiveType primitiveType, UIBlendType blendType, StaticString materialId, out MaterialPropertyFieldInfo[] materialPropertyFieldInfos)
+		{
+			materialPropertyFieldInfos = new MaterialPropertyFieldInfo[0];
+			return UIMaterialCollection.ResolveMaterial(primitiveType, blendType, materialId);
+		}
 
 		public static Material ResolveMaterial(UIPrimitiveType primitiveType, UIBlendType blendType, StaticString materialId)
 		{
