@@ -1,7 +1,0 @@
-// Stand-in for the framework's authentication handle.
-namespace Cyrotor.Framework.Authentication
-{
-	public interface IAuthenticationHandle
-	{
-	}
-}
