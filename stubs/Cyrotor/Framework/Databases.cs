@@ -10,6 +10,10 @@ namespace Cyrotor.Framework
 
 		private static readonly List<Dictionary<Type, object>> revisions = new List<Dictionary<Type, object>>();
 
+		public static event Action<string, Type[]> LoadingOfTypesFromAssetBundle;
+
+		public static event Action<string, Type, UnityEngine.Object[]> LoadingOfTypeFromAssetBundle;
+
 		public static int CurrentRevision
 		{
 			get
@@ -65,6 +69,12 @@ namespace Cyrotor.Framework
 				}
 				Databases.revisions.RemoveRange(revision, Databases.revisions.Count - revision);
 			}
+		}
+
+		public static void NotifyLoadingFromAssetBundle(string assetBundleName, Type type, UnityEngine.Object[] objects)
+		{
+			Databases.LoadingOfTypesFromAssetBundle?.Invoke(assetBundleName, new Type[] { type });
+			Databases.LoadingOfTypeFromAssetBundle?.Invoke(assetBundleName, type, objects);
 		}
 
 		public static void Clear()

@@ -3,5 +3,18 @@ namespace Cyrotor.Framework.Display
 {
 	public interface IDisplaySettingsService : IService
 	{
+		string DisplayMode { get; set; }
+
+		string Resolution { get; set; }
+
+		string QualityLevel { get; set; }
+
+		int MaxFrameRate { get; set; }
+
+		int VSyncCount { get; set; }
+
+		bool LockCursor { get; set; }
+
+		void ChangeDisplaySettings();
 	}
 }
