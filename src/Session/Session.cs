@@ -32,7 +32,7 @@ using Cyrotor.Mercury.Runtime;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.UI.Utils;
+using static Cyrotor.Mercury.UI.Utils;
 using Cyrotor.Xml.Serialization;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -99,7 +99,7 @@ namespace Cyrotor.Mercury.Session {
 			}
 		}
 		public int GetStartingEraIndex() {
-			if (Application.Version.Accessibility > BuildInformation.Accessibilities.Public) {
+			if (Application.Version.Accessibility > Cyrotor.Framework.Accessibility.Public) {
 				return 0;
 			}
 			var behaviourOption = Services.GetService<IGameOptionsService>().GetOption(GameOptionsManager.StartingEraOptionName);
@@ -338,6 +338,9 @@ namespace Cyrotor.Mercury.Session {
 		}
 
 		IEnumerator<SessionSlot> IEnumerable<SessionSlot>.GetEnumerator() {
+			return this.sessionSlots.GetEnumerator();
+		}
+		IEnumerator IEnumerable.GetEnumerator() {
 			return this.sessionSlots.GetEnumerator();
 		}
 		void ISessionSlotController.SetSlotCount(int count) {
@@ -694,7 +697,7 @@ namespace Cyrotor.Mercury.Session {
 					break;
 				}
 			}
-			if (e.SessionChangeAction == SessionChangeAction.Hosting && base.SessionMode == SessionMode.Singleplayer) {
+			if (e.SessionChangeAction == SessionChangeAction.Hosting && base.SessionMode == SessionMode.SinglePlayer) {
 				IEnumerator<SessionSlot> enumerator = this.Slots.GetEnumerator();
 				try {
 					while (enumerator.MoveNext()) {

@@ -9,7 +9,6 @@ namespace Cyrotor.Mercury.UI
     using Cyrotor.Mercury.Runtime;
     using Cyrotor.Mercury.Session;
     using Cyrotor.Mercury.UI;
-    using Cyrotor.Mercury.UI.Components;
     using Cyrotor.Mercury.UI.Helpers;
     using Cyrotor.UI;
     using Cyrotor.UI.Interactables;
@@ -18,7 +17,6 @@ namespace Cyrotor.Mercury.UI
     using System;
     using System.Collections;
     using System.Collections.Generic;
-    using Utils;
     using UnityEngine;
 
     public class ChatWindow : UIWindow
@@ -83,7 +81,7 @@ namespace Cyrotor.Mercury.UI
         private ICommandService commandService = null;
         private IActionMappingService actionMappingService = null;
 
-        private Session session = null;
+        private Cyrotor.Mercury.Session.Session session = null;
         private ActionSubscriptionID startChattingActionId;
         private LobbyScreen lobbyScreen = null;
         private ControlBanner controlBanner = null;
@@ -332,7 +330,7 @@ namespace Cyrotor.Mercury.UI
             }
         }
 
-        private void SetSession(Session session)
+        private void SetSession(Cyrotor.Mercury.Session.Session session)
         {
             if (this.session != null)
             {
@@ -667,7 +665,7 @@ namespace Cyrotor.Mercury.UI
         {
             if(e.SessionChangeAction == SessionChangeAction.Created)
             {
-                SetSession(this.sessionService.Session as Session);
+                SetSession(this.sessionService.Session as Cyrotor.Mercury.Session.Session);
             }
             else if (e.SessionChangeAction == SessionChangeAction.Stopping)
             {

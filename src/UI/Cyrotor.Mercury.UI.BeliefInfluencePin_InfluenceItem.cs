@@ -40,14 +40,10 @@ using Cyrotor.Mercury.Interop.AI.Prey;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI;
-using Cyrotor.Mercury.UI.Overlay.WorldPositionables.Items;
 using Cyrotor.Mercury.UI.Tooltips;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.UI.Utils;
 using Cyrotor.Mercury.UI.Windows;
-using Cyrotor.Mercury.UI.Windows.Diplomacy;
 using Cyrotor.Mercury.Utils;
-using Text = Cyrotor.Mercury.UI.Utils.TextUtils;
 
 namespace Cyrotor.Mercury.UI
 {
@@ -193,7 +189,7 @@ namespace Cyrotor.Mercury.UI
 
         protected string TranslateInfluenceDetails(int beliefIndex, int territoryIndex, string localizationKey, string localizedBelief)
         {
-            var params2 = Text.LocalizationParametersByLength[6];
+            var params2 = Utils.TextUtils.LocalizationParametersByLength[6];
 
             int index = 0;
             params2[index++] = new Cyrotor.Framework.Localization.LocalizedStringParameter() { StringValue = localizedBelief                       };
@@ -209,7 +205,7 @@ namespace Cyrotor.Mercury.UI
             params2[index++] = new Cyrotor.Framework.Localization.LocalizedStringParameter() { StringValue = this.BeliefSnapshotData.GetTerritoryBeliefStrengthFor(territoryIndex, beliefIndex).Format() };
 
             Cyrotor.Mercury.UI.Helpers.TextUtils.SetParametersAsVariableFormat(ref params2);
-            return Text.Localize(localizationKey, params2);
+            return Utils.TextUtils.Localize(localizationKey, params2);
         }
         #endregion
     }

@@ -10,7 +10,6 @@ using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Data.WorldPositionning;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
-using Cyrotor.Mercury.Presentation.Camera;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.Simulation.Helpers;
 using Cyrotor.Mercury.Terrain;
@@ -25,10 +24,10 @@ using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Text;
 using Cyrotor.UI.Windows;
 using UnityEngine;
-using Utils;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
     /// <summary>
     /// Icon with a tooltip for the current diplomatic notification type.
     /// </summary>

@@ -1,10 +1,10 @@
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.UI.Utils;
 	using Cyrotor.Mercury.Data.Simulation;
 	using Cyrotor.Mercury.Interop;
 	using Cyrotor.Mercury.Interop.Snapshots;
 	using Cyrotor.Mercury.Sandbox;
-	using Cyrotor.Mercury.UI.DataContainers;
 	using Cyrotor.Mercury.UI.Helpers;
 	using Cyrotor.UI;
 	using Cyrotor.UI.Interactables;
@@ -15,7 +15,6 @@ namespace Cyrotor.Mercury.UI
 	using System.Collections.Generic;
 	using System.Linq;
 	using UnityEngine;
-	using Utils;
 	using UILabel = Cyrotor.UI.Renderers.UILabel;
 
 	/// <summary>

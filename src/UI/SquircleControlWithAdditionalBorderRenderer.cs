@@ -3,13 +3,11 @@ using Cyrotor.Graphics.Rendering;
 using Cyrotor.Graphics.Text;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.UI.Text;
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Space;
 using Cyrotor.UI.Text;
 using UnityEngine;
-using Utils;
 using Alignment = Cyrotor.UI.Alignment;
 using UIGradient = Cyrotor.UI.UIGradient;
 

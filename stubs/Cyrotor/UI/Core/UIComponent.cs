@@ -1,0 +1,105 @@
+// Stand-in for the maker's UI framework base component.
+using UnityEngine;
+
+namespace Cyrotor.UI
+{
+	public class UIComponent : UIBehaviour
+	{
+		public UIStamp Stamp;
+
+		private UITransform uiTransform;
+
+		public UITransform UITransform
+		{
+			get
+			{
+				if (this.uiTransform == null)
+				{
+					this.uiTransform = this as UITransform ?? this.GetComponent<UITransform>();
+				}
+
+				return this.uiTransform;
+			}
+		}
+
+		public bool VisibleGlobally
+		{
+			get
+			{
+				return this.UITransform == null || this.UITransform.VisibleGlobally;
+			}
+		}
+
+		public bool TransformVisibleGlobally
+		{
+			get
+			{
+				return this.VisibleGlobally;
+			}
+		}
+
+		public bool TransformInteractiveGlobally
+		{
+			get
+			{
+				return this.UITransform == null || this.UITransform.InteractiveGlobally;
+			}
+		}
+
+		public UITransform GetUITransform()
+		{
+			return this.UITransform;
+		}
+
+		public Interactables.UITooltip GetTooltip()
+		{
+			return this.GetComponent<Interactables.UITooltip>();
+		}
+
+		public T Appendix<T>() where T : Component
+		{
+			return this.GetComponent<T>();
+		}
+
+		private protected override void OnLoadedChanged(bool loaded)
+		{
+			this.Stamp.IsLoaded = loaded;
+		}
+
+		protected virtual void OnValidate()
+		{
+		}
+
+		protected virtual void OnTransformGlobalPositionChanged()
+		{
+		}
+
+		protected virtual void OnTransformGlobalSizeChanged()
+		{
+		}
+
+		protected virtual void OnTransformVisibleGloballyChanged(bool previouslyVisible, bool currentlyVisible)
+		{
+		}
+
+		protected virtual void OnTransformPositionOrSizeChanged(bool positionChanged, bool sizeChanged)
+		{
+		}
+
+		protected virtual void OnTransformLocalRectChanged()
+		{
+		}
+
+		protected virtual void OnTransformInteractiveGloballyChanged(bool previouslyInteractive, bool currentlyInteractive)
+		{
+		}
+
+		protected virtual void OnTransformLayerIdentifierGloballyChanged(int previousLayerIdentifier, int currentLayerIdentifier)
+		{
+		}
+
+		protected virtual void OnTransformGroupIndexGloballyChanged(int previousGroupIndex, int currentGroupIndex)
+		{
+		}
+	}
+}
