@@ -52,6 +52,8 @@ namespace Cyrotor.Framework.DigitalDistribution
 
 	public class BlackList
 	{
+		public static readonly BlackList Shared = new BlackList();
+
 		private readonly List<UserCredentials> users = new List<UserCredentials>();
 
 		public bool Contains(UserCredentials userCredentials)
@@ -83,15 +85,33 @@ namespace Cyrotor.Framework.DigitalDistribution
 
 	public interface IDigitalDistributionService : IService
 	{
-		BlackList BlackList { get; }
+		BlackList BlackList
+		{
+			get
+			{
+				return BlackList.Shared;
+			}
+		}
 
-		bool IsOverlayVisible { get; }
+		bool IsOverlayVisible
+		{
+			get
+			{
+				return false;
+			}
+		}
 
 		DigitalPlatform GetDigitalPlatform();
 
-		UserIdentifier GetUserIdentifier();
+		UserIdentifier GetUserIdentifier()
+		{
+			return new UserIdentifier(0UL);
+		}
 
-		DateTime ConvertUTCToClientDateTime(DateTime utc);
+		DateTime ConvertUTCToClientDateTime(DateTime utc)
+		{
+			return utc.ToLocalTime();
+		}
 	}
 
 	public interface IDigitalDistributionClient
