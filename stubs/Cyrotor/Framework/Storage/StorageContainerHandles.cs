@@ -118,11 +118,4 @@ namespace Cyrotor.Framework.Storage
 		{
 		}
 	}
-
-	public class StorageContainerCapacityExceededException : Exception
-	{
-		public StorageContainerCapacityExceededException(string message) : base(message)
-		{
-		}
-	}
 }
