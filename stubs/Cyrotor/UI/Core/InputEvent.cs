@@ -1,4 +1,5 @@
 // Stand-in for the maker's UI input event.
+using Cyrotor.Framework.Input;
 using UnityEngine;
 
 namespace Cyrotor.UI

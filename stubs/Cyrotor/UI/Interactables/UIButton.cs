@@ -1,4 +1,5 @@
 // Stand-in for the maker's UI button: a click calls its handlers.
+using Cyrotor.Framework.Input;
 using System;
 
 namespace Cyrotor.UI.Interactables

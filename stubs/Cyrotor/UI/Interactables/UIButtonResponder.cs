@@ -1,4 +1,5 @@
 // Stand-in for the maker's UI button responder: a click calls the button's handlers.
+using Cyrotor.Framework.Input;
 using System;
 
 namespace Cyrotor.UI.Interactables

@@ -1,4 +1,5 @@
 // Stand-in for the maker's UI control responder: turns input events into the control's events.
+using Cyrotor.Framework.Input;
 using System;
 using UnityEngine;
 

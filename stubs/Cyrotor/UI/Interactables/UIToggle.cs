@@ -1,4 +1,5 @@
 // Stand-in for the maker's UI toggle: a click flips its state and calls its switch handlers.
+using Cyrotor.Framework.Input;
 using System;
 using UnityEngine;
 

@@ -1,4 +1,5 @@
 // Stand-in for the maker's UI toggle responder: a click flips the toggle and calls its switch handlers.
+using Cyrotor.Framework.Input;
 using System;
 
 namespace Cyrotor.UI.Interactables
