@@ -7,6 +7,14 @@ namespace Cyrotor.UI.Animations
 			: base(new StaticString("Height"), target)
 		{
 		}
+
+		public UIAnimationHeightItem Interpolator
+		{
+			get
+			{
+				return this;
+			}
+		}
 	}
 
 	public class UIAnimationWidthItem : UIAnimationItem<float>
@@ -14,6 +22,14 @@ namespace Cyrotor.UI.Animations
 		public UIAnimationWidthItem(UIComponent target)
 			: base(new StaticString("Width"), target)
 		{
+		}
+
+		public UIAnimationWidthItem Interpolator
+		{
+			get
+			{
+				return this;
+			}
 		}
 	}
 }

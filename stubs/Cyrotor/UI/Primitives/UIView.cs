@@ -4,7 +4,7 @@ using UnityEngine.Rendering;
 
 namespace Cyrotor.UI
 {
-	public class UIView : UIComponent
+	public class UIView : UIComponent, IUIFullscreenView
 	{
 		private static readonly System.Collections.Generic.List<UIView> allActiveViews = new System.Collections.Generic.List<UIView>();
 

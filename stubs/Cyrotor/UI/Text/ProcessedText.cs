@@ -7,6 +7,34 @@ namespace Cyrotor.UI.Text
 {
 	public class ProcessedText
 	{
+		public ProcessedText()
+		{
+		}
+
+		public ProcessedText(IUIFullscreenView view, Matrix4x4 localToGlobalMatrix, Rect localRect, string rawText, FontFamily fontFamily, FontFace fontFace, float fontSize, Color color, FontRenderingMode renderingMode, Alignment alignment, bool useAscent = true, bool sacrificeGlyphSideBearings = false, bool forceCaps = false, uint forceLigatureId = 0, bool kerningEnabled = false, bool forceCharacterWrap = false, float interLetterAdditionalSpacing = 0f, float lineSpacing = 0f, float paragraphSpacing = 0f, int maximumLines = -1, TextStyle style = TextStyle.None, bool cacheShapedText = true, bool cacheRenderedText = true, object userData = null)
+		{
+			this.View = view;
+			this.LocalToGlobalMatrix = localToGlobalMatrix;
+			this.UnscaledLocalRect = localRect;
+			this.RawText = rawText ?? string.Empty;
+			this.FontFamily = fontFamily;
+			this.DefaultFontFace = fontFace;
+			this.UnscaledFontSize = fontSize;
+			this.DefaultColor = color;
+			this.WantedRenderingMode = renderingMode;
+			this.Alignment = alignment;
+			this.ForceCaps = forceCaps;
+			this.InterLetterAdditionalSpacing = interLetterAdditionalSpacing;
+			this.MaximumLines = maximumLines;
+			this.Style = style;
+		}
+
+		public IUIFullscreenView View { get; private set; }
+
+		public int MaximumLines { get; set; } = -1;
+
+		public TextStyle Style { get; set; }
+
 		public string RawText { get; set; } = string.Empty;
 
 		public Rect UnscaledLocalRect { get; set; }
