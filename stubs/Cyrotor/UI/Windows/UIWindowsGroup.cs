@@ -17,7 +17,8 @@ namespace Cyrotor.UI.Windows
 		{
 			get
 			{
-				return this.windows != null ? this.windows.Length : 0;
+				this.EnsureWindows();
+				return this.windows.Length;
 			}
 		}
 
@@ -31,16 +32,13 @@ namespace Cyrotor.UI.Windows
 
 		public UIWindow GetWindow(int index)
 		{
+			this.EnsureWindows();
 			return this.windows[index];
 		}
 
 		public T GetWindow<T>() where T : UIWindow
 		{
-			if (this.windows == null)
-			{
-				this.windows = this.GetComponentsInChildren<UIWindow>(true);
-			}
-
+			this.EnsureWindows();
 			for (int index = 0; index < this.windows.Length; index++)
 			{
 				if (this.windows[index] is T window)
@@ -68,10 +66,7 @@ namespace Cyrotor.UI.Windows
 
 		public virtual bool CatchInputEvent(ref InputEvent inputEvent)
 		{
-			if (this.windows == null)
-			{
-				return false;
-			}
+			this.EnsureWindows();
 
 			for (int index = this.windows.Length - 1; index >= 0; index--)
 			{
@@ -118,10 +113,7 @@ namespace Cyrotor.UI.Windows
 
 		internal void UpdateWindows()
 		{
-			if (this.windows == null)
-			{
-				return;
-			}
+			this.EnsureWindows();
 
 			for (int index = 0; index < this.windows.Length; index++)
 			{
@@ -130,6 +122,14 @@ namespace Cyrotor.UI.Windows
 				{
 					window.UpdatePanel();
 				}
+			}
+		}
+
+		private void EnsureWindows()
+		{
+			if (this.windows == null || this.windows.Length == 0)
+			{
+				this.windows = this.GetComponentsInChildren<UIWindow>(true) ?? new UIWindow[0];
 			}
 		}
 	}
