@@ -6,6 +6,16 @@ namespace Cyrotor.Mercury
 {
 	public partial struct FixedPoint
 	{
+		public string Format()
+		{
+			return default(string);
+		}
+
+		public object Format(int arg0, bool arg1)
+		{
+			return default(object);
+		}
+
 		public string Format(int arg0, bool arg1, bool arg2)
 		{
 			return default(string);
@@ -14,6 +24,11 @@ namespace Cyrotor.Mercury
 		public string FormatAmount()
 		{
 			return default(string);
+		}
+
+		public float ToFloat()
+		{
+			return default(float);
 		}
 
 	}

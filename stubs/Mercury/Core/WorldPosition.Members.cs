@@ -31,9 +31,9 @@ namespace Cyrotor.Mercury
 			return default(Cyrotor.Hexagon.Direction);
 		}
 
-		public int GetDistance(Cyrotor.Mercury.WorldPosition arg0)
+		public float GetDistance(int arg0)
 		{
-			return default(int);
+			return default(float);
 		}
 
 		public int GetHexagonAngleToNeighbour(Cyrotor.Mercury.WorldPosition arg0)
@@ -46,7 +46,7 @@ namespace Cyrotor.Mercury
 			return default(int);
 		}
 
-		public static Cyrotor.Hexagon.OffsetCoords GetHexagonOffsetFromTileIndex(int arg0)
+		public static Cyrotor.Hexagon.OffsetCoords GetHexagonOffsetFromTileIndex(object arg0)
 		{
 			return default(Cyrotor.Hexagon.OffsetCoords);
 		}
@@ -65,7 +65,7 @@ namespace Cyrotor.Mercury
 			return default(int);
 		}
 
-		public static int GetTileIndexNeighbour(int arg0, Cyrotor.Hexagon.Direction arg1)
+		public static int GetTileIndexNeighbour(int arg0, object arg1)
 		{
 			return default(int);
 		}
@@ -86,6 +86,11 @@ namespace Cyrotor.Mercury
 		}
 
 		public UnityEngine.Vector3 ToVector3(bool arg0)
+		{
+			return default(UnityEngine.Vector3);
+		}
+
+		public UnityEngine.Vector3 ToVector3NoCyclicity()
 		{
 			return default(UnityEngine.Vector3);
 		}

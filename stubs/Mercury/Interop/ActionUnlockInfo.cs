@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct ActionUnlockInfo
 	{
-		public object ActionType;
+		public int ActionType;
 
 		public bool NeedToBeUnlocked;
 

@@ -32,7 +32,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int[] TradeRoadIndexes;
 
-		public object Type;
+		public Cyrotor.Mercury.Interop.AdministrativeCenterType Type;
 
 	}
 }

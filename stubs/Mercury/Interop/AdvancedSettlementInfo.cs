@@ -6,11 +6,11 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct AdvancedSettlementInfo
 	{
-		public object CityFlags;
+		public Cyrotor.Mercury.Interop.CityFlags CityFlags;
 
 		public Cyrotor.Mercury.Interop.ConstructionInfo CurrentConstructionInfo;
 
-		public object EntityName;
+		public int EntityName;
 
 		public int ExtensionDistrictsCount;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct AffinityActionInfo
 	{
-		public object FailureFlags;
+		public Cyrotor.Mercury.Interop.AffinityActionFailureFlags FailureFlags;
 
 		public bool IsValid;
 

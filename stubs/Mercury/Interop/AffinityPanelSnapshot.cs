@@ -10,19 +10,21 @@ namespace Cyrotor.Mercury.Interop
 		{
 			public Cyrotor.Mercury.Interop.BuilderAffinityInfo BuilderAffinityInfo;
 
-			public object CulturalAffinityInfo;
+			public Cyrotor.Mercury.Interop.CulturalAffinityInfo CulturalAffinityInfo;
 
-			public object ExpansionistAffinityInfo;
+			public Cyrotor.Mercury.Interop.ExpansionistAffinityInfo ExpansionistAffinityInfo;
 
 			public Cyrotor.Mercury.Interop.FarmerAffinityInfo FarmerAffinityInfo;
 
-			public object LastSettlementEmpireIndex;
+			public object LastArmyGuid;
 
-			public object LastSettlementGuid;
+			public int LastSettlementEmpireIndex;
+
+			public Cyrotor.Mercury.Simulation.SimulationEntityGUID LastSettlementGuid;
 
 			public Cyrotor.Mercury.Interop.MerchantAffinityInfo MerchantAffinityInfo;
 
-			public object MilitaristAffinityInfo;
+			public Cyrotor.Mercury.Interop.MilitaristAffinityInfo MilitaristAffinityInfo;
 
 			public bool NumberOfSettlementsInIndustryMode;
 
@@ -30,6 +32,14 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.Mercury.Interop.ScientistAffinityInfo ScientistAffinityInfo;
 
+		}
+
+		public void SelectArmy(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0)
+		{
+		}
+
+		public void SelectSettlement(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0)
+		{
 		}
 
 		public static object Snapshot;

@@ -22,7 +22,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public object DefenderTileIndex;
 
-		public object SimulationAirStrikeState;
+		public Cyrotor.Mercury.Interop.AirStrikeStatus SimulationAirStrikeState;
 
 	}
 }

@@ -14,7 +14,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int EmpireIndex;
 
-		public object MainEntityGUID;
+		public int MainEntityGUID;
 
 		public object Print()
 		{

@@ -10,6 +10,8 @@ namespace Cyrotor.Mercury.Interop
 
 		public float HealthRatio;
 
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SquadronGuid;
+
 		public int SquadronUnitPoolIndex;
 
 		public Cyrotor.Mercury.WorldPosition WorldPosition;

@@ -8,9 +8,29 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data
 		{
+			public System.Array AdjacentSettlementInfoIndices;
+
+			public object EmpireWideConstructionFailureFlagsPerSettlement;
+
+			public Cyrotor.Mercury.Interop.AdvancedSettlementInfo[] LocalSettlementInfo;
+
+			public int LocalSettlementInfoLength;
+
+			public int[] LocalSettlementsCountPerSettlementStatus;
+
+			public object MergeAdjacentTerritoryInfo;
+
+			public int NumberOfAttachableCities;
+
+			public int NumberOfAttachableOutposts;
+
 		}
 
 		public System.Action PresentationDataChanged;
+
+		public void Start(Cyrotor.StaticString arg0)
+		{
+		}
 
 	}
 }

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct AnimalGroupInfo
 	{
-		public object MinorFactionStatus;
+		public Cyrotor.Mercury.Interop.MinorFactionStatuses MinorFactionStatus;
 
 		public object RemainingLifeTimeInTurns;
 

@@ -12,6 +12,8 @@ namespace Cyrotor.Mercury.Interop
 
 		public int AvailableUnitsCount;
 
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID[] AvailableUnitsGUIDs;
+
 		public Cyrotor.Mercury.Interop.ArmyActionFailureFlags FailureFlags;
 
 		public Cyrotor.Mercury.FixedPoint InstantCultureCost;

@@ -10,17 +10,27 @@ namespace Cyrotor.Mercury.Interop
 		{
 			public Cyrotor.Mercury.Interop.ArmyActionInfo[] ArmyActions;
 
+			public int ArmyInfoIndex;
+
 			public int ArmyMissionIndex;
+
+			public bool AutoExplore;
+
+			public Cyrotor.Mercury.Interop.AwakeState AwakeState;
 
 			public bool CanCreateCampInPlace;
 
 			public object CombatStrength;
 
+			public Cyrotor.Mercury.Interop.ArmyCutForestActionInfo CutForestInfo;
+
 			public int EmpireIndex;
 
 			public Cyrotor.Mercury.Simulation.SimulationEntityGUID EntityGUID;
 
-			public object EntityName;
+			public int EntityName;
+
+			public Cyrotor.Mercury.Simulation.ArmyFlags Flags;
 
 			public object FocusState;
 
@@ -46,7 +56,13 @@ namespace Cyrotor.Mercury.Interop
 
 			public object InvisibilityAvailability;
 
+			public bool IsLocked;
+
 			public bool IsNomadic;
+
+			public object LandSpeed;
+
+			public Cyrotor.Mercury.Simulation.SimulationEntityGUID LastArmyToFocus;
 
 			public Cyrotor.StaticString LeaderUnitDefinitionName;
 
@@ -54,11 +70,15 @@ namespace Cyrotor.Mercury.Interop
 
 			public int MercenaryIndex;
 
-			public object MovementRatio;
+			public Cyrotor.Mercury.FixedPoint MovementRatio;
+
+			public object NavalSpeed;
 
 			public Cyrotor.StaticString NavalTransportDefinitionName;
 
 			public int NumberOfUnits;
+
+			public object RansackInfoIndex;
 
 			public Cyrotor.Mercury.Interop.EntityStatusSummary StatusSummary;
 
@@ -70,9 +90,17 @@ namespace Cyrotor.Mercury.Interop
 
 		}
 
+		public void AcknowledgeFocus()
+		{
+		}
+
 		public static object Flags;
 
 		public static object Snapshot;
+
+		public void Start(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0, Cyrotor.Mercury.Simulation.SimulationEntityGUID[] arg1, int arg2)
+		{
+		}
 
 	}
 }

@@ -7,6 +7,7 @@ namespace Cyrotor.Mercury.Interop
 	[Flags]
 	public enum ArtificialWonderAvailabilityFailureFlags
 	{
-		Satisfied = 1 << 0,
+		HasFlag = 1 << 0,
+		Satisfied = 1 << 1,
 	}
 }

@@ -12,7 +12,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Data.Simulation.ConstructibleDefinition Definition;
 
-		public object FailureFlags;
+		public Cyrotor.Mercury.Interop.ArtificialWonderAvailabilityFailureFlags FailureFlags;
 
 		public object Status;
 

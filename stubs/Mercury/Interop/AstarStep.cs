@@ -6,11 +6,11 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct AstarStep
 	{
-		public object TileFlags;
+		public int TileFlags;
 
 		public int TileIndex;
 
-		public object Transition;
+		public int Transition;
 
 		public float TransitionCost;
 

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Interop.TradeFailureFlags FailureFlags;
 
-		public object Path;
+		public Cyrotor.Mercury.Interop.TradeRoadPathInfo Path;
 
 		public Cyrotor.Mercury.FixedPoint PathCost;
 

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int OriginatorEmpireIndex;
 
-		public object OriginatorGUID;
+		public ulong OriginatorGUID;
 
 		public int OwnerEmpireIndex;
 

@@ -12,7 +12,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public object CombatStrength;
 
-		public object EmpireIndex;
+		public int EmpireIndex;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID EntityGuid;
 

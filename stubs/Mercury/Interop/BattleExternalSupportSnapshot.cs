@@ -39,5 +39,24 @@ namespace Cyrotor.Mercury.Interop
 		}
 
 		}
+
+		public Cyrotor.Mercury.Interop.BattleExternalSupportSnapshot.Data PresentationData;
+
+		public void SelectUnit(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0, Cyrotor.Mercury.Simulation.SimulationEntityGUID arg1)
+		{
+		}
+
+		public void Start(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0, bool arg1)
+		{
+		}
+
+		public void UnselectAllUnits()
+		{
+		}
+
+		public void UnselectUnit(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0, Cyrotor.Mercury.Simulation.SimulationEntityGUID arg1)
+		{
+		}
+
 	}
 }

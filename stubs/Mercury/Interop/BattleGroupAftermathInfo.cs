@@ -12,13 +12,13 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.FixedPoint CombatStrengthAfterBattle;
 
-		public object CombatStrengthBeforeBattle;
+		public Cyrotor.Mercury.FixedPoint CombatStrengthBeforeBattle;
 
 		public object HealthRatioAfterBattle;
 
 		public object HealthRatioBeforeBattle;
 
-		public int IndexOfContender(int arg0)
+		public int IndexOfContender(object arg0)
 		{
 			return default(int);
 		}
@@ -35,6 +35,8 @@ namespace Cyrotor.Mercury.Interop
 		public float NumberOfDeadUnits;
 
 		public bool NumberOfDestroyedExtensions;
+
+		public object WorldPosition;
 
 	}
 }

@@ -18,7 +18,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int EmpireIndex;
 
-		public object MainArmyInfoIndex;
+		public int MainArmyInfoIndex;
 
 		public int[] ReinforcementArmyInfoIndexes;
 

@@ -6,13 +6,13 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct BattleOrderInfo
 	{
-		public object BattleGUID;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID BattleGUID;
 
-		public object BattleOrderStatus;
+		public Cyrotor.Mercury.Interop.BattleOrderStatus BattleOrderStatus;
 
-		public object BattleOrderType;
+		public Cyrotor.Mercury.Interop.BattleOrderType BattleOrderType;
 
-		public object InitiatorGUID;
+		public int InitiatorGUID;
 
 		public int PoolAllocationIndex;
 

@@ -8,6 +8,8 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Interop.BattleReportGroupInfo Attacker;
 
+		public int AttackerEmpireIndex;
+
 		public object AttackerTileIndex;
 
 		public int BattleActionCount;
@@ -18,11 +20,13 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.BattleReportGroupInfo Defender;
 
+		public int DefenderEmpireIndex;
+
 		public object DefenderTileIndex;
 
-		public static object GroupModifierAdditionalDataMask;
+		public static int GroupModifierAdditionalDataMask;
 
-		public static object GroupRoleAdditionalDataMask;
+		public static int GroupRoleAdditionalDataMask;
 
 		public bool HasBeenAutoResolve;
 

@@ -8,6 +8,10 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data
 		{
+			public object BattleOrderInfo;
+
+			public int BattleReportCount;
+
 			public bool TryGetBattleReport(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0, out Cyrotor.Mercury.Interop.BattleReport arg1)
 		{
 			arg1 = default(Cyrotor.Mercury.Interop.BattleReport);

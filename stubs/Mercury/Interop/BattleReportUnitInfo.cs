@@ -20,7 +20,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID BattleUnitGuid;
 
-		public object BattleUnitState;
+		public Cyrotor.Mercury.Simulation.BattleUnitState BattleUnitState;
 
 		public bool CanAttack;
 

@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public static Cyrotor.Mercury.Interop.BattleResult None;
 
-		public static object Success;
+		public static Cyrotor.Mercury.Interop.BattleResult Success;
 
 		public static Cyrotor.Mercury.Interop.BattleResult Victory;
 

@@ -26,7 +26,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int AttackerSquadronInfoIndex;
 
-		public object CenterTileIndex;
+		public int CenterTileIndex;
 
 		public System.Enum DamageActionType;
 

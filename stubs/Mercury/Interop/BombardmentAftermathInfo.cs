@@ -23,7 +23,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int StrikerEmpireIndex;
 
-		public object StrikerEntityNameInfo;
+		public int StrikerEntityNameInfo;
 
 		public void TryGetIndexOfAftermathPerTargetEmpire(int arg0, ref int arg1)
 		{

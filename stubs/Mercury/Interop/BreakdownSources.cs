@@ -6,9 +6,10 @@ namespace Cyrotor.Mercury.Interop
 {
 	public enum BreakdownSources
 	{
-		Categories = 0,
-		CategoriesNames = 1,
-		Types = 2,
-		TypesNames = 3,
+		None = 0,
+		Categories = 1,
+		CategoriesNames = 2,
+		Types = 3,
+		TypesNames = 4,
 	}
 }

@@ -10,9 +10,13 @@ namespace Cyrotor.Mercury.Interop
 
 		public object IndustryMode;
 
+		public bool IsCurrentlyActive;
+
 		public bool IsToggledOn;
 
 		public int RemainingCooldown;
+
+		public Cyrotor.Mercury.FixedPoint StabilityBonusFromCompletingConstruction;
 
 	}
 }

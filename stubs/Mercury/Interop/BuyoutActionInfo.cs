@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Interop.ActionUnlockInfo ActionUnlockInfo;
 
-		public object FailureFlags;
+		public Cyrotor.Mercury.Simulation.FailureFlags FailureFlags;
 
 		public bool IsValid;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class CityCrisisNotificationData
 	{
-		public object CityGUID;
+		public ulong CityGUID;
 
 		public object TileIndex;
 

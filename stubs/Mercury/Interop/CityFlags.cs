@@ -12,10 +12,12 @@ namespace Cyrotor.Mercury.Interop
 		Capital = 1 << 1,
 		CityIsConquered = 1 << 2,
 		FirstCity = 1 << 3,
-		Occupied = 1 << 4,
-		Plot = 1 << 5,
-		Production = 1 << 6,
-		Science = 1 << 7,
-		UnderConstruction = 1 << 8,
+		HasFlag = 1 << 4,
+		HasFlagFast = 1 << 5,
+		Occupied = 1 << 6,
+		Plot = 1 << 7,
+		Production = 1 << 8,
+		Science = 1 << 9,
+		UnderConstruction = 1 << 10,
 	}
 }

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class CityOwnerChangedNotificationData
 	{
-		public object CityGUID;
+		public ulong CityGUID;
 
 		public int NewEmpireIndex;
 

@@ -6,6 +6,8 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct CivicChoiceInfo
 	{
+		public Cyrotor.StaticString ChoiceName;
+
 		public object CostModifierOutput;
 
 		public object EffectOutput;

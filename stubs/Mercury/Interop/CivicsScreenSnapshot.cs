@@ -15,21 +15,28 @@ namespace Cyrotor.Mercury.Interop
 			return default(int);
 		}
 
+			public int[] NumberOfVotableCivicsPerMajorEmpire;
+
 		}
 
-		public static object ActivationFlags;
+		public bool HasBeenRefreshedSinceStarted;
 
-		public static bool HasBeenRefreshedSinceStarted;
-
-		public static object PresentationData;
-
-		public static void Start(object arg0)
+		public void Start(object arg0)
 		{
 		}
 
-		public static void Stop(object arg0)
+		public void Stop(object arg0)
 		{
 		}
 
+
+		[Flags]
+		public enum ActivationFlags
+		{
+			None = 0,
+			PreviousCivicsInfo = 1 << 0,
+			Transient = 1 << 1,
+			Values = 1 << 2,
+		}
 	}
 }

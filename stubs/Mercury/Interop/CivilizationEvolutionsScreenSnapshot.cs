@@ -8,9 +8,28 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data
 		{
+			public bool TryFindLockingTechnology(Cyrotor.Mercury.Data.Simulation.ExtensionDistrictDefinition arg0, ref Cyrotor.StaticString arg1)
+		{
+			return default(bool);
 		}
 
-		public static object ActivationFlags;
+		}
 
+		public void Start(object arg0)
+		{
+		}
+
+		public void Stop(object arg0)
+		{
+		}
+
+
+		[Flags]
+		public enum ActivationFlags
+		{
+			None = 0,
+			EmpireScreen = 1 << 0,
+			Requested = 1 << 1,
+		}
 	}
 }

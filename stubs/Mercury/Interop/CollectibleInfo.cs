@@ -8,6 +8,12 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.StaticString CollectibleDefinitionName;
 
+		public int EmpireAvailabilityBits;
+
+		public int EmpireCollectedBits;
+
+		public int EmpireDetectedBits;
+
 		public bool IsAvailableFor(int arg0)
 		{
 			return default(bool);

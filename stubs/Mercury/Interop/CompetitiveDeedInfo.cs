@@ -6,14 +6,14 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct CompetitiveDeedInfo
 	{
-		public bool CanBeWonBy(int arg0)
+		public bool CanBeWonBy(object arg0)
 		{
 			return default(bool);
 		}
 
 		public Cyrotor.StaticString CompetitiveDeedDefinitionName;
 
-		public object DeedDefinitionName;
+		public int DeedDefinitionName;
 
 		public static object DeedType;
 

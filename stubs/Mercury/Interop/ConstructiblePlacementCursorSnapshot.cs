@@ -4,7 +4,23 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class ConstructiblePlacementCursorSnapshot<T>
+	public partial class ConstructiblePlacementCursorSnapshot<T> : Snapshot<ConstructiblePlacementCursorSnapshot<T>.Data>
 	{
+		public partial class Data
+		{
+			public Cyrotor.StaticString ContructibleDefinitionName;
+
+			public Cyrotor.Mercury.WorldPosition CurrentConstructiblePosition;
+
+			public Cyrotor.Mercury.Simulation.SimulationEntityGUID EntityGUID;
+
+			public Cyrotor.Mercury.Interop.DistrictPlacementEvaluation PlacementEvaluation;
+
+		}
+
+		public void UpdateDistrictPosition(Cyrotor.Mercury.WorldPosition arg0)
+		{
+		}
+
 	}
 }

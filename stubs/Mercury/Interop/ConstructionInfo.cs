@@ -49,9 +49,11 @@ namespace Cyrotor.Mercury.Interop
 
 		public int NumberOfProductionTurns;
 
+		public int NumberOfRemainingProductionTurn;
+
 		public int PoolAllocationIndex;
 
-		public object PopulationBuyoutCost;
+		public Cyrotor.Mercury.FixedPoint PopulationBuyoutCost;
 
 		public Cyrotor.Mercury.FixedPoint PopulationCost;
 
@@ -59,7 +61,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Data.Simulation.Costs.ProductionCostType ProductionCostType;
 
-		public object ProductionGainInPercent;
+		public Cyrotor.Mercury.FixedPoint ProductionGainInPercent;
 
 		public Cyrotor.Mercury.FixedPoint ProductionInvested;
 

@@ -12,5 +12,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.FixedPoint CultureAffinityCooldown;
 
+		public bool IsCurrentlyActive;
+
 	}
 }

@@ -15,7 +15,7 @@ namespace Cyrotor.Mercury.Interop
 			return default(object);
 		}
 
-		public object TileIndexes;
+		public object[] TileIndexes;
 
 		public int TileIndexesCount;
 

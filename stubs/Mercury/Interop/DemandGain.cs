@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class DemandGain
 	{
-		public object GainGuid;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID GainGuid;
 
 	}
 }

@@ -6,9 +6,14 @@ namespace Cyrotor.Mercury.Interop
 {
 	public enum DemandGainType
 	{
-		City = 0,
-		Territory = 1,
-		TerritoryLost = 2,
-		VassalLost = 3,
+		None = 0,
+		City = 1,
+		CivicPolicy = 2,
+		DiplomaticAction = 3,
+		Province = 4,
+		Territory = 5,
+		TerritoryLost = 6,
+		VassalLost = 7,
+		Victory = 8,
 	}
 }

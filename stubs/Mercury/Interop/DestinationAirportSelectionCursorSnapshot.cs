@@ -13,5 +13,10 @@ namespace Cyrotor.Mercury.Interop
 			public object AirportInfos;
 
 		}
+
+		public void Start(int arg0, Cyrotor.Mercury.Simulation.SimulationEntityGUID arg1, Cyrotor.Mercury.WorldPosition arg2)
+		{
+		}
+
 	}
 }

@@ -8,18 +8,51 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data
 		{
+			public object CulturalProximityInfo;
+
 			public int DemandEmpireIndex;
 
 			public int DemandIndex;
 
+			public Cyrotor.Mercury.Simulation.SimulationEntityGUID ExtractorGuid;
+
+			public bool ExtractorIsForwarded;
+
 			public int GrievanceEmpireIndex;
 
 			public int GrievanceIndex;
+
+			public int MyEmpireIndex;
+
+			public Cyrotor.Mercury.Interop.DiplomaticEmpireSummary OtherEmpireDiplomaticSummary;
 
 			public int OtherEmpireIndex;
 
 			public Cyrotor.Mercury.Interop.DiplomaticRelationDetailInfo RelationDetails;
 
 		}
+
+		public Cyrotor.Mercury.Interop.DiplomaticCursorSnapshot.Data PresentationData;
+
+		public void SelectDemand(int arg0, int arg1)
+		{
+		}
+
+		public void SelectEmpire(int arg0)
+		{
+		}
+
+		public void SelectExtractor(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0)
+		{
+		}
+
+		public void SelectExtractor(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0, bool arg1)
+		{
+		}
+
+		public void SelectGrievance(int arg0, int arg1)
+		{
+		}
+
 	}
 }

@@ -12,6 +12,8 @@ namespace Cyrotor.Mercury.Interop
 
 		public int OwnerEmpireIndex;
 
+		public int OwnerLiegeIndex;
+
 		public Cyrotor.Mercury.Interop.DiplomaticRelationSummaryInfo[] RelationSummaries;
 
 	}

@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public object DemandGain;
 
-		public object DemandGainType;
+		public Cyrotor.Mercury.Interop.DemandGainType DemandGainType;
 
 		public int DemandIndex;
 
@@ -34,7 +34,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int TileIndex;
 
-		public object TurnWhenObserved;
+		public int TurnWhenObserved;
 
 	}
 }

@@ -12,9 +12,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public object MaxMoral;
 
-		public object Moral;
+		public int Moral;
 
-		public object MoralDelta;
+		public int MoralDelta;
 
 	}
 }

@@ -8,6 +8,8 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.FixedPoint Bribe;
 
+		public int EmpireIndexWhoInitiated;
+
 		public int EmpireIndexWhoNeedToSign;
 
 		public Cyrotor.Mercury.Interop.TreatyStatus Status;

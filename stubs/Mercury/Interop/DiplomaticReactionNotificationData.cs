@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int InitiatorEmpireIndex;
 
-		public object OtherEmpireIndex;
+		public int OtherEmpireIndex;
 
 	}
 }

@@ -41,7 +41,11 @@ namespace Cyrotor.Mercury.Interop
 
 		public int LocalEmpireIndex;
 
+		public object LocalEmpireMoral;
+
 		public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.DiplomaticGrievanceInfo> LocalGrievanceInfo;
+
+		public Cyrotor.Mercury.FixedPoint LocalObsoleteDemandGain;
 
 		public Cyrotor.Mercury.FixedPoint LocalOnGoingDemandMoralGain;
 
@@ -57,11 +61,21 @@ namespace Cyrotor.Mercury.Interop
 
 		public int OtherEmpireIndex;
 
+		public object OtherEmpireMoral;
+
 		public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.DiplomaticGrievanceInfo> OtherGrievanceInfo;
+
+		public Cyrotor.Mercury.FixedPoint OtherObsoleteDemandGain;
 
 		public Cyrotor.Mercury.FixedPoint OtherOnGoingDemandMoralGain;
 
 		public Cyrotor.Mercury.Interop.OnGoingDemandCollection OtherOnGoingDemands;
+
+		public Cyrotor.Mercury.Interop.SurrenderProposition SurrenderProposition;
+
+		public int SurrenderPropositionIndex;
+
+		public object Transactions;
 
 		public Cyrotor.Mercury.Interop.TreatyInfo TreatyInfo;
 

@@ -6,6 +6,8 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct DiplomaticRelationSummaryInfo
 	{
+		public object Agreements;
+
 		public bool AnyDemand;
 
 		public bool AnyEliminated()
@@ -14,6 +16,8 @@ namespace Cyrotor.Mercury.Interop
 		}
 
 		public bool AnyGrievance;
+
+		public Cyrotor.Mercury.Interop.CrisisInfo CrisisInfo;
 
 		public Cyrotor.Mercury.Data.Simulation.DiplomaticStateType CurrentState;
 
@@ -44,9 +48,15 @@ namespace Cyrotor.Mercury.Interop
 
 		public int NumberOfTurnsBeforeCanProposeAgain;
 
-		public object OtherAIBehaviourStateChangeDate;
+		public int OtherAIBehaviourStateChangeDate;
+
+		public Cyrotor.Mercury.Data.AI.RelationTendency OtherAIRelationTendency;
+
+		public float OtherAISuperiorityScore;
 
 		public int OtherAITransitioningStates;
+
+		public object OtherCurrentAIBehaviourState;
 
 		public int OtherEmpireIndex;
 
@@ -56,9 +66,11 @@ namespace Cyrotor.Mercury.Interop
 
 		public int[] OtherEmpireVassalsIndices;
 
+		public Cyrotor.Mercury.Data.AI.DiplomaticScoreModifierEntry[] OtherFeedbackEntries;
+
 		public bool OtherIsEliminated;
 
-		public object OtherPreviousAIBehaviourState;
+		public int OtherPreviousAIBehaviourState;
 
 		public int OwnerEmpireIndex;
 

@@ -8,6 +8,11 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data
 		{
+			public object GetDiplomaticGroupLeaderEmpireIndex(int arg0)
+		{
+			return default(object);
+		}
+
 			public Cyrotor.Mercury.Interop.DiplomaticEmpireSummary LocalEmpireDiplomaticSummary;
 
 		}

@@ -22,7 +22,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool ExtractResource;
 
-		public object FortificationBonus;
+		public int FortificationBonus;
 
 		public float FortificationHealthRatio;
 

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int PopulationDiff;
 
-		public object SettlementTileIndex;
+		public int SettlementTileIndex;
 
 	}
 }

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class EditorOrderDestroyArmy : EditorOrder
 	{
-		public object ArmyTileIndex;
+		public int ArmyTileIndex;
 
 	}
 }

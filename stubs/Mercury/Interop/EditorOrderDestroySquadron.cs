@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class EditorOrderDestroySquadron : EditorOrder
 	{
-		public object SquadronTileIndex;
+		public int SquadronTileIndex;
 
 	}
 }

@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int ConstructionTileIndex;
 
-		public object SettlementTileIndex;
+		public int SettlementTileIndex;
 
 	}
 }

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int EmpireIndex;
 
-		public object TechnologyName;
+		public Cyrotor.StaticString TechnologyName;
 
 	}
 }

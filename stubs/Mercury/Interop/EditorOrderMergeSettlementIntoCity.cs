@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public object CityTileIndex;
 
-		public object SettlementToMergeTileIndex;
+		public int SettlementToMergeTileIndex;
 
 	}
 }

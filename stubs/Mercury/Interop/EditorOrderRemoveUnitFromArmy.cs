@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class EditorOrderRemoveUnitFromArmy : EditorOrder
 	{
-		public object ArmyTileIndex;
+		public int ArmyTileIndex;
 
 		public int UnitIndex;
 

@@ -6,9 +6,9 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class EditorOrderSetGodCityCap : EditorOrder
 	{
-		public object CityCap;
+		public int CityCap;
 
-		public object EmpireIndex;
+		public int EmpireIndex;
 
 	}
 }

@@ -6,6 +6,8 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct EmpireAggregationStatistics
 	{
+		public object NumberOfCollectedCuriosities;
+
 		public Cyrotor.Mercury.FixedPoint NumberOfMyUnitsKilledByOther;
 
 		public Cyrotor.Mercury.FixedPoint NumberOfOtherUnitsKilledByMe;

@@ -12,9 +12,17 @@ namespace Cyrotor.Mercury.Interop
 
 		public int ArmyMaximumSize;
 
+		public object ArmyReinforcementCap;
+
 		public int ArmySettleCampInstantUnitCost;
 
 		public object AvailableSiegeUnit;
+
+		public int AvailableTechnologiesCount;
+
+		public Cyrotor.StaticString AvatarCostumeAffinity;
+
+		public object BaseLineFameRank;
 
 		public bool BattleAutoDeploy;
 
@@ -34,7 +42,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int CityInConstructionCount;
 
-		public Cyrotor.Mercury.FixedPoint ComputeFameRewardWithBonus(object arg0)
+		public Cyrotor.Mercury.FixedPoint ComputeFameRewardWithBonus(Cyrotor.Mercury.FixedPoint arg0)
 		{
 			return default(Cyrotor.Mercury.FixedPoint);
 		}
@@ -47,7 +55,11 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.StaticString CurrentFactionDefinitionName;
 
+		public int CurrentFameRank;
+
 		public Cyrotor.Mercury.Interop.TechnologyInfo CurrentTechnologyInfo;
+
+		public bool DelayActionInBattle;
 
 		public int DetectionBits;
 
@@ -135,7 +147,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int PollutionNet;
 
-		public object PollutionStock;
+		public int PollutionStock;
 
 		public UnityEngine.Color PrimaryColor;
 
@@ -169,10 +181,13 @@ namespace Cyrotor.Mercury.Interop
 
 		public object TileIndex;
 
-		public bool TryGetEraStarInfo(Cyrotor.Mercury.Data.Simulation.GameplayOrientation arg0, ref Cyrotor.Mercury.Interop.EraStarInfo arg1)
+		public bool TryGetEraStarInfo(Cyrotor.Mercury.Data.Simulation.GameplayOrientation arg0, out Cyrotor.Mercury.Interop.EraStarInfo arg1)
 		{
+			arg1 = default(Cyrotor.Mercury.Interop.EraStarInfo);
 			return default(bool);
 		}
+
+		public object UseAirportResourceAccess;
 
 		public int VisibilityBits;
 

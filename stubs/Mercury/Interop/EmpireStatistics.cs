@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct EmpireStatistics
 	{
-		public object AggregationData;
+		public Cyrotor.Mercury.Interop.EmpireAggregationStatistics AggregationData;
 
 		public string BestCityName;
 

@@ -4,13 +4,13 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class EmpireWideConstructionPlacementCursorSnapshot : Snapshot<EmpireWideConstructionPlacementCursorSnapshot.Data>
+	public partial class EmpireWideConstructionPlacementCursorSnapshot : ConstructiblePlacementCursorSnapshot<DistrictPlacementEvaluation>
 	{
-		public partial class Data
+		public static object Snapshot;
+
+		public void Start(int arg0, Cyrotor.Mercury.Simulation.SimulationEntityGUID arg1, Cyrotor.StaticString arg2, Cyrotor.Mercury.WorldPosition arg3)
 		{
 		}
-
-		public static object Snapshot;
 
 	}
 }

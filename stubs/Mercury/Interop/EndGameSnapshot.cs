@@ -10,15 +10,23 @@ namespace Cyrotor.Mercury.Interop
 		{
 			public Cyrotor.Mercury.Interop.CivilizationInfo[] CivilizationInfoPerEmpireIndex;
 
+			public Cyrotor.StaticString EndGameConditionDefinitionName;
+
+			public Cyrotor.Mercury.Interop.EndGameStatus EndGameStatus;
+
 			public int EndingEraIndex;
 
 			public Cyrotor.Mercury.FixedPoint[] FinalFamePerEmpireIndex;
+
+			public bool IsInPostEndGame;
 
 			public int PlayerEmpireIndex;
 
 			public int[] RankedEmpireIndexes;
 
 			public int StartingEraIndex;
+
+			public int TurnLimit;
 
 		}
 	}

@@ -12,9 +12,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.FixedPoint PointsPerTurn;
 
-		public object Score;
+		public Cyrotor.Mercury.FixedPoint Score;
 
-		public object Threshold;
+		public Cyrotor.Mercury.FixedPoint Threshold;
 
 		public int[] UnlockTurn;
 

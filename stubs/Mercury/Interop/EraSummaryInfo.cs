@@ -11,7 +11,7 @@ namespace Cyrotor.Mercury.Interop
 			return default(int);
 		}
 
-		public object EraStarCatchupInfo;
+		public Cyrotor.Mercury.Interop.EraStarCatchupInfo EraStarCatchupInfo;
 
 		public Cyrotor.Mercury.Interop.EraStarInfo[] EraStarInfos;
 
@@ -21,9 +21,13 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.StaticString FactionDefinitionName;
 
+		public Cyrotor.Mercury.FixedPoint FameScoreAtBeginning;
+
 		public Cyrotor.StaticString[] LegacyTraitsName;
 
 		public static object StartType;
+
+		public int StartingTurn;
 
 	}
 }

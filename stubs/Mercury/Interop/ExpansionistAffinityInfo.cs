@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public float Cooldown;
 
-		public object CurrentTerritoryStartCost;
+		public int CurrentTerritoryStartCost;
 
 		public object CurrentTerritoryTurnRemaining;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class FameChallengeResultNotificationData
 	{
-		public object FameGain;
+		public int FameGain;
 
 	}
 }

@@ -10,12 +10,20 @@ namespace Cyrotor.Mercury.Interop
 		{
 		}
 
+		public void Clear()
+		{
+		}
+
 		public int CountFimsType()
 		{
 			return default(int);
 		}
 
 		public Cyrotor.Mercury.FixedPoint Faith;
+
+		public void Filter(object arg0)
+		{
+		}
 
 		public void FilterGains()
 		{

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class FirstArmyRespawnedNotificationData
 	{
-		public object ArmyGuid;
+		public ulong ArmyGuid;
 
 		public object TileIndex;
 

@@ -14,7 +14,21 @@ namespace Cyrotor.Mercury.Interop
 
 		}
 
-		public static object ActivationFlags;
+		public void SetActivationFlags(object arg0)
+		{
+		}
 
+		public void UnsetActivationFlags(object arg0)
+		{
+		}
+
+
+		[Flags]
+		public enum ActivationFlags
+		{
+			None = 0,
+			ScenarioRankInfos = 1 << 0,
+			Scoreboard = 1 << 1,
+		}
 	}
 }

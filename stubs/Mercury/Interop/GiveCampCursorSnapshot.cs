@@ -10,8 +10,15 @@ namespace Cyrotor.Mercury.Interop
 		{
 			public Cyrotor.Mercury.Simulation.SimulationEntityGUID ArmyGUID;
 
+			public int EmpireAskingIndex;
+
 			public object LocalEmpireSortedGiveCampInfo;
 
 		}
+
+		public void Start(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0)
+		{
+		}
+
 	}
 }

@@ -8,6 +8,8 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.StaticString AxisName;
 
+		public bool HasDebugValue;
+
 		public Cyrotor.StaticString OrientationName;
 
 		public int SectionIndex;

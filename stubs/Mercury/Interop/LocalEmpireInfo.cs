@@ -6,7 +6,21 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct LocalEmpireInfo
 	{
+		public Cyrotor.StaticString BuildingVisualAffinityDefinitionName;
+
+		public bool CanEndTurn;
+
+		public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.ConstructionInfo> ConstructionInfo;
+
+		public int[] CurrentArmyStripLimits;
+
+		public Cyrotor.StaticString CurrentEraDefinitionName;
+
+		public Cyrotor.Mercury.Interop.DistrictInfo[] DistrictInfo;
+
 		public int EmpireIndex;
+
+		public int EraIndex;
 
 		public int GetAllocatedSpawnPointInfoIndex(int arg0)
 		{
@@ -18,18 +32,46 @@ namespace Cyrotor.Mercury.Interop
 			return default(int);
 		}
 
+		public int GetDistrictIndex(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0)
+		{
+			return default(int);
+		}
+
+		public int GetDistrictIndexAt(object arg0)
+		{
+			return default(int);
+		}
+
 		public int GetSquadronIndex(object arg0)
 		{
 			return default(int);
 		}
 
+		public bool HasAnyGodResources;
+
+		public bool IsReady;
+
+		public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.RoundHouseInfo> JettyInfo;
+
+		public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.RoundHouseInfo> RoundHouseInfo;
+
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID[] SortedArmyGUIDs;
+
 		public Cyrotor.Mercury.FixedPoint SortedArmyGUIDsLength;
+
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID[] SortedSettlementGUIDs;
+
+		public int SortedSettlementGUIDsLength;
+
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID[] SortedSquadronGUIDs;
 
 		public Cyrotor.Mercury.FixedPoint SortedSquadronGUIDsLength;
 
-		public object SpawnPointInfo;
+		public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.SpawnPointInfo> SpawnPointInfo;
 
-		public object TileInfo;
+		public Cyrotor.Mercury.Interop.TileInfo[] TileInfo;
+
+		public Cyrotor.Mercury.Interop.TransitTileInfo[] TransitTileInfo;
 
 	}
 }

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class LogEvent_EraChanged
 	{
-		public object EmpireIndex;
+		public int EmpireIndex;
 
 		public object EraIndex;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class LogEvent_EraStarEarned
 	{
-		public object EmpireIndex;
+		public int EmpireIndex;
 
 	}
 }

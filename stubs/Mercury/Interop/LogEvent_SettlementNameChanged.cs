@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class LogEvent_SettlementNameChanged
 	{
-		public object Name;
+		public int Name;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID TargetSimulationEntityGUID;
 

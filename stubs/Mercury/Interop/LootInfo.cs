@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct LootInfo
 	{
-		public object EmpireIndex;
+		public int EmpireIndex;
 
 		public string Localization;
 

@@ -6,6 +6,8 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct MilitaristAffinityInfo
 	{
+		public bool IsCurrentlyActive;
+
 		public object RaiseReservistArmy;
 
 		public Cyrotor.Mercury.FixedPoint RaiseReservistArmyPopulationInstantCost;

@@ -30,7 +30,17 @@ namespace Cyrotor.Mercury.Interop
 
 		}
 
-		public static object ActivationFlags;
+		public void Stop(object arg0)
+		{
+		}
 
+
+		[Flags]
+		public enum ActivationFlags
+		{
+			None = 0,
+			FamilyCollected = 1 << 0,
+			ImperialPanel = 1 << 1,
+		}
 	}
 }

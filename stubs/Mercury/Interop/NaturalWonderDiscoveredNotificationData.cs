@@ -12,7 +12,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.StaticString NaturalWonderDefinitionName;
 
-		public object NaturalWonderGUID;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID NaturalWonderGUID;
 
 		public object NaturalWonderInfoIndex;
 

@@ -10,6 +10,8 @@ namespace Cyrotor.Mercury.Interop
 
 		public int FirstDiscovererIndex;
 
+		public int IsDiscoveredBits;
+
 		public Cyrotor.StaticString NaturalWonderDefinitionName;
 
 		public int OwnerIndex;

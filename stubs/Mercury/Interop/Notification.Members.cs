@@ -19,7 +19,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public System.Type NotificationDataType;
 
-		public object NotificationFlags;
+		public Cyrotor.Mercury.Interop.NotificationFlags NotificationFlags;
 
 		public int NotificationId;
 

@@ -14,7 +14,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int TargetTileIndex;
 
-		public object TurnToTrigger;
+		public int TurnToTrigger;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID UnitGUID;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderAddNextNomadicUnit : Order
 	{
-		public object ArmyGUID;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID ArmyGUID;
 
 	}
 }

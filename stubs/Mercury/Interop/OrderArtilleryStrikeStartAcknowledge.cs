@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderArtilleryStrikeStartAcknowledge : Order
 	{
-		public object EmpireIndex;
+		public int EmpireIndex;
 
 	}
 }

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID BattleGUID;
 
-		public object BattleUnitGUID;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID BattleUnitGUID;
 
 		public int IndexToMoveFrom;
 

@@ -6,11 +6,11 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderBattleLaunchCityAssault : Order
 	{
-		public object AssaultDirection;
+		public Cyrotor.Hexagon.Direction AssaultDirection;
 
 		public Cyrotor.Mercury.WorldPosition AssaultPosition;
 
-		public object AssaultRole;
+		public Cyrotor.Mercury.Interop.BattleGroupRoleType AssaultRole;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID BattleGUID;
 

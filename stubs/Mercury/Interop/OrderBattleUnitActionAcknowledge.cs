@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderBattleUnitActionAcknowledge : Order
 	{
-		public object EmpireIndex;
+		public int EmpireIndex;
 
 	}
 }

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderBattleUnstackAcknowledge : Order
 	{
-		public object EmpireIndex;
+		public int EmpireIndex;
 
 	}
 }

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderBuyoutAvailableConstruction : Order
 	{
-		public object ConstructibleName;
+		public Cyrotor.StaticString ConstructibleName;
 
 		public object CurrencyType;
 

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Interop.AwakeState AwakeState;
 
-		public object EntityGuid;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID EntityGuid;
 
 	}
 }

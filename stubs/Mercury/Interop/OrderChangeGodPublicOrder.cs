@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int PublicOrderDiff;
 
-		public object SettlementGUID;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGUID;
 
 	}
 }

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderChangeNotificationFlags : Order
 	{
-		public object NewNotificationFlags;
+		public Cyrotor.Mercury.Interop.NotificationFlags NewNotificationFlags;
 
 		public int NotificationId;
 

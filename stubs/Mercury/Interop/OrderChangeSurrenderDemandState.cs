@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool Included;
 
-		public object OtherEmpireIndex;
+		public int OtherEmpireIndex;
 
 		public int SurrenderDemandIndex;
 

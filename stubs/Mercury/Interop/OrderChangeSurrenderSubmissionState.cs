@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public bool Included;
 
-		public object OtherEmpireIndex;
+		public int OtherEmpireIndex;
 
 	}
 }

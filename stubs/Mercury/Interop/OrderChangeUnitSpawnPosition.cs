@@ -6,9 +6,9 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderChangeUnitSpawnPosition : Order
 	{
-		public object SettlementGUID;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGUID;
 
-		public object UnitSpawnType;
+		public System.Enum UnitSpawnType;
 
 		public object WorldPosition;
 

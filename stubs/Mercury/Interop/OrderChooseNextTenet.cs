@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.StaticString ReligionAffinity;
 
-		public object TenetName;
+		public Cyrotor.StaticString TenetName;
 
 	}
 }

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderCompleteAvailableConstruction : Order
 	{
-		public object ConstructibleName;
+		public Cyrotor.StaticString ConstructibleName;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGUID;
 

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int ConstructionIndex;
 
-		public object SettlementGUID;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGUID;
 
 	}
 }

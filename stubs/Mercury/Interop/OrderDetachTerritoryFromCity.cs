@@ -6,11 +6,11 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderDetachTerritoryFromCity : Order
 	{
-		public object CityGUID;
+		public ulong CityGUID;
 
 		public bool CreateNewSettlement;
 
-		public object TerritoryToDetach;
+		public int TerritoryToDetach;
 
 	}
 }

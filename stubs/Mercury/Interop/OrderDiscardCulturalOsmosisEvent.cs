@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderDiscardCulturalOsmosisEvent : Order
 	{
-		public object CulturalOsmosisEventIndex;
+		public int CulturalOsmosisEventIndex;
 
 	}
 }

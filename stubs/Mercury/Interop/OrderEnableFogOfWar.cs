@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderEnableFogOfWar : Order
 	{
-		public object Enable;
+		public bool Enable;
 
 	}
 }

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public string ConstructibleName;
 
-		public object EnqueuePosition;
+		public Cyrotor.Mercury.Interop.EnqueuePosition EnqueuePosition;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGUID;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderEnqueueTechnology : Order
 	{
-		public object EnqueuePosition;
+		public Cyrotor.Mercury.Interop.EnqueuePosition EnqueuePosition;
 
 		public Cyrotor.StaticString TechnologyName;
 

@@ -8,9 +8,9 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public object GrievanceAction;
 
-		public object GrievanceIndex;
+		public int GrievanceIndex;
 
-		public object OtherEmpireIndex;
+		public int OtherEmpireIndex;
 
 		public object TargetEntityGUID;
 

@@ -6,9 +6,9 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderForceCaptureCity : Order
 	{
-		public object CityGuid;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID CityGuid;
 
-		public object NewOwnerIndex;
+		public int NewOwnerIndex;
 
 	}
 }

@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.StaticString DistrictDefinition;
 
-		public object DistrictGUID;
+		public ulong DistrictGUID;
 
 		public Cyrotor.StaticString InitialAffinity;
 

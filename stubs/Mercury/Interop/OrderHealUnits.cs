@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderHealUnits : Order
 	{
-		public object EntityGUID;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID EntityGUID;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID[] UnitGUIDs;
 

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int FromConstructionIndex;
 
-		public object SettlementGUID;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGUID;
 
 		public int ToConstructionIndex;
 

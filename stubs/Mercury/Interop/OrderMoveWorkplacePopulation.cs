@@ -12,7 +12,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public uint PopulationDiff;
 
-		public object SettlementGUID;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGUID;
 
 	}
 }

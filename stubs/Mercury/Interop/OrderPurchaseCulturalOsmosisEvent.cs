@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderPurchaseCulturalOsmosisEvent : Order
 	{
-		public object CulturalOsmosisEventIndex;
+		public int CulturalOsmosisEventIndex;
 
 	}
 }

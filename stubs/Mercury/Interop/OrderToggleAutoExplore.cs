@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public bool AutoExplore;
 
-		public object EntityGUID;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID EntityGUID;
 
 	}
 }

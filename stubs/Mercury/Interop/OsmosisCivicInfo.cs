@@ -14,7 +14,15 @@ namespace Cyrotor.Mercury.Interop
 
 		public string CivicDefinitionName;
 
+		public int CurrentChoiceIndex;
+
 		public Cyrotor.StaticString EffectChoiceName;
+
+		public int ForcedChoiceIndex;
+
+		public object ShakedownCostModifierOutput;
+
+		public object ShakedownEffectOutput;
 
 	}
 }

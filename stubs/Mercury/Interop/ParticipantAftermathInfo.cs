@@ -6,13 +6,15 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct ParticipantAftermathInfo
 	{
+		public Cyrotor.Mercury.Simulation.ArmyFlags ArmyFlags;
+
 		public Cyrotor.Mercury.Interop.BattleUnitAftermathInfo[] BattleUnitAftermathInfos;
 
 		public object CombatStrengthAfterBattle;
 
 		public int EmpireIndex;
 
-		public object EntityName;
+		public int EntityName;
 
 		public Cyrotor.Mercury.FixedPoint GetNumberOfAliveUnits()
 		{
@@ -23,7 +25,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID ParticipantGUID;
 
-		public object ParticipantRole;
+		public Cyrotor.Mercury.Simulation.ParticipantRole ParticipantRole;
 
 		public object Upkeep;
 

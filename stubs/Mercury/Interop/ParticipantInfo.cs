@@ -33,7 +33,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int EmpireIndex;
 
-		public object EntityName;
+		public int EntityName;
 
 		public int GetIndexForDeployingUnit()
 		{
@@ -46,7 +46,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID ParticipantGUID;
 
-		public object ParticipantRole;
+		public Cyrotor.Mercury.Simulation.ParticipantRole ParticipantRole;
 
 		public Cyrotor.Mercury.Interop.ParticipantType ParticipantType;
 

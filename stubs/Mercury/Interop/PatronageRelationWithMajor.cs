@@ -6,9 +6,13 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct PatronageRelationWithMajor
 	{
+		public int GaugeLevel;
+
 		public Cyrotor.Mercury.FixedPoint PatronageNet;
 
 		public Cyrotor.Mercury.FixedPoint PatronageStock;
+
+		public object Permissions;
 
 	}
 }

@@ -16,7 +16,25 @@ namespace Cyrotor.Mercury.Interop
 
 		}
 
-		public static object ActivationFlags;
+		public bool IsActive(object arg0)
+		{
+			return default(bool);
+		}
 
+		public void Start(object arg0)
+		{
+		}
+
+		public void Stop(object arg0)
+		{
+		}
+
+
+		[Flags]
+		public enum ActivationFlags
+		{
+			None = 0,
+			OverlayAny = 1 << 0,
+		}
 	}
 }

@@ -16,7 +16,11 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.Mercury.FixedPoint AtmospherePollutionStock;
 
+			public object AtmosphereWorldSizeFactor;
+
 			public Cyrotor.StaticString AtmosphericPollutionStatusCategoryName;
+
+			public object EndGameTreshold;
 
 			public Cyrotor.StaticString PollutionDefinitionName;
 

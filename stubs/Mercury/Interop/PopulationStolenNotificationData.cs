@@ -8,11 +8,11 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public bool PopulationStolen;
 
-		public object StealingSettlement;
+		public ulong StealingSettlement;
 
 		public object TerritoryGUID;
 
-		public object VictimSettlement;
+		public ulong VictimSettlement;
 
 	}
 }

@@ -6,11 +6,11 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct PresentationEmpireInfo
 	{
-		public object PrimaryColor;
+		public UnityEngine.Color PrimaryColor;
 
-		public object SecondaryColor;
+		public UnityEngine.Color SecondaryColor;
 
-		public object TertiaryColor;
+		public UnityEngine.Color TertiaryColor;
 
 	}
 }

@@ -6,6 +6,10 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class PropertyBreakdownOutput
 	{
+		public void Clear()
+		{
+		}
+
 		public void FillOutput(System.Text.StringBuilder arg0)
 		{
 		}

@@ -8,6 +8,36 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data
 		{
+			public int BeliefCount;
+
+			public int BeliefFrame;
+
+			public System.Collections.Generic.IList<Cyrotor.Mercury.Interop.TerritoryBeliefInfo> BeliefInfoPerTerritory;
+
+			public Cyrotor.Mercury.FixedPoint[] BeliefRelativeInfluencesOnTerritories;
+
+			public object BeliefTypeDefinition;
+
+			public object GetTerritoryBeliefStrengthFor(int arg0, object arg1)
+		{
+			return default(object);
 		}
+
+			public object HolySites;
+
+			public Cyrotor.Mercury.FixedPoint[] SelectedTerritoryFaithPerReligionIndex;
+
+			public int[] SelectedTerritoryHolySitesCountPerReligionIndex;
+
+			public object SelectedTerritoryInfluencerStrengthPerTerritoryIndex;
+
+			public int TerritoryIndex;
+
+		}
+
+		public void SelectTerritory(int arg0)
+		{
+		}
+
 	}
 }

@@ -6,9 +6,11 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct ReligionInfo
 	{
+		public int AvailableTenetsCount;
+
 		public bool CanChooseNewTenet;
 
-		public object CurrentTenetIndex;
+		public int CurrentTenetIndex;
 
 		public float CurrentTierIndex;
 
@@ -20,17 +22,19 @@ namespace Cyrotor.Mercury.Interop
 
 		public int[] HolySiteCountPerMajorEmpireIndex;
 
+		public object HolySiteGUIDs;
+
 		public int LeaderEmpireIndex;
 
-		public object Name;
+		public int Name;
 
 		public int NumberOfEmpires;
 
 		public float NumberOfTenets;
 
-		public object ReligionAffinityReference;
+		public Cyrotor.StaticString ReligionAffinityReference;
 
-		public object ReligionStatus;
+		public Cyrotor.Mercury.Simulation.ReligionStatuses ReligionStatus;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID;
 

@@ -8,11 +8,35 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data
 		{
-		}
+			public int[] CanChangeReligionFailureFlagsByReligionIndex;
 
-		public static object ActivationFlags;
+			public Cyrotor.Mercury.Interop.ReligionFailureFlags[] CanChooseTenetFailureFlagsByTenetIndex;
+
+			public int[] LocalEmpireFollowersCountPerReligion;
+
+			public int LocalEmpireFollowersCountTotal;
+
+			public Cyrotor.Mercury.Simulation.FailureFlags RenameReligionFailureFlags;
+
+		}
 
 		public static object ReligionAffinityData;
 
+		public void Start(object arg0)
+		{
+		}
+
+		public void Stop(object arg0)
+		{
+		}
+
+
+		[Flags]
+		public enum ActivationFlags
+		{
+			None = 0,
+			Data = 1 << 0,
+			ScreenReligion = 1 << 1,
+		}
 	}
 }

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class ReligiousConversionEndedNotificationData
 	{
-		public object ReligionName;
+		public int ReligionName;
 
 		public int TerritoryIndex;
 

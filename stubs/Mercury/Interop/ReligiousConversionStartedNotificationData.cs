@@ -6,9 +6,9 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class ReligiousConversionStartedNotificationData
 	{
-		public object ConversionTime;
+		public int ConversionTime;
 
-		public object ReligionName;
+		public int ReligionName;
 
 		public int TerritoryIndex;
 

@@ -6,9 +6,9 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class RemoteSandboxLocalData
 	{
-		public object Identifier;
+		public int Identifier;
 
-		public object LastProcessedOrderSerial;
+		public int LastProcessedOrderSerial;
 
 		public object SandboxStateType;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class RentLastTurnNotificationData
 	{
-		public object ArmyGUID;
+		public ulong ArmyGUID;
 
 	}
 }

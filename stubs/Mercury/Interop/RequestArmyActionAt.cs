@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Interop.ArmyActionFailureFlags ArmyActionFailureFlags;
 
-		public object AvailableAirportFailureFlags;
+		public Cyrotor.Mercury.Interop.AvailableAirportFailureFlags AvailableAirportFailureFlags;
 
 		public Cyrotor.Mercury.Interop.BattleReinforcementFailureFlags BattleReinforcementFailureFlags;
 
@@ -18,9 +18,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.PathArmyAction ForcedPathArmyActionAtPosition;
 
-		public object PathActionConditionFlags;
+		public Cyrotor.Mercury.Interop.PathArmyActionConditionFlags PathActionConditionFlags;
 
-		public object PathActionFailureFlags;
+		public Cyrotor.Mercury.Interop.PathArmyActionFailureFlags PathActionFailureFlags;
 
 		public Cyrotor.Mercury.Interop.PathArmyAction PathArmyActionAtPosition;
 

@@ -16,7 +16,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int BattleUnitTileIndex;
 
-		public object TargetQualification;
+		public Cyrotor.Mercury.Interop.TargetQualification TargetQualification;
 
 	}
 }

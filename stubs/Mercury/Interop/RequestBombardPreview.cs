@@ -39,11 +39,11 @@ namespace Cyrotor.Mercury.Interop
 
 			public object[] EntityGUID;
 
-			public object EntityNameInfo;
+			public int EntityNameInfo;
 
 			public int TileIndex;
 
-			public object TotalHitPoints;
+			public object[] TotalHitPoints;
 
 			public object[] TotalMaximumDamage;
 

@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int EmpireIndex;
 
-		public object FailureFlags;
+		public Cyrotor.Mercury.Interop.BattleRetreatFailureFlags FailureFlags;
 
 	}
 }

@@ -8,9 +8,9 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Data.Simulation.ConstructibleDefinition ConstructibleDefinition;
 
-		public object EmpireIndex;
+		public int EmpireIndex;
 
-		public object FailureFlags;
+		public Cyrotor.Mercury.Simulation.ConstructionFailureFlags FailureFlags;
 
 	}
 }

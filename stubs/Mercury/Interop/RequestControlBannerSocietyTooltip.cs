@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class RequestControlBannerSocietyTooltip : Request
 	{
-		public object CultureIndex;
+		public int CultureIndex;
 
 		public int NumberOfTerritoriesUnderInfluence;
 

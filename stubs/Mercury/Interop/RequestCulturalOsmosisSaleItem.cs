@@ -6,19 +6,19 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class RequestCulturalOsmosisSaleItem : Request
 	{
-		public object ChoiceName;
+		public Cyrotor.StaticString ChoiceName;
 
 		public Cyrotor.Mercury.Interop.OsmosisCivicInfo CivicInfo;
 
-		public object EventType;
+		public System.Enum EventType;
 
-		public object ItemName;
+		public Cyrotor.StaticString ItemName;
 
-		public object ProposingEmpireIndex;
+		public int ProposingEmpireIndex;
 
-		public object ReceivingEmpireIndex;
+		public int ReceivingEmpireIndex;
 
-		public object SettlementGuid;
+		public ulong SettlementGuid;
 
 		public Cyrotor.Mercury.Interop.TechnologyInfo TechnologyInfo;
 

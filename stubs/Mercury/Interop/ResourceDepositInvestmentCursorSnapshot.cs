@@ -8,6 +8,8 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data
 		{
+			public System.Collections.Generic.IList<Cyrotor.Mercury.Interop.ResourceDepositInvestmentInfo> DepositsInfos;
+
 		}
 
 		public static object Snapshot;

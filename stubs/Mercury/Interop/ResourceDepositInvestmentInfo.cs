@@ -12,7 +12,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Simulation.FailureFlags FailureFlags;
 
-		public object InvestmentType;
+		public Cyrotor.Mercury.Interop.ResourceDepositInvestmentOutcomeType InvestmentType;
 
 		public Cyrotor.Mercury.FixedPoint MoneyGainByMerchant;
 

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public bool NeedToBeUnlocked;
 
-		public object ResourceType;
+		public int ResourceType;
 
 		public Cyrotor.StaticString UnlockedByDatatableElementName;
 

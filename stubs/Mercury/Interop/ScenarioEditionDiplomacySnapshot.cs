@@ -11,5 +11,10 @@ namespace Cyrotor.Mercury.Interop
 			public object DiplomaticRelationInfos;
 
 		}
+
+		public void Start(int arg0)
+		{
+		}
+
 	}
 }

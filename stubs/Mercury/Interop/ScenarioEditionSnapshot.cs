@@ -19,7 +19,20 @@ namespace Cyrotor.Mercury.Interop
 
 		}
 
-		public static object ActivationFlags;
+		public void Start(object arg0)
+		{
+		}
 
+		public void Stop(object arg0)
+		{
+		}
+
+
+		[Flags]
+		public enum ActivationFlags
+		{
+			None = 0,
+			SpawnPoint = 1 << 0,
+		}
 	}
 }

@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool AttachWithMoney;
 
-		public object CooldownDuration;
+		public int CooldownDuration;
 
 		public Cyrotor.Mercury.Simulation.FailureFlags FailureFlags;
 

@@ -10,9 +10,13 @@ namespace Cyrotor.Mercury.Interop
 		{
 			public Cyrotor.Mercury.Interop.MergeSettlementInfo[] AbsorbAdjacentCityInfo;
 
-			public object AllBuiltImprovements;
+			public Cyrotor.StaticString[] AllBuiltImprovements;
 
-			public object AvailableConstructionInfos;
+			public object AttachAdjacentTerritoryInfo;
+
+			public Cyrotor.Mercury.Interop.AvailableConstructionInfo[] AvailableConstructionInfos;
+
+			public Cyrotor.Mercury.Data.Simulation.SettlementStartingPackageDefinition BestStartingPackage;
 
 			public Cyrotor.Mercury.Interop.BuyoutActionInfo BuyoutWithInfluenceActionInfo;
 
@@ -20,15 +24,17 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.Mercury.Interop.BuyoutActionInfo BuyoutWithPopulationActionInfo;
 
-			public object CityFlags;
+			public Cyrotor.Mercury.Interop.CityFlags CityFlags;
 
 			public Cyrotor.Mercury.Interop.ConstructionInfo[] CurrentConstructionInfos;
+
+			public Cyrotor.Mercury.Interop.DistrictInfo[] DistrictInfo;
 
 			public int EmpireIndex;
 
 			public object EntityName;
 
-			public object ExtensionDistrictsCount;
+			public int ExtensionDistrictsCount;
 
 			public void ExtractModesInfo(out object arg0, out object arg1, out object arg2)
 		{
@@ -46,6 +52,16 @@ namespace Cyrotor.Mercury.Interop
 			public Cyrotor.Mercury.FixedPoint GetDistrictCountForType(object arg0)
 		{
 			return default(Cyrotor.Mercury.FixedPoint);
+		}
+
+			public int GetExtractorAvailableConstructionIndex(Cyrotor.Mercury.Data.Simulation.ResourceType arg0)
+		{
+			return default(int);
+		}
+
+			public object GetSettlementActionInfo(Cyrotor.Mercury.Interop.SettlementActionType arg0)
+		{
+			return default(object);
 		}
 
 			public int GetSettlementImprovementInfoIndexFor(Cyrotor.StaticString arg0)
@@ -73,7 +89,22 @@ namespace Cyrotor.Mercury.Interop
 			return default(int);
 		}
 
+			public int IndexOfAttachAdjacentTerritoryInfo(ulong arg0)
+		{
+			return default(int);
+		}
+
+			public int IndexOfAvailableConstruction(Cyrotor.StaticString arg0)
+		{
+			return default(int);
+		}
+
 			public int IndexOfCurrentConstructionInfo(object arg0)
+		{
+			return default(int);
+		}
+
+			public int IndexOfCurrentConstructionInfoAt(int arg0)
 		{
 			return default(int);
 		}
@@ -81,6 +112,8 @@ namespace Cyrotor.Mercury.Interop
 			public int IndustryWorkplaceGainPerPopulation;
 
 			public int IndustryWorkplaceNumberOfSlots;
+
+			public bool IsAnyExtractorPositionAvailable;
 
 			public bool IsCapital;
 
@@ -135,6 +168,8 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.Mercury.FixedPoint RemainingConstructionQueueResourceStock;
 
+			public Cyrotor.Mercury.Interop.SettlementResourceInfo[] ResourceInfo;
+
 			public Cyrotor.Mercury.FixedPoint ScienceNet;
 
 			public int ScienceWorkplaceGainPerPopulation;
@@ -155,11 +190,17 @@ namespace Cyrotor.Mercury.Interop
 
 			public int[] UnitSpawnCountPerType;
 
+			public object UnitSpawnInfos;
+
 			public object WorldPosition;
 
 		}
 
-		public static Cyrotor.Mercury.Interop.SettlementCursorSnapshot.Data PresentationData;
+		public Cyrotor.Mercury.Interop.SettlementCursorSnapshot.Data PresentationData;
+
+		public void Start(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0)
+		{
+		}
 
 	}
 }

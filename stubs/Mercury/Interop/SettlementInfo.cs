@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct SettlementInfo
 	{
-		public object AwakeState;
+		public Cyrotor.Mercury.Interop.AwakeState AwakeState;
 
 		public Cyrotor.StaticString BestSimulationStatusCategory;
 
@@ -16,13 +16,15 @@ namespace Cyrotor.Mercury.Interop
 
 		public object CanBeAttachedToAnyCityFailures;
 
-		public object CityFlags;
+		public Cyrotor.Mercury.Interop.CityFlags CityFlags;
 
 		public int CreationFrame;
 
 		public int CulturalOsmosisEventIndex;
 
 		public Cyrotor.Mercury.Interop.ConstructionInfo CurrentConstructionInfo;
+
+		public int DistanceWithCapital;
 
 		public int EmpireIndex;
 

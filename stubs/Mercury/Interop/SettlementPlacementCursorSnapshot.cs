@@ -12,5 +12,13 @@ namespace Cyrotor.Mercury.Interop
 
 		public static object Snapshot;
 
+		public void Start(int arg0, Cyrotor.Mercury.WorldPosition arg1, Cyrotor.Mercury.Simulation.SimulationEntityGUID arg2, Cyrotor.Mercury.Interop.ArmyActionType arg3)
+		{
+		}
+
+		public void UpdateDistrictPosition(Cyrotor.Mercury.WorldPosition arg0)
+		{
+		}
+
 	}
 }

@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int PollutionNet;
 
-		public object TerritoryPollutionInfos;
+		public Cyrotor.Mercury.Interop.TerritoryPollutionInfo[] TerritoryPollutionInfos;
 
 	}
 }

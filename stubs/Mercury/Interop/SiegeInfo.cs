@@ -24,15 +24,17 @@ namespace Cyrotor.Mercury.Interop
 
 		public static Cyrotor.StaticString NoFortificationImprovementDefinitionName;
 
-		public object SettlementEntityName;
+		public int PoolAllocationIndex;
 
-		public object SettlementFortification;
+		public int SettlementEntityName;
+
+		public int SettlementFortification;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGuid;
 
 		public ulong SiegeGuid;
 
-		public object SiegeState;
+		public Cyrotor.Mercury.Interop.SiegeStates SiegeState;
 
 		public Cyrotor.Mercury.FixedPoint SiegeWorksMax;
 

@@ -6,161 +6,161 @@ namespace Cyrotor.Mercury.Interop
 {
 	public static partial class Snapshots
 	{
-		public static object AdministrativeCenterSnapshot;
+		public static AdministrativeCenterSnapshot AdministrativeCenterSnapshot = new AdministrativeCenterSnapshot();
 
-		public static Cyrotor.Mercury.Interop.Snapshot AffinityPanelSnapshot;
+		public static AffinityPanelSnapshot AffinityPanelSnapshot = new AffinityPanelSnapshot();
 
-		public static object AirStrikeReportSnapshot;
+		public static AirStrikeReportSnapshot AirStrikeReportSnapshot = new AirStrikeReportSnapshot();
 
-		public static object AllMilitaryForcesWindowSnapshot;
+		public static AllMilitaryForcesWindowSnapshot AllMilitaryForcesWindowSnapshot = new AllMilitaryForcesWindowSnapshot();
 
-		public static Cyrotor.Mercury.Interop.AllSettlementsWindowSnapshot AllSettlementsWindowSnapshot;
+		public static AllSettlementsWindowSnapshot AllSettlementsWindowSnapshot = new AllSettlementsWindowSnapshot();
 
-		public static Cyrotor.Mercury.Interop.Snapshot ArmyCursorSnapshot;
+		public static ArmyCursorSnapshot ArmyCursorSnapshot = new ArmyCursorSnapshot();
 
-		public static object ArmyCutForestCursorSnapshot;
+		public static ArmyCutForestCursorSnapshot ArmyCutForestCursorSnapshot = new ArmyCutForestCursorSnapshot();
 
-		public static Cyrotor.Mercury.Interop.ArtificialWondersSnapshot ArtificialWondersSnapshot;
+		public static ArtificialWondersSnapshot ArtificialWondersSnapshot = new ArtificialWondersSnapshot();
 
-		public static object ArtilleryStrikeReportSnapshot;
+		public static ArtilleryStrikeReportSnapshot ArtilleryStrikeReportSnapshot = new ArtilleryStrikeReportSnapshot();
 
-		public static object BattleContenderSnapshot;
+		public static BattleContenderSnapshot BattleContenderSnapshot = new BattleContenderSnapshot();
 
-		public static object BattleExternalSupportCursorSnapshot;
+		public static BattleExternalSupportCursorSnapshot BattleExternalSupportCursorSnapshot = new BattleExternalSupportCursorSnapshot();
 
-		public static Cyrotor.Mercury.Interop.Snapshot BattleExternalSupportSnapshot;
+		public static BattleExternalSupportSnapshot BattleExternalSupportSnapshot = new BattleExternalSupportSnapshot();
 
-		public static Cyrotor.Mercury.Interop.Snapshot BattleReinforcementSnapshot;
+		public static BattleReinforcementSnapshot BattleReinforcementSnapshot = new BattleReinforcementSnapshot();
 
-		public static Cyrotor.Mercury.Interop.Snapshot BattleReportSnapshot;
+		public static BattleReportSnapshot BattleReportSnapshot = new BattleReportSnapshot();
 
-		public static object BombardmentAftermathSnapshot;
+		public static BombardmentAftermathSnapshot BombardmentAftermathSnapshot = new BombardmentAftermathSnapshot();
 
-		public static object CameraSequenceSnapshot;
+		public static CameraSequenceSnapshot CameraSequenceSnapshot = new CameraSequenceSnapshot();
 
-		public static Cyrotor.Mercury.Interop.Snapshot CivicsScreenSnapshot;
+		public static CivicsScreenSnapshot CivicsScreenSnapshot = new CivicsScreenSnapshot();
 
-		public static object CivilizationEvolutionsScreenSnapshot;
+		public static CivilizationEvolutionsScreenSnapshot CivilizationEvolutionsScreenSnapshot = new CivilizationEvolutionsScreenSnapshot();
 
-		public static object CivilizationSnapshot;
+		public static CivilizationSnapshot CivilizationSnapshot = new CivilizationSnapshot();
 
-		public static Cyrotor.Mercury.Interop.ConstructiblePlacementCursorSnapshot<Cyrotor.Mercury.Interop.PlacementEvaluation> CleanRuinPlacementCursorSnapshot;
+		public static CleanRuinPlacementCursorSnapshot CleanRuinPlacementCursorSnapshot = new CleanRuinPlacementCursorSnapshot();
 
-		public static object CulturalAffinityCursorSnapshot;
+		public static CulturalAffinityCursorSnapshot CulturalAffinityCursorSnapshot = new CulturalAffinityCursorSnapshot();
 
-		public static Cyrotor.Mercury.Interop.Snapshot CulturalOsmosisSnapshot;
+		public static CulturalOsmosisSnapshot CulturalOsmosisSnapshot = new CulturalOsmosisSnapshot();
 
-		public static object DestinationAirportSelectionCursorSnapshot;
+		public static DestinationAirportSelectionCursorSnapshot DestinationAirportSelectionCursorSnapshot = new DestinationAirportSelectionCursorSnapshot();
 
-		public static Cyrotor.Mercury.Interop.Snapshot DiplomaticCursorSnapshot;
+		public static DiplomaticCursorSnapshot DiplomaticCursorSnapshot = new DiplomaticCursorSnapshot();
 
-		public static Cyrotor.Mercury.Interop.DiplomaticSnapshot DiplomaticSnapshot;
+		public static DiplomaticSnapshot DiplomaticSnapshot = new DiplomaticSnapshot();
 
-		public static object DiplomaticSurrenderSnapshot;
+		public static DiplomaticSurrenderSnapshot DiplomaticSurrenderSnapshot = new DiplomaticSurrenderSnapshot();
 
-		public static Cyrotor.Mercury.Interop.ConstructiblePlacementCursorSnapshot<Cyrotor.Mercury.Interop.DistrictPlacementEvaluation> DistrictPlacementCursorSnapshot;
+		public static DistrictPlacementCursorSnapshot DistrictPlacementCursorSnapshot = new DistrictPlacementCursorSnapshot();
 
-		public static object EmpireNameSnapshot;
+		public static EmpireNameSnapshot EmpireNameSnapshot = new EmpireNameSnapshot();
 
-		public static Cyrotor.Mercury.Interop.ConstructiblePlacementCursorSnapshot<Cyrotor.Mercury.Interop.DistrictPlacementEvaluation> EmpireWideConstructionPlacementCursorSnapshot;
+		public static EmpireWideConstructionPlacementCursorSnapshot EmpireWideConstructionPlacementCursorSnapshot = new EmpireWideConstructionPlacementCursorSnapshot();
 
-		public static object EndGameSnapshot;
+		public static EndGameSnapshot EndGameSnapshot = new EndGameSnapshot();
 
-		public static object ExpansionistStealTerritorySnapshot;
+		public static ExpansionistStealTerritorySnapshot ExpansionistStealTerritorySnapshot = new ExpansionistStealTerritorySnapshot();
 
-		public static object FameSnapshot;
+		public static FameSnapshot FameSnapshot = new FameSnapshot();
 
-		public static Cyrotor.Mercury.Interop.Snapshot GameSnapshot;
+		public static GameSnapshot GameSnapshot = new GameSnapshot();
 
-		public static object GameStatisticsSnapshot;
+		public static GameStatisticsSnapshot GameStatisticsSnapshot = new GameStatisticsSnapshot();
 
-		public static object GiveCampCursorSnapshot;
+		public static GiveCampCursorSnapshot GiveCampCursorSnapshot = new GiveCampCursorSnapshot();
 
-		public static object InGameOptionSnapshot;
+		public static InGameOptionSnapshot InGameOptionSnapshot = new InGameOptionSnapshot();
 
-		public static object LocalToMinorRelationSnapshot;
+		public static LocalToMinorRelationSnapshot LocalToMinorRelationSnapshot = new LocalToMinorRelationSnapshot();
 
-		public static object MinorFactionFloatingWindowSnapshot;
+		public static MinorFactionFloatingWindowSnapshot MinorFactionFloatingWindowSnapshot = new MinorFactionFloatingWindowSnapshot();
 
-		public static object MinorPatronageSnapshot;
+		public static MinorPatronageSnapshot MinorPatronageSnapshot = new MinorPatronageSnapshot();
 
-		public static object NarratorSnapshot;
+		public static NarratorSnapshot NarratorSnapshot = new NarratorSnapshot();
 
-		public static object NotificationBannerSnapshot;
+		public static NotificationBannerSnapshot NotificationBannerSnapshot = new NotificationBannerSnapshot();
 
-		public static object NuclearStrikeSnapshot;
+		public static NuclearStrikeSnapshot NuclearStrikeSnapshot = new NuclearStrikeSnapshot();
 
-		public static object PathCuriosityEditorSnapshot;
+		public static PathCuriosityEditorSnapshot PathCuriosityEditorSnapshot = new PathCuriosityEditorSnapshot();
 
-		public static Cyrotor.Mercury.Interop.Snapshot<Cyrotor.Mercury.Interop.PingSnapshot.Data> PingSnapshot;
+		public static PingSnapshot PingSnapshot = new PingSnapshot();
 
-		public static Cyrotor.Mercury.Interop.PollutionSnapshot PollutionSnapshot;
+		public static PollutionSnapshot PollutionSnapshot = new PollutionSnapshot();
 
 		public static void Present()
 		{
 		}
 
-		public static object PresentationFimsControllerSnapshot;
+		public static PresentationFimsControllerSnapshot PresentationFimsControllerSnapshot = new PresentationFimsControllerSnapshot();
 
-		public static object RansackCursorSnapshot;
+		public static RansackCursorSnapshot RansackCursorSnapshot = new RansackCursorSnapshot();
 
-		public static Cyrotor.Mercury.Interop.Snapshot ReligionCursorSnapshot;
+		public static ReligionCursorSnapshot ReligionCursorSnapshot = new ReligionCursorSnapshot();
 
-		public static object ReligionScreenSnapshot;
+		public static ReligionScreenSnapshot ReligionScreenSnapshot = new ReligionScreenSnapshot();
 
-		public static Cyrotor.Mercury.Interop.Snapshot ReligionSnapshot;
+		public static ReligionSnapshot ReligionSnapshot = new ReligionSnapshot();
 
-		public static object ReligionTerritoryBlobSnapshot;
+		public static ReligionTerritoryBlobSnapshot ReligionTerritoryBlobSnapshot = new ReligionTerritoryBlobSnapshot();
 
-		public static object ReligionUISnapshot;
+		public static ReligionUISnapshot ReligionUISnapshot = new ReligionUISnapshot();
 
-		public static object ResourceDepositInvestmentCursorSnapshot;
+		public static ResourceDepositInvestmentCursorSnapshot ResourceDepositInvestmentCursorSnapshot = new ResourceDepositInvestmentCursorSnapshot();
 
-		public static object RevolutionImmersiveSnapshot;
+		public static RevolutionImmersiveSnapshot RevolutionImmersiveSnapshot = new RevolutionImmersiveSnapshot();
 
-		public static object SandboxSnapshot;
+		public static SandboxSnapshot SandboxSnapshot = new SandboxSnapshot();
 
-		public static object ScenarioEditionDiplomacySnapshot;
+		public static ScenarioEditionDiplomacySnapshot ScenarioEditionDiplomacySnapshot = new ScenarioEditionDiplomacySnapshot();
 
-		public static object ScenarioEditionSnapshot;
+		public static ScenarioEditionSnapshot ScenarioEditionSnapshot = new ScenarioEditionSnapshot();
 
-		public static object ScenarioEditionTechnologySnapshot;
+		public static ScenarioEditionTechnologySnapshot ScenarioEditionTechnologySnapshot = new ScenarioEditionTechnologySnapshot();
 
-		public static object ScenarioSnapshot;
+		public static ScenarioSnapshot ScenarioSnapshot = new ScenarioSnapshot();
 
-		public static Cyrotor.Mercury.Interop.Snapshot SettlementCursorSnapshot;
+		public static SettlementCursorSnapshot SettlementCursorSnapshot = new SettlementCursorSnapshot();
 
-		public static object SettlementPlacementCursorSnapshot;
+		public static SettlementPlacementCursorSnapshot SettlementPlacementCursorSnapshot = new SettlementPlacementCursorSnapshot();
 
-		public static object SocietyCursorSnapshot;
+		public static SocietyCursorSnapshot SocietyCursorSnapshot = new SocietyCursorSnapshot();
 
-		public static object SquadronCursorSnapshot;
+		public static SquadronCursorSnapshot SquadronCursorSnapshot = new SquadronCursorSnapshot();
 
-		public static object StateShareSnapshot;
+		public static StateShareSnapshot StateShareSnapshot = new StateShareSnapshot();
 
-		public static object StealTerritoryCursorSnapshot;
+		public static StealTerritoryCursorSnapshot StealTerritoryCursorSnapshot = new StealTerritoryCursorSnapshot();
 
-		public static object TechnologyScreenSnapshot;
+		public static TechnologyScreenSnapshot TechnologyScreenSnapshot = new TechnologyScreenSnapshot();
 
-		public static Cyrotor.Mercury.Interop.ConstructiblePlacementCursorSnapshot<Cyrotor.Mercury.Interop.PlacementEvaluation> TerraformationPlacementCursorSnapshot;
+		public static TerraformationPlacementCursorSnapshot TerraformationPlacementCursorSnapshot = new TerraformationPlacementCursorSnapshot();
 
-		public static object TerritoryGraphSnapshot;
+		public static TerritoryGraphSnapshot TerritoryGraphSnapshot = new TerritoryGraphSnapshot();
 
-		public static object TradeAvailableSnapshot;
+		public static TradeAvailableSnapshot TradeAvailableSnapshot = new TradeAvailableSnapshot();
 
-		public static object TradeNodeSnapshot;
+		public static TradeNodeSnapshot TradeNodeSnapshot = new TradeNodeSnapshot();
 
-		public static Cyrotor.Mercury.Interop.Snapshot TradeSnapshot;
+		public static TradeSnapshot TradeSnapshot = new TradeSnapshot();
 
-		public static object TrainStationPlacementCursorSnapshot;
+		public static TrainStationPlacementCursorSnapshot TrainStationPlacementCursorSnapshot = new TrainStationPlacementCursorSnapshot();
 
-		public static Cyrotor.Mercury.Interop.TurnTimerControllerSnapshot TurnTimerControllerSnapshot;
+		public static TurnTimerControllerSnapshot TurnTimerControllerSnapshot = new TurnTimerControllerSnapshot();
 
-		public static object TutorialSnapshot;
+		public static TutorialSnapshot TutorialSnapshot = new TutorialSnapshot();
 
-		public static object WorldSnapshot;
+		public static WorldSnapshot WorldSnapshot = new WorldSnapshot();
 
-		public static object ZoneOfControlSnapshot;
+		public static ZoneOfControlSnapshot ZoneOfControlSnapshot = new ZoneOfControlSnapshot();
 
 	}
 }

@@ -14,7 +14,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.Mercury.Simulation.SimulationEntityGUID EntityGUID;
 
-			public object EntityName;
+			public int EntityName;
 
 			public Cyrotor.Mercury.Interop.SquadronActionInfo GetActionInfo(Cyrotor.Mercury.Interop.SquadronActionType arg0)
 		{
@@ -44,7 +44,28 @@ namespace Cyrotor.Mercury.Interop
 
 		}
 
-		public static object ActivationFlags;
+		public bool IsActive(object arg0)
+		{
+			return default(bool);
+		}
 
+		public void Stop(object arg0)
+		{
+		}
+
+
+		[Flags]
+		public enum ActivationFlags
+		{
+			None = 0,
+			ActivatedInSquadron = 1 << 0,
+			All = 1 << 1,
+			AutoSelect = 1 << 2,
+			BulkSelect = 1 << 3,
+			Default = 1 << 4,
+			DoNotResetState = 1 << 5,
+			Players = 1 << 6,
+			Unique = 1 << 7,
+		}
 	}
 }

@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int AircraftCarrierArmyIndex;
 
-		public object AwakeState;
+		public Cyrotor.Mercury.Interop.AwakeState AwakeState;
 
 		public Cyrotor.Mercury.FixedPoint CombatStrength;
 

@@ -8,9 +8,11 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data
 		{
-			public object Fame;
+			public int Fame;
 
 			public Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Interop.StateShareInfo> PublisherEvents;
+
+			public string PublisherName;
 
 			public Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Interop.StateShareInfo> SubscriberEvents;
 

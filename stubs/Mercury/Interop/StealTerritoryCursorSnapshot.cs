@@ -14,5 +14,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public static object Snapshot;
 
+		public void Start(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0, int arg1)
+		{
+		}
+
 	}
 }

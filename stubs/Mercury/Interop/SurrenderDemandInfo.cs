@@ -14,7 +14,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool Included;
 
-		public object NumberOfGrievances;
+		public Cyrotor.Mercury.FixedPoint NumberOfGrievances;
 
 		public Cyrotor.Mercury.FixedPoint WarCostPerGrievance;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct SurrenderProposition
 	{
-		public object CurrentPropositionStatus;
+		public Cyrotor.Mercury.Interop.TreatyStatus CurrentPropositionStatus;
 
 		public int EmpireToFill;
 
@@ -30,7 +30,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int WinnerEmpire;
 
-		public object WinnerWarScore;
+		public Cyrotor.Mercury.FixedPoint WinnerWarScore;
 
 	}
 }

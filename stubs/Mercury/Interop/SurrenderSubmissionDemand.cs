@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct SurrenderSubmissionDemand
 	{
-		public object FailureFlags;
+		public Cyrotor.Mercury.Interop.SurrenderSubmissionFailureFlags FailureFlags;
 
 		public bool Included;
 

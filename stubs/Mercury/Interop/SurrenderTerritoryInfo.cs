@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct SurrenderTerritoryInfo
 	{
-		public object Connectivity;
+		public Cyrotor.Mercury.Interop.SurrenderTerritoryConnectivity Connectivity;
 
 		public Cyrotor.Mercury.Interop.SurrenderTerritoryFailureFlags FailureFlags;
 

@@ -14,7 +14,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.StaticString[] PrerequisiteTechnologyNames;
 
-		public object ResearchCost;
+		public Cyrotor.Mercury.FixedPoint ResearchCost;
 
 		public Cyrotor.Mercury.FixedPoint ResearchGainInPercent;
 
@@ -24,7 +24,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int TechnologyEraIndex;
 
-		public object TechnologyState;
+		public Cyrotor.Mercury.Simulation.TechnologyStates TechnologyState;
 
 		public Cyrotor.Mercury.Interop.UnlockInfo[] UnlockInfo;
 

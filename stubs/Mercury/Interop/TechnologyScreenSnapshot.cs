@@ -8,9 +8,34 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data
 		{
+			public int CurrentTechnologicalEraIndex;
+
+			public int IndexOfTechnologyInfo(Cyrotor.StaticString arg0)
+		{
+			return default(int);
 		}
 
-		public static object ActivationFlags;
+			public Cyrotor.Mercury.Interop.TechnologicalEraInfo[] TechnologicalEraInfo;
 
+			public Cyrotor.Mercury.Interop.TechnologyInfo[] TechnologyInfo;
+
+		}
+
+		public void Start(object arg0)
+		{
+		}
+
+		public void Stop(object arg0)
+		{
+		}
+
+
+		[Flags]
+		public enum ActivationFlags
+		{
+			None = 0,
+			Available = 1 << 0,
+			Requested = 1 << 1,
+		}
 	}
 }

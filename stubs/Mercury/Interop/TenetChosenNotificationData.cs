@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int LeaderIndex;
 
-		public object ReligionName;
+		public int ReligionName;
 
 		public Cyrotor.StaticString TenetName;
 

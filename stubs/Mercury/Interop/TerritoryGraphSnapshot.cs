@@ -8,9 +8,30 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data
 		{
+			public int GetTerritoryCenterTileIndex(int arg0)
+		{
+			return default(int);
 		}
 
-		public static object ActivationFlags;
+			public int[] MainNodeIndexPerTerritory;
 
+		}
+
+		public void Start(object arg0)
+		{
+		}
+
+		public void Stop(object arg0)
+		{
+		}
+
+
+		[Flags]
+		public enum ActivationFlags
+		{
+			None = 0,
+			Borders = 1 << 0,
+			Cultural = 1 << 1,
+		}
 	}
 }

@@ -32,7 +32,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int[] TileIndexes;
 
-		public object VisualCenter;
+		public Cyrotor.Mercury.WorldPosition VisualCenter;
 
 	}
 }

@@ -12,11 +12,11 @@ namespace Cyrotor.Mercury.Interop
 
 		public uint Flags;
 
-		public object NodeIndex;
+		public int NodeIndex;
 
 		public int NumberOfTradeRoads;
 
-		public object TerritoryIndex;
+		public int TerritoryIndex;
 
 		public int[] TradeRoadIndexes;
 

@@ -19,6 +19,11 @@ namespace Cyrotor.Mercury.Interop
 			return default(byte);
 		}
 
+		public byte GetNaturalWonderDirection()
+		{
+			return default(byte);
+		}
+
 		public bool HasNaturalWonder()
 		{
 			return default(bool);

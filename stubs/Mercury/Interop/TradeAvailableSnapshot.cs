@@ -12,6 +12,11 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.Mercury.Interop.AvailableTradeRoadInfo[] CurrentEmpireAvailableTradeRoad;
 
+			public int GetAvailableTradeIndexAt(int arg0)
+		{
+			return default(int);
+		}
+
 			public float LastAvailableTradeRoadFrame;
 
 			public float LastDistrictInfoFrame;
@@ -23,5 +28,14 @@ namespace Cyrotor.Mercury.Interop
 			public float LastTradeRoadAllocatorFrame;
 
 		}
+
+		public void StartComputeOption(object arg0)
+		{
+		}
+
+		public void StopComputeOption(object arg0)
+		{
+		}
+
 	}
 }

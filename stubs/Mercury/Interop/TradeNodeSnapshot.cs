@@ -12,7 +12,25 @@ namespace Cyrotor.Mercury.Interop
 
 		}
 
-		public static object ActivationFlags;
+		public void Start(object arg0)
+		{
+		}
 
+		public void Stop(object arg0)
+		{
+		}
+
+		public void UpdateEmpireIndexes(int arg0, int arg1)
+		{
+		}
+
+
+		[Flags]
+		public enum ActivationFlags
+		{
+			None = 0,
+			DisplayTradeRoads = 1 << 0,
+			Presentation = 1 << 1,
+		}
 	}
 }

@@ -8,6 +8,10 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data
 		{
+			public void FindTradeRoadInfo(Cyrotor.Mercury.Interop.AvailableTradeRoadInfo arg0)
+		{
+		}
+
 			public Cyrotor.Mercury.Interop.TradeRoadStep[] TradeRoadSteps;
 
 			public object TradeRoads;

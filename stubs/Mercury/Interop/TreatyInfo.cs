@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public object PropositionInfo;
 
-		public object TreatyType;
+		public int TreatyType;
 
 	}
 }

@@ -14,7 +14,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public bool TimerIsRunning;
 
-			public object TimerType;
+			public Cyrotor.Mercury.Interop.TurnTimerTypes TimerType;
 
 			public float TotalTimerTime;
 

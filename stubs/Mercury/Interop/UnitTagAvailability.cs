@@ -8,13 +8,13 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public static object Always;
 
-		public static object Available;
+		public static int Available;
 
-		public static object Cloaked;
+		public static int Cloaked;
 
-		public static object Empowered;
+		public static int Empowered;
 
-		public static object Hidden;
+		public static int Hidden;
 
 	}
 }

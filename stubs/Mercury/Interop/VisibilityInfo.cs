@@ -6,9 +6,17 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct VisibilityInfo
 	{
+		public object DetectionMap;
+
 		public int[] ExplorationMap;
 
+		public int Frame;
+
 		public int[] VisibilityMap;
+
+		public int[] VisibleByPatrolMap;
+
+		public int[] VisionPerRow;
 
 	}
 }

@@ -16,6 +16,10 @@ namespace Cyrotor.Mercury.Sandbox
 
 		public static event System.Action<string> Progress;
 
+		public static void RaiseTicketsFromCallingThread()
+		{
+		}
+
 		public static void RaiseTicketsFromCallingThread(bool arg0)
 		{
 		}

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Simulation
 {
 	public partial struct AStarResults
 	{
-		public void Add(object arg0, Cyrotor.Mercury.FixedPoint arg1, int arg2, object arg3, object arg4)
+		public void Add(int arg0, Cyrotor.Mercury.FixedPoint arg1, int arg2, object arg3, object arg4)
 		{
 		}
 
@@ -18,11 +18,15 @@ namespace Cyrotor.Mercury.Simulation
 		{
 		}
 
+		public void CopyTo(ref Cyrotor.Mercury.Simulation.AStarResults arg0)
+		{
+		}
+
 		public void CopyTo(ref Cyrotor.Mercury.Simulation.AStarResults arg0, int arg1)
 		{
 		}
 
-		public object ResultStatus;
+		public Cyrotor.Mercury.Interop.PathResultStatus ResultStatus;
 
 		public int StepCount;
 

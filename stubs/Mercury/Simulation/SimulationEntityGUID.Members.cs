@@ -6,7 +6,6 @@ namespace Cyrotor.Mercury.Simulation
 {
 	public partial struct SimulationEntityGUID
 	{
-		public object Data;
 
 	}
 }

@@ -1,0 +1,20 @@
+// Stand-in for the game's interop type ArmyCutForestCursorSnapshot.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class ArmyCutForestCursorSnapshot : Snapshot<ArmyCutForestCursorSnapshot.Data>
+	{
+		public partial class Data
+		{
+			public System.Collections.Generic.IList<Cyrotor.Mercury.Interop.AvailableCutForestInfo> AvailableCutForestInfo;
+
+		}
+
+		public void Start(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0)
+		{
+		}
+
+	}
+}

@@ -1,0 +1,23 @@
+// Stand-in for the game's interop type CivilizationSnapshot.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class CivilizationSnapshot : Snapshot<CivilizationSnapshot.Data>
+	{
+		public partial class Data
+		{
+			public Cyrotor.Mercury.Interop.CivilizationInfo CivilizationInfo;
+
+			public int CurrentEraIndex;
+
+			public int EndingEraIndex;
+
+			public Cyrotor.Mercury.FixedPoint FameScore;
+
+			public float StartingEraIndex;
+
+		}
+	}
+}

@@ -1,0 +1,15 @@
+// Stand-in for the game's interop type ExpansionistStealTerritorySnapshot.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class ExpansionistStealTerritorySnapshot : Snapshot<ExpansionistStealTerritorySnapshot.Data>
+	{
+		public partial class Data
+		{
+			public System.Collections.Generic.IList<Cyrotor.Mercury.Interop.ArmyStealTerritoryActionInfo> ArmyStealTerritoryActionsInfos;
+
+		}
+	}
+}

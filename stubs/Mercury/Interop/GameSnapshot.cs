@@ -1,0 +1,193 @@
+// Stand-in for the game's interop type GameSnapshot.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class GameSnapshot : Snapshot<GameSnapshot.Data>
+	{
+		public partial class Data
+		{
+			public object ArmyGoToActionInfo;
+
+			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.ArmyInfo> ArmyInfo;
+
+			public object ArmyMissionInfo;
+
+			public object ArmyPathNode;
+
+			public Cyrotor.Mercury.Interop.ArmyReleaseInfo[] ArmyReleaseInfo;
+
+			public Cyrotor.Mercury.Data.CameraSequenceScopeType CameraSequenceScope;
+
+			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.CollectibleInfo> CollectibleInfo;
+
+			public int CurrentTurn;
+
+			public object DioceseInfo;
+
+			public Cyrotor.Mercury.Interop.DistrictInfo[] DistrictInfo;
+
+			public Cyrotor.Mercury.Interop.EmpireInfo[] EmpireInfo;
+
+			public System.Collections.Generic.IList<Cyrotor.Mercury.Interop.EmpireWideConstructionInfo> EmpireWideConstructionInfo;
+
+			public int EndingEraIndex;
+
+			public object ExtendedInfoPerCollectibleInfoIndex;
+
+			public Cyrotor.StaticString GameSpeedDefinitionName;
+
+			public int GetCollectibleIndexAt(int arg0)
+		{
+			return default(int);
+		}
+
+			public int GetDistrictIndex(ulong arg0)
+		{
+			return default(int);
+		}
+
+			public int GetDistrictIndexAt(object arg0)
+		{
+			return default(int);
+		}
+
+			public int GetIndexForArmy(object arg0)
+		{
+			return default(int);
+		}
+
+			public int GetIndexForArmyAt(int arg0)
+		{
+			return default(int);
+		}
+
+			public int GetIndexForDiocese(int arg0, Cyrotor.Mercury.Simulation.SimulationEntityGUID arg1)
+		{
+			return default(int);
+		}
+
+			public object GetIndexForSettlement(object arg0)
+		{
+			return default(object);
+		}
+
+			public int GetIndexForSquadronAt(int arg0)
+		{
+			return default(int);
+		}
+
+			public int GetNarrativeEventIndexFor(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0)
+		{
+			return default(int);
+		}
+
+			public int GetSettlementIndexAt(int arg0)
+		{
+			return default(int);
+		}
+
+			public int GetTerritoryIndexFor(object arg0)
+		{
+			return default(int);
+		}
+
+			public int GetTerritoryIndexForSettlement(ulong arg0)
+		{
+			return default(int);
+		}
+
+			public object GlobalEraIndex;
+
+			public int IndexOfEmpireWideConstructionAt(int arg0)
+		{
+			return default(int);
+		}
+
+			public int IndexOfNaturalWonderInfo(Cyrotor.StaticString arg0)
+		{
+			return default(int);
+		}
+
+			public bool IsGameplayFogOfWarEnabled;
+
+			public bool IsPresentationFogOfWarEnabled;
+
+			public object LandmarkInfo;
+
+			public Cyrotor.Mercury.Interop.LocalEmpireInfo LocalEmpireInfo;
+
+			public object MercenaryInfo;
+
+			public System.Collections.Generic.IList<Cyrotor.Mercury.Interop.NarrativeEventInfo> NarrativeEventInfo;
+
+			public object NationalProjectInfo;
+
+			public System.Collections.Generic.IList<Cyrotor.Mercury.Interop.NaturalWonderInfo> NaturalWonderInfo;
+
+			public int NumberOfMajorEmpires;
+
+			public int NumberOfMinorEmpires;
+
+			public System.Collections.Generic.IList<Cyrotor.Mercury.Interop.RansackInfo> RansackInfo;
+
+			public object ReligionInfo;
+
+			public Cyrotor.Mercury.Interop.SettlementInfo[] SettlementInfo;
+
+			public Cyrotor.Mercury.Interop.SiegeInfo[] SiegeInfo;
+
+			public Cyrotor.Mercury.Interop.SquadronInfo[] SquadronInfo;
+
+			public Cyrotor.Mercury.Interop.SquadronUnitInfo[] SquadronUnitInfo;
+
+			public int StartingEraIndex;
+
+			public Cyrotor.Mercury.Interop.TerritoryInfo[] TerritoryInfo;
+
+			public Cyrotor.StaticString TimelineDefinitionName;
+
+			public bool TryGetFirstSettlementIndexForMinorFaction(int arg0, out int arg1)
+		{
+			arg1 = default(int);
+			return default(bool);
+		}
+
+			public bool TryGetIndexForArmy(object arg0, out int arg1)
+		{
+			arg1 = default(int);
+			return default(bool);
+		}
+
+			public bool TryGetIndexForArmyRelease(ulong arg0, ref int arg1)
+		{
+			return default(bool);
+		}
+
+			public bool TryGetIndexForSettlement(ulong arg0, out int arg1)
+		{
+			arg1 = default(int);
+			return default(bool);
+		}
+
+			public bool TryGetIndexForSquadron(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0, out int arg1)
+		{
+			arg1 = default(int);
+			return default(bool);
+		}
+
+			public Cyrotor.Mercury.Interop.VisibilityInfo VisibilityInfo;
+
+		}
+
+		public static object CameraSequenceScope;
+
+		public System.Action PresentationDataChanged;
+
+		public void SetFogOfWarEnabled(object arg0)
+		{
+		}
+
+	}
+}

@@ -1,0 +1,15 @@
+// Stand-in for the game's interop type InGameOptionSnapshot.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class InGameOptionSnapshot : Snapshot<InGameOptionSnapshot.Data>
+	{
+		public partial class Data
+		{
+			public Cyrotor.Framework.Session.Metadata[] Metadata;
+
+		}
+	}
+}

@@ -1,0 +1,13 @@
+// Stand-in for the game's interop type LocalToMinorRelationSnapshot.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class LocalToMinorRelationSnapshot : Snapshot<LocalToMinorRelationSnapshot.Data>
+	{
+		public partial class Data
+		{
+		}
+	}
+}

@@ -1,0 +1,17 @@
+// Stand-in for the game's interop type RevolutionImmersiveSnapshot.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class RevolutionImmersiveSnapshot : Snapshot<RevolutionImmersiveSnapshot.Data>
+	{
+		public partial class Data
+		{
+			public int PostRevolutionDuration;
+
+			public int RevolutionDuration;
+
+		}
+	}
+}

@@ -1,0 +1,14 @@
+// Stand-in for the game's interop type TerraformationPlacementCursorSnapshot.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class TerraformationPlacementCursorSnapshot : ConstructiblePlacementCursorSnapshot<PlacementEvaluation>
+	{
+		public void Start(int arg0, Cyrotor.Mercury.Simulation.SimulationEntityGUID arg1, Cyrotor.StaticString arg2, Cyrotor.Mercury.WorldPosition arg3)
+		{
+		}
+
+	}
+}

@@ -1,0 +1,23 @@
+// Stand-in for the game's interop type TutorialSnapshot.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Interop
+{
+	public partial class TutorialSnapshot : Snapshot<TutorialSnapshot.Data>
+	{
+		public partial class Data
+		{
+			public Cyrotor.Mercury.FixedPoint BattleFought;
+
+			public bool HasFoundedOneCity;
+
+			public Cyrotor.Mercury.FixedPoint NumberOfCancelableScientistAffinity;
+
+			public object PathCuriosities;
+
+			public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGUIDForWarmongerAbility;
+
+		}
+	}
+}
