@@ -50,7 +50,7 @@ namespace Cyrotor.Mercury.Overlay
                 SimulationEntityGUID selectedBattleReportGuid = SimulationEntityGUID.Zero;
                 if (Presentation.PresentationCursorController != null)
                 {
-                    BattleReportCursor cursor = Presentation.PresentationCursorController.CurrentCursor as BattleReportCursor;
+                    BattleReportCursor cursor = Presentation.Presentation.PresentationCursorController.CurrentCursor as BattleReportCursor;
                     if (cursor != null)
                     {
                         // The selected GUID was just set to Zero above, so this check never passes

@@ -19,7 +19,7 @@ namespace Cyrotor.Mercury.Overlay
             {
                 // The controller draws inside this window's vertical group, so its layouts have to
                 // stay balanced.
-                Presentation.PresentationCameraSequenceController.OnDraw();
+                Presentation.Presentation.PresentationCameraSequenceController.OnDraw();
             }
             else
             {

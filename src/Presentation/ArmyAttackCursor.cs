@@ -43,7 +43,7 @@ namespace Cyrotor.Mercury.Presentation
         {
             if (EntityGUID.IsValid)
             {
-                PresentationCursorController.ChangeToArmyCursor(EntityGUID);
+                Presentation.PresentationCursorController.ChangeToArmyCursor(EntityGUID);
             }
             else
             {
@@ -140,7 +140,7 @@ namespace Cyrotor.Mercury.Presentation
                     var id = feedbackIds[i];
                     // A local copy is passed by ref, so any change StopFeedback makes to the id is
                     // not written back to the list.
-                    PresentationTileFeedbackController.StopFeedback(ref id, 0f);
+                    Presentation.PresentationTileFeedbackController.StopFeedback(ref id, 0f);
                     feedbackIds.RemoveAt(i);
                     feedbackTileIndexes.RemoveAt(i);
                 }
@@ -152,7 +152,7 @@ namespace Cyrotor.Mercury.Presentation
                 var tileIndex = workingTileList[i];
                 if (!feedbackTileIndexes.Contains(tileIndex))
                 {
-                    var id = PresentationTileFeedbackController.StartFeedback(tileIndex, 0, ref feedbackGroupName, PresentationEntityLevelBuildEnums.TileFeedback.Passage, PresentationTileFeedbackController.OptionsEnum.None, 0);
+                    var id = Presentation.PresentationTileFeedbackController.StartFeedback(tileIndex, 0, ref feedbackGroupName, PresentationEntityLevelBuildEnums.TileFeedback.Passage, PresentationTileFeedbackController.OptionsEnum.None, 0);
                     feedbackIds.Add(id);
                     feedbackTileIndexes.Add(tileIndex);
                 }
@@ -169,7 +169,7 @@ namespace Cyrotor.Mercury.Presentation
             for (int i = 0; i < count; i++)
             {
                 var id = feedbackIds[i];
-                PresentationTileFeedbackController.StopFeedback(ref id, 0f);
+                Presentation.PresentationTileFeedbackController.StopFeedback(ref id, 0f);
             }
             feedbackIds.Clear();
             feedbackTileIndexes.Clear();

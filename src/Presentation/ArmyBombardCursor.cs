@@ -241,7 +241,7 @@ namespace Cyrotor.Mercury.Presentation
 			WorldPosition p = new WorldPosition(tileIndex);
 			// Hidden tiles are rejected before the target list is searched, so a target on a tile
 			// that is not visible is never matched.
-			if (!PresentationVisibilityController.IsTileVisible(p))
+			if (!Presentation.PresentationVisibilityController.IsTileVisible(p))
 			{
 				armyActionFailureFlags = ArmyActionFailureFlags.WorldPositionNotVisible;
 				return false;

@@ -41,7 +41,7 @@ namespace Cyrotor.Mercury.Presentation
 		{
 			if ((UnityEngine.Object)mouseGhostLevelBuildComponent == (UnityEngine.Object)null)
 			{
-				mouseGhostLevelBuildComponent = PresentationEntityMeshController.CreatePresentationLevelBuildComponent("ArmyCursor");
+				mouseGhostLevelBuildComponent = Presentation.PresentationEntityMeshController.CreatePresentationLevelBuildComponent("ArmyCursor");
 				((Component)mouseGhostLevelBuildComponent).gameObject.SetActive(true);
 			}
 			else
@@ -129,7 +129,7 @@ namespace Cyrotor.Mercury.Presentation
 
 		public override void Back()
 		{
-			PresentationCursorController.ChangeToDefaultCursor(true);
+			Presentation.PresentationCursorController.ChangeToDefaultCursor(true);
 		}
 
 		public override void OnClick(MouseButton mouseButton)
@@ -143,14 +143,14 @@ namespace Cyrotor.Mercury.Presentation
 			{
 			case MouseButton.Left:
 			{
-				PresentationEntity validEntityUnderCursor = PresentationCursorController.GetValidEntityUnderCursor();
+				PresentationEntity validEntityUnderCursor = Presentation.PresentationCursorController.GetValidEntityUnderCursor();
 				bool ignoreClickedEntity = PresentationUtils.ShouldIgnoreClickedEntity(validEntityUnderCursor);
 				if ((UnityEngine.Object)validEntityUnderCursor == (UnityEngine.Object)null || ignoreClickedEntity)
 				{
 					Back();
 					break;
 				}
-				PresentationCursorController.SelectFirstTargetUnderMouse();
+				Presentation.PresentationCursorController.SelectFirstTargetUnderMouse();
 				break;
 			}
 			}
@@ -325,40 +325,40 @@ namespace Cyrotor.Mercury.Presentation
 			// Each early exit hides the path and the ghost, so no stale preview stays on screen.
 			if (!Cyrotor.Mercury.Interop.Snapshots.GameSnapshot.Enabled || !Cyrotor.Mercury.Interop.Snapshots.ArmyCursorSnapshot.Enabled || Cyrotor.Mercury.Interop.Snapshots.ArmyCursorSnapshot.PresentationData.EntityGUID != EntityGUID)
 			{
-				PresentationPathfindRenderingController.HidePath();
+				Presentation.PresentationPathfindRenderingController.HidePath();
 				DeactivateGhost();
 				return;
 			}
 			GameSnapshot.Data presentationData = Cyrotor.Mercury.Interop.Snapshots.GameSnapshot.PresentationData;
 			if ((UnityEngine.Object)SelectedPresentationArmy == (UnityEngine.Object)null || SelectedPresentationArmy.PresentationUnit == null || SelectedPresentationArmy.EmpireIndex != presentationData.LocalEmpireInfo.EmpireIndex)
 			{
-				PresentationPathfindRenderingController.HidePath();
+				Presentation.PresentationPathfindRenderingController.HidePath();
 				DeactivateGhost();
 				return;
 			}
 			int armyInfoIndex = Cyrotor.Mercury.Interop.Snapshots.ArmyCursorSnapshot.PresentationData.ArmyInfoIndex;
 			if (armyInfoIndex < 0 || armyInfoIndex >= presentationData.ArmyInfo.Length)
 			{
-				PresentationPathfindRenderingController.HidePath();
+				Presentation.PresentationPathfindRenderingController.HidePath();
 				DeactivateGhost();
 				return;
 			}
 			ref ArmyInfo armyInfo = ref presentationData.ArmyInfo.Data[armyInfoIndex];
 			if (armyInfo.PoolAllocationIndex < 0)
 			{
-				PresentationPathfindRenderingController.HidePath();
+				Presentation.PresentationPathfindRenderingController.HidePath();
 				DeactivateGhost();
 				return;
 			}
 			if (armyInfo.ArmyPathNodeCurrentIndex < 0)
 			{
-				PresentationPathfindRenderingController.HidePath();
+				Presentation.PresentationPathfindRenderingController.HidePath();
 				DeactivateGhost();
 				return;
 			}
 			if (armyInfo.GoToActionIndex < 0)
 			{
-				PresentationPathfindRenderingController.HidePath();
+				Presentation.PresentationPathfindRenderingController.HidePath();
 				DeactivateGhost();
 				return;
 			}
@@ -399,14 +399,14 @@ namespace Cyrotor.Mercury.Presentation
 			// A path of zero or one step is too short to draw.
 			if (simulatedAStarResults.StepCount <= 1)
 			{
-				PresentationPathfindRenderingController.HidePath();
+				Presentation.PresentationPathfindRenderingController.HidePath();
 				DeactivateGhost();
 				return;
 			}
 			TryGetPathActionFromArmyGotoType(out PathArmyAction armyAction, out bool isActionRunning);
-			PresentationPathfindRenderingController.FillVisualPathForPresentationUnitMove(SelectedPresentationArmy, ref simulatedAStarResults, (PathfindType)1);
+			Presentation.PresentationPathfindRenderingController.FillVisualPathForPresentationUnitMove(SelectedPresentationArmy, ref simulatedAStarResults, (PathfindType)1);
 			ApplyActionToCurrentVisualPath(armyAction, ref simulatedAStarResults, isActionRunning);
-			PresentationPathfindRenderingController.UpdateVisualPath();
+			Presentation.PresentationPathfindRenderingController.UpdateVisualPath();
 			// The ghost goes on the last step of the path. For example, with 5 steps it uses
 			// Steps[4].
 			UpdateGhost(armyAction, isActionRunning, simulatedAStarResults.Steps[simulatedAStarResults.StepCount - 1].TileIndex);

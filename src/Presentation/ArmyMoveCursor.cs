@@ -12,11 +12,11 @@ namespace Cyrotor.Mercury.Presentation
 		{
 			if (EntityGUID.IsValid)
 			{
-				PresentationCursorController.ChangeToArmyCursor(EntityGUID);
+				Presentation.PresentationCursorController.ChangeToArmyCursor(EntityGUID);
 			}
 			else
 			{
-				PresentationCursorController.ChangeToDefaultCursor(true);
+				Presentation.PresentationCursorController.ChangeToDefaultCursor(true);
 			}
 		}
 

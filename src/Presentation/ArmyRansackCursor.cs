@@ -35,7 +35,7 @@ namespace Cyrotor.Mercury.Presentation
 
 		protected override void ActivateTutorialDomain()
 		{
-			PresentationTutorialController.SetCursorDomain((TutorialDomain)1048576, SimulationEntityGUID.Zero);
+			Presentation.PresentationTutorialController.SetCursorDomain((TutorialDomain)1048576, SimulationEntityGUID.Zero);
 		}
 
 		protected override void DeactivateCursor()

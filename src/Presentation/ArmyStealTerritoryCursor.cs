@@ -45,7 +45,7 @@ namespace Cyrotor.Mercury.Presentation
 
 		public override void Back()
 		{
-			PresentationCursorController.ChangeToDefaultCursor(true);
+			Presentation.PresentationCursorController.ChangeToDefaultCursor(true);
 		}
 
 		protected override void ActivateCursor(SimulationEntityGUID armyGuid)

@@ -23,7 +23,7 @@ namespace Cyrotor.Mercury.Presentation
 		public override void Back()
 		{
 			DisplayPositionsDebug(false);
-			PresentationCursorController.ChangeToArmyCursor(EntityGUID);
+			Presentation.PresentationCursorController.ChangeToArmyCursor(EntityGUID);
 		}
 
 		public override void OnPositionChanged(WorldPosition newPosition, WorldPosition oldPosition)

@@ -38,12 +38,12 @@ namespace Cyrotor.Mercury.Presentation
 		{
 			this.settlementGUID = settlementGUID;
 			isCurrentPositionValid = false;
-			PresentationEntityFactoryController.SetSelectedSettlement(settlementGUID);
+			Presentation.PresentationEntityFactoryController.SetSelectedSettlement(settlementGUID);
 			// The ghost component is created once and reused across activations; Deactivate only
 			// clears and disables it.
 			if (mouseGhostLevelBuildComponent == null)
 			{
-				mouseGhostLevelBuildComponent = PresentationEntityMeshController.CreatePresentationLevelBuildComponent("ConstructiblePlacementCursor.Ghost");
+				mouseGhostLevelBuildComponent = Presentation.PresentationEntityMeshController.CreatePresentationLevelBuildComponent("ConstructiblePlacementCursor.Ghost");
 				mouseGhostLevelBuildComponent.gameObject.SetActive(true);
 			}
 			// A fixed seed keeps the ghost's look stable between activations.
@@ -73,7 +73,7 @@ namespace Cyrotor.Mercury.Presentation
 		{
 			// Every field is reset so a later Activate cannot inherit the previous definition,
 			// buyout mode or position.
-			PresentationEntityFactoryController.SetSelectedSettlement(SimulationEntityGUID.Zero);
+			Presentation.PresentationEntityFactoryController.SetSelectedSettlement(SimulationEntityGUID.Zero);
 			if (mouseGhostLevelBuildComponent != null)
 			{
 				mouseGhostLevelBuildComponent.Clear();
@@ -92,11 +92,11 @@ namespace Cyrotor.Mercury.Presentation
 		{
 			if (settlementGUID.IsValid)
 			{
-				PresentationCursorController.ChangeToSettlementCursor(settlementGUID);
+				Presentation.PresentationCursorController.ChangeToSettlementCursor(settlementGUID);
 			}
 			else
 			{
-				PresentationCursorController.ChangeToDefaultCursor(true);
+				Presentation.PresentationCursorController.ChangeToDefaultCursor(true);
 			}
 		}
 
@@ -129,7 +129,7 @@ namespace Cyrotor.Mercury.Presentation
 		protected virtual bool StartSendingConstructionOrder(Interop.Order order)
 		{
 			SandboxManager.PostOrder(order);
-			PresentationTutorialController.OnCompletionActionCallback(TutorialCompletionActionType.BuildDistrict, SimulationEntityGUID.Zero, true);
+			Presentation.PresentationTutorialController.OnCompletionActionCallback(TutorialCompletionActionType.BuildDistrict, SimulationEntityGUID.Zero, true);
 			bool isLeftShiftDown = UnityEngine.Input.GetKey(KeyCode.LeftShift);
 			bool isRightShiftDown = UnityEngine.Input.GetKey(KeyCode.RightShift);
 			bool isShiftDown = isLeftShiftDown || isRightShiftDown;
@@ -137,7 +137,7 @@ namespace Cyrotor.Mercury.Presentation
 			// subclass forbids repeating.
 			if (!CanRepeatPlacement || !isShiftDown)
 			{
-				PresentationCursorController.ChangeToSettlementCursor(settlementGUID);
+				Presentation.PresentationCursorController.ChangeToSettlementCursor(settlementGUID);
 			}
 			return true;
 		}

@@ -14,14 +14,14 @@ namespace Cyrotor.Mercury.Presentation
 	{
 		public override void Activate(SimulationEntityGUID simulationEntityGUID)
 		{
-			PresentationCameraController.SetCameraLayerModifier(PresentationCameraController.CameraModifierID.Culture);
-			PresentationTerritoryController.SetTerritoryMode(PresentationTerritoryController.TerritoryModes.Society);
+			Presentation.PresentationCameraController.SetCameraLayerModifier(PresentationCameraController.CameraModifierID.Culture);
+			Presentation.PresentationTerritoryController.SetTerritoryMode(PresentationTerritoryController.TerritoryModes.Society);
 
 			Snapshots.SocietyCursorSnapshot.Start();
 			Snapshots.TerritoryGraphSnapshot.Start(TerritoryGraphSnapshot.ActivationFlags.Cultural);
 
 			// Narration is stopped on entering this mode.
-			PresentationNarratorController.StopAudio();
+			Presentation.PresentationNarratorController.StopAudio();
 
 			base.Activate(simulationEntityGUID);
 		}
@@ -33,8 +33,8 @@ namespace Cyrotor.Mercury.Presentation
 			Snapshots.SocietyCursorSnapshot.Stop();
 			Snapshots.TerritoryGraphSnapshot.Stop(TerritoryGraphSnapshot.ActivationFlags.Cultural);
 
-			PresentationCameraController.SetCameraLayerModifier(PresentationCameraController.CameraModifierID.None);
-			PresentationTerritoryController.SetTerritoryMode(PresentationTerritoryController.TerritoryModes.None);
+			Presentation.PresentationCameraController.SetCameraLayerModifier(PresentationCameraController.CameraModifierID.None);
+			Presentation.PresentationTerritoryController.SetTerritoryMode(PresentationTerritoryController.TerritoryModes.None);
 
 			base.Deactivate();
 		}
@@ -55,7 +55,7 @@ namespace Cyrotor.Mercury.Presentation
 
 		protected override void ActivateTutorialDomain()
 		{
-			PresentationTutorialController.SetCursorDomain(TutorialDomain.Society, SimulationEntityGUID.Zero);
+			Presentation.PresentationTutorialController.SetCursorDomain(TutorialDomain.Society, SimulationEntityGUID.Zero);
 		}
 	}
 }

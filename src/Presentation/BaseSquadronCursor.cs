@@ -180,7 +180,7 @@ namespace Cyrotor.Mercury.Presentation
 
 		private void GoBackToBaseCursorIfNoSelectedUnits()
 		{
-			Cursor currentCursor = PresentationCursorController.CurrentCursor;
+			Cursor currentCursor = Presentation.PresentationCursorController.CurrentCursor;
 			// When no units remain, a sub-cursor such as a strike cursor backs out; the plain
 			// SquadronCursor stays.
 			if (!(currentCursor is SquadronCursor) && SelectedUnitCount <= 0)
@@ -258,7 +258,7 @@ namespace Cyrotor.Mercury.Presentation
 
 		protected override void ActivateTutorialDomain()
 		{
-			PresentationTutorialController.SetCursorDomain(TutorialDomain.Squadron, selectedSquadronGuid);
+			Presentation.PresentationTutorialController.SetCursorDomain(TutorialDomain.Squadron, selectedSquadronGuid);
 		}
 
 		protected virtual void SquadronCursorSnapshot_PresentationDataChanged()
@@ -308,7 +308,7 @@ namespace Cyrotor.Mercury.Presentation
 
 		private void SelectPresentationSquadronIFP()
 		{
-			PresentationSquadron squadron = PresentationEntityFactoryController.GetSquadron(selectedSquadronGuid);
+			PresentationSquadron squadron = Presentation.PresentationEntityFactoryController.GetSquadron(selectedSquadronGuid);
 			// A squadron is only taken once its presentation unit exists, since selection feedback
 			// is shown on it.
 			if (squadron != null && squadron.PresentationUnit != null)

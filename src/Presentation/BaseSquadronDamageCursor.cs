@@ -49,7 +49,7 @@ namespace Cyrotor.Mercury.Presentation
 		public override void Back()
 		{
 			DisplayPositionsDebug(false);
-			PresentationCursorController.ChangeToSquadronCursor(EntityGUID);
+			Presentation.PresentationCursorController.ChangeToSquadronCursor(EntityGUID);
 		}
 
 		public override void OnPositionChanged(WorldPosition newPosition, WorldPosition oldPosition)

@@ -227,7 +227,7 @@ namespace Cyrotor.Mercury.Presentation
 			}
 			else
 			{
-				PresentationCursorController.ChangeToBattleReportCursor(this.BattleGuid);
+				Presentation.PresentationCursorController.ChangeToBattleReportCursor(this.BattleGuid);
 			}
 		}
 
@@ -428,7 +428,7 @@ namespace Cyrotor.Mercury.Presentation
 			Cyrotor.Mercury.WorldPosition worldPosition = new Cyrotor.Mercury.WorldPosition(tileIndex);
 			// A hidden tile fails before the targetable list is searched, and the reason is
 			// written only to the army flag.
-			if (!Cyrotor.Mercury.Presentation.PresentationVisibilityController.IsTileVisible(worldPosition))
+			if (!Cyrotor.Mercury.Presentation.Presentation.PresentationVisibilityController.IsTileVisible(worldPosition))
 			{
 				armyActionFailureFlags = Cyrotor.Mercury.Interop.ArmyActionFailureFlags.InvalidTileNotVisible;
 				return false;

@@ -78,7 +78,7 @@ namespace Cyrotor.Mercury.Presentation
 			}
 			else
 			{
-				PresentationCursorController.ChangeToBattleReportCursor(this.BattleGuid);
+				Presentation.PresentationCursorController.ChangeToBattleReportCursor(this.BattleGuid);
 			}
 		}
 

@@ -66,7 +66,7 @@ namespace Cyrotor.Mercury.Presentation
                 {
                     // Ids for skipped entries are not written; StopTileFeedback stops only ids >=
                     // 0, so callers should fill the array with -1.
-                    feedbackIds[i] = PresentationTileFeedbackController.StartFeedback(feedbackPosition.ToTileIndex(), 0f, ref feedbackGroupName, feedback);
+                    feedbackIds[i] = Presentation.PresentationTileFeedbackController.StartFeedback(feedbackPosition.ToTileIndex(), 0f, ref feedbackGroupName, feedback);
                 }
             }
 
@@ -87,7 +87,7 @@ namespace Cyrotor.Mercury.Presentation
                 if(feedbackId >= 0)
                 {
                     // StopFeedback takes a copy by ref, so the array entry is reset to -1 here.
-                    PresentationTileFeedbackController.StopFeedback(ref feedbackId);
+                    Presentation.PresentationTileFeedbackController.StopFeedback(ref feedbackId);
                     feedbackIds[i] = -1;
                 }
             }
@@ -97,7 +97,7 @@ namespace Cyrotor.Mercury.Presentation
 
         internal static void ArmyBombardCursor_NextAvailableUnitChanged(int remainingUnits)
         {
-            if(PresentationCursorController.CurrentCursor is ArmyBombardCursor)
+            if(Presentation.PresentationCursorController.CurrentCursor is ArmyBombardCursor)
             {
                 UserInstructionWindow.ShowForCursor(TextUtils.Localize("%UserInstructionWindowBombardmentCursorTitle", remainingUnits));
             }
@@ -109,7 +109,7 @@ namespace Cyrotor.Mercury.Presentation
 
         internal static void SquadronMissileStrikeCursor_NextAvailableUnitChanged(int remainingUnits)
         {
-            if(PresentationCursorController.CurrentCursor is SquadronMissileStrikeCursor)
+            if(Presentation.PresentationCursorController.CurrentCursor is SquadronMissileStrikeCursor)
             {
                 UserInstructionWindow.ShowForCursor(TextUtils.Localize("%UserInstructionWindowMissileStrikeCursorTitle", remainingUnits));
             }
@@ -123,7 +123,7 @@ namespace Cyrotor.Mercury.Presentation
         {
             // This checks for SquadronMissileStrikeCursor, so the nuclear text is only shown while
             // that cursor is current.
-            if (PresentationCursorController.CurrentCursor is SquadronMissileStrikeCursor)
+            if (Presentation.PresentationCursorController.CurrentCursor is SquadronMissileStrikeCursor)
             {
                 UserInstructionWindow.ShowForCursor(TextUtils.Localize("%UserInstructionWindowNuclearStrikeCursorTitle", remainingUnits));
             }

@@ -10,10 +10,10 @@ namespace Cyrotor.Mercury.Presentation
 	{
 		protected override void OnActionStart()
 		{
-			int num = PresentationEntityFactoryController.PresentationArmyEntities.Length;
+			int num = Presentation.PresentationEntityFactoryController.PresentationArmyEntities.Length;
 			for (int i = 0; i < num; i++)
 			{
-				PresentationArmy presentationArmy = PresentationEntityFactoryController.PresentationArmyEntities[i];
+				PresentationArmy presentationArmy = Presentation.PresentationEntityFactoryController.PresentationArmyEntities[i];
 				if (!(presentationArmy == null) && presentationArmy.PresentationUnit != null)
 				{
 					presentationArmy.PresentationUnit.ForceVisualStatus(PresentationVisualStatus.Hidden);
@@ -38,10 +38,10 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				return;
 			}
-			int num = PresentationEntityFactoryController.PresentationArmyEntities.Length;
+			int num = Presentation.PresentationEntityFactoryController.PresentationArmyEntities.Length;
 			for (int i = 0; i < num; i++)
 			{
-				PresentationArmy presentationArmy = PresentationEntityFactoryController.PresentationArmyEntities[i];
+				PresentationArmy presentationArmy = Presentation.PresentationEntityFactoryController.PresentationArmyEntities[i];
 				if (!(presentationArmy == null) && presentationArmy.PresentationUnit != null)
 				{
 					presentationArmy.SetHiddenByFlag(hidden: false, PresentationHideFlags.Sequence);

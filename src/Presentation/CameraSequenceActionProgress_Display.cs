@@ -31,7 +31,7 @@ namespace Cyrotor.Mercury.Presentation
 				switch (reference.Type)
 				{
 				case CameraSequenceAction_Display.DisplayType.Frontier:
-					FrontiersWereVisible = PresentationFrontiersController.FrontiersDisplayed;
+					FrontiersWereVisible = Presentation.PresentationFrontiersController.FrontiersDisplayed;
 					// Toggles are called only when the state actually differs, which avoids
 					// redundant display calls.
 					if (FrontiersWereVisible != reference.Display)
@@ -40,14 +40,14 @@ namespace Cyrotor.Mercury.Presentation
 					}
 					break;
 				case CameraSequenceAction_Display.DisplayType.Grid:
-					GridWasVisible = PresentationGridController.GridDisplayed;
+					GridWasVisible = Presentation.PresentationGridController.GridDisplayed;
 					if (GridWasVisible != reference.Display)
 					{
 						PresentationGridController.DisplayGrid(reference.Display);
 					}
 					break;
 				case CameraSequenceAction_Display.DisplayType.Resources:
-					ResourcesWereVisible = PresentationFimsController.IsFimsRendererVisible;
+					ResourcesWereVisible = Presentation.PresentationFimsController.IsFimsRendererVisible;
 					if (ResourcesWereVisible != reference.Display)
 					{
 						PresentationFimsController.SetOverrallFIMS(reference.Display);
@@ -56,10 +56,10 @@ namespace Cyrotor.Mercury.Presentation
 				case CameraSequenceAction_Display.DisplayType.Feedbacks:
 					// Feedbacks and hexagon icons are stored as "visible", so they are the inverse
 					// of the Hide and hidden-feature flags.
-					FeedbacksWereVisible = !PresentationCursorController.PresentationUnitFeedbackHolderManager.Hide;
+					FeedbacksWereVisible = !Presentation.PresentationCursorController.PresentationUnitFeedbackHolderManager.Hide;
 					if (FeedbacksWereVisible != reference.Display)
 					{
-						PresentationCursorController.PresentationUnitFeedbackHolderManager.Hide = !reference.Display;
+						Presentation.PresentationCursorController.PresentationUnitFeedbackHolderManager.Hide = !reference.Display;
 					}
 					break;
 				case CameraSequenceAction_Display.DisplayType.HexagonIcons:
@@ -104,27 +104,27 @@ namespace Cyrotor.Mercury.Presentation
 					// Each overlay is compared with its current state before restoring, so a
 					// change made elsewhere that already matches the saved value triggers no extra
 					// call.
-					if (FrontiersWereVisible != PresentationFrontiersController.FrontiersDisplayed)
+					if (FrontiersWereVisible != Presentation.PresentationFrontiersController.FrontiersDisplayed)
 					{
-						PresentationFrontiersController.DisplayAllFrontiers(FrontiersWereVisible);
+						Presentation.PresentationFrontiersController.DisplayAllFrontiers(FrontiersWereVisible);
 					}
 					break;
 				case CameraSequenceAction_Display.DisplayType.Grid:
-					if (GridWasVisible != PresentationGridController.GridDisplayed)
+					if (GridWasVisible != Presentation.PresentationGridController.GridDisplayed)
 					{
-						PresentationGridController.DisplayGrid(GridWasVisible);
+						Presentation.PresentationGridController.DisplayGrid(GridWasVisible);
 					}
 					break;
 				case CameraSequenceAction_Display.DisplayType.Resources:
-					if (ResourcesWereVisible != PresentationFimsController.IsFimsRendererVisible)
+					if (ResourcesWereVisible != Presentation.PresentationFimsController.IsFimsRendererVisible)
 					{
-						PresentationFimsController.SetOverrallFIMS(ResourcesWereVisible);
+						Presentation.PresentationFimsController.SetOverrallFIMS(ResourcesWereVisible);
 					}
 					break;
 				case CameraSequenceAction_Display.DisplayType.Feedbacks:
-					if (FeedbacksWereVisible != !PresentationCursorController.PresentationUnitFeedbackHolderManager.Hide)
+					if (FeedbacksWereVisible != !Presentation.PresentationCursorController.PresentationUnitFeedbackHolderManager.Hide)
 					{
-						PresentationCursorController.PresentationUnitFeedbackHolderManager.Hide = !FeedbacksWereVisible;
+						Presentation.PresentationCursorController.PresentationUnitFeedbackHolderManager.Hide = !FeedbacksWereVisible;
 					}
 					break;
 				case CameraSequenceAction_Display.DisplayType.HexagonIcons:

@@ -78,7 +78,7 @@ namespace Cyrotor.Mercury.Presentation
 			this.GetFocus(this.action.Focus, out focusTileIndex);
 			// The start and end camera positions share the same focus and zoom. Only the screen
 			// anchor differs, and that is what makes the pan.
-			focusPosition = PresentationWorldController.GetWorldPositionInUnityWorld(focusTileIndex, true);
+			focusPosition = Presentation.PresentationWorldController.GetWorldPositionInUnityWorld(focusTileIndex, true);
 			startCameraPosition = PresentationCameraController.GetTheoricalCameraPosition(this.action.ZoomLevel, Vector3.zero, focusPosition, this.action.StartFocusPositionInScreen);
 			endCameraPosition = PresentationCameraController.GetTheoricalCameraPosition(this.action.ZoomLevel, Vector3.zero, focusPosition, this.action.EndFocusPositionInScreen);
 		}

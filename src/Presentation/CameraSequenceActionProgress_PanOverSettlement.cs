@@ -25,7 +25,7 @@ namespace Cyrotor.Mercury.Presentation
 
         protected override void OnActionStart()
         {
-            this.cameraTransform = PresentationCameraSequenceController.CameraTransform;
+            this.cameraTransform = Presentation.PresentationCameraSequenceController.CameraTransform;
             // Must run before the settlement lookup below, which indexes SettlementInfo with the
             // index found here.
             this.GetSettlement();
@@ -80,7 +80,7 @@ namespace Cyrotor.Mercury.Presentation
                 }
                 j++;
             }
-            Vector3 vector2 = PresentationWorldController.GetWorldPositionInUnityWorld(num, true);
+            Vector3 vector2 = Presentation.PresentationWorldController.GetWorldPositionInUnityWorld(num, true);
             vector2 += vector;
             PresentationCameraController.FocusCameraAt(vector2, this.action.PosOnScreen, this.action.ZoomLevel, 0f);
             this.SecondFocusLaunched = false;
@@ -95,7 +95,7 @@ namespace Cyrotor.Mercury.Presentation
             if (!this.SecondFocusLaunched)
             {
                 this.SecondFocusDelay -= Time.deltaTime;
-                if (!PresentationCameraController.IsFocusing() && this.SecondFocusDelay <= 0f)
+                if (!Presentation.PresentationCameraController.IsFocusing() && this.SecondFocusDelay <= 0f)
                 {
                     int num = -1;
                     // Searches the list from the end, so the tile matches the one found from the
@@ -110,7 +110,7 @@ namespace Cyrotor.Mercury.Presentation
                             break;
                         }
                     }
-                    Vector3 vector = PresentationWorldController.GetWorldPositionInUnityWorld(num, true);
+                    Vector3 vector = Presentation.PresentationWorldController.GetWorldPositionInUnityWorld(num, true);
                     Vector3 vector2 = Vector3.zero;
                     switch (this.action.PanType)
                     {
@@ -128,7 +128,7 @@ namespace Cyrotor.Mercury.Presentation
                             throw new ArgumentOutOfRangeException();
                     }
                     vector += vector2;
-                    float focusDampingDuration = PresentationCameraController.FocusDampingDuration;
+                    float focusDampingDuration = Presentation.PresentationCameraController.FocusDampingDuration;
                     // Expresses the time left after the wait as a multiple of the focus damping
                     // duration. For example, (10 - 2) / 0.5 gives 16.
                     float zoomDampingDuration = (this.action.Duration - this.action.WaitAtStart) / focusDampingDuration;
@@ -151,7 +151,7 @@ namespace Cyrotor.Mercury.Presentation
                 else
                 {
                     int tileIndex = districtInfo3.TileIndex;
-                    Vector3 worldPositionInUnityWorld = PresentationWorldController.GetWorldPositionInUnityWorld(tileIndex, true);
+                    Vector3 worldPositionInUnityWorld = Presentation.PresentationWorldController.GetWorldPositionInUnityWorld(tileIndex, true);
                     bool flag = false;
                     switch (this.action.PanType)
                     {
@@ -173,7 +173,7 @@ namespace Cyrotor.Mercury.Presentation
                     }
                     if (flag)
                     {
-                        PresentationDistrict district = PresentationEntityFactoryController.GetDistrict(districtInfo3.SimulationEntityGUID);
+                        PresentationDistrict district = Presentation.PresentationEntityFactoryController.GetDistrict(districtInfo3.SimulationEntityGUID);
                         if (district != null)
                             district.UpdateFromDistrictInfo(ref districtInfo3, false, false);
 
@@ -201,7 +201,7 @@ namespace Cyrotor.Mercury.Presentation
                 ref DistrictInfo districtInfo2 = ref districtInfo[index];
                 if (districtInfo2.IsAllocated && districtInfo2.PoolAllocationIndex >= 0)
                 {
-                    PresentationDistrict district = PresentationEntityFactoryController.GetDistrict(districtInfo2.SimulationEntityGUID);
+                    PresentationDistrict district = Presentation.PresentationEntityFactoryController.GetDistrict(districtInfo2.SimulationEntityGUID);
                     if (district != null)
                         district.UpdateFromDistrictInfo(ref districtInfo2, false, false);
                 }

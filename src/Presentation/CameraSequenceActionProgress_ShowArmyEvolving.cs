@@ -29,7 +29,7 @@ namespace Cyrotor.Mercury.Presentation
 
         protected override void OnActionStart()
         {
-            this.cameraTransform = PresentationCameraSequenceController.CameraTransform;
+            this.cameraTransform = Presentation.PresentationCameraSequenceController.CameraTransform;
             this.WorkingPoolIndexList.Clear();
             int empireIndex = Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex;
             this.ArmyInfoIndex = -1;
@@ -54,7 +54,7 @@ namespace Cyrotor.Mercury.Presentation
             // Fixed half-second gap between the unit swap and the evolving animation trigger.
             this.AnimDelay = 0.5f;
             
-            PresentationArmy army = PresentationEntityFactoryController.GetArmy(armyInfo3.SimulationEntityGUID);
+            PresentationArmy army = Presentation.PresentationEntityFactoryController.GetArmy(armyInfo3.SimulationEntityGUID);
             if (army != null)
             {
                 PresentationCameraController.FocusCameraAt(army.WorldPosition, this.action.PosOnScreen, this.action.ZoomLevel, 0f);
@@ -78,11 +78,11 @@ namespace Cyrotor.Mercury.Presentation
                 this.FocusDelay -= Time.deltaTime;
                 // The visual swap waits until both the WaitAtStart delay has run out and the
                 // camera has stopped moving.
-                if (!PresentationCameraController.IsFocusing() && this.FocusDelay <= 0f)
+                if (!Presentation.PresentationCameraController.IsFocusing() && this.FocusDelay <= 0f)
                 {
                     this.FocusFinished = true;
                     ArmyInfo armyInfo3 = Snapshots.GameSnapshot.PresentationData.ArmyInfo.Data[this.ArmyInfoIndex];
-                    PresentationArmy army = PresentationEntityFactoryController.GetArmy(armyInfo3.SimulationEntityGUID);
+                    PresentationArmy army = Presentation.PresentationEntityFactoryController.GetArmy(armyInfo3.SimulationEntityGUID);
                     if (army != null)
                     {
                         if (army.PresentationUnit != null)
@@ -112,7 +112,7 @@ namespace Cyrotor.Mercury.Presentation
                     this.AnimLaunched = true;
                     
                     ArmyInfo armyInfo3 = Snapshots.GameSnapshot.PresentationData.ArmyInfo.Data[this.ArmyInfoIndex];
-                    PresentationArmy army = PresentationEntityFactoryController.GetArmy(armyInfo3.SimulationEntityGUID);
+                    PresentationArmy army = Presentation.PresentationEntityFactoryController.GetArmy(armyInfo3.SimulationEntityGUID);
                     if (army != null)
                     {
                         if (army.PresentationUnit != null)

@@ -83,7 +83,7 @@ namespace Cyrotor.Mercury.Presentation
                 numBombDone++;
                 ref NuclearStrikeInfo nuclearStrikeInfo = ref Snapshots.NuclearStrikeSnapshot.PresentationData.NuclearStrikes.Data[nuclearBombingData.NuclearStrikeIndex];
 
-                nuclearBombingData.NuclearStrikeFeedbackIndex = PresentationTileFeedbackController.StartFeedback(nuclearStrikeInfo.TargetTileIndex, 0f, ref nuclearStrikeFeedbackName, PresentationEntityLevelBuildEnums.TileFeedback.NuclearStrike, 0, 0);
+                nuclearBombingData.NuclearStrikeFeedbackIndex = Presentation.PresentationTileFeedbackController.StartFeedback(nuclearStrikeInfo.TargetTileIndex, 0f, ref nuclearStrikeFeedbackName, PresentationEntityLevelBuildEnums.TileFeedback.NuclearStrike, 0, 0);
 
                 int[] tileIndices;
                 int numTileIndices = 1;
@@ -103,7 +103,7 @@ namespace Cyrotor.Mercury.Presentation
 
                 // Districts
                 DistrictInfo[] districtInfos = Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.DistrictInfo.Data;
-                PresentationEntityAccess<PresentationDistrict>.EntityAccess[] districtEntities = PresentationEntityFactoryController.DistrictPresentationEntities;
+                PresentationEntityAccess<PresentationDistrict>.EntityAccess[] districtEntities = Presentation.PresentationEntityFactoryController.DistrictPresentationEntities;
                 for (int j = 0; j < districtEntities.Length; j++)
                 {
                     ref PresentationEntityAccess<PresentationDistrict>.EntityAccess districtEntity = ref districtEntities[j];
@@ -121,7 +121,7 @@ namespace Cyrotor.Mercury.Presentation
                         {
                             if (presentationDistrict.SettlementGUID != 0)
                             {
-                                PresentationSettlement presentationSettlement = PresentationEntityFactoryController.GetPresentationSettlement((ulong)presentationDistrict.SettlementGUID);
+                                PresentationSettlement presentationSettlement = Presentation.PresentationEntityFactoryController.GetPresentationSettlement((ulong)presentationDistrict.SettlementGUID);
                                 presentationSettlement?.UnregisterDistrict(presentationDistrict);
                             }
                             districtEntity.ReleaseEntity(PresentationEntity.ReleasePolicy.Default, false);
@@ -135,7 +135,7 @@ namespace Cyrotor.Mercury.Presentation
 
                 // Constructions
                 ConstructionInfo[] constructionsInfos = Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.ConstructionInfo.Data;
-                PresentationEntityAccess<PresentationConstruction>.EntityAccess[] constructionEntities = PresentationEntityFactoryController.PresentationConstructionEntities;
+                PresentationEntityAccess<PresentationConstruction>.EntityAccess[] constructionEntities = Presentation.PresentationEntityFactoryController.PresentationConstructionEntities;
                 for (int k = 0; k < constructionEntities.Length; k++)
                 {
                     ref PresentationEntityAccess<PresentationConstruction>.EntityAccess constructionEntity = ref constructionEntities[k];
@@ -159,7 +159,7 @@ namespace Cyrotor.Mercury.Presentation
                 }
 
                 // Units
-                PresentationArmy[] armyEntities = PresentationEntityFactoryController.PresentationArmyEntities;
+                PresentationArmy[] armyEntities = Presentation.PresentationEntityFactoryController.PresentationArmyEntities;
                 foreach (PresentationArmy presentationArmy in armyEntities)
                 {
                     if (presentationArmy == null)
@@ -173,7 +173,7 @@ namespace Cyrotor.Mercury.Presentation
                     presentationArmy.TriggerPawnRelease(ReleaseType.HealthZero);
                 }
 
-                PresentationCameraSequenceController.RefreshTileInfoSelection(tileIndices, numTileIndices);
+                Presentation.PresentationCameraSequenceController.RefreshTileInfoSelection(tileIndices, numTileIndices);
 
                 // When showing one strike at a time, the sequence ends right away if the strike
                 // neither involves the local empire nor is flagged as concerning it.
@@ -212,9 +212,9 @@ namespace Cyrotor.Mercury.Presentation
             for (int i = 0; i < this.nuclearStrikeToShowCount; i++)
             {
                 // Stops each started feedback, then any remaining feedback of the same name.
-                PresentationTileFeedbackController.StopFeedback(ref this.nuclearStrikeToShow[i].NuclearStrikeFeedbackIndex);
+                Presentation.PresentationTileFeedbackController.StopFeedback(ref this.nuclearStrikeToShow[i].NuclearStrikeFeedbackIndex);
             }
-            PresentationTileFeedbackController.Stop(ref nuclearStrikeFeedbackName);
+            Presentation.PresentationTileFeedbackController.Stop(ref nuclearStrikeFeedbackName);
         }
     }
 }

@@ -37,14 +37,14 @@ namespace Cyrotor.Mercury.Presentation
                 }
                 else
                 {
-                    this.nuclearStrikeFeedback[i] = PresentationTileFeedbackController.StartFeedback(presentationAirStrike.TargetPosition.ToTileIndex(), 0f, ref nuclearStrikeWarmUpFeedbackName, PresentationEntityLevelBuildEnums.TileFeedback.NuclearStrikeWarmUp, PresentationTileFeedbackController.OptionsEnum.None, 0);
+                    this.nuclearStrikeFeedback[i] = Presentation.PresentationTileFeedbackController.StartFeedback(presentationAirStrike.TargetPosition.ToTileIndex(), 0f, ref nuclearStrikeWarmUpFeedbackName, PresentationEntityLevelBuildEnums.TileFeedback.NuclearStrikeWarmUp, PresentationTileFeedbackController.OptionsEnum.None, 0);
 
                     // Only the first visible launcher gets the camera. Every other strike skips
                     // its missile take-off animation.
-                    if (!focusLaunched && PresentationVisibilityController.IsTileVisible(presentationAirStrike.AttackerPosition))
+                    if (!focusLaunched && Presentation.PresentationVisibilityController.IsTileVisible(presentationAirStrike.AttackerPosition))
                     {
                         focusLaunched = true;
-                        float focusDampingDuration = PresentationCameraController.ZoomDampingDuration;
+                        float focusDampingDuration = Presentation.PresentationCameraController.ZoomDampingDuration;
                         // Zoom duration expressed as a multiple of the camera's zoom damping
                         // duration.
                         float dampingTime = action.ZoomDuration / focusDampingDuration;
@@ -77,9 +77,9 @@ namespace Cyrotor.Mercury.Presentation
             int nuclearFeedbackCount = this.nuclearStrikeFeedbackCount;
             for (int i = 0; i < nuclearFeedbackCount; i++)
             {
-                PresentationTileFeedbackController.StopFeedback(ref this.nuclearStrikeFeedback[i]);
+                Presentation.PresentationTileFeedbackController.StopFeedback(ref this.nuclearStrikeFeedback[i]);
             }
-            PresentationTileFeedbackController.Stop(ref nuclearStrikeWarmUpFeedbackName);
+            Presentation.PresentationTileFeedbackController.Stop(ref nuclearStrikeWarmUpFeedbackName);
         }
     }
 }

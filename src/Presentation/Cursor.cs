@@ -69,7 +69,7 @@ namespace Cyrotor.Mercury.Presentation
         /// </summary>
         public virtual void Activate(SimulationEntityGUID simulationEntityGUID)
         {
-            this.worldPosition = this.lastWorldPosition = PresentationCursorController.CurrentHighlightedPosition;
+            this.worldPosition = this.lastWorldPosition = Presentation.PresentationCursorController.CurrentHighlightedPosition;
 
             this.ActivateTutorialDomain();
         }
@@ -96,7 +96,7 @@ namespace Cyrotor.Mercury.Presentation
             }
             else if (mouseButton == MouseButton.Left)
             {
-                PresentationCursorController.SelectFirstTargetUnderMouse();
+                Presentation.PresentationCursorController.SelectFirstTargetUnderMouse();
             }
         }
 
@@ -143,14 +143,14 @@ namespace Cyrotor.Mercury.Presentation
         /// </summary>
         public virtual void Update()
         {
-            var entity = PresentationCursorController.GetFirstTargetUnderMouse();
+            var entity = Presentation.PresentationCursorController.GetFirstTargetUnderMouse();
             if (entity != null && entity.CanShowHoveredFeedback)
             {
-                PresentationCursorController.PresentationUnitFeedbackHolderManager.SetHoveredByCursor(entity);
+                Presentation.PresentationCursorController.PresentationUnitFeedbackHolderManager.SetHoveredByCursor(entity);
             }
             else
             {
-                PresentationCursorController.PresentationUnitFeedbackHolderManager.SetHoveredByCursor(null);
+                Presentation.PresentationCursorController.PresentationUnitFeedbackHolderManager.SetHoveredByCursor(null);
             }
         }
 

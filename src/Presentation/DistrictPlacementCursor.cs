@@ -44,14 +44,14 @@ namespace Cyrotor.Mercury.Presentation
             Snapshots.SettlementCursorSnapshot.Start(settlementGUID);
             Snapshots.AffinityPanelSnapshot.SelectSettlement(settlementGUID);
 
-            WorldPosition worldPosition = PresentationCursorController.CurrentHighlightedPosition;
+            WorldPosition worldPosition = Presentation.PresentationCursorController.CurrentHighlightedPosition;
             Snapshots.DistrictPlacementCursorSnapshot.Start(localEmpireIndex, settlementGUID, DistrictToEvaluate, worldPosition);
 
             // Unsubscribed in Deactivate; keep the two in step or updates pile up across
             // activations.
             Snapshots.DistrictPlacementCursorSnapshot.PresentationDataChanged += this.OnPresentationDataChanged;
-            PresentationFimsController.StartDistrictPlacementFims(settlementGUID);
-            PresentationFrontiersController.OnSettlementLockedByCursor(settlementGUID);
+            Presentation.PresentationFimsController.StartDistrictPlacementFims(settlementGUID);
+            Presentation.PresentationFrontiersController.OnSettlementLockedByCursor(settlementGUID);
             // The base call comes last, once every snapshot and the subscription are set up.
             base.Activate(settlementGUID);
         }
@@ -59,8 +59,8 @@ namespace Cyrotor.Mercury.Presentation
         public override void Deactivate()
         {
             // Undo Activate's steps before the base call.
-            PresentationFrontiersController.OnSettlementUnlockedByCursor();
-            PresentationFimsController.StopDistrictPlacementFIMS();
+            Presentation.PresentationFrontiersController.OnSettlementUnlockedByCursor();
+            Presentation.PresentationFimsController.StopDistrictPlacementFIMS();
 
             Snapshots.AffinityPanelSnapshot.SelectSettlement(SimulationEntityGUID.Zero);
             Snapshots.SettlementCursorSnapshot.Stop();
@@ -104,7 +104,7 @@ namespace Cyrotor.Mercury.Presentation
                     // it goes back to the settlement cursor.
                     if (!this.CanRepeatPlacement || !isShiftHeld)
                     {
-                        PresentationCursorController.ChangeToSettlementCursor(this.settlementGUID);
+                        Presentation.PresentationCursorController.ChangeToSettlementCursor(this.settlementGUID);
                     }
                     // God mode skips condition checks and the normal order path.
                     return;
@@ -188,7 +188,7 @@ namespace Cyrotor.Mercury.Presentation
 
         protected override void ActivateTutorialDomain()
         {
-            PresentationTutorialController.SetCursorDomain(
+            Presentation.PresentationTutorialController.SetCursorDomain(
                 Mercury.Data.Tutorial.TutorialDomain.District_Placement, this.settlementGUID);
         }
 

@@ -121,7 +121,7 @@ namespace Cyrotor.Mercury.Presentation
 
         public override void Back()
         {
-            PresentationCursorController.ChangeToDefaultCursor(true);
+            Presentation.PresentationCursorController.ChangeToDefaultCursor(true);
         }
 
         public override void OnClick(MouseButton mouseButton)
@@ -201,7 +201,7 @@ namespace Cyrotor.Mercury.Presentation
 
         protected override void ActivateTutorialDomain()
         {
-            PresentationTutorialController.SetCursorDomain(Cyrotor.Mercury.Data.Tutorial.TutorialDomain.Camera, SimulationEntityGUID.Zero);
+            Presentation.PresentationTutorialController.SetCursorDomain(Cyrotor.Mercury.Data.Tutorial.TutorialDomain.Camera, SimulationEntityGUID.Zero);
         }
 
         private void StartEditing()

@@ -41,7 +41,7 @@ namespace Cyrotor.Mercury.Presentation
             int empireIndex = Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex;
             Snapshots.SettlementCursorSnapshot.Start(settlementGUID);
 
-            WorldPosition worldPosition = PresentationCursorController.CurrentHighlightedPosition;
+            WorldPosition worldPosition = Presentation.PresentationCursorController.CurrentHighlightedPosition;
             Snapshots.EmpireWideConstructionPlacementCursorSnapshot.Start(empireIndex, settlementGUID, this.ConstructibleDefinitionName, worldPosition);
 
             Snapshots.EmpireWideConstructionPlacementCursorSnapshot.PresentationDataChanged += this.OnPresentationDataChanged;
@@ -57,7 +57,7 @@ namespace Cyrotor.Mercury.Presentation
                 this.terrainDebuggingService.DisplayDebugLayer(this.debugLayerId);
             }
 
-            PresentationFimsController.StartEmpireWideConstructionFIMS();
+            Presentation.PresentationFimsController.StartEmpireWideConstructionFIMS();
 
             base.Activate(settlementGUID);
         }
@@ -76,7 +76,7 @@ namespace Cyrotor.Mercury.Presentation
                 this.debugLayerId = -1;
             }
 
-            PresentationFimsController.StopEmpireWideConstructionFIMS();
+            Presentation.PresentationFimsController.StopEmpireWideConstructionFIMS();
 
             base.Deactivate();
         }
@@ -85,13 +85,13 @@ namespace Cyrotor.Mercury.Presentation
         {
             if (this.settlementGUID.IsValid)
             {
-                PresentationCursorController.ChangeToSettlementCursor(this.settlementGUID);
+                Presentation.PresentationCursorController.ChangeToSettlementCursor(this.settlementGUID);
                 // Cleared after the switch so a second Back falls through to the default cursor.
                 this.settlementGUID = SimulationEntityGUID.Zero;
             }
             else
             {
-                PresentationCursorController.ChangeToDefaultCursor(true);
+                Presentation.PresentationCursorController.ChangeToDefaultCursor(true);
             }
         }
 
@@ -122,7 +122,7 @@ namespace Cyrotor.Mercury.Presentation
 
         protected override void ActivateTutorialDomain()
         {
-            PresentationTutorialController.SetCursorDomain(Cyrotor.Mercury.Data.Tutorial.TutorialDomain.Settlement, this.settlementGUID);
+            Presentation.PresentationTutorialController.SetCursorDomain(Cyrotor.Mercury.Data.Tutorial.TutorialDomain.Settlement, this.settlementGUID);
         }
 
         protected override void OnPresentationDataChanged()

@@ -48,14 +48,14 @@ namespace Cyrotor.Mercury.Presentation
 
         public override void Back()
         {
-            PresentationCursorController.ChangeToDefaultCursor(true);
+            Presentation.PresentationCursorController.ChangeToDefaultCursor(true);
         }
 
         public override void OnClick(MouseButton mouseButton)
         {
             if (mouseButton == MouseButton.Left)
             {
-                GameEntityView entityView = PresentationCursorController.GetValidEntityUnderCursor();
+                GameEntityView entityView = Presentation.PresentationCursorController.GetValidEntityUnderCursor();
                 // A left click on nothing leaves the cursor rather than passing the click on.
                 if (entityView == null)
                 {
@@ -69,7 +69,7 @@ namespace Cyrotor.Mercury.Presentation
 
         protected override void ActivateTutorialDomain()
         {
-            PresentationTutorialController.SetCursorDomain(TutorialDomain.Camera, SimulationEntityGUID.Zero);
+            Presentation.PresentationTutorialController.SetCursorDomain(TutorialDomain.Camera, SimulationEntityGUID.Zero);
         }
 
         [Cyrotor.Graphics.RenderContext.RenderContextAttribute]
@@ -102,7 +102,7 @@ namespace Cyrotor.Mercury.Presentation
                 // The list is sorted, so entry 0 is the camp the camera goes to.
                 ref AvailableGiveCampInfo givecampInfo = ref data.LocalEmpireSortedGiveCampInfo.Data[0];
                 ref SettlementInfo settlementInfo = ref Snapshots.GameSnapshot.PresentationData.SettlementInfo.Data[givecampInfo.SettlementInfoIndex];
-                PresentationCameraController.CenterCameraAt(settlementInfo.TileIndex);
+                Presentation.PresentationCameraController.CenterCameraAt(settlementInfo.TileIndex);
             }
 
             this.firstDataChanged = false;

@@ -184,7 +184,7 @@ namespace Cyrotor.Mercury.Presentation
 
 		protected override float GetDelayDuration()
 		{
-			Vector2 vector2 = ((ownerPawn.AnimationMetaState == AnimationMetaState.Safe) ? PresentationChoreographyController.IdleAltTimerRangeSafe : PresentationChoreographyController.IdleAltTimerRangeNotSafe);
+			Vector2 vector2 = ((ownerPawn.AnimationMetaState == AnimationMetaState.Safe) ? Presentation.PresentationChoreographyController.IdleAltTimerRangeSafe : Presentation.PresentationChoreographyController.IdleAltTimerRangeNotSafe);
 			if (ownerPawn.AnimationMetaState != AnimationMetaState.Safe && ownerPawn.CoordinationUnitValues.UseDisciplinedVariation)
 			{
 				// Disciplined units wait three times longer between alt idles when not safe, e.g.

@@ -124,7 +124,7 @@ namespace Cyrotor.Mercury.Presentation
             SmoothPoints.Clear();
             SmoothPoints.AddRange(movement.SmoothPoints);
             Vector3 centerPosition = ownerPawn.Transform.position;
-            PresentationWorldController.UnifyPositionsCyclicity(centerPosition, SmoothPoints);
+            Presentation.PresentationWorldController.UnifyPositionsCyclicity(centerPosition, SmoothPoints);
             MovementType = movement.MovementType;
             speedPercentage = movement.SpeedPercentage;
             additionalDelayPerRow = movement.AdditionalDelayPerRow;
@@ -172,7 +172,7 @@ namespace Cyrotor.Mercury.Presentation
             AddAllStepsCompletedDelegate(uponCompletion);
             SmoothPoints.AddRange(newPoints);
             Vector3 centerPosition = ownerPawn.Transform.position;
-            PresentationWorldController.UnifyPositionsCyclicity(centerPosition, SmoothPoints);
+            Presentation.PresentationWorldController.UnifyPositionsCyclicity(centerPosition, SmoothPoints);
             finalLookAtTarget = forcedFinalLookAtTarget;
             finalAngle = forcedFinalAngle;
             this.smoothMergePath = smoothMergePath;
@@ -217,7 +217,7 @@ namespace Cyrotor.Mercury.Presentation
             SmoothPoints.Clear();
             SmoothPoints.AddRange(newPoints);
             Vector3 centerPosition = ownerPawn.Transform.position;
-            PresentationWorldController.UnifyPositionsCyclicity(centerPosition, SmoothPoints);
+            Presentation.PresentationWorldController.UnifyPositionsCyclicity(centerPosition, SmoothPoints);
             finalAngle = forcedFinalAngle;
             finalLookAtTarget = null;
             ApplyPathModification(PathModificationType.Overwrite);
@@ -243,7 +243,7 @@ namespace Cyrotor.Mercury.Presentation
             this.neutralBanking = neutralBanking;
             if (this.neutralBanking)
             {
-                neutralBankingDuration = PresentationChoreographyController.NeutralBankingDuration;
+                neutralBankingDuration = Presentation.PresentationChoreographyController.NeutralBankingDuration;
                 neutralBankingProgress = 0f;
                 neutralBankingPreviousValue = subPawns[0].PawnAnimator.GetFloat(AnimationVariableNames.Banking);
             }
@@ -457,7 +457,7 @@ namespace Cyrotor.Mercury.Presentation
                 bool flag = fsm.forceFastSteps || fsm.ownerPawn.IsCharging;
                 // The animation frame is randomized so figures do not move in sync, except when a
                 // charge blend is running or a short fast move follows on.
-                if (!fsm.blendToCharge && (!flag || fsm.TotalPathLength > PresentationChoreographyController.ChargeBlendDistance))
+                if (!fsm.blendToCharge && (!flag || fsm.TotalPathLength > Presentation.PresentationChoreographyController.ChargeBlendDistance))
                 {
                     fsm.ownerPawn.RandomizeCurrentAnimationFrame();
                 }
@@ -566,7 +566,7 @@ namespace Cyrotor.Mercury.Presentation
                     if (!doFasterRotation)
                     {
                         float value = Mathf.Abs(Mathf.DeltaAngle(transform.eulerAngles.y, num3));
-                        turnSpeedMultiplier = PresentationChoreographyController.SpeedMultiplierByDeltaAngle.Evaluate(value);
+                        turnSpeedMultiplier = Presentation.PresentationChoreographyController.SpeedMultiplierByDeltaAngle.Evaluate(value);
                     }
                 }
                 transform.eulerAngles = Vector3.up * num3;
@@ -598,7 +598,7 @@ namespace Cyrotor.Mercury.Presentation
             // Stops the animation early once the remaining time at the current animation speed
             // drops under the foresight duration, so figures settle into idle as they arrive;
             // ignoreAnimation then freezes further animation updates for this run.
-            if (!ignoreAnimation && !ownerPawn.IsCharging && animationSpeed > 0f && animationSpeed * TotalPathLength * (1f - TotalPathProgressionPercent) < PresentationChoreographyController.StopForesightDuration)
+            if (!ignoreAnimation && !ownerPawn.IsCharging && animationSpeed > 0f && animationSpeed * TotalPathLength * (1f - TotalPathProgressionPercent) < Presentation.PresentationChoreographyController.StopForesightDuration)
             {
                 StopMovement();
                 ignoreAnimation = true;
@@ -675,7 +675,7 @@ namespace Cyrotor.Mercury.Presentation
             }
             else
             {
-                if (PresentationChoreographyController.UseSegmentDeltaAngle)
+                if (Presentation.PresentationChoreographyController.UseSegmentDeltaAngle)
                 {
                     angleEnd = angleStart + segmentInfo.DeltaAngle;
                 }
@@ -724,22 +724,22 @@ namespace Cyrotor.Mercury.Presentation
             }
             else
             {
-                float num2 = PresentationChoreographyController.BankingMaximumAngle;
+                float num2 = Presentation.PresentationChoreographyController.BankingMaximumAngle;
                 if (ownerPawn.PresentationUnit.IsAerial)
                 {
-                    num2 = PresentationChoreographyController.AerialBankingMaximumAngle;
+                    num2 = Presentation.PresentationChoreographyController.AerialBankingMaximumAngle;
                 }
                 // Maps the turn to a 0..1 banking value with 0.5 as level, e.g. a turn of half the
                 // maximum angle gives 0.25 / 2 + 0.5 = 0.75; larger turns clamp at 0 or 1.
                 bankingEnd = num / num2;
                 bankingEnd = Mathf.Clamp01(bankingEnd / 2f + 0.5f);
-                float num3 = PresentationChoreographyController.BendingMaximumAngle;
-                bendingEnd = num * PresentationChoreographyController.BendingFactor;
+                float num3 = Presentation.PresentationChoreographyController.BendingMaximumAngle;
+                bendingEnd = num * Presentation.PresentationChoreographyController.BendingFactor;
                 bendingEnd = Mathf.Clamp(bendingEnd, 0f - num3, num3);
             }
             // Face-off ends once the figure has travelled the return distance; the meta state is
             // switched back to safe and OnFaceOffEnded restores run speed.
-            if (doFaceOff && currentDistanceTraveled > PresentationChoreographyController.ReturnTrajectoryFaceOffDistance)
+            if (doFaceOff && currentDistanceTraveled > Presentation.PresentationChoreographyController.ReturnTrajectoryFaceOffDistance)
             {
                 doFaceOff = false;
                 doFasterRotation = true;
@@ -1024,7 +1024,7 @@ namespace Cyrotor.Mercury.Presentation
                         // Smooths only the points after the current segment so the part being
                         // walked does not shift under the figure.
                         List<Vector3> range = SmoothPoints.GetRange(currentSegmentIndex + 1, SmoothPoints.Count - currentSegmentIndex - 1);
-                        PresentationChoreographyController.SmoothCurve(range, -1f);
+                        Presentation.PresentationChoreographyController.SmoothCurve(range, -1f);
                         SmoothPoints.RemoveRange(currentSegmentIndex + 1, SmoothPoints.Count - currentSegmentIndex - 1);
                         SmoothPoints.AddRange(range);
                     }

@@ -262,7 +262,7 @@ namespace Cyrotor.Mercury.Presentation
 			Vector3 position3 = this.pawn.Transform.position;
 			// Unifying happens before smoothing, so the curve and the speed computed from it use
 			// the unified points.
-			PresentationWorldController.UnifyPositionsCyclicity(position3, this.attackPath);
+			Presentation.PresentationWorldController.UnifyPositionsCyclicity(position3, this.attackPath);
 			PresentationChoreographyController.SmoothCurve(this.attackPath, 0f - 1f);
 			if (this.movementType == UnitMovementType.Move)
 			{
@@ -324,7 +324,7 @@ namespace Cyrotor.Mercury.Presentation
 				this.attackPath.Add(position);
 				this.attackPath.Add(position2);
 				Vector3 position3 = this.pawn.Transform.position;
-				PresentationWorldController.UnifyPositionsCyclicity(position3, this.attackPath);
+				Presentation.PresentationWorldController.UnifyPositionsCyclicity(position3, this.attackPath);
 				PresentationChoreographyController.SmoothCurve(this.attackPath, 0f - 1f);
 				this.speedPercentage = PresentationChoreographyController.ComputeSpeedPercentageFromPath(this.attackPath, 0f);
 			}

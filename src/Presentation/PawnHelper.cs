@@ -54,7 +54,7 @@ namespace Cyrotor.Mercury.Presentation
             {
                 var pawn = pawns[i];
                 Vector3 position = pawn.Transform.position;
-                PresentationWorldController.UnifyPositionCyclicity(referencePosition, ref position);
+                Presentation.PresentationWorldController.UnifyPositionCyclicity(referencePosition, ref position);
                 
                 var squareDistance = (referencePosition - position).sqrMagnitude;
                 if (squareDistance < minSquareDistance)
@@ -80,7 +80,7 @@ namespace Cyrotor.Mercury.Presentation
                 if (!pawn.IsDead && (pawn.FormationRow == row || row == -1))
                 {
                     Vector3 position = pawn.Transform.position;
-                    PresentationWorldController.UnifyPositionCyclicity(referencePosition, ref position);
+                    Presentation.PresentationWorldController.UnifyPositionCyclicity(referencePosition, ref position);
                     
                     var squareDistance = (referencePosition - position).sqrMagnitude;
                     if (nearestPawn == null || squareDistance < minSquareDistance)
@@ -110,8 +110,8 @@ namespace Cyrotor.Mercury.Presentation
                 Vector3 positionA = pawnA.Transform.position;
                 Vector3 positionB = pawnB.Transform.position;
 
-                PresentationWorldController.UnifyPositionCyclicity(referencePosition, ref positionA);
-                PresentationWorldController.UnifyPositionCyclicity(referencePosition, ref positionB);
+                Presentation.PresentationWorldController.UnifyPositionCyclicity(referencePosition, ref positionA);
+                Presentation.PresentationWorldController.UnifyPositionCyclicity(referencePosition, ref positionB);
 
                 if (!pawnB.IsDead)
                 {
@@ -139,7 +139,7 @@ namespace Cyrotor.Mercury.Presentation
                 // Distance ignores height: only the pawn position is flattened, so the reference
                 // is expected to be flat already.
                 Vector3 position = Flatten(pawn.Transform.position);
-                PresentationWorldController.UnifyPositionCyclicity(referencePosition, ref position);
+                Presentation.PresentationWorldController.UnifyPositionCyclicity(referencePosition, ref position);
                 float distance = Vector3.Distance(referencePosition, position);
                 if (distance <= maxDistance)
                 {
@@ -165,7 +165,7 @@ namespace Cyrotor.Mercury.Presentation
             for (int i = 0, length = positions.Count; i < length; ++i)
             {
                 Vector3 position = positions[i];
-                PresentationWorldController.UnifyPositionCyclicity(referencePosition, ref position);
+                Presentation.PresentationWorldController.UnifyPositionCyclicity(referencePosition, ref position);
                 
                 var squareDistance = (position - referencePosition).sqrMagnitude;
                 if (nearestPositionIndex == -1 || squareDistance < minSquareDistance)
@@ -321,7 +321,7 @@ namespace Cyrotor.Mercury.Presentation
                 timeToMoveToGetToPoint += segmentInfo.Length * (1 - segmentInfo.CurrentPercentage);
                 
  				Vector3 interceptionPointPotential = segmentInfo.PointEnd + hitOffsetFromPawn;
-                PresentationWorldController.UnifyPositionCyclicity(projectileStartPosition, ref interceptionPointPotential);
+                Presentation.PresentationWorldController.UnifyPositionCyclicity(projectileStartPosition, ref interceptionPointPotential);
 
                 float interceptionTime = Vector3.Distance(projectileStartPosition, interceptionPointPotential) / projectileSpeed;
                 float timeToMoveToGetToPointRemaining = (timeToMoveToGetToPoint / movSpeed);

@@ -388,7 +388,7 @@ namespace Cyrotor.Mercury.Presentation
 
             // The sequencer is advanced after the pawn update, so work the pawn queued this frame
             // is processed in the same frame.
-            PresentationAnimationController.AnimationSequencer.UpdateAnimation();
+            Presentation.PresentationAnimationController.AnimationSequencer.UpdateAnimation();
         }
 
         /// <summary>
@@ -518,7 +518,7 @@ namespace Cyrotor.Mercury.Presentation
             positionBeforeMovement = pawn.Transform.position;
             if(movementPoints == null)
             {
-                float radius = MovementRadius + pawn.HalfRadius + PresentationChoreographyController.MinDistanceForMovement;
+                float radius = MovementRadius + pawn.HalfRadius + Presentation.PresentationChoreographyController.MinDistanceForMovement;
                 // The first point is repeated at the end so the smoothed path closes on itself.
                 movementPoints = new List<Vector3>(8)
                 {
@@ -532,7 +532,7 @@ namespace Cyrotor.Mercury.Presentation
                     positionBeforeMovement + new Vector3(-1,0,-1) * radius, 
                     positionBeforeMovement + new Vector3(0,0,-1) * radius, 
                 };
-                PresentationChoreographyController.SmoothCurve(movementPoints, -1);
+                Presentation.PresentationChoreographyController.SmoothCurve(movementPoints, -1);
             }
 
             // override default arrival behavior
@@ -543,7 +543,7 @@ namespace Cyrotor.Mercury.Presentation
 
             // This flag is static on the choreography controller, so changing it also affects
             // every other user of that controller.
-            PresentationChoreographyController.UseSegmentDeltaAngle = false;
+            Presentation.PresentationChoreographyController.UseSegmentDeltaAngle = false;
             pawn.PresentationUnit.MovementType = MovementType;
             pawn.MovementFSM.Start(ref moveAlongPoints, OnAnimationCompleted);
             pawn.MovementFSM.SetBankingEnable(false, false);

@@ -249,7 +249,7 @@ namespace Cyrotor.Mercury.Presentation
         internal void RefreshVisibility()
         {
             // Refreshes requested before startup allows it are dropped, not queued.
-            if (!PresentationStartupController.AllowVisibilityUpdate)
+            if (!Presentation.PresentationStartupController.AllowVisibilityUpdate)
                 return;
 
             var gameData = Snapshots.GameSnapshot.PresentationData;

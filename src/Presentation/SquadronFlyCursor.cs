@@ -27,7 +27,7 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				Color color = new Color(0f, 0f, 1f, 0.5f);
 				this.terrainDebuggingService.SetHexagonColor(this.debugLayerID, newPosition.ToHexagonOffsetCoords(), color);
-				PresentationEntity squadronAtPosition = PresentationEntityFactoryController.GetSquadronAtPosition(newPosition);
+				PresentationEntity squadronAtPosition = Presentation.PresentationEntityFactoryController.GetSquadronAtPosition(newPosition);
 				if (squadronAtPosition != null)
 				{
 					base.TargetGUID = (SimulationEntityGUID)squadronAtPosition.SimulationEntityGuid;

@@ -198,7 +198,7 @@ namespace Cyrotor.Mercury.Presentation
 			WorldPosition worldPosition = new WorldPosition(tileIndex);
 			// Hidden tiles are rejected even when listed as targets, so the player cannot probe
 			// unseen positions.
-			if (!PresentationVisibilityController.IsTileVisible(worldPosition))
+			if (!Presentation.PresentationVisibilityController.IsTileVisible(worldPosition))
 			{
 				squadronActionFailureFlags = SquadronActionFailureFlags.PositionNotVisible;
 				return false;

@@ -21,7 +21,7 @@ namespace Cyrotor.Mercury.Presentation
             if (IsTargetAtPosition(newPosition.ToTileIndex(), out squadronActionFailureFlags) && squadronActionFailureFlags == (SquadronActionFailureFlags)0)
             {
                 terrainDebuggingService.SetHexagonColor(debugLayerID, newPosition.ToHexagonOffsetCoords(), new UnityEngine.Color(0f, 0f, 1f, 0.5f));
-                PresentationEntity squadronAtPosition = PresentationEntityFactoryController.GetSquadronAtPosition(newPosition);
+                PresentationEntity squadronAtPosition = Presentation.PresentationEntityFactoryController.GetSquadronAtPosition(newPosition);
                 if (squadronAtPosition != null)
                 {
                     TargetGUID = squadronAtPosition.SimulationEntityGuid;

@@ -38,11 +38,11 @@ namespace Cyrotor.Mercury.Presentation
 			int empireIndex = Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex;
 			Snapshots.SettlementCursorSnapshot.Start(settlementGUID);
 			Snapshots.AffinityPanelSnapshot.SelectSettlement(settlementGUID);
-			WorldPosition currentHighlightedPosition = PresentationCursorController.CurrentHighlightedPosition;
+			WorldPosition currentHighlightedPosition = Presentation.PresentationCursorController.CurrentHighlightedPosition;
 			Snapshots.TerraformationPlacementCursorSnapshot.Start(empireIndex, settlementGUID, this.ConstructibleDefinitionName, currentHighlightedPosition);
 			Snapshots.TerraformationPlacementCursorSnapshot.PresentationDataChanged += OnPresentationDataChanged;
-			PresentationFimsController.StartDistrictPlacementFims(settlementGUID);
-			PresentationFrontiersController.OnSettlementLockedByCursor(settlementGUID);
+			Presentation.PresentationFimsController.StartDistrictPlacementFims(settlementGUID);
+			Presentation.PresentationFrontiersController.OnSettlementLockedByCursor(settlementGUID);
 			// The debug service is looked up once and reused across activations.
 			if (this.terrainDebuggingService == null)
 			{
@@ -64,8 +64,8 @@ namespace Cyrotor.Mercury.Presentation
 		/// </summary>
 		public override void Deactivate()
 		{
-			PresentationFrontiersController.OnSettlementUnlockedByCursor();
-			PresentationFimsController.StopDistrictPlacementFIMS();
+			Presentation.PresentationFrontiersController.OnSettlementUnlockedByCursor();
+			Presentation.PresentationFimsController.StopDistrictPlacementFIMS();
 			Snapshots.AffinityPanelSnapshot.SelectSettlement(SimulationEntityGUID.Zero);
 			Snapshots.SettlementCursorSnapshot.Stop();
 			Snapshots.TerraformationPlacementCursorSnapshot.Stop();
@@ -84,7 +84,7 @@ namespace Cyrotor.Mercury.Presentation
 
 		protected override void ActivateTutorialDomain()
 		{
-			PresentationTutorialController.SetCursorDomain(TutorialDomain.CitySelection, this.settlementGUID);
+			Presentation.PresentationTutorialController.SetCursorDomain(TutorialDomain.CitySelection, this.settlementGUID);
 		}
 
 		protected override void OnPresentationDataChanged()

@@ -16,7 +16,7 @@ namespace Cyrotor.Mercury.Presentation
 			SettlementGUID = settlementGUID;
 			Snapshots.AffinityPanelSnapshot.SelectSettlement(settlementGUID);
 			Snapshots.SettlementCursorSnapshot.Start(settlementGUID);
-			PresentationFrontiersController.OnSettlementLockedByCursor(settlementGUID);
+			Presentation.PresentationFrontiersController.OnSettlementLockedByCursor(settlementGUID);
 			base.Activate(settlementGUID);
 		}
 
@@ -25,7 +25,7 @@ namespace Cyrotor.Mercury.Presentation
 			// Base runs first here, the reverse of Activate, while SettlementGUID is still set.
 			base.Deactivate();
 			SettlementGUID = SimulationEntityGUID.Zero;
-			PresentationFrontiersController.OnSettlementUnlockedByCursor();
+			Presentation.PresentationFrontiersController.OnSettlementUnlockedByCursor();
 			Snapshots.AffinityPanelSnapshot.SelectSettlement(SimulationEntityGUID.Zero);
 			Snapshots.SettlementCursorSnapshot.Stop();
 		}
@@ -35,12 +35,12 @@ namespace Cyrotor.Mercury.Presentation
 		/// </summary>
 		public override void Back()
 		{
-			PresentationCursorController.ChangeToSettlementCursor(SettlementGUID);
+			Presentation.PresentationCursorController.ChangeToSettlementCursor(SettlementGUID);
 		}
 
 		protected override void ActivateTutorialDomain()
 		{
-			PresentationTutorialController.SetCursorDomain(TutorialDomain.CityView, SimulationEntityGUID.Zero);
+			Presentation.PresentationTutorialController.SetCursorDomain(TutorialDomain.CityView, SimulationEntityGUID.Zero);
 		}
 	}
 }

@@ -246,10 +246,10 @@ namespace Cyrotor.Mercury.Presentation
                 if (turn < Request.FromTurn) {
                     // A duration of zero shows ownership before FromTurn at once; from FromTurn
                     // onward the default duration animates the change.
-                    PresentationFrontiersController.EmitTerritoryBlob(element.WorldPosition, element.TerritoryIndex, 0.0f);
+                    Presentation.PresentationFrontiersController.EmitTerritoryBlob(element.WorldPosition, element.TerritoryIndex, 0.0f);
                 }
                 else {
-                    PresentationFrontiersController.EmitTerritoryBlob(element.WorldPosition, element.TerritoryIndex);
+                    Presentation.PresentationFrontiersController.EmitTerritoryBlob(element.WorldPosition, element.TerritoryIndex);
                 }
 
                 //feed the timemap events collector so that it reflects the log events played.
@@ -390,13 +390,13 @@ namespace Cyrotor.Mercury.Presentation
             base.Deactivate();
 
             //PresentationVisibilityController Is a controller used to manage the "fog of war" dislay Of the game.
-            PresentationCameraController.SetCameraLayerModifier(PresentationCameraController.CameraModifierID.None);
+            Presentation.PresentationCameraController.SetCameraLayerModifier(PresentationCameraController.CameraModifierID.None);
             // Clearing only the timemap flag leaves any other visibility flags as they were.
-            PresentationVisibilityController.VisibilityBufferMask &= ~PresentationVisibilityController.VisibilityBufferFlags.Timemap; //make sure the presentation controls reflect that...
-            PresentationVisibilityController.RefreshVisibility();
+            Presentation.PresentationVisibilityController.VisibilityBufferMask &= ~PresentationVisibilityController.VisibilityBufferFlags.Timemap; //make sure the presentation controls reflect that...
+            Presentation.PresentationVisibilityController.RefreshVisibility();
             
             //show all the faction frontiers...
-            PresentationFrontiersController.DisplayAllFrontiers(true);
+            Presentation.PresentationFrontiersController.DisplayAllFrontiers(true);
 
             // Dropping the coroutine reference stops Update from running a playback that is still
             // in progress.
@@ -426,7 +426,7 @@ namespace Cyrotor.Mercury.Presentation
         }
         protected override void ActivateTutorialDomain()
         {
-            PresentationTutorialController.SetCursorDomain(TutorialDomain.Timemap, SimulationEntityGUID.Zero);
+            Presentation.PresentationTutorialController.SetCursorDomain(TutorialDomain.Timemap, SimulationEntityGUID.Zero);
         }
         
         private void OnRequestCanceled()
@@ -464,11 +464,11 @@ namespace Cyrotor.Mercury.Presentation
                 yield break;
             }
 
-            PresentationFrontiersController.DisplayAllFrontiers(false);
+            Presentation.PresentationFrontiersController.DisplayAllFrontiers(false);
 
             //this Is required for the in-session exploration of the map to be displayed with the correct values, as seen in the timemap.
-            PresentationCameraController.SetCameraLayerModifier(PresentationCameraController.CameraModifierID.Timemap);
-            PresentationVisibilityController.VisibilityBufferMask |= PresentationVisibilityController.VisibilityBufferFlags.Timemap; //make sure the presentation controls reflect that...
+            Presentation.PresentationCameraController.SetCameraLayerModifier(PresentationCameraController.CameraModifierID.Timemap);
+            Presentation.PresentationVisibilityController.VisibilityBufferMask |= PresentationVisibilityController.VisibilityBufferFlags.Timemap; //make sure the presentation controls reflect that...
 
             Graphics.ReadWriteBuffer1D<Terrain.GPUType.VisibilityEntry> visibilityBuffer = terrainProvider.VisibilityBuffer;
             int visible = WorldMapProviderHelper.VisibilityStatusToInt(VisibilityStatus.Visible);
@@ -594,7 +594,7 @@ namespace Cyrotor.Mercury.Presentation
                                 else {
                                     //after the first request turn...event are updated with a specified delay...
                                     terrainProvider.ApplyVisibilityBuffer();
-                                    fogOfWarRenderer.RevealDurationFactor = PresentationVisibilityController.TimemapRevealDurationFactor;
+                                    fogOfWarRenderer.RevealDurationFactor = Presentation.PresentationVisibilityController.TimemapRevealDurationFactor;
                                     yield return Coroutine.DoWaitForSeconds(timeSlice);
                                 }
                             }

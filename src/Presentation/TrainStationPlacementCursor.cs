@@ -12,7 +12,7 @@ namespace Cyrotor.Mercury.Presentation
         {
             // The snapshot starts at the highlighted position before base activation, and its
             // change handler is attached before the base runs.
-            Snapshots.TrainStationPlacementCursorSnapshot.Start(settlementGUID, PresentationCursorController.CurrentHighlightedPosition);
+            Snapshots.TrainStationPlacementCursorSnapshot.Start(settlementGUID, Presentation.PresentationCursorController.CurrentHighlightedPosition);
             Snapshots.TrainStationPlacementCursorSnapshot.PresentationDataChanged += OnStationDataChanged;
 
             base.Activate(settlementGUID);

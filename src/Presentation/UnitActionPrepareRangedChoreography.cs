@@ -182,7 +182,7 @@ namespace Cyrotor.Mercury.Presentation
 			}
 			if (this.DefenderBattleUnit != null)
 			{
-				int worldAngleBetweenPositions = PresentationWorldController.GetWorldAngleBetweenPositions(this.AttackerBattleUnit.WorldPosition, this.DefenderBattleUnit.WorldPosition);
+				int worldAngleBetweenPositions = Presentation.PresentationWorldController.GetWorldAngleBetweenPositions(this.AttackerBattleUnit.WorldPosition, this.DefenderBattleUnit.WorldPosition);
 				if (this.AttackerBattleUnit.PresentationUnit.FormationAngle == worldAngleBetweenPositions)
 				{
 					return false;
@@ -223,7 +223,7 @@ namespace Cyrotor.Mercury.Presentation
 				{
 					return false;
 				}
-				int worldAngleBetweenPositions = PresentationWorldController.GetWorldAngleBetweenPositions(this.DefenderBattleUnit.WorldPosition, this.AttackerBattleUnit.WorldPosition);
+				int worldAngleBetweenPositions = Presentation.PresentationWorldController.GetWorldAngleBetweenPositions(this.DefenderBattleUnit.WorldPosition, this.AttackerBattleUnit.WorldPosition);
 				if (this.DefenderBattleUnit.PresentationUnit.FormationAngle == worldAngleBetweenPositions)
 				{
 					return false;

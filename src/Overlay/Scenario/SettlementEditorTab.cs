@@ -91,7 +91,7 @@ namespace Cyrotor.Mercury.Overlay.Scenario
 		{
 			// Keeps an active placement cursor in step with the empire picker, so a settlement
 			// placed after switching empires belongs to the new one.
-			if (Presentation.PresentationCursorController.CurrentCursor is EditorSettlementPlacementCursor editorSettlementPlacementCursor)
+			if (Presentation.Presentation.PresentationCursorController.CurrentCursor is EditorSettlementPlacementCursor editorSettlementPlacementCursor)
 			{
 				editorSettlementPlacementCursor.EmpireIndex = base.empireIndex;
 			}
@@ -100,7 +100,7 @@ namespace Cyrotor.Mercury.Overlay.Scenario
 		private void DrawEdition()
 		{
 			_ = Snapshots.GameSnapshot.PresentationData;
-			EditorSettlementPlacementCursor editorSettlementPlacementCursor = Presentation.PresentationCursorController.CurrentCursor as EditorSettlementPlacementCursor;
+			EditorSettlementPlacementCursor editorSettlementPlacementCursor = Presentation.Presentation.PresentationCursorController.CurrentCursor as EditorSettlementPlacementCursor;
 			// Each toggle's shown state is read from the current cursor rather than stored, so
 			// switching cursors elsewhere updates the checkboxes on the next frame. Only a change
 			// in the toggle value triggers a cursor switch, which avoids re-creating the cursor
@@ -111,11 +111,11 @@ namespace Cyrotor.Mercury.Overlay.Scenario
 			{
 				if (flag2)
 				{
-					Presentation.PresentationCursorController.ChangeToEditorSettlementPlacementCursor(base.empireIndex, isCity: false);
+					Presentation.Presentation.PresentationCursorController.ChangeToEditorSettlementPlacementCursor(base.empireIndex, isCity: false);
 				}
 				else
 				{
-					Presentation.PresentationCursorController.ChangeToDefaultCursor();
+					Presentation.Presentation.PresentationCursorController.ChangeToDefaultCursor();
 				}
 			}
 			bool flag3 = editorSettlementPlacementCursor != null && editorSettlementPlacementCursor.IsCity;
@@ -124,16 +124,16 @@ namespace Cyrotor.Mercury.Overlay.Scenario
 			{
 				if (flag2)
 				{
-					Presentation.PresentationCursorController.ChangeToEditorSettlementPlacementCursor(base.empireIndex, isCity: true);
+					Presentation.Presentation.PresentationCursorController.ChangeToEditorSettlementPlacementCursor(base.empireIndex, isCity: true);
 				}
 				else
 				{
-					Presentation.PresentationCursorController.ChangeToDefaultCursor();
+					Presentation.Presentation.PresentationCursorController.ChangeToDefaultCursor();
 				}
 			}
 			// Returning early is fine here only because this is the last control drawn by the
 			// method.
-			bool flag4 = Presentation.PresentationCursorController.CurrentCursor is EditorRemoveDistrictCursor;
+			bool flag4 = Presentation.Presentation.PresentationCursorController.CurrentCursor is EditorRemoveDistrictCursor;
 			flag2 = GUILayout.Toggle(flag4, "Remove district cursor");
 			if (flag2 == flag4)
 			{
@@ -141,10 +141,10 @@ namespace Cyrotor.Mercury.Overlay.Scenario
 			}
 			if (flag2)
 			{
-				Presentation.PresentationCursorController.ChangeToEditorRemoveDistrictCursor();
+				Presentation.Presentation.PresentationCursorController.ChangeToEditorRemoveDistrictCursor();
 				return;
 			}
-			Presentation.PresentationCursorController.ChangeToDefaultCursor();
+			Presentation.Presentation.PresentationCursorController.ChangeToDefaultCursor();
 		}
 
 		/// <summary>
@@ -239,7 +239,7 @@ namespace Cyrotor.Mercury.Overlay.Scenario
 					});
 				}
 				GUILayout.EndHorizontal();
-				EditorTerritoryAttachementCursor editorTerritoryAttachementCursor = Presentation.PresentationCursorController.CurrentCursor as EditorTerritoryAttachementCursor;
+				EditorTerritoryAttachementCursor editorTerritoryAttachementCursor = Presentation.Presentation.PresentationCursorController.CurrentCursor as EditorTerritoryAttachementCursor;
 				bool flag2 = false;
 				bool flag3 = false;
 				if (editorTerritoryAttachementCursor != null)
@@ -254,7 +254,7 @@ namespace Cyrotor.Mercury.Overlay.Scenario
 				{
 					if (flag4)
 					{
-						Presentation.PresentationCursorController.ChangeToEditorTerritoryAttachementCursor(presentationData.SettlementGUID, EditorTerritoryAttachementCursor.Operations.Attach);
+						Presentation.Presentation.PresentationCursorController.ChangeToEditorTerritoryAttachementCursor(presentationData.SettlementGUID, EditorTerritoryAttachementCursor.Operations.Attach);
 					}
 					else
 					{
@@ -269,7 +269,7 @@ namespace Cyrotor.Mercury.Overlay.Scenario
 				{
 					if (flag4)
 					{
-						Presentation.PresentationCursorController.ChangeToEditorTerritoryAttachementCursor(presentationData.SettlementGUID, EditorTerritoryAttachementCursor.Operations.Detach);
+						Presentation.Presentation.PresentationCursorController.ChangeToEditorTerritoryAttachementCursor(presentationData.SettlementGUID, EditorTerritoryAttachementCursor.Operations.Detach);
 					}
 					else
 					{
@@ -329,7 +329,7 @@ namespace Cyrotor.Mercury.Overlay.Scenario
 				GenerateConstructibleList();
 			}
 			string item = null;
-			EditorDistrictPlacementCursor editorDistrictPlacementCursor = Presentation.PresentationCursorController.CurrentCursor as EditorDistrictPlacementCursor;
+			EditorDistrictPlacementCursor editorDistrictPlacementCursor = Presentation.Presentation.PresentationCursorController.CurrentCursor as EditorDistrictPlacementCursor;
 			if (editorDistrictPlacementCursor != null)
 			{
 				item = editorDistrictPlacementCursor.DistrictDefinitionName.ToString();
@@ -346,7 +346,7 @@ namespace Cyrotor.Mercury.Overlay.Scenario
 					return;
 				}
 				SimulationEntityGUID settlementGUID = Snapshots.SettlementCursorSnapshot.PresentationData.SettlementGUID;
-				Presentation.PresentationCursorController.ChangeToEditorDistrictPlacementCursor(settlementGUID, new StaticString(text), EditorDistrictPlacementCursor.Actions.CreateDistrict);
+				Presentation.Presentation.PresentationCursorController.ChangeToEditorDistrictPlacementCursor(settlementGUID, new StaticString(text), EditorDistrictPlacementCursor.Actions.CreateDistrict);
 			}
 		}
 
@@ -357,7 +357,7 @@ namespace Cyrotor.Mercury.Overlay.Scenario
 				GenerateConstructibleList();
 			}
 			string item = null;
-			EditorDistrictPlacementCursor editorDistrictPlacementCursor = Presentation.PresentationCursorController.CurrentCursor as EditorDistrictPlacementCursor;
+			EditorDistrictPlacementCursor editorDistrictPlacementCursor = Presentation.Presentation.PresentationCursorController.CurrentCursor as EditorDistrictPlacementCursor;
 			if (editorDistrictPlacementCursor != null)
 			{
 				item = editorDistrictPlacementCursor.DistrictDefinitionName.ToString();
@@ -371,7 +371,7 @@ namespace Cyrotor.Mercury.Overlay.Scenario
 					return;
 				}
 				SimulationEntityGUID settlementGUID = Snapshots.SettlementCursorSnapshot.PresentationData.SettlementGUID;
-				Presentation.PresentationCursorController.ChangeToEditorDistrictPlacementCursor(settlementGUID, new StaticString(text), EditorDistrictPlacementCursor.Actions.CreateArtificialWonder);
+				Presentation.Presentation.PresentationCursorController.ChangeToEditorDistrictPlacementCursor(settlementGUID, new StaticString(text), EditorDistrictPlacementCursor.Actions.CreateArtificialWonder);
 			}
 		}
 
@@ -467,7 +467,7 @@ namespace Cyrotor.Mercury.Overlay.Scenario
 			}
 			GUILayout.Space(10f);
 			string item = null;
-			EditorDistrictPlacementCursor editorDistrictPlacementCursor = Presentation.PresentationCursorController.CurrentCursor as EditorDistrictPlacementCursor;
+			EditorDistrictPlacementCursor editorDistrictPlacementCursor = Presentation.Presentation.PresentationCursorController.CurrentCursor as EditorDistrictPlacementCursor;
 			if (editorDistrictPlacementCursor != null)
 			{
 				item = editorDistrictPlacementCursor.DistrictDefinitionName.ToString();
@@ -489,7 +489,7 @@ namespace Cyrotor.Mercury.Overlay.Scenario
 			if (database.GetValue(staticString).IsPositionable)
 			{
 				SimulationEntityGUID settlementGUID = Snapshots.SettlementCursorSnapshot.PresentationData.SettlementGUID;
-				Presentation.PresentationCursorController.ChangeToEditorDistrictPlacementCursor(settlementGUID, new StaticString(text), EditorDistrictPlacementCursor.Actions.EnqueueConstructible);
+				Presentation.Presentation.PresentationCursorController.ChangeToEditorDistrictPlacementCursor(settlementGUID, new StaticString(text), EditorDistrictPlacementCursor.Actions.EnqueueConstructible);
 			}
 			else
 			{
