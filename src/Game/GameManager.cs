@@ -1499,7 +1499,7 @@ namespace Cyrotor.Mercury.Game
                     {
                         var session = Services.GetService<ISessionService>();
                         var requestLoadGameSaveDescriptorException = SandboxManager.LastException as RequestLoadGameSaveDescriptorException;
-                        var param = new RuntimeStateRehostParameter(session.Session.Lobby.NetworkIdentifier, requestLoadGameSaveDescriptorException.GameSaveDescriptor);
+                        var param = new RuntimeStateRehostParameter(session.Session.Lobby.NetworkIdentifier, (GameSaveDescriptor)requestLoadGameSaveDescriptorException.GameSaveDescriptor);
                         runtimeService.Runtime.FiniteStateMachine.PostStateChange(typeof(RuntimeState_OutGame), param);
                     }
                     else

@@ -1,4 +1,4 @@
-namespace Cyrotor.Mercury.Presentation
+namespace Cyrotor.Mercury
 {
 	/// <summary>
 	/// The air strike cheats of a tester's build (see <see cref="AirStrikeDebug"/>). None and Debug

@@ -1,6 +1,6 @@
 using System;
 
-namespace Cyrotor.Mercury.Presentation
+namespace Cyrotor.Mercury
 {
 	/// <summary>
 	/// The air strike cheats of a tester's build; they are off when the game starts.

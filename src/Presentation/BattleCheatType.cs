@@ -1,4 +1,4 @@
-namespace Cyrotor.Mercury.Presentation
+namespace Cyrotor.Mercury
 {
 	/// <summary>
 	/// The battle cheats and debug switches of a tester's build, toggled from the battle debug

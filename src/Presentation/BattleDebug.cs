@@ -1,6 +1,6 @@
 using System;
 
-namespace Cyrotor.Mercury.Presentation
+namespace Cyrotor.Mercury
 {
 	/// <summary>
 	/// The battle cheats of a tester's build, and the health ratios that can replace the fights'

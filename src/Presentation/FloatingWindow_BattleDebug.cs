@@ -29,7 +29,7 @@ namespace Cyrotor.Mercury.Presentation
         /// </summary>
         private int verticalSyncCountBefore;
         private int targetFrameRateBefore;
-        private Coroutine randomizeFrameRateCoroutine;
+        private UnityEngine.Coroutine randomizeFrameRateCoroutine;
         
         protected override void Awake()
         {

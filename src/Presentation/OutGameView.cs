@@ -56,7 +56,7 @@ namespace Cyrotor.Mercury.Presentation
                         throw new Cyrotor.Framework.MissingServiceException(typeof(IAudioModulesService));
                     }
 
-                    if (!CommandLineArguments.OpenDev)
+                    if (!Cyrotor.Mercury.Application.CommandLineArguments.OpenDev)
                     {
                         audioModulesService.SendAudioEvent(AudioEvents.OutGameViewStarted);
                     }

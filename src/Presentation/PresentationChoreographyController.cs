@@ -2434,7 +2434,7 @@ namespace Cyrotor.Mercury.Presentation {
 
         public static AnimationClip GetAnimationClipFromController(String clipName, RuntimeAnimatorController controller)
         {
-            AnimatorOverrideController animatorOverrideController = controller as AnimatorOverrideController;
+            UnityEngine.AnimatorOverrideController animatorOverrideController = controller as UnityEngine.AnimatorOverrideController;
             if (animatorOverrideController != null)
             {
                 List<KeyValuePair<AnimationClip, AnimationClip>> list = new List<KeyValuePair<AnimationClip, AnimationClip>>(animatorOverrideController.overridesCount);

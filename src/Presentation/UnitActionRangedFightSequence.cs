@@ -36,7 +36,7 @@ namespace Cyrotor.Mercury.Presentation
 			List<PresentationPawn> defenderPawns = PresentationChoreographyController.GetDefenderAvailablePawns(this.DefenderBattleUnit, this.defenderPawnsToKill);
 			this.fightData = new PresentationUnitsFightData(this.AttackerBattleUnit, this.DefenderBattleUnit, new List<PawnPair>(), this.attackerPawnsToKill, this.defenderPawnsToKill, attackerPawns, defenderPawns);
 			this.fightData.IsAttackerRanged = true;
-			PresentationChoreographyController.AddFightData(this.AttackerBattleUnit.SimulationEntityGuid, this.fightData);
+			PresentationChoreographyController.AddFightData((Cyrotor.Mercury.Simulation.SimulationEntityGUID)this.AttackerBattleUnit.SimulationEntityGuid, this.fightData);
 			this.AttackerBattleUnit.FightData = this.fightData;
 			this.DefenderBattleUnit.FightData = this.fightData;
 			int attackerCount = attackerPawns.Count;
