@@ -44,7 +44,7 @@ namespace Cyrotor.Mercury.Automation
         static Operations()
         {
             // One id for the whole process, created the first time this class is used.
-            Operations.GameSessionID = Guid.NewGuid().ToString();
+            Operations.GameSessionID = System.Guid.NewGuid().ToString();
         }
 
         /// <summary>

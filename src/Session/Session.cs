@@ -1240,7 +1240,7 @@ namespace Cyrotor.Mercury.Session {
 					break;
 				case "dlcs":
 				{
-					IDownloadableContentService service = Services.GetService<IDownloadableContentService>();
+					Cyrotor.Mercury.DigitalDistribution.IDownloadableContentService service = Services.GetService<Cyrotor.Mercury.DigitalDistribution.IDownloadableContentService>();
 					int downloadableContents = 0;
 					if (int.TryParse(e.Value, out downloadableContents)) {
 						foreach (DownloadableContent downloadableContent in service) {
@@ -1577,7 +1577,7 @@ namespace Cyrotor.Mercury.Session {
 			base.Metadata.SetMetadata("AllReady", value);
 		}
 		private void UpdateDownloadableContentSharing() {
-			IDownloadableContentService service = Services.GetService<IDownloadableContentService>();
+			Cyrotor.Mercury.DigitalDistribution.IDownloadableContentService service = Services.GetService<Cyrotor.Mercury.DigitalDistribution.IDownloadableContentService>();
 			int sharedByClients = 0;
 			if (base.SessionMode == SessionMode.Multiplayer) {
 				foreach (DownloadableContent downloadableContent in from d in service

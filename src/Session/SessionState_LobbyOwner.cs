@@ -365,7 +365,7 @@ namespace Cyrotor.Mercury.Session
 
 			{
 				// send the DLCs the host has to everyone in case someone's configuration isn't the same as the host's
-				var availableDownloadableContents = Services.GetService<IDownloadableContentService>().Where(d => (d.Accessibility & DownloadableContentAccessibility.Available) == DownloadableContentAccessibility.Available).ToList();
+				var availableDownloadableContents = Services.GetService<Cyrotor.Mercury.DigitalDistribution.IDownloadableContentService>().Where(d => (d.Accessibility & DownloadableContentAccessibility.Available) == DownloadableContentAccessibility.Available).ToList();
 				int downloadableContents = 0;
 				// Each available DLC sets the bit at its Number, e.g. numbers 0 and 3 give 9;
 				// numbers of 31 or more do not fit a distinct bit in an int.
