@@ -73,7 +73,7 @@ namespace Cyrotor.Mercury.Presentation
 			if (isTarget & isValid)
 			{
 				Color hexagonColor = new Color(0.5f, 0.5f, 1f, 0.5f);
-				PresentationBattle battleAt = PresentationBattleReportController.GetBattleAt(position);
+				PresentationBattle battleAt = Presentation.PresentationBattleReportController.GetBattleAt(position);
 				if (battleAt != null)
 				{
 					List<WorldPosition> positions = battleAt.Arena.Area.Positions;
@@ -98,7 +98,7 @@ namespace Cyrotor.Mercury.Presentation
 						WorldPosition position3 = positions2[num2];
 						// Outside a battle, circle tiles that are off the map or already belong to
 						// a battle are left unpainted.
-						if (position3.IsWorldPositionValid() && PresentationBattleReportController.GetBattleAt(position3) == null)
+						if (position3.IsWorldPositionValid() && Presentation.PresentationBattleReportController.GetBattleAt(position3) == null)
 						{
 							terrainDebuggingService.SetHexagonColor(debugLayerID, position3.ToHexagonOffsetCoords(), hexagonColor);
 						}

@@ -31,7 +31,7 @@ namespace Cyrotor.Mercury.Presentation
                 StopTileFeedback(ref feedbackIds, ref feedbackEnabled);
             }
 
-            PresentationBattle battle = PresentationBattleReportController.GetBattleAt(worldPosition);
+            PresentationBattle battle = Presentation.PresentationBattleReportController.GetBattleAt(worldPosition);
             // The feedback enum values for this use start at 32 and follow the index order, so
             // feedbackIds must not hold more entries than there are values.
             int firstPresentationEntityLevelBuildEnums = 32;
@@ -52,7 +52,7 @@ namespace Cyrotor.Mercury.Presentation
                     // Exclude other battles from feedbacks
                     if(feedbackPosition.IsWorldPositionValid())
                     {
-                        PresentationBattle neighbourBattle = PresentationBattleReportController.GetBattleAt(feedbackPosition);
+                        PresentationBattle neighbourBattle = Presentation.PresentationBattleReportController.GetBattleAt(feedbackPosition);
                         // Neighbours in another battle, or with no battle when the centre has one,
                         // get no feedback.
                         if(battle != neighbourBattle)

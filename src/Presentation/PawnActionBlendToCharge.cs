@@ -63,7 +63,7 @@ namespace Cyrotor.Mercury.Presentation
                     pawn.MovementFSM.BlendToCharge(blendChargeDuration);
                     OnPawnActionEnd();
                 }
-                else if (pawn.TotalPathProgressionPercent == 0f && pawn.MoveAlongState == MoveAlongState.WaitingForPath)
+                else if (pawn.TotalPathProgressionPercent == 0f && pawn.MoveAlongState == PresentationUnit.MoveAlongPathState.Setup)
                 {
                     pawn.MovementFSM.BlendToCharge(blendChargeDuration);
                     OnPawnActionEnd();

@@ -55,7 +55,7 @@ namespace Cyrotor.Mercury.Presentation
 				}
 				// No progress and no move-along state means movement never began, so waiting would
 				// hang.
-				if (pawn.TotalPathProgressionPercent == 0f && pawn.MoveAlongState == MoveAlongState.None)
+				if (pawn.TotalPathProgressionPercent == 0f && pawn.MoveAlongState == PresentationUnit.MoveAlongPathState.None)
 				{
 					OnPawnActionEnd();
 					return;

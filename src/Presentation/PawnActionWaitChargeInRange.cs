@@ -46,7 +46,7 @@ namespace Cyrotor.Mercury.Presentation
 				{
 					OnPawnActionEnd();
 				}
-				else if (pawn.TotalPathProgressionPercent == 0f && pawn.MoveAlongState == MoveAlongState.None)
+				else if (pawn.TotalPathProgressionPercent == 0f && pawn.MoveAlongState == PresentationUnit.MoveAlongPathState.None)
 				{
 					OnPawnActionEnd();
 				}

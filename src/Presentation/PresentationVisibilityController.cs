@@ -279,7 +279,7 @@ namespace Cyrotor.Mercury.Presentation
                 gameData.VisibilityInfo.VisibleByPatrolMap.CopyTo(ref this.visibleByPatrol);
                 gameData.VisibilityInfo.VisionPerRow.CopyTo(ref this.visionPerRow);
 
-                var battles = PresentationBattleReportController.Battles;
+                var battles = Presentation.PresentationBattleReportController.Battles;
                 {
                     var battleCount = battles.Count;
                     for (int battleIndex = 0; battleIndex < battleCount; ++battleIndex)
