@@ -734,7 +734,7 @@ namespace Cyrotor.Mercury.Automation
                         UnitDefinition = unitDefinition.Name,
                         IgnoreArmyFull = true
                     };
-                    yield return DoPostAndWaitOrder(orderAddUnitToArmy, empireIndex, checkResponse: true);
+                    yield return DoPostAndWaitOrder(orderAddUnitToArmy, empireIndex, true);
                 }
                 unitCount += armyComposition[groupIndex].Count;
             }

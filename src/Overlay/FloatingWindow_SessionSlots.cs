@@ -139,7 +139,7 @@ namespace Cyrotor.Mercury.Overlay
 			{
 				IPersonaListingService personaListingService = Services.GetService<IPersonaListingService>();
 				availablePersonae.Clear();
-				personaListingService.FillAvailablePersona(availablePersonae, fillProfile: true);
+				personaListingService.FillAvailablePersona(availablePersonae, true);
 				// Seeded with the frame count, so two clicks within one frame would pick the same
 				// index.
 				int index = RandomHelper.Next(UnityEngine.Time.frameCount, 0, availablePersonae.Length);

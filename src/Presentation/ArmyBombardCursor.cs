@@ -63,8 +63,8 @@ namespace Cyrotor.Mercury.Presentation
 			DismissRequestBombardPreview();
 			// Turning the debug layer off and on again wipes every hexagon coloured for the
 			// previous position before the new area is painted.
-			DisplayPositionsDebug(enabled: false);
-			DisplayPositionsDebug(enabled: true);
+			DisplayPositionsDebug(false);
+			DisplayPositionsDebug(true);
 			bool isTarget = IsTargetAtPosition(position.ToTileIndex(), out var armyActionFailureFlags);
 			// Only EmpireAtWar may be set for a target to count as valid; any other flag rejects
 			// it. EmpireAtWar alone still passes, and clicking then asks before declaring war.
@@ -262,7 +262,7 @@ namespace Cyrotor.Mercury.Presentation
 		{
 			base.ActivateCursor(armyGuid);
 			constructibleDatabase = Databases.GetDatabase<ConstructibleDefinition>();
-			DisplayPositionsDebug(enabled: true);
+			DisplayPositionsDebug(true);
 			ShowMouseCursorWindow = false;
 			feedbackEnabled = false;
 			// All feedback slots start at -1, which the feedback helper receives along with

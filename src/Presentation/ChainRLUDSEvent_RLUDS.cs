@@ -60,7 +60,7 @@ namespace Cyrotor.Mercury.Presentation
                 blockingAction: false, groupAction);
             var sequence = new PawnMeleeFightSequence(pair, animationFightAction2.DoesAttackerDie,
                 animationFightAction2.DoesDefenderDie, false,
-                displayNotificationHeadlineRealWorld: true,
+                true,
                 fightData);
 
             // The rotation animation is forbidden here, so the fight starts without a turn.

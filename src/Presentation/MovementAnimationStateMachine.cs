@@ -517,7 +517,7 @@ namespace Cyrotor.Mercury.Presentation
                     // required capability.
                     PawnAnimationCapability requiredCapability = ((variationValue > 1f) ? PawnAnimationCapability.AnimatorOverride : PawnAnimationCapability.Required);
                     fsm.SetAnimationValue(AnimationVariableNames.VariationIdle, variationValue, VariableType.Float, requiredCapability, true);
-                    fsm.ownerPawn.UpdateAnimationMetaState(initialize: false);
+                    fsm.ownerPawn.UpdateAnimationMetaState(false);
                 }
             }
             if (!flag)
@@ -743,7 +743,7 @@ namespace Cyrotor.Mercury.Presentation
             {
                 doFaceOff = false;
                 doFasterRotation = true;
-                ownerPawn.SetAnimationMetaState(AnimationMetaState.HealthySafe, initialize: false, OnFaceOffEnded);
+                ownerPawn.SetAnimationMetaState(AnimationMetaState.HealthySafe, false, OnFaceOffEnded);
             }
             else
             {

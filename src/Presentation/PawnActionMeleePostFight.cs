@@ -174,7 +174,7 @@ namespace Cyrotor.Mercury.Presentation
 				localPawnActionState = PawnActionMeleePostFightState.WaitForIdleAnimation;
 				break;
 			case PawnActionMeleePostFightState.CavalryWaitForMovementEnd:
-				if ((WaitAttacker && attacker.IsMoving(waitForInterpolatedMove: false)) || (WaitDefender && defender.IsMoving(waitForInterpolatedMove: false)))
+				if ((WaitAttacker && attacker.IsMoving(false)) || (WaitDefender && defender.IsMoving(false)))
 				{
 					break;
 				}
@@ -294,7 +294,7 @@ namespace Cyrotor.Mercury.Presentation
 				return;
 			}
 			presentationPawn.ApplyAnimationSpeedMultiplier(1f);
-			presentationPawn.UpdateAnimationMetaState(isFighting: false);
+			presentationPawn.UpdateAnimationMetaState(false);
 			// A pawn already in attack idle completes at once instead of waiting for an idle
 			// animation state that may not come again.
 			if (!presentationPawn.AttackFSM.IsInAttackIdle)

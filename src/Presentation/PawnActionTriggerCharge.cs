@@ -154,7 +154,7 @@ namespace Cyrotor.Mercury.Presentation
 				if (canTargetRLUDS)
 				{
 					int rLUDSAttackChoice = PresentationChoreographyController.GetRLUDSAttackChoice(target, pawn);
-					target.RludsFSM.Start(pawn, checkMeleeRangeBeforeStart: true, useProvidedDirection: false, rLUDSAttackChoice, -1, false, OnTargetAttackStarted, OnTargetAttackCompleted);
+					target.RludsFSM.Start(pawn, true, false, rLUDSAttackChoice, -1, false, OnTargetAttackStarted, OnTargetAttackCompleted);
 				}
 				else
 				{
@@ -178,7 +178,7 @@ namespace Cyrotor.Mercury.Presentation
 					// 0.9 stops the charge near its end so a surviving target is not run through;
 					// with 0 the full charge plays into a dying target.
 					float normalizeTimeToStop = (chargeTargetDies ? 0f : 0.9f);
-					pawn.ChargeFSM.Start(pawn.SubPawns, OnChargeCompleted, checkMeleeRangeBeforeStart: false, useProvidedDirection: false, normalizeTimeToStop, TagMatchType.CurrentOrNextState);
+					pawn.ChargeFSM.Start(pawn.SubPawns, OnChargeCompleted, false, false, normalizeTimeToStop, TagMatchType.CurrentOrNextState);
 				}
 				else
 				{
@@ -207,10 +207,10 @@ namespace Cyrotor.Mercury.Presentation
 					{
 						if (pawn.AnimationMetaState != AnimationMetaState.Attack)
 						{
-							pawn.SetAnimationMetaState(AnimationMetaState.Attack, clearGestureAnimation: false, null);
+							pawn.SetAnimationMetaState(AnimationMetaState.Attack, false, null);
 						}
 						int rLUDSVariationValue2 = (int)pawn.GetRLUDSVariationValue(RLUDSFlag.None);
-						pawn.RludsFSM.Start(target, checkMeleeRangeBeforeStart: true, useProvidedDirection: false, rLUDSVariationValue2, -1, false, null, OnAttackCompleted);
+						pawn.RludsFSM.Start(target, true, false, rLUDSVariationValue2, -1, false, null, OnAttackCompleted);
 					}
 				}
 				if (!chargeTargetDies)
@@ -232,7 +232,7 @@ namespace Cyrotor.Mercury.Presentation
 		{
 			if (chargeTargetDies)
 			{
-				PresentationChoreographyController.KillPawn(target, this.pawn, releaseImmediately: true, -1);
+				PresentationChoreographyController.KillPawn(target, this.pawn, true, -1);
 				PresentationChoreographyController.KillExtraPawnsNearby(target.Transform.position, this.pawn, fightData);
 			}
 			else
@@ -241,12 +241,12 @@ namespace Cyrotor.Mercury.Presentation
 			}
 			if (chargeRunnerDies)
 			{
-				PresentationChoreographyController.KillPawn(this.pawn, target, releaseImmediately: true, -1);
+				PresentationChoreographyController.KillPawn(this.pawn, target, true, -1);
 			}
 			else
 			{
 				pawn.StopMovement();
-				pawn.SetAnimationMetaState(AnimationMetaState.Attack, clearGestureAnimation: false, null);
+				pawn.SetAnimationMetaState(AnimationMetaState.Attack, false, null);
 			}
 			// Raised after the kills so anything synced to this point sees the outcome.
 			UISynchronizationPointReached?.Invoke(this);
@@ -264,7 +264,7 @@ namespace Cyrotor.Mercury.Presentation
 			// OnPawnActionEnd can run twice.
 			if (chargeTargetDies)
 			{
-				PresentationChoreographyController.KillPawn(target, this.pawn, releaseImmediately: true, -1);
+				PresentationChoreographyController.KillPawn(target, this.pawn, true, -1);
 				OnPawnActionEnd();
 			}
 			if (localPawnActionState == PawnActionTriggerChargeState.WaitForNonChargeAttack)
@@ -341,7 +341,7 @@ namespace Cyrotor.Mercury.Presentation
 				}
 			}
 			PresentationUnitsFightData presentationUnitsFightData = AttackerBattleUnit.FightData;
-			PresentationChoreographyController.KillPawn(pawn, target, releaseImmediately: true, -1);
+			PresentationChoreographyController.KillPawn(pawn, target, true, -1);
 			PresentationChoreographyController.KillExtraPawnsNearby(pawn.Transform.position, target, presentationUnitsFightData);
 			// When no attackers are left to kill and more defenders must die than are still
 			// available, the post-fight step stops waiting for a defender and this action ends.

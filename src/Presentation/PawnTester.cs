@@ -147,10 +147,10 @@ namespace Cyrotor.Mercury.Presentation
                 }
 
                 Pawn = PresentationPawn.InstantiatePawn(
-                    worldPawnPrefab: pawnPrefab,
-                    worldPawnParent: holder.transform,
-                    unitDefinition: Definition,
-                    presentationUnit: PresentationUnit,
+                    pawnPrefab,
+                    holder.transform,
+                    Definition,
+                    PresentationUnit,
                     presentationUnitDummy: dummy,
                     isDebugInstantiate: false);
 
@@ -536,7 +536,7 @@ namespace Cyrotor.Mercury.Presentation
             }
 
             // override default arrival behavior
-            PresentationPawn.MoveAlongPoints moveAlongPoints = new PresentationPawn.MoveAlongPoints(movementPoints, movementType, false, false, true, false, targetTransform: null, pathLength: int.MaxValue)
+            PresentationPawn.MoveAlongPoints moveAlongPoints = new PresentationPawn.MoveAlongPoints(movementPoints, movementType, false, false, true, false, null, int.MaxValue)
             {
                 ForbidDeceleration = true
             };

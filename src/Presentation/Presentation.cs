@@ -159,7 +159,7 @@ namespace Cyrotor.Mercury.Presentation
 			Starting = false;
 			// This dereferences the static cursor controller without a null check, so it must
 			// already have been assigned by now.
-			PresentationCursorController.ChangeToDefaultCursor(endurance: true);
+			PresentationCursorController.ChangeToDefaultCursor(true);
 			int length = presentationControllers.Length;
 			for (int i = 0; i < length; i++)
 			{

@@ -989,8 +989,8 @@ namespace Cyrotor.Mercury.Presentation
     private void ClearUIForReload()
     {
       Presentation.PresentationCursorController.ChangeToDefaultCursor(true);
-      WindowsUtils.HideWindow<BattleArmyScreen>(force: true);
-      WindowsUtils.HideWindow<BattleScreen>(force: true);
+      WindowsUtils.HideWindow<BattleArmyScreen>(true);
+      WindowsUtils.HideWindow<BattleScreen>(true);
       WindowsUtils.GetWindow<PinsWindow>().DeactivateSubset<BattleUnitPinsSubset>();
     }
 

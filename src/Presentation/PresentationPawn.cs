@@ -857,7 +857,7 @@ namespace Cyrotor.Mercury.Presentation
 			// If the machine is already running, the error is logged and the method returns. The
 			// new AnimationMetaState and tags have already been stored by then, and uponCompletion
 			// is not invoked.
-			if (!MetaStateFSM.Start(id, resetVariables: true, subPawns ?? SubPawns, uponCompletion, false))
+			if (!MetaStateFSM.Start(id, true, subPawns ?? SubPawns, uponCompletion, false))
 			{
 				Diagnostics.LogError($"MetaStateFSM {animationMetaState} -> {state} already running at step #{MetaStateFSM.GetStepIndex()} for {this}.");
 				return;
@@ -1132,7 +1132,7 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				RecordAnimationEvent(AnimationEventType.SetSubState, fighting);
 			}
-			FightingFSM.Start(fighting, SubPawns, uponCompletion, delay, mandatoryDelay: true);
+			FightingFSM.Start(fighting, SubPawns, uponCompletion, delay, true);
 			// During a teleport-to-idle blend the Fighting bool is also written directly, so the
 			// animators pick it up without waiting for the machine's step.
 			if (idleAnimationTeleportTimer > 0f && FightingFSM.IsRunning)
@@ -1670,10 +1670,10 @@ namespace Cyrotor.Mercury.Presentation
 		{
 			MetaStateFSM = new MetaStateAnimationStateMachine(metaStateVariables, VariableType.Bool, null, this, PawnAnimationCapability.Idle);
 			ProtectFSM = new ProtectAnimationStateMachine(AnimationVariableNames.ChoiceProtect, VariableType.Int, protectIDPairs, this, PawnAnimationCapability.Protect);
-			DeathFSM = new SimpleAnimationStateMachine(AnimationVariableNames.Death, VariableType.Trigger, deathIDPairs, this, PawnAnimationCapability.Death, useTag: true, applyToAllPawns: true);
-			DeathAnyFSM = new DeathAnyAnimationStateMachine(AnimationVariableNames.DeathAny, VariableType.Trigger, deathAnyIDPairs, this, PawnAnimationCapability.Death, useTag: true, applyToAllPawns: true);
-			FightingFSM = new SimpleAnimationStateMachine(AnimationVariableNames.Fighting, VariableType.Bool, null, this, PawnAnimationCapability.None, useTag: false, applyToAllPawns: false);
-			ChargeFSM = new SimpleAnimationStateMachine(AnimationVariableNames.Charge, VariableType.Trigger, chargeIDPairs, this, PawnAnimationCapability.Charge, useTag: false, applyToAllPawns: false);
+			DeathFSM = new SimpleAnimationStateMachine(AnimationVariableNames.Death, VariableType.Trigger, deathIDPairs, this, PawnAnimationCapability.Death, true, true);
+			DeathAnyFSM = new DeathAnyAnimationStateMachine(AnimationVariableNames.DeathAny, VariableType.Trigger, deathAnyIDPairs, this, PawnAnimationCapability.Death, true, true);
+			FightingFSM = new SimpleAnimationStateMachine(AnimationVariableNames.Fighting, VariableType.Bool, null, this, PawnAnimationCapability.None, false, false);
+			ChargeFSM = new SimpleAnimationStateMachine(AnimationVariableNames.Charge, VariableType.Trigger, chargeIDPairs, this, PawnAnimationCapability.Charge, false, false);
 			AttackFSM = new AttackAnimationStateMachine(this, PawnAnimationCapability.None, false);
 			IdleAltFSM = new IdleAltAnimationStateMachine(AnimationVariableNames.IdleAlt, VariableType.Trigger, idleAltIDPairs, this, PawnAnimationCapability.IdleAlt);
 			RludsFSM = new RLUDSAnimationStateMachine(this, PawnAnimationCapability.None);
@@ -2999,7 +2999,7 @@ namespace Cyrotor.Mercury.Presentation
 				}
 				if (UnitAudioModule.Instance != null)
 				{
-					playStopAudioEvent = UnitAudioModule.Instance.OnPawnMovementChanged(this, start: true);
+					playStopAudioEvent = UnitAudioModule.Instance.OnPawnMovementChanged(this, true);
 				}
 				return;
 			}
@@ -3010,7 +3010,7 @@ namespace Cyrotor.Mercury.Presentation
 			}
 			if (playStopAudioEvent && UnitAudioModule.Instance != null)
 			{
-				UnitAudioModule.Instance.OnPawnMovementChanged(this, start: false);
+				UnitAudioModule.Instance.OnPawnMovementChanged(this, false);
 				playStopAudioEvent = false;
 			}
 		}
@@ -4026,7 +4026,7 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				rotationTransformInfos = new RotationTransformInfo[1]
 				{
-					new RotationTransformInfo(Transform, isLHY: false, Vector2.zero)
+					new RotationTransformInfo(Transform, false, Vector2.zero)
 				};
 			}
 			FighterSubPawnsCount = FighterSubPawns.Length;

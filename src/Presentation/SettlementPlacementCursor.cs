@@ -194,7 +194,7 @@ namespace Cyrotor.Mercury.Presentation
 				lastRenderMode = ((isValid) ? HgFxAnchorComponent.RenderModeEnum.Valid : HgFxAnchorComponent.RenderModeEnum.Invalid);
 				AssetReferenceRepositoryRequest apdLevelBuildRequest = GetPresentationDistrictLevelBuildRequest(settleType);
 				apdLevelBuildRequest.EventName = HgFxAnchorComponent.EventNameEnum.SelectionCursor;
-				mouseGhostLevelBuildComponent.SetChannel(0, ref apdLevelBuildRequest, lastRenderMode, delayedStart: false);
+				mouseGhostLevelBuildComponent.SetChannel(0, ref apdLevelBuildRequest, lastRenderMode, false);
 				if (!mouseGhostLevelBuildComponent.enabled)
 				{
 					mouseGhostLevelBuildComponent.enabled = true;

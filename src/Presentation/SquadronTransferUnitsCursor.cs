@@ -11,8 +11,8 @@ namespace Cyrotor.Mercury.Presentation
 		{
 			// Clearing and redrawing the whole area wipes the previous hover highlight before the
 			// new tile is coloured.
-			DisplayPositionsDebug(displayArea: false);
-			DisplayPositionsDebug(displayArea: true);
+			DisplayPositionsDebug(false);
+			DisplayPositionsDebug(true);
             // Reset on every move so a merge target never outlives the tile it was found on.
             TargetGUID = SimulationEntityGUID.Zero;
             SquadronActionFailureFlags squadronActionFailureFlags;
@@ -33,7 +33,7 @@ namespace Cyrotor.Mercury.Presentation
 		protected override void ActivateCursor(SimulationEntityGUID squadronGuid)
 		{
 			base.ActivateCursor(squadronGuid);
-			DisplayPositionsDebug(displayArea: true);
+			DisplayPositionsDebug(true);
 		}
 
 		protected override void DisplayPossiblePositions()
