@@ -476,10 +476,10 @@ namespace Cyrotor.Mercury.UI
             SpecificRefreshUnitItem(sourceUnitItem, ref unitInfo);
         }
 
-        protected abstract void RefreshCacheBeforeFreeze(TSnapshotData data, in ListOfStruct<UnitInfo> unitInfos);
-        protected abstract void RefreshBeforeFreeze(TSnapshotData data, in ListOfStruct<UnitInfo> unitInfos);
-        protected abstract bool IsRefreshFrozen(TSnapshotData data, in ListOfStruct<UnitInfo> unitInfos);
-        protected abstract void RefreshEnded(TSnapshotData data, in ListOfStruct<UnitInfo> unitInfos);
+        protected abstract void RefreshCacheBeforeFreeze(TSnapshotData data, ListOfStruct<UnitInfo> unitInfos);
+        protected abstract void RefreshBeforeFreeze(TSnapshotData data, ListOfStruct<UnitInfo> unitInfos);
+        protected abstract bool IsRefreshFrozen(TSnapshotData data, ListOfStruct<UnitInfo> unitInfos);
+        protected abstract void RefreshEnded(TSnapshotData data, ListOfStruct<UnitInfo> unitInfos);
         protected abstract void SpecificRefreshUnitItem(UnitItem_Toggle sourceUnitItem, ref UnitInfo unitInfo);
         protected abstract bool CanSelectUnitsFromCurrentCursor(TSnapshotData data);
         protected abstract bool CanUnitParticipateToCurrentAction(TSnapshotData data, ref UnitInfo unitInfo);
