@@ -23,6 +23,50 @@ namespace Cyrotor.Mercury.UI.Helpers
 			return diplomaticSummary.RelationSummaries[empireIndex].IsFullyKnown();
 		}
 
+		private SocietyHelper society;
+
+		private NotificationsHelper notifications;
+
+		/// <summary>
+		/// Society helpers.
+		/// </summary>
+		public SocietyHelper Society
+		{
+			get
+			{
+				return this.society ?? (this.society = new SocietyHelper(this));
+			}
+		}
+
+		/// <summary>
+		/// Notification helpers.
+		/// </summary>
+		public NotificationsHelper Notifications
+		{
+			get
+			{
+				return this.notifications ?? (this.notifications = new NotificationsHelper(this));
+			}
+		}
+
+		/// <summary>
+		/// Whether a constructible is an emblematic one (the emblematic district or unit) of an
+		/// empire's current faction.
+		/// </summary>
+		public bool IsEmblematicConstructibleFor(StaticString constructibleDefinitionName, int empireIndex)
+		{
+			FactionDefinition factionDefinition = this.GetFactionDefinition(empireIndex);
+			if (factionDefinition == null || StaticString.IsNullOrEmpty(constructibleDefinitionName))
+			{
+				return false;
+			}
+			if (factionDefinition.EmblematicExtensionDefinition != null && factionDefinition.EmblematicExtensionDefinition.Name == constructibleDefinitionName)
+			{
+				return true;
+			}
+			return factionDefinition.EmblematicUnitDefinition != null && factionDefinition.EmblematicUnitDefinition.Name == constructibleDefinitionName;
+		}
+
 		/// <summary>
 		/// Whether the local empire knows a major empire (itself included).
 		/// </summary>
@@ -85,6 +129,60 @@ namespace Cyrotor.Mercury.UI.Helpers
 				}
 			}
 			return -1;
+		}
+
+		/// <summary>
+		/// Society helpers of the UI.
+		/// </summary>
+		public class SocietyHelper
+		{
+			private readonly GameUtils gameUtils;
+
+			/// <summary>
+			/// Reads the databases through the game helper.
+			/// </summary>
+			public SocietyHelper(GameUtils gameUtils)
+			{
+				this.gameUtils = gameUtils;
+			}
+
+			/// <summary>
+			/// A civic definition by name, or null.
+			/// </summary>
+			public CivicDefinition GetCivicsDefinition(StaticString civicDefinitionName)
+			{
+				return this.gameUtils.GetDefinition<CivicDefinition>(civicDefinitionName);
+			}
+		}
+
+		/// <summary>
+		/// Notification helpers of the UI.
+		/// </summary>
+		public class NotificationsHelper
+		{
+			private readonly GameUtils gameUtils;
+
+			/// <summary>
+			/// Reads the UI mappers through the game helper.
+			/// </summary>
+			public NotificationsHelper(GameUtils gameUtils)
+			{
+				this.gameUtils = gameUtils;
+			}
+
+			/// <summary>
+			/// The localized description of how a game ended, from the UI mapper of the cause; an
+			/// error text when the cause has no mapper.
+			/// </summary>
+			public string GetEndGameNotificationDescription(System.Enum endGameCause)
+			{
+				UIMapper uiMapper = this.gameUtils.dependencies.DataUtils.EnumUIMappers.GetEnumUIMapper(endGameCause);
+				if (uiMapper == null)
+				{
+					return this.gameUtils.dependencies.TextUtils.ErrorText("Missing UIMapper for " + endGameCause);
+				}
+				return this.gameUtils.dependencies.TextUtils.Localize(uiMapper.Description, true);
+			}
 		}
 
 		/// <summary>
@@ -159,6 +257,43 @@ namespace Cyrotor.Mercury.UI.Helpers
 			public UIMapper GetUIMapper(ResourceType resourceType, ref EmpireInfo empireInfo)
 			{
 				return this.GetUIMapper(resourceType);
+			}
+
+			/// <summary>
+			/// The resource definition of a resource type, or null.
+			/// </summary>
+			public ResourceDefinition GetDefinition(ResourceType resourceType)
+			{
+				Cyrotor.Framework.IDatabase<ResourceDefinition> database = Cyrotor.Framework.Databases.GetDatabase<ResourceDefinition>(false);
+				ResourceDefinition[] resourceDefinitions = (database != null) ? database.GetValues() : null;
+				if (resourceDefinitions == null)
+				{
+					return null;
+				}
+				for (int i = 0; i < resourceDefinitions.Length; i++)
+				{
+					if (resourceDefinitions[i] != null && resourceDefinitions[i].ResourceType == resourceType)
+					{
+						return resourceDefinitions[i];
+					}
+				}
+				return null;
+			}
+
+			/// <summary>
+			/// Whether a resource type is a strategic resource.
+			/// </summary>
+			public bool IsStrategic(ResourceType resourceType)
+			{
+				return this.GetDefinition(resourceType) is StrategicResourceDefinition;
+			}
+
+			/// <summary>
+			/// Whether a resource type is a luxury resource.
+			/// </summary>
+			public bool IsLuxury(ResourceType resourceType)
+			{
+				return this.GetDefinition(resourceType) is LuxuryResourceDefinition;
 			}
 
 			/// <summary>
