@@ -6,5 +6,7 @@ namespace Cyrotor.Mercury.Data
 		public bool Active;
 		public bool GlobalRestrictionOverride;
 		public dynamic PlayRestriction;
+
+		public float Duration;
 	}
 }

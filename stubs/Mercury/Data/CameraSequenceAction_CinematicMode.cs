@@ -3,5 +3,6 @@ namespace Cyrotor.Mercury.Data
 {
 	public class CameraSequenceAction_CinematicMode : Cyrotor.Mercury.Data.CameraSequenceAction
 	{
+		public bool RestoreAtEnd;
 	}
 }

@@ -1,4 +1,5 @@
 // Stand-in for the game's terrain renderer IWorldMapFeedbackProvider.
+using Cyrotor.Mercury.Data.World;
 using Cyrotor.Hexagon;
 
 namespace Cyrotor.Mercury.Terrain

@@ -1,4 +1,7 @@
 // Stand-in for the game's terrain renderer IWorldMapRiverProvider.
+using Cyrotor.Mercury.Data.World;
+using Cyrotor.Hexagon;
+
 namespace Cyrotor.Mercury.Terrain
 {
 	public interface IWorldMapRiverProvider

@@ -8,5 +8,11 @@ namespace Cyrotor.Mercury.Data.GameOptions
 		public string Default;
 		public string RandomState;
 		public dynamic States;
+
+		public bool CanBeRandomized;
+		public Cyrotor.Mercury.Data.GameOptions.OptionConstraint[] Constraints;
+		public bool HasPreset;
+		public bool IsEditableInGame;
+		public byte Key;
 	}
 }

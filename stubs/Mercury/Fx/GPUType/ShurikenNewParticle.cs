@@ -5,5 +5,8 @@ namespace Cyrotor.Mercury.Fx.GPUType
 	{
 		public const int OneFrameParticleFlag = 1;
 		public const int LocalParticleFlag = 2;
+
+		public static int DisableCyclicMap;
+		public static dynamic Position2DFlag;
 	}
 }

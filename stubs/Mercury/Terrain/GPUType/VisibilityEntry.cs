@@ -3,5 +3,9 @@ namespace Cyrotor.Mercury.Terrain.GPUType
 {
 	public struct VisibilityEntry
 	{
+		public static Cyrotor.Mercury.Terrain.GPUType.VisibilityEntry DefaultValue()
+		{
+			return default;
+		}
 	}
 }
