@@ -1,7 +1,7 @@
 // Stand-in for the game's effects FxComponentShurikenNewParticleAdderCompanion.
 namespace Cyrotor.Mercury.Fx
 {
-	public class FxComponentShurikenNewParticleAdderCompanion : Cyrotor.Graphics.LoadableBehaviour
+	public class FxComponentShurikenNewParticleAdderCompanion : Cyrotor.Graphics.LoadableBehaviour, IShurikenNewParticleAdderCompanion
 	{
 		public virtual void AddParticle(FxComponentShurikenNewParticleAdder adder, float dt, int unityFrameCount, int unityQualityLevel)
 		{

@@ -3,5 +3,6 @@ namespace Cyrotor.Mercury.Fx
 {
 	public interface IShurikenNewParticleAdderCompanion
 	{
+		void AddParticle(FxComponentShurikenNewParticleAdder adder, float dt, int unityFrameCount, int unityQualityLevel);
 	}
 }

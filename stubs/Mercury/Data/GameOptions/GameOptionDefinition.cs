@@ -1,18 +1,11 @@
 // Stand-in for the game's data GameOptionDefinition.
-using Cyrotor.Framework;
+using Cyrotor.Framework.Options;
 
 namespace Cyrotor.Mercury.Data.GameOptions
 {
-	public class GameOptionDefinition : DatatableElement
+	public class GameOptionDefinition : OptionDefinition
 	{
-		public string Default;
-		public string RandomState;
-		public dynamic States;
-
-		public bool CanBeRandomized;
 		public Cyrotor.Mercury.Data.GameOptions.OptionConstraint[] Constraints;
-		public bool HasPreset;
-		public bool IsEditableInGame;
 		public byte Key;
 	}
 }

@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.GameOptions
 {
-	public class TextGameOptionDefinition : DatatableElement
+	public class TextGameOptionDefinition : GameOptionDefinition
 	{
 		public string BlackList;
 		public string WhiteList;
