@@ -39,7 +39,7 @@ namespace Cyrotor.Mercury.Data.Scenario
 		public dynamic TerrainGuid;
 		public dynamic TutorialSettings;
 		public dynamic WorldDeedSettings;
-		public dynamic WorldWrap;
+		public bool WorldWrap;
 		public string name;
 	}
 }

@@ -1,22 +1,37 @@
-// Stand-in for the game's world generator WorldGenerator.
+// Stand-in for the game's world generator: it records each run and its input, and makes up no world.
+using System.Collections.Generic;
+
 namespace Cyrotor.Mercury.WorldGenerator.Generator
 {
 	public class WorldGenerator
 	{
-		public dynamic TaskManager;
-		public dynamic Tasks;
+		public WorldGeneratorTaskManager TaskManager = new WorldGeneratorTaskManager();
 
-		public void DoTask(object arg0)
+		public List<string> Tasks = new List<string>();
+
+		public WorldGeneratorContext Context { get; private set; }
+
+		public WorldGeneratorInput LastInput { get; private set; }
+
+		public int RunCount { get; private set; }
+
+		public void Setup(WorldGeneratorContext context)
 		{
+			this.Context = context;
 		}
 
-		public dynamic Generate(object arg0)
+		public void DoTask(WorldGeneratorContext context)
 		{
-			return default;
+			this.Context = context;
+			this.LastInput = context?.Input;
+			this.RunCount++;
 		}
 
-		public void Setup(object arg0)
+		public WorldGeneratorOutput Generate(WorldGeneratorInput input)
 		{
+			this.LastInput = input;
+			this.RunCount++;
+			return new WorldGeneratorOutput { Input = input };
 		}
 	}
 }

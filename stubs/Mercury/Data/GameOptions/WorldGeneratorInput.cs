@@ -1,8 +1,0 @@
-// Stand-in for the game's data WorldGeneratorInput.
-namespace Cyrotor.Mercury.Data.GameOptions
-{
-	public class WorldGeneratorInput
-	{
-		public object Options;
-	}
-}

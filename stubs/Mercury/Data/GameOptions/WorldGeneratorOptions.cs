@@ -1,7 +1,0 @@
-// Stand-in for the game's data WorldGeneratorOptions.
-namespace Cyrotor.Mercury.Data.GameOptions
-{
-	public class WorldGeneratorOptions
-	{
-	}
-}
