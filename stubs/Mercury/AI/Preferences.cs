@@ -20,5 +20,7 @@ namespace Cyrotor.Mercury.AI
 		{
 			Preferences.PreventAutoResolve = value;
 		}
+
+		public static long NumberOfTicksBeforeSendEmpireReadyOrder;
 	}
 }

@@ -20,6 +20,19 @@ namespace Cyrotor.Mercury.Data
 			}
 		}
 
+		public Transform Transform
+		{
+			get
+			{
+				return this.transform;
+			}
+		}
+
+		public Vector3 ComputeCenterFrontDummyPosition(int orientationIndex)
+		{
+			return this.transform.position;
+		}
+
 		public void BuildDummiesGrid()
 		{
 		}

@@ -29,5 +29,9 @@ namespace Cyrotor.Mercury.Data
 		public void LocalTranslation(UnityEngine.Vector2 arg0)
 		{
 		}
+
+		public void UpdateCoordinatesFromDirection(int arg0)
+		{
+		}
 	}
 }
