@@ -1,7 +1,7 @@
 // Stand-in for the game's data PresentationUnitFormationDummy.
 namespace Cyrotor.Mercury.Data
 {
-	public class PresentationUnitFormationDummy
+	public class PresentationUnitFormationDummy : UnityEngine.MonoBehaviour
 	{
 		public int ColumnIndex;
 		public UnityEngine.Vector2Int[] CoordinatesPerDirection;

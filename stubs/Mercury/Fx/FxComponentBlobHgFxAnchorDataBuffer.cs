@@ -1,9 +1,9 @@
 // Stand-in for the game's effects FxComponentBlobHgFxAnchorDataBuffer.
 namespace Cyrotor.Mercury.Fx
 {
-	public class FxComponentBlobHgFxAnchorDataBuffer
+	public class FxComponentBlobHgFxAnchorDataBuffer : Cyrotor.Graphics.Fx.FxComponent
 	{
-		public dynamic Datas;
+		public Cyrotor.Mercury.Fx.HgFxAnchorData[] Datas;
 		public bool Loaded;
 
 		public int AllocateOneIndex(object arg0)

@@ -1,4 +1,6 @@
 // Stand-in for the game's streaming extension service contract.
+using Cyrotor.Mercury.Interop;
+
 namespace Cyrotor.Mercury.TwitchExtension
 {
 	public interface ITwitchExtensionService

@@ -1,7 +1,9 @@
 // Stand-in for the game's data AIDiplomaticStateConfiguration.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.Data.AI
 {
-	public class AIDiplomaticStateConfiguration
+	public class AIDiplomaticStateConfiguration : DatatableElement
 	{
 		public UnityEngine.Color Color;
 		public int State;

@@ -1,7 +1,7 @@
 // Stand-in for the game's data CharacterPaletteManagerAsset.
 namespace Cyrotor.Mercury.Data.Presentation
 {
-	public class CharacterPaletteManagerAsset
+	public class CharacterPaletteManagerAsset : UnityEngine.ScriptableObject
 	{
 		public bool Loaded;
 		public static Cyrotor.Mercury.Data.Presentation.CharacterPaletteManagerAsset Instance;

@@ -29,7 +29,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 		public float Duration;
 		public UnityEngine.Vector2 EndFocusPositionInScreen;
 		public int FadeDuration;
-		public object Focus;
+		public Cyrotor.Mercury.Data.Simulation.CameraSequenceAction_PanOver.PanFocus Focus;
 		public UnityEngine.Vector2 StartFocusPositionInScreen;
 		public float ZoomLevel;
 	}

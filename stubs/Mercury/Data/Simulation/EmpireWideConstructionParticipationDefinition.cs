@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class EmpireWideConstructionParticipationDefinition : DatatableElement
+	public class EmpireWideConstructionParticipationDefinition : ConstructibleDefinition
 	{
 		public Cyrotor.Framework.DatatableElementReference EmpireWideConstructionReference;
 	}

@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class NavalTransportDefinition : DatatableElement
+	public class NavalTransportDefinition : UnitDefinition
 	{
 		public Cyrotor.Mercury.Data.World.PresentationUnitDefinition PresentationUnitDefinition;
 	}

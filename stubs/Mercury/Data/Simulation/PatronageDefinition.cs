@@ -13,6 +13,6 @@ namespace Cyrotor.Mercury.Data.Simulation
 		}
 
 		public dynamic MaximumPatronGauge;
-		public dynamic OrderedPatronageLevels;
+		public Cyrotor.Mercury.Data.Simulation.MinorPatronageGaugeLevel[] OrderedPatronageLevels;
 	}
 }

@@ -7,11 +7,11 @@ namespace Cyrotor.Mercury.Data.Tutorial
 	{
 		public Cyrotor.Mercury.Data.Tutorial.LevelDependentPrerequisites AdvancedPrerequisites;
 		public Cyrotor.Mercury.Data.Simulation.Prerequisites.AffinityPrerequisites AffinityPrerequisites;
-		public dynamic ArmyActionPrerequisites;
+		public Cyrotor.Mercury.Data.Simulation.Prerequisites.ArmyActionPrerequisite[] ArmyActionPrerequisites;
 		public Cyrotor.Mercury.Data.Simulation.Prerequisites.ArmyCompositionPrerequisite[] ArmyCompositionPrerequisites;
-		public dynamic ArmyPropertyPrerequisites;
+		public Cyrotor.Mercury.Data.Simulation.Prerequisites.ArmyPropertyPrerequisite[] ArmyPropertyPrerequisites;
 		public Cyrotor.Mercury.Data.Simulation.Prerequisites.BattlePanelPrerequisite BattlePanelPrerequisite;
-		public dynamic BattlePropertyPrerequisites;
+		public Cyrotor.Mercury.Data.Simulation.Prerequisites.BattlePropertyPrerequisite[] BattlePropertyPrerequisites;
 		public Cyrotor.Mercury.Data.Tutorial.LevelDependentPrerequisites BeginnerPrerequisites;
 		public uint Category;
 		public bool CompleteOnTutorialClosed;
@@ -21,11 +21,11 @@ namespace Cyrotor.Mercury.Data.Tutorial
 		public Cyrotor.Mercury.Data.Simulation.Prerequisites.DepositPrerequisite DepositPrerequisite;
 		public string DescriptionLocalization;
 		public Cyrotor.Mercury.Data.Tutorial.TutorialBinding[] DescriptionLocalizationBindings;
-		public dynamic DiplomacyPropertyPrerequisites;
+		public Cyrotor.Mercury.Data.Simulation.Prerequisites.DiplomacyPropertyPrerequisite[] DiplomacyPropertyPrerequisites;
 		public Cyrotor.Mercury.Data.Simulation.Prerequisites.DistrictPlacementPrerequisite DistrictPlacementPrerequisite;
 		public Cyrotor.Mercury.Data.Tutorial.TutorialDomain Domain;
-		public dynamic EmpirePropertyPrerequisites;
-		public dynamic EntityStatusPrerequisites;
+		public Cyrotor.Mercury.Data.Simulation.Prerequisites.EmpirePropertyPrerequisite[] EmpirePropertyPrerequisites;
+		public Cyrotor.Mercury.Data.Tutorial.EntityStatusPrerequisite[] EntityStatusPrerequisites;
 		public Cyrotor.Mercury.Data.Simulation.Prerequisites.EraPrerequisite EraPrerequisite;
 		public bool ForceTutorialBoxOverlay;
 		public string InstructionLocalization;
@@ -35,9 +35,9 @@ namespace Cyrotor.Mercury.Data.Tutorial
 		public Cyrotor.Mercury.Data.Simulation.Prerequisites.MinorFactionPrerequisite MinorFactionPrerequisite;
 		public Cyrotor.Mercury.Data.Simulation.Prerequisites.NotificationPrerequisite NotificationPrerequisite;
 		public dynamic PathCuriosityPrerequisites;
-		public dynamic ReligionPropertyPrerequisites;
-		public dynamic SettlementActionPrerequisites;
-		public dynamic SettlementPropertyPrerequisites;
+		public Cyrotor.Mercury.Data.Simulation.Prerequisites.ReligionPropertyPrerequisite[] ReligionPropertyPrerequisites;
+		public Cyrotor.Mercury.Data.Simulation.Prerequisites.SettlementActionPrerequisite[] SettlementActionPrerequisites;
+		public Cyrotor.Mercury.Data.Simulation.Prerequisites.SettlementPropertyPrerequisite[] SettlementPropertyPrerequisites;
 		public bool SkipWaitingTurns;
 		public dynamic SlaveTutorials;
 		public Cyrotor.Mercury.Data.Simulation.Prerequisites.SocietyPrerequisite SocietyPrerequisite;

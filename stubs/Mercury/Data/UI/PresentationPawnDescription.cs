@@ -14,6 +14,6 @@ namespace Cyrotor.Mercury.Data.UI
 		public dynamic RotationTransformInfos;
 		public UnityEngine.Vector3 SphereColliderCenter;
 		public float SphereColliderRadius;
-		public dynamic WheelInfos;
+		public Cyrotor.Mercury.Data.UI.PresentationPawnDescription.WheelInfo[] WheelInfos;
 	}
 }

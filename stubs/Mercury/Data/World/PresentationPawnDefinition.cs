@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.World
 {
-	public class PresentationPawnDefinition : DatatableElement
+	public class PresentationPawnDefinition : PresentationPawnAbstractDefinition
 	{
 		public enum SubPawnCompositionType
 		{

@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.World
 {
-	public class ResourceDepositDefinition : DatatableElement
+	public class ResourceDepositDefinition : Cyrotor.Mercury.Data.World.PointOfInterestDefinition
 	{
 		public dynamic ExploitationDescriptorReferences;
 		public Cyrotor.Mercury.Data.Simulation.ResourceDefinition ResourceDefinition;

@@ -1,7 +1,7 @@
 // Stand-in for the game's data TerrainElevationResolverCompanion.
 namespace Cyrotor.Mercury.Data.World
 {
-	public class TerrainElevationResolverCompanion
+	public class TerrainElevationResolverCompanion : UnityEngine.MonoBehaviour
 	{
 		public enum ResolutionTypeEnum
 		{

@@ -1,7 +1,7 @@
 // Stand-in for the game's effects HgFxAnchorComponent.
 namespace Cyrotor.Mercury.Fx.HgFx
 {
-	public class HgFxAnchorComponent
+	public class HgFxAnchorComponent : UnityEngine.MonoBehaviour
 	{
 		public enum RenderModeEnum
 		{
