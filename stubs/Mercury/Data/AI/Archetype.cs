@@ -1,13 +1,8 @@
-// Stand-in for the game's data Archetype.
+// Stand-in for the game's AI data Archetype.
 namespace Cyrotor.Mercury.Data.AI
 {
-	public class Archetype
+	public enum Archetype
 	{
-		public static Cyrotor.Mercury.Data.AI.Archetype None;
-
-		public Cyrotor.UI.UIMapper GetEnumUIMapper()
-		{
-			return default;
-		}
+		None = 0,
 	}
 }
