@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data
 {
-	public class AvatarEditorSettingUIMapper : DatatableElement
+	public class AvatarEditorSettingUIMapper : Cyrotor.UI.UIMapper
 	{
 		public dynamic Title;
 

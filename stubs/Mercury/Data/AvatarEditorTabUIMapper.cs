@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data
 {
-	public class AvatarEditorTabUIMapper : DatatableElement
+	public class AvatarEditorTabUIMapper : Cyrotor.UI.UIMapper
 	{
 		public Cyrotor.Mercury.Data.AvatarEditorSettingCategory[] Categories;
 		public dynamic Description;

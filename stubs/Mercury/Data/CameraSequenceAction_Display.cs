@@ -3,6 +3,10 @@ namespace Cyrotor.Mercury.Data
 {
 	public class CameraSequenceAction_Display : Cyrotor.Mercury.Data.CameraSequenceAction
 	{
+		public struct DisplayPerType
+		{
+		}
+
 		public enum DisplayType
 		{
 			None = 0,
@@ -14,7 +18,7 @@ namespace Cyrotor.Mercury.Data
 			FogOfWar = 6,
 		}
 
-		public dynamic Displays;
+		public Cyrotor.Mercury.Data.CameraSequenceAction_Display.DisplayPerType[] Displays;
 		public bool RestoreAtEnd;
 	}
 }

@@ -3,7 +3,7 @@ namespace Cyrotor.Mercury.Data
 {
 	public class FormationAnimationInfo
 	{
-		public Cyrotor.Mercury.Data.FormationAnimationInfo Empty;
+		public static Cyrotor.Mercury.Data.FormationAnimationInfo Empty;
 		public Cyrotor.Mercury.Data.AnimationMetaState MetaState;
 		public dynamic SubState;
 

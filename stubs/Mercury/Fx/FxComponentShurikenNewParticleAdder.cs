@@ -3,7 +3,7 @@ using Cyrotor.Graphics.Fx;
 
 namespace Cyrotor.Mercury.Fx
 {
-	public class FxComponentShurikenNewParticleAdder : FxComponent
+	public class FxComponentShurikenNewParticleAdder : Cyrotor.Graphics.Fx.FxComponentCPUParticleAdder<CPUShurikenNewParticle>
 	{
 		public Cyrotor.Graphics.Fx.IFxManager HxFxSystem;
 

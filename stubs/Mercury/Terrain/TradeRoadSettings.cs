@@ -16,7 +16,7 @@ namespace Cyrotor.Mercury.Terrain
 		public dynamic CurveSubdivision;
 		public dynamic HideAnimationDuration;
 		public int RevisionIndex;
-		public bool ShowAnimationDuration;
+		public float ShowAnimationDuration;
 		public static Cyrotor.Framework.Guid InstanceGuid;
 
 		public bool DependenciesResolved()

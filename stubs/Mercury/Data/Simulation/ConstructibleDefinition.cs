@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class ConstructibleDefinition : DatatableElement
+	public class ConstructibleDefinition : Cyrotor.Mercury.Data.OdinDatatableElement
 	{
 		public Cyrotor.Mercury.Data.Simulation.ConstructibleCategory Category;
 		public Cyrotor.Mercury.Data.Simulation.ConstructibleType ConstructibleType;

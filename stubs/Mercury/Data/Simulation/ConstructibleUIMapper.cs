@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class ConstructibleUIMapper : DatatableElement
+	public class ConstructibleUIMapper : Cyrotor.UI.UIMapper
 	{
 		public string Description;
 		public dynamic SortPriority;

@@ -3,13 +3,13 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class FactionDefinition : DatatableElement
+	public class FactionDefinition : Cyrotor.Mercury.Data.OdinDatatableElement
 	{
 		public Cyrotor.Framework.DatatableElementReference AvatarCostumeVisualAffinity;
 		public Cyrotor.Mercury.Data.Simulation.Prerequisites.DownloadableContentPrerequisite DLCPrerequisite;
 		public Cyrotor.Mercury.Data.Simulation.ExtensionDistrictDefinition EmblematicExtensionDefinition;
 		public Cyrotor.Mercury.Data.Simulation.UnitDefinition EmblematicUnitDefinition;
-		public bool EraDefinition;
+		public Cyrotor.Mercury.Data.Simulation.EraDefinition EraDefinition;
 		public int EraIndex;
 		public Cyrotor.Framework.DatatableElementReference EraReference;
 		public Cyrotor.Framework.DatatableElementReference FactionAffinityReference;

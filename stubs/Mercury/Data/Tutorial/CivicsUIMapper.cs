@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Tutorial
 {
-	public class CivicsUIMapper : DatatableElement
+	public class CivicsUIMapper : Cyrotor.UI.UIMapper
 	{
 		public bool Deprecated;
 		public int X;

@@ -11,6 +11,6 @@ namespace Cyrotor.Mercury.Data.Tutorial
 		}
 
 		public dynamic ConditionalOperator;
-		public dynamic ElementPrerequisites;
+		public Cyrotor.Framework.DatatableElementReference[] ElementPrerequisites;
 	}
 }

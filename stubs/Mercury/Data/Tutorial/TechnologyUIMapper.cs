@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Tutorial
 {
-	public class TechnologyUIMapper : DatatableElement
+	public class TechnologyUIMapper : Cyrotor.UI.UIMapper
 	{
 		public string Description;
 		public int TechTreeX;

@@ -39,13 +39,13 @@ namespace Cyrotor.Mercury.Data.Tutorial
 		public Cyrotor.Mercury.Data.Simulation.Prerequisites.SettlementActionPrerequisite[] SettlementActionPrerequisites;
 		public Cyrotor.Mercury.Data.Simulation.Prerequisites.SettlementPropertyPrerequisite[] SettlementPropertyPrerequisites;
 		public bool SkipWaitingTurns;
-		public dynamic SlaveTutorials;
+		public Cyrotor.Framework.DatatableElementReference[] SlaveTutorials;
 		public Cyrotor.Mercury.Data.Simulation.Prerequisites.SocietyPrerequisite SocietyPrerequisite;
 		public Cyrotor.Mercury.Data.Tutorial.TutorialAnchorSpecific SpecificAnchor;
 		public Cyrotor.Mercury.Data.Tutorial.TutorialSubDomain SubDomain;
 		public string TitleLocalization;
 		public int TutorialBoxSize;
-		public dynamic TutorialChainNextElement;
+		public Cyrotor.Framework.DatatableElementReference[] TutorialChainNextElement;
 		public dynamic UITargets;
 	}
 }

@@ -1,7 +1,7 @@
 // Stand-in for the game's data AdministrativeCenterPinsConfig.
 namespace Cyrotor.Mercury.Data.UI
 {
-	public class AdministrativeCenterPinsConfig
+	public class AdministrativeCenterPinsConfig : PinsConfig
 	{
 		[System.Flags]
 		public enum Flags

@@ -1,7 +1,7 @@
 // Stand-in for the game's data ArmyPinsConfig.
 namespace Cyrotor.Mercury.Data.UI
 {
-	public class ArmyPinsConfig
+	public class ArmyPinsConfig : PinsConfig
 	{
 		[System.Flags]
 		public enum Flags

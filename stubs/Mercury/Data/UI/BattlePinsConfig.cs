@@ -1,7 +1,7 @@
 // Stand-in for the game's data BattlePinsConfig.
 namespace Cyrotor.Mercury.Data.UI
 {
-	public class BattlePinsConfig
+	public class BattlePinsConfig : PinsConfig
 	{
 		[System.Flags]
 		public enum Flags

@@ -1,7 +1,7 @@
 // Stand-in for the game's data CampPinsConfig.
 namespace Cyrotor.Mercury.Data.UI
 {
-	public class CampPinsConfig
+	public class CampPinsConfig : PinsConfig
 	{
 		[System.Flags]
 		public enum Flags

@@ -1,7 +1,7 @@
 // Stand-in for the game's data CityPinsConfig.
 namespace Cyrotor.Mercury.Data.UI
 {
-	public class CityPinsConfig
+	public class CityPinsConfig : PinsConfig
 	{
 		[System.Flags]
 		public enum Flags

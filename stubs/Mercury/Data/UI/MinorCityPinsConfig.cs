@@ -1,7 +1,7 @@
 // Stand-in for the game's data MinorCityPinsConfig.
 namespace Cyrotor.Mercury.Data.UI
 {
-	public class MinorCityPinsConfig
+	public class MinorCityPinsConfig : PinsConfig
 	{
 		[System.Flags]
 		public enum Flags

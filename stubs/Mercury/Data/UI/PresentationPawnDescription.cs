@@ -3,6 +3,10 @@ namespace Cyrotor.Mercury.Data.UI
 {
 	public struct PresentationPawnDescription
 	{
+		public struct RotationTransformInfo
+		{
+		}
+
 		public struct WheelInfo
 		{
 		}
@@ -11,7 +15,7 @@ namespace Cyrotor.Mercury.Data.UI
 		public string AudioEntityName;
 		public UnityEngine.Vector3 Center;
 		public dynamic IdleAudioEvent;
-		public dynamic RotationTransformInfos;
+		public Cyrotor.Mercury.Data.UI.PresentationPawnDescription.RotationTransformInfo[] RotationTransformInfos;
 		public UnityEngine.Vector3 SphereColliderCenter;
 		public float SphereColliderRadius;
 		public Cyrotor.Mercury.Data.UI.PresentationPawnDescription.WheelInfo[] WheelInfos;

@@ -1,7 +1,7 @@
 // Stand-in for the game's data SettlementPinsConfig.
 namespace Cyrotor.Mercury.Data.UI
 {
-	public class SettlementPinsConfig
+	public class SettlementPinsConfig : PinsConfig
 	{
 		[System.Flags]
 		public enum Flags

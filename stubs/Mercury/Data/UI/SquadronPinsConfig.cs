@@ -1,7 +1,7 @@
 // Stand-in for the game's data SquadronPinsConfig.
 namespace Cyrotor.Mercury.Data.UI
 {
-	public class SquadronPinsConfig
+	public class SquadronPinsConfig : PinsConfig
 	{
 		[System.Flags]
 		public enum Flags

@@ -1,7 +1,7 @@
 // Stand-in for the game's data UnitSpawnPointPinsConfig.
 namespace Cyrotor.Mercury.Data.UI
 {
-	public class UnitSpawnPointPinsConfig
+	public class UnitSpawnPointPinsConfig : PinsConfig
 	{
 		public enum Flags
 		{

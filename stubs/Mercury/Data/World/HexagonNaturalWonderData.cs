@@ -4,7 +4,7 @@ namespace Cyrotor.Mercury.Data.World
 	public struct HexagonNaturalWonderData
 	{
 		public bool IsANaturalWonder;
-		public int LocalPosition;
+		public Cyrotor.Mercury.Data.World.NeighbourDirection LocalPosition;
 		public byte NaturalWonderIndex;
 	}
 }

@@ -31,7 +31,7 @@ namespace Cyrotor.Mercury.Data.World
 		public UnityEngine.Vector3 Offset;
 		public Cyrotor.Framework.DatatableElementReference PresentationUnitDefinition;
 		public int SlotRestriction;
-		public int SubPawnComposition;
+		public Cyrotor.Mercury.Data.World.PresentationPawnDefinition.SubPawnCompositionType SubPawnComposition;
 		public dynamic SubPawnDefinitions;
 		public Cyrotor.Mercury.Data.Audio.UnitVoiceGender UnitVoiceGender;
 		public Cyrotor.Wwise.Audio.AudioSwitchHandle WeaponAudioSwitchHandle;

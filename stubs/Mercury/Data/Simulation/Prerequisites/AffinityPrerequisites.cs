@@ -32,8 +32,8 @@ namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
 
 		public bool AtLeastOneTradeForwarded;
 		public bool IsFarmerGaugeCharging;
-		public int PopulationStealAvailability;
+		public Cyrotor.Mercury.Data.Simulation.Prerequisites.AffinityPrerequisites.Availability PopulationStealAvailability;
 		public dynamic RequieredAffinity;
-		public int ScienceModeState;
+		public Cyrotor.Mercury.Data.Simulation.Prerequisites.AffinityPrerequisites.AffinityState ScienceModeState;
 	}
 }

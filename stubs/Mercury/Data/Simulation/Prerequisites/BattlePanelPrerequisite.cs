@@ -36,6 +36,6 @@ namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
 		public dynamic LocalEmpireSiegeStatusRequierement;
 		public bool ManualBattle;
 		public bool OwnUnitSelected;
-		public int RequieredPhase;
+		public Cyrotor.Mercury.Data.Simulation.Prerequisites.BattlePanelPrerequisite.BattlePhase RequieredPhase;
 	}
 }
