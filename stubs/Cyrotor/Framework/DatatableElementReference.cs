@@ -61,22 +61,25 @@ namespace Cyrotor.Framework
 	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property, AllowMultiple = true)]
 	public class DatatableElementReferenceAttribute : Attribute
 	{
-		public DatatableElementReferenceAttribute(Type datatableElementType)
+		public DatatableElementReferenceAttribute(Type datatableElementType, bool expectedStatic = false)
 		{
 			this.DatatableElementType = datatableElementType;
+			this.ExpectedStatic = expectedStatic;
 		}
 
 		public Type DatatableElementType { get; }
+
+		public bool ExpectedStatic { get; }
 	}
 
 	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property, AllowMultiple = true)]
 	public class DatatableElementReferenceFilterAttribute : Attribute
 	{
-		public DatatableElementReferenceFilterAttribute(params object[] filters)
+		public DatatableElementReferenceFilterAttribute(string filterName)
 		{
-			this.Filters = filters;
+			this.FilterName = filterName;
 		}
 
-		public object[] Filters { get; }
+		public string FilterName { get; }
 	}
 }

@@ -64,7 +64,7 @@ namespace Cyrotor.Framework.Options
 			}
 		}
 
-		public string CurrentValue
+		public virtual string CurrentValue
 		{
 			get
 			{

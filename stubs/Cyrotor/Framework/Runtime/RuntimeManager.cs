@@ -20,8 +20,6 @@ namespace Cyrotor.Framework.Runtime
 
 		public event EventHandler<RuntimeExceptionEventArgs> RuntimeException;
 
-		public static RuntimeModuleFolderCollection RuntimeModuleFolders { get; } = new RuntimeModuleFolderCollection();
-
 		public static Type RuntimeType { get; set; }
 
 		public Runtime Runtime { get; private set; }
@@ -87,10 +85,25 @@ namespace Cyrotor.Framework.Runtime
 			}
 		}
 
+		public override IEnumerator DoStart()
+		{
+			yield return base.DoStart();
+			yield return this.DoLoadRuntimeModuleDatabase();
+		}
+
+		protected virtual Type GetRuntimeClass()
+		{
+			return RuntimeManager.RuntimeType ?? RuntimeManager.FindRuntimeType();
+		}
+
+		protected virtual IEnumerator DoLoadRuntimeModuleDatabase()
+		{
+			yield break;
+		}
+
 		protected virtual Runtime CreateRuntime()
 		{
-			Type type = RuntimeManager.RuntimeType ?? RuntimeManager.FindRuntimeType();
-			return (Runtime)Activator.CreateInstance(type, true);
+			return (Runtime)Activator.CreateInstance(this.GetRuntimeClass(), true);
 		}
 
 		private static Type FindRuntimeType()
@@ -168,34 +181,6 @@ namespace Cyrotor.Framework.Runtime
 			{
 				Diagnostics.LogException(exception);
 			}
-		}
-	}
-
-	public class RuntimeModuleFolder
-	{
-		public RuntimeModuleFolder(string affix, string path)
-		{
-			this.Affix = affix;
-			this.Path = path;
-		}
-
-		public string Affix { get; }
-
-		public string Path { get; }
-	}
-
-	public class RuntimeModuleFolderCollection
-	{
-		private readonly List<RuntimeModuleFolder> folders = new List<RuntimeModuleFolder>();
-
-		public void Add(RuntimeModuleFolder folder)
-		{
-			this.folders.Add(folder);
-		}
-
-		public IEnumerable<RuntimeModuleFolder> EnumerateRuntimeModuleFolders()
-		{
-			return this.folders;
 		}
 	}
 }

@@ -18,6 +18,7 @@ namespace Cyrotor.Framework.Session
 			this.Metadata = new Metadata();
 			this.Chat = new Chat.Chat(this);
 			this.Metadata.MetadataChange += this.Metadata_MetadataChange;
+			this.Chat.ChatMessageReceived += this.Chat_ChatMessageReceived;
 			this.LocalMember = new Member(new NetworkIdentifier(1UL), new UserCredentials(Environment.UserName));
 			this.members.Add(this.LocalMember);
 		}
@@ -31,6 +32,8 @@ namespace Cyrotor.Framework.Session
 		public event EventHandler<HostChangeEventArgs> HostChange;
 
 		public event EventHandler<MemberKickRequestEventArgs> MemberKickRequest;
+
+		public event EventHandler<Chat.ChatMessageReceivedEventArgs> ChatMessageReceived;
 
 		public FiniteStateMachine FiniteStateMachine { get; }
 
@@ -126,7 +129,7 @@ namespace Cyrotor.Framework.Session
 
 		public void Kick(NetworkIdentifier networkIdentifier)
 		{
-			this.MemberKickRequest?.Invoke(this, new MemberKickRequestEventArgs(networkIdentifier));
+			this.OnMemberKickRequest(new MemberKickRequestEventArgs(networkIdentifier));
 		}
 
 		public void SetLastMessage(string message)
@@ -179,7 +182,7 @@ namespace Cyrotor.Framework.Session
 			if (member != null && !this.members.Contains(member))
 			{
 				this.members.Add(member);
-				this.MemberChange?.Invoke(this, new MemberChangeEventArgs(MemberChangeAction.Added, member));
+				this.OnMemberChange(new MemberChangeEventArgs(MemberChangeAction.Added, member));
 			}
 		}
 
@@ -187,14 +190,40 @@ namespace Cyrotor.Framework.Session
 		{
 			if (this.members.Remove(member))
 			{
-				this.MemberChange?.Invoke(this, new MemberChangeEventArgs(MemberChangeAction.Removed, member));
+				this.OnMemberChange(new MemberChangeEventArgs(MemberChangeAction.Removed, member));
 			}
 		}
 
-		protected void OnHostChange(NetworkIdentifier previousHost, NetworkIdentifier newHost)
+		protected void ChangeHost(NetworkIdentifier newHost)
 		{
+			NetworkIdentifier previousHost = this.HostIdentifier;
 			this.HostIdentifier = newHost;
-			this.HostChange?.Invoke(this, new HostChangeEventArgs(previousHost, newHost));
+			this.OnHostChange(new HostChangeEventArgs(previousHost, newHost));
+		}
+
+		protected virtual void OnHostChange(HostChangeEventArgs e)
+		{
+			this.HostChange?.Invoke(this, e);
+		}
+
+		protected virtual void OnMemberChange(MemberChangeEventArgs e)
+		{
+			this.MemberChange?.Invoke(this, e);
+		}
+
+		protected virtual void OnMetadataChange(MetadataChangeEventArgs e)
+		{
+			this.MetadataChange?.Invoke(this, e);
+		}
+
+		protected virtual void OnMemberKickRequest(MemberKickRequestEventArgs e)
+		{
+			this.MemberKickRequest?.Invoke(this, e);
+		}
+
+		protected virtual void OnChatMessageReceived(Chat.ChatMessageReceivedEventArgs e)
+		{
+			this.ChatMessageReceived?.Invoke(this, e);
 		}
 
 		protected virtual void OnSessionChange(SessionChangeEventArgs e)
@@ -210,9 +239,14 @@ namespace Cyrotor.Framework.Session
 			this.OnSessionChange(new SessionChangeEventArgs(SessionChangeAction.Opened, this));
 		}
 
+		private void Chat_ChatMessageReceived(object sender, Chat.ChatMessageReceivedEventArgs e)
+		{
+			this.OnChatMessageReceived(e);
+		}
+
 		private void Metadata_MetadataChange(object sender, MetadataChangeEventArgs e)
 		{
-			this.MetadataChange?.Invoke(this, new MetadataChangeEventArgs(e.Key, e.Value, this.LocalMember.NetworkIdentifier));
+			this.OnMetadataChange(new MetadataChangeEventArgs(e.Key, e.Value, this.LocalMember.NetworkIdentifier));
 		}
 	}
 }
