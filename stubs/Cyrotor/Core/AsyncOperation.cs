@@ -113,6 +113,11 @@ namespace Cyrotor
 			return this;
 		}
 
+		public AsyncOperation UponCancel(Action action)
+		{
+			return this.UponCancellation(action);
+		}
+
 		public virtual void Cancel()
 		{
 			if (!this.IsDone)

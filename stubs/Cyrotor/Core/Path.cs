@@ -19,6 +19,11 @@ namespace Cyrotor
 			return SerializationFormat.Binary;
 		}
 
+		public static bool IsFileValidForSerialization(string path)
+		{
+			return !string.IsNullOrEmpty(path) && System.IO.File.Exists(path);
+		}
+
 		public static string Combine(params string[] paths)
 		{
 			return System.IO.Path.Combine(paths);

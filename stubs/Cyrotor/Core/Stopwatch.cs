@@ -19,6 +19,14 @@ namespace Cyrotor
 			}
 		}
 
+		public bool IsStopped
+		{
+			get
+			{
+				return !this.isRunning;
+			}
+		}
+
 		public TimeSpan Elapsed
 		{
 			get

@@ -1,4 +1,5 @@
 // Stand-in for the framework's typed database: holds what is added to it.
+using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -63,6 +64,26 @@ namespace Cyrotor.Framework
 		public T[] GetValues()
 		{
 			return this.ordered.ToArray();
+		}
+
+		public T[] GetOrderedValues()
+		{
+			T[] values = this.ordered.ToArray();
+			Array.Sort(values, (left, right) => string.CompareOrdinal(left.Name?.ToString(), right.Name?.ToString()));
+			return values;
+		}
+
+		public TDerived[] GetOrderedValues<TDerived>() where TDerived : class, T
+		{
+			var values = new List<TDerived>();
+			foreach (T value in this.GetOrderedValues())
+			{
+				if (value is TDerived derived)
+				{
+					values.Add(derived);
+				}
+			}
+			return values.ToArray();
 		}
 
 		public bool ContainsKey(StaticString name)

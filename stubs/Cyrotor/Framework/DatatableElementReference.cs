@@ -21,6 +21,22 @@ namespace Cyrotor.Framework
 			}
 		}
 
+		public string XmlSerializableElementName
+		{
+			get
+			{
+				return this.DatatableElementName;
+			}
+		}
+
+		public void InitializeStaticStrings()
+		{
+			if (!string.IsNullOrEmpty(this.DatatableElementName))
+			{
+				this.DatatableElementName = string.Intern(this.DatatableElementName);
+			}
+		}
+
 		public bool IsNull
 		{
 			get

@@ -17,6 +17,10 @@ namespace Cyrotor.Framework
 
 		T[] GetValues();
 
+		T[] GetOrderedValues();
+
+		TDerived[] GetOrderedValues<TDerived>() where TDerived : class, T;
+
 		bool ContainsKey(StaticString name);
 
 		void Touch(T element);

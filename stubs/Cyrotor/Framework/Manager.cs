@@ -50,6 +50,19 @@ namespace Cyrotor.Framework
 			this.ManagerStarted?.Invoke(this, e);
 		}
 
+		protected AsyncOperation StartAsyncOperation<T>(Func<T, IEnumerator> function, T parameter)
+		{
+			var operation = new AsyncOperation();
+			UnityCoroutine.StartCoroutine(this, Manager.DoRunAsyncOperation(function(parameter), operation), (sender, e) => operation.Close(e.Exception));
+			return operation;
+		}
+
+		private static IEnumerator DoRunAsyncOperation(IEnumerator enumerator, AsyncOperation operation)
+		{
+			yield return enumerator;
+			operation.Close();
+		}
+
 		protected void SetLastError(long code, string message)
 		{
 			this.LastErrorCode = code;

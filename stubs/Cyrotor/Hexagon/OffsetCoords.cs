@@ -37,6 +37,17 @@ namespace Cyrotor.Hexagon
 			return new OffsetCoords(cycled.Column, row);
 		}
 
+		public int ToBufferIndex(int width)
+		{
+			return this.Row * width + this.Column;
+		}
+
+		public OffsetCoords GetNeighbour(Direction direction)
+		{
+			AxialCoords axial = this.ToAxialCoords() + AxialCoords.DirectionToAxialCoordses[(int)direction % 6];
+			return axial.ToOffsetCoords();
+		}
+
 		public AxialCoords ToAxialCoords()
 		{
 			return new AxialCoords(this.Column - (this.Row - (this.Row & 1)) / 2, this.Row);

@@ -66,6 +66,16 @@ namespace Cyrotor.IO
 			return this.stream.ToArray();
 		}
 
+		public long Seek(long offset, SeekOrigin origin)
+		{
+			return this.stream.Seek(offset, origin);
+		}
+
+		public void Reset()
+		{
+			this.stream.Position = 0;
+		}
+
 		public void Clear()
 		{
 			this.stream.SetLength(0);

@@ -7,6 +7,8 @@ namespace Cyrotor.Framework.Authentication
 	public interface IAuthenticationHandle
 	{
 		NetworkIdentifier RemoteIdentifier { get; }
+
+		void Revoke();
 	}
 
 	public delegate void AuthenticateToCallback(AuthenticationResult authenticationResult, IAuthenticationHandle authenticationHandle);

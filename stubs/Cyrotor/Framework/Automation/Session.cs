@@ -18,5 +18,7 @@ namespace Cyrotor.Framework.Automation
 		public string OutputFolder { get; set; }
 
 		public string Name { get; set; }
+
+		public string MultiplayerSessionName { get; set; }
 	}
 }

@@ -8,7 +8,16 @@ namespace Cyrotor.Framework.Input
 			this.Name = name;
 		}
 
+		private static uint nextUID;
+
 		public StaticString Name { get; }
+
+		public uint UID { get; } = ++ActionID.nextUID;
+
+		public void ResetValue()
+		{
+			this.Value = 0f;
+		}
 
 		public float Value { get; set; }
 

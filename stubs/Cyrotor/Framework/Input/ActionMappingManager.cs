@@ -43,6 +43,28 @@ namespace Cyrotor.Framework.Input
 			}
 		}
 
+		public bool TryGetActionMap(StaticString actionMapName, ref ActionMapDefinition actionMap)
+		{
+			ActionMapDefinition found = Databases.GetDatabase<ActionMapDefinition>(false).GetValue(actionMapName);
+			if (found == null)
+			{
+				return false;
+			}
+			actionMap = found;
+			return true;
+		}
+
+		public IEnumerable<string> EnumerateKeyBindings()
+		{
+			foreach (ActionMapDefinition actionMap in Databases.GetDatabase<ActionMapDefinition>(false).GetValues())
+			{
+				foreach (ActionMapDefinition.KeyBinding keyBinding in actionMap.KeyBindings)
+				{
+					yield return actionMap.Name + "/" + keyBinding.ActionName;
+				}
+			}
+		}
+
 		public bool IsActive(StaticString actionMapName)
 		{
 			return actionMapName != null && this.activeMaps.Contains(actionMapName);

@@ -24,6 +24,14 @@ namespace Cyrotor.Framework.Input
 			}
 		}
 
+		public void Unsubscribe()
+		{
+			if (this.Value != 0)
+			{
+				Services.GetService<IActionMappingService>()?.Unsubscribe(this);
+			}
+		}
+
 		public static ActionSubscriptionID NewID()
 		{
 			return new ActionSubscriptionID(System.Threading.Interlocked.Increment(ref ActionSubscriptionID.next));

@@ -17,6 +17,10 @@ namespace Cyrotor.Framework.Input
 
 		void Deactivate(StaticString actionMapName);
 
+		bool TryGetActionMap(StaticString actionMapName, ref ActionMapDefinition actionMap);
+
+		System.Collections.Generic.IEnumerable<string> EnumerateKeyBindings();
+
 		bool TryGetAction(StaticString actionName, ref ActionID actionID);
 
 		bool TryGetActionKeyBinding(StaticString actionMapName, StaticString actionName, ref ActionMapDefinition.KeyBinding keyBinding);

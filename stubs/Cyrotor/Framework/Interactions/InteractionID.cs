@@ -24,6 +24,11 @@ namespace Cyrotor.Framework.Interactions
 			}
 		}
 
+		public void SendMessage(Message message)
+		{
+			Services.GetService<IInteractionService>()?.PostMessage(ref message);
+		}
+
 		public static InteractionID NewID()
 		{
 			return new InteractionID(System.Threading.Interlocked.Increment(ref InteractionID.next));

@@ -5,19 +5,22 @@ namespace Cyrotor.Framework.Interactions
 {
 	public struct Message
 	{
-		public int ID;
+		public ushort ID;
 
-		public MessageParameter Parameter;
+		public UIntParameter64 Parameter;
 
-		public Message(int id, MessageParameter parameter)
+		public object Reference;
+
+		public Message(ushort id, UIntParameter64 parameter)
 		{
 			this.ID = id;
 			this.Parameter = parameter;
+			this.Reference = null;
 		}
 	}
 
 	[StructLayout(LayoutKind.Explicit)]
-	public struct MessageParameter
+	public struct UIntParameter64
 	{
 		[FieldOffset(0)]
 		public ulong UInt64;

@@ -10,6 +10,15 @@ namespace Cyrotor.Framework.Localization
 
 		public string CurrentLanguage { get; private set; } = "en";
 
+		public void SetSavedLanguage(string languageCode)
+		{
+			if (!string.IsNullOrEmpty(languageCode))
+			{
+				this.CurrentLanguage = languageCode;
+				Application.Registry.SetValue("Settings/Language", languageCode);
+			}
+		}
+
 		public void SetLocalizedString(string key, string text)
 		{
 			if (!string.IsNullOrEmpty(key))

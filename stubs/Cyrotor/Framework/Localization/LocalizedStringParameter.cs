@@ -7,21 +7,29 @@ namespace Cyrotor.Framework.Localization
 
 		public float FloatValue;
 
+		public string Prefix;
+
+		public string Suffix;
+
 		public LocalizedStringParameter(string stringValue)
 		{
 			this.StringValue = stringValue;
 			this.FloatValue = 0f;
+			this.Prefix = null;
+			this.Suffix = null;
 		}
 
 		public LocalizedStringParameter(float floatValue)
 		{
 			this.StringValue = null;
 			this.FloatValue = floatValue;
+			this.Prefix = null;
+			this.Suffix = null;
 		}
 
 		public override string ToString()
 		{
-			return this.StringValue ?? this.FloatValue.ToString(System.Globalization.CultureInfo.InvariantCulture);
+			return this.Prefix + (this.StringValue ?? this.FloatValue.ToString(System.Globalization.CultureInfo.InvariantCulture)) + this.Suffix;
 		}
 	}
 }

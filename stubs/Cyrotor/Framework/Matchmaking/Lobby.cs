@@ -22,18 +22,21 @@ namespace Cyrotor.Framework.Matchmaking
 
 		public void OnLobbyMemberDataChange(NetworkIdentifier networkIdentifier, string key, string value)
 		{
-			this.LobbyMemberDataChange?.Invoke(this, new LobbyMemberDataChangeEventArgs(networkIdentifier, key, value));
+			this.LobbyMemberDataChange?.Invoke(this, new LobbyMemberDataChangeEventArgs(this, networkIdentifier, key, value));
 		}
 	}
 
 	public class LobbyMemberDataChangeEventArgs : EventArgs
 	{
-		public LobbyMemberDataChangeEventArgs(NetworkIdentifier networkIdentifier, string key, string value)
+		public LobbyMemberDataChangeEventArgs(Lobby lobby, NetworkIdentifier networkIdentifier, string key, string value)
 		{
+			this.Lobby = lobby;
 			this.NetworkIdentifier = networkIdentifier;
 			this.Key = key;
 			this.Value = value;
 		}
+
+		public Lobby Lobby { get; }
 
 		public NetworkIdentifier NetworkIdentifier { get; }
 

@@ -58,5 +58,13 @@ namespace Cyrotor.Framework.Networking
 		public NetworkIdentifier NetworkIdentifier { get; }
 
 		public string Reason { get; }
+
+		public string ConnectionError
+		{
+			get
+			{
+				return this.Reason;
+			}
+		}
 	}
 }

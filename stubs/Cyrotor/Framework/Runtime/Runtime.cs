@@ -52,6 +52,23 @@ namespace Cyrotor.Framework.Runtime
 			return true;
 		}
 
+		public static bool CheckRuntimeConfiguration(RuntimeModuleConfiguration[] configuration, out string message)
+		{
+			if (configuration != null)
+			{
+				foreach (RuntimeModuleConfiguration moduleConfiguration in configuration)
+				{
+					if (moduleConfiguration == null || !Runtime.CheckRuntimeModuleName(moduleConfiguration.RuntimeModuleName, out message, out string replacement))
+					{
+						message = "Invalid runtime configuration.";
+						return false;
+					}
+				}
+			}
+			message = string.Empty;
+			return true;
+		}
+
 		internal void Load(RuntimeModuleConfiguration[] configuration, IEnumerable<RuntimeModule> modules)
 		{
 			this.Configuration = configuration ?? new RuntimeModuleConfiguration[0];

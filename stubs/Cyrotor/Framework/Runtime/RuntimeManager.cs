@@ -91,6 +91,16 @@ namespace Cyrotor.Framework.Runtime
 			yield return this.DoLoadRuntimeModuleDatabase();
 		}
 
+		protected bool TryAddRuntimeModuleInfo(RuntimeModuleInfo runtimeModuleInfo)
+		{
+			if (runtimeModuleInfo == null || StaticString.IsNullOrEmpty(runtimeModuleInfo.Name) || this.runtimeModuleDatabase.ContainsKey(runtimeModuleInfo.Name))
+			{
+				return false;
+			}
+			this.runtimeModuleDatabase.Add(runtimeModuleInfo.Name, runtimeModuleInfo);
+			return true;
+		}
+
 		protected virtual Type GetRuntimeClass()
 		{
 			return RuntimeManager.RuntimeType ?? RuntimeManager.FindRuntimeType();

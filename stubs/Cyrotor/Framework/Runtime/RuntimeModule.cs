@@ -32,7 +32,7 @@ namespace Cyrotor.Framework.Runtime
 
 		public RuntimeModule RuntimeModule { get; private set; }
 
-		public string File { get; set; }
+		public System.IO.FileInfo File { get; set; }
 
 		public static RuntimeModuleInfo CreateInstance(RuntimeModule runtimeModule)
 		{

@@ -13,6 +13,14 @@ namespace Cyrotor.Framework.Runtime
 
 		public string RuntimeModuleName { get; }
 
+		public StaticString ModuleName
+		{
+			get
+			{
+				return new StaticString(this.RuntimeModuleName);
+			}
+		}
+
 		public override string ToString()
 		{
 			return this.RuntimeModuleName;

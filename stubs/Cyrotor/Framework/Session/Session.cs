@@ -132,6 +132,11 @@ namespace Cyrotor.Framework.Session
 			this.OnMemberKickRequest(new MemberKickRequestEventArgs(networkIdentifier));
 		}
 
+		public void SendChatMessage(string message)
+		{
+			this.Chat.PostMessage(message, Cyrotor.Framework.Session.Chat.ChatMessageFlags.None);
+		}
+
 		public void SetLastMessage(string message)
 		{
 			this.LastMessage = message;

@@ -132,15 +132,20 @@ namespace Cyrotor.Framework.Session
 
 		public NetworkIdentifier PreviousHost { get; }
 
+		public bool IsHosting { get; set; }
+
 		public NetworkIdentifier NetworkIdentifier { get; }
 	}
 
 	public class MemberKickRequestEventArgs : EventArgs
 	{
-		public MemberKickRequestEventArgs(NetworkIdentifier networkIdentifier)
+		public MemberKickRequestEventArgs(NetworkIdentifier networkIdentifier, int reason = 0)
 		{
 			this.NetworkIdentifier = networkIdentifier;
+			this.Reason = reason;
 		}
+
+		public int Reason { get; }
 
 		public NetworkIdentifier NetworkIdentifier { get; }
 	}
