@@ -58,6 +58,8 @@ namespace Cyrotor.Framework
 		StudioInternal,
 		Internal,
 		Experimental,
+		ExperimentalDevelopment,
+		EnabledForPlayer,
 		Alpha,
 		Beta,
 		Preview,

@@ -55,6 +55,16 @@ namespace Cyrotor.Framework.Asset
 			return false;
 		}
 
+		public static bool IsMounted(string name)
+		{
+			return false;
+		}
+
+		public static string GetAssetPathFromGuid(Guid guid)
+		{
+			return guid.IsNull ? string.Empty : guid.ToString();
+		}
+
 		public static void UnmountAssetBundle(string name)
 		{
 		}
@@ -114,5 +124,7 @@ namespace Cyrotor.Framework.Asset
 		public string Name { get; set; }
 
 		public string Path { get; set; }
+
+		public UnityEngine.AssetBundle UnityObject { get; set; }
 	}
 }

@@ -5,10 +5,12 @@ namespace Cyrotor.Framework.DigitalDistribution
 	{
 		None,
 		Steam,
+		STEAM = Steam,
 		Epic,
 		EGS,
 		EpicGames,
 		GOG,
+		GOG3 = GOG,
 		Heroic,
 		Stadia
 	}

@@ -4,8 +4,10 @@ using Cyrotor.Framework.Networking;
 
 namespace Cyrotor.Framework.Matchmaking
 {
-	public class Lobby
+	public class Lobby : ILobbyController
 	{
+		private readonly System.Collections.Generic.Dictionary<string, string> memberData = new System.Collections.Generic.Dictionary<string, string>();
+
 		public event EventHandler<LobbyMemberDataChangeEventArgs> LobbyMemberDataChange;
 
 		public NetworkIdentifier NetworkIdentifier { get; set; }
@@ -19,6 +21,39 @@ namespace Cyrotor.Framework.Matchmaking
 		public int SlotsCount { get; set; }
 
 		public int OccupiedSlotCount { get; set; }
+
+		public Session.Member LobbyMember { get; set; }
+
+		public bool IsJoinable { get; private set; } = true;
+
+		public Session.Member GetLobbyOwner()
+		{
+			return this.LobbyOwner;
+		}
+
+		public void SetLobbyOwner(NetworkIdentifier networkIdentifier)
+		{
+			if (this.LobbyMember != null && this.LobbyMember.NetworkIdentifier == networkIdentifier)
+			{
+				this.LobbyOwner = this.LobbyMember;
+			}
+		}
+
+		public void SetLobbyJoinable(bool joinable)
+		{
+			this.IsJoinable = joinable;
+		}
+
+		public string GetLobbyMemberData(NetworkIdentifier networkIdentifier, string key)
+		{
+			return this.memberData.TryGetValue(networkIdentifier + "/" + key, out string value) ? value : null;
+		}
+
+		public void SetLobbyMemberData(NetworkIdentifier networkIdentifier, string key, string value)
+		{
+			this.memberData[networkIdentifier + "/" + key] = value;
+			this.OnLobbyMemberDataChange(networkIdentifier, key, value);
+		}
 
 		public void OnLobbyMemberDataChange(NetworkIdentifier networkIdentifier, string key, string value)
 		{

@@ -24,6 +24,10 @@ namespace Cyrotor.Framework.Runtime
 		public string Homepage;
 
 		public string Version;
+
+		public string GUID;
+
+		public string Tags;
 	}
 
 	public class RuntimeModuleInfo
@@ -33,6 +37,8 @@ namespace Cyrotor.Framework.Runtime
 		public RuntimeModule RuntimeModule { get; private set; }
 
 		public System.IO.FileInfo File { get; set; }
+
+		public uint CRC32 { get; set; }
 
 		public static RuntimeModuleInfo CreateInstance(RuntimeModule runtimeModule)
 		{

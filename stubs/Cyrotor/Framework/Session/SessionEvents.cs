@@ -35,7 +35,16 @@ namespace Cyrotor.Framework.Session
 		Finished,
 		ShuttingDown,
 		ShutteddDown,
-		StartupFailed
+		StartupFailed,
+		RemotePlayerLeft,
+		ReplayCreated,
+		ReplayFinished,
+		StateMachine_StateBegin,
+		StateMachine_StateEnd,
+		Transform,
+		InGame_2_RequestExit,
+		Joining_2_InGameWaiting,
+		Leaving_2_Disconnected
 	}
 
 	public enum MemberChangeAction
