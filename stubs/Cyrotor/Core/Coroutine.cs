@@ -23,7 +23,11 @@ namespace Cyrotor
 			this.exceptionHandler = exceptionHandler;
 		}
 
-		public bool IsFinished
+		protected Coroutine()
+		{
+		}
+
+		public virtual bool IsFinished
 		{
 			get
 			{
@@ -82,7 +86,7 @@ namespace Cyrotor
 			}
 		}
 
-		public void Run()
+		public virtual void Run()
 		{
 			if (this.waitedCoroutine != null)
 			{

@@ -6,7 +6,7 @@ using UnityEngine;
 
 namespace Cyrotor.Framework
 {
-	public class UnityCoroutine
+	public class UnityCoroutine : Cyrotor.Coroutine
 	{
 		private readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 
@@ -26,7 +26,15 @@ namespace Cyrotor.Framework
 
 		public UnityEngine.Coroutine Coroutine { get; private set; }
 
-		public bool IsFinished { get; private set; }
+		private bool isFinished;
+
+		public override bool IsFinished
+		{
+			get
+			{
+				return this.isFinished;
+			}
+		}
 
 		public bool IsRunning
 		{
@@ -36,7 +44,7 @@ namespace Cyrotor.Framework
 			}
 		}
 
-		public Exception Exception { get; private set; }
+		public new Exception Exception { get; private set; }
 
 		public static UnityCoroutine StartCoroutine(MonoBehaviour owner, IEnumerator enumerator, EventHandler<CoroutineExceptionEventArgs> exceptionHandler = null)
 		{
@@ -65,11 +73,15 @@ namespace Cyrotor.Framework
 			return UnityCoroutine.StartCoroutine(owner, UnityCoroutine.Defer(() => function(parameter1, parameter2, parameter3)), exceptionHandler);
 		}
 
+		public override void Run()
+		{
+		}
+
 		public void Stop()
 		{
 			if (!this.IsFinished)
 			{
-				this.IsFinished = true;
+				this.isFinished = true;
 				this.stack.Clear();
 				if (this.Owner != null && this.Coroutine != null)
 				{
@@ -109,7 +121,7 @@ namespace Cyrotor.Framework
 				{
 					this.stack.Clear();
 					this.Exception = exception;
-					this.IsFinished = true;
+					this.isFinished = true;
 					if (this.exceptionHandler != null)
 					{
 						this.exceptionHandler(this, new CoroutineExceptionEventArgs(exception));
@@ -157,7 +169,7 @@ namespace Cyrotor.Framework
 
 				yield return top.Current;
 			}
-			this.IsFinished = true;
+			this.isFinished = true;
 		}
 	}
 }

@@ -13,6 +13,8 @@ namespace Cyrotor.Framework.Input
 
 		private readonly HashSet<StaticString> activeMaps = new HashSet<StaticString>();
 
+		private int activations;
+
 		public event EventHandler<ActionMapChangeEventArgs> ActionMapChange;
 
 		public ActionSubscriptionID Subscribe(ActionCallback callback, StaticString actionName, ActionState actionState)
@@ -27,12 +29,13 @@ namespace Cyrotor.Framework.Input
 			this.subscriptions.Remove(actionSubscriptionID);
 		}
 
-		public void Activate(StaticString actionMapName, ushort group, ushort priority)
+		public Interactions.InteractionID Activate(StaticString actionMapName, ushort group, ushort priority)
 		{
 			if (actionMapName != null && this.activeMaps.Add(actionMapName))
 			{
 				this.ActionMapChange?.Invoke(this, new ActionMapChangeEventArgs(ActionMapChangeAction.Added, actionMapName));
 			}
+			return new Interactions.InteractionID(++this.activations);
 		}
 
 		public void Deactivate(StaticString actionMapName)

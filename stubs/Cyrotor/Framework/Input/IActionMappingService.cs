@@ -13,7 +13,7 @@ namespace Cyrotor.Framework.Input
 
 		void Unsubscribe(ActionSubscriptionID actionSubscriptionID);
 
-		void Activate(StaticString actionMapName, ushort group, ushort priority);
+		Interactions.InteractionID Activate(StaticString actionMapName, ushort group, ushort priority);
 
 		void Deactivate(StaticString actionMapName);
 

@@ -40,6 +40,18 @@ namespace Cyrotor.Framework.Interactions
 		[FieldOffset(0)]
 		public float Single_0;
 
+		public static explicit operator ulong(UIntParameter64 parameter)
+		{
+			return parameter.UInt64;
+		}
+
+		public static explicit operator UIntParameter64(ulong value)
+		{
+			var parameter = default(UIntParameter64);
+			parameter.UInt64 = value;
+			return parameter;
+		}
+
 		[FieldOffset(4)]
 		public float Single_1;
 	}

@@ -11,7 +11,7 @@ namespace Cyrotor.Framework.Localization
 
 		string Localize(string key, params LocalizedStringParameter[] parameters);
 
-		string Localize(string key, string defaultValue, LocalizedStringParameter[] parameters, bool useDefaultValueIfMissing = false);
+		string Localize(string key, string defaultValue, LocalizedStringParameter[] parameters = null, bool useDefaultValueIfMissing = false);
 
 		IEnumerator DoLoadLanguage(string languageCode);
 	}

@@ -37,7 +37,7 @@ namespace Cyrotor.Framework.Localization
 			return this.Localize(key, null, parameters);
 		}
 
-		public string Localize(string key, string defaultValue, LocalizedStringParameter[] parameters, bool useDefaultValueIfMissing = false)
+		public string Localize(string key, string defaultValue, LocalizedStringParameter[] parameters = null, bool useDefaultValueIfMissing = false)
 		{
 			if (string.IsNullOrEmpty(key))
 			{

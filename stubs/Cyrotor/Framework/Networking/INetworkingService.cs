@@ -15,7 +15,7 @@ namespace Cyrotor.Framework.Networking
 
 	public interface IMessageSender : IMessageController
 	{
-		void SendMessage(Message message, NetworkIdentifier recipient, SendMode sendMode);
+		void SendMessage(Message message, NetworkIdentifier recipient, SendMode sendMode = SendMode.Reliable);
 
 		void SendLocalMessage(Message message);
 	}
@@ -25,6 +25,8 @@ namespace Cyrotor.Framework.Networking
 		void SubscribeToMessages(short[] messageTypes);
 
 		bool TryReceiveMessage(out Message message, out NetworkIdentifier sender);
+
+		bool TryReceiveMessage(out Message message);
 	}
 
 	public interface INetworkingService : IService

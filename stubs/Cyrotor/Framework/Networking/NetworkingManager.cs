@@ -65,7 +65,7 @@ namespace Cyrotor.Framework.Networking
 				this.manager = manager;
 			}
 
-			public void SendMessage(Message message, NetworkIdentifier recipient, SendMode sendMode)
+			public void SendMessage(Message message, NetworkIdentifier recipient, SendMode sendMode = SendMode.Reliable)
 			{
 				if (recipient == this.manager.LocalIdentifier)
 				{
@@ -106,6 +106,11 @@ namespace Cyrotor.Framework.Networking
 				message = null;
 				sender = NetworkIdentifier.Zero;
 				return false;
+			}
+
+			public bool TryReceiveMessage(out Message message)
+			{
+				return this.TryReceiveMessage(out message, out NetworkIdentifier sender);
 			}
 
 			public void Enqueue(Message message, NetworkIdentifier sender)

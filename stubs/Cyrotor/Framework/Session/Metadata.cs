@@ -12,17 +12,18 @@ namespace Cyrotor.Framework.Session
 		bool TryGetMetadata<T>(string key, out T value);
 	}
 
-	public class Metadata : IMetadataReader
+	public interface IMetadataController : IMetadataReader
+	{
+		void SetMetadata<T>(string key, T value);
+	}
+
+	public class MetadataCollection : IMetadataController, IEnumerable<Metadata>
 	{
 		private readonly Dictionary<string, string> values = new Dictionary<string, string>();
 
 		private readonly Dictionary<string, MetadataPolicy> policies = new Dictionary<string, MetadataPolicy>();
 
 		public event EventHandler<MetadataChangeEventArgs> MetadataChange;
-
-		public string Key { get; private set; }
-
-		public string Value { get; private set; }
 
 		public int Count
 		{
@@ -101,16 +102,54 @@ namespace Cyrotor.Framework.Session
 			return this.policies.TryGetValue(key, out MetadataPolicy policy) ? policy : MetadataPolicy.None;
 		}
 
-		public KeyValuePair<string, string>[] ToArray()
+		public Metadata[] ToArray()
 		{
-			var array = new KeyValuePair<string, string>[this.values.Count];
-			((ICollection<KeyValuePair<string, string>>)this.values).CopyTo(array, 0);
+			var array = new Metadata[this.values.Count];
+			int index = 0;
+			foreach (KeyValuePair<string, string> pair in this.values)
+			{
+				array[index++] = new Metadata(pair.Key, pair.Value);
+			}
 			return array;
+		}
+
+		public IEnumerator<Metadata> GetEnumerator()
+		{
+			return ((IEnumerable<Metadata>)this.ToArray()).GetEnumerator();
+		}
+
+		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
+		{
+			return this.GetEnumerator();
 		}
 
 		public void Clear()
 		{
 			this.values.Clear();
+		}
+	}
+
+	[Serializable]
+	public struct Metadata
+	{
+		public string Key;
+
+		public string Value;
+
+		public Metadata(string key, string value)
+		{
+			this.Key = key;
+			this.Value = value;
+		}
+
+		public static implicit operator Metadata(KeyValuePair<string, string> pair)
+		{
+			return new Metadata(pair.Key, pair.Value);
+		}
+
+		public override string ToString()
+		{
+			return this.Key + "=" + this.Value;
 		}
 	}
 }

@@ -15,7 +15,7 @@ namespace Cyrotor.Framework.Session
 		public Session()
 		{
 			this.FiniteStateMachine = new FiniteStateMachine();
-			this.Metadata = new Metadata();
+			this.Metadata = new MetadataCollection();
 			this.Chat = new Chat.Chat(this);
 			this.Metadata.MetadataChange += this.Metadata_MetadataChange;
 			this.Chat.ChatMessageReceived += this.Chat_ChatMessageReceived;
@@ -37,7 +37,7 @@ namespace Cyrotor.Framework.Session
 
 		public FiniteStateMachine FiniteStateMachine { get; }
 
-		public Metadata Metadata { get; }
+		public MetadataCollection Metadata { get; }
 
 		public Chat.Chat Chat { get; }
 
@@ -82,6 +82,13 @@ namespace Cyrotor.Framework.Session
 		public void Open(LobbyType lobbyType, EventHandler<CoroutineExceptionEventArgs> exceptionHandler = null)
 		{
 			this.SessionMode = SessionMode.Multiplayer;
+			this.OnOpened();
+		}
+
+		public void Open(string address, EventHandler<CoroutineExceptionEventArgs> exceptionHandler = null)
+		{
+			this.SessionMode = SessionMode.Multiplayer;
+			this.IsHosting = false;
 			this.OnOpened();
 		}
 
