@@ -17,7 +17,7 @@ namespace Cyrotor.Framework
 		{
 			Application.Name = Application.DefaultName;
 			Application.Version = new Version(0, 0, 0, Accessibility.Alpha);
-			Application.Registry = new Registry();
+			Application.Registry = new ApplicationRegistry();
 		}
 
 		public static Application Instance { get; private set; }
@@ -28,7 +28,7 @@ namespace Cyrotor.Framework
 
 		public static ApplicationIdentifier ApplicationIdentifier { get; protected set; }
 
-		public static Registry Registry { get; private set; }
+		public static ApplicationRegistry Registry { get; private set; }
 
 		public static DigitalDistribution.DigitalPlatform DigitalPlatform { get; protected set; }
 

@@ -62,6 +62,11 @@ namespace Cyrotor.Framework
 			return Databases.GetDatabase<T>(false).GetValue(this.ElementName);
 		}
 
+		public TDerived GetDatatableElement<TDerived, TBase>() where TBase : class, IDatatableElement where TDerived : class
+		{
+			return this.GetDatatableElement<TBase>() as TDerived;
+		}
+
 		public bool TryGetDatatableElement<T>(out T element) where T : class, IDatatableElement
 		{
 			element = this.GetDatatableElement<T>();

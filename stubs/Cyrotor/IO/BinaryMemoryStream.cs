@@ -143,6 +143,8 @@ namespace Cyrotor.IO
 
 		public void Write(byte[] value)
 		{
+			value = value ?? new byte[0];
+			this.writer.Write(value.Length);
 			this.writer.Write(value);
 		}
 
@@ -209,6 +211,11 @@ namespace Cyrotor.IO
 		public string ReadString()
 		{
 			return this.reader.ReadString();
+		}
+
+		public byte[] ReadBytes()
+		{
+			return this.reader.ReadBytes(this.reader.ReadInt32());
 		}
 
 		public byte[] ReadBytes(int count)

@@ -7,7 +7,7 @@ namespace Cyrotor.Framework.Input
 {
 	public class ActionMappingManager : Manager, IActionMappingService
 	{
-		private readonly Dictionary<ActionSubscriptionID, KeyValuePair<StaticString, KeyValuePair<ActionState, ActionCallback>>> subscriptions = new Dictionary<ActionSubscriptionID, KeyValuePair<StaticString, KeyValuePair<ActionState, ActionCallback>>>();
+		private readonly Dictionary<ActionSubscriptionID, KeyValuePair<StaticString, KeyValuePair<ActionState, ActionMapper.ActionStateCallback>>> subscriptions = new Dictionary<ActionSubscriptionID, KeyValuePair<StaticString, KeyValuePair<ActionState, ActionMapper.ActionStateCallback>>>();
 
 		private readonly Dictionary<StaticString, ActionID> actions = new Dictionary<StaticString, ActionID>();
 
@@ -17,10 +17,10 @@ namespace Cyrotor.Framework.Input
 
 		public event EventHandler<ActionMapChangeEventArgs> ActionMapChange;
 
-		public ActionSubscriptionID Subscribe(ActionCallback callback, StaticString actionName, ActionState actionState)
+		public ActionSubscriptionID Subscribe(ActionMapper.ActionStateCallback callback, StaticString actionName, ActionState actionState)
 		{
 			ActionSubscriptionID identifier = ActionSubscriptionID.NewID();
-			this.subscriptions[identifier] = new KeyValuePair<StaticString, KeyValuePair<ActionState, ActionCallback>>(actionName, new KeyValuePair<ActionState, ActionCallback>(actionState, callback));
+			this.subscriptions[identifier] = new KeyValuePair<StaticString, KeyValuePair<ActionState, ActionMapper.ActionStateCallback>>(actionName, new KeyValuePair<ActionState, ActionMapper.ActionStateCallback>(actionState, callback));
 			return identifier;
 		}
 
@@ -96,7 +96,7 @@ namespace Cyrotor.Framework.Input
 		public void RaiseAction(StaticString actionName, ActionState actionState)
 		{
 			var definition = new ActionDefinition(actionName);
-			foreach (var pair in new List<KeyValuePair<ActionSubscriptionID, KeyValuePair<StaticString, KeyValuePair<ActionState, ActionCallback>>>>(this.subscriptions))
+			foreach (var pair in new List<KeyValuePair<ActionSubscriptionID, KeyValuePair<StaticString, KeyValuePair<ActionState, ActionMapper.ActionStateCallback>>>>(this.subscriptions))
 			{
 				if (pair.Value.Key == actionName && (pair.Value.Value.Key == actionState || pair.Value.Value.Key == ActionState.All))
 				{

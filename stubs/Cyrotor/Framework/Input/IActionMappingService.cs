@@ -3,13 +3,11 @@ using System;
 
 namespace Cyrotor.Framework.Input
 {
-	public delegate void ActionCallback(ActionDefinition actionDefinition, ActionState actionState);
-
 	public interface IActionMappingService : IService
 	{
 		event EventHandler<ActionMapChangeEventArgs> ActionMapChange;
 
-		ActionSubscriptionID Subscribe(ActionCallback callback, StaticString actionName, ActionState actionState);
+		ActionSubscriptionID Subscribe(ActionMapper.ActionStateCallback callback, StaticString actionName, ActionState actionState);
 
 		void Unsubscribe(ActionSubscriptionID actionSubscriptionID);
 

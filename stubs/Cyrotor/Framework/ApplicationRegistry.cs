@@ -7,7 +7,7 @@ using System.Xml.Linq;
 
 namespace Cyrotor.Framework
 {
-	public class Registry
+	public class ApplicationRegistry
 	{
 		private readonly Dictionary<string, string> values = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
@@ -52,7 +52,7 @@ namespace Cyrotor.Framework
 			}
 			try
 			{
-				value = (T)Registry.Convert(text, typeof(T));
+				value = (T)ApplicationRegistry.Convert(text, typeof(T));
 				return true;
 			}
 			catch (Exception)
@@ -173,7 +173,7 @@ namespace Cyrotor.Framework
 			Type underlying = Nullable.GetUnderlyingType(type);
 			if (underlying != null)
 			{
-				return string.IsNullOrEmpty(text) ? null : Registry.Convert(text, underlying);
+				return string.IsNullOrEmpty(text) ? null : ApplicationRegistry.Convert(text, underlying);
 			}
 			return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
 		}
