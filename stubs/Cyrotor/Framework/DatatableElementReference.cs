@@ -21,6 +21,22 @@ namespace Cyrotor.Framework
 			}
 		}
 
+		public string XmlSerializableElementName
+		{
+			get
+			{
+				return this.DatatableElementName;
+			}
+		}
+
+		public void InitializeStaticStrings()
+		{
+			if (!string.IsNullOrEmpty(this.DatatableElementName))
+			{
+				this.DatatableElementName = string.Intern(this.DatatableElementName);
+			}
+		}
+
 		public bool IsNull
 		{
 			get
@@ -46,6 +62,11 @@ namespace Cyrotor.Framework
 			return Databases.GetDatabase<T>(false).GetValue(this.ElementName);
 		}
 
+		public TDerived GetDatatableElement<TDerived, TBase>() where TBase : class, IDatatableElement where TDerived : class
+		{
+			return this.GetDatatableElement<TBase>() as TDerived;
+		}
+
 		public bool TryGetDatatableElement<T>(out T element) where T : class, IDatatableElement
 		{
 			element = this.GetDatatableElement<T>();
@@ -61,22 +82,25 @@ namespace Cyrotor.Framework
 	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property, AllowMultiple = true)]
 	public class DatatableElementReferenceAttribute : Attribute
 	{
-		public DatatableElementReferenceAttribute(Type datatableElementType)
+		public DatatableElementReferenceAttribute(Type datatableElementType, bool expectedStatic = false)
 		{
 			this.DatatableElementType = datatableElementType;
+			this.ExpectedStatic = expectedStatic;
 		}
 
 		public Type DatatableElementType { get; }
+
+		public bool ExpectedStatic { get; }
 	}
 
 	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property, AllowMultiple = true)]
 	public class DatatableElementReferenceFilterAttribute : Attribute
 	{
-		public DatatableElementReferenceFilterAttribute(params object[] filters)
+		public DatatableElementReferenceFilterAttribute(string filterName)
 		{
-			this.Filters = filters;
+			this.FilterName = filterName;
 		}
 
-		public object[] Filters { get; }
+		public string FilterName { get; }
 	}
 }

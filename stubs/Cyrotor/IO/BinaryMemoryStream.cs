@@ -66,6 +66,16 @@ namespace Cyrotor.IO
 			return this.stream.ToArray();
 		}
 
+		public long Seek(long offset, SeekOrigin origin)
+		{
+			return this.stream.Seek(offset, origin);
+		}
+
+		public void Reset()
+		{
+			this.stream.Position = 0;
+		}
+
 		public void Clear()
 		{
 			this.stream.SetLength(0);
@@ -133,6 +143,8 @@ namespace Cyrotor.IO
 
 		public void Write(byte[] value)
 		{
+			value = value ?? new byte[0];
+			this.writer.Write(value.Length);
 			this.writer.Write(value);
 		}
 
@@ -199,6 +211,11 @@ namespace Cyrotor.IO
 		public string ReadString()
 		{
 			return this.reader.ReadString();
+		}
+
+		public byte[] ReadBytes()
+		{
+			return this.reader.ReadBytes(this.reader.ReadInt32());
 		}
 
 		public byte[] ReadBytes(int count)

@@ -3,19 +3,21 @@ using System;
 
 namespace Cyrotor.Framework.Input
 {
-	public delegate void ActionCallback(ActionDefinition actionDefinition, ActionState actionState);
-
 	public interface IActionMappingService : IService
 	{
 		event EventHandler<ActionMapChangeEventArgs> ActionMapChange;
 
-		ActionSubscriptionID Subscribe(ActionCallback callback, StaticString actionName, ActionState actionState);
+		ActionSubscriptionID Subscribe(ActionMapper.ActionStateCallback callback, StaticString actionName, ActionState actionState);
 
 		void Unsubscribe(ActionSubscriptionID actionSubscriptionID);
 
-		void Activate(StaticString actionMapName, ushort group, ushort priority);
+		Interactions.InteractionID Activate(StaticString actionMapName, ushort group, ushort priority);
 
 		void Deactivate(StaticString actionMapName);
+
+		bool TryGetActionMap(StaticString actionMapName, ref ActionMapDefinition actionMap);
+
+		System.Collections.Generic.IEnumerable<string> EnumerateKeyBindings();
 
 		bool TryGetAction(StaticString actionName, ref ActionID actionID);
 

@@ -35,7 +35,16 @@ namespace Cyrotor.Framework.Session
 		Finished,
 		ShuttingDown,
 		ShutteddDown,
-		StartupFailed
+		StartupFailed,
+		RemotePlayerLeft,
+		ReplayCreated,
+		ReplayFinished,
+		StateMachine_StateBegin,
+		StateMachine_StateEnd,
+		Transform,
+		InGame_2_RequestExit,
+		Joining_2_InGameWaiting,
+		Leaving_2_Disconnected
 	}
 
 	public enum MemberChangeAction
@@ -132,15 +141,20 @@ namespace Cyrotor.Framework.Session
 
 		public NetworkIdentifier PreviousHost { get; }
 
+		public bool IsHosting { get; set; }
+
 		public NetworkIdentifier NetworkIdentifier { get; }
 	}
 
 	public class MemberKickRequestEventArgs : EventArgs
 	{
-		public MemberKickRequestEventArgs(NetworkIdentifier networkIdentifier)
+		public MemberKickRequestEventArgs(NetworkIdentifier networkIdentifier, int reason = 0)
 		{
 			this.NetworkIdentifier = networkIdentifier;
+			this.Reason = reason;
 		}
+
+		public int Reason { get; }
 
 		public NetworkIdentifier NetworkIdentifier { get; }
 	}
