@@ -1,4 +1,4 @@
-// Stand-in for the maker's UI border and pivot anchors.
+// Stand-in for the maker's UI border anchor.
 namespace Cyrotor.UI
 {
 	public struct UIBorderAnchor
@@ -42,37 +42,6 @@ namespace Cyrotor.UI
 		public UIBorderAnchor SetMargin(float margin)
 		{
 			return new UIBorderAnchor(this.Attach, this.Percent, margin);
-		}
-	}
-
-	public struct UIPivotAnchor
-	{
-		public bool Attach;
-
-		public float Percent;
-
-		public float Offset;
-
-		public UIPivotAnchor(bool attach, float percent, float offset)
-		{
-			this.Attach = attach;
-			this.Percent = percent;
-			this.Offset = offset;
-		}
-
-		public UIPivotAnchor SetAttach(bool attach)
-		{
-			return new UIPivotAnchor(attach, this.Percent, this.Offset);
-		}
-
-		public UIPivotAnchor SetPercent(float percent)
-		{
-			return new UIPivotAnchor(this.Attach, percent, this.Offset);
-		}
-
-		public UIPivotAnchor SetOffset(float offset)
-		{
-			return new UIPivotAnchor(this.Attach, this.Percent, offset);
 		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for the maker's UI event blocking mask and interactivity identifiers.
+// Stand-in for the maker's UI event blocking mask.
 using System;
 
 namespace Cyrotor.UI.Interactables
@@ -18,20 +18,5 @@ namespace Cyrotor.UI.Interactables
 		MouseScroll = 256,
 		Keyboard = 512,
 		All = 1023,
-	}
-
-	public static class InteractivityEventIdentifiers
-	{
-		public static readonly StaticString LeftClick = new StaticString("LeftClick");
-
-		public static readonly StaticString RightClick = new StaticString("RightClick");
-
-		public static readonly StaticString MouseEnter = new StaticString("MouseEnter");
-
-		public static readonly StaticString MouseLeave = new StaticString("MouseLeave");
-
-		public static readonly StaticString SwitchOn = new StaticString("SwitchOn");
-
-		public static readonly StaticString SwitchOff = new StaticString("SwitchOff");
 	}
 }

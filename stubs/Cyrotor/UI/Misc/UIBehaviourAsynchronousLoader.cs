@@ -12,13 +12,4 @@ namespace Cyrotor.UI
 			HighPriority = highPriority;
 		}
 	}
-
-	public enum UIControlType
-	{
-		Button,
-		Toggles,
-		TextField,
-		Slider,
-		DropList,
-	}
 }

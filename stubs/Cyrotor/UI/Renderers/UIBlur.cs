@@ -1,4 +1,4 @@
-// Stand-in for the maker's UI blur renderer and its drawer (nothing is blurred).
+// Stand-in for the maker's UI blur renderer.
 using System;
 using UnityEngine;
 
@@ -15,29 +15,5 @@ namespace Cyrotor.UI.Renderers
 		}
 
 		public PreserveAlphaPolicyEnum PreserveAlphaPolicy { get; set; }
-	}
-
-	public class UIBlurDrawer : IDisposable
-	{
-		public bool InProgress { get; private set; }
-
-		public void Begin(Matrix4x4 localToGlobalMatrix, Rect rect, UIMaterialId material, UIPrimitiveDrawer drawer)
-		{
-			this.InProgress = true;
-		}
-
-		public void End(UIPrimitiveDrawer drawer, bool preserveAlpha)
-		{
-			this.InProgress = false;
-		}
-
-		public void AddToMaterialProperties(ref UIMaterialPropertyOverrides propertyOverrides)
-		{
-		}
-
-		public void Dispose()
-		{
-			this.InProgress = false;
-		}
 	}
 }

@@ -1,6 +1,4 @@
-// Stand-in for the maker's text style and fullscreen view interface.
-using UnityEngine;
-
+// Stand-in for the maker's text style.
 namespace Cyrotor.UI.Text
 {
 	public enum TextStyle
@@ -9,13 +7,5 @@ namespace Cyrotor.UI.Text
 		Normal,
 		Bold,
 		Italic,
-	}
-}
-
-namespace Cyrotor.UI
-{
-	public interface IUIFullscreenView
-	{
-		Vector2 StandardizedPositionToScreenPosition(Vector2 standardizedPosition);
 	}
 }

@@ -75,24 +75,4 @@ namespace Cyrotor.UI.Interactables
 			this.TooltipUpdate?.Invoke(this, new UITooltipEventsArg(tooltip, UITooltipEventsArg.Type.Forced));
 		}
 	}
-
-	public class UITooltipEventsArg : EventArgs
-	{
-		public UITooltipEventsArg(UITooltip tooltip, Type eventType)
-		{
-			this.Tooltip = tooltip;
-			this.EventType = eventType;
-		}
-
-		public enum Type
-		{
-			MouseHover,
-			MouseOut,
-			Forced,
-		}
-
-		public UITooltip Tooltip { get; }
-
-		public Type EventType { get; }
-	}
 }

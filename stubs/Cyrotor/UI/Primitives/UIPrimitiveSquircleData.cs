@@ -1,0 +1,40 @@
+// Stand-in for the maker's UI squircle primitive data: held, never drawn.
+using Cyrotor.UI.Renderers;
+using UnityEngine;
+
+namespace Cyrotor.UI
+{
+	public struct UIPrimitiveSquircleData
+	{
+		public Rect Position;
+
+		public Color Color;
+
+		public Rect Texcoords;
+
+		public AffineTransform2d TexTransform;
+
+		public int TransformId;
+
+		public float StrokeWidth;
+
+		public int MaterialPropertyOverridesId;
+
+		public int GradientId;
+
+		public int Flags;
+
+		public Vector4 CornerRadiuses;
+
+		public RectMargins TexSlicingUvs;
+
+		public RectMargins TexSlicingSize;
+
+		public UIImage.TextureSlicingModeEnum SlicingMode;
+
+		public void SetSlicingMode(UIImage.TextureSlicingModeEnum slicingMode)
+		{
+			this.SlicingMode = slicingMode;
+		}
+	}
+}
