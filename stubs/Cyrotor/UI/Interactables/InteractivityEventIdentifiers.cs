@@ -1,5 +1,4 @@
 // Stand-in for the maker's UI interactivity event identifiers.
-using System;
 
 namespace Cyrotor.UI.Interactables
 {

@@ -1,5 +1,4 @@
 // Stand-in for the maker's path curve: a line or a cubic bezier.
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace Cyrotor.UI

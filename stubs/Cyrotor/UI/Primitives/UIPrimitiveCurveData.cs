@@ -1,5 +1,4 @@
 // Stand-in for the maker's UI curve primitive data: held, never drawn.
-using Cyrotor.UI.Renderers;
 using UnityEngine;
 
 namespace Cyrotor.UI

@@ -1,5 +1,4 @@
 // Stand-in for the maker's UI curve segment primitive data.
-using Cyrotor.UI.Renderers;
 using UnityEngine;
 
 namespace Cyrotor.UI

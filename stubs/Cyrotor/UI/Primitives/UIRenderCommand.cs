@@ -1,6 +1,5 @@
 // Stand-in for the maker's UI render command.
 using System;
-using System.Collections.Generic;
 
 namespace Cyrotor.UI
 {
