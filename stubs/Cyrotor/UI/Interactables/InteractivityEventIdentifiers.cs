@@ -1,5 +1,4 @@
 // Stand-in for the maker's UI interactivity event identifiers.
-
 namespace Cyrotor.UI.Interactables
 {
 	public static class InteractivityEventIdentifiers
