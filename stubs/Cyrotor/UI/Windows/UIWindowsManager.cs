@@ -255,6 +255,11 @@ namespace Cyrotor.UI.Windows
 			}
 		}
 
+		private void Update()
+		{
+			this.SpecificUpdate();
+		}
+
 		private void ObserveRuntime()
 		{
 			Framework.Runtime.Runtime runtime = this.RuntimeService != null ? this.RuntimeService.Runtime : null;
