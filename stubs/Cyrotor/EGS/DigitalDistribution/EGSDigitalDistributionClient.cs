@@ -1,10 +1,10 @@
-// Stand-in for the second store's digital distribution client; the store client is not running here, nothing is owned and its overlay never shows.
+// Stand-in for the second store's digital distribution client; the store client is not running here: nothing is owned, a purchase opens nothing and is never paid, its overlay never shows.
 using Cyrotor.Framework;
 using Cyrotor.Framework.DigitalDistribution;
 
 namespace Cyrotor.EGS.DigitalDistribution
 {
-	public class EGSDigitalDistributionClient : Manager, IDigitalDistributionClient, IDigitalDistributionService
+	public class EGSDigitalDistributionClient : Manager, IDigitalDistributionClient, IDigitalDistributionService, IDownloadableContentService
 	{
 		public bool IsOverlayVisible
 		{
@@ -17,6 +17,10 @@ namespace Cyrotor.EGS.DigitalDistribution
 		public DigitalPlatform GetDigitalPlatform()
 		{
 			return DigitalPlatform.EGS;
+		}
+
+		public void OpenPurchaseOverlay(DownloadableContentIdentifier downloadableContentIdentifier)
+		{
 		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for the store SDK's digital distribution client; the store client is not running here, nothing is owned and no lobby can be reached.
+// Stand-in for the store SDK's digital distribution client; the store client is not running here: nothing is owned, a purchase opens nothing and is never paid, no lobby can be reached.
 using System;
 using Cyrotor.Framework;
 using Cyrotor.Framework.DigitalDistribution;
@@ -6,7 +6,7 @@ using Cyrotor.Framework.Networking;
 
 namespace Cyrotor.Steamworks.DigitalDistribution
 {
-	public class SteamworksDigitalDistributionClient : Manager, IDigitalDistributionClient, IDigitalDistributionService
+	public class SteamworksDigitalDistributionClient : Manager, IDigitalDistributionClient, IDigitalDistributionService, IDownloadableContentService
 	{
 		public const string UnavailableMessage = "The store client is not running.";
 
@@ -18,6 +18,10 @@ namespace Cyrotor.Steamworks.DigitalDistribution
 		public AsyncOperation<NetworkIdentifier> TranslateSteamIDLobby(ulong steamIDLobby)
 		{
 			return new AsyncOperation<NetworkIdentifier>(new InvalidOperationException(SteamworksDigitalDistributionClient.UnavailableMessage));
+		}
+
+		public void OpenPurchaseOverlay(DownloadableContentIdentifier downloadableContentIdentifier)
+		{
 		}
 	}
 }
