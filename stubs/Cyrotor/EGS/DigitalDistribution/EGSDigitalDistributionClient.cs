@@ -19,7 +19,25 @@ namespace Cyrotor.EGS.DigitalDistribution
 			return DigitalPlatform.EGS;
 		}
 
-		public void OpenPurchaseOverlay(DownloadableContentIdentifier downloadableContentIdentifier)
+		public bool IsInstalled(int number)
+		{
+			return false;
+		}
+
+		public bool IsSubscribed(DownloadableContentIdentifier identifier)
+		{
+			return false;
+		}
+
+		public void AddAccessibility(DownloadableContentIdentifier identifier, DownloadableContentAccessibility accessibility)
+		{
+		}
+
+		public void RemoveAccessibility(DownloadableContentIdentifier identifier, DownloadableContentAccessibility accessibility)
+		{
+		}
+
+		public void OpenPurchaseOverlay(DownloadableContentIdentifier identifier)
 		{
 		}
 	}

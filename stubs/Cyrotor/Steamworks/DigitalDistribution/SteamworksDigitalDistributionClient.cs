@@ -20,7 +20,25 @@ namespace Cyrotor.Steamworks.DigitalDistribution
 			return new AsyncOperation<NetworkIdentifier>(new InvalidOperationException(SteamworksDigitalDistributionClient.UnavailableMessage));
 		}
 
-		public void OpenPurchaseOverlay(DownloadableContentIdentifier downloadableContentIdentifier)
+		public bool IsInstalled(int number)
+		{
+			return false;
+		}
+
+		public bool IsSubscribed(DownloadableContentIdentifier identifier)
+		{
+			return false;
+		}
+
+		public void AddAccessibility(DownloadableContentIdentifier identifier, DownloadableContentAccessibility accessibility)
+		{
+		}
+
+		public void RemoveAccessibility(DownloadableContentIdentifier identifier, DownloadableContentAccessibility accessibility)
+		{
+		}
+
+		public void OpenPurchaseOverlay(DownloadableContentIdentifier identifier)
 		{
 		}
 	}
