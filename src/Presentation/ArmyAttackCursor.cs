@@ -47,7 +47,7 @@ namespace Cyrotor.Mercury.Presentation
             }
             else
             {
-                PresentationCursorController.ChangeToDefaultCursor(true);
+                Presentation.PresentationCursorController.ChangeToDefaultCursor(true);
             }
         }
 

@@ -223,7 +223,7 @@ namespace Cyrotor.Mercury.Presentation
 		{
 			if (!this.battle.IsBattleStateValidForSelection)
 			{
-				PresentationCursorController.ChangeToDefaultCursor(true);
+				Presentation.PresentationCursorController.ChangeToDefaultCursor(true);
 			}
 			else
 			{

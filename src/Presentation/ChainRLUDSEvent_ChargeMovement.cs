@@ -26,7 +26,7 @@ namespace Cyrotor.Mercury.Presentation
 
             // Both positions are flattened, so height differences do not lengthen the approach.
             Vector3 vector3 = PawnHelper.Flatten(this.Target.Transform.position) - PawnHelper.Flatten(this.pawn.Transform.position);
-            float fightDistance = PresentationChoreographyController.GetFightDistance(pawn, Target, false, true);
+            float fightDistance = Presentation.PresentationChoreographyController.GetFightDistance(pawn, Target, false, true);
             // Remaining distance to cover. For example, targets 10 apart with a fight distance of
             // 2 give a run of 8.
             float num2 = vector3.magnitude - fightDistance;

@@ -151,8 +151,8 @@ namespace Cyrotor.Mercury.Presentation
                     holder.transform,
                     Definition,
                     PresentationUnit,
-                    presentationUnitDummy: dummy,
-                    isDebugInstantiate: false);
+                    dummy,
+                    false);
 
                 InitializePawnForTester(pawnTester);
                 RefreshEmpireColor(empirePrimaryColor, empireSecondaryColor, empireTertiaryColor);

@@ -406,7 +406,7 @@ namespace Cyrotor.Mercury.Presentation
         public override void Back()
         {
             //this causes the local cursor state this object represents to end, and get back to the default cursor (selection).
-            PresentationCursorController.ChangeToDefaultCursor(true);
+            Presentation.PresentationCursorController.ChangeToDefaultCursor(true);
         }
         public override void Update()
         {
