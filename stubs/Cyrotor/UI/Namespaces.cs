@@ -174,13 +174,6 @@ namespace Cyrotor.UI.Impl
 	}
 }
 
-namespace Cyrotor.UI.Input
-{
-	internal static class NamespaceMarker
-	{
-	}
-}
-
 namespace Cyrotor.UI.Layout
 {
 	internal static class NamespaceMarker

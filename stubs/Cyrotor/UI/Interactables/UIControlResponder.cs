@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace Cyrotor.UI.Interactables
 {
-	public class UIControlResponder
+	public class UIControlResponder : IUIResponder
 	{
 		private bool leftPressed;
 
@@ -120,6 +120,11 @@ namespace Cyrotor.UI.Interactables
 		public void RaiseAxisUpdate2D(Vector2 axis)
 		{
 			this.AxisUpdate2D?.Invoke(this.Owner, axis);
+		}
+
+		public bool TryCatchEvent(ref InputEvent inputEvent)
+		{
+			return this.TryCatchEvent(ref inputEvent, UIInteractivityManager.Instance.GetMousePosition());
 		}
 
 		public virtual bool TryCatchEvent(ref InputEvent inputEvent, Vector2 mousePosition)

@@ -55,6 +55,9 @@ namespace Cyrotor.UI
 	[AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct | AttributeTargets.Enum)]
 	public class CanGenerateUIMapperAttribute : Attribute
 	{
+		public string Prefix { get; set; }
+
+		public string UIMapperType { get; set; }
 	}
 
 	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
