@@ -3,6 +3,8 @@ namespace Cyrotor.UI.Boards
 {
 	public interface IUIBoardProxy
 	{
-		void SortBy(UIBoardColumnDefinition definition, bool ascending);
+		UIBoardComparer Comparer { get; }
+
+		void Sort();
 	}
 }
