@@ -34,7 +34,6 @@ namespace Cyrotor.UI.Boards
 			{
 				if (this.orders[index].Key == columnName)
 				{
-					ascending = !this.orders[index].Value;
 					this.orders.RemoveAt(index);
 					break;
 				}
