@@ -61,6 +61,31 @@ namespace Cyrotor.UI
 			return this.GetComponent<T>();
 		}
 
+		internal void NotifyTransformVisibleGloballyChanged(bool previouslyVisible, bool currentlyVisible)
+		{
+			this.OnTransformVisibleGloballyChanged(previouslyVisible, currentlyVisible);
+		}
+
+		internal void NotifyTransformInteractiveGloballyChanged(bool previouslyInteractive, bool currentlyInteractive)
+		{
+			this.OnTransformInteractiveGloballyChanged(previouslyInteractive, currentlyInteractive);
+		}
+
+		internal void NotifyTransformPositionOrSizeChanged(bool positionChanged, bool sizeChanged)
+		{
+			this.OnTransformPositionOrSizeChanged(positionChanged, sizeChanged);
+			if (sizeChanged)
+			{
+				this.OnTransformLocalRectChanged();
+				this.OnTransformGlobalSizeChanged();
+			}
+
+			if (positionChanged)
+			{
+				this.OnTransformGlobalPositionChanged();
+			}
+		}
+
 		private protected override void OnLoadedChanged(bool loaded)
 		{
 			this.Stamp.IsLoaded = loaded;

@@ -47,6 +47,10 @@ namespace Cyrotor.UI
 					if (wasVisible != isVisible)
 					{
 						this.VisibleGloballyChange?.Invoke(isVisible);
+						foreach (UIComponent component in this.GetComponentsInChildren<UIComponent>(true))
+						{
+							component.NotifyTransformVisibleGloballyChanged(wasVisible, isVisible);
+						}
 					}
 				}
 			}
@@ -70,7 +74,19 @@ namespace Cyrotor.UI
 
 			set
 			{
-				this.interactiveSelf = value;
+				if (this.interactiveSelf != value)
+				{
+					bool wasInteractive = this.InteractiveGlobally;
+					this.interactiveSelf = value;
+					bool isInteractive = this.InteractiveGlobally;
+					if (wasInteractive != isInteractive)
+					{
+						foreach (UIComponent component in this.GetComponentsInChildren<UIComponent>(true))
+						{
+							component.NotifyTransformInteractiveGloballyChanged(wasInteractive, isInteractive);
+						}
+					}
+				}
 			}
 		}
 
@@ -505,6 +521,10 @@ namespace Cyrotor.UI
 			{
 				this.PositionOrSizeChange?.Invoke(positionChanged, sizeChanged);
 				this.GlobalPositionOrSizeChange?.Invoke(positionChanged, sizeChanged);
+				foreach (UIComponent component in this.GetComponents<UIComponent>())
+				{
+					component.NotifyTransformPositionOrSizeChanged(positionChanged, sizeChanged);
+				}
 			}
 		}
 	}
