@@ -9,6 +9,8 @@ namespace Cyrotor.UI
 
 		private UITransform uiTransform;
 
+		public UIAdditionalTags AdditionalUITags { get; set; }
+
 		public UITransform UITransform
 		{
 			get

@@ -109,6 +109,18 @@ namespace Cyrotor.UI.Styles.Scene
 			}
 		}
 
+		public void SetAdditionalTags(ref PerformanceList<StaticString> tags, StaticString[] additionalTags)
+		{
+			this.SetAdditionalTags(ref tags, false);
+			if (additionalTags != null)
+			{
+				foreach (StaticString tag in additionalTags)
+				{
+					this.AddTag(tag);
+				}
+			}
+		}
+
 		public void SetAdditionalTags(ref UIReactivityState reactivityState, bool instant = false)
 		{
 		}
