@@ -13,9 +13,13 @@ namespace Cyrotor.Framework.Input
 
 		void Unsubscribe(ActionSubscriptionID actionSubscriptionID);
 
-		void Activate(StaticString actionMapName, ushort group, ushort priority);
+		Interactions.InteractionID Activate(StaticString actionMapName, ushort group, ushort priority);
 
 		void Deactivate(StaticString actionMapName);
+
+		bool TryGetActionMap(StaticString actionMapName, ref ActionMapDefinition actionMap);
+
+		System.Collections.Generic.IEnumerable<string> EnumerateKeyBindings();
 
 		bool TryGetAction(StaticString actionName, ref ActionID actionID);
 

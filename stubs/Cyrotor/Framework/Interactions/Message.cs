@@ -5,19 +5,22 @@ namespace Cyrotor.Framework.Interactions
 {
 	public struct Message
 	{
-		public int ID;
+		public ushort ID;
 
-		public MessageParameter Parameter;
+		public UIntParameter64 Parameter;
 
-		public Message(int id, MessageParameter parameter)
+		public object Reference;
+
+		public Message(ushort id, UIntParameter64 parameter)
 		{
 			this.ID = id;
 			this.Parameter = parameter;
+			this.Reference = null;
 		}
 	}
 
 	[StructLayout(LayoutKind.Explicit)]
-	public struct MessageParameter
+	public struct UIntParameter64
 	{
 		[FieldOffset(0)]
 		public ulong UInt64;
@@ -36,6 +39,18 @@ namespace Cyrotor.Framework.Interactions
 
 		[FieldOffset(0)]
 		public float Single_0;
+
+		public static explicit operator ulong(UIntParameter64 parameter)
+		{
+			return parameter.UInt64;
+		}
+
+		public static explicit operator UIntParameter64(ulong value)
+		{
+			var parameter = default(UIntParameter64);
+			parameter.UInt64 = value;
+			return parameter;
+		}
 
 		[FieldOffset(4)]
 		public float Single_1;
