@@ -1,4 +1,5 @@
 // Stand-in for the second store's digital distribution client; the store client is not running here: nothing is owned, a purchase opens nothing and is never paid, its overlay never shows.
+using System.Collections;
 using Cyrotor.Framework;
 using Cyrotor.Framework.DigitalDistribution;
 
@@ -17,6 +18,13 @@ namespace Cyrotor.EGS.DigitalDistribution
 		public DigitalPlatform GetDigitalPlatform()
 		{
 			return DigitalPlatform.EGS;
+		}
+
+		protected override IEnumerator DoBindServices()
+		{
+			yield return base.DoBindServices();
+			Services.AddService<IDigitalDistributionService>(this);
+			Services.AddService<IDownloadableContentService>(this);
 		}
 
 		public bool IsInstalled(int number)

@@ -1,5 +1,6 @@
 // Stand-in for the store SDK's digital distribution client; the store client is not running here: nothing is owned, a purchase opens nothing and is never paid, no lobby can be reached.
 using System;
+using System.Collections;
 using Cyrotor.Framework;
 using Cyrotor.Framework.DigitalDistribution;
 using Cyrotor.Framework.Networking;
@@ -18,6 +19,13 @@ namespace Cyrotor.Steamworks.DigitalDistribution
 		public AsyncOperation<NetworkIdentifier> TranslateSteamIDLobby(ulong steamIDLobby)
 		{
 			return new AsyncOperation<NetworkIdentifier>(new InvalidOperationException(SteamworksDigitalDistributionClient.UnavailableMessage));
+		}
+
+		protected override IEnumerator DoBindServices()
+		{
+			yield return base.DoBindServices();
+			Services.AddService<IDigitalDistributionService>(this);
+			Services.AddService<IDownloadableContentService>(this);
 		}
 
 		public bool IsInstalled(int number)
