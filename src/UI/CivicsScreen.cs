@@ -17,7 +17,6 @@ using Cyrotor.Mercury.Data.Simulation;
 using UnityEngine;
 using Cyrotor.Framework.Extensions;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.Interop.UI;
 using static Cyrotor.Mercury.Interop.Snapshots;
 using static Cyrotor.Mercury.Presentation.Presentation;
 

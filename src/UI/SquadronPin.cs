@@ -305,12 +305,12 @@ namespace Cyrotor.Mercury.UI
             }
         }
 
-        private void SelectionToggle_MouseEnter(UI.Interactables.IUIControl control, Vector2 mousePosition)
+        private void SelectionToggle_MouseEnter(Cyrotor.UI.Interactables.IUIControl control, Vector2 mousePosition)
         {
             Presentation.Presentation.PresentationCursorController.PresentationUnitFeedbackHolderManager.SetHoveredByUI(this.presentationSquadron);
         }
 
-        private void SelectionToggle_MouseLeave(UI.Interactables.IUIControl control, Vector2 mousePosition)
+        private void SelectionToggle_MouseLeave(Cyrotor.UI.Interactables.IUIControl control, Vector2 mousePosition)
         {
             // Leaving clears the UI hover as a whole rather than only this squadron's.
             Presentation.Presentation.PresentationCursorController.PresentationUnitFeedbackHolderManager.SetHoveredByUI(null);
