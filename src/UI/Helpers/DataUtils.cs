@@ -48,7 +48,7 @@ namespace Cyrotor.Mercury.UI.Helpers
 		/// <summary>
 		/// A shared list of additional style tags: clear it, add the tags, then hand it over.
 		/// </summary>
-		public List<StaticString> AdditionalTagAcc = new List<StaticString>();
+		public PerformanceList<StaticString> AdditionalTagAcc = new PerformanceList<StaticString>(8);
 
 		/// <summary>
 		/// The UI mappers of enum values.
