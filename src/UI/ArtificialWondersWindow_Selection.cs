@@ -1,3 +1,4 @@
+using Cyrotor.Mercury.UI.Helpers;
 #region
 
 using System;
@@ -8,7 +9,6 @@ using Cyrotor.Framework;
 	using Cyrotor.Mercury.Data.Simulation;
 	using Cyrotor.Mercury.EffectMapper;
 		using Cyrotor.Mercury.Interop;
-	using Cyrotor.Mercury.UI.Helpers;
 	using Cyrotor.UI;
 	using Cyrotor.UI.Renderers;
 			using Cyrotor.UI.Windows;

@@ -1,3 +1,4 @@
+using Cyrotor.Mercury.UI.Helpers;
 #region
 
 using System;
@@ -6,7 +7,6 @@ using Cyrotor.Extensions;
 	using Cyrotor.Mercury.Data.Gameplay;
 using Cyrotor.Mercury.Data.Simulation;
 	using Cyrotor.Mercury.Interop;
-		using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI;
 	using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;

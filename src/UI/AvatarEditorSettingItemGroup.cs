@@ -1,9 +1,10 @@
+using DataUtils = Cyrotor.Mercury.UI.Helpers.DataUtils;
+using Cyrotor.Mercury.UI.Helpers;
 namespace Cyrotor.Mercury.UI
 {
 	using static Cyrotor.Mercury.UI.Utils;
 	using Cyrotor.Mercury.Avatar;
 	using Cyrotor.Mercury.Data;
-	using Cyrotor.Mercury.UI.Helpers;
 	using Cyrotor.Mercury.PlayerProfile;
 
 	using Cyrotor.UI;
@@ -17,7 +18,6 @@ namespace Cyrotor.Mercury.UI
 	using UnityEngine;
 
 	using Utils = Cyrotor.Mercury.UI.Utils;
-	using DataUtils = Cyrotor.Mercury.UI.Helpers.DataUtils;
 
 	/// <summary>
 	/// A titled table of setting items for one category, tracking a single selected item.

@@ -1,3 +1,4 @@
+using Cyrotor.Mercury.UI.Helpers;
 namespace Cyrotor.Mercury.UI
 {
 	using static Cyrotor.Mercury.UI.Utils;
@@ -6,7 +7,6 @@ namespace Cyrotor.Mercury.UI
 	using Cyrotor.Mercury.Interop.RequestBombardPreview;
 	using Cyrotor.Mercury.Data.UI;
 	using Cyrotor.Mercury.Simulation;
-	using Cyrotor.Mercury.UI.Helpers;
 	using Cyrotor.UI;
 	using Cyrotor.UI.Layouts;
 	using Cyrotor.UI.Renderers;

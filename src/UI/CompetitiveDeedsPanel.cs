@@ -1,9 +1,9 @@
+using Cyrotor.Mercury.UI.Helpers;
 namespace Cyrotor.Mercury.UI
 {
 	using static Cyrotor.Mercury.UI.Utils;
 	using Cyrotor.Framework.Localization;
 	using Cyrotor.Mercury.Interop;
-	using Cyrotor.Mercury.UI.Helpers;
 	using Cyrotor.UI;
 	using Cyrotor.UI.Interactables;
 	using Cyrotor.UI.Layouts;

@@ -1,3 +1,4 @@
+using Cyrotor.Mercury.UI.Helpers;
 namespace Cyrotor.Mercury.UI
 {
 	using static Cyrotor.Mercury.UI.Utils;
@@ -11,7 +12,6 @@ namespace Cyrotor.Mercury.UI
 	using Cyrotor.UI.Renderers;
 	using UnityEngine;
 	using UnityEngine.Assertions;
-	using Cyrotor.Mercury.UI.Helpers;
 	using Cyrotor.Mercury.UI.UIFx;
 
 	/// <summary>

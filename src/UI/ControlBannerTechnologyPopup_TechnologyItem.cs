@@ -1,3 +1,4 @@
+using Cyrotor.Mercury.UI.Helpers;
 namespace Cyrotor.Mercury.UI
 {
 	using static Cyrotor.Mercury.UI.Utils;
@@ -5,7 +6,6 @@ namespace Cyrotor.Mercury.UI
     using System.Collections.Generic;
     using Cyrotor.Mercury.Interop;
     using Cyrotor.Mercury.Simulation;
-    using Cyrotor.Mercury.UI.Helpers;
     using Cyrotor.Mercury.UI.Tooltips;
     using Cyrotor.Mercury.UI.UIFx;
     using Cyrotor.UI;

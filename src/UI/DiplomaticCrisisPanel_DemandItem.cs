@@ -1,3 +1,4 @@
+using Cyrotor.Mercury.UI.Helpers;
 namespace Cyrotor.Mercury.UI
 {
 	using static Cyrotor.Mercury.UI.Utils;
@@ -6,7 +7,6 @@ namespace Cyrotor.Mercury.UI
     using Cyrotor.Mercury.Interop;
     using Cyrotor.Mercury.Presentation;
     using Cyrotor.Mercury.UI;
-    using Cyrotor.Mercury.UI.Helpers;
     using Cyrotor.Mercury.UI.Tooltips;
     using Cyrotor.UI;
     using Cyrotor.UI.Events;

@@ -1,3 +1,4 @@
+using Cyrotor.Mercury.UI.Helpers;
 namespace Cyrotor.Mercury.UI {
 	using static Cyrotor.Mercury.UI.Utils;
     using System.Collections;
@@ -9,7 +10,6 @@ namespace Cyrotor.Mercury.UI {
     using Cyrotor.Framework.Matchmaking;
     using Cyrotor.Framework.Networking;
     using Cyrotor.Mercury.Runtime;
-    using Cyrotor.Mercury.UI.Helpers;
     using Cyrotor.UI.Interactables;
     using Cyrotor.UI.Windows;
     using Cyrotor.UI.Renderers;

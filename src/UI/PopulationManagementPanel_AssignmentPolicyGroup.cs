@@ -1,3 +1,4 @@
+using Cyrotor.Mercury.UI.Helpers;
 namespace Cyrotor.Mercury.UI
 {
 	using static Cyrotor.Mercury.UI.Utils;
@@ -5,7 +6,6 @@ namespace Cyrotor.Mercury.UI
 	using Cyrotor.Mercury.Interop;
 	using Cyrotor.Mercury.Interop.Snapshots;
 	using Cyrotor.Mercury.Sandbox;
-	using Cyrotor.Mercury.UI.Helpers;
 	using Cyrotor.UI;
 	using Cyrotor.UI.Interactables;
 	using Cyrotor.UI.Layouts;

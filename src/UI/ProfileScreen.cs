@@ -1,10 +1,10 @@
+using Cyrotor.Mercury.UI.Helpers;
 namespace Cyrotor.Mercury.UI
 {
 	using static Cyrotor.Mercury.UI.Utils;
   using System;
   using System.Collections;
   using Cyrotor.Graphics.Downloading;
-  using Cyrotor.Mercury.UI.Helpers;
   using Cyrotor.UI;
   using Cyrotor.UI.Interactables;
   using Cyrotor.UI.Windows;

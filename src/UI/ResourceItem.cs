@@ -1,3 +1,4 @@
+using Cyrotor.Mercury.UI.Helpers;
 namespace Cyrotor.Mercury.UI
 {
 	using static Cyrotor.Mercury.UI.Utils;
@@ -9,7 +10,6 @@ namespace Cyrotor.Mercury.UI
   using Cyrotor.Mercury.Interop;
   using Cyrotor.Mercury.Presentation;
   using Cyrotor.Mercury.Sandbox;
-  using Cyrotor.Mercury.UI.Helpers;
   using Cyrotor.Mercury.UI.Tooltips;
   using Cyrotor.Mercury.UI.UIFx;
   using Cyrotor.UI;

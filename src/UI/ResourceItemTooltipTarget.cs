@@ -1,3 +1,4 @@
+using Cyrotor.Mercury.UI.Helpers;
 namespace Cyrotor.Mercury.UI
 {
 	using static Cyrotor.Mercury.UI.Utils;
@@ -5,7 +6,6 @@ namespace Cyrotor.Mercury.UI
   using Cyrotor.Mercury.Data.Simulation;
   using Cyrotor.Mercury.Data.Simulation.Costs;
   using Cyrotor.Mercury.Interop;
-  using Cyrotor.Mercury.UI.Helpers;
   using Cyrotor.Mercury.UI.Tooltips;
   using Cyrotor.UI;
   using UnityEngine;

@@ -1,8 +1,8 @@
+using Cyrotor.Mercury.UI.Helpers;
 namespace Cyrotor.Mercury.UI
 {
 	using static Cyrotor.Mercury.UI.Utils;
   using Cyrotor.Mercury.Persona;
-  using Cyrotor.Mercury.UI.Helpers;
   using Cyrotor.UI;
   using Cyrotor.UI.Interactables;
   using Cyrotor.UI.Renderers;

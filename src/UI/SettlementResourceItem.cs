@@ -1,10 +1,10 @@
+using Cyrotor.Mercury.UI.Helpers;
 namespace Cyrotor.Mercury.UI
 {
 	using static Cyrotor.Mercury.UI.Utils;
   using System;
   using Cyrotor.Mercury.Data.Simulation;
   using Cyrotor.Mercury.Interop;
-  using Cyrotor.Mercury.UI.Helpers;
   using Cyrotor.Mercury.UI.Tooltips;
   using Cyrotor.UI;
   using Cyrotor.UI.Interactables;

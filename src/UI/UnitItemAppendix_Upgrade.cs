@@ -1,3 +1,4 @@
+using Cyrotor.Mercury.UI.Helpers;
 namespace Cyrotor.Mercury.UI
 {
 	using static Cyrotor.Mercury.UI.Utils;
@@ -9,7 +10,6 @@ namespace Cyrotor.Mercury.UI
     using Cyrotor.Mercury.Data.Tutorial;
     using Cyrotor.Mercury.Interop;
     using Cyrotor.Mercury.Presentation;
-    using Cyrotor.Mercury.UI.Helpers;
     using Cyrotor.Mercury.UI.Tooltips;
     using Cyrotor.UI;
     using Cyrotor.UI.Interactables;

@@ -1,10 +1,10 @@
+using Cyrotor.Mercury.UI.Helpers;
 namespace Cyrotor.Mercury.UI
 {
 	using static Cyrotor.Mercury.UI.Utils;
 	using Cyrotor.Mercury.Interop;
 	using Cyrotor.Mercury.Presentation;
 	using Cyrotor.Mercury.Sandbox;
-	using Cyrotor.Mercury.UI.Helpers;
 	using Cyrotor.UI;
 	using System;
 	using System.Collections.Generic;

@@ -231,16 +231,12 @@ namespace Cyrotor.Mercury.UI.Helpers
 			}
 
 			/// <summary>
-			/// Appends the translation to the string builder.
+			/// Appends the translation to the string builder; with textMappingError, a missing key
+			/// gives an error text.
 			/// </summary>
-			public void Translate(StringBuilder stringBuilder, bool textMappingError = true)
+			public void TranslateInto(StringBuilder stringBuilder, bool textMappingError)
 			{
-				LocalizedStringParameter[] array = this.parameters.ToArray();
-				if (this.formatAllParamsAsVariables)
-				{
-					TextUtils.SetParametersAsVariableFormat(ref array);
-				}
-				stringBuilder.Append(this.textUtils.LocalizeWithParameters(this.key, array, null, textMappingError));
+				stringBuilder.Append(this.Translate(textMappingError));
 			}
 
 			/// <summary>

@@ -1,3 +1,5 @@
+using TextUtils = Cyrotor.Mercury.UI.Helpers.TextUtils;
+using Cyrotor.Mercury.UI.Helpers;
 namespace Cyrotor.Mercury.UI.Tooltips
 {
 	using static Cyrotor.Mercury.UI.Utils;
@@ -10,13 +12,11 @@ namespace Cyrotor.Mercury.UI.Tooltips
   using Cyrotor.Mercury.Interop;
   using Cyrotor.Mercury.Presentation;
   using Cyrotor.Mercury.UI;
-  using Cyrotor.Mercury.UI.Helpers;
   using Cyrotor.UI;
   using Cyrotor.UI.Renderers;
   using System.Runtime.CompilerServices;
   using System.Text;
   using UnityEngine;
-  using TextUtils = Cyrotor.Mercury.UI.Helpers.TextUtils;
 
   /// <summary>
   /// Tooltip section for a raid target: type, district, remaining health, time left, loot and the

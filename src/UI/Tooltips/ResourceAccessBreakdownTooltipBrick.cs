@@ -1,3 +1,5 @@
+using TextUtils = Cyrotor.Mercury.UI.Helpers.TextUtils;
+using Cyrotor.Mercury.UI.Helpers;
 namespace Cyrotor.Mercury.UI.Tooltips
 {
 	using static Cyrotor.Mercury.UI.Utils;
@@ -9,13 +11,11 @@ namespace Cyrotor.Mercury.UI.Tooltips
   using Cyrotor.Mercury.EffectMapper;
   using Cyrotor.Mercury.Interop;
   using Cyrotor.Mercury.Presentation;
-  using Cyrotor.Mercury.UI.Helpers;
   using Cyrotor.UI;
   using Cyrotor.UI.Renderers;
   using System;
   using System.Text;
   using UnityEngine;
-  using TextUtils = Cyrotor.Mercury.UI.Helpers.TextUtils;
 
   /// <summary>
   /// Lists where an empire's access to a resource comes from: its own settlements, its liege, its

@@ -1,15 +1,15 @@
+using TextUtils = Cyrotor.Mercury.UI.Helpers.TextUtils;
+using Cyrotor.Mercury.UI.Helpers;
 namespace Cyrotor.Mercury.UI.Tooltips
 {
 	using static Cyrotor.Mercury.UI.Utils;
   using Cyrotor;
   using Cyrotor.Mercury.Data.Simulation;
   using Cyrotor.Mercury.Interop;
-  using Cyrotor.Mercury.UI.Helpers;
   using Cyrotor.UI;
   using Cyrotor.UI.Renderers;
   using System.Runtime.CompilerServices;
   using UnityEngine;
-  using TextUtils = Cyrotor.Mercury.UI.Helpers.TextUtils;
 
   /// <summary>
   /// Shows a resource's effects and, in a separate group, its wondrous effects, with either the
