@@ -249,7 +249,7 @@ namespace Cyrotor.Mercury.Presentation
         internal void RefreshVisibility()
         {
             // Refreshes requested before startup allows it are dropped, not queued.
-            if (!PresentationStartupController.AllowVisibilityUpdate)
+            if (!Presentation.PresentationStartupController.AllowVisibilityUpdate)
                 return;
 
             var gameData = Snapshots.GameSnapshot.PresentationData;
@@ -279,7 +279,7 @@ namespace Cyrotor.Mercury.Presentation
                 gameData.VisibilityInfo.VisibleByPatrolMap.CopyTo(ref this.visibleByPatrol);
                 gameData.VisibilityInfo.VisionPerRow.CopyTo(ref this.visionPerRow);
 
-                var battles = PresentationBattleReportController.Battles;
+                var battles = Presentation.PresentationBattleReportController.Battles;
                 {
                     var battleCount = battles.Count;
                     for (int battleIndex = 0; battleIndex < battleCount; ++battleIndex)

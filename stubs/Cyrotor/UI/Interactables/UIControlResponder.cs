@@ -1,10 +1,11 @@
 // Stand-in for the maker's UI control responder: turns input events into the control's events.
+using Cyrotor.Framework.Input;
 using System;
 using UnityEngine;
 
 namespace Cyrotor.UI.Interactables
 {
-	public class UIControlResponder
+	public class UIControlResponder : IUIResponder
 	{
 		private bool leftPressed;
 
@@ -119,6 +120,11 @@ namespace Cyrotor.UI.Interactables
 		public void RaiseAxisUpdate2D(Vector2 axis)
 		{
 			this.AxisUpdate2D?.Invoke(this.Owner, axis);
+		}
+
+		public bool TryCatchEvent(ref InputEvent inputEvent)
+		{
+			return this.TryCatchEvent(ref inputEvent, UIInteractivityManager.Instance.GetMousePosition());
 		}
 
 		public virtual bool TryCatchEvent(ref InputEvent inputEvent, Vector2 mousePosition)
