@@ -27,6 +27,39 @@ namespace Cyrotor.Mercury.Automation
     {
         internal delegate string GetMessageFunc();
 
+        /// <summary>
+        /// Fails the running automation unless condition holds; the message is formatted from
+        /// format and args.
+        /// </summary>
+        public static void IsTrue(bool condition, string format = null, params object[] args)
+        {
+            AssertionApi.IsTrue(condition, format, args);
+        }
+
+        /// <summary>
+        /// Fails the running automation if condition holds.
+        /// </summary>
+        public static void IsFalse(bool condition, string format = null, params object[] args)
+        {
+            AssertionApi.IsFalse(condition, format, args);
+        }
+
+        /// <summary>
+        /// Fails the running automation if value is null.
+        /// </summary>
+        public static void IsNotNull(object value, string format = null, params object[] args)
+        {
+            AssertionApi.IsNotNull(value, format, args);
+        }
+
+        /// <summary>
+        /// Fails the running automation with a message.
+        /// </summary>
+        public static void Fail(string message)
+        {
+            AssertionApi.Fail(message);
+        }
+
         internal static void CheckRuntimeState<T>() where T : Cyrotor.Mercury.Runtime.RuntimeState
         {
             var runtimeService = Services.GetService<IRuntimeService>();

@@ -100,6 +100,43 @@ namespace Cyrotor.Mercury.Presentation
 			}
 		}
 
+		/// <summary>
+		/// Paints, on the debug layer, the hovered tile when the squadron can strike there.
+		/// </summary>
+		protected virtual void DisplayPossiblePositions()
+		{
+			SimulationEntityGUID targetGUID = targetedEntityGuid;
+			if (worldPosition.IsWorldPositionValid() && IsTargetAtPosition(worldPosition.ToTileIndex(), out SquadronActionFailureFlags squadronActionFailureFlags, ref targetGUID) && (squadronActionFailureFlags & ~ValidActionFailureFlags) == 0)
+			{
+				terrainDebuggingService.SetHexagonColor(debugLayerID, worldPosition.ToHexagonOffsetCoords(), new UnityEngine.Color(0.5f, 0.5f, 1f, 0.5f));
+			}
+		}
+
+		/// <summary>
+		/// For a strike cursor that previews its damage: drops the preview in flight, repaints the
+		/// debug layer for the position and, when the squadron can strike there, asks for the
+		/// preview of a strike by the selected units on that tile.
+		/// </summary>
+		protected void UpdatePreviewRequest(WorldPosition position)
+		{
+			ICursorWithBombardPreview previewCursor = this as ICursorWithBombardPreview;
+			if (previewCursor == null)
+			{
+				return;
+			}
+
+			previewCursor.DismissRequestBombardPreview();
+			DisplayPositionsDebug(false);
+			DisplayPositionsDebug(true);
+			SimulationEntityGUID targetGUID = targetedEntityGuid;
+			bool isTarget = position.IsWorldPositionValid() && IsTargetAtPosition(position.ToTileIndex(), out SquadronActionFailureFlags squadronActionFailureFlags, ref targetGUID) && (squadronActionFailureFlags & ~ValidActionFailureFlags) == 0;
+			if (isTarget)
+			{
+				SimulationEntityGUID[] involvedUnits = (SelectedUnits != null && SelectedUnits.Length > 0) ? SelectedUnits : new SimulationEntityGUID[1] { UnitGUID };
+				previewCursor.SendRequestBombardPreview(EntityGUID, involvedUnits, DamageActionType, position.ToTileIndex());
+			}
+		}
+
 		public abstract SquadronActionType GetSquadronActionType();
 
 		protected abstract Order CreateOrder();
