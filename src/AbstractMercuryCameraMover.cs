@@ -293,7 +293,7 @@ public abstract class AbstractMercuryCameraMover : BaseCameraMover, ICameraZoomR
 		float cameraTanHalfFieldOfView = (float)Math.Tan((float)Math.PI / 180f * camera.fieldOfView * 0.5f);
 		Ray cameraRay = GetCameraRay(posOnScreen, cameraLocalToWorldMatrix, camera.aspect, cameraTanHalfFieldOfView);
 		RaycastHit hitInfo = default(RaycastHit);
-		if (pickableZone.Pick(cameraRay, out hitInfo))
+		if (pickableZone.Pick(cameraRay, ref hitInfo))
 		{
 			return hitInfo.point;
 		}
@@ -487,12 +487,12 @@ public abstract class AbstractMercuryCameraMover : BaseCameraMover, ICameraZoomR
 		// enforced only against ordinary terrain.
 		Ray cameraRay = GetCameraRay(new Vector2(0.5f, 0f), cameraUpdateContext.CameraLocalToWorldMatrix, camera.aspect, cameraUpdateContext.CameraHalfTanFieldOfView);
 		RaycastHit hitInfo = default(RaycastHit);
-		if (pickableZone.PickHigherPlaneHeight(cameraRay, out hitInfo))
+		if (pickableZone.PickHigherPlaneHeight(cameraRay, ref hitInfo))
 		{
 			return;
 		}
 		hitInfo = default(RaycastHit);
-		if (!pickableZone.Pick(cameraRay, out hitInfo))
+		if (!pickableZone.Pick(cameraRay, ref hitInfo))
 		{
 			return;
 		}
@@ -574,7 +574,7 @@ public abstract class AbstractMercuryCameraMover : BaseCameraMover, ICameraZoomR
 			Vector2 mousePositionIn = new Vector2(i % 2, Mathf.Lerp(num2, num, i / 2));
 			Ray cameraRay = GetCameraRay(mousePositionIn, cameraLocalToWorldMatrix, camera.aspect, cameraUpdateContext.CameraHalfTanFieldOfView);
 			RaycastHit hitInfo = default(RaycastHit);
-			if (pickableZone.PickInfinitePlane(cameraRay, out hitInfo))
+			if (pickableZone.PickInfinitePlane(cameraRay, ref hitInfo))
 			{
 				if (!flag)
 				{
@@ -629,7 +629,7 @@ public abstract class AbstractMercuryCameraMover : BaseCameraMover, ICameraZoomR
 			if (!mouseGrabbing)
 			{
 				RaycastHit hitInfo = default(RaycastHit);
-				if (pickableZone.Pick(cameraRay, out hitInfo))
+				if (pickableZone.Pick(cameraRay, ref hitInfo))
 				{
 					mouseGrabPosition = hitInfo.point;
 					mouseGrabbing = true;
@@ -703,7 +703,7 @@ public abstract class AbstractMercuryCameraMover : BaseCameraMover, ICameraZoomR
 				mousePositionIn.y = profileInstances[CurveProfileIndex].RotationPickYPosition;
 				Ray cameraRay = GetCameraRay(mousePositionIn, cameraUpdateContext.CameraLocalToWorldMatrix, camera.aspect, cameraUpdateContext.CameraHalfTanFieldOfView);
 				RaycastHit hitInfo = default(RaycastHit);
-				if (pickableZone.Pick(cameraRay, out hitInfo))
+				if (pickableZone.Pick(cameraRay, ref hitInfo))
 				{
 					vector2 = hitInfo.point;
 					flag = true;
@@ -854,7 +854,7 @@ public abstract class AbstractMercuryCameraMover : BaseCameraMover, ICameraZoomR
 			{
 				Ray cameraRay = GetCameraRay(new Vector2(i, num3), localToWorldMatrix, camera.aspect, cameraHalfTanFieldOfView);
 				RaycastHit hitInfo = default(RaycastHit);
-				if (pickableZone.PickLowerPlaneHeight(cameraRay, out hitInfo))
+				if (pickableZone.PickLowerPlaneHeight(cameraRay, ref hitInfo))
 				{
 					Vector3 lhs = hitInfo.point - cameraPosition;
 					float num4 = Vector3.Dot(normalized, lhs);
@@ -869,7 +869,7 @@ public abstract class AbstractMercuryCameraMover : BaseCameraMover, ICameraZoomR
 						flag2 = false;
 					}
 				}
-				if (!pickableZone.PickHigherPlaneHeight(cameraRay, out hitInfo))
+				if (!pickableZone.PickHigherPlaneHeight(cameraRay, ref hitInfo))
 				{
 					continue;
 				}
@@ -940,7 +940,7 @@ public abstract class AbstractMercuryCameraMover : BaseCameraMover, ICameraZoomR
 		highlightScreenPositionIn01 = vector;
 		Ray cameraRay = GetCameraRay(vector, cameraUpdateContext.CameraLocalToWorldMatrix, camera.aspect, cameraUpdateContext.CameraHalfTanFieldOfView);
 		RaycastHit hitInfo = default(RaycastHit);
-		if (pickableZone.Pick(cameraRay, out hitInfo))
+		if (pickableZone.Pick(cameraRay, ref hitInfo))
 		{
 			scrollWheelTranslationToDo = ComputeTranslationToDo(pickableZone, abscissa + scrollWheelAbscissaToDo + focusAbscissaToDo, cameraUpdateContext.CameraPosition + focusTranslationToDo + stayInVisibleZoneTranslationToDo + mouseGrabTranslationToDo, cameraUpdateContext.CameraEulerAngles, hitInfo.point, vector);
 		}
@@ -1015,7 +1015,7 @@ public abstract class AbstractMercuryCameraMover : BaseCameraMover, ICameraZoomR
 			{
 				focusedElement = null;
 			}
-			if (flag && pickableZone.Pick(cameraRay, out hitInfo))
+			if (flag && pickableZone.Pick(cameraRay, ref hitInfo))
 			{
 				Vector3 point = hitInfo.point;
 				Vector2 vector = new Vector2(point.x, point.z);

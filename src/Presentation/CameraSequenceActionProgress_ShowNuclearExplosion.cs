@@ -124,11 +124,11 @@ namespace Cyrotor.Mercury.Presentation
                                 PresentationSettlement presentationSettlement = Presentation.PresentationEntityFactoryController.GetPresentationSettlement((ulong)presentationDistrict.SettlementGUID);
                                 presentationSettlement?.UnregisterDistrict(presentationDistrict);
                             }
-                            districtEntity.ReleaseEntity(PresentationEntity.ReleasePolicy.Default, false);
+                            districtEntity.ReleaseEntity(PresentationEntity.ReleasePolicy.Default);
                         }
                         else
                         {
-                            presentationDistrict.UpdateFromDistrictInfo(ref districtInfo);
+                            presentationDistrict.UpdateFromDistrictInfo(ref districtInfo, false);
                         }
                     }
                 }
@@ -149,11 +149,11 @@ namespace Cyrotor.Mercury.Presentation
                                         || constructionInfo.SettlementSimulationEntityGUID != presentationConstruction.SettlementGUID;
                         if ((constructionInfo.PoolAllocationIndex < 0 || !constructionInfo.IsAllocated) || needRelease)
                         {
-                            constructionEntity.ReleaseEntity(PresentationEntity.ReleasePolicy.Default, false);
+                            constructionEntity.ReleaseEntity(PresentationEntity.ReleasePolicy.Default);
                         }
                         else
                         {
-                            presentationConstruction.UpdateFromConstructionInfo(ref constructionInfo);
+                            presentationConstruction.UpdateFromConstructionInfo(ref constructionInfo, false, false);
                         }
                     }
                 }

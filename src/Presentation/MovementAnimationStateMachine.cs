@@ -427,7 +427,7 @@ namespace Cyrotor.Mercury.Presentation
                     fsm.subPawns[i].PawnAnimator.Update(0.25f);
                 }
                 num++;
-                flag = fsm.AreAllAnimatorsOnState(fsm.ownerPawn.MoveTag);
+                flag = fsm.AreAllAnimatorsOnState(fsm.ownerPawn.MoveTag, isFirstRun);
                 if (flag)
                 {
                     break;
@@ -438,7 +438,7 @@ namespace Cyrotor.Mercury.Presentation
                 int moveState = fsm.GetMoveState();
                 for (int j = 0; j < fsm.subPawnsCount; j++)
                 {
-                    fsm.subPawns[j].PawnAnimator.Play(moveState);
+                    fsm.subPawns[j].PawnAnimator.Play(moveState, 0);
                     fsm.subPawns[j].PawnAnimator.Update(0.25f);
                 }
             }
@@ -459,7 +459,7 @@ namespace Cyrotor.Mercury.Presentation
                 // charge blend is running or a short fast move follows on.
                 if (!fsm.blendToCharge && (!flag || fsm.TotalPathLength > Presentation.PresentationChoreographyController.ChargeBlendDistance))
                 {
-                    fsm.ownerPawn.RandomizeCurrentAnimationFrame();
+                    fsm.ownerPawn.RandomizeCurrentAnimationFrame(true, false);
                 }
                 fsm.definition = fsm.ownerPawn.PresentationUnit.UnitDefinition;
                 fsm.currentDistanceTraveled = 0f;

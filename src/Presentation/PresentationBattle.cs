@@ -365,7 +365,7 @@ namespace Cyrotor.Mercury.Presentation
         }
         PresentationEntityLevelBuildEnums.TileFeedback eventName = (!reference4.IsLocked) ? PresentationEntityLevelBuildEnums.TileFeedback.ReinforceUnlocked : PresentationEntityLevelBuildEnums.TileFeedback.ReinforceLocked;
         int position = this.tileIndexPerTileFeedback[k];
-        reference4.FeedbackId = Presentation.PresentationTileFeedbackController.StartFeedback(position, 0f, in this.feedbackGroupName, eventName, reference4.Color, options, reference4.FeedbackId);
+        reference4.FeedbackId = Presentation.PresentationTileFeedbackController.StartFeedback(position, 0f, ref this.feedbackGroupName, eventName, reference4.Color, options, reference4.FeedbackId);
         reference4.WasLocked = reference4.IsLocked;
       }
     }
@@ -384,22 +384,22 @@ namespace Cyrotor.Mercury.Presentation
 
     public void PlayUnitDeployedFeedback(int tileIndex)
     {
-      Presentation.PresentationTileFeedbackController.StartFeedback(tileIndex, 0f, in this.feedbackGroupName, PresentationEntityLevelBuildEnums.TileFeedback.UnitDeployed, PresentationTileFeedbackController.OptionsEnum.None, 0);
+      Presentation.PresentationTileFeedbackController.StartFeedback(tileIndex, 0f, ref this.feedbackGroupName, PresentationEntityLevelBuildEnums.TileFeedback.UnitDeployed, PresentationTileFeedbackController.OptionsEnum.None, 0);
     }
 
     public void PlayUnitSwapFeedback(int tileIndex)
     {
-      Presentation.PresentationTileFeedbackController.StartFeedback(tileIndex, 0f, in this.feedbackGroupName, PresentationEntityLevelBuildEnums.TileFeedback.UnitSwap, PresentationTileFeedbackController.OptionsEnum.None, 0);
+      Presentation.PresentationTileFeedbackController.StartFeedback(tileIndex, 0f, ref this.feedbackGroupName, PresentationEntityLevelBuildEnums.TileFeedback.UnitSwap, PresentationTileFeedbackController.OptionsEnum.None, 0);
     }
 
     public int PlayCapturePointLostFeedback(int tileIndex)
     {
-      return Presentation.PresentationTileFeedbackController.StartFeedback(tileIndex, 0f, in this.feedbackGroupName, PresentationEntityLevelBuildEnums.TileFeedback.CapturePointLost, PresentationTileFeedbackController.OptionsEnum.None, 0);
+      return Presentation.PresentationTileFeedbackController.StartFeedback(tileIndex, 0f, ref this.feedbackGroupName, PresentationEntityLevelBuildEnums.TileFeedback.CapturePointLost, PresentationTileFeedbackController.OptionsEnum.None, 0);
     }
 
     public int PlayCapturePointGainedFeedback(int tileIndex)
     {
-      return Presentation.PresentationTileFeedbackController.StartFeedback(tileIndex, 0f, in this.feedbackGroupName, PresentationEntityLevelBuildEnums.TileFeedback.CapturePointGained, PresentationTileFeedbackController.OptionsEnum.None, 0);
+      return Presentation.PresentationTileFeedbackController.StartFeedback(tileIndex, 0f, ref this.feedbackGroupName, PresentationEntityLevelBuildEnums.TileFeedback.CapturePointGained, PresentationTileFeedbackController.OptionsEnum.None, 0);
     }
 
     public void DumpWaitingAction()

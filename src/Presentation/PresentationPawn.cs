@@ -1022,7 +1022,7 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				Diagnostics.LogError("Is it a normal case?");
 			}
-			else if (list.Count == 0 || (flag && fightData.IsAnyFightInProgressWithCompletePair()))
+			else if (list.Count == 0 || (flag && fightData.IsAnyFightInProgressWithCompletePair(false)))
 			{
 				float num = ((presentationBattleUnit.BattleGroupRole == BattleGroupRoleType.Defender) ? fightData.DefenderPawnsToKillInitial : fightData.AttackerPawnsToKillInitial);
 				// The chance is split across the side's initial kill count. For example,
@@ -2951,7 +2951,7 @@ namespace Cyrotor.Mercury.Presentation
 			}
 			else if (movement.UseDummyAngle)
 			{
-				Rotate rotate = new Rotate(Dummy.Transform.eulerAngles.y, movement.UseDummyAngle, movement.UseDelay, fastRotation: false, movement.Epsilon);
+				Rotate rotate = new Rotate(Dummy.Transform.eulerAngles.y, movement.UseDummyAngle, movement.UseDelay, false, movement.Epsilon);
 				DoRotate(ref rotate, uponCompletion);
 			}
 			else

@@ -514,11 +514,11 @@ namespace Cyrotor.Mercury.Presentation
                     // attack idle instead of blending there.
                     if (doTeleport)
                     {
-                        defenderPawn.AttackFSM.TeleportToAttackIdle();
+                        defenderPawn.AttackFSM.TeleportToAttackIdle(0f);
                     }
                     else
                     {
-                        defenderPawn.AttackFSM.Start();
+                        defenderPawn.AttackFSM.Start(0, true, false, false);
                     }
                 }
             }
@@ -542,7 +542,7 @@ namespace Cyrotor.Mercury.Presentation
                 defenderPawn.SetAnimationSubState(true, false);
 
                 // No need to check if CanDefenderPawnReceiveCharge to teleport the animation
-                defenderPawn.TeleportToIdleAnimation();
+                defenderPawn.TeleportToIdleAnimation(0f);
             }
 
             // The new charge path is set up before any waits are queued. The wait and charge
