@@ -1,12 +1,11 @@
 // Stand-in for the game's data GameOptionDefinition.
-using Cyrotor.Framework;
+using Cyrotor.Framework.Options;
 
 namespace Cyrotor.Mercury.Data.GameOptions
 {
-	public class GameOptionDefinition : DatatableElement
+	public class GameOptionDefinition : OptionDefinition
 	{
-		public string Default;
-		public string RandomState;
-		public dynamic States;
+		public Cyrotor.Mercury.Data.GameOptions.OptionConstraint[] Constraints;
+		public byte Key;
 	}
 }
