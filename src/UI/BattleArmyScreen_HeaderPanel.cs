@@ -7,6 +7,7 @@ using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Windows;
 using UnityEngine;
+using Cyrotor.UI;
 
 namespace Cyrotor.Mercury.UI;
 

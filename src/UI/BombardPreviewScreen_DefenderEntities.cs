@@ -4,7 +4,7 @@ namespace Cyrotor.Mercury.UI
 	using Cyrotor.GUI;
 	using Cyrotor.Mercury.Data.UI;
 	using Cyrotor.Mercury.Interop;
-	using Cyrotor.Mercury.Interop.RequestBombardPreview;
+	using static Cyrotor.Mercury.Interop.RequestBombardPreview;
 	using Cyrotor.Mercury.Simulation;
 	using Cyrotor.Mercury.UI.Helpers;
 	using static Cyrotor.Mercury.UI.Helpers.GameUtils;

@@ -1,13 +1,14 @@
 namespace Cyrotor.Mercury.UI
 {
 	using Cyrotor;
-	using Cyrotor.Mercury.Interop.RequestBombardPreview;
+	using static Cyrotor.Mercury.Interop.RequestBombardPreview;
 	using Cyrotor.Mercury.Data.UI;
 	using UnityEngine;
 	using Cyrotor.Mercury.Presentation;
 	using Cyrotor.Mercury.Simulation;
 	using Cyrotor.UI.Renderers;
 	using Cyrotor.UI.Windows;
+	using Cyrotor.UI;
 
     public class BombardPreviewScreen_DefenderEntityItem : UIShowable
 	{

@@ -4,7 +4,7 @@ namespace Cyrotor.Mercury.UI
 	using static Cyrotor.Mercury.UI.Utils;
 	using Cyrotor;
 	using Cyrotor.Mercury.Interop;
-	using Cyrotor.Mercury.Interop.RequestBombardPreview;
+	using static Cyrotor.Mercury.Interop.RequestBombardPreview;
 	using Cyrotor.Mercury.Data.UI;
 	using Cyrotor.Mercury.Simulation;
 	using Cyrotor.UI;

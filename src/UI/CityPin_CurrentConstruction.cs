@@ -7,6 +7,7 @@ using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Mercury.UI.Tooltips;
 using Cyrotor.UI;
 using UnityEngine;
+using Cyrotor.UI.Windows;
 namespace Cyrotor.Mercury.UI
 {
 	/// <summary>

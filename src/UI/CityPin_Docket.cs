@@ -11,6 +11,7 @@ using Cyrotor.UI;
 using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
+using Cyrotor.UI.Windows;
 namespace Cyrotor.Mercury.UI
 {
 	/// <summary>

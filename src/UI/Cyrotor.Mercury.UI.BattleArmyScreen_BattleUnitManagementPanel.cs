@@ -3,6 +3,7 @@ using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.UI;
 using Cyrotor.UI.Interactables;
+using Cyrotor.UI.Layouts;
 using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Windows;
 using UnityEngine;

@@ -5,7 +5,7 @@ using Cyrotor.Framework.Input;
 using Cyrotor.Framework.Localization;
 using Cyrotor.Mercury.Data;
 using Cyrotor.Mercury.Interop;
-using Cyrotor.Mercury.Interop.Snapshot;
+using static Cyrotor.Mercury.Interop.Snapshot;
 using Cyrotor.Mercury.Interop.UIModuleInfo;
 using Cyrotor.Mercury.Sandbox;
 using Cyrotor.Mercury.Simulation;

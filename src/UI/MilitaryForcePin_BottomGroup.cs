@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using Cyrotor.UI.Windows;
 
 namespace Cyrotor.Mercury.UI
 {

@@ -4,7 +4,7 @@ namespace Cyrotor.Mercury.UI
 	using static Cyrotor.Mercury.UI.Utils;
 	using Cyrotor.Mercury.Data.Simulation;
 	using Cyrotor.Mercury.Interop;
-	using Cyrotor.Mercury.Interop.Snapshots;
+	using static Cyrotor.Mercury.Interop.Snapshots;
 	using Cyrotor.Mercury.Sandbox;
 	using Cyrotor.UI;
 	using Cyrotor.UI.Interactables;

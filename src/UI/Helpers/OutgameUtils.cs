@@ -4,6 +4,7 @@ using Cyrotor.Mercury.Persona;
 using Cyrotor.Mercury.Terrain;
 using Cyrotor.Mercury.PlayerProfile;
 using Cyrotor.UI;
+using Cyrotor.UI.Renderers;
 using UnityEngine;
 
 namespace Cyrotor.Mercury.UI.Helpers

@@ -8,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
+using Cyrotor.UI;
 
 namespace Cyrotor.Mercury.UI.Tooltips
 {

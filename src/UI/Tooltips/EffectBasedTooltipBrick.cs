@@ -1,6 +1,7 @@
 using System.Text;
 using Cyrotor.Mercury.EffectMapper;
 using Cyrotor.UI;
+using Cyrotor.UI.Renderers;
 using UnityEngine;
 
 namespace Cyrotor.Mercury.UI.Tooltips

@@ -1,5 +1,6 @@
 using System.Text;
 using Cyrotor.UI;
+using Cyrotor.UI.Renderers;
 using UnityEngine;
 
 namespace Cyrotor.Mercury.UI.Tooltips

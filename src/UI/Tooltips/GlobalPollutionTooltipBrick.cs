@@ -7,6 +7,7 @@ using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
+using Cyrotor.UI;
 using DataUtils = Cyrotor.Mercury.UI.Helpers.DataUtils;
 using TextUtils = Cyrotor.Mercury.UI.Helpers.TextUtils;
 

@@ -30,7 +30,7 @@ using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Mercury.UI.Renderers;
 using Cyrotor.Mercury.UI.Windows;
 
-using Cyrotor.Path;
+using static Cyrotor.Path;
 using UnityEngine;
 
 namespace Cyrotor.Mercury.UI.Windows

@@ -11,7 +11,7 @@ using Cyrotor.Xml.Serialization.Resolvers;
 using UnityEngine;
 using Cyrotor.Mercury.Interop;
 
-using Cyrotor.Path;
+using static Cyrotor.Path;
 using Cyrotor.Utilities.Maps;
 using Cyrotor.UI;
 using Cyrotor.UI.Helpers;
