@@ -63,8 +63,8 @@ namespace Cyrotor.Mercury.Presentation
 			DismissRequestBombardPreview();
 			// Turning the debug layer off and on again wipes every hexagon coloured for the
 			// previous position before the new area is painted.
-			DisplayPositionsDebug(enabled: false);
-			DisplayPositionsDebug(enabled: true);
+			DisplayPositionsDebug(false);
+			DisplayPositionsDebug(true);
 			bool isTarget = IsTargetAtPosition(position.ToTileIndex(), out var armyActionFailureFlags);
 			// Only EmpireAtWar may be set for a target to count as valid; any other flag rejects
 			// it. EmpireAtWar alone still passes, and clicking then asks before declaring war.
@@ -73,7 +73,7 @@ namespace Cyrotor.Mercury.Presentation
 			if (isTarget & isValid)
 			{
 				Color hexagonColor = new Color(0.5f, 0.5f, 1f, 0.5f);
-				PresentationBattle battleAt = PresentationBattleReportController.GetBattleAt(position);
+				PresentationBattle battleAt = Presentation.PresentationBattleReportController.GetBattleAt(position);
 				if (battleAt != null)
 				{
 					List<WorldPosition> positions = battleAt.Arena.Area.Positions;
@@ -98,7 +98,7 @@ namespace Cyrotor.Mercury.Presentation
 						WorldPosition position3 = positions2[num2];
 						// Outside a battle, circle tiles that are off the map or already belong to
 						// a battle are left unpainted.
-						if (position3.IsWorldPositionValid() && PresentationBattleReportController.GetBattleAt(position3) == null)
+						if (position3.IsWorldPositionValid() && Presentation.PresentationBattleReportController.GetBattleAt(position3) == null)
 						{
 							terrainDebuggingService.SetHexagonColor(debugLayerID, position3.ToHexagonOffsetCoords(), hexagonColor);
 						}
@@ -241,7 +241,7 @@ namespace Cyrotor.Mercury.Presentation
 			WorldPosition p = new WorldPosition(tileIndex);
 			// Hidden tiles are rejected before the target list is searched, so a target on a tile
 			// that is not visible is never matched.
-			if (!PresentationVisibilityController.IsTileVisible(p))
+			if (!Presentation.PresentationVisibilityController.IsTileVisible(p))
 			{
 				armyActionFailureFlags = ArmyActionFailureFlags.WorldPositionNotVisible;
 				return false;
@@ -262,7 +262,7 @@ namespace Cyrotor.Mercury.Presentation
 		{
 			base.ActivateCursor(armyGuid);
 			constructibleDatabase = Databases.GetDatabase<ConstructibleDefinition>();
-			DisplayPositionsDebug(enabled: true);
+			DisplayPositionsDebug(true);
 			ShowMouseCursorWindow = false;
 			feedbackEnabled = false;
 			// All feedback slots start at -1, which the feedback helper receives along with

@@ -147,12 +147,12 @@ namespace Cyrotor.Mercury.Presentation
                 }
 
                 Pawn = PresentationPawn.InstantiatePawn(
-                    worldPawnPrefab: pawnPrefab,
-                    worldPawnParent: holder.transform,
-                    unitDefinition: Definition,
-                    presentationUnit: PresentationUnit,
-                    presentationUnitDummy: dummy,
-                    isDebugInstantiate: false);
+                    pawnPrefab,
+                    holder.transform,
+                    Definition,
+                    PresentationUnit,
+                    dummy,
+                    false);
 
                 InitializePawnForTester(pawnTester);
                 RefreshEmpireColor(empirePrimaryColor, empireSecondaryColor, empireTertiaryColor);
@@ -388,7 +388,7 @@ namespace Cyrotor.Mercury.Presentation
 
             // The sequencer is advanced after the pawn update, so work the pawn queued this frame
             // is processed in the same frame.
-            PresentationAnimationController.AnimationSequencer.UpdateAnimation();
+            Presentation.PresentationAnimationController.AnimationSequencer.UpdateAnimation();
         }
 
         /// <summary>
@@ -518,7 +518,7 @@ namespace Cyrotor.Mercury.Presentation
             positionBeforeMovement = pawn.Transform.position;
             if(movementPoints == null)
             {
-                float radius = MovementRadius + pawn.HalfRadius + PresentationChoreographyController.MinDistanceForMovement;
+                float radius = MovementRadius + pawn.HalfRadius + Presentation.PresentationChoreographyController.MinDistanceForMovement;
                 // The first point is repeated at the end so the smoothed path closes on itself.
                 movementPoints = new List<Vector3>(8)
                 {
@@ -532,18 +532,18 @@ namespace Cyrotor.Mercury.Presentation
                     positionBeforeMovement + new Vector3(-1,0,-1) * radius, 
                     positionBeforeMovement + new Vector3(0,0,-1) * radius, 
                 };
-                PresentationChoreographyController.SmoothCurve(movementPoints, -1);
+                Presentation.PresentationChoreographyController.SmoothCurve(movementPoints, -1);
             }
 
             // override default arrival behavior
-            PresentationPawn.MoveAlongPoints moveAlongPoints = new PresentationPawn.MoveAlongPoints(movementPoints, movementType, false, false, true, false, targetTransform: null, pathLength: int.MaxValue)
+            PresentationPawn.MoveAlongPoints moveAlongPoints = new PresentationPawn.MoveAlongPoints(movementPoints, movementType, false, false, true, false, null, int.MaxValue)
             {
                 ForbidDeceleration = true
             };
 
             // This flag is static on the choreography controller, so changing it also affects
             // every other user of that controller.
-            PresentationChoreographyController.UseSegmentDeltaAngle = false;
+            Presentation.PresentationChoreographyController.UseSegmentDeltaAngle = false;
             pawn.PresentationUnit.MovementType = MovementType;
             pawn.MovementFSM.Start(ref moveAlongPoints, OnAnimationCompleted);
             pawn.MovementFSM.SetBankingEnable(false, false);
