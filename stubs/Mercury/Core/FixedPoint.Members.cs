@@ -2,18 +2,13 @@
 using System;
 using System.Collections.Generic;
 
-namespace Cyrotor.Mercury
+namespace Cyrotor
 {
 	public partial struct FixedPoint
 	{
 		public string Format()
 		{
 			return default(string);
-		}
-
-		public object Format(int arg0, bool arg1)
-		{
-			return default(object);
 		}
 
 		public string Format(int arg0, bool arg1, bool arg2)

@@ -1,5 +1,5 @@
-// Stand-in for the game's deterministic fixed-point number (16 fractional bits).
-namespace Cyrotor.Mercury
+// Stand-in for the deterministic fixed-point number (16 fractional bits).
+namespace Cyrotor
 {
 	using System;
 
@@ -103,12 +103,12 @@ namespace Cyrotor.Mercury
 			return FixedPoint.FromRaw((long)Math.Round(value * (1L << FixedPoint.FractionalBits)));
 		}
 
-		public static explicit operator float(FixedPoint value)
+		public static implicit operator float(FixedPoint value)
 		{
 			return (float)((double)value.RawValue / (1L << FixedPoint.FractionalBits));
 		}
 
-		public static explicit operator double(FixedPoint value)
+		public static implicit operator double(FixedPoint value)
 		{
 			return (double)value.RawValue / (1L << FixedPoint.FractionalBits);
 		}

@@ -31,9 +31,9 @@ namespace Cyrotor.Mercury
 			return default(Cyrotor.Hexagon.Direction);
 		}
 
-		public float GetDistance(int arg0)
+		public int GetDistance(Cyrotor.Mercury.WorldPosition arg0)
 		{
-			return default(float);
+			return default(int);
 		}
 
 		public int GetHexagonAngleToNeighbour(Cyrotor.Mercury.WorldPosition arg0)
@@ -65,7 +65,7 @@ namespace Cyrotor.Mercury
 			return default(int);
 		}
 
-		public static int GetTileIndexNeighbour(int arg0, object arg1)
+		public static int GetTileIndexNeighbour(int arg0, Cyrotor.Hexagon.Direction arg1)
 		{
 			return default(int);
 		}

@@ -54,6 +54,11 @@ namespace Cyrotor.Mercury
 			return position.IsValid && (WorldPosition.WorldWidth <= 0 || (position.Column < WorldPosition.WorldWidth && position.Row < WorldPosition.WorldHeight));
 		}
 
+		public bool IsWorldPositionValid()
+		{
+			return WorldPosition.IsWorldPositionValid(this);
+		}
+
 		public static int RowFromTileIndex(int tileIndex)
 		{
 			return WorldPosition.WorldWidth > 0 ? tileIndex / WorldPosition.WorldWidth : -1;

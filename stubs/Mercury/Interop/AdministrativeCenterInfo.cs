@@ -6,11 +6,11 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct AdministrativeCenterInfo
 	{
-		public Cyrotor.Mercury.FixedPoint AntiAirCombatStrength;
+		public Cyrotor.FixedPoint AntiAirCombatStrength;
 
 		public Cyrotor.Mercury.Interop.SettlementActionInfo DetachSettlementActionInfo;
 
-		public Cyrotor.Mercury.FixedPoint FaithProduced;
+		public Cyrotor.FixedPoint FaithProduced;
 
 		public int NumberOfTurnBeforeCultureConversion;
 

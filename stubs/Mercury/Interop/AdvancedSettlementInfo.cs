@@ -18,27 +18,27 @@ namespace Cyrotor.Mercury.Interop
 
 		public int FoundationTurn;
 
-		public Cyrotor.Mercury.FixedPoint GrowthNet;
+		public Cyrotor.FixedPoint GrowthNet;
 
 		public bool IsCapital;
 
 		public object LiberateSettlementInfo;
 
-		public Cyrotor.Mercury.FixedPoint MoneyNet;
+		public Cyrotor.FixedPoint MoneyNet;
 
 		public int Population;
 
 		public Cyrotor.StaticString PopulationAssignmentPolicyDefinitionName;
 
-		public Cyrotor.Mercury.FixedPoint PopulationLimit;
+		public Cyrotor.FixedPoint PopulationLimit;
 
 		public Cyrotor.Mercury.Data.Simulation.WorkplaceTypes[] PriorityOrderedWorkplaces;
 
-		public Cyrotor.Mercury.FixedPoint ProductionNet;
+		public Cyrotor.FixedPoint ProductionNet;
 
 		public Cyrotor.Mercury.Interop.SettlementResourceInfo[] ResourceInfo;
 
-		public Cyrotor.Mercury.FixedPoint ScienceNet;
+		public Cyrotor.FixedPoint ScienceNet;
 
 		public Cyrotor.Mercury.Data.Simulation.SettlementStatuses SettlementStatus;
 

@@ -16,11 +16,11 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.ArmyActionFailureFlags FailureFlags;
 
-		public Cyrotor.Mercury.FixedPoint InstantCultureCost;
+		public Cyrotor.FixedPoint InstantCultureCost;
 
-		public Cyrotor.Mercury.FixedPoint InstantMoneyCost;
+		public Cyrotor.FixedPoint InstantMoneyCost;
 
-		public Cyrotor.Mercury.FixedPoint InstantUnitCost;
+		public Cyrotor.FixedPoint InstantUnitCost;
 
 		public bool IsValid;
 

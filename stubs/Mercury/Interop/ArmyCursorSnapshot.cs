@@ -20,7 +20,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public bool CanCreateCampInPlace;
 
-			public object CombatStrength;
+			public Cyrotor.FixedPoint CombatStrength;
 
 			public Cyrotor.Mercury.Interop.ArmyCutForestActionInfo CutForestInfo;
 
@@ -41,13 +41,13 @@ namespace Cyrotor.Mercury.Interop
 
 			public int GoToActionInfoIndex;
 
-			public Cyrotor.Mercury.FixedPoint GrowthLimit;
+			public Cyrotor.FixedPoint GrowthLimit;
 
-			public Cyrotor.Mercury.FixedPoint GrowthStock;
+			public Cyrotor.FixedPoint GrowthStock;
 
-			public Cyrotor.Mercury.FixedPoint GrowthStockFlooredInPercent;
+			public Cyrotor.FixedPoint GrowthStockFlooredInPercent;
 
-			public Cyrotor.Mercury.FixedPoint HealthRatio;
+			public Cyrotor.FixedPoint HealthRatio;
 
 			public int IndexOfUnitInfo(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0)
 		{
@@ -66,11 +66,11 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.StaticString LeaderUnitDefinitionName;
 
-			public Cyrotor.Mercury.FixedPoint MercenaryDurationInTurns;
+			public Cyrotor.FixedPoint MercenaryDurationInTurns;
 
 			public int MercenaryIndex;
 
-			public Cyrotor.Mercury.FixedPoint MovementRatio;
+			public Cyrotor.FixedPoint MovementRatio;
 
 			public object NavalSpeed;
 
@@ -86,7 +86,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.Mercury.Interop.UnitInfo[] UnitInfo;
 
-			public object Upkeep;
+			public Cyrotor.FixedPoint Upkeep;
 
 		}
 

@@ -22,7 +22,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool CanFurtherGoToAction;
 
-		public Cyrotor.Mercury.FixedPoint CombatStrength;
+		public Cyrotor.FixedPoint CombatStrength;
 
 		public Cyrotor.Mercury.Interop.ArmyCutForestActionInfo CutForestActionInfo;
 
@@ -41,11 +41,11 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool HasGoToAction;
 
-		public Cyrotor.Mercury.FixedPoint HealthRatio;
+		public Cyrotor.FixedPoint HealthRatio;
 
 		public object HealthRatioNotInvisible;
 
-		public Cyrotor.Mercury.FixedPoint HealthRegen;
+		public Cyrotor.FixedPoint HealthRegen;
 
 		public int InvisibilityAvailability;
 
@@ -61,7 +61,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool IsTrespassingFatal;
 
-		public Cyrotor.Mercury.FixedPoint LandSpeed;
+		public Cyrotor.FixedPoint LandSpeed;
 
 		public Cyrotor.StaticString LeaderUnitDefinitionName;
 
@@ -71,9 +71,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public int MoveFrame;
 
-		public Cyrotor.Mercury.FixedPoint MovementRatio;
+		public Cyrotor.FixedPoint MovementRatio;
 
-		public Cyrotor.Mercury.FixedPoint NavalSpeed;
+		public Cyrotor.FixedPoint NavalSpeed;
 
 		public Cyrotor.StaticString NavalTransportDefinitionName;
 
@@ -89,7 +89,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int TileIndex;
 
-		public Cyrotor.Mercury.FixedPoint Upkeep;
+		public Cyrotor.FixedPoint Upkeep;
 
 	}
 }

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public object ArtificialWonderIndex;
 
-		public Cyrotor.Mercury.FixedPoint FameGain;
+		public Cyrotor.FixedPoint FameGain;
 
 	}
 }

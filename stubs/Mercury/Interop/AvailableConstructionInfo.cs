@@ -36,7 +36,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool IsTrainStation;
 
-		public Cyrotor.Mercury.FixedPoint MinimalPopulationPrerequisite;
+		public Cyrotor.FixedPoint MinimalPopulationPrerequisite;
 
 		public int NumberOfProductionTurns;
 

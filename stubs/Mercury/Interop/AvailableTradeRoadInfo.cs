@@ -20,7 +20,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool IsForward;
 
-		public Cyrotor.Mercury.FixedPoint LicenseCost;
+		public Cyrotor.FixedPoint LicenseCost;
 
 		public Cyrotor.Mercury.Data.Simulation.ResourceType Resource;
 

@@ -10,9 +10,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.TradeRoadPathInfo Path;
 
-		public Cyrotor.Mercury.FixedPoint PathCost;
+		public Cyrotor.FixedPoint PathCost;
 
-		public Cyrotor.Mercury.FixedPoint TotalCost;
+		public Cyrotor.FixedPoint TotalCost;
 
 	}
 }

@@ -10,10 +10,10 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.TerritoryBeliefInfo> BeliefInfoPerTerritory;
 
-		public void ComputeTerritoryInfluencesDetail(int arg0, out object arg1, out object arg2, out bool arg3)
+		public void ComputeTerritoryInfluencesDetail(int arg0, out Cyrotor.FixedPoint arg1, out Cyrotor.FixedPoint arg2, out bool arg3)
 		{
-			arg1 = default(object);
-			arg2 = default(object);
+			arg1 = default(Cyrotor.FixedPoint);
+			arg2 = default(Cyrotor.FixedPoint);
 			arg3 = default(bool);
 		}
 
@@ -26,9 +26,9 @@ namespace Cyrotor.Mercury.Interop
 			return default(object);
 		}
 
-		public Cyrotor.Mercury.FixedPoint GetRelativeBeliefInfluence(int arg0, int arg1)
+		public Cyrotor.FixedPoint GetRelativeBeliefInfluence(int arg0, int arg1)
 		{
-			return default(Cyrotor.Mercury.FixedPoint);
+			return default(Cyrotor.FixedPoint);
 		}
 
 		public object GetTerritoryBeliefStrengthFor(int arg0, int arg1)

@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.ArmyActionInfo BombardAction;
 
-		public object CombatStrength;
+		public Cyrotor.FixedPoint CombatStrength;
 
 		public int EmpireIndex;
 
@@ -36,7 +36,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.BattleExternalUnit[] Units;
 
-		public object Upkeep;
+		public Cyrotor.FixedPoint Upkeep;
 
 	}
 }

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public object BaseStrength;
 
-		public object CombatStrength;
+		public Cyrotor.FixedPoint CombatStrength;
 
 		public int EmpireIndex;
 
@@ -16,7 +16,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.EntityStatusSummary EntityStatusSummary;
 
-		public object HealthRatio;
+		public Cyrotor.FixedPoint HealthRatio;
 
 		public int LeaderPriority;
 
@@ -26,7 +26,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID UnitGuid;
 
-		public object Upkeep;
+		public Cyrotor.FixedPoint Upkeep;
 
 		public int VeterancyLevel;
 

@@ -10,13 +10,13 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.BattleResult BattleResult;
 
-		public Cyrotor.Mercury.FixedPoint CombatStrengthAfterBattle;
+		public Cyrotor.FixedPoint CombatStrengthAfterBattle;
 
-		public Cyrotor.Mercury.FixedPoint CombatStrengthBeforeBattle;
+		public Cyrotor.FixedPoint CombatStrengthBeforeBattle;
 
 		public object HealthRatioAfterBattle;
 
-		public object HealthRatioBeforeBattle;
+		public Cyrotor.FixedPoint HealthRatioBeforeBattle;
 
 		public int IndexOfContender(object arg0)
 		{

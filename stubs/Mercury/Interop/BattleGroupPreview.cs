@@ -12,7 +12,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public object BattlePreviewUnitInfos;
 
-		public Cyrotor.Mercury.FixedPoint CombatStrength;
+		public Cyrotor.FixedPoint CombatStrength;
 
 		public Cyrotor.Mercury.Interop.CustomTileIndexArea DeploymentArea;
 

@@ -10,11 +10,11 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool AtSea;
 
-		public Cyrotor.Mercury.FixedPoint AttackDamage;
+		public Cyrotor.FixedPoint AttackDamage;
 
 		public int AttackRange;
 
-		public Cyrotor.Mercury.FixedPoint BaseStrength;
+		public Cyrotor.FixedPoint BaseStrength;
 
 		public object BattleEntityDefinitionName;
 
@@ -26,15 +26,15 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool CanMove;
 
-		public Cyrotor.Mercury.FixedPoint CombatStrength;
+		public Cyrotor.FixedPoint CombatStrength;
 
 		public int EmpireIndex;
 
 		public Cyrotor.Mercury.Interop.EntityNameInfo EntityName;
 
-		public Cyrotor.Mercury.FixedPoint HealthMax;
+		public Cyrotor.FixedPoint HealthMax;
 
-		public Cyrotor.Mercury.FixedPoint HealthRatio;
+		public Cyrotor.FixedPoint HealthRatio;
 
 		public bool IsBreachUnit;
 
@@ -74,7 +74,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.WorldPosition UnstackWorldPosition;
 
-		public object Upkeep;
+		public Cyrotor.FixedPoint Upkeep;
 
 		public int VeterancyLevel;
 

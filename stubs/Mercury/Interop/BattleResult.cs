@@ -4,15 +4,11 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class BattleResult
+	public enum BattleResult
 	{
-		public static Cyrotor.Mercury.Interop.BattleResult Defeat;
-
-		public static Cyrotor.Mercury.Interop.BattleResult None;
-
-		public static Cyrotor.Mercury.Interop.BattleResult Success;
-
-		public static Cyrotor.Mercury.Interop.BattleResult Victory;
-
+		None = 0,
+		Defeat = 1,
+		Success = 2,
+		Victory = 3,
 	}
 }

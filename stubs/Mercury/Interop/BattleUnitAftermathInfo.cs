@@ -10,9 +10,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.EntityNameInfo EntityName;
 
-		public Cyrotor.Mercury.FixedPoint HealthRatioAfter;
+		public Cyrotor.FixedPoint HealthRatioAfter;
 
-		public Cyrotor.Mercury.FixedPoint HealthRatioBefore;
+		public Cyrotor.FixedPoint HealthRatioBefore;
 
 		public bool IsDead;
 

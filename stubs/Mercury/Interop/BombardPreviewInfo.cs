@@ -6,13 +6,13 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct BombardPreviewInfo
 	{
-		public Cyrotor.Mercury.FixedPoint AntiAirDefenderCombatStrength;
+		public Cyrotor.FixedPoint AntiAirDefenderCombatStrength;
 
 		public int AttackerArmyInfoIndex;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID AttackerCollectionGUID;
 
-		public Cyrotor.Mercury.FixedPoint AttackerCombatStrength;
+		public Cyrotor.FixedPoint AttackerCombatStrength;
 
 		public int AttackerEmpireIndex;
 

@@ -21,13 +21,13 @@ namespace Cyrotor.Mercury.Interop
 
 		public object TargetCombatStrengthAfter;
 
-		public object TargetCombatStrengthBefore;
+		public Cyrotor.FixedPoint TargetCombatStrengthBefore;
 
 		public int TargetEmpireIndex;
 
 		public object TargetHealthAfter;
 
-		public object TargetHealthBefore;
+		public Cyrotor.FixedPoint TargetHealthBefore;
 
 		public Cyrotor.Mercury.Interop.BombardmentAftermathTradeRoadInfo[] TargetLostTradeRoadInfos;
 

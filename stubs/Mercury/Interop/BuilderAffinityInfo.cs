@@ -16,7 +16,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int RemainingCooldown;
 
-		public Cyrotor.Mercury.FixedPoint StabilityBonusFromCompletingConstruction;
+		public Cyrotor.FixedPoint StabilityBonusFromCompletingConstruction;
 
 	}
 }

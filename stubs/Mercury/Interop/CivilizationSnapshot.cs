@@ -14,7 +14,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public int EndingEraIndex;
 
-			public Cyrotor.Mercury.FixedPoint FameScore;
+			public Cyrotor.FixedPoint FameScore;
 
 			public float StartingEraIndex;
 

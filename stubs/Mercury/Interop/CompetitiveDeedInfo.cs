@@ -21,7 +21,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.StaticString ElementName;
 
-		public Cyrotor.Mercury.FixedPoint FameReward;
+		public Cyrotor.FixedPoint FameReward;
 
 		public int FindWinningTurn(int arg0)
 		{

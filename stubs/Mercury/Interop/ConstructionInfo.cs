@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct ConstructionInfo
 	{
-		public Cyrotor.Mercury.FixedPoint BuyoutCost;
+		public Cyrotor.FixedPoint BuyoutCost;
 
 		public bool CanAffordInfluenceBuyout;
 
@@ -35,7 +35,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public object FailureFlags;
 
-		public Cyrotor.Mercury.FixedPoint InfluenceBuyoutCost;
+		public Cyrotor.FixedPoint InfluenceBuyoutCost;
 
 		public Cyrotor.StaticString InitialVisualAffinityName;
 
@@ -53,19 +53,19 @@ namespace Cyrotor.Mercury.Interop
 
 		public int PoolAllocationIndex;
 
-		public Cyrotor.Mercury.FixedPoint PopulationBuyoutCost;
+		public Cyrotor.FixedPoint PopulationBuyoutCost;
 
-		public Cyrotor.Mercury.FixedPoint PopulationCost;
+		public Cyrotor.FixedPoint PopulationCost;
 
-		public Cyrotor.Mercury.FixedPoint ProductionCost;
+		public Cyrotor.FixedPoint ProductionCost;
 
 		public Cyrotor.Mercury.Data.Simulation.Costs.ProductionCostType ProductionCostType;
 
-		public Cyrotor.Mercury.FixedPoint ProductionGainInPercent;
+		public Cyrotor.FixedPoint ProductionGainInPercent;
 
-		public Cyrotor.Mercury.FixedPoint ProductionInvested;
+		public Cyrotor.FixedPoint ProductionInvested;
 
-		public Cyrotor.Mercury.FixedPoint ProductionInvestedInPercent;
+		public Cyrotor.FixedPoint ProductionInvestedInPercent;
 
 		public ulong SettlementSimulationEntityGUID;
 

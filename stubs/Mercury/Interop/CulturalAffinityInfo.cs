@@ -8,9 +8,9 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public object CulturalAffinityAction;
 
-		public Cyrotor.Mercury.FixedPoint CultureAffinityActionCost;
+		public Cyrotor.FixedPoint CultureAffinityActionCost;
 
-		public Cyrotor.Mercury.FixedPoint CultureAffinityCooldown;
+		public Cyrotor.FixedPoint CultureAffinityCooldown;
 
 		public bool IsCurrentlyActive;
 

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.StaticString CivicChoiceName;
 
-		public Cyrotor.Mercury.FixedPoint DiscardScienceBoost;
+		public Cyrotor.FixedPoint DiscardScienceBoost;
 
 		public System.Enum EventType;
 

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.StaticString CulturalProximityDefinitionName;
 
-		public Cyrotor.Mercury.FixedPoint Value;
+		public Cyrotor.FixedPoint Value;
 
 	}
 }

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct DioceseInfo
 	{
-		public Cyrotor.Mercury.FixedPoint FollowerCount;
+		public Cyrotor.FixedPoint FollowerCount;
 
 	}
 }

@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public System.Array Badges;
 
-		public Cyrotor.Mercury.FixedPoint CostForEmpire;
+		public Cyrotor.FixedPoint CostForEmpire;
 
 		public object DestinationAgreements;
 
@@ -18,11 +18,11 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.DiplomaticActionFailureFlags DiplomaticActionFailureFlags;
 
-		public Cyrotor.Mercury.FixedPoint InfluenceCostForEmpire;
+		public Cyrotor.FixedPoint InfluenceCostForEmpire;
 
-		public Cyrotor.Mercury.FixedPoint MoralGain;
+		public Cyrotor.FixedPoint MoralGain;
 
-		public Cyrotor.Mercury.FixedPoint OtherEmpireMoralGain;
+		public Cyrotor.FixedPoint OtherEmpireMoralGain;
 
 	}
 }

@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool IsDefaultMoralActive;
 
-		public object MaxMoral;
+		public int MaxMoral;
 
 		public int Moral;
 

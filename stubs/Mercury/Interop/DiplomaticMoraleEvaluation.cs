@@ -10,21 +10,21 @@ namespace Cyrotor.Mercury.Interop
 
 		public object DefaultMorale;
 
-		public Cyrotor.Mercury.FixedPoint DeltaInstant;
+		public Cyrotor.FixedPoint DeltaInstant;
 
 		public int DeltaInstantCount;
 
 		public string[] DeltaInstantLines;
 
-		public Cyrotor.Mercury.FixedPoint[] DeltaInstantValues;
+		public Cyrotor.FixedPoint[] DeltaInstantValues;
 
-		public Cyrotor.Mercury.FixedPoint DeltaOverTime;
+		public Cyrotor.FixedPoint DeltaOverTime;
 
 		public int DeltaOverTimeCount;
 
 		public string[] DeltaOverTimeLines;
 
-		public Cyrotor.Mercury.FixedPoint[] DeltaOverTimeValues;
+		public Cyrotor.FixedPoint[] DeltaOverTimeValues;
 
 		public object MaxMorale;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct DiplomaticPropositionInfo
 	{
-		public Cyrotor.Mercury.FixedPoint Bribe;
+		public Cyrotor.FixedPoint Bribe;
 
 		public int EmpireIndexWhoInitiated;
 

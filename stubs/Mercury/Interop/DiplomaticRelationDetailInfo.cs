@@ -45,9 +45,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.DiplomaticGrievanceInfo> LocalGrievanceInfo;
 
-		public Cyrotor.Mercury.FixedPoint LocalObsoleteDemandGain;
+		public Cyrotor.FixedPoint LocalObsoleteDemandGain;
 
-		public Cyrotor.Mercury.FixedPoint LocalOnGoingDemandMoralGain;
+		public Cyrotor.FixedPoint LocalOnGoingDemandMoralGain;
 
 		public Cyrotor.Mercury.Interop.OnGoingDemandCollection LocalOnGoingDemands;
 
@@ -65,9 +65,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.DiplomaticGrievanceInfo> OtherGrievanceInfo;
 
-		public Cyrotor.Mercury.FixedPoint OtherObsoleteDemandGain;
+		public Cyrotor.FixedPoint OtherObsoleteDemandGain;
 
-		public Cyrotor.Mercury.FixedPoint OtherOnGoingDemandMoralGain;
+		public Cyrotor.FixedPoint OtherOnGoingDemandMoralGain;
 
 		public Cyrotor.Mercury.Interop.OnGoingDemandCollection OtherOnGoingDemands;
 

@@ -12,7 +12,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.DistrictStatus DistrictStatus;
 
-		public Cyrotor.Mercury.Interop.DistrictTypes DistrictType;
+		public Cyrotor.Mercury.Terrain.DistrictTypes DistrictType;
 
 		public int EmpireIndex;
 

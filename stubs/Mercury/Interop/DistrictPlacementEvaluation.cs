@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public object ConditionalFlagsTileIndexes;
 
-		public object CurrentPositionIndex;
+		public int CurrentPositionIndex;
 
 		public int ExclusionRadius;
 
@@ -16,11 +16,11 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool HasSynergySomewhere;
 
-		public Cyrotor.Mercury.FixedPoint InstantInfluenceCost;
+		public Cyrotor.FixedPoint InstantInfluenceCost;
 
-		public Cyrotor.Mercury.FixedPoint InstantMoneyCost;
+		public Cyrotor.FixedPoint InstantMoneyCost;
 
-		public Cyrotor.Mercury.FixedPoint InstantUnitCost;
+		public Cyrotor.FixedPoint InstantUnitCost;
 
 		public Cyrotor.Mercury.Interop.ArmyActionFailureFlags SettleFailure;
 

@@ -8,9 +8,9 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public object NumberOfCollectedCuriosities;
 
-		public Cyrotor.Mercury.FixedPoint NumberOfMyUnitsKilledByOther;
+		public Cyrotor.FixedPoint NumberOfMyUnitsKilledByOther;
 
-		public Cyrotor.Mercury.FixedPoint NumberOfOtherUnitsKilledByMe;
+		public Cyrotor.FixedPoint NumberOfOtherUnitsKilledByMe;
 
 	}
 }

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Data.AI.Archetype Archetypes;
 
-		public Cyrotor.Mercury.FixedPoint ArmyCount;
+		public Cyrotor.FixedPoint ArmyCount;
 
 		public int ArmyMaximumSize;
 
@@ -30,7 +30,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool CanAffordEnactCivic;
 
-		public Cyrotor.Mercury.FixedPoint CancelCivicInfluenceCost;
+		public Cyrotor.FixedPoint CancelCivicInfluenceCost;
 
 		public int CapitalSettlementIndex;
 
@@ -38,18 +38,18 @@ namespace Cyrotor.Mercury.Interop
 
 		public int CityCount;
 
-		public Cyrotor.Mercury.FixedPoint CityCountingTowardCap;
+		public Cyrotor.FixedPoint CityCountingTowardCap;
 
 		public int CityInConstructionCount;
 
-		public Cyrotor.Mercury.FixedPoint ComputeFameRewardWithBonus(Cyrotor.Mercury.FixedPoint arg0)
+		public Cyrotor.FixedPoint ComputeFameRewardWithBonus(object arg0)
 		{
-			return default(Cyrotor.Mercury.FixedPoint);
+			return default(Cyrotor.FixedPoint);
 		}
 
 		public int CrisisInfoIndex;
 
-		public Cyrotor.Mercury.FixedPoint CulturalInfluenceCityCapUpkeep;
+		public Cyrotor.FixedPoint CulturalInfluenceCityCapUpkeep;
 
 		public Cyrotor.StaticString CurrentEraDefinitionName;
 
@@ -67,11 +67,11 @@ namespace Cyrotor.Mercury.Interop
 
 		public int EmpireIndex;
 
-		public Cyrotor.Mercury.FixedPoint EmpireStability;
+		public Cyrotor.FixedPoint EmpireStability;
 
 		public Cyrotor.StaticString EmpireStabilityDefinitionName;
 
-		public Cyrotor.Mercury.FixedPoint EnactCivicInfluenceCost;
+		public Cyrotor.FixedPoint EnactCivicInfluenceCost;
 
 		public Cyrotor.StaticString EraDefinitionName;
 
@@ -81,7 +81,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.EraStarInfo> EraStarInfo;
 
-		public Cyrotor.Mercury.FixedPoint EraStarsCount;
+		public Cyrotor.FixedPoint EraStarsCount;
 
 		public int EraStarsRequirement;
 
@@ -93,7 +93,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.StaticString[] FactionDefinitionNames;
 
-		public Cyrotor.Mercury.FixedPoint FameStock;
+		public Cyrotor.FixedPoint FameStock;
 
 		public static object Flags;
 
@@ -101,9 +101,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.IdeologyInfo IdeologyInfo;
 
-		public Cyrotor.Mercury.FixedPoint InfluenceNet;
+		public Cyrotor.FixedPoint InfluenceNet;
 
-		public Cyrotor.Mercury.FixedPoint InfluenceStock;
+		public Cyrotor.FixedPoint InfluenceStock;
 
 		public bool IsAlive;
 
@@ -121,9 +121,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool IsReady;
 
-		public Cyrotor.Mercury.FixedPoint KnowledgeStock;
+		public Cyrotor.FixedPoint KnowledgeStock;
 
-		public Cyrotor.Mercury.FixedPoint LuxuryResourceAccessCount;
+		public Cyrotor.FixedPoint LuxuryResourceAccessCount;
 
 		public System.Enum MinorFactionStatus;
 
@@ -131,9 +131,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public int MiscFlags;
 
-		public Cyrotor.Mercury.FixedPoint MoneyNet;
+		public Cyrotor.FixedPoint MoneyNet;
 
-		public Cyrotor.Mercury.FixedPoint MoneyStock;
+		public Cyrotor.FixedPoint MoneyStock;
 
 		public Cyrotor.StaticString NavalTransportName;
 
@@ -141,7 +141,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int NextUnlockedFactionsCount;
 
-		public Cyrotor.Mercury.FixedPoint NumberOfAvailableCivics;
+		public Cyrotor.FixedPoint NumberOfAvailableCivics;
 
 		public object PersonaStrengthDefinitions;
 
@@ -153,45 +153,43 @@ namespace Cyrotor.Mercury.Interop
 
 		public int ReligionIndex;
 
-		public Cyrotor.Mercury.FixedPoint RemainingLifeTimeInTurns;
+		public Cyrotor.FixedPoint RemainingLifeTimeInTurns;
 
-		public Cyrotor.Mercury.FixedPoint ResearchNet;
+		public Cyrotor.FixedPoint ResearchNet;
 
-		public Cyrotor.Mercury.FixedPoint ResearchStock;
+		public Cyrotor.FixedPoint ResearchStock;
 
 		public int ResearchedTechnologiesCount;
 
 		public Cyrotor.Mercury.Interop.ResourceInfo[] ResourceInfo;
 
-		public Cyrotor.Mercury.FixedPoint RevolutionPointNet;
+		public Cyrotor.FixedPoint RevolutionPointNet;
 
-		public Cyrotor.Mercury.FixedPoint RevolutionPointStock;
+		public Cyrotor.FixedPoint RevolutionPointStock;
 
 		public UnityEngine.Color SecondaryColor;
 
-		public Cyrotor.Mercury.FixedPoint SettlementCount;
+		public Cyrotor.FixedPoint SettlementCount;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGuid;
 
-		public Cyrotor.Mercury.FixedPoint StrategicResourceAccessCount;
+		public Cyrotor.FixedPoint StrategicResourceAccessCount;
 
-		public Cyrotor.Mercury.FixedPoint SumOfPopulation;
+		public Cyrotor.FixedPoint SumOfPopulation;
 
 		public UnityEngine.Color TertiaryColor;
 
 		public object TileIndex;
 
-		public bool TryGetEraStarInfo(Cyrotor.Mercury.Data.Simulation.GameplayOrientation arg0, out Cyrotor.Mercury.Interop.EraStarInfo arg1)
+		public void TryGetEraStarInfo(Cyrotor.Mercury.Data.Simulation.GameplayOrientation arg0, ref Cyrotor.Mercury.Interop.EraStarInfo arg1)
 		{
-			arg1 = default(Cyrotor.Mercury.Interop.EraStarInfo);
-			return default(bool);
 		}
 
 		public object UseAirportResourceAccess;
 
 		public int VisibilityBits;
 
-		public Cyrotor.Mercury.FixedPoint WonderCulturalThreshold;
+		public Cyrotor.FixedPoint WonderCulturalThreshold;
 
 	}
 }

@@ -4,9 +4,8 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class EmpireName
+	public enum EmpireName
 	{
-		public static object Ex;
-
+		Ex = 0,
 	}
 }

@@ -10,9 +10,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public string BestCityName;
 
-		public Cyrotor.Mercury.FixedPoint ComputeNumberOfWonBattles()
+		public Cyrotor.FixedPoint ComputeNumberOfWonBattles()
 		{
-			return default(Cyrotor.Mercury.FixedPoint);
+			return default(Cyrotor.FixedPoint);
 		}
 
 		public object CurrentWarPeriods;

@@ -6,31 +6,31 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct EmpireTurnStatistics
 	{
-		public Cyrotor.Mercury.FixedPoint EmpireStability;
+		public Cyrotor.FixedPoint EmpireStability;
 
-		public Cyrotor.Mercury.FixedPoint Fame;
+		public Cyrotor.FixedPoint Fame;
 
-		public Cyrotor.Mercury.FixedPoint FoodProduced;
+		public Cyrotor.FixedPoint FoodProduced;
 
-		public Cyrotor.Mercury.FixedPoint IndustryProduced;
+		public Cyrotor.FixedPoint IndustryProduced;
 
-		public Cyrotor.Mercury.FixedPoint InfluenceProduced;
+		public Cyrotor.FixedPoint InfluenceProduced;
 
-		public Cyrotor.Mercury.FixedPoint MoneyProduced;
+		public Cyrotor.FixedPoint MoneyProduced;
 
-		public Cyrotor.Mercury.FixedPoint NumberOfCities;
+		public Cyrotor.FixedPoint NumberOfCities;
 
-		public Cyrotor.Mercury.FixedPoint NumberOfFollowers;
+		public Cyrotor.FixedPoint NumberOfFollowers;
 
-		public Cyrotor.Mercury.FixedPoint NumberOfMilitaryUnits;
+		public Cyrotor.FixedPoint NumberOfMilitaryUnits;
 
-		public Cyrotor.Mercury.FixedPoint NumberOfPopulations;
+		public Cyrotor.FixedPoint NumberOfPopulations;
 
-		public Cyrotor.Mercury.FixedPoint NumberOfTechnologies;
+		public Cyrotor.FixedPoint NumberOfTechnologies;
 
-		public Cyrotor.Mercury.FixedPoint NumberOfTradeRoads;
+		public Cyrotor.FixedPoint NumberOfTradeRoads;
 
-		public Cyrotor.Mercury.FixedPoint ScienceProduced;
+		public Cyrotor.FixedPoint ScienceProduced;
 
 	}
 }

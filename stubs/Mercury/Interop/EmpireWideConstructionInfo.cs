@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct EmpireWideConstructionInfo
 	{
-		public Cyrotor.Mercury.FixedPoint Cost;
+		public Cyrotor.FixedPoint Cost;
 
 		public Cyrotor.Mercury.Data.Simulation.ConstructibleDefinition Definition;
 
@@ -20,9 +20,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public int NumberOfRemainingProductionTurn;
 
-		public Cyrotor.Mercury.FixedPoint ProductionGainInPercent;
+		public Cyrotor.FixedPoint ProductionGainInPercent;
 
-		public Cyrotor.Mercury.FixedPoint ProductionInvestedInPercent;
+		public Cyrotor.FixedPoint ProductionInvestedInPercent;
 
 		public int[] SettlementParticipationIndices;
 

@@ -16,7 +16,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public int EndingEraIndex;
 
-			public Cyrotor.Mercury.FixedPoint[] FinalFamePerEmpireIndex;
+			public Cyrotor.FixedPoint[] FinalFamePerEmpireIndex;
 
 			public bool IsInPostEndGame;
 

@@ -10,11 +10,11 @@ namespace Cyrotor.Mercury.Interop
 
 		public int Level;
 
-		public Cyrotor.Mercury.FixedPoint PointsPerTurn;
+		public Cyrotor.FixedPoint PointsPerTurn;
 
-		public Cyrotor.Mercury.FixedPoint Score;
+		public Cyrotor.FixedPoint Score;
 
-		public Cyrotor.Mercury.FixedPoint Threshold;
+		public Cyrotor.FixedPoint Threshold;
 
 		public int[] UnlockTurn;
 

@@ -16,13 +16,13 @@ namespace Cyrotor.Mercury.Interop
 
 		public int PoolAllocationIndex;
 
-		public Cyrotor.Mercury.FixedPoint Score;
+		public Cyrotor.FixedPoint Score;
 
 		public object Thresholds;
 
 		public int[] UnlockTurn;
 
-		public Cyrotor.Mercury.FixedPoint[] UnlockedRewards;
+		public Cyrotor.FixedPoint[] UnlockedRewards;
 
 	}
 }

@@ -21,7 +21,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.StaticString FactionDefinitionName;
 
-		public Cyrotor.Mercury.FixedPoint FameScoreAtBeginning;
+		public Cyrotor.FixedPoint FameScoreAtBeginning;
 
 		public Cyrotor.StaticString[] LegacyTraitsName;
 

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int FarmerAffinityCooldown;
 
-		public Cyrotor.Mercury.FixedPoint FarmerAffinityInfluenceCost;
+		public Cyrotor.FixedPoint FarmerAffinityInfluenceCost;
 
 		public bool IsCurrentlyActive;
 
@@ -16,11 +16,11 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID[] SettlementStolenFromGUIDs;
 
-		public Cyrotor.Mercury.FixedPoint[] SettlementStolenFromPopulationStolen;
+		public Cyrotor.FixedPoint[] SettlementStolenFromPopulationStolen;
 
 		public object StealPopulation;
 
-		public Cyrotor.Mercury.FixedPoint TotalPopulationGain;
+		public Cyrotor.FixedPoint TotalPopulationGain;
 
 	}
 }

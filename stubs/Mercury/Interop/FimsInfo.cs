@@ -19,7 +19,7 @@ namespace Cyrotor.Mercury.Interop
 			return default(int);
 		}
 
-		public Cyrotor.Mercury.FixedPoint Faith;
+		public Cyrotor.FixedPoint Faith;
 
 		public void Filter(object arg0)
 		{
@@ -29,19 +29,19 @@ namespace Cyrotor.Mercury.Interop
 		{
 		}
 
-		public Cyrotor.Mercury.FixedPoint Food;
+		public Cyrotor.FixedPoint Food;
 
-		public Cyrotor.Mercury.FixedPoint Industry;
+		public Cyrotor.FixedPoint Industry;
 
-		public Cyrotor.Mercury.FixedPoint Influence;
+		public Cyrotor.FixedPoint Influence;
 
 		public bool IsEmpty;
 
-		public Cyrotor.Mercury.FixedPoint Money;
+		public Cyrotor.FixedPoint Money;
 
-		public Cyrotor.Mercury.FixedPoint PublicOrder;
+		public Cyrotor.FixedPoint PublicOrder;
 
-		public Cyrotor.Mercury.FixedPoint Science;
+		public Cyrotor.FixedPoint Science;
 
 		public void Subtract(ref Cyrotor.Mercury.Interop.FimsInfo arg0)
 		{

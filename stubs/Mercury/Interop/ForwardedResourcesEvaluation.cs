@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Interop.ForwardedResourcesEvaluationInfo[] ForwardedResourcesEvaluationInfos;
 
-		public Cyrotor.Mercury.FixedPoint TotalMoneyGained;
+		public Cyrotor.FixedPoint TotalMoneyGained;
 
 	}
 }

@@ -57,7 +57,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID[] SortedArmyGUIDs;
 
-		public Cyrotor.Mercury.FixedPoint SortedArmyGUIDsLength;
+		public Cyrotor.FixedPoint SortedArmyGUIDsLength;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID[] SortedSettlementGUIDs;
 
@@ -65,7 +65,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID[] SortedSquadronGUIDs;
 
-		public Cyrotor.Mercury.FixedPoint SortedSquadronGUIDsLength;
+		public Cyrotor.FixedPoint SortedSquadronGUIDsLength;
 
 		public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.SpawnPointInfo> SpawnPointInfo;
 

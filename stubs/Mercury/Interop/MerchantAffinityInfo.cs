@@ -8,11 +8,11 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public object InvestmentActionInfo;
 
-		public Cyrotor.Mercury.FixedPoint InvestmentCost;
+		public Cyrotor.FixedPoint InvestmentCost;
 
 		public bool IsCurrentlyActive;
 
-		public Cyrotor.Mercury.FixedPoint NumberOfTurnInCooldown;
+		public Cyrotor.FixedPoint NumberOfTurnInCooldown;
 
 		public int SumOfForwardedLuxuryResources;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct MergeSettlementInfo
 	{
-		public Cyrotor.Mercury.FixedPoint Cost;
+		public Cyrotor.FixedPoint Cost;
 
 		public Cyrotor.Mercury.Simulation.FailureFlags FailureFlags;
 

@@ -10,9 +10,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public object RaiseReservistArmy;
 
-		public Cyrotor.Mercury.FixedPoint RaiseReservistArmyPopulationInstantCost;
+		public Cyrotor.FixedPoint RaiseReservistArmyPopulationInstantCost;
 
-		public Cyrotor.Mercury.FixedPoint RaiseReservistCooldown;
+		public Cyrotor.FixedPoint RaiseReservistCooldown;
 
 		public Cyrotor.Mercury.Data.Simulation.ConstructibleDefinition ReservistArmyUnitDefinition;
 

@@ -8,19 +8,19 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data
 		{
-			public Cyrotor.Mercury.FixedPoint AssimilationCost;
+			public Cyrotor.FixedPoint AssimilationCost;
 
 			public object AssimilationCurrency;
 
 			public Cyrotor.Mercury.Simulation.FailureFlags AssimilationFailureFlags;
 
-			public Cyrotor.Mercury.FixedPoint BribeCost;
+			public Cyrotor.FixedPoint BribeCost;
 
 			public Cyrotor.Mercury.Simulation.FailureFlags BribeFailureFlags;
 
 			public Cyrotor.StaticString PatronageDefinition;
 
-			public Cyrotor.Mercury.FixedPoint PraiseCost;
+			public Cyrotor.FixedPoint PraiseCost;
 
 			public Cyrotor.Mercury.Simulation.FailureFlags PraiseFailureFlags;
 

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int EmpireIndex;
 
-		public Cyrotor.Mercury.FixedPoint FameEarned;
+		public Cyrotor.FixedPoint FameEarned;
 
 		public Cyrotor.StaticString Family;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class NaturalWonderDiscoveredNotificationData
 	{
-		public object FameGain;
+		public Cyrotor.FixedPoint FameGain;
 
 		public bool IsFirstToDiscover;
 
@@ -16,7 +16,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public object NaturalWonderInfoIndex;
 
-		public Cyrotor.Mercury.FixedPoint ScienceGain;
+		public Cyrotor.FixedPoint ScienceGain;
 
 	}
 }

@@ -4,13 +4,10 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class OrderIdentifier
+	public enum OrderIdentifier
 	{
-		public static object BattleAttack;
-
-		public static object BattleMove;
-
-		public static object BattleMoveAndAttack;
-
+		BattleAttack = 0,
+		BattleMove = 1,
+		BattleMoveAndAttack = 2,
 	}
 }

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OtherEmpireInvestedInYourResourceNotificationData
 	{
-		public Cyrotor.Mercury.FixedPoint MoneyGained;
+		public Cyrotor.FixedPoint MoneyGained;
 
 		public int OtherEmpireIndex;
 

@@ -10,15 +10,15 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.BattleUnitAftermathInfo[] BattleUnitAftermathInfos;
 
-		public object CombatStrengthAfterBattle;
+		public Cyrotor.FixedPoint CombatStrengthAfterBattle;
 
 		public int EmpireIndex;
 
 		public int EntityName;
 
-		public Cyrotor.Mercury.FixedPoint GetNumberOfAliveUnits()
+		public Cyrotor.FixedPoint GetNumberOfAliveUnits()
 		{
-			return default(Cyrotor.Mercury.FixedPoint);
+			return default(Cyrotor.FixedPoint);
 		}
 
 		public bool IsDead;
@@ -27,7 +27,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Simulation.ParticipantRole ParticipantRole;
 
-		public object Upkeep;
+		public Cyrotor.FixedPoint Upkeep;
 
 	}
 }

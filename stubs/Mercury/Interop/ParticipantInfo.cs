@@ -15,7 +15,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.BattleReportUnitInfo[] BattleReportUnitInfos;
 
-		public Cyrotor.Mercury.FixedPoint CombatStrength;
+		public Cyrotor.FixedPoint CombatStrength;
 
 		public int ComputeNumberOfAliveUnits()
 		{
@@ -54,7 +54,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID[] UnitsGuids;
 
-		public object Upkeep;
+		public Cyrotor.FixedPoint Upkeep;
 
 	}
 }

@@ -4,45 +4,27 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class PathArmyAction
+	[Flags]
+	public enum PathArmyAction
 	{
-		public static object AdvancedCityDeployCursor;
-
-		public static Cyrotor.Mercury.Interop.PathArmyAction AirportStrike;
-
-		public static Cyrotor.Mercury.Interop.PathArmyAction Attack;
-
-		public static object CutForest;
-
-		public static Cyrotor.Mercury.Interop.PathArmyAction EmpireAttack;
-
-		public static Cyrotor.Mercury.Interop.PathArmyAction Flags_Camp;
-
-		public static Cyrotor.Mercury.Interop.PathArmyAction Flags_Settle;
-
-		public static Cyrotor.Mercury.Interop.PathArmyAction Flags_SettleOrForceConnect;
-
-		public static Cyrotor.Mercury.Interop.PathArmyAction Fly;
-
-		public static object JoinBattle;
-
-		public static Cyrotor.Mercury.Interop.PathArmyAction Move;
-
-		public static Cyrotor.Mercury.Interop.PathArmyAction None;
-
-		public static object Ransack;
-
-		public static object SettleCampCursor;
-
-		public static object SettleCityCursor;
-
-		public static Cyrotor.Mercury.Interop.PathArmyAction Siege;
-
-		public static object StealTerritory;
-
-		public static object TransferUnit;
-
-		public static Cyrotor.Mercury.Interop.PathArmyAction Unavailable;
-
+		None = 0,
+		AdvancedCityDeployCursor = 1 << 0,
+		AirportStrike = 1 << 1,
+		Attack = 1 << 2,
+		CutForest = 1 << 3,
+		EmpireAttack = 1 << 4,
+		Flags_Camp = 1 << 5,
+		Flags_Settle = 1 << 6,
+		Flags_SettleOrForceConnect = 1 << 7,
+		Fly = 1 << 8,
+		JoinBattle = 1 << 9,
+		Move = 1 << 10,
+		Ransack = 1 << 11,
+		SettleCampCursor = 1 << 12,
+		SettleCityCursor = 1 << 13,
+		Siege = 1 << 14,
+		StealTerritory = 1 << 15,
+		TransferUnit = 1 << 16,
+		Unavailable = 1 << 17,
 	}
 }

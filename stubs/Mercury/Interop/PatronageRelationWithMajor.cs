@@ -8,9 +8,9 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int GaugeLevel;
 
-		public Cyrotor.Mercury.FixedPoint PatronageNet;
+		public Cyrotor.FixedPoint PatronageNet;
 
-		public Cyrotor.Mercury.FixedPoint PatronageStock;
+		public Cyrotor.FixedPoint PatronageStock;
 
 		public object Permissions;
 

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.StaticString AppliedStatusName;
 
-		public Cyrotor.Mercury.FixedPoint FameGained;
+		public Cyrotor.FixedPoint FameGained;
 
 		public int TopPolluterIndex;
 

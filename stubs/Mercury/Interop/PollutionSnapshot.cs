@@ -12,9 +12,9 @@ namespace Cyrotor.Mercury.Interop
 
 			public int AtmospherePollutionLevel;
 
-			public Cyrotor.Mercury.FixedPoint AtmospherePollutionNet;
+			public Cyrotor.FixedPoint AtmospherePollutionNet;
 
-			public Cyrotor.Mercury.FixedPoint AtmospherePollutionStock;
+			public Cyrotor.FixedPoint AtmospherePollutionStock;
 
 			public object AtmosphereWorldSizeFactor;
 

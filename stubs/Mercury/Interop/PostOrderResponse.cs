@@ -4,15 +4,11 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class PostOrderResponse
+	public enum PostOrderResponse
 	{
-		public static object Accepted;
-
-		public static object Processed;
-
-		public static object Success;
-
-		public static object Validated;
-
+		Accepted = 0,
+		Processed = 1,
+		Success = 2,
+		Validated = 3,
 	}
 }

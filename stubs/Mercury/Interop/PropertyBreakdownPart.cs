@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct PropertyBreakdownPart
 	{
-		public Cyrotor.Mercury.FixedPoint Gain;
+		public Cyrotor.FixedPoint Gain;
 
 		public bool IsBaseValue;
 

@@ -8,31 +8,31 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int ArmyEmpireIndex;
 
-		public Cyrotor.Mercury.FixedPoint CurrentDurationRemaining;
+		public Cyrotor.FixedPoint CurrentDurationRemaining;
 
 		public Cyrotor.StaticString DistrictDefinitionName;
 
-		public Cyrotor.Mercury.FixedPoint ExtraHealthRatio;
+		public Cyrotor.FixedPoint ExtraHealthRatio;
 
 		public object FameRewardEstimated;
 
-		public Cyrotor.Mercury.FixedPoint FameRewardReceived;
+		public Cyrotor.FixedPoint FameRewardReceived;
 
 		public object FoodRewardEstimated;
 
-		public Cyrotor.Mercury.FixedPoint FoodRewardReceived;
+		public Cyrotor.FixedPoint FoodRewardReceived;
 
-		public Cyrotor.Mercury.FixedPoint HealthRatio;
+		public Cyrotor.FixedPoint HealthRatio;
 
 		public object InfluenceRewardEstimated;
 
-		public Cyrotor.Mercury.FixedPoint InfluenceRewardReceived;
+		public Cyrotor.FixedPoint InfluenceRewardReceived;
 
 		public bool IsAdministrativeCenter;
 
 		public object MoneyRewardEstimated;
 
-		public Cyrotor.Mercury.FixedPoint MoneyRewardReceived;
+		public Cyrotor.FixedPoint MoneyRewardReceived;
 
 		public int PoolAllocationIndex;
 
@@ -44,7 +44,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public object ScienceRewardEstimated;
 
-		public Cyrotor.Mercury.FixedPoint ScienceRewardReceived;
+		public Cyrotor.FixedPoint ScienceRewardReceived;
 
 		public int TargetEmpireIndex;
 

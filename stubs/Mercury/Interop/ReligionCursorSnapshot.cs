@@ -14,7 +14,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public System.Collections.Generic.IList<Cyrotor.Mercury.Interop.TerritoryBeliefInfo> BeliefInfoPerTerritory;
 
-			public Cyrotor.Mercury.FixedPoint[] BeliefRelativeInfluencesOnTerritories;
+			public Cyrotor.FixedPoint[] BeliefRelativeInfluencesOnTerritories;
 
 			public object BeliefTypeDefinition;
 
@@ -25,7 +25,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public object HolySites;
 
-			public Cyrotor.Mercury.FixedPoint[] SelectedTerritoryFaithPerReligionIndex;
+			public Cyrotor.FixedPoint[] SelectedTerritoryFaithPerReligionIndex;
 
 			public int[] SelectedTerritoryHolySitesCountPerReligionIndex;
 

@@ -18,7 +18,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int FollowerCount;
 
-		public Cyrotor.Mercury.FixedPoint HolySiteCount;
+		public Cyrotor.FixedPoint HolySiteCount;
 
 		public int[] HolySiteCountPerMajorEmpireIndex;
 
@@ -38,7 +38,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID;
 
-		public Cyrotor.Mercury.FixedPoint SumOfFaith;
+		public Cyrotor.FixedPoint SumOfFaith;
 
 	}
 }

@@ -8,13 +8,13 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Interop.DistrictStatus DistrictStatus;
 
-		public Cyrotor.Mercury.FixedPoint EntityHealthRatio;
+		public Cyrotor.FixedPoint EntityHealthRatio;
 
-		public Cyrotor.Mercury.FixedPoint EntityHealthRegen;
+		public Cyrotor.FixedPoint EntityHealthRegen;
 
-		public Cyrotor.Mercury.FixedPoint FortificationHealthRatio;
+		public Cyrotor.FixedPoint FortificationHealthRatio;
 
-		public Cyrotor.Mercury.FixedPoint FortificationHealthRegen;
+		public Cyrotor.FixedPoint FortificationHealthRegen;
 
 		public bool HasHealthRatio;
 

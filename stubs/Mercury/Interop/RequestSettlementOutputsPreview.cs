@@ -8,11 +8,11 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Data.Simulation.WorkplaceTypes DestinationWorkplace;
 
-		public Cyrotor.Mercury.FixedPoint GrowthGainInPercent;
+		public Cyrotor.FixedPoint GrowthGainInPercent;
 
-		public Cyrotor.Mercury.FixedPoint GrowthNet;
+		public Cyrotor.FixedPoint GrowthNet;
 
-		public Cyrotor.Mercury.FixedPoint MoneyNet;
+		public Cyrotor.FixedPoint MoneyNet;
 
 		public uint MovedPopulationsCount;
 
@@ -26,9 +26,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public int PopulationAssignedToScience;
 
-		public Cyrotor.Mercury.FixedPoint ProductionNet;
+		public Cyrotor.FixedPoint ProductionNet;
 
-		public Cyrotor.Mercury.FixedPoint ScienceNet;
+		public Cyrotor.FixedPoint ScienceNet;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGuid;
 

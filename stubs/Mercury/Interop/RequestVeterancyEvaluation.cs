@@ -8,9 +8,9 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public object AlreadyAppliedEffects;
 
-		public Cyrotor.Mercury.FixedPoint CurrentExperience;
+		public Cyrotor.FixedPoint CurrentExperience;
 
-		public Cyrotor.Mercury.FixedPoint CurrentVeterancyLevel;
+		public Cyrotor.FixedPoint CurrentVeterancyLevel;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID Guid;
 

@@ -18,17 +18,17 @@ namespace Cyrotor.Mercury.Interop
 
 		public int EmpireIndex;
 
-		public object EntityHealthRatio;
+		public Cyrotor.FixedPoint EntityHealthRatio;
 
-		public object EntityHealthRegen;
+		public Cyrotor.FixedPoint EntityHealthRegen;
 
-		public object FollowRiverCost;
+		public Cyrotor.FixedPoint FollowRiverCost;
 
-		public object Fortification;
+		public Cyrotor.FixedPoint Fortification;
 
-		public object FortificationHealthRatio;
+		public Cyrotor.FixedPoint FortificationHealthRatio;
 
-		public object FortificationHealthRegen;
+		public Cyrotor.FixedPoint FortificationHealthRegen;
 
 		public Cyrotor.Mercury.Interop.FimsInfo GlobalGains;
 
@@ -44,7 +44,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int MaximumNumberOfTurnBeforeRuin;
 
-		public object MovementCost;
+		public Cyrotor.FixedPoint MovementCost;
 
 		public bool MovingOnRail;
 
@@ -64,7 +64,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.WorldPosition TargetPosition;
 
-		public object ZoneOfControlCost;
+		public Cyrotor.FixedPoint ZoneOfControlCost;
 
 	}
 }

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct ResourceAccessInfo
 	{
-		public Cyrotor.Mercury.FixedPoint LevelAccess;
+		public Cyrotor.FixedPoint LevelAccess;
 
 		public Cyrotor.StaticString ResourceDefinitionName;
 

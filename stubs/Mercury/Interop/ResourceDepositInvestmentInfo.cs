@@ -8,17 +8,17 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Interop.AffinityActionFailureFlags AffinityFailureFlags;
 
-		public Cyrotor.Mercury.FixedPoint CulturCost;
+		public Cyrotor.FixedPoint CulturCost;
 
 		public Cyrotor.Mercury.Simulation.FailureFlags FailureFlags;
 
 		public Cyrotor.Mercury.Interop.ResourceDepositInvestmentOutcomeType InvestmentType;
 
-		public Cyrotor.Mercury.FixedPoint MoneyGainByMerchant;
+		public Cyrotor.FixedPoint MoneyGainByMerchant;
 
 		public int OtherEmpireIndex;
 
-		public Cyrotor.Mercury.FixedPoint PatronageGain;
+		public Cyrotor.FixedPoint PatronageGain;
 
 		public int ResourceType;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct ResourceInfo
 	{
-		public Cyrotor.Mercury.FixedPoint AccessCount;
+		public Cyrotor.FixedPoint AccessCount;
 
 		public bool HasAppeared;
 

@@ -6,9 +6,9 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class RevolutionHappeningNotificationData
 	{
-		public Cyrotor.Mercury.FixedPoint NumberOfCivicsRefunded;
+		public Cyrotor.FixedPoint NumberOfCivicsRefunded;
 
-		public Cyrotor.Mercury.FixedPoint NumberOfCivicsReseted;
+		public Cyrotor.FixedPoint NumberOfCivicsReseted;
 
 	}
 }

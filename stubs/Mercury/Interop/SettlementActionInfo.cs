@@ -14,15 +14,15 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Simulation.FailureFlags FailureFlags;
 
-		public Cyrotor.Mercury.FixedPoint InfluenceCost;
+		public Cyrotor.FixedPoint InfluenceCost;
 
 		public bool IsToggledOn;
 
 		public bool IsValid;
 
-		public Cyrotor.Mercury.FixedPoint MoneyCost;
+		public Cyrotor.FixedPoint MoneyCost;
 
-		public Cyrotor.Mercury.FixedPoint PopulationCost;
+		public Cyrotor.FixedPoint PopulationCost;
 
 		public int RemainingCooldown;
 

@@ -49,9 +49,9 @@ namespace Cyrotor.Mercury.Interop
 
 			public int Fortification;
 
-			public Cyrotor.Mercury.FixedPoint GetDistrictCountForType(object arg0)
+			public Cyrotor.FixedPoint GetDistrictCountForType(object arg0)
 		{
-			return default(Cyrotor.Mercury.FixedPoint);
+			return default(Cyrotor.FixedPoint);
 		}
 
 			public int GetExtractorAvailableConstructionIndex(Cyrotor.Mercury.Data.Simulation.ResourceType arg0)
@@ -69,13 +69,13 @@ namespace Cyrotor.Mercury.Interop
 			return default(int);
 		}
 
-			public Cyrotor.Mercury.FixedPoint GodPublicOrderDelta;
+			public Cyrotor.FixedPoint GodPublicOrderDelta;
 
-			public Cyrotor.Mercury.FixedPoint GrowthGainInPercent;
+			public Cyrotor.FixedPoint GrowthGainInPercent;
 
-			public Cyrotor.Mercury.FixedPoint GrowthNet;
+			public Cyrotor.FixedPoint GrowthNet;
 
-			public Cyrotor.Mercury.FixedPoint GrowthStockInPercent;
+			public Cyrotor.FixedPoint GrowthStockInPercent;
 
 			public bool[] HasAvailableUnitPerSpawnType;
 
@@ -124,9 +124,9 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.Mercury.Interop.LastConstructionInfo LastConstructionInfo;
 
-			public Cyrotor.Mercury.FixedPoint MaximumConstructionQueueResourceStock;
+			public Cyrotor.FixedPoint MaximumConstructionQueueResourceStock;
 
-			public Cyrotor.Mercury.FixedPoint MoneyNet;
+			public Cyrotor.FixedPoint MoneyNet;
 
 			public int MoneyWorkplaceGainPerPopulation;
 
@@ -136,9 +136,9 @@ namespace Cyrotor.Mercury.Interop
 
 			public float NumberOfTerritoriesConvertedToOwnerStateReligion;
 
-			public Cyrotor.Mercury.FixedPoint OwnerStateCultureOutput;
+			public Cyrotor.FixedPoint OwnerStateCultureOutput;
 
-			public Cyrotor.Mercury.FixedPoint OwnerStateReligionFollowersInRegion;
+			public Cyrotor.FixedPoint OwnerStateReligionFollowersInRegion;
 
 			public int Population;
 
@@ -156,21 +156,21 @@ namespace Cyrotor.Mercury.Interop
 
 			public System.Array PriorityOrderedWorkplaces;
 
-			public Cyrotor.Mercury.FixedPoint ProductionNet;
+			public Cyrotor.FixedPoint ProductionNet;
 
 			public Cyrotor.StaticString PublicOrderEffectDefinitionName;
 
-			public Cyrotor.Mercury.FixedPoint PublicOrderNetInPercent;
+			public Cyrotor.FixedPoint PublicOrderNetInPercent;
 
-			public Cyrotor.Mercury.FixedPoint PublicOrderStockInPercent;
+			public Cyrotor.FixedPoint PublicOrderStockInPercent;
 
-			public Cyrotor.Mercury.FixedPoint PublicOrderTargetInPercent;
+			public Cyrotor.FixedPoint PublicOrderTargetInPercent;
 
-			public Cyrotor.Mercury.FixedPoint RemainingConstructionQueueResourceStock;
+			public Cyrotor.FixedPoint RemainingConstructionQueueResourceStock;
 
 			public Cyrotor.Mercury.Interop.SettlementResourceInfo[] ResourceInfo;
 
-			public Cyrotor.Mercury.FixedPoint ScienceNet;
+			public Cyrotor.FixedPoint ScienceNet;
 
 			public int ScienceWorkplaceGainPerPopulation;
 
@@ -184,7 +184,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.Mercury.Interop.EntityStatusSummary StatusSummary;
 
-			public Cyrotor.Mercury.FixedPoint TerritoryCount;
+			public Cyrotor.FixedPoint TerritoryCount;
 
 			public float TotalReligionFollowersInRegion;
 
@@ -196,7 +196,7 @@ namespace Cyrotor.Mercury.Interop
 
 		}
 
-		public Cyrotor.Mercury.Interop.SettlementCursorSnapshot.Data PresentationData;
+		public static Cyrotor.Mercury.Interop.SettlementCursorSnapshot.Data PresentationData;
 
 		public void Start(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0)
 		{

@@ -36,7 +36,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public static object Flags;
 
-		public Cyrotor.Mercury.FixedPoint Fortification;
+		public Cyrotor.FixedPoint Fortification;
 
 		public ulong InitiatorSimulationEntityGUID;
 
@@ -52,9 +52,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public int PoolAllocationIndex;
 
-		public Cyrotor.Mercury.FixedPoint Population;
+		public Cyrotor.FixedPoint Population;
 
-		public object ProductionNet;
+		public Cyrotor.FixedPoint ProductionNet;
 
 		public Cyrotor.Mercury.Data.Simulation.SettlementStatuses SettlementStatus;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct SettlementResourceInfo
 	{
-		public Cyrotor.Mercury.FixedPoint AccessLevel;
+		public Cyrotor.FixedPoint AccessLevel;
 
 	}
 }

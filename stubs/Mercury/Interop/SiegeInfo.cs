@@ -16,11 +16,11 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.StaticString MilitiaDefinitionName;
 
-		public static Cyrotor.Mercury.FixedPoint MilitiaFatigueMax;
+		public static Cyrotor.FixedPoint MilitiaFatigueMax;
 
-		public Cyrotor.Mercury.FixedPoint MilitiaFatigueNet;
+		public Cyrotor.FixedPoint MilitiaFatigueNet;
 
-		public Cyrotor.Mercury.FixedPoint MilitiaFatigueStock;
+		public Cyrotor.FixedPoint MilitiaFatigueStock;
 
 		public static Cyrotor.StaticString NoFortificationImprovementDefinitionName;
 
@@ -36,11 +36,11 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.SiegeStates SiegeState;
 
-		public Cyrotor.Mercury.FixedPoint SiegeWorksMax;
+		public Cyrotor.FixedPoint SiegeWorksMax;
 
-		public Cyrotor.Mercury.FixedPoint SiegeWorksNet;
+		public Cyrotor.FixedPoint SiegeWorksNet;
 
-		public Cyrotor.Mercury.FixedPoint SiegeWorksStock;
+		public Cyrotor.FixedPoint SiegeWorksStock;
 
 	}
 }

@@ -4,9 +4,8 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class SimulationActorBattle
+	public enum SimulationActorBattle
 	{
-		public static object BattleState;
-
+		BattleState = 0,
 	}
 }

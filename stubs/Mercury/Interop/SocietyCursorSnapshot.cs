@@ -14,26 +14,26 @@ namespace Cyrotor.Mercury.Interop
 
 			public System.Collections.Generic.IList<Cyrotor.Mercury.Interop.TerritoryBeliefInfo> BeliefInfoPerTerritory;
 
-			public Cyrotor.Mercury.FixedPoint[] BeliefRelativeInfluencesOnTerritories;
+			public Cyrotor.FixedPoint[] BeliefRelativeInfluencesOnTerritories;
 
 			public int ComputeTerritoriesCountUnderInfluence(int arg0)
 		{
 			return default(int);
 		}
 
-			public Cyrotor.Mercury.FixedPoint GetRelativeBeliefInfluence(int arg0, int arg1)
+			public Cyrotor.FixedPoint GetRelativeBeliefInfluence(int arg0, int arg1)
 		{
-			return default(Cyrotor.Mercury.FixedPoint);
+			return default(Cyrotor.FixedPoint);
 		}
 
-			public Cyrotor.Mercury.FixedPoint GetTerritoryBeliefStrengthFor(int arg0, int arg1)
+			public Cyrotor.FixedPoint GetTerritoryBeliefStrengthFor(int arg0, int arg1)
 		{
-			return default(Cyrotor.Mercury.FixedPoint);
+			return default(Cyrotor.FixedPoint);
 		}
 
 			public static object PointOfInterestType;
 
-			public Cyrotor.Mercury.FixedPoint SelectedTerritoryOwnerCultureStrength;
+			public Cyrotor.FixedPoint SelectedTerritoryOwnerCultureStrength;
 
 			public int TerritoryIndex;
 

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data
 		{
-			public object CombatStrength;
+			public Cyrotor.FixedPoint CombatStrength;
 
 			public int EmpireIndex;
 
@@ -26,7 +26,7 @@ namespace Cyrotor.Mercury.Interop
 			return default(int);
 		}
 
-			public object MovementRatio;
+			public Cyrotor.FixedPoint MovementRatio;
 
 			public int NumberOfUnits;
 
@@ -40,7 +40,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.Mercury.Simulation.SquadronState[] UnitState;
 
-			public object Upkeep;
+			public Cyrotor.FixedPoint Upkeep;
 
 		}
 

@@ -12,15 +12,15 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.AwakeState AwakeState;
 
-		public Cyrotor.Mercury.FixedPoint CombatStrength;
+		public Cyrotor.FixedPoint CombatStrength;
 
 		public int EmpireIndex;
 
 		public Cyrotor.Mercury.Interop.EntityNameInfo EntityName;
 
-		public Cyrotor.Mercury.FixedPoint HealthRatio;
+		public Cyrotor.FixedPoint HealthRatio;
 
-		public Cyrotor.Mercury.FixedPoint HealthRegen;
+		public Cyrotor.FixedPoint HealthRegen;
 
 		public bool IsInAction;
 
@@ -32,7 +32,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID LeaderUnitGUID;
 
-		public Cyrotor.Mercury.FixedPoint MovementRatio;
+		public Cyrotor.FixedPoint MovementRatio;
 
 		public int NumberOfUnits;
 
@@ -44,7 +44,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int TileIndex;
 
-		public Cyrotor.Mercury.FixedPoint Upkeep;
+		public Cyrotor.FixedPoint Upkeep;
 
 	}
 }

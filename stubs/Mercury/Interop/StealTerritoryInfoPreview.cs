@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct StealTerritoryInfoPreview
 	{
-		public Cyrotor.Mercury.FixedPoint Cost;
+		public Cyrotor.FixedPoint Cost;
 
 		public int Duration;
 

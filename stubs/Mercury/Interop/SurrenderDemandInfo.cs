@@ -14,9 +14,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool Included;
 
-		public Cyrotor.Mercury.FixedPoint NumberOfGrievances;
+		public Cyrotor.FixedPoint NumberOfGrievances;
 
-		public Cyrotor.Mercury.FixedPoint WarCostPerGrievance;
+		public Cyrotor.FixedPoint WarCostPerGrievance;
 
 	}
 }

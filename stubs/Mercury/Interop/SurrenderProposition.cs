@@ -10,17 +10,17 @@ namespace Cyrotor.Mercury.Interop
 
 		public int EmpireToFill;
 
-		public Cyrotor.Mercury.FixedPoint IncludedDemandCost;
+		public Cyrotor.FixedPoint IncludedDemandCost;
 
 		public Cyrotor.Mercury.Interop.SurrenderDemandInfo[] IncludedDemands;
 
-		public Cyrotor.Mercury.FixedPoint IncludedTerritoriesCost;
+		public Cyrotor.FixedPoint IncludedTerritoriesCost;
 
 		public object LoserEmpire;
 
 		public object MoneyRetribution;
 
-		public Cyrotor.Mercury.FixedPoint OverralDemandCost;
+		public Cyrotor.FixedPoint OverralDemandCost;
 
 		public int PoolAllocationIndex;
 
@@ -30,7 +30,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int WinnerEmpire;
 
-		public Cyrotor.Mercury.FixedPoint WinnerWarScore;
+		public Cyrotor.FixedPoint WinnerWarScore;
 
 	}
 }

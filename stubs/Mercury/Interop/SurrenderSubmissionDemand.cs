@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool Included;
 
-		public Cyrotor.Mercury.FixedPoint WarCost;
+		public Cyrotor.FixedPoint WarCost;
 
 	}
 }

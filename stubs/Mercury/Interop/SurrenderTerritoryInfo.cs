@@ -14,7 +14,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int TerritoryIndex;
 
-		public Cyrotor.Mercury.FixedPoint WarCost;
+		public Cyrotor.FixedPoint WarCost;
 
 	}
 }

@@ -14,11 +14,11 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.StaticString[] PrerequisiteTechnologyNames;
 
-		public Cyrotor.Mercury.FixedPoint ResearchCost;
+		public Cyrotor.FixedPoint ResearchCost;
 
-		public Cyrotor.Mercury.FixedPoint ResearchGainInPercent;
+		public Cyrotor.FixedPoint ResearchGainInPercent;
 
-		public Cyrotor.Mercury.FixedPoint ResearchInvestedInPercent;
+		public Cyrotor.FixedPoint ResearchInvestedInPercent;
 
 		public Cyrotor.StaticString TechnologyDefinitionName;
 

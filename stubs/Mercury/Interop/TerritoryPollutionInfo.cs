@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public object PollutionLevel;
 
-		public Cyrotor.Mercury.FixedPoint PollutionNet;
+		public Cyrotor.FixedPoint PollutionNet;
 
 		public object TerritoryIndex;
 

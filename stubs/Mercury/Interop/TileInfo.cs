@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public byte Biome;
 
-		public static object DefaultValue;
+		public static Cyrotor.Mercury.Interop.TileInfo DefaultValue;
 
 		public int Elevation;
 

@@ -14,7 +14,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public object ResourceTileIndex;
 
-		public Cyrotor.Mercury.FixedPoint SellingPrice;
+		public Cyrotor.FixedPoint SellingPrice;
 
 		public int SourceForwardedEmpireIndex;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class TradeRansackGainedNotificationData
 	{
-		public Cyrotor.Mercury.FixedPoint RansackValue;
+		public Cyrotor.FixedPoint RansackValue;
 
 		public int RansackedTileIndex;
 

@@ -8,11 +8,11 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data
 		{
-			public Cyrotor.Mercury.FixedPoint BattleFought;
+			public Cyrotor.FixedPoint BattleFought;
 
 			public bool HasFoundedOneCity;
 
-			public Cyrotor.Mercury.FixedPoint NumberOfCancelableScientistAffinity;
+			public Cyrotor.FixedPoint NumberOfCancelableScientistAffinity;
 
 			public object PathCuriosities;
 

@@ -14,7 +14,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.ArmyActionFailureFlags CanBeRenamedFailureFlags;
 
-		public object CombatStrength;
+		public Cyrotor.FixedPoint CombatStrength;
 
 		public int EmpireIndex;
 
@@ -22,11 +22,11 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.EntityStatusSummary EntityStatusSummary;
 
-		public Cyrotor.Mercury.FixedPoint HealthRatio;
+		public Cyrotor.FixedPoint HealthRatio;
 
-		public object HealthRegen;
+		public Cyrotor.FixedPoint HealthRegen;
 
-		public Cyrotor.Mercury.FixedPoint Hitpoints;
+		public Cyrotor.FixedPoint Hitpoints;
 
 		public bool IsSettler;
 
@@ -36,7 +36,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int MercenaryIndex;
 
-		public Cyrotor.Mercury.FixedPoint MovementRatio;
+		public Cyrotor.FixedPoint MovementRatio;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID;
 
@@ -44,15 +44,15 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.StaticString UnitDefinitionName;
 
-		public Cyrotor.Mercury.FixedPoint UpgradeCost;
+		public Cyrotor.FixedPoint UpgradeCost;
 
 		public Cyrotor.StaticString UpgradeDefinition;
 
 		public Cyrotor.Mercury.Interop.ResourceAccessInfo[] UpgradeResourceAccessInfo;
 
-		public object Upkeep;
+		public Cyrotor.FixedPoint Upkeep;
 
-		public Cyrotor.Mercury.FixedPoint VeterancyLevel;
+		public Cyrotor.FixedPoint VeterancyLevel;
 
 	}
 }

@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 		{
 		}
 
-		public Cyrotor.Mercury.FixedPoint AttackRange;
+		public Cyrotor.FixedPoint AttackRange;
 
 		public object BaseStrength;
 
@@ -20,11 +20,11 @@ namespace Cyrotor.Mercury.Interop
 
 		public object CombatStrength;
 
-		public Cyrotor.Mercury.FixedPoint HealthRatio;
+		public Cyrotor.FixedPoint HealthRatio;
 
-		public Cyrotor.Mercury.FixedPoint HealthRegen;
+		public Cyrotor.FixedPoint HealthRegen;
 
-		public Cyrotor.Mercury.FixedPoint HitPoints;
+		public Cyrotor.FixedPoint HitPoints;
 
 		public bool IsNaval;
 
@@ -34,11 +34,11 @@ namespace Cyrotor.Mercury.Interop
 
 		public static Cyrotor.StaticString[] PropertyNamesByProperty;
 
-		public Cyrotor.Mercury.FixedPoint UnitUpkeep;
+		public Cyrotor.FixedPoint UnitUpkeep;
 
-		public Cyrotor.Mercury.FixedPoint[] Values;
+		public Cyrotor.FixedPoint[] Values;
 
-		public Cyrotor.Mercury.FixedPoint Veterancy;
+		public Cyrotor.FixedPoint Veterancy;
 
 	}
 }

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct UnlockInfo
 	{
-		public Cyrotor.Mercury.FixedPoint Amount;
+		public Cyrotor.FixedPoint Amount;
 
 		public Cyrotor.Mercury.Data.Simulation.UnlockCategory UnlockCategory;
 

@@ -6,11 +6,11 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class WarDeclaredNotificationData
 	{
-		public Cyrotor.Mercury.FixedPoint EmpireMoral;
+		public Cyrotor.FixedPoint EmpireMoral;
 
 		public int OtherEmpireIndex;
 
-		public Cyrotor.Mercury.FixedPoint OtherEmpireMoral;
+		public Cyrotor.FixedPoint OtherEmpireMoral;
 
 	}
 }

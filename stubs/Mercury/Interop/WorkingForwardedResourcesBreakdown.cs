@@ -4,9 +4,8 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class WorkingForwardedResourcesBreakdown
+	public enum WorkingForwardedResourcesBreakdown
 	{
-		public static object ResourceCategory;
-
+		ResourceCategory = 0,
 	}
 }

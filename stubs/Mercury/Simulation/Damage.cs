@@ -6,9 +6,9 @@ namespace Cyrotor.Mercury.Simulation
 {
 	public partial struct Damage
 	{
-		public Cyrotor.Mercury.FixedPoint MaximumDamage;
+		public Cyrotor.FixedPoint MaximumDamage;
 
-		public Cyrotor.Mercury.FixedPoint MinimumDamage;
+		public Cyrotor.FixedPoint MinimumDamage;
 
 	}
 }

@@ -27,7 +27,7 @@ namespace Cyrotor.Mercury.Simulation
 			return guid.value;
 		}
 
-		public static explicit operator SimulationEntityGUID(ulong value)
+		public static implicit operator SimulationEntityGUID(ulong value)
 		{
 			return new SimulationEntityGUID(value);
 		}
