@@ -26,14 +26,14 @@ namespace Cyrotor.Mercury
 			return default(Cyrotor.Hexagon.Direction);
 		}
 
-		public static Cyrotor.Hexagon.Direction GetDirectionToTileIndex(int arg0, int arg1)
+		public static Cyrotor.Hexagon.Direction GetDirectionToTileIndex(object arg0, int arg1)
 		{
 			return default(Cyrotor.Hexagon.Direction);
 		}
 
-		public int GetDistance(Cyrotor.Mercury.WorldPosition arg0)
+		public float GetDistance(int arg0)
 		{
-			return default(int);
+			return default(float);
 		}
 
 		public int GetHexagonAngleToNeighbour(Cyrotor.Mercury.WorldPosition arg0)
@@ -65,7 +65,7 @@ namespace Cyrotor.Mercury
 			return default(int);
 		}
 
-		public static int GetTileIndexNeighbour(int arg0, Cyrotor.Hexagon.Direction arg1)
+		public static int GetTileIndexNeighbour(int arg0, object arg1)
 		{
 			return default(int);
 		}

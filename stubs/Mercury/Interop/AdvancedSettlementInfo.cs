@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial struct AdvancedSettlementInfo
+	public partial struct AdvancedSettlementInfo : IInfoWithSimulationEntityGUID
 	{
 		public Cyrotor.Mercury.Interop.CityFlags CityFlags;
 
@@ -42,7 +42,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Data.Simulation.SettlementStatuses SettlementStatus;
 
-		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID { get; set; }
 
 		public Cyrotor.Mercury.Interop.EntityStatusSummary StatusSummary;
 

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Interop.ActionUnlockInfo ActionUnlockInfo;
 
-		public Cyrotor.Mercury.Interop.ArmyActionFailureFlags ArmyAction;
+		public Cyrotor.Mercury.Interop.ArmyActionType ArmyAction;
 
 		public int AvailableUnitsCount;
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial struct ArmyInfo
+	public partial struct ArmyInfo : IInfoWithSimulationEntityGUID
 	{
 		public Cyrotor.Mercury.Simulation.ArmyFlags ArmyFlags;
 
@@ -85,7 +85,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int SiegeInfoIndex;
 
-		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID { get; set; }
 
 		public int TileIndex;
 

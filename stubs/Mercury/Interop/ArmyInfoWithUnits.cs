@@ -4,11 +4,11 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial struct ArmyInfoWithUnits
+	public partial struct ArmyInfoWithUnits : IInfoWithSimulationEntityGUID
 	{
 		public object ArmyInfoIndex;
 
-		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID { get; set; }
 
 		public Cyrotor.Mercury.Interop.UnitInfo[] UnitInfo;
 

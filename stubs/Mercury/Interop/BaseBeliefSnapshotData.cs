@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial struct BaseBeliefSnapshotData
+	public partial class BaseBeliefSnapshotData
 	{
 		public int BeliefCount;
 

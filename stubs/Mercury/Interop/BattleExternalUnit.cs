@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct BattleExternalUnit
 	{
-		public object BaseStrength;
+		public Cyrotor.FixedPoint BaseStrength;
 
 		public Cyrotor.FixedPoint CombatStrength;
 

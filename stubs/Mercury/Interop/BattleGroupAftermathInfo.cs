@@ -14,7 +14,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.FixedPoint CombatStrengthBeforeBattle;
 
-		public object HealthRatioAfterBattle;
+		public Cyrotor.FixedPoint HealthRatioAfterBattle;
 
 		public Cyrotor.FixedPoint HealthRatioBeforeBattle;
 

@@ -4,11 +4,11 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial struct BattleReportDistrictInfo
+	public partial struct BattleReportDistrictInfo : IInfoWithSimulationEntityGUID
 	{
 		public float FortificationHealth;
 
-		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID { get; set; }
 
 		public Cyrotor.Mercury.WorldPosition WorldPosition;
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial struct CollectibleInfo
+	public partial struct CollectibleInfo : IInfoWithSimulationEntityGUID
 	{
 		public Cyrotor.StaticString CollectibleDefinitionName;
 
@@ -31,7 +31,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int PoolAllocationIndex;
 
-		public ulong SimulationEntityGUID;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID { get; set; }
 
 		public int TileIndex;
 

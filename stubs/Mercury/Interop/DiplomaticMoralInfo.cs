@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct DiplomaticMoralInfo
 	{
-		public object DefaultMoral;
+		public int DefaultMoral;
 
 		public bool IsDefaultMoralActive;
 

@@ -6,8 +6,6 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct DiplomaticRelationSummaryInfo
 	{
-		public object Agreements;
-
 		public bool AnyDemand;
 
 		public bool AnyEliminated()
@@ -56,8 +54,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public int OtherAITransitioningStates;
 
-		public object OtherCurrentAIBehaviourState;
-
 		public int OtherEmpireIndex;
 
 		public int OtherEmpireLiegeIndex;
@@ -65,8 +61,6 @@ namespace Cyrotor.Mercury.Interop
 		public int OtherEmpireVassalsCount;
 
 		public int[] OtherEmpireVassalsIndices;
-
-		public Cyrotor.Mercury.Data.AI.DiplomaticScoreModifierEntry[] OtherFeedbackEntries;
 
 		public bool OtherIsEliminated;
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial struct DistrictInfo
+	public partial struct DistrictInfo : IInfoWithSimulationEntityGUID
 	{
 		public int ConstructionFrame;
 
@@ -48,7 +48,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public ulong SettlementSimulationEntityGUID;
 
-		public ulong SimulationEntityGUID;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID { get; set; }
 
 		public int TileIndex;
 

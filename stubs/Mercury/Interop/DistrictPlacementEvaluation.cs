@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public object ConditionalFlagsTileIndexes;
 
-		public int CurrentPositionIndex;
+		public object CurrentPositionIndex;
 
 		public int ExclusionRadius;
 

@@ -12,8 +12,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public int ArmyMaximumSize;
 
-		public object ArmyReinforcementCap;
-
 		public int ArmySettleCampInstantUnitCost;
 
 		public object AvailableSiegeUnit;
@@ -21,8 +19,6 @@ namespace Cyrotor.Mercury.Interop
 		public int AvailableTechnologiesCount;
 
 		public Cyrotor.StaticString AvatarCostumeAffinity;
-
-		public object BaseLineFameRank;
 
 		public bool BattleAutoDeploy;
 
@@ -181,11 +177,11 @@ namespace Cyrotor.Mercury.Interop
 
 		public object TileIndex;
 
-		public void TryGetEraStarInfo(Cyrotor.Mercury.Data.Simulation.GameplayOrientation arg0, ref Cyrotor.Mercury.Interop.EraStarInfo arg1)
+		public bool TryGetEraStarInfo(Cyrotor.Mercury.Data.Simulation.GameplayOrientation arg0, out Cyrotor.Mercury.Interop.EraStarInfo arg1)
 		{
+			arg1 = default(Cyrotor.Mercury.Interop.EraStarInfo);
+			return default(bool);
 		}
-
-		public object UseAirportResourceAccess;
 
 		public int VisibilityBits;
 

@@ -4,13 +4,13 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial struct ForecastCombatStrength
+	public partial struct ForecastCombatStrength : IInfoWithSimulationEntityGUID
 	{
 		public Cyrotor.FixedPoint CombatStrength;
 
 		public object CombatStrengthBreakdown;
 
-		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID { get; set; }
 
 	}
 }

@@ -26,7 +26,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public object DioceseInfo;
 
-			public Cyrotor.Mercury.Interop.DistrictInfo[] DistrictInfo;
+			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.DistrictInfo> DistrictInfo;
 
 			public Cyrotor.Mercury.Interop.EmpireInfo[] EmpireInfo;
 
@@ -43,7 +43,7 @@ namespace Cyrotor.Mercury.Interop
 			return default(int);
 		}
 
-			public int GetDistrictIndex(int arg0)
+			public int GetDistrictIndex(ulong arg0)
 		{
 			return default(int);
 		}
@@ -68,9 +68,9 @@ namespace Cyrotor.Mercury.Interop
 			return default(int);
 		}
 
-			public int GetIndexForSettlement(ulong arg0)
+			public object GetIndexForSettlement(object arg0)
 		{
-			return default(int);
+			return default(object);
 		}
 
 			public int GetIndexForSquadronAt(int arg0)
@@ -134,17 +134,17 @@ namespace Cyrotor.Mercury.Interop
 
 			public object ReligionInfo;
 
-			public Cyrotor.Mercury.Interop.SettlementInfo[] SettlementInfo;
+			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.SettlementInfo> SettlementInfo;
 
 			public Cyrotor.Mercury.Interop.SiegeInfo[] SiegeInfo;
 
-			public Cyrotor.Mercury.Interop.SquadronInfo[] SquadronInfo;
+			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.SquadronInfo> SquadronInfo;
 
 			public Cyrotor.Mercury.Interop.SquadronUnitInfo[] SquadronUnitInfo;
 
 			public int StartingEraIndex;
 
-			public Cyrotor.Mercury.Interop.TerritoryInfo[] TerritoryInfo;
+			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.TerritoryInfo> TerritoryInfo;
 
 			public Cyrotor.StaticString TimelineDefinitionName;
 

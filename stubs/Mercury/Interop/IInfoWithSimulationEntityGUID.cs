@@ -4,9 +4,9 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class IInfoWithSimulationEntityGUID
+	public partial interface IInfoWithSimulationEntityGUID
 	{
-		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID;
+		Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID { get; }
 
 	}
 }

@@ -16,7 +16,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.StaticString CurrentEraDefinitionName;
 
-		public Cyrotor.Mercury.Interop.DistrictInfo[] DistrictInfo;
+		public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.DistrictInfo> DistrictInfo;
 
 		public int EmpireIndex;
 
@@ -69,7 +69,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.SpawnPointInfo> SpawnPointInfo;
 
-		public Cyrotor.Mercury.Interop.TileInfo[] TileInfo;
+		public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.TileInfo> TileInfo;
 
 		public Cyrotor.Mercury.Interop.TransitTileInfo[] TransitTileInfo;
 

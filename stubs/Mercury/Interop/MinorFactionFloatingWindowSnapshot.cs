@@ -8,8 +8,6 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data
 		{
-			public Cyrotor.Mercury.Interop.AnimalGroupInfo[] AnimalGroupInfo;
-
 			public int MaxNumberOfPeacefulAnimalFaction;
 
 			public int MaxNumberOfPeacefulHumanFaction;

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial struct NarrativeEventInfo
+	public partial struct NarrativeEventInfo : IInfoWithSimulationEntityGUID
 	{
 		public ulong GeoLocalization;
 
@@ -12,7 +12,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int PoolAllocationIndex;
 
-		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID { get; set; }
 
 		public Cyrotor.Mercury.WorldPosition WorldPosition;
 

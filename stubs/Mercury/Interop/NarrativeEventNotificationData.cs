@@ -4,11 +4,11 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial struct NarrativeEventNotificationData
+	public partial struct NarrativeEventNotificationData : IInfoWithSimulationEntityGUID
 	{
 		public Cyrotor.StaticString NarrativeEventDefinitionName;
 
-		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID { get; set; }
 
 	}
 }

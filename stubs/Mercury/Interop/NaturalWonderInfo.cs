@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial struct NaturalWonderInfo
+	public partial struct NaturalWonderInfo : IInfoWithSimulationEntityGUID
 	{
 		public int CenterTileIndex;
 
@@ -16,7 +16,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int OwnerIndex;
 
-		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID { get; set; }
 
 		public Cyrotor.Mercury.WorldPosition[] WorldPositions;
 

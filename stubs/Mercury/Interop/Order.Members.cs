@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public abstract partial class Order
 	{
-		public object OrderIdentifier;
+		public Cyrotor.Mercury.Interop.OrderIdentifier OrderIdentifier;
 
 	}
 }

@@ -4,11 +4,11 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class OrderRenameSimulationEntity : Order
+	public partial class OrderRenameSimulationEntity : Order, IInfoWithSimulationEntityGUID
 	{
 		public string Name;
 
-		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID { get; set; }
 
 	}
 }

@@ -12,7 +12,5 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.FixedPoint PatronageStock;
 
-		public object Permissions;
-
 	}
 }

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class ReligionCursorSnapshot : Snapshot<ReligionCursorSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : BaseBeliefSnapshotData
 		{
 			public int BeliefCount;
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial struct ReligionInfo
+	public partial struct ReligionInfo : IInfoWithSimulationEntityGUID
 	{
 		public int AvailableTenetsCount;
 
@@ -36,7 +36,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Simulation.ReligionStatuses ReligionStatus;
 
-		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID { get; set; }
 
 		public Cyrotor.FixedPoint SumOfFaith;
 

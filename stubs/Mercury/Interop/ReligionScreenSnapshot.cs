@@ -8,8 +8,6 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data
 		{
-			public int[] LocalEmpireFollowerCountPerReligion;
-
 		}
 	}
 }

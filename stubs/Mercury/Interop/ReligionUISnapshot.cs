@@ -8,12 +8,6 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data
 		{
-			public int[] CanChangeReligionFailureFlagsByReligionIndex;
-
-			public Cyrotor.Mercury.Interop.ReligionFailureFlags[] CanChooseTenetFailureFlagsByTenetIndex;
-
-			public int[] LocalEmpireFollowersCountPerReligion;
-
 			public int LocalEmpireFollowersCountTotal;
 
 			public Cyrotor.Mercury.Simulation.FailureFlags RenameReligionFailureFlags;

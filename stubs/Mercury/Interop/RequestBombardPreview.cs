@@ -43,7 +43,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public int TileIndex;
 
-			public object[] TotalHitPoints;
+			public object TotalHitPoints;
 
 			public object[] TotalMaximumDamage;
 

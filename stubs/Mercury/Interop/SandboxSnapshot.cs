@@ -16,8 +16,6 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.Mercury.Sandbox.NetworkSynchronizationStatus NetworkSynchronizationStatus;
 
-			public Cyrotor.Mercury.Interop.RemoteSandboxLocalData[] RemoteSandboxLocalData;
-
 			public int RemoteSandboxLocalDataCount;
 
 			public Cyrotor.Mercury.Interop.RemoteSandboxReplicatedData[] RemoteSandboxReplicatedData;

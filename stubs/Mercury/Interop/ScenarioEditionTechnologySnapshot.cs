@@ -15,8 +15,6 @@ namespace Cyrotor.Mercury.Interop
 			return default(int);
 		}
 
-			public Cyrotor.Mercury.Interop.TechnologyInfo[] TechnologyInfo;
-
 		}
 
 		public void Start(int arg0)

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial struct SettlementInfo
+	public partial struct SettlementInfo : IInfoWithSimulationEntityGUID
 	{
 		public Cyrotor.Mercury.Interop.AwakeState AwakeState;
 
@@ -28,7 +28,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int EmpireIndex;
 
-		public object EntityName;
+		public int EntityName;
 
 		public int ExtensionDistrictsCount;
 
@@ -60,7 +60,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int SiegeInfoIndex;
 
-		public ulong SimulationEntityGUID;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID { get; set; }
 
 		public int TerritoryCount;
 

@@ -6,6 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public enum SimulationActorBattle
 	{
-		BattleState = 0,
+		BattleConclusion = 0,
+		BattleState = 1,
 	}
 }

@@ -6,15 +6,13 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class SocietyCursorSnapshot : Snapshot<SocietyCursorSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : BaseBeliefSnapshotData
 		{
 			public int BeliefCount;
 
 			public int BeliefFrame;
 
 			public System.Collections.Generic.IList<Cyrotor.Mercury.Interop.TerritoryBeliefInfo> BeliefInfoPerTerritory;
-
-			public Cyrotor.FixedPoint[] BeliefRelativeInfluencesOnTerritories;
 
 			public int ComputeTerritoriesCountUnderInfluence(int arg0)
 		{

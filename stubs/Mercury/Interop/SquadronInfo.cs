@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial struct SquadronInfo
+	public partial struct SquadronInfo : IInfoWithSimulationEntityGUID
 	{
 		public int[] AirUnitIndexes;
 
@@ -38,7 +38,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int PoolAllocationIndex;
 
-		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID { get; set; }
 
 		public int TerritoryIndex;
 

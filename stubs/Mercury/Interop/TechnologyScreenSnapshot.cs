@@ -15,10 +15,6 @@ namespace Cyrotor.Mercury.Interop
 			return default(int);
 		}
 
-			public Cyrotor.Mercury.Interop.TechnologicalEraInfo[] TechnologicalEraInfo;
-
-			public Cyrotor.Mercury.Interop.TechnologyInfo[] TechnologyInfo;
-
 		}
 
 		public void Start(object arg0)

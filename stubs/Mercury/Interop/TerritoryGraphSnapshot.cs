@@ -13,8 +13,6 @@ namespace Cyrotor.Mercury.Interop
 			return default(int);
 		}
 
-			public int[] MainNodeIndexPerTerritory;
-
 		}
 
 		public void Start(object arg0)

@@ -4,13 +4,13 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial struct UnitInfo
+	public partial struct UnitInfo : IInfoWithSimulationEntityGUID
 	{
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID ArmySimulationEntityGUID;
 
 		public bool AtSea;
 
-		public object BaseStrength;
+		public Cyrotor.FixedPoint BaseStrength;
 
 		public Cyrotor.Mercury.Interop.ArmyActionFailureFlags CanBeRenamedFailureFlags;
 
@@ -38,7 +38,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.FixedPoint MovementRatio;
 
-		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID { get; set; }
 
 		public int StrikeRadius;
 

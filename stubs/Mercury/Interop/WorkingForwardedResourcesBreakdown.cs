@@ -6,6 +6,9 @@ namespace Cyrotor.Mercury.Interop
 {
 	public enum WorkingForwardedResourcesBreakdown
 	{
-		ResourceCategory = 0,
+		Luxury = 0,
+		Money = 1,
+		ResourceCategory = 2,
+		Strategic = 3,
 	}
 }

@@ -8,10 +8,6 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data
 		{
-			public Cyrotor.Mercury.Interop.ZoneOfControlTileInfo[] BattleMap;
-
-			public Cyrotor.Mercury.Interop.ZoneOfControlTileInfo[] WorldMap;
-
 		}
 	}
 }

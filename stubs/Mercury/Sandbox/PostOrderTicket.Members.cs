@@ -20,7 +20,7 @@ namespace Cyrotor.Mercury.Sandbox
 
 		public bool IsSuccessful;
 
-		public object Result;
+		public Cyrotor.Mercury.Interop.PostOrderResponse Result;
 
 		public Cyrotor.AsyncStatus Status;
 
