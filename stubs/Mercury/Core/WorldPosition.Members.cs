@@ -31,11 +31,6 @@ namespace Cyrotor.Mercury
 			return default(Cyrotor.Hexagon.Direction);
 		}
 
-		public float GetDistance(int arg0)
-		{
-			return default(float);
-		}
-
 		public int GetHexagonAngleToNeighbour(Cyrotor.Mercury.WorldPosition arg0)
 		{
 			return default(int);
@@ -65,7 +60,7 @@ namespace Cyrotor.Mercury
 			return default(int);
 		}
 
-		public static int GetTileIndexNeighbour(int arg0, object arg1)
+		public static int GetTileIndexNeighbour(int arg0, Cyrotor.Hexagon.Direction arg1)
 		{
 			return default(int);
 		}

@@ -59,6 +59,13 @@ namespace Cyrotor.Mercury
 			return WorldPosition.IsWorldPositionValid(this);
 		}
 
+		public int GetDistance(WorldPosition other)
+		{
+			int dq = (this.Column - (this.Row - (this.Row & 1)) / 2) - (other.Column - (other.Row - (other.Row & 1)) / 2);
+			int dr = this.Row - other.Row;
+			return (Math.Abs(dq) + Math.Abs(dr) + Math.Abs(dq + dr)) / 2;
+		}
+
 		public static int RowFromTileIndex(int tileIndex)
 		{
 			return WorldPosition.WorldWidth > 0 ? tileIndex / WorldPosition.WorldWidth : -1;

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class AllSettlementsWindowSnapshot : Snapshot<AllSettlementsWindowSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
 			public System.Array AdjacentSettlementInfoIndices;
 
@@ -28,7 +28,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public System.Action PresentationDataChanged;
 
-		public void Start(Cyrotor.StaticString arg0)
+		public void Start(ulong? arg0)
 		{
 		}
 

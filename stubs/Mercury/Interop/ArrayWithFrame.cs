@@ -23,6 +23,11 @@ namespace Cyrotor.Mercury.Interop
 			this.Frame = frame;
 		}
 
+		public static implicit operator T[](ArrayWithFrame<T> array)
+		{
+			return array?.Data;
+		}
+
 		public ref T this[int index]
 		{
 			get

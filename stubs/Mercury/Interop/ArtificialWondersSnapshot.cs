@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class ArtificialWondersSnapshot : Snapshot<ArtificialWondersSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
 			public Cyrotor.Mercury.Interop.ArtificialWonderInfo[] ArtificialWonderInfo;
 

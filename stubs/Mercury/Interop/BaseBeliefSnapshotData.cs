@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class BaseBeliefSnapshotData
+	public partial class BaseBeliefSnapshotData : Snapshot.Data
 	{
 		public int BeliefCount;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class BattleContenderSnapshot : Snapshot<BattleContenderSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
 			public void TryGetContenderDeployedUnitCountThisRound(int arg0, ref int arg1, ref int arg2)
 		{

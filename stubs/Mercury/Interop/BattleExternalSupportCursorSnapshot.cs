@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class BattleExternalSupportCursorSnapshot : Snapshot<BattleExternalSupportCursorSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
 			public Cyrotor.Mercury.Interop.ArmyActionFailureFlags[] ArmyActionFailureFlags;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class CivilizationEvolutionsScreenSnapshot : Snapshot<CivilizationEvolutionsScreenSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
 			public bool TryFindLockingTechnology(Cyrotor.Mercury.Data.Simulation.ExtensionDistrictDefinition arg0, ref Cyrotor.StaticString arg1)
 		{

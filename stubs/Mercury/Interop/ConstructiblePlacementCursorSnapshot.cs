@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class ConstructiblePlacementCursorSnapshot<T> : Snapshot<ConstructiblePlacementCursorSnapshot<T>.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
 			public Cyrotor.StaticString ContructibleDefinitionName;
 

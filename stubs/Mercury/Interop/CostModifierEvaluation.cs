@@ -4,8 +4,10 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class CostModifierEvaluation
+	public partial class CostModifierEvaluation : Cyrotor.Framework.IDatatableElement
 	{
+		public Cyrotor.StaticString Name { get; set; }
+
 		public string[] TranslationCache;
 
 	}

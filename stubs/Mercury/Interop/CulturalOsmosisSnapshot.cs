@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class CulturalOsmosisSnapshot : Snapshot<CulturalOsmosisSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
 			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.CulturalOsmosisEventInfo> CulturalOsmosisEventInfo;
 

@@ -4,7 +4,9 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class DescriptorBreakdownEvaluation
+	public partial class DescriptorBreakdownEvaluation : Cyrotor.Framework.IDatatableElement
 	{
+		public Cyrotor.StaticString Name { get; set; }
+
 	}
 }

@@ -4,8 +4,10 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class DescriptorEvaluation
+	public partial class DescriptorEvaluation : Cyrotor.Framework.IDatatableElement
 	{
+		public Cyrotor.StaticString Name { get; set; }
+
 		public Cyrotor.Mercury.Interop.PropertyEffectEvaluation[] PropertyEffectEvaluations;
 
 	}

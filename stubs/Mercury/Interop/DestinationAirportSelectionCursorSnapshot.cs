@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class DestinationAirportSelectionCursorSnapshot : Snapshot<DestinationAirportSelectionCursorSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
 			public int AirportCount;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class DiplomaticCursorSnapshot : Snapshot<DiplomaticCursorSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
 			public object CulturalProximityInfo;
 

@@ -6,6 +6,8 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct DiplomaticRelationSummaryInfo
 	{
+		public object Agreements;
+
 		public bool AnyDemand;
 
 		public bool AnyEliminated()
@@ -54,6 +56,8 @@ namespace Cyrotor.Mercury.Interop
 
 		public int OtherAITransitioningStates;
 
+		public object OtherCurrentAIBehaviourState;
+
 		public int OtherEmpireIndex;
 
 		public int OtherEmpireLiegeIndex;
@@ -61,6 +65,8 @@ namespace Cyrotor.Mercury.Interop
 		public int OtherEmpireVassalsCount;
 
 		public int[] OtherEmpireVassalsIndices;
+
+		public Cyrotor.Mercury.Data.AI.DiplomaticScoreModifierEntry[] OtherFeedbackEntries;
 
 		public bool OtherIsEliminated;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class DiplomaticSnapshot : Snapshot<DiplomaticSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
 			public object GetDiplomaticGroupLeaderEmpireIndex(int arg0)
 		{

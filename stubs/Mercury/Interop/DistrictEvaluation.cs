@@ -4,8 +4,10 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class DistrictEvaluation
+	public partial class DistrictEvaluation : Cyrotor.Framework.IDatatableElement
 	{
+		public Cyrotor.StaticString Name { get; set; }
+
 		public string PlacementTranslationCache;
 
 		public Cyrotor.StaticString ReplacedDistrictDefinitionName;

@@ -4,11 +4,11 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial struct DistrictPlacementEvaluation
+	public partial class DistrictPlacementEvaluation : BasePlacementEvaluation
 	{
 		public object ConditionalFlagsTileIndexes;
 
-		public object CurrentPositionIndex;
+		public int CurrentPositionIndex;
 
 		public int ExclusionRadius;
 

@@ -12,6 +12,8 @@ namespace Cyrotor.Mercury.Interop
 
 		public int ArmyMaximumSize;
 
+		public object ArmyReinforcementCap;
+
 		public int ArmySettleCampInstantUnitCost;
 
 		public object AvailableSiegeUnit;
@@ -19,6 +21,8 @@ namespace Cyrotor.Mercury.Interop
 		public int AvailableTechnologiesCount;
 
 		public Cyrotor.StaticString AvatarCostumeAffinity;
+
+		public object BaseLineFameRank;
 
 		public bool BattleAutoDeploy;
 
@@ -177,11 +181,11 @@ namespace Cyrotor.Mercury.Interop
 
 		public object TileIndex;
 
-		public bool TryGetEraStarInfo(Cyrotor.Mercury.Data.Simulation.GameplayOrientation arg0, out Cyrotor.Mercury.Interop.EraStarInfo arg1)
+		public void TryGetEraStarInfo(Cyrotor.Mercury.Data.Simulation.GameplayOrientation arg0, ref Cyrotor.Mercury.Interop.EraStarInfo arg1)
 		{
-			arg1 = default(Cyrotor.Mercury.Interop.EraStarInfo);
-			return default(bool);
 		}
+
+		public object UseAirportResourceAccess;
 
 		public int VisibilityBits;
 

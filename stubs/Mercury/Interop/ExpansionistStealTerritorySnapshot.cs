@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class ExpansionistStealTerritorySnapshot : Snapshot<ExpansionistStealTerritorySnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
 			public System.Collections.Generic.IList<Cyrotor.Mercury.Interop.ArmyStealTerritoryActionInfo> ArmyStealTerritoryActionsInfos;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class FameSnapshot : Snapshot<FameSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
 			public bool CanAnyCompetitiveDeedBeWonBy(Cyrotor.StaticString arg0, int arg1)
 		{

@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int NumberOfForwardedAccesses;
 
-		public object ResourceCategory;
+		public Cyrotor.Mercury.Interop.WorkingForwardedResourcesBreakdown ResourceCategory;
 
 		public Cyrotor.StaticString ResourceDefinitionName;
 

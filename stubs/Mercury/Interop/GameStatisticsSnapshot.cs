@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class GameStatisticsSnapshot : Snapshot<GameStatisticsSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
 			public Cyrotor.Mercury.Interop.EmpireStatistics[] EmpireStatistics;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class LocalToMinorRelationSnapshot : Snapshot<LocalToMinorRelationSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
 		}
 	}

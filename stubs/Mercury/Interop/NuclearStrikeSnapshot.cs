@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class NuclearStrikeSnapshot : Snapshot<NuclearStrikeSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
 			public object NuclearStrikes;
 

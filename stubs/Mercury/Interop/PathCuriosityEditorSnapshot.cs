@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class PathCuriosityEditorSnapshot : Snapshot<PathCuriosityEditorSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
 			public bool TileContainPathCuriosity(int arg0)
 		{

@@ -12,5 +12,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.FixedPoint PatronageStock;
 
+		public object Permissions;
+
 	}
 }

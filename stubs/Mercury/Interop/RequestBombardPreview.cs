@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial struct RequestBombardPreview
+	public partial class RequestBombardPreview : Request
 	{
 		public object AntiAirSources;
 
@@ -43,7 +43,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public int TileIndex;
 
-			public object TotalHitPoints;
+			public object[] TotalHitPoints;
 
 			public object[] TotalMaximumDamage;
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial struct RequestConstructibleDistrictPrerequisites
+	public partial class RequestConstructibleDistrictPrerequisites : Request
 	{
 		public bool AnyMissingDistricts;
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial struct RequestTradeRoadCount
+	public partial class RequestTradeRoadCount : Request
 	{
 		public object Pairs;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class SettlementCursorSnapshot : Snapshot<SettlementCursorSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
 			public Cyrotor.Mercury.Interop.MergeSettlementInfo[] AbsorbAdjacentCityInfo;
 
@@ -196,7 +196,7 @@ namespace Cyrotor.Mercury.Interop
 
 		}
 
-		public Cyrotor.Mercury.Interop.SettlementCursorSnapshot.Data PresentationData;
+		public static Cyrotor.Mercury.Interop.SettlementCursorSnapshot.Data PresentationData;
 
 		public void Start(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0)
 		{

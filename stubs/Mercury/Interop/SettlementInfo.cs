@@ -66,6 +66,8 @@ namespace Cyrotor.Mercury.Interop
 
 		public int TileIndex;
 
+		public int TotalPopulation;
+
 		public int TradeRoadCount;
 
 		public int[] TradeRoadIndexes;

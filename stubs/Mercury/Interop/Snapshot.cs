@@ -5,6 +5,8 @@ namespace Cyrotor.Mercury.Interop
 
 	public abstract partial class Snapshot
 	{
+		public event Action PresentationDataChanged;
+
 		public bool Enabled { get; set; }
 
 		public bool HasBeenRefreshedSinceStarted { get; protected set; }
@@ -23,13 +25,20 @@ namespace Cyrotor.Mercury.Interop
 			this.IsActive = false;
 			this.Enabled = false;
 		}
+
+		public void NotifyPresentationDataChanged()
+		{
+			this.PresentationDataChanged?.Invoke();
+		}
+
+		public class Data
+		{
+		}
 	}
 
-	public abstract partial class Snapshot<TData> : Snapshot where TData : class
+	public abstract partial class Snapshot<TData> : Snapshot where TData : Snapshot.Data
 	{
 		private TData presentationData;
-
-		public event Action PresentationDataChanged;
 
 		public TData PresentationData
 		{
@@ -44,11 +53,6 @@ namespace Cyrotor.Mercury.Interop
 			this.presentationData = data;
 			this.HasBeenRefreshedSinceStarted = true;
 			this.NotifyPresentationDataChanged();
-		}
-
-		public void NotifyPresentationDataChanged()
-		{
-			this.PresentationDataChanged?.Invoke();
 		}
 	}
 }

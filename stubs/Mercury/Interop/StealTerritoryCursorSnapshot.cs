@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class StealTerritoryCursorSnapshot : Snapshot<StealTerritoryCursorSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
 			public System.Array StealTerritoryInfo;
 

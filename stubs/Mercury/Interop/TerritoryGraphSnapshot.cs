@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class TerritoryGraphSnapshot : Snapshot<TerritoryGraphSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
 			public int GetTerritoryCenterTileIndex(int arg0)
 		{

@@ -24,7 +24,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool IsOwnedByCity;
 
-		public object LocalizedName;
+		public string LocalizedName;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGUID;
 

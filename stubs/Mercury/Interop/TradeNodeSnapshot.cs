@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class TradeNodeSnapshot : Snapshot<TradeNodeSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
 			public Cyrotor.Mercury.Interop.TerritoryTradeNodeInfo[] TradeNodes;
 

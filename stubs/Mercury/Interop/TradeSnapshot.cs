@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class TradeSnapshot : Snapshot<TradeSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
 			public void FindTradeRoadInfo(Cyrotor.Mercury.Interop.AvailableTradeRoadInfo arg0)
 		{

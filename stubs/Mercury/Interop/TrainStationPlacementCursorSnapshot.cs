@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class TrainStationPlacementCursorSnapshot : Snapshot<TrainStationPlacementCursorSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
 			public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGUID;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class WorldSnapshot : Snapshot<WorldSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
 			public int FindResourceDepositInfoAt(int arg0)
 		{
