@@ -11,6 +11,11 @@ namespace Cyrotor
 			return default(string);
 		}
 
+		public object Format(int arg0, bool arg1)
+		{
+			return default(object);
+		}
+
 		public string Format(int arg0, bool arg1, bool arg2)
 		{
 			return default(string);
@@ -19,6 +24,11 @@ namespace Cyrotor
 		public string FormatAmount()
 		{
 			return default(string);
+		}
+
+		public object FormatAmount(bool arg0, object arg1, bool arg2, int arg3, bool arg4)
+		{
+			return default(object);
 		}
 
 		public float ToFloat()

@@ -60,7 +60,7 @@ namespace Cyrotor.Mercury
 			return default(int);
 		}
 
-		public static int GetTileIndexNeighbour(int arg0, Cyrotor.Hexagon.Direction arg1)
+		public static int GetTileIndexNeighbour(int arg0, object arg1)
 		{
 			return default(int);
 		}
@@ -78,26 +78,6 @@ namespace Cyrotor.Mercury
 		public UnityEngine.Vector2 ToVector2()
 		{
 			return default(UnityEngine.Vector2);
-		}
-
-		public UnityEngine.Vector3 ToVector3(bool arg0)
-		{
-			return default(UnityEngine.Vector3);
-		}
-
-		public UnityEngine.Vector3 ToVector3NoCyclicity()
-		{
-			return default(UnityEngine.Vector3);
-		}
-
-		public UnityEngine.Vector3 ToVector3NoCyclicity(bool arg0)
-		{
-			return default(UnityEngine.Vector3);
-		}
-
-		public UnityEngine.Vector3 ToVector3SamePatch(object arg0, bool arg1)
-		{
-			return default(UnityEngine.Vector3);
 		}
 
 		public static bool TryFillNeighboursInRadius(Cyrotor.Mercury.WorldPosition arg0, int arg1, int[] arg2, int arg3)

@@ -19,7 +19,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int[] ConvertingInfluenceFlowIndexPerTerritoryIndex;
 
-		public object ConvertingTerritoryiesInfluenceFlows;
+		public Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Simulation.TerritoryInfluenceFlow>[] ConvertingTerritoryiesInfluenceFlows;
 
 		public object GetBeliefInfluence(int arg0, int arg1)
 		{
@@ -41,7 +41,7 @@ namespace Cyrotor.Mercury.Interop
 			return default(object);
 		}
 
-		public object SelectedTerritoryInfluencerFlows;
+		public Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Simulation.TerritoryInfluenceFlow> SelectedTerritoryInfluencerFlows;
 
 		public int TerritoryIndex;
 

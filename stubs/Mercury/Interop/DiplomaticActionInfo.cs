@@ -12,7 +12,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.FixedPoint CostForEmpire;
 
-		public object DestinationAgreements;
+		public Cyrotor.Mercury.Interop.Agreements DestinationAgreements;
 
 		public Cyrotor.Mercury.Data.Simulation.DiplomaticStateType DestinationStateType;
 

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Interop.DiplomaticActionInfo[] ActionInfo;
 
-		public object Agreements;
+		public Cyrotor.Mercury.Interop.Agreements Agreements;
 
 		public object CrisisInfo;
 
@@ -18,7 +18,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.DiplomaticGrievanceActionInfo[] GrievanceActionInfo;
 
-		public object HighestAgreements;
+		public Cyrotor.Mercury.Interop.Agreements HighestAgreements;
 
 		public int IndexOfLocalAvailableGrievance(int arg0)
 		{
@@ -51,7 +51,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.OnGoingDemandCollection LocalOnGoingDemands;
 
-		public object LowestAgreements;
+		public Cyrotor.Mercury.Interop.Agreements LowestAgreements;
 
 		public Cyrotor.Mercury.Interop.AvailableGrievanceCollection OtherAvailableGrievances;
 
@@ -83,7 +83,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.UpgradeAgreementProposition UpgradeAgreementProposition;
 
-		public object UpgradedAgreementsPerCategory;
+		public Cyrotor.Mercury.Interop.Agreements[] UpgradedAgreementsPerCategory;
 
 	}
 }

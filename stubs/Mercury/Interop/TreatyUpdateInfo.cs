@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct TreatyUpdateInfo
 	{
-		public object AgreementsUpdate;
+		public Cyrotor.Mercury.Interop.Agreements AgreementsUpdate;
 
 		public Cyrotor.Mercury.Data.Simulation.DiplomaticStateType StateTypeUpdate;
 

@@ -1,0 +1,13 @@
+// Stand-in for the game's simulation type VisibilityStatus.
+using System;
+using System.Collections.Generic;
+
+namespace Cyrotor.Mercury.Simulation
+{
+	public enum VisibilityStatus
+	{
+		Explored = 0,
+		Unexplored = 1,
+		Visible = 2,
+	}
+}
