@@ -2,7 +2,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace Cyrotor.Mercury
+namespace Cyrotor
 {
 	public partial struct FixedPoint
 	{
@@ -24,6 +24,11 @@ namespace Cyrotor.Mercury
 		public string FormatAmount()
 		{
 			return default(string);
+		}
+
+		public object FormatAmount(bool arg0, object arg1, bool arg2, int arg3, bool arg4)
+		{
+			return default(object);
 		}
 
 		public float ToFloat()

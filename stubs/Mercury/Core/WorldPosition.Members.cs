@@ -26,14 +26,9 @@ namespace Cyrotor.Mercury
 			return default(Cyrotor.Hexagon.Direction);
 		}
 
-		public static Cyrotor.Hexagon.Direction GetDirectionToTileIndex(int arg0, int arg1)
+		public static Cyrotor.Hexagon.Direction GetDirectionToTileIndex(object arg0, int arg1)
 		{
 			return default(Cyrotor.Hexagon.Direction);
-		}
-
-		public float GetDistance(int arg0)
-		{
-			return default(float);
 		}
 
 		public int GetHexagonAngleToNeighbour(Cyrotor.Mercury.WorldPosition arg0)
@@ -83,26 +78,6 @@ namespace Cyrotor.Mercury
 		public UnityEngine.Vector2 ToVector2()
 		{
 			return default(UnityEngine.Vector2);
-		}
-
-		public UnityEngine.Vector3 ToVector3(bool arg0)
-		{
-			return default(UnityEngine.Vector3);
-		}
-
-		public UnityEngine.Vector3 ToVector3NoCyclicity()
-		{
-			return default(UnityEngine.Vector3);
-		}
-
-		public UnityEngine.Vector3 ToVector3NoCyclicity(bool arg0)
-		{
-			return default(UnityEngine.Vector3);
-		}
-
-		public UnityEngine.Vector3 ToVector3SamePatch(object arg0, bool arg1)
-		{
-			return default(UnityEngine.Vector3);
 		}
 
 		public static bool TryFillNeighboursInRadius(Cyrotor.Mercury.WorldPosition arg0, int arg1, int[] arg2, int arg3)

@@ -4,11 +4,11 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial struct DistrictPlacementEvaluation
+	public partial class DistrictPlacementEvaluation : BasePlacementEvaluation
 	{
 		public object ConditionalFlagsTileIndexes;
 
-		public object CurrentPositionIndex;
+		public int CurrentPositionIndex;
 
 		public int ExclusionRadius;
 
@@ -16,11 +16,11 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool HasSynergySomewhere;
 
-		public Cyrotor.Mercury.FixedPoint InstantInfluenceCost;
+		public Cyrotor.FixedPoint InstantInfluenceCost;
 
-		public Cyrotor.Mercury.FixedPoint InstantMoneyCost;
+		public Cyrotor.FixedPoint InstantMoneyCost;
 
-		public Cyrotor.Mercury.FixedPoint InstantUnitCost;
+		public Cyrotor.FixedPoint InstantUnitCost;
 
 		public Cyrotor.Mercury.Interop.ArmyActionFailureFlags SettleFailure;
 

@@ -6,10 +6,8 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class InGameOptionSnapshot : Snapshot<InGameOptionSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
-			public Cyrotor.Framework.Session.Metadata[] Metadata;
-
 		}
 	}
 }

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial struct SettlementInfo
+	public partial struct SettlementInfo : IInfoWithSimulationEntityGUID
 	{
 		public Cyrotor.Mercury.Interop.AwakeState AwakeState;
 
@@ -28,7 +28,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int EmpireIndex;
 
-		public object EntityName;
+		public int EntityName;
 
 		public int ExtensionDistrictsCount;
 
@@ -36,7 +36,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public static object Flags;
 
-		public Cyrotor.Mercury.FixedPoint Fortification;
+		public Cyrotor.FixedPoint Fortification;
 
 		public ulong InitiatorSimulationEntityGUID;
 
@@ -52,19 +52,21 @@ namespace Cyrotor.Mercury.Interop
 
 		public int PoolAllocationIndex;
 
-		public Cyrotor.Mercury.FixedPoint Population;
+		public Cyrotor.FixedPoint Population;
 
-		public object ProductionNet;
+		public Cyrotor.FixedPoint ProductionNet;
 
 		public Cyrotor.Mercury.Data.Simulation.SettlementStatuses SettlementStatus;
 
 		public int SiegeInfoIndex;
 
-		public ulong SimulationEntityGUID;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID { get; set; }
 
 		public int TerritoryCount;
 
 		public int TileIndex;
+
+		public int TotalPopulation;
 
 		public int TradeRoadCount;
 

@@ -4,9 +4,9 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class SimulationActorBattle
+	public enum SimulationActorBattle
 	{
-		public static object BattleState;
-
+		BattleConclusion = 0,
+		BattleState = 1,
 	}
 }

@@ -6,14 +6,12 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class TerritoryGraphSnapshot : Snapshot<TerritoryGraphSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
 			public int GetTerritoryCenterTileIndex(int arg0)
 		{
 			return default(int);
 		}
-
-			public int[] MainNodeIndexPerTerritory;
 
 		}
 

@@ -4,17 +4,17 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial struct UnitInfo
+	public partial struct UnitInfo : IInfoWithSimulationEntityGUID
 	{
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID ArmySimulationEntityGUID;
 
 		public bool AtSea;
 
-		public object BaseStrength;
+		public Cyrotor.FixedPoint BaseStrength;
 
 		public Cyrotor.Mercury.Interop.ArmyActionFailureFlags CanBeRenamedFailureFlags;
 
-		public object CombatStrength;
+		public Cyrotor.FixedPoint CombatStrength;
 
 		public int EmpireIndex;
 
@@ -22,11 +22,11 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.EntityStatusSummary EntityStatusSummary;
 
-		public Cyrotor.Mercury.FixedPoint HealthRatio;
+		public Cyrotor.FixedPoint HealthRatio;
 
-		public object HealthRegen;
+		public Cyrotor.FixedPoint HealthRegen;
 
-		public Cyrotor.Mercury.FixedPoint Hitpoints;
+		public Cyrotor.FixedPoint Hitpoints;
 
 		public bool IsSettler;
 
@@ -36,23 +36,23 @@ namespace Cyrotor.Mercury.Interop
 
 		public int MercenaryIndex;
 
-		public Cyrotor.Mercury.FixedPoint MovementRatio;
+		public Cyrotor.FixedPoint MovementRatio;
 
-		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID { get; set; }
 
 		public int StrikeRadius;
 
 		public Cyrotor.StaticString UnitDefinitionName;
 
-		public Cyrotor.Mercury.FixedPoint UpgradeCost;
+		public Cyrotor.FixedPoint UpgradeCost;
 
 		public Cyrotor.StaticString UpgradeDefinition;
 
 		public Cyrotor.Mercury.Interop.ResourceAccessInfo[] UpgradeResourceAccessInfo;
 
-		public object Upkeep;
+		public Cyrotor.FixedPoint Upkeep;
 
-		public Cyrotor.Mercury.FixedPoint VeterancyLevel;
+		public Cyrotor.FixedPoint VeterancyLevel;
 
 	}
 }
