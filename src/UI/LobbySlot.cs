@@ -156,7 +156,7 @@ namespace Cyrotor.Mercury.UI
         /// Bind must come before showing the slot. Refresh reads the slot, session and lobby screen
         /// directly, and OnBeginShow hides any slot that is left unbound.
         /// </summary>
-        public void Bind(SessionSlot sessionSlot, Session session, LobbyScreen lobbyScreen, LobbyScreen_LobbySlotsPanel lobbySlotsPanel)
+        public void Bind(SessionSlot sessionSlot, Cyrotor.Mercury.Session.Session session, LobbyScreen lobbyScreen, LobbyScreen_LobbySlotsPanel lobbySlotsPanel)
         {
             this.sessionSlot = sessionSlot;
             this.session = session;
@@ -262,7 +262,7 @@ namespace Cyrotor.Mercury.UI
         private AudioEventHandleReference readyAudioHandle = null;
 
         private SessionSlot sessionSlot;
-        private Session session;
+        private Cyrotor.Mercury.Session.Session session;
         private IPlayerProfileSlotController profileSlotController = null;
         private LobbyScreen lobbyScreen;
         private LobbyScreen_LobbySlotsPanel lobbySlotsPanel;

@@ -743,13 +743,13 @@ public class LobbySlot_SettingsPanel : UIPanel
 
     private LobbySlot lobbySlot;
     private SessionSlot sessionSlot;
-    private Session session;
+    private Cyrotor.Mercury.Session.Session session;
     private LobbyScreen lobbyScreen;
     private LobbyScreen_LobbySlotsPanel lobbySlotsPanel;
     private IPersonaDatabaseService personaDatabaseService;
     private bool isAISlot;
 
-    public void Bind(LobbySlot lobbySlot, Session session)
+    public void Bind(LobbySlot lobbySlot, Cyrotor.Mercury.Session.Session session)
     {
         this.lobbySlot = lobbySlot;
         sessionSlot = lobbySlot.SessionSlot;
