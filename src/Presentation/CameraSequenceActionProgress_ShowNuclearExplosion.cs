@@ -128,7 +128,7 @@ namespace Cyrotor.Mercury.Presentation
                         }
                         else
                         {
-                            presentationDistrict.UpdateFromDistrictInfo(ref districtInfo, false);
+                            presentationDistrict.UpdateFromDistrictInfo(ref districtInfo, false, false);
                         }
                     }
                 }

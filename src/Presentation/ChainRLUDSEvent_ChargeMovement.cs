@@ -44,7 +44,7 @@ namespace Cyrotor.Mercury.Presentation
                 };
 
 
-                PresentationPawn.MoveAlongPoints moveAlongPoints = new PresentationPawn.MoveAlongPoints(points, UnitMovementType.ForceCharge, false, false, true);
+                PresentationPawn.MoveAlongPoints moveAlongPoints = new PresentationPawn.MoveAlongPoints(points, UnitMovementType.ForceCharge, false, false, true, false);
                 PawnActionMove action = unitAction.CreatePawnAction<PawnActionMove>(this.pawn, ActionScope.None, false, groupAction);
                 action.SetPawnActionParameters(new PawnActionMoveParameters(moveAlongPoints, true));
                 SetPawnAction(action);

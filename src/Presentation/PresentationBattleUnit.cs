@@ -369,7 +369,7 @@ public class PresentationBattleUnit : PresentationUnitHolder, IPresentationBattl
       this.battleUnitInfoPerTile.Length = totalStepCount;
       // A move that arrives while the unit is still walking is appended to the running move
       // instead of restarting it. This only happens when the battle state allows parallel actions.
-      this.PresentationUnit.ChangeMoveTiles(ref this.Path);
+      this.PresentationUnit.ChangeMoveTiles(ref this.Path, 0);
     }
     else
     {

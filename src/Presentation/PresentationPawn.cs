@@ -2079,7 +2079,7 @@ namespace Cyrotor.Mercury.Presentation
 			UpdateDoProtectWhenEnemyIsNear();
 		}
 
-		public void DoWaitForAnimationState(int id, PresentationSubPawn[] subPawns, int subPawnsCount, PawnActionComplete uponCompletion, PawnAnimationCapability requiredCapability, TagMatchType matchType = TagMatchType.CurrentState, bool allSubPawns = true, int loopIndex = -1)
+		public void DoWaitForAnimationState(int id, PresentationSubPawn[] subPawns, int subPawnsCount, PawnActionComplete uponCompletion, PawnAnimationCapability requiredCapability = (PawnAnimationCapability)0, TagMatchType matchType = TagMatchType.CurrentState, bool allSubPawns = true, int loopIndex = -1)
 		{
 			WaitForAnimationState waitInfo = new WaitForAnimationState(id, subPawns, subPawnsCount, uponCompletion, requiredCapability, matchType, allSubPawns, loopIndex);
 			// A state that has already been reached completes synchronously, without being queued
@@ -2096,7 +2096,7 @@ namespace Cyrotor.Mercury.Presentation
 			}
 		}
 
-		public void DoWaitForAnimationState(int id, PresentationSubPawn[] subPawns, PawnActionComplete uponCompletion, PawnAnimationCapability requiredCapability, TagMatchType matchType = TagMatchType.CurrentState, bool allSubPawns = true, int loopIndex = -1)
+		public void DoWaitForAnimationState(int id, PresentationSubPawn[] subPawns, PawnActionComplete uponCompletion, PawnAnimationCapability requiredCapability = (PawnAnimationCapability)0, TagMatchType matchType = TagMatchType.CurrentState, bool allSubPawns = true, int loopIndex = -1)
 		{
 			DoWaitForAnimationState(id, subPawns, subPawns.Length, uponCompletion, requiredCapability, matchType, allSubPawns, loopIndex);
 		}
