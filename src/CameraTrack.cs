@@ -107,6 +107,9 @@ public class CameraTrack : InspectableScriptableObject
 
   [System.NonSerialized]
   private float duration;
+
+  [System.NonSerialized]
+  private bool loaded;
   /// <summary>
   /// Computed on first access and cached; it is not serialized.
   /// </summary>

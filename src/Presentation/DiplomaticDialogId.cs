@@ -20,6 +20,7 @@ namespace Cyrotor.Mercury.Presentation
 		public enum Enum
 		{
 			ReactionTrigger_None,
+			None = ReactionTrigger_None,
 			ReactionTrigger_GreetDefault,
 			ReactionTrigger_GreetFirstMeeting,
 			ReactionTrigger_GreetHero,

@@ -15,7 +15,7 @@ namespace Cyrotor.Mercury.Presentation
 			base.StartPawnAction();
 
 			// Without parameters of this type, the field keeps its default of false.
-			var parameter = this.avy as PawnActionWaitMoveEndParameters;
+			var parameter = this.Parameters as PawnActionWaitMoveEndParameters;
 			if (parameter != null)
 				ignoreToIdleWait = parameter.IgnoreToIdleWait;
 

@@ -15,7 +15,7 @@ namespace Cyrotor.Mercury.Presentation
 		{
 			base.StartPawnAction();
 
-			var parameter = this.avy as PawnActionWaitMovementDurationRemainingParameters;
+			var parameter = this.Parameters as PawnActionWaitMovementDurationRemainingParameters;
 			this.timeRemaining = parameter.TimeRemaining;
 			this.pawnToSpeedUpWithDeficit = parameter.PawnToSpeedUpWithDeficit;
 			this.movementSpeed = pawn.PresentationUnit.UnitDefinition.GetSafeMovementSpeed();

@@ -20,7 +20,7 @@ namespace Cyrotor.Mercury.Presentation
 		{
 			base.StartPawnAction();
 
-			var parameter = this.avy as PawnActionWaitRemainingMovementTileParameters;
+			var parameter = this.Parameters as PawnActionWaitRemainingMovementTileParameters;
 			if (parameter != null)
 				this.tileDistance = parameter.TileDistance;
 

@@ -332,7 +332,7 @@ namespace Cyrotor.Mercury.Presentation
 
                 // From ReadyToPlay onward the battle itself takes over, so the preview units are
                 // not restored.
-                if(presentationBattle.CurrentBattleState >= PresentationBattle.BattleState.ReadyToPlay)
+                if(presentationBattle.CurrentBattleState >= PresentationBattleStatus.ContenderRound)
                 {
                     Diagnostics.Log(string.Format("RestorePresentationBattlePreview for Battle #{0} skipped due to CurrentBattleState '{1}'", presentationBattle.BattleGuid, presentationBattle.CurrentBattleState));
                     return;

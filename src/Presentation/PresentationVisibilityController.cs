@@ -288,7 +288,7 @@ namespace Cyrotor.Mercury.Presentation
 
                         // Only battles not yet over add vision; finished battles stop revealing
                         // their tiles.
-                        if (battle == null || battle.CurrentBattleState >= PresentationBattle.State.Over)
+                        if (battle == null || battle.CurrentBattleState >= PresentationBattleStatus.Finished)
                             continue;
 
                         if (battle.BattleVision != null)
