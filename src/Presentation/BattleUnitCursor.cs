@@ -408,7 +408,7 @@ namespace Cyrotor.Mercury.Presentation
 					// nothing.
 					if ((actionFlagsAtPosition & BattleUnitActionFlags.RangedAttack) != 0 || WorldPosition.GetTileIndexDistance(BattleUnit.WorldPosition.ToTileIndex(), battleUnitActionAtRequest.TargetTileIndex) == 1)
 					{
-						Presentation.PresentationPathfindRenderingController.FillVisualPathForBattleUnitAttack(BattleUnit, targetToTile, PresentationPathfindRenderingController.IconType.ForbiddenAttack, PresentationPathfindRenderingController.LineStyleFlags.Curved | PresentationPathfindRenderingController.LineStyleFlags.Dotted | PresentationPathfindRenderingController.LineStyleFlags.Arrow, PresentationPathfindRenderingController.BattleAttackFailureReason.EnemyLineOfSight, battleUnitActionAtRequest.LineOfSightObstructionTileIndex);
+						Presentation.PresentationPathfindRenderingController.FillVisualPathForBattleUnitAttack(BattleUnit, targetToTile, PresentationPathfindRenderingController.IconType.ForbiddenAttack, PresentationPathfindRenderingController.LineStyleFlags.Curved | PresentationPathfindRenderingController.LineStyleFlags.Dotted | PresentationPathfindRenderingController.LineStyleFlags.Arrow, 0, battleUnitActionAtRequest.LineOfSightObstructionTileIndex);
 						return;
 					}
 				}
