@@ -21,6 +21,22 @@ namespace Cyrotor.Framework
 			}
 		}
 
+		public string XmlSerializableElementName
+		{
+			get
+			{
+				return this.DatatableElementName;
+			}
+		}
+
+		public void InitializeStaticStrings()
+		{
+			if (!string.IsNullOrEmpty(this.DatatableElementName))
+			{
+				this.DatatableElementName = string.Intern(this.DatatableElementName);
+			}
+		}
+
 		public bool IsNull
 		{
 			get
@@ -61,22 +77,25 @@ namespace Cyrotor.Framework
 	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property, AllowMultiple = true)]
 	public class DatatableElementReferenceAttribute : Attribute
 	{
-		public DatatableElementReferenceAttribute(Type datatableElementType)
+		public DatatableElementReferenceAttribute(Type datatableElementType, bool expectedStatic = false)
 		{
 			this.DatatableElementType = datatableElementType;
+			this.ExpectedStatic = expectedStatic;
 		}
 
 		public Type DatatableElementType { get; }
+
+		public bool ExpectedStatic { get; }
 	}
 
 	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property, AllowMultiple = true)]
 	public class DatatableElementReferenceFilterAttribute : Attribute
 	{
-		public DatatableElementReferenceFilterAttribute(params object[] filters)
+		public DatatableElementReferenceFilterAttribute(string filterName)
 		{
-			this.Filters = filters;
+			this.FilterName = filterName;
 		}
 
-		public object[] Filters { get; }
+		public string FilterName { get; }
 	}
 }
