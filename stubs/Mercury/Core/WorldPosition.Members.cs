@@ -26,14 +26,9 @@ namespace Cyrotor.Mercury
 			return default(Cyrotor.Hexagon.Direction);
 		}
 
-		public static Cyrotor.Hexagon.Direction GetDirectionToTileIndex(int arg0, int arg1)
+		public static Cyrotor.Hexagon.Direction GetDirectionToTileIndex(object arg0, int arg1)
 		{
 			return default(Cyrotor.Hexagon.Direction);
-		}
-
-		public float GetDistance(int arg0)
-		{
-			return default(float);
 		}
 
 		public int GetHexagonAngleToNeighbour(Cyrotor.Mercury.WorldPosition arg0)
@@ -65,7 +60,7 @@ namespace Cyrotor.Mercury
 			return default(int);
 		}
 
-		public static int GetTileIndexNeighbour(int arg0, object arg1)
+		public static int GetTileIndexNeighbour(int arg0, Cyrotor.Hexagon.Direction arg1)
 		{
 			return default(int);
 		}

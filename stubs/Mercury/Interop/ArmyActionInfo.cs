@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Interop.ActionUnlockInfo ActionUnlockInfo;
 
-		public Cyrotor.Mercury.Interop.ArmyActionFailureFlags ArmyAction;
+		public Cyrotor.Mercury.Interop.ArmyActionType ArmyAction;
 
 		public int AvailableUnitsCount;
 
@@ -16,11 +16,11 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.ArmyActionFailureFlags FailureFlags;
 
-		public Cyrotor.Mercury.FixedPoint InstantCultureCost;
+		public Cyrotor.FixedPoint InstantCultureCost;
 
-		public Cyrotor.Mercury.FixedPoint InstantMoneyCost;
+		public Cyrotor.FixedPoint InstantMoneyCost;
 
-		public Cyrotor.Mercury.FixedPoint InstantUnitCost;
+		public Cyrotor.FixedPoint InstantUnitCost;
 
 		public bool IsValid;
 

@@ -6,10 +6,8 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class CulturalAffinityCursorSnapshot : Snapshot<CulturalAffinityCursorSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
-			public int[] FailureFlagsByTerritory;
-
 		}
 
 		public static object Snapshot;

@@ -6,10 +6,8 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class MinorFactionFloatingWindowSnapshot : Snapshot<MinorFactionFloatingWindowSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
-			public Cyrotor.Mercury.Interop.AnimalGroupInfo[] AnimalGroupInfo;
-
 			public int MaxNumberOfPeacefulAnimalFaction;
 
 			public int MaxNumberOfPeacefulHumanFaction;

@@ -6,14 +6,8 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class ReligionUISnapshot : Snapshot<ReligionUISnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
-			public int[] CanChangeReligionFailureFlagsByReligionIndex;
-
-			public Cyrotor.Mercury.Interop.ReligionFailureFlags[] CanChooseTenetFailureFlagsByTenetIndex;
-
-			public int[] LocalEmpireFollowersCountPerReligion;
-
 			public int LocalEmpireFollowersCountTotal;
 
 			public Cyrotor.Mercury.Simulation.FailureFlags RenameReligionFailureFlags;

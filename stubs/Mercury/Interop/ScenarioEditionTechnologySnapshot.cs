@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class ScenarioEditionTechnologySnapshot : Snapshot<ScenarioEditionTechnologySnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
 			public int EmpireIndex;
 
@@ -14,8 +14,6 @@ namespace Cyrotor.Mercury.Interop
 		{
 			return default(int);
 		}
-
-			public Cyrotor.Mercury.Interop.TechnologyInfo[] TechnologyInfo;
 
 		}
 

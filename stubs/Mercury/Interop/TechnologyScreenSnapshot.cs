@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class TechnologyScreenSnapshot : Snapshot<TechnologyScreenSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
 			public int CurrentTechnologicalEraIndex;
 
@@ -14,10 +14,6 @@ namespace Cyrotor.Mercury.Interop
 		{
 			return default(int);
 		}
-
-			public Cyrotor.Mercury.Interop.TechnologicalEraInfo[] TechnologicalEraInfo;
-
-			public Cyrotor.Mercury.Interop.TechnologyInfo[] TechnologyInfo;
 
 		}
 

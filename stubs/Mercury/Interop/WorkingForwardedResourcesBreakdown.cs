@@ -4,9 +4,11 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class WorkingForwardedResourcesBreakdown
+	public enum WorkingForwardedResourcesBreakdown
 	{
-		public static object ResourceCategory;
-
+		Luxury = 0,
+		Money = 1,
+		ResourceCategory = 2,
+		Strategic = 3,
 	}
 }
