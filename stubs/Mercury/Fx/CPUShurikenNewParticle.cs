@@ -1,15 +1,21 @@
-// Stand-in for the game's effects CPUShurikenNewParticle.
+// Stand-in for the effects system's particle built on the CPU.
+using Cyrotor.Mercury.Fx.GPUType;
+
 namespace Cyrotor.Mercury.Fx
 {
 	public struct CPUShurikenNewParticle
 	{
 		public float EvolveTime;
 		public int EvolverIndex;
-		public dynamic Particle;
+		public ShurikenNewParticle Particle;
 
-		public static Cyrotor.Mercury.Fx.CPUShurikenNewParticle DefaultValue()
+		public static CPUShurikenNewParticle DefaultValue()
 		{
-			return default;
+			CPUShurikenNewParticle particle = default(CPUShurikenNewParticle);
+			particle.Particle.Color = UnityEngine.Color.white;
+			particle.Particle.Size = UnityEngine.Vector3.one;
+			particle.Particle.LifetimeMultiplier = 1f;
+			return particle;
 		}
 	}
 }

@@ -1,9 +1,55 @@
-// Stand-in for the game's effects FxComponentShurikenNewParticleAdder.
+// Stand-in for the effects system's particle adder; nothing renders, companions and added particles are kept count of.
+using System.Collections.Generic;
 using Cyrotor.Graphics.Fx;
+using Cyrotor.Graphics.Tools;
 
 namespace Cyrotor.Mercury.Fx
 {
-	public class FxComponentShurikenNewParticleAdder : FxComponent
+	public class FxComponentShurikenNewParticleAdder : FxComponentCPUParticleAdder<CPUShurikenNewParticle>
 	{
+		private readonly List<IShurikenNewParticleAdderCompanion> companions = new List<IShurikenNewParticleAdderCompanion>();
+
+		private uint lastParticleUniqueId;
+
+		public IFxManager HxFxSystem { get; set; }
+
+		public IReadOnlyList<IShurikenNewParticleAdderCompanion> Companions
+		{
+			get
+			{
+				return this.companions;
+			}
+		}
+
+		public uint GetNewParticleUniqueId()
+		{
+			this.lastParticleUniqueId++;
+			if (this.lastParticleUniqueId == 0)
+			{
+				this.lastParticleUniqueId = 1;
+			}
+			return this.lastParticleUniqueId;
+		}
+
+		public void Register(IShurikenNewParticleAdderCompanion companion)
+		{
+			if (!this.companions.Contains(companion))
+			{
+				this.companions.Add(companion);
+			}
+			if (companion is IInplaceLinkedListContent<IShurikenNewParticleAdderCompanion> content)
+			{
+				content.InList = true;
+			}
+		}
+
+		public void Unregister(IShurikenNewParticleAdderCompanion companion)
+		{
+			this.companions.Remove(companion);
+			if (companion is IInplaceLinkedListContent<IShurikenNewParticleAdderCompanion> content)
+			{
+				content.InList = false;
+			}
+		}
 	}
 }

@@ -1,15 +1,15 @@
-// Stand-in for the game's effects FxComponentShurikenNewParticleAdderCompanion.
+// Stand-in for the effects system's component base that feeds particles to the particle adder.
+using Cyrotor.Graphics;
+
 namespace Cyrotor.Mercury.Fx
 {
-	public class FxComponentShurikenNewParticleAdderCompanion : Cyrotor.Graphics.LoadableBehaviour
+	public abstract class FxComponentShurikenNewParticleAdderCompanion : LoadableBehaviour, IShurikenNewParticleAdderCompanion
 	{
-		public virtual void AddParticle(FxComponentShurikenNewParticleAdder adder, float dt, int unityFrameCount, int unityQualityLevel)
-		{
-		}
+		public abstract void AddParticle(FxComponentShurikenNewParticleAdder adder, float dt, int unityFrameCount, int unityQualityLevel);
 
 		protected virtual bool AutoRegisterOnLoad()
 		{
-			return default;
+			return true;
 		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for the game's effects HgFxAnchorData.
+// Stand-in for the effects system's GPU layout of an effect anchor.
 namespace Cyrotor.Mercury.Fx
 {
 	public struct HgFxAnchorData
@@ -6,35 +6,35 @@ namespace Cyrotor.Mercury.Fx
 		public uint Color0;
 		public uint Color1;
 		public uint Color2;
-		public int EncodedCriterionValues0;
-		public int EncodedCriterionValues1;
-		public int EncodedCriterionValues2;
-		public int EncodedCriterionValues3;
-		public int EncodedCriterionValues4;
-		public int EncodedCriterionValues5;
-		public int EncodedCriterionValues6;
-		public int EncodedCriterionValues7;
-		public int EventIndexAndRenderMode;
+		public uint EncodedCriterionValues0;
+		public uint EncodedCriterionValues1;
+		public uint EncodedCriterionValues2;
+		public uint EncodedCriterionValues3;
+		public uint EncodedCriterionValues4;
+		public uint EncodedCriterionValues5;
+		public uint EncodedCriterionValues6;
+		public uint EncodedCriterionValues7;
+		public uint EventIndexAndRenderMode;
 		public uint Flags;
-		public int FlagsAndRevisionIndex;
+		public uint FlagsAndRevisionIndex;
 		public uint Guard;
 		public UnityEngine.Vector3 Position;
 		public uint RevisionIndex;
 		public UnityEngine.Quaternion Rotation;
 		public UnityEngine.Quaternion RotationSpeed;
 		public float Tachometer;
-		public int TerrainElevationResolverIndex;
+		public uint TerrainElevationResolverIndex;
 		public int TileIndex;
 		public UnityEngine.Vector3 TranslationSpeed;
 
-		public static dynamic EncodeEventIndexAndRenderMode(uint arg0, uint arg1)
+		public static uint EncodeEventIndexAndRenderMode(uint eventIndex, uint renderMode)
 		{
-			return default;
+			return (eventIndex & 0xFFFF) | (renderMode << 16);
 		}
 
-		public static int EncodeFlagsAndRevisionIndex(uint arg0, uint arg1)
+		public static uint EncodeFlagsAndRevisionIndex(uint flags, uint revisionIndex)
 		{
-			return default;
+			return (flags & 0xFF) | (revisionIndex << 8);
 		}
 	}
 }

@@ -1,7 +1,9 @@
-// Stand-in for the game's effects HgFxAnchorComponent.
+// Stand-in for the effects system's anchor component; nothing renders.
+using Cyrotor.Graphics;
+
 namespace Cyrotor.Mercury.Fx.HgFx
 {
-	public class HgFxAnchorComponent
+	public class HgFxAnchorComponent : LoadableBehaviour
 	{
 		public enum RenderModeEnum
 		{
@@ -10,6 +12,15 @@ namespace Cyrotor.Mercury.Fx.HgFx
 			Single = 2,
 			DistantWorld = 3,
 			DistantWorldBattleMask = 4,
+			Back = 5,
+			Queued = 6,
+			MAIN = 7,
+			GHOST = 8,
+			Enabled = 9,
+			GhostBlocked = 10,
+			Loop = 11,
+			Invalid = 12,
+			Valid = 13,
 		}
 
 		public enum EventNameEnum
@@ -29,25 +40,32 @@ namespace Cyrotor.Mercury.Fx.HgFx
 			SelectionCursor = 12,
 			Destroy = 13,
 			Death = 14,
+			SET = 15,
+			SET_MATERIAL = 16,
+			CHANGE = 17,
+			CHANGE_MATERIAL = 18,
 		}
 
-		public int AnchorIndex;
-		public bool Loaded;
-		public int RevisionIndex;
-		public bool enabled;
-		public dynamic transform;
+		public int AnchorIndex { get; private set; }
 
-		public void LoadIFN()
+		public uint RevisionIndex { get; private set; }
+
+		public UnityEngine.Color PrimaryColor { get; private set; }
+
+		public UnityEngine.Color SecondaryColor { get; private set; }
+
+		public UnityEngine.Color TertiaryColor { get; private set; }
+
+		public static bool GeneralResolveDependencies(int renderContextIndex, ref FxComponentBlobHgFxAnchorDataBuffer buffer)
 		{
+			return true;
 		}
 
-		public void SetColors(UnityEngine.Color arg0, UnityEngine.Color arg1, UnityEngine.Color arg2)
+		public void SetColors(UnityEngine.Color primary, UnityEngine.Color secondary, UnityEngine.Color tertiary)
 		{
-		}
-
-		public static bool GeneralResolveDependencies(int arg0, ref dynamic arg1)
-		{
-			return default;
+			this.PrimaryColor = primary;
+			this.SecondaryColor = secondary;
+			this.TertiaryColor = tertiary;
 		}
 	}
 }

@@ -5,7 +5,7 @@ namespace Cyrotor.Mercury.Terrain.Avatar
 	{
 		public UnityEngine.Color AlbedoSkinColor;
 		public dynamic AnimatorState;
-		public dynamic Asked;
+		public AvatarSummary Asked;
 		public dynamic BlendOutMarkerReached;
 		public UnityEngine.Transform BodyAnchorTransform;
 		public dynamic HairMainColor;

@@ -1,23 +1,20 @@
-// Stand-in for the game's terrain renderer AvatarDepictionDirector.
+// Stand-in for the terrain renderer's avatar depiction director; it makes blank depictions and holds its theaters.
+using Cyrotor.Graphics;
+
 namespace Cyrotor.Mercury.Terrain.Avatar
 {
-	public class AvatarDepictionDirector
+	public class AvatarDepictionDirector : LoadableBehaviour
 	{
-		public bool Loaded;
-		public dynamic gameObject;
+		private readonly AvatarTheaterTable theaterTable = new AvatarTheaterTable();
 
-		public Cyrotor.Mercury.Terrain.Avatar.AvatarDepiction CreateDepiction(string arg0)
+		public AvatarDepiction CreateDepiction(string name)
 		{
-			return default;
+			return new AvatarDepiction();
 		}
 
-		public void LoadIFN()
+		public AvatarTheaterTable TheaterTable()
 		{
-		}
-
-		public dynamic TheaterTable()
-		{
-			return default;
+			return this.theaterTable;
 		}
 	}
 }
