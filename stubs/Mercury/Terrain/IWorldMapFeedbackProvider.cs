@@ -6,9 +6,9 @@ namespace Cyrotor.Mercury.Terrain
 {
 	public interface IWorldMapFeedbackProvider
 	{
-		void AddDistrict(object arg0, int arg1, int arg2, uint arg3, Cyrotor.Mercury.Interop.DistrictTypes arg4);
+		void AddDistrict(object arg0, int arg1, int arg2, uint arg3, Cyrotor.Mercury.Terrain.DistrictTypes arg4);
 		void GetDistrict(Cyrotor.Hexagon.OffsetCoords arg0, ref uint arg1, ref uint arg2, ref uint arg3);
-		void RemoveDistrict(object arg0, Cyrotor.Mercury.Interop.DistrictTypes arg1);
+		void RemoveDistrict(object arg0, Cyrotor.Mercury.Terrain.DistrictTypes arg1);
 		void SetBattleIndex(Cyrotor.Hexagon.OffsetCoords arg0, ulong arg1, bool arg2);
 		void SetBattlePreviewed(Cyrotor.Hexagon.OffsetCoords arg0, bool arg1);
 		void SetBattleSelected(Cyrotor.Hexagon.OffsetCoords arg0, bool arg1);
