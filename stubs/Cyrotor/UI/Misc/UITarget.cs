@@ -40,5 +40,11 @@ namespace Cyrotor.UI
 		public Vector2 PositionOffset;
 
 		public Vector2 SizeOffset;
+
+		public HelpLayerPriorityLayer PriorityLayer;
+
+		public bool CompleteOnInteraction;
+
+		public DatatableElementReference[] SkipOnCompletion;
 	}
 }
