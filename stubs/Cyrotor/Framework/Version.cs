@@ -15,6 +15,15 @@ namespace Cyrotor.Framework
 			this.SerializationToleranceLevel = serializationToleranceLevel;
 		}
 
+		public Version(long value)
+		{
+			this.Major = (int)(value >> 40);
+			this.Minor = (int)((value >> 24) & 0xFFFF);
+			this.Revision = (int)(value & 0xFFFFFF);
+			this.Accessibility = Accessibility.Release;
+			this.SerializationToleranceLevel = 0;
+		}
+
 		public int Major { get; }
 
 		public int Minor { get; }

@@ -11,7 +11,9 @@ namespace Cyrotor.Framework.Localization
 
 		string Localize(string key, params LocalizedStringParameter[] parameters);
 
-		string Localize(string key, string defaultValue, LocalizedStringParameter[] parameters = null, bool useDefaultValueIfMissing = false);
+		string Localize(string key, string defaultValue, params LocalizedStringParameter[] parameters);
+
+		string Localize(string key, string defaultValue, LocalizedStringParameter[] parameters, bool useDefaultValueIfMissing);
 
 		IEnumerator DoLoadLanguage(string languageCode);
 	}

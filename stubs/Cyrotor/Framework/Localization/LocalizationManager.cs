@@ -29,15 +29,20 @@ namespace Cyrotor.Framework.Localization
 
 		public string Localize(string key)
 		{
-			return this.Localize(key, null, null);
+			return this.Localize(key, null, null, false);
 		}
 
 		public string Localize(string key, params LocalizedStringParameter[] parameters)
 		{
-			return this.Localize(key, null, parameters);
+			return this.Localize(key, null, parameters, false);
 		}
 
-		public string Localize(string key, string defaultValue, LocalizedStringParameter[] parameters = null, bool useDefaultValueIfMissing = false)
+		public string Localize(string key, string defaultValue, params LocalizedStringParameter[] parameters)
+		{
+			return this.Localize(key, defaultValue, parameters, true);
+		}
+
+		public string Localize(string key, string defaultValue, LocalizedStringParameter[] parameters, bool useDefaultValueIfMissing)
 		{
 			if (string.IsNullOrEmpty(key))
 			{
