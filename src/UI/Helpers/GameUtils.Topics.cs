@@ -68,6 +68,29 @@ namespace Cyrotor.Mercury.UI.Helpers
 		}
 
 		/// <summary>
+		/// Why the window of all the settlements of an empire cannot open: it has no settlement.
+		/// </summary>
+		public void FillAllSettlementsFailureFlags(ref EmpireInfo empireInfo, ref UIFailureFlags failureFlags)
+		{
+			if (empireInfo.SortedSettlementGUIDsLength <= 0)
+			{
+				failureFlags |= UIFailureFlags.EntityNotFound;
+			}
+		}
+
+		/// <summary>
+		/// Why the window of all the military forces of an empire cannot open: it has neither army
+		/// nor squadron.
+		/// </summary>
+		public void FillAllMilitaryForcesFailureFlags(ref EmpireInfo empireInfo, ref UIFailureFlags failureFlags)
+		{
+			if (empireInfo.SortedArmyGUIDsLength <= 0 && empireInfo.SortedSquadronGUIDsLength <= 0)
+			{
+				failureFlags |= UIFailureFlags.EntityNotFound;
+			}
+		}
+
+		/// <summary>
 		/// Whether the local empire knows a major empire (itself included).
 		/// </summary>
 		public bool IsMajorEmpireKnownByLocalEmpire(int empireIndex)
@@ -203,6 +226,15 @@ namespace Cyrotor.Mercury.UI.Helpers
 			public EraStarsHelper(GameUtils gameUtils)
 			{
 				this.gameUtils = gameUtils;
+			}
+
+			/// <summary>
+			/// The picto of an era star from its UI mapper; the empty texture without a mapper.
+			/// Every level shows the same picto.
+			/// </summary>
+			public UITexture FindPicto(UIMapper eraStarUIMapper, int level)
+			{
+				return eraStarUIMapper.GetImage(DataUtils.ImageSize.Picto);
 			}
 		}
 
