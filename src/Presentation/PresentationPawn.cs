@@ -1022,7 +1022,7 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				Diagnostics.LogError("Is it a normal case?");
 			}
-			else if (list.Count == 0 || (flag && fightData.IsAnyFightInProgressWithCompletePair()))
+			else if (list.Count == 0 || (flag && fightData.IsAnyFightInProgressWithCompletePair(false)))
 			{
 				float num = ((presentationBattleUnit.BattleGroupRole == BattleGroupRoleType.Defender) ? fightData.DefenderPawnsToKillInitial : fightData.AttackerPawnsToKillInitial);
 				// The chance is split across the side's initial kill count. For example,
@@ -2079,7 +2079,7 @@ namespace Cyrotor.Mercury.Presentation
 			UpdateDoProtectWhenEnemyIsNear();
 		}
 
-		public void DoWaitForAnimationState(int id, PresentationSubPawn[] subPawns, int subPawnsCount, PawnActionComplete uponCompletion, PawnAnimationCapability requiredCapability, TagMatchType matchType = TagMatchType.CurrentState, bool allSubPawns = true, int loopIndex = -1)
+		public void DoWaitForAnimationState(int id, PresentationSubPawn[] subPawns, int subPawnsCount, PawnActionComplete uponCompletion, PawnAnimationCapability requiredCapability = (PawnAnimationCapability)0, TagMatchType matchType = TagMatchType.CurrentState, bool allSubPawns = true, int loopIndex = -1)
 		{
 			WaitForAnimationState waitInfo = new WaitForAnimationState(id, subPawns, subPawnsCount, uponCompletion, requiredCapability, matchType, allSubPawns, loopIndex);
 			// A state that has already been reached completes synchronously, without being queued
@@ -2096,7 +2096,7 @@ namespace Cyrotor.Mercury.Presentation
 			}
 		}
 
-		public void DoWaitForAnimationState(int id, PresentationSubPawn[] subPawns, PawnActionComplete uponCompletion, PawnAnimationCapability requiredCapability, TagMatchType matchType = TagMatchType.CurrentState, bool allSubPawns = true, int loopIndex = -1)
+		public void DoWaitForAnimationState(int id, PresentationSubPawn[] subPawns, PawnActionComplete uponCompletion, PawnAnimationCapability requiredCapability = (PawnAnimationCapability)0, TagMatchType matchType = TagMatchType.CurrentState, bool allSubPawns = true, int loopIndex = -1)
 		{
 			DoWaitForAnimationState(id, subPawns, subPawns.Length, uponCompletion, requiredCapability, matchType, allSubPawns, loopIndex);
 		}
@@ -2951,7 +2951,7 @@ namespace Cyrotor.Mercury.Presentation
 			}
 			else if (movement.UseDummyAngle)
 			{
-				Rotate rotate = new Rotate(Dummy.Transform.eulerAngles.y, movement.UseDummyAngle, movement.UseDelay, fastRotation: false, movement.Epsilon);
+				Rotate rotate = new Rotate(Dummy.Transform.eulerAngles.y, movement.UseDummyAngle, movement.UseDelay, false, movement.Epsilon);
 				DoRotate(ref rotate, uponCompletion);
 			}
 			else

@@ -1,11 +1,13 @@
-// Stand-in for the game's AI preferences: settings the client writes and reads back.
+// Stand-in for the game AI's preferences; they hold what is set.
 namespace Cyrotor.Mercury.AI
 {
 	public static class Preferences
 	{
-		public static ControlledByHumanBinding ControlledByHumanBindingAfterStartup;
+		public static EmpireReadyOrderPolicy EmpireReadyOrderPolicy { get; set; }
 
-		public static EmpireReadyOrderPolicy EmpireReadyOrderPolicy;
+		public static ControlledByHumanBinding ControlledByHumanBindingAfterStartup { get; set; }
+
+		public static long NumberOfTicksBeforeSendEmpireReadyOrder { get; set; }
 
 		public static bool PreventRetreat { get; private set; }
 
@@ -20,7 +22,5 @@ namespace Cyrotor.Mercury.AI
 		{
 			Preferences.PreventAutoResolve = value;
 		}
-
-		public static long NumberOfTicksBeforeSendEmpireReadyOrder;
 	}
 }

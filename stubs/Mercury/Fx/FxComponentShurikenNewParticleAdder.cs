@@ -1,27 +1,55 @@
-// Stand-in for the game's effects FxComponentShurikenNewParticleAdder.
+// Stand-in for the effects system's particle adder; nothing renders, companions and added particles are kept count of.
+using System.Collections.Generic;
 using Cyrotor.Graphics.Fx;
+using Cyrotor.Graphics.Tools;
 
 namespace Cyrotor.Mercury.Fx
 {
-	public class FxComponentShurikenNewParticleAdder : Cyrotor.Graphics.Fx.FxComponentCPUParticleAdder<CPUShurikenNewParticle>
+	public class FxComponentShurikenNewParticleAdder : FxComponentCPUParticleAdder<CPUShurikenNewParticle>
 	{
-		public Cyrotor.Graphics.Fx.IFxManager HxFxSystem;
+		private readonly List<IShurikenNewParticleAdderCompanion> companions = new List<IShurikenNewParticleAdderCompanion>();
 
-		public void AddCPUParticle(ref Cyrotor.Mercury.Fx.CPUShurikenNewParticle arg0)
+		private uint lastParticleUniqueId;
+
+		public IFxManager HxFxSystem { get; set; }
+
+		public IReadOnlyList<IShurikenNewParticleAdderCompanion> Companions
 		{
+			get
+			{
+				return this.companions;
+			}
 		}
 
-		public dynamic GetNewParticleUniqueId()
+		public uint GetNewParticleUniqueId()
 		{
-			return default;
+			this.lastParticleUniqueId++;
+			if (this.lastParticleUniqueId == 0)
+			{
+				this.lastParticleUniqueId = 1;
+			}
+			return this.lastParticleUniqueId;
 		}
 
-		public void Register(Cyrotor.Mercury.Fx.IShurikenNewParticleAdderCompanion arg0)
+		public void Register(IShurikenNewParticleAdderCompanion companion)
 		{
+			if (!this.companions.Contains(companion))
+			{
+				this.companions.Add(companion);
+			}
+			if (companion is IInplaceLinkedListContent<IShurikenNewParticleAdderCompanion> content)
+			{
+				content.InList = true;
+			}
 		}
 
-		public void Unregister(Cyrotor.Mercury.Fx.IShurikenNewParticleAdderCompanion arg0)
+		public void Unregister(IShurikenNewParticleAdderCompanion companion)
 		{
+			this.companions.Remove(companion);
+			if (companion is IInplaceLinkedListContent<IShurikenNewParticleAdderCompanion> content)
+			{
+				content.InList = false;
+			}
 		}
 	}
 }

@@ -6,11 +6,11 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct DiplomaticMoralInfo
 	{
-		public object DefaultMoral;
+		public int DefaultMoral;
 
 		public bool IsDefaultMoralActive;
 
-		public object MaxMoral;
+		public int MaxMoral;
 
 		public int Moral;
 

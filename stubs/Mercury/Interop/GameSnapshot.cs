@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class GameSnapshot : Snapshot<GameSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
 			public object ArmyGoToActionInfo;
 
@@ -26,7 +26,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public object DioceseInfo;
 
-			public Cyrotor.Mercury.Interop.DistrictInfo[] DistrictInfo;
+			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.DistrictInfo> DistrictInfo;
 
 			public Cyrotor.Mercury.Interop.EmpireInfo[] EmpireInfo;
 
@@ -134,17 +134,17 @@ namespace Cyrotor.Mercury.Interop
 
 			public object ReligionInfo;
 
-			public Cyrotor.Mercury.Interop.SettlementInfo[] SettlementInfo;
+			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.SettlementInfo> SettlementInfo;
 
 			public Cyrotor.Mercury.Interop.SiegeInfo[] SiegeInfo;
 
-			public Cyrotor.Mercury.Interop.SquadronInfo[] SquadronInfo;
+			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.SquadronInfo> SquadronInfo;
 
 			public Cyrotor.Mercury.Interop.SquadronUnitInfo[] SquadronUnitInfo;
 
 			public int StartingEraIndex;
 
-			public Cyrotor.Mercury.Interop.TerritoryInfo[] TerritoryInfo;
+			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.TerritoryInfo> TerritoryInfo;
 
 			public Cyrotor.StaticString TimelineDefinitionName;
 

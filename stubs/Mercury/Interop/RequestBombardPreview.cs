@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial struct RequestBombardPreview
+	public partial class RequestBombardPreview : Request
 	{
 		public object AntiAirSources;
 

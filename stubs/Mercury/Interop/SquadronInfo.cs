@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial struct SquadronInfo
+	public partial struct SquadronInfo : IInfoWithSimulationEntityGUID
 	{
 		public int[] AirUnitIndexes;
 
@@ -12,15 +12,15 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.AwakeState AwakeState;
 
-		public Cyrotor.Mercury.FixedPoint CombatStrength;
+		public Cyrotor.FixedPoint CombatStrength;
 
 		public int EmpireIndex;
 
 		public Cyrotor.Mercury.Interop.EntityNameInfo EntityName;
 
-		public Cyrotor.Mercury.FixedPoint HealthRatio;
+		public Cyrotor.FixedPoint HealthRatio;
 
-		public Cyrotor.Mercury.FixedPoint HealthRegen;
+		public Cyrotor.FixedPoint HealthRegen;
 
 		public bool IsInAction;
 
@@ -32,19 +32,19 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID LeaderUnitGUID;
 
-		public Cyrotor.Mercury.FixedPoint MovementRatio;
+		public Cyrotor.FixedPoint MovementRatio;
 
 		public int NumberOfUnits;
 
 		public int PoolAllocationIndex;
 
-		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID { get; set; }
 
 		public int TerritoryIndex;
 
 		public int TileIndex;
 
-		public Cyrotor.Mercury.FixedPoint Upkeep;
+		public Cyrotor.FixedPoint Upkeep;
 
 	}
 }

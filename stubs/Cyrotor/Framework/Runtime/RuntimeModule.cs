@@ -24,6 +24,10 @@ namespace Cyrotor.Framework.Runtime
 		public string Homepage;
 
 		public string Version;
+
+		public string GUID;
+
+		public string Tags;
 	}
 
 	public class RuntimeModuleInfo
@@ -32,7 +36,9 @@ namespace Cyrotor.Framework.Runtime
 
 		public RuntimeModule RuntimeModule { get; private set; }
 
-		public string File { get; set; }
+		public System.IO.FileInfo File { get; set; }
+
+		public uint CRC32 { get; set; }
 
 		public static RuntimeModuleInfo CreateInstance(RuntimeModule runtimeModule)
 		{

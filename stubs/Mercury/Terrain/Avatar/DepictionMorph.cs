@@ -1,4 +1,4 @@
-// Stand-in for the terrain renderer's avatar DepictionMorph.
+// Stand-in for the terrain renderer's avatar morph slots.
 namespace Cyrotor.Mercury.Terrain.Avatar
 {
 	public enum DepictionMorph
