@@ -25,6 +25,10 @@ namespace Cyrotor.Framework.Storage.LocalDrive
 
 		public static string GetContainerPath(StorageContainerInfo info)
 		{
+			if (LocalDriveStorageContainer.TryGetContainerPath(info.Name, info.Category, out string registered))
+			{
+				return registered;
+			}
 			string root = LocalDriveStorageManager.Directory;
 			if (!string.IsNullOrEmpty(info.Category))
 			{
