@@ -1,0 +1,14 @@
+// Stand-in for the framework's state share transaction service: a game started from a shared state.
+namespace Cyrotor.Framework.StateShare
+{
+	public interface IStateShareTransactionService : IService
+	{
+		bool HasStartupBuffer { get; }
+
+		bool HasStartupGameStateSucceeded { get; }
+
+		byte[] GetStartupBuffer();
+
+		void InvalidateStartupBuffer();
+	}
+}
