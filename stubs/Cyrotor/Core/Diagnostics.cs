@@ -7,6 +7,19 @@ namespace Cyrotor
 	{
 		public static event Action<LogMessage> MessageLogged;
 
+		public static class LogLevelColor
+		{
+			public static readonly UnityEngine.Color Debug = new UnityEngine.Color(0.6f, 0.6f, 0.6f, 1f);
+
+			public static readonly UnityEngine.Color Info = new UnityEngine.Color(1f, 1f, 1f, 1f);
+
+			public static readonly UnityEngine.Color Warning = new UnityEngine.Color(1f, 0.8f, 0f, 1f);
+
+			public static readonly UnityEngine.Color Error = new UnityEngine.Color(1f, 0.3f, 0.3f, 1f);
+
+			public static readonly UnityEngine.Color Critical = new UnityEngine.Color(1f, 0f, 1f, 1f);
+		}
+
 		public static void Log(string format, params object[] args)
 		{
 			Diagnostics.Write(LogLevel.Info, Diagnostics.Format(format, args), null);
