@@ -148,6 +148,11 @@ namespace Cyrotor.IO
 			this.writer.Write(value);
 		}
 
+		public void Write(byte[] value, CompressionMode compressionMode)
+		{
+			this.Write(value);
+		}
+
 		public void Write(byte[] value, int index, int count)
 		{
 			this.writer.Write(value, index, count);

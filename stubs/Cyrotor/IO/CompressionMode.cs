@@ -1,0 +1,9 @@
+// Stand-in for the framework's stream compression modes.
+namespace Cyrotor.IO
+{
+	public enum CompressionMode
+	{
+		None,
+		Lz4
+	}
+}
