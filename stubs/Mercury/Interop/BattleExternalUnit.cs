@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial struct BattleExternalUnit
+	public partial struct BattleExternalUnit : IInfoWithSimulationEntityGUID
 	{
 		public Cyrotor.FixedPoint BaseStrength;
 
@@ -17,6 +17,14 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Interop.EntityStatusSummary EntityStatusSummary;
 
 		public Cyrotor.FixedPoint HealthRatio;
+
+		Cyrotor.Mercury.Simulation.SimulationEntityGUID IInfoWithSimulationEntityGUID.SimulationEntityGUID
+		{
+			get
+			{
+				return this.UnitGuid;
+			}
+		}
 
 		public int LeaderPriority;
 

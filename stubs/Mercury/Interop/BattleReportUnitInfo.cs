@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial struct BattleReportUnitInfo
+	public partial struct BattleReportUnitInfo : IInfoWithSimulationEntityGUID
 	{
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID ArmyGuid;
 
@@ -35,6 +35,14 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.FixedPoint HealthMax;
 
 		public Cyrotor.FixedPoint HealthRatio;
+
+		Cyrotor.Mercury.Simulation.SimulationEntityGUID IInfoWithSimulationEntityGUID.SimulationEntityGUID
+		{
+			get
+			{
+				return this.UnitGuid;
+			}
+		}
 
 		public bool IsBreachUnit;
 

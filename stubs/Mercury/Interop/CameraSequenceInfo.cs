@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct CameraSequenceInfo
 	{
-		public object CameraSequence;
+		public Cyrotor.Mercury.Interop.CameraSequenceType CameraSequence;
 
 		public object CameraSequenceAdditionalDatas;
 

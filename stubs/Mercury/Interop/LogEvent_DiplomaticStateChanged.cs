@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class LogEvent_DiplomaticStateChanged
+	public partial struct LogEvent_DiplomaticStateChanged : Timelapse.IEnumarable
 	{
 		public int EmpireIndex;
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial struct LogEvent_DistrictInfo
+	public partial struct LogEvent_DistrictInfo : Timelapse.IEnumarable
 	{
 		public Cyrotor.StaticString DistrictDefinitionName;
 

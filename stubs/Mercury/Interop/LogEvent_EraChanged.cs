@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class LogEvent_EraChanged
+	public partial struct LogEvent_EraChanged : Timelapse.IEnumarable
 	{
 		public int EmpireIndex;
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class LogEvent_EraStarEarned
+	public partial struct LogEvent_EraStarEarned : Timelapse.IEnumarable
 	{
 		public int EmpireIndex;
 

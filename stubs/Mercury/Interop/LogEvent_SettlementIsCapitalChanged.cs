@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class LogEvent_SettlementIsCapitalChanged
+	public partial struct LogEvent_SettlementIsCapitalChanged : Timelapse.IEnumarable
 	{
 		public bool IsCapital;
 

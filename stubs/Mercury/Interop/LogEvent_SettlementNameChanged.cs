@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class LogEvent_SettlementNameChanged
+	public partial struct LogEvent_SettlementNameChanged : Timelapse.IEnumarable
 	{
 		public int Name;
 

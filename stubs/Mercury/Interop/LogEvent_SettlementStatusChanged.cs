@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class LogEvent_SettlementStatusChanged
+	public partial struct LogEvent_SettlementStatusChanged : Timelapse.IEnumarable
 	{
 		public int EmpireIndex;
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class LogEvent_TerritoryOwnerChanged
+	public partial struct LogEvent_TerritoryOwnerChanged : Timelapse.IEnumarable
 	{
 		public int EmpireIndex;
 

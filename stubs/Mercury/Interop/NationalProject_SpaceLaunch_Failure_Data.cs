@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class NationalProject_SpaceLaunch_Failure_Data
 	{
-		public object SpaceLaunchProbabilityState;
+		public Cyrotor.Mercury.Interop.SpaceLauchProbabilityStates SpaceLaunchProbabilityState;
 
 		public object TileIndex;
 

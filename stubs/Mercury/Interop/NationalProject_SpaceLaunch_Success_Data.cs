@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public bool NotFirstSuccess;
 
-		public object SpaceLaunchProbabilityState;
+		public Cyrotor.Mercury.Interop.SpaceLauchProbabilityStates SpaceLaunchProbabilityState;
 
 		public object TileIndex;
 

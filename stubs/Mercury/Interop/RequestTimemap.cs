@@ -14,21 +14,21 @@ namespace Cyrotor.Mercury.Interop
 
 		public int FromTurn;
 
-		public object TimelapseForLogEventOfType_DiplomaticStateChanged;
+		public Cyrotor.Mercury.Interop.Timelapse<Cyrotor.Mercury.Interop.LogEvent_DiplomaticStateChanged> TimelapseForLogEventOfType_DiplomaticStateChanged;
 
-		public object TimelapseForLogEventOfType_DistrictInfo;
+		public Cyrotor.Mercury.Interop.Timelapse<Cyrotor.Mercury.Interop.LogEvent_DistrictInfo> TimelapseForLogEventOfType_DistrictInfo;
 
-		public object TimelapseForLogEventOfType_EraStarEarned;
+		public Cyrotor.Mercury.Interop.Timelapse<Cyrotor.Mercury.Interop.LogEvent_EraStarEarned> TimelapseForLogEventOfType_EraStarEarned;
 
-		public object TimelapseForLogEventOfType_FactionChanged;
+		public Cyrotor.Mercury.Interop.Timelapse<Cyrotor.Mercury.Interop.LogEvent_FactionChanged> TimelapseForLogEventOfType_FactionChanged;
 
-		public object TimelapseForLogEventOfType_SettlementIsCapitalChanged;
+		public Cyrotor.Mercury.Interop.Timelapse<Cyrotor.Mercury.Interop.LogEvent_SettlementIsCapitalChanged> TimelapseForLogEventOfType_SettlementIsCapitalChanged;
 
-		public object TimelapseForLogEventOfType_SettlementNameChanged;
+		public Cyrotor.Mercury.Interop.Timelapse<Cyrotor.Mercury.Interop.LogEvent_SettlementNameChanged> TimelapseForLogEventOfType_SettlementNameChanged;
 
-		public object TimelapseForLogEventOfType_SettlementStatusChanged;
+		public Cyrotor.Mercury.Interop.Timelapse<Cyrotor.Mercury.Interop.LogEvent_SettlementStatusChanged> TimelapseForLogEventOfType_SettlementStatusChanged;
 
-		public object TimelapseForLogEventOfType_TerritoryOwnerChanged;
+		public Cyrotor.Mercury.Interop.Timelapse<Cyrotor.Mercury.Interop.LogEvent_TerritoryOwnerChanged> TimelapseForLogEventOfType_TerritoryOwnerChanged;
 
 		public int ToTurnInclusive;
 
