@@ -857,7 +857,7 @@ namespace Cyrotor.Mercury.Presentation
 			// If the machine is already running, the error is logged and the method returns. The
 			// new AnimationMetaState and tags have already been stored by then, and uponCompletion
 			// is not invoked.
-			if (!MetaStateFSM.Start(id, resetVariables: true, subPawns ?? SubPawns, uponCompletion, false))
+			if (!MetaStateFSM.Start(id, true, subPawns ?? SubPawns, uponCompletion, false))
 			{
 				Diagnostics.LogError($"MetaStateFSM {animationMetaState} -> {state} already running at step #{MetaStateFSM.GetStepIndex()} for {this}.");
 				return;
@@ -1022,7 +1022,7 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				Diagnostics.LogError("Is it a normal case?");
 			}
-			else if (list.Count == 0 || (flag && fightData.IsAnyFightInProgressWithCompletePair()))
+			else if (list.Count == 0 || (flag && fightData.IsAnyFightInProgressWithCompletePair(false)))
 			{
 				float num = ((presentationBattleUnit.BattleGroupRole == BattleGroupRoleType.Defender) ? fightData.DefenderPawnsToKillInitial : fightData.AttackerPawnsToKillInitial);
 				// The chance is split across the side's initial kill count. For example,
@@ -1132,7 +1132,7 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				RecordAnimationEvent(AnimationEventType.SetSubState, fighting);
 			}
-			FightingFSM.Start(fighting, SubPawns, uponCompletion, delay, mandatoryDelay: true);
+			FightingFSM.Start(fighting, SubPawns, uponCompletion, delay, true);
 			// During a teleport-to-idle blend the Fighting bool is also written directly, so the
 			// animators pick it up without waiting for the machine's step.
 			if (idleAnimationTeleportTimer > 0f && FightingFSM.IsRunning)
@@ -1670,10 +1670,10 @@ namespace Cyrotor.Mercury.Presentation
 		{
 			MetaStateFSM = new MetaStateAnimationStateMachine(metaStateVariables, VariableType.Bool, null, this, PawnAnimationCapability.Idle);
 			ProtectFSM = new ProtectAnimationStateMachine(AnimationVariableNames.ChoiceProtect, VariableType.Int, protectIDPairs, this, PawnAnimationCapability.Protect);
-			DeathFSM = new SimpleAnimationStateMachine(AnimationVariableNames.Death, VariableType.Trigger, deathIDPairs, this, PawnAnimationCapability.Death, useTag: true, applyToAllPawns: true);
-			DeathAnyFSM = new DeathAnyAnimationStateMachine(AnimationVariableNames.DeathAny, VariableType.Trigger, deathAnyIDPairs, this, PawnAnimationCapability.Death, useTag: true, applyToAllPawns: true);
-			FightingFSM = new SimpleAnimationStateMachine(AnimationVariableNames.Fighting, VariableType.Bool, null, this, PawnAnimationCapability.None, useTag: false, applyToAllPawns: false);
-			ChargeFSM = new SimpleAnimationStateMachine(AnimationVariableNames.Charge, VariableType.Trigger, chargeIDPairs, this, PawnAnimationCapability.Charge, useTag: false, applyToAllPawns: false);
+			DeathFSM = new SimpleAnimationStateMachine(AnimationVariableNames.Death, VariableType.Trigger, deathIDPairs, this, PawnAnimationCapability.Death, true, true);
+			DeathAnyFSM = new DeathAnyAnimationStateMachine(AnimationVariableNames.DeathAny, VariableType.Trigger, deathAnyIDPairs, this, PawnAnimationCapability.Death, true, true);
+			FightingFSM = new SimpleAnimationStateMachine(AnimationVariableNames.Fighting, VariableType.Bool, null, this, PawnAnimationCapability.None, false, false);
+			ChargeFSM = new SimpleAnimationStateMachine(AnimationVariableNames.Charge, VariableType.Trigger, chargeIDPairs, this, PawnAnimationCapability.Charge, false, false);
 			AttackFSM = new AttackAnimationStateMachine(this, PawnAnimationCapability.None, false);
 			IdleAltFSM = new IdleAltAnimationStateMachine(AnimationVariableNames.IdleAlt, VariableType.Trigger, idleAltIDPairs, this, PawnAnimationCapability.IdleAlt);
 			RludsFSM = new RLUDSAnimationStateMachine(this, PawnAnimationCapability.None);
@@ -2079,7 +2079,7 @@ namespace Cyrotor.Mercury.Presentation
 			UpdateDoProtectWhenEnemyIsNear();
 		}
 
-		public void DoWaitForAnimationState(int id, PresentationSubPawn[] subPawns, int subPawnsCount, PawnActionComplete uponCompletion, PawnAnimationCapability requiredCapability, TagMatchType matchType = TagMatchType.CurrentState, bool allSubPawns = true, int loopIndex = -1)
+		public void DoWaitForAnimationState(int id, PresentationSubPawn[] subPawns, int subPawnsCount, PawnActionComplete uponCompletion, PawnAnimationCapability requiredCapability = (PawnAnimationCapability)0, TagMatchType matchType = TagMatchType.CurrentState, bool allSubPawns = true, int loopIndex = -1)
 		{
 			WaitForAnimationState waitInfo = new WaitForAnimationState(id, subPawns, subPawnsCount, uponCompletion, requiredCapability, matchType, allSubPawns, loopIndex);
 			// A state that has already been reached completes synchronously, without being queued
@@ -2096,7 +2096,7 @@ namespace Cyrotor.Mercury.Presentation
 			}
 		}
 
-		public void DoWaitForAnimationState(int id, PresentationSubPawn[] subPawns, PawnActionComplete uponCompletion, PawnAnimationCapability requiredCapability, TagMatchType matchType = TagMatchType.CurrentState, bool allSubPawns = true, int loopIndex = -1)
+		public void DoWaitForAnimationState(int id, PresentationSubPawn[] subPawns, PawnActionComplete uponCompletion, PawnAnimationCapability requiredCapability = (PawnAnimationCapability)0, TagMatchType matchType = TagMatchType.CurrentState, bool allSubPawns = true, int loopIndex = -1)
 		{
 			DoWaitForAnimationState(id, subPawns, subPawns.Length, uponCompletion, requiredCapability, matchType, allSubPawns, loopIndex);
 		}
@@ -2951,7 +2951,7 @@ namespace Cyrotor.Mercury.Presentation
 			}
 			else if (movement.UseDummyAngle)
 			{
-				Rotate rotate = new Rotate(Dummy.Transform.eulerAngles.y, movement.UseDummyAngle, movement.UseDelay, fastRotation: false, movement.Epsilon);
+				Rotate rotate = new Rotate(Dummy.Transform.eulerAngles.y, movement.UseDummyAngle, movement.UseDelay, false, movement.Epsilon);
 				DoRotate(ref rotate, uponCompletion);
 			}
 			else
@@ -2999,7 +2999,7 @@ namespace Cyrotor.Mercury.Presentation
 				}
 				if (UnitAudioModule.Instance != null)
 				{
-					playStopAudioEvent = UnitAudioModule.Instance.OnPawnMovementChanged(this, start: true);
+					playStopAudioEvent = UnitAudioModule.Instance.OnPawnMovementChanged(this, true);
 				}
 				return;
 			}
@@ -3010,7 +3010,7 @@ namespace Cyrotor.Mercury.Presentation
 			}
 			if (playStopAudioEvent && UnitAudioModule.Instance != null)
 			{
-				UnitAudioModule.Instance.OnPawnMovementChanged(this, start: false);
+				UnitAudioModule.Instance.OnPawnMovementChanged(this, false);
 				playStopAudioEvent = false;
 			}
 		}
@@ -4026,7 +4026,7 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				rotationTransformInfos = new RotationTransformInfo[1]
 				{
-					new RotationTransformInfo(Transform, isLHY: false, Vector2.zero)
+					new RotationTransformInfo(Transform, false, Vector2.zero)
 				};
 			}
 			FighterSubPawnsCount = FighterSubPawns.Length;

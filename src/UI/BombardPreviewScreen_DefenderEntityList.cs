@@ -1,12 +1,12 @@
+using Cyrotor.Mercury.UI.Helpers;
 namespace Cyrotor.Mercury.UI
 {
 	using static Cyrotor.Mercury.UI.Utils;
 	using Cyrotor;
 	using Cyrotor.Mercury.Interop;
-	using Cyrotor.Mercury.Interop.RequestBombardPreview;
+	using static Cyrotor.Mercury.Interop.RequestBombardPreview;
 	using Cyrotor.Mercury.Data.UI;
 	using Cyrotor.Mercury.Simulation;
-	using Cyrotor.Mercury.UI.Helpers;
 	using Cyrotor.UI;
 	using Cyrotor.UI.Layouts;
 	using Cyrotor.UI.Renderers;

@@ -13,7 +13,6 @@ using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Session;
 using Cyrotor.Mercury.Terrain.Avatar;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.Utils;
 using Cyrotor.UI;
 using Cyrotor.UI.Components;
 using Cyrotor.UI.Extensions;
@@ -744,13 +743,13 @@ public class LobbySlot_SettingsPanel : UIPanel
 
     private LobbySlot lobbySlot;
     private SessionSlot sessionSlot;
-    private Session session;
+    private Cyrotor.Mercury.Session.Session session;
     private LobbyScreen lobbyScreen;
     private LobbyScreen_LobbySlotsPanel lobbySlotsPanel;
     private IPersonaDatabaseService personaDatabaseService;
     private bool isAISlot;
 
-    public void Bind(LobbySlot lobbySlot, Session session)
+    public void Bind(LobbySlot lobbySlot, Cyrotor.Mercury.Session.Session session)
     {
         this.lobbySlot = lobbySlot;
         sessionSlot = lobbySlot.SessionSlot;

@@ -4,7 +4,6 @@ using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.Utils;
 using UnityEngine;
 
 namespace Cyrotor.Mercury.UI
@@ -37,7 +36,7 @@ namespace Cyrotor.Mercury.UI
 			base.OnPresentationShuttingDown();
 		}
 
-		public override void OnCursorChange(Cursor cursor)
+		public override void OnCursorChange(Cyrotor.Mercury.Presentation.Cursor cursor)
 		{
 			base.OnCursorChange(cursor);
 			DirtyfyForceData();

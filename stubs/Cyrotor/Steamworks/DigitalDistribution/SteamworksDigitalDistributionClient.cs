@@ -1,12 +1,13 @@
-// Stand-in for the store SDK's digital distribution client; the store client is not running here, nothing is owned and no lobby can be reached.
+// Stand-in for the store SDK's digital distribution client; the store client is not running here: nothing is owned, a purchase opens nothing and is never paid, no lobby can be reached.
 using System;
+using System.Collections;
 using Cyrotor.Framework;
 using Cyrotor.Framework.DigitalDistribution;
 using Cyrotor.Framework.Networking;
 
 namespace Cyrotor.Steamworks.DigitalDistribution
 {
-	public class SteamworksDigitalDistributionClient : Manager, IDigitalDistributionClient, IDigitalDistributionService
+	public class SteamworksDigitalDistributionClient : Manager, IDigitalDistributionClient, IDigitalDistributionService, IDownloadableContentService
 	{
 		public const string UnavailableMessage = "The store client is not running.";
 
@@ -18,6 +19,35 @@ namespace Cyrotor.Steamworks.DigitalDistribution
 		public AsyncOperation<NetworkIdentifier> TranslateSteamIDLobby(ulong steamIDLobby)
 		{
 			return new AsyncOperation<NetworkIdentifier>(new InvalidOperationException(SteamworksDigitalDistributionClient.UnavailableMessage));
+		}
+
+		protected override IEnumerator DoBindServices()
+		{
+			yield return base.DoBindServices();
+			Services.AddService<IDigitalDistributionService>(this);
+			Services.AddService<IDownloadableContentService>(this);
+		}
+
+		public bool IsInstalled(int number)
+		{
+			return false;
+		}
+
+		public bool IsSubscribed(DownloadableContentIdentifier identifier)
+		{
+			return false;
+		}
+
+		public void AddAccessibility(DownloadableContentIdentifier identifier, DownloadableContentAccessibility accessibility)
+		{
+		}
+
+		public void RemoveAccessibility(DownloadableContentIdentifier identifier, DownloadableContentAccessibility accessibility)
+		{
+		}
+
+		public void OpenPurchaseOverlay(DownloadableContentIdentifier identifier)
+		{
 		}
 	}
 }

@@ -1,12 +1,16 @@
 // Stand-in for the game's data CameraSequenceAction_ActionWithPrerequisite.
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class CameraSequenceAction_ActionWithPrerequisite
+	public class CameraSequenceAction_ActionWithPrerequisite : Cyrotor.Mercury.Data.CameraSequenceAction
 	{
 		[System.Flags]
 		public enum ActionPrerequisites
 		{
 			None = 0,
 		}
+
+		public Cyrotor.Mercury.Data.CameraSequenceAction Action;
+		public Cyrotor.Mercury.Data.Simulation.CameraSequenceAction_ActionWithPrerequisite.ActionPrerequisites ActionPrerequisite;
+		public string NarratorEntryName;
 	}
 }

@@ -3,7 +3,8 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class LuxuryResourceDefinition : DatatableElement
+	public class LuxuryResourceDefinition : ResourceDefinition
 	{
+		public int ResourceType;
 	}
 }

@@ -5,5 +5,10 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class ResourceDefinition : DatatableElement
 	{
+		public dynamic EraDefinition;
+		public Cyrotor.Mercury.Data.Simulation.ResourceType ResourceType;
+
+		public int EraOfApparition;
+		public Cyrotor.Framework.DatatableElementReference EraReference;
 	}
 }

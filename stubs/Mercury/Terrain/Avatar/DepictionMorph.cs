@@ -1,7 +1,13 @@
-// Stand-in for the game's terrain renderer DepictionMorph.
+// Stand-in for the terrain renderer's avatar morph slots.
 namespace Cyrotor.Mercury.Terrain.Avatar
 {
-	public class DepictionMorph
+	public enum DepictionMorph
 	{
+		FullBodyMorph = 0,
+		Face = 1,
+		Eyes = 2,
+		Nose = 3,
+		Mouth = 4,
+		Count = 5,
 	}
 }

@@ -1,0 +1,14 @@
+// Stand-in for the game's data DiplomaticLogEntry.
+namespace Cyrotor.Mercury.Data.AI
+{
+	public struct DiplomaticLogEntry
+	{
+		public Cyrotor.Mercury.Data.Simulation.DiplomaticAction DiplomaticParameter;
+		public int InfluenceType;
+		public int InitiatorEmpireIndex;
+		public int InitiatorMoralDelta;
+		public dynamic LogEntryType;
+		public Cyrotor.Mercury.Data.Simulation.TreatyType SecondaryParameter;
+		public int TurnNumber;
+	}
+}

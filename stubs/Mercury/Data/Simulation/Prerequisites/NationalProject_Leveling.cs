@@ -1,0 +1,9 @@
+// Stand-in for the game's data NationalProject_Leveling.
+namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
+{
+	public class NationalProject_Leveling
+	{
+		public dynamic EffectByLevels;
+		public Cyrotor.Mercury.Data.Simulation.Prerequisites.SimulationEventEffect_UnlockConstructible RepeatingEffect;
+	}
+}
