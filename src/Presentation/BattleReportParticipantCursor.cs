@@ -74,11 +74,11 @@ namespace Cyrotor.Mercury.Presentation
 		{
 			if (!this.battle.IsBattleStateValidForSelection)
 			{
-				PresentationCursorController.ChangeToDefaultCursor(silent: true);
+				Presentation.PresentationCursorController.ChangeToDefaultCursor(true);
 			}
 			else
 			{
-				PresentationCursorController.ChangeToBattleReportCursor(this.BattleGuid);
+				Presentation.PresentationCursorController.ChangeToBattleReportCursor(this.BattleGuid);
 			}
 		}
 

@@ -349,8 +349,8 @@ namespace Cyrotor.Mercury.Presentation
 
                         if (attackerKillsDefender || defenderKillsAttacker)
                         {
-                            pawnPair.FatalitiesFlag |= attackerKillsDefender ? PawnPair.PawnPairFatalityFlag.AttackerKillsDefender : PawnPair.PawnPairFatalityFlag.None;
-                            pawnPair.FatalitiesFlag |= defenderKillsAttacker ? PawnPair.PawnPairFatalityFlag.DefenderKillsAttacker : PawnPair.PawnPairFatalityFlag.None;
+                            pawnPair.FatalitiesFlag |= attackerKillsDefender ? PawnPair.PawnPairFatalityFlag.Defender : PawnPair.PawnPairFatalityFlag.None;
+                            pawnPair.FatalitiesFlag |= defenderKillsAttacker ? PawnPair.PawnPairFatalityFlag.Attacker : PawnPair.PawnPairFatalityFlag.None;
                         }
                         else
                         {
@@ -514,11 +514,11 @@ namespace Cyrotor.Mercury.Presentation
                     // attack idle instead of blending there.
                     if (doTeleport)
                     {
-                        defenderPawn.AttackFSM.TeleportToAttackIdle();
+                        defenderPawn.AttackFSM.TeleportToAttackIdle(0f);
                     }
                     else
                     {
-                        defenderPawn.AttackFSM.Start();
+                        defenderPawn.AttackFSM.Start(0, true, false, false);
                     }
                 }
             }
@@ -542,7 +542,7 @@ namespace Cyrotor.Mercury.Presentation
                 defenderPawn.SetAnimationSubState(true, false);
 
                 // No need to check if CanDefenderPawnReceiveCharge to teleport the animation
-                defenderPawn.TeleportToIdleAnimation();
+                defenderPawn.TeleportToIdleAnimation(0f);
             }
 
             // The new charge path is set up before any waits are queued. The wait and charge
@@ -809,7 +809,7 @@ namespace Cyrotor.Mercury.Presentation
                 }
                 else if (!waitForAttackerMove)
                 {
-                    pawnWaitType &= ~PawnActionMeleeStartFight.PawnWaitType.WaitAttackerMoveEnd;
+                    pawnWaitType &= ~PawnActionMeleeStartFight.PawnWaitType.WaitMovementEnd;
                 }
                 else if (dontWaitForMoveToIdle)
                 {

@@ -3,5 +3,10 @@ namespace Cyrotor.Mercury.Data
 {
 	public class CameraSequenceAction
 	{
+		public bool Active;
+		public bool GlobalRestrictionOverride;
+		public dynamic PlayRestriction;
+
+		public float Duration;
 	}
 }

@@ -1,7 +1,20 @@
 // Stand-in for the game's data CameraSequenceAction_Display.
 namespace Cyrotor.Mercury.Data
 {
-	public struct CameraSequenceAction_Display
+	public class CameraSequenceAction_Display : Cyrotor.Mercury.Data.CameraSequenceAction
 	{
+		public enum DisplayType
+		{
+			None = 0,
+			Frontier = 1,
+			Grid = 2,
+			Resources = 3,
+			Feedbacks = 4,
+			HexagonIcons = 5,
+			FogOfWar = 6,
+		}
+
+		public dynamic Displays;
+		public bool RestoreAtEnd;
 	}
 }

@@ -10,11 +10,11 @@ namespace Cyrotor.Mercury.Interop
 
 		public int AirStrikeTileIndex;
 
-		public object Direction;
+		public Cyrotor.Hexagon.Direction Direction;
 
 		public int EmpireIndex;
 
-		public object MainEntityGUID;
+		public int MainEntityGUID;
 
 		public object Print()
 		{

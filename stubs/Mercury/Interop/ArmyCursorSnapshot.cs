@@ -6,21 +6,31 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class ArmyCursorSnapshot : Snapshot<ArmyCursorSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
 			public Cyrotor.Mercury.Interop.ArmyActionInfo[] ArmyActions;
 
+			public int ArmyInfoIndex;
+
 			public int ArmyMissionIndex;
+
+			public bool AutoExplore;
+
+			public Cyrotor.Mercury.Interop.AwakeState AwakeState;
 
 			public bool CanCreateCampInPlace;
 
-			public object CombatStrength;
+			public Cyrotor.FixedPoint CombatStrength;
+
+			public Cyrotor.Mercury.Interop.ArmyCutForestActionInfo CutForestInfo;
 
 			public int EmpireIndex;
 
 			public Cyrotor.Mercury.Simulation.SimulationEntityGUID EntityGUID;
 
-			public object EntityName;
+			public int EntityName;
+
+			public Cyrotor.Mercury.Simulation.ArmyFlags Flags;
 
 			public object FocusState;
 
@@ -31,13 +41,13 @@ namespace Cyrotor.Mercury.Interop
 
 			public int GoToActionInfoIndex;
 
-			public Cyrotor.Mercury.FixedPoint GrowthLimit;
+			public Cyrotor.FixedPoint GrowthLimit;
 
-			public Cyrotor.Mercury.FixedPoint GrowthStock;
+			public Cyrotor.FixedPoint GrowthStock;
 
-			public Cyrotor.Mercury.FixedPoint GrowthStockFlooredInPercent;
+			public Cyrotor.FixedPoint GrowthStockFlooredInPercent;
 
-			public Cyrotor.Mercury.FixedPoint HealthRatio;
+			public Cyrotor.FixedPoint HealthRatio;
 
 			public int IndexOfUnitInfo(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0)
 		{
@@ -46,19 +56,29 @@ namespace Cyrotor.Mercury.Interop
 
 			public object InvisibilityAvailability;
 
+			public bool IsLocked;
+
 			public bool IsNomadic;
 
-			public object LeaderUnitDefinitionName;
+			public object LandSpeed;
 
-			public float MercenaryDurationInTurns;
+			public Cyrotor.Mercury.Simulation.SimulationEntityGUID LastArmyToFocus;
+
+			public Cyrotor.StaticString LeaderUnitDefinitionName;
+
+			public Cyrotor.FixedPoint MercenaryDurationInTurns;
 
 			public int MercenaryIndex;
 
-			public object MovementRatio;
+			public Cyrotor.FixedPoint MovementRatio;
 
-			public object NavalTransportDefinitionName;
+			public object NavalSpeed;
+
+			public Cyrotor.StaticString NavalTransportDefinitionName;
 
 			public int NumberOfUnits;
+
+			public object RansackInfoIndex;
 
 			public Cyrotor.Mercury.Interop.EntityStatusSummary StatusSummary;
 
@@ -66,13 +86,21 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.Mercury.Interop.UnitInfo[] UnitInfo;
 
-			public object Upkeep;
+			public Cyrotor.FixedPoint Upkeep;
 
+		}
+
+		public void AcknowledgeFocus()
+		{
 		}
 
 		public static object Flags;
 
 		public static object Snapshot;
+
+		public void Start(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0, Cyrotor.Mercury.Simulation.SimulationEntityGUID[] arg1, int arg2)
+		{
+		}
 
 	}
 }

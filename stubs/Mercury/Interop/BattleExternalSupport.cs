@@ -10,13 +10,13 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.ArmyActionInfo BombardAction;
 
-		public object CombatStrength;
+		public Cyrotor.FixedPoint CombatStrength;
 
-		public object EmpireIndex;
+		public int EmpireIndex;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID EntityGuid;
 
-		public object EntityName;
+		public string EntityName;
 
 		public int GetUnitIndex(object arg0)
 		{
@@ -36,7 +36,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.BattleExternalUnit[] Units;
 
-		public object Upkeep;
+		public Cyrotor.FixedPoint Upkeep;
 
 	}
 }

@@ -8,17 +8,17 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Interop.BattleGroupRoleType BattleGroupRole;
 
-		public object BattlePreviewUnitDirections;
+		public Cyrotor.Hexagon.Direction BattlePreviewUnitDirections;
 
 		public object BattlePreviewUnitInfos;
 
-		public Cyrotor.Mercury.FixedPoint CombatStrength;
+		public Cyrotor.FixedPoint CombatStrength;
 
 		public Cyrotor.Mercury.Interop.CustomTileIndexArea DeploymentArea;
 
 		public int EmpireIndex;
 
-		public object MainArmyInfoIndex;
+		public int MainArmyInfoIndex;
 
 		public int[] ReinforcementArmyInfoIndexes;
 

@@ -8,6 +8,8 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Interop.BattleReportGroupInfo Attacker;
 
+		public int AttackerEmpireIndex;
+
 		public object AttackerTileIndex;
 
 		public int BattleActionCount;
@@ -18,19 +20,21 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.BattleReportGroupInfo Defender;
 
+		public int DefenderEmpireIndex;
+
 		public object DefenderTileIndex;
 
-		public static object GroupModifierAdditionalDataMask;
+		public static int GroupModifierAdditionalDataMask;
 
-		public static object GroupRoleAdditionalDataMask;
+		public static int GroupRoleAdditionalDataMask;
 
 		public bool HasBeenAutoResolve;
 
 		public int SiegeInfoIndex;
 
-		public object SimulationBattleState;
+		public Cyrotor.Mercury.Interop.SimulationActorBattle SimulationBattleState;
 
-		public object Timer;
+		public Cyrotor.Stopwatch Timer;
 
 	}
 }

@@ -10,31 +10,31 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool AtSea;
 
-		public Cyrotor.Mercury.FixedPoint AttackDamage;
+		public Cyrotor.FixedPoint AttackDamage;
 
 		public int AttackRange;
 
-		public Cyrotor.Mercury.FixedPoint BaseStrength;
+		public Cyrotor.FixedPoint BaseStrength;
 
 		public object BattleEntityDefinitionName;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID BattleUnitGuid;
 
-		public object BattleUnitState;
+		public Cyrotor.Mercury.Simulation.BattleUnitState BattleUnitState;
 
 		public bool CanAttack;
 
 		public bool CanMove;
 
-		public Cyrotor.Mercury.FixedPoint CombatStrength;
+		public Cyrotor.FixedPoint CombatStrength;
 
 		public int EmpireIndex;
 
 		public Cyrotor.Mercury.Interop.EntityNameInfo EntityName;
 
-		public Cyrotor.Mercury.FixedPoint HealthMax;
+		public Cyrotor.FixedPoint HealthMax;
 
-		public Cyrotor.Mercury.FixedPoint HealthRatio;
+		public Cyrotor.FixedPoint HealthRatio;
 
 		public bool IsBreachUnit;
 
@@ -66,19 +66,19 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.EntityStatusSummary StatusSummary;
 
-		public object UnitDefinitionName;
+		public Cyrotor.StaticString UnitDefinitionName;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID UnitGuid;
 
-		public object UnitNavalTransportDefinitionName;
+		public Cyrotor.StaticString UnitNavalTransportDefinitionName;
 
 		public Cyrotor.Mercury.WorldPosition UnstackWorldPosition;
 
-		public object Upkeep;
+		public Cyrotor.FixedPoint Upkeep;
 
 		public int VeterancyLevel;
 
-		public object VisualAffinityName;
+		public Cyrotor.StaticString VisualAffinityName;
 
 		public Cyrotor.Mercury.WorldPosition WorldPosition;
 

@@ -10,13 +10,13 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.EntityNameInfo EntityName;
 
-		public Cyrotor.Mercury.FixedPoint HealthRatioAfter;
+		public Cyrotor.FixedPoint HealthRatioAfter;
 
-		public Cyrotor.Mercury.FixedPoint HealthRatioBefore;
+		public Cyrotor.FixedPoint HealthRatioBefore;
 
 		public bool IsDead;
 
-		public object UnitDefinitionName;
+		public Cyrotor.StaticString UnitDefinitionName;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID UnitGUID;
 

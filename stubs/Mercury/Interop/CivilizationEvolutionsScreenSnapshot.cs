@@ -6,11 +6,30 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class CivilizationEvolutionsScreenSnapshot : Snapshot<CivilizationEvolutionsScreenSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
+		{
+			public bool TryFindLockingTechnology(Cyrotor.Mercury.Data.Simulation.ExtensionDistrictDefinition arg0, ref Cyrotor.StaticString arg1)
+		{
+			return default(bool);
+		}
+
+		}
+
+		public void Start(object arg0)
 		{
 		}
 
-		public static object ActivationFlags;
+		public void Stop(object arg0)
+		{
+		}
 
+
+		[Flags]
+		public enum ActivationFlags
+		{
+			None = 0,
+			EmpireScreen = 1 << 0,
+			Requested = 1 << 1,
+		}
 	}
 }

@@ -6,22 +6,22 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct CompetitiveDeedInfo
 	{
-		public bool CanBeWonBy(int arg0)
+		public bool CanBeWonBy(object arg0)
 		{
 			return default(bool);
 		}
 
-		public object CompetitiveDeedDefinitionName;
+		public Cyrotor.StaticString CompetitiveDeedDefinitionName;
 
-		public object DeedDefinitionName;
+		public int DeedDefinitionName;
 
 		public static object DeedType;
 
 		public int ElementIndex;
 
-		public object ElementName;
+		public Cyrotor.StaticString ElementName;
 
-		public Cyrotor.Mercury.FixedPoint FameReward;
+		public Cyrotor.FixedPoint FameReward;
 
 		public int FindWinningTurn(int arg0)
 		{

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct ConstructionInfo
 	{
-		public Cyrotor.Mercury.FixedPoint BuyoutCost;
+		public Cyrotor.FixedPoint BuyoutCost;
 
 		public bool CanAffordInfluenceBuyout;
 
@@ -27,7 +27,7 @@ namespace Cyrotor.Mercury.Interop
 			return default(Cyrotor.Mercury.Simulation.ConstructionFailureFlags);
 		}
 
-		public object ConstructibleDefinitionName;
+		public Cyrotor.StaticString ConstructibleDefinitionName;
 
 		public int ConstructionFrame;
 
@@ -35,9 +35,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public object FailureFlags;
 
-		public Cyrotor.Mercury.FixedPoint InfluenceBuyoutCost;
+		public Cyrotor.FixedPoint InfluenceBuyoutCost;
 
-		public object InitialVisualAffinityName;
+		public Cyrotor.StaticString InitialVisualAffinityName;
 
 		public bool IsAllocated;
 
@@ -49,27 +49,29 @@ namespace Cyrotor.Mercury.Interop
 
 		public int NumberOfProductionTurns;
 
+		public int NumberOfRemainingProductionTurn;
+
 		public int PoolAllocationIndex;
 
-		public object PopulationBuyoutCost;
+		public Cyrotor.FixedPoint PopulationBuyoutCost;
 
-		public Cyrotor.Mercury.FixedPoint PopulationCost;
+		public Cyrotor.FixedPoint PopulationCost;
 
-		public Cyrotor.Mercury.FixedPoint ProductionCost;
+		public Cyrotor.FixedPoint ProductionCost;
 
-		public object ProductionCostType;
+		public Cyrotor.Mercury.Data.Simulation.Costs.ProductionCostType ProductionCostType;
 
-		public object ProductionGainInPercent;
+		public Cyrotor.FixedPoint ProductionGainInPercent;
 
-		public Cyrotor.Mercury.FixedPoint ProductionInvested;
+		public Cyrotor.FixedPoint ProductionInvested;
 
-		public Cyrotor.Mercury.FixedPoint ProductionInvestedInPercent;
+		public Cyrotor.FixedPoint ProductionInvestedInPercent;
 
 		public ulong SettlementSimulationEntityGUID;
 
 		public int TileIndex;
 
-		public object VisualAffinityName;
+		public Cyrotor.StaticString VisualAffinityName;
 
 	}
 }

@@ -8,9 +8,11 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public object CulturalAffinityAction;
 
-		public object CultureAffinityActionCost;
+		public Cyrotor.FixedPoint CultureAffinityActionCost;
 
-		public object CultureAffinityCooldown;
+		public Cyrotor.FixedPoint CultureAffinityCooldown;
+
+		public bool IsCurrentlyActive;
 
 	}
 }

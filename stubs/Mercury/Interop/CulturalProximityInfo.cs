@@ -6,9 +6,9 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct CulturalProximityInfo
 	{
-		public object CulturalProximityDefinitionName;
+		public Cyrotor.StaticString CulturalProximityDefinitionName;
 
-		public Cyrotor.Mercury.FixedPoint Value;
+		public Cyrotor.FixedPoint Value;
 
 	}
 }

@@ -6,23 +6,23 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct DiplomaticActionInfo
 	{
-		public object Action;
+		public Cyrotor.Mercury.Data.Simulation.DiplomaticAction Action;
 
 		public System.Array Badges;
 
-		public Cyrotor.Mercury.FixedPoint CostForEmpire;
+		public Cyrotor.FixedPoint CostForEmpire;
 
-		public object DestinationAgreements;
+		public Cyrotor.Mercury.Interop.Agreements DestinationAgreements;
 
-		public object DestinationStateType;
+		public Cyrotor.Mercury.Data.Simulation.DiplomaticStateType DestinationStateType;
 
 		public Cyrotor.Mercury.Interop.DiplomaticActionFailureFlags DiplomaticActionFailureFlags;
 
-		public Cyrotor.Mercury.FixedPoint InfluenceCostForEmpire;
+		public Cyrotor.FixedPoint InfluenceCostForEmpire;
 
-		public Cyrotor.Mercury.FixedPoint MoralGain;
+		public Cyrotor.FixedPoint MoralGain;
 
-		public Cyrotor.Mercury.FixedPoint OtherEmpireMoralGain;
+		public Cyrotor.FixedPoint OtherEmpireMoralGain;
 
 	}
 }

@@ -6,7 +6,9 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct DiplomaticPropositionInfo
 	{
-		public object Bribe;
+		public Cyrotor.FixedPoint Bribe;
+
+		public int EmpireIndexWhoInitiated;
 
 		public int EmpireIndexWhoNeedToSign;
 

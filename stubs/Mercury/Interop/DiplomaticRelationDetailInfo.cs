@@ -8,17 +8,17 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Interop.DiplomaticActionInfo[] ActionInfo;
 
-		public object Agreements;
+		public Cyrotor.Mercury.Interop.Agreements Agreements;
 
 		public object CrisisInfo;
 
-		public object CurrentState;
+		public Cyrotor.Mercury.Data.Simulation.DiplomaticStateType CurrentState;
 
 		public object DiplomaticLogEntries;
 
 		public Cyrotor.Mercury.Interop.DiplomaticGrievanceActionInfo[] GrievanceActionInfo;
 
-		public object HighestAgreements;
+		public Cyrotor.Mercury.Interop.Agreements HighestAgreements;
 
 		public int IndexOfLocalAvailableGrievance(int arg0)
 		{
@@ -41,13 +41,17 @@ namespace Cyrotor.Mercury.Interop
 
 		public int LocalEmpireIndex;
 
+		public object LocalEmpireMoral;
+
 		public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.DiplomaticGrievanceInfo> LocalGrievanceInfo;
 
-		public Cyrotor.Mercury.FixedPoint LocalOnGoingDemandMoralGain;
+		public Cyrotor.FixedPoint LocalObsoleteDemandGain;
+
+		public Cyrotor.FixedPoint LocalOnGoingDemandMoralGain;
 
 		public Cyrotor.Mercury.Interop.OnGoingDemandCollection LocalOnGoingDemands;
 
-		public object LowestAgreements;
+		public Cyrotor.Mercury.Interop.Agreements LowestAgreements;
 
 		public Cyrotor.Mercury.Interop.AvailableGrievanceCollection OtherAvailableGrievances;
 
@@ -57,11 +61,21 @@ namespace Cyrotor.Mercury.Interop
 
 		public int OtherEmpireIndex;
 
+		public object OtherEmpireMoral;
+
 		public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.DiplomaticGrievanceInfo> OtherGrievanceInfo;
 
-		public Cyrotor.Mercury.FixedPoint OtherOnGoingDemandMoralGain;
+		public Cyrotor.FixedPoint OtherObsoleteDemandGain;
+
+		public Cyrotor.FixedPoint OtherOnGoingDemandMoralGain;
 
 		public Cyrotor.Mercury.Interop.OnGoingDemandCollection OtherOnGoingDemands;
+
+		public Cyrotor.Mercury.Interop.SurrenderProposition SurrenderProposition;
+
+		public int SurrenderPropositionIndex;
+
+		public object Transactions;
 
 		public Cyrotor.Mercury.Interop.TreatyInfo TreatyInfo;
 
@@ -69,7 +83,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.UpgradeAgreementProposition UpgradeAgreementProposition;
 
-		public object UpgradedAgreementsPerCategory;
+		public Cyrotor.Mercury.Interop.Agreements[] UpgradedAgreementsPerCategory;
 
 	}
 }

@@ -4,11 +4,13 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class DistrictEvaluation
+	public partial class DistrictEvaluation : Cyrotor.Framework.IDatatableElement
 	{
+		public Cyrotor.StaticString Name { get; set; }
+
 		public string PlacementTranslationCache;
 
-		public object ReplacedDistrictDefinitionName;
+		public Cyrotor.StaticString ReplacedDistrictDefinitionName;
 
 		public string SpecialEffectsTranslationCache;
 

@@ -4,9 +4,25 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial struct DistrictPlacementEvaluation
+	public partial class DistrictPlacementEvaluation : BasePlacementEvaluation
 	{
+		public object ConditionalFlagsTileIndexes;
+
 		public int CurrentPositionIndex;
+
+		public int ExclusionRadius;
+
+		public Cyrotor.Mercury.Interop.DistrictPlacementFailureFlags FailureAtPosition;
+
+		public bool HasSynergySomewhere;
+
+		public Cyrotor.FixedPoint InstantInfluenceCost;
+
+		public Cyrotor.FixedPoint InstantMoneyCost;
+
+		public Cyrotor.FixedPoint InstantUnitCost;
+
+		public Cyrotor.Mercury.Interop.ArmyActionFailureFlags SettleFailure;
 
 		public static object SynergyStates;
 

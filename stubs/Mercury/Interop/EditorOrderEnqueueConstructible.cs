@@ -6,11 +6,11 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class EditorOrderEnqueueConstructible : EditorOrder
 	{
-		public object ConstructibleName;
+		public Cyrotor.StaticString ConstructibleName;
 
 		public int ConstructionTileIndex;
 
-		public object SettlementTileIndex;
+		public int SettlementTileIndex;
 
 	}
 }

@@ -6,9 +6,11 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct EmpireAggregationStatistics
 	{
-		public object NumberOfMyUnitsKilledByOther;
+		public object NumberOfCollectedCuriosities;
 
-		public object NumberOfOtherUnitsKilledByMe;
+		public Cyrotor.FixedPoint NumberOfMyUnitsKilledByOther;
+
+		public Cyrotor.FixedPoint NumberOfOtherUnitsKilledByMe;
 
 	}
 }

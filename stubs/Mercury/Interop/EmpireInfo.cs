@@ -6,49 +6,74 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct EmpireInfo
 	{
-		public object Archetypes;
+		public Cyrotor.Mercury.Data.AI.Archetype Archetypes;
 
-		public Cyrotor.Mercury.FixedPoint ArmyCount;
+		public Cyrotor.FixedPoint ArmyCount;
 
 		public int ArmyMaximumSize;
 
+		public object ArmyReinforcementCap;
+
+		public int ArmySettleCampInstantUnitCost;
+
 		public object AvailableSiegeUnit;
 
-		public object Biases;
+		public int AvailableTechnologiesCount;
+
+		public Cyrotor.StaticString AvatarCostumeAffinity;
+
+		public object BaseLineFameRank;
+
+		public bool BattleAutoDeploy;
+
+		public Cyrotor.Mercury.Data.AI.Bias Biases;
 
 		public bool CanAffordEnactCivic;
 
-		public object CancelCivicInfluenceCost;
+		public Cyrotor.FixedPoint CancelCivicInfluenceCost;
 
 		public int CapitalSettlementIndex;
 
 		public int CityCap;
 
-		public Cyrotor.Mercury.FixedPoint CityCount;
+		public int CityCount;
 
-		public Cyrotor.Mercury.FixedPoint CityCountingTowardCap;
+		public Cyrotor.FixedPoint CityCountingTowardCap;
 
 		public int CityInConstructionCount;
 
+		public Cyrotor.FixedPoint ComputeFameRewardWithBonus(object arg0)
+		{
+			return default(Cyrotor.FixedPoint);
+		}
+
 		public int CrisisInfoIndex;
 
-		public object CulturalInfluenceCityCapUpkeep;
+		public Cyrotor.FixedPoint CulturalInfluenceCityCapUpkeep;
 
-		public string CurrentFactionDefinitionName;
+		public Cyrotor.StaticString CurrentEraDefinitionName;
+
+		public Cyrotor.StaticString CurrentFactionDefinitionName;
+
+		public int CurrentFameRank;
 
 		public Cyrotor.Mercury.Interop.TechnologyInfo CurrentTechnologyInfo;
 
+		public bool DelayActionInBattle;
+
 		public int DetectionBits;
+
+		public Cyrotor.Mercury.Interop.EmpireEndGameStatus EmpireEndGameStatus;
 
 		public int EmpireIndex;
 
-		public Cyrotor.Mercury.FixedPoint EmpireStability;
+		public Cyrotor.FixedPoint EmpireStability;
 
-		public object EmpireStabilityDefinitionName;
+		public Cyrotor.StaticString EmpireStabilityDefinitionName;
 
-		public Cyrotor.Mercury.FixedPoint EnactCivicInfluenceCost;
+		public Cyrotor.FixedPoint EnactCivicInfluenceCost;
 
-		public object EraDefinitionName;
+		public Cyrotor.StaticString EraDefinitionName;
 
 		public int EraIndex;
 
@@ -56,7 +81,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.EraStarInfo> EraStarInfo;
 
-		public Cyrotor.Mercury.FixedPoint EraStarsCount;
+		public Cyrotor.FixedPoint EraStarsCount;
 
 		public int EraStarsRequirement;
 
@@ -66,9 +91,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public int ExplorationBits;
 
-		public object FactionDefinitionNames;
+		public Cyrotor.StaticString[] FactionDefinitionNames;
 
-		public Cyrotor.Mercury.FixedPoint FameStock;
+		public Cyrotor.FixedPoint FameStock;
 
 		public static object Flags;
 
@@ -76,9 +101,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.IdeologyInfo IdeologyInfo;
 
-		public Cyrotor.Mercury.FixedPoint InfluenceNet;
+		public Cyrotor.FixedPoint InfluenceNet;
 
-		public Cyrotor.Mercury.FixedPoint InfluenceStock;
+		public Cyrotor.FixedPoint InfluenceStock;
 
 		public bool IsAlive;
 
@@ -96,9 +121,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool IsReady;
 
-		public Cyrotor.Mercury.FixedPoint KnowledgeStock;
+		public Cyrotor.FixedPoint KnowledgeStock;
 
-		public Cyrotor.Mercury.FixedPoint LuxuryResourceAccessCount;
+		public Cyrotor.FixedPoint LuxuryResourceAccessCount;
 
 		public System.Enum MinorFactionStatus;
 
@@ -106,63 +131,67 @@ namespace Cyrotor.Mercury.Interop
 
 		public int MiscFlags;
 
-		public Cyrotor.Mercury.FixedPoint MoneyNet;
+		public Cyrotor.FixedPoint MoneyNet;
 
-		public Cyrotor.Mercury.FixedPoint MoneyStock;
+		public Cyrotor.FixedPoint MoneyStock;
 
-		public object NavalTransportName;
+		public Cyrotor.StaticString NavalTransportName;
 
-		public object NextFactionName;
+		public Cyrotor.StaticString NextFactionName;
 
 		public int NextUnlockedFactionsCount;
 
-		public int NumberOfAvailableCivics;
+		public Cyrotor.FixedPoint NumberOfAvailableCivics;
 
 		public object PersonaStrengthDefinitions;
 
 		public int PollutionNet;
 
-		public object PollutionStock;
+		public int PollutionStock;
 
-		public object PrimaryColor;
+		public UnityEngine.Color PrimaryColor;
 
 		public int ReligionIndex;
 
-		public Cyrotor.Mercury.FixedPoint RemainingLifeTimeInTurns;
+		public Cyrotor.FixedPoint RemainingLifeTimeInTurns;
 
-		public Cyrotor.Mercury.FixedPoint ResearchNet;
+		public Cyrotor.FixedPoint ResearchNet;
 
-		public Cyrotor.Mercury.FixedPoint ResearchStock;
+		public Cyrotor.FixedPoint ResearchStock;
 
 		public int ResearchedTechnologiesCount;
 
 		public Cyrotor.Mercury.Interop.ResourceInfo[] ResourceInfo;
 
-		public Cyrotor.Mercury.FixedPoint RevolutionPointNet;
+		public Cyrotor.FixedPoint RevolutionPointNet;
 
-		public Cyrotor.Mercury.FixedPoint RevolutionPointStock;
+		public Cyrotor.FixedPoint RevolutionPointStock;
 
-		public object SecondaryColor;
+		public UnityEngine.Color SecondaryColor;
 
-		public Cyrotor.Mercury.FixedPoint SettlementCount;
+		public Cyrotor.FixedPoint SettlementCount;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGuid;
 
-		public Cyrotor.Mercury.FixedPoint StrategicResourceAccessCount;
+		public Cyrotor.FixedPoint StrategicResourceAccessCount;
 
-		public Cyrotor.Mercury.FixedPoint SumOfPopulation;
+		public Cyrotor.FixedPoint SumOfPopulation;
 
-		public object TertiaryColor;
+		public UnityEngine.Color TertiaryColor;
 
 		public object TileIndex;
 
-		public void TryGetEraStarInfo(object arg0, ref Cyrotor.Mercury.Interop.EraStarInfo arg1)
+		public bool TryGetEraStarInfo(Cyrotor.Mercury.Data.Simulation.GameplayOrientation arg0, out Cyrotor.Mercury.Interop.EraStarInfo arg1)
 		{
+			arg1 = default(Cyrotor.Mercury.Interop.EraStarInfo);
+			return default(bool);
 		}
+
+		public object UseAirportResourceAccess;
 
 		public int VisibilityBits;
 
-		public int WonderCulturalThreshold;
+		public Cyrotor.FixedPoint WonderCulturalThreshold;
 
 	}
 }

@@ -6,13 +6,13 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct EmpireStatistics
 	{
-		public object AggregationData;
+		public Cyrotor.Mercury.Interop.EmpireAggregationStatistics AggregationData;
 
 		public string BestCityName;
 
-		public Cyrotor.Mercury.FixedPoint ComputeNumberOfWonBattles()
+		public Cyrotor.FixedPoint ComputeNumberOfWonBattles()
 		{
-			return default(Cyrotor.Mercury.FixedPoint);
+			return default(Cyrotor.FixedPoint);
 		}
 
 		public object CurrentWarPeriods;

@@ -6,9 +6,9 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct EmpireWideConstructionInfo
 	{
-		public Cyrotor.Mercury.FixedPoint Cost;
+		public Cyrotor.FixedPoint Cost;
 
-		public object Definition;
+		public Cyrotor.Mercury.Data.Simulation.ConstructibleDefinition Definition;
 
 		public int EmpireIndex;
 
@@ -20,9 +20,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public int NumberOfRemainingProductionTurn;
 
-		public Cyrotor.Mercury.FixedPoint ProductionGainInPercent;
+		public Cyrotor.FixedPoint ProductionGainInPercent;
 
-		public Cyrotor.Mercury.FixedPoint ProductionInvestedInPercent;
+		public Cyrotor.FixedPoint ProductionInvestedInPercent;
 
 		public int[] SettlementParticipationIndices;
 

@@ -6,15 +6,15 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct EraStarCatchupInfo
 	{
-		public object EraStarCatchupDefinitionName;
+		public Cyrotor.StaticString EraStarCatchupDefinitionName;
 
 		public int Level;
 
-		public Cyrotor.Mercury.FixedPoint PointsPerTurn;
+		public Cyrotor.FixedPoint PointsPerTurn;
 
-		public object Score;
+		public Cyrotor.FixedPoint Score;
 
-		public object Threshold;
+		public Cyrotor.FixedPoint Threshold;
 
 		public int[] UnlockTurn;
 

@@ -6,12 +6,19 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class GiveCampCursorSnapshot : Snapshot<GiveCampCursorSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
 			public Cyrotor.Mercury.Simulation.SimulationEntityGUID ArmyGUID;
+
+			public int EmpireAskingIndex;
 
 			public object LocalEmpireSortedGiveCampInfo;
 
 		}
+
+		public void Start(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0)
+		{
+		}
+
 	}
 }

@@ -6,9 +6,9 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct InfluenceStrength
 	{
-		public object BeliefIndex;
+		public int BeliefIndex;
 
-		public Cyrotor.Mercury.FixedPoint Value;
+		public Cyrotor.FixedPoint Value;
 
 	}
 }

@@ -6,11 +6,11 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class LogEvent_EraChanged
 	{
-		public object EmpireIndex;
+		public int EmpireIndex;
 
 		public object EraIndex;
 
-		public object FactionDefinitionName;
+		public Cyrotor.StaticString FactionDefinitionName;
 
 	}
 }

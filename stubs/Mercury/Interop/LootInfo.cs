@@ -6,9 +6,9 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct LootInfo
 	{
-		public object EmpireIndex;
+		public int EmpireIndex;
 
-		public object Localization;
+		public string Localization;
 
 		public object SimulationEventEffect;
 

@@ -6,13 +6,15 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct MilitaristAffinityInfo
 	{
+		public bool IsCurrentlyActive;
+
 		public object RaiseReservistArmy;
 
-		public Cyrotor.Mercury.FixedPoint RaiseReservistArmyPopulationInstantCost;
+		public Cyrotor.FixedPoint RaiseReservistArmyPopulationInstantCost;
 
-		public object RaiseReservistCooldown;
+		public Cyrotor.FixedPoint RaiseReservistCooldown;
 
-		public object ReservistArmyUnitDefinition;
+		public Cyrotor.Mercury.Data.Simulation.ConstructibleDefinition ReservistArmyUnitDefinition;
 
 	}
 }

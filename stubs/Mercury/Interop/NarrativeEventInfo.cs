@@ -4,15 +4,15 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial struct NarrativeEventInfo
+	public partial struct NarrativeEventInfo : IInfoWithSimulationEntityGUID
 	{
-		public object GeoLocalization;
+		public ulong GeoLocalization;
 
-		public object NarrativeEventDefinitionName;
+		public Cyrotor.StaticString NarrativeEventDefinitionName;
 
 		public int PoolAllocationIndex;
 
-		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID { get; set; }
 
 		public Cyrotor.Mercury.WorldPosition WorldPosition;
 

@@ -6,17 +6,17 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class NaturalWonderDiscoveredNotificationData
 	{
-		public object FameGain;
+		public Cyrotor.FixedPoint FameGain;
 
 		public bool IsFirstToDiscover;
 
-		public object NaturalWonderDefinitionName;
+		public Cyrotor.StaticString NaturalWonderDefinitionName;
 
-		public object NaturalWonderGUID;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID NaturalWonderGUID;
 
 		public object NaturalWonderInfoIndex;
 
-		public object ScienceGain;
+		public Cyrotor.FixedPoint ScienceGain;
 
 	}
 }

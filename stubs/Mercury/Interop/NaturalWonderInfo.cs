@@ -4,17 +4,19 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial struct NaturalWonderInfo
+	public partial struct NaturalWonderInfo : IInfoWithSimulationEntityGUID
 	{
-		public object CenterTileIndex;
+		public int CenterTileIndex;
 
 		public int FirstDiscovererIndex;
 
-		public object NaturalWonderDefinitionName;
+		public int IsDiscoveredBits;
+
+		public Cyrotor.StaticString NaturalWonderDefinitionName;
 
 		public int OwnerIndex;
 
-		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID { get; set; }
 
 		public Cyrotor.Mercury.WorldPosition[] WorldPositions;
 

@@ -6,9 +6,9 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderEnqueueTechnology : Order
 	{
-		public object EnqueuePosition;
+		public Cyrotor.Mercury.Interop.EnqueuePosition EnqueuePosition;
 
-		public object TechnologyName;
+		public Cyrotor.StaticString TechnologyName;
 
 	}
 }

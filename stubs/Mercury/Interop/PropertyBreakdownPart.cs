@@ -6,13 +6,13 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct PropertyBreakdownPart
 	{
-		public Cyrotor.Mercury.FixedPoint Gain;
+		public Cyrotor.FixedPoint Gain;
 
 		public bool IsBaseValue;
 
 		public int SourceCategory;
 
-		public object SourceName;
+		public Cyrotor.StaticString SourceName;
 
 		public int SourceType;
 

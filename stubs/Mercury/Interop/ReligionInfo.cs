@@ -4,37 +4,41 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial struct ReligionInfo
+	public partial struct ReligionInfo : IInfoWithSimulationEntityGUID
 	{
+		public int AvailableTenetsCount;
+
 		public bool CanChooseNewTenet;
 
-		public object CurrentTenetIndex;
+		public int CurrentTenetIndex;
 
-		public string CurrentTierIndex;
+		public float CurrentTierIndex;
 
 		public static Cyrotor.Mercury.Interop.ReligionInfo Default;
 
 		public int FollowerCount;
 
-		public Cyrotor.Mercury.FixedPoint HolySiteCount;
+		public Cyrotor.FixedPoint HolySiteCount;
 
 		public int[] HolySiteCountPerMajorEmpireIndex;
 
+		public object HolySiteGUIDs;
+
 		public int LeaderEmpireIndex;
 
-		public object Name;
+		public int Name;
 
 		public int NumberOfEmpires;
 
-		public object NumberOfTenets;
+		public float NumberOfTenets;
 
-		public object ReligionAffinityReference;
+		public Cyrotor.StaticString ReligionAffinityReference;
 
-		public object ReligionStatus;
+		public Cyrotor.Mercury.Simulation.ReligionStatuses ReligionStatus;
 
-		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID { get; set; }
 
-		public Cyrotor.Mercury.FixedPoint SumOfFaith;
+		public Cyrotor.FixedPoint SumOfFaith;
 
 	}
 }

@@ -6,13 +6,31 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class ReligionUISnapshot : Snapshot<ReligionUISnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
-		}
+			public int LocalEmpireFollowersCountTotal;
 
-		public static object ActivationFlags;
+			public Cyrotor.Mercury.Simulation.FailureFlags RenameReligionFailureFlags;
+
+		}
 
 		public static object ReligionAffinityData;
 
+		public void Start(object arg0)
+		{
+		}
+
+		public void Stop(object arg0)
+		{
+		}
+
+
+		[Flags]
+		public enum ActivationFlags
+		{
+			None = 0,
+			Data = 1 << 0,
+			ScreenReligion = 1 << 1,
+		}
 	}
 }

@@ -32,6 +32,8 @@ namespace Cyrotor.Mercury.Interop
 
 		public System.Array RansackTargetedEmpireIndexes;
 
+		public System.Array SelectedUnits;
+
 		public int SelectedUnitsCount;
 
 		public int TargetEmpireIndex;

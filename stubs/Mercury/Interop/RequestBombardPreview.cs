@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial struct RequestBombardPreview
+	public partial class RequestBombardPreview : Request
 	{
 		public object AntiAirSources;
 
@@ -39,11 +39,11 @@ namespace Cyrotor.Mercury.Interop
 
 			public object[] EntityGUID;
 
-			public object EntityNameInfo;
+			public int EntityNameInfo;
 
 			public int TileIndex;
 
-			public object TotalHitPoints;
+			public object[] TotalHitPoints;
 
 			public object[] TotalMaximumDamage;
 

@@ -4,11 +4,11 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial struct RequestConstructibleDistrictPrerequisites
+	public partial class RequestConstructibleDistrictPrerequisites : Request
 	{
 		public bool AnyMissingDistricts;
 
-		public object DefinitionName;
+		public Cyrotor.StaticString DefinitionName;
 
 		public System.Array DistrictPrerequisiteOutputs;
 

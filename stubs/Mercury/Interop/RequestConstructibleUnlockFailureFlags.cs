@@ -6,11 +6,11 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class RequestConstructibleUnlockFailureFlags : Request
 	{
-		public object ConstructibleDefinition;
+		public Cyrotor.Mercury.Data.Simulation.ConstructibleDefinition ConstructibleDefinition;
 
-		public object EmpireIndex;
+		public int EmpireIndex;
 
-		public object FailureFlags;
+		public Cyrotor.Mercury.Simulation.ConstructionFailureFlags FailureFlags;
 
 	}
 }

@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int CurrentNumberOfTurnBeforeRuin;
 
-		public object DistrictConstructibleDefinitionName;
+		public Cyrotor.StaticString DistrictConstructibleDefinitionName;
 
 		public object DistrictInactiveFlags;
 
@@ -18,17 +18,17 @@ namespace Cyrotor.Mercury.Interop
 
 		public int EmpireIndex;
 
-		public object EntityHealthRatio;
+		public Cyrotor.FixedPoint EntityHealthRatio;
 
-		public object EntityHealthRegen;
+		public Cyrotor.FixedPoint EntityHealthRegen;
 
-		public object FollowRiverCost;
+		public Cyrotor.FixedPoint FollowRiverCost;
 
-		public object Fortification;
+		public Cyrotor.FixedPoint Fortification;
 
-		public object FortificationHealthRatio;
+		public Cyrotor.FixedPoint FortificationHealthRatio;
 
-		public object FortificationHealthRegen;
+		public Cyrotor.FixedPoint FortificationHealthRegen;
 
 		public Cyrotor.Mercury.Interop.FimsInfo GlobalGains;
 
@@ -44,7 +44,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int MaximumNumberOfTurnBeforeRuin;
 
-		public object MovementCost;
+		public Cyrotor.FixedPoint MovementCost;
 
 		public bool MovingOnRail;
 
@@ -52,19 +52,19 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool MovingOnRoad;
 
-		public object NaturalWonderDefinitionName;
+		public Cyrotor.StaticString NaturalWonderDefinitionName;
 
 		public object Output;
 
 		public object PropertyBreakdownOutput;
 
-		public object ResourceGain;
+		public Cyrotor.StaticString ResourceGain;
 
-		public object SettlementStatus;
+		public Cyrotor.Mercury.Data.Simulation.SettlementStatuses SettlementStatus;
 
 		public Cyrotor.Mercury.WorldPosition TargetPosition;
 
-		public object ZoneOfControlCost;
+		public Cyrotor.FixedPoint ZoneOfControlCost;
 
 	}
 }

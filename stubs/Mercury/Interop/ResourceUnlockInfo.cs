@@ -8,13 +8,13 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public bool NeedToBeUnlocked;
 
-		public object ResourceType;
+		public int ResourceType;
 
-		public object UnlockedByDatatableElementName;
+		public Cyrotor.StaticString UnlockedByDatatableElementName;
 
 		public System.Type UnlockedByDatatableElementType;
 
-		public object UnlockedBySubElementName;
+		public Cyrotor.StaticString UnlockedBySubElementName;
 
 	}
 }

@@ -6,11 +6,19 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class SettlementPlacementCursorSnapshot : Snapshot<SettlementPlacementCursorSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
 		}
 
 		public static object Snapshot;
+
+		public void Start(int arg0, Cyrotor.Mercury.WorldPosition arg1, Cyrotor.Mercury.Simulation.SimulationEntityGUID arg2, Cyrotor.Mercury.Interop.ArmyActionType arg3)
+		{
+		}
+
+		public void UpdateDistrictPosition(Cyrotor.Mercury.WorldPosition arg0)
+		{
+		}
 
 	}
 }

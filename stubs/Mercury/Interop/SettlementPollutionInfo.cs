@@ -6,11 +6,11 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct SettlementPollutionInfo
 	{
-		public object PollutionCategoryName;
+		public Cyrotor.StaticString PollutionCategoryName;
 
 		public int PollutionNet;
 
-		public object TerritoryPollutionInfos;
+		public Cyrotor.Mercury.Interop.TerritoryPollutionInfo[] TerritoryPollutionInfos;
 
 	}
 }

@@ -6,10 +6,40 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class SocietyCursorSnapshot : Snapshot<SocietyCursorSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : BaseBeliefSnapshotData
 		{
+			public int BeliefCount;
+
+			public int BeliefFrame;
+
+			public System.Collections.Generic.IList<Cyrotor.Mercury.Interop.TerritoryBeliefInfo> BeliefInfoPerTerritory;
+
+			public int ComputeTerritoriesCountUnderInfluence(int arg0)
+		{
+			return default(int);
+		}
+
+			public Cyrotor.FixedPoint GetRelativeBeliefInfluence(int arg0, int arg1)
+		{
+			return default(Cyrotor.FixedPoint);
+		}
+
+			public Cyrotor.FixedPoint GetTerritoryBeliefStrengthFor(int arg0, int arg1)
+		{
+			return default(Cyrotor.FixedPoint);
+		}
+
 			public static object PointOfInterestType;
 
+			public Cyrotor.FixedPoint SelectedTerritoryOwnerCultureStrength;
+
+			public int TerritoryIndex;
+
 		}
+
+		public void SelectTerritory(int arg0)
+		{
+		}
+
 	}
 }

@@ -6,13 +6,17 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class StealTerritoryCursorSnapshot : Snapshot<StealTerritoryCursorSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
 			public System.Array StealTerritoryInfo;
 
 		}
 
 		public static object Snapshot;
+
+		public void Start(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0, int arg1)
+		{
+		}
 
 	}
 }

@@ -6,11 +6,11 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct SurrenderSubmissionDemand
 	{
-		public object FailureFlags;
+		public Cyrotor.Mercury.Interop.SurrenderSubmissionFailureFlags FailureFlags;
 
 		public bool Included;
 
-		public Cyrotor.Mercury.FixedPoint WarCost;
+		public Cyrotor.FixedPoint WarCost;
 
 	}
 }

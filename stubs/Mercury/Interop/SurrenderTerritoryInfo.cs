@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct SurrenderTerritoryInfo
 	{
-		public object Connectivity;
+		public Cyrotor.Mercury.Interop.SurrenderTerritoryConnectivity Connectivity;
 
 		public Cyrotor.Mercury.Interop.SurrenderTerritoryFailureFlags FailureFlags;
 
@@ -14,7 +14,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int TerritoryIndex;
 
-		public Cyrotor.Mercury.FixedPoint WarCost;
+		public Cyrotor.FixedPoint WarCost;
 
 	}
 }

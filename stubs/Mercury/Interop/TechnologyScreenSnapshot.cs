@@ -6,11 +6,32 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class TechnologyScreenSnapshot : Snapshot<TechnologyScreenSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
+		{
+			public int CurrentTechnologicalEraIndex;
+
+			public int IndexOfTechnologyInfo(Cyrotor.StaticString arg0)
+		{
+			return default(int);
+		}
+
+		}
+
+		public void Start(object arg0)
 		{
 		}
 
-		public static object ActivationFlags;
+		public void Stop(object arg0)
+		{
+		}
 
+
+		[Flags]
+		public enum ActivationFlags
+		{
+			None = 0,
+			Available = 1 << 0,
+			Requested = 1 << 1,
+		}
 	}
 }

@@ -6,22 +6,36 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class TradeAvailableSnapshot : Snapshot<TradeAvailableSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
 			public Cyrotor.Mercury.Interop.AvailableTradeRoadInfo[] CurrentEmpireAvailableForwardTradeRoads;
 
 			public Cyrotor.Mercury.Interop.AvailableTradeRoadInfo[] CurrentEmpireAvailableTradeRoad;
 
-			public object LastAvailableTradeRoadFrame;
+			public int GetAvailableTradeIndexAt(int arg0)
+		{
+			return default(int);
+		}
 
-			public object LastDistrictInfoFrame;
+			public float LastAvailableTradeRoadFrame;
 
-			public object LastResourceDepositFrame;
+			public float LastDistrictInfoFrame;
 
-			public object LastRoundHouseAllocatorFrame;
+			public float LastResourceDepositFrame;
 
-			public object LastTradeRoadAllocatorFrame;
+			public float LastRoundHouseAllocatorFrame;
+
+			public float LastTradeRoadAllocatorFrame;
 
 		}
+
+		public void StartComputeOption(object arg0)
+		{
+		}
+
+		public void StopComputeOption(object arg0)
+		{
+		}
+
 	}
 }

@@ -6,9 +6,9 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct TreatyUpdateInfo
 	{
-		public object AgreementsUpdate;
+		public Cyrotor.Mercury.Interop.Agreements AgreementsUpdate;
 
-		public object StateTypeUpdate;
+		public Cyrotor.Mercury.Data.Simulation.DiplomaticStateType StateTypeUpdate;
 
 	}
 }

@@ -1,7 +1,53 @@
 // Stand-in for the game's terrain renderer ConstHexBufferProvider.
+using Cyrotor.Graphics;
+using Cyrotor.Mercury.Terrain.GPUType;
+using UnityEngine;
+
 namespace Cyrotor.Mercury.Terrain
 {
-	public class ConstHexBufferProvider
+	public class ConstHexBufferProvider : Cyrotor.Graphics.LoadableBehaviour
 	{
+		public enum ShaderStrings
+		{
+			None = 0,
+			UseProceduralHexagonSculptingChains = 1,
+		}
+
+		public int ConstHexBufferWidth;
+		public bool UseMapCycling { get; set; }
+		public int RevisionIndex { get; set; }
+
+
+		public void ApplyVisibilityBuffer()
+		{
+		}
+
+		public virtual ReadWriteBuffer1D<VisibilityEntry> VisibilityBuffer => default;
+		public virtual bool ShowFogOfWar { get; set; }
+		public virtual void AddDataToComputeShaderMaterial(ref ComputeShaderMaterial computeShaderMaterial)
+		{
+		}
+
+		public virtual void AddDataToMaterialPropertyBlock(MaterialPropertyBlock materialPropertyBlock)
+		{
+		}
+
+		public virtual string[] GetBiomeNames()
+		{
+			return default;
+		}
+
+		public virtual string[] GetTerrainTypeNames()
+		{
+			return default;
+		}
+
+		public virtual void SynchronizeMapData()
+		{
+		}
+
+		protected virtual void OnPreCullEvent(Camera camera)
+		{
+		}
 	}
 }

@@ -9,6 +9,8 @@ namespace Cyrotor.UI
 
 		private UITransform uiTransform;
 
+		public UIAdditionalTags AdditionalUITags { get; set; }
+
 		public UITransform UITransform
 		{
 			get
@@ -59,6 +61,31 @@ namespace Cyrotor.UI
 		public T Appendix<T>() where T : Component
 		{
 			return this.GetComponent<T>();
+		}
+
+		internal void NotifyTransformVisibleGloballyChanged(bool previouslyVisible, bool currentlyVisible)
+		{
+			this.OnTransformVisibleGloballyChanged(previouslyVisible, currentlyVisible);
+		}
+
+		internal void NotifyTransformInteractiveGloballyChanged(bool previouslyInteractive, bool currentlyInteractive)
+		{
+			this.OnTransformInteractiveGloballyChanged(previouslyInteractive, currentlyInteractive);
+		}
+
+		internal void NotifyTransformPositionOrSizeChanged(bool positionChanged, bool sizeChanged)
+		{
+			this.OnTransformPositionOrSizeChanged(positionChanged, sizeChanged);
+			if (sizeChanged)
+			{
+				this.OnTransformLocalRectChanged();
+				this.OnTransformGlobalSizeChanged();
+			}
+
+			if (positionChanged)
+			{
+				this.OnTransformGlobalPositionChanged();
+			}
 		}
 
 		private protected override void OnLoadedChanged(bool loaded)

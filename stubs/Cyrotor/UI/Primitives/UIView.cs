@@ -4,7 +4,7 @@ using UnityEngine.Rendering;
 
 namespace Cyrotor.UI
 {
-	public class UIView : UIComponent
+	public class UIView : UIComponent, IUIFullscreenView
 	{
 		private static readonly System.Collections.Generic.List<UIView> allActiveViews = new System.Collections.Generic.List<UIView>();
 
@@ -25,6 +25,22 @@ namespace Cyrotor.UI
 		public Matrix4x4 ProjectionMatrix { get; set; } = Matrix4x4.identity;
 
 		public CommandBuffer CommandBuffer { get; set; }
+
+		public Rect RenderedRect
+		{
+			get
+			{
+				return new Rect(0f, 0f, this.OutputWidth, this.OutputHeight);
+			}
+		}
+
+		public Rect Viewport
+		{
+			get
+			{
+				return new Rect(0f, 0f, this.OutputWidth, this.OutputHeight);
+			}
+		}
 
 		public Rect StandardizedRect
 		{
