@@ -122,7 +122,7 @@ namespace Cyrotor.Mercury.Automation
             bool preventRetreatBackup = Cyrotor.Mercury.AI.Preferences.PreventRetreat;
             bool preventAutoResolveBackup = Cyrotor.Mercury.AI.Preferences.PreventAutoResolve;
             bool useHealthRatioBackup = BattleDebug.UseHealthRatio;
-            int targetFrameRateBefore = Application.targetFrameRate;
+            int targetFrameRateBefore = UnityEngine.Application.targetFrameRate;
             int vsyncBefore = QualitySettings.vSyncCount;
 
             // These changes are global and persist after the test. Only some of them are restored
@@ -140,7 +140,7 @@ namespace Cyrotor.Mercury.Automation
             // Write the animation timelines if an error is logged
             hadCyrotorError = false;
             Diagnostics.MessageLogged += Diagnostic_MessageLogged;
-            Application.logMessageReceived += Application_LogMessageReceived;
+            UnityEngine.Application.logMessageReceived += Application_LogMessageReceived;
             // The error watcher runs on the battle report controller because this asset is not a
             // MonoBehaviour and cannot start coroutines itself.
             UnityEngine.Coroutine errorCoroutine = Presentation.Presentation.PresentationBattleReportController.StartCoroutine(DoWriteAnimationTimelinesOnError());
@@ -190,7 +190,7 @@ namespace Cyrotor.Mercury.Automation
                 }
                 else
                 {
-                    Application.targetFrameRate = MaximumFrameRate;
+                    UnityEngine.Application.targetFrameRate = MaximumFrameRate;
                 }
             }
 
@@ -504,7 +504,7 @@ namespace Cyrotor.Mercury.Automation
             // Clean
             Presentation.Presentation.PresentationBattleReportController.StopCoroutine(errorCoroutine);
             Diagnostics.MessageLogged -= Diagnostic_MessageLogged;
-            Application.logMessageReceived -= Application_LogMessageReceived;
+            UnityEngine.Application.logMessageReceived -= Application_LogMessageReceived;
             Time.timeScale = 1f;
 
             // Restore preferences
@@ -512,7 +512,7 @@ namespace Cyrotor.Mercury.Automation
             Cyrotor.Mercury.AI.Preferences.SetPreventRetreatUnserialized(preventRetreatBackup);
             Cyrotor.Mercury.AI.Preferences.SetPreventAutoResolveUnserialized(preventAutoResolveBackup);
             BattleDebug.UseHealthRatio = useHealthRatioBackup;
-            Application.targetFrameRate = targetFrameRateBefore;
+            UnityEngine.Application.targetFrameRate = targetFrameRateBefore;
             QualitySettings.vSyncCount = vsyncBefore;
             if (randomizeFrameRateCoroutine != null)
             {
@@ -774,7 +774,7 @@ namespace Cyrotor.Mercury.Automation
                 // Range with ints excludes the upper bound, so the target is drawn from 1 to
                 // MaximumFrameRate - 1 and changes every frame. A MaximumFrameRate of 1 would make
                 // the range empty.
-                Application.targetFrameRate = UnityEngine.Random.Range(1, MaximumFrameRate);
+                UnityEngine.Application.targetFrameRate = UnityEngine.Random.Range(1, MaximumFrameRate);
                 yield return null;
             }
         }
@@ -794,7 +794,7 @@ namespace Cyrotor.Mercury.Automation
             }
 
             Diagnostics.MessageLogged -= Diagnostic_MessageLogged;
-            Application.logMessageReceived -= Application_LogMessageReceived;
+            UnityEngine.Application.logMessageReceived -= Application_LogMessageReceived;
             battle.WriteAnimationTimelines();
         }
 

@@ -53,7 +53,7 @@ namespace Cyrotor.Mercury.Overlay
                 var enabled = true;
                 // Mode and resolution controls are disabled in the editor; quality and the
                 // controls below stay usable because GUI.enabled is reset to true later.
-                if (Application.isEditor)
+                if (UnityEngine.Application.isEditor)
                 {
                     enabled = false;
                 }
@@ -146,8 +146,8 @@ namespace Cyrotor.Mercury.Overlay
                 GUILayout.BeginHorizontal();
                 GUILayout.Label("Maximum Framerate", GUILayout.Width(128.0f));
                 // Written on every event; the float is truncated, so 59.7 becomes 59.
-                DisplaySettingsService.MaxFrameRate = (int)GUILayout.HorizontalSlider(Application.targetFrameRate, 20.0f, 200.0f, "PopupWindow.HorizontalSlider", "PopupWindow.HorizontalSlider.Thumb", GUILayout.ExpandWidth(true));
-                GUILayout.Label(Application.targetFrameRate.ToString(), "PopupWindow.HorizontalSlider", GUILayout.Width(32.0f));
+                DisplaySettingsService.MaxFrameRate = (int)GUILayout.HorizontalSlider(UnityEngine.Application.targetFrameRate, 20.0f, 200.0f, "PopupWindow.HorizontalSlider", "PopupWindow.HorizontalSlider.Thumb", GUILayout.ExpandWidth(true));
+                GUILayout.Label(UnityEngine.Application.targetFrameRate.ToString(), "PopupWindow.HorizontalSlider", GUILayout.Width(32.0f));
                 GUILayout.EndHorizontal();
 
                 GUI.enabled = true;

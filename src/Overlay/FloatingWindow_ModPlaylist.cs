@@ -119,7 +119,7 @@ namespace Cyrotor.Mercury.Overlay
 		{
 			base.Awake();
 
-			RuntimePlatform runtimePlatform = Application.platform;
+			RuntimePlatform runtimePlatform = UnityEngine.Application.platform;
 
 			// On a platform not listed in compatiblePlatforms the whole window object is
 			// destroyed, so none of the later code runs there.

@@ -208,7 +208,7 @@ namespace Cyrotor.Mercury.Presentation
 
 		protected void InitializeAudio()
 		{
-			if (!Application.isPlaying)
+			if (!UnityEngine.Application.isPlaying)
 			{
 				return;
 			}
@@ -1548,7 +1548,7 @@ namespace Cyrotor.Mercury.Presentation
 
 		private void ApplyMecanimEventInterpreter()
 		{
-			if (!Application.isPlaying)
+			if (!UnityEngine.Application.isPlaying)
 			{
 				return;
 			}

@@ -121,13 +121,13 @@ namespace Cyrotor.Mercury.Presentation
 
                 // The choreography and world controllers are created only while playing. In edit
                 // mode the pawn is built without them.
-                if (PresentationChoreographyController.Instance == null && Application.isPlaying)
+                if (PresentationChoreographyController.Instance == null && UnityEngine.Application.isPlaying)
                 {
                     PresentationChoreographyController newChoreography = Instantiate(choreographyPrefab);
                     holder.StartCoroutine(newChoreography.DoStart());
                 }
 
-                if (worldController == null && PresentationWorldController.Instance == null && Application.isPlaying)
+                if (worldController == null && PresentationWorldController.Instance == null && UnityEngine.Application.isPlaying)
                 {
                     worldController = new GameObject("PresentationWorldController").AddComponent<PresentationWorldController>();
                     worldController.MaximumNumberOfColumnsPerPatch = 4;
@@ -988,7 +988,7 @@ namespace Cyrotor.Mercury.Presentation
             }
             RefreshContentIFN();
 
-            if (Application.isPlaying)
+            if (UnityEngine.Application.isPlaying)
             {
                 UpdateAnimation();
             }
@@ -1050,7 +1050,7 @@ namespace Cyrotor.Mercury.Presentation
         protected override bool ResolveDependencies()
         {
             bool mecanimEventDataCollectionLoaded = false;
-            if (Application.isPlaying)
+            if (UnityEngine.Application.isPlaying)
             {
                 MecanimEventDataCollection mecanimEventDataCollection = MecanimEventDataCollection.Instance();
                 if (mecanimEventDataCollection != null)

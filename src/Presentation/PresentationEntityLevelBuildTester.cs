@@ -683,7 +683,7 @@ namespace Cyrotor.Mercury.Presentation
 		/// </summary>
 		protected void OnEnable()
 		{
-			if (Application.isPlaying)
+			if (UnityEngine.Application.isPlaying)
 			{
 				base.LoadIFN();
 				return;

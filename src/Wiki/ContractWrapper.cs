@@ -71,7 +71,7 @@ namespace Cyrotor.Mercury.Wiki
             {
               // Removes "Assets" from the data path to get the project root, which the asset path
               // is relative to.
-              string path = Application.dataPath.Replace("Assets", string.Empty) + image.AssetPath;
+              string path = UnityEngine.Application.dataPath.Replace("Assets", string.Empty) + image.AssetPath;
               MediaPaths.Add(path);
               MediasName.Add(elementTitle + "_" + key + Path.GetExtension(path));
             }

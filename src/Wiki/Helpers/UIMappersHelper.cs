@@ -222,7 +222,7 @@ namespace Cyrotor.Mercury.Wiki.Helpers
             {
                 // Removing "Assets" from the data path leaves the project root that AssetPath is
                 // relative to; this replaces every occurrence of "Assets" in the path.
-                path = Application.dataPath.Replace("Assets", string.Empty) + picto.AssetPath;
+                path = UnityEngine.Application.dataPath.Replace("Assets", string.Empty) + picto.AssetPath;
                 name = string.Format("{0}_{1}{2}", title, key, Path.GetExtension(path));
                 return true;
             }
