@@ -309,6 +309,39 @@ namespace Cyrotor.Mercury.UI.Helpers
 			}
 
 			/// <summary>
+			/// The mapper of the control banner.
+			/// </summary>
+			public ControlBannerUIMapper ControlBanner
+			{
+				get
+				{
+					return this.dataUtils.GetUIMapper<ControlBannerUIMapper>(new StaticString("ControlBanner"));
+				}
+			}
+
+			/// <summary>
+			/// The mapper of health, which colours the health gauges.
+			/// </summary>
+			public HealthUIMapper Health
+			{
+				get
+				{
+					return this.dataUtils.GetUIMapper<HealthUIMapper>(new StaticString("Health"));
+				}
+			}
+
+			/// <summary>
+			/// The mapper of rivers, with the battle rule they bring.
+			/// </summary>
+			public BattleSpecialRuleUIMapper River
+			{
+				get
+				{
+					return this.dataUtils.GetUIMapper<BattleSpecialRuleUIMapper>(new StaticString("River"));
+				}
+			}
+
+			/// <summary>
 			/// The mapper of the button that confirms a rename.
 			/// </summary>
 			public UIMapper ValidateRenameButton
