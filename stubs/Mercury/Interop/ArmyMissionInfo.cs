@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct ArmyMissionInfo
 	{
-		public object MissionType;
+		public Cyrotor.Mercury.Data.Simulation.ArmyMissionTypes MissionType;
 
 		public object PrettyPrint()
 		{

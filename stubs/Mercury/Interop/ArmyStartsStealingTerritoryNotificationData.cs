@@ -6,5 +6,9 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class ArmyStartsStealingTerritoryNotificationData
 	{
+		public int OtherEmpireIndex;
+
+		public int TerritoryIndex;
+
 	}
 }

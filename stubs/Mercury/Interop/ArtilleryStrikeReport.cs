@@ -6,9 +6,23 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class ArtilleryStrikeReport
 	{
+		public int ArtilleryStrikeActionCount;
+
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID ArtilleryStrikeGUID;
 
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID AttackerArmyGUID;
+
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID AttackerUnitGUID;
+
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID BattleGUID;
+
+		public int BattleOrderIndex;
+
+		public int OriginTileIndex;
+
 		public int SimulationArtilleryStrikeState;
+
+		public int TargetTileIndex;
 
 	}
 }

@@ -6,5 +6,9 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class ArtilleryStrikeReportAction
 	{
+		public Cyrotor.Mercury.Interop.ArtilleryStrikeReportEntityInfo[] ArtilleryStrikeEntityInfo;
+
+		public object Type;
+
 	}
 }

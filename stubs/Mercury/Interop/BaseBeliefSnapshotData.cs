@@ -45,5 +45,13 @@ namespace Cyrotor.Mercury.Interop
 
 		public int TerritoryIndex;
 
+
+		public partial struct InfluenceStrength
+		{
+			public Cyrotor.Mercury.Interop.ReligionInfo BeliefIndex;
+
+			public Cyrotor.FixedPoint Value;
+
+		}
 	}
 }

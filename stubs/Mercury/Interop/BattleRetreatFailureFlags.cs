@@ -8,5 +8,8 @@ namespace Cyrotor.Mercury.Interop
 	public enum BattleRetreatFailureFlags
 	{
 		None = 0,
+		CurrentBattleStateIsNotConfirmationPhase = 1 << 0,
+		CurrentBattleStateIsNotContenderRoundPhase = 1 << 1,
+		CurrentBattleStateIsNotDeploymentPhase = 1 << 2,
 	}
 }

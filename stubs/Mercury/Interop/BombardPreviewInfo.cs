@@ -34,7 +34,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool IsValid;
 
-		public object Results;
+		public Cyrotor.Mercury.Interop.RequestBombardPreview.BombardResultPreview[] Results;
 
 		public int ResultsCount;
 

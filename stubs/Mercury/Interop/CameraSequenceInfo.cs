@@ -14,7 +14,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int EmpireIndex;
 
-		public object NarratorData;
+		public Cyrotor.Mercury.Data.Simulation.CameraSequenceNarratorData NarratorData;
 
 		public int PoolAllocationIndex;
 

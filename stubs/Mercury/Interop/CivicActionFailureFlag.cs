@@ -8,6 +8,8 @@ namespace Cyrotor.Mercury.Interop
 	public enum CivicActionFailureFlag
 	{
 		None = 0,
-		NotEnoughInfluence = 1 << 0,
+		DistrictLimitExceeded = 1 << 0,
+		InsufficientInfluence = 1 << 1,
+		NotEnoughInfluence = 1 << 2,
 	}
 }

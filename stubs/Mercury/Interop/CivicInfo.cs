@@ -16,7 +16,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.StaticString CivicDefinitionName;
 
-		public object CivicStatusPerMajorEmpire;
+		public Cyrotor.Mercury.Data.Simulation.CivicStatuses[] CivicStatusPerMajorEmpire;
 
 		public int NecessaryCivicIndex;
 

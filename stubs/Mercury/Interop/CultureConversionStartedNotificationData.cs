@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public short NumberOfTurnBeforeConversion;
 
-		public object TerritoryIndex;
+		public int TerritoryIndex;
 
 	}
 }

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct DiplomaticGrievanceInfo
 	{
-		public object Category;
+		public Cyrotor.Mercury.Interop.DiplomaticGrievanceCategory Category;
 
 		public object DemandGain;
 

@@ -14,7 +14,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Data.Simulation.DiplomaticStateType CurrentState;
 
-		public object DiplomaticLogEntries;
+		public Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Data.AI.DiplomaticLogEntry> DiplomaticLogEntries;
 
 		public Cyrotor.Mercury.Interop.DiplomaticGrievanceActionInfo[] GrievanceActionInfo;
 

@@ -6,5 +6,17 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct DiplomaticTransaction
 	{
+		public bool InitiateByMe;
+
+		public int MyEmpire;
+
+		public int OtherEmpire;
+
+		public int PrimaryTransactionInfo;
+
+		public int SecondaryTransactionInfo;
+
+		public Cyrotor.Mercury.Interop.DiplomaticTransactionType Transaction;
+
 	}
 }

@@ -18,7 +18,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int EraIndex;
 
-		public object ExploitFIMS;
+		public Cyrotor.Mercury.Data.Simulation.FIMSFlags ExploitFIMS;
 
 		public bool ExtractResource;
 

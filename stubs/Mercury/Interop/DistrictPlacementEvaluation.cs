@@ -28,7 +28,37 @@ namespace Cyrotor.Mercury.Interop
 
 		public int ValidTileCount;
 
-		public object ValidTiles;
+		public Cyrotor.Mercury.Interop.DistrictPlacementEvaluation.ValidTile[] ValidTiles;
 
+
+		public partial struct ValidTile
+		{
+			public Cyrotor.FixedPoint BuildTime;
+
+			public int ExploitationTileCount;
+
+			public object ExploitationTiles;
+
+			public Cyrotor.Mercury.Interop.FimsInfo FimsOnTile;
+
+			public int FimsTier;
+
+			public Cyrotor.Mercury.Interop.FimsInfo OverallFims;
+
+			public Cyrotor.Mercury.Interop.FimsInfo OverallGains;
+
+			public Cyrotor.Mercury.Interop.FimsInfo OverallLosses;
+
+			public Cyrotor.Mercury.Interop.FimsInfo PreviousFimsOnTile;
+
+			public Cyrotor.StaticString Resource;
+
+			public bool Showable;
+
+			public object Synergies;
+
+			public int TileIndex;
+
+		}
 	}
 }

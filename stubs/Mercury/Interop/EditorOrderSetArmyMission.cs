@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class EditorOrderSetArmyMission : EditorOrder
 	{
-		public object ArmyMissionType;
+		public Cyrotor.Mercury.Data.Simulation.ArmyMissionTypes ArmyMissionType;
 
 		public int ArmyTileIndex;
 

@@ -6,15 +6,27 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct EntityStatusSummary
 	{
-		public void CopyTo(ref object arg0)
+		public void CopyTo(ref Cyrotor.Mercury.Interop.EntityStatusSummary.StatusCategoryInfo[] arg0)
 		{
 		}
 
 		public int Count;
 
-		public object Data;
+		public Cyrotor.Mercury.Interop.EntityStatusSummary.StatusCategoryInfo[] Data;
 
 		public int VisibleCount;
 
+
+		public partial struct StatusCategoryInfo
+		{
+			public bool AllStatusAreTimedOut;
+
+			public Cyrotor.StaticString CategoryName;
+
+			public bool Hidden;
+
+			public bool ShouldBeShownInBattleUI;
+
+		}
 	}
 }

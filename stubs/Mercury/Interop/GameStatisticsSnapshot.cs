@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 		{
 			public Cyrotor.Mercury.Interop.EmpireStatistics[] EmpireStatistics;
 
-			public object TurnNumber;
+			public dynamic TurnNumber;
 
 		}
 
@@ -22,6 +22,28 @@ namespace Cyrotor.Mercury.Interop
 		{
 		}
 
+
+		public partial struct MiscStats
+		{
+			public Cyrotor.FixedPoint ExtensionNumber;
+
+			public Cyrotor.FixedPoint FameScore;
+
+			public object GameDifficultyType;
+
+			public Cyrotor.FixedPoint OutpostNumber;
+
+			public Cyrotor.FixedPoint PopulationNumber;
+
+			public int Rank;
+
+			public Cyrotor.FixedPoint TechnologyNumber;
+
+			public Cyrotor.FixedPoint TerritoryAttachedToCity;
+
+			public Cyrotor.FixedPoint UnitsNumber;
+
+		}
 
 		[Flags]
 		public enum ActivationFlags

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int EmpireIndex;
 
-		public object EraIndex;
+		public int EraIndex;
 
 		public Cyrotor.StaticString FactionDefinitionName;
 

@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 		{
 			public Cyrotor.FixedPoint AssimilationCost;
 
-			public object AssimilationCurrency;
+			public Cyrotor.Mercury.Data.Simulation.PatronageDefinition.PatronizeCurrency AssimilationCurrency;
 
 			public Cyrotor.Mercury.Simulation.FailureFlags AssimilationFailureFlags;
 

@@ -6,8 +6,6 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class Notification<T>
 	{
-		public object GameEntityGUID;
-
 		public Cyrotor.Mercury.Interop.NotificationFlags NotificationFlags;
 
 		public int NotificationId;

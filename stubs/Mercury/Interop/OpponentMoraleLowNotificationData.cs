@@ -6,5 +6,9 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OpponentMoraleLowNotificationData
 	{
+		public int MoralAmount;
+
+		public int OtherEmpireIndex;
+
 	}
 }

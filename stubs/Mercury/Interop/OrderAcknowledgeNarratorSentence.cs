@@ -8,9 +8,9 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int EmpireIndex;
 
-		public object Key;
+		public Cyrotor.StaticString Key;
 
-		public object TileIndex;
+		public int TileIndex;
 
 	}
 }

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderExecuteGrievanceAction : Order
 	{
-		public object GrievanceAction;
+		public Cyrotor.Mercury.Data.Simulation.DiplomaticGrievanceAction GrievanceAction;
 
 		public int GrievanceIndex;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderPatronizeMinorEmpire : Order
 	{
-		public object Currency;
+		public Cyrotor.Mercury.Data.Simulation.PatronageDefinition.PatronizeCurrency Currency;
 
 		public byte MinorEmpireIndex;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct OsmosisCivicInfo
 	{
-		public object ChoiceCostModifierOutput;
+		public Cyrotor.Mercury.Interop.LocalizedCostModifierLineCollection ChoiceCostModifierOutput;
 
 		public Cyrotor.Mercury.Interop.EffectEvaluation ChoiceEffectOutput;
 

@@ -8,6 +8,9 @@ namespace Cyrotor.Mercury.Interop
 	public enum PathArmyActionConditionFlags
 	{
 		None = 0,
-		IsAction = 1 << 0,
+		AlreadyAtWarAccepted = 1 << 0,
+		IsAction = 1 << 1,
+		RansackDestroyAccepted = 1 << 2,
+		SiegeBreakAccepted = 1 << 3,
 	}
 }

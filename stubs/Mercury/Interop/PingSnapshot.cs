@@ -30,6 +30,16 @@ namespace Cyrotor.Mercury.Interop
 		}
 
 
+		public partial struct PingInfoPerTile
+		{
+			public int PingCount;
+
+			public int[] PingInfoIndexes;
+
+			public int TileIndex;
+
+		}
+
 		[Flags]
 		public enum ActivationFlags
 		{

@@ -6,8 +6,6 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class PopulationLossMigrationNotificationData
 	{
-		public object CityGUID;
-
 		public float PopulationLoss;
 
 		public string SettlementName;

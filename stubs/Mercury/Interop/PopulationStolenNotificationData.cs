@@ -10,8 +10,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public ulong StealingSettlement;
 
-		public object TerritoryGUID;
-
 		public ulong VictimSettlement;
 
 	}

@@ -23,16 +23,24 @@ namespace Cyrotor.Mercury.Interop
 			return default(object);
 		}
 
-			public object HolySites;
+			public System.Collections.Generic.List<Cyrotor.Mercury.Interop.ReligionCursorSnapshot.Data.HolySite> HolySites;
 
 			public Cyrotor.FixedPoint[] SelectedTerritoryFaithPerReligionIndex;
 
 			public int[] SelectedTerritoryHolySitesCountPerReligionIndex;
 
-			public object SelectedTerritoryInfluencerStrengthPerTerritoryIndex;
+			public System.Collections.Generic.IList<Cyrotor.Mercury.Interop.BaseBeliefSnapshotData.InfluenceStrength> SelectedTerritoryInfluencerStrengthPerTerritoryIndex;
 
 			public int TerritoryIndex;
 
+
+			public partial struct HolySite
+			{
+				public int DistrictIndex;
+
+				public object State;
+
+			}
 		}
 
 		public void SelectTerritory(int arg0)

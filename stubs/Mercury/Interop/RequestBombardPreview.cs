@@ -41,6 +41,20 @@ namespace Cyrotor.Mercury.Interop
 
 			public int EntityNameInfo;
 
+			public Cyrotor.Mercury.Simulation.Damage FortificationDamage;
+
+			public Cyrotor.FixedPoint FortificationHitpoints;
+
+			public float FortificationRatio;
+
+			public bool HasFortification;
+
+			public Cyrotor.Mercury.Simulation.Damage HealthDamage;
+
+			public Cyrotor.FixedPoint HealthHitpoints;
+
+			public float HealthRatio;
+
 			public int TileIndex;
 
 			public object[] TotalHitPoints;

@@ -16,5 +16,19 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGUID;
 
+
+		public partial struct ConstructibleDistrictPrerequisiteEvaluation
+		{
+			public object CurrentDistrictCount;
+
+			public object DesiredDistrictCount;
+
+			public object DistrictDefinitionName;
+
+			public bool IsValid;
+
+			public string Text;
+
+		}
 	}
 }

@@ -12,19 +12,19 @@ namespace Cyrotor.Mercury.Interop
 
 		public object Effects;
 
-		public object NumberOfExploitedDeposit;
+		public Cyrotor.FixedPoint NumberOfExploitedDeposit;
 
-		public object NumberOfExploitedDepositForSupremacy;
+		public Cyrotor.FixedPoint NumberOfExploitedDepositForSupremacy;
 
 		public Cyrotor.Mercury.Data.Simulation.ResourceDefinition ResourceDefinition;
 
-		public object TotalNumberOfDeposit;
+		public Cyrotor.FixedPoint TotalNumberOfDeposit;
 
 		public object WondrousEffects;
 
 		public int WondrousOwnerEmpireIndex;
 
-		public object WondrousTechnologyName;
+		public Cyrotor.StaticString WondrousTechnologyName;
 
 	}
 }

@@ -12,7 +12,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.StaticString DistrictConstructibleDefinitionName;
 
-		public object DistrictInactiveFlags;
+		public Cyrotor.Mercury.Data.Simulation.DistrictInactiveFlags DistrictInactiveFlags;
 
 		public Cyrotor.Mercury.Interop.DistrictStatus DistrictStatus;
 

@@ -20,7 +20,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int NumberOfAccessesFromCheats;
 
-		public object NumberOfAccessesFromSettlements;
+		public Cyrotor.FixedPoint NumberOfAccessesFromSettlements;
 
 		public int NumberOfAccessesFromVassals;
 

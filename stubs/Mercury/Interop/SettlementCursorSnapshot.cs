@@ -196,7 +196,7 @@ namespace Cyrotor.Mercury.Interop
 
 		}
 
-		public static Cyrotor.Mercury.Interop.SettlementCursorSnapshot.Data PresentationData;
+		public Cyrotor.Mercury.Interop.SettlementCursorSnapshot.Data PresentationData;
 
 		public void Start(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0)
 		{

@@ -35,6 +35,18 @@ namespace Cyrotor.Mercury.Interop
 
 			public int TerritoryIndex;
 
+
+			public partial struct PointOfInterest
+			{
+				public Cyrotor.StaticString DefinitionName;
+
+				public int OwnerIndex;
+
+				public int TileIndex;
+
+				public object Type;
+
+			}
 		}
 
 		public void SelectTerritory(int arg0)

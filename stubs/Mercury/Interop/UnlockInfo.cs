@@ -12,7 +12,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.StaticString UnlockElementName;
 
-		public object UnlockType;
+		public Cyrotor.Mercury.Data.Simulation.UnlockTypes UnlockType;
 
 	}
 }

@@ -14,7 +14,7 @@ namespace Cyrotor.Mercury.Interop
 		{
 		}
 
-		public void FillOutput(ref object arg0)
+		public void FillOutput(ref Cyrotor.Mercury.Interop.LocalizedCostModifierLineCollection arg0)
 		{
 		}
 

@@ -6,5 +6,9 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class YourMoraleLowNotificationData
 	{
+		public Cyrotor.FixedPoint MoralAmount;
+
+		public int OtherEmpireIndex;
+
 	}
 }

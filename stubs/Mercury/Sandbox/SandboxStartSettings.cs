@@ -34,7 +34,7 @@ namespace Cyrotor.Mercury.Sandbox
 
 		public Cyrotor.StaticString[] StartingSymbols;
 
-		public object WorldGeneratorOutput;
+		public Cyrotor.Mercury.WorldGenerator.WorldGeneratorOutput WorldGeneratorOutput;
 
 		public System.Globalization.NumberStyles WorldSeed;
 

@@ -12,7 +12,7 @@ namespace Cyrotor.Mercury.Simulation
 
 		public Cyrotor.Mercury.WorldPosition TargetPosition;
 
-		public object Type;
+		public Cyrotor.Mercury.Data.Simulation.ActionType Type;
 
 	}
 }

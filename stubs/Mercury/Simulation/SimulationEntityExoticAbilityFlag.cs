@@ -8,5 +8,6 @@ namespace Cyrotor.Mercury.Simulation
 	public enum SimulationEntityExoticAbilityFlag
 	{
 		Conqueror = 1 << 0,
+		HasFlag = 1 << 1,
 	}
 }

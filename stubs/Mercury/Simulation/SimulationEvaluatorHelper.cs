@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Simulation
 {
 	public partial class SimulationEvaluatorHelper
 	{
-		public static void Evaluate(object arg0, ref Cyrotor.Mercury.Interop.EffectEvaluation arg1, ref object arg2)
+		public static void Evaluate(object arg0, ref Cyrotor.Mercury.Interop.EffectEvaluation arg1, ref Cyrotor.Mercury.Interop.LocalizedCostModifierLineCollection arg2)
 		{
 		}
 

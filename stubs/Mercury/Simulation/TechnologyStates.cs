@@ -8,9 +8,13 @@ namespace Cyrotor.Mercury.Simulation
 	{
 		AlreadyUnlocked = 0,
 		Available = 1,
-		Locked = 2,
-		Researched = 3,
-		Unknown = 4,
-		Unlocked = 5,
+		Completed = 2,
+		Locked = 3,
+		LockedByEra = 4,
+		LockedByTechnology = 5,
+		Researched = 6,
+		Unknown = 7,
+		Unknown_BigClue = 8,
+		Unlocked = 9,
 	}
 }
