@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct CameraSequenceInfo
 	{
-		public object CameraSequence;
+		public Cyrotor.Mercury.Interop.CameraSequenceType CameraSequence;
 
 		public object CameraSequenceAdditionalDatas;
 
@@ -14,7 +14,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int EmpireIndex;
 
-		public object NarratorData;
+		public Cyrotor.Mercury.Data.Simulation.CameraSequenceNarratorData NarratorData;
 
 		public int PoolAllocationIndex;
 

@@ -85,7 +85,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int EraStarsRequirement;
 
-		public object ExoticAbilityFlags;
+		public Cyrotor.Mercury.Simulation.SimulationEntityExoticAbilityFlag ExoticAbilityFlags;
 
 		public object ExoticDiplomaticAbilityFlags;
 
@@ -172,6 +172,12 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.FixedPoint SettlementCount;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGuid;
+
+		public int SortedArmyGUIDsLength;
+
+		public int SortedSettlementGUIDsLength;
+
+		public int SortedSquadronGUIDsLength;
 
 		public Cyrotor.FixedPoint StrategicResourceAccessCount;
 

@@ -4,11 +4,11 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class LogEvent_EraChanged
+	public partial struct LogEvent_EraChanged : Timelapse.IEnumarable
 	{
 		public int EmpireIndex;
 
-		public object EraIndex;
+		public int EraIndex;
 
 		public Cyrotor.StaticString FactionDefinitionName;
 
