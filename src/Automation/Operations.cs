@@ -1162,7 +1162,7 @@ namespace Cyrotor.Mercury.Automation
 
                 // Click the reset button
                 yield return UI.DoClickOn(UI.AvatarEditor.ResetButton);
-                yield return UI.DoWaitUntilVisible(UI.MessageBox.Window);
+                yield return UI.DoWaitUntilVisible(UI.MessageBox.Window, true);
                 yield return UI.DoClickOn(UI.MessageBox.OKButton);
 
                 yield return UI.DoClickToShow(UI.ProfileScreen.MainMenuButton, UI.MainMenu.Window);
@@ -1250,7 +1250,7 @@ namespace Cyrotor.Mercury.Automation
                 // Click on the Presets tab
                 yield return UI.DoClickOn(UI.AvatarEditor.Presets.Tab);
 
-                yield return UI.DoWaitUntilVisible(UI.AvatarEditor.Presets.Group);
+                yield return UI.DoWaitUntilVisible(UI.AvatarEditor.Presets.Group, true);
 
                 // The default selected one should be the preset with Index equal to -1
                 // We need to cycle them all anyway, so we can track the first one that has its
@@ -1286,7 +1286,7 @@ namespace Cyrotor.Mercury.Automation
                 yield return UI.DoClickOn(UI.AvatarEditor.Identity.Tab);
 
                 yield return UI.DoWaitUntilFound(UI.AvatarEditor.Identity.BodySettingGroup);
-                yield return UI.DoWaitUntilVisible(UI.AvatarEditor.Identity.BodySettingGroup);
+                yield return UI.DoWaitUntilVisible(UI.AvatarEditor.Identity.BodySettingGroup, true);
 
                 var basePath = UI.AvatarEditor.SettingItem;
                 // Setting items are addressed as "<SettingItem path>@<name>". For example,
@@ -1303,7 +1303,7 @@ namespace Cyrotor.Mercury.Automation
                 {
                     yield return UI.DoClickOn(editingTab);
 
-                    yield return UI.DoWaitUntilVisible(UI.AvatarEditor.SettingGroupsTable);
+                    yield return UI.DoWaitUntilVisible(UI.AvatarEditor.SettingGroupsTable, true);
 
                     var settingItems = UI.GetComponents<Cyrotor.UI.Interactables.UIToggle>(UI.AvatarEditor.AllSettingItems, true);
                     foreach (var settingItem in settingItems)
@@ -1329,7 +1329,7 @@ namespace Cyrotor.Mercury.Automation
                 yield return UI.DoClickOn(UI.AvatarEditor.Hair.Tab);
 
                 yield return UI.DoWaitUntilFound(UI.AvatarEditor.Hair.HairColorSettingGroup);
-                yield return UI.DoWaitUntilVisible(UI.AvatarEditor.Hair.HairColorSettingGroup);
+                yield return UI.DoWaitUntilVisible(UI.AvatarEditor.Hair.HairColorSettingGroup, true);
 
                 yield return DoCycleThroughAvatarEditorGroupSettings(UI.AvatarEditor.Hair.HairColorSettingGroup);
 
@@ -1344,7 +1344,7 @@ namespace Cyrotor.Mercury.Automation
                 yield return UI.DoClickOn(UI.AvatarEditor.Face.Tab);
 
                 yield return UI.DoWaitUntilFound(UI.AvatarEditor.Face.EyeColorSettingGroup);
-                yield return UI.DoWaitUntilVisible(UI.AvatarEditor.Face.EyeColorSettingGroup);
+                yield return UI.DoWaitUntilVisible(UI.AvatarEditor.Face.EyeColorSettingGroup, true);
 
                 yield return DoCycleThroughAvatarEditorGroupSettings(UI.AvatarEditor.Face.EyeColorSettingGroup);
 
@@ -1363,7 +1363,7 @@ namespace Cyrotor.Mercury.Automation
                 yield return UI.DoClickOn(UI.AvatarEditor.Hairiness.Tab);
 
                 yield return UI.DoWaitUntilFound(UI.AvatarEditor.Hairiness.HairinessColorSettingGroup);
-                yield return UI.DoWaitUntilVisible(UI.AvatarEditor.Hairiness.HairinessColorSettingGroup);
+                yield return UI.DoWaitUntilVisible(UI.AvatarEditor.Hairiness.HairinessColorSettingGroup, true);
 
                 yield return DoCycleThroughAvatarEditorGroupSettings(UI.AvatarEditor.Hairiness.HairinessColorSettingGroup);
 
@@ -1376,7 +1376,7 @@ namespace Cyrotor.Mercury.Automation
                 yield return UI.DoClickOn(UI.AvatarEditor.Costume.Tab);
 
                 yield return UI.DoWaitUntilFound(UI.AvatarEditor.Costume.CostumeColorSettingGroup);
-                yield return UI.DoWaitUntilVisible(UI.AvatarEditor.Costume.CostumeColorSettingGroup);
+                yield return UI.DoWaitUntilVisible(UI.AvatarEditor.Costume.CostumeColorSettingGroup, true);
 
                 yield return DoCycleThroughAvatarEditorGroupSettings(UI.AvatarEditor.Costume.CostumeColorSettingGroup);
             }

@@ -65,7 +65,7 @@ namespace Cyrotor.Mercury.Presentation
 
 		protected override void ActivateTutorialDomain()
 		{
-			Presentation.PresentationTutorialController.SetCursorDomain(TutorialDomain.LocalPlayer);
+			Presentation.PresentationTutorialController.SetCursorDomain(TutorialDomain.LocalPlayer, SimulationEntityGUID.Zero);
 		}
 
 		public override void OnPositionChanged(WorldPosition newPosition, WorldPosition lastPosition)

@@ -242,7 +242,7 @@ namespace Cyrotor.Mercury.Presentation
 			actionInProgress.InitAction(action.Action, infoIndex);
 			actionInProgress.StartAction();
 			// Narration is read only after the wrapped action has started.
-			PresentationNarratorController.TryReadSimpleNarratorSentence(new StaticString(action.NarratorEntryName));
+			Presentation.PresentationNarratorController.TryReadSimpleNarratorSentence(new StaticString(action.NarratorEntryName));
 		}
 
 		protected override void OnActionUpdate()

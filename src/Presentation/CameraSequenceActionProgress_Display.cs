@@ -63,7 +63,7 @@ namespace Cyrotor.Mercury.Presentation
 					}
 					break;
 				case CameraSequenceAction_Display.DisplayType.HexagonIcons:
-					HexagonIconWereVisible = !PresentationCameraController.IsRenderFeatureHidden(RenderFeatures.AllImprovementTierIcon);
+					HexagonIconWereVisible = !Presentation.PresentationCameraController.IsRenderFeatureHidden(RenderFeatures.AllImprovementTierIcon);
 					if (HexagonIconWereVisible != reference.Display)
 					{
 						PresentationCameraController.SetRenderFeatureHidden(RenderFeatures.AllImprovementTierIcon, !reference.Display);
@@ -128,9 +128,9 @@ namespace Cyrotor.Mercury.Presentation
 					}
 					break;
 				case CameraSequenceAction_Display.DisplayType.HexagonIcons:
-					if (HexagonIconWereVisible != !PresentationCameraController.IsRenderFeatureHidden(RenderFeatures.AllImprovementTierIcon))
+					if (HexagonIconWereVisible != !Presentation.PresentationCameraController.IsRenderFeatureHidden(RenderFeatures.AllImprovementTierIcon))
 					{
-						PresentationCameraController.SetRenderFeatureHidden(RenderFeatures.AllImprovementTierIcon, !HexagonIconWereVisible);
+						Presentation.PresentationCameraController.SetRenderFeatureHidden(RenderFeatures.AllImprovementTierIcon, !HexagonIconWereVisible);
 					}
 					break;
 				case CameraSequenceAction_Display.DisplayType.FogOfWar:

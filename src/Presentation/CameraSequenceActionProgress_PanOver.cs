@@ -32,8 +32,8 @@ namespace Cyrotor.Mercury.Presentation
 
 			// The camera is placed at the start framing before the translation starts, so the pan
 			// begins from the start position.
-			PresentationCameraController.FocusCameraAt(focusPosition, this.action.StartFocusPositionInScreen, this.action.ZoomLevel, 0);
-			PresentationCameraController.StartCameraSequenceTranslation(startCameraPosition, endCameraPosition, this.action.Duration, this.action.DampingDuration);
+			Presentation.PresentationCameraController.FocusCameraAt(focusPosition, this.action.StartFocusPositionInScreen, this.action.ZoomLevel, 0);
+			Presentation.PresentationCameraController.StartCameraSequenceTranslation(startCameraPosition, endCameraPosition, this.action.Duration, this.action.DampingDuration);
 
 			this.uiService = Services.GetService<IUIService>();
 		}
@@ -79,8 +79,8 @@ namespace Cyrotor.Mercury.Presentation
 			// The start and end camera positions share the same focus and zoom. Only the screen
 			// anchor differs, and that is what makes the pan.
 			focusPosition = Presentation.PresentationWorldController.GetWorldPositionInUnityWorld(focusTileIndex, true);
-			startCameraPosition = PresentationCameraController.GetTheoricalCameraPosition(this.action.ZoomLevel, Vector3.zero, focusPosition, this.action.StartFocusPositionInScreen);
-			endCameraPosition = PresentationCameraController.GetTheoricalCameraPosition(this.action.ZoomLevel, Vector3.zero, focusPosition, this.action.EndFocusPositionInScreen);
+			startCameraPosition = Presentation.PresentationCameraController.GetTheoricalCameraPosition(this.action.ZoomLevel, Vector3.zero, focusPosition, this.action.StartFocusPositionInScreen);
+			endCameraPosition = Presentation.PresentationCameraController.GetTheoricalCameraPosition(this.action.ZoomLevel, Vector3.zero, focusPosition, this.action.EndFocusPositionInScreen);
 		}
 
 		unsafe void GetFocus(CameraSequenceAction_PanOver.PanFocus focus, out int focusTileIndex)

@@ -82,7 +82,7 @@ namespace Cyrotor.Mercury.Presentation
             }
             Vector3 vector2 = Presentation.PresentationWorldController.GetWorldPositionInUnityWorld(num, true);
             vector2 += vector;
-            PresentationCameraController.FocusCameraAt(vector2, this.action.PosOnScreen, this.action.ZoomLevel, 0f);
+            Presentation.PresentationCameraController.FocusCameraAt(vector2, this.action.PosOnScreen, this.action.ZoomLevel, 0f);
             this.SecondFocusLaunched = false;
             // The second focus waits until WaitAtStart has elapsed and the first focus has
             // settled.
@@ -132,7 +132,7 @@ namespace Cyrotor.Mercury.Presentation
                     // Expresses the time left after the wait as a multiple of the focus damping
                     // duration. For example, (10 - 2) / 0.5 gives 16.
                     float zoomDampingDuration = (this.action.Duration - this.action.WaitAtStart) / focusDampingDuration;
-                    PresentationCameraController.FocusCameraAt(vector, this.action.PosOnScreen, this.action.ZoomLevel, zoomDampingDuration);
+                    Presentation.PresentationCameraController.FocusCameraAt(vector, this.action.PosOnScreen, this.action.ZoomLevel, zoomDampingDuration);
                     this.SecondFocusLaunched = true;
                 }
                 return;

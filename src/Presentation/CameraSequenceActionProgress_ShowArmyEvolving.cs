@@ -57,7 +57,7 @@ namespace Cyrotor.Mercury.Presentation
             PresentationArmy army = Presentation.PresentationEntityFactoryController.GetArmy(armyInfo3.SimulationEntityGUID);
             if (army != null)
             {
-                PresentationCameraController.FocusCameraAt(army.WorldPosition, this.action.PosOnScreen, this.action.ZoomLevel, 0f);
+                Presentation.PresentationCameraController.FocusCameraAt(army.WorldPosition, this.action.PosOnScreen, this.action.ZoomLevel, 0f);
                 // The army is unhidden for the sequence and forced to the standard visual so it
                 // shows even if it is normally hidden.
                 army.SetHiddenByFlag(false, PresentationHideFlags.Sequence);

@@ -48,7 +48,7 @@ namespace Cyrotor.Mercury.Presentation
                         // Zoom duration expressed as a multiple of the camera's zoom damping
                         // duration.
                         float dampingTime = action.ZoomDuration / focusDampingDuration;
-                        PresentationCameraController.FocusCameraAt(presentationAirStrike.AttackerPosition, action.PosOnScreen, action.ZoomLevel, dampingTime);
+                        Presentation.PresentationCameraController.FocusCameraAt(presentationAirStrike.AttackerPosition, action.PosOnScreen, action.ZoomLevel, dampingTime);
                     }
                     else
                     {

@@ -68,7 +68,7 @@ namespace Cyrotor.Mercury.Presentation
             string fullName = string.Format(StateNameFormat, (object) integer.ToString());
             // CrossFade over 0.25 and clearing DeathAny stop the pending transition from winning
             // over the death.
-            pawnAnimator.CrossFade(fullName, 0.25f);
+            pawnAnimator.CrossFade(fullName, 0.25f, 0);
             pawnAnimator.SetBool(AnimationVariableNames.DeathAny, false);
           }
         }

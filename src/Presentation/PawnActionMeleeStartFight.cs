@@ -316,13 +316,13 @@ namespace Cyrotor.Mercury.Presentation
 			}
 			if (canStrikerRLUDS)
 			{
-				striker.RludsFSM.Start(receiver, true, isCountered, attackType, nextAttackType, triggerDeath && bothStrike, OnStrikeStarted);
+				striker.RludsFSM.Start(receiver, true, isCountered, attackType, nextAttackType, triggerDeath && bothStrike, OnStrikeStarted, null);
 				return;
 			}
 			isRangedStrike = striker.IsRangedPawn;
 			if (isRangedStrike)
 			{
-				PawnRangedFightSequence value = new PawnRangedFightSequence(striker, receiver);
+				PawnRangedFightSequence value = new PawnRangedFightSequence(striker, receiver, triggerDeath, false, false, 0f);
 				// Replaces any earlier ranged sequence for this striker so that only one entry
 				// exists per pawn.
 				if (Presentation.PresentationChoreographyController.RangedFightSequencesByPawn.ContainsKey(striker))

@@ -110,7 +110,7 @@ namespace Cyrotor.Mercury.Presentation
 						if (PresentationPawn.DoesAnimatorHaveStateID(subPawn.PawnAnimator,
 							AnimationVariableNames.TagAttackExit))
 						{
-							defender.SetAnimationTrigger(subPawn.PawnAnimator, AnimationVariableNames.Interrupt);
+							defender.SetAnimationTrigger(subPawn.PawnAnimator, AnimationVariableNames.Interrupt, true);
 							waitForDefenderAttackExitEnd = true;
 						}
 					}

@@ -818,7 +818,7 @@ namespace Cyrotor.Mercury.Presentation
             {
                 if (hasToStartMove1)
                 {
-                    PresentationUnit.DoMoveAlongTiles(ref positionHistory, currentIndexInHistory);
+                    PresentationUnit.DoMoveAlongTiles(ref positionHistory, currentIndexInHistory, null);
                 }
                 else if (hasToStartMove2)
                 {

@@ -1252,7 +1252,7 @@ namespace Cyrotor.Mercury.Presentation {
 		}
 
 		private Vector3 WorldPositionInUnityWorld(WorldPosition worldPosition) {
-			Vector3 position = Presentation.PresentationWorldController.GetWorldPositionInUnityWorld(worldPosition);
+			Vector3 position = Presentation.PresentationWorldController.GetWorldPositionInUnityWorld(worldPosition, true);
 			// Clamps to ocean elevation so the path over water stays on the surface.
 			position.y = Mathf.Max(position.y, TerrainHexagonMath.OceanElevation);
 			return position;
