@@ -255,7 +255,7 @@ namespace Cyrotor.Mercury.Game
                 {
                     Title = "%StorageContainerCapacityExceededTitle",
                     Description = "%StorageContainerCapacityExceededDescription",
-                    Buttons = new[] { new MessageBoxButton.Data(MessageBox.Choice.Ok, true) }
+                    Buttons = new[] { new MessageBoxButton.Data(MessageBox.Choice.Ok, null) }
                 });
                 return new AsyncOperation();
             }

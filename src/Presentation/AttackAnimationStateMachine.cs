@@ -183,7 +183,7 @@ namespace Cyrotor.Mercury.Presentation
       if (!fsm.isSimpleAttack)
       {
         int tag = AnimationVariableNames.TagAttackIdle;
-        if (fsm.IsInAttackIdle || fsm.IsAnyAnimatorOnState(tag, TagMatchType.CurrentStateNoBlend))
+        if (fsm.IsInAttackIdle || fsm.IsAnyAnimatorOnState(tag, isFirstRun, TagMatchType.CurrentStateNoBlend))
           return true;
       }
       for (int subPawnsCount = fsm.subPawnsCount;

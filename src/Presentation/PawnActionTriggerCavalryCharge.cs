@@ -214,7 +214,7 @@ namespace Cyrotor.Mercury.Presentation
                     }
                     if (defender.IsRangedPawn)
                     {
-                        PawnRangedFightSequence sequence = new PawnRangedFightSequence(defender, pawn, true, false);
+                        PawnRangedFightSequence sequence = new PawnRangedFightSequence(defender, pawn, true, false, false, 0f);
                         // Replaces any ranged sequence already stored for this defender, so the
                         // dictionary keeps one entry per pawn.
                         if (PresentationChoreographyController.RangedFightSequencesByPawn.ContainsKey(defender))

@@ -1259,7 +1259,7 @@ namespace Cyrotor.Mercury.Presentation {
 		}
 
 		private Vector3 WorldPositionInUnityWorld(int tileIndex) {
-			Vector3 position = Presentation.PresentationWorldController.GetWorldPositionInUnityWorld(tileIndex);
+			Vector3 position = Presentation.PresentationWorldController.GetWorldPositionInUnityWorld(tileIndex, true);
 			position.y = Mathf.Max(position.y, TerrainHexagonMath.OceanElevation);
 			return position;
 		}
