@@ -282,7 +282,7 @@ namespace Cyrotor.Mercury.Game
                                         {
                                             Title = "%StorageContainerCapacityExceededTitle",
                                             Description = "%StorageContainerCapacityExceededDescription",
-                                            Buttons = new[] { new MessageBoxButton.Data(MessageBox.Choice.Ok, fillToWidth: true) }
+                                            Buttons = new[] { new MessageBoxButton.Data(MessageBox.Choice.Ok, null) }
                                         });
                                     }
                                     else
