@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class CivilizationSnapshot : Snapshot<CivilizationSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
 			public Cyrotor.Mercury.Interop.CivilizationInfo CivilizationInfo;
 
@@ -14,7 +14,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public int EndingEraIndex;
 
-			public Cyrotor.Mercury.FixedPoint FameScore;
+			public Cyrotor.FixedPoint FameScore;
 
 			public float StartingEraIndex;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class EndGameSnapshot : Snapshot<EndGameSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
 			public Cyrotor.Mercury.Interop.CivilizationInfo[] CivilizationInfoPerEmpireIndex;
 
@@ -16,7 +16,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public int EndingEraIndex;
 
-			public Cyrotor.Mercury.FixedPoint[] FinalFamePerEmpireIndex;
+			public Cyrotor.FixedPoint[] FinalFamePerEmpireIndex;
 
 			public bool IsInPostEndGame;
 

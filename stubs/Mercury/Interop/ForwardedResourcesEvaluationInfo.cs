@@ -6,11 +6,11 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct ForwardedResourcesEvaluationInfo
 	{
-		public Cyrotor.Mercury.FixedPoint MoneyGained;
+		public Cyrotor.FixedPoint MoneyGained;
 
 		public int NumberOfForwardedAccesses;
 
-		public object ResourceCategory;
+		public Cyrotor.Mercury.Interop.WorkingForwardedResourcesBreakdown ResourceCategory;
 
 		public Cyrotor.StaticString ResourceDefinitionName;
 

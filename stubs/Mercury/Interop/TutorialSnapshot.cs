@@ -6,13 +6,13 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class TutorialSnapshot : Snapshot<TutorialSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
-			public Cyrotor.Mercury.FixedPoint BattleFought;
+			public Cyrotor.FixedPoint BattleFought;
 
 			public bool HasFoundedOneCity;
 
-			public Cyrotor.Mercury.FixedPoint NumberOfCancelableScientistAffinity;
+			public Cyrotor.FixedPoint NumberOfCancelableScientistAffinity;
 
 			public object PathCuriosities;
 
