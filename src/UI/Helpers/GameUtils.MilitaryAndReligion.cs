@@ -96,6 +96,31 @@ namespace Cyrotor.Mercury.UI.Helpers
 			}
 
 			/// <summary>
+			/// The name of a battle: the name of the territory where it is fought, siege or not.
+			/// </summary>
+			public string GetLocalizedBattleName(int territoryIndex, int settlementIndex, bool isSiege, bool isEncampment)
+			{
+				return this.gameUtils.GetTerritoryName(territoryIndex, EmpireColor.None);
+			}
+
+			/// <summary>
+			/// The icon of a target of a bombardment: the army icon for an army, the image of the
+			/// constructible (district or unit) when one is named, else the icon of the target type.
+			/// </summary>
+			public UITexture GetBombardTargetEntityTypeIcon(int empireIndex, BombardTargetEntityType bombardTargetEntityType, StaticString definitionName, ArmyFlags armyFlags)
+			{
+				if (bombardTargetEntityType == BombardTargetEntityType.Army)
+				{
+					return this.GetArmyIcon(empireIndex, armyFlags);
+				}
+				if (!StaticString.IsNullOrEmpty(definitionName))
+				{
+					return this.gameUtils.dependencies.DataUtils.GetImage(definitionName, DataUtils.ImageSize.Picto);
+				}
+				return this.gameUtils.dependencies.DataUtils.EnumUIMappers.GetEnumUIMapper(bombardTargetEntityType).GetImage(DataUtils.ImageSize.Picto);
+			}
+
+			/// <summary>
 			/// A health ratio (0 to 1) written as a percentage.
 			/// </summary>
 			public string GetFormattedHealthRatio(FixedPoint healthRatio, bool withSign = false)

@@ -364,6 +364,15 @@ namespace Cyrotor.Mercury.UI.Helpers
 			}
 
 			/// <summary>
+			/// The picto of a grievance category, from its UI mapper (the picto stands for the
+			/// category whether the grievance is still valid or not).
+			/// </summary>
+			public UITexture GetGrievancePicto(System.Enum grievanceCategory, bool isValid)
+			{
+				return this.gameUtils.dependencies.DataUtils.EnumUIMappers.GetEnumUIMapper(grievanceCategory).GetImage(DataUtils.ImageSize.Picto);
+			}
+
+			/// <summary>
 			/// A morale change written with its sign.
 			/// </summary>
 			public string FormatMoraleGain(int moraleGain)
