@@ -4,31 +4,31 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial struct BaseBeliefSnapshotData
+	public partial class BaseBeliefSnapshotData : Snapshot.Data
 	{
 		public int BeliefCount;
 
 		public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.TerritoryBeliefInfo> BeliefInfoPerTerritory;
 
-		public void ComputeTerritoryInfluencesDetail(int arg0, out object arg1, out object arg2, out bool arg3)
+		public void ComputeTerritoryInfluencesDetail(int arg0, out Cyrotor.FixedPoint arg1, out Cyrotor.FixedPoint arg2, out bool arg3)
 		{
-			arg1 = default(object);
-			arg2 = default(object);
+			arg1 = default(Cyrotor.FixedPoint);
+			arg2 = default(Cyrotor.FixedPoint);
 			arg3 = default(bool);
 		}
 
 		public int[] ConvertingInfluenceFlowIndexPerTerritoryIndex;
 
-		public object ConvertingTerritoryiesInfluenceFlows;
+		public Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Simulation.TerritoryInfluenceFlow>[] ConvertingTerritoryiesInfluenceFlows;
 
 		public object GetBeliefInfluence(int arg0, int arg1)
 		{
 			return default(object);
 		}
 
-		public Cyrotor.Mercury.FixedPoint GetRelativeBeliefInfluence(int arg0, int arg1)
+		public Cyrotor.FixedPoint GetRelativeBeliefInfluence(int arg0, int arg1)
 		{
-			return default(Cyrotor.Mercury.FixedPoint);
+			return default(Cyrotor.FixedPoint);
 		}
 
 		public object GetTerritoryBeliefStrengthFor(int arg0, int arg1)
@@ -41,7 +41,7 @@ namespace Cyrotor.Mercury.Interop
 			return default(object);
 		}
 
-		public object SelectedTerritoryInfluencerFlows;
+		public Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Simulation.TerritoryInfluenceFlow> SelectedTerritoryInfluencerFlows;
 
 		public int TerritoryIndex;
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial struct ReligionInfo
+	public partial struct ReligionInfo : IInfoWithSimulationEntityGUID
 	{
 		public int AvailableTenetsCount;
 
@@ -18,7 +18,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int FollowerCount;
 
-		public Cyrotor.Mercury.FixedPoint HolySiteCount;
+		public Cyrotor.FixedPoint HolySiteCount;
 
 		public int[] HolySiteCountPerMajorEmpireIndex;
 
@@ -36,9 +36,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Simulation.ReligionStatuses ReligionStatus;
 
-		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID { get; set; }
 
-		public Cyrotor.Mercury.FixedPoint SumOfFaith;
+		public Cyrotor.FixedPoint SumOfFaith;
 
 	}
 }

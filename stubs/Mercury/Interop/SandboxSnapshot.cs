@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class SandboxSnapshot : Snapshot<SandboxSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
 			public string CurrentSandboxStateName;
 
@@ -15,8 +15,6 @@ namespace Cyrotor.Mercury.Interop
 			public int GameServerIdentifier;
 
 			public Cyrotor.Mercury.Sandbox.NetworkSynchronizationStatus NetworkSynchronizationStatus;
-
-			public Cyrotor.Mercury.Interop.RemoteSandboxLocalData[] RemoteSandboxLocalData;
 
 			public int RemoteSandboxLocalDataCount;
 
