@@ -7,6 +7,47 @@ namespace Cyrotor.Mercury.UI.Helpers
 {
 	public partial class GameUtils
 	{
+		private ComparersHelper comparers;
+
+		/// <summary>
+		/// Comparisons of the snapshot entries that the UI sorts, for the sorter that does not
+		/// allocate.
+		/// </summary>
+		public ComparersHelper Comparers
+		{
+			get
+			{
+				return this.comparers ?? (this.comparers = new ComparersHelper());
+			}
+		}
+
+		/// <summary>
+		/// Comparisons of the snapshot entries that the UI sorts.
+		/// </summary>
+		public class ComparersHelper
+		{
+			/// <summary>
+			/// Orders units by empire, then by unit definition name.
+			/// </summary>
+			public int CompareUnitInfoRef(ref UnitInfo left, ref UnitInfo right)
+			{
+				int result = left.EmpireIndex.CompareTo(right.EmpireIndex);
+				if (result != 0)
+				{
+					return result;
+				}
+				return string.CompareOrdinal(left.UnitDefinitionName?.ToString(), right.UnitDefinitionName?.ToString());
+			}
+
+			/// <summary>
+			/// Orders status categories by name.
+			/// </summary>
+			public int CompareStatusCategoryInfoRef(ref EntityStatusSummary.StatusCategoryInfo left, ref EntityStatusSummary.StatusCategoryInfo right)
+			{
+				return string.CompareOrdinal(left.CategoryName?.ToString(), right.CategoryName?.ToString());
+			}
+		}
+
 		/// <summary>
 		/// Comparers that the UI sorts its lists with, so that the same entries always come in the
 		/// same order.
