@@ -466,7 +466,7 @@ namespace Cyrotor.Mercury.UI
 
         void BindEraStars(ref CivilizationInfo civilizationInfo, int empireIndex, int eraIndex)
         {
-            GameplayOrientation empireOrientation = Mercury.Utils.GameUtils.GetGameplayOrientation(civilizationInfo.EraSummariesByEraIndex[eraIndex].FactionDefinitionName);
+            GameplayOrientation empireOrientation = Mercury.UI.Utils.GameUtils.GetGameplayOrientation(civilizationInfo.EraSummariesByEraIndex[eraIndex].FactionDefinitionName);
             EraStarInfo[] eraStarInfo = civilizationInfo.EraSummariesByEraIndex[eraIndex].EraStarInfos;
             ref EraStarCatchupInfo eraStarCatchupInfo = ref civilizationInfo.EraSummariesByEraIndex[eraIndex].EraStarCatchupInfo;
 

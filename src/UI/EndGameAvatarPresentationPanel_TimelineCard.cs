@@ -55,13 +55,13 @@ namespace Cyrotor.Mercury.UI
             if (StaticString.IsNullOrEmpty(eraSummaryInfo.FactionDefinitionName))
             {
                 // No faction was there for rome for instance
-                Mercury.Utils.TextUtils.Localize(eraMapper.Symbol);
+                Mercury.UI.Utils.TextUtils.Localize(eraMapper.Symbol);
                 this.artwork.Texture = UITexture.None;
             }
             else
             {
                 StaticString factionDefinitionName = eraSummaryInfo.FactionDefinitionName;
-                FactionUIMapper factionMapper = Mercury.Utils.DataUtils.GetUIMapper<FactionUIMapper>(factionDefinitionName);
+                FactionUIMapper factionMapper = Mercury.UI.Utils.DataUtils.GetUIMapper<FactionUIMapper>(factionDefinitionName);
 
                 this.artwork.Texture = factionMapper.GetImage(Helpers.DataUtils.ImageSize.Medium);
             }

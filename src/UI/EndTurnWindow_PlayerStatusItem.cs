@@ -48,8 +48,8 @@ namespace Cyrotor.Mercury.UI
 		#region Internal
 		private void SetGradient(int empireIndex)
 		{
-			Mercury.Utils.GameUtils.FillEmpireGradient(empireIndex, background.Gradient, false);
-			Mercury.Utils.GameUtils.FillEmpireGradient(empireIndex, border.Gradient, false);
+			Mercury.UI.Utils.GameUtils.FillEmpireGradient(empireIndex, background.Gradient, false);
+			Mercury.UI.Utils.GameUtils.FillEmpireGradient(empireIndex, border.Gradient, false);
 		}
 
 		private void RefreshBorderAndBackground(UIPlayerStatus currentPlayerStatus)
