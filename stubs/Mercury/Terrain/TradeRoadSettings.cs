@@ -1,32 +1,42 @@
-// Stand-in for the game's terrain renderer TradeRoadSettings.
+// Stand-in for the terrain renderer's trade road look settings; they hold what is set.
 namespace Cyrotor.Mercury.Terrain
 {
-	public class TradeRoadSettings
+	public class TradeRoadSettings : UnityEngine.ScriptableObject
 	{
-		public class TradeRoadStyle
+		[System.Serializable]
+		public struct TradeRoadStyle
 		{
+			public enum StyleCriteria
+			{
+				PlayerExported = 0,
+				Destroyed = 1,
+				Idle = 2,
+				Available = 3,
+				Reached = 4,
+			}
+
 			public StyleCriteria Criteria;
 
-			public struct StyleCriteria
-			{
-			}
+			public WorldSpaceLineRenderer.Style LineStyle;
 		}
 
-		public dynamic Curve;
-		public dynamic CurveSubdivision;
-		public dynamic HideAnimationDuration;
-		public int RevisionIndex;
-		public bool ShowAnimationDuration;
 		public static Cyrotor.Framework.Guid InstanceGuid;
+
+		public float Curve;
+		public int CurveSubdivision;
+		public float ShowAnimationDuration;
+		public float HideAnimationDuration;
+		public int RevisionIndex;
+		public TradeRoadStyle[] Styles = new TradeRoadStyle[0];
 
 		public bool DependenciesResolved()
 		{
-			return default;
+			return true;
 		}
 
-		public Cyrotor.Mercury.Terrain.TradeRoadSettings.TradeRoadStyle[] GetStyles()
+		public TradeRoadStyle[] GetStyles()
 		{
-			return default;
+			return this.Styles;
 		}
 	}
 }
