@@ -6,5 +6,7 @@ namespace Cyrotor.Mercury.Terrain
 	public interface IWorldMapBiomeProvider
 	{
 		int GetBiomeIndex(OffsetCoords offsetCoords);
+
+		string[] GetBiomeNames();
 	}
 }

@@ -1,7 +1,10 @@
-// Stand-in for the game's terrain renderer IWorldMapMountainProvider.
+// Stand-in for the terrain renderer's contract of a provider of mountains.
+using Cyrotor.Hexagon;
+
 namespace Cyrotor.Mercury.Terrain
 {
 	public interface IWorldMapMountainProvider
 	{
+		bool GetIsAMountain(OffsetCoords offsetCoords);
 	}
 }

@@ -1,7 +1,15 @@
-// Stand-in for the game's terrain renderer IWorldMapTerritoryProvider.
+// Stand-in for the terrain renderer's contract of a provider of territories.
+using Cyrotor.Hexagon;
+using Cyrotor.Mercury.Data.World;
+
 namespace Cyrotor.Mercury.Terrain
 {
 	public interface IWorldMapTerritoryProvider
 	{
+		int GetTerritoryIndex(OffsetCoords offsetCoords);
+
+		int GetTerritoryCount();
+
+		Territory GetTerritory(int territoryIndex);
 	}
 }

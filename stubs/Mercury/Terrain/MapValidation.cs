@@ -1,7 +1,7 @@
 // Stand-in for the game's terrain renderer MapValidation.
 namespace Cyrotor.Mercury.Terrain
 {
-	public class MapValidation
+	public class MapValidation : UnityEngine.ScriptableObject
 	{
 		public virtual void Validate(ref MapValidationContext context)
 		{

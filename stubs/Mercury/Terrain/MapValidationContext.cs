@@ -1,12 +1,14 @@
-// Stand-in for the game's terrain renderer MapValidationContext.
+// Stand-in for the terrain editor's context of a map validation pass.
+using System.Collections.Generic;
+
 namespace Cyrotor.Mercury.Terrain
 {
 	public struct MapValidationContext
 	{
-		public dynamic DebugLayerId;
-		public Cyrotor.Mercury.Terrain.RuntimeTerrainEditor Editor;
-		public dynamic MapValidationReports;
-		public dynamic TerrainDebuggingService;
-		public Cyrotor.Mercury.Terrain.IWorldMapProvider WorldMapProvider;
+		public int DebugLayerId;
+		public RuntimeTerrainEditor Editor;
+		public List<MapValidationReport> MapValidationReports;
+		public TerrainDebuggingService TerrainDebuggingService;
+		public IWorldMapProvider WorldMapProvider;
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for the game's terrain renderer MapValidationReport.
+// Stand-in for the terrain editor's report of a map validation issue.
 namespace Cyrotor.Mercury.Terrain
 {
 	public class MapValidationReport
@@ -10,7 +10,19 @@ namespace Cyrotor.Mercury.Terrain
 			Error = 2,
 		}
 
-		public virtual bool CanFix => default;
+		public MapValidationReport(ReportLevel level)
+		{
+			this.Level = level;
+		}
+
+		public ReportLevel Level { get; private set; }
+
+		public bool Fixed { get; set; }
+
+		public bool Focused { get; set; }
+
+		public virtual bool CanFix => false;
+
 		public virtual void OnGUI(ref MapValidationContext context)
 		{
 		}

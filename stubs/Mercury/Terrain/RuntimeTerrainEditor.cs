@@ -1,27 +1,39 @@
-// Stand-in for the game's terrain renderer RuntimeTerrainEditor.
+// Stand-in for the terrain renderer's runtime map editor; it runs the edition commands given to it and keeps them for undo.
+using System.Collections.Generic;
+using Cyrotor.Graphics;
+using Cyrotor.Mercury.Terrain.Edition;
+
 namespace Cyrotor.Mercury.Terrain
 {
-	public class RuntimeTerrainEditor
+	public class RuntimeTerrainEditor : LoadableBehaviour
 	{
-		public dynamic DebugLayerId;
-		public bool Loaded;
-		public dynamic TerrainDebuggingService;
-		public dynamic WorldMapProvider;
-		public bool enabled;
-
-		public bool DependenciesResolved()
+		public class EditorSettings
 		{
-			return default;
+			public int SeaLevel;
 		}
 
-		public void LoadIFN()
+		private readonly List<ITerrainEditionCommand> commands = new List<ITerrainEditionCommand>();
+
+		public int DebugLayerId = -1;
+
+		public TerrainDebuggingService TerrainDebuggingService;
+
+		public IWorldMapProvider WorldMapProvider;
+
+		public EditorSettings Settings = new EditorSettings();
+
+		public IReadOnlyList<ITerrainEditionCommand> Commands
 		{
+			get
+			{
+				return this.commands;
+			}
 		}
 
-		public dynamic Settings;
-
-		public void AddAndExecuteCommand(object arg0, bool arg1)
+		public void AddAndExecuteCommand(ITerrainEditionCommand command, bool merge)
 		{
+			command.Execute();
+			this.commands.Add(command);
 		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for the game's effects CameraRenderPipeline.
+// Stand-in for the effects system's per-camera render pipeline base; nothing renders.
 using UnityEngine;
 using UnityEngine.Rendering;
 
@@ -6,20 +6,27 @@ namespace Cyrotor.Mercury.Fx.Rendering
 {
 	public class CameraRenderPipeline
 	{
-		public enum Camera
+		public CameraRenderPipeline(string name, Camera camera, RenderPipelineAsset globalSettings)
 		{
-			None = 0,
-			TryGetCullingParameters = 1,
+			this.Name = name;
+			this.Camera = camera;
+			this.GlobalSettings = globalSettings;
 		}
+
+		public string Name { get; private set; }
+
+		public Camera Camera { get; private set; }
+
+		public RenderPipelineAsset GlobalSettings { get; private set; }
 
 		public virtual CameraRenderPipelineFlags Status()
 		{
-			return default;
+			return CameraRenderPipelineFlags.None;
 		}
 
 		public virtual bool Render(ScriptableRenderContext context, bool dontNeedAnUpToDateRender)
 		{
-			return default;
+			return false;
 		}
 
 		public virtual void Dispose()

@@ -4,7 +4,7 @@ using UnityEngine.Rendering;
 
 namespace Cyrotor.Mercury.Fx.Rendering
 {
-	public class CameraRenderPipelineAsset
+	public class CameraRenderPipelineAsset : ScriptableObject
 	{
 		public virtual CameraRenderPipelineFlags Status()
 		{
