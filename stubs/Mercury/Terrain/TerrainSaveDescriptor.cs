@@ -9,7 +9,7 @@ namespace Cyrotor.Mercury.Terrain
 		public Cyrotor.Mercury.Terrain.MapValidationFailureFlags FailureFlags;
 		public Cyrotor.Framework.Guid Guid;
 		public object Height;
-		public dynamic Location;
+		public MapLocation Location;
 		public dynamic MapFormatRevision;
 		public string Name;
 		public string Path;
