@@ -1,7 +1,4 @@
-// Stand-in for the game's terrain renderer IWorldMapEntitiesProvider.
-using Cyrotor.Mercury.Data.World;
-using Cyrotor.Hexagon;
-
+// Stand-in for the terrain renderer's contract of a provider of the map's entities (spawn points).
 namespace Cyrotor.Mercury.Terrain
 {
 	public interface IWorldMapEntitiesProvider

@@ -1,12 +1,10 @@
-// Stand-in for the game's world generator options.
+// Stand-in for the world generator's options; they hold what is set.
 namespace Cyrotor.Mercury.WorldGenerator
 {
 	public class WorldGeneratorOptions
 	{
 		public short WorldWidth;
-
 		public short WorldHeight;
-
 		public int GameSeed;
 
 		public WorldGeneratorOptions Clone()

@@ -1,15 +1,13 @@
-// Stand-in for the game's world generator task manager: it keeps what it was prepared with.
-using System.Collections.Generic;
-
+// Stand-in for the world generator's task manager; it records what it was prepared with.
 namespace Cyrotor.Mercury.WorldGenerator.Generator
 {
 	public class WorldGeneratorTaskManager
 	{
-		public List<string> PreparedTasks { get; private set; }
+		public WorldGeneratorTask[] PreparedTasks { get; private set; }
 
 		public WorldGeneratorContext PreparedContext { get; private set; }
 
-		public void Prepare(List<string> tasks, WorldGeneratorContext context)
+		public void Prepare(WorldGeneratorTask[] tasks, WorldGeneratorContext context)
 		{
 			this.PreparedTasks = tasks;
 			this.PreparedContext = context;
