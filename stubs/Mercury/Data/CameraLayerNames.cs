@@ -8,6 +8,6 @@ namespace Cyrotor.Mercury.Data
 			None = 0,
 		}
 
-		public static float Count;
+		public const int Count = 0;
 	}
 }

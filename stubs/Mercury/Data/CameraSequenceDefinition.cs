@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data
 {
-	public class CameraSequenceDefinition : DatatableElement
+	public class CameraSequenceDefinition : OdinDatatableElement
 	{
 		public dynamic Actions;
 		public Cyrotor.Mercury.Data.CameraSequenceScopeType Scope;

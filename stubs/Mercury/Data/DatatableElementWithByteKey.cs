@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data
 {
-	public class DatatableElementWithByteKey : DatatableElement
+	public class DatatableElementWithByteKey : OdinDatatableElement
 	{
 		public bool Hidden;
 		public byte Key;

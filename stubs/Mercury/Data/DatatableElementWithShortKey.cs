@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data
 {
-	public class DatatableElementWithShortKey : DatatableElement
+	public class DatatableElementWithShortKey : OdinDatatableElement
 	{
 		public virtual void Initialize()
 		{

@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data
 {
-	public class FormationBehaviourDefinition : DatatableElement
+	public class FormationBehaviourDefinition : OdinDatatableElement
 	{
 		public bool CombatFormationOnly;
 

@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data
 {
-	public class PresentationFormationDefinition : DatatableElement
+	public class PresentationFormationDefinition : OdinDatatableElement
 	{
 		public dynamic Dummies;
 		public Cyrotor.Framework.DatatableElementReference LowSpecFormationDefinition;

@@ -9,7 +9,7 @@ namespace Cyrotor.Mercury.Data
 		public int RowIndex;
 		public UnityEngine.Transform Transform;
 		public dynamic gameObject;
-		public object name;
+		public string name;
 		public dynamic transform;
 		public static dynamic CompareDummiesByCoordinate;
 

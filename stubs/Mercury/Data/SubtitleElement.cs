@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data
 {
-	public class SubtitleElement : DatatableElement
+	public class SubtitleElement : OdinDatatableElement
 	{
 		public dynamic Timings;
 	}

@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.AI
 {
-	public class AIDiplomaticStateConfiguration : DatatableElement
+	public class AIDiplomaticStateConfiguration : OdinDatatableElement
 	{
 		public UnityEngine.Color Color;
 		public int State;

@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.AI
 {
-	public class AchievementDefinition : DatatableElement
+	public class AchievementDefinition : OdinDatatableElement
 	{
 	}
 }

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Data.AI
 		public int InitiatorEmpireIndex;
 		public int InitiatorMoralDelta;
 		public dynamic LogEntryType;
-		public Cyrotor.Mercury.Data.Simulation.TreatyType SecondaryParameter;
+		public Cyrotor.Mercury.Simulation.TreatyType SecondaryParameter;
 		public int TurnNumber;
 	}
 }

@@ -3,7 +3,7 @@ namespace Cyrotor.Mercury.Data.AI
 {
 	public struct DiplomaticScoreModifierEntry
 	{
-		public System.Enum Archetype;
+		public Cyrotor.Mercury.Data.AI.Archetype Archetype;
 		public float Impact;
 		public bool IsSuperiorityModifier;
 		public Cyrotor.StaticString LogName;

@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.HelpLayer
 {
-	public class CalendarDefinition : DatatableElement
+	public class CalendarDefinition : OdinDatatableElement
 	{
 		public bool HasNegativeCase;
 		public string Localization;

@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.HelpLayer
 {
-	public class HelpLayerCategoryDefinition : DatatableElement
+	public class HelpLayerCategoryDefinition : OdinDatatableElement
 	{
 		public string DisplayName;
 		public Cyrotor.UI.UIGradient HighlightBorderGradient;

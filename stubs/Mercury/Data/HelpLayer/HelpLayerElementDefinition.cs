@@ -3,12 +3,12 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.HelpLayer
 {
-	public class HelpLayerElementDefinition : DatatableElement
+	public class HelpLayerElementDefinition : OdinDatatableElement
 	{
 		public Cyrotor.Framework.DatatableElementReference Category;
 		public string Description;
 		public string Instruction;
 		public string Title;
-		public dynamic UITargets;
+		public Cyrotor.UI.UITarget[] UITargets;
 	}
 }

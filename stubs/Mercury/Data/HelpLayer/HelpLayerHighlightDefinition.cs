@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.HelpLayer
 {
-	public class HelpLayerHighlightDefinition : DatatableElement, IPrefabReferenced
+	public class HelpLayerHighlightDefinition : OdinDatatableElement, IPrefabReferenced
 	{
 		public dynamic Prefab;
 	}

@@ -1,7 +1,9 @@
 // Stand-in for the game's data HelpLayerPriorityLayer.
 namespace Cyrotor.Mercury.Data.HelpLayer
 {
-	public class HelpLayerPriorityLayer
+	public enum HelpLayerPriorityLayer
 	{
+		None = 0,
+
 	}
 }

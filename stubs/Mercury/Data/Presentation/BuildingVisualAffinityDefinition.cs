@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Presentation
 {
-	public class BuildingVisualAffinityDefinition : DatatableElement
+	public class BuildingVisualAffinityDefinition : OdinDatatableElement
 	{
 	}
 }

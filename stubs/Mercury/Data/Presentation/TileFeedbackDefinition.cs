@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Presentation
 {
-	public class TileFeedbackDefinition : DatatableElement
+	public class TileFeedbackDefinition : OdinDatatableElement
 	{
 		public enum OptionsEnum
 		{

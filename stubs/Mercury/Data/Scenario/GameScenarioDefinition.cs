@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Scenario
 {
-	public class GameScenarioDefinition : DatatableElement
+	public class GameScenarioDefinition : OdinDatatableElement
 	{
 		public enum IntroVideoRestrictions
 		{

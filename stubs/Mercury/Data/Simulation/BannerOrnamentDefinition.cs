@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class BannerOrnamentDefinition : DatatableElement
+	public class BannerOrnamentDefinition : OdinDatatableElement
 	{
 		public Cyrotor.UI.UITexture CircleTexture;
 		public Cyrotor.Mercury.Data.Simulation.Prerequisites.DownloadableContentPrerequisite DLCPrerequisite;

@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class BreakdownSourceMapper : DatatableElement
+	public class BreakdownSourceMapper : OdinDatatableElement
 	{
 		public string Localization;
 	}

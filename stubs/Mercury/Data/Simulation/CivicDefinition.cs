@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class CivicDefinition : DatatableElement
+	public class CivicDefinition : OdinDatatableElement
 	{
 		public Cyrotor.Framework.DatatableElementReference Category;
 		public Cyrotor.Mercury.Data.Simulation.CivicChoice[] Choices;

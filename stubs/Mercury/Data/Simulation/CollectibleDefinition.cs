@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class CollectibleDefinition : DatatableElement
+	public class CollectibleDefinition : OdinDatatableElement
 	{
 		public Cyrotor.Framework.DatatableElementReference Category;
 		public bool IsObsolete;

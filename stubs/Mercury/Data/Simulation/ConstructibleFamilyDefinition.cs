@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class ConstructibleFamilyDefinition : DatatableElement
+	public class ConstructibleFamilyDefinition : OdinDatatableElement
 	{
 		public int LevelCount;
 

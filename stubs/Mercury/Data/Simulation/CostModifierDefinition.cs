@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class CostModifierDefinition : DatatableElement
+	public class CostModifierDefinition : OdinDatatableElement
 	{
 	}
 }

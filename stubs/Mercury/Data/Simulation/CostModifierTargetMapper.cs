@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class CostModifierTargetMapper : DatatableElement
+	public class CostModifierTargetMapper : OdinDatatableElement
 	{
 		public string Localization;
 	}

@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class CulturalProximityDefinition : DatatableElement
+	public class CulturalProximityDefinition : OdinDatatableElement
 	{
 		public float RangeMax;
 		public float RangeMin;

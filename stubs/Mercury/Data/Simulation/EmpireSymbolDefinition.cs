@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class EmpireSymbolDefinition : DatatableElement
+	public class EmpireSymbolDefinition : OdinDatatableElement
 	{
 		public Cyrotor.Mercury.Data.Simulation.Prerequisites.DownloadableContentPrerequisite DownloadableContentPrerequisite;
 		public Cyrotor.UI.UITexture Texture;

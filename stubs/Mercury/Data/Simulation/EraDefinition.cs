@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class EraDefinition : DatatableElement
+	public class EraDefinition : OdinDatatableElement
 	{
 		public int EraIndex;
 		public dynamic EraStarsCountEvolutionRequirement;

@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class FactionAffinityDefinition : DatatableElement
+	public class FactionAffinityDefinition : OdinDatatableElement
 	{
 		public Cyrotor.Mercury.Data.Simulation.SimulationEventEffect[] SimulationEventEffects;
 	}

@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class FactionTrait : DatatableElement
+	public class FactionTrait : OdinDatatableElement
 	{
 		public bool Hidden;
 		public bool IsPrehistoric;

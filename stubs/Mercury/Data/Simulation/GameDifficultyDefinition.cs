@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class GameDifficultyDefinition : DatatableElement
+	public class GameDifficultyDefinition : OdinDatatableElement
 	{
 	}
 }

@@ -3,10 +3,10 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class IdeologicalAxisDefinition : DatatableElement
+	public class IdeologicalAxisDefinition : OdinDatatableElement
 	{
-		public float MaxValue;
-		public float MinValue;
+		public int MaxValue;
+		public int MinValue;
 		public dynamic Orientations;
 
 		public int GetOrientationIndex(object arg0)

@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class IdeologicalOrientationDefinition : DatatableElement
+	public class IdeologicalOrientationDefinition : OdinDatatableElement
 	{
 		public int MaxValue;
 		public int MinValue;

@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class IdeologicalSectionDefinition : DatatableElement
+	public class IdeologicalSectionDefinition : OdinDatatableElement
 	{
 		public Cyrotor.Mercury.Data.Simulation.SimulationEventEffect[] Effects;
 		public int MaxValue;

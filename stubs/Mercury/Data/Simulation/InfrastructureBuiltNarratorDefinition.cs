@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class InfrastructureBuiltNarratorDefinition : DatatableElement
+	public class InfrastructureBuiltNarratorDefinition : OdinDatatableElement
 	{
 		public Cyrotor.Wwise.Audio.AudioEventHandleReference AudioEventHandleReference;
 		public Cyrotor.Framework.DatatableElementReference ImprovementDefinition;

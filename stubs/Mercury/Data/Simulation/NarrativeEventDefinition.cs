@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class NarrativeEventDefinition : DatatableElement
+	public class NarrativeEventDefinition : OdinDatatableElement
 	{
 		public Cyrotor.Framework.DatatableElementReference Category;
 		public Cyrotor.Mercury.Data.Simulation.NarrativeEventChoice[] Choices;

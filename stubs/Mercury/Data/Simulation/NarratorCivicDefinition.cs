@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class NarratorCivicDefinition : DatatableElement
+	public class NarratorCivicDefinition : OdinDatatableElement
 	{
 		public dynamic Choices;
 		public string CivicName;

@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class NarratorNotificationDefinition : DatatableElement
+	public class NarratorNotificationDefinition : OdinDatatableElement
 	{
 		public dynamic Entries;
 		public int NarratorEntryType;

@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class PaletteDefinition : DatatableElement
+	public class PaletteDefinition : OdinDatatableElement
 	{
 		public Cyrotor.Mercury.Data.PaletteColor[] MajorEmpiresColors;
 	}

@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class PatronageDefinition : DatatableElement
+	public class PatronageDefinition : OdinDatatableElement
 	{
 		public enum PatronizeCurrency
 		{

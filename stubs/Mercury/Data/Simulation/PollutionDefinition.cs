@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class PollutionDefinition : DatatableElement
+	public class PollutionDefinition : OdinDatatableElement
 	{
 		public dynamic AtmospherePollution;
 	}

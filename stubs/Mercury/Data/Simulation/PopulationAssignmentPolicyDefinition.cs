@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class PopulationAssignmentPolicyDefinition : DatatableElement
+	public class PopulationAssignmentPolicyDefinition : OdinDatatableElement
 	{
 		public System.Array WorkplaceTypes;
 	}

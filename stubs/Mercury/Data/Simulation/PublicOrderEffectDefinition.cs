@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class PublicOrderEffectDefinition : DatatableElement
+	public class PublicOrderEffectDefinition : OdinDatatableElement
 	{
 		public int PublicOrderRangeMax;
 		public int PublicOrderRangeMin;

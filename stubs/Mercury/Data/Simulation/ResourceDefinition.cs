@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class ResourceDefinition : DatatableElement
+	public class ResourceDefinition : OdinDatatableElement
 	{
 		public dynamic EraDefinition;
 		public Cyrotor.Mercury.Data.Simulation.ResourceType ResourceType;

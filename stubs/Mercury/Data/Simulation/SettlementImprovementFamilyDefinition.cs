@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class SettlementImprovementFamilyDefinition : DatatableElement
+	public class SettlementImprovementFamilyDefinition : OdinDatatableElement
 	{
 		public dynamic ConstructiblesByLevel;
 		public bool IsObsolete;

@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class SettlementStartingPackageDefinition : DatatableElement
+	public class SettlementStartingPackageDefinition : OdinDatatableElement
 	{
 		public dynamic Improvements;
 		public dynamic StartingIndustry;

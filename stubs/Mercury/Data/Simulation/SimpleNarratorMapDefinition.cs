@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class SimpleNarratorMapDefinition : DatatableElement
+	public class SimpleNarratorMapDefinition : OdinDatatableElement
 	{
 		public dynamic AudioEventHandleReference;
 	}

@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class StatusCategory : DatatableElement
+	public class StatusCategory : OdinDatatableElement
 	{
 		public dynamic CityBaseLayerAudioEvent;
 		public int CityMutedAudioLayers;

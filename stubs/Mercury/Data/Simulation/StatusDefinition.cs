@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class StatusDefinition : DatatableElement
+	public class StatusDefinition : OdinDatatableElement
 	{
 		public Cyrotor.Framework.DatatableElementReference Category;
 	}

@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class TechnologyDefinition : DatatableElement
+	public class TechnologyDefinition : OdinDatatableElement
 	{
 		public enum VisibilityFlags
 		{

@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class TenetDefinition : DatatableElement
+	public class TenetDefinition : OdinDatatableElement
 	{
 		public Cyrotor.Framework.DatatableElementReference[] CostModifierReferences;
 		public Cyrotor.Framework.DatatableElementReference[] DescriptorReferences;

@@ -4,9 +4,9 @@ namespace Cyrotor.Mercury.Data.Simulation
 	public class UIVideo
 	{
 		public float Duration;
-		public dynamic FinishedPlaying;
+		public event System.Action<UIVideo> FinishedPlaying;
 		public string Path;
-		public dynamic ReadyToPlay;
+		public event System.Action<UIVideo> ReadyToPlay;
 		public float Time;
 		public bool enabled;
 

@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class UnitClass : DatatableElement
+	public class UnitClass : OdinDatatableElement
 	{
 		public dynamic AllAbilityReferences;
 	}

@@ -19,7 +19,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 		public Cyrotor.StaticString UnitClassName;
 		public Cyrotor.Framework.DatatableElementReference UnitSpecialty;
 		public Cyrotor.Mercury.Data.Simulation.TechnologyDefinition Unlocker;
-		public object[] name;
+		public string name;
 
 		public float GetMovementSpeed(Cyrotor.Mercury.Data.World.UnitMovementType arg0)
 		{

@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class UnitFamilyDefinition : DatatableElement
+	public class UnitFamilyDefinition : OdinDatatableElement
 	{
 		public dynamic ConstructiblesByLevel;
 		public int LevelCount;

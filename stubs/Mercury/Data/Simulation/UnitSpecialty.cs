@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class UnitSpecialty : DatatableElement
+	public class UnitSpecialty : OdinDatatableElement
 	{
 		public dynamic AbilityReferences;
 	}

@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class VideoSubtitleElement : DatatableElement
+	public class VideoSubtitleElement : OdinDatatableElement
 	{
 		public class Subtitle
 		{

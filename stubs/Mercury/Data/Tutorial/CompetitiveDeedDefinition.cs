@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Tutorial
 {
-	public class CompetitiveDeedDefinition : DatatableElement
+	public class CompetitiveDeedDefinition : OdinDatatableElement
 	{
 		public bool IsObsolete;
 	}

@@ -3,11 +3,18 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Tutorial
 {
-	public class EraStarDefinition : DatatableElement
+	public class EraStarDefinition : OdinDatatableElement
 	{
+		public struct Level
+		{
+			public bool UseCustomDelta;
+
+			public int CustomDelta;
+		}
+
 		public dynamic BaseRpnDefinitionReference;
 		public bool IsObsolete;
-		public System.Array Levels;
+		public Level[] Levels;
 		public dynamic MaxFameReward;
 	}
 }

@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Tutorial
 {
-	public class NarrativeEventCategoryDefinition : DatatableElement
+	public class NarrativeEventCategoryDefinition : OdinDatatableElement
 	{
 		public bool IsObsolete;
 	}

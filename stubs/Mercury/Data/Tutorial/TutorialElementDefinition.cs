@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Tutorial
 {
-	public class TutorialElementDefinition : DatatableElement
+	public class TutorialElementDefinition : OdinDatatableElement
 	{
 		public Cyrotor.Mercury.Data.Tutorial.LevelDependentPrerequisites AdvancedPrerequisites;
 		public Cyrotor.Mercury.Data.Simulation.Prerequisites.AffinityPrerequisites AffinityPrerequisites;
@@ -13,7 +13,7 @@ namespace Cyrotor.Mercury.Data.Tutorial
 		public Cyrotor.Mercury.Data.Simulation.Prerequisites.BattlePanelPrerequisite BattlePanelPrerequisite;
 		public Cyrotor.Mercury.Data.Simulation.Prerequisites.BattlePropertyPrerequisite[] BattlePropertyPrerequisites;
 		public Cyrotor.Mercury.Data.Tutorial.LevelDependentPrerequisites BeginnerPrerequisites;
-		public uint Category;
+		public Cyrotor.Mercury.Data.Tutorial.TutorialCategory Category;
 		public bool CompleteOnTutorialClosed;
 		public dynamic CompletionActions;
 		public Cyrotor.Mercury.Data.Simulation.Prerequisites.ConstructiblePrerequisite ConstructiblePrerequisite;
@@ -45,7 +45,7 @@ namespace Cyrotor.Mercury.Data.Tutorial
 		public Cyrotor.Mercury.Data.Tutorial.TutorialSubDomain SubDomain;
 		public string TitleLocalization;
 		public int TutorialBoxSize;
-		public Cyrotor.Framework.DatatableElementReference[] TutorialChainNextElement;
-		public dynamic UITargets;
+		public Cyrotor.Framework.DatatableElementReference TutorialChainNextElement;
+		public Cyrotor.UI.UITarget[] UITargets;
 	}
 }

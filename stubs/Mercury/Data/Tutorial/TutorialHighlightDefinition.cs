@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Tutorial
 {
-	public class TutorialHighlightDefinition : DatatableElement
+	public class TutorialHighlightDefinition : OdinDatatableElement
 	{
 		public dynamic Color;
 		public dynamic Prefab;

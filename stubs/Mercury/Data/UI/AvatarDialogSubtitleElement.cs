@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.UI
 {
-	public class AvatarDialogSubtitleElement : DatatableElement
+	public class AvatarDialogSubtitleElement : OdinDatatableElement
 	{
 	}
 }

@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.UI
 {
-	public class PinsSubsetConfigDefinition : DatatableElement
+	public class PinsSubsetConfigDefinition : OdinDatatableElement
 	{
 		public dynamic Configs;
 	}

@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.World
 {
-	public class AirUnitSoundPackDefinition : DatatableElement
+	public class AirUnitSoundPackDefinition : OdinDatatableElement
 	{
 		public dynamic ApparitionEventReference;
 		public dynamic AttackerLandingEventReference;

@@ -3,9 +3,9 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.World
 {
-	public class BiomeDefinition : DatatableElement
+	public class BiomeDefinition : OdinDatatableElement
 	{
 		public Cyrotor.Framework.DatatableElementReference DefaultTerrainType;
-		public dynamic name;
+		public string name;
 	}
 }

@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.World
 {
-	public class LandmarkDefinition : DatatableElement
+	public class LandmarkDefinition : OdinDatatableElement
 	{
 		public Cyrotor.Framework.DatatableElementReference[] DescritorReferences;
 		public dynamic LandmarkType;

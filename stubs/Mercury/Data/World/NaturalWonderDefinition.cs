@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.World
 {
-	public class NaturalWonderDefinition : DatatableElement
+	public class NaturalWonderDefinition : OdinDatatableElement
 	{
 		public Cyrotor.StaticString AllowedBiomeName;
 		public dynamic BlockVision;
@@ -11,6 +11,6 @@ namespace Cyrotor.Mercury.Data.World
 		public Cyrotor.Framework.DatatableElementReference[] EffectDescritorReferences;
 		public dynamic Oceanic;
 		public dynamic Positions;
-		public dynamic name;
+		public string name;
 	}
 }

@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.World
 {
-	public class PresentationPawnAbstractDefinition : DatatableElement
+	public class PresentationPawnAbstractDefinition : OdinDatatableElement
 	{
 		public Cyrotor.Mercury.Data.PawnAnimationCapabilityProfileType AnimationCapabilityProfile;
 		public dynamic AnimatorOverrideController;

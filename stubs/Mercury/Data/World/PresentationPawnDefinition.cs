@@ -35,7 +35,7 @@ namespace Cyrotor.Mercury.Data.World
 		public dynamic SubPawnDefinitions;
 		public Cyrotor.Mercury.Data.Audio.UnitVoiceGender UnitVoiceGender;
 		public Cyrotor.Wwise.Audio.AudioSwitchHandle WeaponAudioSwitchHandle;
-		public dynamic name;
+		public string name;
 
 		public uint AttachementContentHash()
 		{

@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.World
 {
-	public class PresentationSecondaryPawnDefinition : DatatableElement
+	public class PresentationSecondaryPawnDefinition : OdinDatatableElement
 	{
 		public bool HaveAssetsBeenLoaded;
 		public int SlotRestriction;

@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.World
 {
-	public class PresentationUnitDefinition : DatatableElement
+	public class PresentationUnitDefinition : OdinDatatableElement
 	{
 		public Cyrotor.Mercury.Data.PresentationUnitChoreographyType ChoreographyOverride;
 		public float CoordinationMasterValue;

@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.World
 {
-	public class TileDefinition : DatatableElement
+	public class TileDefinition : OdinDatatableElement
 	{
 	}
 }
