@@ -1,81 +1,92 @@
-// Stand-in for the game's data InputAction.
+// Stand-in for the game's data InputAction: a named input action the client binds keys to.
 namespace Cyrotor.Mercury.Data
 {
-	[System.Flags]
-	public enum InputAction : long
+	public struct InputAction
 	{
-		None = 0,
-		MandatoryOrEndTurn = 1L << 0,
-		SimulateLeftClick = 1L << 1,
-		SimulateRightClickUI = 1L << 2,
-		SimulateRightClickGame = 1L << 3,
-		NextSelection = 1L << 4,
-		PreviousSelection = 1L << 5,
-		TogglePause = 1L << 6,
-		RenameSelected = 1L << 7,
-		StartChatting = 1L << 8,
-		CenterVirtualCursor = 1L << 9,
-		CameraZoomInButton = 1L << 10,
-		CameraZoomOutButton = 1L << 11,
-		QuickSave = 1L << 12,
-		QuickLoad = 1L << 13,
-		ShortcutEmpireScreen = 1L << 14,
-		ShortcutCultureScreen = 1L << 15,
-		ShortcutTechnologyPanel = 1L << 16,
-		ShortcutTechnologyScreen = 1L << 17,
-		ShortcutSocietyPanel = 1L << 18,
-		ShortcutCivicScreen = 1L << 19,
-		ShortcutReligionPanel = 1L << 20,
-		ShortcutChangeReligionPanel = 1L << 21,
-		ShortcutTenetPanel = 1L << 22,
-		ShortcutAllArmyScreen = 1L << 23,
-		ShortcutAllSettlementScreen = 1L << 24,
-		ShortcutWonderScreen = 1L << 25,
-		ShortcutEncyclopediaScreen = 1L << 26,
-		ShortcutToggleFims = 1L << 27,
-		ShortcutToggleHex = 1L << 28,
-		ShortcutToggleIconicHexagones = 1L << 29,
-		ShortcutNextArmy = 1L << 30,
-		ShortcutPreviousArmy = 1L << 31,
-		ShortcutNextSettlement = 1L << 32,
-		ShortcutPreviousSettlement = 1L << 33,
-		ShortcutMoveArmy = 1L << 34,
-		ShortcutArmyAttack = 1L << 35,
-		ShortcutArmyRansack = 1L << 36,
-		ShortcutArmyCutForest = 1L << 37,
-		ShortcutToggleArmySleep = 1L << 38,
-		ShortcutArmyClaimTerritory = 1L << 39,
-		ShortcutToggleArmySkipOneTurn = 1L << 40,
-		ShortcutToggleArmyAutoExplore = 1L << 41,
-		ShortcutToggleArmySleepUntilHealed = 1L << 42,
-		ShortcutToggleSettlementOnlyBuildableDisplay = 1L << 43,
-		ShortcutToggleSettlementBuyout = 1L << 44,
-		ShortcutToggleSettlementListDisplay = 1L << 45,
-		ShortcutBattleEndRound = 1L << 46,
-		ToggleUIVisibility = 1L << 47,
-		ToggleTooltipsVisibility = 1L << 48,
-		ToggleHelpLayer = 1L << 49,
-		ShortcutToggleHelpLayer = 1L << 50,
-		BlinkUp = 1L << 51,
-		BlinkDown = 1L << 52,
-		PauseScrolling = 1L << 53,
-		ActivateOrSelect = 1L << 54,
-		CancelOrExit = 1L << 55,
-		CameraPanFrontAndBackAxisPositive = 1L << 56,
-		CameraPanFrontAndBackAxisNegative = 1L << 57,
-		CameraPanRightAndLeftAxisPositive = 1L << 58,
-		CameraPanRightAndLeftAxisNegative = 1L << 59,
-		CameraUpAndDownAxisPositive = 1L << 60,
-		CameraUpAndDownAxisNegative = 1L << 61,
-		CameraZoomInAxisPositive = 1L << 62,
-		ToActionName = 1L << 63,
-		ActionId = 1L << 64,
-		IsMandatory = 1L << 65,
-		ActionMapName = 1L << 66,
-		MultiSelectionCtrlBehaviorInputAction = 1L << 67,
-		MultiSelectionShiftBehaviorInputAction = 1L << 68,
-		CameraZoomOutAxisPositive = 1L << 69,
-		CameraRotateRightAndLeftAxisPositive = 1L << 70,
-		CameraRotateRightAndLeftAxisNegative = 1L << 71,
+		public string ActionId;
+
+		public string ActionMapName;
+
+		public bool IsMandatory;
+
+		public InputAction(string actionMapName, string actionId, bool isMandatory)
+		{
+			this.ActionMapName = actionMapName;
+			this.ActionId = actionId;
+			this.IsMandatory = isMandatory;
+		}
+
+		public static InputAction MandatoryOrEndTurn = new InputAction(string.Empty, "MandatoryOrEndTurn", false);
+		public static InputAction SimulateLeftClick = new InputAction(string.Empty, "SimulateLeftClick", false);
+		public static InputAction SimulateRightClickUI = new InputAction(string.Empty, "SimulateRightClickUI", false);
+		public static InputAction SimulateRightClickGame = new InputAction(string.Empty, "SimulateRightClickGame", false);
+		public static InputAction NextSelection = new InputAction(string.Empty, "NextSelection", false);
+		public static InputAction PreviousSelection = new InputAction(string.Empty, "PreviousSelection", false);
+		public static InputAction TogglePause = new InputAction(string.Empty, "TogglePause", false);
+		public static InputAction RenameSelected = new InputAction(string.Empty, "RenameSelected", false);
+		public static InputAction StartChatting = new InputAction(string.Empty, "StartChatting", false);
+		public static InputAction CenterVirtualCursor = new InputAction(string.Empty, "CenterVirtualCursor", false);
+		public static InputAction CameraZoomInButton = new InputAction(string.Empty, "CameraZoomInButton", false);
+		public static InputAction CameraZoomOutButton = new InputAction(string.Empty, "CameraZoomOutButton", false);
+		public static InputAction QuickSave = new InputAction(string.Empty, "QuickSave", false);
+		public static InputAction QuickLoad = new InputAction(string.Empty, "QuickLoad", false);
+		public static InputAction ShortcutEmpireScreen = new InputAction(string.Empty, "ShortcutEmpireScreen", false);
+		public static InputAction ShortcutCultureScreen = new InputAction(string.Empty, "ShortcutCultureScreen", false);
+		public static InputAction ShortcutTechnologyPanel = new InputAction(string.Empty, "ShortcutTechnologyPanel", false);
+		public static InputAction ShortcutTechnologyScreen = new InputAction(string.Empty, "ShortcutTechnologyScreen", false);
+		public static InputAction ShortcutSocietyPanel = new InputAction(string.Empty, "ShortcutSocietyPanel", false);
+		public static InputAction ShortcutCivicScreen = new InputAction(string.Empty, "ShortcutCivicScreen", false);
+		public static InputAction ShortcutReligionPanel = new InputAction(string.Empty, "ShortcutReligionPanel", false);
+		public static InputAction ShortcutChangeReligionPanel = new InputAction(string.Empty, "ShortcutChangeReligionPanel", false);
+		public static InputAction ShortcutTenetPanel = new InputAction(string.Empty, "ShortcutTenetPanel", false);
+		public static InputAction ShortcutAllArmyScreen = new InputAction(string.Empty, "ShortcutAllArmyScreen", false);
+		public static InputAction ShortcutAllSettlementScreen = new InputAction(string.Empty, "ShortcutAllSettlementScreen", false);
+		public static InputAction ShortcutWonderScreen = new InputAction(string.Empty, "ShortcutWonderScreen", false);
+		public static InputAction ShortcutEncyclopediaScreen = new InputAction(string.Empty, "ShortcutEncyclopediaScreen", false);
+		public static InputAction ShortcutToggleFims = new InputAction(string.Empty, "ShortcutToggleFims", false);
+		public static InputAction ShortcutToggleHex = new InputAction(string.Empty, "ShortcutToggleHex", false);
+		public static InputAction ShortcutToggleIconicHexagones = new InputAction(string.Empty, "ShortcutToggleIconicHexagones", false);
+		public static InputAction ShortcutNextArmy = new InputAction(string.Empty, "ShortcutNextArmy", false);
+		public static InputAction ShortcutPreviousArmy = new InputAction(string.Empty, "ShortcutPreviousArmy", false);
+		public static InputAction ShortcutNextSettlement = new InputAction(string.Empty, "ShortcutNextSettlement", false);
+		public static InputAction ShortcutPreviousSettlement = new InputAction(string.Empty, "ShortcutPreviousSettlement", false);
+		public static InputAction ShortcutMoveArmy = new InputAction(string.Empty, "ShortcutMoveArmy", false);
+		public static InputAction ShortcutArmyAttack = new InputAction(string.Empty, "ShortcutArmyAttack", false);
+		public static InputAction ShortcutArmyRansack = new InputAction(string.Empty, "ShortcutArmyRansack", false);
+		public static InputAction ShortcutArmyCutForest = new InputAction(string.Empty, "ShortcutArmyCutForest", false);
+		public static InputAction ShortcutToggleArmySleep = new InputAction(string.Empty, "ShortcutToggleArmySleep", false);
+		public static InputAction ShortcutArmyClaimTerritory = new InputAction(string.Empty, "ShortcutArmyClaimTerritory", false);
+		public static InputAction ShortcutToggleArmySkipOneTurn = new InputAction(string.Empty, "ShortcutToggleArmySkipOneTurn", false);
+		public static InputAction ShortcutToggleArmyAutoExplore = new InputAction(string.Empty, "ShortcutToggleArmyAutoExplore", false);
+		public static InputAction ShortcutToggleArmySleepUntilHealed = new InputAction(string.Empty, "ShortcutToggleArmySleepUntilHealed", false);
+		public static InputAction ShortcutToggleSettlementOnlyBuildableDisplay = new InputAction(string.Empty, "ShortcutToggleSettlementOnlyBuildableDisplay", false);
+		public static InputAction ShortcutToggleSettlementBuyout = new InputAction(string.Empty, "ShortcutToggleSettlementBuyout", false);
+		public static InputAction ShortcutToggleSettlementListDisplay = new InputAction(string.Empty, "ShortcutToggleSettlementListDisplay", false);
+		public static InputAction ShortcutBattleEndRound = new InputAction(string.Empty, "ShortcutBattleEndRound", false);
+		public static InputAction ToggleUIVisibility = new InputAction(string.Empty, "ToggleUIVisibility", false);
+		public static InputAction ToggleTooltipsVisibility = new InputAction(string.Empty, "ToggleTooltipsVisibility", false);
+		public static InputAction ToggleHelpLayer = new InputAction(string.Empty, "ToggleHelpLayer", false);
+		public static InputAction ShortcutToggleHelpLayer = new InputAction(string.Empty, "ShortcutToggleHelpLayer", false);
+		public static InputAction BlinkUp = new InputAction(string.Empty, "BlinkUp", false);
+		public static InputAction BlinkDown = new InputAction(string.Empty, "BlinkDown", false);
+		public static InputAction PauseScrolling = new InputAction(string.Empty, "PauseScrolling", false);
+		public static InputAction ActivateOrSelect = new InputAction(string.Empty, "ActivateOrSelect", false);
+		public static InputAction CancelOrExit = new InputAction(string.Empty, "CancelOrExit", false);
+		public static InputAction CameraPanFrontAndBackAxisPositive = new InputAction(string.Empty, "CameraPanFrontAndBackAxisPositive", false);
+		public static InputAction CameraPanFrontAndBackAxisNegative = new InputAction(string.Empty, "CameraPanFrontAndBackAxisNegative", false);
+		public static InputAction CameraPanRightAndLeftAxisPositive = new InputAction(string.Empty, "CameraPanRightAndLeftAxisPositive", false);
+		public static InputAction CameraPanRightAndLeftAxisNegative = new InputAction(string.Empty, "CameraPanRightAndLeftAxisNegative", false);
+		public static InputAction CameraUpAndDownAxisPositive = new InputAction(string.Empty, "CameraUpAndDownAxisPositive", false);
+		public static InputAction CameraUpAndDownAxisNegative = new InputAction(string.Empty, "CameraUpAndDownAxisNegative", false);
+		public static InputAction CameraZoomInAxisPositive = new InputAction(string.Empty, "CameraZoomInAxisPositive", false);
+		public static InputAction ToActionName = new InputAction(string.Empty, "ToActionName", false);
+		public static InputAction ActionId = new InputAction(string.Empty, "ActionId", false);
+		public static InputAction IsMandatory = new InputAction(string.Empty, "IsMandatory", false);
+		public static InputAction ActionMapName = new InputAction(string.Empty, "ActionMapName", false);
+		public static InputAction MultiSelectionCtrlBehaviorInputAction = new InputAction(string.Empty, "MultiSelectionCtrlBehaviorInputAction", false);
+		public static InputAction MultiSelectionShiftBehaviorInputAction = new InputAction(string.Empty, "MultiSelectionShiftBehaviorInputAction", false);
+		public static InputAction CameraZoomOutAxisPositive = new InputAction(string.Empty, "CameraZoomOutAxisPositive", false);
+		public static InputAction CameraRotateRightAndLeftAxisPositive = new InputAction(string.Empty, "CameraRotateRightAndLeftAxisPositive", false);
+		public static InputAction CameraRotateRightAndLeftAxisNegative = new InputAction(string.Empty, "CameraRotateRightAndLeftAxisNegative", false);
 	}
 }
