@@ -80,9 +80,6 @@ namespace Cyrotor.Mercury.Data
 		public static InputAction CameraUpAndDownAxisNegative = new InputAction(string.Empty, "CameraUpAndDownAxisNegative", false);
 		public static InputAction CameraZoomInAxisPositive = new InputAction(string.Empty, "CameraZoomInAxisPositive", false);
 		public static InputAction ToActionName = new InputAction(string.Empty, "ToActionName", false);
-		public static InputAction ActionId = new InputAction(string.Empty, "ActionId", false);
-		public static InputAction IsMandatory = new InputAction(string.Empty, "IsMandatory", false);
-		public static InputAction ActionMapName = new InputAction(string.Empty, "ActionMapName", false);
 		public static InputAction MultiSelectionCtrlBehaviorInputAction = new InputAction(string.Empty, "MultiSelectionCtrlBehaviorInputAction", false);
 		public static InputAction MultiSelectionShiftBehaviorInputAction = new InputAction(string.Empty, "MultiSelectionShiftBehaviorInputAction", false);
 		public static InputAction CameraZoomOutAxisPositive = new InputAction(string.Empty, "CameraZoomOutAxisPositive", false);
