@@ -3,10 +3,12 @@ namespace Cyrotor.Mercury.Data.Presentation
 {
 	public interface ICharacterPalette
 	{
-		void AddToMaterialPropertyBlock(UnityEngine.MaterialPropertyBlock arg0);
-		void UnsetMaterialPropertyBlock(UnityEngine.MaterialPropertyBlock arg0);
+		bool Loaded { get; }
 
-		bool Loaded { get; set; }
-		int PixelIndex { get; set; }
+		UnityEngine.Vector2Int PixelIndex { get; }
+
+		void AddToMaterialPropertyBlock(UnityEngine.MaterialPropertyBlock materialPropertyBlock);
+
+		void UnsetMaterialPropertyBlock(UnityEngine.MaterialPropertyBlock materialPropertyBlock);
 	}
 }

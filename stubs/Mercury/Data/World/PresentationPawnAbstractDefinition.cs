@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.World
 {
-	public class PresentationPawnAbstractDefinition : OdinDatatableElement
+	public class PresentationPawnAbstractDefinition : OdinDatatableElement, Cyrotor.Mercury.Data.Presentation.ICharacterPalette
 	{
 		public Cyrotor.Mercury.Data.PawnAnimationCapabilityProfileType AnimationCapabilityProfile;
 		public dynamic AnimatorOverrideController;
@@ -26,6 +26,18 @@ namespace Cyrotor.Mercury.Data.World
 		public dynamic GetMaterialAudioSwitchHandle(bool arg0)
 		{
 			return default;
+		}
+
+		public bool Loaded { get; set; }
+
+		public UnityEngine.Vector2Int PixelIndex { get; set; }
+
+		public void AddToMaterialPropertyBlock(UnityEngine.MaterialPropertyBlock materialPropertyBlock)
+		{
+		}
+
+		public void UnsetMaterialPropertyBlock(UnityEngine.MaterialPropertyBlock materialPropertyBlock)
+		{
 		}
 	}
 }

@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.World
 {
-	public class PresentationSecondaryPawnDefinition : OdinDatatableElement
+	public class PresentationSecondaryPawnDefinition : PresentationPawnAbstractDefinition
 	{
 		public bool HaveAssetsBeenLoaded;
 		public int SlotRestriction;

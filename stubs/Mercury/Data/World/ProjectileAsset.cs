@@ -31,7 +31,7 @@ namespace Cyrotor.Mercury.Data.World
 			return default;
 		}
 
-		public Cyrotor.Graphics.Fx.FxEvolverMaterial Impact(int arg0, out dynamic arg1)
+		public Cyrotor.Graphics.Fx.FxEvolverMaterial Impact(int arg0, out ImpactOrientation arg1)
 		{
 			arg1 = default;
 			return default;

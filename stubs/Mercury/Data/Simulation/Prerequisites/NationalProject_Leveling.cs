@@ -1,7 +1,7 @@
 // Stand-in for the game's data NationalProject_Leveling.
 namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
 {
-	public class NationalProject_Leveling
+	public class NationalProject_Leveling : Cyrotor.Mercury.Data.Simulation.ConstructibleDefinition
 	{
 		public dynamic EffectByLevels;
 		public Cyrotor.Mercury.Data.Simulation.Prerequisites.SimulationEventEffect_UnlockConstructible RepeatingEffect;
