@@ -85,5 +85,7 @@ namespace Cyrotor.Mercury.Data
 		public static InputAction CameraZoomOutAxisPositive = new InputAction(string.Empty, "CameraZoomOutAxisPositive", false);
 		public static InputAction CameraRotateRightAndLeftAxisPositive = new InputAction(string.Empty, "CameraRotateRightAndLeftAxisPositive", false);
 		public static InputAction CameraRotateRightAndLeftAxisNegative = new InputAction(string.Empty, "CameraRotateRightAndLeftAxisNegative", false);
+
+		public static Cyrotor.Mercury.Data.InputAction None;
 	}
 }

@@ -8,5 +8,7 @@ namespace Cyrotor.Mercury.Data.UI
 		{
 			None = 0,
 		}
+
+		public Cyrotor.Mercury.Data.UI.CityPinsConfig.Flags ConfigFlags;
 	}
 }

@@ -39,5 +39,7 @@ namespace Cyrotor.Mercury.Data.World
 		public void UnsetMaterialPropertyBlock(UnityEngine.MaterialPropertyBlock materialPropertyBlock)
 		{
 		}
+
+		public bool IndividualIdleAltAnimation;
 	}
 }
