@@ -1252,14 +1252,14 @@ namespace Cyrotor.Mercury.Presentation {
 		}
 
 		private Vector3 WorldPositionInUnityWorld(WorldPosition worldPosition) {
-			Vector3 position = Presentation.PresentationWorldController.GetWorldPositionInUnityWorld(worldPosition);
+			Vector3 position = Presentation.PresentationWorldController.GetWorldPositionInUnityWorld(worldPosition, true);
 			// Clamps to ocean elevation so the path over water stays on the surface.
 			position.y = Mathf.Max(position.y, TerrainHexagonMath.OceanElevation);
 			return position;
 		}
 
 		private Vector3 WorldPositionInUnityWorld(int tileIndex) {
-			Vector3 position = Presentation.PresentationWorldController.GetWorldPositionInUnityWorld(tileIndex);
+			Vector3 position = Presentation.PresentationWorldController.GetWorldPositionInUnityWorld(tileIndex, true);
 			position.y = Mathf.Max(position.y, TerrainHexagonMath.OceanElevation);
 			return position;
 		}
