@@ -1,0 +1,106 @@
+using System.IO;
+using Cyrotor.IO;
+using Cyrotor.Mercury.Avatar;
+using Cyrotor.Mercury.Interop;
+using Cyrotor.Mercury.Persona;
+
+namespace Cyrotor.Mercury.StateShare
+{
+	/// <summary>
+	/// The header of a shared state: who published it and with what fame, the world seed and game
+	/// options it was played with, and one entry per empire slot (faction, difficulty, colour,
+	/// symbol, persona and avatar). A game started from the shared state sets its lobby from it.
+	/// </summary>
+	public class StateShareHeader
+	{
+		/// <summary>
+		/// One empire slot of the shared state. Faction, difficulty and symbol are byte keys of
+		/// their definitions; an EmpireSymbolId of 0xFF means no symbol.
+		/// </summary>
+		public struct SlotInfo
+		{
+			public byte FactionId;
+
+			public byte GameDifficultyId;
+
+			public int ColorId;
+
+			public byte EmpireSymbolId;
+
+			public PersonaContent PersonaContent;
+
+			public AvatarSummary AvatarSummary;
+		}
+
+		/// <summary>
+		/// The name of the player who published the shared state.
+		/// </summary>
+		public string UserName;
+
+		/// <summary>
+		/// The fame the publisher had reached.
+		/// </summary>
+		public int Fame;
+
+		public int WorldSeed;
+
+		public GameOptionSummary GameOptionSummary;
+
+		public SlotInfo[] Slots = new SlotInfo[0];
+
+		/// <summary>
+		/// Reads the header from the stream, starting at startPosition, in this order: user name,
+		/// fame, world seed, the game options (a byte count, then an option id and a choice byte
+		/// each), the slots (a byte count, then for each: faction, difficulty, colour and symbol
+		/// bytes, the persona content and the avatar). Byte arrays are a byte count followed by
+		/// their bytes.
+		/// </summary>
+		public void Unpack(BinaryMemoryStream stream, int startPosition)
+		{
+			stream.Seek(startPosition, SeekOrigin.Begin);
+			this.UserName = stream.ReadString();
+			this.Fame = stream.ReadInt32();
+			this.WorldSeed = stream.ReadInt32();
+			this.GameOptionSummary = default(GameOptionSummary);
+			int optionCount = stream.ReadByte();
+			for (int index = 0; index < optionCount; index++)
+			{
+				byte optionId = stream.ReadByte();
+				byte choice = stream.ReadByte();
+				this.GameOptionSummary.Add(optionId, choice);
+			}
+
+			int slotCount = stream.ReadByte();
+			this.Slots = new SlotInfo[slotCount];
+			for (int index = 0; index < slotCount; index++)
+			{
+				ref SlotInfo slot = ref this.Slots[index];
+				slot.FactionId = stream.ReadByte();
+				slot.GameDifficultyId = stream.ReadByte();
+				slot.ColorId = stream.ReadByte();
+				slot.EmpireSymbolId = stream.ReadByte();
+				slot.PersonaContent.Version = stream.ReadByte();
+				slot.PersonaContent.Name = stream.ReadString();
+				slot.PersonaContent.ArchetypeValues = StateShareHeader.ReadArray(stream);
+				slot.PersonaContent.Biases = StateShareHeader.ReadArray(stream);
+				slot.PersonaContent.BiasCount = (byte)slot.PersonaContent.Biases.Length;
+				slot.PersonaContent.Strengths = StateShareHeader.ReadArray(stream);
+				slot.PersonaContent.StrengthCount = (byte)slot.PersonaContent.Strengths.Length;
+				slot.AvatarSummary.Version = stream.ReadByte();
+				slot.AvatarSummary.ElementKeyBySlots = StateShareHeader.ReadArray(stream);
+			}
+		}
+
+		private static byte[] ReadArray(BinaryMemoryStream stream)
+		{
+			int count = stream.ReadByte();
+			byte[] array = new byte[count];
+			for (int index = 0; index < count; index++)
+			{
+				array[index] = stream.ReadByte();
+			}
+
+			return array;
+		}
+	}
+}
