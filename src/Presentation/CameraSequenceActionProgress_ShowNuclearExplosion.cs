@@ -47,7 +47,7 @@ namespace Cyrotor.Mercury.Presentation
                 ulong airStrikeGUID = cameraSequenceInfo.CameraSequenceAdditionalDatas[startIndex].AdditionalGUID;
                 // When the lookup fails, the slot keeps its previous contents but is still
                 // counted.
-                if (!PresentationAirStrikeReportController.TryGetAirStrike((SimulationEntityGUID)airStrikeGUID, out PresentationAirStrike airStrike))
+                if (!Presentation.PresentationAirStrikeReportController.TryGetAirStrike((SimulationEntityGUID)airStrikeGUID, out PresentationAirStrike airStrike))
                 {
                     Diagnostics.LogError(string.Format("[CameraSequence] ShowNuclearExplosion failed to get AirStrike #{0}", airStrikeGUID));
                 }

@@ -31,7 +31,7 @@ namespace Cyrotor.Mercury.Presentation
             for (int i = 0; i < count; i++)
             {
                 ulong airStrikeGUID = cameraSequenceInfo.CameraSequenceAdditionalDatas[i].AdditionalGUID;
-                if (!PresentationAirStrikeReportController.TryGetAirStrike((SimulationEntityGUID)airStrikeGUID, out presentationAirStrike))
+                if (!Presentation.PresentationAirStrikeReportController.TryGetAirStrike((SimulationEntityGUID)airStrikeGUID, out presentationAirStrike))
                 {
                     Diagnostics.LogError(string.Format("[CameraSequence] ShowNuclearTrajectory failed to get AirStrike #{0}", airStrikeGUID));
                 }

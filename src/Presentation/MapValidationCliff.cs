@@ -114,7 +114,7 @@ namespace Cyrotor.Mercury.Presentation
 
             public override void Focus(ref MapValidationContext context)
 			{
-				AbstractMercuryCameraMover abstractMercuryCameraMover = FindObjectOfType<AbstractMercuryCameraMover>();
+				AbstractMercuryCameraMover abstractMercuryCameraMover = UnityEngine.Object.FindObjectOfType<AbstractMercuryCameraMover>();
 				if (abstractMercuryCameraMover != null)
 				{
 					var hexCenter = TerrainHexagonMath.OffsetHexToPlanePosition(this.UpperOffsetCoords);

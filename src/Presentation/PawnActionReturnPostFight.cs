@@ -100,7 +100,7 @@ namespace Cyrotor.Mercury.Presentation
 		{
 			// Ready means no movement lock, the unit is not in the Setup or MoveLoop tile-move
 			// state, and the pawn is not fighting.
-			return this.pawn.MovementLock == MovementLockType.None && this.pawn.PresentationUnit.MoveAlongTilesState != PresentationUnit.MoveAlongPathState.Setup && this.pawn.PresentationUnit.MoveAlongTilesState != PresentationUnit.MoveAlongPathState.MoveLoop && !this.pawn.IsFighting;
+			return this.pawn.MovementLock == PresentationPawn.MovementLockType.None && this.pawn.PresentationUnit.MoveAlongTilesState != PresentationUnit.MoveAlongPathState.Setup && this.pawn.PresentationUnit.MoveAlongTilesState != PresentationUnit.MoveAlongPathState.MoveLoop && !this.pawn.IsFighting;
 		}
 
 		private void OnPawnReadyToReturnPostFight()

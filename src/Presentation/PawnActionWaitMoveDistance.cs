@@ -51,7 +51,7 @@ namespace Cyrotor.Mercury.Presentation
 				{
 					OnPawnActionEnd();
 				}
-				else if (pawn.TotalPathProgressionPercent == 0f && pawn.MoveAlongState == PawnMovementState.Idle)
+				else if (pawn.TotalPathProgressionPercent == 0f && pawn.MoveAlongState == PresentationUnit.MoveAlongPathState.None)
 				{
 					OnPawnActionEnd();
 				}

@@ -253,7 +253,7 @@ namespace Cyrotor.Mercury.Presentation
                     // it; the flags from whichever pawn arrives first decide the cached values.
                     if (!PresentationChoreographyController.ProjectileTimesByAnimatorController.ContainsKey(legacyAnimatorGuid))
                     {
-                        bool fixProjectilePosition = (subPawn.AnimationCapabilities & PawnAnimationCapabilities.ProjectileLoopFixPosition) == PawnAnimationCapabilities.None;
+                        bool fixProjectilePosition = (subPawn.AnimationCapabilities & PawnAnimationCapability.ProjectileLoopFixPosition) == PawnAnimationCapability.None;
                         bool offsetFacingAngle = unitDef.FacingAngleOffset != 0;
                         this.projectileTimes = PresentationChoreographyController.ExtractProjectileTimes(this.MecanimEventData, fixProjectilePosition, offsetFacingAngle);
                         PresentationChoreographyController.ProjectileTimesByAnimatorController.Add(legacyAnimatorGuid, this.projectileTimes);

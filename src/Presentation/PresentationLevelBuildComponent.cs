@@ -112,7 +112,7 @@ namespace Cyrotor.Mercury.Presentation
                     var offset = new Hexagon.OffsetCoords(value.Column, value.Row);
                     // The elevation step of the hex is converted to terrain height, so effects sit
                     // on the terrain at this tile.
-                    float elevation = TerrainHexagonMath.HexElevationStepToTerrainElevation(WorldMapProvider.WorldMapElevationProvider.GetElevation(offset));
+                    float elevation = TerrainHexagonMath.HexElevationStepToTerrainElevation(Presentation.WorldMapProvider.WorldMapElevationProvider.GetElevation(offset));
                     Vector2 tmp = TerrainHexagonMath.OffsetHexToPlanePosition(offset);
                     this.worldPosition3D = new Vector3(tmp.x, elevation, tmp.y);
                 }

@@ -575,7 +575,7 @@ namespace Cyrotor.Mercury.Presentation
         WorldPosition worldPosition = new WorldPosition(tileIndex);
         OffsetCoords coords = new OffsetCoords(worldPosition.Column, worldPosition.Row);
         Vector2 vector2 = TerrainHexagonMath.OffsetHexToPlanePosition(coords);
-        float num = TerrainHexagonMath.HexElevationStepToTerrainElevation(WorldMapElevationProvider.GetElevation(coords));
+        float num = TerrainHexagonMath.HexElevationStepToTerrainElevation(Presentation.WorldMapProvider.WorldMapElevationProvider.GetElevation(coords));
         Vector3 position = new Vector3(vector2.x, num, vector2.y);
         Quaternion rotation = Quaternion.identity;
         if ((double) angleInDeg != 0.0)
