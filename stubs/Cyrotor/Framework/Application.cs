@@ -22,6 +22,67 @@ namespace Cyrotor.Framework
 
 		public static Application Instance { get; private set; }
 
+		public static event UnityEngine.Application.LogCallback logMessageReceived
+		{
+			add
+			{
+				UnityEngine.Application.logMessageReceived += value;
+			}
+			remove
+			{
+				UnityEngine.Application.logMessageReceived -= value;
+			}
+		}
+
+		public static bool isPlaying
+		{
+			get
+			{
+				return UnityEngine.Application.isPlaying;
+			}
+		}
+
+		public static bool isEditor
+		{
+			get
+			{
+				return UnityEngine.Application.isEditor;
+			}
+		}
+
+		public static UnityEngine.RuntimePlatform platform
+		{
+			get
+			{
+				return UnityEngine.Application.platform;
+			}
+		}
+
+		public static string dataPath
+		{
+			get
+			{
+				return UnityEngine.Application.dataPath;
+			}
+		}
+
+		public static int targetFrameRate
+		{
+			get
+			{
+				return UnityEngine.Application.targetFrameRate;
+			}
+			set
+			{
+				UnityEngine.Application.targetFrameRate = value;
+			}
+		}
+
+		public static void OpenURL(string url)
+		{
+			UnityEngine.Application.OpenURL(url);
+		}
+
 		public static string Name { get; protected set; }
 
 		public static Version Version { get; protected set; }
