@@ -1,23 +1,18 @@
-// Stand-in for the game's world generator output: it holds what it was made from, and no world.
-using Cyrotor.Mercury.Data.Presentation;
-
+// Stand-in for the world generator's output; it records the input it was made from and holds no world.
 namespace Cyrotor.Mercury.WorldGenerator
 {
 	public class WorldGeneratorOutput
 	{
 		public WorldGeneratorInput Input;
+		public Cyrotor.Mercury.Data.Presentation.TerrainSave ImportedTerrainSave;
+		public int EmpiresCount;
+		public bool WorldWrap;
 
-		public TerrainSave ImportedTerrainSave;
-
-		public int ImportedEmpireCount;
-
-		public bool ImportedWorldWrap;
-
-		public void Import(TerrainSave terrainSave, int empireCount, bool worldWrap)
+		public void Import(Cyrotor.Mercury.Data.Presentation.TerrainSave terrainSave, int empiresCount, bool worldWrap)
 		{
 			this.ImportedTerrainSave = terrainSave;
-			this.ImportedEmpireCount = empireCount;
-			this.ImportedWorldWrap = worldWrap;
+			this.EmpiresCount = empiresCount;
+			this.WorldWrap = worldWrap;
 		}
 	}
 }

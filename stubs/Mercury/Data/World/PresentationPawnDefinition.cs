@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.World
 {
-	public class PresentationPawnDefinition : DatatableElement
+	public class PresentationPawnDefinition : PresentationPawnAbstractDefinition
 	{
 		public enum SubPawnCompositionType
 		{
@@ -31,7 +31,7 @@ namespace Cyrotor.Mercury.Data.World
 		public UnityEngine.Vector3 Offset;
 		public Cyrotor.Framework.DatatableElementReference PresentationUnitDefinition;
 		public int SlotRestriction;
-		public int SubPawnComposition;
+		public Cyrotor.Mercury.Data.World.PresentationPawnDefinition.SubPawnCompositionType SubPawnComposition;
 		public dynamic SubPawnDefinitions;
 		public Cyrotor.Mercury.Data.Audio.UnitVoiceGender UnitVoiceGender;
 		public Cyrotor.Wwise.Audio.AudioSwitchHandle WeaponAudioSwitchHandle;
