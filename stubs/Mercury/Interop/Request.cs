@@ -1,7 +1,7 @@
 // Stand-in for the game's base of the requests sent to the sandbox.
 namespace Cyrotor.Mercury.Interop
 {
-	public abstract partial class Request
+	public abstract partial class Request : IBillet
 	{
 	}
 }

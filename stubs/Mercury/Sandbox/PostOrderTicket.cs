@@ -1,43 +1,39 @@
-// Stand-in for the game's ticket that tracks an order posted to the sandbox until a caller completes it.
+// Stand-in for the game's ticket of an order posted to the sandbox.
 namespace Cyrotor.Mercury.Sandbox
 {
 	using System;
 	using Cyrotor.Mercury.Interop;
 
-	public partial class PostOrderTicket
+	public partial class PostOrderTicket : PostTicket
 	{
-		private Action onCompletion;
-
-		private Action<PostOrderTicket> onCompletionWithParam;
-
-		public PostOrderTicket(Order order)
+		public PostOrderTicket(Order order) : base(order)
 		{
-			this.Billet = order;
 		}
 
-		public object Billet { get; private set; }
-
-		public bool IsCompleted { get; private set; }
-
-		public Exception Exception { get; private set; }
+		public PostOrderResponse Result { get; set; }
 
 		public PostOrderTicket UponCompletion(Action action)
 		{
-			this.onCompletion += action;
+			this.AddCompletion(action);
 			return this;
 		}
 
-		public PostOrderTicket UponCompletionWithParam(Action<PostOrderTicket> action)
+		public PostOrderTicket UponCompletionWithParam(Action<IBillet> action)
 		{
-			this.onCompletionWithParam += action;
+			this.AddCompletionWithParam(action);
 			return this;
 		}
 
-		public void Complete()
+		public PostOrderTicket UponException(Action<Exception> action)
 		{
-			this.IsCompleted = true;
-			this.onCompletion?.Invoke();
-			this.onCompletionWithParam?.Invoke(this);
+			this.AddException(action);
+			return this;
+		}
+
+		public PostOrderTicket UponCancel(Action action)
+		{
+			this.AddCancel(action);
+			return this;
 		}
 	}
 }

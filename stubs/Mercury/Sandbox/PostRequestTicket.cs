@@ -1,43 +1,37 @@
-// Stand-in for the game's ticket that tracks a request posted to the sandbox until a caller completes it.
+// Stand-in for the game's ticket of a request posted to the sandbox.
 namespace Cyrotor.Mercury.Sandbox
 {
 	using System;
 	using Cyrotor.Mercury.Interop;
 
-	public partial class PostRequestTicket
+	public partial class PostRequestTicket : PostTicket
 	{
-		private Action onCompletion;
-
-		private Action<PostRequestTicket> onCompletionWithParam;
-
-		public PostRequestTicket(Request request)
+		public PostRequestTicket(Request request) : base(request)
 		{
-			this.Billet = request;
 		}
-
-		public object Billet { get; private set; }
-
-		public bool IsCompleted { get; private set; }
-
-		public Exception Exception { get; private set; }
 
 		public PostRequestTicket UponCompletion(Action action)
 		{
-			this.onCompletion += action;
+			this.AddCompletion(action);
 			return this;
 		}
 
-		public PostRequestTicket UponCompletionWithParam(Action<PostRequestTicket> action)
+		public PostRequestTicket UponCompletionWithParam(Action<IBillet> action)
 		{
-			this.onCompletionWithParam += action;
+			this.AddCompletionWithParam(action);
 			return this;
 		}
 
-		public void Complete()
+		public PostRequestTicket UponException(Action<Exception> action)
 		{
-			this.IsCompleted = true;
-			this.onCompletion?.Invoke();
-			this.onCompletionWithParam?.Invoke(this);
+			this.AddException(action);
+			return this;
+		}
+
+		public PostRequestTicket UponCancel(Action action)
+		{
+			this.AddCancel(action);
+			return this;
 		}
 	}
 }
