@@ -1,12 +1,12 @@
-// Stand-in for the game's terrain renderer IWorldMapPOIProvider.
-using Cyrotor.Mercury.Data.World;
+// Stand-in for the terrain renderer's contract of a provider of points of interest.
 using Cyrotor.Hexagon;
 
 namespace Cyrotor.Mercury.Terrain
 {
 	public interface IWorldMapPOIProvider
 	{
-		int GetPOIIndex(OffsetCoords offsetCoords);
 		string[] GetPOINames();
+
+		int GetPOIIndex(OffsetCoords offsetCoords);
 	}
 }

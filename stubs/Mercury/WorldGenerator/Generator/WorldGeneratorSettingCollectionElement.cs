@@ -1,12 +1,11 @@
-// Stand-in for the game's world generator setting data table element.
+// Stand-in for the world generator's datatable entry of settings and options.
 using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.WorldGenerator.Generator
 {
 	public class WorldGeneratorSettingCollectionElement : DatatableElement
 	{
-		public WorldGeneratorSettings Settings;
-
-		public WorldGeneratorOptions Options;
+		public WorldGeneratorSettings Settings = new WorldGeneratorSettings();
+		public WorldGeneratorOptions Options = new WorldGeneratorOptions();
 	}
 }
