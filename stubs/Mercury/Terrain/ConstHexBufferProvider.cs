@@ -7,10 +7,9 @@ namespace Cyrotor.Mercury.Terrain
 {
 	public class ConstHexBufferProvider : Cyrotor.Graphics.LoadableBehaviour
 	{
-		public enum ShaderStrings
+		public static class ShaderStrings
 		{
-			None = 0,
-			UseProceduralHexagonSculptingChains = 1,
+			public static readonly int UseProceduralHexagonSculptingChains = UnityEngine.Shader.PropertyToID("UseProceduralHexagonSculptingChains");
 		}
 
 		public int ConstHexBufferWidth;

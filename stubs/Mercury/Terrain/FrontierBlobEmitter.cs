@@ -1,15 +1,32 @@
-// Stand-in for the game's terrain renderer FrontierBlobEmitter.
+// Stand-in for the terrain renderer's emitter of territory frontier blobs; nothing is drawn, emitted blobs are counted.
 namespace Cyrotor.Mercury.Terrain
 {
 	public class FrontierBlobEmitter
 	{
-		public void EmitTerritoryBlob(object arg0, int arg1, float arg2)
+		public FrontierBlobEmitter(FrontiersRenderer.FrontiersLayer layer)
 		{
+			this.Layer = layer;
 		}
 
-		public static bool DependenciesResolved(int arg0)
+		public FrontiersRenderer.FrontiersLayer Layer { get; private set; }
+
+		public int EmittedBlobCount { get; private set; }
+
+		public bool Released { get; private set; }
+
+		public static bool DependenciesResolved(int renderContextIndex)
 		{
-			return default;
+			return true;
+		}
+
+		public void EmitTerritoryBlob(Cyrotor.Hexagon.OffsetCoords offsetCoords, int count, float stepDuration)
+		{
+			this.EmittedBlobCount++;
+		}
+
+		public void Release()
+		{
+			this.Released = true;
 		}
 	}
 }

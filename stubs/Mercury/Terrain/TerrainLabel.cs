@@ -1,4 +1,4 @@
-// Stand-in for the game's terrain renderer TerrainLabel.
+// Stand-in for the terrain renderer's label written over the map; nothing is drawn, its text and placement are held.
 namespace Cyrotor.Mercury.Terrain
 {
 	public struct TerrainLabel
@@ -9,21 +9,50 @@ namespace Cyrotor.Mercury.Terrain
 			Automatic = 1,
 		}
 
+		public TerrainLabel(WorldLabelRenderer renderer, ConstHexBufferProvider constHexBufferProvider, IWorldMapProvider worldMapProvider)
+		{
+			this.Renderer = renderer;
+			this.ConstHexBufferProvider = constHexBufferProvider;
+			this.WorldMapProvider = worldMapProvider;
+			this.Curviness = 0f;
+			this.Material = default(WorldLabelRenderer.MaterialType);
+			this.Placement = PlacementMethod.None;
+			this.Text = null;
+			this.Tiles = null;
+			this.TilesCount = 0;
+			this.AnimationTime = 0f;
+			this.IsVisible = false;
+		}
+
+		public WorldLabelRenderer Renderer;
+		public ConstHexBufferProvider ConstHexBufferProvider;
+		public IWorldMapProvider WorldMapProvider;
 		public float Curviness;
-		public Cyrotor.Mercury.Terrain.WorldLabelRenderer.MaterialType Material;
-		public dynamic Placement;
+		public WorldLabelRenderer.MaterialType Material;
+		public PlacementMethod Placement;
 		public string Text;
+		public Cyrotor.Hexagon.OffsetCoords[] Tiles;
+		public int TilesCount;
+		public float AnimationTime;
+		public bool IsVisible;
 
 		public void Release()
 		{
+			this.Text = null;
+			this.Tiles = null;
+			this.TilesCount = 0;
 		}
 
-		public void SetAnimation(float arg0, bool arg1)
+		public void SetAnimation(float time, bool isVisible)
 		{
+			this.AnimationTime = time;
+			this.IsVisible = isVisible;
 		}
 
-		public void UpdatePlacement(Cyrotor.Hexagon.OffsetCoords[] arg0, int arg1)
+		public void UpdatePlacement(Cyrotor.Hexagon.OffsetCoords[] tiles, int tilesCount)
 		{
+			this.Tiles = tiles;
+			this.TilesCount = tilesCount;
 		}
 	}
 }

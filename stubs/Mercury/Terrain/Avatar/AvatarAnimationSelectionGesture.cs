@@ -1,9 +1,8 @@
-// Stand-in for the game's terrain renderer AvatarAnimationSelectionGesture.
+// Stand-in for the terrain renderer's avatar selection gestures.
 namespace Cyrotor.Mercury.Terrain.Avatar
 {
-	public enum AvatarAnimationSelectionGesture
+	public static class AvatarAnimationSelectionGesture
 	{
-		None = 0,
-		Count = 1,
+		public const int Count = 3;
 	}
 }

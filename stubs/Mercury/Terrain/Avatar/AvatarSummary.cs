@@ -43,6 +43,21 @@ namespace Cyrotor.Mercury.Terrain.Avatar
 		public UnityEngine.Color SkinSpecularColor;
 		public string[] FaceMorphNames;
 		public float[] FaceMorphIntensities;
+		public System.Collections.Generic.Dictionary<AvatarSubDepictionClass.Enum, Guid> SubDepictions;
+
+		public void ChangeSubDepiction(AvatarSubDepictionClass.Enum subDepictionClass, Guid prefab)
+		{
+			if (this.SubDepictions == null)
+			{
+				this.SubDepictions = new System.Collections.Generic.Dictionary<AvatarSubDepictionClass.Enum, Guid>();
+			}
+			this.SubDepictions[subDepictionClass] = prefab;
+		}
+
+		public void ChangeBeardMorph(string morphName)
+		{
+			this.BeardMorph = morphName;
+		}
 
 		public void SetTheater(AvatarDepictionDirector director, string theaterName)
 		{

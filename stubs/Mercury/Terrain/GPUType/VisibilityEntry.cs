@@ -3,5 +3,11 @@ namespace Cyrotor.Mercury.Terrain.GPUType
 {
 	public struct VisibilityEntry
 	{
+		public uint VisibilityMask;
+
+		public static VisibilityEntry DefaultValue()
+		{
+			return default(VisibilityEntry);
+		}
 	}
 }
