@@ -1,0 +1,8 @@
+// Stand-in for the game AI's view of a settlement.
+namespace Cyrotor.Mercury.Interop.AI.Entities
+{
+	public class Settlement
+	{
+		public Empire Empire;
+	}
+}
