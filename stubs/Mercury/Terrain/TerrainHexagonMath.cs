@@ -1,36 +1,50 @@
-// Stand-in for the game's terrain renderer TerrainHexagonMath.
+// Stand-in for the terrain renderer's hexagon math in world units (the plane math of HexagonMath, scaled, with elevation steps).
+using Cyrotor.Hexagon;
+using UnityEngine;
+
 namespace Cyrotor.Mercury.Terrain
 {
-	public class TerrainHexagonMath
+	public static class TerrainHexagonMath
 	{
-		public static dynamic MaxElevationStep;
-		public static float OceanElevation;
-		public static dynamic ShoreElevationStep;
-		public static float TerrainUniformScale;
+		public const int MaxElevationStep = 15;
 
-		public static dynamic AxialHexToPlanePosition(Cyrotor.Hexagon.AxialCoords arg0)
+		public const int ShoreElevationStep = 1;
+
+		public const float ElevationStepHeight = 0.25f;
+
+		public static float TerrainUniformScale = 1f;
+
+		public static float OceanElevation = 0f;
+
+		public static Vector2 AxialHexToPlanePosition(AxialCoords axialCoords)
 		{
-			return default;
+			return HexagonMath.AxialHexToPlanePosition(axialCoords) * TerrainHexagonMath.TerrainUniformScale;
 		}
 
-		public static float HexElevationStepToTerrainElevation(int arg0)
+		public static Vector2 OffsetHexToPlanePosition(OffsetCoords offsetCoords)
 		{
-			return default;
+			return HexagonMath.OffsetHexToPlanePosition(offsetCoords) * TerrainHexagonMath.TerrainUniformScale;
 		}
 
-		public static UnityEngine.Vector2 OffsetHexToPlanePosition(Cyrotor.Hexagon.OffsetCoords arg0)
+		public static OffsetCoords PlanePositionToOffsetHex(Vector2 position)
 		{
-			return default;
+			return HexagonMath.PlanePositionToOffsetHex(position / TerrainHexagonMath.TerrainUniformScale);
 		}
 
-		public static Cyrotor.Hexagon.OffsetCoords PlanePositionToOffsetHex(UnityEngine.Vector2 arg0)
+		public static float HexElevationStepToTerrainElevation(int elevationStep)
 		{
-			return default;
+			return TerrainHexagonMath.OceanElevation + (elevationStep * TerrainHexagonMath.ElevationStepHeight * TerrainHexagonMath.TerrainUniformScale);
 		}
 
-		public static UnityEngine.Vector3 RemoveCyclicity(int arg0, UnityEngine.Vector3 arg1)
+		public static Vector3 RemoveCyclicity(int worldColumnCount, Vector3 position)
 		{
-			return default;
+			float worldWidth = worldColumnCount * HexagonMath.ColAxis.x * TerrainHexagonMath.TerrainUniformScale;
+			if (worldWidth <= 0f)
+			{
+				return position;
+			}
+			position.x = Mathf.Repeat(position.x, worldWidth);
+			return position;
 		}
 	}
 }
