@@ -10,6 +10,14 @@ namespace Cyrotor.Framework
 
 	public static class Path
 	{
+		public static string FullPath
+		{
+			get
+			{
+				return Application.GameDirectory;
+			}
+		}
+
 		public static string GetFullPath(string path, FileLocation location)
 		{
 			if (System.IO.Path.IsPathRooted(path))

@@ -75,7 +75,9 @@ namespace Cyrotor.Framework
 		Demo,
 		Public,
 		Release,
-		Console
+		Console,
+		IntegrationTestOnly,
+		EnabledForAllInLocal
 	}
 
 	[Serializable]

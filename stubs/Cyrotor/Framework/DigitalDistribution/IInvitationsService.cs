@@ -11,5 +11,7 @@ namespace Cyrotor.Framework.DigitalDistribution
 		void AttachMultiplayerInviteContext(NetworkIdentifier lobbyIdentifier);
 
 		void DetachMultiplayerInviteContext();
+
+		void ShowMultiplayerInviteOverlay(NetworkIdentifier lobbyIdentifier);
 	}
 }

@@ -16,6 +16,14 @@ namespace Cyrotor.Framework.Input
 
 		public int Value { get; }
 
+		public uint UID
+		{
+			get
+			{
+				return (uint)this.Value;
+			}
+		}
+
 		public bool IsValid
 		{
 			get
