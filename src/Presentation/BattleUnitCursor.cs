@@ -133,7 +133,7 @@ namespace Cyrotor.Mercury.Presentation
 		{
 			// Target scanning only makes sense from deployment start to the running battle;
 			// outside that range any pending scan is left as is.
-			if (battle.CurrentBattleState < PresentationBattleStatus.DeploymentStarting || battle.CurrentBattleState > PresentationBattleStatus.Battle)
+			if (battle.CurrentBattleState < PresentationBattleStatus.DeployingParticipants || battle.CurrentBattleState > PresentationBattleStatus.ContenderRound)
 			{
 				return;
 			}
@@ -320,7 +320,7 @@ namespace Cyrotor.Mercury.Presentation
 		/// </summary>
 		private void HighlightNextTile(RequestBattleUnitActionAt battleUnitActionAtRequest)
 		{
-			if (battle.CurrentBattleState < PresentationBattleStatus.Battle)
+			if (battle.CurrentBattleState < PresentationBattleStatus.ContenderRound)
 			{
 				return;
 			}
@@ -408,7 +408,7 @@ namespace Cyrotor.Mercury.Presentation
 					// nothing.
 					if ((actionFlagsAtPosition & BattleUnitActionFlags.RangedAttack) != 0 || WorldPosition.GetTileIndexDistance(BattleUnit.WorldPosition.ToTileIndex(), battleUnitActionAtRequest.TargetTileIndex) == 1)
 					{
-						Presentation.PresentationPathfindRenderingController.FillVisualPathForBattleUnitAttack(BattleUnit, targetToTile, PresentationPathfindRenderingController.IconType.ForbiddenAttack, PresentationPathfindRenderingController.LineStyleFlags.Curved | PresentationPathfindRenderingController.LineStyleFlags.Dotted | PresentationPathfindRenderingController.LineStyleFlags.Arrow, PresentationPathfindRenderingController.BattleAttackFailureReason.EnemyLineOfSight, battleUnitActionAtRequest.LineOfSightObstructionTileIndex);
+						Presentation.PresentationPathfindRenderingController.FillVisualPathForBattleUnitAttack(BattleUnit, targetToTile, PresentationPathfindRenderingController.IconType.ForbiddenAttack, PresentationPathfindRenderingController.LineStyleFlags.Curved | PresentationPathfindRenderingController.LineStyleFlags.Dotted | PresentationPathfindRenderingController.LineStyleFlags.Arrow, 0, battleUnitActionAtRequest.LineOfSightObstructionTileIndex);
 						return;
 					}
 				}

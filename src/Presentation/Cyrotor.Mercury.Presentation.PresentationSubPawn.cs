@@ -208,7 +208,7 @@ namespace Cyrotor.Mercury.Presentation
 
 		protected void InitializeAudio()
 		{
-			if (!Application.isPlaying)
+			if (!UnityEngine.Application.isPlaying)
 			{
 				return;
 			}
@@ -974,7 +974,7 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				case UnitMovementPhase.Steady:
 					break;
-				case UnitMovementPhase.Started:
+				case UnitMovementPhase.Acceleration:
 					// Nothing, implicit
 					break;
 				case UnitMovementPhase.Finished:
@@ -1548,7 +1548,7 @@ namespace Cyrotor.Mercury.Presentation
 
 		private void ApplyMecanimEventInterpreter()
 		{
-			if (!Application.isPlaying)
+			if (!UnityEngine.Application.isPlaying)
 			{
 				return;
 			}

@@ -264,7 +264,7 @@ public class PresentationBattleUnit : PresentationUnitHolder, IPresentationBattl
 
   public override bool CanUnitFaceEnemy()
   {
-    return (this.PresentationBattle.CurrentBattleState == PresentationBattleStatus.ContenderRound || this.PresentationBattle.CurrentBattleState == PresentationBattleStatus.BattleWatched) && this.ChoreographyRole == ChoreographyRoleType.None;
+    return (this.PresentationBattle.CurrentBattleState == PresentationBattleStatus.ContenderRound || this.PresentationBattle.CurrentBattleState == PresentationBattleStatus.ContenderRound) && this.ChoreographyRole == ChoreographyRoleType.None;
   }
 
   public override bool ShouldUseFormationBehaviour()
@@ -369,7 +369,7 @@ public class PresentationBattleUnit : PresentationUnitHolder, IPresentationBattl
       this.battleUnitInfoPerTile.Length = totalStepCount;
       // A move that arrives while the unit is still walking is appended to the running move
       // instead of restarting it. This only happens when the battle state allows parallel actions.
-      this.PresentationUnit.ChangeMoveTiles(ref this.Path);
+      this.PresentationUnit.ChangeMoveTiles(ref this.Path, 0);
     }
     else
     {

@@ -249,7 +249,7 @@ namespace Cyrotor.Mercury.Presentation
         internal void RefreshVisibility()
         {
             // Refreshes requested before startup allows it are dropped, not queued.
-            if (!PresentationStartupController.AllowVisibilityUpdate)
+            if (!Presentation.PresentationStartupController.AllowVisibilityUpdate)
                 return;
 
             var gameData = Snapshots.GameSnapshot.PresentationData;
@@ -279,7 +279,7 @@ namespace Cyrotor.Mercury.Presentation
                 gameData.VisibilityInfo.VisibleByPatrolMap.CopyTo(ref this.visibleByPatrol);
                 gameData.VisibilityInfo.VisionPerRow.CopyTo(ref this.visionPerRow);
 
-                var battles = PresentationBattleReportController.Battles;
+                var battles = Presentation.PresentationBattleReportController.Battles;
                 {
                     var battleCount = battles.Count;
                     for (int battleIndex = 0; battleIndex < battleCount; ++battleIndex)
@@ -288,7 +288,7 @@ namespace Cyrotor.Mercury.Presentation
 
                         // Only battles not yet over add vision; finished battles stop revealing
                         // their tiles.
-                        if (battle == null || battle.CurrentBattleState >= PresentationBattle.State.Over)
+                        if (battle == null || battle.CurrentBattleState >= PresentationBattleStatus.Finished)
                             continue;
 
                         if (battle.BattleVision != null)

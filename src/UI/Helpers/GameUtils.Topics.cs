@@ -23,6 +23,73 @@ namespace Cyrotor.Mercury.UI.Helpers
 			return diplomaticSummary.RelationSummaries[empireIndex].IsFullyKnown();
 		}
 
+		private SocietyHelper society;
+
+		private NotificationsHelper notifications;
+
+		/// <summary>
+		/// Society helpers.
+		/// </summary>
+		public SocietyHelper Society
+		{
+			get
+			{
+				return this.society ?? (this.society = new SocietyHelper(this));
+			}
+		}
+
+		/// <summary>
+		/// Notification helpers.
+		/// </summary>
+		public NotificationsHelper Notifications
+		{
+			get
+			{
+				return this.notifications ?? (this.notifications = new NotificationsHelper(this));
+			}
+		}
+
+		/// <summary>
+		/// Whether a constructible is an emblematic one (the emblematic district or unit) of an
+		/// empire's current faction.
+		/// </summary>
+		public bool IsEmblematicConstructibleFor(StaticString constructibleDefinitionName, int empireIndex)
+		{
+			FactionDefinition factionDefinition = this.GetFactionDefinition(empireIndex);
+			if (factionDefinition == null || StaticString.IsNullOrEmpty(constructibleDefinitionName))
+			{
+				return false;
+			}
+			if (factionDefinition.EmblematicExtensionDefinition != null && factionDefinition.EmblematicExtensionDefinition.Name == constructibleDefinitionName)
+			{
+				return true;
+			}
+			return factionDefinition.EmblematicUnitDefinition != null && factionDefinition.EmblematicUnitDefinition.Name == constructibleDefinitionName;
+		}
+
+		/// <summary>
+		/// Why the window of all the settlements of an empire cannot open: it has no settlement.
+		/// </summary>
+		public void FillAllSettlementsFailureFlags(ref EmpireInfo empireInfo, ref UIFailureFlags failureFlags)
+		{
+			if (empireInfo.SortedSettlementGUIDsLength <= 0)
+			{
+				failureFlags |= UIFailureFlags.EntityNotFound;
+			}
+		}
+
+		/// <summary>
+		/// Why the window of all the military forces of an empire cannot open: it has neither army
+		/// nor squadron.
+		/// </summary>
+		public void FillAllMilitaryForcesFailureFlags(ref EmpireInfo empireInfo, ref UIFailureFlags failureFlags)
+		{
+			if (empireInfo.SortedArmyGUIDsLength <= 0 && empireInfo.SortedSquadronGUIDsLength <= 0)
+			{
+				failureFlags |= UIFailureFlags.EntityNotFound;
+			}
+		}
+
 		/// <summary>
 		/// Whether the local empire knows a major empire (itself included).
 		/// </summary>
@@ -88,6 +155,60 @@ namespace Cyrotor.Mercury.UI.Helpers
 		}
 
 		/// <summary>
+		/// Society helpers of the UI.
+		/// </summary>
+		public class SocietyHelper
+		{
+			private readonly GameUtils gameUtils;
+
+			/// <summary>
+			/// Reads the databases through the game helper.
+			/// </summary>
+			public SocietyHelper(GameUtils gameUtils)
+			{
+				this.gameUtils = gameUtils;
+			}
+
+			/// <summary>
+			/// A civic definition by name, or null.
+			/// </summary>
+			public CivicDefinition GetCivicsDefinition(StaticString civicDefinitionName)
+			{
+				return this.gameUtils.GetDefinition<CivicDefinition>(civicDefinitionName);
+			}
+		}
+
+		/// <summary>
+		/// Notification helpers of the UI.
+		/// </summary>
+		public class NotificationsHelper
+		{
+			private readonly GameUtils gameUtils;
+
+			/// <summary>
+			/// Reads the UI mappers through the game helper.
+			/// </summary>
+			public NotificationsHelper(GameUtils gameUtils)
+			{
+				this.gameUtils = gameUtils;
+			}
+
+			/// <summary>
+			/// The localized description of how a game ended, from the UI mapper of the cause; an
+			/// error text when the cause has no mapper.
+			/// </summary>
+			public string GetEndGameNotificationDescription(System.Enum endGameCause)
+			{
+				UIMapper uiMapper = this.gameUtils.dependencies.DataUtils.EnumUIMappers.GetEnumUIMapper(endGameCause);
+				if (uiMapper == null)
+				{
+					return this.gameUtils.dependencies.TextUtils.ErrorText("Missing UIMapper for " + endGameCause);
+				}
+				return this.gameUtils.dependencies.TextUtils.Localize(uiMapper.Description, true);
+			}
+		}
+
+		/// <summary>
 		/// Era star helpers of the UI.
 		/// </summary>
 		public class EraStarsHelper
@@ -105,6 +226,15 @@ namespace Cyrotor.Mercury.UI.Helpers
 			public EraStarsHelper(GameUtils gameUtils)
 			{
 				this.gameUtils = gameUtils;
+			}
+
+			/// <summary>
+			/// The picto of an era star from its UI mapper; the empty texture without a mapper.
+			/// Every level shows the same picto.
+			/// </summary>
+			public UITexture FindPicto(UIMapper eraStarUIMapper, int level)
+			{
+				return eraStarUIMapper.GetImage(DataUtils.ImageSize.Picto);
 			}
 		}
 
@@ -162,6 +292,43 @@ namespace Cyrotor.Mercury.UI.Helpers
 			}
 
 			/// <summary>
+			/// The resource definition of a resource type, or null.
+			/// </summary>
+			public ResourceDefinition GetDefinition(ResourceType resourceType)
+			{
+				Cyrotor.Framework.IDatabase<ResourceDefinition> database = Cyrotor.Framework.Databases.GetDatabase<ResourceDefinition>(false);
+				ResourceDefinition[] resourceDefinitions = (database != null) ? database.GetValues() : null;
+				if (resourceDefinitions == null)
+				{
+					return null;
+				}
+				for (int i = 0; i < resourceDefinitions.Length; i++)
+				{
+					if (resourceDefinitions[i] != null && resourceDefinitions[i].ResourceType == resourceType)
+					{
+						return resourceDefinitions[i];
+					}
+				}
+				return null;
+			}
+
+			/// <summary>
+			/// Whether a resource type is a strategic resource.
+			/// </summary>
+			public bool IsStrategic(ResourceType resourceType)
+			{
+				return this.GetDefinition(resourceType) is StrategicResourceDefinition;
+			}
+
+			/// <summary>
+			/// Whether a resource type is a luxury resource.
+			/// </summary>
+			public bool IsLuxury(ResourceType resourceType)
+			{
+				return this.GetDefinition(resourceType) is LuxuryResourceDefinition;
+			}
+
+			/// <summary>
 			/// A resource definition by name, or null.
 			/// </summary>
 			public ResourceDefinition GetDefinition(StaticString resourceDefinitionName)
@@ -194,6 +361,31 @@ namespace Cyrotor.Mercury.UI.Helpers
 			public DiplomacyHelper(GameUtils gameUtils)
 			{
 				this.gameUtils = gameUtils;
+			}
+
+			/// <summary>
+			/// The picto of a grievance category, from its UI mapper (the picto stands for the
+			/// category whether the grievance is still valid or not).
+			/// </summary>
+			public UITexture GetGrievancePicto(System.Enum grievanceCategory, bool isValid)
+			{
+				return this.gameUtils.dependencies.DataUtils.EnumUIMappers.GetEnumUIMapper(grievanceCategory).GetImage(DataUtils.ImageSize.Picto);
+			}
+
+			/// <summary>
+			/// A morale change written with its sign.
+			/// </summary>
+			public string FormatMoraleGain(int moraleGain)
+			{
+				return this.gameUtils.dependencies.FormatUtils.FormatAmount(moraleGain, false, Rounding.Default, true);
+			}
+
+			/// <summary>
+			/// A morale change written with its sign.
+			/// </summary>
+			public string FormatMoraleGain(FixedPoint moraleGain)
+			{
+				return this.gameUtils.dependencies.FormatUtils.FormatAmount(moraleGain, false, Rounding.Default, true);
 			}
 
 			/// <summary>

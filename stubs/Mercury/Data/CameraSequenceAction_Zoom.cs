@@ -1,7 +1,20 @@
 // Stand-in for the game's data CameraSequenceAction_Zoom.
 namespace Cyrotor.Mercury.Data
 {
-	public class CameraSequenceAction_Zoom
+	public class CameraSequenceAction_Zoom : Cyrotor.Mercury.Data.CameraSequenceAction
 	{
+		public enum FocusTargetType
+		{
+			None = 0,
+			CenterOfScreen = 1,
+			Capital = 2,
+			AttackerPosition = 3,
+			TargetPosition = 4,
+		}
+
+		public dynamic FocusTarget;
+		public UnityEngine.Vector2 PosOnScreen;
+		public float ZoomDuration;
+		public float ZoomLevel;
 	}
 }

@@ -6,15 +6,15 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct ActionUnlockInfo
 	{
-		public object ActionType;
+		public int ActionType;
 
 		public bool NeedToBeUnlocked;
 
-		public object UnlockedByDatatableElementName;
+		public Cyrotor.StaticString UnlockedByDatatableElementName;
 
 		public System.Type UnlockedByDatatableElementType;
 
-		public object UnlockedBySubElementName;
+		public Cyrotor.StaticString UnlockedBySubElementName;
 
 	}
 }

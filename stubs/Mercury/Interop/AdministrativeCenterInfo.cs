@@ -6,11 +6,11 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct AdministrativeCenterInfo
 	{
-		public Cyrotor.Mercury.FixedPoint AntiAirCombatStrength;
+		public Cyrotor.FixedPoint AntiAirCombatStrength;
 
 		public Cyrotor.Mercury.Interop.SettlementActionInfo DetachSettlementActionInfo;
 
-		public Cyrotor.Mercury.FixedPoint FaithProduced;
+		public Cyrotor.FixedPoint FaithProduced;
 
 		public int NumberOfTurnBeforeCultureConversion;
 
@@ -22,7 +22,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int TerritoryIndex;
 
-		public object TerritoryLocalizedName;
+		public string TerritoryLocalizedName;
 
 		public int TerritoryOwnerEmpireIndex;
 
@@ -32,7 +32,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int[] TradeRoadIndexes;
 
-		public object Type;
+		public Cyrotor.Mercury.Interop.AdministrativeCenterType Type;
 
 	}
 }

@@ -4,13 +4,13 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial struct AdvancedSettlementInfo
+	public partial struct AdvancedSettlementInfo : IInfoWithSimulationEntityGUID
 	{
-		public object CityFlags;
+		public Cyrotor.Mercury.Interop.CityFlags CityFlags;
 
 		public Cyrotor.Mercury.Interop.ConstructionInfo CurrentConstructionInfo;
 
-		public object EntityName;
+		public int EntityName;
 
 		public int ExtensionDistrictsCount;
 
@@ -18,31 +18,31 @@ namespace Cyrotor.Mercury.Interop
 
 		public int FoundationTurn;
 
-		public Cyrotor.Mercury.FixedPoint GrowthNet;
+		public Cyrotor.FixedPoint GrowthNet;
 
-		public object IsCapital;
+		public bool IsCapital;
 
 		public object LiberateSettlementInfo;
 
-		public Cyrotor.Mercury.FixedPoint MoneyNet;
+		public Cyrotor.FixedPoint MoneyNet;
 
 		public int Population;
 
-		public object PopulationAssignmentPolicyDefinitionName;
+		public Cyrotor.StaticString PopulationAssignmentPolicyDefinitionName;
 
-		public object PopulationLimit;
+		public Cyrotor.FixedPoint PopulationLimit;
 
-		public object PriorityOrderedWorkplaces;
+		public Cyrotor.Mercury.Data.Simulation.WorkplaceTypes[] PriorityOrderedWorkplaces;
 
-		public Cyrotor.Mercury.FixedPoint ProductionNet;
+		public Cyrotor.FixedPoint ProductionNet;
 
 		public Cyrotor.Mercury.Interop.SettlementResourceInfo[] ResourceInfo;
 
-		public Cyrotor.Mercury.FixedPoint ScienceNet;
+		public Cyrotor.FixedPoint ScienceNet;
 
-		public object SettlementStatus;
+		public Cyrotor.Mercury.Data.Simulation.SettlementStatuses SettlementStatus;
 
-		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID { get; set; }
 
 		public Cyrotor.Mercury.Interop.EntityStatusSummary StatusSummary;
 

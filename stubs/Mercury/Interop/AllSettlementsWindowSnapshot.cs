@@ -6,11 +6,31 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class AllSettlementsWindowSnapshot : Snapshot<AllSettlementsWindowSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
+			public System.Array AdjacentSettlementInfoIndices;
+
+			public object EmpireWideConstructionFailureFlagsPerSettlement;
+
+			public Cyrotor.Mercury.Interop.AdvancedSettlementInfo[] LocalSettlementInfo;
+
+			public int LocalSettlementInfoLength;
+
+			public int[] LocalSettlementsCountPerSettlementStatus;
+
+			public object MergeAdjacentTerritoryInfo;
+
+			public int NumberOfAttachableCities;
+
+			public int NumberOfAttachableOutposts;
+
 		}
 
 		public System.Action PresentationDataChanged;
+
+		public void Start(ulong? arg0)
+		{
+		}
 
 	}
 }

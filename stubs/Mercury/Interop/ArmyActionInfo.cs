@@ -8,17 +8,19 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Interop.ActionUnlockInfo ActionUnlockInfo;
 
-		public Cyrotor.Mercury.Interop.ArmyActionFailureFlags ArmyAction;
+		public Cyrotor.Mercury.Interop.ArmyActionType ArmyAction;
 
 		public int AvailableUnitsCount;
 
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID[] AvailableUnitsGUIDs;
+
 		public Cyrotor.Mercury.Interop.ArmyActionFailureFlags FailureFlags;
 
-		public object InstantCultureCost;
+		public Cyrotor.FixedPoint InstantCultureCost;
 
-		public Cyrotor.Mercury.FixedPoint InstantMoneyCost;
+		public Cyrotor.FixedPoint InstantMoneyCost;
 
-		public Cyrotor.Mercury.FixedPoint InstantUnitCost;
+		public Cyrotor.FixedPoint InstantUnitCost;
 
 		public bool IsValid;
 

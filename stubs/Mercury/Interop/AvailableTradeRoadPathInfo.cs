@@ -8,11 +8,11 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Interop.TradeFailureFlags FailureFlags;
 
-		public object Path;
+		public Cyrotor.Mercury.Interop.TradeRoadPathInfo Path;
 
-		public Cyrotor.Mercury.FixedPoint PathCost;
+		public Cyrotor.FixedPoint PathCost;
 
-		public Cyrotor.Mercury.FixedPoint TotalCost;
+		public Cyrotor.FixedPoint TotalCost;
 
 	}
 }

@@ -4,11 +4,11 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial struct BattleExternalUnit
+	public partial struct BattleExternalUnit : IInfoWithSimulationEntityGUID
 	{
-		public object BaseStrength;
+		public Cyrotor.FixedPoint BaseStrength;
 
-		public object CombatStrength;
+		public Cyrotor.FixedPoint CombatStrength;
 
 		public int EmpireIndex;
 
@@ -16,17 +16,25 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.EntityStatusSummary EntityStatusSummary;
 
-		public object HealthRatio;
+		public Cyrotor.FixedPoint HealthRatio;
+
+		Cyrotor.Mercury.Simulation.SimulationEntityGUID IInfoWithSimulationEntityGUID.SimulationEntityGUID
+		{
+			get
+			{
+				return this.UnitGuid;
+			}
+		}
 
 		public int LeaderPriority;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID UnitCollectionGuid;
 
-		public object UnitDefinition;
+		public Cyrotor.StaticString UnitDefinition;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID UnitGuid;
 
-		public object Upkeep;
+		public Cyrotor.FixedPoint Upkeep;
 
 		public int VeterancyLevel;
 

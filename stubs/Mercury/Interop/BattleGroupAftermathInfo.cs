@@ -10,15 +10,15 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.BattleResult BattleResult;
 
-		public Cyrotor.Mercury.FixedPoint CombatStrengthAfterBattle;
+		public Cyrotor.FixedPoint CombatStrengthAfterBattle;
 
-		public object CombatStrengthBeforeBattle;
+		public Cyrotor.FixedPoint CombatStrengthBeforeBattle;
 
-		public object HealthRatioAfterBattle;
+		public Cyrotor.FixedPoint HealthRatioAfterBattle;
 
-		public object HealthRatioBeforeBattle;
+		public Cyrotor.FixedPoint HealthRatioBeforeBattle;
 
-		public int IndexOfContender(int arg0)
+		public int IndexOfContender(object arg0)
 		{
 			return default(int);
 		}
@@ -34,7 +34,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public float NumberOfDeadUnits;
 
-		public int NumberOfDestroyedExtensions;
+		public bool NumberOfDestroyedExtensions;
+
+		public object WorldPosition;
 
 	}
 }

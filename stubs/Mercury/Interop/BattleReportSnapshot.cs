@@ -6,8 +6,12 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class BattleReportSnapshot : Snapshot<BattleReportSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
+			public object BattleOrderInfo;
+
+			public int BattleReportCount;
+
 			public bool TryGetBattleReport(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0, out Cyrotor.Mercury.Interop.BattleReport arg1)
 		{
 			arg1 = default(Cyrotor.Mercury.Interop.BattleReport);

@@ -6,13 +6,13 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct BombardPreviewInfo
 	{
-		public Cyrotor.Mercury.FixedPoint AntiAirDefenderCombatStrength;
+		public Cyrotor.FixedPoint AntiAirDefenderCombatStrength;
 
 		public int AttackerArmyInfoIndex;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID AttackerCollectionGUID;
 
-		public Cyrotor.Mercury.FixedPoint AttackerCombatStrength;
+		public Cyrotor.FixedPoint AttackerCombatStrength;
 
 		public int AttackerEmpireIndex;
 
@@ -26,9 +26,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public int AttackerSquadronInfoIndex;
 
-		public object CenterTileIndex;
+		public int CenterTileIndex;
 
-		public object DamageActionType;
+		public System.Enum DamageActionType;
 
 		public int DefenderEmpireIndex;
 

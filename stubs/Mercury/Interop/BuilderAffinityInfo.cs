@@ -6,13 +6,17 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct BuilderAffinityInfo
 	{
-		public object CooldownDuration;
+		public int CooldownDuration;
 
 		public object IndustryMode;
+
+		public bool IsCurrentlyActive;
 
 		public bool IsToggledOn;
 
 		public int RemainingCooldown;
+
+		public Cyrotor.FixedPoint StabilityBonusFromCompletingConstruction;
 
 	}
 }

@@ -8,9 +8,9 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Interop.ActionUnlockInfo ActionUnlockInfo;
 
-		public object FailureFlags;
+		public Cyrotor.Mercury.Simulation.FailureFlags FailureFlags;
 
-		public object IsValid;
+		public bool IsValid;
 
 	}
 }

@@ -6,11 +6,11 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct CameraSequenceInfo
 	{
-		public object CameraSequence;
+		public Cyrotor.Mercury.Interop.CameraSequenceType CameraSequence;
 
 		public object CameraSequenceAdditionalDatas;
 
-		public object CameraSequenceName;
+		public Cyrotor.StaticString CameraSequenceName;
 
 		public int EmpireIndex;
 

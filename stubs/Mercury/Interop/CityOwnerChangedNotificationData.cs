@@ -6,9 +6,9 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class CityOwnerChangedNotificationData
 	{
-		public object CityGUID;
+		public ulong CityGUID;
 
-		public object NewEmpireIndex;
+		public int NewEmpireIndex;
 
 		public object TileIndex;
 

@@ -6,11 +6,13 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct CivicChoiceInfo
 	{
+		public Cyrotor.StaticString ChoiceName;
+
 		public object CostModifierOutput;
 
 		public object EffectOutput;
 
-		public object ModifiedIdeologicalAxis;
+		public Cyrotor.StaticString ModifiedIdeologicalAxis;
 
 		public int ModifiedIdeologicalAxisDelta;
 

@@ -4,9 +4,15 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial struct CollectibleInfo
+	public partial struct CollectibleInfo : IInfoWithSimulationEntityGUID
 	{
-		public object CollectibleDefinitionName;
+		public Cyrotor.StaticString CollectibleDefinitionName;
+
+		public int EmpireAvailabilityBits;
+
+		public int EmpireCollectedBits;
+
+		public int EmpireDetectedBits;
 
 		public bool IsAvailableFor(int arg0)
 		{
@@ -25,7 +31,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int PoolAllocationIndex;
 
-		public ulong SimulationEntityGUID;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID { get; set; }
 
 		public int TileIndex;
 

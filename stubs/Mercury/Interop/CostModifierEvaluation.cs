@@ -4,9 +4,11 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class CostModifierEvaluation
+	public partial class CostModifierEvaluation : Cyrotor.Framework.IDatatableElement
 	{
-		public bool[] TranslationCache;
+		public Cyrotor.StaticString Name { get; set; }
+
+		public string[] TranslationCache;
 
 	}
 }

@@ -6,12 +6,17 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class DestinationAirportSelectionCursorSnapshot : Snapshot<DestinationAirportSelectionCursorSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
 			public int AirportCount;
 
 			public object AirportInfos;
 
 		}
+
+		public void Start(int arg0, Cyrotor.Mercury.Simulation.SimulationEntityGUID arg1, Cyrotor.Mercury.WorldPosition arg2)
+		{
+		}
+
 	}
 }

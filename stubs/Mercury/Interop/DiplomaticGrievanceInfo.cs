@@ -6,17 +6,17 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct DiplomaticGrievanceInfo
 	{
-		public Cyrotor.Mercury.Interop.DiplomaticGrievanceCategory Category;
+		public object Category;
 
 		public object DemandGain;
 
-		public object DemandGainType;
+		public Cyrotor.Mercury.Interop.DemandGainType DemandGainType;
 
 		public int DemandIndex;
 
 		public object EntityGUID;
 
-		public object GrievanceType;
+		public System.Enum GrievanceType;
 
 		public int MaxDuration;
 
@@ -34,7 +34,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int TileIndex;
 
-		public object TurnWhenObserved;
+		public int TurnWhenObserved;
 
 	}
 }

@@ -6,15 +6,15 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct DiplomaticMoralInfo
 	{
-		public object DefaultMoral;
+		public int DefaultMoral;
 
-		public object IsDefaultMoralActive;
+		public bool IsDefaultMoralActive;
 
-		public object MaxMoral;
+		public int MaxMoral;
 
-		public object Moral;
+		public int Moral;
 
-		public object MoralDelta;
+		public int MoralDelta;
 
 	}
 }

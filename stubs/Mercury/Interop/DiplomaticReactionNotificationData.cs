@@ -6,11 +6,11 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class DiplomaticReactionNotificationData
 	{
-		public object DiplomaticAction;
+		public Cyrotor.Mercury.Data.Simulation.DiplomaticAction DiplomaticAction;
 
 		public int InitiatorEmpireIndex;
 
-		public object OtherEmpireIndex;
+		public int OtherEmpireIndex;
 
 	}
 }

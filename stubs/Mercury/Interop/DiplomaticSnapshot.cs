@@ -6,8 +6,13 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class DiplomaticSnapshot : Snapshot<DiplomaticSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
+			public object GetDiplomaticGroupLeaderEmpireIndex(int arg0)
+		{
+			return default(object);
+		}
+
 			public Cyrotor.Mercury.Interop.DiplomaticEmpireSummary LocalEmpireDiplomaticSummary;
 
 		}

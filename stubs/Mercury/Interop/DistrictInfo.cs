@@ -4,15 +4,15 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial struct DistrictInfo
+	public partial struct DistrictInfo : IInfoWithSimulationEntityGUID
 	{
 		public int ConstructionFrame;
 
-		public object DistrictDefinitionName;
+		public Cyrotor.StaticString DistrictDefinitionName;
 
 		public Cyrotor.Mercury.Interop.DistrictStatus DistrictStatus;
 
-		public Cyrotor.Mercury.Interop.DistrictTypes DistrictType;
+		public Cyrotor.Mercury.Terrain.DistrictTypes DistrictType;
 
 		public int EmpireIndex;
 
@@ -22,7 +22,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool ExtractResource;
 
-		public object FortificationBonus;
+		public int FortificationBonus;
 
 		public float FortificationHealthRatio;
 
@@ -32,7 +32,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public float HealthRatio;
 
-		public object InitialVisualAffinityName;
+		public Cyrotor.StaticString InitialVisualAffinityName;
 
 		public bool IsAllocated;
 
@@ -48,11 +48,11 @@ namespace Cyrotor.Mercury.Interop
 
 		public ulong SettlementSimulationEntityGUID;
 
-		public ulong SimulationEntityGUID;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID { get; set; }
 
 		public int TileIndex;
 
-		public object VisualAffinityName;
+		public Cyrotor.StaticString VisualAffinityName;
 
 		public int VisualLevel;
 

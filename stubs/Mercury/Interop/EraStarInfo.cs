@@ -8,21 +8,21 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public object CurrentRewardWithFameBonus;
 
-		public object EraStarDefinitionName;
+		public Cyrotor.StaticString EraStarDefinitionName;
 
-		public object GameplayOrientation;
+		public Cyrotor.Mercury.Data.Simulation.GameplayOrientation GameplayOrientation;
 
 		public int Level;
 
 		public int PoolAllocationIndex;
 
-		public Cyrotor.Mercury.FixedPoint Score;
+		public Cyrotor.FixedPoint Score;
 
 		public object Thresholds;
 
 		public int[] UnlockTurn;
 
-		public Cyrotor.Mercury.FixedPoint[] UnlockedRewards;
+		public Cyrotor.FixedPoint[] UnlockedRewards;
 
 	}
 }

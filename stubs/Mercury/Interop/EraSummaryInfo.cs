@@ -11,7 +11,7 @@ namespace Cyrotor.Mercury.Interop
 			return default(int);
 		}
 
-		public object EraStarCatchupInfo;
+		public Cyrotor.Mercury.Interop.EraStarCatchupInfo EraStarCatchupInfo;
 
 		public Cyrotor.Mercury.Interop.EraStarInfo[] EraStarInfos;
 
@@ -19,11 +19,15 @@ namespace Cyrotor.Mercury.Interop
 
 		public object EraStartType;
 
-		public object FactionDefinitionName;
+		public Cyrotor.StaticString FactionDefinitionName;
 
-		public object LegacyTraitsName;
+		public Cyrotor.FixedPoint FameScoreAtBeginning;
+
+		public Cyrotor.StaticString[] LegacyTraitsName;
 
 		public static object StartType;
+
+		public int StartingTurn;
 
 	}
 }

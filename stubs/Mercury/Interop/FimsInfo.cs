@@ -10,30 +10,38 @@ namespace Cyrotor.Mercury.Interop
 		{
 		}
 
+		public void Clear()
+		{
+		}
+
 		public int CountFimsType()
 		{
 			return default(int);
 		}
 
-		public Cyrotor.Mercury.FixedPoint Faith;
+		public Cyrotor.FixedPoint Faith;
+
+		public void Filter(object arg0)
+		{
+		}
 
 		public void FilterGains()
 		{
 		}
 
-		public Cyrotor.Mercury.FixedPoint Food;
+		public Cyrotor.FixedPoint Food;
 
-		public Cyrotor.Mercury.FixedPoint Industry;
+		public Cyrotor.FixedPoint Industry;
 
-		public Cyrotor.Mercury.FixedPoint Influence;
+		public Cyrotor.FixedPoint Influence;
 
 		public bool IsEmpty;
 
-		public Cyrotor.Mercury.FixedPoint Money;
+		public Cyrotor.FixedPoint Money;
 
-		public Cyrotor.Mercury.FixedPoint PublicOrder;
+		public Cyrotor.FixedPoint PublicOrder;
 
-		public Cyrotor.Mercury.FixedPoint Science;
+		public Cyrotor.FixedPoint Science;
 
 		public void Subtract(ref Cyrotor.Mercury.Interop.FimsInfo arg0)
 		{

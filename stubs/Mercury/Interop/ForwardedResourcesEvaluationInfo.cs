@@ -6,13 +6,13 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct ForwardedResourcesEvaluationInfo
 	{
-		public float MoneyGained;
+		public Cyrotor.FixedPoint MoneyGained;
 
 		public int NumberOfForwardedAccesses;
 
-		public object ResourceCategory;
+		public Cyrotor.Mercury.Interop.WorkingForwardedResourcesBreakdown ResourceCategory;
 
-		public string ResourceDefinitionName;
+		public Cyrotor.StaticString ResourceDefinitionName;
 
 	}
 }

@@ -4,9 +4,9 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class LogEvent_DiplomaticStateChanged
+	public partial struct LogEvent_DiplomaticStateChanged : Timelapse.IEnumarable
 	{
-		public object EmpireIndex;
+		public int EmpireIndex;
 
 		public int OtherEmpireIndex;
 

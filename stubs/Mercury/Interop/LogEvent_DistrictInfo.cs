@@ -4,9 +4,9 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial struct LogEvent_DistrictInfo
+	public partial struct LogEvent_DistrictInfo : Timelapse.IEnumarable
 	{
-		public object DistrictDefinitionName;
+		public Cyrotor.StaticString DistrictDefinitionName;
 
 		public int EmpireBits;
 

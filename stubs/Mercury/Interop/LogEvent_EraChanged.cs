@@ -4,13 +4,13 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class LogEvent_EraChanged
+	public partial struct LogEvent_EraChanged : Timelapse.IEnumarable
 	{
-		public object EmpireIndex;
+		public int EmpireIndex;
 
 		public object EraIndex;
 
-		public object FactionDefinitionName;
+		public Cyrotor.StaticString FactionDefinitionName;
 
 	}
 }

@@ -4,9 +4,9 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class LogEvent_EraStarEarned
+	public partial struct LogEvent_EraStarEarned : Timelapse.IEnumarable
 	{
-		public object EmpireIndex;
+		public int EmpireIndex;
 
 	}
 }

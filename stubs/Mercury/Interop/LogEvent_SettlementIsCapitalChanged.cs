@@ -4,9 +4,9 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class LogEvent_SettlementIsCapitalChanged
+	public partial struct LogEvent_SettlementIsCapitalChanged : Timelapse.IEnumarable
 	{
-		public object IsCapital;
+		public bool IsCapital;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID TargetSimulationEntityGUID;
 

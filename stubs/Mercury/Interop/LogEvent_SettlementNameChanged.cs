@@ -4,9 +4,9 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class LogEvent_SettlementNameChanged
+	public partial struct LogEvent_SettlementNameChanged : Timelapse.IEnumarable
 	{
-		public object Name;
+		public int Name;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID TargetSimulationEntityGUID;
 

@@ -4,11 +4,11 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class LogEvent_SettlementStatusChanged
+	public partial struct LogEvent_SettlementStatusChanged : Timelapse.IEnumarable
 	{
 		public int EmpireIndex;
 
-		public object SettlementStatus;
+		public Cyrotor.Mercury.Data.Simulation.SettlementStatuses SettlementStatus;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID TargetSimulationEntityGUID;
 

@@ -6,9 +6,9 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderChooseNextTenet : Order
 	{
-		public object ReligionAffinity;
+		public Cyrotor.StaticString ReligionAffinity;
 
-		public object TenetName;
+		public Cyrotor.StaticString TenetName;
 
 	}
 }

@@ -6,13 +6,13 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderMoveWorkplacePopulation : Order
 	{
-		public object DestinationWorkplaceType;
+		public Cyrotor.Mercury.Data.Simulation.WorkplaceTypes DestinationWorkplaceType;
 
-		public object OriginWorkplaceType;
+		public Cyrotor.Mercury.Data.Simulation.WorkplaceTypes OriginWorkplaceType;
 
 		public uint PopulationDiff;
 
-		public object SettlementGUID;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGUID;
 
 	}
 }

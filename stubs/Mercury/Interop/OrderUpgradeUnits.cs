@@ -6,11 +6,11 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderUpgradeUnits : Order
 	{
-		public object EntityGUID;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID EntityGUID;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID[] UnitGUIDs;
 
-		public object UpgradeNames;
+		public Cyrotor.StaticString[] UpgradeNames;
 
 	}
 }

@@ -6,26 +6,28 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct ParticipantAftermathInfo
 	{
+		public Cyrotor.Mercury.Simulation.ArmyFlags ArmyFlags;
+
 		public Cyrotor.Mercury.Interop.BattleUnitAftermathInfo[] BattleUnitAftermathInfos;
 
-		public object CombatStrengthAfterBattle;
+		public Cyrotor.FixedPoint CombatStrengthAfterBattle;
 
 		public int EmpireIndex;
 
-		public object EntityName;
+		public int EntityName;
 
-		public object GetNumberOfAliveUnits()
+		public Cyrotor.FixedPoint GetNumberOfAliveUnits()
 		{
-			return default(object);
+			return default(Cyrotor.FixedPoint);
 		}
 
 		public bool IsDead;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID ParticipantGUID;
 
-		public object ParticipantRole;
+		public Cyrotor.Mercury.Simulation.ParticipantRole ParticipantRole;
 
-		public object Upkeep;
+		public Cyrotor.FixedPoint Upkeep;
 
 	}
 }

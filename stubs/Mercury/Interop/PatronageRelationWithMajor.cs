@@ -6,9 +6,13 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct PatronageRelationWithMajor
 	{
-		public Cyrotor.Mercury.FixedPoint PatronageNet;
+		public int GaugeLevel;
 
-		public Cyrotor.Mercury.FixedPoint PatronageStock;
+		public Cyrotor.FixedPoint PatronageNet;
+
+		public Cyrotor.FixedPoint PatronageStock;
+
+		public object Permissions;
 
 	}
 }

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class PingSnapshot : Snapshot<PingSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
 			public uint[] PingIndexPerContent;
 
@@ -16,7 +16,25 @@ namespace Cyrotor.Mercury.Interop
 
 		}
 
-		public static object ActivationFlags;
+		public bool IsActive(object arg0)
+		{
+			return default(bool);
+		}
 
+		public void Start(object arg0)
+		{
+		}
+
+		public void Stop(object arg0)
+		{
+		}
+
+
+		[Flags]
+		public enum ActivationFlags
+		{
+			None = 0,
+			OverlayAny = 1 << 0,
+		}
 	}
 }

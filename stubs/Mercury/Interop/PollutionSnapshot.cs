@@ -6,19 +6,23 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class PollutionSnapshot : Snapshot<PollutionSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
 			public Cyrotor.Mercury.Simulation.SimulationEntityGUID AtmosphereGUID;
 
 			public int AtmospherePollutionLevel;
 
-			public object AtmospherePollutionNet;
+			public Cyrotor.FixedPoint AtmospherePollutionNet;
 
-			public Cyrotor.Mercury.FixedPoint AtmospherePollutionStock;
+			public Cyrotor.FixedPoint AtmospherePollutionStock;
 
-			public object AtmosphericPollutionStatusCategoryName;
+			public object AtmosphereWorldSizeFactor;
 
-			public object PollutionDefinitionName;
+			public Cyrotor.StaticString AtmosphericPollutionStatusCategoryName;
+
+			public object EndGameTreshold;
+
+			public Cyrotor.StaticString PollutionDefinitionName;
 
 			public object PollutionParticipants;
 

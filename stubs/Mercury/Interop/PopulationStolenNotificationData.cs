@@ -6,13 +6,13 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class PopulationStolenNotificationData
 	{
-		public object PopulationStolen;
+		public bool PopulationStolen;
 
-		public object StealingSettlement;
+		public ulong StealingSettlement;
 
 		public object TerritoryGUID;
 
-		public object VictimSettlement;
+		public ulong VictimSettlement;
 
 	}
 }

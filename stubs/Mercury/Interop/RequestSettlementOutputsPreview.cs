@@ -6,17 +6,17 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class RequestSettlementOutputsPreview : Request
 	{
-		public object DestinationWorkplace;
+		public Cyrotor.Mercury.Data.Simulation.WorkplaceTypes DestinationWorkplace;
 
-		public Cyrotor.Mercury.FixedPoint GrowthGainInPercent;
+		public Cyrotor.FixedPoint GrowthGainInPercent;
 
-		public Cyrotor.Mercury.FixedPoint GrowthNet;
+		public Cyrotor.FixedPoint GrowthNet;
 
-		public Cyrotor.Mercury.FixedPoint MoneyNet;
+		public Cyrotor.FixedPoint MoneyNet;
 
 		public uint MovedPopulationsCount;
 
-		public object OriginWorkplace;
+		public Cyrotor.Mercury.Data.Simulation.WorkplaceTypes OriginWorkplace;
 
 		public int PopulationAssignedToFood;
 
@@ -26,9 +26,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public int PopulationAssignedToScience;
 
-		public Cyrotor.Mercury.FixedPoint ProductionNet;
+		public Cyrotor.FixedPoint ProductionNet;
 
-		public Cyrotor.Mercury.FixedPoint ScienceNet;
+		public Cyrotor.FixedPoint ScienceNet;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGuid;
 

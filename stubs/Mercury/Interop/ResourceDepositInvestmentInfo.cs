@@ -8,17 +8,17 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Interop.AffinityActionFailureFlags AffinityFailureFlags;
 
-		public object CulturCost;
+		public Cyrotor.FixedPoint CulturCost;
 
 		public Cyrotor.Mercury.Simulation.FailureFlags FailureFlags;
 
-		public object InvestmentType;
+		public Cyrotor.Mercury.Interop.ResourceDepositInvestmentOutcomeType InvestmentType;
 
-		public object MoneyGainByMerchant;
+		public Cyrotor.FixedPoint MoneyGainByMerchant;
 
 		public int OtherEmpireIndex;
 
-		public Cyrotor.Mercury.FixedPoint PatronageGain;
+		public Cyrotor.FixedPoint PatronageGain;
 
 		public int ResourceType;
 

@@ -6,9 +6,9 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class RevolutionHappeningNotificationData
 	{
-		public object NumberOfCivicsRefunded;
+		public Cyrotor.FixedPoint NumberOfCivicsRefunded;
 
-		public object NumberOfCivicsReseted;
+		public Cyrotor.FixedPoint NumberOfCivicsReseted;
 
 	}
 }

@@ -6,10 +6,15 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class ScenarioEditionDiplomacySnapshot : Snapshot<ScenarioEditionDiplomacySnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
 			public object DiplomaticRelationInfos;
 
 		}
+
+		public void Start(int arg0)
+		{
+		}
+
 	}
 }

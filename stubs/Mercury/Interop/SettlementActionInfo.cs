@@ -10,23 +10,23 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool AttachWithMoney;
 
-		public object CooldownDuration;
+		public int CooldownDuration;
 
 		public Cyrotor.Mercury.Simulation.FailureFlags FailureFlags;
 
-		public Cyrotor.Mercury.FixedPoint InfluenceCost;
+		public Cyrotor.FixedPoint InfluenceCost;
 
 		public bool IsToggledOn;
 
 		public bool IsValid;
 
-		public Cyrotor.Mercury.FixedPoint MoneyCost;
+		public Cyrotor.FixedPoint MoneyCost;
 
-		public Cyrotor.Mercury.FixedPoint PopulationCost;
+		public Cyrotor.FixedPoint PopulationCost;
 
 		public int RemainingCooldown;
 
-		public object StatusDefinitionName;
+		public Cyrotor.StaticString StatusDefinitionName;
 
 		public int StatusInitialDuration;
 

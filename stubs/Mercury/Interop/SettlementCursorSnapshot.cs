@@ -6,13 +6,17 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class SettlementCursorSnapshot : Snapshot<SettlementCursorSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
 			public Cyrotor.Mercury.Interop.MergeSettlementInfo[] AbsorbAdjacentCityInfo;
 
-			public object AllBuiltImprovements;
+			public Cyrotor.StaticString[] AllBuiltImprovements;
 
-			public object AvailableConstructionInfos;
+			public object AttachAdjacentTerritoryInfo;
+
+			public Cyrotor.Mercury.Interop.AvailableConstructionInfo[] AvailableConstructionInfos;
+
+			public Cyrotor.Mercury.Data.Simulation.SettlementStartingPackageDefinition BestStartingPackage;
 
 			public Cyrotor.Mercury.Interop.BuyoutActionInfo BuyoutWithInfluenceActionInfo;
 
@@ -20,15 +24,17 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.Mercury.Interop.BuyoutActionInfo BuyoutWithPopulationActionInfo;
 
-			public object CityFlags;
+			public Cyrotor.Mercury.Interop.CityFlags CityFlags;
 
 			public Cyrotor.Mercury.Interop.ConstructionInfo[] CurrentConstructionInfos;
+
+			public Cyrotor.Mercury.Interop.DistrictInfo[] DistrictInfo;
 
 			public int EmpireIndex;
 
 			public object EntityName;
 
-			public object ExtensionDistrictsCount;
+			public int ExtensionDistrictsCount;
 
 			public void ExtractModesInfo(out object arg0, out object arg1, out object arg2)
 		{
@@ -43,23 +49,33 @@ namespace Cyrotor.Mercury.Interop
 
 			public int Fortification;
 
-			public Cyrotor.Mercury.FixedPoint GetDistrictCountForType(object arg0)
+			public Cyrotor.FixedPoint GetDistrictCountForType(object arg0)
 		{
-			return default(Cyrotor.Mercury.FixedPoint);
+			return default(Cyrotor.FixedPoint);
 		}
 
-			public int GetSettlementImprovementInfoIndexFor(object arg0)
+			public int GetExtractorAvailableConstructionIndex(Cyrotor.Mercury.Data.Simulation.ResourceType arg0)
 		{
 			return default(int);
 		}
 
-			public Cyrotor.Mercury.FixedPoint GodPublicOrderDelta;
+			public object GetSettlementActionInfo(Cyrotor.Mercury.Interop.SettlementActionType arg0)
+		{
+			return default(object);
+		}
 
-			public Cyrotor.Mercury.FixedPoint GrowthGainInPercent;
+			public int GetSettlementImprovementInfoIndexFor(Cyrotor.StaticString arg0)
+		{
+			return default(int);
+		}
 
-			public Cyrotor.Mercury.FixedPoint GrowthNet;
+			public Cyrotor.FixedPoint GodPublicOrderDelta;
 
-			public Cyrotor.Mercury.FixedPoint GrowthStockInPercent;
+			public Cyrotor.FixedPoint GrowthGainInPercent;
+
+			public Cyrotor.FixedPoint GrowthNet;
+
+			public Cyrotor.FixedPoint GrowthStockInPercent;
 
 			public bool[] HasAvailableUnitPerSpawnType;
 
@@ -73,7 +89,22 @@ namespace Cyrotor.Mercury.Interop
 			return default(int);
 		}
 
+			public int IndexOfAttachAdjacentTerritoryInfo(ulong arg0)
+		{
+			return default(int);
+		}
+
+			public int IndexOfAvailableConstruction(Cyrotor.StaticString arg0)
+		{
+			return default(int);
+		}
+
 			public int IndexOfCurrentConstructionInfo(object arg0)
+		{
+			return default(int);
+		}
+
+			public int IndexOfCurrentConstructionInfoAt(int arg0)
 		{
 			return default(int);
 		}
@@ -81,6 +112,8 @@ namespace Cyrotor.Mercury.Interop
 			public int IndustryWorkplaceGainPerPopulation;
 
 			public int IndustryWorkplaceNumberOfSlots;
+
+			public bool IsAnyExtractorPositionAvailable;
 
 			public bool IsCapital;
 
@@ -91,9 +124,9 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.Mercury.Interop.LastConstructionInfo LastConstructionInfo;
 
-			public Cyrotor.Mercury.FixedPoint MaximumConstructionQueueResourceStock;
+			public Cyrotor.FixedPoint MaximumConstructionQueueResourceStock;
 
-			public Cyrotor.Mercury.FixedPoint MoneyNet;
+			public Cyrotor.FixedPoint MoneyNet;
 
 			public int MoneyWorkplaceGainPerPopulation;
 
@@ -101,11 +134,11 @@ namespace Cyrotor.Mercury.Interop
 
 			public object MostAdvancedBuiltImprovements;
 
-			public object NumberOfTerritoriesConvertedToOwnerStateReligion;
+			public float NumberOfTerritoriesConvertedToOwnerStateReligion;
 
-			public Cyrotor.Mercury.FixedPoint OwnerStateCultureOutput;
+			public Cyrotor.FixedPoint OwnerStateCultureOutput;
 
-			public object OwnerStateReligionFollowersInRegion;
+			public Cyrotor.FixedPoint OwnerStateReligionFollowersInRegion;
 
 			public int Population;
 
@@ -123,19 +156,21 @@ namespace Cyrotor.Mercury.Interop
 
 			public System.Array PriorityOrderedWorkplaces;
 
-			public Cyrotor.Mercury.FixedPoint ProductionNet;
+			public Cyrotor.FixedPoint ProductionNet;
 
-			public object PublicOrderEffectDefinitionName;
+			public Cyrotor.StaticString PublicOrderEffectDefinitionName;
 
-			public Cyrotor.Mercury.FixedPoint PublicOrderNetInPercent;
+			public Cyrotor.FixedPoint PublicOrderNetInPercent;
 
-			public Cyrotor.Mercury.FixedPoint PublicOrderStockInPercent;
+			public Cyrotor.FixedPoint PublicOrderStockInPercent;
 
-			public Cyrotor.Mercury.FixedPoint PublicOrderTargetInPercent;
+			public Cyrotor.FixedPoint PublicOrderTargetInPercent;
 
-			public object RemainingConstructionQueueResourceStock;
+			public Cyrotor.FixedPoint RemainingConstructionQueueResourceStock;
 
-			public Cyrotor.Mercury.FixedPoint ScienceNet;
+			public Cyrotor.Mercury.Interop.SettlementResourceInfo[] ResourceInfo;
+
+			public Cyrotor.FixedPoint ScienceNet;
 
 			public int ScienceWorkplaceGainPerPopulation;
 
@@ -145,21 +180,27 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGUID;
 
-			public int SettlementStatus;
+			public Cyrotor.Mercury.Data.Simulation.SettlementStatuses SettlementStatus;
 
 			public Cyrotor.Mercury.Interop.EntityStatusSummary StatusSummary;
 
-			public float TerritoryCount;
+			public Cyrotor.FixedPoint TerritoryCount;
 
-			public object TotalReligionFollowersInRegion;
+			public float TotalReligionFollowersInRegion;
 
 			public int[] UnitSpawnCountPerType;
+
+			public object UnitSpawnInfos;
 
 			public object WorldPosition;
 
 		}
 
 		public static Cyrotor.Mercury.Interop.SettlementCursorSnapshot.Data PresentationData;
+
+		public void Start(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0)
+		{
+		}
 
 	}
 }

@@ -4,11 +4,11 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial struct SettlementInfo
+	public partial struct SettlementInfo : IInfoWithSimulationEntityGUID
 	{
-		public object AwakeState;
+		public Cyrotor.Mercury.Interop.AwakeState AwakeState;
 
-		public object BestSimulationStatusCategory;
+		public Cyrotor.StaticString BestSimulationStatusCategory;
 
 		public Cyrotor.Mercury.Simulation.FailureFlags CanAbsorbAnyCitiesFailures;
 
@@ -16,7 +16,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public object CanBeAttachedToAnyCityFailures;
 
-		public object CityFlags;
+		public Cyrotor.Mercury.Interop.CityFlags CityFlags;
 
 		public int CreationFrame;
 
@@ -24,17 +24,19 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.ConstructionInfo CurrentConstructionInfo;
 
+		public int DistanceWithCapital;
+
 		public int EmpireIndex;
 
-		public object EntityName;
+		public int EntityName;
 
 		public int ExtensionDistrictsCount;
 
-		public object FactionDefinitionName;
+		public Cyrotor.StaticString FactionDefinitionName;
 
 		public static object Flags;
 
-		public Cyrotor.Mercury.FixedPoint Fortification;
+		public Cyrotor.FixedPoint Fortification;
 
 		public ulong InitiatorSimulationEntityGUID;
 
@@ -50,19 +52,21 @@ namespace Cyrotor.Mercury.Interop
 
 		public int PoolAllocationIndex;
 
-		public Cyrotor.Mercury.FixedPoint Population;
+		public Cyrotor.FixedPoint Population;
 
-		public object ProductionNet;
+		public Cyrotor.FixedPoint ProductionNet;
 
-		public object SettlementStatus;
+		public Cyrotor.Mercury.Data.Simulation.SettlementStatuses SettlementStatus;
 
 		public int SiegeInfoIndex;
 
-		public ulong SimulationEntityGUID;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID { get; set; }
 
 		public int TerritoryCount;
 
 		public int TileIndex;
+
+		public int TotalPopulation;
 
 		public int TradeRoadCount;
 

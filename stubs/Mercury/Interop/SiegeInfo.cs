@@ -12,33 +12,35 @@ namespace Cyrotor.Mercury.Interop
 
 		public int DefenderEmpireIndex;
 
-		public object FortificationImprovementDefinitionName;
+		public Cyrotor.StaticString FortificationImprovementDefinitionName;
 
-		public object MilitiaDefinitionName;
+		public Cyrotor.StaticString MilitiaDefinitionName;
 
-		public static Cyrotor.Mercury.FixedPoint MilitiaFatigueMax;
+		public static Cyrotor.FixedPoint MilitiaFatigueMax;
 
-		public Cyrotor.Mercury.FixedPoint MilitiaFatigueNet;
+		public Cyrotor.FixedPoint MilitiaFatigueNet;
 
-		public Cyrotor.Mercury.FixedPoint MilitiaFatigueStock;
+		public Cyrotor.FixedPoint MilitiaFatigueStock;
 
-		public static object NoFortificationImprovementDefinitionName;
+		public static Cyrotor.StaticString NoFortificationImprovementDefinitionName;
 
-		public object SettlementEntityName;
+		public int PoolAllocationIndex;
 
-		public object SettlementFortification;
+		public int SettlementEntityName;
+
+		public int SettlementFortification;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGuid;
 
 		public ulong SiegeGuid;
 
-		public object SiegeState;
+		public Cyrotor.Mercury.Interop.SiegeStates SiegeState;
 
-		public Cyrotor.Mercury.FixedPoint SiegeWorksMax;
+		public Cyrotor.FixedPoint SiegeWorksMax;
 
-		public Cyrotor.Mercury.FixedPoint SiegeWorksNet;
+		public Cyrotor.FixedPoint SiegeWorksNet;
 
-		public Cyrotor.Mercury.FixedPoint SiegeWorksStock;
+		public Cyrotor.FixedPoint SiegeWorksStock;
 
 	}
 }

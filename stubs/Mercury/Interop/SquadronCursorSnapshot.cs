@@ -6,15 +6,15 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class SquadronCursorSnapshot : Snapshot<SquadronCursorSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
-			public object CombatStrength;
+			public Cyrotor.FixedPoint CombatStrength;
 
 			public int EmpireIndex;
 
 			public Cyrotor.Mercury.Simulation.SimulationEntityGUID EntityGUID;
 
-			public object EntityName;
+			public int EntityName;
 
 			public Cyrotor.Mercury.Interop.SquadronActionInfo GetActionInfo(Cyrotor.Mercury.Interop.SquadronActionType arg0)
 		{
@@ -26,7 +26,7 @@ namespace Cyrotor.Mercury.Interop
 			return default(int);
 		}
 
-			public object MovementRatio;
+			public Cyrotor.FixedPoint MovementRatio;
 
 			public int NumberOfUnits;
 
@@ -34,17 +34,38 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.Mercury.Interop.EntityStatusSummary StatusSummary;
 
-			public object TileIndex;
+			public int TileIndex;
 
 			public Cyrotor.Mercury.Interop.UnitInfo[] UnitInfo;
 
 			public Cyrotor.Mercury.Simulation.SquadronState[] UnitState;
 
-			public object Upkeep;
+			public Cyrotor.FixedPoint Upkeep;
 
 		}
 
-		public static object ActivationFlags;
+		public bool IsActive(object arg0)
+		{
+			return default(bool);
+		}
 
+		public void Stop(object arg0)
+		{
+		}
+
+
+		[Flags]
+		public enum ActivationFlags
+		{
+			None = 0,
+			ActivatedInSquadron = 1 << 0,
+			All = 1 << 1,
+			AutoSelect = 1 << 2,
+			BulkSelect = 1 << 3,
+			Default = 1 << 4,
+			DoNotResetState = 1 << 5,
+			Players = 1 << 6,
+			Unique = 1 << 7,
+		}
 	}
 }

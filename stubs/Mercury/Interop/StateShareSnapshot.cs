@@ -6,11 +6,13 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class StateShareSnapshot : Snapshot<StateShareSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
-			public object Fame;
+			public int Fame;
 
 			public Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Interop.StateShareInfo> PublisherEvents;
+
+			public string PublisherName;
 
 			public Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Interop.StateShareInfo> SubscriberEvents;
 

@@ -14,9 +14,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool Included;
 
-		public object NumberOfGrievances;
+		public Cyrotor.FixedPoint NumberOfGrievances;
 
-		public Cyrotor.Mercury.FixedPoint WarCostPerGrievance;
+		public Cyrotor.FixedPoint WarCostPerGrievance;
 
 	}
 }

@@ -10,17 +10,17 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool IsInQueue;
 
-		public Cyrotor.Mercury.FixedPoint NumberOfRemainingResearchTurn;
+		public int NumberOfRemainingResearchTurn;
 
-		public object PrerequisiteTechnologyNames;
+		public Cyrotor.StaticString[] PrerequisiteTechnologyNames;
 
-		public object ResearchCost;
+		public Cyrotor.FixedPoint ResearchCost;
 
-		public Cyrotor.Mercury.FixedPoint ResearchGainInPercent;
+		public Cyrotor.FixedPoint ResearchGainInPercent;
 
-		public Cyrotor.Mercury.FixedPoint ResearchInvestedInPercent;
+		public Cyrotor.FixedPoint ResearchInvestedInPercent;
 
-		public object TechnologyDefinitionName;
+		public Cyrotor.StaticString TechnologyDefinitionName;
 
 		public int TechnologyEraIndex;
 

@@ -6,11 +6,30 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class TerritoryGraphSnapshot : Snapshot<TerritoryGraphSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
+		{
+			public int GetTerritoryCenterTileIndex(int arg0)
+		{
+			return default(int);
+		}
+
+		}
+
+		public void Start(object arg0)
 		{
 		}
 
-		public static object ActivationFlags;
+		public void Stop(object arg0)
+		{
+		}
 
+
+		[Flags]
+		public enum ActivationFlags
+		{
+			None = 0,
+			Borders = 1 << 0,
+			Cultural = 1 << 1,
+		}
 	}
 }

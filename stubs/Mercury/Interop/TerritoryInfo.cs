@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int AdministrativeDistrictGUID;
 
-		public object AdministrativeDistrictTileIndex;
+		public Cyrotor.Mercury.WorldPosition AdministrativeDistrictTileIndex;
 
 		public bool Claimed;
 
@@ -24,7 +24,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool IsOwnedByCity;
 
-		public object LocalizedName;
+		public string LocalizedName;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGUID;
 
@@ -32,7 +32,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int[] TileIndexes;
 
-		public object VisualCenter;
+		public Cyrotor.Mercury.WorldPosition VisualCenter;
 
 	}
 }

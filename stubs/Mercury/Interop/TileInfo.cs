@@ -8,13 +8,18 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public byte Biome;
 
-		public static object DefaultValue;
+		public static Cyrotor.Mercury.Interop.TileInfo DefaultValue;
 
 		public int Elevation;
 
 		public byte EncodedNaturalWonder;
 
 		public byte GetNaturalWonderDefinitionIndex()
+		{
+			return default(byte);
+		}
+
+		public byte GetNaturalWonderDirection()
 		{
 			return default(byte);
 		}

@@ -6,8 +6,12 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class TradeSnapshot : Snapshot<TradeSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
+			public void FindTradeRoadInfo(Cyrotor.Mercury.Interop.AvailableTradeRoadInfo arg0)
+		{
+		}
+
 			public Cyrotor.Mercury.Interop.TradeRoadStep[] TradeRoadSteps;
 
 			public object TradeRoads;

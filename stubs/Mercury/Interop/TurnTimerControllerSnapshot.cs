@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class TurnTimerControllerSnapshot : Snapshot<TurnTimerControllerSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
 			public int Frame;
 
@@ -14,7 +14,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public bool TimerIsRunning;
 
-			public object TimerType;
+			public Cyrotor.Mercury.Interop.TurnTimerTypes TimerType;
 
 			public float TotalTimerTime;
 

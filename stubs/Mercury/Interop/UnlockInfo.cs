@@ -6,11 +6,11 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct UnlockInfo
 	{
-		public Cyrotor.Mercury.FixedPoint Amount;
+		public Cyrotor.FixedPoint Amount;
 
-		public object UnlockCategory;
+		public Cyrotor.Mercury.Data.Simulation.UnlockCategory UnlockCategory;
 
-		public object UnlockElementName;
+		public Cyrotor.StaticString UnlockElementName;
 
 		public object UnlockType;
 

@@ -20,9 +20,9 @@ namespace Cyrotor.Mercury.Sandbox
 
 		public bool IsSuccessful;
 
-		public object Result;
+		public Cyrotor.Mercury.Interop.PostOrderResponse Result;
 
-		public object Status;
+		public Cyrotor.AsyncStatus Status;
 
 		public object UponCancel(System.Action arg0)
 		{

@@ -3,7 +3,11 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class ArtificialWonderDefinition : DatatableElement
+	public class ArtificialWonderDefinition : EmpireWideConstructionDefinition
 	{
+		public dynamic Archetypes;
+		public bool Hidden;
+		public bool IsObsolete;
+		public Cyrotor.Mercury.Data.Simulation.SimulationEventEffect[] SimulationEventEffects;
 	}
 }

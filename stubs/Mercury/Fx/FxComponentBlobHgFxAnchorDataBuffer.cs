@@ -1,7 +1,0 @@
-// Stand-in for the game's effects FxComponentBlobHgFxAnchorDataBuffer.
-namespace Cyrotor.Mercury.Fx
-{
-	public class FxComponentBlobHgFxAnchorDataBuffer
-	{
-	}
-}
