@@ -1,13 +1,15 @@
-// Stand-in for the framework's action mapping manager: holds subscriptions and active maps; actions fire when raised.
+// Stand-in for the framework's action mapper: holds subscriptions and active maps; actions fire when raised.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 
 namespace Cyrotor.Framework.Input
 {
-	public class ActionMappingManager : Manager, IActionMappingService
+	public class ActionMapper : Manager, IActionMappingService
 	{
-		private readonly Dictionary<ActionSubscriptionID, KeyValuePair<StaticString, KeyValuePair<ActionState, ActionMapper.ActionStateCallback>>> subscriptions = new Dictionary<ActionSubscriptionID, KeyValuePair<StaticString, KeyValuePair<ActionState, ActionMapper.ActionStateCallback>>>();
+		public delegate void ActionStateCallback(ActionDefinition actionDefinition, ActionState actionState);
+
+		private readonly Dictionary<ActionSubscriptionID, KeyValuePair<StaticString, KeyValuePair<ActionState, ActionStateCallback>>> subscriptions = new Dictionary<ActionSubscriptionID, KeyValuePair<StaticString, KeyValuePair<ActionState, ActionStateCallback>>>();
 
 		private readonly Dictionary<StaticString, ActionID> actions = new Dictionary<StaticString, ActionID>();
 
@@ -17,10 +19,10 @@ namespace Cyrotor.Framework.Input
 
 		public event EventHandler<ActionMapChangeEventArgs> ActionMapChange;
 
-		public ActionSubscriptionID Subscribe(ActionMapper.ActionStateCallback callback, StaticString actionName, ActionState actionState)
+		public ActionSubscriptionID Subscribe(ActionStateCallback callback, StaticString actionName, ActionState actionState)
 		{
 			ActionSubscriptionID identifier = ActionSubscriptionID.NewID();
-			this.subscriptions[identifier] = new KeyValuePair<StaticString, KeyValuePair<ActionState, ActionMapper.ActionStateCallback>>(actionName, new KeyValuePair<ActionState, ActionMapper.ActionStateCallback>(actionState, callback));
+			this.subscriptions[identifier] = new KeyValuePair<StaticString, KeyValuePair<ActionState, ActionStateCallback>>(actionName, new KeyValuePair<ActionState, ActionStateCallback>(actionState, callback));
 			return identifier;
 		}
 
@@ -96,7 +98,7 @@ namespace Cyrotor.Framework.Input
 		public void RaiseAction(StaticString actionName, ActionState actionState)
 		{
 			var definition = new ActionDefinition(actionName);
-			foreach (var pair in new List<KeyValuePair<ActionSubscriptionID, KeyValuePair<StaticString, KeyValuePair<ActionState, ActionMapper.ActionStateCallback>>>>(this.subscriptions))
+			foreach (var pair in new List<KeyValuePair<ActionSubscriptionID, KeyValuePair<StaticString, KeyValuePair<ActionState, ActionStateCallback>>>>(this.subscriptions))
 			{
 				if (pair.Value.Key == actionName && (pair.Value.Value.Key == actionState || pair.Value.Value.Key == ActionState.All))
 				{
