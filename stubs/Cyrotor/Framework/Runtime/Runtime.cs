@@ -26,11 +26,11 @@ namespace Cyrotor.Framework.Runtime
 
 		public string HashKey { get; private set; }
 
-		public IEnumerable<RuntimeModule> RuntimeModules
+		public System.Collections.ObjectModel.ReadOnlyCollection<RuntimeModule> RuntimeModules
 		{
 			get
 			{
-				return this.runtimeModules;
+				return this.runtimeModules.AsReadOnly();
 			}
 		}
 

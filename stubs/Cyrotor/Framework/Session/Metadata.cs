@@ -102,20 +102,19 @@ namespace Cyrotor.Framework.Session
 			return this.policies.TryGetValue(key, out MetadataPolicy policy) ? policy : MetadataPolicy.None;
 		}
 
-		public Metadata[] ToArray()
+		public KeyValuePair<string, string>[] ToArray()
 		{
-			var array = new Metadata[this.values.Count];
-			int index = 0;
-			foreach (KeyValuePair<string, string> pair in this.values)
-			{
-				array[index++] = new Metadata(pair.Key, pair.Value);
-			}
+			var array = new KeyValuePair<string, string>[this.values.Count];
+			((ICollection<KeyValuePair<string, string>>)this.values).CopyTo(array, 0);
 			return array;
 		}
 
 		public IEnumerator<Metadata> GetEnumerator()
 		{
-			return ((IEnumerable<Metadata>)this.ToArray()).GetEnumerator();
+			foreach (KeyValuePair<string, string> pair in this.ToArray())
+			{
+				yield return new Metadata(pair.Key, pair.Value);
+			}
 		}
 
 		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
