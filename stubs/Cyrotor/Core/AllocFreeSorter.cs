@@ -39,6 +39,16 @@ namespace Cyrotor
 			}
 		}
 
+		public static void Sort<T>(T[] array, Compare<T> compare)
+		{
+			AllocFreeSorter.Sort(array, array.Length, compare);
+		}
+
+		public static void Sort<T>(T[] array, CompareRef<T> compare)
+		{
+			AllocFreeSorter.Sort(array, array.Length, compare);
+		}
+
 		public static void Sort<T>(List<T> list, Compare<T> compare)
 		{
 			list.Sort((left, right) => compare(left, right));
