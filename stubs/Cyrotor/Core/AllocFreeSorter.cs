@@ -58,5 +58,30 @@ namespace Cyrotor
 		{
 			list.Sort(0, count, Comparer<T>.Create((left, right) => compare(left, right)));
 		}
+
+		public static void Sort<T>(List<T> list, CompareRef<T> compare)
+		{
+			AllocFreeSorter.Sort(list, list.Count, compare);
+		}
+
+		public static void Sort<T>(List<T> list, int count, CompareRef<T> compare)
+		{
+			for (int index = 1; index < count; index++)
+			{
+				T item = list[index];
+				int position = index - 1;
+				while (position >= 0)
+				{
+					T other = list[position];
+					if (compare(ref other, ref item) <= 0)
+					{
+						break;
+					}
+					list[position + 1] = other;
+					position--;
+				}
+				list[position + 1] = item;
+			}
+		}
 	}
 }
