@@ -15,6 +15,14 @@ namespace Cyrotor.Framework.Networking
 			}
 		}
 
+		public short ID
+		{
+			get
+			{
+				return this.MessageType;
+			}
+		}
+
 		public NetworkIdentifier Sender { get; set; }
 
 		public void Serialize(BinaryMemoryStream writer)

@@ -37,6 +37,8 @@ namespace Cyrotor.Framework.Options
 
 		public string Value;
 
+		public System.Collections.Generic.KeyValuePair<string, string>[] KeyValuePairs;
+
 		public override string ToString()
 		{
 			return this.Value ?? string.Empty;
