@@ -1,7 +1,4 @@
-// Stand-in for the game's terrain renderer IWorldMapDescriptorProvider.
-using Cyrotor.Mercury.Data.World;
-using Cyrotor.Hexagon;
-
+// Stand-in for the terrain renderer's contract of a provider of the map's description.
 namespace Cyrotor.Mercury.Terrain
 {
 	public interface IWorldMapDescriptorProvider

@@ -1,5 +1,4 @@
-// Stand-in for the game's terrain renderer IWorldMapMountainProvider.
-using Cyrotor.Mercury.Data.World;
+// Stand-in for the terrain renderer's contract of a provider of mountains.
 using Cyrotor.Hexagon;
 
 namespace Cyrotor.Mercury.Terrain
