@@ -18,7 +18,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public object BeliefTypeDefinition;
 
-			public object GetTerritoryBeliefStrengthFor(int arg0, object arg1)
+			public object GetTerritoryBeliefStrengthFor(int arg0, Cyrotor.Mercury.Interop.ReligionInfo arg1)
 		{
 			return default(object);
 		}

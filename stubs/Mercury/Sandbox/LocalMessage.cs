@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Sandbox
 {
-	public partial class LocalMessage
+	public partial class LocalMessage : Cyrotor.Framework.Networking.Message
 	{
 	}
 }
