@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data : Snapshot.Data
 		{
-			public object BattleOrderInfo;
+			public Cyrotor.Mercury.Interop.BattleOrderInfo BattleOrderInfo;
 
 			public int BattleReportCount;
 

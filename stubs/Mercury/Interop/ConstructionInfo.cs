@@ -33,7 +33,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int EmpireIndex;
 
-		public object FailureFlags;
+		public Cyrotor.Mercury.Simulation.FailureFlags FailureFlags;
 
 		public Cyrotor.FixedPoint InfluenceBuyoutCost;
 

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data : Snapshot.Data
 		{
-			public object CulturalProximityInfo;
+			public Cyrotor.Mercury.Interop.CulturalProximityInfo CulturalProximityInfo;
 
 			public int DemandEmpireIndex;
 

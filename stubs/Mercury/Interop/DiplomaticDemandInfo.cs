@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public System.Enum Category;
 
-		public object DemandGain;
+		public Cyrotor.Mercury.Interop.DemandGain DemandGain;
 
 		public Cyrotor.Mercury.Interop.DemandGainType DemandGainType;
 

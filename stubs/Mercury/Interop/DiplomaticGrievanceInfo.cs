@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Interop.DiplomaticGrievanceCategory Category;
 
-		public object DemandGain;
+		public Cyrotor.Mercury.Interop.DemandGain DemandGain;
 
 		public Cyrotor.Mercury.Interop.DemandGainType DemandGainType;
 

@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.Agreements Agreements;
 
-		public object CrisisInfo;
+		public Cyrotor.Mercury.Interop.CrisisInfo CrisisInfo;
 
 		public Cyrotor.Mercury.Data.Simulation.DiplomaticStateType CurrentState;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct DiplomaticRelationSummaryInfo
 	{
-		public object Agreements;
+		public Cyrotor.Mercury.Interop.Agreements Agreements;
 
 		public bool AnyDemand;
 
@@ -78,9 +78,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool OwnerKnowsOther;
 
-		public object TreatyInfo;
+		public Cyrotor.Mercury.Interop.TreatyInfo TreatyInfo;
 
-		public object UpgradeAgreementProposition;
+		public Cyrotor.Mercury.Interop.UpgradeAgreementProposition UpgradeAgreementProposition;
 
 	}
 }

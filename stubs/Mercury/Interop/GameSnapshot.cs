@@ -8,13 +8,13 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data : Snapshot.Data
 		{
-			public object ArmyGoToActionInfo;
+			public Cyrotor.Mercury.Interop.ArmyGoToActionInfo ArmyGoToActionInfo;
 
 			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.ArmyInfo> ArmyInfo;
 
-			public object ArmyMissionInfo;
+			public Cyrotor.Mercury.Interop.ArmyMissionInfo ArmyMissionInfo;
 
-			public object ArmyPathNode;
+			public Cyrotor.Mercury.Interop.ArmyPathNode ArmyPathNode;
 
 			public Cyrotor.Mercury.Interop.ArmyReleaseInfo[] ArmyReleaseInfo;
 
@@ -24,7 +24,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public int CurrentTurn;
 
-			public object DioceseInfo;
+			public Cyrotor.Mercury.Interop.DioceseInfo DioceseInfo;
 
 			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.DistrictInfo> DistrictInfo;
 
@@ -43,7 +43,7 @@ namespace Cyrotor.Mercury.Interop
 			return default(int);
 		}
 
-			public int GetDistrictIndex(int arg0)
+			public int GetDistrictIndex(ulong arg0)
 		{
 			return default(int);
 		}
@@ -68,9 +68,9 @@ namespace Cyrotor.Mercury.Interop
 			return default(int);
 		}
 
-			public int GetIndexForSettlement(ulong arg0)
+			public object GetIndexForSettlement(object arg0)
 		{
-			return default(int);
+			return default(object);
 		}
 
 			public int GetIndexForSquadronAt(int arg0)
@@ -118,11 +118,11 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.Mercury.Interop.LocalEmpireInfo LocalEmpireInfo;
 
-			public object MercenaryInfo;
+			public Cyrotor.Mercury.Interop.MercenaryInfo MercenaryInfo;
 
 			public System.Collections.Generic.IList<Cyrotor.Mercury.Interop.NarrativeEventInfo> NarrativeEventInfo;
 
-			public object NationalProjectInfo;
+			public Cyrotor.Mercury.Interop.NationalProjectInfo NationalProjectInfo;
 
 			public System.Collections.Generic.IList<Cyrotor.Mercury.Interop.NaturalWonderInfo> NaturalWonderInfo;
 
@@ -132,7 +132,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public System.Collections.Generic.IList<Cyrotor.Mercury.Interop.RansackInfo> RansackInfo;
 
-			public object ReligionInfo;
+			public Cyrotor.Mercury.Interop.ReligionInfo ReligionInfo;
 
 			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.SettlementInfo> SettlementInfo;
 

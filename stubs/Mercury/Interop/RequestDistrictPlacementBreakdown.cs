@@ -14,7 +14,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.StaticString ExtensionDefinition;
 
-		public object FailureFlags;
+		public Cyrotor.Mercury.Simulation.FailureFlags FailureFlags;
 
 		public static object RequestDistrictPlacementBreakdownFailureFlags;
 

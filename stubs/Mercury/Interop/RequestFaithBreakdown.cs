@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class RequestFaithBreakdown : Request
 	{
-		public object PropertyBreakdownOutput;
+		public Cyrotor.Mercury.Interop.PropertyBreakdownOutput PropertyBreakdownOutput;
 
 		public int ReligionIndex;
 

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int CultureIndex;
 
-		public object PropertyBreakdownOutput;
+		public Cyrotor.Mercury.Interop.PropertyBreakdownOutput PropertyBreakdownOutput;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGuid;
 

@@ -56,7 +56,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public object Output;
 
-		public object PropertyBreakdownOutput;
+		public Cyrotor.Mercury.Interop.PropertyBreakdownOutput PropertyBreakdownOutput;
 
 		public Cyrotor.StaticString ResourceGain;
 

@@ -18,7 +18,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int ResourceFailureFlags;
 
-		public object ResourceUnlockInfo;
+		public Cyrotor.Mercury.Interop.ResourceUnlockInfo ResourceUnlockInfo;
 
 	}
 }

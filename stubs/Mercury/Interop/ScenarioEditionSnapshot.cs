@@ -8,14 +8,14 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data : Snapshot.Data
 		{
-			public object AnimalGroupInfo;
+			public Cyrotor.Mercury.Interop.AnimalGroupInfo AnimalGroupInfo;
 
 			public int GetSpawnPointInfoAt(int arg0)
 		{
 			return default(int);
 		}
 
-			public object SpawnPointInfo;
+			public Cyrotor.Mercury.Interop.SpawnPointInfo SpawnPointInfo;
 
 		}
 

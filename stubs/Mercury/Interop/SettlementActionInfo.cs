@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct SettlementActionInfo
 	{
-		public object ActionUnlockInfo;
+		public Cyrotor.Mercury.Interop.ActionUnlockInfo ActionUnlockInfo;
 
 		public bool AttachWithMoney;
 

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID UnitGUID;
 
-		public object UnitInfo;
+		public Cyrotor.Mercury.Interop.UnitInfo UnitInfo;
 
 		public Cyrotor.Mercury.Simulation.SquadronState UnitState;
 

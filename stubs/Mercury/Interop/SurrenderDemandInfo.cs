@@ -6,9 +6,9 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct SurrenderDemandInfo
 	{
-		public object DemandGain;
+		public Cyrotor.Mercury.Interop.DemandGain DemandGain;
 
-		public object DemandGainType;
+		public Cyrotor.Mercury.Interop.DemandGainType DemandGainType;
 
 		public int DemandIndex;
 
