@@ -1,7 +1,7 @@
 // Stand-in for the game's data CalendarDefinition.
 using Cyrotor.Framework;
 
-namespace Cyrotor.Mercury.Data.HelpLayer
+namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class CalendarDefinition : OdinDatatableElement
 	{

@@ -1,7 +1,7 @@
 // Stand-in for the game's data CivicsUIMapper.
 using Cyrotor.Framework;
 
-namespace Cyrotor.Mercury.Data.Tutorial
+namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class CivicsUIMapper : Cyrotor.UI.UIMapper
 	{

@@ -1,0 +1,7 @@
+// Stand-in for the game's data ConstructibleTypeUIMapper.
+namespace Cyrotor.Mercury.Data.HelpLayer
+{
+	public class ConstructibleTypeUIMapper : Cyrotor.UI.UIMapper
+	{
+	}
+}

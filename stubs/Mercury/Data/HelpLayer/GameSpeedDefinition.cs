@@ -1,0 +1,7 @@
+// Stand-in for the game's data GameSpeedDefinition.
+namespace Cyrotor.Mercury.Data.HelpLayer
+{
+	public class GameSpeedDefinition : Cyrotor.Mercury.Data.OdinDatatableElement
+	{
+	}
+}

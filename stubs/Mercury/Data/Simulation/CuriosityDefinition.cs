@@ -1,0 +1,7 @@
+// Stand-in for the game's data CuriosityDefinition.
+namespace Cyrotor.Mercury.Data.Simulation
+{
+	public class CuriosityDefinition : Cyrotor.Mercury.Data.OdinDatatableElement
+	{
+	}
+}

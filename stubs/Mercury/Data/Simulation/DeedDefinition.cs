@@ -1,0 +1,7 @@
+// Stand-in for the game's data DeedDefinition.
+namespace Cyrotor.Mercury.Data.Simulation
+{
+	public class DeedDefinition : Cyrotor.Mercury.Data.OdinDatatableElement
+	{
+	}
+}

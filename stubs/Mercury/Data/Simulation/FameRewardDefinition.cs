@@ -1,0 +1,7 @@
+// Stand-in for the game's data FameRewardDefinition.
+namespace Cyrotor.Mercury.Data.Simulation
+{
+	public class FameRewardDefinition : Cyrotor.Mercury.Data.OdinDatatableElement
+	{
+	}
+}

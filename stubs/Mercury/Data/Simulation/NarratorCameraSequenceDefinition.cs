@@ -1,0 +1,7 @@
+// Stand-in for the game's data NarratorCameraSequenceDefinition.
+namespace Cyrotor.Mercury.Data.Simulation
+{
+	public class NarratorCameraSequenceDefinition : Cyrotor.Mercury.Data.OdinDatatableElement
+	{
+	}
+}

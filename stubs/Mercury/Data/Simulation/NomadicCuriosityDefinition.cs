@@ -1,0 +1,7 @@
+// Stand-in for the game's data NomadicCuriosityDefinition.
+namespace Cyrotor.Mercury.Data.Simulation
+{
+	public class NomadicCuriosityDefinition : Cyrotor.Mercury.Data.Simulation.CuriosityDefinition
+	{
+	}
+}

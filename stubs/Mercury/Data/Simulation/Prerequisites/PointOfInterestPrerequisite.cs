@@ -1,0 +1,7 @@
+// Stand-in for the game's data PointOfInterestPrerequisite.
+namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
+{
+	public struct PointOfInterestPrerequisite
+	{
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for the game's data RaiseArmyDefinition.
+namespace Cyrotor.Mercury.Data.Simulation
+{
+	public class RaiseArmyDefinition : Cyrotor.Mercury.Data.OdinDatatableElement
+	{
+	}
+}

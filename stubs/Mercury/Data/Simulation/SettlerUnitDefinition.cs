@@ -1,0 +1,7 @@
+// Stand-in for the game's data SettlerUnitDefinition.
+namespace Cyrotor.Mercury.Data.Simulation
+{
+	public class SettlerUnitDefinition : UnitDefinition
+	{
+	}
+}

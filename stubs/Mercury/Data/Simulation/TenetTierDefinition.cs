@@ -1,0 +1,7 @@
+// Stand-in for the game's data TenetTierDefinition.
+namespace Cyrotor.Mercury.Data.Simulation
+{
+	public class TenetTierDefinition : Cyrotor.Mercury.Data.OdinDatatableElement
+	{
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for the game's data TimelineDefinition.
+namespace Cyrotor.Mercury.Data.Simulation
+{
+	public class TimelineDefinition : Cyrotor.Mercury.Data.OdinDatatableElement
+	{
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for the game's data WorkplaceTypeUIMapper.
+namespace Cyrotor.Mercury.Data.Simulation
+{
+	public class WorkplaceTypeUIMapper : Cyrotor.UI.UIMapper
+	{
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for the game's data CivicPrerequisite.
+namespace Cyrotor.Mercury.Data.Tutorial
+{
+	public struct CivicPrerequisite
+	{
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for the game's data MilitaryForceDefinition.
+namespace Cyrotor.Mercury.Data.Tutorial
+{
+	public class MilitaryForceDefinition : Cyrotor.Mercury.Data.OdinDatatableElement
+	{
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for the game's data ArmyPinsSubsetConfigDefinition.
+namespace Cyrotor.Mercury.Data.UI
+{
+	public class ArmyPinsSubsetConfigDefinition : Cyrotor.Mercury.Data.UI.PinsSubsetConfigDefinition
+	{
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for the game's data NaturalWonderPinsConfig.
+namespace Cyrotor.Mercury.Data.UI
+{
+	public class NaturalWonderPinsConfig : Cyrotor.Mercury.Data.UI.PinsConfig
+	{
+	}
+}

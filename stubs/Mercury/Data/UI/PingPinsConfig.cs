@@ -1,0 +1,7 @@
+// Stand-in for the game's data PingPinsConfig.
+namespace Cyrotor.Mercury.Data.UI
+{
+	public class PingPinsConfig : Cyrotor.Mercury.Data.UI.PinsConfig
+	{
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for the game's data PingUIMapper.
+namespace Cyrotor.Mercury.Data.UI
+{
+	public class PingUIMapper : Cyrotor.UI.UIMapper
+	{
+	}
+}

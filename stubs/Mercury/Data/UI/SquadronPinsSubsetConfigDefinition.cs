@@ -1,0 +1,7 @@
+// Stand-in for the game's data SquadronPinsSubsetConfigDefinition.
+namespace Cyrotor.Mercury.Data.UI
+{
+	public class SquadronPinsSubsetConfigDefinition : Cyrotor.Mercury.Data.UI.PinsSubsetConfigDefinition
+	{
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for the game's data LandmarkNameAffinityDefinition.
+namespace Cyrotor.Mercury.Data.World
+{
+	public class LandmarkNameAffinityDefinition : Cyrotor.Mercury.Data.OdinDatatableElement
+	{
+	}
+}
