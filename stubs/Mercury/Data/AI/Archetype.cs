@@ -4,5 +4,6 @@ namespace Cyrotor.Mercury.Data.AI
 	public enum Archetype
 	{
 		None = 0,
+		GetEnumUIMapper = 1,
 	}
 }

@@ -3,5 +3,6 @@ namespace Cyrotor.Mercury.Data.HelpLayer
 {
 	public class ConstructibleTypeUIMapper : Cyrotor.UI.UIMapper
 	{
+		public int ConstructibleSection;
 	}
 }

@@ -6,5 +6,8 @@ namespace Cyrotor.Mercury.Data.Simulation
 	public class CompetitiveDeedDefinition : OdinDatatableElement
 	{
 		public bool IsObsolete;
+
+		public dynamic DlcPrerequisite;
+		public dynamic FameRewardReference;
 	}
 }

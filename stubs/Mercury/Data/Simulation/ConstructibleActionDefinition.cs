@@ -3,5 +3,6 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class ConstructibleActionDefinition : Cyrotor.Mercury.Data.OdinDatatableElement
 	{
+		public dynamic ConstructibleActionType;
 	}
 }

@@ -3,5 +3,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class CuriosityDefinition : Cyrotor.Mercury.Data.OdinDatatableElement
 	{
+		public bool IsObsolete;
+		public string name;
 	}
 }

@@ -3,5 +3,9 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class DiplomaticStateTypeUIMapper : Cyrotor.UI.UIMapper
 	{
+		public string AgreementHeader;
+		public dynamic Instruction;
+		public dynamic InstructionAlt;
+		public string TitleAlt;
 	}
 }

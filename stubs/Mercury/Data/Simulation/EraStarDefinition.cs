@@ -16,5 +16,10 @@ namespace Cyrotor.Mercury.Data.Simulation
 		public bool IsObsolete;
 		public Level[] Levels;
 		public dynamic MaxFameReward;
+
+		public Cyrotor.Framework.IDatatableElement DeedDefinition;
+		public dynamic EraPrerequisite;
+		public dynamic GameplayOrientation;
+		public dynamic GameplayOrientationFactor;
 	}
 }

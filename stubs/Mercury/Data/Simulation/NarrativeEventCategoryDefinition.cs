@@ -6,5 +6,8 @@ namespace Cyrotor.Mercury.Data.Simulation
 	public class NarrativeEventCategoryDefinition : OdinDatatableElement
 	{
 		public bool IsObsolete;
+
+		public Cyrotor.UI.UITexture Picto;
+		public static Cyrotor.StaticString CivicsCategoryName;
 	}
 }

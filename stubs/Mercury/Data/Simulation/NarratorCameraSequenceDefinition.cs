@@ -3,5 +3,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class NarratorCameraSequenceDefinition : Cyrotor.Mercury.Data.OdinDatatableElement
 	{
+		public dynamic Entries;
+		public int NarratorCameraSequenceEntryType;
 	}
 }

@@ -3,5 +3,6 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class RaiseArmyDefinition : Cyrotor.Mercury.Data.OdinDatatableElement
 	{
+		public Cyrotor.Framework.DatatableElementReference UnitToBuild;
 	}
 }

@@ -3,5 +3,6 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class SettlerUnitDefinition : UnitDefinition
 	{
+		public Cyrotor.Framework.DatatableElementReference SettlerStartingPack;
 	}
 }

@@ -3,5 +3,13 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class SharedStateEventDefinition : Cyrotor.Mercury.Data.OdinDatatableElement
 	{
+		public enum Category
+		{
+			None = 0,
+			Treaty = 1,
+			Memory = 2,
+			Challenge = 3,
+			Archaeology = 4,
+		}
 	}
 }

@@ -3,5 +3,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class TenetTierDefinition : Cyrotor.Mercury.Data.OdinDatatableElement
 	{
+		public Cyrotor.Framework.DatatableElementReference FollowersThresholdRpnReference;
+		public dynamic Tier;
 	}
 }

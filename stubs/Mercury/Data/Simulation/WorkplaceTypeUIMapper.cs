@@ -3,5 +3,8 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class WorkplaceTypeUIMapper : Cyrotor.UI.UIMapper
 	{
+		public string OutputDescription;
+		public string OutputPerPopDescription;
+		public string OutputPerPopTitle;
 	}
 }

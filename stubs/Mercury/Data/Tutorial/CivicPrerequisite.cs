@@ -3,5 +3,15 @@ namespace Cyrotor.Mercury.Data.Tutorial
 {
 	public struct CivicPrerequisite
 	{
+		public Cyrotor.Framework.DatatableElementReference ForbiddenCivicReference;
+		public Cyrotor.Framework.DatatableElementReference NecessaryCivicReference;
+
+		public void InitializeStaticStrings()
+		{
+		}
+
+		public void OnNecessaryCivicReferenceChanged()
+		{
+		}
 	}
 }

@@ -3,5 +3,9 @@ namespace Cyrotor.Mercury.Data.Tutorial
 {
 	public class MilitaryForceDefinition : Cyrotor.Mercury.Data.OdinDatatableElement
 	{
+		public Cyrotor.Mercury.Data.Simulation.UnitDefinition GetUnitDefinition(Cyrotor.StaticString arg0)
+		{
+			return default;
+		}
 	}
 }

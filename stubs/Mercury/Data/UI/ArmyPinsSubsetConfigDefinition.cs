@@ -3,5 +3,9 @@ namespace Cyrotor.Mercury.Data.UI
 {
 	public class ArmyPinsSubsetConfigDefinition : Cyrotor.Mercury.Data.UI.PinsSubsetConfigDefinition
 	{
+		public dynamic MyActiveArmy;
+		public float MyExhaustedArmy;
+		public dynamic OtherActiveArmy;
+		public dynamic OtherExhaustedArmy;
 	}
 }

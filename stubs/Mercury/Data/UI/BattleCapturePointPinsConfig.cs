@@ -3,5 +3,6 @@ namespace Cyrotor.Mercury.Data.UI
 {
 	public class BattleCapturePointPinsConfig : Cyrotor.Mercury.Data.UI.PinsConfig
 	{
+		public float Scale;
 	}
 }

@@ -3,5 +3,7 @@ namespace Cyrotor.Mercury.Data.UI
 {
 	public class CityPinsSubsetConfigDefinition : Cyrotor.Mercury.Data.UI.PinsSubsetConfigDefinition
 	{
+		public dynamic MyCitiesFlags;
+		public dynamic TheirCitiesFlags;
 	}
 }

@@ -3,5 +3,6 @@ namespace Cyrotor.Mercury.Data.UI
 {
 	public class NaturalWonderPinsConfig : Cyrotor.Mercury.Data.UI.PinsConfig
 	{
+		public bool ReducedSize;
 	}
 }

@@ -3,5 +3,7 @@ namespace Cyrotor.Mercury.Data.UI
 {
 	public class PingPinsConfig : Cyrotor.Mercury.Data.UI.PinsConfig
 	{
+		public bool HideStack;
+		public bool MergeContents;
 	}
 }

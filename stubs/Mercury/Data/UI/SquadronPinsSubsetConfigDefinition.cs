@@ -3,5 +3,9 @@ namespace Cyrotor.Mercury.Data.UI
 {
 	public class SquadronPinsSubsetConfigDefinition : Cyrotor.Mercury.Data.UI.PinsSubsetConfigDefinition
 	{
+		public dynamic MyActiveSquadron;
+		public float MyExhaustedSquadron;
+		public dynamic OtherActiveSquadron;
+		public dynamic OtherExhaustedSquadron;
 	}
 }

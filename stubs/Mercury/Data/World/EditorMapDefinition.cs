@@ -3,5 +3,8 @@ namespace Cyrotor.Mercury.Data.World
 {
 	public class EditorMapDefinition : Cyrotor.Mercury.Data.OdinDatatableElement
 	{
+		public string Map;
+		public string MapName;
+		public static dynamic Compare;
 	}
 }

@@ -3,5 +3,6 @@ namespace Cyrotor.Mercury.Data.World
 {
 	public class LandmarkNameAffinityDefinition : Cyrotor.Mercury.Data.OdinDatatableElement
 	{
+		public dynamic LandmarkLocalizedNameCollections;
 	}
 }

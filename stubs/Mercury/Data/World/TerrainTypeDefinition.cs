@@ -3,5 +3,6 @@ namespace Cyrotor.Mercury.Data.World
 {
 	public class TerrainTypeDefinition : Cyrotor.Mercury.Data.OdinDatatableElement
 	{
+		public dynamic name;
 	}
 }

@@ -3,5 +3,13 @@ namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
 {
 	public struct PointOfInterestPrerequisite
 	{
+		public enum POIConstraint
+		{
+			None = 0,
+			RequireSomeOfThem = 1,
+			RequireAllStrategics = 2,
+			RequireAllLuxuries = 3,
+			OneOf = 4,
+		}
 	}
 }
