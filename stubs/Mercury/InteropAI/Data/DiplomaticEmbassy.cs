@@ -4,5 +4,8 @@ namespace Cyrotor.Mercury.Interop.AI.Data
 	public class DiplomaticEmbassy
 	{
 		public bool IsWar;
+
+		public dynamic CurrentState;
+		public bool IsComplicated;
 	}
 }

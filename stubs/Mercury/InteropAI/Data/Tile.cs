@@ -20,5 +20,7 @@ namespace Cyrotor.Mercury.Interop.AI.Data
 		public int ShallowWaterZoneId;
 		public int ShallowWaterZoneDistance;
 		public int OceanWaterZoneId;
+
+		public int DistrictIndexInSettlement;
 	}
 }

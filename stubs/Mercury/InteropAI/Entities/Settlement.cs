@@ -4,5 +4,7 @@ namespace Cyrotor.Mercury.Interop.AI.Entities
 	public class Settlement
 	{
 		public Empire Empire;
+
+		public dynamic Districts;
 	}
 }
