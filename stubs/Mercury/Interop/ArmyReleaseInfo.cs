@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct ArmyReleaseInfo
 	{
-		public Cyrotor.Mercury.Data.GameOptions.ReleaseType ReleaseType;
+		public Cyrotor.Mercury.Data.ReleaseType ReleaseType;
 
 	}
 }

@@ -41,7 +41,7 @@ namespace Cyrotor.Mercury.Interop
 			return default(object);
 		}
 
-		public Cyrotor.Mercury.Data.Tutorial.BattleReportActionTypes Type;
+		public Cyrotor.Mercury.Data.World.BattleReportActionTypes Type;
 
 	}
 }

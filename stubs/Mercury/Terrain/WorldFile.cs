@@ -15,7 +15,7 @@ namespace Cyrotor.Mercury.Terrain
 			return default;
 		}
 
-		public static Cyrotor.Mercury.Data.Presentation.TerrainSave ImportWorldMap(Cyrotor.Framework.Guid arg0)
+		public static Cyrotor.Mercury.Data.Simulation.TerrainSave ImportWorldMap(Cyrotor.Framework.Guid arg0)
 		{
 			return default;
 		}

@@ -4,11 +4,11 @@ namespace Cyrotor.Mercury.WorldGenerator
 	public class WorldGeneratorOutput
 	{
 		public WorldGeneratorInput Input;
-		public Cyrotor.Mercury.Data.Presentation.TerrainSave ImportedTerrainSave;
+		public Cyrotor.Mercury.Data.Simulation.TerrainSave ImportedTerrainSave;
 		public int EmpiresCount;
 		public bool WorldWrap;
 
-		public void Import(Cyrotor.Mercury.Data.Presentation.TerrainSave terrainSave, int empiresCount, bool worldWrap)
+		public void Import(Cyrotor.Mercury.Data.Simulation.TerrainSave terrainSave, int empiresCount, bool worldWrap)
 		{
 			this.ImportedTerrainSave = terrainSave;
 			this.EmpiresCount = empiresCount;

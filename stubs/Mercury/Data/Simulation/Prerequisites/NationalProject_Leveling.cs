@@ -4,6 +4,6 @@ namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
 	public class NationalProject_Leveling : Cyrotor.Mercury.Data.Simulation.ConstructibleDefinition
 	{
 		public dynamic EffectByLevels;
-		public Cyrotor.Mercury.Data.Simulation.Prerequisites.SimulationEventEffect_UnlockConstructible RepeatingEffect;
+		public Cyrotor.Mercury.Data.Simulation.SimulationEventEffect_UnlockConstructible RepeatingEffect;
 	}
 }

@@ -1,7 +1,7 @@
 // Stand-in for the game's data AvatarDialogSubtitleElement.
 using Cyrotor.Framework;
 
-namespace Cyrotor.Mercury.Data.UI
+namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class AvatarDialogSubtitleElement : OdinDatatableElement
 	{

@@ -1,5 +1,5 @@
 // Stand-in for the game's data ReleaseType.
-namespace Cyrotor.Mercury.Data.GameOptions
+namespace Cyrotor.Mercury.Data
 {
 	public enum ReleaseType
 	{

@@ -1,5 +1,5 @@
 // Stand-in for the game's data BattleGroupModifiers.
-namespace Cyrotor.Mercury.Data.AI
+namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class BattleGroupModifiers
 	{

@@ -1,5 +1,5 @@
 // Stand-in for the game's data CameraSequenceAction_PanOver.
-namespace Cyrotor.Mercury.Data.Simulation
+namespace Cyrotor.Mercury.Data
 {
 	public class CameraSequenceAction_PanOver : Cyrotor.Mercury.Data.CameraSequenceAction
 	{
@@ -29,7 +29,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 		public float Duration;
 		public UnityEngine.Vector2 EndFocusPositionInScreen;
 		public int FadeDuration;
-		public Cyrotor.Mercury.Data.Simulation.CameraSequenceAction_PanOver.PanFocus Focus;
+		public Cyrotor.Mercury.Data.CameraSequenceAction_PanOver.PanFocus Focus;
 		public UnityEngine.Vector2 StartFocusPositionInScreen;
 		public float ZoomLevel;
 	}

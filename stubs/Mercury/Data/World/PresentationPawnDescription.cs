@@ -1,5 +1,5 @@
 // Stand-in for the game's data PresentationPawnDescription.
-namespace Cyrotor.Mercury.Data.UI
+namespace Cyrotor.Mercury.Data.World
 {
 	public struct PresentationPawnDescription
 	{
@@ -15,9 +15,9 @@ namespace Cyrotor.Mercury.Data.UI
 		public string AudioEntityName;
 		public UnityEngine.Vector3 Center;
 		public dynamic IdleAudioEvent;
-		public Cyrotor.Mercury.Data.UI.PresentationPawnDescription.RotationTransformInfo[] RotationTransformInfos;
+		public Cyrotor.Mercury.Data.World.PresentationPawnDescription.RotationTransformInfo[] RotationTransformInfos;
 		public UnityEngine.Vector3 SphereColliderCenter;
 		public float SphereColliderRadius;
-		public Cyrotor.Mercury.Data.UI.PresentationPawnDescription.WheelInfo[] WheelInfos;
+		public Cyrotor.Mercury.Data.World.PresentationPawnDescription.WheelInfo[] WheelInfos;
 	}
 }

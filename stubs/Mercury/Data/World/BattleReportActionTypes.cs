@@ -1,5 +1,5 @@
 // Stand-in for the game's data BattleReportActionTypes.
-namespace Cyrotor.Mercury.Data.Tutorial
+namespace Cyrotor.Mercury.Data.World
 {
 	public enum BattleReportActionTypes
 	{

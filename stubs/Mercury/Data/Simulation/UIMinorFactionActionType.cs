@@ -1,5 +1,5 @@
 // Stand-in for the game's data UIMinorFactionActionType.
-namespace Cyrotor.Mercury.Data.Simulation.Costs
+namespace Cyrotor.Mercury.Data.Simulation
 {
 	public enum UIMinorFactionActionType
 	{

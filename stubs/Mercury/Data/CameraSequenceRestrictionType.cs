@@ -1,5 +1,5 @@
 // Stand-in for the game's data CameraSequenceRestrictionType.
-namespace Cyrotor.Mercury.Data.GameOptions
+namespace Cyrotor.Mercury.Data
 {
 	public enum CameraSequenceRestrictionType
 	{

@@ -1,5 +1,5 @@
 // Stand-in for the game's data TerrainSave.
-namespace Cyrotor.Mercury.Data.Presentation
+namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class TerrainSave : UnityEngine.ScriptableObject
 	{

@@ -1,5 +1,5 @@
 // Stand-in for the game's data SimulationEventEffect_UnlockConstructible.
-namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
+namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class SimulationEventEffect_UnlockConstructible
 	{

@@ -1,5 +1,5 @@
 // Stand-in for the game's data CameraSequenceAction_ActionWithPrerequisite.
-namespace Cyrotor.Mercury.Data.Simulation
+namespace Cyrotor.Mercury.Data
 {
 	public class CameraSequenceAction_ActionWithPrerequisite : Cyrotor.Mercury.Data.CameraSequenceAction
 	{
@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 		}
 
 		public Cyrotor.Mercury.Data.CameraSequenceAction Action;
-		public Cyrotor.Mercury.Data.Simulation.CameraSequenceAction_ActionWithPrerequisite.ActionPrerequisites ActionPrerequisite;
+		public Cyrotor.Mercury.Data.CameraSequenceAction_ActionWithPrerequisite.ActionPrerequisites ActionPrerequisite;
 		public string NarratorEntryName;
 	}
 }

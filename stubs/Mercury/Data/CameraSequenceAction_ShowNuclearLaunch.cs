@@ -1,5 +1,5 @@
 // Stand-in for the game's data CameraSequenceAction_ShowNuclearLaunch.
-namespace Cyrotor.Mercury.Data.Presentation
+namespace Cyrotor.Mercury.Data
 {
 	public class CameraSequenceAction_ShowNuclearLaunch : Cyrotor.Mercury.Data.CameraSequenceAction
 	{

@@ -1,5 +1,5 @@
 // Stand-in for the game's data CameraSequenceAction_ShowArmyEvolving.
-namespace Cyrotor.Mercury.Data.World
+namespace Cyrotor.Mercury.Data
 {
 	public class CameraSequenceAction_ShowArmyEvolving : Cyrotor.Mercury.Data.CameraSequenceAction
 	{
