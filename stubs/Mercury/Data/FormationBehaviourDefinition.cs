@@ -5,6 +5,10 @@ namespace Cyrotor.Mercury.Data
 {
 	public class FormationBehaviourDefinition : OdinDatatableElement
 	{
+		public struct DummyFormationAnimationInfo
+		{
+		}
+
 		public bool CombatFormationOnly;
 
 		public dynamic DummyAnimationInfos;

@@ -5,6 +5,10 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class ArtificialWonderDefinition : EmpireWideConstructionDefinition
 	{
+		public struct ArchetypeWeight
+		{
+		}
+
 		public dynamic Archetypes;
 		public bool Hidden;
 		public bool IsObsolete;

@@ -3,5 +3,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class BattleGroupModifiers
 	{
+		public static object AlliedHistoryBattleCenter;
+		public static Cyrotor.Mercury.Data.Simulation.BattleGroupModifiers DefendsDistricts;
 	}
 }

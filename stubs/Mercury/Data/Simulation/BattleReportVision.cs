@@ -3,5 +3,9 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public struct BattleReportVision
 	{
+		public int DetectionBits;
+		public int ExplorationBits;
+		public int TileIndex;
+		public int VisibilityBits;
 	}
 }

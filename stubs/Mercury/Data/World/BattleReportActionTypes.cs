@@ -73,5 +73,8 @@ namespace Cyrotor.Mercury.Data.World
 		UpdateBattleGroupMainArmy = 67,
 		ActionGroup = 68,
 		Synchronization = 69,
+		MoveOrder = 70,
+		FormationStartingOrientation = 71,
+		RangedAttack = 72,
 	}
 }

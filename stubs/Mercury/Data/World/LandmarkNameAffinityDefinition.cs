@@ -3,6 +3,10 @@ namespace Cyrotor.Mercury.Data.World
 {
 	public class LandmarkNameAffinityDefinition : Cyrotor.Mercury.Data.OdinDatatableElement
 	{
+		public class LandmarkLocalizedNameCollection
+		{
+		}
+
 		public dynamic LandmarkLocalizedNameCollections;
 	}
 }

@@ -5,6 +5,12 @@ namespace Cyrotor.Mercury.Data.World
 {
 	public class NaturalWonderDefinition : OdinDatatableElement
 	{
+		[System.Flags]
+		public enum PositionDirection
+		{
+			None = 0,
+		}
+
 		public Cyrotor.StaticString AllowedBiomeName;
 		public dynamic BlockVision;
 		public dynamic Constrains;

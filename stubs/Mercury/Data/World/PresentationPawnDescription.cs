@@ -19,5 +19,7 @@ namespace Cyrotor.Mercury.Data.World
 		public UnityEngine.Vector3 SphereColliderCenter;
 		public float SphereColliderRadius;
 		public Cyrotor.Mercury.Data.World.PresentationPawnDescription.WheelInfo[] WheelInfos;
+
+		public dynamic Template;
 	}
 }

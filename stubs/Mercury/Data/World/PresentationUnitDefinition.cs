@@ -5,6 +5,10 @@ namespace Cyrotor.Mercury.Data.World
 {
 	public class PresentationUnitDefinition : OdinDatatableElement
 	{
+		public struct FormationRestriction
+		{
+		}
+
 		public Cyrotor.Mercury.Data.PresentationUnitChoreographyType ChoreographyOverride;
 		public float CoordinationMasterValue;
 		public Cyrotor.Mercury.Data.World.CoordinationValues CoordinationValues;
