@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class AvatarDialogSubtitleElement : OdinDatatableElement
+	public class AvatarDialogSubtitleElement : Cyrotor.Mercury.Data.SubtitleElement
 	{
 	}
 }

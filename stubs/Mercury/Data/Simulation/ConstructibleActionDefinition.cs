@@ -1,7 +1,7 @@
 // Stand-in for the game's data ConstructibleActionDefinition.
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class ConstructibleActionDefinition : Cyrotor.Mercury.Data.OdinDatatableElement
+	public class ConstructibleActionDefinition : Cyrotor.Mercury.Data.Simulation.ConstructibleDefinition
 	{
 		public dynamic ConstructibleActionType;
 	}

@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class CostModifierTargetMapper : OdinDatatableElement
+	public class CostModifierTargetMapper : Cyrotor.UI.UIMapper
 	{
 		public string Localization;
 	}

@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.World
 {
-	public class AirUnitSoundPackDefinition : OdinDatatableElement
+	public class AirUnitSoundPackDefinition : Cyrotor.Mercury.Data.World.UnitSoundPackDefinition
 	{
 		public dynamic ApparitionEventReference;
 		public dynamic AttackerLandingEventReference;

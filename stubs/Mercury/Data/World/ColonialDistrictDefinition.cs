@@ -1,7 +1,7 @@
 // Stand-in for the game's data ColonialDistrictDefinition.
 namespace Cyrotor.Mercury.Data.World
 {
-	public class ColonialDistrictDefinition : Cyrotor.Mercury.Data.Simulation.DistrictDefinition
+	public class ColonialDistrictDefinition : Cyrotor.Mercury.Data.Simulation.ExtensionDistrictDefinition
 	{
 	}
 }

@@ -1,7 +1,7 @@
 // Stand-in for the game's data TerraformationDefinition.
 namespace Cyrotor.Mercury.Data.World
 {
-	public class TerraformationDefinition : Cyrotor.Mercury.Data.OdinDatatableElement
+	public class TerraformationDefinition : Cyrotor.Mercury.Data.Simulation.ConstructibleDefinition
 	{
 	}
 }
