@@ -75,7 +75,7 @@ namespace Cyrotor.Framework.Asset
 			return false;
 		}
 
-		public static void LoadAllAssetsFromAssetBundleManifest<T>(string assetBundleName, ref List<T> assets)
+		public static void LoadAllAssetsFromAssetBundleManifest<T>(AssetBundleManifest assetBundleManifest, ref List<T> assets)
 		{
 			if (assets == null)
 			{
@@ -110,6 +110,12 @@ namespace Cyrotor.Framework.Asset
 		{
 			yield break;
 		}
+	}
+
+	[Serializable]
+	public class AssetBundleManifest
+	{
+		public string AssetBundleName;
 	}
 
 	public class AssetBundle
