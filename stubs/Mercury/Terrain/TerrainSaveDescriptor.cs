@@ -8,12 +8,12 @@ namespace Cyrotor.Mercury.Terrain
 		public int EmpiresCount;
 		public Cyrotor.Mercury.Terrain.MapValidationFailureFlags FailureFlags;
 		public Cyrotor.Framework.Guid Guid;
-		public object Height;
+		public int Height;
 		public MapLocation Location;
-		public dynamic MapFormatRevision;
+		public int MapFormatRevision;
 		public string Name;
 		public string Path;
 		public byte[] Picture;
-		public object Width;
+		public int Width;
 	}
 }

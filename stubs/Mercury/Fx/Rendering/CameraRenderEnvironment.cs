@@ -3,7 +3,7 @@ namespace Cyrotor.Mercury.Fx.Rendering
 {
 	public class CameraRenderEnvironment
 	{
-		public dynamic Camera;
+		public UnityEngine.Camera Camera;
 		public UnityEngine.Rendering.CullingResults CullResults;
 		public UnityEngine.Rendering.ScriptableRenderContext RenderContext;
 	}

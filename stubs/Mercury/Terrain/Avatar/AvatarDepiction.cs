@@ -4,12 +4,12 @@ namespace Cyrotor.Mercury.Terrain.Avatar
 	public class AvatarDepiction
 	{
 		public UnityEngine.Color AlbedoSkinColor;
-		public dynamic AnimatorState;
+		public AvatarAnimatorState AnimatorState = new AvatarAnimatorState();
 		public AvatarSummary Asked;
-		public dynamic BlendOutMarkerReached;
+		public event System.Action BlendOutMarkerReached;
 		public UnityEngine.Transform BodyAnchorTransform;
-		public dynamic HairMainColor;
-		public dynamic HairSecondaryColor;
+		public UnityEngine.Color HairMainColor = UnityEngine.Color.white;
+		public UnityEngine.Color HairSecondaryColor = UnityEngine.Color.white;
 
 		public void DisableRenderFullScreen()
 		{
@@ -28,7 +28,7 @@ namespace Cyrotor.Mercury.Terrain.Avatar
 			return default;
 		}
 
-		public void LipsyncPlay(object arg0)
+		public void LipsyncPlay(object lipSyncData)
 		{
 		}
 

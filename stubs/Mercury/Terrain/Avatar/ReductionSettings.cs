@@ -1,7 +1,7 @@
 // Stand-in for the game's terrain renderer ReductionSettings.
 namespace Cyrotor.Mercury.Terrain.Avatar
 {
-	public class ReductionSettings
+	public class ReductionSettings : UnityEngine.ScriptableObject
 	{
 		public enum Context
 		{
@@ -9,10 +9,10 @@ namespace Cyrotor.Mercury.Terrain.Avatar
 			Default = 1,
 		}
 
-		public static dynamic InstanceGuid;
+		public static Cyrotor.Framework.Guid InstanceGuid;
 		public static bool LogMissingReducedAssets;
 
-		public dynamic GetMaterialReductionLevel(object arg0)
+		public Cyrotor.Graphics.TextureReduction.ReductionLevel GetMaterialReductionLevel(Context context)
 		{
 			return default;
 		}
