@@ -9,6 +9,8 @@ namespace Cyrotor.Mercury.Terrain.Avatar
 
 		public delegate void AttitudeStateEventHandler(AvatarAnimationAttitude.Enum attitude);
 
+		public AvatarAnimationAttitude.Enum ActiveAttitude { get; private set; }
+
 		public event GestureStateEventHandler GestureStateEntered;
 
 		public event GestureStateEventHandler GestureStateLeft;
@@ -19,6 +21,7 @@ namespace Cyrotor.Mercury.Terrain.Avatar
 
 		public void EnterGestureState(AvatarAnimationAttitude.Enum attitude, AvatarAnimationGesture.Enum gesture)
 		{
+			this.ActiveAttitude = attitude;
 			this.GestureStateEntered?.Invoke(attitude, gesture);
 		}
 
@@ -29,6 +32,7 @@ namespace Cyrotor.Mercury.Terrain.Avatar
 
 		public void EnterIdleState(AvatarAnimationAttitude.Enum attitude)
 		{
+			this.ActiveAttitude = attitude;
 			this.IdleStateEntered?.Invoke(attitude);
 		}
 
