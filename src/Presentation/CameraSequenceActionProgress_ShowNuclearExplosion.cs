@@ -47,7 +47,7 @@ namespace Cyrotor.Mercury.Presentation
                 ulong airStrikeGUID = cameraSequenceInfo.CameraSequenceAdditionalDatas[startIndex].AdditionalGUID;
                 // When the lookup fails, the slot keeps its previous contents but is still
                 // counted.
-                if (!PresentationAirStrikeReportController.TryGetAirStrike((SimulationEntityGUID)airStrikeGUID, out PresentationAirStrike airStrike))
+                if (!Presentation.PresentationAirStrikeReportController.TryGetAirStrike((SimulationEntityGUID)airStrikeGUID, out PresentationAirStrike airStrike))
                 {
                     Diagnostics.LogError(string.Format("[CameraSequence] ShowNuclearExplosion failed to get AirStrike #{0}", airStrikeGUID));
                 }
@@ -124,11 +124,11 @@ namespace Cyrotor.Mercury.Presentation
                                 PresentationSettlement presentationSettlement = Presentation.PresentationEntityFactoryController.GetPresentationSettlement((ulong)presentationDistrict.SettlementGUID);
                                 presentationSettlement?.UnregisterDistrict(presentationDistrict);
                             }
-                            districtEntity.ReleaseEntity(PresentationEntity.ReleasePolicy.Default, false);
+                            districtEntity.ReleaseEntity(PresentationEntity.ReleasePolicy.Default);
                         }
                         else
                         {
-                            presentationDistrict.UpdateFromDistrictInfo(ref districtInfo);
+                            presentationDistrict.UpdateFromDistrictInfo(ref districtInfo, false, false);
                         }
                     }
                 }
@@ -149,11 +149,11 @@ namespace Cyrotor.Mercury.Presentation
                                         || constructionInfo.SettlementSimulationEntityGUID != presentationConstruction.SettlementGUID;
                         if ((constructionInfo.PoolAllocationIndex < 0 || !constructionInfo.IsAllocated) || needRelease)
                         {
-                            constructionEntity.ReleaseEntity(PresentationEntity.ReleasePolicy.Default, false);
+                            constructionEntity.ReleaseEntity(PresentationEntity.ReleasePolicy.Default);
                         }
                         else
                         {
-                            presentationConstruction.UpdateFromConstructionInfo(ref constructionInfo);
+                            presentationConstruction.UpdateFromConstructionInfo(ref constructionInfo, false, false);
                         }
                     }
                 }

@@ -31,7 +31,7 @@ namespace Cyrotor.Mercury.Presentation
             for (int i = 0; i < count; i++)
             {
                 ulong airStrikeGUID = cameraSequenceInfo.CameraSequenceAdditionalDatas[i].AdditionalGUID;
-                if (!PresentationAirStrikeReportController.TryGetAirStrike((SimulationEntityGUID)airStrikeGUID, out presentationAirStrike))
+                if (!Presentation.PresentationAirStrikeReportController.TryGetAirStrike((SimulationEntityGUID)airStrikeGUID, out presentationAirStrike))
                 {
                     Diagnostics.LogError(string.Format("[CameraSequence] ShowNuclearTrajectory failed to get AirStrike #{0}", airStrikeGUID));
                 }
@@ -48,7 +48,7 @@ namespace Cyrotor.Mercury.Presentation
                         // Zoom duration expressed as a multiple of the camera's zoom damping
                         // duration.
                         float dampingTime = action.ZoomDuration / focusDampingDuration;
-                        PresentationCameraController.FocusCameraAt(presentationAirStrike.AttackerPosition, action.PosOnScreen, action.ZoomLevel, dampingTime);
+                        Presentation.PresentationCameraController.FocusCameraAt(presentationAirStrike.AttackerPosition, action.PosOnScreen, action.ZoomLevel, dampingTime);
                     }
                     else
                     {

@@ -121,13 +121,13 @@ namespace Cyrotor.Mercury.Presentation
 
                 // The choreography and world controllers are created only while playing. In edit
                 // mode the pawn is built without them.
-                if (PresentationChoreographyController.Instance == null && Application.isPlaying)
+                if (PresentationChoreographyController.Instance == null && UnityEngine.Application.isPlaying)
                 {
                     PresentationChoreographyController newChoreography = Instantiate(choreographyPrefab);
                     holder.StartCoroutine(newChoreography.DoStart());
                 }
 
-                if (worldController == null && PresentationWorldController.Instance == null && Application.isPlaying)
+                if (worldController == null && PresentationWorldController.Instance == null && UnityEngine.Application.isPlaying)
                 {
                     worldController = new GameObject("PresentationWorldController").AddComponent<PresentationWorldController>();
                     worldController.MaximumNumberOfColumnsPerPatch = 4;
@@ -147,12 +147,12 @@ namespace Cyrotor.Mercury.Presentation
                 }
 
                 Pawn = PresentationPawn.InstantiatePawn(
-                    worldPawnPrefab: pawnPrefab,
-                    worldPawnParent: holder.transform,
-                    unitDefinition: Definition,
-                    presentationUnit: PresentationUnit,
-                    presentationUnitDummy: dummy,
-                    isDebugInstantiate: false);
+                    pawnPrefab,
+                    holder.transform,
+                    Definition,
+                    PresentationUnit,
+                    dummy,
+                    false);
 
                 InitializePawnForTester(pawnTester);
                 RefreshEmpireColor(empirePrimaryColor, empireSecondaryColor, empireTertiaryColor);
@@ -536,7 +536,7 @@ namespace Cyrotor.Mercury.Presentation
             }
 
             // override default arrival behavior
-            PresentationPawn.MoveAlongPoints moveAlongPoints = new PresentationPawn.MoveAlongPoints(movementPoints, movementType, false, false, true, false, targetTransform: null, pathLength: int.MaxValue)
+            PresentationPawn.MoveAlongPoints moveAlongPoints = new PresentationPawn.MoveAlongPoints(movementPoints, movementType, false, false, true, false, null, int.MaxValue)
             {
                 ForbidDeceleration = true
             };
@@ -988,7 +988,7 @@ namespace Cyrotor.Mercury.Presentation
             }
             RefreshContentIFN();
 
-            if (Application.isPlaying)
+            if (UnityEngine.Application.isPlaying)
             {
                 UpdateAnimation();
             }
@@ -1050,7 +1050,7 @@ namespace Cyrotor.Mercury.Presentation
         protected override bool ResolveDependencies()
         {
             bool mecanimEventDataCollectionLoaded = false;
-            if (Application.isPlaying)
+            if (UnityEngine.Application.isPlaying)
             {
                 MecanimEventDataCollection mecanimEventDataCollection = MecanimEventDataCollection.Instance();
                 if (mecanimEventDataCollection != null)

@@ -48,7 +48,7 @@ namespace Cyrotor.Mercury.UI.Helpers
 		/// <summary>
 		/// A shared list of additional style tags: clear it, add the tags, then hand it over.
 		/// </summary>
-		public List<StaticString> AdditionalTagAcc = new List<StaticString>();
+		public PerformanceList<StaticString> AdditionalTagAcc = new PerformanceList<StaticString>(8);
 
 		/// <summary>
 		/// The UI mappers of enum values.
@@ -306,6 +306,39 @@ namespace Cyrotor.Mercury.UI.Helpers
 			public NamedUIMappers(DataUtils dataUtils)
 			{
 				this.dataUtils = dataUtils;
+			}
+
+			/// <summary>
+			/// The mapper of the control banner.
+			/// </summary>
+			public ControlBannerUIMapper ControlBanner
+			{
+				get
+				{
+					return this.dataUtils.GetUIMapper<ControlBannerUIMapper>(new StaticString("ControlBanner"));
+				}
+			}
+
+			/// <summary>
+			/// The mapper of health, which colours the health gauges.
+			/// </summary>
+			public HealthUIMapper Health
+			{
+				get
+				{
+					return this.dataUtils.GetUIMapper<HealthUIMapper>(new StaticString("Health"));
+				}
+			}
+
+			/// <summary>
+			/// The mapper of rivers, with the battle rule they bring.
+			/// </summary>
+			public BattleSpecialRuleUIMapper River
+			{
+				get
+				{
+					return this.dataUtils.GetUIMapper<BattleSpecialRuleUIMapper>(new StaticString("River"));
+				}
 			}
 
 			/// <summary>

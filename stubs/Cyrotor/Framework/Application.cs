@@ -17,10 +17,71 @@ namespace Cyrotor.Framework
 		{
 			Application.Name = Application.DefaultName;
 			Application.Version = new Version(0, 0, 0, Accessibility.Alpha);
-			Application.Registry = new Registry();
+			Application.Registry = new ApplicationRegistry();
 		}
 
 		public static Application Instance { get; private set; }
+
+		public static event UnityEngine.Application.LogCallback logMessageReceived
+		{
+			add
+			{
+				UnityEngine.Application.logMessageReceived += value;
+			}
+			remove
+			{
+				UnityEngine.Application.logMessageReceived -= value;
+			}
+		}
+
+		public static bool isPlaying
+		{
+			get
+			{
+				return UnityEngine.Application.isPlaying;
+			}
+		}
+
+		public static bool isEditor
+		{
+			get
+			{
+				return UnityEngine.Application.isEditor;
+			}
+		}
+
+		public static UnityEngine.RuntimePlatform platform
+		{
+			get
+			{
+				return UnityEngine.Application.platform;
+			}
+		}
+
+		public static string dataPath
+		{
+			get
+			{
+				return UnityEngine.Application.dataPath;
+			}
+		}
+
+		public static int targetFrameRate
+		{
+			get
+			{
+				return UnityEngine.Application.targetFrameRate;
+			}
+			set
+			{
+				UnityEngine.Application.targetFrameRate = value;
+			}
+		}
+
+		public static void OpenURL(string url)
+		{
+			UnityEngine.Application.OpenURL(url);
+		}
 
 		public static string Name { get; protected set; }
 
@@ -28,7 +89,7 @@ namespace Cyrotor.Framework
 
 		public static ApplicationIdentifier ApplicationIdentifier { get; protected set; }
 
-		public static Registry Registry { get; private set; }
+		public static ApplicationRegistry Registry { get; private set; }
 
 		public static DigitalDistribution.DigitalPlatform DigitalPlatform { get; protected set; }
 

@@ -1,7 +1,7 @@
 // Stand-in for the game's data PresentationUnitFormationDummy.
 namespace Cyrotor.Mercury.Data
 {
-	public class PresentationUnitFormationDummy
+	public class PresentationUnitFormationDummy : UnityEngine.MonoBehaviour
 	{
 		public int ColumnIndex;
 		public UnityEngine.Vector2Int[] CoordinatesPerDirection;
@@ -9,7 +9,7 @@ namespace Cyrotor.Mercury.Data
 		public int RowIndex;
 		public UnityEngine.Transform Transform;
 		public dynamic gameObject;
-		public object name;
+		public string name;
 		public dynamic transform;
 		public static dynamic CompareDummiesByCoordinate;
 
@@ -27,6 +27,10 @@ namespace Cyrotor.Mercury.Data
 		}
 
 		public void LocalTranslation(UnityEngine.Vector2 arg0)
+		{
+		}
+
+		public void UpdateCoordinatesFromDirection(int arg0)
 		{
 		}
 	}

@@ -4,11 +4,11 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial struct BattleExternalUnit
+	public partial struct BattleExternalUnit : IInfoWithSimulationEntityGUID
 	{
-		public object BaseStrength;
+		public Cyrotor.FixedPoint BaseStrength;
 
-		public object CombatStrength;
+		public Cyrotor.FixedPoint CombatStrength;
 
 		public int EmpireIndex;
 
@@ -16,7 +16,15 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.EntityStatusSummary EntityStatusSummary;
 
-		public object HealthRatio;
+		public Cyrotor.FixedPoint HealthRatio;
+
+		Cyrotor.Mercury.Simulation.SimulationEntityGUID IInfoWithSimulationEntityGUID.SimulationEntityGUID
+		{
+			get
+			{
+				return this.UnitGuid;
+			}
+		}
 
 		public int LeaderPriority;
 
@@ -26,7 +34,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID UnitGuid;
 
-		public object Upkeep;
+		public Cyrotor.FixedPoint Upkeep;
 
 		public int VeterancyLevel;
 

@@ -6,9 +6,9 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class BattleReportSnapshot : Snapshot<BattleReportSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
-			public object BattleOrderInfo;
+			public Cyrotor.Mercury.Interop.BattleOrderInfo BattleOrderInfo;
 
 			public int BattleReportCount;
 

@@ -4,17 +4,17 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial struct BattleReportUnitInfo
+	public partial struct BattleReportUnitInfo : IInfoWithSimulationEntityGUID
 	{
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID ArmyGuid;
 
 		public bool AtSea;
 
-		public Cyrotor.Mercury.FixedPoint AttackDamage;
+		public Cyrotor.FixedPoint AttackDamage;
 
 		public int AttackRange;
 
-		public Cyrotor.Mercury.FixedPoint BaseStrength;
+		public Cyrotor.FixedPoint BaseStrength;
 
 		public object BattleEntityDefinitionName;
 
@@ -26,15 +26,23 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool CanMove;
 
-		public Cyrotor.Mercury.FixedPoint CombatStrength;
+		public Cyrotor.FixedPoint CombatStrength;
 
 		public int EmpireIndex;
 
 		public Cyrotor.Mercury.Interop.EntityNameInfo EntityName;
 
-		public Cyrotor.Mercury.FixedPoint HealthMax;
+		public Cyrotor.FixedPoint HealthMax;
 
-		public Cyrotor.Mercury.FixedPoint HealthRatio;
+		public Cyrotor.FixedPoint HealthRatio;
+
+		Cyrotor.Mercury.Simulation.SimulationEntityGUID IInfoWithSimulationEntityGUID.SimulationEntityGUID
+		{
+			get
+			{
+				return this.UnitGuid;
+			}
+		}
 
 		public bool IsBreachUnit;
 
@@ -74,7 +82,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.WorldPosition UnstackWorldPosition;
 
-		public object Upkeep;
+		public Cyrotor.FixedPoint Upkeep;
 
 		public int VeterancyLevel;
 

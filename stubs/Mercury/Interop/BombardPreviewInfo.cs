@@ -6,13 +6,13 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct BombardPreviewInfo
 	{
-		public Cyrotor.Mercury.FixedPoint AntiAirDefenderCombatStrength;
+		public Cyrotor.FixedPoint AntiAirDefenderCombatStrength;
 
 		public int AttackerArmyInfoIndex;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID AttackerCollectionGUID;
 
-		public Cyrotor.Mercury.FixedPoint AttackerCombatStrength;
+		public Cyrotor.FixedPoint AttackerCombatStrength;
 
 		public int AttackerEmpireIndex;
 
@@ -34,7 +34,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool IsValid;
 
-		public object Results;
+		public Cyrotor.Mercury.Interop.RequestBombardPreview.BombardResultPreview[] Results;
 
 		public int ResultsCount;
 

@@ -6,9 +6,9 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class BombardmentAftermathSnapshot : Snapshot<BombardmentAftermathSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
-			public object BombardmentAftermathStack;
+			public Cyrotor.Mercury.Interop.BombardmentAftermathStack BombardmentAftermathStack;
 
 		}
 	}

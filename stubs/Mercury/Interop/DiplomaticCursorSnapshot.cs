@@ -6,9 +6,9 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class DiplomaticCursorSnapshot : Snapshot<DiplomaticCursorSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
-			public object CulturalProximityInfo;
+			public Cyrotor.Mercury.Interop.CulturalProximityInfo CulturalProximityInfo;
 
 			public int DemandEmpireIndex;
 

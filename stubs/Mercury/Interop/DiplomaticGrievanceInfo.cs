@@ -6,9 +6,9 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct DiplomaticGrievanceInfo
 	{
-		public object Category;
+		public Cyrotor.Mercury.Interop.DiplomaticGrievanceCategory Category;
 
-		public object DemandGain;
+		public Cyrotor.Mercury.Interop.DemandGain DemandGain;
 
 		public Cyrotor.Mercury.Interop.DemandGainType DemandGainType;
 

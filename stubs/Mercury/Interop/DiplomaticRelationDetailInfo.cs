@@ -8,17 +8,17 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Interop.DiplomaticActionInfo[] ActionInfo;
 
-		public object Agreements;
+		public Cyrotor.Mercury.Interop.Agreements Agreements;
 
-		public object CrisisInfo;
+		public Cyrotor.Mercury.Interop.CrisisInfo CrisisInfo;
 
 		public Cyrotor.Mercury.Data.Simulation.DiplomaticStateType CurrentState;
 
-		public object DiplomaticLogEntries;
+		public Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Data.AI.DiplomaticLogEntry> DiplomaticLogEntries;
 
 		public Cyrotor.Mercury.Interop.DiplomaticGrievanceActionInfo[] GrievanceActionInfo;
 
-		public object HighestAgreements;
+		public Cyrotor.Mercury.Interop.Agreements HighestAgreements;
 
 		public int IndexOfLocalAvailableGrievance(int arg0)
 		{
@@ -45,13 +45,13 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.DiplomaticGrievanceInfo> LocalGrievanceInfo;
 
-		public Cyrotor.Mercury.FixedPoint LocalObsoleteDemandGain;
+		public Cyrotor.FixedPoint LocalObsoleteDemandGain;
 
-		public Cyrotor.Mercury.FixedPoint LocalOnGoingDemandMoralGain;
+		public Cyrotor.FixedPoint LocalOnGoingDemandMoralGain;
 
 		public Cyrotor.Mercury.Interop.OnGoingDemandCollection LocalOnGoingDemands;
 
-		public object LowestAgreements;
+		public Cyrotor.Mercury.Interop.Agreements LowestAgreements;
 
 		public Cyrotor.Mercury.Interop.AvailableGrievanceCollection OtherAvailableGrievances;
 
@@ -65,9 +65,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.DiplomaticGrievanceInfo> OtherGrievanceInfo;
 
-		public Cyrotor.Mercury.FixedPoint OtherObsoleteDemandGain;
+		public Cyrotor.FixedPoint OtherObsoleteDemandGain;
 
-		public Cyrotor.Mercury.FixedPoint OtherOnGoingDemandMoralGain;
+		public Cyrotor.FixedPoint OtherOnGoingDemandMoralGain;
 
 		public Cyrotor.Mercury.Interop.OnGoingDemandCollection OtherOnGoingDemands;
 
@@ -83,7 +83,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.UpgradeAgreementProposition UpgradeAgreementProposition;
 
-		public object UpgradedAgreementsPerCategory;
+		public Cyrotor.Mercury.Interop.Agreements[] UpgradedAgreementsPerCategory;
 
 	}
 }

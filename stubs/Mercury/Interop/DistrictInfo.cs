@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial struct DistrictInfo
+	public partial struct DistrictInfo : IInfoWithSimulationEntityGUID
 	{
 		public int ConstructionFrame;
 
@@ -12,13 +12,13 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.DistrictStatus DistrictStatus;
 
-		public Cyrotor.Mercury.Interop.DistrictTypes DistrictType;
+		public Cyrotor.Mercury.Terrain.DistrictTypes DistrictType;
 
 		public int EmpireIndex;
 
 		public int EraIndex;
 
-		public object ExploitFIMS;
+		public Cyrotor.Mercury.Data.Simulation.FIMSFlags ExploitFIMS;
 
 		public bool ExtractResource;
 
@@ -48,7 +48,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public ulong SettlementSimulationEntityGUID;
 
-		public ulong SimulationEntityGUID;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID { get; set; }
 
 		public int TileIndex;
 

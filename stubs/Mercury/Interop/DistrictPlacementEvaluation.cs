@@ -4,11 +4,11 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial struct DistrictPlacementEvaluation
+	public partial class DistrictPlacementEvaluation : BasePlacementEvaluation
 	{
 		public object ConditionalFlagsTileIndexes;
 
-		public object CurrentPositionIndex;
+		public int CurrentPositionIndex;
 
 		public int ExclusionRadius;
 
@@ -16,11 +16,11 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool HasSynergySomewhere;
 
-		public Cyrotor.Mercury.FixedPoint InstantInfluenceCost;
+		public Cyrotor.FixedPoint InstantInfluenceCost;
 
-		public Cyrotor.Mercury.FixedPoint InstantMoneyCost;
+		public Cyrotor.FixedPoint InstantMoneyCost;
 
-		public Cyrotor.Mercury.FixedPoint InstantUnitCost;
+		public Cyrotor.FixedPoint InstantUnitCost;
 
 		public Cyrotor.Mercury.Interop.ArmyActionFailureFlags SettleFailure;
 
@@ -28,7 +28,37 @@ namespace Cyrotor.Mercury.Interop
 
 		public int ValidTileCount;
 
-		public object ValidTiles;
+		public Cyrotor.Mercury.Interop.DistrictPlacementEvaluation.ValidTile[] ValidTiles;
 
+
+		public partial struct ValidTile
+		{
+			public Cyrotor.FixedPoint BuildTime;
+
+			public int ExploitationTileCount;
+
+			public object ExploitationTiles;
+
+			public Cyrotor.Mercury.Interop.FimsInfo FimsOnTile;
+
+			public int FimsTier;
+
+			public Cyrotor.Mercury.Interop.FimsInfo OverallFims;
+
+			public Cyrotor.Mercury.Interop.FimsInfo OverallGains;
+
+			public Cyrotor.Mercury.Interop.FimsInfo OverallLosses;
+
+			public Cyrotor.Mercury.Interop.FimsInfo PreviousFimsOnTile;
+
+			public Cyrotor.StaticString Resource;
+
+			public bool Showable;
+
+			public object Synergies;
+
+			public int TileIndex;
+
+		}
 	}
 }

@@ -16,7 +16,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.StaticString CurrentEraDefinitionName;
 
-		public Cyrotor.Mercury.Interop.DistrictInfo[] DistrictInfo;
+		public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.DistrictInfo> DistrictInfo;
 
 		public int EmpireIndex;
 
@@ -57,7 +57,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID[] SortedArmyGUIDs;
 
-		public Cyrotor.Mercury.FixedPoint SortedArmyGUIDsLength;
+		public Cyrotor.FixedPoint SortedArmyGUIDsLength;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID[] SortedSettlementGUIDs;
 
@@ -65,11 +65,11 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID[] SortedSquadronGUIDs;
 
-		public Cyrotor.Mercury.FixedPoint SortedSquadronGUIDsLength;
+		public Cyrotor.FixedPoint SortedSquadronGUIDsLength;
 
 		public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.SpawnPointInfo> SpawnPointInfo;
 
-		public Cyrotor.Mercury.Interop.TileInfo[] TileInfo;
+		public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.TileInfo> TileInfo;
 
 		public Cyrotor.Mercury.Interop.TransitTileInfo[] TransitTileInfo;
 

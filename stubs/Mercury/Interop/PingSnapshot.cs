@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class PingSnapshot : Snapshot<PingSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
 			public uint[] PingIndexPerContent;
 
@@ -29,6 +29,16 @@ namespace Cyrotor.Mercury.Interop
 		{
 		}
 
+
+		public partial struct PingInfoPerTile
+		{
+			public int PingCount;
+
+			public int[] PingInfoIndexes;
+
+			public int TileIndex;
+
+		}
 
 		[Flags]
 		public enum ActivationFlags

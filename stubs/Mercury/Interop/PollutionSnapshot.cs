@@ -6,15 +6,15 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class PollutionSnapshot : Snapshot<PollutionSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
 			public Cyrotor.Mercury.Simulation.SimulationEntityGUID AtmosphereGUID;
 
 			public int AtmospherePollutionLevel;
 
-			public Cyrotor.Mercury.FixedPoint AtmospherePollutionNet;
+			public Cyrotor.FixedPoint AtmospherePollutionNet;
 
-			public Cyrotor.Mercury.FixedPoint AtmospherePollutionStock;
+			public Cyrotor.FixedPoint AtmospherePollutionStock;
 
 			public object AtmosphereWorldSizeFactor;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class ReligionCursorSnapshot : Snapshot<ReligionCursorSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : BaseBeliefSnapshotData
 		{
 			public int BeliefCount;
 
@@ -14,25 +14,33 @@ namespace Cyrotor.Mercury.Interop
 
 			public System.Collections.Generic.IList<Cyrotor.Mercury.Interop.TerritoryBeliefInfo> BeliefInfoPerTerritory;
 
-			public Cyrotor.Mercury.FixedPoint[] BeliefRelativeInfluencesOnTerritories;
+			public Cyrotor.FixedPoint[] BeliefRelativeInfluencesOnTerritories;
 
 			public object BeliefTypeDefinition;
 
-			public object GetTerritoryBeliefStrengthFor(int arg0, object arg1)
+			public object GetTerritoryBeliefStrengthFor(int arg0, Cyrotor.Mercury.Interop.ReligionInfo arg1)
 		{
 			return default(object);
 		}
 
-			public object HolySites;
+			public System.Collections.Generic.List<Cyrotor.Mercury.Interop.ReligionCursorSnapshot.Data.HolySite> HolySites;
 
-			public Cyrotor.Mercury.FixedPoint[] SelectedTerritoryFaithPerReligionIndex;
+			public Cyrotor.FixedPoint[] SelectedTerritoryFaithPerReligionIndex;
 
 			public int[] SelectedTerritoryHolySitesCountPerReligionIndex;
 
-			public object SelectedTerritoryInfluencerStrengthPerTerritoryIndex;
+			public System.Collections.Generic.IList<Cyrotor.Mercury.Interop.BaseBeliefSnapshotData.InfluenceStrength> SelectedTerritoryInfluencerStrengthPerTerritoryIndex;
 
 			public int TerritoryIndex;
 
+
+			public partial struct HolySite
+			{
+				public int DistrictIndex;
+
+				public object State;
+
+			}
 		}
 
 		public void SelectTerritory(int arg0)

@@ -6,10 +6,8 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class ReligionScreenSnapshot : Snapshot<ReligionScreenSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
-			public int[] LocalEmpireFollowerCountPerReligion;
-
 		}
 	}
 }

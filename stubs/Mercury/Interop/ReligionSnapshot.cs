@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class ReligionSnapshot : Snapshot<ReligionSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
 			public Cyrotor.Mercury.Interop.ReligionInfo GetLocalReligionInfo()
 		{
@@ -21,7 +21,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.TenetInfo> TenetInfo;
 
-			public object TenetTierInfo;
+			public Cyrotor.Mercury.Interop.TenetTierInfo TenetTierInfo;
 
 		}
 	}

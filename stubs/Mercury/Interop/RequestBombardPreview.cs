@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial struct RequestBombardPreview
+	public partial class RequestBombardPreview : Request
 	{
 		public object AntiAirSources;
 
@@ -40,6 +40,20 @@ namespace Cyrotor.Mercury.Interop
 			public object[] EntityGUID;
 
 			public int EntityNameInfo;
+
+			public Cyrotor.Mercury.Simulation.Damage FortificationDamage;
+
+			public Cyrotor.FixedPoint FortificationHitpoints;
+
+			public float FortificationRatio;
+
+			public bool HasFortification;
+
+			public Cyrotor.Mercury.Simulation.Damage HealthDamage;
+
+			public Cyrotor.FixedPoint HealthHitpoints;
+
+			public float HealthRatio;
 
 			public int TileIndex;
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial struct RequestConstructibleDistrictPrerequisites
+	public partial class RequestConstructibleDistrictPrerequisites : Request
 	{
 		public bool AnyMissingDistricts;
 
@@ -16,5 +16,19 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGUID;
 
+
+		public partial struct ConstructibleDistrictPrerequisiteEvaluation
+		{
+			public object CurrentDistrictCount;
+
+			public object DesiredDistrictCount;
+
+			public object DistrictDefinitionName;
+
+			public bool IsValid;
+
+			public string Text;
+
+		}
 	}
 }

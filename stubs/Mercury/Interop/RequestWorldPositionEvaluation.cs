@@ -12,23 +12,23 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.StaticString DistrictConstructibleDefinitionName;
 
-		public object DistrictInactiveFlags;
+		public Cyrotor.Mercury.Data.Simulation.DistrictInactiveFlags DistrictInactiveFlags;
 
 		public Cyrotor.Mercury.Interop.DistrictStatus DistrictStatus;
 
 		public int EmpireIndex;
 
-		public object EntityHealthRatio;
+		public Cyrotor.FixedPoint EntityHealthRatio;
 
-		public object EntityHealthRegen;
+		public Cyrotor.FixedPoint EntityHealthRegen;
 
-		public object FollowRiverCost;
+		public Cyrotor.FixedPoint FollowRiverCost;
 
-		public object Fortification;
+		public Cyrotor.FixedPoint Fortification;
 
-		public object FortificationHealthRatio;
+		public Cyrotor.FixedPoint FortificationHealthRatio;
 
-		public object FortificationHealthRegen;
+		public Cyrotor.FixedPoint FortificationHealthRegen;
 
 		public Cyrotor.Mercury.Interop.FimsInfo GlobalGains;
 
@@ -44,7 +44,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int MaximumNumberOfTurnBeforeRuin;
 
-		public object MovementCost;
+		public Cyrotor.FixedPoint MovementCost;
 
 		public bool MovingOnRail;
 
@@ -56,7 +56,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public object Output;
 
-		public object PropertyBreakdownOutput;
+		public Cyrotor.Mercury.Interop.PropertyBreakdownOutput PropertyBreakdownOutput;
 
 		public Cyrotor.StaticString ResourceGain;
 
@@ -64,7 +64,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.WorldPosition TargetPosition;
 
-		public object ZoneOfControlCost;
+		public Cyrotor.FixedPoint ZoneOfControlCost;
 
 	}
 }

@@ -6,9 +6,9 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class SquadronCursorSnapshot : Snapshot<SquadronCursorSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
-			public object CombatStrength;
+			public Cyrotor.FixedPoint CombatStrength;
 
 			public int EmpireIndex;
 
@@ -26,7 +26,7 @@ namespace Cyrotor.Mercury.Interop
 			return default(int);
 		}
 
-			public object MovementRatio;
+			public Cyrotor.FixedPoint MovementRatio;
 
 			public int NumberOfUnits;
 
@@ -40,7 +40,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.Mercury.Simulation.SquadronState[] UnitState;
 
-			public object Upkeep;
+			public Cyrotor.FixedPoint Upkeep;
 
 		}
 

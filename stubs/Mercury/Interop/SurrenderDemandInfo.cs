@@ -6,17 +6,17 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct SurrenderDemandInfo
 	{
-		public object DemandGain;
+		public Cyrotor.Mercury.Interop.DemandGain DemandGain;
 
-		public object DemandGainType;
+		public Cyrotor.Mercury.Interop.DemandGainType DemandGainType;
 
 		public int DemandIndex;
 
 		public bool Included;
 
-		public Cyrotor.Mercury.FixedPoint NumberOfGrievances;
+		public Cyrotor.FixedPoint NumberOfGrievances;
 
-		public Cyrotor.Mercury.FixedPoint WarCostPerGrievance;
+		public Cyrotor.FixedPoint WarCostPerGrievance;
 
 	}
 }

@@ -6,13 +6,13 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct UnlockInfo
 	{
-		public Cyrotor.Mercury.FixedPoint Amount;
+		public Cyrotor.FixedPoint Amount;
 
 		public Cyrotor.Mercury.Data.Simulation.UnlockCategory UnlockCategory;
 
 		public Cyrotor.StaticString UnlockElementName;
 
-		public object UnlockType;
+		public Cyrotor.Mercury.Data.Simulation.UnlockTypes UnlockType;
 
 	}
 }

@@ -6,12 +6,8 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class ZoneOfControlSnapshot : Snapshot<ZoneOfControlSnapshot.Data>
 	{
-		public partial class Data
+		public partial class Data : Snapshot.Data
 		{
-			public Cyrotor.Mercury.Interop.ZoneOfControlTileInfo[] BattleMap;
-
-			public Cyrotor.Mercury.Interop.ZoneOfControlTileInfo[] WorldMap;
-
 		}
 	}
 }

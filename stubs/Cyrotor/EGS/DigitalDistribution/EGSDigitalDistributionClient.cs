@@ -1,4 +1,5 @@
 // Stand-in for the second store's digital distribution client; the store client is not running here: nothing is owned, a purchase opens nothing and is never paid, its overlay never shows.
+using System.Collections;
 using Cyrotor.Framework;
 using Cyrotor.Framework.DigitalDistribution;
 
@@ -19,7 +20,32 @@ namespace Cyrotor.EGS.DigitalDistribution
 			return DigitalPlatform.EGS;
 		}
 
-		public void OpenPurchaseOverlay(DownloadableContentIdentifier downloadableContentIdentifier)
+		protected override IEnumerator DoBindServices()
+		{
+			yield return base.DoBindServices();
+			Services.AddService<IDigitalDistributionService>(this);
+			Services.AddService<IDownloadableContentService>(this);
+		}
+
+		public bool IsInstalled(int number)
+		{
+			return false;
+		}
+
+		public bool IsSubscribed(DownloadableContentIdentifier identifier)
+		{
+			return false;
+		}
+
+		public void AddAccessibility(DownloadableContentIdentifier identifier, DownloadableContentAccessibility accessibility)
+		{
+		}
+
+		public void RemoveAccessibility(DownloadableContentIdentifier identifier, DownloadableContentAccessibility accessibility)
+		{
+		}
+
+		public void OpenPurchaseOverlay(DownloadableContentIdentifier identifier)
 		{
 		}
 	}

@@ -16,11 +16,27 @@ namespace Cyrotor.Framework.Input
 
 		public int Value { get; }
 
+		public uint UID
+		{
+			get
+			{
+				return (uint)this.Value;
+			}
+		}
+
 		public bool IsValid
 		{
 			get
 			{
 				return this.Value != 0;
+			}
+		}
+
+		public void Unsubscribe()
+		{
+			if (this.Value != 0)
+			{
+				Services.GetService<IActionMappingService>()?.Unsubscribe(this);
 			}
 		}
 

@@ -15,6 +15,14 @@ namespace Cyrotor.Framework.Networking
 			}
 		}
 
+		public short ID
+		{
+			get
+			{
+				return this.MessageType;
+			}
+		}
+
 		public NetworkIdentifier Sender { get; set; }
 
 		public void Serialize(BinaryMemoryStream writer)
@@ -58,5 +66,13 @@ namespace Cyrotor.Framework.Networking
 		public NetworkIdentifier NetworkIdentifier { get; }
 
 		public string Reason { get; }
+
+		public string ConnectionError
+		{
+			get
+			{
+				return this.Reason;
+			}
+		}
 	}
 }

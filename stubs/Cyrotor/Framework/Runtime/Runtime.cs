@@ -26,11 +26,11 @@ namespace Cyrotor.Framework.Runtime
 
 		public string HashKey { get; private set; }
 
-		public IEnumerable<RuntimeModule> RuntimeModules
+		public System.Collections.ObjectModel.ReadOnlyCollection<RuntimeModule> RuntimeModules
 		{
 			get
 			{
-				return this.runtimeModules;
+				return this.runtimeModules.AsReadOnly();
 			}
 		}
 
@@ -49,6 +49,23 @@ namespace Cyrotor.Framework.Runtime
 				return false;
 			}
 			message = name;
+			return true;
+		}
+
+		public static bool CheckRuntimeConfiguration(RuntimeModuleConfiguration[] configuration, out string message)
+		{
+			if (configuration != null)
+			{
+				foreach (RuntimeModuleConfiguration moduleConfiguration in configuration)
+				{
+					if (moduleConfiguration == null || !Runtime.CheckRuntimeModuleName(moduleConfiguration.RuntimeModuleName, out message, out string replacement))
+					{
+						message = "Invalid runtime configuration.";
+						return false;
+					}
+				}
+			}
+			message = string.Empty;
 			return true;
 		}
 

@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Scenario
 {
-	public class GameScenarioDefinition : DatatableElement
+	public class GameScenarioDefinition : OdinDatatableElement
 	{
 		public enum IntroVideoRestrictions
 		{
@@ -39,7 +39,7 @@ namespace Cyrotor.Mercury.Data.Scenario
 		public dynamic TerrainGuid;
 		public dynamic TutorialSettings;
 		public dynamic WorldDeedSettings;
-		public dynamic WorldWrap;
+		public bool WorldWrap;
 		public string name;
 	}
 }

@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class PatronageDefinition : DatatableElement
+	public class PatronageDefinition : OdinDatatableElement
 	{
 		public enum PatronizeCurrency
 		{
@@ -13,6 +13,6 @@ namespace Cyrotor.Mercury.Data.Simulation
 		}
 
 		public dynamic MaximumPatronGauge;
-		public dynamic OrderedPatronageLevels;
+		public Cyrotor.Mercury.Data.Simulation.MinorPatronageGaugeLevel[] OrderedPatronageLevels;
 	}
 }

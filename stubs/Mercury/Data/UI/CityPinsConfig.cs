@@ -1,12 +1,14 @@
 // Stand-in for the game's data CityPinsConfig.
 namespace Cyrotor.Mercury.Data.UI
 {
-	public class CityPinsConfig
+	public class CityPinsConfig : PinsConfig
 	{
 		[System.Flags]
 		public enum Flags
 		{
 			None = 0,
 		}
+
+		public Cyrotor.Mercury.Data.UI.CityPinsConfig.Flags ConfigFlags;
 	}
 }

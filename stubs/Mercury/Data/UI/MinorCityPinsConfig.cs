@@ -1,12 +1,14 @@
 // Stand-in for the game's data MinorCityPinsConfig.
 namespace Cyrotor.Mercury.Data.UI
 {
-	public class MinorCityPinsConfig
+	public class MinorCityPinsConfig : PinsConfig
 	{
 		[System.Flags]
 		public enum Flags
 		{
 			None = 0,
 		}
+
+		public Cyrotor.Mercury.Data.UI.MinorCityPinsConfig.Flags ConfigFlags;
 	}
 }

@@ -1,12 +1,14 @@
 // Stand-in for the game's data SquadronPinsConfig.
 namespace Cyrotor.Mercury.Data.UI
 {
-	public class SquadronPinsConfig
+	public class SquadronPinsConfig : PinsConfig
 	{
 		[System.Flags]
 		public enum Flags
 		{
 			None = 0,
 		}
+
+		public Cyrotor.Mercury.Data.UI.SquadronPinsConfig.Flags ConfigFlags;
 	}
 }
