@@ -12,9 +12,23 @@ namespace Cyrotor.Mercury.Terrain
 			public static readonly int UseProceduralHexagonSculptingChains = UnityEngine.Shader.PropertyToID("UseProceduralHexagonSculptingChains");
 		}
 
-		public int ConstHexBufferWidth;
+		protected uint constHexBufferWidth;
+
+		protected uint constHexBufferHeight;
+
+		protected int revisionIndex;
+
+		protected ConstHexBufferComputeShaderSettings computeShaderSettingsLoaded = new ConstHexBufferComputeShaderSettings();
+
+		public uint ConstHexBufferWidth => this.constHexBufferWidth;
+
+		public uint ConstHexBufferHeight => this.constHexBufferHeight;
+
 		public bool UseMapCycling { get; set; }
-		public int RevisionIndex { get; set; }
+
+		public int RevisionIndex => this.revisionIndex;
+
+		public int LakeTerrainTypeIndex { get; set; } = -1;
 
 
 		public void ApplyVisibilityBuffer()
