@@ -23,5 +23,11 @@ namespace Cyrotor.Mercury.Terrain
 		IWorldMapTerritoryProvider WorldMapTerritoryProvider { get; }
 
 		IWorldMapEntitiesProvider WorldMapEntitiesProvider { get; }
+		IWorldMapRoadProvider WorldMapRoadProvider { get; }
+		IWorldMapRiverProvider WorldMapRiverProvider { get; }
+		IWorldMapVisibilityProvider WorldMapVisibilityProvider { get; }
+		IWorldMapNaturalWonderProvider WorldMapNaturalWonderProvider { get; }
+		IWorldMapMatchingSeedProvider WorldMapMatchingSeedProvider { get; }
+		IWorldMapLandmarkProvider WorldMapLandmarkProvider { get; }
 	}
 }
