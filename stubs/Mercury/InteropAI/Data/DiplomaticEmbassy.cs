@@ -4,5 +4,6 @@ namespace Cyrotor.Mercury.Interop.AI.Data
 	public class DiplomaticEmbassy
 	{
 		public bool IsWar;
+		public bool IsComplicated;
 	}
 }
