@@ -4,6 +4,9 @@ namespace Cyrotor.Mercury.Interop.AI.Data
 	public class DiplomaticEmbassy
 	{
 		public bool IsWar;
+
+		public dynamic CurrentState;
+
 		public bool IsComplicated;
 	}
 }

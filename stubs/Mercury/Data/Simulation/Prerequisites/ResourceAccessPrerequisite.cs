@@ -1,0 +1,10 @@
+// Stand-in for the game's data ResourceAccessPrerequisite.
+namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
+{
+	public struct ResourceAccessPrerequisite
+	{
+		public dynamic ConstantType;
+		public dynamic ConstantValue;
+		public Cyrotor.Mercury.Data.Simulation.ResourceType Resource;
+	}
+}

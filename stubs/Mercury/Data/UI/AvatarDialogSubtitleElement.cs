@@ -1,9 +1,0 @@
-// Stand-in for the game's data AvatarDialogSubtitleElement.
-using Cyrotor.Framework;
-
-namespace Cyrotor.Mercury.Data.UI
-{
-	public class AvatarDialogSubtitleElement : OdinDatatableElement
-	{
-	}
-}
