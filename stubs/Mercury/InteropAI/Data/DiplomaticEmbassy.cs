@@ -6,6 +6,7 @@ namespace Cyrotor.Mercury.Interop.AI.Data
 		public bool IsWar;
 
 		public dynamic CurrentState;
+
 		public bool IsComplicated;
 	}
 }
