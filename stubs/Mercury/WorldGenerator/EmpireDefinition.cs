@@ -1,12 +1,9 @@
-// Stand-in for the game's world generator empire entry.
-using Cyrotor;
-
+// Stand-in for the world generator's description of an empire to place.
 namespace Cyrotor.Mercury.WorldGenerator
 {
 	public class EmpireDefinition
 	{
 		public int Id;
-
-		public StaticString Name;
+		public string Name;
 	}
 }
