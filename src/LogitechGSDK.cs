@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Threading;
 using Cyrotor;
 using Cyrotor.Framework;
@@ -872,4 +873,159 @@ namespace Cyrotor.Mercury
 			MonoBehaviour.Instance?.Set(keyboardEffect);
 		}
 	}
+}
+
+/// <summary>
+/// Entry points of the keyboard vendor's lighting library (a Windows-only native DLL). Only the
+/// static front end above calls them, and only in builds that define LOGITECH.
+/// </summary>
+public static class LogitechGSDK
+{
+	private const string DllName = "LogitechLedEnginesWrapper";
+	/// <summary>
+	/// Device kinds that zone lighting addresses.
+	/// </summary>
+	public enum DeviceType
+	{
+		Keyboard = 0x0,
+	}
+	/// <summary>
+	/// Keys named by their keyboard scan code; extended keys add 0x100.
+	/// </summary>
+	public enum keyboardNames
+	{
+		ESC = 0x01,
+		F1 = 0x3b,
+		F2 = 0x3c,
+		F3 = 0x3d,
+		F4 = 0x3e,
+		F5 = 0x3f,
+		F6 = 0x40,
+		F7 = 0x41,
+		F8 = 0x42,
+		F9 = 0x43,
+		F10 = 0x44,
+		F11 = 0x57,
+		F12 = 0x58,
+		PRINT_SCREEN = 0x137,
+		SCROLL_LOCK = 0x46,
+		PAUSE_BREAK = 0x145,
+		TILDE = 0x29,
+		ONE = 0x02,
+		TWO = 0x03,
+		THREE = 0x04,
+		FOUR = 0x05,
+		FIVE = 0x06,
+		SIX = 0x07,
+		SEVEN = 0x08,
+		EIGHT = 0x09,
+		NINE = 0x0a,
+		ZERO = 0x0b,
+		MINUS = 0x0c,
+		EQUALS = 0x0d,
+		BACKSPACE = 0x0e,
+		INSERT = 0x152,
+		HOME = 0x147,
+		PAGE_UP = 0x149,
+		NUM_LOCK = 0x45,
+		NUM_SLASH = 0x135,
+		NUM_ASTERISK = 0x37,
+		NUM_MINUS = 0x4a,
+		TAB = 0x0f,
+		Q = 0x10,
+		W = 0x11,
+		E = 0x12,
+		R = 0x13,
+		T = 0x14,
+		Y = 0x15,
+		U = 0x16,
+		I = 0x17,
+		O = 0x18,
+		P = 0x19,
+		OPEN_BRACKET = 0x1a,
+		CLOSE_BRACKET = 0x1b,
+		BACKSLASH = 0x2b,
+		KEYBOARD_DELETE = 0x153,
+		END = 0x14f,
+		PAGE_DOWN = 0x151,
+		NUM_SEVEN = 0x47,
+		NUM_EIGHT = 0x48,
+		NUM_NINE = 0x49,
+		NUM_PLUS = 0x4e,
+		CAPS_LOCK = 0x3a,
+		A = 0x1e,
+		S = 0x1f,
+		D = 0x20,
+		F = 0x21,
+		G = 0x22,
+		H = 0x23,
+		J = 0x24,
+		K = 0x25,
+		L = 0x26,
+		SEMICOLON = 0x27,
+		APOSTROPHE = 0x28,
+		ENTER = 0x1c,
+		NUM_FOUR = 0x4b,
+		NUM_FIVE = 0x4c,
+		NUM_SIX = 0x4d,
+		LEFT_SHIFT = 0x2a,
+		Z = 0x2c,
+		X = 0x2d,
+		C = 0x2e,
+		V = 0x2f,
+		B = 0x30,
+		N = 0x31,
+		M = 0x32,
+		COMMA = 0x33,
+		PERIOD = 0x34,
+		FORWARD_SLASH = 0x35,
+		RIGHT_SHIFT = 0x36,
+		ARROW_UP = 0x148,
+		NUM_ONE = 0x4f,
+		NUM_TWO = 0x50,
+		NUM_THREE = 0x51,
+		NUM_ENTER = 0x11c,
+		LEFT_CONTROL = 0x1d,
+		LEFT_WINDOWS = 0x15b,
+		LEFT_ALT = 0x38,
+		SPACE = 0x39,
+		RIGHT_ALT = 0x138,
+		RIGHT_WINDOWS = 0x15c,
+		RIGHT_CONTROL = 0x11d,
+		ARROW_LEFT = 0x14b,
+		ARROW_DOWN = 0x150,
+		ARROW_RIGHT = 0x14d,
+		NUM_ZERO = 0x52,
+		NUM_PERIOD = 0x53,
+	}
+	/// <summary>
+	/// Starts the lighting library; false when no device or library answers.
+	/// </summary>
+	[DllImport(DllName, CallingConvention = CallingConvention.Cdecl)]
+	public static extern bool LogiLedInit();
+	/// <summary>
+	/// Reads the library's version.
+	/// </summary>
+	[DllImport(DllName, CallingConvention = CallingConvention.Cdecl)]
+	public static extern bool LogiLedGetSdkVersion(ref int majorNum, ref int minorNum, ref int buildNum);
+	/// <summary>
+	/// Chooses which kind of device (flags: 2 zoned colour, 4 per-key colour) the next calls light.
+	/// </summary>
+	[DllImport(DllName, CallingConvention = CallingConvention.Cdecl)]
+	public static extern bool LogiLedSetTargetDevice(int targetDevice);
+	/// <summary>
+	/// Lights one zone of a device with percentages (0..100) per channel.
+	/// </summary>
+	[DllImport(DllName, CallingConvention = CallingConvention.Cdecl)]
+	public static extern bool LogiLedSetLightingForTargetZone(DeviceType deviceType, int zone, int redPercentage, int greenPercentage, int bluePercentage);
+	/// <summary>
+	/// Lights every key from a bitmap of 4 bytes (B, G, R, A) a key.
+	/// </summary>
+	[DllImport(DllName, CallingConvention = CallingConvention.Cdecl)]
+	public static extern bool LogiLedSetLightingFromBitmap(byte[] bitmap);
+	/// <summary>
+	/// Stops the lighting library.
+	/// </summary>
+	[DllImport(DllName, CallingConvention = CallingConvention.Cdecl)]
+	public static extern void LogiLedShutdown();
 }

@@ -5,7 +5,7 @@ namespace Cyrotor.Mercury.Audio
 	using Mercury.Simulation;
 	using System;
 	using UnityEngine;
-	using AI.Heuristics;
+	using Cyrotor.AI.Heuristics;
 	using Mercury.Terrain;
 	/// <summary>
 	/// Scoring helpers shared by the audio scale masters; scores are kept within 0..1, from

@@ -3,7 +3,7 @@ namespace Cyrotor.Mercury.Audio
 	using Interop;
 	using Mercury.Presentation;
 	using Simulation;
-	using AI.Heuristics;
+	using Cyrotor.AI.Heuristics;
 	using UnityEngine;
 	using UnityEngine.Scripting;
 	

@@ -1293,7 +1293,7 @@ namespace Cyrotor.Mercury.Audio
 
 		[HeaderAttribute("Graphics Settings")]
 		[SerializeField]
-		[RenderContext.RenderContextAttribute]
+		[Cyrotor.Graphics.RenderContext.RenderContextAttribute]
 		private int renderContext;
 
 		[HeaderAttribute("Performance Settings")]

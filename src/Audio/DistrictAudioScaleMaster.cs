@@ -1,7 +1,7 @@
 namespace Cyrotor.Mercury.Audio
 {
     using Mercury.Presentation;
-    using AI.Heuristics;
+    using Cyrotor.AI.Heuristics;
     using UnityEngine;
     using UnityEngine.Scripting;
 
@@ -35,7 +35,7 @@ namespace Cyrotor.Mercury.Audio
                 ref var settlementInfo = ref settlementInfoReadOnlyArray.Data[i];
 
                 isCapital = settlementInfo.IsCapital;
-                population = settlementInfo.Population;
+                population = (int)settlementInfo.Population;
                 districtsCount = settlementInfo.ExtensionDistrictsCount;
 
                 found = true;

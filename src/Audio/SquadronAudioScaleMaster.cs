@@ -1,7 +1,7 @@
 namespace Cyrotor.Mercury.Audio
 {
 	using Mercury.Presentation;
-	using AI.Heuristics;
+	using Cyrotor.AI.Heuristics;
 	using UnityEngine;
 	using UnityEngine.Scripting;
 	

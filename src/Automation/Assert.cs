@@ -12,7 +12,6 @@ using Cyrotor.UI.Maps;
 using Cyrotor.UI.Success;
 using Cyrotor.UI.Text;
 using Cyrotor.Framework;
-using Cyrotor.Mercury.Simulation.Performance;
 using Cyrotor.Mercury.UI;
 
 using AssertionApi = Cyrotor.Framework.Automation.Assert;

@@ -9,6 +9,7 @@ using AssertionApi = Cyrotor.Framework.Automation.Assert;
 
 namespace Cyrotor.Mercury.Automation
 {
+    using Session = Cyrotor.Framework.Automation.Session;
     /// <summary>
     /// Loads every automation save in turn, passes turns, and returns to the main menu.
     /// </summary>

@@ -5,6 +5,7 @@ using UnityEngine;
 
 namespace Cyrotor.Mercury.Automation
 {
+    using Session = Cyrotor.Framework.Automation.Session;
     [CreateAssetMenu(menuName = "Mercury/Production/AutomationTest/LoadAllScenarios", fileName = "LoadAllScenarios")]
     public class AutomationAssetLoadAllScenarios : AutomationAssetTest
     {

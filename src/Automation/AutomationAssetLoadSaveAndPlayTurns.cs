@@ -8,6 +8,7 @@ using AssertionApi = Cyrotor.Framework.Automation.Assert;
 
 namespace Cyrotor.Mercury.Automation
 {
+    using Session = Cyrotor.Framework.Automation.Session;
     [CreateAssetMenu(menuName = "Mercury/Production/AutomationTest/LoadSaveAndPlayTurns", fileName = "LoadSaveAndPlayTurns")]
     public class AutomationAssetLoadSaveAndPlayTurns : AutomationAssetTest
     {

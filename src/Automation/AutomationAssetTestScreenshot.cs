@@ -40,7 +40,7 @@ namespace Cyrotor.Mercury.Automation
             }
 
             //create path if required.
-            var directory = Path.GetDirectoryName(path);
+            var directory = System.IO.Path.GetDirectoryName(path);
             // CaptureScreenshot does not create missing folders.
             if (!Directory.Exists(directory))
             {

@@ -8,7 +8,6 @@ using Cyrotor;
 using Cyrotor.Framework;
 using Cyrotor.Framework.Automation;
 using static Cyrotor.Framework.Automation.Session;
-using Cyrotor.Framework.Http;
 using Cyrotor.Framework.Localization;
 using Cyrotor.Framework.Matchmaking;
 using Cyrotor.Framework.Networking;
@@ -30,6 +29,7 @@ using static Cyrotor.Mercury.Interop.Snapshots;
 
 namespace Cyrotor.Mercury.Automation
 {
+    using Session = Cyrotor.Framework.Automation.Session;
     static class Operations
     {
         public static string GameSessionID;
@@ -123,7 +123,7 @@ namespace Cyrotor.Mercury.Automation
             const string TURN = "{turn}";
             const string ELAPSED_TIME = "{elapsedTime}";
             var path = pathFormat;
-            var saveFolder = Path.Combine(SessionConfiguration.OutputFolder, "Screenshots");
+            var saveFolder = Path.Combine(Session.SessionConfiguration.OutputFolder, "Screenshots");
             if (!Directory.Exists(saveFolder))
             {
                 Directory.CreateDirectory(saveFolder);
@@ -535,7 +535,7 @@ namespace Cyrotor.Mercury.Automation
                 }
 
                 var reportName = string.Format("pass_turn_timeout_report_{0}.txt", Time.realtimeSinceStartup);
-                File.WriteAllText(Path.Combine(SessionConfiguration != null ? SessionConfiguration.OutputFolder : Cyrotor.Framework.Application.TempDirectory, reportName), sb.ToString());
+                File.WriteAllText(Path.Combine(Session.SessionConfiguration != null ? Session.SessionConfiguration.OutputFolder : Cyrotor.Framework.Application.TempDirectory, reportName), sb.ToString());
             }
 
             private static string WaitingForSandboxTurnMainState()

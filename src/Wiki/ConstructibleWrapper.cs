@@ -13,7 +13,6 @@ using Cyrotor.Mercury.Simulation;
 using static Cyrotor.Mercury.UI.Utils;
 using Cyrotor.Mercury.Wiki.Helpers;
 using Cyrotor.UI;
-using Cyrotor.Unity.Framework;
 using System.Text;
 using System.Linq;
 

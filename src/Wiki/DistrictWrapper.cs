@@ -10,7 +10,6 @@ using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI;
 using Cyrotor.Mercury.UI.Tooltips;
 using static Cyrotor.Mercury.UI.Utils;
-using Cyrotor.Unity.UI;
 using UnityEngine;
 using Cyrotor.Mercury.Wiki.Helpers;
 using Cyrotor.Framework;
@@ -21,12 +20,9 @@ using Cyrotor.Mercury;
 using Cyrotor.Mercury.Data.CharacterProperties;
 using Cyrotor.Mercury.Terrain;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Unity.Framework;
-using Cyrotor.Unity.Sound;
 using Cyrotor;
 using System.Linq;
 using Cyrotor.Framework.Sound;
-using Cyrotor.Unity.Text;
 using Cyrotor.Graphics.Text;
 
 namespace Cyrotor.Mercury.Wiki

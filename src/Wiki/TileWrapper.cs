@@ -17,7 +17,7 @@ namespace Cyrotor.Mercury.Wiki
 		{
 			base.SetContract(tile);
 
-			if (UIMappersHelper.TryGetValue(tile.Name, out var value) && value is TerrainTypeUIMapper terrainTypeUIMapper)
+			if (UIMappersHelper.TryGetValue(tile.Name, out UIMapper value) && value is TerrainTypeUIMapper terrainTypeUIMapper)
 			{
 				Characteristics.Add("BattleRule_Tile", UIMappersHelper.SaveTranslationValue(terrainTypeUIMapper.BattleSpecialRuleTitle));
 				Characteristics.Add("BattleRule_Description", UIMappersHelper.SaveTranslationValue(terrainTypeUIMapper.BattleSpecialRuleDescription));

@@ -102,6 +102,42 @@ namespace Cyrotor.Mercury.Wiki{
 		}
 
 		/// <summary>
+		/// Builds one contract for every element of the DatabaseType database that is a FamilyType.
+		/// Ignored contracts are dropped; invalid ones are not returned and their titles go into
+		/// contractToDelete, so that a stale wiki entry is removed.
+		/// </summary>
+		public static List<ContractWrapper<FamilyType>> ExtractContract<DatabaseType, FamilyType, ContractType>(out List<string> contractToDelete)
+			where DatabaseType : IDatatableElement
+			where FamilyType : IDatatableElement
+			where ContractType : ContractWrapper<FamilyType>, new()
+		{
+			var contractList = new List<ContractWrapper<FamilyType>>();
+			contractToDelete = new List<string>();
+			// The database accessor wants a class type argument, which this method's callers do not
+			// promise, so it is bound at run time.
+			var getDatabase = typeof(Databases).GetMethod(nameof(Databases.GetDatabase), new Type[] { typeof(bool) }).MakeGenericMethod(typeof(DatabaseType));
+			var database = getDatabase.Invoke(null, new object[] { false }) as System.Collections.IEnumerable;
+			if (database == null)
+				return contractList;
+
+			foreach (var element in database) {
+				if (!(element is FamilyType familyElement))
+					continue;
+				var contract = new ContractType();
+				contract.SetContract(familyElement);
+				if (contract.Ignore)
+					continue;
+				if (contract.IsValid) {
+					contractList.Add(contract);
+				} else {
+					contractToDelete.Add(contract.Title);
+				}
+			}
+			Diagnostics.Log($"[WIKI] {typeof(ContractType).Name}: {contractList.Count} contracts, {contractToDelete.Count} to delete.");
+			return contractList;
+		}
+
+		/// <summary>
 		/// Sends one POST per contract and in order. Only a 200 response counts as sent, so even
 		/// another 2xx code puts the contract into ErrorDump.json.
 		/// </summary>
