@@ -1,7 +1,4 @@
-using Cyrotor.Mercury.Codex;
 using Cyrotor.Mercury.Data.AI;
-using Cyrotor.Mercury.Data.Contract;
-using Cyrotor.Mercury.Data.DLC;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Data.Simulation.Prerequisites;
 using Cyrotor.Mercury.Data.World;
@@ -13,16 +10,13 @@ using static Cyrotor.Mercury.UI.Utils;
 using UnityEngine;
 using Cyrotor.Mercury.Wiki.Helpers;
 using Cyrotor.Framework;
-using Cyrotor.Mercury.Sound;
 using Cyrotor.Mercury.Data.UI;
 using Cyrotor.Mercury.Animation;
 using Cyrotor.Mercury;
-using Cyrotor.Mercury.Data.CharacterProperties;
 using Cyrotor.Mercury.Terrain;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor;
 using System.Linq;
-using Cyrotor.Framework.Sound;
 using Cyrotor.Graphics.Text;
 
 namespace Cyrotor.Mercury.Wiki

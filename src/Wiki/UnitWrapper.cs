@@ -85,7 +85,7 @@ namespace Cyrotor.Mercury.Wiki
       //others lasts
       SetUnitTreeCharacteristics(unit);
       // Runs last so descriptor values are added after every characteristic set above.
-      DescriptorHelper.Evaluate(unit as IDatatableElement, this.Characteristics);
+      DescriptorHelper.Evaluate(unit, this.Characteristics);
     }
 
     private void SetUnitTreeCharacteristics(UnitDefinition unit)

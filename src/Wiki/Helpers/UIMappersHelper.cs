@@ -57,6 +57,20 @@ namespace Cyrotor.Mercury.Wiki.Helpers
         }
 
         /// <summary>
+        /// Same lazy lookup in the cost-modifier target mappers; a missing key gives false with a
+        /// null mapper.
+        /// </summary>
+        public static bool TryGetValue(StaticString key, out CostModifierTargetMapper costModifierTargetMapper)
+        {
+            if (costModifierTargetMappersDatabase == null)
+            {
+                costModifierTargetMappersDatabase = Databases.GetDatabase<CostModifierTargetMapper>();
+            }
+            costModifierTargetMapper = costModifierTargetMappersDatabase.GetValue(key, null);
+            return costModifierTargetMapper != null;
+        }
+
+        /// <summary>
         /// When no mapper exists, the outputs fall back to "Title" or "Description" plus the name,
         /// and false is returned. When a mapper exists, the outputs hold the saved loc keys, not
         /// the translated text.
