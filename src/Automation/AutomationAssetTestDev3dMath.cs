@@ -1,6 +1,5 @@
 namespace Cyrotor.Mercury.Automation
 {
-    using Cyrotor.Mercury.Terrain.Extensions;
     using System.Collections;
     using UnityEngine;
 

@@ -6,7 +6,6 @@ namespace Cyrotor.Mercury.Automation
     using Cyrotor.Mercury.Options;
     using Cyrotor.Mercury.WorldGenerator;
     using Cyrotor.Mercury.WorldGenerator.Generator;
-    using Cyrotor.Mercury.WorldGenerator.Generator.World;
     using System;
     using System.Collections;
     using System.Diagnostics;
