@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.World
 {
-	public class PresentationPawnAbstractDefinition : DatatableElement
+	public class PresentationPawnAbstractDefinition : OdinDatatableElement, Cyrotor.Mercury.Data.Presentation.ICharacterPalette
 	{
 		public Cyrotor.Mercury.Data.PawnAnimationCapabilityProfileType AnimationCapabilityProfile;
 		public dynamic AnimatorOverrideController;
@@ -27,5 +27,19 @@ namespace Cyrotor.Mercury.Data.World
 		{
 			return default;
 		}
+
+		public bool Loaded { get; set; }
+
+		public UnityEngine.Vector2Int PixelIndex { get; set; }
+
+		public void AddToMaterialPropertyBlock(UnityEngine.MaterialPropertyBlock materialPropertyBlock)
+		{
+		}
+
+		public void UnsetMaterialPropertyBlock(UnityEngine.MaterialPropertyBlock materialPropertyBlock)
+		{
+		}
+
+		public bool IndividualIdleAltAnimation;
 	}
 }

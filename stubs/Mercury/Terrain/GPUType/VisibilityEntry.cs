@@ -3,9 +3,11 @@ namespace Cyrotor.Mercury.Terrain.GPUType
 {
 	public struct VisibilityEntry
 	{
-		public static Cyrotor.Mercury.Terrain.GPUType.VisibilityEntry DefaultValue()
+		public uint VisibilityMask;
+
+		public static VisibilityEntry DefaultValue()
 		{
-			return default;
+			return default(VisibilityEntry);
 		}
 	}
 }

@@ -1,0 +1,25 @@
+// Stand-in for the game's data EraStarDefinition.
+using Cyrotor.Framework;
+
+namespace Cyrotor.Mercury.Data.Simulation
+{
+	public class EraStarDefinition : OdinDatatableElement
+	{
+		public struct Level
+		{
+			public bool UseCustomDelta;
+
+			public int CustomDelta;
+		}
+
+		public dynamic BaseRpnDefinitionReference;
+		public bool IsObsolete;
+		public Level[] Levels;
+		public dynamic MaxFameReward;
+
+		public Cyrotor.Framework.IDatatableElement DeedDefinition;
+		public dynamic EraPrerequisite;
+		public dynamic GameplayOrientation;
+		public dynamic GameplayOrientationFactor;
+	}
+}

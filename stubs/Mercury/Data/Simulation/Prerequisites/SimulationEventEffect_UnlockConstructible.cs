@@ -1,8 +1,0 @@
-// Stand-in for the game's data SimulationEventEffect_UnlockConstructible.
-namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
-{
-	public class SimulationEventEffect_UnlockConstructible
-	{
-		public dynamic ConstructibleReferences;
-	}
-}

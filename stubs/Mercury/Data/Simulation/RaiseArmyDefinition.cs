@@ -1,0 +1,8 @@
+// Stand-in for the game's data RaiseArmyDefinition.
+namespace Cyrotor.Mercury.Data.Simulation
+{
+	public class RaiseArmyDefinition : Cyrotor.Mercury.Data.OdinDatatableElement
+	{
+		public Cyrotor.Framework.DatatableElementReference UnitToBuild;
+	}
+}

@@ -1,0 +1,8 @@
+// Stand-in for the game's data SimulationEventEffect_UnlockConstructible.
+namespace Cyrotor.Mercury.Data.Simulation
+{
+	public class SimulationEventEffect_UnlockConstructible
+	{
+		public dynamic ConstructibleReferences;
+	}
+}

@@ -1,7 +1,0 @@
-// Stand-in for the game's data BattleReportVision.
-namespace Cyrotor.Mercury.Data.Tutorial
-{
-	public struct BattleReportVision
-	{
-	}
-}

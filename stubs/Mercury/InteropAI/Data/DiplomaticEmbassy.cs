@@ -1,0 +1,12 @@
+// Stand-in for the game AI's view of an embassy between two empires.
+namespace Cyrotor.Mercury.Interop.AI.Data
+{
+	public class DiplomaticEmbassy
+	{
+		public bool IsWar;
+
+		public dynamic CurrentState;
+
+		public bool IsComplicated;
+	}
+}
