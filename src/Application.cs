@@ -501,7 +501,7 @@ namespace Cyrotor.Mercury
 				yield return this.LoadUserRegistry().DoWaitForCompletion();
 			}
 
-			var isAutomationRunning = Session.SessionConfiguration != null;
+			var isAutomationRunning = Cyrotor.Framework.Automation.Session.SessionConfiguration != null;
 
 			// Forcing the first-time experience wins over automation, which otherwise marks it as
 			// done.

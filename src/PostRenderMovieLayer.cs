@@ -56,7 +56,7 @@ namespace Cyrotor.Mercury
 			float timeoutInMilliSeconds = timeoutInSeconds * 1000f;
 			while (!MovieController.IsFinishedPlaying)
 			{
-				if (Input.anyKeyDown || (float)stopwatch.ElapsedMilliseconds > timeoutInMilliSeconds)
+				if (UnityEngine.Input.anyKeyDown || (float)stopwatch.ElapsedMilliseconds > timeoutInMilliSeconds)
 				{
 					break;
 				}

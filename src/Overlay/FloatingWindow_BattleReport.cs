@@ -117,7 +117,7 @@ namespace Cyrotor.Mercury.Overlay
             // the later reads of it, which would otherwise be null.
             bool ok = true;
             PresentationBattle presentationBattle = null;
-            if (Presentation.PresentationBattleReportController == null)
+            if (Presentation.Presentation.PresentationBattleReportController == null)
             {
                 GUILayout.Label("PresentationBattleReportController not ready", FloatingWindowManager.Styles.FloatingWindowMonospacedLabelStyle);
                 ok = false;
@@ -125,7 +125,7 @@ namespace Cyrotor.Mercury.Overlay
                 // from a battle that no longer exists is not shown.
                 this.lastDump = null;
             }
-            else if (!Presentation.PresentationBattleReportController.TryGetBattle(battleReport.BattleGuid, out presentationBattle))
+            else if (!Presentation.Presentation.PresentationBattleReportController.TryGetBattle(battleReport.BattleGuid, out presentationBattle))
             {
                 GUILayout.Label("Battle does not exist in the presentation", FloatingWindowManager.Styles.FloatingWindowMonospacedLabelStyle);
                 ok = false;

@@ -49,7 +49,7 @@ namespace Cyrotor.Mercury.Overlay
 			bool cursorInsideWindow = false;
 			if (this.PopupWindows != null)
 			{
-				Vector2 mousePosition = Input.mousePosition;
+				Vector2 mousePosition = UnityEngine.Input.mousePosition;
 				// Input.mousePosition has its origin at the bottom left, while window rectangles
 				// use GUI space with the origin at the top left, so y is flipped. With a screen
 				// height of 1080, a mouse y of 1000 becomes 80.

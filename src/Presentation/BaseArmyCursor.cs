@@ -688,8 +688,8 @@ namespace Cyrotor.Mercury.Presentation
 			// zero or more is read.
 			if (goToActionInfoIndex > 0)
 			{
-				ActionStatus actionStatus = Snapshots.GameSnapshot.PresentationData.ArmyGoToActionInfo[goToActionInfoIndex].ActionStatus;
-				if (actionStatus == ActionStatus.Running)
+				Interop.ActionStatus actionStatus = Snapshots.GameSnapshot.PresentationData.ArmyGoToActionInfo[goToActionInfoIndex].ActionStatus;
+				if (actionStatus == Interop.ActionStatus.Running)
 				{
 					return;
 				}
@@ -982,7 +982,7 @@ namespace Cyrotor.Mercury.Presentation
 
 		private void HandleFinishedGoToActionIFN(ref ArmyGoToActionInfo armyGoToActionInfo)
 		{
-			if (armyGoToActionInfo.ActionStatus != ActionStatus.Finished)
+			if (armyGoToActionInfo.ActionStatus != Interop.ActionStatus.Finished)
 			{
 				return;
 			}
@@ -1547,7 +1547,7 @@ namespace Cyrotor.Mercury.Presentation
 				if (goToActionInfoIndex >= 0)
 				{
 					ref ArmyGoToActionInfo ptr = ref Snapshots.GameSnapshot.PresentationData.ArmyGoToActionInfo.Data[goToActionInfoIndex];
-					if (ptr.ActionType == ArmyGoToActionType.PrepareBattle && ptr.ActionStatus == ActionStatus.Finished)
+					if (ptr.ActionType == ArmyGoToActionType.PrepareBattle && ptr.ActionStatus == Interop.ActionStatus.Finished)
 					{
 						SimulationEntityGUID actionTarget = ptr.ActionTarget;
 						this.ChangeEntity(actionTarget);

@@ -20,6 +20,7 @@ using Cyrotor.Mercury.Sandbox;
 
 namespace Cyrotor.Mercury.Presentation
 {
+	using Input = UnityEngine.Input;
 	public class BattleUnitCursor : BattleReportCursor
 	{
 		public static event Action<PathResultStatus, BattleAttackFailureFlags> FailureFlagsChanged;

@@ -79,7 +79,7 @@ namespace Cyrotor.Mercury.Presentation {
 			// Falls back to a GameObject named "Camera" when there is no main camera.
 			Camera camera = Camera.main ?? GameObject.Find("Camera").GetComponent<Camera>();
 			if (camera != null) {
-				RaycastHit[] array = Physics.RaycastAll(camera.ScreenPointToRay(Input.mousePosition));
+				RaycastHit[] array = UnityEngine.Physics.RaycastAll(camera.ScreenPointToRay(UnityEngine.Input.mousePosition));
 				for (int i = 0; i < array.Length; i++) {
 					RaycastHit raycastHit = array[i];
 					// Only the first hit whose collider has a PresentationPawn parent is used.

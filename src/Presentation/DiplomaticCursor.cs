@@ -179,6 +179,31 @@ namespace Cyrotor.Mercury.Presentation
 				this.isFocusPending = false;
 			}
 		}
+
+		/// <summary>
+		/// Centres the camera on the tile of the selected demand, read from the side (local or
+		/// other) whose empire made it; a demand without a tile leaves the camera where it is.
+		/// </summary>
+		private void FocusSelection()
+		{
+			if (this.Selection.EmpireIndex < 0 || this.Selection.DemandIndex < 0)
+			{
+				return;
+			}
+
+			DiplomaticCursorSnapshot.Data data = Snapshots.DiplomaticCursorSnapshot.PresentationData;
+			ArrayWithFrame<DiplomaticDemandInfo> demandInfo = (this.Selection.EmpireIndex == data.MyEmpireIndex) ? data.RelationDetails.LocalDemandInfo : data.RelationDetails.OtherDemandInfo;
+			if (demandInfo == null || demandInfo.Data == null || this.Selection.DemandIndex >= demandInfo.Data.Length)
+			{
+				return;
+			}
+
+			int tileIndex = GameUtils.Diplomacy.FindDemandTileIndex(ref demandInfo.Data[this.Selection.DemandIndex]);
+			if (tileIndex >= 0)
+			{
+				Presentation.PresentationCameraController.CenterCameraAt(tileIndex);
+			}
+		}
 	}
 
 	public partial class DiplomaticCursor_SelectedGrievance : BaseDiplomaticCursorWithEmpire
@@ -240,6 +265,31 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				this.FocusSelection();
 				this.isFocusPending = false;
+			}
+		}
+
+		/// <summary>
+		/// Centres the camera on the tile of the selected grievance, read from the side (local or
+		/// other) whose empire holds it; a grievance without a tile leaves the camera where it is.
+		/// </summary>
+		private void FocusSelection()
+		{
+			if (this.Selection.EmpireIndex < 0 || this.Selection.GrievanceIndex < 0)
+			{
+				return;
+			}
+
+			DiplomaticCursorSnapshot.Data data = Snapshots.DiplomaticCursorSnapshot.PresentationData;
+			ArrayWithFrame<DiplomaticGrievanceInfo> grievanceInfo = (this.Selection.EmpireIndex == data.MyEmpireIndex) ? data.RelationDetails.LocalGrievanceInfo : data.RelationDetails.OtherGrievanceInfo;
+			if (grievanceInfo == null || grievanceInfo.Data == null || this.Selection.GrievanceIndex >= grievanceInfo.Data.Length)
+			{
+				return;
+			}
+
+			int tileIndex = grievanceInfo.Data[this.Selection.GrievanceIndex].TileIndex;
+			if (tileIndex >= 0)
+			{
+				Presentation.PresentationCameraController.CenterCameraAt(tileIndex);
 			}
 		}
 	}

@@ -113,7 +113,7 @@ namespace Cyrotor.Mercury.Presentation
             {
                 // Regenerated every frame, allocating new arrays each time.
                 this.validTiles = GenerateFeedbacks();
-                Vector2 mousePosition = Input.mousePosition;
+                Vector2 mousePosition = UnityEngine.Input.mousePosition;
                 Cyrotor.Hexagon.OffsetCoords offsetCoords = default(Cyrotor.Hexagon.OffsetCoords);
                 if (this.terrainPickingService.ScreenPositionToHexagonOffsetCoords(mousePosition, ref offsetCoords))
                 {

@@ -121,13 +121,13 @@ namespace Cyrotor.Mercury.Presentation
 
                 // The choreography and world controllers are created only while playing. In edit
                 // mode the pawn is built without them.
-                if (PresentationChoreographyController.Instance == null && UnityEngine.Application.isPlaying)
+                if (Presentation.PresentationChoreographyController == null && UnityEngine.Application.isPlaying)
                 {
                     PresentationChoreographyController newChoreography = Instantiate(choreographyPrefab);
                     holder.StartCoroutine(newChoreography.DoStart());
                 }
 
-                if (worldController == null && PresentationWorldController.Instance == null && UnityEngine.Application.isPlaying)
+                if (worldController == null && Presentation.PresentationWorldController == null && UnityEngine.Application.isPlaying)
                 {
                     worldController = new GameObject("PresentationWorldController").AddComponent<PresentationWorldController>();
                     worldController.MaximumNumberOfColumnsPerPatch = 4;

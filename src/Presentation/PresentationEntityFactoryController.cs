@@ -639,7 +639,7 @@ namespace Cyrotor.Mercury.Presentation
                             if (goToActionIndex >= 0)
                             {
                                 ArmyGoToActionInfo armyGoToActionInfo2 = presentationData.ArmyGoToActionInfo.Data[goToActionIndex];
-                                if (armyGoToActionInfo2.ActionType == ArmyGoToActionType.Attack && armyGoToActionInfo2.ActionStatus == ActionStatus.Active)
+                                if (armyGoToActionInfo2.ActionType == ArmyGoToActionType.Attack && armyGoToActionInfo2.ActionStatus == Interop.ActionStatus.Active)
                                 {
                                     flag4 = true;
                                     actionArmy = armyGoToActionInfo2.ActionArmy;
@@ -650,7 +650,7 @@ namespace Cyrotor.Mercury.Presentation
                             if (ptr.GoToActionIndex >= 0)
                             {
                                 ArmyGoToActionInfo armyGoToActionInfo3 = presentationData.ArmyGoToActionInfo.Data[ptr.GoToActionIndex];
-                                if (armyGoToActionInfo3.ActionType == ArmyGoToActionType.Attack && armyGoToActionInfo3.ActionStatus == ActionStatus.Pending)
+                                if (armyGoToActionInfo3.ActionType == ArmyGoToActionType.Attack && armyGoToActionInfo3.ActionStatus == Interop.ActionStatus.Pending)
                                 {
                                     flag4 = true;
                                     actionArmy = armyGoToActionInfo3.ActionArmy;

@@ -630,7 +630,7 @@ namespace Cyrotor.Mercury.Presentation
                             float attackNormalizedSpeed = PresentationChoreographyController.ComputeSpeedPercentageFromPath(chargeTrajectory, 0.0f);
 
                             // Let the pawn finish its movement and then stop.
-                            var pawnParam = new PresentationPawn.MoveAlongPoints(chargeTrajectory, attackNormalizedSpeed, AttackerBattleUnit.PresentationUnit.PresentationUnitDefinition.CoordinationValues.CoordinateAttackMovement, false, true)
+                            var pawnParam = new PresentationPawn.MoveAlongPoints(chargeTrajectory, attackNormalizedSpeed, AttackerBattleUnit.PresentationUnit.PresentationUnitDefinition.CoordinationValues.CoordinateAttackMovement, false, true, false)
                             {
                                 ForbidDeceleration = true,
                             };

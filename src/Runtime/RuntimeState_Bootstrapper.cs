@@ -130,7 +130,7 @@ namespace Cyrotor.Mercury.Runtime {
                                 Title = "%StateShareStartupGameStateErrorTitle",
                                 Description = "%StateShareStartupGameStateErrorDescription",
                                 Buttons = new MessageBoxButton.Data[] {
-                                    new MessageBoxButton.Data(MessageBox.Choice.Ok)
+                                    new MessageBoxButton.Data(MessageBox.Choice.Ok, null)
                                 }
                             });
                         }

@@ -97,7 +97,7 @@ namespace Cyrotor.Mercury.Runtime
 				}
 				else if (this.runtimeStateParameters[i] is RuntimeStateScenarioParameter)
 				{
-					if (Cyrotor.Framework.Application.CommandLineArguments.OpenDev)
+					if (Cyrotor.Mercury.Application.CommandLineArguments.OpenDev)
 					{
 						return true;
 					}
