@@ -3,10 +3,8 @@
 
 using UnityEngine;
 using Cyrotor;
-using Cyrotor.Lua;
 using Cyrotor.Mercury.Sandbox;
 using Cyrotor.Framework;
-using Cyrotor.Framework.Datacenter;
 using Cyrotor.Framework.Overlay;
 using Cyrotor.Framework.Runtime;
 using Cyrotor.Mercury;

@@ -1,17 +1,8 @@
 using Cyrotor;
-using Cyrotor.ComponentModel;
 using Cyrotor.Graphics;
-using Cyrotor.Mercury.Modifiers;
 using Cyrotor.Mercury.Simulation;
-using Cyrotor.Network;
-using Cyrotor.Mercury.Simulation.Serialization;
-using Cyrotor.Metrics;
-using Cyrotor.Path;
 using Cyrotor.Mercury.Data.Simulation;
-using Cyrotor.Path.Splines;
 using Cyrotor.Framework.Simulation;
-using Cyrotor.Mercury.Landmarks;
-using Cyrotor.Mercury.CollisionModel;
 using UnityEngine;
 
 namespace Cyrotor.Mercury

@@ -6,7 +6,6 @@ using System.Threading;
 using Cyrotor.EGS;
 using Cyrotor.Framework;
 using Cyrotor.Framework.Runtime;
-using Cyrotor.IO.Plugins;
 using Cyrotor.Mercury.WorldGenerator;
 
 namespace Cyrotor.Mercury

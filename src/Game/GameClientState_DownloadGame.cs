@@ -3,7 +3,6 @@ using System.Collections;
 using System.IO;
 using Cyrotor.Framework;
 using Cyrotor.Framework.Networking;
-using Cyrotor.Framework.Networking.Game;
 using Cyrotor.Framework.Session;
 using Cyrotor.Framework.Storage;
 using Cyrotor.Mercury.Session;

@@ -1,7 +1,6 @@
 using System;
 using Cyrotor.Framework;
 using Cyrotor.Framework.Networking;
-using Cyrotor.Framework.Networking.Game;
 using Cyrotor.Framework.Session;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Sandbox;

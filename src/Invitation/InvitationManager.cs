@@ -1,7 +1,6 @@
 using Cyrotor.Framework;
 using Cyrotor.Framework.DigitalDistribution;
 using Cyrotor.Framework.Networking;
-using Cyrotor.Framework.Reporting;
 using Cyrotor.Framework.Runtime;
 using Cyrotor.Framework.Session;
 using Cyrotor.Mercury.Runtime;

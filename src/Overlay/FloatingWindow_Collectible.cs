@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using Cyrotor;
 using Cyrotor.Framework.Overlay;
-using Cyrotor.Interop;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Simulation;

@@ -1,12 +1,8 @@
 using System.Text;
 using UnityEngine;
 using Cyrotor.Framework.Overlay;
-using Cyrotor.Interop;
 using Cyrotor.Mercury.Data;
 using Cyrotor.Mercury.Interop;
-using Cyrotor.Mercury.Interop.AI.Component;
-using Cyrotor.Mercury.Interop.AI.Prey;
-using Cyrotor.Mercury.Interop.AI.Strategic;
 using Cyrotor.Mercury.Sandbox;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI;

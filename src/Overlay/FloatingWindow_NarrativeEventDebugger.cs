@@ -1,10 +1,7 @@
 using Cyrotor.Framework;
 using Cyrotor.Framework.Overlay;
 using Cyrotor.Framework.Runtime;
-using Cyrotor.Framework.Scheduling;
 using Cyrotor.Framework.Session;
-using Cyrotor.Mercury.Interop.MessageHandling.SessionSynchro;
-using Cyrotor.Mercury.Interop.MessageHandling.SessionSynchro.Components;
 using Cyrotor.Mercury.Session;
 using Cyrotor.Mercury.UI;
 using UnityEngine;

@@ -4,10 +4,6 @@ using Cyrotor.Framework.Overlay;
 using Cyrotor.Framework.Session;
 using Cyrotor.Framework;
 using Cyrotor.Framework.Networking;
-using Cyrotor.Framework.Networking.UXPlay;
-using Cyrotor.Framework.Networking.Simulation;
-using Cyrotor.Framework.Meta;
-using Cyrotor.Framework.MetaData;
 using Cyrotor.Framework.Matchmaking;
 
 namespace Cyrotor.Mercury.Overlay

@@ -1,10 +1,7 @@
 using Cyrotor.IO;
 using Cyrotor.Mercury;
-using Cyrotor.Mercury.Data.Player;
-using Cyrotor.Mercury.Data.Trigger;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.UI;
-using Cyrotor.StaticData;
 using System;
 using System.IO;
 using System.Net;

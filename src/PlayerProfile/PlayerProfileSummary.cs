@@ -1,6 +1,5 @@
 using Cyrotor.Mercury.Avatar;
 using Cyrotor.Mercury.Data;
-using Cyrotor.Mercury.Data.Framework;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.IO;
 using Cyrotor.Mercury.Persona;

@@ -6,9 +6,7 @@ namespace Cyrotor.Mercury.Presentation
 	using Cyrotor.Mercury.Data.Simulation;
 	using Cyrotor.Mercury.Interop;
 	using Cyrotor.Mercury.Simulation;
-	using Cyrotor.Mercury.Sound;
 	using Cyrotor.Mercury.Terrain;
-	using Cyrotor.Sound;
 	using Hexagon;
 	using UnityEngine;
 

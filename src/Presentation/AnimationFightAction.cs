@@ -1,16 +1,10 @@
 using Cyrotor;
-using Cyrotor.Camera;
 using Cyrotor.Graphics.Profiling;
 using Cyrotor.Mercury.Audio;
-using Cyrotor.Mercury.Camera;
 using Cyrotor.Mercury.Data.Simulation;
-using Cyrotor.Mercury.Data.Visual;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI;
-using Cyrotor.Mercury.Utils;
-using Cyrotor.Mercury.Xml;
-using Cyrotor.Xml.Serialization;
 using UnityEngine;
 
 namespace Cyrotor.Mercury.Presentation

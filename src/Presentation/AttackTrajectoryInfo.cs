@@ -1,5 +1,4 @@
 using static Cyrotor.Diagnostics;
-using Cyrotor.Diagnostics.TickProfiling;
 using Cyrotor.Hexagon;
 using Cyrotor.Mercury.Data;
 using Cyrotor.Mercury.Data.Simulation;

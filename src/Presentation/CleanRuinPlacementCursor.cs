@@ -4,7 +4,6 @@ using Cyrotor.Hexagon;
 using Cyrotor.Mercury.Fx.HgFx;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Simulation;
-using Cyrotor.Mercury.StrategicView;
 using Cyrotor.Mercury.Terrain;
 using UnityEngine;
 

@@ -4,7 +4,6 @@ using Cyrotor.Mercury.Data.Presentation;
 using Cyrotor.Mercury.Fx.HgFx;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Simulation;
-using Cyrotor.Mercury.Utils;
 using UnityEngine;
 
 namespace Cyrotor.Mercury.Presentation

@@ -8,7 +8,6 @@ namespace Cyrotor.Mercury.Presentation
     using Cyrotor.Mercury.Interop;
     using Cyrotor.Mercury.Sandbox;
     using Cyrotor.Mercury.Simulation;
-    using Cyrotor.Mercury.Utils;
     using System;
     using UnityEngine;
 

@@ -1,14 +1,10 @@
 using System;
 using Cyrotor;
 using Cyrotor.Mercury;
-using Cyrotor.Mercury.Camera;
 using Cyrotor.Mercury.Data;
-using Cyrotor.Mercury.Data.Framework;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Data.UI;
-using Cyrotor.Mercury.Data.Visibility;
 using Cyrotor.Mercury.Interop;
-using Cyrotor.Mercury.Interop.AI.Diplomacy;
 using Cyrotor.Mercury.Sandbox;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI.Helpers;

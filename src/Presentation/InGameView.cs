@@ -6,7 +6,6 @@ using Cyrotor.Framework.Presentation;
 using Cyrotor.Graphics;
 using Cyrotor.Mercury.Audio;
 using Cyrotor.Mercury.Interop;
-using Cyrotor.Mercury.LootLogger;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.UI;
 using Cyrotor.Wwise.Audio;

@@ -2,7 +2,6 @@ using Cyrotor.Framework.Networking;
 using Cyrotor.Framework.Simulation;
 using Cyrotor.Graphics;
 using Cyrotor.Mercury.Data.Simulation;
-using Cyrotor.Pooling;
 using Cyrotor.Mercury.UI;
 using Cyrotor.UI;
 using UnityEngine;

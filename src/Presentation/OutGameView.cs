@@ -1,10 +1,7 @@
 using Cyrotor.Framework;
 using Cyrotor.Framework.Localization;
 using Cyrotor.Framework.Presentation;
-using Cyrotor.Mercury.Interop.WorldGenerator;
-using Cyrotor.Mercury.Localization;
 using Cyrotor.Mercury.Simulation;
-using Cyrotor.Mercury.Simulation.WorldInformation;
 using Cyrotor.Mercury.UI;
 using Cyrotor.Mercury.WorldGenerator;
 using System.Collections;

@@ -4,7 +4,6 @@ namespace Cyrotor.Mercury.Presentation {
     using Cyrotor.Graphics.Extensions;
     using Cyrotor.Graphics.Fx;
     using Cyrotor.Mercury.Fx;
-    using Cyrotor.Mercury.Terrain.Attributes;
     using System;
     using UnityEngine;
 

@@ -2,10 +2,8 @@ namespace Cyrotor.Mercury.Presentation
 {
 	using Cyrotor;
 	using Cyrotor.Mercury.Data;
-	using Cyrotor.Mercury.Data.VisualFx.Action;
 	using Cyrotor.Mercury.Interop;
 	using Cyrotor.Mercury.Simulation;
-	using Cyrotor.Utilities.Maps;
 	using UnityEngine;
 
 	public class PawnActionWaitTurnEndParameters : PresentationChoreographyActionParameters

@@ -4,7 +4,6 @@ namespace Cyrotor.Mercury.Presentation
 {
 	using Cyrotor;
 	using UnityEngine;
-	using Cyrotor.Mercury.Data.VisualFx.Action;
 
 	/// <summary>
 	/// One ranged shot against several pawns, a whole unit or a district position. Sequences chain

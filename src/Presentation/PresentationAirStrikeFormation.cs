@@ -6,7 +6,6 @@ namespace Cyrotor.Mercury.Presentation
 	using Cyrotor.Mercury.Data.World;
 	using Cyrotor.Mercury.Interop;
 	using Cyrotor.Mercury.Simulation;
-	using Cyrotor.Mercury.Sound;
 	using Cyrotor.Mercury.Terrain;
 	using Hexagon;
 	using UnityEngine;

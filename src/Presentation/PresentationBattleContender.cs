@@ -2,7 +2,6 @@ using Cyrotor.Mercury.Game;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Simulation;
-using Cyrotor.Mercury.Sound;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -16,7 +16,6 @@ using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Game;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Simulation;
-using Cyrotor.Mercury.Sound;
 using Cyrotor.Mercury.Terrain;
 using Cyrotor.Mercury.UI;
 using Cyrotor.UI;

@@ -1,6 +1,5 @@
 using Cyrotor;
 using Cyrotor.Mercury;
-using Cyrotor.Mercury.State;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Simulation;

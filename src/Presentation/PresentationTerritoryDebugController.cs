@@ -7,7 +7,6 @@ using Cyrotor.Mercury.Data;
 using Cyrotor.Mercury.Terrain;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.UI;
-using Cyrotor.Mercury.Pathfinding;
 using static Cyrotor.Mercury.UI.Utils;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Graphics.Text;

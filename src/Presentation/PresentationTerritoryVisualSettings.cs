@@ -6,7 +6,6 @@ using Cyrotor.Graphics.Tiles;
 using Cyrotor.Hexagon;
 using Cyrotor.Mercury.Animation;
 using Cyrotor.Mercury.Data;
-using Cyrotor.Mercury.Data.Gameplay;
 using Cyrotor.Mercury.Data.UI;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Runtime;

@@ -6,7 +6,6 @@ using Cyrotor.Framework;
 using Cyrotor.Mercury.Data.Tutorial;
 using Cyrotor.Mercury.Game;
 using Cyrotor.Mercury.Interop;
-using Cyrotor.Mercury.Meta.Religion;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.Tutorial;
 using Cyrotor.Mercury.UI;

@@ -1,20 +1,12 @@
 using Cyrotor.UI;
 using Cyrotor.Mercury.Simulation;
-using Cyrotor.Mercury.Attributes;
-using Cyrotor.Mercury.Simulation.Konstrukts;
-using Cyrotor.Mercury.Data.Declaration;
 using Cyrotor.Hexagon;
 using Cyrotor.Mercury.Data.AI;
 using Cyrotor.Graphics.AssetManagement;
-using Cyrotor.Mercury.Data.Constructible;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Animation;
 using Cyrotor.Mercury.Data;
-using Cyrotor.Mercury.Simulation.AI;
 using Cyrotor.Mercury.Data.Simulation;
-using Cyrotor.Mercury.Data.Entity;
-using Cyrotor.Mercury.Data.Battle;
-using Cyrotor.Mercury.Battle;
 
 namespace Cyrotor.Mercury.Presentation
 {

@@ -1,10 +1,8 @@
-using Cyrotor.Mercury.AI.Brain;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Data.World;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Sandbox;
 using Cyrotor.Mercury.Simulation;
-using Cyrotor.Mercury.StrategicView;
 using Cyrotor.Mercury.Terrain;
 using UnityEngine;
 

@@ -2,7 +2,6 @@ using System;
 using Cyrotor.Graphics;
 using Cyrotor.Hexagon;
 using Cyrotor.Mercury.Terrain;
-using Cyrotor.Mercury.Terrain.Extensions;
 using Cyrotor.Wwise.Audio;
 using Cyrotor.Wwise.Components;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using Cyrotor.Mercury.Data.Interfaces;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI;

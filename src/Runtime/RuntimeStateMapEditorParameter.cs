@@ -1,6 +1,5 @@
 using Cyrotor;
 using Cyrotor.Framework;
-using Cyrotor.Framework.IO;
 
 namespace Cyrotor.Mercury.Runtime {
     /// <summary>

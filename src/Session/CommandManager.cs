@@ -5,7 +5,6 @@ namespace Cyrotor.Mercury.Session
 	using Cyrotor.Framework.Localization;
 	using Cyrotor.Framework.Session;
 	using Cyrotor.Framework.Session.Chat;
-	using Cyrotor.Mercury.Data.Player;
 	using System;
 	using System.Collections;
 	using System.Collections.Generic;

@@ -1,27 +1,18 @@
-using Cyrotor.AI.Requests;
-using Cyrotor.Collections;
 using Cyrotor.Framework;
 using Cyrotor.Framework.Networking;
 using Cyrotor.Framework.Runtime;
 using Cyrotor.Framework.Session;
 using Cyrotor.IO;
-using Cyrotor.IO.Binary;
-using Cyrotor.Incoherence.IO;
 using Cyrotor.Mercury.AI;
 using Cyrotor.Mercury.Avatar;
-using Cyrotor.Mercury.Chat;
-using Cyrotor.Mercury.Data.Gameplay;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Options;
 using Cyrotor.Mercury.Persona;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Simulation;
-using Cyrotor.Mercury.Simulation.AI;
 using Cyrotor.Mercury.UI;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Utilities.Encryption;
-using Cyrotor.Utilities.Networking;
 using UnityEngine;
 
 namespace Cyrotor.Mercury.Session

@@ -1,16 +1,13 @@
-using Cyrotor.Collections;
 using Cyrotor.Framework;
 using Cyrotor.Framework.Networking;
 using Cyrotor.Framework.Presentation;
 using Cyrotor.Framework.Runtime;
 using Cyrotor.Framework.Session;
 using Cyrotor.Framework.Simulation;
-using Cyrotor.Mercury.Data.Gameplay;
 using Cyrotor.Mercury.Runtime;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI;
 using static Cyrotor.Mercury.UI.Utils;
-using Cyrotor.Utilities.Networking;
 using System.Collections;
 using System.Collections.Generic;
 

@@ -1,10 +1,8 @@
-using Cyrotor.Collections;
 using Cyrotor.Framework.Presentation;
 using Cyrotor.Framework.Runtime;
 using Cyrotor.Framework.Session;
 using Cyrotor.Mercury.Audio;
 using Cyrotor.Mercury.AI;
-using Cyrotor.Mercury.Streaming;
 
 namespace Cyrotor.Mercury.Session
 {

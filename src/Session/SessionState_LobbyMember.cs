@@ -1,4 +1,3 @@
-using Cyrotor.Collections;
 using Cyrotor.Framework;
 using Cyrotor.Framework.Networking;
 using Cyrotor.Framework.Presentation;
@@ -6,9 +5,7 @@ using Cyrotor.Framework.Runtime;
 using Cyrotor.Framework.Session;
 using Cyrotor.Framework.Session.Chat;
 using Cyrotor.Mercury.Avatar;
-using Cyrotor.Mercury.Chat;
 using Cyrotor.Mercury.Data;
-using Cyrotor.Mercury.Data.Gameplay;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Options;
 using Cyrotor.Mercury.Runtime;
@@ -16,7 +13,6 @@ using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI;
 using static Cyrotor.Mercury.UI.Utils;
-using Cyrotor.Utilities.Networking;
 
 namespace Cyrotor.Mercury.Session
 {

@@ -16,7 +16,6 @@ using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.DigitalDistribution;
 using Cyrotor.Mercury.Game;
 using Cyrotor.Mercury.Options;
-using Cyrotor.Mercury.Path;
 using Cyrotor.Mercury.Persona;
 using Cyrotor.Mercury.PlayerProfile;
 using Cyrotor.Mercury.StateShare;
