@@ -265,7 +265,7 @@ namespace Cyrotor.Mercury
 			{
 				// When the cloud register is on, saves go to a "Cloud" subfolder of the
 				// framework's save directory, kept apart from local saves.
-				return Application.Registry.GetValue<bool>(Registers.CloudRemoteStorage, false) ? Path.Combine(Cyrotor.Framework.Application.GameSaveDirectory, "Cloud") : Cyrotor.Framework.Application.GameSaveDirectory;
+				return Application.Registry.GetValue<bool>(Registers.CloudRemoteStorage, false) ? System.IO.Path.Combine(Cyrotor.Framework.Application.GameSaveDirectory, "Cloud") : Cyrotor.Framework.Application.GameSaveDirectory;
 			}
 		}
 

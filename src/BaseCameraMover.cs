@@ -132,7 +132,7 @@ public class BaseCameraMover : LoadableBehaviour
 
       this.directoryName = name;
 
-      this.fileFormat = Path.Combine(name, "Frame{0:0000}.png");
+      this.fileFormat = System.IO.Path.Combine(name, "Frame{0:0000}.png");
 
       // try is file system is ok!
       if (this.fileFormat != null)

@@ -381,8 +381,8 @@ namespace Cyrotor.Mercury.Presentation
                 AnimationVariation = 1;
             } 
 
-            pawn.SetAnimationFloat(AnimationVariableNames.VariationIdle, AnimationVariation);
-            pawn.SetAnimationFloat(AnimationVariableNames.VariationMovement, AnimationVariation);
+            pawn.SetAnimationFloat(AnimationVariableNames.VariationIdle, AnimationVariation, pawn.SubPawns, pawn.SubPawnCount);
+            pawn.SetAnimationFloat(AnimationVariableNames.VariationMovement, AnimationVariation, pawn.SubPawns, pawn.SubPawnCount);
 
             pawn.OnUpdate();
 
@@ -546,7 +546,7 @@ namespace Cyrotor.Mercury.Presentation
             Presentation.PresentationChoreographyController.UseSegmentDeltaAngle = false;
             pawn.PresentationUnit.MovementType = MovementType;
             pawn.MovementFSM.Start(ref moveAlongPoints, OnAnimationCompleted);
-            pawn.MovementFSM.SetBankingEnable(false, false);
+            pawn.MovementFSM.SetBankingEnable(false, false, false);
         }
 
         /// <summary>

@@ -530,7 +530,7 @@ namespace Cyrotor.Mercury.Presentation
                         defenderPawn.SubPawnCount, PawnAnimationCapability.Fallback_ProtectFront);
 
                     // No need to check if CanDefenderPawnReceiveCharge to teleport the animation
-                    defenderPawn.PlayAnimationState(AnimationVariableNames.ProtectFrontState, 0f, PawnAnimationCapability.Fallback_ProtectFront);
+                    defenderPawn.PlayAnimationState(AnimationVariableNames.ProtectFrontState, 0f, PawnAnimationCapability.Fallback_ProtectFront, false);
                 }
                 else
                 {

@@ -127,7 +127,7 @@ namespace Cyrotor.Mercury.Presentation
                     // return action.
                     if (!presentationPawn.IsDead && !presentationPawn.IsOnDummy())
                     {
-                        if (!presentationPawn.IsMoving() || presentationPawn.GetCurrentDestinationPoint() != presentationPawn.Dummy.Transform.position)
+                        if (!presentationPawn.IsMoving() || presentationPawn.GetCurrentDestinationPoint(true) != presentationPawn.Dummy.Transform.position)
                         {
                             PawnActionReturnPostFight pawnActionReturnPostFight = this.CreatePawnAction<PawnActionReturnPostFight>(presentationPawn, ActionScope.Attacker, false);
                             pawnActionReturnPostFight.SetPawnActionParameters(new PawnActionReturnPostFightParameters { UnitToFace = enemyToFace, DefenderUnitPosition = formerDefenderPosition });

@@ -23,6 +23,7 @@ using Cyrotor.Mercury.Data;
 using Cyrotor.Mercury.Data.GameOptions;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.DigitalDistribution;
+using DownloadableContentAccessibility = Cyrotor.Mercury.DigitalDistribution.DownloadableContentAccessibility;
 using Cyrotor.Mercury.Game;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Options;

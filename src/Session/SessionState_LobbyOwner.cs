@@ -14,6 +14,7 @@ using Cyrotor.Mercury.Data.GameOptions;
 using Cyrotor.Mercury.Data.Scenario;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.DigitalDistribution;
+using DownloadableContentAccessibility = Cyrotor.Mercury.DigitalDistribution.DownloadableContentAccessibility;
 using Cyrotor.Mercury.Game;
 using Cyrotor.Mercury.Options;
 using Cyrotor.Mercury.Persona;
