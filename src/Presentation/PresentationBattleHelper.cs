@@ -51,7 +51,7 @@ namespace Cyrotor.Mercury.Presentation
 				if (Snapshots.GameSnapshot.PresentationData.GetIndexForSettlement(capturePoints[i].OriginatorGUID) == -1)
 				{
 					FillEmpireInfosToRequest(capturePoints[i].OriginatorEmpireIndex, ref request);
-					capturePoint.SetChannel(0, ref request, PresentationLevelBuildComponent.RenderModeEnum.Normal, false);
+					capturePoint.SetChannel(0, ref request, Cyrotor.Mercury.Fx.HgFx.HgFxAnchorComponent.RenderModeEnum.Normal, false);
 				}
 
 				// The same request is reused for channel 1, so the type and empire criteria are
