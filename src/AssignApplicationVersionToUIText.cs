@@ -2,7 +2,6 @@ namespace Cyrotor.Mercury
 {
 	using UnityEngine;
 	using UnityEngine.UI;
-	using Application = Cyrotor.Framework.Application;
 
 	public class AssignApplicationVersionToUIText : MonoBehaviour
 	{

@@ -48,7 +48,7 @@ namespace Cyrotor.Mercury.Overlay
             {
                 // Fetch the selected battle GUID
                 SimulationEntityGUID selectedBattleReportGuid = SimulationEntityGUID.Zero;
-                if (Presentation.PresentationCursorController != null)
+                if (Presentation.Presentation.PresentationCursorController != null)
                 {
                     BattleReportCursor cursor = Presentation.Presentation.PresentationCursorController.CurrentCursor as BattleReportCursor;
                     if (cursor != null)
@@ -145,7 +145,7 @@ namespace Cyrotor.Mercury.Overlay
                 GUILayout.FlexibleSpace();
                 if (GUILayout.Button("Locate", FloatingWindowManager.Styles.FloatingWindowToolbarButton, GUILayout.Width(60)))
                 {
-                    PresentationCameraController presentationCameraController = Presentation.PresentationCameraController;
+                    PresentationCameraController presentationCameraController = Presentation.Presentation.PresentationCameraController;
                     // The camera is centred on the attacker's position, which stands for the
                     // battle location.
                     HexCoords2 battlePosition =  presentationBattle.AttackerPosition;

@@ -15,7 +15,7 @@ namespace Cyrotor.Mercury.Overlay
             GUI.backgroundColor = Color.white;
 
             GUILayout.BeginVertical(FloatingWindowManager.Styles.FloatingWindowClientArea, GUILayout.ExpandWidth(true));
-            if (Presentation.PresentationCameraSequenceController != null)
+            if (Presentation.Presentation.PresentationCameraSequenceController != null)
             {
                 // The controller draws inside this window's vertical group, so its layouts have to
                 // stay balanced.

@@ -58,7 +58,7 @@ namespace Cyrotor.Mercury.Presentation
 				// overwritten here for the owner.
 				request.CapturePointType = PresentationEntityLevelBuildEnums.CapturePointType.Bonus;
 				FillEmpireInfosToRequest(empireIndex, ref request);
-				capturePoint.SetChannel(1, ref request, PresentationLevelBuildComponent.RenderModeEnum.Normal, false);
+				capturePoint.SetChannel(1, ref request, Cyrotor.Mercury.Fx.HgFx.HgFxAnchorComponent.RenderModeEnum.Normal, false);
 
 				Vector2 planePosition = TerrainHexagonMath.OffsetHexToPlanePosition(capturePoints[i].Position.ToHexagonOffsetCoords());
 				// The hex offset maps to the XZ plane at height zero: plane y becomes world z.
