@@ -322,6 +322,42 @@ namespace Cyrotor.Mercury.Presentation
 			}
 		}
 
+		/// <summary>
+		/// Colours on the debug layer the tiles where an action of the squadron is valid: green for
+		/// a move or a merge, red for a strike. Nothing is drawn while the debugging service is not
+		/// loaded.
+		/// </summary>
+		private void UpdateDebugDisplay()
+		{
+			if (this.terrainDebuggingService == null || !this.terrainDebuggingService.Loaded)
+			{
+				return;
+			}
+
+			this.terrainDebuggingService.ClearHexagons(this.debugLayerId);
+			SquadronCursorSnapshot.Data data = Snapshots.SquadronCursorSnapshot.PresentationData;
+			int actionCount = data.SquadronActions != null ? data.SquadronActions.Length : 0;
+			for (int actionIndex = 0; actionIndex < actionCount; actionIndex++)
+			{
+				ref SquadronActionInfo squadronActionInfo = ref data.SquadronActions[actionIndex];
+				if (squadronActionInfo.FailureFlags != SquadronActionFailureFlags.None || squadronActionInfo.ValidPositions == null)
+				{
+					continue;
+				}
+
+				bool isMovement = squadronActionInfo.SquadronAction == SquadronActionType.Move || squadronActionInfo.SquadronAction == SquadronActionType.Merge;
+				Color color = isMovement ? new Color(0.0f, 0.5f, 0.0f) : new Color(0.6f, 0.0f, 0.0f);
+				int positionCount = Mathf.Min(squadronActionInfo.ValidTargetsCount, squadronActionInfo.ValidPositions.Length);
+				for (int i = 0; i < positionCount; i++)
+				{
+					Cyrotor.Mercury.WorldPosition position = new Cyrotor.Mercury.WorldPosition(squadronActionInfo.ValidPositions[i]);
+					this.terrainDebuggingService.SetHexagonColor(this.debugLayerId, position.ToHexagonOffsetCoords(), color);
+				}
+			}
+
+			this.terrainDebuggingService.DisplayDebugLayer(this.debugLayerId);
+		}
+
 		private SquadronActionType currentActionAtDestination;
 		private SimulationEntityGUID currentTargetedEntity;
 
