@@ -471,7 +471,7 @@ namespace Cyrotor.Mercury.Presentation
             }
             else if (ActiveAnimation == ActiveAnimationEnum.Death)
             {
-                pawn.SetAnimationInt(AnimationVariableNames.Choice, AnimationChoice, PawnAnimationCapability.VariationDiscrete);
+                pawn.SetAnimationInt(AnimationVariableNames.Choice, AnimationChoice, pawn.SubPawns, pawn.SubPawnCount, PawnAnimationCapability.VariationDiscrete);
                 pawn.DeathAnyFSM.Start(pawn.SubPawns, OnAnimationCompleted, false);
             }
             else if (ActiveAnimation == ActiveAnimationEnum.Hit)

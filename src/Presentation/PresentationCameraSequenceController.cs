@@ -303,8 +303,8 @@ namespace Cyrotor.Mercury.Presentation
     {
       bool anyInputAction = Presentation.PresentationCameraController.IsAnyInputAction();
       bool mouseWheelMoved = this.inputService.MouseWheel.sqrMagnitude > 0.01f;
-      bool mouseButtonDown1 = this.inputService.GetMouseButtonDown(MouseButton.Left);
-      bool mouseButtonDown2 = this.inputService.GetMouseButtonDown(MouseButton.Right);
+      bool mouseButtonDown1 = this.inputService.GetMouseButtonDown(Cyrotor.Framework.Input.MouseButton.Left);
+      bool mouseButtonDown2 = this.inputService.GetMouseButtonDown(Cyrotor.Framework.Input.MouseButton.Right);
       bool keyDown = this.inputService.GetKeyDown(KeyCode.Escape);
       if (!(anyInputAction | mouseWheelMoved | mouseButtonDown1 | mouseButtonDown2 | keyDown))
         return;
