@@ -32,7 +32,7 @@ namespace Cyrotor.Mercury.Game
 
           this.GameServer.Session.Metadata.SetMetadata("PlayingGame", true);
           this.GameServer.Session.Metadata.SetMetadata("LoadingGame", false);
-          this.GameServer.Session.Metadata.SetMetadata("gs", (int)GameState.Running);
+          this.GameServer.Session.Metadata.SetMetadata("gs", (int)GameStatus.Playing);
       }
 
       /// <summary>
