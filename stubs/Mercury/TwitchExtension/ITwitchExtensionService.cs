@@ -1,13 +1,13 @@
-// Stand-in for the game's streaming extension service contract.
-using Cyrotor.Mercury.Interop;
+// Stand-in for the streaming extension's service contract.
+using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.TwitchExtension
 {
-	public interface ITwitchExtensionService
+	public interface ITwitchExtensionService : IService
 	{
-		bool IsConnected { get; }
-
 		bool PendingRequest { get; }
+
+		bool IsConnected { get; }
 
 		ConnexionFailureFlags ConnexionFailureFlag { get; }
 

@@ -1,0 +1,13 @@
+// Stand-in for the game's data CompetitiveDeedDefinition.
+using Cyrotor.Framework;
+
+namespace Cyrotor.Mercury.Data.Simulation
+{
+	public class CompetitiveDeedDefinition : OdinDatatableElement
+	{
+		public bool IsObsolete;
+
+		public dynamic DlcPrerequisite;
+		public dynamic FameRewardReference;
+	}
+}

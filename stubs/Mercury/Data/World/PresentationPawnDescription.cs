@@ -1,0 +1,23 @@
+// Stand-in for the game's data PresentationPawnDescription.
+namespace Cyrotor.Mercury.Data.World
+{
+	public struct PresentationPawnDescription
+	{
+		public struct RotationTransformInfo
+		{
+		}
+
+		public struct WheelInfo
+		{
+		}
+
+		public float AudioCutOffDistance;
+		public string AudioEntityName;
+		public UnityEngine.Vector3 Center;
+		public dynamic IdleAudioEvent;
+		public Cyrotor.Mercury.Data.World.PresentationPawnDescription.RotationTransformInfo[] RotationTransformInfos;
+		public UnityEngine.Vector3 SphereColliderCenter;
+		public float SphereColliderRadius;
+		public Cyrotor.Mercury.Data.World.PresentationPawnDescription.WheelInfo[] WheelInfos;
+	}
+}
