@@ -11,6 +11,11 @@ namespace Cyrotor
 			return default(string);
 		}
 
+		public object Format(int arg0)
+		{
+			return default(object);
+		}
+
 		public object Format(int arg0, bool arg1)
 		{
 			return default(object);

@@ -12,6 +12,8 @@ namespace Cyrotor.Mercury.Interop
 
 			public object Frame;
 
+			public object Roundhouses;
+
 		}
 	}
 }

@@ -30,6 +30,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public void Start(Cyrotor.StaticString arg0)
 		{
+			this.Start();
 		}
 
 	}

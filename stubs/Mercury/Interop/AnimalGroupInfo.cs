@@ -6,6 +6,10 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct AnimalGroupInfo
 	{
+		public object Data;
+
+		public int Length;
+
 		public Cyrotor.Mercury.Interop.MinorFactionStatuses MinorFactionStatus;
 
 		public object RemainingLifeTimeInTurns;

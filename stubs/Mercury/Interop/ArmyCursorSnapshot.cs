@@ -100,6 +100,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public void Start(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0, Cyrotor.Mercury.Simulation.SimulationEntityGUID[] arg1, int arg2)
 		{
+			this.Start();
 		}
 
 	}

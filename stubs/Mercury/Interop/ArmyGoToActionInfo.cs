@@ -14,5 +14,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.ArmyGoToActionType ActionType;
 
+		public Cyrotor.Mercury.Interop.ArmyGoToActionInfo[] Data;
+
 	}
 }

@@ -6,6 +6,8 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct ArmyMissionInfo
 	{
+		public Cyrotor.Mercury.Interop.ArmyMissionInfo[] Data;
+
 		public Cyrotor.Mercury.Data.Simulation.ArmyMissionTypes MissionType;
 
 		public object PrettyPrint()

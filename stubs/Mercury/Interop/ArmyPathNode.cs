@@ -6,7 +6,11 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct ArmyPathNode
 	{
+		public object ActionGUID;
+
 		public Cyrotor.Mercury.Interop.ArmyPathNodeStatus ArmyPathNodeStatus;
+
+		public Cyrotor.Mercury.Interop.ArmyPathNode[] Data;
 
 		public object LastComputedDestinationFlags;
 

@@ -10,6 +10,11 @@ namespace Cyrotor.Mercury.Interop
 		{
 			public int ArtilleryStrikeReportCount;
 
+			public bool TryGetArtilleryStrikeReport(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0, ref Cyrotor.Mercury.Interop.ArtilleryStrikeReport arg1)
+		{
+			return default(bool);
+		}
+
 		}
 	}
 }

@@ -16,6 +16,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public void Start(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0)
 		{
+			this.Start();
 		}
 
 	}

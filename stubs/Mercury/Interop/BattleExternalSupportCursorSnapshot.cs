@@ -24,6 +24,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public void Start(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0, Cyrotor.Mercury.Simulation.SimulationEntityGUID arg1)
 		{
+			this.Start();
 		}
 
 	}

@@ -48,6 +48,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public void Start(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0, bool arg1)
 		{
+			this.Start();
 		}
 
 		public void UnselectAllUnits()

@@ -12,7 +12,11 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.BattleOrderType BattleOrderType;
 
+		public Cyrotor.Mercury.Interop.BattleOrderInfo[] Data;
+
 		public int InitiatorGUID;
+
+		public int Length;
 
 		public int PoolAllocationIndex;
 

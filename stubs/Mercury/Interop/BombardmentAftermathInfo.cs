@@ -12,6 +12,10 @@ namespace Cyrotor.Mercury.Interop
 
 		public System.Enum BombardmentType;
 
+		public Cyrotor.Mercury.Interop.BombardmentAftermathInfo[] Data;
+
+		public int Frame;
+
 		public bool IsEmpireConcerned(int arg0)
 		{
 			return default(bool);

@@ -23,10 +23,12 @@ namespace Cyrotor.Mercury.Interop
 
 		public void Start(object arg0)
 		{
+			this.Start();
 		}
 
 		public void Stop(object arg0)
 		{
+			this.Stop();
 		}
 
 

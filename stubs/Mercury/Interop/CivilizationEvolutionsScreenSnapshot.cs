@@ -8,6 +8,8 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data : Snapshot.Data
 		{
+			public object NextFactionInfos;
+
 			public bool TryFindLockingTechnology(Cyrotor.Mercury.Data.Simulation.ExtensionDistrictDefinition arg0, ref Cyrotor.StaticString arg1)
 		{
 			return default(bool);
@@ -17,10 +19,12 @@ namespace Cyrotor.Mercury.Interop
 
 		public void Start(object arg0)
 		{
+			this.Start();
 		}
 
 		public void Stop(object arg0)
 		{
+			this.Stop();
 		}
 
 

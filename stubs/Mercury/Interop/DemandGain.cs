@@ -8,5 +8,9 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID GainGuid;
 
+		public Cyrotor.Mercury.Data.Simulation.DiplomaticAction GainParam;
+
+		public int GainParamName;
+
 	}
 }

@@ -16,6 +16,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public void Start(int arg0, Cyrotor.Mercury.Simulation.SimulationEntityGUID arg1, Cyrotor.Mercury.WorldPosition arg2)
 		{
+			this.Start();
 		}
 
 	}

@@ -6,7 +6,13 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct DioceseInfo
 	{
+		public Cyrotor.Mercury.Interop.DioceseInfo[] Data;
+
 		public Cyrotor.FixedPoint FollowerCount;
+
+		public int Frame;
+
+		public int InfluencedTerritoryCount;
 
 	}
 }

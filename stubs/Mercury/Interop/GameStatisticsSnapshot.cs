@@ -10,6 +10,8 @@ namespace Cyrotor.Mercury.Interop
 		{
 			public Cyrotor.Mercury.Interop.EmpireStatistics[] EmpireStatistics;
 
+			public Cyrotor.Mercury.Interop.GameStatisticsSnapshot.MiscStats[] MiscStatsPerEmpireIndex;
+
 			public dynamic TurnNumber;
 
 		}

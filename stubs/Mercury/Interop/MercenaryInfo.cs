@@ -6,6 +6,8 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct MercenaryInfo
 	{
+		public Cyrotor.Mercury.Interop.MercenaryInfo[] Data;
+
 		public int NumberOfTurnRemaining;
 
 		public int RenterEmpireIndex;

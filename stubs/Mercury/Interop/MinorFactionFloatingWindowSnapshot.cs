@@ -8,6 +8,10 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data : Snapshot.Data
 		{
+			public Cyrotor.Mercury.Interop.AnimalGroupInfo[] AnimalGroupInfo;
+
+			public int GlobalEra;
+
 			public int MaxNumberOfPeacefulAnimalFaction;
 
 			public int MaxNumberOfPeacefulHumanFaction;
@@ -15,6 +19,8 @@ namespace Cyrotor.Mercury.Interop
 			public int MaxNumberOfViolentAnimalFaction;
 
 			public int MaxNumberOfViolentHumanFaction;
+
+			public int NumberOfCrisisFaction;
 
 			public int NumberOfPeacefulAnimalFaction;
 

@@ -30,8 +30,14 @@ namespace Cyrotor.Mercury.Interop
 
 		}
 
+		public void Start(int arg0, Cyrotor.Mercury.Interop.MinorPatronageSnapshot.ActivationFlags arg1)
+		{
+			this.Start();
+		}
+
 		public void Stop(object arg0)
 		{
+			this.Stop();
 		}
 
 

@@ -6,9 +6,13 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct NationalProjectInfo
 	{
+		public Cyrotor.Mercury.Interop.NationalProjectInfo[] Data;
+
 		public int EmpireIndex;
 
 		public int IterationCount;
+
+		public int Length;
 
 		public Cyrotor.StaticString NationalProjectFamily;
 

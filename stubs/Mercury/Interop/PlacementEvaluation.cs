@@ -6,5 +6,17 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class PlacementEvaluation : BasePlacementEvaluation
 	{
+		public int[] BestCampPlacementTileIndexes;
+
+		public int CurrentPositionIndex;
+
+		public Cyrotor.Mercury.Interop.ArmyActionFailureFlags SettleFailure;
+
+		public Cyrotor.Mercury.Interop.ArmyActionType SettleType;
+
+		public int ValidTileCount;
+
+		public Cyrotor.Mercury.Interop.DistrictPlacementEvaluation.ValidTile[] ValidTiles;
+
 	}
 }

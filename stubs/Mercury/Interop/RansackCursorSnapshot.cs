@@ -14,6 +14,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public void Start(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0, int arg1)
 		{
+			this.Start();
 		}
 
 	}

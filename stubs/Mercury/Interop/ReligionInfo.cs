@@ -14,9 +14,13 @@ namespace Cyrotor.Mercury.Interop
 
 		public float CurrentTierIndex;
 
+		public object Data;
+
 		public static Cyrotor.Mercury.Interop.ReligionInfo Default;
 
 		public int FollowerCount;
+
+		public int Frame;
 
 		public Cyrotor.FixedPoint HolySiteCount;
 

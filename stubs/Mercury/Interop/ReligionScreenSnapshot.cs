@@ -8,6 +8,8 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data : Snapshot.Data
 		{
+			public int[] LocalEmpireFollowerCountPerReligion;
+
 		}
 	}
 }

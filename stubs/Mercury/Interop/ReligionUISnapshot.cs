@@ -8,6 +8,14 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data : Snapshot.Data
 		{
+			public object AllReligionAffinityData;
+
+			public int[] CanChangeReligionFailureFlagsByReligionIndex;
+
+			public Cyrotor.Mercury.Interop.ReligionFailureFlags[] CanChooseTenetFailureFlagsByTenetIndex;
+
+			public int[] LocalEmpireFollowersCountPerReligion;
+
 			public int LocalEmpireFollowersCountTotal;
 
 			public Cyrotor.Mercury.Simulation.FailureFlags RenameReligionFailureFlags;
@@ -18,10 +26,12 @@ namespace Cyrotor.Mercury.Interop
 
 		public void Start(object arg0)
 		{
+			this.Start();
 		}
 
 		public void Stop(object arg0)
 		{
+			this.Stop();
 		}
 
 

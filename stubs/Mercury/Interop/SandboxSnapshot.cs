@@ -14,7 +14,13 @@ namespace Cyrotor.Mercury.Interop
 
 			public int GameServerIdentifier;
 
+			public int LastOrderInAutoSaveSerial;
+
+			public int LastOrderSerial;
+
 			public Cyrotor.Mercury.Sandbox.NetworkSynchronizationStatus NetworkSynchronizationStatus;
+
+			public Cyrotor.Mercury.Interop.RemoteSandboxLocalData[] RemoteSandboxLocalData;
 
 			public int RemoteSandboxLocalDataCount;
 

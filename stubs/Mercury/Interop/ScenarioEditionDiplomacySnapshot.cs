@@ -14,6 +14,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public void Start(int arg0)
 		{
+			this.Start();
 		}
 
 	}

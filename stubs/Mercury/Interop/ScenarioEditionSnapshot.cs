@@ -21,10 +21,12 @@ namespace Cyrotor.Mercury.Interop
 
 		public void Start(object arg0)
 		{
+			this.Start();
 		}
 
 		public void Stop(object arg0)
 		{
+			this.Stop();
 		}
 
 

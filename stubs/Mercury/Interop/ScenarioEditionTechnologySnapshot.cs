@@ -15,10 +15,13 @@ namespace Cyrotor.Mercury.Interop
 			return default(int);
 		}
 
+			public Cyrotor.Mercury.Interop.TechnologyInfo[] TechnologyInfo;
+
 		}
 
 		public void Start(int arg0)
 		{
+			this.Start();
 		}
 
 	}

@@ -8,12 +8,15 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data : Snapshot.Data
 		{
+			public Cyrotor.Mercury.Interop.PlacementEvaluation PlacementEvaluation;
+
 		}
 
 		public static object Snapshot;
 
 		public void Start(int arg0, Cyrotor.Mercury.WorldPosition arg1, Cyrotor.Mercury.Simulation.SimulationEntityGUID arg2, Cyrotor.Mercury.Interop.ArmyActionType arg3)
 		{
+			this.Start();
 		}
 
 		public void UpdateDistrictPosition(Cyrotor.Mercury.WorldPosition arg0)

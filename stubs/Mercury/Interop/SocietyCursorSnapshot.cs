@@ -14,6 +14,8 @@ namespace Cyrotor.Mercury.Interop
 
 			public System.Collections.Generic.IList<Cyrotor.Mercury.Interop.TerritoryBeliefInfo> BeliefInfoPerTerritory;
 
+			public Cyrotor.FixedPoint[] BeliefRelativeInfluencesOnTerritories;
+
 			public int ComputeTerritoriesCountUnderInfluence(int arg0)
 		{
 			return default(int);
@@ -24,12 +26,16 @@ namespace Cyrotor.Mercury.Interop
 			return default(Cyrotor.FixedPoint);
 		}
 
-			public Cyrotor.FixedPoint GetTerritoryBeliefStrengthFor(int arg0, int arg1)
+			public Cyrotor.FixedPoint GetTerritoryBeliefStrengthFor(int arg0, Cyrotor.Mercury.Interop.ReligionInfo arg1)
 		{
 			return default(Cyrotor.FixedPoint);
 		}
 
 			public static object PointOfInterestType;
+
+			public System.Collections.Generic.IList<Cyrotor.Mercury.Interop.SocietyCursorSnapshot.Data.PointOfInterest> PointsOfInterest;
+
+			public System.Collections.Generic.IList<Cyrotor.Mercury.Interop.BaseBeliefSnapshotData.InfluenceStrength> SelectedTerritoryInfluencerStrengthPerTerritoryIndex;
 
 			public Cyrotor.FixedPoint SelectedTerritoryOwnerCultureStrength;
 

@@ -10,6 +10,8 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.StaticString BuildingVisualAffinity;
 
+		public Cyrotor.Mercury.Interop.SpawnPointInfo[] Data;
+
 		public int EmpireIndex;
 
 		public int Era;

@@ -49,8 +49,14 @@ namespace Cyrotor.Mercury.Interop
 			return default(bool);
 		}
 
+		public void Start(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0, Cyrotor.Mercury.Simulation.SimulationEntityGUID[] arg1, int arg2, Cyrotor.Mercury.Interop.SquadronCursorSnapshot.ActivationFlags arg3)
+		{
+			this.Start();
+		}
+
 		public void Stop(object arg0)
 		{
+			this.Stop();
 		}
 
 

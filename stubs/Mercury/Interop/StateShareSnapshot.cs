@@ -8,9 +8,13 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data : Snapshot.Data
 		{
+			public object EventCount;
+
 			public int Fame;
 
 			public Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Interop.StateShareInfo> PublisherEvents;
+
+			public int PublisherFame;
 
 			public string PublisherName;
 

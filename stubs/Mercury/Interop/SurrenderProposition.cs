@@ -8,6 +8,8 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Interop.TreatyStatus CurrentPropositionStatus;
 
+		public Cyrotor.Mercury.Interop.SurrenderProposition[] Data;
+
 		public int EmpireToFill;
 
 		public Cyrotor.FixedPoint IncludedDemandCost;

@@ -8,5 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.StaticString EraDefinitionName;
 
+		public object TechnologicalEraState;
+
 	}
 }

@@ -15,14 +15,20 @@ namespace Cyrotor.Mercury.Interop
 			return default(int);
 		}
 
+			public Cyrotor.Mercury.Interop.TechnologicalEraInfo[] TechnologicalEraInfo;
+
+			public Cyrotor.Mercury.Interop.TechnologyInfo[] TechnologyInfo;
+
 		}
 
 		public void Start(object arg0)
 		{
+			this.Start();
 		}
 
 		public void Stop(object arg0)
 		{
+			this.Stop();
 		}
 
 

@@ -8,6 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public void Start(int arg0, Cyrotor.Mercury.Simulation.SimulationEntityGUID arg1, Cyrotor.StaticString arg2, Cyrotor.Mercury.WorldPosition arg3)
 		{
+			this.Start();
 		}
 
 	}

@@ -13,14 +13,20 @@ namespace Cyrotor.Mercury.Interop
 			return default(int);
 		}
 
+			public int[] MainNodeIndexPerTerritory;
+
+			public Cyrotor.Mercury.Simulation.TerritoryNode[] TerritoryNodes;
+
 		}
 
 		public void Start(object arg0)
 		{
+			this.Start();
 		}
 
 		public void Stop(object arg0)
 		{
+			this.Stop();
 		}
 
 

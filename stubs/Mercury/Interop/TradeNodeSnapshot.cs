@@ -14,10 +14,17 @@ namespace Cyrotor.Mercury.Interop
 
 		public void Start(object arg0)
 		{
+			this.Start();
+		}
+
+		public void Start(Cyrotor.Mercury.Interop.TradeNodeSnapshot.ActivationFlags arg0, int arg1, int arg2)
+		{
+			this.Start();
 		}
 
 		public void Stop(object arg0)
 		{
+			this.Stop();
 		}
 
 		public void UpdateEmpireIndexes(int arg0, int arg1)

@@ -14,6 +14,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public void Start(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0, Cyrotor.Mercury.WorldPosition arg1)
 		{
+			this.Start();
 		}
 
 		public void UpdateStationPosition(Cyrotor.Mercury.WorldPosition arg0)

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct TreatyInfo
 	{
-		public object PropositionInfo;
+		public Cyrotor.Mercury.Interop.DiplomaticPropositionInfo PropositionInfo;
 
 		public int TreatyType;
 

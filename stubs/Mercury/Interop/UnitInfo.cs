@@ -54,5 +54,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.FixedPoint VeterancyLevel;
 
+		public Cyrotor.StaticString VisualAffinityName;
+
 	}
 }

@@ -8,10 +8,16 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data : Snapshot.Data
 		{
+			public Cyrotor.Mercury.Data.World.BiomeDefinition[] BiomeDefinitions;
+
 			public int FindResourceDepositInfoAt(int arg0)
 		{
 			return default(int);
 		}
+
+			public Cyrotor.Mercury.Data.World.NaturalWonderDefinition[] NaturalWonderDefinitions;
+
+			public Cyrotor.Mercury.Data.World.PointOfInterestDefinition[] PointOfInterestDefinitions;
 
 			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.ResourceDepositInfo> ResourceDepositInfo;
 

@@ -8,6 +8,10 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data : Snapshot.Data
 		{
+			public Cyrotor.Mercury.Interop.ZoneOfControlTileInfo[] BattleMap;
+
+			public Cyrotor.Mercury.Interop.ZoneOfControlTileInfo[] WorldMap;
+
 		}
 	}
 }
