@@ -1,7 +1,9 @@
-// Stand-in for the game's world generator service contract.
+// Stand-in for the world generator's service contract, which the client's game options manager implements.
+using Cyrotor.Framework;
+
 namespace Cyrotor.Mercury.WorldGenerator
 {
-	public interface IWorldGeneratorService
+	public interface IWorldGeneratorService : IService
 	{
 		WorldGeneratorOptions LastGeneratorOptions { get; set; }
 

@@ -1,17 +1,13 @@
-// Stand-in for the game's world generator: it records each run and its input, and makes up no world.
-using System.Collections.Generic;
-
+// Stand-in for the world generator: it takes its input, reports that it ran with it and makes up no world.
 namespace Cyrotor.Mercury.WorldGenerator.Generator
 {
 	public class WorldGenerator
 	{
-		public WorldGeneratorTaskManager TaskManager = new WorldGeneratorTaskManager();
+		public WorldGeneratorTaskManager TaskManager { get; } = new WorldGeneratorTaskManager();
 
-		public List<string> Tasks = new List<string>();
+		public WorldGeneratorTask[] Tasks { get; private set; } = new WorldGeneratorTask[0];
 
 		public WorldGeneratorContext Context { get; private set; }
-
-		public WorldGeneratorInput LastInput { get; private set; }
 
 		public int RunCount { get; private set; }
 
@@ -23,15 +19,20 @@ namespace Cyrotor.Mercury.WorldGenerator.Generator
 		public void DoTask(WorldGeneratorContext context)
 		{
 			this.Context = context;
-			this.LastInput = context?.Input;
 			this.RunCount++;
+			if (context.Output == null)
+			{
+				context.Output = new WorldGeneratorOutput { Input = context.Input };
+			}
+			Cyrotor.Diagnostics.Log(string.Format("World generator ran with an input of {0} empires; no world is made by this stand-in.", context.Input?.Empires?.Length ?? 0));
 		}
 
 		public WorldGeneratorOutput Generate(WorldGeneratorInput input)
 		{
-			this.LastInput = input;
-			this.RunCount++;
-			return new WorldGeneratorOutput { Input = input };
+			WorldGeneratorContext context = new WorldGeneratorContext { Input = input };
+			this.Setup(context);
+			this.DoTask(context);
+			return context.Output;
 		}
 	}
 }
