@@ -6,11 +6,11 @@ namespace Cyrotor.Mercury
 {
 	public partial class ListOfStruct<T>
 	{
-		public void CopyTo(Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Interop.BattleReportUnitInfo> arg0)
+		public void CopyTo(ref Cyrotor.Mercury.Data.AI.DiplomaticLogEntry[] arg0)
 		{
 		}
 
-		public void Insert(int arg0, ref Cyrotor.Mercury.Interop.PingInfo arg1)
+		public void Insert(int arg0, ref Cyrotor.Mercury.Interop.BattleReportUnitInfo arg1)
 		{
 		}
 
@@ -18,7 +18,7 @@ namespace Cyrotor.Mercury
 		{
 		}
 
-		public void Sort(System.Func<Cyrotor.Mercury.Interop.EmpireIdeologyStatistics, Cyrotor.Mercury.Interop.EmpireIdeologyStatistics, int> arg0)
+		public void Sort(System.Func<Cyrotor.Mercury.Interop.UnitInfo, Cyrotor.Mercury.Interop.UnitInfo, int> arg0)
 		{
 		}
 

@@ -14,7 +14,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.BattleGroupAftermathInfo Defender;
 
-		public object DefenderTerritoryIndex;
+		public int DefenderTerritoryIndex;
 
 		public bool IsContender(int arg0)
 		{
@@ -23,7 +23,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int NumberOfRounds;
 
-		public object TerritorySettlementIndex;
+		public int TerritorySettlementIndex;
 
 		public bool WasSiege;
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class ForwardedResourcesAccessBreakdown
+	public partial class ForwardedResourcesAccessBreakdown : Request
 	{
 		public int EmpireIndex;
 

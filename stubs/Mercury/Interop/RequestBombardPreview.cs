@@ -33,7 +33,7 @@ namespace Cyrotor.Mercury.Interop
 		{
 			public Cyrotor.Mercury.Interop.BombardTargetEntityType BombardTargetEntityType;
 
-			public object ConstructibleDefinitionName;
+			public Cyrotor.StaticString ConstructibleDefinitionName;
 
 			public byte EmpireIndex;
 
