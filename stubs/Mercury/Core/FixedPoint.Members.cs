@@ -40,6 +40,5 @@ namespace Cyrotor
 		{
 			return default(float);
 		}
-
 	}
 }

@@ -21,6 +21,5 @@ namespace Cyrotor.Mercury
 		public void Sort(System.Func<Cyrotor.Mercury.Interop.UnitInfo, Cyrotor.Mercury.Interop.UnitInfo, int> arg0)
 		{
 		}
-
 	}
 }

@@ -84,6 +84,5 @@ namespace Cyrotor.Mercury
 		{
 			return default(bool);
 		}
-
 	}
 }

@@ -15,6 +15,5 @@ namespace Cyrotor.Mercury.Interop
 		public System.Type UnlockedByDatatableElementType;
 
 		public Cyrotor.StaticString UnlockedBySubElementName;
-
 	}
 }

@@ -33,6 +33,5 @@ namespace Cyrotor.Mercury.Interop
 		public int[] TradeRoadIndexes;
 
 		public Cyrotor.Mercury.Interop.AdministrativeCenterType Type;
-
 	}
 }

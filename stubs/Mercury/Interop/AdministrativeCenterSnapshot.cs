@@ -13,7 +13,6 @@ namespace Cyrotor.Mercury.Interop
 			public object Frame;
 
 			public object Roundhouses;
-
 		}
 	}
 }

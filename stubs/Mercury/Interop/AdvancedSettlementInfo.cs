@@ -47,6 +47,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Interop.EntityStatusSummary StatusSummary;
 
 		public int TileIndex;
-
 	}
 }

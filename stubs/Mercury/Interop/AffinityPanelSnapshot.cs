@@ -31,7 +31,6 @@ namespace Cyrotor.Mercury.Interop
 			public bool NumberOfSettlementsInScienceMode;
 
 			public Cyrotor.Mercury.Interop.ScientistAffinityInfo ScientistAffinityInfo;
-
 		}
 
 		public void SelectArmy(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0)
@@ -43,6 +42,5 @@ namespace Cyrotor.Mercury.Interop
 		}
 
 		public static object Snapshot;
-
 	}
 }

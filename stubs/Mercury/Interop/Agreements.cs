@@ -13,6 +13,5 @@ namespace Cyrotor.Mercury.Interop
 		public int InformationAgreementLevel;
 
 		public int MilitaryAgreementLevel;
-
 	}
 }

@@ -23,6 +23,5 @@ namespace Cyrotor.Mercury.Interop
 		public object DefenderTileIndex;
 
 		public Cyrotor.Mercury.Interop.AirStrikeStatus SimulationAirStrikeState;
-
 	}
 }

@@ -24,6 +24,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Interop.BattleGroupRoleType Role;
 
 		public object Type;
-
 	}
 }

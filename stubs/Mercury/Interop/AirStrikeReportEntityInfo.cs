@@ -15,6 +15,5 @@ namespace Cyrotor.Mercury.Interop
 		public int SquadronUnitPoolIndex;
 
 		public Cyrotor.Mercury.WorldPosition WorldPosition;
-
 	}
 }

@@ -7,6 +7,5 @@ namespace Cyrotor.Mercury.Interop
 	public partial struct AirStrikeReportGroupInfo
 	{
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID MainEntityGUID;
-
 	}
 }

@@ -15,7 +15,6 @@ namespace Cyrotor.Mercury.Interop
 			arg1 = default(Cyrotor.Mercury.Interop.AirStrikeReport);
 			return default(bool);
 		}
-
 		}
 	}
 }

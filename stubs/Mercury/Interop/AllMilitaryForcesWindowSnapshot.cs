@@ -19,7 +19,6 @@ namespace Cyrotor.Mercury.Interop
 			public int NumberOfSquadrons;
 
 			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.ArmyInfoWithUnits> SquadronsInfo;
-
 		}
 	}
 }

@@ -23,7 +23,6 @@ namespace Cyrotor.Mercury.Interop
 			public int NumberOfAttachableCities;
 
 			public int NumberOfAttachableOutposts;
-
 		}
 
 		public System.Action PresentationDataChanged;
@@ -32,6 +31,5 @@ namespace Cyrotor.Mercury.Interop
 		{
 			this.Start();
 		}
-
 	}
 }

@@ -9,6 +9,5 @@ namespace Cyrotor.Mercury.Interop
 		public int InitiatorEmpireIndex;
 
 		public int OtherEmpireIndex;
-
 	}
 }

@@ -17,6 +17,5 @@ namespace Cyrotor.Mercury.Interop
 		public object TileIndex;
 
 		public string UnitDefinitionName;
-
 	}
 }

@@ -29,6 +29,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Interop.ArmyActionFailureFlags[] TargetsFailureFlags;
 
 		public int[] TargetsPositions;
-
 	}
 }

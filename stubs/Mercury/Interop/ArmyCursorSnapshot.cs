@@ -87,7 +87,6 @@ namespace Cyrotor.Mercury.Interop
 			public Cyrotor.Mercury.Interop.UnitInfo[] UnitInfo;
 
 			public Cyrotor.FixedPoint Upkeep;
-
 		}
 
 		public void AcknowledgeFocus()
@@ -102,6 +101,5 @@ namespace Cyrotor.Mercury.Interop
 		{
 			this.Start();
 		}
-
 	}
 }

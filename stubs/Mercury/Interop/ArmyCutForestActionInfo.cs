@@ -20,6 +20,5 @@ namespace Cyrotor.Mercury.Interop
 		public object RecipientSiege;
 
 		public object SiegePointNet;
-
 	}
 }

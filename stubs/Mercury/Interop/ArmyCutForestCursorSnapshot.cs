@@ -9,13 +9,11 @@ namespace Cyrotor.Mercury.Interop
 		public partial class Data : Snapshot.Data
 		{
 			public System.Collections.Generic.IList<Cyrotor.Mercury.Interop.AvailableCutForestInfo> AvailableCutForestInfo;
-
 		}
 
 		public void Start(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0)
 		{
 			this.Start();
 		}
-
 	}
 }

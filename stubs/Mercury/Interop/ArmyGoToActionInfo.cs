@@ -15,6 +15,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Interop.ArmyGoToActionType ActionType;
 
 		public Cyrotor.Mercury.Interop.ArmyGoToActionInfo[] Data;
-
 	}
 }

@@ -90,6 +90,5 @@ namespace Cyrotor.Mercury.Interop
 		public int TileIndex;
 
 		public Cyrotor.FixedPoint Upkeep;
-
 	}
 }

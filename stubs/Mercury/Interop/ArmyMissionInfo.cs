@@ -20,6 +20,5 @@ namespace Cyrotor.Mercury.Interop
 		public int TargetIndex;
 
 		public Cyrotor.Mercury.WorldPosition TargetWorldPosition;
-
 	}
 }

@@ -25,6 +25,5 @@ namespace Cyrotor.Mercury.Interop
 		public int TileIndex;
 
 		public int TurnToReach;
-
 	}
 }

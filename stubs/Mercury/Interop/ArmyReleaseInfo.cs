@@ -7,6 +7,5 @@ namespace Cyrotor.Mercury.Interop
 	public partial struct ArmyReleaseInfo
 	{
 		public Cyrotor.Mercury.Data.GameOptions.ReleaseType ReleaseType;
-
 	}
 }

@@ -13,6 +13,5 @@ namespace Cyrotor.Mercury.Interop
 		public int TileIndex;
 
 		public int TurnAtStart;
-
 	}
 }

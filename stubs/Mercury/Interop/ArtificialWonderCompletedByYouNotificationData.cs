@@ -9,6 +9,5 @@ namespace Cyrotor.Mercury.Interop
 		public object ArtificialWonderIndex;
 
 		public Cyrotor.FixedPoint FameGain;
-
 	}
 }

@@ -17,6 +17,5 @@ namespace Cyrotor.Mercury.Interop
 		public object Status;
 
 		public Cyrotor.Mercury.WorldPosition TileIndex;
-
 	}
 }

@@ -11,7 +11,6 @@ namespace Cyrotor.Mercury.Interop
 			public Cyrotor.Mercury.Interop.ArtificialWonderInfo[] ArtificialWonderInfo;
 
 			public Cyrotor.Mercury.Simulation.ArtificialWonderFailureFlags ClaimAnyWonderFailures;
-
 		}
 	}
 }

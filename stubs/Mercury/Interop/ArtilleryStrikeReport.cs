@@ -23,6 +23,5 @@ namespace Cyrotor.Mercury.Interop
 		public int SimulationArtilleryStrikeState;
 
 		public int TargetTileIndex;
-
 	}
 }

@@ -15,6 +15,5 @@ namespace Cyrotor.Mercury.Interop
 		public float TransitionCost;
 
 		public int Turn;
-
 	}
 }

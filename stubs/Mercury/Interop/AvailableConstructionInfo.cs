@@ -45,6 +45,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Data.Simulation.Costs.ProductionCostType ProductionCostType;
 
 		public Cyrotor.Mercury.Interop.ResourceAccessInfo[] ResourceAccessInfo;
-
 	}
 }

@@ -7,6 +7,5 @@ namespace Cyrotor.Mercury.Interop
 	public partial struct AvailableGiveCampInfo
 	{
 		public object SettlementInfoIndex;
-
 	}
 }

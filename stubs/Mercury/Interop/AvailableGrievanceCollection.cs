@@ -7,6 +7,5 @@ namespace Cyrotor.Mercury.Interop
 	public partial struct AvailableGrievanceCollection
 	{
 		public int Count;
-
 	}
 }

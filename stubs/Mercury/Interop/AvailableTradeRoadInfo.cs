@@ -27,6 +27,5 @@ namespace Cyrotor.Mercury.Interop
 		public int SellerIndex;
 
 		public int TileIndex;
-
 	}
 }

@@ -13,6 +13,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.FixedPoint PathCost;
 
 		public Cyrotor.FixedPoint TotalCost;
-
 	}
 }

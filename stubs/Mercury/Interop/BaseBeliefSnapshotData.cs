@@ -51,7 +51,6 @@ namespace Cyrotor.Mercury.Interop
 			public Cyrotor.Mercury.Interop.ReligionInfo BeliefIndex;
 
 			public Cyrotor.FixedPoint Value;
-
 		}
 	}
 }

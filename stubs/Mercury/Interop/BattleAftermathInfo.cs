@@ -26,6 +26,5 @@ namespace Cyrotor.Mercury.Interop
 		public int TerritorySettlementIndex;
 
 		public bool WasSiege;
-
 	}
 }

@@ -7,6 +7,5 @@ namespace Cyrotor.Mercury.Interop
 	public partial struct BattleAftermathNotificationData
 	{
 		public Cyrotor.Mercury.Interop.BattleAftermathInfo BattleAftermathInfo;
-
 	}
 }

@@ -15,6 +15,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Interop.BattleGroupRoleType OwnerGroup;
 
 		public Cyrotor.Mercury.WorldPosition Position;
-
 	}
 }

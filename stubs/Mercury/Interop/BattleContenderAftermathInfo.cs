@@ -16,6 +16,5 @@ namespace Cyrotor.Mercury.Interop
 		}
 
 		public Cyrotor.Mercury.Interop.ParticipantAftermathInfo[] ParticipantAftermathInfos;
-
 	}
 }

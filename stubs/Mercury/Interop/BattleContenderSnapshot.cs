@@ -11,13 +11,11 @@ namespace Cyrotor.Mercury.Interop
 			public void TryGetContenderDeployedUnitCountThisRound(int arg0, ref int arg1, ref int arg2)
 		{
 		}
-
 		}
 
 		public void Start(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0)
 		{
 			this.Start();
 		}
-
 	}
 }

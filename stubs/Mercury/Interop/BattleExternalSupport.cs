@@ -37,6 +37,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Interop.BattleExternalUnit[] Units;
 
 		public Cyrotor.FixedPoint Upkeep;
-
 	}
 }

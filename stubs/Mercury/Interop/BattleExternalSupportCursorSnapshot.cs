@@ -19,13 +19,11 @@ namespace Cyrotor.Mercury.Interop
 			public int[] TargetableTileIndexes;
 
 			public int TargetableTilesCount;
-
 		}
 
 		public void Start(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0, Cyrotor.Mercury.Simulation.SimulationEntityGUID arg1)
 		{
 			this.Start();
 		}
-
 	}
 }

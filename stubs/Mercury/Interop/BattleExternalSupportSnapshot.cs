@@ -37,7 +37,6 @@ namespace Cyrotor.Mercury.Interop
 			public void TryGetSelectedExternalSupport(ref Cyrotor.Mercury.Interop.BattleExternalSupport arg0)
 		{
 		}
-
 		}
 
 		public Cyrotor.Mercury.Interop.BattleExternalSupportSnapshot.Data PresentationData;
@@ -58,6 +57,5 @@ namespace Cyrotor.Mercury.Interop
 		public void UnselectUnit(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0, Cyrotor.Mercury.Simulation.SimulationEntityGUID arg1)
 		{
 		}
-
 	}
 }

@@ -37,6 +37,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.FixedPoint Upkeep;
 
 		public int VeterancyLevel;
-
 	}
 }

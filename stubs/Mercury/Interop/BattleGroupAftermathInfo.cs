@@ -37,6 +37,5 @@ namespace Cyrotor.Mercury.Interop
 		public bool NumberOfDestroyedExtensions;
 
 		public object WorldPosition;
-
 	}
 }

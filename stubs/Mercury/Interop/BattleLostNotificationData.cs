@@ -15,6 +15,5 @@ namespace Cyrotor.Mercury.Interop
 		public float MoralLoss;
 
 		public int OtherEmpireIndex;
-
 	}
 }

@@ -19,6 +19,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.StaticString VisualAffinityName;
 
 		public Cyrotor.Mercury.WorldPosition WorldPosition;
-
 	}
 }

@@ -14,6 +14,5 @@ namespace Cyrotor.Mercury.Interop
 		{
 			this.Start();
 		}
-
 	}
 }

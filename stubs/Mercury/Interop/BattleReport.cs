@@ -35,6 +35,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Interop.SimulationActorBattle SimulationBattleState;
 
 		public Cyrotor.Stopwatch Timer;
-
 	}
 }

@@ -42,6 +42,5 @@ namespace Cyrotor.Mercury.Interop
 		}
 
 		public Cyrotor.Mercury.Data.Tutorial.BattleReportActionTypes Type;
-
 	}
 }

@@ -11,6 +11,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID { get; set; }
 
 		public Cyrotor.Mercury.WorldPosition WorldPosition;
-
 	}
 }

@@ -15,6 +15,5 @@ namespace Cyrotor.Mercury.Interop
 		public object Modifiers;
 
 		public Cyrotor.Mercury.Interop.BattleGroupRoleType Role;
-
 	}
 }

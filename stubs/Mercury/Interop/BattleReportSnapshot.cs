@@ -17,7 +17,6 @@ namespace Cyrotor.Mercury.Interop
 			arg1 = default(Cyrotor.Mercury.Interop.BattleReport);
 			return default(bool);
 		}
-
 		}
 	}
 }

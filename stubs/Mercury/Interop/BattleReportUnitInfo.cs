@@ -89,6 +89,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.StaticString VisualAffinityName;
 
 		public Cyrotor.Mercury.WorldPosition WorldPosition;
-
 	}
 }

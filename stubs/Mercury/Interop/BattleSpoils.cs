@@ -15,6 +15,5 @@ namespace Cyrotor.Mercury.Interop
 		public string Money;
 
 		public string Science;
-
 	}
 }

@@ -13,6 +13,5 @@ namespace Cyrotor.Mercury.Interop
 		public float MoralGain;
 
 		public int OtherEmpireIndex;
-
 	}
 }

@@ -43,6 +43,5 @@ namespace Cyrotor.Mercury.Interop
 		}
 
 		public bool TargetingABattle;
-
 	}
 }

@@ -11,6 +11,5 @@ namespace Cyrotor.Mercury.Interop
 		public object EntityGUID;
 
 		public bool IsDestroyed;
-
 	}
 }

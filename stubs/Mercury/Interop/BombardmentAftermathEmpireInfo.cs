@@ -32,6 +32,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Interop.BombardmentAftermathTradeRoadInfo[] TargetLostTradeRoadInfos;
 
 		public int TargetLostTradeRoadsCount;
-
 	}
 }

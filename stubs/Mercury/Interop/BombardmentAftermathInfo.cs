@@ -32,6 +32,5 @@ namespace Cyrotor.Mercury.Interop
 		public void TryGetIndexOfAftermathPerTargetEmpire(int arg0, ref int arg1)
 		{
 		}
-
 	}
 }

@@ -11,7 +11,6 @@ namespace Cyrotor.Mercury.Interop
 			public Cyrotor.Mercury.Interop.BombardmentAftermathInfo BombardmentAftermathInfo;
 
 			public Cyrotor.Mercury.Interop.BombardmentAftermathStack BombardmentAftermathStack;
-
 		}
 	}
 }

@@ -7,6 +7,5 @@ namespace Cyrotor.Mercury.Interop
 	public partial struct BombardmentAftermathTradeRoadInfo
 	{
 		public Cyrotor.Mercury.Data.Simulation.ResourceType ResourceType;
-
 	}
 }

@@ -7,6 +7,5 @@ namespace Cyrotor.Mercury.Interop
 	public partial struct BombardmentAftermathUnitCollectionInfo
 	{
 		public Cyrotor.Mercury.Interop.BombardmentAftermathUnitInfo[] Units;
-
 	}
 }

@@ -17,6 +17,5 @@ namespace Cyrotor.Mercury.Interop
 		public int RemainingCooldown;
 
 		public Cyrotor.FixedPoint StabilityBonusFromCompletingConstruction;
-
 	}
 }

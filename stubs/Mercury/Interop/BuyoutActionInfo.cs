@@ -11,6 +11,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Simulation.FailureFlags FailureFlags;
 
 		public bool IsValid;
-
 	}
 }

@@ -19,6 +19,5 @@ namespace Cyrotor.Mercury.Interop
 		public int PoolAllocationIndex;
 
 		public object State;
-
 	}
 }

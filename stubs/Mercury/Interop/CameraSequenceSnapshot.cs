@@ -9,7 +9,6 @@ namespace Cyrotor.Mercury.Interop
 		public partial class Data : Snapshot.Data
 		{
 			public object CameraSequences;
-
 		}
 	}
 }

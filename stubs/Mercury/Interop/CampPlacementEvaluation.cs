@@ -7,6 +7,5 @@ namespace Cyrotor.Mercury.Interop
 	public partial class CampPlacementEvaluation
 	{
 		public static int NumberOfBestCampPlacementToDisplay;
-
 	}
 }

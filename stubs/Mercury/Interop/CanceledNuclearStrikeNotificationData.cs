@@ -11,6 +11,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.WorldPosition LaunchSitePosition;
 
 		public object TargetTileIndex;
-
 	}
 }

@@ -9,6 +9,5 @@ namespace Cyrotor.Mercury.Interop
 		public static void FillWorldPositions(int arg0, int arg1, ref int[] arg2, ref int arg3)
 		{
 		}
-
 	}
 }

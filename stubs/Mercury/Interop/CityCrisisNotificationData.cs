@@ -9,6 +9,5 @@ namespace Cyrotor.Mercury.Interop
 		public ulong CityGUID;
 
 		public object TileIndex;
-
 	}
 }

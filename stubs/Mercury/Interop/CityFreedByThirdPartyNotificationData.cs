@@ -11,6 +11,5 @@ namespace Cyrotor.Mercury.Interop
 		public int OccupyingEmpireIndex;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGUID;
-
 	}
 }

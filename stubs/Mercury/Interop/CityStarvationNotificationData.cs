@@ -7,6 +7,5 @@ namespace Cyrotor.Mercury.Interop
 	public partial class CityStarvationNotificationData
 	{
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGUID;
-
 	}
 }

@@ -17,6 +17,5 @@ namespace Cyrotor.Mercury.Interop
 		public int ModifiedIdeologicalAxisDelta;
 
 		public Cyrotor.Mercury.Interop.SimulationEventEffectInfo[] SimulationEventEffectInfo;
-
 	}
 }

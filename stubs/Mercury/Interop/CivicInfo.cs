@@ -19,6 +19,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Data.Simulation.CivicStatuses[] CivicStatusPerMajorEmpire;
 
 		public int NecessaryCivicIndex;
-
 	}
 }

@@ -16,7 +16,6 @@ namespace Cyrotor.Mercury.Interop
 		}
 
 			public int[] NumberOfVotableCivicsPerMajorEmpire;
-
 		}
 
 		public bool HasBeenRefreshedSinceStarted;

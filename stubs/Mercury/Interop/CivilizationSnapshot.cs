@@ -17,7 +17,6 @@ namespace Cyrotor.Mercury.Interop
 			public Cyrotor.FixedPoint FameScore;
 
 			public float StartingEraIndex;
-
 		}
 	}
 }

@@ -10,6 +10,5 @@ namespace Cyrotor.Mercury.Interop
 		{
 			this.Start();
 		}
-
 	}
 }

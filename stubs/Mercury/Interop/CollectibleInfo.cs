@@ -34,6 +34,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID { get; set; }
 
 		public int TileIndex;
-
 	}
 }

@@ -40,6 +40,5 @@ namespace Cyrotor.Mercury.Interop
 		public object Type;
 
 		public object WinningMajorEmpireIndices;
-
 	}
 }

@@ -13,6 +13,5 @@ namespace Cyrotor.Mercury.Interop
 		public object FocusMode;
 
 		public Cyrotor.Mercury.WorldPosition WorldPosition;
-
 	}
 }

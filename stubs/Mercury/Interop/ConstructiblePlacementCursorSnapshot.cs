@@ -15,12 +15,10 @@ namespace Cyrotor.Mercury.Interop
 			public Cyrotor.Mercury.Simulation.SimulationEntityGUID EntityGUID;
 
 			public Cyrotor.Mercury.Interop.DistrictPlacementEvaluation PlacementEvaluation;
-
 		}
 
 		public void UpdateDistrictPosition(Cyrotor.Mercury.WorldPosition arg0)
 		{
 		}
-
 	}
 }

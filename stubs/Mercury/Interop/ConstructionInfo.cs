@@ -72,6 +72,5 @@ namespace Cyrotor.Mercury.Interop
 		public int TileIndex;
 
 		public Cyrotor.StaticString VisualAffinityName;
-
 	}
 }

@@ -9,10 +9,8 @@ namespace Cyrotor.Mercury.Interop
 		public partial class Data : Snapshot.Data
 		{
 			public int[] FailureFlagsByTerritory;
-
 		}
 
 		public static object Snapshot;
-
 	}
 }

@@ -27,6 +27,5 @@ namespace Cyrotor.Mercury.Interop
 		public ulong SettlementSimulationEntityGUID;
 
 		public static object Type;
-
 	}
 }

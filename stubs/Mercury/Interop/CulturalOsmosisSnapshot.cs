@@ -14,7 +14,6 @@ namespace Cyrotor.Mercury.Interop
 		{
 			return default(int);
 		}
-
 		}
 	}
 }

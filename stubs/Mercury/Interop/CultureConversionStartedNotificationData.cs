@@ -11,6 +11,5 @@ namespace Cyrotor.Mercury.Interop
 		public short NumberOfTurnBeforeConversion;
 
 		public int TerritoryIndex;
-
 	}
 }

@@ -18,6 +18,5 @@ namespace Cyrotor.Mercury.Interop
 		public object[] TileIndexes;
 
 		public int TileIndexesCount;
-
 	}
 }

@@ -11,6 +11,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Data.Simulation.DiplomaticAction GainParam;
 
 		public int GainParamName;
-
 	}
 }

@@ -9,6 +9,5 @@ namespace Cyrotor.Mercury.Interop
 		public object DemandsCount;
 
 		public int OtherEmpireIndex;
-
 	}
 }

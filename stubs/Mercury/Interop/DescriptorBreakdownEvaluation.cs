@@ -7,6 +7,5 @@ namespace Cyrotor.Mercury.Interop
 	public partial class DescriptorBreakdownEvaluation : Cyrotor.Framework.IDatatableElement
 	{
 		public Cyrotor.StaticString Name { get; set; }
-
 	}
 }

@@ -11,13 +11,11 @@ namespace Cyrotor.Mercury.Interop
 			public int AirportCount;
 
 			public object AirportInfos;
-
 		}
 
 		public void Start(int arg0, Cyrotor.Mercury.Simulation.SimulationEntityGUID arg1, Cyrotor.Mercury.WorldPosition arg2)
 		{
 			this.Start();
 		}
-
 	}
 }

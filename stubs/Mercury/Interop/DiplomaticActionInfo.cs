@@ -23,6 +23,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.FixedPoint MoralGain;
 
 		public Cyrotor.FixedPoint OtherEmpireMoralGain;
-
 	}
 }

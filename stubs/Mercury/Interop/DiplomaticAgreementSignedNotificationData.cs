@@ -13,6 +13,5 @@ namespace Cyrotor.Mercury.Interop
 		public string SignedAgreementCategory;
 
 		public object SignedAgreementsLevel;
-
 	}
 }

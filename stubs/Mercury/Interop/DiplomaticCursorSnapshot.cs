@@ -29,7 +29,6 @@ namespace Cyrotor.Mercury.Interop
 			public int OtherEmpireIndex;
 
 			public Cyrotor.Mercury.Interop.DiplomaticRelationDetailInfo RelationDetails;
-
 		}
 
 		public Cyrotor.Mercury.Interop.DiplomaticCursorSnapshot.Data PresentationData;
@@ -53,6 +52,5 @@ namespace Cyrotor.Mercury.Interop
 		public void SelectGrievance(int arg0, int arg1)
 		{
 		}
-
 	}
 }

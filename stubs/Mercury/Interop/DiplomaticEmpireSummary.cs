@@ -15,6 +15,5 @@ namespace Cyrotor.Mercury.Interop
 		public int OwnerLiegeIndex;
 
 		public Cyrotor.Mercury.Interop.DiplomaticRelationSummaryInfo[] RelationSummaries;
-
 	}
 }

@@ -7,6 +7,5 @@ namespace Cyrotor.Mercury.Interop
 	public partial struct DiplomaticGrievanceActionInfo
 	{
 		public object FailureFlagsPerAvailableGrievance;
-
 	}
 }

@@ -35,6 +35,5 @@ namespace Cyrotor.Mercury.Interop
 		public int TileIndex;
 
 		public int TurnWhenObserved;
-
 	}
 }

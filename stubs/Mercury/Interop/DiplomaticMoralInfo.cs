@@ -15,6 +15,5 @@ namespace Cyrotor.Mercury.Interop
 		public int Moral;
 
 		public int MoralDelta;
-
 	}
 }

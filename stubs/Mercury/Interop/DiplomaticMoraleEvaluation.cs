@@ -29,6 +29,5 @@ namespace Cyrotor.Mercury.Interop
 		public object MaxMorale;
 
 		public object Morale;
-
 	}
 }

@@ -13,6 +13,5 @@ namespace Cyrotor.Mercury.Interop
 		public int EmpireIndexWhoNeedToSign;
 
 		public Cyrotor.Mercury.Interop.TreatyStatus Status;
-
 	}
 }

@@ -11,6 +11,5 @@ namespace Cyrotor.Mercury.Interop
 		public int InitiatorEmpireIndex;
 
 		public int OtherEmpireIndex;
-
 	}
 }

@@ -84,6 +84,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Interop.UpgradeAgreementProposition UpgradeAgreementProposition;
 
 		public Cyrotor.Mercury.Interop.Agreements[] UpgradedAgreementsPerCategory;
-
 	}
 }

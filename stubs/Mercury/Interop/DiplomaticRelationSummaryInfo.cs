@@ -81,6 +81,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Interop.TreatyInfo TreatyInfo;
 
 		public Cyrotor.Mercury.Interop.UpgradeAgreementProposition UpgradeAgreementProposition;
-
 	}
 }

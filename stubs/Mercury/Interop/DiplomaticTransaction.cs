@@ -17,6 +17,5 @@ namespace Cyrotor.Mercury.Interop
 		public int SecondaryTransactionInfo;
 
 		public Cyrotor.Mercury.Interop.DiplomaticTransactionType Transaction;
-
 	}
 }

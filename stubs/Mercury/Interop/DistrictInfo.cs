@@ -55,6 +55,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.StaticString VisualAffinityName;
 
 		public int VisualLevel;
-
 	}
 }

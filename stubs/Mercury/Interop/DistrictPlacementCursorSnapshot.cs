@@ -12,6 +12,5 @@ namespace Cyrotor.Mercury.Interop
 		{
 			this.Start();
 		}
-
 	}
 }

@@ -58,7 +58,6 @@ namespace Cyrotor.Mercury.Interop
 			public object Synergies;
 
 			public int TileIndex;
-
 		}
 	}
 }

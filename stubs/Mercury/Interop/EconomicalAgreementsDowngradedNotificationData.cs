@@ -11,6 +11,5 @@ namespace Cyrotor.Mercury.Interop
 		public System.Enum OldEconomicalAgreementsLevel;
 
 		public int OtherEmpireIndex;
-
 	}
 }

@@ -7,6 +7,5 @@ namespace Cyrotor.Mercury.Interop
 	public partial class EditorOrderDestroySquadron : EditorOrder
 	{
 		public int SquadronTileIndex;
-
 	}
 }

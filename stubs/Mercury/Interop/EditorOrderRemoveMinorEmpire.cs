@@ -7,6 +7,5 @@ namespace Cyrotor.Mercury.Interop
 	public partial class EditorOrderRemoveMinorEmpire : EditorOrder
 	{
 		public int MinorEmpireIndex;
-
 	}
 }

@@ -9,6 +9,5 @@ namespace Cyrotor.Mercury.Interop
 		public string SettlementName;
 
 		public object SettlementTileIndex;
-
 	}
 }

@@ -11,6 +11,5 @@ namespace Cyrotor.Mercury.Interop
 		public bool Set;
 
 		public int[] TileIndexes;
-
 	}
 }

@@ -23,6 +23,5 @@ namespace Cyrotor.Mercury.Interop
 		public object SimpleEffectLines;
 
 		public int SimpleEffectsCount;
-
 	}
 }

@@ -198,6 +198,5 @@ namespace Cyrotor.Mercury.Interop
 		public int VisibilityBits;
 
 		public Cyrotor.FixedPoint WonderCulturalThreshold;
-
 	}
 }

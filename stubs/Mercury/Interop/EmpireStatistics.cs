@@ -35,6 +35,5 @@ namespace Cyrotor.Mercury.Interop
 		public int NumberOfRecordedEmpireTurns;
 
 		public Cyrotor.Mercury.Interop.EmpireTurnStatistics[] PerTurnData;
-
 	}
 }

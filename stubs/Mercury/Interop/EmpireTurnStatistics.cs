@@ -31,6 +31,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.FixedPoint NumberOfTradeRoads;
 
 		public Cyrotor.FixedPoint ScienceProduced;
-
 	}
 }

@@ -27,6 +27,5 @@ namespace Cyrotor.Mercury.Interop
 		public int[] SettlementParticipationIndices;
 
 		public int TileIndex;
-
 	}
 }

@@ -13,6 +13,5 @@ namespace Cyrotor.Mercury.Interop
 		public object NotificationType;
 
 		public object TurnUntilEnd;
-
 	}
 }

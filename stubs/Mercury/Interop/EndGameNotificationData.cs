@@ -7,6 +7,5 @@ namespace Cyrotor.Mercury.Interop
 	public partial class EndGameNotificationData
 	{
 		public System.Enum EndGameCause;
-
 	}
 }

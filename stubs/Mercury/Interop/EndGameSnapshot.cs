@@ -29,7 +29,6 @@ namespace Cyrotor.Mercury.Interop
 			public int StartingEraIndex;
 
 			public int TurnLimit;
-
 		}
 	}
 }

@@ -7,6 +7,5 @@ namespace Cyrotor.Mercury.Interop
 	public partial struct EntityNameInfo
 	{
 		public Cyrotor.StaticString DefinitionName;
-
 	}
 }

@@ -26,7 +26,6 @@ namespace Cyrotor.Mercury.Interop
 			public bool Hidden;
 
 			public bool ShouldBeShownInBattleUI;
-
 		}
 	}
 }

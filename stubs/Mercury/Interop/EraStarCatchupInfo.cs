@@ -17,6 +17,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.FixedPoint Threshold;
 
 		public int[] UnlockTurn;
-
 	}
 }

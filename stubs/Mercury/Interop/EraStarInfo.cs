@@ -23,6 +23,5 @@ namespace Cyrotor.Mercury.Interop
 		public int[] UnlockTurn;
 
 		public Cyrotor.FixedPoint[] UnlockedRewards;
-
 	}
 }

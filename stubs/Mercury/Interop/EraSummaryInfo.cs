@@ -28,6 +28,5 @@ namespace Cyrotor.Mercury.Interop
 		public static object StartType;
 
 		public int StartingTurn;
-
 	}
 }

@@ -19,6 +19,5 @@ namespace Cyrotor.Mercury.Interop
 		public bool IsArmyStealingTerritory;
 
 		public bool IsCurrentlyActive;
-
 	}
 }

@@ -7,6 +7,5 @@ namespace Cyrotor.Mercury.Interop
 	public partial class FactionEvolutionNotification
 	{
 		public Cyrotor.StaticString FactionDefinitionName;
-
 	}
 }

@@ -14,7 +14,6 @@ namespace Cyrotor.Mercury.Interop
 		}
 
 			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.CompetitiveDeedInfo> CompetitiveDeedInfo;
-
 		}
 	}
 }

@@ -21,6 +21,5 @@ namespace Cyrotor.Mercury.Interop
 		public object StealPopulation;
 
 		public Cyrotor.FixedPoint TotalPopulationGain;
-
 	}
 }

@@ -51,6 +51,5 @@ namespace Cyrotor.Mercury.Interop
 		public void Subtract(ref Cyrotor.Mercury.Interop.FimsInfo arg0)
 		{
 		}
-
 	}
 }

@@ -13,6 +13,5 @@ namespace Cyrotor.Mercury.Interop
 		public object TargetTileIndex;
 
 		public Cyrotor.StaticString UnitDefinitionName;
-
 	}
 }

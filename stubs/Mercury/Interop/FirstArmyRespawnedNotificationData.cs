@@ -9,6 +9,5 @@ namespace Cyrotor.Mercury.Interop
 		public ulong ArmyGuid;
 
 		public object TileIndex;
-
 	}
 }

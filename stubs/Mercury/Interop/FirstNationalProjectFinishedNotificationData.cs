@@ -13,6 +13,5 @@ namespace Cyrotor.Mercury.Interop
 		public bool IsSpaceRaceVictoryActive;
 
 		public object ProjectPosition;
-
 	}
 }

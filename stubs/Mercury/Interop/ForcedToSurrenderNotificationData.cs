@@ -19,6 +19,5 @@ namespace Cyrotor.Mercury.Interop
 		public bool SubmissionIncluded;
 
 		public Cyrotor.Mercury.Interop.SurrenderTerritoryInfo[] SurrenderTerritories;
-
 	}
 }

@@ -11,6 +11,5 @@ namespace Cyrotor.Mercury.Interop
 		public object CombatStrengthBreakdown;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID { get; set; }
-
 	}
 }

@@ -9,6 +9,5 @@ namespace Cyrotor.Mercury.Interop
 		public int EmpireIndex;
 
 		public object Output;
-
 	}
 }

@@ -13,6 +13,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Interop.WorkingForwardedResourcesBreakdown ResourceCategory;
 
 		public Cyrotor.StaticString ResourceDefinitionName;
-
 	}
 }

@@ -20,6 +20,5 @@ namespace Cyrotor.Mercury.Interop
 		{
 			return default(byte);
 		}
-
 	}
 }

@@ -178,7 +178,6 @@ namespace Cyrotor.Mercury.Interop
 		}
 
 			public Cyrotor.Mercury.Interop.VisibilityInfo VisibilityInfo;
-
 		}
 
 		public static object CameraSequenceScope;
@@ -188,6 +187,5 @@ namespace Cyrotor.Mercury.Interop
 		public void SetFogOfWarEnabled(object arg0)
 		{
 		}
-
 	}
 }

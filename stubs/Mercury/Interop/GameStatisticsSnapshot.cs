@@ -13,7 +13,6 @@ namespace Cyrotor.Mercury.Interop
 			public Cyrotor.Mercury.Interop.GameStatisticsSnapshot.MiscStats[] MiscStatsPerEmpireIndex;
 
 			public dynamic TurnNumber;
-
 		}
 
 		public void SetActivationFlags(object arg0)
@@ -44,7 +43,6 @@ namespace Cyrotor.Mercury.Interop
 			public Cyrotor.FixedPoint TerritoryAttachedToCity;
 
 			public Cyrotor.FixedPoint UnitsNumber;
-
 		}
 
 		[Flags]

@@ -25,13 +25,11 @@ namespace Cyrotor.Mercury.Interop
 			public object LocalEmpireGiveCampInfo;
 
 			public object LocalEmpireSortedGiveCampInfo;
-
 		}
 
 		public void Start(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0)
 		{
 			this.Start();
 		}
-
 	}
 }

@@ -13,6 +13,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.StaticString HolySiteName;
 
 		public int TileIndex;
-
 	}
 }

@@ -7,6 +7,5 @@ namespace Cyrotor.Mercury.Interop
 	public partial interface IInfoWithSimulationEntityGUID
 	{
 		Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID { get; }
-
 	}
 }

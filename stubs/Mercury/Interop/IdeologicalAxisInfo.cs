@@ -15,6 +15,5 @@ namespace Cyrotor.Mercury.Interop
 		public int SectionIndex;
 
 		public int Value;
-
 	}
 }

@@ -15,6 +15,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.StaticString IdeologicalCombination;
 
 		public bool IsCombinationUnlocked;
-
 	}
 }

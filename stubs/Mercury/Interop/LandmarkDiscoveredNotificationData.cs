@@ -17,6 +17,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.StaticString TerrainTypeName;
 
 		public Cyrotor.Mercury.Data.World.LandmarkTypes Type;
-
 	}
 }

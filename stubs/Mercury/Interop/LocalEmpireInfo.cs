@@ -72,6 +72,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.TileInfo> TileInfo;
 
 		public Cyrotor.Mercury.Interop.TransitTileInfo[] TransitTileInfo;
-
 	}
 }

@@ -12,7 +12,6 @@ namespace Cyrotor.Mercury.Interop
 		{
 			return default(object);
 		}
-
 		}
 	}
 }

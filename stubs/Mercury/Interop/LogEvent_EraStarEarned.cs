@@ -7,6 +7,5 @@ namespace Cyrotor.Mercury.Interop
 	public partial struct LogEvent_EraStarEarned : Timelapse.IEnumarable
 	{
 		public int EmpireIndex;
-
 	}
 }

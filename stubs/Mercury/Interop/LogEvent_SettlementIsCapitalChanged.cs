@@ -9,6 +9,5 @@ namespace Cyrotor.Mercury.Interop
 		public bool IsCapital;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID TargetSimulationEntityGUID;
-
 	}
 }

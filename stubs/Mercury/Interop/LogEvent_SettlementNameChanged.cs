@@ -9,6 +9,5 @@ namespace Cyrotor.Mercury.Interop
 		public int Name;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID TargetSimulationEntityGUID;
-
 	}
 }

@@ -11,6 +11,5 @@ namespace Cyrotor.Mercury.Interop
 		public int TerritoryIndex;
 
 		public Cyrotor.Mercury.WorldPosition WorldPosition;
-
 	}
 }

@@ -11,6 +11,5 @@ namespace Cyrotor.Mercury.Interop
 		public string Localization;
 
 		public object SimulationEventEffect;
-
 	}
 }

@@ -11,6 +11,5 @@ namespace Cyrotor.Mercury.Interop
 		public int NumberOfTurnRemaining;
 
 		public int RenterEmpireIndex;
-
 	}
 }

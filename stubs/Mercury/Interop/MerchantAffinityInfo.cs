@@ -17,6 +17,5 @@ namespace Cyrotor.Mercury.Interop
 		public int SumOfForwardedLuxuryResources;
 
 		public int SumOfForwardedStrategicResources;
-
 	}
 }

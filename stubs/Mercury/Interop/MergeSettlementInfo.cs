@@ -9,6 +9,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.FixedPoint Cost;
 
 		public Cyrotor.Mercury.Simulation.FailureFlags FailureFlags;
-
 	}
 }

@@ -15,6 +15,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.FixedPoint RaiseReservistCooldown;
 
 		public Cyrotor.Mercury.Data.Simulation.ConstructibleDefinition ReservistArmyUnitDefinition;
-
 	}
 }

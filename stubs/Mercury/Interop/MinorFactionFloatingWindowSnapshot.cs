@@ -33,7 +33,6 @@ namespace Cyrotor.Mercury.Interop
 			public int TotalMaxNumberOfMinorFaction;
 
 			public int TotalNumberOfMinorFaction;
-
 		}
 	}
 }

@@ -27,7 +27,6 @@ namespace Cyrotor.Mercury.Interop
 			public int[] RankedMajorEmpirePatron;
 
 			public Cyrotor.Mercury.Interop.PatronageRelationWithMajor[] RelationWithMajors;
-
 		}
 
 		public void Start(int arg0, Cyrotor.Mercury.Interop.MinorPatronageSnapshot.ActivationFlags arg1)

@@ -15,6 +15,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID { get; set; }
 
 		public Cyrotor.Mercury.WorldPosition WorldPosition;
-
 	}
 }

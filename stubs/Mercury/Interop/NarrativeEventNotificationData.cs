@@ -9,6 +9,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.StaticString NarrativeEventDefinitionName;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID { get; set; }
-
 	}
 }

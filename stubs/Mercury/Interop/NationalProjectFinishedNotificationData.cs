@@ -15,6 +15,5 @@ namespace Cyrotor.Mercury.Interop
 		public object ProjectLevel;
 
 		public Cyrotor.Mercury.WorldPosition ProjectPosition;
-
 	}
 }

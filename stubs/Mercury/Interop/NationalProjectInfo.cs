@@ -17,6 +17,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.StaticString NationalProjectFamily;
 
 		public int PoolAllocationIndex;
-
 	}
 }

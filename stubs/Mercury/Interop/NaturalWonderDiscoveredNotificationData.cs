@@ -17,6 +17,5 @@ namespace Cyrotor.Mercury.Interop
 		public object NaturalWonderInfoIndex;
 
 		public Cyrotor.FixedPoint ScienceGain;
-
 	}
 }

@@ -24,6 +24,5 @@ namespace Cyrotor.Mercury.Interop
 		public int NotificationId;
 
 		public Cyrotor.Mercury.Interop.NotificationStatus NotificationStatus;
-
 	}
 }

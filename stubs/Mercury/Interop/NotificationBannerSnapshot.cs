@@ -26,7 +26,6 @@ namespace Cyrotor.Mercury.Interop
 		}
 
 			public System.Collections.Generic.List<Cyrotor.Mercury.Interop.Notification> Notifications;
-
 		}
 	}
 }

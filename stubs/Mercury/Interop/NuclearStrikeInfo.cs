@@ -17,6 +17,5 @@ namespace Cyrotor.Mercury.Interop
 		public int TurnToTrigger;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID UnitGUID;
-
 	}
 }

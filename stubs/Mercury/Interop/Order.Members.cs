@@ -7,6 +7,5 @@ namespace Cyrotor.Mercury.Interop
 	public abstract partial class Order
 	{
 		public Cyrotor.Mercury.Interop.OrderIdentifier OrderIdentifier;
-
 	}
 }

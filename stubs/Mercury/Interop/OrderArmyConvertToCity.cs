@@ -7,6 +7,5 @@ namespace Cyrotor.Mercury.Interop
 	public partial class OrderArmyConvertToCity : Order
 	{
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID ArmyGUID;
-
 	}
 }

@@ -7,6 +7,5 @@ namespace Cyrotor.Mercury.Interop
 	public partial class OrderArmySettle : Order
 	{
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID ArmyGUID;
-
 	}
 }

@@ -13,6 +13,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Interop.BattleGroupRoleType AssaultRole;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID BattleGUID;
-
 	}
 }

@@ -7,6 +7,5 @@ namespace Cyrotor.Mercury.Interop
 	public partial class OrderBattleMoveAndAttack : Order
 	{
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID BattleGUID;
-
 	}
 }

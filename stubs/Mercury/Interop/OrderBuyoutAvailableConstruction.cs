@@ -15,6 +15,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGUID;
 
 		public Cyrotor.Mercury.WorldPosition WorldPosition;
-
 	}
 }

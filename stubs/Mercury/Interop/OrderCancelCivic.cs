@@ -7,6 +7,5 @@ namespace Cyrotor.Mercury.Interop
 	public partial class OrderCancelCivic : Order
 	{
 		public Cyrotor.StaticString CivicName;
-
 	}
 }

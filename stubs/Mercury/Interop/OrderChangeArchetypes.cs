@@ -7,6 +7,5 @@ namespace Cyrotor.Mercury.Interop
 	public partial class OrderChangeArchetypes : Order
 	{
 		public Cyrotor.Mercury.Data.AI.Archetype Archetypes;
-
 	}
 }

@@ -7,6 +7,5 @@ namespace Cyrotor.Mercury.Interop
 	public partial class OrderChangeBiases : Order
 	{
 		public Cyrotor.Mercury.Data.AI.Bias Biases;
-
 	}
 }

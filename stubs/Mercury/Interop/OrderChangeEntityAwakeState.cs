@@ -9,6 +9,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Interop.AwakeState AwakeState;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID EntityGuid;
-
 	}
 }

@@ -7,6 +7,5 @@ namespace Cyrotor.Mercury.Interop
 	public partial class OrderChangeFaction : Order
 	{
 		public Cyrotor.StaticString NextFactionName;
-
 	}
 }

@@ -11,6 +11,5 @@ namespace Cyrotor.Mercury.Interop
 		public int PublicOrderDiff;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGUID;
-
 	}
 }

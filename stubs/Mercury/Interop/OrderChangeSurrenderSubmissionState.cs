@@ -9,6 +9,5 @@ namespace Cyrotor.Mercury.Interop
 		public bool Included;
 
 		public int OtherEmpireIndex;
-
 	}
 }

@@ -11,6 +11,5 @@ namespace Cyrotor.Mercury.Interop
 		public int OtherEmpireIndex;
 
 		public int TerritoryIndex;
-
 	}
 }

@@ -9,6 +9,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.StaticString ReligionAffinity;
 
 		public Cyrotor.StaticString TenetName;
-
 	}
 }

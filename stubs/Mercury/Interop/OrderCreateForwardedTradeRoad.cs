@@ -11,6 +11,5 @@ namespace Cyrotor.Mercury.Interop
 		public short SourceDepositIndex;
 
 		public Cyrotor.Mercury.Interop.TradeRoadPathTypes TradeRoadPathType;
-
 	}
 }

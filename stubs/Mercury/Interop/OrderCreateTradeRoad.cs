@@ -9,6 +9,5 @@ namespace Cyrotor.Mercury.Interop
 		public short DepositIndex;
 
 		public Cyrotor.Mercury.Interop.TradeRoadPathTypes TradeRoadPathType;
-
 	}
 }

@@ -11,6 +11,5 @@ namespace Cyrotor.Mercury.Interop
 		public bool CreateNewSettlement;
 
 		public int TerritoryToDetach;
-
 	}
 }

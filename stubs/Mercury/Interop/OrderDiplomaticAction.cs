@@ -9,6 +9,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Data.Simulation.DiplomaticAction DiplomaticAction;
 
 		public int OtherEmpireIndex;
-
 	}
 }

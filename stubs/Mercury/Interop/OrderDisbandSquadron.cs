@@ -7,6 +7,5 @@ namespace Cyrotor.Mercury.Interop
 	public partial class OrderDisbandSquadron : Order
 	{
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SquadronGuid;
-
 	}
 }

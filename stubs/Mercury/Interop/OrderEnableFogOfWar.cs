@@ -7,6 +7,5 @@ namespace Cyrotor.Mercury.Interop
 	public partial class OrderEnableFogOfWar : Order
 	{
 		public bool Enable;
-
 	}
 }

@@ -13,6 +13,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGUID;
 
 		public Cyrotor.Mercury.WorldPosition WorldPosition;
-
 	}
 }

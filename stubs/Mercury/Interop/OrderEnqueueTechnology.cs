@@ -9,6 +9,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Interop.EnqueuePosition EnqueuePosition;
 
 		public Cyrotor.StaticString TechnologyName;
-
 	}
 }

@@ -13,6 +13,5 @@ namespace Cyrotor.Mercury.Interop
 		public ulong DistrictGUID;
 
 		public Cyrotor.StaticString InitialAffinity;
-
 	}
 }

@@ -9,6 +9,5 @@ namespace Cyrotor.Mercury.Interop
 		public byte MinorEmpireIndex;
 
 		public int NewLifeTime;
-
 	}
 }

@@ -11,6 +11,5 @@ namespace Cyrotor.Mercury.Interop
 		public byte MajorEmpireIndex;
 
 		public byte MinorEmpireIndex;
-
 	}
 }

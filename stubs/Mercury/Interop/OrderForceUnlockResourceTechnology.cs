@@ -7,6 +7,5 @@ namespace Cyrotor.Mercury.Interop
 	public partial class OrderForceUnlockResourceTechnology : Order
 	{
 		public Cyrotor.Mercury.Data.Simulation.ResourceType ResourceType;
-
 	}
 }

@@ -11,6 +11,5 @@ namespace Cyrotor.Mercury.Interop
 		public int QuantityOfAccess;
 
 		public Cyrotor.Mercury.Data.Simulation.ResourceType ResourceType;
-
 	}
 }

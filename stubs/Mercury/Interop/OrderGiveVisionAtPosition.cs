@@ -15,6 +15,5 @@ namespace Cyrotor.Mercury.Interop
 		public int VisionRange;
 
 		public Cyrotor.Mercury.WorldPosition WorldPosition;
-
 	}
 }

@@ -9,6 +9,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID EntityGUID;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID[] UnitGUIDs;
-
 	}
 }

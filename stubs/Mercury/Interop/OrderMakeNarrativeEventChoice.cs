@@ -9,6 +9,5 @@ namespace Cyrotor.Mercury.Interop
 		public short Choice;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID NarrativeEventGUID;
-
 	}
 }

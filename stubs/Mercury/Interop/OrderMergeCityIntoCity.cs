@@ -9,6 +9,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID CityGUID;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID CityToMergeGUID;
-
 	}
 }

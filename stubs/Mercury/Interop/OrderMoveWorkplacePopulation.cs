@@ -13,6 +13,5 @@ namespace Cyrotor.Mercury.Interop
 		public uint PopulationDiff;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGUID;
-
 	}
 }

@@ -9,6 +9,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Data.Simulation.PatronageDefinition.PatronizeCurrency Currency;
 
 		public byte MinorEmpireIndex;
-
 	}
 }

@@ -7,6 +7,5 @@ namespace Cyrotor.Mercury.Interop
 	public partial class OrderPurchaseCulturalOsmosisEvent : Order
 	{
 		public int CulturalOsmosisEventIndex;
-
 	}
 }

@@ -9,6 +9,5 @@ namespace Cyrotor.Mercury.Interop
 		public int ConstructionIndex;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGUID;
-
 	}
 }

@@ -7,6 +7,5 @@ namespace Cyrotor.Mercury.Interop
 	public partial class OrderRemoveTechnologyAt : Order
 	{
 		public int TechnologyIndexInQueue;
-
 	}
 }

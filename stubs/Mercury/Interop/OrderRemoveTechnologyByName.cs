@@ -7,6 +7,5 @@ namespace Cyrotor.Mercury.Interop
 	public partial class OrderRemoveTechnologyByName : Order
 	{
 		public Cyrotor.StaticString TechnologyName;
-
 	}
 }

@@ -9,6 +9,5 @@ namespace Cyrotor.Mercury.Interop
 		public string Name;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID { get; set; }
-
 	}
 }

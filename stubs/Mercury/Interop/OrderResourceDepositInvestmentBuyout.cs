@@ -7,6 +7,5 @@ namespace Cyrotor.Mercury.Interop
 	public partial class OrderResourceDepositInvestmentBuyout : Order
 	{
 		public int DepositIndex;
-
 	}
 }

@@ -7,6 +7,5 @@ namespace Cyrotor.Mercury.Interop
 	public partial class OrderSplitAndGoTo : Order, IInfoWithSimulationEntityGUID
 	{
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID { get; set; }
-
 	}
 }

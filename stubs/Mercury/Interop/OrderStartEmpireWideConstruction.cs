@@ -9,6 +9,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.StaticString EmpireWideConstructionName;
 
 		public Cyrotor.Mercury.WorldPosition WorldPosition;
-
 	}
 }

@@ -9,6 +9,5 @@ namespace Cyrotor.Mercury.Interop
 		public void UponCompletion(System.Action arg0)
 		{
 		}
-
 	}
 }

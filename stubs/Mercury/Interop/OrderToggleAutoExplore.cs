@@ -9,6 +9,5 @@ namespace Cyrotor.Mercury.Interop
 		public bool AutoExplore;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID EntityGUID;
-
 	}
 }

@@ -11,6 +11,5 @@ namespace Cyrotor.Mercury.Interop
 		public bool ToggleState;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID[] UnitGUIDs;
-
 	}
 }

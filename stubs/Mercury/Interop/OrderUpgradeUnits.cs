@@ -11,6 +11,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID[] UnitGUIDs;
 
 		public Cyrotor.StaticString[] UpgradeNames;
-
 	}
 }

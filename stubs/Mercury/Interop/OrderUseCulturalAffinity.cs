@@ -7,6 +7,5 @@ namespace Cyrotor.Mercury.Interop
 	public partial class OrderUseCulturalAffinity : Order
 	{
 		public int TerritoryIndex;
-
 	}
 }

@@ -13,6 +13,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Data.Simulation.ResourceType ResourceType;
 
 		public object TileIndex;
-
 	}
 }

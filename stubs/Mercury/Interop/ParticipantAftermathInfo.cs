@@ -28,6 +28,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Simulation.ParticipantRole ParticipantRole;
 
 		public Cyrotor.FixedPoint Upkeep;
-
 	}
 }

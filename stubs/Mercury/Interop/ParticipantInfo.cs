@@ -55,6 +55,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID[] UnitsGuids;
 
 		public Cyrotor.FixedPoint Upkeep;
-
 	}
 }

@@ -13,6 +13,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.FixedPoint PatronageStock;
 
 		public object Permissions;
-
 	}
 }

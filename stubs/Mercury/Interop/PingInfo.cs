@@ -22,6 +22,5 @@ namespace Cyrotor.Mercury.Interop
 		public int TargetEmpireBits;
 
 		public int TileIndex;
-
 	}
 }

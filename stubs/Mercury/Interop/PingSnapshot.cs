@@ -13,7 +13,6 @@ namespace Cyrotor.Mercury.Interop
 			public object PingPerTile;
 
 			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.PingInfo> Pings;
-
 		}
 
 		public bool IsActive(object arg0)
@@ -39,7 +38,6 @@ namespace Cyrotor.Mercury.Interop
 			public int[] PingInfoIndexes;
 
 			public int TileIndex;
-
 		}
 
 		[Flags]

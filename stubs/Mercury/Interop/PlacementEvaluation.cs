@@ -17,6 +17,5 @@ namespace Cyrotor.Mercury.Interop
 		public int ValidTileCount;
 
 		public Cyrotor.Mercury.Interop.DistrictPlacementEvaluation.ValidTile[] ValidTiles;
-
 	}
 }

@@ -11,6 +11,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.FixedPoint FameGained;
 
 		public int TopPolluterIndex;
-
 	}
 }

@@ -27,7 +27,6 @@ namespace Cyrotor.Mercury.Interop
 			public object PollutionParticipants;
 
 			public object TopPolluterIndex;
-
 		}
 	}
 }

@@ -9,6 +9,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.StaticString StatusApplied;
 
 		public int TerritoryIndex;
-
 	}
 }

@@ -11,6 +11,5 @@ namespace Cyrotor.Mercury.Interop
 		public string SettlementName;
 
 		public Cyrotor.Mercury.WorldPosition SettlementPosition;
-
 	}
 }

@@ -11,6 +11,5 @@ namespace Cyrotor.Mercury.Interop
 		public ulong StealingSettlement;
 
 		public ulong VictimSettlement;
-
 	}
 }

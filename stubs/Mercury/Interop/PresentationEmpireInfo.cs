@@ -11,6 +11,5 @@ namespace Cyrotor.Mercury.Interop
 		public UnityEngine.Color SecondaryColor;
 
 		public UnityEngine.Color TertiaryColor;
-
 	}
 }

@@ -21,7 +21,6 @@ namespace Cyrotor.Mercury.Interop
 			public Cyrotor.Mercury.Interop.FimsInfo[] RawGainPerTerrainType;
 
 			public object TerrainGainPerTerritory;
-
 		}
 	}
 }

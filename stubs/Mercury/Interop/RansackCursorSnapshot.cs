@@ -9,13 +9,11 @@ namespace Cyrotor.Mercury.Interop
 		public partial class Data : Snapshot.Data
 		{
 			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.RansackInfoPreview> RansackInfo;
-
 		}
 
 		public void Start(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0, int arg1)
 		{
 			this.Start();
 		}
-
 	}
 }

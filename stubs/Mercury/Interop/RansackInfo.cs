@@ -55,6 +55,5 @@ namespace Cyrotor.Mercury.Interop
 		public object TradeRoutesAffected;
 
 		public int TradeRoutesAffectedCount;
-
 	}
 }

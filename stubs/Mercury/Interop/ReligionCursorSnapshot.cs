@@ -39,13 +39,11 @@ namespace Cyrotor.Mercury.Interop
 				public int DistrictIndex;
 
 				public object State;
-
 			}
 		}
 
 		public void SelectTerritory(int arg0)
 		{
 		}
-
 	}
 }

@@ -22,7 +22,6 @@ namespace Cyrotor.Mercury.Interop
 			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.TenetInfo> TenetInfo;
 
 			public Cyrotor.Mercury.Interop.TenetTierInfo TenetTierInfo;
-
 		}
 	}
 }

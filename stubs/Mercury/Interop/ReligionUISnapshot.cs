@@ -19,7 +19,6 @@ namespace Cyrotor.Mercury.Interop
 			public int LocalEmpireFollowersCountTotal;
 
 			public Cyrotor.Mercury.Simulation.FailureFlags RenameReligionFailureFlags;
-
 		}
 
 		public static object ReligionAffinityData;

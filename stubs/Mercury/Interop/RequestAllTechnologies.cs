@@ -11,6 +11,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Interop.TechnologicalEraInfo[] AllTechnologyEras;
 
 		public int EmpireIndex;
-
 	}
 }

@@ -41,6 +41,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID TargetGUID;
 
 		public int TargetTileIndex;
-
 	}
 }

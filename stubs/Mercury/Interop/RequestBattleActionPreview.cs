@@ -31,6 +31,5 @@ namespace Cyrotor.Mercury.Interop
 		public object Type;
 
 		public static object TypeFlag;
-
 	}
 }

@@ -33,6 +33,5 @@ namespace Cyrotor.Mercury.Interop
 		public bool IsValid;
 
 		public System.Collections.Generic.IEnumerable<int> LockedArmyInfoIndexes;
-
 	}
 }

@@ -25,6 +25,5 @@ namespace Cyrotor.Mercury.Interop
 		public object TargetSwapPath;
 
 		public int TargetTileIndex;
-
 	}
 }

@@ -17,6 +17,5 @@ namespace Cyrotor.Mercury.Interop
 		public int BattleUnitTileIndex;
 
 		public Cyrotor.Mercury.Interop.TargetQualification TargetQualification;
-
 	}
 }

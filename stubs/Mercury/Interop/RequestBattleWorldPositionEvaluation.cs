@@ -29,6 +29,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.WorldPosition TargetPosition;
 
 		public Cyrotor.StaticString TerrainTypeDefinitionName;
-
 	}
 }

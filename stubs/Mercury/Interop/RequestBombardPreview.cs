@@ -62,7 +62,6 @@ namespace Cyrotor.Mercury.Interop
 			public object[] TotalMaximumDamage;
 
 			public object[] TotalMinimumDamage;
-
 		}
 	}
 }

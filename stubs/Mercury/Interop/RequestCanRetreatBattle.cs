@@ -11,6 +11,5 @@ namespace Cyrotor.Mercury.Interop
 		public int EmpireIndex;
 
 		public Cyrotor.Mercury.Interop.BattleRetreatFailureFlags FailureFlags;
-
 	}
 }

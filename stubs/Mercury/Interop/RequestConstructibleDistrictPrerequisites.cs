@@ -28,7 +28,6 @@ namespace Cyrotor.Mercury.Interop
 			public bool IsValid;
 
 			public string Text;
-
 		}
 	}
 }

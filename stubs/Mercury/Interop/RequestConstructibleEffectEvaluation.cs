@@ -15,6 +15,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Data.Simulation.FactionDefinition FactionDefinition;
 
 		public Cyrotor.Mercury.Interop.WorkingEffectEvaluation Output;
-
 	}
 }

@@ -21,6 +21,5 @@ namespace Cyrotor.Mercury.Interop
 		public ulong SettlementGuid;
 
 		public Cyrotor.Mercury.Interop.TechnologyInfo TechnologyInfo;
-
 	}
 }

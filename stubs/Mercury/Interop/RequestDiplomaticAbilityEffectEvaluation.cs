@@ -11,6 +11,5 @@ namespace Cyrotor.Mercury.Interop
 		public int Level;
 
 		public Cyrotor.Mercury.Interop.WorkingEffectEvaluation Output;
-
 	}
 }

@@ -11,6 +11,5 @@ namespace Cyrotor.Mercury.Interop
 		public object PropertyBreakdownParts;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGuid;
-
 	}
 }

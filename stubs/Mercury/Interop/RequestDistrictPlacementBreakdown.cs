@@ -27,6 +27,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Interop.FimsInfo SynergieOnNeighbourGain;
 
 		public int TileIndex;
-
 	}
 }

@@ -7,6 +7,5 @@ namespace Cyrotor.Mercury.Interop
 	public partial class RequestLoadGameSaveDescriptorException : Request
 	{
 		public object GameSaveDescriptor;
-
 	}
 }

@@ -11,6 +11,5 @@ namespace Cyrotor.Mercury.Interop
 		public int PatronIndex;
 
 		public Cyrotor.Mercury.Interop.PropertyBreakdownOutput PropertyBreakdownOutput;
-
 	}
 }

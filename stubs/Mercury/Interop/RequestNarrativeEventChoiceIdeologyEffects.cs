@@ -21,6 +21,5 @@ namespace Cyrotor.Mercury.Interop
 		public object NewEffectOutput;
 
 		public Cyrotor.Mercury.Interop.IdeologicalAxisInfo[] PreviewAxisInfos;
-
 	}
 }

@@ -11,6 +11,5 @@ namespace Cyrotor.Mercury.Interop
 		public object NarrativeEventChoices;
 
 		public ulong NarrativeEventGUID;
-
 	}
 }

@@ -7,6 +7,5 @@ namespace Cyrotor.Mercury.Interop
 	public partial class RequestNetworkDesynchronizationReport : Request
 	{
 		public string ReportOutputDirectory;
-
 	}
 }

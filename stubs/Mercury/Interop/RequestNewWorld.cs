@@ -9,6 +9,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Data.World.LandmarkDatabase LandmarkDatabase;
 
 		public Cyrotor.Mercury.Interop.TileInfo[] TileInfo;
-
 	}
 }

@@ -31,6 +31,5 @@ namespace Cyrotor.Mercury.Interop
 		public bool OneStepBeforeDestinationMustBeStoppable;
 
 		public Cyrotor.Mercury.Simulation.PathfindType RequestType;
-
 	}
 }

@@ -18,6 +18,5 @@ namespace Cyrotor.Mercury.Interop
 		public object Output;
 
 		public Cyrotor.Mercury.Data.Simulation.ResourceType ResourceType;
-
 	}
 }

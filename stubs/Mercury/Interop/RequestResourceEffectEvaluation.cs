@@ -25,6 +25,5 @@ namespace Cyrotor.Mercury.Interop
 		public int WondrousOwnerEmpireIndex;
 
 		public Cyrotor.StaticString WondrousTechnologyName;
-
 	}
 }

@@ -31,6 +31,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.FixedPoint ScienceNet;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGuid;
-
 	}
 }

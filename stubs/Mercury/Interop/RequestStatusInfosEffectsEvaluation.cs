@@ -13,6 +13,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Interop.StatusEvaluations[] Outputs;
 
 		public Cyrotor.Mercury.ListOfStruct<Cyrotor.StaticString> StatusCategories;
-
 	}
 }

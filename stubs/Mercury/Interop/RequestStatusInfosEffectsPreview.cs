@@ -13,6 +13,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.StaticString StatusDefinitionName;
 
 		public int StatusDuration;
-
 	}
 }

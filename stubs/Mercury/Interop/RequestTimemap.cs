@@ -31,6 +31,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Interop.Timelapse<Cyrotor.Mercury.Interop.LogEvent_TerritoryOwnerChanged> TimelapseForLogEventOfType_TerritoryOwnerChanged;
 
 		public int ToTurnInclusive;
-
 	}
 }

@@ -13,6 +13,5 @@ namespace Cyrotor.Mercury.Interop
 		public int TradeRoadsCount;
 
 		public int[] TradeRoadsIndexes;
-
 	}
 }

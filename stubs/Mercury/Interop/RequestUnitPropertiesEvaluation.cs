@@ -15,6 +15,5 @@ namespace Cyrotor.Mercury.Interop
 		public object UnitHealthRegenBreakdown;
 
 		public Cyrotor.Mercury.Interop.UnitPropertiesEvaluation UnitProperties;
-
 	}
 }

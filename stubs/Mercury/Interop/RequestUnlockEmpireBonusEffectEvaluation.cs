@@ -9,6 +9,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.StaticString DescriptorName;
 
 		public Cyrotor.Mercury.Interop.WorkingEffectEvaluation Output;
-
 	}
 }

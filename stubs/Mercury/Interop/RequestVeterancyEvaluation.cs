@@ -21,6 +21,5 @@ namespace Cyrotor.Mercury.Interop
 		public object NextEffectToBeUnlocked;
 
 		public object UpperExperienceThreshold;
-
 	}
 }

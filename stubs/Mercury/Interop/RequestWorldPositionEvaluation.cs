@@ -65,6 +65,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.WorldPosition TargetPosition;
 
 		public Cyrotor.FixedPoint ZoneOfControlCost;
-
 	}
 }

@@ -11,6 +11,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Data.Simulation.ResourceType Resource;
 
 		public int TileIndex;
-
 	}
 }

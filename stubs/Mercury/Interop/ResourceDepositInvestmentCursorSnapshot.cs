@@ -9,10 +9,8 @@ namespace Cyrotor.Mercury.Interop
 		public partial class Data : Snapshot.Data
 		{
 			public System.Collections.Generic.IList<Cyrotor.Mercury.Interop.ResourceDepositInvestmentInfo> DepositsInfos;
-
 		}
 
 		public static object Snapshot;
-
 	}
 }

@@ -19,6 +19,5 @@ namespace Cyrotor.Mercury.Interop
 		public int ResourceFailureFlags;
 
 		public Cyrotor.Mercury.Interop.ResourceUnlockInfo ResourceUnlockInfo;
-
 	}
 }

@@ -9,6 +9,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.FixedPoint NumberOfCivicsRefunded;
 
 		public Cyrotor.FixedPoint NumberOfCivicsReseted;
-
 	}
 }

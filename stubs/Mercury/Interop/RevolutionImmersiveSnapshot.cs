@@ -15,7 +15,6 @@ namespace Cyrotor.Mercury.Interop
 			public int RevolutionDuration;
 
 			public object RevolutionEffectEvaluation;
-
 		}
 	}
 }

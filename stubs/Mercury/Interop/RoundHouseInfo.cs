@@ -19,6 +19,5 @@ namespace Cyrotor.Mercury.Interop
 		public float RansackHealthRatio;
 
 		public int TileIndex;
-
 	}
 }

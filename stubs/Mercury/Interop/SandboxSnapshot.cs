@@ -27,7 +27,6 @@ namespace Cyrotor.Mercury.Interop
 			public Cyrotor.Mercury.Interop.RemoteSandboxReplicatedData[] RemoteSandboxReplicatedData;
 
 			public int RemoteSandboxReplicatedDataCount;
-
 		}
 	}
 }

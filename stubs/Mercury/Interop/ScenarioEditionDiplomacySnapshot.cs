@@ -9,13 +9,11 @@ namespace Cyrotor.Mercury.Interop
 		public partial class Data : Snapshot.Data
 		{
 			public object DiplomaticRelationInfos;
-
 		}
 
 		public void Start(int arg0)
 		{
 			this.Start();
 		}
-
 	}
 }

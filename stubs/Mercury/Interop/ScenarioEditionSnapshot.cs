@@ -16,7 +16,6 @@ namespace Cyrotor.Mercury.Interop
 		}
 
 			public Cyrotor.Mercury.Interop.SpawnPointInfo SpawnPointInfo;
-
 		}
 
 		public void Start(object arg0)

@@ -16,13 +16,11 @@ namespace Cyrotor.Mercury.Interop
 		}
 
 			public Cyrotor.Mercury.Interop.TechnologyInfo[] TechnologyInfo;
-
 		}
 
 		public void Start(int arg0)
 		{
 			this.Start();
 		}
-
 	}
 }

@@ -11,7 +11,6 @@ namespace Cyrotor.Mercury.Interop
 			public bool IsEditingScenario;
 
 			public Cyrotor.StaticString ScenarioDefinitionName;
-
 		}
 	}
 }

@@ -29,6 +29,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.StaticString StatusDefinitionName;
 
 		public int StatusInitialDuration;
-
 	}
 }

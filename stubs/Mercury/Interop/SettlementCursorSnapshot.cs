@@ -193,7 +193,6 @@ namespace Cyrotor.Mercury.Interop
 			public object UnitSpawnInfos;
 
 			public object WorldPosition;
-
 		}
 
 		public Cyrotor.Mercury.Interop.SettlementCursorSnapshot.Data PresentationData;
@@ -202,6 +201,5 @@ namespace Cyrotor.Mercury.Interop
 		{
 			this.Start();
 		}
-
 	}
 }

@@ -77,6 +77,5 @@ namespace Cyrotor.Mercury.Interop
 			arg1 = default(int);
 			return default(bool);
 		}
-
 	}
 }

@@ -9,7 +9,6 @@ namespace Cyrotor.Mercury.Interop
 		public partial class Data : Snapshot.Data
 		{
 			public Cyrotor.Mercury.Interop.PlacementEvaluation PlacementEvaluation;
-
 		}
 
 		public static object Snapshot;
@@ -22,6 +21,5 @@ namespace Cyrotor.Mercury.Interop
 		public void UpdateDistrictPosition(Cyrotor.Mercury.WorldPosition arg0)
 		{
 		}
-
 	}
 }

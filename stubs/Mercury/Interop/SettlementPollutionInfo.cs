@@ -11,6 +11,5 @@ namespace Cyrotor.Mercury.Interop
 		public int PollutionNet;
 
 		public Cyrotor.Mercury.Interop.TerritoryPollutionInfo[] TerritoryPollutionInfos;
-
 	}
 }

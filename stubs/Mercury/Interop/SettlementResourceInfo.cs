@@ -7,6 +7,5 @@ namespace Cyrotor.Mercury.Interop
 	public partial struct SettlementResourceInfo
 	{
 		public Cyrotor.FixedPoint AccessLevel;
-
 	}
 }

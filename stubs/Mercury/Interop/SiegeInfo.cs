@@ -41,6 +41,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.FixedPoint SiegeWorksNet;
 
 		public Cyrotor.FixedPoint SiegeWorksStock;
-
 	}
 }

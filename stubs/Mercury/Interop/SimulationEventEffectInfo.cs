@@ -31,6 +31,5 @@ namespace Cyrotor.Mercury.Interop
 		public int StatusDuration;
 
 		public Cyrotor.StaticString StatusName;
-
 	}
 }

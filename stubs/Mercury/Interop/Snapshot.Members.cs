@@ -6,6 +6,5 @@ namespace Cyrotor.Mercury.Interop
 {
 	public abstract partial class Snapshot
 	{
-
 	}
 }

@@ -161,6 +161,5 @@ namespace Cyrotor.Mercury.Interop
 		public static WorldSnapshot WorldSnapshot = new WorldSnapshot();
 
 		public static ZoneOfControlSnapshot ZoneOfControlSnapshot = new ZoneOfControlSnapshot();
-
 	}
 }

@@ -51,13 +51,11 @@ namespace Cyrotor.Mercury.Interop
 				public int TileIndex;
 
 				public object Type;
-
 			}
 		}
 
 		public void SelectTerritory(int arg0)
 		{
 		}
-
 	}
 }

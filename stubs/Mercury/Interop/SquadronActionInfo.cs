@@ -23,6 +23,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID[] ValidTargets;
 
 		public int ValidTargetsCount;
-
 	}
 }

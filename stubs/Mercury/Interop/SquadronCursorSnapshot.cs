@@ -41,7 +41,6 @@ namespace Cyrotor.Mercury.Interop
 			public Cyrotor.Mercury.Simulation.SquadronState[] UnitState;
 
 			public Cyrotor.FixedPoint Upkeep;
-
 		}
 
 		public bool IsActive(object arg0)

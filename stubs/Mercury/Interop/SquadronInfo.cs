@@ -45,6 +45,5 @@ namespace Cyrotor.Mercury.Interop
 		public int TileIndex;
 
 		public Cyrotor.FixedPoint Upkeep;
-
 	}
 }

@@ -11,6 +11,5 @@ namespace Cyrotor.Mercury.Interop
 		public object SquadronInfoIndex;
 
 		public Cyrotor.Mercury.Interop.UnitInfo[] UnitInfo;
-
 	}
 }

@@ -11,6 +11,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Interop.UnitInfo UnitInfo;
 
 		public Cyrotor.Mercury.Simulation.SquadronState UnitState;
-
 	}
 }

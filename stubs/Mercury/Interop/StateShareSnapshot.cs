@@ -19,7 +19,6 @@ namespace Cyrotor.Mercury.Interop
 			public string PublisherName;
 
 			public Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Interop.StateShareInfo> SubscriberEvents;
-
 		}
 	}
 }

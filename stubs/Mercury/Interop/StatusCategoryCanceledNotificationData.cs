@@ -11,6 +11,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.StaticString CancelledStatusCategoryDefinitionName;
 
 		public object Entities;
-
 	}
 }

@@ -9,7 +9,6 @@ namespace Cyrotor.Mercury.Interop
 		public partial class Data : Snapshot.Data
 		{
 			public System.Array StealTerritoryInfo;
-
 		}
 
 		public static object Snapshot;
@@ -18,6 +17,5 @@ namespace Cyrotor.Mercury.Interop
 		{
 			this.Start();
 		}
-
 	}
 }

@@ -13,6 +13,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Interop.AffinityActionFailureFlags FailureFlags;
 
 		public int TileIndex;
-
 	}
 }

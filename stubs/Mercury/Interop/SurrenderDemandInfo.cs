@@ -17,6 +17,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.FixedPoint NumberOfGrievances;
 
 		public Cyrotor.FixedPoint WarCostPerGrievance;
-
 	}
 }

@@ -33,6 +33,5 @@ namespace Cyrotor.Mercury.Interop
 		public int WinnerEmpire;
 
 		public Cyrotor.FixedPoint WinnerWarScore;
-
 	}
 }

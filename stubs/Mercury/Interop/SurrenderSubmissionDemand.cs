@@ -11,6 +11,5 @@ namespace Cyrotor.Mercury.Interop
 		public bool Included;
 
 		public Cyrotor.FixedPoint WarCost;
-
 	}
 }

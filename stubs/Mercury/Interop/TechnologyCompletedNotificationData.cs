@@ -9,6 +9,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.StaticString TechnologyDefinitionName;
 
 		public Cyrotor.Mercury.Interop.UnlockInfo[] UnlockInfo;
-
 	}
 }

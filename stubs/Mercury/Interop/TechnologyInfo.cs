@@ -27,6 +27,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Simulation.TechnologyStates TechnologyState;
 
 		public Cyrotor.Mercury.Interop.UnlockInfo[] UnlockInfo;
-
 	}
 }

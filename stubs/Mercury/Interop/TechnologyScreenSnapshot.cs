@@ -18,7 +18,6 @@ namespace Cyrotor.Mercury.Interop
 			public Cyrotor.Mercury.Interop.TechnologicalEraInfo[] TechnologicalEraInfo;
 
 			public Cyrotor.Mercury.Interop.TechnologyInfo[] TechnologyInfo;
-
 		}
 
 		public void Start(object arg0)

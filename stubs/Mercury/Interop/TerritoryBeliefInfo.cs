@@ -15,6 +15,5 @@ namespace Cyrotor.Mercury.Interop
 		public int NumberOfTurnForConversion;
 
 		public int OwnerBeliefIndex;
-
 	}
 }

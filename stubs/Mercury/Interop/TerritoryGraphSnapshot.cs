@@ -16,7 +16,6 @@ namespace Cyrotor.Mercury.Interop
 			public int[] MainNodeIndexPerTerritory;
 
 			public Cyrotor.Mercury.Simulation.TerritoryNode[] TerritoryNodes;
-
 		}
 
 		public void Start(object arg0)

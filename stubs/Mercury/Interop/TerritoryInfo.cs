@@ -33,6 +33,5 @@ namespace Cyrotor.Mercury.Interop
 		public int[] TileIndexes;
 
 		public Cyrotor.Mercury.WorldPosition VisualCenter;
-
 	}
 }

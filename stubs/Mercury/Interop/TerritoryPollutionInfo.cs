@@ -11,6 +11,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.FixedPoint PollutionNet;
 
 		public object TerritoryIndex;
-
 	}
 }

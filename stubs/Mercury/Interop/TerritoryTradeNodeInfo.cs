@@ -21,6 +21,5 @@ namespace Cyrotor.Mercury.Interop
 		public int[] TradeRoadIndexes;
 
 		public System.Enum TradeRoadNodeType;
-
 	}
 }

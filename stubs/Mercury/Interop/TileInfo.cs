@@ -58,6 +58,5 @@ namespace Cyrotor.Mercury.Interop
 		public byte TerrainType;
 
 		public int TerritoryIndex;
-
 	}
 }

@@ -28,7 +28,6 @@ namespace Cyrotor.Mercury.Interop
 			public float LastRoundHouseAllocatorFrame;
 
 			public float LastTradeRoadAllocatorFrame;
-
 		}
 
 		public void StartComputeOption(object arg0)
@@ -38,6 +37,5 @@ namespace Cyrotor.Mercury.Interop
 		public void StopComputeOption(object arg0)
 		{
 		}
-
 	}
 }

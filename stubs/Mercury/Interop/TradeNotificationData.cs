@@ -17,6 +17,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.FixedPoint SellingPrice;
 
 		public int SourceForwardedEmpireIndex;
-
 	}
 }

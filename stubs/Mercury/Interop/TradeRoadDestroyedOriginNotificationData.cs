@@ -13,6 +13,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.WorldPosition ResourceTileIndex;
 
 		public Cyrotor.Mercury.Data.Simulation.ResourceType ResourceType;
-
 	}
 }

@@ -21,6 +21,5 @@ namespace Cyrotor.Mercury.Interop
 		public System.Enum TradeRoadStatus;
 
 		public Cyrotor.Mercury.Data.Simulation.ResourceType TradedResource;
-
 	}
 }

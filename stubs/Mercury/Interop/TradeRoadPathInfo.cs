@@ -9,6 +9,5 @@ namespace Cyrotor.Mercury.Interop
 		public int Count;
 
 		public Cyrotor.Mercury.Interop.TradeRoadStep[] Steps;
-
 	}
 }

@@ -11,6 +11,5 @@ namespace Cyrotor.Mercury.Interop
 		public object TileIndex;
 
 		public object TradeRoadIndex;
-
 	}
 }

@@ -15,7 +15,6 @@ namespace Cyrotor.Mercury.Interop
 			public Cyrotor.Mercury.Interop.TradeRoadStep[] TradeRoadSteps;
 
 			public object TradeRoads;
-
 		}
 	}
 }

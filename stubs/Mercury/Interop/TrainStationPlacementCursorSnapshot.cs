@@ -9,7 +9,6 @@ namespace Cyrotor.Mercury.Interop
 		public partial class Data : Snapshot.Data
 		{
 			public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGUID;
-
 		}
 
 		public void Start(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0, Cyrotor.Mercury.WorldPosition arg1)
@@ -20,6 +19,5 @@ namespace Cyrotor.Mercury.Interop
 		public void UpdateStationPosition(Cyrotor.Mercury.WorldPosition arg0)
 		{
 		}
-
 	}
 }

@@ -9,6 +9,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Interop.DiplomaticPropositionInfo PropositionInfo;
 
 		public int TreatyType;
-
 	}
 }

@@ -9,6 +9,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Interop.Agreements AgreementsUpdate;
 
 		public Cyrotor.Mercury.Data.Simulation.DiplomaticStateType StateTypeUpdate;
-
 	}
 }

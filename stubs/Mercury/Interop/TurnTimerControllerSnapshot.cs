@@ -17,7 +17,6 @@ namespace Cyrotor.Mercury.Interop
 			public Cyrotor.Mercury.Interop.TurnTimerTypes TimerType;
 
 			public float TotalTimerTime;
-
 		}
 	}
 }

@@ -17,7 +17,6 @@ namespace Cyrotor.Mercury.Interop
 			public object PathCuriosities;
 
 			public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGUIDForWarmongerAbility;
-
 		}
 	}
 }

@@ -55,6 +55,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.FixedPoint VeterancyLevel;
 
 		public Cyrotor.StaticString VisualAffinityName;
-
 	}
 }

@@ -39,6 +39,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.FixedPoint[] Values;
 
 		public Cyrotor.FixedPoint Veterancy;
-
 	}
 }

@@ -13,6 +13,5 @@ namespace Cyrotor.Mercury.Interop
 		public System.Enum SpawnType;
 
 		public object WorldPosition;
-
 	}
 }

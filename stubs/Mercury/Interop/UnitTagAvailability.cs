@@ -15,6 +15,5 @@ namespace Cyrotor.Mercury.Interop
 		public static int Empowered;
 
 		public static int Hidden;
-
 	}
 }

@@ -13,6 +13,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.StaticString UnlockElementName;
 
 		public Cyrotor.Mercury.Data.Simulation.UnlockTypes UnlockType;
-
 	}
 }

@@ -9,6 +9,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Data.Simulation.AgreementCategory Category;
 
 		public Cyrotor.Mercury.Interop.DiplomaticPropositionInfo PropositionInfo;
-
 	}
 }

@@ -17,6 +17,5 @@ namespace Cyrotor.Mercury.Interop
 		public int[] VisibleByPatrolMap;
 
 		public int[] VisionPerRow;
-
 	}
 }

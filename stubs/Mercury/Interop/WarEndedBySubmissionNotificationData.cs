@@ -9,6 +9,5 @@ namespace Cyrotor.Mercury.Interop
 		public int LiegeIndex;
 
 		public int VassalIndex;
-
 	}
 }

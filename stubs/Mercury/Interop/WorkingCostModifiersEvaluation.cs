@@ -17,6 +17,5 @@ namespace Cyrotor.Mercury.Interop
 		public void FillOutput(ref Cyrotor.Mercury.Interop.LocalizedCostModifierLineCollection arg0)
 		{
 		}
-
 	}
 }

@@ -13,6 +13,5 @@ namespace Cyrotor.Mercury.Interop
 		public void Fill(ref Cyrotor.Mercury.Interop.DiplomaticMoraleEvaluation arg0)
 		{
 		}
-
 	}
 }

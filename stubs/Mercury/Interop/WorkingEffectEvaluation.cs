@@ -13,6 +13,5 @@ namespace Cyrotor.Mercury.Interop
 		public void FillOutputEvaluation(ref Cyrotor.Mercury.Interop.EffectEvaluation arg0)
 		{
 		}
-
 	}
 }

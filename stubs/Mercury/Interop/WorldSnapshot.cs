@@ -28,7 +28,6 @@ namespace Cyrotor.Mercury.Interop
 			public int WorldWidth;
 
 			public bool WorldWrap;
-
 		}
 	}
 }

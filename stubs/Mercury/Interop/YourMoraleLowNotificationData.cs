@@ -9,6 +9,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.FixedPoint MoralAmount;
 
 		public int OtherEmpireIndex;
-
 	}
 }

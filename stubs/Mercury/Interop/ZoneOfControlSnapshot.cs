@@ -11,7 +11,6 @@ namespace Cyrotor.Mercury.Interop
 			public Cyrotor.Mercury.Interop.ZoneOfControlTileInfo[] BattleMap;
 
 			public Cyrotor.Mercury.Interop.ZoneOfControlTileInfo[] WorldMap;
-
 		}
 	}
 }

@@ -7,6 +7,5 @@ namespace Cyrotor.Mercury.Sandbox
 	public partial class RehostInstruction
 	{
 		public object AsyncOperation;
-
 	}
 }

@@ -39,6 +39,5 @@ namespace Cyrotor.Mercury.Sandbox
 			arg1 = default(Cyrotor.Framework.Storage.StorageContainerInfo);
 			return default(bool);
 		}
-
 	}
 }

@@ -37,6 +37,5 @@ namespace Cyrotor.Mercury.Sandbox
 		public Cyrotor.Mercury.WorldGenerator.WorldGeneratorOutput WorldGeneratorOutput;
 
 		public System.Globalization.NumberStyles WorldSeed;
-
 	}
 }

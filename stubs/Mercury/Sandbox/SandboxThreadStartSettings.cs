@@ -7,6 +7,5 @@ namespace Cyrotor.Mercury.Sandbox
 	public partial class SandboxThreadStartSettings
 	{
 		public Cyrotor.Serialization.SerializationFormat SerializationFormat;
-
 	}
 }

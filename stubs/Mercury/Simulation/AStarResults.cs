@@ -31,6 +31,5 @@ namespace Cyrotor.Mercury.Simulation
 		public int StepCount;
 
 		public Cyrotor.Mercury.Interop.AstarStep[] Steps;
-
 	}
 }

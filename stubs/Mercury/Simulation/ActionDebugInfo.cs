@@ -13,6 +13,5 @@ namespace Cyrotor.Mercury.Simulation
 		public Cyrotor.Mercury.WorldPosition TargetPosition;
 
 		public Cyrotor.Mercury.Data.Simulation.ActionType Type;
-
 	}
 }

@@ -9,6 +9,5 @@ namespace Cyrotor.Mercury.Simulation
 		public Cyrotor.FixedPoint MaximumDamage;
 
 		public Cyrotor.FixedPoint MinimumDamage;
-
 	}
 }

@@ -9,6 +9,5 @@ namespace Cyrotor.Mercury.Simulation
 		public Cyrotor.Mercury.Simulation.Damage Damage;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID Defender;
-
 	}
 }

@@ -6,6 +6,5 @@ namespace Cyrotor.Mercury.Simulation
 {
 	public partial struct SimulationEntityGUID
 	{
-
 	}
 }

@@ -30,6 +30,5 @@ namespace Cyrotor.Mercury.Simulation
 		{
 			return default(string);
 		}
-
 	}
 }

@@ -17,6 +17,5 @@ namespace Cyrotor.Mercury.Simulation
 		public int ToTerritoryNodeIndex;
 
 		public Cyrotor.FixedPoint Value;
-
 	}
 }

@@ -9,6 +9,5 @@ namespace Cyrotor.Mercury.Simulation
 		public object Center;
 
 		public int TerritoryIndex;
-
 	}
 }
