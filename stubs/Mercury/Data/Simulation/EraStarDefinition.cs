@@ -1,7 +1,7 @@
 // Stand-in for the game's data EraStarDefinition.
 using Cyrotor.Framework;
 
-namespace Cyrotor.Mercury.Data.Tutorial
+namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class EraStarDefinition : OdinDatatableElement
 	{
@@ -16,5 +16,10 @@ namespace Cyrotor.Mercury.Data.Tutorial
 		public bool IsObsolete;
 		public Level[] Levels;
 		public dynamic MaxFameReward;
+
+		public Cyrotor.Framework.IDatatableElement DeedDefinition;
+		public dynamic EraPrerequisite;
+		public dynamic GameplayOrientation;
+		public dynamic GameplayOrientationFactor;
 	}
 }

@@ -1,0 +1,9 @@
+// Stand-in for the game's data CuriosityDefinition.
+namespace Cyrotor.Mercury.Data.Simulation
+{
+	public class CuriosityDefinition : Cyrotor.Mercury.Data.OdinDatatableElement
+	{
+		public bool IsObsolete;
+		public string name;
+	}
+}

@@ -1,0 +1,11 @@
+// Stand-in for the game's data DiplomaticStateTypeUIMapper.
+namespace Cyrotor.Mercury.Data.Simulation
+{
+	public class DiplomaticStateTypeUIMapper : Cyrotor.UI.UIMapper
+	{
+		public string AgreementHeader;
+		public dynamic Instruction;
+		public dynamic InstructionAlt;
+		public string TitleAlt;
+	}
+}
