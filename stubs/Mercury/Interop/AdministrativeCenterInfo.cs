@@ -16,7 +16,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int NumberOfTurnBeforeReligionConversion;
 
-		public object SettlementIndex;
+		public int SettlementIndex;
 
 		public ulong SimulationEntityGuid;
 

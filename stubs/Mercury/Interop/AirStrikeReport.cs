@@ -12,7 +12,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.AirStrikeReportGroupInfo Attacker;
 
-		public object AttackerTileIndex;
+		public int AttackerTileIndex;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID BattleGUID;
 
@@ -20,7 +20,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.AirStrikeReportGroupInfo Defender;
 
-		public object DefenderTileIndex;
+		public int DefenderTileIndex;
 
 		public Cyrotor.Mercury.Interop.AirStrikeStatus SimulationAirStrikeState;
 	}

@@ -14,7 +14,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public object RemainingLifeTimeInTurns;
 
-		public object TileIndex;
+		public int TileIndex;
 
 		public string UnitDefinitionName;
 	}

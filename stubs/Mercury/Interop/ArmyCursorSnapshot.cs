@@ -32,7 +32,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.Mercury.Simulation.ArmyFlags Flags;
 
-			public object FocusState;
+			public Cyrotor.Mercury.Interop.ArmyCursorSnapshot.Flags FocusState;
 
 			public Cyrotor.Mercury.Interop.ArmyActionInfo GetActionInfo(object arg0)
 		{
@@ -78,7 +78,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public int NumberOfUnits;
 
-			public object RansackInfoIndex;
+			public int RansackInfoIndex;
 
 			public Cyrotor.Mercury.Interop.EntityStatusSummary StatusSummary;
 
@@ -93,7 +93,12 @@ namespace Cyrotor.Mercury.Interop
 		{
 		}
 
-		public static object Flags;
+		[Flags]
+		public enum Flags
+		{
+			None = 0,
+			FocusOn = 1 << 0,
+		}
 
 		public static object Snapshot;
 

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Simulation.ArmyFlags ArmyFlags;
 
-		public object ArmyPathNodeCancelIndex;
+		public int ArmyPathNodeCancelIndex;
 
 		public int ArmyPathNodeCurrentIndex;
 
@@ -30,7 +30,12 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.EntityNameInfo EntityName;
 
-		public static object Flags;
+		[Flags]
+		public enum Flags
+		{
+			None = 0,
+			IsOnBoard = 1 << 0,
+		}
 
 		public int GetNumberOfStripes()
 		{

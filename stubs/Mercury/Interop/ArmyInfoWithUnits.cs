@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct ArmyInfoWithUnits : IInfoWithSimulationEntityGUID
 	{
-		public object ArmyInfoIndex;
+		public int ArmyInfoIndex;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID { get; set; }
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class ArtificialWonderCompletedByYouNotificationData
 	{
-		public object ArtificialWonderIndex;
+		public int ArtificialWonderIndex;
 
 		public Cyrotor.FixedPoint FameGain;
 	}

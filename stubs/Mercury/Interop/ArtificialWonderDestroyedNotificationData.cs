@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class ArtificialWonderDestroyedNotificationData
 	{
-		public object ArtificialWonderIndex;
+		public int ArtificialWonderIndex;
 
 		public object DamageSource;
 

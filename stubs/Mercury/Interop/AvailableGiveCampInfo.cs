@@ -6,6 +6,6 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct AvailableGiveCampInfo
 	{
-		public object SettlementInfoIndex;
+		public int SettlementInfoIndex;
 	}
 }

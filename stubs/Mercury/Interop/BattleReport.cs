@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int AttackerEmpireIndex;
 
-		public object AttackerTileIndex;
+		public int AttackerTileIndex;
 
 		public int BattleActionCount;
 
@@ -22,7 +22,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int DefenderEmpireIndex;
 
-		public object DefenderTileIndex;
+		public int DefenderTileIndex;
 
 		public static int GroupModifierAdditionalDataMask;
 

@@ -10,6 +10,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.WorldPosition LaunchSitePosition;
 
-		public object TargetTileIndex;
+		public int TargetTileIndex;
 	}
 }

@@ -8,6 +8,6 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public ulong CityGUID;
 
-		public object TileIndex;
+		public int TileIndex;
 	}
 }

@@ -10,6 +10,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public int NewEmpireIndex;
 
-		public object TileIndex;
+		public int TileIndex;
 	}
 }

@@ -15,7 +15,13 @@ namespace Cyrotor.Mercury.Interop
 
 		public int DeedDefinitionName;
 
-		public static object DeedType;
+		public enum DeedType
+		{
+			None = 0,
+			NaturalWonder = 1,
+			NotSpecified = 2,
+			Unique = 3,
+		}
 
 		public int ElementIndex;
 
@@ -37,7 +43,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int NumberOfWinningMajorEmpires;
 
-		public object Type;
+		public Cyrotor.Mercury.Interop.CompetitiveDeedInfo.DeedType Type;
 
 		public object WinningMajorEmpireIndices;
 	}

@@ -6,10 +6,15 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct CrisisInfo
 	{
-		public object CrisisStatus;
+		public Cyrotor.Mercury.Interop.CrisisInfo.Status CrisisStatus;
 
 		public int LastEmpireToRefuse;
 
-		public static object Status;
+		public enum Status
+		{
+			None = 0,
+			LostCasusBelli = 1,
+			RefusedByOther = 2,
+		}
 	}
 }

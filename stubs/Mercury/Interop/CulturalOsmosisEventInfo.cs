@@ -26,6 +26,18 @@ namespace Cyrotor.Mercury.Interop
 
 		public ulong SettlementSimulationEntityGUID;
 
-		public static object Type;
+		public enum Type
+		{
+			None = 0,
+			AdoptSocialPolicy = 1,
+			CivicsShakedown = 2,
+			Pillaging = 3,
+			ProposeCivicsShakedown = 4,
+			ScientificOsmosis = 5,
+			StealingKnowledge = 6,
+			TechSale = 7,
+			TechTrade = 8,
+			TechnologyForSale = 9,
+		}
 	}
 }

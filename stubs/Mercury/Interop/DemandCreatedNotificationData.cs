@@ -6,6 +6,6 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class DemandCreatedNotificationData
 	{
-		public object CreatorEmpireIndex;
+		public int CreatorEmpireIndex;
 	}
 }

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class DemandsAcceptedNotificationData
 	{
-		public object DemandsCount;
+		public int DemandsCount;
 
 		public int OtherEmpireIndex;
 	}

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class DemandsWithdrawnNotificationData
 	{
-		public object DemandsCount;
+		public int DemandsCount;
 
 		public int OtherEmpireIndex;
 	}

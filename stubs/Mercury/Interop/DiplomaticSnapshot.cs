@@ -8,9 +8,9 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data : Snapshot.Data
 		{
-			public object GetDiplomaticGroupLeaderEmpireIndex(int arg0)
+			public int GetDiplomaticGroupLeaderEmpireIndex(int arg0)
 		{
-			return default(object);
+			return default(int);
 		}
 
 			public Cyrotor.Mercury.Interop.DiplomaticEmpireSummary LocalEmpireDiplomaticSummary;

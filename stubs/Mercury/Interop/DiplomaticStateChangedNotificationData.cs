@@ -6,6 +6,6 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class DiplomaticStateChangedNotificationData
 	{
-		public object OtherEmpireIndex;
+		public int OtherEmpireIndex;
 	}
 }

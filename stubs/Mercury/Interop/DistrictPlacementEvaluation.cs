@@ -24,7 +24,14 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.ArmyActionFailureFlags SettleFailure;
 
-		public static object SynergyStates;
+		public enum SynergyStates
+		{
+			None = 0,
+			MissingFims = 1,
+			MissingSymetricalFims = 2,
+			SymmetricalSynergy = 3,
+			Synergy = 4,
+		}
 
 		public int ValidTileCount;
 

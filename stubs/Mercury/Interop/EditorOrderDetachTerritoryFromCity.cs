@@ -8,6 +8,6 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int AdiministrativeCenterToDetachTileIndex;
 
-		public object CityTileIndex;
+		public int CityTileIndex;
 	}
 }

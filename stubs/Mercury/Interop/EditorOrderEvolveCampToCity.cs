@@ -6,6 +6,6 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class EditorOrderEvolveCampToCity : EditorOrder
 	{
-		public object CampTileIndex;
+		public int CampTileIndex;
 	}
 }

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class EditorOrderMergeSettlementIntoCity : EditorOrder
 	{
-		public object CityTileIndex;
+		public int CityTileIndex;
 
 		public int SettlementToMergeTileIndex;
 	}

@@ -8,6 +8,6 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int ConstructionIndex;
 
-		public object SettlementTileIndex;
+		public int SettlementTileIndex;
 	}
 }

@@ -8,6 +8,6 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.StaticString SettlementImprovementFamilyName;
 
-		public object SettlementTileIndex;
+		public int SettlementTileIndex;
 	}
 }

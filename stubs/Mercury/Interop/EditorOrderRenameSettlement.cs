@@ -8,6 +8,6 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public string SettlementName;
 
-		public object SettlementTileIndex;
+		public int SettlementTileIndex;
 	}
 }

@@ -6,6 +6,6 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class EditorOrderSetCapital : EditorOrder
 	{
-		public object CityTileIndex;
+		public int CityTileIndex;
 	}
 }

@@ -8,6 +8,6 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.StaticString SettlementImprovementName;
 
-		public object SettlementTileIndex;
+		public int SettlementTileIndex;
 	}
 }

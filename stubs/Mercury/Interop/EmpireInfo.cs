@@ -12,7 +12,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int ArmyMaximumSize;
 
-		public object ArmyReinforcementCap;
+		public int ArmyReinforcementCap;
 
 		public int ArmySettleCampInstantUnitCost;
 
@@ -22,7 +22,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.StaticString AvatarCostumeAffinity;
 
-		public object BaseLineFameRank;
+		public int BaseLineFameRank;
 
 		public bool BattleAutoDeploy;
 
@@ -95,7 +95,13 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.FixedPoint FameStock;
 
-		public static object Flags;
+		[Flags]
+		public enum Flags
+		{
+			None = 0,
+			HasChosenFavoredTenet = 1 << 0,
+			IsLastTechProducedScience = 1 << 1,
+		}
 
 		public int GodCityCap;
 
@@ -185,12 +191,10 @@ namespace Cyrotor.Mercury.Interop
 
 		public UnityEngine.Color TertiaryColor;
 
-		public object TileIndex;
+		public int TileIndex;
 
-		public bool TryGetEraStarInfo(Cyrotor.Mercury.Data.Simulation.GameplayOrientation arg0, out Cyrotor.Mercury.Interop.EraStarInfo arg1)
+		public void TryGetEraStarInfo(Cyrotor.Mercury.Data.Simulation.GameplayOrientation arg0, ref Cyrotor.Mercury.Interop.EraStarInfo arg1)
 		{
-			arg1 = default(Cyrotor.Mercury.Interop.EraStarInfo);
-			return default(bool);
 		}
 
 		public object UseAirportResourceAccess;

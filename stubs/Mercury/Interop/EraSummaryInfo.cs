@@ -17,7 +17,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int EraStarRequirement;
 
-		public object EraStartType;
+		public Cyrotor.Mercury.Interop.EraSummaryInfo.StartType EraStartType;
 
 		public Cyrotor.StaticString FactionDefinitionName;
 
@@ -25,7 +25,14 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.StaticString[] LegacyTraitsName;
 
-		public static object StartType;
+		public enum StartType
+		{
+			None = 0,
+			KickStart_Tres = 1,
+			Normal = 2,
+			Trancendence = 3,
+			Transcendance = 4,
+		}
 
 		public int StartingTurn;
 	}

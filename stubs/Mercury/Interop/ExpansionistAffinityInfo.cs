@@ -12,9 +12,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public int CurrentTerritoryStartCost;
 
-		public object CurrentTerritoryTurnRemaining;
+		public int CurrentTerritoryTurnRemaining;
 
-		public object InitialTerritoryTurnRemaining;
+		public int InitialTerritoryTurnRemaining;
 
 		public bool IsArmyStealingTerritory;
 

@@ -12,7 +12,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public byte[] GameOptionChoices;
 
-		public object GameOptionCount;
+		public int GameOptionCount;
 
 		public System.Array GameOptionIds;
 

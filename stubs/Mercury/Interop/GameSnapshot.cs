@@ -43,7 +43,7 @@ namespace Cyrotor.Mercury.Interop
 			return default(int);
 		}
 
-			public int GetDistrictIndex(ulong arg0)
+			public int GetDistrictIndex(int arg0)
 		{
 			return default(int);
 		}
@@ -68,9 +68,9 @@ namespace Cyrotor.Mercury.Interop
 			return default(int);
 		}
 
-			public object GetIndexForSettlement(object arg0)
+			public int GetIndexForSettlement(ulong arg0)
 		{
-			return default(object);
+			return default(int);
 		}
 
 			public int GetIndexForSquadronAt(int arg0)
@@ -98,7 +98,7 @@ namespace Cyrotor.Mercury.Interop
 			return default(int);
 		}
 
-			public object GlobalEraIndex;
+			public int GlobalEraIndex;
 
 			public int IndexOfEmpireWideConstructionAt(int arg0)
 		{
@@ -180,7 +180,11 @@ namespace Cyrotor.Mercury.Interop
 			public Cyrotor.Mercury.Interop.VisibilityInfo VisibilityInfo;
 		}
 
-		public static object CameraSequenceScope;
+		public enum CameraSequenceScope
+		{
+			None = 0,
+			IgnoreFogOfWar = 1,
+		}
 
 		public System.Action PresentationDataChanged;
 

@@ -8,8 +8,8 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int GrievanceIndex;
 
-		public object OtherEmpireIndex;
+		public int OtherEmpireIndex;
 
-		public object TileIndex;
+		public int TileIndex;
 	}
 }

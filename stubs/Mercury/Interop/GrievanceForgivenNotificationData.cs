@@ -10,6 +10,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public int OtherEmpireIndex;
 
-		public object TileIndex;
+		public int TileIndex;
 	}
 }

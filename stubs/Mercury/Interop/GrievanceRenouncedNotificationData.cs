@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class GrievanceRenouncedNotificationData
 	{
-		public object GrievanceCount;
+		public int GrievanceCount;
 
 		public System.Enum GrievanceType;
 

@@ -6,6 +6,6 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class JustifiedWarAvailableNotificationData
 	{
-		public object OtherEmpireIndex;
+		public int OtherEmpireIndex;
 	}
 }

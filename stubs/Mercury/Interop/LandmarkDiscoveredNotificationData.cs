@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool IsFirstToDiscover;
 
-		public object LandmarkIndex;
+		public int LandmarkIndex;
 
 		public bool LocalizedName;
 

@@ -8,6 +8,6 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.StaticString ConstructionDefinitionName;
 
-		public object TileIndex;
+		public int TileIndex;
 	}
 }

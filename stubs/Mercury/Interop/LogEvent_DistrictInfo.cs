@@ -10,6 +10,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public int EmpireBits;
 
-		public object TileIndex;
+		public int TileIndex;
 	}
 }

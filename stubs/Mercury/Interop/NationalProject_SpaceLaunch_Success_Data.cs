@@ -10,6 +10,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.SpaceLauchProbabilityStates SpaceLaunchProbabilityState;
 
-		public object TileIndex;
+		public int TileIndex;
 	}
 }

@@ -14,7 +14,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID NaturalWonderGUID;
 
-		public object NaturalWonderInfoIndex;
+		public int NaturalWonderInfoIndex;
 
 		public Cyrotor.FixedPoint ScienceGain;
 	}

@@ -15,7 +15,12 @@ namespace Cyrotor.Mercury.Interop
 		{
 		}
 
-		public static object Flags;
+		[Flags]
+		public enum Flags
+		{
+			None = 0,
+			Intrusive = 1 << 0,
+		}
 
 		public System.Type NotificationDataType;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderAcknowledgeTransactions : Order
 	{
-		public object LastTransactionIndex;
+		public int LastTransactionIndex;
 
 		public int OtherEmpireIndex;
 	}

@@ -8,9 +8,17 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.StaticString ConstructibleName;
 
-		public object CurrencyType;
+		public Cyrotor.Mercury.Interop.OrderBuyoutAvailableConstruction.CurrencyTypes CurrencyType;
 
-		public static object CurrencyTypes;
+		public enum CurrencyTypes
+		{
+			None = 0,
+			Influence = 1,
+			Luxury = 2,
+			Money = 3,
+			RuralCulture = 4,
+			RuralDiplomacy = 5,
+		}
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGUID;
 

@@ -6,6 +6,6 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderDeclareAnyWar : Order
 	{
-		public object OtherEmpireIndex;
+		public int OtherEmpireIndex;
 	}
 }

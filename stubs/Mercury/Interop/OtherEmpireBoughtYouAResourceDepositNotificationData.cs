@@ -10,6 +10,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Data.Simulation.ResourceType ResourceType;
 
-		public object TileIndex;
+		public int TileIndex;
 	}
 }

@@ -26,7 +26,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public object PollutionParticipants;
 
-			public object TopPolluterIndex;
+			public int TopPolluterIndex;
 		}
 	}
 }

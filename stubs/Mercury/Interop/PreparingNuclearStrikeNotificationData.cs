@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int TargetEmpireIndex;
 
-		public object TargetTileIndex;
+		public int TargetTileIndex;
 
 		public Cyrotor.StaticString UnitDefinitionName;
 	}

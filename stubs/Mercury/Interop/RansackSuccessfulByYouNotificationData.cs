@@ -6,6 +6,6 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class RansackSuccessfulByYouNotificationData
 	{
-		public object TileIndex;
+		public int TileIndex;
 	}
 }

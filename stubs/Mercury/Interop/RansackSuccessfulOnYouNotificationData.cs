@@ -6,6 +6,6 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class RansackSuccessfulOnYouNotificationData
 	{
-		public object TileIndex;
+		public int TileIndex;
 	}
 }

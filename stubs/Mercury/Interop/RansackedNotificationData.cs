@@ -6,6 +6,6 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class RansackedNotificationData
 	{
-		public object TileIndex;
+		public int TileIndex;
 	}
 }

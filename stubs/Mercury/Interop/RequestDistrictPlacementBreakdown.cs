@@ -16,7 +16,11 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Simulation.FailureFlags FailureFlags;
 
-		public static object RequestDistrictPlacementBreakdownFailureFlags;
+		[Flags]
+		public enum RequestDistrictPlacementBreakdownFailureFlags
+		{
+			None = 0,
+		}
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGUID;
 

@@ -12,6 +12,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.PropertyBreakdownOutput PropertyBreakdownOutput;
 
-		public object TerritoryIndex;
+		public int TerritoryIndex;
 	}
 }

@@ -34,7 +34,17 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.StaticString FactionDefinitionName;
 
-		public static object Flags;
+		[Flags]
+		public enum Flags
+		{
+			None = 0,
+			Economical = 1 << 0,
+			FocusIndustry = 1 << 1,
+			FocusScience = 1 << 2,
+			NoMoreQueuableProject = 1 << 3,
+			UnderAttack = 1 << 4,
+			UrbanCenter = 1 << 5,
+		}
 
 		public Cyrotor.FixedPoint Fortification;
 

@@ -12,9 +12,14 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.StaticString EntityName;
 
-		public object EntityType;
+		public Cyrotor.Mercury.Interop.SimulationEventEffectInfo.EntityTypes EntityType;
 
-		public static object EntityTypes;
+		public enum EntityTypes
+		{
+			None = 0,
+			Constructible = 1,
+			Improvement = 2,
+		}
 
 		public System.Enum ExoticDiplomaticAbility;
 

@@ -31,7 +31,12 @@ namespace Cyrotor.Mercury.Interop
 			return default(Cyrotor.FixedPoint);
 		}
 
-			public static object PointOfInterestType;
+			public enum PointOfInterestType
+		{
+			None = 0,
+			ArtificialWonder = 1,
+			NaturalWonder = 2,
+		}
 
 			public System.Collections.Generic.IList<Cyrotor.Mercury.Interop.SocietyCursorSnapshot.Data.PointOfInterest> PointsOfInterest;
 
@@ -50,7 +55,7 @@ namespace Cyrotor.Mercury.Interop
 
 				public int TileIndex;
 
-				public object Type;
+				public Cyrotor.Mercury.Interop.SocietyCursorSnapshot.Data.PointOfInterestType Type;
 			}
 		}
 

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID { get; set; }
 
-		public object SquadronInfoIndex;
+		public int SquadronInfoIndex;
 
 		public Cyrotor.Mercury.Interop.UnitInfo[] UnitInfo;
 	}

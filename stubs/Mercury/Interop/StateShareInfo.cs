@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public object CalculatedPriority;
 
-		public object Category;
+		public Cyrotor.Mercury.Data.Simulation.SharedStateEventDefinition.Category Category;
 
 		public bool Complete;
 

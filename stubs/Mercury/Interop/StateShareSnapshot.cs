@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data : Snapshot.Data
 		{
-			public object EventCount;
+			public int EventCount;
 
 			public int Fame;
 

@@ -10,6 +10,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.FixedPoint PollutionNet;
 
-		public object TerritoryIndex;
+		public int TerritoryIndex;
 	}
 }

@@ -8,8 +8,8 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Interop.TradeRoadStepType StepType;
 
-		public object TileIndex;
+		public int TileIndex;
 
-		public object TradeRoadIndex;
+		public int TradeRoadIndex;
 	}
 }

@@ -21,7 +21,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.ResourceDepositInfo> ResourceDepositInfo;
 
-			public object TerrainTypeDefinitions;
+			public Cyrotor.Mercury.Data.World.TerrainTypeDefinition[] TerrainTypeDefinitions;
 
 			public int WorldHeight;
 
