@@ -18,7 +18,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int NextPathNodeIndex;
 
-		public object PathfindResultTransitionCost;
+		public Cyrotor.FixedPoint PathfindResultTransitionCost;
 
 		public int PreviousPathNodeIndex;
 

@@ -19,13 +19,13 @@ namespace Cyrotor.Mercury.Interop
 			return default(Cyrotor.Mercury.Simulation.ArmyFlags);
 		}
 
-		public object TargetCombatStrengthAfter;
+		public Cyrotor.FixedPoint TargetCombatStrengthAfter;
 
 		public Cyrotor.FixedPoint TargetCombatStrengthBefore;
 
 		public int TargetEmpireIndex;
 
-		public object TargetHealthAfter;
+		public Cyrotor.FixedPoint TargetHealthAfter;
 
 		public Cyrotor.FixedPoint TargetHealthBefore;
 
