@@ -11,14 +11,9 @@ namespace Cyrotor
 			return default(string);
 		}
 
-		public object Format(int arg0)
+		public bool Format(bool arg0)
 		{
-			return default(object);
-		}
-
-		public object Format(int arg0, bool arg1)
-		{
-			return default(object);
+			return default(bool);
 		}
 
 		public string Format(int arg0, bool arg1, bool arg2)
@@ -29,11 +24,6 @@ namespace Cyrotor
 		public string FormatAmount()
 		{
 			return default(string);
-		}
-
-		public object FormatAmount(bool arg0, object arg1, bool arg2, int arg3, bool arg4)
-		{
-			return default(object);
 		}
 
 		public float ToFloat()

@@ -16,8 +16,6 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.Mercury.Interop.FarmerAffinityInfo FarmerAffinityInfo;
 
-			public object LastArmyGuid;
-
 			public int LastSettlementEmpireIndex;
 
 			public Cyrotor.Mercury.Simulation.SimulationEntityGUID LastSettlementGuid;
@@ -40,7 +38,5 @@ namespace Cyrotor.Mercury.Interop
 		public void SelectSettlement(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0)
 		{
 		}
-
-		public static object Snapshot;
 	}
 }

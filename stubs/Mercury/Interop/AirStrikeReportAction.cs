@@ -16,13 +16,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public int MainEntityGUID;
 
-		public object Print()
-		{
-			return default(object);
-		}
-
 		public Cyrotor.Mercury.Interop.BattleGroupRoleType Role;
-
-		public object Type;
 	}
 }

@@ -54,13 +54,9 @@ namespace Cyrotor.Mercury.Interop
 			return default(int);
 		}
 
-			public object InvisibilityAvailability;
-
 			public bool IsLocked;
 
 			public bool IsNomadic;
-
-			public object LandSpeed;
 
 			public Cyrotor.Mercury.Simulation.SimulationEntityGUID LastArmyToFocus;
 
@@ -71,8 +67,6 @@ namespace Cyrotor.Mercury.Interop
 			public int MercenaryIndex;
 
 			public Cyrotor.FixedPoint MovementRatio;
-
-			public object NavalSpeed;
 
 			public Cyrotor.StaticString NavalTransportDefinitionName;
 
@@ -99,8 +93,6 @@ namespace Cyrotor.Mercury.Interop
 			None = 0,
 			FocusOn = 1 << 0,
 		}
-
-		public static object Snapshot;
 
 		public void Start(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0, Cyrotor.Mercury.Simulation.SimulationEntityGUID[] arg1, int arg2)
 		{

@@ -48,8 +48,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.FixedPoint HealthRatio;
 
-		public object HealthRatioNotInvisible;
-
 		public Cyrotor.FixedPoint HealthRegen;
 
 		public int InvisibilityAvailability;

@@ -8,8 +8,6 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int ArtificialWonderIndex;
 
-		public object DamageSource;
-
 		public int DestroyerEmpireIndex;
 	}
 }

@@ -14,8 +14,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.ArtificialWonderAvailabilityFailureFlags FailureFlags;
 
-		public object Status;
-
 		public Cyrotor.Mercury.WorldPosition TileIndex;
 	}
 }

@@ -6,10 +6,6 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct AvailableCutForestInfo
 	{
-		public object DestinationTerrainType;
-
-		public object Duration;
-
 		public int FailureFlags;
 
 		public int ProductionGain;

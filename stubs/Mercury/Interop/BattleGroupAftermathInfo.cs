@@ -35,7 +35,5 @@ namespace Cyrotor.Mercury.Interop
 		public float NumberOfDeadUnits;
 
 		public bool NumberOfDestroyedExtensions;
-
-		public object WorldPosition;
 	}
 }

@@ -10,8 +10,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Hexagon.Direction BattlePreviewUnitDirections;
 
-		public object BattlePreviewUnitInfos;
-
 		public Cyrotor.FixedPoint CombatStrength;
 
 		public Cyrotor.Mercury.Interop.CustomTileIndexArea DeploymentArea;

@@ -12,8 +12,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public int LeaderEmpireIndex;
 
-		public object Modifiers;
-
 		public Cyrotor.Mercury.Interop.BattleGroupRoleType Role;
 	}
 }

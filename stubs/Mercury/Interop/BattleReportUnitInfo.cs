@@ -16,8 +16,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.FixedPoint BaseStrength;
 
-		public object BattleEntityDefinitionName;
-
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID BattleUnitGuid;
 
 		public Cyrotor.Mercury.Simulation.BattleUnitState BattleUnitState;
@@ -62,15 +60,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool IsUndeployed;
 
-		public object LandSpeed;
-
-		public object LeaderPriority;
-
 		public int LockedByBattleOrderIndex;
-
-		public object MovementRatio;
-
-		public object NavalSpeed;
 
 		public Cyrotor.Mercury.Interop.EntityStatusSummary StatusSummary;
 

@@ -16,8 +16,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public int AttackerEmpireIndex;
 
-		public object AttackerInvolvedUnitGUIDs;
-
 		public Cyrotor.Mercury.Interop.UnitInfo[] AttackerInvolvedUnitInfos;
 
 		public int AttackerInvolvedUnitInfosCount;

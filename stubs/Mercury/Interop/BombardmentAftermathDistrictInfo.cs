@@ -8,8 +8,6 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.StaticString ConstructibleDefinitionName;
 
-		public object EntityGUID;
-
 		public bool IsDestroyed;
 	}
 }

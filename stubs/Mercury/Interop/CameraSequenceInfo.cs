@@ -8,8 +8,6 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Interop.CameraSequenceType CameraSequence;
 
-		public object CameraSequenceAdditionalDatas;
-
 		public Cyrotor.StaticString CameraSequenceName;
 
 		public int EmpireIndex;
@@ -17,7 +15,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Data.Simulation.CameraSequenceNarratorData NarratorData;
 
 		public int PoolAllocationIndex;
-
-		public object State;
 	}
 }

@@ -8,9 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data : Snapshot.Data
 		{
-			public object NextFactionInfos;
-
-			public bool TryFindLockingTechnology(Cyrotor.Mercury.Data.Simulation.UnitDefinition arg0, ref Cyrotor.StaticString arg1)
+			public bool TryFindLockingTechnology(Cyrotor.Mercury.Data.Simulation.ExtensionDistrictDefinition arg0, ref Cyrotor.StaticString arg1)
 		{
 			return default(bool);
 		}

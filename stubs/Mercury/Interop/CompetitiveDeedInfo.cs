@@ -44,7 +44,5 @@ namespace Cyrotor.Mercury.Interop
 		public int NumberOfWinningMajorEmpires;
 
 		public Cyrotor.Mercury.Interop.CompetitiveDeedInfo.DeedType Type;
-
-		public object WinningMajorEmpireIndices;
 	}
 }

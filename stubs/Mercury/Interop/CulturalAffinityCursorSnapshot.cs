@@ -10,7 +10,5 @@ namespace Cyrotor.Mercury.Interop
 		{
 			public int[] FailureFlagsByTerritory;
 		}
-
-		public static object Snapshot;
 	}
 }

@@ -20,8 +20,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Simulation.FailureFlags PurchaseFailureFlags;
 
-		public object PurchaseMoneyCost;
-
 		public int ReceivingEmpireIndex;
 
 		public ulong SettlementSimulationEntityGUID;

@@ -8,8 +8,6 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public string AgreementCategory;
 
-		public object CurrentAgreementsLevel;
-
 		public int InitiatorEmpireIndex;
 
 		public int OtherEmpireIndex;

@@ -11,7 +11,5 @@ namespace Cyrotor.Mercury.Interop
 		public int OtherEmpireIndex;
 
 		public string SignedAgreementCategory;
-
-		public object SignedAgreementsLevel;
 	}
 }

@@ -19,7 +19,5 @@ namespace Cyrotor.Mercury.Interop
 		public int OtherEmpireIndex;
 
 		public int PoolAllocationIndex;
-
-		public object Validity;
 	}
 }

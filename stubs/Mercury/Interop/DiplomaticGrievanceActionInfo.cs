@@ -6,6 +6,5 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct DiplomaticGrievanceActionInfo
 	{
-		public object FailureFlagsPerAvailableGrievance;
 	}
 }

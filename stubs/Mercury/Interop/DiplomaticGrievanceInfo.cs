@@ -14,8 +14,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public int DemandIndex;
 
-		public object EntityGUID;
-
 		public System.Enum GrievanceType;
 
 		public int MaxDuration;

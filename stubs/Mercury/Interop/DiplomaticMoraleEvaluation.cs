@@ -8,8 +8,6 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int BonusDefaultMoraleFromAffinity;
 
-		public object DefaultMorale;
-
 		public Cyrotor.FixedPoint DeltaInstant;
 
 		public int DeltaInstantCount;
@@ -25,9 +23,5 @@ namespace Cyrotor.Mercury.Interop
 		public string[] DeltaOverTimeLines;
 
 		public Cyrotor.FixedPoint[] DeltaOverTimeValues;
-
-		public object MaxMorale;
-
-		public object Morale;
 	}
 }

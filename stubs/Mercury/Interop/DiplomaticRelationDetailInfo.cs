@@ -41,8 +41,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public int LocalEmpireIndex;
 
-		public object LocalEmpireMoral;
-
 		public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.DiplomaticGrievanceInfo> LocalGrievanceInfo;
 
 		public Cyrotor.FixedPoint LocalObsoleteDemandGain;
@@ -61,8 +59,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public int OtherEmpireIndex;
 
-		public object OtherEmpireMoral;
-
 		public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.DiplomaticGrievanceInfo> OtherGrievanceInfo;
 
 		public Cyrotor.FixedPoint OtherObsoleteDemandGain;
@@ -74,8 +70,6 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Interop.SurrenderProposition SurrenderProposition;
 
 		public int SurrenderPropositionIndex;
-
-		public object Transactions;
 
 		public Cyrotor.Mercury.Interop.TreatyInfo TreatyInfo;
 

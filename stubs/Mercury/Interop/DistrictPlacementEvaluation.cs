@@ -6,8 +6,6 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class DistrictPlacementEvaluation : BasePlacementEvaluation
 	{
-		public object ConditionalFlagsTileIndexes;
-
 		public int CurrentPositionIndex;
 
 		public int ExclusionRadius;
@@ -44,8 +42,6 @@ namespace Cyrotor.Mercury.Interop
 
 			public int ExploitationTileCount;
 
-			public object ExploitationTiles;
-
 			public Cyrotor.Mercury.Interop.FimsInfo FimsOnTile;
 
 			public int FimsTier;
@@ -61,8 +57,6 @@ namespace Cyrotor.Mercury.Interop
 			public Cyrotor.StaticString Resource;
 
 			public bool Showable;
-
-			public object Synergies;
 
 			public int TileIndex;
 		}

@@ -6,8 +6,6 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct EmpireAggregationStatistics
 	{
-		public object NumberOfCollectedCuriosities;
-
 		public Cyrotor.FixedPoint NumberOfMyUnitsKilledByOther;
 
 		public Cyrotor.FixedPoint NumberOfOtherUnitsKilledByMe;

@@ -7,9 +7,5 @@ namespace Cyrotor.Mercury.Interop
 	public partial struct EmpireIdeologyStatistics
 	{
 		public Cyrotor.StaticString IdeologicalAxisDefinitionName;
-
-		public object IdeologicalOrientationDefinitionName;
-
-		public object NumberOfTurns;
 	}
 }

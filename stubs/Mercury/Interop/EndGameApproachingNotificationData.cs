@@ -6,12 +6,6 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class EndGameApproachingNotificationData
 	{
-		public object EmpireIndexes;
-
 		public System.Enum EndGameCause;
-
-		public object NotificationType;
-
-		public object TurnUntilEnd;
 	}
 }

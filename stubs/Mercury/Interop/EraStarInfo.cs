@@ -6,8 +6,6 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct EraStarInfo
 	{
-		public object CurrentRewardWithFameBonus;
-
 		public Cyrotor.StaticString EraStarDefinitionName;
 
 		public Cyrotor.Mercury.Data.Simulation.GameplayOrientation GameplayOrientation;
@@ -17,8 +15,6 @@ namespace Cyrotor.Mercury.Interop
 		public int PoolAllocationIndex;
 
 		public Cyrotor.FixedPoint Score;
-
-		public object Thresholds;
 
 		public int[] UnlockTurn;
 

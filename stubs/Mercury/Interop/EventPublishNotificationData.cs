@@ -6,8 +6,5 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class EventPublishNotificationData
 	{
-		public object PostMessage;
-
-		public object SharedStateEventDefinition;
 	}
 }

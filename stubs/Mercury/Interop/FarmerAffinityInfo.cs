@@ -12,13 +12,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool IsCurrentlyActive;
 
-		public object NumberOfSettlementStolenFrom;
-
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID[] SettlementStolenFromGUIDs;
 
 		public Cyrotor.FixedPoint[] SettlementStolenFromPopulationStolen;
-
-		public object StealPopulation;
 
 		public Cyrotor.FixedPoint TotalPopulationGain;
 	}

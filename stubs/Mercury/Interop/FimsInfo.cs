@@ -31,11 +31,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.FixedPoint Food;
 
-		public object GetTotalFims()
-		{
-			return default(object);
-		}
-
 		public Cyrotor.FixedPoint Industry;
 
 		public Cyrotor.FixedPoint Influence;

@@ -11,7 +11,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.StaticString Family;
 
 		public bool IsSpaceRaceVictoryActive;
-
-		public object ProjectPosition;
 	}
 }

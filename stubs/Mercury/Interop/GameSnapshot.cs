@@ -34,8 +34,6 @@ namespace Cyrotor.Mercury.Interop
 
 			public int EndingEraIndex;
 
-			public object ExtendedInfoPerCollectibleInfoIndex;
-
 			public Cyrotor.StaticString GameSpeedDefinitionName;
 
 			public int GetCollectibleIndexAt(int arg0)
@@ -43,7 +41,7 @@ namespace Cyrotor.Mercury.Interop
 			return default(int);
 		}
 
-			public int GetDistrictIndex(int arg0)
+			public int GetDistrictIndex(ulong arg0)
 		{
 			return default(int);
 		}
@@ -68,9 +66,9 @@ namespace Cyrotor.Mercury.Interop
 			return default(int);
 		}
 
-			public int GetIndexForSettlement(ulong arg0)
+			public object GetIndexForSettlement(object arg0)
 		{
-			return default(int);
+			return default(object);
 		}
 
 			public int GetIndexForSquadronAt(int arg0)
@@ -113,8 +111,6 @@ namespace Cyrotor.Mercury.Interop
 			public bool IsGameplayFogOfWarEnabled;
 
 			public bool IsPresentationFogOfWarEnabled;
-
-			public object LandmarkInfo;
 
 			public Cyrotor.Mercury.Interop.LocalEmpireInfo LocalEmpireInfo;
 

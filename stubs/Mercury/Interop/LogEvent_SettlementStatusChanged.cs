@@ -11,7 +11,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Data.Simulation.SettlementStatuses SettlementStatus;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID TargetSimulationEntityGUID;
-
-		public object WorldPosition;
 	}
 }

@@ -9,7 +9,5 @@ namespace Cyrotor.Mercury.Interop
 		public int EmpireIndex;
 
 		public string Localization;
-
-		public object SimulationEventEffect;
 	}
 }

@@ -12,8 +12,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.StaticString Family;
 
-		public object ProjectLevel;
-
 		public Cyrotor.Mercury.WorldPosition ProjectPosition;
 	}
 }

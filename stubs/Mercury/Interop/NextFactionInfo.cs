@@ -11,7 +11,5 @@ namespace Cyrotor.Mercury.Interop
 		public int LockingEmpireIndex;
 
 		public int PoolAllocationIndex;
-
-		public object Status;
 	}
 }

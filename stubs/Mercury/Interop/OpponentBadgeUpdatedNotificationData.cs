@@ -8,8 +8,6 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public System.Enum Badge;
 
-		public object BadgeLevel;
-
 		public int OtherEmpireIndex;
 	}
 }

@@ -9,7 +9,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGUID;
 
 		public System.Enum UnitSpawnType;
-
-		public object WorldPosition;
 	}
 }

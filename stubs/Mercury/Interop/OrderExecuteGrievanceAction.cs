@@ -11,7 +11,5 @@ namespace Cyrotor.Mercury.Interop
 		public int GrievanceIndex;
 
 		public int OtherEmpireIndex;
-
-		public object TargetEntityGUID;
 	}
 }

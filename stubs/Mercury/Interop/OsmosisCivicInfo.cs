@@ -19,9 +19,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.StaticString EffectChoiceName;
 
 		public int ForcedChoiceIndex;
-
-		public object ShakedownCostModifierOutput;
-
-		public object ShakedownEffectOutput;
 	}
 }

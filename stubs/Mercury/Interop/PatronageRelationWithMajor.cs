@@ -11,7 +11,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.FixedPoint PatronageNet;
 
 		public Cyrotor.FixedPoint PatronageStock;
-
-		public object Permissions;
 	}
 }

@@ -10,8 +10,6 @@ namespace Cyrotor.Mercury.Interop
 		{
 			public uint[] PingIndexPerContent;
 
-			public object PingPerTile;
-
 			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.PingInfo> Pings;
 		}
 

@@ -14,8 +14,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public float CurrentTierIndex;
 
-		public object Data;
-
 		public static Cyrotor.Mercury.Interop.ReligionInfo Default;
 
 		public int FollowerCount;
@@ -25,8 +23,6 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.FixedPoint HolySiteCount;
 
 		public int[] HolySiteCountPerMajorEmpireIndex;
-
-		public object HolySiteGUIDs;
 
 		public int LeaderEmpireIndex;
 

@@ -9,7 +9,5 @@ namespace Cyrotor.Mercury.Interop
 		public int Identifier;
 
 		public int LastProcessedOrderSerial;
-
-		public object SandboxStateType;
 	}
 }

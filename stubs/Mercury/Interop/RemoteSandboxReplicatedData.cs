@@ -7,7 +7,5 @@ namespace Cyrotor.Mercury.Interop
 	public partial struct RemoteSandboxReplicatedData
 	{
 		public int NetworkIdentifier;
-
-		public object SandboxStateType;
 	}
 }

@@ -24,8 +24,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.PathArmyAction PathArmyActionAtPosition;
 
-		public object PathToTarget;
-
 		public int PenultimateTileIndex;
 
 		public int RansackNumberOfTargetedEmpire;

@@ -6,10 +6,6 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class RequestBattleActionPreview : Request
 	{
-		public object AllDamageResults;
-
-		public object AttackerCombatStrength;
-
 		public ulong BattleGUID;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID BattleUnitGUID;
@@ -23,13 +19,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.WorldPosition Destination;
 
 		public int ForcedPenultimateStepIndex;
-
-		public object TargetDistrictCombatStrength;
-
-		public object TargetUnitCombatStrength;
-
-		public object Type;
-
-		public static object TypeFlag;
 	}
 }

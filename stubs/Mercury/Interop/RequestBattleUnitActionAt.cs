@@ -22,8 +22,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public int PenultimateTileIndex;
 
-		public object TargetSwapPath;
-
 		public int TargetTileIndex;
 	}
 }

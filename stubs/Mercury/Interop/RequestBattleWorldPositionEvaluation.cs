@@ -22,8 +22,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool IsRiver;
 
-		public object Output;
-
 		public Cyrotor.Mercury.Interop.PropertyBreakdownOutput PropertyBreakdownOutput;
 
 		public Cyrotor.Mercury.WorldPosition TargetPosition;

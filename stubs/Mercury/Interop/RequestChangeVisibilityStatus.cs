@@ -9,7 +9,5 @@ namespace Cyrotor.Mercury.Interop
 		public bool ApplyAndForget;
 
 		public int ModificationCount;
-
-		public object TilesStatuses;
 	}
 }

@@ -8,8 +8,6 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public bool LocalizedStringParameters;
 
-		public object NarrativeEventChoices;
-
 		public ulong NarrativeEventGUID;
 	}
 }

@@ -13,7 +13,5 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID EntityGUID;
 
 		public int MaximumNumberOfTurns;
-
-		public object ReachableTileResults;
 	}
 }

@@ -10,8 +10,6 @@ namespace Cyrotor.Mercury.Interop
 		{
 		}
 
-		public object Effects;
-
 		public Cyrotor.FixedPoint NumberOfExploitedDeposit;
 
 		public Cyrotor.FixedPoint NumberOfExploitedDepositForSupremacy;
@@ -19,8 +17,6 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Data.Simulation.ResourceDefinition ResourceDefinition;
 
 		public Cyrotor.FixedPoint TotalNumberOfDeposit;
-
-		public object WondrousEffects;
 
 		public int WondrousOwnerEmpireIndex;
 

@@ -6,8 +6,6 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class RequestTradeRoadCount : Request
 	{
-		public object Pairs;
-
 		public int TotalActiveTradeRoadsCount;
 
 		public int TradeRoadsCount;

@@ -12,8 +12,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID UnitGuid;
 
-		public object UnitHealthRegenBreakdown;
-
 		public Cyrotor.Mercury.Interop.UnitPropertiesEvaluation UnitProperties;
 	}
 }

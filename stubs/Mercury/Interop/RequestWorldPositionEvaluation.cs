@@ -54,8 +54,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.StaticString NaturalWonderDefinitionName;
 
-		public object Output;
-
 		public Cyrotor.Mercury.Interop.PropertyBreakdownOutput PropertyBreakdownOutput;
 
 		public Cyrotor.StaticString ResourceGain;

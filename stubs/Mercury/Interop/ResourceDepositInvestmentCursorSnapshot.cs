@@ -10,7 +10,5 @@ namespace Cyrotor.Mercury.Interop
 		{
 			public System.Collections.Generic.IList<Cyrotor.Mercury.Interop.ResourceDepositInvestmentInfo> DepositsInfos;
 		}
-
-		public static object Snapshot;
 	}
 }

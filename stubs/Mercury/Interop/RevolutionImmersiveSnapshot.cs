@@ -10,11 +10,7 @@ namespace Cyrotor.Mercury.Interop
 		{
 			public int PostRevolutionDuration;
 
-			public object PostRevolutionEffectEvaluation;
-
 			public int RevolutionDuration;
-
-			public object RevolutionEffectEvaluation;
 		}
 	}
 }

@@ -8,7 +8,6 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data : Snapshot.Data
 		{
-			public object DiplomaticRelationInfos;
 		}
 
 		public void Start(int arg0)

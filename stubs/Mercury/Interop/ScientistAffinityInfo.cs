@@ -13,7 +13,5 @@ namespace Cyrotor.Mercury.Interop
 		public bool IsToggledOn;
 
 		public int RemainingCooldown;
-
-		public object ScienceMode;
 	}
 }

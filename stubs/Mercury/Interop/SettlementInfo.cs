@@ -14,8 +14,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Simulation.FailureFlags CanAttachAnyTerritoryFailures;
 
-		public object CanBeAttachedToAnyCityFailures;
-
 		public Cyrotor.Mercury.Interop.CityFlags CityFlags;
 
 		public int CreationFrame;

@@ -9,7 +9,5 @@ namespace Cyrotor.Mercury.Interop
 		public string AllEntitiesLocalizedType;
 
 		public Cyrotor.StaticString CancelledStatusCategoryDefinitionName;
-
-		public object Entities;
 	}
 }

@@ -9,7 +9,5 @@ namespace Cyrotor.Mercury.Interop
 		public void FillOutputEvaluation(ref Cyrotor.Mercury.Interop.EffectEvaluation arg0)
 		{
 		}
-
-		public object LocalizedEffects;
 	}
 }

@@ -7,7 +7,5 @@ namespace Cyrotor.Mercury.Interop
 	public partial struct TechnologicalEraInfo
 	{
 		public Cyrotor.StaticString EraDefinitionName;
-
-		public object TechnologicalEraState;
 	}
 }

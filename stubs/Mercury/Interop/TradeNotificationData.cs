@@ -12,8 +12,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Data.Simulation.ResourceType Resource;
 
-		public object ResourceTileIndex;
-
 		public Cyrotor.FixedPoint SellingPrice;
 
 		public int SourceForwardedEmpireIndex;

@@ -13,8 +13,6 @@ namespace Cyrotor.Mercury.Interop
 		}
 
 			public Cyrotor.Mercury.Interop.TradeRoadStep[] TradeRoadSteps;
-
-			public object TradeRoads;
 		}
 	}
 }

@@ -14,8 +14,6 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.FixedPoint NumberOfCancelableScientistAffinity;
 
-			public object PathCuriosities;
-
 			public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGUIDForWarmongerAbility;
 		}
 	}

@@ -11,7 +11,5 @@ namespace Cyrotor.Mercury.Interop
 		public bool IsSelected;
 
 		public System.Enum SpawnType;
-
-		public object WorldPosition;
 	}
 }

@@ -6,8 +6,6 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class UnitTagAvailability
 	{
-		public static object Always;
-
 		public static int Available;
 
 		public static int Cloaked;

@@ -6,8 +6,6 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct VisibilityInfo
 	{
-		public object DetectionMap;
-
 		public int[] ExplorationMap;
 
 		public int Frame;

@@ -6,6 +6,5 @@ namespace Cyrotor.Mercury.Sandbox
 {
 	public partial class RehostInstruction
 	{
-		public object AsyncOperation;
 	}
 }

@@ -6,8 +6,6 @@ namespace Cyrotor.Mercury.Simulation
 {
 	public partial struct TerritoryNode
 	{
-		public object Center;
-
 		public int TerritoryIndex;
 	}
 }
