@@ -6,6 +6,6 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct ArmyReleaseInfo
 	{
-		public Cyrotor.Mercury.Data.GameOptions.ReleaseType ReleaseType;
+		public Cyrotor.Mercury.Data.ReleaseType ReleaseType;
 	}
 }

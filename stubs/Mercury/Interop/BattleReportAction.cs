@@ -32,6 +32,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.ParticipantInfo ParticipantInfo;
 
-		public Cyrotor.Mercury.Data.Tutorial.BattleReportActionTypes Type;
+		public Cyrotor.Mercury.Data.World.BattleReportActionTypes Type;
 	}
 }
