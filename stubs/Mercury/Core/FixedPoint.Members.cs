@@ -11,9 +11,14 @@ namespace Cyrotor
 			return default(string);
 		}
 
-		public bool Format(bool arg0)
+		public object Format(int arg0)
 		{
-			return default(bool);
+			return default(object);
+		}
+
+		public string Format(int arg0, bool arg1)
+		{
+			return default(string);
 		}
 
 		public string Format(int arg0, bool arg1, bool arg2)
@@ -24,6 +29,11 @@ namespace Cyrotor
 		public string FormatAmount()
 		{
 			return default(string);
+		}
+
+		public object FormatAmount(bool arg0, object arg1, bool arg2, int arg3, bool arg4)
+		{
+			return default(object);
 		}
 
 		public float ToFloat()

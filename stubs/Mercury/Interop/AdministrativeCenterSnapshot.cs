@@ -8,6 +8,11 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data : Snapshot.Data
 		{
+			public object AdministrativeCenters;
+
+			public object Frame;
+
+			public object Roundhouses;
 		}
 	}
 }

@@ -14,11 +14,15 @@ namespace Cyrotor.Mercury.Interop
 
 		public int ExtensionDistrictsCount;
 
+		public object Fortification;
+
 		public int FoundationTurn;
 
 		public Cyrotor.FixedPoint GrowthNet;
 
 		public bool IsCapital;
+
+		public object LiberateSettlementInfo;
 
 		public Cyrotor.FixedPoint MoneyNet;
 

@@ -16,6 +16,8 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.Mercury.Interop.FarmerAffinityInfo FarmerAffinityInfo;
 
+			public object LastArmyGuid;
+
 			public int LastSettlementEmpireIndex;
 
 			public Cyrotor.Mercury.Simulation.SimulationEntityGUID LastSettlementGuid;
@@ -38,5 +40,7 @@ namespace Cyrotor.Mercury.Interop
 		public void SelectSettlement(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0)
 		{
 		}
+
+		public static object Snapshot;
 	}
 }

@@ -16,6 +16,13 @@ namespace Cyrotor.Mercury.Interop
 
 		public int MainEntityGUID;
 
+		public object Print()
+		{
+			return default(object);
+		}
+
 		public Cyrotor.Mercury.Interop.BattleGroupRoleType Role;
+
+		public object Type;
 	}
 }

@@ -10,11 +10,15 @@ namespace Cyrotor.Mercury.Interop
 		{
 			public System.Array AdjacentSettlementInfoIndices;
 
+			public object EmpireWideConstructionFailureFlagsPerSettlement;
+
 			public Cyrotor.Mercury.Interop.AdvancedSettlementInfo[] LocalSettlementInfo;
 
 			public int LocalSettlementInfoLength;
 
 			public int[] LocalSettlementsCountPerSettlementStatus;
+
+			public object MergeAdjacentTerritoryInfo;
 
 			public int NumberOfAttachableCities;
 
@@ -23,7 +27,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public System.Action PresentationDataChanged;
 
-		public void Start(Cyrotor.StaticString arg0)
+		public void Start(ulong? arg0)
 		{
 			this.Start();
 		}

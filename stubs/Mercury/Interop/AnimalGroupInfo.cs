@@ -6,9 +6,13 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct AnimalGroupInfo
 	{
+		public object Data;
+
 		public int Length;
 
 		public Cyrotor.Mercury.Interop.MinorFactionStatuses MinorFactionStatus;
+
+		public object RemainingLifeTimeInTurns;
 
 		public int TileIndex;
 

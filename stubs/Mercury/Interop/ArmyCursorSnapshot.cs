@@ -54,9 +54,13 @@ namespace Cyrotor.Mercury.Interop
 			return default(int);
 		}
 
+			public object InvisibilityAvailability;
+
 			public bool IsLocked;
 
 			public bool IsNomadic;
+
+			public object LandSpeed;
 
 			public Cyrotor.Mercury.Simulation.SimulationEntityGUID LastArmyToFocus;
 
@@ -67,6 +71,8 @@ namespace Cyrotor.Mercury.Interop
 			public int MercenaryIndex;
 
 			public Cyrotor.FixedPoint MovementRatio;
+
+			public object NavalSpeed;
 
 			public Cyrotor.StaticString NavalTransportDefinitionName;
 
@@ -93,6 +99,8 @@ namespace Cyrotor.Mercury.Interop
 			None = 0,
 			FocusOn = 1 << 0,
 		}
+
+		public static object Snapshot;
 
 		public void Start(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0, Cyrotor.Mercury.Simulation.SimulationEntityGUID[] arg1, int arg2)
 		{

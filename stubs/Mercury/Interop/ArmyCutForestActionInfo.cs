@@ -10,5 +10,15 @@ namespace Cyrotor.Mercury.Interop
 		{
 			return default(float);
 		}
+
+		public object DestinationTerrainType;
+
+		public object ProductionGain;
+
+		public object RecipientSettlement;
+
+		public object RecipientSiege;
+
+		public object SiegePointNet;
 	}
 }

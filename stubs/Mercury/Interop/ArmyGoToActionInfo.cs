@@ -8,6 +8,8 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID ActionArmy;
 
+		public object ActionStatus;
+
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID ActionTarget;
 
 		public Cyrotor.Mercury.Interop.ArmyGoToActionType ActionType;

@@ -48,6 +48,8 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.FixedPoint HealthRatio;
 
+		public object HealthRatioNotInvisible;
+
 		public Cyrotor.FixedPoint HealthRegen;
 
 		public int InvisibilityAvailability;

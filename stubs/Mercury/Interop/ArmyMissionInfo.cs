@@ -10,6 +10,11 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Data.Simulation.ArmyMissionTypes MissionType;
 
+		public object PrettyPrint()
+		{
+			return default(object);
+		}
+
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID TargetEntityGUID;
 
 		public int TargetIndex;

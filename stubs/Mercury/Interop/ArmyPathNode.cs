@@ -6,9 +6,15 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct ArmyPathNode
 	{
+		public object ActionGUID;
+
 		public Cyrotor.Mercury.Interop.ArmyPathNodeStatus ArmyPathNodeStatus;
 
 		public Cyrotor.Mercury.Interop.ArmyPathNode[] Data;
+
+		public object LastComputedDestinationFlags;
+
+		public object LastComputedTransition;
 
 		public int NextPathNodeIndex;
 

@@ -8,6 +8,8 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int ArtificialWonderIndex;
 
+		public object DamageSource;
+
 		public int DestroyerEmpireIndex;
 	}
 }

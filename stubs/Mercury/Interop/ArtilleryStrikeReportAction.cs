@@ -7,5 +7,7 @@ namespace Cyrotor.Mercury.Interop
 	public partial class ArtilleryStrikeReportAction
 	{
 		public Cyrotor.Mercury.Interop.ArtilleryStrikeReportEntityInfo[] ArtilleryStrikeEntityInfo;
+
+		public object Type;
 	}
 }

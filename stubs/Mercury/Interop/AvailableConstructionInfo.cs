@@ -32,11 +32,15 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Simulation.ConstructionFailureFlags FailureFlags;
 
+		public object Flag;
+
 		public bool IsTrainStation;
 
 		public Cyrotor.FixedPoint MinimalPopulationPrerequisite;
 
 		public int NumberOfProductionTurns;
+
+		public object ProductionCost;
 
 		public Cyrotor.Mercury.Data.Simulation.Costs.ProductionCostType ProductionCostType;
 

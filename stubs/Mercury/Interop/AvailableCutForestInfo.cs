@@ -6,6 +6,10 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct AvailableCutForestInfo
 	{
+		public object DestinationTerrainType;
+
+		public object Duration;
+
 		public int FailureFlags;
 
 		public int ProductionGain;

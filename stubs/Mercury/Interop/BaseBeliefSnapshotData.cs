@@ -21,9 +21,24 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Simulation.TerritoryInfluenceFlow>[] ConvertingTerritoryiesInfluenceFlows;
 
+		public object GetBeliefInfluence(int arg0, int arg1)
+		{
+			return default(object);
+		}
+
 		public Cyrotor.FixedPoint GetRelativeBeliefInfluence(int arg0, int arg1)
 		{
 			return default(Cyrotor.FixedPoint);
+		}
+
+		public object GetTerritoryBeliefStrengthFor(int arg0, int arg1)
+		{
+			return default(object);
+		}
+
+		public object GetTotalInfluence(int arg0)
+		{
+			return default(object);
 		}
 
 		public Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Simulation.TerritoryInfluenceFlow> SelectedTerritoryInfluencerFlows;

@@ -10,6 +10,8 @@ namespace Cyrotor.Mercury.Interop
 		{
 			public Cyrotor.Mercury.Interop.ArmyActionFailureFlags[] ArmyActionFailureFlags;
 
+			public object SelectedUnitCollectionGuid;
+
 			public Cyrotor.Mercury.Interop.SquadronActionFailureFlags[] SquadronActionFailureFlags;
 
 			public Cyrotor.Mercury.Interop.DamageActionType SupportType;

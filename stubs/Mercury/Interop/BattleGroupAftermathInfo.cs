@@ -35,5 +35,7 @@ namespace Cyrotor.Mercury.Interop
 		public float NumberOfDeadUnits;
 
 		public bool NumberOfDestroyedExtensions;
+
+		public object WorldPosition;
 	}
 }

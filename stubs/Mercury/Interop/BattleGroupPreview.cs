@@ -10,6 +10,8 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Hexagon.Direction BattlePreviewUnitDirections;
 
+		public object BattlePreviewUnitInfos;
+
 		public Cyrotor.FixedPoint CombatStrength;
 
 		public Cyrotor.Mercury.Interop.CustomTileIndexArea DeploymentArea;

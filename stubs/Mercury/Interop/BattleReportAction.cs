@@ -8,9 +8,13 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int AdditionalData;
 
+		public object BattleArenaTileIndexes;
+
 		public int BattleOrderIndex;
 
 		public Cyrotor.Mercury.Interop.BattleReportUnitInfo[] BattleUnitInfo;
+
+		public object BattleVisibility;
 
 		public Cyrotor.Mercury.Interop.BattleCapturePoint[] CapturePoints;
 
@@ -31,6 +35,11 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID EntityGUID;
 
 		public Cyrotor.Mercury.Interop.ParticipantInfo ParticipantInfo;
+
+		public object Print()
+		{
+			return default(object);
+		}
 
 		public Cyrotor.Mercury.Data.World.BattleReportActionTypes Type;
 	}

@@ -12,6 +12,8 @@ namespace Cyrotor.Mercury.Interop
 
 		public int LeaderEmpireIndex;
 
+		public object Modifiers;
+
 		public Cyrotor.Mercury.Interop.BattleGroupRoleType Role;
 	}
 }

@@ -16,6 +16,8 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.FixedPoint BaseStrength;
 
+		public object BattleEntityDefinitionName;
+
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID BattleUnitGuid;
 
 		public Cyrotor.Mercury.Simulation.BattleUnitState BattleUnitState;
@@ -60,7 +62,15 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool IsUndeployed;
 
+		public object LandSpeed;
+
+		public object LeaderPriority;
+
 		public int LockedByBattleOrderIndex;
+
+		public object MovementRatio;
+
+		public object NavalSpeed;
 
 		public Cyrotor.Mercury.Interop.EntityStatusSummary StatusSummary;
 

@@ -16,6 +16,8 @@ namespace Cyrotor.Mercury.Interop
 
 		public int AttackerEmpireIndex;
 
+		public object AttackerInvolvedUnitGUIDs;
+
 		public Cyrotor.Mercury.Interop.UnitInfo[] AttackerInvolvedUnitInfos;
 
 		public int AttackerInvolvedUnitInfosCount;

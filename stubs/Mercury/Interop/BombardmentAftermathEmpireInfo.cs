@@ -19,9 +19,13 @@ namespace Cyrotor.Mercury.Interop
 			return default(Cyrotor.Mercury.Simulation.ArmyFlags);
 		}
 
+		public Cyrotor.FixedPoint TargetCombatStrengthAfter;
+
 		public Cyrotor.FixedPoint TargetCombatStrengthBefore;
 
 		public int TargetEmpireIndex;
+
+		public Cyrotor.FixedPoint TargetHealthAfter;
 
 		public Cyrotor.FixedPoint TargetHealthBefore;
 

@@ -8,6 +8,8 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.StaticString ConstructibleDefinitionName;
 
+		public object EntityGUID;
+
 		public bool IsDead;
 	}
 }

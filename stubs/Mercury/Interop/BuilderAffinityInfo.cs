@@ -8,6 +8,8 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int CooldownDuration;
 
+		public object IndustryMode;
+
 		public bool IsCurrentlyActive;
 
 		public bool IsToggledOn;

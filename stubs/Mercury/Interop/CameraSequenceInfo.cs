@@ -8,6 +8,8 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Interop.CameraSequenceType CameraSequence;
 
+		public object CameraSequenceAdditionalDatas;
+
 		public Cyrotor.StaticString CameraSequenceName;
 
 		public int EmpireIndex;
@@ -15,5 +17,7 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Data.Simulation.CameraSequenceNarratorData NarratorData;
 
 		public int PoolAllocationIndex;
+
+		public object State;
 	}
 }

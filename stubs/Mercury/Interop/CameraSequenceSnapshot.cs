@@ -8,6 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data : Snapshot.Data
 		{
+			public object CameraSequences;
 		}
 	}
 }

@@ -8,6 +8,10 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.StaticString ChoiceName;
 
+		public object CostModifierOutput;
+
+		public object EffectOutput;
+
 		public Cyrotor.StaticString ModifiedIdeologicalAxis;
 
 		public int ModifiedIdeologicalAxisDelta;

@@ -8,7 +8,9 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data : Snapshot.Data
 		{
-			public bool TryFindLockingTechnology(Cyrotor.Mercury.Data.Simulation.ExtensionDistrictDefinition arg0, ref Cyrotor.StaticString arg1)
+			public object NextFactionInfos;
+
+			public bool TryFindLockingTechnology(Cyrotor.Mercury.Data.Simulation.UnitDefinition arg0, ref Cyrotor.StaticString arg1)
 		{
 			return default(bool);
 		}

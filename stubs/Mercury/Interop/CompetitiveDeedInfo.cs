@@ -44,5 +44,7 @@ namespace Cyrotor.Mercury.Interop
 		public int NumberOfWinningMajorEmpires;
 
 		public Cyrotor.Mercury.Interop.CompetitiveDeedInfo.DeedType Type;
+
+		public object WinningMajorEmpireIndices;
 	}
 }

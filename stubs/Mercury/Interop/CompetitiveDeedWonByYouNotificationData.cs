@@ -8,6 +8,10 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int CompetitiveDeedIndex;
 
+		public object Focus;
+
+		public object FocusMode;
+
 		public Cyrotor.Mercury.WorldPosition WorldPosition;
 	}
 }

@@ -10,5 +10,7 @@ namespace Cyrotor.Mercury.Interop
 		{
 			public int[] FailureFlagsByTerritory;
 		}
+
+		public static object Snapshot;
 	}
 }

@@ -6,6 +6,8 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct CulturalAffinityInfo
 	{
+		public object CulturalAffinityAction;
+
 		public Cyrotor.FixedPoint CultureAffinityActionCost;
 
 		public Cyrotor.FixedPoint CultureAffinityCooldown;

@@ -20,6 +20,8 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Simulation.FailureFlags PurchaseFailureFlags;
 
+		public object PurchaseMoneyCost;
+
 		public int ReceivingEmpireIndex;
 
 		public ulong SettlementSimulationEntityGUID;

@@ -9,6 +9,8 @@ namespace Cyrotor.Mercury.Interop
 		public partial class Data : Snapshot.Data
 		{
 			public int AirportCount;
+
+			public object AirportInfos;
 		}
 
 		public void Start(int arg0, Cyrotor.Mercury.Simulation.SimulationEntityGUID arg1, Cyrotor.Mercury.WorldPosition arg2)

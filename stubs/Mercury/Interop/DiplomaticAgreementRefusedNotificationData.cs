@@ -8,6 +8,8 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public string AgreementCategory;
 
+		public object CurrentAgreementsLevel;
+
 		public int InitiatorEmpireIndex;
 
 		public int OtherEmpireIndex;

@@ -11,5 +11,7 @@ namespace Cyrotor.Mercury.Interop
 		public int OtherEmpireIndex;
 
 		public string SignedAgreementCategory;
+
+		public object SignedAgreementsLevel;
 	}
 }

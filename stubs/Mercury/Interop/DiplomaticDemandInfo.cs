@@ -19,5 +19,7 @@ namespace Cyrotor.Mercury.Interop
 		public int OtherEmpireIndex;
 
 		public int PoolAllocationIndex;
+
+		public object Validity;
 	}
 }

@@ -6,5 +6,6 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct DiplomaticGrievanceActionInfo
 	{
+		public object FailureFlagsPerAvailableGrievance;
 	}
 }

@@ -14,6 +14,8 @@ namespace Cyrotor.Mercury.Interop
 
 		public int DemandIndex;
 
+		public object EntityGUID;
+
 		public System.Enum GrievanceType;
 
 		public int MaxDuration;

@@ -8,6 +8,8 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int BonusDefaultMoraleFromAffinity;
 
+		public object DefaultMorale;
+
 		public Cyrotor.FixedPoint DeltaInstant;
 
 		public int DeltaInstantCount;
@@ -23,5 +25,9 @@ namespace Cyrotor.Mercury.Interop
 		public string[] DeltaOverTimeLines;
 
 		public Cyrotor.FixedPoint[] DeltaOverTimeValues;
+
+		public object MaxMorale;
+
+		public object Morale;
 	}
 }

@@ -41,6 +41,8 @@ namespace Cyrotor.Mercury.Interop
 
 		public int LocalEmpireIndex;
 
+		public object LocalEmpireMoral;
+
 		public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.DiplomaticGrievanceInfo> LocalGrievanceInfo;
 
 		public Cyrotor.FixedPoint LocalObsoleteDemandGain;
@@ -59,6 +61,8 @@ namespace Cyrotor.Mercury.Interop
 
 		public int OtherEmpireIndex;
 
+		public object OtherEmpireMoral;
+
 		public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.DiplomaticGrievanceInfo> OtherGrievanceInfo;
 
 		public Cyrotor.FixedPoint OtherObsoleteDemandGain;
@@ -70,6 +74,8 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Interop.SurrenderProposition SurrenderProposition;
 
 		public int SurrenderPropositionIndex;
+
+		public object Transactions;
 
 		public Cyrotor.Mercury.Interop.TreatyInfo TreatyInfo;
 

@@ -21,6 +21,10 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Data.Simulation.DiplomaticStateType CurrentState;
 
+		public object DeclareFormalWarMoralThreshold;
+
+		public object DeclareSurpriseWarMoralThreshold;
+
 		public System.Enum FeedbackedStateType;
 
 		public bool IsForcedSurrenderPending;
@@ -51,6 +55,8 @@ namespace Cyrotor.Mercury.Interop
 		public float OtherAISuperiorityScore;
 
 		public int OtherAITransitioningStates;
+
+		public object OtherCurrentAIBehaviourState;
 
 		public int OtherEmpireIndex;
 

@@ -6,6 +6,8 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class DistrictPlacementCursorSnapshot : ConstructiblePlacementCursorSnapshot<DistrictPlacementEvaluation>
 	{
+		public static object Snapshot;
+
 		public void Start(int arg0, Cyrotor.Mercury.Simulation.SimulationEntityGUID arg1, Cyrotor.StaticString arg2, Cyrotor.Mercury.WorldPosition arg3)
 		{
 			this.Start();

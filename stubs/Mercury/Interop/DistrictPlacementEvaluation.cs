@@ -6,6 +6,8 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class DistrictPlacementEvaluation : BasePlacementEvaluation
 	{
+		public object ConditionalFlagsTileIndexes;
+
 		public int CurrentPositionIndex;
 
 		public int ExclusionRadius;
@@ -42,6 +44,8 @@ namespace Cyrotor.Mercury.Interop
 
 			public int ExploitationTileCount;
 
+			public object ExploitationTiles;
+
 			public Cyrotor.Mercury.Interop.FimsInfo FimsOnTile;
 
 			public int FimsTier;
@@ -57,6 +61,8 @@ namespace Cyrotor.Mercury.Interop
 			public Cyrotor.StaticString Resource;
 
 			public bool Showable;
+
+			public object Synergies;
 
 			public int TileIndex;
 		}

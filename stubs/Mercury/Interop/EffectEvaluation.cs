@@ -12,11 +12,15 @@ namespace Cyrotor.Mercury.Interop
 
 		public int EffectCount;
 
+		public object EffectLines;
+
 		public bool IsEmpty;
 
 		public void Reset()
 		{
 		}
+
+		public object SimpleEffectLines;
 
 		public int SimpleEffectsCount;
 	}

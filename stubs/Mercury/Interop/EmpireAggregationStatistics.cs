@@ -6,6 +6,8 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct EmpireAggregationStatistics
 	{
+		public object NumberOfCollectedCuriosities;
+
 		public Cyrotor.FixedPoint NumberOfMyUnitsKilledByOther;
 
 		public Cyrotor.FixedPoint NumberOfOtherUnitsKilledByMe;

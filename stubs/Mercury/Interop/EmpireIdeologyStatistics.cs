@@ -7,5 +7,9 @@ namespace Cyrotor.Mercury.Interop
 	public partial struct EmpireIdeologyStatistics
 	{
 		public Cyrotor.StaticString IdeologicalAxisDefinitionName;
+
+		public object IdeologicalOrientationDefinitionName;
+
+		public object NumberOfTurns;
 	}
 }

@@ -16,6 +16,8 @@ namespace Cyrotor.Mercury.Interop
 
 		public int ArmySettleCampInstantUnitCost;
 
+		public object AvailableSiegeUnit;
+
 		public int AvailableTechnologiesCount;
 
 		public Cyrotor.StaticString AvatarCostumeAffinity;
@@ -85,6 +87,8 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityExoticAbilityFlag ExoticAbilityFlags;
 
+		public object ExoticDiplomaticAbilityFlags;
+
 		public int ExplorationBits;
 
 		public Cyrotor.StaticString[] FactionDefinitionNames;
@@ -129,6 +133,8 @@ namespace Cyrotor.Mercury.Interop
 
 		public System.Enum MinorFactionStatus;
 
+		public static object Misc;
+
 		public int MiscFlags;
 
 		public Cyrotor.FixedPoint MoneyNet;
@@ -142,6 +148,8 @@ namespace Cyrotor.Mercury.Interop
 		public int NextUnlockedFactionsCount;
 
 		public Cyrotor.FixedPoint NumberOfAvailableCivics;
+
+		public object PersonaStrengthDefinitions;
 
 		public int PollutionNet;
 
@@ -185,11 +193,11 @@ namespace Cyrotor.Mercury.Interop
 
 		public int TileIndex;
 
-		public bool TryGetEraStarInfo(Cyrotor.Mercury.Data.Simulation.GameplayOrientation arg0, out Cyrotor.Mercury.Interop.EraStarInfo arg1)
+		public void TryGetEraStarInfo(Cyrotor.Mercury.Data.Simulation.GameplayOrientation arg0, ref Cyrotor.Mercury.Interop.EraStarInfo arg1)
 		{
-			arg1 = default(Cyrotor.Mercury.Interop.EraStarInfo);
-			return default(bool);
 		}
+
+		public object UseAirportResourceAccess;
 
 		public int VisibilityBits;
 

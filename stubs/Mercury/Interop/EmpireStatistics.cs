@@ -15,12 +15,22 @@ namespace Cyrotor.Mercury.Interop
 			return default(Cyrotor.FixedPoint);
 		}
 
+		public object CurrentWarPeriods;
+
 		public int[] EraStarEarnedByGameplayOrientation;
+
+		public object FirstTurnPerEra;
+
+		public object IdeologyStatistics;
 
 		public int IndexOfLongestCurrentWarPeriods(int arg0)
 		{
 			return default(int);
 		}
+
+		public object LongestAlliancePeriod;
+
+		public object LongestWarPeriod;
 
 		public int NumberOfRecordedEmpireTurns;
 

@@ -6,6 +6,12 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class EndGameApproachingNotificationData
 	{
+		public object EmpireIndexes;
+
 		public System.Enum EndGameCause;
+
+		public object NotificationType;
+
+		public object TurnUntilEnd;
 	}
 }

@@ -12,6 +12,8 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.StaticString EndGameConditionDefinitionName;
 
+			public object EndGameContitionType;
+
 			public Cyrotor.Mercury.Interop.EndGameStatus EndGameStatus;
 
 			public int EndingEraIndex;

@@ -6,6 +6,8 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct EraStarInfo
 	{
+		public object CurrentRewardWithFameBonus;
+
 		public Cyrotor.StaticString EraStarDefinitionName;
 
 		public Cyrotor.Mercury.Data.Simulation.GameplayOrientation GameplayOrientation;
@@ -15,6 +17,8 @@ namespace Cyrotor.Mercury.Interop
 		public int PoolAllocationIndex;
 
 		public Cyrotor.FixedPoint Score;
+
+		public object Thresholds;
 
 		public int[] UnlockTurn;
 

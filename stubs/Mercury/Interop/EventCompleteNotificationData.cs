@@ -6,5 +6,8 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class EventCompleteNotificationData
 	{
+		public object PostMessage;
+
+		public object SharedStateEventDefinition;
 	}
 }

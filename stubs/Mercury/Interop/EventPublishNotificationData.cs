@@ -6,5 +6,8 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class EventPublishNotificationData
 	{
+		public object PostMessage;
+
+		public object SharedStateEventDefinition;
 	}
 }

@@ -12,9 +12,13 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool IsCurrentlyActive;
 
+		public object NumberOfSettlementStolenFrom;
+
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID[] SettlementStolenFromGUIDs;
 
 		public Cyrotor.FixedPoint[] SettlementStolenFromPopulationStolen;
+
+		public object StealPopulation;
 
 		public Cyrotor.FixedPoint TotalPopulationGain;
 	}

@@ -31,6 +31,11 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.FixedPoint Food;
 
+		public object GetTotalFims()
+		{
+			return default(object);
+		}
+
 		public Cyrotor.FixedPoint Industry;
 
 		public Cyrotor.FixedPoint Influence;

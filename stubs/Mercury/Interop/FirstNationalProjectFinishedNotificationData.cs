@@ -11,5 +11,7 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.StaticString Family;
 
 		public bool IsSpaceRaceVictoryActive;
+
+		public object ProjectPosition;
 	}
 }

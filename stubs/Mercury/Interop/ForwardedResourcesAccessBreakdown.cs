@@ -7,5 +7,7 @@ namespace Cyrotor.Mercury.Interop
 	public partial class ForwardedResourcesAccessBreakdown : Request
 	{
 		public int EmpireIndex;
+
+		public object Output;
 	}
 }

@@ -34,6 +34,8 @@ namespace Cyrotor.Mercury.Interop
 
 			public int EndingEraIndex;
 
+			public object ExtendedInfoPerCollectibleInfoIndex;
+
 			public Cyrotor.StaticString GameSpeedDefinitionName;
 
 			public int GetCollectibleIndexAt(int arg0)
@@ -41,7 +43,7 @@ namespace Cyrotor.Mercury.Interop
 			return default(int);
 		}
 
-			public int GetDistrictIndex(ulong arg0)
+			public int GetDistrictIndex(int arg0)
 		{
 			return default(int);
 		}
@@ -66,9 +68,9 @@ namespace Cyrotor.Mercury.Interop
 			return default(int);
 		}
 
-			public object GetIndexForSettlement(object arg0)
+			public int GetIndexForSettlement(ulong arg0)
 		{
-			return default(object);
+			return default(int);
 		}
 
 			public int GetIndexForSquadronAt(int arg0)
@@ -111,6 +113,8 @@ namespace Cyrotor.Mercury.Interop
 			public bool IsGameplayFogOfWarEnabled;
 
 			public bool IsPresentationFogOfWarEnabled;
+
+			public object LandmarkInfo;
 
 			public Cyrotor.Mercury.Interop.LocalEmpireInfo LocalEmpireInfo;
 

@@ -30,6 +30,8 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.FixedPoint FameScore;
 
+			public object GameDifficultyType;
+
 			public Cyrotor.FixedPoint OutpostNumber;
 
 			public Cyrotor.FixedPoint PopulationNumber;

@@ -11,6 +11,20 @@ namespace Cyrotor.Mercury.Interop
 			public Cyrotor.Mercury.Simulation.SimulationEntityGUID ArmyGUID;
 
 			public int EmpireAskingIndex;
+
+			public object IndexOfInfo(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0)
+		{
+			return default(object);
+		}
+
+			public object IndexOfSortedInfo(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0)
+		{
+			return default(object);
+		}
+
+			public object LocalEmpireGiveCampInfo;
+
+			public object LocalEmpireSortedGiveCampInfo;
 		}
 
 		public void Start(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0)

@@ -6,6 +6,8 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class HolySiteDestroyedNotificationData
 	{
+		public object DamageSource;
+
 		public int DestroyerEmpireIndex;
 
 		public Cyrotor.StaticString HolySiteName;

@@ -8,6 +8,10 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data : Snapshot.Data
 		{
+			public object GetRelationWith(int arg0)
+		{
+			return default(object);
+		}
 		}
 	}
 }

@@ -11,5 +11,7 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Data.Simulation.SettlementStatuses SettlementStatus;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID TargetSimulationEntityGUID;
+
+		public object WorldPosition;
 	}
 }

@@ -9,5 +9,7 @@ namespace Cyrotor.Mercury.Interop
 		public int EmpireIndex;
 
 		public string Localization;
+
+		public object SimulationEventEffect;
 	}
 }

@@ -6,6 +6,8 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct MerchantAffinityInfo
 	{
+		public object InvestmentActionInfo;
+
 		public Cyrotor.FixedPoint InvestmentCost;
 
 		public bool IsCurrentlyActive;

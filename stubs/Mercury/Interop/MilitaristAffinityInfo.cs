@@ -8,6 +8,8 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public bool IsCurrentlyActive;
 
+		public object RaiseReservistArmy;
+
 		public Cyrotor.FixedPoint RaiseReservistArmyPopulationInstantCost;
 
 		public Cyrotor.FixedPoint RaiseReservistCooldown;

@@ -12,6 +12,8 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.StaticString Family;
 
+		public object ProjectLevel;
+
 		public Cyrotor.Mercury.WorldPosition ProjectPosition;
 	}
 }

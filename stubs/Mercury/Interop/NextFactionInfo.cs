@@ -11,5 +11,7 @@ namespace Cyrotor.Mercury.Interop
 		public int LockingEmpireIndex;
 
 		public int PoolAllocationIndex;
+
+		public object Status;
 	}
 }

@@ -8,6 +8,8 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public System.Enum Badge;
 
+		public object BadgeLevel;
+
 		public int OtherEmpireIndex;
 	}
 }

@@ -9,5 +9,7 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGUID;
 
 		public System.Enum UnitSpawnType;
+
+		public object WorldPosition;
 	}
 }

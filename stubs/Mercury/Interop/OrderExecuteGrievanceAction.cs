@@ -11,5 +11,7 @@ namespace Cyrotor.Mercury.Interop
 		public int GrievanceIndex;
 
 		public int OtherEmpireIndex;
+
+		public object TargetEntityGUID;
 	}
 }

@@ -19,5 +19,9 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.StaticString EffectChoiceName;
 
 		public int ForcedChoiceIndex;
+
+		public object ShakedownCostModifierOutput;
+
+		public object ShakedownEffectOutput;
 	}
 }

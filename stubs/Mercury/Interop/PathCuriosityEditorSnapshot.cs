@@ -8,6 +8,8 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data : Snapshot.Data
 		{
+			public object PathCuriosities;
+
 			public bool TileContainPathCuriosity(int arg0)
 		{
 			return default(bool);

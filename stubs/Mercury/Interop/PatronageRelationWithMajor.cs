@@ -11,5 +11,7 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.FixedPoint PatronageNet;
 
 		public Cyrotor.FixedPoint PatronageStock;
+
+		public object Permissions;
 	}
 }

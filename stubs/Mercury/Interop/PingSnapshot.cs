@@ -10,6 +10,8 @@ namespace Cyrotor.Mercury.Interop
 		{
 			public uint[] PingIndexPerContent;
 
+			public object PingPerTile;
+
 			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.PingInfo> Pings;
 		}
 

@@ -16,9 +16,15 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.FixedPoint AtmospherePollutionStock;
 
+			public object AtmosphereWorldSizeFactor;
+
 			public Cyrotor.StaticString AtmosphericPollutionStatusCategoryName;
 
+			public object EndGameTreshold;
+
 			public Cyrotor.StaticString PollutionDefinitionName;
+
+			public object PollutionParticipants;
 
 			public int TopPolluterIndex;
 		}

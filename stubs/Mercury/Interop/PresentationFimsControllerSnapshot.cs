@@ -8,9 +8,19 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data : Snapshot.Data
 		{
+			public object ExploitationGainPerTerritory;
+
+			public object PointOfInterestGainPerTerritory;
+
+			public object RawGainForRiver;
+
 			public Cyrotor.Mercury.Interop.FimsInfo[] RawGainPerDistrict;
 
+			public object RawGainPerPointOfInterest;
+
 			public Cyrotor.Mercury.Interop.FimsInfo[] RawGainPerTerrainType;
+
+			public object TerrainGainPerTerritory;
 		}
 	}
 }

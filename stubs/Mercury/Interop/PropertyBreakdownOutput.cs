@@ -10,8 +10,10 @@ namespace Cyrotor.Mercury.Interop
 		{
 		}
 
-		public void FillOutput(System.Text.StringBuilder arg0)
+		public void FillOutput(ref Cyrotor.Mercury.Interop.EffectEvaluation arg0)
 		{
 		}
+
+		public object Lines;
 	}
 }

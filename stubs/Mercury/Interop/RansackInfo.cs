@@ -14,21 +14,35 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.FixedPoint ExtraHealthRatio;
 
+		public object FameRewardEstimated;
+
 		public Cyrotor.FixedPoint FameRewardReceived;
+
+		public object FoodRewardEstimated;
 
 		public Cyrotor.FixedPoint FoodRewardReceived;
 
 		public Cyrotor.FixedPoint HealthRatio;
 
+		public object InfluenceRewardEstimated;
+
 		public Cyrotor.FixedPoint InfluenceRewardReceived;
 
 		public bool IsAdministrativeCenter;
+
+		public object MoneyRewardEstimated;
 
 		public Cyrotor.FixedPoint MoneyRewardReceived;
 
 		public int PoolAllocationIndex;
 
+		public object PopulationRewardEstimated;
+
+		public object PopulationRewardRecieved;
+
 		public bool RansackFinished;
+
+		public object ScienceRewardEstimated;
 
 		public Cyrotor.FixedPoint ScienceRewardReceived;
 
@@ -37,6 +51,8 @@ namespace Cyrotor.Mercury.Interop
 		public System.Enum TargetType;
 
 		public int TileIndex;
+
+		public object TradeRoutesAffected;
 
 		public int TradeRoutesAffectedCount;
 	}

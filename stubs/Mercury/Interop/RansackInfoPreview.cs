@@ -8,11 +8,25 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int ArmyEmpireIndex;
 
+		public object ArmyGUID;
+
 		public Cyrotor.StaticString DistrictDefinitionName;
 
 		public Cyrotor.Mercury.Interop.ArmyActionFailureFlags FailureFlags;
 
+		public object FameRewards;
+
+		public object FoodRewards;
+
+		public object InfluenceRewards;
+
 		public int InitialDuration;
+
+		public object MoneyRewards;
+
+		public object PopulationReward;
+
+		public object ScienceRewards;
 
 		public int TargetEmpireIndex;
 

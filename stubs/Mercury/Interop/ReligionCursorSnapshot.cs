@@ -16,6 +16,13 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.FixedPoint[] BeliefRelativeInfluencesOnTerritories;
 
+			public object BeliefTypeDefinition;
+
+			public object GetTerritoryBeliefStrengthFor(int arg0, Cyrotor.Mercury.Interop.ReligionInfo arg1)
+		{
+			return default(object);
+		}
+
 			public System.Collections.Generic.List<Cyrotor.Mercury.Interop.ReligionCursorSnapshot.Data.HolySite> HolySites;
 
 			public Cyrotor.FixedPoint[] SelectedTerritoryFaithPerReligionIndex;
@@ -30,6 +37,8 @@ namespace Cyrotor.Mercury.Interop
 			public partial struct HolySite
 			{
 				public int DistrictIndex;
+
+				public object State;
 			}
 		}
 

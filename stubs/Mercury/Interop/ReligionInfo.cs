@@ -14,6 +14,8 @@ namespace Cyrotor.Mercury.Interop
 
 		public float CurrentTierIndex;
 
+		public object Data;
+
 		public static Cyrotor.Mercury.Interop.ReligionInfo Default;
 
 		public int FollowerCount;
@@ -23,6 +25,8 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.FixedPoint HolySiteCount;
 
 		public int[] HolySiteCountPerMajorEmpireIndex;
+
+		public object HolySiteGUIDs;
 
 		public int LeaderEmpireIndex;
 

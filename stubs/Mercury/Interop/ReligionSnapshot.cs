@@ -13,6 +13,8 @@ namespace Cyrotor.Mercury.Interop
 			return default(Cyrotor.Mercury.Interop.ReligionInfo);
 		}
 
+			public object Local;
+
 			public int ReformationDuration;
 
 			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.ReligionInfo> ReligionInfo;

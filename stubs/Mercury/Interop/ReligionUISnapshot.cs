@@ -8,6 +8,8 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data : Snapshot.Data
 		{
+			public object AllReligionAffinityData;
+
 			public int[] CanChangeReligionFailureFlagsByReligionIndex;
 
 			public Cyrotor.Mercury.Interop.ReligionFailureFlags[] CanChooseTenetFailureFlagsByTenetIndex;
@@ -18,6 +20,8 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.Mercury.Simulation.FailureFlags RenameReligionFailureFlags;
 		}
+
+		public static object ReligionAffinityData;
 
 		public void Start(object arg0)
 		{

@@ -9,5 +9,7 @@ namespace Cyrotor.Mercury.Interop
 		public int Identifier;
 
 		public int LastProcessedOrderSerial;
+
+		public object SandboxStateType;
 	}
 }

@@ -7,5 +7,7 @@ namespace Cyrotor.Mercury.Interop
 	public partial struct RemoteSandboxReplicatedData
 	{
 		public int NetworkIdentifier;
+
+		public object SandboxStateType;
 	}
 }

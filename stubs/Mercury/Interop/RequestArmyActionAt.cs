@@ -24,6 +24,8 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.PathArmyAction PathArmyActionAtPosition;
 
+		public object PathToTarget;
+
 		public int PenultimateTileIndex;
 
 		public int RansackNumberOfTargetedEmpire;

@@ -6,6 +6,10 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class RequestBattleActionPreview : Request
 	{
+		public object AllDamageResults;
+
+		public object AttackerCombatStrength;
+
 		public ulong BattleGUID;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID BattleUnitGUID;
@@ -19,5 +23,13 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.WorldPosition Destination;
 
 		public int ForcedPenultimateStepIndex;
+
+		public object TargetDistrictCombatStrength;
+
+		public object TargetUnitCombatStrength;
+
+		public object Type;
+
+		public static object TypeFlag;
 	}
 }

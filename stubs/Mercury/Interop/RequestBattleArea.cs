@@ -8,6 +8,8 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.WorldPosition AttackerPosition;
 
+		public object DeploymentPerGroup;
+
 		public void Reset()
 		{
 		}

@@ -14,6 +14,8 @@ namespace Cyrotor.Mercury.Interop
 
 		public System.Collections.Generic.List<Cyrotor.Mercury.WorldPosition> BattleArea;
 
+		public object BattleCapturePoints;
+
 		public string BattleGUID;
 
 		public void Clear()

@@ -22,6 +22,8 @@ namespace Cyrotor.Mercury.Interop
 
 		public int PenultimateTileIndex;
 
+		public object TargetSwapPath;
+
 		public int TargetTileIndex;
 	}
 }

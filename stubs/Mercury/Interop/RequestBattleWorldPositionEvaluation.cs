@@ -22,6 +22,8 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool IsRiver;
 
+		public object Output;
+
 		public Cyrotor.Mercury.Interop.PropertyBreakdownOutput PropertyBreakdownOutput;
 
 		public Cyrotor.Mercury.WorldPosition TargetPosition;

@@ -6,9 +6,13 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class RequestBombardPreview : Request
 	{
+		public object AntiAirSources;
+
 		public int AntiAirSourcesCount;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID AttackerCollectionGUID;
+
+		public object AttackerCombatStrength;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID[] AttackerInvolvedUnitGUIDs;
 

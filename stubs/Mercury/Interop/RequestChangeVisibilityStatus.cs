@@ -9,5 +9,7 @@ namespace Cyrotor.Mercury.Interop
 		public bool ApplyAndForget;
 
 		public int ModificationCount;
+
+		public object TilesStatuses;
 	}
 }

@@ -19,6 +19,12 @@ namespace Cyrotor.Mercury.Interop
 
 		public partial struct ConstructibleDistrictPrerequisiteEvaluation
 		{
+			public object CurrentDistrictCount;
+
+			public object DesiredDistrictCount;
+
+			public object DistrictDefinitionName;
+
 			public bool IsValid;
 
 			public string Text;

@@ -8,6 +8,8 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID DistrictGuid;
 
+		public object PropertyBreakdownParts;
+
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGuid;
 	}
 }

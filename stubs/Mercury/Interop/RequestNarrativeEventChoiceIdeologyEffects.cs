@@ -8,9 +8,17 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Interop.IdeologicalAxisInfo[] CurrentAxisInfos;
 
+		public object LostCostModifierOutput;
+
+		public object LostEffectOutput;
+
 		public int MajorEmpireIndex;
 
 		public Cyrotor.Mercury.Data.Simulation.NarrativeEventChoice NarrativeEventChoice;
+
+		public object NewCostModifierOutput;
+
+		public object NewEffectOutput;
 
 		public Cyrotor.Mercury.Interop.IdeologicalAxisInfo[] PreviewAxisInfos;
 	}

@@ -8,6 +8,8 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public bool LocalizedStringParameters;
 
+		public object NarrativeEventChoices;
+
 		public ulong NarrativeEventGUID;
 	}
 }

@@ -13,5 +13,7 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID EntityGUID;
 
 		public int MaximumNumberOfTurns;
+
+		public object ReachableTileResults;
 	}
 }

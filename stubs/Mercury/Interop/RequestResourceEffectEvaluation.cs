@@ -10,6 +10,8 @@ namespace Cyrotor.Mercury.Interop
 		{
 		}
 
+		public object Effects;
+
 		public Cyrotor.FixedPoint NumberOfExploitedDeposit;
 
 		public Cyrotor.FixedPoint NumberOfExploitedDepositForSupremacy;
@@ -17,6 +19,8 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Data.Simulation.ResourceDefinition ResourceDefinition;
 
 		public Cyrotor.FixedPoint TotalNumberOfDeposit;
+
+		public object WondrousEffects;
 
 		public int WondrousOwnerEmpireIndex;
 

@@ -8,6 +8,8 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int EmpireIndex;
 
+		public object ExplorationInfo;
+
 		public int[] ExplorationOffsets;
 
 		public int FromTurn;

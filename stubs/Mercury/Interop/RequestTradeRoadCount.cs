@@ -6,6 +6,8 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class RequestTradeRoadCount : Request
 	{
+		public object Pairs;
+
 		public int TotalActiveTradeRoadsCount;
 
 		public int TradeRoadsCount;

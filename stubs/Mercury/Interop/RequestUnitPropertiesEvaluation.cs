@@ -12,6 +12,8 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID UnitGuid;
 
+		public object UnitHealthRegenBreakdown;
+
 		public Cyrotor.Mercury.Interop.UnitPropertiesEvaluation UnitProperties;
 	}
 }

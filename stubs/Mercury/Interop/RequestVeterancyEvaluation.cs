@@ -6,6 +6,8 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class RequestVeterancyEvaluation : Request
 	{
+		public object AlreadyAppliedEffects;
+
 		public Cyrotor.FixedPoint CurrentExperience;
 
 		public Cyrotor.FixedPoint CurrentVeterancyLevel;
@@ -13,5 +15,11 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID Guid;
 
 		public bool IsMaxLevel;
+
+		public object LowerExperienceThreshold;
+
+		public object NextEffectToBeUnlocked;
+
+		public object UpperExperienceThreshold;
 	}
 }

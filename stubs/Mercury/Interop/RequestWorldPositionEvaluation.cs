@@ -54,6 +54,8 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.StaticString NaturalWonderDefinitionName;
 
+		public object Output;
+
 		public Cyrotor.Mercury.Interop.PropertyBreakdownOutput PropertyBreakdownOutput;
 
 		public Cyrotor.StaticString ResourceGain;

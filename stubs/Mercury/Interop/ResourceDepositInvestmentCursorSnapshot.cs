@@ -10,5 +10,7 @@ namespace Cyrotor.Mercury.Interop
 		{
 			public System.Collections.Generic.IList<Cyrotor.Mercury.Interop.ResourceDepositInvestmentInfo> DepositsInfos;
 		}
+
+		public static object Snapshot;
 	}
 }

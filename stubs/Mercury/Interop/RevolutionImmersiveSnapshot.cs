@@ -10,7 +10,11 @@ namespace Cyrotor.Mercury.Interop
 		{
 			public int PostRevolutionDuration;
 
+			public object PostRevolutionEffectEvaluation;
+
 			public int RevolutionDuration;
+
+			public object RevolutionEffectEvaluation;
 		}
 	}
 }

@@ -8,6 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data : Snapshot.Data
 		{
+			public object DiplomaticRelationInfos;
 		}
 
 		public void Start(int arg0)

@@ -13,5 +13,7 @@ namespace Cyrotor.Mercury.Interop
 		public bool IsToggledOn;
 
 		public int RemainingCooldown;
+
+		public object ScienceMode;
 	}
 }

@@ -12,6 +12,8 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.StaticString[] AllBuiltImprovements;
 
+			public object AttachAdjacentTerritoryInfo;
+
 			public Cyrotor.Mercury.Interop.AvailableConstructionInfo[] AvailableConstructionInfos;
 
 			public Cyrotor.Mercury.Data.Simulation.SettlementStartingPackageDefinition BestStartingPackage;
@@ -30,7 +32,16 @@ namespace Cyrotor.Mercury.Interop
 
 			public int EmpireIndex;
 
+			public object EntityName;
+
 			public int ExtensionDistrictsCount;
+
+			public void ExtractModesInfo(out object arg0, out object arg1, out object arg2)
+		{
+			arg0 = default(object);
+			arg1 = default(object);
+			arg2 = default(object);
+		}
 
 			public int FoodWorkplaceGainPerPopulation;
 
@@ -46,6 +57,11 @@ namespace Cyrotor.Mercury.Interop
 			public int GetExtractorAvailableConstructionIndex(Cyrotor.Mercury.Data.Simulation.ResourceType arg0)
 		{
 			return default(int);
+		}
+
+			public object GetSettlementActionInfo(Cyrotor.Mercury.Interop.SettlementActionType arg0)
+		{
+			return default(object);
 		}
 
 			public int GetSettlementImprovementInfoIndexFor(Cyrotor.StaticString arg0)
@@ -116,6 +132,8 @@ namespace Cyrotor.Mercury.Interop
 
 			public int MoneyWorkplaceNumberOfSlots;
 
+			public object MostAdvancedBuiltImprovements;
+
 			public float NumberOfTerritoriesConvertedToOwnerStateReligion;
 
 			public Cyrotor.FixedPoint OwnerStateCultureOutput;
@@ -131,6 +149,8 @@ namespace Cyrotor.Mercury.Interop
 			public int PopulationAssignedToMoney;
 
 			public int PopulationAssignedToScience;
+
+			public object PopulationAssignmentPolicyDefinitionName;
 
 			public int PopulationLimit;
 
@@ -169,6 +189,10 @@ namespace Cyrotor.Mercury.Interop
 			public float TotalReligionFollowersInRegion;
 
 			public int[] UnitSpawnCountPerType;
+
+			public object UnitSpawnInfos;
+
+			public object WorldPosition;
 		}
 
 		public Cyrotor.Mercury.Interop.SettlementCursorSnapshot.Data PresentationData;

@@ -14,6 +14,8 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Simulation.FailureFlags CanAttachAnyTerritoryFailures;
 
+		public object CanBeAttachedToAnyCityFailures;
+
 		public Cyrotor.Mercury.Interop.CityFlags CityFlags;
 
 		public int CreationFrame;

@@ -11,6 +11,8 @@ namespace Cyrotor.Mercury.Interop
 			public Cyrotor.Mercury.Interop.PlacementEvaluation PlacementEvaluation;
 		}
 
+		public static object Snapshot;
+
 		public void Start(int arg0, Cyrotor.Mercury.WorldPosition arg1, Cyrotor.Mercury.Simulation.SimulationEntityGUID arg2, Cyrotor.Mercury.Interop.ArmyActionType arg3)
 		{
 			this.Start();

@@ -6,6 +6,8 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct StateShareInfo
 	{
+		public object CalculatedPriority;
+
 		public Cyrotor.Mercury.Data.Simulation.SharedStateEventDefinition.Category Category;
 
 		public bool Complete;

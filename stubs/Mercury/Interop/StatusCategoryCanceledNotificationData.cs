@@ -9,5 +9,7 @@ namespace Cyrotor.Mercury.Interop
 		public string AllEntitiesLocalizedType;
 
 		public Cyrotor.StaticString CancelledStatusCategoryDefinitionName;
+
+		public object Entities;
 	}
 }

@@ -9,5 +9,7 @@ namespace Cyrotor.Mercury.Interop
 		public void FillOutputEvaluation(ref Cyrotor.Mercury.Interop.EffectEvaluation arg0)
 		{
 		}
+
+		public object LocalizedEffects;
 	}
 }

@@ -11,6 +11,8 @@ namespace Cyrotor.Mercury.Interop
 			public System.Array StealTerritoryInfo;
 		}
 
+		public static object Snapshot;
+
 		public void Start(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0, int arg1)
 		{
 			this.Start();

@@ -18,6 +18,10 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.FixedPoint IncludedTerritoriesCost;
 
+		public object LoserEmpire;
+
+		public object MoneyRetribution;
+
 		public Cyrotor.FixedPoint OverralDemandCost;
 
 		public int PoolAllocationIndex;

@@ -7,5 +7,7 @@ namespace Cyrotor.Mercury.Interop
 	public partial struct TechnologicalEraInfo
 	{
 		public Cyrotor.StaticString EraDefinitionName;
+
+		public object TechnologicalEraState;
 	}
 }

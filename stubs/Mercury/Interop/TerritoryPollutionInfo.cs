@@ -6,6 +6,8 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct TerritoryPollutionInfo
 	{
+		public object PollutionLevel;
+
 		public Cyrotor.FixedPoint PollutionNet;
 
 		public int TerritoryIndex;

@@ -12,6 +12,8 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Data.Simulation.ResourceType Resource;
 
+		public object ResourceTileIndex;
+
 		public Cyrotor.FixedPoint SellingPrice;
 
 		public int SourceForwardedEmpireIndex;

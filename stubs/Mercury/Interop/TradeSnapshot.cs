@@ -13,6 +13,8 @@ namespace Cyrotor.Mercury.Interop
 		}
 
 			public Cyrotor.Mercury.Interop.TradeRoadStep[] TradeRoadSteps;
+
+			public object TradeRoads;
 		}
 	}
 }

@@ -10,6 +10,8 @@ namespace Cyrotor.Mercury.Interop
 		{
 			public int Frame;
 
+			public object Timer;
+
 			public bool TimerIsRunning;
 
 			public Cyrotor.Mercury.Interop.TurnTimerTypes TimerType;

@@ -14,6 +14,8 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.FixedPoint NumberOfCancelableScientistAffinity;
 
+			public object PathCuriosities;
+
 			public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGUIDForWarmongerAbility;
 		}
 	}

@@ -12,9 +12,13 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.FixedPoint AttackRange;
 
+		public object BaseStrength;
+
 		public void Clear()
 		{
 		}
+
+		public object CombatStrength;
 
 		public Cyrotor.FixedPoint HealthRatio;
 
@@ -23,6 +27,10 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.FixedPoint HitPoints;
 
 		public bool IsNaval;
+
+		public object LandSpeed;
+
+		public object NavalSpeed;
 
 		public static Cyrotor.StaticString[] PropertyNamesByProperty;
 

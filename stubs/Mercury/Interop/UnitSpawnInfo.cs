@@ -11,5 +11,7 @@ namespace Cyrotor.Mercury.Interop
 		public bool IsSelected;
 
 		public System.Enum SpawnType;
+
+		public object WorldPosition;
 	}
 }

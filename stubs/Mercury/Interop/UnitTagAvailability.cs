@@ -6,6 +6,8 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class UnitTagAvailability
 	{
+		public static object Always;
+
 		public static int Available;
 
 		public static int Cloaked;

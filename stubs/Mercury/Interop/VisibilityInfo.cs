@@ -6,6 +6,8 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct VisibilityInfo
 	{
+		public object DetectionMap;
+
 		public int[] ExplorationMap;
 
 		public int Frame;

@@ -6,5 +6,6 @@ namespace Cyrotor.Mercury.Sandbox
 {
 	public partial class RehostInstruction
 	{
+		public object AsyncOperation;
 	}
 }

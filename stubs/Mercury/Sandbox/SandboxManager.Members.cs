@@ -24,6 +24,16 @@ namespace Cyrotor.Mercury.Sandbox
 		{
 		}
 
+		public static object Shutdown()
+		{
+			return default(object);
+		}
+
+		public static object Start(Cyrotor.Mercury.Sandbox.SandboxThreadStartSettings arg0)
+		{
+			return default(object);
+		}
+
 		public static bool TryHotJoin(Cyrotor.Framework.Networking.NetworkIdentifier[] arg0, out Cyrotor.Framework.Storage.StorageContainerInfo arg1)
 		{
 			arg1 = default(Cyrotor.Framework.Storage.StorageContainerInfo);

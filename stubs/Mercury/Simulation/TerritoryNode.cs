@@ -6,6 +6,8 @@ namespace Cyrotor.Mercury.Simulation
 {
 	public partial struct TerritoryNode
 	{
+		public object Center;
+
 		public int TerritoryIndex;
 	}
 }
