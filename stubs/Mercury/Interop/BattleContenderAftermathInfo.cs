@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct BattleContenderAftermathInfo
 	{
-		public Cyrotor.Mercury.Interop.BattleSpoils BattleSpoils;
+		public Cyrotor.Mercury.BattleSpoils BattleSpoils;
 
 		public int EmpireIndex;
 

@@ -1,8 +1,8 @@
-// Stand-in for the game's interop type BattleSpoils.
+// Stand-in for the game's simulation type BattleSpoils.
 using System;
 using System.Collections.Generic;
 
-namespace Cyrotor.Mercury.Interop
+namespace Cyrotor.Mercury
 {
 	public partial struct BattleSpoils
 	{
