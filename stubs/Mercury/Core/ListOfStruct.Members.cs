@@ -6,11 +6,11 @@ namespace Cyrotor.Mercury
 {
 	public partial class ListOfStruct<T>
 	{
-		public void CopyTo(ref Cyrotor.Mercury.Data.AI.DiplomaticLogEntry[] arg0)
+		public void CopyTo(Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Interop.BattleReportUnitInfo> arg0)
 		{
 		}
 
-		public void Insert(int arg0, ref Cyrotor.Mercury.Interop.BattleReportUnitInfo arg1)
+		public void Insert(int arg0, ref Cyrotor.Mercury.Interop.PingInfo arg1)
 		{
 		}
 

@@ -60,7 +60,7 @@ namespace Cyrotor.Mercury
 			return default(int);
 		}
 
-		public static int GetTileIndexNeighbour(int arg0, Cyrotor.Hexagon.Direction arg1)
+		public static int GetTileIndexNeighbour(int arg0, object arg1)
 		{
 			return default(int);
 		}

@@ -27,7 +27,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public System.Action PresentationDataChanged;
 
-		public void Start(ulong? arg0)
+		public void Start(Cyrotor.StaticString arg0)
 		{
 			this.Start();
 		}

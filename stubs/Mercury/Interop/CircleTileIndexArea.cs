@@ -6,9 +6,8 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class CircleTileIndexArea
 	{
-		public static void FillWorldPositions(int arg0, int arg1, ref int[] arg2, out int arg3)
+		public static void FillWorldPositions(int arg0, int arg1, ref int[] arg2, ref int arg3)
 		{
-			arg3 = default(int);
 		}
 	}
 }

@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 		{
 			public object NextFactionInfos;
 
-			public bool TryFindLockingTechnology(Cyrotor.Mercury.Data.Simulation.UnitDefinition arg0, ref Cyrotor.StaticString arg1)
+			public bool TryFindLockingTechnology(Cyrotor.Mercury.Data.Simulation.ExtensionDistrictDefinition arg0, ref Cyrotor.StaticString arg1)
 		{
 			return default(bool);
 		}

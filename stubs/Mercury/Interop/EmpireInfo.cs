@@ -193,8 +193,10 @@ namespace Cyrotor.Mercury.Interop
 
 		public int TileIndex;
 
-		public void TryGetEraStarInfo(Cyrotor.Mercury.Data.Simulation.GameplayOrientation arg0, ref Cyrotor.Mercury.Interop.EraStarInfo arg1)
+		public bool TryGetEraStarInfo(Cyrotor.Mercury.Data.Simulation.GameplayOrientation arg0, out Cyrotor.Mercury.Interop.EraStarInfo arg1)
 		{
+			arg1 = default(Cyrotor.Mercury.Interop.EraStarInfo);
+			return default(bool);
 		}
 
 		public object UseAirportResourceAccess;

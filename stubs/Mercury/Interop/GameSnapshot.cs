@@ -43,7 +43,7 @@ namespace Cyrotor.Mercury.Interop
 			return default(int);
 		}
 
-			public int GetDistrictIndex(int arg0)
+			public int GetDistrictIndex(ulong arg0)
 		{
 			return default(int);
 		}
@@ -68,9 +68,9 @@ namespace Cyrotor.Mercury.Interop
 			return default(int);
 		}
 
-			public int GetIndexForSettlement(ulong arg0)
+			public object GetIndexForSettlement(object arg0)
 		{
-			return default(int);
+			return default(object);
 		}
 
 			public int GetIndexForSquadronAt(int arg0)

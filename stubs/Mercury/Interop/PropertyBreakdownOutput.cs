@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 		{
 		}
 
-		public void FillOutput(ref Cyrotor.Mercury.Interop.EffectEvaluation arg0)
+		public void FillOutput(System.Text.StringBuilder arg0)
 		{
 		}
 
