@@ -48,7 +48,7 @@ namespace Cyrotor.Mercury.Overlay
             {
                 // Fetch the selected battle GUID
                 SimulationEntityGUID selectedBattleReportGuid = SimulationEntityGUID.Zero;
-                if (Presentation.PresentationCursorController != null)
+                if (Presentation.Presentation.PresentationCursorController != null)
                 {
                     BattleReportCursor cursor = Presentation.Presentation.PresentationCursorController.CurrentCursor as BattleReportCursor;
                     if (cursor != null)
@@ -117,7 +117,7 @@ namespace Cyrotor.Mercury.Overlay
             // the later reads of it, which would otherwise be null.
             bool ok = true;
             PresentationBattle presentationBattle = null;
-            if (Presentation.PresentationBattleReportController == null)
+            if (Presentation.Presentation.PresentationBattleReportController == null)
             {
                 GUILayout.Label("PresentationBattleReportController not ready", FloatingWindowManager.Styles.FloatingWindowMonospacedLabelStyle);
                 ok = false;
@@ -125,7 +125,7 @@ namespace Cyrotor.Mercury.Overlay
                 // from a battle that no longer exists is not shown.
                 this.lastDump = null;
             }
-            else if (!Presentation.PresentationBattleReportController.TryGetBattle(battleReport.BattleGuid, out presentationBattle))
+            else if (!Presentation.Presentation.PresentationBattleReportController.TryGetBattle(battleReport.BattleGuid, out presentationBattle))
             {
                 GUILayout.Label("Battle does not exist in the presentation", FloatingWindowManager.Styles.FloatingWindowMonospacedLabelStyle);
                 ok = false;
@@ -145,7 +145,7 @@ namespace Cyrotor.Mercury.Overlay
                 GUILayout.FlexibleSpace();
                 if (GUILayout.Button("Locate", FloatingWindowManager.Styles.FloatingWindowToolbarButton, GUILayout.Width(60)))
                 {
-                    PresentationCameraController presentationCameraController = Presentation.PresentationCameraController;
+                    PresentationCameraController presentationCameraController = Presentation.Presentation.PresentationCameraController;
                     // The camera is centred on the attacker's position, which stands for the
                     // battle location.
                     HexCoords2 battlePosition =  presentationBattle.AttackerPosition;
