@@ -8,8 +8,9 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data : Snapshot.Data
 		{
-			public Cyrotor.Mercury.Interop.BombardmentAftermathStack BombardmentAftermathStack;
+			public Cyrotor.Mercury.Interop.BombardmentAftermathInfo BombardmentAftermathInfo;
 
+			public Cyrotor.Mercury.Interop.BombardmentAftermathStack BombardmentAftermathStack;
 		}
 	}
 }

@@ -6,9 +6,8 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class DemandsWithdrawnNotificationData
 	{
-		public object DemandsCount;
+		public int DemandsCount;
 
 		public int OtherEmpireIndex;
-
 	}
 }

@@ -12,6 +12,8 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.StaticString EndGameConditionDefinitionName;
 
+			public object EndGameContitionType;
+
 			public Cyrotor.Mercury.Interop.EndGameStatus EndGameStatus;
 
 			public int EndingEraIndex;
@@ -27,7 +29,6 @@ namespace Cyrotor.Mercury.Interop
 			public int StartingEraIndex;
 
 			public int TurnLimit;
-
 		}
 	}
 }

@@ -12,13 +12,12 @@ namespace Cyrotor.Mercury.Interop
 
 		public int CurrentTerritoryStartCost;
 
-		public object CurrentTerritoryTurnRemaining;
+		public int CurrentTerritoryTurnRemaining;
 
-		public object InitialTerritoryTurnRemaining;
+		public int InitialTerritoryTurnRemaining;
 
 		public bool IsArmyStealingTerritory;
 
 		public bool IsCurrentlyActive;
-
 	}
 }

@@ -10,13 +10,12 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool IsFirstToDiscover;
 
-		public object LandmarkIndex;
+		public int LandmarkIndex;
 
 		public bool LocalizedName;
 
 		public Cyrotor.StaticString TerrainTypeName;
 
 		public Cyrotor.Mercury.Data.World.LandmarkTypes Type;
-
 	}
 }

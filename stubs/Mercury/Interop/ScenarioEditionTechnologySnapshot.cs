@@ -15,11 +15,12 @@ namespace Cyrotor.Mercury.Interop
 			return default(int);
 		}
 
+			public Cyrotor.Mercury.Interop.TechnologyInfo[] TechnologyInfo;
 		}
 
 		public void Start(int arg0)
 		{
+			this.Start();
 		}
-
 	}
 }

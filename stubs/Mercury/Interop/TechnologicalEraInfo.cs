@@ -8,5 +8,6 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.StaticString EraDefinitionName;
 
+		public object TechnologicalEraState;
 	}
 }
