@@ -1,6 +1,5 @@
 using System.Collections;
 using Cyrotor.Framework;
-using Cyrotor.Framework.Errors;
 using Cyrotor.Framework.Input;
 using Cyrotor.Mercury.Data;
 using Cyrotor.Mercury.Data.Simulation;

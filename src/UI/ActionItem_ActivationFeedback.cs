@@ -1,7 +1,6 @@
 using UnityEngine;
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
-using Cyrotor.Utils;
 using Cyrotor.UI.Windows;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Sandbox;

@@ -6,8 +6,6 @@ using Cyrotor.Mercury;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Simulation;
-using Cyrotor.Mercury.Simulation.Missions;
-using Cyrotor.Mercury.StaticData;
 using Cyrotor.UI;
 using Cyrotor.UI.Events;
 using Cyrotor.UI.Missions;

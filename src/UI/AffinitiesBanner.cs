@@ -17,6 +17,7 @@ using UnityEngine;
 
 namespace Cyrotor.Mercury.UI
 {
+	using Presentation = Cyrotor.Mercury.Presentation.Presentation;
 	using static Cyrotor.Mercury.UI.Utils;
 	using static FailureUtils;
 	using static FormatUtils;

@@ -1,6 +1,5 @@
 using Cyrotor;
 using Cyrotor.Mercury;
-using Cyrotor.Mercury.Graphics.Route;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Simulation;

@@ -4,7 +4,6 @@ using Cyrotor.Mercury.UI.Helpers;
 using System;
 	using Cyrotor;
 using Cyrotor.Extensions;
-	using Cyrotor.Mercury.Data.Gameplay;
 using Cyrotor.Mercury.Data.Simulation;
 	using Cyrotor.Mercury.Interop;
 using Cyrotor.UI;

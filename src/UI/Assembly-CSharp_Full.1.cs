@@ -1,8 +1,6 @@
 using System;
 using Cyrotor;
 using Cyrotor.Graphics.Texts;
-using Cyrotor.Mercury.Data.Construction;
-using Cyrotor.Mercury.Data.Gameplay;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Simulation;

@@ -1,6 +1,5 @@
 using System.Collections;
 using Cyrotor.Framework;
-using Cyrotor.Framework.Errors;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Game;
 using Cyrotor.Wwise.Audio;

@@ -16,8 +16,6 @@ using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Styles;
 using Cyrotor.UI.Tooltips;
-using Cyrotor.Utilities.Maps;
-using Cyrotor.Utilities.TypingAssists;
 using UnityEngine;
 using UnityEngine.UI;
 

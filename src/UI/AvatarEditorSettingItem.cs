@@ -4,7 +4,6 @@ namespace Cyrotor.Mercury.UI
 	using Cyrotor.Mercury.UI.Tooltips;
 	using Cyrotor.Mercury.Data;
 	using Cyrotor.Mercury.Avatar;
-	using Cyrotor.Mercury.Data.Gfx;
 	using Cyrotor.UI;
 	using Cyrotor.UI.Text;
 	using Cyrotor.UI.Renderers;

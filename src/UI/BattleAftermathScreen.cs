@@ -6,7 +6,6 @@ using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Mercury.UI.Windows;
-using Cyrotor.Mercury.WorldGenerator.TerritoryGenerator;
 using Cyrotor.UI;
 using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Windows;

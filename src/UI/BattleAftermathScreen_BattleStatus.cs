@@ -1,7 +1,6 @@
 using Cyrotor.Framework;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Simulation;
-using Cyrotor.Mercury.Simulation.Combat;
 using Cyrotor.Mercury.UI.UIFx;
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;

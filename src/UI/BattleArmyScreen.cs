@@ -19,6 +19,7 @@ using UnityEngine;
 
 namespace Cyrotor.Mercury.UI
 {
+	using Presentation = Cyrotor.Mercury.Presentation.Presentation;
 	public class BattleArmyScreen : GameWindow, IBattleArmyScreen
 	{
 		[SerializeField]

@@ -9,6 +9,7 @@ using Cyrotor.UI.Windows;
 using UnityEngine;
 
 namespace Cyrotor.Mercury.UI;
+using Presentation = Cyrotor.Mercury.Presentation.Presentation;
 
 /// <summary>
 /// Lists the selected contender's units as toggles. When the battle allows unit selection,

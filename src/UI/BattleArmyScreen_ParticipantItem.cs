@@ -11,7 +11,6 @@ using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI.Helpers;
 using static Cyrotor.Mercury.UI.Helpers.GameUtils;
 using Cyrotor.Mercury.UI.Tooltips;
-using Cyrotor.Mercury.Unity.Helpers;
 using Cyrotor.UI;
 using Cyrotor.UI.Animations;
 using Cyrotor.UI.Animations.Scene;

@@ -11,7 +11,6 @@ using Cyrotor.Mercury.Sandbox;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Mercury.UI.Windows;
-using Cyrotor.Mercury.WorldGenerator.FlowMap;
 using Cyrotor.UI;
 using Cyrotor.UI.Runtime;
 using Cyrotor.UI.Views.Metagame.Lobby;
@@ -23,6 +22,7 @@ using UnityEngine.EventSystems;
 
 namespace Cyrotor.Mercury.UI
 {
+	using Presentation = Cyrotor.Mercury.Presentation.Presentation;
 	public class BattleScreen : GameWindow, IBattleScreen
 	{
 		private int empirePlayingIndex = -1;

@@ -1,7 +1,6 @@
 using System.Collections;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
-using static Cyrotor.Mercury.Presentation.Presentation;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.UI;
 using Cyrotor.UI.Interactables;
@@ -12,6 +11,7 @@ using Cyrotor.Mercury.UI.UIFx;
 
 namespace Cyrotor.Mercury.UI
 {
+    using static Cyrotor.Mercury.Presentation.Presentation;
     /// <summary>
     /// Battle status panel: title, objective, capture point button and warning, the two side
     /// macaroons, the strength gauge, turn progress and the turn FX.

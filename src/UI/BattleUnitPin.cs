@@ -9,7 +9,6 @@ using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
-using static Cyrotor.Mercury.Presentation.Presentation;
 using Cyrotor.Mercury.Data.Tutorial;
 using Cyrotor.Mercury.UI.Helpers;
 using static Cyrotor.Mercury.UI.Helpers.DataUtils;
@@ -20,6 +19,7 @@ using UIEmpire = Cyrotor.Mercury.Interop.EmpireInfo;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.Presentation.Presentation;
 	public class BattleUnitPin : Pin<global::Cyrotor.Mercury.Presentation.PresentationBattleUnit>
 	{
 		/// <summary>

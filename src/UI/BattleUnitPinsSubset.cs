@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Interop;
-using Cyrotor.Mercury.Interop.SimulationData;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI.Helpers;

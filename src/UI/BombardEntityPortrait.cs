@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.CompilerServices;
-using Cyrotor.Mercury.Data.Local;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI;

@@ -1,12 +1,10 @@
 using Cyrotor.Extensions;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Data.UI;
-using Cyrotor.Mercury.Data.UI.Layouts;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Interop.AI;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Simulation;
-using Cyrotor.Mercury.Sound;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Mercury.UI.Tooltips;
 using Cyrotor.Mercury.UI.Windows;

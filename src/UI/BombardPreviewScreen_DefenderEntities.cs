@@ -1,7 +1,6 @@
 namespace Cyrotor.Mercury.UI
 {
 	using Cyrotor;
-	using Cyrotor.GUI;
 	using Cyrotor.Mercury.Data.UI;
 	using Cyrotor.Mercury.Interop;
 	using static Cyrotor.Mercury.Interop.RequestBombardPreview;

@@ -1,5 +1,4 @@
 using Cyrotor;
-using Cyrotor.Mercury.App.UI;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.UI.Helpers;

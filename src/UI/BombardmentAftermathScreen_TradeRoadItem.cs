@@ -1,5 +1,4 @@
 using Cyrotor;
-using Cyrotor.Mercury.App.UI.View;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
@@ -13,6 +12,7 @@ using UnityEngine;
 
 namespace Cyrotor.Mercury.UI
 {
+	using Presentation = Cyrotor.Mercury.Presentation.Presentation;
 	using static Cyrotor.Mercury.UI.Utils;
     /// <summary>
     /// Row showing how many units of one trade resource were lost, with a resource tooltip.

@@ -1,7 +1,6 @@
 using Cyrotor;
 using Cyrotor.Graphics.Icons;
 using Cyrotor.Graphics.Text;
-using Cyrotor.Mercury.Data.DistrictImprovement;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;

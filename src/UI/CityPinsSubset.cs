@@ -1,17 +1,13 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Cyrotor.Framework.Notification;
 using Cyrotor.Graphics;
 using Cyrotor.Mercury.Data;
-using Cyrotor.Mercury.Data.Entities;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Data.UI;
 using Cyrotor.Mercury.Interop;
-using Cyrotor.Mercury.NarrativeAsset;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Sandbox;
-using Cyrotor.Mercury.Sandbox.Empires;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Mercury.UI.Windows;

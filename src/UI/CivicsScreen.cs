@@ -1,6 +1,5 @@
 using Cyrotor.Mercury.Fx;
 using Cyrotor.Mercury.Interop;
-using Cyrotor.Mercury.Interop.AI.Duncan;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Sandbox;
 using Cyrotor.Mercury.Simulation;
@@ -17,11 +16,11 @@ using Cyrotor.Mercury.Data.Simulation;
 using UnityEngine;
 using Cyrotor.Framework.Extensions;
 using Cyrotor.Mercury.UI.Helpers;
-using static Cyrotor.Mercury.Interop.Snapshots;
-using static Cyrotor.Mercury.Presentation.Presentation;
 
 namespace Cyrotor.Mercury.UI
 {
+    using static Cyrotor.Mercury.Interop.Snapshots;
+    using static Cyrotor.Mercury.Presentation.Presentation;
     public class CivicsScreen : Windows.GameWindow
     {
         public struct LinkData

@@ -2,7 +2,6 @@ using Cyrotor;
 using Cyrotor.Framework;
 using Cyrotor.Mercury.HttpRequest;
 using Cyrotor.Mercury.Presentation;
-using Cyrotor.Mercury.ToolKit;
 using Cyrotor.UI;
 using Cyrotor.UI.Datastores;
 using Cyrotor.UI.Interactables;

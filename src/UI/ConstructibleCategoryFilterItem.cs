@@ -10,7 +10,6 @@ using Cyrotor.UI.Interactables;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Graphics.Text;
 using System.ComponentModel;
-using Cyrotor.Mercury.Data.Encyclopedia;
 using Cyrotor.Mercury.Interop;
 using DataUtils = Cyrotor.Mercury.UI.Helpers.DataUtils;
 

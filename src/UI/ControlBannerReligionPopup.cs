@@ -1,3 +1,4 @@
+using Cyrotor.Mercury.UI.Helpers;
 namespace Cyrotor.Mercury.UI;
 	using static Cyrotor.Mercury.UI.Utils;
 
@@ -5,7 +6,6 @@ using Cyrotor;
 using Cyrotor.Mercury.Data.Tutorial;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
-using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Mercury.UI.Tooltips;
 using Cyrotor.Mercury.UI.Windows;
 using Cyrotor.UI;
@@ -13,7 +13,6 @@ using Cyrotor.UI.Interactables;
 using System;
 using System.Collections;
 using System.Text;
-using Cyrotor.Mercury.WorldGenerator.Blueprints;
 using Cyrotor.Mercury.Simulation;
 using UnityEngine;
 using Cyrotor.Graphics.Text;

@@ -8,7 +8,6 @@ using UnityEngine;
 using Cyrotor.Extensions;
 using Cyrotor.Mercury.UI.Tooltips;
 using Cyrotor.Mercury.Data.Simulation;
-using Cyrotor.Mercury.Data.Gameplay;
 using Cyrotor.Mercury.Data;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;

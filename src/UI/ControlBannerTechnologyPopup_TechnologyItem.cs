@@ -14,7 +14,6 @@ namespace Cyrotor.Mercury.UI
     using Cyrotor.UI.Renderers;
     using Cyrotor.UI.Styles.Scene;
     using UnityEngine;
-    using Assert = Cyrotor.Assert;
 
     /// <summary>
     /// An item of the technology banner popup representing a technology and its unlocks.

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Cyrotor.Framework;
-using Cyrotor.Framework.Errors;
 using Cyrotor.Framework.Input;
 using Cyrotor.Mercury.Data;
 using Cyrotor.Mercury.Data.Simulation;

@@ -7,19 +7,12 @@ using Cyrotor.Graphics.Text;
 using Cyrotor.Graphics.Text.Tags;
 using Cyrotor.Graphics.UI.Mesh;
 using Cyrotor.Mercury.Data.AI;
-using Cyrotor.Mercury.Data.Framework;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Data.Tutorial;
-using Cyrotor.Mercury.Data.Visualizer;
-using Cyrotor.Mercury.Data.WorldPositionning;
-using Cyrotor.Mercury.Framework;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Sandbox;
 using Cyrotor.Mercury.Simulation;
-using Cyrotor.Mercury.Simulation.Helpers;
-using Cyrotor.Mercury.Simulation.MasterServerGoodies;
-using Cyrotor.Mercury.Sound;
 using Cyrotor.Mercury.Terrain;
 using Cyrotor.Mercury.UI;
 using Cyrotor.Mercury.UI.Helpers;
@@ -35,6 +28,7 @@ using UnityEngine;
 
 namespace Cyrotor.Mercury.UI
 {
+    using Presentation = Cyrotor.Mercury.Presentation.Presentation;
     /// <summary>
     /// Window that creates the first religion from a single chosen first-tier tenet.
     /// </summary>

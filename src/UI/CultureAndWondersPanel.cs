@@ -5,18 +5,11 @@ using Cyrotor.Graphics.Text;
 using Cyrotor.Graphics.Text.Tags;
 using Cyrotor.Graphics.UI.Mesh;
 using Cyrotor.Mercury.Data.AI;
-using Cyrotor.Mercury.Data.Framework;
-using Cyrotor.Mercury.Data.Gameplay;
 using Cyrotor.Mercury.Data.Simulation;
-using Cyrotor.Mercury.Data.Visualizer;
-using Cyrotor.Mercury.Data.WorldPositionning;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Sandbox;
 using Cyrotor.Mercury.Simulation;
-using Cyrotor.Mercury.Simulation.Helpers;
-using Cyrotor.Mercury.Simulation.MasterServerGoodies;
-using Cyrotor.Mercury.Sound;
 using Cyrotor.Mercury.Terrain;
 using Cyrotor.Mercury.UI;
 using Cyrotor.Mercury.UI.Helpers;
@@ -30,12 +23,12 @@ using Cyrotor.UI.Windows;
 using Cyrotor.UI.Text;
 using UnityEngine;
 using UnityEngine.UI;
-using Cyrotor.IO.Save;
 using Cyrotor.IO;
 
 
 namespace Cyrotor.Mercury.UI
 {
+	using Presentation = Cyrotor.Mercury.Presentation.Presentation;
 	using static Cyrotor.Mercury.UI.Utils;
     /// <summary>
     /// Panel showing progress toward claiming the next artificial wonder, and the button that

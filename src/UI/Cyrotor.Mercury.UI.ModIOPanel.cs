@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using Cyrotor.Framework;
-using Cyrotor.Framework.Modding;
 using Cyrotor.Framework.Runtime;
 using Cyrotor.UI;
 using Cyrotor.UI.Animations.Scene;

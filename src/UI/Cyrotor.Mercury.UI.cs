@@ -7,7 +7,6 @@ using Cyrotor.Mercury;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Data.Tutorial;
 using Cyrotor.Mercury.Interop;
-using Cyrotor.Mercury.Narrative;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Sandbox;
 using Cyrotor.Mercury.Simulation;

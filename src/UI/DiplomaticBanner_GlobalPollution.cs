@@ -11,7 +11,6 @@ using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Mappers;
 using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Windows;
-using Cyrotor.Utilities.Maps;
 using UnityEngine;
 using Cyrotor;
 

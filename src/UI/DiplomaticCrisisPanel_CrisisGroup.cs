@@ -5,7 +5,6 @@ using Cyrotor.Mercury.Data;
 using Cyrotor.Mercury.Data.HelpLayer;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Interop;
-using Cyrotor.Mercury.Interop.AI.Prioni;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Sandbox;
 using Cyrotor.Mercury.UI.Helpers;

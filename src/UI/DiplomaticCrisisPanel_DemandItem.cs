@@ -3,7 +3,6 @@ namespace Cyrotor.Mercury.UI
 {
 	using static Cyrotor.Mercury.UI.Utils;
     using Cyrotor.Mercury.Data;
-    using Cyrotor.Mercury.Data.GameTranslation;
     using Cyrotor.Mercury.Interop;
     using Cyrotor.Mercury.Presentation;
     using Cyrotor.Mercury.UI;

@@ -1,7 +1,6 @@
 using Cyrotor.Framework;
 using Cyrotor.Framework.Localization;
 using Cyrotor.Mercury.Data.Simulation;
-using Cyrotor.Mercury.FirstPass;
 using Cyrotor.Mercury.Game;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;

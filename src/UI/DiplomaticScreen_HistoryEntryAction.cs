@@ -16,7 +16,6 @@ using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Tooltips;
 using Cyrotor.UI.Windows;
-using Cyrotor.Utilities.Maths;
 using UnityEngine;
 
 namespace Cyrotor.Mercury.UI

@@ -16,11 +16,11 @@ using Cyrotor.UI.Windows;
 using UnityEngine;
 
 
-using static Cyrotor.Mercury.Presentation.Presentation;
 
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.Presentation.Presentation;
 	using static Cyrotor.Mercury.UI.Utils;
 	/// <summary>
 	/// Panel for buying one trade route to a resource deposit; its state is the extractor GUID,

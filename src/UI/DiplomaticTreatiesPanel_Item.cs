@@ -2,7 +2,6 @@ using System;
 using Cyrotor.Extensions;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Interop;
-using Cyrotor.Mercury.Localization;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Mercury.UI.Tooltips;

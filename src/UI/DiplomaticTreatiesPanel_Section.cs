@@ -7,7 +7,6 @@ using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
 
 using Cyrotor.Mercury.Data;
-using Cyrotor.Mercury.Data.Automation;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Simulation;

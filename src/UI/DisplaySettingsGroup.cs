@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Cyrotor.Framework;
 using Cyrotor.Framework.Display;
-using Cyrotor.Framework.Errors;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Fx;
 using Cyrotor.Mercury.Game;

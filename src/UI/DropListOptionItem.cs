@@ -4,7 +4,6 @@ using Cyrotor.Mercury.Options;
 using Cyrotor.UI;
 using Cyrotor.UI.Interactables;
 using System.Collections.Generic;
-using Cyrotor.Mercury.Sound;
 using Cyrotor.Mercury.UI.Helpers;
 
 namespace Cyrotor.Mercury.UI

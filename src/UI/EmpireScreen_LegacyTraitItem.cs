@@ -1,7 +1,6 @@
 using Cyrotor.Mercury.Data;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Interop;
-using Cyrotor.Mercury.Scenario;
 using Cyrotor.Mercury.Sandbox;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Mercury.UI.Tooltips;

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Interop;
-using Cyrotor.Mercury.Multiplayer;
 using Cyrotor.UI.Multiplayer;
 using Cyrotor.UI.Presentation;
 using Cyrotor.UI;

@@ -1,6 +1,5 @@
 using System;
 using Cyrotor.Framework;
-using Cyrotor.Framework.Data;
 using Cyrotor.Mercury.Options;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI;

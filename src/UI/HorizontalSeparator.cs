@@ -1,5 +1,4 @@
 using Cyrotor.Graphics.Text;
-using Cyrotor.Mercury.Localization;
 using Cyrotor.UI;
 using Cyrotor.UI.Styles;
 using Cyrotor.UI.Styles.Scene;

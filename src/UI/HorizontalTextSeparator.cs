@@ -8,7 +8,6 @@ namespace Cyrotor.Mercury.UI
 	using Cyrotor.UI.Styles.Scene;
 	using Cyrotor.UI.Text;
 	using Cyrotor.UI.Themes.Providers;
-	using Cyrotor.Utilities.Styles;
 	using UnityEngine;
 
 	/// <summary>

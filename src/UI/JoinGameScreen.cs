@@ -17,7 +17,6 @@ namespace Cyrotor.Mercury.UI {
     using UnityEngine;
     using Cyrotor.Mercury.Session;
     using System;
-	using Cyrotor.Framework.Profiling;
     using Cyrotor.Framework.Session;
 
     /// <summary>

@@ -1,18 +1,14 @@
 using Cyrotor;
 using Cyrotor.Graphics.Maps;
-using Cyrotor.Mercury.Data.GameOption;
 using Cyrotor.Mercury.Options;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Sandbox;
-using Cyrotor.Mercury.ToolKit;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.WorldGenerator.Map;
 using Cyrotor.UI;
 using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Styles;
 using Cyrotor.UI.Texts;
-using Cyrotor.Utilities.Maps;
 using UnityEngine;
 
 namespace Cyrotor.Mercury.UI

@@ -1,17 +1,12 @@
 using Cyrotor.Framework;
 using Cyrotor.Mercury.Data;
-using Cyrotor.Mercury.Data.Framework;
-using Cyrotor.Mercury.Data.PlayerProfile;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Data.UI;
 using Cyrotor.Mercury.Interop;
-using Cyrotor.Mercury.Interop.Exploration;
-using Cyrotor.Mercury.Localization;
 using Cyrotor.Mercury.Overlay;
 using Cyrotor.Mercury.PlayerProfile;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Simulation;
-using Cyrotor.Mercury.Sound;
 using Cyrotor.Mercury.Terrain;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Mercury.UI.Windows;
@@ -25,10 +20,10 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using static Cyrotor.Mercury.Presentation.Presentation;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.Presentation.Presentation;
 	/// <summary>
 	/// Top banner window: pause menu, encyclopedia and help layer buttons, map overlay toggles, and
 	/// the pings group. Tooltips are rebuilt when the input device changes so the shortcut symbol

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Cyrotor.Mercury.Data;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
-using Cyrotor.Mercury.Sound;
 using Cyrotor.Mercury.Terrain;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI;
@@ -13,10 +12,10 @@ using Cyrotor.UI.Windows;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using static Cyrotor.Mercury.Presentation.Presentation;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.Presentation.Presentation;
 	/// <summary>
 	/// One ping kind in the banner: a toggle for selecting it and a counter that cycles the camera
 	/// through that kind's tiles.

@@ -6,7 +6,6 @@ using Cyrotor.Framework.Localization;
 using Cyrotor.Mercury.Data;
 using Cyrotor.Mercury.Interop;
 using static Cyrotor.Mercury.Interop.Snapshot;
-using Cyrotor.Mercury.Interop.UIModuleInfo;
 using Cyrotor.Mercury.Sandbox;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI.Helpers;

@@ -8,7 +8,6 @@ namespace Cyrotor.Mercury.UI
 	using Cyrotor.Mercury.Sandbox;
 	using Cyrotor.Mercury.Simulation;
 	using Cyrotor.Mercury.UI.Tooltips;
-	using Cyrotor.Mercury.View;
 	using Cyrotor.UI;
 	using Cyrotor.UI.Interactables;
 	using Cyrotor.UI.Renderers;

@@ -7,7 +7,6 @@ using Cyrotor.Graphics.Text;
 using Cyrotor.Mercury.Data;
 using Cyrotor.Mercury.Data.Audio;
 using Cyrotor.Mercury.Data.HelpLayer;
-using Cyrotor.Mercury.Data.Interactable;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Data.Tutorial;
 using Cyrotor.Mercury.Interop;

@@ -11,11 +11,11 @@ using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Windows;
 using UnityEngine;
-using static Cyrotor.Mercury.Presentation.Presentation;
 using Context = Cyrotor.Mercury.UI.NotificationContext;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.Presentation.Presentation;
 	using static Cyrotor.Mercury.UI.Utils;
 	public partial class NotificationsController : INotificationsController
 	{

@@ -4,7 +4,6 @@ using Cyrotor.Mercury.Options;
 using Cyrotor.UI;
 using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
-using Cyrotor.Mercury.Sound;
 
 namespace Cyrotor.Mercury.UI
 {

@@ -9,6 +9,7 @@ using Cyrotor.UI.Interactables;
 
 namespace Cyrotor.Mercury.UI
 {
+	using Presentation = Cyrotor.Mercury.Presentation.Presentation;
 	using static Cyrotor.Mercury.UI.Utils;
     partial class MouseMarkersWindow
     {

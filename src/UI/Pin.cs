@@ -6,7 +6,6 @@ using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Views;
 using Cyrotor.UI.Windows;
 using Cyrotor.Mercury.Data.World;
-using Cyrotor.Mercury.World.UI;
 using Cyrotor.Mercury.Simulation;
 
 namespace Cyrotor.Mercury.UI

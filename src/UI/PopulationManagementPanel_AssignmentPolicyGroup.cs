@@ -1,9 +1,9 @@
+using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.UI.Helpers;
 namespace Cyrotor.Mercury.UI
 {
 	using static Cyrotor.Mercury.UI.Utils;
 	using Cyrotor.Mercury.Data.Simulation;
-	using Cyrotor.Mercury.Interop;
 	using static Cyrotor.Mercury.Interop.Snapshots;
 	using Cyrotor.Mercury.Sandbox;
 	using Cyrotor.UI;

@@ -6,7 +6,6 @@ namespace Cyrotor.Mercury.UI
   using Cyrotor.IO;
   using Cyrotor.Mercury.Interop;
   using Cyrotor.Mercury.Sandbox;
-  using Cyrotor.Mercury.Sound;
   using Cyrotor.Steamworks.Infrastructure;
   using UnityEngine;
 

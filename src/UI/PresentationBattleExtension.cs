@@ -6,7 +6,6 @@ using Cyrotor.Mercury.Presentation;
 using Cyrotor.UI;
 using System.Collections.Generic;
 using Cyrotor.Mercury.Simulation;
-using Cyrotor.Mercury.Sound;
 
 
 namespace Cyrotor.Mercury.UI

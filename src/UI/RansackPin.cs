@@ -1,13 +1,10 @@
 using System;
-using Cyrotor.Framework.Networking.Adapter.Dto.Kit;
 using Cyrotor.Graphics.StyleSheets;
-using Cyrotor.Mercury.Data.ArtDefinitions;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Mercury.UI.Tooltips;
-using Cyrotor.Mercury.Utilities.Consts;
 using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Montage;
 using Cyrotor.UI.MVC;

@@ -1,5 +1,4 @@
 using Cyrotor.Mercury.Data;
-using Cyrotor.Mercury.Data.Simulation.Orders;
 using Cyrotor.Mercury.Data.Tutorial;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;

@@ -1,4 +1,3 @@
-using Cyrotor.Mercury.Entities;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Sandbox;
 using Cyrotor.Mercury.Simulation;

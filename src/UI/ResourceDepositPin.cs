@@ -5,7 +5,6 @@ using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.Visual.Colony;
 using Cyrotor.UI;
 using Cyrotor.UI.Windows;
 using System;

@@ -5,7 +5,6 @@ namespace Cyrotor.Mercury.UI
   using System.Diagnostics.CodeAnalysis;
   using Cyrotor.Graphics.Profiler;
   using Cyrotor.Graphics.Themed;
-  using Cyrotor.Linq;
   using Cyrotor.Mercury.Data.Simulation;
   using Cyrotor.Mercury.Interop;
   using Cyrotor.Mercury.Presentation;

@@ -1,17 +1,11 @@
-using Cyrotor.Mercury.Data.UI.BattleReport;
-using Cyrotor.Mercury.Data.Visuals;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Reflection;
 using Cyrotor.UI;
 using Cyrotor.UI.Binding;
 using Cyrotor.UI.Event;
 using Cyrotor.UI.Renderers;
-using Cyrotor.Utilities.Maps;
-using Cyrotor.Xml;
-using Cyrotor.Xml.Serialization;
 using UnityEngine;
 
 namespace Cyrotor.Mercury.UI

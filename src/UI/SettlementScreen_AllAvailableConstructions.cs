@@ -12,8 +12,6 @@ using Cyrotor.UI.Layouts;
 using Cyrotor.UI.Windows;
 using Cyrotor.UI.Text.Events;
 using Cyrotor.UI.Events;
-using Cyrotor.UnityEx;
-using Cyrotor.Mercury.Sound;
 using Cyrotor.Mercury.UI.Helpers;
 using UnityEngine;
 

@@ -3,7 +3,6 @@ using System;
 using Cyrotor;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Interop;
-using Cyrotor.Mercury.Localization;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Sandbox;
 using Cyrotor.Mercury.Session;
@@ -14,7 +13,6 @@ using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
 using Cyrotor.Wwise.Audio;
 using UnityEngine;
-using Cyrotor.Mercury.Data.Visuals;
 
 namespace Cyrotor.Mercury.UI
 {

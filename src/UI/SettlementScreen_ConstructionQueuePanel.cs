@@ -7,7 +7,6 @@ using Cyrotor.Framework.Presentation;
 using Cyrotor.Mercury.Data.HelpLayer;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Interop;
-using Cyrotor.Mercury.Localization;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Sandbox;
 using Cyrotor.Mercury.UI.Helpers;
@@ -19,7 +18,6 @@ using Cyrotor.UI.Layouts;
 using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Styles;
 using Cyrotor.UI.Windows;
-using Cyrotor.Utilities.Maps;
 using UnityEngine;
 
 namespace Cyrotor.Mercury.UI

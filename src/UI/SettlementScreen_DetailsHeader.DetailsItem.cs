@@ -11,11 +11,9 @@ using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Windows;
 using Cyrotor.UI.Panels;
 using Cyrotor.UI.Text.Events;
-using Cyrotor.Mercury.Sound;
 using Cyrotor.Mercury.Data;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.UI;
-using Cyrotor.Mercury.Content;
 using UnityEngine;
 using UnityEngine.Events;
 

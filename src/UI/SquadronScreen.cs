@@ -3,7 +3,6 @@ using System.Collections;
 using System.Runtime.CompilerServices;
 using Cyrotor.Mercury.Data.UI;
 using Cyrotor.Mercury.Interop;
-using Cyrotor.Mercury.Interop.CrossPDXManager;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI.Helpers;

@@ -2,11 +2,11 @@ using UnityEngine;
 
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
-using static Cyrotor.Mercury.Presentation.Presentation;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.UI.Windows;
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.Presentation.Presentation;
 	/// <summary>
 	/// Action panel whose buttons switch between targeting cursors; clicking the button of the
 	/// active cursor backs out of it.

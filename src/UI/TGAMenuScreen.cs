@@ -18,7 +18,6 @@ using Cyrotor.UI;
 using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Windows;
-using Cyrotor.Utilities.Maps;
 using UnityEngine;
 
 namespace Cyrotor.Mercury.UI

@@ -13,7 +13,6 @@ using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Mappers;
 using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Text;
-using Cyrotor.Utilities.Maps;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Rendering;

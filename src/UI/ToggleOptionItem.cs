@@ -3,7 +3,6 @@ using Cyrotor.Framework.Options;
 using Cyrotor.Mercury.Options;
 using Cyrotor.UI;
 using Cyrotor.UI.Interactables;
-using Cyrotor.Mercury.Sound;
 
 namespace Cyrotor.Mercury.UI
 {

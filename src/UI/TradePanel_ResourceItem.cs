@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Cyrotor;
-using Cyrotor.Framework.Datatable;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Simulation;

@@ -1,6 +1,5 @@
 using Cyrotor.UI;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.ScreenManagement;
 using System;
 
 namespace Cyrotor.Mercury.UI

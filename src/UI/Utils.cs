@@ -1,9 +1,7 @@
 using Cyrotor.Graphics.Events;
 using Cyrotor.Graphics.Themes;
-using Cyrotor.Mercury.Data.Localization;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Interop;
-using Cyrotor.Mercury.Sound;
 using Cyrotor.Mercury.UI.Helpers;
 using UnityEngine;
 

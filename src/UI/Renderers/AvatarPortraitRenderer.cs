@@ -1,6 +1,5 @@
 using System;
 using Cyrotor.Framework;
-using Cyrotor.Math;
 using Cyrotor.Mercury.Terrain.Avatar;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;

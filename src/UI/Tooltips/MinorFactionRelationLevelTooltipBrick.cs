@@ -4,7 +4,6 @@ using Cyrotor.Extensions;
 using Cyrotor.Framework;
 using Cyrotor.Mercury.Data.Simulation;
 using static Cyrotor.Mercury.Data.Simulation.MinorPatronageGaugeLevel;
-using Cyrotor.Mercury.Data.Simulation.Tuning;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI;

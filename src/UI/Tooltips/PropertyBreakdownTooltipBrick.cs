@@ -1,6 +1,5 @@
 using Cyrotor;
 using Cyrotor.Framework;
-using Cyrotor.Localization;
 using Cyrotor.Mercury.EffectMapper;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI;

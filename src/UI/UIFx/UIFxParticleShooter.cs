@@ -10,7 +10,6 @@ using Cyrotor.Graphics.Tools;
 using Cyrotor.Mercury.Fx;
 using Cyrotor.Mercury.Fx.GPUType;
 using Cyrotor.Mercury.Fx.HgFx;
-using Cyrotor.Mercury.Fx.HgFx.GPUType;
 using UnityEngine;
 using UnityEngine.Rendering;
 using ProfilerMarker = Cyrotor.Graphics.Profiling.SingleThreadedProfilerMarker;

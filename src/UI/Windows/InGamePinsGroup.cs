@@ -5,14 +5,10 @@ using Cyrotor.Mercury.Audio;
 using Cyrotor.Mercury.Data;
 using Cyrotor.Mercury.Input;
 using Cyrotor.Mercury.UI.Renderers;
-using Cyrotor.Xml;
-using Cyrotor.Xml.Serialization;
-using Cyrotor.Xml.Serialization.Resolvers;
 using UnityEngine;
 using Cyrotor.Mercury.Interop;
 
 using static Cyrotor.Path;
-using Cyrotor.Utilities.Maps;
 using Cyrotor.UI;
 using Cyrotor.UI.Helpers;
 using Cyrotor.UI.Renderers;

@@ -5,7 +5,6 @@ using Cyrotor.Graphics.Text;
 using static Cyrotor.Mercury.Application;
 using Cyrotor.Mercury.Audio;
 using Cyrotor.Mercury.Runtime;
-using Cyrotor.Mercury.Screens;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI;
 using Cyrotor.UI.Windows;

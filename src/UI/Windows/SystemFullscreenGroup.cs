@@ -1,5 +1,4 @@
 using Cyrotor.Framework;
-using Cyrotor.Framework.Mathematics;
 using Cyrotor.Framework.Runtime;
 using Cyrotor.Graphics.Mathematics;
 using Cyrotor.UI;
