@@ -13,7 +13,6 @@ namespace Cyrotor.Mercury.UI
 	using System;
 	using UnityEngine;
 
-	using Utils = Cyrotor.Mercury.UI.Utils;
 
 	/// <summary>
 	/// One selectable avatar option or colour swatch; it is pooled, so Bind and Unbind must fully

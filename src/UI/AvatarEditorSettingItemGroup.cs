@@ -17,7 +17,6 @@ namespace Cyrotor.Mercury.UI
 	using System.Collections.ObjectModel;
 	using UnityEngine;
 
-	using Utils = Cyrotor.Mercury.UI.Utils;
 
 	/// <summary>
 	/// A titled table of setting items for one category, tracking a single selected item.

@@ -11,7 +11,6 @@ namespace Cyrotor.Mercury.UI
 	using System;
 	using UnityEngine;
 
-	using Utils = Cyrotor.Mercury.UI.Utils;
 
 	/// <summary>
 	/// A category tab, either clickable (BindAsToggle) or informational only (BindAsInformation),

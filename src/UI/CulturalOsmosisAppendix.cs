@@ -1,6 +1,7 @@
 namespace Cyrotor.Mercury.UI
 {
 	using Cyrotor;
+	using Diagnostics = Cyrotor.Diagnostics;
 	using Cyrotor.Framework;
 	using Cyrotor.Mercury.Data.Simulation;
 	using Cyrotor.Mercury.Interop;

@@ -7,6 +7,7 @@ using Cyrotor.UI;
 using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Windows;
 using UnityEngine;
+using DownloadableContentAccessibility = Cyrotor.Mercury.DigitalDistribution.DownloadableContentAccessibility;
 
 namespace Cyrotor.Mercury.UI
 {

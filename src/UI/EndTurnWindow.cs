@@ -5,7 +5,7 @@ using System.Collections.ObjectModel;
 using Cyrotor;
 using Cyrotor.Framework;
 using Cyrotor.Framework.Input;
-using Cyrotor.Framework.Input.ActionMapper;
+using static Cyrotor.Framework.Input.ActionMapper;
 using Cyrotor.Framework.Localization;
 using Cyrotor.Framework.Runtime;
 using Cyrotor.Framework.Session;

@@ -24,6 +24,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using ChatEncoding = Cyrotor.Mercury.Session.ChatEncoding;
 
 namespace Cyrotor.Mercury.UI
 {

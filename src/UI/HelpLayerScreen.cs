@@ -1,7 +1,7 @@
 using Cyrotor.Framework;
 using static Cyrotor.Framework.Application;
 using Cyrotor.Framework.Input;
-using Cyrotor.Framework.Input.ActionMapper;
+using static Cyrotor.Framework.Input.ActionMapper;
 using Cyrotor.Framework.Interactions;
 using Cyrotor.Mercury.Data.HelpLayer;
 using Cyrotor.Mercury.UI.Helpers;

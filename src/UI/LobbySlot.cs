@@ -16,6 +16,8 @@ using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Windows;
 using UnityEngine;
+using AvatarSummary = Cyrotor.Mercury.Avatar.AvatarSummary;
+using ChatEncoding = Cyrotor.Mercury.Session.ChatEncoding;
 
 
 namespace Cyrotor.Mercury.UI

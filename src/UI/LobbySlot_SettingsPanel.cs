@@ -25,6 +25,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using UnityEngine;
+using AvatarSummary = Cyrotor.Mercury.Avatar.AvatarSummary;
 
 namespace Cyrotor.Mercury.UI
 {

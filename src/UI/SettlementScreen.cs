@@ -3,6 +3,7 @@ namespace Cyrotor.Mercury.UI
     using System;
     using System.Collections;
     using Cyrotor;
+    using Diagnostics = Cyrotor.Diagnostics;
     using Cyrotor.UI;
     using Cyrotor.UI.Interactables;
     using Cyrotor.UI.Renderers;

@@ -2,6 +2,7 @@ namespace Cyrotor.Mercury.UI
 {
     using System;
     using Cyrotor;
+    using Diagnostics = Cyrotor.Diagnostics;
     using Cyrotor.Mercury.Data.Simulation;
     using Cyrotor.Mercury.UI.Helpers;
     using Cyrotor.Mercury.UI.Tooltips;
