@@ -13,6 +13,7 @@ using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Windows;
 using System.Collections.Generic;
 using UnityEngine;
+using Styles = Cyrotor.UI.Styles;
 
 namespace Cyrotor.Mercury.UI
 {

@@ -74,7 +74,7 @@ public abstract class ArmyActionItem : ActionItem
     public void Bind(ArmyActionType armyActionType, ActionItemTooltipAutoFill tooltipAutoFillProfile = ActionItemTooltipAutoFill.All, Interop.ArmyActionFailureFlags ignoredFailureFlags = default, Interop.ArmyActionFailureFlags hidingFailureFlags = default)
     {
         // Use action controls if there are no specific tooltip class
-        Bind(armyActionType, Utils.TooltipUtils.ActionControls, tooltipAutoFillProfile, ignoredFailureFlags, hidingFailureFlags);
+        Bind(armyActionType, Helpers.TooltipUtils.ActionControls, tooltipAutoFillProfile, ignoredFailureFlags, hidingFailureFlags);
     }
 
     public override void Unbind()
@@ -202,7 +202,7 @@ public abstract class ArmyActionItem : ActionItem
         base.BindTooltip(name, uiMapper, autoFillProfile);
 
         // Additional sources
-        this.TooltipTarget.Image = uiMapper?.GetImage(Utils.DataUtils.ImageSize.Tooltip) ?? UITexture.None;
+        this.TooltipTarget.Image = uiMapper?.GetImage(Helpers.DataUtils.ImageSize.Tooltip) ?? UITexture.None;
     }
 
     #endregion

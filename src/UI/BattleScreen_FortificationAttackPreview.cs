@@ -11,6 +11,7 @@ namespace Cyrotor.Mercury.UI
 	using Cyrotor.UI.Renderers;
 	using System.Collections;
 	using UnityEngine;
+	using Cyrotor.Mercury.Data.Simulation;
 
 	public class BattleScreen_FortificationAttackPreview : UIComponent
 	{

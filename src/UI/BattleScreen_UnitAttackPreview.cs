@@ -11,6 +11,7 @@ using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Layouts;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
+using Cyrotor.UI.Styles.Scene;
 
 namespace Cyrotor.Mercury.UI
 {

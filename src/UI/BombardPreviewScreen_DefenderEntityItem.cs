@@ -9,6 +9,7 @@ namespace Cyrotor.Mercury.UI
 	using Cyrotor.UI.Renderers;
 	using Cyrotor.UI.Windows;
 	using Cyrotor.UI;
+	using Cyrotor.Mercury.Interop;
 
     public class BombardPreviewScreen_DefenderEntityItem : UIShowable
 	{

@@ -12,6 +12,7 @@ using Cyrotor.UI.Windows;
 using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Interactables;
 using UnityEngine;
+using Cyrotor.Mercury.Data.Simulation;
 
 namespace Cyrotor.Mercury.UI
 {

@@ -14,6 +14,7 @@ namespace Cyrotor.Mercury.UI
     using Cyrotor.UI.Renderers;
     using Cyrotor.UI.Styles.Scene;
     using UnityEngine;
+    using Cyrotor.Mercury.Data.Tutorial;
 
     /// <summary>
     /// An item of the technology banner popup representing a technology and its unlocks.

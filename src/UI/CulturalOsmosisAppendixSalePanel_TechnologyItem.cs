@@ -9,6 +9,7 @@ using Cyrotor.UI.Mercury;
 using System;
 using System.Collections;
 using UnityEngine;
+using Cyrotor.Mercury.Data.Tutorial;
 
 namespace Cyrotor.Mercury.UI
 {

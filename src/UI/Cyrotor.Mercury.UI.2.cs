@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using UnityEngine;
+using Cyrotor.Mercury.Data.Simulation;
 
 namespace Cyrotor.Mercury.UI {
 	public class BombardPreviewScreen_EntityPortrait : Cyrotor.UI.UIComponent {

@@ -15,6 +15,7 @@ using Cyrotor.Mercury.Session;
 using Cyrotor.Wwise.Audio;
 using Cyrotor.UI.Scenes;
 using Cyrotor.UI.Interactables;
+using Cyrotor.Framework.Session.Chat;
 
 namespace Cyrotor.Mercury.UI
 {

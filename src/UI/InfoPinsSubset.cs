@@ -3,6 +3,7 @@ using Cyrotor;
 using Cyrotor.Mercury;
 using Cyrotor.UI;
 using UnityEngine;
+using Cyrotor.Mercury.Presentation;
 
 namespace Cyrotor.Mercury.UI
 {

@@ -10,6 +10,7 @@ using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Styles;
 using Cyrotor.UI.Texts;
 using UnityEngine;
+using Cyrotor.Mercury.Terrain;
 
 namespace Cyrotor.Mercury.UI
 {

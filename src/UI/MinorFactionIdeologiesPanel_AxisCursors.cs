@@ -11,6 +11,7 @@ namespace Cyrotor.Mercury.UI
 	using Cyrotor.UI.Layouts;
 	using Cyrotor.UI.Renderers;
 	using UnityEngine;
+	using Cyrotor.Mercury.UI.Helpers;
 
 	/// <summary>
 	/// Draws the local and minor empire cursors on one ideology axis, with graduations spanning the

@@ -8,6 +8,7 @@ using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Sandbox;
 using Cyrotor.Mercury.UI.Helpers;
+using Cyrotor.Mercury.Data.Tutorial;
 
 namespace Cyrotor.Mercury.UI
 {

@@ -4,6 +4,7 @@ using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI;
 using UnityEngine;
 using PositioningUtils = Cyrotor.Mercury.UI.Helpers.PositioningUtils;
+using Cyrotor.UI.Windows;
 
 namespace Cyrotor.Mercury.UI
 {

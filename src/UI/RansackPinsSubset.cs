@@ -143,7 +143,7 @@ namespace Cyrotor.Mercury.UI
             // Line height shrinks with camera distance: with the factor 3500 and a distance of 35,
             // the line is 100 units tall.
             var pinLineHeight = this.pinLineHeightFactor / distance;
-            var bounds = RansackPinsSubset.defaultPinWidthAndHeightWithoutLine;
+            var bounds = this.defaultPinWidthAndHeightWithoutLine;
             // The line hangs under the pin body, so the screen bounds check grows by its height to
             // keep a partly visible line from popping.
             bounds.y += pinLineHeight;

@@ -65,7 +65,7 @@ namespace Cyrotor.Mercury.UI
 
             var tileIndex = Snapshots.TerritoryGraphSnapshot.PresentationData.GetTerritoryCenterTileIndex(territoryIndex);
 
-            return PositioningUtils.IsPinInsideScreen(PositioningUtils.ComputeScreenPosition(tileIndex, CameraGraphicService.Camera), ReligionInfluenceStrengthPinsSubset.PinWidthHeight);
+            return PositioningUtils.IsPinInsideScreen(PositioningUtils.ComputeScreenPosition(tileIndex, CameraGraphicService.Camera), this.PinWidthHeight);
         }
 
         protected override void RefreshPinPosition(Pin<BaseBeliefSnapshotData.InfluenceStrength> pin, int territoryIndex)

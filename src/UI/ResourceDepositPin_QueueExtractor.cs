@@ -9,6 +9,7 @@ namespace Cyrotor.Mercury.UI
 	using Cyrotor.UI.Interactables;
 	using Cyrotor.UI.Windows;
 	using UnityEngine;
+	using Cyrotor.Mercury.Terrain;
 
 	/// <summary>
 	/// Pin button on a resource deposit that queues an extractor, or buys it out, for the

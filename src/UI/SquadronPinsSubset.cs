@@ -142,7 +142,7 @@ namespace Cyrotor.Mercury.UI
             var distance = 0f;
 
             PositioningUtils.ComputePinPositionData(tileIndex, CameraGraphicService.Camera, out worldPosition, out distance, out pawnScreenPosition);
-            var bounds = SquadronPinsSubset.defaultPinWidthAndHeightWithoutLine;
+            var bounds = this.defaultPinWidthAndHeightWithoutLine;
             bounds.y += this.pinLineHeightFactor / distance;
 
             return PositioningUtils.IsPinInsideScreen(pawnScreenPosition, bounds);

@@ -10,6 +10,7 @@ using Cyrotor.UI.Text;
 using UnityEngine;
 using Alignment = Cyrotor.UI.Alignment;
 using UIGradient = Cyrotor.UI.UIGradient;
+using Styles = Cyrotor.UI.Styles;
 
 namespace Cyrotor.Mercury.UI
 {

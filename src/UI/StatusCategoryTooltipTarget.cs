@@ -5,6 +5,7 @@ using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Mercury.UI.Tooltips;
 using Cyrotor;
 using ListOfEntityStatusSummaryValues = Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Interop.EntityStatusSummary.StatusCategoryInfo>;
+using Cyrotor.UI;
 
 namespace Cyrotor.Mercury.UI
 {

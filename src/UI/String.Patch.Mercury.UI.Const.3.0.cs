@@ -5,6 +5,7 @@ using System;
 using UnityEngine;
 using Cyrotor.UI.Layouts;
 using System.Collections;
+using Cyrotor.Mercury.Interop;
 
 namespace Cyrotor.Mercury.UI
 {

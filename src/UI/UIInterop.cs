@@ -98,11 +98,18 @@ namespace Cyrotor.Mercury.UI
 		Treaties,
 		Crisis,
 		WarResolution,
+		MoodMessages,
+		CrisisAlly,
 		/// <summary>
 		/// None is placed last here instead of first, so the default value 0 is Relations.
 		/// </summary>
 		[ExcludeFromUIMapperGeneration]
-		None
+		None,
+		/// <summary>
+		/// The relations tab, under the name the diplomatic notification policies give it.
+		/// </summary>
+		[ExcludeFromUIMapperGeneration]
+		Main = Relations
 	}
 
 	[CanGenerateUIMapper]

@@ -30,6 +30,8 @@ using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.SceneManagement;
 using Application = Cyrotor.Framework.Application;
+using Cyrotor.Mercury.Game;
+using Cyrotor.Mercury.Data.Simulation;
 
 namespace Cyrotor.Mercury.UI
 {

@@ -1,3 +1,5 @@
+using Cyrotor.Mercury.Data.Simulation;
+
 namespace Cyrotor.Mercury.UI {
 	public class UnitItem2 : Cyrotor.UI.Windows.UIShowable
 	{

@@ -13,6 +13,8 @@ using LocalizedStringParameter = Cyrotor.Framework.Localization.LocalizedStringP
 using Object = UnityEngine.Object;
 using DataUtils = Cyrotor.Mercury.UI.Helpers.DataUtils;
 using TextUtils = Cyrotor.Mercury.UI.Helpers.TextUtils;
+using UIMapper = Cyrotor.UI.UIMapper;
+using Services = Cyrotor.Framework.Services;
 
 
 

@@ -7,6 +7,7 @@ using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
 using System.Text;
 using UnityEngine;
+using Cyrotor.Mercury.UI.Helpers;
 
 namespace Cyrotor.Mercury.UI.Tooltips
 {

@@ -23,7 +23,7 @@ namespace Cyrotor.Mercury.UI.UIFx
     [FakeAssetReference(typeof (FxOutputLayer))]
     private Guid outputLayer = UIFxRenderingManager.UIFxOutputLayerGuid;
     [SerializeField]
-    [RenderContext.RenderContext]
+    [Cyrotor.Graphics.RenderContext.RenderContext]
     private int renderContext;
     [NonSerialized]
     private FxOutputLayer loadedOutputLayer;
