@@ -39,7 +39,7 @@ namespace Cyrotor.Mercury.UI
         private UITooltip tradeRoadTooltip = null;
 
         [SerializeField]
-        private StyleAdditionalTagListeners highlightStyleTagsListeners = null;
+        private StyleAdditionalTagListeners highlightStyleTagsListeners;
 
 
         private SettlementTradeRoadTooltipTarget tradeRoadTooltipTarget = new SettlementTradeRoadTooltipTarget();

@@ -50,7 +50,7 @@ namespace Cyrotor.Mercury.UI
 
         // Others
         [Header("Others")]
-        [SerializeField] private StyleAdditionalTagListeners styleAdditionalTagListeners = null;
+        [SerializeField] private StyleAdditionalTagListeners styleAdditionalTagListeners;
 
         public void ExpandUnitsScrollview(bool expand, bool instant = false)
         {

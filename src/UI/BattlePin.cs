@@ -33,7 +33,7 @@ namespace Cyrotor.Mercury.UI
         private BattlePinCompagnon battlePinCompagnon = null;
 
         [SerializeField]
-        private StyleAdditionalTagListeners additionalTagsListeners = null;
+        private StyleAdditionalTagListeners additionalTagsListeners;
 
         #region Top Labels
         [SerializeField, Header("Top Labels")]

@@ -44,7 +44,7 @@ namespace Cyrotor.Mercury.UI
 		private BattleScreen_CombatStrengthBreakdownLine fortificationBreakdownLineSample = null;
 
 		[SerializeField]
-		private StyleAdditionalTagListeners styleTagsListeners = null;
+		private StyleAdditionalTagListeners styleTagsListeners;
 
 		[System.NonSerialized]
 		private BattleScreen_CombatStrengthBreakdownLine[] allFortificationBreakdownLines = null;

@@ -104,9 +104,9 @@ namespace Cyrotor.Mercury.UI
 		private BattleUnitPin_Statuses statuses = null;
 
 		[SerializeField]
-		private StyleAdditionalTagListeners additionalTagListeners = null;
+		private StyleAdditionalTagListeners additionalTagListeners;
 		[SerializeField]
-		private StyleAdditionalTagListeners specificFeedbacksTagListeners = null;
+		private StyleAdditionalTagListeners specificFeedbacksTagListeners;
 
 		[SerializeField]
 		private FuzzyColorAnimator outerColorAnimator = new FuzzyColorAnimator();

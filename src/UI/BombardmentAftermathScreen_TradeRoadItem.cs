@@ -32,7 +32,7 @@ namespace Cyrotor.Mercury.UI
         [NonSerialized] private TradeRoadTooltipTarget tooltipTarget = new TradeRoadTooltipTarget();
         private UIMapper resourceMapper = null;
 
-        [SerializeField] private StyleAdditionalTagListeners styleTagListeners = null;
+        [SerializeField] private StyleAdditionalTagListeners styleTagListeners;
 
         #endregion
 

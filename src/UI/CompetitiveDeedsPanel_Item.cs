@@ -104,7 +104,7 @@ namespace Cyrotor.Mercury.UI
 		private RoundBackgroundWidget[] allWinnerEmpireItems;
 
 		[SerializeField]
-		private StyleAdditionalTagListeners styleTagsListeners = null;
+		private StyleAdditionalTagListeners styleTagsListeners;
 
 		private bool isDeedFxPlaying;
 

@@ -34,7 +34,7 @@ namespace Cyrotor.Mercury.UI
         [SerializeField] private UILabel moraleLabel = null;
         [SerializeField] private UIToggle toggle = null;
         [SerializeField] private UITooltip tooltip = null;
-        [SerializeField] private StyleAdditionalTagListeners styleTagsListeners = null;
+        [SerializeField] private StyleAdditionalTagListeners styleTagsListeners;
 
         /// <summary>
         /// The used tooltip target

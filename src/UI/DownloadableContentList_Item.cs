@@ -49,7 +49,7 @@ namespace Cyrotor.Mercury.UI
 		[SerializeField]
 		private UILabel title = null;
 		[SerializeField]
-		private StyleAdditionalTagListeners styleTagsListeners = null;
+		private StyleAdditionalTagListeners styleTagsListeners;
 		[SerializeField]
 		[Tooltip("Optional")]
 		private UIToggle activateToggle = null;

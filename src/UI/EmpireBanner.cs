@@ -71,7 +71,7 @@ namespace Cyrotor.Mercury.UI
         [SerializeField]
         private UIAnimatorComponent eraUnlockedAnimator = null;
         [SerializeField]
-        private StyleAdditionalTagListeners backgroundTagListeners = null;
+        private StyleAdditionalTagListeners backgroundTagListeners;
 
         [Header("Toggle")]
         [SerializeField]

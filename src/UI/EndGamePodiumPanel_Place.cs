@@ -21,7 +21,7 @@ namespace Cyrotor.Mercury.UI {
 	public class EndGamePodiumPanel_Place : UIShowable {
 		// Inspector
 		[SerializeField]
-		private StyleAdditionalTagListeners styleTagsListeners = null;
+		private StyleAdditionalTagListeners styleTagsListeners;
 
 		[Header("Avatar")]
 

@@ -70,10 +70,10 @@ namespace Cyrotor.Mercury.UI
             {
                 if (quitMessage.Buttons == null)
                 {
-                    quitMessage.Buttons = new Cyrotor.UI.Windows.MessageBoxButton.Data[]
+                    quitMessage.Buttons = new MessageBoxButton.Data[]
                     {
-                        new Cyrotor.UI.Windows.MessageBoxButton.Data(Cyrotor.UI.Windows.MessageBox.Choice.No, default, true),
-                        new Cyrotor.UI.Windows.MessageBoxButton.Data(Cyrotor.UI.Windows.MessageBox.Choice.Yes, () => { Cyrotor.Framework.Application.Quit(); return true; })
+                        new MessageBoxButton.Data(MessageBox.Choice.No, default, true),
+                        new MessageBoxButton.Data(MessageBox.Choice.Yes, () => { Cyrotor.Framework.Application.Quit(); return true; })
                     };
                 }
                 return ref quitMessage;

@@ -38,7 +38,7 @@ namespace Cyrotor.Mercury.UI
 		private UIButton debugCityCapButton = null;
 
 		[SerializeField]
-		private StyleAdditionalTagListeners cityCapStyleTagsListeners = null;
+		private StyleAdditionalTagListeners cityCapStyleTagsListeners;
 
 		#endregion
 

@@ -23,13 +23,13 @@ namespace Cyrotor.Mercury.UI
 		[SerializeField]
 		private UILabelWithValueAnimator influenceStockLabel = null;
 		[SerializeField]
-		private StyleAdditionalTagListeners influenceStockTagsListeners = null;
+		private StyleAdditionalTagListeners influenceStockTagsListeners;
 
         [HeaderAttribute("Net Income")]
 		[SerializeField]
 		private UILabelWithValueAnimator influenceNetLabel = null;
 		[SerializeField]
-		private StyleAdditionalTagListeners influenceNetTagsListeners = null;
+		private StyleAdditionalTagListeners influenceNetTagsListeners;
 
         [HeaderAttribute("Tooltip")]
 		[SerializeField]

@@ -24,13 +24,13 @@ namespace Cyrotor.Mercury.UI
 		[SerializeField]
 		private UILabelWithValueAnimator moneyStockLabel = null;
 		[SerializeField]
-		private StyleAdditionalTagListeners moneyStockTagsListeners = null;
+		private StyleAdditionalTagListeners moneyStockTagsListeners;
 
         [HeaderAttribute("Net Income")]
 		[SerializeField]
 		private UILabelWithValueAnimator moneyNetLabel = null;
 		[SerializeField]
-		private StyleAdditionalTagListeners moneyNetTagsListeners = null;
+		private StyleAdditionalTagListeners moneyNetTagsListeners;
 
         [HeaderAttribute("Tooltip")]
 		[SerializeField]

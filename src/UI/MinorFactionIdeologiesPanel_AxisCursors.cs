@@ -1,3 +1,4 @@
+using Cyrotor.Mercury.UI.Helpers;
 namespace Cyrotor.Mercury.UI
 {
 	using static Cyrotor.Mercury.UI.Utils;
@@ -11,7 +12,6 @@ namespace Cyrotor.Mercury.UI
 	using Cyrotor.UI.Layouts;
 	using Cyrotor.UI.Renderers;
 	using UnityEngine;
-	using Cyrotor.Mercury.UI.Helpers;
 
 	/// <summary>
 	/// Draws the local and minor empire cursors on one ideology axis, with graduations spanning the

@@ -20,7 +20,7 @@ namespace Cyrotor.Mercury.UI
         [SerializeField] private ConstructibleItemPortrait portrait = null;
         [SerializeField] private UITooltip portraitTooltip = null;
         [SerializeField] private UILabel text = null;
-        [SerializeField] private StyleAdditionalTagListeners styleTagListeners = null;
+        [SerializeField] private StyleAdditionalTagListeners styleTagListeners;
 
         private static readonly StaticString DestroyedTag = new StaticString("Destroyed");
         private static readonly StaticString ProhibitedTag = new StaticString("Prohibited");

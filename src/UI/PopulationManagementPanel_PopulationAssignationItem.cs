@@ -51,7 +51,7 @@ namespace Cyrotor.Mercury.UI
 		private UILabel popCountLabel = null;
 
 		[SerializeField]
-		private StyleAdditionalTagListeners styleTagsListeners = null;
+		private StyleAdditionalTagListeners styleTagsListeners;
 
 
 		// -

@@ -48,7 +48,7 @@ namespace Cyrotor.Mercury.UI
 		[SerializeField] private UIButton dragButton = null;
 
 		[SerializeField]
-		private StyleAdditionalTagListeners styleTagListeners = null;
+		private StyleAdditionalTagListeners styleTagListeners;
 		private States state;
 
 		private int index = -1;

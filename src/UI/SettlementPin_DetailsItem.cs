@@ -15,7 +15,7 @@ namespace Cyrotor.Mercury.UI
         private Cyrotor.UI.Renderers.UILabel label = null;
 
         [SerializeField]
-        private StyleAdditionalTagListeners styleTagsListeners = null;
+        private StyleAdditionalTagListeners styleTagsListeners;
         #endregion
 
         #region Methods

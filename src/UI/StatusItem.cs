@@ -39,7 +39,7 @@ namespace Cyrotor.Mercury.UI
         private UIShowable durationWarningShowable = null;
 
         [UnityEngine.SerializeField]
-        private StyleAdditionalTagListeners styleTagsListeners = null;
+        private StyleAdditionalTagListeners styleTagsListeners;
 
         private StatusCategory currentStatusCategory = null;
 
