@@ -116,7 +116,7 @@ namespace Cyrotor.Mercury.UI
             this.highlightStyleTagsListeners.ClearTags();
 
             if (highlight)
-                this.highlightStyleTagsListeners.AddTag(Helpers.StyleAdditionalTagsIdentifiers.Highlighted, force: true);
+                this.highlightStyleTagsListeners.AddTag(Helpers.StyleAdditionalTagsIdentifiers.Highlighted, apply: true);
 
             this.highlightStyleTagsListeners.ApplyTags();
         }

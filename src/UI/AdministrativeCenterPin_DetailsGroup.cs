@@ -133,19 +133,19 @@ namespace Cyrotor.Mercury.UI
 					{
 						// Middle rows lose both end flags; the last one seen gets SetAsLast again
 						// after the loop.
-						detailItem.SetAsFirst(first: false);
-						detailItem.SetAsLast(last: false);
+						detailItem.SetAsFirst(value: false);
+						detailItem.SetAsLast(value: false);
 					}
 					lastShownItem = detailItem;
 				}
 			}
 			if (firstShownItem != null)
 			{
-				firstShownItem.SetAsFirst(first: true);
+				firstShownItem.SetAsFirst(value: true);
 			}
 			if (lastShownItem != null)
 			{
-				lastShownItem.SetAsLast(last: true);
+				lastShownItem.SetAsLast(value: true);
 			}
 		}
 

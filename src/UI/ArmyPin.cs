@@ -398,10 +398,10 @@ namespace Cyrotor.Mercury.UI
 				isHighlighted = flag;
 				// All extra tags are cleared and then re-added, so Highlighted is the only extra
 				// tag this pin keeps.
-				additionalTagListeners.ClearTags(partial: false, instant: false);
+				additionalTagListeners.ClearTags(apply: false, instant: false);
 				if (flag)
 				{
-					additionalTagListeners.AddTag(StyleAdditionalTagsIdentifiers.Highlighted, instant: false, force: false);
+					additionalTagListeners.AddTag(StyleAdditionalTagsIdentifiers.Highlighted, instant: false, apply: false);
 				}
 				additionalTagListeners.ApplyTags(instant);
 			}

@@ -241,25 +241,25 @@ namespace Cyrotor.Mercury.UI
 		{
 			// Tags are cleared and rebuilt each time so a flag dropped since the last refresh,
 			// such as preview or negative, does not linger.
-			styleTagsListeners.ClearTags(unapply: false, forceClear: false);
+			styleTagsListeners.ClearTags(apply: false, instant: false);
 			if (IsFirst)
 			{
-				styleTagsListeners.AddTag(StyleAdditionalTagsIdentifiers.First, @case: false, unapply: false);
+				styleTagsListeners.AddTag(StyleAdditionalTagsIdentifiers.First, apply: false, instant: false);
 			}
 			if (IsLast)
 			{
-				styleTagsListeners.AddTag(StyleAdditionalTagsIdentifiers.Last, @case: false, unapply: false);
+				styleTagsListeners.AddTag(StyleAdditionalTagsIdentifiers.Last, apply: false, instant: false);
 			}
 			if (isPreview)
 			{
-				styleTagsListeners.AddTag(PopulationManagementPanel.PreviewTag, @case: false, unapply: false);
+				styleTagsListeners.AddTag(PopulationManagementPanel.PreviewTag, apply: false, instant: false);
 			}
 			if (isNegative)
 			{
-				styleTagsListeners.AddTag(StyleAdditionalTagsIdentifiers.Negative, @case: false, unapply: false);
+				styleTagsListeners.AddTag(StyleAdditionalTagsIdentifiers.Negative, apply: false, instant: false);
 			}
 			// Tags are only queued above; this call applies them all together.
-			styleTagsListeners.ApplyTags(update: false);
+			styleTagsListeners.ApplyTags(instant: false);
 		}
 	}
 }

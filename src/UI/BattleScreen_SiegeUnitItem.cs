@@ -51,7 +51,7 @@ namespace Cyrotor.Mercury.UI
 			this.pictoGroup.VisibleSelf = true;
 
 			// Completed items also drop immutable tags, unlike the other two states.
-			this.styleTagListeners.ClearTags(removeImmutableTags: true);
+			this.styleTagListeners.ClearTags(apply: true);
 
 			RefreshTags(definitionName, completed: true);
 		}

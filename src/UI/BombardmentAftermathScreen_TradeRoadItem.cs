@@ -142,11 +142,11 @@ namespace Cyrotor.Mercury.UI
             var isStrategic = tooltipTarget.ResourceDefinition is StrategicResourceDefinition;
             // Tags are cleared and added without updating, so the single ApplyTags below does all
             // the work at once.
-            styleTagListeners.ClearTags(doRemoveAllTagClasses: false, updateListeners: false);
+            styleTagListeners.ClearTags(apply: false, instant: false);
 
-            styleTagListeners.AddTag(isStrategic ? StyleAdditionalTagsIdentifiers.Strategic : StyleAdditionalTagsIdentifiers.Luxury, doUpdateClasses: false, updateListeners: false);
+            styleTagListeners.AddTag(isStrategic ? StyleAdditionalTagsIdentifiers.Strategic : StyleAdditionalTagsIdentifiers.Luxury, apply: false, instant: false);
 
-            styleTagListeners.ApplyTags(forceImmediateApply: instant);
+            styleTagListeners.ApplyTags(instant: instant);
         }
 
         #endregion

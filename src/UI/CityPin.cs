@@ -144,7 +144,7 @@ namespace Cyrotor.Mercury.UI
 			else
 			{
 				// While the docket is hidden, the appendix is extended at once, without animation.
-				culturalOsmosisAppendix?.Extend(animated: false, refreshInstantly: true);
+				culturalOsmosisAppendix?.Extend(extend: false, instant: true);
 			}
 		}
 	}

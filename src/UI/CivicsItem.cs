@@ -209,17 +209,17 @@ namespace Cyrotor.Mercury.UI
 			// statuses are neither styled nor shown in the blip.
 			bool flag = civicsStatus == CivicStatuses.Available && actionFailure != CivicActionFailureFlag.None;
 			// Tags are cleared every refresh so a tag from the previous status never lingers.
-			additionalTagListeners.ClearTags(includeWeak: false, skipRefresh: false);
+			additionalTagListeners.ClearTags(apply: false, instant: false);
 			StaticString style = AdditionalTagPerStatus[(int)civicsStatus];
 			if (!StaticString.IsNullOrEmpty(style))
 			{
-				additionalTagListeners.AddTag(style, debounce: false, skipRefresh: false);
+				additionalTagListeners.AddTag(style, apply: false, instant: false);
 			}
 			if (flag)
 			{
-				additionalTagListeners.AddTag(StyleAdditionalTagsIdentifiers.Invalid, debounce: false, skipRefresh: false);
+				additionalTagListeners.AddTag(StyleAdditionalTagsIdentifiers.Invalid, apply: false, instant: false);
 			}
-			additionalTagListeners.ApplyTags(skipRefresh: false);
+			additionalTagListeners.ApplyTags(instant: false);
 			activateFailuresBlipTooltip.UITransform.VisibleSelf = flag;
 			if (flag)
 			{

@@ -134,7 +134,7 @@ namespace Cyrotor.Mercury.UI
             TechnologyUnlockItem.ReleaseItems(
                 ref this.unlockItemsPool,
                 this.currentUnlockItems,
-                indexBegin: 0);
+                startIndex: 0);
 
             // Clearing the queue index makes an unbound item sort after every queued one.
             this.technologyDefinitionName = StaticString.Empty;

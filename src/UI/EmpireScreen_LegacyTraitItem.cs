@@ -79,7 +79,7 @@ namespace Cyrotor.Mercury.UI
 
         public void Unbind()
         {
-            styleTagsListeners.ClearTags(refreshStyle: true);
+            styleTagsListeners.ClearTags(apply: true);
             tooltip.Unbind(true);
             // The effects reference is dropped so an unbound tile does not keep it alive.
             tooltipTarget.SimulationEventEffects = null;
@@ -103,24 +103,24 @@ namespace Cyrotor.Mercury.UI
         /// </summary>
         private void RefreshStyleTags(bool isFuture, bool isInvalid)
         {
-            styleTagsListeners.ClearTags(refreshStyle: false);
+            styleTagsListeners.ClearTags(apply: false);
             if (isFirst)
             {
-                styleTagsListeners.AddTag(StyleAdditionalTagsIdentifiers.First, refreshStyle: false);
+                styleTagsListeners.AddTag(StyleAdditionalTagsIdentifiers.First, apply: false);
             }
             if (isLast)
             {
-                styleTagsListeners.AddTag(StyleAdditionalTagsIdentifiers.Last, refreshStyle: false);
+                styleTagsListeners.AddTag(StyleAdditionalTagsIdentifiers.Last, apply: false);
             }
             if (isFuture)
             {
-                styleTagsListeners.AddTag(StyleAdditionalTagsIdentifiers.Future, refreshStyle: false);
+                styleTagsListeners.AddTag(StyleAdditionalTagsIdentifiers.Future, apply: false);
             }
             if (isInvalid)
             {
-                styleTagsListeners.AddTag(StyleAdditionalTagsIdentifiers.Invalid, refreshStyle: false);
+                styleTagsListeners.AddTag(StyleAdditionalTagsIdentifiers.Invalid, apply: false);
             }
-            styleTagsListeners.ApplyTags(refreshStyle: true);
+            styleTagsListeners.ApplyTags(instant: true);
         }
 
         /// <summary>

@@ -98,13 +98,13 @@ namespace Cyrotor.Mercury.UI
 			AddSlider(InterfaceScale, 70f, 100f, 5f, SettingSlider.ShowText.Percent, uiSettingsService.InterfaceScale * 100f, delegate(float value)
 			{
 				uiSettingsService.InterfaceScale = value * 0.01f;
-			}, needsRestartToApply: true);
+			}, updateOnRelease: true);
 			// The service stores the delay in seconds and the slider shows milliseconds: 0.25 is
 			// shown as 250, and the slider's 300 is stored as 0.3.
 			AddSlider(TooltipDelay, 0f, 500f, 50f, SettingSlider.ShowText.Int, uiSettingsService.TooltipDelay * 1000f, delegate(float value)
 			{
 				uiSettingsService.TooltipDelay = value * 0.001f;
-			}, needsRestartToApply: true);
+			}, updateOnRelease: true);
 			AddToggle(ShowBattleView, uiSettingsService.ShowBattleView, OnShowBattleViewChanged);
 			AddToggle(ActivateDragDropMovementByClick, uiSettingsService.ActivateDragDropMovementByClick, delegate(bool value)
 			{

@@ -78,10 +78,10 @@ namespace Cyrotor.Mercury.UI
 			bool flag = tooltipTarget.ResourceDefinition is StrategicResourceDefinition;
 			styleTagListeners.ClearTags();
 			// The base tag is added without applying, so both tags reach ApplyTags together.
-			styleTagListeners.AddTag(flag ? StyleAdditionalTagsIdentifiers.Strategic : StyleAdditionalTagsIdentifiers.Luxury, instant: false, applyNow: false);
+			styleTagListeners.AddTag(flag ? StyleAdditionalTagsIdentifiers.Strategic : StyleAdditionalTagsIdentifiers.Luxury, instant: false, apply: false);
 			if (!StaticString.IsNullOrEmpty(additionalTag))
 			{
-				styleTagListeners.AddTag(additionalTag, instant: true, applyNow: false);
+				styleTagListeners.AddTag(additionalTag, instant: true, apply: false);
 			}
 			styleTagListeners.ApplyTags();
 		}

@@ -80,12 +80,12 @@ namespace Cyrotor.Mercury.UI
 
 		private void Control_MouseEnter(IUIControl control, Vector2 mousePos)
 		{
-			styleTagsListeners.AddTag(StyleAdditionalTagsIdentifiers.Highlighted, fromParents: true, evaluate: false);
+			styleTagsListeners.AddTag(StyleAdditionalTagsIdentifiers.Highlighted, apply: true, instant: false);
 		}
 
 		private void Control_MouseLeave(IUIControl control, Vector2 mousePos)
 		{
-			styleTagsListeners.ClearTags(fromParents: true, evaluate: false);
+			styleTagsListeners.ClearTags(apply: true, instant: false);
 		}
 
 		/// <summary>

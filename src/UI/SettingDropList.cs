@@ -180,13 +180,13 @@ namespace Cyrotor.Mercury.UI
 			// AddOnce keeps Highlighted from being added twice, so one Remove on mouse leave is
 			// enough even if enter fires more than once.
 			styleTags.AddOnce(StyleAdditionalTagsIdentifiers.Highlighted);
-			styleTagsListeners.SetTags(styleTags.ToArray(), evaluate: false);
+			styleTagsListeners.SetTags(styleTags.ToArray(), instant: false);
 		}
 
 		private void Control_MouseLeave(IUIControl control, Vector2 mousePos)
 		{
 			styleTags.Remove(StyleAdditionalTagsIdentifiers.Highlighted);
-			styleTagsListeners.SetTags(styleTags.ToArray(), evaluate: false);
+			styleTagsListeners.SetTags(styleTags.ToArray(), instant: false);
 		}
 
 		/// <summary>
@@ -203,7 +203,7 @@ namespace Cyrotor.Mercury.UI
 			{
 				styleTags.Remove(StyleAdditionalTagsIdentifiers.Open);
 			}
-			styleTagsListeners.SetTags(styleTags.ToArray(), evaluate: false);
+			styleTagsListeners.SetTags(styleTags.ToArray(), instant: false);
 			IsDroplistOpened = state;
 		}
 

@@ -164,10 +164,10 @@ namespace Cyrotor.Mercury.UI
 		{
 			// Tags are cleared first so a previous Inactive tag does not stay on once the value
 			// becomes active again.
-			styleTagsListeners.ClearTags(force: false, instant);
+			styleTagsListeners.ClearTags(apply: false, instant);
 			if (inactive)
 			{
-				styleTagsListeners.AddTag(StyleAdditionalTagsIdentifiers.Inactive, keepAlive: false, instant);
+				styleTagsListeners.AddTag(StyleAdditionalTagsIdentifiers.Inactive, apply: false, instant);
 			}
 			styleTagsListeners.ApplyTags(instant);
 		}

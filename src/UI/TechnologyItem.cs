@@ -419,7 +419,7 @@ namespace Cyrotor.Mercury.UI {
     private void StopEmblematicFx() {
       int i = 0;
       for (int count = currentUnlockItems.Count; i < count; i++) {
-        currentUnlockItems[i].SetEmblematicBlinkVisible(value: false);
+        currentUnlockItems[i].SetEmblematicBlinkVisible(visibility: false);
       }
 
       FXUtils.StopFX(emblematicFx, ref isPlayingEmblematicFx);

@@ -866,13 +866,13 @@ namespace Cyrotor.Mercury.UI
         public void RequestFadeToBlack(float fadeDuration)
         {
             BlackBarsWindow window = this.windowsManager.GetWindow<BlackBarsWindow>();
-            window.UpdateBlackScreenVisibility(isBlackScreenVisible: true, fadeDuration);
+            window.UpdateBlackScreenVisibility(state: true, fadeDuration);
         }
 
         public void RequestFadeFromBlack(float fadeDuration)
         {
             BlackBarsWindow window = this.windowsManager.GetWindow<BlackBarsWindow>();
-            window.UpdateBlackScreenVisibility(isBlackScreenVisible: false, fadeDuration);
+            window.UpdateBlackScreenVisibility(state: false, fadeDuration);
         }
 
         public void OnCameraSequenceStarted()

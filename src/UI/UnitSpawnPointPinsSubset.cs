@@ -161,11 +161,11 @@ namespace Cyrotor.Mercury.UI
 					// clears it.
 					if (isSettlementCursor && unitSpawnPointPin.PresentationInfo.IsSelected)
 					{
-						unitSpawnPointPin.SelectUnitSpawn(isSelected: true);
+						unitSpawnPointPin.SelectUnitSpawn(select: true);
 					}
 					else
 					{
-						unitSpawnPointPin.SelectUnitSpawn(isSelected: false);
+						unitSpawnPointPin.SelectUnitSpawn(select: false);
 					}
 				}
 			}
