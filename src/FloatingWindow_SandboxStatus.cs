@@ -12,13 +12,11 @@ using Cyrotor.Framework.Session;
 using Cyrotor.Graphics;
 using Cyrotor.Graphics.Text;
 using Cyrotor.Graphics.Themes;
-using Cyrotor.Mercury.Data.EventLog;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Session;
 using Cyrotor.Mercury.Simulation;
-using Cyrotor.Mercury.Simulation.Network;
 
 public class FloatingWindow_SandboxStatus : FloatingWindow, IPopupWindowWithAdjustableWindowHeight
 {

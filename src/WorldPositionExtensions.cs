@@ -3,7 +3,7 @@ using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Terrain;
 using UnityEngine;
-using WorldPositionInterop = Cyrotor.Mercury.Interop.WorldPosition;
+using WorldPositionInterop = Cyrotor.Mercury.WorldPosition;
 
 namespace Cyrotor.Mercury
 {

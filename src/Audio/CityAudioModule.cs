@@ -23,8 +23,6 @@ using Cyrotor.UI;
 using Cyrotor.Wwise.Audio;
 using Cyrotor.Wwise.Event;
 using Cyrotor.Wwise.Interop;
-using Cyrotor.Xml;
-using Cyrotor.Xml.Serialization;
 using UnityEngine;
 using UnityEngine.Serialization;
 using Object = UnityEngine.Object;

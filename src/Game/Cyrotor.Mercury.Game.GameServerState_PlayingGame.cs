@@ -1,11 +1,8 @@
 using Cyrotor.Framework;
 using Cyrotor.Framework.Networking;
 using Cyrotor.Framework.Runtime;
-using Cyrotor.Mercury.LevelOfDetails;
 using Cyrotor.Mercury.Sandbox;
 using Cyrotor.Mercury.Simulation;
-using Cyrotor.Mercury.Sound;
-using Cyrotor.Mercury.State;
 using Cyrotor.Mercury.Terrain;
 using Cyrotor.Mercury.UI;
 using Cyrotor.Mercury.UI.Helpers;

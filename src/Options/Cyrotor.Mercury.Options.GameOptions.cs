@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Cyrotor;
 using Cyrotor.Framework;
-using Cyrotor.Framework.Connectivity;
-using Cyrotor.Framework.Datatables;
 using Cyrotor.Framework.Game;
 using Cyrotor.Framework.Options;
 using Cyrotor.Framework.Session;

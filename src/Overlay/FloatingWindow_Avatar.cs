@@ -3,12 +3,10 @@
 using System;
 using Cyrotor.Framework;
 using Cyrotor.Framework.Overlay;
-using Cyrotor.Framework.UI;
 using Cyrotor.Graphics.Text;
 using Cyrotor.Graphics.UI;
 using Cyrotor.Mercury.Audio;
 using Cyrotor.Mercury.Interop;
-using Cyrotor.Mercury.Sound;
 using Cyrotor.UI;
 using UnityEngine;
 

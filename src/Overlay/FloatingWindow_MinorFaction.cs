@@ -6,7 +6,6 @@ using Cyrotor.Graphics.Presentation;
 using Cyrotor.Graphics.Raycaster;
 using Cyrotor.Graphics.Texts;
 using Cyrotor.Mercury.Interop;
-using Cyrotor.Mercury.Localization;
 using Cyrotor.Mercury.Runtime;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.Sandbox;

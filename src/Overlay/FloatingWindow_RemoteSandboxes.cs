@@ -1,5 +1,4 @@
 using Cyrotor.Framework.Overlay;
-using Cyrotor.Framework.Sandbox;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Sandbox;
 using UnityEngine;

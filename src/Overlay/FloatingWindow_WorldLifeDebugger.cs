@@ -4,7 +4,6 @@ using static Cyrotor.Framework.Application;
 using Cyrotor.Framework.Overlay;
 using Cyrotor.Graphics;
 using Cyrotor.Graphics.RenderContext;
-using Cyrotor.Mercury.DevelopmentTools;
 using Cyrotor.Mercury.Options;
 using Cyrotor.Mercury.Runtime;
 using Cyrotor.Mercury.Sandbox;

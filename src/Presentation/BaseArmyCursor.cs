@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Cyrotor.Collections;
 using Cyrotor.Hexagon;
 using Cyrotor.Mercury.Audio;
 using Cyrotor.Mercury.Data.Audio;
@@ -10,7 +9,6 @@ using Cyrotor.Mercury.Input;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.Sandbox;
-using Cyrotor.Mercury.ScriptableObject;
 using Cyrotor.Mercury.UI;
 using static Cyrotor.Mercury.UI.Utils;
 using UnityEngine;

@@ -3,7 +3,6 @@ using Cyrotor.Graphics.Presentation;
 using Cyrotor.Graphics.Rendering;
 using Cyrotor.Graphics.Texture;
 using Cyrotor.Mercury.Animation;
-using Cyrotor.Mercury.Data.Animation;
 using Cyrotor.Mercury.Data.Audio;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Data.Tutorial;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Cyrotor.Mercury.Data;
 using Cyrotor.Mercury.Data.World;
-using Cyrotor.Mercury.Fx.Parameters.Sounds;
 using Cyrotor.Mercury.Terrain;
 
 namespace Cyrotor.Mercury.Presentation

@@ -4,12 +4,10 @@ using System.Collections.Generic;
 using Cyrotor.Mercury.Data;
 using Cyrotor.Mercury.Data.Audio;
 using Cyrotor.Mercury.Data.GameOptions;
-using Cyrotor.Mercury.Fx.Behaviours;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI;
 using Cyrotor.Mercury.UI.Helpers;
-using Cyrotor.Mercury.Wwise.Behaviours;
 using UnityEngine;
 using static Cyrotor.Diagnostics;
 

@@ -568,7 +568,7 @@ namespace Cyrotor.Mercury.Presentation
       // The forced delay is the preference tick count converted to seconds, plus the movement
       // time, divided by the choreography timescale. For example, 0.5 s plus 1.5 s at timescale 2
       // gives a 1 s delay.
-      TimeSpan timeSpan = TimeSpan.FromTicks(Preferences.NumberOfTicksBeforeBattleUnitOrder);
+      TimeSpan timeSpan = TimeSpan.FromTicks(Cyrotor.Mercury.AI.Preferences.NumberOfTicksBeforeBattleUnitOrder);
       float delayActionInSecond = (float)timeSpan.TotalSeconds;
       delayActionInSecond += additionalDelay;
       delayActionInSecond /= this.GetChoreographyTimescale();

@@ -6,13 +6,8 @@ using Cyrotor.Mercury.Data.Presentation;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
-using Cyrotor.Mercury.Sound;
-using Cyrotor.Mercury.StrategicPartyMessaging;
 using Cyrotor.Mercury.Terrain;
 using Cyrotor.Mercury.UI;
-using Cyrotor.Mercury.Pawn;
-using Cyrotor.Mercury.Framework.Service.Mercury.UI;
-using Cyrotor.Mercury.Framework.Service.Mercury.Data;
 using UnityEngine;
 
 namespace Cyrotor.Mercury.Presentation

@@ -4,7 +4,6 @@ using Cyrotor.Framework;
 using Cyrotor.Framework.DigitalDistribution;
 using Cyrotor.Framework.Input;
 using Cyrotor.Framework.Interactions;
-using Cyrotor.Mercury.Camera;
 using Cyrotor.Mercury.Game;
 using Cyrotor.Mercury.Input;
 using Cyrotor.Mercury.Interop;

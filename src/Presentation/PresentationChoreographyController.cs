@@ -14,6 +14,7 @@ namespace Cyrotor.Mercury.Presentation {
     using Cyrotor.Mercury.Data.World;
     using Cyrotor.Mercury.Interop;
     using Cyrotor.Mercury.Simulation;
+    using Cyrotor.Mercury.Terrain;
     using Cyrotor.Wwise.Audio;
 
     using UnityEngine;

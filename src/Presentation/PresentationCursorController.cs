@@ -12,7 +12,6 @@ using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.Terrain;
 using Cyrotor.Mercury.UI.Helpers;
 using static Cyrotor.Mercury.UI.Utils;
-using Cyrotor.Mercury.Utilities;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,6 +1,7 @@
 using Cyrotor.Graphics.Tools;
 using Cyrotor.Graphics;
 using Cyrotor.Mercury.Fx.GPUType;
+using Cyrotor.Mercury.Fx;
 using Cyrotor.Mercury.Fx.HgFx;
 using UnityEngine.Rendering;
 using System;

@@ -3,7 +3,6 @@ namespace Cyrotor.Mercury.Presentation
 	using Cyrotor;
 	using Cyrotor.Framework;
 	using Cyrotor.Graphics;
-	using Cyrotor.Mercury.App;
 	using Cyrotor.Mercury.Audio;
 	using Cyrotor.Mercury.Data.Simulation;
 	using Cyrotor.Mercury.Data;
@@ -11,7 +10,6 @@ namespace Cyrotor.Mercury.Presentation
 	using Cyrotor.Mercury.Interop;
 	using Cyrotor.Mercury.Sandbox;
 	using Cyrotor.Mercury.UI.Helpers;
-	using Cyrotor.Mercury.Utilities;
 	using Cyrotor.UI;
 	using Cyrotor.UI.Events;
 	using Cyrotor.UI.Renderers;

@@ -5,7 +5,6 @@ using System.Text;
 using Cyrotor;
 using Cyrotor.Framework;
 using Cyrotor.Framework.Asset;
-using Cyrotor.Framework.Attributes;
 using Cyrotor.Graphics.Fx;
 using Cyrotor.Hexagon;
 using Cyrotor.Mercury;

@@ -14,7 +14,6 @@ using Cyrotor.Mercury.Data.UI;
 using Cyrotor.Mercury.Data.Simulation;
 using System;
 using Cyrotor.Hexagon;
-using Cyrotor.Mercury.Data.Simulation.Ability;
 using System.Runtime.CompilerServices;
 
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Cyrotor.Mercury.Audio;
 using Cyrotor.Mercury.Data;
 using Cyrotor.Mercury.Data.Audio;
-using Cyrotor.Mercury.Data.Visuals;
 using Cyrotor.Mercury.Data.World;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Simulation;

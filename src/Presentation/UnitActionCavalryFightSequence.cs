@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using Cyrotor.Mercury.Simulation;
-using Cyrotor.Mercury.Sound;
-using Cyrotor.Mercury.Data.Visual;
 using UnityEngine;
 using Cyrotor.Mercury.Sandbox;
 using Cyrotor.Mercury.Data;

@@ -2,27 +2,19 @@ using System;
 using System.Collections;
 
 using Cyrotor.Framework;
-using Cyrotor.Framework.Diagnostics;
-using Cyrotor.Framework.IO;
 using Cyrotor.Framework.Networking;
-using Cyrotor.Framework.Online;
-using Cyrotor.Framework.Platform;
 using Cyrotor.Framework.Presentation;
 using Cyrotor.Framework.Runtime;
 using static Cyrotor.Framework.Services;
 using Cyrotor.Framework.Simulation;
 using Cyrotor.Framework.StateShare;
 using Cyrotor.Framework.Storage;
-using Cyrotor.Mercury.Context;
 using Cyrotor.Mercury.Data;
 using Cyrotor.Mercury.Data.AI;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.EffectMapper;
-using Cyrotor.Mercury.Editor;
 using Cyrotor.Mercury.Game;
 using Cyrotor.Mercury.Options;
-using Cyrotor.Mercury.Sessions;
-using Cyrotor.Mercury.SimStates;
 using Cyrotor.Mercury.StateShare;
 using Cyrotor.Mercury.UI;
 

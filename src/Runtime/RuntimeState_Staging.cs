@@ -6,7 +6,6 @@ using Cyrotor.Framework;
 using Cyrotor.Framework.Asset;
 using Cyrotor.Framework.Game;
 using Cyrotor.Framework.Matchmaking;
-using Cyrotor.Framework.Matchmaking.Internal;
 using Cyrotor.Framework.Networking;
 using Cyrotor.Framework.Runtime;
 using Cyrotor.Framework.Session;

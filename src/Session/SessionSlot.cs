@@ -1,8 +1,6 @@
 using System;
-using Cyrotor.Collections;
 using Cyrotor.Framework.Session;
 using Cyrotor.Mercury.Avatar;
-using Cyrotor.Mercury.Mp;
 using Cyrotor.Mercury.Persona;
 using static Cyrotor.Mercury.UI.Utils;
 using Cyrotor.Utilities.Networking;

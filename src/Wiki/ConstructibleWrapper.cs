@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Cyrotor;
 using Cyrotor.Framework;
-using Cyrotor.Mercury.Data.DLC;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Data.Simulation.Prerequisites;
 using Cyrotor.Mercury.Data.World;

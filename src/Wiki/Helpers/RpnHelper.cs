@@ -8,7 +8,6 @@ using Cyrotor.Framework.Simulation.Rpn;
 using Cyrotor.Mercury.EffectMapper;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI;
-using Cyrotor.Utilities;
 
 namespace Cyrotor.Mercury.Wiki.Helpers
 {
