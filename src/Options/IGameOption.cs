@@ -17,5 +17,25 @@ namespace Cyrotor.Mercury.Options
 		int RandomStateIndex { get; }
 
 		bool IsValueResolved { get; }
+
+		/// <summary>
+		/// The state that a preset falls back to when its own value is not available.
+		/// </summary>
+		OptionState PresetFallbackState { get; }
+
+		/// <summary>
+		/// Returns the state at the given index of the option's states.
+		/// </summary>
+		OptionState GetState(int index);
+
+		/// <summary>
+		/// Tells whether the option itself is visible, hidden or disabled.
+		/// </summary>
+		OptionVisibilityState GetOptionVisibility();
+
+		/// <summary>
+		/// Tells whether the state at the given index is visible, hidden or disabled.
+		/// </summary>
+		OptionVisibilityState GetStateVisibility(int index);
 	}
 }
