@@ -12,11 +12,12 @@ using Cyrotor.Mercury.Sandbox;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI;
 using Cyrotor.Mercury.UI.Helpers;
-using static Cyrotor.Mercury.UI.Utils;
 using UnityEngine;
 
 namespace Cyrotor.Mercury.Presentation
 {
+	using static Cyrotor.Mercury.UI.Utils;
+
 	public class ArmyBombardCursor : BaseArmyDamageCursor, ICursorWithBombardPreview
 	{
 		public static ArmyActionFailureFlags ValidActionFailureFlags = ArmyActionFailureFlags.EmpireAtWar;

@@ -3,11 +3,12 @@ using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI;
 using Cyrotor.Mercury.UI.Helpers;
-using static Cyrotor.Mercury.UI.Utils;
 using UnityEngine;
 
 namespace Cyrotor.Mercury.Presentation
 {
+    using static Cyrotor.Mercury.UI.Utils;
+
     /// <summary>
     /// Places a district for one settlement: evaluates the highlighted tile, explains refusals in a
     /// modal, and draws per-direction synergy gains.

@@ -11,7 +11,6 @@ using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.Terrain;
 using Cyrotor.Mercury.UI.Helpers;
-using static Cyrotor.Mercury.UI.Utils;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -19,6 +18,8 @@ using UnityEngine;
 
 namespace Cyrotor.Mercury.Presentation
 {
+  using static Cyrotor.Mercury.UI.Utils;
+
   public class PresentationCursorController : PresentationController
   {
     private Cyrotor.Mercury.Simulation.SimulationEntityGUID[] workingSelectedUnitGUIDs = new Cyrotor.Mercury.Simulation.SimulationEntityGUID[10];

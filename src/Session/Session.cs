@@ -31,7 +31,6 @@ using Cyrotor.Mercury.Runtime;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI;
 using Cyrotor.Mercury.UI.Helpers;
-using static Cyrotor.Mercury.UI.Utils;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Cyrotor.Mercury.Avatar;
@@ -39,6 +38,8 @@ using Cyrotor.Mercury.Persona;
 using Cyrotor.UI;
 
 namespace Cyrotor.Mercury.Session {
+	using static Cyrotor.Mercury.UI.Utils;
+
 	public class Session : Cyrotor.Framework.Session.Session, IChatController, ISessionSlotController, IEnumerable<SessionSlot>, IEnumerable {
 		private readonly Dictionary<NetworkIdentifier, AvatarSummary> avatarSummariesPerUser = new Dictionary<NetworkIdentifier, AvatarSummary>();
 		private StringBuilder stringBuilder = new StringBuilder();
