@@ -1133,7 +1133,7 @@ namespace Cyrotor.Mercury.Presentation {
                 return attackStartTime + attackEndTime;
             }
 
-            if ((pawn.AnimationCapabilitiesAllFighters & AnimationCapabilities.PreparedAttack) != AnimationCapabilities.PreparedAttack)
+            if ((pawn.AnimationCapabilitiesAllFighters & PawnAnimationCapability.PreparedAttack) != PawnAnimationCapability.PreparedAttack)
             {
                 // Pawns without prepared attack use only the first prepared state's duration.
                 return subPawn.PawnAnimator.GetStateDuration(preparedAttackStateNameHash[0]);
@@ -1795,7 +1795,7 @@ namespace Cyrotor.Mercury.Presentation {
             {
                 return false;
             }
-            if ((attacker.AnimationCapabilitiesAny & AnimationCapabilities.Charge) != AnimationCapabilities.Charge)
+            if ((attacker.AnimationCapabilitiesAny & PawnAnimationCapability.Charge) != PawnAnimationCapability.Charge)
             {
                 return false;
             }
