@@ -18,7 +18,7 @@ namespace Cyrotor.Mercury.Presentation
 			var parameter = this.Parameters as PawnActionWaitMovementDurationRemainingParameters;
 			this.timeRemaining = parameter.TimeRemaining;
 			this.pawnToSpeedUpWithDeficit = parameter.PawnToSpeedUpWithDeficit;
-			this.movementSpeed = pawn.PresentationUnit.UnitDefinition.GetSafeMovementSpeed();
+			this.movementSpeed = pawn.PresentationUnit.UnitDefinition.GetSafeMovementSpeed(UnitMovementHelper.GetRunSpeedPercentage(pawn.PresentationUnit.MovementType));
 
 			// Checking at once lets a move that is already short enough end in the same frame.
 			this.UpdatePawnAction();
