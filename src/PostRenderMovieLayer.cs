@@ -1,4 +1,5 @@
 using System.Collections;
+using Cyrotor.Framework;
 using Cyrotor.Framework.Media;
 using Cyrotor.Framework.Presentation;
 using Cyrotor.Mercury.Presentation;

@@ -9,7 +9,6 @@ using Cyrotor.Mercury.UI;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI;
 using Cyrotor.UI.Themes;
-using Geometry = Cyrotor.Mercury.Data.Simulation.Geometry;
 
 namespace Cyrotor.Mercury.Game
 {

@@ -11,7 +11,6 @@ using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI;
 using Cyrotor.UI.Themes;
 using UnityEngine;
-using Range = Cyrotor.Mercury.Data.Simulation.Range;
 
 namespace Cyrotor.Mercury.Game
 {

@@ -9,7 +9,6 @@ using Cyrotor.Framework.Matchmaking;
 using Cyrotor.Framework.Networking;
 using Cyrotor.Framework.Runtime;
 using Cyrotor.Framework.Session;
-using Cyrotor.Framework.I18N;
 using Cyrotor.Mercury.Avatar;
 using Cyrotor.Mercury.Data.Scenario;
 using Cyrotor.Mercury.Data.Simulation;

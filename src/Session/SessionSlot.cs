@@ -3,7 +3,7 @@ using Cyrotor.Framework.Session;
 using Cyrotor.Mercury.Avatar;
 using Cyrotor.Mercury.Persona;
 using static Cyrotor.Mercury.UI.Utils;
-using Cyrotor.Utilities.Networking;
+using Cyrotor.Framework.Networking;
 using UnityEngine;
 
 namespace Cyrotor.Mercury.Session
