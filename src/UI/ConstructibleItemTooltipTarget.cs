@@ -295,7 +295,7 @@ namespace Cyrotor.Mercury.UI
             var productionCost = availableConstructionInfo.ProductionCost;
             FixedPoint moneyInstantCost = default(FixedPoint), cultureInstantCost = default(FixedPoint), populationInstantCost = default(FixedPoint);
 
-            Utils.GameUtils.Settlement.GetAvailableConstructionCosts(ref availableConstructionInfo, constructionFailureFlags, buyoutActionType, ref moneyInstantCost, ref cultureInstantCost, ref populationInstantCost);
+            Utils.GameUtils.Settlement.GetAvailableConstructionCosts(ref availableConstructionInfo, constructionFailureFlags, buyoutActionType, out moneyInstantCost, out cultureInstantCost, out populationInstantCost);
 
             // Any action other than queueing is an instant buyout, so there is no production cost
             // and no turn count to show.

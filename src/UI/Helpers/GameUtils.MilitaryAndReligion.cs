@@ -37,7 +37,7 @@ namespace Cyrotor.Mercury.UI.Helpers
 		/// <summary>
 		/// Army, squadron and unit helpers of the UI.
 		/// </summary>
-		public class MilitaryForceHelper
+		public partial class MilitaryForceHelper
 		{
 			private readonly GameUtils gameUtils;
 
@@ -133,7 +133,7 @@ namespace Cyrotor.Mercury.UI.Helpers
 		/// Religion helpers of the UI. A religion takes the colours and the icon of the empire that
 		/// leads it.
 		/// </summary>
-		public class ReligionHelper
+		public partial class ReligionHelper
 		{
 			private readonly GameUtils gameUtils;
 

@@ -105,7 +105,7 @@ namespace Cyrotor.Mercury.UI.Helpers
 		/// <summary>
 		/// Era helpers of the UI.
 		/// </summary>
-		public class ErasHelper
+		public partial class ErasHelper
 		{
 			private readonly GameUtils gameUtils;
 
@@ -157,7 +157,7 @@ namespace Cyrotor.Mercury.UI.Helpers
 		/// <summary>
 		/// Society helpers of the UI.
 		/// </summary>
-		public class SocietyHelper
+		public partial class SocietyHelper
 		{
 			private readonly GameUtils gameUtils;
 
@@ -181,7 +181,7 @@ namespace Cyrotor.Mercury.UI.Helpers
 		/// <summary>
 		/// Notification helpers of the UI.
 		/// </summary>
-		public class NotificationsHelper
+		public partial class NotificationsHelper
 		{
 			private readonly GameUtils gameUtils;
 
@@ -211,7 +211,7 @@ namespace Cyrotor.Mercury.UI.Helpers
 		/// <summary>
 		/// Era star helpers of the UI.
 		/// </summary>
-		public class EraStarsHelper
+		public partial class EraStarsHelper
 		{
 			/// <summary>
 			/// Style tag of an era star that is unlocked.
@@ -241,7 +241,7 @@ namespace Cyrotor.Mercury.UI.Helpers
 		/// <summary>
 		/// Settlement helpers of the UI.
 		/// </summary>
-		public class SettlementHelper
+		public partial class SettlementHelper
 		{
 			/// <summary>
 			/// Name of the expert population assignment policy, the one used when a settlement has
@@ -263,7 +263,7 @@ namespace Cyrotor.Mercury.UI.Helpers
 		/// <summary>
 		/// Resource helpers of the UI.
 		/// </summary>
-		public class ResourcesHelper
+		public partial class ResourcesHelper
 		{
 			private readonly GameUtils gameUtils;
 
@@ -340,7 +340,7 @@ namespace Cyrotor.Mercury.UI.Helpers
 		/// <summary>
 		/// Diplomacy helpers of the UI.
 		/// </summary>
-		public class DiplomacyHelper
+		public partial class DiplomacyHelper
 		{
 			/// <summary>
 			/// The style tags of a diplomatic badge, by badge level (0 is no badge).
