@@ -74,7 +74,7 @@ public abstract class ArmyActionItem : ActionItem
     public void Bind(ArmyActionType armyActionType, ActionItemTooltipAutoFill tooltipAutoFillProfile = ActionItemTooltipAutoFill.All, Interop.ArmyActionFailureFlags ignoredFailureFlags = default, Interop.ArmyActionFailureFlags hidingFailureFlags = default)
     {
         // Use action controls if there are no specific tooltip class
-        Bind(armyActionType, Utils.TooltipUtils.ActionControls, tooltipAutoFillProfile, ignoredFailureFlags, hidingFailureFlags);
+        Bind(armyActionType, Helpers.TooltipUtils.ActionControls, tooltipAutoFillProfile, ignoredFailureFlags, hidingFailureFlags);
     }
 
     public override void Unbind()
@@ -106,7 +106,7 @@ public abstract class ArmyActionItem : ActionItem
 
     public void SetFailures(ref ArmyActionFailureFlags failures)
     {
-        this.BaseTooltipTarget.Failures = Utils.FailureUtils.GenerateFailures(failures.FirstFailureFlags)
+        this.BaseTooltipTarget.Failures = Helpers.FailureUtils.GenerateFailures(failures.FirstFailureFlags)
                                                             .GenerateFailures(failures.SecondFailureFlags)
                                                             .Translate(true);
         this.Tooltip.OnContentChanged();
@@ -138,12 +138,12 @@ public abstract class ArmyActionItem : ActionItem
             failures = (ArmyActionFailureFlags_Part1)((ulong)failures & ~this.ignoredFailures);
         }
 
-        Utils.IFailureWorker<ArmyActionFailureFlags_Part1> result = Utils.FailureUtils.GenerateFailures(failures);
+        Helpers.IFailureWorker<ArmyActionFailureFlags_Part1> result = Helpers.FailureUtils.GenerateFailures(failures);
 
         // The Locked failure is given a localized unlock description as its parameter.
         if ((failures & ArmyActionFailureFlags_Part1.Locked) != 0)
         {
-            result.AppendParam(ArmyActionFailureFlags_Part1.Locked, Utils.UnlockUtils.Actions.Localize(ref actionUnlockInfo));
+            result.AppendParam(ArmyActionFailureFlags_Part1.Locked, Helpers.UnlockUtils.Actions.Localize(ref actionUnlockInfo));
         }
 
         return result;
@@ -158,7 +158,7 @@ public abstract class ArmyActionItem : ActionItem
             failures = (ArmyActionFailureFlags_Part2)((ulong)failures & ~this.ignoredFailuresExt);
         }
 
-        Utils.IFailureWorker<ArmyActionFailureFlags_Part2> result = Utils.FailureUtils.GenerateFailures(failures);
+        Helpers.IFailureWorker<ArmyActionFailureFlags_Part2> result = Helpers.FailureUtils.GenerateFailures(failures);
 
         return result;
     }
@@ -177,7 +177,7 @@ public abstract class ArmyActionItem : ActionItem
         bool visible = ((ulong)failures.FirstFailureFlags & this.hidingFailures) == 0UL;
         visible &= ((ulong)failures.SecondFailureFlags & this.hidingFailuresExt) == 0UL;
 
-        visible &= Utils.ScenarioUtils.IsArmyActionEnabled(armyActionType);
+        visible &= Helpers.ScenarioUtils.IsArmyActionEnabled(armyActionType);
         
         if (visible)
         {
@@ -187,7 +187,7 @@ public abstract class ArmyActionItem : ActionItem
             bool hasLocked = (failures.FirstFailureFlags & ArmyActionFailureFlags_Part1.Locked) != 0;
             if (!ignoreLocked && hasLocked)
             {
-                visible = Utils.UnlockUtils.Actions.ShouldShowLockedAction(ref actionUnlockInfo);
+                visible = Helpers.UnlockUtils.Actions.ShouldShowLockedAction(ref actionUnlockInfo);
             }
         }
 

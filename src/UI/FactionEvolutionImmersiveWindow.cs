@@ -96,7 +96,7 @@ namespace Cyrotor.Mercury.UI
 			// definition name rather than failing the bind.
 			description.Text = global::Cyrotor.Mercury.UI.Utils.TextUtils.Localize("%FactionEvolutionImmersiveWindowDescription", (UnityEngine.Object)uIMapper != (UnityEngine.Object)null ? global::Cyrotor.Mercury.UI.Utils.TextUtils.Localize(((UIMapper)uIMapper).Title, false) : global::Cyrotor.Mercury.UI.Utils.TextUtils.ErrorText(((OdinDatatableElement)factionDefinition).Name.ToString()), (UnityEngine.Object)uIMapper2 != (UnityEngine.Object)null ? global::Cyrotor.Mercury.UI.Utils.TextUtils.Localize(uIMapper2.EraFullName, false) : global::Cyrotor.Mercury.UI.Utils.TextUtils.ErrorText(((DatatableElement)eraDefinitionFromEmpireIndex).Name.ToString()), false, false);
 			((UIAbstractImage)artwork).Texture = global::Cyrotor.Mercury.UI.Utils.DataUtils.GetUIMapper(((OdinDatatableElement)factionDefinition).Name)?.GetImage(DataUtils.ImageSize.Tooltip) ?? UITexture.None;
-			((Behaviour)artwork).enabled = ((UIAbstractImage)artwork).TextureRef.IsDefined;
+			((UnityEngine.Behaviour)artwork).enabled = ((UIAbstractImage)artwork).TextureRef.IsDefined;
 			// Only the era star matching the faction's gameplay orientation is shown; the first
 			// match wins.
 			GameplayOrientation gameplayOrientation = factionDefinition.GameplayOrientation;

@@ -70,10 +70,10 @@ namespace Cyrotor.Mercury.UI
             {
                 if (quitMessage.Buttons == null)
                 {
-                    quitMessage.Buttons = new Cyrotor.UI.Windows.MessageBoxButton.Data[]
+                    quitMessage.Buttons = new Cyrotor.Mercury.UI.MessageBoxButton.Data[]
                     {
-                        new Cyrotor.UI.Windows.MessageBoxButton.Data(Cyrotor.UI.Windows.MessageBox.Choice.No, default, true),
-                        new Cyrotor.UI.Windows.MessageBoxButton.Data(Cyrotor.UI.Windows.MessageBox.Choice.Yes, () => { Cyrotor.Framework.Application.Quit(); return true; })
+                        new Cyrotor.Mercury.UI.MessageBoxButton.Data(Cyrotor.Mercury.UI.MessageBox.Choice.No, default, true),
+                        new Cyrotor.Mercury.UI.MessageBoxButton.Data(Cyrotor.Mercury.UI.MessageBox.Choice.Yes, () => { Cyrotor.Framework.Application.Quit(); return true; })
                     };
                 }
                 return ref quitMessage;

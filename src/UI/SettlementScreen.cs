@@ -4,6 +4,7 @@ namespace Cyrotor.Mercury.UI
     using System.Collections;
     using Cyrotor;
     using Cyrotor.UI;
+    using Diagnostics = Cyrotor.Diagnostics;
     using Cyrotor.UI.Interactables;
     using Cyrotor.UI.Renderers;
     using Cyrotor.UI.Windows;

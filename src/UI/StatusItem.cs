@@ -101,7 +101,7 @@ namespace Cyrotor.Mercury.UI
 
         public void PostLoad(UITransform tooltipAnchor, UITooltipAnchorMode tooltipAnchorMode)
         {
-            this.tooltip.Bind(Utils.TooltipUtils.StatusCategory, this.tooltipTarget, this.tooltipTarget);
+            this.tooltip.Bind(Helpers.TooltipUtils.StatusCategory, this.tooltipTarget, this.tooltipTarget);
             this.tooltip.Anchor = tooltipAnchor;
             this.tooltip.AnchorMode = tooltipAnchorMode;
 

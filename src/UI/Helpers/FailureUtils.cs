@@ -671,7 +671,7 @@ public static partial class FailureUtils
 		workerPerFlagType.Clear();
 	}
 
-	public static IFailureWorker<TEnumType> GenerateFailures<TEnumType>(TEnumType flags) where TEnumType : Enum
+	public static IFailureWorker<TEnumType> GenerateFailures<TEnumType>(this TEnumType flags) where TEnumType : Enum
 	{
 		return GetTranslator<TEnumType>().GenerateFailures(flags);
 	}
@@ -680,7 +680,7 @@ public static partial class FailureUtils
 	/// Fills in the single parameter of ResourceIsUnlockable. Callers do not have to do this when
 	/// that bit is set.
 	/// </summary>
-	public static IFailureWorker<FailureFlags> GenerateFailures(FailureFlags failures, ref ResourceUnlockInfo resourceUnlockInfo)
+	public static IFailureWorker<FailureFlags> GenerateFailures(this FailureFlags failures, ref ResourceUnlockInfo resourceUnlockInfo)
 	{
 		IFailureWorker<FailureFlags> result = GenerateFailures(failures);
 		if ((failures & FailureFlags.ResourceIsUnlockable) != 0)
