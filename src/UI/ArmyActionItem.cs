@@ -202,7 +202,7 @@ public abstract class ArmyActionItem : ActionItem
         base.BindTooltip(name, uiMapper, autoFillProfile);
 
         // Additional sources
-        this.TooltipTarget.Image = uiMapper?.GetImage(Utils.DataUtils.ImageSize.Tooltip) ?? UITexture.None;
+        this.TooltipTarget.Image = uiMapper?.GetImage(Helpers.DataUtils.ImageSize.Tooltip) ?? UITexture.None;
     }
 
     #endregion

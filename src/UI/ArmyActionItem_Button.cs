@@ -60,7 +60,7 @@ namespace Cyrotor.Mercury.UI
             base.Bind(armyActionType, tooltipClass, tooltipAutoFillProfile, ignoredFailureFlags, hidingFailureFlags);
 
             // Setup icon
-            this.icon.Texture = UIMapper?.GetImage(Utils.DataUtils.ImageSize.Picto) ?? UITexture.None;
+            this.icon.Texture = UIMapper?.GetImage(Helpers.DataUtils.ImageSize.Picto) ?? UITexture.None;
         }
 
         #endregion
