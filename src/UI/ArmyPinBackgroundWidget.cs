@@ -208,6 +208,59 @@ namespace Cyrotor.Mercury.UI
             }
 
             /// <summary>
+            /// Writes the top part: its rect, the colour faded by the alpha modifier, its
+            /// gradient and the widget's top stroke texture.
+            /// </summary>
+            public void SetupTopAtom()
+            {
+                this.SetupAtom(ref this.topRectId, this.topRect, this.TopGradient, this.client != null ? this.client.TopStrokeTexture : UITexture.None);
+            }
+
+            /// <summary>
+            /// Writes the middle part: its rect, the colour faded by the alpha modifier, its
+            /// gradient and the widget's middle stroke texture.
+            /// </summary>
+            public void SetupMiddleAtom()
+            {
+                this.SetupAtom(ref this.middleRectId, this.middleRect, this.MiddleGradient, this.client != null ? this.client.MiddleStrokeTexture : UITexture.None);
+            }
+
+            /// <summary>
+            /// Writes the bottom part: its rect, the colour faded by the alpha modifier, its
+            /// gradient and the widget's bottom stroke texture.
+            /// </summary>
+            public void SetupBottomAtom()
+            {
+                this.SetupAtom(ref this.bottomRectId, this.bottomRect, this.BottomGradient, this.client != null ? this.client.BottomStrokeTexture : UITexture.None);
+            }
+
+            private void SetupAtom(ref UIAtomId atomId, Rect rect, UIGradient gradient, UITexture strokeTexture)
+            {
+                if (this.client == null)
+                {
+                    return;
+                }
+                strokeTexture.RequestSize();
+                Color atomColor = this.color;
+                atomColor.a *= this.alphaModifier;
+                var data = new UIPrimitiveRectData()
+                {
+                    Color = atomColor,
+                    GradientId = gradient != null ? gradient.GetAtomId().Index : -1,
+                    MaterialPropertyOverridesId = -1,
+                    Position = rect,
+                    TexTransform = AffineTransform2d.Identity,
+                    TransformId = this.client.UITransform.MatrixAtomId.Index,
+                    Texcoords = strokeTexture.Coordinates,
+                    TexSlicingSize = RectMargins.None,
+                    TexSlicingUvs = RectMargins.None,
+                    Flags = 0,
+                    StrokeWidth = -1f
+                };
+                UIAtomContainer<UIPrimitiveRectData>.SetData(ref atomId, ref data);
+            }
+
+            /// <summary>
             /// All three parts share the widget's shape material and use the widget's stroke
             /// textures rather than its fill textures.
             /// </summary>

@@ -867,6 +867,22 @@ namespace Cyrotor.Mercury.UI
 			UIAtomContainer<UIPrimitiveCircleData>.SetData(ref handleCircleId, ref data);
 		}
 
+		private void SetupGlowAtom()
+		{
+			UIPrimitiveCircleData data = new UIPrimitiveCircleData
+			{
+				Color = glowColor,
+				GradientId = (GlowGradient?.GetAtomId().Index ?? (-1)),
+				MaterialPropertyOverridesId = -1,
+				Position = glowCircleRect,
+				StrokeWidth = -1f,
+				TransformId = UITransform.MatrixAtomId.Index,
+				TexTransform = AffineTransform2d.Identity,
+				Texcoords = glowTexture.Coordinates
+			};
+			UIAtomContainer<UIPrimitiveCircleData>.SetData(ref glowCircleId, ref data);
+		}
+
 		private void SetupTargetAtom()
 		{
 			float barCornerRadiuses = BarCornerRadiuses;

@@ -313,6 +313,28 @@ public static partial class FailureUtils
 		}
 
 		/// <summary>
+		/// Adds an empty line for the flag (the array grows by doubling) and returns it.
+		/// </summary>
+		private ref Line AppendLine(TEnumType flag)
+		{
+			if (lines == null)
+			{
+				lines = new Line[4];
+			}
+			else if (numberOfLines == lines.Length)
+			{
+				Array.Resize(ref lines, lines.Length * 2);
+			}
+			ref Line reference = ref lines[numberOfLines++];
+			reference.Flags = flag;
+			reference.LocalizationKey = null;
+			reference.NumberOfParams = 0;
+			reference.NextParamsIndex = 0;
+			reference.TranslationCache = null;
+			return ref reference;
+		}
+
+		/// <summary>
 		/// Fills the next free slot of the first line whose flags contain this flag. Nothing is
 		/// written if no such line exists or all of its slots are taken, but the worker is still
 		/// returned so calls can be chained.
