@@ -80,6 +80,18 @@ namespace Cyrotor.Mercury.UI
       this.dropList.Configure(this.BindDropListItem, this.UnbindDropListItem);
     }
 
+    /// <summary>
+    /// The state picked in the list becomes the value of the option, through its client.
+    /// </summary>
+    private void DropList_SelectionChange(IUIDropList dropList, int selectedIndex)
+    {
+      if (selectedIndex < 0 || selectedIndex >= this.GameOption.StatesCount)
+      {
+        return;
+      }
+      this.optionClient.SetGameOption(this.GameOption, this.GameOption.OptionDefinition.States[selectedIndex].Value);
+    }
+
     private void BindDropListItem(UITransform item, object entry)
     {
       DropListItemText dropListItem = item.GetComponent<DropListItemText>();

@@ -19,5 +19,27 @@ namespace Cyrotor.Mercury.UI
 		/// Plays the sounds of the notification banner (show, first show, hide).
 		/// </summary>
 		public AudioController AudioController { get; set; } = new AudioController();
+
+		/// <summary>
+		/// What the immersive window of the notification uses (its width, its sounds); null when
+		/// the notification has no immersive window.
+		/// </summary>
+		public ImmersiveSettings ImmersiveData { get; set; }
+
+		/// <summary>
+		/// The settings of the immersive window of a notification.
+		/// </summary>
+		public class ImmersiveSettings
+		{
+			/// <summary>
+			/// The width of the window.
+			/// </summary>
+			public float ImmersiveWindowWidth = 510f;
+
+			/// <summary>
+			/// Plays the sounds of the window.
+			/// </summary>
+			public AudioController AudioController = new AudioController();
+		}
 	}
 }

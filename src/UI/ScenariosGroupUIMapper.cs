@@ -13,5 +13,10 @@ namespace Cyrotor.Mercury.UI
 		/// The scenarios of the group.
 		/// </summary>
 		public List<GameScenarioDefinition> ValidScenarios { get; set; } = new List<GameScenarioDefinition>();
+
+		/// <summary>
+		/// The place of the group in the menu: groups are shown in ascending order.
+		/// </summary>
+		public int SortingIndex;
 	}
 }

@@ -457,6 +457,22 @@ namespace Cyrotor.Mercury.UI
             return -1;
         }
 
+        /// <summary>
+        /// Shows an unlock: the binder of its type fills the widget and the tooltip; the tile
+        /// stays hidden when its type has no binder or the binder finds no data. Tells whether the
+        /// tile is shown.
+        /// </summary>
+        public bool Bind(ref UnlockInfo unlockInfo)
+        {
+            this.unlockInfo = unlockInfo;
+            this.tooltipTarget.Clear();
+            int unlockTypeIndex = (int)unlockInfo.UnlockType;
+            TryBindDelegate tryBind = (unlockTypeIndex >= 0 && unlockTypeIndex < AllBindDelegatesPerSimulationUnlockType.Length) ? AllBindDelegatesPerSimulationUnlockType[unlockTypeIndex] : null;
+            bool isBound = tryBind != null && tryBind(this, ref this.unlockInfo);
+            base.UITransform.VisibleSelf = isBound;
+            return isBound;
+        }
+
         public void Unbind()
         {
             base.UITransform.VisibleSelf = false;

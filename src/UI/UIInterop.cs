@@ -99,6 +99,19 @@ namespace Cyrotor.Mercury.UI
 		Crisis,
 		WarResolution,
 		/// <summary>
+		/// The main page of the screen (the relation itself), whose alerts are the pending
+		/// propositions.
+		/// </summary>
+		Main,
+		/// <summary>
+		/// The mood messages of the other empire.
+		/// </summary>
+		MoodMessages,
+		/// <summary>
+		/// The crisis tab while at war beside an ally.
+		/// </summary>
+		CrisisAlly,
+		/// <summary>
 		/// None is placed last here instead of first, so the default value 0 is Relations.
 		/// </summary>
 		[ExcludeFromUIMapperGeneration]

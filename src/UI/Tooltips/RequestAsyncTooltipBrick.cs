@@ -58,6 +58,17 @@ namespace Cyrotor.Mercury.UI.Tooltips
       return request ?? new TRequest();
     }
 
+    /// <summary>
+    /// Gives the request of a finished operation back to the pool, for the next bind.
+    /// </summary>
+    private void ReleaseRequest(RequestAsyncOperation requestAsyncOperation)
+    {
+      if (requestAsyncOperation is RequestTooltipAsyncOperation requestTooltipAsyncOperation && requestTooltipAsyncOperation.CurrentRequest is TRequest request && !this.requestsPool.Contains(request))
+      {
+        this.requestsPool.Add(request);
+      }
+    }
+
     private void OnRequestTooltipAsyncOperationCancelled(
       RequestAsyncOperation requestAsyncOperation)
     {
