@@ -81,7 +81,7 @@ namespace Cyrotor.Mercury.UI
 			DiplomaticSnapshot diplomaticSnapshot = Snapshots.DiplomaticSnapshot;
 			diplomaticSnapshot.PresentationDataChanged += Dirtyfy;
 
-			DiplomaticNotificationsController diplomaticNotificationsController = WindowsUtils.DiplomaticNotificationsController;
+			IDiplomaticNotificationsController diplomaticNotificationsController = WindowsUtils.DiplomaticNotificationsController;
 			diplomaticNotificationsController.Refreshed += Dirtyfy;
 
 			PollutionSnapshot pollutionSnapshot = Snapshots.PollutionSnapshot;
@@ -98,7 +98,7 @@ namespace Cyrotor.Mercury.UI
 			DiplomaticSnapshot diplomaticSnapshot = Snapshots.DiplomaticSnapshot;
 			diplomaticSnapshot.PresentationDataChanged -= Dirtyfy;
 
-			DiplomaticNotificationsController diplomaticNotificationsController = WindowsUtils.DiplomaticNotificationsController;
+			IDiplomaticNotificationsController diplomaticNotificationsController = WindowsUtils.DiplomaticNotificationsController;
 			diplomaticNotificationsController.Refreshed -= Dirtyfy;
 
 			PollutionSnapshot pollutionSnapshot = Snapshots.PollutionSnapshot;
