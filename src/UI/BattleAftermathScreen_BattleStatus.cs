@@ -82,6 +82,72 @@ namespace Cyrotor.Mercury.UI
 				Utils.GameUtils.MilitaryForce.AnyAnimal(ref aftermathInfo.Attacker) || Utils.GameUtils.MilitaryForce.AnyAnimal(ref aftermathInfo.Defender));
 		}
 
+		private void RefreshSides(ref BattleAftermathInfo aftermathInfo)
+		{
+			this.leftSide.Refresh(ref aftermathInfo, Utils.GameUtils.MilitaryForce.GetLeftSideRole(ref aftermathInfo));
+			this.rightSide.Refresh(ref aftermathInfo, Utils.GameUtils.MilitaryForce.GetRightSideRole(ref aftermathInfo));
+		}
+
+		/// <summary>
+		/// The gauge compares the strengths that each side kept after the battle; the label writes
+		/// them, left first.
+		/// </summary>
+		private void RefreshResults(ref BattleAftermathInfo aftermathInfo)
+		{
+			ref BattleGroupAftermathInfo leftGroup = ref this.GetGroup(ref aftermathInfo, Utils.GameUtils.MilitaryForce.GetLeftSideRole(ref aftermathInfo));
+			ref BattleGroupAftermathInfo rightGroup = ref this.GetGroup(ref aftermathInfo, Utils.GameUtils.MilitaryForce.GetRightSideRole(ref aftermathInfo));
+			this.strengthGauge.Refresh(leftGroup.LeaderEmpireIndex, leftGroup.CombatStrengthAfterBattle, rightGroup.LeaderEmpireIndex, rightGroup.CombatStrengthAfterBattle);
+			this.strengthLabel.Text = Utils.TextUtils.Localize("%BattleAftermathStatusPanelStrengthFormat", Utils.FormatUtils.FormatAmount(leftGroup.CombatStrengthAfterBattle), Utils.FormatUtils.FormatAmount(rightGroup.CombatStrengthAfterBattle), false);
+		}
+
+		/// <summary>
+		/// Each side plays the effect of its result: won, lost, or draw when neither won.
+		/// </summary>
+		private void RefreshFX(ref BattleAftermathInfo aftermathInfo)
+		{
+			ref BattleGroupAftermathInfo leftGroup = ref this.GetGroup(ref aftermathInfo, Utils.GameUtils.MilitaryForce.GetLeftSideRole(ref aftermathInfo));
+			ref BattleGroupAftermathInfo rightGroup = ref this.GetGroup(ref aftermathInfo, Utils.GameUtils.MilitaryForce.GetRightSideRole(ref aftermathInfo));
+			bool isDraw = !BattleAftermathScreen_BattleStatus.IsWin(leftGroup.BattleResult) && !BattleAftermathScreen_BattleStatus.IsWin(rightGroup.BattleResult);
+			this.PlaySideFX(this.leftSideFX, leftGroup.BattleResult, isDraw, ref this.isPlayingLeftSideFX);
+			this.PlaySideFX(this.rightSideFX, rightGroup.BattleResult, isDraw, ref this.isPlayingRightSideFX);
+		}
+
+		private void PlaySideFX(UIFxRenderer sideFX, BattleResult battleResult, bool isDraw, ref bool isPlaying)
+		{
+			if (sideFX == null)
+			{
+				return;
+			}
+			H.FXUtils.StartOrStopFX(sideFX, false, ref isPlaying);
+			if (isDraw)
+			{
+				sideFX.SetUIFxDefinitionReference(ref this.drawFxDefinitionReference);
+			}
+			else if (BattleAftermathScreen_BattleStatus.IsWin(battleResult))
+			{
+				sideFX.SetUIFxDefinitionReference(ref this.sideWinFxDefinitionReference);
+			}
+			else
+			{
+				sideFX.SetUIFxDefinitionReference(ref this.sideLostFxDefinitionReference);
+			}
+			H.FXUtils.StartOrStopFX(sideFX, true, ref isPlaying);
+		}
+
+		private ref BattleGroupAftermathInfo GetGroup(ref BattleAftermathInfo aftermathInfo, BattleGroupRoleType role)
+		{
+			if (role == BattleGroupRoleType.Defender)
+			{
+				return ref aftermathInfo.Defender;
+			}
+			return ref aftermathInfo.Attacker;
+		}
+
+		private static bool IsWin(BattleResult battleResult)
+		{
+			return battleResult == BattleResult.Victory || battleResult == BattleResult.Success;
+		}
+
 		private void RefreshTurns(ref BattleAftermathInfo aftermathInfo)
 		{
 			if (aftermathInfo.BattleGUID == SimulationEntityGUID.Zero)

@@ -16,7 +16,7 @@ namespace Cyrotor.Mercury.UI.Helpers
         /// <param name="fx"></param>
         /// <param name="startFX"></param>
         /// <param name="isFxPlaying"></param>
-        public static void StartOrStopFX (UIFxRenderer fx, bool startFX, ref bool isFxPlaying)
+        public static void StartOrStopFX (this UIFxRenderer fx, bool startFX, ref bool isFxPlaying)
         {
             // The flag avoids starting an FX already playing; the caller's field must reflect the
             // real state or calls are skipped.
@@ -53,7 +53,7 @@ namespace Cyrotor.Mercury.UI.Helpers
         /// </summary>
         /// <param name="fx"></param>
         /// <param name="isFxPlaying"></param>
-        public static void StopFX (UIFxRenderer fx, ref bool isFxPlaying)
+        public static void StopFX (this UIFxRenderer fx, ref bool isFxPlaying)
         {
             if (isFxPlaying)
             {

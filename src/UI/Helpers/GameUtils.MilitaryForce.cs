@@ -135,6 +135,28 @@ namespace Cyrotor.Mercury.UI.Helpers
 			}
 
 			/// <summary>
+			/// The side of a battle that an aftermath shows on the left: the side of the local
+			/// empire when it fought, the attacker otherwise.
+			/// </summary>
+			public BattleGroupRoleType GetLeftSideRole(ref BattleAftermathInfo aftermathInfo)
+			{
+				if (!aftermathInfo.Attacker.IsLocalEmpireContainedInThisGroup() && aftermathInfo.Defender.IsLocalEmpireContainedInThisGroup())
+				{
+					return BattleGroupRoleType.Defender;
+				}
+				return BattleGroupRoleType.Attacker;
+			}
+
+			/// <summary>
+			/// The side of a battle that an aftermath shows on the right: the other side than the
+			/// left one.
+			/// </summary>
+			public BattleGroupRoleType GetRightSideRole(ref BattleAftermathInfo aftermathInfo)
+			{
+				return (this.GetLeftSideRole(ref aftermathInfo) == BattleGroupRoleType.Attacker) ? BattleGroupRoleType.Defender : BattleGroupRoleType.Attacker;
+			}
+
+			/// <summary>
 			/// Whether animals fight in a side of a battle: a contender is the lesser empire, that
 			/// holds the animals.
 			/// </summary>
