@@ -8,13 +8,10 @@ using Cyrotor.Framework.Presentation;
 using Cyrotor.Graphics;
 using Cyrotor.Graphics.Profiling;
 using Cyrotor.Graphics.Rendering.Providers;
-using Cyrotor.Input;
 using Cyrotor.Mercury;
 using Cyrotor.Mercury.Audio;
-using Cyrotor.Mercury.Constants;
 using Cyrotor.Mercury.Data.Audio;
 using Cyrotor.Mercury.Data.Simulation;
-using Cyrotor.Mercury.Diagnostic.PerfHUD;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Simulation;
@@ -1293,7 +1290,7 @@ namespace Cyrotor.Mercury.Audio
 
 		[HeaderAttribute("Graphics Settings")]
 		[SerializeField]
-		[RenderContext.RenderContextAttribute]
+		[Cyrotor.Graphics.RenderContext.RenderContextAttribute]
 		private int renderContext;
 
 		[HeaderAttribute("Performance Settings")]

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury
 {
 	public partial class ListOfStruct<T>
 	{
-		public void CopyTo(ref object arg0)
+		public void CopyTo(Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Interop.BattleReportUnitInfo> arg0)
 		{
 		}
 

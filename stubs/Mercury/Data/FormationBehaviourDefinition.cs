@@ -3,8 +3,12 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data
 {
-	public class FormationBehaviourDefinition : DatatableElement
+	public class FormationBehaviourDefinition : OdinDatatableElement
 	{
+		public struct DummyFormationAnimationInfo
+		{
+		}
+
 		public bool CombatFormationOnly;
 
 		public dynamic DummyAnimationInfos;

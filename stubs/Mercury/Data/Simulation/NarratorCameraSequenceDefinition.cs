@@ -1,0 +1,9 @@
+// Stand-in for the game's data NarratorCameraSequenceDefinition.
+namespace Cyrotor.Mercury.Data.Simulation
+{
+	public class NarratorCameraSequenceDefinition : Cyrotor.Mercury.Data.OdinDatatableElement
+	{
+		public dynamic Entries;
+		public int NarratorCameraSequenceEntryType;
+	}
+}

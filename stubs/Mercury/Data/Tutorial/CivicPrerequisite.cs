@@ -1,0 +1,17 @@
+// Stand-in for the game's data CivicPrerequisite.
+namespace Cyrotor.Mercury.Data.Tutorial
+{
+	public struct CivicPrerequisite
+	{
+		public Cyrotor.Framework.DatatableElementReference ForbiddenCivicReference;
+		public Cyrotor.Framework.DatatableElementReference NecessaryCivicReference;
+
+		public void InitializeStaticStrings()
+		{
+		}
+
+		public void OnNecessaryCivicReferenceChanged()
+		{
+		}
+	}
+}
