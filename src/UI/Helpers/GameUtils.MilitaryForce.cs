@@ -157,6 +157,36 @@ namespace Cyrotor.Mercury.UI.Helpers
 			}
 
 			/// <summary>
+			/// The armies and squadrons out of the battle that may support an empire in it.
+			/// </summary>
+			public int GetNumberOfExternalSupportMilitaryForces(int empireIndex)
+			{
+				BattleExternalSupportSnapshot.Data presentationData = Snapshots.BattleExternalSupportSnapshot.PresentationData;
+				if (presentationData == null)
+				{
+					return 0;
+				}
+				return MilitaryForceHelper.CountExternalSupports(presentationData.ArmySupports, presentationData.ArmySupportCount, empireIndex) + MilitaryForceHelper.CountExternalSupports(presentationData.AirSupports, presentationData.AirSupportCount, empireIndex);
+			}
+
+			private static int CountExternalSupports(BattleExternalSupport[] externalSupports, int count, int empireIndex)
+			{
+				int number = 0;
+				if (externalSupports == null)
+				{
+					return number;
+				}
+				for (int i = 0; i < count && i < externalSupports.Length; i++)
+				{
+					if (externalSupports[i].IsValidForEmpire(empireIndex))
+					{
+						number++;
+					}
+				}
+				return number;
+			}
+
+			/// <summary>
 			/// Whether animals fight in a side of a battle: a contender is the lesser empire, that
 			/// holds the animals.
 			/// </summary>
