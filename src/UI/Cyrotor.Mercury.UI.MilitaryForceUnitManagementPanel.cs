@@ -282,7 +282,7 @@ namespace Cyrotor.Mercury.UI
 			if (unitRenameButton.UITransform.VisibleSelf && unitRenameButton.UITransform.InteractiveSelf)
 			{
 				UnitRenameButton_LeftClick();
-				unitRenameButton.Button.TryTriggerAudioEvent(Cyrotor.Mercury.UI.Helpers.InteractivityEventIdentifiers.LeftClick);
+				unitRenameButton.Button.TryTriggerAudioEvent(Cyrotor.UI.Interactables.InteractivityEventIdentifiers.LeftClick);
 			}
 		}
 

@@ -4,6 +4,7 @@ using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Mercury.UI.Tooltips;
 using Cyrotor;
+using Cyrotor.UI;
 using ListOfEntityStatusSummaryValues = Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Interop.EntityStatusSummary.StatusCategoryInfo>;
 
 namespace Cyrotor.Mercury.UI

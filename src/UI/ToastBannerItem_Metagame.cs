@@ -1,6 +1,7 @@
 using Cyrotor;
 using Cyrotor.Framework.Localization;
 using Cyrotor.Mercury.PlayerProfile;
+using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
 using System;

@@ -30,6 +30,14 @@ namespace Cyrotor.Mercury.UI.Helpers
 		}
 
 		/// <summary>
+		/// The UI mapper of an enum value, or null.
+		/// </summary>
+		public static UIMapper GetEnumUIMapper(this System.Enum value)
+		{
+			return Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(value);
+		}
+
+		/// <summary>
 		/// The UI mapper of that name, or null.
 		/// </summary>
 		public static UIMapper GetUIMapper(this StaticString name)

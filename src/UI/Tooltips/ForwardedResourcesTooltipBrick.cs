@@ -7,6 +7,7 @@ using Cyrotor.Mercury;
 using Cyrotor.Mercury.EffectMapper;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.UI.Helpers;
+using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
 using LocalizedStringParameter = Cyrotor.Framework.Localization.LocalizedStringParameter;
