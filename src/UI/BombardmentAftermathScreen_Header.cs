@@ -241,7 +241,7 @@ namespace Cyrotor.Mercury.UI
                 // New item
                 else
                 {
-                    empireBlipItem = empireBlipItemsPool.GetOrCreateItem(withContextSynchronization: false);
+                    empireBlipItem = empireBlipItemsPool.GetOrCreateItem(false);
 
                     empireBlipItem.Bind(aftermathPerEmpire.TargetEmpireIndex);
                     empireBlipItem.UITransform.VisibleSelf = true;

@@ -235,7 +235,7 @@ namespace Cyrotor.Mercury.UI
 				// Only failures that disable the mode are kept. Other failure bits are not listed
 				// and do not block the toggle.
 				failureFlags &= Utils.GameUtils.Settlement.Merge.MergeTerritoriesModeDisablingFailureFlags;
-				FailureUtils.GenerateFailures(failureFlags).Translate(Utils.GameUtils.StringBuilder, append: true);
+				FailureUtils.GenerateFailures(failureFlags).Translate(Utils.GameUtils.StringBuilder);
 			}
 			attachTerritoryModeTooltip.Message = Utils.GameUtils.StringBuilder.ToString();
 			attachTerritoryModeToggle.UITransform.InteractiveSelf = failureFlags == (FailureFlags)0L;
@@ -277,7 +277,7 @@ namespace Cyrotor.Mercury.UI
 				absorbCityTooltipTarget.CultureInstantCost = cost;
 				absorbCityTooltipTarget.CanAffordCultureCost = flag2;
 			}
-			absorbCityTooltipTarget.Failures = failureWorker.Translate(append: false);
+			absorbCityTooltipTarget.Failures = failureWorker.Translate();
 			if (!flag2)
 			{
 				// An unaffordable cost still shows its amount, just formatted as unaffordable.

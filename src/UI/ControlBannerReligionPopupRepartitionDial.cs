@@ -176,7 +176,7 @@ public class ControlBannerReligionPopupRepartitionDial : UIComponent
             }
         }
 
-        ControlBannerReligionPopupRepartitionSector sector = this.sectorPools.GetOrCreateItem(defaultReload: false);
+        ControlBannerReligionPopupRepartitionSector sector = this.sectorPools.GetOrCreateItem(false);
         sector.Bind(ref religionInfo, religionIndex);
         this.sectors.Add(sector);
     }

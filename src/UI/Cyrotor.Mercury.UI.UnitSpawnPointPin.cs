@@ -141,9 +141,9 @@ namespace Cyrotor.Mercury.UI
             return this.PresentationInfo.WorldPosition == presentationInfo.WorldPosition;
         }
 
-        public void SelectUnitSpawn(bool select)
+        public void SelectUnitSpawn(bool isSelected)
         {
-            this.selectionToggle.State = select;
+            this.selectionToggle.State = isSelected;
 
             this.RefreshNow();
         }

@@ -198,7 +198,7 @@ namespace Cyrotor.Mercury.UI
                         // The old slot is nulled before the item is reinserted at the front, so
                         // the release pass skips it.
                         currentStatusItems[indexOfStatusItem] = null;
-                        statusItem.Refresh(ref workingStatusCategoryInfo, refreshSimplifiedVersion: false);
+                        statusItem.Refresh(ref workingStatusCategoryInfo, false);
                         currentStatusItems.Insert(numberOfStatusItem++, statusItem);
 
                         availableWidthForStatusItems -= wantedWidth;
@@ -208,7 +208,7 @@ namespace Cyrotor.Mercury.UI
                 // New item
                 else
                 {
-                    statusItem = statusItemsPool.GetOrCreateItem(withContextSynchronization: false);
+                    statusItem = statusItemsPool.GetOrCreateItem(false);
 
                     float wantedWidth = statusItem.ComputeWantedWidth(ref workingStatusCategoryInfo);
 

@@ -410,7 +410,7 @@ namespace Cyrotor.Mercury.UI {
                 }
                 else
                 {
-                    item = lobbyInfoItemsPool.GetOrCreateItem(bind: false);
+                    item = lobbyInfoItemsPool.GetOrCreateItem(false);
                     item.Bind(lobbyId, matchmakingService);
                     item.UITransform.VisibleSelf = true;
                 }

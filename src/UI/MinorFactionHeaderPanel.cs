@@ -248,7 +248,7 @@ namespace Cyrotor.Mercury.UI
 			SettlementCursorSnapshot.Data settlementData = Snapshots.SettlementCursorSnapshot.PresentationData;
 			// The amount comes from CheatUtils with bounds 1 and 5, and it is applied as a signed
 			// difference to the settlement at the cursor tile.
-			int populationDiff = CheatUtils.GetCheatAmount(1, 5, invert: false);
+			int populationDiff = CheatUtils.GetCheatAmount(1, 5, false);
 			EditorOrderAddOrRemovePopulation order = new()
 			{
 				SettlementTileIndex = settlementData.WorldPosition.ToTileIndex(),
@@ -269,7 +269,7 @@ namespace Cyrotor.Mercury.UI
 			// The fixed-point lifetime is rounded to whole turns before the cheat amount is added.
 			// The order sets an absolute value, not a delta.
 			int currentLifeTime = FixedPoint.RoundToInt(minorEmpireInfo.RemainingLifeTimeInTurns);
-			int diff = CheatUtils.GetCheatAmount(1, 5, invert: false);
+			int diff = CheatUtils.GetCheatAmount(1, 5, false);
 			int newLifeTime = currentLifeTime + diff;
 
 			OrderForceMinorLifeTime order = new()

@@ -201,7 +201,7 @@ namespace Cyrotor.Mercury.UI
 
 			internal bool dfl(Notification<RevolutionFinishedNotificationData> n, NotificationContext c)
 			{
-				Helpers.WindowsUtils.ShowWindow<CivicsScreen>(animate: false);
+				Helpers.WindowsUtils.ShowWindow<CivicsScreen>(instant: true);
 				return true;
 			}
 
@@ -282,7 +282,7 @@ namespace Cyrotor.Mercury.UI
 			{
 				TechnologyScreen window = Helpers.WindowsUtils.GetWindow<TechnologyScreen>();
 				window.SetNextTechnologyToMoveOnShow(n.Data.TechnologyDefinitionName);
-				Helpers.WindowsUtils.ShowWindow(window, animate: false);
+				Helpers.WindowsUtils.ShowWindow(window, instant: true);
 				return true;
 			}
 
@@ -311,7 +311,7 @@ namespace Cyrotor.Mercury.UI
 
 			internal bool dfz(Notification<TenetChosenNotificationData> n, NotificationContext c)
 			{
-				Helpers.WindowsUtils.ShowWindow(Helpers.WindowsUtils.GetWindow<ReligionTenetsScreen>(), animate: false);
+				Helpers.WindowsUtils.ShowWindow(Helpers.WindowsUtils.GetWindow<ReligionTenetsScreen>(), instant: true);
 				return true;
 			}
 

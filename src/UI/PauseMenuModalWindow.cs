@@ -265,7 +265,7 @@ namespace Cyrotor.Mercury.UI
 				// the other mode. It is hidden instantly so it can be shown again in the new mode.
 				if (loadSavesScreen.Visibility != UIAbstractShowable.VisibilityState.Invisible)
 				{
-					WindowsUtils.HideWindow(loadSavesScreen, instantTransition: true);
+					WindowsUtils.HideWindow(loadSavesScreen, instant: true);
 				}
 				// Mode is static and must be set before ShowWindow.
 				// LoadSavesScreen_VisibilityChange reads it to tell SaveScreenShown from
@@ -280,7 +280,7 @@ namespace Cyrotor.Mercury.UI
 			case States.Load:
 				if (loadSavesScreen.Visibility != UIAbstractShowable.VisibilityState.Invisible)
 				{
-					WindowsUtils.HideWindow(loadSavesScreen, instantTransition: true);
+					WindowsUtils.HideWindow(loadSavesScreen, instant: true);
 				}
 				LoadSavesScreen.Mode = LoadSavesScreen.GameSavesMode.Load;
 				WindowsUtils.ShowWindow(loadSavesScreen);
@@ -323,7 +323,7 @@ namespace Cyrotor.Mercury.UI
 				leftContentShowable.Show();
 				// The settings screen is hidden instantly so the restored left content does not
 				// overlap its fade-out.
-				WindowsUtils.HideWindow(systemSettingsScreen, instantTransition: true);
+				WindowsUtils.HideWindow(systemSettingsScreen, instant: true);
 				break;
 			case States.GameOptions:
 				WindowsUtils.HideWindow(inGameOptionsWindow);
@@ -625,7 +625,7 @@ namespace Cyrotor.Mercury.UI
 			Services.GetService<IRuntimeService>().Runtime.FiniteStateMachine.PostStateChange(typeof(RuntimeState_OutGame));
 			// The state change is only posted, not applied at once. The menu is hidden instantly
 			// so it does not animate over the change to the out-of-game state.
-			WindowsUtils.HideWindow(this, instantTransition: true);
+			WindowsUtils.HideWindow(this, instant: true);
 			return true;
 		}
 

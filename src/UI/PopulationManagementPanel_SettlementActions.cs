@@ -167,11 +167,11 @@ namespace Cyrotor.Mercury.UI
                 // total.
                 if (currentInfo.RemainingCooldown <= currentInfo.CooldownDuration)
                 {
-                    currentToggle.Appendix<ActionItem_Duration>()?.Refresh(remainingTurn: currentInfo.RemainingCooldown, totalTurn: currentInfo.CooldownDuration);
+                    currentToggle.Appendix<ActionItem_Duration>()?.Refresh(currentInfo.RemainingCooldown, currentInfo.CooldownDuration);
                 }
                 else
                 {
-                    currentToggle.Appendix<ActionItem_Duration>()?.Refresh(remainingTurn: currentInfo.RemainingCooldown);
+                    currentToggle.Appendix<ActionItem_Duration>()?.Refresh(currentInfo.RemainingCooldown);
                 }
             }
             else

@@ -384,7 +384,7 @@ namespace Cyrotor.Mercury.UI
         /// </summary>
         public AvatarEditorSettingItem GetOrCreateSettingItem(bool isColor, UITransform parent)
         {
-            AvatarEditorSettingItem settingItem = isColor ? colorSettingItemsPool.GetOrCreateItem(unique: false) : commonSettingItemsPool.GetOrCreateItem(unique: false);;
+            AvatarEditorSettingItem settingItem = isColor ? colorSettingItemsPool.GetOrCreateItem(false) : commonSettingItemsPool.GetOrCreateItem(false);;
 
             if (settingItem != null)
                 settingItem.transform.parent = parent.transform;

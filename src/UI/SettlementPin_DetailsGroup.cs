@@ -221,7 +221,7 @@ namespace Cyrotor.Mercury.UI
             SandboxManager.PostOrder(new EditorOrderAddOrRemovePopulation
             {
                 SettlementTileIndex = this.settlementInfo.TileIndex,
-                PopulationDiff = CheatUtils.GetCheatAmount(1, 10, doubleOnShiftInsteadOfTripleOnCtrl: false),
+                PopulationDiff = CheatUtils.GetCheatAmount(1, 10, false),
             });
         }
         #endregion

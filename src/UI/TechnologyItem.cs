@@ -322,7 +322,7 @@ namespace Cyrotor.Mercury.UI {
       int num = allUnlocks?.Length ?? 0;
       unlockItemsPool.ReserveItems(num);
       for (int i = 0; i < num; i++) {
-        TechnologyUnlockItem orCreateItem = unlockItemsPool.GetOrCreateItem(inactive: false);
+        TechnologyUnlockItem orCreateItem = unlockItemsPool.GetOrCreateItem(false);
         orCreateItem.Bind(ref allUnlocks[i]);
         currentUnlockItems.Add(orCreateItem);
       }

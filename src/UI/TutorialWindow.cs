@@ -536,13 +536,13 @@ namespace Cyrotor.Mercury.UI
 		{
 			PresentationTutorialController.OnTopTutorialAcknowledged();
 			// Buttons are disabled at once so a second click cannot report the same step twice.
-			textBox.SetButtonsEnabled(isEnabled: false);
+			textBox.SetButtonsEnabled(false);
 		}
 
 		private void DismissButton_LeftClick(IUIButton source)
 		{
 			PresentationTutorialController.OnTopTutorialDismissed();
-			textBox.SetButtonsEnabled(isEnabled: false);
+			textBox.SetButtonsEnabled(false);
 		}
 	}
 }

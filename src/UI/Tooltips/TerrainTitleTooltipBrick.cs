@@ -121,7 +121,7 @@ namespace Cyrotor.Mercury.UI.Tooltips
 				}
 
 				string legibleString = Utils.DataUtils.GetTitle(poiDefinitionName);
-				legibleString = Utils.TextUtils.Localize(legibleString, localizePrefab: false);
+				legibleString = Utils.TextUtils.Localize(legibleString, false);
 				pointOfInterestLabel.Text = isStrategicFailure ? Utils.TextUtils.ColorizeText(legibleString, TextUtils.FailureColorHexa) : legibleString;
 			}
 

@@ -111,7 +111,7 @@ namespace Cyrotor.Mercury.UI.Tooltips
 					if (!string.IsNullOrEmpty(textureAssetPath))
 					{
 						Utils.GameUtils.StringBuilder.Clear();
-						Utils.GameUtils.StringBuilder.AppendLine(Utils.TextUtils.Localize(tooltipText, localizePrefab: false));
+						Utils.GameUtils.StringBuilder.AppendLine(Utils.TextUtils.Localize(tooltipText, false));
 						// LastIndexOf returns -1 when there is no slash, so Substring then keeps
 						// the whole path; otherwise the leading slash is kept.
 						Utils.GameUtils.StringBuilder.Append(Utils.TextUtils.DebugInfoText(textureAssetPath.Substring(textureAssetPath.LastIndexOf('/'))));
@@ -198,7 +198,7 @@ namespace Cyrotor.Mercury.UI.Tooltips
 				if (GodMode.Enabled)
 				{
 					Utils.GameUtils.StringBuilder.Clear();
-					Utils.GameUtils.StringBuilder.AppendLine(Utils.TextUtils.Localize(title, localizePrefab: false));
+					Utils.GameUtils.StringBuilder.AppendLine(Utils.TextUtils.Localize(title, false));
 					Utils.GameUtils.StringBuilder.Append(Utils.TextUtils.DebugInfoText(request.DistrictConstructibleDefinitionName.ToString()));
 					title = Utils.GameUtils.StringBuilder.ToString();
 				}

@@ -93,7 +93,7 @@ namespace Cyrotor.Mercury.UI.Tooltips
 						});
 						// Only the file name, the last path segment, is shown, placed under the
 						// localized title.
-						this.title.Text = Utils.TextUtils.Localize(titleProvider.Title, localizePrefab: false) + "\n" + Utils.TextUtils.DebugInfoText(parts[parts.Length - 1]);
+						this.title.Text = Utils.TextUtils.Localize(titleProvider.Title, false) + "\n" + Utils.TextUtils.DebugInfoText(parts[parts.Length - 1]);
 					}
 				}
 			} else
