@@ -74,6 +74,15 @@ namespace Cyrotor.Mercury.UI.Helpers
             return normalValue;
         }
         /// <summary>
+        /// Calculate cheat amount of the unit increment (1, boosted by 10) depending of Shift or
+        /// Ctrl state
+        /// </summary>
+        public static int GetCheatAmount ()
+        {
+            return GetCheatAmount (1, 10);
+        }
+
+        /// <summary>
         /// Calculate cheat amount of an increment depending of Shift or Ctrl state
         /// </summary>
         /// <param name="increment">amount to increment</param>

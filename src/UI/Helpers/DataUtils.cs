@@ -138,11 +138,24 @@ namespace Cyrotor.Mercury.UI.Helpers
 		/// </summary>
 		public NotificationUIMapper GetNotificationUIMapper<TData>()
 		{
-			StaticString name;
-			if (!this.notificationUIMapperNameByDataType.TryGetValue(typeof(TData), out name))
+			return this.GetNotificationUIMapper(typeof(TData));
+		}
+
+		/// <summary>
+		/// The UI mapper of a notification data type: it is named after the type; null without a
+		/// type.
+		/// </summary>
+		public NotificationUIMapper GetNotificationUIMapper(Type notificationDataType)
+		{
+			if (notificationDataType == null)
 			{
-				name = new StaticString(typeof(TData).Name);
-				this.notificationUIMapperNameByDataType.Add(typeof(TData), name);
+				return null;
+			}
+			StaticString name;
+			if (!this.notificationUIMapperNameByDataType.TryGetValue(notificationDataType, out name))
+			{
+				name = new StaticString(notificationDataType.Name);
+				this.notificationUIMapperNameByDataType.Add(notificationDataType, name);
 			}
 			return this.GetUIMapper<NotificationUIMapper>(name);
 		}

@@ -33,6 +33,14 @@ namespace Cyrotor.Mercury.UI.Helpers
 		}
 
 		/// <summary>
+		/// The value written out with at most that many decimals.
+		/// </summary>
+		public static string Format(this FixedPoint value, int maximumDecimalPoints)
+		{
+			return Utils.FormatUtils.FormatAmount(value, false, Rounding.Default, false, maximumDecimalPoints);
+		}
+
+		/// <summary>
 		/// A number of turns written out as a duration.
 		/// </summary>
 		public static string FormatDuration(this int turns, bool withIcon = false)
