@@ -3,6 +3,7 @@ using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.UI;
 using UnityEngine;
+using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.UI.Helpers
 {
@@ -262,6 +263,377 @@ namespace Cyrotor.Mercury.UI.Helpers
 			{
 				object religionInfos = Snapshots.ReligionSnapshot.PresentationData.ReligionInfo;
 				return religionInfos != null && religionIndex >= 0 && religionIndex < Snapshots.ReligionSnapshot.PresentationData.ReligionInfo.Length;
+			}
+		}
+	}
+}
+
+namespace Cyrotor.Mercury.UI.Helpers
+{
+	public partial class GameUtils
+	{
+		public partial class MilitaryForceHelper
+		{
+			/// <summary>
+			/// What an army is doing: a battle, a lock or the sea first, then its action, its
+			/// automation and its rest, moving when it has somewhere to go.
+			/// </summary>
+			public UIArmyStates GetUIArmyState(ref ArmyInfo armyInfo)
+			{
+				if (armyInfo.IsEngagedInBattle || armyInfo.IsLockedByBattle)
+				{
+					return UIArmyStates.InBattle;
+				}
+				if (armyInfo.IsLostAtSea)
+				{
+					return UIArmyStates.LostAtSea;
+				}
+				if (armyInfo.IsLocked)
+				{
+					return UIArmyStates.Locked;
+				}
+				if (armyInfo.ArmyState == ArmyState.CuttingForest)
+				{
+					return UIArmyStates.CuttingForest;
+				}
+				if (armyInfo.AutoExplore)
+				{
+					return UIArmyStates.AutoExploring;
+				}
+				UIArmyStates restState;
+				if (MilitaryForceHelper.TryGetRestState(armyInfo.AwakeState, out restState))
+				{
+					return restState;
+				}
+				return armyInfo.HasGoToAction ? UIArmyStates.Moving : UIArmyStates.Idle;
+			}
+
+			/// <summary>
+			/// What the army under the cursor is doing.
+			/// </summary>
+			public UIArmyStates GetUIArmyState(ArmyCursorSnapshot.Data armyData)
+			{
+				if (armyData.IsLocked)
+				{
+					return UIArmyStates.Locked;
+				}
+				UIArmyStates restState;
+				return MilitaryForceHelper.TryGetRestState(armyData.AwakeState, out restState) ? restState : UIArmyStates.Idle;
+			}
+
+			/// <summary>
+			/// What a squadron is doing: a battle or a lock first, then its action and its rest.
+			/// </summary>
+			public UISquadronStates GetUISquadronState(ref SquadronInfo squadronInfo)
+			{
+				if (squadronInfo.IsLockedByBattle)
+				{
+					return UISquadronStates.InBattle;
+				}
+				if (squadronInfo.IsLockedByAirStrike)
+				{
+					return UISquadronStates.Locked;
+				}
+				if (squadronInfo.IsInAction)
+				{
+					return UISquadronStates.InAction;
+				}
+				UIArmyStates restState;
+				if (MilitaryForceHelper.TryGetRestState(squadronInfo.AwakeState, out restState))
+				{
+					return (restState == UIArmyStates.Healing) ? UISquadronStates.Healing : UISquadronStates.Sleeping;
+				}
+				return UISquadronStates.Idle;
+			}
+
+			/// <summary>
+			/// What the squadron under the cursor is doing, read from the squadron of the game
+			/// snapshot that it shows.
+			/// </summary>
+			public UISquadronStates GetUISquadronState(SquadronCursorSnapshot.Data squadronData)
+			{
+				int squadronIndex = squadronData.SquadronInfoIndex;
+				if (squadronIndex < 0 || squadronIndex >= Snapshots.GameSnapshot.PresentationData.SquadronInfo.Length)
+				{
+					return UISquadronStates.Idle;
+				}
+				return this.GetUISquadronState(ref Snapshots.GameSnapshot.PresentationData.SquadronInfo.Data[squadronIndex]);
+			}
+
+			/// <summary>
+			/// Whether an army waits for orders (the idle armies that the UI cycles through): an
+			/// awake army of the local empire, free, idle, with nowhere to go and movement left.
+			/// </summary>
+			public bool IsEligibleToIdleSelection(ref ArmyInfo armyInfo)
+			{
+				return armyInfo.PoolAllocationIndex >= 0 && armyInfo.EmpireIndex == this.gameUtils.GetCurrentEmpireInfo().EmpireIndex && armyInfo.AwakeState == AwakeState.Awake && armyInfo.ArmyState == ArmyState.Idle && !armyInfo.IsLocked && !armyInfo.IsLockedByBattle && !armyInfo.IsEngagedInBattle && !armyInfo.HasGoToAction && !armyInfo.AutoExplore && armyInfo.MovementRatio > FixedPoint.Zero;
+			}
+
+			/// <summary>
+			/// The UI mapper of a stripe of power (by index), or null.
+			/// </summary>
+			public UIMapper GetStripePowerUIMapper(int stripeIndex)
+			{
+				return this.gameUtils.dependencies.DataUtils.EnumUIMappers.GetEnumUIMapper((StripesPower)stripeIndex);
+			}
+
+			/// <summary>
+			/// The stripe of power of a combat strength: the last limit of the local empire's
+			/// stripes that the strength reaches.
+			/// </summary>
+			public StripesPower ComputeStripesPower(FixedPoint combatStrength)
+			{
+				int[] stripeLimits = this.gameUtils.GetCurrentEmpireInfo().CurrentArmyStripLimits;
+				int stripeIndex = 0;
+				if (stripeLimits != null)
+				{
+					for (int i = 1; i < stripeLimits.Length; i++)
+					{
+						if (combatStrength >= stripeLimits[i])
+						{
+							stripeIndex = i;
+						}
+					}
+				}
+				return (StripesPower)stripeIndex;
+			}
+
+			/// <summary>
+			/// The side of a battle that an aftermath shows on the left: the side of the local
+			/// empire when it fought, the attacker otherwise.
+			/// </summary>
+			public BattleGroupRoleType GetLeftSideRole(ref BattleAftermathInfo aftermathInfo)
+			{
+				if (!aftermathInfo.Attacker.IsLocalEmpireContainedInThisGroup() && aftermathInfo.Defender.IsLocalEmpireContainedInThisGroup())
+				{
+					return BattleGroupRoleType.Defender;
+				}
+				return BattleGroupRoleType.Attacker;
+			}
+
+			/// <summary>
+			/// The side of a battle that an aftermath shows on the right: the other side than the
+			/// left one.
+			/// </summary>
+			public BattleGroupRoleType GetRightSideRole(ref BattleAftermathInfo aftermathInfo)
+			{
+				return (this.GetLeftSideRole(ref aftermathInfo) == BattleGroupRoleType.Attacker) ? BattleGroupRoleType.Defender : BattleGroupRoleType.Attacker;
+			}
+
+			/// <summary>
+			/// The armies and squadrons out of the battle that may support an empire in it.
+			/// </summary>
+			public int GetNumberOfExternalSupportMilitaryForces(int empireIndex)
+			{
+				BattleExternalSupportSnapshot.Data presentationData = Snapshots.BattleExternalSupportSnapshot.PresentationData;
+				if (presentationData == null)
+				{
+					return 0;
+				}
+				return MilitaryForceHelper.CountExternalSupports(presentationData.ArmySupports, presentationData.ArmySupportCount, empireIndex) + MilitaryForceHelper.CountExternalSupports(presentationData.AirSupports, presentationData.AirSupportCount, empireIndex);
+			}
+
+			private static int CountExternalSupports(BattleExternalSupport[] externalSupports, int count, int empireIndex)
+			{
+				int number = 0;
+				if (externalSupports == null)
+				{
+					return number;
+				}
+				for (int i = 0; i < count && i < externalSupports.Length; i++)
+				{
+					if (externalSupports[i].IsValidForEmpire(empireIndex))
+					{
+						number++;
+					}
+				}
+				return number;
+			}
+
+			/// <summary>
+			/// Whether animals fight in a side of a battle: a contender is the lesser empire, that
+			/// holds the animals.
+			/// </summary>
+			public bool AnyAnimal(ref BattleGroupAftermathInfo battleGroupAftermathInfo)
+			{
+				BattleContenderAftermathInfo[] contenders = battleGroupAftermathInfo.BattleContenderAftermathInfos;
+				if (contenders == null)
+				{
+					return false;
+				}
+				for (int i = 0; i < contenders.Length; i++)
+				{
+					if (this.gameUtils.IsLesserEmpire(contenders[i].EmpireIndex))
+					{
+						return true;
+					}
+				}
+				return false;
+			}
+
+			/// <summary>
+			/// The upgrade that every unit given would take, or the empty name when they differ or
+			/// none can be upgraded.
+			/// </summary>
+			public StaticString GetSameUpgradeDefinitionNameFromUnits(ListOfStruct<UnitInfo> unitInfos)
+			{
+				StaticString upgradeDefinitionName = StaticString.Empty;
+				for (int i = 0; i < unitInfos.Length; i++)
+				{
+					StaticString unitUpgrade = unitInfos.Data[i].UpgradeDefinition;
+					if (StaticString.IsNullOrEmpty(unitUpgrade))
+					{
+						continue;
+					}
+					if (StaticString.IsNullOrEmpty(upgradeDefinitionName))
+					{
+						upgradeDefinitionName = unitUpgrade;
+					}
+					else if (upgradeDefinitionName != unitUpgrade)
+					{
+						return StaticString.Empty;
+					}
+				}
+				return upgradeDefinitionName;
+			}
+
+			/// <summary>
+			/// Of the units given, those that a heal would heal (hurt ones), the strategic
+			/// resources they lack, and the total money cost; marks the lack of money.
+			/// </summary>
+			public void ComputeArmyHealActionInfos(int empireIndex, ListOfStruct<UnitInfo> unitInfos, ref List<SimulationEntityGUID> healableUnits, ref ListOfStruct<ResourceAccessInfo> missingStrategicResources, ref ArmyActionFailureFlags failureFlags, ref FixedPoint cost)
+			{
+				this.ComputeHealActionInfos(empireIndex, unitInfos, healableUnits, ref missingStrategicResources, ref cost);
+				if (!this.CanAfford(empireIndex, cost))
+				{
+					failureFlags.FirstFailureFlags |= ArmyActionFailureFlags_Part1.NotEnoughMoney;
+				}
+			}
+
+			/// <summary>
+			/// Of the units given, those that an upgrade would upgrade (with their upgrade), the
+			/// strategic resources they lack, and the total money cost; marks the lack of money.
+			/// </summary>
+			public void ComputeArmyUpgradeActionInfos(int empireIndex, ListOfStruct<UnitInfo> unitInfos, ref List<KeyValuePair<SimulationEntityGUID, StaticString>> upgradableUnits, ref ListOfStruct<ResourceAccessInfo> missingStrategicResources, ref ArmyActionFailureFlags failureFlags, ref FixedPoint cost)
+			{
+				this.ComputeUpgradeActionInfos(empireIndex, unitInfos, upgradableUnits, ref missingStrategicResources, ref cost);
+				if (!this.CanAfford(empireIndex, cost))
+				{
+					failureFlags.FirstFailureFlags |= ArmyActionFailureFlags_Part1.NotEnoughMoney;
+				}
+			}
+
+			/// <summary>
+			/// Of the units of a squadron given, those that a heal would heal, the strategic
+			/// resources they lack, and the total money cost; marks the lack of money.
+			/// </summary>
+			public void ComputeSquadronHealActionInfos(int empireIndex, ListOfStruct<UnitInfo> unitInfos, ref List<SimulationEntityGUID> healableUnits, ref ListOfStruct<ResourceAccessInfo> missingStrategicResources, ref SquadronActionFailureFlags failureFlags, ref FixedPoint cost)
+			{
+				this.ComputeHealActionInfos(empireIndex, unitInfos, healableUnits, ref missingStrategicResources, ref cost);
+				if (!this.CanAfford(empireIndex, cost))
+				{
+					failureFlags |= SquadronActionFailureFlags.NotEnoughMoney;
+				}
+			}
+
+			/// <summary>
+			/// Of the units of a squadron given, those that an upgrade would upgrade, the strategic
+			/// resources they lack, and the total money cost; marks the lack of money.
+			/// </summary>
+			public void ComputeSquadronUpgradeActionInfos(int empireIndex, ListOfStruct<UnitInfo> unitInfos, ref List<KeyValuePair<SimulationEntityGUID, StaticString>> upgradableUnits, ref ListOfStruct<ResourceAccessInfo> missingStrategicResources, ref SquadronActionFailureFlags failureFlags, ref FixedPoint cost)
+			{
+				this.ComputeUpgradeActionInfos(empireIndex, unitInfos, upgradableUnits, ref missingStrategicResources, ref cost);
+				if (!this.CanAfford(empireIndex, cost))
+				{
+					failureFlags |= SquadronActionFailureFlags.NotEnoughMoney;
+				}
+			}
+
+			/// <summary>
+			/// Adds to the list the bombardment aftermaths of a stack that concern an empire.
+			/// </summary>
+			public void FillBombardmentsAftermathInfosForSpecificEmpire(int bombardmentAftermathStackIndex, int empireIndex, ref ListOfStruct<BombardmentAftermathInfo> bombardmentAftermathInfos)
+			{
+				bombardmentAftermathInfos.Clear();
+				BombardmentAftermathInfo[] stackInfos = Snapshots.BombardmentAftermathSnapshot.PresentationData.BombardmentAftermathStack[bombardmentAftermathStackIndex].BombardmentAftermathInfos;
+				if (stackInfos == null)
+				{
+					return;
+				}
+				for (int i = 0; i < stackInfos.Length; i++)
+				{
+					if (stackInfos[i].IsEmpireConcerned(empireIndex))
+					{
+						bombardmentAftermathInfos.Add(stackInfos[i]);
+					}
+				}
+			}
+
+			private void ComputeHealActionInfos(int empireIndex, ListOfStruct<UnitInfo> unitInfos, List<SimulationEntityGUID> healableUnits, ref ListOfStruct<ResourceAccessInfo> missingStrategicResources, ref FixedPoint cost)
+			{
+				healableUnits.Clear();
+				missingStrategicResources.Clear();
+				cost = FixedPoint.Zero;
+				for (int i = 0; i < unitInfos.Length; i++)
+				{
+					ref UnitInfo unitInfo = ref unitInfos.Data[i];
+					if (unitInfo.HealthRatio >= FixedPoint.One)
+					{
+						continue;
+					}
+					healableUnits.Add(unitInfo.SimulationEntityGUID);
+					cost += unitInfo.HealCost;
+				}
+			}
+
+			private void ComputeUpgradeActionInfos(int empireIndex, ListOfStruct<UnitInfo> unitInfos, List<KeyValuePair<SimulationEntityGUID, StaticString>> upgradableUnits, ref ListOfStruct<ResourceAccessInfo> missingStrategicResources, ref FixedPoint cost)
+			{
+				upgradableUnits.Clear();
+				missingStrategicResources.Clear();
+				cost = FixedPoint.Zero;
+				for (int i = 0; i < unitInfos.Length; i++)
+				{
+					ref UnitInfo unitInfo = ref unitInfos.Data[i];
+					if (StaticString.IsNullOrEmpty(unitInfo.UpgradeDefinition))
+					{
+						continue;
+					}
+					upgradableUnits.Add(new KeyValuePair<SimulationEntityGUID, StaticString>(unitInfo.SimulationEntityGUID, unitInfo.UpgradeDefinition));
+					cost += unitInfo.UpgradeCost;
+					this.gameUtils.Resources.GetMissingStrategicResources(empireIndex, unitInfo.UpgradeResourceAccessInfo, ref missingStrategicResources);
+				}
+			}
+
+			private bool CanAfford(int empireIndex, FixedPoint cost)
+			{
+				if (cost <= FixedPoint.Zero || empireIndex < 0 || empireIndex >= GameUtils.EmpireCount())
+				{
+					return true;
+				}
+				return Snapshots.GameSnapshot.PresentationData.EmpireInfo[empireIndex].MoneyStock >= cost;
+			}
+
+			private static bool TryGetRestState(AwakeState awakeState, out UIArmyStates restState)
+			{
+				switch (awakeState)
+				{
+				case AwakeState.Asleep:
+				case AwakeState.Sleep:
+				case AwakeState.Sentry:
+				case AwakeState.Rest:
+				case AwakeState.SkipOneTurn:
+					restState = UIArmyStates.Sleeping;
+					return true;
+				case AwakeState.SleepUntilHealed:
+					restState = UIArmyStates.Healing;
+					return true;
+				case AwakeState.Defending:
+					restState = UIArmyStates.Defending;
+					return true;
+				default:
+					restState = UIArmyStates.Idle;
+					return false;
+				}
 			}
 		}
 	}
