@@ -1535,7 +1535,7 @@ namespace Cyrotor.Mercury.UI.Helpers
 			/// The followers of a religion and the followers that its next tier of tenets asks;
 			/// false when it has reached the last tier.
 			/// </summary>
-			public bool TryComputeProgressToNextTenets(ref ReligionInfo religionInfo, ref TenetTierInfo[] tenetTierInfos, ref int currentProgress, ref int targetProgress)
+			public bool TryComputeProgressToNextTenets(ref ReligionInfo religionInfo, ref ArrayWithFrame<TenetTierInfo> tenetTierInfos, ref int currentProgress, ref int targetProgress)
 			{
 				int nextTierIndex = (int)religionInfo.CurrentTierIndex + 1;
 				if (tenetTierInfos == null || nextTierIndex < 0 || nextTierIndex >= tenetTierInfos.Length)
@@ -1543,7 +1543,7 @@ namespace Cyrotor.Mercury.UI.Helpers
 					return false;
 				}
 				currentProgress = religionInfo.FollowerCount;
-				targetProgress = tenetTierInfos[nextTierIndex].RequiredFollowerCount;
+				targetProgress = tenetTierInfos.Data[nextTierIndex].RequiredFollowerCount;
 				return true;
 			}
 
@@ -1558,8 +1558,7 @@ namespace Cyrotor.Mercury.UI.Helpers
 				turnsRemaining = -1;
 				int currentProgress = 0;
 				int targetProgress = 0;
-				TenetTierInfo[] tenetTierInfos = Snapshots.ReligionSnapshot.PresentationData.TenetTierInfo;
-				if (!this.TryComputeProgressToNextTenets(ref religionInfo, ref tenetTierInfos, ref currentProgress, ref targetProgress))
+				if (!this.TryComputeProgressToNextTenets(ref religionInfo, ref Snapshots.ReligionSnapshot.PresentationData.TenetTierInfo, ref currentProgress, ref targetProgress))
 				{
 					return false;
 				}
