@@ -123,14 +123,14 @@ namespace Cyrotor.Mercury.UI
 				{
 					// Cancel
 					new MessageBoxButton.Data(
-						action: MessageBox.Choice.Cancel,
-						activationAction: null,
-						closesModal: true
+						choice: MessageBox.Choice.Cancel,
+						onClick: null,
+						isDismiss: true
 					),
 					// Discard and close
 					new MessageBoxButton.Data(
-						action: MessageBox.Choice.DiscardAndClose,
-						activationAction: () =>
+						choice: MessageBox.Choice.DiscardAndClose,
+						onClick: () =>
 						{
 							// The changes are discarded before navigating back. The button does
 							// not close the modal itself, because navigating away handles that.
@@ -138,7 +138,7 @@ namespace Cyrotor.Mercury.UI
 							this.client.RequestPrevious();
 							return true;
 						},
-						closesModal: false
+						isDismiss: false
 					)
 				}
 			});
