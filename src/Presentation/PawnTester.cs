@@ -121,13 +121,13 @@ namespace Cyrotor.Mercury.Presentation
 
                 // The choreography and world controllers are created only while playing. In edit
                 // mode the pawn is built without them.
-                if (PresentationChoreographyController.Instance == null && UnityEngine.Application.isPlaying)
+                if (Presentation.PresentationChoreographyController == null && UnityEngine.Application.isPlaying)
                 {
                     PresentationChoreographyController newChoreography = Instantiate(choreographyPrefab);
                     holder.StartCoroutine(newChoreography.DoStart());
                 }
 
-                if (worldController == null && PresentationWorldController.Instance == null && UnityEngine.Application.isPlaying)
+                if (worldController == null && Presentation.PresentationWorldController == null && UnityEngine.Application.isPlaying)
                 {
                     worldController = new GameObject("PresentationWorldController").AddComponent<PresentationWorldController>();
                     worldController.MaximumNumberOfColumnsPerPatch = 4;
@@ -381,8 +381,8 @@ namespace Cyrotor.Mercury.Presentation
                 AnimationVariation = 1;
             } 
 
-            pawn.SetAnimationFloat(AnimationVariableNames.VariationIdle, AnimationVariation);
-            pawn.SetAnimationFloat(AnimationVariableNames.VariationMovement, AnimationVariation);
+            pawn.SetAnimationFloat(AnimationVariableNames.VariationIdle, AnimationVariation, pawn.SubPawns, pawn.SubPawnCount);
+            pawn.SetAnimationFloat(AnimationVariableNames.VariationMovement, AnimationVariation, pawn.SubPawns, pawn.SubPawnCount);
 
             pawn.OnUpdate();
 
@@ -471,7 +471,7 @@ namespace Cyrotor.Mercury.Presentation
             }
             else if (ActiveAnimation == ActiveAnimationEnum.Death)
             {
-                pawn.SetAnimationInt(AnimationVariableNames.Choice, AnimationChoice, PawnAnimationCapability.VariationDiscrete);
+                pawn.SetAnimationInt(AnimationVariableNames.Choice, AnimationChoice, pawn.SubPawns, pawn.SubPawnCount, PawnAnimationCapability.VariationDiscrete);
                 pawn.DeathAnyFSM.Start(pawn.SubPawns, OnAnimationCompleted, false);
             }
             else if (ActiveAnimation == ActiveAnimationEnum.Hit)
@@ -546,7 +546,7 @@ namespace Cyrotor.Mercury.Presentation
             Presentation.PresentationChoreographyController.UseSegmentDeltaAngle = false;
             pawn.PresentationUnit.MovementType = MovementType;
             pawn.MovementFSM.Start(ref moveAlongPoints, OnAnimationCompleted);
-            pawn.MovementFSM.SetBankingEnable(false, false);
+            pawn.MovementFSM.SetBankingEnable(false, false, false);
         }
 
         /// <summary>

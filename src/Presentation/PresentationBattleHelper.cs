@@ -51,14 +51,14 @@ namespace Cyrotor.Mercury.Presentation
 				if (Snapshots.GameSnapshot.PresentationData.GetIndexForSettlement(capturePoints[i].OriginatorGUID) == -1)
 				{
 					FillEmpireInfosToRequest(capturePoints[i].OriginatorEmpireIndex, ref request);
-					capturePoint.SetChannel(0, ref request, PresentationLevelBuildComponent.RenderModeEnum.Normal, false);
+					capturePoint.SetChannel(0, ref request, Cyrotor.Mercury.Fx.HgFx.HgFxAnchorComponent.RenderModeEnum.Normal, false);
 				}
 
 				// The same request is reused for channel 1, so the type and empire criteria are
 				// overwritten here for the owner.
 				request.CapturePointType = PresentationEntityLevelBuildEnums.CapturePointType.Bonus;
 				FillEmpireInfosToRequest(empireIndex, ref request);
-				capturePoint.SetChannel(1, ref request, PresentationLevelBuildComponent.RenderModeEnum.Normal, false);
+				capturePoint.SetChannel(1, ref request, Cyrotor.Mercury.Fx.HgFx.HgFxAnchorComponent.RenderModeEnum.Normal, false);
 
 				Vector2 planePosition = TerrainHexagonMath.OffsetHexToPlanePosition(capturePoints[i].Position.ToHexagonOffsetCoords());
 				// The hex offset maps to the XZ plane at height zero: plane y becomes world z.

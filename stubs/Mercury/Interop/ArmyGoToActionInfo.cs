@@ -14,5 +14,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.ArmyGoToActionType ActionType;
 
+		public Cyrotor.Mercury.Interop.ArmyGoToActionInfo[] Data;
 	}
 }

@@ -31,6 +31,11 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.FixedPoint Food;
 
+		public object GetTotalFims()
+		{
+			return default(object);
+		}
+
 		public Cyrotor.FixedPoint Industry;
 
 		public Cyrotor.FixedPoint Influence;
@@ -46,6 +51,5 @@ namespace Cyrotor.Mercury.Interop
 		public void Subtract(ref Cyrotor.Mercury.Interop.FimsInfo arg0)
 		{
 		}
-
 	}
 }

@@ -10,8 +10,9 @@ namespace Cyrotor.Mercury.Interop
 		{
 			public Cyrotor.Mercury.Interop.EmpireStatistics[] EmpireStatistics;
 
-			public dynamic TurnNumber;
+			public Cyrotor.Mercury.Interop.GameStatisticsSnapshot.MiscStats[] MiscStatsPerEmpireIndex;
 
+			public dynamic TurnNumber;
 		}
 
 		public void SetActivationFlags(object arg0)
@@ -42,7 +43,6 @@ namespace Cyrotor.Mercury.Interop
 			public Cyrotor.FixedPoint TerritoryAttachedToCity;
 
 			public Cyrotor.FixedPoint UnitsNumber;
-
 		}
 
 		[Flags]

@@ -13,7 +13,6 @@ namespace Cyrotor.Mercury.Interop
 			public object PingPerTile;
 
 			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.PingInfo> Pings;
-
 		}
 
 		public bool IsActive(object arg0)
@@ -23,10 +22,12 @@ namespace Cyrotor.Mercury.Interop
 
 		public void Start(object arg0)
 		{
+			this.Start();
 		}
 
 		public void Stop(object arg0)
 		{
+			this.Stop();
 		}
 
 
@@ -37,7 +38,6 @@ namespace Cyrotor.Mercury.Interop
 			public int[] PingInfoIndexes;
 
 			public int TileIndex;
-
 		}
 
 		[Flags]

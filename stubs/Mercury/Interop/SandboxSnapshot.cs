@@ -14,14 +14,19 @@ namespace Cyrotor.Mercury.Interop
 
 			public int GameServerIdentifier;
 
+			public int LastOrderInAutoSaveSerial;
+
+			public int LastOrderSerial;
+
 			public Cyrotor.Mercury.Sandbox.NetworkSynchronizationStatus NetworkSynchronizationStatus;
+
+			public Cyrotor.Mercury.Interop.RemoteSandboxLocalData[] RemoteSandboxLocalData;
 
 			public int RemoteSandboxLocalDataCount;
 
 			public Cyrotor.Mercury.Interop.RemoteSandboxReplicatedData[] RemoteSandboxReplicatedData;
 
 			public int RemoteSandboxReplicatedDataCount;
-
 		}
 	}
 }

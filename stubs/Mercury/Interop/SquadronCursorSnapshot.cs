@@ -41,7 +41,6 @@ namespace Cyrotor.Mercury.Interop
 			public Cyrotor.Mercury.Simulation.SquadronState[] UnitState;
 
 			public Cyrotor.FixedPoint Upkeep;
-
 		}
 
 		public bool IsActive(object arg0)
@@ -49,8 +48,14 @@ namespace Cyrotor.Mercury.Interop
 			return default(bool);
 		}
 
+		public void Start(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0, Cyrotor.Mercury.Simulation.SimulationEntityGUID[] arg1, int arg2, Cyrotor.Mercury.Interop.SquadronCursorSnapshot.ActivationFlags arg3)
+		{
+			this.Start();
+		}
+
 		public void Stop(object arg0)
 		{
+			this.Stop();
 		}
 
 

@@ -8,14 +8,17 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data : Snapshot.Data
 		{
+			public int EventCount;
+
 			public int Fame;
 
 			public Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Interop.StateShareInfo> PublisherEvents;
 
+			public int PublisherFame;
+
 			public string PublisherName;
 
 			public Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Interop.StateShareInfo> SubscriberEvents;
-
 		}
 	}
 }
