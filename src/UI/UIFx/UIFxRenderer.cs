@@ -13,6 +13,12 @@ namespace Cyrotor.Mercury.UI.UIFx
     /// </summary>
     public class UIFxRenderer : UIRenderer, IUIResolutionDependent
     {
+        /// <summary>
+        /// The stamp under which the effect renderers are found (the tester panel starts every
+        /// effect that carries it).
+        /// </summary>
+        public static readonly StaticString KeyGuid = new StaticString("UIFxRenderer");
+
         [SerializeField]
         [DatatableElementReference(typeof(UIFxDefinition))]
         private DatatableElementReference uiFxDefinitionReference;
