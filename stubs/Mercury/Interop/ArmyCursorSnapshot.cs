@@ -32,7 +32,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.Mercury.Simulation.ArmyFlags Flags;
 
-			public object FocusState;
+			public Cyrotor.Mercury.Interop.ArmyCursorSnapshot.Flags FocusState;
 
 			public Cyrotor.Mercury.Interop.ArmyActionInfo GetActionInfo(object arg0)
 		{
@@ -78,7 +78,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public int NumberOfUnits;
 
-			public object RansackInfoIndex;
+			public int RansackInfoIndex;
 
 			public Cyrotor.Mercury.Interop.EntityStatusSummary StatusSummary;
 
@@ -87,20 +87,24 @@ namespace Cyrotor.Mercury.Interop
 			public Cyrotor.Mercury.Interop.UnitInfo[] UnitInfo;
 
 			public Cyrotor.FixedPoint Upkeep;
-
 		}
 
 		public void AcknowledgeFocus()
 		{
 		}
 
-		public static object Flags;
+		[Flags]
+		public enum Flags
+		{
+			None = 0,
+			FocusOn = 1 << 0,
+		}
 
 		public static object Snapshot;
 
 		public void Start(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0, Cyrotor.Mercury.Simulation.SimulationEntityGUID[] arg1, int arg2)
 		{
+			this.Start();
 		}
-
 	}
 }

@@ -6,11 +6,10 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct ArmyInfoWithUnits : IInfoWithSimulationEntityGUID
 	{
-		public object ArmyInfoIndex;
+		public int ArmyInfoIndex;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID { get; set; }
 
 		public Cyrotor.Mercury.Interop.UnitInfo[] UnitInfo;
-
 	}
 }

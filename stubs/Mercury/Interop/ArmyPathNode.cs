@@ -6,7 +6,11 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct ArmyPathNode
 	{
+		public object ActionGUID;
+
 		public Cyrotor.Mercury.Interop.ArmyPathNodeStatus ArmyPathNodeStatus;
+
+		public Cyrotor.Mercury.Interop.ArmyPathNode[] Data;
 
 		public object LastComputedDestinationFlags;
 
@@ -14,13 +18,12 @@ namespace Cyrotor.Mercury.Interop
 
 		public int NextPathNodeIndex;
 
-		public object PathfindResultTransitionCost;
+		public Cyrotor.FixedPoint PathfindResultTransitionCost;
 
 		public int PreviousPathNodeIndex;
 
 		public int TileIndex;
 
 		public int TurnToReach;
-
 	}
 }

@@ -16,17 +16,18 @@ namespace Cyrotor.Mercury.Interop
 		}
 
 			public int[] NumberOfVotableCivicsPerMajorEmpire;
-
 		}
 
 		public bool HasBeenRefreshedSinceStarted;
 
 		public void Start(object arg0)
 		{
+			this.Start();
 		}
 
 		public void Stop(object arg0)
 		{
+			this.Stop();
 		}
 
 

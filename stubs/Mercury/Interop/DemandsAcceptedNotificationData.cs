@@ -6,9 +6,8 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class DemandsAcceptedNotificationData
 	{
-		public object DemandsCount;
+		public int DemandsCount;
 
 		public int OtherEmpireIndex;
-
 	}
 }

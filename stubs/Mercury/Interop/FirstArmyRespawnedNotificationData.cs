@@ -8,7 +8,6 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public ulong ArmyGuid;
 
-		public object TileIndex;
-
+		public int TileIndex;
 	}
 }

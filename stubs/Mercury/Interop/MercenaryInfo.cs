@@ -6,9 +6,10 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct MercenaryInfo
 	{
+		public Cyrotor.Mercury.Interop.MercenaryInfo[] Data;
+
 		public int NumberOfTurnRemaining;
 
 		public int RenterEmpireIndex;
-
 	}
 }

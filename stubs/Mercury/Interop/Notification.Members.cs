@@ -15,7 +15,12 @@ namespace Cyrotor.Mercury.Interop
 		{
 		}
 
-		public static object Flags;
+		[Flags]
+		public enum Flags
+		{
+			None = 0,
+			Intrusive = 1 << 0,
+		}
 
 		public System.Type NotificationDataType;
 
@@ -24,6 +29,5 @@ namespace Cyrotor.Mercury.Interop
 		public int NotificationId;
 
 		public Cyrotor.Mercury.Interop.NotificationStatus NotificationStatus;
-
 	}
 }

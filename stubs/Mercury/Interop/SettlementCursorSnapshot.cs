@@ -193,14 +193,13 @@ namespace Cyrotor.Mercury.Interop
 			public object UnitSpawnInfos;
 
 			public object WorldPosition;
-
 		}
 
 		public Cyrotor.Mercury.Interop.SettlementCursorSnapshot.Data PresentationData;
 
 		public void Start(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0)
 		{
+			this.Start();
 		}
-
 	}
 }

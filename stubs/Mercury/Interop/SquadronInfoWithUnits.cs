@@ -8,9 +8,8 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID { get; set; }
 
-		public object SquadronInfoIndex;
+		public int SquadronInfoIndex;
 
 		public Cyrotor.Mercury.Interop.UnitInfo[] UnitInfo;
-
 	}
 }

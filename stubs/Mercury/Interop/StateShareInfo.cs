@@ -8,13 +8,12 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public object CalculatedPriority;
 
-		public object Category;
+		public Cyrotor.Mercury.Data.Simulation.SharedStateEventDefinition.Category Category;
 
 		public bool Complete;
 
 		public string Description;
 
 		public string Title;
-
 	}
 }

@@ -9,14 +9,13 @@ namespace Cyrotor.Mercury.Interop
 		public partial class Data : Snapshot.Data
 		{
 			public System.Array StealTerritoryInfo;
-
 		}
 
 		public static object Snapshot;
 
 		public void Start(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0, int arg1)
 		{
+			this.Start();
 		}
-
 	}
 }

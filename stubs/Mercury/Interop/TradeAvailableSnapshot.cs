@@ -8,6 +8,8 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data : Snapshot.Data
 		{
+			public object AvailableForwardTradeRoadsPerEmpire;
+
 			public Cyrotor.Mercury.Interop.AvailableTradeRoadInfo[] CurrentEmpireAvailableForwardTradeRoads;
 
 			public Cyrotor.Mercury.Interop.AvailableTradeRoadInfo[] CurrentEmpireAvailableTradeRoad;
@@ -26,7 +28,6 @@ namespace Cyrotor.Mercury.Interop
 			public float LastRoundHouseAllocatorFrame;
 
 			public float LastTradeRoadAllocatorFrame;
-
 		}
 
 		public void StartComputeOption(object arg0)
@@ -36,6 +37,5 @@ namespace Cyrotor.Mercury.Interop
 		public void StopComputeOption(object arg0)
 		{
 		}
-
 	}
 }

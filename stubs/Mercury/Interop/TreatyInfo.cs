@@ -6,9 +6,8 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct TreatyInfo
 	{
-		public object PropositionInfo;
+		public Cyrotor.Mercury.Interop.DiplomaticPropositionInfo PropositionInfo;
 
 		public int TreatyType;
-
 	}
 }
