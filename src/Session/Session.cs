@@ -8,9 +8,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using Cyrotor;
 using Cyrotor.Framework;
-using Cyrotor.Framework.Audio;
 using Cyrotor.Framework.DigitalDistribution;
-using Cyrotor.Framework.Discord;
 using Cyrotor.Framework.Localization;
 using Cyrotor.Framework.Matchmaking;
 using Cyrotor.Framework.Networking;
@@ -33,16 +31,15 @@ using Cyrotor.Mercury.Runtime;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI;
 using Cyrotor.Mercury.UI.Helpers;
-using static Cyrotor.Mercury.UI.Utils;
-using Cyrotor.Xml.Serialization;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Cyrotor.Mercury.Avatar;
-using Cyrotor.Mercury.PersonaEffect;
 using Cyrotor.Mercury.Persona;
 using Cyrotor.UI;
 
 namespace Cyrotor.Mercury.Session {
+	using static Cyrotor.Mercury.UI.Utils;
+
 	public class Session : Cyrotor.Framework.Session.Session, IChatController, ISessionSlotController, IEnumerable<SessionSlot>, IEnumerable {
 		private readonly Dictionary<NetworkIdentifier, AvatarSummary> avatarSummariesPerUser = new Dictionary<NetworkIdentifier, AvatarSummary>();
 		private StringBuilder stringBuilder = new StringBuilder();

@@ -1,87 +1,124 @@
-using Cyrotor.UI.Interactables;
+using Cyrotor;
 
 namespace Cyrotor.Mercury.UI
 {
 	/// <summary>
-	/// Names of the sound events that the UI widgets declare in their audio profile and trigger
-	/// through their audio controller, grouped by the kind of widget that plays them.
+	/// The names of the audio events that the UI triggers through the audio controllers (an audio
+	/// profile maps each name to a sound).
 	/// </summary>
 	public static class AudioEvent
 	{
 		/// <summary>
-		/// Events of the interactive controls (buttons, toggles, droplists). The ones the framework's
-		/// responders send are the framework's own identifiers, so the profile matches what they trigger.
+		/// The events of the interactive controls (pointer, clicks, switches, drop lists).
 		/// </summary>
 		public static class Interactivity
 		{
-			/// <summary>The pointer enters the control.</summary>
-			public static readonly StaticString MouseEnter = InteractivityEventIdentifiers.MouseEnter;
+			/// <summary>
+			/// The MouseEnter event.
+			/// </summary>
+			public static readonly StaticString MouseEnter = new StaticString("MouseEnter");
 
-			/// <summary>The pointer leaves the control.</summary>
-			public static readonly StaticString MouseLeave = InteractivityEventIdentifiers.MouseLeave;
+			/// <summary>
+			/// The MouseLeave event.
+			/// </summary>
+			public static readonly StaticString MouseLeave = new StaticString("MouseLeave");
 
-			/// <summary>A left click on the control.</summary>
-			public static readonly StaticString LeftClick = InteractivityEventIdentifiers.LeftClick;
+			/// <summary>
+			/// The LeftClick event.
+			/// </summary>
+			public static readonly StaticString LeftClick = new StaticString("LeftClick");
 
-			/// <summary>A left double click on the control.</summary>
-			public static readonly StaticString DoubleLeftClick = new StaticString("DoubleLeftClick");
+			/// <summary>
+			/// The RightClick event.
+			/// </summary>
+			public static readonly StaticString RightClick = new StaticString("RightClick");
 
-			/// <summary>A middle click on the control.</summary>
+			/// <summary>
+			/// The MiddleClick event.
+			/// </summary>
 			public static readonly StaticString MiddleClick = new StaticString("MiddleClick");
 
-			/// <summary>A middle double click on the control.</summary>
-			public static readonly StaticString DoubleMiddleClick = new StaticString("DoubleMiddleClick");
+			/// <summary>
+			/// The DoubleLeftClick event.
+			/// </summary>
+			public static readonly StaticString DoubleLeftClick = new StaticString("DoubleLeftClick");
 
-			/// <summary>A right click on the control.</summary>
-			public static readonly StaticString RightClick = InteractivityEventIdentifiers.RightClick;
-
-			/// <summary>A right double click on the control.</summary>
+			/// <summary>
+			/// The DoubleRightClick event.
+			/// </summary>
 			public static readonly StaticString DoubleRightClick = new StaticString("DoubleRightClick");
 
-			/// <summary>A toggle is switched on.</summary>
-			public static readonly StaticString SwitchOn = InteractivityEventIdentifiers.SwitchOn;
+			/// <summary>
+			/// The DoubleMiddleClick event.
+			/// </summary>
+			public static readonly StaticString DoubleMiddleClick = new StaticString("DoubleMiddleClick");
 
-			/// <summary>A toggle is switched off.</summary>
-			public static readonly StaticString SwitchOff = InteractivityEventIdentifiers.SwitchOff;
+			/// <summary>
+			/// The SwitchOn event.
+			/// </summary>
+			public static readonly StaticString SwitchOn = new StaticString("SwitchOn");
 
-			/// <summary>A droplist opens.</summary>
+			/// <summary>
+			/// The SwitchOff event.
+			/// </summary>
+			public static readonly StaticString SwitchOff = new StaticString("SwitchOff");
+
+			/// <summary>
+			/// The DroplistOpen event.
+			/// </summary>
 			public static readonly StaticString DroplistOpen = new StaticString("DroplistOpen");
 
-			/// <summary>A droplist closes.</summary>
+			/// <summary>
+			/// The DroplistClose event.
+			/// </summary>
 			public static readonly StaticString DroplistClose = new StaticString("DroplistClose");
 
-			/// <summary>An item of a droplist is picked.</summary>
+			/// <summary>
+			/// The DroplistItemPick event.
+			/// </summary>
 			public static readonly StaticString DroplistItemPick = new StaticString("DroplistItemPick");
 		}
 
 		/// <summary>
-		/// Events of the mandatory banner's items.
-		/// </summary>
-		public static class Mandatory
-		{
-			/// <summary>A mandatory becomes active.</summary>
-			public static readonly StaticString Activate = new StaticString("MandatoryActivate");
-
-			/// <summary>The mandatory of highest priority becomes active.</summary>
-			public static readonly StaticString ActivateHighPrio = new StaticString("MandatoryActivateHighPrio");
-
-			/// <summary>The player acts on a mandatory.</summary>
-			public static readonly StaticString Action = new StaticString("MandatoryAction");
-		}
-
-		/// <summary>
-		/// Events of the notification banner's items.
+		/// The events of a notification banner.
 		/// </summary>
 		public static class Notification
 		{
-			/// <summary>A notification not read yet is shown.</summary>
-			public static readonly StaticString FirstShow = new StaticString("NotificationFirstShow");
+			/// <summary>
+			/// The Show event.
+			/// </summary>
+			public static readonly StaticString Show = new StaticString("Show");
 
-			/// <summary>A notification already read is shown again.</summary>
-			public static readonly StaticString Show = new StaticString("NotificationShow");
+			/// <summary>
+			/// The FirstShow event.
+			/// </summary>
+			public static readonly StaticString FirstShow = new StaticString("FirstShow");
 
-			/// <summary>A notification is hidden.</summary>
-			public static readonly StaticString Hide = new StaticString("NotificationHide");
+			/// <summary>
+			/// The Hide event.
+			/// </summary>
+			public static readonly StaticString Hide = new StaticString("Hide");
+		}
+
+		/// <summary>
+		/// The events of a mandatory item (a task the player must do).
+		/// </summary>
+		public static class Mandatory
+		{
+			/// <summary>
+			/// The Activate event.
+			/// </summary>
+			public static readonly StaticString Activate = new StaticString("Activate");
+
+			/// <summary>
+			/// The ActivateHighPrio event.
+			/// </summary>
+			public static readonly StaticString ActivateHighPrio = new StaticString("ActivateHighPrio");
+
+			/// <summary>
+			/// The Action event.
+			/// </summary>
+			public static readonly StaticString Action = new StaticString("Action");
 		}
 	}
 }

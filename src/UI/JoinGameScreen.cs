@@ -409,7 +409,7 @@ namespace Cyrotor.Mercury.UI {
                 }
                 else
                 {
-                    item = lobbyInfoItemsPool.GetOrCreateItem(bind: false);
+                    item = lobbyInfoItemsPool.GetOrCreateItem(false);
                     item.Bind(lobbyId, matchmakingService);
                     item.UITransform.VisibleSelf = true;
                 }

@@ -70,10 +70,10 @@ namespace Cyrotor.Mercury.UI
             {
                 if (quitMessage.Buttons == null)
                 {
-                    quitMessage.Buttons = new MessageBoxButton.Data[]
+                    quitMessage.Buttons = new Cyrotor.Mercury.UI.MessageBoxButton.Data[]
                     {
-                        new MessageBoxButton.Data(MessageBox.Choice.No, default, true),
-                        new MessageBoxButton.Data(MessageBox.Choice.Yes, () => { Cyrotor.Framework.Application.Quit(); return true; })
+                        new Cyrotor.Mercury.UI.MessageBoxButton.Data(Cyrotor.Mercury.UI.MessageBox.Choice.No, default, true),
+                        new Cyrotor.Mercury.UI.MessageBoxButton.Data(Cyrotor.Mercury.UI.MessageBox.Choice.Yes, () => { Cyrotor.Framework.Application.Quit(); return true; })
                     };
                 }
                 return ref quitMessage;

@@ -5,6 +5,7 @@ namespace Cyrotor.Mercury.UI
     using Cyrotor;
     using Diagnostics = Cyrotor.Diagnostics;
     using Cyrotor.UI;
+    using Diagnostics = Cyrotor.Diagnostics;
     using Cyrotor.UI.Interactables;
     using Cyrotor.UI.Renderers;
     using Cyrotor.UI.Windows;

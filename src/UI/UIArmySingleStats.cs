@@ -1,25 +1,25 @@
 namespace Cyrotor.Mercury.UI
 {
 	/// <summary>
-	/// The single statistics of an army or a squadron whose UI mapper (icon, title, description) a
-	/// single-stat item shows beside the value.
+	/// The single statistics of an army that the military screens show, and the styles of their
+	/// items (a circle).
 	/// </summary>
 	public enum UIArmySingleStats
 	{
 		None,
 		CombatStrength,
-		CombatPowerAvg,
 		Strength,
-		Circle,
+		CombatPowerAvg,
 		ArmySize,
-		Units,
 		NumberOfUnits,
 		NumberOfMilitaryUnits,
-		MovementSpeed,
+		Units,
 		MovementRatio,
+		MovementSpeed,
 		Upkeep,
 		Upkeep_Land,
 		MoneyUpkeep,
-		TotalUpkeep
+		TotalUpkeep,
+		Circle
 	}
 }

@@ -1,8 +1,7 @@
 namespace Cyrotor.Mercury.UI
 {
 	/// <summary>
-	/// The single statistics of a unit whose UI mapper (icon, title, description) a single-stat
-	/// item shows beside the value.
+	/// The single statistics of a unit that the military screens show.
 	/// </summary>
 	public enum UIUnitSingleStats
 	{
