@@ -98,8 +98,6 @@ namespace Cyrotor.Mercury.UI
 		Treaties,
 		Crisis,
 		WarResolution,
-		MoodMessages,
-		CrisisAlly,
 		/// <summary>
 		/// The main page of the screen (the relation itself), whose alerts are the pending
 		/// propositions.
@@ -117,12 +115,7 @@ namespace Cyrotor.Mercury.UI
 		/// None is placed last here instead of first, so the default value 0 is Relations.
 		/// </summary>
 		[ExcludeFromUIMapperGeneration]
-		None,
-		/// <summary>
-		/// The relations tab, under the name the diplomatic notification policies give it.
-		/// </summary>
-		[ExcludeFromUIMapperGeneration]
-		Main = Relations
+		None
 	}
 
 	[CanGenerateUIMapper]
