@@ -4,7 +4,6 @@ using Cyrotor;
 using Cyrotor.Framework;
 using Cyrotor.Framework.DigitalDistribution;
 using Cyrotor.Framework.Runtime;
-using static Cyrotor.Mercury.Application;
 using Cyrotor.Mercury.Audio;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Interop;
@@ -22,6 +21,7 @@ using UnityEngine;
 
 namespace Cyrotor.Mercury.UI
 {
+	using static Cyrotor.Mercury.Application;
 	/// <summary>
 	/// Window shown after a match ends; it walks the player through an ordered list of panels and
 	/// exposes navigation, replay, continue and quit buttons whose state is recomputed after every

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Cyrotor.Framework;
 using Cyrotor.Framework.Runtime;
 using Cyrotor.Graphics.Text;
-using static Cyrotor.Mercury.Application;
 using Cyrotor.Mercury.Audio;
 using Cyrotor.Mercury.Runtime;
 using Cyrotor.Mercury.UI.Helpers;
@@ -14,6 +13,7 @@ using UnityEngine;
 
 namespace Cyrotor.Mercury.UI.Windows
 {
+    using static Cyrotor.Mercury.Application;
     /// <summary>
     /// Manages out-of-game screens as a stack. The last entry in openedWindows is the current
     /// screen, and showing a new one hides the previous top.
