@@ -3,6 +3,7 @@ using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.UI.Renderers;
 using Utils = Cyrotor.Mercury.UI.Utils;
 using H = Cyrotor.Mercury.UI.Helpers;
+using Cyrotor.Mercury.UI.Helpers;
 
 namespace Cyrotor.Mercury.UI
 {

@@ -7,6 +7,7 @@ using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
 using Utils = Cyrotor.Mercury.UI.Helpers;
 using System.Text;
+using Cyrotor.Mercury.UI.Helpers;
 
 namespace Cyrotor.Mercury.UI {
 /// <summary>

@@ -7,6 +7,7 @@ using UnityEngine;
 using Cyrotor.UI.Tooltips;
 using Cyrotor.Mercury.Presentation;
 using Utils = Cyrotor.Mercury.UI.Helpers;
+using Cyrotor.Mercury.UI.Helpers;
 
 namespace Cyrotor.Mercury.UI
 {

@@ -3,6 +3,7 @@ using Cyrotor.Mercury.Simulation;
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
+using Cyrotor.Mercury.UI.Helpers;
 
 namespace Cyrotor.Mercury.UI
 {

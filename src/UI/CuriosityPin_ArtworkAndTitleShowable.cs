@@ -4,6 +4,7 @@ using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Windows;
 using Cyrotor.Wwise.Audio;
 using UnityEngine;
+using Cyrotor.Mercury.UI.Helpers;
 
 namespace Cyrotor.Mercury.UI
 {

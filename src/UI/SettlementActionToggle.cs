@@ -7,6 +7,7 @@ using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Tooltips;
 using System;
 using Cyrotor.UI.Impl;
+using Cyrotor.Mercury.UI.Helpers;
 
 namespace Cyrotor.Mercury.UI
 {

@@ -1,4 +1,5 @@
 using Cyrotor.Mercury.Data.Simulation;
+using Cyrotor.Mercury.UI.Helpers;
 
 namespace Cyrotor.Mercury.UI {
 	public class UnitItem2 : Cyrotor.UI.Windows.UIShowable

@@ -1,5 +1,6 @@
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
+using Cyrotor.Mercury.UI.Helpers;
 
 namespace Cyrotor.Mercury.UI
 {

@@ -2,6 +2,7 @@ using System;
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
+using Cyrotor.Mercury.UI.Helpers;
 
 namespace Cyrotor.Mercury.UI.Tooltips
 {

@@ -8,6 +8,7 @@ using Cyrotor.Mercury.UI;
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
+using Cyrotor.Mercury.UI.Helpers;
 
 namespace Cyrotor.Mercury.UI.Tooltips
 {
