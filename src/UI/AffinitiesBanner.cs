@@ -263,7 +263,7 @@ namespace Cyrotor.Mercury.UI
 			{
 				if (expansionistAffinityInfo.IsArmyStealingTerritory)
 				{
-					string turnsRemaining = FormatDuration(expansionistAffinityInfo.CurrentTerritoryTurnRemaining, false);
+					string turnsRemaining = FormatUtils.FormatDuration(expansionistAffinityInfo.CurrentTerritoryTurnRemaining, false);
 					affinityTitle.Text = TextUtils.Localize("%AffinitiesBannerExpansionistStealTerritoryRemainingDurationTitle", turnsRemaining);
 				}
 				else
@@ -280,7 +280,7 @@ namespace Cyrotor.Mercury.UI
 			// being stolen, not on the army check above.
 			if (expansionistAffinityInfo.IsArmyStealingTerritory)
 			{
-				string initialTurns = FormatDuration(expansionistAffinityInfo.InitialTerritoryTurnRemaining, false);
+				string initialTurns = FormatUtils.FormatDuration(expansionistAffinityInfo.InitialTerritoryTurnRemaining, false);
 				expansionistTooltipTarget.Description = TextUtils.Localize("%AffinityActionTypeArmyStealTerritorySpecificDescription", initialTurns, true);
 				affinityActionRadarTransform.VisibleSelf = true;
 			}
@@ -894,8 +894,8 @@ namespace Cyrotor.Mercury.UI
 
 		private void RefreshAffinity()
 		{
-			ref var empireInfo = ref GetCurrentEmpireInfo();
-			var gameplayOrientation = GetGameplayOrientation(empireInfo.CurrentFactionDefinitionName);
+			ref var empireInfo = ref GameUtils.GetCurrentEmpireInfo();
+			var gameplayOrientation = GameUtils.GetGameplayOrientation(empireInfo.CurrentFactionDefinitionName);
 			// Index 0 is never unbound here: the test is "greater than zero", so whichever
 			// orientation maps to 0 keeps its tooltip binding until the next Bind replaces it. The
 			// refresher must be unbound before rebinding so the shared affinityActionTooltip only
