@@ -8,7 +8,9 @@ namespace Cyrotor
 {
 	public class Coroutine
 	{
-		private readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
+		protected readonly Stack<IEnumerator> enumerators = new Stack<IEnumerator>();
+
+		private bool forcedFinished;
 
 		private readonly EventHandler<CoroutineExceptionEventArgs> exceptionHandler;
 
@@ -18,7 +20,7 @@ namespace Cyrotor
 		{
 			if (enumerator != null)
 			{
-				this.stack.Push(enumerator);
+				this.enumerators.Push(enumerator);
 			}
 			this.exceptionHandler = exceptionHandler;
 		}
@@ -31,7 +33,12 @@ namespace Cyrotor
 		{
 			get
 			{
-				return this.stack.Count == 0 && this.waitedCoroutine == null;
+				return this.forcedFinished || (this.enumerators.Count == 0 && this.waitedCoroutine == null);
+			}
+
+			protected set
+			{
+				this.forcedFinished = value;
 			}
 		}
 
@@ -98,9 +105,9 @@ namespace Cyrotor
 				this.waitedCoroutine = null;
 			}
 
-			while (this.stack.Count > 0)
+			while (this.enumerators.Count > 0 && !this.forcedFinished)
 			{
-				IEnumerator top = this.stack.Peek();
+				IEnumerator top = this.enumerators.Peek();
 				bool moved;
 				try
 				{
@@ -108,7 +115,7 @@ namespace Cyrotor
 				}
 				catch (Exception exception)
 				{
-					this.stack.Clear();
+					this.enumerators.Clear();
 					this.Exception = exception;
 					if (this.exceptionHandler != null)
 					{
@@ -123,14 +130,14 @@ namespace Cyrotor
 
 				if (!moved)
 				{
-					this.stack.Pop();
+					this.enumerators.Pop();
 					continue;
 				}
 
 				this.Current = top.Current;
 				if (top.Current is IEnumerator nested)
 				{
-					this.stack.Push(nested);
+					this.enumerators.Push(nested);
 					continue;
 				}
 				if (top.Current is Coroutine other && !other.IsFinished)
@@ -144,6 +151,15 @@ namespace Cyrotor
 		public void RunUntilIsFinished()
 		{
 			while (!this.IsFinished)
+			{
+				this.Run();
+			}
+		}
+
+		public void RunUntilIsFinished(double timeoutInMilliseconds)
+		{
+			var stopwatch = System.Diagnostics.Stopwatch.StartNew();
+			while (!this.IsFinished && stopwatch.Elapsed.TotalMilliseconds < timeoutInMilliseconds)
 			{
 				this.Run();
 			}

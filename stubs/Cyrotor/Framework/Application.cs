@@ -95,6 +95,8 @@ namespace Cyrotor.Framework
 
 		public static bool IsQuitting { get; private set; }
 
+		public static System.Guid AnalyticsGuid { get; } = System.Guid.NewGuid();
+
 		public static bool IsStarted { get; private set; }
 
 		public static string UserName

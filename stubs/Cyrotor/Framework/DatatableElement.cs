@@ -4,19 +4,32 @@ using System;
 namespace Cyrotor.Framework
 {
 	[Serializable]
-	public class DatatableElement : IDatatableElement
+	public class DatatableElement : UnityEngine.ScriptableObject, IDatatableElement
 	{
+		private StaticString elementName;
+
 		public DatatableElement()
 		{
-			this.Name = StaticString.Empty;
 		}
 
 		public DatatableElement(StaticString name)
 		{
-			this.Name = name ?? StaticString.Empty;
+			this.Name = name;
 		}
 
-		public StaticString Name { get; set; }
+		public StaticString Name
+		{
+			get
+			{
+				return this.elementName ?? (string.IsNullOrEmpty(this.name) ? StaticString.Empty : new StaticString(this.name));
+			}
+
+			set
+			{
+				this.elementName = value ?? StaticString.Empty;
+				this.name = this.elementName.ToString();
+			}
+		}
 
 		public virtual void Initialize()
 		{

@@ -10,11 +10,5 @@ namespace Cyrotor.Hexagon
 		{
 			return (Direction)(((int)direction + 3) % 6);
 		}
-
-		public static Vector2 ToVector2(this Direction direction)
-		{
-			double angle = -(int)direction * Math.PI / 3.0;
-			return new Vector2((float)Math.Cos(angle), (float)Math.Sin(angle));
-		}
 	}
 }

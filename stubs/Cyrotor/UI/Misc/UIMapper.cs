@@ -7,25 +7,9 @@ using UnityEngine;
 namespace Cyrotor.UI
 {
 	[Serializable]
-	public class UIMapper : ScriptableObject, IDatatableElement
+	public class UIMapper : DatatableElement
 	{
 		private readonly Dictionary<string, UITexture> images = new Dictionary<string, UITexture>();
-
-		private StaticString elementName;
-
-		public StaticString Name
-		{
-			get
-			{
-				return this.elementName ?? new StaticString(this.name ?? string.Empty);
-			}
-
-			set
-			{
-				this.elementName = value;
-				this.name = value != null ? value.ToString() : string.Empty;
-			}
-		}
 
 		public string Title { get; set; } = string.Empty;
 

@@ -124,6 +124,11 @@ namespace Cyrotor.UI
 			this.PrimitivesCount++;
 		}
 
+		public void Rect(ref UIAtomId matrixId, ref Rect rect, UITexture texture, ref Color color)
+		{
+			this.PrimitivesCount++;
+		}
+
 		public void Label(StaticString materialId, ProcessedText processedText, UIBlendType blendType)
 		{
 			this.PrimitivesCount++;

@@ -9,7 +9,7 @@ namespace Cyrotor.UI
 
 		private readonly List<UIAbstractRenderRequest> renderRequests = new List<UIAbstractRenderRequest>();
 
-		private readonly List<object> textures = new List<object>();
+		private readonly Dictionary<object, Cyrotor.Framework.Guid> textures = new Dictionary<object, Cyrotor.Framework.Guid>();
 
 		private readonly List<object> textureSourceGenerators = new List<object>();
 
@@ -42,22 +42,38 @@ namespace Cyrotor.UI
 			}
 		}
 
+		public void AddRenderRequest(UIAbstractRenderRequest renderRequest)
+		{
+			this.RefreshRenderRequest(renderRequest);
+		}
+
 		public void RemoveRenderRequest(UIAbstractRenderRequest renderRequest)
 		{
 			this.renderRequests.Remove(renderRequest);
 		}
 
-		public void RegisterTexture(object texture)
+		public Cyrotor.Framework.Guid RegisterTexture(object texture)
 		{
-			if (texture != null && !this.textures.Contains(texture))
+			if (texture == null)
 			{
-				this.textures.Add(texture);
+				return Cyrotor.Framework.Guid.Null;
 			}
+
+			if (!this.textures.TryGetValue(texture, out Cyrotor.Framework.Guid guid))
+			{
+				guid = Cyrotor.Framework.Guid.NewGuid();
+				this.textures.Add(texture, guid);
+			}
+
+			return guid;
 		}
 
 		public void UnregisterTexture(object texture)
 		{
-			this.textures.Remove(texture);
+			if (texture != null)
+			{
+				this.textures.Remove(texture);
+			}
 		}
 
 		public void RegisterTextureSourceGenerator(object generator)

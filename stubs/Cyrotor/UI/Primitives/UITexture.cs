@@ -24,6 +24,16 @@ namespace Cyrotor.UI
 			this.ColorFormat = UITextureColorFormat.Default;
 		}
 
+		public UITexture(Cyrotor.Framework.Guid guid)
+			: this(guid.ToString())
+		{
+		}
+
+		public UITexture(Cyrotor.Framework.Guid guid, UITextureFlags flags, UITextureColorFormat colorFormat, Texture texture)
+			: this(guid.ToString(), flags, colorFormat, texture)
+		{
+		}
+
 		public UITexture(string assetPath, UITextureFlags flags, UITextureColorFormat colorFormat, Texture texture)
 		{
 			this.assetPath = assetPath;

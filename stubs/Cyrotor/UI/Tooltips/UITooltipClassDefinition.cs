@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace Cyrotor.UI.Tooltips
 {
-	public class UITooltipClassDefinition : ScriptableObject
+	public class UITooltipClassDefinition : Cyrotor.Framework.DatatableElement
 	{
 		[SerializeField]
 		private List<UITooltipBrickDefinition> brickDefinitions = new List<UITooltipBrickDefinition>();
