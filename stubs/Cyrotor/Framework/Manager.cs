@@ -68,5 +68,10 @@ namespace Cyrotor.Framework
 			this.LastErrorCode = code;
 			this.LastErrorMessage = message;
 		}
+
+		protected void SetLastError(long code, string format, params object[] arguments)
+		{
+			this.SetLastError(code, string.Format(format, arguments));
+		}
 	}
 }

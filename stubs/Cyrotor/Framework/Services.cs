@@ -24,6 +24,19 @@ namespace Cyrotor.Framework
 			Services.ServiceBound?.Invoke(null, new ServiceBindEventArgs(typeof(T), service));
 		}
 
+		public static void AddService(Type serviceType, object service)
+		{
+			if (service == null)
+			{
+				throw new ArgumentNullException(nameof(service));
+			}
+			lock (Services.services)
+			{
+				Services.services[serviceType] = service;
+			}
+			Services.ServiceBound?.Invoke(null, new ServiceBindEventArgs(serviceType, service));
+		}
+
 		public static void RemoveService<T>() where T : class
 		{
 			lock (Services.services)

@@ -122,6 +122,11 @@ namespace Cyrotor.Framework.Options
 			yield break;
 		}
 
+		public void GetImpactedOptions(List<Option<T>> impactedOptions)
+		{
+			impactedOptions.AddRange(this.GetImpactedOptions());
+		}
+
 		public virtual bool SetValue(string value, bool checkVisibility, bool silent)
 		{
 			if (value == null)

@@ -139,6 +139,11 @@ namespace Cyrotor.Framework.Session
 			this.OnMemberKickRequest(new MemberKickRequestEventArgs(networkIdentifier));
 		}
 
+		public void Kick(NetworkIdentifier networkIdentifier, int reason)
+		{
+			this.OnMemberKickRequest(new MemberKickRequestEventArgs(networkIdentifier, reason));
+		}
+
 		public void SendChatMessage(string message)
 		{
 			this.Chat.PostMessage(message, Cyrotor.Framework.Session.Chat.ChatMessageFlags.None);

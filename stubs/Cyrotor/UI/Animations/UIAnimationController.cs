@@ -27,7 +27,7 @@ namespace Cyrotor.UI.Animations
 			return false;
 		}
 
-		public void StartAnimations()
+		public void StartAnimations(bool fromStart = false)
 		{
 			this.SetActive(true);
 			this.SetActive(false);
@@ -38,7 +38,7 @@ namespace Cyrotor.UI.Animations
 			this.SetActive(false);
 		}
 
-		public void ResetAnimations(bool toBeginning = true, bool silent = false)
+		public void ResetAnimations(bool withTimers = true, bool silent = false)
 		{
 			this.SetActive(false);
 		}

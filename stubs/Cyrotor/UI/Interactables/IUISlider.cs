@@ -21,6 +21,8 @@ namespace Cyrotor.UI.Interactables
 
 		void CancelDrag();
 
+		void CancelDrag(ref InputEvent inputEvent);
+
 		void SetCurrentValue(float value, bool notify = true, bool instant = false);
 	}
 }

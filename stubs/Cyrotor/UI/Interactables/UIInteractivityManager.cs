@@ -46,6 +46,11 @@ namespace Cyrotor.UI.Interactables
 			return this.MousePosition;
 		}
 
+		public Vector2 GetMousePosition(UIView view)
+		{
+			return this.MousePosition;
+		}
+
 		public void RegisterResponder(UIControlResponder responder)
 		{
 			if (responder != null && !this.responders.Contains(responder))

@@ -32,6 +32,11 @@ namespace Cyrotor.UI.Interactables
 			this.IsDragging = false;
 		}
 
+		public void CancelDrag(ref InputEvent inputEvent)
+		{
+			this.IsDragging = false;
+		}
+
 		public void SetCurrentValue(float value, bool notify = true, bool instant = false)
 		{
 			if (value < this.Min)
