@@ -45,6 +45,11 @@ namespace Cyrotor.Framework.Asset
 			return AssetDatabase.TryLoadAsset<T>(guid, defaultValue);
 		}
 
+		public static T TryLoadAsset<T>(Guid guid, uint priority, T defaultValue)
+		{
+			return AssetDatabase.TryLoadAsset<T>(guid, defaultValue);
+		}
+
 		public static AssetLoadRequest<T> LoadAssetAsync<T>(Guid guid)
 		{
 			return new AssetLoadRequest<T>(AssetDatabase.TryLoadAsset<T>(guid, default(T)));

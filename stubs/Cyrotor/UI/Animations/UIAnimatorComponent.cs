@@ -98,6 +98,11 @@ namespace Cyrotor.UI.Animations.Scene
 			this.items.Add(item);
 		}
 
+		public IUIAnimationItem<T> FindItem<T>(StaticString identifier, IUIAnimationTarget target)
+		{
+			return this.FindItem<T>(identifier, target as UIComponent);
+		}
+
 		public IUIAnimationItem<T> FindItem<T>(StaticString identifier, UIComponent target = null)
 		{
 			for (int index = 0; index < this.items.Count; index++)

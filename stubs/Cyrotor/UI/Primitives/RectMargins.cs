@@ -31,24 +31,28 @@ namespace Cyrotor.UI
 			return !(left == right);
 		}
 
-		public void SetLeft(float left)
+		public RectMargins SetLeft(float left)
 		{
 			this.Left = left;
+			return this;
 		}
 
-		public void SetRight(float right)
+		public RectMargins SetRight(float right)
 		{
 			this.Right = right;
+			return this;
 		}
 
-		public void SetTop(float top)
+		public RectMargins SetTop(float top)
 		{
 			this.Top = top;
+			return this;
 		}
 
-		public void SetBottom(float bottom)
+		public RectMargins SetBottom(float bottom)
 		{
 			this.Bottom = bottom;
+			return this;
 		}
 
 		public override bool Equals(object obj)

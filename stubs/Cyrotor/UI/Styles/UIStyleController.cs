@@ -59,6 +59,16 @@ namespace Cyrotor.UI.Styles.Scene
 			this.target = null;
 		}
 
+		public void SetStyleNames(string[] styleNames)
+		{
+			StaticString[] names = new StaticString[styleNames != null ? styleNames.Length : 0];
+			for (int index = 0; index < names.Length; index++)
+			{
+				names[index] = new StaticString(styleNames[index]);
+			}
+			this.SetStyleNames(names);
+		}
+
 		public void SetStyleNames(params StaticString[] styleNames)
 		{
 			this.styleNames = styleNames;

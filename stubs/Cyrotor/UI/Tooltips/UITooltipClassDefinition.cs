@@ -35,6 +35,6 @@ namespace Cyrotor.UI.Tooltips
 
 	public class UITooltipBrickDefinition
 	{
-		public UITooltipBrick Prefab;
+		public Transform Prefab;
 	}
 }
