@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace Cyrotor.UI
 {
-	public class UIComponent : UIBehaviour
+	public class UIComponent : UIBehaviour, Cyrotor.UI.Animations.IUIAnimationTarget
 	{
 		public UIStamp Stamp;
 
@@ -126,6 +126,10 @@ namespace Cyrotor.UI
 		}
 
 		protected virtual void OnTransformGroupIndexGloballyChanged(int previousGroupIndex, int currentGroupIndex)
+		{
+		}
+
+		void Cyrotor.UI.Animations.IUIAnimationTarget.CreateAnimationItems(Cyrotor.UI.Animations.IUIAnimationItemsCollection animationItemsCollection)
 		{
 		}
 	}
