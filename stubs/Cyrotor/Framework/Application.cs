@@ -244,7 +244,7 @@ namespace Cyrotor.Framework
 			Application.Instance = this;
 		}
 
-		protected virtual void Start()
+		protected new virtual void Start()
 		{
 			UnityCoroutine.StartCoroutine(this, this.DoStart, this.Application_StartException);
 		}

@@ -10,6 +10,11 @@ namespace Cyrotor.Framework
 		{
 		}
 
+		protected virtual IEnumerator Start()
+		{
+			yield break;
+		}
+
 		protected virtual void OnDestroy()
 		{
 		}

@@ -139,7 +139,7 @@ namespace Cyrotor.Framework.Overlay
 			}
 		}
 
-		protected virtual IEnumerator Start()
+		protected override IEnumerator Start()
 		{
 			if (this.startVisible)
 			{

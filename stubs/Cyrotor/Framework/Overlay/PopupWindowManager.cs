@@ -107,7 +107,7 @@ namespace Cyrotor.Framework.Overlay
 			this.Refresh();
 		}
 
-		protected virtual void Start()
+		protected new virtual void Start()
 		{
 			this.Refresh();
 		}

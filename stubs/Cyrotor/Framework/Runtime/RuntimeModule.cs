@@ -28,6 +28,10 @@ namespace Cyrotor.Framework.Runtime
 		public string GUID;
 
 		public string Tags;
+
+		public Sprite LoadingScreenBackground;
+
+		public Cyrotor.Framework.Asset.AssetReference<Texture2D> UIThumbnail;
 	}
 
 	public class RuntimeModuleInfo

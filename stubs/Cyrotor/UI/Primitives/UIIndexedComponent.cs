@@ -19,6 +19,8 @@ namespace Cyrotor.UI
 
 		public IndexRange SortingRange { get; private set; }
 
+		public int SortingIndex { get; set; }
+
 		public virtual void BindRenderCommands(UIView view)
 		{
 		}
