@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace Cyrotor.UI
 {
-	public class UIBehaviour : MonoBehaviour
+	public class UIBehaviour : MonoBehaviour, IUIBehaviour
 	{
 		public bool Loaded { get; private set; }
 

@@ -7,7 +7,7 @@ namespace Cyrotor.UI
 	{
 		private static UIHierarchyManager instance;
 
-		private UIView mainFullscreenView;
+		private UIFullscreenView mainFullscreenView;
 
 		public static UIHierarchyManager Instance
 		{
@@ -27,13 +27,13 @@ namespace Cyrotor.UI
 
 		public string[] LayerNames { get; set; } = new string[0];
 
-		public UIView MainFullscreenView
+		public UIFullscreenView MainFullscreenView
 		{
 			get
 			{
 				if (this.mainFullscreenView == null)
 				{
-					this.mainFullscreenView = this.gameObject.AddComponent<UIView>();
+					this.mainFullscreenView = this.gameObject.AddComponent<UIFullscreenView>();
 				}
 
 				return this.mainFullscreenView;
