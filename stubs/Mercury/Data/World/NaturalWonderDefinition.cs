@@ -3,14 +3,20 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.World
 {
-	public class NaturalWonderDefinition : DatatableElement
+	public class NaturalWonderDefinition : OdinDatatableElement
 	{
+		[System.Flags]
+		public enum PositionDirection
+		{
+			None = 0,
+		}
+
 		public Cyrotor.StaticString AllowedBiomeName;
 		public dynamic BlockVision;
 		public dynamic Constrains;
 		public Cyrotor.Framework.DatatableElementReference[] EffectDescritorReferences;
 		public dynamic Oceanic;
 		public dynamic Positions;
-		public dynamic name;
+		public string name;
 	}
 }

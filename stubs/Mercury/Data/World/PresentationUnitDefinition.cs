@@ -3,8 +3,12 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.World
 {
-	public class PresentationUnitDefinition : DatatableElement
+	public class PresentationUnitDefinition : OdinDatatableElement
 	{
+		public struct FormationRestriction
+		{
+		}
+
 		public Cyrotor.Mercury.Data.PresentationUnitChoreographyType ChoreographyOverride;
 		public float CoordinationMasterValue;
 		public Cyrotor.Mercury.Data.World.CoordinationValues CoordinationValues;

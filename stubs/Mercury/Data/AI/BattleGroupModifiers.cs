@@ -1,7 +1,0 @@
-// Stand-in for the game's data BattleGroupModifiers.
-namespace Cyrotor.Mercury.Data.AI
-{
-	public class BattleGroupModifiers
-	{
-	}
-}
