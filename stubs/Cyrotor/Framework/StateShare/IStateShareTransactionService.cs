@@ -10,5 +10,9 @@ namespace Cyrotor.Framework.StateShare
 		byte[] GetStartupBuffer();
 
 		void InvalidateStartupBuffer();
+
+		System.Collections.Generic.IReadOnlyDictionary<string, object> MetadataStateAttributes { get; }
+
+		int GetPublisherBufferLength();
 	}
 }

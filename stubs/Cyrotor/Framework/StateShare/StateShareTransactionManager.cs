@@ -17,6 +17,13 @@ namespace Cyrotor.Framework.StateShare
 
 		public bool HasStartupGameStateSucceeded { get; private set; }
 
+		public System.Collections.Generic.IReadOnlyDictionary<string, object> MetadataStateAttributes { get; } = new System.Collections.Generic.Dictionary<string, object>();
+
+		public int GetPublisherBufferLength()
+		{
+			return 0;
+		}
+
 		public byte[] GetStartupBuffer()
 		{
 			return this.startupBuffer;

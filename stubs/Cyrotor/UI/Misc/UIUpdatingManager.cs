@@ -9,6 +9,8 @@ namespace Cyrotor.UI
 
 		public static event Action PreRender;
 
+		public bool enabled { get; set; } = true;
+
 		public static UIUpdatingManager Instance
 		{
 			get

@@ -59,6 +59,11 @@ namespace Cyrotor.UI.Windows
 			this.UnloadIfNecessary();
 		}
 
+		public virtual IEnumerator OnGameStarted(Cyrotor.Framework.Game.Game game)
+		{
+			yield break;
+		}
+
 		protected virtual IEnumerator PostLoad()
 		{
 			yield break;
