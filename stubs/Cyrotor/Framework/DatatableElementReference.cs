@@ -27,6 +27,11 @@ namespace Cyrotor.Framework
 			{
 				return this.DatatableElementName;
 			}
+
+			set
+			{
+				this.DatatableElementName = value;
+			}
 		}
 
 		public void InitializeStaticStrings()

@@ -18,6 +18,11 @@ namespace Cyrotor.Framework
 
 		public string LastErrorMessage { get; private set; }
 
+		public virtual bool SupportsEditAndContinue()
+		{
+			return false;
+		}
+
 		public virtual IEnumerator DoStart()
 		{
 			yield break;

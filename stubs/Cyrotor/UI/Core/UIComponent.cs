@@ -129,6 +129,10 @@ namespace Cyrotor.UI
 		{
 		}
 
+		protected virtual void OnReactivityChanged(ref Cyrotor.UI.Interactables.UIReactivityState reactivityState, bool instant)
+		{
+		}
+
 		void Cyrotor.UI.Animations.IUIAnimationTarget.CreateAnimationItems(Cyrotor.UI.Animations.IUIAnimationItemsCollection animationItemsCollection)
 		{
 		}

@@ -62,7 +62,7 @@ namespace Cyrotor.UI.Interactables
 			return false;
 		}
 
-		protected virtual void OnReactivityChanged(ref UIReactivityState reactivityState, bool instant)
+		protected override void OnReactivityChanged(ref UIReactivityState reactivityState, bool instant)
 		{
 		}
 	}

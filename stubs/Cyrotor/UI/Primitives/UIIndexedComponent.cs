@@ -25,7 +25,7 @@ namespace Cyrotor.UI
 		{
 		}
 
-		protected virtual void OnReactivityChanged(ref UIReactivityState reactivityState, bool instant)
+		protected override void OnReactivityChanged(ref UIReactivityState reactivityState, bool instant)
 		{
 		}
 
