@@ -443,7 +443,10 @@ namespace Cyrotor.UI
 		public IEnumerator DoInstantiateChild(Transform prefab, WeakReference<UITransform> child, string name = null)
 		{
 			Transform instance = this.InstantiateChild(prefab, name);
-			child?.SetTarget(instance != null ? instance.GetComponent<UITransform>() : null);
+			if (child != null)
+			{
+				child.Target = instance != null ? instance.GetComponent<UITransform>() : null;
+			}
 			yield break;
 		}
 
