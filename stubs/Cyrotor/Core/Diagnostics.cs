@@ -48,6 +48,11 @@ namespace Cyrotor
 			Diagnostics.Write(LogLevel.Warning, message?.ToString(), null);
 		}
 
+		public static void LogWarning(ulong channel, string format, params object[] args)
+		{
+			Diagnostics.Write(LogLevel.Warning, Diagnostics.Format(format, args), null);
+		}
+
 		public static void LogError(string format, params object[] args)
 		{
 			Diagnostics.Write(LogLevel.Error, Diagnostics.Format(format, args), null);
@@ -56,6 +61,11 @@ namespace Cyrotor
 		public static void LogError(object message)
 		{
 			Diagnostics.Write(LogLevel.Error, message?.ToString(), null);
+		}
+
+		public static void LogError(ulong channel, string format, params object[] args)
+		{
+			Diagnostics.Write(LogLevel.Error, Diagnostics.Format(format, args), null);
 		}
 
 		public static void LogException(Exception exception)
