@@ -1,0 +1,7 @@
+// Stand-in for the framework's provider of the options a constraint is checked against.
+namespace Cyrotor.Framework.Options
+{
+	public interface IOptionsProvider<T>
+	{
+	}
+}
