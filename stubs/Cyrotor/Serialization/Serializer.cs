@@ -6,6 +6,13 @@ namespace Cyrotor.Serialization
 {
 	public class Serializer : IDisposable
 	{
+		public Serializer(SerializationMode serializationMode = SerializationMode.Writing)
+		{
+			this.SerializationMode = serializationMode;
+		}
+
+		public SerializationMode SerializationMode { get; protected set; }
+
 		public virtual T SerializeElement<T>(string name, T value)
 		{
 			return value;
