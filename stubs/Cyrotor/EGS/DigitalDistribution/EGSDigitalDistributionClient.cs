@@ -37,14 +37,6 @@ namespace Cyrotor.EGS.DigitalDistribution
 			return false;
 		}
 
-		public void AddAccessibility(DownloadableContentIdentifier identifier, DownloadableContentAccessibility accessibility)
-		{
-		}
-
-		public void RemoveAccessibility(DownloadableContentIdentifier identifier, DownloadableContentAccessibility accessibility)
-		{
-		}
-
 		public void OpenPurchaseOverlay(DownloadableContentIdentifier identifier)
 		{
 		}

@@ -38,14 +38,6 @@ namespace Cyrotor.Steamworks.DigitalDistribution
 			return false;
 		}
 
-		public void AddAccessibility(DownloadableContentIdentifier identifier, DownloadableContentAccessibility accessibility)
-		{
-		}
-
-		public void RemoveAccessibility(DownloadableContentIdentifier identifier, DownloadableContentAccessibility accessibility)
-		{
-		}
-
 		public void OpenPurchaseOverlay(DownloadableContentIdentifier identifier)
 		{
 		}
