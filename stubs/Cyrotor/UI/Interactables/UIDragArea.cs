@@ -14,6 +14,8 @@ namespace Cyrotor.UI.Interactables
 
 		public bool Dragging { get; private set; }
 
+		public bool AutoMove { get; set; }
+
 		public void StartDrag(Vector2 position)
 		{
 			this.Dragging = true;
