@@ -51,6 +51,11 @@ namespace Cyrotor.Framework
 			return value;
 		}
 
+		public T GetValue(StaticString name, T defaultValue)
+		{
+			return this.TryGetValue(name, out T value) ? value : defaultValue;
+		}
+
 		public bool TryGetValue(StaticString name, out T value)
 		{
 			if (name == null)

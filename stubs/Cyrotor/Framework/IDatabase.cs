@@ -13,6 +13,8 @@ namespace Cyrotor.Framework
 
 		T GetValue(StaticString name);
 
+		T GetValue(StaticString name, T defaultValue);
+
 		bool TryGetValue(StaticString name, out T value);
 
 		T[] GetValues();
