@@ -3,18 +3,14 @@ using System.Collections;
 using Cyrotor.Framework;
 using Cyrotor.Framework.Session;
 using Cyrotor.Graphics;
-using Cyrotor.Mercury.LevelOfDetails;
 using Cyrotor.Mercury.Session;
 using Cyrotor.Mercury.Simulation;
-using Cyrotor.Mercury.Sound;
-using Cyrotor.Mercury.State;
 using Cyrotor.Mercury.Terrain;
 using Cyrotor.Mercury.UI;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI;
 using Cyrotor.UI.Themes;
 using UnityEngine;
-using Range = Cyrotor.Mercury.Data.Simulation.Range;
 
 namespace Cyrotor.Mercury.Game
 {

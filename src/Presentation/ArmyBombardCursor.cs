@@ -8,17 +8,16 @@ using Cyrotor.Mercury.Data;
 using Cyrotor.Mercury.Data.Audio;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Interop;
-using Cyrotor.Mercury.Message;
 using Cyrotor.Mercury.Sandbox;
 using Cyrotor.Mercury.Simulation;
-using Cyrotor.Mercury.Terrain.Debugging;
 using Cyrotor.Mercury.UI;
 using Cyrotor.Mercury.UI.Helpers;
-using static Cyrotor.Mercury.UI.Utils;
 using UnityEngine;
 
 namespace Cyrotor.Mercury.Presentation
 {
+	using static Cyrotor.Mercury.UI.Utils;
+
 	public class ArmyBombardCursor : BaseArmyDamageCursor, ICursorWithBombardPreview
 	{
 		public static ArmyActionFailureFlags ValidActionFailureFlags = ArmyActionFailureFlags.EmpireAtWar;

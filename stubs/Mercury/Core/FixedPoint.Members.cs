@@ -11,9 +11,14 @@ namespace Cyrotor
 			return default(string);
 		}
 
-		public object Format(int arg0, bool arg1)
+		public object Format(int arg0)
 		{
 			return default(object);
+		}
+
+		public string Format(int arg0, bool arg1)
+		{
+			return default(string);
 		}
 
 		public string Format(int arg0, bool arg1, bool arg2)
@@ -35,6 +40,5 @@ namespace Cyrotor
 		{
 			return default(float);
 		}
-
 	}
 }

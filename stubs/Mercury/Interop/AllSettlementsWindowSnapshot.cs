@@ -23,14 +23,13 @@ namespace Cyrotor.Mercury.Interop
 			public int NumberOfAttachableCities;
 
 			public int NumberOfAttachableOutposts;
-
 		}
 
 		public System.Action PresentationDataChanged;
 
 		public void Start(Cyrotor.StaticString arg0)
 		{
+			this.Start();
 		}
-
 	}
 }

@@ -4,11 +4,10 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class ForwardedResourcesAccessBreakdown
+	public partial class ForwardedResourcesAccessBreakdown : Request
 	{
 		public int EmpireIndex;
 
 		public object Output;
-
 	}
 }

@@ -98,7 +98,7 @@ namespace Cyrotor.Mercury.Interop
 			return default(int);
 		}
 
-			public object GlobalEraIndex;
+			public int GlobalEraIndex;
 
 			public int IndexOfEmpireWideConstructionAt(int arg0)
 		{
@@ -178,16 +178,18 @@ namespace Cyrotor.Mercury.Interop
 		}
 
 			public Cyrotor.Mercury.Interop.VisibilityInfo VisibilityInfo;
-
 		}
 
-		public static object CameraSequenceScope;
+		public enum CameraSequenceScope
+		{
+			None = 0,
+			IgnoreFogOfWar = 1,
+		}
 
 		public System.Action PresentationDataChanged;
 
 		public void SetFogOfWarEnabled(object arg0)
 		{
 		}
-
 	}
 }

@@ -27,11 +27,16 @@ namespace Cyrotor.Mercury.Interop
 			public int[] RankedMajorEmpirePatron;
 
 			public Cyrotor.Mercury.Interop.PatronageRelationWithMajor[] RelationWithMajors;
+		}
 
+		public void Start(int arg0, Cyrotor.Mercury.Interop.MinorPatronageSnapshot.ActivationFlags arg1)
+		{
+			this.Start();
 		}
 
 		public void Stop(object arg0)
 		{
+			this.Stop();
 		}
 
 

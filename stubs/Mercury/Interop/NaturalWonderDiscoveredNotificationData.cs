@@ -14,9 +14,8 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID NaturalWonderGUID;
 
-		public object NaturalWonderInfoIndex;
+		public int NaturalWonderInfoIndex;
 
 		public Cyrotor.FixedPoint ScienceGain;
-
 	}
 }

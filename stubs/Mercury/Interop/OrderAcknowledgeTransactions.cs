@@ -6,9 +6,8 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderAcknowledgeTransactions : Order
 	{
-		public object LastTransactionIndex;
+		public int LastTransactionIndex;
 
 		public int OtherEmpireIndex;
-
 	}
 }

@@ -10,9 +10,8 @@ namespace Cyrotor.Mercury.Interop
 
 		public int TargetEmpireIndex;
 
-		public object TargetTileIndex;
+		public int TargetTileIndex;
 
 		public Cyrotor.StaticString UnitDefinitionName;
-
 	}
 }

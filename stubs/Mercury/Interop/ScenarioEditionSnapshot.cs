@@ -16,15 +16,16 @@ namespace Cyrotor.Mercury.Interop
 		}
 
 			public Cyrotor.Mercury.Interop.SpawnPointInfo SpawnPointInfo;
-
 		}
 
 		public void Start(object arg0)
 		{
+			this.Start();
 		}
 
 		public void Stop(object arg0)
 		{
+			this.Stop();
 		}
 
 

@@ -8,6 +8,9 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data : Snapshot.Data
 		{
+			public Cyrotor.Mercury.Interop.ZoneOfControlTileInfo[] BattleMap;
+
+			public Cyrotor.Mercury.Interop.ZoneOfControlTileInfo[] WorldMap;
 		}
 	}
 }
