@@ -18,6 +18,11 @@ namespace Cyrotor.Framework
 
 		public string LastErrorMessage { get; private set; }
 
+		public virtual bool SupportsEditAndContinue()
+		{
+			return false;
+		}
+
 		public virtual IEnumerator DoStart()
 		{
 			yield break;
@@ -67,6 +72,11 @@ namespace Cyrotor.Framework
 		{
 			this.LastErrorCode = code;
 			this.LastErrorMessage = message;
+		}
+
+		protected void SetLastError(long code, string format, params object[] arguments)
+		{
+			this.SetLastError(code, string.Format(format, arguments));
 		}
 	}
 }
