@@ -62,7 +62,7 @@ namespace Cyrotor.Mercury.UI
         public void Refresh(int constructibleNumber)
         {
             // For example, 3 shows as "(3)".
-            this.constructibleFilterTypeTitleLabel.Text = "(" + Cyrotor.Mercury.UI.Helpers.FormatUtils.FormatAmount(constructibleNumber, false) + ")";
+            this.constructibleFilterTypeTitleLabel.Text = "(" + Utils.FormatUtils.FormatAmount(constructibleNumber, false) + ")";
             // Categories with no constructions cannot be clicked, but they stay visible.
             UITransform.InteractiveSelf = constructibleNumber > 0;
         }
