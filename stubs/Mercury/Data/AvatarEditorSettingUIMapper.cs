@@ -5,7 +5,6 @@ namespace Cyrotor.Mercury.Data
 {
 	public class AvatarEditorSettingUIMapper : Cyrotor.UI.UIMapper
 	{
-		public dynamic Title;
 
 		public bool TryGetImage(object arg0, out Cyrotor.UI.UITexture arg1)
 		{

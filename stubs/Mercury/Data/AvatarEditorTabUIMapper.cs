@@ -6,7 +6,5 @@ namespace Cyrotor.Mercury.Data
 	public class AvatarEditorTabUIMapper : Cyrotor.UI.UIMapper
 	{
 		public Cyrotor.Mercury.Data.AvatarEditorSettingCategory[] Categories;
-		public dynamic Description;
-		public string Title;
 	}
 }

@@ -48,7 +48,7 @@ namespace Cyrotor.Mercury.Fx
 		{
 			if (AssetReferenceRepository.instance == null)
 			{
-				AssetReferenceRepository.instance = new AssetReferenceRepository();
+				AssetReferenceRepository.instance = new Cyrotor.Mercury.Data.Presentation.AssetReferenceRepository();
 			}
 			return AssetReferenceRepository.instance;
 		}

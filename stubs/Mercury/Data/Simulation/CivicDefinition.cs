@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 		public Cyrotor.Framework.DatatableElementReference Category;
 		public Cyrotor.Mercury.Data.Simulation.CivicChoice[] Choices;
 		public dynamic CivicPrerequisite;
-		public dynamic DlcPrerequisite;
+		public Cyrotor.Mercury.Data.Simulation.Prerequisites.DownloadableContentPrerequisite DlcPrerequisite;
 		public bool IsInternational;
 		public bool IsObsolete;
 	}

@@ -7,7 +7,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 	{
 		public bool IsObsolete;
 
-		public dynamic DlcPrerequisite;
+		public Cyrotor.Mercury.Data.Simulation.Prerequisites.DownloadableContentPrerequisite DlcPrerequisite;
 		public dynamic FameRewardReference;
 	}
 }

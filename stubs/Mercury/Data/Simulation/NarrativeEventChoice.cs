@@ -4,7 +4,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 	public class NarrativeEventChoice
 	{
 		public string Description;
-		public dynamic NarrativeEventEffects;
+		public NarrativeEventEffect[] NarrativeEventEffects = new NarrativeEventEffect[0];
 		public string Title;
 	}
 }

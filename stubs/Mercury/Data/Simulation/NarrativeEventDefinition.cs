@@ -8,11 +8,11 @@ namespace Cyrotor.Mercury.Data.Simulation
 		public Cyrotor.Framework.DatatableElementReference Category;
 		public Cyrotor.Mercury.Data.Simulation.NarrativeEventChoice[] Choices;
 		public string Description;
-		public dynamic DlcPrerequisite;
+		public Cyrotor.Mercury.Data.Simulation.Prerequisites.DownloadableContentPrerequisite DlcPrerequisite;
 		public System.Collections.Generic.IEnumerable<Cyrotor.Framework.DatatableElementReference> EraDefinitions;
 		public Cyrotor.UI.UITexture Image;
 		public bool IsObsolete;
 		public string Title;
-		public dynamic Trigger;
+		public NarrativeEventTrigger Trigger = new NarrativeEventTrigger();
 	}
 }

@@ -5,7 +5,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class SettlementImprovementFamilyDefinition : OdinDatatableElement
 	{
-		public dynamic ConstructiblesByLevel;
+		public ConstructibleFamilyLevel<SettlementImprovementDefinition>[] ConstructiblesByLevel = new ConstructibleFamilyLevel<SettlementImprovementDefinition>[0];
 		public bool IsObsolete;
 		public int LevelCount;
 	}

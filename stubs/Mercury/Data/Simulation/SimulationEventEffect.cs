@@ -5,5 +5,6 @@ namespace Cyrotor.Mercury.Data.Simulation
 	{
 		public bool Hidden;
 		public string UIMapperOverride;
+		public string SimulationEffectDescriptionOverride;
 	}
 }

@@ -3,6 +3,6 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class SimulationEventEffect_UnlockConstructible : Cyrotor.Mercury.Data.Simulation.SimulationEventEffect
 	{
-		public dynamic ConstructibleReferences;
+		public Cyrotor.Framework.DatatableElementReference[] ConstructibleReferences = new Cyrotor.Framework.DatatableElementReference[0];
 	}
 }

@@ -11,7 +11,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 		}
 
 		public dynamic CostRpnReference;
-		public dynamic DlcPrerequisite;
+		public Cyrotor.Mercury.Data.Simulation.Prerequisites.DownloadableContentPrerequisite DlcPrerequisite;
 		public dynamic EraDefinition;
 		public Cyrotor.Framework.DatatableElementReference EraReference;
 		public bool IsExclusiveToEra;

@@ -7,7 +7,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 	{
 		public Cyrotor.Framework.DatatableElementReference[] CostModifierReferences;
 		public Cyrotor.Framework.DatatableElementReference[] DescriptorReferences;
-		public dynamic DlcPrerequisite;
+		public Cyrotor.Mercury.Data.Simulation.Prerequisites.DownloadableContentPrerequisite DlcPrerequisite;
 		public bool IsObsolete;
 		public Cyrotor.Framework.DatatableElementReference TierReference;
 	}

@@ -5,7 +5,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class UnitFamilyDefinition : OdinDatatableElement
 	{
-		public dynamic ConstructiblesByLevel;
+		public ConstructibleFamilyLevel<UnitDefinition>[] ConstructiblesByLevel = new ConstructibleFamilyLevel<UnitDefinition>[0];
 		public int LevelCount;
 		public Cyrotor.StaticString NextFamilyName;
 	}

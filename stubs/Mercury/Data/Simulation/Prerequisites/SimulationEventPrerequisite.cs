@@ -1,7 +1,7 @@
 // Stand-in for the game's data SimulationEventPrerequisite.
 namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
 {
-	public struct SimulationEventPrerequisite
+	public class SimulationEventPrerequisite
 	{
 	}
 }

@@ -1,0 +1,8 @@
+// Stand-in for the game's data NarrativeEventEffect.
+namespace Cyrotor.Mercury.Data.Simulation
+{
+	public class NarrativeEventEffect
+	{
+		public SimulationEventEffect SimulationEventEffect;
+	}
+}

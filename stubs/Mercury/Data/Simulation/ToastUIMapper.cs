@@ -1,0 +1,8 @@
+// Stand-in for the game's data ToastUIMapper.
+namespace Cyrotor.Mercury.Data.Simulation
+{
+	public class ToastUIMapper : Cyrotor.UI.UIMapper
+	{
+		public float DisplayTimeInSeconds;
+	}
+}
