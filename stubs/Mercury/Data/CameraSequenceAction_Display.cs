@@ -5,6 +5,8 @@ namespace Cyrotor.Mercury.Data
 	{
 		public struct DisplayPerType
 		{
+			public DisplayType Type;
+			public bool Display;
 		}
 
 		public enum DisplayType

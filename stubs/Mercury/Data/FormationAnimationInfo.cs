@@ -5,7 +5,7 @@ namespace Cyrotor.Mercury.Data
 	{
 		public static Cyrotor.Mercury.Data.FormationAnimationInfo Empty;
 		public Cyrotor.Mercury.Data.AnimationMetaState MetaState;
-		public dynamic SubState;
+		public Cyrotor.Mercury.Data.World.AnimationSubState SubState;
 
 		public int GetPriority()
 		{

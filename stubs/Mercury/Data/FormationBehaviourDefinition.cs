@@ -7,11 +7,15 @@ namespace Cyrotor.Mercury.Data
 	{
 		public struct DummyFormationAnimationInfo
 		{
+			public int Row;
+			public int Column;
+			public Cyrotor.Mercury.Data.AnimationMetaState MetaState;
+			public Cyrotor.Mercury.Data.World.AnimationSubState SubState;
 		}
 
 		public bool CombatFormationOnly;
 
-		public dynamic DummyAnimationInfos;
+		public DummyFormationAnimationInfo[] DummyAnimationInfos;
 		public bool HasPreparedBehaviour;
 		public bool IsUnbreakable;
 		public Cyrotor.Mercury.Data.FormationAnimationInfo[] LineAnimationInfos;

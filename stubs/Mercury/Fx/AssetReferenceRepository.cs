@@ -44,6 +44,8 @@ namespace Cyrotor.Mercury.Fx
 
 		public bool Loaded { get; private set; }
 
+		public bool AssetLoaded { get; private set; }
+
 		public static AssetReferenceRepository Instance()
 		{
 			if (AssetReferenceRepository.instance == null)
@@ -99,12 +101,19 @@ namespace Cyrotor.Mercury.Fx
 		public IEnumerator LoadAssets()
 		{
 			this.Loaded = true;
+			this.AssetLoaded = true;
 			yield break;
+		}
+
+		public void LoadIFN()
+		{
+			this.Loaded = true;
 		}
 
 		public void UnloadIFN()
 		{
 			this.Loaded = false;
+			this.AssetLoaded = false;
 		}
 	}
 }

@@ -4,6 +4,5 @@ namespace Cyrotor.Mercury.Data.AI
 	public enum Archetype
 	{
 		None = 0,
-		GetEnumUIMapper = 1,
 	}
 }

@@ -3,5 +3,6 @@ namespace Cyrotor.Mercury.Data.HelpLayer
 {
 	public class GameSpeedDefinition : Cyrotor.Mercury.Data.OdinDatatableElement
 	{
+		public float CalendarSpeedFactor = 1f;
 	}
 }

@@ -18,6 +18,7 @@ namespace Cyrotor.Mercury.Data.Presentation
 			SpawnPoint = 4,
 			RoundHouse = 5,
 			Jetty = 6,
+			PresentationDistrict = 7,
 		}
 
 		public enum IconTileFeedback

@@ -3,5 +3,6 @@ namespace Cyrotor.Mercury.Data.Scenario
 {
 	public class ScenarioUIMapper : Cyrotor.UI.UIMapper
 	{
+		public string HistoricalDescription;
 	}
 }

@@ -7,9 +7,11 @@ namespace Cyrotor.Mercury.Data.Simulation
 	{
 		public struct ArchetypeWeight
 		{
+			public Cyrotor.Mercury.Data.AI.Archetype Archetype;
+			public float Weight;
 		}
 
-		public dynamic Archetypes;
+		public ArchetypeWeight[] Archetypes;
 		public bool Hidden;
 		public bool IsObsolete;
 		public Cyrotor.Mercury.Data.Simulation.SimulationEventEffect[] SimulationEventEffects;

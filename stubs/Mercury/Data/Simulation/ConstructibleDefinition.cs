@@ -5,6 +5,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class ConstructibleDefinition : Cyrotor.Mercury.Data.OdinDatatableElement
 	{
+		public bool CanBeCanceled;
 		public Cyrotor.Mercury.Data.Simulation.ConstructibleCategory Category;
 		public Cyrotor.Mercury.Data.Simulation.ConstructibleType ConstructibleType;
 		public Cyrotor.Framework.DatatableElementReference ConstructibleVisualAffinity;
@@ -15,6 +16,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 		public Cyrotor.StaticString Family;
 		public bool IsObsolete;
 		public bool IsPositionable;
+		public Cyrotor.StaticString ParticipationDefinitionName;
 		public int Level;
 		public dynamic SettlementStabilityPrerequisite;
 		public string name;

@@ -5,6 +5,5 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class EmpireWideConstructionDefinition : ExtensionDistrictDefinition
 	{
-		public Cyrotor.StaticString ParticipationDefinitionName;
 	}
 }

@@ -10,6 +10,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 			public bool UseCustomDelta;
 
 			public int CustomDelta;
+			public Cyrotor.Framework.DatatableElementReference DeltaRpnDefinitionReference;
 		}
 
 		public dynamic BaseRpnDefinitionReference;

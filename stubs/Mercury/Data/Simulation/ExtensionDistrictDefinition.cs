@@ -5,6 +5,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class ExtensionDistrictDefinition : DistrictDefinition
 	{
+		public ExploitationRuleDefinition ExploitationRuleDefinition;
 		public bool ExtractResource;
 		public bool IsObsolete;
 		public bool IsWondrous;

@@ -5,10 +5,13 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class VideoSubtitleElement : OdinDatatableElement
 	{
-		public class Subtitle
+		public struct Subtitle
 		{
+			public float Start;
+			public float End;
+			public string Key;
 		}
 
-		public System.Array Subtitles;
+		public Subtitle[] Subtitles;
 	}
 }

@@ -7,6 +7,10 @@ namespace Cyrotor.Mercury.Data.UI
 		public enum Flags
 		{
 			None = 0,
+			CultureConversionButton = 1,
+			DetachTerritoryButton = 2,
+			Details = 4,
+			TerritoryName = 8,
 		}
 
 		public Cyrotor.Mercury.Data.UI.AdministrativeCenterPinsConfig.Flags ConfigFlags;

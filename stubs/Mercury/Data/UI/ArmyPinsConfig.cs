@@ -7,6 +7,10 @@ namespace Cyrotor.Mercury.Data.UI
 		public enum Flags
 		{
 			None = 0,
+			BottomGroup = 1,
+			CombatStrength = 2,
+			CutForest = 4,
+			ShowStrengthOrnament = 8,
 		}
 
 		public Cyrotor.Mercury.Data.UI.ArmyPinsConfig.Flags ConfigFlags;

@@ -7,6 +7,11 @@ namespace Cyrotor.Mercury.Data.UI
 		public enum Flags
 		{
 			None = 0,
+			AnimateCompagnonLabelShow = 1,
+			AnimateStrengthGaugeReduce = 2,
+			DrawBattleLine = 4,
+			Line = 8,
+			TellMeWhy = 16,
 		}
 
 		public Cyrotor.Mercury.Data.UI.BattlePinsConfig.Flags ConfigFlags;

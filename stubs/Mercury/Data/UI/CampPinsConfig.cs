@@ -7,6 +7,7 @@ namespace Cyrotor.Mercury.Data.UI
 		public enum Flags
 		{
 			None = 0,
+			Docket = 1,
 		}
 
 		public Cyrotor.Mercury.Data.UI.CampPinsConfig.Flags ConfigFlags;

@@ -7,6 +7,9 @@ namespace Cyrotor.Mercury.Data.UI
 		public enum Flags
 		{
 			None = 0,
+			ConstructionVisible = 1,
+			DetailVisible = 2,
+			ShowDetailCapsules = 4,
 		}
 
 		public Cyrotor.Mercury.Data.UI.CityPinsConfig.Flags ConfigFlags;

@@ -7,6 +7,8 @@ namespace Cyrotor.Mercury.Data.UI
 		public enum Flags
 		{
 			None = 0,
+			ShowDetailCapsules = 1,
+			ShowDocket = 2,
 		}
 
 		public Cyrotor.Mercury.Data.UI.MinorCityPinsConfig.Flags ConfigFlags;

@@ -7,6 +7,8 @@ namespace Cyrotor.Mercury.Data.UI
 		public enum Flags
 		{
 			None = 0,
+			ShowBottomGroup = 1,
+			ShowStrengthOrnament = 2,
 		}
 
 		public Cyrotor.Mercury.Data.UI.SquadronPinsConfig.Flags ConfigFlags;

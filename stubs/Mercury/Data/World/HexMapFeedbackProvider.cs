@@ -3,6 +3,10 @@ namespace Cyrotor.Mercury.Data.World
 {
 	public class HexMapFeedbackProvider : Cyrotor.Mercury.Terrain.IWorldMapFeedbackProvider, Cyrotor.Mercury.Terrain.IWorldMapRoadProvider
 	{
+		public void AddDataToMaterialPropertyBlock(UnityEngine.MaterialPropertyBlock materialPropertyBlock)
+		{
+		}
+
 		public void AddDataToComputeShaderMaterial(ref Cyrotor.Graphics.ComputeShaderMaterial arg0)
 		{
 		}

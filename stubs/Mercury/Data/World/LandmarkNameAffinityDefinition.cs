@@ -5,8 +5,10 @@ namespace Cyrotor.Mercury.Data.World
 	{
 		public class LandmarkLocalizedNameCollection
 		{
+			public Cyrotor.Framework.DatatableElementReference LandmarkReference;
+			public string[] LocalizedNames;
 		}
 
-		public dynamic LandmarkLocalizedNameCollections;
+		public LandmarkLocalizedNameCollection[] LandmarkLocalizedNameCollections;
 	}
 }

@@ -5,10 +5,18 @@ namespace Cyrotor.Mercury.Data.World
 	{
 		public struct RotationTransformInfo
 		{
+			public string BoneName;
+			public UnityEngine.Vector3 Position;
+			public UnityEngine.Vector3 EulerAngles;
+			public bool InverseDirection;
+			public UnityEngine.Vector2 ForbiddenZone;
 		}
 
 		public struct WheelInfo
 		{
+			public string BoneName;
+			public UnityEngine.Vector3 Position;
+			public float WheelTurnsPerUnit;
 		}
 
 		public float AudioCutOffDistance;

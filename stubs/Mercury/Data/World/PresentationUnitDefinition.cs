@@ -7,6 +7,9 @@ namespace Cyrotor.Mercury.Data.World
 	{
 		public struct FormationRestriction
 		{
+			public int Row;
+			public int Column;
+			public Cyrotor.Mercury.Data.World.FormationSlotRestriction Restriction;
 		}
 
 		public Cyrotor.Mercury.Data.PresentationUnitChoreographyType ChoreographyOverride;
@@ -18,7 +21,7 @@ namespace Cyrotor.Mercury.Data.World
 		public dynamic MountDefinitionsPerVisualAffinities;
 		public dynamic PawnDefinitionsPerVisualAffinities;
 		public Cyrotor.Framework.DatatableElementReference PresentationFormationDefinition;
-		public dynamic RestrictionPerSlot;
+		public FormationRestriction[] RestrictionPerSlot;
 		public Cyrotor.Wwise.Audio.AudioEventHandleReference StealthRevealAudioEvent;
 		public Cyrotor.Framework.DatatableElementReference UnitDefinitionReference;
 		public dynamic UnitSpecification;

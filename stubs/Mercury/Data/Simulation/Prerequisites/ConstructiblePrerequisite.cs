@@ -5,6 +5,8 @@ namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
 	{
 		public class ConstraintPrerequisite
 		{
+			public Cyrotor.StaticString Name;
+			public bool Inverted;
 		}
 
 		public enum TypeConstraint

@@ -4,5 +4,7 @@ namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
 	public class SimulationEventTrigger
 	{
 		public SimulationEventPrerequisite[] Prerequisites = new SimulationEventPrerequisite[0];
+		public Cyrotor.Mercury.Data.Simulation.SimulationEventVariable[] Variables;
+		public Cyrotor.Mercury.Data.Simulation.NarrativeEventConsequenceVariableDeclaration[] Signature;
 	}
 }
