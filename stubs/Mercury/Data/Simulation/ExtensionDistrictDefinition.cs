@@ -11,7 +11,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 		public bool IsWondrous;
 		public dynamic PointOfInterestPrerequisite;
 		public Cyrotor.StaticString ReplaceTerrainWith;
-		public dynamic UnitSpawnType;
+		public UnitSpawnType UnitSpawnType;
 		public Cyrotor.Mercury.Data.Simulation.TechnologyDefinition Unlocker;
 		public string name;
 	}

@@ -13,7 +13,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 		public int EraIndex;
 		public Cyrotor.Framework.DatatableElementReference EraReference;
 		public Cyrotor.Framework.DatatableElementReference FactionAffinityReference;
-		public System.Enum FactionType;
+		public FactionTypes FactionType;
 		public Cyrotor.Mercury.Data.Simulation.GameplayOrientation GameplayOrientation;
 		public dynamic HairColorReferences;
 		public dynamic HairColors;

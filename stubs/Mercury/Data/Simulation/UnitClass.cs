@@ -5,6 +5,6 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class UnitClass : OdinDatatableElement
 	{
-		public dynamic AllAbilityReferences;
+		public Cyrotor.Framework.DatatableElementReference[] AllAbilityReferences;
 	}
 }

@@ -13,7 +13,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 		public dynamic MovementSpeedMultiplierPerType;
 		public Cyrotor.Mercury.Data.World.PresentationUnitDefinition PresentationUnitDefinition;
 		public string SerializableFamily;
-		public dynamic SpawnType;
+		public UnitSpawnType SpawnType;
 		public dynamic TagAsAbilities;
 		public Cyrotor.Framework.DatatableElementReference UnitClass;
 		public Cyrotor.StaticString UnitClassName;

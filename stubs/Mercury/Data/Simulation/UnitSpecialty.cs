@@ -5,6 +5,6 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class UnitSpecialty : OdinDatatableElement
 	{
-		public dynamic AbilityReferences;
+		public Cyrotor.Framework.DatatableElementReference[] AbilityReferences;
 	}
 }
