@@ -5,7 +5,7 @@ namespace Cyrotor.Mercury.Data
 	{
 		public static dynamic InstanceGuid;
 
-		public void DisplayFeatureSelectionGUI(UnityEngine.Rect arg0, ref dynamic arg1)
+		public void DisplayFeatureSelectionGUI(UnityEngine.Rect arg0, ref Cyrotor.Mercury.Fx.RenderFeatureFlags arg1)
 		{
 		}
 

@@ -7,7 +7,7 @@ namespace Cyrotor.Mercury.Data.AI
 		public int InfluenceType;
 		public int InitiatorEmpireIndex;
 		public int InitiatorMoralDelta;
-		public dynamic LogEntryType;
+		public DiplomaticLogEntryType LogEntryType;
 		public Cyrotor.Mercury.Simulation.TreatyType SecondaryParameter;
 		public int TurnNumber;
 	}

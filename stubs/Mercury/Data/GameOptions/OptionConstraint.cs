@@ -12,7 +12,7 @@ namespace Cyrotor.Mercury.Data.GameOptions
 
 		public dynamic Conditions;
 		public dynamic Consequences;
-		public dynamic Operator;
+		public Operators Operator;
 
 		public static bool CheckCondition(object arg0, object arg1)
 		{

@@ -5,8 +5,8 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class SettlementStartingPackageDefinition : OdinDatatableElement
 	{
-		public dynamic Improvements;
-		public dynamic StartingIndustry;
-		public dynamic StartingPopulation;
+		public Cyrotor.Framework.DatatableElementReference[] Improvements;
+		public Cyrotor.FixedPoint StartingIndustry;
+		public Cyrotor.FixedPoint StartingPopulation;
 	}
 }

@@ -3,7 +3,12 @@ namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
 {
 	public class DistrictPrerequisite
 	{
-		public dynamic TagOperator;
-		public dynamic Tags;
+		public enum Operators
+		{
+			None = 0,
+		}
+
+		public Operators TagOperator;
+		public Cyrotor.StaticString[] Tags;
 	}
 }

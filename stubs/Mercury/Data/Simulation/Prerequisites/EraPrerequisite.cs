@@ -13,6 +13,6 @@ namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
 		}
 
 		public int EraIndex;
-		public dynamic Operator;
+		public Operators Operator;
 	}
 }
