@@ -18,9 +18,8 @@ namespace Cyrotor.Mercury
 		{
 		}
 
-		public void Sort(System.Func<Cyrotor.Mercury.Interop.EmpireIdeologyStatistics, Cyrotor.Mercury.Interop.EmpireIdeologyStatistics, int> arg0)
+		public void Sort(System.Func<Cyrotor.Mercury.Interop.UnitInfo, Cyrotor.Mercury.Interop.UnitInfo, int> arg0)
 		{
 		}
-
 	}
 }

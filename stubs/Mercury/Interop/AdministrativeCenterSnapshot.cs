@@ -12,6 +12,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public object Frame;
 
+			public object Roundhouses;
 		}
 	}
 }

@@ -6,13 +6,16 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct AnimalGroupInfo
 	{
+		public object Data;
+
+		public int Length;
+
 		public Cyrotor.Mercury.Interop.MinorFactionStatuses MinorFactionStatus;
 
 		public object RemainingLifeTimeInTurns;
 
-		public object TileIndex;
+		public int TileIndex;
 
 		public string UnitDefinitionName;
-
 	}
 }

@@ -6,11 +6,10 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class ArtificialWonderDestroyedNotificationData
 	{
-		public object ArtificialWonderIndex;
+		public int ArtificialWonderIndex;
 
 		public object DamageSource;
 
 		public int DestroyerEmpireIndex;
-
 	}
 }

@@ -8,9 +8,9 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data : Snapshot.Data
 		{
+			public int[] FailureFlagsByTerritory;
 		}
 
 		public static object Snapshot;
-
 	}
 }

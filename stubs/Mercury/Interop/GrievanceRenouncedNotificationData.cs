@@ -6,11 +6,10 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class GrievanceRenouncedNotificationData
 	{
-		public object GrievanceCount;
+		public int GrievanceCount;
 
 		public System.Enum GrievanceType;
 
 		public int OtherEmpireIndex;
-
 	}
 }

@@ -9,16 +9,15 @@ namespace Cyrotor.Mercury.Interop
 		public partial class Data : Snapshot.Data
 		{
 			public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGUID;
-
 		}
 
 		public void Start(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0, Cyrotor.Mercury.WorldPosition arg1)
 		{
+			this.Start();
 		}
 
 		public void UpdateStationPosition(Cyrotor.Mercury.WorldPosition arg0)
 		{
 		}
-
 	}
 }

@@ -54,5 +54,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.FixedPoint VeterancyLevel;
 
+		public Cyrotor.StaticString VisualAffinityName;
 	}
 }
