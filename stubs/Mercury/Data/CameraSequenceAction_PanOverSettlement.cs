@@ -4,7 +4,7 @@ namespace Cyrotor.Mercury.Data
 	public class CameraSequenceAction_PanOverSettlement : Cyrotor.Mercury.Data.CameraSequenceAction
 	{
 		public dynamic Duration;
-		public dynamic PanType;
+		public Cyrotor.Mercury.Data.CameraSequencePanType PanType;
 		public UnityEngine.Vector2 PosOnScreen;
 		public float RevealDistance;
 		public float TileAfter;

@@ -7,7 +7,7 @@ namespace Cyrotor.Mercury.Data.AI
 		public float Impact;
 		public bool IsSuperiorityModifier;
 		public Cyrotor.StaticString LogName;
-		public dynamic ModifierType;
+		public DiplomaticScoreModifierType ModifierType;
 		public int ScoreModifier;
 	}
 }
