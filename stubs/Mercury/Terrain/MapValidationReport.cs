@@ -17,6 +17,8 @@ namespace Cyrotor.Mercury.Terrain
 
 		public ReportLevel Level { get; private set; }
 
+		public string Message { get; set; }
+
 		public bool Fixed { get; set; }
 
 		public bool Focused { get; set; }
