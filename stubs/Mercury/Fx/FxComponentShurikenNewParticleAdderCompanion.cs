@@ -1,10 +1,21 @@
 // Stand-in for the effects system's component base that feeds particles to the particle adder.
 using Cyrotor.Graphics;
+using Cyrotor.Graphics.Fx;
 
 namespace Cyrotor.Mercury.Fx
 {
 	public abstract class FxComponentShurikenNewParticleAdderCompanion : LoadableBehaviour, IShurikenNewParticleAdderCompanion
 	{
+		private IFxManager fxManager;
+
+		protected IFxManager FxManager
+		{
+			get
+			{
+				return this.fxManager ?? (this.fxManager = RenderContextAccess.GetInstance<IFxManager>());
+			}
+		}
+
 		public abstract void AddParticle(FxComponentShurikenNewParticleAdder adder, float dt, int unityFrameCount, int unityQualityLevel);
 
 		protected virtual bool AutoRegisterOnLoad()
