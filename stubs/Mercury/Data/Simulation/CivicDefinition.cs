@@ -7,7 +7,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 	{
 		public Cyrotor.Framework.DatatableElementReference Category;
 		public Cyrotor.Mercury.Data.Simulation.CivicChoice[] Choices;
-		public dynamic CivicPrerequisite;
+		public Cyrotor.Mercury.Data.Tutorial.CivicPrerequisite CivicPrerequisite;
 		public Cyrotor.Mercury.Data.Simulation.Prerequisites.DownloadableContentPrerequisite DlcPrerequisite;
 		public bool IsInternational;
 		public bool IsObsolete;

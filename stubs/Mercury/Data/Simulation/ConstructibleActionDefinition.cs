@@ -3,6 +3,6 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class ConstructibleActionDefinition : Cyrotor.Mercury.Data.Simulation.ConstructibleDefinition
 	{
-		public dynamic ConstructibleActionType;
+		public ConstructibleActionTypes ConstructibleActionType;
 	}
 }

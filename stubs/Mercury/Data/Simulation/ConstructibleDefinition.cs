@@ -11,8 +11,8 @@ namespace Cyrotor.Mercury.Data.Simulation
 		public Cyrotor.Framework.DatatableElementReference ConstructibleVisualAffinity;
 		public dynamic DistrictCountPrerequisites;
 		public Cyrotor.Mercury.Data.Simulation.EraDefinition EraOfUnlock;
-		public dynamic EraPrerequisite;
-		public dynamic FactionPrerequisite;
+		public Cyrotor.Mercury.Data.Simulation.Prerequisites.EraPrerequisite EraPrerequisite;
+		public Cyrotor.Mercury.Data.Simulation.Prerequisites.FactionPrerequisite FactionPrerequisite;
 		public Cyrotor.StaticString Family;
 		public bool IsObsolete;
 		public bool IsPositionable;

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 	public class DistrictDefinition : ConstructibleDefinition
 	{
 		public Cyrotor.Mercury.Data.Simulation.ConstructibleCategory Category;
-		public dynamic ConstructibleType;
+		public Cyrotor.Mercury.Data.Simulation.ConstructibleType ConstructibleType;
 		public Cyrotor.Framework.DatatableElementReference[] OwnDescriptorReferences;
 		public string Prototype;
 	}

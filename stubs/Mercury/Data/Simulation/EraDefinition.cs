@@ -9,5 +9,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 		public dynamic EraStarsCountEvolutionRequirement;
 		public Cyrotor.Mercury.Data.Simulation.FactionTrait[] UpgradeTraits;
 		public string name;
+
+		public string XmlSerializableName => this.Name?.ToString();
 	}
 }

@@ -19,8 +19,8 @@ namespace Cyrotor.Mercury.Data.Simulation
 		public dynamic MaxFameReward;
 
 		public Cyrotor.Framework.IDatatableElement DeedDefinition;
-		public dynamic EraPrerequisite;
-		public dynamic GameplayOrientation;
+		public Cyrotor.Mercury.Data.Simulation.Prerequisites.EraPrerequisite EraPrerequisite;
+		public Cyrotor.Mercury.Data.Simulation.GameplayOrientation GameplayOrientation;
 		public dynamic GameplayOrientationFactor;
 	}
 }

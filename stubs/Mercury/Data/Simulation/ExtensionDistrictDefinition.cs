@@ -9,7 +9,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 		public bool ExtractResource;
 		public bool IsObsolete;
 		public bool IsWondrous;
-		public dynamic PointOfInterestPrerequisite;
+		public Cyrotor.Mercury.Data.Simulation.Prerequisites.PointOfInterestPrerequisite PointOfInterestPrerequisite;
 		public Cyrotor.StaticString ReplaceTerrainWith;
 		public UnitSpawnType UnitSpawnType;
 		public Cyrotor.Mercury.Data.Simulation.TechnologyDefinition Unlocker;

@@ -5,7 +5,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class ResourceDefinition : OdinDatatableElement
 	{
-		public dynamic EraDefinition;
+		public Cyrotor.Mercury.Data.Simulation.EraDefinition EraDefinition;
 		public Cyrotor.Mercury.Data.Simulation.ResourceType ResourceType;
 
 		public int EraOfApparition;

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 	public class StatusCategory : OdinDatatableElement
 	{
 		public dynamic CityBaseLayerAudioEvent;
-		public int CityMutedAudioLayers;
+		public StatusAudioLayers CityMutedAudioLayers;
 		public bool Hidden;
 	}
 }

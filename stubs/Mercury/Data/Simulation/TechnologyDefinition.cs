@@ -12,7 +12,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 
 		public dynamic CostRpnReference;
 		public Cyrotor.Mercury.Data.Simulation.Prerequisites.DownloadableContentPrerequisite DlcPrerequisite;
-		public dynamic EraDefinition;
+		public Cyrotor.Mercury.Data.Simulation.EraDefinition EraDefinition;
 		public Cyrotor.Framework.DatatableElementReference EraReference;
 		public bool IsExclusiveToEra;
 		public Cyrotor.Mercury.Data.Simulation.SimulationEventEffect[] SimulationEventEffects;

@@ -5,6 +5,8 @@ namespace Cyrotor.Mercury.Data.Tutorial
 	{
 		public Cyrotor.Framework.DatatableElementReference ForbiddenCivicReference;
 		public Cyrotor.Framework.DatatableElementReference NecessaryCivicReference;
+		public Cyrotor.StaticString[] ValidForbiddenChoiceNames;
+		public Cyrotor.StaticString[] ValidNecessaryChoiceNames;
 
 		public void InitializeStaticStrings()
 		{

@@ -24,7 +24,7 @@ namespace Cyrotor.Mercury.Data.World
 		public FormationRestriction[] RestrictionPerSlot;
 		public Cyrotor.Wwise.Audio.AudioEventHandleReference StealthRevealAudioEvent;
 		public Cyrotor.Framework.DatatableElementReference UnitDefinitionReference;
-		public dynamic UnitSpecification;
+		public Cyrotor.Mercury.Data.World.UnitSpecification UnitSpecification;
 		public Cyrotor.Mercury.Data.Audio.UnitVoiceProvider UnitVoiceProvider;
 	}
 }

@@ -12,6 +12,7 @@ namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
 			Greater = 4,
 		}
 
+		public Cyrotor.Framework.DatatableElementReference EraReference;
 		public int EraIndex;
 		public Operators Operator;
 	}

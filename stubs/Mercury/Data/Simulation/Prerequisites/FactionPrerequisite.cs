@@ -8,5 +8,8 @@ namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
 			None = 0,
 			Exclusion = 1,
 		}
+
+		public Cyrotor.StaticString[] FactionNames = new Cyrotor.StaticString[0];
+		public Operators Operator;
 	}
 }

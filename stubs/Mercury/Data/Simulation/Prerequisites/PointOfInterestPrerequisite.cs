@@ -11,5 +11,8 @@ namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
 			RequireAllLuxuries = 3,
 			OneOf = 4,
 		}
+
+		public POIConstraint Constraint;
+		public Cyrotor.StaticString[] PointOfInterestNames;
 	}
 }
