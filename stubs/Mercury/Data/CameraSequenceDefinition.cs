@@ -7,8 +7,8 @@ namespace Cyrotor.Mercury.Data
 	{
 		public dynamic Actions;
 		public Cyrotor.Mercury.Data.CameraSequenceScopeType Scope;
-		public dynamic SequenceEndAudioEvent;
-		public dynamic SequenceStartAudioEvent;
+		public Cyrotor.Wwise.Audio.AudioEventHandleReference SequenceEndAudioEvent;
+		public Cyrotor.Wwise.Audio.AudioEventHandleReference SequenceStartAudioEvent;
 		public bool Skippable;
 	}
 }

@@ -5,6 +5,6 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class SimpleNarratorMapDefinition : OdinDatatableElement
 	{
-		public dynamic AudioEventHandleReference;
+		public Cyrotor.Wwise.Audio.AudioEventHandleReference AudioEventHandleReference;
 	}
 }

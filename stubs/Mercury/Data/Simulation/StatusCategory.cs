@@ -5,7 +5,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class StatusCategory : OdinDatatableElement
 	{
-		public dynamic CityBaseLayerAudioEvent;
+		public Cyrotor.Wwise.Audio.AudioEventHandleReference CityBaseLayerAudioEvent;
 		public StatusAudioLayers CityMutedAudioLayers;
 		public bool Hidden;
 	}

@@ -22,7 +22,7 @@ namespace Cyrotor.Mercury.Data.World
 		public float AudioCutOffDistance;
 		public string AudioEntityName;
 		public UnityEngine.Vector3 Center;
-		public dynamic IdleAudioEvent;
+		public Cyrotor.Wwise.Audio.AudioEventHandleReference IdleAudioEvent;
 		public Cyrotor.Mercury.Data.World.PresentationPawnDescription.RotationTransformInfo[] RotationTransformInfos;
 		public UnityEngine.Vector3 SphereColliderCenter;
 		public float SphereColliderRadius;
