@@ -3,7 +3,7 @@ namespace Cyrotor.Mercury.Data
 {
 	public class RenderFeaturesMetadata
 	{
-		public static dynamic InstanceGuid;
+		public static Cyrotor.Framework.Guid InstanceGuid;
 
 		public void DisplayFeatureSelectionGUI(UnityEngine.Rect arg0, ref Cyrotor.Mercury.Fx.RenderFeatureFlags arg1)
 		{

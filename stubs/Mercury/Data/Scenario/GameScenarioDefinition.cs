@@ -21,7 +21,7 @@ namespace Cyrotor.Mercury.Data.Scenario
 		public dynamic CultureSettings;
 		public dynamic CuriositySettings;
 		public dynamic DiplomacySettings;
-		public dynamic EditionOrdersGuid;
+		public Cyrotor.Framework.Guid EditionOrdersGuid;
 		public dynamic EndConditions;
 		public dynamic EraSettings;
 		public dynamic EraStarSettings;
@@ -36,7 +36,7 @@ namespace Cyrotor.Mercury.Data.Scenario
 		public string SaveFolderPath;
 		public dynamic StartingTurn;
 		public dynamic TechnologySettings;
-		public dynamic TerrainGuid;
+		public Cyrotor.Framework.Guid TerrainGuid;
 		public dynamic TutorialSettings;
 		public dynamic WorldDeedSettings;
 		public bool WorldWrap;

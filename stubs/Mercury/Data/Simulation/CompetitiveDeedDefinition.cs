@@ -8,6 +8,6 @@ namespace Cyrotor.Mercury.Data.Simulation
 		public bool IsObsolete;
 
 		public Cyrotor.Mercury.Data.Simulation.Prerequisites.DownloadableContentPrerequisite DlcPrerequisite;
-		public dynamic FameRewardReference;
+		public FameRewardReference FameRewardReference;
 	}
 }

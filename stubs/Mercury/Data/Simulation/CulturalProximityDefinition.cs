@@ -7,6 +7,6 @@ namespace Cyrotor.Mercury.Data.Simulation
 	{
 		public float RangeMax;
 		public float RangeMin;
-		public dynamic TerritoryDescriptorReferences;
+		public Cyrotor.Framework.DatatableElementReference[] TerritoryDescriptorReferences;
 	}
 }

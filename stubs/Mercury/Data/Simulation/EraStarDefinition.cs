@@ -13,10 +13,10 @@ namespace Cyrotor.Mercury.Data.Simulation
 			public Cyrotor.Framework.DatatableElementReference DeltaRpnDefinitionReference;
 		}
 
-		public dynamic BaseRpnDefinitionReference;
+		public Cyrotor.Framework.DatatableElementReference BaseRpnDefinitionReference;
 		public bool IsObsolete;
 		public Level[] Levels;
-		public dynamic MaxFameReward;
+		public FameRewardReference MaxFameReward;
 
 		public Cyrotor.Framework.IDatatableElement DeedDefinition;
 		public Cyrotor.Mercury.Data.Simulation.Prerequisites.EraPrerequisite EraPrerequisite;

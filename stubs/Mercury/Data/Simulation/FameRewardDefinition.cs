@@ -3,5 +3,6 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class FameRewardDefinition : Cyrotor.Mercury.Data.OdinDatatableElement
 	{
+		public int Gain;
 	}
 }

@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 			None = 0,
 		}
 
-		public dynamic CostRpnReference;
+		public Cyrotor.Framework.DatatableElementReference CostRpnReference;
 		public Cyrotor.Mercury.Data.Simulation.Prerequisites.DownloadableContentPrerequisite DlcPrerequisite;
 		public Cyrotor.Mercury.Data.Simulation.EraDefinition EraDefinition;
 		public Cyrotor.Framework.DatatableElementReference EraReference;

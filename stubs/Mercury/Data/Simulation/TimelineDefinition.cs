@@ -3,6 +3,6 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class TimelineDefinition : Cyrotor.Mercury.Data.OdinDatatableElement
 	{
-		public dynamic EraReferences;
+		public Cyrotor.Framework.DatatableElementReference[] EraReferences;
 	}
 }

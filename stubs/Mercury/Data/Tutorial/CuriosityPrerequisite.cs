@@ -10,6 +10,6 @@ namespace Cyrotor.Mercury.Data.Tutorial
 		}
 
 		public dynamic Constraint;
-		public dynamic CuriosityNames;
+		public Cyrotor.StaticString[] CuriosityNames;
 	}
 }

@@ -12,6 +12,6 @@ namespace Cyrotor.Mercury.Data.Tutorial
 		}
 
 		public dynamic Constraint;
-		public dynamic StatusNames;
+		public Cyrotor.StaticString[] StatusNames;
 	}
 }

@@ -5,7 +5,7 @@ namespace Cyrotor.Mercury.Data.World
 {
 	public class ResourceDepositDefinition : Cyrotor.Mercury.Data.World.PointOfInterestDefinition
 	{
-		public dynamic ExploitationDescriptorReferences;
+		public Cyrotor.Framework.DatatableElementReference[] ExploitationDescriptorReferences;
 		public Cyrotor.Mercury.Data.Simulation.ResourceDefinition ResourceDefinition;
 	}
 }
