@@ -4,7 +4,7 @@ namespace Cyrotor.Mercury.Data.AI
 	public struct DiplomaticLogEntry
 	{
 		public Cyrotor.Mercury.Data.Simulation.DiplomaticAction DiplomaticParameter;
-		public int InfluenceType;
+		public DiplomaticMoralInfluenceType InfluenceType;
 		public int InitiatorEmpireIndex;
 		public int InitiatorMoralDelta;
 		public DiplomaticLogEntryType LogEntryType;

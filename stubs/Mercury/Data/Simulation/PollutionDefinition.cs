@@ -6,5 +6,6 @@ namespace Cyrotor.Mercury.Data.Simulation
 	public class PollutionDefinition : OdinDatatableElement
 	{
 		public dynamic AtmospherePollution;
+		public Cyrotor.FixedPoint[] TerritoryPollutionLevelThresholds;
 	}
 }

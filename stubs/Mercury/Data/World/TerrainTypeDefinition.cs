@@ -3,6 +3,12 @@ namespace Cyrotor.Mercury.Data.World
 {
 	public class TerrainTypeDefinition : Cyrotor.Mercury.Data.OdinDatatableElement
 	{
-		public dynamic name;
+		public bool Water;
+		public string name;
+
+		public bool IsWater()
+		{
+			return this.Water;
+		}
 	}
 }
