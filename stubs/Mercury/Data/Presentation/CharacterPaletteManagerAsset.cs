@@ -1,25 +1,39 @@
-// Stand-in for the game's data CharacterPaletteManagerAsset.
+// Stand-in for the game's data CharacterPaletteManagerAsset: the palettes loaded for characters (no texture is built).
+using System.Collections.Generic;
+
 namespace Cyrotor.Mercury.Data.Presentation
 {
 	public class CharacterPaletteManagerAsset : UnityEngine.ScriptableObject
 	{
+		public static CharacterPaletteManagerAsset Instance;
+
 		public bool Loaded;
-		public static Cyrotor.Mercury.Data.Presentation.CharacterPaletteManagerAsset Instance;
+
+		private readonly List<ICharacterPalette> loadedPalettes = new List<ICharacterPalette>();
+
+		public IReadOnlyList<ICharacterPalette> LoadedPalettes => this.loadedPalettes;
 
 		public void LoadIFN()
 		{
+			this.Loaded = true;
 		}
 
-		public void RefreshIFN(bool arg0)
+		public void RefreshIFN(bool force)
 		{
 		}
 
 		public void UnloadIFN()
 		{
+			this.loadedPalettes.Clear();
+			this.Loaded = false;
 		}
 
-		public void LoadPaletteIFN(Cyrotor.Mercury.Data.World.PresentationPawnAbstractDefinition arg0)
+		public void LoadPaletteIFN(ICharacterPalette characterPalette)
 		{
+			if (characterPalette != null && !this.loadedPalettes.Contains(characterPalette))
+			{
+				this.loadedPalettes.Add(characterPalette);
+			}
 		}
 	}
 }
