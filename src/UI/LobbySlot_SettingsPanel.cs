@@ -1,12 +1,10 @@
 using Cyrotor.Framework.Localization;
-using Cyrotor.Framework.Networking.Steam;
 using Cyrotor.Graphics.Audio;
 using Cyrotor.Mercury.Avatar;
 using Cyrotor.Mercury.Data;
 using Cyrotor.Mercury.Data.Audio;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.DigitalDistribution;
-using Cyrotor.Mercury.Event;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Persona;
 using Cyrotor.Mercury.Presentation;
@@ -21,13 +19,13 @@ using Cyrotor.UI.Layouts;
 using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Texts;
 using Cyrotor.UI.Windows;
-using Cyrotor.Utilities.ExtensionMethods.String;
 using Cyrotor.Wwise.MercuryEvent;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using UnityEngine;
+using AvatarSummary = Cyrotor.Mercury.Avatar.AvatarSummary;
 
 namespace Cyrotor.Mercury.UI
 {

@@ -1,4 +1,3 @@
-using Cyrotor.Mercury.Entities;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Sandbox;
 using Cyrotor.Mercury.Simulation;
@@ -66,7 +65,7 @@ namespace Cyrotor.Mercury.UI
 
             var tileIndex = Snapshots.TerritoryGraphSnapshot.PresentationData.GetTerritoryCenterTileIndex(territoryIndex);
 
-            return PositioningUtils.IsPinInsideScreen(PositioningUtils.ComputeScreenPosition(tileIndex, CameraGraphicService.Camera), ReligionInfluenceStrengthPinsSubset.PinWidthHeight);
+            return PositioningUtils.IsPinInsideScreen(PositioningUtils.ComputeScreenPosition(tileIndex, CameraGraphicService.Camera), this.PinWidthHeight);
         }
 
         protected override void RefreshPinPosition(Pin<BaseBeliefSnapshotData.InfluenceStrength> pin, int territoryIndex)

@@ -6,6 +6,7 @@ using Cyrotor.Mercury.UI.Tooltips;
 using Cyrotor;
 using Cyrotor.UI;
 using ListOfEntityStatusSummaryValues = Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Interop.EntityStatusSummary.StatusCategoryInfo>;
+using Cyrotor.UI;
 
 namespace Cyrotor.Mercury.UI
 {

@@ -19,11 +19,13 @@ namespace Cyrotor.UI
 
 		public IndexRange SortingRange { get; private set; }
 
+		public int SortingIndex { get; set; }
+
 		public virtual void BindRenderCommands(UIView view)
 		{
 		}
 
-		protected virtual void OnReactivityChanged(ref UIReactivityState reactivityState, bool instant)
+		protected override void OnReactivityChanged(ref UIReactivityState reactivityState, bool instant)
 		{
 		}
 
