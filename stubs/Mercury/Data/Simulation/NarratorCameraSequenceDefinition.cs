@@ -3,7 +3,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class NarratorCameraSequenceDefinition : Cyrotor.Mercury.Data.OdinDatatableElement
 	{
-		public dynamic Entries;
+		public NarratorEntry[] Entries = new NarratorEntry[0];
 		public int NarratorCameraSequenceEntryType;
 	}
 }

@@ -5,7 +5,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class NarratorNotificationDefinition : OdinDatatableElement
 	{
-		public dynamic Entries;
+		public NarratorEntry[] Entries = new NarratorEntry[0];
 		public int NarratorEntryType;
 	}
 }
