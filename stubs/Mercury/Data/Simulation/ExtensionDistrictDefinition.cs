@@ -5,12 +5,13 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class ExtensionDistrictDefinition : DistrictDefinition
 	{
+		public ExploitationRuleDefinition ExploitationRuleDefinition;
 		public bool ExtractResource;
 		public bool IsObsolete;
 		public bool IsWondrous;
-		public dynamic PointOfInterestPrerequisite;
+		public Cyrotor.Mercury.Data.Simulation.Prerequisites.PointOfInterestPrerequisite PointOfInterestPrerequisite;
 		public Cyrotor.StaticString ReplaceTerrainWith;
-		public dynamic UnitSpawnType;
+		public UnitSpawnType UnitSpawnType;
 		public Cyrotor.Mercury.Data.Simulation.TechnologyDefinition Unlocker;
 		public string name;
 	}

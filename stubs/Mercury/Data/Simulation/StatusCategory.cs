@@ -5,8 +5,8 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class StatusCategory : OdinDatatableElement
 	{
-		public dynamic CityBaseLayerAudioEvent;
-		public int CityMutedAudioLayers;
+		public Cyrotor.Wwise.Audio.AudioEventHandleReference CityBaseLayerAudioEvent;
+		public StatusAudioLayers CityMutedAudioLayers;
 		public bool Hidden;
 	}
 }
