@@ -260,7 +260,7 @@ namespace Cyrotor.Mercury
 				Snapshots.SandboxSnapshot.PresentationDataChanged -= SandboxSnapshot_PresentationDataChanged;
 			}
 			isRegisteredToSandboxSandboxSnapshot = false;
-			sessionSlots.Hide(immediate: false);
+			sessionSlots.Hide(false);
 			sessionSlots.Unbind();
 			Session = null;
 			gameOptionService = null;

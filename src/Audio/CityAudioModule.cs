@@ -15,7 +15,6 @@ using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Simulation;
-using Cyrotor.Mercury.Sound;
 using Cyrotor.Mercury.Terrain;
 using Cyrotor.Mercury.UI;
 using Cyrotor.Mercury.WorldGenerator;

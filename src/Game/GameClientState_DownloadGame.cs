@@ -115,7 +115,7 @@ namespace Cyrotor.Mercury.Game
                 while (true)
                 {
                     Message receivedMessage = null;
-                    if (this.messageReceiver.TryReceiveMessage(ref receivedMessage) == true)
+                    if (this.messageReceiver.TryReceiveMessage(out receivedMessage) == true)
                     {
                         switch (receivedMessage)
                         {

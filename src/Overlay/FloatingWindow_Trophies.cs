@@ -86,7 +86,7 @@ public class FloatingWindow_Trophies : FloatingWindow, IPopupWindowWithAdjustabl
             this.trophyService = Services.GetService<ITrophyService>();
             this.runtimeService = Services.GetService<IRuntimeService>();
             this.playerProfileService = Services.GetService<IPlayerProfileService>();
-            this.trophies = Databases.GetDatabase<TrophyDefinition>(throwOnError: false).GetValues();
+            this.trophies = Databases.GetDatabase<TrophyDefinition>(false).GetValues();
         }
     }
 

@@ -1,7 +1,6 @@
 using System;
 using Cyrotor;
 using Cyrotor.Graphics.Context.Thread.Main;
-using Cyrotor.Mercury.Data.Game;
 using Cyrotor.Mercury.Data.Presentation;
 using Cyrotor.Mercury.Fx.HgFx;
 using Cyrotor.Mercury.Interop;

@@ -16,7 +16,6 @@ using Cyrotor.Mercury.Terrain;
 using Cyrotor.Mercury.UI;
 using Cyrotor.Wwise.Audio;
 using UnityEngine;
-using PathFinding = Cyrotor.Mercury.PathFinding;
 
 namespace Cyrotor.Mercury.Presentation
 {

@@ -14,7 +14,6 @@ using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.Terrain;
 using Cyrotor.Wwise.Audio;
 using UnityEngine;
-using PathFinding = Cyrotor.Mercury.PathFinding;
 
 namespace Cyrotor.Mercury.Presentation
 {

@@ -21,7 +21,7 @@ namespace Cyrotor.Mercury.Presentation
         {
             if (loadedCharacterPaletteManagerAsset)
             {
-                loadedCharacterPaletteManagerAsset.RefreshIFN(force: false);
+                loadedCharacterPaletteManagerAsset.RefreshIFN(false);
             }
         }
 

@@ -249,7 +249,7 @@ namespace Cyrotor.Mercury.Presentation
             int workingTileIndexCount = 0;
             // Fills the shared working buffer; the count says how many entries are valid, not its
             // length.
-            CircleTileIndexArea.FillWorldPositions(centerTileIndex, this.Radius, ref this.workingTileIndexes, out workingTileIndexCount);
+            CircleTileIndexArea.FillWorldPositions(centerTileIndex, this.Radius, ref this.workingTileIndexes, ref workingTileIndexCount);
 
             for (int i = 0; i < workingTileIndexCount; ++i)
             {
@@ -272,7 +272,7 @@ namespace Cyrotor.Mercury.Presentation
             if (centerTileIndex > 0)
             {
                 int workingTileIndexCount = 0;
-                CircleTileIndexArea.FillWorldPositions(centerTileIndex, this.Radius, ref this.workingTileIndexes, out workingTileIndexCount);
+                CircleTileIndexArea.FillWorldPositions(centerTileIndex, this.Radius, ref this.workingTileIndexes, ref workingTileIndexCount);
 
                 for (int i = 0; i < workingTileIndexCount; ++i)
                 {

@@ -310,7 +310,8 @@ namespace Cyrotor.Mercury.Presentation
 
         private void TryGetActionAndReport(string key, out ActionID actionID)
         {
-            if (!this.actionMappingService.TryGetAction(new StaticString(key), out actionID))
+            actionID = default(ActionID);
+            if (!this.actionMappingService.TryGetAction(new StaticString(key), ref actionID))
             {
                 Diagnostics.LogError("In " + this.name + ", unable to find ActionId " + key);
             }

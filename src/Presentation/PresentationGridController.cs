@@ -9,7 +9,7 @@ namespace Cyrotor.Mercury.Presentation
 	public class PresentationGridController : PresentationController
 	{
 		[SerializeField]
-		[RenderContext.RenderContext]
+		[Cyrotor.Graphics.RenderContext.RenderContext]
 		private int renderContext;
 
 		private bool gridDisplayed;

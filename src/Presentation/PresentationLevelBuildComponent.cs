@@ -7,7 +7,6 @@ using Cyrotor.Mercury.Data.Presentation;
 using Cyrotor.Mercury.Fx;
 using Cyrotor.Mercury.Fx.GPUType;
 using Cyrotor.Mercury.Fx.HgFx;
-using Cyrotor.Mercury.Fx.HgFx.GPUType;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Terrain;
 

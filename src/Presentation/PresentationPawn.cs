@@ -3158,7 +3158,7 @@ namespace Cyrotor.Mercury.Presentation
 				}
 				if (worldPosition.IsWorldPositionValid())
 				{
-					vector3 = projectile.HitPoint(projectileSpread) + worldPosition.ToVector3(unityWorldCoordinate: true);
+					vector3 = projectile.HitPoint(projectileSpread) + worldPosition.ToVector3(true);
 				}
 				else
 				{

@@ -17,7 +17,6 @@ using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.Terrain;
 using Cyrotor.Mercury.Terrain.Extensions;
 using Cyrotor.Mercury.Terrain.GPUType;
-using Cyrotor.Mercury.Terrain.Providers;
 
 using System;
 using System.Runtime.CompilerServices;

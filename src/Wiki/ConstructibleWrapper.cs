@@ -5,7 +5,6 @@ using Cyrotor.Framework;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Data.Simulation.Prerequisites;
 using Cyrotor.Mercury.Data.World;
-using Cyrotor.Mercury.Effects;
 using Cyrotor.Mercury.EffectMapper;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Simulation;
