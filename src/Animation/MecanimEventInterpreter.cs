@@ -14,6 +14,7 @@ using Cyrotor.Wwise.Audio;
 using Cyrotor.Wwise.Components;
 using UnityEngine;
 using UnityEngine.Events;
+using GPUType = Cyrotor.Mercury.Fx.GPUType;
 
 namespace Cyrotor.Mercury.Animation
 {

@@ -110,7 +110,7 @@ namespace Cyrotor.Mercury.Presentation
 						}
 					}
 					// Health cheats are skipped while god mode is on.
-					if (!Cyrotor.Mercury.Sandbox.GodMode.Enabled)
+					if (!GodMode.Enabled)
 					{
 						// Alpha keys 0 to 9 set health to i/10, so key 0 sets 0.0, key 5 sets 0.5
 						// and key 9 sets 0.9; no key reaches full health.
@@ -791,7 +791,7 @@ namespace Cyrotor.Mercury.Presentation
 		/// In forced mode the left click validates and any other button leaves the mode; otherwise
 		/// the right click validates and the left click goes to the base cursor.
 		/// </summary>
-		public override void OnClick(Mercury.MouseButton mouseButton)
+		public override void OnClick(MouseButton mouseButton)
 		{
 			if (forcedBattleUnitActionMode)
 			{
@@ -827,7 +827,7 @@ namespace Cyrotor.Mercury.Presentation
 		/// Holding right outside forced mode lets pointer moves record the tile the attack should
 		/// come from.
 		/// </summary>
-		public override void OnDown(Mercury.MouseButton mouseButton)
+		public override void OnDown(MouseButton mouseButton)
 		{
 			base.OnDown(mouseButton);
 			if (forcedBattleUnitActionFlags == BattleUnitActionFlags.None && mouseButton == MouseButton.Right)
@@ -836,7 +836,7 @@ namespace Cyrotor.Mercury.Presentation
 			}
 		}
 
-		public override void OnUp(Mercury.MouseButton mouseButton)
+		public override void OnUp(MouseButton mouseButton)
 		{
 			base.OnUp(mouseButton);
 			if (mouseButton == MouseButton.Right)

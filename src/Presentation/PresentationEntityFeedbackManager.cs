@@ -1,3 +1,4 @@
+using Cyrotor.Graphics;
 using Cyrotor.Graphics.Tools;
 
 using Cyrotor.Mercury.Fx;

@@ -143,7 +143,7 @@ namespace Cyrotor.Mercury.Presentation
     public bool IsLoaded;
     public bool IsInBattle;
     public Cyrotor.Mercury.WorldPosition PositionToFace;
-    public Cyrotor.Mercury.IWorldPosition EnemyToFace;
+    public IWorldPosition EnemyToFace;
     public bool IsMoveAndAttack;
     public bool IsSafe;
     public Cyrotor.Mercury.Presentation.PawnAnimationVariationManager AnimationVariation;

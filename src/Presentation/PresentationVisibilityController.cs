@@ -7,6 +7,7 @@ using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Terrain;
 using UnityEngine;
+using GPUType = Cyrotor.Mercury.Terrain.GPUType;
 
 namespace Cyrotor.Mercury.Presentation
 {
