@@ -33,7 +33,7 @@ namespace Cyrotor.Mercury.Overlay
             }
             else
             {
-                Session session = this.SessionService.Session;
+                Cyrotor.Framework.Session.Session session = this.SessionService.Session;
                 if (session == null)
                 {
                     GUILayout.Label("Waiting for a session to be created...");
