@@ -24,7 +24,7 @@ namespace Cyrotor.Mercury
         /// Raw offset-hex plane position with no wrap correction, so tiles near an edge may land
         /// outside the visible copy.
         /// </summary>
-        public static Vector3 ToVector3NoCyclicity(this WorldPositionInterop position, bool needElevation)
+        public static Vector3 ToVector3NoCyclicity(this WorldPositionInterop position, bool needElevation = true)
         {
             var vector = TerrainHexagonMath.OffsetHexToPlanePosition(new OffsetCoords(position.Column, position.Row));
             float elevation = 0;
