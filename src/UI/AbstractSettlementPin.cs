@@ -39,7 +39,7 @@ namespace Cyrotor.Mercury.UI
         private UITooltip tradeRoadTooltip = null;
 
         [SerializeField]
-        private StyleAdditionalTagListeners highlightStyleTagsListeners = null;
+        private StyleAdditionalTagListeners highlightStyleTagsListeners;
 
 
         private SettlementTradeRoadTooltipTarget tradeRoadTooltipTarget = new SettlementTradeRoadTooltipTarget();
@@ -116,7 +116,7 @@ namespace Cyrotor.Mercury.UI
             this.highlightStyleTagsListeners.ClearTags();
 
             if (highlight)
-                this.highlightStyleTagsListeners.AddTag(Helpers.StyleAdditionalTagsIdentifiers.Highlighted, force: true);
+                this.highlightStyleTagsListeners.AddTag(Helpers.StyleAdditionalTagsIdentifiers.Highlighted, apply: true);
 
             this.highlightStyleTagsListeners.ApplyTags();
         }

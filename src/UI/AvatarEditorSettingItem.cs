@@ -4,7 +4,6 @@ namespace Cyrotor.Mercury.UI
 	using Cyrotor.Mercury.UI.Tooltips;
 	using Cyrotor.Mercury.Data;
 	using Cyrotor.Mercury.Avatar;
-	using Cyrotor.Mercury.Data.Gfx;
 	using Cyrotor.UI;
 	using Cyrotor.UI.Text;
 	using Cyrotor.UI.Renderers;
@@ -14,7 +13,6 @@ namespace Cyrotor.Mercury.UI
 	using System;
 	using UnityEngine;
 
-	using Utils = Cyrotor.Mercury.UI.Utils;
 
 	/// <summary>
 	/// One selectable avatar option or colour swatch; it is pooled, so Bind and Unbind must fully

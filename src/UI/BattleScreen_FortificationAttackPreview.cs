@@ -11,6 +11,7 @@ namespace Cyrotor.Mercury.UI
 	using Cyrotor.UI.Renderers;
 	using System.Collections;
 	using UnityEngine;
+	using Cyrotor.Mercury.Data.Simulation;
 
 	public class BattleScreen_FortificationAttackPreview : UIComponent
 	{
@@ -43,7 +44,7 @@ namespace Cyrotor.Mercury.UI
 		private BattleScreen_CombatStrengthBreakdownLine fortificationBreakdownLineSample = null;
 
 		[SerializeField]
-		private StyleAdditionalTagListeners styleTagsListeners = null;
+		private StyleAdditionalTagListeners styleTagsListeners;
 
 		[System.NonSerialized]
 		private BattleScreen_CombatStrengthBreakdownLine[] allFortificationBreakdownLines = null;

@@ -1,5 +1,4 @@
 using Cyrotor;
-using Cyrotor.Mercury.App.UI.View;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
@@ -13,6 +12,7 @@ using UnityEngine;
 
 namespace Cyrotor.Mercury.UI
 {
+	using Presentation = Cyrotor.Mercury.Presentation.Presentation;
 	using static Cyrotor.Mercury.UI.Utils;
     /// <summary>
     /// Row showing how many units of one trade resource were lost, with a resource tooltip.
@@ -32,7 +32,7 @@ namespace Cyrotor.Mercury.UI
         [NonSerialized] private TradeRoadTooltipTarget tooltipTarget = new TradeRoadTooltipTarget();
         private UIMapper resourceMapper = null;
 
-        [SerializeField] private StyleAdditionalTagListeners styleTagListeners = null;
+        [SerializeField] private StyleAdditionalTagListeners styleTagListeners;
 
         #endregion
 
@@ -142,11 +142,11 @@ namespace Cyrotor.Mercury.UI
             var isStrategic = tooltipTarget.ResourceDefinition is StrategicResourceDefinition;
             // Tags are cleared and added without updating, so the single ApplyTags below does all
             // the work at once.
-            styleTagListeners.ClearTags(doRemoveAllTagClasses: false, updateListeners: false);
+            styleTagListeners.ClearTags(apply: false, instant: false);
 
-            styleTagListeners.AddTag(isStrategic ? StyleAdditionalTagsIdentifiers.Strategic : StyleAdditionalTagsIdentifiers.Luxury, doUpdateClasses: false, updateListeners: false);
+            styleTagListeners.AddTag(isStrategic ? StyleAdditionalTagsIdentifiers.Strategic : StyleAdditionalTagsIdentifiers.Luxury, apply: false, instant: false);
 
-            styleTagListeners.ApplyTags(forceImmediateApply: instant);
+            styleTagListeners.ApplyTags(instant: instant);
         }
 
         #endregion

@@ -3,7 +3,6 @@ namespace Cyrotor.Mercury.UI
 {
 	using static Cyrotor.Mercury.UI.Utils;
     using Cyrotor.Mercury.Data;
-    using Cyrotor.Mercury.Data.GameTranslation;
     using Cyrotor.Mercury.Interop;
     using Cyrotor.Mercury.Presentation;
     using Cyrotor.Mercury.UI;
@@ -35,7 +34,7 @@ namespace Cyrotor.Mercury.UI
         [SerializeField] private UILabel moraleLabel = null;
         [SerializeField] private UIToggle toggle = null;
         [SerializeField] private UITooltip tooltip = null;
-        [SerializeField] private StyleAdditionalTagListeners styleTagsListeners = null;
+        [SerializeField] private StyleAdditionalTagListeners styleTagsListeners;
 
         /// <summary>
         /// The used tooltip target

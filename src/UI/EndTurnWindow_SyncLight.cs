@@ -4,12 +4,9 @@ using ChatEncoding = Cyrotor.Framework.Session.ChatEncoding;
 using DesyncResolution = Cyrotor.Mercury.Session.ChatEncoding.DesyncResolution;
 using Cyrotor.Framework;
 using Cyrotor.Framework.Localization;
-using Cyrotor.Framework.Logging;
 using Cyrotor.Framework.Session;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Interop;
-using Cyrotor.Mercury.Multiplayer;
-using Cyrotor.Mercury.Network;
 using Cyrotor.UI.Windows;
 using Cyrotor.UI.Renderers;
 using Cyrotor.Mercury.UI.Helpers;
@@ -18,6 +15,7 @@ using Cyrotor.Mercury.Session;
 using Cyrotor.Wwise.Audio;
 using Cyrotor.UI.Scenes;
 using Cyrotor.UI.Interactables;
+using Cyrotor.Framework.Session.Chat;
 
 namespace Cyrotor.Mercury.UI
 {

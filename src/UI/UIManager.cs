@@ -11,21 +11,16 @@ using Cyrotor.Framework.Session;
 using Cyrotor.Graphics.Presentation.CameraSequence;
 using Cyrotor.Graphics.Rendering.PostProcess;
 using Cyrotor.Graphics.Themes;
-using Cyrotor.Mercury.Advisor;
-using Cyrotor.Mercury.Battle;
 using Cyrotor.Mercury.Data.Audio;
 using Cyrotor.Mercury.Interop;
-using Cyrotor.Mercury.LiveState;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Runtime;
 using Cyrotor.Mercury.Session;
 using Cyrotor.Mercury.Simulation;
-using Cyrotor.Mercury.Sound;
 using Cyrotor.Mercury.Terrain.Avatar;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Mercury.UI.Tooltips;
 using Cyrotor.Mercury.UI.Windows;
-using Cyrotor.Mercury.Utilities.Diagnostics;
 using Cyrotor.UI;
 using Cyrotor.UI.Presentation;
 using Cyrotor.UI.Renderers;
@@ -35,6 +30,8 @@ using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.SceneManagement;
 using Application = Cyrotor.Framework.Application;
+using Cyrotor.Mercury.Game;
+using Cyrotor.Mercury.Data.Simulation;
 
 namespace Cyrotor.Mercury.UI
 {
@@ -869,13 +866,13 @@ namespace Cyrotor.Mercury.UI
         public void RequestFadeToBlack(float fadeDuration)
         {
             BlackBarsWindow window = this.windowsManager.GetWindow<BlackBarsWindow>();
-            window.UpdateBlackScreenVisibility(isBlackScreenVisible: true, fadeDuration);
+            window.UpdateBlackScreenVisibility(state: true, fadeDuration);
         }
 
         public void RequestFadeFromBlack(float fadeDuration)
         {
             BlackBarsWindow window = this.windowsManager.GetWindow<BlackBarsWindow>();
-            window.UpdateBlackScreenVisibility(isBlackScreenVisible: false, fadeDuration);
+            window.UpdateBlackScreenVisibility(state: false, fadeDuration);
         }
 
         public void OnCameraSequenceStarted()

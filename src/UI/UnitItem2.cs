@@ -1,3 +1,6 @@
+using Cyrotor.Mercury.Data.Simulation;
+using Cyrotor.Mercury.UI.Helpers;
+
 namespace Cyrotor.Mercury.UI {
 	public class UnitItem2 : Cyrotor.UI.Windows.UIShowable
 	{

@@ -2,10 +2,8 @@ using System.Collections.Generic;
 using Cyrotor.Framework;
 using Cyrotor.Framework.Runtime;
 using Cyrotor.Graphics.Text;
-using static Cyrotor.Mercury.Application;
 using Cyrotor.Mercury.Audio;
 using Cyrotor.Mercury.Runtime;
-using Cyrotor.Mercury.Screens;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI;
 using Cyrotor.UI.Windows;
@@ -15,6 +13,7 @@ using UnityEngine;
 
 namespace Cyrotor.Mercury.UI.Windows
 {
+    using static Cyrotor.Mercury.Application;
     /// <summary>
     /// Manages out-of-game screens as a stack. The last entry in openedWindows is the current
     /// screen, and showing a new one hides the previous top.
