@@ -8,9 +8,9 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data : Snapshot.Data
 		{
-			public object AdministrativeCenters;
+			public Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Interop.AdministrativeCenterInfo> AdministrativeCenters;
 
-			public object Frame;
+			public int Frame;
 
 			public object Roundhouses;
 		}

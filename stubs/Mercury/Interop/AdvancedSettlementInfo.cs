@@ -14,7 +14,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int ExtensionDistrictsCount;
 
-		public object Fortification;
+		public Cyrotor.FixedPoint Fortification;
 
 		public int FoundationTurn;
 

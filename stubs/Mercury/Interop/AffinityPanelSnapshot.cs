@@ -16,7 +16,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.Mercury.Interop.FarmerAffinityInfo FarmerAffinityInfo;
 
-			public object LastArmyGuid;
+			public Cyrotor.Mercury.Simulation.SimulationEntityGUID LastArmyGuid;
 
 			public int LastSettlementEmpireIndex;
 

@@ -12,7 +12,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.MinorFactionStatuses MinorFactionStatus;
 
-		public object RemainingLifeTimeInTurns;
+		public int RemainingLifeTimeInTurns;
 
 		public int TileIndex;
 

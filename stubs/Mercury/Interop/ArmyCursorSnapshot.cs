@@ -60,7 +60,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public bool IsNomadic;
 
-			public object LandSpeed;
+			public Cyrotor.FixedPoint LandSpeed;
 
 			public Cyrotor.Mercury.Simulation.SimulationEntityGUID LastArmyToFocus;
 
@@ -72,7 +72,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.FixedPoint MovementRatio;
 
-			public object NavalSpeed;
+			public Cyrotor.FixedPoint NavalSpeed;
 
 			public Cyrotor.StaticString NavalTransportDefinitionName;
 

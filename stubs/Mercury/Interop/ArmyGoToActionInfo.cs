@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID ActionArmy;
 
-		public object ActionStatus;
+		public Cyrotor.Mercury.Interop.ActionStatus ActionStatus;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID ActionTarget;
 

@@ -48,7 +48,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.FixedPoint HealthRatio;
 
-		public object HealthRatioNotInvisible;
+		public Cyrotor.FixedPoint HealthRatioNotInvisible;
 
 		public Cyrotor.FixedPoint HealthRegen;
 

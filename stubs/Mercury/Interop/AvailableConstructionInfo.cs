@@ -40,7 +40,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int NumberOfProductionTurns;
 
-		public object ProductionCost;
+		public Cyrotor.FixedPoint ProductionCost;
 
 		public Cyrotor.Mercury.Data.Simulation.Costs.ProductionCostType ProductionCostType;
 

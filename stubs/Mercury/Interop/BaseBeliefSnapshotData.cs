@@ -21,9 +21,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Simulation.TerritoryInfluenceFlow>[] ConvertingTerritoryiesInfluenceFlows;
 
-		public object GetBeliefInfluence(int arg0, int arg1)
+		public Cyrotor.FixedPoint GetBeliefInfluence(int arg0, int arg1)
 		{
-			return default(object);
+			return default(Cyrotor.FixedPoint);
 		}
 
 		public Cyrotor.FixedPoint GetRelativeBeliefInfluence(int arg0, int arg1)
@@ -31,14 +31,14 @@ namespace Cyrotor.Mercury.Interop
 			return default(Cyrotor.FixedPoint);
 		}
 
-		public object GetTerritoryBeliefStrengthFor(int arg0, int arg1)
+		public Cyrotor.FixedPoint GetTerritoryBeliefStrengthFor(int arg0, int arg1)
 		{
-			return default(object);
+			return default(Cyrotor.FixedPoint);
 		}
 
-		public object GetTotalInfluence(int arg0)
+		public Cyrotor.FixedPoint GetTotalInfluence(int arg0)
 		{
-			return default(object);
+			return default(Cyrotor.FixedPoint);
 		}
 
 		public Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Simulation.TerritoryInfluenceFlow> SelectedTerritoryInfluencerFlows;

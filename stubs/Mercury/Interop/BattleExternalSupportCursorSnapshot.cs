@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 		{
 			public Cyrotor.Mercury.Interop.ArmyActionFailureFlags[] ArmyActionFailureFlags;
 
-			public object SelectedUnitCollectionGuid;
+			public Cyrotor.Mercury.Simulation.SimulationEntityGUID SelectedUnitCollectionGuid;
 
 			public Cyrotor.Mercury.Interop.SquadronActionFailureFlags[] SquadronActionFailureFlags;
 

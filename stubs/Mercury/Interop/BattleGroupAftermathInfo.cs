@@ -36,6 +36,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool NumberOfDestroyedExtensions;
 
-		public object WorldPosition;
+		public Cyrotor.Mercury.WorldPosition WorldPosition;
 	}
 }

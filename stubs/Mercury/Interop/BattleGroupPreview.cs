@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Hexagon.Direction BattlePreviewUnitDirections;
 
-		public object BattlePreviewUnitInfos;
+		public Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Interop.BattlePreviewUnitInfo> BattlePreviewUnitInfos;
 
 		public Cyrotor.FixedPoint CombatStrength;
 

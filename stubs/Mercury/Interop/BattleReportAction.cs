@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int AdditionalData;
 
-		public object BattleArenaTileIndexes;
+		public int[] BattleArenaTileIndexes;
 
 		public int BattleOrderIndex;
 

@@ -16,7 +16,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int AttackerEmpireIndex;
 
-		public object AttackerInvolvedUnitGUIDs;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID[] AttackerInvolvedUnitGUIDs;
 
 		public Cyrotor.Mercury.Interop.UnitInfo[] AttackerInvolvedUnitInfos;
 

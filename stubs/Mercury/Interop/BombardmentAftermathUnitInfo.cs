@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.StaticString ConstructibleDefinitionName;
 
-		public object EntityGUID;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID EntityGUID;
 
 		public bool IsDead;
 	}

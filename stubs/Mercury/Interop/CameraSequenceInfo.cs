@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Interop.CameraSequenceType CameraSequence;
 
-		public object CameraSequenceAdditionalDatas;
+		public Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Interop.CameraSequenceAdditionalData> CameraSequenceAdditionalDatas;
 
 		public Cyrotor.StaticString CameraSequenceName;
 
@@ -18,6 +18,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public int PoolAllocationIndex;
 
-		public object State;
+		public Cyrotor.Mercury.Interop.CameraSequenceState State;
 	}
 }

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data : Snapshot.Data
 		{
-			public object CameraSequences;
+			public Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Interop.CameraSequenceInfo> CameraSequences;
 		}
 	}
 }

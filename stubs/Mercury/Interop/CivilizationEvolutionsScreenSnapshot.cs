@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data : Snapshot.Data
 		{
-			public object NextFactionInfos;
+			public Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Interop.NextFactionInfo> NextFactionInfos;
 
 			public bool TryFindLockingTechnology(Cyrotor.Mercury.Data.Simulation.ExtensionDistrictDefinition arg0, ref Cyrotor.StaticString arg1)
 		{

@@ -45,6 +45,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.CompetitiveDeedInfo.DeedType Type;
 
-		public object WinningMajorEmpireIndices;
+		public int[] WinningMajorEmpireIndices;
 	}
 }

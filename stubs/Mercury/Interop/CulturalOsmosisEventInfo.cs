@@ -20,7 +20,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Simulation.FailureFlags PurchaseFailureFlags;
 
-		public object PurchaseMoneyCost;
+		public Cyrotor.FixedPoint PurchaseMoneyCost;
 
 		public int ReceivingEmpireIndex;
 

@@ -4,19 +4,31 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial struct CustomTileIndexArea
+	public partial class CustomTileIndexArea
 	{
-		public void AddRange(object arg0)
-		{
-		}
-
-		public object Clear()
-		{
-			return default(object);
-		}
-
-		public object[] TileIndexes;
+		public int[] TileIndexes = Array.Empty<int>();
 
 		public int TileIndexesCount;
+
+		public void AddRange(int[] tileIndexes)
+		{
+			if (tileIndexes == null)
+			{
+				return;
+			}
+
+			if (this.TileIndexesCount + tileIndexes.Length > this.TileIndexes.Length)
+			{
+				Array.Resize(ref this.TileIndexes, this.TileIndexesCount + tileIndexes.Length);
+			}
+
+			Array.Copy(tileIndexes, 0, this.TileIndexes, this.TileIndexesCount, tileIndexes.Length);
+			this.TileIndexesCount += tileIndexes.Length;
+		}
+
+		public void Clear()
+		{
+			this.TileIndexesCount = 0;
+		}
 	}
 }

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public string AgreementCategory;
 
-		public object CurrentAgreementsLevel;
+		public int CurrentAgreementsLevel;
 
 		public int InitiatorEmpireIndex;
 

@@ -12,6 +12,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public string SignedAgreementCategory;
 
-		public object SignedAgreementsLevel;
+		public int SignedAgreementsLevel;
 	}
 }

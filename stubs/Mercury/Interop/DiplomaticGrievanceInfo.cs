@@ -14,7 +14,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int DemandIndex;
 
-		public object EntityGUID;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID EntityGUID;
 
 		public System.Enum GrievanceType;
 

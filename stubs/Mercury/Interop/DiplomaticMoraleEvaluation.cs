@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int BonusDefaultMoraleFromAffinity;
 
-		public object DefaultMorale;
+		public Cyrotor.FixedPoint DefaultMorale;
 
 		public Cyrotor.FixedPoint DeltaInstant;
 
@@ -26,8 +26,8 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.FixedPoint[] DeltaOverTimeValues;
 
-		public object MaxMorale;
+		public Cyrotor.FixedPoint MaxMorale;
 
-		public object Morale;
+		public Cyrotor.FixedPoint Morale;
 	}
 }

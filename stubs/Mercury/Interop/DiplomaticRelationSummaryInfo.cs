@@ -21,9 +21,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Data.Simulation.DiplomaticStateType CurrentState;
 
-		public object DeclareFormalWarMoralThreshold;
+		public Cyrotor.FixedPoint DeclareFormalWarMoralThreshold;
 
-		public object DeclareSurpriseWarMoralThreshold;
+		public Cyrotor.FixedPoint DeclareSurpriseWarMoralThreshold;
 
 		public System.Enum FeedbackedStateType;
 

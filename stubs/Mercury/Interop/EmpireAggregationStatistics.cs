@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct EmpireAggregationStatistics
 	{
-		public object NumberOfCollectedCuriosities;
+		public int NumberOfCollectedCuriosities;
 
 		public Cyrotor.FixedPoint NumberOfMyUnitsKilledByOther;
 

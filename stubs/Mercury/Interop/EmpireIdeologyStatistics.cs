@@ -8,8 +8,8 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.StaticString IdeologicalAxisDefinitionName;
 
-		public object IdeologicalOrientationDefinitionName;
+		public Cyrotor.StaticString IdeologicalOrientationDefinitionName;
 
-		public object NumberOfTurns;
+		public int NumberOfTurns;
 	}
 }

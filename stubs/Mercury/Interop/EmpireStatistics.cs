@@ -19,7 +19,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int[] EraStarEarnedByGameplayOrientation;
 
-		public object FirstTurnPerEra;
+		public int[] FirstTurnPerEra;
 
 		public object IdeologyStatistics;
 

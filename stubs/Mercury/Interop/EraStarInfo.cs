@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct EraStarInfo
 	{
-		public object CurrentRewardWithFameBonus;
+		public Cyrotor.FixedPoint CurrentRewardWithFameBonus;
 
 		public Cyrotor.StaticString EraStarDefinitionName;
 
@@ -18,7 +18,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.FixedPoint Score;
 
-		public object Thresholds;
+		public Cyrotor.FixedPoint[] Thresholds;
 
 		public int[] UnlockTurn;
 

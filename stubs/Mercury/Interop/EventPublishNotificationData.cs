@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class EventPublishNotificationData
 	{
-		public object PostMessage;
+		public string PostMessage;
 
 		public object SharedStateEventDefinition;
 	}

@@ -12,7 +12,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool IsCurrentlyActive;
 
-		public object NumberOfSettlementStolenFrom;
+		public int NumberOfSettlementStolenFrom;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID[] SettlementStolenFromGUIDs;
 

@@ -12,6 +12,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool IsSpaceRaceVictoryActive;
 
-		public object ProjectPosition;
+		public Cyrotor.Mercury.WorldPosition ProjectPosition;
 	}
 }

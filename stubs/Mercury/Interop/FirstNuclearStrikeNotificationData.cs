@@ -6,6 +6,6 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class FirstNuclearStrikeNotificationData
 	{
-		public object TargetPosition;
+		public Cyrotor.Mercury.WorldPosition TargetPosition;
 	}
 }

@@ -8,11 +8,11 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Interop.SurrenderDemandInfo[] IncludedDemands;
 
-		public object MoneyGainPerRetribution;
+		public Cyrotor.FixedPoint MoneyGainPerRetribution;
 
 		public bool MoneyRetributionIncluded;
 
-		public object NumberOfMoneyRetribution;
+		public int NumberOfMoneyRetribution;
 
 		public int OtherEmpireIndex;
 

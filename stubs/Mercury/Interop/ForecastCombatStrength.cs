@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.FixedPoint CombatStrength;
 
-		public object CombatStrengthBreakdown;
+		public Cyrotor.Mercury.Interop.AttackForecastPropertyBreakdownOutput CombatStrengthBreakdown;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID { get; set; }
 	}

@@ -68,9 +68,9 @@ namespace Cyrotor.Mercury.Interop
 			return default(int);
 		}
 
-			public object GetIndexForSettlement(object arg0)
+			public int GetIndexForSettlement(ulong arg0)
 		{
-			return default(object);
+			return -1;
 		}
 
 			public int GetIndexForSquadronAt(int arg0)

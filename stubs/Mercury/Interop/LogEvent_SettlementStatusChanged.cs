@@ -12,6 +12,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID TargetSimulationEntityGUID;
 
-		public object WorldPosition;
+		public Cyrotor.Mercury.WorldPosition WorldPosition;
 	}
 }

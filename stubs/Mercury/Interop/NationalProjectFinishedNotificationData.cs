@@ -12,7 +12,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.StaticString Family;
 
-		public object ProjectLevel;
+		public int ProjectLevel;
 
 		public Cyrotor.Mercury.WorldPosition ProjectPosition;
 	}

@@ -12,6 +12,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public int PoolAllocationIndex;
 
-		public object Status;
+		public Cyrotor.Mercury.Interop.FactionStatus Status;
 	}
 }

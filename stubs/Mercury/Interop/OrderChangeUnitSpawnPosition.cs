@@ -10,6 +10,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public System.Enum UnitSpawnType;
 
-		public object WorldPosition;
+		public Cyrotor.Mercury.WorldPosition WorldPosition;
 	}
 }

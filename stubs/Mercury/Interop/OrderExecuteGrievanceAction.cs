@@ -12,6 +12,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public int OtherEmpireIndex;
 
-		public object TargetEntityGUID;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID TargetEntityGUID;
 	}
 }

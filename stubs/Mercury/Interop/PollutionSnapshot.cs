@@ -24,7 +24,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.StaticString PollutionDefinitionName;
 
-			public object PollutionParticipants;
+			public Cyrotor.Mercury.Interop.PollutionSnapshot.PollutionParticipant[] PollutionParticipants;
 
 			public int TopPolluterIndex;
 		}

@@ -14,6 +14,6 @@ namespace Cyrotor.Mercury.Interop
 		{
 		}
 
-		public object Lines;
+		public System.Collections.Generic.List<Cyrotor.Mercury.Interop.PropertyBreakdownOutput.LineData> Lines;
 	}
 }

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int ArmyEmpireIndex;
 
-		public object ArmyGUID;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID ArmyGUID;
 
 		public Cyrotor.StaticString DistrictDefinitionName;
 

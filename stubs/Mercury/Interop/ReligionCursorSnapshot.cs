@@ -18,9 +18,9 @@ namespace Cyrotor.Mercury.Interop
 
 			public object BeliefTypeDefinition;
 
-			public object GetTerritoryBeliefStrengthFor(int arg0, Cyrotor.Mercury.Interop.ReligionInfo arg1)
+			public Cyrotor.FixedPoint GetTerritoryBeliefStrengthFor(int arg0, Cyrotor.Mercury.Interop.ReligionInfo arg1)
 		{
-			return default(object);
+			return default(Cyrotor.FixedPoint);
 		}
 
 			public System.Collections.Generic.List<Cyrotor.Mercury.Interop.ReligionCursorSnapshot.Data.HolySite> HolySites;

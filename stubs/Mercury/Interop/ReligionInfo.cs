@@ -26,7 +26,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int[] HolySiteCountPerMajorEmpireIndex;
 
-		public object HolySiteGUIDs;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID[] HolySiteGUIDs;
 
 		public int LeaderEmpireIndex;
 

@@ -13,7 +13,7 @@ namespace Cyrotor.Mercury.Interop
 			return default(Cyrotor.Mercury.Interop.ReligionInfo);
 		}
 
-			public object Local;
+			public Cyrotor.Mercury.Interop.ReligionSnapshot.LocalReligionInfo Local;
 
 			public int ReformationDuration;
 

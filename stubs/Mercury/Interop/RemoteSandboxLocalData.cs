@@ -10,6 +10,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public int LastProcessedOrderSerial;
 
-		public object SandboxStateType;
+		public System.Type SandboxStateType;
 	}
 }

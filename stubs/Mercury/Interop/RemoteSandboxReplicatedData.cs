@@ -8,6 +8,6 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int NetworkIdentifier;
 
-		public object SandboxStateType;
+		public System.Type SandboxStateType;
 	}
 }

@@ -6,13 +6,13 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class RequestBombardPreview : Request
 	{
-		public object AntiAirSources;
+		public Cyrotor.Mercury.Interop.RequestBombardPreview.AntiAirDefenderSource[] AntiAirSources;
 
 		public int AntiAirSourcesCount;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID AttackerCollectionGUID;
 
-		public object AttackerCombatStrength;
+		public Cyrotor.FixedPoint AttackerCombatStrength;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID[] AttackerInvolvedUnitGUIDs;
 
@@ -37,7 +37,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public byte EmpireIndex;
 
-			public object[] EntityGUID;
+			public Cyrotor.Mercury.Simulation.SimulationEntityGUID EntityGUID;
 
 			public int EntityNameInfo;
 
@@ -57,11 +57,11 @@ namespace Cyrotor.Mercury.Interop
 
 			public int TileIndex;
 
-			public object[] TotalHitPoints;
+			public Cyrotor.FixedPoint TotalHitPoints;
 
-			public object[] TotalMaximumDamage;
+			public Cyrotor.FixedPoint TotalMaximumDamage;
 
-			public object[] TotalMinimumDamage;
+			public Cyrotor.FixedPoint TotalMinimumDamage;
 		}
 	}
 }

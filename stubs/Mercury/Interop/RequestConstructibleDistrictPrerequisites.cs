@@ -19,11 +19,11 @@ namespace Cyrotor.Mercury.Interop
 
 		public partial struct ConstructibleDistrictPrerequisiteEvaluation
 		{
-			public object CurrentDistrictCount;
+			public int CurrentDistrictCount;
 
-			public object DesiredDistrictCount;
+			public int DesiredDistrictCount;
 
-			public object DistrictDefinitionName;
+			public Cyrotor.StaticString DistrictDefinitionName;
 
 			public bool IsValid;
 

@@ -16,10 +16,10 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool IsMaxLevel;
 
-		public object LowerExperienceThreshold;
+		public Cyrotor.FixedPoint LowerExperienceThreshold;
 
 		public object NextEffectToBeUnlocked;
 
-		public object UpperExperienceThreshold;
+		public Cyrotor.FixedPoint UpperExperienceThreshold;
 	}
 }

@@ -192,7 +192,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public object UnitSpawnInfos;
 
-			public object WorldPosition;
+			public Cyrotor.Mercury.WorldPosition WorldPosition;
 		}
 
 		public Cyrotor.Mercury.Interop.SettlementCursorSnapshot.Data PresentationData;

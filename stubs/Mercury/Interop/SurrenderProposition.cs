@@ -18,9 +18,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.FixedPoint IncludedTerritoriesCost;
 
-		public object LoserEmpire;
+		public int LoserEmpire;
 
-		public object MoneyRetribution;
+		public Cyrotor.Mercury.Interop.SurrenderMoneyRetribution MoneyRetribution;
 
 		public Cyrotor.FixedPoint OverralDemandCost;
 

@@ -12,7 +12,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Data.Simulation.ResourceType Resource;
 
-		public object ResourceTileIndex;
+		public int ResourceTileIndex;
 
 		public Cyrotor.FixedPoint SellingPrice;
 

@@ -14,7 +14,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.Mercury.Interop.TradeRoadStep[] TradeRoadSteps;
 
-			public object TradeRoads;
+			public Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Interop.TradeRoadInfo> TradeRoads;
 		}
 	}
 }

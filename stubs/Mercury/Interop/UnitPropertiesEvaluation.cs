@@ -12,13 +12,13 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.FixedPoint AttackRange;
 
-		public object BaseStrength;
+		public Cyrotor.FixedPoint BaseStrength;
 
 		public void Clear()
 		{
 		}
 
-		public object CombatStrength;
+		public Cyrotor.FixedPoint CombatStrength;
 
 		public Cyrotor.FixedPoint HealthRatio;
 
@@ -28,9 +28,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool IsNaval;
 
-		public object LandSpeed;
+		public Cyrotor.FixedPoint LandSpeed;
 
-		public object NavalSpeed;
+		public Cyrotor.FixedPoint NavalSpeed;
 
 		public static Cyrotor.StaticString[] PropertyNamesByProperty;
 

@@ -12,6 +12,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public System.Enum SpawnType;
 
-		public object WorldPosition;
+		public Cyrotor.Mercury.WorldPosition WorldPosition;
 	}
 }

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Simulation
 {
 	public partial struct TerritoryNode
 	{
-		public object Center;
+		public Cyrotor.Mercury.WorldPosition Center;
 
 		public int TerritoryIndex;
 	}
