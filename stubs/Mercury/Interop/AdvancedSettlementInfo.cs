@@ -22,7 +22,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool IsCapital;
 
-		public object LiberateSettlementInfo;
+		public Cyrotor.Mercury.Interop.SettlementActionInfo LiberateSettlementInfo;
 
 		public Cyrotor.FixedPoint MoneyNet;
 

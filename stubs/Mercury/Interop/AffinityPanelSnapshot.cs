@@ -41,6 +41,6 @@ namespace Cyrotor.Mercury.Interop
 		{
 		}
 
-		public static object Snapshot;
+		public static AffinityPanelSnapshot Snapshot;
 	}
 }

@@ -100,7 +100,7 @@ namespace Cyrotor.Mercury.Interop
 			FocusOn = 1 << 0,
 		}
 
-		public static object Snapshot;
+		public static ArmyCursorSnapshot Snapshot;
 
 		public void Start(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0, Cyrotor.Mercury.Simulation.SimulationEntityGUID[] arg1, int arg2)
 		{

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int CooldownDuration;
 
-		public object IndustryMode;
+		public Cyrotor.Mercury.Interop.AffinityActionInfo IndustryMode;
 
 		public bool IsCurrentlyActive;
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class CampPlacementEvaluation
+	public partial class CampPlacementEvaluation : PlacementEvaluation
 	{
 		public static int NumberOfBestCampPlacementToDisplay;
 	}

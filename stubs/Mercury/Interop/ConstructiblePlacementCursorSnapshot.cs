@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class ConstructiblePlacementCursorSnapshot<T> : Snapshot<ConstructiblePlacementCursorSnapshot<T>.Data>
+	public partial class ConstructiblePlacementCursorSnapshot<T> : Snapshot<ConstructiblePlacementCursorSnapshot<T>.Data> where T : BasePlacementEvaluation
 	{
 		public partial class Data : Snapshot.Data
 		{
@@ -14,7 +14,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.Mercury.Simulation.SimulationEntityGUID EntityGUID;
 
-			public Cyrotor.Mercury.Interop.DistrictPlacementEvaluation PlacementEvaluation;
+			public T PlacementEvaluation;
 		}
 
 		public void UpdateDistrictPosition(Cyrotor.Mercury.WorldPosition arg0)

@@ -11,6 +11,6 @@ namespace Cyrotor.Mercury.Interop
 			public int[] FailureFlagsByTerritory;
 		}
 
-		public static object Snapshot;
+		public static CulturalAffinityCursorSnapshot Snapshot;
 	}
 }

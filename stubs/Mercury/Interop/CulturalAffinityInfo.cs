@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct CulturalAffinityInfo
 	{
-		public object CulturalAffinityAction;
+		public Cyrotor.Mercury.Interop.AffinityActionInfo CulturalAffinityAction;
 
 		public Cyrotor.FixedPoint CultureAffinityActionCost;
 

@@ -7,5 +7,7 @@ namespace Cyrotor.Mercury.Interop
 	public partial struct EntityNameInfo
 	{
 		public Cyrotor.StaticString DefinitionName;
+
+		public string UserDefinedName;
 	}
 }

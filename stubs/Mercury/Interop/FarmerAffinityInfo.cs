@@ -18,7 +18,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.FixedPoint[] SettlementStolenFromPopulationStolen;
 
-		public object StealPopulation;
+		public Cyrotor.Mercury.Interop.AffinityActionInfo StealPopulation;
 
 		public Cyrotor.FixedPoint TotalPopulationGain;
 	}

@@ -12,19 +12,19 @@ namespace Cyrotor.Mercury.Interop
 
 			public int EmpireAskingIndex;
 
-			public object IndexOfInfo(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0)
+			public int IndexOfInfo(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0)
 		{
-			return default(object);
+			return -1;
 		}
 
-			public object IndexOfSortedInfo(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0)
+			public int IndexOfSortedInfo(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0)
 		{
-			return default(object);
+			return -1;
 		}
 
-			public object LocalEmpireGiveCampInfo;
+			public Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Interop.GiveCampInfo> LocalEmpireGiveCampInfo;
 
-			public object LocalEmpireSortedGiveCampInfo;
+			public Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Interop.GiveCampInfo> LocalEmpireSortedGiveCampInfo;
 		}
 
 		public void Start(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0)

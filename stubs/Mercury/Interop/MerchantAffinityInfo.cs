@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct MerchantAffinityInfo
 	{
-		public object InvestmentActionInfo;
+		public Cyrotor.Mercury.Interop.AffinityActionInfo InvestmentActionInfo;
 
 		public Cyrotor.FixedPoint InvestmentCost;
 

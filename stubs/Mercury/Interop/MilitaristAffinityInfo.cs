@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public bool IsCurrentlyActive;
 
-		public object RaiseReservistArmy;
+		public Cyrotor.Mercury.Interop.AffinityActionInfo RaiseReservistArmy;
 
 		public Cyrotor.FixedPoint RaiseReservistArmyPopulationInstantCost;
 

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int EmpireIndex;
 
-		public object ExplorationInfo;
+		public Cyrotor.Mercury.Interop.RequestTimemap.ExplorationData[] ExplorationInfo;
 
 		public int[] ExplorationOffsets;
 

@@ -11,6 +11,6 @@ namespace Cyrotor.Mercury.Interop
 			public System.Collections.Generic.IList<Cyrotor.Mercury.Interop.ResourceDepositInvestmentInfo> DepositsInfos;
 		}
 
-		public static object Snapshot;
+		public static ResourceDepositInvestmentCursorSnapshot Snapshot;
 	}
 }

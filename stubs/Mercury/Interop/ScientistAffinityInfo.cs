@@ -14,6 +14,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public int RemainingCooldown;
 
-		public object ScienceMode;
+		public Cyrotor.Mercury.Interop.AffinityActionInfo ScienceMode;
 	}
 }

@@ -20,6 +20,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool IsValid;
 
+
+		public Cyrotor.Mercury.Interop.SettlementActionWarning SettlementActionWarning;
+
 		public Cyrotor.FixedPoint MoneyCost;
 
 		public Cyrotor.FixedPoint PopulationCost;

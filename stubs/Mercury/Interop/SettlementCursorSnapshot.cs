@@ -32,7 +32,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public int EmpireIndex;
 
-			public object EntityName;
+			public Cyrotor.Mercury.Interop.EntityNameInfo EntityName;
 
 			public int ExtensionDistrictsCount;
 

@@ -4,22 +4,13 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class SettlementPlacementCursorSnapshot : Snapshot<SettlementPlacementCursorSnapshot.Data>
+	public partial class SettlementPlacementCursorSnapshot : ConstructiblePlacementCursorSnapshot<CampPlacementEvaluation>
 	{
-		public partial class Data : Snapshot.Data
-		{
-			public Cyrotor.Mercury.Interop.PlacementEvaluation PlacementEvaluation;
-		}
-
-		public static object Snapshot;
+		public static SettlementPlacementCursorSnapshot Snapshot;
 
 		public void Start(int arg0, Cyrotor.Mercury.WorldPosition arg1, Cyrotor.Mercury.Simulation.SimulationEntityGUID arg2, Cyrotor.Mercury.Interop.ArmyActionType arg3)
 		{
 			this.Start();
-		}
-
-		public void UpdateDistrictPosition(Cyrotor.Mercury.WorldPosition arg0)
-		{
 		}
 	}
 }

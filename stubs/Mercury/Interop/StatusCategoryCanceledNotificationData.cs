@@ -10,6 +10,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.StaticString CancelledStatusCategoryDefinitionName;
 
-		public object Entities;
+		public Cyrotor.Mercury.Interop.StatusCategoryCanceledNotificationData.EntityInfo[] Entities;
 	}
 }

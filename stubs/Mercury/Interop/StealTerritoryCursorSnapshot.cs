@@ -11,7 +11,7 @@ namespace Cyrotor.Mercury.Interop
 			public System.Array StealTerritoryInfo;
 		}
 
-		public static object Snapshot;
+		public static StealTerritoryCursorSnapshot Snapshot;
 
 		public void Start(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0, int arg1)
 		{

@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 		{
 			public int Frame;
 
-			public object Timer;
+			public Cyrotor.Mercury.Interop.SandboxTimer Timer;
 
 			public bool TimerIsRunning;
 
