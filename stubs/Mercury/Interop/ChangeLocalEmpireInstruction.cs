@@ -4,7 +4,14 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class ChangeLocalEmpireInstruction
+	public partial class ChangeLocalEmpireInstruction : Cyrotor.Mercury.Sandbox.SandboxInstruction
 	{
+		public ChangeLocalEmpireInstruction()
+		{
+		}
+
+		public ChangeLocalEmpireInstruction(int empireIndex)
+		{
+		}
 	}
 }

@@ -6,6 +6,15 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderAirStrikeResultAcknowledge : Order
 	{
+		public OrderAirStrikeResultAcknowledge()
+		{
+		}
+
+		public OrderAirStrikeResultAcknowledge(Cyrotor.Mercury.Simulation.SimulationEntityGUID airStrikeGuid, int empireIndex)
+		{
+			this.EmpireIndex = empireIndex;
+		}
+
 		public int EmpireIndex;
 	}
 }

@@ -6,6 +6,15 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderAirStrikeStartAcknowledge : Order
 	{
+		public OrderAirStrikeStartAcknowledge()
+		{
+		}
+
+		public OrderAirStrikeStartAcknowledge(Cyrotor.Mercury.Simulation.SimulationEntityGUID airStrikeGuid, int empireIndex)
+		{
+			this.EmpireIndex = empireIndex;
+		}
+
 		public int EmpireIndex;
 	}
 }

@@ -6,6 +6,15 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderArtilleryStrikeResultAcknowledge : Order
 	{
+		public OrderArtilleryStrikeResultAcknowledge()
+		{
+		}
+
+		public OrderArtilleryStrikeResultAcknowledge(Cyrotor.Mercury.Simulation.SimulationEntityGUID artilleryStrikeGUID, int empireIndex)
+		{
+			this.EmpireIndex = empireIndex;
+		}
+
 		public int EmpireIndex;
 	}
 }

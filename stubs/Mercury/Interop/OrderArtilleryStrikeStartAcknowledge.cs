@@ -6,6 +6,15 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderArtilleryStrikeStartAcknowledge : Order
 	{
+		public OrderArtilleryStrikeStartAcknowledge()
+		{
+		}
+
+		public OrderArtilleryStrikeStartAcknowledge(Cyrotor.Mercury.Simulation.SimulationEntityGUID artilleryStrikeGUID, int empireIndex)
+		{
+			this.EmpireIndex = empireIndex;
+		}
+
 		public int EmpireIndex;
 	}
 }

@@ -6,6 +6,15 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderBattleAttack : Order
 	{
+		public OrderBattleAttack()
+		{
+		}
+
+		public OrderBattleAttack(Cyrotor.Mercury.Simulation.SimulationEntityGUID battleGUID, Cyrotor.Mercury.Simulation.SimulationEntityGUID battleUnitGuid, int targetTileIndex)
+		{
+			this.BattleGUID = battleGUID;
+		}
+
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID BattleGUID;
 	}
 }

@@ -6,5 +6,12 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderBattleConfirmation : Order
 	{
+		public OrderBattleConfirmation()
+		{
+		}
+
+		public OrderBattleConfirmation(Cyrotor.Mercury.Simulation.SimulationEntityGUID battleGuid, int attackerEmpireIndex)
+		{
+		}
 	}
 }

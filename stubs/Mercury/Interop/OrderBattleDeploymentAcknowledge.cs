@@ -6,6 +6,15 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderBattleDeploymentAcknowledge : Order
 	{
+		public OrderBattleDeploymentAcknowledge()
+		{
+		}
+
+		public OrderBattleDeploymentAcknowledge(Cyrotor.Mercury.Simulation.SimulationEntityGUID battleGuid, int empireIndex)
+		{
+			this.EmpireIndex = empireIndex;
+		}
+
 		public int EmpireIndex;
 	}
 }

@@ -6,5 +6,12 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderBattleEndDeployment : Order
 	{
+		public OrderBattleEndDeployment()
+		{
+		}
+
+		public OrderBattleEndDeployment(Cyrotor.Mercury.Simulation.SimulationEntityGUID battleGUID, int empireIndex)
+		{
+		}
 	}
 }

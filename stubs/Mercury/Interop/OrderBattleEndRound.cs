@@ -6,5 +6,12 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderBattleEndRound : Order
 	{
+		public OrderBattleEndRound()
+		{
+		}
+
+		public OrderBattleEndRound(Cyrotor.Mercury.Simulation.SimulationEntityGUID battleGUID, int correctEmpireIndex)
+		{
+		}
 	}
 }

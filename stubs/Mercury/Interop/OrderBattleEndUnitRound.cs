@@ -6,5 +6,12 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderBattleEndUnitRound : Order
 	{
+		public OrderBattleEndUnitRound()
+		{
+		}
+
+		public OrderBattleEndUnitRound(Cyrotor.Mercury.Simulation.SimulationEntityGUID battleGuid, Cyrotor.Mercury.Simulation.SimulationEntityGUID battleUnitGuid, bool arg2)
+		{
+		}
 	}
 }

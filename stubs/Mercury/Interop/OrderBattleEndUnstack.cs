@@ -6,5 +6,12 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderBattleEndUnstack : Order
 	{
+		public OrderBattleEndUnstack()
+		{
+		}
+
+		public OrderBattleEndUnstack(Cyrotor.Mercury.Simulation.SimulationEntityGUID battleGuid, int empireIndex)
+		{
+		}
 	}
 }

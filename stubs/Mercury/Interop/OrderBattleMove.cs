@@ -6,6 +6,15 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderBattleMove : Order
 	{
+		public OrderBattleMove()
+		{
+		}
+
+		public OrderBattleMove(Cyrotor.Mercury.Simulation.SimulationEntityGUID battleGUID, Cyrotor.Mercury.Simulation.SimulationEntityGUID battleUnitGuid, Cyrotor.Mercury.Simulation.AStarResults pathToTarget)
+		{
+			this.BattleGUID = battleGUID;
+		}
+
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID BattleGUID;
 	}
 }

@@ -6,6 +6,15 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderBattleMoveSwap : Order
 	{
+		public OrderBattleMoveSwap()
+		{
+		}
+
+		public OrderBattleMoveSwap(Cyrotor.Mercury.Simulation.SimulationEntityGUID battleGUID, Cyrotor.Mercury.Simulation.SimulationEntityGUID battleUnitGuid, Cyrotor.Mercury.Simulation.SimulationEntityGUID simulationEntityGuid, Cyrotor.Mercury.Simulation.AStarResults pathToTarget, object targetSwapPath)
+		{
+			this.BattleGUID = battleGUID;
+		}
+
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID BattleGUID;
 	}
 }

@@ -6,5 +6,12 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderBattleSetAutoDeploy : Order
 	{
+		public OrderBattleSetAutoDeploy()
+		{
+		}
+
+		public OrderBattleSetAutoDeploy(Cyrotor.Mercury.Simulation.SimulationEntityGUID battleGuid, int empireIndex, bool state)
+		{
+		}
 	}
 }

@@ -6,5 +6,12 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderBattleSetAutoResolve : Order
 	{
+		public OrderBattleSetAutoResolve()
+		{
+		}
+
+		public OrderBattleSetAutoResolve(Cyrotor.Mercury.Simulation.SimulationEntityGUID battleGuid, int attackerEmpireIndex)
+		{
+		}
 	}
 }

@@ -6,5 +6,12 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderBattleSetForcedAIControl : Order
 	{
+		public OrderBattleSetForcedAIControl()
+		{
+		}
+
+		public OrderBattleSetForcedAIControl(Cyrotor.Mercury.Simulation.SimulationEntityGUID battleGuid, int empireIndex, bool arg2)
+		{
+		}
 	}
 }

@@ -6,6 +6,15 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderBattleUnitActionAcknowledge : Order
 	{
+		public OrderBattleUnitActionAcknowledge()
+		{
+		}
+
+		public OrderBattleUnitActionAcknowledge(Cyrotor.Mercury.Simulation.SimulationEntityGUID battleGuid, int empireIndex)
+		{
+			this.EmpireIndex = empireIndex;
+		}
+
 		public int EmpireIndex;
 	}
 }

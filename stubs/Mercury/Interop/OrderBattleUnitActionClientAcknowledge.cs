@@ -6,6 +6,15 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderBattleUnitActionClientAcknowledge : Order
 	{
+		public OrderBattleUnitActionClientAcknowledge()
+		{
+		}
+
+		public OrderBattleUnitActionClientAcknowledge(Cyrotor.Mercury.Simulation.SimulationEntityGUID battleGuid, int empireIndex)
+		{
+			this.EmpireIndex = empireIndex;
+		}
+
 		public int BattleOrderIndex;
 
 		public int EmpireIndex;

@@ -6,5 +6,12 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderBattleUnitConfirmDeployment : Order
 	{
+		public OrderBattleUnitConfirmDeployment()
+		{
+		}
+
+		public OrderBattleUnitConfirmDeployment(Cyrotor.Mercury.Simulation.SimulationEntityGUID battleGUID, Cyrotor.Mercury.Simulation.SimulationEntityGUID battleUnitGuid)
+		{
+		}
 	}
 }

@@ -6,5 +6,12 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderBattleUnitSetHealth : Order
 	{
+		public OrderBattleUnitSetHealth()
+		{
+		}
+
+		public OrderBattleUnitSetHealth(Cyrotor.Mercury.Simulation.SimulationEntityGUID battleGuid, Cyrotor.Mercury.Simulation.SimulationEntityGUID simulationEntityGuid, float arg2)
+		{
+		}
 	}
 }

@@ -6,6 +6,18 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderBuyoutAvailableConstruction : Order
 	{
+		public OrderBuyoutAvailableConstruction()
+		{
+		}
+
+		public OrderBuyoutAvailableConstruction(Cyrotor.Mercury.Simulation.SimulationEntityGUID settlementGUID, Cyrotor.StaticString constructibleName, Cyrotor.Mercury.WorldPosition worldPosition, Cyrotor.Mercury.Interop.OrderBuyoutAvailableConstruction.CurrencyTypes currencyType)
+		{
+			this.SettlementGUID = settlementGUID;
+			this.ConstructibleName = constructibleName;
+			this.WorldPosition = worldPosition;
+			this.CurrencyType = currencyType;
+		}
+
 		public Cyrotor.StaticString ConstructibleName;
 
 		public Cyrotor.Mercury.Interop.OrderBuyoutAvailableConstruction.CurrencyTypes CurrencyType;

@@ -6,5 +6,12 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderCancelArmyMovement : Order
 	{
+		public OrderCancelArmyMovement()
+		{
+		}
+
+		public OrderCancelArmyMovement(Cyrotor.Mercury.Simulation.SimulationEntityGUID simulationEntityGuid)
+		{
+		}
 	}
 }

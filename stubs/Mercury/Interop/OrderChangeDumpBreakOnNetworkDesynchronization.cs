@@ -6,5 +6,12 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderChangeDumpBreakOnNetworkDesynchronization : Order
 	{
+		public OrderChangeDumpBreakOnNetworkDesynchronization()
+		{
+		}
+
+		public OrderChangeDumpBreakOnNetworkDesynchronization(bool arg0)
+		{
+		}
 	}
 }

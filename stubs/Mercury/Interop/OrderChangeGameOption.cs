@@ -6,5 +6,12 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderChangeGameOption : Order
 	{
+		public OrderChangeGameOption()
+		{
+		}
+
+		public OrderChangeGameOption(Cyrotor.StaticString arg0, string arg1)
+		{
+		}
 	}
 }

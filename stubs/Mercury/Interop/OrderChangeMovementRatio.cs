@@ -6,5 +6,12 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderChangeMovementRatio : Order
 	{
+		public OrderChangeMovementRatio()
+		{
+		}
+
+		public OrderChangeMovementRatio(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0, float arg1)
+		{
+		}
 	}
 }

@@ -6,6 +6,17 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderCompleteAvailableConstruction : Order
 	{
+		public OrderCompleteAvailableConstruction()
+		{
+		}
+
+		public OrderCompleteAvailableConstruction(Cyrotor.Mercury.Simulation.SimulationEntityGUID settlementGUID, Cyrotor.StaticString constructibleName, Cyrotor.Mercury.WorldPosition worldPosition)
+		{
+			this.SettlementGUID = settlementGUID;
+			this.ConstructibleName = constructibleName;
+			this.WorldPosition = worldPosition;
+		}
+
 		public Cyrotor.StaticString ConstructibleName;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGUID;

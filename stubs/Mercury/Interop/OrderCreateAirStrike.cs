@@ -6,5 +6,12 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderCreateAirStrike : Order
 	{
+		public OrderCreateAirStrike()
+		{
+		}
+
+		public OrderCreateAirStrike(Cyrotor.Mercury.Simulation.SimulationEntityGUID entityGUID, int arg1, Cyrotor.Mercury.Simulation.SimulationEntityGUID[] squadronInvolved)
+		{
+		}
 	}
 }

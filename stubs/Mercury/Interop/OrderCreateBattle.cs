@@ -6,6 +6,14 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderCreateBattle : Order
 	{
+		public OrderCreateBattle()
+		{
+		}
+
+		public OrderCreateBattle(Cyrotor.Mercury.Simulation.SimulationEntityGUID entityGuid0, Cyrotor.Mercury.Simulation.SimulationEntityGUID entityGuid1)
+		{
+		}
+
 		public bool UseAutoResolve;
 	}
 }

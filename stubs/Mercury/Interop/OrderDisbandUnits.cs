@@ -6,5 +6,12 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderDisbandUnits : Order
 	{
+		public OrderDisbandUnits()
+		{
+		}
+
+		public OrderDisbandUnits(Cyrotor.Mercury.Simulation.SimulationEntityGUID entityGUID, Cyrotor.Mercury.Simulation.SimulationEntityGUID[] unitGUIDs)
+		{
+		}
 	}
 }

@@ -6,6 +6,16 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderEnqueueConstructible : Order
 	{
+		public OrderEnqueueConstructible()
+		{
+		}
+
+		public OrderEnqueueConstructible(Cyrotor.Mercury.Simulation.SimulationEntityGUID settlementGUID, Cyrotor.StaticString constructibleDefinitionName, Cyrotor.Mercury.WorldPosition worldPosition)
+		{
+			this.SettlementGUID = settlementGUID;
+			this.WorldPosition = worldPosition;
+		}
+
 		public string ConstructibleName;
 
 		public Cyrotor.Mercury.Interop.EnqueuePosition EnqueuePosition;

@@ -6,5 +6,12 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderFlyTo : Order
 	{
+		public OrderFlyTo()
+		{
+		}
+
+		public OrderFlyTo(Cyrotor.Mercury.Simulation.SimulationEntityGUID entityGUID, Cyrotor.Mercury.WorldPosition worldPosition)
+		{
+		}
 	}
 }

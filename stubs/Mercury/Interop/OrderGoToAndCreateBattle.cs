@@ -6,5 +6,12 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderGoToAndCreateBattle : Order
 	{
+		public OrderGoToAndCreateBattle()
+		{
+		}
+
+		public OrderGoToAndCreateBattle(Cyrotor.Mercury.Simulation.SimulationEntityGUID entityGUID, ref Cyrotor.Mercury.Simulation.AStarResults path, Cyrotor.Mercury.Simulation.SimulationEntityGUID targetGUID)
+		{
+		}
 	}
 }

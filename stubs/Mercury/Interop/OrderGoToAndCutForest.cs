@@ -6,5 +6,12 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderGoToAndCutForest : Order
 	{
+		public OrderGoToAndCutForest()
+		{
+		}
+
+		public OrderGoToAndCutForest(Cyrotor.Mercury.Simulation.SimulationEntityGUID entityGUID, ref Cyrotor.Mercury.Simulation.AStarResults path)
+		{
+		}
 	}
 }

@@ -6,5 +6,12 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderGoToAndJoinBattle : Order
 	{
+		public OrderGoToAndJoinBattle()
+		{
+		}
+
+		public OrderGoToAndJoinBattle(Cyrotor.Mercury.Simulation.SimulationEntityGUID entityGUID, ref Cyrotor.Mercury.Simulation.AStarResults path, Cyrotor.Mercury.Simulation.SimulationEntityGUID battleGuid)
+		{
+		}
 	}
 }

@@ -6,5 +6,12 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderGoToAndRansack : Order
 	{
+		public OrderGoToAndRansack()
+		{
+		}
+
+		public OrderGoToAndRansack(Cyrotor.Mercury.Simulation.SimulationEntityGUID entityGUID, ref Cyrotor.Mercury.Simulation.AStarResults path)
+		{
+		}
 	}
 }

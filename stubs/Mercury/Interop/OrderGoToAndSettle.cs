@@ -6,5 +6,12 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderGoToAndSettle : Order
 	{
+		public OrderGoToAndSettle()
+		{
+		}
+
+		public OrderGoToAndSettle(Cyrotor.Mercury.Simulation.SimulationEntityGUID entityGUID, ref Cyrotor.Mercury.Simulation.AStarResults path, bool arg2)
+		{
+		}
 	}
 }

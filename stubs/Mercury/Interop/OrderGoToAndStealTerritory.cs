@@ -6,5 +6,12 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderGoToAndStealTerritory : Order
 	{
+		public OrderGoToAndStealTerritory()
+		{
+		}
+
+		public OrderGoToAndStealTerritory(Cyrotor.Mercury.Simulation.SimulationEntityGUID entityGUID, ref Cyrotor.Mercury.Simulation.AStarResults path)
+		{
+		}
 	}
 }

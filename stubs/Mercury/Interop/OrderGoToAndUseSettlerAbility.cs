@@ -6,5 +6,12 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderGoToAndUseSettlerAbility : Order
 	{
+		public OrderGoToAndUseSettlerAbility()
+		{
+		}
+
+		public OrderGoToAndUseSettlerAbility(Cyrotor.Mercury.Simulation.SimulationEntityGUID entityGUID, ref Cyrotor.Mercury.Simulation.AStarResults path, Cyrotor.Mercury.Simulation.SimulationEntityGUID simulationEntityGUID)
+		{
+		}
 	}
 }

@@ -6,5 +6,12 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderMissileStrike : Order
 	{
+		public OrderMissileStrike()
+		{
+		}
+
+		public OrderMissileStrike(Cyrotor.Mercury.Simulation.SimulationEntityGUID entityGUID, Cyrotor.Mercury.Simulation.SimulationEntityGUID bomberGUID, int arg2)
+		{
+		}
 	}
 }

@@ -6,5 +6,12 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderNuclearStrike : Order
 	{
+		public OrderNuclearStrike()
+		{
+		}
+
+		public OrderNuclearStrike(Cyrotor.Mercury.Simulation.SimulationEntityGUID entityGUID, Cyrotor.Mercury.Simulation.SimulationEntityGUID bomberGUID, int arg2)
+		{
+		}
 	}
 }

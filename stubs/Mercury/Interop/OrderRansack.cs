@@ -6,5 +6,12 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderRansack : Order
 	{
+		public OrderRansack()
+		{
+		}
+
+		public OrderRansack(Cyrotor.Mercury.Simulation.SimulationEntityGUID entityGUID, int arg1, bool arg2)
+		{
+		}
 	}
 }

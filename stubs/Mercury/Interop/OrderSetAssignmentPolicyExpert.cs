@@ -6,5 +6,12 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderSetAssignmentPolicyExpert : Order
 	{
+		public OrderSetAssignmentPolicyExpert()
+		{
+		}
+
+		public OrderSetAssignmentPolicyExpert(object settlementGUID, Cyrotor.Mercury.Data.Simulation.WorkplaceTypes[] expertPolicyWorkingArray)
+		{
+		}
 	}
 }

@@ -6,6 +6,15 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderSplitArmy : Order
 	{
+		public OrderSplitArmy()
+		{
+		}
+
+		public OrderSplitArmy(Cyrotor.Mercury.Simulation.SimulationEntityGUID armySimulationEntityGUID, Cyrotor.Mercury.WorldPosition arg1, Cyrotor.Mercury.Simulation.SimulationEntityGUID[] array2)
+		{
+			this.ArmySimulationEntityGUID = armySimulationEntityGUID;
+		}
+
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID ArmySimulationEntityGUID;
 	}
 }

@@ -6,5 +6,12 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderToggleArmyStealTerritoryAction : Order
 	{
+		public OrderToggleArmyStealTerritoryAction()
+		{
+		}
+
+		public OrderToggleArmyStealTerritoryAction(Cyrotor.Mercury.Simulation.SimulationEntityGUID entityGUID)
+		{
+		}
 	}
 }

@@ -6,6 +6,15 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderTransferUnits : Order
 	{
+		public OrderTransferUnits()
+		{
+		}
+
+		public OrderTransferUnits(Cyrotor.Mercury.Simulation.SimulationEntityGUID sourceArmyGUID, Cyrotor.Mercury.Simulation.SimulationEntityGUID targetGuid, Cyrotor.Mercury.Simulation.SimulationEntityGUID[] array)
+		{
+			this.SourceArmyGUID = sourceArmyGUID;
+		}
+
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SourceArmyGUID;
 	}
 }

@@ -6,5 +6,12 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderTutorialMinorArmyFreeze : Order
 	{
+		public OrderTutorialMinorArmyFreeze()
+		{
+		}
+
+		public OrderTutorialMinorArmyFreeze(Cyrotor.Mercury.Simulation.SimulationEntityGUID anchoredPinArmyGUID, bool arg1)
+		{
+		}
 	}
 }

@@ -6,5 +6,12 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class OrderUseAirport : Order
 	{
+		public OrderUseAirport()
+		{
+		}
+
+		public OrderUseAirport(Cyrotor.Mercury.Simulation.SimulationEntityGUID entityGUID, int tileIndex)
+		{
+		}
 	}
 }

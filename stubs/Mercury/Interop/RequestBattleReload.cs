@@ -6,6 +6,14 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class RequestBattleReload : Request
 	{
+		public RequestBattleReload()
+		{
+		}
+
+		public RequestBattleReload(Cyrotor.Mercury.Simulation.SimulationEntityGUID battleGuid)
+		{
+		}
+
 		public bool IsFinished;
 	}
 }

@@ -6,6 +6,14 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class RequestSave : Request
 	{
+		public RequestSave()
+		{
+		}
+
+		public RequestSave(Cyrotor.Framework.Storage.StorageContainerInfo storageContainerInfo, Cyrotor.Serialization.SerializationFormat serializationFormat)
+		{
+		}
+
 		public object SaveOperation;
 	}
 }

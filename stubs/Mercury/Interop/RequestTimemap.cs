@@ -6,6 +6,17 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class RequestTimemap : Request
 	{
+		public RequestTimemap()
+		{
+		}
+
+		public RequestTimemap(int empireIndex, int fromTurn, int toTurnInclusive)
+		{
+			this.EmpireIndex = empireIndex;
+			this.FromTurn = fromTurn;
+			this.ToTurnInclusive = toTurnInclusive;
+		}
+
 		public int EmpireIndex;
 
 		public Cyrotor.Mercury.Interop.RequestTimemap.ExplorationData[] ExplorationInfo;

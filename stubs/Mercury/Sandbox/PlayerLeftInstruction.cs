@@ -4,7 +4,14 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Sandbox
 {
-	public partial class PlayerLeftInstruction
+	public partial class PlayerLeftInstruction : Cyrotor.Mercury.Sandbox.SandboxInstruction
 	{
+		public PlayerLeftInstruction()
+		{
+		}
+
+		public PlayerLeftInstruction(Cyrotor.Framework.Networking.NetworkIdentifier networkIdentifier)
+		{
+		}
 	}
 }

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Sandbox
 {
-	public partial class RehostInstruction
+	public partial class RehostInstruction : Cyrotor.Mercury.Sandbox.SandboxInstruction
 	{
 		public object AsyncOperation;
 	}

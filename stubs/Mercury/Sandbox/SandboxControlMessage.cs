@@ -6,5 +6,15 @@ namespace Cyrotor.Mercury.Sandbox
 {
 	public partial class SandboxControlMessage : Cyrotor.Framework.Networking.Message
 	{
+		public SandboxInstruction Instruction;
+
+		public SandboxControlMessage()
+		{
+		}
+
+		public SandboxControlMessage(SandboxInstruction instruction)
+		{
+			this.Instruction = instruction;
+		}
 	}
 }

@@ -6,6 +6,14 @@ namespace Cyrotor.Mercury.Sandbox
 {
 	public partial class SandboxThreadStartSettings
 	{
+		public SandboxThreadStartSettings()
+		{
+		}
+
+		public SandboxThreadStartSettings(object sandboxStartSettings)
+		{
+		}
+
 		public Cyrotor.Serialization.SerializationFormat SerializationFormat;
 	}
 }

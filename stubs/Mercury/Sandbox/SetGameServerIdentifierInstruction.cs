@@ -4,7 +4,14 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Sandbox
 {
-	public partial class SetGameServerIdentifierInstruction
+	public partial class SetGameServerIdentifierInstruction : Cyrotor.Mercury.Sandbox.SandboxInstruction
 	{
+		public SetGameServerIdentifierInstruction()
+		{
+		}
+
+		public SetGameServerIdentifierInstruction(Cyrotor.Framework.Networking.NetworkIdentifier gameServerIdentifier)
+		{
+		}
 	}
 }

@@ -4,7 +4,14 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Sandbox
 {
-	public partial class SetRoleInstruction
+	public partial class SetRoleInstruction : Cyrotor.Mercury.Sandbox.SandboxInstruction
 	{
+		public SetRoleInstruction()
+		{
+		}
+
+		public SetRoleInstruction(Cyrotor.Mercury.Sandbox.SandboxRole arg0)
+		{
+		}
 	}
 }
