@@ -32,7 +32,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Simulation.ConstructionFailureFlags FailureFlags;
 
-		public object Flag;
+		public Cyrotor.Mercury.Interop.UIAvailableConstructionFlags Flag;
 
 		public bool IsTrainStation;
 

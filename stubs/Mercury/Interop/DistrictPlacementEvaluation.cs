@@ -44,7 +44,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public int ExploitationTileCount;
 
-			public object ExploitationTiles;
+			public Cyrotor.Mercury.Interop.DistrictPlacementEvaluation.ExploitationTile[] ExploitationTiles;
 
 			public Cyrotor.Mercury.Interop.FimsInfo FimsOnTile;
 
@@ -62,7 +62,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public bool Showable;
 
-			public object Synergies;
+			public Cyrotor.Mercury.Interop.DistrictPlacementEvaluation.Synergy[] Synergies;
 
 			public int TileIndex;
 		}

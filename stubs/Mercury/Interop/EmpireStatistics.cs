@@ -15,7 +15,7 @@ namespace Cyrotor.Mercury.Interop
 			return default(Cyrotor.FixedPoint);
 		}
 
-		public object CurrentWarPeriods;
+		public Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Interop.EmpireRelationPeriod> CurrentWarPeriods;
 
 		public int[] EraStarEarnedByGameplayOrientation;
 
@@ -28,9 +28,9 @@ namespace Cyrotor.Mercury.Interop
 			return default(int);
 		}
 
-		public object LongestAlliancePeriod;
+		public Cyrotor.Mercury.Interop.EmpireRelationPeriod LongestAlliancePeriod;
 
-		public object LongestWarPeriod;
+		public Cyrotor.Mercury.Interop.EmpireRelationPeriod LongestWarPeriod;
 
 		public int NumberOfRecordedEmpireTurns;
 

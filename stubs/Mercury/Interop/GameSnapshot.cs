@@ -30,7 +30,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.Mercury.Interop.EmpireInfo[] EmpireInfo;
 
-			public System.Collections.Generic.IList<Cyrotor.Mercury.Interop.EmpireWideConstructionInfo> EmpireWideConstructionInfo;
+			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.EmpireWideConstructionInfo> EmpireWideConstructionInfo;
 
 			public int EndingEraIndex;
 
@@ -124,19 +124,19 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.Mercury.Interop.NationalProjectInfo NationalProjectInfo;
 
-			public System.Collections.Generic.IList<Cyrotor.Mercury.Interop.NaturalWonderInfo> NaturalWonderInfo;
+			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.NaturalWonderInfo> NaturalWonderInfo;
 
 			public int NumberOfMajorEmpires;
 
 			public int NumberOfMinorEmpires;
 
-			public System.Collections.Generic.IList<Cyrotor.Mercury.Interop.RansackInfo> RansackInfo;
+			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.RansackInfo> RansackInfo;
 
 			public Cyrotor.Mercury.Interop.ReligionInfo ReligionInfo;
 
 			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.SettlementInfo> SettlementInfo;
 
-			public Cyrotor.Mercury.Interop.SiegeInfo[] SiegeInfo;
+			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.SiegeInfo> SiegeInfo;
 
 			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.SquadronInfo> SquadronInfo;
 

@@ -8,9 +8,9 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public bool AreAxesUnlocked;
 
-		public Cyrotor.Mercury.Interop.IdeologicalAxisInfo[] AxisInfo;
+		public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.IdeologicalAxisInfo> AxisInfo;
 
-		public Cyrotor.Mercury.Interop.CulturalProximityInfo[] CulturalProximityPerEmpire;
+		public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.CulturalProximityInfo> CulturalProximityPerEmpire;
 
 		public Cyrotor.StaticString IdeologicalCombination;
 

@@ -71,6 +71,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.TileInfo> TileInfo;
 
-		public Cyrotor.Mercury.Interop.TransitTileInfo[] TransitTileInfo;
+		public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.TransitTileInfo> TransitTileInfo;
 	}
 }

@@ -12,7 +12,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public int BeliefFrame;
 
-			public System.Collections.Generic.IList<Cyrotor.Mercury.Interop.TerritoryBeliefInfo> BeliefInfoPerTerritory;
+			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.TerritoryBeliefInfo> BeliefInfoPerTerritory;
 
 			public Cyrotor.FixedPoint[] BeliefRelativeInfluencesOnTerritories;
 

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data : Snapshot.Data
 		{
-			public object AvailableForwardTradeRoadsPerEmpire;
+			public Cyrotor.Mercury.Interop.TradeSnapshot.AvailableForwardTradeRoadCollection[] AvailableForwardTradeRoadsPerEmpire;
 
 			public Cyrotor.Mercury.Interop.AvailableTradeRoadInfo[] CurrentEmpireAvailableForwardTradeRoads;
 
