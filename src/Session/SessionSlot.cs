@@ -1,11 +1,9 @@
 using System;
-using Cyrotor.Collections;
 using Cyrotor.Framework.Session;
 using Cyrotor.Mercury.Avatar;
-using Cyrotor.Mercury.Mp;
 using Cyrotor.Mercury.Persona;
 using static Cyrotor.Mercury.UI.Utils;
-using Cyrotor.Utilities.Networking;
+using Cyrotor.Framework.Networking;
 using UnityEngine;
 
 namespace Cyrotor.Mercury.Session

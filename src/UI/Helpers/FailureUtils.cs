@@ -313,6 +313,28 @@ public static partial class FailureUtils
 		}
 
 		/// <summary>
+		/// Adds an empty line for the flag (the array grows by doubling) and returns it.
+		/// </summary>
+		private ref Line AppendLine(TEnumType flag)
+		{
+			if (lines == null)
+			{
+				lines = new Line[4];
+			}
+			else if (numberOfLines == lines.Length)
+			{
+				Array.Resize(ref lines, lines.Length * 2);
+			}
+			ref Line reference = ref lines[numberOfLines++];
+			reference.Flags = flag;
+			reference.LocalizationKey = null;
+			reference.NumberOfParams = 0;
+			reference.NextParamsIndex = 0;
+			reference.TranslationCache = null;
+			return ref reference;
+		}
+
+		/// <summary>
 		/// Fills the next free slot of the first line whose flags contain this flag. Nothing is
 		/// written if no such line exists or all of its slots are taken, but the worker is still
 		/// returned so calls can be chained.
@@ -671,7 +693,7 @@ public static partial class FailureUtils
 		workerPerFlagType.Clear();
 	}
 
-	public static IFailureWorker<TEnumType> GenerateFailures<TEnumType>(TEnumType flags) where TEnumType : Enum
+	public static IFailureWorker<TEnumType> GenerateFailures<TEnumType>(this TEnumType flags) where TEnumType : Enum
 	{
 		return GetTranslator<TEnumType>().GenerateFailures(flags);
 	}
@@ -680,7 +702,7 @@ public static partial class FailureUtils
 	/// Fills in the single parameter of ResourceIsUnlockable. Callers do not have to do this when
 	/// that bit is set.
 	/// </summary>
-	public static IFailureWorker<FailureFlags> GenerateFailures(FailureFlags failures, ref ResourceUnlockInfo resourceUnlockInfo)
+	public static IFailureWorker<FailureFlags> GenerateFailures(this FailureFlags failures, ref ResourceUnlockInfo resourceUnlockInfo)
 	{
 		IFailureWorker<FailureFlags> result = GenerateFailures(failures);
 		if ((failures & FailureFlags.ResourceIsUnlockable) != 0)

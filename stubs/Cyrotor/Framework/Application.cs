@@ -95,6 +95,8 @@ namespace Cyrotor.Framework
 
 		public static bool IsQuitting { get; private set; }
 
+		public static System.Guid AnalyticsGuid { get; } = System.Guid.NewGuid();
+
 		public static bool IsStarted { get; private set; }
 
 		public static string UserName
@@ -242,7 +244,7 @@ namespace Cyrotor.Framework
 			Application.Instance = this;
 		}
 
-		protected virtual void Start()
+		protected new virtual void Start()
 		{
 			UnityCoroutine.StartCoroutine(this, this.DoStart, this.Application_StartException);
 		}
