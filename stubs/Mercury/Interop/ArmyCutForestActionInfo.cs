@@ -11,14 +11,14 @@ namespace Cyrotor.Mercury.Interop
 			return default(float);
 		}
 
-		public object DestinationTerrainType;
+		public byte DestinationTerrainType;
 
-		public object ProductionGain;
+		public Cyrotor.FixedPoint ProductionGain;
 
-		public object RecipientSettlement;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID RecipientSettlement;
 
-		public object RecipientSiege;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID RecipientSiege;
 
-		public object SiegePointNet;
+		public Cyrotor.FixedPoint SiegePointNet;
 	}
 }

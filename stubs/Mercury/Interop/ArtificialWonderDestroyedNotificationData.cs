@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int ArtificialWonderIndex;
 
-		public object DamageSource;
+		public Cyrotor.Mercury.Interop.DistrictDestructionSource DamageSource;
 
 		public int DestroyerEmpireIndex;
 	}

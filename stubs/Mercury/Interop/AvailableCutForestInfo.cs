@@ -6,9 +6,9 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct AvailableCutForestInfo
 	{
-		public object DestinationTerrainType;
+		public byte DestinationTerrainType;
 
-		public object Duration;
+		public int Duration;
 
 		public int FailureFlags;
 

@@ -8,9 +8,9 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.StaticString ChoiceName;
 
-		public object CostModifierOutput;
+		public Cyrotor.Mercury.Interop.LocalizedCostModifierLineCollection CostModifierOutput;
 
-		public object EffectOutput;
+		public Cyrotor.Mercury.Interop.EffectEvaluation EffectOutput;
 
 		public Cyrotor.StaticString ModifiedIdeologicalAxis;
 

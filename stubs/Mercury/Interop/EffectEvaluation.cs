@@ -12,7 +12,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int EffectCount;
 
-		public object EffectLines;
+		public string[] EffectLines;
 
 		public bool IsEmpty;
 
@@ -20,7 +20,7 @@ namespace Cyrotor.Mercury.Interop
 		{
 		}
 
-		public object SimpleEffectLines;
+		public string[] SimpleEffectLines;
 
 		public int SimpleEffectsCount;
 	}

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class HolySiteDestroyedNotificationData
 	{
-		public object DamageSource;
+		public Cyrotor.Mercury.Interop.DistrictDestructionSource DamageSource;
 
 		public int DestroyerEmpireIndex;
 

@@ -20,8 +20,8 @@ namespace Cyrotor.Mercury.Interop
 
 		public int ForcedChoiceIndex;
 
-		public object ShakedownCostModifierOutput;
+		public Cyrotor.Mercury.Interop.LocalizedCostModifierLineCollection ShakedownCostModifierOutput;
 
-		public object ShakedownEffectOutput;
+		public Cyrotor.Mercury.Interop.EffectEvaluation ShakedownEffectOutput;
 	}
 }

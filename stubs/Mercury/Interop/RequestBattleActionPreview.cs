@@ -28,8 +28,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public object TargetUnitCombatStrength;
 
-		public object Type;
-
-		public static object TypeFlag;
+		public Cyrotor.Mercury.Interop.RequestBattleActionPreview.TypeFlag Type;
 	}
 }

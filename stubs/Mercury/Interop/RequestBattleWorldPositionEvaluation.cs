@@ -22,7 +22,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool IsRiver;
 
-		public object Output;
+		public Cyrotor.Mercury.Interop.WorkingEffectEvaluation Output;
 
 		public Cyrotor.Mercury.Interop.PropertyBreakdownOutput PropertyBreakdownOutput;
 

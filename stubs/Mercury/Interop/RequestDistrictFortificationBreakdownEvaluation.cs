@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID DistrictGuid;
 
-		public object PropertyBreakdownParts;
+		public Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Interop.PropertyBreakdownPart> PropertyBreakdownParts;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGuid;
 	}

@@ -8,17 +8,17 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Interop.IdeologicalAxisInfo[] CurrentAxisInfos;
 
-		public object LostCostModifierOutput;
+		public Cyrotor.Mercury.Interop.WorkingCostModifierEvaluation LostCostModifierOutput;
 
-		public object LostEffectOutput;
+		public Cyrotor.Mercury.Interop.WorkingEffectEvaluation LostEffectOutput;
 
 		public int MajorEmpireIndex;
 
 		public Cyrotor.Mercury.Data.Simulation.NarrativeEventChoice NarrativeEventChoice;
 
-		public object NewCostModifierOutput;
+		public Cyrotor.Mercury.Interop.WorkingCostModifierEvaluation NewCostModifierOutput;
 
-		public object NewEffectOutput;
+		public Cyrotor.Mercury.Interop.WorkingEffectEvaluation NewEffectOutput;
 
 		public Cyrotor.Mercury.Interop.IdeologicalAxisInfo[] PreviewAxisInfos;
 	}

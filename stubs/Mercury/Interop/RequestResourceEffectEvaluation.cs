@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 		{
 		}
 
-		public object Effects;
+		public Cyrotor.Mercury.Interop.EffectEvaluation Effects;
 
 		public Cyrotor.FixedPoint NumberOfExploitedDeposit;
 
@@ -20,7 +20,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.FixedPoint TotalNumberOfDeposit;
 
-		public object WondrousEffects;
+		public Cyrotor.Mercury.Interop.EffectEvaluation WondrousEffects;
 
 		public int WondrousOwnerEmpireIndex;
 

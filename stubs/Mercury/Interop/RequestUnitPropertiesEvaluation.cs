@@ -12,7 +12,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID UnitGuid;
 
-		public object UnitHealthRegenBreakdown;
+		public Cyrotor.Mercury.Interop.PropertyBreakdownOutput UnitHealthRegenBreakdown;
 
 		public Cyrotor.Mercury.Interop.UnitPropertiesEvaluation UnitProperties;
 	}

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class RequestVeterancyEvaluation : Request
 	{
-		public object AlreadyAppliedEffects;
+		public Cyrotor.Mercury.Interop.WorkingEffectEvaluation AlreadyAppliedEffects;
 
 		public Cyrotor.FixedPoint CurrentExperience;
 
@@ -18,7 +18,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.FixedPoint LowerExperienceThreshold;
 
-		public object NextEffectToBeUnlocked;
+		public Cyrotor.Mercury.Interop.WorkingEffectEvaluation NextEffectToBeUnlocked;
 
 		public Cyrotor.FixedPoint UpperExperienceThreshold;
 	}

@@ -54,7 +54,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.StaticString NaturalWonderDefinitionName;
 
-		public object Output;
+		public Cyrotor.Mercury.Interop.WorkingEffectEvaluation Output;
 
 		public Cyrotor.Mercury.Interop.PropertyBreakdownOutput PropertyBreakdownOutput;
 

@@ -10,11 +10,11 @@ namespace Cyrotor.Mercury.Interop
 		{
 			public int PostRevolutionDuration;
 
-			public object PostRevolutionEffectEvaluation;
+			public Cyrotor.Mercury.Interop.EffectEvaluation PostRevolutionEffectEvaluation;
 
 			public int RevolutionDuration;
 
-			public object RevolutionEffectEvaluation;
+			public Cyrotor.Mercury.Interop.EffectEvaluation RevolutionEffectEvaluation;
 		}
 	}
 }

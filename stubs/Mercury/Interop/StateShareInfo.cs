@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct StateShareInfo
 	{
-		public object CalculatedPriority;
+		public float CalculatedPriority;
 
 		public Cyrotor.Mercury.Data.Simulation.SharedStateEventDefinition.Category Category;
 

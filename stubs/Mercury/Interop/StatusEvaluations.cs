@@ -10,6 +10,6 @@ namespace Cyrotor.Mercury.Interop
 		{
 		}
 
-		public object LocalizedEffects;
+		public Cyrotor.Mercury.Interop.WorkingEffectEvaluation LocalizedEffects;
 	}
 }
