@@ -3,5 +3,6 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial interface IBillet
 	{
+		uint TicketNumber { get; set; }
 	}
 }

@@ -3,5 +3,6 @@ namespace Cyrotor.Mercury.Interop
 {
 	public abstract partial class Order : IBillet
 	{
+		public uint TicketNumber { get; set; }
 	}
 }

@@ -3,5 +3,6 @@ namespace Cyrotor.Mercury.Interop
 {
 	public abstract partial class Request : IBillet
 	{
+		public uint TicketNumber { get; set; }
 	}
 }

@@ -14,13 +14,32 @@ namespace Cyrotor.Mercury.Sandbox
 
 		public static readonly List<PostRequestTicket> RequestTickets = new List<PostRequestTicket>();
 
+		public static readonly Dictionary<Order, int> OrderEmpireIndexes = new Dictionary<Order, int>();
+
+		private static uint lastTicketNumber;
+
 		public static void PostOrder(Order order)
 		{
+			order.TicketNumber = ++SandboxManager.lastTicketNumber;
 			SandboxManager.PostedOrders.Enqueue(order);
+		}
+
+		public static void PostOrder(Order order, int empireIndex)
+		{
+			SandboxManager.PostOrder(order);
+			SandboxManager.OrderEmpireIndexes[order] = empireIndex;
+		}
+
+		public static PostOrderTicket PostAndTrackOrder(Order order, int empireIndex)
+		{
+			PostOrderTicket ticket = SandboxManager.PostAndTrackOrder(order);
+			SandboxManager.OrderEmpireIndexes[order] = empireIndex;
+			return ticket;
 		}
 
 		public static PostOrderTicket PostAndTrackOrder(Order order)
 		{
+			order.TicketNumber = ++SandboxManager.lastTicketNumber;
 			SandboxManager.PostedOrders.Enqueue(order);
 			PostOrderTicket ticket = new PostOrderTicket(order);
 			SandboxManager.OrderTickets.Add(ticket);
@@ -29,11 +48,13 @@ namespace Cyrotor.Mercury.Sandbox
 
 		public static void PostRequest(Request request)
 		{
+			request.TicketNumber = ++SandboxManager.lastTicketNumber;
 			SandboxManager.PostedRequests.Enqueue(request);
 		}
 
 		public static PostRequestTicket PostAndTrackRequest(Request request)
 		{
+			request.TicketNumber = ++SandboxManager.lastTicketNumber;
 			SandboxManager.PostedRequests.Enqueue(request);
 			PostRequestTicket ticket = new PostRequestTicket(request);
 			SandboxManager.RequestTickets.Add(ticket);
