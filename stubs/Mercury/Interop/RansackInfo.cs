@@ -14,23 +14,23 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.FixedPoint ExtraHealthRatio;
 
-		public object FameRewardEstimated;
+		public Cyrotor.Mercury.Interop.RansackRewardEstimation FameRewardEstimated;
 
 		public Cyrotor.FixedPoint FameRewardReceived;
 
-		public object FoodRewardEstimated;
+		public Cyrotor.Mercury.Interop.RansackRewardEstimation FoodRewardEstimated;
 
 		public Cyrotor.FixedPoint FoodRewardReceived;
 
 		public Cyrotor.FixedPoint HealthRatio;
 
-		public object InfluenceRewardEstimated;
+		public Cyrotor.Mercury.Interop.RansackRewardEstimation InfluenceRewardEstimated;
 
 		public Cyrotor.FixedPoint InfluenceRewardReceived;
 
 		public bool IsAdministrativeCenter;
 
-		public object MoneyRewardEstimated;
+		public Cyrotor.Mercury.Interop.RansackRewardEstimation MoneyRewardEstimated;
 
 		public Cyrotor.FixedPoint MoneyRewardReceived;
 
@@ -42,7 +42,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool RansackFinished;
 
-		public object ScienceRewardEstimated;
+		public Cyrotor.Mercury.Interop.RansackRewardEstimation ScienceRewardEstimated;
 
 		public Cyrotor.FixedPoint ScienceRewardReceived;
 

@@ -14,19 +14,19 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.ArmyActionFailureFlags FailureFlags;
 
-		public object FameRewards;
+		public Cyrotor.Mercury.Interop.RansackRewardEstimation FameRewards;
 
-		public object FoodRewards;
+		public Cyrotor.Mercury.Interop.RansackRewardEstimation FoodRewards;
 
-		public object InfluenceRewards;
+		public Cyrotor.Mercury.Interop.RansackRewardEstimation InfluenceRewards;
 
 		public int InitialDuration;
 
-		public object MoneyRewards;
+		public Cyrotor.Mercury.Interop.RansackRewardEstimation MoneyRewards;
 
 		public object PopulationReward;
 
-		public object ScienceRewards;
+		public Cyrotor.Mercury.Interop.RansackRewardEstimation ScienceRewards;
 
 		public int TargetEmpireIndex;
 

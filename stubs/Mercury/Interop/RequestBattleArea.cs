@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.WorldPosition AttackerPosition;
 
-		public object DeploymentPerGroup;
+		public System.Collections.Generic.List<int>[] DeploymentPerGroup;
 
 		public void Reset()
 		{

@@ -6,16 +6,15 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class RequestResourceAccessBreakdown : Request
 	{
-		public object Clear()
+		public void Clear()
 		{
-			return default(object);
 		}
 
 		public int EmpireIndex;
 
 		public int OtherEmpireIndex;
 
-		public object Output;
+		public Cyrotor.Mercury.Interop.ResourceAccessBreakdownEvaluation Output;
 
 		public Cyrotor.Mercury.Data.Simulation.ResourceType ResourceType;
 	}

@@ -6,17 +6,17 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct ResourceAccessBreakdownEvaluation
 	{
-		public object AccessFromLiege;
+		public Cyrotor.Mercury.Interop.ResourceAccessBreakdownEvaluation.TradeSource AccessFromLiege;
 
-		public object AccessFromTradeWithOtherEmpire;
+		public Cyrotor.Mercury.Interop.ResourceAccessBreakdownEvaluation.TradeSource AccessFromTradeWithOtherEmpire;
 
-		public object AccessesFromSettlements;
+		public Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Interop.ResourceAccessBreakdownEvaluation.SettlementSource> AccessesFromSettlements;
 
-		public object AccessesFromTrade;
+		public Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Interop.ResourceAccessBreakdownEvaluation.TradeSource> AccessesFromTrade;
 
-		public object AccessesFromTradeWithOtherEmpireDetails;
+		public Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Interop.ResourceAccessBreakdownEvaluation.TradeSource> AccessesFromTradeWithOtherEmpireDetails;
 
-		public object AccessesFromVassals;
+		public Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Interop.ResourceAccessBreakdownEvaluation.TradeSource> AccessesFromVassals;
 
 		public int NumberOfAccessesFromCheats;
 

@@ -190,7 +190,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public int[] UnitSpawnCountPerType;
 
-			public object UnitSpawnInfos;
+			public Cyrotor.Mercury.Interop.SettlementCursorSnapshot.SpawnInfoCollection UnitSpawnInfos;
 
 			public Cyrotor.Mercury.WorldPosition WorldPosition;
 		}

@@ -14,7 +14,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Simulation.FailureFlags CanAttachAnyTerritoryFailures;
 
-		public object CanBeAttachedToAnyCityFailures;
+		public Cyrotor.Mercury.Simulation.FailureFlags CanBeAttachedToAnyCityFailures;
 
 		public Cyrotor.Mercury.Interop.CityFlags CityFlags;
 

@@ -14,7 +14,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.FixedPoint NumberOfCancelableScientistAffinity;
 
-			public object PathCuriosities;
+			public Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Interop.PathCuriosityInfo> PathCuriosities;
 
 			public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGUIDForWarmongerAbility;
 		}

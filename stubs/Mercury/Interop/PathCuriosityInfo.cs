@@ -1,0 +1,8 @@
+// Stand-in for the game's interop type PathCuriosityInfo.
+namespace Cyrotor.Mercury.Interop
+{
+	public struct PathCuriosityInfo
+	{
+		public int PathState;
+	}
+}
