@@ -12,9 +12,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.ArmyPathNode[] Data;
 
-		public object LastComputedDestinationFlags;
+		public Cyrotor.Mercury.Simulation.DestinationFlags LastComputedDestinationFlags;
 
-		public object LastComputedTransition;
+		public Cyrotor.Mercury.Simulation.TransitionFlags LastComputedTransition;
 
 		public int NextPathNodeIndex;
 

@@ -16,7 +16,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int ArmySettleCampInstantUnitCost;
 
-		public object AvailableSiegeUnit;
+		public Cyrotor.Mercury.Interop.AvailableSiegeUnitInfo AvailableSiegeUnit;
 
 		public int AvailableTechnologiesCount;
 

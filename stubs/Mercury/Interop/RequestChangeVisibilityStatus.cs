@@ -10,6 +10,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public int ModificationCount;
 
-		public object TilesStatuses;
+		public Cyrotor.Mercury.Interop.ForceTileStatus[] TilesStatuses;
 	}
 }

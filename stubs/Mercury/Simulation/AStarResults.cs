@@ -6,11 +6,11 @@ namespace Cyrotor.Mercury.Simulation
 {
 	public partial struct AStarResults
 	{
-		public void Add(int arg0, Cyrotor.FixedPoint arg1, int arg2, object arg3, object arg4)
+		public void Add(int arg0, Cyrotor.FixedPoint arg1, int arg2, Cyrotor.Mercury.Simulation.TransitionFlags arg3, Cyrotor.Mercury.Simulation.DestinationFlags arg4)
 		{
 		}
 
-		public void AddFront(int arg0, Cyrotor.FixedPoint arg1, int arg2, object arg3, object arg4)
+		public void AddFront(int arg0, Cyrotor.FixedPoint arg1, int arg2, Cyrotor.Mercury.Simulation.TransitionFlags arg3, Cyrotor.Mercury.Simulation.DestinationFlags arg4)
 		{
 		}
 
