@@ -14,7 +14,7 @@ namespace Cyrotor.Mercury.UI
     using Cyrotor.UI.Renderers;
     using Cyrotor.UI.Styles.Scene;
     using UnityEngine;
-    using Assert = Cyrotor.Assert;
+    using Cyrotor.Mercury.Data.Tutorial;
 
     /// <summary>
     /// An item of the technology banner popup representing a technology and its unlocks.
@@ -134,7 +134,7 @@ namespace Cyrotor.Mercury.UI
             TechnologyUnlockItem.ReleaseItems(
                 ref this.unlockItemsPool,
                 this.currentUnlockItems,
-                indexBegin: 0);
+                startIndex: 0);
 
             // Clearing the queue index makes an unbound item sort after every queued one.
             this.technologyDefinitionName = StaticString.Empty;

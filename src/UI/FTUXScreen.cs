@@ -1,5 +1,4 @@
 using Cyrotor.Framework;
-using Cyrotor.Framework.IO;
 using Cyrotor.Framework.Runtime;
 using Cyrotor.Framework.Session;
 using Cyrotor.Graphics.Profiling;
@@ -9,11 +8,9 @@ using Cyrotor.Mercury.Data.Tutorial;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.PlayerProfile;
 using Cyrotor.Mercury.Presentation;
-using Cyrotor.Mercury.RemoteNotifications;
 using Cyrotor.Mercury.Runtime;
 using Cyrotor.Mercury.Session;
 using Cyrotor.Mercury.Simulation;
-using Cyrotor.Mercury.Time;
 using Cyrotor.Mercury.Tutorial;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Mercury.UI.Windows;
@@ -23,11 +20,11 @@ using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Windows;
 using Cyrotor.UI.Windows.Overlays;
 using Cyrotor.UI.Windows.Overlays.FieldBag;
-using Cyrotor.Utilities.Assets.Editor;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using ChatEncoding = Cyrotor.Mercury.Session.ChatEncoding;
 
 namespace Cyrotor.Mercury.UI
 {

@@ -4,9 +4,7 @@ using Cyrotor.Framework.DigitalDistribution;
 using Cyrotor.Framework.Session;
 using Cyrotor.Graphics.Texture;
 using Cyrotor.Mercury.Avatar;
-using Cyrotor.Mercury.Commands;
 using Cyrotor.Mercury.Data;
-using Cyrotor.Mercury.Multiplayer;
 using Cyrotor.Mercury.Persona;
 using Cyrotor.Mercury.PlayerProfile;
 using Cyrotor.Mercury.Session;
@@ -18,6 +16,8 @@ using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Windows;
 using UnityEngine;
+using AvatarSummary = Cyrotor.Mercury.Avatar.AvatarSummary;
+using ChatEncoding = Cyrotor.Mercury.Session.ChatEncoding;
 
 
 namespace Cyrotor.Mercury.UI

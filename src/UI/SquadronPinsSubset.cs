@@ -1,4 +1,3 @@
-using Cyrotor.Mercury.Entities;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Sandbox;
 using Cyrotor.Mercury.Simulation;
@@ -143,7 +142,7 @@ namespace Cyrotor.Mercury.UI
             var distance = 0f;
 
             PositioningUtils.ComputePinPositionData(tileIndex, CameraGraphicService.Camera, out worldPosition, out distance, out pawnScreenPosition);
-            var bounds = SquadronPinsSubset.defaultPinWidthAndHeightWithoutLine;
+            var bounds = this.defaultPinWidthAndHeightWithoutLine;
             bounds.y += this.pinLineHeightFactor / distance;
 
             return PositioningUtils.IsPinInsideScreen(pawnScreenPosition, bounds);

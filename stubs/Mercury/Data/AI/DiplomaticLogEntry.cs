@@ -4,10 +4,10 @@ namespace Cyrotor.Mercury.Data.AI
 	public struct DiplomaticLogEntry
 	{
 		public Cyrotor.Mercury.Data.Simulation.DiplomaticAction DiplomaticParameter;
-		public int InfluenceType;
+		public DiplomaticMoralInfluenceType InfluenceType;
 		public int InitiatorEmpireIndex;
 		public int InitiatorMoralDelta;
-		public dynamic LogEntryType;
+		public DiplomaticLogEntryType LogEntryType;
 		public Cyrotor.Mercury.Simulation.TreatyType SecondaryParameter;
 		public int TurnNumber;
 	}

@@ -5,16 +5,18 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class ConstructibleDefinition : Cyrotor.Mercury.Data.OdinDatatableElement
 	{
+		public bool CanBeCanceled;
 		public Cyrotor.Mercury.Data.Simulation.ConstructibleCategory Category;
 		public Cyrotor.Mercury.Data.Simulation.ConstructibleType ConstructibleType;
 		public Cyrotor.Framework.DatatableElementReference ConstructibleVisualAffinity;
 		public dynamic DistrictCountPrerequisites;
 		public Cyrotor.Mercury.Data.Simulation.EraDefinition EraOfUnlock;
-		public dynamic EraPrerequisite;
-		public dynamic FactionPrerequisite;
+		public Cyrotor.Mercury.Data.Simulation.Prerequisites.EraPrerequisite EraPrerequisite;
+		public Cyrotor.Mercury.Data.Simulation.Prerequisites.FactionPrerequisite FactionPrerequisite;
 		public Cyrotor.StaticString Family;
 		public bool IsObsolete;
 		public bool IsPositionable;
+		public Cyrotor.StaticString ParticipationDefinitionName;
 		public int Level;
 		public dynamic SettlementStabilityPrerequisite;
 		public string name;

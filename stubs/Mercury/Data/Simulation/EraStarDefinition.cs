@@ -10,16 +10,17 @@ namespace Cyrotor.Mercury.Data.Simulation
 			public bool UseCustomDelta;
 
 			public int CustomDelta;
+			public Cyrotor.Framework.DatatableElementReference DeltaRpnDefinitionReference;
 		}
 
-		public dynamic BaseRpnDefinitionReference;
+		public Cyrotor.Framework.DatatableElementReference BaseRpnDefinitionReference;
 		public bool IsObsolete;
 		public Level[] Levels;
-		public dynamic MaxFameReward;
+		public FameRewardReference MaxFameReward;
 
 		public Cyrotor.Framework.IDatatableElement DeedDefinition;
-		public dynamic EraPrerequisite;
-		public dynamic GameplayOrientation;
+		public Cyrotor.Mercury.Data.Simulation.Prerequisites.EraPrerequisite EraPrerequisite;
+		public Cyrotor.Mercury.Data.Simulation.GameplayOrientation GameplayOrientation;
 		public dynamic GameplayOrientationFactor;
 	}
 }

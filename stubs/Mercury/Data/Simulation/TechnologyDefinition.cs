@@ -10,9 +10,9 @@ namespace Cyrotor.Mercury.Data.Simulation
 			None = 0,
 		}
 
-		public dynamic CostRpnReference;
-		public dynamic DlcPrerequisite;
-		public dynamic EraDefinition;
+		public Cyrotor.Framework.DatatableElementReference CostRpnReference;
+		public Cyrotor.Mercury.Data.Simulation.Prerequisites.DownloadableContentPrerequisite DlcPrerequisite;
+		public Cyrotor.Mercury.Data.Simulation.EraDefinition EraDefinition;
 		public Cyrotor.Framework.DatatableElementReference EraReference;
 		public bool IsExclusiveToEra;
 		public Cyrotor.Mercury.Data.Simulation.SimulationEventEffect[] SimulationEventEffects;

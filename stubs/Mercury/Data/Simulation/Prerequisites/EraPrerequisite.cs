@@ -12,7 +12,8 @@ namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
 			Greater = 4,
 		}
 
+		public Cyrotor.Framework.DatatableElementReference EraReference;
 		public int EraIndex;
-		public dynamic Operator;
+		public Operators Operator;
 	}
 }
