@@ -16,7 +16,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.FixedPoint BaseStrength;
 
-		public object BattleEntityDefinitionName;
+		public Cyrotor.StaticString BattleEntityDefinitionName;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID BattleUnitGuid;
 
@@ -62,15 +62,15 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool IsUndeployed;
 
-		public object LandSpeed;
+		public Cyrotor.FixedPoint LandSpeed;
 
-		public object LeaderPriority;
+		public int LeaderPriority;
 
 		public int LockedByBattleOrderIndex;
 
-		public object MovementRatio;
+		public Cyrotor.FixedPoint MovementRatio;
 
-		public object NavalSpeed;
+		public Cyrotor.FixedPoint NavalSpeed;
 
 		public Cyrotor.Mercury.Interop.EntityStatusSummary StatusSummary;
 

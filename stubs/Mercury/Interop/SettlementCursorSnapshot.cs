@@ -150,7 +150,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public int PopulationAssignedToScience;
 
-			public object PopulationAssignmentPolicyDefinitionName;
+			public Cyrotor.StaticString PopulationAssignmentPolicyDefinitionName;
 
 			public int PopulationLimit;
 
