@@ -16,7 +16,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.Mercury.Interop.FarmerAffinityInfo FarmerAffinityInfo;
 
-			public object LastArmyGuid;
+			public Cyrotor.Mercury.Simulation.SimulationEntityGUID LastArmyGuid;
 
 			public int LastSettlementEmpireIndex;
 
@@ -41,6 +41,6 @@ namespace Cyrotor.Mercury.Interop
 		{
 		}
 
-		public static object Snapshot;
+		public static AffinityPanelSnapshot Snapshot;
 	}
 }

@@ -32,7 +32,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Simulation.ConstructionFailureFlags FailureFlags;
 
-		public object Flag;
+		public Cyrotor.Mercury.Interop.UIAvailableConstructionFlags Flag;
 
 		public bool IsTrainStation;
 
@@ -40,7 +40,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int NumberOfProductionTurns;
 
-		public object ProductionCost;
+		public Cyrotor.FixedPoint ProductionCost;
 
 		public Cyrotor.Mercury.Data.Simulation.Costs.ProductionCostType ProductionCostType;
 

@@ -15,11 +15,11 @@ namespace Cyrotor.Mercury.Interop
 			return default(Cyrotor.FixedPoint);
 		}
 
-		public object CurrentWarPeriods;
+		public Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Interop.EmpireRelationPeriod> CurrentWarPeriods;
 
 		public int[] EraStarEarnedByGameplayOrientation;
 
-		public object FirstTurnPerEra;
+		public int[] FirstTurnPerEra;
 
 		public object IdeologyStatistics;
 
@@ -28,9 +28,9 @@ namespace Cyrotor.Mercury.Interop
 			return default(int);
 		}
 
-		public object LongestAlliancePeriod;
+		public Cyrotor.Mercury.Interop.EmpireRelationPeriod LongestAlliancePeriod;
 
-		public object LongestWarPeriod;
+		public Cyrotor.Mercury.Interop.EmpireRelationPeriod LongestWarPeriod;
 
 		public int NumberOfRecordedEmpireTurns;
 

@@ -8,25 +8,25 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int ArmyEmpireIndex;
 
-		public object ArmyGUID;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID ArmyGUID;
 
 		public Cyrotor.StaticString DistrictDefinitionName;
 
 		public Cyrotor.Mercury.Interop.ArmyActionFailureFlags FailureFlags;
 
-		public object FameRewards;
+		public Cyrotor.Mercury.Interop.RansackRewardEstimation FameRewards;
 
-		public object FoodRewards;
+		public Cyrotor.Mercury.Interop.RansackRewardEstimation FoodRewards;
 
-		public object InfluenceRewards;
+		public Cyrotor.Mercury.Interop.RansackRewardEstimation InfluenceRewards;
 
 		public int InitialDuration;
 
-		public object MoneyRewards;
+		public Cyrotor.Mercury.Interop.RansackRewardEstimation MoneyRewards;
 
 		public object PopulationReward;
 
-		public object ScienceRewards;
+		public Cyrotor.Mercury.Interop.RansackRewardEstimation ScienceRewards;
 
 		public int TargetEmpireIndex;
 

@@ -12,15 +12,15 @@ namespace Cyrotor.Mercury.Interop
 
 			public int BeliefFrame;
 
-			public System.Collections.Generic.IList<Cyrotor.Mercury.Interop.TerritoryBeliefInfo> BeliefInfoPerTerritory;
+			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.TerritoryBeliefInfo> BeliefInfoPerTerritory;
 
 			public Cyrotor.FixedPoint[] BeliefRelativeInfluencesOnTerritories;
 
 			public object BeliefTypeDefinition;
 
-			public object GetTerritoryBeliefStrengthFor(int arg0, Cyrotor.Mercury.Interop.ReligionInfo arg1)
+			public Cyrotor.FixedPoint GetTerritoryBeliefStrengthFor(int arg0, Cyrotor.Mercury.Interop.ReligionInfo arg1)
 		{
-			return default(object);
+			return default(Cyrotor.FixedPoint);
 		}
 
 			public System.Collections.Generic.List<Cyrotor.Mercury.Interop.ReligionCursorSnapshot.Data.HolySite> HolySites;

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class RequestVeterancyEvaluation : Request
 	{
-		public object AlreadyAppliedEffects;
+		public Cyrotor.Mercury.Interop.WorkingEffectEvaluation AlreadyAppliedEffects;
 
 		public Cyrotor.FixedPoint CurrentExperience;
 
@@ -16,10 +16,10 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool IsMaxLevel;
 
-		public object LowerExperienceThreshold;
+		public Cyrotor.FixedPoint LowerExperienceThreshold;
 
-		public object NextEffectToBeUnlocked;
+		public Cyrotor.Mercury.Interop.WorkingEffectEvaluation NextEffectToBeUnlocked;
 
-		public object UpperExperienceThreshold;
+		public Cyrotor.FixedPoint UpperExperienceThreshold;
 	}
 }

@@ -32,7 +32,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public int EmpireIndex;
 
-			public object EntityName;
+			public Cyrotor.Mercury.Interop.EntityNameInfo EntityName;
 
 			public int ExtensionDistrictsCount;
 
@@ -150,7 +150,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public int PopulationAssignedToScience;
 
-			public object PopulationAssignmentPolicyDefinitionName;
+			public Cyrotor.StaticString PopulationAssignmentPolicyDefinitionName;
 
 			public int PopulationLimit;
 
@@ -190,9 +190,9 @@ namespace Cyrotor.Mercury.Interop
 
 			public int[] UnitSpawnCountPerType;
 
-			public object UnitSpawnInfos;
+			public Cyrotor.Mercury.Interop.SettlementCursorSnapshot.SpawnInfoCollection UnitSpawnInfos;
 
-			public object WorldPosition;
+			public Cyrotor.Mercury.WorldPosition WorldPosition;
 		}
 
 		public Cyrotor.Mercury.Interop.SettlementCursorSnapshot.Data PresentationData;
