@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class AllianceBrokenNotificationData
+	public partial struct AllianceBrokenNotificationData
 	{
 		public int OtherEmpireIndex;
 	}

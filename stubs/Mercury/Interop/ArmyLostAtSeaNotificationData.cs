@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class ArmyLostAtSeaNotificationData
+	public partial struct ArmyLostAtSeaNotificationData
 	{
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID ArmyGUID;
 	}

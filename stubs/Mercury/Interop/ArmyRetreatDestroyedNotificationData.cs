@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class ArmyRetreatDestroyedNotificationData
+	public partial struct ArmyRetreatDestroyedNotificationData
 	{
 		public int TileIndex;
 	}

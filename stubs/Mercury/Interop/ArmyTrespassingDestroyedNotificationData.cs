@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class ArmyTrespassingDestroyedNotificationData
+	public partial struct ArmyTrespassingDestroyedNotificationData
 	{
 		public int TileIndex;
 	}

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class ArtificialWonderCompletedByYouNotificationData
+	public partial struct ArtificialWonderCompletedByYouNotificationData
 	{
 		public int ArtificialWonderIndex;
 

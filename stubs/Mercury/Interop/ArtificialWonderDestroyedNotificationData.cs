@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class ArtificialWonderDestroyedNotificationData
+	public partial struct ArtificialWonderDestroyedNotificationData
 	{
 		public int ArtificialWonderIndex;
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class BattleLostNotificationData
+	public partial struct BattleLostNotificationData
 	{
 		public Cyrotor.Mercury.WorldPosition BattlePosition;
 

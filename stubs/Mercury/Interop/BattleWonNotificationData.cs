@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class BattleWonNotificationData
+	public partial struct BattleWonNotificationData
 	{
 		public Cyrotor.Mercury.WorldPosition BattlePosition;
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class BombardmentSufferedNotificationData
+	public partial struct BombardmentSufferedNotificationData
 	{
 		public bool IsStealthy;
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class CanceledNuclearStrikeNotificationData
+	public partial struct CanceledNuclearStrikeNotificationData
 	{
 		public int EmpireIndex;
 

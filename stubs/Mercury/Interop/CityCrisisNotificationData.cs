@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class CityCrisisNotificationData
+	public partial struct CityCrisisNotificationData
 	{
 		public ulong CityGUID;
 

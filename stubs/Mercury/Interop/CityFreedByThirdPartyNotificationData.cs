@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class CityFreedByThirdPartyNotificationData
+	public partial struct CityFreedByThirdPartyNotificationData
 	{
 		public int LiberatingEmpireIndex;
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class CityOwnerChangedNotificationData
+	public partial struct CityOwnerChangedNotificationData
 	{
 		public ulong CityGUID;
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class CityStagnationNotificationData
+	public partial struct CityStagnationNotificationData
 	{
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGUID;
 	}

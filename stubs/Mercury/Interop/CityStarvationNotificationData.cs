@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class CityStarvationNotificationData
+	public partial struct CityStarvationNotificationData
 	{
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGUID;
 	}

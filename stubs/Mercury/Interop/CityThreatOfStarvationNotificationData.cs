@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class CityThreatOfStarvationNotificationData
+	public partial struct CityThreatOfStarvationNotificationData
 	{
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SettlementGUID;
 	}

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class CompetitiveDeedLockedNotificationData
+	public partial struct CompetitiveDeedLockedNotificationData
 	{
 		public int CompetitiveDeedIndex;
 	}

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class CompetitiveDeedWonByYouNotificationData
+	public partial struct CompetitiveDeedWonByYouNotificationData
 	{
 		public int CompetitiveDeedIndex;
 

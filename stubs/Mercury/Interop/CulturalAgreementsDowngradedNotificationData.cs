@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class CulturalAgreementsDowngradedNotificationData
+	public partial struct CulturalAgreementsDowngradedNotificationData
 	{
 		public System.Enum NewCulturalAgreementsLevel;
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class CulturalConversionEndedNotificationData
+	public partial struct CulturalConversionEndedNotificationData
 	{
 		public int EmpireIndex;
 

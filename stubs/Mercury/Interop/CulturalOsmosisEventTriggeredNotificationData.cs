@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class CulturalOsmosisEventTriggeredNotificationData
+	public partial struct CulturalOsmosisEventTriggeredNotificationData
 	{
 		public Cyrotor.Mercury.WorldPosition WorldPosition;
 	}

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class CultureConversionStartedNotificationData
+	public partial struct CultureConversionStartedNotificationData
 	{
 		public int ContestantIndex;
 

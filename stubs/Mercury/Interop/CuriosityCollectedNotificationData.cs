@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class CuriosityCollectedNotificationData
+	public partial struct CuriosityCollectedNotificationData
 	{
 		public Cyrotor.StaticString CuriosityDefinitionName;
 

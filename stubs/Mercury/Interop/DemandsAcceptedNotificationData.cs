@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class DemandsAcceptedNotificationData
+	public partial struct DemandsAcceptedNotificationData
 	{
 		public int DemandsCount;
 

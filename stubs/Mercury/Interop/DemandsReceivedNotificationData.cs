@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class DemandsReceivedNotificationData
+	public partial struct DemandsReceivedNotificationData
 	{
 		public Cyrotor.Mercury.Interop.DemandGain DemandGain;
 

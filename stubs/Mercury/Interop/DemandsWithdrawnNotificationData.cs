@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class DemandsWithdrawnNotificationData
+	public partial struct DemandsWithdrawnNotificationData
 	{
 		public int DemandsCount;
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class DiplomaticAgreementSignedNotificationData
+	public partial struct DiplomaticAgreementSignedNotificationData
 	{
 		public int InitiatorEmpireIndex;
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class DiplomaticFirstMeetNotificationData
+	public partial struct DiplomaticFirstMeetNotificationData
 	{
 		public int OtherEmpireIndex;
 	}

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class EconomicalAgreementsDowngradedNotificationData
+	public partial struct EconomicalAgreementsDowngradedNotificationData
 	{
 		public System.Enum NewEconomicalAgreementsLevel;
 

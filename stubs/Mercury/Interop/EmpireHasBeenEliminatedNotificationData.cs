@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class EmpireHasBeenEliminatedNotificationData
+	public partial struct EmpireHasBeenEliminatedNotificationData
 	{
 		public int EliminatedEmpireIndex;
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class EndGameApproachingNotificationData
+	public partial struct EndGameApproachingNotificationData
 	{
 		public object EmpireIndexes;
 

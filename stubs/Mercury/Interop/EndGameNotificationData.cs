@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class EndGameNotificationData
+	public partial struct EndGameNotificationData
 	{
 		public System.Enum EndGameCause;
 	}

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class EventPublishNotificationData
+	public partial struct EventPublishNotificationData
 	{
 		public string PostMessage;
 

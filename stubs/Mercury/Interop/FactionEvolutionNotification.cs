@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class FactionEvolutionNotification
+	public partial struct FactionEvolutionNotification
 	{
 		public Cyrotor.StaticString FactionDefinitionName;
 	}

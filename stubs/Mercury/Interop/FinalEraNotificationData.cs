@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class FinalEraNotificationData
+	public partial struct FinalEraNotificationData
 	{
 		public int EmpireIndex;
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class FirstArmyRespawnedNotificationData
+	public partial struct FirstArmyRespawnedNotificationData
 	{
 		public ulong ArmyGuid;
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class FirstNationalProjectFinishedNotificationData
+	public partial struct FirstNationalProjectFinishedNotificationData
 	{
 		public int EmpireIndex;
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class FirstNuclearStrikeNotificationData
+	public partial struct FirstNuclearStrikeNotificationData
 	{
 		public Cyrotor.Mercury.WorldPosition TargetPosition;
 	}

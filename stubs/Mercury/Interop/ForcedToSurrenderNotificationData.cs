@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class ForcedToSurrenderNotificationData
+	public partial struct ForcedToSurrenderNotificationData
 	{
 		public Cyrotor.Mercury.Interop.SurrenderDemandInfo[] IncludedDemands;
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class GrievanceAvailableNotificationData
+	public partial struct GrievanceAvailableNotificationData
 	{
 		public int GrievanceIndex;
 

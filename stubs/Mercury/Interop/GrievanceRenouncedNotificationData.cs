@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class GrievanceRenouncedNotificationData
+	public partial struct GrievanceRenouncedNotificationData
 	{
 		public int GrievanceCount;
 

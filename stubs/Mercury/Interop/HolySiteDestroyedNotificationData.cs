@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class HolySiteDestroyedNotificationData
+	public partial struct HolySiteDestroyedNotificationData
 	{
 		public Cyrotor.Mercury.Interop.DistrictDestructionSource DamageSource;
 

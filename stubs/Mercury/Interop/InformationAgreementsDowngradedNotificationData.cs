@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class InformationAgreementsDowngradedNotificationData
+	public partial struct InformationAgreementsDowngradedNotificationData
 	{
 		public System.Enum NewInformationAgreementsLevel;
 

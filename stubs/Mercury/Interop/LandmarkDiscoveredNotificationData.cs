@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class LandmarkDiscoveredNotificationData
+	public partial struct LandmarkDiscoveredNotificationData
 	{
 		public int FirstDiscovererEmpireIndex;
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class MilitaryAgreementsDowngradedNotificationData
+	public partial struct MilitaryAgreementsDowngradedNotificationData
 	{
 		public System.Enum NewMilitaryAgreementsLevel;
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class MoodMessageNotificationData
+	public partial struct MoodMessageNotificationData
 	{
 		public int OtherEmpireIndex;
 	}

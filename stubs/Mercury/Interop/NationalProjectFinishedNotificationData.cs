@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class NationalProjectFinishedNotificationData
+	public partial struct NationalProjectFinishedNotificationData
 	{
 		public int EmpireIndex;
 

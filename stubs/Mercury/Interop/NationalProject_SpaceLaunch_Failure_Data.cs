@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class NationalProject_SpaceLaunch_Failure_Data
+	public partial struct NationalProject_SpaceLaunch_Failure_Data
 	{
 		public Cyrotor.Mercury.Interop.SpaceLauchProbabilityStates SpaceLaunchProbabilityState;
 

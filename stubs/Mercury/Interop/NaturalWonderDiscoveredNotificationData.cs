@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class NaturalWonderDiscoveredNotificationData
+	public partial struct NaturalWonderDiscoveredNotificationData
 	{
 		public Cyrotor.FixedPoint FameGain;
 

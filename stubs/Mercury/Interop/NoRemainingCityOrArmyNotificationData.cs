@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class NoRemainingCityOrArmyNotificationData
+	public partial struct NoRemainingCityOrArmyNotificationData
 	{
 		public int VictorEmpireIndex;
 	}

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class OpponentBadgeUpdatedNotificationData
+	public partial struct OpponentBadgeUpdatedNotificationData
 	{
 		public System.Enum Badge;
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class OpponentMoraleLowNotificationData
+	public partial struct OpponentMoraleLowNotificationData
 	{
 		public int MoralAmount;
 

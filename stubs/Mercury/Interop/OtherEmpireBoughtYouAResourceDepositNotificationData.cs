@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class OtherEmpireBoughtYouAResourceDepositNotificationData
+	public partial struct OtherEmpireBoughtYouAResourceDepositNotificationData
 	{
 		public int OtherEmpireIndex;
 

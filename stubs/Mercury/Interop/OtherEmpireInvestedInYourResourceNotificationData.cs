@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class OtherEmpireInvestedInYourResourceNotificationData
+	public partial struct OtherEmpireInvestedInYourResourceNotificationData
 	{
 		public Cyrotor.FixedPoint MoneyGained;
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class OtherFactionEvolutionNotification
+	public partial struct OtherFactionEvolutionNotification
 	{
 		public Cyrotor.StaticString OtherFactionDefinitionName;
 

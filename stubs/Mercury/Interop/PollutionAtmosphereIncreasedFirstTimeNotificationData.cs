@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class PollutionAtmosphereIncreasedFirstTimeNotificationData
+	public partial struct PollutionAtmosphereIncreasedFirstTimeNotificationData
 	{
 		public Cyrotor.StaticString AppliedStatusName;
 

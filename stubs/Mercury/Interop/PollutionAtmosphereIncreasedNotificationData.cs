@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class PollutionAtmosphereIncreasedNotificationData
+	public partial struct PollutionAtmosphereIncreasedNotificationData
 	{
 		public Cyrotor.StaticString AppliedStatusName;
 

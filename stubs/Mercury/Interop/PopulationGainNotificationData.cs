@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class PopulationGainNotificationData
+	public partial struct PopulationGainNotificationData
 	{
 		public float PopulationGain;
 

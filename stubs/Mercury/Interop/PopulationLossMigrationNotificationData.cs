@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class PopulationLossMigrationNotificationData
+	public partial struct PopulationLossMigrationNotificationData
 	{
 		public float PopulationLoss;
 

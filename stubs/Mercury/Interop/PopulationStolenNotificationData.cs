@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class PopulationStolenNotificationData
+	public partial struct PopulationStolenNotificationData
 	{
 		public bool PopulationStolen;
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class PreparingNuclearStrikeNotificationData
+	public partial struct PreparingNuclearStrikeNotificationData
 	{
 		public int EmpireIndex;
 

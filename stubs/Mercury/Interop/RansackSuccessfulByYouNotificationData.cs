@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class RansackSuccessfulByYouNotificationData
+	public partial struct RansackSuccessfulByYouNotificationData
 	{
 		public int TileIndex;
 	}

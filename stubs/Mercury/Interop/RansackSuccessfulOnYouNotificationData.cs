@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class RansackSuccessfulOnYouNotificationData
+	public partial struct RansackSuccessfulOnYouNotificationData
 	{
 		public int TileIndex;
 	}

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class RansackedNotificationData
+	public partial struct RansackedNotificationData
 	{
 		public int TileIndex;
 	}

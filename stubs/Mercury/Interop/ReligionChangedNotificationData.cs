@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class ReligionChangedNotificationData
+	public partial struct ReligionChangedNotificationData
 	{
 		public int LeaderIndex;
 

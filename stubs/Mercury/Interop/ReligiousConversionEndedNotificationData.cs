@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class ReligiousConversionEndedNotificationData
+	public partial struct ReligiousConversionEndedNotificationData
 	{
 		public int ReligionName;
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class ReligiousConversionStartedNotificationData
+	public partial struct ReligiousConversionStartedNotificationData
 	{
 		public int ConversionTime;
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class RentLastTurnNotificationData
+	public partial struct RentLastTurnNotificationData
 	{
 		public ulong ArmyGUID;
 	}

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class RevolutionHappeningNotificationData
+	public partial struct RevolutionHappeningNotificationData
 	{
 		public Cyrotor.FixedPoint NumberOfCivicsRefunded;
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class TradeRoadDestroyedDestinationNotificationData
+	public partial struct TradeRoadDestroyedDestinationNotificationData
 	{
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID ExtractorGUID;
 

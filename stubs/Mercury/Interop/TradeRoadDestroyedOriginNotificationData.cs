@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class TradeRoadDestroyedOriginNotificationData
+	public partial struct TradeRoadDestroyedOriginNotificationData
 	{
 		public int DestinationEmpireIndex;
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class TradeRoadFreezedDestinationNotificationData
+	public partial struct TradeRoadFreezedDestinationNotificationData
 	{
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID ExtractorGUID;
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class TradeRoadFreezedOriginNotificationData
+	public partial struct TradeRoadFreezedOriginNotificationData
 	{
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID ExtractorGUID;
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class WarDeclaredBetweenThirdPartiesNotificationData
+	public partial struct WarDeclaredBetweenThirdPartiesNotificationData
 	{
 		public int InitiatorEmpireIndex;
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class WarDeclaredNotificationData
+	public partial struct WarDeclaredNotificationData
 	{
 		public Cyrotor.FixedPoint EmpireMoral;
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class WarEndedBetweenThirdPartiesNotificationData
+	public partial struct WarEndedBetweenThirdPartiesNotificationData
 	{
 		public int InitiatorEmpireIndex;
 

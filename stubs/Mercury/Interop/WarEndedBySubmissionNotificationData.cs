@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class WarEndedBySubmissionNotificationData
+	public partial struct WarEndedBySubmissionNotificationData
 	{
 		public int LiegeIndex;
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class WarEndedBySurrenderNotificationData
+	public partial struct WarEndedBySurrenderNotificationData
 	{
 		public int OtherEmpireIndex;
 	}

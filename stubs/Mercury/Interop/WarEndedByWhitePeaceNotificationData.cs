@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class WarEndedByWhitePeaceNotificationData
+	public partial struct WarEndedByWhitePeaceNotificationData
 	{
 		public int OtherEmpireIndex;
 	}

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class YouCanForceASurrenderNotificationData
+	public partial struct YouCanForceASurrenderNotificationData
 	{
 		public int OtherEmpireIndex;
 	}

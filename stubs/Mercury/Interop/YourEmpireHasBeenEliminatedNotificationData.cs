@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class YourEmpireHasBeenEliminatedNotificationData
+	public partial struct YourEmpireHasBeenEliminatedNotificationData
 	{
 		public int EliminationInitiator;
 	}

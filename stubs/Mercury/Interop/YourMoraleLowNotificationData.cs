@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class YourMoraleLowNotificationData
+	public partial struct YourMoraleLowNotificationData
 	{
 		public Cyrotor.FixedPoint MoralAmount;
 
