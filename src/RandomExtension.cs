@@ -30,5 +30,13 @@ namespace Cyrotor.Mercury
 		{
 			return random.NextFloat(range.x, range.y);
 		}
+
+		/// <summary>
+		/// Returns an int in a range given as a vector, both ends included: x is the minimum and y the maximum.
+		/// </summary>
+		public static int Next(this System.Random random, Vector2Int range)
+		{
+			return random.Next(range.x, range.y + 1);
+		}
 	}
 }
