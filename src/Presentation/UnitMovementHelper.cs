@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Presentation
 {
     /// <summary>
     /// Converts between a unit's movement type and the speed percentage that its pawns move at,
-    /// on the walk, march, run and sprint bands (the same as PawnHelper's animation movement speeds).
+    /// on PawnHelper's walk, march, run and sprint animation movement speeds.
     /// </summary>
     public static class UnitMovementHelper
     {
@@ -24,22 +24,22 @@ namespace Cyrotor.Mercury.Presentation
         {
             if ((movementType & UnitMovementType.Sprint) != 0)
             {
-                return UnitMovementHelper.GetBandSpeed(UnitMovementType.Sprint);
+                return PawnHelper.GetAnimationMovementSpeed(UnitMovementType.Sprint);
             }
 
             if ((movementType & (UnitMovementType.Run | UnitMovementType.CanRun)) != 0)
             {
-                return UnitMovementHelper.GetBandSpeed(UnitMovementType.Run);
+                return PawnHelper.GetAnimationMovementSpeed(UnitMovementType.Run);
             }
 
             if ((movementType & (UnitMovementType.March | UnitMovementType.CanJog | UnitMovementType.WillJog)) != 0)
             {
-                return UnitMovementHelper.GetBandSpeed(UnitMovementType.March);
+                return PawnHelper.GetAnimationMovementSpeed(UnitMovementType.March);
             }
 
             if ((movementType & (UnitMovementType.Walk | UnitMovementType.Move)) != 0)
             {
-                return UnitMovementHelper.GetBandSpeed(UnitMovementType.Walk);
+                return PawnHelper.GetAnimationMovementSpeed(UnitMovementType.Walk);
             }
 
             return 0f;
@@ -53,7 +53,7 @@ namespace Cyrotor.Mercury.Presentation
         {
             float runPathLength = UnitMovementHelper.RunPathLengthInTiles * TerrainHexagonMath.TerrainUniformScale;
             float ratio = runPathLength > 0f ? Mathf.Clamp01(pathLength / runPathLength) : 1f;
-            return Mathf.Min(UnitMovementHelper.GetBandSpeed(UnitMovementType.Run), Mathf.Max(UnitMovementHelper.GetBandSpeed(UnitMovementType.Walk), ratio));
+            return PawnHelper.GetAnimationMovementSpeed(ratio);
         }
 
         /// <summary>
@@ -67,37 +67,22 @@ namespace Cyrotor.Mercury.Presentation
                 return UnitMovementType.None;
             }
 
-            if (speedPercentage >= UnitMovementHelper.GetBandSpeed(UnitMovementType.Sprint))
+            if (speedPercentage >= PawnHelper.GetAnimationMovementSpeed(UnitMovementType.Sprint))
             {
                 return UnitMovementType.Sprint;
             }
 
-            if (speedPercentage >= UnitMovementHelper.GetBandSpeed(UnitMovementType.Run))
+            if (speedPercentage >= PawnHelper.GetAnimationMovementSpeed(UnitMovementType.Run))
             {
                 return UnitMovementType.Run;
             }
 
-            if (speedPercentage >= UnitMovementHelper.GetBandSpeed(UnitMovementType.March))
+            if (speedPercentage >= PawnHelper.GetAnimationMovementSpeed(UnitMovementType.March))
             {
                 return UnitMovementType.March;
             }
 
             return UnitMovementType.Walk;
-        }
-
-        /// <summary>
-        /// Speed percentage of each movement band: walk 0.25, march 0.5, run 0.75, sprint 1.
-        /// </summary>
-        private static float GetBandSpeed(UnitMovementType movementType)
-        {
-            switch (movementType)
-            {
-                case UnitMovementType.Walk: return 0.25f;
-                case UnitMovementType.March: return 0.50f;
-                case UnitMovementType.Run: return 0.75f;
-                case UnitMovementType.Sprint: return 1f;
-                default: return 0f;
-            }
         }
     }
 }
