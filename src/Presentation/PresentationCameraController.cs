@@ -455,6 +455,12 @@ namespace Cyrotor.Mercury.Presentation
             this.FocusCameraAt(worldPosition, new Vector2(0.5f, 0.5f), 0.05f, 1f);
         }
 
+        public void FocusCameraAt(WorldPosition worldPosition, Vector2? screenPositionIn01)
+        {
+            // Without a screen position this centres on screen, as the single-argument form does.
+            this.FocusCameraAt(worldPosition, screenPositionIn01 ?? new Vector2(0.5f, 0.5f), 0.05f, 1f);
+        }
+
         public Vector3 GetTheoricalCameraPosition(float zoomLevel, Vector3 cameraEulerAngles, Vector3 targetPositionInWorld, Vector2 targetPositionInScreen)
         {
             return this.mercuryCameraMover.GetTheoricalCameraPos(zoomLevel, cameraEulerAngles, targetPositionInWorld, targetPositionInScreen);

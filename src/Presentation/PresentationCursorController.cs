@@ -357,6 +357,16 @@ namespace Cyrotor.Mercury.Presentation
 
     public void ChangeToDiplomaticCursor(
       int otherEmpireIndex,
+      DiplomaticGrievanceSelection? grievanceSelection)
+    {
+      if (grievanceSelection.HasValue)
+        this.ChangeToDiplomaticCursor(otherEmpireIndex, grievanceSelection.Value);
+      else
+        this.ChangeToDiplomaticCursor(otherEmpireIndex);
+    }
+
+    public void ChangeToDiplomaticCursor(
+      int otherEmpireIndex,
       DiplomaticDemandSelection demandSelection)
     {
       if (!ScenarioUtils.IsDiplomacyEnabled)

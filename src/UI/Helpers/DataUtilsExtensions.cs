@@ -10,27 +10,6 @@ namespace Cyrotor.Mercury.UI.Helpers
 	/// </summary>
 	public static class DataUtilsExtensions
 	{
-		private static readonly Dictionary<DataUtils.ImageSize, StaticString> imageSizeNames = new Dictionary<DataUtils.ImageSize, StaticString>();
-
-		/// <summary>
-		/// The image of that size of the UI mapper (images are kept by the name of their size), or
-		/// the empty texture.
-		/// </summary>
-		public static UITexture GetImage(this UIMapper uiMapper, DataUtils.ImageSize imageSize)
-		{
-			if (uiMapper == null)
-			{
-				return UITexture.None;
-			}
-			StaticString sizeName;
-			if (!DataUtilsExtensions.imageSizeNames.TryGetValue(imageSize, out sizeName))
-			{
-				sizeName = new StaticString(imageSize.ToString());
-				DataUtilsExtensions.imageSizeNames.Add(imageSize, sizeName);
-			}
-			return uiMapper.GetImage(sizeName);
-		}
-
 		/// <summary>
 		/// The UI mapper of an enum value, or null.
 		/// </summary>
