@@ -154,7 +154,7 @@ namespace Cyrotor.Mercury.UI
       this.InternalRefresh(false);
     }
 
-    public void SetReduced(bool isReduced, bool instant)
+    public void SetReduced(bool isReduced, bool instant = false)
     {
       // Instant calls always reapply, even when the state has not changed, so the animation can be
       // snapped to match the current state.
@@ -185,7 +185,7 @@ namespace Cyrotor.Mercury.UI
       }
     }
 
-    public void SetHighlighted(bool value, bool instant)
+    public void SetHighlighted(bool value, bool instant = false)
     {
       // Nothing is refreshed when the value is unchanged, so instant has no effect in that case.
       if (this.isHighlighted == value)

@@ -70,7 +70,7 @@ namespace Cyrotor.Mercury.UI
             /// The choice's integer value indexes ChoiceUIMapperNames, so that array must have an
             /// entry for every Choice value in enum order.
             /// </summary>
-            public Data(MessageBox.Choice choice, Func<bool> onClick, bool isDismiss = false)
+            public Data(MessageBox.Choice choice, Func<bool> onClick = null, bool isDismiss = false)
             {
                 var uiMapperChoice = Utils.DataUtils.GetUIMapper(MessageBox.ChoiceUIMapperNames[(int)choice]);
                 if (uiMapperChoice != null)

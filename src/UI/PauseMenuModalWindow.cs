@@ -614,7 +614,7 @@ namespace Cyrotor.Mercury.UI
 				Description = "%PauseMenuQuitToMainMenuConfirmDescription",
 				Buttons = new MessageBoxButton.Data[2]
 				{
-					new MessageBoxButton.Data(MessageBox.Choice.Cancel, null, byDefault: true),
+					new MessageBoxButton.Data(MessageBox.Choice.Cancel, null, isDismiss: true),
 					new MessageBoxButton.Data(MessageBox.Choice.Ok, () => QuitToMainMenu())
 				}
 			});
@@ -637,7 +637,7 @@ namespace Cyrotor.Mercury.UI
 				Description = "%PauseMenuExitToDesktopConfirmDescription",
 				Buttons = new MessageBoxButton.Data[2]
 				{
-					new MessageBoxButton.Data(MessageBox.Choice.Cancel, null, byDefault: true),
+					new MessageBoxButton.Data(MessageBox.Choice.Cancel, null, isDismiss: true),
 					new MessageBoxButton.Data(MessageBox.Choice.Ok, () => ExitToDesktop())
 				}
 			});

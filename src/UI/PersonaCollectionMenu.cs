@@ -310,7 +310,7 @@ namespace Cyrotor.Mercury.UI
 			message.Description = Utils.TextUtils.StartLocalize("%URLCopiedToClipboardMessageBoxConfirmationDescription").AddParam(new Utils.TranslateString(G22PersonaeSelectionURL, localized: false)).Translate("Copied URL {0} to clipboard.");
 			message.Buttons = new MessageBoxButton.Data[1]
 			{
-				new MessageBoxButton.Data(MessageBox.Choice.Ok, null, select: true)
+				new MessageBoxButton.Data(MessageBox.Choice.Ok, null, isDismiss: true)
 			};
 			MessageModalWindow.ShowMessage(message);
 		}

@@ -593,7 +593,7 @@ namespace Cyrotor.Mercury.UI {
 				Title = "%PersonaMenu_ResetConfirmationTitle",
 				Description = "%PersonaMenu_ResetConfirmationDescription",
 				Buttons = new MessageBoxButton.Data[] {
-						new MessageBoxButton.Data(MessageBox.Choice.Cancel, null, isDefault: true),
+						new MessageBoxButton.Data(MessageBox.Choice.Cancel, null, isDismiss: true),
 						new MessageBoxButton.Data(MessageBox.Choice.Ok, () => {
 							ResetEditedPersona();
 							return true;

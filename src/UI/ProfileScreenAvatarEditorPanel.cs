@@ -444,7 +444,7 @@ namespace Cyrotor.Mercury.UI
         /// <summary>
 		/// Loads all the Avatar Editor.
 		/// </summary>
-        internal IEnumerator DoPostLoad(IAvatarPreview avatarEditorPreview, bool isFtux)
+        internal IEnumerator DoPostLoad(IAvatarPreview avatarEditorPreview, bool isFtux = false)
         {
             this.isFtuxScreen = isFtux;
             this.avatarEditorPreview = avatarEditorPreview;

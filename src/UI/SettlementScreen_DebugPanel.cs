@@ -30,7 +30,7 @@ namespace Cyrotor.Mercury.UI
 
 		bool ISettlementScreenPanel.Shown => base.Shown;
 
-		public void PostLoad(ISettlementScreen settlementScreen)
+		public void PostLoad(ISettlementScreen settlementScreen = null)
 		{
 		}
 

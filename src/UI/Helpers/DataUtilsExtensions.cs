@@ -71,7 +71,7 @@ namespace Cyrotor.Mercury.UI.Helpers
 		/// <summary>
 		/// Starts a localization of the key whose parameters are added one by one.
 		/// </summary>
-		public static TextUtils.Context StartLocalize(this string key, int parameterCapacity = 0)
+		public static TextUtils.Context StartLocalize(this string key, uint parameterCapacity = 0)
 		{
 			return Utils.TextUtils.StartLocalize(key, parameterCapacity);
 		}

@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Text;
 using Cyrotor.Framework;
 using Cyrotor.Framework.Localization;
+using Cyrotor.UI;
 using UnityEngine;
 
 namespace Cyrotor.Mercury.UI.Helpers
@@ -154,23 +155,27 @@ namespace Cyrotor.Mercury.UI.Helpers
 
 			private readonly List<LocalizedStringParameter> parameters;
 
+			private readonly UILocalizationService.Modifiers modifiers;
+
 			private bool formatAllParamsAsVariables;
 
 			/// <summary>
-			/// Starts the localization of a key, with room for the given number of parameters.
+			/// Starts the localization of a key, with room for the given number of parameters; the
+			/// modifiers apply to the translation.
 			/// </summary>
-			public Context(TextUtils textUtils, string key, int parameterCapacity)
+			public Context(TextUtils textUtils, string key, int parameterCapacity, UILocalizationService.Modifiers modifiers = UILocalizationService.Modifiers.None)
 			{
 				this.textUtils = textUtils;
 				this.key = key;
 				this.parameters = new List<LocalizedStringParameter>(Math.Max(0, parameterCapacity));
+				this.modifiers = modifiers;
 			}
 
 			/// <summary>
 			/// Adds the next parameter. A localized parameter is a key that is localized first; an
 			/// input parameter is shown as something the player types or presses.
 			/// </summary>
-			public Context AddParam(object value, bool asLocalized = false, bool writeAsInput = false, bool shouldCapitalize = true)
+			public Context AddParam(object value, bool asLocalized = false, bool writeAsInput = false, bool shouldCapitalize = true, bool keyword = false)
 			{
 				string text = (value != null) ? Convert.ToString(value, CultureInfo.InvariantCulture) : string.Empty;
 				if (asLocalized)
@@ -190,7 +195,23 @@ namespace Cyrotor.Mercury.UI.Helpers
 					parameter.Prefix = TextUtils.ColorFormattingBeginTag(TextUtils.InteractiveColorHexa) + TextUtils.BoldFormattingBeginTag;
 					parameter.Suffix = TextUtils.BoldFormattingEndTag + TextUtils.ColorFormattingEndTag;
 				}
+				else if (keyword)
+				{
+					TextUtils.SetParameterAsVariableFormat(ref parameter);
+				}
 				this.parameters.Add(parameter);
+				return this;
+			}
+
+			/// <summary>
+			/// Adds the next parameter with the number that chooses its plural form.
+			/// </summary>
+			public Context AddParam(string value, float pluralValue, bool asLocalized = false)
+			{
+				this.AddParam(value, asLocalized, false, true, false);
+				LocalizedStringParameter parameter = this.parameters[this.parameters.Count - 1];
+				parameter.FloatValue = pluralValue;
+				this.parameters[this.parameters.Count - 1] = parameter;
 				return this;
 			}
 
@@ -213,7 +234,7 @@ namespace Cyrotor.Mercury.UI.Helpers
 				{
 					TextUtils.SetParametersAsVariableFormat(ref array);
 				}
-				string text = this.textUtils.LocalizeWithParameters(this.key, array, defaultText, true);
+				string text = this.ApplyModifiers(this.textUtils.LocalizeWithParameters(this.key, array, defaultText, true));
 				return text;
 			}
 
@@ -227,7 +248,7 @@ namespace Cyrotor.Mercury.UI.Helpers
 				{
 					TextUtils.SetParametersAsVariableFormat(ref array);
 				}
-				return this.textUtils.LocalizeWithParameters(this.key, array, null, textMappingError);
+				return this.ApplyModifiers(this.textUtils.LocalizeWithParameters(this.key, array, null, textMappingError));
 			}
 
 			/// <summary>
@@ -250,7 +271,16 @@ namespace Cyrotor.Mercury.UI.Helpers
 				{
 					TextUtils.SetParametersAsVariableFormat(ref array);
 				}
-				stringBuilder.Append(this.textUtils.LocalizeWithParameters(this.key, array, defaultText, true));
+				stringBuilder.Append(this.ApplyModifiers(this.textUtils.LocalizeWithParameters(this.key, array, defaultText, true)));
+			}
+
+			private string ApplyModifiers(string text)
+			{
+				if ((this.modifiers & UILocalizationService.Modifiers.Upper) != 0 && text != null)
+				{
+					return text.ToUpperInvariant();
+				}
+				return text;
 			}
 
 			/// <summary>
@@ -265,9 +295,9 @@ namespace Cyrotor.Mercury.UI.Helpers
 		/// <summary>
 		/// Starts a localization whose parameters are added one by one.
 		/// </summary>
-		public Context StartLocalize(string key, int parameterCapacity = 0)
+		public Context StartLocalize(string key, uint parameterCapacity = 0, UILocalizationService.Modifiers modifiers = UILocalizationService.Modifiers.None)
 		{
-			return new Context(this, key, parameterCapacity);
+			return new Context(this, key, (int)parameterCapacity, modifiers);
 		}
 
 		/// <summary>

@@ -65,7 +65,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.EmpireEndGameStatus EmpireEndGameStatus;
 
-		public int EmpireIndex;
+		public byte EmpireIndex;
 
 		public Cyrotor.FixedPoint EmpireStability;
 
