@@ -7,7 +7,7 @@ namespace Cyrotor.Mercury.Interop
 	[Flags]
 	public enum EmpireFlags
 	{
-		IsAncestralHills = 1 << 0,
-		IsOptionResourcePopulationEnabled = 1 << 1,
+		IsAncestralHills = 1 << 8,
+		IsOptionResourcePopulationEnabled = 1 << 9,
 	}
 }

@@ -99,8 +99,8 @@ namespace Cyrotor.Mercury.Interop
 		public enum Flags
 		{
 			None = 0,
-			HasChosenFavoredTenet = 1 << 0,
-			IsLastTechProducedScience = 1 << 1,
+			HasChosenFavoredTenet = 1 << 10,
+			IsLastTechProducedScience = 1 << 11,
 		}
 
 		public int GodCityCap;
@@ -133,9 +133,14 @@ namespace Cyrotor.Mercury.Interop
 
 		public System.Enum MinorFactionStatus;
 
-		public static object Misc;
+		[Flags]
+		public enum Misc
+		{
+			None = 0,
+			PendingFoundReligionOver = 1 << 12,
+		}
 
-		public int MiscFlags;
+		public Cyrotor.Mercury.Interop.EmpireMiscFlagSet MiscFlags;
 
 		public Cyrotor.FixedPoint MoneyNet;
 

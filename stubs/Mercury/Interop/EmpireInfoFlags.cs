@@ -7,9 +7,9 @@ namespace Cyrotor.Mercury.Interop
 	[Flags]
 	public enum EmpireInfoFlags
 	{
-		Atheist = 1 << 0,
-		IsCalendarUnlocked = 1 << 1,
-		ReligionUnlocked = 1 << 2,
-		Secularism = 1 << 3,
+		Atheist = 1 << 14,
+		IsCalendarUnlocked = 1 << 6,
+		ReligionUnlocked = 1 << 5,
+		Secularism = 1 << 15,
 	}
 }

@@ -7,6 +7,6 @@ namespace Cyrotor.Mercury.Interop
 	[Flags]
 	public enum EmpireInfoMiscFlags
 	{
-		ShowCityCapManagementBannerControls = 1 << 0,
+		ShowCityCapManagementBannerControls = 1 << 7,
 	}
 }

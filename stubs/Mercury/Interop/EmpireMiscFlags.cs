@@ -8,10 +8,10 @@ namespace Cyrotor.Mercury.Interop
 	public enum EmpireMiscFlags
 	{
 		BuiltByEmpire = 1 << 0,
-		CivicsUnlocked = 1 << 1,
-		CultureUnlocked = 1 << 2,
-		Defeated = 1 << 3,
-		ReligionUnlocked = 1 << 4,
-		TechnologyUnlocked = 1 << 5,
+		CivicsUnlocked = 1 << 4,
+		CultureUnlocked = 1 << 3,
+		Defeated = 1 << 1,
+		ReligionUnlocked = 1 << 5,
+		TechnologyUnlocked = 1 << 2,
 	}
 }

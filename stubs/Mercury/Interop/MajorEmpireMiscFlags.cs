@@ -7,7 +7,7 @@ namespace Cyrotor.Mercury.Interop
 	[Flags]
 	public enum MajorEmpireMiscFlags
 	{
-		Atheist = 1 << 0,
-		Secularist = 1 << 1,
+		Atheist = 1 << 14,
+		Secularist = 1 << 15,
 	}
 }
