@@ -61,6 +61,13 @@ namespace Cyrotor.Mercury.UI {
 		bool GameOptionsGroup.IClient.CanEditOption(IGameOption gameOption) {
 			return true;
 		}
+		bool GameOptionsGroup.IClient.TryGetGameOption(StaticString name, out IGameOption gameOption, out OptionUIMapper uiMapper) {
+			// An option is listed only when the service knows it and a UI mapper of its name exists.
+			IGameOptionsService service = this.gameOptionService ?? Services.GetService<IGameOptionsService>();
+			gameOption = service?.GetOption(name);
+			uiMapper = Utils.DataUtils.GetUIMapper<OptionUIMapper>(name);
+			return gameOption != null && uiMapper != null;
+		}
 		void IGameOptionClient.SetGameOption(IGameOption gameOption, string newValue) {
 			lobbyScreen.SetGameOption(gameOption, newValue);
 		}

@@ -9,6 +9,8 @@ namespace Cyrotor.Framework.Options
 
 		OptionState CurrentState { get; }
 
+		int CurrentStateIndex { get; }
+
 		int StatesCount { get; }
 
 		bool IsNull { get; }

@@ -5,7 +5,7 @@ namespace Cyrotor.Framework.Storage
 {
 	public class GameSaveFile
 	{
-		public StorageContainerInfo StorageContainerInfo { get; set; }
+		public StorageContainerInfo StorageContainerInfo;
 
 		public DateTime LastWriteTime { get; set; }
 
