@@ -17,6 +17,11 @@ namespace Cyrotor.Mercury.Persona
 		[SerializeField]
 		public DatatableElementReference BiasFamily;
 
+		/// <summary>
+		/// The AI bias that this persona bias gives.
+		/// </summary>
+		public Cyrotor.Mercury.Data.AI.Bias Bias;
+
 		public int BiasQuality;
 
 		/// <summary>

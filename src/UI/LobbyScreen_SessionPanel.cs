@@ -451,6 +451,17 @@ namespace Cyrotor.Mercury.UI
 			}
 		}
 
+		private void EnableCrossplay_Switch(IUIToggle enableCrossplayToggle, bool state)
+		{
+			// Only the host of an opened session changes the lobby: it reopens as a crossplay
+			// lobby, or as a public one when crossplay is turned off.
+			if (session != null && session.IsOpened && session.IsHosting)
+			{
+				LobbyType lobbyType = state ? LobbyType.Crossplay : LobbyType.Public;
+				session.Reopen(lobbyType, RuntimeExceptionHandler_Reopen_LobbyTypeOfMultiplayer);
+			}
+		}
+
 		private void AllowSpectatorToggle_Switch(IUIToggle allowSpectatorToggle, bool state)
 		{
 			session.Metadata.SetMetadata("AllowSpectator", state);

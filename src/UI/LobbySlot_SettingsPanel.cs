@@ -192,9 +192,9 @@ public class LobbySlot_SettingsPanel : UIPanel
         {
             LobbySlot_SettingsPanel_PersonaItem lobbySlot_SettingsPanel_PersonaItem = personaItemsPool.GetOrCreateItem();
             AvailablePersona availablePersona = availablePersonas[i];
-            bool canPickUpPersona = LobbyScreen.CanPickUpPersona(availablePersona, session);
+            bool canPickUpPersona = LobbyScreen.CanPickUpPersona(ref availablePersona, session);
             bool isSelected = i == selectedAvailablePersonaIndex;
-            lobbySlot_SettingsPanel_PersonaItem.Bind(availablePersona, availablePersona.PersonaSummary.AvatarSummary, isSelected, canPickUpPersona);
+            lobbySlot_SettingsPanel_PersonaItem.Bind(ref availablePersona, ref availablePersona.PersonaSummary.AvatarSummary, isSelected, canPickUpPersona);
             lobbySlot_SettingsPanel_PersonaItem.Selected += PersonaItem_Selected;
             personaItems.Add(lobbySlot_SettingsPanel_PersonaItem);
             if (isSelected)
@@ -232,7 +232,7 @@ public class LobbySlot_SettingsPanel : UIPanel
             LobbySlot_SettingsPanel_PersonaItem lobbySlot_SettingsPanel_PersonaItem = personaItems.Data[i];
             // Uses the shared Data array, which can be longer than personaItems. Only the first
             // personaItems.Count entries are read.
-            bool canPickUpPersona = LobbyScreen.CanPickUpPersona(availablePersonas[i], session);
+            bool canPickUpPersona = LobbyScreen.CanPickUpPersona(ref availablePersonas[i], session);
             bool isSelected = i == selectedAvailablePersonaIndex;
             // Skips a null item so Refresh cannot dereference it.
             if (lobbySlot_SettingsPanel_PersonaItem != null)
@@ -251,7 +251,7 @@ public class LobbySlot_SettingsPanel : UIPanel
             // current persona again updates the preview only.
             if (availablePersona.PersonaSummary.Key.Domain != sessionSlot.PersonaSummary.Key.Domain || availablePersona.PersonaSummary.Key.UniqueIdentifier != sessionSlot.PersonaSummary.Key.UniqueIdentifier)
             {
-                string text = ChatEncoding.QueryPersona.Encode(sessionSlot.Index, availablePersona.PersonaSummary);
+                string text = ChatEncoding.QueryPersona.Encode(sessionSlot.Index, ref availablePersona.PersonaSummary);
                 session.SendChatMessage(text);
             }
         }
@@ -768,7 +768,7 @@ public class LobbySlot_SettingsPanel : UIPanel
             BindPersonaTab(array);
             // Locks the computer slot while this panel edits it. Unbind sends the matching unlock,
             // so Bind and Unbind must be called in pairs.
-            string text = ChatEncoding.QueryLock.Encode(sessionSlot.Index, isLocked: true);
+            string text = ChatEncoding.QueryLock.Encode(sessionSlot.Index, locked: true);
             this.session.SendChatMessage(text);
         }
     }
@@ -779,7 +779,7 @@ public class LobbySlot_SettingsPanel : UIPanel
         {
             // The unlock is sent before unbinding, while sessionSlot and session are still set.
             // Lines 720 to 722 clear them afterwards.
-            string text = ChatEncoding.QueryLock.Encode(sessionSlot.Index, isLocked: false);
+            string text = ChatEncoding.QueryLock.Encode(sessionSlot.Index, locked: false);
             session.SendChatMessage(text);
             UnbindPersonaTab();
             UnbindArchetypes();

@@ -144,6 +144,11 @@ namespace Cyrotor.Framework.Session
 			this.OnMemberKickRequest(new MemberKickRequestEventArgs(networkIdentifier, reason));
 		}
 
+		public void Kick(Member member, NetworkConnectionError reason)
+		{
+			this.Kick(member.NetworkIdentifier, (int)reason);
+		}
+
 		public void SendChatMessage(string message)
 		{
 			this.Chat.PostMessage(message, Cyrotor.Framework.Session.Chat.ChatMessageFlags.None);
