@@ -27,6 +27,12 @@ namespace Cyrotor.Mercury.UI
         [SerializeField]
         private UITooltip tooltip;
 
+        /// <summary>
+        /// The component whose stamp carries the tutorial tags of the item.
+        /// </summary>
+        [SerializeField]
+        private UIComponent Stamps;
+
         private Type mandatoryType;
 
         /// <summary>
