@@ -1,10 +1,7 @@
 // Stand-in for the game's interop type INotificationData.
-using System;
-using System.Collections.Generic;
-
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class INotificationData
+	public interface INotificationData
 	{
 	}
 }
