@@ -340,7 +340,21 @@ namespace Cyrotor.Mercury.Presentation
 		Destroyed = 9,
 		WaitForTurnBegin = 10,
 		[ExcludeFromUIMapperGeneration]
-		Invalid = -1
+		Invalid = -1,
+
+		// Other names of phases above, for the comparisons that read the phases as bounds: the
+		// battle report is loaded once the battle has started, the player contenders play the
+		// contender round, and the turn ends and the result is displayed at its acknowledgement.
+		[ExcludeFromUIMapperGeneration]
+		WaitForBattleReportLoaded = Started,
+		[ExcludeFromUIMapperGeneration]
+		PlayerContenderStart = ContenderRound,
+		[ExcludeFromUIMapperGeneration]
+		WaitForTurnEnd = ResultAcknowledge,
+		[ExcludeFromUIMapperGeneration]
+		DisplayResult = ResultAcknowledge,
+		[ExcludeFromUIMapperGeneration]
+		DisplayReportResult = ResultAcknowledge
 	}
 
 	public enum PresentationChangeAction

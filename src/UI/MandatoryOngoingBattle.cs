@@ -2,6 +2,7 @@ using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Simulation;
 using System.Collections.Generic;
+using PresentationBattleRole = Cyrotor.Mercury.Interop.BattleGroupRoleType;
 
 namespace Cyrotor.Mercury.UI
 {

@@ -11,6 +11,7 @@ using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Windows;
 using Cyrotor.Graphics.Icons;
+using ExtendedBattleState = Cyrotor.Mercury.Presentation.PresentationBattleStatus;
 
 namespace Cyrotor.Mercury.UI
 {

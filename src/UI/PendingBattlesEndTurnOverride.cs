@@ -2,6 +2,7 @@ using System;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
+using EPresentationBattleRefusalState = Cyrotor.Mercury.Interop.BattleGroupRoleType;
 
 namespace Cyrotor.Mercury.UI;
 

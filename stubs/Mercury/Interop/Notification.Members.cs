@@ -15,11 +15,11 @@ namespace Cyrotor.Mercury.Interop
 		{
 		}
 
-		[Flags]
-		public enum Flags
+		public static class Flags
 		{
-			None = 0,
-			Intrusive = 1 << 0,
+			public const Cyrotor.Mercury.Interop.NotificationFlags None = Cyrotor.Mercury.Interop.NotificationFlags.None;
+
+			public const Cyrotor.Mercury.Interop.NotificationFlags Intrusive = Cyrotor.Mercury.Interop.NotificationFlags.Intrusive;
 		}
 
 		public System.Type NotificationDataType;

@@ -14,5 +14,6 @@ namespace Cyrotor.Mercury.Interop
 		IsPristine = 1 << 3,
 		IsSeenByPlayer = 1 << 4,
 		NoToast = 1 << 5,
+		Intrusive = 1 << 6,
 	}
 }
