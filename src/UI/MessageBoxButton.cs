@@ -2,6 +2,7 @@ using Cyrotor.UI;
 using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
 using Cyrotor.Mercury.UI.Helpers;
+using Cyrotor.Mercury.Data.Simulation;
 using System;
 using UnityEngine;
 

@@ -1,3 +1,4 @@
+  using Cyrotor.Mercury.Data.Simulation;
   using Cyrotor.Mercury.Interop;
   using Cyrotor.UI;
   using Cyrotor.UI.Interactables;

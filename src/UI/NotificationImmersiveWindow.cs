@@ -3,6 +3,7 @@ using System.Text;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Sandbox;
+using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Mercury.UI.UIFx;

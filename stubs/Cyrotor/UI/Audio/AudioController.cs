@@ -18,7 +18,7 @@ namespace Cyrotor.UI.Audio
 	}
 
 	[Serializable]
-	public class AudioProfile
+	public class AudioProfile : UnityEngine.ScriptableObject
 	{
 		public StaticString[] Events { get; private set; }
 
