@@ -293,6 +293,19 @@ namespace Cyrotor.Mercury.UI
 			}
 		}
 
+		private void RefreshDescription()
+		{
+			// An empty description leaves the label empty; the description takes the same
+			// parameters as the title.
+			string text = string.Empty;
+			if (!string.IsNullOrEmpty(narrativeEventDefinition.Description))
+			{
+				text = TextUtils.Localize(narrativeEventDefinition.Description, narrativeEventDetailsAsyncOperation.NarrativeEventDetailsRequest.LocalizedStringParameters);
+			}
+
+			description.Text = text;
+		}
+
 		private void RefreshChoiceItems()
 		{
 			// The lookup array is grown before the loop, which indexes it by the choice index.

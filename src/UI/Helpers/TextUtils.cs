@@ -462,18 +462,20 @@ namespace Cyrotor.Mercury.UI.Helpers
 		}
 
 		/// <summary>
-		/// Formats every localization parameter of the array as a variable.
+		/// Formats every localization parameter of the array as a variable, and gives the array
+		/// back.
 		/// </summary>
-		public static void SetParametersAsVariableFormat(ref LocalizedStringParameter[] parameters)
+		public static LocalizedStringParameter[] SetParametersAsVariableFormat(ref LocalizedStringParameter[] parameters)
 		{
 			if (parameters == null)
 			{
-				return;
+				return null;
 			}
 			for (int i = 0; i < parameters.Length; i++)
 			{
 				TextUtils.SetParameterAsVariableFormat(ref parameters[i]);
 			}
+			return parameters;
 		}
 
 		/// <summary>

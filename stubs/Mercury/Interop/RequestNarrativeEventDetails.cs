@@ -6,10 +6,17 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class RequestNarrativeEventDetails : Request
 	{
-		public bool LocalizedStringParameters;
+		public Cyrotor.Framework.Localization.LocalizedStringParameter[] LocalizedStringParameters;
 
-		public object NarrativeEventChoices;
+		public Cyrotor.Mercury.Interop.RequestNarrativeEventDetails.NarrativeEventChoice[] NarrativeEventChoices;
 
 		public ulong NarrativeEventGUID;
+
+		public struct NarrativeEventChoice
+		{
+			public Cyrotor.Mercury.Simulation.NarrativeEventChoiceEffectResultTypes FailureFlags;
+
+			public Cyrotor.Mercury.Interop.SimulationEventEffectInfo[] EffectInfo;
+		}
 	}
 }

@@ -6,6 +6,8 @@ namespace Cyrotor.Mercury.Interop
 		public struct EntityInfo
 		{
 			public int TileIndex;
+
+			public string EntityName;
 		}
 	}
 }
