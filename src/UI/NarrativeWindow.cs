@@ -479,7 +479,7 @@ namespace Cyrotor.Mercury.UI
 			}
 
 			unlockedCivicsItemsTable.ReserveChildren(filteredEffectsUnlockCivics.Count, unlockedCivicsItemPrefab, "Item");
-			unlockedCivicsItemsTable.RefreshChildren(filteredEffectsUnlockCivics, BindUnlockedCivicsItem);
+			unlockedCivicsItemsTable.RefreshChildren<UnlockedCivicsItem, SimulationEventEffect_UnlockCivics>(filteredEffectsUnlockCivics, BindUnlockedCivicsItem);
 		}
 
 		private void BindUnlockedCivicsItem(UnlockedCivicsItem unlockedCivicsItem, SimulationEventEffect_UnlockCivics effectUnlockCivics, int index)

@@ -210,7 +210,7 @@ namespace Cyrotor.Mercury.UI
 				}
 				else
 				{
-					offsetAnimator.AnimateTo(preferredBottomOffset, animate: true);
+					offsetAnimator.AnimateTo(preferredBottomOffset, instant: true);
 				}
 				previousTargetOffset = preferredBottomOffset;
 			}

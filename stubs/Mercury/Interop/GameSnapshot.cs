@@ -120,7 +120,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.Mercury.Interop.MercenaryInfo MercenaryInfo;
 
-			public System.Collections.Generic.IList<Cyrotor.Mercury.Interop.NarrativeEventInfo> NarrativeEventInfo;
+			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.NarrativeEventInfo> NarrativeEventInfo;
 
 			public Cyrotor.Mercury.Interop.NationalProjectInfo NationalProjectInfo;
 

@@ -53,6 +53,15 @@ namespace Cyrotor.UI.Animations.Scene
 			this.ratio = this.IsReversed ? 1f : 0f;
 		}
 
+		public void ResetToBeginning(bool withEvents, bool instant = false)
+		{
+			this.ResetToBeginning(instant);
+			if (withEvents)
+			{
+				this.Tick?.Invoke(this, this.ratio);
+			}
+		}
+
 		public void ResetToEnd(bool silent = false)
 		{
 			this.SetInProgress(false);

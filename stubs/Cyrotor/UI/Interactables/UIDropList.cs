@@ -105,6 +105,11 @@ namespace Cyrotor.UI.Interactables
 			this.EnableIndex(this.entries.IndexOf(entry), enable);
 		}
 
+		public void SelectIndex(int index, bool instant, bool autoValidate, bool refreshItems = true)
+		{
+			this.SelectIndex(index, autoValidate, refreshItems);
+		}
+
 		public void SelectIndex(int index, bool shouldSendNotification = false, bool refreshItems = true)
 		{
 			if (index < -1 || index >= this.entries.Count)
