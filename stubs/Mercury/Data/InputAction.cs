@@ -16,6 +16,11 @@ namespace Cyrotor.Mercury.Data
 			this.IsMandatory = isMandatory;
 		}
 
+		public Cyrotor.StaticString ToActionName()
+		{
+			return new Cyrotor.StaticString(this.ActionId);
+		}
+
 		public static InputAction MandatoryOrEndTurn = new InputAction(string.Empty, "MandatoryOrEndTurn", false);
 		public static InputAction SimulateLeftClick = new InputAction(string.Empty, "SimulateLeftClick", false);
 		public static InputAction SimulateRightClickUI = new InputAction(string.Empty, "SimulateRightClickUI", false);
@@ -79,7 +84,6 @@ namespace Cyrotor.Mercury.Data
 		public static InputAction CameraUpAndDownAxisPositive = new InputAction(string.Empty, "CameraUpAndDownAxisPositive", false);
 		public static InputAction CameraUpAndDownAxisNegative = new InputAction(string.Empty, "CameraUpAndDownAxisNegative", false);
 		public static InputAction CameraZoomInAxisPositive = new InputAction(string.Empty, "CameraZoomInAxisPositive", false);
-		public static InputAction ToActionName = new InputAction(string.Empty, "ToActionName", false);
 		public static InputAction MultiSelectionCtrlBehaviorInputAction = new InputAction(string.Empty, "MultiSelectionCtrlBehaviorInputAction", false);
 		public static InputAction MultiSelectionShiftBehaviorInputAction = new InputAction(string.Empty, "MultiSelectionShiftBehaviorInputAction", false);
 		public static InputAction CameraZoomOutAxisPositive = new InputAction(string.Empty, "CameraZoomOutAxisPositive", false);
