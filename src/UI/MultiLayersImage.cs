@@ -121,6 +121,23 @@ namespace Cyrotor.Mercury.UI
 			}
 		}
 
+		/// <summary>
+		/// The active layers are drawn back to front over the whole rect, each with its texture,
+		/// material, colour and gradient.
+		/// </summary>
+		protected override void Render(UIPrimitiveDrawer drawer)
+		{
+			UIAtomId matrixId = UITransform.MatrixAtomId;
+			Rect rect = UITransform.LocalRect;
+			AffineTransform2d texTransform = AffineTransform2d.Identity;
+			int count = Mathf.Min(layersCount, layers?.Length ?? 0);
+			for (int i = 0; i < count; ++i)
+			{
+				Color color = layers[i].Color;
+				drawer.Rect(ref matrixId, ref rect, layers[i].Material.Id, layers[i].Texture, ref texTransform, ref color, layers[i].Gradient);
+			}
+		}
+
 		protected override void Load()
 		{
 			base.Load();
