@@ -7,7 +7,13 @@ namespace Cyrotor.Mercury.Simulation
 	[Flags]
 	public enum SimulationEntityExoticAbilityFlag
 	{
+		None = 0,
 		Conqueror = 1 << 0,
-		HasFlag = 1 << 1,
+		AlwaysHasMaxCulturalProximityToMinorEmpire = 1 << 1,
+		BonusPublicOrderOnBuildingComplete = 1 << 2,
+		CanClaimWonders = 1 << 3,
+		CanTrespass = 1 << 4,
+		ProvideTradeToForeignEmpire = 1 << 5,
+		CulturalProximityBoeingWithYou = 1 << 6,
 	}
 }
