@@ -12,6 +12,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.FixedPoint PatronageStock;
 
-		public object Permissions;
+		public Cyrotor.Mercury.Interop.DiplomaticPermissions Permissions;
 	}
 }
