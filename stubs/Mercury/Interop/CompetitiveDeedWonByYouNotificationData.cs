@@ -8,9 +8,9 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int CompetitiveDeedIndex;
 
-		public object Focus;
+		public Cyrotor.Mercury.Data.Simulation.DeedTrigger.FocusType Focus;
 
-		public object FocusMode;
+		public Cyrotor.Mercury.Data.Simulation.DeedTrigger.FocusModeType FocusMode;
 
 		public Cyrotor.Mercury.WorldPosition WorldPosition;
 	}

@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int AdministrativeDistrictGUID;
 
-		public Cyrotor.Mercury.WorldPosition AdministrativeDistrictTileIndex;
+		public int AdministrativeDistrictTileIndex;
 
 		public bool Claimed;
 
