@@ -214,6 +214,32 @@ namespace Cyrotor.Mercury.UI.Helpers
 				}
 				return this.gameUtils.dependencies.TextUtils.Localize(uiMapper.Description, true);
 			}
+
+			/// <summary>
+			/// The localized description of an approaching end of the game, from the UI mapper of
+			/// the cause: the turns left, the threshold that ends the game and the names of the
+			/// empires concerned are its parameters. An error text when the cause has no mapper.
+			/// </summary>
+			public string GetEndGameApproachingNotificationDescription(System.Enum endGameCause, int notificationType, int turnUntilEnd, FixedPoint endGameThreshold, int[] empireIndexes)
+			{
+				UIMapper uiMapper = this.gameUtils.dependencies.DataUtils.EnumUIMappers.GetEnumUIMapper(endGameCause);
+				if (uiMapper == null)
+				{
+					return this.gameUtils.dependencies.TextUtils.ErrorText("Missing UIMapper for " + endGameCause + " (" + notificationType + ")");
+				}
+				string empireNames = string.Empty;
+				int empireCount = (empireIndexes != null) ? empireIndexes.Length : 0;
+				for (int index = 0; index < empireCount; index++)
+				{
+					string empireName = this.gameUtils.GetEmpireName(empireIndexes[index], EmpireColor.Faction);
+					empireNames = (index == 0) ? empireName : (empireNames + ", " + empireName);
+				}
+				return this.gameUtils.dependencies.TextUtils.StartLocalize(uiMapper.Description, 3)
+					.AddParam(this.gameUtils.dependencies.FormatUtils.FormatDuration(turnUntilEnd))
+					.AddParam(this.gameUtils.dependencies.FormatUtils.FormatAmount(endGameThreshold))
+					.AddParam(empireNames)
+					.Translate(true);
+			}
 		}
 
 		/// <summary>

@@ -6,12 +6,12 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct EndGameApproachingNotificationData
 	{
-		public object EmpireIndexes;
+		public int[] EmpireIndexes;
 
 		public System.Enum EndGameCause;
 
-		public object NotificationType;
+		public int NotificationType;
 
-		public object TurnUntilEnd;
+		public int TurnUntilEnd;
 	}
 }

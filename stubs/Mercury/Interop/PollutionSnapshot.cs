@@ -20,7 +20,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.StaticString AtmosphericPollutionStatusCategoryName;
 
-			public object EndGameTreshold;
+			public Cyrotor.FixedPoint EndGameTreshold;
 
 			public Cyrotor.StaticString PollutionDefinitionName;
 
