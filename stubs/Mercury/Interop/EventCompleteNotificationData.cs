@@ -8,6 +8,6 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public string PostMessage;
 
-		public object SharedStateEventDefinition;
+		public Cyrotor.Mercury.Data.Simulation.SharedStateEventDefinition SharedStateEventDefinition;
 	}
 }

@@ -114,7 +114,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public bool IsPresentationFogOfWarEnabled;
 
-			public object LandmarkInfo;
+			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.LandmarkInfo> LandmarkInfo;
 
 			public Cyrotor.Mercury.Interop.LocalEmpireInfo LocalEmpireInfo;
 

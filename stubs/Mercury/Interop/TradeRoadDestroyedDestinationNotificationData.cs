@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int OriginEmpireIndex;
 
-		public Cyrotor.Mercury.WorldPosition ResourceTileIndex;
+		public int ResourceTileIndex;
 
 		public Cyrotor.Mercury.Data.Simulation.ResourceType ResourceType;
 	}

@@ -12,6 +12,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Data.Simulation.ResourceType Resource;
 
-		public Cyrotor.Mercury.WorldPosition ResourceTileIndex;
+		public int ResourceTileIndex;
 	}
 }

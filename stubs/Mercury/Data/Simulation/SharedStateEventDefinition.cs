@@ -3,6 +3,8 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class SharedStateEventDefinition : Cyrotor.Mercury.Data.OdinDatatableElement
 	{
+		public string Title;
+
 		public enum Category
 		{
 			None = 0,
