@@ -437,7 +437,7 @@ namespace Cyrotor.Mercury.UI
 			base.OnBeginShow(instant);
 			// The input filter lives only while the menu is shown. OnBeginHide destroys the handle
 			// and resets it to -1, so each show must create a new one.
-			inputFilterHandle = inputFilterService.CreateFilter(InputFilterDeviceMask.AllDevices, 50, 100, ignoreExceptions: true);
+			inputFilterHandle = inputFilterService.CreateFilter(InputFilterDeviceMask.AllDevices, 50, 100, activate: true);
 			// Entering None from ScreenShown leaves any sub-state that was still open, so the menu
 			// always reopens on its main buttons.
 			InjectAction(Actions.ScreenShown);

@@ -27,7 +27,7 @@ namespace Cyrotor.Mercury.UI
 		{
 			// The source text comes from a localization key built from the domain name. Any
 			// failure flags are put in front of it as error text.
-			sourceLabel.Text = Utils.TextUtils.Localize($"%PersonaDomain_{availablePersona.PersonaSummary.Key.Domain}Title", localized: false);
+			sourceLabel.Text = Utils.TextUtils.Localize($"%PersonaDomain_{availablePersona.PersonaSummary.Key.Domain}Title", textMappingError: false);
 			if (availablePersona.FailureFlags != 0)
 			{
 				sourceLabel.Text = Utils.TextUtils.ErrorText(availablePersona.FailureFlags.ToString()) + " " + sourceLabel.Text;

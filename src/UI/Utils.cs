@@ -16,6 +16,32 @@ namespace Cyrotor.Mercury.UI
     internal static GameUtils GameUtils;
 
     /// <summary>
+    /// A text handed over as a localization parameter: it is localized when it is written out,
+    /// unless it is given as final text (a name, an address).
+    /// </summary>
+    internal struct TranslateString
+    {
+      public readonly string Text;
+
+      public readonly bool Localized;
+
+      public TranslateString(string text, bool localized = true)
+      {
+        this.Text = text;
+        this.Localized = localized;
+      }
+
+      public override string ToString()
+      {
+        if (string.IsNullOrEmpty(this.Text))
+        {
+          return string.Empty;
+        }
+        return this.Localized ? Utils.TextUtils.Localize(this.Text, false) : this.Text;
+      }
+    }
+
+    /// <summary>
     /// The order matters: each helper takes the ones built before it as dependencies.
     /// </summary>
     internal static void Initialize()
