@@ -17,7 +17,7 @@ namespace Cyrotor.Mercury.Persona
 		/// Category c maps Positive to bit 2c and Negative to bit 2c+1. For example, c=2 gives 4
 		/// and 5 as shifts, that is 16 or 32. Any other value maps to None.
 		/// </summary>
-		public static Archetype GetAIArchetype(PersonaArchetypeCategories category, PersonaArchetypeValue value)
+		public static Archetype GetAIArchetype(this PersonaArchetypeCategories category, PersonaArchetypeValue value)
 		{
 			int categoryIndex = (int)category;
 			if (value == PersonaArchetypeValue.Positive)

@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 		{
 			public uint[] PingIndexPerContent;
 
-			public Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Interop.PingInfo> PingPerTile;
+			public Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Interop.PingSnapshot.PingInfoPerTile> PingPerTile;
 
 			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.PingInfo> Pings;
 		}
