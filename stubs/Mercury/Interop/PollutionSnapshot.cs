@@ -16,7 +16,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.FixedPoint AtmospherePollutionStock;
 
-			public object AtmosphereWorldSizeFactor;
+			public Cyrotor.FixedPoint AtmosphereWorldSizeFactor;
 
 			public Cyrotor.StaticString AtmosphericPollutionStatusCategoryName;
 

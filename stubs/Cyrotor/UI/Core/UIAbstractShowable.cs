@@ -121,9 +121,9 @@ namespace Cyrotor.UI
 			this.OnEndHide(instant);
 		}
 
-		public void UpdateVisibility(bool visible, bool instant = false)
+		public void UpdateVisibility(bool to, bool instant = false)
 		{
-			if (visible)
+			if (to)
 			{
 				this.Show(instant);
 			}
