@@ -12,12 +12,18 @@ namespace Cyrotor.Mercury.Interop
 		Capital = 1 << 1,
 		CityIsConquered = 1 << 2,
 		FirstCity = 1 << 3,
-		HasFlag = 1 << 4,
-		HasFlagFast = 1 << 5,
 		Occupied = 1 << 6,
 		Plot = 1 << 7,
 		Production = 1 << 8,
 		Science = 1 << 9,
 		UnderConstruction = 1 << 10,
+	}
+
+	public static class CityFlagsExtensions
+	{
+		public static bool HasFlagFast(this CityFlags value, CityFlags flag)
+		{
+			return (value & flag) == flag;
+		}
 	}
 }

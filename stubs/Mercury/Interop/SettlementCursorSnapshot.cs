@@ -59,9 +59,15 @@ namespace Cyrotor.Mercury.Interop
 			return default(int);
 		}
 
-			public object GetSettlementActionInfo(Cyrotor.Mercury.Interop.SettlementActionType arg0)
+			public ref Cyrotor.Mercury.Interop.SettlementActionInfo GetSettlementActionInfo(Cyrotor.Mercury.Interop.SettlementActionType settlementActionType)
 		{
-			return default(object);
+			int index = (int)settlementActionType;
+			if (this.SettlementActionInfos == null || this.SettlementActionInfos.Length <= index)
+			{
+				System.Array.Resize(ref this.SettlementActionInfos, index + 1);
+			}
+
+			return ref this.SettlementActionInfos[index];
 		}
 
 			public int GetSettlementImprovementInfoIndexFor(Cyrotor.StaticString arg0)

@@ -26,7 +26,6 @@ namespace Cyrotor.Mercury.Simulation
 		GenerateFailures = 1L << 15,
 		GoldCost = 1L << 16,
 		HasBewildered = 1L << 17,
-		HasFlagFast = 1L << 18,
 		InWar = 1L << 19,
 		InsufficientCulture = 1L << 20,
 		InsufficientResources = 1L << 21,
@@ -48,5 +47,13 @@ namespace Cyrotor.Mercury.Simulation
 		Success = 1L << 37,
 		TerritoryIsSettlementCenter = 1L << 38,
 		Undefined = 1L << 39,
+	}
+
+	public static class FailureFlagsExtensions
+	{
+		public static bool HasFlagFast(this FailureFlags value, FailureFlags flag)
+		{
+			return (value & flag) == flag;
+		}
 	}
 }
