@@ -36,11 +36,17 @@ namespace Cyrotor.Mercury.Interop
 
 			public int ExtensionDistrictsCount;
 
-			public void ExtractModesInfo(out object arg0, out object arg1, out object arg2)
+			public bool IsIndustryModeVisible = true;
+
+			public bool IsScienceModeVisible = true;
+
+			public bool IsMoneyModeVisible = true;
+
+			public void ExtractModesInfo(out bool isIndustryVisible, out bool isScienceVisible, out bool isMoneyVisible)
 		{
-			arg0 = default(object);
-			arg1 = default(object);
-			arg2 = default(object);
+			isIndustryVisible = this.IsIndustryModeVisible;
+			isScienceVisible = this.IsScienceModeVisible;
+			isMoneyVisible = this.IsMoneyModeVisible;
 		}
 
 			public int FoodWorkplaceGainPerPopulation;
