@@ -133,7 +133,7 @@ namespace Cyrotor.Mercury.UI
             return value;
         }
 
-        protected void Bind(string name, UIMapper uiMapper, UITooltipClassDefinition tooltipClass, ActionItemTooltipAutoFill autoFillTooltipProfile, ulong ignoredFailureFlags, ulong hidingFailureFlags)
+        protected void Bind(string name, UIMapper uiMapper, UITooltipClassDefinition tooltipClass, ActionItemTooltipAutoFill autoFillTooltipProfile, ulong ignoredFailureFlags = 0UL, ulong hidingFailureFlags = 0UL)
         {
             this.LoadIfNecessary();
             // Uses the field, which always holds All, and not the autoFillTooltipProfile

@@ -146,7 +146,7 @@ namespace Cyrotor.Mercury.UI
 
             missingResourcesTable.enabled = true;
 
-            this.UpdateVisibility(length > 0, animate: false);
+            this.UpdateVisibility(length > 0, instant: true);
         }
 
         private void RefreshOtherMissingResources(ListOfStruct<ResourceAccessInfo> resourceAccessInfos, int resourceAccessInfosLength, int startingIndex)

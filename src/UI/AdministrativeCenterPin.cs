@@ -324,7 +324,7 @@ namespace Cyrotor.Mercury.UI
 			detachTerritoryOrderTicket = SandboxManager.PostAndTrackOrder(order);
 			// Disabled right away instead of waiting for the next refresh, which would also see
 			// the ticket.
-			detachTerritoryButton.SetInteractive(interactive: false);
+			detachTerritoryButton.SetInteractive(value: false);
 			// Callbacks are attached after the ticket is stored; each callback nulls the field.
 			detachTerritoryOrderTicket.UponCompletion(DetachTerritoryOrderTicket_UponCompletion).UponCancel(DetachTerritoryOrderTicket_UponCancel).UponException(DetachTerritoryOrderTicket_UponException);
 			return true;
@@ -338,8 +338,8 @@ namespace Cyrotor.Mercury.UI
 		{
 			MessageBoxButton.Data[] buttons = new MessageBoxButton.Data[2]
 			{
-				new MessageBoxButton.Data(MessageBox.Choice.No, null, closeMessageBox: true),
-				new MessageBoxButton.Data(MessageBox.Choice.Yes, () => OnDetachTerritoryConfirmation(action), closeMessageBox: false)
+				new MessageBoxButton.Data(MessageBox.Choice.No, null, isDismiss: true),
+				new MessageBoxButton.Data(MessageBox.Choice.Yes, () => OnDetachTerritoryConfirmation(action), isDismiss: false)
 			};
 			ref AdministrativeCenterInfo presentationInfoRef = ref PresentationInfoRef;
 			ref SettlementInfo reference = ref Cyrotor.Mercury.Interop.Snapshots.GameSnapshot.PresentationData.SettlementInfo.Data[presentationInfoRef.SettlementIndex];

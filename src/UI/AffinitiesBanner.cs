@@ -143,7 +143,7 @@ namespace Cyrotor.Mercury.UI
 			// the duration.
 			var failureList = FailureUtils.GenerateFailures(builderAffinityInfo.IndustryMode.FailureFlags)
 				.AppendParam(AffinityActionFailureFlags.UnderCooldown, FormatUtils.FormatDuration(builderAffinityInfo.CooldownDuration, false));
-			builderTooltipTarget.Failures = failureList.Translate(ignoreOverFlow: false);
+			builderTooltipTarget.Failures = failureList.Translate(useErrorColor: false);
 			
 			// Force tooltip update to refresh failures
 			affinityActionTooltip.OnContentChanged();
@@ -203,7 +203,7 @@ namespace Cyrotor.Mercury.UI
 			var failureList = FailureUtils.GenerateFailures(culturalAffinityInfo.CulturalAffinityAction.FailureFlags)
 				.AppendParam(AffinityActionFailureFlags.NotEnoughCultureCost, FormatUtils.FormatAmount(culturalAffinityInfo.CultureAffinityActionCost))
 				.AppendParam(AffinityActionFailureFlags.UnderCooldown, FormatUtils.FormatAmount(culturalAffinityInfo.CultureAffinityCooldown, false));
-			culturalTooltipTarget.Failures = failureList.Translate(ignoreOverFlow: false);
+			culturalTooltipTarget.Failures = failureList.Translate(useErrorColor: false);
 
 			// Force tooltip update to refresh failures
 			affinityActionTooltip.OnContentChanged();
@@ -293,7 +293,7 @@ namespace Cyrotor.Mercury.UI
 
 			var failureList = FailureUtils.GenerateFailures(armyStealTerritory.FailureFlags)
 				.AppendParam(AffinityActionFailureFlags.UnderCooldown, (float)expansionistAffinityInfo.Cooldown);
-			expansionistTooltipTarget.Failures = failureList.Translate(ignoreOverFlow: false);
+			expansionistTooltipTarget.Failures = failureList.Translate(useErrorColor: false);
 
 			// Force tooltip update to refresh failures
 			affinityActionTooltip.OnContentChanged();
@@ -368,7 +368,7 @@ namespace Cyrotor.Mercury.UI
 
 			var failureList = FailureUtils.GenerateFailures(farmerAffinityInfo.StealPopulation.FailureFlags)
 				.AppendParam(AffinityActionFailureFlags.UnderCooldown, (float)farmerAffinityInfo.FarmerAffinityCooldown);
-			stealPopulationTooltipTarget.Failures = failureList.Translate(ignoreOverFlow: false);
+			stealPopulationTooltipTarget.Failures = failureList.Translate(useErrorColor: false);
 			
 			// Force tooltip update to refresh failures
 			affinityActionTooltip.OnContentChanged();
@@ -423,7 +423,7 @@ namespace Cyrotor.Mercury.UI
 			var failureList = FailureUtils.GenerateFailures(merchantAffinityInfo.InvestmentActionInfo.FailureFlags)
 				.AppendParam(AffinityActionFailureFlags.UnderCooldown, FormatUtils.FormatAmount(merchantAffinityInfo.NumberOfTurnInCooldown, false))
 				.AppendParam(AffinityActionFailureFlags.NotEnoughCultureCost, FormatUtils.FormatCost(merchantAffinityInfo.InvestmentCost));
-			merchantTooltipTarget.Failures = failureList.Translate(ignoreOverFlow: false);
+			merchantTooltipTarget.Failures = failureList.Translate(useErrorColor: false);
 
 			// Force tooltip update to refresh failures
 			affinityActionTooltip.OnContentChanged();
@@ -545,7 +545,7 @@ namespace Cyrotor.Mercury.UI
 			
 			var failureList = FailureUtils.GenerateFailures(scientistAffinityInfo.ScienceMode.FailureFlags)
 				.AppendParam(AffinityActionFailureFlags.UnderCooldown, FormatUtils.FormatDuration(scientistAffinityInfo.CooldownDuration, false));
-			scientistTooltipTarget.Failures = failureList.Translate(ignoreOverFlow: false);
+			scientistTooltipTarget.Failures = failureList.Translate(useErrorColor: false);
 			
 			// Force tooltip update to refresh failures
 			affinityActionTooltip.OnContentChanged();
@@ -599,7 +599,7 @@ namespace Cyrotor.Mercury.UI
 			var failureList = FailureUtils.GenerateFailures(militaristAffinityInfo.RaiseReservistArmy.FailureFlags)
 				.AppendParam(AffinityActionFailureFlags.NotEnoughPopulationCost, citizenCost)
 				.AppendParam(AffinityActionFailureFlags.UnderCooldown, FormatUtils.FormatAmount(militaristAffinityInfo.RaiseReservistCooldown, false));
-			raiseReservistTooltipTarget.Failures = failureList.Translate(ignoreOverFlow: false);
+			raiseReservistTooltipTarget.Failures = failureList.Translate(useErrorColor: false);
 			raiseReservistTooltipTarget.Description = affinityRefresher.AffinityActiveDescription;
 			raiseReservistTooltipTarget.ConstructibleDefinition = militaristAffinityInfo.ReservistArmyUnitDefinition;
 			raiseReservistTooltipTarget.PopulationInstantCost = raiseReservistArmyPopulationInstantCost;
@@ -923,7 +923,7 @@ namespace Cyrotor.Mercury.UI
 			EmpireInfo currentEmpireInfo = GameUtils.GetCurrentEmpireInfo();
 			EraStarInfo eraStarInfo = default;
 			// eraStarInfo stays default when the empire has no entry for this orientation.
-			currentEmpireInfo.TryGetEraStarInfo(gameplayOrientation, ref eraStarInfo);
+			currentEmpireInfo.TryGetEraStarInfo(gameplayOrientation, out eraStarInfo);
 			tooltipTarget.DebugInfo = "FactionAffinityDefinition name: '" + factionAffinityDefinition.Name + "'";
 			tooltipTarget.Description = affinityRefresher.OriginalTooltipAffinityDescription;
 			tooltipTarget.EraStarInfo = eraStarInfo;

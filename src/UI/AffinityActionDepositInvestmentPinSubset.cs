@@ -96,7 +96,7 @@ namespace Cyrotor.Mercury.UI
 			Vector2 position = Vector2.zero;
 			Vector3 pivotPos = Vector3.zero;
 			float pivotToCameraDistance = 0f;
-			PositioningUtils.ComputePinPositionData(tileIndex, CameraGraphicService.Camera, out pivotPos, out pivotToCameraDistance, out position);
+			PositioningUtils.ComputePinPositionData(tileIndex, CameraGraphicService.Camera, ref pivotPos, ref pivotToCameraDistance, ref position);
 			Vector2 widthAndHeight = defaultPinWidthAndHeightWithoutLine;
 			// The line under the pin shrinks with distance, so the on-screen test adds it to the
 			// height; for example, 3500 at a distance of 70 adds 50 pixels.
@@ -115,7 +115,7 @@ namespace Cyrotor.Mercury.UI
 			Vector2 position = Vector2.zero;
 			Vector3 pivotPos = Vector3.zero;
 			float pivotToCameraDistance = 0f;
-			PositioningUtils.ComputePinPositionData(affinityActionDepositInvestmentPin.PresentationInfo.TileIndex, CameraGraphicService.Camera, out pivotPos, out pivotToCameraDistance, out position);
+			PositioningUtils.ComputePinPositionData(affinityActionDepositInvestmentPin.PresentationInfo.TileIndex, CameraGraphicService.Camera, ref pivotPos, ref pivotToCameraDistance, ref position);
 			// Same height formula as in the visibility test, so the displayed line matches the
 			// area that was checked.
 			affinityActionDepositInvestmentPin.PinLine.Height = pinLineHeightFactor / pivotToCameraDistance;

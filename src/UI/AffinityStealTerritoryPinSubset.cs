@@ -65,7 +65,7 @@ namespace Cyrotor.Mercury.UI
 			Vector2 position = Vector2.zero;
 			Vector3 pivotPos = Vector3.zero;
 			float pivotToCameraDistance = 0f;
-			PositioningUtils.ComputePinPositionData(tileIndex, CameraGraphicService.Camera, out pivotPos, out pivotToCameraDistance, out position);
+			PositioningUtils.ComputePinPositionData(tileIndex, CameraGraphicService.Camera, ref pivotPos, ref pivotToCameraDistance, ref position);
 			// Line height grows as the camera gets closer; for example, 3500 at a distance of 100
 			// gives 35.
 			float num = pinLineHeightFactor / pivotToCameraDistance;
@@ -85,7 +85,7 @@ namespace Cyrotor.Mercury.UI
 			Vector2 position = Vector2.zero;
 			Vector3 pivotPos = Vector3.zero;
 			float pivotToCameraDistance = 0f;
-			PositioningUtils.ComputePinPositionData(affinityStealTerritoryPin.PresentationInfoRef.TileIndex, CameraGraphicService.Camera, out pivotPos, out pivotToCameraDistance, out position);
+			PositioningUtils.ComputePinPositionData(affinityStealTerritoryPin.PresentationInfoRef.TileIndex, CameraGraphicService.Camera, ref pivotPos, ref pivotToCameraDistance, ref position);
 			affinityStealTerritoryPin.PinLine.Height = pinLineHeightFactor / pivotToCameraDistance;
 			affinityStealTerritoryPin.UITransform.Position2D = position;
 		}

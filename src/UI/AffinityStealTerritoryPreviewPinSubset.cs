@@ -66,7 +66,7 @@ namespace Cyrotor.Mercury.UI
 			Vector2 position = Vector2.zero;
 			Vector3 pivotPos = Vector3.zero;
 			float pivotToCameraDistance = 0f;
-			PositioningUtils.ComputePinPositionData(tileIndex, CameraGraphicService.Camera, out pivotPos, out pivotToCameraDistance, out position);
+			PositioningUtils.ComputePinPositionData(tileIndex, CameraGraphicService.Camera, ref pivotPos, ref pivotToCameraDistance, ref position);
 			Vector2 widthAndHeight = defaultPinWidthAndHeightWithoutLine;
 			// Adds the distance-scaled line height to the pin size, so a pin whose line alone
 			// reaches the screen still counts as visible.
@@ -86,7 +86,7 @@ namespace Cyrotor.Mercury.UI
 			Vector2 position = Vector2.zero;
 			Vector3 pivotPos = Vector3.zero;
 			float pivotToCameraDistance = 0f;
-			PositioningUtils.ComputePinPositionData(tileIndex, CameraGraphicService.Camera, out pivotPos, out pivotToCameraDistance, out position);
+			PositioningUtils.ComputePinPositionData(tileIndex, CameraGraphicService.Camera, ref pivotPos, ref pivotToCameraDistance, ref position);
 			affinityStealTerritoryPreviewPin.PinLine.Height = pinLineHeightFactor / pivotToCameraDistance;
 			affinityStealTerritoryPreviewPin.UITransform.Position2D = position;
 		}

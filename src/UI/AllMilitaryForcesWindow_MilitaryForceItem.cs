@@ -261,9 +261,9 @@ namespace Cyrotor.Mercury.UI
 			combatStrengthSingleStatItem.Unbind();
 			movementRatioSingleStatItem.Unbind();
 			armyUpkeepSingleStatItem.Unbind();
-			numberOfUnitsTooltip.Unbind(debugSet: true);
+			numberOfUnitsTooltip.Unbind(conditionally: true);
 			numberOfUnitsTooltipTarget.Clear();
-			militaryForceStateTooltip.Unbind(debugSet: true);
+			militaryForceStateTooltip.Unbind(conditionally: true);
 			militaryForceTooltipTarget.Clear();
 			Cache = default(MilitaryForceCache);
 		}

@@ -296,7 +296,7 @@ namespace Cyrotor.Mercury.UI
 		{
 			this.assignmentPolicyDroplist.Configure(BindAssignmentPolicyDroplistItem, UnbindAssignmentPolicyDroplistItem);
 
-			var database = Databases.GetDatabase<PopulationAssignmentPolicyDefinition>(withAssert: false);
+			var database = Databases.GetDatabase<PopulationAssignmentPolicyDefinition>(throwExceptionIfNotBounded: false);
 			if (database != null)
 			{
 				foreach (PopulationAssignmentPolicyDefinition assignmentPolicy in database)
@@ -352,7 +352,7 @@ namespace Cyrotor.Mercury.UI
 			}
 
 			var policy = !StaticString.IsNullOrEmpty(settlementInfo.PopulationAssignmentPolicyDefinitionName) 
-				? Databases.GetDatabase<PopulationAssignmentPolicyDefinition>(withAssert: false)?.GetValue(settlementInfo.PopulationAssignmentPolicyDefinitionName) 
+				? Databases.GetDatabase<PopulationAssignmentPolicyDefinition>(throwExceptionIfNotBounded: false)?.GetValue(settlementInfo.PopulationAssignmentPolicyDefinitionName) 
 				: null;
 
 			var currentlySelectedPolicy = this.assignmentPolicyDroplist.SelectedEntry as PopulationAssignmentPolicyDefinition;

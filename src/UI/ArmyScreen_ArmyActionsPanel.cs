@@ -702,7 +702,7 @@ namespace Cyrotor.Mercury.UI
                 // Only the culture or money failure decides whether the cost is shown as
                 // affordable; other failures do not change how the cost is drawn.
                 bool canAffordCampCost = (createCampInfo.FailureFlags & ArmyActionFailureFlags_Part1.NotEnoughCultureOrMoney) == ArmyActionFailureFlags.None;
-                this.claimTerritoryButton?.Appendix<ActionItem_UnitCost>()?.Refresh(costMultiplier: createCampInfo.InstantUnitCost, canAffordBaseCost: canAffordCampCost);
+                this.claimTerritoryButton?.Appendix<ActionItem_UnitCost>()?.Refresh(cost: createCampInfo.InstantUnitCost, canAfford: canAffordCampCost);
                 this.claimTerritoryButton.TooltipTarget.UnitInstantCost = createCampInfo.InstantUnitCost;
                 this.claimTerritoryButton.TooltipTarget.CanAffordUnitCost = canAffordCampCost;
 
@@ -810,7 +810,7 @@ namespace Cyrotor.Mercury.UI
 
             if (isAlreadyCuttingForest)
             {
-                this.cutForestToggle.SetInteractive(valid: true);
+                this.cutForestToggle.SetInteractive(value: true);
 
                 Utils.GameUtils.StringBuilder.Clear();
                 Utils.TextUtils.StartLocalize("%ArmyActionTypeCutForestStopDescription").Translate(Utils.GameUtils.StringBuilder);

@@ -269,7 +269,7 @@ namespace Cyrotor.Mercury.UI
 			FixedPoint other = eraStarInfo.Thresholds[Mathf.Min(eraStarInfo.Thresholds.Length - 1, eraStarInfo.Level)];
 			FixedPoint growthLimit = Snapshots.ArmyCursorSnapshot.PresentationData.GrowthLimit;
 			FixedPoint growthStock = Snapshots.ArmyCursorSnapshot.PresentationData.GrowthStock;
-			tooltipTarget.Description = Utils.TextUtils.Localize("%UnitPreviewDescription", growthStock.Format(), growthLimit.Format(), other.Format(), enableTags: false, enableModifiers: false, enableEntityName: false);
+			tooltipTarget.Description = Utils.TextUtils.Localize("%UnitPreviewDescription", growthStock.Format(), growthLimit.Format(), other.Format(), false, false, false);
 		}
 
 		private void OnCurrentAnimationStateChanged()

@@ -239,7 +239,7 @@ namespace Cyrotor.Mercury.UI
 			NextOpenMethod = OpenMethod.CurrentFaction;
 			Cyrotor.Mercury.Presentation.Presentation.PresentationTutorialController.SetScreenDomain(TutorialDomain.CultureScreen);
 			Cyrotor.Mercury.Presentation.Presentation.PresentationNarratorController.StopAudio();
-			eraSelector.Refresh(forceRescroll: true);
+			eraSelector.Refresh(force: true);
 		}
 
 		protected override void OnEndShow(bool instant)
@@ -498,7 +498,7 @@ namespace Cyrotor.Mercury.UI
 			{
 				Utils.GameUtils.GetCurrentEmpireInfo();
 				StaticString factionDefinitionName = Snapshots.CivilizationSnapshot.PresentationData.CivilizationInfo.EraSummariesByEraIndex[lastEraIndex].FactionDefinitionName;
-				if (Databases.GetDatabase<FactionDefinition>(withExcluded: false).TryGetValue(factionDefinitionName, out var element))
+				if (Databases.GetDatabase<FactionDefinition>(throwExceptionIfNotBounded: false).TryGetValue(factionDefinitionName, out var element))
 				{
 					Cyrotor.Mercury.Presentation.Presentation.PresentationAvatarController.SetLocalPlayerCostumeAffinityOverride(element.AvatarCostumeVisualAffinity.ElementName);
 				}

@@ -176,7 +176,7 @@ namespace Cyrotor.Mercury.UI
 
 		public void Unbind()
 		{
-			tooltip.Unbind(respectStickyOption: true);
+			tooltip.Unbind(conditionally: true);
 			workplaceType = WorkplaceTypes.Count;
 		}
 

@@ -104,7 +104,7 @@ namespace Cyrotor.Mercury.UI
 
 			Vector2 normalizedPosition = Vector2.zero;
 			var distanceToCamera = 0f;
-			PositioningUtils.ComputeBattlePinPositionData (presentationBattle.AttackerPosition.ToTileIndex(), presentationBattle.DefenderPosition.ToTileIndex(), CameraGraphicService.Camera, out normalizedPosition, out distanceToCamera);
+			PositioningUtils.ComputeBattlePinPositionData (presentationBattle.AttackerPosition.ToTileIndex(), presentationBattle.DefenderPosition.ToTileIndex(), CameraGraphicService.Camera, ref normalizedPosition, ref distanceToCamera);
 
 			Vector2 pinSize = defaultPinWidthAndHeightWithoutLine;
 			// The line grows as the camera gets closer: with a factor of 4500 and a distance of
@@ -123,7 +123,7 @@ namespace Cyrotor.Mercury.UI
 
 			Vector2 normalizedPosition = Vector2.zero;
 			var distanceToCamera = 0f;
-			PositioningUtils.ComputeBattlePinPositionData (presentationBattle.AttackerPosition.ToTileIndex(), presentationBattle.DefenderPosition.ToTileIndex(), CameraGraphicService.Camera, out normalizedPosition, out distanceToCamera);
+			PositioningUtils.ComputeBattlePinPositionData (presentationBattle.AttackerPosition.ToTileIndex(), presentationBattle.DefenderPosition.ToTileIndex(), CameraGraphicService.Camera, ref normalizedPosition, ref distanceToCamera);
 
 			battlePin.PinLine.Height = pinLineHeightFactor / distanceToCamera;
 

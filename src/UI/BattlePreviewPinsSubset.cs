@@ -83,7 +83,7 @@ namespace Cyrotor.Mercury.UI
 
 			Vector2 normalizedPosition = Vector2.zero;
 			var distanceToCamera = 0f;
-			PositioningUtils.ComputeBattlePinPositionData(presentationBattlePreview.AttackerPosition.ToTileIndex(), presentationBattlePreview.DefenderPosition.ToTileIndex(), CameraGraphicService.Camera, out normalizedPosition, out distanceToCamera);
+			PositioningUtils.ComputeBattlePinPositionData(presentationBattlePreview.AttackerPosition.ToTileIndex(), presentationBattlePreview.DefenderPosition.ToTileIndex(), CameraGraphicService.Camera, ref normalizedPosition, ref distanceToCamera);
 
 			Vector2 pinSize = defaultPinWidthAndHeightWithoutLine;
 			pinSize.y += pinLineHeightFactor / distanceToCamera;
@@ -98,7 +98,7 @@ namespace Cyrotor.Mercury.UI
 
 			Vector2 normalizedPosition = Vector2.zero;
 			var distanceToCamera = 0f;
-			PositioningUtils.ComputeBattlePinPositionData(presentationBattlePreview.AttackerPosition.ToTileIndex(), presentationBattlePreview.DefenderPosition.ToTileIndex(), CameraGraphicService.Camera, out normalizedPosition, out distanceToCamera);
+			PositioningUtils.ComputeBattlePinPositionData(presentationBattlePreview.AttackerPosition.ToTileIndex(), presentationBattlePreview.DefenderPosition.ToTileIndex(), CameraGraphicService.Camera, ref normalizedPosition, ref distanceToCamera);
 
 			// Unlike battle pins, previews are shifted only upward on screen, by the factor
 			// divided by the distance: 1500 at distance 100 moves the pin by 15.

@@ -69,7 +69,7 @@ namespace Cyrotor.Mercury.UI
 
         public override void Unbind()
         {
-            tooltip.Unbind(soundDisabled: false);
+            tooltip.Unbind(conditionally: false);
             tooltipTarget.Clear();
         }
 

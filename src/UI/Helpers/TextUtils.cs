@@ -168,9 +168,10 @@ namespace Cyrotor.Mercury.UI.Helpers
 
 			/// <summary>
 			/// Adds the next parameter. A localized parameter is a key that is localized first; an
-			/// input parameter is shown as something the player types or presses.
+			/// input parameter is shown as something the player types or presses. A parameter is
+			/// always written whole, so alwaysFullString changes nothing here.
 			/// </summary>
-			public Context AddParam(object value, bool asLocalized = false, bool writeAsInput = false, bool shouldCapitalize = true)
+			public Context AddParam(object value, bool asLocalized = false, bool writeAsInput = false, bool shouldCapitalize = true, bool alwaysFullString = false)
 			{
 				string text = (value != null) ? Convert.ToString(value, CultureInfo.InvariantCulture) : string.Empty;
 				if (asLocalized)
@@ -284,6 +285,14 @@ namespace Cyrotor.Mercury.UI.Helpers
 		public string Localize(string key, LocalizedStringParameter[] parameters, bool textMappingError = true)
 		{
 			return this.LocalizeWithParameters(key, parameters ?? Array.Empty<LocalizedStringParameter>(), null, textMappingError);
+		}
+
+		/// <summary>
+		/// Localizes a key with one ready parameter.
+		/// </summary>
+		public string Localize(string key, ref LocalizedStringParameter parameter)
+		{
+			return this.LocalizeWithParameters(key, new LocalizedStringParameter[] { parameter }, null, true);
 		}
 
 		/// <summary>

@@ -26,9 +26,9 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.Mercury.Interop.MilitaristAffinityInfo MilitaristAffinityInfo;
 
-			public bool NumberOfSettlementsInIndustryMode;
+			public int NumberOfSettlementsInIndustryMode;
 
-			public bool NumberOfSettlementsInScienceMode;
+			public int NumberOfSettlementsInScienceMode;
 
 			public Cyrotor.Mercury.Interop.ScientistAffinityInfo ScientistAffinityInfo;
 		}

@@ -34,9 +34,9 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.Mercury.Interop.ArmyCursorSnapshot.Flags FocusState;
 
-			public Cyrotor.Mercury.Interop.ArmyActionInfo GetActionInfo(object arg0)
+			public ref Cyrotor.Mercury.Interop.ArmyActionInfo GetActionInfo(Cyrotor.Mercury.Interop.ArmyActionType arg0)
 		{
-			return default(Cyrotor.Mercury.Interop.ArmyActionInfo);
+			return ref this.ArmyActions[(int)arg0];
 		}
 
 			public int GoToActionInfoIndex;

@@ -26,15 +26,15 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.ArmyCutForestActionInfo CutForestActionInfo;
 
-		public int EmpireIndex;
+		public byte EmpireIndex;
 
 		public Cyrotor.Mercury.Interop.EntityNameInfo EntityName;
 
-		[Flags]
-		public enum Flags
+		public static class Flags
 		{
-			None = 0,
-			IsOnBoard = 1 << 0,
+			public const Cyrotor.Mercury.Simulation.ArmyFlags None = Cyrotor.Mercury.Simulation.ArmyFlags.None;
+
+			public const Cyrotor.Mercury.Simulation.ArmyFlags IsOnBoard = Cyrotor.Mercury.Simulation.ArmyFlags.IsOnBoard;
 		}
 
 		public int GetNumberOfStripes()

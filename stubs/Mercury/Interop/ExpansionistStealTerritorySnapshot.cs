@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data : Snapshot.Data
 		{
-			public System.Collections.Generic.IList<Cyrotor.Mercury.Interop.ArmyStealTerritoryActionInfo> ArmyStealTerritoryActionsInfos;
+			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.ArmyStealTerritoryActionInfo> ArmyStealTerritoryActionsInfos;
 		}
 	}
 }

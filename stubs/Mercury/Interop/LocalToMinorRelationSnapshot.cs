@@ -8,9 +8,9 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data : Snapshot.Data
 		{
-			public object GetRelationWith(int arg0)
+			public Cyrotor.Mercury.Interop.PatronageRelationWithMajor GetRelationWith(int arg0)
 		{
-			return default(object);
+			return default(Cyrotor.Mercury.Interop.PatronageRelationWithMajor);
 		}
 		}
 	}

@@ -16,9 +16,9 @@ namespace Cyrotor.Mercury.Interop
 
 			public int EntityName;
 
-			public Cyrotor.Mercury.Interop.SquadronActionInfo GetActionInfo(Cyrotor.Mercury.Interop.SquadronActionType arg0)
+			public ref Cyrotor.Mercury.Interop.SquadronActionInfo GetActionInfo(Cyrotor.Mercury.Interop.SquadronActionType arg0)
 		{
-			return default(Cyrotor.Mercury.Interop.SquadronActionInfo);
+			return ref this.SquadronActions[(int)arg0];
 		}
 
 			public int IndexOfUnitInfo(object arg0)

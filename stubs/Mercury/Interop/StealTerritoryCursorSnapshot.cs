@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data : Snapshot.Data
 		{
-			public System.Array StealTerritoryInfo;
+			public Cyrotor.Mercury.Interop.StealTerritoryInfoPreview[] StealTerritoryInfo;
 		}
 
 		public static StealTerritoryCursorSnapshot Snapshot;

@@ -18,5 +18,6 @@ namespace Cyrotor.Mercury.Simulation
 		Peaceful = 1 << 7,
 		Standard = 1 << 8,
 		Violent = 1 << 9,
+		IsOnBoard = 1 << 10,
 	}
 }

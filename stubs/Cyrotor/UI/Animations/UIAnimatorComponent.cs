@@ -59,10 +59,10 @@ namespace Cyrotor.UI.Animations.Scene
 			this.ratio = this.IsReversed ? 0f : 1f;
 		}
 
-		public void ResetAtRatio(float ratio, bool pause = false)
+		public void ResetAtRatio(float ratio, bool urgent = false)
 		{
 			this.ratio = ratio < 0f ? 0f : ratio > 1f ? 1f : ratio;
-			if (pause)
+			if (urgent)
 			{
 				this.SetInProgress(false);
 			}

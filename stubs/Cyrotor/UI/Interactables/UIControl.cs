@@ -159,9 +159,14 @@ namespace Cyrotor.UI.Interactables
 			this.audioController.Profile = audioProfile;
 		}
 
-		public virtual void TryTriggerAudioEvent(StaticString interactivityEvent)
+		public virtual bool TryTriggerAudioEvent(StaticString interactivityEvent)
 		{
-			this.audioController.TryTriggerEvent(interactivityEvent);
+			return this.audioController.TryTriggerEvent(interactivityEvent);
+		}
+
+		void IUIControl.TryTriggerAudioEvent(StaticString interactivityEvent)
+		{
+			this.TryTriggerAudioEvent(interactivityEvent);
 		}
 
 		public override bool TryCatchEvent(ref InputEvent inputEvent, Vector2 mouseScreenPosition)

@@ -76,7 +76,7 @@ namespace Cyrotor.UI.Interactables
 			this.Bind(target, context);
 		}
 
-		public void Unbind(bool hide = true)
+		public void Unbind(bool conditionally = true)
 		{
 			this.data.Target = null;
 			this.data.Context = null;
