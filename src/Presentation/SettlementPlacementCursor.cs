@@ -18,7 +18,8 @@ namespace Cyrotor.Mercury.Presentation
 			Camp,
 			FirstCity,
 			AdvancedCity,
-			AdvancedCity_Selection
+			AdvancedCity_Selection,
+			None = Camp
 		}
 
 		private ArmyActionType actionType = ArmyActionType.BuildCamp;

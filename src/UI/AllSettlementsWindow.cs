@@ -225,7 +225,7 @@ namespace Cyrotor.Mercury.UI
 			Cyrotor.Mercury.Presentation.Presentation.PresentationCursorController.ChangeToDefaultCursor(true);
 			UILabel uilabel = this.title;
 			string text;
-			if ((text = EnumUIMappers.GetEnumUIMapper(this.currentMode)?.Title) == null)
+			if ((text = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(this.currentMode)?.Title) == null)
 			{
 				text = TextUtils.ErrorText(this.currentMode.ToString());
 			}

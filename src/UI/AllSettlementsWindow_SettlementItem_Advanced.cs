@@ -39,7 +39,7 @@ namespace Cyrotor.Mercury.UI
 		private UITable1D statusItemsTable = null;
 		[SerializeField]
 		private AllSettlementsWindow_SettlementItem_StatusItem statusItemSample = null;
-		private Pool<AllSettlementsWindow_SettlementItem_StatusItem> statusItemsPool = null;
+		private Pool<AllSettlementsWindow_SettlementItem_StatusItem> statusItemsPool = default;
 		private List<AllSettlementsWindow_SettlementItem_StatusItem> currentStatusItems = new List<AllSettlementsWindow_SettlementItem_StatusItem>();
 		private EntityStatusSummary.StatusCategoryInfo[] sortedCategoryInfo = null;
 		private int sortedCategoryInfoLength = 0;

@@ -24,7 +24,7 @@ namespace Cyrotor.Mercury.UI
         public void Refresh(ref ArmyInfo armyInfo)
         {
             ref ArmyCutForestActionInfo cutForestInfo = ref armyInfo.CutForestActionInfo;
-            float remainingTurns = cutForestInfo.ComputeRemainingTurns(armyInfo.CombatStrength);
+            int remainingTurns = cutForestInfo.ComputeRemainingTurns(armyInfo.CombatStrength);
             this.remainingTurnsLabel.Text = Cyrotor.Mercury.UI.Utils.FormatUtils.FormatDuration(remainingTurns, true);
             // The shared builder is cleared first, because leftover text from another caller would
             // otherwise end up in this tooltip.

@@ -11,6 +11,7 @@ using Cyrotor.Mercury.UI;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI;
 using UnityEngine;
+using ActionStatus = Cyrotor.Mercury.Interop.ActionStatus;
 
 namespace Cyrotor.Mercury.UI
 {

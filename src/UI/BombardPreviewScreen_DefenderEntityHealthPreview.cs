@@ -27,7 +27,7 @@ namespace Cyrotor.Mercury.UI
 		public void Refresh(float healthRatio, FixedPoint healthMax, ref Damage damage)
 		{
 			this.healthGauge.MainValue = healthRatio;
-			this.healthGauge.MainBarColor = UIMappers.Health.FindColor(healthRatio);
+			this.healthGauge.MainBarColor = Utils.DataUtils.UIMappers.Health.FindColor(healthRatio);
 
 			// Both values must be positive before the divisions below can run, so zero maximum
 			// damage or zero maximum health hides the band.

@@ -87,7 +87,7 @@ namespace Cyrotor.Mercury.UI
 			{
 				if (bombardResultPreview.BombardTargetEntityType == BombardTargetEntityType.Pylon)
 				{
-					entityName = UIMappers.Roundhouse.Title;
+					entityName = Utils.DataUtils.UIMappers.Roundhouse.Title;
 				}
 			}
 

@@ -129,7 +129,7 @@ namespace Cyrotor.Mercury.UI
 
 		private void RefreshTitle(int entityCount)
 		{
-			UIMapper uiMapper = EnumUIMappers.GetEnumUIMapper(this.BombardTargetEntityType);
+			UIMapper uiMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(this.BombardTargetEntityType);
 			if (uiMapper != null)
 			{
 				string pluralTitle = TextUtils.StartLocalize(uiMapper.Title).AddParam(uiMapper.Title, entityCount).Translate();

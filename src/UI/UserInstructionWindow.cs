@@ -105,7 +105,7 @@ namespace Cyrotor.Mercury.UI
 				window.currentMode = Mode.ForCursor;
 			}
 		}
-		public static void ShowForCursor(string localizationKey, string[] stringParameters, SymbolGetter[] symbolGetterParameters)
+		public static void ShowForCursor(string localizationKey, string[] stringParameters, params SymbolGetter[] symbolGetterParameters)
 		{
 			UserInstructionWindow window = WindowsUtils.GetWindow<UserInstructionWindow>();
 			if (window != null)

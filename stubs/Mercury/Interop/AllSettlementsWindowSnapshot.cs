@@ -8,9 +8,9 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data : Snapshot.Data
 		{
-			public System.Array AdjacentSettlementInfoIndices;
+			public int[] AdjacentSettlementInfoIndices;
 
-			public object EmpireWideConstructionFailureFlagsPerSettlement;
+			public Cyrotor.Mercury.Simulation.ConstructionFailureFlags[] EmpireWideConstructionFailureFlagsPerSettlement;
 
 			public Cyrotor.Mercury.Interop.AdvancedSettlementInfo[] LocalSettlementInfo;
 
@@ -18,7 +18,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public int[] LocalSettlementsCountPerSettlementStatus;
 
-			public object MergeAdjacentTerritoryInfo;
+			public Cyrotor.Mercury.Interop.MergeSettlementInfo[] MergeAdjacentTerritoryInfo;
 
 			public int NumberOfAttachableCities;
 
@@ -28,6 +28,11 @@ namespace Cyrotor.Mercury.Interop
 		public System.Action PresentationDataChanged;
 
 		public void Start(Cyrotor.StaticString arg0)
+		{
+			this.Start();
+		}
+
+		public void Start(ulong? arg0)
 		{
 			this.Start();
 		}

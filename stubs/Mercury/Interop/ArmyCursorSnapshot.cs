@@ -66,7 +66,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.StaticString LeaderUnitDefinitionName;
 
-			public Cyrotor.FixedPoint MercenaryDurationInTurns;
+			public int MercenaryDurationInTurns;
 
 			public int MercenaryIndex;
 

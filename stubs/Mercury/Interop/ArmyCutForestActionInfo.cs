@@ -6,9 +6,9 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct ArmyCutForestActionInfo
 	{
-		public float ComputeRemainingTurns(object arg0)
+		public int ComputeRemainingTurns(Cyrotor.FixedPoint arg0)
 		{
-			return default(float);
+			return default(int);
 		}
 
 		public byte DestinationTerrainType;

@@ -199,7 +199,7 @@ namespace Cyrotor.Mercury.Interop
 			return default(bool);
 		}
 
-		public object UseAirportResourceAccess;
+		public Cyrotor.Mercury.Interop.ResourceAccessInfo[] UseAirportResourceAccess;
 
 		public int VisibilityBits;
 

@@ -24,7 +24,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.FixedPoint ProductionInvestedInPercent;
 
-		public int[] SettlementParticipationIndices;
+		public System.Collections.Generic.List<int> SettlementParticipationIndices;
 
 		public int TileIndex;
 	}

@@ -57,7 +57,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID[] SortedArmyGUIDs;
 
-		public Cyrotor.FixedPoint SortedArmyGUIDsLength;
+		public int SortedArmyGUIDsLength;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID[] SortedSettlementGUIDs;
 

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int ArmyEmpireIndex;
 
-		public Cyrotor.FixedPoint CurrentDurationRemaining;
+		public int CurrentDurationRemaining;
 
 		public Cyrotor.StaticString DistrictDefinitionName;
 

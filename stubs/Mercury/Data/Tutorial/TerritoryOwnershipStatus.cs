@@ -1,5 +1,5 @@
 // Stand-in for the game's data TerritoryOwnershipStatus.
-namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
+namespace Cyrotor.Mercury.Data.Tutorial
 {
 	public enum TerritoryOwnershipStatus
 	{
