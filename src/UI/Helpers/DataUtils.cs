@@ -236,11 +236,11 @@ namespace Cyrotor.Mercury.UI.Helpers
 			/// <summary>
 			/// The UI mapper of the enum value, or null.
 			/// </summary>
-			public UIMapper GetEnumUIMapper(Enum value)
+			public Cyrotor.Mercury.Data.Tutorial.EnumUIMapper GetEnumUIMapper(Enum value)
 			{
 				UIMapper uiMapper;
 				this.TryGetEnumUIMapper(value, out uiMapper);
-				return uiMapper;
+				return uiMapper as Cyrotor.Mercury.Data.Tutorial.EnumUIMapper;
 			}
 
 			/// <summary>

@@ -4,10 +4,8 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	[Flags]
-	public enum ArtificialWonderAvailabilityFailureFlags
+	public static class ArtificialWonderAvailabilityFailureFlags
 	{
-		HasFlag = 1 << 0,
-		Satisfied = 1 << 1,
+		public const Cyrotor.Mercury.Simulation.ArtificialWonderFailureFlags Satisfied = Cyrotor.Mercury.Simulation.ArtificialWonderFailureFlags.None;
 	}
 }

@@ -12,7 +12,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Data.Simulation.ConstructibleDefinition Definition;
 
-		public Cyrotor.Mercury.Interop.ArtificialWonderAvailabilityFailureFlags FailureFlags;
+		public Cyrotor.Mercury.Simulation.ArtificialWonderFailureFlags FailureFlags;
 
 		public object Status;
 

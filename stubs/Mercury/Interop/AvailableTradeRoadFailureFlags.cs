@@ -4,9 +4,8 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	[Flags]
-	public enum AvailableTradeRoadFailureFlags
+	public static class AvailableTradeRoadFailureFlags
 	{
-		None = 0,
+		public const Cyrotor.Mercury.Interop.TradeFailureFlags None = Cyrotor.Mercury.Interop.TradeFailureFlags.None;
 	}
 }

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int OriginatorEmpireIndex;
 
-		public ulong OriginatorGUID;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID OriginatorGUID;
 
 		public int OwnerEmpireIndex;
 

@@ -19,5 +19,11 @@ namespace Cyrotor.Mercury.Interop
 		Production = 1 << 8,
 		Science = 1 << 9,
 		UnderConstruction = 1 << 10,
+		Economical = 1 << 11,
+		FocusIndustry = 1 << 12,
+		FocusScience = 1 << 13,
+		NoMoreQueuableProject = 1 << 14,
+		UnderAttack = 1 << 15,
+		UrbanCenter = 1 << 16,
 	}
 }

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Interop.CivicActionFailureFlag ActivateCivicFailureFlags;
 
-		public int[] ActiveChoiceIndexPerMajorEmpire;
+		public byte[] ActiveChoiceIndexPerMajorEmpire;
 
 		public Cyrotor.Mercury.Interop.CivicActionFailureFlag CancelCivicFailureFlags;
 

@@ -16,7 +16,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.FixedPoint FameScore;
 
-			public float StartingEraIndex;
+			public int StartingEraIndex;
 		}
 	}
 }

@@ -33,7 +33,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int EmpireIndex;
 
-		public Cyrotor.Mercury.Simulation.FailureFlags FailureFlags;
+		public Cyrotor.Mercury.Simulation.ConstructionFailureFlags FailureFlags;
 
 		public Cyrotor.FixedPoint InfluenceBuyoutCost;
 

@@ -25,7 +25,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.FixedPoint DeclareSurpriseWarMoralThreshold;
 
-		public System.Enum FeedbackedStateType;
+		public Cyrotor.Mercury.Data.Simulation.DiplomaticStateType FeedbackedStateType;
 
 		public bool IsForcedSurrenderPending;
 

@@ -4,10 +4,9 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	[Flags]
-	public enum EmpireFlags
+	public static class EmpireFlags
 	{
-		IsAncestralHills = 1 << 0,
-		IsOptionResourcePopulationEnabled = 1 << 1,
+		public const Cyrotor.Mercury.Interop.EmpireMiscFlags IsAncestralHills = Cyrotor.Mercury.Interop.EmpireMiscFlags.IsAncestralHills;
+		public const Cyrotor.Mercury.Interop.EmpireMiscFlags IsOptionResourcePopulationEnabled = Cyrotor.Mercury.Interop.EmpireMiscFlags.IsOptionResourcePopulationEnabled;
 	}
 }

@@ -95,12 +95,11 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.FixedPoint FameStock;
 
-		[Flags]
-		public enum Flags
+		public static class Flags
 		{
-			None = 0,
-			HasChosenFavoredTenet = 1 << 0,
-			IsLastTechProducedScience = 1 << 1,
+			public const Cyrotor.Mercury.Interop.EmpireMiscFlags None = Cyrotor.Mercury.Interop.EmpireMiscFlags.None;
+			public const Cyrotor.Mercury.Interop.EmpireMiscFlags HasChosenFavoredTenet = Cyrotor.Mercury.Interop.EmpireMiscFlags.HasChosenFavoredTenet;
+			public const Cyrotor.Mercury.Interop.EmpireMiscFlags IsLastTechProducedScience = Cyrotor.Mercury.Interop.EmpireMiscFlags.IsLastTechProducedScience;
 		}
 
 		public int GodCityCap;
@@ -133,9 +132,12 @@ namespace Cyrotor.Mercury.Interop
 
 		public System.Enum MinorFactionStatus;
 
-		public static object Misc;
+		public static class Misc
+		{
+			public const Cyrotor.Mercury.Interop.EmpireMiscFlags PendingFoundReligionOver = Cyrotor.Mercury.Interop.EmpireMiscFlags.PendingFoundReligionOver;
+		}
 
-		public int MiscFlags;
+		public Cyrotor.Mercury.Interop.EmpireMiscFlags MiscFlags;
 
 		public Cyrotor.FixedPoint MoneyNet;
 

@@ -4,12 +4,11 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	[Flags]
-	public enum EmpireInfoFlags
+	public static class EmpireInfoFlags
 	{
-		Atheist = 1 << 0,
-		IsCalendarUnlocked = 1 << 1,
-		ReligionUnlocked = 1 << 2,
-		Secularism = 1 << 3,
+		public const Cyrotor.Mercury.Interop.EmpireMiscFlags Atheist = Cyrotor.Mercury.Interop.EmpireMiscFlags.Atheist;
+		public const Cyrotor.Mercury.Interop.EmpireMiscFlags IsCalendarUnlocked = Cyrotor.Mercury.Interop.EmpireMiscFlags.IsCalendarUnlocked;
+		public const Cyrotor.Mercury.Interop.EmpireMiscFlags ReligionUnlocked = Cyrotor.Mercury.Interop.EmpireMiscFlags.ReligionUnlocked;
+		public const Cyrotor.Mercury.Interop.EmpireMiscFlags Secularism = Cyrotor.Mercury.Interop.EmpireMiscFlags.Secularist;
 	}
 }

@@ -4,9 +4,8 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	[Flags]
-	public enum EmpireInfoMiscFlags
+	public static class EmpireInfoMiscFlags
 	{
-		ShowCityCapManagementBannerControls = 1 << 0,
+		public const Cyrotor.Mercury.Interop.EmpireMiscFlags ShowCityCapManagementBannerControls = Cyrotor.Mercury.Interop.EmpireMiscFlags.ShowCityCapManagementBannerControls;
 	}
 }

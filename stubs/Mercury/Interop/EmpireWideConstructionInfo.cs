@@ -12,7 +12,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int EmpireIndex;
 
-		public ulong FailureFlags;
+		public Cyrotor.Mercury.Simulation.ConstructionFailureFlags FailureFlags;
 
 		public bool IsAllocated;
 

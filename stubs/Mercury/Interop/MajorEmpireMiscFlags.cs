@@ -4,10 +4,9 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	[Flags]
-	public enum MajorEmpireMiscFlags
+	public static class MajorEmpireMiscFlags
 	{
-		Atheist = 1 << 0,
-		Secularist = 1 << 1,
+		public const Cyrotor.Mercury.Interop.EmpireMiscFlags Atheist = Cyrotor.Mercury.Interop.EmpireMiscFlags.Atheist;
+		public const Cyrotor.Mercury.Interop.EmpireMiscFlags Secularist = Cyrotor.Mercury.Interop.EmpireMiscFlags.Secularist;
 	}
 }

@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int InfluencerBeliefIndex;
 
-		public float NumberOfTurnBeforeConversion;
+		public int NumberOfTurnBeforeConversion;
 
 		public int NumberOfTurnForConversion;
 

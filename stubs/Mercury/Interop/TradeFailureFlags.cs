@@ -26,5 +26,7 @@ namespace Cyrotor.Mercury.Interop
 		TradeRoadDisabled = 1 << 15,
 		UnavailableEmpire = 1 << 16,
 		WillNotGenerateGold = 1 << 17,
+		SameResourceTypeAlreadyForward = 1 << 18,
+		TargetResourceAlreadyAvailable = 1 << 19,
 	}
 }

@@ -4,10 +4,9 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	[Flags]
-	public enum TradeRoadFailureFlags
+	public static class TradeRoadFailureFlags
 	{
-		SameResourceTypeAlreadyForward = 1 << 0,
-		TargetResourceAlreadyAvailable = 1 << 1,
+		public const Cyrotor.Mercury.Interop.TradeFailureFlags SameResourceTypeAlreadyForward = Cyrotor.Mercury.Interop.TradeFailureFlags.SameResourceTypeAlreadyForward;
+		public const Cyrotor.Mercury.Interop.TradeFailureFlags TargetResourceAlreadyAvailable = Cyrotor.Mercury.Interop.TradeFailureFlags.TargetResourceAlreadyAvailable;
 	}
 }

@@ -8,6 +8,6 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Interop.DiplomaticPropositionInfo PropositionInfo;
 
-		public int TreatyType;
+		public Cyrotor.Mercury.Simulation.TreatyType TreatyType;
 	}
 }

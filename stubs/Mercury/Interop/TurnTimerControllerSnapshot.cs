@@ -16,7 +16,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.Mercury.Interop.TurnTimerTypes TimerType;
 
-			public float TotalTimerTime;
+			public int TotalTimerTime;
 		}
 	}
 }

@@ -8,7 +8,7 @@ namespace Cyrotor.UI
 	{
 		public EventType Type;
 
-		public KeyCode Key;
+		public InputEventKey Key;
 
 		public MouseButton Button;
 

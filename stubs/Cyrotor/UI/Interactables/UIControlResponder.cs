@@ -191,10 +191,10 @@ namespace Cyrotor.UI.Interactables
 					this.MouseScroll?.Invoke(this.Owner, inputEvent.CustomData);
 					return true;
 				case InputEvent.EventType.KeyDown:
-					this.KeyDown?.Invoke(this.Owner, inputEvent.Key);
+					this.KeyDown?.Invoke(this.Owner, (KeyCode)inputEvent.Key);
 					return this.Focused;
 				case InputEvent.EventType.KeyUp:
-					this.KeyUp?.Invoke(this.Owner, inputEvent.Key);
+					this.KeyUp?.Invoke(this.Owner, (KeyCode)inputEvent.Key);
 					return this.Focused;
 			}
 
