@@ -11,6 +11,7 @@ namespace Cyrotor.Mercury.UI
 	using Cyrotor.UI.Windows;
 	using System.Collections.Generic;
 	using UnityEngine;
+	using Cyrotor.Mercury.Data.Simulation;
 
 	/// <summary>
 	/// Lists competitive deeds, reusing pooled item widgets across refreshes;

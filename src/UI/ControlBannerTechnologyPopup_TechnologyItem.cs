@@ -15,6 +15,7 @@ namespace Cyrotor.Mercury.UI
     using Cyrotor.UI.Styles.Scene;
     using UnityEngine;
     using Cyrotor.Mercury.Data.Tutorial;
+    using Cyrotor.Mercury.Data.Simulation;
 
     /// <summary>
     /// An item of the technology banner popup representing a technology and its unlocks.

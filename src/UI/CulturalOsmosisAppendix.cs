@@ -8,7 +8,6 @@ namespace Cyrotor.Mercury.UI
 	using Cyrotor.Mercury.Presentation;
 	using Cyrotor.Mercury.UI.Helpers;
 	using Cyrotor.UI;
-	using Diagnostics = Cyrotor.Diagnostics;
 	using Cyrotor.UI.Interactables;
 	using Cyrotor.UI.Renderers;
 	using Cyrotor.UI.Windows;

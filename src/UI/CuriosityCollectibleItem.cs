@@ -8,7 +8,6 @@ namespace Cyrotor.Mercury.UI
 	using Cyrotor.Mercury.UI.Helpers;
 	using Cyrotor.Mercury.UI.Wrappers;
 	using Cyrotor.UI;
-	using Diagnostics = Cyrotor.Diagnostics;
 	using Cyrotor.UI.Renderers;
 	using Cyrotor.UI.Texts;
 	using System;

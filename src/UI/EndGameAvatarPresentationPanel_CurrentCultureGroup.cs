@@ -2,6 +2,7 @@ using Cyrotor.UI;
 using Cyrotor.UI.Bindings;
 using Cyrotor.UI.Renderers;
 using Cyrotor.Mercury.UI.Helpers;
+using Cyrotor.Mercury.Data.Simulation;
 
 namespace Cyrotor.Mercury.UI
 {

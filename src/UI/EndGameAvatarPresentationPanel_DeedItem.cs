@@ -1,4 +1,5 @@
 using Cyrotor.UI;
+using Cyrotor.Mercury.Data.Simulation;
 
 namespace Cyrotor.Mercury.UI
 {

@@ -6,6 +6,7 @@ using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
 using Cyrotor.Mercury.UI.UIFx;
+using Cyrotor.Mercury.Data.Simulation;
 
 namespace Cyrotor.Mercury.UI
 {

@@ -6,6 +6,7 @@ using Cyrotor.UI;
 using Cyrotor.UI.Windows;
 using System;
 using UnityEngine;
+using Cyrotor.Mercury.Data.Simulation;
 namespace Cyrotor.Mercury.UI
 {
 	using static Cyrotor.Mercury.UI.Utils;

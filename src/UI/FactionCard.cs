@@ -10,6 +10,7 @@ using Cyrotor.UI.Binding;
 using Cyrotor.UI.Interactables;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
+using Cyrotor.Mercury.Data.Simulation;
 using PresentationUtils = Cyrotor.Mercury.UI.Helpers.PresentationUtils;
 
 namespace Cyrotor.Mercury.UI

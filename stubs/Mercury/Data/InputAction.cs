@@ -79,7 +79,6 @@ namespace Cyrotor.Mercury.Data
 		public static InputAction CameraUpAndDownAxisPositive = new InputAction(string.Empty, "CameraUpAndDownAxisPositive", false);
 		public static InputAction CameraUpAndDownAxisNegative = new InputAction(string.Empty, "CameraUpAndDownAxisNegative", false);
 		public static InputAction CameraZoomInAxisPositive = new InputAction(string.Empty, "CameraZoomInAxisPositive", false);
-		public static InputAction ToActionName = new InputAction(string.Empty, "ToActionName", false);
 		public static InputAction MultiSelectionCtrlBehaviorInputAction = new InputAction(string.Empty, "MultiSelectionCtrlBehaviorInputAction", false);
 		public static InputAction MultiSelectionShiftBehaviorInputAction = new InputAction(string.Empty, "MultiSelectionShiftBehaviorInputAction", false);
 		public static InputAction CameraZoomOutAxisPositive = new InputAction(string.Empty, "CameraZoomOutAxisPositive", false);
@@ -87,5 +86,10 @@ namespace Cyrotor.Mercury.Data
 		public static InputAction CameraRotateRightAndLeftAxisNegative = new InputAction(string.Empty, "CameraRotateRightAndLeftAxisNegative", false);
 
 		public static Cyrotor.Mercury.Data.InputAction None;
+
+		public Cyrotor.StaticString ToActionName()
+		{
+			return new Cyrotor.StaticString(this.ActionId);
+		}
 	}
 }

@@ -7,5 +7,15 @@ namespace Cyrotor.Mercury.Interop
 	public partial struct AvailableGrievanceCollection
 	{
 		public int Count;
+
+		public int[] GrievanceIndexes;
+
+		public int this[int index]
+		{
+			get
+			{
+				return this.GrievanceIndexes[index];
+			}
+		}
 	}
 }

@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int OtherEmpireIndex;
 
-		public string SignedAgreementCategory;
+		public Cyrotor.Mercury.Data.Simulation.AgreementCategory SignedAgreementCategory;
 
 		public int SignedAgreementsLevel;
 	}

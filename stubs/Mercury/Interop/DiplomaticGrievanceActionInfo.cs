@@ -6,6 +6,6 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct DiplomaticGrievanceActionInfo
 	{
-		public object FailureFlagsPerAvailableGrievance;
+		public Cyrotor.Mercury.Interop.DiplomaticGrievanceActionFailureFlags[] FailureFlagsPerAvailableGrievance;
 	}
 }

@@ -87,7 +87,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityExoticAbilityFlag ExoticAbilityFlags;
 
-		public object ExoticDiplomaticAbilityFlags;
+		public Cyrotor.Mercury.Simulation.ExoticDiplomaticAbility ExoticDiplomaticAbilityFlags;
 
 		public int ExplorationBits;
 

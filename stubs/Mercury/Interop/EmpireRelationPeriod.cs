@@ -11,8 +11,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public int Duration;
 
-		public int PreviewDuration;
-
 		public bool IsValid
 		{
 			get
@@ -24,6 +22,11 @@ namespace Cyrotor.Mercury.Interop
 		public int GetDuration(int currentTurn)
 		{
 			return this.Duration > 0 ? this.Duration : currentTurn - this.StartTurn;
+		}
+
+		public int PreviewDuration(int currentTurn)
+		{
+			return currentTurn - this.StartTurn;
 		}
 	}
 }

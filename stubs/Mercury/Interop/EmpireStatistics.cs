@@ -21,7 +21,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int[] FirstTurnPerEra;
 
-		public object IdeologyStatistics;
+		public Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Interop.EmpireIdeologyStatistics> IdeologyStatistics;
 
 		public int IndexOfLongestCurrentWarPeriods(int arg0)
 		{

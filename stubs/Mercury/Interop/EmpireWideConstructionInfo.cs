@@ -24,7 +24,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.FixedPoint ProductionInvestedInPercent;
 
-		public int[] SettlementParticipationIndices;
+		public Cyrotor.Mercury.ListOfStruct<int> SettlementParticipationIndices;
 
 		public int TileIndex;
 	}

@@ -34,7 +34,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public int EndingEraIndex;
 
-			public object ExtendedInfoPerCollectibleInfoIndex;
+			public Cyrotor.Mercury.Interop.GameSnapshot.Data.ExtendedCollectibleInfo[] ExtendedInfoPerCollectibleInfoIndex;
 
 			public Cyrotor.StaticString GameSpeedDefinitionName;
 

@@ -12,7 +12,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.StaticString[] AllBuiltImprovements;
 
-			public object AttachAdjacentTerritoryInfo;
+			public Cyrotor.Mercury.Interop.MergeSettlementInfo[] AttachAdjacentTerritoryInfo;
 
 			public Cyrotor.Mercury.Interop.AvailableConstructionInfo[] AvailableConstructionInfos;
 

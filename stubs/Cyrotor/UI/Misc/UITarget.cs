@@ -23,6 +23,8 @@ namespace Cyrotor.UI
 
 		public bool IsSingleHighlight;
 
+		public HelpLayerAnchorSpecific SingleHighlightReferenceAnchorForSelection;
+
 		public bool TextAnchor;
 
 		public bool UseAdaptativeTextAnchor;

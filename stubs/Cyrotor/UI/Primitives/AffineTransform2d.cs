@@ -5,7 +5,7 @@ namespace Cyrotor.UI
 {
 	public struct AffineTransform2d
 	{
-		public static readonly AffineTransform2d Identity = new AffineTransform2d(Vector2.zero, 0f, Vector2.one);
+		public static AffineTransform2d Identity = new AffineTransform2d(Vector2.zero, 0f, Vector2.one);
 
 		public Vector2 Translation;
 

@@ -26,6 +26,13 @@ namespace Cyrotor.UI
 			return new UIAtomId(index);
 		}
 
+		public static UIAtomId Allocate(ref T data)
+		{
+			UIAtomId atomId = UIAtomContainer<T>.Allocate(1);
+			UIAtomContainer<T>.SetData(ref atomId, ref data);
+			return atomId;
+		}
+
 		public static void Deallocate(ref UIAtomId atomId)
 		{
 			if (atomId.Index >= 0 && atomId.Index < Atoms.Count && Atoms[atomId.Index] != null)
