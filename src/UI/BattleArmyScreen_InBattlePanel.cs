@@ -67,7 +67,7 @@ public class BattleArmyScreen_InBattlePanel : UIPanel, IUnitItemSelector, IBattl
 
 	public void UnselectUnitItem(UnitItem_Toggle sourceUnitItem)
 	{
-		battleArmyScreen.SelectUnit(sourceUnitItem.SimulationEntityGUID, doSelect: false);
+		battleArmyScreen.SelectUnit(sourceUnitItem.SimulationEntityGUID, selected: false);
 		if (!couldSelectBattleUnits)
 		{
 			selectedItem = null;

@@ -324,7 +324,7 @@ namespace Cyrotor.Mercury.UI
 			get;
 		}
 
-		void SelectUnit(Cyrotor.Mercury.Simulation.SimulationEntityGUID unitGUID, bool selected);
+		void SelectUnit(Cyrotor.Mercury.Simulation.SimulationEntityGUID unitGUID, bool selected = true);
 
 		bool IsBattleUnitSelected(Cyrotor.Mercury.Simulation.SimulationEntityGUID unitGUID);
 

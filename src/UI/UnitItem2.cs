@@ -67,7 +67,7 @@ namespace Cyrotor.Mercury.UI {
 		/// <summary>
 		/// Drops any tags added by ApplyNewTag and keeps only the current state's tag set.
 		/// </summary>
-		public void ClearAdditionalStyles(bool apply, bool instant = false)
+		public void ClearAdditionalStyles(bool apply = true, bool instant = false)
 		{
 			SetStateStyle(apply, instant);
 		}

@@ -16,33 +16,57 @@ namespace Cyrotor.Mercury.UI.Helpers
 		/// <summary>
 		/// The sizes of the images that a UI mapper holds.
 		/// </summary>
-		public enum ImageSize
+		public static class ImageSize
 		{
-			Picto,
-			Small,
-			Medium,
-			Large,
-			Tooltip,
-			ScenarioFullscreen,
-			ScenarioCard,
-			FactionCard,
-			NotificationIntrusive,
-			NotificationBackground,
-			NotificationIcon,
-			AvatarBackground,
-			AvatarShadow,
-			TechnologyScreenItemBackground,
-			TechnologyScreenHeaderBackground,
-			TechnologyPopupBackground,
-			TenetScreenItemBackground,
-			CivicsArtwork,
-			DiplomaticPortraitFrame,
-			TutorialProfile,
-			TutorialProfileGlow,
-			TutorialVideoThumbnail,
-			ArtificialWonderCard,
-			ChestMask,
-			QRCode
+			public static readonly StaticString Picto = new StaticString("Picto");
+
+			public static readonly StaticString Small = new StaticString("Small");
+
+			public static readonly StaticString Medium = new StaticString("Medium");
+
+			public static readonly StaticString Large = new StaticString("Large");
+
+			public static readonly StaticString Tooltip = new StaticString("Tooltip");
+
+			public static readonly StaticString ScenarioFullscreen = new StaticString("ScenarioFullscreen");
+
+			public static readonly StaticString ScenarioCard = new StaticString("ScenarioCard");
+
+			public static readonly StaticString FactionCard = new StaticString("FactionCard");
+
+			public static readonly StaticString NotificationIntrusive = new StaticString("NotificationIntrusive");
+
+			public static readonly StaticString NotificationBackground = new StaticString("NotificationBackground");
+
+			public static readonly StaticString NotificationIcon = new StaticString("NotificationIcon");
+
+			public static readonly StaticString AvatarBackground = new StaticString("AvatarBackground");
+
+			public static readonly StaticString AvatarShadow = new StaticString("AvatarShadow");
+
+			public static readonly StaticString TechnologyScreenItemBackground = new StaticString("TechnologyScreenItemBackground");
+
+			public static readonly StaticString TechnologyScreenHeaderBackground = new StaticString("TechnologyScreenHeaderBackground");
+
+			public static readonly StaticString TechnologyPopupBackground = new StaticString("TechnologyPopupBackground");
+
+			public static readonly StaticString TenetScreenItemBackground = new StaticString("TenetScreenItemBackground");
+
+			public static readonly StaticString CivicsArtwork = new StaticString("CivicsArtwork");
+
+			public static readonly StaticString DiplomaticPortraitFrame = new StaticString("DiplomaticPortraitFrame");
+
+			public static readonly StaticString TutorialProfile = new StaticString("TutorialProfile");
+
+			public static readonly StaticString TutorialProfileGlow = new StaticString("TutorialProfileGlow");
+
+			public static readonly StaticString TutorialVideoThumbnail = new StaticString("TutorialVideoThumbnail");
+
+			public static readonly StaticString ArtificialWonderCard = new StaticString("ArtificialWonderCard");
+
+			public static readonly StaticString ChestMask = new StaticString("ChestMask");
+
+			public static readonly StaticString QRCode = new StaticString("QRCode");
 		}
 
 		/// <summary>
@@ -209,7 +233,7 @@ namespace Cyrotor.Mercury.UI.Helpers
 		/// <summary>
 		/// The image of that size of the UI mapper of that name.
 		/// </summary>
-		public UITexture GetImage(StaticString name, ImageSize imageSize)
+		public UITexture GetImage(StaticString name, StaticString imageSize)
 		{
 			UIMapper uiMapper = this.GetUIMapper(name);
 			return (uiMapper != null) ? uiMapper.GetImage(imageSize) : UITexture.None;

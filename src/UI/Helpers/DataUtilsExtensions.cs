@@ -10,33 +10,20 @@ namespace Cyrotor.Mercury.UI.Helpers
 	/// </summary>
 	public static class DataUtilsExtensions
 	{
-		private static readonly Dictionary<DataUtils.ImageSize, StaticString> imageSizeNames = new Dictionary<DataUtils.ImageSize, StaticString>();
-
-		/// <summary>
-		/// The image of that size of the UI mapper (images are kept by the name of their size), or
-		/// the empty texture.
-		/// </summary>
-		public static UITexture GetImage(this UIMapper uiMapper, DataUtils.ImageSize imageSize)
-		{
-			if (uiMapper == null)
-			{
-				return UITexture.None;
-			}
-			StaticString sizeName;
-			if (!DataUtilsExtensions.imageSizeNames.TryGetValue(imageSize, out sizeName))
-			{
-				sizeName = new StaticString(imageSize.ToString());
-				DataUtilsExtensions.imageSizeNames.Add(imageSize, sizeName);
-			}
-			return uiMapper.GetImage(sizeName);
-		}
-
 		/// <summary>
 		/// The UI mapper of an enum value, or null.
 		/// </summary>
 		public static UIMapper GetEnumUIMapper(this System.Enum value)
 		{
 			return Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(value);
+		}
+
+		/// <summary>
+		/// The image of that size of the UI mapper of that name, or the empty texture.
+		/// </summary>
+		public static UITexture GetImage(this StaticString name, StaticString imageSize)
+		{
+			return Utils.DataUtils.GetImage(name, imageSize);
 		}
 
 		/// <summary>

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct MercenaryInfo
 	{
-		public Cyrotor.Mercury.Interop.MercenaryInfo[] Data;
+		public int LenderEmpireIndex;
 
 		public int NumberOfTurnRemaining;
 
