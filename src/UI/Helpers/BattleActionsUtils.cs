@@ -84,7 +84,7 @@ namespace Cyrotor.Mercury.UI.Helpers
 					return;
 				}
 
-				if (presentationBattleContender.Role == PresentationBattleContenderRole.None)
+				if (presentationBattleContender.Role == BattleGroupRoleType.None)
 				{
 					failureFlags |= UIBattleActionsFailureFlags.NotABattleContender;
 					return;

@@ -1,7 +1,6 @@
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Simulation;
-using Cyrotor.Mercury.Simulation.Helpers;
 using Cyrotor.UI;
 using System.Collections.Generic;
 using UnityEngine;

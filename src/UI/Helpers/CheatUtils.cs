@@ -1,4 +1,3 @@
-using Cyrotor.Mercury.Infos;
 
 namespace Cyrotor.Mercury.UI.Helpers
 {

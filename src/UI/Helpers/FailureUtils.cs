@@ -9,7 +9,7 @@ using Cyrotor.Framework.Localization;
 using Cyrotor.Mercury.Avatar;
 using Cyrotor.Mercury.Data;
 using Cyrotor.Mercury.Data.AI;
-using Cyrotor.Mercury.Data.Artwork;
+using Cyrotor.Mercury.Terrain;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Data.Tutorial;
 using Cyrotor.Mercury.HttpRequest;

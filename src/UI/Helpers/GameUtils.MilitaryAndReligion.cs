@@ -383,7 +383,7 @@ namespace Cyrotor.Mercury.UI.Helpers
 			/// </summary>
 			public StripesPower ComputeStripesPower(FixedPoint combatStrength)
 			{
-				int[] stripeLimits = this.gameUtils.GetCurrentEmpireInfo().CurrentArmyStripLimits;
+				int[] stripeLimits = Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.CurrentArmyStripLimits;
 				int stripeIndex = 0;
 				if (stripeLimits != null)
 				{
@@ -555,16 +555,13 @@ namespace Cyrotor.Mercury.UI.Helpers
 			public void FillBombardmentsAftermathInfosForSpecificEmpire(int bombardmentAftermathStackIndex, int empireIndex, ref ListOfStruct<BombardmentAftermathInfo> bombardmentAftermathInfos)
 			{
 				bombardmentAftermathInfos.Clear();
-				BombardmentAftermathInfo[] stackInfos = Snapshots.BombardmentAftermathSnapshot.PresentationData.BombardmentAftermathStack[bombardmentAftermathStackIndex].BombardmentAftermathInfos;
-				if (stackInfos == null)
+				ref BombardmentAftermathStack stack = ref Snapshots.BombardmentAftermathSnapshot.PresentationData.BombardmentAftermathStack.Data[bombardmentAftermathStackIndex];
+				for (int i = 0; i < stack.AftermathAllocationIndexCount; i++)
 				{
-					return;
-				}
-				for (int i = 0; i < stackInfos.Length; i++)
-				{
-					if (stackInfos[i].IsEmpireConcerned(empireIndex))
+					ref BombardmentAftermathInfo aftermathInfo = ref Snapshots.BombardmentAftermathSnapshot.PresentationData.BombardmentAftermathInfo.Data[stack.AftermathAllocationIndexes[i]];
+					if (aftermathInfo.IsEmpireConcerned(empireIndex))
 					{
-						bombardmentAftermathInfos.Add(stackInfos[i]);
+						bombardmentAftermathInfos.Add(aftermathInfo);
 					}
 				}
 			}

@@ -967,7 +967,7 @@ namespace Cyrotor.Mercury.UI.Helpers
 			{
 				texture = UITexture.None;
 				instruction = null;
-				if (relationDetails.TreatyInfo.TreatyType <= 0 || relationDetails.TreatyInfo.PropositionInfo == null)
+				if (relationDetails.TreatyInfo.TreatyType <= 0)
 				{
 					return false;
 				}

@@ -92,7 +92,8 @@ namespace Cyrotor.Mercury.UI.Helpers
 		/// </summary>
 		public ref EmpireInfo GetCurrentEmpireInfo()
 		{
-			return ref Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo;
+			GameSnapshot.Data presentationData = Snapshots.GameSnapshot.PresentationData;
+			return ref presentationData.EmpireInfo[presentationData.LocalEmpireInfo.EmpireIndex];
 		}
 
 		/// <summary>

@@ -1,6 +1,5 @@
 using Cyrotor.Hexagon;
 using Cyrotor.Mercury.Interop;
-using Cyrotor.Mercury.Meta;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Sandbox;
 using Cyrotor.Mercury.Simulation;

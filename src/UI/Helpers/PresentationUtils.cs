@@ -11,6 +11,7 @@ using Cyrotor.Mercury.Session;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI;
 using Cyrotor.Mercury.UI.UIFx;
+using Cyrotor.Mercury.Terrain;
 using Cyrotor.UI.Renderers;
 using UnityEngine;
 

@@ -6,6 +6,8 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct AvailableConstructionInfo
 	{
+		public Cyrotor.FixedPoint BuyoutCost;
+
 		public bool CanAffordInfluenceBuyout;
 
 		public bool CanAffordMoneyBuyout;
@@ -34,11 +36,15 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.UIAvailableConstructionFlags Flag;
 
+		public Cyrotor.FixedPoint InfluenceBuyoutCost;
+
 		public bool IsTrainStation;
 
 		public Cyrotor.FixedPoint MinimalPopulationPrerequisite;
 
 		public int NumberOfProductionTurns;
+
+		public Cyrotor.FixedPoint PopulationBuyoutCost;
 
 		public Cyrotor.FixedPoint ProductionCost;
 

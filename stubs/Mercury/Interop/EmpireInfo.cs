@@ -171,6 +171,10 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.FixedPoint RevolutionPointNet;
 
+		public Cyrotor.FixedPoint RevolutionPointThreshold;
+
+		public int RevolutionRemainingTurns;
+
 		public Cyrotor.FixedPoint RevolutionPointStock;
 
 		public UnityEngine.Color SecondaryColor;

@@ -25,6 +25,8 @@ namespace Cyrotor.Mercury.Interop
 
 			public bool Hidden;
 
+			public int RemainingTurns;
+
 			public bool ShouldBeShownInBattleUI;
 		}
 	}

@@ -34,6 +34,8 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.Mercury.Interop.EntityStatusSummary StatusSummary;
 
+			public int SquadronInfoIndex;
+
 			public int TileIndex;
 
 			public Cyrotor.Mercury.Interop.UnitInfo[] UnitInfo;

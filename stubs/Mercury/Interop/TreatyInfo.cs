@@ -8,6 +8,8 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Interop.DiplomaticPropositionInfo PropositionInfo;
 
+		public Cyrotor.Mercury.Data.Simulation.DiplomaticState TargetState;
+
 		public int TreatyType;
 	}
 }

@@ -22,6 +22,8 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.EntityStatusSummary EntityStatusSummary;
 
+		public Cyrotor.FixedPoint HealCost;
+
 		public Cyrotor.FixedPoint HealthRatio;
 
 		public Cyrotor.FixedPoint HealthRegen;

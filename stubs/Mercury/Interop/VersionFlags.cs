@@ -4,9 +4,8 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	[Flags]
-	public enum VersionFlags
+	public static class VersionFlags
 	{
-		Release = 1 << 0,
+		public const Cyrotor.Framework.Accessibility Release = Cyrotor.Framework.Accessibility.Release;
 	}
 }

@@ -7,6 +7,8 @@ namespace Cyrotor.UI.Animations
 
 		UIComponent Target { get; }
 
+		IUIAnimationInterpolator Interpolator { get; }
+
 		void SetMin<TValue>(TValue value);
 
 		void SetMax<TValue>(TValue value);
@@ -31,6 +33,11 @@ namespace Cyrotor.UI.Animations
 	public interface IUIAnimationTarget
 	{
 		void CreateAnimationItems(IUIAnimationItemsCollection animationItemsCollection);
+	}
+
+	public interface IUIAnimationController
+	{
+		T FindItem<T>(UIComponent target = null) where T : class, IUIAnimationItem;
 	}
 
 	public interface IUIAnimationControllerOwner

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.UI.Animations
 {
-	public class UIAnimationController
+	public class UIAnimationController : IUIAnimationController
 	{
 		private readonly List<IUIAnimationItem> items = new List<IUIAnimationItem>();
 

@@ -8,7 +8,7 @@ namespace Cyrotor.UI.Animations
 		{
 		}
 
-		public UIAnimationHeightItem Interpolator
+		public new UIAnimationHeightItem Interpolator
 		{
 			get
 			{

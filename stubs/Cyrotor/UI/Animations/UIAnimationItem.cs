@@ -1,7 +1,7 @@
 // Stand-in for the maker's UI animation item: a named value range on a target.
 namespace Cyrotor.UI.Animations
 {
-	public class UIAnimationItem<T> : IUIAnimationItem<T>
+	public class UIAnimationItem<T> : IUIAnimationItem<T>, IUIAnimationInterpolator
 	{
 		public UIAnimationItem(StaticString identifier, UIComponent target)
 		{
@@ -12,6 +12,14 @@ namespace Cyrotor.UI.Animations
 		public StaticString Identifier { get; }
 
 		public UIComponent Target { get; }
+
+		public IUIAnimationInterpolator Interpolator
+		{
+			get
+			{
+				return this;
+			}
+		}
 
 		public T Min { get; set; }
 

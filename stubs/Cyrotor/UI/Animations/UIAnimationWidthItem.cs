@@ -8,7 +8,7 @@ namespace Cyrotor.UI.Animations
 		{
 		}
 
-		public UIAnimationWidthItem Interpolator
+		public new UIAnimationWidthItem Interpolator
 		{
 			get
 			{

@@ -22,7 +22,7 @@ namespace Cyrotor.Mercury.Data.Scenario
 		public dynamic CuriositySettings;
 		public dynamic DiplomacySettings;
 		public Cyrotor.Framework.Guid EditionOrdersGuid;
-		public dynamic EndConditions;
+		public EndGameCondition[] EndConditions;
 		public dynamic EraSettings;
 		public dynamic EraStarSettings;
 		public dynamic FactionSettings;
