@@ -9,6 +9,14 @@ namespace Cyrotor.Mercury.Runtime
         public readonly bool IsScenarioEdition;
         public readonly bool EnsureSymlink;
 
+        /// <summary>
+        /// A scenario to play, not to edit.
+        /// </summary>
+        public RuntimeStateScenarioParameter(string scenarioName)
+            : this(scenarioName, false)
+        {
+        }
+
         public RuntimeStateScenarioParameter(string scenarioName, bool isScenarioEdition, bool ensureSymlink = true)
         {
             this.ScenarioName = scenarioName;

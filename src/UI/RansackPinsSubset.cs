@@ -139,7 +139,7 @@ namespace Cyrotor.Mercury.UI
             var pinTransformPosition = Vector2.zero;
             var pawnPosition = Vector3.zero;
             var distance = 0f;
-            PositioningUtils.ComputePinPositionData(presentationInfo.TileIndex, CameraGraphicService.Camera, out pawnPosition, out distance, out pinTransformPosition);
+            PositioningUtils.ComputePinPositionData(presentationInfo.TileIndex, CameraGraphicService.Camera, ref pawnPosition, ref distance, ref pinTransformPosition);
             // Line height shrinks with camera distance: with the factor 3500 and a distance of 35,
             // the line is 100 units tall.
             var pinLineHeight = this.pinLineHeightFactor / distance;
@@ -158,7 +158,7 @@ namespace Cyrotor.Mercury.UI
             var worldPosition = Vector3.zero;
             var distance = 0f;
 
-            PositioningUtils.ComputePinPositionData(pin.PresentationInfoRef.TileIndex, CameraGraphicService.Camera, out worldPosition, out distance, out pinTransformPosition);
+            PositioningUtils.ComputePinPositionData(pin.PresentationInfoRef.TileIndex, CameraGraphicService.Camera, ref worldPosition, ref distance, ref pinTransformPosition);
 
             //If another pin is present, apply an offset.
             if (this.IsThereAnExtractorOnTheSameTile(ref myPin.PresentationInfoRef) || this.IsThereAnArmyOnTheSameTile(ref myPin.PresentationInfoRef))

@@ -18,7 +18,7 @@ namespace Cyrotor.Mercury.UI
 		[SerializeField]
 		private UIToggle	toggleOn;
 		[SerializeField]
-		private StyleAdditionalTagListeners	styleTagsListeners = null;
+		private StyleAdditionalTagListeners	styleTagsListeners;
 		
 		private System.Action<bool> valueChangeCallback;
 		

@@ -152,6 +152,14 @@ namespace Cyrotor.Mercury.UI.Helpers
 		}
 
 		/// <summary>
+		/// Formats a ratio "current/maximum" of two texts already formatted.
+		/// </summary>
+		public string FormatRatio(string current, string maximum)
+		{
+			return current + "/" + maximum;
+		}
+
+		/// <summary>
 		/// Formats a number of turns, with the turn symbol when asked.
 		/// </summary>
 		public string FormatDuration(int turns, bool withIcon = false, bool writeAsInput = false, bool incomeNotWaving = false)

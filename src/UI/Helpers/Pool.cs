@@ -62,6 +62,16 @@ namespace Cyrotor.Mercury.UI.Helpers
 			Load(root, sample, onItemLoaded, onItemUnloaded);
 		}
 
+		public void Load(UIComponent root, PrefabReference prefab, Action<T> onItemLoaded)
+		{
+			Load(root, prefab, onItemLoaded, null);
+		}
+
+		public void Load(UIComponent root, T sample, Action<T> onItemLoaded)
+		{
+			Load(root, sample, onItemLoaded, null);
+		}
+
 		/// <summary>
 		/// Any T already under root, including nested ones, is loaded and counted as idle, so
 		/// children placed in the editor are reused first.

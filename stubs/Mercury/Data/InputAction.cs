@@ -79,7 +79,6 @@ namespace Cyrotor.Mercury.Data
 		public static InputAction CameraUpAndDownAxisPositive = new InputAction(string.Empty, "CameraUpAndDownAxisPositive", false);
 		public static InputAction CameraUpAndDownAxisNegative = new InputAction(string.Empty, "CameraUpAndDownAxisNegative", false);
 		public static InputAction CameraZoomInAxisPositive = new InputAction(string.Empty, "CameraZoomInAxisPositive", false);
-		public static InputAction ToActionName = new InputAction(string.Empty, "ToActionName", false);
 		public static InputAction MultiSelectionCtrlBehaviorInputAction = new InputAction(string.Empty, "MultiSelectionCtrlBehaviorInputAction", false);
 		public static InputAction MultiSelectionShiftBehaviorInputAction = new InputAction(string.Empty, "MultiSelectionShiftBehaviorInputAction", false);
 		public static InputAction CameraZoomOutAxisPositive = new InputAction(string.Empty, "CameraZoomOutAxisPositive", false);
@@ -87,5 +86,30 @@ namespace Cyrotor.Mercury.Data
 		public static InputAction CameraRotateRightAndLeftAxisNegative = new InputAction(string.Empty, "CameraRotateRightAndLeftAxisNegative", false);
 
 		public static Cyrotor.Mercury.Data.InputAction None;
+
+		public static bool operator ==(InputAction left, InputAction right)
+		{
+			return left.ActionMapName == right.ActionMapName && left.ActionId == right.ActionId;
+		}
+
+		public static bool operator !=(InputAction left, InputAction right)
+		{
+			return !(left == right);
+		}
+
+		public Cyrotor.StaticString ToActionName()
+		{
+			return new Cyrotor.StaticString(this.ActionId);
+		}
+
+		public override bool Equals(object obj)
+		{
+			return obj is InputAction other && this == other;
+		}
+
+		public override int GetHashCode()
+		{
+			return (this.ActionMapName + ";" + this.ActionId).GetHashCode();
+		}
 	}
 }

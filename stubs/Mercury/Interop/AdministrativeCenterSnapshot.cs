@@ -12,7 +12,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public int Frame;
 
-			public object Roundhouses;
+			public Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Interop.AdministrativeCenterInfo> Roundhouses;
 		}
 	}
 }

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Interop.DioceseInfo[] Data;
 
-		public Cyrotor.FixedPoint FollowerCount;
+		public int FollowerCount;
 
 		public int Frame;
 

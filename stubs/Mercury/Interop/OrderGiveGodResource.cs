@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public bool GiveGodAccess;
 
-		public int QuantityOfAccess;
+		public uint QuantityOfAccess;
 
 		public Cyrotor.Mercury.Data.Simulation.ResourceType ResourceType;
 	}

@@ -36,9 +36,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public int PoolAllocationIndex;
 
-		public object PopulationRewardEstimated;
+		public Cyrotor.Mercury.Interop.RansackPopulationRewardEstimation PopulationRewardEstimated;
 
-		public object PopulationRewardRecieved;
+		public Cyrotor.Mercury.Interop.RansackPopulationReward PopulationRewardRecieved;
 
 		public bool RansackFinished;
 
@@ -52,7 +52,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int TileIndex;
 
-		public object TradeRoutesAffected;
+		public Cyrotor.Mercury.Interop.RansackAffectedTradeRoute[] TradeRoutesAffected;
 
 		public int TradeRoutesAffectedCount;
 	}

@@ -16,9 +16,9 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.FixedPoint[] BeliefRelativeInfluencesOnTerritories;
 
-			public object BeliefTypeDefinition;
+			public Cyrotor.Mercury.Data.Simulation.BeliefTypeDefinition BeliefTypeDefinition;
 
-			public Cyrotor.FixedPoint GetTerritoryBeliefStrengthFor(int arg0, Cyrotor.Mercury.Interop.ReligionInfo arg1)
+			public Cyrotor.FixedPoint GetTerritoryBeliefStrengthFor(int arg0, int arg1)
 		{
 			return default(Cyrotor.FixedPoint);
 		}

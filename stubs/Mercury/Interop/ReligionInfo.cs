@@ -12,7 +12,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int CurrentTenetIndex;
 
-		public float CurrentTierIndex;
+		public int CurrentTierIndex;
 
 		public object Data;
 

@@ -8,10 +8,19 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data : Snapshot.Data
 		{
-			public Cyrotor.Mercury.Interop.ReligionInfo GetLocalReligionInfo()
-		{
-			return default(Cyrotor.Mercury.Interop.ReligionInfo);
-		}
+			private static Cyrotor.Mercury.Interop.ReligionInfo noReligionInfo;
+
+			public ref Cyrotor.Mercury.Interop.ReligionInfo GetLocalReligionInfo()
+			{
+				int index = this.Local.ReligionIndex;
+				if (this.ReligionInfo == null || this.ReligionInfo.Data == null || index < 0 || index >= this.ReligionInfo.Data.Length)
+				{
+					Data.noReligionInfo = default(Cyrotor.Mercury.Interop.ReligionInfo);
+					return ref Data.noReligionInfo;
+				}
+
+				return ref this.ReligionInfo.Data[index];
+			}
 
 			public Cyrotor.Mercury.Interop.ReligionSnapshot.LocalReligionInfo Local;
 

@@ -8,9 +8,9 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data : Snapshot.Data
 		{
-			public object AllReligionAffinityData;
+			public Cyrotor.Mercury.Interop.ReligionUISnapshot.ReligionAffinityData[] AllReligionAffinityData;
 
-			public int[] CanChangeReligionFailureFlagsByReligionIndex;
+			public Cyrotor.Mercury.Interop.ReligionFailureFlags[] CanChangeReligionFailureFlagsByReligionIndex;
 
 			public Cyrotor.Mercury.Interop.ReligionFailureFlags[] CanChooseTenetFailureFlagsByTenetIndex;
 
@@ -21,7 +21,18 @@ namespace Cyrotor.Mercury.Interop
 			public Cyrotor.Mercury.Simulation.FailureFlags RenameReligionFailureFlags;
 		}
 
-		public static object ReligionAffinityData;
+		public struct ReligionAffinityData
+		{
+			public static readonly ReligionAffinityData Empty = default(ReligionAffinityData);
+
+			public Cyrotor.StaticString Name;
+
+			public string Title;
+
+			public string LowerTitle;
+
+			public Cyrotor.Mercury.Interop.ReligionFailureFlags CanBePickedFailures;
+		}
 
 		public void Start(object arg0)
 		{

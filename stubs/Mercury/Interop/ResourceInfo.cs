@@ -16,7 +16,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool IsWondrous;
 
-		public int ResourceFailureFlags;
+		public Cyrotor.Mercury.Simulation.FailureFlags ResourceFailureFlags;
 
 		public Cyrotor.Mercury.Interop.ResourceUnlockInfo ResourceUnlockInfo;
 	}

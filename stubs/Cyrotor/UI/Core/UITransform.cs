@@ -415,6 +415,11 @@ namespace Cyrotor.UI
 			return null;
 		}
 
+		public static implicit operator UITransform(Transform transform)
+		{
+			return transform != null ? transform.GetComponent<UITransform>() : null;
+		}
+
 		public Transform InstantiateChild(Transform prefab, string name = null)
 		{
 			if (prefab == null)

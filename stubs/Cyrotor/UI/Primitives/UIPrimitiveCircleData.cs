@@ -21,7 +21,7 @@ namespace Cyrotor.UI
 
 		public int GradientId;
 
-		public int Flags;
+		public uint Flags;
 
 		public float StartAngle;
 

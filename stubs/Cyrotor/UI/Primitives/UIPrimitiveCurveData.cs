@@ -33,7 +33,7 @@ namespace Cyrotor.UI
 
 		public int GradientId;
 
-		public int Flags;
+		public uint Flags;
 
 		public int SegmentsId;
 

@@ -22,7 +22,7 @@ namespace Cyrotor.UI
 
 		public int GradientId;
 
-		public int Flags;
+		public uint Flags;
 
 		public RectMargins TexSlicingUvs;
 

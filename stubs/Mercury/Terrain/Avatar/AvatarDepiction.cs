@@ -42,7 +42,7 @@ namespace Cyrotor.Mercury.Terrain.Avatar
 			arg3 = default;
 		}
 
-		public void RenderFullScreen(bool arg0, bool arg1)
+		public void RenderFullScreen(bool visibilityUpdated, bool opaque)
 		{
 		}
 
