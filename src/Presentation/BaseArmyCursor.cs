@@ -13,6 +13,7 @@ using Cyrotor.Mercury.UI;
 using static Cyrotor.Mercury.UI.Utils;
 using UnityEngine;
 using Cyrotor.IO;
+using Transition = Cyrotor.Mercury.Simulation.TransitionFlags;
 
 namespace Cyrotor.Mercury.Presentation
 {

@@ -76,7 +76,7 @@ namespace Cyrotor.Mercury.Presentation
 
                 // Waits until the air strike reaches the report state, that is, until the bomb has
                 // landed.
-                if (nuclearBombingData.PresentationAirStrike.CurrentAirStrikeState < AirStrikeState._ReadyForReport)
+                if ((AirStrikeState)nuclearBombingData.PresentationAirStrike.CurrentAirStrikeState < AirStrikeState._ReadyForReport)
                     continue;
 
                 nuclearBombingData.BombingDone = true;

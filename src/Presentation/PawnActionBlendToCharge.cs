@@ -27,7 +27,7 @@ namespace Cyrotor.Mercury.Presentation
             }
             // Pawns lacking this animation capability bit cannot blend into a charge, so the
             // action ends.
-            if ((pawn.AnimationCapabilitiesAny & 65536u) == 0)
+            if (((ulong)pawn.AnimationCapabilitiesAny & 65536u) == 0)
             {
                 OnPawnActionEnd();
                 return;

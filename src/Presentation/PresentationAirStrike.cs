@@ -136,7 +136,7 @@ public class PresentationAirStrike
 			{
 				flag = true;
 			}
-			else if (attackerPawn.TotalPathProgressionPercent == 0f && attackerPawn.MoveAlongState == IMovementController.MoveAlongStateType.Idle)
+			else if (attackerPawn.TotalPathProgressionPercent == 0f && attackerPawn.MoveAlongState == PresentationUnit.MoveAlongPathState.None)
 			{
 				flag = true;
 			}

@@ -10,6 +10,7 @@ using Cyrotor.Mercury.UI;
 using Cyrotor.Mercury.UI.Helpers;
 using UnityEngine;
 using static Cyrotor.Diagnostics;
+using ArmyPathNodeTransition = Cyrotor.Mercury.Simulation.TransitionFlags;
 
 namespace Cyrotor.Mercury.Presentation
 {
@@ -466,11 +467,11 @@ namespace Cyrotor.Mercury.Presentation
                     case ArmyActionType.Attack:
                     case ArmyActionType.AssaultCity:
                     case ArmyActionType.ForceMove:
-                        if ((pawn.AnimationCapabilitiesAny & (ulong)AnimationCapabilities.Attack) != 0)
+                        if (((ulong)pawn.AnimationCapabilitiesAny & (ulong)AnimationCapabilities.Attack) != 0)
                         {
                             pawn.IdleAltFSM.ForceTriggerWithUnitDelay(unitId);
                         }
-                        else if ((pawn.AnimationCapabilitiesAny & (ulong)AnimationCapabilities.UnitIdleAlt) != 0)
+                        else if (((ulong)pawn.AnimationCapabilitiesAny & (ulong)AnimationCapabilities.UnitIdleAlt) != 0)
                         {
                             // -1 asks for a random idle alt instead of a specific one.
                             pawn.IdleAltFSM.ForceTriggerWithUnitDelay(-1); // random idle alt
@@ -484,7 +485,7 @@ namespace Cyrotor.Mercury.Presentation
 
                         pawn.StopIdleAlt();
 
-                        if ((pawn.AnimationCapabilitiesAny & (ulong)AnimationCapabilities.Defend) != 0)
+                        if (((ulong)pawn.AnimationCapabilitiesAny & (ulong)AnimationCapabilities.Defend) != 0)
                         {
                             ProtectAnimationType protectAnimationType = ProtectAnimationType.Front;
                             pawn.ProtectFSM.Start(
@@ -497,11 +498,11 @@ namespace Cyrotor.Mercury.Presentation
                                 TagMatchType.CurrentState
                             );
                         }
-                        else if ((pawn.AnimationCapabilitiesAny & (ulong)AnimationCapabilities.Attack) != 0)
+                        else if (((ulong)pawn.AnimationCapabilitiesAny & (ulong)AnimationCapabilities.Attack) != 0)
                         {
                             pawn.IdleAltFSM.ForceTriggerWithUnitDelay(unitId);
                         }
-                        else if ((pawn.AnimationCapabilitiesAny & (ulong)AnimationCapabilities.UnitIdleAlt) != 0)
+                        else if (((ulong)pawn.AnimationCapabilitiesAny & (ulong)AnimationCapabilities.UnitIdleAlt) != 0)
                         {
                             pawn.IdleAltFSM.ForceTriggerWithUnitDelay(-1);
                         }
@@ -509,7 +510,7 @@ namespace Cyrotor.Mercury.Presentation
                         break;
 
                     case ArmyActionType.ProtectCity:
-                        if ((pawn.AnimationCapabilitiesAny & (ulong)AnimationCapabilities.Defend) != 0)
+                        if (((ulong)pawn.AnimationCapabilitiesAny & (ulong)AnimationCapabilities.Defend) != 0)
                         {
                             pawn.ProtectFSM.Stop();
                         }

@@ -196,7 +196,7 @@ namespace Cyrotor.Mercury.Presentation
 
             // Relies on BattleState ordering: every state up to and including Setup is rejected
             // for attackers.
-            if (presentationBattle.CurrentBattleState <= BattleState.Setup && this.ParticipantInfo.ParticipantRole == ParticipantRole.Attacker)
+            if ((BattleState)presentationBattle.CurrentBattleState <= BattleState.Setup && this.ParticipantInfo.ParticipantRole == ParticipantRole.Attacker)
             {
                 return false;
             }
@@ -234,7 +234,7 @@ namespace Cyrotor.Mercury.Presentation
 
             // From Resolve onward hovering depends on the active cursor: never with a battle unit
             // cursor, reserved units only with a battle report cursor, false for any other cursor.
-            if (this.PresentationBattle.CurrentBattleState >= BattleState.Resolve)
+            if ((BattleState)this.PresentationBattle.CurrentBattleState >= BattleState.Resolve)
             {
                 if (Presentation.PresentationCursorController.CurrentCursor is BattleUnitCursor)
                 {
@@ -250,7 +250,7 @@ namespace Cyrotor.Mercury.Presentation
             {
                 // Before Setup ends any participant with units is hoverable; between Setup and
                 // Resolve only one with Reserved units.
-                if (this.PresentationBattle.CurrentBattleState <= BattleState.Setup)
+                if ((BattleState)this.PresentationBattle.CurrentBattleState <= BattleState.Setup)
                 {
                     hoverable = true;
                     return;

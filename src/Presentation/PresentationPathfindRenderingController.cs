@@ -23,6 +23,7 @@ using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.Terrain;
 using UnityEngine;
 using UnityEngine.Rendering;
+using PathfindTransition = Cyrotor.Mercury.Simulation.TransitionFlags;
 using Guid = Cyrotor.Framework.Guid;
 
 namespace Cyrotor.Mercury.Presentation {

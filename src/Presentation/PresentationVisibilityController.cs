@@ -5,9 +5,11 @@ using Cyrotor.Graphics;
 using Cyrotor.Hexagon;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Interop;
+using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.Terrain;
 using UnityEngine;
 using GPUType = Cyrotor.Mercury.Terrain.GPUType;
+using GameCameraSequenceScope = Cyrotor.Mercury.Data.CameraSequenceScopeType;
 
 namespace Cyrotor.Mercury.Presentation
 {

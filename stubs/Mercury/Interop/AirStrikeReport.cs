@@ -23,5 +23,23 @@ namespace Cyrotor.Mercury.Interop
 		public int DefenderTileIndex;
 
 		public Cyrotor.Mercury.Interop.AirStrikeStatus SimulationAirStrikeState;
+
+		private readonly List<Cyrotor.Mercury.Interop.AirStrikeReportAction> actions = new List<Cyrotor.Mercury.Interop.AirStrikeReportAction>();
+
+		public Cyrotor.Mercury.Interop.AirStrikeReportAction this[int index]
+		{
+			get
+			{
+				return this.actions[index];
+			}
+			set
+			{
+				while (this.actions.Count <= index)
+				{
+					this.actions.Add(default(Cyrotor.Mercury.Interop.AirStrikeReportAction));
+				}
+				this.actions[index] = value;
+			}
+		}
 	}
 }

@@ -23,6 +23,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.BattleGroupRoleType Role;
 
-		public object Type;
+		public Cyrotor.Mercury.Data.World.AirStrikeReportActionTypes Type;
 	}
 }

@@ -23,5 +23,23 @@ namespace Cyrotor.Mercury.Interop
 		public int SimulationArtilleryStrikeState;
 
 		public int TargetTileIndex;
+
+		private readonly List<Cyrotor.Mercury.Interop.ArtilleryStrikeReportAction> actions = new List<Cyrotor.Mercury.Interop.ArtilleryStrikeReportAction>();
+
+		public Cyrotor.Mercury.Interop.ArtilleryStrikeReportAction this[int index]
+		{
+			get
+			{
+				return this.actions[index];
+			}
+			set
+			{
+				while (this.actions.Count <= index)
+				{
+					this.actions.Add(default(Cyrotor.Mercury.Interop.ArtilleryStrikeReportAction));
+				}
+				this.actions[index] = value;
+			}
+		}
 	}
 }

@@ -8,6 +8,6 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Interop.ArtilleryStrikeReportEntityInfo[] ArtilleryStrikeEntityInfo;
 
-		public object Type;
+		public Cyrotor.Mercury.Data.World.ArtilleryStrikeReportActionTypes Type;
 	}
 }

@@ -6,11 +6,11 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct AstarStep
 	{
-		public int TileFlags;
+		public Cyrotor.Mercury.Interop.TileFlags TileFlags;
 
 		public int TileIndex;
 
-		public int Transition;
+		public Cyrotor.Mercury.Simulation.TransitionFlags Transition;
 
 		public float TransitionCost;
 

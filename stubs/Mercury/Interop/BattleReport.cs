@@ -32,7 +32,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int SiegeInfoIndex;
 
-		public Cyrotor.Mercury.Interop.SimulationActorBattle SimulationBattleState;
+		public Cyrotor.Mercury.Interop.BattleState SimulationBattleState;
 
 		public Cyrotor.Stopwatch Timer;
 	}

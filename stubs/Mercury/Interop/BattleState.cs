@@ -15,5 +15,6 @@ namespace Cyrotor.Mercury.Interop
 		Resolve = 6,
 		Setup = 7,
 		WaitingExecutionOfAllActions = 8,
+		BattleConclusion = 9,
 	}
 }

@@ -180,10 +180,11 @@ namespace Cyrotor.Mercury.Interop
 			public Cyrotor.Mercury.Interop.VisibilityInfo VisibilityInfo;
 		}
 
-		public enum CameraSequenceScope
+		public static class CameraSequenceScope
 		{
-			None = 0,
-			IgnoreFogOfWar = 1,
+			public const Cyrotor.Mercury.Data.CameraSequenceScopeType None = Cyrotor.Mercury.Data.CameraSequenceScopeType.None;
+
+			public const Cyrotor.Mercury.Data.CameraSequenceScopeType IgnoreFogOfWar = Cyrotor.Mercury.Data.CameraSequenceScopeType.IgnoreFogOfWar;
 		}
 
 		public System.Action PresentationDataChanged;

@@ -24,15 +24,15 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.PathArmyAction PathArmyActionAtPosition;
 
-		public object PathToTarget;
+		public Cyrotor.Mercury.Simulation.AStarResults PathToTarget;
 
 		public int PenultimateTileIndex;
 
 		public int RansackNumberOfTargetedEmpire;
 
-		public System.Array RansackTargetedEmpireIndexes;
+		public int[] RansackTargetedEmpireIndexes;
 
-		public System.Array SelectedUnits;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID[] SelectedUnits;
 
 		public int SelectedUnitsCount;
 

@@ -4,9 +4,11 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public enum SimulationActorBattle
+	public static class SimulationActorBattle
 	{
-		BattleConclusion = 0,
-		BattleState = 1,
+		public static class BattleState
+		{
+			public const Cyrotor.Mercury.Interop.BattleState BattleConclusion = Cyrotor.Mercury.Interop.BattleState.BattleConclusion;
+		}
 	}
 }

@@ -9,5 +9,8 @@ namespace Cyrotor.Mercury.Simulation
 		Explored = 0,
 		Unexplored = 1,
 		Visible = 2,
+		Undiscovered = 3,
+		NotVisible = 4,
+		Detected = 5,
 	}
 }
