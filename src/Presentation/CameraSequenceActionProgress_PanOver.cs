@@ -8,6 +8,7 @@ using Cyrotor.Mercury.Data;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Simulation;
+using Cyrotor.Mercury.Terrain;
 using Cyrotor.Mercury.UI;
 
 namespace Cyrotor.Mercury.Presentation

@@ -10,6 +10,7 @@ using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.Data.Presentation;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Hexagon;
+using Cyrotor.Mercury.Terrain;
 using Cyrotor.Framework.Asset;
 using HgFxEventNameEnum = Cyrotor.Mercury.Fx.HgFx.HgFxAnchorComponent.EventNameEnum;
 

@@ -6,6 +6,7 @@ using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Game;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Simulation;
+using Cyrotor.Mercury.Terrain;
 using Cyrotor.Mercury.Terrain.Fx;
 using UnityEngine;
 namespace Cyrotor.Mercury.Presentation

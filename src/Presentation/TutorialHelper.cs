@@ -8,6 +8,7 @@ using Cyrotor.Mercury.Data.Tutorial;
 using Cyrotor.Mercury.Data.World;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Simulation;
+using Cyrotor.Mercury.Terrain;
 using Cyrotor.Mercury.UI;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI;

@@ -6,6 +6,12 @@ namespace Cyrotor.Mercury
 {
 	public partial struct WorldPosition
 	{
+		public WorldPosition(Cyrotor.Hexagon.OffsetCoords offsetCoords)
+		{
+			this.Row = (short)offsetCoords.Row;
+			this.Column = (short)offsetCoords.Column;
+		}
+
 		public static int GetAngleBetweenTileIndexes(int arg0, int arg1)
 		{
 			return default(int);

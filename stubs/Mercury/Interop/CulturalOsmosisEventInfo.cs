@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.FixedPoint DiscardScienceBoost;
 
-		public System.Enum EventType;
+		public Cyrotor.Mercury.Interop.CulturalOsmosisEventInfo.Type EventType;
 
 		public Cyrotor.StaticString ItemName;
 

@@ -131,7 +131,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.FixedPoint LuxuryResourceAccessCount;
 
-		public System.Enum MinorFactionStatus;
+		public Cyrotor.Mercury.Interop.MinorFactionStatuses MinorFactionStatus;
 
 		public static object Misc;
 

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data : Snapshot.Data
 		{
-			public Cyrotor.Mercury.Interop.AnimalGroupInfo AnimalGroupInfo;
+			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.AnimalGroupInfo> AnimalGroupInfo;
 
 			public int GetSpawnPointInfoAt(int arg0)
 		{

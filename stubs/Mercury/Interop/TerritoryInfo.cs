@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int[] AdjacentTerritoryIndexes;
 
-		public int AdministrativeDistrictGUID;
+		public ulong AdministrativeDistrictGUID;
 
 		public Cyrotor.Mercury.WorldPosition AdministrativeDistrictTileIndex;
 

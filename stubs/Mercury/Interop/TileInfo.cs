@@ -34,7 +34,7 @@ namespace Cyrotor.Mercury.Interop
 			return default(bool);
 		}
 
-		public int HasRidge;
+		public byte HasRidge;
 
 		public bool HasRiver()
 		{

@@ -18,7 +18,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int ResourceTileIndex;
 
-		public System.Enum TradeRoadStatus;
+		public Cyrotor.Mercury.Interop.TradeRoadStatus TradeRoadStatus;
 
 		public Cyrotor.Mercury.Data.Simulation.ResourceType TradedResource;
 	}

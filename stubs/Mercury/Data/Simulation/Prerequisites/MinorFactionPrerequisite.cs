@@ -12,6 +12,6 @@ namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
 		}
 
 		public dynamic SelectedMinorFactionConstraint;
-		public dynamic StatusesConstraint;
+		public Cyrotor.Mercury.Interop.MinorFactionStatuses[] StatusesConstraint;
 	}
 }
