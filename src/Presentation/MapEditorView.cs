@@ -25,6 +25,7 @@ using System.IO;
 using System;
 using UnityEngine;
 using Guid = Cyrotor.Framework.Guid;
+using AssetReferenceRepository = Cyrotor.Mercury.Fx.AssetReferenceRepository;
 namespace Cyrotor.Mercury.Presentation
 {
 	public class MapEditorView : View, IView, ITerrainSaveProvider

@@ -2,6 +2,7 @@ using Cyrotor.Graphics.Tools;
 using Cyrotor.Graphics;
 using Cyrotor.Mercury.Fx.GPUType;
 using Cyrotor.Mercury.Fx;
+using AssetReferenceRepository = Cyrotor.Mercury.Fx.AssetReferenceRepository;
 using Cyrotor.Mercury.Fx.HgFx;
 using UnityEngine.Rendering;
 using System;

@@ -5,6 +5,7 @@ using Cyrotor.Graphics;
 using Cyrotor.Graphics.Fx;
 using Cyrotor.Mercury.Data.Presentation;
 using Cyrotor.Mercury.Fx;
+using AssetReferenceRepository = Cyrotor.Mercury.Fx.AssetReferenceRepository;
 using Cyrotor.Mercury.Fx.GPUType;
 using Cyrotor.Mercury.Fx.HgFx;
 using Cyrotor.Mercury.Interop;

@@ -6,6 +6,7 @@ using Cyrotor.Hexagon;
 using Cyrotor.Mercury;
 using Cyrotor.Mercury.Data.Presentation;
 using Cyrotor.Mercury.Fx;
+using AssetReferenceRepository = Cyrotor.Mercury.Fx.AssetReferenceRepository;
 using Cyrotor.Mercury.Fx.GPUType;
 using Cyrotor.Mercury.Terrain;
 using System;

@@ -50,7 +50,7 @@ namespace Cyrotor.Mercury.Fx
 		{
 			if (AssetReferenceRepository.instance == null)
 			{
-				AssetReferenceRepository.instance = new Cyrotor.Mercury.Data.Presentation.AssetReferenceRepository();
+				AssetReferenceRepository.instance = new Cyrotor.Mercury.Terrain.Fx.AssetReferenceRepository();
 			}
 			return AssetReferenceRepository.instance;
 		}

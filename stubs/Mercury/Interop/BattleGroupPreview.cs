@@ -20,6 +20,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public int MainArmyInfoIndex;
 
-		public int[] ReinforcementArmyInfoIndexes;
+		public System.Collections.Generic.List<int> ReinforcementArmyInfoIndexes;
 	}
 }

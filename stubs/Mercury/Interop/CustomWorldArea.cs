@@ -6,15 +6,23 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class CustomWorldArea
 	{
-		public void AddTileIndexes(object arg0)
+		public void AddTileIndexes(int[] tileIndexes)
 		{
+			if (tileIndexes == null)
+			{
+				return;
+			}
+			for (int index = 0; index < tileIndexes.Length; index++)
+			{
+				this.Positions.Add(new Cyrotor.Mercury.WorldPosition(tileIndexes[index]));
+			}
 		}
 
-		public bool Contains(Cyrotor.Mercury.WorldPosition arg0)
+		public bool Contains(Cyrotor.Mercury.WorldPosition position)
 		{
-			return default(bool);
+			return this.Positions.Contains(position);
 		}
 
-		public Cyrotor.Mercury.WorldPosition[] Positions;
+		public List<Cyrotor.Mercury.WorldPosition> Positions = new List<Cyrotor.Mercury.WorldPosition>();
 	}
 }

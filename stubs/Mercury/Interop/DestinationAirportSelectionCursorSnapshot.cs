@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 		{
 			public int AirportCount;
 
-			public object AirportInfos;
+			public Cyrotor.Mercury.Interop.AirportInfo[] AirportInfos;
 		}
 
 		public void Start(int arg0, Cyrotor.Mercury.Simulation.SimulationEntityGUID arg1, Cyrotor.Mercury.WorldPosition arg2)

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class DistrictPlacementEvaluation : BasePlacementEvaluation
 	{
-		public object ConditionalFlagsTileIndexes;
+		public Cyrotor.Mercury.Interop.DistrictPlacementConditionFlags[] ConditionalFlagsTileIndexes;
 
 		public int CurrentPositionIndex;
 

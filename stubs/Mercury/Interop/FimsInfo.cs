@@ -6,8 +6,15 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct FimsInfo
 	{
-		public void Add(ref object arg0)
+		public void Add(ref Cyrotor.Mercury.Interop.FimsInfo other)
 		{
+			this.Faith = this.Faith + other.Faith;
+			this.Food = this.Food + other.Food;
+			this.Industry = this.Industry + other.Industry;
+			this.Influence = this.Influence + other.Influence;
+			this.Money = this.Money + other.Money;
+			this.PublicOrder = this.PublicOrder + other.PublicOrder;
+			this.Science = this.Science + other.Science;
 		}
 
 		public void Clear()
@@ -31,9 +38,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.FixedPoint Food;
 
-		public object GetTotalFims()
+		public Cyrotor.FixedPoint GetTotalFims()
 		{
-			return default(object);
+			return this.Food + this.Industry + this.Money + this.Science + this.Influence;
 		}
 
 		public Cyrotor.FixedPoint Industry;

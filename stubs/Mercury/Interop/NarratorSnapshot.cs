@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data : Snapshot.Data
 		{
-			public object NarratorEntries;
+			public Cyrotor.Mercury.Data.Simulation.NarratorMapEntry[] NarratorEntries;
 		}
 	}
 }

@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 		{
 		}
 
-		public OrderBattleMoveSwap(Cyrotor.Mercury.Simulation.SimulationEntityGUID battleGUID, Cyrotor.Mercury.Simulation.SimulationEntityGUID battleUnitGuid, Cyrotor.Mercury.Simulation.SimulationEntityGUID simulationEntityGuid, Cyrotor.Mercury.Simulation.AStarResults pathToTarget, object targetSwapPath)
+		public OrderBattleMoveSwap(Cyrotor.Mercury.Simulation.SimulationEntityGUID battleGUID, Cyrotor.Mercury.Simulation.SimulationEntityGUID battleUnitGuid, Cyrotor.Mercury.Simulation.SimulationEntityGUID simulationEntityGuid, Cyrotor.Mercury.Simulation.AStarResults pathToTarget, Cyrotor.Mercury.Simulation.AStarResults targetSwapPath)
 		{
 			this.BattleGUID = battleGUID;
 		}

@@ -8,19 +8,19 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data : Snapshot.Data
 		{
-			public object ExploitationGainPerTerritory;
+			public Cyrotor.Mercury.Interop.FimsInfo[] ExploitationGainPerTerritory;
 
-			public object PointOfInterestGainPerTerritory;
+			public Cyrotor.Mercury.Interop.FimsInfo[][] PointOfInterestGainPerTerritory;
 
-			public object RawGainForRiver;
+			public Cyrotor.Mercury.Interop.FimsInfo RawGainForRiver;
 
 			public Cyrotor.Mercury.Interop.FimsInfo[] RawGainPerDistrict;
 
-			public object RawGainPerPointOfInterest;
+			public Cyrotor.Mercury.Interop.FimsInfo[] RawGainPerPointOfInterest;
 
 			public Cyrotor.Mercury.Interop.FimsInfo[] RawGainPerTerrainType;
 
-			public object TerrainGainPerTerritory;
+			public Cyrotor.Mercury.Interop.FimsInfo[][] TerrainGainPerTerritory;
 		}
 	}
 }

@@ -14,7 +14,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public System.Collections.Generic.List<Cyrotor.Mercury.WorldPosition> BattleArea;
 
-		public object BattleCapturePoints;
+		public Cyrotor.Mercury.Interop.BattleCapturePoint[] BattleCapturePoints;
 
 		public string BattleGUID;
 

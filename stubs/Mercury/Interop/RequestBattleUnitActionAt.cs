@@ -22,7 +22,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int PenultimateTileIndex;
 
-		public object TargetSwapPath;
+		public Cyrotor.Mercury.Simulation.AStarResults TargetSwapPath;
 
 		public int TargetTileIndex;
 	}

@@ -14,6 +14,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public int MaximumNumberOfTurns;
 
-		public object ReachableTileResults;
+		public Cyrotor.Mercury.Simulation.ReachableResults ReachableTileResults;
 	}
 }

@@ -1,7 +1,7 @@
 // Stand-in for the game's data HolySiteDefinition.
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class HolySiteDefinition : Cyrotor.Mercury.Data.OdinDatatableElement
+	public class HolySiteDefinition : ConstructibleDefinition
 	{
 	}
 }

@@ -1,7 +1,7 @@
 // Stand-in for the game's data SettlementEvolutionDefinition.
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class SettlementEvolutionDefinition : Cyrotor.Mercury.Data.OdinDatatableElement
+	public class SettlementEvolutionDefinition : ConstructibleDefinition
 	{
 	}
 }
