@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using Cyrotor.Graphics;
 using Cyrotor.Hexagon;
+using Cyrotor.Mercury.Data.World;
 using Cyrotor.Mercury.Terrain;
 using Cyrotor.Mercury.Terrain.Edition;
 using UnityEngine;

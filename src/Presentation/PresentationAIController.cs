@@ -26,6 +26,7 @@ using TileInfo = Cyrotor.Mercury.Interop.TileInfo;
 
 namespace Cyrotor.Mercury.Presentation
 {
+    using Game = Cyrotor.Mercury.Interop.AI.Snapshots.Game;
     public class PresentationAIController : PresentationController
     {
         [NonSerialized]

@@ -223,6 +223,13 @@ namespace Cyrotor.Mercury.Terrain
 			this.Set(layerId, key, data);
 		}
 
+		public void SetHexagonIntValues(int layerId, int tileIndex, int value0, int value1 = int.MaxValue, int value2 = int.MaxValue, int value3 = int.MaxValue)
+		{
+			HexagonDebugData data = this.Get(layerId, tileIndex);
+			data.IntValues = new int[] { value0, value1, value2, value3 };
+			this.Set(layerId, tileIndex, data);
+		}
+
 		public void SetHexagonFloatValues(int layerId, OffsetCoords offsetCoords, float value0, float value1 = float.MaxValue, float value2 = float.MaxValue, float value3 = float.MaxValue)
 		{
 			int key = this.ToKey(offsetCoords);

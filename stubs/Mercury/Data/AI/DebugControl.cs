@@ -11,13 +11,7 @@ namespace Cyrotor.Mercury.Data.AI
 			SuperiorityScore = 3,
 		}
 
-		public enum CursorPosition
-		{
-			None = 0,
-			ToTileIndex = 1,
-			IsWorldPositionValid = 2,
-			ToHexagonOffsetCoords = 3,
-		}
+		public static Cyrotor.Mercury.WorldPosition CursorPosition = Cyrotor.Mercury.WorldPosition.Invalid;
 
 		public enum DebuggerType
 		{

@@ -6,16 +6,16 @@ namespace Cyrotor.Mercury.Data.World
 	public class PresentationPawnAbstractDefinition : OdinDatatableElement, Cyrotor.Mercury.Data.Presentation.ICharacterPalette
 	{
 		public Cyrotor.Mercury.Data.PawnAnimationCapabilityProfileType AnimationCapabilityProfile;
-		public dynamic AnimatorOverrideController;
-		public dynamic Attachements;
-		public dynamic Description;
+		public Cyrotor.Framework.Asset.AssetReference<UnityEngine.AnimatorOverrideController> AnimatorOverrideController;
+		public Cyrotor.Mercury.Data.World.PresentationPawnAttachement[] Attachements;
+		public Cyrotor.Framework.Asset.AssetReference<Cyrotor.Mercury.Data.World.PresentationPawnDescription> Description;
 		public bool HasRangeWeapon;
 		public bool HaveAssetsBeenLoaded;
 		public float MaxHeight;
 		public Cyrotor.Framework.DatatableElementReference PresentationUnitDefinition;
-		public dynamic Projectile;
+		public Cyrotor.Framework.Asset.AssetReference<Cyrotor.Mercury.Data.World.ProjectileAsset> Projectile;
 		public Cyrotor.Mercury.Data.World.RLUDSFlag RLUDSRestriction;
-		public dynamic SecondProjectile;
+		public Cyrotor.Framework.Asset.AssetReference<Cyrotor.Mercury.Data.World.ProjectileAsset> SecondProjectile;
 		public string name;
 
 		public Cyrotor.Mercury.Data.World.PawnAnimationCapability GetAnimationCapabilitiesFromProfile()

@@ -28,6 +28,6 @@ namespace Cyrotor.Mercury.Data.World
 		public float SphereColliderRadius;
 		public Cyrotor.Mercury.Data.World.PresentationPawnDescription.WheelInfo[] WheelInfos;
 
-		public dynamic Template;
+		public Cyrotor.Framework.Asset.GameObjectReference Template;
 	}
 }

@@ -7,5 +7,6 @@ namespace Cyrotor.Mercury.Interop.AI.Entities
 	{
 		public int EmpireIndex;
 		public DiplomaticEmbassy[] EmbassiesByEmpireIndex = new DiplomaticEmbassy[0];
+		public Settlement[] Settlements = new Settlement[0];
 	}
 }

@@ -6,5 +6,7 @@ namespace Cyrotor.Mercury.Interop.AI.Entities
 		public Empire Empire;
 
 		public dynamic Districts;
+
+		public Cyrotor.Mercury.Interop.AI.Data.UnitSpawnPosition[] UnitSpawnPositions = new Cyrotor.Mercury.Interop.AI.Data.UnitSpawnPosition[0];
 	}
 }
