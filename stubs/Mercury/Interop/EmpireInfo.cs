@@ -130,7 +130,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.FixedPoint LuxuryResourceAccessCount;
 
-		public System.Enum MinorFactionStatus;
+		public Cyrotor.Mercury.Interop.MinorFactionStatuses MinorFactionStatus;
 
 		public static class Misc
 		{
