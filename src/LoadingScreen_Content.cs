@@ -10,6 +10,7 @@ using Cyrotor.Mercury.Options;
 using Cyrotor.Mercury.Session;
 using Cyrotor.Mercury.StateShare;
 using Cyrotor.Mercury.UI;
+using Cyrotor.Mercury.UI.Helpers;
 using static Cyrotor.Mercury.UI.Utils;
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;

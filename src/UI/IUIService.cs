@@ -52,5 +52,16 @@ namespace Cyrotor.Mercury.UI
 		void OnArmyEvolvingSequence_AnimLaunched();
 
 		void OnArmyEvolvingSequence_Stop();
+
+		/// <summary>
+		/// The UI stages by the names the runtime states compare <see cref="UIState"/> against.
+		/// </summary>
+		public static class State
+		{
+			/// <summary>
+			/// The UI has taken in the loaded databases and started loading its windows.
+			/// </summary>
+			public const UIState DatabaseLoaded = UIState.DatabaseLoaded;
+		}
 	}
 }

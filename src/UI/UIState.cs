@@ -17,6 +17,11 @@ namespace Cyrotor.Mercury.UI
 		ReadyForInGame,
 
 		/// <summary>
+		/// The UI has taken in the loaded databases and started loading its windows: the same stage as LoadingOutGame.
+		/// </summary>
+		DatabaseLoaded = UIState.LoadingOutGame,
+
+		/// <summary>
 		/// The in-game UI is up: the same stage as ReadyForInGame, under the name the in-game callers compare against.
 		/// </summary>
 		InGame = UIState.ReadyForInGame,

@@ -58,6 +58,11 @@ namespace Cyrotor.Framework
 		{
 			return string.Format("{0}.{1}.{2} ({3})", this.Major, this.Minor, this.Revision, this.Accessibility);
 		}
+
+		public string ToString(string format)
+		{
+			return string.Format(format, this.Major, this.Minor, this.Revision, this.SerializationToleranceLevel, this.Accessibility, this.ToLong());
+		}
 	}
 
 	public enum Accessibility

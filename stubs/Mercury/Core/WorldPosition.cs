@@ -11,6 +11,8 @@ namespace Cyrotor.Mercury
 
 		public static int WorldHeight;
 
+		public static bool UseMapCycling;
+
 		public short Row;
 
 		public short Column;
@@ -47,6 +49,12 @@ namespace Cyrotor.Mercury
 		{
 			WorldPosition.WorldWidth = width;
 			WorldPosition.WorldHeight = height;
+		}
+
+		public static void SetWorldSize(int width, int height, bool useMapCycling)
+		{
+			WorldPosition.SetWorldSize(width, height);
+			WorldPosition.UseMapCycling = useMapCycling;
 		}
 
 		public static bool IsWorldPositionValid(WorldPosition position)

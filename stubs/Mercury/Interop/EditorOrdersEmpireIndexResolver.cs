@@ -6,6 +6,6 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class EditorOrdersEmpireIndexResolver : EditorOrder
 	{
-		public object EmpireUniqueIdentifiers;
+		public string[] EmpireUniqueIdentifiers;
 	}
 }

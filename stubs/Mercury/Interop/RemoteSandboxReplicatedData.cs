@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct RemoteSandboxReplicatedData
 	{
-		public int NetworkIdentifier;
+		public Cyrotor.Framework.Networking.NetworkIdentifier NetworkIdentifier;
 
 		public System.Type SandboxStateType;
 	}

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public partial class RequestLoadGameSaveDescriptorException : Request
+	public partial class RequestLoadGameSaveDescriptorException : System.Exception
 	{
 		public object GameSaveDescriptor;
 	}

@@ -14,6 +14,10 @@ namespace Cyrotor.Mercury.Interop
 		{
 		}
 
-		public object SaveOperation;
+		public Cyrotor.AsyncOperation<RequestSave.AsyncResult> SaveOperation = new Cyrotor.AsyncOperation<RequestSave.AsyncResult>();
+
+		public class AsyncResult
+		{
+		}
 	}
 }

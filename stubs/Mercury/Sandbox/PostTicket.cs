@@ -15,6 +15,8 @@ namespace Cyrotor.Mercury.Sandbox
 
 		private Action onCancel;
 
+		private Cyrotor.AsyncOperation asyncOperation;
+
 		protected PostTicket(IBillet billet)
 		{
 			this.Billet = billet;
@@ -66,6 +68,38 @@ namespace Cyrotor.Mercury.Sandbox
 
 			this.Status = AsyncStatus.Cancelled;
 			this.onCancel?.Invoke();
+		}
+
+		public static explicit operator Cyrotor.AsyncOperation(PostTicket ticket)
+		{
+			if (ticket == null)
+			{
+				return null;
+			}
+			if (ticket.asyncOperation == null)
+			{
+				Cyrotor.AsyncOperation operation = new Cyrotor.AsyncOperation();
+				ticket.asyncOperation = operation;
+				if (ticket.Status == AsyncStatus.Completed)
+				{
+					operation.Close();
+				}
+				else if (ticket.Status == AsyncStatus.Faulted)
+				{
+					operation.Close(ticket.Exception);
+				}
+				else if (ticket.Status == AsyncStatus.Cancelled)
+				{
+					operation.Cancel();
+				}
+				else
+				{
+					ticket.onCompletion += operation.Close;
+					ticket.onException += operation.Close;
+					ticket.onCancel += operation.Cancel;
+				}
+			}
+			return ticket.asyncOperation;
 		}
 
 		public IEnumerator DoWaitForCompletion()

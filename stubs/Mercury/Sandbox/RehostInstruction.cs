@@ -6,6 +6,11 @@ namespace Cyrotor.Mercury.Sandbox
 {
 	public partial class RehostInstruction : Cyrotor.Mercury.Sandbox.SandboxInstruction
 	{
-		public object AsyncOperation;
+		public RehostAsyncOperation AsyncOperation = new RehostAsyncOperation();
+
+		public class RehostAsyncOperation : Cyrotor.AsyncOperation
+		{
+			public Cyrotor.Framework.Networking.NetworkIdentifier NewHostNetworkIdentifier;
+		}
 	}
 }

@@ -24,14 +24,16 @@ namespace Cyrotor.Mercury.Sandbox
 		{
 		}
 
-		public static object Shutdown()
+		public static Cyrotor.AsyncOperation Shutdown()
 		{
-			return default(object);
+			SandboxManager.IsStarted = false;
+			return Cyrotor.AsyncOperation.Completed();
 		}
 
-		public static object Start(Cyrotor.Mercury.Sandbox.SandboxThreadStartSettings arg0)
+		public static Cyrotor.AsyncOperation Start(Cyrotor.Mercury.Sandbox.SandboxThreadStartSettings arg0)
 		{
-			return default(object);
+			SandboxManager.IsStarted = true;
+			return Cyrotor.AsyncOperation.Completed();
 		}
 
 		public static bool TryHotJoin(Cyrotor.Framework.Networking.NetworkIdentifier[] arg0, out Cyrotor.Framework.Storage.StorageContainerInfo arg1)

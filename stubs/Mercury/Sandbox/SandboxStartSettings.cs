@@ -36,6 +36,6 @@ namespace Cyrotor.Mercury.Sandbox
 
 		public Cyrotor.Mercury.WorldGenerator.WorldGeneratorOutput WorldGeneratorOutput;
 
-		public System.Globalization.NumberStyles WorldSeed;
+		public int WorldSeed;
 	}
 }

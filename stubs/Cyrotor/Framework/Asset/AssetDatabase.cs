@@ -80,6 +80,14 @@ namespace Cyrotor.Framework.Asset
 			return false;
 		}
 
+		public static bool TryGetAssetBundleFromPath(string path, out UnityEngine.AssetBundle assetBundle)
+		{
+			AssetBundle mounted;
+			bool found = AssetDatabase.TryGetAssetBundleFromPath(path, out mounted);
+			assetBundle = found ? mounted.UnityObject : null;
+			return found;
+		}
+
 		public static void LoadAllAssetsFromAssetBundleManifest<T>(AssetBundleManifest assetBundleManifest, ref List<T> assets)
 		{
 			if (assets == null)

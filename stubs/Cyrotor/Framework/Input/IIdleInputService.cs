@@ -3,7 +3,7 @@ namespace Cyrotor.Framework.Input
 {
 	public interface IIdleInputService : IService
 	{
-		void BeginIdleInput(string tag, int timeoutInMilliseconds);
+		void BeginIdleInput(string tag, ulong timeoutInMilliseconds);
 
 		void EndIdleInput(string tag);
 

@@ -17,6 +17,8 @@ namespace Cyrotor.Framework.Networking
 	{
 		void SendMessage(Message message, NetworkIdentifier recipient, SendMode sendMode = SendMode.Reliable);
 
+		void SendMessage(Message message, NetworkIdentifier[] recipients, int recipientCount, SendMode sendMode = SendMode.Reliable);
+
 		void SendLocalMessage(Message message);
 	}
 

@@ -46,7 +46,7 @@ namespace Cyrotor.Framework.Networking
 			return identifier.Value;
 		}
 
-		public static explicit operator NetworkIdentifier(ulong value)
+		public static implicit operator NetworkIdentifier(ulong value)
 		{
 			return new NetworkIdentifier(value);
 		}

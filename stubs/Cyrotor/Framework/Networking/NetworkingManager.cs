@@ -77,6 +77,19 @@ namespace Cyrotor.Framework.Networking
 				}
 			}
 
+			public void SendMessage(Message message, NetworkIdentifier[] recipients, int recipientCount, SendMode sendMode = SendMode.Reliable)
+			{
+				if (recipients == null)
+				{
+					return;
+				}
+				int count = recipientCount < 0 ? recipients.Length : Math.Min(recipientCount, recipients.Length);
+				for (int index = 0; index < count; index++)
+				{
+					this.SendMessage(message, recipients[index], sendMode);
+				}
+			}
+
 			public void SendLocalMessage(Message message)
 			{
 				this.manager.Deliver(message, this.manager.LocalIdentifier);

@@ -48,6 +48,14 @@ namespace Cyrotor.Framework.Options
 			}
 		}
 
+		public int CurrentStateIndex
+		{
+			get
+			{
+				return this.currentIndex;
+			}
+		}
+
 		public bool IsNull
 		{
 			get

@@ -9,7 +9,7 @@ namespace Cyrotor.Framework.Presentation
 
 		IView View { get; }
 
-		void PostViewChange(string viewName, params object[] parameters);
+		bool PostViewChange(string viewName, params object[] parameters);
 	}
 
 	public class ViewChangeEventArgs : EventArgs

@@ -15,9 +15,14 @@ namespace Cyrotor.Framework.Presentation
 
 		public IView View { get; private set; }
 
-		public void PostViewChange(string viewName, params object[] parameters)
+		public bool PostViewChange(string viewName, params object[] parameters)
 		{
+			if (!this.isChanging && this.pendingChanges.Count == 0 && this.View != null && string.Equals(this.View.Name, viewName, StringComparison.OrdinalIgnoreCase))
+			{
+				return false;
+			}
 			this.pendingChanges.Enqueue(new KeyValuePair<string, object[]>(viewName, parameters ?? new object[0]));
+			return true;
 		}
 
 		protected override IEnumerator DoBindServices()

@@ -17,6 +17,14 @@ namespace Cyrotor.Framework.Session
 
 		public UserCredentials UserCredentials { get; set; }
 
+		public Member LobbyMember
+		{
+			get
+			{
+				return this;
+			}
+		}
+
 		public override string ToString()
 		{
 			return this.NetworkIdentifier.ToString();

@@ -88,7 +88,7 @@ namespace Cyrotor.Framework.Session
 
 	public class MetadataChangeEventArgs : EventArgs
 	{
-		public MetadataChangeEventArgs(string key, object value, NetworkIdentifier networkIdentifier)
+		public MetadataChangeEventArgs(string key, string value, NetworkIdentifier networkIdentifier)
 		{
 			this.Key = key;
 			this.Value = value;
@@ -97,7 +97,7 @@ namespace Cyrotor.Framework.Session
 
 		public string Key { get; }
 
-		public object Value { get; }
+		public string Value { get; }
 
 		public NetworkIdentifier NetworkIdentifier { get; }
 	}

@@ -78,13 +78,15 @@ namespace Cyrotor.Framework.Storage
 			return operation;
 		}
 
-		public void AbortStorageContainer(IStorageContainerWriteHandle handle)
+		public AsyncOperation AbortStorageContainer(IStorageContainerWriteHandle handle)
 		{
 			(handle as StorageContainerWriteHandle)?.Abort();
+			return AsyncOperation.Completed();
 		}
 
-		public void AbortStorageContainer(IStorageContainerReadHandle handle)
+		public AsyncOperation AbortStorageContainer(IStorageContainerReadHandle handle)
 		{
+			return AsyncOperation.Completed();
 		}
 
 		public bool Equals(StorageContainerInfo other)

@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class FactionDefinition : Cyrotor.Mercury.Data.OdinDatatableElement
+	public class FactionDefinition : Cyrotor.Mercury.Data.DatatableElementWithByteKey
 	{
 		public Cyrotor.Framework.DatatableElementReference AvatarCostumeVisualAffinity;
 		public Cyrotor.Mercury.Data.Simulation.Prerequisites.DownloadableContentPrerequisite DLCPrerequisite;

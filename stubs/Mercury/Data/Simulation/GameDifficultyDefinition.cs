@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class GameDifficultyDefinition : OdinDatatableElement
+	public class GameDifficultyDefinition : Cyrotor.Mercury.Data.DatatableElementWithByteKey
 	{
 	}
 }
