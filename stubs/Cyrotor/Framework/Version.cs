@@ -61,7 +61,7 @@ namespace Cyrotor.Framework
 
 		public string ToString(string format)
 		{
-			return string.Format(format, this.Major, this.Minor, this.Revision, this.SerializationToleranceLevel, this.Accessibility, this.ToLong());
+			return string.Format(format, this.Major, this.Minor, this.Revision, this.SerializationToleranceLevel, this.Accessibility, this.Revision);
 		}
 	}
 

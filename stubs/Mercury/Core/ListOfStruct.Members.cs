@@ -22,6 +22,15 @@ namespace Cyrotor.Mercury
 			destination.Length = this.Length;
 		}
 
+		public void CopyTo(ref T[] destination)
+		{
+			if (destination == null || destination.Length != this.Length)
+			{
+				destination = new T[this.Length];
+			}
+			Array.Copy(this.Data, destination, this.Length);
+		}
+
 		public void Insert(int index, ref T item)
 		{
 			this.Reserve(this.Length + 1);

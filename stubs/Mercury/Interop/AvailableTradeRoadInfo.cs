@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int BuyerIndex;
 
-		public int DepositIndex;
+		public short DepositIndex;
 
 		public int DepositOwnerIndex;
 

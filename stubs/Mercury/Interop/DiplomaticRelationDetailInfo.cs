@@ -75,7 +75,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int SurrenderPropositionIndex;
 
-		public object Transactions;
+		public Cyrotor.Mercury.Data.AI.DiplomaticTransactionCollection Transactions;
 
 		public Cyrotor.Mercury.Interop.TreatyInfo TreatyInfo;
 

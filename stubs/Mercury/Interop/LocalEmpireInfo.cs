@@ -18,7 +18,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.DistrictInfo> DistrictInfo;
 
-		public int EmpireIndex;
+		public byte EmpireIndex;
 
 		public int EraIndex;
 

@@ -164,8 +164,13 @@ namespace Cyrotor.Framework.Options
 				return true;
 			}
 			this.currentIndex = index;
-			this.ValueChange?.Invoke(this, silent);
+			this.OnOptionChanged(silent);
 			return true;
+		}
+
+		protected void OnOptionChanged(bool silent)
+		{
+			this.ValueChange?.Invoke(this, silent);
 		}
 
 		public override string ToString()

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Framework.Options
 {
-	public class OptionsManager<T> : Manager where T : OptionDefinition
+	public class OptionsManager<T> : Manager, IOptionsProvider<T> where T : OptionDefinition
 	{
 		private readonly Dictionary<StaticString, Option<T>> options = new Dictionary<StaticString, Option<T>>();
 

@@ -3,5 +3,9 @@ namespace Cyrotor.Framework.Overlay
 {
 	public class FloatingWindow : PopupWindow
 	{
+		public void ShowWindow(bool visible, params object[] parameters)
+		{
+			this.SetVisible(visible);
+		}
 	}
 }

@@ -10,7 +10,7 @@ namespace Cyrotor.Framework.Overlay
 
 		private bool isVisible;
 
-		public event EventHandler<EventArgs> VisibilityChanged;
+		public event Action<bool> VisibilityChanged;
 
 		public bool IsVisible
 		{
@@ -118,7 +118,7 @@ namespace Cyrotor.Framework.Overlay
 
 		protected virtual void OnVisibilityChanged(EventArgs eventArgs)
 		{
-			this.VisibilityChanged?.Invoke(this, eventArgs);
+			this.VisibilityChanged?.Invoke(this.isVisible);
 		}
 	}
 }

@@ -256,9 +256,9 @@ namespace Cyrotor.Framework.Session
 			this.OnSessionChange(new SessionChangeEventArgs(SessionChangeAction.Opened, this));
 		}
 
-		private void Chat_ChatMessageReceived(object sender, Chat.ChatMessageReceivedEventArgs e)
+		private void Chat_ChatMessageReceived(Networking.NetworkIdentifier sender, Chat.ChatMessageFlags flags, string message)
 		{
-			this.OnChatMessageReceived(e);
+			this.OnChatMessageReceived(new Chat.ChatMessageReceivedEventArgs(sender, message, flags));
 		}
 
 		private void Metadata_MetadataChange(object sender, MetadataChangeEventArgs e)

@@ -1,4 +1,6 @@
 // Stand-in for the game's data OptionConstraint.
+using Cyrotor.Framework.Options;
+
 namespace Cyrotor.Mercury.Data.GameOptions
 {
 	public class OptionConstraint
@@ -10,13 +12,30 @@ namespace Cyrotor.Mercury.Data.GameOptions
 			Or = 2,
 		}
 
-		public dynamic Conditions;
-		public dynamic Consequences;
+		public Condition[] Conditions = new Condition[0];
+		public Consequence[] Consequences = new Consequence[0];
 		public Operators Operator;
 
-		public static bool CheckCondition(object arg0, object arg1)
+		public static bool CheckCondition<T>(Condition condition, IOptionsProvider<T> optionsProvider) where T : OptionDefinition
 		{
-			return default;
+			if (condition == null || optionsProvider == null)
+			{
+				return false;
+			}
+			IOption<T> option = optionsProvider.GetOption(condition.OtherOptionName);
+			return option != null && option.CurrentValue == condition.Value;
+		}
+
+		public class Condition
+		{
+			public string OtherOptionName;
+			public string Value;
+		}
+
+		public class Consequence
+		{
+			public string Value;
+			public OptionVisibilityState Visibility;
 		}
 	}
 }

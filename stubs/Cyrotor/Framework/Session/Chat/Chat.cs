@@ -14,7 +14,7 @@ namespace Cyrotor.Framework.Session.Chat
 			this.Session = session;
 		}
 
-		public event EventHandler<ChatMessageReceivedEventArgs> ChatMessageReceived;
+		public event Action<NetworkIdentifier, ChatMessageFlags, string> ChatMessageReceived;
 
 		public Session Session { get; }
 
@@ -48,7 +48,7 @@ namespace Cyrotor.Framework.Session.Chat
 				}
 			}
 			NetworkIdentifier sender = this.Session?.LocalMember?.NetworkIdentifier ?? NetworkIdentifier.Zero;
-			this.ChatMessageReceived?.Invoke(this, new ChatMessageReceivedEventArgs(sender, message, flags));
+			this.ChatMessageReceived?.Invoke(sender, flags, message);
 		}
 	}
 
