@@ -11,6 +11,7 @@ using Cyrotor.Mercury.Session;
 using Cyrotor.Mercury.StateShare;
 using Cyrotor.Mercury.UI;
 using static Cyrotor.Mercury.UI.Utils;
+using static Cyrotor.Mercury.UI.Helpers.DataUtilsExtensions;
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
 using Cyrotor.UI.Windows;
