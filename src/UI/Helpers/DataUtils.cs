@@ -14,7 +14,8 @@ namespace Cyrotor.Mercury.UI.Helpers
 	public class DataUtils
 	{
 		/// <summary>
-		/// The sizes of the images that a UI mapper holds.
+		/// The names of the sizes of the images that a UI mapper holds (images are kept by the name
+		/// of their size).
 		/// </summary>
 		public static class ImageSize
 		{
