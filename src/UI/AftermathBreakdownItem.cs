@@ -54,7 +54,7 @@ namespace Cyrotor.Mercury.UI
 			this.picto.Texture = this.aftermathBreakdownItemTypeUIMapper?.GetImage(H.DataUtils.ImageSize.Picto) ?? Cyrotor.UI.UITexture.White;
 		}
 
-		public void Bind(AftermathBreakdownItemType aftermathBreakdownItemType, Cyrotor.UI.UIMapper additionalUIMapper, Cyrotor.StaticString pictoSize)
+		public void Bind(AftermathBreakdownItemType aftermathBreakdownItemType, Cyrotor.UI.UIMapper additionalUIMapper, Cyrotor.StaticString pictoSize = null)
 		{
 			this.aftermathBreakdownItemType = aftermathBreakdownItemType;
 			this.aftermathBreakdownItemTypeUIMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(aftermathBreakdownItemType);

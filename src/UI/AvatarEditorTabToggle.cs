@@ -99,7 +99,7 @@ namespace Cyrotor.Mercury.UI
 					this.tooltip.Message =
 							Utils.GameUtils.StringBuilder.Clear().
 									AppendLine(Utils.TextUtils.Localize(this.tabUIMapper.Title)).
-									Append(failures.GenerateFailures().Translate(forTooltip: true)).
+									Append(failures.GenerateFailures().Translate(useErrorColor: true)).
 									ToString();
 				}
 			}

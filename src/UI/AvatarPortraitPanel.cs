@@ -49,7 +49,7 @@ namespace Cyrotor.Mercury.UI
         {
             // The panel is hidden before the renderer is unbound, so it never shows an unbound
             // portrait.
-            this.Hide(batch: true);
+            this.Hide(instant: true);
             this.avatarPortraitRenderer.Unbind();
             this.lastEmpireIndex = -1;
         }

@@ -5,6 +5,7 @@ using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI;
+using PresentationBattleRole = Cyrotor.Mercury.Interop.BattleGroupRoleType;
 
 namespace Cyrotor.Mercury.UI
 {

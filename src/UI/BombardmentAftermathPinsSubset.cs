@@ -214,7 +214,7 @@ public class BombardmentAftermathPinsSubset : PinsSubset_Old<BombardmentAftermat
 
     private void ForceRefresh()
     {
-        SetPresentationInfo(Snapshots.BombardmentAftermathSnapshot.PresentationData.BombardmentAftermathStack, forceRefresh: true);
+        SetPresentationInfo(Snapshots.BombardmentAftermathSnapshot.PresentationData.BombardmentAftermathStack, force: true);
     }
 
     private void BombardmentAftermathPin_LeftClick(BombardmentAftermathPin bombardmentAftermathPin)

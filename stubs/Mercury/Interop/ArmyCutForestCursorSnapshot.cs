@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data : Snapshot.Data
 		{
-			public System.Collections.Generic.IList<Cyrotor.Mercury.Interop.AvailableCutForestInfo> AvailableCutForestInfo;
+			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.AvailableCutForestInfo> AvailableCutForestInfo;
 		}
 
 		public void Start(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0)

@@ -34,7 +34,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public float NumberOfDeadUnits;
 
-		public bool NumberOfDestroyedExtensions;
+		public int NumberOfDestroyedExtensions;
 
 		public Cyrotor.Mercury.WorldPosition WorldPosition;
 	}

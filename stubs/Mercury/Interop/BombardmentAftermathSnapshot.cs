@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 		{
 			public Cyrotor.Mercury.Interop.BombardmentAftermathInfo BombardmentAftermathInfo;
 
-			public Cyrotor.Mercury.Interop.BombardmentAftermathStack BombardmentAftermathStack;
+			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.BombardmentAftermathStack> BombardmentAftermathStack;
 		}
 	}
 }

@@ -10,14 +10,10 @@ namespace Cyrotor.Mercury.Interop
 
 		public int[] AftermathAllocationIndexes;
 
-		public Cyrotor.Mercury.Interop.BombardmentAftermathStack[] Data;
-
 		public bool IsFromTheSameStriker()
 		{
 			return default(bool);
 		}
-
-		public int Length;
 
 		public int PoolAllocationIndex;
 

@@ -10,10 +10,10 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool IsBaseValue;
 
-		public int SourceCategory;
+		public Cyrotor.Mercury.Interop.BreakdownSources.Categories SourceCategory;
 
 		public Cyrotor.StaticString SourceName;
 
-		public int SourceType;
+		public Cyrotor.Mercury.Interop.BreakdownSources.Types SourceType;
 	}
 }

@@ -24,7 +24,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.RansackRewardEstimation MoneyRewards;
 
-		public object PopulationReward;
+		public Cyrotor.Mercury.Interop.RansackPopulationRewardEstimation PopulationReward;
 
 		public Cyrotor.Mercury.Interop.RansackRewardEstimation ScienceRewards;
 

@@ -9,5 +9,13 @@ namespace Cyrotor.Mercury.Simulation
 		public Cyrotor.FixedPoint MaximumDamage;
 
 		public Cyrotor.FixedPoint MinimumDamage;
+
+		public static Damage operator +(Damage left, Damage right)
+		{
+			Damage result = default(Damage);
+			result.MaximumDamage = left.MaximumDamage + right.MaximumDamage;
+			result.MinimumDamage = left.MinimumDamage + right.MinimumDamage;
+			return result;
+		}
 	}
 }
