@@ -131,7 +131,7 @@ namespace Cyrotor.Mercury.UI
             this.cache = PresentationBattleCache.Invalid;
         }
 
-        public void Refresh(PresentationBattle battle, bool instant)
+        public void Refresh(PresentationBattle battle, bool instant = false)
         {
             this.cache.Refresh(battle);
 

@@ -6,14 +6,22 @@ namespace Cyrotor.Mercury
 {
 	public partial struct BattleSpoils
 	{
-		public string Fame;
+		public Cyrotor.FixedPoint Fame;
 
-		public string Food;
+		public Cyrotor.FixedPoint Food;
 
-		public bool HasAnySpoilsOfWar;
+		public Cyrotor.FixedPoint Influence;
 
-		public string Money;
+		public Cyrotor.FixedPoint Money;
 
-		public string Science;
+		public Cyrotor.FixedPoint Science;
+
+		public bool HasAnySpoilsOfWar
+		{
+			get
+			{
+				return this.Fame != Cyrotor.FixedPoint.Zero || this.Food != Cyrotor.FixedPoint.Zero || this.Influence != Cyrotor.FixedPoint.Zero || this.Money != Cyrotor.FixedPoint.Zero || this.Science != Cyrotor.FixedPoint.Zero;
+			}
+		}
 	}
 }

@@ -11,5 +11,10 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Interop.AttackForecastPropertyBreakdownOutput CombatStrengthBreakdown;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID SimulationEntityGUID { get; set; }
+
+		public void CopyTo(ref ForecastCombatStrength destination)
+		{
+			destination = this;
+		}
 	}
 }

@@ -6,9 +6,9 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class RequestBattleActionPreview : Request
 	{
-		public object AllDamageResults;
+		public Cyrotor.Mercury.Simulation.DamageResult[] AllDamageResults;
 
-		public object AttackerCombatStrength;
+		public Cyrotor.Mercury.Interop.ForecastCombatStrength AttackerCombatStrength;
 
 		public ulong BattleGUID;
 
@@ -24,9 +24,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public int ForcedPenultimateStepIndex;
 
-		public object TargetDistrictCombatStrength;
+		public Cyrotor.Mercury.Interop.ForecastCombatStrength TargetDistrictCombatStrength;
 
-		public object TargetUnitCombatStrength;
+		public Cyrotor.Mercury.Interop.ForecastCombatStrength TargetUnitCombatStrength;
 
 		public Cyrotor.Mercury.Interop.RequestBattleActionPreview.TypeFlag Type;
 	}

@@ -1,0 +1,11 @@
+// Stand-in for the framework's array helper of the root namespace called by its class name.
+namespace Cyrotor
+{
+	public static class ArrayExtension
+	{
+		public static void CopyTo<T>(T[] source, ref T[] destination)
+		{
+			ArrayExtensions.CopyTo(source, ref destination);
+		}
+	}
+}
