@@ -339,6 +339,17 @@ namespace Cyrotor.Mercury.Presentation
 		Finished = 8,
 		Destroyed = 9,
 		WaitForTurnBegin = 10,
+		Cinematic100 = 11,
+		Cinematic75 = 12,
+		Aiming = 13,
+		Unstacking = 14,
+		InitialPosition = 15,
+		Round = 16,
+		Commit = 17,
+		Results = 18,
+		Executing = 19,
+		CanBeResumed = 20,
+		Looting = 21,
 		[ExcludeFromUIMapperGeneration]
 		Invalid = -1
 	}

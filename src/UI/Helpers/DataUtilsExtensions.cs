@@ -159,11 +159,12 @@ namespace Cyrotor.Mercury.UI.Helpers
 		}
 
 		/// <summary>
-		/// The value written out with at most that many decimals.
+		/// The value written out with at most that many decimals; with showsPlus, a positive value
+		/// gets a plus sign.
 		/// </summary>
-		public static string Format(this FixedPoint value, int maximumDecimalPoints)
+		public static string Format(this FixedPoint value, int maximumDecimalPoints, bool showsPlus = false)
 		{
-			return Utils.FormatUtils.FormatAmount(value, false, Rounding.Default, false, maximumDecimalPoints);
+			return Utils.FormatUtils.FormatAmount(value, false, Rounding.Default, showsPlus, maximumDecimalPoints);
 		}
 
 		/// <summary>

@@ -275,6 +275,33 @@ namespace Cyrotor.Mercury.UI.Helpers
 		public partial class MilitaryForceHelper
 		{
 			/// <summary>
+			/// The leader empire of the attacker or defender group of a battle aftermath; -1, with an
+			/// error logged, for any other role.
+			/// </summary>
+			public int GetRoleLeaderEmpireIndex(ref BattleAftermathInfo aftermathInfo, BattleGroupRoleType roleType)
+			{
+				switch (roleType)
+				{
+					case BattleGroupRoleType.Attacker:
+						return aftermathInfo.Attacker.LeaderEmpireIndex;
+					case BattleGroupRoleType.Defender:
+						return aftermathInfo.Defender.LeaderEmpireIndex;
+				}
+				Diagnostics.LogError($"Invalid Role {roleType}");
+				return -1;
+			}
+
+			/// <summary>
+			/// The icon of the leader empire of a battle aftermath side; any role other than Attacker
+			/// falls through to the defender.
+			/// </summary>
+			public UITexture GetRoleMainIcon(ref BattleAftermathInfo aftermathInfo, BattleGroupRoleType roleType)
+			{
+				int empireIndex = (roleType == BattleGroupRoleType.Attacker) ? aftermathInfo.Attacker.LeaderEmpireIndex : aftermathInfo.Defender.LeaderEmpireIndex;
+				return this.gameUtils.GetEmpireIcon(empireIndex);
+			}
+
+			/// <summary>
 			/// What an army is doing: a battle, a lock or the sea first, then its action, its
 			/// automation and its rest, moving when it has somewhere to go.
 			/// </summary>
