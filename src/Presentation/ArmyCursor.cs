@@ -262,7 +262,7 @@ namespace Cyrotor.Mercury.Presentation
 			if (goToActionInfoIndex >= 0)
 			{
 				ref ArmyGoToActionInfo goToActionInfo = ref Cyrotor.Mercury.Interop.Snapshots.GameSnapshot.PresentationData.ArmyGoToActionInfo.Data[goToActionInfoIndex];
-				if (goToActionInfo.ActionStatus == (ActionStatus)4)
+				if (goToActionInfo.ActionStatus == (Interop.ActionStatus)4)
 				{
 					isActionRunning = false;
 				}

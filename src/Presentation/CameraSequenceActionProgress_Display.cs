@@ -36,21 +36,21 @@ namespace Cyrotor.Mercury.Presentation
 					// redundant display calls.
 					if (FrontiersWereVisible != reference.Display)
 					{
-						PresentationFrontiersController.DisplayAllFrontiers(reference.Display);
+						Presentation.PresentationFrontiersController.DisplayAllFrontiers(reference.Display);
 					}
 					break;
 				case CameraSequenceAction_Display.DisplayType.Grid:
 					GridWasVisible = Presentation.PresentationGridController.GridDisplayed;
 					if (GridWasVisible != reference.Display)
 					{
-						PresentationGridController.DisplayGrid(reference.Display);
+						Presentation.PresentationGridController.DisplayGrid(reference.Display);
 					}
 					break;
 				case CameraSequenceAction_Display.DisplayType.Resources:
 					ResourcesWereVisible = Presentation.PresentationFimsController.IsFimsRendererVisible;
 					if (ResourcesWereVisible != reference.Display)
 					{
-						PresentationFimsController.SetOverrallFIMS(reference.Display);
+						Presentation.PresentationFimsController.SetOverrallFIMS(reference.Display);
 					}
 					break;
 				case CameraSequenceAction_Display.DisplayType.Feedbacks:
@@ -66,7 +66,7 @@ namespace Cyrotor.Mercury.Presentation
 					HexagonIconWereVisible = !Presentation.PresentationCameraController.IsRenderFeatureHidden(RenderFeatures.AllImprovementTierIcon);
 					if (HexagonIconWereVisible != reference.Display)
 					{
-						PresentationCameraController.SetRenderFeatureHidden(RenderFeatures.AllImprovementTierIcon, !reference.Display);
+						Presentation.PresentationCameraController.SetRenderFeatureHidden(RenderFeatures.AllImprovementTierIcon, !reference.Display);
 					}
 					break;
 				case CameraSequenceAction_Display.DisplayType.FogOfWar:

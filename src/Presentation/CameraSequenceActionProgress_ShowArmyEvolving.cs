@@ -6,6 +6,7 @@ using Cyrotor.Mercury.Data.World;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.UI;
 using UnityEngine;
+using ArmyInfoFlags = Cyrotor.Mercury.Simulation.ArmyFlags;
 
 namespace Cyrotor.Mercury.Presentation
 {

@@ -14,6 +14,7 @@ using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI;
 using System;
 using System.Collections.Generic;
+using BattleArmyFlags = Cyrotor.Mercury.Simulation.ArmyFlags;
 
 namespace Cyrotor.Mercury.Presentation
 {

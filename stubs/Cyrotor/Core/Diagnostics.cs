@@ -73,6 +73,11 @@ namespace Cyrotor
 			Diagnostics.Write(LogLevel.Critical, exception?.ToString(), exception);
 		}
 
+		public static void LogException(Exception exception, ulong channel)
+		{
+			Diagnostics.Write(LogLevel.Critical, exception?.ToString(), exception);
+		}
+
 		public static void LogException(Exception exception, string format, params object[] args)
 		{
 			Diagnostics.Write(LogLevel.Critical, Diagnostics.Format(format, args) + Environment.NewLine + exception, exception);

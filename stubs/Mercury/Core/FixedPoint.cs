@@ -128,6 +128,16 @@ namespace Cyrotor
 			return FixedPoint.FromRaw(left.RawValue + right.RawValue);
 		}
 
+		public static FixedPoint operator ++(FixedPoint value)
+		{
+			return value + 1;
+		}
+
+		public static FixedPoint operator --(FixedPoint value)
+		{
+			return value - 1;
+		}
+
 		public static FixedPoint operator -(FixedPoint left, FixedPoint right)
 		{
 			return FixedPoint.FromRaw(left.RawValue - right.RawValue);

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct ArmyPathNode
 	{
-		public object ActionGUID;
+		public Cyrotor.Mercury.Interop.ActionGUID ActionGUID;
 
 		public Cyrotor.Mercury.Interop.ArmyPathNodeStatus ArmyPathNodeStatus;
 

@@ -14,8 +14,8 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.ArtificialWonderAvailabilityFailureFlags FailureFlags;
 
-		public object Status;
+		public Cyrotor.Mercury.Interop.ArtificialWonderStatuses Status;
 
-		public Cyrotor.Mercury.WorldPosition TileIndex;
+		public int TileIndex;
 	}
 }

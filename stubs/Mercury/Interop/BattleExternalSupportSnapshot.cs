@@ -32,7 +32,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public int SelectedUnitCount;
 
-			public System.Array SelectedUnitGuids;
+			public Cyrotor.Mercury.Simulation.SimulationEntityGUID[] SelectedUnitGuids;
 
 			public void TryGetSelectedExternalSupport(ref Cyrotor.Mercury.Interop.BattleExternalSupport arg0)
 		{

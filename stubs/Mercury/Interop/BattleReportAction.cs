@@ -14,7 +14,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.BattleReportUnitInfo[] BattleUnitInfo;
 
-		public object BattleVisibility;
+		public Cyrotor.Mercury.Data.Simulation.BattleReportVision[] BattleVisibility;
 
 		public Cyrotor.Mercury.Interop.BattleCapturePoint[] CapturePoints;
 

@@ -12,7 +12,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int LeaderEmpireIndex;
 
-		public object Modifiers;
+		public Cyrotor.Mercury.Data.Simulation.BattleGroupModifiers Modifiers;
 
 		public Cyrotor.Mercury.Interop.BattleGroupRoleType Role;
 	}

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data : Snapshot.Data
 		{
-			public Cyrotor.Mercury.Interop.ArmyGoToActionInfo ArmyGoToActionInfo;
+			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.ArmyGoToActionInfo> ArmyGoToActionInfo;
 
 			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.ArmyInfo> ArmyInfo;
 
@@ -118,7 +118,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.Mercury.Interop.LocalEmpireInfo LocalEmpireInfo;
 
-			public Cyrotor.Mercury.Interop.MercenaryInfo MercenaryInfo;
+			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.MercenaryInfo> MercenaryInfo;
 
 			public System.Collections.Generic.IList<Cyrotor.Mercury.Interop.NarrativeEventInfo> NarrativeEventInfo;
 

@@ -4,5 +4,7 @@ namespace Cyrotor.Mercury.Interop
 	public struct PathCuriosityInfo
 	{
 		public int PathState;
+
+		public int Index;
 	}
 }

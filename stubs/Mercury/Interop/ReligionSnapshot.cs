@@ -8,10 +8,12 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data : Snapshot.Data
 		{
-			public Cyrotor.Mercury.Interop.ReligionInfo GetLocalReligionInfo()
-		{
-			return default(Cyrotor.Mercury.Interop.ReligionInfo);
-		}
+			private Cyrotor.Mercury.Interop.ReligionInfo localReligionInfo;
+
+			public ref Cyrotor.Mercury.Interop.ReligionInfo GetLocalReligionInfo()
+			{
+				return ref this.localReligionInfo;
+			}
 
 			public Cyrotor.Mercury.Interop.ReligionSnapshot.LocalReligionInfo Local;
 

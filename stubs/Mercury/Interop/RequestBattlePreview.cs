@@ -16,7 +16,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.BattleCapturePoint[] BattleCapturePoints;
 
-		public string BattleGUID;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID BattleGUID;
 
 		public void Clear()
 		{

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct SquadronActionInfo
 	{
-		public System.Array AvailableUnits;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID[] AvailableUnits;
 
 		public int AvailableUnitsCount;
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct VisibilityInfo
 	{
-		public object DetectionMap;
+		public int[] DetectionMap;
 
 		public int[] ExplorationMap;
 

@@ -18,5 +18,7 @@ namespace Cyrotor.Mercury.Simulation
 		Peaceful = 1 << 7,
 		Standard = 1 << 8,
 		Violent = 1 << 9,
+		IsPillaged = 1 << 10,
+		EvacuationAllowed = 1 << 11,
 	}
 }

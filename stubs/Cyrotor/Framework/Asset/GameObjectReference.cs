@@ -6,7 +6,7 @@ using UnityEngine;
 namespace Cyrotor.Framework.Asset
 {
 	[Serializable]
-	public struct GameObjectReference
+	public class GameObjectReference
 	{
 		public Guid Guid;
 

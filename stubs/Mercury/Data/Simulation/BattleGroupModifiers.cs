@@ -1,9 +1,11 @@
 // Stand-in for the game's data BattleGroupModifiers.
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class BattleGroupModifiers
+	[System.Flags]
+	public enum BattleGroupModifiers
 	{
-		public static object AlliedHistoryBattleCenter;
-		public static Cyrotor.Mercury.Data.Simulation.BattleGroupModifiers DefendsDistricts;
+		None = 0,
+		DefendsDistricts = 1 << 0,
+		AlliedHistoryBattleCenter = 1 << 1,
 	}
 }

@@ -7,12 +7,12 @@ namespace Cyrotor.Mercury.Data.World
 
 	public class PresentationPawnFragmentMesh : PresentationPawnFragment
 	{
-		public Cyrotor.Framework.Asset.GameObjectReference ModelPrefab;
+		public Cyrotor.Framework.Asset.GameObjectReference ModelPrefab = new Cyrotor.Framework.Asset.GameObjectReference();
 	}
 
 	public class PresentationPawnFragmentSkinnedMesh : PresentationPawnFragment
 	{
-		public Cyrotor.Framework.Asset.GameObjectReference Prefab;
+		public Cyrotor.Framework.Asset.GameObjectReference Prefab = new Cyrotor.Framework.Asset.GameObjectReference();
 	}
 
 	public struct PresentationPawnAttachement
