@@ -8,6 +8,8 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Interop.DiplomaticPropositionInfo PropositionInfo;
 
-		public int TreatyType;
+		public Cyrotor.Mercury.Data.Simulation.DiplomaticState TargetState;
+
+		public Cyrotor.Mercury.Simulation.TreatyType TreatyType;
 	}
 }
