@@ -55,7 +55,7 @@ namespace Cyrotor.Mercury.Presentation
         {
             if (mouseButton == MouseButton.Left)
             {
-                GameEntityView entityView = Presentation.PresentationCursorController.GetValidEntityUnderCursor();
+                PresentationEntity entityView = Presentation.PresentationCursorController.GetValidEntityUnderCursor();
                 // A left click on nothing leaves the cursor rather than passing the click on.
                 if (entityView == null)
                 {

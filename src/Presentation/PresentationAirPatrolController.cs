@@ -120,7 +120,7 @@ namespace Cyrotor.Mercury.Presentation
 			}
 
 			var attackingSquadronGuid = presentationAirStrike.Attacker.MainEntityGUID;
-			SquadronEntity squadron = Presentation.PresentationEntityFactoryController.GetSquadron(attackingSquadronGuid);
+			PresentationSquadron squadron = Presentation.PresentationEntityFactoryController.GetSquadron(attackingSquadronGuid);
 			if (squadron == null)
 			{
 				return;

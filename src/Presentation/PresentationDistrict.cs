@@ -13,6 +13,7 @@ using Cyrotor.Hexagon;
 using Cyrotor.Mercury.Terrain;
 using Cyrotor.Framework.Asset;
 using HgFxEventNameEnum = Cyrotor.Mercury.Fx.HgFx.HgFxAnchorComponent.EventNameEnum;
+using DistrictStates = Cyrotor.Mercury.Data.Presentation.PresentationEntityLevelBuildEnums.DistrictState;
 
 namespace Cyrotor.Mercury.Presentation
 {

@@ -9,6 +9,8 @@ namespace Cyrotor.Mercury.AI
 
 		public static long NumberOfTicksBeforeSendEmpireReadyOrder { get; set; }
 
+		public static long NumberOfTicksBeforeBattleUnitOrder { get; set; }
+
 		public static bool PreventRetreat { get; private set; }
 
 		public static bool PreventAutoResolve { get; private set; }

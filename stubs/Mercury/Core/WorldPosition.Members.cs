@@ -6,6 +6,11 @@ namespace Cyrotor.Mercury
 {
 	public partial struct WorldPosition
 	{
+		public int GetDistance(int tileIndex)
+		{
+			return this.GetDistance(new WorldPosition(tileIndex));
+		}
+
 		public WorldPosition(Cyrotor.Hexagon.OffsetCoords offsetCoords)
 		{
 			this.Row = (short)offsetCoords.Row;
@@ -66,9 +71,18 @@ namespace Cyrotor.Mercury
 			return default(int);
 		}
 
-		public static int GetTileIndexNeighbour(int arg0, object arg1)
+		public static int GetTileIndexNeighbour(int tileIndex, Cyrotor.Hexagon.Direction direction)
 		{
-			return default(int);
+			if (tileIndex < 0 || WorldPosition.WorldWidth <= 0)
+			{
+				return -1;
+			}
+			Cyrotor.Hexagon.OffsetCoords neighbour = new Cyrotor.Hexagon.OffsetCoords(tileIndex % WorldPosition.WorldWidth, tileIndex / WorldPosition.WorldWidth).GetNeighbour(direction);
+			if (neighbour.Row < 0 || neighbour.Column < 0 || neighbour.Column >= WorldPosition.WorldWidth || neighbour.Row >= WorldPosition.WorldHeight)
+			{
+				return -1;
+			}
+			return neighbour.Row * WorldPosition.WorldWidth + neighbour.Column;
 		}
 
 		public static UnityEngine.Vector2 GetVector2FromTileIndex(int arg0)

@@ -5,7 +5,11 @@ namespace Cyrotor.Mercury.Data
 	{
 		public bool Active;
 		public bool GlobalRestrictionOverride;
-		public dynamic PlayRestriction;
+		public Cyrotor.Mercury.Data.CameraSequenceRestrictionType PlayRestriction;
+		public Cyrotor.Wwise.Audio.AudioEventHandleReference ActionStartAudioEvent;
+		public Cyrotor.Wwise.Audio.AudioEventHandleReference ActionEndAudioEvent;
+		public Cyrotor.Wwise.Audio.AudioEventHandleReference ActionSkipAudioEvent;
+		public string Note;
 
 		public float Duration;
 	}

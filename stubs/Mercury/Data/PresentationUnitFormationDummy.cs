@@ -13,7 +13,7 @@ namespace Cyrotor.Mercury.Data
 		public dynamic transform;
 		public static dynamic CompareDummiesByCoordinate;
 
-		public UnityEngine.Vector3 GetTheoreticalPosition(UnityEngine.Vector3 arg0, float arg1, bool arg2)
+		public UnityEngine.Vector3 GetTheoreticalPosition(UnityEngine.Vector3 arg0, float arg1, bool arg2 = false)
 		{
 			return default;
 		}

@@ -16,6 +16,20 @@ namespace Cyrotor.Mercury.Fx
 			}
 		}
 
+		public int RenderContext { get; set; }
+
+		public bool Registered { get; private set; }
+
+		protected void RegisterIFN()
+		{
+			this.Registered = true;
+		}
+
+		protected void UnregisterIFN()
+		{
+			this.Registered = false;
+		}
+
 		public abstract void AddParticle(FxComponentShurikenNewParticleAdder adder, float dt, int unityFrameCount, int unityQualityLevel);
 
 		protected virtual bool AutoRegisterOnLoad()

@@ -7,5 +7,7 @@ namespace Cyrotor.Mercury.Interop
 	public partial struct AvailableGiveCampInfo
 	{
 		public int SettlementInfoIndex;
+
+		public Cyrotor.Mercury.Simulation.FailureFlags FailureFlags;
 	}
 }

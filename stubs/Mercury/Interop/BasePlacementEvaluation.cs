@@ -6,5 +6,6 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class BasePlacementEvaluation
 	{
+		public int CurrentPositionIndex;
 	}
 }

@@ -8,8 +8,6 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Interop.DistrictPlacementConditionFlags[] ConditionalFlagsTileIndexes;
 
-		public int CurrentPositionIndex;
-
 		public int ExclusionRadius;
 
 		public Cyrotor.Mercury.Interop.DistrictPlacementFailureFlags FailureAtPosition;

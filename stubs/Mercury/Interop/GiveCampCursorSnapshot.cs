@@ -22,9 +22,9 @@ namespace Cyrotor.Mercury.Interop
 			return -1;
 		}
 
-			public Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Interop.GiveCampInfo> LocalEmpireGiveCampInfo;
+			public Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Interop.AvailableGiveCampInfo> LocalEmpireGiveCampInfo;
 
-			public Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Interop.GiveCampInfo> LocalEmpireSortedGiveCampInfo;
+			public Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Interop.AvailableGiveCampInfo> LocalEmpireSortedGiveCampInfo;
 		}
 
 		public void Start(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0)

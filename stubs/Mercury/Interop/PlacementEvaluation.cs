@@ -8,8 +8,6 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int[] BestCampPlacementTileIndexes;
 
-		public int CurrentPositionIndex;
-
 		public Cyrotor.Mercury.Interop.ArmyActionFailureFlags SettleFailure;
 
 		public Cyrotor.Mercury.Interop.ArmyActionType SettleType;

@@ -14,7 +14,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.StaticString ExtensionDefinition;
 
-		public Cyrotor.Mercury.Simulation.FailureFlags FailureFlags;
+		public Cyrotor.Mercury.Interop.RequestDistrictPlacementBreakdown.RequestDistrictPlacementBreakdownFailureFlags FailureFlags;
 
 		[Flags]
 		public enum RequestDistrictPlacementBreakdownFailureFlags

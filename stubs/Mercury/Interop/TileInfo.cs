@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public static Cyrotor.Mercury.Interop.TileInfo DefaultValue;
 
-		public int Elevation;
+		public sbyte Elevation;
 
 		public byte EncodedNaturalWonder;
 

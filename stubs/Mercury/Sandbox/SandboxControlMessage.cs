@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Sandbox
 {
-	public partial class SandboxControlMessage : Cyrotor.Framework.Networking.Message
+	public partial class SandboxControlMessage : Cyrotor.Mercury.Sandbox.LocalMessage
 	{
 		public SandboxInstruction Instruction;
 

@@ -19,5 +19,10 @@ namespace Cyrotor.Mercury.Terrain
 		{
 			return default;
 		}
+
+		public static Cyrotor.Mercury.Data.Simulation.TerrainSave ImportWorldMap(string path)
+		{
+			return default;
+		}
 	}
 }

@@ -94,7 +94,14 @@ namespace Cyrotor.Framework.Asset
 		}
 	}
 
-	public class AssetLoadRequest<T>
+	public interface ILoadAssetRequest
+	{
+		object Asset { get; }
+
+		bool IsDone { get; }
+	}
+
+	public class AssetLoadRequest<T> : ILoadAssetRequest
 	{
 		public AssetLoadRequest(T asset)
 		{
@@ -102,6 +109,14 @@ namespace Cyrotor.Framework.Asset
 		}
 
 		public T Asset { get; }
+
+		object ILoadAssetRequest.Asset
+		{
+			get
+			{
+				return this.Asset;
+			}
+		}
 
 		public bool IsDone
 		{

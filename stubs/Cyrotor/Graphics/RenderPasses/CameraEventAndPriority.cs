@@ -18,7 +18,7 @@ namespace Cyrotor.Graphics.RenderPasses
 
 		public bool Registered { get; private set; }
 
-		public void RegisterCommandBuffer(CameraGraphicService cameraGraphicService, CommandBuffer commandBuffer, UnityEngine.Object owner)
+		public void RegisterCommandBuffer(CameraGraphicService cameraGraphicService, CommandBuffer commandBuffer, object owner)
 		{
 			this.Registered = cameraGraphicService != null && commandBuffer != null;
 		}

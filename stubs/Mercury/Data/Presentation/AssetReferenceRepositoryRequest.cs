@@ -35,6 +35,11 @@ namespace Cyrotor.Mercury.Data.Presentation
 		{
 		}
 
+		public static bool Equals(ref Cyrotor.Mercury.Data.Presentation.AssetReferenceRepositoryRequest left, ref Cyrotor.Mercury.Data.Presentation.AssetReferenceRepositoryRequest right)
+		{
+			return left.Equals(right);
+		}
+
 		public static Cyrotor.Mercury.Data.Presentation.AssetReferenceRepositoryRequest Create(ref Cyrotor.StaticString arg0)
 		{
 			return default;

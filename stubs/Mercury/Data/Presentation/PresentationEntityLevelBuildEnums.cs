@@ -68,7 +68,7 @@ namespace Cyrotor.Mercury.Data.Presentation
 			None = 0,
 		}
 
-		public static dynamic GetDistrictStateFromLevel(int arg0)
+		public static DistrictState GetDistrictStateFromLevel(int arg0)
 		{
 			return default;
 		}

@@ -3,7 +3,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class CameraSequenceNarratorData
 	{
-		public int EntryType;
+		public Cyrotor.Mercury.Data.Simulation.NarratorCameraSequenceEntryType EntryType;
 		public Cyrotor.StaticString Name;
 	}
 }

@@ -4,6 +4,6 @@ namespace Cyrotor.Mercury.Data.Simulation
 	public class NarratorCameraSequenceDefinition : Cyrotor.Mercury.Data.OdinDatatableElement
 	{
 		public NarratorEntry[] Entries = new NarratorEntry[0];
-		public int NarratorCameraSequenceEntryType;
+		public Cyrotor.Mercury.Data.Simulation.NarratorCameraSequenceEntryType NarratorCameraSequenceEntryType;
 	}
 }

@@ -32,7 +32,7 @@ namespace Cyrotor.Mercury.Data.World
 		public Cyrotor.Framework.DatatableElementReference PresentationUnitDefinition;
 		public int SlotRestriction;
 		public Cyrotor.Mercury.Data.World.PresentationPawnDefinition.SubPawnCompositionType SubPawnComposition;
-		public dynamic SubPawnDefinitions;
+		public Cyrotor.Mercury.Data.World.SubPawnDefinitionWithOffset[] SubPawnDefinitions;
 		public Cyrotor.Mercury.Data.Audio.UnitVoiceGender UnitVoiceGender;
 		public Cyrotor.Wwise.Audio.AudioSwitchHandle WeaponAudioSwitchHandle;
 		public string name;

@@ -31,6 +31,11 @@ namespace Cyrotor.Mercury.Data.World
 			return default;
 		}
 
+		public UnityEngine.Vector3 HitPoint(float spread)
+		{
+			return default;
+		}
+
 		public Cyrotor.Graphics.Fx.FxEvolverMaterial Impact(int arg0, out ImpactOrientation arg1)
 		{
 			arg1 = default;
