@@ -3,6 +3,6 @@ namespace Cyrotor
 {
 	public static class Channel
 	{
-		public const ulong Default = 0;
+		public const LogOptions Default = LogOptions.None;
 	}
 }

@@ -73,9 +73,9 @@ namespace Cyrotor
 			Diagnostics.Write(LogLevel.Critical, exception?.ToString(), exception);
 		}
 
-		public static void LogException(Exception exception, ulong channel)
+		public static void LogException(Exception exception, LogOptions options)
 		{
-			Diagnostics.Write(LogLevel.Critical, exception?.ToString(), exception);
+			Diagnostics.LogException(exception);
 		}
 
 		public static void LogException(Exception exception, string format, params object[] args)
