@@ -25,6 +25,7 @@ using UnityEngine.UI;
 using Cyrotor.Wwise.Components;
 using Cyrotor.Wwise.Audio;
 using Cyrotor.Wwise.Interop;
+using MecanimEventData = Cyrotor.Mercury.Animation.MecanimEventData;
 
 namespace Cyrotor.Mercury.Presentation
 {

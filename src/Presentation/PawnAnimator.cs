@@ -6,6 +6,7 @@ using Cyrotor.Mercury.Data.World;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using MecanimEventData = Cyrotor.Mercury.Animation.MecanimEventData;
 
 namespace Cyrotor.Mercury.Presentation
 {

@@ -20,6 +20,7 @@ namespace Cyrotor.Mercury.Presentation {
     using UnityEngine;
 
     using Snapshots = Cyrotor.Mercury.Interop.Snapshots;
+    using MecanimEventData = Cyrotor.Mercury.Animation.MecanimEventData;
 
     public class PresentationChoreographyController : PresentationController {
         private static string[] RLUDSNames = new string[]

@@ -5,11 +5,6 @@ namespace Cyrotor
 {
 	public static class ArrayExtensions
 	{
-		public static void CopyTo<T>(this T[] source, ref T[] destination)
-		{
-			source.CopyTo(ref destination, 0);
-		}
-
 		public static void CopyTo<T>(this T[] source, ref T[] destination, int destinationIndex)
 		{
 			if (source == null)

@@ -68,6 +68,16 @@ namespace Cyrotor
 			return !(left == right);
 		}
 
+		public static bool operator ==(StaticString left, int right)
+		{
+			return !object.ReferenceEquals(left, null) && left.Handle == right;
+		}
+
+		public static bool operator !=(StaticString left, int right)
+		{
+			return !(left == right);
+		}
+
 		public bool Equals(StaticString other)
 		{
 			return this == other;

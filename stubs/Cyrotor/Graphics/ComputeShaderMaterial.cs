@@ -70,6 +70,11 @@ namespace Cyrotor.Graphics
 			this.Set(id, value);
 		}
 
+		public void SetInt(int id, string name, int value, SetUniformOptions options = SetUniformOptions.NoBuffering)
+		{
+			this.Set(id, value);
+		}
+
 		public void SetBool(int id, bool value, SetUniformOptions options = SetUniformOptions.NoBuffering)
 		{
 			this.Set(id, value);

@@ -8,6 +8,8 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Interop.MercenaryInfo[] Data;
 
+		public int LenderEmpireIndex;
+
 		public int NumberOfTurnRemaining;
 
 		public int RenterEmpireIndex;

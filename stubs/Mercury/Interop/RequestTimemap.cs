@@ -31,7 +31,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.Timelapse<Cyrotor.Mercury.Interop.LogEvent_EraStarEarned> TimelapseForLogEventOfType_EraStarEarned;
 
-		public Cyrotor.Mercury.Interop.Timelapse<Cyrotor.Mercury.Interop.LogEvent_FactionChanged> TimelapseForLogEventOfType_FactionChanged;
+		public Cyrotor.Mercury.Interop.Timelapse<Cyrotor.Mercury.Interop.LogEvent_EraChanged> TimelapseForLogEventOfType_FactionChanged;
 
 		public Cyrotor.Mercury.Interop.Timelapse<Cyrotor.Mercury.Interop.LogEvent_SettlementIsCapitalChanged> TimelapseForLogEventOfType_SettlementIsCapitalChanged;
 

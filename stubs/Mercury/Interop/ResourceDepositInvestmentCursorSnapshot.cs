@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data : Snapshot.Data
 		{
-			public System.Collections.Generic.IList<Cyrotor.Mercury.Interop.ResourceDepositInvestmentInfo> DepositsInfos;
+			public Cyrotor.Mercury.Interop.ResourceDepositInvestmentInfo[] DepositsInfos;
 		}
 
 		public static ResourceDepositInvestmentCursorSnapshot Snapshot;

@@ -57,6 +57,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public byte TerrainType;
 
-		public int TerritoryIndex;
+		public short TerritoryIndex;
 	}
 }

@@ -29,12 +29,13 @@ namespace Cyrotor.Graphics.Fx
 			return Cyrotor.Framework.Asset.AssetDatabase.TryLoadAsset<FxEvolverMaterial>(guid);
 		}
 
-		public void LoadIFN(IFxManager fxManager, uint doublonAvoidanceIndex)
+		public bool LoadIFN(IFxManager fxManager, uint doublonAvoidanceIndex)
 		{
 			if (fxManager != null)
 			{
 				this.Loaded = true;
 			}
+			return this.Loaded;
 		}
 	}
 }

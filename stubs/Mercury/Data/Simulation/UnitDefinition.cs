@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 		public Cyrotor.StaticString Family;
 		public bool IsObsolete;
 		public int Level;
-		public dynamic MovementSpeedMultiplierPerType;
+		public float[] MovementSpeedMultiplierPerType;
 		public Cyrotor.Mercury.Data.World.PresentationUnitDefinition PresentationUnitDefinition;
 		public string SerializableFamily;
 		public UnitSpawnType SpawnType;

@@ -4,7 +4,7 @@ namespace Cyrotor.Mercury.Data.World
 	public struct HexagonRiverData
 	{
 		public byte Distance;
-		public byte Downstream;
+		public Cyrotor.Mercury.Data.World.NeighbourDirection Downstream;
 		public byte Index;
 		public bool IsARiver;
 		public static Cyrotor.Mercury.Data.World.HexagonRiverData DefaultValue;
