@@ -8,8 +8,6 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int LenderEmpireIndex;
 
-		public int LenderEmpireIndex;
-
 		public int NumberOfTurnRemaining;
 
 		public int RenterEmpireIndex;
