@@ -5,7 +5,7 @@ namespace Cyrotor
 	{
 		public static void CopyTo<T>(T[] source, ref T[] destination)
 		{
-			ArrayExtensions.CopyTo(source, ref destination);
+			CollectionExtensions.CopyTo(source, ref destination);
 		}
 	}
 }
