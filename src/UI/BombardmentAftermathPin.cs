@@ -178,7 +178,7 @@ namespace Cyrotor.Mercury.UI
 			uilabel.Text = text;
 			// Without a mapper or image the icon falls back to a white texture and the label shows
 			// an error text.
-			this.damageActionTypeIcon.Texture = (((enumUIMapper != null) ? enumUIMapper.GetImage(Cyrotor.Mercury.UI.Helpers.DataUtils.ImageSize.Picto) : null) ?? UITexture.White);
+			this.damageActionTypeIcon.Texture = (((enumUIMapper != null) ? enumUIMapper.GetImage(Cyrotor.Mercury.UI.Helpers.DataUtils.ImageSize.Picto) : (UITexture?)null) ?? UITexture.White);
 		}
 
 		private void RefreshStacks()

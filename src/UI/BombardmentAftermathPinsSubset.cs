@@ -221,7 +221,7 @@ public class BombardmentAftermathPinsSubset : PinsSubset_Old<BombardmentAftermat
     {
         // The cursor goes back to default before selecting, because a cursor change clears the
         // selection.
-        Presentation.Presentation.PresentationCursorController.ChangeToDefaultCursor(noFx: true);
+        Presentation.Presentation.PresentationCursorController.ChangeToDefaultCursor(resetUnitDefinition: true);
         SelectedBombardmentAftermathStackPoolAllocationIndex = bombardmentAftermathPin.PresentationInfo.PoolAllocationIndex;
         Presentation.Presentation.PresentationTutorialController.OnUIComponentInteraction(ref bombardmentAftermathPin.Stamp);
     }

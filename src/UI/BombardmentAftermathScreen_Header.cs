@@ -180,12 +180,12 @@ namespace Cyrotor.Mercury.UI
             // same target keeps its current binding.
             if (righEmpireMacaroon.IsBoundTo(currentTargetAftermathEmpireInfo.TargetEmpireIndex) == false)
             { righEmpireMacaroon.Unbind(); }
-            righEmpireMacaroon.Bind(currentTargetAftermathEmpireInfo.TargetEmpireIndex, currentTargetAftermathEmpireInfo.GetFirstCollectionArmyFlags(), idEmpireStealth: false);
+            righEmpireMacaroon.Bind(currentTargetAftermathEmpireInfo.TargetEmpireIndex, currentTargetAftermathEmpireInfo.GetFirstCollectionArmyFlags(), isAnonymous: false);
 
             GameUtils.FillEmpireGradient(
                 currentTargetAftermathEmpireInfo.TargetEmpireIndex,
                 rightEmpireBackground.Gradient,
-                isTargetEmpireStealth: false);
+                isAnonymous: false);
         }
 
         private void RefreshButton(BombardmentAftermathScreen_Button button, int delta)

@@ -140,6 +140,30 @@ namespace Cyrotor.Mercury.UI.Helpers
 			}
 
 			/// <summary>
+			/// Orders the entities hit by a bombardment preview: by kind of target, then by empire.
+			/// </summary>
+			public static class BombardResultPreviewFreeAllocComparer
+			{
+				/// <summary>
+				/// The comparison, as the sorter takes it.
+				/// </summary>
+				public static readonly AllocFreeSorter.Compare<BombardResultPreview> CompareDelegate = BombardResultPreviewFreeAllocComparer.Compare;
+
+				/// <summary>
+				/// Compares two entities of a bombardment preview: by kind of target, then by empire.
+				/// </summary>
+				public static int Compare(BombardResultPreview left, BombardResultPreview right)
+				{
+					int result = left.BombardTargetEntityType.CompareTo(right.BombardTargetEntityType);
+					if (result != 0)
+					{
+						return result;
+					}
+					return left.EmpireIndex.CompareTo(right.EmpireIndex);
+				}
+			}
+
+			/// <summary>
 			/// Orders the available constructions by constructible definition name.
 			/// </summary>
 			public static class AvailableConstructionInfoComparer

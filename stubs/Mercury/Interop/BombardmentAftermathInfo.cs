@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int AftermathPerEmpireCount;
 
-		public System.Enum BombardmentType;
+		public Cyrotor.Mercury.Interop.DamageActionType BombardmentType;
 
 		public Cyrotor.Mercury.Interop.BombardmentAftermathInfo[] Data;
 
