@@ -7,14 +7,14 @@ namespace Cyrotor.Mercury.Interop
 	public enum BattleState
 	{
 		None = 0,
-		BattleContenderRound = 1,
+		Setup = 1,
 		BattleDeployment = 2,
 		Confirmation = 3,
-		Finished = 4,
-		Outcome = 5,
-		Resolve = 6,
-		Setup = 7,
-		WaitingExecutionOfAllActions = 8,
-		BattleConclusion = 9,
+		BattleContenderRound = 4,
+		Resolve = 5,
+		WaitingExecutionOfAllActions = 6,
+		Outcome = 7,
+		BattleConclusion = 8,
+		Finished = 9,
 	}
 }
