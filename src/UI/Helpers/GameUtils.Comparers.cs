@@ -147,12 +147,12 @@ namespace Cyrotor.Mercury.UI.Helpers
 				/// <summary>
 				/// The comparison, as the sorter takes it.
 				/// </summary>
-				public static readonly AllocFreeSorter.Compare<BombardResultPreview> CompareDelegate = BombardResultPreviewFreeAllocComparer.Compare;
+				public static readonly AllocFreeSorter.Compare<RequestBombardPreview.BombardResultPreview> CompareDelegate = BombardResultPreviewFreeAllocComparer.Compare;
 
 				/// <summary>
 				/// Compares two entities of a bombardment preview: by kind of target, then by empire.
 				/// </summary>
-				public static int Compare(BombardResultPreview left, BombardResultPreview right)
+				public static int Compare(RequestBombardPreview.BombardResultPreview left, RequestBombardPreview.BombardResultPreview right)
 				{
 					int result = left.BombardTargetEntityType.CompareTo(right.BombardTargetEntityType);
 					if (result != 0)
