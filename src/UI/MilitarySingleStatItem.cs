@@ -55,7 +55,7 @@ namespace Cyrotor.Mercury.UI
 		/// </summary>
 		private bool hasBeenGodClicked;
 
-		public void Bind<MapperEnum>(UIMilitarySingleStats statEnum, MapperEnum mapperEnum) where MapperEnum : System.Enum
+		public void Bind<MapperEnum>(UIMilitarySingleStats statEnum, MapperEnum mapperEnum = default) where MapperEnum : System.Enum
 		{
 			militaryStat = statEnum;
 			UIMapper enumUIMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(mapperEnum);

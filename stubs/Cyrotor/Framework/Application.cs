@@ -11,6 +11,11 @@ namespace Cyrotor.Framework
 	{
 		private static readonly string DefaultName = "Application";
 
+		public static class AccessibilityVersion
+		{
+			public const Accessibility External = Accessibility.Experimental;
+		}
+
 		private readonly List<Manager> managers = new List<Manager>();
 
 		static Application()

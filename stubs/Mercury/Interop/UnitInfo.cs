@@ -54,7 +54,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.FixedPoint Upkeep;
 
-		public Cyrotor.FixedPoint VeterancyLevel;
+		public int VeterancyLevel;
 
 		public Cyrotor.StaticString VisualAffinityName;
 	}
