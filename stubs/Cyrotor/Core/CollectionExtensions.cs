@@ -29,5 +29,18 @@ namespace Cyrotor
 			}
 			System.Array.Copy(source, destination, source.Length);
 		}
+
+		public static void CopyTo<T>(this T[] source, ref T[] destination, int destinationIndex)
+		{
+			if (source == null)
+			{
+				return;
+			}
+			if (destination == null || destination.Length < destinationIndex + source.Length)
+			{
+				System.Array.Resize(ref destination, destinationIndex + source.Length);
+			}
+			System.Array.Copy(source, 0, destination, destinationIndex, source.Length);
+		}
 	}
 }

@@ -10,13 +10,14 @@ namespace Cyrotor.Graphics
 			return this.ResolveDependencies();
 		}
 
-		public void LoadIFN()
+		public bool LoadIFN()
 		{
 			if (!this.Loaded && this.ResolveDependencies())
 			{
 				this.Load();
 				this.Loaded = true;
 			}
+			return this.Loaded;
 		}
 
 		public void UnloadIFN()

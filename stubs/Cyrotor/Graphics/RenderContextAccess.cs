@@ -42,6 +42,16 @@ namespace Cyrotor.Graphics
 			}
 		}
 
+		public static void AddInstance<T>(System.Enum renderContext, T instance) where T : class
+		{
+			RenderContextAccess.AddInstance<T>(System.Convert.ToInt32(renderContext), instance);
+		}
+
+		public static void RemoveInstance<T>(System.Enum renderContext, object instance) where T : class
+		{
+			RenderContextAccess.RemoveInstance<T>(System.Convert.ToInt32(renderContext), instance);
+		}
+
 		public static void RemoveInstance<T>(int renderContext, object instance) where T : class
 		{
 			List<object> list;

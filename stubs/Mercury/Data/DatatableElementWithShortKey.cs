@@ -5,6 +5,8 @@ namespace Cyrotor.Mercury.Data
 {
 	public class DatatableElementWithShortKey : OdinDatatableElement
 	{
+		public short Key;
+
 		public virtual void Initialize()
 		{
 		}

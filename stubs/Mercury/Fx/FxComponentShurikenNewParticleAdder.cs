@@ -2,6 +2,7 @@
 using System.Collections.Generic;
 using Cyrotor.Graphics.Fx;
 using Cyrotor.Graphics.Tools;
+using Cyrotor.Mercury.Fx.GPUType;
 
 namespace Cyrotor.Mercury.Fx
 {

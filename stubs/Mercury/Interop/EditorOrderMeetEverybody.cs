@@ -6,6 +6,6 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class EditorOrderMeetEverybody : EditorOrder
 	{
-		public byte EmpireIndex;
+		public int EmpireIndex;
 	}
 }

@@ -8,6 +8,6 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int EmpireIndex;
 
-		public object Output;
+		public Cyrotor.Mercury.Interop.ForwardedResourcesEvaluation Output = new Cyrotor.Mercury.Interop.ForwardedResourcesEvaluation();
 	}
 }

@@ -14,6 +14,10 @@ namespace Cyrotor.Mercury.Interop
 		{
 		}
 
+		public void FillOutput(ref Cyrotor.Mercury.Interop.EffectEvaluation effectEvaluation)
+		{
+		}
+
 		public System.Collections.Generic.List<Cyrotor.Mercury.Interop.PropertyBreakdownOutput.LineData> Lines;
 	}
 }

@@ -12,6 +12,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public int EmpireIndex;
 
-		public System.Array SimulationEventEffects;
+		public Cyrotor.Mercury.Data.Simulation.SimulationEventEffect[] SimulationEventEffects;
 	}
 }

@@ -114,6 +114,11 @@ namespace Cyrotor.AI.Heuristics
 			return this.Normalize();
 		}
 
+		public HeuristicFloat Boost(HeuristicFloat amount)
+		{
+			return this.Boost(amount != null ? amount.Value : 0f);
+		}
+
 		public HeuristicFloat Boost(float amount)
 		{
 			if (amount >= 0f)

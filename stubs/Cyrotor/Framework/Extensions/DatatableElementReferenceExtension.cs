@@ -3,6 +3,18 @@ namespace Cyrotor.Framework.Extensions
 {
 	public static class DatatableElementReferenceExtension
 	{
+		public static void InitializeStaticStrings(this DatatableElementReference[] references)
+		{
+			if (references == null)
+			{
+				return;
+			}
+			for (int index = 0; index < references.Length; index++)
+			{
+				references[index].InitializeStaticStrings();
+			}
+		}
+
 		public static void GetDatatableElements<T>(this DatatableElementReference[] references, ref T[] elements) where T : class, IDatatableElement
 		{
 			if (references == null)

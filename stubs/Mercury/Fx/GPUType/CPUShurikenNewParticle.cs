@@ -1,7 +1,5 @@
 // Stand-in for the effects system's particle built on the CPU.
-using Cyrotor.Mercury.Fx.GPUType;
-
-namespace Cyrotor.Mercury.Fx
+namespace Cyrotor.Mercury.Fx.GPUType
 {
 	public struct CPUShurikenNewParticle
 	{

@@ -1,7 +1,7 @@
 // Stand-in for the game's data PaletteDefinition.
 using Cyrotor.Framework;
 
-namespace Cyrotor.Mercury.Data.Simulation
+namespace Cyrotor.Mercury.Data
 {
 	public class PaletteDefinition : OdinDatatableElement
 	{

@@ -1,5 +1,5 @@
 // Stand-in for the game's data BattleVictoryType.
-namespace Cyrotor.Mercury.Data.Tutorial
+namespace Cyrotor.Mercury.Data.Simulation
 {
 	public enum BattleVictoryType
 	{
