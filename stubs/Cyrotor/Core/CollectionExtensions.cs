@@ -15,32 +15,5 @@ namespace Cyrotor
 				list[other] = value;
 			}
 		}
-
-		public static void CopyTo<T>(this T[] source, ref T[] destination)
-		{
-			if (source == null)
-			{
-				destination = null;
-				return;
-			}
-			if (destination == null || destination.Length != source.Length)
-			{
-				destination = new T[source.Length];
-			}
-			System.Array.Copy(source, destination, source.Length);
-		}
-
-		public static void CopyTo<T>(this T[] source, ref T[] destination, int destinationIndex)
-		{
-			if (source == null)
-			{
-				return;
-			}
-			if (destination == null || destination.Length < destinationIndex + source.Length)
-			{
-				System.Array.Resize(ref destination, destinationIndex + source.Length);
-			}
-			System.Array.Copy(source, 0, destination, destinationIndex, source.Length);
-		}
 	}
 }

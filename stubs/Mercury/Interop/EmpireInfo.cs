@@ -87,7 +87,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityExoticAbilityFlag ExoticAbilityFlags;
 
-		public object ExoticDiplomaticAbilityFlags;
+		public Cyrotor.Mercury.Simulation.ExoticDiplomaticAbility ExoticDiplomaticAbilityFlags;
 
 		public int ExplorationBits;
 
@@ -95,12 +95,11 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.FixedPoint FameStock;
 
-		[Flags]
-		public enum Flags
+		public static class Flags
 		{
-			None = 0,
-			HasChosenFavoredTenet = 1 << 0,
-			IsLastTechProducedScience = 1 << 1,
+			public const Cyrotor.Mercury.Interop.EmpireMiscFlags None = Cyrotor.Mercury.Interop.EmpireMiscFlags.None;
+			public const Cyrotor.Mercury.Interop.EmpireMiscFlags HasChosenFavoredTenet = Cyrotor.Mercury.Interop.EmpireMiscFlags.HasChosenFavoredTenet;
+			public const Cyrotor.Mercury.Interop.EmpireMiscFlags IsLastTechProducedScience = Cyrotor.Mercury.Interop.EmpireMiscFlags.IsLastTechProducedScience;
 		}
 
 		public int GodCityCap;
@@ -131,11 +130,14 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.FixedPoint LuxuryResourceAccessCount;
 
-		public System.Enum MinorFactionStatus;
+		public Cyrotor.Mercury.Interop.MinorFactionStatuses MinorFactionStatus;
 
-		public static object Misc;
+		public static class Misc
+		{
+			public const Cyrotor.Mercury.Interop.EmpireMiscFlags PendingFoundReligionOver = Cyrotor.Mercury.Interop.EmpireMiscFlags.PendingFoundReligionOver;
+		}
 
-		public int MiscFlags;
+		public Cyrotor.Mercury.Interop.EmpireMiscFlags MiscFlags;
 
 		public Cyrotor.FixedPoint MoneyNet;
 
@@ -170,6 +172,10 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Interop.ResourceInfo[] ResourceInfo;
 
 		public Cyrotor.FixedPoint RevolutionPointNet;
+
+		public Cyrotor.FixedPoint RevolutionPointThreshold;
+
+		public int RevolutionRemainingTurns;
 
 		public Cyrotor.FixedPoint RevolutionPointStock;
 

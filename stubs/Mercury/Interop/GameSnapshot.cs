@@ -34,7 +34,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public int EndingEraIndex;
 
-			public object ExtendedInfoPerCollectibleInfoIndex;
+			public Cyrotor.Mercury.Interop.GameSnapshot.Data.ExtendedCollectibleInfo[] ExtendedInfoPerCollectibleInfoIndex;
 
 			public Cyrotor.StaticString GameSpeedDefinitionName;
 
@@ -132,7 +132,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.RansackInfo> RansackInfo;
 
-			public Cyrotor.Mercury.Interop.ReligionInfo ReligionInfo;
+			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.ReligionInfo> ReligionInfo;
 
 			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.SettlementInfo> SettlementInfo;
 
@@ -180,10 +180,11 @@ namespace Cyrotor.Mercury.Interop
 			public Cyrotor.Mercury.Interop.VisibilityInfo VisibilityInfo;
 		}
 
-		public enum CameraSequenceScope
+		public static class CameraSequenceScope
 		{
-			None = 0,
-			IgnoreFogOfWar = 1,
+			public const Cyrotor.Mercury.Data.CameraSequenceScopeType None = Cyrotor.Mercury.Data.CameraSequenceScopeType.None;
+
+			public const Cyrotor.Mercury.Data.CameraSequenceScopeType IgnoreFogOfWar = Cyrotor.Mercury.Data.CameraSequenceScopeType.IgnoreFogOfWar;
 		}
 
 		public System.Action PresentationDataChanged;

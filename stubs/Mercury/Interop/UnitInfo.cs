@@ -16,11 +16,13 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.FixedPoint CombatStrength;
 
-		public int EmpireIndex;
+		public byte EmpireIndex;
 
 		public Cyrotor.Mercury.Interop.EntityNameInfo EntityName;
 
 		public Cyrotor.Mercury.Interop.EntityStatusSummary EntityStatusSummary;
+
+		public Cyrotor.FixedPoint HealCost;
 
 		public Cyrotor.FixedPoint HealthRatio;
 

@@ -22,7 +22,7 @@ namespace Cyrotor.Mercury.Data.Scenario
 		public dynamic CuriositySettings;
 		public dynamic DiplomacySettings;
 		public Cyrotor.Framework.Guid EditionOrdersGuid;
-		public dynamic EndConditions;
+		public EndGameCondition[] EndConditions;
 		public EraSettings EraSettings = new EraSettings();
 		public EraStarSettings EraStarSettings = new EraStarSettings();
 		public FactionSettings FactionSettings = new FactionSettings();

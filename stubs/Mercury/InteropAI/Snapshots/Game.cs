@@ -1,4 +1,4 @@
-// Stand-in for the game AI's snapshot of the game: a holder the program or a test fills.
+// Stand-in for the game AI's view of the game; it holds what the AI (or a test) fills in and starts empty.
 using Cyrotor.Mercury.Interop.AI.Entities;
 
 namespace Cyrotor.Mercury.Interop.AI.Snapshots
