@@ -2,6 +2,7 @@ using Cyrotor;
 using Cyrotor.Framework;
 using static Cyrotor.Framework.Application;
 using Cyrotor.Framework.Overlay;
+using Cyrotor.Framework.Runtime;
 using Cyrotor.Graphics;
 using Cyrotor.Graphics.RenderContext;
 using Cyrotor.Mercury.Options;

@@ -13,5 +13,13 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.FixedPoint PathCost;
 
 		public Cyrotor.FixedPoint TotalCost;
+
+		public Cyrotor.Mercury.Interop.TradeRoadStep this[int index]
+		{
+			get
+			{
+				return this.Path.Steps[index];
+			}
+		}
 	}
 }

@@ -14,6 +14,12 @@ namespace Cyrotor.Mercury.Interop
 
 		public int BattleActionCount;
 
+		public int ConfirmationTime;
+
+		public int ContenderRoundTime;
+
+		public int DeploymentTime;
+
 		public Cyrotor.Mercury.Interop.BattleReportAction[] BattleActions;
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID BattleGuid;

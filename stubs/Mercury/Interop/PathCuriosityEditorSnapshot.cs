@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data : Snapshot.Data
 		{
-			public object PathCuriosities;
+			public Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Interop.PathCuriosityInfo> PathCuriosities = new Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Interop.PathCuriosityInfo>();
 
 			public bool TileContainPathCuriosity(int arg0)
 		{

@@ -4,5 +4,9 @@ namespace Cyrotor.Mercury.Interop
 	public struct PathCuriosityInfo
 	{
 		public int PathState;
+
+		public int PathLength;
+
+		public int[] CuriositiesTileIndex;
 	}
 }

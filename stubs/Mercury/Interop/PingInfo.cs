@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct PingInfo
 	{
-		public bool AcknowlegdeEmpireBits;
+		public int AcknowlegdeEmpireBits;
 
 		public bool IsPingVisibleBy(ref Cyrotor.Mercury.Interop.DiplomaticEmpireSummary arg0)
 		{

@@ -12,7 +12,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public int Frame;
 
-			public int GameServerIdentifier;
+			public Cyrotor.Framework.Networking.NetworkIdentifier GameServerIdentifier;
 
 			public int LastOrderInAutoSaveSerial;
 

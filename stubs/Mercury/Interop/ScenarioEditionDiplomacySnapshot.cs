@@ -6,9 +6,16 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class ScenarioEditionDiplomacySnapshot : Snapshot<ScenarioEditionDiplomacySnapshot.Data>
 	{
+		public struct DiplomaticRelationInfo
+		{
+			public Cyrotor.Mercury.Data.Simulation.DiplomaticStateType DiplomaticStateType;
+
+			public int LiegeEmpireIndex;
+		}
+
 		public partial class Data : Snapshot.Data
 		{
-			public object DiplomaticRelationInfos;
+			public Cyrotor.Mercury.Interop.ScenarioEditionDiplomacySnapshot.DiplomaticRelationInfo[] DiplomaticRelationInfos;
 		}
 
 		public void Start(int arg0)

@@ -132,7 +132,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public int MoneyWorkplaceNumberOfSlots;
 
-			public object MostAdvancedBuiltImprovements;
+			public Cyrotor.Mercury.Data.Simulation.SettlementImprovementDefinition[] MostAdvancedBuiltImprovements;
 
 			public float NumberOfTerritoriesConvertedToOwnerStateReligion;
 

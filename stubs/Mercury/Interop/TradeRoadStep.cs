@@ -8,6 +8,8 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Interop.TradeRoadStepType StepType;
 
+		public int TerritoryIndex;
+
 		public int TileIndex;
 
 		public int TradeRoadIndex;
