@@ -9,6 +9,5 @@ namespace Cyrotor.Mercury.Interop.AI.Entities
 		public Cyrotor.Mercury.Data.AI.Archetype Archetypes;
 		public Cyrotor.Mercury.Data.AI.Bias Biases;
 		public DiplomaticEmbassy[] EmbassiesByEmpireIndex = new DiplomaticEmbassy[0];
-		public Settlement[] Settlements = new Settlement[0];
 	}
 }
