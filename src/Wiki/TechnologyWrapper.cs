@@ -54,7 +54,7 @@ public class TechnologyWrapper : ContractWrapper<TechnologyDefinition>
 			{
 				// The result of TryGetValue is ignored. If there is no mapper, mapper.Title on the
 				// next line would throw.
-				UIMappersHelper.TryGetValue(simulationEventEffect_UnlockSettlementStartingPackage.StartingPackageReference.ElementName, out var mapper);
+				UIMappersHelper.TryGetValue(simulationEventEffect_UnlockSettlementStartingPackage.StartingPackageReference.ElementName, out Cyrotor.UI.UIMapper mapper);
 				UIMappersHelper.SaveTranslationValue(mapper.Title);
 				workingUnlockList.Add(mapper.Title);
 			}

@@ -1,4 +1,5 @@
 using Cyrotor.Framework;
+using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Data.World;
 using Cyrotor.Mercury.UI;
 using Cyrotor.Mercury.Wiki.Helpers;

@@ -32,7 +32,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.FixedPoint NavalSpeed;
 
-		public static Cyrotor.StaticString[] PropertyNamesByProperty;
+		public static Cyrotor.StaticString[][] PropertyNamesByProperty;
 
 		public Cyrotor.FixedPoint UnitUpkeep;
 

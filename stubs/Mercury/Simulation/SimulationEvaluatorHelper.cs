@@ -18,7 +18,7 @@ namespace Cyrotor.Mercury.Simulation
 		{
 		}
 
-		public static void GenerateDescriptorEvaluations(System.Delegate arg0, object arg1)
+		public static void GenerateDescriptorEvaluations(Cyrotor.Framework.IDatabase<Cyrotor.Framework.Simulation.Description.Descriptor> descriptors, Cyrotor.Framework.IDatabase<Cyrotor.Mercury.Interop.DescriptorEvaluation> descriptorEvaluations)
 		{
 		}
 

@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class ConstructibleDefinition : Cyrotor.Mercury.Data.OdinDatatableElement
+	public class ConstructibleDefinition : Cyrotor.Mercury.Data.DatatableElementWithByteKey
 	{
 		public bool CanBeCanceled;
 		public Cyrotor.Mercury.Data.Simulation.ConstructibleCategory Category;
@@ -22,6 +22,16 @@ namespace Cyrotor.Mercury.Data.Simulation
 		public string name;
 
 		public Cyrotor.Mercury.Data.Simulation.SimulationEventEffect[] SimulationEventEffects;
+
+		public Cyrotor.Mercury.Data.Simulation.CostDefinition ProductionCostDefinition;
+		public Cyrotor.Mercury.Data.Simulation.CostDefinition PopulationInstantCostDefinition;
+		public Cyrotor.Mercury.Data.Simulation.CostDefinition MoneyInstantCostDefinition;
+		public Cyrotor.Mercury.Data.Simulation.CostDefinition InfluenceInstantCostDefinition;
+		public string SerializableFamily;
+		public Cyrotor.Mercury.Data.Simulation.Prerequisites.SettlementStatusPrerequisite SettlementStatusPrerequisite;
+		public Cyrotor.Mercury.Data.Simulation.ConstructibleUnicity Unicity;
+		public Cyrotor.Mercury.Data.Simulation.Prerequisites.DownloadableContentPrerequisite DLCPrerequisite;
+		public Cyrotor.Mercury.Data.Simulation.Prerequisites.ResourceAccessPrerequisite[] ResourceAccessPrerequisites = new Cyrotor.Mercury.Data.Simulation.Prerequisites.ResourceAccessPrerequisite[0];
 		public dynamic Unlocker;
 	}
 }

@@ -6,6 +6,11 @@ namespace Cyrotor.Mercury.Data.Simulation
 	public class ExtensionDistrictDefinition : DistrictDefinition
 	{
 		public ExploitationRuleDefinition ExploitationRuleDefinition;
+		public Cyrotor.Framework.DatatableElementReference ExploitationRuleReference;
+		public Cyrotor.Mercury.Data.Simulation.ResourceType WondrousResourceType;
+		public bool AllowShipping;
+		public bool ProvidesSecondaryRoad;
+		public bool ProvidesRail;
 		public bool ExtractResource;
 		public bool IsObsolete;
 		public bool IsWondrous;

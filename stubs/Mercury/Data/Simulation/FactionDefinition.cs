@@ -31,7 +31,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 		public Cyrotor.Framework.DatatableElementReference[] SkinColorReferences;
 		public FactionPawnColor[] SkinColors;
 		public Cyrotor.Framework.DatatableElementReference[] TraitReferences;
-		public dynamic UnitVisualAffinities;
+		public Cyrotor.Mercury.Data.Simulation.UnitVisualAffinity[] UnitVisualAffinities = new Cyrotor.Mercury.Data.Simulation.UnitVisualAffinity[0];
 		public string name;
 		public static Cyrotor.StaticString NoBuildingVisualAffinity;
 

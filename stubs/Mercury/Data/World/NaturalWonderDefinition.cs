@@ -11,7 +11,7 @@ namespace Cyrotor.Mercury.Data.World
 			None = 0,
 		}
 
-		public Cyrotor.StaticString AllowedBiomeName;
+		public string[] AllowedBiomeName;
 		public dynamic BlockVision;
 		public dynamic Constrains;
 		public Cyrotor.Framework.DatatableElementReference[] EffectDescritorReferences;

@@ -5,5 +5,6 @@ namespace Cyrotor.Mercury.Data.World
 {
 	public class TileDefinition : OdinDatatableElement
 	{
+		public Cyrotor.Framework.DatatableElementReference[] ExploitationDescriptorReferences = new Cyrotor.Framework.DatatableElementReference[0];
 	}
 }
