@@ -13,32 +13,32 @@ namespace Cyrotor.Mercury.Data.Scenario
 			Always = 3,
 		}
 
-		public dynamic ActionSettings;
+		public ActionSettings ActionSettings = new ActionSettings();
 		public bool ActivateNarrator;
 		public bool AreCreationSettingsValid;
 		public CivicsSettings CivicsSettings = new CivicsSettings();
 		public ConstructibleSettings ConstructibleSettings = new ConstructibleSettings();
-		public dynamic CultureSettings;
-		public dynamic CuriositySettings;
-		public dynamic DiplomacySettings;
+		public CultureSettings CultureSettings = new CultureSettings();
+		public CuriositySettings CuriositySettings = new CuriositySettings();
+		public DiplomacySettings DiplomacySettings = new DiplomacySettings();
 		public Cyrotor.Framework.Guid EditionOrdersGuid;
 		public EndGameCondition[] EndConditions;
 		public EraSettings EraSettings = new EraSettings();
 		public EraStarSettings EraStarSettings = new EraStarSettings();
 		public FactionSettings FactionSettings = new FactionSettings();
-		public dynamic IdeologySettings;
-		public dynamic IntroVideoRestriction;
+		public IdeologySettings IdeologySettings = new IdeologySettings();
+		public IntroVideoRestrictions IntroVideoRestriction;
 		public bool IsSaveFileValid;
-		public dynamic MajorEmpires;
-		public dynamic NarrativeEventSettings;
+		public ScenarioMajorEmpire[] MajorEmpires = new ScenarioMajorEmpire[0];
+		public NarrativeEventSettings NarrativeEventSettings = new NarrativeEventSettings();
 		public string OverrideIntroVideoWith;
-		public dynamic ReligionSettings;
+		public ReligionSettings ReligionSettings = new ReligionSettings();
 		public string SaveFolderPath;
-		public dynamic StartingTurn;
+		public int StartingTurn;
 		public TechnologySettings TechnologySettings = new TechnologySettings();
 		public Cyrotor.Framework.Guid TerrainGuid;
-		public dynamic TutorialSettings;
-		public dynamic WorldDeedSettings;
+		public TutorialSettings TutorialSettings = new TutorialSettings();
+		public WorldDeedSettings WorldDeedSettings = new WorldDeedSettings();
 		public bool WorldWrap;
 		public string name;
 	}
