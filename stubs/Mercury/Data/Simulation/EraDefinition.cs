@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 	public class EraDefinition : OdinDatatableElement
 	{
 		public int EraIndex;
-		public dynamic EraStarsCountEvolutionRequirement;
+		public Cyrotor.FixedPoint EraStarsCountEvolutionRequirement;
 		public Cyrotor.Mercury.Data.Simulation.FactionTrait[] UpgradeTraits;
 		public string name;
 

@@ -16,7 +16,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 		public Cyrotor.Framework.DatatableElementReference EraReference;
 		public bool IsExclusiveToEra;
 		public Cyrotor.Mercury.Data.Simulation.SimulationEventEffect[] SimulationEventEffects;
-		public dynamic TechnologyPrerequisite;
+		public Cyrotor.Mercury.Data.Simulation.Prerequisites.TechnologyPrerequisite TechnologyPrerequisite = new Cyrotor.Mercury.Data.Simulation.Prerequisites.TechnologyPrerequisite();
 		public dynamic Tier;
 		public dynamic Visibility;
 	}
