@@ -8,5 +8,7 @@ namespace Cyrotor.Mercury.Interop
 		public int PathLength;
 
 		public int[] CuriositiesTileIndex;
+
+		public int Index;
 	}
 }

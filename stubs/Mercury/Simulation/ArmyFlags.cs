@@ -19,5 +19,7 @@ namespace Cyrotor.Mercury.Simulation
 		Standard = 1 << 8,
 		Violent = 1 << 9,
 		IsOnBoard = 1 << 10,
+		IsPillaged = 1 << 11,
+		EvacuationAllowed = 1 << 12,
 	}
 }

@@ -102,7 +102,14 @@ namespace Cyrotor.Framework.Asset
 		}
 	}
 
-	public class AssetLoadRequest<T>
+	public interface ILoadAssetRequest
+	{
+		object Asset { get; }
+
+		bool IsDone { get; }
+	}
+
+	public class AssetLoadRequest<T> : ILoadAssetRequest
 	{
 		public AssetLoadRequest(T asset)
 		{
@@ -110,6 +117,14 @@ namespace Cyrotor.Framework.Asset
 		}
 
 		public T Asset { get; }
+
+		object ILoadAssetRequest.Asset
+		{
+			get
+			{
+				return this.Asset;
+			}
+		}
 
 		public bool IsDone
 		{

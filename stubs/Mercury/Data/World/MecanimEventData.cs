@@ -1,9 +1,6 @@
-// Stand-in for the game's data asset base of the animation events of a controller.
-using System;
-
+// Stand-in for the game's data MecanimEventData: the asset base of a pawn's animation events.
 namespace Cyrotor.Mercury.Data.World
 {
-	[Serializable]
 	public class MecanimEventData : UnityEngine.ScriptableObject
 	{
 	}

@@ -1,0 +1,8 @@
+// Stand-in for the framework's diagnostics channels.
+namespace Cyrotor
+{
+	public static class Channel
+	{
+		public const LogOptions Default = LogOptions.None;
+	}
+}
