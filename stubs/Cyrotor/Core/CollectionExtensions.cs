@@ -15,5 +15,19 @@ namespace Cyrotor
 				list[other] = value;
 			}
 		}
+
+		public static void CopyTo<T>(this T[] source, ref T[] destination)
+		{
+			if (source == null)
+			{
+				destination = null;
+				return;
+			}
+			if (destination == null || destination.Length != source.Length)
+			{
+				destination = new T[source.Length];
+			}
+			System.Array.Copy(source, destination, source.Length);
+		}
 	}
 }
