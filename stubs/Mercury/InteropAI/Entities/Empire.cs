@@ -8,6 +8,7 @@ namespace Cyrotor.Mercury.Interop.AI.Entities
 		public int EmpireIndex;
 		public Cyrotor.Mercury.Data.AI.Archetype Archetypes;
 		public Cyrotor.Mercury.Data.AI.Bias Biases;
+		public Settlement[] Settlements = new Settlement[0];
 		public DiplomaticEmbassy[] EmbassiesByEmpireIndex = new DiplomaticEmbassy[0];
 	}
 }
