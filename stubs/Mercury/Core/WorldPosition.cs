@@ -11,7 +11,7 @@ namespace Cyrotor.Mercury
 
 		public static int WorldHeight;
 
-		public static bool UseMapCycling;
+		private static bool useMapCycling;
 
 		public short Row;
 
@@ -54,7 +54,7 @@ namespace Cyrotor.Mercury
 		public static void SetWorldSize(int width, int height, bool useMapCycling)
 		{
 			WorldPosition.SetWorldSize(width, height);
-			WorldPosition.UseMapCycling = useMapCycling;
+			WorldPosition.useMapCycling = useMapCycling;
 		}
 
 		public static bool IsWorldPositionValid(WorldPosition position)

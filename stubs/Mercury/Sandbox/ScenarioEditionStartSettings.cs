@@ -6,18 +6,13 @@ namespace Cyrotor.Mercury.Sandbox
 {
 	public class ScenarioEditionStartSettings : SandboxStartSettings
 	{
-		public StaticString ScenarioName;
-
-		public string SerializedEditionOrders;
-
 		public static ScenarioEditionStartSettings Create(GameScenarioDefinition scenarioDefinition, WorldGeneratorOutput worldGeneratorOutput, string serializedEditionOrders)
 		{
 			return new ScenarioEditionStartSettings
 			{
-				ScenarioName = scenarioDefinition?.Name,
 				WorldGeneratorOutput = worldGeneratorOutput,
-				SerializedEditionOrders = serializedEditionOrders,
-				StartingSymbols = new StaticString[0]
+				NumberOfMajorEmpires = scenarioDefinition != null && scenarioDefinition.MajorEmpires != null ? scenarioDefinition.MajorEmpires.Length : 0,
+				StartingSymbols = new StaticString[scenarioDefinition != null && scenarioDefinition.MajorEmpires != null ? scenarioDefinition.MajorEmpires.Length : 0]
 			};
 		}
 	}

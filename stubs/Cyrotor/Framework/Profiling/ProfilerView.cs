@@ -9,14 +9,6 @@ namespace Cyrotor.Framework.Profiling
 
 		public bool Updating { get; set; }
 
-		public IList<string> WatchedCounters
-		{
-			get
-			{
-				return this.watchedCounters;
-			}
-		}
-
 		public void Watch(string counterPath)
 		{
 			if (!this.watchedCounters.Contains(counterPath))

@@ -5,8 +5,6 @@ namespace Cyrotor.Mercury.Data.Scenario
 {
 	public struct EraStarOverride
 	{
-		public StaticString EraStarName;
-
 		public bool OverrideBaseThresholdRpn;
 
 		public DatatableElementReference BaseThresholdRpnReference;

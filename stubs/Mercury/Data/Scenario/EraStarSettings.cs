@@ -17,8 +17,6 @@ namespace Cyrotor.Mercury.Data.Scenario
 
 		public int MaxLevel;
 
-		public EraStarOverride[] EraStarOverrides;
-
 		public bool IsEraStarValid(EraStarDefinition eraStarDefinition)
 		{
 			return this.EnableEraStars;
@@ -26,17 +24,6 @@ namespace Cyrotor.Mercury.Data.Scenario
 
 		public bool TryGetEraStarOverride(EraStarDefinition eraStarDefinition, out EraStarOverride eraStarOverride)
 		{
-			if (this.EraStarOverrides != null && eraStarDefinition != null)
-			{
-				for (int index = 0; index < this.EraStarOverrides.Length; index++)
-				{
-					if (this.EraStarOverrides[index].EraStarName == eraStarDefinition.Name)
-					{
-						eraStarOverride = this.EraStarOverrides[index];
-						return true;
-					}
-				}
-			}
 			eraStarOverride = default(EraStarOverride);
 			return false;
 		}
