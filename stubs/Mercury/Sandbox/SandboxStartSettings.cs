@@ -6,8 +6,6 @@ namespace Cyrotor.Mercury.Sandbox
 {
 	public partial class SandboxStartSettings
 	{
-		public object AvatarSummaries;
-
 		public Cyrotor.StaticString EndGameCondition;
 
 		public Cyrotor.StaticString[] GameDifficultyNames;
@@ -19,8 +17,6 @@ namespace Cyrotor.Mercury.Sandbox
 		public System.Collections.Generic.KeyValuePair<string, string>[] Metadata;
 
 		public int NumberOfMajorEmpires;
-
-		public object PersonaContents;
 
 		public Cyrotor.Framework.Session.SessionMode SessionMode;
 
