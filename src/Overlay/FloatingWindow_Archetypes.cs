@@ -97,7 +97,7 @@ namespace Cyrotor.Mercury.Overlay
 
         private void OnDrawArchetypesWindow()
         {
-            if (Snapshots.Game == null || Snapshots.Game.MajorEmpires == null)
+            if (Snapshots.Game.MajorEmpires == null)
             {
                 return;
             }
