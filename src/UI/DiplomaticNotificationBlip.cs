@@ -44,7 +44,7 @@ namespace Cyrotor.Mercury.UI
         private DiplomaticNotificationType lastNotificationType;
 
 
-        public void Refresh(DiplomaticNotificationType notificationType, bool instant)
+        public void Refresh(DiplomaticNotificationType notificationType, bool instant = false)
         {
             // With None, the picto and tooltip are left as they were, and the blip is only hidden.
             if (notificationType != DiplomaticNotificationType.None) // 'Not Diplomatic Notifications'

@@ -1,5 +1,6 @@
 using Cyrotor.UI;
 using Cyrotor.Mercury.Data.Simulation;
+using Cyrotor.Mercury.UI.Helpers;
 
 namespace Cyrotor.Mercury.UI
 {

@@ -58,7 +58,7 @@ namespace Cyrotor.Mercury.UI
 
 		protected SettingsPanel SettingsPanel { get; private set; }
 
-		public virtual void SetInteractive(bool value, UIFailureFlags failureFlags)
+		public virtual void SetInteractive(bool value, UIFailureFlags failureFlags = UIFailureFlags.None)
 		{
 			((UIComponent)this).UITransform.InteractiveSelf = value;
 			// Failure flags are kept only while the row is disabled; turning it back on clears

@@ -46,7 +46,7 @@ namespace Cyrotor.Mercury.UI
 		}
 
 
-		public override void SetInteractive(bool value, UIFailureFlags failureFlags)
+		public override void SetInteractive(bool value, UIFailureFlags failureFlags = UIFailureFlags.None)
 		{
 			base.SetInteractive(value, failureFlags);
 

@@ -960,6 +960,15 @@ namespace Cyrotor.Mercury.UI.Helpers
 			}
 
 			/// <summary>
+			/// The state that a mood change led the other empire to, from the primary information of
+			/// the transaction that records it.
+			/// </summary>
+			public AIBehaviourState GetMoodDestinationState(int primaryTransactionInfo)
+			{
+				return (AIBehaviourState)primaryTransactionInfo;
+			}
+
+			/// <summary>
 			/// The picto of the state that a treaty in progress leads to, and the instruction that
 			/// tells the player to wait for it; false when no treaty is in progress.
 			/// </summary>

@@ -195,6 +195,25 @@ namespace Cyrotor.Mercury.UI.Helpers
 			}
 
 			/// <summary>
+			/// Adds the next parameter with the number it stands for, so that the translation can
+			/// agree with that number; as a variable, the parameter is formatted like one.
+			/// </summary>
+			public Context AddParam(object value, float floatValue, bool asVariable = false)
+			{
+				LocalizedStringParameter parameter = new LocalizedStringParameter
+				{
+					StringValue = (value != null) ? Convert.ToString(value, CultureInfo.InvariantCulture) : string.Empty,
+					FloatValue = floatValue
+				};
+				if (asVariable)
+				{
+					TextUtils.SetParameterAsVariableFormat(ref parameter);
+				}
+				this.parameters.Add(parameter);
+				return this;
+			}
+
+			/// <summary>
 			/// Formats every parameter, added before or after, as a variable.
 			/// </summary>
 			public Context FormatAllParamsAsVariables()
@@ -271,11 +290,27 @@ namespace Cyrotor.Mercury.UI.Helpers
 		}
 
 		/// <summary>
+		/// Starts a localization whose parameters are added one by one.
+		/// </summary>
+		public Context StartLocalize(string key, uint parameterCapacity)
+		{
+			return new Context(this, key, (int)parameterCapacity);
+		}
+
+		/// <summary>
 		/// Localizes a key. With textMappingError, an empty key gives an error text.
 		/// </summary>
 		public string Localize(string key, bool textMappingError = true)
 		{
 			return this.LocalizeWithParameters(key, Array.Empty<LocalizedStringParameter>(), null, textMappingError);
+		}
+
+		/// <summary>
+		/// Localizes a key with one ready parameter.
+		/// </summary>
+		public string Localize(string key, ref LocalizedStringParameter parameter)
+		{
+			return this.LocalizeWithParameters(key, new LocalizedStringParameter[] { parameter }, null, true);
 		}
 
 		/// <summary>

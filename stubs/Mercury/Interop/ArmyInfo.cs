@@ -26,7 +26,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.ArmyCutForestActionInfo CutForestActionInfo;
 
-		public int EmpireIndex;
+		public byte EmpireIndex;
 
 		public Cyrotor.Mercury.Interop.EntityNameInfo EntityName;
 

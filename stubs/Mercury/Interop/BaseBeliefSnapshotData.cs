@@ -48,7 +48,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public partial struct InfluenceStrength
 		{
-			public Cyrotor.Mercury.Interop.ReligionInfo BeliefIndex;
+			public int BeliefIndex;
 
 			public Cyrotor.FixedPoint Value;
 		}

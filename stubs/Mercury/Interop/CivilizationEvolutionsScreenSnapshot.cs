@@ -14,6 +14,17 @@ namespace Cyrotor.Mercury.Interop
 		{
 			return default(bool);
 		}
+
+			public bool TryFindLockingTechnology(Cyrotor.Mercury.Data.Simulation.UnitDefinition arg0, ref Cyrotor.StaticString arg1)
+			{
+				return false;
+			}
+
+			public bool TryFindLockingTechnology(Cyrotor.Mercury.Data.Simulation.ConstructibleDefinition arg0, out Cyrotor.StaticString arg1)
+			{
+				arg1 = Cyrotor.StaticString.Empty;
+				return false;
+			}
 		}
 
 		public void Start(object arg0)

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct DiplomaticDemandInfo
 	{
-		public System.Enum Category;
+		public Cyrotor.Mercury.Interop.DiplomaticGrievanceCategory Category;
 
 		public Cyrotor.Mercury.Interop.DemandGain DemandGain;
 

@@ -41,7 +41,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int LocalEmpireIndex;
 
-		public object LocalEmpireMoral;
+		public Cyrotor.Mercury.Interop.DiplomaticMoralInfo LocalEmpireMoral;
 
 		public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.DiplomaticGrievanceInfo> LocalGrievanceInfo;
 
@@ -61,7 +61,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int OtherEmpireIndex;
 
-		public object OtherEmpireMoral;
+		public Cyrotor.Mercury.Interop.DiplomaticMoralInfo OtherEmpireMoral;
 
 		public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.DiplomaticGrievanceInfo> OtherGrievanceInfo;
 

@@ -56,7 +56,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int OtherAITransitioningStates;
 
-		public object OtherCurrentAIBehaviourState;
+		public Cyrotor.Mercury.Data.AI.AIBehaviourState OtherCurrentAIBehaviourState;
 
 		public int OtherEmpireIndex;
 

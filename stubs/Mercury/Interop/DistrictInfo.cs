@@ -14,7 +14,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Terrain.DistrictTypes DistrictType;
 
-		public int EmpireIndex;
+		public byte EmpireIndex;
 
 		public int EraIndex;
 

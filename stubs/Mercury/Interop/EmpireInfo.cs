@@ -65,7 +65,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.EmpireEndGameStatus EmpireEndGameStatus;
 
-		public int EmpireIndex;
+		public byte EmpireIndex;
 
 		public Cyrotor.FixedPoint EmpireStability;
 
@@ -149,7 +149,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int NextUnlockedFactionsCount;
 
-		public Cyrotor.FixedPoint NumberOfAvailableCivics;
+		public int NumberOfAvailableCivics;
 
 		public object PersonaStrengthDefinitions;
 

@@ -30,7 +30,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.FixedPoint FameScore;
 
-			public object GameDifficultyType;
+			public Cyrotor.Mercury.Data.AI.GameDifficultyType GameDifficultyType;
 
 			public Cyrotor.FixedPoint OutpostNumber;
 

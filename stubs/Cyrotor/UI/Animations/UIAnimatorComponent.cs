@@ -47,7 +47,7 @@ namespace Cyrotor.UI.Animations.Scene
 			this.SetInProgress(false);
 		}
 
-		public void ResetToBeginning(bool silent = false)
+		public void ResetToBeginning(bool instant = false)
 		{
 			this.SetInProgress(false);
 			this.ratio = this.IsReversed ? 1f : 0f;
@@ -59,10 +59,10 @@ namespace Cyrotor.UI.Animations.Scene
 			this.ratio = this.IsReversed ? 0f : 1f;
 		}
 
-		public void ResetAtRatio(float ratio, bool pause = false)
+		public void ResetAtRatio(float ratio, bool applyValueNow = false)
 		{
 			this.ratio = ratio < 0f ? 0f : ratio > 1f ? 1f : ratio;
-			if (pause)
+			if (applyValueNow)
 			{
 				this.SetInProgress(false);
 			}

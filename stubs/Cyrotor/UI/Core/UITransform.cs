@@ -409,6 +409,11 @@ namespace Cyrotor.UI
 			}
 		}
 
+		public void GetComponentsInChildren<T>(System.Collections.Generic.List<T> results, bool includeInactive)
+		{
+			this.GetComponentsInChildren(includeInactive, results);
+		}
+
 		public Coroutine DoReserveChildren(int count, Transform prefab, string nameTemplate = "Item")
 		{
 			this.ReserveChildren(count, prefab, nameTemplate);

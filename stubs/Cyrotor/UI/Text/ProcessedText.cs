@@ -11,7 +11,7 @@ namespace Cyrotor.UI.Text
 		{
 		}
 
-		public ProcessedText(IUIFullscreenView view, Matrix4x4 localToGlobalMatrix, Rect localRect, string rawText, FontFamily fontFamily, FontFace fontFace, float fontSize, Color color, FontRenderingMode renderingMode, Alignment alignment, bool useAscent = true, bool sacrificeGlyphSideBearings = false, bool forceCaps = false, uint forceLigatureId = 0, bool kerningEnabled = false, bool forceCharacterWrap = false, float interLetterAdditionalSpacing = 0f, float lineSpacing = 0f, float paragraphSpacing = 0f, int maximumLines = -1, TextStyle style = TextStyle.None, bool cacheShapedText = true, bool cacheRenderedText = true, object userData = null)
+		public ProcessedText(IUIFullscreenView view, Matrix4x4 localToGlobalMatrix, Rect localRect, string rawText, FontFamily fontFamily, FontFace fontFace, float fontSize, Color color, FontRenderingMode renderingMode, Alignment alignment, bool useAscent = true, bool sacrificeGlyphSideBearings = false, bool forceCaps = false, uint forceLigatureId = 0, bool kerningEnabled = false, bool forceCharacterWrap = false, float interLetterAdditionalSpacing = 0f, float lineSpacing = 0f, float paragraphSpacing = 0f, int maximumLines = -1, TextStyle style = TextStyle.None, bool cacheShapedText = true, bool cacheRenderedText = true, object userData = null, bool autoTruncate = false, float spaceInterLetter = 0f)
 		{
 			this.View = view;
 			this.LocalToGlobalMatrix = localToGlobalMatrix;
@@ -27,6 +27,15 @@ namespace Cyrotor.UI.Text
 			this.InterLetterAdditionalSpacing = interLetterAdditionalSpacing;
 			this.MaximumLines = maximumLines;
 			this.Style = style;
+			if (spaceInterLetter != 0f)
+			{
+				this.InterLetterAdditionalSpacing = spaceInterLetter;
+			}
+		}
+
+		public ProcessedText(IUIFullscreenView view, Matrix4x4 localToGlobalMatrix, Rect localRect, string rawText, FontFamily fontFamily, FontFace fontFace, float fontSize, Color color, FontRenderingMode renderingMode, Alignment alignment, bool enableMathematicalZoomCorrection, bool supportMultilines, bool forceCaps, uint forceLigatureId, bool convertToDecomposedCharacters, bool enableFallbackFonts, float additionalInterLetterSpacing)
+			: this(view, localToGlobalMatrix, localRect, rawText, fontFamily, fontFace, fontSize, color, renderingMode, alignment, forceCaps: forceCaps, forceLigatureId: forceLigatureId, interLetterAdditionalSpacing: additionalInterLetterSpacing, maximumLines: supportMultilines ? -1 : 1)
+		{
 		}
 
 		public IUIFullscreenView View { get; private set; }
