@@ -8,9 +8,9 @@ namespace Cyrotor.UI.Animations.Scene
 			animator.ResetToBeginning(!withEvents);
 		}
 
-		public static void ResetAtRatio(this UIAnimatorComponent animator, float ratio, bool urgent)
+		public static void ResetAtRatio(this UIAnimatorComponent animator, float ratio, bool applyValueNow)
 		{
-			animator.ResetAtRatio(ratio, urgent);
+			animator.ResetAtRatio(ratio, applyValueNow);
 		}
 	}
 }
