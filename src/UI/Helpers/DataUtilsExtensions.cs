@@ -54,6 +54,19 @@ namespace Cyrotor.Mercury.UI.Helpers
 		{
 			return Utils.DataUtils.GetUIMapper<T>(name);
 		}
+
+		/// <summary>
+		/// The status category of that name from its database, or null.
+		/// </summary>
+		public static Cyrotor.Mercury.Data.Simulation.StatusCategory GetStatusCategory(this StaticString statusCategoryName)
+		{
+			if (StaticString.IsNullOrEmpty(statusCategoryName))
+			{
+				return null;
+			}
+			Cyrotor.Framework.IDatabase<Cyrotor.Mercury.Data.Simulation.StatusCategory> database = Cyrotor.Framework.Databases.GetDatabase<Cyrotor.Mercury.Data.Simulation.StatusCategory>();
+			return (database != null) ? database.GetValue(statusCategoryName) : null;
+		}
 	}
 }
 

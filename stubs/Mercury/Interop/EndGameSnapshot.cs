@@ -12,7 +12,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.StaticString EndGameConditionDefinitionName;
 
-			public object EndGameContitionType;
+			public Cyrotor.Mercury.Interop.EndGameConditionType EndGameContitionType;
 
 			public Cyrotor.Mercury.Interop.EndGameStatus EndGameStatus;
 

@@ -38,7 +38,7 @@ namespace Cyrotor.Mercury.Interop
 			{
 				public int DistrictIndex;
 
-				public object State;
+				public Cyrotor.Mercury.Data.Simulation.HolySiteState State;
 			}
 		}
 

@@ -21,7 +21,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.TenetInfo> TenetInfo;
 
-			public Cyrotor.Mercury.Interop.TenetTierInfo TenetTierInfo;
+			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.TenetTierInfo> TenetTierInfo;
 		}
 	}
 }

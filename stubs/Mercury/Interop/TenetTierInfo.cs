@@ -6,10 +6,6 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct TenetTierInfo
 	{
-		public Cyrotor.Mercury.Interop.TenetTierInfo[] Data;
-
-		public int Length;
-
 		public int NumberOfTenets;
 	}
 }

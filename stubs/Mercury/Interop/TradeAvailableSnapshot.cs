@@ -30,12 +30,16 @@ namespace Cyrotor.Mercury.Interop
 			public float LastTradeRoadAllocatorFrame;
 		}
 
-		public void StartComputeOption(object arg0)
+		public Cyrotor.Mercury.Interop.TradeRoadPathComputeOptions ComputeOptions;
+
+		public void StartComputeOption(Cyrotor.Mercury.Interop.TradeRoadPathComputeOptions option)
 		{
+			this.ComputeOptions |= option;
 		}
 
-		public void StopComputeOption(object arg0)
+		public void StopComputeOption(Cyrotor.Mercury.Interop.TradeRoadPathComputeOptions option)
 		{
+			this.ComputeOptions &= ~option;
 		}
 	}
 }

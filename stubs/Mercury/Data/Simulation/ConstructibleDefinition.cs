@@ -18,7 +18,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 		public bool IsPositionable;
 		public Cyrotor.StaticString ParticipationDefinitionName;
 		public int Level;
-		public dynamic SettlementStabilityPrerequisite;
+		public Cyrotor.Framework.DatatableElementReference SettlementStabilityPrerequisite;
 		public string name;
 
 		public Cyrotor.Mercury.Data.Simulation.SimulationEventEffect[] SimulationEventEffects;

@@ -3,5 +3,6 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class EndGameStatisticTypeUIMapper : Cyrotor.UI.UIMapper
 	{
+		public bool ForceIntegerOrdinates;
 	}
 }
