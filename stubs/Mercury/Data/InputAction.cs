@@ -87,9 +87,29 @@ namespace Cyrotor.Mercury.Data
 
 		public static Cyrotor.Mercury.Data.InputAction None;
 
+		public static bool operator ==(InputAction left, InputAction right)
+		{
+			return left.ActionMapName == right.ActionMapName && left.ActionId == right.ActionId;
+		}
+
+		public static bool operator !=(InputAction left, InputAction right)
+		{
+			return !(left == right);
+		}
+
 		public Cyrotor.StaticString ToActionName()
 		{
 			return new Cyrotor.StaticString(this.ActionId);
+		}
+
+		public override bool Equals(object obj)
+		{
+			return obj is InputAction other && this == other;
+		}
+
+		public override int GetHashCode()
+		{
+			return (this.ActionMapName + ";" + this.ActionId).GetHashCode();
 		}
 	}
 }

@@ -130,7 +130,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.FixedPoint LuxuryResourceAccessCount;
 
-		public System.Enum MinorFactionStatus;
+		public Cyrotor.Mercury.Interop.MinorFactionStatuses MinorFactionStatus;
 
 		public static class Misc
 		{
@@ -172,6 +172,10 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Interop.ResourceInfo[] ResourceInfo;
 
 		public Cyrotor.FixedPoint RevolutionPointNet;
+
+		public Cyrotor.FixedPoint RevolutionPointThreshold;
+
+		public int RevolutionRemainingTurns;
 
 		public Cyrotor.FixedPoint RevolutionPointStock;
 

@@ -7,5 +7,7 @@ namespace Cyrotor.Mercury.Interop
 	public partial struct TenetTierInfo
 	{
 		public int NumberOfTenets;
+
+		public int RequiredFollowerCount;
 	}
 }
