@@ -144,14 +144,6 @@ namespace Cyrotor.Mercury.UI.Helpers
 		}
 
 		/// <summary>
-		/// Formats a ratio "current/maximum" of values already formatted.
-		/// </summary>
-		public string FormatRatio(string current, string maximum)
-		{
-			return current + "/" + maximum;
-		}
-
-		/// <summary>
 		/// Formats a ratio "current/maximum" of whole numbers.
 		/// </summary>
 		public string FormatRatio(int current, int maximum, Rounding rounding = Rounding.Default)
