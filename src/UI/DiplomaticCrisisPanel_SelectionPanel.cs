@@ -183,6 +183,33 @@ namespace Cyrotor.Mercury.UI
 
 		#region Refresh Grievance
 
+		/// <summary>
+		/// Shows the selected grievance of either side, with the cycling among that side's
+		/// grievances; only the local empire's grievances offer their actions.
+		/// </summary>
+		private void Refresh_Grievance(int grievanceEmpireIndex, int grievanceIndex)
+		{
+			ref DiplomaticRelationDetailInfo relationDetails = ref Snapshots.DiplomaticCursorSnapshot.PresentationData.RelationDetails;
+			bool isLocal = grievanceEmpireIndex == Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex;
+			ref DiplomaticGrievanceInfo grievanceInfo = ref (isLocal ? ref relationDetails.LocalGrievanceInfo.Data[grievanceIndex] : ref relationDetails.OtherGrievanceInfo.Data[grievanceIndex]);
+			bool isValid = (isLocal ? relationDetails.IsLocalGrievanceValidPerGrievanceIndex : relationDetails.IsOtherGrievanceValidPerGrievanceIndex)[grievanceIndex];
+
+			demandItem.Unbind();
+			grievanceItem.Bind(ref grievanceInfo);
+			grievanceItem.Refresh(ref grievanceInfo, isValid);
+			descriptionLabel.Text = ComputeDescription_Grievance(ref grievanceInfo, isValid);
+
+			grievancesGroup.FindGrievanceIndex(grievanceEmpireIndex, grievanceIndex, out int itemIndex, out int itemsCount);
+			RefreshCycling(itemsCount, itemIndex);
+
+			actionItemsGroup.VisibleSelf = isLocal;
+			if (isLocal)
+			{
+				RefreshGrievanceActionItems(ref relationDetails, grievanceIndex);
+			}
+			RefreshStampTags(true);
+		}
+
 		private string ComputeDescription_Grievance(ref DiplomaticGrievanceInfo grievanceInfo, bool isValid)
 		{
 			bool isLocalPerspective = grievanceInfo.MyEmpireIndex == Utils.GameUtils.GetCurrentEmpireInfo().EmpireIndex;
@@ -212,6 +239,30 @@ namespace Cyrotor.Mercury.UI
 		#endregion
 
 		#region Refresh Demand
+
+		/// <summary>
+		/// Shows the selected demand of either side, with the cycling among that side's demands;
+		/// demands offer no grievance action.
+		/// </summary>
+		private void Refresh_Demand(int demandEmpireIndex, int demandIndex)
+		{
+			ref DiplomaticRelationDetailInfo relationDetails = ref Snapshots.DiplomaticCursorSnapshot.PresentationData.RelationDetails;
+			bool isLocal = demandEmpireIndex == Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex;
+			ref DiplomaticDemandInfo demandInfo = ref (isLocal ? ref relationDetails.LocalDemandInfo.Data[demandIndex] : ref relationDetails.OtherDemandInfo.Data[demandIndex]);
+			bool isValid = (isLocal ? relationDetails.IsLocalDemandValidPerDemandIndex : relationDetails.IsOtherDemandValidPerDemandIndex)[demandIndex];
+			FixedPoint onGoingDemandMoralGain = isLocal ? relationDetails.LocalOnGoingDemandMoralGain : relationDetails.OtherOnGoingDemandMoralGain;
+
+			grievanceItem.Unbind();
+			demandItem.Bind(ref demandInfo, onGoingDemandMoralGain);
+			demandItem.Refresh(ref demandInfo, isValid);
+			descriptionLabel.Text = ComputeDescription_Demand(ref demandInfo, isValid);
+
+			grievancesGroup.FindDemandIndex(demandEmpireIndex, demandIndex, out int itemIndex, out int itemsCount);
+			RefreshCycling(itemsCount, itemIndex);
+
+			actionItemsGroup.VisibleSelf = false;
+			RefreshStampTags(false);
+		}
 
 		private string ComputeDescription_Demand(ref DiplomaticDemandInfo demandInfo, bool isValid)
 		{

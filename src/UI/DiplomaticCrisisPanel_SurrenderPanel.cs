@@ -328,6 +328,29 @@ namespace Cyrotor.Mercury.UI
 			panelGroup.UITransform.Position2D = contentSide.Position2D;
 		}
 
+		/// <summary>
+		/// The demand terms come from the winner's demands (the local empire's when it won), the
+		/// territory terms from the proposition; all terms are then listed together and sorted.
+		/// </summary>
+		private void RefreshTerms(ref SurrenderProposition surrender, State panelState)
+		{
+			ref DiplomaticRelationDetailInfo relationDetails = ref Snapshots.DiplomaticCursorSnapshot.PresentationData.RelationDetails;
+			if ((panelState & State.WinnerIsMe) != 0)
+			{
+				RefreshDemandTermItems(ref surrender, ref relationDetails.LocalDemandInfo, ref relationDetails.LocalGrievanceInfo);
+			}
+			else
+			{
+				RefreshDemandTermItems(ref surrender, ref relationDetails.OtherDemandInfo, ref relationDetails.OtherGrievanceInfo);
+			}
+			RefreshTerritoryTermItems(surrender.SurrenderTerritories);
+
+			allTermItems.Clear();
+			allTermItems.AddRange(currentSurrenderDemandItems);
+			allTermItems.AddRange(currentSurrenderTerritoryItems);
+			SortAllTermItems();
+		}
+
 		private void RefreshHeaderSubtitles(ref SurrenderProposition surrender)
 		{
 			// While filling is in progress, the subtitle is the same for both sides and needs no

@@ -54,7 +54,7 @@ namespace Cyrotor.Mercury.UI
 			Refresh(WorkingDiplomaticActions[1], discardingFailureFlags);
 		}
 
-		public void Refresh(DiplomaticAction action1, DiplomaticAction action2, DiplomaticActionFailureFlags discardingFailureFlags)
+		public void Refresh(DiplomaticAction action1, DiplomaticAction action2, DiplomaticActionFailureFlags discardingFailureFlags = DiplomaticActionFailureFlags.None)
 		{
 			WorkingDiplomaticActions[2][0] = action1;
 			WorkingDiplomaticActions[2][1] = action2;

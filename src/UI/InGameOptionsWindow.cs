@@ -14,6 +14,8 @@ using UnityEngine;
 
 namespace Cyrotor.Mercury.UI
 {
+	using Session = Cyrotor.Framework.Session.Session;
+
 	/// <summary>
 	/// Options window for a running match; only the host may edit, and only options marked editable
 	/// in game.

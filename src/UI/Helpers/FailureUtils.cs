@@ -382,7 +382,11 @@ public static partial class FailureUtils
 			numberOfLines = 0;
 		}
 
-		public string Translate(bool useErrorColor = true)
+		/// <summary>
+		/// With displayOnlyFirstFailure, only the first line is written: the parent's text when it
+		/// has any, else this worker's first line.
+		/// </summary>
+		public string Translate(bool useErrorColor = true, bool displayOnlyFirstFailure = false)
 		{
 			stringBuilder.Clear();
 			if (Parent != null)
@@ -391,12 +395,23 @@ public static partial class FailureUtils
 				Parent.Translate(stringBuilder, useErrorColor: false);
 				Parent = null;
 			}
+			if (displayOnlyFirstFailure)
+			{
+				numberOfLines = (stringBuilder.Length > 0) ? 0 : Math.Min(numberOfLines, 1);
+			}
 			Translate(stringBuilder, useErrorColor);
 			return stringBuilder.ToString();
 		}
 
-		public void Translate(StringBuilder stringBuilder, bool useErrorColor = true)
+		/// <summary>
+		/// Without append, the builder is cleared first.
+		/// </summary>
+		public void Translate(StringBuilder stringBuilder, bool useErrorColor = true, bool append = true)
 		{
+			if (!append)
+			{
+				stringBuilder.Clear();
+			}
 			if (Parent != null)
 			{
 				Parent.Translate(stringBuilder, useErrorColor: false);

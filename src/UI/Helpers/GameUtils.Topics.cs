@@ -921,6 +921,15 @@ namespace Cyrotor.Mercury.UI.Helpers
 			}
 
 			/// <summary>
+			/// The description of a demand whose gain no longer exists, paid instead with that
+			/// amount of morale.
+			/// </summary>
+			public string LocalizeObsoleteDemandGainDescription(FixedPoint obsoleteDemandGain, bool seenByPayingEmpire, int payingEmpireIndex)
+			{
+				return this.LocalizeObsoleteDemandGainDescription(this.gameUtils.dependencies.FormatUtils.FormatAmount(obsoleteDemandGain), seenByPayingEmpire, payingEmpireIndex);
+			}
+
+			/// <summary>
 			/// A short description of a grievance: the title of its type, with the offending
 			/// empire as parameter.
 			/// </summary>

@@ -13,12 +13,16 @@ namespace Cyrotor.Mercury.UI.Helpers
 		/// </summary>
 		IFailureWorker<TOtherEnumType> GenerateFailures<TOtherEnumType>(TOtherEnumType flags) where TOtherEnumType : Enum;
 
-		string Translate(bool useErrorColor = false);
+		/// <summary>
+		/// With displayOnlyFirstFailure, only the first failure line is written.
+		/// </summary>
+		string Translate(bool useErrorColor = false, bool displayOnlyFirstFailure = false);
 
 		/// <summary>
-		/// The overload that takes a StringBuilder appends to it and does not return a string.
+		/// The overload that takes a StringBuilder appends to it and does not return a string;
+		/// without append, the builder is cleared first.
 		/// </summary>
-		void Translate(StringBuilder stringBuilder, bool useErrorColor = false);
+		void Translate(StringBuilder stringBuilder, bool useErrorColor = false, bool append = true);
 	}
 	public interface IFailureWorker<TEnumType> : IFailureWorker where TEnumType : Enum
 	{
