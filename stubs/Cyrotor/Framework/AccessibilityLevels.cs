@@ -25,6 +25,11 @@ namespace Cyrotor.Framework
 		public const Accessibility Explorer = Accessibility.EnabledForPlayer;
 	}
 
+	public static class AccessibilityLevel
+	{
+		public const Accessibility MonoExperience = Accessibility.Public;
+	}
+
 	public static class AccessibilityRequirements
 	{
 		public const Accessibility Controller = Accessibility.Console;
