@@ -83,14 +83,14 @@ namespace Cyrotor.Mercury.Presentation
 			}
 		}
 
-		public void SetAllTerritorySurrenderItemVisibility(bool visibility)
+		public void SetAllTerritorySurrenderItemVisibility(bool value)
 		{
 			ref readonly SurrenderProposition surrenderProposition = ref Snapshots.DiplomaticCursorSnapshot.PresentationData.RelationDetails.SurrenderProposition;
 			for (int i = surrenderProposition.SurrenderTerritories.Length, k = 0; k < i; k++)
 			{
 				if (surrenderProposition.SurrenderTerritories[k].FailureFlags == SurrenderTerritoryFailureFlags.None)
 				{
-					SetTerritoryVisibility(k, visibility);
+					SetTerritoryVisibility(k, value);
 				}
 			}
 		}
@@ -99,7 +99,7 @@ namespace Cyrotor.Mercury.Presentation
 		/// local empire and the other empire. Entries with a negative PoolAllocationIndex are
 		/// skipped, and demands count only when they gain a city.
 		/// </summary>
-		public void SetAllTerritoryInGrievanceVisibility(bool visibility)
+		public void SetAllTerritoryInGrievanceVisibility(bool visible)
 		{
 			ref DiplomaticRelationDetailInfo relationDetails = ref Snapshots.DiplomaticCursorSnapshot.PresentationData.RelationDetails;
 			ref readonly LocalEmpireInfo localEmpireInfo = ref Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo;

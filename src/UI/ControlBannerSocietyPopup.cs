@@ -227,7 +227,7 @@ namespace Cyrotor.Mercury.UI
 			// other leaks handlers.
 			Snapshots.GameSnapshot.PresentationDataChanged += this.Dirtyfy;
 			Snapshots.CivicsScreenSnapshot.PresentationDataChanged += this.Dirtyfy;
-			PresentationCursorController currentCursor = Cyrotor.Mercury.Presentation.Presentation.PresentationCursorController.CurrentCursor;
+			var currentCursor = Cyrotor.Mercury.Presentation.Presentation.PresentationCursorController.CurrentCursor;
 			this.stabilityAndCivicsGroup.UITransform.VisibleSelf = ScenarioUtils.AreCivicsEnabled;
 			this.civicsScreenButton.UITransform.VisibleSelf = ScenarioUtils.AreCivicsEnabled;
 			UIMapper controlBannerCivicsScreenButton = Utils.DataUtils.UIMappers.ControlBannerCivicsScreenButton;

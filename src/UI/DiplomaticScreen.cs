@@ -766,7 +766,7 @@ namespace Cyrotor.Mercury.UI
             }
             else
             {
-                PresentationCursor currentCursor = Presentation.Presentation.PresentationCursorController.CurrentCursor;
+                var currentCursor = Presentation.Presentation.PresentationCursorController.CurrentCursor;
                 if (currentCursor is DiplomaticCursor_Trade)
                 {
                     preferedMode = DiplomaticScreenMode.Trade;

@@ -71,6 +71,15 @@ namespace Cyrotor.Mercury.UI
 			return gameOption.OptionDefinition.IsEditableInGame;
 		}
 
+		bool GameOptionsGroup.IClient.TryGetGameOption(StaticString name, out IGameOption gameOption, out OptionUIMapper uiMapper)
+		{
+			// An option is listed only when the service knows it and a UI mapper of its name exists.
+			IGameOptionsService service = this.gameOptionsService ?? Services.GetService<IGameOptionsService>();
+			gameOption = service?.GetOption(name);
+			uiMapper = Utils.DataUtils.GetUIMapper<OptionUIMapper>(name);
+			return gameOption != null && uiMapper != null;
+		}
+
 		void IGameOptionClient.SetGameOption(IGameOption gameOption, string newValue)
 		{
 			Services.GetService<IGameOptionsService>().SetOption(gameOption.OptionDefinition.Name, newValue);

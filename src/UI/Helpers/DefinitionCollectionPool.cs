@@ -94,6 +94,26 @@ namespace Cyrotor.Mercury.UI.Helpers
         }
 
         /// <summary>
+        /// Loads the pool with callbacks that also take the item's definition and extra arguments.
+        /// The pool knows no definition nor argument when it loads or unloads an item, so the
+        /// callbacks get a null definition and no argument.
+        /// </summary>
+        public void Load (UIComponent root, Action<T, TDefinition, ArraySegment<object>> onItemLoaded, Action<T, ArraySegment<object>> onItemUnloaded)
+        {
+            Action<T> onLoaded = null;
+            if (onItemLoaded != null)
+            {
+                onLoaded = item => onItemLoaded (item, null, default (ArraySegment<object>));
+            }
+            Action<T> onUnloaded = null;
+            if (onItemUnloaded != null)
+            {
+                onUnloaded = item => onItemUnloaded (item, default (ArraySegment<object>));
+            }
+            this.Load (root, onLoaded, onUnloaded);
+        }
+
+        /// <summary>
         /// Unloads all items from pool and root transform.
         /// </summary>
         public void Unload ()

@@ -282,6 +282,21 @@ namespace Cyrotor.Mercury.UI.Helpers
 		}
 
 		/// <summary>
+		/// Finds a constructible definition by name; the definition is left as it was when none
+		/// is found.
+		/// </summary>
+		public bool TryGetConstructibleDefinition(StaticString name, ref ConstructibleDefinition definition)
+		{
+			ConstructibleDefinition found = this.GetConstructibleDefinition(name);
+			if (found == null)
+			{
+				return false;
+			}
+			definition = found;
+			return true;
+		}
+
+		/// <summary>
 		/// A faction definition by name, or null.
 		/// </summary>
 		public FactionDefinition GetFactionDefinition(StaticString name)

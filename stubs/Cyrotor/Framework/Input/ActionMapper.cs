@@ -95,6 +95,12 @@ namespace Cyrotor.Framework.Input
 			return false;
 		}
 
+		public bool TryGetActionKeyBinding(string actionMapName, string actionName, out ActionMapDefinition.KeyBinding keyBinding)
+		{
+			keyBinding = default(ActionMapDefinition.KeyBinding);
+			return this.TryGetActionKeyBinding(new StaticString(actionMapName), new StaticString(actionName), ref keyBinding);
+		}
+
 		public void RaiseAction(StaticString actionName, ActionState actionState)
 		{
 			var definition = new ActionDefinition(actionName);

@@ -22,5 +22,7 @@ namespace Cyrotor.Framework.Input
 		bool TryGetAction(StaticString actionName, ref ActionID actionID);
 
 		bool TryGetActionKeyBinding(StaticString actionMapName, StaticString actionName, ref ActionMapDefinition.KeyBinding keyBinding);
+
+		bool TryGetActionKeyBinding(string actionMapName, string actionName, out ActionMapDefinition.KeyBinding keyBinding);
 	}
 }
