@@ -41,6 +41,12 @@ namespace Cyrotor.Framework.Networking
 			return false;
 		}
 
+		public static bool TryParse(ReadOnlySpan<char> text, out NetworkIdentifier networkIdentifier)
+		{
+			networkIdentifier = default(NetworkIdentifier);
+			return NetworkIdentifier.TryParse(text.ToString(), ref networkIdentifier);
+		}
+
 		public static explicit operator ulong(NetworkIdentifier identifier)
 		{
 			return identifier.Value;
