@@ -259,7 +259,8 @@ namespace Cyrotor.Mercury.UI.Helpers
 			}
 
 			/// <summary>
-			/// The UI mapper of the enum value, or null.
+			/// The enum UI mapper of the enum value, or null; a mapper of another kind found under
+			/// that name counts as none (the typed form finds those).
 			/// </summary>
 			public Cyrotor.Mercury.Data.Tutorial.EnumUIMapper GetEnumUIMapper(Enum value)
 			{
@@ -273,7 +274,9 @@ namespace Cyrotor.Mercury.UI.Helpers
 			/// </summary>
 			public T GetEnumUIMapper<T>(Enum value) where T : UIMapper
 			{
-				return this.GetEnumUIMapper(value) as T;
+				UIMapper uiMapper;
+				this.TryGetEnumUIMapper(value, out uiMapper);
+				return uiMapper as T;
 			}
 
 			/// <summary>
