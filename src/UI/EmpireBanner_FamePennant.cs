@@ -29,10 +29,13 @@ namespace Cyrotor.Mercury.UI
 			this.fameLabel.Clear();
 		}
 
-		public void Refresh(int empireIndex, bool withFx = true)
+		/// <summary>
+		/// Immediately sets the fame value without animating from the old one.
+		/// </summary>
+		public void Refresh(int empireIndex, bool withFx = true, bool immediately = false)
 		{
 			this.RefreshColor(empireIndex);
-			bool isVisible = this.RefreshFame(empireIndex, withFx);
+			bool isVisible = this.RefreshFame(empireIndex, withFx, immediately);
 			base.UpdateVisibility(isVisible, false);
 		}
 
@@ -59,12 +62,12 @@ namespace Cyrotor.Mercury.UI
 			this.tooltip.Unbind(true);
 		}
 
-		private bool RefreshFame(int empireIndex, bool withFx)
+		private bool RefreshFame(int empireIndex, bool withFx, bool immediately)
 		{
 			FixedPoint fameStock = Snapshots.GameSnapshot.PresentationData.EmpireInfo[empireIndex].FameStock;
 			// When the pennant is not yet shown, the third argument is true, so the value is set
 			// without animating from an old one.
-			this.fameLabel.RefreshValue(fameStock, withFx, !base.Shown);
+			this.fameLabel.RefreshValue(fameStock, withFx, immediately || !base.Shown);
 			return fameStock > 0;
 		}
 
