@@ -42,7 +42,11 @@ namespace Cyrotor.Mercury.UI
 			WindowsUtils.ShowWindow(window, instant);
 		}
 
-		public static void Show(ulong settlementGuid, bool instant = false)
+		/// <summary>
+		/// Opens the window to merge territories into that settlement. The window shows no unicity
+		/// popup of its own, so showUnicityPopupIfNecessary changes nothing here.
+		/// </summary>
+		public static void Show(ulong settlementGuid, bool instant = false, bool showUnicityPopupIfNecessary = true)
 		{
 			AllSettlementsWindow window = WindowsUtils.GetWindow<AllSettlementsWindow>();
 			// Hiding first when the mode or target settlement changes lets OnBeginHide unbind the

@@ -142,9 +142,13 @@ namespace Cyrotor.Mercury.UI
             this.indexInQueue = -1;
         }
 
+        /// <summary>
+        /// The item shows no research cost, so refreshCost changes nothing here.
+        /// </summary>
         public void Refresh(
             ref TechnologyInfo technologyInfo,
-            bool instant)
+            bool instant = false,
+            bool refreshCost = true)
         {
             // Remaining research is what the sort uses as its second key. With a cost of 200 and
             // 25% invested, this gives 200 * (1 - 0.25) = 150.

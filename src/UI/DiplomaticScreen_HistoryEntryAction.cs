@@ -378,7 +378,10 @@ namespace Cyrotor.Mercury.UI
 			previousActionEntriesCount = -1;
 		}
 
-		public void Refresh(bool force = false)
+		/// <summary>
+		/// The entries appear without animation, so withFadeInAnimation changes nothing here.
+		/// </summary>
+		public void Refresh(bool force = false, bool withFadeInAnimation = true)
 		{
 			ref DiplomaticRelationDetailInfo relationDetails = ref Snapshots.DiplomaticCursorSnapshot.PresentationData.RelationDetails;
 			int num = relationDetails.DiplomaticLogEntries?.Length ?? 0;

@@ -52,7 +52,10 @@ namespace Cyrotor.Mercury.UI
 
 			this.valueTextField.UITransform.InteractiveSelf = value;
 		}
-		public void SetValue(float value, bool silent = false, bool updateTooltip = true, bool forceUpdate = false)
+		/// <summary>
+		/// The slider moves to its value at once, so instant changes nothing here.
+		/// </summary>
+		public void SetValue(float value, bool silent = false, bool updateTooltip = true, bool forceUpdate = false, bool instant = true)
 		{
 			// Unchanged values skip the visual refresh, but the callback and tooltip below still
 			// run; forceUpdate bypasses the comparison.

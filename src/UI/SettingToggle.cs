@@ -35,10 +35,11 @@ namespace Cyrotor.Mercury.UI
 
 		/// <summary>
 		/// The tooltip is refreshed even when silent, so the description matches the new state.
+		/// The toggle plays no sound of its own, so playSound changes nothing here.
 		/// </summary>
-		public void SetState(bool value, bool silent = false)
+		public void SetState(bool state, bool silent = false, bool playSound = false)
 		{
-			this.State = value;
+			this.State = state;
 
 			if (!silent)
 			{
