@@ -5,6 +5,10 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public int PathState;
 
+		public int PathLength;
+
+		public int[] CuriositiesTileIndex;
+
 		public int Index;
 	}
 }
