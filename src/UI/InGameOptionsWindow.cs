@@ -14,6 +14,8 @@ using UnityEngine;
 
 namespace Cyrotor.Mercury.UI
 {
+	using Session = Cyrotor.Framework.Session.Session;
+
 	/// <summary>
 	/// Options window for a running match; only the host may edit, and only options marked editable
 	/// in game.
@@ -67,6 +69,15 @@ namespace Cyrotor.Mercury.UI
 		bool GameOptionsGroup.IClient.CanEditOption(IGameOption gameOption)
 		{
 			return gameOption.OptionDefinition.IsEditableInGame;
+		}
+
+		bool GameOptionsGroup.IClient.TryGetGameOption(StaticString name, out IGameOption gameOption, out OptionUIMapper uiMapper)
+		{
+			// An option is listed only when the service knows it and a UI mapper of its name exists.
+			IGameOptionsService service = this.gameOptionsService ?? Services.GetService<IGameOptionsService>();
+			gameOption = service?.GetOption(name);
+			uiMapper = Utils.DataUtils.GetUIMapper<OptionUIMapper>(name);
+			return gameOption != null && uiMapper != null;
 		}
 
 		void IGameOptionClient.SetGameOption(IGameOption gameOption, string newValue)

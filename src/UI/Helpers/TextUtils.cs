@@ -310,19 +310,19 @@ namespace Cyrotor.Mercury.UI.Helpers
 		}
 
 		/// <summary>
-		/// Localizes a key with ready parameters.
-		/// </summary>
-		public string Localize(string key, LocalizedStringParameter[] parameters, bool textMappingError = true)
-		{
-			return this.LocalizeWithParameters(key, parameters ?? Array.Empty<LocalizedStringParameter>(), null, textMappingError);
-		}
-
-		/// <summary>
 		/// Localizes a key with one ready parameter.
 		/// </summary>
 		public string Localize(string key, ref LocalizedStringParameter parameter)
 		{
 			return this.LocalizeWithParameters(key, new LocalizedStringParameter[] { parameter }, null, true);
+		}
+
+		/// <summary>
+		/// Localizes a key with ready parameters.
+		/// </summary>
+		public string Localize(string key, LocalizedStringParameter[] parameters, bool textMappingError = true)
+		{
+			return this.LocalizeWithParameters(key, parameters ?? Array.Empty<LocalizedStringParameter>(), null, textMappingError);
 		}
 
 		/// <summary>

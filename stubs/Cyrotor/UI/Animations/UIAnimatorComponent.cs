@@ -47,7 +47,7 @@ namespace Cyrotor.UI.Animations.Scene
 			this.SetInProgress(false);
 		}
 
-		public void ResetToBeginning(bool silent = false)
+		public void ResetToBeginning(bool instant = false)
 		{
 			this.SetInProgress(false);
 			this.ratio = this.IsReversed ? 1f : 0f;
