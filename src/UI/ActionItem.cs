@@ -133,6 +133,14 @@ namespace Cyrotor.Mercury.UI
             return value;
         }
 
+        /// <summary>
+        /// Binds with no failure ignored.
+        /// </summary>
+        protected void Bind(string name, UIMapper uiMapper, UITooltipClassDefinition tooltipClass, ActionItemTooltipAutoFill autoFillTooltipProfile, ulong hidingFailureFlags)
+        {
+            this.Bind(name, uiMapper, tooltipClass, autoFillTooltipProfile, 0UL, hidingFailureFlags);
+        }
+
         protected void Bind(string name, UIMapper uiMapper, UITooltipClassDefinition tooltipClass, ActionItemTooltipAutoFill autoFillTooltipProfile, ulong ignoredFailureFlags, ulong hidingFailureFlags)
         {
             this.LoadIfNecessary();

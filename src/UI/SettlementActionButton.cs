@@ -1,5 +1,6 @@
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Simulation;
+using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.UI.Tooltips;
 using Cyrotor.UI;
 using Cyrotor.UI.Interactables;

@@ -89,7 +89,7 @@ namespace Cyrotor.Mercury.UI
         }
         #endregion
 
-        public bool IsBoundTo(StaticString constructibleDefinitionName)
+        public bool IsBoundTo(in StaticString constructibleDefinitionName)
         {
             return lastConstructibleDefinitionName == constructibleDefinitionName;
         }

@@ -101,7 +101,7 @@ namespace Cyrotor.Mercury.UI
 		/// <summary>
 		/// Returns false while unbound, even when the requested name would match.
 		/// </summary>
-		public bool IsBoundTo(StaticString constructibleDefinitionName)
+		public bool IsBoundTo(in StaticString constructibleDefinitionName)
 		{
 			var constructibleDefinition = this.constructibleDefinition;
 			if (constructibleDefinition == null)

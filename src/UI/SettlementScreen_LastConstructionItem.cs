@@ -34,7 +34,7 @@ namespace Cyrotor.Mercury.UI
         [NonSerialized]
         private ConstructibleItemTooltipTarget constructionTooltipTarget = new ConstructibleItemTooltipTarget();
 
-		public bool IsBoundTo(StaticString constructionDefinitionName)
+		public bool IsBoundTo(in StaticString constructionDefinitionName)
 		{
 			return this.lastConstructibleName == constructionDefinitionName;
 		}

@@ -1,5 +1,6 @@
 using Cyrotor;
 using Cyrotor.Mercury.Interop;
+using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI;

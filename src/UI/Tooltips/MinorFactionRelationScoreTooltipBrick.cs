@@ -3,6 +3,7 @@ using Cyrotor;
 using Cyrotor.Extensions;
 using Cyrotor.Framework;
 using static Cyrotor.Mercury.Data.Simulation.MinorPatronageGaugeLevel;
+using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.EffectMapper;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Simulation;

@@ -5,6 +5,20 @@ namespace Cyrotor
 {
 	public static class CollectionExtensions
 	{
+		public static void CopyTo<T>(this T[] source, ref T[] destination, int destinationIndex)
+		{
+			int length = source != null ? source.Length : 0;
+			if (destination == null || destination.Length < destinationIndex + length)
+			{
+				System.Array.Resize(ref destination, destinationIndex + length);
+			}
+
+			if (length > 0)
+			{
+				System.Array.Copy(source, 0, destination, destinationIndex, length);
+			}
+		}
+
 		public static void Shuffle<T>(this IList<T> list, System.Random random)
 		{
 			for (int index = list.Count - 1; index > 0; index--)

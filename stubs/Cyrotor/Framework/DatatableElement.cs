@@ -4,7 +4,7 @@ using System;
 namespace Cyrotor.Framework
 {
 	[Serializable]
-	public class DatatableElement : UnityEngine.ScriptableObject, IDatatableElement
+	public class DatatableElement : UnityEngine.ScriptableObject, IDatatableElement, IDataElement<StaticString>
 	{
 		private StaticString elementName;
 

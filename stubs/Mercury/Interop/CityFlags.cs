@@ -19,5 +19,13 @@ namespace Cyrotor.Mercury.Interop
 		Production = 1 << 8,
 		Science = 1 << 9,
 		UnderConstruction = 1 << 10,
+		Annexed = 1 << 11,
+		Economical = 1 << 12,
+		FocusIndustry = 1 << 13,
+		FocusScience = 1 << 14,
+		IsUnderSiege = 1 << 15,
+		NoMoreQueuableProject = 1 << 16,
+		UnderAttack = 1 << 17,
+		UrbanCenter = 1 << 18,
 	}
 }

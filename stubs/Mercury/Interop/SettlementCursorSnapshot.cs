@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 		{
 			public Cyrotor.Mercury.Interop.MergeSettlementInfo[] AbsorbAdjacentCityInfo;
 
-			public Cyrotor.StaticString[] AllBuiltImprovements;
+			public System.Collections.Generic.List<Cyrotor.StaticString> AllBuiltImprovements;
 
 			public object AttachAdjacentTerritoryInfo;
 

@@ -34,16 +34,15 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.StaticString FactionDefinitionName;
 
-		[Flags]
-		public enum Flags
+		public static class Flags
 		{
-			None = 0,
-			Economical = 1 << 0,
-			FocusIndustry = 1 << 1,
-			FocusScience = 1 << 2,
-			NoMoreQueuableProject = 1 << 3,
-			UnderAttack = 1 << 4,
-			UrbanCenter = 1 << 5,
+			public const Cyrotor.Mercury.Interop.CityFlags None = Cyrotor.Mercury.Interop.CityFlags.None;
+			public const Cyrotor.Mercury.Interop.CityFlags Economical = Cyrotor.Mercury.Interop.CityFlags.Economical;
+			public const Cyrotor.Mercury.Interop.CityFlags FocusIndustry = Cyrotor.Mercury.Interop.CityFlags.FocusIndustry;
+			public const Cyrotor.Mercury.Interop.CityFlags FocusScience = Cyrotor.Mercury.Interop.CityFlags.FocusScience;
+			public const Cyrotor.Mercury.Interop.CityFlags NoMoreQueuableProject = Cyrotor.Mercury.Interop.CityFlags.NoMoreQueuableProject;
+			public const Cyrotor.Mercury.Interop.CityFlags UnderAttack = Cyrotor.Mercury.Interop.CityFlags.UnderAttack;
+			public const Cyrotor.Mercury.Interop.CityFlags UrbanCenter = Cyrotor.Mercury.Interop.CityFlags.UrbanCenter;
 		}
 
 		public Cyrotor.FixedPoint Fortification;

@@ -4,7 +4,7 @@ namespace Cyrotor.Mercury.Sandbox
 	using System;
 	using Cyrotor.Mercury.Interop;
 
-	public partial class PostOrderTicket : PostTicket
+	public partial class PostOrderTicket : PostTicket, SafeOptionalAsyncOperation<PostOrderRequest, PostOrderTicket>
 	{
 		public PostOrderTicket(Order order) : base(order)
 		{
