@@ -133,15 +133,7 @@ namespace Cyrotor.Mercury.UI
             return value;
         }
 
-        /// <summary>
-        /// Binds with no failure ignored.
-        /// </summary>
-        protected void Bind(string name, UIMapper uiMapper, UITooltipClassDefinition tooltipClass, ActionItemTooltipAutoFill autoFillTooltipProfile, ulong hidingFailureFlags)
-        {
-            this.Bind(name, uiMapper, tooltipClass, autoFillTooltipProfile, 0UL, hidingFailureFlags);
-        }
-
-        protected void Bind(string name, UIMapper uiMapper, UITooltipClassDefinition tooltipClass, ActionItemTooltipAutoFill autoFillTooltipProfile, ulong ignoredFailureFlags, ulong hidingFailureFlags)
+        protected void Bind(string name, UIMapper uiMapper, UITooltipClassDefinition tooltipClass, ActionItemTooltipAutoFill autoFillTooltipProfile, ulong ignoredFailureFlags = 0UL, ulong hidingFailureFlags = 0UL)
         {
             this.LoadIfNecessary();
             // Uses the field, which always holds All, and not the autoFillTooltipProfile

@@ -12,7 +12,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public System.Collections.Generic.List<Cyrotor.StaticString> AllBuiltImprovements;
 
-			public object AttachAdjacentTerritoryInfo;
+			public Cyrotor.Mercury.Interop.MergeSettlementInfo[] AttachAdjacentTerritoryInfo;
 
 			public Cyrotor.Mercury.Interop.AvailableConstructionInfo[] AvailableConstructionInfos;
 

@@ -10,6 +10,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Data.Simulation.DiplomaticState TargetState;
 
-		public int TreatyType;
+		public Cyrotor.Mercury.Simulation.TreatyType TreatyType;
 	}
 }
