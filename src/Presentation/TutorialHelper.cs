@@ -2572,6 +2572,14 @@ namespace Cyrotor.Mercury.Presentation
 		}
 
 		/// <summary>
+		/// Tags a constructible item that has no construction failure.
+		/// </summary>
+		public static void SetConstructibleItemTags(ConstructibleDefinition constructibleDefinition, ref UIStamp stamp, bool interactive)
+		{
+			SetConstructibleItemTags(constructibleDefinition, ref stamp, interactive, ConstructionFailureFlags.None);
+		}
+
+		/// <summary>
 		/// Throws if the definition was not present when InitializeConstructibleSlotItemTags ran. A
 		/// missing luxury failure adds the missing-strategic tag.
 		/// </summary>

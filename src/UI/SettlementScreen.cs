@@ -5,7 +5,6 @@ namespace Cyrotor.Mercury.UI
     using Cyrotor;
     using Diagnostics = Cyrotor.Diagnostics;
     using Cyrotor.UI;
-    using Diagnostics = Cyrotor.Diagnostics;
     using Cyrotor.UI.Interactables;
     using Cyrotor.UI.Renderers;
     using Cyrotor.UI.Windows;

@@ -141,7 +141,7 @@ namespace Cyrotor.Mercury.UI
             var worldPosition = Vector3.zero;
             var distance = 0f;
 
-            PositioningUtils.ComputePinPositionData(tileIndex, CameraGraphicService.Camera, out worldPosition, out distance, out pawnScreenPosition);
+            PositioningUtils.ComputePinPositionData(tileIndex, CameraGraphicService.Camera, ref worldPosition, ref distance, ref pawnScreenPosition);
             var bounds = this.defaultPinWidthAndHeightWithoutLine;
             bounds.y += this.pinLineHeightFactor / distance;
 

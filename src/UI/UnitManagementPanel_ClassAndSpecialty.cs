@@ -7,7 +7,6 @@ namespace Cyrotor.Mercury.UI
     using Cyrotor.Mercury.UI.Helpers;
     using Cyrotor.Mercury.UI.Tooltips;
     using Cyrotor.UI;
-    using Diagnostics = Cyrotor.Diagnostics;
     using Cyrotor.UI.Renderers;
     using Cyrotor.UI.Interactables;
 

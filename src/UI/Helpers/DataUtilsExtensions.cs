@@ -33,6 +33,14 @@ namespace Cyrotor.Mercury.UI.Helpers
 		{
 			return Utils.DataUtils.GetUIMapper<T>(name);
 		}
+
+		/// <summary>
+		/// The data definition of that name and type, or null.
+		/// </summary>
+		public static T GetDefinition<T>(this StaticString name) where T : class, Cyrotor.Framework.IDatatableElement
+		{
+			return Utils.GameUtils.GetDefinition<T>(name);
+		}
 	}
 }
 

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class EditorOrderAddOrRemovePopulation : EditorOrder
 	{
-		public int PopulationDiff;
+		public float PopulationDiff;
 
 		public int SettlementTileIndex;
 	}

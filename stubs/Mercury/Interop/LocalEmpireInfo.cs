@@ -65,7 +65,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID[] SortedSquadronGUIDs;
 
-		public Cyrotor.FixedPoint SortedSquadronGUIDsLength;
+		public int SortedSquadronGUIDsLength;
 
 		public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.SpawnPointInfo> SpawnPointInfo;
 

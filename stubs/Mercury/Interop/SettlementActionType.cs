@@ -16,7 +16,6 @@ namespace Cyrotor.Mercury.Interop
 		BanishPopulation = 7,
 		ChangeCapital = 8,
 		DetachFragment = 9,
-		GetCooldownFailureFlag = 10,
 		Inquisition = 11,
 		LaunchInquisition = 12,
 		LiberateSettlement = 13,
@@ -32,5 +31,13 @@ namespace Cyrotor.Mercury.Interop
 		StartProcession = 23,
 		ToggleMoneyMode = 24,
 		ToggleResearchMode = 25,
+	}
+
+	public static class SettlementActionTypeExtensions
+	{
+		public static Cyrotor.Mercury.Simulation.FailureFlags GetCooldownFailureFlag(this SettlementActionType settlementActionType)
+		{
+			return Cyrotor.Mercury.Simulation.FailureFlags.SettlementActionOnCooldown;
+		}
 	}
 }

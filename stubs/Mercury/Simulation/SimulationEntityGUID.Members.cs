@@ -6,5 +6,12 @@ namespace Cyrotor.Mercury.Simulation
 {
 	public partial struct SimulationEntityGUID
 	{
+		public ulong Data
+		{
+			get
+			{
+				return this.value;
+			}
+		}
 	}
 }

@@ -14,7 +14,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 		public Cyrotor.Mercury.Data.World.PresentationUnitDefinition PresentationUnitDefinition;
 		public string SerializableFamily;
 		public UnitSpawnType SpawnType;
-		public dynamic TagAsAbilities;
+		public bool[] TagAsAbilities;
 		public Cyrotor.Framework.DatatableElementReference UnitClass;
 		public Cyrotor.StaticString UnitClassName;
 		public Cyrotor.Framework.DatatableElementReference UnitSpecialty;

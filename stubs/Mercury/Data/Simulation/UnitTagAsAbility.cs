@@ -8,5 +8,10 @@ namespace Cyrotor.Mercury.Data.Simulation
 		CanAirStrike = 2,
 		CanLaunchNuclearStrike = 3,
 		CanLaunchMissileStrike = 4,
+		CanFoundInWater = 5,
+		CanBomb = 6,
+		CanAirExploration = 7,
+		MissileStrike = 8,
+		NuclearStrike = 9,
 	}
 }
