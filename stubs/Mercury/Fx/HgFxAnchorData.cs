@@ -15,17 +15,41 @@ namespace Cyrotor.Mercury.Fx
 		public uint EncodedCriterionValues6;
 		public uint EncodedCriterionValues7;
 		public uint EventIndexAndRenderMode;
-		public uint Flags;
 		public uint FlagsAndRevisionIndex;
 		public uint Guard;
 		public UnityEngine.Vector3 Position;
-		public uint RevisionIndex;
 		public UnityEngine.Quaternion Rotation;
 		public UnityEngine.Quaternion RotationSpeed;
 		public float Tachometer;
 		public uint TerrainElevationResolverIndex;
 		public int TileIndex;
 		public UnityEngine.Vector3 TranslationSpeed;
+
+		public uint Flags
+		{
+			get
+			{
+				return this.FlagsAndRevisionIndex & 0xFF;
+			}
+
+			set
+			{
+				this.FlagsAndRevisionIndex = (this.FlagsAndRevisionIndex & ~0xFFu) | (value & 0xFF);
+			}
+		}
+
+		public uint RevisionIndex
+		{
+			get
+			{
+				return this.FlagsAndRevisionIndex >> 8;
+			}
+
+			set
+			{
+				this.FlagsAndRevisionIndex = (this.FlagsAndRevisionIndex & 0xFF) | (value << 8);
+			}
+		}
 
 		public static uint EncodeEventIndexAndRenderMode(uint eventIndex, uint renderMode)
 		{

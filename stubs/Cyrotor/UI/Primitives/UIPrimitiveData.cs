@@ -28,19 +28,9 @@ namespace Cyrotor.UI
 
 		public RectMargins TexSlicingSize;
 
-		public float TopLeftRadius;
-
-		public float TopRightRadius;
-
-		public float BottomLeftRadius;
-
-		public float BottomRightRadius;
-
-		public UIImage.TextureSlicingModeEnum SlicingMode;
-
 		public void SetSlicingMode(UIImage.TextureSlicingModeEnum slicingMode)
 		{
-			this.SlicingMode = slicingMode;
+			this.Flags = (this.Flags & ~0xFu) | (uint)slicingMode;
 		}
 	}
 

@@ -22,19 +22,6 @@ namespace Cyrotor.UI
 
 		public int GradientId;
 
-		public uint Flags;
-
 		public Vector4 CornerRadiuses;
-
-		public RectMargins TexSlicingUvs;
-
-		public RectMargins TexSlicingSize;
-
-		public UIImage.TextureSlicingModeEnum SlicingMode;
-
-		public void SetSlicingMode(UIImage.TextureSlicingModeEnum slicingMode)
-		{
-			this.SlicingMode = slicingMode;
-		}
 	}
 }
