@@ -22,6 +22,17 @@ namespace Cyrotor.Mercury.Persona
 		public UITexture PortraitTexture;
 
 		/// <summary>
+		/// The availability failures of a persona, under the names the competitor slots use.
+		/// </summary>
+		public static class PersonaAvailabilityFlags
+		{
+			/// <summary>
+			/// The persona is offered only to players who have not bought the game.
+			/// </summary>
+			public const PersonaElementAvailableFailureFlag OnlyForFreeUsers = PersonaElementAvailableFailureFlag.OnlyForFreeUsers;
+		}
+
+		/// <summary>
 		/// Portrait and FailureFlags are not copied, so the target keeps its own values for those
 		/// fields.
 		/// </summary>

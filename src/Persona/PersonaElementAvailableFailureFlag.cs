@@ -49,6 +49,11 @@ namespace Cyrotor.Mercury.Persona
 		/// <summary>
 		/// The persona needs statistics that the player does not have yet.
 		/// </summary>
-		Statistics = 1 << 6
+		Statistics = 1 << 6,
+
+		/// <summary>
+		/// The persona is offered only to players who have not bought the game.
+		/// </summary>
+		OnlyForFreeUsers = 1 << 7
 	}
 }

@@ -450,7 +450,7 @@ namespace Cyrotor.Mercury.UI
 					continue;
 				}
 				TechnologyUIMapper technologyUIMapper = null;
-				if (Utils.DataUtils.TryGetUIMapper<TechnologyUIMapper>(technologyDefinition.Name, ref technologyUIMapper) == false) 
+				if (Utils.DataUtils.TryGetUIMapper<TechnologyUIMapper>(technologyDefinition.Name, out technologyUIMapper) == false) 
                 {
                     Cyrotor.UI.Diagnostics.LogError("TechnologyDefinition '{0}' is lacking a TechnologyUIMapper and cannot be feedbacked.", technologyDefinition.Name);
 					continue;

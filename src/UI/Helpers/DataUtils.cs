@@ -470,11 +470,11 @@ namespace Cyrotor.Mercury.UI.Helpers
 			/// <summary>
 			/// The mapper of the fortified terrain type.
 			/// </summary>
-			public UIMapper TerrainType_Fortified
+			public Cyrotor.Mercury.Data.Simulation.TerrainTypeUIMapper TerrainType_Fortified
 			{
 				get
 				{
-					return this.dataUtils.GetUIMapper(new StaticString("TerrainType_Fortified"));
+					return this.dataUtils.GetUIMapper<Cyrotor.Mercury.Data.Simulation.TerrainTypeUIMapper>(new StaticString("TerrainType_Fortified"));
 				}
 			}
 

@@ -25,6 +25,14 @@ namespace Cyrotor.Framework
 		public const Accessibility Explorer = Accessibility.EnabledForPlayer;
 	}
 
+	public static class ApplicationVersion
+	{
+		public static class AccessibilityStatus
+		{
+			public const Accessibility Reduced = Accessibility.Public;
+		}
+	}
+
 	public static class AccessibilityRequirements
 	{
 		public const Accessibility Controller = Accessibility.Console;

@@ -8,6 +8,6 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.StaticString EraDefinitionName;
 
-		public object TechnologicalEraState;
+		public Cyrotor.Mercury.Interop.TechnologicalEraStates TechnologicalEraState;
 	}
 }

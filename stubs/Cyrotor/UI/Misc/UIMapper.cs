@@ -30,6 +30,16 @@ namespace Cyrotor.UI
 			return this.images.TryGetValue(size != null ? size.ToString() : string.Empty, out UITexture image) ? image : UITexture.None;
 		}
 
+		public UITexture? GetImage(StaticString size, bool fallbackToDefault)
+		{
+			if (this.images.TryGetValue(size != null ? size.ToString() : string.Empty, out UITexture image))
+			{
+				return image;
+			}
+
+			return fallbackToDefault ? UITexture.None : (UITexture?)null;
+		}
+
 		public void SetImage(StaticString size, UITexture image)
 		{
 			this.images[size != null ? size.ToString() : string.Empty] = image;

@@ -5,9 +5,11 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class TechnologyDefinition : OdinDatatableElement
 	{
+		[System.Flags]
 		public enum VisibilityFlags
 		{
 			None = 0,
+			Default = 1 << 0,
 		}
 
 		public Cyrotor.Framework.DatatableElementReference CostRpnReference;
@@ -18,6 +20,6 @@ namespace Cyrotor.Mercury.Data.Simulation
 		public Cyrotor.Mercury.Data.Simulation.SimulationEventEffect[] SimulationEventEffects;
 		public dynamic TechnologyPrerequisite;
 		public dynamic Tier;
-		public dynamic Visibility;
+		public Cyrotor.Mercury.Data.Simulation.TechnologyDefinition.VisibilityFlags Visibility;
 	}
 }
