@@ -31,10 +31,9 @@ namespace Cyrotor.Mercury.Fx
 			{
 				return this.FlagsAndRevisionIndex & 0xFF;
 			}
-
 			set
 			{
-				this.FlagsAndRevisionIndex = (this.FlagsAndRevisionIndex & ~0xFFu) | (value & 0xFF);
+				this.FlagsAndRevisionIndex = HgFxAnchorData.EncodeFlagsAndRevisionIndex(value, this.RevisionIndex);
 			}
 		}
 
@@ -44,10 +43,9 @@ namespace Cyrotor.Mercury.Fx
 			{
 				return this.FlagsAndRevisionIndex >> 8;
 			}
-
 			set
 			{
-				this.FlagsAndRevisionIndex = (this.FlagsAndRevisionIndex & 0xFF) | (value << 8);
+				this.FlagsAndRevisionIndex = HgFxAnchorData.EncodeFlagsAndRevisionIndex(this.Flags, value);
 			}
 		}
 

@@ -14,8 +14,8 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Simulation.ArtificialWonderFailureFlags FailureFlags;
 
-		public object Status;
+		public Cyrotor.Mercury.Interop.ArtificialWonderStatuses Status;
 
-		public Cyrotor.Mercury.WorldPosition TileIndex;
+		public int TileIndex;
 	}
 }
