@@ -211,7 +211,7 @@ namespace Cyrotor.Mercury.UI.Helpers
 		/// <summary>
 		/// Formats a money cost; when it cannot be afforded it is written as unaffordable.
 		/// </summary>
-		public string FormatMoneyCost(FixedPoint cost, bool canAfford = true, bool withIcon = true, bool withSpace = false, string suffix = "", bool colored = true, bool useColor = true, bool asLocalized = false)
+		public string FormatMoneyCost(FixedPoint cost, bool canAfford = true, bool colored = true, bool withSpace = false, string suffix = "", bool withIcon = true, bool useColor = true, bool asLocalized = false)
 		{
 			string text = this.FormatCost(this.FormatAmount(cost) + (withSpace ? " " : string.Empty) + suffix, withIcon ? UIResourceType.Money : UIResourceType.None);
 			return (canAfford || !(colored && useColor)) ? text : this.FormatAsUnaffordable(text);

@@ -43,7 +43,7 @@ namespace Cyrotor.Mercury.UI.Tooltips
 			if (flag)
 			{
 				technologyItem.Bind(ref currentTechnologyInfo);
-				technologyItem.Refresh(ref currentTechnologyInfo, canDisplay: true);
+				technologyItem.Refresh(ref currentTechnologyInfo, instant: true);
 				UIMapper uIMapper = Utils.DataUtils.GetUIMapper(currentTechnologyInfo.TechnologyDefinitionName);
                 artwork.Texture = (uIMapper?.GetImage(DataUtils.ImageSize.TechnologyPopupBackground) ?? UITexture.None);
                 // The artwork is disabled when the technology has no UI mapper, rather than

@@ -19,6 +19,14 @@ namespace Cyrotor.Mercury.UI.Tooltips
 
     protected abstract bool BindRequestedData(TRequest request);
 
+    /// <summary>
+    /// The data of a finished operation is bound through the request that it answered.
+    /// </summary>
+    protected sealed override bool BindRequestedData(RequestTooltipAsyncOperation requestAsyncOperation)
+    {
+      return requestAsyncOperation != null && requestAsyncOperation.CurrentRequest is TRequest request && this.BindRequestedData(request);
+    }
+
     protected sealed override bool Bind(string message, object target, object context)
     {
       bool flag1 = false;

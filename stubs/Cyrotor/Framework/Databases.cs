@@ -35,6 +35,11 @@ namespace Cyrotor.Framework
 			}
 		}
 
+		public static IDatabase<T> GetDatabase<T>(bool isReadOnly, bool throwExceptionIfNotBounded = true) where T : class, IDatatableElement
+		{
+			return Databases.GetDatabase<T>(throwExceptionIfNotBounded);
+		}
+
 		public static IDatabase<T> GetDatabase<T>(string name, bool throwExceptionIfNotBounded = true) where T : class, IDatatableElement
 		{
 			return Databases.GetDatabase<T>(throwExceptionIfNotBounded);

@@ -6,12 +6,12 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct Agreements
 	{
-		public int CulturalAgreementLevel;
+		public Cyrotor.Mercury.Interop.ECulturalAgreementLevel CulturalAgreementLevel;
 
-		public int EconomicalAgreementLevel;
+		public Cyrotor.Mercury.Interop.EEconomicalAgreementLevel EconomicalAgreementLevel;
 
-		public int InformationAgreementLevel;
+		public Cyrotor.Mercury.Interop.EInformationAgreementLevel InformationAgreementLevel;
 
-		public int MilitaryAgreementLevel;
+		public Cyrotor.Mercury.Interop.EMilitaryAgreementLevel MilitaryAgreementLevel;
 	}
 }
