@@ -30,6 +30,14 @@ namespace Cyrotor.Framework
 		public const Accessibility MonoExperience = Accessibility.Public;
 	}
 
+	public static class ApplicationVersion
+	{
+		public static class AccessibilityStatus
+		{
+			public const Accessibility Reduced = Accessibility.Public;
+		}
+	}
+
 	public static class AccessibilityRequirements
 	{
 		public const Accessibility Controller = Accessibility.Console;

@@ -25,5 +25,7 @@ namespace Cyrotor.Mercury.Interop
 		NoMoreQueuableProject = 1 << 14,
 		UnderAttack = 1 << 15,
 		UrbanCenter = 1 << 16,
+		Annexed = 1 << 17,
+		IsUnderSiege = 1 << 18,
 	}
 }
