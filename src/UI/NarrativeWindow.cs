@@ -293,6 +293,19 @@ namespace Cyrotor.Mercury.UI
 			}
 		}
 
+		private void RefreshDescription()
+		{
+			// An empty description leaves the label empty; the description takes the same
+			// parameters as the title.
+			string text = string.Empty;
+			if (!string.IsNullOrEmpty(narrativeEventDefinition.Description))
+			{
+				text = TextUtils.Localize(narrativeEventDefinition.Description, narrativeEventDetailsAsyncOperation.NarrativeEventDetailsRequest.LocalizedStringParameters);
+			}
+
+			description.Text = text;
+		}
+
 		private void RefreshChoiceItems()
 		{
 			// The lookup array is grown before the loop, which indexes it by the choice index.
@@ -466,7 +479,7 @@ namespace Cyrotor.Mercury.UI
 			}
 
 			unlockedCivicsItemsTable.ReserveChildren(filteredEffectsUnlockCivics.Count, unlockedCivicsItemPrefab, "Item");
-			unlockedCivicsItemsTable.RefreshChildren(filteredEffectsUnlockCivics, BindUnlockedCivicsItem);
+			unlockedCivicsItemsTable.RefreshChildren<UnlockedCivicsItem, SimulationEventEffect_UnlockCivics>(filteredEffectsUnlockCivics, BindUnlockedCivicsItem);
 		}
 
 		private void BindUnlockedCivicsItem(UnlockedCivicsItem unlockedCivicsItem, SimulationEventEffect_UnlockCivics effectUnlockCivics, int index)

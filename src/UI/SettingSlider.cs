@@ -46,13 +46,16 @@ namespace Cyrotor.Mercury.UI
 		}
 
 
-		public override void SetInteractive(bool value, UIFailureFlags failureFlags)
+		public override void SetInteractive(bool value, UIFailureFlags failureFlags = UIFailureFlags.None)
 		{
 			base.SetInteractive(value, failureFlags);
 
 			this.valueTextField.UITransform.InteractiveSelf = value;
 		}
-		public void SetValue(float value, bool silent = false, bool updateTooltip = true, bool forceUpdate = false)
+		/// <summary>
+		/// The slider moves to its value at once, so instant changes nothing here.
+		/// </summary>
+		public void SetValue(float value, bool silent = false, bool updateTooltip = true, bool forceUpdate = false, bool instant = true)
 		{
 			// Unchanged values skip the visual refresh, but the callback and tooltip below still
 			// run; forceUpdate bypasses the comparison.

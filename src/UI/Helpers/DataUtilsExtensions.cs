@@ -41,6 +41,35 @@ namespace Cyrotor.Mercury.UI.Helpers
 		{
 			return Utils.DataUtils.GetUIMapper<T>(name);
 		}
+
+		/// <summary>
+		/// The status category of that name from its database, or null.
+		/// </summary>
+		public static Cyrotor.Mercury.Data.Simulation.StatusCategory GetStatusCategory(this StaticString statusCategoryName)
+		{
+			if (StaticString.IsNullOrEmpty(statusCategoryName))
+			{
+				return null;
+			}
+			Cyrotor.Framework.IDatabase<Cyrotor.Mercury.Data.Simulation.StatusCategory> database = Cyrotor.Framework.Databases.GetDatabase<Cyrotor.Mercury.Data.Simulation.StatusCategory>();
+			return (database != null) ? database.GetValue(statusCategoryName) : null;
+		}
+
+		/// <summary>
+		/// The image of that size of the UI mapper of that name, or no texture.
+		/// </summary>
+		public static UITexture GetImage(this StaticString name, StaticString imageSize)
+		{
+			return Utils.DataUtils.GetImage(name, imageSize);
+		}
+
+		/// <summary>
+		/// The data definition of that name and type, or null.
+		/// </summary>
+		public static T GetDefinition<T>(this StaticString name) where T : class, Cyrotor.Framework.IDatatableElement
+		{
+			return Utils.GameUtils.GetDefinition<T>(name);
+		}
 	}
 }
 

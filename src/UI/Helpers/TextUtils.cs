@@ -310,19 +310,19 @@ namespace Cyrotor.Mercury.UI.Helpers
 		}
 
 		/// <summary>
-		/// Localizes a key with ready parameters.
-		/// </summary>
-		public string Localize(string key, LocalizedStringParameter[] parameters, bool textMappingError = true)
-		{
-			return this.LocalizeWithParameters(key, parameters ?? Array.Empty<LocalizedStringParameter>(), null, textMappingError);
-		}
-
-		/// <summary>
 		/// Localizes a key with one ready parameter.
 		/// </summary>
 		public string Localize(string key, ref LocalizedStringParameter parameter)
 		{
 			return this.LocalizeWithParameters(key, new LocalizedStringParameter[] { parameter }, null, true);
+		}
+
+		/// <summary>
+		/// Localizes a key with ready parameters.
+		/// </summary>
+		public string Localize(string key, LocalizedStringParameter[] parameters, bool textMappingError = true)
+		{
+			return this.LocalizeWithParameters(key, parameters ?? Array.Empty<LocalizedStringParameter>(), null, textMappingError);
 		}
 
 		/// <summary>
@@ -471,18 +471,20 @@ namespace Cyrotor.Mercury.UI.Helpers
 		}
 
 		/// <summary>
-		/// Formats every localization parameter of the array as a variable.
+		/// Formats every localization parameter of the array as a variable, and gives the array
+		/// back.
 		/// </summary>
-		public static void SetParametersAsVariableFormat(ref LocalizedStringParameter[] parameters)
+		public static LocalizedStringParameter[] SetParametersAsVariableFormat(ref LocalizedStringParameter[] parameters)
 		{
 			if (parameters == null)
 			{
-				return;
+				return null;
 			}
 			for (int i = 0; i < parameters.Length; i++)
 			{
 				TextUtils.SetParameterAsVariableFormat(ref parameters[i]);
 			}
+			return parameters;
 		}
 
 		/// <summary>

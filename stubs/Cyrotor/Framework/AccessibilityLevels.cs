@@ -25,6 +25,19 @@ namespace Cyrotor.Framework
 		public const Accessibility Explorer = Accessibility.EnabledForPlayer;
 	}
 
+	public static class AccessibilityLevel
+	{
+		public const Accessibility MonoExperience = Accessibility.Public;
+	}
+
+	public static class ApplicationVersion
+	{
+		public static class AccessibilityStatus
+		{
+			public const Accessibility Reduced = Accessibility.Public;
+		}
+	}
+
 	public static class AccessibilityRequirements
 	{
 		public const Accessibility Controller = Accessibility.Console;

@@ -16,6 +16,11 @@ namespace Cyrotor.Mercury.Data
 			this.IsMandatory = isMandatory;
 		}
 
+		public Cyrotor.StaticString ToActionName()
+		{
+			return new Cyrotor.StaticString(this.ActionId);
+		}
+
 		public static InputAction MandatoryOrEndTurn = new InputAction(string.Empty, "MandatoryOrEndTurn", false);
 		public static InputAction SimulateLeftClick = new InputAction(string.Empty, "SimulateLeftClick", false);
 		public static InputAction SimulateRightClickUI = new InputAction(string.Empty, "SimulateRightClickUI", false);
@@ -95,11 +100,6 @@ namespace Cyrotor.Mercury.Data
 		public static bool operator !=(InputAction left, InputAction right)
 		{
 			return !(left == right);
-		}
-
-		public Cyrotor.StaticString ToActionName()
-		{
-			return new Cyrotor.StaticString(this.ActionId);
 		}
 
 		public override bool Equals(object obj)

@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 		{
 			public Cyrotor.Mercury.Interop.MergeSettlementInfo[] AbsorbAdjacentCityInfo;
 
-			public Cyrotor.StaticString[] AllBuiltImprovements;
+			public System.Collections.Generic.List<Cyrotor.StaticString> AllBuiltImprovements;
 
 			public Cyrotor.Mercury.Interop.MergeSettlementInfo[] AttachAdjacentTerritoryInfo;
 
@@ -132,7 +132,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public int MoneyWorkplaceNumberOfSlots;
 
-			public object MostAdvancedBuiltImprovements;
+			public Cyrotor.Mercury.Data.Simulation.SettlementImprovementDefinition[] MostAdvancedBuiltImprovements;
 
 			public float NumberOfTerritoriesConvertedToOwnerStateReligion;
 
