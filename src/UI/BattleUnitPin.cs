@@ -16,6 +16,7 @@ using static Cyrotor.Mercury.UI.Helpers.PresentationUtils;
 using Cyrotor.Mercury.UI.Tooltips;
 using UITooltips = Cyrotor.Mercury.UI.Helpers.TooltipUtils;
 using UIEmpire = Cyrotor.Mercury.Interop.EmpireInfo;
+using MilitaryForceDefinition = Cyrotor.Mercury.UI.Helpers.GameUtils.MilitaryForceHelper;
 
 namespace Cyrotor.Mercury.UI
 {

@@ -275,6 +275,24 @@ namespace Cyrotor.Mercury.UI.Helpers
 		public partial class MilitaryForceHelper
 		{
 			/// <summary>
+			/// The time given to the current state of a battle: confirmation, deployment or a
+			/// contender's round; 0 for the other states, which have no timer.
+			/// </summary>
+			public int GetBattleMaximumTimerDuration(BattleReport battleReport)
+			{
+				switch (battleReport.SimulationBattleState)
+				{
+					case BattleState.Confirmation:
+						return battleReport.ConfirmationTime;
+					case BattleState.BattleDeployment:
+						return battleReport.DeploymentTime;
+					case BattleState.BattleContenderRound:
+						return battleReport.ContenderRoundTime;
+				}
+				return 0;
+			}
+
+			/// <summary>
 			/// The leader empire of the attacker or defender group of a battle aftermath; -1, with an
 			/// error logged, for any other role.
 			/// </summary>
