@@ -56,14 +56,6 @@ namespace Cyrotor.Mercury.UI.Helpers
 		}
 
 		/// <summary>
-		/// The image of that size of the UI mapper of that name, or no texture.
-		/// </summary>
-		public static UITexture GetImage(this StaticString name, StaticString imageSize)
-		{
-			return Utils.DataUtils.GetImage(name, imageSize);
-		}
-
-		/// <summary>
 		/// The data definition of that name and type, or null.
 		/// </summary>
 		public static T GetDefinition<T>(this StaticString name) where T : class, Cyrotor.Framework.IDatatableElement
