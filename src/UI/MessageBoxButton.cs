@@ -68,9 +68,10 @@ namespace Cyrotor.Mercury.UI
 
             /// <summary>
             /// The choice's integer value indexes ChoiceUIMapperNames, so that array must have an
-            /// entry for every Choice value in enum order.
+            /// entry for every Choice value in enum order. A button stays until it is clicked, so
+            /// showSticky changes nothing here.
             /// </summary>
-            public Data(MessageBox.Choice choice, Func<bool> onClick = null, bool isDismiss = false)
+            public Data(MessageBox.Choice choice, Func<bool> onClick = null, bool isDismiss = false, bool showSticky = false)
             {
                 var uiMapperChoice = Utils.DataUtils.GetUIMapper(MessageBox.ChoiceUIMapperNames[(int)choice]);
                 if (uiMapperChoice != null)

@@ -302,9 +302,10 @@ namespace Cyrotor.Mercury.UI.Helpers
 		}
 
 		/// <summary>
-		/// Localizes a key. With textMappingError, an empty key gives an error text.
+		/// Localizes a key. With textMappingError, an empty key gives an error text. No text is
+		/// built at run time here, so translateDynamicString changes nothing.
 		/// </summary>
-		public string Localize(string key, bool textMappingError = true)
+		public string Localize(string key, bool textMappingError = true, bool translateDynamicString = true)
 		{
 			return this.LocalizeWithParameters(key, Array.Empty<LocalizedStringParameter>(), null, textMappingError);
 		}
