@@ -214,14 +214,14 @@ public class BombardmentAftermathPinsSubset : PinsSubset_Old<BombardmentAftermat
 
     private void ForceRefresh()
     {
-        SetPresentationInfo(Snapshots.BombardmentAftermathSnapshot.PresentationData.BombardmentAftermathStack, forceRefresh: true);
+        SetPresentationInfo(Snapshots.BombardmentAftermathSnapshot.PresentationData.BombardmentAftermathStack, force: true);
     }
 
     private void BombardmentAftermathPin_LeftClick(BombardmentAftermathPin bombardmentAftermathPin)
     {
         // The cursor goes back to default before selecting, because a cursor change clears the
         // selection.
-        Presentation.Presentation.PresentationCursorController.ChangeToDefaultCursor(noFx: true);
+        Presentation.Presentation.PresentationCursorController.ChangeToDefaultCursor(resetUnitDefinition: true);
         SelectedBombardmentAftermathStackPoolAllocationIndex = bombardmentAftermathPin.PresentationInfo.PoolAllocationIndex;
         Presentation.Presentation.PresentationTutorialController.OnUIComponentInteraction(ref bombardmentAftermathPin.Stamp);
     }

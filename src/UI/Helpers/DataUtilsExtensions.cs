@@ -19,6 +19,14 @@ namespace Cyrotor.Mercury.UI.Helpers
 		}
 
 		/// <summary>
+		/// The image of that size of the UI mapper of that name, or the empty texture.
+		/// </summary>
+		public static UITexture GetImage(this StaticString name, StaticString imageSize)
+		{
+			return Utils.DataUtils.GetImage(name, imageSize);
+		}
+
+		/// <summary>
 		/// The UI mapper of that name, or null.
 		/// </summary>
 		public static UIMapper GetUIMapper(this StaticString name)
@@ -164,11 +172,12 @@ namespace Cyrotor.Mercury.UI.Helpers
 		}
 
 		/// <summary>
-		/// The value written out with at most that many decimals.
+		/// The value written out with at most that many decimals; with showsPlus, a positive value
+		/// gets a plus sign.
 		/// </summary>
-		public static string Format(this FixedPoint value, int maximumDecimalPoints)
+		public static string Format(this FixedPoint value, int maximumDecimalPoints, bool showsPlus = false)
 		{
-			return Utils.FormatUtils.FormatAmount(value, false, Rounding.Default, false, maximumDecimalPoints);
+			return Utils.FormatUtils.FormatAmount(value, false, Rounding.Default, showsPlus, maximumDecimalPoints);
 		}
 
 		/// <summary>

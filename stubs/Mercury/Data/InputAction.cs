@@ -16,6 +16,11 @@ namespace Cyrotor.Mercury.Data
 			this.IsMandatory = isMandatory;
 		}
 
+		public Cyrotor.StaticString ToActionName()
+		{
+			return new Cyrotor.StaticString(this.ActionId);
+		}
+
 		public static InputAction MandatoryOrEndTurn = new InputAction(string.Empty, "MandatoryOrEndTurn", false);
 		public static InputAction SimulateLeftClick = new InputAction(string.Empty, "SimulateLeftClick", false);
 		public static InputAction SimulateRightClickUI = new InputAction(string.Empty, "SimulateRightClickUI", false);
