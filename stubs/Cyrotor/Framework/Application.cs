@@ -14,6 +14,8 @@ namespace Cyrotor.Framework
 		public static class AccessibilityVersion
 		{
 			public const Accessibility External = Accessibility.Experimental;
+
+			public const Accessibility Update3 = Accessibility.Public;
 		}
 
 		private readonly List<Manager> managers = new List<Manager>();
