@@ -234,7 +234,7 @@ public class BattleArmyScreen_InBattlePanel : UIPanel, IUnitItemSelector, IBattl
 		currentBattleReportUnitInfos.Clear();
 		// While fighting, only the main participant's units with a valid unit GUID are listed;
 		// once finished, every participant's deployed battle units are listed.
-		if (presentationBattle.CurrentBattleState < BattleState.Finished)
+		if (presentationBattle.CurrentBattleState < PresentationBattleStatus.Finished)
 		{
 			FillInfosFromMainParticipant(ref presentationBattleContender);
 		}
