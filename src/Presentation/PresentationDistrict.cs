@@ -10,8 +10,10 @@ using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.Data.Presentation;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Hexagon;
+using Cyrotor.Mercury.Terrain;
 using Cyrotor.Framework.Asset;
 using HgFxEventNameEnum = Cyrotor.Mercury.Fx.HgFx.HgFxAnchorComponent.EventNameEnum;
+using DistrictStates = Cyrotor.Mercury.Data.Presentation.PresentationEntityLevelBuildEnums.DistrictState;
 
 namespace Cyrotor.Mercury.Presentation
 {

@@ -8,11 +8,13 @@ using Cyrotor.Mercury.Data.Tutorial;
 using Cyrotor.Mercury.Data.World;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Simulation;
+using Cyrotor.Mercury.Terrain;
 using Cyrotor.Mercury.UI;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI;
 using System;
 using System.Collections.Generic;
+using BattleArmyFlags = Cyrotor.Mercury.Simulation.ArmyFlags;
 
 namespace Cyrotor.Mercury.Presentation
 {
@@ -2568,6 +2570,14 @@ namespace Cyrotor.Mercury.Presentation
 				}
 			}
 			return false;
+		}
+
+		/// <summary>
+		/// Tags a constructible item that has no construction failure.
+		/// </summary>
+		public static void SetConstructibleItemTags(ConstructibleDefinition constructibleDefinition, ref UIStamp stamp, bool interactive)
+		{
+			SetConstructibleItemTags(constructibleDefinition, ref stamp, interactive, ConstructionFailureFlags.None);
 		}
 
 		/// <summary>

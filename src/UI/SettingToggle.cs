@@ -18,7 +18,7 @@ namespace Cyrotor.Mercury.UI
 		[SerializeField]
 		private UIToggle	toggleOn;
 		[SerializeField]
-		private StyleAdditionalTagListeners	styleTagsListeners = null;
+		private StyleAdditionalTagListeners	styleTagsListeners;
 		
 		private System.Action<bool> valueChangeCallback;
 		
@@ -35,10 +35,11 @@ namespace Cyrotor.Mercury.UI
 
 		/// <summary>
 		/// The tooltip is refreshed even when silent, so the description matches the new state.
+		/// The toggle plays no sound of its own, so playSound changes nothing here.
 		/// </summary>
-		public void SetState(bool value, bool silent = false)
+		public void SetState(bool state, bool silent = false, bool playSound = false)
 		{
-			this.State = value;
+			this.State = state;
 
 			if (!silent)
 			{

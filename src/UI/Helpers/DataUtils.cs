@@ -259,13 +259,14 @@ namespace Cyrotor.Mercury.UI.Helpers
 			}
 
 			/// <summary>
-			/// The UI mapper of the enum value, or null.
+			/// The enum UI mapper of the enum value, or null; a mapper of another kind found under
+			/// that name counts as none (the typed form finds those).
 			/// </summary>
-			public UIMapper GetEnumUIMapper(Enum value)
+			public Cyrotor.Mercury.Data.Tutorial.EnumUIMapper GetEnumUIMapper(Enum value)
 			{
 				UIMapper uiMapper;
 				this.TryGetEnumUIMapper(value, out uiMapper);
-				return uiMapper;
+				return uiMapper as Cyrotor.Mercury.Data.Tutorial.EnumUIMapper;
 			}
 
 			/// <summary>
@@ -273,7 +274,9 @@ namespace Cyrotor.Mercury.UI.Helpers
 			/// </summary>
 			public T GetEnumUIMapper<T>(Enum value) where T : UIMapper
 			{
-				return this.GetEnumUIMapper(value) as T;
+				UIMapper uiMapper;
+				this.TryGetEnumUIMapper(value, out uiMapper);
+				return uiMapper as T;
 			}
 
 			/// <summary>
@@ -470,11 +473,11 @@ namespace Cyrotor.Mercury.UI.Helpers
 			/// <summary>
 			/// The mapper of the fortified terrain type.
 			/// </summary>
-			public UIMapper TerrainType_Fortified
+			public Cyrotor.Mercury.Data.Simulation.TerrainTypeUIMapper TerrainType_Fortified
 			{
 				get
 				{
-					return this.dataUtils.GetUIMapper(new StaticString("TerrainType_Fortified"));
+					return this.dataUtils.GetUIMapper<Cyrotor.Mercury.Data.Simulation.TerrainTypeUIMapper>(new StaticString("TerrainType_Fortified"));
 				}
 			}
 

@@ -275,6 +275,51 @@ namespace Cyrotor.Mercury.UI.Helpers
 		public partial class MilitaryForceHelper
 		{
 			/// <summary>
+			/// The time given to the current state of a battle: confirmation, deployment or a
+			/// contender's round; 0 for the other states, which have no timer.
+			/// </summary>
+			public int GetBattleMaximumTimerDuration(BattleReport battleReport)
+			{
+				switch (battleReport.SimulationBattleState)
+				{
+					case BattleState.Confirmation:
+						return battleReport.ConfirmationTime;
+					case BattleState.BattleDeployment:
+						return battleReport.DeploymentTime;
+					case BattleState.BattleContenderRound:
+						return battleReport.ContenderRoundTime;
+				}
+				return 0;
+			}
+
+			/// <summary>
+			/// The leader empire of the attacker or defender group of a battle aftermath; -1, with an
+			/// error logged, for any other role.
+			/// </summary>
+			public int GetRoleLeaderEmpireIndex(ref BattleAftermathInfo aftermathInfo, BattleGroupRoleType roleType)
+			{
+				switch (roleType)
+				{
+					case BattleGroupRoleType.Attacker:
+						return aftermathInfo.Attacker.LeaderEmpireIndex;
+					case BattleGroupRoleType.Defender:
+						return aftermathInfo.Defender.LeaderEmpireIndex;
+				}
+				Diagnostics.LogError($"Invalid Role {roleType}");
+				return -1;
+			}
+
+			/// <summary>
+			/// The icon of the leader empire of a battle aftermath side; any role other than Attacker
+			/// falls through to the defender.
+			/// </summary>
+			public UITexture GetRoleMainIcon(ref BattleAftermathInfo aftermathInfo, BattleGroupRoleType roleType)
+			{
+				int empireIndex = (roleType == BattleGroupRoleType.Attacker) ? aftermathInfo.Attacker.LeaderEmpireIndex : aftermathInfo.Defender.LeaderEmpireIndex;
+				return this.gameUtils.GetEmpireIcon(empireIndex);
+			}
+
+			/// <summary>
 			/// What an army is doing: a battle, a lock or the sea first, then its action, its
 			/// automation and its rest, moving when it has somewhere to go.
 			/// </summary>
@@ -383,7 +428,7 @@ namespace Cyrotor.Mercury.UI.Helpers
 			/// </summary>
 			public StripesPower ComputeStripesPower(FixedPoint combatStrength)
 			{
-				int[] stripeLimits = this.gameUtils.GetCurrentEmpireInfo().CurrentArmyStripLimits;
+				int[] stripeLimits = Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.CurrentArmyStripLimits;
 				int stripeIndex = 0;
 				if (stripeLimits != null)
 				{
@@ -555,16 +600,13 @@ namespace Cyrotor.Mercury.UI.Helpers
 			public void FillBombardmentsAftermathInfosForSpecificEmpire(int bombardmentAftermathStackIndex, int empireIndex, ref ListOfStruct<BombardmentAftermathInfo> bombardmentAftermathInfos)
 			{
 				bombardmentAftermathInfos.Clear();
-				BombardmentAftermathInfo[] stackInfos = Snapshots.BombardmentAftermathSnapshot.PresentationData.BombardmentAftermathStack[bombardmentAftermathStackIndex].BombardmentAftermathInfos;
-				if (stackInfos == null)
+				ref BombardmentAftermathStack stack = ref Snapshots.BombardmentAftermathSnapshot.PresentationData.BombardmentAftermathStack.Data[bombardmentAftermathStackIndex];
+				for (int i = 0; i < stack.AftermathAllocationIndexCount; i++)
 				{
-					return;
-				}
-				for (int i = 0; i < stackInfos.Length; i++)
-				{
-					if (stackInfos[i].IsEmpireConcerned(empireIndex))
+					ref BombardmentAftermathInfo aftermathInfo = ref Snapshots.BombardmentAftermathSnapshot.PresentationData.BombardmentAftermathInfo.Data[stack.AftermathAllocationIndexes[i]];
+					if (aftermathInfo.IsEmpireConcerned(empireIndex))
 					{
-						bombardmentAftermathInfos.Add(stackInfos[i]);
+						bombardmentAftermathInfos.Add(aftermathInfo);
 					}
 				}
 			}

@@ -947,6 +947,15 @@ namespace Cyrotor.Mercury.UI.Helpers
 			}
 
 			/// <summary>
+			/// The description of a demand whose gain no longer exists, paid instead with that
+			/// amount of morale.
+			/// </summary>
+			public string LocalizeObsoleteDemandGainDescription(FixedPoint obsoleteDemandGain, bool seenByPayingEmpire, int payingEmpireIndex)
+			{
+				return this.LocalizeObsoleteDemandGainDescription(this.gameUtils.dependencies.FormatUtils.FormatAmount(obsoleteDemandGain), seenByPayingEmpire, payingEmpireIndex);
+			}
+
+			/// <summary>
 			/// A short description of a grievance: the title of its type, with the offending
 			/// empire as parameter.
 			/// </summary>
@@ -986,6 +995,15 @@ namespace Cyrotor.Mercury.UI.Helpers
 			}
 
 			/// <summary>
+			/// The state that a mood change led the other empire to, from the primary information of
+			/// the transaction that records it.
+			/// </summary>
+			public AIBehaviourState GetMoodDestinationState(int primaryTransactionInfo)
+			{
+				return (AIBehaviourState)primaryTransactionInfo;
+			}
+
+			/// <summary>
 			/// The picto of the state that a treaty in progress leads to, and the instruction that
 			/// tells the player to wait for it; false when no treaty is in progress.
 			/// </summary>
@@ -993,7 +1011,7 @@ namespace Cyrotor.Mercury.UI.Helpers
 			{
 				texture = UITexture.None;
 				instruction = null;
-				if (relationDetails.TreatyInfo.TreatyType <= 0 || relationDetails.TreatyInfo.PropositionInfo == null)
+				if (relationDetails.TreatyInfo.TreatyType <= 0)
 				{
 					return false;
 				}

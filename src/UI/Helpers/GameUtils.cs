@@ -92,7 +92,8 @@ namespace Cyrotor.Mercury.UI.Helpers
 		/// </summary>
 		public ref EmpireInfo GetCurrentEmpireInfo()
 		{
-			return ref Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo;
+			GameSnapshot.Data presentationData = Snapshots.GameSnapshot.PresentationData;
+			return ref presentationData.EmpireInfo[presentationData.LocalEmpireInfo.EmpireIndex];
 		}
 
 		/// <summary>
@@ -278,6 +279,21 @@ namespace Cyrotor.Mercury.UI.Helpers
 		{
 			definition = this.GetConstructibleDefinition(name) as T;
 			return definition != null;
+		}
+
+		/// <summary>
+		/// Finds a constructible definition by name; the definition is left as it was when none
+		/// is found.
+		/// </summary>
+		public bool TryGetConstructibleDefinition(StaticString name, ref ConstructibleDefinition definition)
+		{
+			ConstructibleDefinition found = this.GetConstructibleDefinition(name);
+			if (found == null)
+			{
+				return false;
+			}
+			definition = found;
+			return true;
 		}
 
 		/// <summary>

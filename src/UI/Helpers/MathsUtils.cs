@@ -1,43 +1,33 @@
-using System;
-
 namespace Cyrotor.Mercury.UI.Helpers
 {
 	/// <summary>
-	/// Computations on the stocks that the UI shows filling up (or emptying) turn after turn.
+	/// Arithmetic shared by the panels that show a stock filling up turn after turn.
 	/// </summary>
 	public static class MathsUtils
 	{
 		/// <summary>
-		/// For a stock that changes by <paramref name="net"/> each turn and gives one unit each
-		/// time it goes through <paramref name="max"/> (or takes one each time it goes below zero
-		/// when the net is negative): the number of turns until the next unit, and the number of
-		/// units gained then (negative when units are lost). For example, a stock of 0.5 with a
-		/// net of 0.2 and a max of 1 gives 3 turns and 1 unit. With a net of zero, or a max that
-		/// is not positive, no unit comes: 0 units and -1 turns.
+		/// A stock changes by a net amount each turn; each time it crosses a whole threshold
+		/// (max), one element is gained (or lost when the net is negative).
+		/// Gives the number of elements gained at the next crossing (negative for a loss) and the
+		/// turns before it. A zero net or max gives 0 elements and -1 turns.
 		/// </summary>
-		public static void ComputeNetDetails(FixedPoint net, FixedPoint stock, FixedPoint max, out int numberOfUnits, out int numberOfTurns)
+		public static void ComputeNetDetails(FixedPoint net, FixedPoint stock, FixedPoint max, out int numberOfElements, out int numberOfTurns)
 		{
-			numberOfUnits = 0;
+			numberOfElements = 0;
 			numberOfTurns = -1;
 			if (net == FixedPoint.Zero || max <= FixedPoint.Zero)
 			{
 				return;
 			}
-			if (net > FixedPoint.Zero)
+			FixedPoint absoluteNet = FixedPoint.Abs(net);
+			FixedPoint remaining = (net > FixedPoint.Zero) ? (max - stock) : stock;
+			if (remaining < FixedPoint.Zero)
 			{
-				FixedPoint remaining = FixedPoint.Max(max - stock, FixedPoint.Zero);
-				numberOfTurns = Math.Max(1, FixedPoint.CeilToInt(remaining / net));
-				FixedPoint reached = stock + net * numberOfTurns;
-				numberOfUnits = Math.Max(1, FixedPoint.FloorToInt(reached / max));
+				remaining = FixedPoint.Zero;
 			}
-			else
-			{
-				FixedPoint loss = -net;
-				FixedPoint remaining = FixedPoint.Max(stock, FixedPoint.Zero);
-				numberOfTurns = Math.Max(1, FixedPoint.CeilToInt(remaining / loss));
-				FixedPoint below = loss * numberOfTurns - remaining;
-				numberOfUnits = -Math.Max(1, FixedPoint.FloorToInt(below / max) + 1);
-			}
+			numberOfTurns = System.Math.Max(1, FixedPoint.CeilToInt(remaining / absoluteNet));
+			int elements = System.Math.Max(1, FixedPoint.FloorToInt(absoluteNet / max));
+			numberOfElements = (net > FixedPoint.Zero) ? elements : -elements;
 		}
 	}
 }

@@ -173,9 +173,10 @@ namespace Cyrotor.Mercury.UI.Helpers
 
 			/// <summary>
 			/// Adds the next parameter. A localized parameter is a key that is localized first; an
-			/// input parameter is shown as something the player types or presses.
+			/// input parameter is shown as something the player types or presses. A parameter is
+			/// always written whole, so alwaysFullString changes nothing here.
 			/// </summary>
-			public Context AddParam(object value, bool asLocalized = false, bool writeAsInput = false, bool shouldCapitalize = true, bool keyword = false)
+			public Context AddParam(object value, bool asLocalized = false, bool writeAsInput = false, bool shouldCapitalize = true, bool alwaysFullString = false, bool keyword = false)
 			{
 				string text = (value != null) ? Convert.ToString(value, CultureInfo.InvariantCulture) : string.Empty;
 				if (asLocalized)
@@ -301,11 +302,20 @@ namespace Cyrotor.Mercury.UI.Helpers
 		}
 
 		/// <summary>
-		/// Localizes a key. With textMappingError, an empty key gives an error text.
+		/// Localizes a key. With textMappingError, an empty key gives an error text. No text is
+		/// built at run time here, so translateDynamicString changes nothing.
 		/// </summary>
-		public string Localize(string key, bool textMappingError = true)
+		public string Localize(string key, bool textMappingError = true, bool translateDynamicString = true)
 		{
 			return this.LocalizeWithParameters(key, Array.Empty<LocalizedStringParameter>(), null, textMappingError);
+		}
+
+		/// <summary>
+		/// Localizes a key with one ready parameter.
+		/// </summary>
+		public string Localize(string key, ref LocalizedStringParameter parameter)
+		{
+			return this.LocalizeWithParameters(key, new LocalizedStringParameter[] { parameter }, null, true);
 		}
 
 		/// <summary>

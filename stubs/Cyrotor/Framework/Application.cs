@@ -11,6 +11,13 @@ namespace Cyrotor.Framework
 	{
 		private static readonly string DefaultName = "Application";
 
+		public static class AccessibilityVersion
+		{
+			public const Accessibility External = Accessibility.Experimental;
+
+			public const Accessibility Update3 = Accessibility.Public;
+		}
+
 		private readonly List<Manager> managers = new List<Manager>();
 
 		static Application()

@@ -91,5 +91,25 @@ namespace Cyrotor.Mercury.Data
 		public static InputAction CameraRotateRightAndLeftAxisNegative = new InputAction(string.Empty, "CameraRotateRightAndLeftAxisNegative", false);
 
 		public static Cyrotor.Mercury.Data.InputAction None;
+
+		public static bool operator ==(InputAction left, InputAction right)
+		{
+			return left.ActionMapName == right.ActionMapName && left.ActionId == right.ActionId;
+		}
+
+		public static bool operator !=(InputAction left, InputAction right)
+		{
+			return !(left == right);
+		}
+
+		public override bool Equals(object obj)
+		{
+			return obj is InputAction other && this == other;
+		}
+
+		public override int GetHashCode()
+		{
+			return (this.ActionMapName + ";" + this.ActionId).GetHashCode();
+		}
 	}
 }

@@ -12,10 +12,10 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Data.Simulation.ConstructibleDefinition Definition;
 
-		public Cyrotor.Mercury.Interop.ArtificialWonderAvailabilityFailureFlags FailureFlags;
+		public Cyrotor.Mercury.Simulation.ArtificialWonderFailureFlags FailureFlags;
 
-		public object Status;
+		public Cyrotor.Mercury.Interop.ArtificialWonderStatuses Status;
 
-		public Cyrotor.Mercury.WorldPosition TileIndex;
+		public int TileIndex;
 	}
 }

@@ -6,9 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class DistrictPlacementEvaluation : BasePlacementEvaluation
 	{
-		public object ConditionalFlagsTileIndexes;
-
-		public int CurrentPositionIndex;
+		public Cyrotor.Mercury.Interop.DistrictPlacementConditionFlags[] ConditionalFlagsTileIndexes;
 
 		public int ExclusionRadius;
 

@@ -4,10 +4,9 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	[Flags]
-	public enum EmpireFlags
+	public static class EmpireFlags
 	{
-		IsAncestralHills = 1 << 8,
-		IsOptionResourcePopulationEnabled = 1 << 9,
+		public const Cyrotor.Mercury.Interop.EmpireMiscFlags IsAncestralHills = Cyrotor.Mercury.Interop.EmpireMiscFlags.IsAncestralHills;
+		public const Cyrotor.Mercury.Interop.EmpireMiscFlags IsOptionResourcePopulationEnabled = Cyrotor.Mercury.Interop.EmpireMiscFlags.IsOptionResourcePopulationEnabled;
 	}
 }

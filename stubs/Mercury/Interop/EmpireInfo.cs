@@ -87,7 +87,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityExoticAbilityFlag ExoticAbilityFlags;
 
-		public object ExoticDiplomaticAbilityFlags;
+		public Cyrotor.Mercury.Simulation.ExoticDiplomaticAbility ExoticDiplomaticAbilityFlags;
 
 		public int ExplorationBits;
 
@@ -95,12 +95,11 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.FixedPoint FameStock;
 
-		[Flags]
-		public enum Flags
+		public static class Flags
 		{
-			None = 0,
-			HasChosenFavoredTenet = 1 << 10,
-			IsLastTechProducedScience = 1 << 11,
+			public const Cyrotor.Mercury.Interop.EmpireMiscFlags None = Cyrotor.Mercury.Interop.EmpireMiscFlags.None;
+			public const Cyrotor.Mercury.Interop.EmpireMiscFlags HasChosenFavoredTenet = Cyrotor.Mercury.Interop.EmpireMiscFlags.HasChosenFavoredTenet;
+			public const Cyrotor.Mercury.Interop.EmpireMiscFlags IsLastTechProducedScience = Cyrotor.Mercury.Interop.EmpireMiscFlags.IsLastTechProducedScience;
 		}
 
 		public int GodCityCap;
@@ -133,14 +132,12 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.MinorFactionStatuses MinorFactionStatus;
 
-		[Flags]
-		public enum Misc
+		public static class Misc
 		{
-			None = 0,
-			PendingFoundReligionOver = 1 << 12,
+			public const Cyrotor.Mercury.Interop.EmpireMiscFlags PendingFoundReligionOver = Cyrotor.Mercury.Interop.EmpireMiscFlags.PendingFoundReligionOver;
 		}
 
-		public Cyrotor.Mercury.Interop.EmpireMiscFlagSet MiscFlags;
+		public Cyrotor.Mercury.Interop.EmpireMiscFlags MiscFlags;
 
 		public Cyrotor.FixedPoint MoneyNet;
 
@@ -152,7 +149,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int NextUnlockedFactionsCount;
 
-		public Cyrotor.FixedPoint NumberOfAvailableCivics;
+		public int NumberOfAvailableCivics;
 
 		public object PersonaStrengthDefinitions;
 
@@ -175,6 +172,10 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.Mercury.Interop.ResourceInfo[] ResourceInfo;
 
 		public Cyrotor.FixedPoint RevolutionPointNet;
+
+		public Cyrotor.FixedPoint RevolutionPointThreshold;
+
+		public int RevolutionRemainingTurns;
 
 		public Cyrotor.FixedPoint RevolutionPointStock;
 
@@ -204,7 +205,7 @@ namespace Cyrotor.Mercury.Interop
 			return default(bool);
 		}
 
-		public object UseAirportResourceAccess;
+		public Cyrotor.Mercury.Interop.ResourceAccessInfo[] UseAirportResourceAccess;
 
 		public int VisibilityBits;
 

@@ -14,9 +14,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public System.Collections.Generic.List<Cyrotor.Mercury.WorldPosition> BattleArea;
 
-		public object BattleCapturePoints;
+		public Cyrotor.Mercury.Interop.BattleCapturePoint[] BattleCapturePoints;
 
-		public string BattleGUID;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID BattleGUID;
 
 		public void Clear()
 		{

@@ -10,9 +10,9 @@ namespace Cyrotor.Mercury.Interop
 		{
 			public Cyrotor.Mercury.Interop.MergeSettlementInfo[] AbsorbAdjacentCityInfo;
 
-			public Cyrotor.StaticString[] AllBuiltImprovements;
+			public System.Collections.Generic.List<Cyrotor.StaticString> AllBuiltImprovements;
 
-			public object AttachAdjacentTerritoryInfo;
+			public Cyrotor.Mercury.Interop.MergeSettlementInfo[] AttachAdjacentTerritoryInfo;
 
 			public Cyrotor.Mercury.Interop.AvailableConstructionInfo[] AvailableConstructionInfos;
 
@@ -144,7 +144,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public int MoneyWorkplaceNumberOfSlots;
 
-			public object MostAdvancedBuiltImprovements;
+			public Cyrotor.Mercury.Data.Simulation.SettlementImprovementDefinition[] MostAdvancedBuiltImprovements;
 
 			public float NumberOfTerritoriesConvertedToOwnerStateReligion;
 

@@ -30,7 +30,7 @@ namespace Cyrotor.Mercury.Interop
 			public float LastTradeRoadAllocatorFrame;
 		}
 
-		public Cyrotor.Mercury.Interop.TradeRoadPathComputeOptions ComputeOptions { get; private set; }
+		public Cyrotor.Mercury.Interop.TradeRoadPathComputeOptions ComputeOptions;
 
 		public void StartComputeOption(Cyrotor.Mercury.Interop.TradeRoadPathComputeOptions option)
 		{

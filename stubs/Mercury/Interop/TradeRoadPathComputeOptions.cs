@@ -1,4 +1,4 @@
-// Stand-in for the game's interop options of the trade road paths computed for the UI.
+// Stand-in for the game's interop type TradeRoadPathComputeOptions.
 using System;
 
 namespace Cyrotor.Mercury.Interop

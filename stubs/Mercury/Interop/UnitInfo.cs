@@ -22,6 +22,8 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.EntityStatusSummary EntityStatusSummary;
 
+		public Cyrotor.FixedPoint HealCost;
+
 		public Cyrotor.FixedPoint HealthRatio;
 
 		public Cyrotor.FixedPoint HealthRegen;
@@ -52,7 +54,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.FixedPoint Upkeep;
 
-		public Cyrotor.FixedPoint VeterancyLevel;
+		public int VeterancyLevel;
 
 		public Cyrotor.StaticString VisualAffinityName;
 	}

@@ -6,8 +6,6 @@ namespace Cyrotor.Mercury.Sandbox
 {
 	public partial class SandboxStartSettings
 	{
-		public object AvatarSummaries;
-
 		public Cyrotor.StaticString EndGameCondition;
 
 		public Cyrotor.StaticString[] GameDifficultyNames;
@@ -19,8 +17,6 @@ namespace Cyrotor.Mercury.Sandbox
 		public System.Collections.Generic.KeyValuePair<string, string>[] Metadata;
 
 		public int NumberOfMajorEmpires;
-
-		public object PersonaContents;
 
 		public Cyrotor.Framework.Session.SessionMode SessionMode;
 
@@ -36,6 +32,6 @@ namespace Cyrotor.Mercury.Sandbox
 
 		public Cyrotor.Mercury.WorldGenerator.WorldGeneratorOutput WorldGeneratorOutput;
 
-		public System.Globalization.NumberStyles WorldSeed;
+		public int WorldSeed;
 	}
 }

@@ -9,11 +9,12 @@ namespace Cyrotor.Mercury.Simulation
 	{
 		None = 0,
 		Conqueror = 1 << 0,
-		AlwaysHasMaxCulturalProximityToMinorEmpire = 1 << 1,
-		BonusPublicOrderOnBuildingComplete = 1 << 2,
-		CanClaimWonders = 1 << 3,
-		CanTrespass = 1 << 4,
-		ProvideTradeToForeignEmpire = 1 << 5,
-		CulturalProximityBoeingWithYou = 1 << 6,
+		HasFlag = 1 << 1,
+		ProvideTradeToForeignEmpire = 1 << 2,
+		AlwaysHasMaxCulturalProximityToMinorEmpire = 1 << 3,
+		BonusPublicOrderOnBuildingComplete = 1 << 4,
+		CulturalProximityBoeingWithYou = 1 << 5,
+		CanTrespass = 1 << 6,
+		CanClaimWonders = 1 << 7,
 	}
 }

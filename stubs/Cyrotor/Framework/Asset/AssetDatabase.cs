@@ -80,6 +80,14 @@ namespace Cyrotor.Framework.Asset
 			return false;
 		}
 
+		public static bool TryGetAssetBundleFromPath(string path, out UnityEngine.AssetBundle assetBundle)
+		{
+			AssetBundle mounted;
+			bool found = AssetDatabase.TryGetAssetBundleFromPath(path, out mounted);
+			assetBundle = found ? mounted.UnityObject : null;
+			return found;
+		}
+
 		public static void LoadAllAssetsFromAssetBundleManifest<T>(AssetBundleManifest assetBundleManifest, ref List<T> assets)
 		{
 			if (assets == null)
@@ -94,7 +102,14 @@ namespace Cyrotor.Framework.Asset
 		}
 	}
 
-	public class AssetLoadRequest<T>
+	public interface ILoadAssetRequest
+	{
+		object Asset { get; }
+
+		bool IsDone { get; }
+	}
+
+	public class AssetLoadRequest<T> : ILoadAssetRequest
 	{
 		public AssetLoadRequest(T asset)
 		{
@@ -102,6 +117,14 @@ namespace Cyrotor.Framework.Asset
 		}
 
 		public T Asset { get; }
+
+		object ILoadAssetRequest.Asset
+		{
+			get
+			{
+				return this.Asset;
+			}
+		}
 
 		public bool IsDone
 		{

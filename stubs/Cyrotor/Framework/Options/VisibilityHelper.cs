@@ -1,16 +1,16 @@
-// Stand-in for the framework's reading of an option's visibility state.
+// Stand-in for the framework's reading of an option's visibility flags.
 namespace Cyrotor.Framework.Options
 {
 	public static class VisibilityHelper
 	{
-		public static bool IsShown(OptionVisibilityState state)
+		public static bool IsValid(OptionVisibilityState visibility)
 		{
-			return (state & OptionVisibilityState.Hidden) == 0;
+			return (visibility & (OptionVisibilityState.Hidden | OptionVisibilityState.Disabled)) == 0;
 		}
 
-		public static bool IsValid(OptionVisibilityState state)
+		public static bool IsShown(OptionVisibilityState visibility)
 		{
-			return (state & (OptionVisibilityState.Hidden | OptionVisibilityState.Disabled)) == 0;
+			return (visibility & OptionVisibilityState.Hidden) == 0;
 		}
 	}
 }

@@ -409,10 +409,20 @@ namespace Cyrotor.UI
 			}
 		}
 
+		public void GetComponentsInChildren<T>(System.Collections.Generic.List<T> results, bool includeInactive)
+		{
+			this.GetComponentsInChildren(includeInactive, results);
+		}
+
 		public Coroutine DoReserveChildren(int count, Transform prefab, string nameTemplate = "Item")
 		{
 			this.ReserveChildren(count, prefab, nameTemplate);
 			return null;
+		}
+
+		public static implicit operator UITransform(Transform transform)
+		{
+			return transform != null ? transform.GetComponent<UITransform>() : null;
 		}
 
 		public Transform InstantiateChild(Transform prefab, string name = null)

@@ -3,7 +3,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	public class FactionDefinition : Cyrotor.Mercury.Data.OdinDatatableElement
+	public class FactionDefinition : Cyrotor.Mercury.Data.DatatableElementWithByteKey
 	{
 		public Cyrotor.Framework.DatatableElementReference AvatarCostumeVisualAffinity;
 		public Cyrotor.Mercury.Data.Simulation.Prerequisites.DownloadableContentPrerequisite DLCPrerequisite;
@@ -31,7 +31,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 		public Cyrotor.Framework.DatatableElementReference[] SkinColorReferences;
 		public FactionPawnColor[] SkinColors;
 		public Cyrotor.Framework.DatatableElementReference[] TraitReferences;
-		public dynamic UnitVisualAffinities;
+		public Cyrotor.Mercury.Data.Simulation.UnitVisualAffinity[] UnitVisualAffinities = new Cyrotor.Mercury.Data.Simulation.UnitVisualAffinity[0];
 		public string name;
 		public static Cyrotor.StaticString NoBuildingVisualAffinity;
 

@@ -10,11 +10,11 @@ namespace Cyrotor.Mercury.Data.Simulation
 		public Cyrotor.StaticString Family;
 		public bool IsObsolete;
 		public int Level;
-		public dynamic MovementSpeedMultiplierPerType;
+		public float[] MovementSpeedMultiplierPerType;
 		public Cyrotor.Mercury.Data.World.PresentationUnitDefinition PresentationUnitDefinition;
 		public string SerializableFamily;
 		public UnitSpawnType SpawnType;
-		public dynamic TagAsAbilities;
+		public bool[] TagAsAbilities;
 		public Cyrotor.Framework.DatatableElementReference UnitClass;
 		public Cyrotor.StaticString UnitClassName;
 		public Cyrotor.Framework.DatatableElementReference UnitSpecialty;

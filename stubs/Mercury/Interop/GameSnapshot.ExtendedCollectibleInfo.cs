@@ -1,4 +1,4 @@
-// Stand-in for the game's interop type GameSnapshot.Data.ExtendedCollectibleInfo: the loots of one collectible.
+// Stand-in for the game's interop snapshot data: the loots of a collectible.
 namespace Cyrotor.Mercury.Interop
 {
 	public partial class GameSnapshot
@@ -7,15 +7,9 @@ namespace Cyrotor.Mercury.Interop
 		{
 			public struct ExtendedCollectibleInfo
 			{
-				public Cyrotor.Mercury.Interop.LootInfo[] Loots;
+				public int LootCount;
 
-				public int LootCount
-				{
-					get
-					{
-						return this.Loots != null ? this.Loots.Length : 0;
-					}
-				}
+				public Cyrotor.Mercury.Interop.LootInfo[] Loots;
 
 				public Cyrotor.Mercury.Interop.LootInfo this[int index]
 				{
