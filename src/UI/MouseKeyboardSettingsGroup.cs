@@ -1,5 +1,4 @@
 using static Cyrotor.Framework.Application;
-using Cyrotor.Framework;
 using Cyrotor.Framework.Input;
 using Cyrotor.Mercury.Data;
 using Cyrotor.Mercury.UI.Helpers;

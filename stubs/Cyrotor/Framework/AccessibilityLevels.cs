@@ -18,13 +18,6 @@ namespace Cyrotor.Framework
 		public const Accessibility Devopenbeta = Accessibility.Beta;
 	}
 
-	public static class VersionAccessibility
-	{
-		public const Accessibility Experimental = Accessibility.Experimental;
-
-		public const Accessibility Explorer = Accessibility.EnabledForPlayer;
-	}
-
 	public static class AccessibilityLevel
 	{
 		public const Accessibility MonoExperience = Accessibility.Public;

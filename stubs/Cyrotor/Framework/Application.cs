@@ -11,6 +11,13 @@ namespace Cyrotor.Framework
 	{
 		private static readonly string DefaultName = "Application";
 
+		public static class VersionAccessibility
+		{
+			public const Accessibility Experimental = Accessibility.Experimental;
+
+			public const Accessibility Explorer = Accessibility.EnabledForPlayer;
+		}
+
 		public static class AccessibilityVersion
 		{
 			public const Accessibility External = Accessibility.Experimental;
