@@ -10,6 +10,11 @@ namespace Cyrotor.Mercury.Avatar
 		Hairiness,
 		Haircut,
 		Costume,
-		Count
+		Count,
+
+		// Other names of the slots above, as the avatar editor's colour categories name them.
+		Eyes = Eye,
+		Hair = Haircut,
+		Extra = Costume
 	}
 }
