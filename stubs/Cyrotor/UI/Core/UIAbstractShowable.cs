@@ -121,6 +121,16 @@ namespace Cyrotor.UI
 			this.OnEndHide(instant);
 		}
 
+		protected void RequestShow(bool instant = false)
+		{
+			this.Show(instant);
+		}
+
+		protected void RequestHide(bool instant = false)
+		{
+			this.Hide(instant);
+		}
+
 		public void UpdateVisibility(bool to, bool instant = false)
 		{
 			if (to)
