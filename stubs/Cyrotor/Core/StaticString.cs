@@ -106,6 +106,11 @@ namespace Cyrotor
 			return string.CompareOrdinal(this.value, other?.value);
 		}
 
+		public int CompareTo(ref StaticString other)
+		{
+			return this.CompareTo(other);
+		}
+
 		public int CompareTo(object obj)
 		{
 			return this.CompareTo(obj as StaticString);

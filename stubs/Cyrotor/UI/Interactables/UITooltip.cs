@@ -70,10 +70,10 @@ namespace Cyrotor.UI.Interactables
 			this.ContentVersion++;
 		}
 
-		public void Bind(UITooltipClassDefinition tooltipClass, object target, object context = null)
+		public void Bind(UITooltipClassDefinition tooltipClass, object dataSource, object context = null)
 		{
 			this.TooltipClass = tooltipClass;
-			this.Bind(target, context);
+			this.Bind(dataSource, context);
 		}
 
 		public void Unbind(bool conditionally = true, bool fade = false, bool reload = false, bool destroy = false)
