@@ -6,6 +6,7 @@ using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI.Interactables;
+using ArmyActionAtPosition = Cyrotor.Mercury.Interop.PathArmyAction;
 
 namespace Cyrotor.Mercury.UI
 {

@@ -18,6 +18,8 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.Mercury.Interop.AwakeState AwakeState;
 
+			public Cyrotor.Mercury.Interop.ActionUnlockInfo ReinforcementActionUnlockInfo;
+
 			public bool CanCreateCampInPlace;
 
 			public Cyrotor.FixedPoint CombatStrength;

@@ -7,5 +7,11 @@ namespace Cyrotor.Mercury.Interop
 	public partial class CampPlacementEvaluation : PlacementEvaluation
 	{
 		public static int NumberOfBestCampPlacementToDisplay;
+
+		public Cyrotor.FixedPoint InstantMoneyCost;
+
+		public Cyrotor.FixedPoint InstantInfluenceCost;
+
+		public Cyrotor.FixedPoint InstantUnitCost;
 	}
 }

@@ -8,7 +8,11 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data : Snapshot.Data
 		{
-			public int[] FailureFlagsByTerritory;
+			public Cyrotor.Mercury.Interop.AffinityActionFailureFlags[] FailureFlagsByTerritory;
+
+			public int Cooldown;
+
+			public Cyrotor.FixedPoint MoneyCost;
 		}
 
 		public static CulturalAffinityCursorSnapshot Snapshot;

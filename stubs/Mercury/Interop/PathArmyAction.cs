@@ -26,5 +26,6 @@ namespace Cyrotor.Mercury.Interop
 		StealTerritory = 1 << 15,
 		TransferUnit = 1 << 16,
 		Unavailable = 1 << 17,
+		Bombard = 1 << 18,
 	}
 }
