@@ -202,7 +202,7 @@ namespace Cyrotor.Mercury.UI
 			{
 				// Empire-wide mode starts the snapshot filtered by the construction definition,
 				// merge mode by the target settlement; Listing starts it unfiltered.
-				Snapshots.AllSettlementsWindowSnapshot.Start(new StaticString?(this.CurrentEmpireWideCache.DefinitionName));
+				Snapshots.AllSettlementsWindowSnapshot.Start(new StaticString(this.CurrentEmpireWideCache.DefinitionName));
 				return;
 			}
 			if (mode != AllSettlementsWindow.Mode.MergeTerritories)

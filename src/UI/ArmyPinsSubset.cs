@@ -448,7 +448,7 @@ namespace Cyrotor.Mercury.UI
         {
             PresentationBattle battleAtTile = Presentation.PresentationBattleReportController.GetBattleAt(new WorldPosition(armyInfo.TileIndex));
 
-            if (battleAtTile == null || battleAtTile.CurrentBattleState < PresentationBattle.BattleState.Start)
+            if (battleAtTile == null || battleAtTile.CurrentBattleState < PresentationBattleStatus.Started)
                 return true;
 
             // While the local empire's army cursor points at a started battle the local empire
@@ -457,7 +457,7 @@ namespace Cyrotor.Mercury.UI
             {
                 PresentationBattle highlightedBattle = Presentation.PresentationBattleReportController.GetBattleAt(Presentation.PresentationCursorController.CurrentHighlightedPosition);
 
-                if (highlightedBattle != null && highlightedBattle.CurrentBattleState >= PresentationBattle.BattleState.Start && highlightedBattle.GetContenderIndex(Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex) >= 0)
+                if (highlightedBattle != null && highlightedBattle.CurrentBattleState >= PresentationBattleStatus.Started && highlightedBattle.GetContenderIndex(Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex) >= 0)
                     return highlightedBattle.BattleGuid == battleAtTile.BattleGuid;
             }
 

@@ -223,7 +223,7 @@ namespace Cyrotor.Mercury.UI
 				// Battle is not valid for selection if in deploy for example
 				!this.presentationBattle.IsBattleStateValidForSelection
 				// Battle heavily affect the capture point during these phases.
-				|| this.presentationBattle.CurrentBattleState <= BattleState.Outcome
+				|| (BattleState)this.presentationBattle.CurrentBattleState <= BattleState.Outcome
 			)
 			{
 				// Nothing to do

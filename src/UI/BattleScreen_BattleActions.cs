@@ -726,6 +726,17 @@ namespace Cyrotor.Mercury.UI
 
 		}
 
+		private void ContinueSiegeToggle_Switch(bool state)
+		{
+			bool isContender = (this.battleScreen.PresentationBattle.GetContenderIndex(this.empireIndex) >= 0);
+			if(isContender == false)
+			{
+				return;
+			}
+
+			SandboxManager.PostOrder(new OrderBattleContinueSiege(this.battleGUID, this.empireIndex, state), this.empireIndex);
+		}
+
 		private void LaunchSiegeBattleButton_LeftClick()
 		{
 			PresentationBattle battle = this.battleScreen.PresentationBattle;

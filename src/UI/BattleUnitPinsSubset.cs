@@ -7,6 +7,7 @@ using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI;
 using UnityEngine;
+using EBattleState = Cyrotor.Mercury.Interop.BattleState;
 
 namespace Cyrotor.Mercury.UI
 {
@@ -234,7 +235,7 @@ namespace Cyrotor.Mercury.UI
 			int localEmpireIndex = Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex;
 			// Up to and including the calculation state, only the local empire's units are shown,
 			// so enemy units stay hidden until the result.
-			if (presentationBattle.CurrentBattleState <= EBattleState.BattleCalculation && presentationInfo.EmpireIndex != localEmpireIndex)
+			if ((EBattleState)presentationBattle.CurrentBattleState <= EBattleState.BattleCalculation && presentationInfo.EmpireIndex != localEmpireIndex)
 			{
 				return false;
 			}

@@ -274,14 +274,14 @@ public class BombardmentAftermathPinsSubset : PinsSubset_Old<BombardmentAftermat
             {
                 // A strike missing from the controller counts as finished; a tracked one counts
                 // once it reaches the reinjected-at-destination state or a later one.
-                if (!Presentation.Presentation.PresentationAirStrikeReportController.TryGetAirStrike(data.StrikeGUID, out var airStrike) || airStrike.CurrentAirStrikeState >= AirStrikeState.AirStrikeReinjectedAtDestination)
+                if (!Presentation.Presentation.PresentationAirStrikeReportController.TryGetAirStrike(data.StrikeGUID, out var airStrike) || (AirStrikeState)airStrike.CurrentAirStrikeState >= AirStrikeState.AirStrikeReinjectedAtDestination)
                 {
                     return true;
                 }
             }
             else if (data.BombardmentType == DamageActionType.Artillery)
             {
-                if (!Presentation.Presentation.PresentationArtilleryStrikeController.TryGetArtilleryStrike(data.StrikeGUID, out var artilleryStrike) || artilleryStrike.CurrentArtilleryStrikeState >= ArtilleryStrikeState.ArtilleryStrikeEnd)
+                if (!Presentation.Presentation.PresentationArtilleryStrikeController.TryGetArtilleryStrike(data.StrikeGUID, out var artilleryStrike) || (ArtilleryStrikeState)artilleryStrike.CurrentArtilleryStrikeState >= ArtilleryStrikeState.ArtilleryStrikeEnd)
                 {
                     return true;
                 }

@@ -113,7 +113,7 @@ namespace Cyrotor.Mercury.UI
 
             int localEmpireIndex = Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex;
             // Until every action has been executed, only the local empire's own units are shown.
-            if (this.HoveredPresentationBattle.CurrentBattleState <= BattleState.WaitingExecutionOfAllActions && presentationInfo.EmpireIndex != localEmpireIndex)
+            if ((BattleState)this.HoveredPresentationBattle.CurrentBattleState <= BattleState.WaitingExecutionOfAllActions && presentationInfo.EmpireIndex != localEmpireIndex)
             {
                 return false;
             }

@@ -93,7 +93,7 @@ namespace Cyrotor
 			return FixedPoint.FromRaw(value << FixedPoint.FractionalBits);
 		}
 
-		public static explicit operator FixedPoint(float value)
+		public static implicit operator FixedPoint(float value)
 		{
 			return FixedPoint.FromRaw((long)Math.Round(value * (double)(1L << FixedPoint.FractionalBits)));
 		}

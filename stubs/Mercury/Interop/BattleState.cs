@@ -16,5 +16,6 @@ namespace Cyrotor.Mercury.Interop
 		Outcome = 7,
 		BattleConclusion = 8,
 		Finished = 9,
+		BattleCalculation = Resolve,
 	}
 }
