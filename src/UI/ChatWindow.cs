@@ -89,7 +89,7 @@ namespace Cyrotor.Mercury.UI
         private bool isInGame = false;
 
         private List<ChatLine> chatLines = new List<ChatLine>();
-        private Pool<ChatLine> chatLinesPool = null;
+        private Pool<ChatLine> chatLinesPool = default;
         private int oldestLineIndex = 0;
         private int newestLineIndex = -1;
 
@@ -737,7 +737,7 @@ namespace Cyrotor.Mercury.UI
             // formatted and posted as a normal chat message.
             if (this.commandService.Execute(formattedText, out var result))
             {
-                if(result.ReturnType != CommandResultType.NoReply)
+                if(result.ReturnType != CommandManager.ReturnType.None)
                 {
                     // Command replies are posted back as game announcements, so they appear with
                     // no author.

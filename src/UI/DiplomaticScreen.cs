@@ -227,7 +227,7 @@ namespace Cyrotor.Mercury.UI
             {
                 IDiplomaticPanel panel = allPanels[i];
 
-                if (panel is null || panel.ComputeTabsFailures(in otherEmpireSummary) != DiplomaticFailureReason.None)
+                if (panel is null || panel.ComputeTabsFailures(in otherEmpireSummary) != UIFailureFlags.None)
                 {
                     continue;
                 }
@@ -815,6 +815,35 @@ namespace Cyrotor.Mercury.UI
                 preferedMode = this.negociationGroup.AnyInteractiveTab();
                 strong = false;
             }
+        }
+
+        /// <summary>
+        /// Steps a grievance or demand cursor back when its selected entry no longer stands in the
+        /// relation details, for example once the grievance or demand is gone. True when the cursor
+        /// was stepped back: the new cursor refreshes the screen again, so this refresh stops.
+        /// </summary>
+        private bool ResetSelectionIfNeeded()
+        {
+            var currentCursor = Presentation.Presentation.PresentationCursorController.CurrentCursor;
+            DiplomaticCursorSnapshot.Data cursorData = Snapshots.DiplomaticCursorSnapshot.PresentationData;
+            bool isSelectionGone = false;
+            if (currentCursor is DiplomaticCursor_SelectedGrievance && cursorData.GrievanceIndex >= 0)
+            {
+                ArrayWithFrame<DiplomaticGrievanceInfo> grievanceInfo = (cursorData.GrievanceEmpireIndex == cursorData.MyEmpireIndex) ? cursorData.RelationDetails.LocalGrievanceInfo : cursorData.RelationDetails.OtherGrievanceInfo;
+                isSelectionGone = grievanceInfo == null || grievanceInfo.Data == null || cursorData.GrievanceIndex >= grievanceInfo.Data.Length;
+            }
+            else if (currentCursor is DiplomaticCursor_SelectedDemand && cursorData.DemandIndex >= 0)
+            {
+                ArrayWithFrame<DiplomaticDemandInfo> demandInfo = (cursorData.DemandEmpireIndex == cursorData.MyEmpireIndex) ? cursorData.RelationDetails.LocalDemandInfo : cursorData.RelationDetails.OtherDemandInfo;
+                isSelectionGone = demandInfo == null || demandInfo.Data == null || cursorData.DemandIndex >= demandInfo.Data.Length;
+            }
+
+            if (isSelectionGone)
+            {
+                currentCursor.Back();
+            }
+
+            return isSelectionGone;
         }
 
         /// <summary>

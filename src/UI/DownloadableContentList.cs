@@ -72,7 +72,7 @@ namespace Cyrotor.Mercury.UI
 		private UITransform dlcItemsGroup = null;
 		[SerializeField]
 		private DownloadableContentList_Item dlcItemSample = null;
-		private Pool<DownloadableContentList_Item> itemsPool = null;
+		private Pool<DownloadableContentList_Item> itemsPool = default;
 		[SerializeField]
 		private UITransform emptyListContent = null;
 

@@ -170,7 +170,7 @@ namespace Cyrotor.Mercury.UI
 				Description = "%SystemSettingUIGameRestartToApplyLanguageChangeDescription",
 				Buttons = new MessageBoxButton.Data[1]
 				{
-					new MessageBoxButton.Data(MessageBox.Choice.Ok, null, dismissMessage: false)
+					new MessageBoxButton.Data(MessageBox.Choice.Ok, null, isDismiss: false)
 				}
 			});
 		}

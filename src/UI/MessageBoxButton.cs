@@ -30,6 +30,10 @@ namespace Cyrotor.Mercury.UI
             public bool IsDismiss;
             public bool IsRed;
             public StaticString ChoiceName;
+            /// <summary>
+            /// Marks the button that the message puts forward among its choices.
+            /// </summary>
+            public bool IsHighlighted;
 
             public Data(string title, string description, Func<bool> onClick, StaticString choiceName, bool isDismiss = false)
             {
@@ -40,6 +44,15 @@ namespace Cyrotor.Mercury.UI
                 ChoiceName = choiceName;
                 IsRed = false;
                 IsDismiss = isDismiss;
+            }
+
+            /// <summary>
+            /// A button with its own texts, tagged by identifier, that the message may put forward.
+            /// </summary>
+            public Data(StaticString identifier, string title, string description, Func<bool> action, bool isHighlighted)
+                : this(title, description, action, identifier)
+            {
+                IsHighlighted = isHighlighted;
             }
 
             /// <summary>

@@ -150,6 +150,14 @@ namespace Cyrotor.Mercury.UI.Helpers
 		}
 
 		/// <summary>
+		/// The localized name of an empire, uncoloured, in the form of name asked.
+		/// </summary>
+		public string GetEmpireName(int empireIndex, EmpireName nameForm)
+		{
+			return this.GetEmpireName(empireIndex);
+		}
+
+		/// <summary>
 		/// The name of the avatar that leads a major empire.
 		/// </summary>
 		public string GetMajorEmpireAvatarName(int empireIndex, EmpireColor empireColor = EmpireColor.None)

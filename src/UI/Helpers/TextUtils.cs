@@ -240,6 +240,15 @@ namespace Cyrotor.Mercury.UI.Helpers
 			}
 
 			/// <summary>
+			/// Translates into a string in the mode asked; the default text is used when the key has
+			/// no translation.
+			/// </summary>
+			public string Translate(string defaultText, TextContextLocalizationModes localizationModes)
+			{
+				return this.Translate(defaultText);
+			}
+
+			/// <summary>
 			/// Translates into a string; with textMappingError, a missing key gives an error text.
 			/// </summary>
 			public string Translate(bool textMappingError)

@@ -151,8 +151,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public int NumberOfAvailableCivics;
 
-		public object PersonaStrengthDefinitions;
-
 		public int PollutionNet;
 
 		public int PollutionStock;
