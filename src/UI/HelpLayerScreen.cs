@@ -298,7 +298,7 @@ namespace Cyrotor.Mercury.UI
         // currentHighlights, which is why ReleaseHighlights checks for null.
         HelpLayer_AbstractHighlight existingHighlight = this.GetOrCreateHighlightFor(definition, ref uiTarget);
         HelpLayerCategoryDefinition categoryDefinition = this.allCategoriesDefinitions.GetValue(definition.Category.ElementName);
-        existingHighlight.AttachTo((UIComponent) this, ref uiTarget, target, definition, this.textBox, categoryDefinition);
+        existingHighlight.AttachTo(this, ref uiTarget, target, definition, this.textBox, categoryDefinition);
         this.currentHighlights.Add(existingHighlight);
         // FillStampsResearchResult already reduced single highlights to one component; the break
         // is a second guard against attaching more than one.

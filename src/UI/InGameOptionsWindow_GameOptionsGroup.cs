@@ -13,7 +13,7 @@ namespace Cyrotor.Mercury.UI
 		{
 			title.Text = Utils.TextUtils.Localize(optionsGroup.Title);
 			// Builds without updating data; values are filled by the later Refresh.
-			this.gameOptionGroup.PostLoad(optionsGroup, updateData: false, client);
+			this.gameOptionGroup.PostLoad(optionsGroup, ignoreHeaderOption: false, client);
 		}
 
 		public void PreUnload()
