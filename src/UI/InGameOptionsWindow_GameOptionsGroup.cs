@@ -12,7 +12,7 @@ namespace Cyrotor.Mercury.UI
 		public void PostLoad(OptionsGroupUIMapper optionsGroup, GameOptionsGroup.IClient client)
 		{
 			title.Text = Utils.TextUtils.Localize(optionsGroup.Title);
-			// Builds without updating data; values are filled by the later Refresh.
+			// Builds the items with the header option; values are filled by the later Refresh.
 			this.gameOptionGroup.PostLoad(optionsGroup, ignoreHeaderOption: false, client);
 		}
 
