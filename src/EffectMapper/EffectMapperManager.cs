@@ -149,6 +149,14 @@ namespace Cyrotor.Mercury.EffectMapper
             return asyncOperation;
         }
 
+        /// <summary>
+        /// The breakdown of a sub-property, with no breakdown option.
+        /// </summary>
+        public PropertyBreakdownAsyncOperation GetPropertyBreakdownEvaluation(SimulationEntityGUID simulationEntityGuid, string propertyName, string subPropertyName)
+        {
+            return this.GetPropertyBreakdownEvaluation(simulationEntityGuid, propertyName, subPropertyName, BreakdownOptions.None);
+        }
+
         public DistrictFortificationBreakdownAsyncOperation GetDistrictFortificationBreakdownEvaluation(SimulationEntityGUID settlementGuid, SimulationEntityGUID districtGuid)
         {
             var asyncOperation = this.GetOrCreateDistrictFortificationBreakdownAsyncOperation();

@@ -52,6 +52,11 @@ namespace Cyrotor.Mercury.EffectMapper
 		/// </summary>
 		PropertyBreakdownAsyncOperation GetPropertyBreakdownEvaluation(SimulationEntityGUID simulationEntityGuid, string propertyName, string subPropertyName, BreakdownOptions options);
 
+		/// <summary>
+		/// The breakdown of a sub-property of propertyName, with no breakdown option.
+		/// </summary>
+		PropertyBreakdownAsyncOperation GetPropertyBreakdownEvaluation(SimulationEntityGUID simulationEntityGuid, string propertyName, string subPropertyName);
+
 		DistrictPlacementBreakdownAsyncOperation GetDistrictPlacementBreakdownEvaluation(SimulationEntityGUID settlementGuid, int tileIndex, StaticString extensionDefinition);
 
 		DistrictFortificationBreakdownAsyncOperation GetDistrictFortificationBreakdownEvaluation(SimulationEntityGUID settlementGuid, SimulationEntityGUID districtGuid);

@@ -174,9 +174,10 @@ namespace Cyrotor.Mercury.UI.Helpers
 			/// <summary>
 			/// Adds the next parameter. A localized parameter is a key that is localized first; an
 			/// input parameter is shown as something the player types or presses. A parameter is
-			/// always written whole, so alwaysFullString changes nothing here.
+			/// always written whole, so alwaysFullString changes nothing here. Every parameter is
+			/// taken by its position, whether or not it adds to the format stack.
 			/// </summary>
-			public Context AddParam(object value, bool asLocalized = false, bool writeAsInput = false, bool shouldCapitalize = true, bool alwaysFullString = false, bool keyword = false)
+			public Context AddParam(object value, bool asLocalized = false, bool writeAsInput = false, bool shouldCapitalize = true, bool alwaysFullString = false, bool keyword = false, bool addsToFormatStack = true)
 			{
 				string text = (value != null) ? Convert.ToString(value, CultureInfo.InvariantCulture) : string.Empty;
 				if (asLocalized)

@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int NumberOfForwardedAccesses;
 
-		public Cyrotor.Mercury.Interop.WorkingForwardedResourcesBreakdown ResourceCategory;
+		public Cyrotor.Mercury.Interop.WorkingForwardedResourcesBreakdown.ResourceCategory ResourceCategory;
 
 		public Cyrotor.StaticString ResourceDefinitionName;
 	}

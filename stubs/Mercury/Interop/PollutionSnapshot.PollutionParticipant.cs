@@ -8,6 +8,8 @@ namespace Cyrotor.Mercury.Interop
 			public int EmpireIndex;
 
 			public Cyrotor.FixedPoint PollutionNet;
+
+			public Cyrotor.FixedPoint PollutionStock;
 		}
 	}
 }

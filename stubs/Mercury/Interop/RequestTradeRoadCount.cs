@@ -6,12 +6,21 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class RequestTradeRoadCount : Request
 	{
-		public object Pairs;
+		public Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Interop.RequestTradeRoadCount.TradeCountPerEmpirePair> Pairs = new Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Interop.RequestTradeRoadCount.TradeCountPerEmpirePair>();
 
 		public int TotalActiveTradeRoadsCount;
 
 		public int TradeRoadsCount;
 
 		public int[] TradeRoadsIndexes;
+
+		public struct TradeCountPerEmpirePair
+		{
+			public int OriginEmpireIndex;
+
+			public int DestinationEmpireIndex;
+
+			public int TradeRoadCount;
+		}
 	}
 }

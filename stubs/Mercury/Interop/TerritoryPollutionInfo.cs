@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct TerritoryPollutionInfo
 	{
-		public object PollutionLevel;
+		public int PollutionLevel;
 
 		public Cyrotor.FixedPoint PollutionNet;
 

@@ -4,11 +4,13 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Interop
 {
-	public enum WorkingForwardedResourcesBreakdown
+	public partial class WorkingForwardedResourcesBreakdown
 	{
-		Luxury = 0,
-		Money = 1,
-		ResourceCategory = 2,
-		Strategic = 3,
+		public enum ResourceCategory
+		{
+			Luxury = 0,
+			Money = 1,
+			Strategic = 2,
+		}
 	}
 }

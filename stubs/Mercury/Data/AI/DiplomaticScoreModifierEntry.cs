@@ -6,8 +6,8 @@ namespace Cyrotor.Mercury.Data.AI
 		public Cyrotor.Mercury.Data.AI.Archetype Archetype;
 		public float Impact;
 		public bool IsSuperiorityModifier;
-		public Cyrotor.StaticString LogName;
+		public Cyrotor.Mercury.Data.AI.LogNames LogName;
 		public DiplomaticScoreModifierType ModifierType;
-		public int ScoreModifier;
+		public Cyrotor.Mercury.Data.AI.DiplomaticScoreModifier ScoreModifier;
 	}
 }
