@@ -339,8 +339,33 @@ namespace Cyrotor.Mercury.Presentation
 		Finished = 8,
 		Destroyed = 9,
 		WaitForTurnBegin = 10,
+		Cinematic100 = 11,
+		Cinematic75 = 12,
+		Aiming = 13,
+		Unstacking = 14,
+		InitialPosition = 15,
+		Round = 16,
+		Commit = 17,
+		Results = 18,
+		Executing = 19,
+		CanBeResumed = 20,
+		Looting = 21,
 		[ExcludeFromUIMapperGeneration]
-		Invalid = -1
+		Invalid = -1,
+
+		// Other names of phases above, for the comparisons that read the phases as bounds: the
+		// battle report is loaded once the battle has started, the player contenders play the
+		// contender round, and the turn ends and the result is displayed at its acknowledgement.
+		[ExcludeFromUIMapperGeneration]
+		WaitForBattleReportLoaded = Started,
+		[ExcludeFromUIMapperGeneration]
+		PlayerContenderStart = ContenderRound,
+		[ExcludeFromUIMapperGeneration]
+		WaitForTurnEnd = ResultAcknowledge,
+		[ExcludeFromUIMapperGeneration]
+		DisplayResult = ResultAcknowledge,
+		[ExcludeFromUIMapperGeneration]
+		DisplayReportResult = ResultAcknowledge
 	}
 
 	public enum PresentationChangeAction

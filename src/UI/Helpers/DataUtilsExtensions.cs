@@ -19,6 +19,14 @@ namespace Cyrotor.Mercury.UI.Helpers
 		}
 
 		/// <summary>
+		/// The image of that size of the UI mapper of that name, or the empty texture.
+		/// </summary>
+		public static UITexture GetImage(this StaticString name, StaticString imageSize)
+		{
+			return Utils.DataUtils.GetImage(name, imageSize);
+		}
+
+		/// <summary>
 		/// The UI mapper of that name, or null.
 		/// </summary>
 		public static UIMapper GetUIMapper(this StaticString name)
@@ -35,19 +43,24 @@ namespace Cyrotor.Mercury.UI.Helpers
 		}
 
 		/// <summary>
-		/// The image of that size of the UI mapper of that name, or no texture.
-		/// </summary>
-		public static UITexture GetImage(this StaticString name, StaticString imageSize)
-		{
-			return Utils.DataUtils.GetImage(name, imageSize);
-		}
-
-		/// <summary>
 		/// The data definition of that name and type, or null.
 		/// </summary>
 		public static T GetDefinition<T>(this StaticString name) where T : class, Cyrotor.Framework.IDatatableElement
 		{
 			return Utils.GameUtils.GetDefinition<T>(name);
+		}
+
+		/// <summary>
+		/// The status category of that name from its database, or null.
+		/// </summary>
+		public static Cyrotor.Mercury.Data.Simulation.StatusCategory GetStatusCategory(this StaticString statusCategoryName)
+		{
+			if (StaticString.IsNullOrEmpty(statusCategoryName))
+			{
+				return null;
+			}
+			Cyrotor.Framework.IDatabase<Cyrotor.Mercury.Data.Simulation.StatusCategory> database = Cyrotor.Framework.Databases.GetDatabase<Cyrotor.Mercury.Data.Simulation.StatusCategory>();
+			return (database != null) ? database.GetValue(statusCategoryName) : null;
 		}
 	}
 }
@@ -167,11 +180,12 @@ namespace Cyrotor.Mercury.UI.Helpers
 		}
 
 		/// <summary>
-		/// The value written out with at most that many decimals.
+		/// The value written out with at most that many decimals; with showsPlus, a positive value
+		/// gets a plus sign.
 		/// </summary>
-		public static string Format(this FixedPoint value, int maximumDecimalPoints)
+		public static string Format(this FixedPoint value, int maximumDecimalPoints, bool showsPlus = false)
 		{
-			return Utils.FormatUtils.FormatAmount(value, false, Rounding.Default, false, maximumDecimalPoints);
+			return Utils.FormatUtils.FormatAmount(value, false, Rounding.Default, showsPlus, maximumDecimalPoints);
 		}
 
 		/// <summary>

@@ -921,6 +921,15 @@ namespace Cyrotor.Mercury.UI.Helpers
 			}
 
 			/// <summary>
+			/// The description of a demand whose gain no longer exists, paid instead with that
+			/// amount of morale.
+			/// </summary>
+			public string LocalizeObsoleteDemandGainDescription(FixedPoint obsoleteDemandGain, bool seenByPayingEmpire, int payingEmpireIndex)
+			{
+				return this.LocalizeObsoleteDemandGainDescription(this.gameUtils.dependencies.FormatUtils.FormatAmount(obsoleteDemandGain), seenByPayingEmpire, payingEmpireIndex);
+			}
+
+			/// <summary>
 			/// A short description of a grievance: the title of its type, with the offending
 			/// empire as parameter.
 			/// </summary>
@@ -957,6 +966,15 @@ namespace Cyrotor.Mercury.UI.Helpers
 			public AIBehaviourState GetMoodDestinationState(DiplomaticAction diplomaticParameter)
 			{
 				return (AIBehaviourState)(long)diplomaticParameter;
+			}
+
+			/// <summary>
+			/// The state that a mood change led the other empire to, from the primary information of
+			/// the transaction that records it.
+			/// </summary>
+			public AIBehaviourState GetMoodDestinationState(int primaryTransactionInfo)
+			{
+				return (AIBehaviourState)primaryTransactionInfo;
 			}
 
 			/// <summary>

@@ -33,6 +33,11 @@ namespace Cyrotor.Framework
 		}
 	}
 
+	public static class AccessibilityLevel
+	{
+		public const Accessibility MonoExperience = Accessibility.Public;
+	}
+
 	public static class AccessibilityRequirements
 	{
 		public const Accessibility Controller = Accessibility.Console;

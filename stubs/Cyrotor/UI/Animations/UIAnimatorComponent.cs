@@ -47,10 +47,19 @@ namespace Cyrotor.UI.Animations.Scene
 			this.SetInProgress(false);
 		}
 
-		public void ResetToBeginning(bool silent = false)
+		public void ResetToBeginning(bool instant = false)
 		{
 			this.SetInProgress(false);
 			this.ratio = this.IsReversed ? 1f : 0f;
+		}
+
+		public void ResetToBeginning(bool withEvents, bool instant = false)
+		{
+			this.ResetToBeginning(instant);
+			if (withEvents)
+			{
+				this.Tick?.Invoke(this, this.ratio);
+			}
 		}
 
 		public void ResetToEnd(bool silent = false)

@@ -1,7 +1,20 @@
-// Stand-in for the maker's tooltip extensions: unbinding with the content reloaded or the tooltip destroyed.
+// Stand-in for the maker's UI tooltip: the forms of its unbinding that name their option otherwise.
 namespace Cyrotor.UI.Interactables
 {
 	public static class UITooltipExtensions
+	{
+		public static void Unbind(this UITooltip tooltip, bool fade)
+		{
+			tooltip.Unbind(fade);
+		}
+
+		public static void Unbind<TTooltip>(this TTooltip tooltip, bool destroy) where TTooltip : UITooltip
+		{
+			tooltip.Unbind();
+		}
+	}
+
+	public static class UITooltipContentExtensions
 	{
 		public static void Unbind(this UITooltip tooltip, bool reload)
 		{
@@ -10,11 +23,6 @@ namespace Cyrotor.UI.Interactables
 			{
 				tooltip.OnContentChanged();
 			}
-		}
-
-		public static void Unbind<TTooltip>(this TTooltip tooltip, bool destroy) where TTooltip : UITooltip
-		{
-			tooltip.Unbind();
 		}
 	}
 }
