@@ -102,11 +102,6 @@ namespace Cyrotor.Mercury.Data
 			return !(left == right);
 		}
 
-		public Cyrotor.StaticString ToActionName()
-		{
-			return new Cyrotor.StaticString(this.ActionId);
-		}
-
 		public override bool Equals(object obj)
 		{
 			return obj is InputAction other && this == other;

@@ -12,9 +12,4 @@ namespace Cyrotor.Mercury.Interop
 		public const Cyrotor.Mercury.Simulation.SimulationEntityExoticAbilityFlag CanTrespass = Cyrotor.Mercury.Simulation.SimulationEntityExoticAbilityFlag.CanTrespass;
 		public const Cyrotor.Mercury.Simulation.SimulationEntityExoticAbilityFlag CanClaimWonders = Cyrotor.Mercury.Simulation.SimulationEntityExoticAbilityFlag.CanClaimWonders;
 	}
-
-	public static class EmpireExoticAbilityFlags
-	{
-		public const Cyrotor.Mercury.Simulation.SimulationEntityExoticAbilityFlag CanClaimWonders = Cyrotor.Mercury.Simulation.SimulationEntityExoticAbilityFlag.CanClaimWonders;
-	}
 }
