@@ -94,6 +94,34 @@ namespace Cyrotor.Mercury.UI
 			}
 		}
 
+		/// <summary>
+		/// Binds to a target whose anchors are given as help layer anchors; each side maps to the
+		/// inner tutorial anchor of the same side, the center to the horizontal center.
+		/// </summary>
+		public void BindAnchor(UIComponent target, Cyrotor.Mercury.Data.HelpLayer.HelpLayerAnchor primaryAnchor, Cyrotor.Mercury.Data.HelpLayer.HelpLayerAnchor secondaryAnchor, TutorialAnchorSpecific specificAnchor)
+		{
+			BindAnchor(target, ToTutorialAnchor(primaryAnchor), ToTutorialAnchor(secondaryAnchor), specificAnchor);
+		}
+
+		private static TutorialAnchor ToTutorialAnchor(Cyrotor.Mercury.Data.HelpLayer.HelpLayerAnchor anchor)
+		{
+			switch (anchor)
+			{
+			case Cyrotor.Mercury.Data.HelpLayer.HelpLayerAnchor.Left:
+				return TutorialAnchor.LeftInner;
+			case Cyrotor.Mercury.Data.HelpLayer.HelpLayerAnchor.Right:
+				return TutorialAnchor.RightInner;
+			case Cyrotor.Mercury.Data.HelpLayer.HelpLayerAnchor.Top:
+				return TutorialAnchor.TopInner;
+			case Cyrotor.Mercury.Data.HelpLayer.HelpLayerAnchor.Bottom:
+				return TutorialAnchor.BottomInner;
+			case Cyrotor.Mercury.Data.HelpLayer.HelpLayerAnchor.Center:
+				return TutorialAnchor.CenterHorizontal;
+			default:
+				return TutorialAnchor.None;
+			}
+		}
+
 		public void BindAnchor(TutorialAnchorSpecific anchor)
 		{
 			specificAnchor = anchor;

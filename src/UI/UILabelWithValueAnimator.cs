@@ -13,8 +13,8 @@ namespace Cyrotor.Mercury.UI
   /// </summary>
   public class UILabelWithValueAnimator : UIComponent
   {
-    public FixedPoint CurrentTarget => currentTarget;
-    public FixedPoint CurrentValue => currentValue;
+    public FixedPoint CurrentTarget => (FixedPoint)currentTarget;
+    public FixedPoint CurrentValue => (FixedPoint)currentValue;
 
     [Header("Animation")]
     [SerializeField]

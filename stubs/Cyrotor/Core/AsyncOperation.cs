@@ -51,6 +51,18 @@ namespace Cyrotor
 			}
 		}
 
+		public static implicit operator AsyncOperation(UnityEngine.AsyncOperation operation)
+		{
+			if (operation == null)
+			{
+				return null;
+			}
+
+			var result = new AsyncOperation();
+			operation.completed += engineOperation => result.Close();
+			return result;
+		}
+
 		public static AsyncOperation Completed()
 		{
 			var operation = new AsyncOperation();

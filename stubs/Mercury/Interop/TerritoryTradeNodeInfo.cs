@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int CenterTileIndex;
 
-		public uint Flags;
+		public Cyrotor.Mercury.Interop.TradeRoadNodeInfoFlags Flags;
 
 		public int NodeIndex;
 
@@ -20,6 +20,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public int[] TradeRoadIndexes;
 
-		public System.Enum TradeRoadNodeType;
+		public Cyrotor.Mercury.Interop.TradeRoadPathTypes TradeRoadNodeType;
 	}
 }

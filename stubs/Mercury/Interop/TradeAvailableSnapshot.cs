@@ -19,15 +19,15 @@ namespace Cyrotor.Mercury.Interop
 			return default(int);
 		}
 
-			public float LastAvailableTradeRoadFrame;
+			public int LastAvailableTradeRoadFrame;
 
-			public float LastDistrictInfoFrame;
+			public int LastDistrictInfoFrame;
 
-			public float LastResourceDepositFrame;
+			public int LastResourceDepositFrame;
 
-			public float LastRoundHouseAllocatorFrame;
+			public int LastRoundHouseAllocatorFrame;
 
-			public float LastTradeRoadAllocatorFrame;
+			public int LastTradeRoadAllocatorFrame;
 		}
 
 		public Cyrotor.Mercury.Interop.TradeRoadPathComputeOptions ComputeOptions;

@@ -22,7 +22,7 @@ namespace Cyrotor.UI
 
 		public delegate void UpdateChildDelegate<TChild>(TChild child);
 
-		private static readonly List<UITransform> roots = new List<UITransform>();
+		private static PerformanceList<UITransform> roots = new PerformanceList<UITransform>(0);
 
 		public event Action<bool, bool> PositionOrSizeChange;
 
@@ -99,7 +99,7 @@ namespace Cyrotor.UI
 			}
 		}
 
-		public static List<UITransform> Roots
+		public static PerformanceList<UITransform> Roots
 		{
 			get
 			{

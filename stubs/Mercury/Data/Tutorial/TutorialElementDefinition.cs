@@ -44,7 +44,7 @@ namespace Cyrotor.Mercury.Data.Tutorial
 		public Cyrotor.Mercury.Data.Tutorial.TutorialAnchorSpecific SpecificAnchor;
 		public Cyrotor.Mercury.Data.Tutorial.TutorialSubDomain SubDomain;
 		public string TitleLocalization;
-		public int TutorialBoxSize;
+		public Cyrotor.Mercury.Data.Tutorial.TutorialBoxSize TutorialBoxSize;
 		public Cyrotor.Framework.DatatableElementReference TutorialChainNextElement;
 		public Cyrotor.UI.UITarget[] UITargets;
 	}
