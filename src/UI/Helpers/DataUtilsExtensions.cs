@@ -43,14 +43,6 @@ namespace Cyrotor.Mercury.UI.Helpers
 		}
 
 		/// <summary>
-		/// The data definition of that name and type, or null.
-		/// </summary>
-		public static T GetDefinition<T>(this StaticString name) where T : class, Cyrotor.Framework.IDatatableElement
-		{
-			return Utils.GameUtils.GetDefinition<T>(name);
-		}
-
-		/// <summary>
 		/// The status category of that name from its database, or null.
 		/// </summary>
 		public static Cyrotor.Mercury.Data.Simulation.StatusCategory GetStatusCategory(this StaticString statusCategoryName)
@@ -61,6 +53,14 @@ namespace Cyrotor.Mercury.UI.Helpers
 			}
 			Cyrotor.Framework.IDatabase<Cyrotor.Mercury.Data.Simulation.StatusCategory> database = Cyrotor.Framework.Databases.GetDatabase<Cyrotor.Mercury.Data.Simulation.StatusCategory>();
 			return (database != null) ? database.GetValue(statusCategoryName) : null;
+		}
+
+		/// <summary>
+		/// The data definition of that name and type, or null.
+		/// </summary>
+		public static T GetDefinition<T>(this StaticString name) where T : class, Cyrotor.Framework.IDatatableElement
+		{
+			return Utils.GameUtils.GetDefinition<T>(name);
 		}
 	}
 }

@@ -25,17 +25,17 @@ namespace Cyrotor.Framework
 		public const Accessibility Explorer = Accessibility.EnabledForPlayer;
 	}
 
+	public static class AccessibilityLevel
+	{
+		public const Accessibility MonoExperience = Accessibility.Public;
+	}
+
 	public static class ApplicationVersion
 	{
 		public static class AccessibilityStatus
 		{
 			public const Accessibility Reduced = Accessibility.Public;
 		}
-	}
-
-	public static class AccessibilityLevel
-	{
-		public const Accessibility MonoExperience = Accessibility.Public;
 	}
 
 	public static class AccessibilityRequirements

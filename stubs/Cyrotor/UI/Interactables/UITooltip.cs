@@ -76,7 +76,7 @@ namespace Cyrotor.UI.Interactables
 			this.Bind(target, context);
 		}
 
-		public void Unbind(bool conditionally = true)
+		public void Unbind(bool conditionally = true, bool fade = false, bool reload = false, bool destroy = false)
 		{
 			this.data.Target = null;
 			this.data.Context = null;
