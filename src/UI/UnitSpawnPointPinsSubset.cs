@@ -161,11 +161,11 @@ namespace Cyrotor.Mercury.UI
 					// clears it.
 					if (isSettlementCursor && unitSpawnPointPin.PresentationInfo.IsSelected)
 					{
-						unitSpawnPointPin.SelectUnitSpawn(select: true);
+						unitSpawnPointPin.SelectUnitSpawn(true);
 					}
 					else
 					{
-						unitSpawnPointPin.SelectUnitSpawn(select: false);
+						unitSpawnPointPin.SelectUnitSpawn(false);
 					}
 				}
 			}

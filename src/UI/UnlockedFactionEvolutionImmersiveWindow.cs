@@ -50,7 +50,7 @@ namespace Cyrotor.Mercury.UI
 		{
 			yield return base.PostLoad();
 
-			this.empireToggle.PostLoad(updateData: false);
+			this.empireToggle.PostLoad(false, false);
 			// Stars are reserved only once, so a later PostLoad reuses the existing children
 			// instead of adding more.
 			if (this.allHeaderStars == null)

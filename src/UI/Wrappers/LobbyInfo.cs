@@ -135,10 +135,10 @@ namespace Cyrotor.Mercury.UI.Wrappers
                 this.AllowSpectators = this.GetLobbyData<bool>(matchmakingService, "AllowSpectator", false);
                 this.LobbyType = this.GetLobbyData<LobbyType>(matchmakingService, "lt", (LobbyType)0);
                 string lobbyData = this.GetLobbyData<string>(matchmakingService, "loc", null);
-                UserCredentials lobbyOwnerCredentials;
+                UserCredentials lobbyOwnerCredentials = default(UserCredentials);
                 // Owner credentials fall back to Undefined when the key is empty or fails to
                 // parse.
-                if (!string.IsNullOrEmpty(lobbyData) && UserCredentials.TryParse(lobbyData, out lobbyOwnerCredentials))
+                if (!string.IsNullOrEmpty(lobbyData) && UserCredentials.TryParse(lobbyData, ref lobbyOwnerCredentials))
                 {
                     this.LobbyOwnerCredentials = lobbyOwnerCredentials;
                     return;

@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool IsSelected;
 
-		public System.Enum SpawnType;
+		public Cyrotor.Mercury.Data.Simulation.UnitSpawnType SpawnType;
 
 		public Cyrotor.Mercury.WorldPosition WorldPosition;
 	}

@@ -38,6 +38,11 @@ namespace Cyrotor.UI.Text
 		{
 		}
 
+		public ProcessedText(IUIFullscreenView view, Matrix4x4 localToGlobalMatrix, Rect localRect, string rawText, FontFamily fontFamily, FontFace fontFace, float fontSize, Color color, FontRenderingMode renderingMode, Alignment alignment, bool wordWrap, bool ignoreTags, bool enableEmojis, uint forceLigatureId, bool keepEmojisRatio, bool scaleEmojisSingleLineOnly, float interLetterAdditionalSpacing, float lineSpacing, float paragraphSpacing, int maximumLines, TextStyle style, bool cacheShapedText, bool cacheRenderedText, object userData)
+			: this(view, localToGlobalMatrix, localRect, rawText, fontFamily, fontFace, fontSize, color, renderingMode, alignment, forceLigatureId: forceLigatureId, interLetterAdditionalSpacing: interLetterAdditionalSpacing, lineSpacing: lineSpacing, paragraphSpacing: paragraphSpacing, maximumLines: maximumLines, style: style, cacheShapedText: cacheShapedText, cacheRenderedText: cacheRenderedText, userData: userData)
+		{
+		}
+
 		public IUIFullscreenView View { get; private set; }
 
 		public int MaximumLines { get; set; } = -1;
