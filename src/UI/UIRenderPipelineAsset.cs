@@ -3,7 +3,6 @@ namespace Cyrotor.Mercury.UI
     using Cyrotor.Graphics;
     using Cyrotor.Mercury.Fx;
     using Cyrotor.Mercury.Fx.Rendering;
-    using Cyrotor.Mercury.Renderer;
     using Cyrotor.UI;
     using System.Collections.Generic;
     using UnityEngine;
