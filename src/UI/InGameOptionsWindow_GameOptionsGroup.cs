@@ -12,8 +12,8 @@ namespace Cyrotor.Mercury.UI
 		public void PostLoad(OptionsGroupUIMapper optionsGroup, GameOptionsGroup.IClient client)
 		{
 			title.Text = Utils.TextUtils.Localize(optionsGroup.Title);
-			// Builds without updating data; values are filled by the later Refresh.
-			this.gameOptionGroup.PostLoad(optionsGroup, updateData: false, client);
+			// Builds the items with the header option; values are filled by the later Refresh.
+			this.gameOptionGroup.PostLoad(optionsGroup, ignoreHeaderOption: false, client);
 		}
 
 		public void PreUnload()
