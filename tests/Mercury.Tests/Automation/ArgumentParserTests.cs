@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Cyrotor.Mercury.Automation;
 using Xunit;
+using Assert = Xunit.Assert;
 
 namespace Mercury.Tests.Automation
 {
