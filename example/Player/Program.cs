@@ -35,6 +35,8 @@ namespace Mercury.Player
 					"Cyrotor.Mercury.Input.NullClipboardManager",
 					"Cyrotor.Mercury.UI.UIManager",
 					"Cyrotor.Mercury.Overlay.PopupWindowManager",
+					"Cyrotor.Mercury.PlayerProfile.PlayerProfileService",
+					"Cyrotor.Mercury.DigitalDistribution.DownloadableContentManager",
 					"Cyrotor.Mercury.Persona.PersonaManager",
 					"Cyrotor.Mercury.Avatar.AvatarManager",
 					"Cyrotor.Mercury.Tutorial.TutorialManager",
