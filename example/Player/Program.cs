@@ -47,6 +47,12 @@ namespace Mercury.Player
 					"Cyrotor.Mercury.Invitation.InvitationManager",
 					"Cyrotor.Mercury.StateShare.StateShareBufferManager",
 					"Cyrotor.Mercury.WaitForSecondsManager",
+					"Cyrotor.Framework.Storage.LocalDrive.LocalDriveStorageManager",
+					"Cyrotor.Framework.Localization.LocalizationManager",
+					"Cyrotor.Framework.Input.ActionMapper",
+					"Cyrotor.Framework.Presentation.MouseCursorManager",
+					"Cyrotor.Wwise.Audio.AudioManager",
+					"Cyrotor.Steamworks.DigitalDistribution.SteamworksDigitalDistributionClient",
 				}
 			},
 			{ "worldgenerator", new[] { "Cyrotor.Mercury.WorldGeneratorApplication" } },
@@ -86,15 +92,16 @@ namespace Mercury.Player
 		public static GameObject LoadScene(string program)
 		{
 			string[] typeNames = Program.Scenes[program];
-			var assembly = System.Reflection.Assembly.Load("Mercury");
+			var assemblies = new[] { System.Reflection.Assembly.Load("Mercury"), typeof(PlayerLoopDriver).Assembly };
+			Func<string, Type> findType = name => assemblies.Select(assembly => assembly.GetType(name)).FirstOrDefault(type => type != null) ?? throw new TypeLoadException(name);
 			GameObject application = new GameObject(typeNames[0].Split('.').Last());
 			application.SetActive(false);
-			application.AddComponent(assembly.GetType(typeNames[0], true));
+			application.AddComponent(findType(typeNames[0]));
 			foreach (string typeName in typeNames.Skip(1))
 			{
 				GameObject manager = new GameObject(typeName.Split('.').Last());
 				manager.transform.SetParent(application.transform);
-				manager.AddComponent(assembly.GetType(typeName, true));
+				manager.AddComponent(findType(typeName));
 			}
 
 			application.SetActive(true);

@@ -1,4 +1,4 @@
-// Stand-in for the framework's manager component: binds its services, then starts.
+// Stand-in for the framework's manager component: its start binds its services once the manager's own start work is done.
 using System;
 using System.Collections;
 
@@ -25,7 +25,8 @@ namespace Cyrotor.Framework
 
 		public virtual IEnumerator DoStart()
 		{
-			yield break;
+			yield return this.DoBindServices();
+			this.HasBoundServices = true;
 		}
 
 		public virtual IEnumerator DoShutdown()
@@ -37,8 +38,6 @@ namespace Cyrotor.Framework
 		internal IEnumerator DoStartManager()
 		{
 			this.IsStarting = true;
-			yield return this.DoBindServices();
-			this.HasBoundServices = true;
 			yield return this.DoStart();
 			this.IsStarting = false;
 			this.IsStarted = true;

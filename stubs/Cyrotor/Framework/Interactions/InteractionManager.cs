@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Framework.Interactions
 {
-	public class InteractionManager : Manager, IInteractionService
+	public class InteractionManager : Manager, IInteractionService, IInputVirtualisationService
 	{
 		private readonly List<Subscription> subscriptions = new List<Subscription>();
 
@@ -18,6 +18,13 @@ namespace Cyrotor.Framework.Interactions
 			this.subscriptions.Add(subscription);
 			this.subscriptions.Sort((left, right) => left.Group != right.Group ? left.Group.CompareTo(right.Group) : left.Priority.CompareTo(right.Priority));
 			return subscription.InteractionID;
+		}
+
+		public UnityEngine.Vector2 VirtualMousePosition { get; private set; }
+
+		public void SetVirtualMousePosition(UnityEngine.Vector2 position)
+		{
+			this.VirtualMousePosition = position;
 		}
 
 		public InteractionID Unsubscribe(InteractionID interactionID)
@@ -42,6 +49,7 @@ namespace Cyrotor.Framework.Interactions
 		protected override IEnumerator DoBindServices()
 		{
 			Services.AddService<IInteractionService>(this);
+			Services.AddService<IInputVirtualisationService>(this);
 			yield return base.DoBindServices();
 		}
 

@@ -7,9 +7,19 @@ using Cyrotor.Framework.Networking;
 
 namespace Cyrotor.Steamworks.DigitalDistribution
 {
-	public class SteamworksDigitalDistributionClient : Manager, IDigitalDistributionClient, IDigitalDistributionService, IDownloadableContentService
+	public class SteamworksDigitalDistributionClient : Manager, IDigitalDistributionClient, IDigitalDistributionService, IDownloadableContentService, IInvitationsService
 	{
 		public const string UnavailableMessage = "The store client is not running.";
+
+		public event Action<NetworkIdentifier> MultiplayerInviteAccepted
+		{
+			add
+			{
+			}
+			remove
+			{
+			}
+		}
 
 		public DigitalPlatform GetDigitalPlatform()
 		{
@@ -26,6 +36,7 @@ namespace Cyrotor.Steamworks.DigitalDistribution
 			yield return base.DoBindServices();
 			Services.AddService<IDigitalDistributionService>(this);
 			Services.AddService<IDownloadableContentService>(this);
+			Services.AddService<IInvitationsService>(this);
 		}
 
 		public bool IsInstalled(int number)
@@ -36,6 +47,18 @@ namespace Cyrotor.Steamworks.DigitalDistribution
 		public bool IsSubscribed(DownloadableContentIdentifier identifier)
 		{
 			return false;
+		}
+
+		public void AttachMultiplayerInviteContext(NetworkIdentifier lobbyIdentifier)
+		{
+		}
+
+		public void DetachMultiplayerInviteContext()
+		{
+		}
+
+		public void ShowMultiplayerInviteOverlay(NetworkIdentifier lobbyIdentifier)
+		{
 		}
 
 		public void OpenPurchaseOverlay(DownloadableContentIdentifier identifier)

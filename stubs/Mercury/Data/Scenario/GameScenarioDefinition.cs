@@ -33,7 +33,7 @@ namespace Cyrotor.Mercury.Data.Scenario
 		public NarrativeEventSettings NarrativeEventSettings = new NarrativeEventSettings();
 		public string OverrideIntroVideoWith;
 		public ReligionSettings ReligionSettings = new ReligionSettings();
-		public string SaveFolderPath;
+		public static string SaveFolderPath => System.IO.Path.Combine(Cyrotor.Framework.Path.FullPath, "Public", "Scenarios");
 		public int StartingTurn;
 		public TechnologySettings TechnologySettings = new TechnologySettings();
 		public Cyrotor.Framework.Guid TerrainGuid;
