@@ -49,9 +49,9 @@ namespace Mercury.Player
 					"Cyrotor.Mercury.WaitForSecondsManager",
 				}
 			},
-			{ "worldgenerator", new[] { "Cyrotor.Mercury.WorldGeneratorApplication" } },
-			{ "terrain", new[] { "Cyrotor.Mercury.ApplicationMercuryTerrain" } },
-			{ "pawn", new[] { "Cyrotor.Mercury.ApplicationPawnIntegration" } },
+			{ "worldgenerator", new[] { "Cyrotor.Mercury.WorldGeneratorApplication", "Cyrotor.Framework.Runtime.RuntimeManager, Stubs" } },
+			{ "terrain", new[] { "ApplicationMercuryTerrain", "Cyrotor.Framework.Runtime.RuntimeManager, Stubs", "Cyrotor.Mercury.Presentation.Presentation" } },
+			{ "pawn", new[] { "ApplicationPawnIntegration", "Cyrotor.Framework.Runtime.RuntimeManager, Stubs" } },
 		};
 
 		/// <summary>
@@ -94,7 +94,7 @@ namespace Mercury.Player
 			{
 				GameObject manager = new GameObject(typeName.Split('.').Last());
 				manager.transform.SetParent(application.transform);
-				manager.AddComponent(assembly.GetType(typeName, true));
+				manager.AddComponent(Type.GetType(typeName) ?? assembly.GetType(typeName, true));
 			}
 
 			application.SetActive(true);
