@@ -55,9 +55,9 @@ namespace Mercury.Player
 					"Cyrotor.Steamworks.DigitalDistribution.SteamworksDigitalDistributionClient",
 				}
 			},
-			{ "worldgenerator", new[] { "Cyrotor.Mercury.WorldGeneratorApplication" } },
-			{ "terrain", new[] { "Cyrotor.Mercury.ApplicationMercuryTerrain" } },
-			{ "pawn", new[] { "Cyrotor.Mercury.ApplicationPawnIntegration" } },
+			{ "worldgenerator", new[] { "Cyrotor.Mercury.WorldGeneratorApplication", "Cyrotor.Framework.Runtime.RuntimeManager" } },
+			{ "terrain", new[] { "ApplicationMercuryTerrain", "Cyrotor.Framework.Runtime.RuntimeManager", "Cyrotor.Mercury.Presentation.Presentation" } },
+			{ "pawn", new[] { "ApplicationPawnIntegration", "Cyrotor.Framework.Runtime.RuntimeManager" } },
 		};
 
 		/// <summary>
