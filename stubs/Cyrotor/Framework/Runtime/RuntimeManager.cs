@@ -20,8 +20,6 @@ namespace Cyrotor.Framework.Runtime
 
 		public event EventHandler<RuntimeExceptionEventArgs> RuntimeException;
 
-		public static Type RuntimeType { get; set; }
-
 		public Runtime Runtime { get; private set; }
 
 		public RuntimeManagerStatus Status { get; private set; }
@@ -103,7 +101,7 @@ namespace Cyrotor.Framework.Runtime
 
 		protected virtual Type GetRuntimeClass()
 		{
-			return RuntimeManager.RuntimeType ?? RuntimeManager.FindRuntimeType();
+			return typeof(Runtime);
 		}
 
 		protected virtual IEnumerator DoLoadRuntimeModuleDatabase()
@@ -114,31 +112,6 @@ namespace Cyrotor.Framework.Runtime
 		protected virtual Runtime CreateRuntime()
 		{
 			return (Runtime)Activator.CreateInstance(this.GetRuntimeClass(), true);
-		}
-
-		private static Type FindRuntimeType()
-		{
-			Type found = typeof(Runtime);
-			foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
-			{
-				Type[] types;
-				try
-				{
-					types = assembly.GetTypes();
-				}
-				catch (ReflectionTypeLoadException exception)
-				{
-					types = exception.Types;
-				}
-				foreach (Type type in types)
-				{
-					if (type != null && !type.IsAbstract && found.IsAssignableFrom(type) && type != found && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
-					{
-						found = type;
-					}
-				}
-			}
-			return found;
 		}
 
 		private void LoadRuntime(RuntimeModuleConfiguration[] configuration)
