@@ -53,11 +53,29 @@ namespace Mercury.Player
 					"Cyrotor.Framework.Presentation.MouseCursorManager",
 					"Cyrotor.Wwise.Audio.AudioManager",
 					"Cyrotor.Steamworks.DigitalDistribution.SteamworksDigitalDistributionClient",
+					"Cyrotor.Framework.StateShare.StateShareTransactionManager",
 				}
 			},
 			{ "worldgenerator", new[] { "Cyrotor.Mercury.WorldGeneratorApplication", "Cyrotor.Framework.Runtime.RuntimeManager" } },
 			{ "terrain", new[] { "ApplicationMercuryTerrain", "Cyrotor.Framework.Runtime.RuntimeManager", "Cyrotor.Mercury.Presentation.Presentation" } },
 			{ "pawn", new[] { "ApplicationPawnIntegration", "Cyrotor.Framework.Runtime.RuntimeManager" } },
+		};
+
+		/// <summary>
+		/// The game's UI scene: the windows manager, and its groups in their order, each with the windows that the
+		/// code looks up in it.
+		/// </summary>
+		public static readonly KeyValuePair<string, string[]>[] UIScene =
+		{
+			new KeyValuePair<string, string[]>("InGameBackgroundGroup", new string[0]),
+			new KeyValuePair<string, string[]>("InGamePinsGroup", new string[0]),
+			new KeyValuePair<string, string[]>("InGameSelectionGroup", new[] { "BattleScreen", "PinsWindow" }),
+			new KeyValuePair<string, string[]>("InGameFullscreenGroup", new string[0]),
+			new KeyValuePair<string, string[]>("InGameOverlaysGroup", new[] { "CivicsScreen", "ControlBanner", "ControlBannerReligionPopup", "ControlBannerSocietyPopup", "ControlBannerTechnologyPopup", "EmpireScreen", "EndGameWindow", "EndTurnWindow", "MandatoryBanner", "NotificationBanner", "ReligionTenetsScreen", "TechnologyScreen", "ToastBanner" }),
+			new KeyValuePair<string, string[]>("OutGameScreensGroup", new[] { "MainMenuScreen", "FTUXScreen", "FullScreenAvatarWindow", "G2GConnectionScreen", "LobbyScreen", "ScenariosMenuScreen", "TGAMenuScreen" }),
+			new KeyValuePair<string, string[]>("FullscreenGroup", new string[0]),
+			new KeyValuePair<string, string[]>("SystemFullscreenGroup", new[] { "SystemSettingsScreen", "LoadSavesScreen", "TutorialVideosScreen", "FullScreenVideoWindow", "TwoThirdVideoWindow", "MessageModalWindow", "PauseMenuModalWindow" }),
+			new KeyValuePair<string, string[]>("SystemOverlaysGroup", new[] { "BrowserModalWindow", "HelpLayerScreen", "MagnifyingToggleWindow", "MercuryTooltipWindow" }),
 		};
 
 		/// <summary>
@@ -104,8 +122,42 @@ namespace Mercury.Player
 				manager.AddComponent(findType(typeName));
 			}
 
+			if (program == "game")
+			{
+				PlayerLoopDriver.SceneBuilder = sceneName => Program.BuildUIScene(assemblies[0], sceneName);
+			}
+
 			application.SetActive(true);
 			return application;
+		}
+
+		/// <summary>
+		/// Builds the UI scene when the UI manager loads it (the game names it by an empty name): the windows come in as
+		/// instances of blank prefabs of their type.
+		/// </summary>
+		private static void BuildUIScene(System.Reflection.Assembly assembly, string sceneName)
+		{
+			if (sceneName != string.Empty)
+			{
+				return;
+			}
+
+			Func<string, Type> findType = name => assembly.GetTypes().First(type => type.Name == name && typeof(Component).IsAssignableFrom(type));
+			GameObject root = new GameObject("UI", typeof(RectTransform), typeof(Cyrotor.UI.UITransform));
+			root.SetActive(false);
+			root.AddComponent(findType("WindowsManager"));
+			foreach (KeyValuePair<string, string[]> group in Program.UIScene)
+			{
+				GameObject groupObject = new GameObject(group.Key, typeof(RectTransform), typeof(Cyrotor.UI.UITransform));
+				groupObject.transform.SetParent(root.transform);
+				groupObject.AddComponent(findType(group.Key));
+				foreach (string window in group.Value)
+				{
+					UnityEngine.Object.Instantiate(Resources.Load(window, findType(window)), groupObject.transform).name = window;
+				}
+			}
+
+			root.SetActive(true);
 		}
 	}
 }
