@@ -407,13 +407,18 @@ namespace Cyrotor.Mercury.PlayerProfile
 			if (loaded)
 			{
 				this.playerProfileSummary.LocalData.LocalAvatarId = this.avatarService.CreateAvatar(Application.UserName, avatarSummary, true);
+				this.avatarService.GetAvatarSummary(this.playerProfileSummary.LocalData.LocalAvatarId, ref this.playerProfileSummary.SharedData.AvatarSummary);
+			}
+			else if (AvatarManager.ValidAvatarPresets.Length > 0)
+			{
+				// A player with no saved avatar gets a random one, drawn from the valid presets, and keeps it.
+				this.playerProfileSummary.LocalData.LocalAvatarId = this.avatarService.CreateRandomAvatar(Application.UserName, new Random().Next(), true);
+				this.SaveLocalAvatar();
 			}
 			else
 			{
-				this.playerProfileSummary.LocalData.LocalAvatarId = this.avatarService.CreateRandomAvatar(Application.UserName, Application.UserName.GetHashCode(), true);
+				Diagnostics.LogWarning("The player has no local avatar: none is saved and no avatar preset is valid.");
 			}
-
-			this.avatarService.GetAvatarSummary(this.playerProfileSummary.LocalData.LocalAvatarId, ref this.playerProfileSummary.SharedData.AvatarSummary);
 		}
 
 		private void LoadLocalPersonae()
