@@ -13,7 +13,7 @@ namespace Cyrotor.Framework.Options
 		public Option(T definition)
 		{
 			this.OptionDefinition = definition ?? throw new ArgumentNullException(nameof(definition));
-			this.PresetFallbackIndex = this.FindStateIndex(definition.Default);
+			this.PresetFallbackIndex = definition.HasPreset ? this.FindStateIndex(definition.Default) : Option<T>.NullIndex;
 			if (!this.SetValue(definition.Default, false, true) && !this.CanBeNull && this.StatesCount > 0)
 			{
 				this.currentIndex = 0;

@@ -49,6 +49,15 @@ namespace Cyrotor.Framework.Options
 
 		public void RefreshAllOptions()
 		{
+			this.EnsureOptions();
+			foreach (Option<T> option in this.orderedOptions)
+			{
+				option.RefreshVisibilityStates();
+			}
+		}
+
+		private void BuildOptions()
+		{
 			this.options.Clear();
 			this.orderedOptions.Clear();
 			foreach (T definition in Databases.GetDatabase<T>(false).GetValues())
@@ -83,7 +92,7 @@ namespace Cyrotor.Framework.Options
 		{
 			if (this.orderedOptions.Count == 0)
 			{
-				this.RefreshAllOptions();
+				this.BuildOptions();
 			}
 		}
 
