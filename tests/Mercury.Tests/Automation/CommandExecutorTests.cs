@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Cyrotor.Mercury.Automation;
 using UnityEngine;
@@ -6,8 +7,13 @@ using Assert = Xunit.Assert;
 
 namespace Mercury.Tests.Automation
 {
-	public class CommandExecutorTests
+	public class CommandExecutorTests : IDisposable
 	{
+		public void Dispose()
+		{
+			PlayerLoopDriver.Reset();
+		}
+
 		[Fact]
 		public void ACommandThatCompletesExitsWithZero()
 		{

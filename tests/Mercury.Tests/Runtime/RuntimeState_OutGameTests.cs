@@ -9,9 +9,15 @@ using Assert = Xunit.Assert;
 
 namespace Mercury.Tests.Runtime
 {
-	public class RuntimeState_OutGameTests
+	public class RuntimeState_OutGameTests : IDisposable
 	{
 		private readonly FiniteState state = (FiniteState)Activator.CreateInstance(typeof(RuntimeStateParameter).Assembly.GetType("Cyrotor.Mercury.Runtime.RuntimeState_OutGame", true), true);
+
+		public void Dispose()
+		{
+			Cyrotor.Framework.Application.Registry.RemoveValue(Registers.FTUXDone);
+			Cyrotor.Framework.Application.Registry.RemoveValue(Registers.FTUXDoneRegistryVersion);
+		}
 
 		[Fact]
 		public void AStartRequestSkipsTheMainMenu()

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Cyrotor;
 using Cyrotor.Framework;
@@ -10,12 +11,22 @@ using Assert = Xunit.Assert;
 
 namespace Mercury.Tests.Wiki
 {
-	public class RpnHelperTests
+	public class RpnHelperTests : IDisposable
 	{
+		private readonly LocalizationManager localization = new GameObject("Localization").AddComponent<LocalizationManager>();
+
+		public void Dispose()
+		{
+			Services.RemoveService<ILocalizationService>();
+			UnityEngine.Object.DestroyImmediate(this.localization.gameObject);
+			Databases.GetDatabase<RpnDefinition>(false).Remove(new StaticString("Test_Growth"));
+			Databases.GetDatabase<RpnDefinition>(false).Remove(new StaticString("Test_Flat"));
+		}
+
 		[Fact]
 		public void FormulasAreExportedInInfixUnderTheirKey()
 		{
-			Services.AddService<ILocalizationService>(new GameObject("Localization").AddComponent<LocalizationManager>());
+			Services.AddService<ILocalizationService>(this.localization);
 			IDatabase<RpnDefinition> rpnDatabase = Databases.GetDatabase<RpnDefinition>(false);
 			rpnDatabase.Add(new RpnDefinition
 			{
