@@ -34,6 +34,7 @@ namespace Mercury.Tests.Options
 		{
 			foreach (string name in GameOptionsManagerTests.Names)
 			{
+				Cyrotor.Framework.Application.Registry.RemoveValue(GameOptionsManager.BuildRegistryPath(name));
 				Databases.GetDatabase<GameOptionDefinition>(false).Remove(new StaticString(name));
 			}
 			Services.RemoveService<ISessionService>();
@@ -48,6 +49,20 @@ namespace Mercury.Tests.Options
 
 			Assert.Equal("Large", this.manager.GetOption(new StaticString(Names[1])).CurrentValue);
 			Assert.Equal("12345", this.manager.GetOption(new StaticString(Names[0])).CurrentValue);
+		}
+
+		[Fact]
+		public void TheHostLoadsStoredValuesAndRewritesARejectedOne()
+		{
+			this.manager.SetOption(new StaticString(Names[0]), "777");
+			Cyrotor.Framework.Application.Registry.SetValue(GameOptionsManager.BuildRegistryPath(Names[1]), "Large");
+			Cyrotor.Framework.Application.Registry.SetValue(GameOptionsManager.BuildRegistryPath(Names[2]), "Bogus");
+
+			this.manager.LoadFromRegistry();
+
+			Assert.Equal("Large", this.manager.GetOption(new StaticString(Names[1])).CurrentValue);
+			Assert.Equal(string.Empty, this.manager.GetOption(new StaticString(Names[0])).CurrentValue);
+			Assert.Equal("Random", Cyrotor.Framework.Application.Registry.GetValue<string>("GameOptions/" + Names[2]));
 		}
 
 		[Fact]
