@@ -41,13 +41,13 @@ namespace Cyrotor.Mercury.PlayerProfile
 		}
 
 		/// <summary>
-		/// The number of turns between two chests, from the registry; 0 (none to earn) by default.
+		/// No chest is earned by playing turns: the online profile gives the chests.
 		/// </summary>
 		public int MaxNumberOfTurnToUnlockDroppable
 		{
 			get
 			{
-				return Application.Registry.GetValue<int>(Registers.MaxNumberOfTurnToUnlockDroppable, 0);
+				return 0;
 			}
 		}
 

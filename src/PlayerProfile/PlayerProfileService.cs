@@ -303,7 +303,6 @@ namespace Cyrotor.Mercury.PlayerProfile
 			yield return base.DoBindServices();
 
 			this.httpClient = new HttpClient();
-			this.httpClient.Timeout = TimeSpan.FromSeconds(Application.Registry.GetValue<double>(Registers.RequestTimeout, 30.0));
 			this.connectRequest = this.AddRequest(new ConnectRequest(this.ConnectRequest_Dismissed));
 			this.getPlayerPersonaRequest = this.AddRequest(new GetPlayerPersonaRequest(this.GetPlayerPersonaRequest_Dismissed));
 			this.postPlayerPersonaRequest = this.AddRequest(new PostPlayerPersonaRequest(this.PostPlayerPersonaRequest_Dismissed));
@@ -525,11 +524,7 @@ namespace Cyrotor.Mercury.PlayerProfile
 
 			public const string ValidatedTrophies = "Player/Profile/ValidatedTrophies";
 
-			public const string RequestTimeout = "Settings/PlayerProfile/RequestTimeout";
-
 			public const string WikiEndPoint = "Settings/PlayerProfile/WikiEndPoint";
-
-			public const string MaxNumberOfTurnToUnlockDroppable = "Settings/PlayerProfile/MaxNumberOfTurnToUnlockDroppable";
 		}
 
 		/// <summary>
