@@ -119,9 +119,7 @@ namespace Mercury.Player
 			application.AddComponent(findType(typeNames[0]));
 			foreach (string typeName in typeNames.Skip(1))
 			{
-				GameObject manager = new GameObject(typeName.Split('.').Last());
-				manager.transform.SetParent(application.transform);
-				manager.AddComponent(findType(typeName));
+				UnityEngine.Object.Instantiate(Resources.Load(typeName.Split('.').Last(), findType(typeName)), application.transform).name = typeName.Split('.').Last();
 			}
 
 			if (program == "game")

@@ -32,11 +32,6 @@ namespace Cyrotor.Mercury.Persona
 		InPersonaIsFull = 1 << 3,
 
 		/// <summary>
-		/// Same as <see cref="InPersonaIsFull"/>, as the cards name it.
-		/// </summary>
-		NoMoreSlot = InPersonaIsFull,
-
-		/// <summary>
 		/// The element is not unlocked by the player's trophies yet.
 		/// </summary>
 		Locked = 1 << 4,

@@ -2254,7 +2254,7 @@ namespace Cyrotor.Mercury.Presentation
 			TutorialIndexToDomain = new Dictionary<int, TutorialDomain>(DomainCapacity);
 			for (int j = 0; j < DomainCapacity; j++)
 			{
-				TutorialDomain tutorialDomain = (TutorialDomain)(int)(1 << j);
+				TutorialDomain tutorialDomain = (TutorialDomain)(1L << j);
 				TutorialDomainToIndex.Add(tutorialDomain, j);
 				TutorialIndexToDomain.Add(j, tutorialDomain);
 			}

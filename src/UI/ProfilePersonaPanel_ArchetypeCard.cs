@@ -104,10 +104,10 @@ namespace Cyrotor.Mercury.UI
     {
       this.currentValue = availableArchetype.CurrentValue;
       int index = (int) availableArchetype.CurrentValue;
-      PersonaElementAvailableFailureFlag failureFlag1 = PersonaElementAvailableFailureFlag.NoMoreSlot;
+      PersonaElementAvailableFailureFlag failureFlag1 = PersonaElementAvailableFailureFlag.InPersonaIsFull;
       // Every failure flag except NoMoreSlot; a side is drawn as locked only for these. Running
       // out of slots marks the whole card as unavailable.
-      PersonaElementAvailableFailureFlag failureFlag2 = ~PersonaElementAvailableFailureFlag.NoMoreSlot;
+      PersonaElementAvailableFailureFlag failureFlag2 = ~PersonaElementAvailableFailureFlag.InPersonaIsFull;
       bool isOutOfSlots = (availableArchetype.LeftFailureFlags & failureFlag1) != PersonaElementAvailableFailureFlag.None || (availableArchetype.RightFailureFlags & failureFlag1) != PersonaElementAvailableFailureFlag.None;
       bool isLeftLocked = false;
       bool isRightLocked = false;

@@ -87,7 +87,7 @@ namespace Cyrotor.Mercury.UI
             bool flag = availableStrength.FailureFlags != 0;
             // A card that failed only for lack of a slot is styled as NoMoreSlot, never as
             // NotCompatible; any other failure flag makes it NotCompatible.
-            bool flag2 = (availableStrength.FailureFlags & PersonaElementAvailableFailureFlag.NoMoreSlot) != 0;
+            bool flag2 = (availableStrength.FailureFlags & PersonaElementAvailableFailureFlag.InPersonaIsFull) != 0;
             bool notCompatible = flag && !flag2;
             // Any failure flag makes the card non-interactive, including NoMoreSlot.
             this.UITransform.InteractiveSelf = !flag;

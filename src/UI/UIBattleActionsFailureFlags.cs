@@ -31,7 +31,7 @@ namespace Cyrotor.Mercury.UI
 		LockCounter = 1UL << 19,
 		InCombat = 1UL << 20,
 		OtherEmpireTurn = 1UL << 21,
-		NoFailure = 0,
+		NoFailure = 1UL << 22,
 		CurrentBattleStateIsNotConfirmation = 1UL << 23
 	}
 }

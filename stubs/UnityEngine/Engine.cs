@@ -234,7 +234,7 @@ namespace UnityEngine
 			{
 				foreach (Type requiredType in new[] { required.m_Type0, required.m_Type1, required.m_Type2 })
 				{
-					if (requiredType != null && gameObject.GetComponent(requiredType) == null && !requiredType.IsAbstract)
+					if (requiredType != null && !requiredType.IsAssignableFrom(componentType) && gameObject.GetComponent(requiredType) == null && !requiredType.IsAbstract)
 					{
 						AddComponent(gameObject, requiredType, sendMessages);
 					}

@@ -15,7 +15,7 @@ namespace Cyrotor.Framework.StateShare
 			}
 		}
 
-		public bool HasStartupGameStateSucceeded { get; private set; }
+		public bool HasStartupGameStateSucceeded { get; private set; } = true;
 
 		public System.Collections.Generic.IReadOnlyDictionary<string, object> MetadataStateAttributes { get; } = new System.Collections.Generic.Dictionary<string, object>();
 

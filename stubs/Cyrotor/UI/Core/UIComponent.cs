@@ -3,6 +3,7 @@ using UnityEngine;
 
 namespace Cyrotor.UI
 {
+	[RequireComponent(typeof(UITransform))]
 	public class UIComponent : UIBehaviour, Cyrotor.UI.Animations.IUIAnimationTarget
 	{
 		public UIStamp Stamp;

@@ -1,4 +1,4 @@
-// Stand-in for the maker's UI windows manager: holds its groups and finds a window by type.
+// Stand-in for the maker's UI windows manager: holds its groups, which enter the stack as they load, and finds a window by type.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -14,6 +14,8 @@ namespace Cyrotor.UI.Windows
 		protected UITransform windowsRoot;
 
 		protected List<TWindowsGroup> groupsStack = new List<TWindowsGroup>();
+
+		private readonly List<TWindowsGroup> instantiatedGroups = new List<TWindowsGroup>();
 
 		private bool dirty;
 
@@ -78,9 +80,9 @@ namespace Cyrotor.UI.Windows
 
 		public TWindow GetWindow<TWindow>() where TWindow : UIWindow
 		{
-			for (int index = 0; index < this.groupsStack.Count; index++)
+			for (int index = 0; index < this.instantiatedGroups.Count; index++)
 			{
-				TWindow window = this.groupsStack[index].GetWindow<TWindow>();
+				TWindow window = this.instantiatedGroups[index].GetWindow<TWindow>();
 				if (window != null)
 				{
 					return window;
@@ -158,17 +160,18 @@ namespace Cyrotor.UI.Windows
 		public void InstantiateAllGroups()
 		{
 			this.groupsStack.Clear();
-			this.groupsStack.AddRange(this.GetComponentsInChildren<TWindowsGroup>(true));
+			this.instantiatedGroups.Clear();
+			this.instantiatedGroups.AddRange(this.GetComponentsInChildren<TWindowsGroup>(true));
 		}
 
 		public IEnumerator DoLoadGroupsAndWindows(int criticity, string criticityName, Action<float> progressChanged)
 		{
-			if (this.groupsStack.Count == 0)
+			if (this.instantiatedGroups.Count == 0)
 			{
 				this.InstantiateAllGroups();
 			}
 
-			int count = this.groupsStack.Count;
+			int count = this.instantiatedGroups.Count;
 			for (int index = 0; index < count; index++)
 			{
 				while (this.loadingPaused)
@@ -176,7 +179,12 @@ namespace Cyrotor.UI.Windows
 					yield return null;
 				}
 
-				TWindowsGroup group = this.groupsStack[index];
+				TWindowsGroup group = this.instantiatedGroups[index];
+				if (this.groupsStack.Contains(group))
+				{
+					continue;
+				}
+
 				for (int windowIndex = 0; windowIndex < group.Length; windowIndex++)
 				{
 					UIWindow window = group.GetWindow(windowIndex);
@@ -187,6 +195,7 @@ namespace Cyrotor.UI.Windows
 				}
 
 				group.PostLoad();
+				this.groupsStack.Add(group);
 				progressChanged?.Invoke((float)(index + 1) / count);
 			}
 
@@ -209,6 +218,8 @@ namespace Cyrotor.UI.Windows
 					}
 				}
 			}
+
+			this.groupsStack.Clear();
 		}
 
 		public void PauseGroupsAndWindowLoading(bool pause)
@@ -295,9 +306,9 @@ namespace Cyrotor.UI.Windows
 				return null;
 			}
 
-			for (int index = 0; index < this.groupsStack.Count; index++)
+			for (int index = 0; index < this.instantiatedGroups.Count; index++)
 			{
-				TWindowsGroup group = this.groupsStack[index];
+				TWindowsGroup group = this.instantiatedGroups[index];
 				for (int windowIndex = 0; windowIndex < group.Length; windowIndex++)
 				{
 					if (group.GetWindow(windowIndex) == window)
