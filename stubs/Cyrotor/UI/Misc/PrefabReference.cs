@@ -63,8 +63,7 @@ namespace Cyrotor.UI
 		{
 			if (this.value == null)
 			{
-				this.value = new GameObject("Prefab " + this.guid.ToString());
-				this.value.AddComponent<UITransform>();
+				this.value = (GameObject)Engine.CreatePlaceholder(typeof(GameObject), "Prefab " + this.guid.ToString());
 			}
 		}
 
