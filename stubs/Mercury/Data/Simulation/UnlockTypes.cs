@@ -1,12 +1,16 @@
 // Stand-in for the game's data UnlockTypes.
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	[System.Flags]
 	public enum UnlockTypes
 	{
-		None = 0,
-		Constructible = 1 << 0,
-		ExtraMaxCitySlotNotification = 1 << 1,
-		PlacementBonus = 1 << 2,
+		Action = 0,
+		Constructible = 1,
+		ExtraMaxCitySlotNotification = 2,
+		Resource = 3,
+		CostModifier = 4,
+		FameGain = 5,
+		PlacementBonus = 6,
+		CivicsPoint = 7,
+		StartingPackage = 8,
 	}
 }
