@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.CompilerServices;
-using Cyrotor.UI;
 
 namespace UnityEngine
 {
@@ -1254,12 +1253,6 @@ namespace UnityEngine
 				else if (typeof(Object).IsAssignableFrom(fieldType) && !typeof(Component).IsAssignableFrom(fieldType) && fieldType != typeof(GameObject))
 				{
 					filled = CreateBlankAsset(fieldType);
-				}
-				else if (fieldType == typeof(PrefabReference))
-				{
-					PrefabReference reference = new PrefabReference();
-					reference.Load();
-					filled = reference;
 				}
 				else if (fieldType.IsClass && !typeof(Delegate).IsAssignableFrom(fieldType) && !fieldType.IsAbstract && fieldType.IsDefined(typeof(SerializableAttribute), false) && !fieldType.IsGenericType && !(fieldType.Namespace ?? string.Empty).StartsWith("System", StringComparison.Ordinal))
 				{

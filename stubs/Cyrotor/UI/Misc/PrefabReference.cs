@@ -63,7 +63,8 @@ namespace Cyrotor.UI
 		{
 			if (this.value == null)
 			{
-				this.value = (GameObject)Engine.CreatePlaceholder(typeof(GameObject), "Prefab " + this.guid.ToString());
+				this.value = new GameObject("Prefab " + this.guid.ToString());
+				this.value.AddComponent<UITransform>();
 			}
 		}
 
