@@ -1272,6 +1272,10 @@ namespace UnityEngine
 					chain.Add(fieldType);
 					FillSerializedFields(filled, owner, depth + 1, chain);
 					chain.RemoveAt(chain.Count - 1);
+					if (filled is ISerializationCallbackReceiver receiver)
+					{
+						receiver.OnAfterDeserialize();
+					}
 				}
 				if (filled != null)
 				{

@@ -6,7 +6,7 @@ using UnityEngine;
 namespace Cyrotor.UI
 {
 	[Serializable]
-	public class PrefabReference
+	public class PrefabReference : ISerializationCallbackReceiver
 	{
 		[SerializeField]
 		private Framework.Guid guid;
@@ -63,8 +63,7 @@ namespace Cyrotor.UI
 		{
 			if (this.value == null)
 			{
-				this.value = new GameObject("Prefab " + this.guid.ToString());
-				this.value.AddComponent<UITransform>();
+				this.value = (GameObject)Resources.Load("Prefab " + this.guid.ToString());
 			}
 		}
 
@@ -77,6 +76,15 @@ namespace Cyrotor.UI
 		public void Unload()
 		{
 			this.value = null;
+		}
+
+		void ISerializationCallbackReceiver.OnBeforeSerialize()
+		{
+		}
+
+		void ISerializationCallbackReceiver.OnAfterDeserialize()
+		{
+			this.Load();
 		}
 	}
 }
