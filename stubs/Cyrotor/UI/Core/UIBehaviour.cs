@@ -1,4 +1,4 @@
-// Stand-in for the maker's UI behaviour base: loads once, on demand.
+// Stand-in for the maker's UI behaviour base: loads once, on demand, or when it wakes under a loaded one.
 using UnityEngine;
 
 namespace Cyrotor.UI
@@ -29,6 +29,21 @@ namespace Cyrotor.UI
 
 		protected virtual void Load()
 		{
+		}
+
+		private void Awake()
+		{
+			for (Transform parent = this.transform.parent; parent != null; parent = parent.parent)
+			{
+				foreach (UIBehaviour owner in parent.gameObject.GetComponents<UIBehaviour>())
+				{
+					if (owner.Loaded)
+					{
+						this.LoadIfNecessary();
+						return;
+					}
+				}
+			}
 		}
 
 		protected virtual void Unload()

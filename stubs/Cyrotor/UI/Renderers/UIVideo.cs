@@ -11,10 +11,6 @@ namespace Cyrotor.UI.Renderers
 
 		public event System.Action<UIVideo> ReadyToPlay;
 
-		public void LoadIfNecessary()
-		{
-		}
-
 		public void Pause()
 		{
 		}
