@@ -1171,6 +1171,11 @@ namespace UnityEngine
 			return field.IsPublic || field.IsDefined(typeof(SerializeField), true);
 		}
 
+		private static bool IsSerializedClass(Type type)
+		{
+			return type.IsClass && !typeof(Delegate).IsAssignableFrom(type) && type.IsDefined(typeof(SerializableAttribute), false) && !type.IsGenericType && !(type.Namespace ?? string.Empty).StartsWith("System", StringComparison.Ordinal);
+		}
+
 		private static string ChildName(FieldInfo field)
 		{
 			string name = field.Name;
@@ -1193,12 +1198,22 @@ namespace UnityEngine
 				object value = field.GetValue(target);
 				if (value != null && !(value is Object existing && existing == null))
 				{
+					if (!fieldType.IsValueType && !(value is Object) && IsSerializedClass(value.GetType()) && depth <= PlaceholderDepth && !chain.Contains(fieldType))
+					{
+						chain.Add(fieldType);
+						FillSerializedFields(value, owner, depth + 1, chain);
+						chain.RemoveAt(chain.Count - 1);
+					}
 					continue;
 				}
 				object filled = null;
 				if (fieldType == typeof(string))
 				{
 					filled = string.Empty;
+				}
+				else if (fieldType == typeof(Cyrotor.UI.PrefabReference))
+				{
+					filled = new Cyrotor.UI.PrefabReference(new Cyrotor.Framework.Guid(System.Guid.NewGuid()), (GameObject)CreatePlaceholder(typeof(GameObject), ChildName(field)));
 				}
 				else if (fieldType.IsArray)
 				{
@@ -1254,7 +1269,7 @@ namespace UnityEngine
 				{
 					filled = CreateBlankAsset(fieldType);
 				}
-				else if (fieldType.IsClass && !typeof(Delegate).IsAssignableFrom(fieldType) && !fieldType.IsAbstract && fieldType.IsDefined(typeof(SerializableAttribute), false) && !fieldType.IsGenericType && !(fieldType.Namespace ?? string.Empty).StartsWith("System", StringComparison.Ordinal))
+				else if (!fieldType.IsAbstract && IsSerializedClass(fieldType))
 				{
 					ConstructorInfo constructor = fieldType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
 					if (constructor == null)

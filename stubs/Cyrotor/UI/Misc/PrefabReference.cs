@@ -27,6 +27,12 @@ namespace Cyrotor.UI
 			this.value = value;
 		}
 
+		internal PrefabReference(Framework.Guid guid, GameObject value)
+		{
+			this.guid = guid;
+			this.value = value;
+		}
+
 		public Framework.Guid Guid
 		{
 			get
@@ -63,8 +69,7 @@ namespace Cyrotor.UI
 		{
 			if (this.value == null)
 			{
-				this.value = new GameObject("Prefab " + this.guid.ToString());
-				this.value.AddComponent<UITransform>();
+				this.value = (GameObject)Engine.CreatePlaceholder(typeof(GameObject), "Prefab " + this.guid.ToString());
 			}
 		}
 
