@@ -1171,6 +1171,16 @@ namespace UnityEngine
 			return field.IsPublic || field.IsDefined(typeof(SerializeField), true);
 		}
 
+		private static Type BlankConcreteType(Type abstractType)
+		{
+			if (abstractType.Assembly != typeof(Engine).Assembly)
+			{
+				return null;
+			}
+			Type concrete = abstractType.Assembly.GetType(abstractType.FullName.Replace("Abstract", string.Empty));
+			return concrete != null && !concrete.IsAbstract && abstractType.IsAssignableFrom(concrete) ? concrete : null;
+		}
+
 		private static bool IsSerializedClass(Type type)
 		{
 			return type.IsClass && !typeof(Delegate).IsAssignableFrom(type) && type.IsDefined(typeof(SerializableAttribute), false) && !type.IsGenericType && !(type.Namespace ?? string.Empty).StartsWith("System", StringComparison.Ordinal);
@@ -1237,7 +1247,11 @@ namespace UnityEngine
 				{
 					if (fieldType.IsAbstract && fieldType != typeof(Component))
 					{
-						continue;
+						fieldType = BlankConcreteType(fieldType);
+						if (fieldType == null)
+						{
+							continue;
+						}
 					}
 					GameObject child = new GameObject(ChildName(field), typeof(RectTransform), true);
 					AttachQuietly(child, owner);
