@@ -1301,10 +1301,6 @@ namespace UnityEngine
 					chain.Add(fieldType);
 					FillSerializedFields(filled, owner, depth + 1, chain);
 					chain.RemoveAt(chain.Count - 1);
-					if (filled is ISerializationCallbackReceiver receiver)
-					{
-						receiver.OnAfterDeserialize();
-					}
 				}
 				if (filled != null)
 				{

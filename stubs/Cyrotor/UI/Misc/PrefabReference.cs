@@ -6,7 +6,7 @@ using UnityEngine;
 namespace Cyrotor.UI
 {
 	[Serializable]
-	public class PrefabReference : ISerializationCallbackReceiver
+	public class PrefabReference
 	{
 		[SerializeField]
 		private Framework.Guid guid;
@@ -82,15 +82,6 @@ namespace Cyrotor.UI
 		public void Unload()
 		{
 			this.value = null;
-		}
-
-		void ISerializationCallbackReceiver.OnBeforeSerialize()
-		{
-		}
-
-		void ISerializationCallbackReceiver.OnAfterDeserialize()
-		{
-			this.Load();
 		}
 	}
 }
