@@ -56,6 +56,7 @@ namespace Mercury.Player
 					"Cyrotor.Wwise.Audio.AudioManager",
 					"Cyrotor.Steamworks.DigitalDistribution.SteamworksDigitalDistributionClient",
 					"Cyrotor.Framework.StateShare.StateShareTransactionManager",
+					"Cyrotor.Mercury.UI.Magnification.VirtualScreenController",
 				}
 			},
 			{ "worldgenerator", new[] { "Cyrotor.Mercury.WorldGeneratorApplication", "Cyrotor.Framework.Runtime.RuntimeManager" } },
@@ -73,10 +74,10 @@ namespace Mercury.Player
 			new KeyValuePair<string, string[]>("InGamePinsGroup", new string[0]),
 			new KeyValuePair<string, string[]>("InGameSelectionGroup", new[] { "BattleScreen", "PinsWindow" }),
 			new KeyValuePair<string, string[]>("InGameFullscreenGroup", new string[0]),
-			new KeyValuePair<string, string[]>("InGameOverlaysGroup", new[] { "CivicsScreen", "ControlBanner", "ControlBannerReligionPopup", "ControlBannerSocietyPopup", "ControlBannerTechnologyPopup", "EmpireScreen", "EndGameWindow", "EndTurnWindow", "MandatoryBanner", "NotificationBanner", "ReligionTenetsScreen", "TechnologyScreen", "ToastBanner" }),
+			new KeyValuePair<string, string[]>("InGameOverlaysGroup", new[] { "CivicsScreen", "ControlBanner", "ControlBannerReligionPopup", "ControlBannerSocietyPopup", "ControlBannerTechnologyPopup", "EmpireScreen", "EndGameWindow", "EndTurnWindow", "MandatoryBanner", "NotificationBanner", "ReligionTenetsScreen", "TechnologyScreen", "ToastBanner", "InGameOptionsWindow" }),
 			new KeyValuePair<string, string[]>("OutGameScreensGroup", new[] { "MainMenuScreen", "FTUXScreen", "FullScreenAvatarWindow", "G2GConnectionScreen", "LobbyScreen", "ScenariosMenuScreen", "TGAMenuScreen" }),
 			new KeyValuePair<string, string[]>("FullscreenGroup", new string[0]),
-			new KeyValuePair<string, string[]>("SystemFullscreenGroup", new[] { "SystemSettingsScreen", "LoadSavesScreen", "TutorialVideosScreen", "FullScreenVideoWindow", "TwoThirdVideoWindow", "MessageModalWindow", "PauseMenuModalWindow" }),
+			new KeyValuePair<string, string[]>("SystemFullscreenGroup", new[] { "SystemSettingsScreen", "LoadSavesScreen", "TutorialVideosScreen", "FullScreenVideoWindow", "TwoThirdVideoWindow", "MessageModalWindow", "PauseMenuModalWindow", "StateShareScreen" }),
 			new KeyValuePair<string, string[]>("SystemOverlaysGroup", new[] { "BrowserModalWindow", "HelpLayerScreen", "MagnifyingToggleWindow", "MercuryTooltipWindow" }),
 		};
 
