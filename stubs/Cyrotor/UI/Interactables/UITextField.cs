@@ -9,6 +9,9 @@ namespace Cyrotor.UI.Interactables
 	{
 		private string text = string.Empty;
 
+		[SerializeField]
+		private UILabel label;
+
 		public event Action<IUITextField, string> TextChange;
 
 		public event Action<IUITextField, string> TextValidation;
@@ -23,7 +26,17 @@ namespace Cyrotor.UI.Interactables
 			}
 		}
 
-		public UILabel Label { get; set; }
+		public UILabel Label
+		{
+			get
+			{
+				return this.label;
+			}
+			set
+			{
+				this.label = value;
+			}
+		}
 
 		public char PasswordChar { get; set; }
 
