@@ -6,7 +6,7 @@ using UnityEngine;
 namespace Cyrotor.UI
 {
 	[Serializable]
-	public class PrefabReference
+	public class PrefabReference : ISerializationCallbackReceiver
 	{
 		[SerializeField]
 		private Framework.Guid guid;
@@ -69,7 +69,7 @@ namespace Cyrotor.UI
 		{
 			if (this.value == null)
 			{
-				this.value = (GameObject)Engine.CreatePlaceholder(typeof(GameObject), "Prefab " + this.guid.ToString());
+				this.value = (GameObject)Resources.Load("Prefab " + this.guid.ToString());
 			}
 		}
 
@@ -82,6 +82,15 @@ namespace Cyrotor.UI
 		public void Unload()
 		{
 			this.value = null;
+		}
+
+		void ISerializationCallbackReceiver.OnBeforeSerialize()
+		{
+		}
+
+		void ISerializationCallbackReceiver.OnAfterDeserialize()
+		{
+			this.Load();
 		}
 	}
 }
