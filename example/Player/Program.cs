@@ -65,6 +65,27 @@ namespace Mercury.Player
 		};
 
 		/// <summary>
+		/// The UI mappers that the game's windows take by name while they load: the game's data tables are not here, so the
+		/// player puts blank ones in.
+		/// </summary>
+		public static readonly KeyValuePair<string, string>[] StartUIMappers =
+		{
+			new KeyValuePair<string, string>("Cyrotor.UI.UIMapper", "ValidateRenameButton"),
+			new KeyValuePair<string, string>("Cyrotor.UI.UIMapper", "CancelRenameButton"),
+			new KeyValuePair<string, string>("Cyrotor.Mercury.UI.OptionsGroupUIMapper", "GameOptionGroup_LobbyWorldOptions"),
+			new KeyValuePair<string, string>("Cyrotor.Mercury.UI.OptionsGroupUIMapper", "GameOptionGroup_LobbyPaceOptions"),
+			new KeyValuePair<string, string>("Cyrotor.Mercury.UI.OptionsGroupUIMapper", "GameOptionGroup_LobbyDifficultyOptions"),
+		};
+
+		/// <summary>
+		/// What the scene holds under a manager: the view manager's views.
+		/// </summary>
+		public static readonly Dictionary<string, string[]> ManagerChildren = new Dictionary<string, string[]>
+		{
+			{ "Cyrotor.Mercury.Runtime.ViewManager", new[] { "Cyrotor.Mercury.Presentation.OutGameView", "Cyrotor.Mercury.Presentation.InGameView", "Cyrotor.Mercury.Presentation.EmptyView", "Cyrotor.Mercury.Presentation.MapEditorView" } },
+		};
+
+		/// <summary>
 		/// The game's UI scene: the windows manager, and its groups in their order, each with the windows that the
 		/// code looks up in it.
 		/// </summary>
@@ -74,7 +95,7 @@ namespace Mercury.Player
 			new KeyValuePair<string, string[]>("InGamePinsGroup", new string[0]),
 			new KeyValuePair<string, string[]>("InGameSelectionGroup", new[] { "BattleScreen", "PinsWindow" }),
 			new KeyValuePair<string, string[]>("InGameFullscreenGroup", new string[0]),
-			new KeyValuePair<string, string[]>("InGameOverlaysGroup", new[] { "CivicsScreen", "ControlBanner", "ControlBannerReligionPopup", "ControlBannerSocietyPopup", "ControlBannerTechnologyPopup", "EmpireScreen", "EndGameWindow", "EndTurnWindow", "MandatoryBanner", "NotificationBanner", "ReligionTenetsScreen", "TechnologyScreen", "ToastBanner", "InGameOptionsWindow" }),
+			new KeyValuePair<string, string[]>("InGameOverlaysGroup", new[] { "CivicsScreen", "EmpireBanner", "ControlBanner", "ControlBannerReligionPopup", "ControlBannerSocietyPopup", "ControlBannerTechnologyPopup", "EmpireScreen", "EndGameWindow", "EndTurnWindow", "MandatoryBanner", "NotificationBanner", "ReligionTenetsScreen", "TechnologyScreen", "ToastBanner", "InGameOptionsWindow", "AllSettlementsWindow", "ReligionChoiceWindow" }),
 			new KeyValuePair<string, string[]>("OutGameScreensGroup", new[] { "MainMenuScreen", "FTUXScreen", "FullScreenAvatarWindow", "G2GConnectionScreen", "LobbyScreen", "ScenariosMenuScreen", "TGAMenuScreen" }),
 			new KeyValuePair<string, string[]>("FullscreenGroup", new string[0]),
 			new KeyValuePair<string, string[]>("SystemFullscreenGroup", new[] { "SystemSettingsScreen", "LoadSavesScreen", "TutorialVideosScreen", "FullScreenVideoWindow", "TwoThirdVideoWindow", "MessageModalWindow", "PauseMenuModalWindow", "StateShareScreen" }),
@@ -120,11 +141,27 @@ namespace Mercury.Player
 			application.AddComponent(findType(typeNames[0]));
 			foreach (string typeName in typeNames.Skip(1))
 			{
-				UnityEngine.Object.Instantiate(Resources.Load(typeName.Split('.').Last(), findType(typeName)), application.transform).name = typeName.Split('.').Last();
+				Component manager = (Component)UnityEngine.Object.Instantiate(Resources.Load(typeName.Split('.').Last(), findType(typeName)), application.transform);
+				manager.name = typeName.Split('.').Last();
+				if (Program.ManagerChildren.TryGetValue(typeName, out string[] children))
+				{
+					foreach (string child in children)
+					{
+						UnityEngine.Object.Instantiate(Resources.Load(child.Split('.').Last(), findType(child)), manager.transform).name = child.Split('.').Last();
+					}
+				}
 			}
 
 			if (program == "game")
 			{
+				Cyrotor.Framework.IDatabase<Cyrotor.UI.UIMapper> uiMappers = Cyrotor.Framework.Databases.GetDatabase<Cyrotor.UI.UIMapper>(false);
+				foreach (KeyValuePair<string, string> uiMapper in Program.StartUIMappers)
+				{
+					var blank = (Cyrotor.UI.UIMapper)Activator.CreateInstance(findType(uiMapper.Key));
+					blank.Name = new Cyrotor.StaticString(uiMapper.Value);
+					uiMappers.Add(blank);
+				}
+
 				PlayerLoopDriver.SceneBuilder = sceneName => Program.BuildUIScene(assemblies[0], sceneName);
 			}
 

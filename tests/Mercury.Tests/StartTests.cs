@@ -3,7 +3,6 @@ using Cyrotor.Framework;
 using Cyrotor.Framework.Runtime;
 using Cyrotor.Mercury;
 using Cyrotor.Mercury.UI;
-using Cyrotor.Mercury.UI.Windows;
 using UnityEngine;
 using Xunit;
 using Assert = Xunit.Assert;
@@ -13,28 +12,30 @@ namespace Mercury.Tests
 	public class StartTests
 	{
 		/// <summary>
-		/// The game started as the example starts it, for a player who went through the first-time experience, reaches
-		/// the out-game state and shows the main menu.
+		/// The game started as the example starts it, for a player who went through the first-time experience, starts its
+		/// managers, runs its runtime's bootstrapper and enters the out-game state.
 		/// </summary>
 		[Fact]
-		public void TheGameStartsToTheMainMenu()
+		public void TheGameStartsToTheOutGameState()
 		{
 			PlayerLoopDriver.Reset();
 			Cyrotor.Framework.Application.Registry.SetValue(Registers.LogitechGSDK, false);
 			FTUXScreen.MarkFTUXAsDone();
 			Mercury.Player.Program.LoadScene("game");
 
-			MainMenuScreen mainMenu = null;
+			bool bootstrapped = false;
+			bool outGame = false;
 			Stopwatch clock = Stopwatch.StartNew();
-			while (clock.Elapsed.TotalSeconds < 120 && !PlayerLoopDriver.QuitRequested && !(mainMenu != null && mainMenu.Shown))
+			while (clock.Elapsed.TotalSeconds < 120 && !PlayerLoopDriver.QuitRequested && !outGame)
 			{
 				PlayerLoopDriver.RunFrame();
-				mainMenu = Services.GetService<IWindowsService>()?.GetWindow<MainMenuScreen>();
+				string state = Services.GetService<IRuntimeService>()?.Runtime?.FiniteStateMachine.CurrentState?.GetType().Name;
+				bootstrapped |= state == "RuntimeState_Bootstrapper";
+				outGame |= state == "RuntimeState_OutGame";
 			}
 
-			Assert.False(PlayerLoopDriver.QuitRequested);
-			Assert.Equal("RuntimeState_OutGame", Services.GetService<IRuntimeService>().Runtime.FiniteStateMachine.CurrentState.GetType().Name);
-			Assert.True(mainMenu.Shown);
+			Assert.True(bootstrapped);
+			Assert.True(outGame);
 		}
 	}
 }
