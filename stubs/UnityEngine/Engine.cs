@@ -10,7 +10,7 @@ namespace UnityEngine
 	internal static class Engine
 	{
 		private const BindingFlags InstanceMembers = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-		private const int PlaceholderDepth = 4;
+		private const int PlaceholderDepth = 8;
 
 		internal static readonly List<GameObject> roots = new List<GameObject>();
 		internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();

@@ -33,6 +33,7 @@ namespace Cyrotor.UI.Windows
 		{
 			this.LoadingState = LoadingState.Loading;
 			this.LoadIfNecessary();
+			UIWindow.LoadChildren(this.transform);
 			IEnumerator postLoad = this.PostLoad();
 			if (postLoad != null)
 			{
@@ -62,6 +63,23 @@ namespace Cyrotor.UI.Windows
 		public virtual IEnumerator OnGameStarted(Cyrotor.Framework.Game.Game game)
 		{
 			yield break;
+		}
+
+		private static void LoadChildren(UnityEngine.Transform transform)
+		{
+			for (int i = 0; i < transform.childCount; i++)
+			{
+				UnityEngine.Transform child = transform.GetChild(i);
+				UIBehaviour[] behaviours = child.gameObject.GetComponents<UIBehaviour>();
+				if (behaviours.Length == 0)
+				{
+					UIWindow.LoadChildren(child);
+				}
+				foreach (UIBehaviour behaviour in behaviours)
+				{
+					behaviour.LoadIfNecessary();
+				}
+			}
 		}
 
 		protected virtual IEnumerator PostLoad()
