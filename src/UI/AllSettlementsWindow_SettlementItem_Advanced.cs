@@ -257,7 +257,7 @@ namespace Cyrotor.Mercury.UI
 
 			this.industryOutputItem = outputItems[index++];
 			this.industryOutputItem.LoadIfNecessary();
-			this.industryOutputItem.Bind(WorkplaceTypes.Production);
+			this.industryOutputItem.Bind(WorkplaceTypes.Industry);
 
 			this.moneyOutputItem = outputItems[index++];
 			this.moneyOutputItem.LoadIfNecessary();

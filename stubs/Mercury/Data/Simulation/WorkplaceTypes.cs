@@ -3,13 +3,12 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public enum WorkplaceTypes
 	{
-		None = 0,
-		Count = 1,
-		Food = 2,
-		Production = 3,
-		Money = 4,
-		Science = 5,
-		Industry = 6,
-		NotWorkplace = 7,
+		Food = 0,
+		Industry = 1,
+		Money = 2,
+		Science = 3,
+		None = 4,
+		Count = 5,
+		NotWorkplace = 6,
 	}
 }
