@@ -87,7 +87,8 @@ namespace Mercury.Player
 
 		/// <summary>
 		/// The game's UI scene: the windows manager, and its groups in their order, each with the windows that the
-		/// code looks up in it.
+		/// code looks up in it. The lobby screen and the open-dev menu screen are left out: they build their cards from
+		/// the game's option definitions, whose data tables are not here.
 		/// </summary>
 		public static readonly KeyValuePair<string, string[]>[] UIScene =
 		{
@@ -96,7 +97,7 @@ namespace Mercury.Player
 			new KeyValuePair<string, string[]>("InGameSelectionGroup", new[] { "BattleScreen", "PinsWindow" }),
 			new KeyValuePair<string, string[]>("InGameFullscreenGroup", new string[0]),
 			new KeyValuePair<string, string[]>("InGameOverlaysGroup", new[] { "CivicsScreen", "EmpireBanner", "ControlBanner", "ControlBannerReligionPopup", "ControlBannerSocietyPopup", "ControlBannerTechnologyPopup", "EmpireScreen", "EndGameWindow", "EndTurnWindow", "MandatoryBanner", "NotificationBanner", "ReligionTenetsScreen", "TechnologyScreen", "ToastBanner", "InGameOptionsWindow", "AllSettlementsWindow", "ReligionChoiceWindow" }),
-			new KeyValuePair<string, string[]>("OutGameScreensGroup", new[] { "MainMenuScreen", "FTUXScreen", "FullScreenAvatarWindow", "G2GConnectionScreen", "LobbyScreen", "ScenariosMenuScreen", "TGAMenuScreen" }),
+			new KeyValuePair<string, string[]>("OutGameScreensGroup", new[] { "MainMenuScreen", "FTUXScreen", "FullScreenAvatarWindow", "G2GConnectionScreen", "ScenariosMenuScreen" }),
 			new KeyValuePair<string, string[]>("FullscreenGroup", new string[0]),
 			new KeyValuePair<string, string[]>("SystemFullscreenGroup", new[] { "SystemSettingsScreen", "LoadSavesScreen", "TutorialVideosScreen", "FullScreenVideoWindow", "TwoThirdVideoWindow", "MessageModalWindow", "PauseMenuModalWindow", "StateShareScreen" }),
 			new KeyValuePair<string, string[]>("SystemOverlaysGroup", new[] { "BrowserModalWindow", "HelpLayerScreen", "MagnifyingToggleWindow", "MercuryTooltipWindow" }),

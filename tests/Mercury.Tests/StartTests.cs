@@ -3,6 +3,7 @@ using Cyrotor.Framework;
 using Cyrotor.Framework.Runtime;
 using Cyrotor.Mercury;
 using Cyrotor.Mercury.UI;
+using Cyrotor.Mercury.UI.Windows;
 using UnityEngine;
 using Xunit;
 using Assert = Xunit.Assert;
@@ -12,11 +13,11 @@ namespace Mercury.Tests
 	public class StartTests
 	{
 		/// <summary>
-		/// The game started as the example starts it, for a player who went through the first-time experience, starts its
-		/// managers, runs its runtime's bootstrapper and enters the out-game state.
+		/// The game started as the example starts it, for a player who went through the first-time experience, runs its
+		/// runtime's bootstrapper, enters the out-game state and shows the main menu.
 		/// </summary>
 		[Fact]
-		public void TheGameStartsToTheOutGameState()
+		public void TheGameStartsToTheMainMenu()
 		{
 			PlayerLoopDriver.Reset();
 			Cyrotor.Framework.Application.Registry.SetValue(Registers.LogitechGSDK, false);
@@ -24,18 +25,19 @@ namespace Mercury.Tests
 			Mercury.Player.Program.LoadScene("game");
 
 			bool bootstrapped = false;
-			bool outGame = false;
+			MainMenuScreen mainMenu = null;
 			Stopwatch clock = Stopwatch.StartNew();
-			while (clock.Elapsed.TotalSeconds < 120 && !PlayerLoopDriver.QuitRequested && !outGame)
+			while (clock.Elapsed.TotalSeconds < 120 && !PlayerLoopDriver.QuitRequested && !(mainMenu != null && mainMenu.Shown))
 			{
 				PlayerLoopDriver.RunFrame();
-				string state = Services.GetService<IRuntimeService>()?.Runtime?.FiniteStateMachine.CurrentState?.GetType().Name;
-				bootstrapped |= state == "RuntimeState_Bootstrapper";
-				outGame |= state == "RuntimeState_OutGame";
+				bootstrapped |= Services.GetService<IRuntimeService>()?.Runtime?.FiniteStateMachine.CurrentState?.GetType().Name == "RuntimeState_Bootstrapper";
+				mainMenu = Services.GetService<IWindowsService>()?.GetWindow<MainMenuScreen>();
 			}
 
 			Assert.True(bootstrapped);
-			Assert.True(outGame);
+			Assert.False(PlayerLoopDriver.QuitRequested);
+			Assert.Equal("RuntimeState_OutGame", Services.GetService<IRuntimeService>().Runtime.FiniteStateMachine.CurrentState.GetType().Name);
+			Assert.True(mainMenu.Shown);
 		}
 	}
 }
