@@ -56,7 +56,7 @@ namespace Cyrotor.UI
 
 		public Interactables.UITooltip GetTooltip()
 		{
-			return this.GetComponent<Interactables.UITooltip>();
+			return this.GetComponent<Interactables.UITooltip>() ?? this.gameObject.AddComponent<Interactables.UITooltip>();
 		}
 
 		public T Appendix<T>() where T : Component
