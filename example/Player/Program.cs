@@ -125,6 +125,9 @@ namespace Mercury.Player
 			Program.LoadScene(program);
 			int ran = PlayerLoopDriver.Run(frameLimit);
 			Console.WriteLine("[Player] " + program + " ran " + ran + " frames" + (PlayerLoopDriver.QuitRequested ? " and quit." : "."));
+			Cyrotor.Framework.Runtime.IRuntimeService runtimeService = Cyrotor.Framework.Services.GetService<Cyrotor.Framework.Runtime.IRuntimeService>();
+			Console.WriteLine("[Player] Runtime state: " + (runtimeService?.Runtime?.FiniteStateMachine.CurrentState?.GetType().Name ?? "none"));
+			Console.WriteLine("[Player] Windows shown: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<Cyrotor.UI.Windows.UIWindow>().Where(window => window.Shown).Select(window => window.GetType().Name)));
 			return 0;
 		}
 

@@ -1,4 +1,4 @@
-// Stand-in for the engine's player loop: the start program drives frames through it.
+// Stand-in for the engine's player loop: the start program drives frames through it, at most one a frame time.
 namespace UnityEngine
 {
 	public static class PlayerLoopDriver
@@ -33,10 +33,16 @@ namespace UnityEngine
 		public static int Run(int frameLimit)
 		{
 			int frames = 0;
+			System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
 			while (!Application.isQuitting && frames < frameLimit)
 			{
 				RunFrame();
 				frames++;
+				double ahead = frames * FrameDeltaTime - clock.Elapsed.TotalSeconds;
+				if (ahead > 0)
+				{
+					System.Threading.Thread.Sleep(System.TimeSpan.FromSeconds(ahead));
+				}
 			}
 			return frames;
 		}
