@@ -145,13 +145,12 @@ namespace Mercury.Player
 			application.AddComponent(findType(typeNames[0]));
 			foreach (string typeName in typeNames.Skip(1))
 			{
-				Component manager = (Component)UnityEngine.Object.Instantiate(Resources.Load(typeName.Split('.').Last(), findType(typeName)), application.transform);
-				manager.name = typeName.Split('.').Last();
+				Component manager = Program.InstantiateBlank(findType(typeName), application.transform);
 				if (Program.ManagerChildren.TryGetValue(typeName, out string[] children))
 				{
 					foreach (string child in children)
 					{
-						UnityEngine.Object.Instantiate(Resources.Load(child.Split('.').Last(), findType(child)), manager.transform).name = child.Split('.').Last();
+						Program.InstantiateBlank(findType(child), manager.transform);
 					}
 				}
 			}
@@ -184,7 +183,8 @@ namespace Mercury.Player
 				return;
 			}
 
-			Func<string, Type> findType = name => assembly.GetTypes().First(type => type.Name == name && typeof(Component).IsAssignableFrom(type));
+			Type[] components = assembly.GetTypes().Where(type => typeof(Component).IsAssignableFrom(type)).ToArray();
+			Func<string, Type> findType = name => components.First(type => type.Name == name);
 			GameObject root = new GameObject("UI", typeof(RectTransform), typeof(Cyrotor.UI.UITransform));
 			root.SetActive(false);
 			root.AddComponent(findType("WindowsManager"));
@@ -195,11 +195,21 @@ namespace Mercury.Player
 				groupObject.AddComponent(findType(group.Key));
 				foreach (string window in group.Value)
 				{
-					UnityEngine.Object.Instantiate(Resources.Load(window, findType(window)), groupObject.transform).name = window;
+					Program.InstantiateBlank(findType(window), groupObject.transform);
 				}
 			}
 
 			root.SetActive(true);
+		}
+
+		/// <summary>
+		/// Puts an instance of a blank prefab of that type under the parent, named as the type.
+		/// </summary>
+		private static Component InstantiateBlank(Type type, Transform parent)
+		{
+			Component instance = (Component)UnityEngine.Object.Instantiate(Resources.Load(type.Name, type), parent);
+			instance.name = type.Name;
+			return instance;
 		}
 	}
 }
