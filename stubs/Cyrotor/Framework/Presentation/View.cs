@@ -40,7 +40,7 @@ namespace Cyrotor.Framework.Presentation
 
 		public virtual bool TryCancel(IView other)
 		{
-			return true;
+			return false;
 		}
 	}
 }

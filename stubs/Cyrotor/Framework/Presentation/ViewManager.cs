@@ -65,7 +65,7 @@ namespace Cyrotor.Framework.Presentation
 			IView previous = this.View;
 			if (previous != null && previous != next)
 			{
-				if (!previous.TryCancel(next))
+				if (previous.TryCancel(next))
 				{
 					this.isChanging = false;
 					yield break;
