@@ -82,7 +82,15 @@ namespace Mercury.Player
 		/// </summary>
 		public static readonly Dictionary<string, string[]> ManagerChildren = new Dictionary<string, string[]>
 		{
-			{ "Cyrotor.Mercury.Runtime.ViewManager", new[] { "Cyrotor.Mercury.Presentation.OutGameView", "Cyrotor.Mercury.Presentation.InGameView", "Cyrotor.Mercury.Presentation.EmptyView", "Cyrotor.Mercury.Presentation.MapEditorView" } },
+			{
+				"Cyrotor.Mercury.Runtime.ViewManager", new[]
+				{
+					"Cyrotor.Mercury.Presentation.OutGameView",
+					"Cyrotor.Mercury.Presentation.InGameView",
+					"Cyrotor.Mercury.Presentation.EmptyView",
+					"Cyrotor.Mercury.Presentation.MapEditorView",
+				}
+			},
 		};
 
 		/// <summary>
@@ -94,13 +102,59 @@ namespace Mercury.Player
 		{
 			new KeyValuePair<string, string[]>("InGameBackgroundGroup", new string[0]),
 			new KeyValuePair<string, string[]>("InGamePinsGroup", new string[0]),
-			new KeyValuePair<string, string[]>("InGameSelectionGroup", new[] { "BattleScreen", "PinsWindow" }),
+			new KeyValuePair<string, string[]>("InGameSelectionGroup", new[]
+			{
+				"BattleScreen",
+				"PinsWindow",
+			}),
 			new KeyValuePair<string, string[]>("InGameFullscreenGroup", new string[0]),
-			new KeyValuePair<string, string[]>("InGameOverlaysGroup", new[] { "CivicsScreen", "EmpireBanner", "ControlBanner", "ControlBannerReligionPopup", "ControlBannerSocietyPopup", "ControlBannerTechnologyPopup", "EmpireScreen", "EndGameWindow", "EndTurnWindow", "MandatoryBanner", "NotificationBanner", "ReligionTenetsScreen", "TechnologyScreen", "ToastBanner", "InGameOptionsWindow", "AllSettlementsWindow", "ReligionChoiceWindow" }),
-			new KeyValuePair<string, string[]>("OutGameScreensGroup", new[] { "MainMenuScreen", "FTUXScreen", "FullScreenAvatarWindow", "G2GConnectionScreen", "ScenariosMenuScreen" }),
+			new KeyValuePair<string, string[]>("InGameOverlaysGroup", new[]
+			{
+				"CivicsScreen",
+				"EmpireBanner",
+				"ControlBanner",
+				"ControlBannerReligionPopup",
+				"ControlBannerSocietyPopup",
+				"ControlBannerTechnologyPopup",
+				"EmpireScreen",
+				"EndGameWindow",
+				"EndTurnWindow",
+				"MandatoryBanner",
+				"NotificationBanner",
+				"ReligionTenetsScreen",
+				"TechnologyScreen",
+				"ToastBanner",
+				"InGameOptionsWindow",
+				"AllSettlementsWindow",
+				"ReligionChoiceWindow",
+			}),
+			new KeyValuePair<string, string[]>("OutGameScreensGroup", new[]
+			{
+				"MainMenuScreen",
+				"FTUXScreen",
+				"FullScreenAvatarWindow",
+				"G2GConnectionScreen",
+				"ScenariosMenuScreen",
+			}),
 			new KeyValuePair<string, string[]>("FullscreenGroup", new string[0]),
-			new KeyValuePair<string, string[]>("SystemFullscreenGroup", new[] { "SystemSettingsScreen", "LoadSavesScreen", "TutorialVideosScreen", "FullScreenVideoWindow", "TwoThirdVideoWindow", "MessageModalWindow", "PauseMenuModalWindow", "StateShareScreen" }),
-			new KeyValuePair<string, string[]>("SystemOverlaysGroup", new[] { "BrowserModalWindow", "HelpLayerScreen", "MagnifyingToggleWindow", "MercuryTooltipWindow" }),
+			new KeyValuePair<string, string[]>("SystemFullscreenGroup", new[]
+			{
+				"SystemSettingsScreen",
+				"LoadSavesScreen",
+				"TutorialVideosScreen",
+				"FullScreenVideoWindow",
+				"TwoThirdVideoWindow",
+				"MessageModalWindow",
+				"PauseMenuModalWindow",
+				"StateShareScreen",
+			}),
+			new KeyValuePair<string, string[]>("SystemOverlaysGroup", new[]
+			{
+				"BrowserModalWindow",
+				"HelpLayerScreen",
+				"MagnifyingToggleWindow",
+				"MercuryTooltipWindow",
+			}),
 		};
 
 		/// <summary>
