@@ -65,19 +65,6 @@ namespace Mercury.Player
 		};
 
 		/// <summary>
-		/// The UI mappers that the game's windows take by name while they load: the game's data tables are not here, so the
-		/// player puts blank ones in.
-		/// </summary>
-		public static readonly KeyValuePair<string, string>[] StartUIMappers =
-		{
-			new KeyValuePair<string, string>("Cyrotor.UI.UIMapper", "ValidateRenameButton"),
-			new KeyValuePair<string, string>("Cyrotor.UI.UIMapper", "CancelRenameButton"),
-			new KeyValuePair<string, string>("Cyrotor.Mercury.UI.OptionsGroupUIMapper", "GameOptionGroup_LobbyWorldOptions"),
-			new KeyValuePair<string, string>("Cyrotor.Mercury.UI.OptionsGroupUIMapper", "GameOptionGroup_LobbyPaceOptions"),
-			new KeyValuePair<string, string>("Cyrotor.Mercury.UI.OptionsGroupUIMapper", "GameOptionGroup_LobbyDifficultyOptions"),
-		};
-
-		/// <summary>
 		/// What the scene holds under a manager: the view manager's views.
 		/// </summary>
 		public static readonly Dictionary<string, string[]> ManagerChildren = new Dictionary<string, string[]>
@@ -211,14 +198,6 @@ namespace Mercury.Player
 
 			if (program == "game")
 			{
-				Cyrotor.Framework.IDatabase<Cyrotor.UI.UIMapper> uiMappers = Cyrotor.Framework.Databases.GetDatabase<Cyrotor.UI.UIMapper>(false);
-				foreach (KeyValuePair<string, string> uiMapper in Program.StartUIMappers)
-				{
-					var blank = (Cyrotor.UI.UIMapper)Activator.CreateInstance(findType(uiMapper.Key));
-					blank.Name = new Cyrotor.StaticString(uiMapper.Value);
-					uiMappers.Add(blank);
-				}
-
 				PlayerLoopDriver.SceneBuilder = sceneName => Program.BuildUIScene(assemblies[0], sceneName);
 			}
 

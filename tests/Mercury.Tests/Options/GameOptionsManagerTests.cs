@@ -19,10 +19,20 @@ namespace Mercury.Tests.Options
 
 		private readonly GameOptionsManager manager;
 
+		private readonly List<GameOptionDefinition> shipped = new List<GameOptionDefinition>();
+
 		public GameOptionsManagerTests()
 		{
 			Services.AddService<ISessionService>(new NoSession());
 			IDatabase<GameOptionDefinition> database = Databases.GetDatabase<GameOptionDefinition>(false);
+			foreach (string name in GameOptionsManagerTests.Names)
+			{
+				if (database.TryGetValue(new StaticString(name), out GameOptionDefinition definition))
+				{
+					this.shipped.Add(definition);
+				}
+			}
+
 			database.Add(new TextGameOptionDefinition { Name = new StaticString(Names[0]), Default = string.Empty, Constraints = new OptionConstraint[0] });
 			database.Add(GameOptionsManagerTests.Definition(Names[1], "Small", "Small", "Large", "Random"));
 			database.Add(GameOptionsManagerTests.Definition(Names[2], null, "Random"));
@@ -37,6 +47,12 @@ namespace Mercury.Tests.Options
 				Cyrotor.Framework.Application.Registry.RemoveValue(GameOptionsManager.BuildRegistryPath(name));
 				Databases.GetDatabase<GameOptionDefinition>(false).Remove(new StaticString(name));
 			}
+
+			foreach (GameOptionDefinition definition in this.shipped)
+			{
+				Databases.GetDatabase<GameOptionDefinition>(false).Add(definition);
+			}
+
 			Services.RemoveService<ISessionService>();
 			UnityEngine.Object.DestroyImmediate(this.manager.gameObject);
 		}

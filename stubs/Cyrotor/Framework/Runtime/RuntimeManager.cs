@@ -1,4 +1,4 @@
-// Stand-in for the framework's runtime manager: creates the application's runtime and updates its state machine.
+// Stand-in for the framework's runtime manager: loads the base module's datatables, creates the application's runtime and updates its state machine.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -84,6 +84,9 @@ namespace Cyrotor.Framework.Runtime
 
 		public override IEnumerator DoStart()
 		{
+			// The base module's datatables are there before the other managers gather theirs (the application commits
+			// them once its managers have started); a runtime's own modules would add theirs when it loads.
+			Datatables.Load(System.IO.Path.Combine(Application.GameDirectory, "Datatables"));
 			yield return base.DoStart();
 			yield return this.DoLoadRuntimeModuleDatabase();
 		}

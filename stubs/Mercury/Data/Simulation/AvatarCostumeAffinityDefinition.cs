@@ -5,6 +5,5 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class AvatarCostumeAffinityDefinition : Cyrotor.Mercury.Data.DatatableElementWithByteKey
 	{
-		public byte Key;
 	}
 }

@@ -8,6 +8,6 @@ namespace Cyrotor.Mercury.Data.Simulation
 		public Cyrotor.UI.UITexture CircleTexture;
 		public Cyrotor.Mercury.Data.Simulation.Prerequisites.DownloadableContentPrerequisite DLCPrerequisite;
 		public Cyrotor.UI.UITexture PreviewTexture;
-		public static Cyrotor.StaticString DefaultBannerOrnamentName;
+		public static Cyrotor.StaticString DefaultBannerOrnamentName = new Cyrotor.StaticString("BannerOrnament_Default");
 	}
 }

@@ -8,7 +8,6 @@ namespace Cyrotor.Mercury.Data.Simulation
 		public int EraIndex;
 		public Cyrotor.FixedPoint EraStarsCountEvolutionRequirement;
 		public Cyrotor.Mercury.Data.Simulation.FactionTrait[] UpgradeTraits;
-		public string name;
 
 		public string XmlSerializableName => this.Name?.ToString();
 	}

@@ -32,7 +32,6 @@ namespace Cyrotor.Mercury.Data.Simulation
 		public FactionPawnColor[] SkinColors;
 		public Cyrotor.Framework.DatatableElementReference[] TraitReferences;
 		public Cyrotor.Mercury.Data.Simulation.UnitVisualAffinity[] UnitVisualAffinities = new Cyrotor.Mercury.Data.Simulation.UnitVisualAffinity[0];
-		public string name;
 		public static Cyrotor.StaticString NoBuildingVisualAffinity;
 
 		public Cyrotor.StaticString GetBuildingVisualAffinityFor(int arg0)

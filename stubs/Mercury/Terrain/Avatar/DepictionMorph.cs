@@ -3,11 +3,11 @@ namespace Cyrotor.Mercury.Terrain.Avatar
 {
 	public enum DepictionMorph
 	{
-		FullBodyMorph = 0,
-		Face = 1,
-		Eyes = 2,
-		Nose = 3,
-		Mouth = 4,
+		Face = 0,
+		Eyes = 1,
+		Nose = 2,
+		Mouth = 3,
+		FullBodyMorph = 4,
 		Count = 5,
 	}
 }

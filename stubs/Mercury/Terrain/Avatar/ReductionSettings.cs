@@ -9,7 +9,7 @@ namespace Cyrotor.Mercury.Terrain.Avatar
 			Default = 1,
 		}
 
-		public static Cyrotor.Framework.Guid InstanceGuid;
+		public static Cyrotor.Framework.Guid InstanceGuid = new Cyrotor.Framework.Guid("7d3b3d0e5c6a4f1e9a1f2c3b4d5e6f70");
 		public static bool LogMissingReducedAssets;
 
 		public Cyrotor.Graphics.TextureReduction.ReductionLevel GetMaterialReductionLevel(Context context)

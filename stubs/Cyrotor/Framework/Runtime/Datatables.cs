@@ -1,0 +1,140 @@
+// Stand-in for the framework's datatable loading: reads a runtime module's datatables from JSON files into the databases.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
+
+namespace Cyrotor.Framework.Runtime
+{
+	// One file per database, named by the database's element type, holding an array of elements; "$type" names an
+	// element's own type where it derives from the database's. Fields are read as the engine serializes them: public
+	// fields and properties, and private fields marked [SerializeField]; a StaticString or an element reference is a string.
+	internal static class Datatables
+	{
+		public static void Load(string folder)
+		{
+			if (!Directory.Exists(folder))
+			{
+				return;
+			}
+
+			var serializer = JsonSerializer.Create(new JsonSerializerSettings
+			{
+				TypeNameHandling = TypeNameHandling.Auto,
+				SerializationBinder = new LoadedTypeBinder(),
+				ContractResolver = new SerializedFieldsResolver(),
+				MissingMemberHandling = MissingMemberHandling.Error,
+				Converters = { new StaticStringConverter(), new ElementReferenceConverter() }
+			});
+			string[] files = Directory.GetFiles(folder, "*.json");
+			Array.Sort(files, StringComparer.Ordinal);
+			foreach (string file in files)
+			{
+				string typeName = System.IO.Path.GetFileNameWithoutExtension(file);
+				Type elementType = LoadedTypeBinder.FindType(typeName) ?? throw new RuntimeException("No datatable element type '" + typeName + "' for '" + file + "'.");
+				object database = typeof(Databases).GetMethod(nameof(Databases.GetDatabase), new[] { typeof(bool) }).MakeGenericMethod(elementType).Invoke(null, new object[] { false });
+				MethodInfo add = database.GetType().GetMethod("Add");
+				Array elements;
+				using (var reader = new JsonTextReader(new StreamReader(file)))
+				{
+					elements = (Array)serializer.Deserialize(reader, elementType.MakeArrayType());
+				}
+
+				foreach (object element in elements)
+				{
+					add.Invoke(database, new[] { element });
+				}
+
+				Databases.NotifyLoadingFromAssetBundle(System.IO.Path.GetFileName(folder), elementType, new UnityEngine.Object[0]);
+			}
+		}
+
+		private class LoadedTypeBinder : ISerializationBinder
+		{
+			public static Type FindType(string fullName)
+			{
+				foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+				{
+					Type type = assembly.GetType(fullName);
+					if (type != null)
+					{
+						return type;
+					}
+				}
+
+				return null;
+			}
+
+			public Type BindToType(string assemblyName, string typeName)
+			{
+				return LoadedTypeBinder.FindType(typeName) ?? throw new JsonSerializationException("Unknown type '" + typeName + "'.");
+			}
+
+			public void BindToName(Type serializedType, out string assemblyName, out string typeName)
+			{
+				assemblyName = null;
+				typeName = serializedType.FullName;
+			}
+		}
+
+		private class SerializedFieldsResolver : DefaultContractResolver
+		{
+			protected override List<MemberInfo> GetSerializableMembers(Type objectType)
+			{
+				List<MemberInfo> members = base.GetSerializableMembers(objectType);
+				for (Type type = objectType; type != null; type = type.BaseType)
+				{
+					foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					{
+						if (field.IsDefined(typeof(UnityEngine.SerializeField), true))
+						{
+							members.Add(field);
+						}
+					}
+				}
+
+				return members;
+			}
+
+			protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
+			{
+				JsonProperty property = base.CreateProperty(member, memberSerialization);
+				if (member is FieldInfo field && !field.IsPublic)
+				{
+					property.Readable = true;
+					property.Writable = true;
+				}
+
+				return property;
+			}
+		}
+
+		private class StaticStringConverter : JsonConverter<StaticString>
+		{
+			public override StaticString ReadJson(JsonReader reader, Type objectType, StaticString existingValue, bool hasExistingValue, JsonSerializer serializer)
+			{
+				return reader.TokenType == JsonToken.Null ? null : new StaticString(reader.Value.ToString());
+			}
+
+			public override void WriteJson(JsonWriter writer, StaticString value, JsonSerializer serializer)
+			{
+				writer.WriteValue(value?.ToString());
+			}
+		}
+
+		private class ElementReferenceConverter : JsonConverter<DatatableElementReference>
+		{
+			public override DatatableElementReference ReadJson(JsonReader reader, Type objectType, DatatableElementReference existingValue, bool hasExistingValue, JsonSerializer serializer)
+			{
+				return new DatatableElementReference(reader.TokenType == JsonToken.Null ? null : new StaticString(reader.Value.ToString()));
+			}
+
+			public override void WriteJson(JsonWriter writer, DatatableElementReference value, JsonSerializer serializer)
+			{
+				writer.WriteValue(value.DatatableElementName);
+			}
+		}
+	}
+}
