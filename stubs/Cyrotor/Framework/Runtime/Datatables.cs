@@ -10,7 +10,9 @@ namespace Cyrotor.Framework.Runtime
 {
 	// One file per database, named by the database's element type, holding an array of elements; "$type" names an
 	// element's own type where it derives from the database's. Fields are read as the engine serializes them: public
-	// fields and properties, and private fields marked [SerializeField]; a StaticString or an element reference is a string.
+	// fields and properties, and private fields marked [SerializeField]. A StaticString or an element reference is a
+	// string; a field that holds an element names it (its database's file comes first in name order); a prefab field
+	// names the component at the prefab's root, which the engine gives as a blank prefab.
 	internal static class Datatables
 	{
 		public static void Load(string folder)
@@ -26,7 +28,7 @@ namespace Cyrotor.Framework.Runtime
 				SerializationBinder = new LoadedTypeBinder(),
 				ContractResolver = new SerializedFieldsResolver(),
 				MissingMemberHandling = MissingMemberHandling.Error,
-				Converters = { new StaticStringConverter(), new ElementReferenceConverter() }
+				Converters = { new StaticStringConverter(), new ElementReferenceConverter(), new PrefabConverter() }
 			});
 			string[] files = Directory.GetFiles(folder, "*.json");
 			Array.Sort(files, StringComparer.Ordinal);
@@ -107,6 +109,16 @@ namespace Cyrotor.Framework.Runtime
 					property.Writable = true;
 				}
 
+				Type itemType = property.PropertyType.IsArray ? property.PropertyType.GetElementType() : property.PropertyType.IsGenericType ? property.PropertyType.GetGenericArguments()[0] : null;
+				if (typeof(IDatatableElement).IsAssignableFrom(property.PropertyType))
+				{
+					property.Converter = new ElementByNameConverter();
+				}
+				else if (itemType != null && typeof(IDatatableElement).IsAssignableFrom(itemType))
+				{
+					property.ItemConverter = new ElementByNameConverter();
+				}
+
 				return property;
 			}
 		}
@@ -121,6 +133,50 @@ namespace Cyrotor.Framework.Runtime
 			public override void WriteJson(JsonWriter writer, StaticString value, JsonSerializer serializer)
 			{
 				writer.WriteValue(value?.ToString());
+			}
+		}
+
+		private class ElementByNameConverter : JsonConverter
+		{
+			public override bool CanConvert(Type objectType)
+			{
+				return typeof(IDatatableElement).IsAssignableFrom(objectType);
+			}
+
+			public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+			{
+				if (reader.TokenType == JsonToken.Null)
+				{
+					return null;
+				}
+
+				object database = typeof(Databases).GetMethod(nameof(Databases.GetDatabase), new[] { typeof(bool) }).MakeGenericMethod(objectType).Invoke(null, new object[] { false });
+				object element = database.GetType().GetMethod("GetValue", new[] { typeof(StaticString) }).Invoke(database, new object[] { new StaticString(reader.Value.ToString()) });
+				return element ?? throw new JsonSerializationException("No " + objectType.Name + " '" + reader.Value + "' is loaded.");
+			}
+
+			public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
+			{
+				writer.WriteValue(((IDatatableElement)value).Name?.ToString());
+			}
+		}
+
+		private class PrefabConverter : JsonConverter<UnityEngine.Transform>
+		{
+			public override UnityEngine.Transform ReadJson(JsonReader reader, Type objectType, UnityEngine.Transform existingValue, bool hasExistingValue, JsonSerializer serializer)
+			{
+				if (reader.TokenType == JsonToken.Null)
+				{
+					return null;
+				}
+
+				Type component = LoadedTypeBinder.FindType(reader.Value.ToString()) ?? throw new JsonSerializationException("Unknown component '" + reader.Value + "'.");
+				return ((UnityEngine.Component)UnityEngine.Resources.Load(component.Name, component)).transform;
+			}
+
+			public override void WriteJson(JsonWriter writer, UnityEngine.Transform value, JsonSerializer serializer)
+			{
+				writer.WriteValue(value.name);
 			}
 		}
 

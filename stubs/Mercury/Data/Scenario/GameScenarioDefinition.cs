@@ -40,6 +40,5 @@ namespace Cyrotor.Mercury.Data.Scenario
 		public TutorialSettings TutorialSettings = new TutorialSettings();
 		public WorldDeedSettings WorldDeedSettings = new WorldDeedSettings();
 		public bool WorldWrap;
-		public string name;
 	}
 }

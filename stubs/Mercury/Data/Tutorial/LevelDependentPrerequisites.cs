@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Data.Tutorial
 			And = 2,
 		}
 
-		public dynamic ConditionalOperator;
+		public Operator ConditionalOperator;
 		public Cyrotor.Framework.DatatableElementReference[] ElementPrerequisites;
 	}
 }

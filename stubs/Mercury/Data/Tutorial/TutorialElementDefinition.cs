@@ -15,7 +15,7 @@ namespace Cyrotor.Mercury.Data.Tutorial
 		public Cyrotor.Mercury.Data.Tutorial.LevelDependentPrerequisites BeginnerPrerequisites;
 		public Cyrotor.Mercury.Data.Tutorial.TutorialCategory Category;
 		public bool CompleteOnTutorialClosed;
-		public dynamic CompletionActions;
+		public Cyrotor.Mercury.Data.Tutorial.TutorialCompletionActionType[] CompletionActions;
 		public Cyrotor.Mercury.Data.Simulation.Prerequisites.ConstructiblePrerequisite ConstructiblePrerequisite;
 		public Cyrotor.Mercury.Data.Tutorial.CuriosityPrerequisite CuriosityPrerequisite;
 		public Cyrotor.Mercury.Data.Simulation.Prerequisites.DepositPrerequisite DepositPrerequisite;
@@ -34,7 +34,7 @@ namespace Cyrotor.Mercury.Data.Tutorial
 		public Cyrotor.Mercury.Data.Tutorial.TutorialLevel Level;
 		public Cyrotor.Mercury.Data.Simulation.Prerequisites.MinorFactionPrerequisite MinorFactionPrerequisite;
 		public Cyrotor.Mercury.Data.Simulation.Prerequisites.NotificationPrerequisite NotificationPrerequisite;
-		public dynamic PathCuriosityPrerequisites;
+		public Cyrotor.Mercury.Data.Simulation.Prerequisites.PathCuriosityPrerequisite[] PathCuriosityPrerequisites;
 		public Cyrotor.Mercury.Data.Simulation.Prerequisites.ReligionPropertyPrerequisite[] ReligionPropertyPrerequisites;
 		public Cyrotor.Mercury.Data.Simulation.Prerequisites.SettlementActionPrerequisite[] SettlementActionPrerequisites;
 		public Cyrotor.Mercury.Data.Simulation.Prerequisites.SettlementPropertyPrerequisite[] SettlementPropertyPrerequisites;
