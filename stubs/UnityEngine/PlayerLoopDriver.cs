@@ -17,6 +17,7 @@ namespace UnityEngine
 		{
 			float delta = Time.captureFramerate > 0 ? 1f / Time.captureFramerate : FrameDeltaTime;
 			Time.Advance(Mathf.Min(delta, Time.maximumDeltaTime));
+			Input.NextFrame();
 			SceneManagement.SceneManager.ProcessPendingLoads();
 			Engine.RunPendingStarts();
 			Engine.RunMessage("FixedUpdate");
@@ -51,6 +52,7 @@ namespace UnityEngine
 		{
 			Engine.Reset();
 			GUIRecorder.Reset();
+			Input.Reset();
 			SceneManagement.SceneManager.Reset();
 			Time.Reset();
 			Application.ResetState();
