@@ -57,6 +57,7 @@ namespace Mercury.Player
 					"Cyrotor.Steamworks.DigitalDistribution.SteamworksDigitalDistributionClient",
 					"Cyrotor.Framework.StateShare.StateShareTransactionManager",
 					"Cyrotor.Mercury.UI.Magnification.VirtualScreenController",
+					"Cyrotor.Mercury.SplashScreen",
 				}
 			},
 			{ "worldgenerator", new[] { "Cyrotor.Mercury.WorldGeneratorApplication", "Cyrotor.Framework.Runtime.RuntimeManager" } },
@@ -211,6 +212,8 @@ namespace Mercury.Player
 
 			if (program == "game")
 			{
+				Component uiManager = application.GetComponentInChildren(findType("Cyrotor.Mercury.UI.UIManager"), true);
+				uiManager.GetType().GetField("loadingScreenPrefab", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(uiManager, ((Component)Resources.Load("LoadingScreen", findType("Cyrotor.Mercury.LoadingScreen"))).transform);
 				Cyrotor.Framework.IDatabase<Cyrotor.UI.UIMapper> uiMappers = Cyrotor.Framework.Databases.GetDatabase<Cyrotor.UI.UIMapper>(false);
 				foreach (KeyValuePair<string, string> uiMapper in Program.StartUIMappers)
 				{

@@ -513,6 +513,7 @@ namespace Cyrotor.Mercury.Runtime
 				// here.
 				default:
 					throw new NotImplementedException();
+				case SessionChangeAction.Created:
 				case SessionChangeAction.StartupFailed:
 					break;
 			}

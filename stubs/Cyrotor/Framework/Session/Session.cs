@@ -76,27 +76,31 @@ namespace Cyrotor.Framework.Session
 		public void Open(EventHandler<CoroutineExceptionEventArgs> exceptionHandler = null)
 		{
 			this.SessionMode = SessionMode.SinglePlayer;
+			this.Lobby = null;
 			this.OnOpened();
 		}
 
 		public void Open(LobbyType lobbyType, EventHandler<CoroutineExceptionEventArgs> exceptionHandler = null)
 		{
 			this.SessionMode = SessionMode.Multiplayer;
+			this.Lobby = new Lobby
+			{
+				NetworkIdentifier = new NetworkIdentifier((ulong)Environment.ProcessId << 16),
+				LobbyType = lobbyType,
+				LobbyOwner = this.LocalMember,
+				LobbyMember = this.LocalMember,
+			};
 			this.OnOpened();
 		}
 
 		public void Open(string address, EventHandler<CoroutineExceptionEventArgs> exceptionHandler = null)
 		{
-			this.SessionMode = SessionMode.Multiplayer;
-			this.IsHosting = false;
-			this.OnOpened();
+			this.OnOpenFailed("No game server answers at '" + address + "'.", exceptionHandler);
 		}
 
 		public void Open(NetworkIdentifier lobbyIdentifier, EventHandler<CoroutineExceptionEventArgs> exceptionHandler = null)
 		{
-			this.SessionMode = SessionMode.Multiplayer;
-			this.IsHosting = false;
-			this.OnOpened();
+			this.OnOpenFailed("Lobby '" + lobbyIdentifier + "' cannot be reached from this machine.", exceptionHandler);
 		}
 
 		public void Reopen(EventHandler<CoroutineExceptionEventArgs> exceptionHandler = null)
@@ -257,8 +261,22 @@ namespace Cyrotor.Framework.Session
 		{
 			this.IsOpening = false;
 			this.IsOpened = true;
+			this.IsHosting = true;
 			this.HostIdentifier = this.LocalMember.NetworkIdentifier;
 			this.OnSessionChange(new SessionChangeEventArgs(SessionChangeAction.Opened, this));
+			this.OnSessionChange(new SessionChangeEventArgs(SessionChangeAction.Hosting, this));
+			this.OnSessionChange(new SessionChangeEventArgs(SessionChangeAction.Joined, this));
+			this.OnSessionChange(new SessionChangeEventArgs(SessionChangeAction.Loaded, this));
+		}
+
+		private void OnOpenFailed(string message, EventHandler<CoroutineExceptionEventArgs> exceptionHandler)
+		{
+			var exception = new SessionOpenException(message);
+			if (exceptionHandler == null)
+			{
+				throw exception;
+			}
+			exceptionHandler(this, new CoroutineExceptionEventArgs(exception));
 		}
 
 		private void Chat_ChatMessageReceived(Networking.NetworkIdentifier sender, Chat.ChatMessageFlags flags, string message)

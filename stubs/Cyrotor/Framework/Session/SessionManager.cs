@@ -1,4 +1,4 @@
-// Stand-in for the framework's session manager: holds the current session and updates it.
+// Stand-in for the framework's session manager: holds the current session, updates it and reports its start and shutdown.
 using System;
 using System.Collections;
 
@@ -18,33 +18,37 @@ namespace Cyrotor.Framework.Session
 			}
 			this.ShutdownSession();
 			Session session = (Session)Activator.CreateInstance(sessionType, true);
-			this.Session = session;
-			session.SessionChange += this.Session_SessionChange;
 			session.Initialize();
-			this.Session_SessionChange(session, new SessionChangeEventArgs(SessionChangeAction.Created, session));
+			this.Session = session;
+			this.OnSessionChange(SessionChangeAction.Created, session);
+			this.OnSessionChange(SessionChangeAction.Started, session);
 		}
 
 		public void ShutdownSession()
 		{
-			Session session = this.Session;
-			if (session == null)
+			IEnumerator shutdown = this.DoShutdownSession();
+			var coroutine = new Coroutine(shutdown);
+			while (!coroutine.IsFinished)
 			{
-				return;
+				coroutine.Run();
 			}
-			this.Session = null;
-			session.Shutdown();
-			session.SessionChange -= this.Session_SessionChange;
-			this.SessionChange?.Invoke(this, new SessionChangeEventArgs(SessionChangeAction.Destroyed, session));
 		}
 
 		public IEnumerator DoShutdownSession()
 		{
 			Session session = this.Session;
-			if (session != null)
+			if (session == null)
 			{
-				yield return session.DoShutdownSession();
+				yield break;
 			}
-			this.ShutdownSession();
+			this.OnSessionChange(SessionChangeAction.Stopping, session);
+			this.OnSessionChange(SessionChangeAction.ShuttingDown, session);
+			yield return session.DoShutdownSession();
+			session.Shutdown();
+			this.Session = null;
+			this.OnSessionChange(SessionChangeAction.ShutteddDown, session);
+			this.OnSessionChange(SessionChangeAction.Stopped, session);
+			this.OnSessionChange(SessionChangeAction.Deleted, session);
 		}
 
 		protected override IEnumerator DoBindServices()
@@ -58,9 +62,9 @@ namespace Cyrotor.Framework.Session
 			this.Session?.LateUpdate();
 		}
 
-		private void Session_SessionChange(object sender, SessionChangeEventArgs e)
+		private void OnSessionChange(SessionChangeAction action, Session session)
 		{
-			this.SessionChange?.Invoke(this, e);
+			this.SessionChange?.Invoke(this, new SessionChangeEventArgs(action, session));
 		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for the maker's UI behaviour base: loads once, on demand, or when it wakes under a loaded one.
+// Stand-in for the maker's UI behaviour base: loads once, on demand, when it wakes under a loaded one, or, for a panel outside the windows groups, when it wakes.
 using UnityEngine;
 
 namespace Cyrotor.UI
@@ -43,6 +43,10 @@ namespace Cyrotor.UI
 						return;
 					}
 				}
+			}
+			if (this is Windows.UIPanel && this.GetComponentInParent<Windows.UIWindowsGroup>(true) == null)
+			{
+				this.LoadIfNecessary();
 			}
 		}
 
