@@ -126,8 +126,13 @@ namespace Cyrotor.Framework.Overlay
 
 		public virtual void DrawWindow()
 		{
-			this.OnDrawWindowTitle(this.InstanceId);
-			this.OnDrawWindowClientArea(this.InstanceId);
+			this.windowPosition = GUILayout.Window(this.InstanceId, this.windowPosition, this.DrawWindowContent, this.Title);
+		}
+
+		private void DrawWindowContent(int instanceId)
+		{
+			this.OnDrawWindowTitle(instanceId);
+			this.OnDrawWindowClientArea(instanceId);
 		}
 
 		protected override void Awake()

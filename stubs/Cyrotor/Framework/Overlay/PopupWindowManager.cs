@@ -1,6 +1,8 @@
-// Stand-in for the framework's overlay manager: holds the overlay windows and shows or hides them.
+// Stand-in for the framework's overlay manager: holds one of each overlay window of the game, shows or hides the overlay on its key (the back quote) and lists the windows while shown.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
 
 namespace Cyrotor.Framework.Overlay
 {
@@ -105,6 +107,21 @@ namespace Cyrotor.Framework.Overlay
 		{
 			base.Awake();
 			this.Refresh();
+			string framework = typeof(PopupWindow).Assembly.GetName().Name;
+			IEnumerable<Type> windowTypes = AppDomain.CurrentDomain.GetAssemblies()
+				.Where(assembly => assembly.GetReferencedAssemblies().Any(reference => reference.Name == framework))
+				.SelectMany(assembly => assembly.GetTypes())
+				.Where(type => typeof(PopupWindow).IsAssignableFrom(type) && !type.IsAbstract && !type.ContainsGenericParameters)
+				.OrderBy(type => type.Name, StringComparer.Ordinal);
+			foreach (Type type in windowTypes)
+			{
+				if (!this.popupWindows.Any(window => window.GetType() == type))
+				{
+					PopupWindow window = (PopupWindow)UnityEngine.Object.Instantiate(Resources.Load(type.Name, type), this.transform);
+					window.name = type.Name;
+					this.RegisterPopupWindow(window);
+				}
+			}
 		}
 
 		protected new virtual void Start()
@@ -114,6 +131,28 @@ namespace Cyrotor.Framework.Overlay
 
 		protected virtual void Update()
 		{
+			if (UnityEngine.Input.GetKeyDown(KeyCode.BackQuote))
+			{
+				this.ToggleVisibility();
+			}
+		}
+
+		private void OnGUI()
+		{
+			if (!this.isVisible)
+			{
+				return;
+			}
+			this.popupWindows.RemoveAll(window => window == null);
+			GUILayout.BeginVertical(FloatingWindowManager.Styles.FloatingWindowToolbar);
+			foreach (PopupWindow window in this.popupWindows.ToArray())
+			{
+				if (GUILayout.Toggle(window.IsVisible, window.Title, FloatingWindowManager.Styles.FloatingWindowToolbarButton) != window.IsVisible)
+				{
+					window.ToggleVisibility();
+				}
+			}
+			GUILayout.EndVertical();
 		}
 
 		protected virtual void OnVisibilityChanged(EventArgs eventArgs)

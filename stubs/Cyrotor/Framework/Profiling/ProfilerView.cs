@@ -3,6 +3,7 @@ using System.Collections.Generic;
 
 namespace Cyrotor.Framework.Profiling
 {
+	[System.Serializable]
 	public class ProfilerView
 	{
 		private readonly List<string> watchedCounters = new List<string>();
