@@ -220,6 +220,7 @@ namespace Mercury.Player
 				}
 
 				PlayerLoopDriver.SceneBuilder = sceneName => Program.BuildUIScene(assemblies[0], sceneName);
+				Program.BuildMapEditorPresentation(application.GetComponentInChildren<Cyrotor.Mercury.Presentation.MapEditorView>(true));
 			}
 
 			application.SetActive(true);
@@ -254,6 +255,19 @@ namespace Mercury.Player
 			}
 
 			root.SetActive(true);
+		}
+
+		/// <summary>
+		/// Gives the map editor view its presentation prefab: the terrain editor (disabled until the view has loaded the
+		/// assets), and the effects manager with the level build particle adder that the view waits for.
+		/// </summary>
+		private static void BuildMapEditorPresentation(Cyrotor.Mercury.Presentation.MapEditorView view)
+		{
+			GameObject prefab = (GameObject)Resources.Load("MapEditorPresentation");
+			prefab.AddComponent<Cyrotor.Mercury.Terrain.RuntimeTerrainEditor>().enabled = false;
+			prefab.AddComponent<Cyrotor.Graphics.Fx.FxManager>();
+			prefab.AddComponent<Cyrotor.Mercury.Terrain.Fx.FxComponentLevelBuildParticleAdder>();
+			view.PresentationPrefab = prefab;
 		}
 
 		/// <summary>

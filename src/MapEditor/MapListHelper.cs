@@ -174,8 +174,8 @@ namespace Cyrotor.Mercury.MapEditor
 		/// </summary>
 		private static void FetchMapsInUserDirectory()
 		{
-			// Fetch maps on disk
-			MapListHelper.mapsInUserDirectory = Directory.GetFiles(MapDirectory, "*" + MapExtension, SearchOption.TopDirectoryOnly).Select(GetTerrainDescriptor).ToArray();
+			// Fetch maps on disk, in the order of their names, as the folder lists them on Windows
+			MapListHelper.mapsInUserDirectory = Directory.GetFiles(MapDirectory, "*" + MapExtension, SearchOption.TopDirectoryOnly).OrderBy(path => path, StringComparer.OrdinalIgnoreCase).Select(GetTerrainDescriptor).ToArray();
 		}
 
 		private static TerrainSaveDescriptor GetTerrainDescriptor(string path)

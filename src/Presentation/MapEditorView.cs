@@ -246,9 +246,9 @@ namespace Cyrotor.Mercury.Presentation
 
 		private string FullPathFromSaveName(string shortName)
 		{
-			// The path is built as GameDirectory\Maps\ plus name plus extension, with a backslash
+			// The path is GameDirectory/Maps/ plus name plus extension, joined with this platform's
 			// separator.
-			return Cyrotor.Framework.Application.GameDirectory + @"\Maps\" + shortName + Cyrotor.Mercury.Terrain.WorldFile.WorldFileExtension;
+			return System.IO.Path.Combine(Cyrotor.Framework.Application.GameDirectory, "Maps", shortName + Cyrotor.Mercury.Terrain.WorldFile.WorldFileExtension);
 		}
 
 		#endregion

@@ -5,6 +5,10 @@ namespace Cyrotor.Mercury.Data.World
 	{
 		public string Map;
 		public string MapName;
-		public static dynamic Compare;
+
+		public static int Compare(ref EditorMapDefinition left, ref EditorMapDefinition right)
+		{
+			return string.CompareOrdinal(left.MapName, right.MapName);
+		}
 	}
 }
