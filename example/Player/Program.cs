@@ -100,14 +100,28 @@ namespace Mercury.Player
 		/// </summary>
 		public static readonly KeyValuePair<string, string[]>[] UIScene =
 		{
-			new KeyValuePair<string, string[]>("InGameBackgroundGroup", new string[0]),
-			new KeyValuePair<string, string[]>("InGamePinsGroup", new string[0]),
+			new KeyValuePair<string, string[]>("InGameBackgroundGroup", new[]
+			{
+				"BlackBarsWindow",
+				"ArmyEvolvingSequenceWindow",
+			}),
+			new KeyValuePair<string, string[]>("InGamePinsGroup", new[]
+			{
+				"ModeBackgroundWindow",
+			}),
 			new KeyValuePair<string, string[]>("InGameSelectionGroup", new[]
 			{
 				"BattleScreen",
 				"PinsWindow",
+				"MinorFactionScreen",
+				"BombardPreviewScreen",
+				"DiplomaticBanner",
+				"CultureInfluenceBombWindow",
 			}),
-			new KeyValuePair<string, string[]>("InGameFullscreenGroup", new string[0]),
+			new KeyValuePair<string, string[]>("InGameFullscreenGroup", new[]
+			{
+				"ScenarioEndGameScreen",
+			}),
 			new KeyValuePair<string, string[]>("InGameOverlaysGroup", new[]
 			{
 				"CivicsScreen",
@@ -127,6 +141,24 @@ namespace Mercury.Player
 				"InGameOptionsWindow",
 				"AllSettlementsWindow",
 				"ReligionChoiceWindow",
+				"AllMilitaryForcesWindow",
+				"ArtificialWondersWindow",
+				"MenuBanner",
+				"ManagementBanner",
+				"AffinitiesBanner",
+				"EraStarCompletionBanner",
+				"UserInstructionWindow",
+				"MouseMarkersWindow",
+				"TerrainTooltipHolderWindow",
+				"DragDropWindow",
+				"CreateReligionWindow",
+				"EndOfStateShareWindow",
+				"FactionEvolutionImmersiveWindow",
+				"NarrativeWindow",
+				"NotificationImmersiveWindow",
+				"RevolutionImmersiveWindow",
+				"StateShareTutorialWindow",
+				"UnlockedFactionEvolutionImmersiveWindow",
 			}),
 			new KeyValuePair<string, string[]>("OutGameScreensGroup", new[]
 			{
@@ -135,6 +167,10 @@ namespace Mercury.Player
 				"FullScreenAvatarWindow",
 				"G2GConnectionScreen",
 				"ScenariosMenuScreen",
+				"ProfileScreen",
+				"DownloadableContentScreen",
+				"CommunityScreen",
+				"CreditsScreen",
 			}),
 			new KeyValuePair<string, string[]>("FullscreenGroup", new string[0]),
 			new KeyValuePair<string, string[]>("SystemFullscreenGroup", new[]
@@ -147,6 +183,7 @@ namespace Mercury.Player
 				"MessageModalWindow",
 				"PauseMenuModalWindow",
 				"StateShareScreen",
+				"ControllableVideoWindow",
 			}),
 			new KeyValuePair<string, string[]>("SystemOverlaysGroup", new[]
 			{
@@ -154,7 +191,19 @@ namespace Mercury.Player
 				"HelpLayerScreen",
 				"MagnifyingToggleWindow",
 				"MercuryTooltipWindow",
+				"WatermarkWindow",
+				"ChatWindow",
+				"NarratorSubtitleWindow",
 			}),
+		};
+
+		/// <summary>
+		/// What some windows of the UI scene hold beyond a blank prefab: the sub-parts that their code looks for.
+		/// </summary>
+		public static readonly Dictionary<string, Action<Component>> WindowParts = new Dictionary<string, Action<Component>>
+		{
+			{ "ProfileScreen", Program.BuildProfileScreen },
+			{ "DownloadableContentScreen", Program.BuildDownloadableContentScreen },
 		};
 
 		/// <summary>
@@ -249,11 +298,65 @@ namespace Mercury.Player
 				groupObject.AddComponent(findType(group.Key));
 				foreach (string window in group.Value)
 				{
-					Program.InstantiateBlank(findType(window), groupObject.transform);
+					Component instance = Program.InstantiateBlank(findType(window), groupObject.transform);
+					if (Program.WindowParts.TryGetValue(window, out Action<Component> buildParts))
+					{
+						buildParts(instance);
+					}
 				}
 			}
 
 			root.SetActive(true);
+		}
+
+		/// <summary>
+		/// The profile screen's overview panel: the avatar image sits in a frame beside the panel's description.
+		/// </summary>
+		private static void BuildProfileScreen(Component window)
+		{
+			Component overview = ((Cyrotor.UI.PrefabReference)Program.GetField(window, "overviewPanelPrefab")).Transform.GetComponent<Cyrotor.Mercury.UI.ProfileOverviewPanel>();
+			Transform avatarImage = ((Component)Program.GetField(overview, "avatarImage")).transform;
+			Transform frame = Program.AddChild(overview.transform, "AvatarFrame");
+			avatarImage.SetParent(frame);
+			Program.AddChild(overview.transform, "Description");
+		}
+
+		/// <summary>
+		/// The downloadable content list's item: its expanding part has its show and hide animators.
+		/// </summary>
+		private static void BuildDownloadableContentScreen(Component window)
+		{
+			Component item = (Component)Program.GetField(Program.GetField(window, "list"), "dlcItemSample");
+			var expandShowable = (Cyrotor.UI.Windows.UIShowable)Program.GetField(item, "expandShowable");
+			expandShowable.ShowAnimator = expandShowable.gameObject.AddComponent<Cyrotor.UI.Animations.Scene.UIAnimatorComponent>();
+			expandShowable.HideAnimator = expandShowable.gameObject.AddComponent<Cyrotor.UI.Animations.Scene.UIAnimatorComponent>();
+		}
+
+		/// <summary>
+		/// Adds an empty UI object under the parent.
+		/// </summary>
+		private static Transform AddChild(Transform parent, string name)
+		{
+			GameObject child = new GameObject(name, typeof(RectTransform), typeof(Cyrotor.UI.UITransform));
+			child.transform.SetParent(parent);
+			return child.transform;
+		}
+
+		/// <summary>
+		/// Reads a serialized field of a scene object, as the engine's inspector does.
+		/// </summary>
+		private static object GetField(object target, string name)
+		{
+			for (Type type = target.GetType(); type != null; type = type.BaseType)
+			{
+				System.Reflection.FieldInfo field = type.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+				if (field != null)
+				{
+					return field.GetValue(target);
+				}
+			}
+
+			throw new MissingFieldException(target.GetType().Name, name);
 		}
 
 		/// <summary>

@@ -32,7 +32,7 @@ namespace Cyrotor.Mercury.UI
         private Color borderColor = new Color(1f, 223f / 255f, 149f / 255f, 1f);
 
         [NonSerialized]
-        private Cyrotor.UI.Renderers.UIMaterialPropertyOverrides outerBorderMaterialOverrides;
+        private Cyrotor.UI.Renderers.UIMaterialPropertyOverrides outerBorderMaterialOverrides = new Cyrotor.UI.Renderers.UIMaterialPropertyOverrides();
 
         private Material outerBorderResolvedMaterial;
 
@@ -43,7 +43,7 @@ namespace Cyrotor.Mercury.UI
         private float borderThickness = 1f;
 
         [NonSerialized]
-        private Cyrotor.UI.Renderers.UIMaterialPropertyOverrides borderMaterialOverrides;
+        private Cyrotor.UI.Renderers.UIMaterialPropertyOverrides borderMaterialOverrides = new Cyrotor.UI.Renderers.UIMaterialPropertyOverrides();
 
         private Material borderResolvedMaterial;
 

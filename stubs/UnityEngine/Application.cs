@@ -50,6 +50,7 @@ namespace UnityEngine
 		public static bool runInBackground { get; set; } = true;
 		public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.Normal;
 		internal static bool isQuitting { get; private set; }
+		internal static bool quitRequested { get; private set; }
 		internal static int exitCode { get; private set; }
 		internal static IReadOnlyList<string> OpenedUrls => openedUrls;
 
@@ -72,6 +73,7 @@ namespace UnityEngine
 		internal static void ResetState()
 		{
 			isQuitting = false;
+			quitRequested = false;
 			exitCode = 0;
 			openedUrls.Clear();
 		}
@@ -83,10 +85,20 @@ namespace UnityEngine
 
 		public static void Quit(int exitCode)
 		{
-			if (isQuitting)
+			if (!isQuitting)
+			{
+				quitRequested = true;
+				Application.exitCode = exitCode;
+			}
+		}
+
+		internal static void ProcessQuitRequest()
+		{
+			if (!quitRequested)
 			{
 				return;
 			}
+			quitRequested = false;
 			if (wantsToQuit != null)
 			{
 				foreach (Func<bool> handler in wantsToQuit.GetInvocationList())
@@ -98,9 +110,11 @@ namespace UnityEngine
 				}
 			}
 			isQuitting = true;
-			Application.exitCode = exitCode;
 			Engine.SendToAll("OnApplicationQuit");
-			quitting?.Invoke();
+			if (isQuitting)
+			{
+				quitting?.Invoke();
+			}
 		}
 
 		public static void CancelQuit()

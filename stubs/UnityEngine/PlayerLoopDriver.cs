@@ -28,6 +28,7 @@ namespace UnityEngine
 			GUI.RunFrame();
 			Engine.RunCoroutines(true);
 			Engine.ProcessDestroyQueue();
+			Application.ProcessQuitRequest();
 		}
 
 		public static int Run(int frameLimit)

@@ -43,9 +43,9 @@ namespace Cyrotor.UI
 			this.ColorFormat = colorFormat;
 		}
 
-		public UITextureFlags Flags { get; private set; }
+		public UITextureFlags Flags { get; }
 
-		public UITextureColorFormat ColorFormat { get; private set; }
+		public UITextureColorFormat ColorFormat { get; }
 
 		public bool IsDefined
 		{
