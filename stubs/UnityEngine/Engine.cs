@@ -1237,13 +1237,17 @@ namespace UnityEngine
 				{
 					continue;
 				}
+				else if (fieldType == typeof(GameObject) && IsPrefabField(field))
+				{
+					filled = CreatePlaceholder(typeof(GameObject), ChildName(field));
+				}
 				else if (fieldType == typeof(GameObject) && owner != null)
 				{
 					GameObject child = new GameObject(ChildName(field), typeof(RectTransform), true);
 					AttachQuietly(child, owner);
 					filled = child;
 				}
-				else if (typeof(Component).IsAssignableFrom(fieldType) && owner != null)
+				else if (typeof(Component).IsAssignableFrom(fieldType) && (owner != null || IsPrefabField(field)))
 				{
 					if (fieldType.IsAbstract && fieldType != typeof(Component))
 					{
@@ -1254,7 +1258,10 @@ namespace UnityEngine
 						}
 					}
 					GameObject child = new GameObject(ChildName(field), typeof(RectTransform), true);
-					AttachQuietly(child, owner);
+					if (!IsPrefabField(field))
+					{
+						AttachQuietly(child, owner);
+					}
 					if (typeof(Transform).IsAssignableFrom(fieldType) || fieldType == typeof(Component))
 					{
 						filled = child.transformComponent;
@@ -1307,6 +1314,11 @@ namespace UnityEngine
 					field.SetValue(target, filled);
 				}
 			}
+		}
+
+		private static bool IsPrefabField(FieldInfo field)
+		{
+			return field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
 		}
 
 		private static void AttachQuietly(GameObject child, GameObject owner)
