@@ -94,6 +94,59 @@ namespace Mercury.Player
 		};
 
 		/// <summary>
+		/// The presentation prefab that the in-game view instantiates (and that the terrain viewer's scene holds): a
+		/// presentation with, as children, the controllers that it starts, each with the scene objects that the controller
+		/// looks up under it, and the scene objects that the controllers wait for.
+		/// </summary>
+		public static readonly KeyValuePair<string, string[]>[] PresentationPrefab =
+		{
+			new KeyValuePair<string, string[]>("PresentationCoroutineController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationStartupController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationTerrainController", new[] { "TileInfoToConstHexBufferProvider" }),
+			new KeyValuePair<string, string[]>("PresentationWorldController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationCameraController", new[] { "PresentationCameraMover" }),
+			new KeyValuePair<string, string[]>("PresentationCameraSequenceController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationCursorController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationVisibilityController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationGameObjectPoolController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationEntityMeshController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationEntityFactoryController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationAnimationController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationChoreographyController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationBattleController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationBattlePreviewController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationArtilleryStrikeController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationAirStrikeController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationAirPatrolController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationPathfindingController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationPathfindRenderingController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationTerritoryController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationTerritoryHighlightController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationFrontiersController", new[] { "MercuryTerritoryDataProvider", "FrontiersRenderer" }),
+			new KeyValuePair<string, string[]>("PresentationGridController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationTradeRoadController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationFimsController", new[] { "FxComponentFIMS" }),
+			new KeyValuePair<string, string[]>("PresentationLandmarkController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationTileFeedbackController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationNuclearFocusController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationPawnColorController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationAvatarController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationNarratorController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationTutorialController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationUIController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationGameShortcutController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationAIController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationCheatsController", new string[0]),
+			new KeyValuePair<string, string[]>("CameraGraphicService", new string[0]),
+			new KeyValuePair<string, string[]>("RenderFeatureProvider", new string[0]),
+			new KeyValuePair<string, string[]>("WorldLabelRenderer", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationTerritoryLabels", new string[0]),
+			new KeyValuePair<string, string[]>("PawnManager", new string[0]),
+			new KeyValuePair<string, string[]>("MercuryLight", new string[0]),
+			new KeyValuePair<string, string[]>("PollutionPostProcessVolumes", new string[0]),
+		};
+
+		/// <summary>
 		/// The game's UI scene: the windows manager, and its groups in their order, each with the windows that the
 		/// code looks up in it. The lobby screen and the open-dev menu screen are left out: they build their cards from
 		/// the game's option definitions, whose data tables are not here.
@@ -199,6 +252,12 @@ namespace Mercury.Player
 			application.AddComponent(findType(typeNames[0]));
 			foreach (string typeName in typeNames.Skip(1))
 			{
+				if (typeName == "Cyrotor.Mercury.Presentation.Presentation")
+				{
+					UnityEngine.Object.Instantiate(Program.BuildPresentationPrefab(), application.transform).name = "Presentation";
+					continue;
+				}
+
 				Component manager = Program.InstantiateBlank(findType(typeName), application.transform);
 				if (Program.ManagerChildren.TryGetValue(typeName, out string[] children))
 				{
@@ -211,6 +270,7 @@ namespace Mercury.Player
 
 			if (program == "game")
 			{
+				application.GetComponentInChildren<Cyrotor.Mercury.Presentation.InGameView>(true).PresentationPrefab = Program.BuildPresentationPrefab();
 				Cyrotor.Framework.IDatabase<Cyrotor.UI.UIMapper> uiMappers = Cyrotor.Framework.Databases.GetDatabase<Cyrotor.UI.UIMapper>(false);
 				foreach (KeyValuePair<string, string> uiMapper in Program.StartUIMappers)
 				{
@@ -254,6 +314,47 @@ namespace Mercury.Player
 			}
 
 			root.SetActive(true);
+		}
+
+		/// <summary>
+		/// Builds the presentation prefab: blank prefabs of the presentation, its controllers and its scene objects, put
+		/// together as the prefab holds them; it stays out of the scene until it is instantiated.
+		/// </summary>
+		private static Cyrotor.Mercury.Presentation.Presentation BuildPresentationPrefab()
+		{
+			Type[] components = typeof(Cyrotor.Mercury.Presentation.Presentation).Assembly.GetTypes().Concat(typeof(PlayerLoopDriver).Assembly.GetTypes()).Where(type => typeof(Component).IsAssignableFrom(type)).ToArray();
+			Func<string, Component> loadBlank = name => (Component)Resources.Load(name, components.First(type => type.Name == name));
+			var presentation = (Cyrotor.Mercury.Presentation.Presentation)loadBlank("Presentation");
+			foreach (KeyValuePair<string, string[]> child in Program.PresentationPrefab)
+			{
+				Component controller = loadBlank(child.Key);
+				controller.transform.SetParent(presentation.transform, false);
+				foreach (string sceneObject in child.Value)
+				{
+					loadBlank(sceneObject).transform.SetParent(controller.transform, false);
+				}
+			}
+
+			// The territory look settings hold one influence style a criterion.
+			var territoryController = presentation.GetComponentInChildren<Cyrotor.Mercury.Presentation.PresentationTerritoryController>(true);
+			Program.SetSerializedField(Program.GetSerializedField(territoryController, "visualSettings"), "territoryInfluenceStyles", new[] { Cyrotor.Mercury.Presentation.PresentationTerritoryVisualSettings.InfluenceFlowStyle.DefaultValue });
+			return presentation;
+		}
+
+		/// <summary>
+		/// Reads a serialized field of a prefab's component or asset, as the engine's serializer does.
+		/// </summary>
+		private static object GetSerializedField(object target, string field)
+		{
+			return target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).GetValue(target);
+		}
+
+		/// <summary>
+		/// Sets a serialized field of a prefab's component or asset, as the engine's serializer does.
+		/// </summary>
+		private static void SetSerializedField(object target, string field, object value)
+		{
+			target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
 		}
 
 		/// <summary>

@@ -6,6 +6,7 @@ using UnityEngine.Rendering;
 
 namespace Cyrotor.Graphics
 {
+	[RequireComponent(typeof(UnityEngine.Camera))]
 	public class CameraGraphicService : LoadableBehaviour
 	{
 		[SerializeField]

@@ -8,6 +8,6 @@ namespace Cyrotor.Mercury.Data
 			None = 0,
 		}
 
-		public const int Count = 0;
+		public const int Count = 1;
 	}
 }

@@ -50,5 +50,16 @@ namespace Cyrotor.Mercury.Fx
 		{
 			return this.ComputeRenderState(selector.Flags);
 		}
+
+		protected virtual void OnEnable()
+		{
+			RenderContextAccess.AddInstance<RenderFeatureProvider>(0, this);
+		}
+
+		protected override void OnDisable()
+		{
+			RenderContextAccess.RemoveInstance<RenderFeatureProvider>(0, this);
+			base.OnDisable();
+		}
 	}
 }

@@ -62,5 +62,20 @@ namespace Cyrotor.Mercury.Terrain
 		protected virtual void OnPreCullEvent(Camera camera)
 		{
 		}
+
+		protected virtual void OnEnable()
+		{
+			this.LoadIFN();
+		}
+
+		protected override void Load()
+		{
+			RenderContextAccess.AddInstance<ConstHexBufferProvider>(0, this);
+		}
+
+		protected override void Unload()
+		{
+			RenderContextAccess.RemoveInstance<ConstHexBufferProvider>(0, this);
+		}
 	}
 }

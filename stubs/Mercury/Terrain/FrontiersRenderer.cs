@@ -1,7 +1,7 @@
 // Stand-in for the game's terrain renderer FrontiersRenderer.
 namespace Cyrotor.Mercury.Terrain
 {
-	public class FrontiersRenderer
+	public class FrontiersRenderer : Cyrotor.Graphics.LoadableBehaviour
 	{
 		public enum FrontiersLayer
 		{
@@ -9,16 +9,7 @@ namespace Cyrotor.Mercury.Terrain
 			InnerCore = 1,
 		}
 
-		public bool DependenciesResolved()
-		{
-			return default;
-		}
-
 		public void DisplayAllFrontiers(bool arg0, float arg1)
-		{
-		}
-
-		public void LoadIFN()
 		{
 		}
 

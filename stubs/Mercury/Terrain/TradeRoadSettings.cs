@@ -20,7 +20,7 @@ namespace Cyrotor.Mercury.Terrain
 			public WorldSpaceLineRenderer.Style LineStyle;
 		}
 
-		public static Cyrotor.Framework.Guid InstanceGuid;
+		public static Cyrotor.Framework.Guid InstanceGuid = new Cyrotor.Framework.Guid("5a1f0c3e9b7d4e2a8c6b0d1e2f3a4b5c");
 
 		public float Curve;
 		public int CurveSubdivision;

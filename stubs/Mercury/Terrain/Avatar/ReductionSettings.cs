@@ -9,7 +9,7 @@ namespace Cyrotor.Mercury.Terrain.Avatar
 			Default = 1,
 		}
 
-		public static Cyrotor.Framework.Guid InstanceGuid;
+		public static Cyrotor.Framework.Guid InstanceGuid = new Cyrotor.Framework.Guid("7c2e1d4f0a9b4c3d8e7f6a5b4c3d2e1f");
 		public static bool LogMissingReducedAssets;
 
 		public Cyrotor.Graphics.TextureReduction.ReductionLevel GetMaterialReductionLevel(Context context)
