@@ -57,6 +57,7 @@ namespace Mercury.Player
 					"Cyrotor.Steamworks.DigitalDistribution.SteamworksDigitalDistributionClient",
 					"Cyrotor.Framework.StateShare.StateShareTransactionManager",
 					"Cyrotor.Mercury.UI.Magnification.VirtualScreenController",
+					"Cyrotor.Mercury.SplashScreen",
 				}
 			},
 			{ "worldgenerator", new[] { "Cyrotor.Mercury.WorldGeneratorApplication", "Cyrotor.Framework.Runtime.RuntimeManager" } },
@@ -271,6 +272,8 @@ namespace Mercury.Player
 			if (program == "game")
 			{
 				application.GetComponentInChildren<Cyrotor.Mercury.Presentation.InGameView>(true).PresentationPrefab = Program.BuildPresentationPrefab();
+				Component uiManager = application.GetComponentInChildren(findType("Cyrotor.Mercury.UI.UIManager"), true);
+				uiManager.GetType().GetField("loadingScreenPrefab", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(uiManager, ((Component)Resources.Load("LoadingScreen", findType("Cyrotor.Mercury.LoadingScreen"))).transform);
 				Cyrotor.Framework.IDatabase<Cyrotor.UI.UIMapper> uiMappers = Cyrotor.Framework.Databases.GetDatabase<Cyrotor.UI.UIMapper>(false);
 				foreach (KeyValuePair<string, string> uiMapper in Program.StartUIMappers)
 				{
@@ -280,6 +283,7 @@ namespace Mercury.Player
 				}
 
 				PlayerLoopDriver.SceneBuilder = sceneName => Program.BuildUIScene(assemblies[0], sceneName);
+				Program.BuildMapEditorPresentation(application.GetComponentInChildren<Cyrotor.Mercury.Presentation.MapEditorView>(true));
 			}
 
 			application.SetActive(true);
@@ -355,6 +359,19 @@ namespace Mercury.Player
 		private static void SetSerializedField(object target, string field, object value)
 		{
 			target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
+		}
+
+		/// <summary>
+		/// Gives the map editor view its presentation prefab: the terrain editor (disabled until the view has loaded the
+		/// assets), and the effects manager with the level build particle adder that the view waits for.
+		/// </summary>
+		private static void BuildMapEditorPresentation(Cyrotor.Mercury.Presentation.MapEditorView view)
+		{
+			GameObject prefab = (GameObject)Resources.Load("MapEditorPresentation");
+			prefab.AddComponent<Cyrotor.Mercury.Terrain.RuntimeTerrainEditor>().enabled = false;
+			prefab.AddComponent<Cyrotor.Graphics.Fx.FxManager>();
+			prefab.AddComponent<Cyrotor.Mercury.Terrain.Fx.FxComponentLevelBuildParticleAdder>();
+			view.PresentationPrefab = prefab;
 		}
 
 		/// <summary>
