@@ -78,7 +78,7 @@ namespace Mercury.Player
 		};
 
 		/// <summary>
-		/// What the scene holds under a manager: the view manager's views.
+		/// What the scene holds under a manager: the view manager's views, the audio manager's audio modules.
 		/// </summary>
 		public static readonly Dictionary<string, string[]> ManagerChildren = new Dictionary<string, string[]>
 		{
@@ -89,6 +89,22 @@ namespace Mercury.Player
 					"Cyrotor.Mercury.Presentation.InGameView",
 					"Cyrotor.Mercury.Presentation.EmptyView",
 					"Cyrotor.Mercury.Presentation.MapEditorView",
+				}
+			},
+			{
+				"Cyrotor.Wwise.Audio.AudioManager", new[]
+				{
+					"Cyrotor.Mercury.Audio.BankAudioModule",
+					"Cyrotor.Mercury.Audio.MercuryAudioModule",
+					"Cyrotor.Mercury.Audio.MusicAudioModule",
+					"Cyrotor.Mercury.Audio.ListenerPositioningAudioModule",
+					"Cyrotor.Mercury.Audio.BiomeAudioModule",
+					"Cyrotor.Mercury.Audio.TerrainAudioModule",
+					"Cyrotor.Mercury.Audio.CityAudioModule",
+					"Cyrotor.Mercury.Audio.UnitAudioModule",
+					"Cyrotor.Mercury.Audio.UnitVoiceAudioModule",
+					"Cyrotor.Mercury.Audio.BattleAudioModule",
+					"Cyrotor.Mercury.Audio.PingAudioModule",
 				}
 			},
 		};

@@ -1214,6 +1214,13 @@ namespace UnityEngine
 						FillSerializedFields(value, owner, depth + 1, chain);
 						chain.RemoveAt(chain.Count - 1);
 					}
+					else if (fieldType.IsValueType && !fieldType.IsPrimitive && !fieldType.IsEnum && fieldType.IsDefined(typeof(SerializableAttribute), false) && !(fieldType.Namespace ?? string.Empty).StartsWith("System", StringComparison.Ordinal) && depth <= PlaceholderDepth && !chain.Contains(fieldType))
+					{
+						chain.Add(fieldType);
+						FillSerializedFields(value, owner, depth + 1, chain);
+						chain.RemoveAt(chain.Count - 1);
+						field.SetValue(target, value);
+					}
 					continue;
 				}
 				object filled = null;

@@ -13,7 +13,7 @@ namespace Mercury.Tests
 	/// <summary>
 	/// One start of the game, as the example starts it, shared by the tests that go on from its main menu.
 	/// </summary>
-	public sealed class GameFixture
+	public sealed class GameFixture : IDisposable
 	{
 		/// <summary>
 		/// Gets whether the game is in its out-game state with the main menu shown.
@@ -37,11 +37,33 @@ namespace Mercury.Tests
 				return;
 			}
 
-			PlayerLoopDriver.Reset();
+			GameFixture.Shutdown();
 			Cyrotor.Framework.Application.Registry.SetValue(Registers.LogitechGSDK, false);
 			FTUXScreen.MarkFTUXAsDone();
 			Mercury.Player.Program.LoadScene("game");
 			Assert.True(GameFixture.RunUntil(() => GameFixture.IsAtMainMenu, 120));
+		}
+
+		/// <summary>
+		/// Ends the running game as a quitting process would leave it: its runtime unloads (which releases what the
+		/// runtime's load put in static helpers), then the engine drops every object.
+		/// </summary>
+		public static void Shutdown()
+		{
+			if (Services.GetService<IRuntimeService>() is Manager runtimeManager)
+			{
+				GameFixture.RunToEnd(runtimeManager.DoShutdown());
+			}
+
+			PlayerLoopDriver.Reset();
+		}
+
+		/// <summary>
+		/// Shuts the game down once the tests that share it are done.
+		/// </summary>
+		public void Dispose()
+		{
+			GameFixture.Shutdown();
 		}
 
 		/// <summary>
@@ -66,6 +88,17 @@ namespace Mercury.Tests
 			for (int frame = 0; frame < count && !PlayerLoopDriver.QuitRequested; frame++)
 			{
 				PlayerLoopDriver.RunFrame();
+			}
+		}
+
+		private static void RunToEnd(System.Collections.IEnumerator routine)
+		{
+			while (routine.MoveNext())
+			{
+				if (routine.Current is System.Collections.IEnumerator nested)
+				{
+					GameFixture.RunToEnd(nested);
+				}
 			}
 		}
 	}

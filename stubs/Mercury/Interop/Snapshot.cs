@@ -1,4 +1,4 @@
-// Stand-in for the game's interop snapshot base: holds the presentation data that is set and raises its change event.
+// Stand-in for the game's interop snapshot base: holds the presentation data that is set (blank until then) and raises its change event.
 namespace Cyrotor.Mercury.Interop
 {
 	using System;
@@ -44,7 +44,7 @@ namespace Cyrotor.Mercury.Interop
 		{
 			get
 			{
-				return this.presentationData;
+				return this.presentationData ??= (TData)Activator.CreateInstance(typeof(TData), true);
 			}
 		}
 
