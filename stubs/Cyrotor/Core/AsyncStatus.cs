@@ -1,11 +1,11 @@
-// Stand-in for the framework's asynchronous operation status.
+// Stand-in for the framework's asynchronous operation status (Started is the other name of Pending: a request reads as pending once started).
 namespace Cyrotor
 {
 	public enum AsyncStatus
 	{
 		None,
 		Pending,
-		Started,
+		Started = Pending,
 		Running,
 		Processing,
 		InProgress,

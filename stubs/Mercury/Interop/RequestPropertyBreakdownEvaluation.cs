@@ -1,4 +1,4 @@
-// Stand-in for the game's interop type RequestPropertyBreakdownEvaluation.
+// Stand-in for the game's interop request RequestPropertyBreakdownEvaluation: the simulation answers it in its output.
 using System;
 using System.Collections.Generic;
 
@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Simulation.BreakdownOptions Options;
 
-		public Cyrotor.Mercury.Interop.PropertyBreakdownOutput PropertyBreakdownOutput;
+		public Cyrotor.Mercury.Interop.PropertyBreakdownOutput PropertyBreakdownOutput = new Cyrotor.Mercury.Interop.PropertyBreakdownOutput();
 
 		public string PropertyName;
 
