@@ -1,4 +1,4 @@
-// Stand-in for the store SDK's digital distribution client; the store client is not running here: nothing is owned, a purchase opens nothing and is never paid, no lobby can be reached.
+// Stand-in for the store SDK's digital distribution client; the store client is not running here: nothing is owned, a purchase opens nothing and is never paid, no lobby can be reached; an invitation is accepted only when a caller raises it.
 using System;
 using System.Collections;
 using Cyrotor.Framework;
@@ -11,15 +11,7 @@ namespace Cyrotor.Steamworks.DigitalDistribution
 	{
 		public const string UnavailableMessage = "The store client is not running.";
 
-		public event Action<NetworkIdentifier> MultiplayerInviteAccepted
-		{
-			add
-			{
-			}
-			remove
-			{
-			}
-		}
+		public event Action<NetworkIdentifier> MultiplayerInviteAccepted;
 
 		public DigitalPlatform GetDigitalPlatform()
 		{
@@ -47,6 +39,11 @@ namespace Cyrotor.Steamworks.DigitalDistribution
 		public bool IsSubscribed(DownloadableContentIdentifier identifier)
 		{
 			return false;
+		}
+
+		public void RaiseMultiplayerInviteAccepted(NetworkIdentifier lobbyIdentifier)
+		{
+			this.MultiplayerInviteAccepted?.Invoke(lobbyIdentifier);
 		}
 
 		public void AttachMultiplayerInviteContext(NetworkIdentifier lobbyIdentifier)
