@@ -17,6 +17,7 @@ namespace UnityEngine
 		{
 			float delta = Time.captureFramerate > 0 ? 1f / Time.captureFramerate : FrameDeltaTime;
 			Time.Advance(Mathf.Min(delta, Time.maximumDeltaTime));
+			Input.NextFrame();
 			SceneManagement.SceneManager.ProcessPendingLoads();
 			Engine.RunPendingStarts();
 			Engine.RunMessage("FixedUpdate");
@@ -28,6 +29,7 @@ namespace UnityEngine
 			GUI.RunFrame();
 			Engine.RunCoroutines(true);
 			Engine.ProcessDestroyQueue();
+			Application.ProcessQuitRequest();
 		}
 
 		public static int Run(int frameLimit)
@@ -51,6 +53,7 @@ namespace UnityEngine
 		{
 			Engine.Reset();
 			GUIRecorder.Reset();
+			Input.Reset();
 			SceneManagement.SceneManager.Reset();
 			Time.Reset();
 			Application.ResetState();
