@@ -37,16 +37,25 @@ namespace Mercury.Tests
 				return;
 			}
 
-			GameFixture.Shutdown();
-			Cyrotor.Framework.Application.Registry.SetValue(Registers.LogitechGSDK, false);
-			FTUXScreen.MarkFTUXAsDone();
-			Mercury.Player.Program.LoadScene("game");
+			GameFixture.StartGame();
 			Assert.True(GameFixture.RunUntil(() => GameFixture.IsAtMainMenu, 120));
 		}
 
 		/// <summary>
+		/// Starts the game anew as the example starts it, for a player who went through the first-time experience, once
+		/// what a former start left in this process is gone.
+		/// </summary>
+		public static void StartGame()
+		{
+			GameFixture.Shutdown();
+			Cyrotor.Framework.Application.Registry.SetValue(Registers.LogitechGSDK, false);
+			FTUXScreen.MarkFTUXAsDone();
+			Mercury.Player.Program.LoadScene("game");
+		}
+
+		/// <summary>
 		/// Ends the running game as a quitting process would leave it: its runtime unloads (which releases what the
-		/// runtime's load put in static helpers), then the engine drops every object.
+		/// runtime's load put in static helpers), then the engine drops every object and the services go with the process.
 		/// </summary>
 		public static void Shutdown()
 		{
@@ -56,6 +65,7 @@ namespace Mercury.Tests
 			}
 
 			PlayerLoopDriver.Reset();
+			Services.Clear();
 		}
 
 		/// <summary>

@@ -19,10 +19,7 @@ namespace Mercury.Tests
 		[Fact]
 		public void TheGameStartsToTheMainMenu()
 		{
-			PlayerLoopDriver.Reset();
-			Cyrotor.Framework.Application.Registry.SetValue(Registers.LogitechGSDK, false);
-			FTUXScreen.MarkFTUXAsDone();
-			Mercury.Player.Program.LoadScene("game");
+			GameFixture.StartGame();
 
 			bool bootstrapped = false;
 			MainMenuScreen mainMenu = null;
