@@ -66,19 +66,6 @@ namespace Mercury.Player
 		};
 
 		/// <summary>
-		/// The UI mappers that the game's windows take by name while they load: the game's data tables are not here, so the
-		/// player puts blank ones in.
-		/// </summary>
-		public static readonly KeyValuePair<string, string>[] StartUIMappers =
-		{
-			new KeyValuePair<string, string>("Cyrotor.UI.UIMapper", "ValidateRenameButton"),
-			new KeyValuePair<string, string>("Cyrotor.UI.UIMapper", "CancelRenameButton"),
-			new KeyValuePair<string, string>("Cyrotor.Mercury.UI.OptionsGroupUIMapper", "GameOptionGroup_LobbyWorldOptions"),
-			new KeyValuePair<string, string>("Cyrotor.Mercury.UI.OptionsGroupUIMapper", "GameOptionGroup_LobbyPaceOptions"),
-			new KeyValuePair<string, string>("Cyrotor.Mercury.UI.OptionsGroupUIMapper", "GameOptionGroup_LobbyDifficultyOptions"),
-		};
-
-		/// <summary>
 		/// What the scene holds under a manager: the view manager's views.
 		/// </summary>
 		public static readonly Dictionary<string, string[]> ManagerChildren = new Dictionary<string, string[]>
@@ -95,9 +82,20 @@ namespace Mercury.Player
 		};
 
 		/// <summary>
+		/// The prefab references of the game's scene objects and windows that the code instantiates as a given component,
+		/// which a blank prefab's plain transform does not hold: the component, its field, and the component of the
+		/// prefab that the player puts there (a blank prefab of that type).
+		/// </summary>
+		public static readonly string[][] PrefabFields =
+		{
+			new[] { "UIManager", "loadingScreenPrefab", "LoadingScreen" },
+			new[] { "LobbyScreen_LobbySlotsPanel", "lobbySlotSample", "LobbySlot" },
+			new[] { "LobbyScreen_GameOptionsPanel", "optionCardSample", "GameOptionCard" },
+		};
+
+		/// <summary>
 		/// The game's UI scene: the windows manager, and its groups in their order, each with the windows that the
-		/// code looks up in it. The lobby screen and the open-dev menu screen are left out: they build their cards from
-		/// the game's option definitions, whose data tables are not here.
+		/// code looks up in it.
 		/// </summary>
 		public static readonly KeyValuePair<string, string[]>[] UIScene =
 		{
@@ -136,6 +134,8 @@ namespace Mercury.Player
 				"FullScreenAvatarWindow",
 				"G2GConnectionScreen",
 				"ScenariosMenuScreen",
+				"LobbyScreen",
+				"JoinGameScreen",
 			}),
 			new KeyValuePair<string, string[]>("FullscreenGroup", new string[0]),
 			new KeyValuePair<string, string[]>("SystemFullscreenGroup", new[]
@@ -212,16 +212,7 @@ namespace Mercury.Player
 
 			if (program == "game")
 			{
-				Component uiManager = application.GetComponentInChildren(findType("Cyrotor.Mercury.UI.UIManager"), true);
-				uiManager.GetType().GetField("loadingScreenPrefab", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(uiManager, ((Component)Resources.Load("LoadingScreen", findType("Cyrotor.Mercury.LoadingScreen"))).transform);
-				Cyrotor.Framework.IDatabase<Cyrotor.UI.UIMapper> uiMappers = Cyrotor.Framework.Databases.GetDatabase<Cyrotor.UI.UIMapper>(false);
-				foreach (KeyValuePair<string, string> uiMapper in Program.StartUIMappers)
-				{
-					var blank = (Cyrotor.UI.UIMapper)Activator.CreateInstance(findType(uiMapper.Key));
-					blank.Name = new Cyrotor.StaticString(uiMapper.Value);
-					uiMappers.Add(blank);
-				}
-
+				Program.FillPrefabFields(assemblies[0], application);
 				PlayerLoopDriver.SceneBuilder = sceneName => Program.BuildUIScene(assemblies[0], sceneName);
 			}
 
@@ -256,7 +247,25 @@ namespace Mercury.Player
 				}
 			}
 
+			Program.FillPrefabFields(assembly, root);
 			root.SetActive(true);
+		}
+
+		/// <summary>
+		/// Puts in the prefab references that the scene's objects hold under the root (see <see cref="PrefabFields"/>).
+		/// </summary>
+		private static void FillPrefabFields(System.Reflection.Assembly assembly, GameObject root)
+		{
+			Type[] components = assembly.GetTypes().Where(type => typeof(Component).IsAssignableFrom(type)).ToArray();
+			foreach (string[] prefabField in Program.PrefabFields)
+			{
+				Type prefabType = components.First(type => type.Name == prefabField[2]);
+				foreach (Component component in root.GetComponentsInChildren(components.First(type => type.Name == prefabField[0]), true))
+				{
+					System.Reflection.FieldInfo field = component.GetType().GetField(prefabField[1], System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+					field.SetValue(component, ((Component)Resources.Load(prefabType.Name, prefabType)).transform);
+				}
+			}
 		}
 
 		/// <summary>

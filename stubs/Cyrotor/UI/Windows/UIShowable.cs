@@ -1,4 +1,4 @@
-// Stand-in for the maker's UI showable component with show and hide animators.
+// Stand-in for the maker's UI showable component with show and hide animators (on its object, made when first asked for).
 using Cyrotor.UI.Animations;
 using Cyrotor.UI.Animations.Scene;
 
@@ -16,9 +16,35 @@ namespace Cyrotor.UI.Windows
 			}
 		}
 
-		public UIAnimatorComponent ShowAnimator { get; set; }
+		private UIAnimatorComponent showAnimator;
 
-		public UIAnimatorComponent HideAnimator { get; set; }
+		private UIAnimatorComponent hideAnimator;
+
+		public UIAnimatorComponent ShowAnimator
+		{
+			get
+			{
+				return this.showAnimator ?? (this.showAnimator = this.gameObject.AddComponent<UIAnimatorComponent>());
+			}
+
+			set
+			{
+				this.showAnimator = value;
+			}
+		}
+
+		public UIAnimatorComponent HideAnimator
+		{
+			get
+			{
+				return this.hideAnimator ?? (this.hideAnimator = this.gameObject.AddComponent<UIAnimatorComponent>());
+			}
+
+			set
+			{
+				this.hideAnimator = value;
+			}
+		}
 
 		public virtual void SpecificUpdate()
 		{
