@@ -151,6 +151,17 @@ namespace Mercury.Player
 		};
 
 		/// <summary>
+		/// The theaters that the avatar manager's depiction director holds (the renderer's avatar scenes that the code
+		/// names: the diplomacy, out-game and portrait ones).
+		/// </summary>
+		public static readonly string[] AvatarTheaters =
+		{
+			"Default",
+			"Outgame",
+			"Default portrait",
+		};
+
+		/// <summary>
 		/// The game's UI scene: the windows manager, and its groups in their order, each with the windows that the
 		/// code looks up in it.
 		/// </summary>
@@ -328,6 +339,12 @@ namespace Mercury.Player
 				application.GetComponentInChildren<Cyrotor.Mercury.Presentation.InGameView>(true).PresentationPrefab = Program.BuildPresentationPrefab();
 				Component uiManager = application.GetComponentInChildren(findType("Cyrotor.Mercury.UI.UIManager"), true);
 				uiManager.GetType().GetField("loadingScreenPrefab", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(uiManager, ((Component)Resources.Load("LoadingScreen", findType("Cyrotor.Mercury.LoadingScreen"))).transform);
+				Cyrotor.Mercury.Terrain.Avatar.AvatarDepictionDirector depictionDirector = application.GetComponentInChildren<Cyrotor.Mercury.Avatar.AvatarManager>(true).DepictionDirector;
+				foreach (string theater in Program.AvatarTheaters)
+				{
+					depictionDirector.TheaterTable().Add(theater, new Cyrotor.Mercury.Terrain.Avatar.AvatarTheater { Name = theater });
+				}
+
 				PlayerLoopDriver.SceneBuilder = sceneName => Program.BuildUIScene(assemblies[0], sceneName);
 				Program.BuildMapEditorPresentation(application.GetComponentInChildren<Cyrotor.Mercury.Presentation.MapEditorView>(true));
 			}
@@ -394,14 +411,16 @@ namespace Mercury.Player
 		}
 
 		/// <summary>
-		/// The lobby screen: its slots panel instantiates its slot sample as a lobby slot, its option panels their card
-		/// sample as a game option card.
+		/// The lobby screen: its slots panel instantiates its slot sample as a lobby slot (whose lock toggle has its
+		/// background widget), its option panels their card sample as a game option card.
 		/// </summary>
 		private static void BuildLobbyScreen(Component window)
 		{
+			Cyrotor.Mercury.UI.LobbySlot lobbySlot = Resources.Load<Cyrotor.Mercury.UI.LobbySlot>("LobbySlot");
+			((Component)Program.GetField(lobbySlot, "lockToggle")).gameObject.AddComponent<Cyrotor.Mercury.UI.SquircleBackgroundWidget>();
 			foreach (Component panel in window.GetComponentsInChildren<Cyrotor.Mercury.UI.LobbyScreen_LobbySlotsPanel>(true))
 			{
-				Program.SetField(panel, "lobbySlotSample", Resources.Load<Cyrotor.Mercury.UI.LobbySlot>("LobbySlot").transform);
+				Program.SetField(panel, "lobbySlotSample", lobbySlot.transform);
 			}
 
 			foreach (Component panel in window.GetComponentsInChildren<Cyrotor.Mercury.UI.LobbyScreen_GameOptionsPanel>(true))
