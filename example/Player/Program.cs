@@ -151,9 +151,19 @@ namespace Mercury.Player
 		};
 
 		/// <summary>
+		/// The theaters that the avatar manager's depiction director holds (the renderer's avatar scenes that the code
+		/// names: the diplomacy, out-game and portrait ones).
+		/// </summary>
+		public static readonly string[] AvatarTheaters =
+		{
+			"Default",
+			"Outgame",
+			"Default portrait",
+		};
+
+		/// <summary>
 		/// The game's UI scene: the windows manager, and its groups in their order, each with the windows that the
-		/// code looks up in it. The lobby screen and the open-dev menu screen are left out: they build their cards from
-		/// the game's option definitions, whose data tables are not here.
+		/// code looks up in it.
 		/// </summary>
 		public static readonly KeyValuePair<string, string[]>[] UIScene =
 		{
@@ -228,6 +238,8 @@ namespace Mercury.Player
 				"DownloadableContentScreen",
 				"CommunityScreen",
 				"CreditsScreen",
+				"LobbyScreen",
+				"JoinGameScreen",
 			}),
 			new KeyValuePair<string, string[]>("FullscreenGroup", new string[0]),
 			new KeyValuePair<string, string[]>("SystemFullscreenGroup", new[]
@@ -261,6 +273,7 @@ namespace Mercury.Player
 		{
 			{ "ProfileScreen", Program.BuildProfileScreen },
 			{ "DownloadableContentScreen", Program.BuildDownloadableContentScreen },
+			{ "LobbyScreen", Program.BuildLobbyScreen },
 		};
 
 		/// <summary>
@@ -326,6 +339,12 @@ namespace Mercury.Player
 				application.GetComponentInChildren<Cyrotor.Mercury.Presentation.InGameView>(true).PresentationPrefab = Program.BuildPresentationPrefab();
 				Component uiManager = application.GetComponentInChildren(findType("Cyrotor.Mercury.UI.UIManager"), true);
 				uiManager.GetType().GetField("loadingScreenPrefab", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(uiManager, ((Component)Resources.Load("LoadingScreen", findType("Cyrotor.Mercury.LoadingScreen"))).transform);
+				Cyrotor.Mercury.Terrain.Avatar.AvatarDepictionDirector depictionDirector = application.GetComponentInChildren<Cyrotor.Mercury.Avatar.AvatarManager>(true).DepictionDirector;
+				foreach (string theater in Program.AvatarTheaters)
+				{
+					depictionDirector.TheaterTable().Add(theater, new Cyrotor.Mercury.Terrain.Avatar.AvatarTheater { Name = theater });
+				}
+
 				PlayerLoopDriver.SceneBuilder = sceneName => Program.BuildUIScene(assemblies[0], sceneName);
 				Program.BuildMapEditorPresentation(application.GetComponentInChildren<Cyrotor.Mercury.Presentation.MapEditorView>(true));
 			}
@@ -392,6 +411,25 @@ namespace Mercury.Player
 		}
 
 		/// <summary>
+		/// The lobby screen: its slots panel instantiates its slot sample as a lobby slot (whose lock toggle has its
+		/// background widget), its option panels their card sample as a game option card.
+		/// </summary>
+		private static void BuildLobbyScreen(Component window)
+		{
+			Cyrotor.Mercury.UI.LobbySlot lobbySlot = Resources.Load<Cyrotor.Mercury.UI.LobbySlot>("LobbySlot");
+			((Component)Program.GetField(lobbySlot, "lockToggle")).gameObject.AddComponent<Cyrotor.Mercury.UI.SquircleBackgroundWidget>();
+			foreach (Component panel in window.GetComponentsInChildren<Cyrotor.Mercury.UI.LobbyScreen_LobbySlotsPanel>(true))
+			{
+				Program.SetField(panel, "lobbySlotSample", lobbySlot.transform);
+			}
+
+			foreach (Component panel in window.GetComponentsInChildren<Cyrotor.Mercury.UI.LobbyScreen_GameOptionsPanel>(true))
+			{
+				Program.SetField(panel, "optionCardSample", Resources.Load<Cyrotor.Mercury.UI.GameOptionCard>("GameOptionCard").transform);
+			}
+		}
+
+		/// <summary>
 		/// Adds an empty UI object under the parent.
 		/// </summary>
 		private static Transform AddChild(Transform parent, string name)
@@ -399,6 +437,14 @@ namespace Mercury.Player
 			GameObject child = new GameObject(name, typeof(RectTransform), typeof(Cyrotor.UI.UITransform));
 			child.transform.SetParent(parent);
 			return child.transform;
+		}
+
+		/// <summary>
+		/// Sets a serialized field of a scene object, as the engine's inspector does.
+		/// </summary>
+		private static void SetField(object target, string name, object value)
+		{
+			target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
 		}
 
 		/// <summary>
