@@ -58,6 +58,7 @@ namespace Mercury.Player
 					"Cyrotor.Framework.StateShare.StateShareTransactionManager",
 					"Cyrotor.Mercury.UI.Magnification.VirtualScreenController",
 					"Cyrotor.Mercury.SplashScreen",
+					"Cyrotor.Mercury.UI.MercuryDisplaySettingsManager",
 				}
 			},
 			{ "worldgenerator", new[] { "Cyrotor.Mercury.WorldGeneratorApplication", "Cyrotor.Framework.Runtime.RuntimeManager" } },
@@ -203,6 +204,7 @@ namespace Mercury.Player
 		/// </summary>
 		public static readonly Dictionary<string, Action<Component>> WindowParts = new Dictionary<string, Action<Component>>
 		{
+			{ "SystemSettingsScreen", Program.BuildSystemSettingsScreen },
 			{ "ProfileScreen", Program.BuildProfileScreen },
 			{ "DownloadableContentScreen", Program.BuildDownloadableContentScreen },
 		};
@@ -314,6 +316,50 @@ namespace Mercury.Player
 		}
 
 		/// <summary>
+		/// The settings screen: a panel for each settings group, drawing its items from the screen's pool, whose prefabs
+		/// hold the items; and in the toggles table, a toggle with its title for each panel, in the panels' order (the
+		/// device toggles among them).
+		/// </summary>
+		private static void BuildSystemSettingsScreen(Component window)
+		{
+			Type[] groups =
+			{
+				typeof(Cyrotor.Mercury.UI.GameplaySettingsGroup),
+				typeof(Cyrotor.Mercury.UI.DisplaySettingsGroup),
+				typeof(Cyrotor.Mercury.UI.AudioSettingsGroup),
+				typeof(Cyrotor.Mercury.UI.InterfaceSettingsGroup),
+				typeof(Cyrotor.Mercury.UI.AccessibilitySettingsGroup),
+				typeof(Cyrotor.Mercury.UI.ControlsSettingsGroup),
+				typeof(Cyrotor.Mercury.UI.MouseKeyboardSettingsGroup),
+				typeof(Cyrotor.Mercury.UI.GamepadSettingsGroup),
+				typeof(Cyrotor.Mercury.UI.TouchSettingsGroup),
+			};
+			var pool = (Cyrotor.Mercury.UI.SettingItemsPool)Program.GetField(window, "settingItemsPool");
+			var panels = (List<Cyrotor.Mercury.UI.SettingsPanel>)Program.GetField(window, "settingsPanels");
+			Transform toggles = ((Component)Program.GetField(window, "settingsPanelTogglesTable")).transform;
+			foreach (Type group in groups)
+			{
+				var panel = (Cyrotor.Mercury.UI.SettingsPanel)Program.InstantiateBlank(group, window.transform);
+				Program.SetField(panel, "settingItemsPool", pool);
+				panels.Add(panel);
+				Component toggle = Program.InstantiateBlank(typeof(Cyrotor.UI.Interactables.UIToggle), toggles);
+				toggle.name = group.Name + "Toggle";
+				Program.AddChild(toggle.transform, "Title").gameObject.AddComponent<Cyrotor.UI.Renderers.UILabel>().Text = "%SystemSetting" + panel.SettingCategoryName + "Title";
+				string deviceToggle = char.ToLowerInvariant(group.Name[0]) + group.Name.Substring(1).Replace("SettingsGroup", "SettingToggle");
+				if (deviceToggle == "mouseKeyboardSettingToggle" || deviceToggle == "gamepadSettingToggle" || deviceToggle == "touchSettingToggle")
+				{
+					Program.SetField(window, deviceToggle, toggle);
+				}
+			}
+
+			foreach (string item in new[] { "SettingToggle", "SettingSlider", "SettingDropList", "SettingButton", "SettingCaptionedImage", "SettingMouseKeyboardBinder", "SettingGamepadBinder" })
+			{
+				Type type = typeof(Cyrotor.Mercury.UI.SettingItem).Assembly.GetType("Cyrotor.Mercury.UI." + item);
+				Program.SetField(pool, char.ToLowerInvariant(item[0]) + item.Substring(1) + "Prefab", ((Component)Resources.Load(item, type)).transform);
+			}
+		}
+
+		/// <summary>
 		/// The profile screen's overview panel: the avatar image sits in a frame beside the panel's description.
 		/// </summary>
 		private static void BuildProfileScreen(Component window)
@@ -351,12 +397,28 @@ namespace Mercury.Player
 		/// </summary>
 		private static object GetField(object target, string name)
 		{
+			return Program.SerializedField(target, name).GetValue(target);
+		}
+
+		/// <summary>
+		/// Sets a serialized field of a scene object, as the engine does when it loads the object.
+		/// </summary>
+		private static void SetField(object target, string name, object value)
+		{
+			Program.SerializedField(target, name).SetValue(target, value);
+		}
+
+		/// <summary>
+		/// Finds a field of the object's type or of its base types.
+		/// </summary>
+		private static System.Reflection.FieldInfo SerializedField(object target, string name)
+		{
 			for (Type type = target.GetType(); type != null; type = type.BaseType)
 			{
 				System.Reflection.FieldInfo field = type.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
 				if (field != null)
 				{
-					return field.GetValue(target);
+					return field;
 				}
 			}
 

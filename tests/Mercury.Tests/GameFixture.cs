@@ -37,11 +37,21 @@ namespace Mercury.Tests
 				return;
 			}
 
-			PlayerLoopDriver.Reset();
+			GameFixture.ResetEngine();
 			Cyrotor.Framework.Application.Registry.SetValue(Registers.LogitechGSDK, false);
 			FTUXScreen.MarkFTUXAsDone();
 			Mercury.Player.Program.LoadScene("game");
 			Assert.True(GameFixture.RunUntil(() => GameFixture.IsAtMainMenu, 120));
+		}
+
+		/// <summary>
+		/// Clears the engine for a new start in this process; the UI's static tables of a previous start are released
+		/// (as the UI manager's shutdown does), so that the new start finds them as a new process would.
+		/// </summary>
+		public static void ResetEngine()
+		{
+			PlayerLoopDriver.Reset();
+			typeof(UIManager).GetMethod("ReleaseStatics", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(UIManager)), null);
 		}
 
 		/// <summary>

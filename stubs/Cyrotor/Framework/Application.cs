@@ -27,6 +27,8 @@ namespace Cyrotor.Framework
 
 		private readonly List<Manager> managers = new List<Manager>();
 
+		private static bool userRegistryLoaded;
+
 		static Application()
 		{
 			Application.Name = Application.DefaultName;
@@ -208,6 +210,7 @@ namespace Cyrotor.Framework
 			try
 			{
 				Application.Registry.Load(Application.RegistryFilePath);
+				Application.userRegistryLoaded = true;
 				operation.Close();
 			}
 			catch (Exception exception)
@@ -256,6 +259,8 @@ namespace Cyrotor.Framework
 		{
 			base.Awake();
 			Application.Instance = this;
+			Application.IsQuitting = false;
+			Application.userRegistryLoaded = false;
 		}
 
 		protected new virtual void Start()
@@ -275,6 +280,10 @@ namespace Cyrotor.Framework
 		protected virtual void OnApplicationQuit()
 		{
 			Application.IsQuitting = true;
+			if (Application.userRegistryLoaded)
+			{
+				this.SaveUserRegistry();
+			}
 		}
 
 		protected virtual void OnApplicationStarting()

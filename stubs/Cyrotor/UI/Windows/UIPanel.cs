@@ -1,4 +1,4 @@
-// Stand-in for the maker's UI panel: a container with its audio controller, refreshed when shown.
+// Stand-in for the maker's UI panel: a container with its audio controller, refreshed after it is shown and once a frame while dirty.
 using Cyrotor.UI.Audio;
 
 namespace Cyrotor.UI.Windows
@@ -33,7 +33,12 @@ namespace Cyrotor.UI.Windows
 		protected override void OnBeginShow(bool instant)
 		{
 			base.OnBeginShow(instant);
-			this.RefreshNow();
+			this.Dirtyfy();
+		}
+
+		private void LateUpdate()
+		{
+			this.RefreshIfDirty();
 		}
 	}
 }

@@ -94,6 +94,7 @@ namespace Cyrotor.UI.Windows
 
 		public void ShowWindow(UIWindow window, bool instant)
 		{
+			bool wasShown = window != null && window.Shown;
 			TWindowsGroup group = this.FindGroupOf(window);
 			if (group != null)
 			{
@@ -103,10 +104,16 @@ namespace Cyrotor.UI.Windows
 			{
 				window.ShowWindow(instant);
 			}
+
+			if (window != null && window.Shown != wasShown)
+			{
+				this.Dirtyfy();
+			}
 		}
 
 		public void HideWindow(UIWindow window, bool instant)
 		{
+			bool wasShown = window != null && window.Shown;
 			TWindowsGroup group = this.FindGroupOf(window);
 			if (group != null)
 			{
@@ -115,6 +122,11 @@ namespace Cyrotor.UI.Windows
 			else if (window != null)
 			{
 				window.HideWindow(instant);
+			}
+
+			if (window != null && window.Shown != wasShown)
+			{
+				this.Dirtyfy();
 			}
 		}
 
@@ -143,6 +155,11 @@ namespace Cyrotor.UI.Windows
 
 		public virtual void SpecificUpdate()
 		{
+			if (Framework.Application.IsQuitting)
+			{
+				return;
+			}
+
 			this.ObserveRuntime();
 
 			if (this.dirty)

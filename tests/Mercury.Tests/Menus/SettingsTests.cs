@@ -1,0 +1,69 @@
+using System.IO;
+using System.Linq;
+using Cyrotor.Framework;
+using Cyrotor.Mercury;
+using Cyrotor.Mercury.Game;
+using Cyrotor.Mercury.UI;
+using Cyrotor.UI.Interactables;
+using Cyrotor.UI.Renderers;
+using UnityEngine;
+using Xunit;
+using Assert = Xunit.Assert;
+
+namespace Mercury.Tests.Menus
+{
+	[Collection("Game")]
+	public class SettingsTests
+	{
+		private readonly GameFixture game;
+
+		public SettingsTests(GameFixture game)
+		{
+			this.game = game;
+		}
+
+		/// <summary>
+		/// Main menu › Settings opens on its first panel; the Audio toggle switches to the audio panel; switching its
+		/// unit voices applies the setting to the registry; the registry is saved when the game quits and the setting
+		/// is read back at the next start.
+		/// </summary>
+		[Fact]
+		public void ASettingChangedInItsPanelIsStoredAndReadBackAtTheNextStart()
+		{
+			this.game.StartToMainMenu();
+			Menus.KeepingRegistryFile(() =>
+			{
+				SystemSettingsScreen settings = Menus.Window<SystemSettingsScreen>();
+				Menus.Click(Menus.Window<MainMenuScreen>(), "systemSettingsButton");
+				Assert.True(GameFixture.RunUntil(() => settings.Shown, 5));
+				var panels = Menus.Field<System.Collections.Generic.List<SettingsPanel>>(settings, "settingsPanels");
+				Assert.Equal(9, panels.Count);
+				Assert.True(panels[0].Shown);
+
+				UIToggle[] toggles = Menus.Field<Cyrotor.UI.UITransform>(settings, "settingsPanelTogglesTable").GetComponentsInChildren<UIToggle>();
+				AudioSettingsGroup audio = panels.OfType<AudioSettingsGroup>().Single();
+				toggles[panels.IndexOf(audio)].Click();
+				Assert.True(GameFixture.RunUntil(() => audio.Shown && !panels[0].Shown, 5));
+				Assert.Equal("%SystemSettingAudioTitle", Menus.Field<UILabel>(settings, "settingsTitle").Text);
+
+				bool unitVoicesBefore = Services.GetService<IGameplaySettingsService>().ActivateUnitVoices;
+				SettingToggle unitVoices = audio.GetSettingItem<SettingToggle>(AudioSettingsGroup.ActivateUnitVoices);
+				Menus.Field<UIToggle>(unitVoices, unitVoicesBefore ? "toggleOff" : "toggleOn").Click();
+				Assert.Equal(!unitVoicesBefore, Services.GetService<IGameplaySettingsService>().ActivateUnitVoices);
+				Assert.Equal(!unitVoicesBefore, Cyrotor.Framework.Application.Registry.GetValue<bool>(Registers.ActivateUnitVoices));
+
+				Menus.Click(settings, "closeMenuButton");
+				Assert.True(GameFixture.RunUntil(() => !settings.Shown && Menus.Window<MainMenuScreen>().Shown, 5));
+				Menus.Click(Menus.Window<MainMenuScreen>(), "quitButton");
+				Menus.Answer(MessageBox.Choice.Yes);
+				Assert.True(GameFixture.RunUntil(() => PlayerLoopDriver.QuitRequested, 5));
+				Assert.Contains(Registers.ActivateUnitVoices, File.ReadAllText(Cyrotor.Framework.Application.RegistryFilePath));
+
+				Cyrotor.Framework.Application.Registry.Clear();
+				this.game.StartToMainMenu();
+				Assert.Equal(!unitVoicesBefore, Services.GetService<IGameplaySettingsService>().ActivateUnitVoices);
+				Cyrotor.Framework.Application.Registry.RemoveValue(Registers.ActivateUnitVoices);
+			});
+		}
+	}
+}
