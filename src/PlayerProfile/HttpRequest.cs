@@ -56,7 +56,8 @@ namespace Cyrotor.Mercury.PlayerProfile
 
 		/// <summary>
 		/// Called every frame from the main thread. Once the request is closed, hands it to the
-		/// dismissed action, resets it and returns true; otherwise returns false.
+		/// dismissed action, clears the close (whether or not a request type's reset calls its
+		/// base), resets it and returns true; otherwise returns false.
 		/// </summary>
 		public virtual bool NotifyIfNeeded()
 		{
@@ -71,6 +72,7 @@ namespace Cyrotor.Mercury.PlayerProfile
 				this.dismissedAction(this);
 			}
 
+			this.isClosed = false;
 			this.Reset();
 			return true;
 		}
