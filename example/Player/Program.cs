@@ -67,20 +67,7 @@ namespace Mercury.Player
 		};
 
 		/// <summary>
-		/// The UI mappers that the game's windows take by name while they load: the game's data tables are not here, so the
-		/// player puts blank ones in.
-		/// </summary>
-		public static readonly KeyValuePair<string, string>[] StartUIMappers =
-		{
-			new KeyValuePair<string, string>("Cyrotor.UI.UIMapper", "ValidateRenameButton"),
-			new KeyValuePair<string, string>("Cyrotor.UI.UIMapper", "CancelRenameButton"),
-			new KeyValuePair<string, string>("Cyrotor.Mercury.UI.OptionsGroupUIMapper", "GameOptionGroup_LobbyWorldOptions"),
-			new KeyValuePair<string, string>("Cyrotor.Mercury.UI.OptionsGroupUIMapper", "GameOptionGroup_LobbyPaceOptions"),
-			new KeyValuePair<string, string>("Cyrotor.Mercury.UI.OptionsGroupUIMapper", "GameOptionGroup_LobbyDifficultyOptions"),
-		};
-
-		/// <summary>
-		/// What the scene holds under a manager: the view manager's views.
+		/// What the scene holds under a manager: the view manager's views, the audio manager's audio modules.
 		/// </summary>
 		public static readonly Dictionary<string, string[]> ManagerChildren = new Dictionary<string, string[]>
 		{
@@ -93,6 +80,75 @@ namespace Mercury.Player
 					"Cyrotor.Mercury.Presentation.MapEditorView",
 				}
 			},
+			{
+				"Cyrotor.Wwise.Audio.AudioManager", new[]
+				{
+					"Cyrotor.Mercury.Audio.BankAudioModule",
+					"Cyrotor.Mercury.Audio.MercuryAudioModule",
+					"Cyrotor.Mercury.Audio.MusicAudioModule",
+					"Cyrotor.Mercury.Audio.ListenerPositioningAudioModule",
+					"Cyrotor.Mercury.Audio.BiomeAudioModule",
+					"Cyrotor.Mercury.Audio.TerrainAudioModule",
+					"Cyrotor.Mercury.Audio.CityAudioModule",
+					"Cyrotor.Mercury.Audio.UnitAudioModule",
+					"Cyrotor.Mercury.Audio.UnitVoiceAudioModule",
+					"Cyrotor.Mercury.Audio.BattleAudioModule",
+					"Cyrotor.Mercury.Audio.PingAudioModule",
+				}
+			},
+		};
+
+		/// <summary>
+		/// The presentation prefab that the in-game view instantiates (and that the terrain viewer's scene holds): a
+		/// presentation with, as children, the controllers that it starts, each with the scene objects that the controller
+		/// looks up under it, and the scene objects that the controllers wait for.
+		/// </summary>
+		public static readonly KeyValuePair<string, string[]>[] PresentationPrefab =
+		{
+			new KeyValuePair<string, string[]>("PresentationCoroutineController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationStartupController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationTerrainController", new[] { "TileInfoToConstHexBufferProvider" }),
+			new KeyValuePair<string, string[]>("PresentationWorldController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationCameraController", new[] { "PresentationCameraMover" }),
+			new KeyValuePair<string, string[]>("PresentationCameraSequenceController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationCursorController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationVisibilityController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationGameObjectPoolController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationEntityMeshController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationEntityFactoryController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationAnimationController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationChoreographyController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationBattleController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationBattlePreviewController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationArtilleryStrikeController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationAirStrikeController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationAirPatrolController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationPathfindingController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationPathfindRenderingController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationTerritoryController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationTerritoryHighlightController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationFrontiersController", new[] { "MercuryTerritoryDataProvider", "FrontiersRenderer" }),
+			new KeyValuePair<string, string[]>("PresentationGridController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationTradeRoadController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationFimsController", new[] { "FxComponentFIMS" }),
+			new KeyValuePair<string, string[]>("PresentationLandmarkController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationTileFeedbackController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationNuclearFocusController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationPawnColorController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationAvatarController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationNarratorController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationTutorialController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationUIController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationGameShortcutController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationAIController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationCheatsController", new string[0]),
+			new KeyValuePair<string, string[]>("CameraGraphicService", new string[0]),
+			new KeyValuePair<string, string[]>("RenderFeatureProvider", new string[0]),
+			new KeyValuePair<string, string[]>("WorldLabelRenderer", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationTerritoryLabels", new string[0]),
+			new KeyValuePair<string, string[]>("PawnManager", new string[0]),
+			new KeyValuePair<string, string[]>("MercuryLight", new string[0]),
+			new KeyValuePair<string, string[]>("PollutionPostProcessVolumes", new string[0]),
 		};
 
 		/// <summary>
@@ -251,6 +307,12 @@ namespace Mercury.Player
 			application.AddComponent(findType(typeNames[0]));
 			foreach (string typeName in typeNames.Skip(1))
 			{
+				if (typeName == "Cyrotor.Mercury.Presentation.Presentation")
+				{
+					UnityEngine.Object.Instantiate(Program.BuildPresentationPrefab(), application.transform).name = "Presentation";
+					continue;
+				}
+
 				Component manager = Program.InstantiateBlank(findType(typeName), application.transform);
 				if (Program.ManagerChildren.TryGetValue(typeName, out string[] children))
 				{
@@ -263,16 +325,9 @@ namespace Mercury.Player
 
 			if (program == "game")
 			{
+				application.GetComponentInChildren<Cyrotor.Mercury.Presentation.InGameView>(true).PresentationPrefab = Program.BuildPresentationPrefab();
 				Component uiManager = application.GetComponentInChildren(findType("Cyrotor.Mercury.UI.UIManager"), true);
 				uiManager.GetType().GetField("loadingScreenPrefab", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(uiManager, ((Component)Resources.Load("LoadingScreen", findType("Cyrotor.Mercury.LoadingScreen"))).transform);
-				Cyrotor.Framework.IDatabase<Cyrotor.UI.UIMapper> uiMappers = Cyrotor.Framework.Databases.GetDatabase<Cyrotor.UI.UIMapper>(false);
-				foreach (KeyValuePair<string, string> uiMapper in Program.StartUIMappers)
-				{
-					var blank = (Cyrotor.UI.UIMapper)Activator.CreateInstance(findType(uiMapper.Key));
-					blank.Name = new Cyrotor.StaticString(uiMapper.Value);
-					uiMappers.Add(blank);
-				}
-
 				PlayerLoopDriver.SceneBuilder = sceneName => Program.BuildUIScene(assemblies[0], sceneName);
 				Program.BuildMapEditorPresentation(application.GetComponentInChildren<Cyrotor.Mercury.Presentation.MapEditorView>(true));
 			}
@@ -423,6 +478,39 @@ namespace Mercury.Player
 			}
 
 			throw new MissingFieldException(target.GetType().Name, name);
+		}
+
+		/// <summary>
+		/// Builds the presentation prefab: blank prefabs of the presentation, its controllers and its scene objects, put
+		/// together as the prefab holds them; it stays out of the scene until it is instantiated.
+		/// </summary>
+		private static Cyrotor.Mercury.Presentation.Presentation BuildPresentationPrefab()
+		{
+			Type[] components = typeof(Cyrotor.Mercury.Presentation.Presentation).Assembly.GetTypes().Concat(typeof(PlayerLoopDriver).Assembly.GetTypes()).Where(type => typeof(Component).IsAssignableFrom(type)).ToArray();
+			Func<string, Component> loadBlank = name => (Component)Resources.Load(name, components.First(type => type.Name == name));
+			var presentation = (Cyrotor.Mercury.Presentation.Presentation)loadBlank("Presentation");
+			foreach (KeyValuePair<string, string[]> child in Program.PresentationPrefab)
+			{
+				Component controller = loadBlank(child.Key);
+				controller.transform.SetParent(presentation.transform, false);
+				foreach (string sceneObject in child.Value)
+				{
+					loadBlank(sceneObject).transform.SetParent(controller.transform, false);
+				}
+			}
+
+			// The territory look settings hold one influence style a criterion.
+			var territoryController = presentation.GetComponentInChildren<Cyrotor.Mercury.Presentation.PresentationTerritoryController>(true);
+			Program.SetSerializedField(Program.GetField(territoryController, "visualSettings"), "territoryInfluenceStyles", new[] { Cyrotor.Mercury.Presentation.PresentationTerritoryVisualSettings.InfluenceFlowStyle.DefaultValue });
+			return presentation;
+		}
+
+		/// <summary>
+		/// Sets a serialized field of a prefab's component or asset, as the engine's serializer does.
+		/// </summary>
+		private static void SetSerializedField(object target, string field, object value)
+		{
+			target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
 		}
 
 		/// <summary>

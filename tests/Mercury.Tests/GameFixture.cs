@@ -13,7 +13,7 @@ namespace Mercury.Tests
 	/// <summary>
 	/// One start of the game, as the example starts it, shared by the tests that go on from its main menu.
 	/// </summary>
-	public sealed class GameFixture
+	public sealed class GameFixture : IDisposable
 	{
 		/// <summary>
 		/// Gets whether the game is in its out-game state with the main menu shown.
@@ -37,21 +37,43 @@ namespace Mercury.Tests
 				return;
 			}
 
-			GameFixture.ResetEngine();
-			Cyrotor.Framework.Application.Registry.SetValue(Registers.LogitechGSDK, false);
-			FTUXScreen.MarkFTUXAsDone();
-			Mercury.Player.Program.LoadScene("game");
+			GameFixture.StartGame();
 			Assert.True(GameFixture.RunUntil(() => GameFixture.IsAtMainMenu, 120));
 		}
 
 		/// <summary>
-		/// Clears the engine for a new start in this process; the UI's static tables of a previous start are released
-		/// (as the UI manager's shutdown does), so that the new start finds them as a new process would.
+		/// Starts the game anew as the example starts it, for a player who went through the first-time experience, once
+		/// what a former start left in this process is gone.
 		/// </summary>
-		public static void ResetEngine()
+		public static void StartGame()
 		{
+			GameFixture.Shutdown();
+			Cyrotor.Framework.Application.Registry.SetValue(Registers.LogitechGSDK, false);
+			FTUXScreen.MarkFTUXAsDone();
+			Mercury.Player.Program.LoadScene("game");
+		}
+
+		/// <summary>
+		/// Ends the running game as a quitting process would leave it: its runtime unloads (which releases what the
+		/// runtime's load put in static helpers), then the engine drops every object and the services go with the process.
+		/// </summary>
+		public static void Shutdown()
+		{
+			if (Services.GetService<IRuntimeService>() is Manager runtimeManager)
+			{
+				GameFixture.RunToEnd(runtimeManager.DoShutdown());
+			}
+
 			PlayerLoopDriver.Reset();
-			typeof(UIManager).GetMethod("ReleaseStatics", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(UIManager)), null);
+			Services.Clear();
+		}
+
+		/// <summary>
+		/// Shuts the game down once the tests that share it are done.
+		/// </summary>
+		public void Dispose()
+		{
+			GameFixture.Shutdown();
 		}
 
 		/// <summary>
@@ -76,6 +98,17 @@ namespace Mercury.Tests
 			for (int frame = 0; frame < count && !PlayerLoopDriver.QuitRequested; frame++)
 			{
 				PlayerLoopDriver.RunFrame();
+			}
+		}
+
+		private static void RunToEnd(System.Collections.IEnumerator routine)
+		{
+			while (routine.MoveNext())
+			{
+				if (routine.Current is System.Collections.IEnumerator nested)
+				{
+					GameFixture.RunToEnd(nested);
+				}
 			}
 		}
 	}
