@@ -10,7 +10,8 @@ namespace Mercury.Player
 	/// program quits or the frame limit passes.
 	/// </summary>
 	/// <remarks>
-	/// Usage: Player [game|worldgenerator|terrain|pawn] [--frames N] [the program's own options...]
+	/// Usage: Player [game|worldgenerator|terrain|pawn] [--frames N] [the program's own options...]; the game's scene
+	/// holds a command executor when the command line names a command (-command NAME -commandArguments key=value ...).
 	/// </remarks>
 	public static class Program
 	{
@@ -182,7 +183,7 @@ namespace Mercury.Player
 			Cyrotor.Framework.Runtime.IRuntimeService runtimeService = Cyrotor.Framework.Services.GetService<Cyrotor.Framework.Runtime.IRuntimeService>();
 			Console.WriteLine("[Player] Runtime state: " + (runtimeService?.Runtime?.FiniteStateMachine.CurrentState?.GetType().Name ?? "none"));
 			Console.WriteLine("[Player] Windows shown: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<Cyrotor.UI.Windows.UIWindow>().Where(window => window.Shown).Select(window => window.GetType().Name)));
-			return 0;
+			return PlayerLoopDriver.QuitRequested ? PlayerLoopDriver.ExitCode : 0;
 		}
 
 		/// <summary>
@@ -220,6 +221,12 @@ namespace Mercury.Player
 				}
 
 				PlayerLoopDriver.SceneBuilder = sceneName => Program.BuildUIScene(assemblies[0], sceneName);
+				Cyrotor.Mercury.Automation.ArgumentParser argumentParser = new Cyrotor.Mercury.Automation.ArgumentParser();
+				string command = argumentParser.FindCommand("command");
+				if (command != null)
+				{
+					new GameObject("CommandExecutor").AddComponent<Cyrotor.Mercury.Automation.CommandExecutor>().Initialize(command, argumentParser.FindArguments("command"), true);
+				}
 			}
 
 			application.SetActive(true);

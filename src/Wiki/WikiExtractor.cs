@@ -46,8 +46,15 @@ namespace Cyrotor.Mercury.Wiki{
 			Api						= 1 << 2,
 			All         			= Files | Api
 		}
-		private static readonly string EndPoint = "https://wiki-backend.example/api/";
-		private static readonly string MediaEndPoint = "https://media-upload.example/staging/upload";
+		/// <summary>
+		/// The wiki server's address, from the registry.
+		/// </summary>
+		private static string EndPoint => Framework.Application.Registry.GetValue<string>("Settings/Wiki/EndPoint", "https://wiki-backend.example/api/");
+
+		/// <summary>
+		/// The media upload server's address, from the registry.
+		/// </summary>
+		private static string MediaEndPoint => Framework.Application.Registry.GetValue<string>("Settings/Wiki/MediaEndPoint", "https://media-upload.example/staging/upload");
 
 		/// <summary>
 		/// The order matters: the simulation and data are compiled before the effect mapper and the

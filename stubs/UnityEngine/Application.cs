@@ -78,7 +78,8 @@ namespace UnityEngine
 
 		public static void Quit()
 		{
-			Quit(0);
+			// A quit cancelled in OnApplicationQuit and asked again later keeps the exit code it was first asked with.
+			Quit(exitCode);
 		}
 
 		public static void Quit(int exitCode)

@@ -15,6 +15,20 @@ namespace UnityEngine
 
 		public static void RunFrame()
 		{
+			System.Threading.SynchronizationContext previous = System.Threading.SynchronizationContext.Current;
+			System.Threading.SynchronizationContext.SetSynchronizationContext(UnitySynchronizationContext.Instance);
+			try
+			{
+				RunFrameSteps();
+			}
+			finally
+			{
+				System.Threading.SynchronizationContext.SetSynchronizationContext(previous);
+			}
+		}
+
+		private static void RunFrameSteps()
+		{
 			float delta = Time.captureFramerate > 0 ? 1f / Time.captureFramerate : FrameDeltaTime;
 			Time.Advance(Mathf.Min(delta, Time.maximumDeltaTime));
 			SceneManagement.SceneManager.ProcessPendingLoads();
@@ -22,6 +36,7 @@ namespace UnityEngine
 			Engine.RunMessage("FixedUpdate");
 			Engine.RunMessage("Update");
 			Engine.RunInvokes();
+			UnitySynchronizationContext.Instance.Execute();
 			Engine.RunCoroutines(false);
 			Engine.RunPendingStarts();
 			Engine.RunMessage("LateUpdate");
@@ -50,6 +65,7 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			Engine.Reset();
+			UnitySynchronizationContext.Instance.Clear();
 			GUIRecorder.Reset();
 			SceneManagement.SceneManager.Reset();
 			Time.Reset();

@@ -256,11 +256,16 @@ namespace Cyrotor.Framework
 		{
 			base.Awake();
 			Application.Instance = this;
+			Automation.Session.Configure(Environment.GetCommandLineArgs());
 		}
 
 		protected new virtual void Start()
 		{
 			UnityCoroutine.StartCoroutine(this, this.DoStart, this.Application_StartException);
+			if (Automation.Session.SessionConfiguration != null)
+			{
+				Automation.Session.Start(this);
+			}
 		}
 
 		protected override void OnDestroy()

@@ -1,39 +1,66 @@
-using System;
-using System.Collections.Generic;
-using Cyrotor.Mercury.Automation;
-using UnityEngine;
+using System.Diagnostics;
 using Xunit;
 using Assert = Xunit.Assert;
 
 namespace Mercury.Tests.Automation
 {
-	public class CommandExecutorTests : IDisposable
+	/// <summary>
+	/// The runtime commands, named on the example program's command line.
+	/// </summary>
+	public class CommandExecutorTests
 	{
-		public void Dispose()
+		[Fact]
+		public void DoNothingExitsWithZeroAfterItsDelay()
 		{
-			PlayerLoopDriver.Reset();
+			Stopwatch clock = Stopwatch.StartNew();
+			(int exitCode, string output) = CommandExecutorTests.RunPlayer("-command", "DoNothing", "-commandArguments", "exitDelay=2");
+
+			Assert.Equal(0, exitCode);
+			Assert.True(clock.Elapsed.TotalSeconds >= 2);
+			Assert.Contains("[CommandExecutor] Exiting after command completion", output);
 		}
 
 		[Fact]
-		public void ACommandThatCompletesExitsWithZero()
+		public void AFailingOrUnknownCommandIsReportedAndExitsWithOne()
 		{
-			Assert.Equal(0, CommandExecutorTests.Run("DoNothing", new Dictionary<string, string> { { "exitDelay", "0" } }));
+			(int exitCode, string output) = CommandExecutorTests.RunPlayer("-command", "Exception", "-commandArguments", "delay=0");
+			Assert.Equal(1, exitCode);
+			Assert.Contains("[CommandExecutor] Command threw an exception", output);
+			Assert.Contains("ApplicationException", output);
+
+			(exitCode, output) = CommandExecutorTests.RunPlayer("-command", "Unknown");
+			Assert.Equal(1, exitCode);
+			Assert.Contains("Unknown command: 'Unknown'", output);
 		}
 
-		[Fact]
-		public void AnUnknownCommandOrAFailingCommandExitsWithOne()
+		/// <summary>
+		/// Starts the example's game with those options and returns its exit code and what it wrote.
+		/// </summary>
+		internal static (int, string) RunPlayer(params string[] options)
 		{
-			Assert.Equal(1, CommandExecutorTests.Run("Unknown", new Dictionary<string, string>()));
-			Assert.Equal(1, CommandExecutorTests.Run("Exception", new Dictionary<string, string> { { "delay", "0" } }));
-		}
+			ProcessStartInfo start = new ProcessStartInfo("dotnet")
+			{
+				RedirectStandardOutput = true,
+				RedirectStandardError = true,
+				WorkingDirectory = System.AppContext.BaseDirectory,
+			};
+			start.ArgumentList.Add(typeof(Mercury.Player.Program).Assembly.Location);
+			start.ArgumentList.Add("game");
+			start.ArgumentList.Add("--frames");
+			start.ArgumentList.Add("6000");
+			start.ArgumentList.Add("+Settings/Devices/LogitechGSDK=false");
+			foreach (string option in options)
+			{
+				start.ArgumentList.Add(option);
+			}
 
-		private static int Run(string command, Dictionary<string, string> arguments)
-		{
-			PlayerLoopDriver.Reset();
-			new GameObject("Automation").AddComponent<CommandExecutor>().Initialize(command, arguments, true);
-			PlayerLoopDriver.Run(10);
-			Assert.True(PlayerLoopDriver.QuitRequested);
-			return PlayerLoopDriver.ExitCode;
+			using (Process process = Process.Start(start))
+			{
+				System.Threading.Tasks.Task<string> error = process.StandardError.ReadToEndAsync();
+				string output = process.StandardOutput.ReadToEnd();
+				process.WaitForExit();
+				return (process.ExitCode, output + error.Result);
+			}
 		}
 	}
 }

@@ -1,11 +1,15 @@
-// Stand-in for the framework's asset database: engine assets come back as blank placeholders, asset bundles are never mounted.
+// Stand-in for the framework's asset database: the assets shipped as data (Assets/<guid>.json beside the game) load by their GUID, other engine assets come back as blank placeholders, asset bundles are never mounted.
 using System;
 using System.Collections.Generic;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace Cyrotor.Framework.Asset
 {
 	public static class AssetDatabase
 	{
+		private static readonly Dictionary<Guid, UnityEngine.Object> dataAssets = new Dictionary<Guid, UnityEngine.Object>();
+
 		public static int ContentRevision { get; private set; }
 
 		public static T LoadAsset<T>(Guid guid)
@@ -26,6 +30,10 @@ namespace Cyrotor.Framework.Asset
 			}
 			if (typeof(UnityEngine.Object).IsAssignableFrom(typeof(T)))
 			{
+				if (AssetDatabase.LoadDataAsset(guid) is T dataAsset)
+				{
+					return dataAsset;
+				}
 				object asset = UnityEngine.Resources.Load(guid.ToString(), typeof(T));
 				if (asset is T typed)
 				{
@@ -33,6 +41,42 @@ namespace Cyrotor.Framework.Asset
 				}
 			}
 			return defaultValue;
+		}
+
+		private static UnityEngine.Object LoadDataAsset(Guid guid)
+		{
+			if (AssetDatabase.dataAssets.TryGetValue(guid, out UnityEngine.Object loaded))
+			{
+				return loaded;
+			}
+			string path = System.IO.Path.Combine(Application.GameDirectory, "Assets", guid + ".json");
+			if (!System.IO.File.Exists(path))
+			{
+				return null;
+			}
+			JObject data = JObject.Parse(System.IO.File.ReadAllText(path));
+			string typeName = (string)data["$type"];
+			Type type = null;
+			foreach (System.Reflection.Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+			{
+				type = type ?? assembly.GetType(typeName);
+			}
+			if (type == null)
+			{
+				throw new JsonSerializationException("Unknown asset type '" + typeName + "' in '" + path + "'.");
+			}
+			UnityEngine.Object asset = UnityEngine.ScriptableObject.CreateInstance(type);
+			asset.name = (string)data["name"] ?? guid.ToString();
+			data.Remove("$type");
+			data.Remove("name");
+			AssetDatabase.dataAssets[guid] = asset;
+			var serializer = JsonSerializer.Create(new JsonSerializerSettings
+			{
+				MissingMemberHandling = MissingMemberHandling.Error,
+				Converters = { new Newtonsoft.Json.Converters.StringEnumConverter(), new AssetReferenceConverter() }
+			});
+			serializer.Populate(data.CreateReader(), asset);
+			return asset;
 		}
 
 		public static T TryLoadAsset<T>(Guid guid)
@@ -99,6 +143,41 @@ namespace Cyrotor.Framework.Asset
 		public static void Touch()
 		{
 			AssetDatabase.ContentRevision++;
+		}
+	}
+
+	internal class AssetReferenceConverter : JsonConverter
+	{
+		public override bool CanWrite
+		{
+			get
+			{
+				return false;
+			}
+		}
+
+		public override bool CanConvert(Type objectType)
+		{
+			return typeof(UnityEngine.Object).IsAssignableFrom(objectType);
+		}
+
+		public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+		{
+			if (reader.TokenType == JsonToken.Null)
+			{
+				return null;
+			}
+			UnityEngine.Object asset = AssetDatabase.TryLoadAsset<UnityEngine.Object>(new Guid((string)reader.Value));
+			if (!objectType.IsInstanceOfType(asset))
+			{
+				throw new JsonSerializationException("No " + objectType.Name + " asset '" + reader.Value + "'.");
+			}
+			return asset;
+		}
+
+		public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
+		{
+			throw new NotSupportedException();
 		}
 	}
 

@@ -1,0 +1,44 @@
+using System.Linq;
+using AutomationSession = Cyrotor.Framework.Automation.Session;
+using UnityEngine;
+using Xunit;
+using Assert = Xunit.Assert;
+
+namespace Mercury.Tests.Automation
+{
+	/// <summary>
+	/// The catalogue's tests, run by an automation session from the main menu.
+	/// </summary>
+	[Collection("Game")]
+	public class CatalogTests
+	{
+		private readonly GameFixture game;
+
+		public CatalogTests(GameFixture game)
+		{
+			this.game = game;
+		}
+
+		[Fact]
+		public void ASessionRunsTheTestsItNamesAndReportsEachPassedOrFailed()
+		{
+			this.game.StartToMainMenu();
+			try
+			{
+				Assert.True(AutomationSession.Configure(new[] { AutomationSession.Option, "DoTestLoadMegaSave", "DoTestDev3dMath" }));
+				AutomationSession.Start(Cyrotor.Framework.Application.Instance);
+
+				Assert.True(GameFixture.RunUntil(() => AutomationSession.IsOver, 120));
+				Assert.Equal(new[] { "DoTestDev3dMath", "DoTestLoadMegaSave" }, AutomationSession.Results.Select(result => result.Name));
+				Assert.True(AutomationSession.Results[0].Passed, AutomationSession.Results[0].Failure);
+				Assert.Contains("Unable to load", AutomationSession.Results[1].Failure);
+				GameFixture.RunUntil(() => PlayerLoopDriver.QuitRequested, 10);
+				Assert.Equal(1, PlayerLoopDriver.ExitCode);
+			}
+			finally
+			{
+				AutomationSession.Configure(new string[0]);
+			}
+		}
+	}
+}
