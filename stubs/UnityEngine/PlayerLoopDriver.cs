@@ -31,6 +31,7 @@ namespace UnityEngine
 		{
 			float delta = Time.captureFramerate > 0 ? 1f / Time.captureFramerate : FrameDeltaTime;
 			Time.Advance(Mathf.Min(delta, Time.maximumDeltaTime));
+			Input.NextFrame();
 			SceneManagement.SceneManager.ProcessPendingLoads();
 			Engine.RunPendingStarts();
 			Engine.RunMessage("FixedUpdate");
@@ -43,6 +44,7 @@ namespace UnityEngine
 			GUI.RunFrame();
 			Engine.RunCoroutines(true);
 			Engine.ProcessDestroyQueue();
+			Application.ProcessQuitRequest();
 		}
 
 		public static int Run(int frameLimit)
@@ -67,6 +69,7 @@ namespace UnityEngine
 			Engine.Reset();
 			UnitySynchronizationContext.Instance.Clear();
 			GUIRecorder.Reset();
+			Input.Reset();
 			SceneManagement.SceneManager.Reset();
 			Time.Reset();
 			Application.ResetState();
