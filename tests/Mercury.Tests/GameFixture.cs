@@ -46,11 +46,12 @@ namespace Mercury.Tests
 
 		/// <summary>
 		/// Ends the running game as a quitting process would leave it: its runtime unloads (which releases what the
-		/// runtime's load put in static helpers), then the engine drops every object.
+		/// runtime's load put in static helpers; found in the scene when the game quit and cleared its services), then
+		/// the engine drops every object.
 		/// </summary>
 		public static void Shutdown()
 		{
-			if (Services.GetService<IRuntimeService>() is Manager runtimeManager)
+			if ((Services.GetService<IRuntimeService>() ?? UnityEngine.Object.FindObjectOfType<Cyrotor.Framework.Runtime.RuntimeManager>()) is Manager runtimeManager)
 			{
 				GameFixture.RunToEnd(runtimeManager.DoShutdown());
 			}

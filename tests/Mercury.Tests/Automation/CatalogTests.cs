@@ -23,6 +23,13 @@ namespace Mercury.Tests.Automation
 		public void ASessionRunsTheTestsItNamesAndReportsEachPassedOrFailed()
 		{
 			this.game.StartToMainMenu();
+			bool quitAsked = false;
+			System.Func<bool> keepTheSharedGame = () =>
+			{
+				quitAsked = true;
+				return false;
+			};
+			UnityEngine.Application.wantsToQuit += keepTheSharedGame;
 			try
 			{
 				Assert.True(AutomationSession.Configure(new[] { AutomationSession.Option, "DoTestLoadMegaSave", "DoTestDev3dMath" }));
@@ -32,11 +39,13 @@ namespace Mercury.Tests.Automation
 				Assert.Equal(new[] { "DoTestDev3dMath", "DoTestLoadMegaSave" }, AutomationSession.Results.Select(result => result.Name));
 				Assert.True(AutomationSession.Results[0].Passed, AutomationSession.Results[0].Failure);
 				Assert.Contains("Unable to load", AutomationSession.Results[1].Failure);
-				GameFixture.RunUntil(() => PlayerLoopDriver.QuitRequested, 10);
+				GameFixture.RunFrames(1);
+				Assert.True(quitAsked);
 				Assert.Equal(1, PlayerLoopDriver.ExitCode);
 			}
 			finally
 			{
+				UnityEngine.Application.wantsToQuit -= keepTheSharedGame;
 				AutomationSession.Configure(new string[0]);
 			}
 		}
