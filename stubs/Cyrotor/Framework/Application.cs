@@ -261,11 +261,16 @@ namespace Cyrotor.Framework
 			Application.Instance = this;
 			Application.IsQuitting = false;
 			Application.userRegistryLoaded = false;
+			Automation.Session.Configure(Environment.GetCommandLineArgs());
 		}
 
 		protected new virtual void Start()
 		{
 			UnityCoroutine.StartCoroutine(this, this.DoStart, this.Application_StartException);
+			if (Automation.Session.SessionConfiguration != null)
+			{
+				Automation.Session.Start(this);
+			}
 		}
 
 		protected override void OnDestroy()
