@@ -135,6 +135,7 @@ namespace Mercury.Player
 				"FullScreenAvatarWindow",
 				"G2GConnectionScreen",
 				"ScenariosMenuScreen",
+				"CommunityScreen",
 			}),
 			new KeyValuePair<string, string[]>("FullscreenGroup", new string[0]),
 			new KeyValuePair<string, string[]>("SystemFullscreenGroup", new[]
@@ -228,6 +229,14 @@ namespace Mercury.Player
 		}
 
 		/// <summary>
+		/// The menus that the community screen lists (its serialized list), each shown by a toggle of its toggles table.
+		/// </summary>
+		public static readonly string[] CommunityMenus =
+		{
+			"MapEditorMenu",
+		};
+
+		/// <summary>
 		/// Builds the UI scene when the UI manager loads it (the game names it by an empty name): the windows come in as
 		/// instances of blank prefabs of their type.
 		/// </summary>
@@ -254,7 +263,24 @@ namespace Mercury.Player
 				}
 			}
 
+			Program.BuildCommunityMenus(root.GetComponentInChildren(findType("CommunityScreen"), true), findType);
+
 			root.SetActive(true);
+		}
+
+		/// <summary>
+		/// Puts the community screen's menus under it, in its list of menus, and a toggle for each under its toggles table.
+		/// </summary>
+		private static void BuildCommunityMenus(Component screen, Func<string, Type> findType)
+		{
+			const System.Reflection.BindingFlags Private = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+			System.Collections.IList menus = (System.Collections.IList)screen.GetType().GetField("menus", Private).GetValue(screen);
+			Component togglesTable = (Component)screen.GetType().GetField("menuTogglesTable", Private).GetValue(screen);
+			foreach (string menu in Program.CommunityMenus)
+			{
+				menus.Add(Program.InstantiateBlank(findType(menu), screen.transform));
+				Program.InstantiateBlank(typeof(Cyrotor.UI.Interactables.UIToggle), togglesTable.transform);
+			}
 		}
 
 		/// <summary>

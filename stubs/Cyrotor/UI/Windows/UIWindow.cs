@@ -71,13 +71,13 @@ namespace Cyrotor.UI.Windows
 			{
 				UnityEngine.Transform child = transform.GetChild(i);
 				UIBehaviour[] behaviours = child.gameObject.GetComponents<UIBehaviour>();
-				if (behaviours.Length == 0)
-				{
-					UIWindow.LoadChildren(child);
-				}
 				foreach (UIBehaviour behaviour in behaviours)
 				{
 					behaviour.LoadIfNecessary();
+				}
+				if (behaviours.Length == 0 || child.GetComponent<UIPanel>() != null)
+				{
+					UIWindow.LoadChildren(child);
 				}
 			}
 		}
