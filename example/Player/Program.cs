@@ -57,6 +57,7 @@ namespace Mercury.Player
 					"Cyrotor.Steamworks.DigitalDistribution.SteamworksDigitalDistributionClient",
 					"Cyrotor.Framework.StateShare.StateShareTransactionManager",
 					"Cyrotor.Mercury.UI.Magnification.VirtualScreenController",
+					"Cyrotor.Mercury.SplashScreen",
 				}
 			},
 			{ "worldgenerator", new[] { "Cyrotor.Mercury.WorldGeneratorApplication", "Cyrotor.Framework.Runtime.RuntimeManager" } },
@@ -65,20 +66,7 @@ namespace Mercury.Player
 		};
 
 		/// <summary>
-		/// The UI mappers that the game's windows take by name while they load: the game's data tables are not here, so the
-		/// player puts blank ones in.
-		/// </summary>
-		public static readonly KeyValuePair<string, string>[] StartUIMappers =
-		{
-			new KeyValuePair<string, string>("Cyrotor.UI.UIMapper", "ValidateRenameButton"),
-			new KeyValuePair<string, string>("Cyrotor.UI.UIMapper", "CancelRenameButton"),
-			new KeyValuePair<string, string>("Cyrotor.Mercury.UI.OptionsGroupUIMapper", "GameOptionGroup_LobbyWorldOptions"),
-			new KeyValuePair<string, string>("Cyrotor.Mercury.UI.OptionsGroupUIMapper", "GameOptionGroup_LobbyPaceOptions"),
-			new KeyValuePair<string, string>("Cyrotor.Mercury.UI.OptionsGroupUIMapper", "GameOptionGroup_LobbyDifficultyOptions"),
-		};
-
-		/// <summary>
-		/// What the scene holds under a manager: the view manager's views.
+		/// What the scene holds under a manager: the view manager's views, the audio manager's audio modules.
 		/// </summary>
 		public static readonly Dictionary<string, string[]> ManagerChildren = new Dictionary<string, string[]>
 		{
@@ -91,6 +79,75 @@ namespace Mercury.Player
 					"Cyrotor.Mercury.Presentation.MapEditorView",
 				}
 			},
+			{
+				"Cyrotor.Wwise.Audio.AudioManager", new[]
+				{
+					"Cyrotor.Mercury.Audio.BankAudioModule",
+					"Cyrotor.Mercury.Audio.MercuryAudioModule",
+					"Cyrotor.Mercury.Audio.MusicAudioModule",
+					"Cyrotor.Mercury.Audio.ListenerPositioningAudioModule",
+					"Cyrotor.Mercury.Audio.BiomeAudioModule",
+					"Cyrotor.Mercury.Audio.TerrainAudioModule",
+					"Cyrotor.Mercury.Audio.CityAudioModule",
+					"Cyrotor.Mercury.Audio.UnitAudioModule",
+					"Cyrotor.Mercury.Audio.UnitVoiceAudioModule",
+					"Cyrotor.Mercury.Audio.BattleAudioModule",
+					"Cyrotor.Mercury.Audio.PingAudioModule",
+				}
+			},
+		};
+
+		/// <summary>
+		/// The presentation prefab that the in-game view instantiates (and that the terrain viewer's scene holds): a
+		/// presentation with, as children, the controllers that it starts, each with the scene objects that the controller
+		/// looks up under it, and the scene objects that the controllers wait for.
+		/// </summary>
+		public static readonly KeyValuePair<string, string[]>[] PresentationPrefab =
+		{
+			new KeyValuePair<string, string[]>("PresentationCoroutineController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationStartupController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationTerrainController", new[] { "TileInfoToConstHexBufferProvider" }),
+			new KeyValuePair<string, string[]>("PresentationWorldController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationCameraController", new[] { "PresentationCameraMover" }),
+			new KeyValuePair<string, string[]>("PresentationCameraSequenceController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationCursorController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationVisibilityController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationGameObjectPoolController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationEntityMeshController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationEntityFactoryController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationAnimationController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationChoreographyController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationBattleController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationBattlePreviewController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationArtilleryStrikeController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationAirStrikeController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationAirPatrolController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationPathfindingController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationPathfindRenderingController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationTerritoryController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationTerritoryHighlightController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationFrontiersController", new[] { "MercuryTerritoryDataProvider", "FrontiersRenderer" }),
+			new KeyValuePair<string, string[]>("PresentationGridController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationTradeRoadController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationFimsController", new[] { "FxComponentFIMS" }),
+			new KeyValuePair<string, string[]>("PresentationLandmarkController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationTileFeedbackController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationNuclearFocusController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationPawnColorController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationAvatarController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationNarratorController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationTutorialController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationUIController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationGameShortcutController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationAIController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationCheatsController", new string[0]),
+			new KeyValuePair<string, string[]>("CameraGraphicService", new string[0]),
+			new KeyValuePair<string, string[]>("RenderFeatureProvider", new string[0]),
+			new KeyValuePair<string, string[]>("WorldLabelRenderer", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationTerritoryLabels", new string[0]),
+			new KeyValuePair<string, string[]>("PawnManager", new string[0]),
+			new KeyValuePair<string, string[]>("MercuryLight", new string[0]),
+			new KeyValuePair<string, string[]>("PollutionPostProcessVolumes", new string[0]),
 		};
 
 		/// <summary>
@@ -100,14 +157,28 @@ namespace Mercury.Player
 		/// </summary>
 		public static readonly KeyValuePair<string, string[]>[] UIScene =
 		{
-			new KeyValuePair<string, string[]>("InGameBackgroundGroup", new string[0]),
-			new KeyValuePair<string, string[]>("InGamePinsGroup", new string[0]),
+			new KeyValuePair<string, string[]>("InGameBackgroundGroup", new[]
+			{
+				"BlackBarsWindow",
+				"ArmyEvolvingSequenceWindow",
+			}),
+			new KeyValuePair<string, string[]>("InGamePinsGroup", new[]
+			{
+				"ModeBackgroundWindow",
+			}),
 			new KeyValuePair<string, string[]>("InGameSelectionGroup", new[]
 			{
 				"BattleScreen",
 				"PinsWindow",
+				"MinorFactionScreen",
+				"BombardPreviewScreen",
+				"DiplomaticBanner",
+				"CultureInfluenceBombWindow",
 			}),
-			new KeyValuePair<string, string[]>("InGameFullscreenGroup", new string[0]),
+			new KeyValuePair<string, string[]>("InGameFullscreenGroup", new[]
+			{
+				"ScenarioEndGameScreen",
+			}),
 			new KeyValuePair<string, string[]>("InGameOverlaysGroup", new[]
 			{
 				"CivicsScreen",
@@ -127,6 +198,24 @@ namespace Mercury.Player
 				"InGameOptionsWindow",
 				"AllSettlementsWindow",
 				"ReligionChoiceWindow",
+				"AllMilitaryForcesWindow",
+				"ArtificialWondersWindow",
+				"MenuBanner",
+				"ManagementBanner",
+				"AffinitiesBanner",
+				"EraStarCompletionBanner",
+				"UserInstructionWindow",
+				"MouseMarkersWindow",
+				"TerrainTooltipHolderWindow",
+				"DragDropWindow",
+				"CreateReligionWindow",
+				"EndOfStateShareWindow",
+				"FactionEvolutionImmersiveWindow",
+				"NarrativeWindow",
+				"NotificationImmersiveWindow",
+				"RevolutionImmersiveWindow",
+				"StateShareTutorialWindow",
+				"UnlockedFactionEvolutionImmersiveWindow",
 			}),
 			new KeyValuePair<string, string[]>("OutGameScreensGroup", new[]
 			{
@@ -135,7 +224,10 @@ namespace Mercury.Player
 				"FullScreenAvatarWindow",
 				"G2GConnectionScreen",
 				"ScenariosMenuScreen",
+				"ProfileScreen",
+				"DownloadableContentScreen",
 				"CommunityScreen",
+				"CreditsScreen",
 			}),
 			new KeyValuePair<string, string[]>("FullscreenGroup", new string[0]),
 			new KeyValuePair<string, string[]>("SystemFullscreenGroup", new[]
@@ -148,6 +240,7 @@ namespace Mercury.Player
 				"MessageModalWindow",
 				"PauseMenuModalWindow",
 				"StateShareScreen",
+				"ControllableVideoWindow",
 			}),
 			new KeyValuePair<string, string[]>("SystemOverlaysGroup", new[]
 			{
@@ -155,7 +248,20 @@ namespace Mercury.Player
 				"HelpLayerScreen",
 				"MagnifyingToggleWindow",
 				"MercuryTooltipWindow",
+				"WatermarkWindow",
+				"ChatWindow",
+				"NarratorSubtitleWindow",
 			}),
+		};
+
+		/// <summary>
+		/// What some windows of the UI scene hold beyond a blank prefab: the sub-parts that their code looks for.
+		/// </summary>
+		public static readonly Dictionary<string, Action<Component>> WindowParts = new Dictionary<string, Action<Component>>
+		{
+			{ "ProfileScreen", Program.BuildProfileScreen },
+			{ "DownloadableContentScreen", Program.BuildDownloadableContentScreen },
+			{ "CommunityScreen", Program.BuildCommunityScreen },
 		};
 
 		/// <summary>
@@ -200,6 +306,12 @@ namespace Mercury.Player
 			application.AddComponent(findType(typeNames[0]));
 			foreach (string typeName in typeNames.Skip(1))
 			{
+				if (typeName == "Cyrotor.Mercury.Presentation.Presentation")
+				{
+					UnityEngine.Object.Instantiate(Program.BuildPresentationPrefab(), application.transform).name = "Presentation";
+					continue;
+				}
+
 				Component manager = Program.InstantiateBlank(findType(typeName), application.transform);
 				if (Program.ManagerChildren.TryGetValue(typeName, out string[] children))
 				{
@@ -212,14 +324,9 @@ namespace Mercury.Player
 
 			if (program == "game")
 			{
-				Cyrotor.Framework.IDatabase<Cyrotor.UI.UIMapper> uiMappers = Cyrotor.Framework.Databases.GetDatabase<Cyrotor.UI.UIMapper>(false);
-				foreach (KeyValuePair<string, string> uiMapper in Program.StartUIMappers)
-				{
-					var blank = (Cyrotor.UI.UIMapper)Activator.CreateInstance(findType(uiMapper.Key));
-					blank.Name = new Cyrotor.StaticString(uiMapper.Value);
-					uiMappers.Add(blank);
-				}
-
+				application.GetComponentInChildren<Cyrotor.Mercury.Presentation.InGameView>(true).PresentationPrefab = Program.BuildPresentationPrefab();
+				Component uiManager = application.GetComponentInChildren(findType("Cyrotor.Mercury.UI.UIManager"), true);
+				uiManager.GetType().GetField("loadingScreenPrefab", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(uiManager, ((Component)Resources.Load("LoadingScreen", findType("Cyrotor.Mercury.LoadingScreen"))).transform);
 				PlayerLoopDriver.SceneBuilder = sceneName => Program.BuildUIScene(assemblies[0], sceneName);
 				Program.BuildMapEditorPresentation(application.GetComponentInChildren<Cyrotor.Mercury.Presentation.MapEditorView>(true));
 			}
@@ -227,14 +334,6 @@ namespace Mercury.Player
 			application.SetActive(true);
 			return application;
 		}
-
-		/// <summary>
-		/// The menus that the community screen lists (its serialized list), each shown by a toggle of its toggles table.
-		/// </summary>
-		public static readonly string[] CommunityMenus =
-		{
-			"MapEditorMenu",
-		};
 
 		/// <summary>
 		/// Builds the UI scene when the UI manager loads it (the game names it by an empty name): the windows come in as
@@ -259,28 +358,107 @@ namespace Mercury.Player
 				groupObject.AddComponent(findType(group.Key));
 				foreach (string window in group.Value)
 				{
-					Program.InstantiateBlank(findType(window), groupObject.transform);
+					Component instance = Program.InstantiateBlank(findType(window), groupObject.transform);
+					if (Program.WindowParts.TryGetValue(window, out Action<Component> buildParts))
+					{
+						buildParts(instance);
+					}
 				}
 			}
-
-			Program.BuildCommunityMenus(root.GetComponentInChildren(findType("CommunityScreen"), true), findType);
 
 			root.SetActive(true);
 		}
 
 		/// <summary>
-		/// Puts the community screen's menus under it, in its list of menus, and a toggle for each under its toggles table.
+		/// The profile screen's overview panel: the avatar image sits in a frame beside the panel's description.
 		/// </summary>
-		private static void BuildCommunityMenus(Component screen, Func<string, Type> findType)
+		private static void BuildProfileScreen(Component window)
 		{
-			const System.Reflection.BindingFlags Private = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
-			System.Collections.IList menus = (System.Collections.IList)screen.GetType().GetField("menus", Private).GetValue(screen);
-			Component togglesTable = (Component)screen.GetType().GetField("menuTogglesTable", Private).GetValue(screen);
-			foreach (string menu in Program.CommunityMenus)
+			Component overview = ((Cyrotor.UI.PrefabReference)Program.GetField(window, "overviewPanelPrefab")).Transform.GetComponent<Cyrotor.Mercury.UI.ProfileOverviewPanel>();
+			Transform avatarImage = ((Component)Program.GetField(overview, "avatarImage")).transform;
+			Transform frame = Program.AddChild(overview.transform, "AvatarFrame");
+			avatarImage.SetParent(frame);
+			Program.AddChild(overview.transform, "Description");
+		}
+
+		/// <summary>
+		/// The downloadable content list's item: its expanding part has its show and hide animators.
+		/// </summary>
+		private static void BuildDownloadableContentScreen(Component window)
+		{
+			Component item = (Component)Program.GetField(Program.GetField(window, "list"), "dlcItemSample");
+			var expandShowable = (Cyrotor.UI.Windows.UIShowable)Program.GetField(item, "expandShowable");
+			expandShowable.ShowAnimator = expandShowable.gameObject.AddComponent<Cyrotor.UI.Animations.Scene.UIAnimatorComponent>();
+			expandShowable.HideAnimator = expandShowable.gameObject.AddComponent<Cyrotor.UI.Animations.Scene.UIAnimatorComponent>();
+		}
+
+		/// <summary>
+		/// The community screen's menus: the map editor menu in its list of menus, and its toggle under the toggles table.
+		/// </summary>
+		private static void BuildCommunityScreen(Component window)
+		{
+			((System.Collections.IList)Program.GetField(window, "menus")).Add(Program.InstantiateBlank(typeof(Cyrotor.Mercury.UI.MapEditorMenu), window.transform));
+			Program.InstantiateBlank(typeof(Cyrotor.UI.Interactables.UIToggle), ((Component)Program.GetField(window, "menuTogglesTable")).transform);
+		}
+
+		/// <summary>
+		/// Adds an empty UI object under the parent.
+		/// </summary>
+		private static Transform AddChild(Transform parent, string name)
+		{
+			GameObject child = new GameObject(name, typeof(RectTransform), typeof(Cyrotor.UI.UITransform));
+			child.transform.SetParent(parent);
+			return child.transform;
+		}
+
+		/// <summary>
+		/// Reads a serialized field of a scene object, as the engine's inspector does.
+		/// </summary>
+		private static object GetField(object target, string name)
+		{
+			for (Type type = target.GetType(); type != null; type = type.BaseType)
 			{
-				menus.Add(Program.InstantiateBlank(findType(menu), screen.transform));
-				Program.InstantiateBlank(typeof(Cyrotor.UI.Interactables.UIToggle), togglesTable.transform);
+				System.Reflection.FieldInfo field = type.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+				if (field != null)
+				{
+					return field.GetValue(target);
+				}
 			}
+
+			throw new MissingFieldException(target.GetType().Name, name);
+		}
+
+		/// <summary>
+		/// Builds the presentation prefab: blank prefabs of the presentation, its controllers and its scene objects, put
+		/// together as the prefab holds them; it stays out of the scene until it is instantiated.
+		/// </summary>
+		private static Cyrotor.Mercury.Presentation.Presentation BuildPresentationPrefab()
+		{
+			Type[] components = typeof(Cyrotor.Mercury.Presentation.Presentation).Assembly.GetTypes().Concat(typeof(PlayerLoopDriver).Assembly.GetTypes()).Where(type => typeof(Component).IsAssignableFrom(type)).ToArray();
+			Func<string, Component> loadBlank = name => (Component)Resources.Load(name, components.First(type => type.Name == name));
+			var presentation = (Cyrotor.Mercury.Presentation.Presentation)loadBlank("Presentation");
+			foreach (KeyValuePair<string, string[]> child in Program.PresentationPrefab)
+			{
+				Component controller = loadBlank(child.Key);
+				controller.transform.SetParent(presentation.transform, false);
+				foreach (string sceneObject in child.Value)
+				{
+					loadBlank(sceneObject).transform.SetParent(controller.transform, false);
+				}
+			}
+
+			// The territory look settings hold one influence style a criterion.
+			var territoryController = presentation.GetComponentInChildren<Cyrotor.Mercury.Presentation.PresentationTerritoryController>(true);
+			Program.SetSerializedField(Program.GetField(territoryController, "visualSettings"), "territoryInfluenceStyles", new[] { Cyrotor.Mercury.Presentation.PresentationTerritoryVisualSettings.InfluenceFlowStyle.DefaultValue });
+			return presentation;
+		}
+
+		/// <summary>
+		/// Sets a serialized field of a prefab's component or asset, as the engine's serializer does.
+		/// </summary>
+		private static void SetSerializedField(object target, string field, object value)
+		{
+			target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
 		}
 
 		/// <summary>

@@ -54,6 +54,9 @@ namespace Mercury.Tests.MapEditor
 					.Select(item => MapListTests.Field<UILabel>(item, "title").Text + ", " + MapListTests.Field<UILabel>(item, "size").Text + ", " + MapListTests.Field<UILabel>(item, "numberOfEmpires").Text)
 					.ToArray();
 				Assert.Equal(new[] { "List map A, 11 × 8, 3", "List map B, 14 × 8, 6", "List map c, 13 × 8, 5", "List map d, 10 × 8, 2", "List map e, 12 × 8, 4" }, listed);
+
+				MapListTests.Field<UIButton>(community, "mainMenuButton").Click();
+				Assert.True(GameFixture.RunUntil(() => GameFixture.IsAtMainMenu, 10));
 			}
 			finally
 			{
