@@ -277,6 +277,7 @@ namespace Mercury.Player
 			{ "ProfileScreen", Program.BuildProfileScreen },
 			{ "DownloadableContentScreen", Program.BuildDownloadableContentScreen },
 			{ "LobbyScreen", Program.BuildLobbyScreen },
+			{ "CommunityScreen", Program.BuildCommunityScreen },
 		};
 
 		/// <summary>
@@ -483,6 +484,15 @@ namespace Mercury.Player
 		}
 
 		/// <summary>
+		/// The community screen's menus: the map editor menu in its list of menus, and its toggle under the toggles table.
+		/// </summary>
+		private static void BuildCommunityScreen(Component window)
+		{
+			((System.Collections.IList)Program.GetField(window, "menus")).Add(Program.InstantiateBlank(typeof(Cyrotor.Mercury.UI.MapEditorMenu), window.transform));
+			Program.InstantiateBlank(typeof(Cyrotor.UI.Interactables.UIToggle), ((Component)Program.GetField(window, "menuTogglesTable")).transform);
+		}
+
+		/// <summary>
 		/// Adds an empty UI object under the parent.
 		/// </summary>
 		private static Transform AddChild(Transform parent, string name)
@@ -490,14 +500,6 @@ namespace Mercury.Player
 			GameObject child = new GameObject(name, typeof(RectTransform), typeof(Cyrotor.UI.UITransform));
 			child.transform.SetParent(parent);
 			return child.transform;
-		}
-
-		/// <summary>
-		/// Sets a serialized field of a scene object, as the engine's inspector does.
-		/// </summary>
-		private static void SetField(object target, string name, object value)
-		{
-			target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
 		}
 
 		/// <summary>
@@ -554,16 +556,8 @@ namespace Mercury.Player
 
 			// The territory look settings hold one influence style a criterion.
 			var territoryController = presentation.GetComponentInChildren<Cyrotor.Mercury.Presentation.PresentationTerritoryController>(true);
-			Program.SetSerializedField(Program.GetField(territoryController, "visualSettings"), "territoryInfluenceStyles", new[] { Cyrotor.Mercury.Presentation.PresentationTerritoryVisualSettings.InfluenceFlowStyle.DefaultValue });
+			Program.SetField(Program.GetField(territoryController, "visualSettings"), "territoryInfluenceStyles", new[] { Cyrotor.Mercury.Presentation.PresentationTerritoryVisualSettings.InfluenceFlowStyle.DefaultValue });
 			return presentation;
-		}
-
-		/// <summary>
-		/// Sets a serialized field of a prefab's component or asset, as the engine's serializer does.
-		/// </summary>
-		private static void SetSerializedField(object target, string field, object value)
-		{
-			target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
 		}
 
 		/// <summary>
