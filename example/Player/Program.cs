@@ -143,6 +143,7 @@ namespace Mercury.Player
 				"InGameOptionsWindow",
 				"AllSettlementsWindow",
 				"ReligionChoiceWindow",
+				"TutorialWindow",
 			}),
 			new KeyValuePair<string, string[]>("OutGameScreensGroup", new[]
 			{

@@ -91,6 +91,48 @@ namespace Cyrotor.Mercury.StateShare
 			}
 		}
 
+		/// <summary>
+		/// Writes the header to the stream in the order that Unpack reads it.
+		/// </summary>
+		public void Pack(BinaryMemoryStream stream)
+		{
+			stream.Write(this.UserName);
+			stream.Write(this.Fame);
+			stream.Write(this.WorldSeed);
+			stream.Write((byte)this.GameOptionSummary.GameOptionCount);
+			for (int index = 0; index < this.GameOptionSummary.GameOptionCount; index++)
+			{
+				stream.Write((byte)this.GameOptionSummary.GameOptionIds.GetValue(index));
+				stream.Write(this.GameOptionSummary.GetOptionChoiceAt(index));
+			}
+
+			stream.Write((byte)this.Slots.Length);
+			for (int index = 0; index < this.Slots.Length; index++)
+			{
+				ref SlotInfo slot = ref this.Slots[index];
+				stream.Write(slot.FactionId);
+				stream.Write(slot.GameDifficultyId);
+				stream.Write((byte)slot.ColorId);
+				stream.Write(slot.EmpireSymbolId);
+				stream.Write(slot.PersonaContent.Version);
+				stream.Write(slot.PersonaContent.Name);
+				StateShareHeader.WriteArray(stream, slot.PersonaContent.ArchetypeValues, slot.PersonaContent.ArchetypeValues?.Length ?? 0);
+				StateShareHeader.WriteArray(stream, slot.PersonaContent.Biases, slot.PersonaContent.BiasCount);
+				StateShareHeader.WriteArray(stream, slot.PersonaContent.Strengths, slot.PersonaContent.StrengthCount);
+				stream.Write(slot.AvatarSummary.Version);
+				StateShareHeader.WriteArray(stream, slot.AvatarSummary.ElementKeyBySlots, slot.AvatarSummary.ElementKeyBySlots?.Length ?? 0);
+			}
+		}
+
+		private static void WriteArray(BinaryMemoryStream stream, byte[] array, int count)
+		{
+			stream.Write((byte)count);
+			for (int index = 0; index < count; index++)
+			{
+				stream.Write(array[index]);
+			}
+		}
+
 		private static byte[] ReadArray(BinaryMemoryStream stream)
 		{
 			int count = stream.ReadByte();

@@ -170,7 +170,7 @@ namespace Cyrotor.Mercury.Tutorial
 
                 ref TutorialElement refElement = ref elements[i];
                 refElement.Definition = element;
-                refElement.State = elementState ? TutorialState.Complete : TutorialState.Listening;
+                refElement.State = elementState ? TutorialState.Complete : TutorialState.Asleep;
                 // Unlock indexes are cleared for every level on each load, so another step has to
                 // rebuild them.
                 if (refElement.LockDataPerLevel == null || refElement.LockDataPerLevel.Length != numberOfLevel)

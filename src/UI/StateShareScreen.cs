@@ -1,5 +1,12 @@
+using Cyrotor.Framework;
+using Cyrotor.Framework.Session;
+using Cyrotor.Framework.StateShare;
+using Cyrotor.IO;
+using Cyrotor.Mercury.Data;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.Interop;
+using Cyrotor.Mercury.Options;
+using Cyrotor.Mercury.StateShare;
 using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI;
 using Cyrotor.UI.Interactables;
@@ -115,7 +122,61 @@ namespace Cyrotor.Mercury.UI
 				stateShareInfoItemsList.Add(stateShareInfo2);
 			}
 			stateShareFameScore.Text = data.Fame.ToString();
+			ShareGameState(data);
 			Dirtyfy();
+		}
+
+		/// <summary>
+		/// Packs the header of the game's shared state (the player, the fame, the world seed, the game options and one
+		/// entry per session slot) and hands the buffer to the state share transaction service.
+		/// </summary>
+		private void ShareGameState(StateShareSnapshot.Data data)
+		{
+			IStateShareTransactionService transactionService = Services.GetService<IStateShareTransactionService>();
+			if (transactionService == null)
+			{
+				return;
+			}
+			StateShareHeader header = new StateShareHeader
+			{
+				UserName = Cyrotor.Framework.Application.UserName,
+				Fame = data.Fame
+			};
+			IGameOptionsService gameOptionsService = Services.GetService<IGameOptionsService>();
+			int.TryParse(gameOptionsService.GetOption(GameOptionsManager.SeedOptionName)?.CurrentValue, out header.WorldSeed);
+			foreach (GameOption gameOption in gameOptionsService.AllGameOptions)
+			{
+				if (!gameOption.IsNull)
+				{
+					header.GameOptionSummary.Add(gameOption.OptionDefinition.Key, (byte)gameOption.CurrentStateIndex);
+				}
+			}
+			Session.Session session = Services.GetService<ISessionService>()?.Session as Session.Session;
+			int slotCount = session?.Slots.Count ?? 0;
+			header.Slots = new StateShareHeader.SlotInfo[slotCount];
+			for (int index = 0; index < slotCount; index++)
+			{
+				Session.SessionSlot slot = session.Slots[index];
+				ref StateShareHeader.SlotInfo slotInfo = ref header.Slots[index];
+				slotInfo.FactionId = GetDefinitionKey<FactionDefinition>(slot.FactionName, 0);
+				slotInfo.GameDifficultyId = GetDefinitionKey<GameDifficultyDefinition>(slot.GameDifficulty, 0);
+				slotInfo.ColorId = slot.ColorIndex;
+				slotInfo.EmpireSymbolId = GetDefinitionKey<EmpireSymbolDefinition>(slot.EmpireSymbol, 0xFF);
+				slotInfo.PersonaContent = slot.PersonaSummary.PersonaContent;
+				slotInfo.AvatarSummary = slot.AvatarSummary;
+			}
+			using (BinaryMemoryStream stream = new BinaryMemoryStream())
+			{
+				header.Pack(stream);
+				transactionService.SetPublisherBuffer(stream.ToArray());
+			}
+		}
+
+		private static byte GetDefinitionKey<T>(StaticString name, byte missingKey) where T : DatatableElementWithByteKey
+		{
+			T definition = null;
+			IDatabase<T> database = Databases.GetDatabase<T>(false);
+			return !StaticString.IsNullOrEmpty(name) && database != null && database.TryGetValue(name, out definition) ? definition.Key : missingKey;
 		}
 		/// <summary>
 		/// Items are returned to their pools whenever the window hides, so each show rebuilds the

@@ -46,7 +46,7 @@ namespace Mercury.Tests
 
 		/// <summary>
 		/// Ends the running game as a quitting process would leave it: its runtime unloads (which releases what the
-		/// runtime's load put in static helpers), then the engine drops every object.
+		/// runtime's load put in static helpers), its services are cleared, then the engine drops every object.
 		/// </summary>
 		public static void Shutdown()
 		{
@@ -55,6 +55,7 @@ namespace Mercury.Tests
 				GameFixture.RunToEnd(runtimeManager.DoShutdown());
 			}
 
+			Services.Clear();
 			PlayerLoopDriver.Reset();
 		}
 

@@ -1,4 +1,4 @@
-// Stand-in for the game's interop type GameOptionSummary.
+// Stand-in for the game's interop type GameOptionSummary: the game options' keys and chosen states, one byte each.
 using System;
 using System.Collections.Generic;
 
@@ -8,6 +8,21 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public void Add(byte arg0, byte arg1)
 		{
+			byte[] ids = this.GameOptionIds as byte[] ?? new byte[0];
+			if (ids.Length <= this.GameOptionCount)
+			{
+				Array.Resize(ref ids, this.GameOptionCount + 1);
+			}
+			byte[] choices = this.GameOptionChoices ?? new byte[0];
+			if (choices.Length <= this.GameOptionCount)
+			{
+				Array.Resize(ref choices, this.GameOptionCount + 1);
+			}
+			ids[this.GameOptionCount] = arg0;
+			choices[this.GameOptionCount] = arg1;
+			this.GameOptionIds = ids;
+			this.GameOptionChoices = choices;
+			this.GameOptionCount++;
 		}
 
 		public byte[] GameOptionChoices;
@@ -18,7 +33,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public byte GetOptionChoiceAt(int arg0)
 		{
-			return default(byte);
+			return this.GameOptionChoices[arg0];
 		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for the framework's state share transaction service: a game started from a shared state.
+// Stand-in for the framework's state share transaction service: a game started from a shared state, and the shared state a game publishes.
 namespace Cyrotor.Framework.StateShare
 {
 	public interface IStateShareTransactionService : IService
@@ -14,5 +14,7 @@ namespace Cyrotor.Framework.StateShare
 		System.Collections.Generic.IReadOnlyDictionary<string, object> MetadataStateAttributes { get; }
 
 		int GetPublisherBufferLength();
+
+		void SetPublisherBuffer(byte[] buffer);
 	}
 }
