@@ -57,24 +57,12 @@ namespace Mercury.Player
 					"Cyrotor.Steamworks.DigitalDistribution.SteamworksDigitalDistributionClient",
 					"Cyrotor.Framework.StateShare.StateShareTransactionManager",
 					"Cyrotor.Mercury.UI.Magnification.VirtualScreenController",
+					"Cyrotor.Mercury.SplashScreen",
 				}
 			},
 			{ "worldgenerator", new[] { "Cyrotor.Mercury.WorldGeneratorApplication", "Cyrotor.Framework.Runtime.RuntimeManager" } },
 			{ "terrain", new[] { "ApplicationMercuryTerrain", "Cyrotor.Framework.Runtime.RuntimeManager", "Cyrotor.Mercury.Presentation.Presentation" } },
 			{ "pawn", new[] { "ApplicationPawnIntegration", "Cyrotor.Framework.Runtime.RuntimeManager" } },
-		};
-
-		/// <summary>
-		/// The UI mappers that the game's windows take by name while they load: the game's data tables are not here, so the
-		/// player puts blank ones in.
-		/// </summary>
-		public static readonly KeyValuePair<string, string>[] StartUIMappers =
-		{
-			new KeyValuePair<string, string>("Cyrotor.UI.UIMapper", "ValidateRenameButton"),
-			new KeyValuePair<string, string>("Cyrotor.UI.UIMapper", "CancelRenameButton"),
-			new KeyValuePair<string, string>("Cyrotor.Mercury.UI.OptionsGroupUIMapper", "GameOptionGroup_LobbyWorldOptions"),
-			new KeyValuePair<string, string>("Cyrotor.Mercury.UI.OptionsGroupUIMapper", "GameOptionGroup_LobbyPaceOptions"),
-			new KeyValuePair<string, string>("Cyrotor.Mercury.UI.OptionsGroupUIMapper", "GameOptionGroup_LobbyDifficultyOptions"),
 		};
 
 		/// <summary>
@@ -110,20 +98,87 @@ namespace Mercury.Player
 		};
 
 		/// <summary>
+		/// The presentation prefab that the in-game view instantiates (and that the terrain viewer's scene holds): a
+		/// presentation with, as children, the controllers that it starts, each with the scene objects that the controller
+		/// looks up under it, and the scene objects that the controllers wait for.
+		/// </summary>
+		public static readonly KeyValuePair<string, string[]>[] PresentationPrefab =
+		{
+			new KeyValuePair<string, string[]>("PresentationCoroutineController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationStartupController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationTerrainController", new[] { "TileInfoToConstHexBufferProvider" }),
+			new KeyValuePair<string, string[]>("PresentationWorldController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationCameraController", new[] { "PresentationCameraMover" }),
+			new KeyValuePair<string, string[]>("PresentationCameraSequenceController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationCursorController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationVisibilityController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationGameObjectPoolController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationEntityMeshController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationEntityFactoryController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationAnimationController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationChoreographyController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationBattleController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationBattlePreviewController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationArtilleryStrikeController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationAirStrikeController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationAirPatrolController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationPathfindingController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationPathfindRenderingController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationTerritoryController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationTerritoryHighlightController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationFrontiersController", new[] { "MercuryTerritoryDataProvider", "FrontiersRenderer" }),
+			new KeyValuePair<string, string[]>("PresentationGridController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationTradeRoadController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationFimsController", new[] { "FxComponentFIMS" }),
+			new KeyValuePair<string, string[]>("PresentationLandmarkController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationTileFeedbackController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationNuclearFocusController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationPawnColorController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationAvatarController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationNarratorController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationTutorialController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationUIController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationGameShortcutController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationAIController", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationCheatsController", new string[0]),
+			new KeyValuePair<string, string[]>("CameraGraphicService", new string[0]),
+			new KeyValuePair<string, string[]>("RenderFeatureProvider", new string[0]),
+			new KeyValuePair<string, string[]>("WorldLabelRenderer", new string[0]),
+			new KeyValuePair<string, string[]>("PresentationTerritoryLabels", new string[0]),
+			new KeyValuePair<string, string[]>("PawnManager", new string[0]),
+			new KeyValuePair<string, string[]>("MercuryLight", new string[0]),
+			new KeyValuePair<string, string[]>("PollutionPostProcessVolumes", new string[0]),
+		};
+
+		/// <summary>
 		/// The game's UI scene: the windows manager, and its groups in their order, each with the windows that the
 		/// code looks up in it. The lobby screen and the open-dev menu screen are left out: they build their cards from
 		/// the game's option definitions, whose data tables are not here.
 		/// </summary>
 		public static readonly KeyValuePair<string, string[]>[] UIScene =
 		{
-			new KeyValuePair<string, string[]>("InGameBackgroundGroup", new string[0]),
-			new KeyValuePair<string, string[]>("InGamePinsGroup", new string[0]),
+			new KeyValuePair<string, string[]>("InGameBackgroundGroup", new[]
+			{
+				"BlackBarsWindow",
+				"ArmyEvolvingSequenceWindow",
+			}),
+			new KeyValuePair<string, string[]>("InGamePinsGroup", new[]
+			{
+				"ModeBackgroundWindow",
+			}),
 			new KeyValuePair<string, string[]>("InGameSelectionGroup", new[]
 			{
 				"BattleScreen",
 				"PinsWindow",
+				"MinorFactionScreen",
+				"BombardPreviewScreen",
+				"DiplomaticBanner",
+				"CultureInfluenceBombWindow",
 			}),
-			new KeyValuePair<string, string[]>("InGameFullscreenGroup", new string[0]),
+			new KeyValuePair<string, string[]>("InGameFullscreenGroup", new[]
+			{
+				"ScenarioEndGameScreen",
+			}),
 			new KeyValuePair<string, string[]>("InGameOverlaysGroup", new[]
 			{
 				"CivicsScreen",
@@ -143,6 +198,24 @@ namespace Mercury.Player
 				"InGameOptionsWindow",
 				"AllSettlementsWindow",
 				"ReligionChoiceWindow",
+				"AllMilitaryForcesWindow",
+				"ArtificialWondersWindow",
+				"MenuBanner",
+				"ManagementBanner",
+				"AffinitiesBanner",
+				"EraStarCompletionBanner",
+				"UserInstructionWindow",
+				"MouseMarkersWindow",
+				"TerrainTooltipHolderWindow",
+				"DragDropWindow",
+				"CreateReligionWindow",
+				"EndOfStateShareWindow",
+				"FactionEvolutionImmersiveWindow",
+				"NarrativeWindow",
+				"NotificationImmersiveWindow",
+				"RevolutionImmersiveWindow",
+				"StateShareTutorialWindow",
+				"UnlockedFactionEvolutionImmersiveWindow",
 				"TutorialWindow",
 			}),
 			new KeyValuePair<string, string[]>("OutGameScreensGroup", new[]
@@ -152,6 +225,10 @@ namespace Mercury.Player
 				"FullScreenAvatarWindow",
 				"G2GConnectionScreen",
 				"ScenariosMenuScreen",
+				"ProfileScreen",
+				"DownloadableContentScreen",
+				"CommunityScreen",
+				"CreditsScreen",
 			}),
 			new KeyValuePair<string, string[]>("FullscreenGroup", new string[0]),
 			new KeyValuePair<string, string[]>("SystemFullscreenGroup", new[]
@@ -164,6 +241,7 @@ namespace Mercury.Player
 				"MessageModalWindow",
 				"PauseMenuModalWindow",
 				"StateShareScreen",
+				"ControllableVideoWindow",
 			}),
 			new KeyValuePair<string, string[]>("SystemOverlaysGroup", new[]
 			{
@@ -171,7 +249,19 @@ namespace Mercury.Player
 				"HelpLayerScreen",
 				"MagnifyingToggleWindow",
 				"MercuryTooltipWindow",
+				"WatermarkWindow",
+				"ChatWindow",
+				"NarratorSubtitleWindow",
 			}),
+		};
+
+		/// <summary>
+		/// What some windows of the UI scene hold beyond a blank prefab: the sub-parts that their code looks for.
+		/// </summary>
+		public static readonly Dictionary<string, Action<Component>> WindowParts = new Dictionary<string, Action<Component>>
+		{
+			{ "ProfileScreen", Program.BuildProfileScreen },
+			{ "DownloadableContentScreen", Program.BuildDownloadableContentScreen },
 		};
 
 		/// <summary>
@@ -216,6 +306,12 @@ namespace Mercury.Player
 			application.AddComponent(findType(typeNames[0]));
 			foreach (string typeName in typeNames.Skip(1))
 			{
+				if (typeName == "Cyrotor.Mercury.Presentation.Presentation")
+				{
+					UnityEngine.Object.Instantiate(Program.BuildPresentationPrefab(), application.transform).name = "Presentation";
+					continue;
+				}
+
 				Component manager = Program.InstantiateBlank(findType(typeName), application.transform);
 				if (Program.ManagerChildren.TryGetValue(typeName, out string[] children))
 				{
@@ -228,15 +324,11 @@ namespace Mercury.Player
 
 			if (program == "game")
 			{
-				Cyrotor.Framework.IDatabase<Cyrotor.UI.UIMapper> uiMappers = Cyrotor.Framework.Databases.GetDatabase<Cyrotor.UI.UIMapper>(false);
-				foreach (KeyValuePair<string, string> uiMapper in Program.StartUIMappers)
-				{
-					var blank = (Cyrotor.UI.UIMapper)Activator.CreateInstance(findType(uiMapper.Key));
-					blank.Name = new Cyrotor.StaticString(uiMapper.Value);
-					uiMappers.Add(blank);
-				}
-
+				application.GetComponentInChildren<Cyrotor.Mercury.Presentation.InGameView>(true).PresentationPrefab = Program.BuildPresentationPrefab();
+				Component uiManager = application.GetComponentInChildren(findType("Cyrotor.Mercury.UI.UIManager"), true);
+				uiManager.GetType().GetField("loadingScreenPrefab", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(uiManager, ((Component)Resources.Load("LoadingScreen", findType("Cyrotor.Mercury.LoadingScreen"))).transform);
 				PlayerLoopDriver.SceneBuilder = sceneName => Program.BuildUIScene(assemblies[0], sceneName);
+				Program.BuildMapEditorPresentation(application.GetComponentInChildren<Cyrotor.Mercury.Presentation.MapEditorView>(true));
 			}
 
 			application.SetActive(true);
@@ -266,11 +358,111 @@ namespace Mercury.Player
 				groupObject.AddComponent(findType(group.Key));
 				foreach (string window in group.Value)
 				{
-					Program.InstantiateBlank(findType(window), groupObject.transform);
+					Component instance = Program.InstantiateBlank(findType(window), groupObject.transform);
+					if (Program.WindowParts.TryGetValue(window, out Action<Component> buildParts))
+					{
+						buildParts(instance);
+					}
 				}
 			}
 
 			root.SetActive(true);
+		}
+
+		/// <summary>
+		/// The profile screen's overview panel: the avatar image sits in a frame beside the panel's description.
+		/// </summary>
+		private static void BuildProfileScreen(Component window)
+		{
+			Component overview = ((Cyrotor.UI.PrefabReference)Program.GetField(window, "overviewPanelPrefab")).Transform.GetComponent<Cyrotor.Mercury.UI.ProfileOverviewPanel>();
+			Transform avatarImage = ((Component)Program.GetField(overview, "avatarImage")).transform;
+			Transform frame = Program.AddChild(overview.transform, "AvatarFrame");
+			avatarImage.SetParent(frame);
+			Program.AddChild(overview.transform, "Description");
+		}
+
+		/// <summary>
+		/// The downloadable content list's item: its expanding part has its show and hide animators.
+		/// </summary>
+		private static void BuildDownloadableContentScreen(Component window)
+		{
+			Component item = (Component)Program.GetField(Program.GetField(window, "list"), "dlcItemSample");
+			var expandShowable = (Cyrotor.UI.Windows.UIShowable)Program.GetField(item, "expandShowable");
+			expandShowable.ShowAnimator = expandShowable.gameObject.AddComponent<Cyrotor.UI.Animations.Scene.UIAnimatorComponent>();
+			expandShowable.HideAnimator = expandShowable.gameObject.AddComponent<Cyrotor.UI.Animations.Scene.UIAnimatorComponent>();
+		}
+
+		/// <summary>
+		/// Adds an empty UI object under the parent.
+		/// </summary>
+		private static Transform AddChild(Transform parent, string name)
+		{
+			GameObject child = new GameObject(name, typeof(RectTransform), typeof(Cyrotor.UI.UITransform));
+			child.transform.SetParent(parent);
+			return child.transform;
+		}
+
+		/// <summary>
+		/// Reads a serialized field of a scene object, as the engine's inspector does.
+		/// </summary>
+		private static object GetField(object target, string name)
+		{
+			for (Type type = target.GetType(); type != null; type = type.BaseType)
+			{
+				System.Reflection.FieldInfo field = type.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+				if (field != null)
+				{
+					return field.GetValue(target);
+				}
+			}
+
+			throw new MissingFieldException(target.GetType().Name, name);
+		}
+
+		/// <summary>
+		/// Builds the presentation prefab: blank prefabs of the presentation, its controllers and its scene objects, put
+		/// together as the prefab holds them; it stays out of the scene until it is instantiated.
+		/// </summary>
+		private static Cyrotor.Mercury.Presentation.Presentation BuildPresentationPrefab()
+		{
+			Type[] components = typeof(Cyrotor.Mercury.Presentation.Presentation).Assembly.GetTypes().Concat(typeof(PlayerLoopDriver).Assembly.GetTypes()).Where(type => typeof(Component).IsAssignableFrom(type)).ToArray();
+			Func<string, Component> loadBlank = name => (Component)Resources.Load(name, components.First(type => type.Name == name));
+			var presentation = (Cyrotor.Mercury.Presentation.Presentation)loadBlank("Presentation");
+			foreach (KeyValuePair<string, string[]> child in Program.PresentationPrefab)
+			{
+				Component controller = loadBlank(child.Key);
+				controller.transform.SetParent(presentation.transform, false);
+				foreach (string sceneObject in child.Value)
+				{
+					loadBlank(sceneObject).transform.SetParent(controller.transform, false);
+				}
+			}
+
+			// The territory look settings hold one influence style a criterion.
+			var territoryController = presentation.GetComponentInChildren<Cyrotor.Mercury.Presentation.PresentationTerritoryController>(true);
+			Program.SetSerializedField(Program.GetField(territoryController, "visualSettings"), "territoryInfluenceStyles", new[] { Cyrotor.Mercury.Presentation.PresentationTerritoryVisualSettings.InfluenceFlowStyle.DefaultValue });
+			return presentation;
+		}
+
+		/// <summary>
+		/// Sets a serialized field of a prefab's component or asset, as the engine's serializer does.
+		/// </summary>
+		private static void SetSerializedField(object target, string field, object value)
+		{
+			target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
+		}
+
+		/// <summary>
+		/// Gives the map editor view its presentation prefab: the terrain editor (disabled until the view has loaded the
+		/// assets), and the effects manager with the level build particle adder that the view waits for.
+		/// </summary>
+		private static void BuildMapEditorPresentation(Cyrotor.Mercury.Presentation.MapEditorView view)
+		{
+			GameObject prefab = (GameObject)Resources.Load("MapEditorPresentation");
+			prefab.AddComponent<Cyrotor.Mercury.Terrain.RuntimeTerrainEditor>().enabled = false;
+			prefab.AddComponent<Cyrotor.Graphics.Fx.FxManager>();
+			prefab.AddComponent<Cyrotor.Mercury.Terrain.Fx.FxComponentLevelBuildParticleAdder>();
+			view.PresentationPrefab = prefab;
 		}
 
 		/// <summary>
