@@ -228,6 +228,7 @@ namespace Mercury.Player
 				"RevolutionImmersiveWindow",
 				"StateShareTutorialWindow",
 				"UnlockedFactionEvolutionImmersiveWindow",
+				"TutorialWindow",
 			}),
 			new KeyValuePair<string, string[]>("OutGameScreensGroup", new[]
 			{

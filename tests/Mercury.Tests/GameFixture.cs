@@ -55,8 +55,8 @@ namespace Mercury.Tests
 
 		/// <summary>
 		/// Ends the running game as a quitting process would leave it: its runtime unloads (which releases what the
-		/// runtime's load put in static helpers; found in the scene when the game quit and cleared its services), then
-		/// the engine drops every object and the services go with the process.
+		/// runtime's load put in static helpers; found in the scene when the game quit and cleared its services), its
+		/// services are cleared, then the engine drops every object.
 		/// </summary>
 		public static void Shutdown()
 		{
@@ -65,8 +65,8 @@ namespace Mercury.Tests
 				GameFixture.RunToEnd(runtimeManager.DoShutdown());
 			}
 
-			PlayerLoopDriver.Reset();
 			Services.Clear();
+			PlayerLoopDriver.Reset();
 		}
 
 		/// <summary>
