@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using Cyrotor.Framework;
 using Cyrotor.Framework.StateShare;
-using Cyrotor.Mercury;
 using Cyrotor.Mercury.StateShare;
 using Cyrotor.Mercury.UI;
 using Cyrotor.UI.Renderers;
@@ -36,11 +35,8 @@ namespace Mercury.Tests.StateShare
 		{
 			string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "mercury-tests-startup-buffer");
 			File.WriteAllBytes(path, buffer);
-			GameFixture.Shutdown();
-			Cyrotor.Framework.Application.Registry.SetValue(Registers.LogitechGSDK, false);
 			Cyrotor.Framework.Application.Registry.SetValue(StateShareTransactionManager.StartupBufferRegistryKey, path);
-			FTUXScreen.MarkFTUXAsDone();
-			Mercury.Player.Program.LoadScene("game");
+			GameFixture.StartGame();
 		}
 	}
 }
