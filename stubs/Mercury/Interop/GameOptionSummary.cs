@@ -1,4 +1,4 @@
-// Stand-in for the game's interop type GameOptionSummary: the game options' keys and chosen states, one byte each.
+// Stand-in for the game's interop type GameOptionSummary: the game options' keys and chosen states, one byte each (none in a blank summary).
 using System;
 using System.Collections.Generic;
 
@@ -29,7 +29,19 @@ namespace Cyrotor.Mercury.Interop
 
 		public int GameOptionCount;
 
-		public System.Array GameOptionIds;
+		private System.Array gameOptionIds;
+
+		public System.Array GameOptionIds
+		{
+			get
+			{
+				return this.gameOptionIds ?? new byte[0];
+			}
+			set
+			{
+				this.gameOptionIds = value;
+			}
+		}
 
 		public byte GetOptionChoiceAt(int arg0)
 		{

@@ -2,6 +2,10 @@ using System;
 using System.IO;
 using System.Linq;
 using Cyrotor.Framework;
+using Cyrotor.Framework.Session;
+using Cyrotor.IO;
+using Cyrotor.Mercury.Options;
+using Cyrotor.Mercury.Session;
 using Cyrotor.Framework.StateShare;
 using Cyrotor.Mercury.StateShare;
 using Cyrotor.Mercury.UI;
@@ -17,6 +21,29 @@ namespace Mercury.Tests.StateShare
 	[Collection("Game")]
 	public class StateShareTests
 	{
+		/// <summary>
+		/// A start with a startup buffer unpacks its header, and the bootstrapper's state share path opens a quick-start
+		/// session whose lobby takes the header's seed and empire slots.
+		/// </summary>
+		[Fact]
+		public void AStartupBufferStartsAGameFromItsHeader()
+		{
+			StateShareHeader header = new StateShareHeader { UserName = "Publisher", Fame = 120, WorldSeed = 4321 };
+			header.Slots = new[] { new StateShareHeader.SlotInfo { FactionId = 1, GameDifficultyId = 2, ColorId = 3, EmpireSymbolId = 0xFF } };
+			using (BinaryMemoryStream stream = new BinaryMemoryStream())
+			{
+				header.Pack(stream);
+				StateShareTests.StartWithStartupBuffer(stream.ToArray());
+			}
+
+			Assert.True(GameFixture.RunUntil(() => (Services.GetService<ISessionService>()?.Session as Cyrotor.Mercury.Session.Session)?.Slots.Count == 1 && Services.GetService<ISessionService>().Session.Metadata.GetMetadata(GameOptionsManager.SeedOptionName.ToString()) == "4321", 120));
+			Assert.Equal("Publisher", Services.GetService<IStateShareBufferManagerService>().GetStateShareHeader().UserName);
+			SessionSlot slot = ((Cyrotor.Mercury.Session.Session)Services.GetService<ISessionService>().Session).Slots[0];
+			Assert.Equal("Faction_01", slot.FactionName.ToString());
+			Assert.Equal("GameDifficulty_Easy", slot.GameDifficulty.ToString());
+			Assert.Equal(3, slot.ColorIndex);
+		}
+
 		/// <summary>
 		/// A startup buffer that does not unpack is dropped, and the bootstrapper tells the player that the shared state
 		/// could not be started.
