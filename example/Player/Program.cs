@@ -50,6 +50,7 @@ namespace Mercury.Player
 					"Cyrotor.Mercury.StateShare.StateShareBufferManager",
 					"Cyrotor.Mercury.WaitForSecondsManager",
 					"Cyrotor.Framework.Storage.LocalDrive.LocalDriveStorageManager",
+					"Cyrotor.Framework.Networking.NetworkingManager",
 					"Cyrotor.Framework.Localization.LocalizationManager",
 					"Cyrotor.Framework.Input.ActionMapper",
 					"Cyrotor.Framework.Presentation.MouseCursorManager",

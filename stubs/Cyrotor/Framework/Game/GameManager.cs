@@ -1,4 +1,4 @@
-// Stand-in for the framework's game manager: creates, starts and erases the current game.
+// Stand-in for the framework's game manager: creates, starts and erases the current game, and reports its start (or the error that stopped it) and the change of game.
 using System;
 using System.Collections;
 
@@ -57,6 +57,7 @@ namespace Cyrotor.Framework.Game
 			if (this.Game == game)
 			{
 				this.OnGameChange(new GameChangeEventArgs(GameChangeAction.Started, game));
+				this.OnGameChange(new GameChangeEventArgs(GameChangeAction.Changed, game));
 			}
 		}
 
@@ -71,6 +72,8 @@ namespace Cyrotor.Framework.Game
 			Game game = this.Game;
 			this.Game = null;
 			this.OnGameChange(new GameChangeEventArgs(GameChangeAction.Abort, game, e.Exception));
+			this.OnGameChange(new GameChangeEventArgs(GameChangeAction.Started, game, e.Exception));
+			this.OnGameChange(new GameChangeEventArgs(GameChangeAction.Changed, game, e.Exception));
 		}
 	}
 }
