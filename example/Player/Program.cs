@@ -51,6 +51,7 @@ namespace Mercury.Player
 					"Cyrotor.Mercury.WaitForSecondsManager",
 					"Cyrotor.Framework.Storage.LocalDrive.LocalDriveStorageManager",
 					"Cyrotor.Framework.Networking.NetworkingManager",
+					"Cyrotor.Framework.Matchmaking.MatchmakingManager",
 					"Cyrotor.Framework.Localization.LocalizationManager",
 					"Cyrotor.Framework.Input.ActionMapper",
 					"Cyrotor.Framework.Presentation.MouseCursorManager",
