@@ -1,4 +1,4 @@
-// Stand-in for the framework's session: members, metadata, chat and a state machine; networking answers unavailable.
+// Stand-in for the framework's session: members, metadata, chat and a state machine; the session's own messages go to its members (here, this machine), apart from the chat; no lobby beyond this machine can be reached.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -18,7 +18,6 @@ namespace Cyrotor.Framework.Session
 			this.Metadata = new MetadataCollection();
 			this.Chat = new Chat.Chat(this);
 			this.Metadata.MetadataChange += this.Metadata_MetadataChange;
-			this.Chat.ChatMessageReceived += this.Chat_ChatMessageReceived;
 			this.LocalMember = new Member(new NetworkIdentifier(1UL), new UserCredentials(Environment.UserName));
 			this.members.Add(this.LocalMember);
 		}
@@ -155,7 +154,7 @@ namespace Cyrotor.Framework.Session
 
 		public void SendChatMessage(string message)
 		{
-			this.Chat.PostMessage(message, Cyrotor.Framework.Session.Chat.ChatMessageFlags.None);
+			this.OnChatMessageReceived(new Chat.ChatMessageReceivedEventArgs(this.LocalMember.NetworkIdentifier, message, Cyrotor.Framework.Session.Chat.ChatMessageFlags.None));
 		}
 
 		public void SetLastMessage(string message)
@@ -277,11 +276,6 @@ namespace Cyrotor.Framework.Session
 				throw exception;
 			}
 			exceptionHandler(this, new CoroutineExceptionEventArgs(exception));
-		}
-
-		private void Chat_ChatMessageReceived(Networking.NetworkIdentifier sender, Chat.ChatMessageFlags flags, string message)
-		{
-			this.OnChatMessageReceived(new Chat.ChatMessageReceivedEventArgs(sender, message, flags));
 		}
 
 		private void Metadata_MetadataChange(object sender, MetadataChangeEventArgs e)
