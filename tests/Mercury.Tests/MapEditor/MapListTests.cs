@@ -47,6 +47,7 @@ namespace Mercury.Tests.MapEditor
 				MapEditorMenu menu = community.GetComponentInChildren<MapEditorMenu>(true);
 				int menuIndex = MapListTests.Field<System.Collections.Generic.List<CommunityMenu>>(community, "menus").IndexOf(menu);
 				MapListTests.Field<UIToggle[]>(community, "menuToggles")[menuIndex].Click();
+				GameFixture.RunFrames(1);
 				Assert.True(menu.Shown);
 
 				string[] listed = MapListTests.Field<CommunityScreen_MapsList>(menu, "list").AllMapItems
