@@ -139,6 +139,9 @@ namespace Mercury.Player
 			new KeyValuePair<string, string[]>("PresentationAIController", new string[0]),
 			new KeyValuePair<string, string[]>("PresentationCheatsController", new string[0]),
 			new KeyValuePair<string, string[]>("CameraGraphicService", new string[0]),
+			new KeyValuePair<string, string[]>("ProceduralTerrainRenderer", new string[0]),
+			new KeyValuePair<string, string[]>("FogOfWarRenderer", new string[0]),
+			new KeyValuePair<string, string[]>("FxManager", new[] { "FxComponentShurikenNewParticleAdder", "FxComponentBlobHgFxAnchorDataBuffer", "FxComponentLevelBuildParticleAdder", "PresentationEntityFeedbackManager" }),
 			new KeyValuePair<string, string[]>("RenderFeatureProvider", new string[0]),
 			new KeyValuePair<string, string[]>("WorldLabelRenderer", new string[0]),
 			new KeyValuePair<string, string[]>("PresentationTerritoryLabels", new string[0]),
@@ -338,6 +341,14 @@ namespace Mercury.Player
 					loadBlank(sceneObject).transform.SetParent(controller.transform, false);
 				}
 			}
+
+			// The path renderer names its settings asset and its output's material.
+			var pathRenderer = presentation.GetComponentInChildren<Cyrotor.Mercury.Presentation.PresentationPathfindRenderingController>(true);
+			Program.SetSerializedField(pathRenderer, "pathfindRenderingSettings", new Cyrotor.Framework.Guid(System.Guid.NewGuid()));
+			var renderOutputs = (Array)Program.GetSerializedField(pathRenderer, "renderOutputs");
+			object renderOutput = renderOutputs.GetValue(0);
+			Program.SetSerializedField(renderOutput, "material", new Cyrotor.Framework.Guid(System.Guid.NewGuid()));
+			renderOutputs.SetValue(renderOutput, 0);
 
 			// The territory look settings hold one influence style a criterion.
 			var territoryController = presentation.GetComponentInChildren<Cyrotor.Mercury.Presentation.PresentationTerritoryController>(true);

@@ -1,4 +1,4 @@
-// Stand-in for the effects system's repository of asset references chosen by criteria; it holds the names added to it and no asset.
+// Stand-in for the effects system's repository of asset references chosen by criteria; it holds the names added to it (the eras, from the game's era definitions, once loaded), and an asset asked for is a blank placeholder.
 using System.Collections;
 using System.Collections.Generic;
 using Cyrotor.Mercury.Data.Presentation;
@@ -91,7 +91,8 @@ namespace Cyrotor.Mercury.Fx
 
 		public bool GetAsset<T>(ref AssetReferenceRepositoryRequest request, ref T asset) where T : class
 		{
-			return false;
+			asset = UnityEngine.Resources.Load(request.EntityType.ToString(), typeof(T)) as T;
+			return asset != null;
 		}
 
 		public void GetGuid(ref AssetReferenceRepositoryRequest request, ref Cyrotor.Framework.Guid guid)
@@ -100,13 +101,20 @@ namespace Cyrotor.Mercury.Fx
 
 		public IEnumerator LoadAssets()
 		{
-			this.Loaded = true;
+			this.LoadIFN();
 			this.AssetLoaded = true;
 			yield break;
 		}
 
 		public void LoadIFN()
 		{
+			if (!this.namesByCriteria.ContainsKey((int)CriteriaEnum.Era))
+			{
+				foreach (Cyrotor.Mercury.Data.Simulation.EraDefinition era in System.Linq.Enumerable.OrderBy(Cyrotor.Framework.Databases.GetDatabase<Cyrotor.Mercury.Data.Simulation.EraDefinition>(false), era => era.EraIndex))
+				{
+					this.AddName((int)CriteriaEnum.Era, era.Name);
+				}
+			}
 			this.Loaded = true;
 		}
 

@@ -1,4 +1,4 @@
-// Stand-in for the effects system's component base that feeds particles to the particle adder.
+// Stand-in for the effects system's component base that feeds particles to the particle adder; it loads when it is enabled.
 using Cyrotor.Graphics;
 using Cyrotor.Graphics.Fx;
 
@@ -35,6 +35,11 @@ namespace Cyrotor.Mercury.Fx
 		protected virtual bool AutoRegisterOnLoad()
 		{
 			return true;
+		}
+
+		protected virtual void OnEnable()
+		{
+			this.LoadIFN();
 		}
 	}
 }

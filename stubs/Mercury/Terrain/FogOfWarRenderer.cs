@@ -1,7 +1,7 @@
-// Stand-in for the game's terrain renderer FogOfWarRenderer.
+// Stand-in for the game's terrain renderer FogOfWarRenderer: a scene object that serves its render context; nothing is drawn.
 namespace Cyrotor.Mercury.Terrain
 {
-	public class FogOfWarRenderer
+	public class FogOfWarRenderer : Cyrotor.Graphics.LoadableBehaviour
 	{
 		public float RevealDurationFactor;
 
@@ -9,9 +9,16 @@ namespace Cyrotor.Mercury.Terrain
 		{
 		}
 
-		public bool DependenciesResolved()
+		protected void OnEnable()
 		{
-			return default;
+			Cyrotor.Graphics.RenderContextAccess.AddInstance<FogOfWarRenderer>(0, this);
+			this.LoadIFN();
+		}
+
+		protected override void OnDisable()
+		{
+			Cyrotor.Graphics.RenderContextAccess.RemoveInstance<FogOfWarRenderer>(0, this);
+			base.OnDisable();
 		}
 	}
 }

@@ -1,7 +1,7 @@
 // Stand-in for the game's terrain renderer HatchingInfo.
 namespace Cyrotor.Mercury.Terrain
 {
-	public class HatchingInfo
+	public struct HatchingInfo
 	{
 		public float AngleIn01;
 		public UnityEngine.Color Color;

@@ -1,7 +1,11 @@
-// Stand-in for the game's terrain renderer ProceduralTerrainRenderer (inert): its shader names are loaded on demand.
+// Stand-in for the game's terrain renderer ProceduralTerrainRenderer: a scene object that serves its render context with the terrain's picking (the ground is the plane at sea level, seen through the main camera) and its debug layers; nothing is drawn.
+using Cyrotor.Graphics;
+using Cyrotor.Hexagon;
+using UnityEngine;
+
 namespace Cyrotor.Mercury.Terrain
 {
-	public class ProceduralTerrainRenderer
+	public class ProceduralTerrainRenderer : MonoBehaviour, ITerrainPickingService
 	{
 		public static class ShaderStrings
 		{
@@ -11,6 +15,65 @@ namespace Cyrotor.Mercury.Terrain
 			{
 				ShaderStrings.Loaded = true;
 			}
+		}
+
+		private readonly TerrainDebuggingService terrainDebuggingService = new TerrainDebuggingService();
+
+		public bool GetTheoreticalElevation(Vector2 planePosition, out float elevation)
+		{
+			elevation = TerrainHexagonMath.OceanElevation;
+			return true;
+		}
+
+		public bool RayToTerrainPosition(Vector3 origin, Vector3 direction, float maximumDistance, ref Vector3 position)
+		{
+			if (direction.y == 0f)
+			{
+				return false;
+			}
+			float distance = (TerrainHexagonMath.OceanElevation - origin.y) / direction.y;
+			if (distance < 0f || distance * direction.magnitude > maximumDistance)
+			{
+				return false;
+			}
+			position = origin + (direction * distance);
+			return true;
+		}
+
+		public bool ScreenPositionToHexagonOffsetCoords(Vector2 screenPosition, ref OffsetCoords offsetCoords)
+		{
+			Camera camera = RenderContextAccess.GetInstance<CameraGraphicService>(0)?.Camera;
+			Vector3 position = Vector3.zero;
+			if (camera == null)
+			{
+				return false;
+			}
+			Ray ray = camera.ScreenPointToRay(screenPosition);
+			if (!this.RayToTerrainPosition(ray.origin, ray.direction, float.PositiveInfinity, ref position))
+			{
+				return false;
+			}
+			OffsetCoords picked = TerrainHexagonMath.PlanePositionToOffsetHex(new Vector2(position.x, position.z));
+			if (picked.Row < 0 || picked.Row >= WorldPosition.WorldHeight || picked.Column < 0 || picked.Column >= WorldPosition.WorldWidth)
+			{
+				return false;
+			}
+			offsetCoords = picked;
+			return true;
+		}
+
+		protected void OnEnable()
+		{
+			this.terrainDebuggingService.Loaded = true;
+			this.terrainDebuggingService.MapWidth = WorldPosition.WorldWidth;
+			RenderContextAccess.AddInstance<ITerrainPickingService>(0, this);
+			RenderContextAccess.AddInstance<TerrainDebuggingService>(0, this.terrainDebuggingService);
+		}
+
+		protected void OnDisable()
+		{
+			RenderContextAccess.RemoveInstance<ITerrainPickingService>(0, this);
+			RenderContextAccess.RemoveInstance<TerrainDebuggingService>(0, this.terrainDebuggingService);
 		}
 	}
 }

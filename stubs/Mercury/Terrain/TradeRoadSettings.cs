@@ -1,4 +1,4 @@
-// Stand-in for the terrain renderer's trade road look settings; they hold what is set.
+// Stand-in for the terrain renderer's trade road look settings; they hold what is set, a blank one a plain style for each criterion.
 namespace Cyrotor.Mercury.Terrain
 {
 	public class TradeRoadSettings : UnityEngine.ScriptableObject
@@ -27,7 +27,7 @@ namespace Cyrotor.Mercury.Terrain
 		public float ShowAnimationDuration;
 		public float HideAnimationDuration;
 		public int RevisionIndex;
-		public TradeRoadStyle[] Styles = new TradeRoadStyle[0];
+		public TradeRoadStyle[] Styles = System.Array.ConvertAll((TradeRoadStyle.StyleCriteria[])System.Enum.GetValues(typeof(TradeRoadStyle.StyleCriteria)), criteria => new TradeRoadStyle { Criteria = criteria });
 
 		public bool DependenciesResolved()
 		{

@@ -3,9 +3,28 @@ namespace Cyrotor.Mercury.Data.Presentation
 {
 	public struct AssetReferenceRepositoryRequest
 	{
+		public struct RequestContext
+		{
+			public int TileIndex;
+
+			public Cyrotor.Mercury.Fx.HgFx.HgFxAnchorComponent.EventNameEnum EventName;
+
+			public Cyrotor.Mercury.Fx.HgFx.HgFxAnchorComponent.RenderModeEnum RenderMode;
+
+			public UnityEngine.Color Color0;
+
+			public UnityEngine.Color Color1;
+
+			public UnityEngine.Color Color2;
+
+			public void SetCriteriaValue(int criteriaIndex, ref Cyrotor.StaticString value)
+			{
+			}
+		}
+
 		public dynamic CapturePointType;
 		public UnityEngine.Color Color;
-		public dynamic Context;
+		public RequestContext Context;
 		public bool CriteriaIndexResolved;
 		public Cyrotor.StaticString DatabaseName;
 		public Cyrotor.Mercury.Data.Presentation.PresentationEntityLevelBuildEnums.DistrictState DistrictState;
@@ -40,9 +59,9 @@ namespace Cyrotor.Mercury.Data.Presentation
 			return left.Equals(right);
 		}
 
-		public static Cyrotor.Mercury.Data.Presentation.AssetReferenceRepositoryRequest Create(ref Cyrotor.StaticString arg0)
+		public static Cyrotor.Mercury.Data.Presentation.AssetReferenceRepositoryRequest Create(ref Cyrotor.StaticString databaseName)
 		{
-			return default;
+			return new AssetReferenceRepositoryRequest { DatabaseName = databaseName };
 		}
 	}
 }

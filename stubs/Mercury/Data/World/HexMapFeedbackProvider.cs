@@ -13,11 +13,12 @@ namespace Cyrotor.Mercury.Data.World
 
 		public bool DependenciesResolved()
 		{
-			return default;
+			return true;
 		}
 
 		public void Load(object arg0, object arg1)
 		{
+			this.Loaded = true;
 		}
 
 		public void OnPreCullEvent(object arg0)
@@ -30,6 +31,7 @@ namespace Cyrotor.Mercury.Data.World
 
 		public void Unload()
 		{
+			this.Loaded = false;
 		}
 
 		public bool Loaded { get; set; }
