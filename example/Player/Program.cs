@@ -10,7 +10,8 @@ namespace Mercury.Player
 	/// program quits or the frame limit passes.
 	/// </summary>
 	/// <remarks>
-	/// Usage: Player [game|worldgenerator|terrain|pawn] [--frames N] [the program's own options...]
+	/// Usage: Player [game|worldgenerator|terrain|pawn] [--frames N] [the program's own options...]; the game's scene
+	/// holds a command executor when the command line names a command (-command NAME -commandArguments key=value ...).
 	/// </remarks>
 	public static class Program
 	{
@@ -58,6 +59,7 @@ namespace Mercury.Player
 					"Cyrotor.Framework.StateShare.StateShareTransactionManager",
 					"Cyrotor.Mercury.UI.Magnification.VirtualScreenController",
 					"Cyrotor.Mercury.SplashScreen",
+					"Cyrotor.Mercury.UI.MercuryDisplaySettingsManager",
 				}
 			},
 			{ "worldgenerator", new[] { "Cyrotor.Mercury.WorldGeneratorApplication", "Cyrotor.Framework.Runtime.RuntimeManager" } },
@@ -66,20 +68,7 @@ namespace Mercury.Player
 		};
 
 		/// <summary>
-		/// The UI mappers that the game's windows take by name while they load: the game's data tables are not here, so the
-		/// player puts blank ones in.
-		/// </summary>
-		public static readonly KeyValuePair<string, string>[] StartUIMappers =
-		{
-			new KeyValuePair<string, string>("Cyrotor.UI.UIMapper", "ValidateRenameButton"),
-			new KeyValuePair<string, string>("Cyrotor.UI.UIMapper", "CancelRenameButton"),
-			new KeyValuePair<string, string>("Cyrotor.Mercury.UI.OptionsGroupUIMapper", "GameOptionGroup_LobbyWorldOptions"),
-			new KeyValuePair<string, string>("Cyrotor.Mercury.UI.OptionsGroupUIMapper", "GameOptionGroup_LobbyPaceOptions"),
-			new KeyValuePair<string, string>("Cyrotor.Mercury.UI.OptionsGroupUIMapper", "GameOptionGroup_LobbyDifficultyOptions"),
-		};
-
-		/// <summary>
-		/// What the scene holds under a manager: the view manager's views.
+		/// What the scene holds under a manager: the view manager's views, the audio manager's audio modules.
 		/// </summary>
 		public static readonly Dictionary<string, string[]> ManagerChildren = new Dictionary<string, string[]>
 		{
@@ -90,6 +79,22 @@ namespace Mercury.Player
 					"Cyrotor.Mercury.Presentation.InGameView",
 					"Cyrotor.Mercury.Presentation.EmptyView",
 					"Cyrotor.Mercury.Presentation.MapEditorView",
+				}
+			},
+			{
+				"Cyrotor.Wwise.Audio.AudioManager", new[]
+				{
+					"Cyrotor.Mercury.Audio.BankAudioModule",
+					"Cyrotor.Mercury.Audio.MercuryAudioModule",
+					"Cyrotor.Mercury.Audio.MusicAudioModule",
+					"Cyrotor.Mercury.Audio.ListenerPositioningAudioModule",
+					"Cyrotor.Mercury.Audio.BiomeAudioModule",
+					"Cyrotor.Mercury.Audio.TerrainAudioModule",
+					"Cyrotor.Mercury.Audio.CityAudioModule",
+					"Cyrotor.Mercury.Audio.UnitAudioModule",
+					"Cyrotor.Mercury.Audio.UnitVoiceAudioModule",
+					"Cyrotor.Mercury.Audio.BattleAudioModule",
+					"Cyrotor.Mercury.Audio.PingAudioModule",
 				}
 			},
 		};
@@ -151,20 +156,44 @@ namespace Mercury.Player
 		};
 
 		/// <summary>
+		/// The theaters that the avatar manager's depiction director holds (the renderer's avatar scenes that the code
+		/// names: the diplomacy, out-game and portrait ones).
+		/// </summary>
+		public static readonly string[] AvatarTheaters =
+		{
+			"Default",
+			"Outgame",
+			"Default portrait",
+		};
+
+		/// <summary>
 		/// The game's UI scene: the windows manager, and its groups in their order, each with the windows that the
-		/// code looks up in it. The lobby screen and the open-dev menu screen are left out: they build their cards from
-		/// the game's option definitions, whose data tables are not here.
+		/// code looks up in it.
 		/// </summary>
 		public static readonly KeyValuePair<string, string[]>[] UIScene =
 		{
-			new KeyValuePair<string, string[]>("InGameBackgroundGroup", new string[0]),
-			new KeyValuePair<string, string[]>("InGamePinsGroup", new string[0]),
+			new KeyValuePair<string, string[]>("InGameBackgroundGroup", new[]
+			{
+				"BlackBarsWindow",
+				"ArmyEvolvingSequenceWindow",
+			}),
+			new KeyValuePair<string, string[]>("InGamePinsGroup", new[]
+			{
+				"ModeBackgroundWindow",
+			}),
 			new KeyValuePair<string, string[]>("InGameSelectionGroup", new[]
 			{
 				"BattleScreen",
 				"PinsWindow",
+				"MinorFactionScreen",
+				"BombardPreviewScreen",
+				"DiplomaticBanner",
+				"CultureInfluenceBombWindow",
 			}),
-			new KeyValuePair<string, string[]>("InGameFullscreenGroup", new string[0]),
+			new KeyValuePair<string, string[]>("InGameFullscreenGroup", new[]
+			{
+				"ScenarioEndGameScreen",
+			}),
 			new KeyValuePair<string, string[]>("InGameOverlaysGroup", new[]
 			{
 				"CivicsScreen",
@@ -184,6 +213,25 @@ namespace Mercury.Player
 				"InGameOptionsWindow",
 				"AllSettlementsWindow",
 				"ReligionChoiceWindow",
+				"AllMilitaryForcesWindow",
+				"ArtificialWondersWindow",
+				"MenuBanner",
+				"ManagementBanner",
+				"AffinitiesBanner",
+				"EraStarCompletionBanner",
+				"UserInstructionWindow",
+				"MouseMarkersWindow",
+				"TerrainTooltipHolderWindow",
+				"DragDropWindow",
+				"CreateReligionWindow",
+				"EndOfStateShareWindow",
+				"FactionEvolutionImmersiveWindow",
+				"NarrativeWindow",
+				"NotificationImmersiveWindow",
+				"RevolutionImmersiveWindow",
+				"StateShareTutorialWindow",
+				"UnlockedFactionEvolutionImmersiveWindow",
+				"TutorialWindow",
 			}),
 			new KeyValuePair<string, string[]>("OutGameScreensGroup", new[]
 			{
@@ -192,6 +240,12 @@ namespace Mercury.Player
 				"FullScreenAvatarWindow",
 				"G2GConnectionScreen",
 				"ScenariosMenuScreen",
+				"ProfileScreen",
+				"DownloadableContentScreen",
+				"CommunityScreen",
+				"CreditsScreen",
+				"LobbyScreen",
+				"JoinGameScreen",
 			}),
 			new KeyValuePair<string, string[]>("FullscreenGroup", new string[0]),
 			new KeyValuePair<string, string[]>("SystemFullscreenGroup", new[]
@@ -204,6 +258,7 @@ namespace Mercury.Player
 				"MessageModalWindow",
 				"PauseMenuModalWindow",
 				"StateShareScreen",
+				"ControllableVideoWindow",
 			}),
 			new KeyValuePair<string, string[]>("SystemOverlaysGroup", new[]
 			{
@@ -211,7 +266,22 @@ namespace Mercury.Player
 				"HelpLayerScreen",
 				"MagnifyingToggleWindow",
 				"MercuryTooltipWindow",
+				"WatermarkWindow",
+				"ChatWindow",
+				"NarratorSubtitleWindow",
 			}),
+		};
+
+		/// <summary>
+		/// What some windows of the UI scene hold beyond a blank prefab: the sub-parts that their code looks for.
+		/// </summary>
+		public static readonly Dictionary<string, Action<Component>> WindowParts = new Dictionary<string, Action<Component>>
+		{
+			{ "SystemSettingsScreen", Program.BuildSystemSettingsScreen },
+			{ "ProfileScreen", Program.BuildProfileScreen },
+			{ "DownloadableContentScreen", Program.BuildDownloadableContentScreen },
+			{ "LobbyScreen", Program.BuildLobbyScreen },
+			{ "CommunityScreen", Program.BuildCommunityScreen },
 		};
 
 		/// <summary>
@@ -239,7 +309,7 @@ namespace Mercury.Player
 			Cyrotor.Framework.Runtime.IRuntimeService runtimeService = Cyrotor.Framework.Services.GetService<Cyrotor.Framework.Runtime.IRuntimeService>();
 			Console.WriteLine("[Player] Runtime state: " + (runtimeService?.Runtime?.FiniteStateMachine.CurrentState?.GetType().Name ?? "none"));
 			Console.WriteLine("[Player] Windows shown: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<Cyrotor.UI.Windows.UIWindow>().Where(window => window.Shown).Select(window => window.GetType().Name)));
-			return 0;
+			return PlayerLoopDriver.QuitRequested ? PlayerLoopDriver.ExitCode : 0;
 		}
 
 		/// <summary>
@@ -277,16 +347,20 @@ namespace Mercury.Player
 				application.GetComponentInChildren<Cyrotor.Mercury.Presentation.InGameView>(true).PresentationPrefab = Program.BuildPresentationPrefab();
 				Component uiManager = application.GetComponentInChildren(findType("Cyrotor.Mercury.UI.UIManager"), true);
 				uiManager.GetType().GetField("loadingScreenPrefab", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(uiManager, ((Component)Resources.Load("LoadingScreen", findType("Cyrotor.Mercury.LoadingScreen"))).transform);
-				Cyrotor.Framework.IDatabase<Cyrotor.UI.UIMapper> uiMappers = Cyrotor.Framework.Databases.GetDatabase<Cyrotor.UI.UIMapper>(false);
-				foreach (KeyValuePair<string, string> uiMapper in Program.StartUIMappers)
+				Cyrotor.Mercury.Terrain.Avatar.AvatarDepictionDirector depictionDirector = application.GetComponentInChildren<Cyrotor.Mercury.Avatar.AvatarManager>(true).DepictionDirector;
+				foreach (string theater in Program.AvatarTheaters)
 				{
-					var blank = (Cyrotor.UI.UIMapper)Activator.CreateInstance(findType(uiMapper.Key));
-					blank.Name = new Cyrotor.StaticString(uiMapper.Value);
-					uiMappers.Add(blank);
+					depictionDirector.TheaterTable().Add(theater, new Cyrotor.Mercury.Terrain.Avatar.AvatarTheater { Name = theater });
 				}
 
 				PlayerLoopDriver.SceneBuilder = sceneName => Program.BuildUIScene(assemblies[0], sceneName);
 				Program.BuildMapEditorPresentation(application.GetComponentInChildren<Cyrotor.Mercury.Presentation.MapEditorView>(true));
+				Cyrotor.Mercury.Automation.ArgumentParser argumentParser = new Cyrotor.Mercury.Automation.ArgumentParser();
+				string command = argumentParser.FindCommand("command");
+				if (command != null)
+				{
+					new GameObject("CommandExecutor").AddComponent<Cyrotor.Mercury.Automation.CommandExecutor>().Initialize(command, argumentParser.FindArguments("command"), true);
+				}
 			}
 
 			application.SetActive(true);
@@ -316,11 +390,153 @@ namespace Mercury.Player
 				groupObject.AddComponent(findType(group.Key));
 				foreach (string window in group.Value)
 				{
-					Program.InstantiateBlank(findType(window), groupObject.transform);
+					Component instance = Program.InstantiateBlank(findType(window), groupObject.transform);
+					if (Program.WindowParts.TryGetValue(window, out Action<Component> buildParts))
+					{
+						buildParts(instance);
+					}
 				}
 			}
 
 			root.SetActive(true);
+		}
+
+		/// <summary>
+		/// The settings screen: a panel for each settings group, drawing its items from the screen's pool, whose prefabs
+		/// hold the items; and in the toggles table, a toggle with its title for each panel, in the panels' order (the
+		/// device toggles among them).
+		/// </summary>
+		private static void BuildSystemSettingsScreen(Component window)
+		{
+			Type[] groups =
+			{
+				typeof(Cyrotor.Mercury.UI.GameplaySettingsGroup),
+				typeof(Cyrotor.Mercury.UI.DisplaySettingsGroup),
+				typeof(Cyrotor.Mercury.UI.AudioSettingsGroup),
+				typeof(Cyrotor.Mercury.UI.InterfaceSettingsGroup),
+				typeof(Cyrotor.Mercury.UI.AccessibilitySettingsGroup),
+				typeof(Cyrotor.Mercury.UI.ControlsSettingsGroup),
+				typeof(Cyrotor.Mercury.UI.MouseKeyboardSettingsGroup),
+				typeof(Cyrotor.Mercury.UI.GamepadSettingsGroup),
+				typeof(Cyrotor.Mercury.UI.TouchSettingsGroup),
+			};
+			var pool = (Cyrotor.Mercury.UI.SettingItemsPool)Program.GetField(window, "settingItemsPool");
+			var panels = (List<Cyrotor.Mercury.UI.SettingsPanel>)Program.GetField(window, "settingsPanels");
+			Transform toggles = ((Component)Program.GetField(window, "settingsPanelTogglesTable")).transform;
+			foreach (Type group in groups)
+			{
+				var panel = (Cyrotor.Mercury.UI.SettingsPanel)Program.InstantiateBlank(group, window.transform);
+				Program.SetField(panel, "settingItemsPool", pool);
+				panels.Add(panel);
+				Component toggle = Program.InstantiateBlank(typeof(Cyrotor.UI.Interactables.UIToggle), toggles);
+				toggle.name = group.Name + "Toggle";
+				Program.AddChild(toggle.transform, "Title").gameObject.AddComponent<Cyrotor.UI.Renderers.UILabel>().Text = "%SystemSetting" + panel.SettingCategoryName + "Title";
+				string deviceToggle = char.ToLowerInvariant(group.Name[0]) + group.Name.Substring(1).Replace("SettingsGroup", "SettingToggle");
+				if (deviceToggle == "mouseKeyboardSettingToggle" || deviceToggle == "gamepadSettingToggle" || deviceToggle == "touchSettingToggle")
+				{
+					Program.SetField(window, deviceToggle, toggle);
+				}
+			}
+
+			foreach (string item in new[] { "SettingToggle", "SettingSlider", "SettingDropList", "SettingButton", "SettingCaptionedImage", "SettingMouseKeyboardBinder", "SettingGamepadBinder" })
+			{
+				Type type = typeof(Cyrotor.Mercury.UI.SettingItem).Assembly.GetType("Cyrotor.Mercury.UI." + item);
+				Program.SetField(pool, char.ToLowerInvariant(item[0]) + item.Substring(1) + "Prefab", ((Component)Resources.Load(item, type)).transform);
+			}
+		}
+
+		/// <summary>
+		/// The profile screen's overview panel: the avatar image sits in a frame beside the panel's description.
+		/// </summary>
+		private static void BuildProfileScreen(Component window)
+		{
+			Component overview = ((Cyrotor.UI.PrefabReference)Program.GetField(window, "overviewPanelPrefab")).Transform.GetComponent<Cyrotor.Mercury.UI.ProfileOverviewPanel>();
+			Transform avatarImage = ((Component)Program.GetField(overview, "avatarImage")).transform;
+			Transform frame = Program.AddChild(overview.transform, "AvatarFrame");
+			avatarImage.SetParent(frame);
+			Program.AddChild(overview.transform, "Description");
+		}
+
+		/// <summary>
+		/// The downloadable content list's item: its expanding part has its show and hide animators.
+		/// </summary>
+		private static void BuildDownloadableContentScreen(Component window)
+		{
+			Component item = (Component)Program.GetField(Program.GetField(window, "list"), "dlcItemSample");
+			var expandShowable = (Cyrotor.UI.Windows.UIShowable)Program.GetField(item, "expandShowable");
+			expandShowable.ShowAnimator = expandShowable.gameObject.AddComponent<Cyrotor.UI.Animations.Scene.UIAnimatorComponent>();
+			expandShowable.HideAnimator = expandShowable.gameObject.AddComponent<Cyrotor.UI.Animations.Scene.UIAnimatorComponent>();
+		}
+
+		/// <summary>
+		/// The lobby screen: its slots panel instantiates its slot sample as a lobby slot (whose lock toggle has its
+		/// background widget), its option panels their card sample as a game option card.
+		/// </summary>
+		private static void BuildLobbyScreen(Component window)
+		{
+			Cyrotor.Mercury.UI.LobbySlot lobbySlot = Resources.Load<Cyrotor.Mercury.UI.LobbySlot>("LobbySlot");
+			((Component)Program.GetField(lobbySlot, "lockToggle")).gameObject.AddComponent<Cyrotor.Mercury.UI.SquircleBackgroundWidget>();
+			foreach (Component panel in window.GetComponentsInChildren<Cyrotor.Mercury.UI.LobbyScreen_LobbySlotsPanel>(true))
+			{
+				Program.SetField(panel, "lobbySlotSample", lobbySlot.transform);
+			}
+
+			foreach (Component panel in window.GetComponentsInChildren<Cyrotor.Mercury.UI.LobbyScreen_GameOptionsPanel>(true))
+			{
+				Program.SetField(panel, "optionCardSample", Resources.Load<Cyrotor.Mercury.UI.GameOptionCard>("GameOptionCard").transform);
+			}
+		}
+
+		/// <summary>
+		/// The community screen's menus: the map editor menu in its list of menus, and its toggle under the toggles table.
+		/// </summary>
+		private static void BuildCommunityScreen(Component window)
+		{
+			((System.Collections.IList)Program.GetField(window, "menus")).Add(Program.InstantiateBlank(typeof(Cyrotor.Mercury.UI.MapEditorMenu), window.transform));
+			Program.InstantiateBlank(typeof(Cyrotor.UI.Interactables.UIToggle), ((Component)Program.GetField(window, "menuTogglesTable")).transform);
+		}
+
+		/// <summary>
+		/// Adds an empty UI object under the parent.
+		/// </summary>
+		private static Transform AddChild(Transform parent, string name)
+		{
+			GameObject child = new GameObject(name, typeof(RectTransform), typeof(Cyrotor.UI.UITransform));
+			child.transform.SetParent(parent);
+			return child.transform;
+		}
+
+		/// <summary>
+		/// Reads a serialized field of a scene object, as the engine's inspector does.
+		/// </summary>
+		private static object GetField(object target, string name)
+		{
+			return Program.SerializedField(target, name).GetValue(target);
+		}
+
+		/// <summary>
+		/// Sets a serialized field of a scene object, as the engine does when it loads the object.
+		/// </summary>
+		private static void SetField(object target, string name, object value)
+		{
+			Program.SerializedField(target, name).SetValue(target, value);
+		}
+
+		/// <summary>
+		/// Finds a field of the object's type or of its base types.
+		/// </summary>
+		private static System.Reflection.FieldInfo SerializedField(object target, string name)
+		{
+			for (Type type = target.GetType(); type != null; type = type.BaseType)
+			{
+				System.Reflection.FieldInfo field = type.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+				if (field != null)
+				{
+					return field;
+				}
+			}
+
+			throw new MissingFieldException(target.GetType().Name, name);
 		}
 
 		/// <summary>
@@ -344,32 +560,16 @@ namespace Mercury.Player
 
 			// The path renderer names its settings asset and its output's material.
 			var pathRenderer = presentation.GetComponentInChildren<Cyrotor.Mercury.Presentation.PresentationPathfindRenderingController>(true);
-			Program.SetSerializedField(pathRenderer, "pathfindRenderingSettings", new Cyrotor.Framework.Guid(System.Guid.NewGuid()));
-			var renderOutputs = (Array)Program.GetSerializedField(pathRenderer, "renderOutputs");
+			Program.SetField(pathRenderer, "pathfindRenderingSettings", new Cyrotor.Framework.Guid(System.Guid.NewGuid()));
+			var renderOutputs = (Array)Program.GetField(pathRenderer, "renderOutputs");
 			object renderOutput = renderOutputs.GetValue(0);
-			Program.SetSerializedField(renderOutput, "material", new Cyrotor.Framework.Guid(System.Guid.NewGuid()));
+			Program.SetField(renderOutput, "material", new Cyrotor.Framework.Guid(System.Guid.NewGuid()));
 			renderOutputs.SetValue(renderOutput, 0);
 
 			// The territory look settings hold one influence style a criterion.
 			var territoryController = presentation.GetComponentInChildren<Cyrotor.Mercury.Presentation.PresentationTerritoryController>(true);
-			Program.SetSerializedField(Program.GetSerializedField(territoryController, "visualSettings"), "territoryInfluenceStyles", new[] { Cyrotor.Mercury.Presentation.PresentationTerritoryVisualSettings.InfluenceFlowStyle.DefaultValue });
+			Program.SetField(Program.GetField(territoryController, "visualSettings"), "territoryInfluenceStyles", new[] { Cyrotor.Mercury.Presentation.PresentationTerritoryVisualSettings.InfluenceFlowStyle.DefaultValue });
 			return presentation;
-		}
-
-		/// <summary>
-		/// Reads a serialized field of a prefab's component or asset, as the engine's serializer does.
-		/// </summary>
-		private static object GetSerializedField(object target, string field)
-		{
-			return target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).GetValue(target);
-		}
-
-		/// <summary>
-		/// Sets a serialized field of a prefab's component or asset, as the engine's serializer does.
-		/// </summary>
-		private static void SetSerializedField(object target, string field, object value)
-		{
-			target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
 		}
 
 		/// <summary>

@@ -1,19 +1,19 @@
-// Stand-in for the game's data TutorialLevel: one bit a level, as the tutorial helper indexes them.
+// Stand-in for the game's data TutorialLevel.
 namespace Cyrotor.Mercury.Data.Tutorial
 {
 	[System.Flags]
 	public enum TutorialLevel
 	{
 		None = 0,
-		Novice = 1,
-		Expert = 2,
-		Advanced = 4,
-		Beginner = 8,
-		AffectUnits = 16,
-		MandatoryLocalImpact = 32,
-		BeginnerTop = 64,
-		IntermediateBasics = 128,
-		Intermediate = 256,
-		GenerateFailures = 512,
+		Novice = 1 << 0,
+		Expert = 1 << 1,
+		Advanced = 1 << 2,
+		Beginner = 1 << 3,
+		AffectUnits = 1 << 4,
+		MandatoryLocalImpact = 1 << 5,
+		BeginnerTop = 1 << 6,
+		IntermediateBasics = 1 << 7,
+		Intermediate = 1 << 8,
+		GenerateFailures = 1 << 9,
 	}
 }
