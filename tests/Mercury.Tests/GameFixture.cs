@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Linq;
 using Cyrotor.Framework;
 using Cyrotor.Framework.Runtime;
 using Cyrotor.Mercury;
@@ -13,7 +14,7 @@ namespace Mercury.Tests
 	/// <summary>
 	/// One start of the game, as the example starts it, shared by the tests that go on from its main menu.
 	/// </summary>
-	public sealed class GameFixture
+	public sealed class GameFixture : IDisposable
 	{
 		/// <summary>
 		/// Gets whether the game is in its out-game state with the main menu shown.
@@ -37,11 +38,47 @@ namespace Mercury.Tests
 				return;
 			}
 
+			GameFixture.ShutDown();
 			PlayerLoopDriver.Reset();
 			Cyrotor.Framework.Application.Registry.SetValue(Registers.LogitechGSDK, false);
 			FTUXScreen.MarkFTUXAsDone();
 			Mercury.Player.Program.LoadScene("game");
 			Assert.True(GameFixture.RunUntil(() => GameFixture.IsAtMainMenu, 120));
+		}
+
+		/// <summary>
+		/// Shuts the game down once the tests that share it have run, so that a later start in this process begins afresh.
+		/// </summary>
+		public void Dispose()
+		{
+			GameFixture.ShutDown();
+			PlayerLoopDriver.Reset();
+		}
+
+		/// <summary>
+		/// Shuts the running game's managers down, the last one first, as the application does when it quits: the game
+		/// lets go of what outlives its objects (the interface's static tables) on the way.
+		/// </summary>
+		private static void ShutDown()
+		{
+			Cyrotor.Framework.Application application = UnityEngine.Object.FindObjectOfType<Cyrotor.Framework.Application>();
+			if (application == null)
+			{
+				return;
+			}
+
+			foreach (Manager manager in application.GetComponentsInChildren<Manager>(true).Reverse())
+			{
+				Cyrotor.Coroutine shutdown = new Cyrotor.Coroutine(manager.DoShutdown());
+				for (int frame = 0; frame < 600 && !shutdown.IsFinished; frame++)
+				{
+					shutdown.Run();
+					if (!shutdown.IsFinished)
+					{
+						PlayerLoopDriver.RunFrame();
+					}
+				}
+			}
 		}
 
 		/// <summary>
