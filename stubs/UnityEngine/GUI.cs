@@ -1,5 +1,6 @@
 // Stand-in for the engine's GUI.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -38,11 +39,21 @@ namespace UnityEngine
 		{
 			GUIRecorder.BeginPass(EventType.Layout);
 			RunPass(EventType.Layout);
+			bool hadInput = GUIRecorder.HasPendingInput || Input.KeyEvents.Count > 0;
 			if (GUIRecorder.HasPendingInput)
 			{
 				GUIRecorder.BeginPass(EventType.MouseUp);
 				RunPass(EventType.MouseUp);
 				GUIRecorder.ClearPendingInput();
+			}
+			foreach (KeyValuePair<KeyCode, bool> key in Input.KeyEvents)
+			{
+				EventType type = key.Value ? EventType.KeyDown : EventType.KeyUp;
+				GUIRecorder.BeginPass(type);
+				RunPass(type, key.Key);
+			}
+			if (hadInput)
+			{
 				GUIRecorder.BeginPass(EventType.Layout);
 				RunPass(EventType.Layout);
 			}
@@ -52,9 +63,9 @@ namespace UnityEngine
 			Event.current = null;
 		}
 
-		private static void RunPass(EventType type)
+		private static void RunPass(EventType type, KeyCode keyCode = KeyCode.None)
 		{
-			Event.current = new Event { type = type };
+			Event.current = new Event { type = type, keyCode = keyCode };
 			enabled = true;
 			changed = false;
 			color = Color.white;
@@ -294,11 +305,12 @@ namespace UnityEngine
 
 		public static string GetNameOfFocusedControl()
 		{
-			return string.Empty;
+			return GUIRecorder.FocusedControl ?? string.Empty;
 		}
 
 		public static void FocusControl(string name)
 		{
+			GUIRecorder.FocusedControl = name;
 		}
 
 		public static void FocusWindow(int windowID)

@@ -15,6 +15,8 @@ namespace UnityEngine
 
 		public static IReadOnlyList<GUIRecord> LastFrame => lastFrame;
 
+		internal static string FocusedControl { get; set; }
+
 		public static IReadOnlyList<GUIRecord> Current => current;
 
 		public static void Click(string text)
@@ -116,6 +118,7 @@ namespace UnityEngine
 					pendingTexts.Remove(controlName);
 					result = byName;
 					GUI.changed = true;
+					FocusedControl = controlName;
 				}
 				else if (pendingTexts.TryGetValue(result, out string byText))
 				{
@@ -164,6 +167,7 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
+			FocusedControl = null;
 			current.Clear();
 			lastFrame = new List<GUIRecord>();
 			pendingClicks.Clear();

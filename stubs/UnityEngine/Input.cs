@@ -10,6 +10,7 @@ namespace UnityEngine
 		private static readonly HashSet<object> held = new HashSet<object>();
 		private static readonly HashSet<object> pressed = new HashSet<object>();
 		private static readonly HashSet<object> released = new HashSet<object>();
+		private static readonly List<KeyValuePair<KeyCode, bool>> keyEvents = new List<KeyValuePair<KeyCode, bool>>();
 		private static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 		private static Vector2 pendingScroll;
 		private static Vector2 scroll;
@@ -91,6 +92,8 @@ namespace UnityEngine
 			pendingScroll += delta;
 		}
 
+		internal static IReadOnlyList<KeyValuePair<KeyCode, bool>> KeyEvents => keyEvents;
+
 		private static KeyCode KeyByName(string name)
 		{
 			string plain = (name ?? string.Empty).Replace(" ", string.Empty);
@@ -105,6 +108,7 @@ namespace UnityEngine
 		{
 			pressed.Clear();
 			released.Clear();
+			keyEvents.Clear();
 			typed = string.Empty;
 			scroll = pendingScroll;
 			pendingScroll = Vector2.zero;
@@ -115,6 +119,7 @@ namespace UnityEngine
 					if (held.Add(change.Key))
 					{
 						pressed.Add(change.Key);
+						AddKeyEvent(change.Key, true);
 						if (change.Key is KeyCode key && key >= KeyCode.Space && key <= KeyCode.Tilde)
 						{
 							bool shift = held.Contains(KeyCode.LeftShift) || held.Contains(KeyCode.RightShift);
@@ -125,14 +130,24 @@ namespace UnityEngine
 				else if (held.Remove(change.Key))
 				{
 					released.Add(change.Key);
+					AddKeyEvent(change.Key, false);
 				}
 			}
 			pending.Clear();
 		}
 
+		private static void AddKeyEvent(object key, bool down)
+		{
+			if (key is KeyCode keyCode && keyCode < KeyCode.Mouse0)
+			{
+				keyEvents.Add(new KeyValuePair<KeyCode, bool>(keyCode, down));
+			}
+		}
+
 		internal static void Reset()
 		{
 			pending.Clear();
+			keyEvents.Clear();
 			held.Clear();
 			pressed.Clear();
 			released.Clear();

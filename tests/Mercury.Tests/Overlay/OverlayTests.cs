@@ -1,7 +1,13 @@
+using System;
 using System.Linq;
+using Cyrotor;
+using Cyrotor.Framework;
+using Cyrotor.Framework.Runtime;
+using Cyrotor.Framework.Session;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Overlay;
 using Cyrotor.Mercury.Sandbox;
+using Cyrotor.Mercury.Simulation;
 using UnityEngine;
 using Xunit;
 using Assert = Xunit.Assert;
@@ -9,13 +15,41 @@ using Assert = Xunit.Assert;
 namespace Mercury.Tests.Overlay
 {
 	[Collection("Game")]
-	public class OverlayTests
+	public class OverlayTests : IDisposable
 	{
 		private readonly GameFixture game;
 
 		public OverlayTests(GameFixture game)
 		{
 			this.game = game;
+		}
+
+		/// <summary>
+		/// Hides the overlay and its windows, empties the snapshots that the tests filled and stops the sandbox.
+		/// </summary>
+		public void Dispose()
+		{
+			PopupWindowManager manager = UnityEngine.Object.FindObjectOfType<PopupWindowManager>();
+			if (manager != null)
+			{
+				manager.Hide();
+				foreach (Cyrotor.Framework.Overlay.PopupWindow window in manager.PopupWindows)
+				{
+					window.Hide();
+				}
+			}
+
+			Snapshots.GameSnapshot.SetPresentationData(null);
+			Snapshots.GameSnapshot.Enabled = false;
+			Snapshots.SandboxSnapshot.SetPresentationData(null);
+			Snapshots.SandboxSnapshot.Enabled = false;
+			Snapshots.ScenarioSnapshot.SetPresentationData(null);
+			Snapshots.ScenarioEditionTechnologySnapshot.SetPresentationData(null);
+			Snapshots.CivicsScreenSnapshot.SetPresentationData(null);
+			Snapshots.ScenarioEditionDiplomacySnapshot.SetPresentationData(null);
+			SandboxManager.DropReceivedOrders = false;
+			SandboxManager.PostedOrders.Clear();
+			SandboxManager.Shutdown();
 		}
 
 		/// <summary>
@@ -26,7 +60,7 @@ namespace Mercury.Tests.Overlay
 		public void TheOverlayKeyShowsTheWindowList()
 		{
 			this.game.StartToMainMenu();
-			PopupWindowManager manager = Object.FindObjectOfType<PopupWindowManager>();
+			PopupWindowManager manager = UnityEngine.Object.FindObjectOfType<PopupWindowManager>();
 			Assert.False(manager.IsVisible);
 
 			OverlayTests.PressKey(KeyCode.BackQuote);
@@ -76,6 +110,137 @@ namespace Mercury.Tests.Overlay
 			GameFixture.RunFrames(1);
 
 			Assert.True(SandboxManager.DropReceivedOrders);
+		}
+
+		/// <summary>
+		/// In game, a line typed in the chat window and sent with Return goes to the session's chat, and the window shows
+		/// it.
+		/// </summary>
+		[Fact]
+		public void TheChatWindowSendsWhatIsTypedAndShowsIt()
+		{
+			this.game.StartToMainMenu();
+			OverlayTests.EnterGame();
+			OverlayTests.PressKey(KeyCode.BackQuote);
+			GUIRecorder.Click("FloatingWindow_Chat");
+			GameFixture.RunFrames(1);
+
+			GUIRecorder.SetText("chat-input", "Greetings, neighbours");
+			OverlayTests.PressKey(KeyCode.Return);
+
+			Assert.Contains(GUIRecorder.LastFrame, record => record.Kind == "TextArea" && record.Text.EndsWith("\nGreetings, neighbours"));
+			Assert.Contains(GUIRecorder.LastFrame, record => record.Kind == "TextField" && record.Text == string.Empty);
+		}
+
+		/// <summary>
+		/// In game, the sandbox status draws a symbol for each major empire and the fame ranking each empire's fame, from
+		/// the game snapshot; the ranking's +50 posts the fame gain for that empire.
+		/// </summary>
+		[Fact]
+		public void InGameTheSandboxStatusAndTheFameRankingDrawTheEmpires()
+		{
+			this.game.StartToMainMenu();
+			OverlayTests.EnterGame();
+			Snapshots.GameSnapshot.SetPresentationData(new GameSnapshot.Data
+			{
+				NumberOfMajorEmpires = 2,
+				EmpireInfo = new[]
+				{
+					new EmpireInfo { IsAlive = true, IsReady = true, FameStock = 120, CurrentFameRank = 1, BaseLineFameRank = 2 },
+					new EmpireInfo { IsAlive = false, FameStock = 35, CurrentFameRank = 2, BaseLineFameRank = 1 },
+				},
+			});
+			Snapshots.GameSnapshot.Enabled = true;
+			Snapshots.SandboxSnapshot.SetPresentationData(new SandboxSnapshot.Data());
+			Snapshots.SandboxSnapshot.Enabled = true;
+			OverlayTests.PressKey(KeyCode.BackQuote);
+
+			GUIRecorder.Click("FloatingWindow_SandboxStatus");
+			GUIRecorder.Click("FloatingWindow_FameRankingUtility");
+			GameFixture.RunFrames(2);
+
+			Assert.True(GUIRecorder.Drew("[r][X]"));
+			Assert.True(GUIRecorder.Drew("Empire 0 - Fame 120, Current rank 1, base line 2"));
+			Assert.True(GUIRecorder.Drew("Empire 1 - Fame 35, Current rank 2, base line 1"));
+
+			SandboxManager.PostedOrders.Clear();
+			GUIRecorder.Click("+50");
+			GameFixture.RunFrames(1);
+
+			OrderForceGainFame order = Assert.IsType<OrderForceGainFame>(Assert.Single(SandboxManager.PostedOrders));
+			Assert.Equal(50, order.Gain);
+			Assert.Equal(0, SandboxManager.OrderEmpireIndexes[order]);
+		}
+
+		/// <summary>
+		/// In game, the scenario editor draws the picked tab for the picked empire, each tab its own content, and a
+		/// technology's Unlock posts the editor order that completes it for that empire.
+		/// </summary>
+		[Fact]
+		public void TheScenarioEditorDrawsEachTabForThePickedEmpire()
+		{
+			this.game.StartToMainMenu();
+			OverlayTests.EnterGame();
+			Snapshots.GameSnapshot.SetPresentationData(new GameSnapshot.Data
+			{
+				NumberOfMajorEmpires = 2,
+				NumberOfMinorEmpires = 1,
+				EmpireInfo = new[] { new EmpireInfo(), new EmpireInfo { MoneyStock = 250, InfluenceStock = 40 }, new EmpireInfo() },
+			});
+			Snapshots.ScenarioSnapshot.SetPresentationData(new ScenarioSnapshot.Data());
+			Snapshots.ScenarioEditionTechnologySnapshot.SetPresentationData(new ScenarioEditionTechnologySnapshot.Data
+			{
+				EmpireIndex = 1,
+				TechnologyInfo = new[] { new TechnologyInfo { TechnologyDefinitionName = new StaticString("Technology_Era1_Pottery"), TechnologyState = TechnologyStates.Available } },
+			});
+			Snapshots.CivicsScreenSnapshot.SetPresentationData(new CivicsScreenSnapshot.Data { CivicInfo = new CivicInfo[0] });
+			Snapshots.ScenarioEditionDiplomacySnapshot.SetPresentationData(new ScenarioEditionDiplomacySnapshot.Data
+			{
+				DiplomaticRelationInfos = new[] { new ScenarioEditionDiplomacySnapshot.DiplomaticRelationInfo { DiplomaticStateType = Cyrotor.Mercury.Data.Simulation.DiplomaticStateType.War }, default },
+			});
+			OverlayTests.PressKey(KeyCode.BackQuote);
+			GUIRecorder.Click("FloatingWindow_ScenarioEditor");
+			GameFixture.RunFrames(1);
+
+			Assert.True(GUIRecorder.Drew("Only available during scenario edition."));
+			Assert.Contains(GUIRecorder.LastFrame, record => record.Kind == "Toolbar" && record.Text == "No empire|Empire 0|Empire 1|Minor empire 2");
+
+			GUIRecorder.Click("Empire 1");
+			GameFixture.RunFrames(1);
+			Assert.True(GUIRecorder.Drew("Pick an empire of a type that the Scenario tab edits: NoEmpire."));
+
+			foreach ((string tab, string drawn) in new[]
+			{
+				("Empire", "MoneyStock: 250"),
+				("Civics", "UnlockAll"),
+				("Diplomacy", "Empire 0 : War"),
+				("Technology", "Available"),
+			})
+			{
+				GUIRecorder.Click(tab);
+				GameFixture.RunFrames(1);
+				Assert.True(GUIRecorder.Drew(drawn), tab);
+			}
+
+			SandboxManager.PostedOrders.Clear();
+			GUIRecorder.Click("Unlock");
+			GameFixture.RunFrames(1);
+
+			EditorOrderCompleteTechnology order = Assert.IsType<EditorOrderCompleteTechnology>(Assert.Single(SandboxManager.PostedOrders));
+			Assert.Equal(1, order.EmpireIndex);
+			Assert.Equal("Technology_Era1_Pottery", order.TechnologyName.ToString());
+		}
+
+		/// <summary>
+		/// Enters the game the way the staging state does: a session, the sandbox started, then the in-game state.
+		/// </summary>
+		private static void EnterGame()
+		{
+			Services.GetService<ISessionService>().StartSessionOfType(typeof(Cyrotor.Mercury.Session.Session));
+			SandboxManager.Start(new SandboxThreadStartSettings());
+			FiniteStateMachine machine = Services.GetService<IRuntimeService>().Runtime.FiniteStateMachine;
+			machine.PostStateChange(typeof(Cyrotor.Mercury.Application).Assembly.GetType("Cyrotor.Mercury.Runtime.RuntimeState_InGame", true));
+			Assert.True(GameFixture.RunUntil(() => machine.CurrentState?.GetType().Name == "RuntimeState_InGame" && Cyrotor.Mercury.Presentation.Presentation.HasBeenStarted, 60));
 		}
 
 		/// <summary>
