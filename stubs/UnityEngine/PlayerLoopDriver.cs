@@ -15,6 +15,20 @@ namespace UnityEngine
 
 		public static void RunFrame()
 		{
+			System.Threading.SynchronizationContext previous = System.Threading.SynchronizationContext.Current;
+			System.Threading.SynchronizationContext.SetSynchronizationContext(UnitySynchronizationContext.Instance);
+			try
+			{
+				RunFrameSteps();
+			}
+			finally
+			{
+				System.Threading.SynchronizationContext.SetSynchronizationContext(previous);
+			}
+		}
+
+		private static void RunFrameSteps()
+		{
 			float delta = Time.captureFramerate > 0 ? 1f / Time.captureFramerate : FrameDeltaTime;
 			Time.Advance(Mathf.Min(delta, Time.maximumDeltaTime));
 			Input.NextFrame();
@@ -23,12 +37,14 @@ namespace UnityEngine
 			Engine.RunMessage("FixedUpdate");
 			Engine.RunMessage("Update");
 			Engine.RunInvokes();
+			UnitySynchronizationContext.Instance.Execute();
 			Engine.RunCoroutines(false);
 			Engine.RunPendingStarts();
 			Engine.RunMessage("LateUpdate");
 			GUI.RunFrame();
 			Engine.RunCoroutines(true);
 			Engine.ProcessDestroyQueue();
+			Application.ProcessQuitRequest();
 		}
 
 		public static int Run(int frameLimit)
@@ -51,6 +67,7 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			Engine.Reset();
+			UnitySynchronizationContext.Instance.Clear();
 			GUIRecorder.Reset();
 			Input.Reset();
 			SceneManagement.SceneManager.Reset();

@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics;
-using System.Linq;
 using Cyrotor.Framework;
 using Cyrotor.Framework.Runtime;
 using Cyrotor.Mercury;
@@ -38,47 +37,44 @@ namespace Mercury.Tests
 				return;
 			}
 
-			GameFixture.ShutDown();
-			PlayerLoopDriver.Reset();
-			Cyrotor.Framework.Application.Registry.SetValue(Registers.LogitechGSDK, false);
-			FTUXScreen.MarkFTUXAsDone();
-			Mercury.Player.Program.LoadScene("game");
+			GameFixture.StartGame();
 			Assert.True(GameFixture.RunUntil(() => GameFixture.IsAtMainMenu, 120));
 		}
 
 		/// <summary>
-		/// Shuts the game down once the tests that share it have run, so that a later start in this process begins afresh.
+		/// Starts the game anew as the example starts it, for a player who went through the first-time experience, once
+		/// what a former start left in this process is gone.
 		/// </summary>
-		public void Dispose()
+		public static void StartGame()
 		{
-			GameFixture.ShutDown();
+			GameFixture.Shutdown();
+			Cyrotor.Framework.Application.Registry.SetValue(Registers.LogitechGSDK, false);
+			FTUXScreen.MarkFTUXAsDone();
+			Mercury.Player.Program.LoadScene("game");
+		}
+
+		/// <summary>
+		/// Ends the running game as a quitting process would leave it: its runtime unloads (which releases what the
+		/// runtime's load put in static helpers; found in the scene when the game quit and cleared its services), its
+		/// services are cleared, then the engine drops every object.
+		/// </summary>
+		public static void Shutdown()
+		{
+			if ((Services.GetService<IRuntimeService>() ?? UnityEngine.Object.FindObjectOfType<Cyrotor.Framework.Runtime.RuntimeManager>()) is Manager runtimeManager)
+			{
+				GameFixture.RunToEnd(runtimeManager.DoShutdown());
+			}
+
+			Services.Clear();
 			PlayerLoopDriver.Reset();
 		}
 
 		/// <summary>
-		/// Shuts the running game's managers down, the last one first, as the application does when it quits: the game
-		/// lets go of what outlives its objects (the interface's static tables) on the way.
+		/// Shuts the game down once the tests that share it are done.
 		/// </summary>
-		private static void ShutDown()
+		public void Dispose()
 		{
-			Cyrotor.Framework.Application application = UnityEngine.Object.FindObjectOfType<Cyrotor.Framework.Application>();
-			if (application == null)
-			{
-				return;
-			}
-
-			foreach (Manager manager in application.GetComponentsInChildren<Manager>(true).Reverse())
-			{
-				Cyrotor.Coroutine shutdown = new Cyrotor.Coroutine(manager.DoShutdown());
-				for (int frame = 0; frame < 600 && !shutdown.IsFinished; frame++)
-				{
-					shutdown.Run();
-					if (!shutdown.IsFinished)
-					{
-						PlayerLoopDriver.RunFrame();
-					}
-				}
-			}
+			GameFixture.Shutdown();
 		}
 
 		/// <summary>
@@ -103,6 +99,17 @@ namespace Mercury.Tests
 			for (int frame = 0; frame < count && !PlayerLoopDriver.QuitRequested; frame++)
 			{
 				PlayerLoopDriver.RunFrame();
+			}
+		}
+
+		private static void RunToEnd(System.Collections.IEnumerator routine)
+		{
+			while (routine.MoveNext())
+			{
+				if (routine.Current is System.Collections.IEnumerator nested)
+				{
+					GameFixture.RunToEnd(nested);
+				}
 			}
 		}
 	}
