@@ -44,10 +44,28 @@ namespace Cyrotor.Framework.Runtime
 
 				foreach (object element in elements)
 				{
+					Datatables.FillEmptyCollections(element);
 					add.Invoke(database, new[] { element });
 				}
 
 				Databases.NotifyLoadingFromAssetBundle(System.IO.Path.GetFileName(folder), elementType, new UnityEngine.Object[0]);
+			}
+		}
+
+		// The engine never leaves a serialized array or list null: one that the data leaves out is empty.
+		private static void FillEmptyCollections(object element)
+		{
+			for (Type type = element.GetType(); type != null; type = type.BaseType)
+			{
+				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					bool serialized = field.IsPublic || field.IsDefined(typeof(UnityEngine.SerializeField), true);
+					bool list = field.FieldType.IsGenericType && field.FieldType.GetGenericTypeDefinition() == typeof(List<>);
+					if (serialized && (field.FieldType.IsArray || list) && field.GetValue(element) == null)
+					{
+						field.SetValue(element, field.FieldType.IsArray ? Array.CreateInstance(field.FieldType.GetElementType(), 0) : Activator.CreateInstance(field.FieldType));
+					}
+				}
 			}
 		}
 
