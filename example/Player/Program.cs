@@ -59,6 +59,7 @@ namespace Mercury.Player
 					"Cyrotor.Framework.StateShare.StateShareTransactionManager",
 					"Cyrotor.Mercury.UI.Magnification.VirtualScreenController",
 					"Cyrotor.Mercury.SplashScreen",
+					"Cyrotor.Mercury.UI.MercuryDisplaySettingsManager",
 				}
 			},
 			{ "worldgenerator", new[] { "Cyrotor.Mercury.WorldGeneratorApplication", "Cyrotor.Framework.Runtime.RuntimeManager" } },
@@ -152,9 +153,19 @@ namespace Mercury.Player
 		};
 
 		/// <summary>
+		/// The theaters that the avatar manager's depiction director holds (the renderer's avatar scenes that the code
+		/// names: the diplomacy, out-game and portrait ones).
+		/// </summary>
+		public static readonly string[] AvatarTheaters =
+		{
+			"Default",
+			"Outgame",
+			"Default portrait",
+		};
+
+		/// <summary>
 		/// The game's UI scene: the windows manager, and its groups in their order, each with the windows that the
-		/// code looks up in it. The lobby screen and the open-dev menu screen are left out: they build their cards from
-		/// the game's option definitions, whose data tables are not here.
+		/// code looks up in it.
 		/// </summary>
 		public static readonly KeyValuePair<string, string[]>[] UIScene =
 		{
@@ -229,6 +240,8 @@ namespace Mercury.Player
 				"DownloadableContentScreen",
 				"CommunityScreen",
 				"CreditsScreen",
+				"LobbyScreen",
+				"JoinGameScreen",
 			}),
 			new KeyValuePair<string, string[]>("FullscreenGroup", new string[0]),
 			new KeyValuePair<string, string[]>("SystemFullscreenGroup", new[]
@@ -260,8 +273,11 @@ namespace Mercury.Player
 		/// </summary>
 		public static readonly Dictionary<string, Action<Component>> WindowParts = new Dictionary<string, Action<Component>>
 		{
+			{ "SystemSettingsScreen", Program.BuildSystemSettingsScreen },
 			{ "ProfileScreen", Program.BuildProfileScreen },
 			{ "DownloadableContentScreen", Program.BuildDownloadableContentScreen },
+			{ "LobbyScreen", Program.BuildLobbyScreen },
+			{ "CommunityScreen", Program.BuildCommunityScreen },
 		};
 
 		/// <summary>
@@ -327,6 +343,12 @@ namespace Mercury.Player
 				application.GetComponentInChildren<Cyrotor.Mercury.Presentation.InGameView>(true).PresentationPrefab = Program.BuildPresentationPrefab();
 				Component uiManager = application.GetComponentInChildren(findType("Cyrotor.Mercury.UI.UIManager"), true);
 				uiManager.GetType().GetField("loadingScreenPrefab", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(uiManager, ((Component)Resources.Load("LoadingScreen", findType("Cyrotor.Mercury.LoadingScreen"))).transform);
+				Cyrotor.Mercury.Terrain.Avatar.AvatarDepictionDirector depictionDirector = application.GetComponentInChildren<Cyrotor.Mercury.Avatar.AvatarManager>(true).DepictionDirector;
+				foreach (string theater in Program.AvatarTheaters)
+				{
+					depictionDirector.TheaterTable().Add(theater, new Cyrotor.Mercury.Terrain.Avatar.AvatarTheater { Name = theater });
+				}
+
 				PlayerLoopDriver.SceneBuilder = sceneName => Program.BuildUIScene(assemblies[0], sceneName);
 				Program.BuildMapEditorPresentation(application.GetComponentInChildren<Cyrotor.Mercury.Presentation.MapEditorView>(true));
 				Cyrotor.Mercury.Automation.ArgumentParser argumentParser = new Cyrotor.Mercury.Automation.ArgumentParser();
@@ -376,6 +398,50 @@ namespace Mercury.Player
 		}
 
 		/// <summary>
+		/// The settings screen: a panel for each settings group, drawing its items from the screen's pool, whose prefabs
+		/// hold the items; and in the toggles table, a toggle with its title for each panel, in the panels' order (the
+		/// device toggles among them).
+		/// </summary>
+		private static void BuildSystemSettingsScreen(Component window)
+		{
+			Type[] groups =
+			{
+				typeof(Cyrotor.Mercury.UI.GameplaySettingsGroup),
+				typeof(Cyrotor.Mercury.UI.DisplaySettingsGroup),
+				typeof(Cyrotor.Mercury.UI.AudioSettingsGroup),
+				typeof(Cyrotor.Mercury.UI.InterfaceSettingsGroup),
+				typeof(Cyrotor.Mercury.UI.AccessibilitySettingsGroup),
+				typeof(Cyrotor.Mercury.UI.ControlsSettingsGroup),
+				typeof(Cyrotor.Mercury.UI.MouseKeyboardSettingsGroup),
+				typeof(Cyrotor.Mercury.UI.GamepadSettingsGroup),
+				typeof(Cyrotor.Mercury.UI.TouchSettingsGroup),
+			};
+			var pool = (Cyrotor.Mercury.UI.SettingItemsPool)Program.GetField(window, "settingItemsPool");
+			var panels = (List<Cyrotor.Mercury.UI.SettingsPanel>)Program.GetField(window, "settingsPanels");
+			Transform toggles = ((Component)Program.GetField(window, "settingsPanelTogglesTable")).transform;
+			foreach (Type group in groups)
+			{
+				var panel = (Cyrotor.Mercury.UI.SettingsPanel)Program.InstantiateBlank(group, window.transform);
+				Program.SetField(panel, "settingItemsPool", pool);
+				panels.Add(panel);
+				Component toggle = Program.InstantiateBlank(typeof(Cyrotor.UI.Interactables.UIToggle), toggles);
+				toggle.name = group.Name + "Toggle";
+				Program.AddChild(toggle.transform, "Title").gameObject.AddComponent<Cyrotor.UI.Renderers.UILabel>().Text = "%SystemSetting" + panel.SettingCategoryName + "Title";
+				string deviceToggle = char.ToLowerInvariant(group.Name[0]) + group.Name.Substring(1).Replace("SettingsGroup", "SettingToggle");
+				if (deviceToggle == "mouseKeyboardSettingToggle" || deviceToggle == "gamepadSettingToggle" || deviceToggle == "touchSettingToggle")
+				{
+					Program.SetField(window, deviceToggle, toggle);
+				}
+			}
+
+			foreach (string item in new[] { "SettingToggle", "SettingSlider", "SettingDropList", "SettingButton", "SettingCaptionedImage", "SettingMouseKeyboardBinder", "SettingGamepadBinder" })
+			{
+				Type type = typeof(Cyrotor.Mercury.UI.SettingItem).Assembly.GetType("Cyrotor.Mercury.UI." + item);
+				Program.SetField(pool, char.ToLowerInvariant(item[0]) + item.Substring(1) + "Prefab", ((Component)Resources.Load(item, type)).transform);
+			}
+		}
+
+		/// <summary>
 		/// The profile screen's overview panel: the avatar image sits in a frame beside the panel's description.
 		/// </summary>
 		private static void BuildProfileScreen(Component window)
@@ -399,6 +465,34 @@ namespace Mercury.Player
 		}
 
 		/// <summary>
+		/// The lobby screen: its slots panel instantiates its slot sample as a lobby slot (whose lock toggle has its
+		/// background widget), its option panels their card sample as a game option card.
+		/// </summary>
+		private static void BuildLobbyScreen(Component window)
+		{
+			Cyrotor.Mercury.UI.LobbySlot lobbySlot = Resources.Load<Cyrotor.Mercury.UI.LobbySlot>("LobbySlot");
+			((Component)Program.GetField(lobbySlot, "lockToggle")).gameObject.AddComponent<Cyrotor.Mercury.UI.SquircleBackgroundWidget>();
+			foreach (Component panel in window.GetComponentsInChildren<Cyrotor.Mercury.UI.LobbyScreen_LobbySlotsPanel>(true))
+			{
+				Program.SetField(panel, "lobbySlotSample", lobbySlot.transform);
+			}
+
+			foreach (Component panel in window.GetComponentsInChildren<Cyrotor.Mercury.UI.LobbyScreen_GameOptionsPanel>(true))
+			{
+				Program.SetField(panel, "optionCardSample", Resources.Load<Cyrotor.Mercury.UI.GameOptionCard>("GameOptionCard").transform);
+			}
+		}
+
+		/// <summary>
+		/// The community screen's menus: the map editor menu in its list of menus, and its toggle under the toggles table.
+		/// </summary>
+		private static void BuildCommunityScreen(Component window)
+		{
+			((System.Collections.IList)Program.GetField(window, "menus")).Add(Program.InstantiateBlank(typeof(Cyrotor.Mercury.UI.MapEditorMenu), window.transform));
+			Program.InstantiateBlank(typeof(Cyrotor.UI.Interactables.UIToggle), ((Component)Program.GetField(window, "menuTogglesTable")).transform);
+		}
+
+		/// <summary>
 		/// Adds an empty UI object under the parent.
 		/// </summary>
 		private static Transform AddChild(Transform parent, string name)
@@ -413,12 +507,28 @@ namespace Mercury.Player
 		/// </summary>
 		private static object GetField(object target, string name)
 		{
+			return Program.SerializedField(target, name).GetValue(target);
+		}
+
+		/// <summary>
+		/// Sets a serialized field of a scene object, as the engine does when it loads the object.
+		/// </summary>
+		private static void SetField(object target, string name, object value)
+		{
+			Program.SerializedField(target, name).SetValue(target, value);
+		}
+
+		/// <summary>
+		/// Finds a field of the object's type or of its base types.
+		/// </summary>
+		private static System.Reflection.FieldInfo SerializedField(object target, string name)
+		{
 			for (Type type = target.GetType(); type != null; type = type.BaseType)
 			{
 				System.Reflection.FieldInfo field = type.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
 				if (field != null)
 				{
-					return field.GetValue(target);
+					return field;
 				}
 			}
 
@@ -446,16 +556,8 @@ namespace Mercury.Player
 
 			// The territory look settings hold one influence style a criterion.
 			var territoryController = presentation.GetComponentInChildren<Cyrotor.Mercury.Presentation.PresentationTerritoryController>(true);
-			Program.SetSerializedField(Program.GetField(territoryController, "visualSettings"), "territoryInfluenceStyles", new[] { Cyrotor.Mercury.Presentation.PresentationTerritoryVisualSettings.InfluenceFlowStyle.DefaultValue });
+			Program.SetField(Program.GetField(territoryController, "visualSettings"), "territoryInfluenceStyles", new[] { Cyrotor.Mercury.Presentation.PresentationTerritoryVisualSettings.InfluenceFlowStyle.DefaultValue });
 			return presentation;
-		}
-
-		/// <summary>
-		/// Sets a serialized field of a prefab's component or asset, as the engine's serializer does.
-		/// </summary>
-		private static void SetSerializedField(object target, string field, object value)
-		{
-			target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
 		}
 
 		/// <summary>

@@ -37,17 +37,26 @@ namespace Mercury.Tests
 				return;
 			}
 
+			GameFixture.StartGame();
+			Assert.True(GameFixture.RunUntil(() => GameFixture.IsAtMainMenu, 120));
+		}
+
+		/// <summary>
+		/// Starts the game anew as the example starts it, for a player who went through the first-time experience, once
+		/// what a former start left in this process is gone.
+		/// </summary>
+		public static void StartGame()
+		{
 			GameFixture.Shutdown();
 			Cyrotor.Framework.Application.Registry.SetValue(Registers.LogitechGSDK, false);
 			FTUXScreen.MarkFTUXAsDone();
 			Mercury.Player.Program.LoadScene("game");
-			Assert.True(GameFixture.RunUntil(() => GameFixture.IsAtMainMenu, 120));
 		}
 
 		/// <summary>
 		/// Ends the running game as a quitting process would leave it: its runtime unloads (which releases what the
 		/// runtime's load put in static helpers; found in the scene when the game quit and cleared its services), then
-		/// the engine drops every object.
+		/// the engine drops every object and the services go with the process.
 		/// </summary>
 		public static void Shutdown()
 		{
@@ -57,6 +66,7 @@ namespace Mercury.Tests
 			}
 
 			PlayerLoopDriver.Reset();
+			Services.Clear();
 		}
 
 		/// <summary>
