@@ -10,7 +10,8 @@ namespace Mercury.Player
 	/// program quits or the frame limit passes.
 	/// </summary>
 	/// <remarks>
-	/// Usage: Player [game|worldgenerator|terrain|pawn] [--frames N] [the program's own options...]
+	/// Usage: Player [game|worldgenerator|terrain|pawn] [--frames N] [the program's own options...]; the game's scene
+	/// holds a command executor when the command line names a command (-command NAME -commandArguments key=value ...).
 	/// </remarks>
 	public static class Program
 	{
@@ -60,6 +61,7 @@ namespace Mercury.Player
 					"Cyrotor.Framework.StateShare.StateShareTransactionManager",
 					"Cyrotor.Mercury.UI.Magnification.VirtualScreenController",
 					"Cyrotor.Mercury.SplashScreen",
+					"Cyrotor.Mercury.UI.MercuryDisplaySettingsManager",
 				}
 			},
 			{ "worldgenerator", new[] { "Cyrotor.Mercury.WorldGeneratorApplication", "Cyrotor.Framework.Runtime.RuntimeManager" } },
@@ -144,6 +146,9 @@ namespace Mercury.Player
 			new KeyValuePair<string, string[]>("PresentationAIController", new string[0]),
 			new KeyValuePair<string, string[]>("PresentationCheatsController", new string[0]),
 			new KeyValuePair<string, string[]>("CameraGraphicService", new string[0]),
+			new KeyValuePair<string, string[]>("ProceduralTerrainRenderer", new string[0]),
+			new KeyValuePair<string, string[]>("FogOfWarRenderer", new string[0]),
+			new KeyValuePair<string, string[]>("FxManager", new[] { "FxComponentShurikenNewParticleAdder", "FxComponentBlobHgFxAnchorDataBuffer", "FxComponentLevelBuildParticleAdder", "PresentationEntityFeedbackManager" }),
 			new KeyValuePair<string, string[]>("RenderFeatureProvider", new string[0]),
 			new KeyValuePair<string, string[]>("WorldLabelRenderer", new string[0]),
 			new KeyValuePair<string, string[]>("PresentationTerritoryLabels", new string[0]),
@@ -228,6 +233,7 @@ namespace Mercury.Player
 				"RevolutionImmersiveWindow",
 				"StateShareTutorialWindow",
 				"UnlockedFactionEvolutionImmersiveWindow",
+				"TutorialWindow",
 			}),
 			new KeyValuePair<string, string[]>("OutGameScreensGroup", new[]
 			{
@@ -273,9 +279,11 @@ namespace Mercury.Player
 		/// </summary>
 		public static readonly Dictionary<string, Action<Component>> WindowParts = new Dictionary<string, Action<Component>>
 		{
+			{ "SystemSettingsScreen", Program.BuildSystemSettingsScreen },
 			{ "ProfileScreen", Program.BuildProfileScreen },
 			{ "DownloadableContentScreen", Program.BuildDownloadableContentScreen },
 			{ "LobbyScreen", Program.BuildLobbyScreen },
+			{ "CommunityScreen", Program.BuildCommunityScreen },
 		};
 
 		/// <summary>
@@ -303,7 +311,7 @@ namespace Mercury.Player
 			Cyrotor.Framework.Runtime.IRuntimeService runtimeService = Cyrotor.Framework.Services.GetService<Cyrotor.Framework.Runtime.IRuntimeService>();
 			Console.WriteLine("[Player] Runtime state: " + (runtimeService?.Runtime?.FiniteStateMachine.CurrentState?.GetType().Name ?? "none"));
 			Console.WriteLine("[Player] Windows shown: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<Cyrotor.UI.Windows.UIWindow>().Where(window => window.Shown).Select(window => window.GetType().Name)));
-			return 0;
+			return PlayerLoopDriver.QuitRequested ? PlayerLoopDriver.ExitCode : 0;
 		}
 
 		/// <summary>
@@ -349,6 +357,12 @@ namespace Mercury.Player
 
 				PlayerLoopDriver.SceneBuilder = sceneName => Program.BuildUIScene(assemblies[0], sceneName);
 				Program.BuildMapEditorPresentation(application.GetComponentInChildren<Cyrotor.Mercury.Presentation.MapEditorView>(true));
+				Cyrotor.Mercury.Automation.ArgumentParser argumentParser = new Cyrotor.Mercury.Automation.ArgumentParser();
+				string command = argumentParser.FindCommand("command");
+				if (command != null)
+				{
+					new GameObject("CommandExecutor").AddComponent<Cyrotor.Mercury.Automation.CommandExecutor>().Initialize(command, argumentParser.FindArguments("command"), true);
+				}
 			}
 
 			application.SetActive(true);
@@ -387,6 +401,50 @@ namespace Mercury.Player
 			}
 
 			root.SetActive(true);
+		}
+
+		/// <summary>
+		/// The settings screen: a panel for each settings group, drawing its items from the screen's pool, whose prefabs
+		/// hold the items; and in the toggles table, a toggle with its title for each panel, in the panels' order (the
+		/// device toggles among them).
+		/// </summary>
+		private static void BuildSystemSettingsScreen(Component window)
+		{
+			Type[] groups =
+			{
+				typeof(Cyrotor.Mercury.UI.GameplaySettingsGroup),
+				typeof(Cyrotor.Mercury.UI.DisplaySettingsGroup),
+				typeof(Cyrotor.Mercury.UI.AudioSettingsGroup),
+				typeof(Cyrotor.Mercury.UI.InterfaceSettingsGroup),
+				typeof(Cyrotor.Mercury.UI.AccessibilitySettingsGroup),
+				typeof(Cyrotor.Mercury.UI.ControlsSettingsGroup),
+				typeof(Cyrotor.Mercury.UI.MouseKeyboardSettingsGroup),
+				typeof(Cyrotor.Mercury.UI.GamepadSettingsGroup),
+				typeof(Cyrotor.Mercury.UI.TouchSettingsGroup),
+			};
+			var pool = (Cyrotor.Mercury.UI.SettingItemsPool)Program.GetField(window, "settingItemsPool");
+			var panels = (List<Cyrotor.Mercury.UI.SettingsPanel>)Program.GetField(window, "settingsPanels");
+			Transform toggles = ((Component)Program.GetField(window, "settingsPanelTogglesTable")).transform;
+			foreach (Type group in groups)
+			{
+				var panel = (Cyrotor.Mercury.UI.SettingsPanel)Program.InstantiateBlank(group, window.transform);
+				Program.SetField(panel, "settingItemsPool", pool);
+				panels.Add(panel);
+				Component toggle = Program.InstantiateBlank(typeof(Cyrotor.UI.Interactables.UIToggle), toggles);
+				toggle.name = group.Name + "Toggle";
+				Program.AddChild(toggle.transform, "Title").gameObject.AddComponent<Cyrotor.UI.Renderers.UILabel>().Text = "%SystemSetting" + panel.SettingCategoryName + "Title";
+				string deviceToggle = char.ToLowerInvariant(group.Name[0]) + group.Name.Substring(1).Replace("SettingsGroup", "SettingToggle");
+				if (deviceToggle == "mouseKeyboardSettingToggle" || deviceToggle == "gamepadSettingToggle" || deviceToggle == "touchSettingToggle")
+				{
+					Program.SetField(window, deviceToggle, toggle);
+				}
+			}
+
+			foreach (string item in new[] { "SettingToggle", "SettingSlider", "SettingDropList", "SettingButton", "SettingCaptionedImage", "SettingMouseKeyboardBinder", "SettingGamepadBinder" })
+			{
+				Type type = typeof(Cyrotor.Mercury.UI.SettingItem).Assembly.GetType("Cyrotor.Mercury.UI." + item);
+				Program.SetField(pool, char.ToLowerInvariant(item[0]) + item.Substring(1) + "Prefab", ((Component)Resources.Load(item, type)).transform);
+			}
 		}
 
 		/// <summary>
@@ -432,6 +490,15 @@ namespace Mercury.Player
 		}
 
 		/// <summary>
+		/// The community screen's menus: the map editor menu in its list of menus, and its toggle under the toggles table.
+		/// </summary>
+		private static void BuildCommunityScreen(Component window)
+		{
+			((System.Collections.IList)Program.GetField(window, "menus")).Add(Program.InstantiateBlank(typeof(Cyrotor.Mercury.UI.MapEditorMenu), window.transform));
+			Program.InstantiateBlank(typeof(Cyrotor.UI.Interactables.UIToggle), ((Component)Program.GetField(window, "menuTogglesTable")).transform);
+		}
+
+		/// <summary>
 		/// Adds an empty UI object under the parent.
 		/// </summary>
 		private static Transform AddChild(Transform parent, string name)
@@ -442,24 +509,32 @@ namespace Mercury.Player
 		}
 
 		/// <summary>
-		/// Sets a serialized field of a scene object, as the engine's inspector does.
-		/// </summary>
-		private static void SetField(object target, string name, object value)
-		{
-			target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
-		}
-
-		/// <summary>
 		/// Reads a serialized field of a scene object, as the engine's inspector does.
 		/// </summary>
 		private static object GetField(object target, string name)
+		{
+			return Program.SerializedField(target, name).GetValue(target);
+		}
+
+		/// <summary>
+		/// Sets a serialized field of a scene object, as the engine does when it loads the object.
+		/// </summary>
+		private static void SetField(object target, string name, object value)
+		{
+			Program.SerializedField(target, name).SetValue(target, value);
+		}
+
+		/// <summary>
+		/// Finds a field of the object's type or of its base types.
+		/// </summary>
+		private static System.Reflection.FieldInfo SerializedField(object target, string name)
 		{
 			for (Type type = target.GetType(); type != null; type = type.BaseType)
 			{
 				System.Reflection.FieldInfo field = type.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
 				if (field != null)
 				{
-					return field.GetValue(target);
+					return field;
 				}
 			}
 
@@ -485,18 +560,18 @@ namespace Mercury.Player
 				}
 			}
 
+			// The path renderer names its settings asset and its output's material.
+			var pathRenderer = presentation.GetComponentInChildren<Cyrotor.Mercury.Presentation.PresentationPathfindRenderingController>(true);
+			Program.SetField(pathRenderer, "pathfindRenderingSettings", new Cyrotor.Framework.Guid(System.Guid.NewGuid()));
+			var renderOutputs = (Array)Program.GetField(pathRenderer, "renderOutputs");
+			object renderOutput = renderOutputs.GetValue(0);
+			Program.SetField(renderOutput, "material", new Cyrotor.Framework.Guid(System.Guid.NewGuid()));
+			renderOutputs.SetValue(renderOutput, 0);
+
 			// The territory look settings hold one influence style a criterion.
 			var territoryController = presentation.GetComponentInChildren<Cyrotor.Mercury.Presentation.PresentationTerritoryController>(true);
-			Program.SetSerializedField(Program.GetField(territoryController, "visualSettings"), "territoryInfluenceStyles", new[] { Cyrotor.Mercury.Presentation.PresentationTerritoryVisualSettings.InfluenceFlowStyle.DefaultValue });
+			Program.SetField(Program.GetField(territoryController, "visualSettings"), "territoryInfluenceStyles", new[] { Cyrotor.Mercury.Presentation.PresentationTerritoryVisualSettings.InfluenceFlowStyle.DefaultValue });
 			return presentation;
-		}
-
-		/// <summary>
-		/// Sets a serialized field of a prefab's component or asset, as the engine's serializer does.
-		/// </summary>
-		private static void SetSerializedField(object target, string field, object value)
-		{
-			target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
 		}
 
 		/// <summary>

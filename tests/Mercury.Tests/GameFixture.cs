@@ -37,24 +37,35 @@ namespace Mercury.Tests
 				return;
 			}
 
-			GameFixture.Shutdown();
-			Cyrotor.Framework.Application.Registry.SetValue(Registers.LogitechGSDK, false);
-			FTUXScreen.MarkFTUXAsDone();
-			Mercury.Player.Program.LoadScene("game");
+			GameFixture.StartGame();
 			Assert.True(GameFixture.RunUntil(() => GameFixture.IsAtMainMenu, 120));
 		}
 
 		/// <summary>
+		/// Starts the game anew as the example starts it, for a player who went through the first-time experience, once
+		/// what a former start left in this process is gone.
+		/// </summary>
+		public static void StartGame()
+		{
+			GameFixture.Shutdown();
+			Cyrotor.Framework.Application.Registry.SetValue(Registers.LogitechGSDK, false);
+			FTUXScreen.MarkFTUXAsDone();
+			Mercury.Player.Program.LoadScene("game");
+		}
+
+		/// <summary>
 		/// Ends the running game as a quitting process would leave it: its runtime unloads (which releases what the
-		/// runtime's load put in static helpers), then the engine drops every object.
+		/// runtime's load put in static helpers; found in the scene when the game quit and cleared its services), its
+		/// services are cleared, then the engine drops every object.
 		/// </summary>
 		public static void Shutdown()
 		{
-			if (Services.GetService<IRuntimeService>() is Manager runtimeManager)
+			if ((Services.GetService<IRuntimeService>() ?? UnityEngine.Object.FindObjectOfType<Cyrotor.Framework.Runtime.RuntimeManager>()) is Manager runtimeManager)
 			{
 				GameFixture.RunToEnd(runtimeManager.DoShutdown());
 			}
 
+			Services.Clear();
 			PlayerLoopDriver.Reset();
 		}
 
