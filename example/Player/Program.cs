@@ -276,6 +276,7 @@ namespace Mercury.Player
 		{
 			{ "SystemSettingsScreen", Program.BuildSystemSettingsScreen },
 			{ "ProfileScreen", Program.BuildProfileScreen },
+			{ "FTUXScreen", Program.BuildFTUXScreen },
 			{ "DownloadableContentScreen", Program.BuildDownloadableContentScreen },
 			{ "LobbyScreen", Program.BuildLobbyScreen },
 			{ "CommunityScreen", Program.BuildCommunityScreen },
@@ -443,7 +444,8 @@ namespace Mercury.Player
 		}
 
 		/// <summary>
-		/// The profile screen's overview panel: the avatar image sits in a frame beside the panel's description.
+		/// The profile screen's overview panel (the avatar image sits in a frame beside the panel's description), avatar
+		/// editor, and persona panel (an archetype card has a toggle for each value, left, centre and right).
 		/// </summary>
 		private static void BuildProfileScreen(Component window)
 		{
@@ -452,6 +454,32 @@ namespace Mercury.Player
 			Transform frame = Program.AddChild(overview.transform, "AvatarFrame");
 			avatarImage.SetParent(frame);
 			Program.AddChild(overview.transform, "Description");
+			Program.BuildAvatarEditorPanel((Cyrotor.UI.PrefabReference)Program.GetField(window, "avatarEditorPanelPrefab"));
+			Component personaPanel = ((Cyrotor.UI.PrefabReference)Program.GetField(window, "personaPanelPrefab")).Transform.GetComponent<Cyrotor.Mercury.UI.ProfilePersonaPanel>();
+			Transform archetypeToggles = ((Component)Program.GetField(Program.GetField(personaPanel, "archetypeCardSample"), "archetypeTogglesTable")).transform;
+			foreach (string value in new[] { "Left", "Center", "Right" })
+			{
+				Program.AddChild(archetypeToggles, value).gameObject.AddComponent<Cyrotor.UI.Interactables.UIToggle>();
+			}
+		}
+
+		/// <summary>
+		/// The first-time screen's avatar panel: its avatar editor.
+		/// </summary>
+		private static void BuildFTUXScreen(Component window)
+		{
+			Program.BuildAvatarEditorPanel((Cyrotor.UI.PrefabReference)Program.GetField(Program.GetField(window, "avatarPanel"), "avatarEditorPanelPrefab"));
+		}
+
+		/// <summary>
+		/// The avatar editor panel's prefab: its tab, setting group and preset prefabs hold their components.
+		/// </summary>
+		private static void BuildAvatarEditorPanel(Cyrotor.UI.PrefabReference prefab)
+		{
+			Component editor = prefab.Transform.GetComponent<Cyrotor.Mercury.UI.ProfileScreenAvatarEditorPanel>();
+			Program.SetField(editor, "tabTogglePrefab", Resources.Load<Cyrotor.Mercury.UI.AvatarEditorTabToggle>("AvatarEditorTabToggle").transform);
+			Program.SetField(editor, "settingGroupPrefab", Resources.Load<Cyrotor.Mercury.UI.AvatarEditorSettingItemGroup>("AvatarEditorSettingItemGroup").transform);
+			Program.SetField(editor, "presetPrefab", Resources.Load<Cyrotor.Mercury.UI.AvatarEditorPresetToggle>("AvatarEditorPresetToggle").transform);
 		}
 
 		/// <summary>

@@ -54,9 +54,7 @@ namespace Mercury.Tests.Menus
 
 				Menus.Click(settings, "closeMenuButton");
 				Assert.True(GameFixture.RunUntil(() => !settings.Shown && Menus.Window<MainMenuScreen>().Shown, 5));
-				Menus.Click(Menus.Window<MainMenuScreen>(), "quitButton");
-				Menus.Answer(MessageBox.Choice.Yes);
-				Assert.True(GameFixture.RunUntil(() => PlayerLoopDriver.QuitRequested, 5));
+				Menus.QuitFromMainMenu();
 				Assert.Contains(Registers.ActivateUnitVoices, File.ReadAllText(Cyrotor.Framework.Application.RegistryFilePath));
 
 				Cyrotor.Framework.Application.Registry.Clear();

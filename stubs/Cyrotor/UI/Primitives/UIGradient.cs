@@ -1,4 +1,4 @@
-// Stand-in for the maker's UI gradient: holds its keys and evaluates colours.
+// Stand-in for the maker's UI gradient: holds its keys (a new one goes from white to white, as the engine's) and evaluates colours.
 using UnityEngine;
 
 namespace Cyrotor.UI
@@ -11,8 +11,8 @@ namespace Cyrotor.UI
 
 		public UIGradient()
 		{
-			this.ColorKeys = new GradientColorKey[0];
-			this.AlphaKeys = new GradientAlphaKey[0];
+			this.ColorKeys = new[] { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
+			this.AlphaKeys = new[] { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
 		}
 
 		public enum OrientationMode

@@ -1,4 +1,4 @@
-// Stand-in for the terrain renderer's avatar depiction director; it makes blank depictions and holds its theaters.
+// Stand-in for the terrain renderer's avatar depiction director; it makes blank depictions (an empty body anchor under the director) and holds its theaters.
 using Cyrotor.Graphics;
 
 namespace Cyrotor.Mercury.Terrain.Avatar
@@ -9,7 +9,10 @@ namespace Cyrotor.Mercury.Terrain.Avatar
 
 		public AvatarDepiction CreateDepiction(string name)
 		{
-			return new AvatarDepiction();
+			var depiction = new AvatarDepiction();
+			depiction.BodyAnchorTransform = new UnityEngine.GameObject(name).transform;
+			depiction.BodyAnchorTransform.SetParent(this.transform);
+			return depiction;
 		}
 
 		public AvatarTheaterTable TheaterTable()
