@@ -135,11 +135,8 @@ namespace Cyrotor.Framework.Automation
 			{
 				coroutine = UnityCoroutine.StartCoroutine(owner, () => (IEnumerator)test.Invoke(null, null), (sender, e) =>
 				{
-					if (failure == null)
-					{
-						Exception exception = e.Exception is TargetInvocationException ? e.Exception.InnerException : e.Exception;
-						failure = exception is AssertionException ? "assertion failed: " + exception.Message : "exception: " + exception;
-					}
+					Exception exception = e.Exception is TargetInvocationException ? e.Exception.InnerException : e.Exception;
+					failure = (exception is AssertionException ? "assertion failed: " + exception.Message : "exception: " + exception) + (failure != null ? " (first " + failure + ")" : string.Empty);
 				});
 				while (!coroutine.IsFinished)
 				{
