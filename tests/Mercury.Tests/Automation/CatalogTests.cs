@@ -32,13 +32,13 @@ namespace Mercury.Tests.Automation
 			UnityEngine.Application.wantsToQuit += keepTheSharedGame;
 			try
 			{
-				Assert.True(AutomationSession.Configure(new[] { AutomationSession.Option, "DoTestLoadMegaSave", "DoTestDev3dMath" }));
+				Assert.True(AutomationSession.Configure(new[] { AutomationSession.Option, "DoTestOutGameUI", "DoTestDev3dMath" }));
 				AutomationSession.Start(Cyrotor.Framework.Application.Instance);
 
 				Assert.True(GameFixture.RunUntil(() => AutomationSession.IsOver, 120));
-				Assert.Equal(new[] { "DoTestDev3dMath", "DoTestLoadMegaSave" }, AutomationSession.Results.Select(result => result.Name));
+				Assert.Equal(new[] { "DoTestDev3dMath", "DoTestOutGameUI" }, AutomationSession.Results.Select(result => result.Name));
 				Assert.True(AutomationSession.Results[0].Passed, AutomationSession.Results[0].Failure);
-				Assert.Contains("Unable to load", AutomationSession.Results[1].Failure);
+				Assert.StartsWith("assertion failed: Couldn't find any component", AutomationSession.Results[1].Failure);
 				GameFixture.RunFrames(1);
 				Assert.True(quitAsked);
 				Assert.Equal(1, PlayerLoopDriver.ExitCode);
