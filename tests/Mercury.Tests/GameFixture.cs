@@ -16,14 +16,14 @@ namespace Mercury.Tests
 	public sealed class GameFixture : IDisposable
 	{
 		/// <summary>
-		/// Gets whether the game is in its out-game state with the main menu shown.
+		/// Gets whether the game is in its out-game state with the main menu shown, and not quitting.
 		/// </summary>
 		public static bool IsAtMainMenu
 		{
 			get
 			{
 				MainMenuScreen mainMenu = Services.GetService<IWindowsService>()?.GetWindow<MainMenuScreen>();
-				return mainMenu != null && mainMenu.Shown && Services.GetService<IRuntimeService>()?.Runtime?.FiniteStateMachine.CurrentState?.GetType().Name == "RuntimeState_OutGame";
+				return mainMenu != null && mainMenu.Shown && !Cyrotor.Framework.Application.IsQuitting && Services.GetService<IRuntimeService>()?.Runtime?.FiniteStateMachine.CurrentState?.GetType().Name == "RuntimeState_OutGame";
 			}
 		}
 

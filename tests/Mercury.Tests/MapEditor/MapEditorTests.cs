@@ -56,7 +56,9 @@ namespace Mercury.Tests.MapEditor
 				Assert.True(GameFixture.RunUntil(() => community.Shown, 10));
 				MapEditorMenu menu = community.GetComponentInChildren<MapEditorMenu>(true);
 				MapListTests.Field<UIToggle[]>(community, "menuToggles")[MapListTests.Field<System.Collections.Generic.List<CommunityMenu>>(community, "menus").IndexOf(menu)].Click();
-				CommunityScreen_MapsList_Item item = MapListTests.Field<CommunityScreen_MapsList>(menu, "list").AllMapItems.Single(listed => listed.TerrainSaveDescriptor.Name == "Editor map");
+				CommunityScreen_MapsList list = MapListTests.Field<CommunityScreen_MapsList>(menu, "list");
+				Assert.True(GameFixture.RunUntil(() => list.AllMapItems.Any(listed => listed.TerrainSaveDescriptor.Name == "Editor map"), 5));
+				CommunityScreen_MapsList_Item item = list.AllMapItems.Single(listed => listed.TerrainSaveDescriptor.Name == "Editor map");
 				MapListTests.Field<UIButton>(item, "editButton").Click();
 
 				editor = MapEditorTests.WaitForTheEditor();

@@ -48,8 +48,10 @@ namespace Mercury.Tests.MapEditor
 				int menuIndex = MapListTests.Field<System.Collections.Generic.List<CommunityMenu>>(community, "menus").IndexOf(menu);
 				MapListTests.Field<UIToggle[]>(community, "menuToggles")[menuIndex].Click();
 				Assert.True(menu.Shown);
+				CommunityScreen_MapsList list = MapListTests.Field<CommunityScreen_MapsList>(menu, "list");
+				GameFixture.RunUntil(() => list.AllMapItems.Count >= names.Length, 5);
 
-				string[] listed = MapListTests.Field<CommunityScreen_MapsList>(menu, "list").AllMapItems
+				string[] listed = list.AllMapItems
 					.Where(item => names.Contains(item.TerrainSaveDescriptor.Name))
 					.Select(item => MapListTests.Field<UILabel>(item, "title").Text + ", " + MapListTests.Field<UILabel>(item, "size").Text + ", " + MapListTests.Field<UILabel>(item, "numberOfEmpires").Text)
 					.ToArray();
