@@ -280,6 +280,7 @@ namespace Mercury.Player
 			{ "DownloadableContentScreen", Program.BuildDownloadableContentScreen },
 			{ "LobbyScreen", Program.BuildLobbyScreen },
 			{ "CommunityScreen", Program.BuildCommunityScreen },
+			{ "G2GConnectionScreen", Program.BuildG2GConnectionScreen },
 		};
 
 		/// <summary>
@@ -519,6 +520,14 @@ namespace Mercury.Player
 		{
 			((System.Collections.IList)Program.GetField(window, "menus")).Add(Program.InstantiateBlank(typeof(Cyrotor.Mercury.UI.MapEditorMenu), window.transform));
 			Program.InstantiateBlank(typeof(Cyrotor.UI.Interactables.UIToggle), ((Component)Program.GetField(window, "menuTogglesTable")).transform);
+		}
+
+		/// <summary>
+		/// The sign-in screen: its password field masks what is typed.
+		/// </summary>
+		private static void BuildG2GConnectionScreen(Component window)
+		{
+			((Cyrotor.UI.Interactables.UITextField)Program.GetField(window, "passwordTextField")).PasswordChar = '*';
 		}
 
 		/// <summary>
