@@ -484,7 +484,8 @@ namespace Mercury.Player
 		}
 
 		/// <summary>
-		/// The downloadable content list's item: its expanding part has its show and hide animators.
+		/// The downloadable content list's item: its expanding part has its show and hide animators, its read-more toggle its
+		/// label.
 		/// </summary>
 		private static void BuildDownloadableContentScreen(Component window)
 		{
@@ -492,6 +493,7 @@ namespace Mercury.Player
 			var expandShowable = (Cyrotor.UI.Windows.UIShowable)Program.GetField(item, "expandShowable");
 			expandShowable.ShowAnimator = expandShowable.gameObject.AddComponent<Cyrotor.UI.Animations.Scene.UIAnimatorComponent>();
 			expandShowable.HideAnimator = expandShowable.gameObject.AddComponent<Cyrotor.UI.Animations.Scene.UIAnimatorComponent>();
+			((Component)Program.GetField(item, "expandNotesToggle")).gameObject.AddComponent<Cyrotor.UI.Renderers.UILabel>();
 		}
 
 		/// <summary>
