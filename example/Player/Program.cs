@@ -281,6 +281,7 @@ namespace Mercury.Player
 			{ "LobbyScreen", Program.BuildLobbyScreen },
 			{ "CommunityScreen", Program.BuildCommunityScreen },
 			{ "G2GConnectionScreen", Program.BuildG2GConnectionScreen },
+			{ "CreditsScreen", Program.BuildCreditsScreen },
 		};
 
 		/// <summary>
@@ -530,6 +531,14 @@ namespace Mercury.Player
 		private static void BuildG2GConnectionScreen(Component window)
 		{
 			((Cyrotor.UI.Interactables.UITextField)Program.GetField(window, "passwordTextField")).PasswordChar = '*';
+		}
+
+		/// <summary>
+		/// The credits screen: its credits file, shipped beside the game's code.
+		/// </summary>
+		private static void BuildCreditsScreen(Component window)
+		{
+			Program.SetField(window, "creditsFile", new TextAsset(System.IO.File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "UI", "Credits.xml"))));
 		}
 
 		/// <summary>
