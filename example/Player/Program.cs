@@ -282,6 +282,7 @@ namespace Mercury.Player
 			{ "CommunityScreen", Program.BuildCommunityScreen },
 			{ "G2GConnectionScreen", Program.BuildG2GConnectionScreen },
 			{ "CreditsScreen", Program.BuildCreditsScreen },
+			{ "TutorialVideosScreen", Program.BuildTutorialVideosScreen },
 		};
 
 		/// <summary>
@@ -539,6 +540,14 @@ namespace Mercury.Player
 		private static void BuildCreditsScreen(Component window)
 		{
 			Program.SetField(window, "creditsFile", new TextAsset(System.IO.File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "UI", "Credits.xml"))));
+		}
+
+		/// <summary>
+		/// The tutorial videos screen: its item prefab.
+		/// </summary>
+		private static void BuildTutorialVideosScreen(Component window)
+		{
+			Program.SetField(window, "tutorialVideoItemSample", Resources.Load<Cyrotor.Mercury.UI.TutorialVideoItem>("TutorialVideoItem").transform);
 		}
 
 		/// <summary>
