@@ -283,6 +283,7 @@ namespace Mercury.Player
 			{ "G2GConnectionScreen", Program.BuildG2GConnectionScreen },
 			{ "CreditsScreen", Program.BuildCreditsScreen },
 			{ "TutorialVideosScreen", Program.BuildTutorialVideosScreen },
+			{ "ScenariosMenuScreen", Program.BuildScenariosMenuScreen },
 		};
 
 		/// <summary>
@@ -548,6 +549,14 @@ namespace Mercury.Player
 		private static void BuildTutorialVideosScreen(Component window)
 		{
 			Program.SetField(window, "tutorialVideoItemSample", Resources.Load<Cyrotor.Mercury.UI.TutorialVideoItem>("TutorialVideoItem").transform);
+		}
+
+		/// <summary>
+		/// The scenarios menu: its scenario group prefab.
+		/// </summary>
+		private static void BuildScenariosMenuScreen(Component window)
+		{
+			Program.SetField(window, "scenarioCardsGroupPrefab", Resources.Load<Cyrotor.Mercury.UI.ScenarioCardsGroup>("ScenarioCardsGroup").transform);
 		}
 
 		/// <summary>
