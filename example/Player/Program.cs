@@ -285,6 +285,9 @@ namespace Mercury.Player
 			{ "DownloadableContentScreen", Program.BuildDownloadableContentScreen },
 			{ "LobbyScreen", Program.BuildLobbyScreen },
 			{ "CommunityScreen", Program.BuildCommunityScreen },
+			{ "G2GConnectionScreen", Program.BuildG2GConnectionScreen },
+			{ "CreditsScreen", Program.BuildCreditsScreen },
+			{ "TutorialVideosScreen", Program.BuildTutorialVideosScreen },
 		};
 
 		/// <summary>
@@ -488,7 +491,8 @@ namespace Mercury.Player
 		}
 
 		/// <summary>
-		/// The downloadable content list's item: its expanding part has its show and hide animators.
+		/// The downloadable content list's item: its expanding part has its show and hide animators, its read-more toggle its
+		/// label.
 		/// </summary>
 		private static void BuildDownloadableContentScreen(Component window)
 		{
@@ -496,6 +500,7 @@ namespace Mercury.Player
 			var expandShowable = (Cyrotor.UI.Windows.UIShowable)Program.GetField(item, "expandShowable");
 			expandShowable.ShowAnimator = expandShowable.gameObject.AddComponent<Cyrotor.UI.Animations.Scene.UIAnimatorComponent>();
 			expandShowable.HideAnimator = expandShowable.gameObject.AddComponent<Cyrotor.UI.Animations.Scene.UIAnimatorComponent>();
+			((Component)Program.GetField(item, "expandNotesToggle")).gameObject.AddComponent<Cyrotor.UI.Renderers.UILabel>();
 		}
 
 		/// <summary>
@@ -524,6 +529,30 @@ namespace Mercury.Player
 		{
 			((System.Collections.IList)Program.GetField(window, "menus")).Add(Program.InstantiateBlank(typeof(Cyrotor.Mercury.UI.MapEditorMenu), window.transform));
 			Program.InstantiateBlank(typeof(Cyrotor.UI.Interactables.UIToggle), ((Component)Program.GetField(window, "menuTogglesTable")).transform);
+		}
+
+		/// <summary>
+		/// The sign-in screen: its password field masks what is typed.
+		/// </summary>
+		private static void BuildG2GConnectionScreen(Component window)
+		{
+			((Cyrotor.UI.Interactables.UITextField)Program.GetField(window, "passwordTextField")).PasswordChar = '*';
+		}
+
+		/// <summary>
+		/// The credits screen: its credits file, shipped beside the game's code.
+		/// </summary>
+		private static void BuildCreditsScreen(Component window)
+		{
+			Program.SetField(window, "creditsFile", new TextAsset(System.IO.File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "UI", "Credits.xml"))));
+		}
+
+		/// <summary>
+		/// The tutorial videos screen: its item prefab.
+		/// </summary>
+		private static void BuildTutorialVideosScreen(Component window)
+		{
+			Program.SetField(window, "tutorialVideoItemSample", Resources.Load<Cyrotor.Mercury.UI.TutorialVideoItem>("TutorialVideoItem").transform);
 		}
 
 		/// <summary>
