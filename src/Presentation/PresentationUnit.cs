@@ -52,10 +52,10 @@ namespace Cyrotor.Mercury.Presentation
     {
       PresentationEntityHolder = holder;
       EmpireIndex = empireIndex;
-      AnimationVariation = new PawnAnimationVariationManager(this);
       // The random source is seeded from the entity GUID, so pawn variations and offsets repeat
       // for the same unit.
       initialRandom = new System.Random((int)PresentationEntityHolder.SimulationEntityGuid);
+      AnimationVariation = new PawnAnimationVariationManager(this);
       IsInBattle = PresentationEntityHolder is PresentationBattleUnit;
       // The completion delegate is cached once, so finishing a move does not allocate one.
       onPawnsMovementCompletedCallbackCached = DoMoveAlongTiles_Finish;

@@ -85,19 +85,19 @@ namespace Cyrotor.Mercury
 			return neighbour.Row * WorldPosition.WorldWidth + neighbour.Column;
 		}
 
-		public static UnityEngine.Vector2 GetVector2FromTileIndex(int arg0)
+		public static UnityEngine.Vector2 GetVector2FromTileIndex(int tileIndex)
 		{
-			return default(UnityEngine.Vector2);
+			return new WorldPosition(tileIndex).ToVector2();
 		}
 
 		public Cyrotor.Hexagon.OffsetCoords ToHexagonOffsetCoords()
 		{
-			return default(Cyrotor.Hexagon.OffsetCoords);
+			return new Cyrotor.Hexagon.OffsetCoords(this.Column, this.Row);
 		}
 
 		public UnityEngine.Vector2 ToVector2()
 		{
-			return default(UnityEngine.Vector2);
+			return Cyrotor.Mercury.Terrain.TerrainHexagonMath.OffsetHexToPlanePosition(this.ToHexagonOffsetCoords());
 		}
 
 		public static bool TryFillNeighboursInRadius(Cyrotor.Mercury.WorldPosition arg0, int arg1, int[] arg2, int arg3)

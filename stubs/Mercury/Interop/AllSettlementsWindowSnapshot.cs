@@ -25,7 +25,6 @@ namespace Cyrotor.Mercury.Interop
 			public int NumberOfAttachableOutposts;
 		}
 
-		public System.Action PresentationDataChanged;
 
 		public void Start(Cyrotor.StaticString arg0)
 		{

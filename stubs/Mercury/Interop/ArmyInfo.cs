@@ -12,7 +12,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int ArmyPathNodeCurrentIndex;
 
-		public string ArmyPathNodeStartIndex;
+		public int ArmyPathNodeStartIndex;
 
 		public Cyrotor.Mercury.Interop.ArmyState ArmyState;
 

@@ -10,8 +10,6 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.ArmyPathNodeStatus ArmyPathNodeStatus;
 
-		public Cyrotor.Mercury.Interop.ArmyPathNode[] Data;
-
 		public Cyrotor.Mercury.Simulation.DestinationFlags LastComputedDestinationFlags;
 
 		public Cyrotor.Mercury.Simulation.TransitionFlags LastComputedTransition;

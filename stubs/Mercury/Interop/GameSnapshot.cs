@@ -14,7 +14,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.Mercury.Interop.ArmyMissionInfo ArmyMissionInfo;
 
-			public Cyrotor.Mercury.Interop.ArmyPathNode ArmyPathNode;
+			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.ArmyPathNode> ArmyPathNode;
 
 			public Cyrotor.Mercury.Interop.ArmyReleaseInfo[] ArmyReleaseInfo;
 
@@ -187,7 +187,6 @@ namespace Cyrotor.Mercury.Interop
 			public const Cyrotor.Mercury.Data.CameraSequenceScopeType IgnoreFogOfWar = Cyrotor.Mercury.Data.CameraSequenceScopeType.IgnoreFogOfWar;
 		}
 
-		public System.Action PresentationDataChanged;
 
 		public void SetFogOfWarEnabled(object arg0)
 		{

@@ -5,7 +5,7 @@ namespace Cyrotor.Mercury.Interop
 
 	public abstract partial class Snapshot
 	{
-		public event Action PresentationDataChanged;
+		public Action PresentationDataChanged;
 
 		public bool Enabled { get; set; }
 
