@@ -72,7 +72,7 @@ namespace Cyrotor.Mercury.Overlay.Scenario
 			}
 			else
 			{
-				GUILayout.Label("Pick an empire of a type that the " + currentTab.Name + " tab edits: " + currentTab.AllowedEmpireTypeFlags + ".");
+				GUILayout.Label(currentTab.AllowedEmpireTypeFlags == EmpireTypeFlags.NoEmpire ? "The " + currentTab.Name + " tab edits no empire: pick No empire." : "Pick an empire that the " + currentTab.Name + " tab edits.");
 			}
 
 			GUILayout.EndVertical();

@@ -192,7 +192,7 @@ namespace Mercury.Tests.Overlay
 
 			GUIRecorder.Click("Empire 1");
 			GameFixture.RunFrames(1);
-			Assert.True(GUIRecorder.Drew("Pick an empire of a type that the Scenario tab edits: NoEmpire."));
+			Assert.True(GUIRecorder.Drew("The Scenario tab edits no empire: pick No empire."));
 
 			foreach ((string tab, string drawn) in new[]
 			{
