@@ -210,6 +210,7 @@ namespace Cyrotor.Framework
 			try
 			{
 				Application.Registry.Load(Application.RegistryFilePath);
+				Application.Registry.ImportCommandLine(Environment.GetCommandLineArgs());
 				Application.userRegistryLoaded = true;
 				operation.Close();
 			}

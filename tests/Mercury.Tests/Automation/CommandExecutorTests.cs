@@ -34,7 +34,8 @@ namespace Mercury.Tests.Automation
 		}
 
 		/// <summary>
-		/// Starts the example's game with those options and returns its exit code and what it wrote.
+		/// Starts the example's game with those options (and without the user's registry, which it leaves as it is) and
+		/// returns its exit code and what it wrote.
 		/// </summary>
 		internal static (int, string) RunPlayer(params string[] options)
 		{
@@ -48,6 +49,7 @@ namespace Mercury.Tests.Automation
 			start.ArgumentList.Add("game");
 			start.ArgumentList.Add("--frames");
 			start.ArgumentList.Add("6000");
+			start.ArgumentList.Add("--noregistry");
 			start.ArgumentList.Add("+Settings/Devices/LogitechGSDK=false");
 			foreach (string option in options)
 			{
