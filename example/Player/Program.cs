@@ -111,7 +111,7 @@ namespace Mercury.Player
 			new KeyValuePair<string, string[]>("PresentationStartupController", new string[0]),
 			new KeyValuePair<string, string[]>("PresentationTerrainController", new[] { "TileInfoToConstHexBufferProvider" }),
 			new KeyValuePair<string, string[]>("PresentationWorldController", new string[0]),
-			new KeyValuePair<string, string[]>("PresentationCameraController", new[] { "PresentationCameraMover" }),
+			new KeyValuePair<string, string[]>("PresentationCameraController", new[] { "PresentationCameraMover", "UnityPickableZone" }),
 			new KeyValuePair<string, string[]>("PresentationCameraSequenceController", new string[0]),
 			new KeyValuePair<string, string[]>("PresentationCursorController", new string[0]),
 			new KeyValuePair<string, string[]>("PresentationVisibilityController", new string[0]),
@@ -558,6 +558,9 @@ namespace Mercury.Player
 					loadBlank(sceneObject).transform.SetParent(controller.transform, false);
 				}
 			}
+
+			// The camera mover names its profile (shipped as data).
+			presentation.GetComponentInChildren<Cyrotor.Mercury.Presentation.PresentationCameraMover>(true).Profiles = new[] { new Cyrotor.Framework.Guid("34cb4e8146c8404fad0a738a8229ca00") };
 
 			// The path renderer names its settings asset and its output's material.
 			var pathRenderer = presentation.GetComponentInChildren<Cyrotor.Mercury.Presentation.PresentationPathfindRenderingController>(true);

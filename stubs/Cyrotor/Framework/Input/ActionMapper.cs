@@ -1,4 +1,4 @@
-// Stand-in for the framework's action mapper: holds subscriptions and active maps; actions fire when raised.
+// Stand-in for the framework's action mapper: holds subscriptions and active maps; each frame the key bindings of the active maps set their actions' values from the input service (an axis is bound as its Positive and Negative actions), and actions fire when their keys go down and up or when raised.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -117,6 +117,67 @@ namespace Cyrotor.Framework.Input
 		{
 			Services.AddService<IActionMappingService>(this);
 			yield return base.DoBindServices();
+		}
+
+		private void RaiseActionChange(StaticString actionName, bool down)
+		{
+			ActionState[] states = down ? new[] { ActionState.Begin, ActionState.Started, ActionState.Pressed, ActionState.Press, ActionState.Down, ActionState.Performed } : new[] { ActionState.End, ActionState.Ended, ActionState.Released, ActionState.Release, ActionState.Up };
+			var definition = new ActionDefinition(actionName);
+			foreach (var pair in new List<KeyValuePair<ActionSubscriptionID, KeyValuePair<StaticString, KeyValuePair<ActionState, ActionStateCallback>>>>(this.subscriptions))
+			{
+				ActionState state = pair.Value.Value.Key;
+				if (pair.Value.Key == actionName && (state == ActionState.All || Array.IndexOf(states, state) >= 0))
+				{
+					pair.Value.Value.Value(definition, state == ActionState.All ? states[0] : state);
+				}
+			}
+		}
+
+		protected virtual void Update()
+		{
+			IInputService inputService = Services.GetService<IInputService>();
+			if (inputService == null)
+			{
+				return;
+			}
+			var values = new Dictionary<StaticString, float>();
+			foreach (StaticString actionMapName in this.activeMaps)
+			{
+				ActionMapDefinition actionMap = Databases.GetDatabase<ActionMapDefinition>(false).GetValue(actionMapName);
+				if (actionMap == null)
+				{
+					continue;
+				}
+				foreach (ActionMapDefinition.KeyBinding keyBinding in actionMap.KeyBindings)
+				{
+					string name = keyBinding.ActionName.ToString();
+					float sign = 1f;
+					if (name.EndsWith("Positive", StringComparison.Ordinal))
+					{
+						name = name.Substring(0, name.Length - "Positive".Length);
+					}
+					else if (name.EndsWith("Negative", StringComparison.Ordinal))
+					{
+						name = name.Substring(0, name.Length - "Negative".Length);
+						sign = -1f;
+					}
+					var actionName = new StaticString(actionMapName + "." + name);
+					bool held = (keyBinding.KeyCode != UnityEngine.KeyCode.None && inputService.GetKey(keyBinding.KeyCode)) || (keyBinding.AltKeyCode != UnityEngine.KeyCode.None && inputService.GetKey(keyBinding.AltKeyCode));
+					values.TryGetValue(actionName, out float value);
+					values[actionName] = value + (held ? sign : 0f);
+				}
+			}
+			foreach (KeyValuePair<StaticString, float> pair in values)
+			{
+				ActionID actionID = default(ActionID);
+				this.TryGetAction(pair.Key, ref actionID);
+				bool wasActive = actionID.Value != 0f;
+				actionID.Value = pair.Value;
+				if (wasActive != (pair.Value != 0f))
+				{
+					this.RaiseActionChange(pair.Key, !wasActive);
+				}
+			}
 		}
 	}
 }

@@ -3,12 +3,12 @@ namespace Cyrotor.Framework.Interactions
 {
 	public static class InputMessage
 	{
-		public const ushort CursorMoved = 16;
+		public const ushort CursorMoved = 40;
 
-		public const ushort MouseDown = 17;
+		public const ushort MouseDown = 33;
 
-		public const ushort MouseUp = 18;
+		public const ushort MouseUp = 34;
 
-		public const ushort MouseWheel = 24;
+		public const ushort MouseWheel = 37;
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for the framework's interaction manager: hands input messages to subscribers by group and priority.
+// Stand-in for the framework's interaction manager: hands input messages to subscribers by group and priority; each frame the mouse (device 2) of the input service posts its position, its wheel and its buttons going down and up.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -44,6 +44,36 @@ namespace Cyrotor.Framework.Interactions
 				}
 			}
 			return InteractionResponse.NotHandled;
+		}
+
+		protected virtual void Update()
+		{
+			Input.IInputService inputService = Services.GetService<Input.IInputService>();
+			if (inputService == null)
+			{
+				return;
+			}
+			const ushort mouseDevice = 2;
+			UnityEngine.Vector2 position = inputService.MousePosition;
+			var message = new Message(InputMessage.CursorMoved, new UIntParameter64 { UInt16_0 = (ushort)(short)position.x, UInt16_1 = (ushort)(short)position.y, UInt16_3 = mouseDevice });
+			this.PostMessage(ref message);
+			UnityEngine.Vector2 wheel = inputService.MouseWheel;
+			if (wheel != UnityEngine.Vector2.zero)
+			{
+				message = new Message(InputMessage.MouseWheel, new UIntParameter64 { UInt16_0 = (ushort)(short)(wheel.x * 1000f), UInt16_1 = (ushort)(short)(wheel.y * 1000f), UInt16_3 = mouseDevice });
+				this.PostMessage(ref message);
+			}
+			foreach (Input.MouseButton button in new[] { Input.MouseButton.Left, Input.MouseButton.Right, Input.MouseButton.Middle })
+			{
+				foreach (bool down in new[] { true, false })
+				{
+					if (down ? inputService.GetMouseButtonDown(button) : inputService.GetMouseButtonUp(button))
+					{
+						message = new Message(down ? InputMessage.MouseDown : InputMessage.MouseUp, new UIntParameter64 { UInt16_0 = (ushort)button, UInt16_3 = mouseDevice });
+						this.PostMessage(ref message);
+					}
+				}
+			}
 		}
 
 		protected override IEnumerator DoBindServices()
