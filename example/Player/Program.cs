@@ -186,10 +186,18 @@ namespace Mercury.Player
 				"BombardPreviewScreen",
 				"DiplomaticBanner",
 				"CultureInfluenceBombWindow",
+				"SettlementScreen",
+				"ArmyScreen",
+				"SquadronScreen",
+				"BattleArmyScreen",
+				"BattleAftermathScreen",
+				"BombardmentAftermathScreen",
+				"DiplomaticScreen",
 			}),
 			new KeyValuePair<string, string[]>("InGameFullscreenGroup", new[]
 			{
 				"ScenarioEndGameScreen",
+				"EndGameWindow",
 			}),
 			new KeyValuePair<string, string[]>("InGameOverlaysGroup", new[]
 			{
@@ -200,7 +208,6 @@ namespace Mercury.Player
 				"ControlBannerSocietyPopup",
 				"ControlBannerTechnologyPopup",
 				"EmpireScreen",
-				"EndGameWindow",
 				"EndTurnWindow",
 				"MandatoryBanner",
 				"NotificationBanner",
@@ -270,6 +277,55 @@ namespace Mercury.Player
 		};
 
 		/// <summary>
+		/// The pin that each pins subset's prefab holds (the subset's type, then its pin component's type).
+		/// </summary>
+		public static readonly KeyValuePair<string, string>[] PinPrefabs =
+		{
+			new KeyValuePair<string, string>("AffinityActionDepositInvestmentPinSubset", "AffinityActionDepositInvestmentPin"),
+			new KeyValuePair<string, string>("AffinityStealTerritoryPinSubset", "AffinityStealTerritoryPin"),
+			new KeyValuePair<string, string>("AffinityStealTerritoryPreviewPinSubset", "AffinityStealTerritoryPreviewPin"),
+			new KeyValuePair<string, string>("ArmyPinsSubset", "ArmyPin"),
+			new KeyValuePair<string, string>("SquadronPinsSubset", "SquadronPin"),
+			new KeyValuePair<string, string>("AvailableRansackPinsSubset", "AvailableRansackPin"),
+			new KeyValuePair<string, string>("RansackPinsSubset", "RansackPin"),
+			new KeyValuePair<string, string>("BattleUnitPinsSubset", "BattleUnitPin"),
+			new KeyValuePair<string, string>("BombardmentBattleUnitPinsSubset", "BattleUnitPin"),
+			new KeyValuePair<string, string>("BattleCapturePointPinsSubset", "BattleCapturePointPin"),
+			new KeyValuePair<string, string>("BattlePinsSubset", "BattlePin"),
+			new KeyValuePair<string, string>("BattleAftermathPinsSubset", "BattleAftermathPin"),
+			new KeyValuePair<string, string>("ParticipantPinsSubset", "ParticipantPin"),
+			new KeyValuePair<string, string>("BattlePreviewPinsSubset", "BattlePreviewPin"),
+			new KeyValuePair<string, string>("BombardmentAftermathPinsSubset", "BombardmentAftermathPin"),
+			new KeyValuePair<string, string>("TradeRoadDepositPinsSubset", "TradeRoadDepositPin"),
+			new KeyValuePair<string, string>("TradeRoadDistrictNodePinsSubset", "TradeRoadDistrictNodePin"),
+			new KeyValuePair<string, string>("DiplomaticGrievancePinsSubset", "DiplomaticGrievancePin"),
+			new KeyValuePair<string, string>("DiplomaticDemandPinsSubset", "DiplomaticDemandPin"),
+			new KeyValuePair<string, string>("PingPinsSubset", "PingPin"),
+			new KeyValuePair<string, string>("NarrativePinsSubset", "NarrativePin"),
+			new KeyValuePair<string, string>("ReligionInfluencePinsSubset", "ReligionInfluencePin"),
+			new KeyValuePair<string, string>("ReligionInfluenceStrengthPinsSubset", "ReligionInfluenceStrengthPin"),
+			new KeyValuePair<string, string>("HolySitePinsSubset", "HolySitePin"),
+			new KeyValuePair<string, string>("CultureInfluencePinsSubset", "CultureInfluencePin"),
+			new KeyValuePair<string, string>("CultureInfluenceStrengthPinsSubset", "CultureInfluenceStrengthPin"),
+			new KeyValuePair<string, string>("CulturePointOfInterestPinsSubset", "CulturePointOfInterestPin"),
+			new KeyValuePair<string, string>("CityPinsSubset", "CityPin"),
+			new KeyValuePair<string, string>("MinorCityPinsSubset", "MinorCityPin"),
+			new KeyValuePair<string, string>("CampPinsSubset", "CampPin"),
+			new KeyValuePair<string, string>("SettlementPlacementPinsSubset", "PlacementPin"),
+			new KeyValuePair<string, string>("DistrictPlacementPinsSubset", "PlacementPin"),
+			new KeyValuePair<string, string>("UnitSpawnPointPinsSubset", "UnitSpawnPointPin"),
+			new KeyValuePair<string, string>("MinorFactionSpawnPointPinsSubset", "MinorFactionSpawnPointPin"),
+			new KeyValuePair<string, string>("EmpireWideConstructionPinsSubset", "EmpireWideConstructionPin"),
+			new KeyValuePair<string, string>("AvailableCutForestPinsSubset", "AvailableCutForestPin"),
+			new KeyValuePair<string, string>("AdministrativeCenterPinsSubset", "AdministrativeCenterPin"),
+			new KeyValuePair<string, string>("RoundhousePinsSubset", "AdministrativeCenterPin"),
+			new KeyValuePair<string, string>("ResourceDepositPinSubset", "ResourceDepositPin"),
+			new KeyValuePair<string, string>("CollectableCuriosityPinsSubset", "CollectableCuriosityPin"),
+			new KeyValuePair<string, string>("CollectedCuriosityPinsSubset", "CollectedCuriosityPin"),
+			new KeyValuePair<string, string>("NaturalWonderPinsSubset", "NaturalWonderPin"),
+		};
+
+		/// <summary>
 		/// What some windows of the UI scene hold beyond a blank prefab: the sub-parts that their code looks for.
 		/// </summary>
 		public static readonly Dictionary<string, Action<Component>> WindowParts = new Dictionary<string, Action<Component>>
@@ -279,6 +335,12 @@ namespace Mercury.Player
 			{ "DownloadableContentScreen", Program.BuildDownloadableContentScreen },
 			{ "LobbyScreen", Program.BuildLobbyScreen },
 			{ "CommunityScreen", Program.BuildCommunityScreen },
+			{ "PinsWindow", Program.BuildPinsWindow },
+			{ "SettlementScreen", Program.BuildSettlementScreen },
+			{ "ArmyScreen", window => Program.AddUnder<Cyrotor.Mercury.UI.ArmyScreen_UnitManagementPanel>(window, typeof(Cyrotor.Mercury.UI.UnitManagementPanel_UnitStats), typeof(Cyrotor.Mercury.UI.ArmyScreen_UnitActions)) },
+			{ "BattleArmyScreen", window => { Program.AddUnder<Cyrotor.Mercury.UI.BattleArmyScreen_BattleUnitManagementPanel>(window, typeof(Cyrotor.Mercury.UI.UnitManagementPanel_BattleUnitStats)); Program.AddUnder<Cyrotor.Mercury.UI.BattleArmyScreen_ExternalSupportUnitManagementPanel>(window, typeof(Cyrotor.Mercury.UI.UnitManagementPanel_BattleExternalUnitStats)); } },
+			{ "BombardmentAftermathScreen", window => { Program.SetPrefab<Cyrotor.Mercury.UI.BombardmentAftermathScreen_BreakdownGroup_Units>(window, "itemPrefab", typeof(Cyrotor.Mercury.UI.AftermathBreakdownItem)); Program.SetPrefab<Cyrotor.Mercury.UI.BombardmentAftermathScreen_BreakdownGroup_Extensions>(window, "itemPrefab", typeof(Cyrotor.Mercury.UI.AftermathBreakdownItem)); Program.SetPrefab<Cyrotor.Mercury.UI.BombardmentAftermathScreen_BreakdownGroup_TradeRoads>(window, "itemPrefab", typeof(Cyrotor.Mercury.UI.BombardmentAftermathScreen_TradeRoadItem)); } },
+			{ "SquadronScreen", window => Program.AddUnder<Cyrotor.Mercury.UI.SquadronScreen_UnitManagementPanel>(window, typeof(Cyrotor.Mercury.UI.UnitManagementPanel_UnitStats), typeof(Cyrotor.Mercury.UI.SquadronScreen_UnitActions)) },
 		};
 
 		/// <summary>
@@ -491,6 +553,82 @@ namespace Mercury.Player
 		{
 			((System.Collections.IList)Program.GetField(window, "menus")).Add(Program.InstantiateBlank(typeof(Cyrotor.Mercury.UI.MapEditorMenu), window.transform));
 			Program.InstantiateBlank(typeof(Cyrotor.UI.Interactables.UIToggle), ((Component)Program.GetField(window, "menuTogglesTable")).transform);
+		}
+
+		/// <summary>
+		/// The pins window's subsets: each subset's prefab holds its pin (a prefab reference, or the prefab's transform
+		/// for the subsets that keep one).
+		/// </summary>
+		private static void BuildPinsWindow(Component window)
+		{
+			Type[] components = window.GetType().Assembly.GetTypes().Where(type => typeof(Component).IsAssignableFrom(type)).ToArray();
+			foreach (System.Reflection.FieldInfo field in window.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic))
+			{
+				object subset = field.GetValue(window);
+				if (!(subset is Cyrotor.Mercury.UI.IPinsSubset))
+				{
+					continue;
+				}
+
+				string pinName = Program.PinPrefabs.First(pair => pair.Key == subset.GetType().Name).Value;
+				Type pin = components.First(type => type.Name == pinName);
+				if (subset is Cyrotor.Mercury.UI.PinsSubset)
+				{
+					Program.SetField(subset, "pinPrefabReference", Program.PrefabReferenceTo(pin));
+				}
+				else
+				{
+					Program.SetField(subset, "pinPrefab", ((Component)Resources.Load(pinName, pin)).transform);
+				}
+			}
+		}
+
+		/// <summary>
+		/// The settlement screen's constructible filters: each drop list has its items table, and its current item is a filter item.
+		/// </summary>
+		private static void BuildSettlementScreen(Component window)
+		{
+			foreach (Component panel in window.GetComponentsInChildren<Cyrotor.Mercury.UI.SettlementScreen_AvailableConstructionsPanel>(true).Cast<Component>().Concat(window.GetComponentsInChildren<Cyrotor.Mercury.UI.SettlementScreen_CompletedConstructiblesPanel>(true)))
+			{
+				var dropList = (Cyrotor.UI.Interactables.UIDropList)Program.GetField(panel, "constructibleFiltersDroplist");
+				dropList.CurrentItem = Program.InstantiateBlank(typeof(Cyrotor.Mercury.UI.ConstructibleCategoryFilterItem), dropList.transform).GetComponent<Cyrotor.UI.UITransform>();
+				dropList.ItemsTable = (Cyrotor.UI.Layouts.UITable1D)Program.InstantiateBlank(typeof(Cyrotor.UI.Layouts.UITable1D), dropList.transform);
+			}
+		}
+
+		/// <summary>
+		/// Puts blank prefabs of the parts that a panel of the window finds among its children under each such panel.
+		/// </summary>
+		private static void AddUnder<TPanel>(Component window, params Type[] parts) where TPanel : Component
+		{
+			foreach (TPanel panel in window.GetComponentsInChildren<TPanel>(true))
+			{
+				foreach (Type part in parts)
+				{
+					Program.InstantiateBlank(part, panel.transform);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Points a prefab reference field of each such part of the window at a blank prefab holding that component.
+		/// </summary>
+		private static void SetPrefab<TOwner>(Component window, string field, Type component) where TOwner : Component
+		{
+			foreach (TOwner owner in window.GetComponentsInChildren<TOwner>(true))
+			{
+				Program.SetField(owner, field, Program.PrefabReferenceTo(component));
+			}
+		}
+
+		/// <summary>
+		/// A prefab reference (with its GUID) to a blank prefab holding that component.
+		/// </summary>
+		private static Cyrotor.UI.PrefabReference PrefabReferenceTo(Type component)
+		{
+			var reference = new Cyrotor.UI.PrefabReference(((Component)Resources.Load(component.Name, component)).gameObject);
+			Program.SetField(reference, "guid", Cyrotor.Framework.Guid.NewGuid());
+			return reference;
 		}
 
 		/// <summary>

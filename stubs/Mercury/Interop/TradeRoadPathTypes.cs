@@ -7,13 +7,13 @@ namespace Cyrotor.Mercury.Interop
 	public enum TradeRoadPathTypes
 	{
 		None = 0,
-		Air = 1,
-		Count = 2,
-		Invalid = 3,
-		Land = 4,
-		MaximumValue = 5,
-		PathTypeCount = 6,
-		PingPong = 7,
-		Sea = 8,
+		Land = 1,
+		Sea = 2,
+		Air = 3,
+		MaximumValue = 4,
+		Count = 4,
+		PathTypeCount = 4,
+		PingPong = 5,
+		Invalid = 6,
 	}
 }

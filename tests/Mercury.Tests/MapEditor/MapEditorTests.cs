@@ -56,6 +56,7 @@ namespace Mercury.Tests.MapEditor
 				Assert.True(GameFixture.RunUntil(() => community.Shown, 10));
 				MapEditorMenu menu = community.GetComponentInChildren<MapEditorMenu>(true);
 				MapListTests.Field<UIToggle[]>(community, "menuToggles")[MapListTests.Field<System.Collections.Generic.List<CommunityMenu>>(community, "menus").IndexOf(menu)].Click();
+				Assert.True(GameFixture.RunUntil(() => !menu.IsDirty, 10));
 				CommunityScreen_MapsList_Item item = MapListTests.Field<CommunityScreen_MapsList>(menu, "list").AllMapItems.Single(listed => listed.TerrainSaveDescriptor.Name == "Editor map");
 				MapListTests.Field<UIButton>(item, "editButton").Click();
 

@@ -48,6 +48,7 @@ namespace Mercury.Tests.MapEditor
 				int menuIndex = MapListTests.Field<System.Collections.Generic.List<CommunityMenu>>(community, "menus").IndexOf(menu);
 				MapListTests.Field<UIToggle[]>(community, "menuToggles")[menuIndex].Click();
 				Assert.True(menu.Shown);
+				Assert.True(GameFixture.RunUntil(() => !menu.IsDirty, 10));
 
 				string[] listed = MapListTests.Field<CommunityScreen_MapsList>(menu, "list").AllMapItems
 					.Where(item => names.Contains(item.TerrainSaveDescriptor.Name))

@@ -1,9 +1,11 @@
 // Stand-in for the maker's UI gradient: holds its keys and evaluates colours.
+using System;
 using UnityEngine;
 
 namespace Cyrotor.UI
 {
-	public class UIGradient
+	[Serializable]
+	public class UIGradient : ICloneable
 	{
 		private static int nextAtomIndex;
 
@@ -109,6 +111,11 @@ namespace Cyrotor.UI
 			this.BufferVersion++;
 		}
 
+		public object Clone()
+		{
+			return this.MemberwiseClone();
+		}
+
 		public UIAtomId GetAtomId()
 		{
 			if (!this.atomId.IsValid)
@@ -119,8 +126,10 @@ namespace Cyrotor.UI
 			return this.atomId;
 		}
 
+		[Serializable]
 		public struct Reference
 		{
+			[SerializeField]
 			private UIGradient value;
 
 			public UIGradient GetValue()

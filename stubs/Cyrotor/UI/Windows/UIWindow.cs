@@ -1,4 +1,4 @@
-// Stand-in for the maker's UI window: a panel that a windows group shows and hides.
+// Stand-in for the maker's UI window: a panel that a windows group shows and hides; it loads the UI behaviours under it, each before those under it.
 using System.Collections;
 
 namespace Cyrotor.UI.Windows
@@ -75,10 +75,7 @@ namespace Cyrotor.UI.Windows
 				{
 					behaviour.LoadIfNecessary();
 				}
-				if (behaviours.Length == 0 || child.GetComponent<UIPanel>() != null)
-				{
-					UIWindow.LoadChildren(child);
-				}
+				UIWindow.LoadChildren(child);
 			}
 		}
 

@@ -1,22 +1,21 @@
 // Stand-in for the game's data AgreementCategory.
 namespace Cyrotor.Mercury.Data.Simulation
 {
-	[System.Flags]
 	public enum AgreementCategory
 	{
-		None = 0,
-		Research = 1 << 0,
-		Maintenance = 1 << 1,
-		Influence = 1 << 2,
-		War = 1 << 3,
-		INVALID = 1 << 4,
-		CulturalAgreementsCategory = 1 << 5,
-		EconomicalAgreementsCategory = 1 << 6,
-		InformationAgreementsCategory = 1 << 7,
-		MilitaryAgreementsCategory = 1 << 8,
-		Military = 1 << 9,
-		Economical = 1 << 10,
-		Information = 1 << 11,
-		Cultural = 1 << 12,
+		INVALID = -1,
+		None = -1,
+		Military = 0,
+		Economical = 1,
+		Information = 2,
+		Cultural = 3,
+		MilitaryAgreementsCategory = Military,
+		EconomicalAgreementsCategory = Economical,
+		InformationAgreementsCategory = Information,
+		CulturalAgreementsCategory = Cultural,
+		War = Military,
+		Maintenance = Economical,
+		Research = Information,
+		Influence = Cultural,
 	}
 }

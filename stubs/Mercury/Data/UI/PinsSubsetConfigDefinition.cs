@@ -5,6 +5,6 @@ namespace Cyrotor.Mercury.Data.UI
 {
 	public class PinsSubsetConfigDefinition : OdinDatatableElement
 	{
-		public dynamic Configs;
+		public PinsConfig[] Configs;
 	}
 }
