@@ -51,6 +51,8 @@ namespace Mercury.Player
 					"Cyrotor.Mercury.StateShare.StateShareBufferManager",
 					"Cyrotor.Mercury.WaitForSecondsManager",
 					"Cyrotor.Framework.Storage.LocalDrive.LocalDriveStorageManager",
+					"Cyrotor.Framework.Networking.NetworkingManager",
+					"Cyrotor.Framework.Matchmaking.MatchmakingManager",
 					"Cyrotor.Framework.Localization.LocalizationManager",
 					"Cyrotor.Framework.Input.ActionMapper",
 					"Cyrotor.Framework.Presentation.MouseCursorManager",
@@ -110,7 +112,7 @@ namespace Mercury.Player
 			new KeyValuePair<string, string[]>("PresentationStartupController", new string[0]),
 			new KeyValuePair<string, string[]>("PresentationTerrainController", new[] { "TileInfoToConstHexBufferProvider" }),
 			new KeyValuePair<string, string[]>("PresentationWorldController", new string[0]),
-			new KeyValuePair<string, string[]>("PresentationCameraController", new[] { "PresentationCameraMover" }),
+			new KeyValuePair<string, string[]>("PresentationCameraController", new[] { "PresentationCameraMover", "UnityPickableZone" }),
 			new KeyValuePair<string, string[]>("PresentationCameraSequenceController", new string[0]),
 			new KeyValuePair<string, string[]>("PresentationCursorController", new string[0]),
 			new KeyValuePair<string, string[]>("PresentationVisibilityController", new string[0]),
@@ -144,6 +146,9 @@ namespace Mercury.Player
 			new KeyValuePair<string, string[]>("PresentationAIController", new string[0]),
 			new KeyValuePair<string, string[]>("PresentationCheatsController", new string[0]),
 			new KeyValuePair<string, string[]>("CameraGraphicService", new string[0]),
+			new KeyValuePair<string, string[]>("ProceduralTerrainRenderer", new string[0]),
+			new KeyValuePair<string, string[]>("FogOfWarRenderer", new string[0]),
+			new KeyValuePair<string, string[]>("FxManager", new[] { "FxComponentShurikenNewParticleAdder", "FxComponentBlobHgFxAnchorDataBuffer", "FxComponentLevelBuildParticleAdder", "PresentationEntityFeedbackManager" }),
 			new KeyValuePair<string, string[]>("RenderFeatureProvider", new string[0]),
 			new KeyValuePair<string, string[]>("WorldLabelRenderer", new string[0]),
 			new KeyValuePair<string, string[]>("PresentationTerritoryLabels", new string[0]),
@@ -332,9 +337,14 @@ namespace Mercury.Player
 		{
 			{ "SystemSettingsScreen", Program.BuildSystemSettingsScreen },
 			{ "ProfileScreen", Program.BuildProfileScreen },
+			{ "FTUXScreen", Program.BuildFTUXScreen },
 			{ "DownloadableContentScreen", Program.BuildDownloadableContentScreen },
 			{ "LobbyScreen", Program.BuildLobbyScreen },
 			{ "CommunityScreen", Program.BuildCommunityScreen },
+			{ "G2GConnectionScreen", Program.BuildG2GConnectionScreen },
+			{ "CreditsScreen", Program.BuildCreditsScreen },
+			{ "TutorialVideosScreen", Program.BuildTutorialVideosScreen },
+			{ "ScenariosMenuScreen", Program.BuildScenariosMenuScreen },
 			{ "PinsWindow", Program.BuildPinsWindow },
 			{ "SettlementScreen", Program.BuildSettlementScreen },
 			{ "ArmyScreen", window => Program.AddUnder<Cyrotor.Mercury.UI.ArmyScreen_UnitManagementPanel>(window, typeof(Cyrotor.Mercury.UI.UnitManagementPanel_UnitStats), typeof(Cyrotor.Mercury.UI.ArmyScreen_UnitActions)) },
@@ -505,7 +515,8 @@ namespace Mercury.Player
 		}
 
 		/// <summary>
-		/// The profile screen's overview panel: the avatar image sits in a frame beside the panel's description.
+		/// The profile screen's overview panel (the avatar image sits in a frame beside the panel's description), avatar
+		/// editor, and persona panel (an archetype card has a toggle for each value, left, centre and right).
 		/// </summary>
 		private static void BuildProfileScreen(Component window)
 		{
@@ -514,10 +525,37 @@ namespace Mercury.Player
 			Transform frame = Program.AddChild(overview.transform, "AvatarFrame");
 			avatarImage.SetParent(frame);
 			Program.AddChild(overview.transform, "Description");
+			Program.BuildAvatarEditorPanel((Cyrotor.UI.PrefabReference)Program.GetField(window, "avatarEditorPanelPrefab"));
+			Component personaPanel = ((Cyrotor.UI.PrefabReference)Program.GetField(window, "personaPanelPrefab")).Transform.GetComponent<Cyrotor.Mercury.UI.ProfilePersonaPanel>();
+			Transform archetypeToggles = ((Component)Program.GetField(Program.GetField(personaPanel, "archetypeCardSample"), "archetypeTogglesTable")).transform;
+			foreach (string value in new[] { "Left", "Center", "Right" })
+			{
+				Program.AddChild(archetypeToggles, value).gameObject.AddComponent<Cyrotor.UI.Interactables.UIToggle>();
+			}
 		}
 
 		/// <summary>
-		/// The downloadable content list's item: its expanding part has its show and hide animators.
+		/// The first-time screen's avatar panel: its avatar editor.
+		/// </summary>
+		private static void BuildFTUXScreen(Component window)
+		{
+			Program.BuildAvatarEditorPanel((Cyrotor.UI.PrefabReference)Program.GetField(Program.GetField(window, "avatarPanel"), "avatarEditorPanelPrefab"));
+		}
+
+		/// <summary>
+		/// The avatar editor panel's prefab: its tab, setting group and preset prefabs hold their components.
+		/// </summary>
+		private static void BuildAvatarEditorPanel(Cyrotor.UI.PrefabReference prefab)
+		{
+			Component editor = prefab.Transform.GetComponent<Cyrotor.Mercury.UI.ProfileScreenAvatarEditorPanel>();
+			Program.SetField(editor, "tabTogglePrefab", Resources.Load<Cyrotor.Mercury.UI.AvatarEditorTabToggle>("AvatarEditorTabToggle").transform);
+			Program.SetField(editor, "settingGroupPrefab", Resources.Load<Cyrotor.Mercury.UI.AvatarEditorSettingItemGroup>("AvatarEditorSettingItemGroup").transform);
+			Program.SetField(editor, "presetPrefab", Resources.Load<Cyrotor.Mercury.UI.AvatarEditorPresetToggle>("AvatarEditorPresetToggle").transform);
+		}
+
+		/// <summary>
+		/// The downloadable content list's item: its expanding part has its show and hide animators, its read-more toggle its
+		/// label.
 		/// </summary>
 		private static void BuildDownloadableContentScreen(Component window)
 		{
@@ -525,6 +563,7 @@ namespace Mercury.Player
 			var expandShowable = (Cyrotor.UI.Windows.UIShowable)Program.GetField(item, "expandShowable");
 			expandShowable.ShowAnimator = expandShowable.gameObject.AddComponent<Cyrotor.UI.Animations.Scene.UIAnimatorComponent>();
 			expandShowable.HideAnimator = expandShowable.gameObject.AddComponent<Cyrotor.UI.Animations.Scene.UIAnimatorComponent>();
+			((Component)Program.GetField(item, "expandNotesToggle")).gameObject.AddComponent<Cyrotor.UI.Renderers.UILabel>();
 		}
 
 		/// <summary>
@@ -553,6 +592,38 @@ namespace Mercury.Player
 		{
 			((System.Collections.IList)Program.GetField(window, "menus")).Add(Program.InstantiateBlank(typeof(Cyrotor.Mercury.UI.MapEditorMenu), window.transform));
 			Program.InstantiateBlank(typeof(Cyrotor.UI.Interactables.UIToggle), ((Component)Program.GetField(window, "menuTogglesTable")).transform);
+		}
+
+		/// <summary>
+		/// The sign-in screen: its password field masks what is typed.
+		/// </summary>
+		private static void BuildG2GConnectionScreen(Component window)
+		{
+			((Cyrotor.UI.Interactables.UITextField)Program.GetField(window, "passwordTextField")).PasswordChar = '*';
+		}
+
+		/// <summary>
+		/// The credits screen: its credits file, shipped beside the game's code.
+		/// </summary>
+		private static void BuildCreditsScreen(Component window)
+		{
+			Program.SetField(window, "creditsFile", new TextAsset(System.IO.File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "UI", "Credits.xml"))));
+		}
+
+		/// <summary>
+		/// The tutorial videos screen: its item prefab.
+		/// </summary>
+		private static void BuildTutorialVideosScreen(Component window)
+		{
+			Program.SetField(window, "tutorialVideoItemSample", Resources.Load<Cyrotor.Mercury.UI.TutorialVideoItem>("TutorialVideoItem").transform);
+		}
+
+		/// <summary>
+		/// The scenarios menu: its scenario group prefab.
+		/// </summary>
+		private static void BuildScenariosMenuScreen(Component window)
+		{
+			Program.SetField(window, "scenarioCardsGroupPrefab", Resources.Load<Cyrotor.Mercury.UI.ScenarioCardsGroup>("ScenarioCardsGroup").transform);
 		}
 
 		/// <summary>
@@ -692,6 +763,17 @@ namespace Mercury.Player
 					loadBlank(sceneObject).transform.SetParent(controller.transform, false);
 				}
 			}
+
+			// The camera mover names its profile (shipped as data).
+			presentation.GetComponentInChildren<Cyrotor.Mercury.Presentation.PresentationCameraMover>(true).Profiles = new[] { new Cyrotor.Framework.Guid("34cb4e8146c8404fad0a738a8229ca00") };
+
+			// The path renderer names its settings asset and its output's material.
+			var pathRenderer = presentation.GetComponentInChildren<Cyrotor.Mercury.Presentation.PresentationPathfindRenderingController>(true);
+			Program.SetField(pathRenderer, "pathfindRenderingSettings", new Cyrotor.Framework.Guid(System.Guid.NewGuid()));
+			var renderOutputs = (Array)Program.GetField(pathRenderer, "renderOutputs");
+			object renderOutput = renderOutputs.GetValue(0);
+			Program.SetField(renderOutput, "material", new Cyrotor.Framework.Guid(System.Guid.NewGuid()));
+			renderOutputs.SetValue(renderOutput, 0);
 
 			// The territory look settings hold one influence style a criterion.
 			var territoryController = presentation.GetComponentInChildren<Cyrotor.Mercury.Presentation.PresentationTerritoryController>(true);
