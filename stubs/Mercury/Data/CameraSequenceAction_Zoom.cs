@@ -12,7 +12,7 @@ namespace Cyrotor.Mercury.Data
 			TargetPosition = 4,
 		}
 
-		public dynamic FocusTarget;
+		public FocusTargetType FocusTarget;
 		public UnityEngine.Vector2 PosOnScreen;
 		public float ZoomDuration;
 		public float ZoomLevel;

@@ -5,7 +5,7 @@ namespace Cyrotor.Mercury.Data
 {
 	public class CameraSequenceDefinition : OdinDatatableElement
 	{
-		public dynamic Actions;
+		public Cyrotor.Mercury.Data.CameraSequenceAction[] Actions;
 		public Cyrotor.Mercury.Data.CameraSequenceScopeType Scope;
 		public Cyrotor.Wwise.Audio.AudioEventHandleReference SequenceEndAudioEvent;
 		public Cyrotor.Wwise.Audio.AudioEventHandleReference SequenceStartAudioEvent;

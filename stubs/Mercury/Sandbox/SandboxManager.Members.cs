@@ -27,13 +27,27 @@ namespace Cyrotor.Mercury.Sandbox
 		public static Cyrotor.AsyncOperation Shutdown()
 		{
 			SandboxManager.IsStarted = false;
+			SandboxManager.NewSnapshots();
 			return Cyrotor.AsyncOperation.Completed();
 		}
 
 		public static Cyrotor.AsyncOperation Start(Cyrotor.Mercury.Sandbox.SandboxThreadStartSettings arg0)
 		{
+			SandboxManager.NewSnapshots();
 			SandboxManager.IsStarted = true;
 			return Cyrotor.AsyncOperation.Completed();
+		}
+
+		// A started or stopped sandbox presents its own snapshots: none keeps the data or the handlers of a former game.
+		private static void NewSnapshots()
+		{
+			foreach (System.Reflection.FieldInfo field in typeof(Cyrotor.Mercury.Interop.Snapshots).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public))
+			{
+				if (typeof(Cyrotor.Mercury.Interop.Snapshot).IsAssignableFrom(field.FieldType))
+				{
+					field.SetValue(null, Activator.CreateInstance(field.FieldType));
+				}
+			}
 		}
 
 		public static bool TryHotJoin(Cyrotor.Framework.Networking.NetworkIdentifier[] arg0, out Cyrotor.Framework.Storage.StorageContainerInfo arg1)

@@ -25,10 +25,13 @@ namespace Mercury.Tests.Overlay
 		}
 
 		/// <summary>
-		/// Hides the overlay and its windows, empties the snapshots that the tests filled and stops the sandbox.
+		/// Leaves the game, hides the overlay and its windows, empties the snapshots that the tests filled and stops the
+		/// sandbox.
 		/// </summary>
 		public void Dispose()
 		{
+			Mercury.Tests.Presentation.InGame.Leave();
+			SandboxManager.Shutdown();
 			PopupWindowManager manager = UnityEngine.Object.FindObjectOfType<PopupWindowManager>();
 			if (manager != null)
 			{
@@ -49,7 +52,6 @@ namespace Mercury.Tests.Overlay
 			Snapshots.ScenarioEditionDiplomacySnapshot.SetPresentationData(null);
 			SandboxManager.DropReceivedOrders = false;
 			SandboxManager.PostedOrders.Clear();
-			SandboxManager.Shutdown();
 		}
 
 		/// <summary>
@@ -119,8 +121,7 @@ namespace Mercury.Tests.Overlay
 		[Fact]
 		public void TheChatWindowSendsWhatIsTypedAndShowsIt()
 		{
-			this.game.StartToMainMenu();
-			OverlayTests.EnterGame();
+			Mercury.Tests.Presentation.InGame.Enter(this.game, Mercury.Tests.Presentation.InGame.NewGame());
 			OverlayTests.PressKey(KeyCode.BackQuote);
 			GUIRecorder.Click("FloatingWindow_Chat");
 			GameFixture.RunFrames(1);
@@ -139,17 +140,14 @@ namespace Mercury.Tests.Overlay
 		[Fact]
 		public void InGameTheSandboxStatusAndTheFameRankingDrawTheEmpires()
 		{
-			this.game.StartToMainMenu();
-			OverlayTests.EnterGame();
-			Snapshots.GameSnapshot.SetPresentationData(new GameSnapshot.Data
+			GameSnapshot.Data data = Mercury.Tests.Presentation.InGame.NewGame();
+			data.NumberOfMajorEmpires = 2;
+			data.EmpireInfo = new[]
 			{
-				NumberOfMajorEmpires = 2,
-				EmpireInfo = new[]
-				{
-					new EmpireInfo { IsAlive = true, IsReady = true, FameStock = 120, CurrentFameRank = 1, BaseLineFameRank = 2 },
-					new EmpireInfo { IsAlive = false, FameStock = 35, CurrentFameRank = 2, BaseLineFameRank = 1 },
-				},
-			});
+				new EmpireInfo { IsAlive = true, IsReady = true, FameStock = 120, CurrentFameRank = 1, BaseLineFameRank = 2 },
+				new EmpireInfo { IsAlive = false, FameStock = 35, CurrentFameRank = 2, BaseLineFameRank = 1 },
+			};
+			Mercury.Tests.Presentation.InGame.Enter(this.game, data);
 			Snapshots.GameSnapshot.Enabled = true;
 			Snapshots.SandboxSnapshot.SetPresentationData(new SandboxSnapshot.Data());
 			Snapshots.SandboxSnapshot.Enabled = true;
@@ -179,14 +177,11 @@ namespace Mercury.Tests.Overlay
 		[Fact]
 		public void TheScenarioEditorDrawsEachTabForThePickedEmpire()
 		{
-			this.game.StartToMainMenu();
-			OverlayTests.EnterGame();
-			Snapshots.GameSnapshot.SetPresentationData(new GameSnapshot.Data
-			{
-				NumberOfMajorEmpires = 2,
-				NumberOfMinorEmpires = 1,
-				EmpireInfo = new[] { new EmpireInfo(), new EmpireInfo { MoneyStock = 250, InfluenceStock = 40 }, new EmpireInfo() },
-			});
+			GameSnapshot.Data data = Mercury.Tests.Presentation.InGame.NewGame();
+			data.NumberOfMajorEmpires = 2;
+			data.NumberOfMinorEmpires = 1;
+			data.EmpireInfo = new[] { new EmpireInfo(), new EmpireInfo { MoneyStock = 250, InfluenceStock = 40 }, new EmpireInfo() };
+			Mercury.Tests.Presentation.InGame.Enter(this.game, data);
 			Snapshots.ScenarioSnapshot.SetPresentationData(new ScenarioSnapshot.Data());
 			Snapshots.ScenarioEditionTechnologySnapshot.SetPresentationData(new ScenarioEditionTechnologySnapshot.Data
 			{
@@ -229,18 +224,6 @@ namespace Mercury.Tests.Overlay
 			EditorOrderCompleteTechnology order = Assert.IsType<EditorOrderCompleteTechnology>(Assert.Single(SandboxManager.PostedOrders));
 			Assert.Equal(1, order.EmpireIndex);
 			Assert.Equal("Technology_Era1_Pottery", order.TechnologyName.ToString());
-		}
-
-		/// <summary>
-		/// Enters the game the way the staging state does: a session, the sandbox started, then the in-game state.
-		/// </summary>
-		private static void EnterGame()
-		{
-			Services.GetService<ISessionService>().StartSessionOfType(typeof(Cyrotor.Mercury.Session.Session));
-			SandboxManager.Start(new SandboxThreadStartSettings());
-			FiniteStateMachine machine = Services.GetService<IRuntimeService>().Runtime.FiniteStateMachine;
-			machine.PostStateChange(typeof(Cyrotor.Mercury.Application).Assembly.GetType("Cyrotor.Mercury.Runtime.RuntimeState_InGame", true));
-			Assert.True(GameFixture.RunUntil(() => machine.CurrentState?.GetType().Name == "RuntimeState_InGame" && Cyrotor.Mercury.Presentation.Presentation.HasBeenStarted, 60));
 		}
 
 		/// <summary>

@@ -54,21 +54,48 @@ namespace Cyrotor.Framework.Runtime
 			}
 		}
 
-		// The engine never leaves a serialized array or list null: one that the data leaves out is empty.
-		private static void FillEmptyCollections(object element)
+		// The engine never leaves a serialized array, list or nested data object null: one that the data leaves out is
+		// empty (a nested object of the game's or the framework's types is a new one, filled the same way, as are the
+		// objects that an array holds).
+		private static void FillEmptyCollections(object element, int depth = 0)
 		{
 			for (Type type = element.GetType(); type != null; type = type.BaseType)
 			{
 				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					bool serialized = field.IsPublic || field.IsDefined(typeof(UnityEngine.SerializeField), true);
+					bool serialized = !field.IsStatic && !field.IsInitOnly && (field.IsPublic || field.IsDefined(typeof(UnityEngine.SerializeField), true));
 					bool list = field.FieldType.IsGenericType && field.FieldType.GetGenericTypeDefinition() == typeof(List<>);
-					if (serialized && (field.FieldType.IsArray || list) && field.GetValue(element) == null)
+					if (serialized && depth < 4 && field.GetValue(element) is Array items && field.FieldType.GetElementType().IsClass && !typeof(IDatatableElement).IsAssignableFrom(field.FieldType.GetElementType()))
+					{
+						foreach (object item in items)
+						{
+							if (item != null && Datatables.IsNestedData(item.GetType()))
+							{
+								Datatables.FillEmptyCollections(item, depth + 1);
+							}
+						}
+					}
+					if (!serialized || field.GetValue(element) != null)
+					{
+						continue;
+					}
+					if (field.FieldType.IsArray || list)
 					{
 						field.SetValue(element, field.FieldType.IsArray ? Array.CreateInstance(field.FieldType.GetElementType(), 0) : Activator.CreateInstance(field.FieldType));
 					}
+					else if (depth < 4 && Datatables.IsNestedData(field.FieldType))
+					{
+						object nested = Activator.CreateInstance(field.FieldType, true);
+						Datatables.FillEmptyCollections(nested, depth + 1);
+						field.SetValue(element, nested);
+					}
 				}
 			}
+		}
+
+		private static bool IsNestedData(Type type)
+		{
+			return type.IsClass && !type.IsAbstract && !type.IsGenericType && (type.Namespace ?? string.Empty).StartsWith("Cyrotor.", StringComparison.Ordinal) && !typeof(IDatatableElement).IsAssignableFrom(type) && !typeof(UnityEngine.Object).IsAssignableFrom(type) && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
 		}
 
 		private class LoadedTypeBinder : ISerializationBinder

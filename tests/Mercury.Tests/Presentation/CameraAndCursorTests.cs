@@ -1,0 +1,117 @@
+using Cyrotor;
+using Cyrotor.Graphics;
+using Cyrotor.Mercury;
+using Cyrotor.Mercury.Interop;
+using Cyrotor.Mercury.Presentation;
+using Cyrotor.Mercury.Simulation;
+using UnityEngine;
+using Xunit;
+using Assert = Xunit.Assert;
+using PresentationRoot = Cyrotor.Mercury.Presentation.Presentation;
+
+namespace Mercury.Tests.Presentation
+{
+	/// <summary>
+	/// In game, the camera on the keys and the wheel, a click on the map, and a camera sequence.
+	/// </summary>
+	[Collection("Game")]
+	public class CameraAndCursorTests : System.IDisposable
+	{
+		private readonly GameFixture game;
+
+		public CameraAndCursorTests(GameFixture game)
+		{
+			this.game = game;
+		}
+
+		/// <summary>
+		/// Leaves the game for the main menu.
+		/// </summary>
+		public void Dispose()
+		{
+			InGame.Leave();
+		}
+
+		/// <summary>
+		/// The camera mover pans the camera east while the key of the camera map's right axis is held, and zooms out on the
+		/// wheel turned back.
+		/// </summary>
+		[Fact]
+		public void TheCameraPansOnTheKeysAndZoomsOnTheWheel()
+		{
+			InGame.Enter(this.game, InGame.NewGame());
+			Transform camera = RenderContextAccess.GetInstance<CameraGraphicService>(0).Camera.transform;
+			UnityEngine.Input.SetMousePosition(new Vector3(Screen.width / 2f, Screen.height / 2f, 0f));
+			GameFixture.RunFrames(30);
+			Vector3 start = camera.position;
+
+			UnityEngine.Input.SetKey(KeyCode.D, true);
+			GameFixture.RunFrames(30);
+			UnityEngine.Input.SetKey(KeyCode.D, false);
+			GameFixture.RunFrames(30);
+			Assert.True(camera.position.x > start.x + 1f);
+			Assert.Equal(start.z, camera.position.z, 2);
+
+			float zoomRatio = PresentationRoot.PresentationCameraController.ZoomRatio;
+			float altitude = camera.position.y;
+			UnityEngine.Input.Scroll(new Vector2(0f, -1f));
+			GameFixture.RunFrames(30);
+			Assert.True(PresentationRoot.PresentationCameraController.ZoomRatio > zoomRatio);
+			Assert.True(camera.position.y > altitude);
+		}
+
+		/// <summary>
+		/// A left click on the screen point of an army selects it: the cursor controller takes the army cursor for it.
+		/// </summary>
+		[Fact]
+		public void AClickOnAnArmySelectsIt()
+		{
+			GameSnapshot.Data data = InGame.NewGame();
+			data.ArmyInfo = new ArrayWithFrame<ArmyInfo>(new[] { InGame.Army(21, (5 * InGame.Width) + 5) }, 1);
+			InGame.Enter(this.game, data);
+			PresentationArmy army = PresentationRoot.PresentationEntityFactoryController.PresentationArmyEntities[0];
+			Camera camera = RenderContextAccess.GetInstance<CameraGraphicService>(0).Camera;
+			UnityEngine.Input.SetMousePosition(camera.WorldToScreenPoint(army.transform.position));
+			GameFixture.RunFrames(2);
+
+			UnityEngine.Input.SetMouseButton(0, true);
+			GameFixture.RunFrames(2);
+			UnityEngine.Input.SetMouseButton(0, false);
+			GameFixture.RunFrames(2);
+
+			Assert.Equal(new WorldPosition(5, 5), PresentationRoot.PresentationCursorController.CurrentHighlightedPosition);
+			ArmyCursor cursor = Assert.IsType<ArmyCursor>(PresentationRoot.PresentationCursorController.CurrentCursor);
+			Assert.Same(army, typeof(BaseArmyCursor).GetProperty("SelectedPresentationArmy", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(cursor));
+		}
+
+		/// <summary>
+		/// A camera sequence that the simulation starts plays (its zoom runs for its duration) until Escape skips it.
+		/// </summary>
+		[Fact]
+		public void ACameraSequencePlaysUntilEscape()
+		{
+			InGame.Enter(this.game, InGame.NewGame());
+			PresentationCameraSequenceController sequences = PresentationRoot.PresentationCameraSequenceController;
+			var sequence = new CameraSequenceInfo
+			{
+				CameraSequence = CameraSequenceType.EndTurn,
+				CameraSequenceName = new StaticString("CameraSequence_EndTurn"),
+				EmpireIndex = -1,
+				CameraSequenceAdditionalDatas = new ListOfStruct<CameraSequenceAdditionalData>(),
+				NarratorData = new Cyrotor.Mercury.Data.Simulation.CameraSequenceNarratorData { Name = StaticString.Empty },
+			};
+			Snapshots.CameraSequenceSnapshot.SetPresentationData(new CameraSequenceSnapshot.Data { CameraSequences = new ListOfStruct<CameraSequenceInfo> { Data = new[] { sequence }, Length = 1 } });
+			Assert.True(GameFixture.RunUntil(() => sequences.IsSequenceInProgress(), 5));
+			GameFixture.RunFrames(120);
+			Assert.True(sequences.IsSequenceInProgress());
+
+			UnityEngine.Input.SetKey(KeyCode.Escape, true);
+			GameFixture.RunFrames(2);
+			UnityEngine.Input.SetKey(KeyCode.Escape, false);
+			GameFixture.RunFrames(2);
+
+			Assert.False(sequences.IsSequenceInProgress());
+			Assert.IsType<OrderChangeCameraSequenceState>(System.Linq.Enumerable.Last(Cyrotor.Mercury.Sandbox.SandboxManager.PostedOrders));
+		}
+	}
+}

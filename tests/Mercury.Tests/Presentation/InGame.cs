@@ -1,0 +1,133 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using Cyrotor.Framework;
+using Cyrotor.Framework.Runtime;
+using Cyrotor.Framework.Session;
+using Cyrotor.Mercury.Interop;
+using Cyrotor.Mercury.Sandbox;
+using Assert = Xunit.Assert;
+using PresentationRoot = Cyrotor.Mercury.Presentation.Presentation;
+
+namespace Mercury.Tests.Presentation
+{
+	/// <summary>
+	/// Takes the started game in game the way the staging state does, with the simulation's snapshots filled as the
+	/// simulation fills them for a world of one major empire.
+	/// </summary>
+	public static class InGame
+	{
+		public const int Width = 16;
+
+		public const int Height = 12;
+
+		/// <summary>
+		/// A game snapshot of a blank world: every array allocated (empty), the tiles sized to the world and split in two
+		/// neutral territories (west and east), one empire, the local one.
+		/// </summary>
+		public static GameSnapshot.Data NewGame()
+		{
+			var data = new GameSnapshot.Data();
+			InGame.AllocateArrays(data);
+			data.NumberOfMajorEmpires = 1;
+			data.EmpireInfo = new EmpireInfo[1];
+			data.LocalEmpireInfo.EmpireIndex = 0;
+			object local = data.LocalEmpireInfo;
+			InGame.AllocateArrays(local);
+			data.LocalEmpireInfo = (LocalEmpireInfo)local;
+			var tiles = Enumerable.Repeat(new TileInfo { PointOfInterest = byte.MaxValue }, Width * Height).ToArray();
+			var territories = new TerritoryInfo[2];
+			for (int territory = 0; territory < territories.Length; territory++)
+			{
+				territories[territory].SettlementIndex = -1;
+				territories[territory].TileIndexes = Enumerable.Range(0, tiles.Length).Where(tile => tile % Width / (Width / 2) == territory).ToArray();
+				foreach (int tile in territories[territory].TileIndexes)
+				{
+					tiles[tile].TerritoryIndex = (short)territory;
+				}
+			}
+
+			data.TerritoryInfo = new ArrayWithFrame<TerritoryInfo>(territories, 1);
+			data.LocalEmpireInfo.TileInfo = new ArrayWithFrame<TileInfo>(tiles, 1);
+			data.LocalEmpireInfo.TransitTileInfo = new ArrayWithFrame<TransitTileInfo>(new TransitTileInfo[Width * Height], 1);
+			data.VisibilityInfo.VisibilityMap = new int[Width * Height];
+			data.VisibilityInfo.ExplorationMap = new int[Width * Height];
+			data.VisibilityInfo.DetectionMap = new int[Width * Height];
+			data.VisibilityInfo.VisibleByPatrolMap = new int[Width * Height];
+			data.VisibilityInfo.VisionPerRow = new int[Height];
+			return data;
+		}
+
+		/// <summary>
+		/// An army of the local empire on that tile, as the simulation fills it, led by an archer.
+		/// </summary>
+		public static ArmyInfo Army(ulong guid, int tileIndex)
+		{
+			return new ArmyInfo { SimulationEntityGUID = new Cyrotor.Mercury.Simulation.SimulationEntityGUID(guid), TileIndex = tileIndex, EmpireIndex = 0, HealthRatio = Cyrotor.FixedPoint.One, NumberOfUnits = 1, LeaderUnitDefinitionName = new Cyrotor.StaticString("Unit_Archer"), GoToActionIndex = -1, ArmyPathNodeCurrentIndex = -1, SiegeInfoIndex = -1, MercenaryIndex = -1 };
+		}
+
+		/// <summary>
+		/// From the main menu the game goes in game the way the staging state takes it there: the game's session, the
+		/// sandbox's start, then the in-game state. The simulation's start is played as it fills the snapshots: the world's
+		/// size, the world and game snapshots (the others blank, with their arrays allocated). Returns once the
+		/// presentation has started.
+		/// </summary>
+		public static void Enter(GameFixture game, GameSnapshot.Data data)
+		{
+			game.StartToMainMenu();
+			Services.GetService<ISessionService>().StartSessionOfType(typeof(Cyrotor.Mercury.Session.Session));
+			SandboxManager.Start(new SandboxThreadStartSettings());
+			Cyrotor.Mercury.WorldPosition.SetWorldSize(Width, Height, false);
+			var world = new WorldSnapshot.Data();
+			InGame.AllocateArrays(world);
+			world.WorldWidth = Width;
+			world.WorldHeight = Height;
+			world.BiomeDefinitions = new[] { new Cyrotor.Mercury.Data.World.BiomeDefinition { name = "Biome_Temperate" } };
+			world.TerrainTypeDefinitions = new[] { new Cyrotor.Mercury.Data.World.TerrainTypeDefinition { name = "TerrainType_Prairie" } };
+			foreach (FieldInfo field in typeof(Snapshots).GetFields(BindingFlags.Static | BindingFlags.Public))
+			{
+				object blank = Activator.CreateInstance(field.FieldType.GetProperty("PresentationData").PropertyType);
+				InGame.AllocateArrays(blank);
+				field.FieldType.GetMethod("SetPresentationData").Invoke(field.GetValue(null), new[] { blank });
+			}
+
+			Snapshots.WorldSnapshot.SetPresentationData(world);
+			Snapshots.SandboxSnapshot.SetPresentationData(new SandboxSnapshot.Data { CurrentSandboxStateName = "SandboxState_TurnMain" });
+			Snapshots.GameSnapshot.SetPresentationData(data);
+			Type inGame = typeof(Cyrotor.Mercury.Runtime.RuntimeStateParameter).Assembly.GetType("Cyrotor.Mercury.Runtime.RuntimeState_InGame", true);
+			Services.GetService<IRuntimeService>().Runtime.FiniteStateMachine.PostStateChange(inGame);
+			Assert.True(GameFixture.RunUntil(() => UnityEngine.Object.FindObjectOfType<PresentationRoot>() != null && PresentationRoot.HasBeenStarted, 60));
+		}
+
+		/// <summary>
+		/// Takes a game that is in game back to the main menu the way the runtime leaves the in-game state (the in-game view
+		/// shuts its presentation down), so that a later start finds no presentation running.
+		/// </summary>
+		public static void Leave()
+		{
+			FiniteStateMachine machine = Services.GetService<IRuntimeService>()?.Runtime?.FiniteStateMachine;
+			if (machine?.CurrentState?.GetType().Name != "RuntimeState_InGame")
+			{
+				return;
+			}
+
+			machine.PostStateChange(typeof(Cyrotor.Mercury.Runtime.RuntimeStateParameter).Assembly.GetType("Cyrotor.Mercury.Runtime.RuntimeState_OutGame", true));
+			Assert.True(GameFixture.RunUntil(() => PresentationRoot.HasBeenShutdown && GameFixture.IsAtMainMenu, 60));
+		}
+
+		private static void AllocateArrays(object data)
+		{
+			foreach (FieldInfo field in data.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+			{
+				if (field.FieldType.IsArray)
+				{
+					field.SetValue(data, Array.CreateInstance(field.FieldType.GetElementType(), 0));
+				}
+				else if (field.FieldType.IsGenericType && (field.FieldType.GetGenericTypeDefinition() == typeof(ArrayWithFrame<>) || field.FieldType.GetGenericTypeDefinition() == typeof(Cyrotor.Mercury.ListOfStruct<>)))
+				{
+					field.SetValue(data, Activator.CreateInstance(field.FieldType));
+				}
+			}
+		}
+	}
+}

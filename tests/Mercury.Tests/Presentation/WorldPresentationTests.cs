@@ -1,0 +1,76 @@
+using System.Linq;
+using Cyrotor;
+using Cyrotor.Mercury;
+using Cyrotor.Mercury.Interop;
+using Cyrotor.Mercury.Presentation;
+using Cyrotor.Mercury.Simulation;
+using UnityEngine;
+using Xunit;
+using Assert = Xunit.Assert;
+using PresentationRoot = Cyrotor.Mercury.Presentation.Presentation;
+
+namespace Mercury.Tests.Presentation
+{
+	/// <summary>
+	/// In game, the world as the game snapshot holds it: the entities of an empire and its territories.
+	/// </summary>
+	[Collection("Game")]
+	public class WorldPresentationTests : System.IDisposable
+	{
+		private readonly GameFixture game;
+
+		public WorldPresentationTests(GameFixture game)
+		{
+			this.game = game;
+		}
+
+		/// <summary>
+		/// Leaves the game for the main menu.
+		/// </summary>
+		public void Dispose()
+		{
+			InGame.Leave();
+		}
+
+		/// <summary>
+		/// The empire's city (its settlement and its center district) and its army get their entities on their tiles; the
+		/// west territory that the city owns is the empire's and the city's region, the east one neutral until the empire
+		/// claims it.
+		/// </summary>
+		[Fact]
+		public void TheEntitiesAndTerritoriesFollowTheGameSnapshot()
+		{
+			int cityTile = (5 * InGame.Width) + 3;
+			GameSnapshot.Data data = InGame.NewGame();
+			data.SettlementInfo = new ArrayWithFrame<SettlementInfo>(new[] { new SettlementInfo { SimulationEntityGUID = new SimulationEntityGUID(11), TileIndex = cityTile, EmpireIndex = 0, SiegeInfoIndex = -1 } }, 1);
+			data.LocalEmpireInfo.DistrictInfo = new ArrayWithFrame<DistrictInfo>(new[] { new DistrictInfo { SimulationEntityGUID = new SimulationEntityGUID(12), SettlementSimulationEntityGUID = 11, TileIndex = cityTile, EmpireIndex = 0, DistrictDefinitionName = new StaticString("Extension_Base_CityCenter"), IsAllocated = true, IsMainBorough = true, HealthRatio = 1f } }, 1);
+			data.ArmyInfo = new ArrayWithFrame<ArmyInfo>(new[] { InGame.Army(21, (5 * InGame.Width) + 5) }, 1);
+			data.TerritoryInfo.Data[0].Claimed = true;
+			data.TerritoryInfo.Data[0].IsOwnedByCity = true;
+			data.TerritoryInfo.Data[0].SettlementIndex = 0;
+			data.TerritoryInfo.Data[0].SettlementGUID = new SimulationEntityGUID(11);
+
+			InGame.Enter(this.game, data);
+
+			PresentationEntityFactoryController factory = PresentationRoot.PresentationEntityFactoryController;
+			PresentationDistrict district = factory.DistrictPresentationEntities.Select(access => access.Entity).Single(entity => entity != null);
+			Assert.NotNull(factory.GetPresentationSettlement(11));
+			Assert.Equal(new SimulationEntityGUID(11), district.SettlementGUID);
+			Assert.Equal(PresentationRoot.PresentationWorldController.GetWorldPositionInUnityWorld(new WorldPosition(cityTile), true), district.transform.position);
+			PresentationArmy army = Assert.Single(factory.PresentationArmyEntities.Where(entity => entity != null));
+			Assert.Equal(21UL, army.SimulationEntityGuid);
+			Assert.Equal(PresentationRoot.PresentationWorldController.GetWorldPositionInUnityWorld(new WorldPosition(5, 5), true), army.transform.position);
+
+			MercuryTerritoryDataProvider territories = Object.FindObjectOfType<MercuryTerritoryDataProvider>();
+			Assert.Equal(0, territories.GetTerritoryEmpireIndex(0));
+			Assert.Equal(0, territories.GetTerritoryRegionIndex(0));
+			Assert.Equal(-1, territories.GetTerritoryEmpireIndex(1));
+			data.TerritoryInfo = new ArrayWithFrame<TerritoryInfo>(data.TerritoryInfo.Data, 2);
+			data.TerritoryInfo.Data[1].Claimed = true;
+			Snapshots.GameSnapshot.SetPresentationData(data);
+			GameFixture.RunFrames(2);
+
+			Assert.Equal(0, territories.GetTerritoryEmpireIndex(1));
+		}
+	}
+}
