@@ -134,18 +134,18 @@ namespace Mercury.Tests.Overlay
 		}
 
 		/// <summary>
-		/// In game, the sandbox status draws a symbol for each major empire of the game snapshot: r for an AI empire that
-		/// is ready, X for a dead one.
+		/// In game, the sandbox status draws a symbol for each major empire and the fame ranking each empire's fame, from
+		/// the game snapshot; the ranking's +50 posts the fame gain for that empire.
 		/// </summary>
 		[Fact]
-		public void InGameTheSandboxStatusDrawsTheEmpires()
+		public void InGameTheSandboxStatusAndTheFameRankingDrawTheEmpires()
 		{
 			GameSnapshot.Data data = Mercury.Tests.Presentation.InGame.NewGame();
 			data.NumberOfMajorEmpires = 2;
 			data.EmpireInfo = new[]
 			{
-				new EmpireInfo { IsAlive = true, IsReady = true },
-				new EmpireInfo { IsAlive = false },
+				new EmpireInfo { IsAlive = true, IsReady = true, FameStock = 120, CurrentFameRank = 1, BaseLineFameRank = 2 },
+				new EmpireInfo { IsAlive = false, FameStock = 35, CurrentFameRank = 2, BaseLineFameRank = 1 },
 			};
 			Mercury.Tests.Presentation.InGame.Enter(this.game, data);
 			Snapshots.GameSnapshot.Enabled = true;
@@ -154,9 +154,20 @@ namespace Mercury.Tests.Overlay
 			OverlayTests.PressKey(KeyCode.BackQuote);
 
 			GUIRecorder.Click("FloatingWindow_SandboxStatus");
+			GUIRecorder.Click("FloatingWindow_FameRankingUtility");
 			GameFixture.RunFrames(2);
 
 			Assert.True(GUIRecorder.Drew("[r][X]"));
+			Assert.True(GUIRecorder.Drew("Empire 0 - Fame 120, Current rank 1, base line 2"));
+			Assert.True(GUIRecorder.Drew("Empire 1 - Fame 35, Current rank 2, base line 1"));
+
+			SandboxManager.PostedOrders.Clear();
+			GUIRecorder.Click("+50");
+			GameFixture.RunFrames(1);
+
+			OrderForceGainFame order = Assert.IsType<OrderForceGainFame>(Assert.Single(SandboxManager.PostedOrders));
+			Assert.Equal(50, order.Gain);
+			Assert.Equal(0, SandboxManager.OrderEmpireIndexes[order]);
 		}
 
 		/// <summary>
