@@ -42,9 +42,8 @@ namespace Cyrotor.Mercury.Overlay
 				}
 				if (type == typeof(RuntimeState_OutGame) && GUILayout.Button("Map Editor", new GUILayoutOption[] { }))
 				{
-					// With MapName "Default" the path is GameDirectory + "\Maps\Default" +
-					// WorldFileExtension.
-					string savename = Cyrotor.Framework.Application.GameDirectory + "\\Maps\\" + this.MapName + WorldFile.WorldFileExtension;
+					// With MapName "Default" the path is GameDirectory/Maps/Default + WorldFileExtension.
+					string savename = System.IO.Path.Combine(Cyrotor.Framework.Application.GameDirectory, "Maps", this.MapName + WorldFile.WorldFileExtension);
 					RuntimeStateMapEditorParameter runtimeStateMapEditorParameter = new RuntimeStateMapEditorParameter(Cyrotor.Framework.Guid.Null, savename);
 					this.runtimeService.Runtime.FiniteStateMachine.PostStateChange(typeof(RuntimeState_MapEditor), new object[]
 					{
