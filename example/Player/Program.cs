@@ -65,7 +65,7 @@ namespace Mercury.Player
 				}
 			},
 			{ "worldgenerator", new[] { "Cyrotor.Mercury.WorldGeneratorApplication", "Cyrotor.Framework.Runtime.RuntimeManager" } },
-			{ "terrain", new[] { "ApplicationMercuryTerrain", "Cyrotor.Framework.Runtime.RuntimeManager", "Cyrotor.Mercury.Presentation.Presentation" } },
+			{ "terrain", new[] { "ApplicationMercuryTerrain", "Cyrotor.Framework.Runtime.RuntimeManager", "Cyrotor.Mercury.Interactions.InteractionManager", "Cyrotor.Framework.Input.ActionMapper", "Cyrotor.Mercury.Presentation.Presentation" } },
 			{ "pawn", new[] { "ApplicationPawnIntegration", "Cyrotor.Framework.Runtime.RuntimeManager" } },
 		};
 
@@ -102,7 +102,13 @@ namespace Mercury.Player
 		};
 
 		/// <summary>
-		/// The presentation prefab that the in-game view instantiates (and that the terrain viewer's scene holds): a
+		/// What the terrain viewer's presentation holds of the presentation prefab: the controllers that present a map with
+		/// no game (its world and its camera) and the scene objects that they wait for.
+		/// </summary>
+		public static readonly string[] TerrainPresentation = { "PresentationCoroutineController", "PresentationWorldController", "PresentationCameraController", "CameraGraphicService", "ProceduralTerrainRenderer", "RenderFeatureProvider" };
+
+		/// <summary>
+		/// The presentation prefab that the in-game view instantiates: a
 		/// presentation with, as children, the controllers that it starts, each with the scene objects that the controller
 		/// looks up under it, and the scene objects that the controllers wait for.
 		/// </summary>
@@ -397,7 +403,7 @@ namespace Mercury.Player
 			{
 				if (typeName == "Cyrotor.Mercury.Presentation.Presentation")
 				{
-					UnityEngine.Object.Instantiate(Program.BuildPresentationPrefab(), application.transform).name = "Presentation";
+					UnityEngine.Object.Instantiate(Program.BuildPresentationPrefab(Program.TerrainPresentation), application.transform).name = "Presentation";
 					continue;
 				}
 
@@ -747,14 +753,15 @@ namespace Mercury.Player
 
 		/// <summary>
 		/// Builds the presentation prefab: blank prefabs of the presentation, its controllers and its scene objects, put
-		/// together as the prefab holds them; it stays out of the scene until it is instantiated.
+		/// together as the prefab holds them (only those named, where names are given); it stays out of the scene until it is
+		/// instantiated.
 		/// </summary>
-		private static Cyrotor.Mercury.Presentation.Presentation BuildPresentationPrefab()
+		private static Cyrotor.Mercury.Presentation.Presentation BuildPresentationPrefab(string[] only = null)
 		{
 			Type[] components = typeof(Cyrotor.Mercury.Presentation.Presentation).Assembly.GetTypes().Concat(typeof(PlayerLoopDriver).Assembly.GetTypes()).Where(type => typeof(Component).IsAssignableFrom(type)).ToArray();
 			Func<string, Component> loadBlank = name => (Component)Resources.Load(name, components.First(type => type.Name == name));
 			var presentation = (Cyrotor.Mercury.Presentation.Presentation)loadBlank("Presentation");
-			foreach (KeyValuePair<string, string[]> child in Program.PresentationPrefab)
+			foreach (KeyValuePair<string, string[]> child in Program.PresentationPrefab.Where(entry => only == null || only.Contains(entry.Key)))
 			{
 				Component controller = loadBlank(child.Key);
 				controller.transform.SetParent(presentation.transform, false);
@@ -766,6 +773,10 @@ namespace Mercury.Player
 
 			// The camera mover names its profile (shipped as data).
 			presentation.GetComponentInChildren<Cyrotor.Mercury.Presentation.PresentationCameraMover>(true).Profiles = new[] { new Cyrotor.Framework.Guid("34cb4e8146c8404fad0a738a8229ca00") };
+			if (only != null)
+			{
+				return presentation;
+			}
 
 			// The path renderer names its settings asset and its output's material.
 			var pathRenderer = presentation.GetComponentInChildren<Cyrotor.Mercury.Presentation.PresentationPathfindRenderingController>(true);

@@ -1,4 +1,4 @@
-// Stand-in for the game's terrain renderer ProceduralTerrainRenderer: a scene object that serves its render context with the terrain's picking (the ground is the plane at sea level, seen through the main camera) and its debug layers; nothing is drawn.
+// Stand-in for the game's terrain renderer ProceduralTerrainRenderer: a scene object that serves its render context with the terrain's picking (the ground is the plane at sea level, seen through the main camera) and its debug layers, and, where the start names a map size (the setting Terrain/MapSize, WIDTHxHEIGHT, from the registry or the command line), the world map of a blank map of that size; nothing is drawn.
 using Cyrotor.Graphics;
 using Cyrotor.Hexagon;
 using UnityEngine;
@@ -18,6 +18,8 @@ namespace Cyrotor.Mercury.Terrain
 		}
 
 		private readonly TerrainDebuggingService terrainDebuggingService = new TerrainDebuggingService();
+
+		private WorldMap worldMap;
 
 		public bool GetTheoreticalElevation(Vector2 planePosition, out float elevation)
 		{
@@ -68,12 +70,21 @@ namespace Cyrotor.Mercury.Terrain
 			this.terrainDebuggingService.MapWidth = WorldPosition.WorldWidth;
 			RenderContextAccess.AddInstance<ITerrainPickingService>(0, this);
 			RenderContextAccess.AddInstance<TerrainDebuggingService>(0, this.terrainDebuggingService);
+			var commandLine = new Cyrotor.Framework.ApplicationRegistry();
+			commandLine.ImportCommandLine(System.Environment.GetCommandLineArgs());
+			string[] size = (commandLine.GetValue<string>("Terrain/MapSize") ?? Cyrotor.Framework.Application.Registry.GetValue<string>("Terrain/MapSize"))?.Split('x');
+			if (size != null && this.worldMap == null)
+			{
+				this.worldMap = new WorldMap(int.Parse(size[0]), int.Parse(size[1]), 0);
+			}
+			RenderContextAccess.AddInstance<IWorldMapProvider>(0, this.worldMap);
 		}
 
 		protected void OnDisable()
 		{
 			RenderContextAccess.RemoveInstance<ITerrainPickingService>(0, this);
 			RenderContextAccess.RemoveInstance<TerrainDebuggingService>(0, this.terrainDebuggingService);
+			RenderContextAccess.RemoveInstance<IWorldMapProvider>(0, this.worldMap);
 		}
 	}
 }

@@ -1,9 +1,9 @@
-// Stand-in for the terrain renderer's world map: a map of a size whose tiles each hold a terrain type index, and the number of empires it places; nothing renders.
+// Stand-in for the terrain renderer's world map: a map of a size whose tiles each hold a terrain type index, flat (every tile at elevation 0), and the number of empires it places; nothing renders.
 using Cyrotor.Hexagon;
 
 namespace Cyrotor.Mercury.Terrain
 {
-	public class WorldMap : IWorldMapProvider, IWorldMapTerrainTypeProvider, IWorldMapEntitiesProvider
+	public class WorldMap : IWorldMapProvider, IWorldMapTerrainTypeProvider, IWorldMapEntitiesProvider, IWorldMapElevationProvider
 	{
 		private readonly int[] terrainTypeIndices;
 
@@ -37,7 +37,7 @@ namespace Cyrotor.Mercury.Terrain
 
 		public IWorldMapDescriptorProvider WorldMapDescriptorProvider => null;
 
-		public IWorldMapElevationProvider WorldMapElevationProvider => null;
+		public IWorldMapElevationProvider WorldMapElevationProvider => this;
 
 		public IWorldMapFeedbackProvider WorldMapFeedbackProvider => null;
 
@@ -62,6 +62,11 @@ namespace Cyrotor.Mercury.Terrain
 		public bool DependenciesResolved()
 		{
 			return true;
+		}
+
+		public int GetElevation(OffsetCoords offsetCoords)
+		{
+			return 0;
 		}
 
 		public int GetTerrainTypeIndex(OffsetCoords offsetCoords)
