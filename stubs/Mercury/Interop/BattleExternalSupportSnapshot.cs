@@ -1,4 +1,4 @@
-// Stand-in for the game's interop type BattleExternalSupportSnapshot.
+// Stand-in for the game's interop type BattleExternalSupportSnapshot: its presentation data is a field (the UI takes it by reference), set with the snapshot's.
 using System;
 using System.Collections.Generic;
 
@@ -39,7 +39,13 @@ namespace Cyrotor.Mercury.Interop
 		}
 		}
 
-		public Cyrotor.Mercury.Interop.BattleExternalSupportSnapshot.Data PresentationData;
+		public new Cyrotor.Mercury.Interop.BattleExternalSupportSnapshot.Data PresentationData = new Cyrotor.Mercury.Interop.BattleExternalSupportSnapshot.Data();
+
+		public new void SetPresentationData(Cyrotor.Mercury.Interop.BattleExternalSupportSnapshot.Data data)
+		{
+			this.PresentationData = data;
+			base.SetPresentationData(data);
+		}
 
 		public void SelectUnit(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0, Cyrotor.Mercury.Simulation.SimulationEntityGUID arg1)
 		{

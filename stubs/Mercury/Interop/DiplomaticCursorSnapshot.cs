@@ -1,4 +1,4 @@
-// Stand-in for the game's interop type DiplomaticCursorSnapshot.
+// Stand-in for the game's interop type DiplomaticCursorSnapshot: its presentation data is a field (the UI takes it by reference), set with the snapshot's.
 using System;
 using System.Collections.Generic;
 
@@ -31,7 +31,13 @@ namespace Cyrotor.Mercury.Interop
 			public Cyrotor.Mercury.Interop.DiplomaticRelationDetailInfo RelationDetails;
 		}
 
-		public Cyrotor.Mercury.Interop.DiplomaticCursorSnapshot.Data PresentationData;
+		public new Cyrotor.Mercury.Interop.DiplomaticCursorSnapshot.Data PresentationData = new Cyrotor.Mercury.Interop.DiplomaticCursorSnapshot.Data();
+
+		public new void SetPresentationData(Cyrotor.Mercury.Interop.DiplomaticCursorSnapshot.Data data)
+		{
+			this.PresentationData = data;
+			base.SetPresentationData(data);
+		}
 
 		public void SelectDemand(int arg0, int arg1)
 		{

@@ -6,8 +6,8 @@ namespace Cyrotor.Mercury.Interop
 {
 	public enum EmpireEndGameStatus
 	{
-		AncientEvilVictory = 0,
+		Undecided = 0,
 		TechnoVictory = 1,
-		Undecided = 2,
+		AncientEvilVictory = 2,
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for the game's interop type SettlementCursorSnapshot.
+// Stand-in for the game's interop type SettlementCursorSnapshot: its presentation data is a field (the UI takes it by reference), set with the snapshot's.
 using System;
 using System.Collections.Generic;
 
@@ -207,7 +207,13 @@ namespace Cyrotor.Mercury.Interop
 			public Cyrotor.Mercury.WorldPosition WorldPosition;
 		}
 
-		public Cyrotor.Mercury.Interop.SettlementCursorSnapshot.Data PresentationData;
+		public new Cyrotor.Mercury.Interop.SettlementCursorSnapshot.Data PresentationData = new Cyrotor.Mercury.Interop.SettlementCursorSnapshot.Data();
+
+		public new void SetPresentationData(Cyrotor.Mercury.Interop.SettlementCursorSnapshot.Data data)
+		{
+			this.PresentationData = data;
+			base.SetPresentationData(data);
+		}
 
 		public void Start(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0)
 		{
