@@ -8,11 +8,18 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Interop.Notification Clone()
 		{
-			return default(Cyrotor.Mercury.Interop.Notification);
+			return (Cyrotor.Mercury.Interop.Notification)Activator.CreateInstance(this.GetType());
 		}
 
 		public void CopyTo(Cyrotor.Mercury.Interop.Notification arg0)
 		{
+			for (Type type = this.GetType(); type != null; type = type.BaseType)
+			{
+				foreach (System.Reflection.FieldInfo field in type.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+				{
+					field.SetValue(arg0, field.GetValue(this));
+				}
+			}
 		}
 
 		public static class Flags

@@ -123,7 +123,7 @@ namespace Mercury.Tests.Presentation
 				{
 					field.SetValue(data, Array.CreateInstance(field.FieldType.GetElementType(), 0));
 				}
-				else if (field.FieldType.IsGenericType && (field.FieldType.GetGenericTypeDefinition() == typeof(ArrayWithFrame<>) || field.FieldType.GetGenericTypeDefinition() == typeof(Cyrotor.Mercury.ListOfStruct<>)))
+				else if (field.FieldType.IsGenericType && (field.FieldType.GetGenericTypeDefinition() == typeof(ArrayWithFrame<>) || field.FieldType.GetGenericTypeDefinition() == typeof(Cyrotor.Mercury.ListOfStruct<>) || field.FieldType.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>)))
 				{
 					field.SetValue(data, Activator.CreateInstance(field.FieldType));
 				}

@@ -1,0 +1,77 @@
+using Cyrotor.Mercury.Interop;
+using Cyrotor.Mercury.UI;
+using Cyrotor.Mercury.UI.Tooltips;
+using Xunit;
+using InGame = Mercury.Tests.Presentation.InGame;
+
+namespace Mercury.Tests.InGameUI
+{
+	/// <summary>
+	/// The in-game HUD: the banners show the empire as the simulation presents it, the control banner's buttons open
+	/// their popups, and notifications, mandatories and toasts show in their banners.
+	/// </summary>
+	[Collection("Game")]
+	public class HudTests : System.IDisposable
+	{
+		private readonly GameFixture game;
+
+		public HudTests(GameFixture game)
+		{
+			this.game = game;
+		}
+
+		/// <summary>
+		/// Leaves the game for the main menu.
+		/// </summary>
+		public void Dispose()
+		{
+			InGame.Leave();
+		}
+
+		/// <summary>
+		/// The management banner shows the empire's money; each button of the control banner opens its popup
+		/// (technology, society, religion), closing the one before.
+		/// </summary>
+		[Fact]
+		public void TheBannersShowTheEmpiresResourcesAndTheControlBannerOpensItsPopups()
+		{
+			GameSnapshot.Data data = Screens.NewGame();
+			data.EmpireInfo[0].MoneyStock = 250;
+			data.EmpireInfo[0].MoneyNet = 12;
+			Screens.Enter(this.game, data);
+
+			ManagementBanner_Money money = Screens.Window<ManagementBanner>().GetComponentInChildren<ManagementBanner_Money>(true);
+			Assert.True(GameFixture.RunUntil(() => Screens.Text(money, "moneyStockLabel") == "250" && Screens.Text(money, "moneyNetLabel") == "12", 10));
+
+			ControlBanner controlBanner = Screens.Window<ControlBanner>();
+			Screens.Field<ControlBannerToggle>(controlBanner, "technologyButton").Toggle.Click();
+			Assert.True(Screens.RunUntil(() => Screens.Window<ControlBannerTechnologyPopup>().Shown, 5, Snapshots.TechnologyScreenSnapshot));
+			Screens.Field<ControlBannerToggle>(controlBanner, "societyButton").Toggle.Click();
+			Assert.True(Screens.RunUntil(() => Screens.Window<ControlBannerSocietyPopup>().Shown && !Screens.Window<ControlBannerTechnologyPopup>().Shown, 5, Snapshots.CivicsScreenSnapshot));
+			Screens.Field<ControlBannerToggle>(controlBanner, "religionButton").Toggle.Click();
+			Assert.True(Screens.RunUntil(() => Screens.Window<ControlBannerReligionPopup>().Shown && !Screens.Window<ControlBannerSocietyPopup>().Shown, 5, Snapshots.ReligionUISnapshot));
+		}
+
+		/// <summary>
+		/// A notification that the simulation puts in the notification banner's snapshot shows as an item of the banner
+		/// with its UI mapper's title, and goes once the simulation closes it.
+		/// </summary>
+		[Fact]
+		public void ANotificationInTheSnapshotShowsInTheBanner()
+		{
+			Screens.Enter(this.game, Screens.NewGame());
+			NotificationBannerSnapshot.Data banner = Snapshots.NotificationBannerSnapshot.PresentationData;
+			var notification = new Notification<BankrupcyStartedNotificationData> { NotificationId = 7, NotificationDataType = typeof(BankrupcyStartedNotificationData), NotificationStatus = NotificationStatus.Active };
+			banner.Notifications.Add(notification);
+			Snapshots.NotificationBannerSnapshot.SetPresentationData(banner);
+
+			var items = Screens.Field<System.Collections.Generic.List<NotificationBanner_Item>>(Screens.Window<Cyrotor.Mercury.UI.NotificationBanner>(), "currentItems");
+			Assert.True(GameFixture.RunUntil(() => items.Count == 1, 5));
+			Assert.Equal("%BankrupcyStartedNotificationDataTitle", Screens.Field<TitleAndDescription>(items[0], "expandButtonTooltipTarget").Title);
+
+			notification.NotificationStatus = NotificationStatus.Closed;
+			Snapshots.NotificationBannerSnapshot.SetPresentationData(banner);
+			Assert.True(GameFixture.RunUntil(() => items.Count == 0, 5));
+		}
+	}
+}
