@@ -70,7 +70,7 @@ namespace Mercury.Tests.Presentation
 		/// From the main menu the game goes in game the way the staging state takes it there: the game's session, the
 		/// sandbox's start, then the in-game state. The simulation's start is played as it fills the snapshots: the world's
 		/// size, the world and game snapshots (the others blank, with their arrays allocated). Returns once the
-		/// presentation has started.
+		/// presentation that it instantiates has started.
 		/// </summary>
 		public static void Enter(GameFixture game, GameSnapshot.Data data)
 		{
@@ -95,8 +95,18 @@ namespace Mercury.Tests.Presentation
 			Snapshots.SandboxSnapshot.SetPresentationData(new SandboxSnapshot.Data { CurrentSandboxStateName = "SandboxState_TurnMain" });
 			Snapshots.GameSnapshot.SetPresentationData(data);
 			Type inGame = typeof(Cyrotor.Mercury.Runtime.RuntimeStateParameter).Assembly.GetType("Cyrotor.Mercury.Runtime.RuntimeState_InGame", true);
-			Services.GetService<IRuntimeService>().Runtime.FiniteStateMachine.PostStateChange(inGame);
-			Assert.True(GameFixture.RunUntil(() => UnityEngine.Object.FindObjectOfType<PresentationRoot>() != null && PresentationRoot.HasBeenStarted, 60));
+			bool started = false;
+			Action<Cyrotor.Mercury.Presentation.PresentationChangeEventArgs> onChange = change => started |= change.Action == Cyrotor.Mercury.Presentation.PresentationChangeAction.Started;
+			PresentationRoot.PresentationChange += onChange;
+			try
+			{
+				Services.GetService<IRuntimeService>().Runtime.FiniteStateMachine.PostStateChange(inGame);
+				Assert.True(GameFixture.RunUntil(() => started, 60));
+			}
+			finally
+			{
+				PresentationRoot.PresentationChange -= onChange;
+			}
 		}
 
 		/// <summary>
