@@ -1127,9 +1127,22 @@ namespace UnityEngine
 				return null;
 			}
 			FillSerializedFields(component, gameObject, 1, new List<Type> { type });
-			if (component is MonoBehaviour behaviour && !gameObject.isAsset && gameObject.activeInHierarchy)
+			if (!gameObject.isAsset)
 			{
-				Awaken(behaviour);
+				List<GameObject> hierarchy = new List<GameObject>();
+				CollectHierarchy(gameObject, hierarchy);
+				foreach (GameObject part in hierarchy)
+				{
+					part.isAsset = false;
+				}
+				if (gameObject.activeInHierarchy)
+				{
+					if (component is MonoBehaviour behaviour)
+					{
+						Awaken(behaviour);
+					}
+					ActivateNew(gameObject);
+				}
 			}
 			return component;
 		}

@@ -25,7 +25,19 @@ namespace Cyrotor.Mercury.Interop
 
 		public int IndexOfLongestCurrentWarPeriods(int arg0)
 		{
-			return default(int);
+			int index = -1;
+			int longest = -1;
+			for (int i = 0; i < (this.CurrentWarPeriods?.Length ?? 0); i++)
+			{
+				int duration = this.CurrentWarPeriods.Data[i].PreviewDuration(arg0);
+				if (duration > longest)
+				{
+					index = i;
+					longest = duration;
+				}
+			}
+
+			return index;
 		}
 
 		public Cyrotor.Mercury.Interop.EmpireRelationPeriod LongestAlliancePeriod;

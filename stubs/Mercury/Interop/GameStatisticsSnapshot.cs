@@ -15,12 +15,25 @@ namespace Cyrotor.Mercury.Interop
 			public dynamic TurnNumber;
 		}
 
+		private int activationFlags;
+
 		public void SetActivationFlags(object arg0)
 		{
+			if (this.activationFlags == 0)
+			{
+				this.Start();
+			}
+
+			this.activationFlags |= Convert.ToInt32(arg0);
 		}
 
 		public void UnsetActivationFlags(object arg0)
 		{
+			this.activationFlags &= ~Convert.ToInt32(arg0);
+			if (this.activationFlags == 0)
+			{
+				this.Stop();
+			}
 		}
 
 

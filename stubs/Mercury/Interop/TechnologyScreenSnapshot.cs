@@ -12,7 +12,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public int IndexOfTechnologyInfo(Cyrotor.StaticString arg0)
 		{
-			return default(int);
+			return Array.FindIndex(this.TechnologyInfo, technology => technology.TechnologyDefinitionName == arg0);
 		}
 
 			public Cyrotor.Mercury.Interop.TechnologicalEraInfo[] TechnologicalEraInfo;

@@ -2,7 +2,6 @@ using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.UI;
 using Cyrotor.Mercury.UI.Tooltips;
 using Xunit;
-using InGame = Mercury.Tests.Presentation.InGame;
 
 namespace Mercury.Tests.InGameUI
 {
@@ -11,21 +10,13 @@ namespace Mercury.Tests.InGameUI
 	/// their popups, and notifications, mandatories and toasts show in their banners.
 	/// </summary>
 	[Collection("Game")]
-	public class HudTests : System.IDisposable
+	public class HudTests
 	{
 		private readonly GameFixture game;
 
 		public HudTests(GameFixture game)
 		{
 			this.game = game;
-		}
-
-		/// <summary>
-		/// Leaves the game for the main menu.
-		/// </summary>
-		public void Dispose()
-		{
-			InGame.Leave();
 		}
 
 		/// <summary>
