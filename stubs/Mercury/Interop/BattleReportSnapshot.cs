@@ -30,11 +30,19 @@ namespace Cyrotor.Mercury.Interop
 				}
 			}
 
-			public bool TryGetBattleReport(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0, out Cyrotor.Mercury.Interop.BattleReport arg1)
-		{
-			arg1 = default(Cyrotor.Mercury.Interop.BattleReport);
-			return default(bool);
-		}
+			public bool TryGetBattleReport(Cyrotor.Mercury.Simulation.SimulationEntityGUID battleGuid, out Cyrotor.Mercury.Interop.BattleReport battleReport)
+			{
+				for (int index = 0; index < this.BattleReportCount && index < this.reports.Count; index++)
+				{
+					if (this.reports[index] != null && this.reports[index].BattleGuid == battleGuid)
+					{
+						battleReport = this.reports[index];
+						return true;
+					}
+				}
+				battleReport = null;
+				return false;
+			}
 		}
 	}
 }

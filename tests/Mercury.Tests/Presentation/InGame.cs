@@ -21,16 +21,25 @@ namespace Mercury.Tests.Presentation
 
 		public const int Height = 12;
 
+		private static Cyrotor.UI.Windows.IUIWindowsService loadedWindows;
+
 		/// <summary>
 		/// A game snapshot of a blank world: every array allocated (empty), the tiles sized to the world and split in two
-		/// neutral territories (west and east), one empire, the local one.
+		/// neutral territories (west and east), that many major empires (one by default) in the first era, the first the
+		/// local one.
 		/// </summary>
-		public static GameSnapshot.Data NewGame()
+		public static GameSnapshot.Data NewGame(int empires = 1)
 		{
 			var data = new GameSnapshot.Data();
 			InGame.AllocateArrays(data);
-			data.NumberOfMajorEmpires = 1;
-			data.EmpireInfo = new EmpireInfo[1];
+			data.NumberOfMajorEmpires = empires;
+			data.EmpireInfo = new EmpireInfo[empires];
+			for (int empire = 0; empire < empires; empire++)
+			{
+				data.EmpireInfo[empire].EraDefinitionName = new Cyrotor.StaticString("Era0");
+				data.EmpireInfo[empire].CurrentFactionDefinitionName = new Cyrotor.StaticString("Faction_01");
+			}
+
 			data.LocalEmpireInfo.EmpireIndex = 0;
 			object local = data.LocalEmpireInfo;
 			InGame.AllocateArrays(local);
@@ -100,6 +109,35 @@ namespace Mercury.Tests.Presentation
 		}
 
 		/// <summary>
+		/// Goes in game as <see cref="Enter"/> does, the UI's in-game windows loaded first as the UI manager loads them while
+		/// staging shows the loading screen (once for the UI scene), then starts the game: once the presentation and the UI
+		/// have started, the simulation's next pass presents the sandbox snapshot of the turn (the intro movie is not here).
+		/// Returns once the game has started. The in-game windows stay loaded, so the game is left as it is for the next test
+		/// to restart it.
+		/// </summary>
+		public static void Start(GameFixture game, GameSnapshot.Data data)
+		{
+			game.StartToMainMenu();
+			Cyrotor.UI.Windows.IUIWindowsService windows = Services.GetService<Cyrotor.UI.Windows.IUIWindowsService>();
+			if (windows != InGame.loadedWindows)
+			{
+				System.Collections.IEnumerator load = windows.DoLoadGroupsAndWindows(1, "in-game windows", null);
+				while (load.MoveNext())
+				{
+				}
+
+				InGame.loadedWindows = windows;
+			}
+
+			InGame.Enter(game, data);
+			Assert.True(GameFixture.RunUntil(() =>
+			{
+				Snapshots.SandboxSnapshot.SetPresentationData(Snapshots.SandboxSnapshot.PresentationData);
+				return PresentationRoot.PresentationStartupController.IsGameStarted;
+			}, 30));
+		}
+
+		/// <summary>
 		/// Takes a game that is in game back to the main menu the way the runtime leaves the in-game state (the in-game view
 		/// shuts its presentation down), so that a later start finds no presentation running.
 		/// </summary>
@@ -115,7 +153,7 @@ namespace Mercury.Tests.Presentation
 			Assert.True(GameFixture.RunUntil(() => PresentationRoot.HasBeenShutdown && GameFixture.IsAtMainMenu, 60));
 		}
 
-		private static void AllocateArrays(object data)
+		internal static void AllocateArrays(object data)
 		{
 			foreach (FieldInfo field in data.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
 			{

@@ -1,0 +1,82 @@
+using System.Linq;
+using Cyrotor;
+using Cyrotor.Mercury;
+using Cyrotor.Mercury.Data.World;
+using Cyrotor.Mercury.Interop;
+using Cyrotor.Mercury.Presentation;
+using Cyrotor.Mercury.Simulation;
+using Xunit;
+using Assert = Xunit.Assert;
+using PresentationRoot = Cyrotor.Mercury.Presentation.Presentation;
+
+namespace Mercury.Tests.Presentation
+{
+	/// <summary>
+	/// In a started game, a battle that the simulation reports.
+	/// </summary>
+	[Collection("Game")]
+	public class BattleTests
+	{
+		private readonly GameFixture game;
+
+		public BattleTests(GameFixture game)
+		{
+			this.game = game;
+		}
+
+		/// <summary>
+		/// A battle between the local empire and another in the battle report snapshot gets its battle presentation, which
+		/// plays the report's actions: its arena, its start, and each contender's battle unit on its tile.
+		/// </summary>
+		[Fact]
+		public void ABattleOfTheSnapshotGetsItsPresentationAndUnits()
+		{
+			int attackerTile = (5 * InGame.Width) + 5;
+			int defenderTile = (5 * InGame.Width) + 6;
+			InGame.Start(this.game, InGame.NewGame(2));
+			var report = new BattleReport
+			{
+				BattleGuid = new SimulationEntityGUID(31),
+				Attacker = new BattleReportGroupInfo { ArmyGuid = new SimulationEntityGUID(21), Role = BattleGroupRoleType.Attacker },
+				Defender = new BattleReportGroupInfo { ArmyGuid = new SimulationEntityGUID(22), Role = BattleGroupRoleType.Defender, LeaderEmpireIndex = 1 },
+				AttackerTileIndex = attackerTile,
+				DefenderTileIndex = defenderTile,
+				DefenderEmpireIndex = 1,
+				SiegeInfoIndex = -1,
+				SimulationBattleState = BattleState.BattleDeployment,
+				BattleActions = new[]
+				{
+					new BattleReportAction { Type = BattleReportActionTypes.BattleAreaLoaded, BattleArenaTileIndexes = new[] { attackerTile, defenderTile }, DistrictGUIDs = new SimulationEntityGUID[0] },
+					new BattleReportAction { Type = BattleReportActionTypes.BattleLoaded, AdditionalData = 3 << 16 },
+					BattleTests.ContenderJoined(0, 41, attackerTile),
+					BattleTests.ContenderJoined(1, 42, defenderTile),
+				},
+			};
+			report.BattleActionCount = report.BattleActions.Length;
+			var reports = new BattleReportSnapshot.Data { BattleReportCount = 1 };
+			reports[0] = report;
+			Snapshots.BattleReportSnapshot.SetPresentationData(reports);
+
+			var battles = (PresentationBattleController)PresentationRoot.PresentationBattleReportController;
+			Assert.True(battles.TryGetBattle(new SimulationEntityGUID(31), out PresentationBattle battle));
+			Assert.True(GameFixture.RunUntil(() => battle.AllUnits.Count == 2, 10));
+			Assert.Equal(PresentationBattleStatus.Started, battle.CurrentBattleState);
+			Assert.Equal(3, battle.MaximumRoundCount);
+			Assert.Same(battle, battles.GetBattleAt(new WorldPosition(defenderTile)));
+			Assert.Equal(new[] { attackerTile, defenderTile }, battle.AllUnits.Select(unit => unit.WorldPosition.ToTileIndex()));
+			Assert.Equal(new[] { 0, 1 }, battle.AllUnits.Select(unit => unit.EmpireIndex));
+			Assert.True(battle.Arena.TryGetUnitAt(new WorldPosition(defenderTile), out PresentationBattleUnit defender));
+			Assert.Equal(42UL, defender.SimulationEntityGuid);
+		}
+
+		private static BattleReportAction ContenderJoined(int empire, ulong unitGuid, int tile)
+		{
+			return new BattleReportAction
+			{
+				Type = BattleReportActionTypes.ContenderJoined,
+				EmpireIndex = empire,
+				BattleUnitInfo = new[] { new BattleReportUnitInfo { BattleUnitGuid = new SimulationEntityGUID(unitGuid), UnitGuid = new SimulationEntityGUID(unitGuid + 100), EmpireIndex = empire, UnitDefinitionName = new StaticString("Unit_Archer"), HealthRatio = FixedPoint.One, WorldPosition = new WorldPosition(tile), BattleUnitState = BattleUnitState.Participant } },
+			};
+		}
+	}
+}
