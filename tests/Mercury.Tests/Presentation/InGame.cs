@@ -139,12 +139,13 @@ namespace Mercury.Tests.Presentation
 
 		/// <summary>
 		/// Takes a game that is in game back to the main menu the way the runtime leaves the in-game state (the in-game view
-		/// shuts its presentation down), so that a later start finds no presentation running.
+		/// shuts its presentation down), so that a later start finds no presentation running; a game started with its in-game
+		/// windows is left for the next test to restart.
 		/// </summary>
 		public static void Leave()
 		{
 			FiniteStateMachine machine = Services.GetService<IRuntimeService>()?.Runtime?.FiniteStateMachine;
-			if (machine?.CurrentState?.GetType().Name != "RuntimeState_InGame")
+			if (machine?.CurrentState?.GetType().Name != "RuntimeState_InGame" || Services.GetService<Cyrotor.UI.Windows.IUIWindowsService>() == InGame.loadedWindows)
 			{
 				return;
 			}

@@ -72,5 +72,42 @@ namespace Mercury.Tests.Presentation
 
 			Assert.Equal(0, territories.GetTerritoryEmpireIndex(1));
 		}
+
+		/// <summary>
+		/// Once the game has started, the fog of war follows the local empire's bits in the visibility data: a tile it sees
+		/// is visible, one it explored is explored but hidden, and a new frame of the data moves what it sees.
+		/// </summary>
+		[Fact]
+		public void TheFogFollowsTheVisibilityData()
+		{
+			GameSnapshot.Data data = InGame.NewGame();
+			data.IsPresentationFogOfWarEnabled = true;
+			data.EmpireInfo[0].VisibilityBits = 1;
+			data.EmpireInfo[0].ExplorationBits = 2;
+			data.VisibilityInfo.Frame = 1;
+			data.VisibilityInfo.VisibilityMap[20] = 1;
+			data.VisibilityInfo.ExplorationMap[20] = 2;
+			data.VisibilityInfo.ExplorationMap[21] = 2;
+			data.VisibilityInfo.VisibilityMap[22] = 4;
+
+			InGame.Start(this.game, data);
+
+			PresentationVisibilityController visibility = PresentationRoot.PresentationVisibilityController;
+			Assert.True(visibility.IsTileVisible(20));
+			Assert.False(visibility.IsTileVisible(21));
+			Assert.True(visibility.IsTileExplored(21));
+			Assert.False(visibility.IsTileVisible(22));
+			Assert.False(visibility.IsTileExplored(22));
+
+			data.VisibilityInfo.Frame = 2;
+			data.VisibilityInfo.VisibilityMap = new int[InGame.Width * InGame.Height];
+			data.VisibilityInfo.VisibilityMap[21] = 1;
+			Snapshots.GameSnapshot.SetPresentationData(data);
+			GameFixture.RunFrames(2);
+
+			Assert.False(visibility.IsTileVisible(20));
+			Assert.True(visibility.IsTileExplored(20));
+			Assert.True(visibility.IsTileVisible(21));
+		}
 	}
 }
