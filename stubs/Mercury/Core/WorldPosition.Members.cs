@@ -52,9 +52,9 @@ namespace Cyrotor.Mercury
 			return default(int);
 		}
 
-		public static Cyrotor.Hexagon.OffsetCoords GetHexagonOffsetFromTileIndex(object arg0)
+		public static Cyrotor.Hexagon.OffsetCoords GetHexagonOffsetFromTileIndex(int arg0)
 		{
-			return default(Cyrotor.Hexagon.OffsetCoords);
+			return new Cyrotor.Mercury.WorldPosition(arg0).ToHexagonOffsetCoords();
 		}
 
 		public Cyrotor.Mercury.WorldPosition GetNeighbour(Cyrotor.Hexagon.Direction arg0)

@@ -1,3 +1,4 @@
+using System.Linq;
 using Cyrotor;
 using Cyrotor.Graphics;
 using Cyrotor.Mercury;
@@ -82,6 +83,43 @@ namespace Mercury.Tests.Presentation
 			Assert.Equal(new WorldPosition(5, 5), PresentationRoot.PresentationCursorController.CurrentHighlightedPosition);
 			ArmyCursor cursor = Assert.IsType<ArmyCursor>(PresentationRoot.PresentationCursorController.CurrentCursor);
 			Assert.Same(army, typeof(BaseArmyCursor).GetProperty("SelectedPresentationArmy", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(cursor));
+		}
+
+		/// <summary>
+		/// An army selected by a click shows the path of its go-to action once the simulation serves the game snapshot and has
+		/// filled the army cursor's snapshot: the path renderer holds the army's tile and each step of the path.
+		/// </summary>
+		[Fact]
+		public void ASelectedArmyShowsItsPath()
+		{
+			int[] path = { (5 * InGame.Width) + 5, (5 * InGame.Width) + 6, (5 * InGame.Width) + 7, (6 * InGame.Width) + 8 };
+			GameSnapshot.Data data = InGame.NewGame();
+			ArmyInfo armyInfo = InGame.Army(21, path[0]);
+			armyInfo.GoToActionIndex = 0;
+			armyInfo.ArmyPathNodeCurrentIndex = 0;
+			data.ArmyInfo = new ArrayWithFrame<ArmyInfo>(new[] { armyInfo }, 1);
+			data.ArmyGoToActionInfo = new ArrayWithFrame<ArmyGoToActionInfo>(new[] { new ArmyGoToActionInfo { ActionArmy = new SimulationEntityGUID(21), ActionType = (ArmyGoToActionType)1 } }, 1);
+			data.ArmyPathNode = new ArrayWithFrame<ArmyPathNode>(path.Select((tile, index) => new ArmyPathNode { TileIndex = tile, PreviousPathNodeIndex = index - 1, NextPathNodeIndex = index + 1 < path.Length ? index + 1 : -1, TurnToReach = 0 }).ToArray(), 1);
+			InGame.Enter(this.game, data);
+			PresentationArmy army = PresentationRoot.PresentationEntityFactoryController.PresentationArmyEntities[0];
+			Camera camera = RenderContextAccess.GetInstance<CameraGraphicService>(0).Camera;
+			UnityEngine.Input.SetMousePosition(camera.WorldToScreenPoint(army.transform.position));
+			GameFixture.RunFrames(2);
+			UnityEngine.Input.SetMouseButton(0, true);
+			GameFixture.RunFrames(2);
+			UnityEngine.Input.SetMouseButton(0, false);
+			GameFixture.RunFrames(2);
+			Assert.IsType<ArmyCursor>(PresentationRoot.PresentationCursorController.CurrentCursor);
+
+			Snapshots.GameSnapshot.Enabled = true;
+			var cursor = new ArmyCursorSnapshot.Data { EntityGUID = new SimulationEntityGUID(21), ArmyInfoIndex = 0, GoToActionInfoIndex = 0 };
+			InGame.AllocateArrays(cursor);
+			Snapshots.ArmyCursorSnapshot.SetPresentationData(cursor);
+			GameFixture.RunFrames(2);
+
+			PresentationPathfindRenderingController pathRenderer = PresentationRoot.PresentationPathfindRenderingController;
+			Assert.Equal(path.Length, pathRenderer.VisualInfoCount);
+			Assert.Equal(path.Select(tile => new WorldPosition(tile).ToHexagonOffsetCoords()), pathRenderer.PathFindVisualInfos.Take(path.Length).Select(info => info.OffsetCoords));
 		}
 
 		/// <summary>

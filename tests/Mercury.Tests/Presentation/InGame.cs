@@ -78,7 +78,8 @@ namespace Mercury.Tests.Presentation
 		/// <summary>
 		/// From the main menu the game goes in game the way the staging state takes it there: the game's session, the
 		/// sandbox's start, then the in-game state. The simulation's start is played as it fills the snapshots: the world's
-		/// size, the world and game snapshots (the others blank, with their arrays allocated). Returns once the
+		/// size, the world and game snapshots and the zones of control on the world's tiles (the others blank, with their arrays
+		/// allocated). Returns once the
 		/// presentation has started.
 		/// </summary>
 		public static void Enter(GameFixture game, GameSnapshot.Data data)
@@ -101,6 +102,8 @@ namespace Mercury.Tests.Presentation
 			}
 
 			Snapshots.WorldSnapshot.SetPresentationData(world);
+			var zonesOfControl = new ZoneOfControlSnapshot.Data { WorldMap = new ZoneOfControlTileInfo[Width * Height], BattleMap = new ZoneOfControlTileInfo[Width * Height] };
+			Snapshots.ZoneOfControlSnapshot.SetPresentationData(zonesOfControl);
 			Snapshots.SandboxSnapshot.SetPresentationData(new SandboxSnapshot.Data { CurrentSandboxStateName = "SandboxState_TurnMain" });
 			Snapshots.GameSnapshot.SetPresentationData(data);
 			Type inGame = typeof(Cyrotor.Mercury.Runtime.RuntimeStateParameter).Assembly.GetType("Cyrotor.Mercury.Runtime.RuntimeState_InGame", true);
