@@ -6,8 +6,8 @@ namespace Cyrotor.Mercury.Interop
 {
 	public enum EmpireEndGameStatus
 	{
-		AncientEvilVictory = 0,
-		TechnoVictory = 1,
-		Undecided = 2,
+		Undecided = 0,
+		AncientEvilVictory = 1,
+		TechnoVictory = 2,
 	}
 }

@@ -23,14 +23,14 @@ namespace Mercury.Tests.Presentation
 
 		/// <summary>
 		/// A game snapshot of a blank world: every array allocated (empty), the tiles sized to the world and split in two
-		/// neutral territories (west and east), one empire, the local one.
+		/// neutral territories (west and east), one empire, the local one, of the first era and faction.
 		/// </summary>
 		public static GameSnapshot.Data NewGame()
 		{
 			var data = new GameSnapshot.Data();
 			InGame.AllocateArrays(data);
 			data.NumberOfMajorEmpires = 1;
-			data.EmpireInfo = new EmpireInfo[1];
+			data.EmpireInfo = new[] { new EmpireInfo { EraDefinitionName = new Cyrotor.StaticString("Era0"), CurrentEraDefinitionName = new Cyrotor.StaticString("Era0"), CurrentFactionDefinitionName = new Cyrotor.StaticString("Faction_01") } };
 			data.LocalEmpireInfo.EmpireIndex = 0;
 			object local = data.LocalEmpireInfo;
 			InGame.AllocateArrays(local);
@@ -77,6 +77,18 @@ namespace Mercury.Tests.Presentation
 			game.StartToMainMenu();
 			Services.GetService<ISessionService>().StartSessionOfType(typeof(Cyrotor.Mercury.Session.Session));
 			SandboxManager.Start(new SandboxThreadStartSettings());
+			InGame.Present(data);
+			Type inGame = typeof(Cyrotor.Mercury.Runtime.RuntimeStateParameter).Assembly.GetType("Cyrotor.Mercury.Runtime.RuntimeState_InGame", true);
+			Services.GetService<IRuntimeService>().Runtime.FiniteStateMachine.PostStateChange(inGame);
+			Assert.True(GameFixture.RunUntil(() => UnityEngine.Object.FindObjectOfType<PresentationRoot>() != null && PresentationRoot.HasBeenStarted, 60));
+		}
+
+		/// <summary>
+		/// Plays the simulation's start as it fills the snapshots once the sandbox has started: the world's size, the world
+		/// and game snapshots (the others blank, with their arrays allocated).
+		/// </summary>
+		public static void Present(GameSnapshot.Data data)
+		{
 			Cyrotor.Mercury.WorldPosition.SetWorldSize(Width, Height, false);
 			var world = new WorldSnapshot.Data();
 			InGame.AllocateArrays(world);
@@ -94,9 +106,6 @@ namespace Mercury.Tests.Presentation
 			Snapshots.WorldSnapshot.SetPresentationData(world);
 			Snapshots.SandboxSnapshot.SetPresentationData(new SandboxSnapshot.Data { CurrentSandboxStateName = "SandboxState_TurnMain" });
 			Snapshots.GameSnapshot.SetPresentationData(data);
-			Type inGame = typeof(Cyrotor.Mercury.Runtime.RuntimeStateParameter).Assembly.GetType("Cyrotor.Mercury.Runtime.RuntimeState_InGame", true);
-			Services.GetService<IRuntimeService>().Runtime.FiniteStateMachine.PostStateChange(inGame);
-			Assert.True(GameFixture.RunUntil(() => UnityEngine.Object.FindObjectOfType<PresentationRoot>() != null && PresentationRoot.HasBeenStarted, 60));
 		}
 
 		/// <summary>
@@ -115,15 +124,23 @@ namespace Mercury.Tests.Presentation
 			Assert.True(GameFixture.RunUntil(() => PresentationRoot.HasBeenShutdown && GameFixture.IsAtMainMenu, 60));
 		}
 
-		private static void AllocateArrays(object data)
+		/// <summary>
+		/// Allocates the arrays and lists of the data that are not (empty), as the simulation presents them.
+		/// </summary>
+		internal static void AllocateArrays(object data)
 		{
 			foreach (FieldInfo field in data.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
 			{
+				if (field.GetValue(data) != null)
+				{
+					continue;
+				}
+
 				if (field.FieldType.IsArray)
 				{
 					field.SetValue(data, Array.CreateInstance(field.FieldType.GetElementType(), 0));
 				}
-				else if (field.FieldType.IsGenericType && (field.FieldType.GetGenericTypeDefinition() == typeof(ArrayWithFrame<>) || field.FieldType.GetGenericTypeDefinition() == typeof(Cyrotor.Mercury.ListOfStruct<>)))
+				else if (field.FieldType.IsGenericType && (field.FieldType.GetGenericTypeDefinition() == typeof(ArrayWithFrame<>) || field.FieldType.GetGenericTypeDefinition() == typeof(Cyrotor.Mercury.ListOfStruct<>) || field.FieldType.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>)))
 				{
 					field.SetValue(data, Activator.CreateInstance(field.FieldType));
 				}

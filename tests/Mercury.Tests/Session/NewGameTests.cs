@@ -1,8 +1,14 @@
 using System.Linq;
 using Cyrotor;
 using Cyrotor.Framework;
+using Cyrotor.Framework.Networking;
+using Cyrotor.Framework.Presentation;
 using Cyrotor.Framework.Session;
+using Cyrotor.Mercury;
+using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Options;
+using Cyrotor.Mercury.Presentation;
+using Cyrotor.Mercury.Sandbox;
 using Cyrotor.Mercury.UI;
 using Cyrotor.Mercury.UI.Windows;
 using Cyrotor.UI.Interactables;
@@ -14,6 +20,9 @@ using Assert = Xunit.Assert;
 
 namespace Mercury.Tests.Session
 {
+	using InGame = Mercury.Tests.Presentation.InGame;
+	using Menus = Mercury.Tests.Menus.Menus;
+
 	/// <summary>
 	/// The way from the main menu into a game: the lobby, hosting a multiplayer game, and the launch.
 	/// </summary>
@@ -49,33 +58,36 @@ namespace Mercury.Tests.Session
 		/// <summary>
 		/// New game shows the lobby; the world tab shows the world size cards and picking one sets the option for the
 		/// session; the competitors tab shows one lobby slot per empire, and the next persona of an AI slot changes its
-		/// persona.
+		/// persona; Start takes the game in game.
 		/// </summary>
 		[Fact]
-		public void NewGameShowsTheLobbyWhereAnOptionAndASlotChange()
+		public void NewGameShowsTheLobbyWhereAnOptionAndASlotChangeThenStarts()
 		{
 			LobbyScreen lobby = NewGameTests.OpenLobby(this.game, "newGameButton");
 			Assert.False(NewGameTests.Session.IsMultiplayerGame);
 
-			NewGameTests.Find<UIToggle>(lobby, "worldTabToggle").Click();
+			Menus.Field<UIToggle>(lobby, "worldTabToggle").Click();
 			GameFixture.RunFrames(2);
-			GameOptionCard[] cards = NewGameTests.Find<Component>(lobby, "worldOptionsPanel").GetComponentsInChildren<GameOptionCard>();
+			GameOptionCard[] cards = Menus.Field<Component>(lobby, "worldOptionsPanel").GetComponentsInChildren<GameOptionCard>();
 			Assert.Equal(new[] { "Small", "Normal" }, cards.Select(card => card.OptionStateValue));
 			cards.First(card => card.OptionStateValue == "Small").Toggle.Click();
 			GameFixture.RunFrames(2);
 			Assert.Equal("Small", Services.GetService<IGameOptionsService>().GetOption(new StaticString("GameOption_WorldSize")).CurrentValue);
 			Assert.Equal("Small", NewGameTests.Session.Metadata.GetMetadata("GameOption_WorldSize"));
 
-			NewGameTests.Find<UIToggle>(lobby, "competitorsTabToggle").Click();
+			Menus.Field<UIToggle>(lobby, "competitorsTabToggle").Click();
 			GameFixture.RunFrames(2);
 			LobbySlot[] lobbySlots = lobby.GetComponentsInChildren<LobbySlot>().Where(lobbySlot => lobbySlot.Shown).ToArray();
 			Assert.Equal(NewGameTests.Session.Slots.Count, lobbySlots.Length);
 			Cyrotor.Mercury.Session.SessionSlot aiSlot = NewGameTests.Session.Slots[1];
 			Assert.False(aiSlot.IsHuman);
 			long persona = aiSlot.PersonaSummary.Key.UniqueIdentifier;
-			NewGameTests.Find<UIButton>(lobbySlots.First(lobbySlot => lobbySlot.SessionSlot == aiSlot), "nextPersonaButton").Click();
+			Menus.Click(lobbySlots.First(lobbySlot => lobbySlot.SessionSlot == aiSlot), "nextPersonaButton");
 			GameFixture.RunFrames(2);
 			Assert.NotEqual(persona, aiSlot.PersonaSummary.Key.UniqueIdentifier);
+
+			Menus.Click(lobby, "startButton");
+			NewGameTests.PlayUntilInGame(InGame.NewGame());
 		}
 
 		/// <summary>
@@ -86,36 +98,69 @@ namespace Mercury.Tests.Session
 		public void MultiplayerHostsALobbyWithItsChat()
 		{
 			this.game.StartToMainMenu();
-			NewGameTests.Find<UIButton>(NewGameTests.Window<MainMenuScreen>(), "multiplayerButton").Click();
-			JoinGameScreen joinGameScreen = NewGameTests.Window<JoinGameScreen>();
+			Menus.Click(Menus.Window<MainMenuScreen>(), "multiplayerButton");
+			JoinGameScreen joinGameScreen = Menus.Window<JoinGameScreen>();
 			Assert.True(GameFixture.RunUntil(() => joinGameScreen.Shown, 10));
-			Assert.True(NewGameTests.Find<UIShowable>(joinGameScreen, "errorPanel").Shown);
+			Assert.True(Menus.Field<UIShowable>(joinGameScreen, "errorPanel").Shown);
 
-			UITextField lobbyIdTextField = NewGameTests.Find<UITextField>(joinGameScreen, "lobbyIdTextField");
+			UITextField lobbyIdTextField = Menus.Field<UITextField>(joinGameScreen, "lobbyIdTextField");
 			lobbyIdTextField.Type("0x0000000000000002");
-			NewGameTests.Find<UIButton>(joinGameScreen, "lobbyIdConnectButton").Click();
+			Menus.Click(joinGameScreen, "lobbyIdConnectButton");
 			GameFixture.RunFrames(2);
-			Assert.Equal("%JoinGameScreenInvalidLobbyTitle", NewGameTests.Find<UILabel>(joinGameScreen, "errorMessage").Text);
+			Assert.Equal("%JoinGameScreenInvalidLobbyTitle", Menus.Field<UILabel>(joinGameScreen, "errorMessage").Text);
 			Assert.Equal("RuntimeState_OutGame", NewGameTests.RuntimeStateName);
 
-			NewGameTests.Find<UIButton>(joinGameScreen, "newGameButton").Click();
-			LobbyScreen lobby = NewGameTests.Window<LobbyScreen>();
+			Menus.Click(joinGameScreen, "newGameButton");
+			LobbyScreen lobby = Menus.Window<LobbyScreen>();
 			Assert.True(GameFixture.RunUntil(() => lobby.Shown, 30));
 			Assert.True(NewGameTests.Session.IsMultiplayerGame);
 			Assert.Equal(NewGameTests.Session.LocalMember, NewGameTests.Session.Lobby.LobbyOwner);
 			Assert.True(NewGameTests.Session.Slots[0].IsHuman);
 
-			ChatWindow chat = NewGameTests.Window<ChatWindow>();
+			ChatWindow chat = Menus.Window<ChatWindow>();
 			Assert.True(GameFixture.RunUntil(() => chat.Shown, 5));
-			UITextField chatTextField = NewGameTests.Find<UITextField>(chat, "chatTextField");
+			UITextField chatTextField = Menus.Field<UITextField>(chat, "chatTextField");
 			chatTextField.Type("Hello");
 			chatTextField.Validate();
 			chatTextField.Type("/?");
 			chatTextField.Validate();
 			GameFixture.RunFrames(2);
-			string[] lines = chat.GetComponentsInChildren<ChatLine>().Select(line => NewGameTests.Find<UILabel>(line, "messageLabel").Text).ToArray();
+			string[] lines = chat.GetComponentsInChildren<ChatLine>().Select(line => Menus.Field<UILabel>(line, "messageLabel").Text).ToArray();
 			Assert.Contains("Hello", lines);
 			Assert.Contains(lines, line => line.Contains("Command: /Whisper"));
+		}
+
+		/// <summary>
+		/// Gets whether the game is in game: the runtime in its in-game state, the in-game view focused (its presentation
+		/// started), the UI in its in-game state and the loading screen gone.
+		/// </summary>
+		internal static bool IsInGame
+		{
+			get
+			{
+				return NewGameTests.RuntimeStateName == "RuntimeState_InGame" && Services.GetService<IViewService>().View is InGameView view && view.IsFocused && Services.GetService<IUIService>().UIState == UIState.ReadyForInGame && !LoadingScreen.Visible;
+			}
+		}
+
+		/// <summary>
+		/// From the main menu, as the user: New game, then the lobby's Start; returns once the game is in game, with the
+		/// simulation's start played as it fills the snapshots (see <see cref="PlayUntilInGame"/>).
+		/// </summary>
+		internal static void Launch(GameFixture game, GameSnapshot.Data data)
+		{
+			LobbyScreen lobby = NewGameTests.OpenLobby(game, "newGameButton");
+			Menus.Click(lobby, "startButton");
+			NewGameTests.PlayUntilInGame(data);
+		}
+
+		/// <summary>
+		/// Runs the game until it is in game, the simulation's part played from now on (<see cref="PlayedSimulation"/>) with
+		/// the game snapshot given.
+		/// </summary>
+		internal static void PlayUntilInGame(GameSnapshot.Data data, double seconds = 60)
+		{
+			PlayedSimulation.Play(data);
+			Assert.True(GameFixture.RunUntil(() => NewGameTests.IsInGame, seconds), NewGameTests.RuntimeStateName + ", UI " + Services.GetService<IUIService>().UIState + ", loading screen: " + LoadingScreen.GetJoinedTags());
 		}
 
 		/// <summary>
@@ -124,26 +169,10 @@ namespace Mercury.Tests.Session
 		internal static LobbyScreen OpenLobby(GameFixture game, string mainMenuButton)
 		{
 			game.StartToMainMenu();
-			NewGameTests.Find<UIButton>(NewGameTests.Window<MainMenuScreen>(), mainMenuButton).Click();
-			LobbyScreen lobby = NewGameTests.Window<LobbyScreen>();
+			Menus.Click(Menus.Window<MainMenuScreen>(), mainMenuButton);
+			LobbyScreen lobby = Menus.Window<LobbyScreen>();
 			Assert.True(GameFixture.RunUntil(() => lobby.Shown && lobby.GetComponentsInChildren<LobbySlot>().Any(lobbySlot => lobbySlot.Shown), 30));
 			return lobby;
-		}
-
-		/// <summary>
-		/// The window of the UI scene.
-		/// </summary>
-		internal static T Window<T>() where T : UIWindow
-		{
-			return Services.GetService<IWindowsService>().GetWindow<T>();
-		}
-
-		/// <summary>
-		/// A control of a window, found by the name its field gives it.
-		/// </summary>
-		internal static T Find<T>(Component owner, string name) where T : Component
-		{
-			return owner.transform.Find(name).GetComponent<T>();
 		}
 	}
 }
