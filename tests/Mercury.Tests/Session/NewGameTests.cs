@@ -91,6 +91,22 @@ namespace Mercury.Tests.Session
 		}
 
 		/// <summary>
+		/// In game, the end turn button posts the empire's ready order to the sandbox.
+		/// </summary>
+		[Fact]
+		public void EndTurnPostsTheEmpireReadyOrder()
+		{
+			GameSnapshot.Data data = InGame.NewGame();
+			data.LocalEmpireInfo.CanEndTurn = true;
+			NewGameTests.Launch(this.game, data);
+			EndTurnWindow endTurnWindow = Menus.Window<EndTurnWindow>();
+			Assert.True(GameFixture.RunUntil(() => endTurnWindow.Shown, 10));
+			SandboxManager.PostedOrders.Clear();
+			Menus.Click(endTurnWindow, "endTurnButton");
+			Assert.Contains(SandboxManager.PostedOrders, order => order is OrderEmpireReady);
+		}
+
+		/// <summary>
 		/// Multiplayer shows the join-game screen, which reports that no lobby can be listed or joined; its new game hosts
 		/// a lobby on this machine, whose chat shows a line the player writes and the answer of a chat command.
 		/// </summary>
