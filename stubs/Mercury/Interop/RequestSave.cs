@@ -12,7 +12,13 @@ namespace Cyrotor.Mercury.Interop
 
 		public RequestSave(Cyrotor.Framework.Storage.StorageContainerInfo storageContainerInfo, Cyrotor.Serialization.SerializationFormat serializationFormat)
 		{
+			this.StorageContainerInfo = storageContainerInfo;
+			this.SerializationFormat = serializationFormat;
 		}
+
+		public Cyrotor.Framework.Storage.StorageContainerInfo StorageContainerInfo;
+
+		public Cyrotor.Serialization.SerializationFormat SerializationFormat;
 
 		public Cyrotor.AsyncOperation<RequestSave.AsyncResult> SaveOperation = new Cyrotor.AsyncOperation<RequestSave.AsyncResult>();
 

@@ -14,6 +14,8 @@ namespace Cyrotor.Mercury.Sandbox
 
 		public static System.Exception LastException;
 
+		public static Cyrotor.Mercury.Sandbox.SandboxThreadStartSettings StartSettings;
+
 		public static event System.Action<string> Progress;
 
 		public static void RaiseTicketsFromCallingThread()
@@ -33,6 +35,7 @@ namespace Cyrotor.Mercury.Sandbox
 
 		public static Cyrotor.AsyncOperation Start(Cyrotor.Mercury.Sandbox.SandboxThreadStartSettings arg0)
 		{
+			SandboxManager.StartSettings = arg0;
 			SandboxManager.NewSnapshots();
 			SandboxManager.IsStarted = true;
 			return Cyrotor.AsyncOperation.Completed();

@@ -12,7 +12,10 @@ namespace Cyrotor.Mercury.Sandbox
 
 		public SandboxThreadStartSettings(object sandboxStartSettings)
 		{
+			this.SandboxStartSettings = sandboxStartSettings;
 		}
+
+		public object SandboxStartSettings;
 
 		public Cyrotor.Serialization.SerializationFormat SerializationFormat;
 	}

@@ -4,6 +4,8 @@ using Cyrotor.Framework;
 using Cyrotor.Framework.Networking;
 using Cyrotor.Framework.Presentation;
 using Cyrotor.Framework.Session;
+using Cyrotor.Framework.Storage;
+using Cyrotor.Mercury.Game;
 using Cyrotor.Mercury;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Options;
@@ -91,6 +93,29 @@ namespace Mercury.Tests.Session
 		}
 
 		/// <summary>
+		/// The lobby's main menu button, once confirmed, takes the game back to the main menu.
+		/// </summary>
+		[Fact]
+		public void LobbyReturnsToTheMainMenu()
+		{
+			LobbyScreen lobby = NewGameTests.OpenLobby(this.game, "newGameButton");
+			Menus.Click(lobby, "mainMenuButton");
+			Menus.Answer(MessageBox.Choice.Yes);
+			Assert.True(GameFixture.RunUntil(() => GameFixture.IsAtMainMenu, 30));
+		}
+
+		/// <summary>
+		/// Quick start takes the game in game without the lobby.
+		/// </summary>
+		[Fact]
+		public void QuickStartReachesTheGame()
+		{
+			this.game.StartToMainMenu();
+			Menus.Click(Menus.Window<MainMenuScreen>(), "quickStartButton");
+			NewGameTests.PlayUntilInGame(InGame.NewGame());
+		}
+
+		/// <summary>
 		/// In game, the end turn button posts the empire's ready order to the sandbox.
 		/// </summary>
 		[Fact]
@@ -104,6 +129,35 @@ namespace Mercury.Tests.Session
 			SandboxManager.PostedOrders.Clear();
 			Menus.Click(endTurnWindow, "endTurnButton");
 			Assert.Contains(SandboxManager.PostedOrders, order => order is OrderEmpireReady);
+		}
+
+		/// <summary>
+		/// In game, the pause menu's Save writes a save into the local storage folder, which its Load lists.
+		/// </summary>
+		[Fact]
+		public void SaveFromThePauseMenuIsListedByLoad()
+		{
+			NewGameTests.Launch(this.game, InGame.NewGame());
+			PauseMenuModalWindow pauseMenu = Menus.Window<PauseMenuModalWindow>();
+			LoadSavesScreen savesScreen = Menus.Window<LoadSavesScreen>();
+			Menus.Click(Menus.Window<MenuBanner>(), "pauseMenuButton");
+			Assert.True(GameFixture.RunUntil(() => pauseMenu.Shown, 5));
+			Menus.Field<UIToggle>(pauseMenu, "saveToggle").Click();
+			Assert.True(GameFixture.RunUntil(() => savesScreen.Shown, 5));
+			UITextField saveNameTextField = Menus.Field<UITextField>(savesScreen, "saveNameTextField");
+			saveNameTextField.Type(" NewGameTests");
+			string title = saveNameTextField.Text;
+			IStorageManagementService storage = Services.GetService<IStorageManagementService>();
+			storage.DeleteStorageContainer(title);
+			GameFixture.RunFrames(1);
+			Menus.Click(savesScreen, "saveButton");
+			Assert.True(GameFixture.RunUntil(() => new GameSaveMetadata(storage.GetStorageContainerInfo(title)).Title == title, 10));
+
+			Menus.Click(Menus.Window<MenuBanner>(), "pauseMenuButton");
+			Assert.True(GameFixture.RunUntil(() => pauseMenu.Shown, 5));
+			Menus.Field<UIToggle>(pauseMenu, "loadToggle").Click();
+			Assert.True(GameFixture.RunUntil(() => savesScreen.GetComponentsInChildren<LoadSavesInfoItem>().Any(item => item.GameSave.StorageContainerInfo.Name == title), 10));
+			storage.DeleteStorageContainer(title);
 		}
 
 		/// <summary>

@@ -3,6 +3,8 @@ using System.Linq;
 using System.Reflection;
 using Cyrotor.Framework;
 using Cyrotor.Framework.Networking;
+using Cyrotor.Framework.Storage;
+using Cyrotor.Mercury.Game;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Sandbox;
 using UnityEngine;
@@ -12,10 +14,11 @@ namespace Mercury.Tests.Session
 {
 	/// <summary>
 	/// The simulation's part in a game that a test takes in game, played each frame by an object of the scene (the game's
-	/// shutdown drops it): once the sandbox starts (its
-	/// snapshots anew) it fills them with the game snapshot given (<see cref="InGame.Present"/>); it presents each snapshot
-	/// that the client starts (blank, its arrays allocated), answers the requests posted to the sandbox (with blank, allocated answers: no world is made
-	/// up), and presents its sandbox snapshot again once told that the presentation has started, as its turn begins.
+	/// shutdown drops it): once the sandbox starts (its snapshots anew) it fills them with the game snapshot given
+	/// (<see cref="InGame.Present"/>); it presents each snapshot that the client starts (blank, its arrays allocated),
+	/// answers the requests posted to the sandbox (blank answers with their arrays allocated: no world is made up; a save
+	/// is written into its container), and presents its sandbox snapshot again once told that the presentation has
+	/// started, as its turn begins.
 	/// </summary>
 	internal sealed class PlayedSimulation : MonoBehaviour
 	{
@@ -79,6 +82,10 @@ namespace Mercury.Tests.Session
 			{
 				InGame.AllocateArrays(ticket.Billet);
 				ticket.Complete();
+				if (ticket.Billet is RequestSave save)
+				{
+					PlayedSimulation.Save(save);
+				}
 			}
 
 			while (this.sandboxReceiver.TryReceiveMessage(out Message message))
@@ -88,6 +95,33 @@ namespace Mercury.Tests.Session
 					Snapshots.SandboxSnapshot.SetPresentationData(Snapshots.SandboxSnapshot.PresentationData);
 				}
 			}
+		}
+
+		/// <summary>
+		/// Writes the save into its container: the metadata and the descriptor of the game that the sandbox was started
+		/// with (a loaded save's, or the session's and the empires' of a new game) at the current turn; the sandbox, which
+		/// holds no world here, writes no state of its own.
+		/// </summary>
+		private static void Save(RequestSave request)
+		{
+			object startSettings = SandboxManager.StartSettings?.SandboxStartSettings;
+			GameSaveDescriptor descriptor = startSettings as GameSaveDescriptor ?? new GameSaveDescriptor();
+			if (startSettings is SandboxStartSettings newGame)
+			{
+				descriptor.GameSaveSessionDescriptor = new GameSaveSessionDescriptor { SessionMode = newGame.SessionMode, MatchmakingLobbyType = newGame.MatchmakingLobbyType, Metadata = newGame.Metadata };
+				descriptor.GameSaveSessionSlotDescriptors = newGame.StartingFactionNames.Select((faction, index) => new GameSaveSessionSlotDescriptor { IsAlive = true, ColorIndex = newGame.StartingColors[index], FactionDefinitionName = faction.ToString(), GameDifficulty = newGame.GameDifficultyNames[index].ToString(), EmpireSymbol = newGame.StartingSymbols[index].ToString(), EmpireBannerOrnament = newGame.StartingOrnamentBanner[index].ToString() }).ToArray();
+			}
+
+			descriptor.Title = request.StorageContainerInfo.Name;
+			descriptor.Version = Cyrotor.Framework.Application.Version;
+			descriptor.Turn = Snapshots.GameSnapshot.PresentationData.CurrentTurn;
+			descriptor.StorageContainerInfo = request.StorageContainerInfo;
+			var metadata = new GameSaveMetadata(descriptor, GameSaveContainerContentVersion.V1, request.SerializationFormat);
+			StorageContainerWriteHandle writeHandle = request.StorageContainerInfo.OpenStorageContainerWrite().Result;
+			metadata.Save(writeHandle);
+			SaveHelper.WriteBytesToStorageContainerContent(writeHandle, metadata, SaveHelper.SerializeGameSaveDescriptor(descriptor), null, null);
+			request.StorageContainerInfo.CloseStorageContainer(writeHandle);
+			request.SaveOperation.Close(new RequestSave.AsyncResult());
 		}
 
 		private void OnDestroy()
