@@ -132,6 +132,28 @@ namespace Mercury.Tests.Session
 		}
 
 		/// <summary>
+		/// In game, when the simulation ends the game with the local empire's victory (its statistics presented), the end
+		/// game window shows.
+		/// </summary>
+		[Fact]
+		public void EndGameShowsTheEndGameWindow()
+		{
+			GameSnapshot.Data data = InGame.NewGame();
+			NewGameTests.Launch(this.game, data);
+			EndGameWindow endGameWindow = Menus.Window<EndGameWindow>();
+			Assert.False(endGameWindow.Shown);
+			object empireStatistics = new EmpireStatistics();
+			InGame.AllocateArrays(empireStatistics);
+			GameStatisticsSnapshot.Data statistics = Snapshots.GameStatisticsSnapshot.PresentationData;
+			statistics.EmpireStatistics = new[] { (EmpireStatistics)empireStatistics };
+			statistics.MiscStatsPerEmpireIndex = new GameStatisticsSnapshot.MiscStats[1];
+			Snapshots.GameStatisticsSnapshot.SetPresentationData(statistics);
+			data.EmpireInfo[0].EmpireEndGameStatus = EmpireEndGameStatus.TechnoVictory;
+			Snapshots.GameSnapshot.SetPresentationData(data);
+			Assert.True(GameFixture.RunUntil(() => endGameWindow.Shown, 10));
+		}
+
+		/// <summary>
 		/// In game, the pause menu's Save writes a save into the local storage folder, which its Load lists.
 		/// </summary>
 		[Fact]
