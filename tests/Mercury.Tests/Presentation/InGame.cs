@@ -37,6 +37,7 @@ namespace Mercury.Tests.Presentation
 			for (int empire = 0; empire < empires; empire++)
 			{
 				data.EmpireInfo[empire].EraDefinitionName = new Cyrotor.StaticString("Era0");
+				data.EmpireInfo[empire].CurrentEraDefinitionName = new Cyrotor.StaticString("Era0");
 				data.EmpireInfo[empire].CurrentFactionDefinitionName = new Cyrotor.StaticString("Faction_01");
 			}
 
@@ -86,6 +87,28 @@ namespace Mercury.Tests.Presentation
 			game.StartToMainMenu();
 			Services.GetService<ISessionService>().StartSessionOfType(typeof(Cyrotor.Mercury.Session.Session));
 			SandboxManager.Start(new SandboxThreadStartSettings());
+			InGame.Present(data);
+			Type inGame = typeof(Cyrotor.Mercury.Runtime.RuntimeStateParameter).Assembly.GetType("Cyrotor.Mercury.Runtime.RuntimeState_InGame", true);
+			bool started = false;
+			Action<Cyrotor.Mercury.Presentation.PresentationChangeEventArgs> onChange = change => started |= change.Action == Cyrotor.Mercury.Presentation.PresentationChangeAction.Started;
+			PresentationRoot.PresentationChange += onChange;
+			try
+			{
+				Services.GetService<IRuntimeService>().Runtime.FiniteStateMachine.PostStateChange(inGame);
+				Assert.True(GameFixture.RunUntil(() => started, 60));
+			}
+			finally
+			{
+				PresentationRoot.PresentationChange -= onChange;
+			}
+		}
+
+		/// <summary>
+		/// Plays the simulation's start as it fills the snapshots once the sandbox has started: the world's size, the world
+		/// and game snapshots and the zones of control on the world's tiles (the others blank, with their arrays allocated).
+		/// </summary>
+		public static void Present(GameSnapshot.Data data)
+		{
 			Cyrotor.Mercury.WorldPosition.SetWorldSize(Width, Height, false);
 			var world = new WorldSnapshot.Data();
 			InGame.AllocateArrays(world);
@@ -105,19 +128,6 @@ namespace Mercury.Tests.Presentation
 			Snapshots.ZoneOfControlSnapshot.SetPresentationData(zonesOfControl);
 			Snapshots.SandboxSnapshot.SetPresentationData(new SandboxSnapshot.Data { CurrentSandboxStateName = "SandboxState_TurnMain" });
 			Snapshots.GameSnapshot.SetPresentationData(data);
-			Type inGame = typeof(Cyrotor.Mercury.Runtime.RuntimeStateParameter).Assembly.GetType("Cyrotor.Mercury.Runtime.RuntimeState_InGame", true);
-			bool started = false;
-			Action<Cyrotor.Mercury.Presentation.PresentationChangeEventArgs> onChange = change => started |= change.Action == Cyrotor.Mercury.Presentation.PresentationChangeAction.Started;
-			PresentationRoot.PresentationChange += onChange;
-			try
-			{
-				Services.GetService<IRuntimeService>().Runtime.FiniteStateMachine.PostStateChange(inGame);
-				Assert.True(GameFixture.RunUntil(() => started, 60));
-			}
-			finally
-			{
-				PresentationRoot.PresentationChange -= onChange;
-			}
 		}
 
 		/// <summary>
@@ -166,10 +176,18 @@ namespace Mercury.Tests.Presentation
 			Assert.True(GameFixture.RunUntil(() => PresentationRoot.HasBeenShutdown && GameFixture.IsAtMainMenu, 60));
 		}
 
+		/// <summary>
+		/// Allocates the arrays and lists of the data that are not (empty), as the simulation presents them.
+		/// </summary>
 		internal static void AllocateArrays(object data)
 		{
 			foreach (FieldInfo field in data.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
 			{
+				if (field.GetValue(data) != null)
+				{
+					continue;
+				}
+
 				if (field.FieldType.IsArray)
 				{
 					field.SetValue(data, Array.CreateInstance(field.FieldType.GetElementType(), 0));
