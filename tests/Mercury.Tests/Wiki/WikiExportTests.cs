@@ -18,7 +18,7 @@ namespace Mercury.Tests.Wiki
 
 			Assert.Equal(0, exitCode);
 			Assert.Contains("[WIKI] FactionWrapper: 1 contracts, 0 to delete.", output);
-			Assert.Contains("[WIKI] UnitWrapper: 0 contracts, 0 to delete.", output);
+			Assert.Contains("[WIKI] UnitWrapper: 1 contracts, 0 to delete.", output);
 		}
 
 		[Fact]

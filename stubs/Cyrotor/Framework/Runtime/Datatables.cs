@@ -54,9 +54,9 @@ namespace Cyrotor.Framework.Runtime
 			}
 		}
 
-		// The engine never leaves a serialized array, list or nested data object null: one that the data leaves out is
-		// empty (a nested object of the game's or the framework's types is a new one, filled the same way, as are the
-		// objects that an array holds).
+		// The engine never leaves a serialized static string, array, list or nested data object null: one that the data
+		// leaves out is empty (a nested object of the game's or the framework's types is a new one, filled the same way,
+		// as are the objects that an array holds).
 		private static void FillEmptyCollections(object element, int depth = 0)
 		{
 			for (Type type = element.GetType(); type != null; type = type.BaseType)
@@ -79,7 +79,11 @@ namespace Cyrotor.Framework.Runtime
 					{
 						continue;
 					}
-					if (field.FieldType.IsArray || list)
+					if (field.FieldType == typeof(StaticString))
+					{
+						field.SetValue(element, StaticString.Empty);
+					}
+					else if (field.FieldType.IsArray || list)
 					{
 						field.SetValue(element, field.FieldType.IsArray ? Array.CreateInstance(field.FieldType.GetElementType(), 0) : Activator.CreateInstance(field.FieldType));
 					}
