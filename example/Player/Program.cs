@@ -767,9 +767,10 @@ namespace Mercury.Player
 			// The camera mover names its profile (shipped as data).
 			presentation.GetComponentInChildren<Cyrotor.Mercury.Presentation.PresentationCameraMover>(true).Profiles = new[] { new Cyrotor.Framework.Guid("34cb4e8146c8404fad0a738a8229ca00") };
 
-			// The path renderer names its settings asset and its output's material.
+			// The path renderer names its settings asset, its icons atlas (shipped as data) and its output's material.
 			var pathRenderer = presentation.GetComponentInChildren<Cyrotor.Mercury.Presentation.PresentationPathfindRenderingController>(true);
 			Program.SetField(pathRenderer, "pathfindRenderingSettings", new Cyrotor.Framework.Guid(System.Guid.NewGuid()));
+			Program.SetField(pathRenderer, "iconsAtlas", new Cyrotor.Framework.Guid("b20a1c4993d74b0397d78575278af66d"));
 			var renderOutputs = (Array)Program.GetField(pathRenderer, "renderOutputs");
 			object renderOutput = renderOutputs.GetValue(0);
 			Program.SetField(renderOutput, "material", new Cyrotor.Framework.Guid(System.Guid.NewGuid()));

@@ -1,4 +1,5 @@
 using System.Linq;
+using Mercury.Tests.Presentation;
 using AutomationSession = Cyrotor.Framework.Automation.Session;
 using UnityEngine;
 using Xunit;
@@ -32,13 +33,16 @@ namespace Mercury.Tests.Automation
 			UnityEngine.Application.wantsToQuit += keepTheSharedGame;
 			try
 			{
-				Assert.True(AutomationSession.Configure(new[] { AutomationSession.Option, "DoTestOutGameUI", "DoTestDev3dMath" }));
+				Assert.True(AutomationSession.Configure(new[] { AutomationSession.Option, "DoNewGameThenLeave", "DoTestOutGameUI" }));
 				AutomationSession.Start(Cyrotor.Framework.Application.Instance);
 
+				// The lobby's launch is the staging's own steps, with the snapshots filled as the simulation fills them.
+				Assert.True(GameFixture.RunUntil(() => AutomationSession.LastMessage == "Loading new game from lobby...", 120));
+				InGame.Launch(InGame.NewGame());
 				Assert.True(GameFixture.RunUntil(() => AutomationSession.IsOver, 120));
-				Assert.Equal(new[] { "DoTestDev3dMath", "DoTestOutGameUI" }, AutomationSession.Results.Select(result => result.Name));
-				Assert.True(AutomationSession.Results[0].Passed, AutomationSession.Results[0].Failure);
-				Assert.StartsWith("assertion failed: Couldn't find any component", AutomationSession.Results[1].Failure);
+				Assert.Equal(new[] { "DoTestOutGameUI", "DoNewGameThenLeave" }, AutomationSession.Results.Select(result => result.Name));
+				Assert.StartsWith("assertion failed: Couldn't find any component", AutomationSession.Results[0].Failure);
+				Assert.True(AutomationSession.Results[1].Passed, AutomationSession.Results[1].Failure);
 				GameFixture.RunFrames(1);
 				Assert.True(quitAsked);
 				Assert.Equal(1, PlayerLoopDriver.ExitCode);

@@ -76,6 +76,16 @@ namespace Mercury.Tests.Presentation
 		{
 			game.StartToMainMenu();
 			Services.GetService<ISessionService>().StartSessionOfType(typeof(Cyrotor.Mercury.Session.Session));
+			InGame.Launch(data);
+		}
+
+		/// <summary>
+		/// From a game session (the staging's lobby or the one Enter starts), the staging's launch: the sandbox's start,
+		/// the snapshots filled as the simulation fills them, then the in-game state. Returns once the presentation has
+		/// started.
+		/// </summary>
+		public static void Launch(GameSnapshot.Data data)
+		{
 			SandboxManager.Start(new SandboxThreadStartSettings());
 			Cyrotor.Mercury.WorldPosition.SetWorldSize(Width, Height, false);
 			var world = new WorldSnapshot.Data();
