@@ -40,7 +40,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public int GetCollectibleIndexAt(int arg0)
 		{
-			return default(int);
+			return this.CollectibleInfo == null ? -1 : Array.FindIndex(this.CollectibleInfo.Data, 0, this.CollectibleInfo.Length, info => info.TileIndex == arg0);
 		}
 
 			public int GetDistrictIndex(ulong arg0)
@@ -48,9 +48,9 @@ namespace Cyrotor.Mercury.Interop
 			return default(int);
 		}
 
-			public int GetDistrictIndexAt(object arg0)
+			public int GetDistrictIndexAt(int arg0)
 		{
-			return default(int);
+			return this.DistrictInfo == null ? -1 : Array.FindIndex(this.DistrictInfo.Data, 0, this.DistrictInfo.Length, info => info.TileIndex == arg0);
 		}
 
 			public int GetIndexForArmy(object arg0)
@@ -85,7 +85,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public int GetSettlementIndexAt(int arg0)
 		{
-			return default(int);
+			return this.SettlementInfo == null ? -1 : Array.FindIndex(this.SettlementInfo.Data, 0, this.SettlementInfo.Length, info => info.TileIndex == arg0);
 		}
 
 			public int GetTerritoryIndexFor(object arg0)

@@ -12,7 +12,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public int GetSpawnPointInfoAt(int arg0)
 		{
-			return default(int);
+			return this.SpawnPointInfo.Data == null ? -1 : Array.FindIndex(this.SpawnPointInfo.Data, info => info.TileIndex == arg0);
 		}
 
 			public Cyrotor.Mercury.Interop.SpawnPointInfo SpawnPointInfo;

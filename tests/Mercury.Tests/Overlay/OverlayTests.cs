@@ -25,13 +25,11 @@ namespace Mercury.Tests.Overlay
 		}
 
 		/// <summary>
-		/// Leaves the game, hides the overlay and its windows, empties the snapshots that the tests filled and stops the
+		/// Hides the overlay and its windows, leaves the game, empties the snapshots that the tests filled and stops the
 		/// sandbox.
 		/// </summary>
 		public void Dispose()
 		{
-			Mercury.Tests.Presentation.InGame.Leave();
-			SandboxManager.Shutdown();
 			PopupWindowManager manager = UnityEngine.Object.FindObjectOfType<PopupWindowManager>();
 			if (manager != null)
 			{
@@ -42,6 +40,8 @@ namespace Mercury.Tests.Overlay
 				}
 			}
 
+			Mercury.Tests.Presentation.InGame.Leave();
+			SandboxManager.Shutdown();
 			Snapshots.GameSnapshot.SetPresentationData(null);
 			Snapshots.GameSnapshot.Enabled = false;
 			Snapshots.SandboxSnapshot.SetPresentationData(null);
@@ -171,8 +171,10 @@ namespace Mercury.Tests.Overlay
 		}
 
 		/// <summary>
-		/// In game, the scenario editor draws the picked tab for the picked empire, each tab its own content, and a
-		/// technology's Unlock posts the editor order that completes it for that empire.
+		/// In game, the scenario editor draws the picked tab for the picked empire, each tab its own content (the military
+		/// tab the army that the user selected on the map), a technology's Unlock posts the editor order that completes it
+		/// for that empire, the military tab's Remove removes that unit from the selected army, and the path curiosity
+		/// tab's Create new path posts a new path.
 		/// </summary>
 		[Fact]
 		public void TheScenarioEditorDrawsEachTabForThePickedEmpire()
@@ -181,7 +183,20 @@ namespace Mercury.Tests.Overlay
 			data.NumberOfMajorEmpires = 2;
 			data.NumberOfMinorEmpires = 1;
 			data.EmpireInfo = new[] { new EmpireInfo(), new EmpireInfo { MoneyStock = 250, InfluenceStock = 40 }, new EmpireInfo() };
+			int armyTile = (5 * Mercury.Tests.Presentation.InGame.Width) + 5;
+			data.ArmyInfo = new ArrayWithFrame<ArmyInfo>(new[] { Mercury.Tests.Presentation.InGame.Army(21, armyTile) }, 1);
 			Mercury.Tests.Presentation.InGame.Enter(this.game, data);
+			OverlayTests.Click(armyTile);
+			Snapshots.ArmyCursorSnapshot.SetPresentationData(new ArmyCursorSnapshot.Data
+			{
+				EntityGUID = new SimulationEntityGUID(21),
+				TileIndex = armyTile,
+				ArmyMissionIndex = -1,
+				GoToActionInfoIndex = -1,
+				RansackInfoIndex = -1,
+				MercenaryIndex = -1,
+				UnitInfo = new[] { new UnitInfo { UnitDefinitionName = new StaticString("Unit_Archer") } },
+			});
 			Snapshots.ScenarioSnapshot.SetPresentationData(new ScenarioSnapshot.Data());
 			Snapshots.ScenarioEditionTechnologySnapshot.SetPresentationData(new ScenarioEditionTechnologySnapshot.Data
 			{
@@ -209,6 +224,10 @@ namespace Mercury.Tests.Overlay
 				("Empire", "MoneyStock: 250"),
 				("Civics", "UnlockAll"),
 				("Diplomacy", "Empire 0 : War"),
+				("Vision", "Add exploration"),
+				("Settlement", "Create city cursor"),
+				("Military", "     0. Unit_Archer"),
+				("Minor Faction", "Remove minor faction cursor"),
 				("Technology", "Available"),
 			})
 			{
@@ -224,6 +243,109 @@ namespace Mercury.Tests.Overlay
 			EditorOrderCompleteTechnology order = Assert.IsType<EditorOrderCompleteTechnology>(Assert.Single(SandboxManager.PostedOrders));
 			Assert.Equal(1, order.EmpireIndex);
 			Assert.Equal("Technology_Era1_Pottery", order.TechnologyName.ToString());
+
+			GUIRecorder.Click("Military");
+			GameFixture.RunFrames(1);
+			SandboxManager.PostedOrders.Clear();
+			GUIRecorder.Click("Remove");
+			GameFixture.RunFrames(1);
+
+			EditorOrderRemoveUnitFromArmy removal = Assert.IsType<EditorOrderRemoveUnitFromArmy>(Assert.Single(SandboxManager.PostedOrders));
+			Assert.Equal(armyTile, removal.ArmyTileIndex);
+			Assert.Equal(0, removal.UnitIndex);
+
+			GUIRecorder.Click("No empire");
+			GUIRecorder.Click("Curiosity");
+			GameFixture.RunFrames(1);
+			Assert.True(GUIRecorder.Drew("Remove curiosity cursor"));
+
+			GUIRecorder.Click("Path Curiosity");
+			GameFixture.RunFrames(1);
+			Assert.True(Snapshots.PathCuriosityEditorSnapshot.IsActive);
+			Snapshots.PathCuriosityEditorSnapshot.SetPresentationData(new PathCuriosityEditorSnapshot.Data());
+			Snapshots.PathCuriosityEditorSnapshot.PresentationData.PathCuriosities.Add(new PathCuriosityInfo { PathLength = 2, CuriositiesTileIndex = new[] { 12, 13 } });
+			GameFixture.RunFrames(1);
+			Assert.True(GUIRecorder.Drew("12 -> 13"));
+
+			SandboxManager.PostedOrders.Clear();
+			GUIRecorder.Click("Create new path");
+			GameFixture.RunFrames(1);
+
+			Assert.IsType<EditorOrderPathCuriosityAddPath>(Assert.Single(SandboxManager.PostedOrders));
+		}
+
+		/// <summary>
+		/// In game, the scenario editor's map tools post their order for the tile that the user clicks once the overlay is
+		/// hidden (while it is shown, it holds the mouse): the vision tab's Add exploration explores the tiles around it for
+		/// the picked empire, the settlement tab's camp cursor creates a camp of that empire there, the minor faction tab's
+		/// remove cursor removes the minor empire whose spawn point is there, the curiosity tab's remove cursor removes the
+		/// curiosity that lies there.
+		/// </summary>
+		[Fact]
+		public void TheScenarioEditorsMapToolsPostForTheClickedTile()
+		{
+			int tile = (5 * Mercury.Tests.Presentation.InGame.Width) + 10;
+			GameSnapshot.Data data = Mercury.Tests.Presentation.InGame.NewGame();
+			data.NumberOfMajorEmpires = 2;
+			data.EmpireInfo = new EmpireInfo[2];
+			data.CollectibleInfo = new ArrayWithFrame<CollectibleInfo>(new[] { new CollectibleInfo { TileIndex = tile } }, 1);
+			Mercury.Tests.Presentation.InGame.Enter(this.game, data);
+			Snapshots.ScenarioEditionSnapshot.SetPresentationData(new ScenarioEditionSnapshot.Data { SpawnPointInfo = new SpawnPointInfo { Data = new[] { new SpawnPointInfo { TileIndex = tile, EmpireIndex = 2, AnimalGroupIndex = -1 } } } });
+			OverlayTests.PressKey(KeyCode.BackQuote);
+			GUIRecorder.Click("FloatingWindow_ScenarioEditor");
+			GameFixture.RunFrames(1);
+			GUIRecorder.Click("Empire 1");
+			GameFixture.RunFrames(1);
+			OverlayTests.PressKey(KeyCode.BackQuote);
+
+			EditorOrderSetExploration exploration = Assert.IsType<EditorOrderSetExploration>(OverlayTests.UseMapTool(tile, "Vision", "Add exploration"));
+			Assert.Equal(1, exploration.EmpireIndex);
+			Assert.True(exploration.Set);
+			Assert.Contains(tile, exploration.TileIndexes);
+
+			EditorOrderCreateCampAt camp = Assert.IsType<EditorOrderCreateCampAt>(OverlayTests.UseMapTool(tile, "Settlement", "Create camp cursor"));
+			Assert.Equal(1, camp.EmpireIndex);
+			Assert.Equal(tile, camp.CampTileIndex);
+
+			Assert.Equal(2, Assert.IsType<EditorOrderRemoveMinorEmpire>(OverlayTests.UseMapTool(tile, "Minor Faction", "Remove minor faction cursor")).MinorEmpireIndex);
+			Assert.Equal(tile, Assert.IsType<EditorOrderRemoveCollectibleAt>(OverlayTests.UseMapTool(tile, "No empire", "Curiosity", "Remove curiosity cursor")).TileIndex);
+		}
+
+		/// <summary>
+		/// Shows the overlay, clicks the scenario editor's controls (a frame each) to pick a map tool, hides the overlay and
+		/// clicks the tile with the tool; returns the one order that the click posted.
+		/// </summary>
+		private static object UseMapTool(int tileIndex, params string[] controls)
+		{
+			OverlayTests.PressKey(KeyCode.BackQuote);
+			foreach (string control in controls)
+			{
+				GUIRecorder.Click(control);
+				GameFixture.RunFrames(1);
+			}
+
+			OverlayTests.PressKey(KeyCode.BackQuote);
+			SandboxManager.PostedOrders.Clear();
+			OverlayTests.Click(tileIndex);
+			return Assert.Single(SandboxManager.PostedOrders);
+		}
+
+		/// <summary>
+		/// Moves the mouse from the tile before over a tile of the world and clicks it with the left button, as the user does.
+		/// </summary>
+		private static void Click(int tileIndex)
+		{
+			Camera camera = Cyrotor.Graphics.RenderContextAccess.GetInstance<Cyrotor.Graphics.CameraGraphicService>(0).Camera;
+			foreach (int tile in new[] { tileIndex - 1, tileIndex })
+			{
+				Input.SetMousePosition(camera.WorldToScreenPoint(Cyrotor.Mercury.Presentation.Presentation.PresentationWorldController.GetWorldPositionInUnityWorld(new Cyrotor.Mercury.WorldPosition(tile), true)));
+				GameFixture.RunFrames(2);
+			}
+
+			Input.SetMouseButton(0, true);
+			GameFixture.RunFrames(2);
+			Input.SetMouseButton(0, false);
+			GameFixture.RunFrames(2);
 		}
 
 		/// <summary>
