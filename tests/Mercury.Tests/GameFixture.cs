@@ -56,7 +56,8 @@ namespace Mercury.Tests
 		/// <summary>
 		/// Ends the running game as a quitting process would leave it: its runtime unloads (which releases what the
 		/// runtime's load put in static helpers; found in the scene when the game quit and cleared its services), its
-		/// services are cleared, then the engine drops every object; the loading screen's locks go with the process.
+		/// services are cleared, then the engine drops every object; the loading screen's locks and the presentation's
+		/// listeners (the UI's windows manager) go with the process.
 		/// </summary>
 		public static void Shutdown()
 		{
@@ -68,6 +69,7 @@ namespace Mercury.Tests
 			Services.Clear();
 			PlayerLoopDriver.Reset();
 			((System.Collections.Generic.List<string>)typeof(LoadingScreen).GetField("tags", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null)).Clear();
+			typeof(Cyrotor.Mercury.Presentation.Presentation).GetField("PresentationChange", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
 		}
 
 		/// <summary>
