@@ -41,6 +41,6 @@ namespace Cyrotor.Mercury.Interop
 		{
 		}
 
-		public static AffinityPanelSnapshot Snapshot;
+		public static AffinityPanelSnapshot Snapshot => Snapshots.AffinityPanelSnapshot;
 	}
 }

@@ -102,7 +102,7 @@ namespace Cyrotor.Mercury.Interop
 			FocusOn = 1 << 0,
 		}
 
-		public static ArmyCursorSnapshot Snapshot;
+		public static ArmyCursorSnapshot Snapshot => Snapshots.ArmyCursorSnapshot;
 
 		public void Start(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0, Cyrotor.Mercury.Simulation.SimulationEntityGUID[] arg1, int arg2)
 		{

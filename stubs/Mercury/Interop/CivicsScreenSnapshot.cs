@@ -18,8 +18,6 @@ namespace Cyrotor.Mercury.Interop
 			public int[] NumberOfVotableCivicsPerMajorEmpire;
 		}
 
-		public bool HasBeenRefreshedSinceStarted;
-
 		public void Start(object arg0)
 		{
 			this.Start();

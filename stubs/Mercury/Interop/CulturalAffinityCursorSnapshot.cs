@@ -15,6 +15,6 @@ namespace Cyrotor.Mercury.Interop
 			public Cyrotor.FixedPoint MoneyCost;
 		}
 
-		public static CulturalAffinityCursorSnapshot Snapshot;
+		public static CulturalAffinityCursorSnapshot Snapshot => Snapshots.CulturalAffinityCursorSnapshot;
 	}
 }

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class DistrictPlacementCursorSnapshot : ConstructiblePlacementCursorSnapshot<DistrictPlacementEvaluation>
 	{
-		public static DistrictPlacementCursorSnapshot Snapshot;
+		public static DistrictPlacementCursorSnapshot Snapshot => Snapshots.DistrictPlacementCursorSnapshot;
 
 		public void Start(int arg0, Cyrotor.Mercury.Simulation.SimulationEntityGUID arg1, Cyrotor.StaticString arg2, Cyrotor.Mercury.WorldPosition arg3)
 		{

@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class EmpireWideConstructionPlacementCursorSnapshot : ConstructiblePlacementCursorSnapshot<DistrictPlacementEvaluation>
 	{
-		public static EmpireWideConstructionPlacementCursorSnapshot Snapshot;
+		public static EmpireWideConstructionPlacementCursorSnapshot Snapshot => Snapshots.EmpireWideConstructionPlacementCursorSnapshot;
 
 		public void Start(int arg0, Cyrotor.Mercury.Simulation.SimulationEntityGUID arg1, Cyrotor.StaticString arg2, Cyrotor.Mercury.WorldPosition arg3)
 		{

@@ -11,6 +11,6 @@ namespace Cyrotor.Mercury.Interop
 			public Cyrotor.Mercury.Interop.ResourceDepositInvestmentInfo[] DepositsInfos;
 		}
 
-		public static ResourceDepositInvestmentCursorSnapshot Snapshot;
+		public static ResourceDepositInvestmentCursorSnapshot Snapshot => Snapshots.ResourceDepositInvestmentCursorSnapshot;
 	}
 }

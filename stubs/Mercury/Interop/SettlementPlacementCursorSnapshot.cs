@@ -6,7 +6,7 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class SettlementPlacementCursorSnapshot : ConstructiblePlacementCursorSnapshot<CampPlacementEvaluation>
 	{
-		public static SettlementPlacementCursorSnapshot Snapshot;
+		public static SettlementPlacementCursorSnapshot Snapshot => Snapshots.SettlementPlacementCursorSnapshot;
 
 		public void Start(int arg0, Cyrotor.Mercury.WorldPosition arg1, Cyrotor.Mercury.Simulation.SimulationEntityGUID arg2, Cyrotor.Mercury.Interop.ArmyActionType arg3)
 		{

@@ -11,7 +11,7 @@ namespace Cyrotor.Mercury.Interop
 			public Cyrotor.Mercury.Interop.StealTerritoryInfoPreview[] StealTerritoryInfo;
 		}
 
-		public static StealTerritoryCursorSnapshot Snapshot;
+		public static StealTerritoryCursorSnapshot Snapshot => Snapshots.StealTerritoryCursorSnapshot;
 
 		public void Start(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0, int arg1)
 		{

@@ -34,11 +34,13 @@ namespace Cyrotor.Mercury.Sandbox
 		public static Cyrotor.AsyncOperation Start(Cyrotor.Mercury.Sandbox.SandboxThreadStartSettings arg0)
 		{
 			SandboxManager.NewSnapshots();
+			Cyrotor.Mercury.Interop.Snapshots.GameSnapshot.Start();
 			SandboxManager.IsStarted = true;
 			return Cyrotor.AsyncOperation.Completed();
 		}
 
-		// A started or stopped sandbox presents its own snapshots: none keeps the data or the handlers of a former game.
+		// A started or stopped sandbox presents its own snapshots: none keeps the data or the handlers of a former game; a
+		// started one runs its game snapshot.
 		private static void NewSnapshots()
 		{
 			foreach (System.Reflection.FieldInfo field in typeof(Cyrotor.Mercury.Interop.Snapshots).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public))

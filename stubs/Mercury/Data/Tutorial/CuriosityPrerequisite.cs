@@ -9,7 +9,7 @@ namespace Cyrotor.Mercury.Data.Tutorial
 			AllMustPass = 1,
 		}
 
-		public dynamic Constraint;
+		public CuriosityConstraint Constraint;
 		public Cyrotor.StaticString[] CuriosityNames;
 	}
 }

@@ -33,7 +33,7 @@ namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
 		public bool AtLeastOneTradeForwarded;
 		public bool IsFarmerGaugeCharging;
 		public Cyrotor.Mercury.Data.Simulation.Prerequisites.AffinityPrerequisites.Availability PopulationStealAvailability;
-		public dynamic RequieredAffinity;
+		public Cyrotor.Mercury.Data.Simulation.Prerequisites.AffinityPrerequisites.Affinity RequieredAffinity;
 		public Cyrotor.Mercury.Data.Simulation.Prerequisites.AffinityPrerequisites.AffinityState ScienceModeState;
 	}
 }

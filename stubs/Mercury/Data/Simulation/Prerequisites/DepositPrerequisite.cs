@@ -29,7 +29,7 @@ namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
 
 		public dynamic DepositExploitationConstraint;
 		public dynamic DepositOwnershipConstraint;
-		public dynamic DepositVisibilityConstraint;
+		public VisibilityConstraint DepositVisibilityConstraint;
 		public dynamic ResourceTypes;
 	}
 }

@@ -9,7 +9,7 @@ namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
 			AllMustPass = 1,
 		}
 
-		public dynamic Constraint;
+		public NotificationConstraint Constraint;
 		public int Type;
 	}
 }
