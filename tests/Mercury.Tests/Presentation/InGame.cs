@@ -21,16 +21,26 @@ namespace Mercury.Tests.Presentation
 
 		public const int Height = 12;
 
+		private static Cyrotor.UI.Windows.IUIWindowsService loadedWindows;
+
 		/// <summary>
 		/// A game snapshot of a blank world: every array allocated (empty), the tiles sized to the world and split in two
-		/// neutral territories (west and east), one empire, the local one.
+		/// neutral territories (west and east), that many major empires (one by default) in the first era, the first the
+		/// local one.
 		/// </summary>
-		public static GameSnapshot.Data NewGame()
+		public static GameSnapshot.Data NewGame(int empires = 1)
 		{
 			var data = new GameSnapshot.Data();
 			InGame.AllocateArrays(data);
-			data.NumberOfMajorEmpires = 1;
-			data.EmpireInfo = new EmpireInfo[1];
+			data.NumberOfMajorEmpires = empires;
+			data.EmpireInfo = new EmpireInfo[empires];
+			for (int empire = 0; empire < empires; empire++)
+			{
+				data.EmpireInfo[empire].EraDefinitionName = new Cyrotor.StaticString("Era0");
+				data.EmpireInfo[empire].CurrentEraDefinitionName = new Cyrotor.StaticString("Era0");
+				data.EmpireInfo[empire].CurrentFactionDefinitionName = new Cyrotor.StaticString("Faction_01");
+			}
+
 			data.LocalEmpireInfo.EmpireIndex = 0;
 			object local = data.LocalEmpireInfo;
 			InGame.AllocateArrays(local);
@@ -69,31 +79,25 @@ namespace Mercury.Tests.Presentation
 		/// <summary>
 		/// From the main menu the game goes in game the way the staging state takes it there: the game's session, the
 		/// sandbox's start, then the in-game state. The simulation's start is played as it fills the snapshots: the world's
-		/// size, the world and game snapshots (the others blank, with their arrays allocated). Returns once the
-		/// presentation that it instantiates has started.
+		/// size, the world and game snapshots and the zones of control on the world's tiles (the others blank, with their arrays
+		/// allocated). Returns once the presentation that it instantiates has started.
 		/// </summary>
 		public static void Enter(GameFixture game, GameSnapshot.Data data)
 		{
 			game.StartToMainMenu();
 			Services.GetService<ISessionService>().StartSessionOfType(typeof(Cyrotor.Mercury.Session.Session));
-			SandboxManager.Start(new SandboxThreadStartSettings());
-			Cyrotor.Mercury.WorldPosition.SetWorldSize(Width, Height, false);
-			var world = new WorldSnapshot.Data();
-			InGame.AllocateArrays(world);
-			world.WorldWidth = Width;
-			world.WorldHeight = Height;
-			world.BiomeDefinitions = new[] { new Cyrotor.Mercury.Data.World.BiomeDefinition { name = "Biome_Temperate" } };
-			world.TerrainTypeDefinitions = new[] { new Cyrotor.Mercury.Data.World.TerrainTypeDefinition { name = "TerrainType_Prairie" } };
-			foreach (FieldInfo field in typeof(Snapshots).GetFields(BindingFlags.Static | BindingFlags.Public))
-			{
-				object blank = Activator.CreateInstance(field.FieldType.GetProperty("PresentationData").PropertyType);
-				InGame.AllocateArrays(blank);
-				field.FieldType.GetMethod("SetPresentationData").Invoke(field.GetValue(null), new[] { blank });
-			}
+			InGame.Launch(data);
+		}
 
-			Snapshots.WorldSnapshot.SetPresentationData(world);
-			Snapshots.SandboxSnapshot.SetPresentationData(new SandboxSnapshot.Data { CurrentSandboxStateName = "SandboxState_TurnMain" });
-			Snapshots.GameSnapshot.SetPresentationData(data);
+		/// <summary>
+		/// From a game session (the staging's lobby or the one Enter starts), the staging's launch: the sandbox's start,
+		/// the snapshots filled as the simulation fills them, then the in-game state. Returns once the presentation has
+		/// started.
+		/// </summary>
+		public static void Launch(GameSnapshot.Data data)
+		{
+			SandboxManager.Start(new SandboxThreadStartSettings());
+			InGame.Present(data);
 			Type inGame = typeof(Cyrotor.Mercury.Runtime.RuntimeStateParameter).Assembly.GetType("Cyrotor.Mercury.Runtime.RuntimeState_InGame", true);
 			bool started = false;
 			Action<Cyrotor.Mercury.Presentation.PresentationChangeEventArgs> onChange = change => started |= change.Action == Cyrotor.Mercury.Presentation.PresentationChangeAction.Started;
@@ -110,13 +114,70 @@ namespace Mercury.Tests.Presentation
 		}
 
 		/// <summary>
+		/// Plays the simulation's start as it fills the snapshots once the sandbox has started: the world's size, the world
+		/// and game snapshots and the zones of control on the world's tiles (the others blank, with their arrays allocated).
+		/// </summary>
+		public static void Present(GameSnapshot.Data data)
+		{
+			Cyrotor.Mercury.WorldPosition.SetWorldSize(Width, Height, false);
+			var world = new WorldSnapshot.Data();
+			InGame.AllocateArrays(world);
+			world.WorldWidth = Width;
+			world.WorldHeight = Height;
+			world.BiomeDefinitions = new[] { new Cyrotor.Mercury.Data.World.BiomeDefinition { name = "Biome_Temperate" } };
+			world.TerrainTypeDefinitions = new[] { new Cyrotor.Mercury.Data.World.TerrainTypeDefinition { name = "TerrainType_Prairie" } };
+			foreach (FieldInfo field in typeof(Snapshots).GetFields(BindingFlags.Static | BindingFlags.Public))
+			{
+				object blank = Activator.CreateInstance(field.FieldType.GetProperty("PresentationData").PropertyType);
+				InGame.AllocateArrays(blank);
+				field.FieldType.GetMethod("SetPresentationData").Invoke(field.GetValue(null), new[] { blank });
+			}
+
+			Snapshots.WorldSnapshot.SetPresentationData(world);
+			var zonesOfControl = new ZoneOfControlSnapshot.Data { WorldMap = new ZoneOfControlTileInfo[Width * Height], BattleMap = new ZoneOfControlTileInfo[Width * Height] };
+			Snapshots.ZoneOfControlSnapshot.SetPresentationData(zonesOfControl);
+			Snapshots.SandboxSnapshot.SetPresentationData(new SandboxSnapshot.Data { CurrentSandboxStateName = "SandboxState_TurnMain" });
+			Snapshots.GameSnapshot.SetPresentationData(data);
+		}
+
+		/// <summary>
+		/// Goes in game as <see cref="Enter"/> does, the UI's in-game windows loaded first as the UI manager loads them while
+		/// staging shows the loading screen (once for the UI scene), then starts the game: once the presentation and the UI
+		/// have started, the simulation's next pass presents the sandbox snapshot of the turn (the intro movie is not here).
+		/// Returns once the game has started. The in-game windows stay loaded, so the game is left as it is for the next test
+		/// to restart it.
+		/// </summary>
+		public static void Start(GameFixture game, GameSnapshot.Data data)
+		{
+			game.StartToMainMenu();
+			Cyrotor.UI.Windows.IUIWindowsService windows = Services.GetService<Cyrotor.UI.Windows.IUIWindowsService>();
+			if (windows != InGame.loadedWindows)
+			{
+				System.Collections.IEnumerator load = windows.DoLoadGroupsAndWindows(1, "in-game windows", null);
+				while (load.MoveNext())
+				{
+				}
+
+				InGame.loadedWindows = windows;
+			}
+
+			InGame.Enter(game, data);
+			Assert.True(GameFixture.RunUntil(() =>
+			{
+				Snapshots.SandboxSnapshot.SetPresentationData(Snapshots.SandboxSnapshot.PresentationData);
+				return PresentationRoot.PresentationStartupController.IsGameStarted;
+			}, 30));
+		}
+
+		/// <summary>
 		/// Takes a game that is in game back to the main menu the way the runtime leaves the in-game state (the in-game view
-		/// shuts its presentation down), so that a later start finds no presentation running.
+		/// shuts its presentation down), so that a later start finds no presentation running; a game started with its in-game
+		/// windows is left for the next test to restart.
 		/// </summary>
 		public static void Leave()
 		{
 			FiniteStateMachine machine = Services.GetService<IRuntimeService>()?.Runtime?.FiniteStateMachine;
-			if (machine?.CurrentState?.GetType().Name != "RuntimeState_InGame")
+			if (machine?.CurrentState?.GetType().Name != "RuntimeState_InGame" || Services.GetService<Cyrotor.UI.Windows.IUIWindowsService>() == InGame.loadedWindows)
 			{
 				return;
 			}
@@ -125,10 +186,18 @@ namespace Mercury.Tests.Presentation
 			Assert.True(GameFixture.RunUntil(() => PresentationRoot.HasBeenShutdown && GameFixture.IsAtMainMenu, 60));
 		}
 
-		private static void AllocateArrays(object data)
+		/// <summary>
+		/// Allocates the arrays and lists of the data that are not (empty), as the simulation presents them.
+		/// </summary>
+		internal static void AllocateArrays(object data)
 		{
 			foreach (FieldInfo field in data.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
 			{
+				if (field.GetValue(data) != null)
+				{
+					continue;
+				}
+
 				if (field.FieldType.IsArray)
 				{
 					field.SetValue(data, Array.CreateInstance(field.FieldType.GetElementType(), 0));
