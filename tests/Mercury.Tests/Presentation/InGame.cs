@@ -143,7 +143,8 @@ namespace Mercury.Tests.Presentation
 		/// <summary>
 		/// Goes in game as <see cref="Enter"/> does, the UI's in-game windows loaded first as the UI manager loads them while
 		/// staging shows the loading screen (once for the UI scene), then starts the game: once the presentation and the UI
-		/// have started, the simulation's next pass presents the sandbox snapshot of the turn (the intro movie is not here).
+		/// have started (the simulation presents the snapshots that the windows start and wait for), the simulation's next
+		/// pass presents the sandbox snapshot of the turn (the intro movie is not here).
 		/// Returns once the game has started. The in-game windows stay loaded, so the game is left as it is for the next test
 		/// to restart it.
 		/// </summary>
@@ -162,11 +163,11 @@ namespace Mercury.Tests.Presentation
 			}
 
 			InGame.Enter(game, data);
-			Assert.True(GameFixture.RunUntil(() =>
+			Assert.True(Mercury.Tests.InGameUI.Screens.RunUntil(() =>
 			{
 				Snapshots.SandboxSnapshot.SetPresentationData(Snapshots.SandboxSnapshot.PresentationData);
 				return PresentationRoot.PresentationStartupController.IsGameStarted;
-			}, 30));
+			}, 30, Snapshots.TechnologyScreenSnapshot, Snapshots.CivicsScreenSnapshot, Snapshots.EmpireNameSnapshot, Snapshots.ArtificialWondersSnapshot));
 		}
 
 		/// <summary>
