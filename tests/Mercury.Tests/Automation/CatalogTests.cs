@@ -24,6 +24,8 @@ namespace Mercury.Tests.Automation
 		public void ASessionRunsTheTestsItNamesAndReportsEachPassedOrFailed()
 		{
 			this.game.StartToMainMenu();
+			// The lobby lists the profile's own personae: this player has made none (a former test may have saved one).
+			System.Array.Clear(Cyrotor.Framework.Services.GetService<Cyrotor.Mercury.PlayerProfile.IPlayerProfileService>().PlayerProfileSummary.LocalData.LocalPersonaeId);
 			bool quitAsked = false;
 			System.Func<bool> keepTheSharedGame = () =>
 			{
@@ -49,6 +51,7 @@ namespace Mercury.Tests.Automation
 			}
 			finally
 			{
+				GameFixture.RunFrames(1);
 				UnityEngine.Application.wantsToQuit -= keepTheSharedGame;
 				AutomationSession.Configure(new string[0]);
 			}
