@@ -54,6 +54,8 @@ namespace Mercury.Tests.Automation
 				GameFixture.RunFrames(1);
 				UnityEngine.Application.wantsToQuit -= keepTheSharedGame;
 				AutomationSession.Configure(new string[0]);
+				// The staging's launch was played, not run: the game goes, with the locks that its lobby holds.
+				GameFixture.Shutdown();
 			}
 		}
 	}
