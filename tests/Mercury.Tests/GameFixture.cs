@@ -56,8 +56,8 @@ namespace Mercury.Tests
 		/// <summary>
 		/// Ends the running game as a quitting process would leave it: its runtime unloads (which releases what the
 		/// runtime's load put in static helpers; found in the scene when the game quit and cleared its services), its
-		/// services are cleared, then the engine drops every object; the loading screen's locks and the presentation's listeners
-		/// (the in-game windows of a started game) go with the process.
+		/// services are cleared, then the engine drops every object; the loading screen's locks and the presentation's
+		/// listeners go with the process.
 		/// </summary>
 		public static void Shutdown()
 		{

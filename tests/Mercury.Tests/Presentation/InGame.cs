@@ -79,8 +79,7 @@ namespace Mercury.Tests.Presentation
 		/// From the main menu the game goes in game the way the staging state takes it there: the game's session, the
 		/// sandbox's start, then the in-game state. The simulation's start is played as it fills the snapshots: the world's
 		/// size, the world and game snapshots and the zones of control on the world's tiles (the others blank, with their arrays
-		/// allocated). Returns once the
-		/// presentation has started.
+		/// allocated). Returns once the presentation that it instantiates has started.
 		/// </summary>
 		public static void Enter(GameFixture game, GameSnapshot.Data data)
 		{
@@ -107,20 +106,55 @@ namespace Mercury.Tests.Presentation
 			Snapshots.SandboxSnapshot.SetPresentationData(new SandboxSnapshot.Data { CurrentSandboxStateName = "SandboxState_TurnMain" });
 			Snapshots.GameSnapshot.SetPresentationData(data);
 			Type inGame = typeof(Cyrotor.Mercury.Runtime.RuntimeStateParameter).Assembly.GetType("Cyrotor.Mercury.Runtime.RuntimeState_InGame", true);
-			Services.GetService<IRuntimeService>().Runtime.FiniteStateMachine.PostStateChange(inGame);
-			Assert.True(GameFixture.RunUntil(() => UnityEngine.Object.FindObjectOfType<PresentationRoot>() != null && PresentationRoot.HasBeenStarted, 60));
+			bool started = false;
+			Action<Cyrotor.Mercury.Presentation.PresentationChangeEventArgs> onChange = change => started |= change.Action == Cyrotor.Mercury.Presentation.PresentationChangeAction.Started;
+			PresentationRoot.PresentationChange += onChange;
+			try
+			{
+				Services.GetService<IRuntimeService>().Runtime.FiniteStateMachine.PostStateChange(inGame);
+				Assert.True(GameFixture.RunUntil(() => started, 60));
+			}
+			finally
+			{
+				PresentationRoot.PresentationChange -= onChange;
+			}
 		}
 
 		/// <summary>
 		/// Goes in game as <see cref="Enter"/> does, the UI's in-game windows loaded first as the UI manager loads them while
-		/// staging shows the loading screen (once for the UI scene), then starts the game: once the presentation and the UI
-		/// have started, the simulation's next pass presents the sandbox snapshot of the turn (the intro movie is not here).
+		/// staging shows the loading screen (once for the UI scene), then starts the game as the simulation's passes do: each
+		/// presents the snapshots that the UI has started (some windows' start waits for their data; the presentation's yields
+		/// snapshot, whose data is the world's yields, is not played) and the sandbox snapshot of the turn, which starts the game
+		/// once the presentation and the UI have started (the intro movie is not here).
 		/// Returns once the game has started. The in-game windows stay loaded, so the game is left as it is for the next test
 		/// to restart it.
 		/// </summary>
 		public static void Start(GameFixture game, GameSnapshot.Data data)
 		{
 			game.StartToMainMenu();
+			InGame.LoadInGameWindows();
+			InGame.Enter(game, data);
+			Assert.True(GameFixture.RunUntil(() =>
+			{
+				foreach (FieldInfo field in typeof(Snapshots).GetFields(BindingFlags.Static | BindingFlags.Public))
+				{
+					if (field.GetValue(null) is Snapshot snapshot && snapshot.IsActive && !snapshot.HasBeenRefreshedSinceStarted && snapshot != Snapshots.PresentationFimsControllerSnapshot)
+					{
+						field.FieldType.GetMethod("SetPresentationData").Invoke(snapshot, new[] { field.FieldType.GetProperty("PresentationData").GetValue(snapshot) });
+					}
+				}
+
+				Snapshots.SandboxSnapshot.SetPresentationData(Snapshots.SandboxSnapshot.PresentationData);
+				return PresentationRoot.PresentationStartupController.IsGameStarted;
+			}, 30));
+		}
+
+		/// <summary>
+		/// Loads the UI's in-game windows as the UI manager loads them while staging shows the loading screen, once for the UI
+		/// scene of the started game.
+		/// </summary>
+		public static void LoadInGameWindows()
+		{
 			Cyrotor.UI.Windows.IUIWindowsService windows = Services.GetService<Cyrotor.UI.Windows.IUIWindowsService>();
 			if (windows != InGame.loadedWindows)
 			{
@@ -131,24 +165,16 @@ namespace Mercury.Tests.Presentation
 
 				InGame.loadedWindows = windows;
 			}
-
-			InGame.Enter(game, data);
-			Assert.True(GameFixture.RunUntil(() =>
-			{
-				Snapshots.SandboxSnapshot.SetPresentationData(Snapshots.SandboxSnapshot.PresentationData);
-				return PresentationRoot.PresentationStartupController.IsGameStarted;
-			}, 30));
 		}
 
 		/// <summary>
 		/// Takes a game that is in game back to the main menu the way the runtime leaves the in-game state (the in-game view
-		/// shuts its presentation down), so that a later start finds no presentation running; a game started with its in-game
-		/// windows is left for the next test to restart.
+		/// shuts its presentation down), so that a later start finds no presentation running.
 		/// </summary>
 		public static void Leave()
 		{
 			FiniteStateMachine machine = Services.GetService<IRuntimeService>()?.Runtime?.FiniteStateMachine;
-			if (machine?.CurrentState?.GetType().Name != "RuntimeState_InGame" || Services.GetService<Cyrotor.UI.Windows.IUIWindowsService>() == InGame.loadedWindows)
+			if (machine?.CurrentState?.GetType().Name != "RuntimeState_InGame")
 			{
 				return;
 			}
@@ -165,7 +191,7 @@ namespace Mercury.Tests.Presentation
 				{
 					field.SetValue(data, Array.CreateInstance(field.FieldType.GetElementType(), 0));
 				}
-				else if (field.FieldType.IsGenericType && (field.FieldType.GetGenericTypeDefinition() == typeof(ArrayWithFrame<>) || field.FieldType.GetGenericTypeDefinition() == typeof(Cyrotor.Mercury.ListOfStruct<>)))
+				else if (field.FieldType.IsGenericType && (field.FieldType.GetGenericTypeDefinition() == typeof(ArrayWithFrame<>) || field.FieldType.GetGenericTypeDefinition() == typeof(Cyrotor.Mercury.ListOfStruct<>) || field.FieldType.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>)))
 				{
 					field.SetValue(data, Activator.CreateInstance(field.FieldType));
 				}
