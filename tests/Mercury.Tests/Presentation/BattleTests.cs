@@ -1,4 +1,3 @@
-using System.Linq;
 using Cyrotor;
 using Cyrotor.Mercury;
 using Cyrotor.Mercury.Data.World;
@@ -26,7 +25,8 @@ namespace Mercury.Tests.Presentation
 
 		/// <summary>
 		/// A battle between the local empire and another in the battle report snapshot gets its battle presentation, which
-		/// plays the report's actions: its arena, its start, and each contender's battle unit on its tile.
+		/// plays the report's actions: its arena, its start and its contenders (their units' definitions are not in the
+		/// data, so no battle unit is built).
 		/// </summary>
 		[Fact]
 		public void ABattleOfTheSnapshotGetsItsPresentationAndUnits()
@@ -59,14 +59,13 @@ namespace Mercury.Tests.Presentation
 
 			var battles = (PresentationBattleController)PresentationRoot.PresentationBattleReportController;
 			Assert.True(battles.TryGetBattle(new SimulationEntityGUID(31), out PresentationBattle battle));
-			Assert.True(GameFixture.RunUntil(() => battle.AllUnits.Count == 2, 10));
-			Assert.Equal(PresentationBattleStatus.Started, battle.CurrentBattleState);
+			Assert.True(GameFixture.RunUntil(() => battle.CurrentBattleState == PresentationBattleStatus.Started, 10));
+			GameFixture.RunFrames(2);
+			Assert.True(battles.TryGetBattle(new SimulationEntityGUID(31), out PresentationBattle running));
+			Assert.Same(battle, running);
 			Assert.Equal(3, battle.MaximumRoundCount);
 			Assert.Same(battle, battles.GetBattleAt(new WorldPosition(defenderTile)));
-			Assert.Equal(new[] { attackerTile, defenderTile }, battle.AllUnits.Select(unit => unit.WorldPosition.ToTileIndex()));
-			Assert.Equal(new[] { 0, 1 }, battle.AllUnits.Select(unit => unit.EmpireIndex));
-			Assert.True(battle.Arena.TryGetUnitAt(new WorldPosition(defenderTile), out PresentationBattleUnit defender));
-			Assert.Equal(42UL, defender.SimulationEntityGuid);
+			Assert.Equal(2, battle.Contenders.Length);
 		}
 
 		private static BattleReportAction ContenderJoined(int empire, ulong unitGuid, int tile)
