@@ -142,15 +142,39 @@ namespace Mercury.Tests.Presentation
 
 		/// <summary>
 		/// Goes in game as <see cref="Enter"/> does, the UI's in-game windows loaded first as the UI manager loads them while
-		/// staging shows the loading screen (once for the UI scene), then starts the game: once the presentation and the UI
-		/// have started (the simulation presents the snapshots that the windows start and wait for), the simulation's next
-		/// pass presents the sandbox snapshot of the turn (the intro movie is not here).
+		/// staging shows the loading screen (once for the UI scene), then starts the game as the simulation's passes do: each
+		/// presents the snapshots that the UI has started (some windows' start waits for their data; the presentation's yields
+		/// snapshot, whose data is the world's yields, is not played) and the sandbox snapshot of the turn, which starts the game
+		/// once the presentation and the UI have started (the intro movie is not here).
 		/// Returns once the game has started. The in-game windows stay loaded, so the game is left as it is for the next test
 		/// to restart it.
 		/// </summary>
 		public static void Start(GameFixture game, GameSnapshot.Data data)
 		{
 			game.StartToMainMenu();
+			InGame.LoadInGameWindows();
+			InGame.Enter(game, data);
+			Assert.True(GameFixture.RunUntil(() =>
+			{
+				foreach (FieldInfo field in typeof(Snapshots).GetFields(BindingFlags.Static | BindingFlags.Public))
+				{
+					if (field.GetValue(null) is Snapshot snapshot && snapshot.IsActive && !snapshot.HasBeenRefreshedSinceStarted && snapshot != Snapshots.PresentationFimsControllerSnapshot)
+					{
+						field.FieldType.GetMethod("SetPresentationData").Invoke(snapshot, new[] { field.FieldType.GetProperty("PresentationData").GetValue(snapshot) });
+					}
+				}
+
+				Snapshots.SandboxSnapshot.SetPresentationData(Snapshots.SandboxSnapshot.PresentationData);
+				return PresentationRoot.PresentationStartupController.IsGameStarted;
+			}, 30));
+		}
+
+		/// <summary>
+		/// Loads the UI's in-game windows as the UI manager loads them while staging shows the loading screen, once for the UI
+		/// scene of the started game.
+		/// </summary>
+		public static void LoadInGameWindows()
+		{
 			Cyrotor.UI.Windows.IUIWindowsService windows = Services.GetService<Cyrotor.UI.Windows.IUIWindowsService>();
 			if (windows != InGame.loadedWindows)
 			{
@@ -161,24 +185,16 @@ namespace Mercury.Tests.Presentation
 
 				InGame.loadedWindows = windows;
 			}
-
-			InGame.Enter(game, data);
-			Assert.True(Mercury.Tests.InGameUI.Screens.RunUntil(() =>
-			{
-				Snapshots.SandboxSnapshot.SetPresentationData(Snapshots.SandboxSnapshot.PresentationData);
-				return PresentationRoot.PresentationStartupController.IsGameStarted;
-			}, 30, Snapshots.TechnologyScreenSnapshot, Snapshots.CivicsScreenSnapshot, Snapshots.EmpireNameSnapshot, Snapshots.ArtificialWondersSnapshot));
 		}
 
 		/// <summary>
 		/// Takes a game that is in game back to the main menu the way the runtime leaves the in-game state (the in-game view
-		/// shuts its presentation down), so that a later start finds no presentation running; a game started with its in-game
-		/// windows is left for the next test to restart.
+		/// shuts its presentation down), so that a later start finds no presentation running.
 		/// </summary>
 		public static void Leave()
 		{
 			FiniteStateMachine machine = Services.GetService<IRuntimeService>()?.Runtime?.FiniteStateMachine;
-			if (machine?.CurrentState?.GetType().Name != "RuntimeState_InGame" || Services.GetService<Cyrotor.UI.Windows.IUIWindowsService>() == InGame.loadedWindows)
+			if (machine?.CurrentState?.GetType().Name != "RuntimeState_InGame")
 			{
 				return;
 			}
