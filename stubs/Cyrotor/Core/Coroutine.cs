@@ -48,9 +48,7 @@ namespace Cyrotor
 
 		public static Coroutine StartCoroutine(IEnumerator enumerator, EventHandler<CoroutineExceptionEventArgs> exceptionHandler = null)
 		{
-			var coroutine = new Coroutine(enumerator, exceptionHandler);
-			coroutine.Run();
-			return coroutine;
+			return new Coroutine(enumerator, exceptionHandler);
 		}
 
 		public static Coroutine StartCoroutine(Func<IEnumerator> function, EventHandler<CoroutineExceptionEventArgs> exceptionHandler = null)

@@ -15,8 +15,8 @@ namespace Mercury.Tests.Menus
 	{
 		/// <summary>
 		/// A new player (no registry saved) is shown the first-time screen: a profile card for each valid profile, Next
-		/// refused until one is chosen; choosing the first card and Next sends the game to its staging state, the way
-		/// into the chosen tutorial scenario.
+		/// refused until one is chosen; choosing the first card and Next sends the game to its staging state, whose
+		/// session holds the chosen profile's tutorial scenario.
 		/// </summary>
 		[Fact]
 		public void TheFirstTimeScreenOffersItsProfilesAndNextStartsTheChosenOne()
@@ -44,6 +44,7 @@ namespace Mercury.Tests.Menus
 				Assert.True(next.UITransform.InteractiveSelf);
 				Menus.Click(tutorial, "nextButton");
 				Assert.True(GameFixture.RunUntil(() => Services.GetService<IRuntimeService>().Runtime.FiniteStateMachine.CurrentState?.GetType().Name == "RuntimeState_Staging", 30));
+				Assert.True(GameFixture.RunUntil(() => Services.GetService<Cyrotor.Framework.Session.ISessionService>().Session?.Metadata.GetMetadata("ScenarioName") == FTUXScreen.ProfileConfigsPerProfileIndex[0].ScenarioName, 30));
 			});
 			GameFixture.Shutdown();
 		}

@@ -25,6 +25,8 @@ namespace Cyrotor.UI.Windows
 
 		private Framework.Runtime.Runtime observedRuntime;
 
+		private FiniteState beganRuntimeState;
+
 		public UITransform WindowsRoot
 		{
 			get
@@ -161,6 +163,13 @@ namespace Cyrotor.UI.Windows
 			}
 
 			this.ObserveRuntime();
+
+			if (this.beganRuntimeState != null)
+			{
+				FiniteState state = this.beganRuntimeState;
+				this.beganRuntimeState = null;
+				this.OnRuntimeStateChanged(state);
+			}
 
 			if (this.dirty)
 			{
@@ -312,7 +321,7 @@ namespace Cyrotor.UI.Windows
 		{
 			if (e.Action == FiniteStateChangeAction.Begin)
 			{
-				this.OnRuntimeStateChanged(e.State);
+				this.beganRuntimeState = e.State;
 			}
 		}
 
