@@ -10,9 +10,9 @@ namespace Cyrotor.Mercury.Interop
 		Attacker = 1,
 		Defender = 2,
 		Invalid = 3,
-		Left = 4,
+		Left = Attacker,
 		OutOfBattle = 5,
-		Undefined = 6,
-		Underdog = 7,
+		Undefined = None,
+		Underdog = Defender,
 	}
 }

@@ -9,5 +9,10 @@ namespace Cyrotor.Mercury.Interop
 		public Cyrotor.StaticString DefinitionName;
 
 		public string UserDefinedName;
+
+		public override string ToString()
+		{
+			return string.IsNullOrEmpty(this.UserDefinedName) ? (StaticString.IsNullOrEmpty(this.DefinitionName) ? string.Empty : this.DefinitionName.ToString()) : this.UserDefinedName;
+		}
 	}
 }

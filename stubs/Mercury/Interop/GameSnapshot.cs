@@ -55,7 +55,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public int GetIndexForArmy(object arg0)
 		{
-			return default(int);
+			return Data.IndexOf(this.ArmyInfo, arg0);
 		}
 
 			public int GetIndexForArmyAt(int arg0)
@@ -70,7 +70,13 @@ namespace Cyrotor.Mercury.Interop
 
 			public int GetIndexForSettlement(ulong arg0)
 		{
-			return -1;
+			return Data.IndexOf(this.SettlementInfo, arg0);
+		}
+
+			private static int IndexOf<T>(Cyrotor.Mercury.Interop.ArrayWithFrame<T> infos, object guid) where T : IInfoWithSimulationEntityGUID
+		{
+			ulong value = guid is Cyrotor.Mercury.Simulation.SimulationEntityGUID entityGUID ? entityGUID : Convert.ToUInt64(guid);
+			return infos == null ? -1 : Array.FindIndex(infos.Data, 0, infos.Length, info => info.SimulationEntityGUID == value);
 		}
 
 			public int GetIndexForSquadronAt(int arg0)
@@ -156,8 +162,8 @@ namespace Cyrotor.Mercury.Interop
 
 			public bool TryGetIndexForArmy(object arg0, out int arg1)
 		{
-			arg1 = default(int);
-			return default(bool);
+			arg1 = this.GetIndexForArmy(arg0);
+			return arg1 >= 0;
 		}
 
 			public bool TryGetIndexForArmyRelease(ulong arg0, ref int arg1)
@@ -167,14 +173,14 @@ namespace Cyrotor.Mercury.Interop
 
 			public bool TryGetIndexForSettlement(ulong arg0, out int arg1)
 		{
-			arg1 = default(int);
-			return default(bool);
+			arg1 = this.GetIndexForSettlement(arg0);
+			return arg1 >= 0;
 		}
 
 			public bool TryGetIndexForSquadron(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0, out int arg1)
 		{
-			arg1 = default(int);
-			return default(bool);
+			arg1 = Data.IndexOf(this.SquadronInfo, arg0);
+			return arg1 >= 0;
 		}
 
 			public Cyrotor.Mercury.Interop.VisibilityInfo VisibilityInfo;

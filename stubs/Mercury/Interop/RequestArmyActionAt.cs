@@ -32,7 +32,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int[] RansackTargetedEmpireIndexes;
 
-		public Cyrotor.Mercury.Simulation.SimulationEntityGUID[] SelectedUnits;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID[] SelectedUnits = new Cyrotor.Mercury.Simulation.SimulationEntityGUID[0];
 
 		public int SelectedUnitsCount;
 

@@ -1,4 +1,4 @@
-// Stand-in for the maker's UI showable base: Show and Hide with their begin and end steps.
+// Stand-in for the maker's UI showable base: Show and Hide with their begin and end steps (a show prepares, then waits until the showable is ready for it).
 using System;
 
 namespace Cyrotor.UI
@@ -8,6 +8,8 @@ namespace Cyrotor.UI
 		private VisibilityState visibility = VisibilityState.Hidden;
 
 		private bool initialized;
+
+		private bool preShown;
 
 		public event Action<UIAbstractShowable, VisibilityState, VisibilityState> VisibilityChange;
 
@@ -61,6 +63,14 @@ namespace Cyrotor.UI
 			}
 		}
 
+		internal bool IsShowPending
+		{
+			get
+			{
+				return this.preShown;
+			}
+		}
+
 		public bool Hidden
 		{
 			get
@@ -85,12 +95,18 @@ namespace Cyrotor.UI
 				return;
 			}
 
+			if (!this.preShown)
+			{
+				this.preShown = true;
+				this.OnPreShow();
+			}
+
 			if (!this.IsReadyForShowing())
 			{
 				return;
 			}
 
-			this.OnPreShow();
+			this.preShown = false;
 			this.ChangeVisibility(VisibilityState.Showing);
 			if (this.UITransform != null)
 			{
@@ -105,6 +121,7 @@ namespace Cyrotor.UI
 		public void Hide(bool instant = false)
 		{
 			this.LoadIfNecessary();
+			this.preShown = false;
 			if (this.visibility == VisibilityState.Hidden || this.visibility == VisibilityState.Hiding)
 			{
 				return;

@@ -1,4 +1,4 @@
-// Stand-in for the maker's UI windows group: holds its windows and finds them by type.
+// Stand-in for the maker's UI windows group: holds its windows and finds them by type; a window's show that waits until the window is ready is tried again each frame.
 using Cyrotor.Framework;
 using UnityEngine;
 
@@ -118,6 +118,11 @@ namespace Cyrotor.UI.Windows
 			for (int index = 0; index < this.windows.Length; index++)
 			{
 				UIWindow window = this.windows[index];
+				if (window != null && window.IsShowPending)
+				{
+					window.ShowWindow();
+				}
+
 				if (window != null && window.Shown)
 				{
 					window.UpdatePanel();

@@ -1,0 +1,133 @@
+using System;
+using System.Linq;
+using Cyrotor;
+using Cyrotor.Graphics;
+using Cyrotor.Mercury;
+using Cyrotor.Mercury.Interop;
+using Cyrotor.Mercury.Presentation;
+using Cyrotor.Mercury.Simulation;
+using Cyrotor.Mercury.UI;
+using UnityEngine;
+using Xunit;
+using Assert = Xunit.Assert;
+using InGame = Mercury.Tests.Presentation.InGame;
+using PresentationRoot = Cyrotor.Mercury.Presentation.Presentation;
+
+namespace Mercury.Tests.InGameUI
+{
+	/// <summary>
+	/// The screens of what the user selects on the world: each shows the values that its cursor's snapshot presents.
+	/// </summary>
+	[Collection("Game")]
+	public class SelectionScreensTests
+	{
+		private readonly GameFixture game;
+
+		public SelectionScreensTests(GameFixture game)
+		{
+			this.game = game;
+		}
+
+		/// <summary>
+		/// A click on the empire's city selects it: the settlement screen shows the name that the settlement cursor's snapshot
+		/// presents. A click on the empire's army then selects it: the army screen takes the settlement screen's place and
+		/// shows an item for each unit that the army cursor's snapshot presents.
+		/// </summary>
+		[Fact]
+		public void AClickOnASettlementThenOnAnArmyOpensTheirScreens()
+		{
+			int cityTile = (5 * InGame.Width) + 3;
+			GameSnapshot.Data data = Screens.NewGame();
+			data.SettlementInfo = new ArrayWithFrame<SettlementInfo>(new[] { new SettlementInfo { SimulationEntityGUID = new SimulationEntityGUID(11), TileIndex = cityTile, EmpireIndex = 0, SiegeInfoIndex = -1 } }, 1);
+			data.LocalEmpireInfo.DistrictInfo = new ArrayWithFrame<DistrictInfo>(new[] { new DistrictInfo { SimulationEntityGUID = new SimulationEntityGUID(12), SettlementSimulationEntityGUID = 11, TileIndex = cityTile, EmpireIndex = 0, DistrictDefinitionName = new StaticString("Extension_Base_CityCenter"), IsAllocated = true, IsMainBorough = true, HealthRatio = 1f, DistrictType = Cyrotor.Mercury.Terrain.DistrictTypes.Central } }, 1);
+			data.ArmyInfo = new ArrayWithFrame<ArmyInfo>(new[] { InGame.Army(21, (5 * InGame.Width) + 5) }, 1);
+			Screens.Enter(this.game, data);
+
+			var settlement = (SettlementCursorSnapshot.Data)Screens.Allocate(Snapshots.SettlementCursorSnapshot.PresentationData);
+			settlement.SettlementGUID = new SimulationEntityGUID(11);
+			settlement.EmpireIndex = 0;
+			settlement.EntityName = new EntityNameInfo { UserDefinedName = "Aspar" };
+			settlement.SettlementActionInfos = new SettlementActionInfo[Enum.GetValues<SettlementActionType>().Max(type => (int)type) + 1];
+			Snapshots.SettlementCursorSnapshot.SetPresentationData(settlement);
+			SelectionScreensTests.Click(PresentationRoot.PresentationEntityFactoryController.DistrictPresentationEntities.Select(access => access.Entity).Single(entity => entity != null).transform.position, new WorldPosition(cityTile));
+			SettlementScreen settlementScreen = Screens.Window<SettlementScreen>();
+			Assert.True(Screens.RunUntil(() => settlementScreen.Shown, 10, Snapshots.SettlementCursorSnapshot));
+			Assert.Equal("Aspar", Screens.Text(Screens.Field<object>(settlementScreen, "headerPanel"), "settlementNameLabel"));
+
+			var army = (ArmyCursorSnapshot.Data)Screens.Allocate(Snapshots.ArmyCursorSnapshot.PresentationData);
+			army.EntityGUID = new SimulationEntityGUID(21);
+			army.MercenaryIndex = -1;
+			army.GoToActionInfoIndex = -1;
+			army.ArmyMissionIndex = -1;
+			army.RansackInfoIndex = -1;
+			army.TileIndex = (5 * InGame.Width) + 5;
+			army.ArmyActions = new ArmyActionInfo[Enum.GetValues<ArmyActionType>().Max(type => (int)type) + 1];
+			army.UnitInfo = new[] { SelectionScreensTests.Unit(31), SelectionScreensTests.Unit(32) };
+			Snapshots.ArmyCursorSnapshot.SetPresentationData(army);
+			SelectionScreensTests.Click(PresentationRoot.PresentationEntityFactoryController.PresentationArmyEntities[0].transform.position, new WorldPosition(5, 5));
+			ArmyScreen armyScreen = Screens.Window<ArmyScreen>();
+			Assert.True(Screens.RunUntil(() => armyScreen.Shown && !settlementScreen.Shown, 10, Snapshots.ArmyCursorSnapshot));
+			Assert.Equal(2, Screens.Field<Cyrotor.UI.PerformanceList<UnitItem_Toggle>>(Screens.Field<object>(armyScreen, "militaryForceManagementPanel"), "filledUnitItems").Count);
+		}
+
+		/// <summary>
+		/// The management banner's settlements toggle opens the all-settlements window, which lists each settlement that its
+		/// snapshot presents with its population.
+		/// </summary>
+		[Fact]
+		public void TheManagementBannerOpensTheListOfSettlements()
+		{
+			GameSnapshot.Data data = Screens.NewGame();
+			data.SettlementInfo = new ArrayWithFrame<SettlementInfo>(new[] { new SettlementInfo { SimulationEntityGUID = new SimulationEntityGUID(11), TileIndex = (5 * InGame.Width) + 3, EmpireIndex = 0, SiegeInfoIndex = -1 } }, 1);
+			data.EmpireInfo[0].SortedSettlementGUIDsLength = 1;
+			data.LocalEmpireInfo.SortedSettlementGUIDs = new[] { new SimulationEntityGUID(11) };
+			data.LocalEmpireInfo.SortedSettlementGUIDsLength = 1;
+			Screens.Enter(this.game, data);
+
+			var settlements = (AllSettlementsWindowSnapshot.Data)Screens.Allocate(Snapshots.AllSettlementsWindowSnapshot.PresentationData);
+			settlements.LocalSettlementInfo = new[] { new AdvancedSettlementInfo { SimulationEntityGUID = new SimulationEntityGUID(11), TileIndex = (5 * InGame.Width) + 3, SettlementStatus = Cyrotor.Mercury.Data.Simulation.SettlementStatuses.City, Population = 7, PopulationLimit = 9 } };
+			settlements.LocalSettlementInfoLength = 1;
+			settlements.LocalSettlementsCountPerSettlementStatus = new int[(int)Cyrotor.Mercury.Data.Simulation.SettlementStatuses.City + 1];
+			settlements.LocalSettlementsCountPerSettlementStatus[(int)Cyrotor.Mercury.Data.Simulation.SettlementStatuses.City] = 1;
+			Snapshots.AllSettlementsWindowSnapshot.SetPresentationData(settlements);
+			ManagementBanner banner = Screens.Window<ManagementBanner>();
+			Screens.Field<Cyrotor.UI.Interactables.UIToggle>(banner, "allSettlementsToggle").Click();
+			AllSettlementsWindow settlementsWindow = Screens.Window<AllSettlementsWindow>();
+			var settlementItems = Screens.Field<System.Collections.Generic.List<AllSettlementsWindow_SettlementItem>>(Screens.Field<object>(settlementsWindow, "settlementList"), "currentSettlementItems");
+			Assert.True(Screens.RunUntil(() => settlementsWindow.Shown && settlementItems.Count == 1, 10, Snapshots.AllSettlementsWindowSnapshot));
+			Assert.Contains("7", Screens.Text(settlementItems[0], "popCountLabel"));
+		}
+
+		/// <summary>
+		/// A unit of the local empire as the simulation presents it in an army cursor's snapshot.
+		/// </summary>
+		private static UnitInfo Unit(ulong guid)
+		{
+			return new UnitInfo { SimulationEntityGUID = new SimulationEntityGUID(guid), UnitDefinitionName = new StaticString("Unit_Archer"), HealthRatio = FixedPoint.One, MercenaryIndex = -1, EntityName = new EntityNameInfo { DefinitionName = new StaticString("Unit_Archer") } };
+		}
+
+		/// <summary>
+		/// The user's click on a thing of the world: the mouse goes over it (once the camera has settled, until the cursor
+		/// highlights its tile), then its left button goes down and up.
+		/// </summary>
+		private static void Click(Vector3 position, WorldPosition tile)
+		{
+			Camera camera = RenderContextAccess.GetInstance<CameraGraphicService>(0).Camera;
+			Vector3 last = Vector3.one;
+			Assert.True(GameFixture.RunUntil(() =>
+			{
+				bool still = camera.transform.position == last;
+				last = camera.transform.position;
+				return still;
+			}, 20));
+			Assert.True(GameFixture.RunUntil(() =>
+			{
+				UnityEngine.Input.SetMousePosition(camera.WorldToScreenPoint(position));
+				return PresentationRoot.PresentationCursorController.CurrentHighlightedPosition == tile;
+			}, 10));
+			UnityEngine.Input.SetMouseButton(0, true);
+			GameFixture.RunFrames(2);
+			UnityEngine.Input.SetMouseButton(0, false);
+		}
+	}
+}
