@@ -422,6 +422,8 @@ namespace Mercury.Player
 				application.GetComponentInChildren<Cyrotor.Mercury.Presentation.InGameView>(true).PresentationPrefab = Program.BuildPresentationPrefab();
 				Component uiManager = application.GetComponentInChildren(findType("Cyrotor.Mercury.UI.UIManager"), true);
 				uiManager.GetType().GetField("loadingScreenPrefab", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(uiManager, ((Component)Resources.Load("LoadingScreen", findType("Cyrotor.Mercury.LoadingScreen"))).transform);
+				// The battle audio module's switch of each battle state: confirmation, deployment, three rounds, victory, defeat.
+				Program.SetField(application.GetComponentInChildren<Cyrotor.Mercury.Audio.BattleAudioModule>(true), "battleStateSwitches", Enumerable.Range(0, 7).Select(state => new Cyrotor.Wwise.Audio.AudioSwitchHandleReference()).ToArray());
 				Cyrotor.Mercury.Terrain.Avatar.AvatarDepictionDirector depictionDirector = application.GetComponentInChildren<Cyrotor.Mercury.Avatar.AvatarManager>(true).DepictionDirector;
 				foreach (string theater in Program.AvatarTheaters)
 				{

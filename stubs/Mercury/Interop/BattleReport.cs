@@ -30,9 +30,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public int DefenderTileIndex;
 
-		public static int GroupModifierAdditionalDataMask;
+		public static int GroupModifierAdditionalDataMask = 0xFF00;
 
-		public static int GroupRoleAdditionalDataMask;
+		public static int GroupRoleAdditionalDataMask = 0xFF;
 
 		public bool HasBeenAutoResolve;
 

@@ -3,6 +3,7 @@ using System.Linq;
 using Cyrotor;
 using Cyrotor.Graphics;
 using Cyrotor.Mercury;
+using Cyrotor.Mercury.Data.World;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Simulation;
@@ -96,6 +97,69 @@ namespace Mercury.Tests.InGameUI
 			var settlementItems = Screens.Field<System.Collections.Generic.List<AllSettlementsWindow_SettlementItem>>(Screens.Field<object>(settlementsWindow, "settlementList"), "currentSettlementItems");
 			Assert.True(Screens.RunUntil(() => settlementsWindow.Shown && settlementItems.Count == 1, 10, Snapshots.AllSettlementsWindowSnapshot));
 			Assert.Contains("7", Screens.Text(settlementItems[0], "popCountLabel"));
+		}
+
+		/// <summary>
+		/// A battle that the local empire's army starts against another empire's army comes in the battle report snapshot:
+		/// once the simulation asks the attacker to confirm it, the battle is selected and the battle screen shows it, with
+		/// the attacker's objective (eliminate all).
+		/// </summary>
+		[Fact]
+		public void ABattleOfTheSnapshotShowsTheBattleScreen()
+		{
+			int attackerTile = (5 * InGame.Width) + 5;
+			int defenderTile = (5 * InGame.Width) + 6;
+			GameSnapshot.Data data = Screens.NewGame();
+			data.NumberOfMajorEmpires = 2;
+			data.EmpireInfo = new[] { data.EmpireInfo[0], data.EmpireInfo[0] };
+			data.EmpireInfo[1].SimulationEntityGuid = new SimulationEntityGUID(101);
+			data.EmpireInfo[1].IsControlledByHuman = false;
+			data.ArmyInfo = new ArrayWithFrame<ArmyInfo>(new[] { InGame.Army(21, attackerTile), InGame.Army(22, defenderTile) }, 1);
+			data.ArmyInfo.Data[1].EmpireIndex = 1;
+			Screens.Enter(this.game, data);
+
+			var report = new BattleReport
+			{
+				BattleGuid = new SimulationEntityGUID(31),
+				Attacker = new BattleReportGroupInfo { ArmyGuid = new SimulationEntityGUID(21), Role = BattleGroupRoleType.Attacker },
+				Defender = new BattleReportGroupInfo { ArmyGuid = new SimulationEntityGUID(22), Role = BattleGroupRoleType.Defender, LeaderEmpireIndex = 1 },
+				AttackerTileIndex = attackerTile,
+				DefenderTileIndex = defenderTile,
+				DefenderEmpireIndex = 1,
+				SiegeInfoIndex = -1,
+				SimulationBattleState = BattleState.BattleDeployment,
+				BattleActions = new[]
+				{
+					new BattleReportAction { Type = BattleReportActionTypes.BattleAreaLoaded, BattleArenaTileIndexes = new[] { attackerTile, defenderTile }, DistrictGUIDs = new SimulationEntityGUID[0] },
+					new BattleReportAction { Type = BattleReportActionTypes.BattleLoaded, AdditionalData = 3 << 16 },
+					SelectionScreensTests.ContenderJoined(0, BattleGroupRoleType.Attacker, 41, attackerTile),
+					SelectionScreensTests.ContenderJoined(1, BattleGroupRoleType.Defender, 42, defenderTile),
+					new BattleReportAction { Type = BattleReportActionTypes.StartConfirmation, EmpireIndex = 0 },
+				},
+			};
+			report.BattleActionCount = report.BattleActions.Length;
+			var reports = new BattleReportSnapshot.Data { BattleReportCount = 1 };
+			reports[0] = report;
+			Snapshots.BattleReportSnapshot.SetPresentationData(reports);
+
+			BattleScreen screen = Screens.Window<BattleScreen>();
+			Assert.True(GameFixture.RunUntil(() => screen.Shown, 10));
+			Assert.IsType<BattleReportCursor>(PresentationRoot.PresentationCursorController.CurrentCursor);
+			Assert.Equal("%BattleObjectiveEliminateAll", Screens.Text(Screens.Field<object>(screen, "battleStatus"), "objectiveLabel"));
+		}
+
+		/// <summary>
+		/// A contender of a battle as the simulation reports it joining: its empire, its role and its one unit on its tile.
+		/// </summary>
+		private static BattleReportAction ContenderJoined(int empire, BattleGroupRoleType role, ulong unitGuid, int tile)
+		{
+			return new BattleReportAction
+			{
+				Type = BattleReportActionTypes.ContenderJoined,
+				EmpireIndex = empire,
+				AdditionalData = (int)role,
+				BattleUnitInfo = new[] { new BattleReportUnitInfo { BattleUnitGuid = new SimulationEntityGUID(unitGuid), UnitGuid = new SimulationEntityGUID(unitGuid + 100), EmpireIndex = empire, UnitDefinitionName = new StaticString("Unit_Archer"), HealthRatio = FixedPoint.One, WorldPosition = new WorldPosition(tile), BattleUnitState = BattleUnitState.Participant } },
+			};
 		}
 
 		/// <summary>

@@ -5,7 +5,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 	public enum BattleGroupModifiers
 	{
 		None = 0,
-		DefendsDistricts = 1 << 0,
-		AlliedHistoryBattleCenter = 1 << 1,
+		DefendsDistricts = 1 << 8,
+		AlliedHistoryBattleCenter = 1 << 9,
 	}
 }
