@@ -7,7 +7,7 @@ namespace Cyrotor.Mercury.Interop
 	public enum EmpireEndGameStatus
 	{
 		Undecided = 0,
-		AncientEvilVictory = 1,
-		TechnoVictory = 2,
+		TechnoVictory = 1,
+		AncientEvilVictory = 2,
 	}
 }
