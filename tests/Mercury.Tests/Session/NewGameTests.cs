@@ -154,10 +154,11 @@ namespace Mercury.Tests.Session
 		}
 
 		/// <summary>
-		/// In game, the pause menu's Save writes a save into the local storage folder, which its Load lists.
+		/// In game, the pause menu's Save writes a save into the local storage folder, which its Load lists; back at the
+		/// main menu, its Load lists the save too, and loading it takes the game in game again, started from that save.
 		/// </summary>
 		[Fact]
-		public void SaveFromThePauseMenuIsListedByLoad()
+		public void SaveFromThePauseMenuIsListedAndLoadedByLoad()
 		{
 			NewGameTests.Launch(this.game, InGame.NewGame());
 			PauseMenuModalWindow pauseMenu = Menus.Window<PauseMenuModalWindow>();
@@ -179,6 +180,16 @@ namespace Mercury.Tests.Session
 			Assert.True(GameFixture.RunUntil(() => pauseMenu.Shown, 5));
 			Menus.Field<UIToggle>(pauseMenu, "loadToggle").Click();
 			Assert.True(GameFixture.RunUntil(() => savesScreen.GetComponentsInChildren<LoadSavesInfoItem>().Any(item => item.GameSave.StorageContainerInfo.Name == title), 10));
+
+			Menus.Click(pauseMenu, "quitToMainMenuButton");
+			Menus.Answer(MessageBox.Choice.Ok);
+			Assert.True(GameFixture.RunUntil(() => GameFixture.IsAtMainMenu, 30));
+			Menus.Click(Menus.Window<MainMenuScreen>(), "loadButton");
+			Assert.True(GameFixture.RunUntil(() => savesScreen.GetComponentsInChildren<LoadSavesInfoItem>().Any(item => item.GameSave.StorageContainerInfo.Name == title), 10));
+			Menus.Click(savesScreen.GetComponentsInChildren<LoadSavesInfoItem>().First(item => item.GameSave.StorageContainerInfo.Name == title), "loadButton");
+			Assert.True(GameFixture.RunUntil(() => NewGameTests.RuntimeStateName == "RuntimeState_Staging", 30), NewGameTests.RuntimeStateName);
+			NewGameTests.PlayUntilInGame(InGame.NewGame());
+			Assert.Equal(title, Assert.IsType<GameSaveDescriptor>(SandboxManager.StartSettings.SandboxStartSettings).Title);
 			storage.DeleteStorageContainer(title);
 		}
 

@@ -29,13 +29,19 @@ namespace Cyrotor.Framework.Session
 		{
 			get
 			{
-				return this.values.Count;
+				lock (this.values)
+				{
+					return this.values.Count;
+				}
 			}
 		}
 
 		public string GetMetadata(string key)
 		{
-			return key != null && this.values.TryGetValue(key, out string value) ? value : null;
+			lock (this.values)
+			{
+				return key != null && this.values.TryGetValue(key, out string value) ? value : null;
+			}
 		}
 
 		public T GetMetadata<T>(string key, T defaultValue = default(T))
@@ -46,7 +52,8 @@ namespace Cyrotor.Framework.Session
 		public bool TryGetMetadata<T>(string key, out T value)
 		{
 			value = default(T);
-			if (key == null || !this.values.TryGetValue(key, out string text))
+			string text = this.GetMetadata(key);
+			if (text == null)
 			{
 				return false;
 			}
@@ -79,17 +86,23 @@ namespace Cyrotor.Framework.Session
 				return;
 			}
 			string text = Convert.ToString(value, CultureInfo.InvariantCulture);
-			if (this.values.TryGetValue(key, out string previous) && previous == text)
+			lock (this.values)
 			{
-				return;
+				if (this.values.TryGetValue(key, out string previous) && previous == text)
+				{
+					return;
+				}
+				this.values[key] = text;
 			}
-			this.values[key] = text;
 			this.MetadataChange?.Invoke(this, new MetadataChangeEventArgs(key, text, Networking.NetworkIdentifier.Zero));
 		}
 
 		public bool RemoveMetadata(string key)
 		{
-			return key != null && this.values.Remove(key);
+			lock (this.values)
+			{
+				return key != null && this.values.Remove(key);
+			}
 		}
 
 		public void SetMetadataPolicy(string key, MetadataPolicy policy)
@@ -104,9 +117,12 @@ namespace Cyrotor.Framework.Session
 
 		public KeyValuePair<string, string>[] ToArray()
 		{
-			var array = new KeyValuePair<string, string>[this.values.Count];
-			((ICollection<KeyValuePair<string, string>>)this.values).CopyTo(array, 0);
-			return array;
+			lock (this.values)
+			{
+				var array = new KeyValuePair<string, string>[this.values.Count];
+				((ICollection<KeyValuePair<string, string>>)this.values).CopyTo(array, 0);
+				return array;
+			}
 		}
 
 		public IEnumerator<Metadata> GetEnumerator()
@@ -124,7 +140,10 @@ namespace Cyrotor.Framework.Session
 
 		public void Clear()
 		{
-			this.values.Clear();
+			lock (this.values)
+			{
+				this.values.Clear();
+			}
 		}
 	}
 
