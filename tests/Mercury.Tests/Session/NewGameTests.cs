@@ -179,18 +179,24 @@ namespace Mercury.Tests.Session
 			Menus.Click(Menus.Window<MenuBanner>(), "pauseMenuButton");
 			Assert.True(GameFixture.RunUntil(() => pauseMenu.Shown, 5));
 			Menus.Field<UIToggle>(pauseMenu, "loadToggle").Click();
-			Assert.True(GameFixture.RunUntil(() => savesScreen.GetComponentsInChildren<LoadSavesInfoItem>().Any(item => item.GameSave.StorageContainerInfo.Name == title), 10));
+			Assert.True(GameFixture.RunUntil(() => Listed() != null, 10));
 
 			Menus.Click(pauseMenu, "quitToMainMenuButton");
 			Menus.Answer(MessageBox.Choice.Ok);
 			Assert.True(GameFixture.RunUntil(() => GameFixture.IsAtMainMenu, 30));
 			Menus.Click(Menus.Window<MainMenuScreen>(), "loadButton");
-			Assert.True(GameFixture.RunUntil(() => savesScreen.GetComponentsInChildren<LoadSavesInfoItem>().Any(item => item.GameSave.StorageContainerInfo.Name == title), 10));
-			Menus.Click(savesScreen.GetComponentsInChildren<LoadSavesInfoItem>().First(item => item.GameSave.StorageContainerInfo.Name == title), "loadButton");
+			Assert.True(GameFixture.RunUntil(() => Listed() != null, 10));
+			Menus.Click(Listed(), "loadButton");
 			Assert.True(GameFixture.RunUntil(() => NewGameTests.RuntimeStateName == "RuntimeState_Staging", 30), NewGameTests.RuntimeStateName);
 			NewGameTests.PlayUntilInGame(InGame.NewGame());
 			Assert.Equal(title, Assert.IsType<GameSaveDescriptor>(SandboxManager.StartSettings.SandboxStartSettings).Title);
 			storage.DeleteStorageContainer(title);
+
+			// The save's item once the list shows it (the list stays hidden until every save is bound) with its load button.
+			LoadSavesInfoItem Listed()
+			{
+				return savesScreen.GetComponentsInChildren<LoadSavesInfoItem>().FirstOrDefault(item => item.GameSave.StorageContainerInfo.Name == title && Menus.Field<UIButton>(item, "loadButton").IsInteractive);
+			}
 		}
 
 		/// <summary>
