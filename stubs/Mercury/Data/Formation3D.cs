@@ -1,4 +1,4 @@
-// Stand-in for the game's unit formation layout: a holder of the dummies the client places.
+// Stand-in for the game's unit formation layout: a holder of the dummies that its definition places, in a grid of rows and columns for each orientation.
 using Cyrotor.Mercury.Data.Presentation;
 using UnityEngine;
 
@@ -35,6 +35,37 @@ namespace Cyrotor.Mercury.Data
 
 		public void BuildDummiesGrid()
 		{
+			int orientations = this.DummyCount > 0 ? this.Dummies[0].CoordinatesPerDirection.Length : 0;
+			this.DummiesGridPerOrientation = new PresentationUnitFormationDummy[orientations][][];
+			for (int orientation = 0; orientation < orientations; orientation++)
+			{
+				int rows = 0;
+				for (int index = 0; index < this.DummyCount; index++)
+				{
+					rows = Mathf.Max(rows, this.Dummies[index].CoordinatesPerDirection[orientation].x + 1);
+				}
+
+				var grid = new PresentationUnitFormationDummy[rows][];
+				for (int row = 0; row < rows; row++)
+				{
+					int columns = 0;
+					for (int index = 0; index < this.DummyCount; index++)
+					{
+						Vector2Int coordinates = this.Dummies[index].CoordinatesPerDirection[orientation];
+						columns = coordinates.x == row ? Mathf.Max(columns, coordinates.y + 1) : columns;
+					}
+
+					grid[row] = new PresentationUnitFormationDummy[columns];
+				}
+
+				for (int index = 0; index < this.DummyCount; index++)
+				{
+					Vector2Int coordinates = this.Dummies[index].CoordinatesPerDirection[orientation];
+					grid[coordinates.x][coordinates.y] = this.Dummies[index];
+				}
+
+				this.DummiesGridPerOrientation[orientation] = grid;
+			}
 		}
 
 		public void OnPullFromPool()

@@ -5,7 +5,14 @@ namespace Cyrotor.Mercury.Data
 {
 	public class PresentationFormationDefinition : OdinDatatableElement
 	{
-		public dynamic Dummies;
+		public class Dummy
+		{
+			public UnityEngine.Vector3 Position;
+			public int RowIndex;
+			public int ColumnIndex;
+		}
+
+		public Dummy[] Dummies;
 		public Cyrotor.Framework.DatatableElementReference LowSpecFormationDefinition;
 	}
 }

@@ -11,8 +11,10 @@ namespace Cyrotor.Framework.Runtime
 	// One file per database, named by the database's element type, holding an array of elements; "$type" names an
 	// element's own type where it derives from the database's. Fields are read as the engine serializes them: public
 	// fields and properties, and private fields marked [SerializeField]. A StaticString or an element reference is a
-	// string; a field that holds an element names it (its database's file comes first in name order); a prefab field
-	// names the component at the prefab's root, which the engine gives as a blank prefab.
+	// string; a field that holds an element names it (a file whose elements name elements not loaded yet waits until the
+	// other files have had their turn: the simulation's units name the world's presentation units, the world's resource
+	// deposits the simulation's resources); a prefab field names the component at the prefab's root, which the engine
+	// gives as a blank prefab.
 	internal static class Datatables
 	{
 		public static void Load(string folder)
@@ -32,17 +34,30 @@ namespace Cyrotor.Framework.Runtime
 			});
 			string[] files = Directory.GetFiles(folder, "*.json");
 			Array.Sort(files, StringComparer.Ordinal);
-			foreach (string file in files)
+			var pending = new Queue<string>(files);
+			for (int waiting = 0; pending.Count > 0;)
 			{
+				string file = pending.Dequeue();
 				string typeName = System.IO.Path.GetFileNameWithoutExtension(file);
 				Type elementType = LoadedTypeBinder.FindType(typeName) ?? throw new RuntimeException("No datatable element type '" + typeName + "' for '" + file + "'.");
 				object database = typeof(Databases).GetMethod(nameof(Databases.GetDatabase), new[] { typeof(bool) }).MakeGenericMethod(elementType).Invoke(null, new object[] { false });
 				MethodInfo add = database.GetType().GetMethod("Add");
 				Array elements;
-				using (var reader = new JsonTextReader(new StreamReader(file)))
+				try
 				{
-					elements = (Array)serializer.Deserialize(reader, elementType.MakeArrayType());
+					using (var reader = new JsonTextReader(new StreamReader(file)))
+					{
+						elements = (Array)serializer.Deserialize(reader, elementType.MakeArrayType());
+					}
 				}
+				catch (ElementNotLoadedException) when (waiting <= pending.Count)
+				{
+					waiting++;
+					pending.Enqueue(file);
+					continue;
+				}
+
+				waiting = 0;
 
 				foreach (object element in elements)
 				{
@@ -201,7 +216,7 @@ namespace Cyrotor.Framework.Runtime
 
 				object database = typeof(Databases).GetMethod(nameof(Databases.GetDatabase), new[] { typeof(bool) }).MakeGenericMethod(objectType).Invoke(null, new object[] { false });
 				object element = database.GetType().GetMethod("GetValue", new[] { typeof(StaticString) }).Invoke(database, new object[] { new StaticString(reader.Value.ToString()) });
-				return element ?? throw new JsonSerializationException("No " + objectType.Name + " '" + reader.Value + "' is loaded.");
+				return element ?? throw new ElementNotLoadedException("No " + objectType.Name + " '" + reader.Value + "' is loaded.");
 			}
 
 			public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
@@ -226,6 +241,14 @@ namespace Cyrotor.Framework.Runtime
 			public override void WriteJson(JsonWriter writer, UnityEngine.Transform value, JsonSerializer serializer)
 			{
 				writer.WriteValue(value.name);
+			}
+		}
+
+		private class ElementNotLoadedException : JsonSerializationException
+		{
+			public ElementNotLoadedException(string message)
+				: base(message)
+			{
 			}
 		}
 

@@ -17,32 +17,21 @@ namespace Cyrotor.Mercury.Data.World
 			WithServants = 7,
 		}
 
-		public Cyrotor.Mercury.Data.PawnAnimationCapabilityProfileType AnimationCapabilityProfile;
-		public dynamic AnimatorOverrideController;
 		public bool CanUsePreparedAttack;
 		public string EquipmentTag;
 		public bool ForceAllowUnitFacingStaticRotation;
 		public bool ForceRangedMultiKill;
-		public bool HasRangeWeapon;
-		public bool HaveAssetsBeenLoaded;
 		public bool IgnoreProtectOnRangedAttack;
 		public string MainhandTag;
 		public string OffhandTag;
 		public UnityEngine.Vector3 Offset;
-		public Cyrotor.Framework.DatatableElementReference PresentationUnitDefinition;
 		public int SlotRestriction;
 		public Cyrotor.Mercury.Data.World.PresentationPawnDefinition.SubPawnCompositionType SubPawnComposition;
 		public Cyrotor.Mercury.Data.World.SubPawnDefinitionWithOffset[] SubPawnDefinitions;
 		public Cyrotor.Mercury.Data.Audio.UnitVoiceGender UnitVoiceGender;
 		public Cyrotor.Wwise.Audio.AudioSwitchHandle WeaponAudioSwitchHandle;
-		public string name;
 
 		public uint AttachementContentHash()
-		{
-			return default;
-		}
-
-		public dynamic GetMaterialAudioSwitchHandle(bool arg0)
 		{
 			return default;
 		}

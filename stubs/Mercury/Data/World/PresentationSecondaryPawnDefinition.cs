@@ -5,7 +5,6 @@ namespace Cyrotor.Mercury.Data.World
 {
 	public class PresentationSecondaryPawnDefinition : PresentationPawnAbstractDefinition
 	{
-		public bool HaveAssetsBeenLoaded;
 		public int SlotRestriction;
 	}
 }

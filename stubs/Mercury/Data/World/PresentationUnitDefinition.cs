@@ -12,14 +12,26 @@ namespace Cyrotor.Mercury.Data.World
 			public Cyrotor.Mercury.Data.World.FormationSlotRestriction Restriction;
 		}
 
+		public class PawnDefinitionsPerVisualAffinity
+		{
+			public Cyrotor.StaticString VisualAffinityName;
+			public Cyrotor.Mercury.Data.World.PresentationPawnDefinition[] PresentationPawns;
+		}
+
+		public class MountDefinitionsPerVisualAffinity
+		{
+			public Cyrotor.StaticString VisualAffinityName;
+			public Cyrotor.Mercury.Data.World.PresentationSecondaryPawnDefinition[] PresentationMounts;
+		}
+
 		public Cyrotor.Mercury.Data.PresentationUnitChoreographyType ChoreographyOverride;
 		public float CoordinationMasterValue;
 		public Cyrotor.Mercury.Data.World.CoordinationValues CoordinationValues;
 		public int FacingAngleOffset;
 		public Cyrotor.Mercury.Data.FormationBehaviourDefinition FormationBehaviour;
 		public float MinDistanceBetweenFormationDummies;
-		public dynamic MountDefinitionsPerVisualAffinities;
-		public dynamic PawnDefinitionsPerVisualAffinities;
+		public MountDefinitionsPerVisualAffinity[] MountDefinitionsPerVisualAffinities;
+		public PawnDefinitionsPerVisualAffinity[] PawnDefinitionsPerVisualAffinities;
 		public Cyrotor.Framework.DatatableElementReference PresentationFormationDefinition;
 		public FormationRestriction[] RestrictionPerSlot;
 		public Cyrotor.Wwise.Audio.AudioEventHandleReference StealthRevealAudioEvent;
