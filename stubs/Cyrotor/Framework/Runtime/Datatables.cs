@@ -10,7 +10,7 @@ namespace Cyrotor.Framework.Runtime
 {
 	// One file per database, named by the database's element type, holding an array of elements; "$type" names an
 	// element's own type where it derives from the database's. Fields are read as the engine serializes them: public
-	// fields and properties, and private fields marked [SerializeField]. A StaticString or an element reference is a
+	// fields and properties, and private fields marked [SerializeField]. A StaticString, a Guid or an element reference is a
 	// string; a field that holds an element names it (a file whose elements name elements not loaded yet waits until the
 	// other files have had their turn: the simulation's units name the world's presentation units, the world's resource
 	// deposits the simulation's resources); a prefab field names the component at the prefab's root, which the engine
@@ -30,7 +30,7 @@ namespace Cyrotor.Framework.Runtime
 				SerializationBinder = new LoadedTypeBinder(),
 				ContractResolver = new SerializedFieldsResolver(),
 				MissingMemberHandling = MissingMemberHandling.Error,
-				Converters = { new StaticStringConverter(), new ElementReferenceConverter(), new PrefabConverter() }
+				Converters = { new StaticStringConverter(), new ElementReferenceConverter(), new PrefabConverter(), new GuidConverter() }
 			});
 			string[] files = Directory.GetFiles(folder, "*.json");
 			Array.Sort(files, StringComparer.Ordinal);
@@ -241,6 +241,19 @@ namespace Cyrotor.Framework.Runtime
 			public override void WriteJson(JsonWriter writer, UnityEngine.Transform value, JsonSerializer serializer)
 			{
 				writer.WriteValue(value.name);
+			}
+		}
+
+		private class GuidConverter : JsonConverter<Guid>
+		{
+			public override Guid ReadJson(JsonReader reader, Type objectType, Guid existingValue, bool hasExistingValue, JsonSerializer serializer)
+			{
+				return reader.TokenType == JsonToken.Null ? Guid.Null : new Guid(reader.Value.ToString());
+			}
+
+			public override void WriteJson(JsonWriter writer, Guid value, JsonSerializer serializer)
+			{
+				writer.WriteValue(value.ToString());
 			}
 		}
 

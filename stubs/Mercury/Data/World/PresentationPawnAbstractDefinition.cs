@@ -23,7 +23,12 @@ namespace Cyrotor.Mercury.Data.World
 			return default;
 		}
 
-		public dynamic GetMaterialAudioSwitchHandle(bool arg0)
+		public struct MaterialAudioSwitchResult
+		{
+			public Cyrotor.Wwise.Audio.AudioSwitchHandle AudioSwitchHandle;
+		}
+
+		public MaterialAudioSwitchResult GetMaterialAudioSwitchHandle(bool arg0)
 		{
 			return default;
 		}

@@ -1,7 +1,7 @@
 // Stand-in for the game's data PresentationPawnDescription.
 namespace Cyrotor.Mercury.Data.World
 {
-	public struct PresentationPawnDescription
+	public class PresentationPawnDescription : UnityEngine.ScriptableObject
 	{
 		public struct RotationTransformInfo
 		{
