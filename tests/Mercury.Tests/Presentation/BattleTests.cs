@@ -1,4 +1,6 @@
+using System.Linq;
 using Cyrotor;
+using Cyrotor.Mercury.Animation;
 using Cyrotor.Mercury;
 using Cyrotor.Mercury.Data.World;
 using Cyrotor.Mercury.Interop;
@@ -25,8 +27,8 @@ namespace Mercury.Tests.Presentation
 
 		/// <summary>
 		/// A battle between the local empire and another in the battle report snapshot gets its battle presentation, which
-		/// plays the report's actions: its arena, its start and its contenders (their units' definitions are not in the
-		/// data, so no battle unit is built).
+		/// plays the report's actions: its arena, its start and its contenders, each with its battle unit and the unit's
+		/// pawn, whose definition the pawn manager holds.
 		/// </summary>
 		[Fact]
 		public void ABattleOfTheSnapshotGetsItsPresentationAndUnits()
@@ -66,6 +68,10 @@ namespace Mercury.Tests.Presentation
 			Assert.Equal(3, battle.MaximumRoundCount);
 			Assert.Same(battle, battles.GetBattleAt(new WorldPosition(defenderTile)));
 			Assert.Equal(2, battle.Contenders.Length);
+			Assert.Equal(new[] { 41UL, 42UL }, battle.AllUnits.Select(unit => unit.SimulationEntityGuid));
+			Assert.All(battle.AllUnits, unit => Assert.True(unit.PresentationUnit.IsLoaded));
+			Assert.All(battle.AllUnits, unit => Assert.Single(unit.PresentationUnit.Pawns));
+			Assert.Equal(1, PawnManager.Instance.PawnDescriptorCount);
 		}
 
 		private static BattleReportAction ContenderJoined(int empire, ulong unitGuid, int tile)
