@@ -35,7 +35,7 @@ namespace Mercury.Tests.Presentation
 		/// <summary>
 		/// The empire's city (its settlement and its center district) and its army get their entities on their tiles; the
 		/// west territory that the city owns is the empire's and the city's region, the east one neutral until the empire
-		/// claims it.
+		/// claims it; the army's pawn is built.
 		/// </summary>
 		[Fact]
 		public void TheEntitiesAndTerritoriesFollowTheGameSnapshot()
@@ -71,6 +71,9 @@ namespace Mercury.Tests.Presentation
 			GameFixture.RunFrames(2);
 
 			Assert.Equal(0, territories.GetTerritoryEmpireIndex(1));
+
+			Assert.True(GameFixture.RunUntil(() => army.IsReady, 5));
+			Assert.Single(army.PresentationUnit.Pawns);
 		}
 
 		/// <summary>

@@ -20,7 +20,24 @@ namespace Cyrotor.Mercury.Data.World
 
 		public Cyrotor.Mercury.Data.World.PawnAnimationCapability GetAnimationCapabilitiesFromProfile()
 		{
-			return default;
+			PawnAnimationCapability capabilities = PawnAnimationCapability.Idle | PawnAnimationCapability.Turn | PawnAnimationCapability.Move | PawnAnimationCapability.Hit | PawnAnimationCapability.Death | PawnAnimationCapability.Protect;
+			Cyrotor.Mercury.Data.PawnAnimationCapabilityProfileType profile = this.AnimationCapabilityProfile;
+			if ((profile & (Cyrotor.Mercury.Data.PawnAnimationCapabilityProfileType.Ranged | Cyrotor.Mercury.Data.PawnAnimationCapabilityProfileType.BigPawnRanged | Cyrotor.Mercury.Data.PawnAnimationCapabilityProfileType.RangedWithDual | Cyrotor.Mercury.Data.PawnAnimationCapabilityProfileType.RangedWithMelee)) != 0)
+			{
+				capabilities |= PawnAnimationCapability.RangedMagicalAttack;
+			}
+
+			if ((profile & (Cyrotor.Mercury.Data.PawnAnimationCapabilityProfileType.Ranged | Cyrotor.Mercury.Data.PawnAnimationCapabilityProfileType.BigPawnRanged)) == 0)
+			{
+				capabilities |= PawnAnimationCapability.MeleeAttack;
+			}
+
+			if ((profile & (Cyrotor.Mercury.Data.PawnAnimationCapabilityProfileType.Cavalry | Cyrotor.Mercury.Data.PawnAnimationCapabilityProfileType.Chariot)) != 0)
+			{
+				capabilities |= PawnAnimationCapability.Charge;
+			}
+
+			return capabilities;
 		}
 
 		public struct MaterialAudioSwitchResult
