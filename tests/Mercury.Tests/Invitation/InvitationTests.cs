@@ -28,7 +28,8 @@ namespace Mercury.Tests.Invitation
 
 		/// <summary>
 		/// From the main menu, the invitation's lobby is opened through the out-game and staging states; the session
-		/// reaches no lobby beyond this machine, so the game comes back out of the game with the invalid lobby message.
+		/// reaches no lobby beyond this machine, so the game comes back out of the game with the invalid lobby message,
+		/// which Ok closes.
 		/// </summary>
 		[Fact]
 		public void AnAcceptedInvitationOpensItsLobbyAsFarAsTheSessionAnswers()
@@ -50,6 +51,8 @@ namespace Mercury.Tests.Invitation
 
 				Assert.True(GameFixture.RunUntil(() => UnityEngine.Object.FindObjectsOfType<MessageBox>().Any(box => box.Shown && box.GetComponentsInChildren<UILabel>(true).Any(label => label.Text == "%JoinGameScreenInvalidLobbyTitle")), 30));
 				Assert.Equal(new NetworkIdentifier(42), stagedLobby);
+				Mercury.Tests.Menus.Menus.Answer(MessageBox.Choice.Ok);
+				Assert.True(GameFixture.RunUntil(() => !Mercury.Tests.Menus.Menus.Window<MessageModalWindow>().Shown, 5));
 			}
 			finally
 			{
