@@ -357,6 +357,8 @@ namespace Mercury.Player
 			{ "BattleArmyScreen", window => { Program.AddUnder<Cyrotor.Mercury.UI.BattleArmyScreen_BattleUnitManagementPanel>(window, typeof(Cyrotor.Mercury.UI.UnitManagementPanel_BattleUnitStats)); Program.AddUnder<Cyrotor.Mercury.UI.BattleArmyScreen_ExternalSupportUnitManagementPanel>(window, typeof(Cyrotor.Mercury.UI.UnitManagementPanel_BattleExternalUnitStats)); } },
 			{ "BombardmentAftermathScreen", window => { Program.SetPrefab<Cyrotor.Mercury.UI.BombardmentAftermathScreen_BreakdownGroup_Units>(window, "itemPrefab", typeof(Cyrotor.Mercury.UI.AftermathBreakdownItem)); Program.SetPrefab<Cyrotor.Mercury.UI.BombardmentAftermathScreen_BreakdownGroup_Extensions>(window, "itemPrefab", typeof(Cyrotor.Mercury.UI.AftermathBreakdownItem)); Program.SetPrefab<Cyrotor.Mercury.UI.BombardmentAftermathScreen_BreakdownGroup_TradeRoads>(window, "itemPrefab", typeof(Cyrotor.Mercury.UI.BombardmentAftermathScreen_TradeRoadItem)); } },
 			{ "SquadronScreen", window => Program.AddUnder<Cyrotor.Mercury.UI.SquadronScreen_UnitManagementPanel>(window, typeof(Cyrotor.Mercury.UI.UnitManagementPanel_UnitStats), typeof(Cyrotor.Mercury.UI.SquadronScreen_UnitActions)) },
+			{ "ReligionTenetsScreen", Program.BuildReligionTenetsScreen },
+			{ "EmpireScreen", Program.BuildEmpireScreen },
 		};
 
 		/// <summary>
@@ -670,6 +672,29 @@ namespace Mercury.Player
 				var dropList = (Cyrotor.UI.Interactables.UIDropList)Program.GetField(panel, "constructibleFiltersDroplist");
 				dropList.CurrentItem = Program.InstantiateBlank(typeof(Cyrotor.Mercury.UI.ConstructibleCategoryFilterItem), dropList.transform).GetComponent<Cyrotor.UI.UITransform>();
 				dropList.ItemsTable = (Cyrotor.UI.Layouts.UITable1D)Program.InstantiateBlank(typeof(Cyrotor.UI.Layouts.UITable1D), dropList.transform);
+			}
+		}
+
+		/// <summary>
+		/// The empire screen: its era selector's title group holds the title label; the next faction choice panel's bullet
+		/// has its tooltip.
+		/// </summary>
+		private static void BuildEmpireScreen(Component window)
+		{
+			Program.InstantiateBlank(typeof(Cyrotor.UI.Renderers.UILabel), ((Component)Program.GetField(window.GetComponentInChildren<Cyrotor.Mercury.UI.EmpireScreen_EraSelector>(true), "currentTitleGroup")).transform);
+			Component choice = ((Cyrotor.UI.PrefabReference)Program.GetField(window, "nextFactionChoicePanelPrefab")).Transform.GetComponent<Cyrotor.Mercury.UI.NextFactionChoicePanel>();
+			((Component)Program.GetField(choice, "bulletSample")).gameObject.AddComponent<Cyrotor.UI.Interactables.UITooltip>();
+		}
+
+		/// <summary>
+		/// The tenets screen's tier items: a tier's tenets table is as wide as a tenet item, one tenet a line.
+		/// </summary>
+		private static void BuildReligionTenetsScreen(Component window)
+		{
+			foreach (Cyrotor.Mercury.UI.ReligionTenetsScreen_TierItem tier in window.GetComponentsInChildren<Cyrotor.Mercury.UI.ReligionTenetsScreen_TierItem>(true))
+			{
+				((Cyrotor.UI.UIComponent)Program.GetField(tier, "tenetItemSample")).UITransform.Width = 1;
+				((Cyrotor.UI.UIComponent)Program.GetField(tier, "tenetItemsTable")).UITransform.Width = 1;
 			}
 		}
 

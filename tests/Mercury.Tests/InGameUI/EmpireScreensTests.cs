@@ -44,6 +44,95 @@ namespace Mercury.Tests.InGameUI
 		}
 
 		/// <summary>
+		/// Each screen opens from its button as the user goes: the control banner's society popup opens the civics screen,
+		/// which lists the civics snapshot's civics (an enacted civic by its active choice); the religion popup opens the
+		/// tenets screen, which lists the tenets of the tier to come (the first, with no religion yet); the empire banner
+		/// opens the empire screen on the civilization's current era, or, once a next faction is unlocked, on the choice of
+		/// the next faction, a card for each faction that the snapshot offers; the mandatory to found a religion opens the
+		/// religion's creation, which lists the founding tenets and founds the religion with the one chosen.
+		/// </summary>
+		[Fact]
+		public void TheCivicsReligionAndEmpireScreensOpenFromTheirButtonsAndShowTheSnapshot()
+		{
+			GameSnapshot.Data data = Screens.NewGame();
+			Screens.Enter(this.game, data);
+			CivicsScreenSnapshot.Data civics = Snapshots.CivicsScreenSnapshot.PresentationData;
+			civics.CivicInfo = new[]
+			{
+				new CivicInfo { CivicDefinitionName = new Cyrotor.StaticString("Civic_Labour"), Choices = new[] { new CivicChoiceInfo { ChoiceName = new Cyrotor.StaticString("Civic_Labour_Serfdom") }, new CivicChoiceInfo { ChoiceName = new Cyrotor.StaticString("Civic_Labour_Guilds") } }, ActiveChoiceIndexPerMajorEmpire = new byte[] { 1 }, CivicStatusPerMajorEmpire = new[] { Cyrotor.Mercury.Data.Simulation.CivicStatuses.Enacted }, NecessaryCivicIndex = -1 },
+			};
+			Snapshots.CivicsScreenSnapshot.SetPresentationData(civics);
+			ReligionUISnapshot.Data religion = Snapshots.ReligionUISnapshot.PresentationData;
+			religion.CanChooseTenetFailureFlagsByTenetIndex = new ReligionFailureFlags[Snapshots.ReligionSnapshot.PresentationData.TenetInfo.Length];
+			Snapshots.ReligionUISnapshot.SetPresentationData(religion);
+			CivilizationSnapshot.Data civilization = Snapshots.CivilizationSnapshot.PresentationData;
+			civilization.StartingEraIndex = 1;
+			civilization.CurrentEraIndex = 2;
+			civilization.EndingEraIndex = 6;
+			civilization.CivilizationInfo.EraSummariesByEraIndex = new EraSummaryInfo[7];
+			for (int era = 0; era <= civilization.CurrentEraIndex; era++)
+			{
+				civilization.CivilizationInfo.EraSummariesByEraIndex[era] = (EraSummaryInfo)Screens.Allocate(new EraSummaryInfo { FactionDefinitionName = new Cyrotor.StaticString("Faction_01") });
+			}
+
+			civilization.CivilizationInfo.EraSummariesLength = civilization.CurrentEraIndex + 1;
+			Snapshots.CivilizationSnapshot.SetPresentationData(civilization);
+			ControlBanner controlBanner = Screens.Window<ControlBanner>();
+
+			Screens.Field<ControlBannerToggle>(controlBanner, "societyButton").Toggle.Click();
+			Assert.True(Screens.RunUntil(() => Screens.Window<ControlBannerSocietyPopup>().Shown, 5, Snapshots.CivicsScreenSnapshot));
+			Screens.Field<Cyrotor.UI.Interactables.UIButton>(Screens.Window<ControlBannerSocietyPopup>(), "civicsScreenButton").Click();
+			CivicsScreen civicsScreen = Screens.Window<CivicsScreen>();
+			var civicsItems = Screens.Field<System.Collections.Generic.List<CivicsItem>>(civicsScreen, "currentCivicsItems");
+			Assert.True(Screens.RunUntil(() => civicsScreen.Shown && civicsItems.Count == 1, 5, Snapshots.CivicsScreenSnapshot));
+			Assert.Equal("%Civic_Labour_GuildsTitle", Screens.Text(civicsItems[0], "title"));
+
+			Screens.Field<ControlBannerToggle>(controlBanner, "religionButton").Toggle.Click();
+			Assert.True(Screens.RunUntil(() => Screens.Window<ControlBannerReligionPopup>().Shown, 5, Snapshots.ReligionUISnapshot));
+			Screens.Field<Cyrotor.UI.Interactables.UIButton>(Screens.Window<ControlBannerReligionPopup>(), "goToTenetButton").Click();
+			ReligionTenetsScreen tenetsScreen = Screens.Window<ReligionTenetsScreen>();
+			Assert.True(Screens.RunUntil(() => tenetsScreen.Shown, 5, Snapshots.ReligionUISnapshot));
+			var tenets = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Where(tenetsScreen.GetComponentsInChildren<ReligionTenetsScreen_TenetItem>(true), item => item.TenetIndex >= 0));
+			Assert.Equal("Tenet_Tier1", Screens.Text(Assert.Single(tenets), "title"));
+
+			Screens.Window<EmpireBanner>().Toggle.Click();
+			EmpireScreen empireScreen = Screens.Window<EmpireScreen>();
+			Assert.True(Screens.RunUntil(() => empireScreen.Shown, 5, Snapshots.CivilizationEvolutionsScreenSnapshot));
+			Assert.Equal("%Era2Title", Screens.Field<Cyrotor.UI.Renderers.UILabel[]>(Screens.Field<object>(empireScreen, "eraSelector"), "currentTitleLabels")[0].Text);
+			Screens.Window<EmpireBanner>().Toggle.Click();
+			Assert.True(GameFixture.RunUntil(() => !empireScreen.Shown, 5));
+
+			data.EmpireInfo[0].NextUnlockedFactionsCount = 1;
+			data.EmpireInfo[0].MiscFlags |= EmpireMiscFlags.PendingFoundReligionOver;
+			data.LocalEmpireInfo.CanEndTurn = true;
+			Snapshots.GameSnapshot.SetPresentationData(data);
+			CivilizationEvolutionsScreenSnapshot.Data evolutions = Snapshots.CivilizationEvolutionsScreenSnapshot.PresentationData;
+			evolutions.NextFactionInfos.Add(new NextFactionInfo { FactionDefinitionName = new Cyrotor.StaticString("Faction_01"), Status = FactionStatus.Available, LockingEmpireIndex = -1 });
+			Snapshots.CivilizationEvolutionsScreenSnapshot.SetPresentationData(evolutions);
+			Screens.Window<EmpireBanner>().Toggle.Click();
+			NextFactionChoicePanel choice = Screens.Field<NextFactionChoicePanel>(empireScreen, "nextFactionChoicePanel");
+			var cards = Screens.Field<System.Collections.Generic.List<FactionCard>>(choice, "currentFactionCards");
+			Assert.True(Screens.RunUntil(() => empireScreen.Shown && choice.Shown && cards.Count == 1, 5, Snapshots.CivilizationEvolutionsScreenSnapshot));
+			Assert.Equal("Faction_01", cards[0].FactionDefinition.Name.ToString());
+			Screens.Window<EmpireBanner>().Toggle.Click();
+
+			MandatoryBanner_Item mandatory = Screens.Field<MandatoryBanner_Item>(Screens.Window<MandatoryBanner>(), "centerItem");
+			Assert.True(GameFixture.RunUntil(() => mandatory.MandatoryType == typeof(MandatoryCreateFirstReligion), 5));
+			Screens.Field<Cyrotor.UI.Interactables.UIButton>(mandatory, "button").Click();
+			CreateReligionWindow create = Screens.Window<CreateReligionWindow>();
+			Assert.True(GameFixture.RunUntil(() =>
+			{
+				Snapshots.GameSnapshot.SetPresentationData(data);
+				return create.Shown;
+			}, 20));
+			CreateReligionWindow_TenetItem founding = Assert.Single(Screens.Field<CreateReligionWindow_TenetItem[]>(create, "allTenetItems"));
+			Assert.Equal("Tenet_Tier0", Screens.Text(founding, "title"));
+			Cyrotor.Mercury.Sandbox.SandboxManager.PostedOrders.Clear();
+			Screens.Field<Cyrotor.UI.Interactables.UIButton>(create, "chooseButton").Click();
+			Assert.Equal("Tenet_Tier0", Assert.IsType<OrderCreateFirstReligion>(Assert.Single(Cyrotor.Mercury.Sandbox.SandboxManager.PostedOrders)).TenetName.ToString());
+		}
+
+		/// <summary>
 		/// The control banner's technology button opens the technology popup, which lists the technologies that the
 		/// technology snapshot presents as available (not those researched), by their UI mapper's title; a click on one
 		/// asks the sandbox to research it now.

@@ -4,5 +4,7 @@ namespace Cyrotor.UI.Windows
 	public interface IUIWindowGroupUpdatable<TSharedData>
 	{
 		void Refresh(TSharedData data);
+
+		void SpecificUpdate();
 	}
 }

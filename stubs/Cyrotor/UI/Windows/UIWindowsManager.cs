@@ -179,6 +179,7 @@ namespace Cyrotor.UI.Windows
 
 			for (int index = 0; index < this.groupsStack.Count; index++)
 			{
+				this.groupsStack[index].SpecificUpdate();
 				this.groupsStack[index].UpdateWindows();
 			}
 		}
