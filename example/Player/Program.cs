@@ -790,6 +790,9 @@ namespace Mercury.Player
 			// The territory look settings hold one influence style a criterion.
 			var territoryController = presentation.GetComponentInChildren<Cyrotor.Mercury.Presentation.PresentationTerritoryController>(true);
 			Program.SetField(Program.GetField(territoryController, "visualSettings"), "territoryInfluenceStyles", new[] { Cyrotor.Mercury.Presentation.PresentationTerritoryVisualSettings.InfluenceFlowStyle.DefaultValue });
+
+			// A pawn walks at its unit's speed whatever its turn.
+			presentation.GetComponentInChildren<Cyrotor.Mercury.Presentation.PresentationChoreographyController>(true).SpeedMultiplierByDeltaAngle = AnimationCurve.Constant(0f, 180f, 1f);
 			return presentation;
 		}
 

@@ -22,22 +22,22 @@ namespace Cyrotor.Mercury.Presentation
         /// </summary>
         public static float GetRunSpeedPercentage(UnitMovementType movementType)
         {
-            if ((movementType & UnitMovementType.Sprint) != 0)
+            if (movementType == UnitMovementType.Sprint)
             {
                 return PawnHelper.GetAnimationMovementSpeed(UnitMovementType.Sprint);
             }
 
-            if ((movementType & (UnitMovementType.Run | UnitMovementType.CanRun)) != 0)
+            if (movementType == UnitMovementType.Run || movementType == UnitMovementType.CanRun)
             {
                 return PawnHelper.GetAnimationMovementSpeed(UnitMovementType.Run);
             }
 
-            if ((movementType & (UnitMovementType.March | UnitMovementType.CanJog | UnitMovementType.WillJog)) != 0)
+            if (movementType == UnitMovementType.March || movementType == UnitMovementType.CanJog || movementType == UnitMovementType.WillJog)
             {
                 return PawnHelper.GetAnimationMovementSpeed(UnitMovementType.March);
             }
 
-            if ((movementType & (UnitMovementType.Walk | UnitMovementType.Move)) != 0)
+            if (movementType == UnitMovementType.Walk || movementType == UnitMovementType.Move)
             {
                 return PawnHelper.GetAnimationMovementSpeed(UnitMovementType.Walk);
             }

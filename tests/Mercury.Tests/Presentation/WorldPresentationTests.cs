@@ -35,7 +35,7 @@ namespace Mercury.Tests.Presentation
 		/// <summary>
 		/// The empire's city (its settlement and its center district) and its army get their entities on their tiles; the
 		/// west territory that the city owns is the empire's and the city's region, the east one neutral until the empire
-		/// claims it; the army's pawn is built.
+		/// claims it; the army's pawn is built, and walks toward the tile that the simulation moves the army to along its path.
 		/// </summary>
 		[Fact]
 		public void TheEntitiesAndTerritoriesFollowTheGameSnapshot()
@@ -73,7 +73,19 @@ namespace Mercury.Tests.Presentation
 			Assert.Equal(0, territories.GetTerritoryEmpireIndex(1));
 
 			Assert.True(GameFixture.RunUntil(() => army.IsReady, 5));
-			Assert.Single(army.PresentationUnit.Pawns);
+			PresentationPawn pawn = Assert.Single(army.PresentationUnit.Pawns);
+
+			int[] path = { (5 * InGame.Width) + 5, (5 * InGame.Width) + 6, (5 * InGame.Width) + 7 };
+			Vector3 target = PresentationRoot.PresentationWorldController.GetWorldPositionInUnityWorld(new WorldPosition(path[2]), true);
+			float distance = Vector3.Distance(pawn.Transform.position, target);
+			data.ArmyPathNode = new ArrayWithFrame<ArmyPathNode>(path.Select((tile, index) => new ArmyPathNode { TileIndex = tile, PreviousPathNodeIndex = index - 1, NextPathNodeIndex = index + 1 < path.Length ? index + 1 : -1 }).ToArray(), 2);
+			data.ArmyInfo.Data[0].TileIndex = path[2];
+			data.ArmyInfo.Data[0].ArmyPathNodeCurrentIndex = 2;
+			data.ArmyInfo.Data[0].MoveFrame = 1;
+			data.ArmyInfo = new ArrayWithFrame<ArmyInfo>(data.ArmyInfo.Data, 3);
+			Snapshots.GameSnapshot.SetPresentationData(data);
+
+			Assert.True(GameFixture.RunUntil(() => Vector3.Distance(pawn.Transform.position, target) < distance - 0.5f, 10));
 		}
 
 		/// <summary>

@@ -129,6 +129,7 @@ namespace Cyrotor.Framework.Runtime
 				this.Status = RuntimeManagerStatus.Initialized;
 				this.OnRuntimeChange(RuntimeChangeAction.Loaded, runtime);
 				this.OnRuntimeChange(RuntimeChangeAction.Available, runtime);
+				this.OnRuntimeChange(RuntimeChangeAction.Execute, runtime);
 			}
 			catch (Exception exception)
 			{
@@ -146,6 +147,7 @@ namespace Cyrotor.Framework.Runtime
 			}
 			this.Status = RuntimeManagerStatus.Unloading;
 			this.OnRuntimeChange(RuntimeChangeAction.ShutdownStart, runtime);
+			this.OnRuntimeChange(RuntimeChangeAction.Terminate, runtime);
 			runtime.Unload();
 			this.Runtime = null;
 			this.OnRuntimeChange(RuntimeChangeAction.Unload, runtime);

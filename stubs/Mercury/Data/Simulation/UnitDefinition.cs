@@ -23,7 +23,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 
 		public float GetMovementSpeed(Cyrotor.Mercury.Data.World.UnitMovementType arg0)
 		{
-			return default;
+			return UnitDefinitionExtension.GetMovementSpeed(this, arg0);
 		}
 
 		public static void GetUnitDefinitionsWithClass(Cyrotor.StaticString arg0, ref System.Collections.Generic.List<Cyrotor.Mercury.Data.Simulation.UnitDefinition> arg1)
