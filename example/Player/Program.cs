@@ -428,6 +428,11 @@ namespace Mercury.Player
 					depictionDirector.TheaterTable().Add(theater, new Cyrotor.Mercury.Terrain.Avatar.AvatarTheater { Name = theater });
 				}
 
+				// No music is here: the music module's ambiance playlist holds a blank soundscape of the data's eras, which it picks by the empire's era.
+				var soundscape = ScriptableObject.CreateInstance<Cyrotor.Wwise.Audio.AudioEventHandle>();
+				soundscape.Tags.AddRange(new[] { "Soundscape", "Era0", "Era1" });
+				Component music = application.GetComponentInChildren(findType("Cyrotor.Mercury.Audio.MusicAudioModule"), true);
+				music.GetType().GetField("AmbiancePlaylistReferences", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(music, new[] { new Cyrotor.Wwise.Audio.AudioEventHandleReference { Value = soundscape } });
 				PlayerLoopDriver.SceneBuilder = sceneName => Program.BuildUIScene(assemblies[0], sceneName);
 				Program.BuildMapEditorPresentation(application.GetComponentInChildren<Cyrotor.Mercury.Presentation.MapEditorView>(true));
 				Cyrotor.Mercury.Automation.ArgumentParser argumentParser = new Cyrotor.Mercury.Automation.ArgumentParser();

@@ -450,6 +450,12 @@ namespace Cyrotor.Mercury.PlayerProfile
 					personaSummary.CopyTo(ref this.playerProfileSummary.SharedData.PersonaSummary);
 				}
 			}
+
+			// A player who has saved no persona gets his first one from his avatar: the profile's persona panel edits the first.
+			if (!Array.Exists(localPersonaeId, id => id.Allocated))
+			{
+				this.TryAddNewCustomPersona();
+			}
 		}
 
 		private void WriteLocalPersona(int customPersonaIndex, ref PersonaSummary personaSummary)

@@ -1,5 +1,8 @@
 using System.Linq;
+using Cyrotor.Mercury.Interop;
+using Cyrotor.Mercury.Sandbox;
 using Mercury.Tests.Presentation;
+using Mercury.Tests.Session;
 using AutomationSession = Cyrotor.Framework.Automation.Session;
 using UnityEngine;
 using Xunit;
@@ -20,11 +23,17 @@ namespace Mercury.Tests.Automation
 			this.game = game;
 		}
 
+		/// <summary>
+		/// A session whose test fails at its first step reports it failed and quits with 1; a session of the test that
+		/// plays a new game (new game, eight turns, quick save, leave, reload of the quick save), with the simulation's part
+		/// played, runs it to its end, reports it passed and quits with 0.
+		/// </summary>
 		[Fact]
 		public void ASessionRunsTheTestsItNamesAndReportsEachPassedOrFailed()
 		{
 			this.game.StartToMainMenu();
-			// The lobby lists the profile's own personae: this player has made none (a former test may have saved one).
+			// The lobby lists the profile's own personae, read from the shared registry file (a former run may have saved one
+			// that does not hold up): this player has none.
 			System.Array.Clear(Cyrotor.Framework.Services.GetService<Cyrotor.Mercury.PlayerProfile.IPlayerProfileService>().PlayerProfileSummary.LocalData.LocalPersonaeId);
 			bool quitAsked = false;
 			System.Func<bool> keepTheSharedGame = () =>
@@ -35,27 +44,57 @@ namespace Mercury.Tests.Automation
 			UnityEngine.Application.wantsToQuit += keepTheSharedGame;
 			try
 			{
-				Assert.True(AutomationSession.Configure(new[] { AutomationSession.Option, "DoNewGameThenLeave", "DoTestOutGameUI" }));
+				Assert.True(AutomationSession.Configure(new[] { AutomationSession.Option, "DoTestOutGameUI" }));
 				AutomationSession.Start(Cyrotor.Framework.Application.Instance);
-
-				// The lobby's launch is the staging's own steps, with the snapshots filled as the simulation fills them.
-				Assert.True(GameFixture.RunUntil(() => AutomationSession.LastMessage == "Loading new game from lobby...", 120));
-				InGame.Launch(InGame.NewGame());
-				Assert.True(GameFixture.RunUntil(() => AutomationSession.IsOver, 120));
-				Assert.Equal(new[] { "DoTestOutGameUI", "DoNewGameThenLeave" }, AutomationSession.Results.Select(result => result.Name));
+				Assert.True(GameFixture.RunUntil(() => AutomationSession.IsOver, 60));
+				Assert.Equal("DoTestOutGameUI", AutomationSession.Results.Single().Name);
 				Assert.StartsWith("assertion failed: Couldn't find any component", AutomationSession.Results[0].Failure);
-				Assert.True(AutomationSession.Results[1].Passed, AutomationSession.Results[1].Failure);
 				GameFixture.RunFrames(1);
 				Assert.True(quitAsked);
 				Assert.Equal(1, PlayerLoopDriver.ExitCode);
+
+				quitAsked = false;
+				Assert.True(AutomationSession.Configure(new[] { AutomationSession.Option, "DoPlay6TurnAndSave" }));
+				PlayedSimulation.Play(InGame.NewGame());
+				AutomationSession.Start(Cyrotor.Framework.Application.Instance);
+				Assert.True(GameFixture.RunUntil(() =>
+				{
+					CatalogTests.PassTurnOnEmpireReady();
+					return AutomationSession.IsOver;
+				}, 240), AutomationSession.LastMessage);
+				Assert.True(AutomationSession.Results.Single().Passed, AutomationSession.Results[0].Failure);
+				Assert.Equal("Quicksave loaded.", AutomationSession.LastMessage);
+				Assert.Equal(8, ((Cyrotor.Mercury.Game.GameSaveDescriptor)SandboxManager.StartSettings.SandboxStartSettings).Turn);
+				GameFixture.RunFrames(1);
+				Assert.True(quitAsked);
+				Assert.Equal(0, PlayerLoopDriver.ExitCode);
 			}
 			finally
 			{
 				GameFixture.RunFrames(1);
 				UnityEngine.Application.wantsToQuit -= keepTheSharedGame;
 				AutomationSession.Configure(new string[0]);
-				// The staging's launch was played, not run: the game goes, with the locks that its lobby holds.
-				GameFixture.Shutdown();
+			}
+		}
+
+		/// <summary>
+		/// The simulation's answer to the empire's ready order: the turn ends and the next one begins (the game snapshot's
+		/// turn and the sandbox's frame advance, the sandbox back in its turn's main state).
+		/// </summary>
+		private static void PassTurnOnEmpireReady()
+		{
+			while (SandboxManager.PostedOrders.Count > 0)
+			{
+				if (SandboxManager.PostedOrders.Dequeue() is OrderEmpireReady)
+				{
+					GameSnapshot.Data game = Snapshots.GameSnapshot.PresentationData;
+					game.CurrentTurn++;
+					Snapshots.GameSnapshot.SetPresentationData(game);
+					SandboxSnapshot.Data sandbox = Snapshots.SandboxSnapshot.PresentationData;
+					sandbox.Frame++;
+					sandbox.CurrentSandboxStateName = "SandboxState_TurnMain";
+					Snapshots.SandboxSnapshot.SetPresentationData(sandbox);
+				}
 			}
 		}
 	}

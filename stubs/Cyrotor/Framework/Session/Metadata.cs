@@ -1,4 +1,4 @@
-// Stand-in for the framework's session metadata: a key-value store that raises change events.
+// Stand-in for the framework's session metadata: a key-value store that raises change events, read and written from any thread.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -35,7 +35,10 @@ namespace Cyrotor.Framework.Session
 
 		public string GetMetadata(string key)
 		{
-			return key != null && this.values.TryGetValue(key, out string value) ? value : null;
+			lock (this.values)
+			{
+				return key != null && this.values.TryGetValue(key, out string value) ? value : null;
+			}
 		}
 
 		public T GetMetadata<T>(string key, T defaultValue = default(T))
@@ -46,7 +49,8 @@ namespace Cyrotor.Framework.Session
 		public bool TryGetMetadata<T>(string key, out T value)
 		{
 			value = default(T);
-			if (key == null || !this.values.TryGetValue(key, out string text))
+			string text = this.GetMetadata(key);
+			if (text == null)
 			{
 				return false;
 			}
@@ -79,17 +83,23 @@ namespace Cyrotor.Framework.Session
 				return;
 			}
 			string text = Convert.ToString(value, CultureInfo.InvariantCulture);
-			if (this.values.TryGetValue(key, out string previous) && previous == text)
+			lock (this.values)
 			{
-				return;
+				if (this.values.TryGetValue(key, out string previous) && previous == text)
+				{
+					return;
+				}
+				this.values[key] = text;
 			}
-			this.values[key] = text;
 			this.MetadataChange?.Invoke(this, new MetadataChangeEventArgs(key, text, Networking.NetworkIdentifier.Zero));
 		}
 
 		public bool RemoveMetadata(string key)
 		{
-			return key != null && this.values.Remove(key);
+			lock (this.values)
+			{
+				return key != null && this.values.Remove(key);
+			}
 		}
 
 		public void SetMetadataPolicy(string key, MetadataPolicy policy)
@@ -104,9 +114,12 @@ namespace Cyrotor.Framework.Session
 
 		public KeyValuePair<string, string>[] ToArray()
 		{
-			var array = new KeyValuePair<string, string>[this.values.Count];
-			((ICollection<KeyValuePair<string, string>>)this.values).CopyTo(array, 0);
-			return array;
+			lock (this.values)
+			{
+				var array = new KeyValuePair<string, string>[this.values.Count];
+				((ICollection<KeyValuePair<string, string>>)this.values).CopyTo(array, 0);
+				return array;
+			}
 		}
 
 		public IEnumerator<Metadata> GetEnumerator()
@@ -124,7 +137,10 @@ namespace Cyrotor.Framework.Session
 
 		public void Clear()
 		{
-			this.values.Clear();
+			lock (this.values)
+			{
+				this.values.Clear();
+			}
 		}
 	}
 

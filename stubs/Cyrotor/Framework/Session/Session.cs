@@ -172,9 +172,13 @@ namespace Cyrotor.Framework.Session
 			this.Metadata.SetMetadataPolicy(key, policy);
 		}
 
-		public virtual void LateUpdate()
+		public virtual void Update()
 		{
 			this.FiniteStateMachine.Update();
+		}
+
+		public virtual void LateUpdate()
+		{
 		}
 
 		internal void Initialize()

@@ -1,4 +1,4 @@
-// Stand-in for the framework's session manager: holds the current session, updates it and reports its start and shutdown.
+// Stand-in for the framework's session manager: holds the current session, updates it (its state machine in the frame's update, before the coroutines; the rest late) and reports its start and shutdown.
 using System;
 using System.Collections;
 
@@ -55,6 +55,11 @@ namespace Cyrotor.Framework.Session
 		{
 			Services.AddService<ISessionService>(this);
 			yield return base.DoBindServices();
+		}
+
+		protected virtual void Update()
+		{
+			this.Session?.Update();
 		}
 
 		protected virtual void LateUpdate()
