@@ -29,7 +29,10 @@ namespace Cyrotor.Framework.Session
 		{
 			get
 			{
-				return this.values.Count;
+				lock (this.values)
+				{
+					return this.values.Count;
+				}
 			}
 		}
 
