@@ -12,7 +12,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool AnyEliminated()
 		{
-			return default(bool);
+			return this.OtherIsEliminated || this.CurrentState == Cyrotor.Mercury.Data.Simulation.DiplomaticStateType.LocalEmpireEliminated;
 		}
 
 		public bool AnyGrievance;
@@ -36,7 +36,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public bool IsKnownByOwner()
 		{
-			return default(bool);
+			return this.OwnerKnowsOther;
 		}
 
 		public bool IsNearEndWar()

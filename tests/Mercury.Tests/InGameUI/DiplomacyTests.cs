@@ -1,0 +1,73 @@
+using Cyrotor.Mercury.Data.Simulation;
+using Cyrotor.Mercury.Interop;
+using Cyrotor.Mercury.UI;
+using Xunit;
+
+namespace Mercury.Tests.InGameUI
+{
+	/// <summary>
+	/// Diplomacy: the diplomatic banner shows the other empires as the simulation presents the local empire's relations,
+	/// and a portrait opens the diplomatic screen on that relation.
+	/// </summary>
+	[Collection("Game")]
+	public class DiplomacyTests
+	{
+		private readonly GameFixture game;
+
+		public DiplomacyTests(GameFixture game)
+		{
+			this.game = game;
+		}
+
+		/// <summary>
+		/// In a game of two major empires, the banner holds a portrait for the other empire (none for the local one) in the
+		/// relation's state; a click on it takes the diplomatic cursor, which shows the diplomatic screen with their relation's
+		/// state.
+		/// </summary>
+		[Fact]
+		public void TheDiplomaticBannerOpensTheDiplomaticScreenOnTheOtherEmpiresRelation()
+		{
+			GameSnapshot.Data data = Screens.NewGame();
+			EmpireInfo other = data.EmpireInfo[0];
+			other.EmpireIndex = 1;
+			other.IsControlledByHuman = false;
+			other.SimulationEntityGuid = new Cyrotor.Mercury.Simulation.SimulationEntityGUID(101);
+			data.EmpireInfo = new[] { data.EmpireInfo[0], other };
+			data.NumberOfMajorEmpires = 2;
+			DiplomaticSnapshot.Data diplomacy = Screens.Diplomacy(data);
+			DiplomaticRelationSummaryInfo relation = diplomacy.LocalEmpireDiplomaticSummary.RelationSummaries[1];
+			relation.OwnerKnowsOther = true;
+			relation.CurrentState = DiplomaticStateType.War;
+			relation.FeedbackedStateType = DiplomaticStateType.War;
+			diplomacy.LocalEmpireDiplomaticSummary.RelationSummaries[1] = relation;
+			Screens.Enter(this.game, data, diplomacy);
+
+			DiplomaticPortrait[] portraits = Screens.Field<DiplomaticPortrait[]>(Screens.Window<DiplomaticBanner>(), "itemsPerEmpireIndex");
+			Assert.True(GameFixture.RunUntil(() => Screens.Window<DiplomaticBanner>().Shown && portraits[1].StateType == DiplomaticStateType.War, 5));
+			Assert.Null(portraits[0]);
+			Assert.Equal(1, portraits[1].EmpireIndex);
+
+			DiplomaticCursorSnapshot.Data cursor = Snapshots.DiplomaticCursorSnapshot.PresentationData;
+			cursor.MyEmpireIndex = 0;
+			cursor.OtherEmpireIndex = 1;
+			cursor.RelationDetails.CurrentState = DiplomaticStateType.War;
+			cursor.RelationDetails.LocalEmpireMoral.MaxMoral = 100;
+			cursor.RelationDetails.OtherEmpireMoral.MaxMoral = 100;
+			cursor.RelationDetails.ActionInfo = new DiplomaticActionInfo[(int)System.Linq.Enumerable.Max((DiplomaticAction[])System.Enum.GetValues(typeof(DiplomaticAction))) + 1];
+			for (int action = 0; action < cursor.RelationDetails.ActionInfo.Length; action++)
+			{
+				cursor.RelationDetails.ActionInfo[action] = (DiplomaticActionInfo)Screens.Allocate(new DiplomaticActionInfo());
+			}
+
+			cursor.OtherEmpireDiplomaticSummary = Screens.Diplomacy(data).LocalEmpireDiplomaticSummary;
+			relation.OwnerEmpireIndex = 1;
+			relation.OtherEmpireIndex = 0;
+			cursor.OtherEmpireDiplomaticSummary.RelationSummaries[0] = relation;
+			Snapshots.DiplomaticCursorSnapshot.SetPresentationData(cursor);
+			Screens.Field<Cyrotor.UI.Interactables.UIButton>(portraits[1], "button").Click();
+			DiplomaticScreen screen = Screens.Window<DiplomaticScreen>();
+			Assert.True(Screens.RunUntil(() => screen.Shown, 10, Snapshots.DiplomaticCursorSnapshot));
+			Assert.Equal("War", Screens.Text(Screens.Field<object>(screen, "negociationGroup"), "stateLabel"));
+		}
+	}
+}
