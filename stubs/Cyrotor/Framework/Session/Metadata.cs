@@ -1,4 +1,4 @@
-// Stand-in for the framework's session metadata: a key-value store that raises change events.
+// Stand-in for the framework's session metadata: a key-value store that raises change events, read and written from any thread.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
