@@ -88,7 +88,7 @@ namespace Mercury.Tests.InGameUI
 			var settlements = (AllSettlementsWindowSnapshot.Data)Screens.Allocate(Snapshots.AllSettlementsWindowSnapshot.PresentationData);
 			settlements.LocalSettlementInfo = new[] { new AdvancedSettlementInfo { SimulationEntityGUID = new SimulationEntityGUID(11), TileIndex = (5 * InGame.Width) + 3, SettlementStatus = Cyrotor.Mercury.Data.Simulation.SettlementStatuses.City, Population = 7, PopulationLimit = 9 } };
 			settlements.LocalSettlementInfoLength = 1;
-			settlements.LocalSettlementsCountPerSettlementStatus = new int[(int)Cyrotor.Mercury.Data.Simulation.SettlementStatuses.City + 1];
+			settlements.LocalSettlementsCountPerSettlementStatus = new int[6];
 			settlements.LocalSettlementsCountPerSettlementStatus[(int)Cyrotor.Mercury.Data.Simulation.SettlementStatuses.City] = 1;
 			Snapshots.AllSettlementsWindowSnapshot.SetPresentationData(settlements);
 			ManagementBanner banner = Screens.Window<ManagementBanner>();
