@@ -188,11 +188,11 @@ namespace Mercury.Player
 			new KeyValuePair<string, string[]>("InGamePinsGroup", new[]
 			{
 				"ModeBackgroundWindow",
+				"PinsWindow",
 			}),
 			new KeyValuePair<string, string[]>("InGameSelectionGroup", new[]
 			{
 				"BattleScreen",
-				"PinsWindow",
 				"MinorFactionScreen",
 				"BombardPreviewScreen",
 				"DiplomaticBanner",

@@ -41,6 +41,20 @@ namespace UnityEngine
 			Engine.RunCoroutines(false);
 			Engine.RunPendingStarts();
 			Engine.RunMessage("LateUpdate");
+			foreach (Camera camera in Camera.allCameras)
+			{
+				try
+				{
+					if (camera.isActiveAndEnabled)
+					{
+						Camera.onPreRender?.Invoke(camera);
+					}
+				}
+				catch (System.Exception e)
+				{
+					Debug.LogException(e, camera);
+				}
+			}
 			GUI.RunFrame();
 			Engine.RunCoroutines(true);
 			Engine.ProcessDestroyQueue();

@@ -93,7 +93,7 @@ namespace Cyrotor.Mercury.UI.Helpers
 				{
 					uiMapper = this.gameUtils.dependencies.DataUtils.AnimalUIMappers.GetAnimalUIMapper(ArmyFlags.Peaceful);
 				}
-				return uiMapper.GetImage(DataUtils.ImageSize.Picto);
+				return uiMapper != null ? uiMapper.GetImage(DataUtils.ImageSize.Picto) : UITexture.None;
 			}
 
 			/// <summary>

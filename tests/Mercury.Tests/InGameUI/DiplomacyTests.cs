@@ -47,7 +47,7 @@ namespace Mercury.Tests.InGameUI
 			Assert.Null(portraits[0]);
 			Assert.Equal(1, portraits[1].EmpireIndex);
 
-			DiplomaticCursorSnapshot.Data cursor = Snapshots.DiplomaticCursorSnapshot.PresentationData;
+			DiplomaticCursorSnapshot.Data cursor = (DiplomaticCursorSnapshot.Data)Screens.Allocate(Snapshots.DiplomaticCursorSnapshot.PresentationData);
 			cursor.MyEmpireIndex = 0;
 			cursor.OtherEmpireIndex = 1;
 			cursor.RelationDetails.CurrentState = DiplomaticStateType.War;

@@ -1,4 +1,4 @@
-// Stand-in for the maker's UI updating manager: raises its pre-render event when asked.
+// Stand-in for the maker's UI updating manager: raises its pre-render event once a frame, at the first camera's pre-render, or when asked.
 using System;
 
 namespace Cyrotor.UI
@@ -6,6 +6,19 @@ namespace Cyrotor.UI
 	public class UIUpdatingManager
 	{
 		private static UIUpdatingManager instance;
+		private static int lastFrame = -1;
+
+		static UIUpdatingManager()
+		{
+			UnityEngine.Camera.onPreRender += camera =>
+			{
+				if (lastFrame != UnityEngine.Time.frameCount)
+				{
+					lastFrame = UnityEngine.Time.frameCount;
+					PreRender?.Invoke();
+				}
+			};
+		}
 
 		public static event Action PreRender;
 

@@ -1,0 +1,52 @@
+using System.Linq;
+using Cyrotor.Mercury.Interop;
+using Cyrotor.Mercury.Simulation;
+using Cyrotor.Mercury.UI;
+using Cyrotor.UI.Interactables;
+using Xunit;
+using InGame = Mercury.Tests.Presentation.InGame;
+
+namespace Mercury.Tests.InGameUI
+{
+	/// <summary>
+	/// The world's pins: the settlements and armies of the snapshot show their pins; the help layer toggles from the menu
+	/// banner.
+	/// </summary>
+	[Collection("Game")]
+	public class WorldPinsTests
+	{
+		private readonly GameFixture game;
+
+		public WorldPinsTests(GameFixture game)
+		{
+			this.game = game;
+		}
+
+		/// <summary>
+		/// A city and an army of the local empire in the game snapshot each show a pin on the world, placed at each frame's
+		/// camera pre-render; the menu banner's help layer toggle shows the help layer and hides it again.
+		/// </summary>
+		[Fact]
+		public void TheSettlementAndArmyShowTheirPinsAndTheHelpLayerToggles()
+		{
+			int cityTile = (5 * InGame.Width) + 3;
+			GameSnapshot.Data data = Screens.NewGame();
+			data.SettlementInfo = new ArrayWithFrame<SettlementInfo>(new[] { new SettlementInfo { SimulationEntityGUID = new SimulationEntityGUID(11), TileIndex = cityTile, EmpireIndex = 0, SiegeInfoIndex = -1, SettlementStatus = Cyrotor.Mercury.Data.Simulation.SettlementStatuses.Captured, CulturalOsmosisEventIndex = -1 } }, 1);
+			data.LocalEmpireInfo.DistrictInfo = new ArrayWithFrame<DistrictInfo>(new[] { new DistrictInfo { SimulationEntityGUID = new SimulationEntityGUID(12), SettlementSimulationEntityGUID = 11, TileIndex = cityTile, EmpireIndex = 0, DistrictDefinitionName = new Cyrotor.StaticString("Extension_Base_CityCenter"), IsAllocated = true, IsMainBorough = true, HealthRatio = 1f } }, 1);
+			data.ArmyInfo = new ArrayWithFrame<ArmyInfo>(new[] { InGame.Army(21, (5 * InGame.Width) + 5) }, 1);
+			data.TerritoryInfo.Data[0].Claimed = true;
+			data.TerritoryInfo.Data[0].IsOwnedByCity = true;
+			data.TerritoryInfo.Data[0].SettlementIndex = 0;
+			data.TerritoryInfo.Data[0].SettlementGUID = new SimulationEntityGUID(11);
+			Screens.Enter(this.game, data);
+
+			Assert.True(GameFixture.RunUntil(() => UnityEngine.Object.FindObjectsOfType<CityPin>().Any(pin => pin.Shown) && UnityEngine.Object.FindObjectsOfType<ArmyPin>().Any(pin => pin.Shown), 10));
+
+			UIToggle helpLayerToggle = Screens.Field<UIToggle>(Screens.Window<MenuBanner>(), "helpLayerToggle");
+			helpLayerToggle.Click();
+			Assert.True(GameFixture.RunUntil(() => Screens.Window<HelpLayerScreen>().Shown, 5));
+			helpLayerToggle.Click();
+			Assert.True(GameFixture.RunUntil(() => !Screens.Window<HelpLayerScreen>().Shown, 5));
+		}
+	}
+}
