@@ -32,7 +32,7 @@ namespace Cyrotor.Mercury.Presentation
                 return PawnHelper.GetAnimationMovementSpeed(UnitMovementType.Run);
             }
 
-            if (movementType == UnitMovementType.March || movementType == UnitMovementType.CanJog || movementType == UnitMovementType.WillJog)
+            if (movementType == UnitMovementType.March || movementType == UnitMovementType.CanJog)
             {
                 return PawnHelper.GetAnimationMovementSpeed(UnitMovementType.March);
             }

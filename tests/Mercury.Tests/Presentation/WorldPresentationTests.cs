@@ -35,7 +35,8 @@ namespace Mercury.Tests.Presentation
 		/// <summary>
 		/// The empire's city (its settlement and its center district) and its army get their entities on their tiles; the
 		/// west territory that the city owns is the empire's and the city's region, the east one neutral until the empire
-		/// claims it; the army's pawn is built, and walks toward the tile that the simulation moves the army to along its path.
+		/// claims it; the army's pawn is built, and walks along its path to the tile that the simulation moves the army to,
+		/// where the move ends.
 		/// </summary>
 		[Fact]
 		public void TheEntitiesAndTerritoriesFollowTheGameSnapshot()
@@ -86,6 +87,8 @@ namespace Mercury.Tests.Presentation
 			Snapshots.GameSnapshot.SetPresentationData(data);
 
 			Assert.True(GameFixture.RunUntil(() => Vector3.Distance(pawn.Transform.position, target) < distance - 0.5f, 10));
+			Assert.True(GameFixture.RunUntil(() => !army.IsMoving(), 20));
+			Assert.True(Vector3.Distance(pawn.Transform.position, target) < 0.01f);
 		}
 
 		/// <summary>

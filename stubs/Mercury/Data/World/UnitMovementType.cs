@@ -13,14 +13,11 @@ namespace Cyrotor.Mercury.Data.World
 		Idle,
 		Strafe,
 		Charge,
-		Run,
-		March,
 		Assault,
 		ForceCharge,
 		Air,
 		Land,
 		RunOrChargeOrSprint,
-		Walk,
 		Unknown,
 		BankingLeft,
 		Slow,
@@ -28,5 +25,9 @@ namespace Cyrotor.Mercury.Data.World
 		Fast,
 		Normal,
 		Sprint,
+		// The movement state machine starts the walk, jog and run free events on these values.
+		Walk = WillJog,
+		March = CanJog,
+		Run = CanRun,
 	}
 }
