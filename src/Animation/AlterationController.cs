@@ -112,8 +112,7 @@ namespace Cyrotor.Mercury.Animation
             {
                 var component = parentTransform.GetComponent<T>();
                 // Skips this object so the search for a parent controller does not return itself.
-                if ((component != null) && (component != (T)(UnityEngine.Object)this))
-                    // Compiler don't know <T> is a class and hates the first cast
+                if ((component != null) && (component != (UnityEngine.Object)this))
                     return component;
             }
 

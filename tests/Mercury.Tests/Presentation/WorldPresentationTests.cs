@@ -36,7 +36,8 @@ namespace Mercury.Tests.Presentation
 		/// The empire's city (its settlement and its center district) and its army get their entities on their tiles; the
 		/// west territory that the city owns is the empire's and the city's region, the east one neutral until the empire
 		/// claims it; the army's pawn is built, and walks along its path to the tile that the simulation moves the army to,
-		/// where the move ends.
+		/// where the move ends; meanwhile the effect event of its animator's state reaches the effects through the mecanim
+		/// event manager.
 		/// </summary>
 		[Fact]
 		public void TheEntitiesAndTerritoriesFollowTheGameSnapshot()
@@ -75,6 +76,9 @@ namespace Mercury.Tests.Presentation
 
 			Assert.True(GameFixture.RunUntil(() => army.IsReady, 5));
 			PresentationPawn pawn = Assert.Single(army.PresentationUnit.Pawns);
+			Assert.True(pawn.MainSubPawn.MecanimEventInterpreter.IsValid);
+			var particles = Cyrotor.Graphics.RenderContextAccess.GetInstance<Cyrotor.Graphics.Fx.IFxManager>().GetFxComponent<Cyrotor.Mercury.Fx.FxComponentShurikenNewParticleAdder>();
+			int particleCount = particles.AddedParticleCount;
 
 			int[] path = { (5 * InGame.Width) + 5, (5 * InGame.Width) + 6, (5 * InGame.Width) + 7 };
 			Vector3 target = PresentationRoot.PresentationWorldController.GetWorldPositionInUnityWorld(new WorldPosition(path[2]), true);
@@ -89,6 +93,7 @@ namespace Mercury.Tests.Presentation
 			Assert.True(GameFixture.RunUntil(() => Vector3.Distance(pawn.Transform.position, target) < distance - 0.5f, 10));
 			Assert.True(GameFixture.RunUntil(() => !army.IsMoving(), 20));
 			Assert.True(Vector3.Distance(pawn.Transform.position, target) < 0.01f);
+			Assert.True(particles.AddedParticleCount > particleCount);
 		}
 
 		/// <summary>

@@ -73,7 +73,8 @@ namespace Cyrotor.Framework.Asset
 			var serializer = JsonSerializer.Create(new JsonSerializerSettings
 			{
 				MissingMemberHandling = MissingMemberHandling.Error,
-				Converters = { new Newtonsoft.Json.Converters.StringEnumConverter(), new AssetReferenceConverter() }
+				ContractResolver = new SerializedObjectResolver(),
+				Converters = { new Newtonsoft.Json.Converters.StringEnumConverter(), new AssetReferenceConverter(), new Runtime.Datatables.GuidConverter() }
 			});
 			serializer.Populate(data.CreateReader(), asset);
 			return asset;
@@ -143,6 +144,19 @@ namespace Cyrotor.Framework.Asset
 		public static void Touch()
 		{
 			AssetDatabase.ContentRevision++;
+		}
+	}
+
+	internal class SerializedObjectResolver : Newtonsoft.Json.Serialization.DefaultContractResolver
+	{
+		protected override Newtonsoft.Json.Serialization.JsonObjectContract CreateObjectContract(Type objectType)
+		{
+			Newtonsoft.Json.Serialization.JsonObjectContract contract = base.CreateObjectContract(objectType);
+			if (contract.DefaultCreator == null && !objectType.IsAbstract)
+			{
+				contract.DefaultCreator = () => System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(objectType);
+			}
+			return contract;
 		}
 	}
 

@@ -244,7 +244,7 @@ namespace Cyrotor.Framework.Runtime
 			}
 		}
 
-		private class GuidConverter : JsonConverter<Guid>
+		internal class GuidConverter : JsonConverter<Guid>
 		{
 			public override Guid ReadJson(JsonReader reader, Type objectType, Guid existingValue, bool hasExistingValue, JsonSerializer serializer)
 			{
