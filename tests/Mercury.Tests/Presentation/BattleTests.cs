@@ -28,7 +28,9 @@ namespace Mercury.Tests.Presentation
 		/// <summary>
 		/// A battle between the local empire and another in the battle report snapshot gets its battle presentation, which
 		/// plays the report's actions: its arena, its start and its contenders, each with its battle unit and the unit's
-		/// pawn, whose definition the pawn manager holds.
+		/// pawn, whose definition the pawn manager holds. Then the first round, in which the local archers shoot at the other
+		/// empire's: the attack gets its fight choreography, whose steps play on the pawns (they wait for the pawns, the
+		/// archer turns to its target, the ranged attack is prepared) up to the shots.
 		/// </summary>
 		[Fact]
 		public void ABattleOfTheSnapshotGetsItsPresentationAndUnits()
@@ -72,6 +74,35 @@ namespace Mercury.Tests.Presentation
 			Assert.All(battle.AllUnits, unit => Assert.True(unit.PresentationUnit.IsLoaded));
 			Assert.All(battle.AllUnits, unit => Assert.Single(unit.PresentationUnit.Pawns));
 			Assert.Equal(1, PawnManager.Instance.PawnDescriptorCount);
+
+			BattleReportUnitInfo archer = BattleTests.Unit(0, 41, attackerTile);
+			BattleReportUnitInfo target = BattleTests.Unit(1, 42, defenderTile);
+			target.AttackDamage = FixedPoint.One / 2;
+			target.HealthRatio = FixedPoint.One / 2;
+			report.BattleActions = report.BattleActions.Concat(new[]
+			{
+				new BattleReportAction { Type = BattleReportActionTypes.NewRound, BattleUnitInfo = new[] { BattleTests.Unit(0, 41, attackerTile), BattleTests.Unit(1, 42, defenderTile) } },
+				new BattleReportAction { Type = BattleReportActionTypes.StartEmpireRound, EmpireIndex = 0 },
+				new BattleReportAction { Type = BattleReportActionTypes.BattleUnitAttack, EmpireIndex = 0, BattleOrderIndex = 0, AdditionalData = 42, BattleUnitInfo = new[] { archer, target } },
+			}).ToArray();
+			report.BattleActionCount = report.BattleActions.Length;
+			reports[0] = report;
+			reports.BattleOrderInfo = new BattleOrderInfo { Data = new[] { new BattleOrderInfo { BattleGUID = battle.BattleGuid, BattleOrderStatus = BattleOrderStatus.Executing } }, Length = 1 };
+			Snapshots.BattleReportSnapshot.SetPresentationData(reports);
+			PresentationChoreographyController choreography = PresentationRoot.PresentationChoreographyController;
+			PresentationPawn attackerPawn = battle.AllUnits[0].PresentationUnit.Pawns[0];
+			PresentationPawn defenderPawn = battle.AllUnits[1].PresentationUnit.Pawns[0];
+			Assert.True(UnityEngine.Vector3.Angle(attackerPawn.Transform.forward, defenderPawn.Transform.position - attackerPawn.Transform.position) > 45f);
+			Assert.True(GameFixture.RunUntil(() => choreography.GetPresentationChoreographyActionContainer(new SimulationEntityGUID(41))?.ChoreographyActions.OfType<UnitActionRangedFightSequence>().Single().ActionStatus == Cyrotor.Mercury.Presentation.ActionStatus.Running, 30));
+			PresentationChoreographyActionContainer fight = choreography.GetPresentationChoreographyActionContainer(new SimulationEntityGUID(41));
+			Assert.Equal(battle.BattleGuid, fight.BattleGUID);
+			Assert.All(fight.ChoreographyActions.TakeWhile(action => !(action is UnitActionRangedFightSequence)), action => Assert.Equal(Cyrotor.Mercury.Presentation.ActionStatus.Ended, action.ActionStatus));
+			Assert.True(UnityEngine.Vector3.Angle(attackerPawn.Transform.forward, defenderPawn.Transform.position - attackerPawn.Transform.position) < 1f);
+		}
+
+		private static BattleReportUnitInfo Unit(int empire, ulong unitGuid, int tile)
+		{
+			return new BattleReportUnitInfo { BattleUnitGuid = new SimulationEntityGUID(unitGuid), UnitGuid = new SimulationEntityGUID(unitGuid + 100), EmpireIndex = empire, UnitDefinitionName = new StaticString("Unit_Archer"), HealthRatio = FixedPoint.One, AttackRange = 2, IsRangedUnit = true, WorldPosition = new WorldPosition(tile), BattleUnitState = BattleUnitState.Participant };
 		}
 
 		private static BattleReportAction ContenderJoined(int empire, ulong unitGuid, int tile)
@@ -80,7 +111,7 @@ namespace Mercury.Tests.Presentation
 			{
 				Type = BattleReportActionTypes.ContenderJoined,
 				EmpireIndex = empire,
-				BattleUnitInfo = new[] { new BattleReportUnitInfo { BattleUnitGuid = new SimulationEntityGUID(unitGuid), UnitGuid = new SimulationEntityGUID(unitGuid + 100), EmpireIndex = empire, UnitDefinitionName = new StaticString("Unit_Archer"), HealthRatio = FixedPoint.One, WorldPosition = new WorldPosition(tile), BattleUnitState = BattleUnitState.Participant } },
+				BattleUnitInfo = new[] { BattleTests.Unit(empire, unitGuid, tile) },
 			};
 		}
 	}
