@@ -21,6 +21,8 @@ namespace Mercury.Tests.Options
 
 		private readonly List<GameOptionDefinition> shipped = new List<GameOptionDefinition>();
 
+		private readonly ISessionService running = Services.GetService<ISessionService>();
+
 		public GameOptionsManagerTests()
 		{
 			Services.AddService<ISessionService>(new NoSession());
@@ -54,6 +56,11 @@ namespace Mercury.Tests.Options
 			}
 
 			Services.RemoveService<ISessionService>();
+			if (this.running != null)
+			{
+				Services.AddService(this.running);
+			}
+
 			UnityEngine.Object.DestroyImmediate(this.manager.gameObject);
 		}
 

@@ -13,11 +13,18 @@ namespace Mercury.Tests.Wiki
 {
 	public class RpnHelperTests : IDisposable
 	{
+		private readonly ILocalizationService running = Services.GetService<ILocalizationService>();
+
 		private readonly LocalizationManager localization = new GameObject("Localization").AddComponent<LocalizationManager>();
 
 		public void Dispose()
 		{
 			Services.RemoveService<ILocalizationService>();
+			if (this.running != null)
+			{
+				Services.AddService(this.running);
+			}
+
 			UnityEngine.Object.DestroyImmediate(this.localization.gameObject);
 			Databases.GetDatabase<RpnDefinition>(false).Remove(new StaticString("Test_Growth"));
 			Databases.GetDatabase<RpnDefinition>(false).Remove(new StaticString("Test_Flat"));
