@@ -56,8 +56,8 @@ namespace Mercury.Tests
 		/// <summary>
 		/// Ends the running game as a quitting process would leave it: its runtime unloads (which releases what the
 		/// runtime's load put in static helpers; found in the scene when the game quit and cleared its services), its
-		/// services are cleared, then the engine drops every object; the loading screen's locks and the presentation's listeners
-		/// (the in-game windows of a started game) go with the process.
+		/// services are cleared, then the engine drops every object; the sandbox thread stops, and the loading screen's locks,
+		/// the presentation's listeners (the in-game windows of a started game) and its started mark go with the process.
 		/// </summary>
 		public static void Shutdown()
 		{
@@ -68,6 +68,8 @@ namespace Mercury.Tests
 
 			Services.Clear();
 			PlayerLoopDriver.Reset();
+			Cyrotor.Mercury.Sandbox.SandboxManager.Shutdown();
+			typeof(Cyrotor.Mercury.Presentation.Presentation).GetProperty("HasBeenStarted").SetValue(null, false);
 			((System.Collections.Generic.List<string>)typeof(LoadingScreen).GetField("tags", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null)).Clear();
 			typeof(Cyrotor.Mercury.Presentation.Presentation).GetField("PresentationChange", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
 		}

@@ -32,10 +32,6 @@ namespace Mercury.Tests.Automation
 		public void ASessionRunsTheTestsItNamesAndReportsEachPassedOrFailed()
 		{
 			this.game.StartToMainMenu();
-			// At the main menu no game runs: a game that a former test left in game keeps its sandbox started and its
-			// presentation marked started through the shared game's restart (statics of the process); they stop.
-			SandboxManager.Shutdown();
-			typeof(Cyrotor.Mercury.Presentation.Presentation).GetProperty("HasBeenStarted").SetValue(null, false);
 			// The lobby lists the profile's own personae, read from the shared registry file (a former run may have saved one
 			// that does not hold up): this player has none.
 			System.Array.Clear(Cyrotor.Framework.Services.GetService<Cyrotor.Mercury.PlayerProfile.IPlayerProfileService>().PlayerProfileSummary.LocalData.LocalPersonaeId);
