@@ -35,9 +35,10 @@ namespace Mercury.Tests.EffectMapper
 			Screens.Enter(this.game, data);
 			Screens.Field<ControlBannerToggle>(Screens.Window<ControlBanner>(), "technologyButton").Toggle.Click();
 			ControlBannerTechnologyPopup popup = Screens.Window<ControlBannerTechnologyPopup>();
-			Assert.True(Screens.RunUntil(() => popup.Shown, 5, Snapshots.TechnologyScreenSnapshot));
+			Assert.True(GameFixture.RunUntil(() => popup.Shown, 5));
 			UITooltip tooltip = Screens.Field<UITooltip>(popup, "empireScienceNetTooltip");
 
+			Mercury.Tests.Session.PlayedSimulation.Stop();
 			SandboxManager.PostedRequests.Clear();
 			UITooltipManager.Instance.Hover(tooltip);
 			RequestPropertyBreakdownEvaluation request = null;

@@ -66,7 +66,7 @@ namespace Mercury.Tests.InGameUI
 			Snapshots.DiplomaticCursorSnapshot.SetPresentationData(cursor);
 			Screens.Field<Cyrotor.UI.Interactables.UIButton>(portraits[1], "button").Click();
 			DiplomaticScreen screen = Screens.Window<DiplomaticScreen>();
-			Assert.True(Screens.RunUntil(() => screen.Shown, 10, Snapshots.DiplomaticCursorSnapshot));
+			Assert.True(GameFixture.RunUntil(() => screen.Shown, 10));
 			Assert.Equal("War", Screens.Text(Screens.Field<object>(screen, "negociationGroup"), "stateLabel"));
 		}
 	}

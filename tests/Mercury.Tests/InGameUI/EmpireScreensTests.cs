@@ -38,7 +38,7 @@ namespace Mercury.Tests.InGameUI
 			data.EmpireInfo[0].EmpireEndGameStatus = EmpireEndGameStatus.TechnoVictory;
 			Snapshots.GameSnapshot.SetPresentationData(data);
 
-			Assert.True(Screens.RunUntil(() => window.Shown, 10, Snapshots.GameStatisticsSnapshot));
+			Assert.True(GameFixture.RunUntil(() => window.Shown, 10));
 			Assert.False(Screens.Field<bool>(window, "isGameFinished"));
 			Assert.Equal("%Ordinal2", Screens.Text(Screens.Field<object>(Screens.Field<object>(window, "statistics"), "playerInfo"), "playerRankNumberLabel"));
 		}
@@ -80,24 +80,24 @@ namespace Mercury.Tests.InGameUI
 			ControlBanner controlBanner = Screens.Window<ControlBanner>();
 
 			Screens.Field<ControlBannerToggle>(controlBanner, "societyButton").Toggle.Click();
-			Assert.True(Screens.RunUntil(() => Screens.Window<ControlBannerSocietyPopup>().Shown, 5, Snapshots.CivicsScreenSnapshot));
+			Assert.True(GameFixture.RunUntil(() => Screens.Window<ControlBannerSocietyPopup>().Shown, 5));
 			Screens.Field<Cyrotor.UI.Interactables.UIButton>(Screens.Window<ControlBannerSocietyPopup>(), "civicsScreenButton").Click();
 			CivicsScreen civicsScreen = Screens.Window<CivicsScreen>();
 			var civicsItems = Screens.Field<System.Collections.Generic.List<CivicsItem>>(civicsScreen, "currentCivicsItems");
-			Assert.True(Screens.RunUntil(() => civicsScreen.Shown && civicsItems.Count == 1, 5, Snapshots.CivicsScreenSnapshot));
+			Assert.True(GameFixture.RunUntil(() => civicsScreen.Shown && civicsItems.Count == 1, 5));
 			Assert.Equal("%Civic_Labour_GuildsTitle", Screens.Text(civicsItems[0], "title"));
 
 			Screens.Field<ControlBannerToggle>(controlBanner, "religionButton").Toggle.Click();
-			Assert.True(Screens.RunUntil(() => Screens.Window<ControlBannerReligionPopup>().Shown, 5, Snapshots.ReligionUISnapshot));
+			Assert.True(GameFixture.RunUntil(() => Screens.Window<ControlBannerReligionPopup>().Shown, 5));
 			Screens.Field<Cyrotor.UI.Interactables.UIButton>(Screens.Window<ControlBannerReligionPopup>(), "goToTenetButton").Click();
 			ReligionTenetsScreen tenetsScreen = Screens.Window<ReligionTenetsScreen>();
-			Assert.True(Screens.RunUntil(() => tenetsScreen.Shown, 5, Snapshots.ReligionUISnapshot));
+			Assert.True(GameFixture.RunUntil(() => tenetsScreen.Shown, 5));
 			var tenets = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Where(tenetsScreen.GetComponentsInChildren<ReligionTenetsScreen_TenetItem>(true), item => item.TenetIndex >= 0));
 			Assert.Equal("Tenet_Tier1", Screens.Text(Assert.Single(tenets), "title"));
 
 			Screens.Window<EmpireBanner>().Toggle.Click();
 			EmpireScreen empireScreen = Screens.Window<EmpireScreen>();
-			Assert.True(Screens.RunUntil(() => empireScreen.Shown, 5, Snapshots.CivilizationEvolutionsScreenSnapshot));
+			Assert.True(GameFixture.RunUntil(() => empireScreen.Shown, 5));
 			Assert.Equal("%Era2Title", Screens.Field<Cyrotor.UI.Renderers.UILabel[]>(Screens.Field<object>(empireScreen, "eraSelector"), "currentTitleLabels")[0].Text);
 			Screens.Window<EmpireBanner>().Toggle.Click();
 			Assert.True(GameFixture.RunUntil(() => !empireScreen.Shown, 5));
@@ -112,7 +112,7 @@ namespace Mercury.Tests.InGameUI
 			Screens.Window<EmpireBanner>().Toggle.Click();
 			NextFactionChoicePanel choice = Screens.Field<NextFactionChoicePanel>(empireScreen, "nextFactionChoicePanel");
 			var cards = Screens.Field<System.Collections.Generic.List<FactionCard>>(choice, "currentFactionCards");
-			Assert.True(Screens.RunUntil(() => empireScreen.Shown && choice.Shown && cards.Count == 1, 5, Snapshots.CivilizationEvolutionsScreenSnapshot));
+			Assert.True(GameFixture.RunUntil(() => empireScreen.Shown && choice.Shown && cards.Count == 1, 5));
 			Assert.Equal("Faction_01", cards[0].FactionDefinition.Name.ToString());
 			Screens.Window<EmpireBanner>().Toggle.Click();
 
@@ -152,7 +152,7 @@ namespace Mercury.Tests.InGameUI
 			Screens.Field<ControlBannerToggle>(Screens.Window<ControlBanner>(), "technologyButton").Toggle.Click();
 			ControlBannerTechnologyPopup popup = Screens.Window<ControlBannerTechnologyPopup>();
 			var items = Screens.Field<System.Collections.Generic.List<ControlBannerTechnologyPopup_TechnologyItem>>(popup, "currentAvailableTechnologyItems");
-			Assert.True(Screens.RunUntil(() => popup.Shown && items.Count == 1, 5, Snapshots.TechnologyScreenSnapshot));
+			Assert.True(GameFixture.RunUntil(() => popup.Shown && items.Count == 1, 5));
 			Assert.Equal("%Technology_Era1_PotteryTitle", Screens.Text(items[0], "title"));
 
 			Cyrotor.Mercury.Sandbox.SandboxManager.PostedOrders.Clear();

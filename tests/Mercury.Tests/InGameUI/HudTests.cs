@@ -36,11 +36,11 @@ namespace Mercury.Tests.InGameUI
 
 			ControlBanner controlBanner = Screens.Window<ControlBanner>();
 			Screens.Field<ControlBannerToggle>(controlBanner, "technologyButton").Toggle.Click();
-			Assert.True(Screens.RunUntil(() => Screens.Window<ControlBannerTechnologyPopup>().Shown, 5, Snapshots.TechnologyScreenSnapshot));
+			Assert.True(GameFixture.RunUntil(() => Screens.Window<ControlBannerTechnologyPopup>().Shown, 5));
 			Screens.Field<ControlBannerToggle>(controlBanner, "societyButton").Toggle.Click();
-			Assert.True(Screens.RunUntil(() => Screens.Window<ControlBannerSocietyPopup>().Shown && !Screens.Window<ControlBannerTechnologyPopup>().Shown, 5, Snapshots.CivicsScreenSnapshot));
+			Assert.True(GameFixture.RunUntil(() => Screens.Window<ControlBannerSocietyPopup>().Shown && !Screens.Window<ControlBannerTechnologyPopup>().Shown, 5));
 			Screens.Field<ControlBannerToggle>(controlBanner, "religionButton").Toggle.Click();
-			Assert.True(Screens.RunUntil(() => Screens.Window<ControlBannerReligionPopup>().Shown && !Screens.Window<ControlBannerSocietyPopup>().Shown, 5, Snapshots.ReligionUISnapshot));
+			Assert.True(GameFixture.RunUntil(() => Screens.Window<ControlBannerReligionPopup>().Shown && !Screens.Window<ControlBannerSocietyPopup>().Shown, 5));
 		}
 
 		/// <summary>

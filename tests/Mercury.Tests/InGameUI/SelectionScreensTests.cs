@@ -52,7 +52,7 @@ namespace Mercury.Tests.InGameUI
 			Snapshots.SettlementCursorSnapshot.SetPresentationData(settlement);
 			SelectionScreensTests.Click(PresentationRoot.PresentationEntityFactoryController.DistrictPresentationEntities.Select(access => access.Entity).Single(entity => entity != null).transform.position, new WorldPosition(cityTile));
 			SettlementScreen settlementScreen = Screens.Window<SettlementScreen>();
-			Assert.True(Screens.RunUntil(() => settlementScreen.Shown, 10, Snapshots.SettlementCursorSnapshot));
+			Assert.True(GameFixture.RunUntil(() => settlementScreen.Shown, 10));
 			Assert.Equal("Aspar", Screens.Text(Screens.Field<object>(settlementScreen, "headerPanel"), "settlementNameLabel"));
 
 			var army = (ArmyCursorSnapshot.Data)Screens.Allocate(Snapshots.ArmyCursorSnapshot.PresentationData);
@@ -67,7 +67,7 @@ namespace Mercury.Tests.InGameUI
 			Snapshots.ArmyCursorSnapshot.SetPresentationData(army);
 			SelectionScreensTests.Click(PresentationRoot.PresentationEntityFactoryController.PresentationArmyEntities[0].transform.position, new WorldPosition(5, 5));
 			ArmyScreen armyScreen = Screens.Window<ArmyScreen>();
-			Assert.True(Screens.RunUntil(() => armyScreen.Shown && !settlementScreen.Shown, 10, Snapshots.ArmyCursorSnapshot));
+			Assert.True(GameFixture.RunUntil(() => armyScreen.Shown && !settlementScreen.Shown, 10));
 			Assert.Equal(2, Screens.Field<Cyrotor.UI.PerformanceList<UnitItem_Toggle>>(Screens.Field<object>(armyScreen, "militaryForceManagementPanel"), "filledUnitItems").Count);
 		}
 
@@ -95,7 +95,7 @@ namespace Mercury.Tests.InGameUI
 			Screens.Field<Cyrotor.UI.Interactables.UIToggle>(banner, "allSettlementsToggle").Click();
 			AllSettlementsWindow settlementsWindow = Screens.Window<AllSettlementsWindow>();
 			var settlementItems = Screens.Field<System.Collections.Generic.List<AllSettlementsWindow_SettlementItem>>(Screens.Field<object>(settlementsWindow, "settlementList"), "currentSettlementItems");
-			Assert.True(Screens.RunUntil(() => settlementsWindow.Shown && settlementItems.Count == 1, 10, Snapshots.AllSettlementsWindowSnapshot));
+			Assert.True(GameFixture.RunUntil(() => settlementsWindow.Shown && settlementItems.Count == 1, 10));
 			Assert.Contains("7", Screens.Text(settlementItems[0], "popCountLabel"));
 		}
 

@@ -92,10 +92,11 @@ namespace Mercury.Tests.Presentation
 		/// <summary>
 		/// From a game session (the staging's lobby or the one Enter starts), the staging's launch: the sandbox's start,
 		/// the snapshots filled as the simulation fills them, then the in-game state. Returns once the presentation has
-		/// started.
+		/// started. The simulation's part from then on is the caller's: one played for a former game stops.
 		/// </summary>
 		public static void Launch(GameSnapshot.Data data)
 		{
+			Mercury.Tests.Session.PlayedSimulation.Stop();
 			SandboxManager.Start(new SandboxThreadStartSettings());
 			InGame.Present(data);
 			Type inGame = typeof(Cyrotor.Mercury.Runtime.RuntimeStateParameter).Assembly.GetType("Cyrotor.Mercury.Runtime.RuntimeState_InGame", true);
@@ -142,31 +143,19 @@ namespace Mercury.Tests.Presentation
 
 		/// <summary>
 		/// Goes in game as <see cref="Enter"/> does, the UI's in-game windows loaded first as the UI manager loads them while
-		/// staging shows the loading screen (once for the UI scene), then starts the game as the simulation's passes do: each
-		/// presents the snapshots that the UI has started (some windows' start waits for their data; the presentation's yields
-		/// snapshot, whose data is the world's yields, is not played) and the sandbox snapshot of the turn, which starts the game
-		/// once the presentation and the UI have started (the intro movie is not here).
-		/// Returns once the game has started. The in-game windows stay loaded, so the game is left as it is for the next test
-		/// to restart it.
+		/// staging shows the loading screen (once for the UI scene), then plays the simulation's part from the presentation's
+		/// start (<see cref="Mercury.Tests.Session.PlayedSimulation"/>: the snapshots that the client starts are presented,
+		/// and the sandbox snapshot of the turn once the presentation and the UI have started, which starts the game; the
+		/// intro movie is not here). Returns once the game has started. The in-game windows stay loaded, so the game is left
+		/// as it is for the next test to restart it. Only the snapshots of the types named are presented, if any is.
 		/// </summary>
-		public static void Start(GameFixture game, GameSnapshot.Data data)
+		public static void Start(GameFixture game, GameSnapshot.Data data, params Type[] played)
 		{
 			game.StartToMainMenu();
 			InGame.LoadInGameWindows();
 			InGame.Enter(game, data);
-			Assert.True(GameFixture.RunUntil(() =>
-			{
-				foreach (FieldInfo field in typeof(Snapshots).GetFields(BindingFlags.Static | BindingFlags.Public))
-				{
-					if (field.GetValue(null) is Snapshot snapshot && snapshot.IsActive && !snapshot.HasBeenRefreshedSinceStarted && snapshot != Snapshots.PresentationFimsControllerSnapshot)
-					{
-						field.FieldType.GetMethod("SetPresentationData").Invoke(snapshot, new[] { field.FieldType.GetProperty("PresentationData").GetValue(snapshot) });
-					}
-				}
-
-				Snapshots.SandboxSnapshot.SetPresentationData(Snapshots.SandboxSnapshot.PresentationData);
-				return PresentationRoot.PresentationStartupController.IsGameStarted;
-			}, 30));
+			Mercury.Tests.Session.PlayedSimulation.Play(data, played);
+			Assert.True(GameFixture.RunUntil(() => PresentationRoot.PresentationStartupController.IsGameStarted, 30));
 		}
 
 		/// <summary>

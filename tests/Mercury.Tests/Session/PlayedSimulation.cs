@@ -15,7 +15,9 @@ namespace Mercury.Tests.Session
 	/// <summary>
 	/// The simulation's part in a game that a test takes in game, played each frame by an object of the scene (the game's
 	/// shutdown drops it): once the sandbox starts (its snapshots anew) it fills them with the game snapshot given
-	/// (<see cref="InGame.Present"/>); it presents each snapshot that the client starts (blank, its arrays allocated),
+	/// (<see cref="InGame.Present"/>), unless the staging's launch of a test (<see cref="InGame.Launch"/>) has; it presents
+	/// each snapshot that the client starts, of the types that it was told if any (with the data that the test put in it,
+	/// its arrays allocated as the simulation allocates them: <see cref="Mercury.Tests.InGameUI.Screens.Allocate"/>),
 	/// answers the requests posted to the sandbox (blank answers with their arrays allocated: no world is made up; a save
 	/// is written into its container), and presents its sandbox snapshot again once told that the presentation has
 	/// started, as its turn begins.
@@ -30,15 +32,30 @@ namespace Mercury.Tests.Session
 
 		private GameSnapshot presented;
 
+		private Type[] played;
+
 		/// <summary>
 		/// Plays the simulation from now on, with that game snapshot for the games that start (in place of the one played so
-		/// far).
+		/// far), presenting the snapshots of those types that the client starts (of every type if none is named).
 		/// </summary>
-		public static void Play(GameSnapshot.Data data)
+		public static void Play(GameSnapshot.Data data, params Type[] played)
 		{
 			PlayedSimulation simulation = UnityEngine.Object.FindObjectOfType<PlayedSimulation>() ?? new GameObject("Simulation").AddComponent<PlayedSimulation>();
 			simulation.data = data;
 			simulation.presented = null;
+			simulation.played = played;
+		}
+
+		/// <summary>
+		/// Stops playing the simulation: what the client starts or asks from now on stays unanswered, for the test to answer.
+		/// </summary>
+		public static void Stop()
+		{
+			PlayedSimulation simulation = UnityEngine.Object.FindObjectOfType<PlayedSimulation>();
+			if (simulation != null)
+			{
+				UnityEngine.Object.DestroyImmediate(simulation.gameObject);
+			}
 		}
 
 		private void Awake()
@@ -56,16 +73,19 @@ namespace Mercury.Tests.Session
 
 			if (Snapshots.GameSnapshot != this.presented)
 			{
-				InGame.Present(this.data);
+				if (Snapshots.GameSnapshot.PresentationData != this.data)
+				{
+					InGame.Present(this.data);
+				}
+
 				this.presented = Snapshots.GameSnapshot;
 			}
 
 			foreach (FieldInfo field in typeof(Snapshots).GetFields(BindingFlags.Static | BindingFlags.Public))
 			{
-				if (field.GetValue(null) is Snapshot snapshot && snapshot.IsActive && !snapshot.HasBeenRefreshedSinceStarted)
+				if (field.GetValue(null) is Snapshot snapshot && snapshot.IsActive && !snapshot.HasBeenRefreshedSinceStarted && (this.played.Length == 0 || Array.IndexOf(this.played, field.FieldType) >= 0))
 				{
-					object presentationData = field.FieldType.GetProperty("PresentationData").GetValue(snapshot);
-					InGame.AllocateArrays(presentationData);
+					object presentationData = Mercury.Tests.InGameUI.Screens.Allocate(field.FieldType.GetProperty("PresentationData").GetValue(snapshot));
 					try
 					{
 						field.FieldType.GetMethod("SetPresentationData").Invoke(snapshot, new[] { presentationData });
