@@ -18,32 +18,6 @@ namespace Mercury.Tests.InGameUI
 		}
 
 		/// <summary>
-		/// The end game window stays hidden while the game goes on, and shows once the game snapshot presents the local
-		/// empire's victory and the statistics snapshot, which the window starts, has been presented: the game goes on
-		/// (no game over), so it shows the statistics, with the empire's rank (the second ordinal, from the zero-based rank 1).
-		/// </summary>
-		[Fact]
-		public void TheEndGameWindowShowsAtTheGamesEnd()
-		{
-			GameSnapshot.Data data = Screens.NewGame();
-			Screens.Enter(this.game, data);
-			EndGameWindow window = Screens.Window<EndGameWindow>();
-			GameFixture.RunFrames(5);
-			Assert.False(window.Shown);
-
-			GameStatisticsSnapshot.Data statistics = Snapshots.GameStatisticsSnapshot.PresentationData;
-			statistics.EmpireStatistics = new[] { (EmpireStatistics)Screens.Allocate(new EmpireStatistics()) };
-			statistics.MiscStatsPerEmpireIndex = new[] { new GameStatisticsSnapshot.MiscStats { Rank = 1 } };
-			Snapshots.GameStatisticsSnapshot.SetPresentationData(statistics);
-			data.EmpireInfo[0].EmpireEndGameStatus = EmpireEndGameStatus.TechnoVictory;
-			Snapshots.GameSnapshot.SetPresentationData(data);
-
-			Assert.True(GameFixture.RunUntil(() => window.Shown, 10));
-			Assert.False(Screens.Field<bool>(window, "isGameFinished"));
-			Assert.Equal("%Ordinal2", Screens.Text(Screens.Field<object>(Screens.Field<object>(window, "statistics"), "playerInfo"), "playerRankNumberLabel"));
-		}
-
-		/// <summary>
 		/// Each screen opens from its button as the user goes: the control banner's society popup opens the civics screen,
 		/// which lists the civics snapshot's civics (an enacted civic by its active choice); the religion popup opens the
 		/// tenets screen, which lists the tenets of the tier to come (the first, with no religion yet); the empire banner
@@ -135,12 +109,16 @@ namespace Mercury.Tests.InGameUI
 		/// <summary>
 		/// The control banner's technology button opens the technology popup, which lists the technologies that the
 		/// technology snapshot presents as available (not those researched), by their UI mapper's title; a click on one
-		/// asks the sandbox to research it now.
+		/// asks the sandbox to research it now. The end game window stays hidden while the game goes on, and shows once the
+		/// game snapshot presents the local empire's victory and the statistics snapshot, which the window starts, has been
+		/// presented: the game goes on (no game over), so it shows the statistics, with the empire's rank (the second
+		/// ordinal, from the zero-based rank 1).
 		/// </summary>
 		[Fact]
-		public void TheTechnologyPopupListsTheAvailableTechnologiesAndQueuesTheChosenOne()
+		public void TheTechnologyPopupQueuesTheChosenTechnologyAndTheEndGameWindowShowsAtTheGamesEnd()
 		{
-			Screens.Enter(this.game, Screens.NewGame());
+			GameSnapshot.Data data = Screens.NewGame();
+			Screens.Enter(this.game, data);
 			TechnologyScreenSnapshot.Data technologies = Snapshots.TechnologyScreenSnapshot.PresentationData;
 			technologies.TechnologyInfo = new[]
 			{
@@ -160,6 +138,21 @@ namespace Mercury.Tests.InGameUI
 			GameFixture.RunFrames(2);
 			var order = Assert.IsType<OrderEnqueueTechnology>(Assert.Single(Cyrotor.Mercury.Sandbox.SandboxManager.PostedOrders));
 			Assert.Equal("Technology_Era1_Pottery", order.TechnologyName.ToString());
+
+			EndGameWindow window = Screens.Window<EndGameWindow>();
+			GameFixture.RunFrames(5);
+			Assert.False(window.Shown);
+
+			GameStatisticsSnapshot.Data statistics = Snapshots.GameStatisticsSnapshot.PresentationData;
+			statistics.EmpireStatistics = new[] { (EmpireStatistics)Screens.Allocate(new EmpireStatistics()) };
+			statistics.MiscStatsPerEmpireIndex = new[] { new GameStatisticsSnapshot.MiscStats { Rank = 1 } };
+			Snapshots.GameStatisticsSnapshot.SetPresentationData(statistics);
+			data.EmpireInfo[0].EmpireEndGameStatus = EmpireEndGameStatus.TechnoVictory;
+			Snapshots.GameSnapshot.SetPresentationData(data);
+
+			Assert.True(GameFixture.RunUntil(() => window.Shown, 10));
+			Assert.False(Screens.Field<bool>(window, "isGameFinished"));
+			Assert.Equal("%Ordinal2", Screens.Text(Screens.Field<object>(Screens.Field<object>(window, "statistics"), "playerInfo"), "playerRankNumberLabel"));
 		}
 	}
 }

@@ -21,10 +21,12 @@ namespace Mercury.Tests.InGameUI
 
 		/// <summary>
 		/// The management banner shows the empire's money; each button of the control banner opens its popup
-		/// (technology, society, religion), closing the one before.
+		/// (technology, society, religion), closing the one before. A notification that the simulation puts in the
+		/// notification banner's snapshot shows as an item of the banner with its UI mapper's title, and goes once the
+		/// simulation closes it.
 		/// </summary>
 		[Fact]
-		public void TheBannersShowTheEmpiresResourcesAndTheControlBannerOpensItsPopups()
+		public void TheBannersShowTheEmpiresResourcesAndNotificationsAndTheControlBannerOpensItsPopups()
 		{
 			GameSnapshot.Data data = Screens.NewGame();
 			data.EmpireInfo[0].MoneyStock = 250;
@@ -41,16 +43,7 @@ namespace Mercury.Tests.InGameUI
 			Assert.True(GameFixture.RunUntil(() => Screens.Window<ControlBannerSocietyPopup>().Shown && !Screens.Window<ControlBannerTechnologyPopup>().Shown, 5));
 			Screens.Field<ControlBannerToggle>(controlBanner, "religionButton").Toggle.Click();
 			Assert.True(GameFixture.RunUntil(() => Screens.Window<ControlBannerReligionPopup>().Shown && !Screens.Window<ControlBannerSocietyPopup>().Shown, 5));
-		}
 
-		/// <summary>
-		/// A notification that the simulation puts in the notification banner's snapshot shows as an item of the banner
-		/// with its UI mapper's title, and goes once the simulation closes it.
-		/// </summary>
-		[Fact]
-		public void ANotificationInTheSnapshotShowsInTheBanner()
-		{
-			Screens.Enter(this.game, Screens.NewGame());
 			NotificationBannerSnapshot.Data banner = Snapshots.NotificationBannerSnapshot.PresentationData;
 			var notification = new Notification<BankrupcyStartedNotificationData> { NotificationId = 7, NotificationDataType = typeof(BankrupcyStartedNotificationData), NotificationStatus = NotificationStatus.Active };
 			banner.Notifications.Add(notification);
