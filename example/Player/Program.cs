@@ -353,12 +353,14 @@ namespace Mercury.Player
 			{ "ScenariosMenuScreen", Program.BuildScenariosMenuScreen },
 			{ "PinsWindow", Program.BuildPinsWindow },
 			{ "SettlementScreen", Program.BuildSettlementScreen },
+			{ "BattleScreen", window => { foreach (Cyrotor.Mercury.UI.BattleScreen_StrengthGauge gauge in window.GetComponentsInChildren<Cyrotor.Mercury.UI.BattleScreen_StrengthGauge>(true)) { Program.SetField(gauge, "leftGauge", Program.InstantiateBlank(typeof(Cyrotor.UI.Renderers.UISquircleImage), gauge.transform)); Program.SetField(gauge, "rightGauge", Program.InstantiateBlank(typeof(Cyrotor.UI.Renderers.UISquircleImage), gauge.transform)); } } },
 			{ "ArmyScreen", window => Program.AddUnder<Cyrotor.Mercury.UI.ArmyScreen_UnitManagementPanel>(window, typeof(Cyrotor.Mercury.UI.UnitManagementPanel_UnitStats), typeof(Cyrotor.Mercury.UI.ArmyScreen_UnitActions)) },
 			{ "BattleArmyScreen", window => { Program.AddUnder<Cyrotor.Mercury.UI.BattleArmyScreen_BattleUnitManagementPanel>(window, typeof(Cyrotor.Mercury.UI.UnitManagementPanel_BattleUnitStats)); Program.AddUnder<Cyrotor.Mercury.UI.BattleArmyScreen_ExternalSupportUnitManagementPanel>(window, typeof(Cyrotor.Mercury.UI.UnitManagementPanel_BattleExternalUnitStats)); } },
 			{ "BombardmentAftermathScreen", window => { Program.SetPrefab<Cyrotor.Mercury.UI.BombardmentAftermathScreen_BreakdownGroup_Units>(window, "itemPrefab", typeof(Cyrotor.Mercury.UI.AftermathBreakdownItem)); Program.SetPrefab<Cyrotor.Mercury.UI.BombardmentAftermathScreen_BreakdownGroup_Extensions>(window, "itemPrefab", typeof(Cyrotor.Mercury.UI.AftermathBreakdownItem)); Program.SetPrefab<Cyrotor.Mercury.UI.BombardmentAftermathScreen_BreakdownGroup_TradeRoads>(window, "itemPrefab", typeof(Cyrotor.Mercury.UI.BombardmentAftermathScreen_TradeRoadItem)); } },
 			{ "SquadronScreen", window => Program.AddUnder<Cyrotor.Mercury.UI.SquadronScreen_UnitManagementPanel>(window, typeof(Cyrotor.Mercury.UI.UnitManagementPanel_UnitStats), typeof(Cyrotor.Mercury.UI.SquadronScreen_UnitActions)) },
 			{ "ReligionTenetsScreen", Program.BuildReligionTenetsScreen },
 			{ "EmpireScreen", Program.BuildEmpireScreen },
+			{ "EndGameWindow", Program.BuildEndGameWindow },
 		};
 
 		/// <summary>
@@ -691,6 +693,22 @@ namespace Mercury.Player
 			Program.InstantiateBlank(typeof(Cyrotor.UI.Renderers.UILabel), ((Component)Program.GetField(window.GetComponentInChildren<Cyrotor.Mercury.UI.EmpireScreen_EraSelector>(true), "currentTitleGroup")).transform);
 			Component choice = ((Cyrotor.UI.PrefabReference)Program.GetField(window, "nextFactionChoicePanelPrefab")).Transform.GetComponent<Cyrotor.Mercury.UI.NextFactionChoicePanel>();
 			((Component)Program.GetField(choice, "bulletSample")).gameObject.AddComponent<Cyrotor.UI.Interactables.UITooltip>();
+		}
+
+		/// <summary>
+		/// The end game window: its logo animation ends with its 'End' event; the podium's place has a portrait effect
+		/// renderer for each of the three ranks under its portrait effects' transform.
+		/// </summary>
+		private static void BuildEndGameWindow(Component window)
+		{
+			Program.SetField(Program.GetField(window, "hideLogoAnimation"), "events", new List<Cyrotor.StaticString> { new Cyrotor.StaticString("End") });
+			Component podium = ((Cyrotor.UI.PrefabReference)Program.GetField(window, "podiumPrefab")).Transform.GetComponent<Cyrotor.Mercury.UI.EndGamePodiumPanel>();
+			Component place = (Component)Program.GetField(podium, "placeSample");
+			Program.SetField(place, "portraitFxReferences", new Cyrotor.Framework.DatatableElementReference[3]);
+			for (int rank = 0; rank < 3; rank++)
+			{
+				Program.InstantiateBlank(typeof(Cyrotor.Mercury.UI.UIFx.UIFxRenderer), ((Component)Program.GetField(place, "portraitFxTransform")).transform);
+			}
 		}
 
 		/// <summary>

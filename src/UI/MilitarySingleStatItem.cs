@@ -135,10 +135,12 @@ namespace Cyrotor.Mercury.UI
 				// Veterancy lights one image per level, e.g. value 2.7 truncates to 2 lit images.
 				SetStatImagesActiveStyle((int)value);
 				break;
+			case UIMilitarySingleStats.CombatStrength:
 			case UIMilitarySingleStats.SupportModifier:
 			case UIMilitarySingleStats.DroppodModifier:
 				statValueLabel.Text = Utils.FormatUtils.FormatAmount(value);
 				break;
+			case UIMilitarySingleStats.TotalUpkeep:
 			case UIMilitarySingleStats.FormationUpkeep:
 				// Upkeep is negated so the cost reads as a payment.
 				statValueLabel.Text = Utils.FormatUtils.FormatMoneyCost(-value);

@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public Cyrotor.Mercury.Data.Simulation.DiplomaticAction Action;
 
-		public System.Array Badges;
+		public int[] Badges;
 
 		public Cyrotor.FixedPoint CostForEmpire;
 

@@ -43,9 +43,11 @@ namespace Cyrotor.Mercury.Sandbox
 		}
 
 		// A started or stopped sandbox presents its own snapshots: none keeps the data or the handlers of a former game; a
-		// started one runs its game snapshot.
+		// started one runs its game snapshot. The requests of a former game go with it, unanswered.
 		private static void NewSnapshots()
 		{
+			SandboxManager.PostedRequests.Clear();
+			SandboxManager.RequestTickets.Clear();
 			foreach (System.Reflection.FieldInfo field in typeof(Cyrotor.Mercury.Interop.Snapshots).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public))
 			{
 				if (typeof(Cyrotor.Mercury.Interop.Snapshot).IsAssignableFrom(field.FieldType))

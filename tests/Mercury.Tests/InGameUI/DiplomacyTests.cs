@@ -57,6 +57,7 @@ namespace Mercury.Tests.InGameUI
 			for (int action = 0; action < cursor.RelationDetails.ActionInfo.Length; action++)
 			{
 				cursor.RelationDetails.ActionInfo[action] = (DiplomaticActionInfo)Screens.Allocate(new DiplomaticActionInfo());
+				cursor.RelationDetails.ActionInfo[action].Badges = new int[diplomacy.LocalEmpireDiplomaticSummary.Badges.Length];
 			}
 
 			cursor.OtherEmpireDiplomaticSummary = Screens.Diplomacy(data).LocalEmpireDiplomaticSummary;

@@ -44,6 +44,52 @@ namespace Mercury.Tests.InGameUI
 		}
 
 		/// <summary>
+		/// At the game's end (game over, three empires ranked by their final fame), the end game window opens on the podium
+		/// once its logo animation ends, with a place for each ranked empire in the order of the ranking: its rank and its
+		/// final fame.
+		/// </summary>
+		[Fact]
+		public void ThePodiumShowsTheEmpiresPlacesAtTheGamesEnd()
+		{
+			GameSnapshot.Data data = Screens.NewGame();
+			data.EmpireInfo = new[] { data.EmpireInfo[0], data.EmpireInfo[0], data.EmpireInfo[0] };
+			data.EmpireInfo[1].EmpireIndex = 1;
+			data.EmpireInfo[2].EmpireIndex = 2;
+			data.NumberOfMajorEmpires = 3;
+			Screens.Enter(this.game, data);
+
+			EndGameSnapshot.Data endGame = (EndGameSnapshot.Data)Screens.Allocate(new EndGameSnapshot.Data());
+			endGame.EndGameStatus = EndGameStatus.GameOver;
+			endGame.FinalFamePerEmpireIndex = new[] { (Cyrotor.FixedPoint)40, (Cyrotor.FixedPoint)120, (Cyrotor.FixedPoint)75 };
+			endGame.RankedEmpireIndexes = new[] { 1, 2, 0 };
+			endGame.CivilizationInfoPerEmpireIndex = new CivilizationInfo[3];
+			for (int empire = 0; empire < 3; empire++)
+			{
+				endGame.CivilizationInfoPerEmpireIndex[empire] = new CivilizationInfo { EraSummariesLength = 2, EraSummariesByEraIndex = new[] { new EraSummaryInfo(), new EraSummaryInfo { FactionDefinitionName = data.EmpireInfo[0].CurrentFactionDefinitionName } } };
+			}
+
+			Snapshots.EndGameSnapshot.SetPresentationData(endGame);
+			GameStatisticsSnapshot.Data statistics = Snapshots.GameStatisticsSnapshot.PresentationData;
+			statistics.EmpireStatistics = new[] { (EmpireStatistics)Screens.Allocate(new EmpireStatistics()) };
+			statistics.MiscStatsPerEmpireIndex = new[] { new GameStatisticsSnapshot.MiscStats { Rank = 1 } };
+			Snapshots.GameStatisticsSnapshot.SetPresentationData(statistics);
+			data.EmpireInfo[0].EmpireEndGameStatus = EmpireEndGameStatus.TechnoVictory;
+			Snapshots.GameSnapshot.SetPresentationData(data);
+
+			EndGameWindow window = Screens.Window<EndGameWindow>();
+			Assert.True(Screens.RunUntil(() => window.Shown, 10, Snapshots.GameStatisticsSnapshot));
+			EndGamePodiumPanel podium = Screens.Field<EndGamePodiumPanel>(window, "podium");
+			Assert.Equal(EndGameWindow.EndGamePanel.Podium, Screens.Field<EndGameWindow.EndGamePanel>(window, "currentPanel"));
+			EndGamePodiumPanel_Place[] places = Screens.Field<EndGamePodiumPanel_Place[]>(podium, "placesByRank");
+			Assert.True(podium.UITransform.VisibleSelf);
+			for (int rank = 0; rank < 3; rank++)
+			{
+				Assert.Equal(rank + 1, places[rank].PlaceRank);
+				Assert.Equal(new[] { "120", "75", "40" }[rank], Screens.Text(places[rank], "fameValueLabel"));
+			}
+		}
+
+		/// <summary>
 		/// Each screen opens from its button as the user goes: the control banner's society popup opens the civics screen,
 		/// which lists the civics snapshot's civics (an enacted civic by its active choice); the religion popup opens the
 		/// tenets screen, which lists the tenets of the tier to come (the first, with no religion yet); the empire banner

@@ -2,6 +2,7 @@ using System.Linq;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI;
+using Cyrotor.Mercury.UI.Tooltips;
 using Cyrotor.UI.Interactables;
 using Xunit;
 using InGame = Mercury.Tests.Presentation.InGame;
@@ -9,8 +10,8 @@ using InGame = Mercury.Tests.Presentation.InGame;
 namespace Mercury.Tests.InGameUI
 {
 	/// <summary>
-	/// The world's pins: the settlements and armies of the snapshot show their pins; the help layer toggles from the menu
-	/// banner.
+	/// The world's pins: the settlements and armies of the snapshot show their pins, whose tooltips show on hover; the help
+	/// layer toggles from the menu banner.
 	/// </summary>
 	[Collection("Game")]
 	public class WorldPinsTests
@@ -24,10 +25,12 @@ namespace Mercury.Tests.InGameUI
 
 		/// <summary>
 		/// A city and an army of the local empire in the game snapshot each show a pin on the world, placed at each frame's
-		/// camera pre-render; the menu banner's help layer toggle shows the help layer and hides it again.
+		/// camera pre-render; the pointer over the city pin's category picto shows its tooltip with the bricks of its class
+		/// (title and description), which goes when the pointer leaves; the menu banner's help layer toggle shows the help
+		/// layer and hides it again.
 		/// </summary>
 		[Fact]
-		public void TheSettlementAndArmyShowTheirPinsAndTheHelpLayerToggles()
+		public void TheSettlementAndArmyShowTheirPinsAndTooltipsAndTheHelpLayerToggles()
 		{
 			int cityTile = (5 * InGame.Width) + 3;
 			GameSnapshot.Data data = Screens.NewGame();
@@ -41,6 +44,16 @@ namespace Mercury.Tests.InGameUI
 			Screens.Enter(this.game, data);
 
 			Assert.True(GameFixture.RunUntil(() => UnityEngine.Object.FindObjectsOfType<CityPin>().Any(pin => pin.Shown) && UnityEngine.Object.FindObjectsOfType<ArmyPin>().Any(pin => pin.Shown), 10));
+
+			CityPin cityPin = UnityEngine.Object.FindObjectsOfType<CityPin>().First(pin => pin.Shown);
+			UITooltip tooltip = Screens.Field<UITooltip>(cityPin, "pinCategoryPictoTooltip");
+			UITooltipManager.Instance.Hover(tooltip);
+			MercuryTooltipWindow tooltipWindow = Screens.Window<MercuryTooltipWindow>();
+			Assert.True(GameFixture.RunUntil(() => tooltipWindow.Shown, 5));
+			Assert.Equal("%CapitalPictoPinTitle", Screens.Text(tooltipWindow.GetComponentsInChildren<TitleTooltipBrick>(true).Single(brick => brick.UITransform.VisibleSelf), "title"));
+			Assert.Equal("%CapitalPictoPinDescription", Screens.Text(tooltipWindow.GetComponentsInChildren<DescriptionTooltipBrick>(true).Single(brick => brick.UITransform.VisibleSelf), "description"));
+			UITooltipManager.Instance.Out(tooltip);
+			Assert.True(GameFixture.RunUntil(() => !tooltipWindow.Shown, 5));
 
 			UIToggle helpLayerToggle = Screens.Field<UIToggle>(Screens.Window<MenuBanner>(), "helpLayerToggle");
 			helpLayerToggle.Click();

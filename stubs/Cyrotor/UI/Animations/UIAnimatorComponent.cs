@@ -9,6 +9,9 @@ namespace Cyrotor.UI.Animations.Scene
 	{
 		private readonly List<IUIAnimationItem> items = new List<IUIAnimationItem>();
 
+		[UnityEngine.SerializeField]
+		private List<StaticString> events = new List<StaticString>();
+
 		private float ratio;
 
 		private bool inProgress;
@@ -39,6 +42,11 @@ namespace Cyrotor.UI.Animations.Scene
 			this.SetInProgress(true);
 			this.ratio = this.IsReversed ? 0f : 1f;
 			this.Tick?.Invoke(this, this.ratio);
+			foreach (StaticString eventName in this.events)
+			{
+				this.EventTrigger?.Invoke(this, eventName);
+			}
+
 			this.SetInProgress(false);
 		}
 

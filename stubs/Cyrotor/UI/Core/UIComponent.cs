@@ -91,7 +91,7 @@ namespace Cyrotor.UI
 
 		private protected override void OnLoadedChanged(bool loaded)
 		{
-			this.Stamp.IsLoaded = loaded;
+			this.Stamp.IsLoaded = loaded && !StaticString.IsNullOrEmpty(this.Stamp.Key);
 		}
 
 		protected virtual void OnValidate()

@@ -5,9 +5,37 @@ namespace Cyrotor.UI.Interactables
 {
 	public class UIScrollView : UIControl
 	{
-		public UITransform Content { get; set; }
+		[SerializeField]
+		private UITransform content;
 
-		public UITransform Viewport { get; set; }
+		[SerializeField]
+		private UITransform viewport;
+
+		public UITransform Content
+		{
+			get
+			{
+				return this.content;
+			}
+
+			set
+			{
+				this.content = value;
+			}
+		}
+
+		public UITransform Viewport
+		{
+			get
+			{
+				return this.viewport;
+			}
+
+			set
+			{
+				this.viewport = value;
+			}
+		}
 
 		public UIScrollBar VerticalScrollBar { get; set; } = new UIScrollBar();
 

@@ -3,9 +3,9 @@ namespace Cyrotor.Mercury.Data.UI
 {
 	public class ArmyPinsSubsetConfigDefinition : Cyrotor.Mercury.Data.UI.PinsSubsetConfigDefinition
 	{
-		public dynamic MyActiveArmy;
+		public float MyActiveArmy;
 		public float MyExhaustedArmy;
-		public dynamic OtherActiveArmy;
-		public dynamic OtherExhaustedArmy;
+		public float OtherActiveArmy;
+		public float OtherExhaustedArmy;
 	}
 }

@@ -3,7 +3,7 @@ namespace Cyrotor.Mercury.Data.UI
 {
 	public class CityPinsSubsetConfigDefinition : Cyrotor.Mercury.Data.UI.PinsSubsetConfigDefinition
 	{
-		public dynamic MyCitiesFlags;
-		public dynamic TheirCitiesFlags;
+		public Cyrotor.Mercury.Data.UI.CityPinsConfig.Flags MyCitiesFlags;
+		public Cyrotor.Mercury.Data.UI.CityPinsConfig.Flags TheirCitiesFlags;
 	}
 }
