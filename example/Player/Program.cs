@@ -359,6 +359,7 @@ namespace Mercury.Player
 			{ "SquadronScreen", window => Program.AddUnder<Cyrotor.Mercury.UI.SquadronScreen_UnitManagementPanel>(window, typeof(Cyrotor.Mercury.UI.UnitManagementPanel_UnitStats), typeof(Cyrotor.Mercury.UI.SquadronScreen_UnitActions)) },
 			{ "ReligionTenetsScreen", Program.BuildReligionTenetsScreen },
 			{ "EmpireScreen", Program.BuildEmpireScreen },
+			{ "AllMilitaryForcesWindow", window => Program.SetLines<Cyrotor.Mercury.UI.AllMilitaryForcesWindow_MilitaryForceItem>(window, "unitItemsTable", 4) },
 		};
 
 		/// <summary>
@@ -727,6 +728,17 @@ namespace Mercury.Player
 			foreach (TOwner owner in window.GetComponentsInChildren<TOwner>(true))
 			{
 				Program.SetField(owner, field, Program.PrefabReferenceTo(component));
+			}
+		}
+
+		/// <summary>
+		/// Gives the table of each such part of the window its number of items a line.
+		/// </summary>
+		private static void SetLines<TOwner>(Component window, string table, int itemsPerLine) where TOwner : Component
+		{
+			foreach (TOwner owner in window.GetComponentsInChildren<TOwner>(true))
+			{
+				((Cyrotor.UI.Layouts.UITable2D)Program.GetField(owner, table)).FixedLinesCount = itemsPerLine;
 			}
 		}
 

@@ -18,7 +18,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public int NumberOfSquadrons;
 
-			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.ArmyInfoWithUnits> SquadronsInfo;
+			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.SquadronInfoWithUnits> SquadronsInfo;
 		}
 	}
 }

@@ -73,16 +73,24 @@ namespace Mercury.Tests.InGameUI
 
 		/// <summary>
 		/// The management banner's settlements toggle opens the all-settlements window, which lists each settlement that its
-		/// snapshot presents with its population.
+		/// snapshot presents with its population; the military forces toggle then opens the all-military-forces window in its
+		/// place, which lists each land army of its snapshot with an item for each of its units, and its air tab the squadrons.
 		/// </summary>
 		[Fact]
-		public void TheManagementBannerOpensTheListOfSettlements()
+		public void TheManagementBannerOpensTheListsOfSettlementsAndMilitaryForces()
 		{
 			GameSnapshot.Data data = Screens.NewGame();
 			data.SettlementInfo = new ArrayWithFrame<SettlementInfo>(new[] { new SettlementInfo { SimulationEntityGUID = new SimulationEntityGUID(11), TileIndex = (5 * InGame.Width) + 3, EmpireIndex = 0, SiegeInfoIndex = -1 } }, 1);
+			data.ArmyInfo = new ArrayWithFrame<ArmyInfo>(new[] { InGame.Army(21, (5 * InGame.Width) + 5) }, 1);
+			data.TerritoryInfo.Data[0].AdjacentTerritoryIndexes = new[] { 1 };
+			data.TerritoryInfo.Data[1].AdjacentTerritoryIndexes = new[] { 0 };
+			data.SquadronInfo = new ArrayWithFrame<SquadronInfo>(new[] { (SquadronInfo)Screens.Allocate(new SquadronInfo { SimulationEntityGUID = new SimulationEntityGUID(51), TileIndex = (5 * InGame.Width) + 3, NumberOfUnits = 1, HealthRatio = FixedPoint.One, LeaderUnitGUID = new SimulationEntityGUID(33), LeaderUnitDefinitionName = new StaticString("Unit_Archer") }) }, 1);
 			data.EmpireInfo[0].SortedSettlementGUIDsLength = 1;
+			data.EmpireInfo[0].SortedArmyGUIDsLength = 1;
 			data.LocalEmpireInfo.SortedSettlementGUIDs = new[] { new SimulationEntityGUID(11) };
 			data.LocalEmpireInfo.SortedSettlementGUIDsLength = 1;
+			data.LocalEmpireInfo.SortedArmyGUIDs = new[] { new SimulationEntityGUID(21) };
+			data.LocalEmpireInfo.SortedArmyGUIDsLength = 1;
 			Screens.Enter(this.game, data);
 
 			var settlements = (AllSettlementsWindowSnapshot.Data)Screens.Allocate(Snapshots.AllSettlementsWindowSnapshot.PresentationData);
@@ -97,6 +105,24 @@ namespace Mercury.Tests.InGameUI
 			var settlementItems = Screens.Field<System.Collections.Generic.List<AllSettlementsWindow_SettlementItem>>(Screens.Field<object>(settlementsWindow, "settlementList"), "currentSettlementItems");
 			Assert.True(Screens.RunUntil(() => settlementsWindow.Shown && settlementItems.Count == 1, 10, Snapshots.AllSettlementsWindowSnapshot));
 			Assert.Contains("7", Screens.Text(settlementItems[0], "popCountLabel"));
+
+			var forces = (AllMilitaryForcesWindowSnapshot.Data)Screens.Allocate(Snapshots.AllMilitaryForcesWindowSnapshot.PresentationData);
+			forces.LandArmiesInfo = new ArrayWithFrame<ArmyInfoWithUnits>(new[] { new ArmyInfoWithUnits { SimulationEntityGUID = new SimulationEntityGUID(21), ArmyInfoIndex = 0, UnitInfo = new[] { SelectionScreensTests.Unit(31), SelectionScreensTests.Unit(32) } } }, 1);
+			forces.NumberOfLandArmies = 1;
+			forces.SquadronsInfo = new ArrayWithFrame<SquadronInfoWithUnits>(new[] { new SquadronInfoWithUnits { SimulationEntityGUID = new SimulationEntityGUID(51), SquadronInfoIndex = 0, UnitInfo = new[] { SelectionScreensTests.Unit(33) } } }, 1);
+			forces.NumberOfSquadrons = 1;
+			Snapshots.AllMilitaryForcesWindowSnapshot.SetPresentationData(forces);
+			Screens.Field<Cyrotor.UI.Interactables.UIToggle>(banner, "allMilitaryForcesToggle").Click();
+			AllMilitaryForcesWindow forcesWindow = Screens.Window<AllMilitaryForcesWindow>();
+			var forceItems = Screens.Field<System.Collections.Generic.List<AllMilitaryForcesWindow_MilitaryForceItem>>(Screens.Field<object>(forcesWindow, "landArmiesList"), "currentMilitaryForceItems");
+			Assert.True(Screens.RunUntil(() => forcesWindow.Shown && !settlementsWindow.Shown && forceItems.Count == 1, 10, Snapshots.AllMilitaryForcesWindowSnapshot));
+			Assert.Equal(2, Screens.Field<System.Collections.Generic.List<UnitItem2>>(forceItems[0], "currentUnitItems").Count);
+
+			Screens.Field<Cyrotor.UI.Interactables.UIToggle>(Screens.Field<AllMilitaryForcesWindow_TabItem[]>(forcesWindow, "allTabsPerListingMode")[(int)AllMilitaryForcesWindow.ListingMode.Air], "toggle").Click();
+			var squadronItems = Screens.Field<System.Collections.Generic.List<AllMilitaryForcesWindow_MilitaryForceItem>>(Screens.Field<object>(forcesWindow, "squadronsList"), "currentMilitaryForceItems");
+			Assert.True(Screens.RunUntil(() => squadronItems.Count == 1, 10, Snapshots.AllMilitaryForcesWindowSnapshot));
+			Assert.Equal(new SimulationEntityGUID(51), squadronItems[0].Cache.SimulationEntityGUID);
+			Assert.Single(Screens.Field<System.Collections.Generic.List<UnitItem2>>(squadronItems[0], "currentUnitItems"));
 		}
 
 		/// <summary>

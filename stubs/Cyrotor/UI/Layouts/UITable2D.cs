@@ -3,6 +3,7 @@ namespace Cyrotor.UI.Layouts
 {
 	public class UITable2D : UILayout
 	{
+		[field: UnityEngine.SerializeField]
 		public int FixedLinesCount { get; set; }
 
 		public int FixedColumnsCount { get; set; }
