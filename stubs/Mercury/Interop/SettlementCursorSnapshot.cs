@@ -130,9 +130,10 @@ namespace Cyrotor.Mercury.Interop
 			public bool IsCapital;
 
 			public bool IsOwnedByMinorFaction()
-		{
-			return default(bool);
-		}
+			{
+				GameSnapshot.Data game = Snapshots.GameSnapshot.PresentationData;
+				return this.EmpireIndex >= game.NumberOfMajorEmpires && game.EmpireInfo != null && this.EmpireIndex < game.EmpireInfo.Length - 1;
+			}
 
 			public Cyrotor.Mercury.Interop.LastConstructionInfo LastConstructionInfo;
 

@@ -14,7 +14,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.Mercury.Simulation.SimulationEntityGUID EntityGUID;
 
-			public int EntityName;
+			public Cyrotor.Mercury.Interop.EntityNameInfo EntityName;
 
 			public ref Cyrotor.Mercury.Interop.SquadronActionInfo GetActionInfo(Cyrotor.Mercury.Interop.SquadronActionType arg0)
 		{

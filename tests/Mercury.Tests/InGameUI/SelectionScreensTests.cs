@@ -32,16 +32,30 @@ namespace Mercury.Tests.InGameUI
 		/// <summary>
 		/// A click on the empire's city selects it: the settlement screen shows the name that the settlement cursor's snapshot
 		/// presents. A click on the empire's army then selects it: the army screen takes the settlement screen's place and
-		/// shows an item for each unit that the army cursor's snapshot presents.
+		/// shows an item for each unit that the army cursor's snapshot presents. A click on its squadron opens the squadron
+		/// screen with the squadron cursor's name and units, and a click on a minor faction's settlement the minor faction
+		/// screen with that faction's name.
 		/// </summary>
 		[Fact]
-		public void AClickOnASettlementThenOnAnArmyOpensTheirScreens()
+		public void AClickOnASettlementAnArmyASquadronAndAMinorFactionOpensTheirScreens()
 		{
 			int cityTile = (5 * InGame.Width) + 3;
+			int squadronTile = (5 * InGame.Width) + 4;
+			int minorTile = (4 * InGame.Width) + 4;
 			GameSnapshot.Data data = Screens.NewGame();
-			data.SettlementInfo = new ArrayWithFrame<SettlementInfo>(new[] { new SettlementInfo { SimulationEntityGUID = new SimulationEntityGUID(11), TileIndex = cityTile, EmpireIndex = 0, SiegeInfoIndex = -1 } }, 1);
-			data.LocalEmpireInfo.DistrictInfo = new ArrayWithFrame<DistrictInfo>(new[] { new DistrictInfo { SimulationEntityGUID = new SimulationEntityGUID(12), SettlementSimulationEntityGUID = 11, TileIndex = cityTile, EmpireIndex = 0, DistrictDefinitionName = new StaticString("Extension_Base_CityCenter"), IsAllocated = true, IsMainBorough = true, HealthRatio = 1f, DistrictType = Cyrotor.Mercury.Terrain.DistrictTypes.Central } }, 1);
+			data.EmpireInfo = new[] { data.EmpireInfo[0], data.EmpireInfo[0], data.EmpireInfo[0] };
+			data.EmpireInfo[1].SimulationEntityGuid = new SimulationEntityGUID(101);
+			data.EmpireInfo[1].IsControlledByHuman = false;
+			data.EmpireInfo[1].CurrentFactionDefinitionName = new StaticString("MinorFaction_01");
+			data.EmpireInfo[1].IdeologyInfo.CulturalProximityPerEmpire = new ArrayWithFrame<CulturalProximityInfo>(Enumerable.Repeat(new CulturalProximityInfo { CulturalProximityDefinitionName = new StaticString("CulturalProximity_Neutral"), Value = FixedPoint.HalfOne }, 3).ToArray(), 1);
+			data.EmpireInfo[2].SimulationEntityGuid = new SimulationEntityGUID(102);
+			data.EmpireInfo[2].IsControlledByHuman = false;
+			data.SettlementInfo = new ArrayWithFrame<SettlementInfo>(new[] { new SettlementInfo { SimulationEntityGUID = new SimulationEntityGUID(11), TileIndex = cityTile, EmpireIndex = 0, SiegeInfoIndex = -1 }, new SettlementInfo { SimulationEntityGUID = new SimulationEntityGUID(13), TileIndex = minorTile, EmpireIndex = 1, SiegeInfoIndex = -1 } }, 1);
+			data.LocalEmpireInfo.DistrictInfo = new ArrayWithFrame<DistrictInfo>(new[] { SelectionScreensTests.CityCenter(12, 11, cityTile, 0), SelectionScreensTests.CityCenter(14, 13, minorTile, 1) }, 1);
 			data.ArmyInfo = new ArrayWithFrame<ArmyInfo>(new[] { InGame.Army(21, (5 * InGame.Width) + 5) }, 1);
+			data.TerritoryInfo.Data[0].AdjacentTerritoryIndexes = new[] { 1 };
+			data.TerritoryInfo.Data[1].AdjacentTerritoryIndexes = new[] { 0 };
+			data.SquadronInfo = new ArrayWithFrame<SquadronInfo>(new[] { (SquadronInfo)Screens.Allocate(new SquadronInfo { SimulationEntityGUID = new SimulationEntityGUID(51), TileIndex = squadronTile, NumberOfUnits = 1, HealthRatio = FixedPoint.One, LeaderUnitGUID = new SimulationEntityGUID(33), LeaderUnitDefinitionName = new StaticString("Unit_Archer") }) }, 1);
 			Screens.Enter(this.game, data);
 
 			var settlement = (SettlementCursorSnapshot.Data)Screens.Allocate(Snapshots.SettlementCursorSnapshot.PresentationData);
@@ -50,7 +64,7 @@ namespace Mercury.Tests.InGameUI
 			settlement.EntityName = new EntityNameInfo { UserDefinedName = "Aspar" };
 			settlement.SettlementActionInfos = new SettlementActionInfo[Enum.GetValues<SettlementActionType>().Max(type => (int)type) + 1];
 			Snapshots.SettlementCursorSnapshot.SetPresentationData(settlement);
-			SelectionScreensTests.Click(PresentationRoot.PresentationEntityFactoryController.DistrictPresentationEntities.Select(access => access.Entity).Single(entity => entity != null).transform.position, new WorldPosition(cityTile));
+			SelectionScreensTests.Click(PresentationRoot.PresentationEntityFactoryController.DistrictPresentationEntities.Select(access => access.Entity).Single(entity => entity != null && entity.WorldPosition == new WorldPosition(cityTile)).transform.position, new WorldPosition(cityTile));
 			SettlementScreen settlementScreen = Screens.Window<SettlementScreen>();
 			Assert.True(Screens.RunUntil(() => settlementScreen.Shown, 10, Snapshots.SettlementCursorSnapshot));
 			Assert.Equal("Aspar", Screens.Text(Screens.Field<object>(settlementScreen, "headerPanel"), "settlementNameLabel"));
@@ -69,6 +83,40 @@ namespace Mercury.Tests.InGameUI
 			ArmyScreen armyScreen = Screens.Window<ArmyScreen>();
 			Assert.True(Screens.RunUntil(() => armyScreen.Shown && !settlementScreen.Shown, 10, Snapshots.ArmyCursorSnapshot));
 			Assert.Equal(2, Screens.Field<Cyrotor.UI.PerformanceList<UnitItem_Toggle>>(Screens.Field<object>(armyScreen, "militaryForceManagementPanel"), "filledUnitItems").Count);
+
+			var squadron = (SquadronCursorSnapshot.Data)Screens.Allocate(Snapshots.SquadronCursorSnapshot.PresentationData);
+			squadron.EntityGUID = new SimulationEntityGUID(51);
+			squadron.EntityName = new EntityNameInfo { UserDefinedName = "Zephyr" };
+			squadron.TileIndex = squadronTile;
+			squadron.NumberOfUnits = 1;
+			squadron.SquadronActions = new SquadronActionInfo[Enum.GetValues<SquadronActionType>().Max(type => (int)type) + 1];
+			squadron.UnitInfo = new[] { SelectionScreensTests.Unit(33) };
+			squadron.UnitState = new Cyrotor.Mercury.Simulation.SquadronState[1];
+			Snapshots.SquadronCursorSnapshot.SetPresentationData(squadron);
+			SelectionScreensTests.Click(PresentationRoot.PresentationEntityFactoryController.GetSquadron(51).transform.position, new WorldPosition(squadronTile));
+			SquadronScreen squadronScreen = Screens.Window<SquadronScreen>();
+			Assert.True(Screens.RunUntil(() => squadronScreen.Shown && !armyScreen.Shown, 10, Snapshots.SquadronCursorSnapshot));
+			Assert.Equal("Zephyr", Screens.Text(Screens.Field<object>(squadronScreen, "headerPanel"), "squadronNameLabel"));
+			Assert.Equal(1, Screens.Field<Cyrotor.UI.PerformanceList<UnitItem_Toggle>>(Screens.Field<object>(squadronScreen, "militaryForceManagementPanel"), "filledUnitItems").Count);
+
+			var minor = (SettlementCursorSnapshot.Data)Screens.Allocate(Snapshots.SettlementCursorSnapshot.PresentationData);
+			minor.SettlementGUID = new SimulationEntityGUID(13);
+			minor.EmpireIndex = 1;
+			minor.SettlementActionInfos = new SettlementActionInfo[Enum.GetValues<SettlementActionType>().Max(type => (int)type) + 1];
+			Snapshots.SettlementCursorSnapshot.SetPresentationData(minor);
+			SelectionScreensTests.Click(PresentationRoot.PresentationEntityFactoryController.DistrictPresentationEntities.Select(access => access.Entity).Single(entity => entity != null && entity.WorldPosition == new WorldPosition(minorTile)).transform.position, new WorldPosition(minorTile));
+			MinorFactionScreen minorScreen = Screens.Window<MinorFactionScreen>();
+			Assert.True(Screens.RunUntil(() => minorScreen.Shown && !squadronScreen.Shown && !settlementScreen.Shown, 10, Snapshots.SettlementCursorSnapshot, Snapshots.MinorPatronageSnapshot));
+			Assert.Contains("MinorFaction_01", Screens.Text(Screens.Field<object>(minorScreen, "minorFactionHeaderPanel"), "minorFactionNameLabel"));
+		}
+
+		/// <summary>
+		/// The city center of a settlement of that empire, as the simulation presents it among the districts that the local
+		/// empire sees.
+		/// </summary>
+		private static DistrictInfo CityCenter(ulong guid, ulong settlement, int tile, int empire)
+		{
+			return new DistrictInfo { SimulationEntityGUID = new SimulationEntityGUID(guid), SettlementSimulationEntityGUID = settlement, TileIndex = tile, EmpireIndex = (byte)empire, DistrictDefinitionName = new StaticString("Extension_Base_CityCenter"), IsAllocated = true, IsMainBorough = true, HealthRatio = 1f, DistrictType = Cyrotor.Mercury.Terrain.DistrictTypes.Central };
 		}
 
 		/// <summary>

@@ -5,7 +5,10 @@ namespace Cyrotor.UI.Interactables
 {
 	public class UIScrollView : UIControl
 	{
-		public UITransform Content { get; set; }
+		[SerializeField]
+		private UITransform content;
+
+		public UITransform Content { get => this.content; set => this.content = value; }
 
 		public UITransform Viewport { get; set; }
 
