@@ -360,6 +360,7 @@ namespace Mercury.Player
 			{ "ReligionTenetsScreen", Program.BuildReligionTenetsScreen },
 			{ "EmpireScreen", Program.BuildEmpireScreen },
 			{ "AllMilitaryForcesWindow", window => Program.SetLines<Cyrotor.Mercury.UI.AllMilitaryForcesWindow_MilitaryForceItem>(window, "unitItemsTable", 4) },
+			{ "BattleAftermathScreen", Program.BuildBattleAftermathScreen },
 		};
 
 		/// <summary>
@@ -728,6 +729,19 @@ namespace Mercury.Player
 			foreach (TOwner owner in window.GetComponentsInChildren<TOwner>(true))
 			{
 				Program.SetField(owner, field, Program.PrefabReferenceTo(component));
+			}
+		}
+
+		/// <summary>
+		/// The battle aftermath screen's contender lists its participants from a participant item prefab, whose units table
+		/// holds four units a line.
+		/// </summary>
+		private static void BuildBattleAftermathScreen(Component window)
+		{
+			Program.SetPrefab<Cyrotor.Mercury.UI.BattleAftermathScreen_Contender>(window, "aftermathParticipantItemPrefab", typeof(Cyrotor.Mercury.UI.BattleAftermathScreen_Contender_ParticipantItem));
+			foreach (Cyrotor.Mercury.UI.BattleAftermathScreen_Contender contender in window.GetComponentsInChildren<Cyrotor.Mercury.UI.BattleAftermathScreen_Contender>(true))
+			{
+				Program.SetLines<Cyrotor.Mercury.UI.BattleAftermathScreen_Contender_ParticipantItem>(((Cyrotor.UI.PrefabReference)Program.GetField(contender, "aftermathParticipantItemPrefab")).Transform, "unitItemsTable", 4);
 			}
 		}
 

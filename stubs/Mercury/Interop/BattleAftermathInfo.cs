@@ -16,9 +16,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public int DefenderTerritoryIndex;
 
-		public bool IsContender(int arg0)
+		public bool IsContender(int empireIndex)
 		{
-			return default(bool);
+			return this.Attacker.IndexOfContender(empireIndex) >= 0 || this.Defender.IndexOfContender(empireIndex) >= 0;
 		}
 
 		public int NumberOfRounds;

@@ -12,7 +12,16 @@ namespace Cyrotor.Mercury.Interop
 
 		public int IndexOfMainParticipant()
 		{
-			return default(int);
+			int count = this.ParticipantAftermathInfos?.Length ?? 0;
+			for (int index = 0; index < count; index++)
+			{
+				if (this.ParticipantAftermathInfos[index].ParticipantRole == Cyrotor.Mercury.Simulation.ParticipantRole.Main)
+				{
+					return index;
+				}
+			}
+
+			return -1;
 		}
 
 		public Cyrotor.Mercury.Interop.ParticipantAftermathInfo[] ParticipantAftermathInfos;

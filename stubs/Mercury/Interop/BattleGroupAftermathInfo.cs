@@ -18,14 +18,23 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.FixedPoint HealthRatioBeforeBattle;
 
-		public int IndexOfContender(object arg0)
+		public int IndexOfContender(int empireIndex)
 		{
-			return default(int);
+			int count = this.BattleContenderAftermathInfos?.Length ?? 0;
+			for (int index = 0; index < count; index++)
+			{
+				if (this.BattleContenderAftermathInfos[index].EmpireIndex == empireIndex)
+				{
+					return index;
+				}
+			}
+
+			return -1;
 		}
 
 		public bool IsLocalEmpireContainedInThisGroup()
 		{
-			return default(bool);
+			return this.IndexOfContender(Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex) >= 0;
 		}
 
 		public int LeaderEmpireIndex;

@@ -10,15 +10,15 @@ namespace Cyrotor.Mercury.Interop
 		{
 			public int EmpireIndex;
 
-			public int IndexOf(int arg0)
-		{
-			return default(int);
-		}
+			public int IndexOf(int notificationId)
+			{
+				return this.Notifications?.FindIndex(notification => notification.NotificationId == notificationId) ?? -1;
+			}
 
-			public int IndexOfBattleAftermath(Cyrotor.Mercury.Simulation.SimulationEntityGUID arg0)
-		{
-			return default(int);
-		}
+			public int IndexOfBattleAftermath(Cyrotor.Mercury.Simulation.SimulationEntityGUID battleGuid)
+			{
+				return this.Notifications?.FindIndex(notification => notification is Notification<BattleAftermathNotificationData> aftermath && aftermath.Data.BattleAftermathInfo.BattleGUID == battleGuid) ?? -1;
+			}
 
 			public int IndexOfBombardmentSufferedStack(int arg0)
 		{

@@ -176,10 +176,12 @@ namespace Mercury.Tests.InGameUI
 		/// <summary>
 		/// A battle that the local empire's army starts against another empire's army comes in the battle report snapshot:
 		/// once the simulation asks the attacker to confirm it, the battle is selected and the battle screen shows it, with
-		/// the attacker's objective (eliminate all).
+		/// the attacker's objective (eliminate all). Once the simulation reports the battle's aftermath in the notification
+		/// banner, its pin shows on the world; a click on it shows the aftermath screen on the local empire's side, with its
+		/// army and its unit.
 		/// </summary>
 		[Fact]
-		public void ABattleOfTheSnapshotShowsTheBattleScreen()
+		public void ABattleOfTheSnapshotShowsTheBattleScreenThenItsAftermath()
 		{
 			int attackerTile = (5 * InGame.Width) + 5;
 			int defenderTile = (5 * InGame.Width) + 6;
@@ -220,6 +222,38 @@ namespace Mercury.Tests.InGameUI
 			Assert.True(GameFixture.RunUntil(() => screen.Shown, 10));
 			Assert.IsType<BattleReportCursor>(PresentationRoot.PresentationCursorController.CurrentCursor);
 			Assert.Equal("%BattleObjectiveEliminateAll", Screens.Text(Screens.Field<object>(screen, "battleStatus"), "objectiveLabel"));
+
+			var aftermath = new Notification<BattleAftermathNotificationData> { NotificationId = 61, NotificationDataType = typeof(BattleAftermathNotificationData), NotificationStatus = NotificationStatus.Active };
+			aftermath.Data.BattleAftermathInfo = new BattleAftermathInfo
+			{
+				BattleGUID = new SimulationEntityGUID(31),
+				NumberOfRounds = 3,
+				DefenderTerritoryIndex = 0,
+				TerritorySettlementIndex = -1,
+				Attacker = SelectionScreensTests.AftermathGroup(0, 21, attackerTile, BattleResult.Victory, 5),
+				Defender = SelectionScreensTests.AftermathGroup(1, 22, defenderTile, BattleResult.Defeat, 0),
+			};
+			NotificationBannerSnapshot.Data banner = Snapshots.NotificationBannerSnapshot.PresentationData;
+			banner.Notifications.Add(aftermath);
+			Snapshots.NotificationBannerSnapshot.SetPresentationData(banner);
+			Assert.True(GameFixture.RunUntil(() => UnityEngine.Object.FindObjectsOfType<BattleAftermathPin>().Any(pin => pin.Shown), 10));
+			Screens.Field<Cyrotor.UI.Interactables.UIButton>(UnityEngine.Object.FindObjectsOfType<BattleAftermathPin>().Single(pin => pin.Shown), "pinButton").Click();
+			BattleAftermathScreen aftermathScreen = Screens.Window<BattleAftermathScreen>();
+			Assert.True(GameFixture.RunUntil(() => aftermathScreen.Shown && !screen.Shown, 10));
+			Assert.Equal(0, aftermathScreen.SelectedBattleAftermathContenderEmpireIndex);
+			BattleAftermathScreen_Contender_ParticipantItem participant = Assert.Single(Screens.Field<System.Collections.Generic.List<BattleAftermathScreen_Contender_ParticipantItem>>(Screens.Field<object>(aftermathScreen, "contender"), "currentAftermathParticipantItems"));
+			Assert.Equal(new SimulationEntityGUID(21), participant.ParticipantGUID);
+			Assert.Single(Screens.Field<System.Collections.Generic.List<UnitItem2>>(participant, "currentUnitItems"));
+		}
+
+		/// <summary>
+		/// A side of a battle's aftermath as the simulation reports it: its leading empire, the one contender of that
+		/// empire with its army as the main participant, the side's result and the strength it kept.
+		/// </summary>
+		private static BattleGroupAftermathInfo AftermathGroup(int empire, ulong armyGuid, int tile, BattleResult result, int strength)
+		{
+			var participant = new ParticipantAftermathInfo { ParticipantGUID = new SimulationEntityGUID(armyGuid), EmpireIndex = empire, ParticipantRole = ParticipantRole.Main, CombatStrengthAfterBattle = strength, BattleUnitAftermathInfos = new[] { new BattleUnitAftermathInfo { EmpireIndex = empire, UnitGUID = new SimulationEntityGUID(armyGuid + 100), UnitDefinitionName = new StaticString("Unit_Archer"), HealthRatioBefore = FixedPoint.One, HealthRatioAfter = result == BattleResult.Victory ? FixedPoint.One : FixedPoint.Zero, IsDead = result != BattleResult.Victory } } };
+			return new BattleGroupAftermathInfo { LeaderEmpireIndex = empire, BattleResult = result, WorldPosition = new WorldPosition(tile), CombatStrengthBeforeBattle = 5, CombatStrengthAfterBattle = strength, HealthRatioBeforeBattle = FixedPoint.One, HealthRatioAfterBattle = strength > 0 ? FixedPoint.One : FixedPoint.Zero, BattleContenderAftermathInfos = new[] { new BattleContenderAftermathInfo { EmpireIndex = empire, ParticipantAftermathInfos = new[] { participant } } } };
 		}
 
 		/// <summary>
