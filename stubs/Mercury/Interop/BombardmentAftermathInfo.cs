@@ -12,13 +12,11 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Interop.DamageActionType BombardmentType;
 
-		public Cyrotor.Mercury.Interop.BombardmentAftermathInfo[] Data;
-
-		public int Frame;
-
-		public bool IsEmpireConcerned(int arg0)
+		public bool IsEmpireConcerned(int empireIndex)
 		{
-			return default(bool);
+			int index = -1;
+			this.TryGetIndexOfAftermathPerTargetEmpire(empireIndex, ref index);
+			return this.StrikerEmpireIndex == empireIndex || index >= 0;
 		}
 
 		public bool IsStealthy;
@@ -27,10 +25,18 @@ namespace Cyrotor.Mercury.Interop
 
 		public int StrikerEmpireIndex;
 
-		public int StrikerEntityNameInfo;
+		public Cyrotor.Mercury.Interop.EntityNameInfo StrikerEntityNameInfo;
 
-		public void TryGetIndexOfAftermathPerTargetEmpire(int arg0, ref int arg1)
+		public void TryGetIndexOfAftermathPerTargetEmpire(int empireIndex, ref int index)
 		{
+			for (int aftermath = 0; aftermath < this.AftermathPerEmpireCount; aftermath++)
+			{
+				if (this.AftermathPerEmpire[aftermath].TargetEmpireIndex == empireIndex)
+				{
+					index = aftermath;
+					return;
+				}
+			}
 		}
 	}
 }

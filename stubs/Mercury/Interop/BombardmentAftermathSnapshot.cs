@@ -8,7 +8,7 @@ namespace Cyrotor.Mercury.Interop
 	{
 		public partial class Data : Snapshot.Data
 		{
-			public Cyrotor.Mercury.Interop.BombardmentAftermathInfo BombardmentAftermathInfo;
+			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.BombardmentAftermathInfo> BombardmentAftermathInfo;
 
 			public Cyrotor.Mercury.Interop.ArrayWithFrame<Cyrotor.Mercury.Interop.BombardmentAftermathStack> BombardmentAftermathStack;
 		}

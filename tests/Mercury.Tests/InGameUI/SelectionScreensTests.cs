@@ -176,12 +176,13 @@ namespace Mercury.Tests.InGameUI
 		/// <summary>
 		/// A battle that the local empire's army starts against another empire's army comes in the battle report snapshot:
 		/// once the simulation asks the attacker to confirm it, the battle is selected and the battle screen shows it, with
-		/// the attacker's objective (eliminate all). Once the simulation reports the battle's aftermath in the notification
-		/// banner, its pin shows on the world; a click on it shows the aftermath screen on the local empire's side, with its
-		/// army and its unit.
+		/// the attacker's objective (eliminate all). Once the battle is over and the simulation reports its aftermath in the
+		/// notification banner, its pin shows on the world; a click on it shows the aftermath screen on the local empire's
+		/// side, with its army and its unit. A bombardment of the local empire that the simulation then reports shows its pin
+		/// too, and a click on it the bombardment aftermath screen on the local empire's losses.
 		/// </summary>
 		[Fact]
-		public void ABattleOfTheSnapshotShowsTheBattleScreenThenItsAftermath()
+		public void ABattleOfTheSnapshotShowsTheBattleScreenThenItsAftermathAndABombardmentItsAftermath()
 		{
 			int attackerTile = (5 * InGame.Width) + 5;
 			int defenderTile = (5 * InGame.Width) + 6;
@@ -193,6 +194,7 @@ namespace Mercury.Tests.InGameUI
 			data.ArmyInfo = new ArrayWithFrame<ArmyInfo>(new[] { InGame.Army(21, attackerTile), InGame.Army(22, defenderTile) }, 1);
 			data.ArmyInfo.Data[1].EmpireIndex = 1;
 			Screens.Enter(this.game, data);
+			Snapshots.DiplomaticCursorSnapshot.SetPresentationData((DiplomaticCursorSnapshot.Data)Screens.Allocate(Snapshots.DiplomaticCursorSnapshot.PresentationData));
 
 			var report = new BattleReport
 			{
@@ -233,6 +235,7 @@ namespace Mercury.Tests.InGameUI
 				Attacker = SelectionScreensTests.AftermathGroup(0, 21, attackerTile, BattleResult.Victory, 5),
 				Defender = SelectionScreensTests.AftermathGroup(1, 22, defenderTile, BattleResult.Defeat, 0),
 			};
+			Snapshots.BattleReportSnapshot.SetPresentationData(new BattleReportSnapshot.Data());
 			NotificationBannerSnapshot.Data banner = Snapshots.NotificationBannerSnapshot.PresentationData;
 			banner.Notifications.Add(aftermath);
 			Snapshots.NotificationBannerSnapshot.SetPresentationData(banner);
@@ -244,6 +247,28 @@ namespace Mercury.Tests.InGameUI
 			BattleAftermathScreen_Contender_ParticipantItem participant = Assert.Single(Screens.Field<System.Collections.Generic.List<BattleAftermathScreen_Contender_ParticipantItem>>(Screens.Field<object>(aftermathScreen, "contender"), "currentAftermathParticipantItems"));
 			Assert.Equal(new SimulationEntityGUID(21), participant.ParticipantGUID);
 			Assert.Single(Screens.Field<System.Collections.Generic.List<UnitItem2>>(participant, "currentUnitItems"));
+
+			var bombardment = (BombardmentAftermathSnapshot.Data)Screens.Allocate(Snapshots.BombardmentAftermathSnapshot.PresentationData);
+			var strike = new BombardmentAftermathInfo { BombardmentType = DamageActionType.Artillery, StrikeGUID = new SimulationEntityGUID(71), StrikerEmpireIndex = 1, StrikerEntityNameInfo = new EntityNameInfo { UserDefinedName = "Rams" }, AftermathPerEmpireCount = 2 };
+			strike.AftermathPerEmpire = new[] { SelectionScreensTests.Bombarded(1, FixedPoint.One), SelectionScreensTests.Bombarded(0, FixedPoint.HalfOne) };
+			bombardment.BombardmentAftermathInfo = new ArrayWithFrame<BombardmentAftermathInfo>(new[] { strike }, 1);
+			bombardment.BombardmentAftermathStack = new ArrayWithFrame<BombardmentAftermathStack>(new[] { new BombardmentAftermathStack { PoolAllocationIndex = 0, TileIndex = attackerTile, AftermathAllocationIndexCount = 1, AftermathAllocationIndexes = new[] { 0 } } }, 1);
+			Snapshots.BombardmentAftermathSnapshot.SetPresentationData(bombardment);
+			Assert.True(GameFixture.RunUntil(() => UnityEngine.Object.FindObjectsOfType<BombardmentAftermathPin>().Any(pin => pin.Shown), 10));
+			Screens.Field<Cyrotor.UI.Interactables.UIButton>(UnityEngine.Object.FindObjectsOfType<BombardmentAftermathPin>().Single(pin => pin.Shown), "pinButton").Click();
+			BombardmentAftermathScreen bombardmentScreen = Screens.Window<BombardmentAftermathScreen>();
+			Assert.True(GameFixture.RunUntil(() => bombardmentScreen.Shown, 10));
+			Assert.Equal(1, bombardmentScreen.NumberOfAftermaths);
+			Assert.Equal(0, bombardmentScreen.TargetBombardmentAftermathEmpireInfo.TargetEmpireIndex);
+			Assert.Equal(FixedPoint.HalfOne, bombardmentScreen.TargetBombardmentAftermathEmpireInfo.TargetHealthAfter);
+		}
+
+		/// <summary>
+		/// What a bombardment did to an empire, as the simulation reports it: its health before and after, nothing lost.
+		/// </summary>
+		private static BombardmentAftermathEmpireInfo Bombarded(int empire, FixedPoint healthAfter)
+		{
+			return new BombardmentAftermathEmpireInfo { TargetEmpireIndex = empire, TargetHealthBefore = FixedPoint.One, TargetHealthAfter = healthAfter, Collections = new BombardmentAftermathUnitCollectionInfo[0], Districts = new BombardmentAftermathDistrictInfo[0], TargetLostTradeRoadInfos = new BombardmentAftermathTradeRoadInfo[0] };
 		}
 
 		/// <summary>
