@@ -32,16 +32,30 @@ namespace Mercury.Tests.InGameUI
 		/// <summary>
 		/// A click on the empire's city selects it: the settlement screen shows the name that the settlement cursor's snapshot
 		/// presents. A click on the empire's army then selects it: the army screen takes the settlement screen's place and
-		/// shows an item for each unit that the army cursor's snapshot presents.
+		/// shows an item for each unit that the army cursor's snapshot presents. A click on its squadron opens the squadron
+		/// screen with the squadron cursor's name and units, and a click on a minor faction's settlement the minor faction
+		/// screen with that faction's name.
 		/// </summary>
 		[Fact]
-		public void AClickOnASettlementThenOnAnArmyOpensTheirScreens()
+		public void AClickOnASettlementAnArmyASquadronAndAMinorFactionOpensTheirScreens()
 		{
 			int cityTile = (5 * InGame.Width) + 3;
+			int squadronTile = (5 * InGame.Width) + 4;
+			int minorTile = (4 * InGame.Width) + 4;
 			GameSnapshot.Data data = Screens.NewGame();
-			data.SettlementInfo = new ArrayWithFrame<SettlementInfo>(new[] { new SettlementInfo { SimulationEntityGUID = new SimulationEntityGUID(11), TileIndex = cityTile, EmpireIndex = 0, SiegeInfoIndex = -1 } }, 1);
-			data.LocalEmpireInfo.DistrictInfo = new ArrayWithFrame<DistrictInfo>(new[] { new DistrictInfo { SimulationEntityGUID = new SimulationEntityGUID(12), SettlementSimulationEntityGUID = 11, TileIndex = cityTile, EmpireIndex = 0, DistrictDefinitionName = new StaticString("Extension_Base_CityCenter"), IsAllocated = true, IsMainBorough = true, HealthRatio = 1f, DistrictType = Cyrotor.Mercury.Terrain.DistrictTypes.Central } }, 1);
+			data.EmpireInfo = new[] { data.EmpireInfo[0], data.EmpireInfo[0], data.EmpireInfo[0] };
+			data.EmpireInfo[1].SimulationEntityGuid = new SimulationEntityGUID(101);
+			data.EmpireInfo[1].IsControlledByHuman = false;
+			data.EmpireInfo[1].CurrentFactionDefinitionName = new StaticString("MinorFaction_01");
+			data.EmpireInfo[1].IdeologyInfo.CulturalProximityPerEmpire = new ArrayWithFrame<CulturalProximityInfo>(Enumerable.Repeat(new CulturalProximityInfo { CulturalProximityDefinitionName = new StaticString("CulturalProximity_Neutral"), Value = FixedPoint.HalfOne }, 3).ToArray(), 1);
+			data.EmpireInfo[2].SimulationEntityGuid = new SimulationEntityGUID(102);
+			data.EmpireInfo[2].IsControlledByHuman = false;
+			data.SettlementInfo = new ArrayWithFrame<SettlementInfo>(new[] { new SettlementInfo { SimulationEntityGUID = new SimulationEntityGUID(11), TileIndex = cityTile, EmpireIndex = 0, SiegeInfoIndex = -1 }, new SettlementInfo { SimulationEntityGUID = new SimulationEntityGUID(13), TileIndex = minorTile, EmpireIndex = 1, SiegeInfoIndex = -1 } }, 1);
+			data.LocalEmpireInfo.DistrictInfo = new ArrayWithFrame<DistrictInfo>(new[] { SelectionScreensTests.CityCenter(12, 11, cityTile, 0), SelectionScreensTests.CityCenter(14, 13, minorTile, 1) }, 1);
 			data.ArmyInfo = new ArrayWithFrame<ArmyInfo>(new[] { InGame.Army(21, (5 * InGame.Width) + 5) }, 1);
+			data.TerritoryInfo.Data[0].AdjacentTerritoryIndexes = new[] { 1 };
+			data.TerritoryInfo.Data[1].AdjacentTerritoryIndexes = new[] { 0 };
+			data.SquadronInfo = new ArrayWithFrame<SquadronInfo>(new[] { (SquadronInfo)Screens.Allocate(new SquadronInfo { SimulationEntityGUID = new SimulationEntityGUID(51), TileIndex = squadronTile, NumberOfUnits = 1, HealthRatio = FixedPoint.One, LeaderUnitGUID = new SimulationEntityGUID(33), LeaderUnitDefinitionName = new StaticString("Unit_Archer") }) }, 1);
 			Screens.Enter(this.game, data);
 
 			var settlement = (SettlementCursorSnapshot.Data)Screens.Allocate(Snapshots.SettlementCursorSnapshot.PresentationData);
@@ -50,7 +64,7 @@ namespace Mercury.Tests.InGameUI
 			settlement.EntityName = new EntityNameInfo { UserDefinedName = "Aspar" };
 			settlement.SettlementActionInfos = new SettlementActionInfo[Enum.GetValues<SettlementActionType>().Max(type => (int)type) + 1];
 			Snapshots.SettlementCursorSnapshot.SetPresentationData(settlement);
-			SelectionScreensTests.Click(PresentationRoot.PresentationEntityFactoryController.DistrictPresentationEntities.Select(access => access.Entity).Single(entity => entity != null).transform.position, new WorldPosition(cityTile));
+			SelectionScreensTests.Click(PresentationRoot.PresentationEntityFactoryController.DistrictPresentationEntities.Select(access => access.Entity).Single(entity => entity != null && entity.WorldPosition == new WorldPosition(cityTile)).transform.position, new WorldPosition(cityTile));
 			SettlementScreen settlementScreen = Screens.Window<SettlementScreen>();
 			Assert.True(GameFixture.RunUntil(() => settlementScreen.Shown, 10));
 			Assert.Equal("Aspar", Screens.Text(Screens.Field<object>(settlementScreen, "headerPanel"), "settlementNameLabel"));
@@ -69,20 +83,62 @@ namespace Mercury.Tests.InGameUI
 			ArmyScreen armyScreen = Screens.Window<ArmyScreen>();
 			Assert.True(GameFixture.RunUntil(() => armyScreen.Shown && !settlementScreen.Shown, 10));
 			Assert.Equal(2, Screens.Field<Cyrotor.UI.PerformanceList<UnitItem_Toggle>>(Screens.Field<object>(armyScreen, "militaryForceManagementPanel"), "filledUnitItems").Count);
+
+			var squadron = (SquadronCursorSnapshot.Data)Screens.Allocate(Snapshots.SquadronCursorSnapshot.PresentationData);
+			squadron.EntityGUID = new SimulationEntityGUID(51);
+			squadron.EntityName = new EntityNameInfo { UserDefinedName = "Zephyr" };
+			squadron.TileIndex = squadronTile;
+			squadron.NumberOfUnits = 1;
+			squadron.SquadronActions = new SquadronActionInfo[Enum.GetValues<SquadronActionType>().Max(type => (int)type) + 1];
+			squadron.UnitInfo = new[] { SelectionScreensTests.Unit(33) };
+			squadron.UnitState = new Cyrotor.Mercury.Simulation.SquadronState[1];
+			Snapshots.SquadronCursorSnapshot.SetPresentationData(squadron);
+			SelectionScreensTests.Click(PresentationRoot.PresentationEntityFactoryController.GetSquadron(51).transform.position, new WorldPosition(squadronTile));
+			SquadronScreen squadronScreen = Screens.Window<SquadronScreen>();
+			Assert.True(GameFixture.RunUntil(() => squadronScreen.Shown && !armyScreen.Shown, 10));
+			Assert.Equal("Zephyr", Screens.Text(Screens.Field<object>(squadronScreen, "headerPanel"), "squadronNameLabel"));
+			Assert.Equal(1, Screens.Field<Cyrotor.UI.PerformanceList<UnitItem_Toggle>>(Screens.Field<object>(squadronScreen, "militaryForceManagementPanel"), "filledUnitItems").Count);
+
+			var minor = (SettlementCursorSnapshot.Data)Screens.Allocate(Snapshots.SettlementCursorSnapshot.PresentationData);
+			minor.SettlementGUID = new SimulationEntityGUID(13);
+			minor.EmpireIndex = 1;
+			minor.SettlementActionInfos = new SettlementActionInfo[Enum.GetValues<SettlementActionType>().Max(type => (int)type) + 1];
+			Snapshots.SettlementCursorSnapshot.SetPresentationData(minor);
+			SelectionScreensTests.Click(PresentationRoot.PresentationEntityFactoryController.DistrictPresentationEntities.Select(access => access.Entity).Single(entity => entity != null && entity.WorldPosition == new WorldPosition(minorTile)).transform.position, new WorldPosition(minorTile));
+			MinorFactionScreen minorScreen = Screens.Window<MinorFactionScreen>();
+			Assert.True(GameFixture.RunUntil(() => minorScreen.Shown && !squadronScreen.Shown && !settlementScreen.Shown, 10));
+			Assert.Contains("MinorFaction_01", Screens.Text(Screens.Field<object>(minorScreen, "minorFactionHeaderPanel"), "minorFactionNameLabel"));
+		}
+
+		/// <summary>
+		/// The city center of a settlement of that empire, as the simulation presents it among the districts that the local
+		/// empire sees.
+		/// </summary>
+		private static DistrictInfo CityCenter(ulong guid, ulong settlement, int tile, int empire)
+		{
+			return new DistrictInfo { SimulationEntityGUID = new SimulationEntityGUID(guid), SettlementSimulationEntityGUID = settlement, TileIndex = tile, EmpireIndex = (byte)empire, DistrictDefinitionName = new StaticString("Extension_Base_CityCenter"), IsAllocated = true, IsMainBorough = true, HealthRatio = 1f, DistrictType = Cyrotor.Mercury.Terrain.DistrictTypes.Central };
 		}
 
 		/// <summary>
 		/// The management banner's settlements toggle opens the all-settlements window, which lists each settlement that its
-		/// snapshot presents with its population.
+		/// snapshot presents with its population; the military forces toggle then opens the all-military-forces window in its
+		/// place, which lists each land army of its snapshot with an item for each of its units, and its air tab the squadrons.
 		/// </summary>
 		[Fact]
-		public void TheManagementBannerOpensTheListOfSettlements()
+		public void TheManagementBannerOpensTheListsOfSettlementsAndMilitaryForces()
 		{
 			GameSnapshot.Data data = Screens.NewGame();
 			data.SettlementInfo = new ArrayWithFrame<SettlementInfo>(new[] { new SettlementInfo { SimulationEntityGUID = new SimulationEntityGUID(11), TileIndex = (5 * InGame.Width) + 3, EmpireIndex = 0, SiegeInfoIndex = -1 } }, 1);
+			data.ArmyInfo = new ArrayWithFrame<ArmyInfo>(new[] { InGame.Army(21, (5 * InGame.Width) + 5) }, 1);
+			data.TerritoryInfo.Data[0].AdjacentTerritoryIndexes = new[] { 1 };
+			data.TerritoryInfo.Data[1].AdjacentTerritoryIndexes = new[] { 0 };
+			data.SquadronInfo = new ArrayWithFrame<SquadronInfo>(new[] { (SquadronInfo)Screens.Allocate(new SquadronInfo { SimulationEntityGUID = new SimulationEntityGUID(51), TileIndex = (5 * InGame.Width) + 3, NumberOfUnits = 1, HealthRatio = FixedPoint.One, LeaderUnitGUID = new SimulationEntityGUID(33), LeaderUnitDefinitionName = new StaticString("Unit_Archer") }) }, 1);
 			data.EmpireInfo[0].SortedSettlementGUIDsLength = 1;
+			data.EmpireInfo[0].SortedArmyGUIDsLength = 1;
 			data.LocalEmpireInfo.SortedSettlementGUIDs = new[] { new SimulationEntityGUID(11) };
 			data.LocalEmpireInfo.SortedSettlementGUIDsLength = 1;
+			data.LocalEmpireInfo.SortedArmyGUIDs = new[] { new SimulationEntityGUID(21) };
+			data.LocalEmpireInfo.SortedArmyGUIDsLength = 1;
 			Screens.Enter(this.game, data);
 
 			var settlements = (AllSettlementsWindowSnapshot.Data)Screens.Allocate(Snapshots.AllSettlementsWindowSnapshot.PresentationData);
@@ -97,15 +153,36 @@ namespace Mercury.Tests.InGameUI
 			var settlementItems = Screens.Field<System.Collections.Generic.List<AllSettlementsWindow_SettlementItem>>(Screens.Field<object>(settlementsWindow, "settlementList"), "currentSettlementItems");
 			Assert.True(GameFixture.RunUntil(() => settlementsWindow.Shown && settlementItems.Count == 1, 10));
 			Assert.Contains("7", Screens.Text(settlementItems[0], "popCountLabel"));
+
+			var forces = (AllMilitaryForcesWindowSnapshot.Data)Screens.Allocate(Snapshots.AllMilitaryForcesWindowSnapshot.PresentationData);
+			forces.LandArmiesInfo = new ArrayWithFrame<ArmyInfoWithUnits>(new[] { new ArmyInfoWithUnits { SimulationEntityGUID = new SimulationEntityGUID(21), ArmyInfoIndex = 0, UnitInfo = new[] { SelectionScreensTests.Unit(31), SelectionScreensTests.Unit(32) } } }, 1);
+			forces.NumberOfLandArmies = 1;
+			forces.SquadronsInfo = new ArrayWithFrame<SquadronInfoWithUnits>(new[] { new SquadronInfoWithUnits { SimulationEntityGUID = new SimulationEntityGUID(51), SquadronInfoIndex = 0, UnitInfo = new[] { SelectionScreensTests.Unit(33) } } }, 1);
+			forces.NumberOfSquadrons = 1;
+			Snapshots.AllMilitaryForcesWindowSnapshot.SetPresentationData(forces);
+			Screens.Field<Cyrotor.UI.Interactables.UIToggle>(banner, "allMilitaryForcesToggle").Click();
+			AllMilitaryForcesWindow forcesWindow = Screens.Window<AllMilitaryForcesWindow>();
+			var forceItems = Screens.Field<System.Collections.Generic.List<AllMilitaryForcesWindow_MilitaryForceItem>>(Screens.Field<object>(forcesWindow, "landArmiesList"), "currentMilitaryForceItems");
+			Assert.True(GameFixture.RunUntil(() => forcesWindow.Shown && !settlementsWindow.Shown && forceItems.Count == 1, 10));
+			Assert.Equal(2, Screens.Field<System.Collections.Generic.List<UnitItem2>>(forceItems[0], "currentUnitItems").Count);
+
+			Screens.Field<Cyrotor.UI.Interactables.UIToggle>(Screens.Field<AllMilitaryForcesWindow_TabItem[]>(forcesWindow, "allTabsPerListingMode")[(int)AllMilitaryForcesWindow.ListingMode.Air], "toggle").Click();
+			var squadronItems = Screens.Field<System.Collections.Generic.List<AllMilitaryForcesWindow_MilitaryForceItem>>(Screens.Field<object>(forcesWindow, "squadronsList"), "currentMilitaryForceItems");
+			Assert.True(GameFixture.RunUntil(() => squadronItems.Count == 1, 10));
+			Assert.Equal(new SimulationEntityGUID(51), squadronItems[0].Cache.SimulationEntityGUID);
+			Assert.Single(Screens.Field<System.Collections.Generic.List<UnitItem2>>(squadronItems[0], "currentUnitItems"));
 		}
 
 		/// <summary>
 		/// A battle that the local empire's army starts against another empire's army comes in the battle report snapshot:
 		/// once the simulation asks the attacker to confirm it, the battle is selected and the battle screen shows it, with
-		/// the attacker's objective (eliminate all).
+		/// the attacker's objective (eliminate all). Once the battle is over and the simulation reports its aftermath in the
+		/// notification banner, its pin shows on the world; a click on it shows the aftermath screen on the local empire's
+		/// side, with its army and its unit. A bombardment of the local empire that the simulation then reports shows its pin
+		/// too, and a click on it the bombardment aftermath screen on the local empire's losses.
 		/// </summary>
 		[Fact]
-		public void ABattleOfTheSnapshotShowsTheBattleScreen()
+		public void ABattleOfTheSnapshotShowsTheBattleScreenThenItsAftermathAndABombardmentItsAftermath()
 		{
 			int attackerTile = (5 * InGame.Width) + 5;
 			int defenderTile = (5 * InGame.Width) + 6;
@@ -117,6 +194,7 @@ namespace Mercury.Tests.InGameUI
 			data.ArmyInfo = new ArrayWithFrame<ArmyInfo>(new[] { InGame.Army(21, attackerTile), InGame.Army(22, defenderTile) }, 1);
 			data.ArmyInfo.Data[1].EmpireIndex = 1;
 			Screens.Enter(this.game, data);
+			Snapshots.DiplomaticCursorSnapshot.SetPresentationData((DiplomaticCursorSnapshot.Data)Screens.Allocate(Snapshots.DiplomaticCursorSnapshot.PresentationData));
 
 			var report = new BattleReport
 			{
@@ -146,6 +224,61 @@ namespace Mercury.Tests.InGameUI
 			Assert.True(GameFixture.RunUntil(() => screen.Shown, 10));
 			Assert.IsType<BattleReportCursor>(PresentationRoot.PresentationCursorController.CurrentCursor);
 			Assert.Equal("%BattleObjectiveEliminateAll", Screens.Text(Screens.Field<object>(screen, "battleStatus"), "objectiveLabel"));
+
+			var aftermath = new Notification<BattleAftermathNotificationData> { NotificationId = 61, NotificationDataType = typeof(BattleAftermathNotificationData), NotificationStatus = NotificationStatus.Active };
+			aftermath.Data.BattleAftermathInfo = new BattleAftermathInfo
+			{
+				BattleGUID = new SimulationEntityGUID(31),
+				NumberOfRounds = 3,
+				DefenderTerritoryIndex = 0,
+				TerritorySettlementIndex = -1,
+				Attacker = SelectionScreensTests.AftermathGroup(0, 21, attackerTile, BattleResult.Victory, 5),
+				Defender = SelectionScreensTests.AftermathGroup(1, 22, defenderTile, BattleResult.Defeat, 0),
+			};
+			Snapshots.BattleReportSnapshot.SetPresentationData(new BattleReportSnapshot.Data());
+			NotificationBannerSnapshot.Data banner = Snapshots.NotificationBannerSnapshot.PresentationData;
+			banner.Notifications.Add(aftermath);
+			Snapshots.NotificationBannerSnapshot.SetPresentationData(banner);
+			Assert.True(GameFixture.RunUntil(() => UnityEngine.Object.FindObjectsOfType<BattleAftermathPin>().Any(pin => pin.Shown), 10));
+			Screens.Field<Cyrotor.UI.Interactables.UIButton>(UnityEngine.Object.FindObjectsOfType<BattleAftermathPin>().Single(pin => pin.Shown), "pinButton").Click();
+			BattleAftermathScreen aftermathScreen = Screens.Window<BattleAftermathScreen>();
+			Assert.True(GameFixture.RunUntil(() => aftermathScreen.Shown && !screen.Shown, 10));
+			Assert.Equal(0, aftermathScreen.SelectedBattleAftermathContenderEmpireIndex);
+			BattleAftermathScreen_Contender_ParticipantItem participant = Assert.Single(Screens.Field<System.Collections.Generic.List<BattleAftermathScreen_Contender_ParticipantItem>>(Screens.Field<object>(aftermathScreen, "contender"), "currentAftermathParticipantItems"));
+			Assert.Equal(new SimulationEntityGUID(21), participant.ParticipantGUID);
+			Assert.Single(Screens.Field<System.Collections.Generic.List<UnitItem2>>(participant, "currentUnitItems"));
+
+			var bombardment = (BombardmentAftermathSnapshot.Data)Screens.Allocate(Snapshots.BombardmentAftermathSnapshot.PresentationData);
+			var strike = new BombardmentAftermathInfo { BombardmentType = DamageActionType.Artillery, StrikeGUID = new SimulationEntityGUID(71), StrikerEmpireIndex = 1, StrikerEntityNameInfo = new EntityNameInfo { UserDefinedName = "Rams" }, AftermathPerEmpireCount = 2 };
+			strike.AftermathPerEmpire = new[] { SelectionScreensTests.Bombarded(1, FixedPoint.One), SelectionScreensTests.Bombarded(0, FixedPoint.HalfOne) };
+			bombardment.BombardmentAftermathInfo = new ArrayWithFrame<BombardmentAftermathInfo>(new[] { strike }, 1);
+			bombardment.BombardmentAftermathStack = new ArrayWithFrame<BombardmentAftermathStack>(new[] { new BombardmentAftermathStack { PoolAllocationIndex = 0, TileIndex = attackerTile, AftermathAllocationIndexCount = 1, AftermathAllocationIndexes = new[] { 0 } } }, 1);
+			Snapshots.BombardmentAftermathSnapshot.SetPresentationData(bombardment);
+			Assert.True(GameFixture.RunUntil(() => UnityEngine.Object.FindObjectsOfType<BombardmentAftermathPin>().Any(pin => pin.Shown), 10));
+			Screens.Field<Cyrotor.UI.Interactables.UIButton>(UnityEngine.Object.FindObjectsOfType<BombardmentAftermathPin>().Single(pin => pin.Shown), "pinButton").Click();
+			BombardmentAftermathScreen bombardmentScreen = Screens.Window<BombardmentAftermathScreen>();
+			Assert.True(GameFixture.RunUntil(() => bombardmentScreen.Shown, 10));
+			Assert.Equal(1, bombardmentScreen.NumberOfAftermaths);
+			Assert.Equal(0, bombardmentScreen.TargetBombardmentAftermathEmpireInfo.TargetEmpireIndex);
+			Assert.Equal(FixedPoint.HalfOne, bombardmentScreen.TargetBombardmentAftermathEmpireInfo.TargetHealthAfter);
+		}
+
+		/// <summary>
+		/// What a bombardment did to an empire, as the simulation reports it: its health before and after, nothing lost.
+		/// </summary>
+		private static BombardmentAftermathEmpireInfo Bombarded(int empire, FixedPoint healthAfter)
+		{
+			return new BombardmentAftermathEmpireInfo { TargetEmpireIndex = empire, TargetHealthBefore = FixedPoint.One, TargetHealthAfter = healthAfter, Collections = new BombardmentAftermathUnitCollectionInfo[0], Districts = new BombardmentAftermathDistrictInfo[0], TargetLostTradeRoadInfos = new BombardmentAftermathTradeRoadInfo[0] };
+		}
+
+		/// <summary>
+		/// A side of a battle's aftermath as the simulation reports it: its leading empire, the one contender of that
+		/// empire with its army as the main participant, the side's result and the strength it kept.
+		/// </summary>
+		private static BattleGroupAftermathInfo AftermathGroup(int empire, ulong armyGuid, int tile, BattleResult result, int strength)
+		{
+			var participant = new ParticipantAftermathInfo { ParticipantGUID = new SimulationEntityGUID(armyGuid), EmpireIndex = empire, ParticipantRole = ParticipantRole.Main, CombatStrengthAfterBattle = strength, BattleUnitAftermathInfos = new[] { new BattleUnitAftermathInfo { EmpireIndex = empire, UnitGUID = new SimulationEntityGUID(armyGuid + 100), UnitDefinitionName = new StaticString("Unit_Archer"), HealthRatioBefore = FixedPoint.One, HealthRatioAfter = result == BattleResult.Victory ? FixedPoint.One : FixedPoint.Zero, IsDead = result != BattleResult.Victory } } };
+			return new BattleGroupAftermathInfo { LeaderEmpireIndex = empire, BattleResult = result, WorldPosition = new WorldPosition(tile), CombatStrengthBeforeBattle = 5, CombatStrengthAfterBattle = strength, HealthRatioBeforeBattle = FixedPoint.One, HealthRatioAfterBattle = strength > 0 ? FixedPoint.One : FixedPoint.Zero, BattleContenderAftermathInfos = new[] { new BattleContenderAftermathInfo { EmpireIndex = empire, ParticipantAftermathInfos = new[] { participant } } } };
 		}
 
 		/// <summary>
