@@ -422,10 +422,13 @@ namespace Mercury.Player
 			if (program == "game")
 			{
 				application.GetComponentInChildren<Cyrotor.Mercury.Presentation.InGameView>(true).PresentationPrefab = Program.BuildPresentationPrefab();
+				Program.BuildEntityPrefabs();
 				Component uiManager = application.GetComponentInChildren(findType("Cyrotor.Mercury.UI.UIManager"), true);
 				uiManager.GetType().GetField("loadingScreenPrefab", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(uiManager, ((Component)Resources.Load("LoadingScreen", findType("Cyrotor.Mercury.LoadingScreen"))).transform);
 				// The battle audio module's switch of each battle state: confirmation, deployment, three rounds, victory, defeat.
 				Program.SetField(application.GetComponentInChildren<Cyrotor.Mercury.Audio.BattleAudioModule>(true), "battleStateSwitches", Enumerable.Range(0, 7).Select(state => new Cyrotor.Wwise.Audio.AudioSwitchHandleReference()).ToArray());
+				// The audio scale manager sends each group's bracket through its parameter: a blank handle.
+				Program.SetField(application.GetComponentInChildren<Cyrotor.Mercury.Audio.AudioScaleManager>(true), "audioScaleRTPC", new Cyrotor.Wwise.Audio.AudioGameParameterHandleReference { Value = ScriptableObject.CreateInstance<Cyrotor.Wwise.Audio.AudioGameParameterHandle>() });
 				Cyrotor.Mercury.Terrain.Avatar.AvatarDepictionDirector depictionDirector = application.GetComponentInChildren<Cyrotor.Mercury.Avatar.AvatarManager>(true).DepictionDirector;
 				foreach (string theater in Program.AvatarTheaters)
 				{
@@ -826,6 +829,25 @@ namespace Mercury.Player
 			// A pawn walks at its unit's speed whatever its turn.
 			presentation.GetComponentInChildren<Cyrotor.Mercury.Presentation.PresentationChoreographyController>(true).SpeedMultiplierByDeltaAngle = AnimationCurve.Constant(0f, 180f, 1f);
 			return presentation;
+		}
+
+		/// <summary>
+		/// Builds the entity prefabs of the presentation's settings beyond their blanks: the pawn holds no main sub-pawn (the
+		/// pawn takes the first of the sub-pawns it builds), the army and the battle unit carry their audio scale masters, with
+		/// which their pawns' audio scale slaves register. The settings asset is loaded once a run; so are its prefabs built.
+		/// </summary>
+		private static void BuildEntityPrefabs()
+		{
+			var settings = Cyrotor.Mercury.Presentation.PresentationEntityFactoryControllerSettings.Instance;
+			if (settings.PresentationArmyPrefab.GetComponent<Cyrotor.Mercury.Audio.ArmyAudioScaleMaster>() != null)
+			{
+				return;
+			}
+
+			UnityEngine.Object.DestroyImmediate(settings.PresentationPawnPrefab.MainSubPawn.gameObject);
+			settings.PresentationPawnPrefab.MainSubPawn = null;
+			settings.PresentationArmyPrefab.gameObject.AddComponent<Cyrotor.Mercury.Audio.ArmyAudioScaleMaster>();
+			settings.PresentationBattleUnitPrefab.gameObject.AddComponent<Cyrotor.Mercury.Audio.BattleUnitAudioScaleMaster>();
 		}
 
 		/// <summary>

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Cyrotor;
 using Cyrotor.Mercury;
@@ -19,6 +20,8 @@ namespace Mercury.Tests.Presentation
 	{
 		private readonly GameFixture game;
 
+		private readonly List<string> audioScaleFaults = new List<string>();
+
 		public WorldPresentationTests(GameFixture game)
 		{
 			this.game = game;
@@ -29,6 +32,8 @@ namespace Mercury.Tests.Presentation
 		/// </summary>
 		public void Dispose()
 		{
+			UnityEngine.Application.logMessageReceived -= this.OnEngineLog;
+			Diagnostics.MessageLogged -= this.OnFrameworkLog;
 			InGame.Leave();
 		}
 
@@ -37,11 +42,13 @@ namespace Mercury.Tests.Presentation
 		/// west territory that the city owns is the empire's and the city's region, the east one neutral until the empire
 		/// claims it; the army's pawn is built, and walks along its path to the tile that the simulation moves the army to,
 		/// where the move ends; meanwhile the effect event of its animator's state reaches the effects through the mecanim
-		/// event manager.
+		/// event manager; and the pawn's audio scale slave joins its army's audio scale group with no fault logged.
 		/// </summary>
 		[Fact]
 		public void TheEntitiesAndTerritoriesFollowTheGameSnapshot()
 		{
+			UnityEngine.Application.logMessageReceived += this.OnEngineLog;
+			Diagnostics.MessageLogged += this.OnFrameworkLog;
 			int cityTile = (5 * InGame.Width) + 3;
 			GameSnapshot.Data data = InGame.NewGame();
 			data.SettlementInfo = new ArrayWithFrame<SettlementInfo>(new[] { new SettlementInfo { SimulationEntityGUID = new SimulationEntityGUID(11), TileIndex = cityTile, EmpireIndex = 0, SiegeInfoIndex = -1 } }, 1);
@@ -94,6 +101,7 @@ namespace Mercury.Tests.Presentation
 			Assert.True(GameFixture.RunUntil(() => !army.IsMoving(), 20));
 			Assert.True(Vector3.Distance(pawn.Transform.position, target) < 0.01f);
 			Assert.True(particles.AddedParticleCount > particleCount);
+			Assert.Empty(this.audioScaleFaults);
 		}
 
 		/// <summary>
@@ -131,6 +139,22 @@ namespace Mercury.Tests.Presentation
 			Assert.False(visibility.IsTileVisible(20));
 			Assert.True(visibility.IsTileExplored(20));
 			Assert.True(visibility.IsTileVisible(21));
+		}
+
+		private void OnEngineLog(string condition, string stackTrace, LogType type)
+		{
+			if (type == LogType.Exception && stackTrace != null && stackTrace.Contains("AudioScale"))
+			{
+				this.audioScaleFaults.Add(condition);
+			}
+		}
+
+		private void OnFrameworkLog(LogMessage message)
+		{
+			if (message.LogLevel >= LogLevel.Error && message.Message.Contains("audio scale"))
+			{
+				this.audioScaleFaults.Add(message.Message);
+			}
 		}
 	}
 }
