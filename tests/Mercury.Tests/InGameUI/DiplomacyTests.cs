@@ -57,6 +57,7 @@ namespace Mercury.Tests.InGameUI
 			for (int action = 0; action < cursor.RelationDetails.ActionInfo.Length; action++)
 			{
 				cursor.RelationDetails.ActionInfo[action] = (DiplomaticActionInfo)Screens.Allocate(new DiplomaticActionInfo());
+				cursor.RelationDetails.ActionInfo[action].Badges = new int[diplomacy.LocalEmpireDiplomaticSummary.Badges.Length];
 			}
 
 			cursor.OtherEmpireDiplomaticSummary = Screens.Diplomacy(data).LocalEmpireDiplomaticSummary;
@@ -66,7 +67,7 @@ namespace Mercury.Tests.InGameUI
 			Snapshots.DiplomaticCursorSnapshot.SetPresentationData(cursor);
 			Screens.Field<Cyrotor.UI.Interactables.UIButton>(portraits[1], "button").Click();
 			DiplomaticScreen screen = Screens.Window<DiplomaticScreen>();
-			Assert.True(Screens.RunUntil(() => screen.Shown, 10, Snapshots.DiplomaticCursorSnapshot));
+			Assert.True(GameFixture.RunUntil(() => screen.Shown, 10));
 			Assert.Equal("War", Screens.Text(Screens.Field<object>(screen, "negociationGroup"), "stateLabel"));
 		}
 	}

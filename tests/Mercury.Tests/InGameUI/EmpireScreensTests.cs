@@ -18,19 +18,31 @@ namespace Mercury.Tests.InGameUI
 		}
 
 		/// <summary>
-		/// The end game window stays hidden while the game goes on, and shows once the game snapshot presents the local
-		/// empire's victory and the statistics snapshot, which the window starts, has been presented: the game goes on
-		/// (no game over), so it shows the statistics, with the empire's rank (the second ordinal, from the zero-based rank 1).
+		/// At the game's end (game over, three empires ranked by their final fame), the end game window opens on the podium
+		/// once its logo animation ends, with a place for each ranked empire in the order of the ranking: its rank and its
+		/// final fame.
 		/// </summary>
 		[Fact]
-		public void TheEndGameWindowShowsAtTheGamesEnd()
+		public void ThePodiumShowsTheEmpiresPlacesAtTheGamesEnd()
 		{
 			GameSnapshot.Data data = Screens.NewGame();
+			data.EmpireInfo = new[] { data.EmpireInfo[0], data.EmpireInfo[0], data.EmpireInfo[0] };
+			data.EmpireInfo[1].EmpireIndex = 1;
+			data.EmpireInfo[2].EmpireIndex = 2;
+			data.NumberOfMajorEmpires = 3;
 			Screens.Enter(this.game, data);
-			EndGameWindow window = Screens.Window<EndGameWindow>();
-			GameFixture.RunFrames(5);
-			Assert.False(window.Shown);
 
+			EndGameSnapshot.Data endGame = (EndGameSnapshot.Data)Screens.Allocate(new EndGameSnapshot.Data());
+			endGame.EndGameStatus = EndGameStatus.GameOver;
+			endGame.FinalFamePerEmpireIndex = new[] { (Cyrotor.FixedPoint)40, (Cyrotor.FixedPoint)120, (Cyrotor.FixedPoint)75 };
+			endGame.RankedEmpireIndexes = new[] { 1, 2, 0 };
+			endGame.CivilizationInfoPerEmpireIndex = new CivilizationInfo[3];
+			for (int empire = 0; empire < 3; empire++)
+			{
+				endGame.CivilizationInfoPerEmpireIndex[empire] = new CivilizationInfo { EraSummariesLength = 2, EraSummariesByEraIndex = new[] { new EraSummaryInfo(), new EraSummaryInfo { FactionDefinitionName = data.EmpireInfo[0].CurrentFactionDefinitionName } } };
+			}
+
+			Snapshots.EndGameSnapshot.SetPresentationData(endGame);
 			GameStatisticsSnapshot.Data statistics = Snapshots.GameStatisticsSnapshot.PresentationData;
 			statistics.EmpireStatistics = new[] { (EmpireStatistics)Screens.Allocate(new EmpireStatistics()) };
 			statistics.MiscStatsPerEmpireIndex = new[] { new GameStatisticsSnapshot.MiscStats { Rank = 1 } };
@@ -38,9 +50,17 @@ namespace Mercury.Tests.InGameUI
 			data.EmpireInfo[0].EmpireEndGameStatus = EmpireEndGameStatus.TechnoVictory;
 			Snapshots.GameSnapshot.SetPresentationData(data);
 
-			Assert.True(Screens.RunUntil(() => window.Shown, 10, Snapshots.GameStatisticsSnapshot));
-			Assert.False(Screens.Field<bool>(window, "isGameFinished"));
-			Assert.Equal("%Ordinal2", Screens.Text(Screens.Field<object>(Screens.Field<object>(window, "statistics"), "playerInfo"), "playerRankNumberLabel"));
+			EndGameWindow window = Screens.Window<EndGameWindow>();
+			Assert.True(GameFixture.RunUntil(() => window.Shown, 10));
+			EndGamePodiumPanel podium = Screens.Field<EndGamePodiumPanel>(window, "podium");
+			Assert.Equal(EndGameWindow.EndGamePanel.Podium, Screens.Field<EndGameWindow.EndGamePanel>(window, "currentPanel"));
+			EndGamePodiumPanel_Place[] places = Screens.Field<EndGamePodiumPanel_Place[]>(podium, "placesByRank");
+			Assert.True(podium.UITransform.VisibleSelf);
+			for (int rank = 0; rank < 3; rank++)
+			{
+				Assert.Equal(rank + 1, places[rank].PlaceRank);
+				Assert.Equal(new[] { "120", "75", "40" }[rank], Screens.Text(places[rank], "fameValueLabel"));
+			}
 		}
 
 		/// <summary>
@@ -80,24 +100,24 @@ namespace Mercury.Tests.InGameUI
 			ControlBanner controlBanner = Screens.Window<ControlBanner>();
 
 			Screens.Field<ControlBannerToggle>(controlBanner, "societyButton").Toggle.Click();
-			Assert.True(Screens.RunUntil(() => Screens.Window<ControlBannerSocietyPopup>().Shown, 5, Snapshots.CivicsScreenSnapshot));
+			Assert.True(GameFixture.RunUntil(() => Screens.Window<ControlBannerSocietyPopup>().Shown, 5));
 			Screens.Field<Cyrotor.UI.Interactables.UIButton>(Screens.Window<ControlBannerSocietyPopup>(), "civicsScreenButton").Click();
 			CivicsScreen civicsScreen = Screens.Window<CivicsScreen>();
 			var civicsItems = Screens.Field<System.Collections.Generic.List<CivicsItem>>(civicsScreen, "currentCivicsItems");
-			Assert.True(Screens.RunUntil(() => civicsScreen.Shown && civicsItems.Count == 1, 5, Snapshots.CivicsScreenSnapshot));
+			Assert.True(GameFixture.RunUntil(() => civicsScreen.Shown && civicsItems.Count == 1, 5));
 			Assert.Equal("%Civic_Labour_GuildsTitle", Screens.Text(civicsItems[0], "title"));
 
 			Screens.Field<ControlBannerToggle>(controlBanner, "religionButton").Toggle.Click();
-			Assert.True(Screens.RunUntil(() => Screens.Window<ControlBannerReligionPopup>().Shown, 5, Snapshots.ReligionUISnapshot));
+			Assert.True(GameFixture.RunUntil(() => Screens.Window<ControlBannerReligionPopup>().Shown, 5));
 			Screens.Field<Cyrotor.UI.Interactables.UIButton>(Screens.Window<ControlBannerReligionPopup>(), "goToTenetButton").Click();
 			ReligionTenetsScreen tenetsScreen = Screens.Window<ReligionTenetsScreen>();
-			Assert.True(Screens.RunUntil(() => tenetsScreen.Shown, 5, Snapshots.ReligionUISnapshot));
+			Assert.True(GameFixture.RunUntil(() => tenetsScreen.Shown, 5));
 			var tenets = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Where(tenetsScreen.GetComponentsInChildren<ReligionTenetsScreen_TenetItem>(true), item => item.TenetIndex >= 0));
 			Assert.Equal("Tenet_Tier1", Screens.Text(Assert.Single(tenets), "title"));
 
 			Screens.Window<EmpireBanner>().Toggle.Click();
 			EmpireScreen empireScreen = Screens.Window<EmpireScreen>();
-			Assert.True(Screens.RunUntil(() => empireScreen.Shown, 5, Snapshots.CivilizationEvolutionsScreenSnapshot));
+			Assert.True(GameFixture.RunUntil(() => empireScreen.Shown, 5));
 			Assert.Equal("%Era2Title", Screens.Field<Cyrotor.UI.Renderers.UILabel[]>(Screens.Field<object>(empireScreen, "eraSelector"), "currentTitleLabels")[0].Text);
 			Screens.Window<EmpireBanner>().Toggle.Click();
 			Assert.True(GameFixture.RunUntil(() => !empireScreen.Shown, 5));
@@ -112,7 +132,7 @@ namespace Mercury.Tests.InGameUI
 			Screens.Window<EmpireBanner>().Toggle.Click();
 			NextFactionChoicePanel choice = Screens.Field<NextFactionChoicePanel>(empireScreen, "nextFactionChoicePanel");
 			var cards = Screens.Field<System.Collections.Generic.List<FactionCard>>(choice, "currentFactionCards");
-			Assert.True(Screens.RunUntil(() => empireScreen.Shown && choice.Shown && cards.Count == 1, 5, Snapshots.CivilizationEvolutionsScreenSnapshot));
+			Assert.True(GameFixture.RunUntil(() => empireScreen.Shown && choice.Shown && cards.Count == 1, 5));
 			Assert.Equal("Faction_01", cards[0].FactionDefinition.Name.ToString());
 			Screens.Window<EmpireBanner>().Toggle.Click();
 
@@ -135,12 +155,16 @@ namespace Mercury.Tests.InGameUI
 		/// <summary>
 		/// The control banner's technology button opens the technology popup, which lists the technologies that the
 		/// technology snapshot presents as available (not those researched), by their UI mapper's title; a click on one
-		/// asks the sandbox to research it now.
+		/// asks the sandbox to research it now. The end game window stays hidden while the game goes on, and shows once the
+		/// game snapshot presents the local empire's victory and the statistics snapshot, which the window starts, has been
+		/// presented: the game goes on (no game over), so it shows the statistics, with the empire's rank (the second
+		/// ordinal, from the zero-based rank 1).
 		/// </summary>
 		[Fact]
-		public void TheTechnologyPopupListsTheAvailableTechnologiesAndQueuesTheChosenOne()
+		public void TheTechnologyPopupQueuesTheChosenTechnologyAndTheEndGameWindowShowsAtTheGamesEnd()
 		{
-			Screens.Enter(this.game, Screens.NewGame());
+			GameSnapshot.Data data = Screens.NewGame();
+			Screens.Enter(this.game, data);
 			TechnologyScreenSnapshot.Data technologies = Snapshots.TechnologyScreenSnapshot.PresentationData;
 			technologies.TechnologyInfo = new[]
 			{
@@ -152,7 +176,7 @@ namespace Mercury.Tests.InGameUI
 			Screens.Field<ControlBannerToggle>(Screens.Window<ControlBanner>(), "technologyButton").Toggle.Click();
 			ControlBannerTechnologyPopup popup = Screens.Window<ControlBannerTechnologyPopup>();
 			var items = Screens.Field<System.Collections.Generic.List<ControlBannerTechnologyPopup_TechnologyItem>>(popup, "currentAvailableTechnologyItems");
-			Assert.True(Screens.RunUntil(() => popup.Shown && items.Count == 1, 5, Snapshots.TechnologyScreenSnapshot));
+			Assert.True(GameFixture.RunUntil(() => popup.Shown && items.Count == 1, 5));
 			Assert.Equal("%Technology_Era1_PotteryTitle", Screens.Text(items[0], "title"));
 
 			Cyrotor.Mercury.Sandbox.SandboxManager.PostedOrders.Clear();
@@ -160,6 +184,21 @@ namespace Mercury.Tests.InGameUI
 			GameFixture.RunFrames(2);
 			var order = Assert.IsType<OrderEnqueueTechnology>(Assert.Single(Cyrotor.Mercury.Sandbox.SandboxManager.PostedOrders));
 			Assert.Equal("Technology_Era1_Pottery", order.TechnologyName.ToString());
+
+			EndGameWindow window = Screens.Window<EndGameWindow>();
+			GameFixture.RunFrames(5);
+			Assert.False(window.Shown);
+
+			GameStatisticsSnapshot.Data statistics = Snapshots.GameStatisticsSnapshot.PresentationData;
+			statistics.EmpireStatistics = new[] { (EmpireStatistics)Screens.Allocate(new EmpireStatistics()) };
+			statistics.MiscStatsPerEmpireIndex = new[] { new GameStatisticsSnapshot.MiscStats { Rank = 1 } };
+			Snapshots.GameStatisticsSnapshot.SetPresentationData(statistics);
+			data.EmpireInfo[0].EmpireEndGameStatus = EmpireEndGameStatus.TechnoVictory;
+			Snapshots.GameSnapshot.SetPresentationData(data);
+
+			Assert.True(GameFixture.RunUntil(() => window.Shown, 10));
+			Assert.False(Screens.Field<bool>(window, "isGameFinished"));
+			Assert.Equal("%Ordinal2", Screens.Text(Screens.Field<object>(Screens.Field<object>(window, "statistics"), "playerInfo"), "playerRankNumberLabel"));
 		}
 	}
 }
