@@ -154,7 +154,7 @@ namespace Mercury.Player
 			new KeyValuePair<string, string[]>("CameraGraphicService", new string[0]),
 			new KeyValuePair<string, string[]>("ProceduralTerrainRenderer", new string[0]),
 			new KeyValuePair<string, string[]>("FogOfWarRenderer", new string[0]),
-			new KeyValuePair<string, string[]>("FxManager", new[] { "FxComponentShurikenNewParticleAdder", "FxComponentBlobHgFxAnchorDataBuffer", "FxComponentLevelBuildParticleAdder", "PresentationEntityFeedbackManager" }),
+			new KeyValuePair<string, string[]>("FxManager", new[] { "FxComponentShurikenNewParticleAdder", "FxComponentBlobHgFxAnchorDataBuffer", "FxComponentLevelBuildParticleAdder", "PresentationEntityFeedbackManager", "PresentationProjectileManager" }),
 			new KeyValuePair<string, string[]>("RenderFeatureProvider", new string[0]),
 			new KeyValuePair<string, string[]>("WorldLabelRenderer", new string[0]),
 			new KeyValuePair<string, string[]>("PresentationTerritoryLabels", new string[0]),

@@ -88,7 +88,27 @@ namespace Cyrotor.Mercury.Presentation
 			// Load the pawn definition add on.
 			Animation.PresentationPawnDefinitionAddOn animationAddOn = PresentationPawnDefinitionAddOn.GetOrCreateAddOn(pawnDefinition);
 			if (animationAddOn.LoadingStatus != LoadingStatusEnum.Loaded)
+			{
 				animationAddOn.Load(AnimationManager.Instance);
+				// A main pawn fights, as does a secondary pawn with a bow, whose shots are curved;
+				// a shield fragment gives the pawn its shield.
+				PawnContentFlags contentFlags = pawnDefinition is PresentationPawnDefinition ? PawnContentFlags.Fighter : PawnContentFlags.None;
+				int attachementCount = pawnDefinition.Attachements?.Length ?? 0;
+				for (int index = 0; index < attachementCount; ++index)
+				{
+					PresentationPawnFragment fragment = pawnDefinition.Attachements[index].Fragment.Value;
+					int fragmentType = fragment != null ? PresentationPawnTagConfiguration.NamedFragmentDescriptor.GetStableHashCode(fragment.FragmentType ?? string.Empty) : 0;
+					if (fragmentType == BowWeaponType)
+					{
+						contentFlags |= PawnContentFlags.Fighter | PawnContentFlags.CurvedTrajectory;
+					}
+					else if (fragmentType == ShieldFragmentType)
+					{
+						contentFlags |= PawnContentFlags.Shield;
+					}
+				}
+				animationAddOn.ContentFlags = contentFlags;
+			}
 
 			HasLongWeapon = (animationAddOn.ContentFlags & PawnContentFlags.LongWeapon) != 0;
 			IsShotTrajectoryCurved = (animationAddOn.ContentFlags & PawnContentFlags.CurvedTrajectory) != 0;

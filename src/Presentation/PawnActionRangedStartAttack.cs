@@ -84,7 +84,9 @@ namespace Cyrotor.Mercury.Presentation
 
 		public override void OnPawnActionEnd()
 		{
-			if (this.pawn != null)
+			// A simple attack completes as its attack state starts, before its shot: the action
+			// keeps listening until its first projectile loop is sent.
+			if (this.pawn != null && this.ProjectileLoopIndex >= 0)
 			{
 				this.pawn.ProjectileSent -= this.Pawn_ProjectileSent;
 			}
@@ -127,6 +129,11 @@ namespace Cyrotor.Mercury.Presentation
 			this.isWaitingForNewLoop = false;
 			this.HasAttackStarted = true;
 			this.ProjectileLoopIndex++;
+			if (this.ActionStatus == ActionStatus.Ended)
+			{
+				this.pawn.ProjectileSent -= this.Pawn_ProjectileSent;
+			}
+
 			if (PresentationChoreographyAction.VerboseLog)
 			{
 				Diagnostics.Log($"[PresentationChoreography] PawnActionRangedStartAttack {this.pawn} projectile loop {this.ProjectileLoopIndex} sent ({duration} s) at {UnityEngine.Time.frameCount}.");

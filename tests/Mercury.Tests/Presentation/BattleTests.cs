@@ -30,7 +30,8 @@ namespace Mercury.Tests.Presentation
 		/// plays the report's actions: its arena, its start and its contenders, each with its battle unit and the unit's
 		/// pawn, whose definition the pawn manager holds. Then the first round, in which the local archers shoot at the other
 		/// empire's: the attack gets its fight choreography, whose steps play on the pawns (they wait for the pawns, the
-		/// archer turns to its target, the ranged attack is prepared) up to the shots.
+		/// archer turns to its target, the ranged attack is prepared); the archer's simple attack fires its arrow at the
+		/// target, the choreography waits for its flight, and the effects see the arrow fly and hit.
 		/// </summary>
 		[Fact]
 		public void ABattleOfTheSnapshotGetsItsPresentationAndUnits()
@@ -95,9 +96,21 @@ namespace Mercury.Tests.Presentation
 			Assert.True(UnityEngine.Vector3.Angle(attackerPawn.Transform.forward, defenderPawn.Transform.position - attackerPawn.Transform.position) > 45f);
 			Assert.True(GameFixture.RunUntil(() => choreography.GetPresentationChoreographyActionContainer(new SimulationEntityGUID(41))?.ChoreographyActions.OfType<UnitActionRangedFightSequence>().Single().ActionStatus == Cyrotor.Mercury.Presentation.ActionStatus.Running, 30));
 			PresentationChoreographyActionContainer fight = choreography.GetPresentationChoreographyActionContainer(new SimulationEntityGUID(41));
+			PresentationUnitsFightData fightData = battle.AllUnits[0].FightData;
 			Assert.Equal(battle.BattleGuid, fight.BattleGUID);
 			Assert.All(fight.ChoreographyActions.TakeWhile(action => !(action is UnitActionRangedFightSequence)), action => Assert.Equal(Cyrotor.Mercury.Presentation.ActionStatus.Ended, action.ActionStatus));
 			Assert.True(UnityEngine.Vector3.Angle(attackerPawn.Transform.forward, defenderPawn.Transform.position - attackerPawn.Transform.position) < 1f);
+
+			PawnRangedFightSequence shot = choreography.RangedFightSequencesByPawn[attackerPawn];
+			Assert.True(GameFixture.RunUntil(() => shot.FirstProjectileDuration > 0f, 10));
+			Assert.True(UnityEngine.Vector3.Distance(shot.FirstProjectileDestination, defenderPawn.Transform.position) < 2f);
+			Assert.True(GameFixture.RunUntil(() => fightData.HasUISynchronizationPointBeenReached, 10));
+			var particles = Cyrotor.Graphics.RenderContextAccess.GetInstance<Cyrotor.Graphics.Fx.IFxManager>().GetFxComponent<Cyrotor.Mercury.Fx.FxComponentShurikenNewParticleAdder>();
+			int particleCount = particles.AddedParticleCount;
+			PresentationProjectileManager.Instance.AddParticle(particles, shot.FirstProjectileDuration + 0.1f, UnityEngine.Time.frameCount, 0);
+			Assert.Equal(particleCount + 2, particles.AddedParticleCount);
+			PresentationProjectileManager.Instance.AddParticle(particles, 0.1f, UnityEngine.Time.frameCount, 0);
+			Assert.Equal(particleCount + 2, particles.AddedParticleCount);
 		}
 
 		private static BattleReportUnitInfo Unit(int empire, ulong unitGuid, int tile)

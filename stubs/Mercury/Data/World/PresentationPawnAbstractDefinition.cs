@@ -24,7 +24,7 @@ namespace Cyrotor.Mercury.Data.World
 			Cyrotor.Mercury.Data.PawnAnimationCapabilityProfileType profile = this.AnimationCapabilityProfile;
 			if ((profile & (Cyrotor.Mercury.Data.PawnAnimationCapabilityProfileType.Ranged | Cyrotor.Mercury.Data.PawnAnimationCapabilityProfileType.BigPawnRanged | Cyrotor.Mercury.Data.PawnAnimationCapabilityProfileType.RangedWithDual | Cyrotor.Mercury.Data.PawnAnimationCapabilityProfileType.RangedWithMelee)) != 0)
 			{
-				capabilities |= PawnAnimationCapability.RangedMagicalAttack;
+				capabilities |= PawnAnimationCapability.RangedMagicalAttack | PawnAnimationCapability.SimpleAttack;
 			}
 
 			if ((profile & (Cyrotor.Mercury.Data.PawnAnimationCapabilityProfileType.Ranged | Cyrotor.Mercury.Data.PawnAnimationCapabilityProfileType.BigPawnRanged)) == 0)

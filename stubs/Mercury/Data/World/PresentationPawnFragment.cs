@@ -3,6 +3,7 @@ namespace Cyrotor.Mercury.Data.World
 {
 	public class PresentationPawnFragment : UnityEngine.ScriptableObject
 	{
+		public string FragmentType;
 	}
 
 	public class PresentationPawnFragmentMesh : PresentationPawnFragment

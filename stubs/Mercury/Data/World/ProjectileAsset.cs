@@ -1,7 +1,7 @@
-// Stand-in for the game's data ProjectileAsset.
+// Stand-in for the game's data ProjectileAsset: a projectile's speed and flight, its effects, and where it hits.
 namespace Cyrotor.Mercury.Data.World
 {
-	public class ProjectileAsset
+	public class ProjectileAsset : UnityEngine.ScriptableObject
 	{
 		public enum ImpactOrientation
 		{
@@ -14,40 +14,50 @@ namespace Cyrotor.Mercury.Data.World
 
 		public bool Loaded;
 		public float MissProbability;
-		public dynamic Muzzle;
-		public dynamic SlowingFactor;
+		public Cyrotor.Graphics.Fx.FxEvolverMaterial Muzzle;
+		public float SlowingFactor;
 		public float Speed;
-		public dynamic Trail;
+		public Cyrotor.Graphics.Fx.FxEvolverMaterial Trail;
+		public Cyrotor.Graphics.Fx.FxEvolverMaterial ImpactEffect;
+		public ImpactOrientation ImpactEffectOrientation;
 		public static string GroundMaterial;
 		public static string WaterMaterial;
 
 		public bool DependenciesResolved(Cyrotor.Graphics.Fx.IFxManager arg0, uint arg1)
 		{
-			return default;
+			return arg0 != null;
 		}
 
-		public UnityEngine.Vector3 HitPoint(bool arg0, float arg1, ref UnityEngine.Bounds arg2)
+		public UnityEngine.Vector3 HitPoint(bool miss, float spread, ref UnityEngine.Bounds bounds)
 		{
-			return default;
+			UnityEngine.Vector3 point = bounds.center + UnityEngine.Vector3.Scale(bounds.extents, UnityEngine.Random.insideUnitSphere) * spread;
+			if (miss)
+			{
+				point.x += bounds.size.x * UnityEngine.Mathf.Sign(UnityEngine.Random.Range(-1f, 1f));
+			}
+			return point;
 		}
 
 		public UnityEngine.Vector3 HitPoint(float spread)
 		{
-			return default;
+			UnityEngine.Vector2 offset = UnityEngine.Random.insideUnitCircle * spread;
+			return new UnityEngine.Vector3(offset.x, 0f, offset.y);
 		}
 
-		public Cyrotor.Graphics.Fx.FxEvolverMaterial Impact(int arg0, out ImpactOrientation arg1)
+		public Cyrotor.Graphics.Fx.FxEvolverMaterial Impact(int materialHash, out ImpactOrientation orientation)
 		{
-			arg1 = default;
-			return default;
+			orientation = this.ImpactEffectOrientation;
+			return this.ImpactEffect;
 		}
 
 		public void LoadIFN(Cyrotor.Graphics.Fx.IFxManager arg0, uint arg1)
 		{
+			this.Loaded = arg0 != null;
 		}
 
 		public void UnloadIFN()
 		{
+			this.Loaded = false;
 		}
 	}
 }
