@@ -31,7 +31,7 @@ namespace Mercury.Tests.Presentation
 		public static GameSnapshot.Data NewGame(int empires = 1)
 		{
 			var data = new GameSnapshot.Data();
-			InGame.AllocateArrays(data);
+			Mercury.Tests.InGameUI.Screens.Allocate(data);
 			data.NumberOfMajorEmpires = empires;
 			data.EmpireInfo = new EmpireInfo[empires];
 			for (int empire = 0; empire < empires; empire++)
@@ -42,9 +42,7 @@ namespace Mercury.Tests.Presentation
 			}
 
 			data.LocalEmpireInfo.EmpireIndex = 0;
-			object local = data.LocalEmpireInfo;
-			InGame.AllocateArrays(local);
-			data.LocalEmpireInfo = (LocalEmpireInfo)local;
+			data.LocalEmpireInfo = (LocalEmpireInfo)Mercury.Tests.InGameUI.Screens.Allocate(data.LocalEmpireInfo);
 			var tiles = Enumerable.Repeat(new TileInfo { PointOfInterest = byte.MaxValue }, Width * Height).ToArray();
 			var territories = new TerritoryInfo[2];
 			for (int territory = 0; territory < territories.Length; territory++)
@@ -122,7 +120,7 @@ namespace Mercury.Tests.Presentation
 		{
 			Cyrotor.Mercury.WorldPosition.SetWorldSize(Width, Height, false);
 			var world = new WorldSnapshot.Data();
-			InGame.AllocateArrays(world);
+			Mercury.Tests.InGameUI.Screens.Allocate(world);
 			world.WorldWidth = Width;
 			world.WorldHeight = Height;
 			world.BiomeDefinitions = new[] { new Cyrotor.Mercury.Data.World.BiomeDefinition { name = "Biome_Temperate" } };
@@ -130,7 +128,7 @@ namespace Mercury.Tests.Presentation
 			foreach (FieldInfo field in typeof(Snapshots).GetFields(BindingFlags.Static | BindingFlags.Public))
 			{
 				object blank = Activator.CreateInstance(field.FieldType.GetProperty("PresentationData").PropertyType);
-				InGame.AllocateArrays(blank);
+				Mercury.Tests.InGameUI.Screens.Allocate(blank);
 				field.FieldType.GetMethod("SetPresentationData").Invoke(field.GetValue(null), new[] { blank });
 			}
 
@@ -190,29 +188,6 @@ namespace Mercury.Tests.Presentation
 
 			machine.PostStateChange(typeof(Cyrotor.Mercury.Runtime.RuntimeStateParameter).Assembly.GetType("Cyrotor.Mercury.Runtime.RuntimeState_OutGame", true));
 			Assert.True(GameFixture.RunUntil(() => PresentationRoot.HasBeenShutdown && GameFixture.IsAtMainMenu, 60));
-		}
-
-		/// <summary>
-		/// Allocates the arrays and lists of the data that are not (empty), as the simulation presents them.
-		/// </summary>
-		internal static void AllocateArrays(object data)
-		{
-			foreach (FieldInfo field in data.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
-			{
-				if (field.GetValue(data) != null)
-				{
-					continue;
-				}
-
-				if (field.FieldType.IsArray)
-				{
-					field.SetValue(data, Array.CreateInstance(field.FieldType.GetElementType(), 0));
-				}
-				else if (field.FieldType.IsGenericType && (field.FieldType.GetGenericTypeDefinition() == typeof(ArrayWithFrame<>) || field.FieldType.GetGenericTypeDefinition() == typeof(Cyrotor.Mercury.ListOfStruct<>) || field.FieldType.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>)))
-				{
-					field.SetValue(data, Activator.CreateInstance(field.FieldType));
-				}
-			}
 		}
 	}
 }

@@ -142,10 +142,8 @@ namespace Mercury.Tests.Session
 			NewGameTests.Launch(this.game, data);
 			EndGameWindow endGameWindow = Menus.Window<EndGameWindow>();
 			Assert.False(endGameWindow.Shown);
-			object empireStatistics = new EmpireStatistics();
-			InGame.AllocateArrays(empireStatistics);
 			GameStatisticsSnapshot.Data statistics = Snapshots.GameStatisticsSnapshot.PresentationData;
-			statistics.EmpireStatistics = new[] { (EmpireStatistics)empireStatistics };
+			statistics.EmpireStatistics = new[] { (EmpireStatistics)Mercury.Tests.InGameUI.Screens.Allocate(new EmpireStatistics()) };
 			statistics.MiscStatsPerEmpireIndex = new GameStatisticsSnapshot.MiscStats[1];
 			Snapshots.GameStatisticsSnapshot.SetPresentationData(statistics);
 			data.EmpireInfo[0].EmpireEndGameStatus = EmpireEndGameStatus.TechnoVictory;

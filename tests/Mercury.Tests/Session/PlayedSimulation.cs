@@ -100,7 +100,7 @@ namespace Mercury.Tests.Session
 
 			foreach (PostRequestTicket ticket in SandboxManager.RequestTickets.Where(ticket => !ticket.IsDone).ToArray())
 			{
-				InGame.AllocateArrays(ticket.Billet);
+				Mercury.Tests.InGameUI.Screens.Allocate(ticket.Billet);
 				ticket.Complete();
 				if (ticket.Billet is RequestSave save)
 				{
