@@ -441,7 +441,7 @@ namespace Mercury.Player
 
 				// No music is here: the music module's ambiance playlist holds a blank soundscape of the data's eras, which it picks by the empire's era.
 				var soundscape = ScriptableObject.CreateInstance<Cyrotor.Wwise.Audio.AudioEventHandle>();
-				soundscape.Tags.AddRange(new[] { "Soundscape", "Era0", "Era1" });
+				soundscape.Tags.AddRange(new[] { "Soundscape" }.Concat(Newtonsoft.Json.Linq.JArray.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "Datatables", "Cyrotor.Mercury.Data.Simulation.EraDefinition.json"))).Select(era => (string)era["Name"])));
 				Component music = application.GetComponentInChildren(findType("Cyrotor.Mercury.Audio.MusicAudioModule"), true);
 				music.GetType().GetField("AmbiancePlaylistReferences", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(music, new[] { new Cyrotor.Wwise.Audio.AudioEventHandleReference { Value = soundscape } });
 				PlayerLoopDriver.SceneBuilder = sceneName => Program.BuildUIScene(assemblies[0], sceneName);
