@@ -45,17 +45,17 @@ namespace Cyrotor.Mercury.Data
 					rows = Mathf.Max(rows, this.Dummies[index].CoordinatesPerDirection[orientation].x + 1);
 				}
 
+				var columns = new int[rows];
+				for (int index = 0; index < this.DummyCount; index++)
+				{
+					Vector2Int coordinates = this.Dummies[index].CoordinatesPerDirection[orientation];
+					columns[coordinates.x] = Mathf.Max(columns[coordinates.x], coordinates.y + 1);
+				}
+
 				var grid = new PresentationUnitFormationDummy[rows][];
 				for (int row = 0; row < rows; row++)
 				{
-					int columns = 0;
-					for (int index = 0; index < this.DummyCount; index++)
-					{
-						Vector2Int coordinates = this.Dummies[index].CoordinatesPerDirection[orientation];
-						columns = coordinates.x == row ? Mathf.Max(columns, coordinates.y + 1) : columns;
-					}
-
-					grid[row] = new PresentationUnitFormationDummy[columns];
+					grid[row] = new PresentationUnitFormationDummy[columns[row]];
 				}
 
 				for (int index = 0; index < this.DummyCount; index++)
