@@ -6,15 +6,15 @@ namespace Cyrotor.Mercury.Interop
 {
 	public enum SettlementActionType
 	{
-		None = 0,
-		AbsorbCity = 1,
+		None = 20,
+		AbsorbCity = 5,
 		AcquireTerritory = 2,
 		Assimilate = 3,
 		AttachSettlement = 4,
-		AttachTerritory = 5,
+		AttachTerritory = 8,
 		AttachTerritoryToCity = 6,
 		BanishPopulation = 7,
-		ChangeCapital = 8,
+		ChangeCapital = 1,
 		DetachFragment = 9,
 		Inquisition = 11,
 		LaunchInquisition = Inquisition,
@@ -25,7 +25,7 @@ namespace Cyrotor.Mercury.Interop
 		Procession = 17,
 		RaiseReservists = 18,
 		Rename = RenameSettlement,
-		RenameSettlement = 20,
+		RenameSettlement = 0,
 		SacrificePopulation = 21,
 		SettlementActionTypeEvolveOutpostToCity = 22,
 		StartProcession = Procession,

@@ -31,10 +31,11 @@ namespace Mercury.Tests.InGameUI
 
 		/// <summary>
 		/// A click on the empire's city selects it: the settlement screen shows the name that the settlement cursor's snapshot
-		/// presents. A click on the empire's army then selects it: the army screen takes the settlement screen's place and
-		/// shows an item for each unit that the army cursor's snapshot presents. A click on its squadron opens the squadron
-		/// screen with the squadron cursor's name and units, and a click on a minor faction's settlement the minor faction
-		/// screen with that faction's name.
+		/// presents, its rename and relocate-capital buttons enabled as those actions' infos allow. A click on the empire's
+		/// army then selects it: the army screen takes the settlement screen's place and shows an item for each unit that the
+		/// army cursor's snapshot presents. A click on its squadron opens the squadron screen with the squadron cursor's name
+		/// and units; the actions that both screens bound have their tutorial tags. A click on a minor faction's settlement
+		/// opens the minor faction screen with that faction's name.
 		/// </summary>
 		[Fact]
 		public void AClickOnASettlementAnArmyASquadronAndAMinorFactionOpensTheirScreens()
@@ -63,11 +64,16 @@ namespace Mercury.Tests.InGameUI
 			settlement.EmpireIndex = 0;
 			settlement.EntityName = new EntityNameInfo { UserDefinedName = "Aspar" };
 			settlement.SettlementActionInfos = new SettlementActionInfo[Enum.GetValues<SettlementActionType>().Max(type => (int)type) + 1];
+			settlement.SettlementActionInfos[(int)SettlementActionType.Rename].IsValid = true;
+			settlement.SettlementActionInfos[(int)SettlementActionType.ChangeCapital].IsValid = true;
 			Snapshots.SettlementCursorSnapshot.SetPresentationData(settlement);
 			SelectionScreensTests.Click(PresentationRoot.PresentationEntityFactoryController.DistrictPresentationEntities.Select(access => access.Entity).Single(entity => entity != null && entity.WorldPosition == new WorldPosition(cityTile)).transform.position, new WorldPosition(cityTile));
 			SettlementScreen settlementScreen = Screens.Window<SettlementScreen>();
 			Assert.True(GameFixture.RunUntil(() => settlementScreen.Shown, 10));
-			Assert.Equal("Aspar", Screens.Text(Screens.Field<object>(settlementScreen, "headerPanel"), "settlementNameLabel"));
+			object settlementHeader = Screens.Field<object>(settlementScreen, "headerPanel");
+			Assert.Equal("Aspar", Screens.Text(settlementHeader, "settlementNameLabel"));
+			Assert.True(Screens.Field<Cyrotor.UI.Interactables.UIButton>(Screens.Field<SettlementActionButton>(settlementHeader, "renameCityButton"), "button").UITransform.InteractiveSelf);
+			Assert.True(Screens.Field<Cyrotor.UI.Interactables.UIButton>(Screens.Field<SettlementActionButton>(settlementHeader, "relocateCapitalButton"), "button").UITransform.InteractiveSelf);
 
 			var army = (ArmyCursorSnapshot.Data)Screens.Allocate(Snapshots.ArmyCursorSnapshot.PresentationData);
 			army.EntityGUID = new SimulationEntityGUID(21);
@@ -98,6 +104,7 @@ namespace Mercury.Tests.InGameUI
 			Assert.True(GameFixture.RunUntil(() => squadronScreen.Shown && !armyScreen.Shown, 10));
 			Assert.Equal("Zephyr", Screens.Text(Screens.Field<object>(squadronScreen, "headerPanel"), "squadronNameLabel"));
 			Assert.Equal(1, Screens.Field<Cyrotor.UI.PerformanceList<UnitItem_Toggle>>(Screens.Field<object>(squadronScreen, "militaryForceManagementPanel"), "filledUnitItems").Count);
+			SelectionScreensTests.AssertTutorialTagsOfActions(armyScreen, squadronScreen);
 
 			var minor = (SettlementCursorSnapshot.Data)Screens.Allocate(Snapshots.SettlementCursorSnapshot.PresentationData);
 			minor.SettlementGUID = new SimulationEntityGUID(13);
@@ -108,6 +115,41 @@ namespace Mercury.Tests.InGameUI
 			MinorFactionScreen minorScreen = Screens.Window<MinorFactionScreen>();
 			Assert.True(GameFixture.RunUntil(() => minorScreen.Shown && !squadronScreen.Shown && !settlementScreen.Shown, 10));
 			Assert.Contains("MinorFaction_01", Screens.Text(Screens.Field<object>(minorScreen, "minorFactionHeaderPanel"), "minorFactionNameLabel"));
+		}
+
+		/// <summary>
+		/// Each action that the army and squadron screens bound to their action items has its tutorial tag: the tutorial
+		/// logs none of them as not handled.
+		/// </summary>
+		private static void AssertTutorialTagsOfActions(ArmyScreen armyScreen, SquadronScreen squadronScreen)
+		{
+			var unhandled = new System.Collections.Generic.List<string>();
+			Action<Cyrotor.LogMessage> onLog = message =>
+			{
+				if (message.Message.Contains("is not handled"))
+				{
+					unhandled.Add(message.Message);
+				}
+			};
+			Cyrotor.Diagnostics.MessageLogged += onLog;
+			try
+			{
+				foreach (ArmyActionItem item in armyScreen.GetComponentsInChildren<ArmyActionItem>(true).Where(item => Screens.Field<ArmyActionType>(item, "armyActionType") != ArmyActionType.Invalid))
+				{
+					TutorialHelper.GetArmyActionStaticString(Screens.Field<ArmyActionType>(item, "armyActionType"));
+				}
+
+				foreach (SquadronActionItem item in squadronScreen.GetComponentsInChildren<SquadronActionItem>(true).Where(item => Screens.Field<SquadronActionType>(item, "squadronActionType") != SquadronActionType.Count))
+				{
+					TutorialHelper.GetSquadronActionStaticString(Screens.Field<SquadronActionType>(item, "squadronActionType"));
+				}
+			}
+			finally
+			{
+				Cyrotor.Diagnostics.MessageLogged -= onLog;
+			}
+
+			Assert.Empty(unhandled);
 		}
 
 		/// <summary>
