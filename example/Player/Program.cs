@@ -701,14 +701,18 @@ namespace Mercury.Player
 		}
 
 		/// <summary>
-		/// The end game window: its logo animation ends with its 'End' event; the podium's place has a portrait effect
-		/// renderer for each of the three ranks under its portrait effects' transform.
+		/// The end game window: its logo animation ends with its 'End' event; the podium's artwork groups' show animations
+		/// reveal the places from the last to the first; the podium's place has a portrait effect renderer for each of the
+		/// three ranks under its portrait effects' transform, and its show animation plays its fame and portrait effects.
 		/// </summary>
 		private static void BuildEndGameWindow(Component window)
 		{
 			Program.SetField(Program.GetField(window, "hideLogoAnimation"), "events", new List<Cyrotor.StaticString> { new Cyrotor.StaticString("End") });
 			Component podium = ((Cyrotor.UI.PrefabReference)Program.GetField(window, "podiumPrefab")).Transform.GetComponent<Cyrotor.Mercury.UI.EndGamePodiumPanel>();
-			Component place = (Component)Program.GetField(podium, "placeSample");
+			Program.SetField(((Cyrotor.UI.Windows.UIShowable)Program.GetField(podium, "artworkGroup3Players")).ShowAnimator, "events", new List<Cyrotor.StaticString> { new Cyrotor.StaticString("ShowPlayer3"), new Cyrotor.StaticString("ShowPlayer2"), new Cyrotor.StaticString("ShowPlayer1") });
+			Program.SetField(((Cyrotor.UI.Windows.UIShowable)Program.GetField(podium, "artworkGroup2Players")).ShowAnimator, "events", new List<Cyrotor.StaticString> { new Cyrotor.StaticString("ShowPlayer2"), new Cyrotor.StaticString("ShowPlayer1") });
+			var place = (Cyrotor.UI.Windows.UIShowable)Program.GetField(podium, "placeSample");
+			Program.SetField(place.ShowAnimator, "events", new List<Cyrotor.StaticString> { new Cyrotor.StaticString("PlayPortraitFx"), new Cyrotor.StaticString("PlayFameFx") });
 			Program.SetField(place, "portraitFxReferences", new Cyrotor.Framework.DatatableElementReference[3]);
 			for (int rank = 0; rank < 3; rank++)
 			{

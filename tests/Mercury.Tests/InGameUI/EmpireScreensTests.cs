@@ -19,8 +19,8 @@ namespace Mercury.Tests.InGameUI
 
 		/// <summary>
 		/// At the game's end (game over, three empires ranked by their final fame), the end game window opens on the podium
-		/// once its logo animation ends, with a place for each ranked empire in the order of the ranking: its rank and its
-		/// final fame.
+		/// once its logo animation ends, with a place for each ranked empire in the order of the ranking, revealed by the
+		/// podium's show animation with its fame picto: its rank and its final fame.
 		/// </summary>
 		[Fact]
 		public void ThePodiumShowsTheEmpiresPlacesAtTheGamesEnd()
@@ -59,6 +59,7 @@ namespace Mercury.Tests.InGameUI
 			for (int rank = 0; rank < 3; rank++)
 			{
 				Assert.Equal(rank + 1, places[rank].PlaceRank);
+				Assert.True(places[rank].Shown && places[rank].UITransform.VisibleSelf && Screens.Field<Cyrotor.UI.UITransform>(places[rank], "famePictoTransform").VisibleSelf);
 				Assert.Equal(new[] { "120", "75", "40" }[rank], Screens.Text(places[rank], "fameValueLabel"));
 			}
 		}

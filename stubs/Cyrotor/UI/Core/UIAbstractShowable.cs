@@ -1,4 +1,4 @@
-// Stand-in for the maker's UI showable base: Show and Hide with their begin and end steps (a show prepares, then waits until the showable is ready for it).
+// Stand-in for the maker's UI showable base: Show and Hide with their begin and end steps (a show prepares, then waits until the showable is ready for it; an animated show or hide plays its animation between them).
 using System;
 
 namespace Cyrotor.UI
@@ -114,6 +114,11 @@ namespace Cyrotor.UI
 			}
 
 			this.OnBeginShow(instant);
+			if (!instant)
+			{
+				this.PlayAnimation(true);
+			}
+
 			this.ChangeVisibility(VisibilityState.Shown);
 			this.OnEndShow(instant);
 		}
@@ -129,6 +134,11 @@ namespace Cyrotor.UI
 
 			this.ChangeVisibility(VisibilityState.Hiding);
 			this.OnBeginHide(instant);
+			if (!instant)
+			{
+				this.PlayAnimation(false);
+			}
+
 			if (this.UITransform != null)
 			{
 				this.UITransform.VisibleSelf = false;
@@ -178,6 +188,10 @@ namespace Cyrotor.UI
 		protected override void Unload()
 		{
 			base.Unload();
+		}
+
+		internal virtual void PlayAnimation(bool show)
+		{
 		}
 
 		protected virtual bool IsReadyForShowing()

@@ -1,4 +1,4 @@
-// Stand-in for the maker's UI showable component with show and hide animators (on its object, made when first asked for).
+// Stand-in for the maker's UI showable component with show and hide animators: the first and the second animator on its object (made when first asked for), so an instance of a prefab has the prefab's.
 using Cyrotor.UI.Animations;
 using Cyrotor.UI.Animations.Scene;
 
@@ -24,7 +24,7 @@ namespace Cyrotor.UI.Windows
 		{
 			get
 			{
-				return this.showAnimator ?? (this.showAnimator = this.gameObject.AddComponent<UIAnimatorComponent>());
+				return this.showAnimator ?? (this.showAnimator = this.FindAnimator(0, true));
 			}
 
 			set
@@ -37,7 +37,7 @@ namespace Cyrotor.UI.Windows
 		{
 			get
 			{
-				return this.hideAnimator ?? (this.hideAnimator = this.gameObject.AddComponent<UIAnimatorComponent>());
+				return this.hideAnimator ?? (this.hideAnimator = this.FindAnimator(1, true));
 			}
 
 			set
@@ -48,6 +48,36 @@ namespace Cyrotor.UI.Windows
 
 		public virtual void SpecificUpdate()
 		{
+		}
+
+		internal override void PlayAnimation(bool show)
+		{
+			UIAnimatorComponent animator = show ? this.showAnimator ?? this.FindAnimator(0, false) : this.hideAnimator ?? this.FindAnimator(1, false);
+			if (animator != null)
+			{
+				animator.Play();
+			}
+		}
+
+		private UIAnimatorComponent FindAnimator(int index, bool make)
+		{
+			UIAnimatorComponent[] animators = this.GetComponents<UIAnimatorComponent>();
+			if (index < animators.Length)
+			{
+				return animators[index];
+			}
+
+			if (!make)
+			{
+				return null;
+			}
+
+			for (int count = animators.Length; count < index; count++)
+			{
+				this.gameObject.AddComponent<UIAnimatorComponent>();
+			}
+
+			return this.gameObject.AddComponent<UIAnimatorComponent>();
 		}
 	}
 }
