@@ -32,8 +32,8 @@ namespace Mercury.Tests.InGameUI
 		/// <summary>
 		/// A click on the empire's city selects it: the settlement screen shows the name that the settlement cursor's snapshot
 		/// presents. A click on the empire's army then selects it: the army screen takes the settlement screen's place and
-		/// shows an item for each unit that the army cursor's snapshot presents. A click on its squadron opens the squadron
-		/// screen with the squadron cursor's name and units, and a click on a minor faction's settlement the minor faction
+		/// shows an item for each unit that the army cursor's snapshot presents. A click on its squadron (whose pin shows its
+		/// number of units) opens the squadron screen with the squadron cursor's name, strength and units, and a click on a minor faction's settlement the minor faction
 		/// screen with that faction's name.
 		/// </summary>
 		[Fact]
@@ -89,6 +89,7 @@ namespace Mercury.Tests.InGameUI
 			squadron.EntityName = new EntityNameInfo { UserDefinedName = "Zephyr" };
 			squadron.TileIndex = squadronTile;
 			squadron.NumberOfUnits = 1;
+			squadron.CombatStrength = 12;
 			squadron.SquadronActions = new SquadronActionInfo[Enum.GetValues<SquadronActionType>().Max(type => (int)type) + 1];
 			squadron.UnitInfo = new[] { SelectionScreensTests.Unit(33) };
 			squadron.UnitState = new Cyrotor.Mercury.Simulation.SquadronState[1];
@@ -97,6 +98,8 @@ namespace Mercury.Tests.InGameUI
 			SquadronScreen squadronScreen = Screens.Window<SquadronScreen>();
 			Assert.True(GameFixture.RunUntil(() => squadronScreen.Shown && !armyScreen.Shown, 10));
 			Assert.Equal("Zephyr", Screens.Text(Screens.Field<object>(squadronScreen, "headerPanel"), "squadronNameLabel"));
+			Assert.Equal("12", Screens.Text(Screens.Field<object>(Screens.Field<object>(squadronScreen, "headerPanel"), "squadronStrengthStatItem"), "statValueLabel"));
+			Assert.Contains(UnityEngine.Object.FindObjectsOfType<SquadronPin>(), pin => pin.Shown && Screens.Text(Screens.Field<object>(pin, "core"), "numberOfUnitsLabel") == "1");
 			Assert.Equal(1, Screens.Field<Cyrotor.UI.PerformanceList<UnitItem_Toggle>>(Screens.Field<object>(squadronScreen, "militaryForceManagementPanel"), "filledUnitItems").Count);
 
 			var minor = (SettlementCursorSnapshot.Data)Screens.Allocate(Snapshots.SettlementCursorSnapshot.PresentationData);

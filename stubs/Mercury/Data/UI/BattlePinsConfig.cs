@@ -16,9 +16,9 @@ namespace Cyrotor.Mercury.Data.UI
 
 		public Cyrotor.Mercury.Data.UI.BattlePinsConfig.Flags ConfigFlags;
 
-		public static bool ContainsFlags(Cyrotor.Mercury.Data.UI.BattlePinsConfig.Flags arg0, object arg1)
+		public static bool ContainsFlags(Cyrotor.Mercury.Data.UI.BattlePinsConfig.Flags arg0, Cyrotor.Mercury.Data.UI.BattlePinsConfig.Flags arg1)
 		{
-			return default;
+			return (arg0 & arg1) == arg1;
 		}
 	}
 }

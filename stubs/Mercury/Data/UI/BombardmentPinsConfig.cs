@@ -3,6 +3,7 @@ namespace Cyrotor.Mercury.Data.UI
 {
 	public class BombardmentPinsConfig : Cyrotor.Mercury.Data.UI.PinsConfig
 	{
+		[System.Flags]
 		public enum Flags
 		{
 			None = 0,
@@ -10,11 +11,11 @@ namespace Cyrotor.Mercury.Data.UI
 			ShouldShowLine = 2,
 		}
 
-		public dynamic ConfigFlags;
+		public Cyrotor.Mercury.Data.UI.BombardmentPinsConfig.Flags ConfigFlags;
 
-		public static bool ContainsFlags(object arg0, object arg1)
+		public static bool ContainsFlags(Cyrotor.Mercury.Data.UI.BombardmentPinsConfig.Flags arg0, Cyrotor.Mercury.Data.UI.BombardmentPinsConfig.Flags arg1)
 		{
-			return default;
+			return (arg0 & arg1) == arg1;
 		}
 	}
 }

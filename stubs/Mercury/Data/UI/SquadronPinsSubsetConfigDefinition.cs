@@ -3,9 +3,9 @@ namespace Cyrotor.Mercury.Data.UI
 {
 	public class SquadronPinsSubsetConfigDefinition : Cyrotor.Mercury.Data.UI.PinsSubsetConfigDefinition
 	{
-		public dynamic MyActiveSquadron;
+		public float MyActiveSquadron;
 		public float MyExhaustedSquadron;
-		public dynamic OtherActiveSquadron;
-		public dynamic OtherExhaustedSquadron;
+		public float OtherActiveSquadron;
+		public float OtherExhaustedSquadron;
 	}
 }
