@@ -20,9 +20,9 @@ namespace Mercury.Tests.InGameUI
 		}
 
 		/// <summary>
-		/// In a game of two major empires, the banner holds a portrait for the other empire (none for the local one) in the
-		/// relation's state; a click on it takes the diplomatic cursor, which shows the diplomatic screen with their relation's
-		/// state.
+		/// In a game of three major empires, the banner holds a portrait for each other empire (none for the local one) in the
+		/// relation's state, the one not met marked unknown; a click on the portrait of the one at war takes the diplomatic
+		/// cursor, which shows the diplomatic screen with their relation's state.
 		/// </summary>
 		[Fact]
 		public void TheDiplomaticBannerOpensTheDiplomaticScreenOnTheOtherEmpiresRelation()
@@ -32,8 +32,11 @@ namespace Mercury.Tests.InGameUI
 			other.EmpireIndex = 1;
 			other.IsControlledByHuman = false;
 			other.SimulationEntityGuid = new Cyrotor.Mercury.Simulation.SimulationEntityGUID(101);
-			data.EmpireInfo = new[] { data.EmpireInfo[0], other };
-			data.NumberOfMajorEmpires = 2;
+			EmpireInfo unmet = other;
+			unmet.EmpireIndex = 2;
+			unmet.SimulationEntityGuid = new Cyrotor.Mercury.Simulation.SimulationEntityGUID(102);
+			data.EmpireInfo = new[] { data.EmpireInfo[0], other, unmet };
+			data.NumberOfMajorEmpires = 3;
 			DiplomaticSnapshot.Data diplomacy = Screens.Diplomacy(data);
 			DiplomaticRelationSummaryInfo relation = diplomacy.LocalEmpireDiplomaticSummary.RelationSummaries[1];
 			relation.OwnerKnowsOther = true;
@@ -46,6 +49,7 @@ namespace Mercury.Tests.InGameUI
 			Assert.True(GameFixture.RunUntil(() => Screens.Window<DiplomaticBanner>().Shown && portraits[1].StateType == DiplomaticStateType.War, 5));
 			Assert.Null(portraits[0]);
 			Assert.Equal(1, portraits[1].EmpireIndex);
+			Assert.True(Screens.Field<Cyrotor.UI.Interactables.UIReactivityState>(Screens.Field<StyleAdditionalTagListeners>(portraits[2], "styleTagsListeners"), "currentReactivityState").Contains(new Cyrotor.StaticString("Unknown")));
 
 			DiplomaticCursorSnapshot.Data cursor = (DiplomaticCursorSnapshot.Data)Screens.Allocate(Snapshots.DiplomaticCursorSnapshot.PresentationData);
 			cursor.MyEmpireIndex = 0;

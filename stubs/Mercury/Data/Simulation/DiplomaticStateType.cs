@@ -13,7 +13,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 		RepairEmbargo = 1L << 5,
 		Distrust = 1L << 6,
 		Close = 1L << 7,
-		Unmet = 1L << 8,
+		Unmet = Unknown,
 		PirateBase = 1L << 9,
 		Annex = 1L << 10,
 		Rivalry = 1L << 11,
