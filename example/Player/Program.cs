@@ -355,7 +355,7 @@ namespace Mercury.Player
 			{ "SettlementScreen", Program.BuildSettlementScreen },
 			{ "BattleScreen", window => { foreach (Cyrotor.Mercury.UI.BattleScreen_StrengthGauge gauge in window.GetComponentsInChildren<Cyrotor.Mercury.UI.BattleScreen_StrengthGauge>(true)) { Program.SetField(gauge, "leftGauge", Program.InstantiateBlank(typeof(Cyrotor.UI.Renderers.UISquircleImage), gauge.transform)); Program.SetField(gauge, "rightGauge", Program.InstantiateBlank(typeof(Cyrotor.UI.Renderers.UISquircleImage), gauge.transform)); } } },
 			{ "ArmyScreen", window => Program.AddUnder<Cyrotor.Mercury.UI.ArmyScreen_UnitManagementPanel>(window, typeof(Cyrotor.Mercury.UI.UnitManagementPanel_UnitStats), typeof(Cyrotor.Mercury.UI.ArmyScreen_UnitActions)) },
-			{ "BattleArmyScreen", window => { Program.AddUnder<Cyrotor.Mercury.UI.BattleArmyScreen_BattleUnitManagementPanel>(window, typeof(Cyrotor.Mercury.UI.UnitManagementPanel_BattleUnitStats)); Program.AddUnder<Cyrotor.Mercury.UI.BattleArmyScreen_ExternalSupportUnitManagementPanel>(window, typeof(Cyrotor.Mercury.UI.UnitManagementPanel_BattleExternalUnitStats)); } },
+			{ "BattleArmyScreen", window => { Program.AddUnder<Cyrotor.Mercury.UI.BattleArmyScreen_BattleUnitManagementPanel>(window, typeof(Cyrotor.Mercury.UI.UnitManagementPanel_BattleUnitStats)); Program.AddUnder<Cyrotor.Mercury.UI.BattleArmyScreen_ExternalSupportUnitManagementPanel>(window, typeof(Cyrotor.Mercury.UI.UnitManagementPanel_BattleExternalUnitStats)); Program.SetLines<Cyrotor.Mercury.UI.BattleArmyScreen_InBattlePanel>(window, "battleUnitItemsTable", 4); } },
 			{ "BombardmentAftermathScreen", window => { Program.SetPrefab<Cyrotor.Mercury.UI.BombardmentAftermathScreen_BreakdownGroup_Units>(window, "itemPrefab", typeof(Cyrotor.Mercury.UI.AftermathBreakdownItem)); Program.SetPrefab<Cyrotor.Mercury.UI.BombardmentAftermathScreen_BreakdownGroup_Extensions>(window, "itemPrefab", typeof(Cyrotor.Mercury.UI.AftermathBreakdownItem)); Program.SetPrefab<Cyrotor.Mercury.UI.BombardmentAftermathScreen_BreakdownGroup_TradeRoads>(window, "itemPrefab", typeof(Cyrotor.Mercury.UI.BombardmentAftermathScreen_TradeRoadItem)); } },
 			{ "SquadronScreen", window => Program.AddUnder<Cyrotor.Mercury.UI.SquadronScreen_UnitManagementPanel>(window, typeof(Cyrotor.Mercury.UI.UnitManagementPanel_UnitStats), typeof(Cyrotor.Mercury.UI.SquadronScreen_UnitActions)) },
 			{ "ReligionTenetsScreen", Program.BuildReligionTenetsScreen },
@@ -363,6 +363,7 @@ namespace Mercury.Player
 			{ "EndGameWindow", Program.BuildEndGameWindow },
 			{ "AllMilitaryForcesWindow", window => Program.SetLines<Cyrotor.Mercury.UI.AllMilitaryForcesWindow_MilitaryForceItem>(window, "unitItemsTable", 4) },
 			{ "BattleAftermathScreen", Program.BuildBattleAftermathScreen },
+			{ "DiplomaticScreen", window => Program.AddUnder<Cyrotor.Mercury.UI.DiplomaticCrisisPanel_CrisisGroup>(window, typeof(Cyrotor.Mercury.UI.Windows.WindowMouseCatcher)) },
 		};
 
 		/// <summary>

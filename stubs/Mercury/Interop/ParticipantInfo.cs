@@ -29,6 +29,9 @@ namespace Cyrotor.Mercury.Interop
 
 		public void CopyTo(ref Cyrotor.Mercury.Interop.ParticipantInfo arg0)
 		{
+			arg0 = this;
+			arg0.BattleReportUnitInfos = (Cyrotor.Mercury.Interop.BattleReportUnitInfo[])this.BattleReportUnitInfos?.Clone();
+			arg0.UnitsGuids = (Cyrotor.Mercury.Simulation.SimulationEntityGUID[])this.UnitsGuids?.Clone();
 		}
 
 		public int EmpireIndex;

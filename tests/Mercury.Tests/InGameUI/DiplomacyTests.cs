@@ -57,6 +57,8 @@ namespace Mercury.Tests.InGameUI
 			cursor.RelationDetails.CurrentState = DiplomaticStateType.War;
 			cursor.RelationDetails.LocalEmpireMoral.MaxMoral = 100;
 			cursor.RelationDetails.OtherEmpireMoral.MaxMoral = 100;
+			cursor.RelationDetails.SurrenderProposition.PoolAllocationIndex = -1;
+			cursor.GrievanceEmpireIndex = cursor.GrievanceIndex = cursor.DemandEmpireIndex = cursor.DemandIndex = -1;
 			cursor.RelationDetails.ActionInfo = new DiplomaticActionInfo[(int)System.Linq.Enumerable.Max((DiplomaticAction[])System.Enum.GetValues(typeof(DiplomaticAction))) + 1];
 			for (int action = 0; action < cursor.RelationDetails.ActionInfo.Length; action++)
 			{

@@ -221,7 +221,8 @@ namespace Mercury.Tests.InGameUI
 		/// <summary>
 		/// A battle that the local empire's army starts against another empire's army comes in the battle report snapshot:
 		/// once the simulation asks the attacker to confirm it, the battle is selected and the battle screen shows it, with
-		/// the attacker's objective (eliminate all). Once the battle is over and the simulation reports its aftermath in the
+		/// the attacker's objective (eliminate all), and the battle army screen beside it the local empire's side with its
+		/// army's unit. Once the battle is over and the simulation reports its aftermath in the
 		/// notification banner, its pin shows on the world; a click on it shows the aftermath screen on the local empire's
 		/// side, with its army and its unit. A bombardment of the local empire that the simulation then reports shows its pin
 		/// too, and a click on it the bombardment aftermath screen on the local empire's losses.
@@ -257,6 +258,8 @@ namespace Mercury.Tests.InGameUI
 					new BattleReportAction { Type = BattleReportActionTypes.BattleLoaded, AdditionalData = 3 << 16 },
 					SelectionScreensTests.ContenderJoined(0, BattleGroupRoleType.Attacker, 41, attackerTile),
 					SelectionScreensTests.ContenderJoined(1, BattleGroupRoleType.Defender, 42, defenderTile),
+					SelectionScreensTests.ParticipantJoined(SelectionScreensTests.ContenderJoined(0, BattleGroupRoleType.Attacker, 41, attackerTile), 21),
+					SelectionScreensTests.ParticipantJoined(SelectionScreensTests.ContenderJoined(1, BattleGroupRoleType.Defender, 42, defenderTile), 22),
 					new BattleReportAction { Type = BattleReportActionTypes.StartConfirmation, EmpireIndex = 0 },
 				},
 			};
@@ -269,6 +272,10 @@ namespace Mercury.Tests.InGameUI
 			Assert.True(GameFixture.RunUntil(() => screen.Shown, 10));
 			Assert.IsType<BattleReportCursor>(PresentationRoot.PresentationCursorController.CurrentCursor);
 			Assert.Equal("%BattleObjectiveEliminateAll", Screens.Text(Screens.Field<object>(screen, "battleStatus"), "objectiveLabel"));
+			BattleArmyScreen armyScreen = Screens.Window<BattleArmyScreen>();
+			Assert.True(GameFixture.RunUntil(() => armyScreen.Shown, 10));
+			Assert.Equal("%BattleArmyScreenMyBattleManagementTitle", Screens.Text(Screens.Field<object>(armyScreen, "headerPanel"), "headerTitle"));
+			Assert.Equal(1, Screens.Field<Cyrotor.UI.PerformanceList<UnitItem_Toggle>>(Screens.Field<object>(armyScreen, "inBattlePanel"), "battleUnitItems").Length);
 
 			var aftermath = new Notification<BattleAftermathNotificationData> { NotificationId = 61, NotificationDataType = typeof(BattleAftermathNotificationData), NotificationStatus = NotificationStatus.Active };
 			aftermath.Data.BattleAftermathInfo = new BattleAftermathInfo
@@ -336,8 +343,19 @@ namespace Mercury.Tests.InGameUI
 				Type = BattleReportActionTypes.ContenderJoined,
 				EmpireIndex = empire,
 				AdditionalData = (int)role,
-				BattleUnitInfo = new[] { new BattleReportUnitInfo { BattleUnitGuid = new SimulationEntityGUID(unitGuid), UnitGuid = new SimulationEntityGUID(unitGuid + 100), EmpireIndex = empire, UnitDefinitionName = new StaticString("Unit_Archer"), HealthRatio = FixedPoint.One, WorldPosition = new WorldPosition(tile), BattleUnitState = BattleUnitState.Participant } },
+				BattleUnitInfo = new[] { new BattleReportUnitInfo { BattleUnitGuid = new SimulationEntityGUID(unitGuid), UnitGuid = new SimulationEntityGUID(unitGuid + 100), EmpireIndex = empire, UnitDefinitionName = new StaticString("Unit_Archer"), HealthRatio = FixedPoint.One, WorldPosition = new WorldPosition(tile), BattleUnitState = BattleUnitState.Participant, LockedByBattleOrderIndex = -1 } },
 			};
+		}
+
+		/// <summary>
+		/// The main participant of a contender as the simulation reports it joining: its army, holding the contender's unit.
+		/// </summary>
+		private static BattleReportAction ParticipantJoined(BattleReportAction contender, ulong armyGuid)
+		{
+			contender.Type = BattleReportActionTypes.ParticipantJoined;
+			contender.EntityGUID = new SimulationEntityGUID(armyGuid);
+			contender.ParticipantInfo = new ParticipantInfo { ParticipantGUID = contender.EntityGUID, ParticipantType = ParticipantType.Army, ParticipantRole = ParticipantRole.Main, EmpireIndex = contender.EmpireIndex, TileIndex = contender.BattleUnitInfo[0].WorldPosition.ToTileIndex(), BattleReportUnitInfos = contender.BattleUnitInfo };
+			return contender;
 		}
 
 		/// <summary>
