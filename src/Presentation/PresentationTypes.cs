@@ -341,7 +341,6 @@ namespace Cyrotor.Mercury.Presentation
 		WaitForTurnBegin = 10,
 		Cinematic100 = 11,
 		Cinematic75 = 12,
-		Aiming = 13,
 		Unstacking = 14,
 		InitialPosition = 15,
 		Round = 16,
@@ -355,9 +354,12 @@ namespace Cyrotor.Mercury.Presentation
 
 		// Other names of phases above, for the comparisons that read the phases as bounds: the
 		// battle report is loaded once the battle has started, the player contenders play the
-		// contender round, and the turn ends and the result is displayed at its acknowledgement.
+		// contender round, and the turn ends and the result is displayed at its acknowledgement; the
+		// battle screen's phase names the confirmation aiming.
 		[ExcludeFromUIMapperGeneration]
 		WaitForBattleReportLoaded = Started,
+		[ExcludeFromUIMapperGeneration]
+		Aiming = WaitingConfirmation,
 		[ExcludeFromUIMapperGeneration]
 		PlayerContenderStart = ContenderRound,
 		[ExcludeFromUIMapperGeneration]

@@ -221,10 +221,10 @@ namespace Mercury.Tests.InGameUI
 		/// <summary>
 		/// A battle that the local empire's army starts against another empire's army comes in the battle report snapshot:
 		/// once the simulation asks the attacker to confirm it, the battle is selected and the battle screen shows it, with
-		/// the attacker's objective (eliminate all), and the battle army screen beside it the local empire's side with its
-		/// army's unit. Once the battle is over and the simulation reports its aftermath in the
-		/// notification banner, its pin shows on the world; a click on it shows the aftermath screen on the local empire's
-		/// side, with its army and its unit. A bombardment of the local empire that the simulation then reports shows its pin
+		/// the attacker's objective (eliminate all) and its phase (waiting for its confirmation), and the battle army screen
+		/// beside it the local empire's side with its army's unit. Once the battle is over and the simulation reports its
+		/// aftermath in the notification banner, its pin shows on the world; a click on it shows the aftermath screen on the
+		/// local empire's side, with its army and its unit. A bombardment of the local empire that the simulation then reports shows its pin
 		/// too, and a click on it the bombardment aftermath screen on the local empire's losses.
 		/// </summary>
 		[Fact]
@@ -272,6 +272,7 @@ namespace Mercury.Tests.InGameUI
 			Assert.True(GameFixture.RunUntil(() => screen.Shown, 10));
 			Assert.IsType<BattleReportCursor>(PresentationRoot.PresentationCursorController.CurrentCursor);
 			Assert.Equal("%BattleObjectiveEliminateAll", Screens.Text(Screens.Field<object>(screen, "battleStatus"), "objectiveLabel"));
+			Assert.Equal("%BattleObjectiveWaitingYourEmpireConfirmation", Screens.Text(screen.BattleScreen_BattleActions, "phaseLabel"));
 			BattleArmyScreen armyScreen = Screens.Window<BattleArmyScreen>();
 			Assert.True(GameFixture.RunUntil(() => armyScreen.Shown, 10));
 			Assert.Equal("%BattleArmyScreenMyBattleManagementTitle", Screens.Text(Screens.Field<object>(armyScreen, "headerPanel"), "headerTitle"));
