@@ -353,7 +353,8 @@ namespace Mercury.Player
 			{ "ScenariosMenuScreen", Program.BuildScenariosMenuScreen },
 			{ "PinsWindow", Program.BuildPinsWindow },
 			{ "SettlementScreen", Program.BuildSettlementScreen },
-			{ "BattleScreen", window => { foreach (Cyrotor.Mercury.UI.BattleScreen_StrengthGauge gauge in window.GetComponentsInChildren<Cyrotor.Mercury.UI.BattleScreen_StrengthGauge>(true)) { Program.SetField(gauge, "leftGauge", Program.InstantiateBlank(typeof(Cyrotor.UI.Renderers.UISquircleImage), gauge.transform)); Program.SetField(gauge, "rightGauge", Program.InstantiateBlank(typeof(Cyrotor.UI.Renderers.UISquircleImage), gauge.transform)); } } },
+			{ "BattleScreen", Program.BuildStrengthGauges },
+			{ "BombardPreviewScreen", Program.BuildStrengthGauges },
 			{ "ArmyScreen", window => Program.AddUnder<Cyrotor.Mercury.UI.ArmyScreen_UnitManagementPanel>(window, typeof(Cyrotor.Mercury.UI.UnitManagementPanel_UnitStats), typeof(Cyrotor.Mercury.UI.ArmyScreen_UnitActions)) },
 			{ "BattleArmyScreen", window => { Program.AddUnder<Cyrotor.Mercury.UI.BattleArmyScreen_BattleUnitManagementPanel>(window, typeof(Cyrotor.Mercury.UI.UnitManagementPanel_BattleUnitStats)); Program.AddUnder<Cyrotor.Mercury.UI.BattleArmyScreen_ExternalSupportUnitManagementPanel>(window, typeof(Cyrotor.Mercury.UI.UnitManagementPanel_BattleExternalUnitStats)); } },
 			{ "BombardmentAftermathScreen", window => { Program.SetPrefab<Cyrotor.Mercury.UI.BombardmentAftermathScreen_BreakdownGroup_Units>(window, "itemPrefab", typeof(Cyrotor.Mercury.UI.AftermathBreakdownItem)); Program.SetPrefab<Cyrotor.Mercury.UI.BombardmentAftermathScreen_BreakdownGroup_Extensions>(window, "itemPrefab", typeof(Cyrotor.Mercury.UI.AftermathBreakdownItem)); Program.SetPrefab<Cyrotor.Mercury.UI.BombardmentAftermathScreen_BreakdownGroup_TradeRoads>(window, "itemPrefab", typeof(Cyrotor.Mercury.UI.BombardmentAftermathScreen_TradeRoadItem)); } },
@@ -763,6 +764,18 @@ namespace Mercury.Player
 			foreach (Cyrotor.Mercury.UI.BattleAftermathScreen_Contender contender in window.GetComponentsInChildren<Cyrotor.Mercury.UI.BattleAftermathScreen_Contender>(true))
 			{
 				Program.SetLines<Cyrotor.Mercury.UI.BattleAftermathScreen_Contender_ParticipantItem>(((Cyrotor.UI.PrefabReference)Program.GetField(contender, "aftermathParticipantItemPrefab")).Transform, "unitItemsTable", 4);
+			}
+		}
+
+		/// <summary>
+		/// The strength gauges of the window (the battle's, the bombard preview's) draw each side's bar as a squircle image.
+		/// </summary>
+		private static void BuildStrengthGauges(Component window)
+		{
+			foreach (Cyrotor.Mercury.UI.BattleScreen_StrengthGauge gauge in window.GetComponentsInChildren<Cyrotor.Mercury.UI.BattleScreen_StrengthGauge>(true))
+			{
+				Program.SetField(gauge, "leftGauge", Program.InstantiateBlank(typeof(Cyrotor.UI.Renderers.UISquircleImage), gauge.transform));
+				Program.SetField(gauge, "rightGauge", Program.InstantiateBlank(typeof(Cyrotor.UI.Renderers.UISquircleImage), gauge.transform));
 			}
 		}
 

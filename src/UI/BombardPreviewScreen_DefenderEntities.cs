@@ -384,13 +384,13 @@ namespace Cyrotor.Mercury.UI
 				// Always display Fortifications first
 				if (lhs.BombardTargetEntityType == BombardTargetEntityType.Fortification || rhs.BombardTargetEntityType == BombardTargetEntityType.Fortification)
 				{
-					return -1;
+					return lhs.BombardTargetEntityType == BombardTargetEntityType.Fortification ? -1 : 1;
 				}
 
 				// Always display Settlement last.
 				if (lhs.BombardTargetEntityType == BombardTargetEntityType.Settlement || rhs.BombardTargetEntityType == BombardTargetEntityType.Settlement)
 				{
-					return 1;
+					return lhs.BombardTargetEntityType == BombardTargetEntityType.Settlement ? 1 : -1;
 				}
 
 				int lhsBombardTargetEntityType = (int)lhs.BombardTargetEntityType;

@@ -7,7 +7,7 @@ namespace Cyrotor.Mercury.UI
 	{
 		None,
 		CombatStrength,
-		UnitCombatStrength,
+		UnitCombatStrength = CombatStrength,
 		NumberOfUnits,
 		CurrentNumberOfUnits,
 		IncomeUpkeep,

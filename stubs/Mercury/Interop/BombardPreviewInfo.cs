@@ -28,7 +28,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public int CenterTileIndex;
 
-		public System.Enum DamageActionType;
+		public Cyrotor.Mercury.Interop.DamageActionType DamageActionType;
 
 		public int DefenderEmpireIndex;
 
@@ -40,6 +40,34 @@ namespace Cyrotor.Mercury.Interop
 
 		public void Synchronize(Cyrotor.Mercury.Interop.RequestBombardPreview arg0)
 		{
+			Cyrotor.Mercury.Interop.GameSnapshot.Data game = Cyrotor.Mercury.Interop.Snapshots.GameSnapshot.PresentationData;
+			this.IsValid = arg0.AttackerCollectionGUID.IsValid && (arg0.FailureFlags & ~Cyrotor.Mercury.Interop.ArmyActionFailureFlags.EmpireAtWar).IsNone;
+			this.AttackerCollectionGUID = arg0.AttackerCollectionGUID;
+			this.AttackerCombatStrength = arg0.AttackerCombatStrength;
+			this.AttackerInvolvedUnitGUIDs = arg0.AttackerInvolvedUnitGUIDs;
+			this.AttackerInvolvedUnitInfos = arg0.AttackerInvolvedUnitInfos;
+			this.AttackerInvolvedUnitInfosCount = arg0.AttackerInvolvedUnitInfos?.Length ?? 0;
+			this.AttackerReceivedDamage = arg0.AttackerReceivedDamage;
+			this.CenterTileIndex = arg0.CenterTileIndex;
+			this.DamageActionType = arg0.DamageActionType;
+			this.DefenderEmpireIndex = arg0.DefenderEmpireIndex;
+			this.Results = arg0.Results;
+			this.ResultsCount = arg0.ResultsCount;
+			this.TargetingABattle = false;
+			for (int index = 0; index < arg0.ResultsCount; index++)
+			{
+				this.TargetingABattle |= arg0.Results[index].BombardTargetEntityType == Cyrotor.Mercury.Interop.BombardTargetEntityType.MilitaryBattle;
+			}
+
+			this.AntiAirDefenderCombatStrength = Cyrotor.FixedPoint.Zero;
+			for (int index = 0; index < arg0.AntiAirSourcesCount; index++)
+			{
+				this.AntiAirDefenderCombatStrength += arg0.AntiAirSources[index].AntiAirCombatStrength;
+			}
+
+			this.AttackerArmyInfoIndex = game.GetIndexForArmy(arg0.AttackerCollectionGUID);
+			game.TryGetIndexForSquadron(arg0.AttackerCollectionGUID, out this.AttackerSquadronInfoIndex);
+			this.AttackerEmpireIndex = this.AttackerArmyInfoIndex >= 0 ? game.ArmyInfo.Data[this.AttackerArmyInfoIndex].EmpireIndex : (this.AttackerSquadronInfoIndex >= 0 ? game.SquadronInfo.Data[this.AttackerSquadronInfoIndex].EmpireIndex : -1);
 		}
 
 		public bool TargetingABattle;

@@ -6,21 +6,22 @@ namespace Cyrotor.Mercury.Interop
 {
 	public enum BombardTargetEntityType
 	{
-		None = 0,
-		Army = 1,
-		District = 2,
-		Fortification = 3,
-		Military = 4,
-		MilitaryBattle = 5,
-		Mouvable = 6,
-		NavalSupport = 7,
-		Pylon = 8,
-		Roundhouse = 9,
-		Settlement = 10,
-		Squadron = 11,
-		Tile = 12,
-		Undefined = 13,
-		Unit = 14,
+		// The bombard preview lists the kinds from 1 to Settlement; the others have no list.
+		Undefined = 0,
+		Fortification = 1,
+		Military = 2,
+		MilitaryBattle = 3,
+		District = 4,
+		Settlement = 5,
+		Pylon = 6,
+		Roundhouse = 7,
+		Army = 8,
+		Squadron = 9,
+		Unit = 10,
+		Tile = 11,
+		Mouvable = 12,
+		NavalSupport = 13,
+		None = 14,
 		Unset = 15,
 	}
 }

@@ -16,7 +16,7 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Simulation.ArmyFlags GetFirstCollectionArmyFlags()
 		{
-			return default(Cyrotor.Mercury.Simulation.ArmyFlags);
+			return this.CollectionCount > 0 ? this.Collections[0].ArmyFlags : Cyrotor.Mercury.Simulation.ArmyFlags.None;
 		}
 
 		public Cyrotor.FixedPoint TargetCombatStrengthAfter;

@@ -6,6 +6,8 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct BombardmentAftermathUnitCollectionInfo
 	{
+		public Cyrotor.Mercury.Simulation.ArmyFlags ArmyFlags;
+
 		public Cyrotor.Mercury.Interop.BombardmentAftermathUnitInfo[] Units;
 	}
 }

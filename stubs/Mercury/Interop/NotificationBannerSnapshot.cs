@@ -22,7 +22,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public int IndexOfBombardmentSufferedStack(int arg0)
 		{
-			return default(int);
+			return this.Notifications?.FindIndex(notification => notification is Notification<BombardmentSufferedNotificationData> suffered && suffered.Data.StackPoolAllocationIndex == arg0) ?? -1;
 		}
 
 			public System.Collections.Generic.List<Cyrotor.Mercury.Interop.Notification> Notifications;

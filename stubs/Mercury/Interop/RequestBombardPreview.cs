@@ -16,6 +16,10 @@ namespace Cyrotor.Mercury.Interop
 
 		public Cyrotor.Mercury.Simulation.SimulationEntityGUID[] AttackerInvolvedUnitGUIDs;
 
+		public Cyrotor.Mercury.Interop.UnitInfo[] AttackerInvolvedUnitInfos;
+
+		public Cyrotor.Mercury.Simulation.Damage AttackerReceivedDamage;
+
 		public int CenterTileIndex;
 
 		public Cyrotor.Mercury.Interop.DamageActionType DamageActionType;
@@ -39,7 +43,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.Mercury.Simulation.SimulationEntityGUID EntityGUID;
 
-			public int EntityNameInfo;
+			public Cyrotor.Mercury.Interop.EntityNameInfo EntityNameInfo;
 
 			public Cyrotor.Mercury.Simulation.Damage FortificationDamage;
 

@@ -264,6 +264,66 @@ namespace Mercury.Tests.InGameUI
 		}
 
 		/// <summary>
+		/// The bombard action of the army screen turns the selected army's cursor into its bombard cursor; over a target of
+		/// the army's bombard action, the cursor asks the simulation for the bombardment's preview, and the bombard preview
+		/// screen shows what the simulation answers: the attacking unit, each defender hit in the list of its kind, and which
+		/// side is stronger than the other.
+		/// </summary>
+		[Fact]
+		public void TheBombardActionOfAnArmyShowsThePreviewThatTheSimulationAnswers()
+		{
+			int armyTile = (5 * InGame.Width) + 5;
+			int targetTile = (5 * InGame.Width) + 7;
+			GameSnapshot.Data data = Screens.NewGame();
+			data.NumberOfMajorEmpires = 2;
+			data.EmpireInfo = new[] { data.EmpireInfo[0], data.EmpireInfo[0] };
+			data.EmpireInfo[1].SimulationEntityGuid = new SimulationEntityGUID(101);
+			data.EmpireInfo[1].IsControlledByHuman = false;
+			data.ArmyInfo = new ArrayWithFrame<ArmyInfo>(new[] { InGame.Army(21, armyTile) }, 1);
+			Screens.Enter(this.game, data);
+
+			var army = (ArmyCursorSnapshot.Data)Screens.Allocate(Snapshots.ArmyCursorSnapshot.PresentationData);
+			army.EntityGUID = new SimulationEntityGUID(21);
+			army.MercenaryIndex = -1;
+			army.GoToActionInfoIndex = -1;
+			army.ArmyMissionIndex = -1;
+			army.RansackInfoIndex = -1;
+			army.TileIndex = armyTile;
+			army.ArmyActions = new ArmyActionInfo[Enum.GetValues<ArmyActionType>().Max(type => (int)type) + 1];
+			army.ArmyActions[(int)ArmyActionType.Bombard] = new ArmyActionInfo { ArmyAction = ArmyActionType.Bombard, IsValid = true, AvailableUnitsGUIDs = new[] { new SimulationEntityGUID(31) }, AvailableUnitsCount = 1, TargetsPositions = new[] { targetTile }, TargetsFailureFlags = new[] { ArmyActionFailureFlags.None }, TargetsCount = 1 };
+			army.UnitInfo = new[] { SelectionScreensTests.Unit(31) };
+			army.NumberOfUnits = 1;
+			Snapshots.ArmyCursorSnapshot.SetPresentationData(army);
+			SelectionScreensTests.Click(PresentationRoot.PresentationEntityFactoryController.PresentationArmyEntities[0].transform.position, new WorldPosition(armyTile));
+			ArmyScreen armyScreen = Screens.Window<ArmyScreen>();
+			Assert.True(GameFixture.RunUntil(() => armyScreen.Shown, 10));
+
+			Mercury.Tests.Session.PlayedSimulation.Answer<RequestBombardPreview>(request =>
+			{
+				request.FailureFlags = ArmyActionFailureFlags.None;
+				request.AttackerCombatStrength = (FixedPoint)12;
+				request.AttackerInvolvedUnitInfos = new[] { SelectionScreensTests.Unit(31) };
+				request.DefenderEmpireIndex = 1;
+				request.AntiAirSources = new[] { new RequestBombardPreview.AntiAirDefenderSource { TileIndex = targetTile, AntiAirCombatStrength = (FixedPoint)4 } };
+				request.AntiAirSourcesCount = 1;
+				request.Results = new[] { new RequestBombardPreview.BombardResultPreview { BombardTargetEntityType = BombardTargetEntityType.Military, EntityGUID = new SimulationEntityGUID(122), EmpireIndex = 1, EntityNameInfo = new EntityNameInfo { UserDefinedName = "Rams" }, TileIndex = targetTile, HealthRatio = 1f, HealthHitpoints = (FixedPoint)10, TotalHitPoints = (FixedPoint)10, HealthDamage = new Damage { MinimumDamage = (FixedPoint)3, MaximumDamage = (FixedPoint)5 } } };
+				request.ResultsCount = 1;
+			});
+			Screens.Field<ArmyActionItem_Button>(Screens.Field<object>(armyScreen, "armyActionsPanel"), "bombardButton").Button.Click();
+			Assert.True(GameFixture.RunUntil(() => PresentationRoot.PresentationCursorController.CurrentCursor is ArmyBombardCursor, 10));
+			SelectionScreensTests.Hover(new WorldPosition(targetTile).ToVector3(), new WorldPosition(targetTile));
+			BombardPreviewScreen preview = Screens.Window<BombardPreviewScreen>();
+			Assert.True(GameFixture.RunUntil(() => preview.Shown, 10));
+			var lists = Screens.Field<BombardPreviewScreen_DefenderEntityList[]>(Screens.Field<object>(preview, "defenderEntities"), "allDefenderEntityLists").Where(list => list.UITransform.VisibleSelf).ToArray();
+			Assert.Equal(new[] { BombardTargetEntityType.Fortification, BombardTargetEntityType.Military, BombardTargetEntityType.District, BombardTargetEntityType.Settlement }, lists.Select(list => list.BombardTargetEntityType));
+			Assert.EndsWith("(1)", Screens.Text(lists[1], "entityListTitle"));
+			BombardPreviewScreen_DefenderEntityItem defender = Assert.Single(Screens.Field<System.Collections.Generic.List<BombardPreviewScreen_DefenderEntityItem>>(lists[1], "currentDefenderEntityItems"));
+			Assert.Equal("Rams", Screens.Text(defender, "entityNameLabel"));
+			Assert.Equal("12", Screens.Text(Screens.Field<object>(Screens.Field<object>(preview, "attackerUnitCard"), "combatStrength"), "statValueLabel"));
+			Assert.Equal("%BattleOutcomeYourSideStronger", Screens.Text(preview, "strengthLabel"));
+		}
+
+		/// <summary>
 		/// What a bombardment did to an empire, as the simulation reports it: its health before and after, nothing lost.
 		/// </summary>
 		private static BombardmentAftermathEmpireInfo Bombarded(int empire, FixedPoint healthAfter)
@@ -304,10 +364,20 @@ namespace Mercury.Tests.InGameUI
 		}
 
 		/// <summary>
-		/// The user's click on a thing of the world: the mouse goes over it (once the camera has settled, until the cursor
-		/// highlights its tile), then its left button goes down and up.
+		/// The user's click on a thing of the world: the mouse goes over it, then its left button goes down and up.
 		/// </summary>
 		private static void Click(Vector3 position, WorldPosition tile)
+		{
+			SelectionScreensTests.Hover(position, tile);
+			UnityEngine.Input.SetMouseButton(0, true);
+			GameFixture.RunFrames(2);
+			UnityEngine.Input.SetMouseButton(0, false);
+		}
+
+		/// <summary>
+		/// The mouse goes over a thing of the world, once the camera has settled, until the cursor highlights its tile.
+		/// </summary>
+		private static void Hover(Vector3 position, WorldPosition tile)
 		{
 			Camera camera = RenderContextAccess.GetInstance<CameraGraphicService>(0).Camera;
 			Vector3 last = Vector3.one;
@@ -322,9 +392,6 @@ namespace Mercury.Tests.InGameUI
 				UnityEngine.Input.SetMousePosition(camera.WorldToScreenPoint(position));
 				return PresentationRoot.PresentationCursorController.CurrentHighlightedPosition == tile;
 			}, 10));
-			UnityEngine.Input.SetMouseButton(0, true);
-			GameFixture.RunFrames(2);
-			UnityEngine.Input.SetMouseButton(0, false);
 		}
 	}
 }

@@ -19,8 +19,8 @@ namespace Mercury.Tests.Session
 	/// each snapshot that the client starts, of the types that it was told if any (with the data that the test put in it,
 	/// its arrays allocated as the simulation allocates them: <see cref="Mercury.Tests.InGameUI.Screens.Allocate"/>),
 	/// answers the requests posted to the sandbox (blank answers with their arrays allocated: no world is made up; a save
-	/// is written into its container), and presents its sandbox snapshot again once told that the presentation has
-	/// started, as its turn begins.
+	/// is written into its container; a test gives the values of a request's answer: <see cref="Answer"/>), and presents
+	/// its sandbox snapshot again once told that the presentation has started, as its turn begins.
 	/// </summary>
 	internal sealed class PlayedSimulation : MonoBehaviour
 	{
@@ -34,6 +34,8 @@ namespace Mercury.Tests.Session
 
 		private Type[] played;
 
+		private readonly System.Collections.Generic.Dictionary<Type, Action<object>> answers = new System.Collections.Generic.Dictionary<Type, Action<object>>();
+
 		/// <summary>
 		/// Plays the simulation from now on, with that game snapshot for the games that start (in place of the one played so
 		/// far), presenting the snapshots of those types that the client starts (of every type if none is named).
@@ -44,6 +46,16 @@ namespace Mercury.Tests.Session
 			simulation.data = data;
 			simulation.presented = null;
 			simulation.played = played;
+			simulation.answers.Clear();
+		}
+
+		/// <summary>
+		/// From now on (until the next <see cref="Play"/>), answers each request of that type as the simulation computes it:
+		/// the answer fills the request (its arrays allocated) before it completes.
+		/// </summary>
+		public static void Answer<T>(Action<T> answer) where T : Request
+		{
+			UnityEngine.Object.FindObjectOfType<PlayedSimulation>().answers[typeof(T)] = request => answer((T)request);
 		}
 
 		/// <summary>
@@ -101,6 +113,11 @@ namespace Mercury.Tests.Session
 			foreach (PostRequestTicket ticket in SandboxManager.RequestTickets.Where(ticket => !ticket.IsDone).ToArray())
 			{
 				InGame.AllocateArrays(ticket.Billet);
+				if (this.answers.TryGetValue(ticket.Billet.GetType(), out Action<object> answer))
+				{
+					answer(ticket.Billet);
+				}
+
 				ticket.Complete();
 				if (ticket.Billet is RequestSave save)
 				{
