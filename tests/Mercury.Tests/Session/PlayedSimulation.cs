@@ -112,7 +112,7 @@ namespace Mercury.Tests.Session
 
 			foreach (PostRequestTicket ticket in SandboxManager.RequestTickets.Where(ticket => !ticket.IsDone).ToArray())
 			{
-				InGame.AllocateArrays(ticket.Billet);
+				Mercury.Tests.InGameUI.Screens.Allocate(ticket.Billet);
 				if (this.answers.TryGetValue(ticket.Billet.GetType(), out Action<object> answer))
 				{
 					answer(ticket.Billet);
