@@ -1,4 +1,4 @@
-// Stand-in for the effects system's particle adder; nothing renders, companions and added particles are kept count of.
+// Stand-in for the effects system's particle adder; each frame it has its registered companions add their particles; nothing renders, added particles are counted.
 using System.Collections.Generic;
 using Cyrotor.Graphics.Fx;
 using Cyrotor.Graphics.Tools;
@@ -50,6 +50,14 @@ namespace Cyrotor.Mercury.Fx
 			if (companion is IInplaceLinkedListContent<IShurikenNewParticleAdderCompanion> content)
 			{
 				content.InList = false;
+			}
+		}
+
+		private void Update()
+		{
+			foreach (IShurikenNewParticleAdderCompanion companion in this.companions.ToArray())
+			{
+				companion.AddParticle(this, UnityEngine.Time.deltaTime, UnityEngine.Time.frameCount, UnityEngine.QualitySettings.GetQualityLevel());
 			}
 		}
 	}

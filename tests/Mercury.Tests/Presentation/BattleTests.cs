@@ -6,6 +6,7 @@ using Cyrotor.Mercury.Data.World;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Simulation;
+using Mercury.Tests.InGameUI;
 using Xunit;
 using Assert = Xunit.Assert;
 using PresentationRoot = Cyrotor.Mercury.Presentation.Presentation;
@@ -31,7 +32,8 @@ namespace Mercury.Tests.Presentation
 		/// pawn, whose definition the pawn manager holds. Then the first round, in which the local archers shoot at the other
 		/// empire's: the attack gets its fight choreography, whose steps play on the pawns (they wait for the pawns, the
 		/// archer turns to its target, the ranged attack is prepared); the archer's simple attack fires its arrow at the
-		/// target, the choreography waits for its flight, and the effects see the arrow fly and hit.
+		/// target, and the frames fly it: its trail and impact go to the effects' particle adder, it leaves the projectile
+		/// manager, and the choreography, which waits for its flight, goes on.
 		/// </summary>
 		[Fact]
 		public void ABattleOfTheSnapshotGetsItsPresentationAndUnits()
@@ -104,13 +106,12 @@ namespace Mercury.Tests.Presentation
 			PawnRangedFightSequence shot = choreography.RangedFightSequencesByPawn[attackerPawn];
 			Assert.True(GameFixture.RunUntil(() => shot.FirstProjectileDuration > 0f, 10));
 			Assert.True(UnityEngine.Vector3.Distance(shot.FirstProjectileDestination, defenderPawn.Transform.position) < 2f);
-			Assert.True(GameFixture.RunUntil(() => fightData.HasUISynchronizationPointBeenReached, 10));
 			var particles = Cyrotor.Graphics.RenderContextAccess.GetInstance<Cyrotor.Graphics.Fx.IFxManager>().GetFxComponent<Cyrotor.Mercury.Fx.FxComponentShurikenNewParticleAdder>();
 			int particleCount = particles.AddedParticleCount;
-			PresentationProjectileManager.Instance.AddParticle(particles, shot.FirstProjectileDuration + 0.1f, UnityEngine.Time.frameCount, 0);
-			Assert.Equal(particleCount + 2, particles.AddedParticleCount);
-			PresentationProjectileManager.Instance.AddParticle(particles, 0.1f, UnityEngine.Time.frameCount, 0);
-			Assert.Equal(particleCount + 2, particles.AddedParticleCount);
+			Assert.Equal(1, Screens.Field<int>(PresentationProjectileManager.Instance, "projectilesCount"));
+			Assert.True(GameFixture.RunUntil(() => Screens.Field<int>(PresentationProjectileManager.Instance, "projectilesCount") == 0, 10));
+			Assert.True(particles.AddedParticleCount >= particleCount + 2);
+			Assert.True(GameFixture.RunUntil(() => fightData.HasUISynchronizationPointBeenReached, 10));
 		}
 
 		private static BattleReportUnitInfo Unit(int empire, ulong unitGuid, int tile)
