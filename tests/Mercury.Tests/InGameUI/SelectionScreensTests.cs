@@ -219,9 +219,9 @@ namespace Mercury.Tests.InGameUI
 		}
 
 		/// <summary>
-		/// A battle that the local empire's army starts against another empire's army comes in the battle report snapshot:
-		/// once the simulation asks the attacker to confirm it, the battle is selected and the battle screen shows it, with
-		/// the attacker's objective (eliminate all). Once the battle is over and the simulation reports its aftermath in the
+		/// Each empire's army presents once on the world. A battle that the local empire's army starts against another
+		/// empire's army comes in the battle report snapshot: once the simulation asks the attacker to confirm it, the battle
+		/// is selected and the battle screen shows it, with the attacker's objective (eliminate all). Once the battle is over and the simulation reports its aftermath in the
 		/// notification banner, its pin shows on the world; a click on it shows the aftermath screen on the local empire's
 		/// side, with its army and its unit. A bombardment of the local empire that the simulation then reports shows its pin
 		/// too, and a click on it the bombardment aftermath screen on the local empire's losses.
@@ -239,6 +239,7 @@ namespace Mercury.Tests.InGameUI
 			data.ArmyInfo = new ArrayWithFrame<ArmyInfo>(new[] { InGame.Army(21, attackerTile), InGame.Army(22, defenderTile) }, 1);
 			data.ArmyInfo.Data[1].EmpireIndex = 1;
 			Screens.Enter(this.game, data);
+			Assert.Equal(new[] { 21UL, 22UL }, UnityEngine.Object.FindObjectsOfType<PresentationArmy>().Select(army => (ulong)army.SimulationEntityGuid).OrderBy(guid => guid));
 			Snapshots.DiplomaticCursorSnapshot.SetPresentationData((DiplomaticCursorSnapshot.Data)Screens.Allocate(Snapshots.DiplomaticCursorSnapshot.PresentationData));
 
 			var report = new BattleReport
@@ -312,7 +313,7 @@ namespace Mercury.Tests.InGameUI
 		/// The bombard action of the army screen turns the selected army's cursor into its bombard cursor; over a target of
 		/// the army's bombard action, the cursor asks the simulation for the bombardment's preview, and the bombard preview
 		/// screen shows what the simulation answers: the attacking unit, each defender hit in the list of its kind, and which
-		/// side is stronger than the other.
+		/// side is stronger than the other, each side's strength on the gauge.
 		/// </summary>
 		[Fact]
 		public void TheBombardActionOfAnArmyShowsThePreviewThatTheSimulationAnswers()
@@ -366,6 +367,7 @@ namespace Mercury.Tests.InGameUI
 			Assert.Equal("Rams", Screens.Text(defender, "entityNameLabel"));
 			Assert.Equal("12", Screens.Text(Screens.Field<object>(Screens.Field<object>(preview, "attackerUnitCard"), "combatStrength"), "statValueLabel"));
 			Assert.Equal("%BattleOutcomeYourSideStronger", Screens.Text(preview, "strengthLabel"));
+			Assert.Equal("4", Screens.Text(Screens.Field<object>(preview, "strengthGauge"), "rightLabel"));
 		}
 
 		/// <summary>
