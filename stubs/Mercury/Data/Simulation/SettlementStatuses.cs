@@ -40,7 +40,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 		Owned = 1L << 32,
 		Colonized = 1L << 33,
 		District = 1L << 34,
-		CapturedCity = 1L << 35,
+		CapturedCity = Captured,
 		HoldOut = 1L << 36,
 		SieggedCity = 1L << 37,
 	}
