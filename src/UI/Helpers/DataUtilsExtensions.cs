@@ -180,6 +180,14 @@ namespace Cyrotor.Mercury.UI.Helpers
 		}
 
 		/// <summary>
+		/// The value written out as an amount.
+		/// </summary>
+		public static string FormatAmount(this FixedPoint value)
+		{
+			return Utils.FormatUtils.FormatAmount(value);
+		}
+
+		/// <summary>
 		/// The value written out with at most that many decimals; with showsPlus, a positive value
 		/// gets a plus sign.
 		/// </summary>

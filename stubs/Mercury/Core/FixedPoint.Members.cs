@@ -26,11 +26,6 @@ namespace Cyrotor
 			return default(string);
 		}
 
-		public string FormatAmount()
-		{
-			return default(string);
-		}
-
 		public object FormatAmount(bool arg0, object arg1, bool arg2, int arg3, bool arg4)
 		{
 			return default(object);
