@@ -343,11 +343,9 @@ namespace Cyrotor.Mercury.Presentation
 		Cinematic75 = 12,
 		Unstacking = 14,
 		InitialPosition = 15,
-		Round = 16,
 		Commit = 17,
 		Results = 18,
 		Executing = 19,
-		CanBeResumed = 20,
 		Looting = 21,
 		[ExcludeFromUIMapperGeneration]
 		Invalid = -1,
@@ -355,11 +353,16 @@ namespace Cyrotor.Mercury.Presentation
 		// Other names of phases above, for the comparisons that read the phases as bounds: the
 		// battle report is loaded once the battle has started, the player contenders play the
 		// contender round, and the turn ends and the result is displayed at its acknowledgement; the
-		// battle screen's phase names the confirmation aiming.
+		// battle screen's phase names the confirmation aiming, the contender round the round, and the
+		// wait for the next turn's beginning the combat that can be resumed.
 		[ExcludeFromUIMapperGeneration]
 		WaitForBattleReportLoaded = Started,
 		[ExcludeFromUIMapperGeneration]
 		Aiming = WaitingConfirmation,
+		[ExcludeFromUIMapperGeneration]
+		Round = ContenderRound,
+		[ExcludeFromUIMapperGeneration]
+		CanBeResumed = WaitForTurnBegin,
 		[ExcludeFromUIMapperGeneration]
 		PlayerContenderStart = ContenderRound,
 		[ExcludeFromUIMapperGeneration]

@@ -33,7 +33,7 @@ namespace Mercury.Tests.InGameUI
 		/// A click on the empire's city selects it: the settlement screen shows the name that the settlement cursor's snapshot
 		/// presents, its rename and relocate-capital buttons enabled as those actions' infos allow. A click on the empire's
 		/// army then selects it: the army screen takes the settlement screen's place and shows an item for each unit that the
-		/// army cursor's snapshot presents. A click on its squadron (whose pin shows its number of units) opens the squadron
+		/// army cursor's snapshot presents, and the tutorial follows the army cursor's domain. A click on its squadron (whose pin shows its number of units) opens the squadron
 		/// screen with the squadron cursor's name, strength and units; the actions that both screens bound have their tutorial
 		/// tags. A click on a minor faction's settlement opens the minor faction screen with that faction's name.
 		/// </summary>
@@ -89,6 +89,7 @@ namespace Mercury.Tests.InGameUI
 			ArmyScreen armyScreen = Screens.Window<ArmyScreen>();
 			Assert.True(GameFixture.RunUntil(() => armyScreen.Shown && !settlementScreen.Shown, 10));
 			Assert.Equal(2, Screens.Field<Cyrotor.UI.PerformanceList<UnitItem_Toggle>>(Screens.Field<object>(armyScreen, "militaryForceManagementPanel"), "filledUnitItems").Count);
+			Assert.Equal(Cyrotor.Mercury.Data.Tutorial.TutorialDomain.ArmyCursor, Screens.Field<Cyrotor.Mercury.Data.Tutorial.TutorialDomain>(PresentationRoot.PresentationTutorialController, "currentCursorDomain"));
 
 			var squadron = (SquadronCursorSnapshot.Data)Screens.Allocate(Snapshots.SquadronCursorSnapshot.PresentationData);
 			squadron.EntityGUID = new SimulationEntityGUID(51);

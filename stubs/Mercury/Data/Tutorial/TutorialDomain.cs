@@ -21,7 +21,7 @@ namespace Cyrotor.Mercury.Data.Tutorial
 		ReligionScreenPantheon = 1L << 13,
 		ReligionScreenShrine = 1L << 14,
 		SettlementCursorSmall = 1L << 15,
-		ArmyCursor = 1L << 16,
+		ArmyCursor = Army,
 		ArmyCursorGarrison = 1L << 17,
 		DistrictPlacementCursor = 1L << 18,
 		DefaultCursor = 1L << 19,
