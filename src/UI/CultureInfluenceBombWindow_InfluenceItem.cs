@@ -1,6 +1,7 @@
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
 using Cyrotor.Mercury.Simulation;
+using Cyrotor.Mercury.UI.Helpers;
 using Utils = Cyrotor.Mercury.UI.Helpers;
 
 namespace Cyrotor.Mercury.UI

@@ -32,6 +32,7 @@ using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Simulation;
 using Cyrotor.Mercury.UI;
+using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Mercury.UI.Windows;
 using Cyrotor.Mercury.UI.Tooltips;
 

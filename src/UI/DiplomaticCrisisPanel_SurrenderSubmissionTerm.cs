@@ -1,5 +1,6 @@
 using System;
 using Cyrotor.Mercury.Interop;
+using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.Mercury.UI.Tooltips;
 using Cyrotor.UI;
 using Cyrotor.UI.Interactables;

@@ -1,3 +1,5 @@
+using Cyrotor.Mercury.UI.Helpers;
+
 namespace Cyrotor.Mercury.UI
 {
     // Cyrotor.Mercury.UI.EndGameAvatarPresentationPanel_EraStarItem

@@ -1,3 +1,4 @@
+using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
 using UnityEngine;

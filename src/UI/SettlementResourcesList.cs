@@ -1,3 +1,5 @@
+using Cyrotor.Mercury.UI.Helpers;
+
 namespace Cyrotor.Mercury.UI
 {
 	using static Cyrotor.Mercury.UI.Utils;

@@ -180,20 +180,20 @@ namespace Cyrotor.Mercury.UI.Helpers
 		}
 
 		/// <summary>
-		/// The value written out as an amount.
+		/// The value written out as an amount, with the format helper's options.
 		/// </summary>
-		public static string FormatAmount(this FixedPoint value)
+		public static string FormatAmount(this FixedPoint value, bool colored = false, Rounding rounding = Rounding.Default, bool displaySign = false, int maximumDecimalpoints = 1, bool icon = false)
 		{
-			return Utils.FormatUtils.FormatAmount(value);
+			return Utils.FormatUtils.FormatAmount(value, colored, rounding, displaySign, maximumDecimalpoints, icon);
 		}
 
 		/// <summary>
-		/// The value written out with at most that many decimals; with showsPlus, a positive value
-		/// gets a plus sign.
+		/// The value written out with at most that many decimals; a negative value coloured when
+		/// asked; with showsPlus, a positive value gets a plus sign.
 		/// </summary>
-		public static string Format(this FixedPoint value, int maximumDecimalPoints, bool showsPlus = false)
+		public static string Format(this FixedPoint value, int maximumDecimalPoints, bool colored = false, bool showsPlus = false)
 		{
-			return Utils.FormatUtils.FormatAmount(value, false, Rounding.Default, showsPlus, maximumDecimalPoints);
+			return Utils.FormatUtils.FormatAmount(value, colored, Rounding.Default, showsPlus, maximumDecimalPoints);
 		}
 
 		/// <summary>

@@ -4,6 +4,7 @@ using Cyrotor.Mercury;
 using Cyrotor.Mercury.Data.Simulation;
 using Cyrotor.Mercury.EffectMapper;
 using Cyrotor.Mercury.Presentation;
+using Cyrotor.Mercury.UI.Helpers;
 using Cyrotor.UI;
 using Cyrotor.UI.Renderers;
 using UnityEngine;

@@ -5,12 +5,12 @@ namespace Cyrotor.Mercury
 	{
 		public static string Format(Cyrotor.FixedPoint value)
 		{
-			return value.Format();
+			return value.ToString();
 		}
 
 		public static string Format(Cyrotor.FixedPoint value, int maximumDecimalPoints, bool arg2, bool arg3)
 		{
-			return value.Format(maximumDecimalPoints, arg2, arg3);
+			return System.Math.Round((double)value, maximumDecimalPoints).ToString(System.Globalization.CultureInfo.InvariantCulture);
 		}
 	}
 }

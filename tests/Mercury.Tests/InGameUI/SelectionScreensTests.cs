@@ -187,7 +187,7 @@ namespace Mercury.Tests.InGameUI
 			Screens.Enter(this.game, data);
 
 			var settlements = (AllSettlementsWindowSnapshot.Data)Screens.Allocate(Snapshots.AllSettlementsWindowSnapshot.PresentationData);
-			settlements.LocalSettlementInfo = new[] { new AdvancedSettlementInfo { SimulationEntityGUID = new SimulationEntityGUID(11), TileIndex = (5 * InGame.Width) + 3, SettlementStatus = Cyrotor.Mercury.Data.Simulation.SettlementStatuses.City, Population = 7, PopulationLimit = 9 } };
+			settlements.LocalSettlementInfo = new[] { new AdvancedSettlementInfo { SimulationEntityGUID = new SimulationEntityGUID(11), TileIndex = (5 * InGame.Width) + 3, SettlementStatus = Cyrotor.Mercury.Data.Simulation.SettlementStatuses.City, Population = 7, PopulationLimit = 9, Fortification = 12.5f } };
 			settlements.LocalSettlementInfoLength = 1;
 			settlements.LocalSettlementsCountPerSettlementStatus = new int[6];
 			settlements.LocalSettlementsCountPerSettlementStatus[(int)Cyrotor.Mercury.Data.Simulation.SettlementStatuses.City] = 1;
@@ -198,6 +198,7 @@ namespace Mercury.Tests.InGameUI
 			var settlementItems = Screens.Field<System.Collections.Generic.List<AllSettlementsWindow_SettlementItem>>(Screens.Field<object>(settlementsWindow, "settlementList"), "currentSettlementItems");
 			Assert.True(GameFixture.RunUntil(() => settlementsWindow.Shown && settlementItems.Count == 1, 10));
 			Assert.Contains("7", Screens.Text(settlementItems[0], "popCountLabel"));
+			Assert.Equal("12.5", Screens.Text(settlementItems[0], "fortificationLabel"));
 
 			var forces = (AllMilitaryForcesWindowSnapshot.Data)Screens.Allocate(Snapshots.AllMilitaryForcesWindowSnapshot.PresentationData);
 			forces.LandArmiesInfo = new ArrayWithFrame<ArmyInfoWithUnits>(new[] { new ArmyInfoWithUnits { SimulationEntityGUID = new SimulationEntityGUID(21), ArmyInfoIndex = 0, UnitInfo = new[] { SelectionScreensTests.Unit(31), SelectionScreensTests.Unit(32) } } }, 1);
