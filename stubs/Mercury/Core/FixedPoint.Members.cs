@@ -8,7 +8,7 @@ namespace Cyrotor
 	{
 		public float ToFloat()
 		{
-			return default(float);
+			return (float)this;
 		}
 	}
 }
