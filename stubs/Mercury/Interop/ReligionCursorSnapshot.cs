@@ -31,7 +31,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public System.Collections.Generic.IList<Cyrotor.Mercury.Interop.BaseBeliefSnapshotData.InfluenceStrength> SelectedTerritoryInfluencerStrengthPerTerritoryIndex;
 
-			public int TerritoryIndex;
+			public int TerritoryIndex = -1;
 
 
 			public partial struct HolySite
