@@ -27,16 +27,7 @@ namespace Mercury.Tests.InGameUI
 		[Fact]
 		public void TheDiplomaticBannerOpensTheDiplomaticScreenOnTheOtherEmpiresRelation()
 		{
-			GameSnapshot.Data data = Screens.NewGame();
-			EmpireInfo other = data.EmpireInfo[0];
-			other.EmpireIndex = 1;
-			other.IsControlledByHuman = false;
-			other.SimulationEntityGuid = new Cyrotor.Mercury.Simulation.SimulationEntityGUID(101);
-			EmpireInfo unmet = other;
-			unmet.EmpireIndex = 2;
-			unmet.SimulationEntityGuid = new Cyrotor.Mercury.Simulation.SimulationEntityGUID(102);
-			data.EmpireInfo = new[] { data.EmpireInfo[0], other, unmet };
-			data.NumberOfMajorEmpires = 3;
+			GameSnapshot.Data data = Screens.NewGame(3);
 			DiplomaticSnapshot.Data diplomacy = Screens.Diplomacy(data);
 			DiplomaticRelationSummaryInfo relation = diplomacy.LocalEmpireDiplomaticSummary.RelationSummaries[1];
 			relation.OwnerKnowsOther = true;

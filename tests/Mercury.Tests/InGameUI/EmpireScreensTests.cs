@@ -25,11 +25,7 @@ namespace Mercury.Tests.InGameUI
 		[Fact]
 		public void ThePodiumShowsTheEmpiresPlacesAtTheGamesEnd()
 		{
-			GameSnapshot.Data data = Screens.NewGame();
-			data.EmpireInfo = new[] { data.EmpireInfo[0], data.EmpireInfo[0], data.EmpireInfo[0] };
-			data.EmpireInfo[1].EmpireIndex = 1;
-			data.EmpireInfo[2].EmpireIndex = 2;
-			data.NumberOfMajorEmpires = 3;
+			GameSnapshot.Data data = Screens.NewGame(3);
 			Screens.Enter(this.game, data);
 
 			EndGameSnapshot.Data endGame = (EndGameSnapshot.Data)Screens.Allocate(new EndGameSnapshot.Data());

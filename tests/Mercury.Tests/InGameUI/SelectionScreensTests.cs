@@ -234,11 +234,7 @@ namespace Mercury.Tests.InGameUI
 		{
 			int attackerTile = (5 * InGame.Width) + 5;
 			int defenderTile = (5 * InGame.Width) + 6;
-			GameSnapshot.Data data = Screens.NewGame();
-			data.NumberOfMajorEmpires = 2;
-			data.EmpireInfo = new[] { data.EmpireInfo[0], data.EmpireInfo[0] };
-			data.EmpireInfo[1].SimulationEntityGuid = new SimulationEntityGUID(101);
-			data.EmpireInfo[1].IsControlledByHuman = false;
+			GameSnapshot.Data data = Screens.NewGame(2);
 			data.ArmyInfo = new ArrayWithFrame<ArmyInfo>(new[] { InGame.Army(21, attackerTile), InGame.Army(22, defenderTile) }, 1);
 			data.ArmyInfo.Data[1].EmpireIndex = 1;
 			Screens.Enter(this.game, data);
@@ -330,11 +326,7 @@ namespace Mercury.Tests.InGameUI
 		{
 			int armyTile = (5 * InGame.Width) + 5;
 			int targetTile = (5 * InGame.Width) + 7;
-			GameSnapshot.Data data = Screens.NewGame();
-			data.NumberOfMajorEmpires = 2;
-			data.EmpireInfo = new[] { data.EmpireInfo[0], data.EmpireInfo[0] };
-			data.EmpireInfo[1].SimulationEntityGuid = new SimulationEntityGUID(101);
-			data.EmpireInfo[1].IsControlledByHuman = false;
+			GameSnapshot.Data data = Screens.NewGame(2);
 			data.ArmyInfo = new ArrayWithFrame<ArmyInfo>(new[] { InGame.Army(21, armyTile) }, 1);
 			Screens.Enter(this.game, data);
 
