@@ -43,7 +43,7 @@ namespace Cyrotor.Mercury.Terrain
 		public static TerrainSaveDescriptor GetTerrainSaveDescriptor(string path)
 		{
 			TerrainSaveDescriptor descriptor = new TerrainSaveDescriptor { Path = path, Location = MapLocation.LocalFolder };
-			if (File.Exists(path))
+			try
 			{
 				using (BinaryReader reader = new BinaryReader(File.OpenRead(path)))
 				{
@@ -53,6 +53,10 @@ namespace Cyrotor.Mercury.Terrain
 					descriptor.EmpiresCount = reader.ReadInt32();
 					descriptor.Picture = reader.ReadBytes(reader.ReadInt32());
 				}
+			}
+			catch (IOException)
+			{
+				// A map missing, or deleted while the maps folder's watcher reads it, reads as what was read of it.
 			}
 			return descriptor;
 		}

@@ -4,6 +4,7 @@ using Cyrotor.Framework;
 using Cyrotor.Framework.Presentation;
 using Cyrotor.Hexagon;
 using Cyrotor.Mercury;
+using Cyrotor.Mercury.MapEditor;
 using Cyrotor.Mercury.Terrain;
 using Cyrotor.Mercury.Terrain.Edition;
 using Cyrotor.Mercury.UI;
@@ -50,6 +51,7 @@ namespace Mercury.Tests.MapEditor
 
 				MapEditorTests.QuitTheEditor();
 				Assert.Null(Object.FindObjectOfType<RuntimeTerrainEditor>());
+				Assert.True(GameFixture.RunUntil(() => MapListHelper.Maps.Any(map => map.Name == "Editor map"), 10));
 
 				MapListTests.Field<UIButton>(Services.GetService<IWindowsService>().GetWindow<MainMenuScreen>(), "communityButton").Click();
 				CommunityScreen community = Services.GetService<IWindowsService>().GetWindow<CommunityScreen>();
