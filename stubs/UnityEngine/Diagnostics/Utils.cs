@@ -1,11 +1,11 @@
-// Stand-in for the engine's Diagnostics.Utils: a forced crash is only logged.
+// Stand-in for the engine's Diagnostics.Utils: a forced crash ends the process as a crash does.
 namespace UnityEngine.Diagnostics
 {
 	public static class Utils
 	{
 		public static void ForceCrash(ForcedCrashCategory crashCategory)
 		{
-			Debug.LogError("ForceCrash(" + crashCategory + ") requested.");
+			System.Environment.FailFast("ForceCrash(" + crashCategory + ")");
 		}
 	}
 

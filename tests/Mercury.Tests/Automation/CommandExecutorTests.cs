@@ -33,6 +33,16 @@ namespace Mercury.Tests.Automation
 			Assert.Contains("Unknown command: 'Unknown'", output);
 		}
 
+		[Fact]
+		public void TheCrashCommandEndsTheProcessAsACrashDoes()
+		{
+			(int exitCode, string output) = CommandExecutorTests.RunPlayer("-command", "Crash", "-commandArguments", "crashType=AccessViolation");
+			Assert.NotEqual(0, exitCode);
+			Assert.NotEqual(1, exitCode);
+			Assert.Contains("ForceCrash(AccessViolation)", output);
+			Assert.DoesNotContain("[CommandExecutor] Exiting after command completion", output);
+		}
+
 		/// <summary>
 		/// Starts the example's game with those options (and without the user's registry, which it leaves as it is) and
 		/// returns its exit code and what it wrote.
