@@ -1,4 +1,4 @@
-// Stand-in for the game's simulation type AStarResults: the steps of a path, in order.
+// Stand-in for the game's simulation type AStarResults: the steps of a path, in order, each with the tile flags of its destination (passable: walkable).
 using System;
 using System.Collections.Generic;
 
@@ -8,12 +8,12 @@ namespace Cyrotor.Mercury.Simulation
 	{
 		public void Add(int arg0, Cyrotor.FixedPoint arg1, int arg2, Cyrotor.Mercury.Simulation.TransitionFlags arg3, Cyrotor.Mercury.Simulation.DestinationFlags arg4)
 		{
-			this.Insert(this.StepCount, arg0, arg1, arg2, arg3);
+			this.Insert(this.StepCount, arg0, arg1, arg2, arg3, arg4);
 		}
 
 		public void AddFront(int arg0, Cyrotor.FixedPoint arg1, int arg2, Cyrotor.Mercury.Simulation.TransitionFlags arg3, Cyrotor.Mercury.Simulation.DestinationFlags arg4)
 		{
-			this.Insert(0, arg0, arg1, arg2, arg3);
+			this.Insert(0, arg0, arg1, arg2, arg3, arg4);
 		}
 
 		public void Clear()
@@ -41,14 +41,14 @@ namespace Cyrotor.Mercury.Simulation
 			arg0.ResultStatus = this.ResultStatus;
 		}
 
-		private void Insert(int index, int tileIndex, Cyrotor.FixedPoint cost, int turn, Cyrotor.Mercury.Simulation.TransitionFlags transition)
+		private void Insert(int index, int tileIndex, Cyrotor.FixedPoint cost, int turn, Cyrotor.Mercury.Simulation.TransitionFlags transition, Cyrotor.Mercury.Simulation.DestinationFlags destination)
 		{
 			if (this.Steps == null || this.Steps.Length == this.StepCount)
 			{
 				Array.Resize(ref this.Steps, Math.Max(16, this.StepCount * 2));
 			}
 			Array.Copy(this.Steps, index, this.Steps, index + 1, this.StepCount - index);
-			this.Steps[index] = new Cyrotor.Mercury.Interop.AstarStep { TileIndex = tileIndex, TransitionCost = (float)cost, Turn = turn, Transition = transition };
+			this.Steps[index] = new Cyrotor.Mercury.Interop.AstarStep { TileIndex = tileIndex, TransitionCost = (float)cost, Turn = turn, Transition = transition, TileFlags = (Cyrotor.Mercury.Interop.TileFlags)destination };
 			this.StepCount++;
 		}
 

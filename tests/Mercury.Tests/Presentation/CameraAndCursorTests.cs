@@ -87,19 +87,21 @@ namespace Mercury.Tests.Presentation
 
 		/// <summary>
 		/// An army selected by a click shows the path of its go-to action once the simulation serves the game snapshot and has
-		/// filled the army cursor's snapshot: the path renderer holds the army's tile and each step of the path.
+		/// filled the army cursor's snapshot: the path renderer holds the army's tile and each step of the path, walkable, with the
+		/// turn that reaches it (numbered on the last step of each turn).
 		/// </summary>
 		[Fact]
 		public void ASelectedArmyShowsItsPath()
 		{
 			int[] path = { (5 * InGame.Width) + 5, (5 * InGame.Width) + 6, (5 * InGame.Width) + 7, (6 * InGame.Width) + 8 };
+			int[] turns = { 0, 1, 1, 2 };
 			GameSnapshot.Data data = InGame.NewGame();
 			ArmyInfo armyInfo = InGame.Army(21, path[0]);
 			armyInfo.GoToActionIndex = 0;
 			armyInfo.ArmyPathNodeCurrentIndex = 0;
 			data.ArmyInfo = new ArrayWithFrame<ArmyInfo>(new[] { armyInfo }, 1);
 			data.ArmyGoToActionInfo = new ArrayWithFrame<ArmyGoToActionInfo>(new[] { new ArmyGoToActionInfo { ActionArmy = new SimulationEntityGUID(21), ActionType = (ArmyGoToActionType)1 } }, 1);
-			data.ArmyPathNode = new ArrayWithFrame<ArmyPathNode>(path.Select((tile, index) => new ArmyPathNode { TileIndex = tile, PreviousPathNodeIndex = index - 1, NextPathNodeIndex = index + 1 < path.Length ? index + 1 : -1, TurnToReach = 0 }).ToArray(), 1);
+			data.ArmyPathNode = new ArrayWithFrame<ArmyPathNode>(path.Select((tile, index) => new ArmyPathNode { TileIndex = tile, PreviousPathNodeIndex = index - 1, NextPathNodeIndex = index + 1 < path.Length ? index + 1 : -1, TurnToReach = turns[index], LastComputedDestinationFlags = DestinationFlags.Passable | DestinationFlags.Stoppable }).ToArray(), 1);
 			InGame.Enter(this.game, data);
 			PresentationArmy army = PresentationRoot.PresentationEntityFactoryController.PresentationArmyEntities[0];
 			Camera camera = RenderContextAccess.GetInstance<CameraGraphicService>(0).Camera;
@@ -120,6 +122,9 @@ namespace Mercury.Tests.Presentation
 			PresentationPathfindRenderingController pathRenderer = PresentationRoot.PresentationPathfindRenderingController;
 			Assert.Equal(path.Length, pathRenderer.VisualInfoCount);
 			Assert.Equal(path.Select(tile => new WorldPosition(tile).ToHexagonOffsetCoords()), pathRenderer.PathFindVisualInfos.Take(path.Length).Select(info => info.OffsetCoords));
+			Assert.Equal(turns, pathRenderer.PathFindVisualInfos.Take(path.Length).Select(info => info.TurnToReach));
+			Assert.Equal(new[] { false, false, true, true }, pathRenderer.PathFindVisualInfos.Take(path.Length).Select(info => info.ShowTurnIndex));
+			Assert.DoesNotContain(pathRenderer.PathFindVisualInfos.Take(path.Length), info => info.IconType == PresentationPathfindRenderingController.IconType.ForbiddenMove);
 		}
 
 		/// <summary>
