@@ -56,7 +56,7 @@ namespace Cyrotor.Mercury.Interop
 			return default(int);
 		}
 
-			public object InvisibilityAvailability;
+			public int InvisibilityAvailability;
 
 			public bool IsLocked;
 

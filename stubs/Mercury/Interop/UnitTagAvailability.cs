@@ -1,4 +1,4 @@
-// Stand-in for the game's interop type UnitTagAvailability.
+// Stand-in for the game's interop type UnitTagAvailability: each name the code gives an army's invisibility that is available (0: none).
 using System;
 using System.Collections.Generic;
 
@@ -6,14 +6,14 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial class UnitTagAvailability
 	{
-		public static object Always;
+		public static int Always = 1;
 
-		public static int Available;
+		public static int Available = 1;
 
-		public static int Cloaked;
+		public static int Cloaked = 1;
 
-		public static int Empowered;
+		public static int Empowered = 1;
 
-		public static int Hidden;
+		public static int Hidden = 1;
 	}
 }

@@ -12,6 +12,7 @@ namespace Cyrotor.Mercury.Terrain
 				case VisibilityStatus.Visible:
 					return 255;
 				case VisibilityStatus.Explored:
+				case VisibilityStatus.NotVisible:
 					return 128;
 				default:
 					return 0;

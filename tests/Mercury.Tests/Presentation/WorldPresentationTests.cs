@@ -5,6 +5,8 @@ using Cyrotor.Mercury;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Simulation;
+using Cyrotor.Mercury.Terrain;
+using Cyrotor.Mercury.Terrain.GPUType;
 using UnityEngine;
 using Xunit;
 using Assert = Xunit.Assert;
@@ -106,12 +108,16 @@ namespace Mercury.Tests.Presentation
 
 		/// <summary>
 		/// Once the game has started, the fog of war follows the local empire's bits in the visibility data: a tile it sees
-		/// is visible, one it explored is explored but hidden, and a new frame of the data moves what it sees.
+		/// is visible, one it explored is explored but hidden (the fog's mask between a seen and an unknown tile's), and a new
+		/// frame of the data moves what it sees; a foreign army shows on a tile that the empire sees, not on another.
 		/// </summary>
 		[Fact]
 		public void TheFogFollowsTheVisibilityData()
 		{
-			GameSnapshot.Data data = InGame.NewGame();
+			GameSnapshot.Data data = InGame.NewGame(2);
+			data.ArmyInfo = new ArrayWithFrame<ArmyInfo>(new[] { InGame.Army(23, 20), InGame.Army(24, 22) }, 1);
+			data.ArmyInfo.Data[0].EmpireIndex = 1;
+			data.ArmyInfo.Data[1].EmpireIndex = 1;
 			data.IsPresentationFogOfWarEnabled = true;
 			data.EmpireInfo[0].VisibilityBits = 1;
 			data.EmpireInfo[0].ExplorationBits = 2;
@@ -129,6 +135,12 @@ namespace Mercury.Tests.Presentation
 			Assert.True(visibility.IsTileExplored(21));
 			Assert.False(visibility.IsTileVisible(22));
 			Assert.False(visibility.IsTileExplored(22));
+			VisibilityEntry[] fog = Cyrotor.Graphics.RenderContextAccess.GetInstance<ConstHexBufferProvider>().VisibilityBuffer.WriteContent;
+			Assert.True(fog[20].VisibilityMask > fog[21].VisibilityMask && fog[21].VisibilityMask > fog[22].VisibilityMask);
+			PresentationArmy[] armies = PresentationRoot.PresentationEntityFactoryController.PresentationArmyEntities.Where(army => army != null).OrderBy(army => (ulong)army.SimulationEntityGuid).ToArray();
+			Assert.True(GameFixture.RunUntil(() => armies.All(army => army.IsReady), 5));
+			Assert.True(armies[0].PresentationUnit.IsVisible);
+			Assert.False(armies[1].PresentationUnit.IsVisible);
 
 			data.VisibilityInfo.Frame = 2;
 			data.VisibilityInfo.VisibilityMap = new int[InGame.Width * InGame.Height];
