@@ -158,7 +158,6 @@ namespace Mercury.Player
 			new KeyValuePair<string, string[]>("RenderFeatureProvider", new string[0]),
 			new KeyValuePair<string, string[]>("WorldLabelRenderer", new string[0]),
 			new KeyValuePair<string, string[]>("PresentationTerritoryLabels", new string[0]),
-			new KeyValuePair<string, string[]>("PawnManager", new string[0]),
 			new KeyValuePair<string, string[]>("MercuryLight", new string[0]),
 			new KeyValuePair<string, string[]>("PollutionPostProcessVolumes", new string[0]),
 		};
@@ -887,6 +886,9 @@ namespace Mercury.Player
 			// The territory look settings hold one influence style a criterion.
 			var territoryController = presentation.GetComponentInChildren<Cyrotor.Mercury.Presentation.PresentationTerritoryController>(true);
 			Program.SetField(Program.GetField(territoryController, "visualSettings"), "territoryInfluenceStyles", new[] { Cyrotor.Mercury.Presentation.PresentationTerritoryVisualSettings.InfluenceFlowStyle.DefaultValue });
+
+			// The pawn manager sits on the camera that the pawns are culled against.
+			presentation.GetComponentInChildren<Cyrotor.Graphics.CameraGraphicService>(true).gameObject.AddComponent<Cyrotor.Mercury.Animation.PawnManager>();
 
 			// A pawn walks at its unit's speed whatever its turn.
 			presentation.GetComponentInChildren<Cyrotor.Mercury.Presentation.PresentationChoreographyController>(true).SpeedMultiplierByDeltaAngle = AnimationCurve.Constant(0f, 180f, 1f);

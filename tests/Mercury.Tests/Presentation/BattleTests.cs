@@ -29,11 +29,12 @@ namespace Mercury.Tests.Presentation
 		/// <summary>
 		/// A battle between the local empire and another in the battle report snapshot gets its battle presentation, which
 		/// plays the report's actions: its arena, its start and its contenders, each with its battle unit and the unit's
-		/// pawn, whose definition the pawn manager holds. Then the first round, in which the local archers shoot at the other
+		/// pawn, whose definition the pawn manager holds and which hands it its entry to be drawn each frame, and the local
+		/// unit's deployment, whose tile feedback plays. Then the first round, in which the local archers shoot at the other
 		/// empire's: the attack gets its fight choreography, whose steps play on the pawns (they wait for the pawns, the
 		/// archer turns to its target, the ranged attack is prepared); the archer's simple attack fires its arrow at the
 		/// target, and the frames fly it: its trail and impact go to the effects' particle adder, it leaves the projectile
-		/// manager, and the choreography, which waits for its flight, goes on.
+		/// manager, and the choreography, which waits for its flight, goes on. Neither the pawns nor the tile feedback throw.
 		/// </summary>
 		[Fact]
 		public void ABattleOfTheSnapshotGetsItsPresentationAndUnits()
@@ -41,6 +42,15 @@ namespace Mercury.Tests.Presentation
 			int attackerTile = (5 * InGame.Width) + 5;
 			int defenderTile = (5 * InGame.Width) + 6;
 			InGame.Start(this.game, InGame.NewGame(2));
+			var exceptions = new System.Collections.Generic.List<string>();
+			UnityEngine.Application.LogCallback onLog = (condition, stackTrace, type) =>
+			{
+				if (type == UnityEngine.LogType.Exception && (stackTrace.Contains("PresentationSubPawn") || stackTrace.Contains("PresentationTileFeedbackController")))
+				{
+					exceptions.Add(condition + stackTrace);
+				}
+			};
+			UnityEngine.Application.logMessageReceived += onLog;
 			var report = new BattleReport
 			{
 				BattleGuid = new SimulationEntityGUID(31),
@@ -57,6 +67,7 @@ namespace Mercury.Tests.Presentation
 					new BattleReportAction { Type = BattleReportActionTypes.BattleLoaded, AdditionalData = 3 << 16 },
 					BattleTests.ContenderJoined(0, 41, attackerTile),
 					BattleTests.ContenderJoined(1, 42, defenderTile),
+					new BattleReportAction { Type = BattleReportActionTypes.BattleUnitConfirmDeployment, EmpireIndex = 0, BattleUnitInfo = new[] { BattleTests.Unit(0, 41, attackerTile) } },
 				},
 			};
 			report.BattleActionCount = report.BattleActions.Length;
@@ -77,6 +88,8 @@ namespace Mercury.Tests.Presentation
 			Assert.All(battle.AllUnits, unit => Assert.True(unit.PresentationUnit.IsLoaded));
 			Assert.All(battle.AllUnits, unit => Assert.Single(unit.PresentationUnit.Pawns));
 			Assert.Equal(1, PawnManager.Instance.PawnDescriptorCount);
+			Assert.Equal(2, PawnManager.Instance.PawnEntryCount);
+			Assert.True(Screens.Field<int>(PresentationRoot.PresentationTileFeedbackController, "maxIndex") > 0);
 
 			BattleReportUnitInfo archer = BattleTests.Unit(0, 41, attackerTile);
 			BattleReportUnitInfo target = BattleTests.Unit(1, 42, defenderTile);
@@ -112,6 +125,8 @@ namespace Mercury.Tests.Presentation
 			Assert.True(GameFixture.RunUntil(() => Screens.Field<int>(PresentationProjectileManager.Instance, "projectilesCount") == 0, 10));
 			Assert.True(particles.AddedParticleCount >= particleCount + 2);
 			Assert.True(GameFixture.RunUntil(() => fightData.HasUISynchronizationPointBeenReached, 10));
+			UnityEngine.Application.logMessageReceived -= onLog;
+			Assert.Empty(exceptions);
 		}
 
 		private static BattleReportUnitInfo Unit(int empire, ulong unitGuid, int tile)

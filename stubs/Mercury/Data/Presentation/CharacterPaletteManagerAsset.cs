@@ -1,11 +1,11 @@
-// Stand-in for the game's data CharacterPaletteManagerAsset: the palettes loaded for characters (no texture is built).
+// Stand-in for the game's data CharacterPaletteManagerAsset: the palettes loaded for characters, one asset that the program loads at its start (no texture is built).
 using System.Collections.Generic;
 
 namespace Cyrotor.Mercury.Data.Presentation
 {
 	public class CharacterPaletteManagerAsset : UnityEngine.ScriptableObject
 	{
-		public static CharacterPaletteManagerAsset Instance;
+		public static CharacterPaletteManagerAsset Instance = UnityEngine.ScriptableObject.CreateInstance<CharacterPaletteManagerAsset>();
 
 		public bool Loaded;
 

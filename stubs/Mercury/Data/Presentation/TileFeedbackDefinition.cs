@@ -5,21 +5,22 @@ namespace Cyrotor.Mercury.Data.Presentation
 {
 	public class TileFeedbackDefinition : OdinDatatableElement
 	{
+		[System.Flags]
 		public enum OptionsEnum
 		{
 			None = 0,
-			AlternateStartDirection = 1,
-			AlternateStartUp = 2,
-			FadeInOpacity = 3,
-			FadeInColor = 4,
-			FadeInSize = 5,
-			FadeOutOpacity = 6,
-			FadeOutColor = 7,
-			FadeOutSize = 8,
-			OscillateContinuousDirection = 9,
-			OscillateContinuousUp = 10,
-			AlternateEndDirection = 11,
-			AlternateEndUp = 12,
+			AlternateStartDirection = 1 << 0,
+			AlternateStartUp = 1 << 1,
+			FadeInOpacity = 1 << 2,
+			FadeInColor = 1 << 3,
+			FadeInSize = 1 << 4,
+			FadeOutOpacity = 1 << 5,
+			FadeOutColor = 1 << 6,
+			FadeOutSize = 1 << 7,
+			OscillateContinuousDirection = 1 << 8,
+			OscillateContinuousUp = 1 << 9,
+			AlternateEndDirection = 1 << 10,
+			AlternateEndUp = 1 << 11,
 		}
 
 		public Cyrotor.Graphics.Fx.FxEvolverMaterial Continuous;
@@ -28,10 +29,10 @@ namespace Cyrotor.Mercury.Data.Presentation
 		public float FadeOutDuration;
 		public float KeepAliveDuration;
 		public bool Loaded;
-		public dynamic Options;
+		public OptionsEnum Options;
 		public Cyrotor.Graphics.Fx.FxEvolverMaterial Start;
-		public static dynamic FadeInOptions;
-		public static dynamic FadeOutOptions;
+		public const OptionsEnum FadeInOptions = OptionsEnum.FadeInOpacity | OptionsEnum.FadeInColor | OptionsEnum.FadeInSize;
+		public const OptionsEnum FadeOutOptions = OptionsEnum.FadeOutOpacity | OptionsEnum.FadeOutColor | OptionsEnum.FadeOutSize;
 
 		public void LoadIFN(Cyrotor.Graphics.Fx.IFxManager arg0, uint arg1)
 		{
