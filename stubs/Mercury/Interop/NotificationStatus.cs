@@ -1,4 +1,4 @@
-// Stand-in for the game's interop type NotificationStatus.
+// Stand-in for the game's interop type NotificationStatus: the names that the code compares with a notification group's unread status (active, displayed, opened) are the available one.
 using System;
 using System.Collections.Generic;
 
@@ -7,15 +7,15 @@ namespace Cyrotor.Mercury.Interop
 	public enum NotificationStatus
 	{
 		Acknowledged = 0,
-		Active = 1,
+		Active = Available,
 		Available = 2,
 		Checked = 3,
 		Closed = 4,
 		Created = 5,
 		Dismissed = 6,
-		Displayed = 7,
+		Displayed = Available,
 		Hidden = 8,
-		Opened = 9,
+		Opened = Available,
 		Read = 10,
 		Received = 11,
 		Treated = 12,

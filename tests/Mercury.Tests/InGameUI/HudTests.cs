@@ -23,7 +23,7 @@ namespace Mercury.Tests.InGameUI
 		/// The management banner shows the empire's money; each button of the control banner opens its popup
 		/// (technology, society, religion), closing the one before. A notification that the simulation puts in the
 		/// notification banner's snapshot shows as an item of the banner with its UI mapper's title, and goes once the
-		/// simulation closes it.
+		/// simulation closes it; a toast that it puts there, unread, shows in the toast banner with its message.
 		/// </summary>
 		[Fact]
 		public void TheBannersShowTheEmpiresResourcesAndNotificationsAndTheControlBannerOpensItsPopups()
@@ -56,6 +56,14 @@ namespace Mercury.Tests.InGameUI
 			notification.NotificationStatus = NotificationStatus.Closed;
 			Snapshots.NotificationBannerSnapshot.SetPresentationData(banner);
 			Assert.True(GameFixture.RunUntil(() => items.Count == 0, 5));
+
+			var toast = new Notification<EventCompleteNotificationData> { NotificationId = 8, NotificationDataType = typeof(EventCompleteNotificationData), NotificationStatus = NotificationStatus.Available };
+			toast.Data.PostMessage = "Event complete";
+			banner.Notifications.Add(toast);
+			Snapshots.NotificationBannerSnapshot.SetPresentationData(banner);
+			var toasts = Screens.Field<System.Collections.Generic.List<IToastBannerItem>>(Screens.Window<ToastBanner>(), "currentItems");
+			Assert.True(GameFixture.RunUntil(() => toasts.Count == 1, 5));
+			Assert.Equal("Event complete", Screens.Text(toasts[0], "descriptionLabel"));
 		}
 	}
 }
