@@ -365,6 +365,7 @@ namespace Mercury.Player
 			{ "AllMilitaryForcesWindow", window => Program.SetLines<Cyrotor.Mercury.UI.AllMilitaryForcesWindow_MilitaryForceItem>(window, "unitItemsTable", 4) },
 			{ "BattleAftermathScreen", Program.BuildBattleAftermathScreen },
 			{ "DiplomaticScreen", window => Program.AddUnder<Cyrotor.Mercury.UI.DiplomaticCrisisPanel_CrisisGroup>(window, typeof(Cyrotor.Mercury.UI.Windows.WindowMouseCatcher)) },
+			{ "EndTurnWindow", window => ((Component)Program.GetField(window, "syncLight")).gameObject.AddComponent<Cyrotor.Mercury.UI.SquircleButton>() },
 		};
 
 		/// <summary>

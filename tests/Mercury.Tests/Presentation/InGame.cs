@@ -3,9 +3,7 @@ using System.Linq;
 using System.Reflection;
 using Cyrotor.Framework;
 using Cyrotor.Framework.Runtime;
-using Cyrotor.Framework.Session;
 using Cyrotor.Mercury.Interop;
-using Cyrotor.Mercury.Sandbox;
 using Assert = Xunit.Assert;
 using PresentationRoot = Cyrotor.Mercury.Presentation.Presentation;
 
@@ -20,8 +18,6 @@ namespace Mercury.Tests.Presentation
 		public const int Width = 16;
 
 		public const int Height = 12;
-
-		private static Cyrotor.UI.Windows.IUIWindowsService loadedWindows;
 
 		/// <summary>
 		/// A game snapshot of a blank world: every array allocated (empty), the tiles sized to the world and split in two
@@ -75,36 +71,34 @@ namespace Mercury.Tests.Presentation
 		}
 
 		/// <summary>
-		/// From the main menu the game goes in game the way the staging state takes it there: the game's session, the
-		/// sandbox's start, then the in-game state. The simulation's start is played as it fills the snapshots: the world's
-		/// size, the world and game snapshots and the zones of control on the world's tiles (the others blank, with their arrays
-		/// allocated). Returns once the presentation that it instantiates has started.
+		/// From the main menu, as the user: Quick start, which takes the game through staging (the game's session, the
+		/// sandbox's start, the in-game windows loaded behind the loading screen) to the in-game state. The simulation's start
+		/// is played as it fills the snapshots (<see cref="Mercury.Tests.Session.PlayedSimulation"/>): the world's size, the
+		/// world and game snapshots and the zones of control on the world's tiles (the others blank, with their arrays
+		/// allocated). Returns once the presentation that it instantiates has started; the simulation's part from then on is
+		/// the caller's.
 		/// </summary>
 		public static void Enter(GameFixture game, GameSnapshot.Data data)
 		{
-			game.StartToMainMenu();
-			Services.GetService<ISessionService>().StartSessionOfType(typeof(Cyrotor.Mercury.Session.Session));
-			InGame.Launch(data);
+			InGame.QuickStart(game, data);
+			Mercury.Tests.Session.PlayedSimulation.Stop();
 		}
 
 		/// <summary>
-		/// From a game session (the staging's lobby or the one Enter starts), the staging's launch: the sandbox's start,
-		/// the snapshots filled as the simulation fills them, then the in-game state. Returns once the presentation has
-		/// started. The simulation's part from then on is the caller's: one played for a former game stops.
+		/// Clicks the main menu's Quick start and plays the simulation from then on (only the snapshots of the types named,
+		/// if any is), until the presentation has started.
 		/// </summary>
-		public static void Launch(GameSnapshot.Data data)
+		private static void QuickStart(GameFixture game, GameSnapshot.Data data, params Type[] played)
 		{
-			Mercury.Tests.Session.PlayedSimulation.Stop();
-			SandboxManager.Start(new SandboxThreadStartSettings());
-			InGame.Present(data);
-			Type inGame = typeof(Cyrotor.Mercury.Runtime.RuntimeStateParameter).Assembly.GetType("Cyrotor.Mercury.Runtime.RuntimeState_InGame", true);
+			game.StartToMainMenu();
 			bool started = false;
 			Action<Cyrotor.Mercury.Presentation.PresentationChangeEventArgs> onChange = change => started |= change.Action == Cyrotor.Mercury.Presentation.PresentationChangeAction.Started;
 			PresentationRoot.PresentationChange += onChange;
 			try
 			{
-				Services.GetService<IRuntimeService>().Runtime.FiniteStateMachine.PostStateChange(inGame);
-				Assert.True(GameFixture.RunUntil(() => started, 60));
+				Mercury.Tests.Menus.Menus.Click(Mercury.Tests.Menus.Menus.Window<Cyrotor.Mercury.UI.MainMenuScreen>(), "quickStartButton");
+				Mercury.Tests.Session.PlayedSimulation.Play(data, played);
+				Assert.True(GameFixture.RunUntil(() => started, 60), Services.GetService<IRuntimeService>().Runtime.FiniteStateMachine.CurrentState?.GetType().Name);
 			}
 			finally
 			{
@@ -140,38 +134,16 @@ namespace Mercury.Tests.Presentation
 		}
 
 		/// <summary>
-		/// Goes in game as <see cref="Enter"/> does, the UI's in-game windows loaded first as the UI manager loads them while
-		/// staging shows the loading screen (once for the UI scene), then plays the simulation's part from the presentation's
-		/// start (<see cref="Mercury.Tests.Session.PlayedSimulation"/>: the snapshots that the client starts are presented,
+		/// Goes in game as <see cref="Enter"/> does, from the main menu's Quick start, and plays the simulation's part from
+		/// then on (<see cref="Mercury.Tests.Session.PlayedSimulation"/>: the snapshots that the client starts are presented,
 		/// and the sandbox snapshot of the turn once the presentation and the UI have started, which starts the game; the
-		/// intro movie is not here). Returns once the game has started. The in-game windows stay loaded, so the game is left
-		/// as it is for the next test to restart it. Only the snapshots of the types named are presented, if any is.
+		/// intro movie is not here). Returns once the game has started, and leaves it as it is for the next test to restart
+		/// it. Only the snapshots of the types named are presented, if any is.
 		/// </summary>
 		public static void Start(GameFixture game, GameSnapshot.Data data, params Type[] played)
 		{
-			game.StartToMainMenu();
-			InGame.LoadInGameWindows();
-			InGame.Enter(game, data);
-			Mercury.Tests.Session.PlayedSimulation.Play(data, played);
+			InGame.QuickStart(game, data, played);
 			Assert.True(GameFixture.RunUntil(() => PresentationRoot.PresentationStartupController.IsGameStarted, 30));
-		}
-
-		/// <summary>
-		/// Loads the UI's in-game windows as the UI manager loads them while staging shows the loading screen, once for the UI
-		/// scene of the started game.
-		/// </summary>
-		public static void LoadInGameWindows()
-		{
-			Cyrotor.UI.Windows.IUIWindowsService windows = Services.GetService<Cyrotor.UI.Windows.IUIWindowsService>();
-			if (windows != InGame.loadedWindows)
-			{
-				System.Collections.IEnumerator load = windows.DoLoadGroupsAndWindows(1, "in-game windows", null);
-				while (load.MoveNext())
-				{
-				}
-
-				InGame.loadedWindows = windows;
-			}
 		}
 
 		/// <summary>

@@ -105,14 +105,18 @@ namespace Mercury.Tests.Session
 		}
 
 		/// <summary>
-		/// Quick start takes the game in game without the lobby.
+		/// Quick start takes the game in game without the lobby (the simulation's start played as it presents a new game),
+		/// where every in-game window of the UI scene has started.
 		/// </summary>
 		[Fact]
 		public void QuickStartReachesTheGame()
 		{
-			this.game.StartToMainMenu();
-			Menus.Click(Menus.Window<MainMenuScreen>(), "quickStartButton");
-			NewGameTests.PlayUntilInGame(InGame.NewGame());
+			Mercury.Tests.InGameUI.Screens.Enter(this.game, Mercury.Tests.InGameUI.Screens.NewGame());
+			Assert.True(GameFixture.RunUntil(() => NewGameTests.IsInGame, 10));
+			System.Reflection.PropertyInfo started = typeof(GameWindow).GetProperty("PresentationStarted", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+			GameWindow[] windows = ((Component)Services.GetService<IWindowsService>()).GetComponentsInChildren<GameWindow>(true);
+			Assert.NotEmpty(windows);
+			Assert.Empty(windows.Where(window => !(bool)started.GetValue(window)).Select(window => window.GetType().Name));
 		}
 
 		/// <summary>

@@ -15,7 +15,7 @@ namespace Mercury.Tests.Session
 	/// <summary>
 	/// The simulation's part in a game that a test takes in game, played each frame by an object of the scene (the game's
 	/// shutdown drops it): once the sandbox starts (its snapshots anew) it fills them with the game snapshot given
-	/// (<see cref="InGame.Present"/>), unless the staging's launch of a test (<see cref="InGame.Launch"/>) has; it presents
+	/// (<see cref="InGame.Present"/>); it presents
 	/// each snapshot that the client starts, of the types that it was told if any (with the data that the test put in it,
 	/// its arrays allocated as the simulation allocates them: <see cref="Mercury.Tests.InGameUI.Screens.Allocate"/>),
 	/// answers the requests posted to the sandbox (blank answers with their arrays allocated: no world is made up; a save
