@@ -364,7 +364,7 @@ namespace Mercury.Player
 			{ "EndGameWindow", Program.BuildEndGameWindow },
 			{ "AllMilitaryForcesWindow", window => Program.SetLines<Cyrotor.Mercury.UI.AllMilitaryForcesWindow_MilitaryForceItem>(window, "unitItemsTable", 4) },
 			{ "BattleAftermathScreen", Program.BuildBattleAftermathScreen },
-			{ "DiplomaticScreen", window => Program.AddUnder<Cyrotor.Mercury.UI.DiplomaticCrisisPanel_CrisisGroup>(window, typeof(Cyrotor.Mercury.UI.Windows.WindowMouseCatcher)) },
+			{ "DiplomaticScreen", Program.BuildDiplomaticScreen },
 			{ "EndTurnWindow", window => ((Component)Program.GetField(window, "syncLight")).gameObject.AddComponent<Cyrotor.Mercury.UI.SquircleButton>() },
 		};
 
@@ -443,8 +443,11 @@ namespace Mercury.Player
 				}
 
 				// No music is here: the music module's ambiance playlist holds a blank soundscape of the data's eras, which it picks by the empire's era.
+				Newtonsoft.Json.Linq.JArray eras = Newtonsoft.Json.Linq.JArray.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "Datatables", "Cyrotor.Mercury.Data.Simulation.EraDefinition.json")));
 				var soundscape = ScriptableObject.CreateInstance<Cyrotor.Wwise.Audio.AudioEventHandle>();
-				soundscape.Tags.AddRange(new[] { "Soundscape" }.Concat(Newtonsoft.Json.Linq.JArray.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "Datatables", "Cyrotor.Mercury.Data.Simulation.EraDefinition.json"))).Select(era => (string)era["Name"])));
+				soundscape.Tags.AddRange(new[] { "Soundscape" }.Concat(eras.Select(era => (string)era["Name"])));
+				// The game's audio module sets the state of the local empire's era: a blank state for each era of the data, by era index.
+				Program.SetField(application.GetComponentInChildren<Cyrotor.Mercury.Audio.MercuryAudioModule>(true), "eraStates", eras.OrderBy(era => (int)era["EraIndex"]).Select(era => new Cyrotor.Wwise.Audio.AudioStateHandleReference { Value = ScriptableObject.CreateInstance<Cyrotor.Wwise.Audio.AudioStateHandle>() }).ToArray());
 				Component music = application.GetComponentInChildren(findType("Cyrotor.Mercury.Audio.MusicAudioModule"), true);
 				music.GetType().GetField("AmbiancePlaylistReferences", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(music, new[] { new Cyrotor.Wwise.Audio.AudioEventHandleReference { Value = soundscape } });
 				PlayerLoopDriver.SceneBuilder = sceneName => Program.BuildUIScene(assemblies[0], sceneName);
@@ -680,15 +683,37 @@ namespace Mercury.Player
 		}
 
 		/// <summary>
-		/// The settlement screen's constructible filters: each drop list has its items table, and its current item is a filter item.
+		/// The settlement screen's constructible filters: each drop list has its items table, and its current item is a filter item;
+		/// the header's detail items (population, fortification, extensions, territories) sit in its details layout.
 		/// </summary>
 		private static void BuildSettlementScreen(Component window)
 		{
+			foreach (Cyrotor.Mercury.UI.SettlementScreen_HeaderPanel header in window.GetComponentsInChildren<Cyrotor.Mercury.UI.SettlementScreen_HeaderPanel>(true))
+			{
+				foreach (string item in new[] { "populationItem", "fortificationItem", "extensionsItem", "territoriesItem" })
+				{
+					((Component)Program.GetField(header, item)).transform.SetParent(((Component)Program.GetField(header, "detailItemsLayout")).transform);
+				}
+			}
+
 			foreach (Component panel in window.GetComponentsInChildren<Cyrotor.Mercury.UI.SettlementScreen_AvailableConstructionsPanel>(true).Cast<Component>().Concat(window.GetComponentsInChildren<Cyrotor.Mercury.UI.SettlementScreen_CompletedConstructiblesPanel>(true)))
 			{
 				var dropList = (Cyrotor.UI.Interactables.UIDropList)Program.GetField(panel, "constructibleFiltersDroplist");
 				dropList.CurrentItem = Program.InstantiateBlank(typeof(Cyrotor.Mercury.UI.ConstructibleCategoryFilterItem), dropList.transform).GetComponent<Cyrotor.UI.UITransform>();
 				dropList.ItemsTable = (Cyrotor.UI.Layouts.UITable1D)Program.InstantiateBlank(typeof(Cyrotor.UI.Layouts.UITable1D), dropList.transform);
+			}
+		}
+
+		/// <summary>
+		/// The diplomatic screen: the crisis groups catch the mouse; the relations panel's next-state picto sits in a group of its
+		/// own, which the panel shows while a treaty is in progress.
+		/// </summary>
+		private static void BuildDiplomaticScreen(Component window)
+		{
+			Program.AddUnder<Cyrotor.Mercury.UI.DiplomaticCrisisPanel_CrisisGroup>(window, typeof(Cyrotor.Mercury.UI.Windows.WindowMouseCatcher));
+			foreach (Cyrotor.Mercury.UI.DiplomaticRelationsPanel panel in window.GetComponentsInChildren<Cyrotor.Mercury.UI.DiplomaticRelationsPanel>(true))
+			{
+				((Component)Program.GetField(panel, "nextStatePicto")).transform.SetParent(Program.AddChild(panel.transform, "NextState"));
 			}
 		}
 
@@ -706,10 +731,17 @@ namespace Mercury.Player
 		/// <summary>
 		/// The end game window: its logo animation ends with its 'End' event; the podium's artwork groups' show animations
 		/// reveal the places from the last to the first; the podium's place has a portrait effect renderer for each of the
-		/// three ranks under its portrait effects' transform, and its show animation plays its fame and portrait effects.
+		/// three ranks under its portrait effects' transform, and its show animation plays its fame and portrait effects; the avatar
+		/// presentation's show and hide animations of an empire and of an era each end with their end event.
 		/// </summary>
 		private static void BuildEndGameWindow(Component window)
 		{
+			Component presentation = ((Cyrotor.UI.PrefabReference)Program.GetField(window, "avatarPresentationPrefab")).Transform.GetComponent<Cyrotor.Mercury.UI.EndGameAvatarPresentationPanel>();
+			foreach (string animation in new[] { "showPlayerAnimation", "hidePlayerAnimation", "showEraAnimation", "hideEraAnimation" })
+			{
+				Program.SetField(Program.GetField(presentation, animation), "events", new List<Cyrotor.StaticString> { new Cyrotor.StaticString(char.ToUpperInvariant(animation[0]) + animation.Substring(1).Replace("Animation", "_End")) });
+			}
+
 			Program.SetField(Program.GetField(window, "hideLogoAnimation"), "events", new List<Cyrotor.StaticString> { new Cyrotor.StaticString("End") });
 			Component podium = ((Cyrotor.UI.PrefabReference)Program.GetField(window, "podiumPrefab")).Transform.GetComponent<Cyrotor.Mercury.UI.EndGamePodiumPanel>();
 			Program.SetField(((Cyrotor.UI.Windows.UIShowable)Program.GetField(podium, "artworkGroup3Players")).ShowAnimator, "events", new List<Cyrotor.StaticString> { new Cyrotor.StaticString("ShowPlayer3"), new Cyrotor.StaticString("ShowPlayer2"), new Cyrotor.StaticString("ShowPlayer1") });

@@ -22,7 +22,8 @@ namespace Mercury.Tests.InGameUI
 		/// <summary>
 		/// In a game of three major empires, the banner holds a portrait for each other empire (none for the local one) in the
 		/// relation's state, the one not met marked unknown; a click on the portrait of the one at war takes the diplomatic
-		/// cursor, which shows the diplomatic screen with their relation's state.
+		/// cursor, which shows the diplomatic screen with their relation's state and its relations panel's actions: a click on
+		/// one posts that action's order on that empire.
 		/// </summary>
 		[Fact]
 		public void TheDiplomaticBannerOpensTheDiplomaticScreenOnTheOtherEmpiresRelation()
@@ -53,7 +54,7 @@ namespace Mercury.Tests.InGameUI
 			cursor.RelationDetails.ActionInfo = new DiplomaticActionInfo[(int)System.Linq.Enumerable.Max((DiplomaticAction[])System.Enum.GetValues(typeof(DiplomaticAction))) + 1];
 			for (int action = 0; action < cursor.RelationDetails.ActionInfo.Length; action++)
 			{
-				cursor.RelationDetails.ActionInfo[action] = (DiplomaticActionInfo)Screens.Allocate(new DiplomaticActionInfo());
+				cursor.RelationDetails.ActionInfo[action] = (DiplomaticActionInfo)Screens.Allocate(new DiplomaticActionInfo { Action = (DiplomaticAction)action });
 				cursor.RelationDetails.ActionInfo[action].Badges = new int[diplomacy.LocalEmpireDiplomaticSummary.Badges.Length];
 			}
 
@@ -66,6 +67,13 @@ namespace Mercury.Tests.InGameUI
 			DiplomaticScreen screen = Screens.Window<DiplomaticScreen>();
 			Assert.True(GameFixture.RunUntil(() => screen.Shown, 10));
 			Assert.Equal("War", Screens.Text(Screens.Field<object>(screen, "negociationGroup"), "stateLabel"));
+
+			DiplomaticScreen_ActionItem surpriseWar = System.Linq.Enumerable.Single(screen.GetComponentsInChildren<DiplomaticScreen_ActionItem>(), item => item.DiplomaticAction == DiplomaticAction.SurpriseWar);
+			Cyrotor.Mercury.Sandbox.SandboxManager.PostedOrders.Clear();
+			Screens.Field<Cyrotor.UI.Interactables.UIButton>(surpriseWar, "button").Click();
+			OrderDiplomaticAction order = Assert.IsType<OrderDiplomaticAction>(Assert.Single(Cyrotor.Mercury.Sandbox.SandboxManager.PostedOrders));
+			Assert.Equal(1, order.OtherEmpireIndex);
+			Assert.Equal(DiplomaticAction.SurpriseWar, order.DiplomaticAction);
 		}
 	}
 }

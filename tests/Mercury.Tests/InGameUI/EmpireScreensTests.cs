@@ -20,7 +20,8 @@ namespace Mercury.Tests.InGameUI
 		/// <summary>
 		/// At the game's end (game over, three empires ranked by their final fame), the end game window opens on the podium
 		/// once its logo animation ends, with a place for each ranked empire in the order of the ranking, revealed by the
-		/// podium's show animation with its fame picto: its rank and its final fame.
+		/// podium's show animation with its fame picto: its rank and its final fame. Next goes on to the avatar presentation,
+		/// then to the statistics, where Quit goes back to the main menu.
 		/// </summary>
 		[Fact]
 		public void ThePodiumShowsTheEmpiresPlacesAtTheGamesEnd()
@@ -30,12 +31,13 @@ namespace Mercury.Tests.InGameUI
 
 			EndGameSnapshot.Data endGame = (EndGameSnapshot.Data)Screens.Allocate(new EndGameSnapshot.Data());
 			endGame.EndGameStatus = EndGameStatus.GameOver;
+			endGame.StartingEraIndex = endGame.EndingEraIndex = 1;
 			endGame.FinalFamePerEmpireIndex = new[] { (Cyrotor.FixedPoint)40, (Cyrotor.FixedPoint)120, (Cyrotor.FixedPoint)75 };
 			endGame.RankedEmpireIndexes = new[] { 1, 2, 0 };
 			endGame.CivilizationInfoPerEmpireIndex = new CivilizationInfo[3];
 			for (int empire = 0; empire < 3; empire++)
 			{
-				endGame.CivilizationInfoPerEmpireIndex[empire] = new CivilizationInfo { EraSummariesLength = 2, EraSummariesByEraIndex = new[] { new EraSummaryInfo(), new EraSummaryInfo { FactionDefinitionName = data.EmpireInfo[0].CurrentFactionDefinitionName } } };
+				endGame.CivilizationInfoPerEmpireIndex[empire] = new CivilizationInfo { EraSummariesLength = 2, EraSummariesByEraIndex = new[] { new EraSummaryInfo(), (EraSummaryInfo)Screens.Allocate(new EraSummaryInfo { FactionDefinitionName = data.EmpireInfo[0].CurrentFactionDefinitionName }) } };
 			}
 
 			Snapshots.EndGameSnapshot.SetPresentationData(endGame);
@@ -58,6 +60,14 @@ namespace Mercury.Tests.InGameUI
 				Assert.True(places[rank].Shown && places[rank].UITransform.VisibleSelf && Screens.Field<Cyrotor.UI.UITransform>(places[rank], "famePictoTransform").VisibleSelf);
 				Assert.Equal(new[] { "120", "75", "40" }[rank], Screens.Text(places[rank], "fameValueLabel"));
 			}
+
+			Screens.Field<Cyrotor.UI.Interactables.UIButton>(window, "nextPanelButton").Click();
+			Assert.True(GameFixture.RunUntil(() => Screens.Field<EndGameWindow.EndGamePanel>(window, "currentPanel") == EndGameWindow.EndGamePanel.AvatarPresentation, 10));
+			Assert.False(podium.UITransform.VisibleSelf);
+			Screens.Field<Cyrotor.UI.Interactables.UIButton>(window, "nextPanelButton").Click();
+			Assert.True(GameFixture.RunUntil(() => Screens.Field<EndGameWindow.EndGamePanel>(window, "currentPanel") == EndGameWindow.EndGamePanel.Stats, 10));
+			Screens.Field<Cyrotor.UI.Interactables.UIButton>(window, "quitButton").Click();
+			Assert.True(GameFixture.RunUntil(() => GameFixture.IsAtMainMenu, 30));
 		}
 
 		/// <summary>

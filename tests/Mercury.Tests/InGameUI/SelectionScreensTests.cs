@@ -31,7 +31,7 @@ namespace Mercury.Tests.InGameUI
 
 		/// <summary>
 		/// A click on the empire's city selects it: the settlement screen shows the name that the settlement cursor's snapshot
-		/// presents, its rename and relocate-capital buttons enabled as those actions' infos allow. A click on the empire's
+		/// presents, its population among the header's details, its rename and relocate-capital buttons enabled as those actions' infos allow. A click on the empire's
 		/// army then selects it: the army screen takes the settlement screen's place and shows an item for each unit that the
 		/// army cursor's snapshot presents, and the tutorial follows the army cursor's domain. A click on its squadron (whose pin shows its number of units) opens the squadron
 		/// screen with the squadron cursor's name, strength and units; the actions that both screens bound have their tutorial
@@ -63,6 +63,8 @@ namespace Mercury.Tests.InGameUI
 			settlement.SettlementGUID = new SimulationEntityGUID(11);
 			settlement.EmpireIndex = 0;
 			settlement.EntityName = new EntityNameInfo { UserDefinedName = "Aspar" };
+			settlement.Population = 3;
+			settlement.PopulationLimit = 5;
 			settlement.SettlementActionInfos = new SettlementActionInfo[Enum.GetValues<SettlementActionType>().Max(type => (int)type) + 1];
 			settlement.SettlementActionInfos[(int)SettlementActionType.Rename].IsValid = true;
 			settlement.SettlementActionInfos[(int)SettlementActionType.ChangeCapital].IsValid = true;
@@ -72,6 +74,7 @@ namespace Mercury.Tests.InGameUI
 			Assert.True(GameFixture.RunUntil(() => settlementScreen.Shown, 10));
 			object settlementHeader = Screens.Field<object>(settlementScreen, "headerPanel");
 			Assert.Equal("Aspar", Screens.Text(settlementHeader, "settlementNameLabel"));
+			Assert.Equal("3/5", Screens.Text(Screens.Field<object>(settlementHeader, "populationItem"), "label"));
 			Assert.True(Screens.Field<Cyrotor.UI.Interactables.UIButton>(Screens.Field<SettlementActionButton>(settlementHeader, "renameCityButton"), "button").UITransform.InteractiveSelf);
 			Assert.True(Screens.Field<Cyrotor.UI.Interactables.UIButton>(Screens.Field<SettlementActionButton>(settlementHeader, "relocateCapitalButton"), "button").UITransform.InteractiveSelf);
 
