@@ -20,7 +20,8 @@ namespace Mercury.Tests.InGameUI
 		}
 
 		/// <summary>
-		/// The management banner shows the empire's money; each button of the control banner opens its popup
+		/// The management banner shows the empire's money; the end turn window's status items show the other empire's
+		/// status, playing (its border), then ready (its background), with no error; each button of the control banner opens its popup
 		/// (technology, society, religion), closing the one before. A notification that the simulation puts in the
 		/// notification banner's snapshot shows as an item of the banner with its UI mapper's title, and goes once the
 		/// simulation closes it; a toast that it puts there, unread, shows in the toast banner with its message.
@@ -28,13 +29,30 @@ namespace Mercury.Tests.InGameUI
 		[Fact]
 		public void TheBannersShowTheEmpiresResourcesAndNotificationsAndTheControlBannerOpensItsPopups()
 		{
-			GameSnapshot.Data data = Screens.NewGame();
+			GameSnapshot.Data data = Screens.NewGame(2);
 			data.EmpireInfo[0].MoneyStock = 250;
 			data.EmpireInfo[0].MoneyNet = 12;
+			var errors = new System.Collections.Generic.List<string>();
+			System.Action<Cyrotor.LogMessage> onLog = message =>
+			{
+				if (message.LogLevel >= Cyrotor.LogLevel.Error && message.Message.Contains(nameof(UIPlayerStatus)))
+				{
+					errors.Add(message.Message);
+				}
+			};
+			Cyrotor.Diagnostics.MessageLogged += onLog;
 			Screens.Enter(this.game, data);
 
 			ManagementBanner_Money money = Screens.Window<ManagementBanner>().GetComponentInChildren<ManagementBanner_Money>(true);
 			Assert.True(GameFixture.RunUntil(() => Screens.Text(money, "moneyStockLabel") == "250" && Screens.Text(money, "moneyNetLabel") == "12", 10));
+
+			EndTurnWindow_PlayerStatusItem[] statusItems = Screens.Field<EndTurnWindow_PlayerStatusItem[]>(Screens.Field<EndTurnWindow_PlayerStatus>(Screens.Window<EndTurnWindow>(), "playerStatus"), "itemsPerEmpireIndex");
+			Assert.True(GameFixture.RunUntil(() => Screens.Field<Cyrotor.UI.Renderers.UIAbstractImage>(statusItems[1], "border").enabled, 5));
+			data.EmpireInfo[1].IsReady = true;
+			Snapshots.GameSnapshot.SetPresentationData(data);
+			Assert.True(GameFixture.RunUntil(() => Screens.Field<Cyrotor.UI.Renderers.UIAbstractImage>(statusItems[1], "background").enabled, 5));
+			Cyrotor.Diagnostics.MessageLogged -= onLog;
+			Assert.Empty(errors);
 
 			ControlBanner controlBanner = Screens.Window<ControlBanner>();
 			Screens.Field<ControlBannerToggle>(controlBanner, "technologyButton").Toggle.Click();
