@@ -85,7 +85,7 @@ namespace Cyrotor.Mercury.UI
 		protected override void OnBeginHide(bool instant)
 		{
 			base.OnBeginHide(instant);
-			Services.GetService<ISessionService>().Session.ChatMessageReceived -= this.EndTurnWindow_ChatMessageReceived;
+			Services.GetService<ISessionService>().Session?.ChatMessageReceived -= this.EndTurnWindow_ChatMessageReceived;
 			Snapshots.SandboxSnapshot.PresentationDataChanged -= this.SandboxSnapshot_PresentationDataChanged;
 
 			this.GetComponent<SquircleButton>().LeftClick -= this.EndTurnWindow_SyncLight_LeftClick;

@@ -474,7 +474,7 @@ namespace Cyrotor.Mercury.UI
 		private void RefreshSeed()
 		{
 			ISessionService service = Services.GetService<ISessionService>();
-			seed = service.Session.Metadata.GetMetadata("Seed");
+			seed = service.Session.Metadata.GetMetadata(Cyrotor.Mercury.Options.GameOptionsManager.SeedOptionName.ToString());
 			// The English text is the fallback, used when the localization key has no translation.
 			seedLabel.Text = TextUtils.StartLocalize("%PauseMenuModalWindowSeedValue").AddParam(seed).Translate("Map Seed: " + seed);
 			// The seed comes from session metadata and may be missing or empty. The copy button is

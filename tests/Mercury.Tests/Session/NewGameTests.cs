@@ -156,17 +156,20 @@ namespace Mercury.Tests.Session
 		}
 
 		/// <summary>
-		/// In game, the pause menu's Save writes a save into the local storage folder, which its Load lists; back at the
-		/// main menu, its Load lists the save too, and loading it takes the game in game again, started from that save.
+		/// After a quick start, the pause menu shows the game's seed, and its Save writes a save into the local storage
+		/// folder, which its Load lists; back at the main menu, its Load lists the save too, and loading it takes the game in
+		/// game again, started from that save, with no exception logged from leaving the first game on.
 		/// </summary>
 		[Fact]
 		public void SaveFromThePauseMenuIsListedAndLoadedByLoad()
 		{
-			NewGameTests.Launch(this.game, InGame.NewGame());
+			InGame.Start(this.game, Mercury.Tests.InGameUI.Screens.NewGame());
 			PauseMenuModalWindow pauseMenu = Menus.Window<PauseMenuModalWindow>();
 			LoadSavesScreen savesScreen = Menus.Window<LoadSavesScreen>();
 			Menus.Click(Menus.Window<MenuBanner>(), "pauseMenuButton");
 			Assert.True(GameFixture.RunUntil(() => pauseMenu.Shown, 5));
+			string seed = Assert.IsType<SandboxStartSettings>(SandboxManager.StartSettings.SandboxStartSettings).WorldSeed.ToString();
+			Assert.Contains(seed, Menus.Field<UILabel>(pauseMenu, "seedLabel").Text);
 			Menus.Field<UIToggle>(pauseMenu, "saveToggle").Click();
 			Assert.True(GameFixture.RunUntil(() => savesScreen.Shown, 5));
 			UITextField saveNameTextField = Menus.Field<UITextField>(savesScreen, "saveNameTextField");
@@ -183,14 +186,17 @@ namespace Mercury.Tests.Session
 			Menus.Field<UIToggle>(pauseMenu, "loadToggle").Click();
 			Assert.True(GameFixture.RunUntil(() => Listed() != null, 10));
 
-			Menus.Click(pauseMenu, "quitToMainMenuButton");
-			Menus.Answer(MessageBox.Choice.Ok);
-			Assert.True(GameFixture.RunUntil(() => GameFixture.IsAtMainMenu, 30));
-			Menus.Click(Menus.Window<MainMenuScreen>(), "loadButton");
-			Assert.True(GameFixture.RunUntil(() => Listed() != null, 10));
-			Menus.Click(Listed(), "loadButton");
-			Assert.True(GameFixture.RunUntil(() => NewGameTests.RuntimeStateName == "RuntimeState_Staging", 30), NewGameTests.RuntimeStateName);
-			NewGameTests.PlayUntilInGame(InGame.NewGame());
+			Assert.Empty(Menus.ExceptionsDuring(() =>
+			{
+				Menus.Click(pauseMenu, "quitToMainMenuButton");
+				Menus.Answer(MessageBox.Choice.Ok);
+				Assert.True(GameFixture.RunUntil(() => GameFixture.IsAtMainMenu, 30));
+				Menus.Click(Menus.Window<MainMenuScreen>(), "loadButton");
+				Assert.True(GameFixture.RunUntil(() => Listed() != null, 10));
+				Menus.Click(Listed(), "loadButton");
+				Assert.True(GameFixture.RunUntil(() => NewGameTests.RuntimeStateName == "RuntimeState_Staging", 30), NewGameTests.RuntimeStateName);
+				NewGameTests.PlayUntilInGame(Mercury.Tests.InGameUI.Screens.NewGame());
+			}));
 			Assert.Equal(title, Assert.IsType<GameSaveDescriptor>(SandboxManager.StartSettings.SandboxStartSettings).Title);
 			storage.DeleteStorageContainer(title);
 
