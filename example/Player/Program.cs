@@ -360,6 +360,7 @@ namespace Mercury.Player
 			{ "BombardmentAftermathScreen", window => { Program.SetPrefab<Cyrotor.Mercury.UI.BombardmentAftermathScreen_BreakdownGroup_Units>(window, "itemPrefab", typeof(Cyrotor.Mercury.UI.AftermathBreakdownItem)); Program.SetPrefab<Cyrotor.Mercury.UI.BombardmentAftermathScreen_BreakdownGroup_Extensions>(window, "itemPrefab", typeof(Cyrotor.Mercury.UI.AftermathBreakdownItem)); Program.SetPrefab<Cyrotor.Mercury.UI.BombardmentAftermathScreen_BreakdownGroup_TradeRoads>(window, "itemPrefab", typeof(Cyrotor.Mercury.UI.BombardmentAftermathScreen_TradeRoadItem)); } },
 			{ "SquadronScreen", window => Program.AddUnder<Cyrotor.Mercury.UI.SquadronScreen_UnitManagementPanel>(window, typeof(Cyrotor.Mercury.UI.UnitManagementPanel_UnitStats), typeof(Cyrotor.Mercury.UI.SquadronScreen_UnitActions)) },
 			{ "ReligionTenetsScreen", Program.BuildReligionTenetsScreen },
+			{ "CivicsScreen", window => Program.SetField(window.GetComponentInChildren<Cyrotor.Mercury.UI.CivicsChoicePanel>(true), "choicePrefab", ((Component)Resources.Load("CivicsChoicePanel_Choice", typeof(Cyrotor.Mercury.UI.CivicsChoicePanel_Choice))).transform) },
 			{ "EmpireScreen", Program.BuildEmpireScreen },
 			{ "EndGameWindow", Program.BuildEndGameWindow },
 			{ "AllMilitaryForcesWindow", window => Program.SetLines<Cyrotor.Mercury.UI.AllMilitaryForcesWindow_MilitaryForceItem>(window, "unitItemsTable", 4) },

@@ -1315,8 +1315,7 @@ namespace Cyrotor.Mercury.UI
 				{
 					if (newFirstVisibleIndex < 0)
 						   newFirstVisibleIndex = technologyIndex;
-					else
-						newLastVisibleIndex = technologyIndex;
+					newLastVisibleIndex = technologyIndex;
 				}
 				else if (newFirstVisibleIndex >= 0 && newLastVisibleIndex >= 0)
 				{

@@ -1,4 +1,4 @@
-// Stand-in for the framework's asynchronous operation status (Started is the other name of Pending: a request reads as pending once started).
+// Stand-in for the framework's asynchronous operation status (Started is the other name of Pending: a request reads as pending once started; Completed the other name of Success: a request answered reads as completed).
 namespace Cyrotor
 {
 	public enum AsyncStatus
@@ -10,7 +10,7 @@ namespace Cyrotor
 		Processing,
 		InProgress,
 		Success,
-		Completed,
+		Completed = Success,
 		Cancelled,
 		Faulted,
 		Exception

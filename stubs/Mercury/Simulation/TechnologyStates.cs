@@ -15,6 +15,6 @@ namespace Cyrotor.Mercury.Simulation
 		Researched = 6,
 		Unknown = 7,
 		Unknown_BigClue = 8,
-		Unlocked = 9,
+		Unlocked = Available,
 	}
 }

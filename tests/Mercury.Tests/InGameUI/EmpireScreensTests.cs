@@ -62,11 +62,13 @@ namespace Mercury.Tests.InGameUI
 
 		/// <summary>
 		/// Each screen opens from its button as the user goes: the control banner's society popup opens the civics screen,
-		/// which lists the civics snapshot's civics (an enacted civic by its active choice); the religion popup opens the
+		/// which lists the civics snapshot's civics (an enacted civic by its active choice; once legal, a click on it opens its
+		/// choices, whose enact button asks to activate that choice); the religion popup opens the
 		/// tenets screen, which lists the tenets of the tier to come (the first, with no religion yet); the empire banner
 		/// opens the empire screen on the civilization's current era, or, once a next faction is unlocked, on the choice of
 		/// the next faction, a card for each faction that the snapshot offers; the mandatory to found a religion opens the
-		/// religion's creation, which lists the founding tenets and founds the religion with the one chosen.
+		/// religion's creation, which lists the founding tenets and founds the religion with the one chosen; the religion
+		/// founded, the tenets screen's pick of a tenet of the next tier, confirmed, asks for it as the next tenet.
 		/// </summary>
 		[Fact]
 		public void TheCivicsReligionAndEmpireScreensOpenFromTheirButtonsAndShowTheSnapshot()
@@ -103,6 +105,17 @@ namespace Mercury.Tests.InGameUI
 			var civicsItems = Screens.Field<System.Collections.Generic.List<CivicsItem>>(civicsScreen, "currentCivicsItems");
 			Assert.True(GameFixture.RunUntil(() => civicsScreen.Shown && civicsItems.Count == 1, 5));
 			Assert.Equal("%Civic_Labour_GuildsTitle", Screens.Text(civicsItems[0], "title"));
+			civics.CivicInfo[0].CivicStatusPerMajorEmpire[0] = Cyrotor.Mercury.Data.Simulation.CivicStatuses.Available;
+			Snapshots.CivicsScreenSnapshot.SetPresentationData(civics);
+			GameFixture.RunFrames(2);
+			Screens.Field<Cyrotor.UI.Interactables.UIButton>(civicsItems[0], "button").Click();
+			CivicsChoicePanel choicePanel = Screens.Field<CivicsChoicePanel>(civicsScreen, "civicsChoicePanel");
+			CivicsChoicePanel_Choice serfdom = Screens.Field<CivicsChoicePanel_Choice[]>(choicePanel, "choices")[0];
+			Assert.True(GameFixture.RunUntil(() => choicePanel.Shown && Screens.Text(serfdom, "civicsChoiceTitle") == "%Civic_Labour_SerfdomTitle", 5));
+			Cyrotor.Mercury.Sandbox.SandboxManager.PostedOrders.Clear();
+			Screens.Field<Cyrotor.UI.Interactables.UIButton>(serfdom, "enactButton").Click();
+			var enact = Assert.IsType<OrderActivateCivic>(Assert.Single(Cyrotor.Mercury.Sandbox.SandboxManager.PostedOrders));
+			Assert.Equal(("Civic_Labour", 0), (enact.CivicName.ToString(), enact.ChoiceIndex));
 
 			Screens.Field<ControlBannerToggle>(controlBanner, "religionButton").Toggle.Click();
 			Assert.True(GameFixture.RunUntil(() => Screens.Window<ControlBannerReligionPopup>().Shown, 5));
@@ -147,12 +160,28 @@ namespace Mercury.Tests.InGameUI
 			Cyrotor.Mercury.Sandbox.SandboxManager.PostedOrders.Clear();
 			Screens.Field<Cyrotor.UI.Interactables.UIButton>(create, "chooseButton").Click();
 			Assert.Equal("Tenet_Tier0", Assert.IsType<OrderCreateFirstReligion>(Assert.Single(Cyrotor.Mercury.Sandbox.SandboxManager.PostedOrders)).TenetName.ToString());
+
+			ReligionSnapshot.Data founded = Snapshots.ReligionSnapshot.PresentationData;
+			founded.Local.ReligionIndex = 0;
+			founded.ReligionInfo = new ArrayWithFrame<ReligionInfo>(new[] { (ReligionInfo)Screens.Allocate(new ReligionInfo { CurrentTierIndex = 1, LeaderEmpireIndex = 0 }) }, 2);
+			Snapshots.ReligionSnapshot.SetPresentationData(founded);
+			religion.CanChangeReligionFailureFlagsByReligionIndex = new ReligionFailureFlags[1];
+			Snapshots.ReligionUISnapshot.SetPresentationData(religion);
+			Screens.Field<ControlBannerToggle>(controlBanner, "religionButton").Toggle.Click();
+			Assert.True(GameFixture.RunUntil(() => Screens.Window<ControlBannerReligionPopup>().Shown, 5));
+			Screens.Field<Cyrotor.UI.Interactables.UIButton>(Screens.Window<ControlBannerReligionPopup>(), "goToTenetButton").Click();
+			Assert.True(GameFixture.RunUntil(() => tenetsScreen.Shown, 5));
+			Screens.Field<Cyrotor.UI.Interactables.UIToggle>(System.Linq.Enumerable.Single(tenetsScreen.GetComponentsInChildren<ReligionTenetsScreen_TenetItem>(true), item => item.TenetIndex == 1), "toggle").Click();
+			Cyrotor.Mercury.Sandbox.SandboxManager.PostedOrders.Clear();
+			Mercury.Tests.Menus.Menus.Click(Screens.Field<ReligionTenetsScreen_SelectionGroup>(tenetsScreen, "selectionGroup"), "confirmButton");
+			Assert.Equal("Tenet_Tier1", Assert.IsType<OrderChooseNextTenet>(Assert.Single(Cyrotor.Mercury.Sandbox.SandboxManager.PostedOrders)).TenetName.ToString());
 		}
 
 		/// <summary>
 		/// The control banner's technology button opens the technology popup, which lists the technologies that the
 		/// technology snapshot presents as available (not those researched), by their UI mapper's title; a click on one
-		/// asks the sandbox to research it now. The end game window stays hidden while the game goes on, and shows once the
+		/// asks the sandbox to research it now; the popup's button opens the technology screen, which lists the technologies
+		/// that the simulation answers, and a click on one queues it. The end game window stays hidden while the game goes on, and shows once the
 		/// game snapshot presents the local empire's victory and the statistics snapshot, which the window starts, has been
 		/// presented: the game goes on (no game over), so it shows the statistics, with the empire's rank (the second
 		/// ordinal, from the zero-based rank 1).
@@ -161,13 +190,16 @@ namespace Mercury.Tests.InGameUI
 		public void TheTechnologyPopupQueuesTheChosenTechnologyAndTheEndGameWindowShowsAtTheGamesEnd()
 		{
 			GameSnapshot.Data data = Screens.NewGame();
+			var pottery = (TechnologyInfo)Screens.Allocate(new TechnologyInfo { TechnologyDefinitionName = new Cyrotor.StaticString("Technology_Era1_Pottery"), TechnologyState = Cyrotor.Mercury.Simulation.TechnologyStates.Available, IndexInQueue = -1 });
+			var eras = new[] { new TechnologicalEraInfo { EraDefinitionName = new Cyrotor.StaticString("Era1"), TechnologicalEraState = TechnologicalEraStates.Active } };
+			System.Action<Cyrotor.Mercury.Presentation.PresentationChangeEventArgs> answer = change => Mercury.Tests.Session.PlayedSimulation.Answer<RequestAllTechnologies>(request => (request.AllTechnologies, request.AllTechnologyEras) = (new[] { pottery }, eras));
+			this.game.StartToMainMenu();
+			Cyrotor.Mercury.Presentation.Presentation.PresentationChange += answer;
 			Screens.Enter(this.game, data);
+			Cyrotor.Mercury.Presentation.Presentation.PresentationChange -= answer;
 			TechnologyScreenSnapshot.Data technologies = Snapshots.TechnologyScreenSnapshot.PresentationData;
-			technologies.TechnologyInfo = new[]
-			{
-				new TechnologyInfo { TechnologyDefinitionName = new Cyrotor.StaticString("Technology_Era1_Pottery"), TechnologyState = Cyrotor.Mercury.Simulation.TechnologyStates.Available, IndexInQueue = -1 },
-				new TechnologyInfo { TechnologyDefinitionName = new Cyrotor.StaticString("Technology_Era1_Masonry"), TechnologyState = Cyrotor.Mercury.Simulation.TechnologyStates.Completed, IndexInQueue = -1 },
-			};
+			technologies.TechnologyInfo = new[] { pottery, new TechnologyInfo { TechnologyDefinitionName = new Cyrotor.StaticString("Technology_Era1_Masonry"), TechnologyState = Cyrotor.Mercury.Simulation.TechnologyStates.Completed, IndexInQueue = -1 } };
+			technologies.TechnologicalEraInfo = eras;
 			Snapshots.TechnologyScreenSnapshot.SetPresentationData(technologies);
 
 			Screens.Field<ControlBannerToggle>(Screens.Window<ControlBanner>(), "technologyButton").Toggle.Click();
@@ -181,6 +213,14 @@ namespace Mercury.Tests.InGameUI
 			GameFixture.RunFrames(2);
 			var order = Assert.IsType<OrderEnqueueTechnology>(Assert.Single(Cyrotor.Mercury.Sandbox.SandboxManager.PostedOrders));
 			Assert.Equal("Technology_Era1_Pottery", order.TechnologyName.ToString());
+
+			Screens.Field<Cyrotor.UI.Interactables.UIButton>(popup, "goToTechnologyScreenButton").Click();
+			TechnologyScreen screen = Screens.Window<TechnologyScreen>();
+			Assert.True(GameFixture.RunUntil(() => screen.Shown, 5));
+			var technologyItem = Screens.Field<System.Collections.Generic.Dictionary<Cyrotor.StaticString, TechnologyItem>>(screen, "itemsByTechnologyName")[pottery.TechnologyDefinitionName];
+			Cyrotor.Mercury.Sandbox.SandboxManager.PostedOrders.Clear();
+			Screens.Field<Cyrotor.UI.Interactables.UIToggle>(technologyItem, "toggle").Click();
+			Assert.Equal("Technology_Era1_Pottery", Assert.IsType<OrderEnqueueTechnology>(Assert.Single(Cyrotor.Mercury.Sandbox.SandboxManager.PostedOrders)).TechnologyName.ToString());
 
 			EndGameWindow window = Screens.Window<EndGameWindow>();
 			GameFixture.RunFrames(5);

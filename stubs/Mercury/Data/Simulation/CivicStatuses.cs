@@ -12,10 +12,10 @@ namespace Cyrotor.Mercury.Data.Simulation
 		Unlocked,
 		Activated,
 		Unavailable,
-		Current,
-		Cancelable,
 		Undoable,
-		Legal,
 		DecisionTaken,
+		Current = Enacted,
+		Cancelable = Undoable,
+		Legal = Available,
 	}
 }
