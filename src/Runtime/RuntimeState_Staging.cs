@@ -324,10 +324,15 @@ namespace Cyrotor.Mercury.Runtime
 							}
 						}
 
-						// Only logged; the session is still opened below.
-						if (!(session is Cyrotor.Mercury.Session.Session))
+						// Only logged; the session is still opened below. With no lobby nor first-time screen to
+						// ready it, the scenario starts as a quick start.
+						if (!(session is Cyrotor.Mercury.Session.Session scenarioSession))
 						{
 							Diagnostics.LogError($"{session.GetType().FullName} does not support quick start.");
+						}
+						else if (!this.ShouldShowLobby(out bool _) && !this.runtimeStateParameters.Any(parameter => parameter is RuntimeStateFTUXStartParameter))
+						{
+							scenarioSession.SetQuickStart(true);
 						}
 
 						session.Open(ExceptionHandler);
@@ -515,6 +520,17 @@ namespace Cyrotor.Mercury.Runtime
 					throw new NotImplementedException();
 				case SessionChangeAction.Created:
 				case SessionChangeAction.StartupFailed:
+				case SessionChangeAction.Creation:
+				case SessionChangeAction.Open:
+				case SessionChangeAction.Opened:
+				case SessionChangeAction.Hosting:
+				case SessionChangeAction.Join:
+				case SessionChangeAction.Joined:
+				case SessionChangeAction.Loaded:
+				case SessionChangeAction.Selected:
+				case SessionChangeAction.MultiplayerModeChanged:
+				case SessionChangeAction.StateMachine_StateBegin:
+				case SessionChangeAction.StateMachine_StateEnd:
 					break;
 			}
 		}

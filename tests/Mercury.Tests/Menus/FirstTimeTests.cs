@@ -16,7 +16,7 @@ namespace Mercury.Tests.Menus
 		/// <summary>
 		/// A new player (no registry saved) is shown the first-time screen: a profile card for each valid profile, Next
 		/// refused until one is chosen; choosing the first card and Next sends the game to its staging state, whose
-		/// session holds the chosen profile's tutorial scenario.
+		/// session holds the chosen profile's tutorial scenario; the staging panel's Play takes it in game.
 		/// </summary>
 		[Fact]
 		public void TheFirstTimeScreenOffersItsProfilesAndNextStartsTheChosenOne()
@@ -45,6 +45,11 @@ namespace Mercury.Tests.Menus
 				Menus.Click(tutorial, "nextButton");
 				Assert.True(GameFixture.RunUntil(() => Services.GetService<IRuntimeService>().Runtime.FiniteStateMachine.CurrentState?.GetType().Name == "RuntimeState_Staging", 30));
 				Assert.True(GameFixture.RunUntil(() => Services.GetService<Cyrotor.Framework.Session.ISessionService>().Session?.Metadata.GetMetadata("ScenarioName") == FTUXScreen.ProfileConfigsPerProfileIndex[0].ScenarioName, 30));
+
+				FTUXLobbyPanel lobby = Menus.Field<FTUXLobbyPanel>(Menus.Window<FTUXScreen>(), "lobbyPanel");
+				Assert.True(GameFixture.RunUntil(() => lobby.Shown, 30));
+				Menus.Click(lobby, "playButton");
+				Mercury.Tests.Session.NewGameTests.PlayUntilInGame(Mercury.Tests.Presentation.InGame.NewGame());
 			});
 			GameFixture.Shutdown();
 		}

@@ -1,11 +1,40 @@
 using System.Diagnostics;
+using System.Linq;
+using Cyrotor.Framework;
+using Cyrotor.Framework.Session;
+using Cyrotor.Mercury.UI;
+using Cyrotor.UI.Interactables;
 using Xunit;
 using Assert = Xunit.Assert;
 
 namespace Mercury.Tests.Menus
 {
+	[Collection("Game")]
 	public class ScenariosMenuTests
 	{
+		/// <summary>
+		/// With --press (set where the game reads its command line: this process's own is the test host's), the scenarios
+		/// menu's first card and Start take the game in game with that scenario.
+		/// </summary>
+		[Fact]
+		public void AScenarioPickedAndStartedReachesTheGame()
+		{
+			Cyrotor.Mercury.CommandLineArguments former = Cyrotor.Mercury.Application.CommandLineArguments;
+			GameFixture.StartGame();
+			Assert.True(GameFixture.RunUntil(() => Cyrotor.Mercury.Application.CommandLineArguments != former, 60));
+			Cyrotor.Mercury.Application.CommandLineArguments.Press = true;
+			ScenariosMenuScreen menu = null;
+			Assert.True(GameFixture.RunUntil(() => (menu = Services.GetService<Cyrotor.Mercury.UI.Windows.IWindowsService>()?.GetWindow<ScenariosMenuScreen>())?.Shown == true, 120));
+
+			ScenarioCard card = menu.GetComponentsInChildren<ScenarioCard>().First(candidate => candidate.ScenarioDefinition != null);
+			Menus.Field<UIToggle>(card, "toggle").Click();
+			GameFixture.RunFrames(1);
+			Menus.Click(menu, "startScenarioButton");
+			Mercury.Tests.Session.NewGameTests.PlayUntilInGame(Mercury.Tests.Presentation.InGame.NewGame());
+			Assert.Equal(card.ScenarioDefinition.Name.ToString(), Services.GetService<ISessionService>().Session.Metadata.GetMetadata("ScenarioName"));
+			GameFixture.Shutdown();
+		}
+
 		/// <summary>
 		/// The game started with --press (the command line is the process's own, so the example's player is started as
 		/// a program) shows the scenarios menu in place of the main menu.

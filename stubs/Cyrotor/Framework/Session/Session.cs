@@ -1,4 +1,4 @@
-// Stand-in for the framework's session: members, metadata, chat and a state machine; the session's own messages go to its members (here, this machine), apart from the chat; no lobby beyond this machine can be reached.
+// Stand-in for the framework's session: members, metadata, chat and a state machine; the session's own messages go to its members (here, this machine), apart from the chat; no lobby beyond this machine can be reached. It reports its opening, closing, mode change and state machine's states.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -18,6 +18,7 @@ namespace Cyrotor.Framework.Session
 			this.Metadata = new MetadataCollection();
 			this.Chat = new Chat.Chat(this);
 			this.Metadata.MetadataChange += this.Metadata_MetadataChange;
+			this.FiniteStateMachine.StateChange += this.FiniteStateMachine_StateChange;
 			this.LocalMember = new Member(new NetworkIdentifier(1UL), new UserCredentials(Environment.UserName));
 			this.members.Add(this.LocalMember);
 		}
@@ -74,13 +75,15 @@ namespace Cyrotor.Framework.Session
 
 		public void Open(EventHandler<CoroutineExceptionEventArgs> exceptionHandler = null)
 		{
+			SessionMode previousMode = this.SessionMode;
 			this.SessionMode = SessionMode.SinglePlayer;
 			this.Lobby = null;
-			this.OnOpened();
+			this.OnOpened(previousMode);
 		}
 
 		public void Open(LobbyType lobbyType, EventHandler<CoroutineExceptionEventArgs> exceptionHandler = null)
 		{
+			SessionMode previousMode = this.SessionMode;
 			this.SessionMode = SessionMode.Multiplayer;
 			this.Lobby = new Lobby
 			{
@@ -89,7 +92,7 @@ namespace Cyrotor.Framework.Session
 				LobbyOwner = this.LocalMember,
 				LobbyMember = this.LocalMember,
 			};
-			this.OnOpened();
+			this.OnOpened(previousMode);
 		}
 
 		public void Open(string address, EventHandler<CoroutineExceptionEventArgs> exceptionHandler = null)
@@ -116,6 +119,7 @@ namespace Cyrotor.Framework.Session
 		{
 			if (this.IsOpened)
 			{
+				this.OnSessionChange(new SessionChangeEventArgs(SessionChangeAction.Close, this));
 				this.IsOpened = false;
 				this.OnSessionChange(new SessionChangeEventArgs(SessionChangeAction.Closed, this));
 			}
@@ -260,16 +264,29 @@ namespace Cyrotor.Framework.Session
 			this.SessionChange?.Invoke(this, e);
 		}
 
-		private void OnOpened()
+		private void OnOpened(SessionMode previousMode)
 		{
+			this.IsOpening = true;
+			this.OnSessionChange(new SessionChangeEventArgs(SessionChangeAction.Open, this));
 			this.IsOpening = false;
 			this.IsOpened = true;
 			this.IsHosting = true;
 			this.HostIdentifier = this.LocalMember.NetworkIdentifier;
 			this.OnSessionChange(new SessionChangeEventArgs(SessionChangeAction.Opened, this));
 			this.OnSessionChange(new SessionChangeEventArgs(SessionChangeAction.Hosting, this));
+			this.OnSessionChange(new SessionChangeEventArgs(SessionChangeAction.Join, this));
 			this.OnSessionChange(new SessionChangeEventArgs(SessionChangeAction.Joined, this));
 			this.OnSessionChange(new SessionChangeEventArgs(SessionChangeAction.Loaded, this));
+			this.OnSessionChange(new SessionChangeEventArgs(SessionChangeAction.Selected, this));
+			if (previousMode != this.SessionMode)
+			{
+				this.OnSessionChange(new SessionChangeEventArgs(SessionChangeAction.MultiplayerModeChanged, this));
+			}
+		}
+
+		private void FiniteStateMachine_StateChange(object sender, FiniteStateChangeEventArgs e)
+		{
+			this.OnSessionChange(new SessionChangeEventArgs(e.Action == FiniteStateChangeAction.Begin ? SessionChangeAction.StateMachine_StateBegin : SessionChangeAction.StateMachine_StateEnd, this));
 		}
 
 		private void OnOpenFailed(string message, EventHandler<CoroutineExceptionEventArgs> exceptionHandler)

@@ -1,4 +1,4 @@
-// Stand-in for the framework's session manager: holds the current session, updates it (its state machine in the frame's update, before the coroutines; the rest late) and reports its start and shutdown.
+// Stand-in for the framework's session manager: holds the current session, updates it (its state machine in the frame's update, before the coroutines; the rest late), reports its start and shutdown and passes on the session's own changes.
 using System;
 using System.Collections;
 
@@ -20,6 +20,8 @@ namespace Cyrotor.Framework.Session
 			Session session = (Session)Activator.CreateInstance(sessionType, true);
 			session.Initialize();
 			this.Session = session;
+			session.SessionChange += this.Session_SessionChange;
+			this.OnSessionChange(SessionChangeAction.Creation, session);
 			this.OnSessionChange(SessionChangeAction.Created, session);
 			this.OnSessionChange(SessionChangeAction.Started, session);
 		}
@@ -45,6 +47,7 @@ namespace Cyrotor.Framework.Session
 			this.OnSessionChange(SessionChangeAction.ShuttingDown, session);
 			yield return session.DoShutdownSession();
 			session.Shutdown();
+			session.SessionChange -= this.Session_SessionChange;
 			this.Session = null;
 			this.OnSessionChange(SessionChangeAction.ShutteddDown, session);
 			this.OnSessionChange(SessionChangeAction.Stopped, session);
@@ -70,6 +73,11 @@ namespace Cyrotor.Framework.Session
 		private void OnSessionChange(SessionChangeAction action, Session session)
 		{
 			this.SessionChange?.Invoke(this, new SessionChangeEventArgs(action, session));
+		}
+
+		private void Session_SessionChange(object sender, SessionChangeEventArgs e)
+		{
+			this.SessionChange?.Invoke(this, e);
 		}
 	}
 }
