@@ -2,6 +2,7 @@ using System.Diagnostics;
 using System.Linq;
 using Cyrotor.Framework;
 using Cyrotor.Framework.Session;
+using Cyrotor.Mercury.Analytics;
 using Cyrotor.Mercury.UI;
 using Cyrotor.UI.Interactables;
 using Xunit;
@@ -13,8 +14,10 @@ namespace Mercury.Tests.Menus
 	public class ScenariosMenuTests
 	{
 		/// <summary>
-		/// With --press (set where the game reads its command line: this process's own is the test host's), the scenarios
-		/// menu's first card and Start take the game in game with that scenario.
+		/// With --press and --forceanalytics public (set where the game reads its command line: this process's own is the
+		/// test host's), the scenarios menu's first card and Start take the game in game with that scenario, whose game session
+		/// the analytics report started (with the scenario's empires) with its settings; the pause menu's exit to desktop
+		/// reports its end.
 		/// </summary>
 		[Fact]
 		public void AScenarioPickedAndStartedReachesTheGame()
@@ -23,6 +26,7 @@ namespace Mercury.Tests.Menus
 			GameFixture.StartGame();
 			Assert.True(GameFixture.RunUntil(() => Cyrotor.Mercury.Application.CommandLineArguments != former, 60));
 			Cyrotor.Mercury.Application.CommandLineArguments.Press = true;
+			typeof(Cyrotor.Mercury.Application).GetField("commandLineEndPoints", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, Cyrotor.Mercury.Analytics.ApplicationAnalyticsEndPoints.Public);
 			ScenariosMenuScreen menu = null;
 			Assert.True(GameFixture.RunUntil(() => (menu = Services.GetService<Cyrotor.Mercury.UI.Windows.IWindowsService>()?.GetWindow<ScenariosMenuScreen>())?.Shown == true, 120));
 
@@ -32,6 +36,18 @@ namespace Mercury.Tests.Menus
 			Menus.Click(menu, "startScenarioButton");
 			Mercury.Tests.Session.NewGameTests.PlayUntilInGame(Mercury.Tests.Presentation.InGame.NewGame());
 			Assert.Equal(card.ScenarioDefinition.Name.ToString(), Services.GetService<ISessionService>().Session.Metadata.GetMetadata("ScenarioName"));
+			Assert.Contains(Analytics_Public.Messages, message => message.EventName == "GameSessionStarted" && message.Content.Contains("\"empire_number\":" + card.ScenarioDefinition.MajorEmpires.Length));
+			Assert.Contains(Analytics_Public.Messages, message => message.EventName == "GameSettings");
+
+			Menus.Click(Menus.Window<MenuBanner>(), "pauseMenuButton");
+			Assert.True(GameFixture.RunUntil(() => Menus.Window<PauseMenuModalWindow>().Shown, 5));
+			Menus.Click(Menus.Window<PauseMenuModalWindow>(), "exitToDesktopButton");
+			Menus.KeepingRegistryFile(() =>
+			{
+				Menus.Answer(MessageBox.Choice.Ok);
+				Assert.True(GameFixture.RunUntil(() => UnityEngine.PlayerLoopDriver.QuitRequested, 10));
+			});
+			Assert.Equal("GameSessionEnded", Analytics_Public.Messages.Last().EventName);
 			GameFixture.Shutdown();
 		}
 

@@ -93,12 +93,24 @@ namespace Mercury.Tests.Session
 		}
 
 		/// <summary>
-		/// The lobby's main menu button, once confirmed, takes the game back to the main menu.
+		/// The lobby's multiplayer toggle reopens its session as a multiplayer one, whose chat then shows, with a line the
+		/// player writes; the lobby's main menu button, once confirmed, takes the game back to the main menu.
 		/// </summary>
 		[Fact]
 		public void LobbyReturnsToTheMainMenu()
 		{
 			LobbyScreen lobby = NewGameTests.OpenLobby(this.game, "newGameButton");
+			ChatWindow chat = Menus.Window<ChatWindow>();
+			Assert.False(chat.Shown);
+			Menus.Field<UIToggle>(Menus.Field<Component>(lobby, "sessionPanel"), "multiplayerToggle").Click();
+			Assert.True(GameFixture.RunUntil(() => chat.Shown, 5));
+			Assert.True(NewGameTests.Session.IsMultiplayerGame);
+			UITextField chatTextField = Menus.Field<UITextField>(chat, "chatTextField");
+			chatTextField.Type("Hello");
+			chatTextField.Validate();
+			GameFixture.RunFrames(2);
+			Assert.Contains(chat.GetComponentsInChildren<ChatLine>(), line => Menus.Field<UILabel>(line, "messageLabel").Text == "Hello");
+
 			Menus.Click(lobby, "mainMenuButton");
 			Menus.Answer(MessageBox.Choice.Yes);
 			Assert.True(GameFixture.RunUntil(() => GameFixture.IsAtMainMenu, 30));
