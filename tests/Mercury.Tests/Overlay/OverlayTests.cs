@@ -115,8 +115,8 @@ namespace Mercury.Tests.Overlay
 		}
 
 		/// <summary>
-		/// The chat window, opened at the main menu, follows the game's session: in game (New game, Start), a line typed in
-		/// it and sent with Return goes to the session's chat, and the window shows it.
+		/// The chat window, opened at the main menu, follows the game's session: in game, a line typed in it and sent with
+		/// Return goes to the session's chat, and the window shows it.
 		/// </summary>
 		[Fact]
 		public void TheChatWindowSendsWhatIsTypedAndShowsIt()
@@ -126,7 +126,7 @@ namespace Mercury.Tests.Overlay
 			GUIRecorder.Click("FloatingWindow_Chat");
 			GameFixture.RunFrames(1);
 			OverlayTests.PressKey(KeyCode.BackQuote);
-			Mercury.Tests.Session.NewGameTests.Launch(this.game, Mercury.Tests.Presentation.InGame.NewGame());
+			Mercury.Tests.Presentation.InGame.Enter(this.game, Mercury.Tests.Presentation.InGame.NewGame());
 			OverlayTests.PressKey(KeyCode.BackQuote);
 
 			GUIRecorder.SetText("chat-input", "Greetings, neighbours");
