@@ -86,7 +86,7 @@ namespace Mercury.Tests.Presentation
 
 		/// <summary>
 		/// Clicks the main menu's Quick start and plays the simulation from then on (only the snapshots of the types named,
-		/// if any is), until the presentation has started.
+		/// if any is), until the presentation and the in-game windows have started.
 		/// </summary>
 		private static void QuickStart(GameFixture game, GameSnapshot.Data data, params Type[] played)
 		{
@@ -98,7 +98,7 @@ namespace Mercury.Tests.Presentation
 			{
 				Mercury.Tests.Menus.Menus.Click(Mercury.Tests.Menus.Menus.Window<Cyrotor.Mercury.UI.MainMenuScreen>(), "quickStartButton");
 				Mercury.Tests.Session.PlayedSimulation.Play(data, played);
-				Assert.True(GameFixture.RunUntil(() => started, 60), Services.GetService<IRuntimeService>().Runtime.FiniteStateMachine.CurrentState?.GetType().Name);
+				Assert.True(GameFixture.RunUntil(() => started && !Cyrotor.Mercury.LoadingScreen.GetJoinedTags().Contains("ui-onpresentationstarted"), 60), Services.GetService<IRuntimeService>().Runtime.FiniteStateMachine.CurrentState?.GetType().Name);
 			}
 			finally
 			{
