@@ -6,6 +6,11 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct DiplomaticActionInfo
 	{
+		public DiplomaticActionInfo()
+		{
+			this = (DiplomaticActionInfo)Snapshot.Blank(this);
+		}
+
 		public Cyrotor.Mercury.Data.Simulation.DiplomaticAction Action;
 
 		public int[] Badges;

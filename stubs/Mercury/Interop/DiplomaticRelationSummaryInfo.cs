@@ -6,6 +6,11 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct DiplomaticRelationSummaryInfo
 	{
+		public DiplomaticRelationSummaryInfo()
+		{
+			this = (DiplomaticRelationSummaryInfo)Snapshot.Blank(this);
+		}
+
 		public Cyrotor.Mercury.Interop.Agreements Agreements;
 
 		public bool AnyDemand;

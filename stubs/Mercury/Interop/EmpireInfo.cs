@@ -6,6 +6,11 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct EmpireInfo
 	{
+		public EmpireInfo()
+		{
+			this = (EmpireInfo)Snapshot.Blank(this);
+		}
+
 		public Cyrotor.Mercury.Data.AI.Archetype Archetypes;
 
 		public Cyrotor.FixedPoint ArmyCount;

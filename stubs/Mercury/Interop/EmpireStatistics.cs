@@ -6,6 +6,11 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct EmpireStatistics
 	{
+		public EmpireStatistics()
+		{
+			this = (EmpireStatistics)Snapshot.Blank(this);
+		}
+
 		public Cyrotor.Mercury.Interop.EmpireAggregationStatistics AggregationData;
 
 		public string BestCityName;

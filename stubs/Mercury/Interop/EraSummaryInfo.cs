@@ -6,6 +6,11 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct EraSummaryInfo
 	{
+		public EraSummaryInfo()
+		{
+			this = (EraSummaryInfo)Snapshot.Blank(this);
+		}
+
 		public int CountEraStars()
 		{
 			return default(int);

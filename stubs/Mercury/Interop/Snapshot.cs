@@ -1,7 +1,9 @@
-// Stand-in for the game's interop snapshot base: holds the presentation data that is set (blank until then) and raises its change event.
+// Stand-in for the game's interop snapshot base: holds the presentation data that is set (blank until then, its arrays and lists empty) and raises its change event.
 namespace Cyrotor.Mercury.Interop
 {
 	using System;
+	using System.Collections.Generic;
+	using System.Reflection;
 
 	public abstract partial class Snapshot
 	{
@@ -31,8 +33,34 @@ namespace Cyrotor.Mercury.Interop
 			this.PresentationDataChanged?.Invoke();
 		}
 
+		internal static object Blank(object data)
+		{
+			foreach (FieldInfo field in data.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+			{
+				Type type = field.FieldType;
+				if (type.IsArray && field.GetValue(data) == null)
+				{
+					field.SetValue(data, Array.CreateInstance(type.GetElementType(), 0));
+				}
+				else if (type.IsGenericType && (type.GetGenericTypeDefinition() == typeof(ArrayWithFrame<>) || type.GetGenericTypeDefinition() == typeof(ListOfStruct<>) || type.GetGenericTypeDefinition() == typeof(List<>)) && field.GetValue(data) == null)
+				{
+					field.SetValue(data, Activator.CreateInstance(type));
+				}
+				else if (type.IsValueType && !type.IsPrimitive && !type.IsEnum && type.Namespace == typeof(Snapshot).Namespace && type != data.GetType())
+				{
+					field.SetValue(data, Snapshot.Blank(field.GetValue(data)));
+				}
+			}
+
+			return data;
+		}
+
 		public class Data
 		{
+			public Data()
+			{
+				Snapshot.Blank(this);
+			}
 		}
 	}
 

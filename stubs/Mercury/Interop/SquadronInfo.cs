@@ -6,6 +6,11 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct SquadronInfo : IInfoWithSimulationEntityGUID
 	{
+		public SquadronInfo()
+		{
+			this = (SquadronInfo)Snapshot.Blank(this);
+		}
+
 		public int[] AirUnitIndexes;
 
 		public int AircraftCarrierArmyIndex;

@@ -42,7 +42,7 @@ namespace Mercury.Tests.InGameUI
 			Assert.Equal(1, portraits[1].EmpireIndex);
 			Assert.True(Screens.Field<Cyrotor.UI.Interactables.UIReactivityState>(Screens.Field<StyleAdditionalTagListeners>(portraits[2], "styleTagsListeners"), "currentReactivityState").Contains(new Cyrotor.StaticString("Unknown")));
 
-			DiplomaticCursorSnapshot.Data cursor = (DiplomaticCursorSnapshot.Data)Screens.Allocate(Snapshots.DiplomaticCursorSnapshot.PresentationData);
+			DiplomaticCursorSnapshot.Data cursor = Snapshots.DiplomaticCursorSnapshot.PresentationData;
 			cursor.MyEmpireIndex = 0;
 			cursor.OtherEmpireIndex = 1;
 			cursor.RelationDetails.CurrentState = DiplomaticStateType.War;
@@ -53,7 +53,7 @@ namespace Mercury.Tests.InGameUI
 			cursor.RelationDetails.ActionInfo = new DiplomaticActionInfo[(int)System.Linq.Enumerable.Max((DiplomaticAction[])System.Enum.GetValues(typeof(DiplomaticAction))) + 1];
 			for (int action = 0; action < cursor.RelationDetails.ActionInfo.Length; action++)
 			{
-				cursor.RelationDetails.ActionInfo[action] = (DiplomaticActionInfo)Screens.Allocate(new DiplomaticActionInfo());
+				cursor.RelationDetails.ActionInfo[action] = new DiplomaticActionInfo();
 				cursor.RelationDetails.ActionInfo[action].Badges = new int[diplomacy.LocalEmpireDiplomaticSummary.Badges.Length];
 			}
 

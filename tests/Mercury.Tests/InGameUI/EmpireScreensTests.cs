@@ -28,7 +28,7 @@ namespace Mercury.Tests.InGameUI
 			GameSnapshot.Data data = Screens.NewGame(3);
 			Screens.Enter(this.game, data);
 
-			EndGameSnapshot.Data endGame = (EndGameSnapshot.Data)Screens.Allocate(new EndGameSnapshot.Data());
+			EndGameSnapshot.Data endGame = new EndGameSnapshot.Data();
 			endGame.EndGameStatus = EndGameStatus.GameOver;
 			endGame.FinalFamePerEmpireIndex = new[] { (Cyrotor.FixedPoint)40, (Cyrotor.FixedPoint)120, (Cyrotor.FixedPoint)75 };
 			endGame.RankedEmpireIndexes = new[] { 1, 2, 0 };
@@ -40,7 +40,7 @@ namespace Mercury.Tests.InGameUI
 
 			Snapshots.EndGameSnapshot.SetPresentationData(endGame);
 			GameStatisticsSnapshot.Data statistics = Snapshots.GameStatisticsSnapshot.PresentationData;
-			statistics.EmpireStatistics = new[] { (EmpireStatistics)Screens.Allocate(new EmpireStatistics()) };
+			statistics.EmpireStatistics = new[] { new EmpireStatistics() };
 			statistics.MiscStatsPerEmpireIndex = new[] { new GameStatisticsSnapshot.MiscStats { Rank = 1 } };
 			Snapshots.GameStatisticsSnapshot.SetPresentationData(statistics);
 			data.EmpireInfo[0].EmpireEndGameStatus = EmpireEndGameStatus.TechnoVictory;
@@ -89,7 +89,7 @@ namespace Mercury.Tests.InGameUI
 			civilization.CivilizationInfo.EraSummariesByEraIndex = new EraSummaryInfo[7];
 			for (int era = 0; era <= civilization.CurrentEraIndex; era++)
 			{
-				civilization.CivilizationInfo.EraSummariesByEraIndex[era] = (EraSummaryInfo)Screens.Allocate(new EraSummaryInfo { FactionDefinitionName = new Cyrotor.StaticString("Faction_01") });
+				civilization.CivilizationInfo.EraSummariesByEraIndex[era] = new EraSummaryInfo { FactionDefinitionName = new Cyrotor.StaticString("Faction_01") };
 			}
 
 			civilization.CivilizationInfo.EraSummariesLength = civilization.CurrentEraIndex + 1;
@@ -187,7 +187,7 @@ namespace Mercury.Tests.InGameUI
 			Assert.False(window.Shown);
 
 			GameStatisticsSnapshot.Data statistics = Snapshots.GameStatisticsSnapshot.PresentationData;
-			statistics.EmpireStatistics = new[] { (EmpireStatistics)Screens.Allocate(new EmpireStatistics()) };
+			statistics.EmpireStatistics = new[] { new EmpireStatistics() };
 			statistics.MiscStatsPerEmpireIndex = new[] { new GameStatisticsSnapshot.MiscStats { Rank = 1 } };
 			Snapshots.GameStatisticsSnapshot.SetPresentationData(statistics);
 			data.EmpireInfo[0].EmpireEndGameStatus = EmpireEndGameStatus.TechnoVictory;

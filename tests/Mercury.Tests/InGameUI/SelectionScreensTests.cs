@@ -56,10 +56,10 @@ namespace Mercury.Tests.InGameUI
 			data.ArmyInfo = new ArrayWithFrame<ArmyInfo>(new[] { InGame.Army(21, (5 * InGame.Width) + 5) }, 1);
 			data.TerritoryInfo.Data[0].AdjacentTerritoryIndexes = new[] { 1 };
 			data.TerritoryInfo.Data[1].AdjacentTerritoryIndexes = new[] { 0 };
-			data.SquadronInfo = new ArrayWithFrame<SquadronInfo>(new[] { (SquadronInfo)Screens.Allocate(new SquadronInfo { SimulationEntityGUID = new SimulationEntityGUID(51), TileIndex = squadronTile, NumberOfUnits = 1, HealthRatio = FixedPoint.One, LeaderUnitGUID = new SimulationEntityGUID(33), LeaderUnitDefinitionName = new StaticString("Unit_Archer") }) }, 1);
+			data.SquadronInfo = new ArrayWithFrame<SquadronInfo>(new[] { new SquadronInfo { SimulationEntityGUID = new SimulationEntityGUID(51), TileIndex = squadronTile, NumberOfUnits = 1, HealthRatio = FixedPoint.One, LeaderUnitGUID = new SimulationEntityGUID(33), LeaderUnitDefinitionName = new StaticString("Unit_Archer") } }, 1);
 			Screens.Enter(this.game, data);
 
-			var settlement = (SettlementCursorSnapshot.Data)Screens.Allocate(Snapshots.SettlementCursorSnapshot.PresentationData);
+			var settlement = Snapshots.SettlementCursorSnapshot.PresentationData;
 			settlement.SettlementGUID = new SimulationEntityGUID(11);
 			settlement.EmpireIndex = 0;
 			settlement.EntityName = new EntityNameInfo { UserDefinedName = "Aspar" };
@@ -75,7 +75,7 @@ namespace Mercury.Tests.InGameUI
 			Assert.True(Screens.Field<Cyrotor.UI.Interactables.UIButton>(Screens.Field<SettlementActionButton>(settlementHeader, "renameCityButton"), "button").UITransform.InteractiveSelf);
 			Assert.True(Screens.Field<Cyrotor.UI.Interactables.UIButton>(Screens.Field<SettlementActionButton>(settlementHeader, "relocateCapitalButton"), "button").UITransform.InteractiveSelf);
 
-			var army = (ArmyCursorSnapshot.Data)Screens.Allocate(Snapshots.ArmyCursorSnapshot.PresentationData);
+			var army = Snapshots.ArmyCursorSnapshot.PresentationData;
 			army.EntityGUID = new SimulationEntityGUID(21);
 			army.MercenaryIndex = -1;
 			army.GoToActionInfoIndex = -1;
@@ -91,7 +91,7 @@ namespace Mercury.Tests.InGameUI
 			Assert.Equal(2, Screens.Field<Cyrotor.UI.PerformanceList<UnitItem_Toggle>>(Screens.Field<object>(armyScreen, "militaryForceManagementPanel"), "filledUnitItems").Count);
 			Assert.Equal(Cyrotor.Mercury.Data.Tutorial.TutorialDomain.ArmyCursor, Screens.Field<Cyrotor.Mercury.Data.Tutorial.TutorialDomain>(PresentationRoot.PresentationTutorialController, "currentCursorDomain"));
 
-			var squadron = (SquadronCursorSnapshot.Data)Screens.Allocate(Snapshots.SquadronCursorSnapshot.PresentationData);
+			var squadron = Snapshots.SquadronCursorSnapshot.PresentationData;
 			squadron.EntityGUID = new SimulationEntityGUID(51);
 			squadron.EntityName = new EntityNameInfo { UserDefinedName = "Zephyr" };
 			squadron.TileIndex = squadronTile;
@@ -110,7 +110,7 @@ namespace Mercury.Tests.InGameUI
 			Assert.Equal(1, Screens.Field<Cyrotor.UI.PerformanceList<UnitItem_Toggle>>(Screens.Field<object>(squadronScreen, "militaryForceManagementPanel"), "filledUnitItems").Count);
 			SelectionScreensTests.AssertTutorialTagsOfActions(armyScreen, squadronScreen);
 
-			var minor = (SettlementCursorSnapshot.Data)Screens.Allocate(Snapshots.SettlementCursorSnapshot.PresentationData);
+			var minor = Snapshots.SettlementCursorSnapshot.PresentationData;
 			minor.SettlementGUID = new SimulationEntityGUID(13);
 			minor.EmpireIndex = 1;
 			minor.SettlementActionInfos = new SettlementActionInfo[Enum.GetValues<SettlementActionType>().Max(type => (int)type) + 1];
@@ -178,7 +178,7 @@ namespace Mercury.Tests.InGameUI
 			data.ArmyInfo = new ArrayWithFrame<ArmyInfo>(new[] { InGame.Army(21, (5 * InGame.Width) + 5) }, 1);
 			data.TerritoryInfo.Data[0].AdjacentTerritoryIndexes = new[] { 1 };
 			data.TerritoryInfo.Data[1].AdjacentTerritoryIndexes = new[] { 0 };
-			data.SquadronInfo = new ArrayWithFrame<SquadronInfo>(new[] { (SquadronInfo)Screens.Allocate(new SquadronInfo { SimulationEntityGUID = new SimulationEntityGUID(51), TileIndex = (5 * InGame.Width) + 3, NumberOfUnits = 1, HealthRatio = FixedPoint.One, LeaderUnitGUID = new SimulationEntityGUID(33), LeaderUnitDefinitionName = new StaticString("Unit_Archer") }) }, 1);
+			data.SquadronInfo = new ArrayWithFrame<SquadronInfo>(new[] { new SquadronInfo { SimulationEntityGUID = new SimulationEntityGUID(51), TileIndex = (5 * InGame.Width) + 3, NumberOfUnits = 1, HealthRatio = FixedPoint.One, LeaderUnitGUID = new SimulationEntityGUID(33), LeaderUnitDefinitionName = new StaticString("Unit_Archer") } }, 1);
 			data.EmpireInfo[0].SortedSettlementGUIDsLength = 1;
 			data.EmpireInfo[0].SortedArmyGUIDsLength = 1;
 			data.LocalEmpireInfo.SortedSettlementGUIDs = new[] { new SimulationEntityGUID(11) };
@@ -187,7 +187,7 @@ namespace Mercury.Tests.InGameUI
 			data.LocalEmpireInfo.SortedArmyGUIDsLength = 1;
 			Screens.Enter(this.game, data);
 
-			var settlements = (AllSettlementsWindowSnapshot.Data)Screens.Allocate(Snapshots.AllSettlementsWindowSnapshot.PresentationData);
+			var settlements = Snapshots.AllSettlementsWindowSnapshot.PresentationData;
 			settlements.LocalSettlementInfo = new[] { new AdvancedSettlementInfo { SimulationEntityGUID = new SimulationEntityGUID(11), TileIndex = (5 * InGame.Width) + 3, SettlementStatus = Cyrotor.Mercury.Data.Simulation.SettlementStatuses.City, Population = 7, PopulationLimit = 9, Fortification = 12.5f } };
 			settlements.LocalSettlementInfoLength = 1;
 			settlements.LocalSettlementsCountPerSettlementStatus = new int[6];
@@ -201,7 +201,7 @@ namespace Mercury.Tests.InGameUI
 			Assert.Contains("7", Screens.Text(settlementItems[0], "popCountLabel"));
 			Assert.Equal("12.5", Screens.Text(settlementItems[0], "fortificationLabel"));
 
-			var forces = (AllMilitaryForcesWindowSnapshot.Data)Screens.Allocate(Snapshots.AllMilitaryForcesWindowSnapshot.PresentationData);
+			var forces = Snapshots.AllMilitaryForcesWindowSnapshot.PresentationData;
 			forces.LandArmiesInfo = new ArrayWithFrame<ArmyInfoWithUnits>(new[] { new ArmyInfoWithUnits { SimulationEntityGUID = new SimulationEntityGUID(21), ArmyInfoIndex = 0, UnitInfo = new[] { SelectionScreensTests.Unit(31), SelectionScreensTests.Unit(32) } } }, 1);
 			forces.NumberOfLandArmies = 1;
 			forces.SquadronsInfo = new ArrayWithFrame<SquadronInfoWithUnits>(new[] { new SquadronInfoWithUnits { SimulationEntityGUID = new SimulationEntityGUID(51), SquadronInfoIndex = 0, UnitInfo = new[] { SelectionScreensTests.Unit(33) } } }, 1);
@@ -239,7 +239,7 @@ namespace Mercury.Tests.InGameUI
 			data.ArmyInfo.Data[1].EmpireIndex = 1;
 			Screens.Enter(this.game, data);
 			Assert.Equal(new[] { 21UL, 22UL }, UnityEngine.Object.FindObjectsOfType<PresentationArmy>().Select(army => (ulong)army.SimulationEntityGuid).OrderBy(guid => guid));
-			Snapshots.DiplomaticCursorSnapshot.SetPresentationData((DiplomaticCursorSnapshot.Data)Screens.Allocate(Snapshots.DiplomaticCursorSnapshot.PresentationData));
+			Snapshots.DiplomaticCursorSnapshot.SetPresentationData(Snapshots.DiplomaticCursorSnapshot.PresentationData);
 
 			var report = new BattleReport
 			{
@@ -300,7 +300,7 @@ namespace Mercury.Tests.InGameUI
 			Assert.Equal(new SimulationEntityGUID(21), participant.ParticipantGUID);
 			Assert.Single(Screens.Field<System.Collections.Generic.List<UnitItem2>>(participant, "currentUnitItems"));
 
-			var bombardment = (BombardmentAftermathSnapshot.Data)Screens.Allocate(Snapshots.BombardmentAftermathSnapshot.PresentationData);
+			var bombardment = Snapshots.BombardmentAftermathSnapshot.PresentationData;
 			var strike = new BombardmentAftermathInfo { BombardmentType = DamageActionType.Artillery, StrikeGUID = new SimulationEntityGUID(71), StrikerEmpireIndex = 1, StrikerEntityNameInfo = new EntityNameInfo { UserDefinedName = "Rams" }, AftermathPerEmpireCount = 2 };
 			strike.AftermathPerEmpire = new[] { SelectionScreensTests.Bombarded(1, FixedPoint.One), SelectionScreensTests.Bombarded(0, FixedPoint.HalfOne) };
 			bombardment.BombardmentAftermathInfo = new ArrayWithFrame<BombardmentAftermathInfo>(new[] { strike }, 1);
@@ -330,7 +330,7 @@ namespace Mercury.Tests.InGameUI
 			data.ArmyInfo = new ArrayWithFrame<ArmyInfo>(new[] { InGame.Army(21, armyTile) }, 1);
 			Screens.Enter(this.game, data);
 
-			var army = (ArmyCursorSnapshot.Data)Screens.Allocate(Snapshots.ArmyCursorSnapshot.PresentationData);
+			var army = Snapshots.ArmyCursorSnapshot.PresentationData;
 			army.EntityGUID = new SimulationEntityGUID(21);
 			army.MercenaryIndex = -1;
 			army.GoToActionInfoIndex = -1;

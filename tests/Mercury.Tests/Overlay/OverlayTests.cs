@@ -55,8 +55,8 @@ namespace Mercury.Tests.Overlay
 		}
 
 		/// <summary>
-		/// The overlay key shows the overlay with the list of its windows, one of each overlay window of the game; the key
-		/// again hides it.
+		/// The overlay key shows the overlay with the list of its windows, one of each overlay window of the game; the windows
+		/// that read the snapshots open at the main menu, before any simulation fills them; the key again hides it.
 		/// </summary>
 		[Fact]
 		public void TheOverlayKeyShowsTheWindowList()
@@ -75,6 +75,18 @@ namespace Mercury.Tests.Overlay
 			Assert.Contains("FloatingWindow_FameRankingUtility", listed);
 			Assert.Equal(listed.Length, listed.Distinct().Count());
 			Assert.Equal(manager.PopupWindows.Count(), listed.Length);
+			string[] blank = { "FloatingWindow_CityAudio", "FloatingWindow_Collectible", "FloatingWindow_Surrender", "FloatingWindow_Trade" };
+			Assert.Empty(Mercury.Tests.Menus.Menus.ExceptionsDuring(() =>
+			{
+				foreach (string window in blank)
+				{
+					GUIRecorder.Click(window);
+					GameFixture.RunFrames(1);
+				}
+
+				GameFixture.RunFrames(1);
+			}));
+			Assert.All(blank, window => Assert.Contains(GUIRecorder.LastFrame, record => record.Kind == "Window" && record.Text == window));
 
 			OverlayTests.PressKey(KeyCode.BackQuote);
 

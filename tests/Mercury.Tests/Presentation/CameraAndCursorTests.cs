@@ -113,7 +113,6 @@ namespace Mercury.Tests.Presentation
 
 			Snapshots.GameSnapshot.Enabled = true;
 			var cursor = new ArmyCursorSnapshot.Data { EntityGUID = new SimulationEntityGUID(21), ArmyInfoIndex = 0, GoToActionInfoIndex = 0 };
-			Mercury.Tests.InGameUI.Screens.Allocate(cursor);
 			Snapshots.ArmyCursorSnapshot.SetPresentationData(cursor);
 			GameFixture.RunFrames(2);
 

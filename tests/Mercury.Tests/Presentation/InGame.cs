@@ -31,7 +31,6 @@ namespace Mercury.Tests.Presentation
 		public static GameSnapshot.Data NewGame(int empires = 1)
 		{
 			var data = new GameSnapshot.Data();
-			Mercury.Tests.InGameUI.Screens.Allocate(data);
 			data.NumberOfMajorEmpires = empires;
 			data.EmpireInfo = new EmpireInfo[empires];
 			for (int empire = 0; empire < empires; empire++)
@@ -42,7 +41,6 @@ namespace Mercury.Tests.Presentation
 			}
 
 			data.LocalEmpireInfo.EmpireIndex = 0;
-			data.LocalEmpireInfo = (LocalEmpireInfo)Mercury.Tests.InGameUI.Screens.Allocate(data.LocalEmpireInfo);
 			var tiles = Enumerable.Repeat(new TileInfo { PointOfInterest = byte.MaxValue }, Width * Height).ToArray();
 			var territories = new TerritoryInfo[2];
 			for (int territory = 0; territory < territories.Length; territory++)
@@ -120,7 +118,6 @@ namespace Mercury.Tests.Presentation
 		{
 			Cyrotor.Mercury.WorldPosition.SetWorldSize(Width, Height, false);
 			var world = new WorldSnapshot.Data();
-			Mercury.Tests.InGameUI.Screens.Allocate(world);
 			world.WorldWidth = Width;
 			world.WorldHeight = Height;
 			world.BiomeDefinitions = new[] { new Cyrotor.Mercury.Data.World.BiomeDefinition { name = "Biome_Temperate" } };
@@ -128,7 +125,6 @@ namespace Mercury.Tests.Presentation
 			foreach (FieldInfo field in typeof(Snapshots).GetFields(BindingFlags.Static | BindingFlags.Public))
 			{
 				object blank = Activator.CreateInstance(field.FieldType.GetProperty("PresentationData").PropertyType);
-				Mercury.Tests.InGameUI.Screens.Allocate(blank);
 				field.FieldType.GetMethod("SetPresentationData").Invoke(field.GetValue(null), new[] { blank });
 			}
 

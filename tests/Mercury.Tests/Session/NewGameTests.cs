@@ -143,7 +143,7 @@ namespace Mercury.Tests.Session
 			EndGameWindow endGameWindow = Menus.Window<EndGameWindow>();
 			Assert.False(endGameWindow.Shown);
 			GameStatisticsSnapshot.Data statistics = Snapshots.GameStatisticsSnapshot.PresentationData;
-			statistics.EmpireStatistics = new[] { (EmpireStatistics)Mercury.Tests.InGameUI.Screens.Allocate(new EmpireStatistics()) };
+			statistics.EmpireStatistics = new[] { new EmpireStatistics() };
 			statistics.MiscStatsPerEmpireIndex = new GameStatisticsSnapshot.MiscStats[1];
 			Snapshots.GameStatisticsSnapshot.SetPresentationData(statistics);
 			data.EmpireInfo[0].EmpireEndGameStatus = EmpireEndGameStatus.TechnoVictory;

@@ -16,9 +16,8 @@ namespace Mercury.Tests.Session
 	/// The simulation's part in a game that a test takes in game, played each frame by an object of the scene (the game's
 	/// shutdown drops it): once the sandbox starts (its snapshots anew) it fills them with the game snapshot given
 	/// (<see cref="InGame.Present"/>), unless the staging's launch of a test (<see cref="InGame.Launch"/>) has; it presents
-	/// each snapshot that the client starts, of the types that it was told if any (with the data that the test put in it,
-	/// its arrays allocated as the simulation allocates them: <see cref="Mercury.Tests.InGameUI.Screens.Allocate"/>),
-	/// answers the requests posted to the sandbox (blank answers with their arrays allocated: no world is made up; a save
+	/// each snapshot that the client starts, of the types that it was told if any (with the data that the test put in it),
+	/// answers the requests posted to the sandbox (blank answers: no world is made up; a save
 	/// is written into its container; a test gives the values of a request's answer: <see cref="Answer"/>), and presents
 	/// its sandbox snapshot again once told that the presentation has started, as its turn begins.
 	/// </summary>
@@ -97,7 +96,7 @@ namespace Mercury.Tests.Session
 			{
 				if (field.GetValue(null) is Snapshot snapshot && snapshot.IsActive && !snapshot.HasBeenRefreshedSinceStarted && (this.played.Length == 0 || Array.IndexOf(this.played, field.FieldType) >= 0))
 				{
-					object presentationData = Mercury.Tests.InGameUI.Screens.Allocate(field.FieldType.GetProperty("PresentationData").GetValue(snapshot));
+					object presentationData = field.FieldType.GetProperty("PresentationData").GetValue(snapshot);
 					try
 					{
 						field.FieldType.GetMethod("SetPresentationData").Invoke(snapshot, new[] { presentationData });
@@ -112,7 +111,6 @@ namespace Mercury.Tests.Session
 
 			foreach (PostRequestTicket ticket in SandboxManager.RequestTickets.Where(ticket => !ticket.IsDone).ToArray())
 			{
-				Mercury.Tests.InGameUI.Screens.Allocate(ticket.Billet);
 				if (this.answers.TryGetValue(ticket.Billet.GetType(), out Action<object> answer))
 				{
 					answer(ticket.Billet);
