@@ -264,6 +264,14 @@ namespace Cyrotor.Mercury.UI.Helpers
 		}
 
 		/// <summary>
+		/// The symbol that shows a key in a text.
+		/// </summary>
+		public static string GetKeyCodeSymbol(this KeyCode keyCode)
+		{
+			return "[" + keyCode.ToString() + "]";
+		}
+
+		/// <summary>
 		/// The symbol of the key bound to an input action.
 		/// </summary>
 		public static string GetActionSymbol(InputAction inputAction)

@@ -3,7 +3,7 @@ namespace Cyrotor.Mercury.Data
 {
 	public class CameraSequenceAction_PanOverSettlement : Cyrotor.Mercury.Data.CameraSequenceAction
 	{
-		public dynamic Duration;
+		public float Duration;
 		public Cyrotor.Mercury.Data.CameraSequencePanType PanType;
 		public UnityEngine.Vector2 PosOnScreen;
 		public float RevealDistance;

@@ -19,6 +19,6 @@ namespace Cyrotor.Mercury.Data
 		public bool HasPreparedBehaviour;
 		public bool IsUnbreakable;
 		public Cyrotor.Mercury.Data.FormationAnimationInfo[] LineAnimationInfos;
-		public dynamic MinimumPawnsPercentage;
+		public float MinimumPawnsPercentage;
 	}
 }

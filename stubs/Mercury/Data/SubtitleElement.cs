@@ -5,6 +5,13 @@ namespace Cyrotor.Mercury.Data
 {
 	public class SubtitleElement : OdinDatatableElement
 	{
-		public dynamic Timings;
+		public struct Timing
+		{
+			public string LocalizationKey;
+
+			public float Seconds;
+		}
+
+		public Timing[] Timings;
 	}
 }

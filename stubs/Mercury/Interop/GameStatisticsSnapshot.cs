@@ -12,7 +12,7 @@ namespace Cyrotor.Mercury.Interop
 
 			public Cyrotor.Mercury.Interop.GameStatisticsSnapshot.MiscStats[] MiscStatsPerEmpireIndex;
 
-			public dynamic TurnNumber;
+			public int TurnNumber;
 		}
 
 		private int activationFlags;

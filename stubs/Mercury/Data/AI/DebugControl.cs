@@ -55,7 +55,7 @@ namespace Cyrotor.Mercury.Data.AI
 		}
 
 		public static Newtonsoft.Json.Linq.JObject ArmyRequestResult;
-		public static dynamic BattleActionToHighlight;
+		public static Cyrotor.Mercury.Simulation.ActionDebugInfo BattleActionToHighlight;
 		public static bool CanLostAtSea;
 		public static Newtonsoft.Json.Linq.JObject DiplomacyRequestResult;
 		public static int DiplomaticAnalysisEmpireIndex;
@@ -68,8 +68,8 @@ namespace Cyrotor.Mercury.Data.AI
 		public static Newtonsoft.Json.Linq.JObject TerritoryRequestResult;
 		public static bool UpdatePresentationDebugger;
 		public static Newtonsoft.Json.Linq.JArray VisibilityRequestResult;
-		public static dynamic WantedDebugger;
+		public static Cyrotor.Mercury.Data.AI.DebugControl.DebuggerType WantedDebugger;
 		public static Cyrotor.Mercury.Data.AI.DebugControl.DiplomaticAnalysisType WantedDiplomaticAnalaysis;
-		public static dynamic WantedTerritoryAnalysis;
+		public static Cyrotor.Mercury.Data.AI.DebugControl.TerritoryAnalysisType WantedTerritoryAnalysis;
 	}
 }

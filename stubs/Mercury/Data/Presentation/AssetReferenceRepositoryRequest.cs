@@ -22,7 +22,7 @@ namespace Cyrotor.Mercury.Data.Presentation
 			}
 		}
 
-		public dynamic CapturePointType;
+		public Cyrotor.Mercury.Data.Presentation.PresentationEntityLevelBuildEnums.CapturePointType CapturePointType;
 		public UnityEngine.Color Color;
 		public RequestContext Context;
 		public bool CriteriaIndexResolved;
@@ -31,11 +31,11 @@ namespace Cyrotor.Mercury.Data.Presentation
 		public Cyrotor.Mercury.Data.Presentation.PresentationEntityLevelBuildEnums.EntityType EntityType;
 		public int Era;
 		public Cyrotor.Mercury.Fx.HgFx.HgFxAnchorComponent.EventNameEnum EventName;
-		public dynamic FortificationLevel;
-		public dynamic HealthStatus;
+		public Cyrotor.Mercury.Data.Presentation.PresentationEntityLevelBuildEnums.FortificationLevel FortificationLevel;
+		public Cyrotor.Mercury.Data.Presentation.PresentationEntityLevelBuildEnums.HealthStatus HealthStatus;
 		public Cyrotor.Mercury.Data.Presentation.PresentationEntityLevelBuildEnums.IconTileFeedback IconTileFeedback;
 		public int NumericalValue0;
-		public dynamic Pollution;
+		public Cyrotor.Mercury.Data.Presentation.PresentationEntityLevelBuildEnums.Pollution Pollution;
 		public Cyrotor.Mercury.Data.Presentation.PresentationEntityLevelBuildEnums.TileFeedback TileFeedback;
 
 		public void Clear()

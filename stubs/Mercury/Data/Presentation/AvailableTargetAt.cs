@@ -3,7 +3,7 @@ namespace Cyrotor.Mercury.Data.Presentation
 {
 	public struct AvailableTargetAt
 	{
-		public dynamic TargetGuid;
+		public Cyrotor.Mercury.Simulation.SimulationEntityGUID TargetGuid;
 		public int TargetTileIndex;
 	}
 }

@@ -4,7 +4,7 @@ namespace Cyrotor.Mercury.Data.Presentation
 	public class HgFxEvolverMaterialCache
 	{
 		public int EvolverMaterialAndEvolverIndex;
-		public dynamic LoadedEvolverMaterial;
+		public Cyrotor.Graphics.Fx.FxEvolverMaterial LoadedEvolverMaterial;
 
 		public void LoadIFN(Cyrotor.Graphics.Fx.IFxManager arg0, uint arg1)
 		{

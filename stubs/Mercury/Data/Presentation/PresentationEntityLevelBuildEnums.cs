@@ -68,22 +68,30 @@ namespace Cyrotor.Mercury.Data.Presentation
 			None = 0,
 		}
 
+		public enum FortificationLevel
+		{
+		}
+
+		public enum Pollution
+		{
+		}
+
 		public static DistrictState GetDistrictStateFromLevel(int arg0)
 		{
 			return default;
 		}
 
-		public static dynamic GetFortificationLevelFromLevel(int arg0)
+		public static FortificationLevel GetFortificationLevelFromLevel(int arg0)
 		{
 			return default;
 		}
 
-		public static dynamic GetHealthStatusFromHealthProportion(float arg0)
+		public static HealthStatus GetHealthStatusFromHealthProportion(float arg0)
 		{
 			return default;
 		}
 
-		public static dynamic GetPollutionFromNet(float arg0)
+		public static Pollution GetPollutionFromNet(float arg0)
 		{
 			return default;
 		}

@@ -8,7 +8,14 @@ namespace Cyrotor.Mercury.Data.Simulation
 		public bool HasNegativeCase;
 		public string Localization;
 		public string LocalizationNegative;
-		public dynamic Periods;
+		public struct Period
+		{
+			public int NumberOfTurns;
+
+			public float YearsPerTurn;
+		}
+
+		public Period[] Periods;
 		public float StartingDate;
 		public bool UnsignedNegativeValue;
 	}

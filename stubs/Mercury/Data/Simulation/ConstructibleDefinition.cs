@@ -9,7 +9,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 		public Cyrotor.Mercury.Data.Simulation.ConstructibleCategory Category;
 		public Cyrotor.Mercury.Data.Simulation.ConstructibleType ConstructibleType;
 		public Cyrotor.Framework.DatatableElementReference ConstructibleVisualAffinity;
-		public dynamic DistrictCountPrerequisites;
+		public object[] DistrictCountPrerequisites;
 		public Cyrotor.Mercury.Data.Simulation.EraDefinition EraOfUnlock;
 		public Cyrotor.Mercury.Data.Simulation.Prerequisites.EraPrerequisite EraPrerequisite;
 		public Cyrotor.Mercury.Data.Simulation.Prerequisites.FactionPrerequisite FactionPrerequisite;
@@ -32,6 +32,6 @@ namespace Cyrotor.Mercury.Data.Simulation
 		public Cyrotor.Mercury.Data.Simulation.ConstructibleUnicity Unicity;
 		public Cyrotor.Mercury.Data.Simulation.Prerequisites.DownloadableContentPrerequisite DLCPrerequisite;
 		public Cyrotor.Mercury.Data.Simulation.Prerequisites.ResourceAccessPrerequisite[] ResourceAccessPrerequisites = new Cyrotor.Mercury.Data.Simulation.Prerequisites.ResourceAccessPrerequisite[0];
-		public dynamic Unlocker;
+		public Cyrotor.Framework.DatatableElement Unlocker;
 	}
 }

@@ -4,8 +4,8 @@ namespace Cyrotor.Mercury.Data.Simulation
 	public class DiplomaticStateTypeUIMapper : Cyrotor.UI.UIMapper
 	{
 		public string AgreementHeader;
-		public dynamic Instruction;
-		public dynamic InstructionAlt;
+		public string Instruction;
+		public string InstructionAlt;
 		public string TitleAlt;
 	}
 }

@@ -21,6 +21,6 @@ namespace Cyrotor.Mercury.Data.Simulation
 		public Cyrotor.Framework.IDatatableElement DeedDefinition;
 		public Cyrotor.Mercury.Data.Simulation.Prerequisites.EraPrerequisite EraPrerequisite;
 		public Cyrotor.Mercury.Data.Simulation.GameplayOrientation GameplayOrientation;
-		public dynamic GameplayOrientationFactor;
+		public float GameplayOrientationFactor;
 	}
 }

@@ -7,7 +7,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 	{
 		public int MaxValue;
 		public int MinValue;
-		public dynamic Orientations;
+		public Cyrotor.Mercury.Data.Simulation.IdeologicalOrientationDefinition[] Orientations;
 
 		public int GetOrientationIndex(object arg0)
 		{

@@ -4,7 +4,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 	public struct MinorPatronageGaugeLevel
 	{
 		public Cyrotor.Framework.DatatableElementReference Descriptor;
-		public dynamic GaugePointToUnlock;
+		public Cyrotor.FixedPoint GaugePointToUnlock;
 		public Cyrotor.Mercury.Data.Simulation.MinorGaugePermission Permission;
 	}
 }

@@ -5,7 +5,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class NarratorCivicDefinition : OdinDatatableElement
 	{
-		public dynamic Choices;
+		public Cyrotor.Wwise.Audio.AudioEventHandleReference[] Choices;
 		public string CivicName;
 	}
 }

@@ -11,7 +11,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 		public Cyrotor.StaticString Family;
 		public bool Hidden;
 		public bool IsObsolete;
-		public dynamic NationalProjectLevel;
+		public int NationalProjectLevel;
 		public Cyrotor.Framework.DatatableElementReference NextProject;
 		public string SerializableFamily;
 	}

@@ -12,7 +12,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 			Influence = 2,
 		}
 
-		public dynamic MaximumPatronGauge;
+		public Cyrotor.FixedPoint MaximumPatronGauge;
 		public Cyrotor.Mercury.Data.Simulation.MinorPatronageGaugeLevel[] OrderedPatronageLevels;
 	}
 }

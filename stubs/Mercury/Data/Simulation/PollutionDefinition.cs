@@ -5,7 +5,12 @@ namespace Cyrotor.Mercury.Data.Simulation
 {
 	public class PollutionDefinition : OdinDatatableElement
 	{
-		public dynamic AtmospherePollution;
+		public struct AtmospherePollutionLevel
+		{
+			public Cyrotor.Framework.DatatableElementReference Status;
+		}
+
+		public AtmospherePollutionLevel[] AtmospherePollution;
 		public Cyrotor.FixedPoint[] TerritoryPollutionLevelThresholds;
 	}
 }

@@ -19,7 +19,7 @@ namespace Cyrotor.Mercury.Data.Simulation
 		public bool IsExclusiveToEra;
 		public Cyrotor.Mercury.Data.Simulation.SimulationEventEffect[] SimulationEventEffects;
 		public Cyrotor.Mercury.Data.Simulation.Prerequisites.TechnologyPrerequisite TechnologyPrerequisite = new Cyrotor.Mercury.Data.Simulation.Prerequisites.TechnologyPrerequisite();
-		public dynamic Tier;
+		public int Tier;
 		public Cyrotor.Mercury.Data.Simulation.TechnologyDefinition.VisibilityFlags Visibility;
 	}
 }

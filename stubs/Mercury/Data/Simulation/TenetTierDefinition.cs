@@ -4,6 +4,6 @@ namespace Cyrotor.Mercury.Data.Simulation
 	public class TenetTierDefinition : Cyrotor.Mercury.Data.OdinDatatableElement
 	{
 		public Cyrotor.Framework.DatatableElementReference FollowersThresholdRpnReference;
-		public dynamic Tier;
+		public int Tier;
 	}
 }

@@ -11,7 +11,7 @@ namespace Cyrotor.Mercury.Data.Tutorial
 			NoneMustPass = 3,
 		}
 
-		public dynamic Constraint;
+		public StatusConstraint Constraint;
 		public Cyrotor.StaticString[] StatusNames;
 	}
 }

@@ -11,7 +11,7 @@ namespace Cyrotor.Mercury.Data.Tutorial
 		}
 
 		public Cyrotor.Mercury.Data.InputAction Action;
-		public dynamic BindingType;
-		public dynamic KeyCode;
+		public Type BindingType;
+		public UnityEngine.KeyCode KeyCode;
 	}
 }

@@ -5,7 +5,7 @@ namespace Cyrotor.Mercury.Data.Tutorial
 {
 	public class TutorialHighlightDefinition : OdinDatatableElement
 	{
-		public dynamic Color;
-		public dynamic Prefab;
+		public UnityEngine.Color Color;
+		public Cyrotor.UI.PrefabReference Prefab;
 	}
 }

@@ -94,7 +94,7 @@ namespace Cyrotor.Mercury.Data.Tutorial
 		public static Cyrotor.StaticString LuxuryDepositDescriptorName;
 		public static Cyrotor.StaticString MajorEmpireTag;
 		public static Cyrotor.StaticString MinorEmpireTag;
-		public static dynamic NarrativeEventPending;
+		public static Cyrotor.StaticString NarrativeEventPending;
 		public static Cyrotor.StaticString PacificTag;
 		public static Cyrotor.StaticString ParentIsClearTag;
 		public static Cyrotor.StaticString ReligionButtonTag;

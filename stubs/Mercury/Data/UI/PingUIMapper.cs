@@ -3,7 +3,7 @@ namespace Cyrotor.Mercury.Data.UI
 {
 	public class PingUIMapper : Cyrotor.UI.UIMapper
 	{
-		public dynamic Message;
-		public dynamic MessageLocalEmpire;
+		public string Message;
+		public string MessageLocalEmpire;
 	}
 }

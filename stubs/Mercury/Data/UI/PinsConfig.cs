@@ -4,7 +4,7 @@ namespace Cyrotor.Mercury.Data.UI
 	public class PinsConfig
 	{
 		public bool Hide;
-		public dynamic Layers;
-		public dynamic Modifiers;
+		public Cyrotor.Mercury.Data.CameraLayerNames.Enum[] Layers;
+		public int[] Modifiers;
 	}
 }

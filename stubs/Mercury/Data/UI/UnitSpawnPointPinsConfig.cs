@@ -10,7 +10,7 @@ namespace Cyrotor.Mercury.Data.UI
 			Minimize = 2,
 		}
 
-		public dynamic ConfigFlags;
+		public Flags ConfigFlags;
 
 		public static bool ContainsFlags(object arg0, object arg1)
 		{

@@ -4,6 +4,6 @@ namespace Cyrotor.Mercury.Data.World
 	public class AnimatorOverrideControllerReference
 	{
 		public Cyrotor.Framework.Guid Guid;
-		public dynamic Value;
+		public UnityEngine.AnimatorOverrideController Value;
 	}
 }

@@ -3,14 +3,14 @@ namespace Cyrotor.Mercury.Data.World
 {
 	public class CoordinationValues
 	{
-		public dynamic DummyOffsetAngle;
+		public UnityEngine.Vector2 DummyOffsetAngle;
 		public float MinDistanceReformationMultiplier;
 		public bool UseDisciplinedVariation;
 
-		public dynamic AnimationDelay;
+		public UnityEngine.Vector2 AnimationDelay;
 		public bool AveragePathLength;
 		public bool CoordinateAttackMovement;
-		public dynamic DummyOffsetPosition;
+		public UnityEngine.Vector2 DummyOffsetPosition;
 		public bool SameRowAttack;
 	}
 }

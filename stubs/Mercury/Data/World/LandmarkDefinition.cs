@@ -6,8 +6,8 @@ namespace Cyrotor.Mercury.Data.World
 	public class LandmarkDefinition : OdinDatatableElement
 	{
 		public Cyrotor.Framework.DatatableElementReference[] DescritorReferences;
-		public dynamic LandmarkType;
-		public dynamic MinSize;
+		public Cyrotor.Mercury.Data.World.LandmarkTypes LandmarkType;
+		public int MinSize;
 		public Cyrotor.Framework.DatatableElementReference TerrainTypeReference;
 		public string name;
 	}

@@ -11,12 +11,27 @@ namespace Cyrotor.Mercury.Data.World
 			None = 0,
 		}
 
+		public struct Constrain
+		{
+			public PositionDirection Direction;
+
+			public bool MustHaveAdjacentCliff;
+
+			public bool MustHaveAdjacentRidge;
+
+			public bool MustHaveNoWater;
+
+			public bool WaterAjacentNeeded;
+
+			public System.Collections.Generic.List<string> AdjacentTerrainTypeNeeded;
+		}
+
 		public string[] AllowedBiomeName;
-		public dynamic BlockVision;
-		public dynamic Constrains;
+		public bool BlockVision;
+		public Constrain[] Constrains;
 		public Cyrotor.Framework.DatatableElementReference[] EffectDescritorReferences;
-		public dynamic Oceanic;
-		public dynamic Positions;
+		public bool Oceanic;
+		public PositionDirection Positions;
 		public string name;
 	}
 }

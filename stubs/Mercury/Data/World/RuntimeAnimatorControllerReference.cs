@@ -4,6 +4,6 @@ namespace Cyrotor.Mercury.Data.World
 	public class RuntimeAnimatorControllerReference
 	{
 		public Cyrotor.Framework.Guid Guid;
-		public dynamic Value;
+		public UnityEngine.RuntimeAnimatorController Value;
 	}
 }

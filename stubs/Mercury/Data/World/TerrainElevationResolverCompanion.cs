@@ -16,7 +16,7 @@ namespace Cyrotor.Mercury.Data.World
 		public bool ForceRefresh;
 		public bool Loaded;
 		public int RequestIndex;
-		public dynamic ResolutionType;
+		public ResolutionTypeEnum ResolutionType;
 		public bool enabled;
 
 		public void LoadIFN()

@@ -5,7 +5,7 @@ namespace Cyrotor.Mercury.Interop.AI.Data
 	{
 		public bool IsWar;
 
-		public dynamic CurrentState;
+		public Cyrotor.Mercury.Data.Simulation.DiplomaticState CurrentState;
 
 		public bool IsComplicated;
 	}

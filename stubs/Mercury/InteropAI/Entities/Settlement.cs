@@ -5,7 +5,7 @@ namespace Cyrotor.Mercury.Interop.AI.Entities
 	{
 		public Empire Empire;
 
-		public dynamic Districts;
+		public District[] Districts;
 
 		public Cyrotor.Mercury.Interop.AI.Data.UnitSpawnPosition[] UnitSpawnPositions = new Cyrotor.Mercury.Interop.AI.Data.UnitSpawnPosition[0];
 	}

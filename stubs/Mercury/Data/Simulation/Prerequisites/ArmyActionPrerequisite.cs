@@ -11,7 +11,7 @@ namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
 			Unavailability = 3,
 		}
 
-		public dynamic ArmyAction;
-		public dynamic Constraint;
+		public int ArmyAction;
+		public AvailabilityConstraint Constraint;
 	}
 }

@@ -5,6 +5,6 @@ namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
 	{
 		public Cyrotor.Mercury.Data.Simulation.Prerequisites.PropertyOperator Operator;
 		public Cyrotor.Framework.DatatableElementReference UnitDefinition;
-		public dynamic Value;
+		public Cyrotor.FixedPoint Value;
 	}
 }

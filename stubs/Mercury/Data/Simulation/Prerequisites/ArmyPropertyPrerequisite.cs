@@ -19,7 +19,7 @@ namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
 		}
 
 		public Cyrotor.Mercury.Data.Simulation.Prerequisites.PropertyOperator Operator;
-		public dynamic Property;
-		public dynamic Value;
+		public Properties Property;
+		public Cyrotor.FixedPoint Value;
 	}
 }

@@ -32,8 +32,8 @@ namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
 
 		public bool IsContinueSiegeGreyedOut;
 		public bool IsSiege;
-		public dynamic LocalEmpireRoleRequierement;
-		public dynamic LocalEmpireSiegeStatusRequierement;
+		public RoleRequierement LocalEmpireRoleRequierement;
+		public SiegeStatusRequierement LocalEmpireSiegeStatusRequierement;
 		public bool ManualBattle;
 		public bool OwnUnitSelected;
 		public Cyrotor.Mercury.Data.Simulation.Prerequisites.BattlePanelPrerequisite.BattlePhase RequieredPhase;

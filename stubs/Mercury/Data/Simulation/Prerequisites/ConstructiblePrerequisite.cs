@@ -43,9 +43,9 @@ namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
 			ConstructiblesList = 3,
 		}
 
-		public dynamic ConstructibleAvailabilityConstraint;
+		public AvailabilityConstraint ConstructibleAvailabilityConstraint;
 		public Cyrotor.Mercury.Data.Simulation.Prerequisites.ConstructiblePrerequisite.BuyoutConstraint ConstructibleBuyoutConstraint;
-		public dynamic ConstructibleSourceType;
+		public SourceType ConstructibleSourceType;
 		public Cyrotor.Mercury.Data.Simulation.Prerequisites.ConstructiblePrerequisite.ConstraintPrerequisite[] ConstructibleStringConstraints;
 		public Cyrotor.Mercury.Data.Simulation.Prerequisites.ConstructiblePrerequisite.TypeConstraint ConstructibleTypeConstraint;
 		public bool Inverted;

@@ -27,9 +27,9 @@ namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
 			AtLeastOneOfType = 2,
 		}
 
-		public dynamic DepositExploitationConstraint;
-		public dynamic DepositOwnershipConstraint;
+		public ExploitationConstraint DepositExploitationConstraint;
+		public OwnershipConstraint DepositOwnershipConstraint;
 		public VisibilityConstraint DepositVisibilityConstraint;
-		public dynamic ResourceTypes;
+		public Cyrotor.Mercury.Data.Simulation.ResourceType[] ResourceTypes;
 	}
 }

@@ -11,6 +11,6 @@ namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
 			NoSynergyRequired = 3,
 		}
 
-		public dynamic SynergyVisibilityConstraint;
+		public SynergyConstraint SynergyVisibilityConstraint;
 	}
 }

@@ -11,7 +11,7 @@ namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
 			MustNotBeACrisisFaction = 3,
 		}
 
-		public dynamic SelectedMinorFactionConstraint;
+		public MinorFactionConstraint SelectedMinorFactionConstraint;
 		public Cyrotor.Mercury.Interop.MinorFactionStatuses[] StatusesConstraint;
 	}
 }

@@ -3,7 +3,7 @@ namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
 {
 	public class NationalProject_Leveling : Cyrotor.Mercury.Data.Simulation.ConstructibleDefinition
 	{
-		public dynamic EffectByLevels;
+		public Cyrotor.Mercury.Data.Simulation.SimulationEventEffect[] EffectByLevels;
 		public Cyrotor.Mercury.Data.Simulation.SimulationEventEffect_UnlockConstructible RepeatingEffect;
 	}
 }

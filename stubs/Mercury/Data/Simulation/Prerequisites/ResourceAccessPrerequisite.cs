@@ -3,8 +3,8 @@ namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
 {
 	public struct ResourceAccessPrerequisite
 	{
-		public dynamic ConstantType;
-		public dynamic ConstantValue;
+		public int ConstantType;
+		public Cyrotor.FixedPoint ConstantValue;
 		public Cyrotor.Mercury.Data.Simulation.ResourceType Resource;
 	}
 }

@@ -11,7 +11,7 @@ namespace Cyrotor.Mercury.Data.Simulation.Prerequisites
 			Unavailability = 3,
 		}
 
-		public dynamic Constraint;
-		public dynamic SettlementAction;
+		public AvailabilityConstraint Constraint;
+		public int SettlementAction;
 	}
 }
