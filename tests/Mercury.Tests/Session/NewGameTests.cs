@@ -116,16 +116,19 @@ namespace Mercury.Tests.Session
 		}
 
 		/// <summary>
-		/// In game, the end turn button posts the empire's ready order to the sandbox.
+		/// In game, the end turn window shows the turn's number, and its button posts the empire's ready order to the
+		/// sandbox.
 		/// </summary>
 		[Fact]
 		public void EndTurnPostsTheEmpireReadyOrder()
 		{
 			GameSnapshot.Data data = InGame.NewGame();
 			data.LocalEmpireInfo.CanEndTurn = true;
+			data.CurrentTurn = 7;
 			NewGameTests.Launch(this.game, data);
 			EndTurnWindow endTurnWindow = Menus.Window<EndTurnWindow>();
 			Assert.True(GameFixture.RunUntil(() => endTurnWindow.Shown, 10));
+			Assert.True(GameFixture.RunUntil(() => Menus.Field<UILabel>(endTurnWindow, "turnCountLabel").Text == "%EndTurnWindowTurnNumberFormat 7", 5));
 			SandboxManager.PostedOrders.Clear();
 			Menus.Click(endTurnWindow, "endTurnButton");
 			Assert.Contains(SandboxManager.PostedOrders, order => order is OrderEmpireReady);
@@ -153,12 +156,14 @@ namespace Mercury.Tests.Session
 
 		/// <summary>
 		/// In game, the pause menu's Save writes a save into the local storage folder, which its Load lists; back at the
-		/// main menu, its Load lists the save too, and loading it takes the game in game again, started from that save.
+		/// main menu, its Load lists the save too, with its name and turn, and loading it takes the game in game again, started from that save.
 		/// </summary>
 		[Fact]
 		public void SaveFromThePauseMenuIsListedAndLoadedByLoad()
 		{
-			NewGameTests.Launch(this.game, InGame.NewGame());
+			GameSnapshot.Data data = InGame.NewGame();
+			data.CurrentTurn = 12;
+			NewGameTests.Launch(this.game, data);
 			PauseMenuModalWindow pauseMenu = Menus.Window<PauseMenuModalWindow>();
 			LoadSavesScreen savesScreen = Menus.Window<LoadSavesScreen>();
 			Menus.Click(Menus.Window<MenuBanner>(), "pauseMenuButton");
@@ -184,6 +189,8 @@ namespace Mercury.Tests.Session
 			Assert.True(GameFixture.RunUntil(() => GameFixture.IsAtMainMenu, 30));
 			Menus.Click(Menus.Window<MainMenuScreen>(), "loadButton");
 			Assert.True(GameFixture.RunUntil(() => Listed() != null, 10));
+			Assert.Equal("%GameSavesManualSaveTitleFormat " + title, Menus.Field<UILabel>(Listed(), "saveTitleLabel").Text);
+			Assert.Equal("%GameSavesTurnLabelTitleFormat 12", Menus.Field<UILabel>(Listed(), "turnLabel").Text);
 			Menus.Click(Listed(), "loadButton");
 			Assert.True(GameFixture.RunUntil(() => NewGameTests.RuntimeStateName == "RuntimeState_Staging", 30), NewGameTests.RuntimeStateName);
 			NewGameTests.PlayUntilInGame(InGame.NewGame());

@@ -1,4 +1,4 @@
-// Stand-in for the framework's localization manager: returns the key (or the given default) where no text is loaded.
+// Stand-in for the framework's localization manager: returns the key with its parameters (or the given default) where no text is loaded.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -49,10 +49,11 @@ namespace Cyrotor.Framework.Localization
 				return defaultValue ?? string.Empty;
 			}
 			string text;
-			if (!this.texts.TryGetValue(LocalizationManager.Normalize(key), out text))
+			if (!this.texts.TryGetValue(LocalizationManager.Normalize(key), out text) && defaultValue == null)
 			{
-				text = defaultValue ?? key;
+				return parameters == null || parameters.Length == 0 ? key : key + " " + string.Join(" ", parameters);
 			}
+			text = text ?? defaultValue;
 			if (parameters != null && parameters.Length > 0)
 			{
 				for (int index = 0; index < parameters.Length; index++)
