@@ -24,7 +24,8 @@ namespace Mercury.Tests.Menus
 
 		/// <summary>
 		/// Main menu › Settings opens on its first panel; the Audio toggle switches to the audio panel; switching its
-		/// unit voices applies the setting to the registry; the registry is saved when the game quits and the setting
+		/// unit voices applies the setting to the registry; the Display panel shows its rows with the current display
+		/// settings, and its high dynamic range toggle applies; the registry is saved when the game quits and the setting
 		/// is read back at the next start.
 		/// </summary>
 		[Fact]
@@ -51,6 +52,20 @@ namespace Mercury.Tests.Menus
 				Menus.Field<UIToggle>(unitVoices, unitVoicesBefore ? "toggleOff" : "toggleOn").Click();
 				Assert.Equal(!unitVoicesBefore, Services.GetService<IGameplaySettingsService>().ActivateUnitVoices);
 				Assert.Equal(!unitVoicesBefore, Cyrotor.Framework.Application.Registry.GetValue<bool>(Registers.ActivateUnitVoices));
+
+				DisplaySettingsGroup display = panels.OfType<DisplaySettingsGroup>().Single();
+				Assert.Empty(Menus.ExceptionsDuring(() =>
+				{
+					toggles[panels.IndexOf(display)].Click();
+					Assert.True(GameFixture.RunUntil(() => display.Shown && !audio.Shown, 5));
+				}));
+				var displaySettings = Services.GetService<Cyrotor.Framework.Display.IDisplaySettingsService>();
+				Assert.Equal(displaySettings.DisplayMode, display.GetSettingItem<SettingDropList>(DisplaySettingsGroup.DisplayMode).SelectedValue);
+				Assert.Equal(displaySettings.Resolution, display.GetSettingItem<SettingDropList>(DisplaySettingsGroup.Resolution).SelectedValue);
+				Assert.Equal(displaySettings.MaxFrameRate >= 0, display.GetSettingItem(DisplaySettingsGroup.MaxFrameRate).Visible);
+				Menus.Field<UIToggle>(display.GetSettingItem<SettingToggle>(DisplaySettingsGroup.HDRPipelineMode), "toggleOn").Click();
+				Assert.Equal(1, Services.GetService<IMercuryDisplaySettingsService>().HDRPipelineMode);
+				Cyrotor.Framework.Application.Registry.RemoveValue(MercuryDisplaySettingsManager.HDRPipelineModePath);
 
 				Menus.Click(settings, "closeMenuButton");
 				Assert.True(GameFixture.RunUntil(() => !settings.Shown && Menus.Window<MainMenuScreen>().Shown, 5));

@@ -22,9 +22,11 @@ namespace Cyrotor.UI.Interactables
 
 		void Unbind();
 
-		void SelectIndex(int index, bool shouldSendNotification = false, bool refreshItems = true);
+		void SelectIndex(int index, bool shouldSendNotification);
 
-		void SelectEntry(object entry, bool shouldSendNotification = false, bool refreshItems = true);
+		void SelectIndex(int index, bool instant = false, bool autoValidate = false);
+
+		void SelectEntry(object entry, bool instant = false, bool autoValidate = false);
 
 		void RefreshItems();
 	}

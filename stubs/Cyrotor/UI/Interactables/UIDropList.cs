@@ -1,4 +1,4 @@
-// Stand-in for the maker's UI drop list: holds its entries and selection.
+// Stand-in for the maker's UI drop list: holds its entries and selection; a selection made by the code raises the change only where it asks to send it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -105,12 +105,22 @@ namespace Cyrotor.UI.Interactables
 			this.EnableIndex(this.entries.IndexOf(entry), enable);
 		}
 
-		public void SelectIndex(int index, bool instant, bool autoValidate, bool refreshItems = true)
+		public void SelectIndex(int index, bool shouldSendNotification)
 		{
-			this.SelectIndex(index, autoValidate, refreshItems);
+			this.Select(index, shouldSendNotification);
 		}
 
-		public void SelectIndex(int index, bool shouldSendNotification = false, bool refreshItems = true)
+		public void SelectIndex(int index, bool instant = false, bool autoValidate = false)
+		{
+			this.Select(index, false);
+		}
+
+		public void SelectEntry(object entry, bool instant = false, bool autoValidate = false)
+		{
+			this.Select(this.entries.IndexOf(entry), false);
+		}
+
+		private void Select(int index, bool shouldSendNotification)
 		{
 			if (index < -1 || index >= this.entries.Count)
 			{
@@ -119,20 +129,12 @@ namespace Cyrotor.UI.Interactables
 
 			bool changed = this.selectedIndex != index;
 			this.selectedIndex = index;
-			if (refreshItems)
-			{
-				this.RefreshItems();
-			}
+			this.RefreshItems();
 
 			if (changed && shouldSendNotification)
 			{
 				this.SelectionChange?.Invoke(this, index);
 			}
-		}
-
-		public void SelectEntry(object entry, bool shouldSendNotification = false, bool refreshItems = true)
-		{
-			this.SelectIndex(this.entries.IndexOf(entry), shouldSendNotification, refreshItems);
 		}
 
 		public void RefreshItems()
