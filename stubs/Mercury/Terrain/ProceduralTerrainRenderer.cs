@@ -1,4 +1,4 @@
-// Stand-in for the game's terrain renderer ProceduralTerrainRenderer: a scene object that serves its render context with the terrain's picking (the ground is the plane at sea level, seen through the main camera) and its debug layers, and, where the start names a map size (the setting Terrain/MapSize, WIDTHxHEIGHT, from the registry or the command line), the world map of a blank map of that size; nothing is drawn.
+// Stand-in for the game's terrain renderer ProceduralTerrainRenderer: a scene object that serves its render context with the terrain's picking (the ground is the plane at sea level, seen through the main camera), its debug layers once the world's hexagons are loaded, and, where the start names a map size (the setting Terrain/MapSize, WIDTHxHEIGHT, from the registry or the command line), the world map of a blank map of that size; nothing is drawn.
 using Cyrotor.Graphics;
 using Cyrotor.Hexagon;
 using UnityEngine;
@@ -64,12 +64,19 @@ namespace Cyrotor.Mercury.Terrain
 			return true;
 		}
 
+		protected void Update()
+		{
+			if (!this.terrainDebuggingService.Loaded && RenderContextAccess.GetInstance<ConstHexBufferProvider>(0) != null)
+			{
+				this.terrainDebuggingService.Loaded = true;
+				this.terrainDebuggingService.MapWidth = WorldPosition.WorldWidth;
+				RenderContextAccess.AddInstance<TerrainDebuggingService>(0, this.terrainDebuggingService);
+			}
+		}
+
 		protected void OnEnable()
 		{
-			this.terrainDebuggingService.Loaded = true;
-			this.terrainDebuggingService.MapWidth = WorldPosition.WorldWidth;
 			RenderContextAccess.AddInstance<ITerrainPickingService>(0, this);
-			RenderContextAccess.AddInstance<TerrainDebuggingService>(0, this.terrainDebuggingService);
 			var commandLine = new Cyrotor.Framework.ApplicationRegistry();
 			commandLine.ImportCommandLine(System.Environment.GetCommandLineArgs());
 			string[] size = (commandLine.GetValue<string>("Terrain/MapSize") ?? Cyrotor.Framework.Application.Registry.GetValue<string>("Terrain/MapSize"))?.Split('x');
@@ -84,6 +91,7 @@ namespace Cyrotor.Mercury.Terrain
 		{
 			RenderContextAccess.RemoveInstance<ITerrainPickingService>(0, this);
 			RenderContextAccess.RemoveInstance<TerrainDebuggingService>(0, this.terrainDebuggingService);
+			this.terrainDebuggingService.Loaded = false;
 			RenderContextAccess.RemoveInstance<IWorldMapProvider>(0, this.worldMap);
 		}
 	}

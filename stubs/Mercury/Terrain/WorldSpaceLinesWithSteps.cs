@@ -1,4 +1,4 @@
-// Stand-in for the terrain renderer's lines drawn through steps; nothing is drawn, lines and steps are held.
+// Stand-in for the terrain renderer's lines drawn through steps, over the world's hexagons once they are loaded; nothing is drawn, lines and steps are held.
 using UnityEngine;
 
 namespace Cyrotor.Mercury.Terrain
@@ -60,7 +60,7 @@ namespace Cyrotor.Mercury.Terrain
 
 		public bool DependenciesResolved()
 		{
-			return true;
+			return Cyrotor.Graphics.RenderContextAccess.GetInstance<ConstHexBufferProvider>(0) != null;
 		}
 
 		public void Load(WorldSpaceLineRenderer.Style[] styles, float showAnimationDuration, float hideAnimationDuration)

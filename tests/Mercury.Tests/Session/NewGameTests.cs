@@ -116,6 +116,24 @@ namespace Mercury.Tests.Session
 		}
 
 		/// <summary>
+		/// After Quick start, while the loading screen waits for the simulation's world, the presentation's controllers
+		/// start with no exception (the game is restarted after).
+		/// </summary>
+		[Fact]
+		public void BeforeTheWorldTheControllersStartWithNoException()
+		{
+			this.game.StartToMainMenu();
+			PlayedSimulation.Stop();
+			Assert.Empty(Menus.ExceptionsDuring(() =>
+			{
+				Menus.Click(Menus.Window<MainMenuScreen>(), "quickStartButton");
+				Assert.True(GameFixture.RunUntil(() => LoadingScreen.Visible && Cyrotor.Mercury.Presentation.Presentation.PresentationCoroutineController != null, 30));
+				GameFixture.RunFrames(30);
+			}));
+			GameFixture.StartGame();
+		}
+
+		/// <summary>
 		/// In game, the end turn window shows the turn's number, and its button posts the empire's ready order to the
 		/// sandbox.
 		/// </summary>
