@@ -195,7 +195,7 @@ namespace Mercury.Tests.InGameUI
 
 			Assert.True(GameFixture.RunUntil(() => window.Shown, 10));
 			Assert.False(Screens.Field<bool>(window, "isGameFinished"));
-			Assert.Equal("%Ordinal2", Screens.Text(Screens.Field<object>(Screens.Field<object>(window, "statistics"), "playerInfo"), "playerRankNumberLabel"));
+			Assert.Equal("%Ordinal2 2", Screens.Text(Screens.Field<object>(Screens.Field<object>(window, "statistics"), "playerInfo"), "playerRankNumberLabel"));
 		}
 	}
 }
