@@ -6,6 +6,11 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct TechnologyInfo
 	{
+		public TechnologyInfo()
+		{
+			this = (TechnologyInfo)Snapshot.Blank(this);
+		}
+
 		public int IndexInQueue;
 
 		public bool IsInQueue;

@@ -29,7 +29,7 @@ namespace Mercury.Tests.InGameUI
 			GameSnapshot.Data data = Screens.NewGame(3);
 			Screens.Enter(this.game, data);
 
-			EndGameSnapshot.Data endGame = (EndGameSnapshot.Data)Screens.Allocate(new EndGameSnapshot.Data());
+			EndGameSnapshot.Data endGame = new EndGameSnapshot.Data();
 			endGame.EndGameStatus = EndGameStatus.GameOver;
 			endGame.StartingEraIndex = endGame.EndingEraIndex = 1;
 			endGame.FinalFamePerEmpireIndex = new[] { (Cyrotor.FixedPoint)40, (Cyrotor.FixedPoint)120, (Cyrotor.FixedPoint)75 };
@@ -37,12 +37,12 @@ namespace Mercury.Tests.InGameUI
 			endGame.CivilizationInfoPerEmpireIndex = new CivilizationInfo[3];
 			for (int empire = 0; empire < 3; empire++)
 			{
-				endGame.CivilizationInfoPerEmpireIndex[empire] = new CivilizationInfo { EraSummariesLength = 2, EraSummariesByEraIndex = new[] { new EraSummaryInfo(), (EraSummaryInfo)Screens.Allocate(new EraSummaryInfo { FactionDefinitionName = data.EmpireInfo[0].CurrentFactionDefinitionName }) } };
+				endGame.CivilizationInfoPerEmpireIndex[empire] = new CivilizationInfo { EraSummariesLength = 2, EraSummariesByEraIndex = new[] { new EraSummaryInfo(), new EraSummaryInfo { FactionDefinitionName = data.EmpireInfo[0].CurrentFactionDefinitionName } } };
 			}
 
 			Snapshots.EndGameSnapshot.SetPresentationData(endGame);
 			GameStatisticsSnapshot.Data statistics = Snapshots.GameStatisticsSnapshot.PresentationData;
-			statistics.EmpireStatistics = new[] { (EmpireStatistics)Screens.Allocate(new EmpireStatistics()) };
+			statistics.EmpireStatistics = new[] { new EmpireStatistics() };
 			statistics.MiscStatsPerEmpireIndex = new[] { new GameStatisticsSnapshot.MiscStats { Rank = 1 } };
 			Snapshots.GameStatisticsSnapshot.SetPresentationData(statistics);
 			data.EmpireInfo[0].EmpireEndGameStatus = EmpireEndGameStatus.TechnoVictory;
@@ -101,7 +101,7 @@ namespace Mercury.Tests.InGameUI
 			civilization.CivilizationInfo.EraSummariesByEraIndex = new EraSummaryInfo[7];
 			for (int era = 0; era <= civilization.CurrentEraIndex; era++)
 			{
-				civilization.CivilizationInfo.EraSummariesByEraIndex[era] = (EraSummaryInfo)Screens.Allocate(new EraSummaryInfo { FactionDefinitionName = new Cyrotor.StaticString("Faction_01") });
+				civilization.CivilizationInfo.EraSummariesByEraIndex[era] = new EraSummaryInfo { FactionDefinitionName = new Cyrotor.StaticString("Faction_01") };
 			}
 
 			civilization.CivilizationInfo.EraSummariesLength = civilization.CurrentEraIndex + 1;
@@ -173,7 +173,7 @@ namespace Mercury.Tests.InGameUI
 
 			ReligionSnapshot.Data founded = Snapshots.ReligionSnapshot.PresentationData;
 			founded.Local.ReligionIndex = 0;
-			founded.ReligionInfo = new ArrayWithFrame<ReligionInfo>(new[] { (ReligionInfo)Screens.Allocate(new ReligionInfo { CurrentTierIndex = 1, LeaderEmpireIndex = 0 }) }, 2);
+			founded.ReligionInfo = new ArrayWithFrame<ReligionInfo>(new[] { new ReligionInfo { CurrentTierIndex = 1, LeaderEmpireIndex = 0 } }, 2);
 			Snapshots.ReligionSnapshot.SetPresentationData(founded);
 			religion.CanChangeReligionFailureFlagsByReligionIndex = new ReligionFailureFlags[1];
 			Snapshots.ReligionUISnapshot.SetPresentationData(religion);
@@ -200,7 +200,7 @@ namespace Mercury.Tests.InGameUI
 		public void TheTechnologyPopupQueuesTheChosenTechnologyAndTheEndGameWindowShowsAtTheGamesEnd()
 		{
 			GameSnapshot.Data data = Screens.NewGame();
-			var pottery = (TechnologyInfo)Screens.Allocate(new TechnologyInfo { TechnologyDefinitionName = new Cyrotor.StaticString("Technology_Era1_Pottery"), TechnologyState = Cyrotor.Mercury.Simulation.TechnologyStates.Available, IndexInQueue = -1 });
+			var pottery = new TechnologyInfo { TechnologyDefinitionName = new Cyrotor.StaticString("Technology_Era1_Pottery"), TechnologyState = Cyrotor.Mercury.Simulation.TechnologyStates.Available, IndexInQueue = -1 };
 			var eras = new[] { new TechnologicalEraInfo { EraDefinitionName = new Cyrotor.StaticString("Era1"), TechnologicalEraState = TechnologicalEraStates.Active } };
 			System.Action<Cyrotor.Mercury.Presentation.PresentationChangeEventArgs> answer = change => Mercury.Tests.Session.PlayedSimulation.Answer<RequestAllTechnologies>(request => (request.AllTechnologies, request.AllTechnologyEras) = (new[] { pottery }, eras));
 			this.game.StartToMainMenu();
@@ -237,7 +237,7 @@ namespace Mercury.Tests.InGameUI
 			Assert.False(window.Shown);
 
 			GameStatisticsSnapshot.Data statistics = Snapshots.GameStatisticsSnapshot.PresentationData;
-			statistics.EmpireStatistics = new[] { (EmpireStatistics)Screens.Allocate(new EmpireStatistics()) };
+			statistics.EmpireStatistics = new[] { new EmpireStatistics() };
 			statistics.MiscStatsPerEmpireIndex = new[] { new GameStatisticsSnapshot.MiscStats { Rank = 1 } };
 			Snapshots.GameStatisticsSnapshot.SetPresentationData(statistics);
 			data.EmpireInfo[0].EmpireEndGameStatus = EmpireEndGameStatus.TechnoVictory;
@@ -245,7 +245,7 @@ namespace Mercury.Tests.InGameUI
 
 			Assert.True(GameFixture.RunUntil(() => window.Shown, 10));
 			Assert.False(Screens.Field<bool>(window, "isGameFinished"));
-			Assert.Equal("%Ordinal2", Screens.Text(Screens.Field<object>(Screens.Field<object>(window, "statistics"), "playerInfo"), "playerRankNumberLabel"));
+			Assert.Equal("%Ordinal2 2", Screens.Text(Screens.Field<object>(Screens.Field<object>(window, "statistics"), "playerInfo"), "playerRankNumberLabel"));
 		}
 	}
 }
