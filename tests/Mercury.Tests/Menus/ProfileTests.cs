@@ -20,9 +20,10 @@ namespace Mercury.Tests.Menus
 		}
 
 		/// <summary>
-		/// Main menu › My profile opens on its overview; in the avatar editor's identity tab the other body is chosen and
-		/// saved; in the persona panel an archetype is changed and the persona saved; both are written to the registry,
-		/// which the game saves when it quits, and the next start reads them back.
+		/// Main menu › My profile opens on its overview with no UI mapper missing; in the avatar editor's identity tab the
+		/// other body, personality and skin colour are chosen and saved; in the persona panel, whose archetype cards are
+		/// titled by their category's UI mapper, an archetype is changed and the persona saved; both are written to the
+		/// registry, which the game saves when it quits, and the next start reads them back.
 		/// </summary>
 		[Fact]
 		public void TheAvatarAndPersonaEditedInTheProfileAreSavedAndReadBack()
@@ -31,8 +32,19 @@ namespace Mercury.Tests.Menus
 			Menus.KeepingRegistryFile(() =>
 			{
 				ProfileScreen profile = Menus.Window<ProfileScreen>();
+				var missing = new System.Collections.Generic.List<string>();
+				System.Action<Cyrotor.LogMessage> onLog = message =>
+				{
+					if (message.Message.Contains("Missing UIMapper"))
+					{
+						missing.Add(message.Message);
+					}
+				};
+				Cyrotor.Diagnostics.MessageLogged += onLog;
 				Menus.Click(Menus.Window<MainMenuScreen>(), "myProfileButton");
 				Assert.True(GameFixture.RunUntil(() => profile.Shown, 5));
+				Cyrotor.Diagnostics.MessageLogged -= onLog;
+				Assert.Empty(missing);
 				ProfileOverviewPanel overview = Menus.Field<ProfileOverviewPanel>(profile, "overviewPanel");
 				Assert.True(overview.Shown);
 
@@ -41,12 +53,20 @@ namespace Mercury.Tests.Menus
 				Assert.True(GameFixture.RunUntil(() => editor.Shown && !overview.Shown, 5));
 				Menus.Field<UIToggle>(Menus.Field<AvatarEditorTabToggle[]>(editor, "tabToggles")[0], "toggle").Click();
 				GameFixture.RunFrames(1);
-				AvatarEditorSettingItem[] bodies = editor.GetComponentsInChildren<AvatarEditorSettingItem>().Where(item => item.SettingDefinition is AvatarBodyDefinition).ToArray();
-				Assert.Equal(2, bodies.Length);
-				AvatarEditorSettingItem otherBody = bodies.Single(body => !Menus.Field<UIToggle>(body, "toggle").State);
-				byte otherBodyKey = otherBody.SettingDefinition.Key;
-				Menus.Field<UIToggle>(otherBody, "toggle").Click();
-				GameFixture.RunFrames(1);
+				byte ChooseOther(System.Func<object, bool> setting)
+				{
+					AvatarEditorSettingItem[] items = editor.GetComponentsInChildren<AvatarEditorSettingItem>().Where(item => setting(item.SettingDefinition)).ToArray();
+					Assert.Equal(2, items.Length);
+					AvatarEditorSettingItem other = items.Single(item => !Menus.Field<UIToggle>(item, "toggle").State);
+					byte key = other.SettingDefinition.Key;
+					Menus.Field<UIToggle>(other, "toggle").Click();
+					GameFixture.RunFrames(1);
+					return key;
+				}
+
+				byte otherBodyKey = ChooseOther(setting => setting is AvatarBodyDefinition);
+				byte otherPersonalityKey = ChooseOther(setting => setting is AvatarPersonalityDefinition);
+				byte otherSkinKey = ChooseOther(setting => setting is AvatarColorDefinition color && color.AvatarColorSlot == AvatarColorSlots.Skin);
 				Menus.Click(editor, "saveButton");
 				string avatar = Application.Registry.GetValue<string>(PlayerProfileService.Registers.LocalAvatar);
 
@@ -56,6 +76,7 @@ namespace Mercury.Tests.Menus
 				string personaKey = string.Format(PlayerProfileService.Registers.LocalPersona, 0);
 				string personaBefore = Application.Registry.GetValue<string>(personaKey);
 				ProfilePersonaPanel_ArchetypeCard card = personae.GetComponentsInChildren<ProfilePersonaPanel_ArchetypeCard>().First(candidate => candidate.ArchetypeIndex >= 0);
+				Assert.DoesNotContain("#", Menus.Field<Cyrotor.UI.Renderers.UILabel>(card, "titleLabel").Text);
 				Menus.Field<UIToggle[]>(card, "archetypeToggles").First(value => !value.State && value.UITransform.InteractiveSelf).Click();
 				GameFixture.RunFrames(1);
 				Menus.Click(Menus.Field<PersonaSheet>(profile, "personaSheet"), "saveChangesButton");
@@ -71,7 +92,7 @@ namespace Mercury.Tests.Menus
 				Assert.Equal(persona, Application.Registry.GetValue<string>(personaKey));
 				AvatarSummary summary = default(AvatarSummary);
 				Services.GetService<IAvatarService>().GetAvatarSummary(Services.GetService<IPlayerProfileService>().PlayerProfileSummary.LocalData.LocalAvatarId, ref summary);
-				Assert.Equal(otherBodyKey, summary.ElementKeyBySlots[0]);
+				Assert.Equal(new[] { otherBodyKey, otherPersonalityKey, otherSkinKey }, new[] { summary.ElementKeyBySlots[(int)AvatarManager.AllAvatarSlots.Body], summary.ElementKeyBySlots[(int)AvatarManager.AllAvatarSlots.Personality], summary.ElementKeyBySlots[(int)AvatarManager.AllAvatarSlots.Color_Skin] });
 			});
 		}
 	}
