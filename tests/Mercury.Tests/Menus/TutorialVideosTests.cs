@@ -17,8 +17,9 @@ namespace Mercury.Tests.Menus
 		}
 
 		/// <summary>
-		/// Main menu › Tutorials lists the tutorial videos of the game's data, each under its title, and its main menu
-		/// button goes back.
+		/// Main menu › Tutorials lists the tutorial videos of the game's data, each under its title; a video's button shows the
+		/// video window, playing, which pauses at the video's end (its blank movie has no frames) and closes by its close
+		/// button; the main menu button goes back.
 		/// </summary>
 		[Fact]
 		public void TutorialsListTheVideos()
@@ -31,6 +32,13 @@ namespace Mercury.Tests.Menus
 			string[] titles = Cyrotor.Framework.Databases.GetDatabase<Cyrotor.UI.UIMapper>(false).OfType<TutorialVideoUIMapper>().OrderBy(mapper => mapper.SortPriority).Select(mapper => mapper.Title).ToArray();
 			Assert.NotEmpty(titles);
 			Assert.Equal(titles, screen.GetComponentsInChildren<TutorialVideoItem>().Select(item => Menus.Field<UILabel>(item, "title").Text));
+
+			ControllableVideoWindow video = Menus.Window<ControllableVideoWindow>();
+			Menus.Click(screen.GetComponentsInChildren<TutorialVideoItem>()[0], "button");
+			Assert.True(GameFixture.RunUntil(() => video.Shown, 5));
+			Assert.False(Menus.Field<Cyrotor.UI.Interactables.UIToggle>(video, "playPauseToggle").State);
+			Menus.Click(video, "closeButton");
+			Assert.True(GameFixture.RunUntil(() => !video.Shown && screen.Shown, 5));
 
 			Menus.Click(screen, "mainMenuButton");
 			Assert.True(GameFixture.RunUntil(() => GameFixture.IsAtMainMenu, 5));
