@@ -14,9 +14,9 @@ namespace Mercury.Tests.Menus
 	public class FirstTimeTests
 	{
 		/// <summary>
-		/// A new player (no registry saved) is shown the first-time screen: a profile card for each valid profile, Next
-		/// refused until one is chosen; choosing the first card and Next sends the game to its staging state, whose
-		/// session holds the chosen profile's tutorial scenario.
+		/// A new player (no registry saved) is shown the first-time screen: a profile card for each valid profile, titled by
+		/// its profile's UI mapper, Next refused until one is chosen; choosing the first card and Next sends the game to its
+		/// staging state, whose session holds the chosen profile's tutorial scenario.
 		/// </summary>
 		[Fact]
 		public void TheFirstTimeScreenOffersItsProfilesAndNextStartsTheChosenOne()
@@ -34,6 +34,7 @@ namespace Mercury.Tests.Menus
 				FTUXTutorialPanel tutorial = Menus.Field<FTUXTutorialPanel>(Menus.Window<FTUXScreen>(), "tutorialPanel");
 				FTUXTutorialPanel_ProfileCard[] cards = Menus.Field<FTUXTutorialPanel_ProfileCard[]>(tutorial, "allProfileCards");
 				Assert.Equal(FTUXScreen.ProfileConfigsPerProfileIndex.Count(config => config.IsValid), cards.Length);
+				Assert.Equal(new[] { "%Profiles_BeginnerTitle", "%Profiles_AdvancedTitle", "%Profiles_SeasonedTitle" }, cards.Select(card => Menus.Field<Cyrotor.UI.Renderers.UILabel>(card, "title").Text));
 				UIButton next = Menus.Field<UIButton>(tutorial, "nextButton");
 				GameFixture.RunFrames(1);
 				Assert.False(next.UITransform.InteractiveSelf);

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Cyrotor.Mercury.UI;
 using UnityEngine;
 using Xunit;
@@ -17,7 +18,8 @@ namespace Mercury.Tests.Menus
 		}
 
 		/// <summary>
-		/// Main menu › Quit asks first: No leaves the game at the main menu, Yes quits it with no exception on the way.
+		/// Main menu › Quit asks first, its buttons titled by their UI mappers: No leaves the game at the main menu, Yes quits
+		/// it with no exception on the way.
 		/// </summary>
 		[Fact]
 		public void QuitAsksThenNoStaysAndYesQuits()
@@ -28,6 +30,9 @@ namespace Mercury.Tests.Menus
 
 			Menus.Click(mainMenu, "quitButton");
 			Assert.True(GameFixture.RunUntil(() => messageBox.Shown, 5));
+			string[] titles = messageBox.GetComponentsInChildren<MessageBoxButton>().Select(button => Menus.Field<Cyrotor.UI.Renderers.UILabel>(button, "title").Text).ToArray();
+			Assert.Contains("%MessageModalWindowButtonYesTitle", titles);
+			Assert.Contains("%MessageModalWindowButtonNoTitle", titles);
 			Menus.Answer(MessageBox.Choice.No);
 			GameFixture.RunUntil(() => !messageBox.Shown, 5);
 			GameFixture.RunFrames(30);
