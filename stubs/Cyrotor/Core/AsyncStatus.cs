@@ -1,4 +1,4 @@
-// Stand-in for the framework's asynchronous operation status (Started is the other name of Pending: a request reads as pending once started).
+// Stand-in for the framework's asynchronous operation status (Started and Running are other names of Pending, Completed of Success: a request reads as pending once started, as completed once answered).
 namespace Cyrotor
 {
 	public enum AsyncStatus
@@ -6,11 +6,11 @@ namespace Cyrotor
 		None,
 		Pending,
 		Started = Pending,
-		Running,
+		Running = Pending,
 		Processing,
 		InProgress,
 		Success,
-		Completed,
+		Completed = Success,
 		Cancelled,
 		Faulted,
 		Exception

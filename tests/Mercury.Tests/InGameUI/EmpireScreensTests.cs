@@ -1,3 +1,4 @@
+using System.Linq;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.UI;
 using Xunit;
@@ -63,8 +64,9 @@ namespace Mercury.Tests.InGameUI
 		/// <summary>
 		/// Each screen opens from its button as the user goes: the control banner's society popup opens the civics screen,
 		/// which lists the civics snapshot's civics (an enacted civic by its active choice); the religion popup opens the
-		/// tenets screen, which lists the tenets of the tier to come (the first, with no religion yet); the empire banner
-		/// opens the empire screen on the civilization's current era, or, once a next faction is unlocked, on the choice of
+		/// tenets screen, which lists the tenets of the tier to come (the first, with no religion yet); the empire banner,
+		/// which names the empire's era by its UI mapper's full name, opens the empire screen on the civilization's current
+		/// era, or, once a next faction is unlocked, on the choice of
 		/// the next faction, a card for each faction that the snapshot offers; the mandatory to found a religion opens the
 		/// religion's creation, which lists the founding tenets and founds the religion with the one chosen.
 		/// </summary>
@@ -112,6 +114,7 @@ namespace Mercury.Tests.InGameUI
 			var tenets = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Where(tenetsScreen.GetComponentsInChildren<ReligionTenetsScreen_TenetItem>(true), item => item.TenetIndex >= 0));
 			Assert.Equal("Tenet_Tier1", Screens.Text(Assert.Single(tenets), "title"));
 
+			Assert.Equal("%Era1FullName", Screens.Text(Screens.Window<EmpireBanner>(), "eraTitle"));
 			Screens.Window<EmpireBanner>().Toggle.Click();
 			EmpireScreen empireScreen = Screens.Window<EmpireScreen>();
 			Assert.True(GameFixture.RunUntil(() => empireScreen.Shown, 5));
@@ -152,7 +155,9 @@ namespace Mercury.Tests.InGameUI
 		/// <summary>
 		/// The control banner's technology button opens the technology popup, which lists the technologies that the
 		/// technology snapshot presents as available (not those researched), by their UI mapper's title; a click on one
-		/// asks the sandbox to research it now. The end game window stays hidden while the game goes on, and shows once the
+		/// asks the sandbox to research it now. The popup's button opens the technology screen, which lays out the data's
+		/// technologies that the simulation lists for the empire at the presentation's start, each by its UI mapper's title.
+		/// The end game window stays hidden while the game goes on, and shows once the
 		/// game snapshot presents the local empire's victory and the statistics snapshot, which the window starts, has been
 		/// presented: the game goes on (no game over), so it shows the statistics, with the empire's rank (the second
 		/// ordinal, from the zero-based rank 1).
@@ -161,11 +166,38 @@ namespace Mercury.Tests.InGameUI
 		public void TheTechnologyPopupQueuesTheChosenTechnologyAndTheEndGameWindowShowsAtTheGamesEnd()
 		{
 			GameSnapshot.Data data = Screens.NewGame();
+			var pottery = (TechnologyInfo)Screens.Allocate(new TechnologyInfo { TechnologyDefinitionName = new Cyrotor.StaticString("Technology_Era1_Pottery"), TechnologyState = Cyrotor.Mercury.Simulation.TechnologyStates.Available, IndexInQueue = -1 });
+			var era = new TechnologicalEraInfo { EraDefinitionName = new Cyrotor.StaticString("Era1"), TechnologicalEraState = TechnologicalEraStates.Active };
+			System.Collections.IEnumerator AnswerAllTechnologies()
+			{
+				// The simulation's answer, given from the presentation's start: the request is filled once posted, before the
+				// technology screen reads it.
+				RequestAllTechnologies request;
+				while ((request = Cyrotor.Mercury.Sandbox.SandboxManager.RequestTickets.Select(ticket => ticket.Billet).OfType<RequestAllTechnologies>().LastOrDefault()) == null)
+				{
+					yield return null;
+				}
+
+				request.AllTechnologies = new[] { pottery };
+				request.AllTechnologyEras = new[] { era };
+			}
+
+			System.Action<Cyrotor.Mercury.Presentation.PresentationChangeEventArgs> onStarted = change =>
+			{
+				if (change.Action == Cyrotor.Mercury.Presentation.PresentationChangeAction.Started)
+				{
+					Cyrotor.Mercury.UI.Windows.WindowsManager.Instance.StartCoroutine(AnswerAllTechnologies());
+				}
+			};
+			this.game.StartToMainMenu();
+			Cyrotor.Mercury.Presentation.Presentation.PresentationChange += onStarted;
 			Screens.Enter(this.game, data);
+			Cyrotor.Mercury.Presentation.Presentation.PresentationChange -= onStarted;
 			TechnologyScreenSnapshot.Data technologies = Snapshots.TechnologyScreenSnapshot.PresentationData;
+			technologies.TechnologicalEraInfo = new[] { era };
 			technologies.TechnologyInfo = new[]
 			{
-				new TechnologyInfo { TechnologyDefinitionName = new Cyrotor.StaticString("Technology_Era1_Pottery"), TechnologyState = Cyrotor.Mercury.Simulation.TechnologyStates.Available, IndexInQueue = -1 },
+				pottery,
 				new TechnologyInfo { TechnologyDefinitionName = new Cyrotor.StaticString("Technology_Era1_Masonry"), TechnologyState = Cyrotor.Mercury.Simulation.TechnologyStates.Completed, IndexInQueue = -1 },
 			};
 			Snapshots.TechnologyScreenSnapshot.SetPresentationData(technologies);
@@ -181,6 +213,11 @@ namespace Mercury.Tests.InGameUI
 			GameFixture.RunFrames(2);
 			var order = Assert.IsType<OrderEnqueueTechnology>(Assert.Single(Cyrotor.Mercury.Sandbox.SandboxManager.PostedOrders));
 			Assert.Equal("Technology_Era1_Pottery", order.TechnologyName.ToString());
+			Screens.Field<Cyrotor.UI.Interactables.UIButton>(popup, "goToTechnologyScreenButton").Click();
+			TechnologyScreen technologyScreen = Screens.Window<TechnologyScreen>();
+			Assert.True(GameFixture.RunUntil(() => technologyScreen.Shown, 5));
+			var technologyItems = Screens.Field<System.Collections.Generic.Dictionary<Cyrotor.StaticString, TechnologyItem>>(technologyScreen, "itemsByTechnologyName");
+			Assert.Equal("%Technology_Era1_PotteryTitle", Screens.Text(Assert.Single(technologyItems).Value, "title"));
 
 			EndGameWindow window = Screens.Window<EndGameWindow>();
 			GameFixture.RunFrames(5);
