@@ -33,9 +33,10 @@ namespace Mercury.Tests.InGameUI
 		/// A click on the empire's city selects it: the settlement screen shows the name that the settlement cursor's snapshot
 		/// presents, its rename and relocate-capital buttons enabled as those actions' infos allow. A click on the empire's
 		/// army then selects it: the army screen takes the settlement screen's place and shows an item for each unit that the
-		/// army cursor's snapshot presents, and the tutorial follows the army cursor's domain. A click on its squadron (whose pin shows its number of units) opens the squadron
+		/// army cursor's snapshot presents, and the tutorial follows the army cursor's domain; Escape closes it. A click on its squadron (whose pin shows its number of units) opens the squadron
 		/// screen with the squadron cursor's name, strength and units; the actions that both screens bound have their tutorial
-		/// tags. A click on a minor faction's settlement opens the minor faction screen with that faction's name.
+		/// tags. A click on a minor faction's settlement opens the minor faction screen with that faction's name (its UI
+		/// mapper's title), with no exception on the way.
 		/// </summary>
 		[Fact]
 		public void AClickOnASettlementAnArmyASquadronAndAMinorFactionOpensTheirScreens()
@@ -90,6 +91,10 @@ namespace Mercury.Tests.InGameUI
 			Assert.True(GameFixture.RunUntil(() => armyScreen.Shown && !settlementScreen.Shown, 10));
 			Assert.Equal(2, Screens.Field<Cyrotor.UI.PerformanceList<UnitItem_Toggle>>(Screens.Field<object>(armyScreen, "militaryForceManagementPanel"), "filledUnitItems").Count);
 			Assert.Equal(Cyrotor.Mercury.Data.Tutorial.TutorialDomain.ArmyCursor, Screens.Field<Cyrotor.Mercury.Data.Tutorial.TutorialDomain>(PresentationRoot.PresentationTutorialController, "currentCursorDomain"));
+			UnityEngine.Input.SetKey(KeyCode.Escape, true);
+			GameFixture.RunFrames(1);
+			UnityEngine.Input.SetKey(KeyCode.Escape, false);
+			Assert.True(GameFixture.RunUntil(() => !armyScreen.Shown, 5));
 
 			var squadron = (SquadronCursorSnapshot.Data)Screens.Allocate(Snapshots.SquadronCursorSnapshot.PresentationData);
 			squadron.EntityGUID = new SimulationEntityGUID(51);
@@ -115,10 +120,13 @@ namespace Mercury.Tests.InGameUI
 			minor.EmpireIndex = 1;
 			minor.SettlementActionInfos = new SettlementActionInfo[Enum.GetValues<SettlementActionType>().Max(type => (int)type) + 1];
 			Snapshots.SettlementCursorSnapshot.SetPresentationData(minor);
-			SelectionScreensTests.Click(PresentationRoot.PresentationEntityFactoryController.DistrictPresentationEntities.Select(access => access.Entity).Single(entity => entity != null && entity.WorldPosition == new WorldPosition(minorTile)).transform.position, new WorldPosition(minorTile));
 			MinorFactionScreen minorScreen = Screens.Window<MinorFactionScreen>();
-			Assert.True(GameFixture.RunUntil(() => minorScreen.Shown && !squadronScreen.Shown && !settlementScreen.Shown, 10));
-			Assert.Contains("MinorFaction_01", Screens.Text(Screens.Field<object>(minorScreen, "minorFactionHeaderPanel"), "minorFactionNameLabel"));
+			Assert.Empty(Mercury.Tests.Menus.Menus.ExceptionsDuring(() =>
+			{
+				SelectionScreensTests.Click(PresentationRoot.PresentationEntityFactoryController.DistrictPresentationEntities.Select(access => access.Entity).Single(entity => entity != null && entity.WorldPosition == new WorldPosition(minorTile)).transform.position, new WorldPosition(minorTile));
+				Assert.True(GameFixture.RunUntil(() => minorScreen.Shown && !squadronScreen.Shown && !settlementScreen.Shown, 10));
+			}));
+			Assert.Contains("%MinorFaction_01Title", Screens.Text(Screens.Field<object>(minorScreen, "minorFactionHeaderPanel"), "minorFactionNameLabel"));
 		}
 
 		/// <summary>
