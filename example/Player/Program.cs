@@ -361,6 +361,7 @@ namespace Mercury.Player
 			{ "SquadronScreen", window => Program.AddUnder<Cyrotor.Mercury.UI.SquadronScreen_UnitManagementPanel>(window, typeof(Cyrotor.Mercury.UI.UnitManagementPanel_UnitStats), typeof(Cyrotor.Mercury.UI.SquadronScreen_UnitActions)) },
 			{ "ReligionTenetsScreen", Program.BuildReligionTenetsScreen },
 			{ "EmpireScreen", Program.BuildEmpireScreen },
+			{ "EmpireBanner", window => ((Cyrotor.UI.UIComponent)window).Stamp.Key = new Cyrotor.StaticString("EmpireBanner") },
 			{ "EndGameWindow", Program.BuildEndGameWindow },
 			{ "AllMilitaryForcesWindow", window => Program.SetLines<Cyrotor.Mercury.UI.AllMilitaryForcesWindow_MilitaryForceItem>(window, "unitItemsTable", 4) },
 			{ "BattleAftermathScreen", Program.BuildBattleAftermathScreen },

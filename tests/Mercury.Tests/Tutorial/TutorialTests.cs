@@ -28,7 +28,8 @@ namespace Mercury.Tests.Tutorial
 
 		/// <summary>
 		/// At the intermediate level (the player's tutorial reset), the lesson of the default cursor shows in the tutorial
-		/// window once the first turn has begun; its Complete button completes it, and the tutorial keeps it complete.
+		/// window once the first turn has begun, anchored to the empire banner that it names; its Complete button completes
+		/// it, and the tutorial keeps it complete.
 		/// </summary>
 		[Fact]
 		public void ALessonShowsOnTheFirstTurnAndCompletes()
@@ -46,6 +47,7 @@ namespace Mercury.Tests.Tutorial
 
 			TutorialWindow_TextBox textBox = (TutorialWindow_TextBox)typeof(TutorialWindow).GetField("textBox", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(WindowsUtils.GetWindow<TutorialWindow>());
 			Assert.True(GameFixture.RunUntil(() => textBox.Shown && textBox.TutorialElementDefinitionName.ToString() == "Tutorial_01", 10));
+			Assert.Same(WindowsUtils.GetWindow<EmpireBanner>(), typeof(TutorialWindow_TextBox).GetField("target", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(textBox));
 			textBox.CompleteButton.Click();
 
 			Assert.True(GameFixture.RunUntil(() => !textBox.Shown, 5));
