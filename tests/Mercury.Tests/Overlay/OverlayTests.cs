@@ -172,7 +172,7 @@ namespace Mercury.Tests.Overlay
 
 		/// <summary>
 		/// In game, the scenario editor draws the picked tab for the picked empire, each tab its own content (the military
-		/// tab the army that the user selected on the map), a technology's Unlock posts the editor order that completes it
+		/// tab the army that the user selected on the map, the civics tab each choice of a civic), a technology's Unlock posts the editor order that completes it
 		/// for that empire, the military tab's Remove removes that unit from the selected army, and the path curiosity
 		/// tab's Create new path posts a new path.
 		/// </summary>
@@ -203,7 +203,7 @@ namespace Mercury.Tests.Overlay
 				EmpireIndex = 1,
 				TechnologyInfo = new[] { new TechnologyInfo { TechnologyDefinitionName = new StaticString("Technology_Era1_Pottery"), TechnologyState = TechnologyStates.Available } },
 			});
-			Snapshots.CivicsScreenSnapshot.SetPresentationData(new CivicsScreenSnapshot.Data { CivicInfo = new CivicInfo[0] });
+			Snapshots.CivicsScreenSnapshot.SetPresentationData(new CivicsScreenSnapshot.Data { CivicInfo = new[] { new CivicInfo { CivicDefinitionName = new StaticString("Civic_Labour"), CivicStatusPerMajorEmpire = new Cyrotor.Mercury.Data.Simulation.CivicStatuses[2], ActiveChoiceIndexPerMajorEmpire = new byte[2] } } });
 			Snapshots.ScenarioEditionDiplomacySnapshot.SetPresentationData(new ScenarioEditionDiplomacySnapshot.Data
 			{
 				DiplomaticRelationInfos = new[] { new ScenarioEditionDiplomacySnapshot.DiplomaticRelationInfo { DiplomaticStateType = Cyrotor.Mercury.Data.Simulation.DiplomaticStateType.War }, default },
@@ -222,7 +222,7 @@ namespace Mercury.Tests.Overlay
 			foreach ((string tab, string drawn) in new[]
 			{
 				("Empire", "MoneyStock: 250"),
-				("Civics", "UnlockAll"),
+				("Civics", "     - Civic_Labour_Guilds (%Civic_Labour_GuildsTitle)"),
 				("Diplomacy", "Empire 0 : War"),
 				("Vision", "Add exploration"),
 				("Settlement", "Create city cursor"),
