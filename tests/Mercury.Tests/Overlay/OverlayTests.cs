@@ -172,9 +172,9 @@ namespace Mercury.Tests.Overlay
 
 		/// <summary>
 		/// In game, the scenario editor draws the picked tab for the picked empire, each tab its own content (the military
-		/// tab the army that the user selected on the map, the civics tab each choice of a civic), a technology's Unlock posts the editor order that completes it
-		/// for that empire, the military tab's Remove removes that unit from the selected army, and the path curiosity
-		/// tab's Create new path posts a new path.
+		/// tab the army that the user selected on the map, the civics tab each choice of a civic), a technology's Unlock
+		/// posts the editor order that completes it for that empire, the military tab's Remove removes that unit from the
+		/// selected army, and the path curiosity tab's Create new path posts a new path.
 		/// </summary>
 		[Fact]
 		public void TheScenarioEditorDrawsEachTabForThePickedEmpire()
