@@ -17,7 +17,7 @@ namespace Mercury.Tests.Wiki
 			(int exitCode, string output) = CommandExecutorTests.RunPlayer("-command", "ExportWikiData", "-commandArguments", "target=None");
 
 			Assert.Equal(0, exitCode);
-			Assert.Contains("[WIKI] FactionWrapper: 1 contracts, 0 to delete.", output);
+			Assert.Contains("[WIKI] FactionWrapper: 2 contracts, 0 to delete.", output);
 			Assert.Contains("[WIKI] UnitWrapper: 1 contracts, 0 to delete.", output);
 		}
 
