@@ -123,7 +123,8 @@ namespace Mercury.Tests.Presentation
 		}
 
 		/// <summary>
-		/// A camera sequence that the simulation starts plays (its zoom runs for its duration) until Escape skips it.
+		/// A camera sequence that the simulation starts plays (its zoom runs for its duration) until Escape skips it; the key's
+		/// release then reaches the windows, where no window is open: it opens the pause menu, which Escape closes.
 		/// </summary>
 		[Fact]
 		public void ACameraSequencePlaysUntilEscape()
@@ -150,6 +151,13 @@ namespace Mercury.Tests.Presentation
 
 			Assert.False(sequences.IsSequenceInProgress());
 			Assert.IsType<OrderChangeCameraSequenceState>(System.Linq.Enumerable.Last(Cyrotor.Mercury.Sandbox.SandboxManager.PostedOrders));
+
+			Cyrotor.Mercury.UI.PauseMenuModalWindow pauseMenu = Cyrotor.Mercury.UI.Helpers.WindowsUtils.GetWindow<Cyrotor.Mercury.UI.PauseMenuModalWindow>();
+			Assert.True(pauseMenu.Shown);
+			UnityEngine.Input.SetKey(KeyCode.Escape, true);
+			GameFixture.RunFrames(2);
+			UnityEngine.Input.SetKey(KeyCode.Escape, false);
+			Assert.True(GameFixture.RunUntil(() => !pauseMenu.Shown, 5));
 		}
 	}
 }
