@@ -66,9 +66,9 @@ namespace Mercury.Tests.InGameUI
 		/// which lists the civics snapshot's civics (an enacted civic by its active choice); the religion popup opens the
 		/// tenets screen, which lists the tenets of the tier to come (the first, with no religion yet); the empire banner,
 		/// which names the empire's era by its UI mapper's full name, opens the empire screen on the civilization's current
-		/// era, or, once a next faction is unlocked, on the choice of
-		/// the next faction, a card for each faction that the snapshot offers; the mandatory to found a religion opens the
-		/// religion's creation, which lists the founding tenets and founds the religion with the one chosen.
+		/// era, or, once a next faction is unlocked, on the choice of the next faction, a card for each faction that the
+		/// snapshot offers; the mandatory to found a religion opens the religion's creation, which lists the founding tenets
+		/// and founds the religion with the one chosen.
 		/// </summary>
 		[Fact]
 		public void TheCivicsReligionAndEmpireScreensOpenFromTheirButtonsAndShowTheSnapshot()
@@ -153,14 +153,13 @@ namespace Mercury.Tests.InGameUI
 		}
 
 		/// <summary>
-		/// The control banner's technology button opens the technology popup, which lists the technologies that the
-		/// technology snapshot presents as available (not those researched), by their UI mapper's title; a click on one
-		/// asks the sandbox to research it now. The popup's button opens the technology screen, which lays out the data's
-		/// technologies that the simulation lists for the empire at the presentation's start, each by its UI mapper's title.
-		/// The end game window stays hidden while the game goes on, and shows once the
-		/// game snapshot presents the local empire's victory and the statistics snapshot, which the window starts, has been
-		/// presented: the game goes on (no game over), so it shows the statistics, with the empire's rank (the second
-		/// ordinal, from the zero-based rank 1).
+		/// The control banner's technology button opens the technology popup, which lists the technologies that the technology
+		/// snapshot presents as available (not those researched), by their UI mapper's title; a click on one asks the sandbox
+		/// to research it now. The popup's button opens the technology screen, which lays out the data's technologies that the
+		/// simulation lists for the empire at the presentation's start, each by its UI mapper's title. The end game window
+		/// stays hidden while the game goes on, and shows once the game snapshot presents the local empire's victory and the
+		/// statistics snapshot, which the window starts, has been presented: the game goes on (no game over), so it shows the
+		/// statistics, with the empire's rank (the second ordinal, from the zero-based rank 1).
 		/// </summary>
 		[Fact]
 		public void TheTechnologyPopupQueuesTheChosenTechnologyAndTheEndGameWindowShowsAtTheGamesEnd()
