@@ -74,11 +74,12 @@ namespace Mercury.Tests.InGameUI
 		/// Each screen opens from its button as the user goes: the control banner's society popup opens the civics screen,
 		/// which lists the civics snapshot's civics (an enacted civic by its active choice; once legal, a click on it opens its
 		/// choices, whose enact button asks to activate that choice); the religion popup opens the
-		/// tenets screen, which lists the tenets of the tier to come (the first, with no religion yet); the empire banner
-		/// opens the empire screen on the civilization's current era, or, once a next faction is unlocked, on the choice of
-		/// the next faction, a card for each faction that the snapshot offers; the mandatory to found a religion opens the
-		/// religion's creation, which lists the founding tenets and founds the religion with the one chosen; the religion
-		/// founded, the tenets screen's pick of a tenet of the next tier, confirmed, asks for it as the next tenet.
+		/// tenets screen, which lists the tenets of the tier to come (the first, with no religion yet); the empire banner,
+		/// which names the empire's era by its UI mapper's full name, opens the empire screen on the civilization's current
+		/// era, or, once a next faction is unlocked, on the choice of the next faction, a card for each faction that the
+		/// snapshot offers; the mandatory to found a religion opens the religion's creation, which lists the founding tenets
+		/// and founds the religion with the one chosen; the religion founded, the tenets screen's pick of a tenet of the next
+		/// tier, confirmed, asks for it as the next tenet.
 		/// </summary>
 		[Fact]
 		public void TheCivicsReligionAndEmpireScreensOpenFromTheirButtonsAndShowTheSnapshot()
@@ -135,6 +136,7 @@ namespace Mercury.Tests.InGameUI
 			var tenets = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Where(tenetsScreen.GetComponentsInChildren<ReligionTenetsScreen_TenetItem>(true), item => item.TenetIndex >= 0));
 			Assert.Equal("Tenet_Tier1", Screens.Text(Assert.Single(tenets), "title"));
 
+			Assert.Equal("%Era1FullName", Screens.Text(Screens.Window<EmpireBanner>(), "eraTitle"));
 			Screens.Window<EmpireBanner>().Toggle.Click();
 			EmpireScreen empireScreen = Screens.Window<EmpireScreen>();
 			Assert.True(GameFixture.RunUntil(() => empireScreen.Shown, 5));
@@ -191,7 +193,8 @@ namespace Mercury.Tests.InGameUI
 		/// The control banner's technology button opens the technology popup, which lists the technologies that the
 		/// technology snapshot presents as available (not those researched), by their UI mapper's title; a click on one
 		/// asks the sandbox to research it now; the popup's button opens the technology screen, which lists the technologies
-		/// that the simulation answers, and a click on one queues it. The end game window stays hidden while the game goes on, and shows once the
+		/// that the simulation answers, each by its UI mapper's title, and a click on one queues it. The end game window stays
+		/// hidden while the game goes on, and shows once the
 		/// game snapshot presents the local empire's victory and the statistics snapshot, which the window starts, has been
 		/// presented: the game goes on (no game over), so it shows the statistics, with the empire's rank (the second
 		/// ordinal, from the zero-based rank 1).
@@ -227,7 +230,8 @@ namespace Mercury.Tests.InGameUI
 			Screens.Field<Cyrotor.UI.Interactables.UIButton>(popup, "goToTechnologyScreenButton").Click();
 			TechnologyScreen screen = Screens.Window<TechnologyScreen>();
 			Assert.True(GameFixture.RunUntil(() => screen.Shown, 5));
-			var technologyItem = Screens.Field<System.Collections.Generic.Dictionary<Cyrotor.StaticString, TechnologyItem>>(screen, "itemsByTechnologyName")[pottery.TechnologyDefinitionName];
+			TechnologyItem technologyItem = Assert.Single(Screens.Field<System.Collections.Generic.Dictionary<Cyrotor.StaticString, TechnologyItem>>(screen, "itemsByTechnologyName")).Value;
+			Assert.Equal("%Technology_Era1_PotteryTitle", Screens.Text(technologyItem, "title"));
 			Cyrotor.Mercury.Sandbox.SandboxManager.PostedOrders.Clear();
 			Screens.Field<Cyrotor.UI.Interactables.UIToggle>(technologyItem, "toggle").Click();
 			Assert.Equal("Technology_Era1_Pottery", Assert.IsType<OrderEnqueueTechnology>(Assert.Single(Cyrotor.Mercury.Sandbox.SandboxManager.PostedOrders)).TechnologyName.ToString());
