@@ -361,6 +361,7 @@ namespace Mercury.Player
 			{ "ReligionTenetsScreen", Program.BuildReligionTenetsScreen },
 			{ "CivicsScreen", window => Program.SetField(window.GetComponentInChildren<Cyrotor.Mercury.UI.CivicsChoicePanel>(true), "choicePrefab", ((Component)Resources.Load("CivicsChoicePanel_Choice", typeof(Cyrotor.Mercury.UI.CivicsChoicePanel_Choice))).transform) },
 			{ "EmpireScreen", Program.BuildEmpireScreen },
+			{ "EmpireBanner", window => ((Cyrotor.UI.UIComponent)window).Stamp.Key = new Cyrotor.StaticString("EmpireBanner") },
 			{ "EndGameWindow", Program.BuildEndGameWindow },
 			{ "AllMilitaryForcesWindow", window => Program.SetLines<Cyrotor.Mercury.UI.AllMilitaryForcesWindow_MilitaryForceItem>(window, "unitItemsTable", 4) },
 			{ "BattleAftermathScreen", Program.BuildBattleAftermathScreen },

@@ -6,6 +6,11 @@ namespace Cyrotor.Mercury.Interop
 {
 	public partial struct ReligionInfo : IInfoWithSimulationEntityGUID
 	{
+		public ReligionInfo()
+		{
+			this = (ReligionInfo)Snapshot.Blank(this);
+		}
+
 		public int AvailableTenetsCount;
 
 		public bool CanChooseNewTenet;

@@ -29,7 +29,7 @@ namespace Mercury.Tests.InGameUI
 			GameSnapshot.Data data = Screens.NewGame(3);
 			Screens.Enter(this.game, data);
 
-			EndGameSnapshot.Data endGame = (EndGameSnapshot.Data)Screens.Allocate(new EndGameSnapshot.Data());
+			EndGameSnapshot.Data endGame = new EndGameSnapshot.Data();
 			endGame.EndGameStatus = EndGameStatus.GameOver;
 			endGame.StartingEraIndex = endGame.EndingEraIndex = 1;
 			endGame.FinalFamePerEmpireIndex = new[] { (Cyrotor.FixedPoint)40, (Cyrotor.FixedPoint)120, (Cyrotor.FixedPoint)75 };
@@ -37,12 +37,12 @@ namespace Mercury.Tests.InGameUI
 			endGame.CivilizationInfoPerEmpireIndex = new CivilizationInfo[3];
 			for (int empire = 0; empire < 3; empire++)
 			{
-				endGame.CivilizationInfoPerEmpireIndex[empire] = new CivilizationInfo { EraSummariesLength = 2, EraSummariesByEraIndex = new[] { new EraSummaryInfo(), (EraSummaryInfo)Screens.Allocate(new EraSummaryInfo { FactionDefinitionName = data.EmpireInfo[0].CurrentFactionDefinitionName }) } };
+				endGame.CivilizationInfoPerEmpireIndex[empire] = new CivilizationInfo { EraSummariesLength = 2, EraSummariesByEraIndex = new[] { new EraSummaryInfo(), new EraSummaryInfo { FactionDefinitionName = data.EmpireInfo[0].CurrentFactionDefinitionName } } };
 			}
 
 			Snapshots.EndGameSnapshot.SetPresentationData(endGame);
 			GameStatisticsSnapshot.Data statistics = Snapshots.GameStatisticsSnapshot.PresentationData;
-			statistics.EmpireStatistics = new[] { (EmpireStatistics)Screens.Allocate(new EmpireStatistics()) };
+			statistics.EmpireStatistics = new[] { new EmpireStatistics() };
 			statistics.MiscStatsPerEmpireIndex = new[] { new GameStatisticsSnapshot.MiscStats { Rank = 1 } };
 			Snapshots.GameStatisticsSnapshot.SetPresentationData(statistics);
 			data.EmpireInfo[0].EmpireEndGameStatus = EmpireEndGameStatus.TechnoVictory;
@@ -74,11 +74,12 @@ namespace Mercury.Tests.InGameUI
 		/// Each screen opens from its button as the user goes: the control banner's society popup opens the civics screen,
 		/// which lists the civics snapshot's civics (an enacted civic by its active choice; once legal, a click on it opens its
 		/// choices, whose enact button asks to activate that choice); the religion popup opens the
-		/// tenets screen, which lists the tenets of the tier to come (the first, with no religion yet); the empire banner
-		/// opens the empire screen on the civilization's current era, or, once a next faction is unlocked, on the choice of
-		/// the next faction, a card for each faction that the snapshot offers; the mandatory to found a religion opens the
-		/// religion's creation, which lists the founding tenets and founds the religion with the one chosen; the religion
-		/// founded, the tenets screen's pick of a tenet of the next tier, confirmed, asks for it as the next tenet.
+		/// tenets screen, which lists the tenets of the tier to come (the first, with no religion yet); the empire banner,
+		/// which names the empire's era by its UI mapper's full name, opens the empire screen on the civilization's current
+		/// era, or, once a next faction is unlocked, on the choice of the next faction, a card for each faction that the
+		/// snapshot offers; the mandatory to found a religion opens the religion's creation, which lists the founding tenets
+		/// and founds the religion with the one chosen; the religion founded, the tenets screen's pick of a tenet of the next
+		/// tier, confirmed, asks for it as the next tenet.
 		/// </summary>
 		[Fact]
 		public void TheCivicsReligionAndEmpireScreensOpenFromTheirButtonsAndShowTheSnapshot()
@@ -101,7 +102,7 @@ namespace Mercury.Tests.InGameUI
 			civilization.CivilizationInfo.EraSummariesByEraIndex = new EraSummaryInfo[7];
 			for (int era = 0; era <= civilization.CurrentEraIndex; era++)
 			{
-				civilization.CivilizationInfo.EraSummariesByEraIndex[era] = (EraSummaryInfo)Screens.Allocate(new EraSummaryInfo { FactionDefinitionName = new Cyrotor.StaticString("Faction_01") });
+				civilization.CivilizationInfo.EraSummariesByEraIndex[era] = new EraSummaryInfo { FactionDefinitionName = new Cyrotor.StaticString("Faction_01") };
 			}
 
 			civilization.CivilizationInfo.EraSummariesLength = civilization.CurrentEraIndex + 1;
@@ -135,6 +136,7 @@ namespace Mercury.Tests.InGameUI
 			var tenets = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Where(tenetsScreen.GetComponentsInChildren<ReligionTenetsScreen_TenetItem>(true), item => item.TenetIndex >= 0));
 			Assert.Equal("Tenet_Tier1", Screens.Text(Assert.Single(tenets), "title"));
 
+			Assert.Equal("%Era1FullName", Screens.Text(Screens.Window<EmpireBanner>(), "eraTitle"));
 			Screens.Window<EmpireBanner>().Toggle.Click();
 			EmpireScreen empireScreen = Screens.Window<EmpireScreen>();
 			Assert.True(GameFixture.RunUntil(() => empireScreen.Shown, 5));
@@ -173,7 +175,7 @@ namespace Mercury.Tests.InGameUI
 
 			ReligionSnapshot.Data founded = Snapshots.ReligionSnapshot.PresentationData;
 			founded.Local.ReligionIndex = 0;
-			founded.ReligionInfo = new ArrayWithFrame<ReligionInfo>(new[] { (ReligionInfo)Screens.Allocate(new ReligionInfo { CurrentTierIndex = 1, LeaderEmpireIndex = 0 }) }, 2);
+			founded.ReligionInfo = new ArrayWithFrame<ReligionInfo>(new[] { new ReligionInfo { CurrentTierIndex = 1, LeaderEmpireIndex = 0 } }, 2);
 			Snapshots.ReligionSnapshot.SetPresentationData(founded);
 			religion.CanChangeReligionFailureFlagsByReligionIndex = new ReligionFailureFlags[1];
 			Snapshots.ReligionUISnapshot.SetPresentationData(religion);
@@ -191,7 +193,8 @@ namespace Mercury.Tests.InGameUI
 		/// The control banner's technology button opens the technology popup, which lists the technologies that the
 		/// technology snapshot presents as available (not those researched), by their UI mapper's title; a click on one
 		/// asks the sandbox to research it now; the popup's button opens the technology screen, which lists the technologies
-		/// that the simulation answers, and a click on one queues it. The end game window stays hidden while the game goes on, and shows once the
+		/// that the simulation answers, each by its UI mapper's title, and a click on one queues it. The end game window stays
+		/// hidden while the game goes on, and shows once the
 		/// game snapshot presents the local empire's victory and the statistics snapshot, which the window starts, has been
 		/// presented: the game goes on (no game over), so it shows the statistics, with the empire's rank (the second
 		/// ordinal, from the zero-based rank 1).
@@ -200,7 +203,7 @@ namespace Mercury.Tests.InGameUI
 		public void TheTechnologyPopupQueuesTheChosenTechnologyAndTheEndGameWindowShowsAtTheGamesEnd()
 		{
 			GameSnapshot.Data data = Screens.NewGame();
-			var pottery = (TechnologyInfo)Screens.Allocate(new TechnologyInfo { TechnologyDefinitionName = new Cyrotor.StaticString("Technology_Era1_Pottery"), TechnologyState = Cyrotor.Mercury.Simulation.TechnologyStates.Available, IndexInQueue = -1 });
+			var pottery = new TechnologyInfo { TechnologyDefinitionName = new Cyrotor.StaticString("Technology_Era1_Pottery"), TechnologyState = Cyrotor.Mercury.Simulation.TechnologyStates.Available, IndexInQueue = -1 };
 			var eras = new[] { new TechnologicalEraInfo { EraDefinitionName = new Cyrotor.StaticString("Era1"), TechnologicalEraState = TechnologicalEraStates.Active } };
 			System.Action<Cyrotor.Mercury.Presentation.PresentationChangeEventArgs> answer = change => Mercury.Tests.Session.PlayedSimulation.Answer<RequestAllTechnologies>(request => (request.AllTechnologies, request.AllTechnologyEras) = (new[] { pottery }, eras));
 			this.game.StartToMainMenu();
@@ -227,7 +230,8 @@ namespace Mercury.Tests.InGameUI
 			Screens.Field<Cyrotor.UI.Interactables.UIButton>(popup, "goToTechnologyScreenButton").Click();
 			TechnologyScreen screen = Screens.Window<TechnologyScreen>();
 			Assert.True(GameFixture.RunUntil(() => screen.Shown, 5));
-			var technologyItem = Screens.Field<System.Collections.Generic.Dictionary<Cyrotor.StaticString, TechnologyItem>>(screen, "itemsByTechnologyName")[pottery.TechnologyDefinitionName];
+			TechnologyItem technologyItem = Assert.Single(Screens.Field<System.Collections.Generic.Dictionary<Cyrotor.StaticString, TechnologyItem>>(screen, "itemsByTechnologyName")).Value;
+			Assert.Equal("%Technology_Era1_PotteryTitle", Screens.Text(technologyItem, "title"));
 			Cyrotor.Mercury.Sandbox.SandboxManager.PostedOrders.Clear();
 			Screens.Field<Cyrotor.UI.Interactables.UIToggle>(technologyItem, "toggle").Click();
 			Assert.Equal("Technology_Era1_Pottery", Assert.IsType<OrderEnqueueTechnology>(Assert.Single(Cyrotor.Mercury.Sandbox.SandboxManager.PostedOrders)).TechnologyName.ToString());
@@ -237,7 +241,7 @@ namespace Mercury.Tests.InGameUI
 			Assert.False(window.Shown);
 
 			GameStatisticsSnapshot.Data statistics = Snapshots.GameStatisticsSnapshot.PresentationData;
-			statistics.EmpireStatistics = new[] { (EmpireStatistics)Screens.Allocate(new EmpireStatistics()) };
+			statistics.EmpireStatistics = new[] { new EmpireStatistics() };
 			statistics.MiscStatsPerEmpireIndex = new[] { new GameStatisticsSnapshot.MiscStats { Rank = 1 } };
 			Snapshots.GameStatisticsSnapshot.SetPresentationData(statistics);
 			data.EmpireInfo[0].EmpireEndGameStatus = EmpireEndGameStatus.TechnoVictory;
@@ -245,7 +249,7 @@ namespace Mercury.Tests.InGameUI
 
 			Assert.True(GameFixture.RunUntil(() => window.Shown, 10));
 			Assert.False(Screens.Field<bool>(window, "isGameFinished"));
-			Assert.Equal("%Ordinal2", Screens.Text(Screens.Field<object>(Screens.Field<object>(window, "statistics"), "playerInfo"), "playerRankNumberLabel"));
+			Assert.Equal("%Ordinal2 2", Screens.Text(Screens.Field<object>(Screens.Field<object>(window, "statistics"), "playerInfo"), "playerRankNumberLabel"));
 		}
 	}
 }

@@ -55,8 +55,8 @@ namespace Mercury.Tests.Overlay
 		}
 
 		/// <summary>
-		/// The overlay key shows the overlay with the list of its windows, one of each overlay window of the game; the key
-		/// again hides it.
+		/// The overlay key shows the overlay with the list of its windows, one of each overlay window of the game; the windows
+		/// that read the snapshots open at the main menu, before any simulation fills them; the key again hides it.
 		/// </summary>
 		[Fact]
 		public void TheOverlayKeyShowsTheWindowList()
@@ -75,6 +75,18 @@ namespace Mercury.Tests.Overlay
 			Assert.Contains("FloatingWindow_FameRankingUtility", listed);
 			Assert.Equal(listed.Length, listed.Distinct().Count());
 			Assert.Equal(manager.PopupWindows.Count(), listed.Length);
+			string[] blank = { "FloatingWindow_CityAudio", "FloatingWindow_Collectible", "FloatingWindow_Surrender", "FloatingWindow_Trade" };
+			Assert.Empty(Mercury.Tests.Menus.Menus.ExceptionsDuring(() =>
+			{
+				foreach (string window in blank)
+				{
+					GUIRecorder.Click(window);
+					GameFixture.RunFrames(1);
+				}
+
+				GameFixture.RunFrames(1);
+			}));
+			Assert.All(blank, window => Assert.Contains(GUIRecorder.LastFrame, record => record.Kind == "Window" && record.Text == window));
 
 			OverlayTests.PressKey(KeyCode.BackQuote);
 
@@ -175,9 +187,9 @@ namespace Mercury.Tests.Overlay
 
 		/// <summary>
 		/// In game, the scenario editor draws the picked tab for the picked empire, each tab its own content (the military
-		/// tab the army that the user selected on the map), a technology's Unlock posts the editor order that completes it
-		/// for that empire, the military tab's Remove removes that unit from the selected army, and the path curiosity
-		/// tab's Create new path posts a new path.
+		/// tab the army that the user selected on the map, the civics tab each choice of a civic), a technology's Unlock
+		/// posts the editor order that completes it for that empire, the military tab's Remove removes that unit from the
+		/// selected army, and the path curiosity tab's Create new path posts a new path.
 		/// </summary>
 		[Fact]
 		public void TheScenarioEditorDrawsEachTabForThePickedEmpire()
@@ -206,7 +218,7 @@ namespace Mercury.Tests.Overlay
 				EmpireIndex = 1,
 				TechnologyInfo = new[] { new TechnologyInfo { TechnologyDefinitionName = new StaticString("Technology_Era1_Pottery"), TechnologyState = TechnologyStates.Available } },
 			});
-			Snapshots.CivicsScreenSnapshot.SetPresentationData(new CivicsScreenSnapshot.Data { CivicInfo = new CivicInfo[0] });
+			Snapshots.CivicsScreenSnapshot.SetPresentationData(new CivicsScreenSnapshot.Data { CivicInfo = new[] { new CivicInfo { CivicDefinitionName = new StaticString("Civic_Labour"), CivicStatusPerMajorEmpire = new Cyrotor.Mercury.Data.Simulation.CivicStatuses[2], ActiveChoiceIndexPerMajorEmpire = new byte[2] } } });
 			Snapshots.ScenarioEditionDiplomacySnapshot.SetPresentationData(new ScenarioEditionDiplomacySnapshot.Data
 			{
 				DiplomaticRelationInfos = new[] { new ScenarioEditionDiplomacySnapshot.DiplomaticRelationInfo { DiplomaticStateType = Cyrotor.Mercury.Data.Simulation.DiplomaticStateType.War }, default },
@@ -225,7 +237,7 @@ namespace Mercury.Tests.Overlay
 			foreach ((string tab, string drawn) in new[]
 			{
 				("Empire", "MoneyStock: 250"),
-				("Civics", "UnlockAll"),
+				("Civics", "     - Civic_Labour_Guilds (%Civic_Labour_GuildsTitle)"),
 				("Diplomacy", "Empire 0 : War"),
 				("Vision", "Add exploration"),
 				("Settlement", "Create city cursor"),

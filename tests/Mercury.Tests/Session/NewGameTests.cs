@@ -132,16 +132,37 @@ namespace Mercury.Tests.Session
 		}
 
 		/// <summary>
-		/// In game, the end turn button posts the empire's ready order to the sandbox.
+		/// After Quick start, while the loading screen waits for the simulation's world, the presentation's controllers
+		/// start with no exception (the game is restarted after).
+		/// </summary>
+		[Fact]
+		public void BeforeTheWorldTheControllersStartWithNoException()
+		{
+			this.game.StartToMainMenu();
+			PlayedSimulation.Stop();
+			Assert.Empty(Menus.ExceptionsDuring(() =>
+			{
+				Menus.Click(Menus.Window<MainMenuScreen>(), "quickStartButton");
+				Assert.True(GameFixture.RunUntil(() => LoadingScreen.Visible && Cyrotor.Mercury.Presentation.Presentation.PresentationCoroutineController != null, 30));
+				GameFixture.RunFrames(30);
+			}));
+			GameFixture.StartGame();
+		}
+
+		/// <summary>
+		/// In game, the end turn window shows the turn's number, and its button posts the empire's ready order to the
+		/// sandbox.
 		/// </summary>
 		[Fact]
 		public void EndTurnPostsTheEmpireReadyOrder()
 		{
 			GameSnapshot.Data data = InGame.NewGame();
 			data.LocalEmpireInfo.CanEndTurn = true;
+			data.CurrentTurn = 7;
 			NewGameTests.Launch(this.game, data);
 			EndTurnWindow endTurnWindow = Menus.Window<EndTurnWindow>();
 			Assert.True(GameFixture.RunUntil(() => endTurnWindow.Shown, 10));
+			Assert.True(GameFixture.RunUntil(() => Menus.Field<UILabel>(endTurnWindow, "turnCountLabel").Text == "%EndTurnWindowTurnNumberFormat 7", 5));
 			SandboxManager.PostedOrders.Clear();
 			Menus.Click(endTurnWindow, "endTurnButton");
 			Assert.Contains(SandboxManager.PostedOrders, order => order is OrderEmpireReady);
@@ -159,7 +180,7 @@ namespace Mercury.Tests.Session
 			EndGameWindow endGameWindow = Menus.Window<EndGameWindow>();
 			Assert.False(endGameWindow.Shown);
 			GameStatisticsSnapshot.Data statistics = Snapshots.GameStatisticsSnapshot.PresentationData;
-			statistics.EmpireStatistics = new[] { (EmpireStatistics)Mercury.Tests.InGameUI.Screens.Allocate(new EmpireStatistics()) };
+			statistics.EmpireStatistics = new[] { new EmpireStatistics() };
 			statistics.MiscStatsPerEmpireIndex = new GameStatisticsSnapshot.MiscStats[1];
 			Snapshots.GameStatisticsSnapshot.SetPresentationData(statistics);
 			data.EmpireInfo[0].EmpireEndGameStatus = EmpireEndGameStatus.TechnoVictory;
@@ -169,13 +190,16 @@ namespace Mercury.Tests.Session
 
 		/// <summary>
 		/// After a quick start, the pause menu shows the game's seed, and its Save writes a save into the local storage
-		/// folder, which its Load lists; back at the main menu, its Load lists the save too, and loading it takes the game in
-		/// game again, started from that save, with no exception logged from leaving the first game on.
+		/// folder, which its Load lists; back at the main menu, its Load lists the save too, with its name and turn, and
+		/// loading it takes the game in game again, started from that save, with no exception logged from leaving the first
+		/// game on.
 		/// </summary>
 		[Fact]
 		public void SaveFromThePauseMenuIsListedAndLoadedByLoad()
 		{
-			InGame.Start(this.game, Mercury.Tests.InGameUI.Screens.NewGame());
+			GameSnapshot.Data data = Mercury.Tests.InGameUI.Screens.NewGame();
+			data.CurrentTurn = 12;
+			InGame.Start(this.game, data);
 			PauseMenuModalWindow pauseMenu = Menus.Window<PauseMenuModalWindow>();
 			LoadSavesScreen savesScreen = Menus.Window<LoadSavesScreen>();
 			Menus.Click(Menus.Window<MenuBanner>(), "pauseMenuButton");
@@ -205,6 +229,8 @@ namespace Mercury.Tests.Session
 				Assert.True(GameFixture.RunUntil(() => GameFixture.IsAtMainMenu, 30));
 				Menus.Click(Menus.Window<MainMenuScreen>(), "loadButton");
 				Assert.True(GameFixture.RunUntil(() => Listed() != null, 10));
+				Assert.Equal("%GameSavesManualSaveTitleFormat " + title, Menus.Field<UILabel>(Listed(), "saveTitleLabel").Text);
+				Assert.Equal("%GameSavesTurnLabelTitleFormat 12", Menus.Field<UILabel>(Listed(), "turnLabel").Text);
 				Menus.Click(Listed(), "loadButton");
 				Assert.True(GameFixture.RunUntil(() => NewGameTests.RuntimeStateName == "RuntimeState_Staging", 30), NewGameTests.RuntimeStateName);
 				NewGameTests.PlayUntilInGame(Mercury.Tests.InGameUI.Screens.NewGame());
