@@ -34,13 +34,13 @@ namespace Mercury.Tests.Presentation
 		}
 
 		/// <summary>
-		/// The camera mover pans the camera east while the key of the camera map's right axis is held, and zooms out on the
-		/// wheel turned back.
+		/// In a started game, the camera mover pans the camera east while the key of the camera map's right axis is held, and
+		/// zooms out on the wheel turned back.
 		/// </summary>
 		[Fact]
 		public void TheCameraPansOnTheKeysAndZoomsOnTheWheel()
 		{
-			InGame.Enter(this.game, InGame.NewGame());
+			InGame.Start(this.game, InGame.NewGame());
 			Transform camera = RenderContextAccess.GetInstance<CameraGraphicService>(0).Camera.transform;
 			UnityEngine.Input.SetMousePosition(new Vector3(Screen.width / 2f, Screen.height / 2f, 0f));
 			GameFixture.RunFrames(30);
