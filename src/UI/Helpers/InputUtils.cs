@@ -260,7 +260,7 @@ namespace Cyrotor.Mercury.UI.Helpers
 		public static string GetActionSymbol(ActionMapDefinition.KeyBinding keyBinding)
 		{
 			KeyCode keyCode = (InputUtils.CurrentInputDevice() != InputType.None && keyBinding.JoystickKeyCode != KeyCode.None) ? keyBinding.JoystickKeyCode : keyBinding.KeyCode;
-			return "[" + keyCode.ToString() + "]";
+			return keyCode.GetKeyCodeSymbol();
 		}
 
 		/// <summary>
