@@ -20,8 +20,9 @@ namespace Mercury.Tests.InGameUI
 		}
 
 		/// <summary>
-		/// The management banner shows the empire's money; the end turn window's status items show the other empire's
-		/// status, playing (its border), then ready (its background), with no error; each button of the control banner opens its popup
+		/// The management banner shows the empire's money, and the empire banner its fame with the fame's UI mapper; the end
+		/// turn window's status items show the other empire's status, playing (its border), then ready (its background), with
+		/// no error; each button of the control banner opens its popup
 		/// (technology, society, religion), closing the one before. A notification that the simulation puts in the
 		/// notification banner's snapshot shows as an item of the banner with its UI mapper's title, and goes once the
 		/// simulation closes it; a toast that it puts there, unread, shows in the toast banner with its message.
@@ -32,6 +33,7 @@ namespace Mercury.Tests.InGameUI
 			GameSnapshot.Data data = Screens.NewGame(2);
 			data.EmpireInfo[0].MoneyStock = 250;
 			data.EmpireInfo[0].MoneyNet = 12;
+			data.EmpireInfo[0].FameStock = 40;
 			var errors = new System.Collections.Generic.List<string>();
 			System.Action<Cyrotor.LogMessage> onLog = message =>
 			{
@@ -45,6 +47,8 @@ namespace Mercury.Tests.InGameUI
 
 			ManagementBanner_Money money = Screens.Window<ManagementBanner>().GetComponentInChildren<ManagementBanner_Money>(true);
 			Assert.True(GameFixture.RunUntil(() => Screens.Text(money, "moneyStockLabel") == "250" && Screens.Text(money, "moneyNetLabel") == "12", 10));
+			EmpireBanner_FamePennant fame = Screens.Window<EmpireBanner>().GetComponentInChildren<EmpireBanner_FamePennant>(true);
+			Assert.True(GameFixture.RunUntil(() => fame.Shown && Screens.Field<TitleAndDescription>(fame, "tooltipTarget").Title == "%UIResourceType_FameTitle", 5));
 
 			EndTurnWindow_PlayerStatusItem[] statusItems = Screens.Field<EndTurnWindow_PlayerStatusItem[]>(Screens.Field<EndTurnWindow_PlayerStatus>(Screens.Window<EndTurnWindow>(), "playerStatus"), "itemsPerEmpireIndex");
 			Assert.True(GameFixture.RunUntil(() => Screens.Field<Cyrotor.UI.Renderers.UIAbstractImage>(statusItems[1], "border").enabled, 5));
