@@ -107,6 +107,17 @@ namespace Mercury.Tests
 			}
 		}
 
+		/// <summary>
+		/// Presses and releases a key as the user does, a frame each.
+		/// </summary>
+		public static void PressKey(KeyCode key)
+		{
+			Input.SetKey(key, true);
+			GameFixture.RunFrames(1);
+			Input.SetKey(key, false);
+			GameFixture.RunFrames(1);
+		}
+
 		private static void RunToEnd(System.Collections.IEnumerator routine)
 		{
 			while (routine.MoveNext())

@@ -94,9 +94,7 @@ namespace Mercury.Tests.InGameUI
 			Assert.True(GameFixture.RunUntil(() => armyScreen.Shown && !settlementScreen.Shown, 10));
 			Assert.Equal(2, Screens.Field<Cyrotor.UI.PerformanceList<UnitItem_Toggle>>(Screens.Field<object>(armyScreen, "militaryForceManagementPanel"), "filledUnitItems").Count);
 			Assert.Equal(Cyrotor.Mercury.Data.Tutorial.TutorialDomain.ArmyCursor, Screens.Field<Cyrotor.Mercury.Data.Tutorial.TutorialDomain>(PresentationRoot.PresentationTutorialController, "currentCursorDomain"));
-			UnityEngine.Input.SetKey(KeyCode.Escape, true);
-			GameFixture.RunFrames(1);
-			UnityEngine.Input.SetKey(KeyCode.Escape, false);
+			GameFixture.PressKey(KeyCode.Escape);
 			Assert.True(GameFixture.RunUntil(() => !armyScreen.Shown, 5));
 
 			var squadron = Snapshots.SquadronCursorSnapshot.PresentationData;

@@ -95,25 +95,14 @@ namespace Mercury.Tests.MapEditor
 		/// </summary>
 		private static void QuitTheEditor()
 		{
-			MapEditorTests.PressKey(KeyCode.BackQuote);
+			GameFixture.PressKey(KeyCode.BackQuote);
 			GUIRecorder.Click("FloatingWindow_MapEditor");
 			GameFixture.RunFrames(1);
 			GUIRecorder.Click("Outgame");
 			Assert.True(GameFixture.RunUntil(() => GameFixture.IsAtMainMenu, 30));
 			GUIRecorder.Click("FloatingWindow_MapEditor");
 			GameFixture.RunFrames(1);
-			MapEditorTests.PressKey(KeyCode.BackQuote);
-		}
-
-		/// <summary>
-		/// Presses and releases a key as the user does, a frame each.
-		/// </summary>
-		private static void PressKey(KeyCode key)
-		{
-			Input.SetKey(key, true);
-			GameFixture.RunFrames(1);
-			Input.SetKey(key, false);
-			GameFixture.RunFrames(1);
+			GameFixture.PressKey(KeyCode.BackQuote);
 		}
 	}
 }

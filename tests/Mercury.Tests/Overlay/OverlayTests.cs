@@ -65,7 +65,7 @@ namespace Mercury.Tests.Overlay
 			PopupWindowManager manager = UnityEngine.Object.FindObjectOfType<PopupWindowManager>();
 			Assert.False(manager.IsVisible);
 
-			OverlayTests.PressKey(KeyCode.BackQuote);
+			GameFixture.PressKey(KeyCode.BackQuote);
 
 			Assert.True(manager.IsVisible);
 			string[] listed = GUIRecorder.LastFrame.Where(record => record.Kind == "Toggle").Select(record => record.Text).ToArray();
@@ -88,7 +88,7 @@ namespace Mercury.Tests.Overlay
 			}));
 			Assert.All(blank, window => Assert.Contains(GUIRecorder.LastFrame, record => record.Kind == "Window" && record.Text == window));
 
-			OverlayTests.PressKey(KeyCode.BackQuote);
+			GameFixture.PressKey(KeyCode.BackQuote);
 
 			Assert.False(manager.IsVisible);
 			Assert.DoesNotContain(GUIRecorder.LastFrame, record => record.Text == "FloatingWindow_Chat");
@@ -110,7 +110,7 @@ namespace Mercury.Tests.Overlay
 				RemoteSandboxReplicatedDataCount = 1,
 			});
 			SandboxManager.DropReceivedOrders = false;
-			OverlayTests.PressKey(KeyCode.BackQuote);
+			GameFixture.PressKey(KeyCode.BackQuote);
 
 			GUIRecorder.Click("FloatingWindow_RemoteSandboxes");
 			GameFixture.RunFrames(1);
@@ -134,15 +134,15 @@ namespace Mercury.Tests.Overlay
 		public void TheChatWindowSendsWhatIsTypedAndShowsIt()
 		{
 			this.game.StartToMainMenu();
-			OverlayTests.PressKey(KeyCode.BackQuote);
+			GameFixture.PressKey(KeyCode.BackQuote);
 			GUIRecorder.Click("FloatingWindow_Chat");
 			GameFixture.RunFrames(1);
-			OverlayTests.PressKey(KeyCode.BackQuote);
+			GameFixture.PressKey(KeyCode.BackQuote);
 			Mercury.Tests.Presentation.InGame.Enter(this.game, Mercury.Tests.Presentation.InGame.NewGame());
-			OverlayTests.PressKey(KeyCode.BackQuote);
+			GameFixture.PressKey(KeyCode.BackQuote);
 
 			GUIRecorder.SetText("chat-input", "Greetings, neighbours");
-			OverlayTests.PressKey(KeyCode.Return);
+			GameFixture.PressKey(KeyCode.Return);
 
 			Assert.Contains(GUIRecorder.LastFrame, record => record.Kind == "TextArea" && record.Text.EndsWith("\nGreetings, neighbours"));
 			Assert.Contains(GUIRecorder.LastFrame, record => record.Kind == "TextField" && record.Text == string.Empty);
@@ -166,7 +166,7 @@ namespace Mercury.Tests.Overlay
 			Snapshots.GameSnapshot.Enabled = true;
 			Snapshots.SandboxSnapshot.SetPresentationData(new SandboxSnapshot.Data());
 			Snapshots.SandboxSnapshot.Enabled = true;
-			OverlayTests.PressKey(KeyCode.BackQuote);
+			GameFixture.PressKey(KeyCode.BackQuote);
 
 			GUIRecorder.Click("FloatingWindow_SandboxStatus");
 			GUIRecorder.Click("FloatingWindow_FameRankingUtility");
@@ -223,7 +223,7 @@ namespace Mercury.Tests.Overlay
 			{
 				DiplomaticRelationInfos = new[] { new ScenarioEditionDiplomacySnapshot.DiplomaticRelationInfo { DiplomaticStateType = Cyrotor.Mercury.Data.Simulation.DiplomaticStateType.War }, default },
 			});
-			OverlayTests.PressKey(KeyCode.BackQuote);
+			GameFixture.PressKey(KeyCode.BackQuote);
 			GUIRecorder.Click("FloatingWindow_ScenarioEditor");
 			GameFixture.RunFrames(1);
 
@@ -306,12 +306,12 @@ namespace Mercury.Tests.Overlay
 			data.CollectibleInfo = new ArrayWithFrame<CollectibleInfo>(new[] { new CollectibleInfo { TileIndex = tile } }, 1);
 			Mercury.Tests.Presentation.InGame.Enter(this.game, data);
 			Snapshots.ScenarioEditionSnapshot.SetPresentationData(new ScenarioEditionSnapshot.Data { SpawnPointInfo = new SpawnPointInfo { Data = new[] { new SpawnPointInfo { TileIndex = tile, EmpireIndex = 2, AnimalGroupIndex = -1 } } } });
-			OverlayTests.PressKey(KeyCode.BackQuote);
+			GameFixture.PressKey(KeyCode.BackQuote);
 			GUIRecorder.Click("FloatingWindow_ScenarioEditor");
 			GameFixture.RunFrames(1);
 			GUIRecorder.Click("Empire 1");
 			GameFixture.RunFrames(1);
-			OverlayTests.PressKey(KeyCode.BackQuote);
+			GameFixture.PressKey(KeyCode.BackQuote);
 
 			EditorOrderSetExploration exploration = Assert.IsType<EditorOrderSetExploration>(OverlayTests.UseMapTool(tile, "Vision", "Add exploration"));
 			Assert.Equal(1, exploration.EmpireIndex);
@@ -332,14 +332,14 @@ namespace Mercury.Tests.Overlay
 		/// </summary>
 		private static object UseMapTool(int tileIndex, params string[] controls)
 		{
-			OverlayTests.PressKey(KeyCode.BackQuote);
+			GameFixture.PressKey(KeyCode.BackQuote);
 			foreach (string control in controls)
 			{
 				GUIRecorder.Click(control);
 				GameFixture.RunFrames(1);
 			}
 
-			OverlayTests.PressKey(KeyCode.BackQuote);
+			GameFixture.PressKey(KeyCode.BackQuote);
 			SandboxManager.PostedOrders.Clear();
 			OverlayTests.Click(tileIndex);
 			return Assert.Single(SandboxManager.PostedOrders);
@@ -361,17 +361,6 @@ namespace Mercury.Tests.Overlay
 			GameFixture.RunFrames(2);
 			Input.SetMouseButton(0, false);
 			GameFixture.RunFrames(2);
-		}
-
-		/// <summary>
-		/// Presses and releases a key as the user does, a frame each.
-		/// </summary>
-		private static void PressKey(KeyCode key)
-		{
-			Input.SetKey(key, true);
-			GameFixture.RunFrames(1);
-			Input.SetKey(key, false);
-			GameFixture.RunFrames(1);
 		}
 	}
 }

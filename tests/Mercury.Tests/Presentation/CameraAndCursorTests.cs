@@ -158,9 +158,7 @@ namespace Mercury.Tests.Presentation
 
 			Cyrotor.Mercury.UI.PauseMenuModalWindow pauseMenu = Cyrotor.Mercury.UI.Helpers.WindowsUtils.GetWindow<Cyrotor.Mercury.UI.PauseMenuModalWindow>();
 			Assert.True(pauseMenu.Shown);
-			UnityEngine.Input.SetKey(KeyCode.Escape, true);
-			GameFixture.RunFrames(2);
-			UnityEngine.Input.SetKey(KeyCode.Escape, false);
+			GameFixture.PressKey(KeyCode.Escape);
 			Assert.True(GameFixture.RunUntil(() => !pauseMenu.Shown, 5));
 		}
 	}
