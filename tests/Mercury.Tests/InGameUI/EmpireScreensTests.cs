@@ -21,7 +21,8 @@ namespace Mercury.Tests.InGameUI
 		/// At the game's end (game over, three empires ranked by their final fame), the end game window opens on the podium
 		/// once its logo animation ends, with a place for each ranked empire in the order of the ranking, revealed by the
 		/// podium's show animation with its fame picto: its rank and its final fame. Next goes on to the avatar presentation,
-		/// then to the statistics, where Quit goes back to the main menu.
+		/// then to the statistics, where Quit goes back to the main menu, while the simulation presents its game snapshot
+		/// again after each Next and the windows refresh with the window shown.
 		/// </summary>
 		[Fact]
 		public void ThePodiumShowsTheEmpiresPlacesAtTheGamesEnd()
@@ -62,9 +63,13 @@ namespace Mercury.Tests.InGameUI
 			}
 
 			Screens.Field<Cyrotor.UI.Interactables.UIButton>(window, "nextPanelButton").Click();
+			Snapshots.GameSnapshot.SetPresentationData(data);
+			GameFixture.RunFrames(2);
 			Assert.True(GameFixture.RunUntil(() => Screens.Field<EndGameWindow.EndGamePanel>(window, "currentPanel") == EndGameWindow.EndGamePanel.AvatarPresentation, 10));
 			Assert.False(podium.UITransform.VisibleSelf);
 			Screens.Field<Cyrotor.UI.Interactables.UIButton>(window, "nextPanelButton").Click();
+			Snapshots.GameSnapshot.SetPresentationData(data);
+			GameFixture.RunFrames(2);
 			Assert.True(GameFixture.RunUntil(() => Screens.Field<EndGameWindow.EndGamePanel>(window, "currentPanel") == EndGameWindow.EndGamePanel.Stats, 10));
 			Screens.Field<Cyrotor.UI.Interactables.UIButton>(window, "quitButton").Click();
 			Assert.True(GameFixture.RunUntil(() => GameFixture.IsAtMainMenu, 30));

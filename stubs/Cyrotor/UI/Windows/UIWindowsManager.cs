@@ -134,6 +134,11 @@ namespace Cyrotor.UI.Windows
 
 		public void UpdateWindowVisibility(UIWindow window, bool visible, bool instant)
 		{
+			if (window == null || visible == (window.Shown || window.IsShowPending))
+			{
+				return;
+			}
+
 			if (visible)
 			{
 				this.ShowWindow(window, instant);
