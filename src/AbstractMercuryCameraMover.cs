@@ -532,12 +532,13 @@ public abstract class AbstractMercuryCameraMover : BaseCameraMover, ICameraZoomR
 	}
 	private void HandleKeyboardAbscissaChange(CameraUpdateContext cameraUpdateContext)
 	{
-		if (cameraUpdateContext.KeyboardAndControllerPropulsion.y != 0f || cameraUpdateContext.KeyboardAndControllerPropulsion.x != 0f)
+		if (cameraUpdateContext.KeyboardAndControllerPropulsion.y != 0f || cameraUpdateContext.KeyboardAndControllerPropulsion.x != 0f || cameraUpdateContext.KeyboardAndControllerPropulsion.z != 0f)
 		{
 			focusedElement = null;
 		}
 		keyboardAbscissaVelocity = Mathf.SmoothDamp(keyboardAbscissaVelocity, cameraUpdateContext.KeyboardAndControllerPropulsion.y, ref keyboardAbscissaAcceleration, cameraUpdateContext.DampingProfile.KeyboardAbscissaDampingDuration, LowMaxVelocity, cameraUpdateContext.Dt);
 		float num = keyboardAbscissaVelocity * cameraUpdateContext.DampingProfile.KeyboardAbscissaSpeed * cameraUpdateContext.Dt;
+		num = Mathf.Clamp(abscissa + num, Mathf.Min(abscissa, minZoomRatio), Mathf.Max(abscissa, maxZoomRatio)) - abscissa;
 		// Each pending amount is consumed by the step SmoothDamp takes from 0 toward it this
 		// frame, so the remainder shrinks toward zero.
 		float num2 = Mathf.SmoothDamp(0f, scrollWheelAbscissaToDo, ref scrollWheelAbscissaToDoVelocity, cameraUpdateContext.DampingProfile.ScrollWheelAbscissaDampingDuration, LowMaxVelocity, cameraUpdateContext.Dt);
