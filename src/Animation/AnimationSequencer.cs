@@ -119,6 +119,18 @@ namespace Cyrotor.Mercury.Animation
             input.PreviousFrameCurrentStateLoopCount = 0;
             input.PreviousFrameCurrentStateTime = 0;
             input.PreviousFrameCurrentStateDuration = 0f;
+
+            // A destination from the previous controller cannot apply to this one
+            input.DestinationStateIndex = -1;
+            input.DestinationStateLoopCount = 0;
+            input.DestinationStateTime = 0;
+            input.DestinationStateDuration = 0f;
+            input.DestinationDurationNextUpdateFrame = -1;
+            input.TransitionTime = 0f;
+            input.TransitionDuration = 0f;
+            input.PreviousFrameDestinationStateLoopCount = 0;
+            input.PreviousFrameDestinationStateTime = 0;
+            input.PreviousFrameDestinationStateDuration = 0f;
         }
 
         /// <summary>
