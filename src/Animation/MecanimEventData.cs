@@ -426,7 +426,7 @@ namespace Cyrotor.Mercury.Animation
 			AnimatorControllerCollection animatorControllerCollection = AnimatorControllerCollection.Instance();
 			int controllerIndex = -1;
 			// An override controller takes priority and maps to its base controller's index. If
-			// nothing matches, controllerIndex stays at -1 and the array index below throws.
+			// nothing matches, controllerIndex stays at -1 and the name is reported as unknown.
 			if (!AnimatorOverrideControllerReference.Guid.IsNull)
 			{
 				for (int i = 0; i < animatorControllerCollection.OverrideControllers.Length; i++)
@@ -449,6 +449,10 @@ namespace Cyrotor.Mercury.Animation
 						break;
 					}
 				}
+			}
+			if (controllerIndex < 0)
+			{
+				return "unknown";
 			}
 			ref AnimatorController controller = ref animatorControllerCollection.AnimatorControllers[controllerIndex];
 			for (int k = 0; k < controller.AllStates.Length; k++)
