@@ -140,10 +140,9 @@ namespace Cyrotor.Mercury.Animation
 
 		public void UnloadIFN()
 		{
-			if (loaded)
-			{
-				Unload();
-			}
+			// The flag stays false when one sub data failed, while the others are loaded, so every
+			// sub data is unloaded whatever the flag.
+			Unload();
 		}
 
 		/// <summary>
