@@ -284,9 +284,9 @@ namespace Cyrotor.Mercury.Animation
 
 				// Voice lines skip the distance test and are sent even when the AudioEventHandle
 				// is null.
-				if(mecanimEvent.SFX.UnitVoiceKey != UnitVoiceKey.None)
+				if(mecanimEvent.SFX.UnitVoiceKey != UnitVoiceKey.None && this.AlterationController != null)
 				{
-					// Throws if the object has no AlterationController, because the property is
+					// Skipped if the object has no AlterationController, because the property is
 					// then null.
 					var render = this.AlterationController.Pawn;
 					var unitVoiceParameters = new UnitVoiceParameters(mecanimEvent.SFX.UnitVoiceKey, render.PresentationUnit.PresentationUnitDefinition.UnitVoiceProvider, render.Definition.UnitVoiceGender, audioEmitter.AudioEntityGUID);
