@@ -520,7 +520,7 @@ namespace Cyrotor.Mercury.Audio
 			{
 				audioScaleGroup.AddAudioEntity(audioEntityGUID);
 			}
-			audioScaleGroup.SetBracket(this.slotsPerBracket[this.slotsPerBracket.Length - 1], true);
+			audioScaleGroup.SetBracket(this.slotsPerBracket.Length - 1, true);
 			// A new group follows the current debug setting, so the feedback stays consistent when
 			// the setting was changed earlier.
 			audioScaleGroup.ShowAudioScaleGroups3DFeedback(this.audioScaleGroups3DFeedbackShown);
