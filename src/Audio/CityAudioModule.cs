@@ -473,10 +473,11 @@ namespace Cyrotor.Mercury.Audio
 						cluster.AudioEmitter = audioEmitterWrapperPool.Find(cluster.Districts.Data[computeFocusedDistrictResult.DistrictIndex].TileIndex, wwiseData.PlayBaseLayerEvent.Value);
 					}
 					// Get may return a wrapper that was unloaded by PostBuildLayers or never
-					// loaded at all.
+					// loaded at all, or one freed by PreBuildLayers that still plays another event.
 					if (cluster.AudioEmitter == null)
 					{
 						cluster.AudioEmitter = audioEmitterWrapperPool.Get();
+						cluster.AudioEmitter.StopAll();
 						if (!cluster.AudioEmitter.IsLoaded)
 						{
 							cluster.AudioEmitter.Load();
@@ -496,6 +497,10 @@ namespace Cyrotor.Mercury.Audio
 					}
 					if (ActiveStatusCategory != null && ActiveStatusCategory.CityBaseLayerAudioEvent.Value != null)
 					{
+						if ((Object)cluster.AudioEmitter.AudioEventHandles[1].Start != (Object)ActiveStatusCategory.CityBaseLayerAudioEvent.Value)
+						{
+							cluster.AudioEmitter.Stop(1);
+						}
 						cluster.AudioEmitter.AudioEventHandles[1] = new AudioEmitterWrapper.EventHandlePair(ActiveStatusCategory.CityBaseLayerAudioEvent.Value);
 					}
 					else
@@ -614,6 +619,9 @@ namespace Cyrotor.Mercury.Audio
 						if (cluster.AudioEmitter == null)
 						{
 							cluster.AudioEmitter = audioEmitterWrapperPool.Get();
+							cluster.AudioEmitter.StopAll();
+							cluster.AudioEmitter.AudioEventHandles[1] = AudioEmitterWrapper.EventHandlePair.Null;
+							cluster.AudioEmitter.AudioEventHandles[2] = AudioEmitterWrapper.EventHandlePair.Null;
 							cluster.AudioEmitter.AudioEventHandles[0] = new AudioEmitterWrapper.EventHandlePair(districtLayerPlayEvent);
 							if (!cluster.AudioEmitter.IsLoaded)
 							{
@@ -780,8 +788,8 @@ namespace Cyrotor.Mercury.Audio
 			private Vector3 currentPosition = Vector3.zero;
 
 			/// <summary>
-			/// Caches the last values sent, so RTPCs are posted only on change. The caches survive
-			/// Release.
+			/// Caches the last values sent, so RTPCs are posted only on change. Release clears the
+			/// caches.
 			/// </summary>
 			private int lastSetTileNumber = -1;
 
@@ -857,6 +865,8 @@ namespace Cyrotor.Mercury.Audio
 				audioService = null;
 				Guid = AudioEntityGUID.Invalid;
 				IsLoaded = false;
+				lastSetTileNumber = -1;
+				lastSetEraIndex = -1;
 			}
 
 			public void UpdateProperties(ref WwiseData wwiseData, int tileNumber, int eraIndex)
