@@ -503,7 +503,7 @@ namespace Cyrotor.Mercury.Audio
 			}
 			if (!audioEventShufflePool3.IsEmpty)
 			{
-				playlist.AddRange(audioEventShufflePool3);
+				playlist.Add(audioEventShufflePool3.Peek());
 			}
 			// When only one pool has tracks, that pool is played whole with no interleaving. When
 			// both are empty, only the start tracks can be in the playlist.
