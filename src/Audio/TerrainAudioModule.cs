@@ -279,6 +279,11 @@ namespace Cyrotor.Mercury.Audio
 			if (cluster.AudioEmitterWrapper == null)
 			{
 				cluster.AudioEmitterWrapper = this.audioEmitterWrapperPool.Get();
+				if (cluster.AudioEmitterWrapper.IsPlaying)
+				{
+					cluster.AudioEmitterWrapper.StopEvent();
+				}
+
 				cluster.AudioEmitterWrapper.AudioEventHandle = audioEventHandle;
 
 				// A pooled emitter can be free but still loaded until the post-build pass, so
@@ -488,6 +493,7 @@ namespace Cyrotor.Mercury.Audio
 				this.numTilesInClusterRTPC = null;
 				this.guid = AudioEntityGUID.Invalid;
 				this.IsLoaded = false;
+				this.NumTiles = -1;
 			}
 
 			public void PlayEvent(int numTiles)
