@@ -65,8 +65,8 @@ namespace Cyrotor.Mercury.Automation
         {
             if (turnIndex != this.lastAllowTurnIndex)
             {
-                // timer is never assigned in the code shown, so this call relies on it being set
-                // before the first turn.
+                // A fresh timer is started for each new turn index.
+                this.timer = new Stopwatch();
                 this.timer.Start();
                 this.lastAllowTurnIndexChangeDate = Time.time;
                 this.lastAllowTurnIndex = turnIndex;
