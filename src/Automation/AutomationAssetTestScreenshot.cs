@@ -42,7 +42,7 @@ namespace Cyrotor.Mercury.Automation
             //create path if required.
             var directory = System.IO.Path.GetDirectoryName(path);
             // CaptureScreenshot does not create missing folders.
-            if (!Directory.Exists(directory))
+            if (!string.IsNullOrEmpty(directory) && !Directory.Exists(directory))
             {
                 Directory.CreateDirectory(directory);
             }
