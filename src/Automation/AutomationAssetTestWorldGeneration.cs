@@ -52,8 +52,8 @@ namespace Cyrotor.Mercury.Automation
 
                 Session.SetLastMessage($"WorldGeneration start width {worldGenInput.Options.WorldWidth}, height {worldGenInput.Options.WorldHeight}, seed {worldGenInput.Options.GameSeed} and timeout {parameter.Timeout}.");
 
-                // The stopwatch is started but never reset, so each timeout check also counts time
-                // from earlier parameters.
+                // A fresh stopwatch per parameter, so each timeout check counts only this generation.
+                watch = new Cyrotor.Stopwatch();
                 watch.Start();
 
                 // DoTask runs within this frame, so the frame stalls until generation is done.
