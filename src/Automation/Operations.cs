@@ -301,6 +301,7 @@ namespace Cyrotor.Mercury.Automation
 
                     // Define preference
                     timer.Stop();
+                    globalTimer = new Stopwatch();
                     globalTimer.Start();
                     if (MercuryPreferences.AutoTestUseAIEmpireReady)
                     {
@@ -368,8 +369,8 @@ namespace Cyrotor.Mercury.Automation
                         }
                         else
                         {
-                            // After 320 seconds in total, this reports a timeout, saves, and calls
-                            // OnPassTurnTimeout to write the battle report dump.
+                            // After 320 seconds on this turn, this reports a timeout, saves, and
+                            // calls OnPassTurnTimeout to write the battle report dump.
                             yield return Assert.CheckTimeoutWithSave(320d, 
                                 globalTimer, 
                                 string.Format("Stuck while passing to turn {0}. Sandbox state is {1}. {2} battles in progress", 
