@@ -337,7 +337,10 @@ namespace Cyrotor.Mercury.Avatar
                 {
                     // Colors are reapplied after the fragments, so they apply on top of the new
                     // parts.
-                    Apply(avatar, avatar.ColorPerSlot[index]);
+                    if (avatar.ColorPerSlot[index] != null)
+                    {
+                        Apply(avatar, avatar.ColorPerSlot[index]);
+                    }
                 }
             }
 
@@ -363,7 +366,10 @@ namespace Cyrotor.Mercury.Avatar
                 // current colors.
                 for (int index = 0; index < colorCount; index++)
                 {
-                    Apply(avatar, avatar.ColorPerSlot[index]);
+                    if (avatar.ColorPerSlot[index] != null)
+                    {
+                        Apply(avatar, avatar.ColorPerSlot[index]);
+                    }
                 }
             }
         }
@@ -1479,7 +1485,10 @@ namespace Cyrotor.Mercury.Avatar
                 int colorCount = avatar.ColorPerSlot.Length;
                 for (int index = 0; index < colorCount; index++)
                 {
-                    Apply(avatar, avatar.ColorPerSlot[index]);
+                    if (avatar.ColorPerSlot[index] != null)
+                    {
+                        Apply(avatar, avatar.ColorPerSlot[index]);
+                    }
                 }
             }
 
