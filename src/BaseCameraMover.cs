@@ -256,6 +256,10 @@ public class BaseCameraMover : LoadableBehaviour
     if (this.videoCaptureRecorder != null)
     {
       this.videoCaptureRecorder.Stop(false, false);
+      if (this.videoCaptureRecorder.MultiFrame > 1 && this.camera)
+      {
+        this.camera.ResetProjectionMatrix();
+      }
     }
 
     float duration = cameraTrack?.Duration ?? 0f;
@@ -280,6 +284,10 @@ public class BaseCameraMover : LoadableBehaviour
     if (this.videoCaptureRecorder != null)
     {
       this.videoCaptureRecorder.Stop(false, false);
+      if (this.videoCaptureRecorder.MultiFrame > 1 && this.camera)
+      {
+        this.camera.ResetProjectionMatrix();
+      }
     }
     this.videoCaptureRecorder = null;
     this.createVideoFile = false;
@@ -357,6 +365,10 @@ public class BaseCameraMover : LoadableBehaviour
       if (this.Player == null || !this.Player.Playing)
       {
         this.videoCaptureRecorder.Stop(this.createVideoFile, this.cleanup);
+        if (this.videoCaptureRecorder.MultiFrame > 1)
+        {
+          this.camera.ResetProjectionMatrix();
+        }
         this.videoCaptureRecorder = null;
         this.createVideoFile = false;
         this.cleanup = false;
