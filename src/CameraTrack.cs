@@ -279,9 +279,8 @@ public class CameraTrack : InspectableScriptableObject
       if (this.keyIndex + 1 < keyCount)
       {
         float currentKeyTime = this.track.Keys[this.keyIndex + 1].DT;
-        // Clamp01 keeps the weight in [0,1]; a DT of zero makes the division infinite, and the
-        // clamp takes it to 1.
-        float weight = Mathf.Clamp01(this.currentKeyEllapsedTime / currentKeyTime);
+        // Clamp01 keeps the weight in [0,1]; a DT of zero gives a weight of 1.
+        float weight = currentKeyTime != 0.0f ? Mathf.Clamp01(this.currentKeyEllapsedTime / currentKeyTime) : 1.0f;
 
         current = CameraTrackKey.Lerp(ref this.track.Keys[this.keyIndex], ref this.track.Keys[this.keyIndex + 1], weight);
       }
