@@ -33,9 +33,9 @@ namespace Cyrotor.Mercury.EffectMapper
 		{
 			Start();
 			int length = categories.Length;
-			// Arrays only grow. For example, a first call with 3 categories and a second with 2
-			// keeps length 3, and slot 2 is not cleared on the second call.
-			if (StatusCategoriesCount < length)
+			// Arrays are resized to match the category count. For example, a first call with 3
+			// categories and a second with 2 leaves length 2 after the second call.
+			if (StatusCategoriesCount != length)
 			{
 				Array.Resize(ref workingEffectEvaluations, length);
 				Array.Resize(ref EffectEvaluations, length);
@@ -99,8 +99,7 @@ namespace Cyrotor.Mercury.EffectMapper
 
 		protected override void Close()
 		{
-			// Iterates over the full working array length, which can be larger than the category
-			// count of the current request.
+			// Iterates over the full working array length, which Start sets to the category count.
 			int num = workingEffectEvaluations?.Length ?? 0;
 			for (int i = 0; i < num; i++)
 			{
