@@ -43,7 +43,10 @@ namespace Cyrotor.Mercury
         /// </summary>
         public void Button_Continue()
         {
-            this.messages.RemoveAt(0);
+            lock (this.messages)
+            {
+                this.messages.RemoveAt(0);
+            }
             this.ShowNextMessage();
         }
         public void Button_CopyToClipboard()
@@ -58,7 +61,10 @@ namespace Cyrotor.Mercury
             if (this.DisplayedMessage != null && string.IsNullOrEmpty(this.DisplayedMessage.Hash) == false)
             {
                 this.ignores.Add(this.DisplayedMessage.Hash);
-                this.messages.RemoveAll(message => (message.Hash == this.DisplayedMessage.Hash));
+                lock (this.messages)
+                {
+                    this.messages.RemoveAll(message => (message.Hash == this.DisplayedMessage.Hash));
+                }
             }
             this.ShowNextMessage();
         }
@@ -111,7 +117,12 @@ namespace Cyrotor.Mercury
         /// </summary>
         protected virtual void LateUpdate()
         {
-            if (this.visible == false && this.DisplayedMessage == null && this.messages.Count != 0)
+            int count;
+            lock (this.messages)
+            {
+                count = this.messages.Count;
+            }
+            if (this.visible == false && this.DisplayedMessage == null && count != 0)
             {
                 this.ShowWindow();
                 this.ShowNextMessage();
@@ -120,6 +131,8 @@ namespace Cyrotor.Mercury
         protected virtual void OnDestroy()
         {
             instance = null;
+            Diagnostics.MessageLogged -= Diagnostics_MessageLogged;
+            UnityEngine.Application.logMessageReceived -= Application_LogMessageReceived;
         }
         [SerializeField]
         private OverlayCamera overlayCamera;
@@ -233,13 +246,18 @@ namespace Cyrotor.Mercury
                 Changed();
             }
 
-            if (this.messages.Count == 0)
+            Message next;
+            lock (this.messages)
+            {
+                next = (this.messages.Count != 0) ? this.messages[0] : null;
+            }
+            if (next == null)
             {
                 this.ShowWindow(false);
                 this.DisplayedMessage = null;
                 return;
             }
-            this.DisplayedMessage = this.messages[0];
+            this.DisplayedMessage = next;
             this.errorWindowTitle.text = this.DisplayedMessage.LogLevel.ToString();
             var maximumCountMessages = 5;
             // 65000 split over 5 messages gives 13000 characters at most shown per message.
@@ -358,8 +376,8 @@ namespace Cyrotor.Mercury
         private abstract class Message
         {
             /// <summary>
-            /// Shared static builder and hasher: parsing is not reentrant, so messages must be
-            /// built from one thread at a time.
+            /// Shared static builder and hasher: each is used under its own lock, so messages may
+            /// be built from several threads.
             /// </summary>
             private static readonly StringBuilder StringBuilder;
             private static readonly MD5 MD5;
@@ -385,7 +403,11 @@ namespace Cyrotor.Mercury
                     // ASCII encoding maps non-ASCII characters to '?', so texts differing only
                     // there share a hash.
                     var bytes = Encoding.ASCII.GetBytes(value);
-                    var result = MD5.ComputeHash(bytes);
+                    byte[] result;
+                    lock (MD5)
+                    {
+                        result = MD5.ComputeHash(bytes);
+                    }
                     // Hash is the MD5 digest as dash-separated hex pairs.
                     this.hash = BitConverter.ToString(result);
                 }
@@ -404,41 +426,47 @@ namespace Cyrotor.Mercury
             }
             protected void Parse(string condition, string stackTrace)
             {
-                StringBuilder.Length = 0;
-                StringBuilder.Append(condition);
-                if (string.IsNullOrEmpty(stackTrace) == false)
+                lock (StringBuilder)
                 {
-                    // A blank line separates the condition from the stack trace.
-                    StringBuilder.Append("\r\n");
-                    StringBuilder.Append("\r\n");
-                    StringBuilder.Append(stackTrace);
+                    StringBuilder.Length = 0;
+                    StringBuilder.Append(condition);
+                    if (string.IsNullOrEmpty(stackTrace) == false)
+                    {
+                        // A blank line separates the condition from the stack trace.
+                        StringBuilder.Append("\r\n");
+                        StringBuilder.Append("\r\n");
+                        StringBuilder.Append(stackTrace);
+                    }
+                    this.Content = StringBuilder.ToString();
                 }
-                this.Content = StringBuilder.ToString();
             }
             protected void Parse(LogMessage message)
             {
-                StringBuilder.Length = 0;
-                StringBuilder.Append(message.Message);
-                if (message.StackFrames != null && message.StackFrames.Length != 0)
+                lock (StringBuilder)
                 {
-                    StringBuilder.Append("\r\n");
-                    for (int i = 0; i < message.StackFrames.Length; i++)
+                    StringBuilder.Length = 0;
+                    StringBuilder.Append(message.Message);
+                    if (message.StackFrames != null && message.StackFrames.Length != 0)
                     {
-                        System.Diagnostics.StackFrame stackFrame = message.StackFrames[i];
-                        if (stackFrame != null)
+                        StringBuilder.Append("\r\n");
+                        for (int i = 0; i < message.StackFrames.Length; i++)
                         {
-                            StringBuilder.Append("\r\n");
-                            var method = stackFrame.GetMethod();
-                            // Frames without method info read "Unknown"; missing file names appear
-                            // empty.
-                            string name = (method != null) ? method.Name : "Unknown";
-                            string fileName = stackFrame.GetFileName();
-                            int fileLineNumber = stackFrame.GetFileLineNumber();
-                            StringBuilder.AppendFormat("at {0} in {1}:line {2}", name, fileName, fileLineNumber);
+                            System.Diagnostics.StackFrame stackFrame = message.StackFrames[i];
+                            if (stackFrame != null)
+                            {
+                                StringBuilder.Append("\r\n");
+                                var method = stackFrame.GetMethod();
+                                // Frames without method info read "Unknown"; missing file names appear
+                                // empty.
+                                string name = (method != null) ? method.Name : "Unknown";
+                                string fileName = stackFrame.GetFileName();
+                                int fileLineNumber = stackFrame.GetFileLineNumber();
+                                StringBuilder.AppendFormat("at {0} in {1}:line {2}", name, fileName, fileLineNumber);
+                            }
                         }
                     }
+                    this.Content = StringBuilder.ToString();
                 }
-                this.Content = StringBuilder.ToString();
             }
         }
         private class UnhandledExceptionPopup : Message
