@@ -47,11 +47,12 @@ namespace Cyrotor.Mercury.Game
             var storageId = gameContainerService.GetInitialStorageContainerInfo();
             var saveDone = false;
             // The state change is posted only when the save completes. If the save throws, the
-            // exception is logged, saveDone stays false and the loop below keeps waiting.
+            // exception is logged and saveDone is set so the loop below stops waiting.
             gameSerializationService.SaveGame(storageId, GameSaveOptions.None)
               .UponException((e) =>
                 {
                   Diagnostics.LogException(e);
+                  saveDone = true;
                 })
               .UponCompletion(() =>
                 {
