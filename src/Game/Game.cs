@@ -297,12 +297,12 @@ namespace Cyrotor.Mercury.Game
                     }
                 }
 
-                // The serialization format comes from gameSerializationService here even when the
-                // options path was taken.
-                var sandboxOperation = SandboxManager.Start(new SandboxThreadStartSettings(sandboxStartSettings)
-                {
-                    SerializationFormat = gameSerializationService.SerializationFormat
-                });
+                // The serialization format comes from gameSerializationService here, when it is
+                // registered, even when the options path was taken.
+                var sandboxThreadStartSettings = new SandboxThreadStartSettings(sandboxStartSettings);
+                if (gameSerializationService != null)
+                    sandboxThreadStartSettings.SerializationFormat = gameSerializationService.SerializationFormat;
+                var sandboxOperation = SandboxManager.Start(sandboxThreadStartSettings);
 
                 // Busy-waits on the worker thread. Thread.Sleep(0) only yields the time slice, and
                 // cancellation is checked on each pass.
