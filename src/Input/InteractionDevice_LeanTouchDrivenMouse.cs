@@ -274,9 +274,8 @@ namespace Cyrotor.Mercury.Input
 
     protected override void Awake()
     {
-      // Destroys this component as soon as it wakes, so the Start and Update logic below never
-      // runs on a live instance.
-      Destroy(this);
+      // Keeps the base device setup, so the Start and Update logic below runs on a live instance.
+      base.Awake();
     }
 
     protected override IEnumerator Start()
