@@ -249,14 +249,14 @@ namespace Cyrotor.Mercury.Input
         protected void WheelScroll(float inputWheelX, float inputWheelY)
         {
             // Wheel values are scaled by 1000 and truncated to whole units. Example: 0.25 becomes
-            // 250. A negative value keeps its bit pattern only when the engine conversion wraps,
+            // 250. A negative value is cast through short so its two's-complement bits are kept,
             // and Translate reads it back as short.
             inputWheelX *= 1000;
             inputWheelY *= 1000;
 
             Log($"WheelScoll(x:{inputWheelX}; y:{inputWheelY})");
             // 37 is the same value as MouseWheelID (0x25).
-            PushMessage(37, (ushort)inputWheelX, (ushort)inputWheelY, 0, TouchControllerID);
+            PushMessage(37, (ushort)((short)inputWheelX), (ushort)((short)inputWheelY), 0, TouchControllerID);
         }
         #endregion
 
