@@ -130,10 +130,8 @@ namespace Cyrotor.Mercury.Invitation
 		{
 			switch (e.SessionChangeAction)
 			{
+				// Once a remote player leaves, the invite context stays on the current lobby, if any.
 				case SessionChangeAction.RemotePlayerLeft:
-					// Once a remote player leaves, the invite context is dropped.
-					invitationsService.DetachMultiplayerInviteContext();
-					break;
 				case SessionChangeAction.MultiplayerModeChanged:
 				case SessionChangeAction.Transform:
 					if (e.Session?.Lobby != null)
