@@ -194,8 +194,11 @@ namespace Cyrotor.Mercury {
 		public static void ClearTags()
 		{
 			LoadingScreen.tags.Clear();
-			// Throws when no panel is loaded.
-			LoadingScreen.instance.debugTagsLabel.Text = string.Empty;
+			// Skipped when no panel is loaded.
+			if (LoadingScreen.instance != null)
+			{
+				LoadingScreen.instance.debugTagsLabel.Text = string.Empty;
+			}
 		}
 
 		/// <summary>
