@@ -267,8 +267,8 @@ namespace Cyrotor.Mercury
 			gameOptionService = null;
 			stateShareBufferService = null;
 			localizationService = null;
-			// gameSerializationService is left assigned here, so its descriptor-change handler
-			// stays attached after Hide.
+			// Assigning through the property detaches the descriptor-change handler.
+			GameSerializationService = null;
 			SessionService = null;
 			adviceLabel.Text = string.Empty;
 		}
@@ -362,12 +362,12 @@ namespace Cyrotor.Mercury
 			cultureCard.VisibleSelf = true;
 			cultureTitle.Text = "%LoadingScreenCultureCardTitle";
 			FactionDefinition value = Databases.GetDatabase<FactionDefinition>().GetValue(factionDefinitionName);
-			// The mapper can be null here: the art falls back to UITexture.None, but the quote and
-			// title below dereference it anyway.
+			// The mapper can be null here: the art falls back to UITexture.None, and the quote and
+			// title fall back to error text.
 			FactionUIMapper uIMapper = DataUtils.GetUIMapper<FactionUIMapper>(value.Name);
 			cultureArt.Texture = uIMapper?.GetImage(Mercury.UI.Helpers.DataUtils.ImageSize.FactionCard) ?? UITexture.None;
-			cultureQuoteLabel.Text = TextUtils.Localize("%LoadingScreenCultureCardCivilizationQuoteFormat", uIMapper.Quote);
-			civilizationLabel.Text = TextUtils.Localize("%LoadingScreenCultureCardCivilizationNameFormat", ((UIMapper)uIMapper).Title);
+			cultureQuoteLabel.Text = TextUtils.Localize("%LoadingScreenCultureCardCivilizationQuoteFormat", uIMapper?.Quote ?? TextUtils.ErrorText("Missing FactionUIMapper"));
+			civilizationLabel.Text = TextUtils.Localize("%LoadingScreenCultureCardCivilizationNameFormat", ((UIMapper)uIMapper)?.Title ?? TextUtils.ErrorText("Missing FactionUIMapper"));
 			GameplayOrientation gameplayOrientation = GameUtils.GetGameplayOrientation(value.Name);
 			// Visibility is set first and then read back, so the icon texture is only looked up
 			// for factions that have a gameplay orientation.
