@@ -298,6 +298,7 @@ namespace Cyrotor.Mercury
 				this.keyboard4Blending = new Keyboard();
 				this.keyboard4Blending.Paint(Color.black);
 				Instance = this;
+				this.autoResetEvent = new AutoResetEvent(false);
 				// The thread is a background thread so it does not keep the process alive on exit.
 				this.thread = new Thread(new ParameterizedThreadStart(this.ThreadLoop));
 				this.thread.Name = "Cyrotor.Mercury.Logitech.MonoBehaviour";
@@ -333,18 +334,35 @@ namespace Cyrotor.Mercury
 				global::LogitechGSDK.LogiLedShutdown();
 				Instance = null;
 			}
+			protected virtual void OnDestroy()
+			{
+				LoadingScreen.VisibilityChanged -= this.LoadingScreen_VisibilityChanged;
+				var actionMappingService = Services.GetService<IActionMappingService>();
+				if (actionMappingService != null)
+				{
+					actionMappingService.ActionMapChange -= this.ActionMappingService_ActionMapChange;
+				}
+				if (this.thread != null && this.thread.IsAlive)
+				{
+					this.thread.Abort();
+				}
+				this.thread = null;
+				if (Instance == this)
+				{
+					Instance = null;
+				}
+			}
 			void LoadingScreen_VisibilityChanged(bool visible)
 			{
 				this.applicationLoading = visible;
 				this.autoResetEvent?.Set();
 			}
 			/// <summary>
-			/// The wake-up event is created on this thread. Until then autoResetEvent is null, and
-			/// the ?.Set() calls elsewhere do nothing, so earlier signals are lost.
+			/// The wake-up event is created in Awake before this thread starts, so signals sent
+			/// before the first wait are kept.
 			/// </summary>
 			private void ThreadLoop(object parameter)
 			{
-				this.autoResetEvent = new AutoResetEvent(false);
 				Coroutine coroutine = null;
 				try
 				{
