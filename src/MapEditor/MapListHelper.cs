@@ -27,6 +27,8 @@ namespace Cyrotor.Mercury.MapEditor
 
 		private static FileSystemWatcher fileSystemWatcher = null;
 
+		private static readonly object syncRoot = new object();
+
 		/// <summary>
 		/// Bumped on every file change seen by the watcher, so callers can compare it with a stored
 		/// value to tell that Maps holds new content.
@@ -65,7 +67,10 @@ namespace Cyrotor.Mercury.MapEditor
 					fileSystemWatcher.Renamed += OnMapChange;
 
 					// Perform initial loading
-					MapListHelper.FetchMapsInUserDirectory();
+					lock (syncRoot)
+					{
+						MapListHelper.FetchMapsInUserDirectory();
+					}
 				}
 
 				// Returns the user maps only, without triggering a bundled fetch or a merge.
@@ -101,25 +106,31 @@ namespace Cyrotor.Mercury.MapEditor
 					fileSystemWatcher.Renamed += OnMapChange;
 
 					// Perform initial loading
-					MapListHelper.FetchMapsInUserDirectory();
+					lock (syncRoot)
+					{
+						MapListHelper.FetchMapsInUserDirectory();
+					}
 
 					shouldMerge = true;
 				}
 
-				// Refetches after a runtime reload because the database holding the bundled
-				// definitions may have changed.
-				if (mapsInAB == null || runtimeStateBootstrapper < RuntimeState_Bootstrapper.RuntimeLoadRevision)
+				lock (syncRoot)
 				{
-					MapListHelper.FetchMapInAB();
-					shouldMerge = true;
-				}
+					// Refetches after a runtime reload because the database holding the bundled
+					// definitions may have changed.
+					if (mapsInAB == null || runtimeStateBootstrapper < RuntimeState_Bootstrapper.RuntimeLoadRevision)
+					{
+						MapListHelper.FetchMapInAB();
+						shouldMerge = true;
+					}
 
-				if (shouldMerge || maps == null)
-				{
-					MapListHelper.MergeMaps();
-				}
+					if (shouldMerge || maps == null)
+					{
+						MapListHelper.MergeMaps();
+					}
 
-				return maps;
+					return maps;
+				}
 			}
 		}
 
@@ -137,11 +148,14 @@ namespace Cyrotor.Mercury.MapEditor
 		/// </summary>
 		private static void OnMapChange(object sender, FileSystemEventArgs e)
 		{
-			MapListHelper.FetchMapsInUserDirectory();
-			MapListHelper.MergeMaps();
-			// Incremented after the merge so a reader that sees the new revision also sees the new
-			// array.
-			mapsRevision++;
+			lock (syncRoot)
+			{
+				MapListHelper.FetchMapsInUserDirectory();
+				MapListHelper.MergeMaps();
+				// Incremented after the merge so a reader that sees the new revision also sees the new
+				// array.
+				mapsRevision++;
+			}
 		}
 
 		/// <summary>
