@@ -49,7 +49,7 @@ namespace Cyrotor.Mercury.Options
                 // marker: non-null in the null form, or a state other than the random state.
                 if (this.IsRandom)
                 {
-                    if (this.CanBeNull)
+                    if (this.randomStateIndex == Option<GameOptionDefinition>.NullIndex)
                     {
                         return base.IsNull == false;
                     }
