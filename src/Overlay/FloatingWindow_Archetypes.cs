@@ -103,9 +103,9 @@ namespace Cyrotor.Mercury.Overlay
             }
 
             int numberOfMajorEmpires = Snapshots.Game.MajorEmpires.Length;
-            // The array only grows: if the empire count shrinks, stale trailing captions stay and
-            // the grid keeps showing them.
-            if (this.majorEmpires == null || this.majorEmpires.Length < numberOfMajorEmpires)
+            // The captions are rebuilt whenever the empire count changes, so the grid shows one
+            // caption per current empire.
+            if (this.majorEmpires == null || this.majorEmpires.Length != numberOfMajorEmpires)
             {
                 Array.Resize(ref this.majorEmpires, numberOfMajorEmpires);
 
@@ -113,6 +113,11 @@ namespace Cyrotor.Mercury.Overlay
                 {
                     this.majorEmpires[i] = Snapshots.Game.MajorEmpires[i].EmpireIndex.ToString();
                 }
+            }
+
+            if (this.selectedMajorEmpire >= numberOfMajorEmpires)
+            {
+                this.selectedMajorEmpire = 0;
             }
 
             GUILayout.BeginHorizontal();
