@@ -128,6 +128,11 @@ namespace Cyrotor.Mercury.Overlay
                 // The service is fetched on each call rather than taken from the window's field,
                 // because this method is static.
                 IDigitalDistributionService digitalDistributionService = Services.GetService<IDigitalDistributionService>();
+                if (digitalDistributionService == null)
+                {
+                    GUILayout.EndHorizontal();
+                    return;
+                }
                 // Membership decides which button is shown, so one user never shows both Block and
                 // Unblock.
                 if (!digitalDistributionService.BlackList.Contains(sessionUser.UserCredentials))
