@@ -219,8 +219,7 @@ namespace Cyrotor.Mercury.Overlay
 			{
 				output = this.ParseWhisper(networkIdentifier, message);
 			}
-
-			if (output != null)
+			else
 			{
 				this.session.ParseMessage(networkIdentifier, chatMessageFlags, message, out output);
 			}
@@ -232,7 +231,7 @@ namespace Cyrotor.Mercury.Overlay
 			// content. A "/" inside the content cuts it off at that point.
 			string[] args = message.Split('/');
 			NetworkIdentifier destination = default;
-			if (NetworkIdentifier.TryParse(args[2], ref destination) == true)
+			if (args.Length >= 4 && NetworkIdentifier.TryParse(args[2], ref destination) == true)
 			{
 				string content = args[3];
 
