@@ -135,6 +135,8 @@ namespace Cyrotor.Mercury.Overlay
 					GUILayout.EndScrollView();
 				}
 			}
+
+			GUILayout.EndVertical();
 		}
 
 		private Vector2 scrollPosition;
