@@ -157,13 +157,20 @@ namespace Cyrotor.Mercury.Overlay
                 if (GUILayout.Button("Clear", GUILayout.Width(48f)))
                 {
                     this.searchFieldText = string.Empty;
+                    this.searchedNames.Clear();
                 }
 
                 if (GUILayout.Button("Pin All", GUILayout.Width(48f)))
                 {
                     // Moved names leave the results, keeping results and pins apart as
                     // RefreshSearchedNames does.
-                    this.pinnedNames.AddRange(this.searchedNames);
+                    foreach (var searchedName in this.searchedNames)
+                    {
+                        if (!this.pinnedNames.Contains(searchedName))
+                        {
+                            this.pinnedNames.Add(searchedName);
+                        }
+                    }
                     this.searchedNames.Clear();
                 }
 
