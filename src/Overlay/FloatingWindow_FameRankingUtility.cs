@@ -41,30 +41,36 @@ namespace Cyrotor.Mercury.Overlay {
                     runtimeService = Framework.Services.GetService<IRuntimeService>();
                 }
 
+                GUILayout.EndVertical();
                 return;
             }
 
             if (runtimeService.Runtime == null || !runtimeService.Runtime.HasBeenLoaded) {
                 GUILayout.Label("Waiting for the runtime...");
+                GUILayout.EndVertical();
                 return;
             }
 
             if (runtimeService.Runtime.FiniteStateMachine.CurrentState == null) {
                 GUILayout.Label("Waiting for the runtime...");
+                GUILayout.EndVertical();
                 return;
             }
 
             if (runtimeService.Runtime.FiniteStateMachine.CurrentState.GetType() != typeof(RuntimeState_InGame)) {
                 GUILayout.Label("Waiting for the runtime state...");
+                GUILayout.EndVertical();
                 return;
             }
 
             if (!Mercury.Presentation.Presentation.HasBeenStarted) {
                 GUILayout.Label("Waiting for the presentation...");
+                GUILayout.EndVertical();
                 return;
             }
 
             if (!IsVisible) {
+                GUILayout.EndVertical();
                 return;
             }
 
