@@ -132,9 +132,10 @@ namespace Cyrotor.Mercury.Overlay
 				return;
 			}
 
-			// The browser is instantiated at startup but its activity is never set here; it is
+			// The browser is instantiated at startup and hidden here; it is
 			// toggled later from ToggleModBrowser.
 			LoadModBrowserIFN();
+			SetModBrowserActive(false);
 		}
 
 		protected override void OnDrawWindowClientArea(int instanceId)
