@@ -101,8 +101,7 @@ public class FloatingWindow_NetworkSynchronization : FloatingWindow, IPopupWindo
 					ISessionSlotController sessionSlotController = (ISessionSlotController)service.Session;
 					if (sessionSlotController == null)
 					{
-						// Returning here skips EndVertical, which leaves the layout group
-						// unbalanced.
+						GUILayout.EndVertical();
 						return;
 					}
 					if (!sessionSlotController.TryGetSlot(remoteSandboxReplicatedData.NetworkIdentifier, out var sessionSlot))
@@ -142,7 +141,10 @@ public class FloatingWindow_NetworkSynchronization : FloatingWindow, IPopupWindo
 			{
 				GUI.enabled = false;
 			}
-			GUI.enabled = false;
+			else
+			{
+				GUI.enabled = true;
+			}
 			GUILayout.Space(15f);
 			if (networkDesynchronizationReportRequestTicket != null && !networkDesynchronizationReportRequestTicket.IsDone)
 			{
@@ -225,7 +227,7 @@ public class FloatingWindow_NetworkSynchronization : FloatingWindow, IPopupWindo
 		List<string> networkIdentifiers = new List<string>(differenceSelection);
 		if (networkIdentifiers.Count == 0)
 		{
-			networkIdentifiers = Snapshots.SandboxSnapshot.PresentationData.RemoteSandboxReplicatedData.Select((RemoteSandboxReplicatedData r) => r.NetworkIdentifier.ToString()).ToList();
+			networkIdentifiers = Snapshots.SandboxSnapshot.PresentationData.RemoteSandboxReplicatedData.TakeWhile((RemoteSandboxReplicatedData r) => !(r.NetworkIdentifier == default(NetworkIdentifier))).Select((RemoteSandboxReplicatedData r) => r.NetworkIdentifier.ToString()).ToList();
 		}
 		RequestNetworkDesynchronizationReport requestNetworkDesynchronizationReport = networkDesynchronizationReportRequestTicket.Billet as RequestNetworkDesynchronizationReport;
 		DirectoryInfo directoryInfo = new DirectoryInfo(requestNetworkDesynchronizationReport.ReportOutputDirectory);
