@@ -107,9 +107,11 @@ namespace Cyrotor.Mercury.Overlay
                 this.personaListingService = Cyrotor.Framework.Services.GetService<IPersonaListingService>();
                 this.customPersonaeService = Cyrotor.Framework.Services.GetService<ICustomPersonaeService>();
 
-                // Runs right after the lookup, so this assumes the custom personae service was
-                // found whenever the lookup runs.
-                this.customPersonaeService.FillAvailablePersona(this.customPersonae);
+                // Runs right after the lookup, only when the custom personae service was found.
+                if (this.customPersonaeService != null)
+                {
+                    this.customPersonaeService.FillAvailablePersona(this.customPersonae);
+                }
             }
         }
 
