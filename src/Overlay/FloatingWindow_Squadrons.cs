@@ -31,6 +31,7 @@ namespace Cyrotor.Mercury.Overlay
 		private List<UnityEngine.Vector3> sortedTerritoryCenters = new List<UnityEngine.Vector3>();
 		private UnitMovementType movementType;
 		private Direction hexDir;
+		private SimulationEntityGUID snapshotSquadronGuid;
 		protected IRuntimeService RuntimeService
 		{
 			get;
@@ -119,11 +120,12 @@ namespace Cyrotor.Mercury.Overlay
 					var cursorSelectSquadron = squadronCursor != null && squadronCursor.EntityGUID == (SimulationEntityGUID)squadronInfo.SimulationEntityGUID;
 
 					// The unit snapshot is started lazily once the cursor points at one of the
-					// local squadrons. The IsActive check keeps it from being restarted every
-					// frame.
-					if (cursorSelectSquadron && !Snapshots.SquadronCursorSnapshot.IsActive(SquadronCursorSnapshot.ActivationFlags.Players))
+					// local squadrons, and started again on the squadron selected next. The
+					// IsActive and squadron checks keep it from being restarted every frame.
+					if (cursorSelectSquadron && (!Snapshots.SquadronCursorSnapshot.IsActive(SquadronCursorSnapshot.ActivationFlags.Players) || snapshotSquadronGuid != squadronCursor.EntityGUID))
 					{
 						Snapshots.SquadronCursorSnapshot.Start(squadronCursor.EntityGUID, null, 0, SquadronCursorSnapshot.ActivationFlags.Players);
+						snapshotSquadronGuid = squadronCursor.EntityGUID;
 					}
 
 					GUILayout.Label(
