@@ -106,7 +106,13 @@ namespace Cyrotor.Mercury.Overlay
                     GUILayout.Label(stateShare.GetPublisherBufferLength().ToString(), "PopupWindow.MonospacedLabel");
                 }
 
-                // Unlike the Squadrons window, StateShareSnapshot is not null-checked before use.
+                // As in the Squadrons window, StateShareSnapshot is null-checked before use.
+                if (Snapshots.StateShareSnapshot == null)
+                {
+                    GUILayout.Label("Waiting for the state share snapshot...");
+                    return;
+                }
+
                 var data = Snapshots.StateShareSnapshot.PresentationData;
                 // EventCount, not the array length, bounds the loop below. Slots past EventCount
                 // are never drawn.
