@@ -126,11 +126,11 @@ public class FloatingWindow_TradeNodeUtils : FloatingWindow, IPopupWindowWithAdj
             highLightTradeNodes = flag2;
             if (flag2)
             {
-                terrainDebuggingService.DisplayDebugLayer(debugLayerID);
+                terrainDebuggingService?.DisplayDebugLayer(debugLayerID);
             }
             else
             {
-                terrainDebuggingService.ClearHexagons(debugLayerID);
+                terrainDebuggingService?.ClearHexagons(debugLayerID);
             }
         }
 
@@ -148,7 +148,7 @@ public class FloatingWindow_TradeNodeUtils : FloatingWindow, IPopupWindowWithAdj
                 // example, Flags 5 has that bit set and uses AirportTileIndex, while Flags 3 does
                 // not and uses CenterTileIndex.
                 int indice = (((uint)ptr.Flags & 4u) != 0) ? ptr.AirportTileIndex : ptr.CenterTileIndex;
-                terrainDebuggingService.SetHexagonColor(debugLayerID, indice, Color.yellow);
+                terrainDebuggingService?.SetHexagonColor(debugLayerID, indice, Color.yellow);
             }
         }
     }
