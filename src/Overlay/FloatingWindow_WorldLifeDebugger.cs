@@ -72,9 +72,9 @@ namespace Cyrotor.Mercury.Overlay
 			AbstractWorldLifePopulation[] populations = worldLifeSettings.Populations;
 			Int32 maxSpecies = worldLifeSettings.GetMaxSpecies();
 
-			// showPop is sized once to the population count when empty; if the population count
-			// later changes, the array is not resized again.
-			if (showPop.Length == 0)
+			// showPop is resized to the population count whenever the two differ; existing
+			// foldout states are kept.
+			if (showPop.Length != populations.Length)
             {
 				Array.Resize(ref this.showPop, populations.Length);
             }
