@@ -194,9 +194,8 @@ namespace Cyrotor.Mercury.Overlay.Scenario
 					}
 					GUILayout.EndHorizontal();
 				}
-				// GUI.enabled is left as set here for the following controls, and nothing in this
-				// method resets it; the population and territory controls therefore stay disabled
-				// while a capital is selected.
+				// GUI.enabled is set here only for the capital button and is restored right after
+				// it, so the following controls stay usable while a capital is selected.
 				GUI.enabled = !presentationData.IsCapital;
 				if (GUILayout.Button("Set capital"))
 				{
@@ -205,6 +204,7 @@ namespace Cyrotor.Mercury.Overlay.Scenario
 						CityTileIndex = presentationData.WorldPosition.ToTileIndex()
 					});
 				}
+				GUI.enabled = true;
 				GUILayout.BeginHorizontal();
 				GUILayout.Label("Population :");
 				GUILayout.FlexibleSpace();
