@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Cyrotor.Mercury;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace Cyrotor.Mercury.PlayerProfile
@@ -119,9 +120,19 @@ namespace Cyrotor.Mercury.PlayerProfile
 
             string stringResponse = await response.Content.ReadAsStringAsync();
 
-            // The body is parsed before the status check, so a non-JSON error body throws out of
-            // this async void method.
-            var jsonResponse = JObject.Parse(stringResponse);
+            // The body is parsed before the status check; a non-JSON body closes the request as
+            // a service failure.
+            JObject jsonResponse;
+            try
+            {
+                jsonResponse = JObject.Parse(stringResponse);
+            }
+            catch (JsonReaderException exception)
+            {
+                this.ConnexionFailures = ConnexionFailureFlags.ServiceUnavailable;
+                this.Close(exception, response.StatusCode);
+                return;
+            }
 
 
             // access token
@@ -169,7 +180,17 @@ namespace Cyrotor.Mercury.PlayerProfile
 
             string stringResponse = await response.Content.ReadAsStringAsync();
 
-            var jsonResponse = JObject.Parse(stringResponse);
+            JObject jsonResponse;
+            try
+            {
+                jsonResponse = JObject.Parse(stringResponse);
+            }
+            catch (JsonReaderException exception)
+            {
+                this.ConnexionFailures = ConnexionFailureFlags.ServiceUnavailable;
+                this.Close(exception, response.StatusCode);
+                return;
+            }
 
             if (response.StatusCode == HttpStatusCode.OK)
             {
@@ -221,7 +242,17 @@ namespace Cyrotor.Mercury.PlayerProfile
             }
             string stringResponse = await response.Content.ReadAsStringAsync();
 
-            var jsonResponse = JObject.Parse(stringResponse);
+            JObject jsonResponse;
+            try
+            {
+                jsonResponse = JObject.Parse(stringResponse);
+            }
+            catch (JsonReaderException exception)
+            {
+                this.ConnexionFailures = ConnexionFailureFlags.ServiceUnavailable;
+                this.Close(exception, response.StatusCode);
+                return;
+            }
 
             if (response.StatusCode == HttpStatusCode.OK)
             {
