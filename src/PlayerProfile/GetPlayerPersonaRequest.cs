@@ -24,10 +24,10 @@ namespace Cyrotor.Mercury.PlayerProfile
         private BinaryMemoryStream binaryMemoryStream = new BinaryMemoryStream(4096);
 
         /// <summary>
-        /// hh is the 12-hour clock with no AM/PM marker, so 13:00 to 23:59 fail to parse and leave
+        /// HH is the 24-hour clock, so 00:00 to 23:59 parse; a value that fails to parse leaves
         /// the date at -1.
         /// </summary>
-        private static string dateFormat = "yyyy-MM-dd hh:mm:ss";
+        private static string dateFormat = "yyyy-MM-dd HH:mm:ss";
         public GetPlayerPersonaRequest(Action<HttpRequest> dismissedAction)
             : base(dismissedAction)
         {
