@@ -75,8 +75,9 @@ namespace Cyrotor.Mercury.PlayerProfile
 			playerPersonaSummary.Pack(workingBinaryMemoryStream);
 			this.client = client;
 			this.g2gId = g2gId;
-			// The summary is packed a second time into a stream that was not reset, so the encoded
-			// profile holds two copies back to back.
+			// The stream is reset before the summary is packed again, so the encoded profile holds
+			// a single copy.
+			workingBinaryMemoryStream.Reset();
 			playerPersonaSummary.Pack(workingBinaryMemoryStream);
 			playerProfileB64 = Convert.ToBase64String(workingBinaryMemoryStream.ToArray());
 			// The summary is kept so that GetPersonaData can read it later, once the portrait is
