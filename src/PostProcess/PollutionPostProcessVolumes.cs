@@ -204,17 +204,18 @@ namespace Cyrotor.Mercury.PostProcess
 					endPollution = globalPollutionLevel;
 					previousPollutionLevel = pollutionLevel;
 				}
-				// Once the fade has ended, weights are no longer updated and keep their last
-				// values.
+				// Once the fade has ended, the pollution value holds at its final level.
 				if (time > endTime)
 				{
 					currentPollution = endPollution;
-					return;
 				}
-				// Example: with duration 3, one second after start gives t of about 0.33, so
-				// fading from 0 to 1 yields 0.33.
-				float t = ((animationDuration > 0f) ? ((time - startTime) / animationDuration) : 1f);
-				currentPollution = Mathf.Lerp(startPollution, endPollution, t);
+				else
+				{
+					// Example: with duration 3, one second after start gives t of about 0.33, so
+					// fading from 0 to 1 yields 0.33.
+					float t = ((animationDuration > 0f) ? ((time - startTime) / animationDuration) : 1f);
+					currentPollution = Mathf.Lerp(startPollution, endPollution, t);
+				}
 				for (int i = 0; i < num; i++)
 				{
 					PollutionLevel pollution = profiles[i].Pollution;
