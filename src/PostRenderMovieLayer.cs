@@ -106,7 +106,7 @@ namespace Cyrotor.Mercury
 				// ByMinimum fits the whole movie inside the screen; the other mode fills the
 				// screen and crops. Example: a 1920x1200 screen (1.6) with a 16:9 movie (1.78) in
 				// ByMinimum keeps full width, height 1080 and offset 60.
-				if ((overlayType == OverlayType.AcceptMovieAspectRatioByMinimum) ? (num7 > num8) : (num7 < num8))
+				if ((overlayType == OverlayType.AcceptMovieAspectRatioByMinimum) ? (num7 < num8) : (num7 > num8))
 				{
 					num6 = (float)MovieController.GetVideoHeight() * num / (float)MovieController.GetVideoWidth();
 					num4 = (num2 - num6) * 0.5f;
