@@ -119,9 +119,9 @@ namespace Cyrotor.Mercury.Presentation
 		{
 			Cyrotor.Mercury.Interop.StealTerritoryCursorSnapshot.Data presentationData = Cyrotor.Mercury.Interop.Snapshots.StealTerritoryCursorSnapshot.PresentationData;
 			int infoCount = presentationData.StealTerritoryInfo.Length;
-			// The buffer only grows, so entries past the current count stay from earlier updates
-			// and are still searched and drawn.
-			if (stealInfos == null || stealInfos.Length < infoCount)
+			// The buffer is resized to the current count, so only entries from this update are
+			// searched and drawn.
+			if (stealInfos == null || stealInfos.Length != infoCount)
 			{
 				Array.Resize(ref stealInfos, infoCount);
 			}
