@@ -79,7 +79,7 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				Array.Resize(ref refSelectedUnits, SelectedUnitCount);
 			}
-			SelectedUnits.CopyTo(ref refSelectedUnits, 0);
+			Array.Copy(SelectedUnits, refSelectedUnits, SelectedUnitCount);
 		}
 
 		public bool IsSelected(SimulationEntityGUID unitGuid)
