@@ -55,6 +55,10 @@ namespace Cyrotor.Mercury.Presentation
 		public override void Activate(SimulationEntityGUID battleGuid)
 		{
 			this.SpecificActivate(battleGuid, true);
+			if (this.battle == null)
+			{
+				return;
+			}
 			this.ChangeSelectedBattleContender(this.GetDefaultContenderEmpireIndex());
 			Snapshots.BattleExternalSupportSnapshot.Start(battleGuid, true);
 		}
@@ -240,9 +244,9 @@ namespace Cyrotor.Mercury.Presentation
 
 		protected virtual IPresentationBattleEntityAttackable GetHoveredTarget(WorldPosition newPosition)
 		{
-			// A visible tile gives no hovered target; arena units are looked up only on tiles that
-			// are not visible.
-			if (Presentation.PresentationVisibilityController.IsTileVisible(newPosition))
+			// A tile that is not visible gives no hovered target; arena units are looked up only on
+			// visible tiles.
+			if (!Presentation.PresentationVisibilityController.IsTileVisible(newPosition))
 			{
 				return null;
 			}
