@@ -135,6 +135,7 @@ namespace Cyrotor.Mercury.Presentation
 
 		public override void Deactivate()
 		{
+			this.DismissRequestBombardPreview();
 			BombardmentCursorHelper.StopTileFeedback(ref this.feedbackIds, ref this.feedbackEnabled);
 			base.Deactivate();
 			// The debug service may not be fetched yet if no snapshot data ever arrived, so it is
