@@ -229,12 +229,13 @@ namespace Cyrotor.Mercury.Presentation
 				base.Progress = 0f;
 				return;
 			}
-			// A missing progress mapping is logged, then the base CameraSequenceActionProgress
-			// type is used so the sequence can continue.
+			// A missing progress mapping is logged, then progress is set to 0 and the wrapped
+			// action is skipped so the sequence can continue.
 			if (!CameraSequenceExecuter.ProgressPerType.TryGetValue(action.Action.GetType(), out var value))
 			{
 				Diagnostics.LogError($"[CameraSequenceActionProgress_ActionsWithPrerequisite] CameraSequenceActionProgress of type {action.Action.GetType()} has not been defined. Please provide one in CameraSequenceExecuter constructor.");
-				value = typeof(CameraSequenceActionProgress);
+				base.Progress = 0f;
+				return;
 			}
 			actionInProgress = Activator.CreateInstance(value) as CameraSequenceActionProgress;
 			// InitAction must come before StartAction. The nested step reuses this step's
