@@ -483,12 +483,10 @@ namespace Cyrotor.Mercury.Presentation
 		{
 			var territoryInfos = Snapshots.GameSnapshot.PresentationData.TerritoryInfo;
 			int countTerritories = territoryInfos.Length;
-			// The claimed-territory list is static and filled only on the first call, so it is
-			// shared by every instance and keeps the claims seen at that moment. Territories
-			// claimed later are never added.
-			if (claimedTerritoryPosition == null)
+			// The claimed-territory list is static and rebuilt on every call, so it holds the
+			// claims seen at that moment.
+			claimedTerritoryPosition = new List<int>();
 			{
-				claimedTerritoryPosition = new List<int>();
 				for (int iTerritory = 0; iTerritory < countTerritories; iTerritory++)
 				{
 					var territoryInfo = territoryInfos[iTerritory];
