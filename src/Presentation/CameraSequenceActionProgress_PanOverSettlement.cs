@@ -30,6 +30,11 @@ namespace Cyrotor.Mercury.Presentation
             // index found here.
             this.GetSettlement();
             this.WorkingPoolIndexList.Clear();
+            if (this.SettlementInfoIndex < 0)
+            {
+                this.SecondFocusLaunched = true;
+                return;
+            }
             ref SettlementInfo settlementInfo = ref Snapshots.GameSnapshot.PresentationData.SettlementInfo[this.SettlementInfoIndex];
             DistrictInfo[] districtInfo = Snapshots.GameSnapshot.PresentationData.DistrictInfo;
             // Collects the pool indices of every allocated district belonging to the capital;
