@@ -34,7 +34,7 @@ namespace Cyrotor.Mercury.Presentation
             this.WorkingPoolIndexList.Clear();
             int empireIndex = Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex;
             this.ArmyInfoIndex = -1;
-            ArmyInfo[] armyInfo = Snapshots.GameSnapshot.PresentationData.ArmyInfo;
+            ArmyInfo[] armyInfo = Snapshots.GameSnapshot.PresentationData.ArmyInfo.Data;
             // Only the first allocated army of the local empire is taken.
             for (int i = 0; i < armyInfo.Length; i++)
             {
@@ -47,6 +47,13 @@ namespace Cyrotor.Mercury.Presentation
                 }
             }
             // ArmyInfoIndex is -1 here if no army matched.
+            if (this.ArmyInfoIndex < 0)
+            {
+                this.FocusFinished = true;
+                this.AnimLaunched = true;
+                Services.GetService<IUIService>()?.OnArmyEvolvingSequence_Start();
+                return;
+            }
             ArmyInfo armyInfo3 = armyInfo[this.ArmyInfoIndex];
             this.FocusFinished = false;
             this.FocusDelay = this.action.WaitAtStart;
