@@ -1438,11 +1438,10 @@ namespace Cyrotor.Mercury.Presentation
 			pawnEntry.BoneRotation3.Angle = boneRotationAngle[3];
 
 			// A descriptor id of -1 means no PawnManager existed during InitAmpliAnimation. The id
-			// returned here is not stored, so the registration call is repeated on every frame
-			// until the entry is rebuilt.
+			// returned here is stored, so the registration happens only once.
 			if (pawnEntry.PawnDescriptorId == -1)
 			{
-				pawnManager.RegisterPawnDefinition(PresentationPawnDefinition, AnimationManager.Instance);
+				pawnEntry.PawnDescriptorId = pawnManager?.RegisterPawnDefinition(PresentationPawnDefinition, AnimationManager.Instance) ?? -1;
 			}
 
 			// A palette pixel index of (0,0) is taken to mean the palette was not resolved at
@@ -1452,12 +1451,15 @@ namespace Cyrotor.Mercury.Presentation
 				ICharacterPalette palette = PresentationPawnDefinition;
 				if (!palette.Loaded)
 				{
-					CharacterPaletteManagerAsset.Instance.LoadPaletteIFN(PresentationPawnDefinition);
+					(CharacterPaletteManagerAsset.Instance)?.LoadPaletteIFN(PresentationPawnDefinition);
 				}
 				pawnEntry.PalettePixels = palette.PixelIndex;
 			}
 
-			pawnManager.AddPawnEntry(ref pawnEntry);
+			if (addToPawnManager && pawnManager != null)
+			{
+				pawnManager.AddPawnEntry(ref pawnEntry);
+			}
 		}
 
 		#endregion
