@@ -22,6 +22,7 @@ namespace Cyrotor.Mercury.Presentation
         [NonSerialized]
         private TerrainDebuggingService terrainDebuggingService;
         private int debugLayerId;
+        private bool debugLayerBound;
 
         public override void Back()
         {
@@ -59,6 +60,7 @@ namespace Cyrotor.Mercury.Presentation
             if ((this.terrainDebuggingService != null) && this.terrainDebuggingService.Loaded)
             {
                 this.debugLayerId = this.terrainDebuggingService.BindDebugLayer(this.debugLayerName);
+                this.debugLayerBound = true;
                 this.terrainDebuggingService.DisplayDebugLayer(this.debugLayerId);
 
                 this.UpdateAirportDebugDisplay();
@@ -76,17 +78,23 @@ namespace Cyrotor.Mercury.Presentation
             Snapshots.DestinationAirportSelectionCursorSnapshot.Stop();
             Snapshots.DestinationAirportSelectionCursorSnapshot.PresentationDataChanged -= this.OnPresentationDataChanged;
 
-            // The layer is cleared and unbound here even when activation skipped binding it, so
-            // this relies on the service being present.
-            this.terrainDebuggingService.ClearHexagons(this.debugLayerId);
-            this.terrainDebuggingService.UnbindDebugLayer(this.debugLayerId);
+            // The layer is cleared and unbound here only when activation bound it.
+            if (this.debugLayerBound)
+            {
+                this.terrainDebuggingService.ClearHexagons(this.debugLayerId);
+                this.terrainDebuggingService.UnbindDebugLayer(this.debugLayerId);
+                this.debugLayerBound = false;
+            }
 
             base.DeactivateCursor();
         }
 
         protected virtual void OnPresentationDataChanged()
         {
-            this.UpdateAirportDebugDisplay();
+            if (this.debugLayerBound)
+            {
+                this.UpdateAirportDebugDisplay();
+            }
         }
         
         protected virtual void UpdateAirportDebugDisplay()
