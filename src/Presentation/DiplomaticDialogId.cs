@@ -422,8 +422,9 @@ namespace Cyrotor.Mercury.Presentation
 					otherId = Enum.ReactionTrigger_SendSurrender;
 					initiatorId = Enum.ReactionTrigger_ReceiveSurrender;
 					break;
-				// This action is grouped with the default, so it throws like any unlisted action.
+				// This completed action leaves both sides at None; any unlisted action throws.
 				case DiplomaticAction.SendVassalizeByCapitulationCompleted:
+					break;
 				default:
 					throw new ArgumentOutOfRangeException();
 				}
