@@ -382,8 +382,8 @@ namespace Cyrotor.Mercury.Presentation
                         // An id above 0 marks a running arrow; 0 and -1 both mean none.
                         Boolean wasArrowDisplayed = this.selectedTileFeedback.ArrowFeedbackIdByDirection[i] > 0;
                         PresentationEntityLevelBuildEnums.TileFeedback arrowFeedback = isMissingFims && isSynergy ? 
-                            PresentationEntityLevelBuildEnums.TileFeedback.Synergy : 
-                            isSynergy ? PresentationEntityLevelBuildEnums.TileFeedback.MissingFims : 
+                            PresentationEntityLevelBuildEnums.TileFeedback.MissingFims : 
+                            isSynergy ? PresentationEntityLevelBuildEnums.TileFeedback.Synergy : 
                             PresentationEntityLevelBuildEnums.TileFeedback.ArrowNoSynergyNorFims;
                         Boolean shouldDisplayArrow = isSynergy || isMissingFims;
 
