@@ -166,10 +166,10 @@ namespace Cyrotor.Mercury.Presentation
                         return;
                     }
 
-                    // With nothing collected the edit stays open, so releasing over tiles that are
-                    // all invalid does not end the drag.
+                    // With nothing collected the edit is closed without posting an order.
                     if (this.tileIndexesToSet.Count == 0)
                     {
+                        this.StopEditing(sendOrder: false);
                         return;
                     }
 
