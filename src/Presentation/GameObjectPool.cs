@@ -76,6 +76,7 @@ namespace Cyrotor.Mercury.Presentation
 			for (int i = 0; i < size; i++)
 			{
 				T value = Object.Instantiate(prefab, transform);
+				value.gameObject.SetActive(false);
 				if (!string.IsNullOrEmpty(instanceName))
 				{
 					value.name = instanceName;
