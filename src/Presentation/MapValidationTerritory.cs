@@ -106,8 +106,8 @@ namespace Cyrotor.Mercury.Presentation
             separate.Add(new MapValidationTerritory.TerritoryIssue(index, tileList));
         }
       }
-      // This is a local copy; the flags set below are never written back to the descriptor
-      // provider.
+      // This is a local copy; the flags set below are written back to the descriptor provider
+      // once all checks have run.
       int failureFlags = worldMapProvider.WorldMapDescriptorProvider.FailureFlags;
       if (hasNoContinent)
       {
@@ -145,11 +145,13 @@ namespace Cyrotor.Mercury.Presentation
         context.MapValidationReports.Add((MapValidationReport) report);
         failureFlags |= 128;
       }
+      worldMapProvider.WorldMapDescriptorProvider.FailureFlags = failureFlags;
       if (separate.Count <= 0)
         return;
       MapValidationTerritory.Report separateReport = new MapValidationTerritory.Report(MapValidationReport.ReportLevel.Error, "Territory not continguous.", "All of the territory's tiles must be contiguous with one another.", separate);
       context.MapValidationReports.Add((MapValidationReport) separateReport);
       failureFlags |= 64;
+      worldMapProvider.WorldMapDescriptorProvider.FailureFlags = failureFlags;
     }
 
     private void FillSmallTileInfos(ref MapValidationContext context)
