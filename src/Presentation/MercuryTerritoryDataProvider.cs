@@ -36,7 +36,7 @@ namespace Cyrotor.Mercury.Presentation
 		{
 			GameSnapshot.Data presentationData = Snapshots.GameSnapshot.PresentationData;
 			TerritoryFrame = presentationData.TerritoryInfo.Frame;
-			TerritoryInfo[] territoryInfos = presentationData.TerritoryInfo;
+			TerritoryInfo[] territoryInfos = presentationData.TerritoryInfo.Data;
 			int count = ((territoryInfos != null) ? territoryInfos.Length : 0);
 			// Buffers are only rebuilt when the territory count changes; the same count reuses
 			// them.
