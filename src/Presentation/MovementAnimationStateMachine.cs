@@ -1012,6 +1012,7 @@ namespace Cyrotor.Mercury.Presentation
             if (SmoothPoints.Count == 0)
             {
                 StopMovement();
+                return true;
             }
             else if (pathModification == PathModificationType.Append)
             {
