@@ -42,6 +42,9 @@ namespace Cyrotor.Mercury.Presentation
 			// Reset before the early exits so a rejected start never keeps the state from an
 			// earlier run.
 			localPawnActionState = PawnActionTriggerChargeState.None;
+			hasTargetAttackStarted = false;
+			hasTargetAttackCompleted = false;
+			targetFightFSM = null;
 			if (Parameters == null)
 			{
 				OnPawnActionEnd();
