@@ -38,7 +38,7 @@ namespace Cyrotor.Mercury.Presentation
 			// Converts the distance into a progress fraction: a distance of 2 on a path of 10
 			// gives 0.8. A distance longer than the path clamps to 0, so the action ends on the
 			// first update.
-			triggerChargePercentage = Mathf.Clamp01(1f - this.triggerMoveDistance / pathLength);
+			triggerChargePercentage = pathLength > 0f ? Mathf.Clamp01(1f - this.triggerMoveDistance / pathLength) : 1f;
 		}
 
 		public override void UpdatePawnAction()
@@ -47,6 +47,8 @@ namespace Cyrotor.Mercury.Presentation
 
 			if (pawn.IsMoving())
 			{
+				if (pawn.TotalPathLength > 0f)
+					triggerChargePercentage = Mathf.Clamp01(1f - this.triggerMoveDistance / pawn.TotalPathLength);
 				if (pawn.TotalPathProgressionPercent >= this.triggerChargePercentage)
 				{
 					OnPawnActionEnd();
