@@ -303,7 +303,7 @@ namespace Cyrotor.Mercury.Presentation
             // The hit offset from the pawn centre is kept and applied at every path end point.
             Vector3 hitOffsetFromPawn = globalHitPointFlatten - bestInterceptPoint;
 
-            Vector3 leastInterceptionPoint = Vector3.zero; //Best interception point that will be calculated in the loop (worst varying distance between timeToMoveToGetToPoint and interceptionTime)
+            Vector3 leastInterceptionPoint = bestInterceptPoint; //Best interception point that will be calculated in the loop (worst varying distance between timeToMoveToGetToPoint and interceptionTime)
             float leastProjectileSpeedMul = 1; //Check comment at return line. The projectile speed is changed to ensure that the flight duration on the distance remaining is the same as the movement
             float leastDeltaTimes = float.MaxValue;
 
@@ -348,7 +348,7 @@ namespace Cyrotor.Mercury.Presentation
             //Modify projectile speed to ensure the projectile reach the target with the associated movement
             projectileSpeed = projectileSpeed / leastProjectileSpeedMul;
             flightDuration = flightDuration * leastProjectileSpeedMul;
-            // Returns Vector3.zero if every remaining segment was already complete.
+            // Returns the pawn's flat position if every remaining segment was already complete.
             return leastInterceptionPoint;
         }
     }
