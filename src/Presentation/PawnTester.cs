@@ -408,7 +408,7 @@ namespace Cyrotor.Mercury.Presentation
                 return;
             }
 
-            if (previousActiveAnimation == ActiveAnimationEnum.Move)
+            if (previousActiveAnimation == ActiveAnimationEnum.Move && ActiveAnimation != ActiveAnimationEnum.Charge)
             {
                 pawn.StopMovement();
                 // Undoes the loop movement: the pawn goes back to where it started and faces 180
