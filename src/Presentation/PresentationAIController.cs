@@ -565,11 +565,11 @@ namespace Cyrotor.Mercury.Presentation
                 return;
             }
 
-            int cursorTileIndex = DebugControl.CursorPosition.ToTileIndex();
+            int cursorTileIndex = DebugControl.CursorPosition.IsWorldPositionValid() ? DebugControl.CursorPosition.ToTileIndex() : -1;
             // This index selects which territory's distance arrays the LandmassDistance view
             // reads. It is looked up once, before the loops, because the cursor does not move
             // during a redraw.
-            int cursorTerritoryIndex = World.TileInfo[cursorTileIndex].TerritoryIndex;
+            int cursorTerritoryIndex = cursorTileIndex >= 0 ? World.TileInfo[cursorTileIndex].TerritoryIndex : -1;
             JObject territoryRequestResult = DebugControl.TerritoryRequestResult;
             for (int i = 0; i < territoryRequestResult["Data"].Count(); i++)
             {
@@ -669,7 +669,7 @@ namespace Cyrotor.Mercury.Presentation
                             terrainDebuggingService.SetHexagonFloatValues(layerId, tile.WorldPosition.ToHexagonOffsetCoords(), wantedNavalArmies);
                         }
                     }
-                    else if (DebugControl.WantedTerritoryAnalysis == DebugControl.TerritoryAnalysisType.LandmassDistance)
+                    else if (DebugControl.WantedTerritoryAnalysis == DebugControl.TerritoryAnalysisType.LandmassDistance && cursorTerritoryIndex >= 0)
                     {
                         // The key picks one of six distance arrays. A land unit takes precedence
                         // over CanLostAtSea, and deep water is the fallback when neither flag is
