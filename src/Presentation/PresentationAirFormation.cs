@@ -980,8 +980,15 @@ public class PresentationAirFormation {
                 return;
             }
 
-            // LaunchBomb drops for every eligible unit, not only this one.
-            LaunchBomb();
+            // LaunchBomb drops for every eligible unit, not only this one, so only the first unit
+            // to finish its in-path triggers it.
+            if (!airFormationUnits.Any(unit => unit != null
+                && (unit.CurrentStatus == PresentationAirUnit.Status.AirStrikeExitPath
+                    || unit.CurrentStatus == PresentationAirUnit.Status.Hidden)))
+            {
+                LaunchBomb();
+            }
+
             airFormationUnits[unitIndexFromUnitGUID].CurrentStatus = PresentationAirUnit.Status.AirStrikeExitPath;
             Vector3 vector = pawn.Transform.TransformDirection(airFormationUnits[unitIndexFromUnitGUID].AirStrikeFormationOffset);
             workingPoints.Clear();
