@@ -413,6 +413,10 @@ public class PresentationAirStrike
 				SimulationEntityGUID entityGuid = airStrikeReportAction.AirStrikeEntityInfo[i].EntityGuid;
 				airStrikeData.AttackerEntityCount++;
 				PresentationAirUnit airUnit = attackerAirStrikeFormation.GetAirUnit(entityGuid);
+				if (airUnit == null)
+				{
+					continue;
+				}
 				airStrikeData.AttackerUnits.Add(airUnit);
 				float healthRatio = airUnit.GetHealthRatio();
 				float value = Mathf.Clamp01((float)airStrikeReportAction.AirStrikeEntityInfo[i].HealthRatio);
