@@ -209,9 +209,15 @@ namespace Cyrotor.Mercury.Presentation
 		protected override System.Collections.IEnumerator Start()
 		{
 			yield return base.Start();
-			// The subscription is made only after base.Start completes. OnDestroy unsubscribes
-			// when the controller still exists.
+			while (Presentation.PresentationVisibilityController == null)
+			{
+				yield return null;
+			}
+
+			// The subscription is made only after base.Start completes and the controller exists.
+			// OnDestroy unsubscribes when the controller still exists.
 			Presentation.PresentationVisibilityController.PresentationAirUnitVisibilityDataChanged += this.OnVisibilityDataChanged;
+			this.UpdatePawnsVisibility();
 		}
 
 		private void OnVisibilityDataChanged()
