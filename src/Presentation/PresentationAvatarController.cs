@@ -392,7 +392,7 @@ namespace Cyrotor.Mercury.Presentation {
             var otherToDefineRelationSummary = Snapshots.DiplomaticSnapshot.PresentationData.LocalEmpireDiplomaticSummary.RelationSummaries[otherEmpireIndex];
             var gameplayAttitude = ComputeCurrentGameplayAttitude(localEmpireIndex, ref otherToDefineRelationSummary, ref relationDetails);
 
-            this.localAvatar.CorrectAttitude(this.localAvatar.Avatar.AnimatorState.ActiveAttitude, gameplayAttitude);
+            this.localAvatar.CorrectAttitude(gameplayAttitude, this.localAvatar.Avatar.AnimatorState.ActiveAttitude);
         }
 
         /// <summary>
