@@ -1337,7 +1337,7 @@ namespace Cyrotor.Mercury.Presentation
         PresentationArmy army = Presentation.PresentationEntityFactoryController.GetArmy(participantInfo.ParticipantGUID);
         if (army != null)
         {
-          army.SetHiddenByFlag(true, PresentationHideFlags.Battle);
+          army.SetHiddenByFlag(false, PresentationHideFlags.Battle);
         }
       }
       this.UpdateParticipantInfos(ref battleReportAction);
@@ -3347,11 +3347,11 @@ namespace Cyrotor.Mercury.Presentation
         {
           // Strength comes from participants until deployment is acknowledged, and from battle
           // units after that.
-          attackerCombatStrength = ((this.CurrentBattleState <= PresentationBattleStatus.DeploymentAcknowledge) ? reference.GetCombatStrengthFromParticipants() : reference.GetCombatStrengthFromUnits());
+          attackerCombatStrength += ((this.CurrentBattleState <= PresentationBattleStatus.DeploymentAcknowledge) ? reference.GetCombatStrengthFromParticipants() : reference.GetCombatStrengthFromUnits());
         }
         else
         {
-          defenderCombatStrength = ((this.CurrentBattleState <= PresentationBattleStatus.DeploymentAcknowledge) ? reference.GetCombatStrengthFromParticipants() : reference.GetCombatStrengthFromUnits());
+          defenderCombatStrength += ((this.CurrentBattleState <= PresentationBattleStatus.DeploymentAcknowledge) ? reference.GetCombatStrengthFromParticipants() : reference.GetCombatStrengthFromUnits());
         }
       }
     }
