@@ -100,8 +100,8 @@ namespace Cyrotor.Mercury.Presentation
 			int participantCount = Participants?.Count ?? 0;
 			for (int i = 0; i < participantCount; i++)
 			{
-				// Unlike GetMainParticipant, this loop does not skip null participants.
-				if (Participants[i].ParticipantInfo.ParticipantRole == ParticipantRole.Main || Participants[i].ParticipantInfo.ParticipantRole == ParticipantRole.Supporting)
+				// Like GetMainParticipant, this loop skips null participants.
+				if (Participants[i] != null && (Participants[i].ParticipantInfo.ParticipantRole == ParticipantRole.Main || Participants[i].ParticipantInfo.ParticipantRole == ParticipantRole.Supporting))
 				{
 					combatStrength += Participants[i].ParticipantInfo.CombatStrength;
 				}
@@ -138,8 +138,8 @@ namespace Cyrotor.Mercury.Presentation
 			for (int i = 0; i < participantCount; i++)
 			{
 				PresentationParticipant participant = this.Participants[i];
-				// Null entries are not skipped here; the first participant of the type wins.
-				if (participant.ParticipantInfo.ParticipantType == participantType)
+				// Null entries are skipped here; the first participant of the type wins.
+				if (participant != null && participant.ParticipantInfo.ParticipantType == participantType)
 				{
 					participantInfo = participant.ParticipantInfo;
 					return true;
