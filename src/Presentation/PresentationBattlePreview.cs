@@ -587,7 +587,7 @@ namespace Cyrotor.Mercury.Presentation
             HighPerformanceCounter.QueryPerformanceCounter(out long before);
             // The attacker is hidden only when it stands inside the battle area. The defender is
             // hidden whenever its army is known.
-            if (this.battleArea.Contains(this.AttackerPosition))
+            if (this.AttackerPresentationArmy != null && this.battleArea.Contains(this.AttackerPosition))
             {
                 this.AttackerPresentationArmy.SetHiddenByFlag(true, PresentationHideFlags.Preview);
             }
