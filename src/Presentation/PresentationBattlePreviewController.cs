@@ -465,9 +465,14 @@ namespace Cyrotor.Mercury.Presentation
 
             PresentationBattlePreview presentationBattlePreview;
             TryGetPresentationBattlePreview(battlePreviewRequest.AttackerGUID, battlePreviewRequest.DefenderGUID, out presentationBattlePreview);
-            presentationBattlePreview.PreparePresentationBattlePreview(battlePreviewRequest);
+            // The preview may have been released while the request was in flight, so a missing
+            // entry is skipped.
+            if (presentationBattlePreview != null)
+            {
+                presentationBattlePreview.PreparePresentationBattlePreview(battlePreviewRequest);
 
-            OnBattlePreviewVisibilityChanged?.Invoke(presentationBattlePreview, true);
+                OnBattlePreviewVisibilityChanged?.Invoke(presentationBattlePreview, true);
+            }
             // Dismiss triggers RequestAsyncOperation_Dismissed, which pools the operation and
             // clears requestAsyncOperation.
             requestAsyncOperation.Dismiss();
