@@ -143,7 +143,7 @@ namespace Cyrotor.Mercury.Presentation
             }
             else if (presentationBattlePreview.CurrentStatus == PresentationBattlePreview.Status.WaitBattleDeploymentEnd)
             {
-                isVisible = !isAttacker;
+                isVisible = !isAttacker && isVisible;
             }
             else if (presentationBattlePreview.CurrentStatus == PresentationBattlePreview.Status.LockPreview
                 || presentationBattlePreview.CurrentStatus == PresentationBattlePreview.Status.WaitBattleConfirmation)
@@ -194,8 +194,15 @@ namespace Cyrotor.Mercury.Presentation
         protected override IEnumerator Start()
         {
             yield return base.Start();
-            // Subscribes only after the base Start finishes. OnDestroy removes the handler.
+            while (Presentation.PresentationVisibilityController == null)
+            {
+                yield return null;
+            }
+
+            // Subscribes only after the base Start finishes and the controller exists. OnDestroy
+            // removes the handler.
             Presentation.PresentationVisibilityController.PresentationBattleUnitVisibilityDataChanged += OnVisibilityDataChanged;
+            OnVisibilityDataChanged();
         }
 
         private void OnVisibilityDataChanged()
