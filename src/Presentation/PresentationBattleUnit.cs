@@ -108,7 +108,7 @@ public class PresentationBattleUnit : PresentationUnitHolder, IPresentationBattl
       if (!this.lockedBattleUnitInfos.ContainsKey(battleOrderIndex))
         this.lockedBattleUnitInfos.Add(battleOrderIndex, battleUnitInfo);
       else
-        this.lockedBattleUnitInfos[battleOrderIndex] = this.battleUnitInfo;
+        this.lockedBattleUnitInfos[battleOrderIndex] = battleUnitInfo;
     }
     else
     {
@@ -533,7 +533,7 @@ public class PresentationBattleUnit : PresentationUnitHolder, IPresentationBattl
   {
     if (on == this.PresentationEntityFeedback.Hovered)
       return;
-    if (on && this.battleUnitInfo.BattleUnitState != Cyrotor.Mercury.Simulation.BattleUnitState.Alive)
+    if (on && this.battleUnitInfo.BattleUnitState == Cyrotor.Mercury.Simulation.BattleUnitState.Alive)
       Presentation.PresentationCursorController.PresentationUnitFeedbackHolderManager.SetHoveredByCursor((PresentationUnitHolder) this);
     else
       Presentation.PresentationCursorController.PresentationUnitFeedbackHolderManager.SetHoveredByCursor(null);
@@ -724,11 +724,14 @@ public class PresentationBattleUnit : PresentationUnitHolder, IPresentationBattl
 
   protected override IEnumerator Start()
   {
-    // Subscriptions are made only after the base Start has finished. OnDestroy removes them,
-    // checking first that each controller still exists.
+    // Subscriptions are made only after the base Start has finished and the visibility controller
+    // exists. OnDestroy removes them, checking first that each controller still exists.
     yield return base.Start();
+    while ((UnityEngine.Object) Presentation.PresentationVisibilityController == (UnityEngine.Object) null)
+      yield return null;
     Presentation.PresentationVisibilityController.PresentationBattleUnitVisibilityDataChanged += new Action(this.OnVisibilityDataChanged);
     Presentation.PresentationBattleReportController.LocalEmpireChange += new Action<int>(this.OnLocalEmpireChanged);
+    this.OnVisibilityDataChanged();
   }
 
   /// <summary>
