@@ -489,7 +489,7 @@ namespace Cyrotor.Mercury.Presentation
 
         /// <summary>
         /// Moves at most one layer per frame; a big zoom jump steps through layers over several
-        /// frames. Nothing here stops the index leaving the array if the zoom goes past the first
+        /// frames. The index stays on the first or last layer if the zoom goes past the first
         /// or last band.
         /// </summary>
         internal override void OnLateUpdate()
@@ -498,12 +498,12 @@ namespace Cyrotor.Mercury.Presentation
             float outRatio = this.currentProfile.CameraLayers[this.currentLayerIndex].OutRatio;
             int num = this.currentLayerIndex;
             float zoomRatio = this.ZoomRatio;
-            if (zoomRatio < inRatio)
+            if (zoomRatio < inRatio && this.currentLayerIndex > 0)
             {
                 this.currentLayerIndex--;
                 this.OnCameraLayerChanged();
             }
-            else if (zoomRatio > outRatio)
+            else if (zoomRatio > outRatio && this.currentLayerIndex < this.currentProfile.CameraLayers.Length - 1)
             {
                 this.currentLayerIndex++;
                 this.OnCameraLayerChanged();
