@@ -99,11 +99,6 @@ namespace Cyrotor.Mercury.Presentation
       // Registers this instance before the waits below, so other code can reach it while the
       // dependencies are still resolving.
       Presentation.PresentationCameraSequenceController = this;
-      Snapshots.CameraSequenceSnapshot.PresentationDataChanged += new Action(this.CameraSequenceSnapshot_PresentationDataChanged);
-      // Status becomes Started before the camera, services and settings exist; OnUpdate returns at
-      // once while currentPlayingSequence is -1, but the snapshot handler can already run and uses
-      // session and cameraSequenceDatabase.
-      this.OnPresentationControllerStarted();
       // Each loop below waits one frame at a time until its dependency exists.
       CameraGraphicService instance;
       for (instance = RenderContextAccess.GetInstance<CameraGraphicService>(0); (UnityEngine.Object) instance == (UnityEngine.Object) null; instance = RenderContextAccess.GetInstance<CameraGraphicService>(0))
@@ -115,13 +110,14 @@ namespace Cyrotor.Mercury.Presentation
         yield return (object) null;
       this.session = this.sessionService.Session as Cyrotor.Mercury.Session.Session;
       this.loadedVisualSettings = AssetDatabase.TryLoadAsset<CameraSequenceVisualSettings>(this.visualSettings, (CameraSequenceVisualSettings) null);
-      if ((UnityEngine.Object) this.loadedVisualSettings == (UnityEngine.Object) null)
+      while ((UnityEngine.Object) this.loadedVisualSettings == (UnityEngine.Object) null)
       {
         if (RenderContextAccess.WarnAboutFailedDependencies > 0)
           Diagnostics.LogError(string.Format("Could not load CameraSequenceVisualSettings asset with guid [{0}]", (object) this.visualSettings));
-        // Waits a single frame and then carries on; the code after this still reads
+        // Waits one frame and tries the load again; the code after this reads
         // loadedVisualSettings.
         yield return (object) null;
+        this.loadedVisualSettings = AssetDatabase.TryLoadAsset<CameraSequenceVisualSettings>(this.visualSettings, (CameraSequenceVisualSettings) null);
       }
       this.worldSpaceLinesWithSteps = new WorldSpaceLinesWithSteps();
       while (!this.worldSpaceLinesWithSteps.DependenciesResolved())
@@ -137,6 +133,9 @@ namespace Cyrotor.Mercury.Presentation
       // Records which revision of the settings the lines were built from.
       this.loadedVisualSettingsRevisionIndex = this.loadedVisualSettings.RevisionIndex;
       this.cameraSequenceDatabase = Databases.GetDatabase<CameraSequenceDefinition>(false);
+      // Subscribes and reports Started only once the camera, services, settings and database exist.
+      Snapshots.CameraSequenceSnapshot.PresentationDataChanged += new Action(this.CameraSequenceSnapshot_PresentationDataChanged);
+      this.OnPresentationControllerStarted();
     }
 
     public override IEnumerator DoShutdown()
@@ -287,7 +286,12 @@ namespace Cyrotor.Mercury.Presentation
               // Only claims playback when nothing else is playing; otherwise it waits for OnUpdate
               // to pick it up.
               if (this.currentPlayingSequence < 0)
+              {
                 this.currentPlayingSequence = cameraSequenceIndex;
+                Action onCameraSequenceStart = this.OnCameraSequenceStart;
+                if (onCameraSequenceStart != null)
+                  onCameraSequenceStart();
+              }
             }
           }
         }
