@@ -324,7 +324,7 @@ namespace Cyrotor.Mercury.Presentation {
 
         public void ReleasePresentationChoreographies(SimulationEntityGUID battleGUID, Boolean immediate = false)
         {
-            foreach (KeyValuePair<SimulationEntityGUID, PresentationChoreographyActionContainer> pair in this.presentationChoreographyActions)
+            foreach (KeyValuePair<SimulationEntityGUID, PresentationChoreographyActionContainer> pair in new List<KeyValuePair<SimulationEntityGUID, PresentationChoreographyActionContainer>>(this.presentationChoreographyActions))
             {
                 PresentationChoreographyActionContainer value = pair.Value;
                 SimulationEntityGUID key = pair.Key;
@@ -347,8 +347,8 @@ namespace Cyrotor.Mercury.Presentation {
                 }
                 else
                 {
-                    // Removal is deferred because ReleasePresentationChoreographies calls this
-                    // while iterating the dictionary.
+                    // Removal is deferred because this is also called while UpdateActionContainers
+                    // iterates the dictionary.
                     this.presentationChoreographiesToRemove.Add(attackerGUID);
                 }
             }
