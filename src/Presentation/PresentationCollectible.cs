@@ -161,12 +161,11 @@ namespace Cyrotor.Mercury.Presentation
             base.UpdateLevelBuild(eventName);
                         
             // Visibility is evaluated after the base update so the tile index from the latest
-            // UpdatePosition is used. A shown collectible always plays Spawn here, whatever event
-            // was passed in.
+            // UpdatePosition is used. A shown collectible plays the event that was passed in.
             this.isEnabled = CollectibleVisibilityHelper.IsCollectibleVisibleAt(this.TileIndex, this.isDetected);
             if(this.isEnabled)
             {
-                SetGuids(HgFxAnchorComponent.EventNameEnum.Spawn);
+                SetGuids(eventName);
             }
             else
             {
