@@ -781,15 +781,17 @@ namespace Cyrotor.Mercury.Presentation
 		public override void UpdatePosition(WorldPosition newPosition)
 		{
 			this.RemoveFeedback();
-			// Passing 0 also overwrites the cached index field, so the apply calls below reuse 0
-			// rather than the earlier index; when the tile changed, the caller then recomputes the
+			// Passing 0 also overwrites the cached index field, so the earlier indices are kept
+			// aside and reapplied below; when the tile changed, the caller then recomputes the
 			// real index with SET_MATERIAL.
+			int previousGroundMaterialDefinitionIndex = groundMaterialDefinitionIndex;
+			int previousHexagonSculptingDefinitionIndex = hexagonSculptingDefinitionIndex;
 			ApplyGroundMaterialDefinition(0);
 			ApplyHexagonSculptingDefinition(0);
 			base.UpdatePosition(newPosition);
 			this.AddFeedback();
-			ApplyGroundMaterialDefinition(groundMaterialDefinitionIndex);
-			ApplyHexagonSculptingDefinition(hexagonSculptingDefinitionIndex);
+			ApplyGroundMaterialDefinition(previousGroundMaterialDefinitionIndex);
+			ApplyHexagonSculptingDefinition(previousHexagonSculptingDefinitionIndex);
 			if (this.presentationLevelBuildComponent != null)
 			{
 				this.presentationLevelBuildComponent.WorldPosition = WorldPosition;
