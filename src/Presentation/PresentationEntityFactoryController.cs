@@ -182,7 +182,7 @@ namespace Cyrotor.Mercury.Presentation
             this.UnitDefinitionDatabase = Databases.GetDatabase<ConstructibleDefinition>(false);
             // The snapshot handler is subscribed before the mesh controller wait, but entity
             // creation relies on the mesh controller. A notification arriving during that wait is
-            // gated only through the handler calls themselves.
+            // ignored by the handler, and the initial sync below covers it.
             Cyrotor.Mercury.Interop.Snapshots.GameSnapshot.PresentationDataChanged += this.GameSnapshot_PresentationDataChanged;
             this.gameplaySettingsService = Services.GetService<IGameplaySettingsService>();
             this.MonoPawnMode = this.gameplaySettingsService != null && this.gameplaySettingsService.MonoPawnMode;
@@ -1250,7 +1250,7 @@ namespace Cyrotor.Mercury.Presentation
             // array is at least as long, which holds because SynchronizeArmyInfo only ever grows
             // the entity array to the snapshot length.
             int presentationArmyEntityCount = this.presentationArmyEntities.Length;
-            ArmyInfo[] data = Snapshots.GameSnapshot.PresentationData.ArmyInfo;
+            ArmyInfo[] data = Snapshots.GameSnapshot.PresentationData.ArmyInfo.Data;
             for (int i = 0; i < presentationArmyEntityCount; i++)
             {
                 ref ArmyInfo ptr = ref data[i];
@@ -1369,6 +1369,10 @@ namespace Cyrotor.Mercury.Presentation
 
         private void GameSnapshot_PresentationDataChanged()
         {
+            if (Presentation.PresentationEntityMeshController == null)
+            {
+                return;
+            }
             // A new turn resets every army's movement history before the army sync runs, so the
             // MoveFrame comparisons below start from a clean history rather than replaying last
             // turn's path.
