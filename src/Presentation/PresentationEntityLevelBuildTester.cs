@@ -369,9 +369,8 @@ namespace Cyrotor.Mercury.Presentation
 				districtInfo.DistrictType = DistrictTypes.Standard;
 				break;
 			}
-			// Final gate is stricter than the earlier check: visual level 2 passes the first range
-			// test but fails here, so only 0 and 1 produce a preview.
-			return (!districtInfo.IsFortified || (districtInfo.FortificationHealthRatio >= 0f && districtInfo.FortificationHealthRatio <= 1f)) && districtInfo.VisualLevel >= 0 && districtInfo.VisualLevel <= 1;
+			// Final gate matches the earlier check: visual levels 0 to 2 produce a preview.
+			return (!districtInfo.IsFortified || (districtInfo.FortificationHealthRatio >= 0f && districtInfo.FortificationHealthRatio <= 1f)) && districtInfo.VisualLevel >= 0 && districtInfo.VisualLevel <= 2;
 		}
 
 		/// <summary>
