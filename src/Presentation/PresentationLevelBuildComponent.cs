@@ -211,6 +211,7 @@ namespace Cyrotor.Mercury.Presentation
             // The per-channel loop runs only when the computed colour differs from the stored one.
             // Otherwise the event name is not applied either.
             int channelCount = this.color != color && this.channels != null ? this.channels.Length : 0;
+            this.color = color;
             for (int index = 0; index < channelCount; index++)
             {
                 this.channels[index].SetEventIndex(fxComponentBlobHgFxAnchorDataBuffer, eventName);
