@@ -366,6 +366,7 @@ namespace Cyrotor.Mercury.Presentation
 						EmpireIndex = this.localEmpireIndex
 					};
 					this.acknowledgeNarratorSentenceTicket = SandboxManager.PostAndTrackOrder(orderAcknowledgeNarratorSentence);
+					break;
 				}
 			}
 		}
