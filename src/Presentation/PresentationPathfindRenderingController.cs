@@ -1198,10 +1198,9 @@ namespace Cyrotor.Mercury.Presentation {
 						iconType = IconType.ForbiddenMove;
 						isFirstMovementStep = true;
 
-						// i > 0 is checked against the path index, while the marked entry is
-						// VisualInfoCount - 1. This assumes an earlier entry was already written
-						// for this call.
-						if (i > 0) {
+						// The marked entry is VisualInfoCount - 1, so it is marked only when an
+						// earlier entry exists.
+						if (i > 0 && this.VisualInfoCount > 0) {
 							this.PathFindVisualInfos[this.VisualInfoCount - 1].ShowTurnIndex = true;
 						}
 					} else { 
