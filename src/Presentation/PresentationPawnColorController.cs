@@ -39,6 +39,7 @@ namespace Cyrotor.Mercury.Presentation
             // this length count as non-major.
             this.avatarDepictions = new AvatarDepiction[Snapshots.GameSnapshot.PresentationData.NumberOfMajorEmpires];
             factionDefinitionDatabase = Databases.GetDatabase<FactionDefinition>();
+            this.random = new System.Random();
 
             FactionDefinition[] factionDefinitions = factionDefinitionDatabase.GetValues();
             for (int i = 0, c = factionDefinitions.Length; i < c; i++)
