@@ -292,6 +292,50 @@ namespace Cyrotor.Mercury.Presentation
                 }
             }
 
+            // Load The Projectiles
+            if (definition.Projectile != null)
+            {
+                if (!definition.Projectile.Guid.IsNull)
+                {
+                    if (!definition.Projectile.IsLoaded)
+                    {
+                        definition.Projectile.Load();
+                        definition.Projectile.Load(512u);
+                    }
+
+                    ProjectileAsset projectileAsset = definition.Projectile.Value;
+                    if (projectileAsset != null && !projectileAsset.Loaded)
+                    {
+                        IFxManager fxManager = RenderContextAccess.GetInstance<IFxManager>(0);
+                        if (fxManager != null && projectileAsset.DependenciesResolved(fxManager, FxEvolverMaterial.NextDoublonAvoidanceIndex()))
+                        {
+                            projectileAsset.LoadIFN(fxManager, FxEvolverMaterial.NextDoublonAvoidanceIndex());
+                        }
+                    }
+                }
+            }
+            if (definition.SecondProjectile != null)
+            {
+                if (!definition.SecondProjectile.Guid.IsNull)
+                {
+                    if (!definition.SecondProjectile.IsLoaded)
+                    {
+                        definition.SecondProjectile.Load();
+                        definition.SecondProjectile.Load(512u);
+                    }
+
+                    ProjectileAsset projectileAsset = definition.SecondProjectile.Value;
+                    if (projectileAsset != null && !projectileAsset.Loaded)
+                    {
+                        IFxManager fxManager = RenderContextAccess.GetInstance<IFxManager>(0);
+                        if (fxManager != null && projectileAsset.DependenciesResolved(fxManager, FxEvolverMaterial.NextDoublonAvoidanceIndex()))
+                        {
+                            projectileAsset.LoadIFN(fxManager, FxEvolverMaterial.NextDoublonAvoidanceIndex());
+                        }
+                    }
+                }
+            }
+
             // The flag is set only after every wait has finished, so a coroutine that is stopped
             // partway leaves the definition to be loaded again.
             definition.HaveAssetsBeenLoaded = true;
