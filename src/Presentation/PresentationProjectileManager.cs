@@ -368,9 +368,8 @@ namespace Cyrotor.Mercury.Presentation
                 if (fx == false)
                 {
                     ProjectileAsset.ImpactOrientation impactOrientation = default;
-                    // ProjectileAsset is dereferenced here without a null check, unlike the muzzle
-                    // and trail paths.
-                    FxEvolverMaterial fxEvolverMaterial = this.projectiles[i].ProjectileAsset.Impact(this.projectiles[i].ImpactMaterialHash, out impactOrientation);
+                    // A null ProjectileAsset emits no impact, like the muzzle and trail paths.
+                    FxEvolverMaterial fxEvolverMaterial = projectileAsset != null ? projectileAsset.Impact(this.projectiles[i].ImpactMaterialHash, out impactOrientation) : null;
                     if (fxEvolverMaterial != null)
                     {
                         if (!fxEvolverMaterial.Loaded)
