@@ -95,7 +95,7 @@ namespace Cyrotor.Mercury.Presentation
 			}
 		}
 		/// <summary>
-		/// Shows the territories tied to grievances and demands in both directions between the
+		/// Shows or hides the territories tied to grievances and demands in both directions between the
 		/// local empire and the other empire. Entries with a negative PoolAllocationIndex are
 		/// skipped, and demands count only when they gain a city.
 		/// </summary>
@@ -109,7 +109,7 @@ namespace Cyrotor.Mercury.Presentation
 				if (localGrievance.PoolAllocationIndex >= 0 && localGrievance.OtherEmpireIndex == relationDetails.OtherEmpireIndex)
 				{
 					int territoryIndex = localEmpireInfo.TileInfo[localGrievance.TileIndex].TerritoryIndex;
-					Presentation.PresentationTerritoryHighlightController.SetTerritoryVisibility(territoryIndex, isVisible: true);
+					Presentation.PresentationTerritoryHighlightController.SetTerritoryVisibility(territoryIndex, isVisible: visible);
 				}
 			}
 			for (int i = relationDetails.LocalDemandInfo.Length, j = 0; j < i; j++)
@@ -118,7 +118,7 @@ namespace Cyrotor.Mercury.Presentation
 				if (localDemand.PoolAllocationIndex >= 0 && localDemand.DemandGainType == DemandGainType.City)
 				{
 					int territoryIndex = Snapshots.GameSnapshot.PresentationData.GetTerritoryIndexFor(localDemand.DemandGain.GainGuid);
-					Presentation.PresentationTerritoryHighlightController.SetTerritoryVisibility(territoryIndex, isVisible: true);
+					Presentation.PresentationTerritoryHighlightController.SetTerritoryVisibility(territoryIndex, isVisible: visible);
 				}
 			}
 			for (int i = relationDetails.OtherGrievanceInfo.Length, k = 0; k < i; k++)
@@ -127,7 +127,7 @@ namespace Cyrotor.Mercury.Presentation
 				if (otherGrievance.PoolAllocationIndex >= 0 && otherGrievance.OtherEmpireIndex == relationDetails.LocalEmpireIndex)
 				{
 					int territoryIndex = localEmpireInfo.TileInfo[otherGrievance.TileIndex].TerritoryIndex;
-					Presentation.PresentationTerritoryHighlightController.SetTerritoryVisibility(territoryIndex, isVisible: true);
+					Presentation.PresentationTerritoryHighlightController.SetTerritoryVisibility(territoryIndex, isVisible: visible);
 				}
 			}
 			for (int j = relationDetails.OtherDemandInfo.Length, j2 = 0; j2 < j; j2++)
@@ -136,7 +136,7 @@ namespace Cyrotor.Mercury.Presentation
 				if (otherDemand.PoolAllocationIndex >= 0 && otherDemand.DemandGainType == DemandGainType.City)
 				{
 					int territoryIndex = Snapshots.GameSnapshot.PresentationData.GetTerritoryIndexFor(otherDemand.DemandGain.GainGuid);
-					Presentation.PresentationTerritoryHighlightController.SetTerritoryVisibility(territoryIndex, isVisible: true);
+					Presentation.PresentationTerritoryHighlightController.SetTerritoryVisibility(territoryIndex, isVisible: visible);
 				}
 			}
 		}
