@@ -59,7 +59,7 @@ namespace Cyrotor.Mercury.Presentation
 
 		public void InitializeLabel(int index, ref TerritoryPlacementInfo territoryPlacementInfo, WorldLabelRenderer.MaterialType materialType)
 		{
-			if (terrainLabels.Length < index)
+			if (terrainLabels.Length <= index)
 			{
 				int numTiles = Presentation.WorldMapProvider.MapWidth * Presentation.WorldMapProvider.MapHeight;
 				var newSize = Math.Min(2 * index, numTiles);
