@@ -236,10 +236,12 @@ namespace Cyrotor.Mercury.Presentation
                     this.worldSpaceLinesWithSteps.SetLineVisibility(currentTradeRoadIndex, false);
                 }
 
-                int availableTradeRoadLineCount = tradeAvailableSnapshot.CurrentEmpireAvailableTradeRoad.Length;
+                int availableTradeRoadLineCount = tradeAvailableSnapshot.CurrentEmpireAvailableTradeRoad.Length * (int)TradeRoadPathTypes.PathTypeCount;
                 for (int availableTradeRoadIndex = 0; availableTradeRoadIndex < availableTradeRoadLineCount; availableTradeRoadIndex++)
                 {
                     int availableTradeRoadLineIndex = currentTradeRoadLinesOffset + availableTradeRoadIndex;
+                    if (availableTradeRoadLineIndex >= this.worldSpaceLinesWithSteps.LinesCount)
+                        break;
                     this.worldSpaceLinesWithSteps.SetLineVisibility(availableTradeRoadLineIndex, false);
                 }
 
