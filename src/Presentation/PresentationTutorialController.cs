@@ -830,8 +830,12 @@ namespace Cyrotor.Mercury.Presentation
 					int count2 = workingTutorialElementToSkip.Count;
 					for (int j = 0; j < count2; j++)
 					{
-						CompleteTutorialElement(workingTutorialElementToSkip[j]);
+						if (AllTutorialElements[workingTutorialElementToSkip[j]].State != TutorialState.Complete)
+						{
+							CompleteTutorialElement(workingTutorialElementToSkip[j]);
+						}
 					}
+					workingTutorialElementToSkip.Clear();
 				}
 			}
 			UpdateCurrentDomainTutorialElements();
@@ -955,6 +959,10 @@ namespace Cyrotor.Mercury.Presentation
 				if (state2 != TutorialState.Active)
 				{
 					RegisterElementToAction(ref element, index);
+				}
+				else
+				{
+					activeElements.Remove(index);
 				}
 				break;
 			case TutorialState.Locked:
