@@ -674,7 +674,7 @@ namespace Cyrotor.Mercury.Presentation
       int restrictionCount = restrictions == null ? 0 : restrictions.Length;
       for (int index = 0; index < restrictionCount; index++)
       {
-        variationGrid[restrictions[index].Column][restrictions[index].Row].Restriction = restrictions[index].Restriction;
+        variationGrid[restrictions[index].Row][restrictions[index].Column].Restriction = restrictions[index].Restriction;
       }
 
       // Each grid slot must hold exactly one dummy. If the dummy count differs from the grid size,
@@ -1253,7 +1253,7 @@ namespace Cyrotor.Mercury.Presentation
       int count = doFaceEnemyUponCompletions.Count;
       for (int index = 0; index < count; index++)
       {
-        doFaceEnemyUponCompletions[index].Invoke(this);
+        doFaceEnemyUponCompletions[index]?.Invoke(this);
       }
 
       doFaceEnemyUponCompletions.Clear();
