@@ -148,6 +148,8 @@ namespace Cyrotor.Mercury.Presentation
 
         public override IEnumerator DoShutdown()
         {
+            Snapshots.GameSnapshot.PresentationDataChanged -= this.GameSnapshot_PresentationDataChanged;
+
             // Broadcast the presentation controller
             Presentation.PresentationVisibilityController = null;
 
