@@ -217,8 +217,10 @@ namespace Cyrotor.Mercury.Presentation
 
 			// Unbind Input
 			IActionMappingService actionMappingService = Services.GetService<IActionMappingService>();
-			// This assumes the service still exists at shutdown, and only the action map is
-			// deactivated here.
+			// This assumes the service still exists at shutdown. The quick save and quick load
+			// subscriptions are removed and the action map is deactivated here.
+			actionMappingService.Unsubscribe(this.quickSave);
+			actionMappingService.Unsubscribe(this.quickLoad);
 			actionMappingService.Deactivate("Presentation.Game");
 
 			// Waits for a running quick save to finish before tearing down.
