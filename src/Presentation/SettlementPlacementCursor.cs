@@ -174,7 +174,7 @@ namespace Cyrotor.Mercury.Presentation
 			}
 			// Reset after the snapshot is stopped so the next activation starts as a camp unless
 			// changed.
-			settleType = SettleType.Camp;
+			SetSettleType(SettleType.Camp);
 			base.DeactivateCursor();
 		}
 
