@@ -234,7 +234,7 @@ namespace Cyrotor.Mercury.Presentation
             {
                 for (int pairIndex = 0; pairIndex < idPairsCount; pairIndex++)
                 {
-                    for (int startIDIndex = idPairs[pairIndex].StartIDs.Length - 1; startIDIndex >= 0; startIDIndex--)
+                    for (int startIDIndex = (idPairs[pairIndex].StartIDs?.Length ?? 0) - 1; startIDIndex >= 0; startIDIndex--)
                     {
                         for (int subPawnIndex = subPawns.Length - 1; subPawnIndex >= 0; subPawnIndex--)
                         {
@@ -268,7 +268,7 @@ namespace Cyrotor.Mercury.Presentation
                     {
                         for (int pairIndex = 0; pairIndex < idPairsCount; pairIndex++)
                         {
-                            for (int startIDIndex = idPairs[pairIndex].StartIDs.Length - 1; startIDIndex >= 0; startIDIndex--)
+                            for (int startIDIndex = (idPairs[pairIndex].StartIDs?.Length ?? 0) - 1; startIDIndex >= 0; startIDIndex--)
                             {
                                 // Uses CurrentState here, not startStateTagMatchType, unlike the
                                 // any-variant.
@@ -330,7 +330,7 @@ namespace Cyrotor.Mercury.Presentation
                 {
                     // Later start IDs are tested first; the break leaves only this pair's loop, so
                     // a later pair can overwrite an earlier match.
-                    for (int startIDIndex = fsm.idPairs[pairIndex].StartIDs.Length - 1; startIDIndex >= 0; startIDIndex--)
+                    for (int startIDIndex = (fsm.idPairs[pairIndex].StartIDs?.Length ?? 0) - 1; startIDIndex >= 0; startIDIndex--)
                     {
                         if (fsm.IsAnyAnimatorOnState(fsm.idPairs[pairIndex].StartIDs[startIDIndex], isFirstRun, fsm.startStateTagMatchType, true))
                         {
@@ -368,6 +368,10 @@ namespace Cyrotor.Mercury.Presentation
                 // startPairIndex must have been set by StepWaitingStart; StepWaitingStart only
                 // passes with idPairs once a start state is found.
                 ref AnimationIDsPair currentPair = ref fsm.idPairs[fsm.startPairIndex];
+                if (currentPair.DestinationIDs == null)
+                {
+                    return true;
+                }
 
                 // The search runs from the last destination ID; the first one that matches is
                 // recorded.
