@@ -220,6 +220,7 @@ namespace Cyrotor.Mercury.Presentation
 			if ((terrainDebuggingService != null) && terrainDebuggingService.Loaded)
 			{
 				debugLayerId = terrainDebuggingService.BindDebugLayer(debugLayerName);
+				debugLayerBound = true;
 				terrainDebuggingService.DisplayDebugLayer(debugLayerId);
 				UpdateDebugDisplay();
 			}
@@ -227,8 +228,12 @@ namespace Cyrotor.Mercury.Presentation
 
 		protected override void DeactivateCursor()
 		{
-			terrainDebuggingService.ClearHexagons(debugLayerId);
-			terrainDebuggingService.UnbindDebugLayer(debugLayerId);
+			if (debugLayerBound && terrainDebuggingService != null)
+			{
+				terrainDebuggingService.ClearHexagons(debugLayerId);
+				terrainDebuggingService.UnbindDebugLayer(debugLayerId);
+			}
+			debugLayerBound = false;
 			base.DeactivateCursor();
 		}
 
@@ -365,6 +370,7 @@ namespace Cyrotor.Mercury.Presentation
 		[NonSerialized]
 		private TerrainDebuggingService terrainDebuggingService;
 		private int debugLayerId;
+		private bool debugLayerBound;
 		string debugLayerName = "SquadronCursor";
 	}
 }
