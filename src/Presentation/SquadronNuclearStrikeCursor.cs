@@ -84,9 +84,9 @@ namespace Cyrotor.Mercury.Presentation
 				{
 					squadronActionFailureFlags = squadronActionInfo.TargetsFailureFlags[i];
 					targetGUID = squadronActionInfo.ValidTargets[i];
-					// Unlike the missile cursor, a listed tile counts as a target only when its
-					// failure flags are None.
-					return squadronActionFailureFlags == SquadronActionFailureFlags.None;
+					// Like the missile cursor, any listed tile counts as a target; its failure
+					// flags are passed on so a war declaration can be offered.
+					return true;
 				}
 			}
 			squadronActionFailureFlags = SquadronActionFailureFlags.NoTargets;
