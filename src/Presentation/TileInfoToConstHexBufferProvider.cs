@@ -506,12 +506,15 @@ namespace Cyrotor.Mercury.Presentation
 		/// <summary>
 		/// Batches can nest. The cache refresh happens before updateCount is raised, because
 		/// RefreshTileCacheIFN does nothing once a batch is open. Visibility changes queued before
-		/// the batch are dropped here, not sent.
+		/// the outermost batch are dropped here, not sent.
 		/// </summary>
 		public void BeginUpdate()
 		{
 			this.RefreshTileCacheIFN();
-			this.visibilityCacheCount = 0;
+			if (this.updateCount <= 0)
+			{
+				this.visibilityCacheCount = 0;
+			}
 			this.updateCount++;
 		}
 
