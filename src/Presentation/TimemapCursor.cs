@@ -339,6 +339,8 @@ namespace Cyrotor.Mercury.Presentation
 
         Sandbox.PostRequestTicket ticket = null;
         Coroutine coroutine = null;
+        FogOfWarRenderer revealDurationRenderer = null;
+        float savedRevealDurationFactor = 0.0f;
 
         public TimemapCursor()
         {}
@@ -397,6 +399,11 @@ namespace Cyrotor.Mercury.Presentation
             
             //show all the faction frontiers...
             Presentation.PresentationFrontiersController.DisplayAllFrontiers(true);
+
+            if (this.revealDurationRenderer != null) {
+                this.revealDurationRenderer.RevealDurationFactor = this.savedRevealDurationFactor;
+                this.revealDurationRenderer = null;
+            }
 
             // Dropping the coroutine reference stops Update from running a playback that is still
             // in progress.
@@ -485,6 +492,8 @@ namespace Cyrotor.Mercury.Presentation
 
             //preset a sane value for later, turn-based timemap updates.
             float originalRevealDurationFactor = fogOfWarRenderer.RevealDurationFactor;
+            this.revealDurationRenderer = fogOfWarRenderer;
+            this.savedRevealDurationFactor = originalRevealDurationFactor;
             // A zero factor makes these reveals immediate; the original value is restored at the
             // end of playback.
             fogOfWarRenderer.RevealDurationFactor = 0.0f;
@@ -611,8 +620,7 @@ namespace Cyrotor.Mercury.Presentation
                 }
             }
 
-            // This restore is skipped if the coroutine exits early or throws, leaving the factor
-            // at the value set during playback.
+            // If the coroutine exits early or throws, Deactivate restores the factor instead.
             fogOfWarRenderer.RevealDurationFactor = originalRevealDurationFactor;
         }
         private void ExceptionHandler(object sender, CoroutineExceptionEventArgs e)
