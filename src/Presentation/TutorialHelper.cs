@@ -1176,20 +1176,23 @@ namespace Cyrotor.Mercury.Presentation
 				{
 					return false;
 				}
-				// This is indexed by SiegeInfoIndex even when the guard above let through a
-				// negative index because of the Sieging state.
-				ref SiegeInfo siegeInfo = ref Snapshots.GameSnapshot.PresentationData.SiegeInfo.Data[battle.SiegeInfoIndex];
-				if (battlePrerequisite.LocalEmpireSiegeStatusRequierement == BattlePanelPrerequisite.SiegeStatusRequierement.YouBesieger && siegeInfo.SiegeState != SiegeStates.Sieging)
+				// The siege status is only read when the battle has a siege info index. A battle
+				// let through by the Sieging state alone skips these checks.
+				if (battle.SiegeInfoIndex >= 0)
 				{
-					return false;
-				}
-				if (battlePrerequisite.LocalEmpireSiegeStatusRequierement == BattlePanelPrerequisite.SiegeStatusRequierement.YouDefender && siegeInfo.SiegeState != SiegeStates.Sieged)
-				{
-					return false;
-				}
-				if (battlePrerequisite.LocalEmpireSiegeStatusRequierement == BattlePanelPrerequisite.SiegeStatusRequierement.YouBesieged && siegeInfo.SiegeState != SiegeStates.SiegeEnded)
-				{
-					return false;
+					ref SiegeInfo siegeInfo = ref Snapshots.GameSnapshot.PresentationData.SiegeInfo.Data[battle.SiegeInfoIndex];
+					if (battlePrerequisite.LocalEmpireSiegeStatusRequierement == BattlePanelPrerequisite.SiegeStatusRequierement.YouBesieger && siegeInfo.SiegeState != SiegeStates.Sieging)
+					{
+						return false;
+					}
+					if (battlePrerequisite.LocalEmpireSiegeStatusRequierement == BattlePanelPrerequisite.SiegeStatusRequierement.YouDefender && siegeInfo.SiegeState != SiegeStates.Sieged)
+					{
+						return false;
+					}
+					if (battlePrerequisite.LocalEmpireSiegeStatusRequierement == BattlePanelPrerequisite.SiegeStatusRequierement.YouBesieged && siegeInfo.SiegeState != SiegeStates.SiegeEnded)
+					{
+						return false;
+					}
 				}
 			}
 			if (battlePrerequisite.OwnUnitSelected)
