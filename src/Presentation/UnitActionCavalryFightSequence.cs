@@ -362,7 +362,7 @@ namespace Cyrotor.Mercury.Presentation
 
                         // Distance along the charge path up to the projected position.
                         float distanceOnCurve = 0.0f;
-                        for (int segmentIndex = 0; segmentIndex < closestSegmentIndex; segmentIndex++)
+                        for (int segmentIndex = 0; segmentIndex < closestIndex; segmentIndex++)
                         {
                             distanceOnCurve += this.workingSegmentInfos[segmentIndex].Length;
                         }
@@ -382,7 +382,7 @@ namespace Cyrotor.Mercury.Presentation
                             distanceBetweenPathIntersect += (attackerPawn.HalfRadius + defenderPawn.HalfRadius);
                         }
 
-                        var squaredDistanceToCurveOrthogonalProj = (defenderPawn.Transform.position - projectedPosition).sqrMagnitude;
+                        var squaredDistanceToCurveOrthogonalProj = (defenderPawnPosition - projectedPosition).sqrMagnitude;
                         var squaredDistanceToPathSweeping = (distanceBetweenPathIntersect * distanceBetweenPathIntersect);
                         // Moves the hit point back along the curve so the rider reaches striking
                         // distance before passing the defender. With a sweep reach of 5 and a
