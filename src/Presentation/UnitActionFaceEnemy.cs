@@ -77,6 +77,10 @@ namespace Cyrotor.Mercury.Presentation
 				// the counter reaches zero.
 				if (!this.DefenderBattleUnit.CanRetaliate)
 				{
+					if (this.speedMultiplier != 1f)
+					{
+						this.DefenderBattleUnit.PresentationUnit.ApplyAnimationSpeedMultiplier(this.speedMultiplier);
+					}
 					this.OnFaceEnemyCompleted(this.DefenderBattleUnit.PresentationUnit);
 					return;
 				}
