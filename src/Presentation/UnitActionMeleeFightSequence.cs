@@ -476,9 +476,9 @@ namespace Cyrotor.Mercury.Presentation
             bool doTeleport = defenderPawn.PresentationUnit.DoesNeedTeleportToReceiveCharge(attackerPawn.PresentationUnit,
                 this.battle);
             
-            // A charge is followed by melee exchanges only when there is no charge, or when both
-            // pawns die. The soft-charge death branches below turn it off again.
-            bool attackAfterCharge = !triggerCharge || (fightSequence.AttackerDies && fightSequence.DefenderDies);
+            // Melee exchanges follow unless a charge ends the pair with a soft-charge death. The
+            // soft-charge death branches below turn it off again.
+            bool attackAfterCharge = !triggerCharge || (!attackerDiesAfterSoftCharge && !defenderDiesAfterSoftCharge);
 
             bool waitForAttackerMove = (triggerCharge || !attackerDiesAfterSoftCharge) 
                                        || defenderDiesAfterSoftCharge;
