@@ -72,6 +72,7 @@ namespace Cyrotor.Mercury.Presentation
             else if (IsReadyToStart())
             {
                 hasStarted = true;
+                PresentationChoreographyController.OnUISynchronizationPointReached(this.fightData);
                 OnReadyToStart();
             }
         }
