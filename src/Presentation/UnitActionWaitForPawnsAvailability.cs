@@ -31,7 +31,7 @@ namespace Cyrotor.Mercury.Presentation
                     base.AttackerBattleUnit.PresentationUnit.Pawns[i].SetCurrentFightSequence(FightType.Pending);
                 }
             }
-            if (base.actionScope == ActionScope.Defender || base.actionScope == ActionScope.Both)
+            if ((base.actionScope == ActionScope.Defender || base.actionScope == ActionScope.Both) && base.DefenderBattleUnit != null)
             {
                 for (int j = base.DefenderBattleUnit.PresentationUnit.Pawns.Count - 1; j >= 0; j--)
                 {
