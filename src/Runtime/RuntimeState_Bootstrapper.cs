@@ -138,9 +138,10 @@ namespace Cyrotor.Mercury.Runtime {
                             Diagnostics.Log($"Automatic loading of save '{descriptor.StorageContainerInfo.Name}'...");
 
                             var gameSaveParameter = new RuntimeStateGameSaveDescriptorParameter(descriptor);
-                            // If the descriptor is null no state change is posted, so the machine
-                            // stays here.
+                            // If the descriptor is null startup goes to plain out-game instead.
                             runtimeService.Runtime.FiniteStateMachine.PostStateChange(typeof(RuntimeState_OutGame), gameSaveParameter);
+                        } else {
+                            Services.GetService<IRuntimeService>().Runtime.FiniteStateMachine.PostStateChange(typeof(RuntimeState_OutGame));
                         }
                     } else {
                         Services.GetService<IRuntimeService>().Runtime.FiniteStateMachine.PostStateChange(typeof(RuntimeState_OutGame));
