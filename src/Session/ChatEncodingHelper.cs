@@ -103,9 +103,9 @@ namespace Cyrotor.Mercury.Session
       ChatEncodingHelper.FillBufferWith(personaSummary.PersonaContent.Strengths, personaSummary.PersonaContent.StrengthCount);
       // The embedded avatar is written after the strengths with the same layout as the standalone
       // avatar encoding.
-      ChatEncodingHelper.workingCyrotorStringBuilder.AppendInt((int) personaSummary.AvatarSummary.Version);
+      ChatEncodingHelper.workingCyrotorStringBuilder.AppendInt(personaSummary.AvatarSummary.ElementKeyBySlots == null ? 255 : (int) personaSummary.AvatarSummary.Version);
       ChatEncodingHelper.workingCyrotorStringBuilder.AppendChar(ChatEncodingHelper.separatorChar);
-      ChatEncodingHelper.FillBufferWith(personaSummary.AvatarSummary.ElementKeyBySlots);
+      ChatEncodingHelper.FillBufferWith(personaSummary.AvatarSummary.ElementKeyBySlots ?? new byte[0]);
       string str = ChatEncodingHelper.workingCyrotorStringBuilder.ToString();
       ChatEncodingHelper.workingCyrotorStringBuilder.Clear();
       return str;
