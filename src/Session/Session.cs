@@ -840,7 +840,7 @@ namespace Cyrotor.Mercury.Session {
 						NetworkIdentifier networkIdentifier;
 						if (ChatEncoding.QueryBecomeSpectator.TryDecode(parameters, out networkIdentifier)) {
 							SessionSlot slot;
-							if (this.Slots.TryGetSlot(networkIdentifier, out slot)) {
+							if ((networkIdentifier == e.NetworkIdentifier || e.NetworkIdentifier == base.LocalMember.NetworkIdentifier) && this.Slots.TryGetSlot(networkIdentifier, out slot)) {
 								slot.Assign(null);
 								int occupiedSlotCount = this.Slots.Count((SessionSlot s) => s.AssignedUser != null || s.IsLocked);
 								base.Metadata.SetMetadata<int>("osc", occupiedSlotCount);
@@ -920,6 +920,10 @@ namespace Cyrotor.Mercury.Session {
 									e.NetworkIdentifier
 								});
 							} else {
+								SessionSlot newSlot = this.Slots.GetSlot(index);
+								if (newSlot != null && (newSlot.IsLocked || (newSlot.AssignedUser != null && newSlot.AssignedUser.NetworkIdentifier != member.NetworkIdentifier))) {
+									break;
+								}
 								SessionSlot previousSlot = this.Slots.GetSlot(member);
 								if (previousSlot != null) {
 									previousSlot.Assign(null);
@@ -927,7 +931,6 @@ namespace Cyrotor.Mercury.Session {
 									previousSlot.UserName = GetUserNameForSlot(previousSlot);
 									previousSlot.IsReady = false;
 								}
-								SessionSlot newSlot = this.Slots.GetSlot(index);
 								if (newSlot != null) {
 									newSlot.Assign(member);
 									this.UpdateAvatarSummaryForSlot(newSlot);
@@ -1427,7 +1430,7 @@ namespace Cyrotor.Mercury.Session {
 							break;
 						}
 						this.SendChatMessage(ChatEncoding.QueryPersonaResponse.Encode(slot.Index, slot.PersonaSummary, false));
-						break;
+						return;
 					}
 				}
 			}
