@@ -267,9 +267,9 @@ namespace Cyrotor.Mercury.Session
 					GameDifficultyDefinition[] gameDifficultyDefinitions = Databases.GetDatabase<GameDifficultyDefinition>(false).GetValues();
 					EmpireSymbolDefinition[] empireSymbolDefinitions = Databases.GetDatabase<EmpireSymbolDefinition>(false).GetValues();
 
-					// Indexes the header's slots up to slotCount, which equals the header's slot
-					// count only when no save or scenario set it.
-					for (int index = 0; index < slotCount; index++)
+					// Indexes the header's slots up to slotCount, stopping early when the header
+					// holds fewer slots than that.
+					for (int index = 0; index < slotCount && index < stateShareHeader.Slots.Length; index++)
 					{
 						var slotInfo = stateShareHeader.Slots[index];
 						var slot = this.Session.Slots[index];
