@@ -126,9 +126,9 @@ namespace Cyrotor.Mercury.UI
 			RefreshBiases(personaInfo.UsedBiasesCount, personaInfo.Biases, out var biasesValue);
 			RefreshStrengths(personaInfo.UsedStrengthCount, personaInfo.Strengths, out var strengthsValue);
 			RefreshQuality(biasesValue, strengthsValue);
-			// This only reasserts a value that is already true, so hasAnyAttribute still reflects
-			// archetypes alone.
-			if (hasAnyAttribute && (biasesValue != 0 || strengthsValue != 0))
+			// Biases or strengths with any quality also mark the persona as having attributes,
+			// not only archetypes.
+			if (!hasAnyAttribute && (biasesValue != 0 || strengthsValue != 0))
 			{
 				hasAnyAttribute = true;
 			}
