@@ -205,10 +205,14 @@ namespace Cyrotor.Mercury.UI
 
 		protected void SkipVideo()
 		{
-			// Invokes callbacks without clearing them, so they may run again when the window later
-			// hides.
-			videoStartedCallback?.Invoke();
-			videoFinishedCallback?.Invoke();
+			// Clears the callbacks before invoking them, so they do not run again when the window
+			// later hides.
+			Action startedCallback = videoStartedCallback;
+			Action finishedCallback = videoFinishedCallback;
+			videoStartedCallback = null;
+			videoFinishedCallback = null;
+			startedCallback?.Invoke();
+			finishedCallback?.Invoke();
 		}
 
 		protected virtual void OnVideoReadyToPlay()
