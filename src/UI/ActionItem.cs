@@ -136,9 +136,8 @@ namespace Cyrotor.Mercury.UI
         protected void Bind(string name, UIMapper uiMapper, UITooltipClassDefinition tooltipClass, ActionItemTooltipAutoFill autoFillTooltipProfile, ulong ignoredFailureFlags = 0UL, ulong hidingFailureFlags = 0UL)
         {
             this.LoadIfNecessary();
-            // Uses the field, which always holds All, and not the autoFillTooltipProfile
-            // parameter.
-            this.BindTooltip(name, uiMapper, this.autoFillTooltipProfile);
+            // Uses the autoFillTooltipProfile parameter requested by the caller.
+            this.BindTooltip(name, uiMapper, autoFillTooltipProfile);
             this.tooltip.Bind(tooltipClass, this.BaseTooltipTarget, this);
             this.ignoredFailures = ignoredFailureFlags;
             this.hidingFailures = hidingFailureFlags;
