@@ -440,6 +440,7 @@ namespace Cyrotor.Mercury.UI
 
 				if (remainingWidth < itemWidth)
 				{
+					remainingWidth -= itemWidth;
 					overflow = true;
 					break;
 				}
