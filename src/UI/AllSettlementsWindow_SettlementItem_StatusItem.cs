@@ -84,9 +84,16 @@ namespace Cyrotor.Mercury.UI
 
         public void BindSummaryTooltip(EntityStatusSummary.StatusCategoryInfo[] statusCategoryInfo, int length, int startingIndex)
         {
-            // This count includes hidden categories, so the header can differ from the bulleted
-            // list and from the number BindSummary shows.
-            int num = length - startingIndex;
+            // This count skips hidden categories, so the header matches the bulleted
+            // list and the number BindSummary shows.
+            int num = 0;
+            for (int i = startingIndex; i < length; i++)
+            {
+                if (!statusCategoryInfo[i].Hidden)
+                {
+                    num++;
+                }
+            }
             // The shared builder is cleared first because other callers leave their text in it.
             Utils.GameUtils.StringBuilder.Clear();
             Utils.GameUtils.StringBuilder.Append($"{num} extra statuses:");
