@@ -195,7 +195,7 @@ namespace Cyrotor.Mercury.UI
 			// The start is clamped into range rather than wrapped, then later steps wrap with the
 			// modulo. The loop visits at most SortedArmyGUIDsLength entries, so it ends even when
 			// no army is eligible.
-			for (int i = 0; i < sortedArmyGUIDsLength; num2 += delta, num2 %= sortedArmyGUIDsLength, i++)
+			for (int i = 0; i < sortedArmyGUIDsLength; num2 = (num2 + delta + sortedArmyGUIDsLength) % sortedArmyGUIDsLength, i++)
 			{
 				if (Snapshots.GameSnapshot.PresentationData.TryGetIndexForArmy((ulong)sortedArmyGUIDs[num2], out var result))
 				{
