@@ -223,12 +223,11 @@ namespace Cyrotor.Mercury.UI
 		private void RefreshUnitPreviewItem(ArmyCursorSnapshot.Data armyData, bool showPreviewItem)
 		{
 			// The preview item counts as bound when it holds the leader's definition. The bound
-			// state drives both the unbind path and the rebind path, so a bound item is not
-			// rebound on every refresh.
+			// state drives the rebind path, so a bound item is not rebound on every refresh.
 			bool isBoundToLeader = this.previewUnitItem.IsBoundToUnitDefinition(armyData.LeaderUnitDefinitionName);
 			if (!showPreviewItem)
 			{
-				if (isBoundToLeader)
+				if (this.previewUnitItem.transform.parent == this.UnitItemsTable.transform)
 				{
 					this.previewUnitItem.Unbind(false);
 					// When unbound, the preview item goes back to its parking anchor so the units
