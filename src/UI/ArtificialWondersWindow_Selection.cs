@@ -99,6 +99,8 @@ namespace Cyrotor.Mercury.UI
 			this.picto.enabled = this.picto.TextureRef.IsDefined;
 
 			IEffectMapperService effectMapperService = Services.GetService<IEffectMapperService>();
+			this.simulationEventEffectsDone = false;
+			this.effectsDone = false;
 			this.simulationEventEffectsAsyncOperation = effectMapperService.GetSimulationEventEffectsEvaluation(artificialWonderInfo.Definition.SimulationEventEffects, (int)Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex);
 			this.simulationEventEffectsAsyncOperation.UponCompletion(this.AsyncOperations_UponCompletion);
 			this.simulationEventEffectsAsyncOperation.UponException(this.AsyncOperations_UponException);
@@ -242,6 +244,20 @@ namespace Cyrotor.Mercury.UI
 				return;
 			}
 
+			if (asyncOperation == this.simulationEventEffectsAsyncOperation)
+			{
+				this.simulationEventEffectsDone = true;
+			}
+			else
+			{
+				this.effectsDone = true;
+			}
+
+			if (!this.simulationEventEffectsDone || !this.effectsDone)
+			{
+				return;
+			}
+
 			// Both operations must be non-faulted before the text is built, since RefreshEffects
 			// reads the results of both. The fields are cleared only after the refresh, because
 			// RefreshEffects needs them and the show gate waits for them to be null.
@@ -262,6 +278,8 @@ namespace Cyrotor.Mercury.UI
 		private StaticString definitionName = StaticString.Empty;
 				private ConstructibleEffectAsyncOperation effectsAsyncOperation;
 private SimulationEventEffectsAsyncOperation simulationEventEffectsAsyncOperation;
+		private bool effectsDone;
+		private bool simulationEventEffectsDone;
 		#endregion
 
 	}
