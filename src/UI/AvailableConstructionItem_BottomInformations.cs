@@ -278,9 +278,9 @@ namespace Cyrotor.Mercury.UI {
         private void RefreshPopulationCost(ref AvailableConstructionInfo availableConstructionInfo, ConstructionFailureFlags availableConstructionFailureFlags, FixedPoint populationCost) {
             bool populationCostOverrided = (availableConstructionFailureFlags & ConstructionFailureFlags.SelectionConstructibleHasPopulationPrerequisite) != ConstructionFailureFlags.None;
 
-            // A minimal-population prerequisite takes the place of the population cost unless the
-            // prerequisite failure flag is already set. It is always shown as unaffordable.
-            if (availableConstructionInfo.MinimalPopulationPrerequisite > 0 && !populationCostOverrided) {
+            // A minimal-population prerequisite takes the place of the population cost when the
+            // prerequisite failure flag is set. It is always shown as unaffordable.
+            if (availableConstructionInfo.MinimalPopulationPrerequisite > 0 && populationCostOverrided) {
                 string text = Utils.FormatUtils.FormatCost(availableConstructionInfo.MinimalPopulationPrerequisite);
                 populationCostResourceItem.Refresh(text, false);
                 populationCostResourceItem.TooltipTarget.Failures = Cyrotor.Mercury.UI.Helpers.FailureUtils.GenerateFailures(ConstructionFailureFlags.SelectionConstructibleHasPopulationPrerequisite).Translate(false);
