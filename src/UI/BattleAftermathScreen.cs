@@ -196,6 +196,13 @@ namespace Cyrotor.Mercury.UI
 			}
 
 			ref BattleAftermathInfo battleAftermathInfo = ref (Snapshots.NotificationBannerSnapshot.PresentationData.Notifications[index] as Notification<BattleAftermathNotificationData>).Data.BattleAftermathInfo;
+			if (this.SelectedBattleAftermathContenderEmpireIndex < 0)
+			{
+				// Bind found no notification earlier, so the binding it skipped is done now.
+				this.SelectDefaultContender(ref battleAftermathInfo);
+				this.battleStatus.Bind(this, ref battleAftermathInfo);
+			}
+
 			this.battleStatus.Refresh(ref battleAftermathInfo);
 			this.breakdown.Refresh(ref battleAftermathInfo);
 			this.contender.Refresh(ref battleAftermathInfo, ref this.GetSelectedBattleContenderAftermathInfo(ref battleAftermathInfo));
