@@ -84,6 +84,8 @@ namespace Cyrotor.Mercury.UI
 
       ReleaseParticipantItems();
 
+      this.header.PreUnload();
+
       this.battleAftermathScreen = null;
     }
 
