@@ -485,6 +485,10 @@ namespace Cyrotor.Mercury.UI
         private float GetScrollviewPreferredHeight()
         {
             int num = currentUnitItems.Count;
+            if (num == 0)
+            {
+                return 0f;
+            }
             int num2 = num / unitItemsTable.FixedLinesCount;
             if (num % unitItemsTable.FixedLinesCount > 0)
             {
