@@ -431,12 +431,16 @@ public class BattleArmyScreen_InBattlePanel : UIPanel, IUnitItemSelector, IBattl
 	}
 
 	/// <summary>
-	/// Needs at least one item and a nonzero FixedLinesCount. E.g. 7 items over 3 lines gives 3
+	/// With no items only the offset and margins count; otherwise needs a nonzero FixedLinesCount. E.g. 7 items over 3 lines gives 3
 	/// rows: 3*h + 2*spacing + 2*margin.
 	/// </summary>
 	private float GetWantedHeight()
 	{
 		int count = battleUnitItems.Count;
+		if (count <= 0)
+		{
+			return scrollview.UITransform.Y + 2f * battleUnitItemsTable.VerticalMargin;
+		}
 		float height = battleUnitItems.Data[0].UITransform.Height;
 		int fixedLinesCount = battleUnitItemsTable.FixedLinesCount;
 		int lineCount = count / fixedLinesCount;
