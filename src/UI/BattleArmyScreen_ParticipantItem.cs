@@ -408,11 +408,16 @@ namespace Cyrotor.Mercury.UI
 		/// <summary>
 		/// Height of the table for the current item count: rows*itemHeight + (rows-1)*spacing +
 		/// 2*margin. For example, 5 items in 4 columns with height 80, spacing 4 and margin 6 gives
-		/// 2*80 + 4 + 12 = 176. It reads currentUnitItems[0], so at least one item is required.
+		/// 2*80 + 4 + 12 = 176. It reads currentUnitItems[0] for the item height; with no items it
+		/// returns zero.
 		/// </summary>
 		private float GetScrollviewPreferredHeight()
 		{
 			int count = currentUnitItems.Count;
+			if (count == 0)
+			{
+				return 0f;
+			}
 			int num = count / unitItemsTable.FixedLinesCount;
 			if (count % unitItemsTable.FixedLinesCount > 0)
 			{
