@@ -90,8 +90,8 @@ namespace Cyrotor.Mercury.UI
                 // We use the liege faction color
                 this.liegeColor.Color = hasLiege ? Utils.GameUtils.GetEmpireColor(relationSummary.OtherEmpireLiegeIndex, EmpireColor.Frame) : UnityEngine.Color.clear;
 
-                // This is a shared array sized by parameter count, and only slot 0 is written
-                // here. Any other slot keeps whatever a previous caller left in it.
+                // This is a shared array sized by parameter count, and every slot of it is written
+                // here, so no value left by a previous caller remains.
                 var parameters = Utils.TextUtils.LocalizationParametersByLength[hasLiege ? 2 : 1];
                 if (hasVassals)
                 {
@@ -100,6 +100,11 @@ namespace Cyrotor.Mercury.UI
                 else
                 {
                     parameters[0] = new Cyrotor.Framework.Localization.LocalizedStringParameter { StringValue = Utils.GameUtils.GetEmpireName(relationSummary.OtherEmpireLiegeIndex, EmpireName.Ex) };
+                }
+
+                if (hasLiege)
+                {
+                    parameters[1] = new Cyrotor.Framework.Localization.LocalizedStringParameter { StringValue = Utils.GameUtils.GetEmpireName(relationSummary.OtherEmpireLiegeIndex, EmpireName.Ex) };
                 }
 
 
