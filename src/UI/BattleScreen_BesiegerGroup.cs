@@ -80,8 +80,8 @@ namespace Cyrotor.Mercury.UI
 		public IEnumerator DoPostLoad()
         {
 			this.ReserveSiegeUnitItems(8);
-			allSiegeUnitItemsTooltipTarget.Title = Utils.DataUtils.GetLocalizedTitle(SiegeWorkTooltipTarget.SiegeWorkPoint);
-			allSiegeUnitItemsTooltipTarget.Description = Utils.DataUtils.GetLocalizedDescription(SiegeWorkTooltipTarget.SiegeWorkPoint);
+			siegeWorkTooltipTarget.Title = Utils.DataUtils.GetLocalizedTitle(SiegeWorkTooltipTarget.SiegeWorkPoint);
+			siegeWorkTooltipTarget.Description = Utils.DataUtils.GetLocalizedDescription(SiegeWorkTooltipTarget.SiegeWorkPoint);
 			yield break;
         }
 
