@@ -100,6 +100,7 @@ namespace Cyrotor.Mercury.UI
 		public void Refresh(PresentationBattle presentationBattle, ref SiegeInfo siegeInfo)
 		{
 			RefreshFortifications(ref siegeInfo);
+			fortificationBreakdownTooltipTarget.SettlementGUID = siegeInfo.SettlementGuid;
 			StaticString militiaDefinitionName = siegeInfo.MilitiaDefinitionName;
 			PresentationUtils.MilitaryForce.GetMilitiaFatigueInfo(ref siegeInfo, presentationBattle, out int militiaNumber, out int maxMilitiaNumber, out int militiaFatigueStock, out int militiaFatigueStockMax);
 
@@ -124,9 +125,6 @@ namespace Cyrotor.Mercury.UI
 				militiaFatigue.Text = Utils.TextUtils.Localize("%BattleSiegePanelMilitiaFatigueTitle", Utils.FormatUtils.FormatAmount(militiaFatigueStock, true), Utils.FormatUtils.FormatDuration(militiaFatigueStockMax, true), false, false);
 			}
 			RefreshMilitiaItems(ref siegeInfo, militiaDefinitionName, militiaNumber, maxMilitiaNumber);
-			// This is only reached when militia is shown, so without militia the breakdown tooltip
-			// keeps the previous settlement GUID.
-			fortificationBreakdownTooltipTarget.SettlementGUID = siegeInfo.SettlementGuid;
 		}
 
 		protected override void Load()
