@@ -83,6 +83,13 @@ namespace Cyrotor.Mercury.UI
 
 		public void PreUnload()
 		{
+			// Cancel current operation if any : its result is no longer displayed
+			if (this.districtFortificationBreakdownOperation != null)
+			{
+				this.districtFortificationBreakdownOperation.Cancel();
+				this.districtFortificationBreakdownOperation = null;
+			}
+
 			this.battleScreenAttackPreviewPanel = null;
 		}
 
