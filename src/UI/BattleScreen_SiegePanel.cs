@@ -48,9 +48,9 @@ namespace Cyrotor.Mercury.UI
 			int besiegerContenderIndex = presentationBattle.GetContenderIndex(siegeInfo.BesiegerEmpireIndex);
 			PresentationBattleContender besiegerContender = presentationBattle.Contenders.Data[besiegerContenderIndex];
 
-			// The panel is shown only when the besieger contender has a settlement participant
+			// The panel is shown only when the defender contender has a settlement participant
 			// with a valid GUID.
-			if (besiegerContender.TryGetParticipantType(ParticipantType.Settlement, out besiegerParticipantInfo) == false
+			if (defenderContender.TryGetParticipantType(ParticipantType.Settlement, out besiegerParticipantInfo) == false
 			 || besiegerParticipantInfo.ParticipantGUID.IsValid == false)
 			{
 				return false;
