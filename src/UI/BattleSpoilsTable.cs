@@ -21,7 +21,7 @@ namespace Cyrotor.Mercury.UI
             // Six items are reserved, one for each reward type cast from 0 to 5, so this count
             // must match the MilitaryRewardType values that are refreshed.
             var numberOfRewardTypes = 6;
-            var sample = itemSample ?? fallbackSample;
+            var sample = itemSample != null ? itemSample : fallbackSample;
             // Uses the serialized sample when set, otherwise the fallback passed in; with neither,
             // sample.transform throws.
             yield return UITransform.DoReserveChildren(numberOfRewardTypes, sample.transform, "Item");
