@@ -456,7 +456,7 @@ namespace Cyrotor.Mercury.UI
 			// Neighbouring separator indices. The first round has no left separator and the last
 			// has no right one, so those edges stay on the outer capsule. With a width of 300,
 			// round 1 spans 99.5 to 200.5, covering both separators.
-			int num = (turnIndex > 0) ? (turnIndex - 1) : -1;
+			int num = (turnIndex > 0 && (long)turnIndex <= 2L) ? (turnIndex - 1) : -1;
 			int num2 = ((long)turnIndex < 2L) ? turnIndex : -1;
 			// This reads separatorRect, so it must run after the separators are computed in
 			// ComputeRectsAndSetupAllAtoms.
