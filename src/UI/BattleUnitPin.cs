@@ -305,7 +305,7 @@ namespace Cyrotor.Mercury.UI
 			healthGaugeFloatAnimator.SpecificUpdate();
 			outerColorAnimator.SpecificUpdate();
 			// The highlight follows the world entity's hover state every frame.
-			HighlightBattleUnit(PresentationInfo.PresentationEntityFeedback.Hovered);
+			HighlightBattleUnit(PresentationInfo.PresentationEntityFeedback?.Hovered ?? false);
 
 			// The damage popup counts down each frame and hides itself once damageShowingDuration
 			// has passed.
@@ -706,6 +706,7 @@ namespace Cyrotor.Mercury.UI
 				storedHealthRatioChanged = currentHealthRatio - newHealthRatio;
 			else
 				storedHealthRatioChanged = (1f - newHealthRatio);
+			currentHealthRatio = newHealthRatio;
 
 			OnHealthChanged();
 			Dirtyfy();
