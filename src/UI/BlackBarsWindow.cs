@@ -67,7 +67,10 @@ namespace Cyrotor.Mercury.UI
 			service.IsCameraSequenceRunning = false;
 			service.AreTooltipsVisible = true;
 			// Snaps the black screen away so the next sequence starts without a leftover fade.
-			blackScreenShowable.Hide(instant: true);
+			if (blackScreenShowable != null)
+			{
+				blackScreenShowable.Hide(instant: true);
+			}
 		}
 
 		protected override void Load()
