@@ -152,6 +152,7 @@ namespace Cyrotor.Mercury.Presentation
 
 		protected override void DeactivateCursor()
 		{
+			DismissRequestBombardPreview();
 			BombardmentCursorHelper.StopTileFeedback(ref feedbackIds, ref feedbackEnabled);
 			hoveredBattle = null;
 			base.DeactivateCursor();
