@@ -161,6 +161,7 @@ namespace Cyrotor.Mercury.Presentation
 
 		protected override void DeactivateCursor()
 		{
+			this.DismissRequestBombardPreview();
 			BombardmentCursorHelper.StopTileFeedback(ref this.feedbackIds, ref this.feedbackEnabled);
 			this.hoveredBattle = null;
 			base.DeactivateCursor();
