@@ -696,9 +696,15 @@ namespace Cyrotor.Mercury.Presentation
         protected override IEnumerator Start()
         {
             yield return base.Start();
-            // Subscribed after the base start; OnDestroy unsubscribes, and UpdatePawnsVisibility
-            // exits early if the controller is gone.
+            while (Presentation.PresentationVisibilityController == null)
+            {
+                yield return null;
+            }
+
+            // Subscribed after the base start once the controller exists; OnDestroy unsubscribes,
+            // and UpdatePawnsVisibility exits early if the controller is gone.
             Presentation.PresentationVisibilityController.PresentationArmyVisibilityDataChanged += OnVisibilityDataChanged;
+            OnVisibilityDataChanged();
         }
 
         private void UpdateMesh()
