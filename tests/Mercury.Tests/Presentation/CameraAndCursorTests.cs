@@ -9,6 +9,7 @@ using UnityEngine;
 using Xunit;
 using Assert = Xunit.Assert;
 using PresentationRoot = Cyrotor.Mercury.Presentation.Presentation;
+using Screens = Mercury.Tests.InGameUI.Screens;
 
 namespace Mercury.Tests.Presentation
 {
@@ -35,7 +36,8 @@ namespace Mercury.Tests.Presentation
 
 		/// <summary>
 		/// In a started game, the camera mover pans the camera east while the key of the camera map's right axis is held, and
-		/// zooms out on the wheel turned back.
+		/// zooms out on the wheel turned back. A click on the focus button of a culture conversion notification takes the
+		/// society cursor, whose camera modifier limits the zoom: the zoom key held down does not take the zoom past its limits.
 		/// </summary>
 		[Fact]
 		public void TheCameraPansOnTheKeysAndZoomsOnTheWheel()
@@ -59,6 +61,20 @@ namespace Mercury.Tests.Presentation
 			GameFixture.RunFrames(30);
 			Assert.True(PresentationRoot.PresentationCameraController.ZoomRatio > zoomRatio);
 			Assert.True(camera.position.y > altitude);
+
+			NotificationBannerSnapshot.Data banner = Snapshots.NotificationBannerSnapshot.PresentationData;
+			banner.Notifications.Add(new Notification<CultureConversionStartedNotificationData> { NotificationId = 1, NotificationDataType = typeof(CultureConversionStartedNotificationData), NotificationStatus = NotificationStatus.Active });
+			Snapshots.NotificationBannerSnapshot.SetPresentationData(banner);
+			var items = Screens.Field<System.Collections.Generic.List<Cyrotor.Mercury.UI.NotificationBanner_Item>>(Screens.Window<Cyrotor.Mercury.UI.NotificationBanner>(), "currentItems");
+			Assert.True(GameFixture.RunUntil(() => items.Count == 1, 5));
+			Screens.Field<Cyrotor.UI.Interactables.UIButton>(items[0], "focusButton").Click();
+			GameFixture.RunFrames(30);
+			Assert.IsType<SocietyCursor>(PresentationRoot.PresentationCursorController.CurrentCursor);
+			UnityEngine.Input.SetKey(KeyCode.PageUp, true);
+			GameFixture.RunFrames(60);
+			UnityEngine.Input.SetKey(KeyCode.PageUp, false);
+			PresentationCameraController.CameraModifier modifier = PresentationRoot.PresentationCameraController.CameraLayerModifier;
+			Assert.InRange(PresentationRoot.PresentationCameraController.ZoomRatio, modifier.MinZoomRatio - 0.001f, modifier.MaxZoomRatio);
 		}
 
 		/// <summary>
