@@ -1,3 +1,7 @@
+using System.Net;
+using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
 using Cyrotor.Framework;
 using Cyrotor.Mercury.HttpRequest;
 using Cyrotor.Mercury.PlayerProfile;
@@ -34,6 +38,34 @@ namespace Mercury.Tests.Menus
 			Assert.False(request.IsClosed);
 			Assert.False(request.NotifyIfNeeded());
 			Assert.False(Services.GetService<IEncyclopediaService>().IsOnline);
+		}
+
+		/// <summary>
+		/// A token check answered with an error page instead of JSON (a gateway's 502) closes the request as the service
+		/// being unavailable, rather than leaving it pending.
+		/// </summary>
+		[Fact]
+		public void ATokenCheckAnsweredWithAnErrorPageClosesAsServiceUnavailable()
+		{
+			ConnectRequest request = new ConnectRequest(null);
+			request.Start(new HttpClient(new ErrorPage()), "token");
+			Assert.True(GameFixture.RunUntil(() => request.IsClosed, 10));
+
+			Assert.Equal(ResponseState.ServiceUnavailable, request.ResponseState);
+			Assert.Equal(ConnexionFailureFlags.ServiceUnavailable, request.ConnexionFailures);
+			Assert.True(request.NotifyIfNeeded());
+			Assert.False(ConnectRequest.IsPending);
+		}
+
+		/// <summary>
+		/// Answers every call as a gateway does when the service behind it is down: a 502 with an HTML page.
+		/// </summary>
+		private sealed class ErrorPage : HttpMessageHandler
+		{
+			protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+			{
+				return Task.FromResult(new HttpResponseMessage(HttpStatusCode.BadGateway) { Content = new StringContent("<html><body>502 Bad Gateway</body></html>") });
+			}
 		}
 	}
 }
