@@ -122,15 +122,8 @@ namespace Cyrotor.Mercury.PlayerProfile
 
             // The body is parsed before the status check; a non-JSON body closes the request as
             // a service failure.
-            JObject jsonResponse;
-            try
+            if (!this.TryParseResponse(stringResponse, response.StatusCode, out JObject jsonResponse))
             {
-                jsonResponse = JObject.Parse(stringResponse);
-            }
-            catch (JsonReaderException exception)
-            {
-                this.ConnexionFailures = ConnexionFailureFlags.ServiceUnavailable;
-                this.Close(exception, response.StatusCode);
                 return;
             }
 
@@ -180,15 +173,8 @@ namespace Cyrotor.Mercury.PlayerProfile
 
             string stringResponse = await response.Content.ReadAsStringAsync();
 
-            JObject jsonResponse;
-            try
+            if (!this.TryParseResponse(stringResponse, response.StatusCode, out JObject jsonResponse))
             {
-                jsonResponse = JObject.Parse(stringResponse);
-            }
-            catch (JsonReaderException exception)
-            {
-                this.ConnexionFailures = ConnexionFailureFlags.ServiceUnavailable;
-                this.Close(exception, response.StatusCode);
                 return;
             }
 
@@ -223,6 +209,25 @@ namespace Cyrotor.Mercury.PlayerProfile
 
         }
 
+        /// <summary>
+        /// A non-JSON body closes the request as a service failure and gives false.
+        /// </summary>
+        private bool TryParseResponse(string stringResponse, HttpStatusCode statusCode, out JObject jsonResponse)
+        {
+            try
+            {
+                jsonResponse = JObject.Parse(stringResponse);
+                return true;
+            }
+            catch (JsonReaderException exception)
+            {
+                jsonResponse = null;
+                this.ConnexionFailures = ConnexionFailureFlags.ServiceUnavailable;
+                this.Close(exception, statusCode);
+                return false;
+            }
+        }
+
         private async void SaveToken(Task<HttpResponseMessage> callbackTask)
         {
             if (callbackTask.IsFaulted)
@@ -242,15 +247,8 @@ namespace Cyrotor.Mercury.PlayerProfile
             }
             string stringResponse = await response.Content.ReadAsStringAsync();
 
-            JObject jsonResponse;
-            try
+            if (!this.TryParseResponse(stringResponse, response.StatusCode, out JObject jsonResponse))
             {
-                jsonResponse = JObject.Parse(stringResponse);
-            }
-            catch (JsonReaderException exception)
-            {
-                this.ConnexionFailures = ConnexionFailureFlags.ServiceUnavailable;
-                this.Close(exception, response.StatusCode);
                 return;
             }
 
