@@ -69,53 +69,7 @@ namespace Cyrotor.Mercury.Presentation
             }
 
             // Load The Projectiles
-            if (definition.Projectile != null)
-            {
-                if (!definition.Projectile.Guid.IsNull)
-                {
-                    if (!definition.Projectile.IsLoaded)
-                    {
-                        definition.Projectile.Load();
-                        definition.Projectile.Load(512u);
-                    }
-
-                    ProjectileAsset projectileAsset = definition.Projectile.Value;
-                    if (projectileAsset != null && !projectileAsset.Loaded)
-                    {
-                        // The effect manager is looked up at the time of use. Without one, the
-                        // projectile stays unloaded and later calls will not retry it, because the
-                        // definition is still flagged as loaded.
-                        IFxManager fxManager = RenderContextAccess.GetInstance<IFxManager>(0);
-                        // Each call to NextDoublonAvoidanceIndex fetches a new index, so the
-                        // dependency check and the load receive separate values.
-                        if (fxManager != null && projectileAsset.DependenciesResolved(fxManager, FxEvolverMaterial.NextDoublonAvoidanceIndex()))
-                        {
-                            projectileAsset.LoadIFN(fxManager, FxEvolverMaterial.NextDoublonAvoidanceIndex());
-                        }
-                    }
-                }
-            }
-            if (definition.SecondProjectile != null)
-            {
-                if (!definition.SecondProjectile.Guid.IsNull)
-                {
-                    if (!definition.SecondProjectile.IsLoaded)
-                    {
-                        definition.SecondProjectile.Load();
-                        definition.SecondProjectile.Load(512u);
-                    }
-
-                    ProjectileAsset projectileAsset = definition.SecondProjectile.Value;
-                    if (projectileAsset != null && !projectileAsset.Loaded)
-                    {
-                        IFxManager fxManager = RenderContextAccess.GetInstance<IFxManager>(0);
-                        if (fxManager != null && projectileAsset.DependenciesResolved(fxManager, FxEvolverMaterial.NextDoublonAvoidanceIndex()))
-                        {
-                            projectileAsset.LoadIFN(fxManager, FxEvolverMaterial.NextDoublonAvoidanceIndex());
-                        }
-                    }
-                }
-            }
+            LoadProjectiles(definition);
 
             // Load The Fragments
             GameObjectReference[] fragments = new GameObjectReference[numberOfAttachments];
@@ -171,6 +125,60 @@ namespace Cyrotor.Mercury.Presentation
             // The flag is set after the sub-definitions, so the main definition counts as loaded
             // only once its children are done.
             definition.HaveAssetsBeenLoaded = true;
+        }
+
+        /// <summary>
+        /// Loads the projectiles of both load paths.
+        /// </summary>
+        private static void LoadProjectiles(PresentationPawnAbstractDefinition definition)
+        {
+            if (definition.Projectile != null)
+            {
+                if (!definition.Projectile.Guid.IsNull)
+                {
+                    if (!definition.Projectile.IsLoaded)
+                    {
+                        definition.Projectile.Load();
+                        definition.Projectile.Load(512u);
+                    }
+
+                    ProjectileAsset projectileAsset = definition.Projectile.Value;
+                    if (projectileAsset != null && !projectileAsset.Loaded)
+                    {
+                        // The effect manager is looked up at the time of use. Without one, the
+                        // projectile stays unloaded and later calls will not retry it, because the
+                        // definition is still flagged as loaded.
+                        IFxManager fxManager = RenderContextAccess.GetInstance<IFxManager>(0);
+                        // Each call to NextDoublonAvoidanceIndex fetches a new index, so the
+                        // dependency check and the load receive separate values.
+                        if (fxManager != null && projectileAsset.DependenciesResolved(fxManager, FxEvolverMaterial.NextDoublonAvoidanceIndex()))
+                        {
+                            projectileAsset.LoadIFN(fxManager, FxEvolverMaterial.NextDoublonAvoidanceIndex());
+                        }
+                    }
+                }
+            }
+            if (definition.SecondProjectile != null)
+            {
+                if (!definition.SecondProjectile.Guid.IsNull)
+                {
+                    if (!definition.SecondProjectile.IsLoaded)
+                    {
+                        definition.SecondProjectile.Load();
+                        definition.SecondProjectile.Load(512u);
+                    }
+
+                    ProjectileAsset projectileAsset = definition.SecondProjectile.Value;
+                    if (projectileAsset != null && !projectileAsset.Loaded)
+                    {
+                        IFxManager fxManager = RenderContextAccess.GetInstance<IFxManager>(0);
+                        if (fxManager != null && projectileAsset.DependenciesResolved(fxManager, FxEvolverMaterial.NextDoublonAvoidanceIndex()))
+                        {
+                            projectileAsset.LoadIFN(fxManager, FxEvolverMaterial.NextDoublonAvoidanceIndex());
+                        }
+                    }
+                }
+            }
         }
 
         /// <summary>
@@ -293,48 +301,7 @@ namespace Cyrotor.Mercury.Presentation
             }
 
             // Load The Projectiles
-            if (definition.Projectile != null)
-            {
-                if (!definition.Projectile.Guid.IsNull)
-                {
-                    if (!definition.Projectile.IsLoaded)
-                    {
-                        definition.Projectile.Load();
-                        definition.Projectile.Load(512u);
-                    }
-
-                    ProjectileAsset projectileAsset = definition.Projectile.Value;
-                    if (projectileAsset != null && !projectileAsset.Loaded)
-                    {
-                        IFxManager fxManager = RenderContextAccess.GetInstance<IFxManager>(0);
-                        if (fxManager != null && projectileAsset.DependenciesResolved(fxManager, FxEvolverMaterial.NextDoublonAvoidanceIndex()))
-                        {
-                            projectileAsset.LoadIFN(fxManager, FxEvolverMaterial.NextDoublonAvoidanceIndex());
-                        }
-                    }
-                }
-            }
-            if (definition.SecondProjectile != null)
-            {
-                if (!definition.SecondProjectile.Guid.IsNull)
-                {
-                    if (!definition.SecondProjectile.IsLoaded)
-                    {
-                        definition.SecondProjectile.Load();
-                        definition.SecondProjectile.Load(512u);
-                    }
-
-                    ProjectileAsset projectileAsset = definition.SecondProjectile.Value;
-                    if (projectileAsset != null && !projectileAsset.Loaded)
-                    {
-                        IFxManager fxManager = RenderContextAccess.GetInstance<IFxManager>(0);
-                        if (fxManager != null && projectileAsset.DependenciesResolved(fxManager, FxEvolverMaterial.NextDoublonAvoidanceIndex()))
-                        {
-                            projectileAsset.LoadIFN(fxManager, FxEvolverMaterial.NextDoublonAvoidanceIndex());
-                        }
-                    }
-                }
-            }
+            LoadProjectiles(definition);
 
             // The flag is set only after every wait has finished, so a coroutine that is stopped
             // partway leaves the definition to be loaded again.
