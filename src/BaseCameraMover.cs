@@ -255,11 +255,7 @@ public class BaseCameraMover : LoadableBehaviour
   {
     if (this.videoCaptureRecorder != null)
     {
-      this.videoCaptureRecorder.Stop(false, false);
-      if (this.videoCaptureRecorder.MultiFrame > 1 && this.camera)
-      {
-        this.camera.ResetProjectionMatrix();
-      }
+      this.StopVideoCaptureRecorder(false, false);
     }
 
     float duration = cameraTrack?.Duration ?? 0f;
@@ -283,11 +279,7 @@ public class BaseCameraMover : LoadableBehaviour
   {
     if (this.videoCaptureRecorder != null)
     {
-      this.videoCaptureRecorder.Stop(false, false);
-      if (this.videoCaptureRecorder.MultiFrame > 1 && this.camera)
-      {
-        this.camera.ResetProjectionMatrix();
-      }
+      this.StopVideoCaptureRecorder(false, false);
     }
     this.videoCaptureRecorder = null;
     this.createVideoFile = false;
@@ -364,15 +356,24 @@ public class BaseCameraMover : LoadableBehaviour
       // With a track, capture ends once the player stops, and only here is a video made.
       if (this.Player == null || !this.Player.Playing)
       {
-        this.videoCaptureRecorder.Stop(this.createVideoFile, this.cleanup);
-        if (this.videoCaptureRecorder.MultiFrame > 1)
-        {
-          this.camera.ResetProjectionMatrix();
-        }
+        this.StopVideoCaptureRecorder(this.createVideoFile, this.cleanup);
         this.videoCaptureRecorder = null;
         this.createVideoFile = false;
         this.cleanup = false;
       }
+    }
+  }
+
+  /// <summary>
+  /// A multi-frame capture pins the camera's jittered projection, so stopping it gives the camera
+  /// back its own projection.
+  /// </summary>
+  private void StopVideoCaptureRecorder(bool createVideoFile, bool cleanup)
+  {
+    this.videoCaptureRecorder.Stop(createVideoFile, cleanup);
+    if (this.videoCaptureRecorder.MultiFrame > 1 && this.camera)
+    {
+      this.camera.ResetProjectionMatrix();
     }
   }
 
