@@ -70,6 +70,13 @@ namespace Cyrotor.Mercury.UI
         /// </summary>
         public void BindSummary(EntityStatusSummary.StatusCategoryInfo[] statusCategoryInfo, int length, int startingIndex)
         {
+            int num = CountVisibleCategories(statusCategoryInfo, length, startingIndex);
+            this.label.Text = Utils.FormatUtils.FormatAmount(num, true);
+            this.UITransform.VisibleSelf = true;
+        }
+
+        private static int CountVisibleCategories(EntityStatusSummary.StatusCategoryInfo[] statusCategoryInfo, int length, int startingIndex)
+        {
             int num = 0;
             for (int i = startingIndex; i < length; i++)
             {
@@ -78,22 +85,14 @@ namespace Cyrotor.Mercury.UI
                     num++;
                 }
             }
-            this.label.Text = Utils.FormatUtils.FormatAmount(num, true);
-            this.UITransform.VisibleSelf = true;
+            return num;
         }
 
         public void BindSummaryTooltip(EntityStatusSummary.StatusCategoryInfo[] statusCategoryInfo, int length, int startingIndex)
         {
             // This count skips hidden categories, so the header matches the bulleted
             // list and the number BindSummary shows.
-            int num = 0;
-            for (int i = startingIndex; i < length; i++)
-            {
-                if (!statusCategoryInfo[i].Hidden)
-                {
-                    num++;
-                }
-            }
+            int num = CountVisibleCategories(statusCategoryInfo, length, startingIndex);
             // The shared builder is cleared first because other callers leave their text in it.
             Utils.GameUtils.StringBuilder.Clear();
             Utils.GameUtils.StringBuilder.Append($"{num} extra statuses:");
