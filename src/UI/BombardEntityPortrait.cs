@@ -644,7 +644,7 @@ namespace Cyrotor.Mercury.UI
             {
                 if (shapeWidthHeight.x > shapeWidthHeight.y)
                 {
-                    this.outerBorderRect.height = this.outerBorderRect.width * (shapeWidthHeight.x / shapeWidthHeight.y);
+                    this.outerBorderRect.height = this.outerBorderRect.width * (shapeWidthHeight.y / shapeWidthHeight.x);
                     this.outerBorderRect.y = finalRect.height / 2f - this.outerBorderRect.height / 2f;
                 }
                 else
