@@ -243,6 +243,7 @@ namespace Cyrotor.Mercury.UI
                     empireBlipItem = empireBlipItemsPool.GetOrCreateItem(false);
 
                     empireBlipItem.Bind(aftermathPerEmpire.TargetEmpireIndex);
+                    empireBlipItem.SetState(empireBlipItem.IsBoundTo(bombardmentAftermathScreen.TargetBombardmentAftermathEmpireInfo.TargetEmpireIndex));
                     empireBlipItem.UITransform.VisibleSelf = true;
                 }
 
