@@ -340,7 +340,8 @@ namespace Cyrotor.Mercury.UI
             this.currentURL = string.Empty;
             this.closingURL = string.Empty;
             // The browser is disabled rather than destroyed, so it can be reused on the next show.
-            this.browser.enabled = false;
+            if (this.browser != null)
+                this.browser.enabled = false;
             base.OnEndHide(instant);
         }
 
