@@ -198,7 +198,7 @@ namespace Cyrotor.Mercury.UI
             bool isBeingSettled = info.SettlementStatus == Data.Simulation.SettlementStatuses.Camp;
 
             this.minorGroup.VisibleSelf = isMinor;
-            bool isMinorBeingSettled = !isMinor & isBeingSettled;
+            bool isMinorBeingSettled = isMinor & isBeingSettled;
             this.beingSettledGroup.VisibleSelf = isMinorBeingSettled;
             // The label's parent is toggled with the group so that the label frame never shows
             // without the group.
