@@ -428,10 +428,9 @@ namespace Cyrotor.Mercury.UI
                     // added to the table offset below.
                     float lineHeight = newestLine.UITransform.Height;
                     newestLine.Append(text);
-                    // Subtracting the pre-append height together with the height already
-                    // subtracted when the line was created keeps the table offset in step with the
-                    // line's new height.
-                    this.chatLinesTable.Y -= lineHeight;
+                    // Subtracting only the growth, on top of the height already subtracted for
+                    // this line, keeps the table offset in step with the line's new height.
+                    this.chatLinesTable.Y -= newestLine.UITransform.Height - lineHeight;
 
                     ShowLastMessageIfNecessary(author, sender, text, color);
                     return;
