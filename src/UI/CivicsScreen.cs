@@ -273,9 +273,12 @@ namespace Cyrotor.Mercury.UI
             if (!StaticString.IsNullOrEmpty(civicsToOpenOnShow))
             {
                 // This can return null if the name is not among the current items;
-                // CivicsItem_Click then dereferences it.
+                // no civic is opened then.
                 CivicsItem civicsItem = FindCivicItem(civicsToOpenOnShow);
-                CivicsItem_Click(civicsItem);
+                if (civicsItem != null)
+                {
+                    CivicsItem_Click(civicsItem);
+                }
                 // Cleared so the civic opens only on the first show after the request.
                 civicsToOpenOnShow = StaticString.Empty;
             }
