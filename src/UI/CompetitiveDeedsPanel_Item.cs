@@ -244,8 +244,8 @@ namespace Cyrotor.Mercury.UI
 					UITooltip tooltip = winnerEmpireItem.GetComponent<UITooltip>();
 					if (tooltip != null)
 					{
-						// The tooltip is set from the empire name even for unknown winners.
-						tooltip.Message = GameUtils.GetEmpireName(winningMajorEmpireIndex, EmpireColor.PrimaryColorText, false, false);
+						// The tooltip shows the empire name only for the local or known winners.
+						tooltip.Message = isLocalEmpire || isEmpireKnownByLocalEmpire ? GameUtils.GetEmpireName(winningMajorEmpireIndex, EmpireColor.PrimaryColorText, false, false) : string.Empty;
 					}
 
 					winnerEmpireItem.UITransform.VisibleSelf = true;
