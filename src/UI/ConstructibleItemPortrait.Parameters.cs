@@ -1143,7 +1143,7 @@ namespace Cyrotor.Mercury.UI
             // When the shape texture is not square, the outer border rect is reshaped to the
             // texture's aspect ratio and centred, keeping the widget's width (wide texture) or
             // height (tall texture). For example, a 100x100 widget with a 200x100 texture keeps x
-            // and sets shapeWidth = 100 * 2 = 200, spanning yMin-50 to yMin+150. When no shape is
+            // and sets shapeWidth = 100 * 0.5 = 50, spanning yMin+25 to yMin+75. When no shape is
             // set, or its size is still unknown, the sizes may match and the rect stays the local
             // rect.
             if (!Mathf.Approximately(uiShapeSize.x, uiShapeSize.y))
@@ -1152,7 +1152,7 @@ namespace Cyrotor.Mercury.UI
                 {
                     // The variable is named shapeWidth, but in this branch it becomes the rect's
                     // height.
-                    float shapeWidth = outerBorderRect.width * (uiShapeSize.x / uiShapeSize.y);
+                    float shapeWidth = outerBorderRect.width * (uiShapeSize.y / uiShapeSize.x);
                     outerBorderRect.yMin = outerBorderRect.yMin + outerBorderRect.height / 2f - shapeWidth / 2f;
                     outerBorderRect.yMax = outerBorderRect.yMin + shapeWidth;
                 }
