@@ -151,9 +151,9 @@ namespace Cyrotor.Mercury.UI {
 				break;
 			case ControlBannerState.Religion:
 				religionButton.Toggle.State = true;
-				// Request_Religion is not listed here, unlike the society case, so a requested
-				// religion state does not switch to the religion cursor.
-				if (cause == Action.Toggle_Religion || cause == Action.ScreenShown_Religion) {
+				// Request_Religion is listed here, as in the society case, so a requested
+				// religion state switches to the religion cursor.
+				if (cause == Action.Request_Religion || cause == Action.Toggle_Religion || cause == Action.ScreenShown_Religion) {
 					Cyrotor.Mercury.Presentation.Presentation.PresentationCursorController.ChangeToReligionCursor();
 				}
 				break;
@@ -1005,6 +1005,9 @@ namespace Cyrotor.Mercury.UI {
 		}
 
 		private void ReligionSnapshot_PresentationDataChanged() {
+			if (LoadingState != LoadingState.Loaded) {
+				return;
+			}
 			if (Shown) {
 				Dirtyfy();
 				return;
