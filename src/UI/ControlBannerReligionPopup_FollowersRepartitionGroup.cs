@@ -211,13 +211,13 @@ namespace Cyrotor.Mercury.UI
                 // (2,5), (6).
                 int columnIndex = count / 2;
 
-                for(int i = columnIndex - 1; i >= 0; --i)
+                for(int i = 0; i < columnIndex; ++i)
                 {
                     int thisItemIndex = columnIndex + i;
                     var thisItem = currentRepartitionItems[thisItemIndex];
 
                     currentRepartitionItems.RemoveAt(thisItemIndex);
-                    currentRepartitionItems.Insert(i + 1, thisItem);
+                    currentRepartitionItems.Insert(2 * i + 1, thisItem);
                 }
 
                 repartitionItemsTable.FixedLinesCount = 2;
