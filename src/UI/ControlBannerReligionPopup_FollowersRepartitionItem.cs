@@ -62,7 +62,7 @@ namespace Cyrotor.Mercury.UI
             // ratio is a 0 to 1 share; it stretches the gauge's right anchor to that fraction of
             // the width.
             gaugeValueGroup.RightAnchor = gaugeValueGroup.RightAnchor.SetPercent(ratio);
-            gaugeLabel.Text = FormatUtils.FormatAmount(ratio, rounding: Helpers.Rounding.Nearest, maximumDecimalpoints: 0, includeSuffix: true);
+            gaugeLabel.Text = FormatUtils.FormatAmount(ratio * 100f, rounding: Helpers.Rounding.Nearest, maximumDecimalpoints: 0, includeSuffix: true);
 
             // Tags are cleared each refresh because a pooled item can be rebound to another
             // religion, which may not be the local one.
