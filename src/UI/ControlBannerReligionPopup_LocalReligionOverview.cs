@@ -186,10 +186,10 @@ namespace Cyrotor.Mercury.UI
         {
             int empireIndex = GameUtils.GetCurrentEmpireInfo().EmpireIndex;
             // Falls back to 0 when the empire index is negative or the per-empire array is missing
-            // or empty.
+            // or too short.
             FixedPoint count = (empireIndex >= 0
                                 && localReligionInfo.HolySiteCountPerMajorEmpireIndex != null
-                                && localReligionInfo.HolySiteCountPerMajorEmpireIndex.Length > 0) ? localReligionInfo.HolySiteCountPerMajorEmpireIndex[empireIndex] : 0;
+                                && localReligionInfo.HolySiteCountPerMajorEmpireIndex.Length > empireIndex) ? localReligionInfo.HolySiteCountPerMajorEmpireIndex[empireIndex] : 0;
 
             // The count is passed as a parameter so the title can match singular or plural.
             holySitesTitle.Text = TextUtils.StartLocalize("%ControlBannerReligionPopupLocalHolySiteCountTitle", 1)
