@@ -260,6 +260,10 @@ namespace Cyrotor.Mercury.UI
 			inputControl.AxisUpdate2D -= InputControl_AxisUpdate2D;
 			inputControl.MouseScroll -= InputControl_MouseScroll;
 
+			visibleContent.Clear();
+			topStack.Clear();
+			bottomStack.Clear();
+
 			departmentPool.Unload();
 			titlePool.Unload();
 			peoplePool.Unload();
