@@ -249,7 +249,7 @@ namespace Cyrotor.Mercury.UI
     /// <summary>
     /// Lays out from left to right: the text comes first, then the shape, which is backgroundSize.x
     /// wide. The widget width is grown to fit both. For example, with text 30, margin 4 and size
-    /// 40, the width is 74, the text spans x..30 and the shape starts at x+34.
+    /// 40, the width is 74, the text spans x..x+30 and the shape starts at x+34.
     /// </summary>
     private void ComputeRects(
       out Rect backgroundRect,
@@ -264,9 +264,8 @@ namespace Cyrotor.Mercury.UI
       float totalWidth = textWidth + this.backgroundSize.x + textMargin;
       Rect rect = new Rect(this.UITransform.LocalRect.x, this.UITransform.LocalRect.y, totalWidth, this.UITransform.LocalRect.height);
       textRect = rect;
-      // xMax is set to textWidth itself, not x + textWidth, so this only lines up when LocalRect.x
-      // is 0.
-      textRect.xMax = textWidth;
+      // xMax is set to x + textWidth, so the label spans the text width from the rect's left edge.
+      textRect.xMax = rect.x + textWidth;
       backgroundRect = rect;
       // shapeMargin shrinks the shape on all four sides to fit the artwork's padding.
       // backgroundThickness shrinks the content rect the same way, which leaves a ring of
