@@ -89,7 +89,10 @@ namespace Cyrotor.Mercury.UI
             {
                 // The shape is used by every layer, so all atoms are rebuilt.
                 this.shape = value;
-                this.SetupAllAtoms();
+                if (this.Loaded)
+                {
+                    this.SetupAllAtoms();
+                }
             }
         }
 
