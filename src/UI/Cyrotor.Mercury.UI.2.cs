@@ -185,7 +185,7 @@ namespace Cyrotor.Mercury.UI {
 		public void SelectAftermath(int delta) {
 			// The index is clamped to the list bounds, so stepping past either end leaves the
 			// selection on the first or last aftermath.
-			currentAftermathInfoIndex = Mathf.Clamp(currentAftermathInfoIndex + delta, 0, workingBombardmentAftermathInfos.Length - 1);
+			SetDefaultInfos(Mathf.Clamp(currentAftermathInfoIndex + delta, 0, workingBombardmentAftermathInfos.Length - 1));
 			RefreshNow();
 		}
 		public void SelectTarget(int delta) {
@@ -199,10 +199,12 @@ namespace Cyrotor.Mercury.UI {
 		}
 		public void SelectSpecificTarget(int empireIndex) {
 			int targetIndex = -1;
-			// If the empire has no entry the index stays -1 and is stored as is.
+			// If the empire has no entry the index stays -1 and the selection is kept as is.
 			CurrentBombardmentAftermathInfo.TryGetIndexOfAftermathPerTargetEmpire(empireIndex, ref targetIndex);
-			targetAftermathInfoIndex = targetIndex;
-			RefreshNow();
+			if (targetIndex >= 0) {
+				targetAftermathInfoIndex = targetIndex;
+				RefreshNow();
+			}
 		}
 		public int GetNextTargetAftermathIndex(int delta) {
 			ref Cyrotor.Mercury.Interop.BombardmentAftermathInfo aftermathInfo = ref CurrentBombardmentAftermathInfo;
