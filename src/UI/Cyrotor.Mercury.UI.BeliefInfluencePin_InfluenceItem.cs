@@ -191,7 +191,7 @@ namespace Cyrotor.Mercury.UI
 
             Cyrotor.FixedPoint territoryVoidInfluence = Cyrotor.FixedPoint.Zero; bool territoryIsUnderSiege = false;
             Cyrotor.FixedPoint territoryPotentialInfluence = Cyrotor.FixedPoint.Zero;
-            this.BeliefSnapshotData.ComputeTerritoryInfluencesDetail(beliefIndex, out territoryVoidInfluence, out territoryPotentialInfluence, out territoryIsUnderSiege);
+            this.BeliefSnapshotData.ComputeTerritoryInfluencesDetail(territoryIndex, out territoryVoidInfluence, out territoryPotentialInfluence, out territoryIsUnderSiege);
             
             params2[index++] = new Cyrotor.Framework.Localization.LocalizedStringParameter() { StringValue = territoryVoidInfluence.Format()              };
             params2[index++] = new Cyrotor.Framework.Localization.LocalizedStringParameter() { StringValue = territoryPotentialInfluence.Format()              };
