@@ -171,7 +171,10 @@ namespace Cyrotor.Mercury.UI
 			}
 			selectUnitsAdvice.UITransform.VisibleSelf = !flag;
 			title.UITransform.VisibleSelf = flag2;
-			unitRenameButton.UITransform.VisibleSelf = flag2;
+			if (unitRenameButton != null)
+			{
+				unitRenameButton.UITransform.VisibleSelf = flag2;
+			}
 			numberOfSelectedUnits.UITransform.VisibleSelf = flag3;
 			additionalDetailsGroup.VisibleSelf = flag2;
 			closeButton.UITransform.VisibleSelf = flag;
