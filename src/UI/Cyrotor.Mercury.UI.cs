@@ -749,9 +749,17 @@ namespace Cyrotor.Mercury.UI
 
         private void BattleReportCursor_BattleReferenceChanged(PresentationBattle presentationBattle)
         {
-            // The new battle replaces the field without moving the ActionExecuted handler, which
-            // stays attached to the earlier battle instance.
+            // The new battle replaces the field, and the ActionExecuted handler moves from the
+            // earlier battle instance to the new one.
+            if (this.presentationBattle != null)
+            {
+                this.presentationBattle.ActionExecuted -= this.PresentationActionExecuted;
+            }
             this.presentationBattle = presentationBattle;
+            if (this.presentationBattle != null)
+            {
+                this.presentationBattle.ActionExecuted += this.PresentationActionExecuted;
+            }
             this.Dirtyfy();
         }
 
