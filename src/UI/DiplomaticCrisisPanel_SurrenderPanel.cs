@@ -188,6 +188,7 @@ namespace Cyrotor.Mercury.UI
 				Clear();
 				return false;
 			}
+			lastDisplayedSurrenderPropositionIndex = presentationData.RelationDetails.SurrenderPropositionIndex;
 			ref SurrenderProposition surrender = ref presentationData.RelationDetails.SurrenderProposition;
 			// The winner's terms sit on the winner's side of the grievances group, and the
 			// instructions go on the opposite side.
