@@ -181,12 +181,13 @@ namespace Cyrotor.Mercury.UI
 			int myEmpireIndex = pin.PresentationInfo.MyEmpireIndex;
 			int tileIndex = pin.PresentationInfo.TileIndex;
 			int count = allDiplomaticGrievanceInfo.Count;
+			int startIndex = Mathf.Max(0, allDiplomaticGrievanceInfo.FindIndex(info => info.PoolAllocationIndex == poolAllocationIndex && info.MyEmpireIndex == myEmpireIndex));
 			for (int i = 0; i < count; i++)
 			{
-				// Starts at the pin's pool index and wraps around the list, e.g. count 5, start 3
+				// Starts at the pin's position in the list and wraps around it, e.g. count 5, start 3
 				// visits 3,4,0,1,2, so repeated switching cycles through grievances on the same
 				// tile.
-				int index = (poolAllocationIndex + i < count) ? (i + poolAllocationIndex) : (i + poolAllocationIndex - count);
+				int index = (startIndex + i) % count;
 				if (allDiplomaticGrievanceInfo[index].TileIndex == tileIndex)
 				{
 					// The first other grievance on the same tile becomes the new selection.
