@@ -174,9 +174,9 @@ namespace Cyrotor.Mercury.UI
 		private int IndexOfActionItem(DiplomaticAction diplomaticAction, int startingIndex)
 		{
 			int count = currentActionItems.Count;
-			// The search starts at zero, not at startingIndex, so items already placed at the
-			// front can also be matched if the same action is listed twice.
-			for (int i = 0; i < count; i++)
+			// The search starts at startingIndex, so items already placed at the front are not
+			// matched again if the same action is listed twice.
+			for (int i = startingIndex; i < count; i++)
 			{
 				DiplomaticScreen_ActionItem diplomaticScreen_ActionItem = currentActionItems[i];
 				if ((bool)diplomaticScreen_ActionItem && diplomaticScreen_ActionItem.DiplomaticAction == diplomaticAction)
