@@ -508,6 +508,7 @@ namespace Cyrotor.Mercury.UI
 					transform.SetSiblingIndex((siblingIndex < siblingIndex2) ? (siblingIndex2 - 1) : siblingIndex2);
 				}
 				diplomaticScreen_HistoryEntryAction = diplomaticScreen_HistoryEntryAction2;
+				num = diplomaticScreen_HistoryEntryAction2.Turn;
 			}
 			int currentTurn = Snapshots.GameSnapshot.PresentationData.CurrentTurn;
 			// The last group gets its header only when its turn differs from the current turn, so
