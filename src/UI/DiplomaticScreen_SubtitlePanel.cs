@@ -93,8 +93,8 @@ namespace Cyrotor.Mercury.UI
             ref readonly var timing = ref subtitleElement.Timings[subtitleElementIndex];
             UITransform.WidthHeight = SetText(timing.LocalizationKey);
 
-            // The first line has an effectively endless timer, so it does not advance on its own.
-            subtitleTimer = int.MaxValue;
+            // The first line runs for its own duration, like every later line.
+            subtitleTimer = timing.Seconds;
         }
 
         protected override void SpecificUpdate()
