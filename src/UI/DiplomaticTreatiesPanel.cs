@@ -176,7 +176,7 @@ namespace Cyrotor.Mercury.UI
 			// FRIEND.
 			bool flag = relationSummary.CurrentState != DiplomaticStateType.NEUTRAL && relationSummary.CurrentState != DiplomaticStateType.FRIEND;
 			UIFailureFlags uIFailureFlags = UIFailureFlags.None;
-			if (!flag)
+			if (flag)
 			{
 				uIFailureFlags |= UIFailureFlags.BadDiplomaticState;
 			}
