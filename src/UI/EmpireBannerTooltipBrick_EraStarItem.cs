@@ -119,6 +119,10 @@ public class EmpireBannerTooltipBrick_EraStarItem : UIComponent, IEraStarItem
 				}
 				((UIComponent)obj).UITransform.VisibleSelf = true;
 			}
+			for (int j = num2; j < num; j++)
+			{
+				((UIComponent)allStars[j]).UITransform.VisibleSelf = false;
+			}
 		}
 		else
 		{
