@@ -71,8 +71,8 @@ namespace Cyrotor.Mercury.UI
 			float width = this.objectiveEraStarSample.UITransform.Width;
 			// This is the number of stars that fit in the free width: n stars need 2·margin +
 			// n·width + (n−1)·spacing. For example, free width 100, margin 5, spacing 2 and width
-			// 10 give ceil(92/12) = 8.
-			commitCount = Mathf.CeilToInt((availableWidth - 2f * margin + spacing) / (width + spacing));
+			// 10 give floor(92/12) = 7.
+			commitCount = Mathf.FloorToInt((availableWidth - 2f * margin + spacing) / (width + spacing));
 			// When the title leaves no room the result can be negative, so it is clamped to zero.
 			commitCount = Mathf.Max(commitCount, 0);
 			Utils.GameUtils.EraStars.RefreshEraGoals(this.objectiveEraStarsTable.UITransform, this.objectiveFallbackLabel.UITransform, this.objectiveFallbackLabel, this.allObjectiveEraStars, this.objectiveEraStarSample, commitCount, (int)empireInfo.EraStarsRequirement, (int)empireInfo.EraStarsCount);
