@@ -184,7 +184,7 @@ namespace Cyrotor.Mercury.UI
         {
             // Past eras are fixed summaries, so only a panel on the current era needs refreshing.
             // CurrentPanel is null after UnselectEra.
-            if (this.CurrentPanel.EraIndex == Snapshots.CivilizationSnapshot.PresentationData.CurrentEraIndex)
+            if (this.CurrentPanel != null && this.CurrentPanel.EraIndex == Snapshots.CivilizationSnapshot.PresentationData.CurrentEraIndex)
             {
                 this.CurrentPanel.Refresh();
             }
