@@ -132,6 +132,9 @@ namespace Cyrotor.Mercury.UI
 
                 blip.UITransform.VisibleSelf = true;
                 blip.Switch += Blip_Switch;
+                // A click on the selected blip keeps it on, since Blip_Switch raises EraSelected
+                // only for a blip switched on.
+                blip.ClickDoesntSwitchOff = true;
 
                 currentTitle.Text = eraTitle;
                 widestTitle = Mathf.Max(widestTitle, currentTitle.TextWidthWithMargins);
@@ -250,8 +253,8 @@ namespace Cyrotor.Mercury.UI
                 UIToggle blip = allBlipsPerEraIndex[i];
                 if (blip != null)
                 {
-                    // Setting State on each blip can raise Switch, which re-raises EraSelected
-                    // through Blip_Switch.
+                    // Setting State on each blip can raise Switch; Blip_Switch re-raises
+                    // EraSelected only for the blip switched on.
                     blip.State = i == eraIndex;
                 }
             }
@@ -319,7 +322,10 @@ namespace Cyrotor.Mercury.UI
             // not in the array yields -1.
             int eraIndex = Array.IndexOf<IUIToggle>(blips, source);
             
-            EraSelected?.Invoke(eraIndex);
+            if (state)
+            {
+                EraSelected?.Invoke(eraIndex);
+            }
         }
 
         private void PreviousButton_LeftClick(IUIButton source)
