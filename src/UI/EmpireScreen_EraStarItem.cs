@@ -213,6 +213,25 @@ namespace Cyrotor.Mercury.UI
                         FXUtils.StartOrStopFX(eraMedalFxData.FxRenderer, isMedalNew, ref eraMedalFxData.IsPlayingFx);
                     }
                 }
+
+                for (int starIndex = thresholdsCount; starIndex < maxStars; starIndex++)
+                {
+                    UIImage star = allStars[starIndex];
+                    star.StyleController.ClearAdditionalTags(true);
+                    star.UITransform.VisibleSelf = false;
+
+                    ref UIFx.UIFxContinuousData eraStarsFxData = ref allEraStarsFxs[starIndex];
+                    if (eraStarsFxData.FxRenderer != null)
+                    {
+                        FXUtils.StopFX(eraStarsFxData.FxRenderer, ref eraStarsFxData.IsPlayingFx);
+                    }
+
+                    ref UIFx.UIFxContinuousData eraMedalFxData = ref allEraMedalFxs[starIndex];
+                    if (eraMedalFxData.FxRenderer != null)
+                    {
+                        FXUtils.StopFX(eraMedalFxData.FxRenderer, ref eraMedalFxData.IsPlayingFx);
+                    }
+                }
             }
             else
             {
