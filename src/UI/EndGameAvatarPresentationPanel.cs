@@ -182,9 +182,8 @@ namespace Cyrotor.Mercury.UI
 
     public void NextEmpire(bool reverse, bool waitBeforeShow)
     {
-      // The upper clamp is Count, not Count - 1, so stepping past the last empire indexes outside
-      // the list.
-      this.requestedOrderedEmpireIndex = Mathf.Clamp(this.requestedOrderedEmpireIndex + (reverse ? -1 : 1), 0, this.orderedEmpireIndices.Count);
+      // The upper clamp is Count - 1, so stepping past the last empire replays the last empire.
+      this.requestedOrderedEmpireIndex = Mathf.Clamp(this.requestedOrderedEmpireIndex + (reverse ? -1 : 1), 0, this.orderedEmpireIndices.Count - 1);
       this.PlayEmpireAndEra(this.orderedEmpireIndices[this.requestedOrderedEmpireIndex], -1, false, false, waitBeforeShow);
     }
 
@@ -467,8 +466,8 @@ namespace Cyrotor.Mercury.UI
     }
 
     /// <summary>
-    /// Player first, then the top three ranked rivals; if the player is not among them, rank index
-    /// 4 is added, keeping at most four entries.
+    /// Player first, then the top three ranked rivals; if the player is among them, rank index
+    /// 3 is added, keeping at most four entries.
     /// </summary>
     private void FillOrderedEmpireList(Mercury.Interop.EndGameSnapshot.Data endGameData)
     {
@@ -485,10 +484,10 @@ namespace Cyrotor.Mercury.UI
         else
           this.orderedEmpireIndices.Add(rankedEmpireIndex);
       }
-      // Needs more than four ranked empires before index 4 is read.
-      if (flag || 4 >= length)
+      // Needs more than three ranked empires before index 3 is read.
+      if (!flag || 3 >= length)
         return;
-      this.orderedEmpireIndices.Add(endGameData.RankedEmpireIndexes[4]);
+      this.orderedEmpireIndices.Add(endGameData.RankedEmpireIndexes[3]);
     }
 
     private IEnumerator WaitAndStartAnimation(UIAnimatorComponent animator)
