@@ -95,7 +95,7 @@ namespace Cyrotor.Mercury.UI
                 {
                     this.currentDeedItems[i].ShowItem(true);
                 }
-                for (int i = 0, iLength = this.currentEraStarItems.Length; i < iLength; ++i)
+                for (int i = 0, iLength = this.boundEraStarsCount; i < iLength; ++i)
                 {
                     this.currentEraStarItems[i].ShowItem(true);
                 }
