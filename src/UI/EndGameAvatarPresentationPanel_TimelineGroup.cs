@@ -45,9 +45,8 @@ namespace Cyrotor.Mercury.UI
 
             for (int i = 0, iLength = this.allTimelineCards.Length; i < iLength; i++)
             {
-                // Uses <= so one card past eraCount stays visible; RefreshEmpire unbinds that
-                // card.
-                this.allTimelineCards[i].UITransform.VisibleSelf = i <= this.eraCount;
+                // Only cards within eraCount stay visible; RefreshEmpire unbinds the rest.
+                this.allTimelineCards[i].UITransform.VisibleSelf = i < this.eraCount;
             }
         }
 
