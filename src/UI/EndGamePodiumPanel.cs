@@ -206,6 +206,13 @@ namespace Cyrotor.Mercury.UI {
 
 				// Notify delegate
 				onHideEnded?.Invoke();
+			} else if (this.GetCurrentArtworkGroup() == null) {
+				// No artwork group to animate, so hide the container and places directly
+				this.UITransform.VisibleSelf = false;
+				this.ChangePlacesVisibility(this.placesByRank.Length, false, true);
+
+				// Notify delegate
+				onHideEnded?.Invoke();
 			} else {
 				// Store the delegate
 				this.hideEnded = onHideEnded;
