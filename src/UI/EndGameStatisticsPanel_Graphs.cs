@@ -96,9 +96,8 @@ namespace Cyrotor.Mercury.UI
         public bool TryReloadGraphValues(EmpireStatistics[] allEmpireStatistics, EndGameStatisticType type, int numberOfOrdinateTicks)
         {
             int numberOfEmpires = allEmpireStatistics.Length;
-            // The buffer only grows, so stale rows past numberOfEmpires remain and RefreshGraphs
-            // still draws them.
-            if (numberOfEmpires > (graphValuesPerEmpireIndex?.Length ?? 0))
+            // The buffer is sized to numberOfEmpires, so RefreshGraphs draws only current rows.
+            if (numberOfEmpires != (graphValuesPerEmpireIndex?.Length ?? 0))
             {
                 Array.Resize(ref this.graphValuesPerEmpireIndex, numberOfEmpires);
             }
@@ -188,7 +187,7 @@ namespace Cyrotor.Mercury.UI
         }
 
         /// <summary>
-        /// Draws every buffered row, including rows kept from a larger earlier load.
+        /// Draws every buffered row.
         /// </summary>
         private void RefreshGraphs()
         {
