@@ -76,7 +76,7 @@ namespace Cyrotor.Mercury.UI
                     fromTurn = turns[eraIndex] - 1;
                     toTurn = turns[eraIndex + 1] - 1;
                     // The next era was never reached, so this era runs to the last recorded turn.
-                    if(fromTurn > 0 && toTurn == 0)
+                    if(fromTurn >= 0 && toTurn == -1)
                     {
                         toTurn = numberOfTurns - 1;
                     }
@@ -90,8 +90,8 @@ namespace Cyrotor.Mercury.UI
                     }
                 }
 
-                // An era whose turn range is 0 to 0 gets zero width.
-                if(fromTurn == 0 && toTurn == 0)
+                // An era that was never reached, or whose turn range is 0 to 0, gets zero width.
+                if(fromTurn < 0 || (fromTurn == 0 && toTurn == 0))
                 {
                     this.eraAreaWidthTargetPerEraIndex[eraIndex] = 0f;
                     continue;
