@@ -69,9 +69,9 @@ namespace Cyrotor.Mercury.UI
 
       
       
-      // This array comes from a shared table and is not cleared here; a case that leaves element 0
-      // unset keeps whatever value it held before.
+      // This array comes from a shared table, so element 0 is cleared here before any case sets it.
       var descriptionParams = TextUtils.LocalizationParametersByLength[1];
+      descriptionParams[0] = new LocalizedStringParameter { StringValue = string.Empty };
       switch (infoType)
       {
         case EndGameStatisticInfoType.BestCity:
