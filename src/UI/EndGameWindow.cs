@@ -189,7 +189,7 @@ namespace Cyrotor.Mercury.UI
 			// cannot leave the end screen with the exit key.
 			if (inputEvent.IsExitEvent())
 			{
-				if (base.Visibility == VisibilityState.Visible)
+				if (base.Visibility != VisibilityState.Visible)
 				{
 					WindowsUtils.ShowWindow(this, true);
 				}
