@@ -201,6 +201,8 @@ namespace Cyrotor.Mercury.UI {
     }
 
     public void InitiateArmyMovingRoutine() {
+      this.isArmyMovingRoutineInitiated = true;
+      this.StartArmyMovingRoutine();
       SandboxManager
         .PostAndTrackOrder(new OrderFurtherActions())
         .UponCancel(CancelArmyMovingRoutine)
