@@ -101,9 +101,9 @@ namespace Cyrotor.Mercury.UI
 			}
 			switch (Snapshots.SandboxSnapshot.PresentationData.NetworkSynchronizationStatus)
 			{
-				// Unsynchronized takes the no-error colour; StandBy and unknown values take the
-				// unknown colour.
-				case NetworkSynchronizationStatus.Unsynchronized:
+				// Synchronized takes the no-error colour; Unsynchronized, StandBy and unknown values
+				// take the unknown colour.
+				case NetworkSynchronizationStatus.Synchronized:
 					this.lightImage.Color = noErrorColor;
 					break;
 				case NetworkSynchronizationStatus.SynchronizationSuspectedFailure:
