@@ -378,6 +378,11 @@ namespace Cyrotor.Mercury.UI
 
 		private States ComputeNextState(Action action)
 		{
+			if (action == Action.ScreenHidden)
+			{
+				return States.Invalid;
+			}
+
 			switch (currentState)
 			{
 				case States.Invalid:
