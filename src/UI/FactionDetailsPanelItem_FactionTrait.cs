@@ -105,9 +105,9 @@ namespace Cyrotor.Mercury.UI
 
         protected override void Present()
         {
-            // The effects text is built from the last operation run, so a stale result may remain
-            // when the new trait has no effects.
-            if (factionTraitEffectsAsyncOperation != null)
+            // The effects text is built from the last operation run, and only when the bound trait
+            // has effects.
+            if (factionTraitEffectsAsyncOperation != null && FactionTrait != null && FactionTrait.SimulationEventEffects != null)
             {
                 factionTraitEffectsAsyncOperation.EffectEvaluation.BuildEffectsString(effectsDescriptionStringBuilder);
                 factionTraitEffectsAsyncOperation.LocalizedCostModifierLineCollection.BuildCostModifiersString(effectsDescriptionStringBuilder);
