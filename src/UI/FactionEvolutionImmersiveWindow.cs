@@ -143,7 +143,7 @@ namespace Cyrotor.Mercury.UI
 				// The portrait, tooltip target and tooltip share one definition so the icon and
 				// hover text agree.
 				cityCreationPortrait.Refresh(constructibleDefinition);
-				cityCreationPortrait.ConstructibleTexture = uIMapper.GetImage(DataUtils.ImageSize.Small);
+				cityCreationPortrait.ConstructibleTexture = (UnityEngine.Object)uIMapper != (UnityEngine.Object)null ? uIMapper.GetImage(DataUtils.ImageSize.Small) : UITexture.None;
 				cityCreationTooltipTarget.Refresh(constructibleDefinition);
 				cityCreationTooltip.Bind(TooltipUtils.Constructible, (object)cityCreationTooltipTarget, (object)null);
 				cityCreationDescription.Text = global::Cyrotor.Mercury.UI.Utils.TextUtils.Localize("%FactionEvolutionImmersiveWindowCityCreationDescription", (UnityEngine.Object)uIMapper != (UnityEngine.Object)null ? global::Cyrotor.Mercury.UI.Utils.TextUtils.Localize(uIMapper.Title, false) : global::Cyrotor.Mercury.UI.Utils.TextUtils.ErrorText(InstantiateExtensionCityCampCenter.ToString()), false);
