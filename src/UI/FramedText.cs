@@ -251,8 +251,8 @@ namespace Cyrotor.Mercury.UI
 		}
 
 		/// <summary>
-		/// Style setters write the fields directly. Only the spacing setter also updates the
-		/// processed text.
+		/// Style setters write the fields directly. The font, size, colour and spacing setters also
+		/// update the processed text.
 		/// </summary>
 		private static class Mutators
 		{
@@ -279,16 +279,19 @@ namespace Cyrotor.Mercury.UI
 			public static readonly MutatorSet<FramedText, FontFamily> FontFamily = new MutatorSet<FramedText, FontFamily>(ItemIdentifiers.FontFamily, (FramedText t) => t.fontFamily, delegate (FramedText t, FontFamily x)
 			{
 				t.fontFamily = x;
+				if (t.Loaded) { t.processedText = t.CreateNewProcessedText(); t.AdjustSizesIfNecessary(); }
 			});
 
 			public static readonly MutatorSet<FramedText, FontFace> FontFace = new MutatorSet<FramedText, FontFace>(ItemIdentifiers.FontFace, (FramedText t) => t.fontFace, delegate (FramedText t, FontFace x)
 			{
 				t.fontFace = x;
+				if (t.Loaded) { t.processedText = t.CreateNewProcessedText(); t.AdjustSizesIfNecessary(); }
 			});
 
 			public static readonly MutatorSet<FramedText, uint> FontSize = new MutatorSet<FramedText, uint>(ItemIdentifiers.FontSize, (FramedText t) => t.fontSize, delegate (FramedText t, uint x)
 			{
 				t.fontSize = x;
+				if (t.Loaded) { t.processedText = t.CreateNewProcessedText(); t.AdjustSizesIfNecessary(); }
 			});
 
 			public static readonly MutatorSet<FramedText, int> InterLetterAdditionalSpacing = new MutatorSet<FramedText, int>(ItemIdentifiers.InterLetterAdditionalSpacing, (FramedText t) => t.interLetterAdditionalSpacing, delegate (FramedText t, int x)
@@ -300,6 +303,7 @@ namespace Cyrotor.Mercury.UI
 			public static readonly MutatorSet<FramedText, Color> TextColor = new MutatorSet<FramedText, Color>(StyleItemIdentifiers.TextColor, (FramedText t) => t.textColor, delegate (FramedText t, Color x)
 			{
 				t.textColor = x;
+				if (t.Loaded) { t.processedText = t.CreateNewProcessedText(); t.AdjustSizesIfNecessary(); }
 			});
 		}
 	}
