@@ -261,12 +261,13 @@ namespace Cyrotor.Mercury.UI
         private UIGradient workingCopy = new();
 
         /// <summary>
-        /// Returns 0 when both gradients have the same keys and speed squared otherwise. Example:
+        /// Returns 0 when both gradients have the same keys and speed squared, capped at
+        /// float.MaxValue, otherwise. Example:
         /// speed 4 gives 16, and divided by speed that is a 4 second animation.
         /// </summary>
         protected override float ComputeDistance(UIGradient origin, UIGradient target)
         {
-            float maximumDistance = this.speed * this.speed;
+            float maximumDistance = Mathf.Min(this.speed * this.speed, float.MaxValue);
             bool sameKeys = true;
             // XOR is true when exactly one side has keys, so null against non-null counts as
             // different.
