@@ -152,9 +152,10 @@ namespace Cyrotor.Mercury.UI
             if (client.TryGetGameOption(optionName, out gameOption, out uiMapper) == true)
             {
                 // InstantiateSpecificOptionItem returns null for an unsupported control type, and
-                // Bind is then called on null.
+                // that option is then skipped.
                 OptionItem optionItem = InstantiateSpecificOptionItem(uiMapper.ControlType);
-                optionItem.Bind(gameOption, uiMapper, client);
+                if (optionItem != null)
+                    optionItem.Bind(gameOption, uiMapper, client);
             }
         }
 
