@@ -181,6 +181,8 @@ namespace Cyrotor.Mercury.UI
                 // compute extremes
                 var offsetMax = (int)Mathf.Ceil(max / tickStep);
                 var offsetMin = (int)Mathf.Floor(min / tickStep);
+                if (offsetMin == offsetMax)
+                    --offsetMin;
 
                 // compute final number of steps
                 // < 2 because 1 will cause the widget to show Min value over Max value
@@ -395,8 +397,10 @@ namespace Cyrotor.Mercury.UI
             // resolve material
             resolvedMaterial = UIMaterialCollection.ResolveMaterial(UIPrimitiveType.Curve, default(UIBlendType), UIMaterialCollection.DefaultMaterialNameId);
 
-            // Atoms may have been released while unloaded; the kept path is turned back into
-            // atoms.
+            // Atoms may have been released while unloaded; the path is rebuilt from the kept
+            // values and turned back into atoms.
+            if (HasValues)
+                RebuildPath();
             UpdateAtoms();
         }
 
