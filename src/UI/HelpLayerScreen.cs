@@ -294,9 +294,10 @@ namespace Cyrotor.Mercury.UI
       {
         UIComponent target = stampResearchResult[index];
         // GetOrCreateHighlightFor returns null when the highlight definition is missing or
-        // invalid. AttachTo is then called on null, and the null entry would be added to
-        // currentHighlights, which is why ReleaseHighlights checks for null.
+        // invalid. That component is then skipped, and ReleaseHighlights still checks for null.
         HelpLayer_AbstractHighlight existingHighlight = this.GetOrCreateHighlightFor(definition, ref uiTarget);
+        if ((UnityEngine.Object) existingHighlight == (UnityEngine.Object) null)
+          continue;
         HelpLayerCategoryDefinition categoryDefinition = this.allCategoriesDefinitions.GetValue(definition.Category.ElementName);
         existingHighlight.AttachTo(this, ref uiTarget, target, definition, this.textBox, categoryDefinition);
         this.currentHighlights.Add(existingHighlight);
