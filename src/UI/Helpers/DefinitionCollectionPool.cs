@@ -28,6 +28,8 @@ namespace Cyrotor.Mercury.UI.Helpers
             // count as empty.
             get
             {
+                if (pools == null)
+                    return true;
                 foreach (PerformanceList<T> pool in pools.Values)
                 {
                     if (pool.Count != 0)
@@ -57,10 +59,10 @@ namespace Cyrotor.Mercury.UI.Helpers
             this.onItemUnloaded = onItemUnloaded;
             IDatabase<TDefinition> definitionDatabase = Databases.GetDatabase<TDefinition> (false);
             // The database is fetched with false, and the null-conditional can yield null, which
-            // the following loop does not accept.
+            // the following loop treats as no definitions.
             TDefinition[] definitions = definitionDatabase?.GetOrderedValues ();
 
-            foreach (TDefinition definition in definitions)
+            foreach (TDefinition definition in definitions ?? Array.Empty<TDefinition> ())
             {
                 authorisedPrefabGUID.Add (definition.PrefabGuid);
             }
