@@ -25,6 +25,8 @@ namespace Cyrotor.Mercury.UI.Helpers
 
 		private Action<T> onItemUnloaded;
 
+		private T[] itemsBeforeReserve;
+
 		public bool IsEmpty
 		{
 			get
@@ -125,6 +127,7 @@ namespace Cyrotor.Mercury.UI.Helpers
 			}
 			// Reservation is sized against root's children, not the idle count, so handed-out
 			// items still parented under root count toward it.
+			itemsBeforeReserve = root.GetComponentsInChildren<T>();
 			yield return root.UITransform.DoReserveChildren(count, ((Component)sample).transform, "Item");
 			LoadReservedItems();
 		}
@@ -135,6 +138,7 @@ namespace Cyrotor.Mercury.UI.Helpers
 			{
 				return;
 			}
+			itemsBeforeReserve = root.GetComponentsInChildren<T>();
 			root.UITransform.ReserveChildren(count, ((Component)sample).transform, "Item");
 			LoadReservedItems();
 		}
@@ -174,8 +178,8 @@ namespace Cyrotor.Mercury.UI.Helpers
 			}
 		}
 		/// <summary>
-		/// Every T under root is scanned, and ones already in the pool are blanked so only freshly
-		/// reserved children are loaded and added.
+		/// Every T under root is scanned, and ones already in the pool or present before the
+		/// reservation are blanked so only freshly reserved children are loaded and added.
 		/// </summary>
 		private void LoadReservedItems()
 		{
@@ -184,7 +188,7 @@ namespace Cyrotor.Mercury.UI.Helpers
 			for (int i = 0; i < num; i++)
 			{
 				T val = componentsInChildren[i];
-				if (Contains(val))
+				if (Contains(val) || (itemsBeforeReserve != null && Array.IndexOf(itemsBeforeReserve, val) >= 0))
 				{
 					T val2 = default(T);
 					componentsInChildren[i] = val2;
@@ -200,6 +204,7 @@ namespace Cyrotor.Mercury.UI.Helpers
 					pool.Add(val3);
 				}
 			}
+			itemsBeforeReserve = null;
 		}
 
 		/// <summary>
