@@ -92,15 +92,15 @@ namespace Cyrotor.Mercury.UI
             IdeologicalAxisUIMapper uiMapper = Utils.DataUtils.GetUIMapper<IdeologicalAxisUIMapper>(this.axisDefinition.Name);
             this.leftIcon.Texture = uiMapper != null ? uiMapper.LeftIcon : UITexture.None;
             this.rightIcon.Texture = uiMapper != null ? uiMapper.RightIcon : UITexture.None;
-            if (this.leftTooltip != null)
+            if (this.leftTooltip != null && uiMapper != null)
             {
-                // The icons fall back to UITexture.None when there is no mapper, but the tooltip
-                // data reads the mapper without that check.
+                // The icons fall back to UITexture.None when there is no mapper, and the tooltips
+                // are only bound when there is one.
                 this.leftTooltipData.Title = uiMapper.LeftTitle;
                 this.leftTooltipData.Description = uiMapper.LeftDescription;
                 this.leftTooltip.Bind(TooltipUtils.TitleAndDescription, this.leftTooltipData, null);
             }
-            if (this.rightTooltip != null)
+            if (this.rightTooltip != null && uiMapper != null)
             {
                 this.rightTooltipData.Title = uiMapper.RightTitle;
                 this.rightTooltipData.Description = uiMapper.RightDescription;
