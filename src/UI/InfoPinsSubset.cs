@@ -139,8 +139,12 @@ namespace Cyrotor.Mercury.UI
 				{
 					for (int j = remoteDataLength; j < count; j++)
 					{
+						int num = cacheIndexPerDataIndex.Data[j];
+						if (num >= 0)
+						{
+							UnregisterData(num);
+						}
 						cacheIndexPerDataIndex.Data[j] = -1;
-						UnregisterData(j);
 					}
 					cacheIndexPerDataIndex.Resize(remoteDataLength);
 				}
