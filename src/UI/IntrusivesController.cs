@@ -260,8 +260,8 @@ namespace Cyrotor.Mercury.UI
 			{
 				if (timer>=DisplayDelay)
 				{ 
-					// indexInAllData stays -1 when currentDisplay was already set; the
-					// HasBeenShown write below relies on a new entry having just been chosen.
+					// indexInAllData stays -1 when currentDisplay was already set; it is then
+					// looked up again before the HasBeenShown write below.
 					int indexInAllData = -1;
 					if (currentDisplay.IsValid == false)
 					{
@@ -280,7 +280,10 @@ namespace Cyrotor.Mercury.UI
 								window.HideWindow(true);
 							currentDisplay.IntrusiveWindow.Bind(ref currentDisplay, OnCurrentDisplayClosureRequested);
 							window.ShowWindow(); // Callback performed on FadeInBegins.
-							allIntrusiveData.Data[indexInAllData].HasBeenShown = true;
+							if (indexInAllData < 0)
+								indexInAllData = IndexOfData(currentDisplay.IntrusiveType, currentDisplay.Id);
+							if (indexInAllData >= 0)
+								allIntrusiveData.Data[indexInAllData].HasBeenShown = true;
 							// Once the requested entry is on screen the request has been met and
 							// is dropped.
 							if (displayRequest.Equals(ref currentDisplay))
@@ -438,9 +441,9 @@ namespace Cyrotor.Mercury.UI
 
 		private void OnDisplayCleared(ref IntrusiveData display, ClearSource clearSource)
 		{
-			// Only immersives are marked as read, and not when their source removed them, because
-			// then the notification is already gone.
-			if (currentDisplay.IntrusiveType == IntrusiveData.Type.Immersive && clearSource!= ClearSource.BySource)
+			// Only immersives are marked as read, not when their source removed them, because
+			// then the notification is already gone, and not when the context closed them.
+			if (currentDisplay.IntrusiveType == IntrusiveData.Type.Immersive && clearSource!= ClearSource.BySource && clearSource != ClearSource.ByContext)
 				WindowsUtils.NotificationsController.MarkAsRead(currentDisplay.Id);
 		}
 
