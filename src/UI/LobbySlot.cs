@@ -593,6 +593,8 @@ namespace Cyrotor.Mercury.UI
 
         private void KickButton_LeftClick(IUIButton button)
         {
+            var kickSession = this.session;
+            var kickUser = this.sessionSlot.AssignedUser;
             this.kickWindowHandle = MessageModalWindow.ShowMessage(
                 new MessageModalWindow.Message()
                 {
@@ -601,7 +603,7 @@ namespace Cyrotor.Mercury.UI
                     Buttons = new MessageBoxButton.Data[]
                         {
                             new MessageBoxButton.Data(MessageBox.Choice.No, null, true),
-                            new MessageBoxButton.Data(MessageBox.Choice.Yes, () => { this.session.Kick(this.sessionSlot.AssignedUser, NetworkConnectionError.ConnectionRejected); return true; }, false)
+                            new MessageBoxButton.Data(MessageBox.Choice.Yes, () => { kickSession.Kick(kickUser, NetworkConnectionError.ConnectionRejected); return true; }, false)
                         }
                 });
         }
