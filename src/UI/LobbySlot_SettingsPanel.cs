@@ -895,11 +895,12 @@ public class LobbySlot_SettingsPanel : UIPanel
         base.Refresh();
         bool flag = !sessionSlot.IsHuman;
         // If the slot switches between human and computer while the panel is open, the panel
-        // closes, because the persona tab was bound for the old kind. isAISlot is still updated so
-        // the refresh below can run.
+        // closes, because the persona tab was bound for the old kind. isAISlot keeps the old kind
+        // so Unbind releases what Bind set up, and the refresh below does not run.
         if (isAISlot != flag)
         {
             lobbySlotsPanel.HideSettingsPanel();
+            return;
         }
         isAISlot = flag;
         RefreshFactionDropList();
