@@ -142,7 +142,7 @@ namespace Cyrotor.Mercury.UI
 		internal void Refresh()
 		{
 			bool settingService =   SettingUtils.SettingService.ActivateMandatories 
-								||	MandatoryUIMapper.Skippable == false;
+								||	MandatoryUIMapper?.Skippable == false;
 			// RefreshData runs only when the earlier conditions hold, because && stops at the
 			// first false.
 			bool lastIsActive = Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.CanEndTurn && settingService && RefreshData();
