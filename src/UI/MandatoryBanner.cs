@@ -220,9 +220,9 @@ namespace Cyrotor.Mercury.UI
             RefreshCenterItem(allMandatories, ref mandatoryIndex);
             RefreshPeripheralItems(allMandatories, expectedNumberOfPeripheralItems, ref mandatoryIndex);
             RefreshExtras(allMandatories, ref mandatoryIndex);
-            // Positions snap only while the window is fully visible; otherwise SpecificUpdate
+            // Positions snap only while the window is not fully visible; otherwise SpecificUpdate
             // animates them toward their targets.
-            RefreshPeripheralsPosition(Visibility == VisibilityState.Visible);
+            RefreshPeripheralsPosition(Visibility != VisibilityState.Visible);
         }
 
         protected override void SpecificUpdate()
@@ -527,10 +527,10 @@ namespace Cyrotor.Mercury.UI
         /// </summary>
         private Vector2 ComputePosition(float angleInRad, Vector2 ellipseWidthHeight)
         {
-            // The unit circle is shifted into the 0..1 range, then scaled by the group size. So 0
+            // The unit circle is halved and shifted into the 0..1 range, then scaled by the group size. So 0
             // rad lands at full width and mid height, and the whole ellipse fills the group's
             // rectangle.
-            return (new Vector2(Mathf.Cos(angleInRad), Mathf.Sin(angleInRad)) + Vector2.one * 0.5f) * ellipseWidthHeight;
+            return (new Vector2(Mathf.Cos(angleInRad), Mathf.Sin(angleInRad)) * 0.5f + Vector2.one * 0.5f) * ellipseWidthHeight;
         }
 
         /// <summary>
