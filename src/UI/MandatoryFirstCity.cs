@@ -49,9 +49,9 @@ namespace Cyrotor.Mercury.UI
 			byte localEmpireIndex = Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex;
 
 			ref EmpireInfo localEmpireInfo = ref gameSnapshotData.EmpireInfo[localEmpireIndex];
-			// Not shown for nomadic empires, during era 0 or earlier, once the empire has cities,
+			// Not shown for nomadic empires, during era 0 or earlier, when the empire has no cities,
 			// or when it has no settlements.
-			if (localEmpireInfo.IsNomadic || localEmpireInfo.EraIndex <= 0 || localEmpireInfo.CityCount != FixedPoint.Zero || localEmpireInfo.SettlementCount == FixedPoint.Zero)
+			if (localEmpireInfo.IsNomadic || localEmpireInfo.EraIndex <= 0 || localEmpireInfo.CityCount == FixedPoint.Zero || localEmpireInfo.SettlementCount == FixedPoint.Zero)
 			{
 				return false;
 			}
