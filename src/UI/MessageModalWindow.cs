@@ -129,7 +129,8 @@ namespace Cyrotor.Mercury.UI
                 //We'll just skip it then
                 startIndex = 1;
             }
-            for (int i = startIndex; i < messagesQueue.Length; i++)
+            // The entry on screen is left for the Hiding handler to remove.
+            for (int i = messageBox.Shown ? 1 : startIndex; i < messagesQueue.Length; i++)
             {
                 if (!messagesQueue.Data[i].Popup)
                 {
