@@ -319,15 +319,18 @@ namespace Cyrotor.Mercury.UI
 
 			// This is the position within the matched segment. For example, a proximity of 0.6 in
 			// a 0.5–1.0 segment gives 0.2. If no segment matches, current stays null.
-			float percent = (float)((proximity - current.RangeMin) / (current.RangeMax - current.RangeMin));
-			this.cursorGroup.Pivot = new Vector2(percent, 0f);
-			this.cursorGroup.X = (current.UITransform.X + (percent * current.UITransform.Width));
-			float w2 = this.cursorLabel.TextWidthWithMargins * 0.5f;
-			float left = this.cursorGroup.X - w2;
-			// The label is centred on the cursor but clamped so it stays inside the segment's left
-			// and right edges.
-			left = Mathf.Clamp(left, current.UITransform.Left, current.UITransform.Right - w2 * 2);
-			this.cursorLabel.UITransform.X = left;
+			if (current != null)
+			{
+				float percent = (float)((proximity - current.RangeMin) / (current.RangeMax - current.RangeMin));
+				this.cursorGroup.Pivot = new Vector2(percent, 0f);
+				this.cursorGroup.X = (current.UITransform.X + (percent * current.UITransform.Width));
+				float w2 = this.cursorLabel.TextWidthWithMargins * 0.5f;
+				float left = this.cursorGroup.X - w2;
+				// The label is centred on the cursor but clamped so it stays inside the segment's left
+				// and right edges.
+				left = Mathf.Clamp(left, current.UITransform.Left, current.UITransform.Right - w2 * 2);
+				this.cursorLabel.UITransform.X = left;
+			}
 
 			CulturalProximityUIMapper mapper = DataUtils.GetUIMapper<CulturalProximityUIMapper>(proximityName);
 			this.proximityTooltipTarget.Description = mapper?.MinorFactionDescription ?? TextUtils.ErrorText($"Missing CulturalProximityUIMapper '{proximityName}'");
