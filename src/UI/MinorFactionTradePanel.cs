@@ -296,9 +296,9 @@ namespace Cyrotor.Mercury.UI
 
 				bool foundExtractorGuid = false;
 
-				for (int i = 0, c = this.currentResourceItems.Count; (!foundExtractorGuid) && (i < c); foundExtractorGuid = true, i++)
+				for (int i = 0, c = this.currentResourceItems.Count; (!foundExtractorGuid) && (i < c); i++)
 				{
-					this.currentResourceItems[i].ContainsExtractor(extractorGuid);
+					foundExtractorGuid = this.currentResourceItems[i].ContainsExtractor(extractorGuid);
 				}
 
 				if (foundExtractorGuid)
