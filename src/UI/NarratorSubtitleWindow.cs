@@ -220,7 +220,7 @@ namespace Cyrotor.Mercury.UI
 		{
 			float num = 0f;
 			UserInstructionWindow window = WindowsUtils.GetWindow<UserInstructionWindow>();
-			if (window != null && window.Visibility != VisibilityState.Hiding)
+			if (window != null && window.Shown && window.Visibility != VisibilityState.Hiding)
 			{
 				// Push up by how far this window's bottom overlaps the instruction panel's top. A
 				// negative overlap is ignored by the Max with 0.
