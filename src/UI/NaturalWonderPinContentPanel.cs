@@ -93,16 +93,18 @@ namespace Cyrotor.Mercury.UI
         /// </summary>
         public void DetachIfNecessary(bool instant = false)
         {
+            var pin = this.attachedPin;
+
             // Hiding starts first; OnEndHide unbinds again once the hide completes.
             this.Hide(instant);
 
-            if (this.attachedPin != null)
+            if (pin != null)
             {
                 // The pin is minimized while the link still exists, then the link is cleared on
                 // both sides.
-                this.attachedPin.Extend(false, instant);
+                pin.Extend(false, instant);
 
-                this.attachedPin.SetAttachedContentPanel(null);
+                pin.SetAttachedContentPanel(null);
                 this.attachedPin = null;
                 this.Unbind();
             }
