@@ -354,6 +354,7 @@ namespace Cyrotor.Mercury.UI
 		private void HideContentPanel(int index, bool instant = false)
 		{
 			NaturalWonderPinContentPanel contentPanelToHide = this.contentPanels[index];
+			contentPanelToHide.DetachIfNecessary(instant);
 			this.contentPanels.RemoveAt(index);
 			this.hidingContentPanels.Add(contentPanelToHide);
 		}
