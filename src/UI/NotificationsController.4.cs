@@ -351,7 +351,7 @@ namespace Cyrotor.Mercury.UI
 				NotificationUIMapper notificationUIMapper = DataUtils.GetNotificationUIMapper<CompetitiveDeedWonByYouNotificationData>();
 				// A missing mapper yields an error text built from the deed definition name, so a
 				// gap in the UI data is visible on screen rather than blank.
-				return notificationUIMapper?.Title ?? TextUtils.ErrorText(ptr.DeedDefinitionName.ToString());
+				return notificationUIMapper != null ? TextUtils.Localize(notificationUIMapper.Title, false) : TextUtils.ErrorText(ptr.DeedDefinitionName.ToString());
 			}
 
 			internal string GetCompetitiveDeedWonByYouDescription(Notification<CompetitiveDeedWonByYouNotificationData> notif, NotificationContext context)
