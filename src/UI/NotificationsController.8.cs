@@ -614,7 +614,7 @@ namespace Cyrotor.Mercury.UI
                 }
                 // The empire name and the withdrawn demand count are passed in that order.
                 string empireName = Utils.GameUtils.GetEmpireName(notif.Data.OtherEmpireIndex);
-                return Utils.TextUtils.Localize(notificationUIMapper.Title, empireName, notif.Data.DemandsCount);
+                return Utils.TextUtils.Localize(notificationUIMapper.Description, empireName, notif.Data.DemandsCount);
             }
 
             /// <summary>
@@ -650,7 +650,7 @@ namespace Cyrotor.Mercury.UI
                 }
                 // The grievance label comes from the enum mapper for the grievance type.
                 string title = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(notif.Data.GrievanceType).Title;
-                return Utils.TextUtils.Localize(notificationUIMapper.Title, title);
+                return Utils.TextUtils.Localize(notificationUIMapper.Description, title);
             }
         }
     }
