@@ -466,8 +466,11 @@ namespace Cyrotor.Mercury.UI {
     public override bool Focus(NotificationContext context, int index = 0) {
       var statusCatCancelNotif = (Notification<StatusCategoryCanceledNotificationData>)this[index];
       var position = new Vector2(0.5f, 0.5f);
-      // currentEntityNotificationIndex is only ever -1 in this class, so this element access
-      // fails.
+      // Each focus moves on to the next entity, wrapping back to the first.
+      this.currentEntityNotificationIndex++;
+      if(this.currentEntityNotificationIndex >= statusCatCancelNotif.Data.Entities.Length) {
+        this.currentEntityNotificationIndex = 0;
+      }
       ref StatusCategoryCanceledNotificationData.EntityInfo entityData = ref statusCatCancelNotif.Data.Entities[this.currentEntityNotificationIndex];
       WorldPosition worldPosition = new WorldPosition(entityData.TileIndex);
       Cyrotor.Mercury.Presentation.Presentation.PresentationCameraController.FocusCameraAt(worldPosition, position, Cyrotor.Mercury.Presentation.Presentation.PresentationCameraController.ZoomRatio, 1f);
