@@ -288,8 +288,8 @@ namespace Cyrotor.Mercury.UI
 			bool isMyArmy = this.PresentationInfo.EmpireIndex == Mercury.Interop.Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex;
 			float opacity = 1f;
 			bool isActive = (
-                this.PresentationInfo.ParticipantInfo.ParticipantRole != ParticipantRole.Defender || 
-                !(this.PresentationInfo.ParticipantInfo.ParticipantRole == ParticipantRole.Attacker)
+                this.PresentationInfo.ParticipantInfo.ParticipantRole == ParticipantRole.Defender || 
+                this.PresentationInfo.ParticipantInfo.ParticipantRole == ParticipantRole.Attacker
             );
 			
 			if (isMyArmy)
