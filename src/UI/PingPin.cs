@@ -164,7 +164,7 @@ namespace Cyrotor.Mercury.UI
 				}
 			}
 			PingPin_StackItem mergedStackItem = stackPerContent[mergedIndex];
-			bool isMergedVisible = mergeContents;
+			bool isMergedVisible = mergeContents && mergedStackItem.PingInfoCount > 0;
 			mergedStackItem.UpdateVisibility(isMergedVisible);
 			if (isMergedVisible)
 			{

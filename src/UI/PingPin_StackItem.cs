@@ -135,7 +135,7 @@ namespace Cyrotor.Mercury.UI
 				}
 			}
 			// Reads entry 0 without checking the count. PingPin calls Refresh only when the stack
-			// has pings or is the merged stack.
+			// has pings.
 			bool isLocalSource = pingInfos.Data[0].SourceEmpireIndex == Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex;
 			dismissButtonTooltip.Message = ((!isLocalSource) ? "%PingPinCloseButtonTooltipOther" : "%PingPinCloseButtonTooltipOwner");
 		}
