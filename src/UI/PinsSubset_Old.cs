@@ -114,6 +114,7 @@ namespace Cyrotor.Mercury.UI
 
 		void IPinsSubset.PreUnload()
 		{
+			this.PreUnload();
 			this.loaded = false;
 			this.UnloadPins();
 			this.pinsSubsetConfigDefinition = null;
@@ -381,9 +382,9 @@ namespace Cyrotor.Mercury.UI
 
 			this.info.Clear();
 
-			// The whole array is copied and count is not used, so trailing entries past the valid
-			// count are included too.
-			var sourceInfoCount = sourceInfo != null ? sourceInfo.Length : 0;
+			// Only the first count entries are copied, so trailing entries past the valid count
+			// are ignored.
+			var sourceInfoCount = sourceInfo != null ? Math.Min(count, sourceInfo.Length) : 0;
 			for (int i = 0; i < sourceInfoCount; i++)
 			{
 				this.info.Add(sourceInfo[i]);
