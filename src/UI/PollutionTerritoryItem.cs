@@ -72,8 +72,14 @@ namespace Cyrotor.Mercury.UI
             }
 
             // Net pollution is shared evenly across the settlement's territories. For example, 12
-            // split over 3 territories gives 4 each. An empty array gives a zero divisor.
+            // split over 3 territories gives 4 each. With no territory to share it, the item is
+            // hidden.
             int territoryCount = settlementPollutionInfo.TerritoryPollutionInfos.Length;
+            if (territoryCount == 0)
+            {
+                this.UITransform.VisibleSelf = false;
+                return;
+            }
             var territoryPollut = settlementPollutionInfo.PollutionNet / territoryCount;
 
             var pollutionSnapshot = Snapshots.PollutionSnapshot.PresentationData;
