@@ -205,9 +205,8 @@ namespace Cyrotor.Mercury.UI
 			}
 			bool flag3 = actionsGroup.Refresh();
 			actionsGroup.UITransform.VisibleSelf = flag3;
-			// The footer shows only for cities, and only when the resources or actions group has
-			// something to show; camps never show it.
-			footerGroup.VisibleSelf = flag && (flag2 || flag3);
+			// The footer shows only when the resources or actions group has something to show.
+			footerGroup.VisibleSelf = flag2 || flag3;
 			RefreshStampTags(flag, state);
 		}
 
