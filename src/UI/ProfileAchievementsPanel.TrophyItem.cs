@@ -239,8 +239,8 @@ namespace Cyrotor.Mercury.UI
             else if (trophyUnlock is PlayerProfile.TrophyUnlock_SystemProgression trophyUnlock_SystemProgression)
             {
                 UIMapper systemProgressionUIMapper = trophyUnlock_SystemProgression.SystemType.GetEnumUIMapper();
-                // Unlike the other branches there is no null check on this mapper before GetImage.
-                UITexture pictoTexture = systemProgressionUIMapper.GetImage(Helpers.DataUtils.ImageSize.Picto);
+                // As in the other branches, a missing mapper falls back to no texture.
+                UITexture pictoTexture = systemProgressionUIMapper?.GetImage(Helpers.DataUtils.ImageSize.Picto) ?? UITexture.None;
 
                 switch (trophyUnlock_SystemProgression.SystemType)
                 {
