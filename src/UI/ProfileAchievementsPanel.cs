@@ -90,17 +90,17 @@ namespace Cyrotor.Mercury.UI
             // Starts after the flagged unlocked trophies at the front of the sorted list. Items
             // beyond the unlocked count are hidden instead of bound, so with 2 unlocked and 3
             // items the third is hidden.
-            for (int j = this.invalidUnlockedTrophyCount; j < i; j++)
+            for (int j = 0; j < i; j++)
             {
                 ProfileAchievementsPanel_TrophyItem profileAchievementsPanel_TrophyItem = items[j];
-                if (j >= this.unlockedTrophyCount)
+                if (j + this.invalidUnlockedTrophyCount >= this.unlockedTrophyCount)
                 {
                     profileAchievementsPanel_TrophyItem.UITransform.VisibleSelf = false;
                 }
                 else
                 {
                     profileAchievementsPanel_TrophyItem.UITransform.VisibleSelf = true;
-                    ref TrophyInfo ptr = ref this.sortedTrophyInfos.Data[j];
+                    ref TrophyInfo ptr = ref this.sortedTrophyInfos.Data[j + this.invalidUnlockedTrophyCount];
                     profileAchievementsPanel_TrophyItem.Rebind(ref ptr, this.personaDatabaseService);
                     profileAchievementsPanel_TrophyItem.RefreshCompletion(ref ptr);
                 }
