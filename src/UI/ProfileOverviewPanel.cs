@@ -145,8 +145,8 @@ namespace Cyrotor.Mercury.UI
         private IDroppableService droppableService;
 
         /// <summary>
-        /// Set by the unlock-all button and read when the next DroppablesGot response arrives. It
-        /// is cleared after that response.
+        /// Set by the unlock-all button and read when each DroppablesGot response arrives. It
+        /// is cleared once no cached chest remains to open.
         /// </summary>
         private bool isUnlockingAllChests = false;
 
@@ -447,7 +447,7 @@ namespace Cyrotor.Mercury.UI
 
         /// <summary>
         /// Outside unlock-all, the group simply refreshes. During unlock-all, the first type with a
-        /// cached count above zero is decremented and opened, and then the flag is cleared.
+        /// cached count above zero is decremented and opened. When none remains, the flag is cleared.
         /// </summary>
         private void DroppableService_DroppablesGot(ResponseState response)
         {
@@ -469,7 +469,7 @@ namespace Cyrotor.Mercury.UI
                     value = dictionary[(int)key2];
                     dictionary[(int)key3] = value - 1;
                     droppableService.OpenChest(droppableTypeToOpen);
-                    break;
+                    return;
                 }
             }
             isUnlockingAllChests = false;
