@@ -1184,6 +1184,7 @@ namespace Cyrotor.Mercury.UI
             else
             {
                 this.selectedPresetIndex = this.savedPresetIndex;
+                this.hasNonEditablePresetSelected = false;
                 this.avatarCustomizationService.RevertChanges(ref this.avatarContent);
             }
 
