@@ -81,7 +81,10 @@ namespace Cyrotor.Mercury.UI
 
         public void Unbind()
         {
-            dropImage.Texture = UITexture.None;
+            if (HasVerso)
+            {
+                dropImage.Texture = UITexture.None;
+            }
             maskImage.Texture = UITexture.None;
             droppableModifier = DroppableModifiers.Unknown;
         }
