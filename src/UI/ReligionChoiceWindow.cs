@@ -190,8 +190,8 @@ namespace Cyrotor.Mercury.UI {
                         currentReligionItems[itemIndex] = null;
                     } else {
                         item = religionItemsPool.GetOrCreateItem(false);
-                        item.Bind(ref religionInfo, religionIndex);
                     }
+                    item.Bind(ref religionInfo, religionIndex);
 
                     currentReligionItems.Insert(index, item);
                     ++index;
@@ -363,7 +363,7 @@ namespace Cyrotor.Mercury.UI {
         public void Bind(ref ReligionInfo religionInfo, int religionIndex) {
             ReligionIndex = religionIndex;
             // The follower count is cached at bind time; the sort reads this cached value, and
-            // reused items keep the value from when they were first bound.
+            // reused items are bound again on each refresh.
             NumberOfFollowersInLocalEmpire = Snapshots.ReligionUISnapshot.PresentationData.LocalEmpireFollowersCountPerReligion[religionIndex];
 
             title.Text = religionInfo.Name.ToString();
@@ -390,8 +390,8 @@ namespace Cyrotor.Mercury.UI {
             };
             int holySiteCount = 0;
             int localEmpireIndex = Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex;
-            // The bound check allows index equal to the length, which the indexer would reject.
-            if (religionInfo.HolySiteCountPerMajorEmpireIndex != null && localEmpireIndex <= religionInfo.HolySiteCountPerMajorEmpireIndex.Length) {
+            // The bound check keeps the index below the length, as the indexer requires.
+            if (religionInfo.HolySiteCountPerMajorEmpireIndex != null && localEmpireIndex < religionInfo.HolySiteCountPerMajorEmpireIndex.Length) {
                 holySiteCount = religionInfo.HolySiteCountPerMajorEmpireIndex[localEmpireIndex];
             }
             tableOfParams[3] = new Framework.Localization.LocalizedStringParameter() {
