@@ -131,6 +131,8 @@ namespace Cyrotor.Mercury.UI
               // The old slot is nulled rather than removed, so later indexes stay valid; the
               // reused row is inserted again at the write position.
               this.currentDetailsCartouches[existingIndex] = (ReligionInfluencePin_DetailsCartouche) null;
+              if (detailsCartouche.TerritoryIndex != selectedTerritoryIndex)
+                detailsCartouche.Bind(religionIndex, selectedTerritoryIndex);
             }
             detailsCartouche.Refresh(reachableFaithValue, reachableHolySiteCount);
             this.currentDetailsCartouches.Insert(index++, detailsCartouche);
