@@ -405,13 +405,13 @@ namespace Cyrotor.Mercury.UI
         {
             if (eventTrigger == AnimatorEventTrigger.CollapsedGroup)
             {
-                this.collapsedTransform.VisibleSelf = source.IsReversed == false;
+                this.collapsedTransform.VisibleSelf = source.IsReversed;
                 return;
             }
 
             if (eventTrigger == AnimatorEventTrigger.ExpandedGroup)
             {
-                this.expandedTransform.VisibleSelf = source.IsReversed;
+                this.expandedTransform.VisibleSelf = source.IsReversed == false;
                 return;
             }
         }
