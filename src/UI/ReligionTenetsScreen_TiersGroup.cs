@@ -183,7 +183,7 @@ namespace Cyrotor.Mercury.UI
 			{
 				return;
 			}
-			if (newVisibility == UIAbstractShowable.VisibilityState.Shown && nextTierItemIndex >= 0)
+			if (newVisibility == UIAbstractShowable.VisibilityState.Hidden && nextTierItemIndex >= 0)
 			{
 				allTierItems[nextTierItemIndex].Show(instant: false);
 				currentTierItemIndex = nextTierItemIndex;
