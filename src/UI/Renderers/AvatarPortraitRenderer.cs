@@ -50,16 +50,24 @@ namespace Cyrotor.Mercury.UI.Renderers
 		/// </summary>
 		public void Bind(int majorEmpireIndex)
 		{
-			depiction = Cyrotor.Mercury.Presentation.Presentation.PresentationAvatarController.GetOrCreateAvatarDepiction(majorEmpireIndex);
+			Bind(Cyrotor.Mercury.Presentation.Presentation.PresentationAvatarController.GetOrCreateAvatarDepiction(majorEmpireIndex));
 		}
 
 		public void Bind(AvatarDepiction avatarDepiction)
 		{
+			if ((object)depiction != null && (object)depiction != avatarDepiction)
+			{
+				depiction.DisableRenderFullScreen();
+			}
 			depiction = avatarDepiction;
 		}
 
 		public void Unbind()
 		{
+			if ((object)depiction != null)
+			{
+				depiction.DisableRenderFullScreen();
+			}
 			depiction = null;
 		}
 
