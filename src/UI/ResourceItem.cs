@@ -87,6 +87,10 @@ namespace Cyrotor.Mercury.UI
     /// </summary>
     private int previousNumberOfAccess = -1;
 
+    private string lastFormattedAmount = string.Empty;
+
+    private bool lastCanAfford = true;
+
     /// <summary>
     /// Set only by InternalBind and reset by Unbind; both IsBoundTo overloads return false until a
     /// Bind has run.
@@ -147,14 +151,15 @@ namespace Cyrotor.Mercury.UI
     }
 
     /// <summary>
-    /// Resets the name, type and mapper but keeps resourceDefinition, so the next UpdateUIMapper
-    /// still takes the definition path.
+    /// Resets the name, type, definition and mapper, so the next UpdateUIMapper follows the
+    /// next Bind.
     /// </summary>
     public void Unbind()
     {
       this.resourceName = StaticString.Empty;
       this.uiResourceType = UIResourceType.None;
       this.resourceUIMapper = null;
+      this.resourceDefinition = null;
 
       if (this.tooltip != null)
       {
@@ -265,12 +270,12 @@ namespace Cyrotor.Mercury.UI
     [SuppressMessage("CodeQuality", "IDE0051:Remove unused private members", Justification = "Reflection")]
     private static void LoadStyles(MutatorsReceiver receiver)
     {
-      // The setter re-renders with an empty amount, so a style change to the icon colour also
-      // clears the label's number until the next Refresh.
+      // The setter re-renders with the last shown amount, so a style change to the icon colour
+      // keeps the label's number.
       receiver.Add(new MutatorSet<ResourceItem, Color>(StyleItemIdentifiers.IconColor, t => t.resourceOverrideColor, (t, x) =>
       {
         t.resourceOverrideColor = x;
-        t.InternalRefresh(string.Empty, true);
+        t.InternalRefresh(t.lastFormattedAmount, t.lastCanAfford);
       }));
     }
 
@@ -320,6 +325,8 @@ namespace Cyrotor.Mercury.UI
 
     private void InternalRefresh(string formattedAmount, bool canAfford)
     {
+      this.lastFormattedAmount = formattedAmount;
+      this.lastCanAfford = canAfford;
       this.UpdateUIMapper();
 
       if (this.picto != null)
