@@ -99,6 +99,8 @@ namespace Cyrotor.Mercury.UI
       this.ProductionCostType = ProductionCostType.Undefined;
       this.ProductionCost = FixedPoint.Zero;
       this.MoneyInstantCost = FixedPoint.Zero;
+      this.CultureInstantCost = FixedPoint.Zero;
+      this.CanAffordCultureCost = false;
       this.PopulationInstantCost = FixedPoint.Zero;
       this.CanAffordPopulationCost = false;
       this.EmpireIndex = -1;
