@@ -151,6 +151,7 @@ namespace Cyrotor.Mercury.UI
 			this.slider.Step = 1f;
 
 			this.valueChangeCallback = null;
+			this.currentValue = float.PositiveInfinity;
 
 			base.Unbind();
 		}
