@@ -78,8 +78,7 @@ namespace Cyrotor.Mercury.UI
         }
 
         /// <summary>
-        /// Items are hidden against the new state but shown against the previous one; a detail
-        /// newly enabled appears only on a later Refresh or when the table becomes visible.
+        /// Items are hidden and shown against the new state.
         /// </summary>
         public void Refresh(SettlementInfo settlementInfo, SettlementPinsConfig.Flags pinState)
         {
@@ -95,10 +94,10 @@ namespace Cyrotor.Mercury.UI
 
             // Show details
 
-            ShowIfNecessary(this.populationItem, this.lastPinState, SettlementPinsConfig.Flags.ShowDetailsPopulation);
-            ShowIfNecessary(this.fortificationItem, this.lastPinState, SettlementPinsConfig.Flags.ShowDetailsFortification);
+            ShowIfNecessary(this.populationItem, pinState, SettlementPinsConfig.Flags.ShowDetailsPopulation);
+            ShowIfNecessary(this.fortificationItem, pinState, SettlementPinsConfig.Flags.ShowDetailsFortification);
 
-            // Saved last, because the show calls above read the previous state.
+            // Saved for the width rule and the visibility callback.
             this.lastPinState = pinState;
         }
 
