@@ -756,7 +756,7 @@ namespace Cyrotor.Mercury.UI {
                     0);
             AllocFreeSorter.Sort(
                     sortedAvailableConstructionInfo,
-                    sortedAvailableConstructionInfo.Length,
+                    presentationData.AvailableConstructionInfos.Length,
                     Helpers.GameUtils.ComparersUtils.AvailableConstructionInfoComparer
                             .CompareRefDelegate);
             // The loop runs to the snapshot's count, not to the buffer's length.
