@@ -78,10 +78,13 @@ namespace Cyrotor.Mercury.UI
 				ownerDiplomaticPortrait.Unbind();
 				ownerDiplomaticPortrait.Bind(presentationData.EmpireIndex);
 			}
-			// Relation summaries are indexed by empire index, so the owner's index must be inside
-			// that array.
-			ref DiplomaticRelationSummaryInfo reference = ref Mercury.Interop.Snapshots.DiplomaticSnapshot.PresentationData.LocalEmpireDiplomaticSummary.RelationSummaries[presentationData.EmpireIndex];
-			ownerDiplomaticPortrait.Refresh(ref reference);
+			// Relation summaries are indexed by empire index, so the portrait is refreshed only when
+			// the owner's index is inside that array.
+			if (presentationData.EmpireIndex >= 0 && presentationData.EmpireIndex < Mercury.Interop.Snapshots.DiplomaticSnapshot.PresentationData.LocalEmpireDiplomaticSummary.RelationSummaries.Length)
+			{
+				ref DiplomaticRelationSummaryInfo reference = ref Mercury.Interop.Snapshots.DiplomaticSnapshot.PresentationData.LocalEmpireDiplomaticSummary.RelationSummaries[presentationData.EmpireIndex];
+				ownerDiplomaticPortrait.Refresh(ref reference);
+			}
 			ownedByLabel.Text = TextUtils.Localize("%SettlementScreenSettlementOwnedByTitle", GameUtils.GetEmpireName(presentationData.EmpireIndex));
 			// The no-information text always receives the settlement name, even when the label is
 			// not relevant.
