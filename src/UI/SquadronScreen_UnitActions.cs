@@ -192,7 +192,7 @@ namespace Cyrotor.Mercury.UI
 			{
 				return;
 			}
-			ref EmpireInfo reference = ref Snapshots.GameSnapshot.PresentationData.EmpireInfo[(int)Snapshots.ArmyCursorSnapshot.PresentationData.EmpireIndex];
+			ref EmpireInfo reference = ref Snapshots.GameSnapshot.PresentationData.EmpireInfo[(int)Snapshots.SquadronCursorSnapshot.PresentationData.EmpireIndex];
 			FixedPoint actionCost = FixedPoint.Zero;
 			// The snapshot's money, strategic and compatibility flags are masked out because
 			// ComputeSquadronHealActionInfos works them out again for the current selection only.
@@ -383,17 +383,20 @@ namespace Cyrotor.Mercury.UI
 		private void FillMultipleUnitsActionFailureFlags(SquadronCursorSnapshot.Data squadronData, ListOfStruct<UnitInfo> selectedUnitInfos, ref SquadronActionFailureFlags failureFlags, UnitTagAsAbility unitTagAsAbility)
 		{
 			int length = selectedUnitInfos.Length;
+			SquadronActionFailureFlags notEnoughTurnFlags = SquadronActionFailureFlags.None;
 			for (int i = 0; i < length; i++)
 			{
 				FillUnitActionFailureFlags(squadronData, ref selectedUnitInfos.Data[i], workingSelectedUnitInfosIndex[i], ref failureFlags, unitTagAsAbility);
+				notEnoughTurnFlags |= failureFlags & SquadronActionFailureFlags.NotEnoughTurn;
 			}
+			failureFlags |= notEnoughTurnFlags;
 		}
 
 		private void FillUnitActionFailureFlags(SquadronCursorSnapshot.Data squadronData, ref UnitInfo unitInfo, int unitInfoIndex, ref SquadronActionFailureFlags failureFlags, UnitTagAsAbility unitTagAsAbility)
 		{
-			// NotEnoughTurn is cleared before each unit is checked, so the flag reflects only the
-			// unit checked last rather than any earlier one. Other flags set by earlier units stay
-			// set, because they are only ever OR-ed in here.
+			// NotEnoughTurn is cleared before each unit is checked, so the flag reflects only this
+			// unit; FillMultipleUnitsActionFailureFlags gathers it over every unit. Other flags set
+			// by earlier units stay set, because they are only ever OR-ed in here.
 			failureFlags &= ~SquadronActionFailureFlags.NotEnoughTurn;
 			// A unit waiting for its strike to fire reports YetToTrigger and skips the movement
 			// and ability checks. The strike buttons treat that flag as "active" feedback.
