@@ -156,7 +156,7 @@ namespace Cyrotor.Mercury.UI
             set
             {
                 iconWidthHeight = value;
-                SetupIconRectAtom();
+                ComputeRectsAndSetupAllAtoms();
             }
         }
 
@@ -295,7 +295,7 @@ namespace Cyrotor.Mercury.UI
             set
             {
                 cornerRadius = value;
-                SetupAllAtoms();
+                ComputeRectsAndSetupAllAtoms();
             }
         }
 
