@@ -235,7 +235,7 @@ namespace Cyrotor.Mercury.UI
             set
             {
                 this.cornerRadius = value;
-                this.SetupAllAtoms();
+                this.ComputeRectsAndSetupAllAtoms();
             }
         }
         public Color InnerBorderColor
@@ -299,7 +299,7 @@ namespace Cyrotor.Mercury.UI
             set
             {
                 this.outerBorderThickness = value;
-                this.SetupBorderSquircleAtom();
+                this.ComputeRectsAndSetupAllAtoms();
             }
         }
 
@@ -620,9 +620,9 @@ namespace Cyrotor.Mercury.UI
         /// concentric. Example with a 100x40 layout rect, margin 1, cornerRadius 10,
         /// backgroundThickness 2 and outerBorderThickness 1: the background is 98x38 with radius 9,
         /// the outer border rect 94x34 with radius 7, and the button rect 92x32 with radius 6.
-        /// Requires a bound widget. The BackgroundThickness, Margin, icon size, icon alignment and
-        /// content margin setters call this. The colour, gradient and texture setters only refresh
-        /// their own atom.
+        /// Requires a bound widget. The BackgroundThickness, OuterBorderThickness, CornerRadius,
+        /// Margin, icon size, icon alignment and content margin setters call this. The colour,
+        /// gradient and texture setters only refresh their own atom.
         /// </summary>
         private void ComputeRectsAndSetupAllAtoms()
 		{
