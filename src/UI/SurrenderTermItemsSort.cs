@@ -57,13 +57,14 @@ namespace Cyrotor.Mercury.UI {
 				}
 			}
 
-			// Only one side can be a submission term here when both are, since lhs is tested
-			// first; two submission terms therefore always return 1 and never reach the index
+			// Submission terms go after demands; two submission terms fall through to the index
 			// ordering.
-			if (lhs is DiplomaticCrisisPanel_SurrenderSubmissionTerm) {
+			bool lhsIsSubmission = lhs is DiplomaticCrisisPanel_SurrenderSubmissionTerm;
+			bool rhsIsSubmission = rhs is DiplomaticCrisisPanel_SurrenderSubmissionTerm;
+			if (lhsIsSubmission && !rhsIsSubmission) {
 				return 1; // lhs is a Submission term and rhs is not. As we want the submission terms to be rendered after the demands, we should return a Bigger Than value
 			}
-			if (rhs is DiplomaticCrisisPanel_SurrenderSubmissionTerm) {
+			if (rhsIsSubmission && !lhsIsSubmission) {
 				return -1; // rhs is a Submission term and lhs is not. As we want the submission terms to be rendered after the demands, we should return a Less Than value
 			}
 
