@@ -102,6 +102,11 @@ namespace Cyrotor.Mercury.UI
 
         internal override void Unbind()
         {
+            if (this.RebindingInProgress)
+            {
+                this.keyBindingClearButton.LeftClick -= OnClearButtonDown;
+                this.keyBindingClearButton.GetUITransform().VisibleSelf = false;
+            }
             pressedKeys.Clear();
             currentRebinding = default;
             this.inputAction = default;
@@ -324,6 +329,7 @@ namespace Cyrotor.Mercury.UI
             if (this.ignoreNextKeyUp)
             {
                 //the binding was already been validated in OnKeyDown()
+                this.ignoreNextKeyUp = false;
                 return;
             }
             this.ValidateRebinding();
