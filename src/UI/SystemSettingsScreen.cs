@@ -160,11 +160,15 @@ namespace Cyrotor.Mercury.UI
 		}
 
 		/// <summary>
-		/// Fires for every toggle change, including the toggles it sets itself here. IndexOf gives
+		/// Fires for every toggle change, including the toggles it sets itself here; those turned
+		/// off are ignored, while the current toggle switched off is selected again. IndexOf gives
 		/// -1 for an unknown toggle, leaving no panel selected.
 		/// </summary>
 		private void SettingsPanelToggle_Switch(IUIToggle toggle, bool state)
 		{
+			if (!state && Array.IndexOf(this.settingsPanelsToggles, toggle) != this.currentPanelIndex)
+				return;
+
 			this.currentPanelIndex = Array.IndexOf(this.settingsPanelsToggles, toggle);
 
 			for (int i = 0, iCount = this.settingsPanelsToggles.Length; i < iCount; i++)
