@@ -189,7 +189,7 @@ namespace Cyrotor.Mercury.UI
 			personaListingService = null;
 			runtimeService = null;
 			gameOptionService = null;
-			sessionService = null;
+			SetSessionService(null);
 			base.PreUnload();
 		}
 
