@@ -254,6 +254,8 @@ namespace Cyrotor.Mercury.UI
 			{
 				customShape = value;
 				SetupBackgroundRectAtom();
+				SetupContentRectAtom();
+				SetupOverlayRectAtom();
 			}
 		}
 
