@@ -62,9 +62,9 @@ namespace Cyrotor.Mercury.UI
 				int num3 = num.CompareTo(num2);
 				if (num3 == 0)
 				{
-					// Name only breaks ties between equal ranks, and this line reads both
-					// definitions.
-					num3 = value.Name.CompareTo(value2.Name);
+					// Name only breaks ties between equal ranks; when the definitions are
+					// missing, the element name is used.
+					num3 = ((value != null && value2 != null) ? value.Name.CompareTo(value2.Name) : lhs.UnlockElementName.CompareTo(rhs.UnlockElementName));
 				}
 				return num3;
 			}
