@@ -71,10 +71,10 @@ namespace Cyrotor.Mercury.UI.Tooltips
 
             // Every row starts hidden so that rows left over from a previous target do not show
             // through when only some categories are refreshed.
-            militaryItem.UITransform.VisibleSelf = false;
-            economicalItem.UITransform.VisibleSelf = false;
-            culturalItem.UITransform.VisibleSelf = false;
-            informationItem.UITransform.VisibleSelf = false;
+            if (militaryItem != null) militaryItem.UITransform.VisibleSelf = false;
+            if (economicalItem != null) economicalItem.UITransform.VisibleSelf = false;
+            if (culturalItem != null) culturalItem.UITransform.VisibleSelf = false;
+            if (informationItem != null) informationItem.UITransform.VisibleSelf = false;
 
 
             IDiplomaticAgreementsProvider agreementsProvider = target as IDiplomaticAgreementsProvider;
