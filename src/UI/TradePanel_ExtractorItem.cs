@@ -93,10 +93,9 @@ namespace Cyrotor.Mercury.UI
 			// The builder is static and shared by every item, so it must be cleared after each use
 			// or the next tooltip would carry this text along.
 			TradePanel_ExtractorItem.stringBuilder.Append(TextUtils.Localize("%DiplomaticTradePanelExtractorBuyButtonDescription", false));
-			// The cost shown is always taken from path type slot 0, so this line needs that array
-			// to be non-null with at least one entry even when the count above treated a null
-			// array as zero.
-			FailureUtils.GenerateFailures<TradeFailureFlags>(tradeFailureFlags).AppendParam(TradeFailureFlags.Gold, FormatUtils.FormatMoneyCost(availableTradeRoadInfo.AvailableTradeRoadPathInfoPerPathType[0].TotalCost, false, false, false, "")).Translate(TradePanel_ExtractorItem.stringBuilder, true);
+			// The cost shown is always taken from path type slot 0; when that array is null or
+			// empty, an empty cost is shown instead.
+			FailureUtils.GenerateFailures<TradeFailureFlags>(tradeFailureFlags).AppendParam(TradeFailureFlags.Gold, (availableTradeRoadInfo.AvailableTradeRoadPathInfoPerPathType != null && availableTradeRoadInfo.AvailableTradeRoadPathInfoPerPathType.Length > 0) ? FormatUtils.FormatMoneyCost(availableTradeRoadInfo.AvailableTradeRoadPathInfoPerPathType[0].TotalCost, false, false, false, "") : string.Empty).Translate(TradePanel_ExtractorItem.stringBuilder, true);
 			this.buyButton.GetTooltip().Message = TradePanel_ExtractorItem.stringBuilder.ToString();
 			TradePanel_ExtractorItem.stringBuilder.Clear();
 			// The buy button is interactive only when no failure flag at all remains; RefreshTags
