@@ -60,6 +60,7 @@ namespace Cyrotor.Mercury.UI
     private UIButton buyButton;
     private SimulationEntityGUID lastExtractorGuid = SimulationEntityGUID.Zero;
     private int empireIndex = -1;
+    private int lookupEmpireIndex = -1;
     private int tileIndex = -1;
     private int depositIndex = -1;
     private bool isResourceForwarded;
@@ -135,6 +136,7 @@ namespace Cyrotor.Mercury.UI
         return false;
       }
       empireIndex = availableTradeRoadInfo.SellerIndex;
+      lookupEmpireIndex = otherEmpireIndex;
       tileIndex = availableTradeRoadInfo.TileIndex;
       depositIndex = availableTradeRoadInfo.DepositIndex;
       isResourceForwarded = availableTradeRoadInfo.IsForward;
@@ -233,13 +235,13 @@ namespace Cyrotor.Mercury.UI
     }
 
     /// <summary>
-    /// Uses the path info of selectedTransport; with None selected this reads the None slot.
+    /// Uses the path info of selectedTransport; with None selected this reads the None slot; when
+    /// the path array is null or has no such slot, an empty cost is shown instead.
     /// </summary>
     private void RefreshTotalCost(ref AvailableTradeRoadInfo availableTradeRoadInfo)
     {
-      ref AvailableTradeRoadPathInfo pathInfo = ref availableTradeRoadInfo.AvailableTradeRoadPathInfoPerPathType[(int) selectedTransport];
-      FixedPoint totalCost = pathInfo.TotalCost;
-      string formattedTotalCost = FormatUtils.FormatMoneyCost(totalCost, false, true, false, "");
+      AvailableTradeRoadPathInfo[] pathInfoPerPathType = availableTradeRoadInfo.AvailableTradeRoadPathInfoPerPathType;
+      string formattedTotalCost = (pathInfoPerPathType != null && (int) selectedTransport < pathInfoPerPathType.Length) ? FormatUtils.FormatMoneyCost(pathInfoPerPathType[(int) selectedTransport].TotalCost, false, true, false, "") : string.Empty;
       setupCostLabel.Text = formattedTotalCost;
 
       // The shared builder is cleared after use so the next tooltip starts empty.
@@ -342,7 +344,7 @@ namespace Cyrotor.Mercury.UI
     }
     
     /// <summary>
-    /// Looks up the trade info again with the stored seller index and forward flag, so the cost
+    /// Looks up the trade info again with the empire index used in Refresh and forward flag, so the cost
     /// reflects the newly chosen mode.
     /// </summary>
     private void TransportModeItem_SwitchOn(TradeRoadPathTypes pathType)
@@ -350,7 +352,7 @@ namespace Cyrotor.Mercury.UI
       SelectTransportType(pathType);
 
       AvailableTradeRoadInfo availableTradeRoadInfo = new AvailableTradeRoadInfo();
-      if (!TryFindInfo(empireIndex, isResourceForwarded, out availableTradeRoadInfo))
+      if (!TryFindInfo(lookupEmpireIndex, isResourceForwarded, out availableTradeRoadInfo))
       {
         Diagnostics.LogError($"AvailableTradeRoadInfo could not be found for Extractor '{lastExtractorGuid}'");
         return;
