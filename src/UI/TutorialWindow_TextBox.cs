@@ -291,7 +291,7 @@ namespace Cyrotor.Mercury.UI
 			// Skips all work when the target's global rect is unchanged since the last placement
 			// and force is false; Unbind resets the cached rect to zero so the next bind
 			// recomputes.
-			if (!(force || !(lastTargetGlobalRect != globalRect)))
+			if (!(force || lastTargetGlobalRect != globalRect))
 			{
 				return;
 			}
