@@ -191,7 +191,7 @@ if(stopMaterialExist)
 {
 // Fires in the single frame whose time span reaches durationUntilStop; EvolveTime then carries the
 // overshoot into the burst.
-if(this.lifeTime <= this.durationUntilStop && localLifeTime >= this.durationUntilStop && this.durationUntilStop > 0f)
+if(this.lifeTime < this.durationUntilStop && localLifeTime >= this.durationUntilStop && this.durationUntilStop > 0f)
 {
 CPUShurikenNewParticle stopParticle = baseParticle;
 stopParticle.Particle.UniqueId = adder.GetNewParticleUniqueId();
