@@ -307,7 +307,7 @@ namespace Cyrotor.Mercury.UI.UIFx
             if (globalPosition!= this.globalPosition)
             {
                 this.globalPosition = globalPosition;
-                this.uiFxPosition = this.uiFxCanvas.StandardizedPositionToUIFxPosition(ref this.globalPosition, 0f);
+                this.UpdateUIFxPosition();
             }
             if (evolverIndex == -1)
             {
