@@ -52,8 +52,8 @@ namespace Cyrotor.Mercury.UI
     {
       float nextChange = (float) newValue;
 
-      // Skips when the new value approximately equals the displayed value, not the target.
-      if (isValid && Mathf.Approximately(nextChange, currentValue))
+      // Skips when the new value approximately equals the target, not the displayed value.
+      if (isValid && Mathf.Approximately(nextChange, currentTarget))
         return;
 
       currentTarget = nextChange;
