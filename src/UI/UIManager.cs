@@ -1276,7 +1276,11 @@ namespace Cyrotor.Mercury.UI
 
             if (e.SessionChangeAction == SessionChangeAction.Stopped)
             {
-                this.session.SessionChange -= this.Session_SessionChange;
+                if (this.session != null)
+                {
+                    this.session.SessionChange -= this.Session_SessionChange;
+                }
+
                 this.session = null;
             }
         }
