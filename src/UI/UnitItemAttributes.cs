@@ -66,9 +66,12 @@ namespace Cyrotor.Mercury.UI
                 // Clamped to the number of icon slots, because the draw and setup loops index
                 // levelDatas up to level; a larger value would run past the array.
                 level = Mathf.Clamp(value, 0, NumberOfLevels);
-                // Atoms are refreshed but the level rects are not recomputed here, so icons for a
-                // newly reached level use whatever rects were last computed for them.
-                SetupLevelsAtoms();
+                // Rects are recomputed before the atoms are refreshed, so icons for a newly
+                // reached level are placed in rects computed for them.
+                if (Loaded)
+                {
+                    ComputeRectsAndSetupAllAtoms();
+                }
             }
         }
 
@@ -522,9 +525,9 @@ namespace Cyrotor.Mercury.UI
                         // between them: with a 100-wide area the icons are 50 square, the lower
                         // two centred at x 25 and 75, the upper one at x 50.
                         tmpRect.yMax = levelDatas[1].Rect.yMin;
-                        // Setting height after yMax moves yMin down by the icon size, so the upper
-                        // icon ends exactly where the lower row begins.
-                        tmpRect.height = iconSquareSize;
+                        // yMin is placed one icon size below yMax, so the upper icon ends exactly
+                        // where the lower row begins.
+                        tmpRect.yMin = tmpRect.yMax - iconSquareSize;
                         tmpRect.xMin += levelsRect.width * 0.5f - iconSquareSize * 0.5f;
                         tmpRect.width = iconSquareSize;
                         levelDatas[2].Rect = tmpRect;
@@ -646,14 +649,15 @@ namespace Cyrotor.Mercury.UI
         }
 
         /// <summary>
-        /// Only the text rect follows the new local rect; the icon and label rects are not
-        /// recomputed here.
+        /// The icon and label rects are recomputed for the new local rect, and the text follows
+        /// the era label rect.
         /// </summary>
         protected sealed override void OnTransformLocalRectChanged()
         {
             if (Loaded)
             {
-                processedText.UnscaledLocalRect = UITransform.LocalRect;
+                ComputeRectsAndSetupAllAtoms();
+                processedText.UnscaledLocalRect = eraLabelRect;
             }
         }
 
