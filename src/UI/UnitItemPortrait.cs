@@ -268,7 +268,7 @@ namespace Cyrotor.Mercury.UI
 				shape = value;
 				if (base.Loaded)
 				{
-					SetupBackgroundAtom();
+					SetupAllAtoms();
 				}
 			}
 		}
@@ -447,12 +447,10 @@ namespace Cyrotor.Mercury.UI
 			set
 			{
 				highlightThickness = value;
-				// This only re-sets the highlight atom. outerHighlightRect is built from
-				// highlightRect, so the outer ring keeps its old rect until some other change
-				// recomputes all rects.
+				// outerHighlightRect is built from highlightRect, so all rects are recomputed.
 				if (base.Loaded)
 				{
-					SetupHighlightAtom();
+					ComputeAllRectsAndSetupAllAtoms();
 				}
 			}
 		}
