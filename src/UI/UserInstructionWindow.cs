@@ -101,6 +101,7 @@ namespace Cyrotor.Mercury.UI
 				}
 
 				// Show sets Manual, so the cursor mode is assigned after it.
+				window.ClearParameters();
 				Show(message);
 				window.currentMode = Mode.ForCursor;
 			}
@@ -211,7 +212,7 @@ namespace Cyrotor.Mercury.UI
 		{
 			// Only messages with symbol getters are rebuilt, since only those can depend on the
 			// input device.
-			if (symbolGetterParameters != null)
+			if (symbolGetterParameters != null && currentMode == Mode.ForCursor)
 			{
 				LocalizedStringParameter[] localizedParameters = GetLocalizedParameters();
 				string localizedText = UIServiceAccessManager.LocalizationService.Localize(localizationKey, localizationKey, localizedParameters);
