@@ -184,6 +184,9 @@ namespace Cyrotor.Mercury.UI.Windows
                     this.currentRuntimeState.Popups.Dequeue();
                     this.currentPopup = null;
                     this.currentPopupToken = MessageModalWindow.NullToken;
+
+                    // Show the next queued popup, if any.
+                    this.OnRuntimeStatePopupChanged();
                 }
             }
             else
