@@ -329,6 +329,9 @@ namespace Cyrotor.Mercury.UI.Windows
 			if (this.onPresentationStartedCoroutine != null)
 			{
 				this.StopCoroutine(this.onPresentationStartedCoroutine.Coroutine);
+				this.onPresentationStartedCoroutine = null;
+				UIBehaviourAsynchronousLoader.SetHighPriority(false);
+				LoadingScreen.Unlock("ui-onpresentationstarted");
 			}
 
 			int windowsCount = this.allGameWindows.Count;
