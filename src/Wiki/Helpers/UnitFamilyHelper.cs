@@ -46,11 +46,11 @@ namespace Cyrotor.Mercury.Wiki.Helpers
             {
                 level = familyDefinition.LevelCount;
             }
-            ConstructibleFamilyLevel<UnitDefinition> currentUnitLevel = familyDefinition.ConstructiblesByLevel[level];
+            ConstructibleFamilyLevel<UnitDefinition> currentUnitLevel = level < familyDefinition.LevelCount ? familyDefinition.ConstructiblesByLevel[level] : default(ConstructibleFamilyLevel<UnitDefinition>);
             for (int i = level - 1; i >= 0; i--)
             {
                 ConstructibleFamilyLevel<UnitDefinition> check = familyDefinition.ConstructiblesByLevel[i];
-                if (check.LevelType == LevelTypes.Upgrade && check.LevelGroupId != currentUnitLevel.LevelGroupId)
+                if (check.LevelType == LevelTypes.Upgrade && (level == familyDefinition.LevelCount || check.LevelGroupId != currentUnitLevel.LevelGroupId))
                 {
                     previousUnit = check.Elements[0];
                     break;
@@ -93,13 +93,13 @@ namespace Cyrotor.Mercury.Wiki.Helpers
                 return previousUnit;
             }
             // Finds the family whose NextFamilyName points to this family, then continues in it
-            // from level 0. The result is null when no family chains into this one.
+            // from its last level. The result is null when no family chains into this one.
             var firstFamily = familyDatabase.GetValues().FirstOrDefault(f => f.NextFamilyName.ToString() == family);
             if (firstFamily == null)
             {
                 return null;
             }
-            return GetPreviousUnit(firstFamily.Name.ToString(), 0);
+            return GetPreviousUnit(firstFamily.Name.ToString(), -1);
         }
 
         /// <summary>
