@@ -48,7 +48,9 @@ namespace Cyrotor.Mercury.Wiki
       /// <summary>
       /// Fill unlock collections
       /// </summary>
+      workingList.Clear();
       SimulationEventEffectHelper.GetUnlock(project.Effects, ref workingList);
+      this.Characteristics.Add("Unlocks", ContractWrapper<NationalProjectDefinition>.ListToString(workingList));
       //simulation event effects
       workingList.Clear();
       // Only effects that trigger a national project narrative event are listed, by the event's
