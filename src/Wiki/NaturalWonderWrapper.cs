@@ -35,11 +35,10 @@ namespace Cyrotor.Mercury.Wiki
 
 			// Tile used
 			int tileUsed = 0;
-			// Footprint size counts the values 0 to 8 that Positions reports via HasFlag.
-			// HasFlag(0) is always true, so the count starts at 1 even with no bits set.
+			// Footprint size counts the single-bit directions 0 to 8 that Positions has set.
 			for (int i = 0; i < 9; i++)
 			{
-				if (naturalWonder.Positions.HasFlag((NaturalWonderDefinition.PositionDirection)i))
+				if (naturalWonder.Positions.HasFlag((NaturalWonderDefinition.PositionDirection)(1 << i)))
 				{
 					tileUsed++;
 				}
