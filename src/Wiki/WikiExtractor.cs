@@ -312,6 +312,7 @@ namespace Cyrotor.Mercury.Wiki{
 			// Localisation is taken after ExtractContract has filled the translation values for
 			// this family.
 			var localizationLines = UIMappersHelper.DumpLocalisation();
+			var dumpName = typeof(ContractType).IsGenericType ? typeof(ContractType).Name + "_" + typeof(FamilyType).Name : typeof(ContractType).Name;
 			
 			if (endPoint == EndPoints.None)
 				return;
@@ -320,7 +321,7 @@ namespace Cyrotor.Mercury.Wiki{
 			{
 				if (endPoint.HasFlag(EndPoints.Files)) 
 				{
-					DumpContracts<FamilyType>(contractList, typeof(ContractType).Name);
+					DumpContracts<FamilyType>(contractList, dumpName);
 				}
 				if (endPoint.HasFlag(EndPoints.Api)) 
 				{
@@ -335,7 +336,7 @@ namespace Cyrotor.Mercury.Wiki{
 				if (endPoint.HasFlag(EndPoints.Files)) 
 				{
 					DumpInFile(JsonConvert.SerializeObject(localizationLines, Formatting.Indented),
-						typeof(ContractType).Name + "_localization_" + UIMappersHelper.SelectedLanguageCode);
+						dumpName + "_localization_" + UIMappersHelper.SelectedLanguageCode);
 				}
 				if (endPoint.HasFlag(EndPoints.Api)) 
 				{
@@ -351,7 +352,7 @@ namespace Cyrotor.Mercury.Wiki{
 				if (endPoint.HasFlag(EndPoints.Files)) 
 				{
 					DumpInFile(JsonConvert.SerializeObject(mediaContracts, Formatting.Indented),
-						typeof(ContractType).Name + "_medias");
+						dumpName + "_medias");
 				}
 				if (endPoint.HasFlag(EndPoints.Api)) 
 				{
