@@ -83,8 +83,9 @@ namespace Mercury.Tests.InGameUI
 		/// which names the empire's era by its UI mapper's full name, opens the empire screen on the civilization's current
 		/// era, or, once a next faction is unlocked, on the choice of the next faction, a card for each faction that the
 		/// snapshot offers; the mandatory to found a religion opens the religion's creation, which lists the founding tenets
-		/// and founds the religion with the one chosen; the religion founded, the tenets screen's pick of a tenet of the next
-		/// tier, confirmed, asks for it as the next tenet.
+		/// and founds the religion with the one chosen; the religion founded, the religion popup shows its share of the
+		/// empire's followers as a percentage, and the tenets screen's pick of a tenet of the next tier, confirmed, asks for it
+		/// as the next tenet.
 		/// </summary>
 		[Fact]
 		public void TheCivicsReligionAndEmpireScreensOpenFromTheirButtonsAndShowTheSnapshot()
@@ -183,9 +184,13 @@ namespace Mercury.Tests.InGameUI
 			founded.ReligionInfo = new ArrayWithFrame<ReligionInfo>(new[] { new ReligionInfo { CurrentTierIndex = 1, LeaderEmpireIndex = 0 } }, 2);
 			Snapshots.ReligionSnapshot.SetPresentationData(founded);
 			religion.CanChangeReligionFailureFlagsByReligionIndex = new ReligionFailureFlags[1];
+			religion.LocalEmpireFollowersCountPerReligion = new[] { 30 };
+			religion.LocalEmpireFollowersCountTotal = 120;
 			Snapshots.ReligionUISnapshot.SetPresentationData(religion);
 			Screens.Field<ControlBannerToggle>(controlBanner, "religionButton").Toggle.Click();
 			Assert.True(GameFixture.RunUntil(() => Screens.Window<ControlBannerReligionPopup>().Shown, 5));
+			var repartition = Screens.Field<System.Collections.Generic.List<ControlBannerReligionPopup_FollowersRepartitionItem>>(Screens.Field<ControlBannerReligionPopup_FollowersRepartitionGroup>(Screens.Window<ControlBannerReligionPopup>(), "followersRepartitionGroup"), "currentRepartitionItems");
+			Assert.Equal("25%", Screens.Text(Assert.Single(repartition), "gaugeLabel"));
 			Screens.Field<Cyrotor.UI.Interactables.UIButton>(Screens.Window<ControlBannerReligionPopup>(), "goToTenetButton").Click();
 			Assert.True(GameFixture.RunUntil(() => tenetsScreen.Shown, 5));
 			Screens.Field<Cyrotor.UI.Interactables.UIToggle>(System.Linq.Enumerable.Single(tenetsScreen.GetComponentsInChildren<ReligionTenetsScreen_TenetItem>(true), item => item.TenetIndex == 1), "toggle").Click();
