@@ -76,6 +76,38 @@ namespace Mercury.Tests.InGameUI
 		}
 
 		/// <summary>
+		/// At the end of a game of a single empire, the podium has no artwork to animate: Next still hides it and goes on to
+		/// the avatar presentation.
+		/// </summary>
+		[Fact]
+		public void NextLeavesThePodiumOfASingleEmpire()
+		{
+			GameSnapshot.Data data = Screens.NewGame(1);
+			Screens.Enter(this.game, data);
+
+			EndGameSnapshot.Data endGame = new EndGameSnapshot.Data();
+			endGame.EndGameStatus = EndGameStatus.GameOver;
+			endGame.StartingEraIndex = endGame.EndingEraIndex = 1;
+			endGame.FinalFamePerEmpireIndex = new[] { (Cyrotor.FixedPoint)40 };
+			endGame.RankedEmpireIndexes = new[] { 0 };
+			endGame.CivilizationInfoPerEmpireIndex = new[] { new CivilizationInfo { EraSummariesLength = 2, EraSummariesByEraIndex = new[] { new EraSummaryInfo(), new EraSummaryInfo { FactionDefinitionName = data.EmpireInfo[0].CurrentFactionDefinitionName } } } };
+			Snapshots.EndGameSnapshot.SetPresentationData(endGame);
+			GameStatisticsSnapshot.Data statistics = Snapshots.GameStatisticsSnapshot.PresentationData;
+			statistics.EmpireStatistics = new[] { new EmpireStatistics() };
+			statistics.MiscStatsPerEmpireIndex = new[] { new GameStatisticsSnapshot.MiscStats { Rank = 0 } };
+			Snapshots.GameStatisticsSnapshot.SetPresentationData(statistics);
+			data.EmpireInfo[0].EmpireEndGameStatus = EmpireEndGameStatus.TechnoVictory;
+			Snapshots.GameSnapshot.SetPresentationData(data);
+
+			EndGameWindow window = Screens.Window<EndGameWindow>();
+			Assert.True(GameFixture.RunUntil(() => window.Shown && Screens.Field<EndGameWindow.EndGamePanel>(window, "currentPanel") == EndGameWindow.EndGamePanel.Podium, 10));
+			Screens.Field<Cyrotor.UI.Interactables.UIButton>(window, "nextPanelButton").Click();
+			Snapshots.GameSnapshot.SetPresentationData(data);
+			Assert.True(GameFixture.RunUntil(() => Screens.Field<EndGameWindow.EndGamePanel>(window, "currentPanel") == EndGameWindow.EndGamePanel.AvatarPresentation, 10), "the podium never ended its hide");
+			Assert.False(Screens.Field<EndGamePodiumPanel>(window, "podium").UITransform.VisibleSelf);
+		}
+
+		/// <summary>
 		/// Each screen opens from its button as the user goes: the control banner's society popup opens the civics screen,
 		/// which lists the civics snapshot's civics (an enacted civic by its active choice; once legal, a click on it opens its
 		/// choices, whose enact button asks to activate that choice); the religion popup opens the
