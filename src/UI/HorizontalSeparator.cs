@@ -55,6 +55,10 @@ namespace Cyrotor.Mercury.UI
 			public static readonly MutatorSet<HorizontalSeparator, FontFamily> FontFamily = new MutatorSet<HorizontalSeparator, FontFamily>(ItemIdentifiers.FontFamily, (HorizontalSeparator t) => t.fontFamily, delegate(HorizontalSeparator t, FontFamily x)
 			{
 				t.fontFamily = x;
+				if (t.processedText != null)
+				{
+					t.processedText.FontFamily = x;
+				}
 			});
 
 			public static readonly MutatorSet<HorizontalSeparator, Color> TextColor = new MutatorSet<HorizontalSeparator, Color>(Helpers.StyleItemIdentifiers.TextColor, (HorizontalSeparator t) => t.TextColor, delegate(HorizontalSeparator t, Color x)
@@ -65,11 +69,19 @@ namespace Cyrotor.Mercury.UI
 			public static readonly MutatorSet<HorizontalSeparator, FontFace> FontFace = new MutatorSet<HorizontalSeparator, FontFace>(ItemIdentifiers.FontFace, (HorizontalSeparator t) => t.fontFace, delegate(HorizontalSeparator t, FontFace x)
 			{
 				t.fontFace = x;
+				if (t.processedText != null)
+				{
+					t.processedText.DefaultFontFace = x;
+				}
 			});
 
 			public static readonly MutatorSet<HorizontalSeparator, uint> FontSize = new MutatorSet<HorizontalSeparator, uint>(ItemIdentifiers.FontSize, (HorizontalSeparator t) => t.fontSize, delegate(HorizontalSeparator t, uint x)
 			{
 				t.fontSize = x;
+				if (t.processedText != null)
+				{
+					t.processedText.UnscaledFontSize = x;
+				}
 			});
 
 			public static readonly MutatorSet<HorizontalSeparator, bool> UseAscent = new MutatorSet<HorizontalSeparator, bool>(ItemIdentifiers.UseAscent, (HorizontalSeparator t) => t.useAscent, delegate(HorizontalSeparator t, bool x)
