@@ -118,7 +118,8 @@ namespace Mercury.Tests.Session
 
 		/// <summary>
 		/// Quick start takes the game in game without the lobby (the simulation's start played as it presents a new game),
-		/// where every in-game window of the UI scene has started.
+		/// where every in-game window of the UI scene has started; the end turn window's sync light takes the no-error
+		/// colour once the sandbox reports itself synchronized.
 		/// </summary>
 		[Fact]
 		public void QuickStartReachesTheGame()
@@ -129,6 +130,12 @@ namespace Mercury.Tests.Session
 			GameWindow[] windows = ((Component)Services.GetService<IWindowsService>()).GetComponentsInChildren<GameWindow>(true);
 			Assert.NotEmpty(windows);
 			Assert.Empty(windows.Where(window => !(bool)started.GetValue(window)).Select(window => window.GetType().Name));
+			EndTurnWindow_SyncLight syncLight = Menus.Field<EndTurnWindow_SyncLight>(Menus.Window<EndTurnWindow>(), "syncLight");
+			Assert.True(syncLight.Shown);
+			SandboxSnapshot.Data sandbox = Snapshots.SandboxSnapshot.PresentationData;
+			sandbox.NetworkSynchronizationStatus = NetworkSynchronizationStatus.Synchronized;
+			Snapshots.SandboxSnapshot.SetPresentationData(sandbox);
+			Assert.Equal(Menus.Field<Color>(syncLight, "noErrorColor"), Menus.Field<UIRoundImage>(syncLight, "lightImage").Color);
 		}
 
 		/// <summary>
