@@ -25,7 +25,8 @@ namespace Mercury.Tests.InGameUI
 
 		/// <summary>
 		/// A city and an army of the local empire in the game snapshot each show a pin on the world, placed at each frame's
-		/// camera pre-render; the pointer over the city pin's category picto shows its tooltip with the bricks of its class
+		/// camera pre-render; the city's net pollution, with no territory entry to share it over, leaves its pollution item
+		/// hidden; the pointer over the city pin's category picto shows its tooltip with the bricks of its class
 		/// (title and description), which goes when the pointer leaves; the menu banner's help layer toggle shows the help
 		/// layer and hides it again.
 		/// </summary>
@@ -34,7 +35,7 @@ namespace Mercury.Tests.InGameUI
 		{
 			int cityTile = (5 * InGame.Width) + 3;
 			GameSnapshot.Data data = Screens.NewGame();
-			data.SettlementInfo = new ArrayWithFrame<SettlementInfo>(new[] { new SettlementInfo { SimulationEntityGUID = new SimulationEntityGUID(11), TileIndex = cityTile, EmpireIndex = 0, SiegeInfoIndex = -1, SettlementStatus = Cyrotor.Mercury.Data.Simulation.SettlementStatuses.Captured, CulturalOsmosisEventIndex = -1 } }, 1);
+			data.SettlementInfo = new ArrayWithFrame<SettlementInfo>(new[] { new SettlementInfo { SimulationEntityGUID = new SimulationEntityGUID(11), TileIndex = cityTile, EmpireIndex = 0, SiegeInfoIndex = -1, SettlementStatus = Cyrotor.Mercury.Data.Simulation.SettlementStatuses.Captured, CulturalOsmosisEventIndex = -1, PollutionInfo = new SettlementPollutionInfo { PollutionNet = 6, TerritoryPollutionInfos = new TerritoryPollutionInfo[0] } } }, 1);
 			data.LocalEmpireInfo.DistrictInfo = new ArrayWithFrame<DistrictInfo>(new[] { new DistrictInfo { SimulationEntityGUID = new SimulationEntityGUID(12), SettlementSimulationEntityGUID = 11, TileIndex = cityTile, EmpireIndex = 0, DistrictDefinitionName = new Cyrotor.StaticString("Extension_Base_CityCenter"), IsAllocated = true, IsMainBorough = true, HealthRatio = 1f } }, 1);
 			data.ArmyInfo = new ArrayWithFrame<ArmyInfo>(new[] { InGame.Army(21, (5 * InGame.Width) + 5) }, 1);
 			data.TerritoryInfo.Data[0].Claimed = true;
@@ -46,6 +47,7 @@ namespace Mercury.Tests.InGameUI
 			Assert.True(GameFixture.RunUntil(() => UnityEngine.Object.FindObjectsOfType<CityPin>().Any(pin => pin.Shown) && UnityEngine.Object.FindObjectsOfType<ArmyPin>().Any(pin => pin.Shown), 10));
 
 			CityPin cityPin = UnityEngine.Object.FindObjectsOfType<CityPin>().First(pin => pin.Shown);
+			Assert.True(GameFixture.RunUntil(() => !cityPin.GetComponentInChildren<PollutionTerritoryItem>(true).UITransform.VisibleSelf, 5));
 			UITooltip tooltip = Screens.Field<UITooltip>(cityPin, "pinCategoryPictoTooltip");
 			UITooltipManager.Instance.Hover(tooltip);
 			MercuryTooltipWindow tooltipWindow = Screens.Window<MercuryTooltipWindow>();
