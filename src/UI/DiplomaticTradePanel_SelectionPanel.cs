@@ -179,13 +179,13 @@ namespace Cyrotor.Mercury.UI
 		}
 
 		/// <summary>
-		/// When no path exists selectedTransport is None, so this reads slot 0 of the path array.
+		/// When no path exists selectedTransport is None, so this reads slot 0 of the path array;
+		/// when that array is null or has no such slot, an empty cost is shown instead.
 		/// </summary>
 		private void RefreshTotalCost(ref AvailableTradeRoadInfo availableTradeRoadInfo)
 		{
-			ref AvailableTradeRoadPathInfo pathInfo = ref availableTradeRoadInfo.AvailableTradeRoadPathInfoPerPathType[(int)this.selectedTransport];
-			FixedPoint totalCost = pathInfo.TotalCost;
-			string formattedCost = FormatUtils.FormatMoneyCost(totalCost, false, true, false, "");
+			AvailableTradeRoadPathInfo[] pathInfoPerPathType = availableTradeRoadInfo.AvailableTradeRoadPathInfoPerPathType;
+			string formattedCost = (pathInfoPerPathType != null && (int)this.selectedTransport < pathInfoPerPathType.Length) ? FormatUtils.FormatMoneyCost(pathInfoPerPathType[(int)this.selectedTransport].TotalCost, false, true, false, "") : string.Empty;
 			this.setupCostLabel.Text = formattedCost;
 			this.stringBuilder.Append(TextUtils.Localize("%DiplomaticTradePanelSelectionPanelBuyButtonDescription", false));
 			// Failure reasons are appended after the description, with the formatted cost filled
