@@ -111,7 +111,8 @@ namespace Mercury.Tests.InGameUI
 		/// Each screen opens from its button as the user goes: the control banner's society popup opens the civics screen,
 		/// which lists the civics snapshot's civics (an enacted civic by its active choice; once legal, a click on it opens its
 		/// choices, whose enact button asks to activate that choice); the religion popup opens the
-		/// tenets screen, which lists the tenets of the tier to come (the first, with no religion yet); the empire banner,
+		/// tenets screen, which lists the tenets of the tier to come (the first, with no religion yet), and its next button
+		/// slides to the next tier; the empire banner,
 		/// which names the empire's era by its UI mapper's full name, opens the empire screen on the civilization's current
 		/// era, or, once a next faction is unlocked, on the choice of the next faction, a card for each faction that the
 		/// snapshot offers; the mandatory to found a religion opens the religion's creation, which lists the founding tenets
@@ -173,6 +174,8 @@ namespace Mercury.Tests.InGameUI
 			Assert.True(GameFixture.RunUntil(() => tenetsScreen.Shown, 5));
 			var tenets = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Where(tenetsScreen.GetComponentsInChildren<ReligionTenetsScreen_TenetItem>(true), item => item.TenetIndex >= 0));
 			Assert.Equal("Tenet_Tier1", Screens.Text(Assert.Single(tenets), "title"));
+			Screens.Field<Cyrotor.UI.Interactables.UIButton>(Screens.Field<ReligionTenetsScreen_TierSelector>(tenetsScreen, "tierSelector"), "nextButton").Click();
+			Assert.True(GameFixture.RunUntil(() => System.Linq.Enumerable.Any(tenetsScreen.GetComponentsInChildren<ReligionTenetsScreen_TierItem>(true), item => item.TierIndex == 2 && item.Shown), 5));
 
 			Assert.Equal("%Era1FullName", Screens.Text(Screens.Window<EmpireBanner>(), "eraTitle"));
 			Screens.Window<EmpireBanner>().Toggle.Click();
