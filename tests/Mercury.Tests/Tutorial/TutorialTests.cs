@@ -6,6 +6,7 @@ using Cyrotor.Mercury.Presentation;
 using Cyrotor.Mercury.Tutorial;
 using Cyrotor.Mercury.UI;
 using Cyrotor.Mercury.UI.Helpers;
+using Cyrotor.UI;
 using Mercury.Tests.Presentation;
 using Xunit;
 using Assert = Xunit.Assert;
@@ -29,7 +30,7 @@ namespace Mercury.Tests.Tutorial
 		/// <summary>
 		/// At the intermediate level (the player's tutorial reset), the lesson of the default cursor shows in the tutorial
 		/// window once the first turn has begun, anchored to the empire banner that it names; its Complete button completes
-		/// it, and the tutorial keeps it complete.
+		/// it, and the tutorial keeps it complete. The box follows the banner when the banner moves.
 		/// </summary>
 		[Fact]
 		public void ALessonShowsOnTheFirstTurnAndCompletes()
@@ -48,6 +49,16 @@ namespace Mercury.Tests.Tutorial
 			TutorialWindow_TextBox textBox = (TutorialWindow_TextBox)typeof(TutorialWindow).GetField("textBox", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(WindowsUtils.GetWindow<TutorialWindow>());
 			Assert.True(GameFixture.RunUntil(() => textBox.Shown && textBox.TutorialElementDefinitionName.ToString() == "Tutorial_01", 10));
 			Assert.Same(WindowsUtils.GetWindow<EmpireBanner>(), typeof(TutorialWindow_TextBox).GetField("target", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(textBox));
+
+			// When the banner moves, the box is placed again, with its arrow pointing at the banner's middle.
+			UITransform arrow = (UITransform)typeof(TutorialWindow_TextBox).GetField("anchorArrow", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(textBox);
+			UITransform banner = WindowsUtils.GetWindow<EmpireBanner>().UITransform;
+			UnityEngine.Rect bannerRect = banner.Rect;
+			banner.Rect = new UnityEngine.Rect(bannerRect.x + 300f, bannerRect.y + 200f, bannerRect.width + 100f, bannerRect.height + 40f);
+			float bannerMiddle = (banner.GlobalRect.xMin + banner.GlobalRect.xMax) * 0.5f;
+			Assert.True(GameFixture.RunUntil(() => textBox.UITransform.GlobalRect.x + arrow.X == bannerMiddle, 5), $"The arrow points at x {textBox.UITransform.GlobalRect.x + arrow.X}, not at the banner's middle {bannerMiddle}.");
+			banner.Rect = bannerRect;
+
 			textBox.CompleteButton.Click();
 
 			Assert.True(GameFixture.RunUntil(() => !textBox.Shown, 5));
