@@ -18,6 +18,32 @@ namespace Mercury.Tests.InGameUI
 		}
 
 		/// <summary>
+		/// The simulation ends the game (game over): each empire's final fame, the empires' ranking and the local empire's
+		/// rank in its statistics, with the local empire's techno victory in the game snapshot.
+		/// </summary>
+		private static void EndGame(GameSnapshot.Data data, Cyrotor.FixedPoint[] finalFames, int[] rankedEmpireIndexes, int localRank)
+		{
+			EndGameSnapshot.Data endGame = new EndGameSnapshot.Data();
+			endGame.EndGameStatus = EndGameStatus.GameOver;
+			endGame.StartingEraIndex = endGame.EndingEraIndex = 1;
+			endGame.FinalFamePerEmpireIndex = finalFames;
+			endGame.RankedEmpireIndexes = rankedEmpireIndexes;
+			endGame.CivilizationInfoPerEmpireIndex = new CivilizationInfo[finalFames.Length];
+			for (int empire = 0; empire < finalFames.Length; empire++)
+			{
+				endGame.CivilizationInfoPerEmpireIndex[empire] = new CivilizationInfo { EraSummariesLength = 2, EraSummariesByEraIndex = new[] { new EraSummaryInfo(), new EraSummaryInfo { FactionDefinitionName = data.EmpireInfo[0].CurrentFactionDefinitionName } } };
+			}
+
+			Snapshots.EndGameSnapshot.SetPresentationData(endGame);
+			GameStatisticsSnapshot.Data statistics = Snapshots.GameStatisticsSnapshot.PresentationData;
+			statistics.EmpireStatistics = new[] { new EmpireStatistics() };
+			statistics.MiscStatsPerEmpireIndex = new[] { new GameStatisticsSnapshot.MiscStats { Rank = localRank } };
+			Snapshots.GameStatisticsSnapshot.SetPresentationData(statistics);
+			data.EmpireInfo[0].EmpireEndGameStatus = EmpireEndGameStatus.TechnoVictory;
+			Snapshots.GameSnapshot.SetPresentationData(data);
+		}
+
+		/// <summary>
 		/// At the game's end (game over, three empires ranked by their final fame), the end game window opens on the podium
 		/// once its logo animation ends, with a place for each ranked empire in the order of the ranking, revealed by the
 		/// podium's show animation with its fame picto: its rank and its final fame. Next goes on to the avatar presentation,
@@ -30,24 +56,7 @@ namespace Mercury.Tests.InGameUI
 			GameSnapshot.Data data = Screens.NewGame(3);
 			Screens.Enter(this.game, data);
 
-			EndGameSnapshot.Data endGame = new EndGameSnapshot.Data();
-			endGame.EndGameStatus = EndGameStatus.GameOver;
-			endGame.StartingEraIndex = endGame.EndingEraIndex = 1;
-			endGame.FinalFamePerEmpireIndex = new[] { (Cyrotor.FixedPoint)40, (Cyrotor.FixedPoint)120, (Cyrotor.FixedPoint)75 };
-			endGame.RankedEmpireIndexes = new[] { 1, 2, 0 };
-			endGame.CivilizationInfoPerEmpireIndex = new CivilizationInfo[3];
-			for (int empire = 0; empire < 3; empire++)
-			{
-				endGame.CivilizationInfoPerEmpireIndex[empire] = new CivilizationInfo { EraSummariesLength = 2, EraSummariesByEraIndex = new[] { new EraSummaryInfo(), new EraSummaryInfo { FactionDefinitionName = data.EmpireInfo[0].CurrentFactionDefinitionName } } };
-			}
-
-			Snapshots.EndGameSnapshot.SetPresentationData(endGame);
-			GameStatisticsSnapshot.Data statistics = Snapshots.GameStatisticsSnapshot.PresentationData;
-			statistics.EmpireStatistics = new[] { new EmpireStatistics() };
-			statistics.MiscStatsPerEmpireIndex = new[] { new GameStatisticsSnapshot.MiscStats { Rank = 1 } };
-			Snapshots.GameStatisticsSnapshot.SetPresentationData(statistics);
-			data.EmpireInfo[0].EmpireEndGameStatus = EmpireEndGameStatus.TechnoVictory;
-			Snapshots.GameSnapshot.SetPresentationData(data);
+			EndGame(data, new[] { (Cyrotor.FixedPoint)40, (Cyrotor.FixedPoint)120, (Cyrotor.FixedPoint)75 }, new[] { 1, 2, 0 }, 1);
 
 			EndGameWindow window = Screens.Window<EndGameWindow>();
 			Assert.True(GameFixture.RunUntil(() => window.Shown, 10));
@@ -85,19 +94,7 @@ namespace Mercury.Tests.InGameUI
 			GameSnapshot.Data data = Screens.NewGame(1);
 			Screens.Enter(this.game, data);
 
-			EndGameSnapshot.Data endGame = new EndGameSnapshot.Data();
-			endGame.EndGameStatus = EndGameStatus.GameOver;
-			endGame.StartingEraIndex = endGame.EndingEraIndex = 1;
-			endGame.FinalFamePerEmpireIndex = new[] { (Cyrotor.FixedPoint)40 };
-			endGame.RankedEmpireIndexes = new[] { 0 };
-			endGame.CivilizationInfoPerEmpireIndex = new[] { new CivilizationInfo { EraSummariesLength = 2, EraSummariesByEraIndex = new[] { new EraSummaryInfo(), new EraSummaryInfo { FactionDefinitionName = data.EmpireInfo[0].CurrentFactionDefinitionName } } } };
-			Snapshots.EndGameSnapshot.SetPresentationData(endGame);
-			GameStatisticsSnapshot.Data statistics = Snapshots.GameStatisticsSnapshot.PresentationData;
-			statistics.EmpireStatistics = new[] { new EmpireStatistics() };
-			statistics.MiscStatsPerEmpireIndex = new[] { new GameStatisticsSnapshot.MiscStats { Rank = 0 } };
-			Snapshots.GameStatisticsSnapshot.SetPresentationData(statistics);
-			data.EmpireInfo[0].EmpireEndGameStatus = EmpireEndGameStatus.TechnoVictory;
-			Snapshots.GameSnapshot.SetPresentationData(data);
+			EndGame(data, new[] { (Cyrotor.FixedPoint)40 }, new[] { 0 }, 0);
 
 			EndGameWindow window = Screens.Window<EndGameWindow>();
 			Assert.True(GameFixture.RunUntil(() => window.Shown && Screens.Field<EndGameWindow.EndGamePanel>(window, "currentPanel") == EndGameWindow.EndGamePanel.Podium, 10));
