@@ -178,7 +178,7 @@ namespace Cyrotor.Mercury.UI
             bool showStars = maxStars >= thresholdsCount;
             if (showStars)
             {
-                for (int starIndex = 0; starIndex < thresholdsCount; starIndex++)
+                for (int starIndex = 0; starIndex < maxStars; starIndex++)
                 {
                     UIImage star = allStars[starIndex];
                     ref UIFx.UIFxContinuousData eraStarsFxData = ref allEraStarsFxs[starIndex];
@@ -186,7 +186,9 @@ namespace Cyrotor.Mercury.UI
 
                     bool isStarNew = false;
                     bool isMedalNew = false;
-                    if (starIndex < eraStarInfo.Level)
+                    // Stars past the thresholds are hidden, locked, with their effects stopped.
+                    bool isShown = starIndex < thresholdsCount;
+                    if (isShown && starIndex < eraStarInfo.Level)
                     {
                         star.StyleController.SetAdditionalTags(GameUtils.EraStars.EraStarUnlockedTag, true);
                         // A star counts as new only if it was unlocked on the current turn. The
@@ -202,7 +204,7 @@ namespace Cyrotor.Mercury.UI
                         star.StyleController.ClearAdditionalTags(true);
                     }
 
-                    star.UITransform.VisibleSelf = true;
+                    star.UITransform.VisibleSelf = isShown;
                     if (eraStarsFxData.FxRenderer != null)
                     {
                         FXUtils.StartOrStopFX(eraStarsFxData.FxRenderer, isStarNew, ref eraStarsFxData.IsPlayingFx);
@@ -211,25 +213,6 @@ namespace Cyrotor.Mercury.UI
                     if (eraMedalFxData.FxRenderer != null)
                     {
                         FXUtils.StartOrStopFX(eraMedalFxData.FxRenderer, isMedalNew, ref eraMedalFxData.IsPlayingFx);
-                    }
-                }
-
-                for (int starIndex = thresholdsCount; starIndex < maxStars; starIndex++)
-                {
-                    UIImage star = allStars[starIndex];
-                    star.StyleController.ClearAdditionalTags(true);
-                    star.UITransform.VisibleSelf = false;
-
-                    ref UIFx.UIFxContinuousData eraStarsFxData = ref allEraStarsFxs[starIndex];
-                    if (eraStarsFxData.FxRenderer != null)
-                    {
-                        FXUtils.StopFX(eraStarsFxData.FxRenderer, ref eraStarsFxData.IsPlayingFx);
-                    }
-
-                    ref UIFx.UIFxContinuousData eraMedalFxData = ref allEraMedalFxs[starIndex];
-                    if (eraMedalFxData.FxRenderer != null)
-                    {
-                        FXUtils.StopFX(eraMedalFxData.FxRenderer, ref eraMedalFxData.IsPlayingFx);
                     }
                 }
             }
