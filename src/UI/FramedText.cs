@@ -132,9 +132,17 @@ namespace Cyrotor.Mercury.UI
 		protected override void OnValidate()
 		{
 			base.OnValidate();
-			if (!this.Loaded) { return; }
 			// The processed text is rebuilt so inspector edits to font, size, colour or text take
 			// effect.
+			this.RebuildProcessedTextIfLoaded();
+		}
+
+		/// <summary>
+		/// Rebuilds the processed text from the fields and adjusts the sizes, once loaded.
+		/// </summary>
+		private void RebuildProcessedTextIfLoaded()
+		{
+			if (!this.Loaded) { return; }
 			this.processedText = this.CreateNewProcessedText();
 			this.AdjustSizesIfNecessary();
 		}
@@ -279,19 +287,19 @@ namespace Cyrotor.Mercury.UI
 			public static readonly MutatorSet<FramedText, FontFamily> FontFamily = new MutatorSet<FramedText, FontFamily>(ItemIdentifiers.FontFamily, (FramedText t) => t.fontFamily, delegate (FramedText t, FontFamily x)
 			{
 				t.fontFamily = x;
-				if (t.Loaded) { t.processedText = t.CreateNewProcessedText(); t.AdjustSizesIfNecessary(); }
+				t.RebuildProcessedTextIfLoaded();
 			});
 
 			public static readonly MutatorSet<FramedText, FontFace> FontFace = new MutatorSet<FramedText, FontFace>(ItemIdentifiers.FontFace, (FramedText t) => t.fontFace, delegate (FramedText t, FontFace x)
 			{
 				t.fontFace = x;
-				if (t.Loaded) { t.processedText = t.CreateNewProcessedText(); t.AdjustSizesIfNecessary(); }
+				t.RebuildProcessedTextIfLoaded();
 			});
 
 			public static readonly MutatorSet<FramedText, uint> FontSize = new MutatorSet<FramedText, uint>(ItemIdentifiers.FontSize, (FramedText t) => t.fontSize, delegate (FramedText t, uint x)
 			{
 				t.fontSize = x;
-				if (t.Loaded) { t.processedText = t.CreateNewProcessedText(); t.AdjustSizesIfNecessary(); }
+				t.RebuildProcessedTextIfLoaded();
 			});
 
 			public static readonly MutatorSet<FramedText, int> InterLetterAdditionalSpacing = new MutatorSet<FramedText, int>(ItemIdentifiers.InterLetterAdditionalSpacing, (FramedText t) => t.interLetterAdditionalSpacing, delegate (FramedText t, int x)
@@ -303,7 +311,7 @@ namespace Cyrotor.Mercury.UI
 			public static readonly MutatorSet<FramedText, Color> TextColor = new MutatorSet<FramedText, Color>(StyleItemIdentifiers.TextColor, (FramedText t) => t.textColor, delegate (FramedText t, Color x)
 			{
 				t.textColor = x;
-				if (t.Loaded) { t.processedText = t.CreateNewProcessedText(); t.AdjustSizesIfNecessary(); }
+				t.RebuildProcessedTextIfLoaded();
 			});
 		}
 	}
