@@ -40,7 +40,6 @@ namespace Cyrotor.Mercury.UI
             int localEmpireIndex = gameData.LocalEmpireInfo.EmpireIndex;
             ref var settlements = ref FindEntityArray();
 
-            // Workaround MANDUI-388
             if (this.lastSyncEmpireIndex == localEmpireIndex && this.entityInfosFrame == settlements.Frame)
             {
                 int count = this.idleEntitiesGuid.Length;
@@ -96,11 +95,11 @@ namespace Cyrotor.Mercury.UI
             {
                 return false;
             }
-            if (settlementInfo.IsCaptured) // Not sure if we need this verification: MANDUI-256
+            if (settlementInfo.IsCaptured)
             {
                 return false;
             }
-            if (settlementInfo.SiegeInfoIndex >= 0) // Settlement is under siege: MANUI-279
+            if (settlementInfo.SiegeInfoIndex >= 0) // Settlement is under siege
             {
                 return false;
             }

@@ -67,7 +67,6 @@ namespace Cyrotor.Mercury.UI
 
         private void PresentationBattleReportController_BattleReportActionExecuted(PresentationBattle presentationBattle)
         {
-            // MANDUI-285
             Refresh();
         }
     }
