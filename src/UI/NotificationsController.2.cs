@@ -81,8 +81,6 @@ namespace Cyrotor.Mercury.UI
 		/// The callbacks of the configurations in AllConfigs, held by the pieces of this class. They
 		/// keep no state, so one instance of each serves every configuration.
 		/// </summary>
-		private static readonly ps psCallbacks = new ps();
-
 		private static readonly NotificationCallbacks notificationCallbacks = new NotificationCallbacks();
 
 		private static readonly NotificationHandlers notificationHandlers = new NotificationHandlers();
@@ -198,126 +196,126 @@ namespace Cyrotor.Mercury.UI
 			{
 				GetTitle = (Notification<WarDeclaredNotificationData> x, NotificationContext y) => "%WarDeclaredNotificationTitle",
 				GetDescription = (Notification<WarDeclaredNotificationData> x, NotificationContext y) => NotificationsController.GetWarDeclaredDescription(x, y),
-				GetIntrusiveWindow = () => NotificationsController.psCallbacks.GetWarDeclaredIntrusiveWindow(),
-				Focus = (Notification<WarDeclaredNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.OnWarDeclaredClicked(x, y)
+				GetIntrusiveWindow = () => NotificationsController.notificationCallbacks.GetWarDeclaredIntrusiveWindow(),
+				Focus = (Notification<WarDeclaredNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.OnWarDeclaredClicked(x, y)
 			}),
 			// 15
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<CanceledNuclearStrikeNotificationData>
 			{
 				IsStackable = true,
 				CanAutoFocus = true,
-				GetTitle = (Notification<CanceledNuclearStrikeNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.GetCanceledNuclearStrikeTitle(x, y),
-				GetDescription = (Notification<CanceledNuclearStrikeNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.GetCanceledNuclearStrikeDescription(x, y),
-				Focus = (Notification<CanceledNuclearStrikeNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.OnCanceledNuclearStrikeClicked(x, y)
+				GetTitle = (Notification<CanceledNuclearStrikeNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetCanceledNuclearStrikeTitle(x, y),
+				GetDescription = (Notification<CanceledNuclearStrikeNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetCanceledNuclearStrikeDescription(x, y),
+				Focus = (Notification<CanceledNuclearStrikeNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.OnCanceledNuclearStrikeClicked(x, y)
 			}),
 			// 16
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<BankrupcyStartedNotificationData>()),
 			// 17
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<CityCrisisNotificationData>
 			{
-				GetTitle = (Notification<CityCrisisNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.GetCityCrisisTitle(x, y),
-				GetDescription = (Notification<CityCrisisNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.GetCityCrisisDescription(x, y),
+				GetTitle = (Notification<CityCrisisNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetCityCrisisTitle(x, y),
+				GetDescription = (Notification<CityCrisisNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetCityCrisisDescription(x, y),
 				IsStackable = true,
 				CanAutoFocus = true,
-				Focus = (Notification<CityCrisisNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.OnCityCrisisClicked(x, y)
+				Focus = (Notification<CityCrisisNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.OnCityCrisisClicked(x, y)
 			}),
 			// 18
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<CityFreedByThirdPartyNotificationData>
 			{
 				IsStackable = true,
-				GetTitle = (Notification<CityFreedByThirdPartyNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.GetCityFreedByThirdPartyTitle(x, y),
-				GetDescription = (Notification<CityFreedByThirdPartyNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.GetCityFreedByThirdPartyDescription(x, y),
-				Focus = (Notification<CityFreedByThirdPartyNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.OnCityFreedByThirdPartyClicked(x, y)
+				GetTitle = (Notification<CityFreedByThirdPartyNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetCityFreedByThirdPartyTitle(x, y),
+				GetDescription = (Notification<CityFreedByThirdPartyNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetCityFreedByThirdPartyDescription(x, y),
+				Focus = (Notification<CityFreedByThirdPartyNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.OnCityFreedByThirdPartyClicked(x, y)
 			}),
 			// 19
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<CityOwnerChangedNotificationData>
 			{
-				GetTitle = (Notification<CityOwnerChangedNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.GetCityOwnerChangedTitle(x, y),
+				GetTitle = (Notification<CityOwnerChangedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetCityOwnerChangedTitle(x, y),
 				CanAutoFocus = true,
-				Focus = (Notification<CityOwnerChangedNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.OnCityOwnerChangedClicked(x, y)
+				Focus = (Notification<CityOwnerChangedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.OnCityOwnerChangedClicked(x, y)
 			}),
 			// 20
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<CityStagnationNotificationData>
 			{
 				IsStackable = true,
-				GetContextTitle = (Notification<CityStagnationNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.GetCityStagnationTitle(x, y),
+				GetContextTitle = (Notification<CityStagnationNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetCityStagnationTitle(x, y),
 				CanAutoFocus = true,
-				Focus = (Notification<CityStagnationNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.OnCityStagnationClicked(x, y)
+				Focus = (Notification<CityStagnationNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.OnCityStagnationClicked(x, y)
 			}),
 			// 21
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<CityStarvationNotificationData>
 			{
 				IsStackable = true,
-				GetContextTitle = (Notification<CityStarvationNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.GetCityStarvationTitle(x, y),
-				GetDescription = (Notification<CityStarvationNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.GetCityStarvationDescription(x, y),
+				GetContextTitle = (Notification<CityStarvationNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetCityStarvationTitle(x, y),
+				GetDescription = (Notification<CityStarvationNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetCityStarvationDescription(x, y),
 				CanAutoFocus = true,
-				Focus = (Notification<CityStarvationNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.OnCityStarvationClicked(x, y),
-				GetNarratorData = (Notification<CityStarvationNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.GetCityStarvationNarratorData(x, y)
+				Focus = (Notification<CityStarvationNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.OnCityStarvationClicked(x, y),
+				GetNarratorData = (Notification<CityStarvationNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetCityStarvationNarratorData(x, y)
 			}),
 			// 22
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<CityThreatOfStarvationNotificationData>
 			{
 				IsStackable = true,
-				GetContextTitle = (Notification<CityThreatOfStarvationNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.GetCityThreatOfStarvationTitle(x, y),
+				GetContextTitle = (Notification<CityThreatOfStarvationNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetCityThreatOfStarvationTitle(x, y),
 				CanAutoFocus = true,
-				Focus = (Notification<CityThreatOfStarvationNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.OnCityThreatOfStarvationClicked(x, y)
+				Focus = (Notification<CityThreatOfStarvationNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.OnCityThreatOfStarvationClicked(x, y)
 			}),
 			// 23
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<CivicsForcedNotificationData>
 			{
-				Focus = (Notification<CivicsForcedNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.OnCivicsForcedClicked(x, y)
+				Focus = (Notification<CivicsForcedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.OnCivicsForcedClicked(x, y)
 			}),
 			// 24
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<CivicsPointGainNotificationData>
 			{
-				GetDescription = (Notification<CivicsPointGainNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.GetCivicsPointGainDescription(x, y),
-				Focus = (Notification<CivicsPointGainNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.OnCivicsPointGainClicked(x, y)
+				GetDescription = (Notification<CivicsPointGainNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetCivicsPointGainDescription(x, y),
+				Focus = (Notification<CivicsPointGainNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.OnCivicsPointGainClicked(x, y)
 			}),
 			// 25
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<CompetitiveDeedLockedNotificationData>
 			{
 				GetDescription = (Notification<CompetitiveDeedLockedNotificationData> x, NotificationContext y) => "%CompetitiveDeedLockedNotificationDescription",
-				GetNarratorData = (Notification<CompetitiveDeedLockedNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.GetCompetitiveDeedLockedNarratorData(x, y),
-				Focus = (Notification<CompetitiveDeedLockedNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.OnCompetitiveDeedLockedClicked(x, y)
+				GetNarratorData = (Notification<CompetitiveDeedLockedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetCompetitiveDeedLockedNarratorData(x, y),
+				Focus = (Notification<CompetitiveDeedLockedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.OnCompetitiveDeedLockedClicked(x, y)
 			}),
 			// 26
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<CulturalConversionEndedNotificationData>
 			{
-				GetDescription = (Notification<CulturalConversionEndedNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.GetCulturalConversionEndedDescription(x, y),
+				GetDescription = (Notification<CulturalConversionEndedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetCulturalConversionEndedDescription(x, y),
 				IsStackable = true,
-				Focus = (Notification<CulturalConversionEndedNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.OnCulturalConversionEndedClicked(x, y)
+				Focus = (Notification<CulturalConversionEndedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.OnCulturalConversionEndedClicked(x, y)
 			}),
 			// 27
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<YouCanForceASurrenderNotificationData>
 			{
-				GetIntrusiveWindow = () => NotificationsController.psCallbacks.GetYouCanForceASurrenderIntrusiveWindow(),
-				GetTitle = (Notification<YouCanForceASurrenderNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.GetYouCanForceASurrenderTitle(x, y),
-				GetDescription = (Notification<YouCanForceASurrenderNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.GetYouCanForceASurrenderDescription(x, y),
-				Focus = (Notification<YouCanForceASurrenderNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.OnYouCanForceASurrenderClicked(x, y)
+				GetIntrusiveWindow = () => NotificationsController.notificationCallbacks.GetYouCanForceASurrenderIntrusiveWindow(),
+				GetTitle = (Notification<YouCanForceASurrenderNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetYouCanForceASurrenderTitle(x, y),
+				GetDescription = (Notification<YouCanForceASurrenderNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetYouCanForceASurrenderDescription(x, y),
+				Focus = (Notification<YouCanForceASurrenderNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.OnYouCanForceASurrenderClicked(x, y)
 			}),
 			// 28
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<CompetitiveDeedWonByYouNotificationData>
 			{
-				GetIntrusiveWindow = () => NotificationsController.psCallbacks.GetCompetitiveDeedWonByYouIntrusiveWindow(),
-				GetNarratorData = (Notification<CompetitiveDeedWonByYouNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.GetCompetitiveDeedWonByYouNarratorData(x, y),
-				GetTitle = (Notification<CompetitiveDeedWonByYouNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.GetCompetitiveDeedWonByYouTitle(x, y),
-				GetDescription = (Notification<CompetitiveDeedWonByYouNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.GetCompetitiveDeedWonByYouDescription(x, y),
-				GetArtwork = (Notification<CompetitiveDeedWonByYouNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.GetCompetitiveDeedWonByYouImage(x, y),
-				CanFocus = (Notification<CompetitiveDeedWonByYouNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.CanFocusCompetitiveDeedWonByYou(x, y),
-				Focus = (Notification<CompetitiveDeedWonByYouNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.OnCompetitiveDeedWonByYouClicked(x, y)
+				GetIntrusiveWindow = () => NotificationsController.notificationCallbacks.GetCompetitiveDeedWonByYouIntrusiveWindow(),
+				GetNarratorData = (Notification<CompetitiveDeedWonByYouNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetCompetitiveDeedWonByYouNarratorData(x, y),
+				GetTitle = (Notification<CompetitiveDeedWonByYouNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetCompetitiveDeedWonByYouTitle(x, y),
+				GetDescription = (Notification<CompetitiveDeedWonByYouNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetCompetitiveDeedWonByYouDescription(x, y),
+				GetArtwork = (Notification<CompetitiveDeedWonByYouNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetCompetitiveDeedWonByYouImage(x, y),
+				CanFocus = (Notification<CompetitiveDeedWonByYouNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.CanFocusCompetitiveDeedWonByYou(x, y),
+				Focus = (Notification<CompetitiveDeedWonByYouNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.OnCompetitiveDeedWonByYouClicked(x, y)
 			}),
 			// 29
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<CultureConversionStartedNotificationData>
 			{
-				GetDescription = (Notification<CultureConversionStartedNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.GetCultureConversionStartedDescription(x, y),
+				GetDescription = (Notification<CultureConversionStartedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetCultureConversionStartedDescription(x, y),
 				CanAutoFocus = true,
-				Focus = (Notification<CultureConversionStartedNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.OnCultureConversionStartedClicked(x, y)
+				Focus = (Notification<CultureConversionStartedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.OnCultureConversionStartedClicked(x, y)
 			}),
 			// 30
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<CulturalOsmosisEventTriggeredNotificationData>
 			{
 				CanAutoFocus = true,
-				Focus = (Notification<CulturalOsmosisEventTriggeredNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.OnCulturalOsmosisEventTriggeredClicked(x, y)
+				Focus = (Notification<CulturalOsmosisEventTriggeredNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.OnCulturalOsmosisEventTriggeredClicked(x, y)
 			}),
 			// 31
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<CuriosityCollectedNotificationData>
@@ -580,46 +578,46 @@ namespace Cyrotor.Mercury.UI
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<PopulationStolenNotificationData>
 			{
 				IsStackable = true,
-				GetTitle = (Notification<PopulationStolenNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.deu(x, y),
-				GetDescription = (Notification<PopulationStolenNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dev(x, y),
-				Focus = (Notification<PopulationStolenNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dew(x, y)
+				GetTitle = (Notification<PopulationStolenNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetPopulationStolenTitle(x, y),
+				GetDescription = (Notification<PopulationStolenNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetPopulationStolenDescription(x, y),
+				Focus = (Notification<PopulationStolenNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.OnPopulationStolenClicked(x, y)
 			}),
 			// 66
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<PreparingNuclearStrikeNotificationData>
 			{
 				IsStackable = true,
 				CanAutoFocus = true,
-				GetTitle = (Notification<PreparingNuclearStrikeNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dex(x, y),
-				GetDescription = (Notification<PreparingNuclearStrikeNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dey(x, y),
-				Focus = (Notification<PreparingNuclearStrikeNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dez(x, y)
+				GetTitle = (Notification<PreparingNuclearStrikeNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetPreparingNuclearStrikeTitle(x, y),
+				GetDescription = (Notification<PreparingNuclearStrikeNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetPreparingNuclearStrikeDescription(x, y),
+				Focus = (Notification<PreparingNuclearStrikeNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.OnPreparingNuclearStrikeClicked(x, y)
 			}),
 			// 67
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<RansackedNotificationData>
 			{
 				CanAutoFocus = true,
-				Focus = (Notification<RansackedNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dfa(x, y)
+				Focus = (Notification<RansackedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.OnRansackedClicked(x, y)
 			}),
 			// 68
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<RansackSuccessfulByYouNotificationData>
 			{
 				IsStackable = true,
 				CanAutoFocus = true,
-				Focus = (Notification<RansackSuccessfulByYouNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dfb(x, y),
-				GetNarratorData = (Notification<RansackSuccessfulByYouNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dfc(x, y)
+				Focus = (Notification<RansackSuccessfulByYouNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.OnRansackSuccessfulByYouClicked(x, y),
+				GetNarratorData = (Notification<RansackSuccessfulByYouNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetRansackSuccessfulByYouNarratorData(x, y)
 			}),
 			// 69
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<RansackSuccessfulOnYouNotificationData>
 			{
 				IsStackable = true,
 				CanAutoFocus = true,
-				Focus = (Notification<RansackSuccessfulOnYouNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dfd(x, y)
+				Focus = (Notification<RansackSuccessfulOnYouNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.OnRansackSuccessfulOnYouClicked(x, y)
 			}),
 			// 70
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<ReligiousConversionStartedNotificationData>
 			{
 				IsStackable = true,
-				GetDescription = (Notification<ReligiousConversionStartedNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dfe(x, y),
-				Focus = (Notification<ReligiousConversionStartedNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dff(x, y)
+				GetDescription = (Notification<ReligiousConversionStartedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetReligiousConversionStartedDescription(x, y),
+				Focus = (Notification<ReligiousConversionStartedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.OnReligiousConversionStartedClicked(x, y)
 			}),
 			// 71
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<ReligiousConversionEndedNotificationData>
@@ -627,30 +625,30 @@ namespace Cyrotor.Mercury.UI
 				GetTitle = (Notification<ReligiousConversionEndedNotificationData> x, NotificationContext y) => "%ReligionConversionEndedNotificationTitle",
 				GetDescription = (Notification<ReligiousConversionEndedNotificationData> x, NotificationContext y) => "%ReligionConversionEndedNotificationDescription",
 				IsStackable = true,
-				Focus = (Notification<ReligiousConversionEndedNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dfi(x, y)
+				Focus = (Notification<ReligiousConversionEndedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.OnReligiousConversionEndedClicked(x, y)
 			}),
 			// 72
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<RentLastTurnNotificationData>
 			{
-				Focus = (Notification<RentLastTurnNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dfj(x, y),
+				Focus = (Notification<RentLastTurnNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.OnRentLastTurnClicked(x, y),
 			}),
 			// 73
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<RevolutionFinishedNotificationData>
 			{
-				GetIntrusiveWindow = () => NotificationsController.psCallbacks.dfk(),
-				Focus = (Notification<RevolutionFinishedNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dfl(x, y),
+				GetIntrusiveWindow = () => NotificationsController.notificationCallbacks.GetRevolutionFinishedIntrusiveWindow(),
+				Focus = (Notification<RevolutionFinishedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.OnRevolutionFinishedClicked(x, y),
 			}),
 			// 74
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<RevolutionHappeningNotificationData>
 			{
-				GetIntrusiveWindow = () => NotificationsController.psCallbacks.dfm(),
-				GetNarratorData = (Notification<RevolutionHappeningNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dfn(x, y),
-				Focus = (Notification<RevolutionHappeningNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dfo(x, y)
+				GetIntrusiveWindow = () => NotificationsController.notificationCallbacks.GetRevolutionHappeningIntrusiveWindow(),
+				GetNarratorData = (Notification<RevolutionHappeningNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetRevolutionHappeningNarratorData(x, y),
+				Focus = (Notification<RevolutionHappeningNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.OnRevolutionHappeningClicked(x, y)
 			}),
 			// 75
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<RevolutionIsComingNotificationData>
 			{
-				Focus = (Notification<RevolutionIsComingNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dfp(x, y),
+				Focus = (Notification<RevolutionIsComingNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.OnRevolutionIsComingClicked(x, y),
 			}),
 			// 76
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<StatusCategoryCanceledNotificationData>
@@ -660,20 +658,20 @@ namespace Cyrotor.Mercury.UI
 			// 77
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<TechnologyCompletedNotificationData>
 			{
-				GetIntrusiveWindow = () => NotificationsController.psCallbacks.dfq(),
-				GetNarratorData = (Notification<TechnologyCompletedNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dfr(x, y),
+				GetIntrusiveWindow = () => NotificationsController.notificationCallbacks.GetTechnologyCompletedIntrusiveWindow(),
+				GetNarratorData = (Notification<TechnologyCompletedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetTechnologyCompletedNarratorData(x, y),
 				GetTitle = (Notification<TechnologyCompletedNotificationData> x, NotificationContext y) => "%TechnologyCompletedNotificationTitle",
-				GetLongDescription = (Notification<TechnologyCompletedNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dft(x, y),
-				GetArtwork = (Notification<TechnologyCompletedNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dfu(x, y),
-				Focus = (Notification<TechnologyCompletedNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dfv(x, y),
+				GetLongDescription = (Notification<TechnologyCompletedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetTechnologyCompletedLongDescription(x, y),
+				GetArtwork = (Notification<TechnologyCompletedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetTechnologyCompletedImage(x, y),
+				Focus = (Notification<TechnologyCompletedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.OnTechnologyCompletedClicked(x, y),
 			}),
 			// 78
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<TenetChosenNotificationData>
 			{
-				GetIntrusiveWindow = () => NotificationsController.psCallbacks.dfw(),
-				GetTitle = (Notification<TenetChosenNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dfx(x, y),
-				GetDescription = (Notification<TenetChosenNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dfy(x, y),
-				Focus = (Notification<TenetChosenNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dfz(x, y)
+				GetIntrusiveWindow = () => NotificationsController.notificationCallbacks.GetTenetChosenIntrusiveWindow(),
+				GetTitle = (Notification<TenetChosenNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetTenetChosenTitle(x, y),
+				GetDescription = (Notification<TenetChosenNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetTenetChosenDescription(x, y),
+				Focus = (Notification<TenetChosenNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.OnTenetChosenClicked(x, y)
 			}),
 			// 79
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<TradeNotificationData>
@@ -681,55 +679,55 @@ namespace Cyrotor.Mercury.UI
 				IsStackable = true,
 				GetDescription = (Notification<TradeNotificationData> x, NotificationContext y) => tradeForwardNotificationDataDescription,
 				CanAutoFocus = true,
-				Focus = (Notification<TradeNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dgb(x, y),
+				Focus = (Notification<TradeNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.OnTradeClicked(x, y),
 			}),
 			// 80
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<TradeRoadDestroyedOriginNotificationData>
 			{
 				IsStackable = true,
 				GetDescription = (Notification<TradeRoadDestroyedOriginNotificationData> x, NotificationContext y) => tradeForwardNotificationDataDescription,
-				Focus = (Notification<TradeRoadDestroyedOriginNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dgd(x, y)
+				Focus = (Notification<TradeRoadDestroyedOriginNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.OnTradeRoadDestroyedOriginClicked(x, y)
 			}),
 			// 81
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<TradeRoadDestroyedDestinationNotificationData>
 			{
 				IsStackable = true,
 				GetDescription = (Notification<TradeRoadDestroyedDestinationNotificationData> x, NotificationContext y) => tradeForwardNotificationDataDescription,
-				Focus = (Notification<TradeRoadDestroyedDestinationNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dgf(x, y)
+				Focus = (Notification<TradeRoadDestroyedDestinationNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.OnTradeRoadDestroyedDestinationClicked(x, y)
 			}),
 			// 82
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<TradeRoadFreezedOriginNotificationData>
 			{
 				IsStackable = true,
 				GetDescription = (Notification<TradeRoadFreezedOriginNotificationData> x, NotificationContext y) => tradeForwardNotificationDataDescription,
-				Focus = (Notification<TradeRoadFreezedOriginNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dgh(x, y)
+				Focus = (Notification<TradeRoadFreezedOriginNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.OnTradeRoadFreezedOriginClicked(x, y)
 			}),
 			// 83
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<TradeRoadFreezedDestinationNotificationData>
 			{
 				IsStackable = true,
 				GetDescription = (Notification<TradeRoadFreezedDestinationNotificationData> x, NotificationContext y) => tradeForwardNotificationDataDescription,
-				Focus = (Notification<TradeRoadFreezedDestinationNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dgj(x, y)
+				Focus = (Notification<TradeRoadFreezedDestinationNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.OnTradeRoadFreezedDestinationClicked(x, y)
 			}),
 			// 84
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<TradeRansackGainedNotificationData>
 			{
 				IsStackable = true,
-				GetStackableDescription = (Notification[] x, int y) => NotificationsController.psCallbacks.dgk(x, y),
+				GetStackableDescription = (Notification[] x, int y) => NotificationsController.notificationCallbacks.GetTradeRansackGainedStackableDescription(x, y),
 				CanAutoFocus = true,
-				Focus = (Notification<TradeRansackGainedNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dgl(x, y)
+				Focus = (Notification<TradeRansackGainedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.OnTradeRansackGainedClicked(x, y)
 			}),
 			// 85
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<YourEmpireHasBeenEliminatedNotificationData>
 			{
-				GetIntrusiveWindow = () => NotificationsController.psCallbacks.dgm(),
-				GetDescription = (Notification<YourEmpireHasBeenEliminatedNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dgn(x, y),
+				GetIntrusiveWindow = () => NotificationsController.notificationCallbacks.GetYourEmpireHasBeenEliminatedIntrusiveWindow(),
+				GetDescription = (Notification<YourEmpireHasBeenEliminatedNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetYourEmpireHasBeenEliminatedDescription(x, y),
 			}),
 			// 86
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<FameChallengeResultNotificationData>
 			{
-				GetDescription = (Notification<FameChallengeResultNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dgo(x, y),
-				Focus = (Notification<FameChallengeResultNotificationData> x, NotificationContext y) => NotificationsController.psCallbacks.dgp(x, y),
+				GetDescription = (Notification<FameChallengeResultNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.GetFameChallengeResultDescription(x, y),
+				Focus = (Notification<FameChallengeResultNotificationData> x, NotificationContext y) => NotificationsController.notificationCallbacks.OnFameChallengeResultClicked(x, y),
 			}),
 			// 87
 			NotificationDataConfig.Create(new NotificationDataConfigImpl<MoodMessageNotificationData>

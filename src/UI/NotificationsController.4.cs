@@ -18,7 +18,7 @@ namespace Cyrotor.Mercury.UI
 	using static Cyrotor.Mercury.UI.Utils;
 	public partial class NotificationsController : INotificationsController
 	{
-		private sealed partial class ps
+		private sealed partial class NotificationCallbacks
 		{
 			internal IIntrusiveWindow GetWarDeclaredIntrusiveWindow()
 			{

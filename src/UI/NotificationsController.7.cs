@@ -20,13 +20,13 @@ namespace Cyrotor.Mercury.UI
 {
 	public partial class NotificationsController : INotificationsController
 	{
-		private sealed partial class ps
+		private sealed partial class NotificationCallbacks
 		{
 			/// <summary>
 			/// The title names the empire that owns the stealing settlement, looked up through that
 			/// settlement's presentation index.
 			/// </summary>
-			internal string deu(Notification<PopulationStolenNotificationData> notif, NotificationContext context)
+			internal string GetPopulationStolenTitle(Notification<PopulationStolenNotificationData> notif, NotificationContext context)
 			{
 				int settlementIndex = Cyrotor.Mercury.Interop.Snapshots.GameSnapshot.PresentationData.GetIndexForSettlement(notif.Data.StealingSettlement);
 				int empireIndex = Cyrotor.Mercury.Interop.Snapshots.GameSnapshot.PresentationData.SettlementInfo.Data[settlementIndex].EmpireIndex;
@@ -38,7 +38,7 @@ namespace Cyrotor.Mercury.UI
 			/// The description arguments are the stolen amount, the victim settlement name and then
 			/// the stealing settlement name, in that order.
 			/// </summary>
-			internal string dev(Notification<PopulationStolenNotificationData> notif, NotificationContext context)
+			internal string GetPopulationStolenDescription(Notification<PopulationStolenNotificationData> notif, NotificationContext context)
 			{
 				int victimSettlementIndex = Cyrotor.Mercury.Interop.Snapshots.GameSnapshot.PresentationData.GetIndexForSettlement(notif.Data.VictimSettlement);
 				ref readonly SettlementInfo settlementInfo = ref Cyrotor.Mercury.Interop.Snapshots.GameSnapshot.PresentationData.SettlementInfo[victimSettlementIndex];
@@ -51,7 +51,7 @@ namespace Cyrotor.Mercury.UI
 			/// <summary>
 			/// Clicking focuses on the victim settlement's tile rather than the thief's.
 			/// </summary>
-			internal bool dew(Notification<PopulationStolenNotificationData> notif, NotificationContext context)
+			internal bool OnPopulationStolenClicked(Notification<PopulationStolenNotificationData> notif, NotificationContext context)
 			{
 				int victimSettlementIndex = Cyrotor.Mercury.Interop.Snapshots.GameSnapshot.PresentationData.GetIndexForSettlement(notif.Data.VictimSettlement);
 				int tile = Cyrotor.Mercury.Interop.Snapshots.GameSnapshot.PresentationData.SettlementInfo[victimSettlementIndex].TileIndex;
@@ -63,20 +63,20 @@ namespace Cyrotor.Mercury.UI
 			/// The title names the empire preparing the strike; the description names the target
 			/// empire and the unit.
 			/// </summary>
-			internal string dex(Notification<PreparingNuclearStrikeNotificationData> notif, NotificationContext context)
+			internal string GetPreparingNuclearStrikeTitle(Notification<PreparingNuclearStrikeNotificationData> notif, NotificationContext context)
 			{
 				string text = Utils.GameUtils.GetEmpireName(notif.Data.EmpireIndex, global::Cyrotor.Mercury.UI.EmpireColor.PrimaryAlt);
 				return Utils.TextUtils.Localize(Utils.DataUtils.GetNotificationUIMapper<PreparingNuclearStrikeNotificationData>().Title, text);
 			}
 
-			internal string dey(Notification<PreparingNuclearStrikeNotificationData> notif, NotificationContext context)
+			internal string GetPreparingNuclearStrikeDescription(Notification<PreparingNuclearStrikeNotificationData> notif, NotificationContext context)
 			{
 				string text = Utils.GameUtils.GetEmpireName(notif.Data.TargetEmpireIndex, global::Cyrotor.Mercury.UI.EmpireColor.PrimaryAlt);
 				string text2 = Utils.DataUtils.GetTitle(notif.Data.UnitDefinitionName);
 				return Utils.TextUtils.Localize(Utils.DataUtils.GetNotificationUIMapper<PreparingNuclearStrikeNotificationData>().Description, text, text2);
 			}
 
-			internal bool dez(Notification<PreparingNuclearStrikeNotificationData> notif, NotificationContext context)
+			internal bool OnPreparingNuclearStrikeClicked(Notification<PreparingNuclearStrikeNotificationData> notif, NotificationContext context)
 			{
 				Presentation.Presentation.PresentationCameraController.FocusCameraAt(new WorldPosition(notif.Data.TargetTileIndex));
 				return true;
@@ -86,7 +86,7 @@ namespace Cyrotor.Mercury.UI
 			/// Focuses with a centered (0.5, 0.5) anchor and keeps the camera's current zoom by
 			/// default.
 			/// </summary>
-			internal bool dfa(Notification<RansackedNotificationData> notif, NotificationContext context)
+			internal bool OnRansackedClicked(Notification<RansackedNotificationData> notif, NotificationContext context)
 			{
 				Vector2 vector = new Vector2(0.5f, 0.5f);
 				WorldPosition position = new WorldPosition(notif.Data.TileIndex);
@@ -97,7 +97,7 @@ namespace Cyrotor.Mercury.UI
 			/// <summary>
 			/// Passes the current ZoomRatio explicitly, so focusing does not change the zoom level.
 			/// </summary>
-			internal bool dfb(Notification<RansackSuccessfulByYouNotificationData> notif, NotificationContext context)
+			internal bool OnRansackSuccessfulByYouClicked(Notification<RansackSuccessfulByYouNotificationData> notif, NotificationContext context)
 			{
 				Vector2 vector = new Vector2(0.5f, 0.5f);
 				WorldPosition position = new WorldPosition(notif.Data.TileIndex);
@@ -105,7 +105,7 @@ namespace Cyrotor.Mercury.UI
 				return true;
 			}
 
-			internal NarratorData dfc(Notification<RansackSuccessfulByYouNotificationData> n, NotificationContext c)
+			internal NarratorData GetRansackSuccessfulByYouNarratorData(Notification<RansackSuccessfulByYouNotificationData> n, NotificationContext c)
 			{
 				return new NarratorData
 				{
@@ -117,7 +117,7 @@ namespace Cyrotor.Mercury.UI
 			/// Same focusing as the successful ransack by the local empire, with the current zoom
 			/// kept.
 			/// </summary>
-			internal bool dfd(Notification<RansackSuccessfulOnYouNotificationData> notif, NotificationContext context)
+			internal bool OnRansackSuccessfulOnYouClicked(Notification<RansackSuccessfulOnYouNotificationData> notif, NotificationContext context)
 			{
 				Vector2 vector = new Vector2(0.5f, 0.5f);
 				WorldPosition position = new WorldPosition(notif.Data.TileIndex);
@@ -125,7 +125,7 @@ namespace Cyrotor.Mercury.UI
 				return true;
 			}
 
-			internal string dfe(Notification<ReligiousConversionStartedNotificationData> notif, NotificationContext context)
+			internal string GetReligiousConversionStartedDescription(Notification<ReligiousConversionStartedNotificationData> notif, NotificationContext context)
 			{
 				Cyrotor.UI.UIMapper notificationUIMapper = Utils.DataUtils.GetNotificationUIMapper<ReligiousConversionStartedNotificationData>();
 				string territoryName = Utils.GameUtils.GetTerritoryName(notif.Data.TerritoryIndex);
@@ -137,7 +137,7 @@ namespace Cyrotor.Mercury.UI
 			/// indexing. The cursor is switched before the camera is centered on the territory's
 			/// visual center.
 			/// </summary>
-			internal bool dff(Notification<ReligiousConversionStartedNotificationData> notif, NotificationContext context)
+			internal bool OnReligiousConversionStartedClicked(Notification<ReligiousConversionStartedNotificationData> notif, NotificationContext context)
 			{
 				if (notif.Data.TerritoryIndex < 0)
 				{
@@ -149,13 +149,13 @@ namespace Cyrotor.Mercury.UI
 				return true;
 			}
 
-			internal string dfg(Notification<ReligiousConversionEndedNotificationData> notif, NotificationContext context)
+			internal string GetReligiousConversionEndedTitle(Notification<ReligiousConversionEndedNotificationData> notif, NotificationContext context)
 			{
 				Cyrotor.UI.UIMapper notificationUIMapper = Utils.DataUtils.GetNotificationUIMapper<ReligiousConversionEndedNotificationData>();
 				return Utils.TextUtils.Localize(notificationUIMapper.Title, Utils.GameUtils.GetTerritoryName(notif.Data.TerritoryIndex));
 			}
 
-			internal string dfh(Notification<ReligiousConversionEndedNotificationData> notif, NotificationContext context)
+			internal string GetReligiousConversionEndedDescription(Notification<ReligiousConversionEndedNotificationData> notif, NotificationContext context)
 			{
 				Cyrotor.UI.UIMapper notificationUIMapper = Utils.DataUtils.GetNotificationUIMapper<ReligiousConversionEndedNotificationData>();
 				return Utils.TextUtils.Localize(notificationUIMapper.Description, Utils.GameUtils.GetTerritoryName(notif.Data.TerritoryIndex), notif.Data.ReligionName.ToString());
@@ -164,7 +164,7 @@ namespace Cyrotor.Mercury.UI
 			/// <summary>
 			/// Same guard and cursor-then-camera order as the conversion-started handler.
 			/// </summary>
-			internal bool dfi(Notification<ReligiousConversionEndedNotificationData> notif, NotificationContext context)
+			internal bool OnReligiousConversionEndedClicked(Notification<ReligiousConversionEndedNotificationData> notif, NotificationContext context)
 			{
 				if (notif.Data.TerritoryIndex < 0)
 				{
@@ -181,7 +181,7 @@ namespace Cyrotor.Mercury.UI
 			/// false is returned. The camera is focused on the army's tile with a centered (0.5,
 			/// 0.5) anchor, and the army cursor is opened.
 			/// </summary>
-			internal bool dfj(Notification<RentLastTurnNotificationData> notif, NotificationContext context)
+			internal bool OnRentLastTurnClicked(Notification<RentLastTurnNotificationData> notif, NotificationContext context)
 			{
 				if (Cyrotor.Mercury.Interop.Snapshots.GameSnapshot.PresentationData.TryGetIndexForArmy(notif.Data.ArmyGUID, out var armyIndex))
 				{
@@ -194,23 +194,23 @@ namespace Cyrotor.Mercury.UI
 				return false;
 			}
 
-			internal IIntrusiveWindow dfk()
+			internal IIntrusiveWindow GetRevolutionFinishedIntrusiveWindow()
 			{
 				return Helpers.WindowsUtils.GetWindow<RevolutionImmersiveWindow>();
 			}
 
-			internal bool dfl(Notification<RevolutionFinishedNotificationData> n, NotificationContext c)
+			internal bool OnRevolutionFinishedClicked(Notification<RevolutionFinishedNotificationData> n, NotificationContext c)
 			{
 				Helpers.WindowsUtils.ShowWindow<CivicsScreen>(instant: true);
 				return true;
 			}
 
-			internal IIntrusiveWindow dfm()
+			internal IIntrusiveWindow GetRevolutionHappeningIntrusiveWindow()
 			{
 				return Helpers.WindowsUtils.GetWindow<RevolutionImmersiveWindow>();
 			}
 
-			internal NarratorData dfn(Notification<RevolutionHappeningNotificationData> notif, NotificationContext context)
+			internal NarratorData GetRevolutionHappeningNarratorData(Notification<RevolutionHappeningNotificationData> notif, NotificationContext context)
 			{
 				return new NarratorData
 				{
@@ -218,7 +218,7 @@ namespace Cyrotor.Mercury.UI
 				};
 			}
 
-			internal bool dfo(Notification<RevolutionHappeningNotificationData> n, NotificationContext c)
+			internal bool OnRevolutionHappeningClicked(Notification<RevolutionHappeningNotificationData> n, NotificationContext c)
 			{
 				Presentation.Presentation.PresentationCursorController.ChangeToSocietyCursor();
 				return true;
@@ -228,19 +228,19 @@ namespace Cyrotor.Mercury.UI
 			/// Requests the society state from the control banner first, then blinks the revolution
 			/// gauge in its popup.
 			/// </summary>
-			internal bool dfp(Notification<RevolutionIsComingNotificationData> n, NotificationContext c)
+			internal bool OnRevolutionIsComingClicked(Notification<RevolutionIsComingNotificationData> n, NotificationContext c)
 			{
 				Helpers.WindowsUtils.GetWindow<ControlBanner>().RequestSocietyState();
 				Helpers.WindowsUtils.GetWindow<ControlBannerSocietyPopup>().AnimateNextRevolutionGaugeBlink();
 				return true;
 			}
 
-			internal IIntrusiveWindow dfq()
+			internal IIntrusiveWindow GetTechnologyCompletedIntrusiveWindow()
 			{
 				return Helpers.WindowsUtils.GetWindow<NotificationImmersiveWindow>();
 			}
 
-			internal NarratorData dfr(Notification<TechnologyCompletedNotificationData> notif, NotificationContext context)
+			internal NarratorData GetTechnologyCompletedNarratorData(Notification<TechnologyCompletedNotificationData> notif, NotificationContext context)
 			{
 				return new NarratorData
 				{
@@ -253,7 +253,7 @@ namespace Cyrotor.Mercury.UI
 			/// The localized title is fetched before the mapper check, so a missing mapper still
 			/// yields error text that names the technology.
 			/// </summary>
-			internal string dfs(Notification<TechnologyCompletedNotificationData> n, NotificationContext c)
+			internal string GetTechnologyCompletedTitle(Notification<TechnologyCompletedNotificationData> n, NotificationContext c)
 			{
 				Cyrotor.UI.UIMapper notificationUIMapper = Utils.DataUtils.GetNotificationUIMapper<TechnologyCompletedNotificationData>();
 				string localizedTitle = Utils.DataUtils.GetLocalizedTitle(n.Data.TechnologyDefinitionName);
@@ -264,12 +264,12 @@ namespace Cyrotor.Mercury.UI
 				return Utils.TextUtils.Localize(notificationUIMapper.Title, localizedTitle);
 			}
 
-			internal string dft(Notification<TechnologyCompletedNotificationData> n, NotificationContext c)
+			internal string GetTechnologyCompletedLongDescription(Notification<TechnologyCompletedNotificationData> n, NotificationContext c)
 			{
 				return Utils.DataUtils.GetLocalizedDescription(n.Data.TechnologyDefinitionName);
 			}
 
-			internal Cyrotor.UI.UITexture dfu(Notification<TechnologyCompletedNotificationData> n, NotificationContext c)
+			internal Cyrotor.UI.UITexture GetTechnologyCompletedImage(Notification<TechnologyCompletedNotificationData> n, NotificationContext c)
 			{
 				return Utils.DataUtils.GetImage(n.Data.TechnologyDefinitionName, DataUtils.ImageSize.TechnologyPopupBackground);
 			}
@@ -278,7 +278,7 @@ namespace Cyrotor.Mercury.UI
 			/// The technology to scroll to is set before the screen is shown, so it is applied on
 			/// this show.
 			/// </summary>
-			internal bool dfv(Notification<TechnologyCompletedNotificationData> n, NotificationContext c)
+			internal bool OnTechnologyCompletedClicked(Notification<TechnologyCompletedNotificationData> n, NotificationContext c)
 			{
 				TechnologyScreen window = Helpers.WindowsUtils.GetWindow<TechnologyScreen>();
 				window.SetNextTechnologyToMoveOnShow(n.Data.TechnologyDefinitionName);
@@ -286,12 +286,12 @@ namespace Cyrotor.Mercury.UI
 				return true;
 			}
 
-			internal IIntrusiveWindow dfw()
+			internal IIntrusiveWindow GetTenetChosenIntrusiveWindow()
 			{
 				return Helpers.WindowsUtils.GetWindow<NotificationImmersiveWindow>();
 			}
 
-			internal string dfx(Notification<TenetChosenNotificationData> notif, NotificationContext context)
+			internal string GetTenetChosenTitle(Notification<TenetChosenNotificationData> notif, NotificationContext context)
 			{
 				Cyrotor.UI.UIMapper notificationUIMapper = Utils.DataUtils.GetNotificationUIMapper<TenetChosenNotificationData>();
 				return Utils.TextUtils.Localize(notificationUIMapper.Title, notif.Data.ReligionName.ToString());
@@ -301,7 +301,7 @@ namespace Cyrotor.Mercury.UI
 			/// GetEmpireName receives a flag that is true only for the immersive context, so the
 			/// same notice can format the leader differently in the immersive window.
 			/// </summary>
-			internal string dfy(Notification<TenetChosenNotificationData> notif, NotificationContext context)
+			internal string GetTenetChosenDescription(Notification<TenetChosenNotificationData> notif, NotificationContext context)
 			{
 				string title = Utils.DataUtils.GetTitle(notif.Data.TenetName);
 				Cyrotor.UI.UIMapper notificationUIMapper = Utils.DataUtils.GetNotificationUIMapper<TenetChosenNotificationData>();
@@ -309,13 +309,13 @@ namespace Cyrotor.Mercury.UI
 				return Utils.TextUtils.Localize(notificationUIMapper.Description, empireName, title);
 			}
 
-			internal bool dfz(Notification<TenetChosenNotificationData> n, NotificationContext c)
+			internal bool OnTenetChosenClicked(Notification<TenetChosenNotificationData> n, NotificationContext c)
 			{
 				Helpers.WindowsUtils.ShowWindow(Helpers.WindowsUtils.GetWindow<ReligionTenetsScreen>(), instant: true);
 				return true;
 			}
 
-			internal string dga(Notification<TradeNotificationData> notif, NotificationContext context)
+			internal string GetTradeDescription(Notification<TradeNotificationData> notif, NotificationContext context)
 			{
 				ResourceType resource = notif.Data.Resource;
 				Cyrotor.UI.UIMapper uIMapper = Utils.GameUtils.Resources.GetUIMapper(resource);
@@ -347,7 +347,7 @@ namespace Cyrotor.Mercury.UI
 					.Translate();
 			}
 
-			internal bool dgb(Notification<TradeNotificationData> notif, NotificationContext context)
+			internal bool OnTradeClicked(Notification<TradeNotificationData> notif, NotificationContext context)
 			{
 				Vector2 vector = new Vector2(0.5f, 0.5f);
 				WorldPosition position = new WorldPosition(notif.Data.ResourceTileIndex);
@@ -364,7 +364,7 @@ namespace Cyrotor.Mercury.UI
 				return true;
 			}
 
-			internal string dgc(Notification<TradeRoadDestroyedOriginNotificationData> notif, NotificationContext context)
+			internal string GetTradeRoadDestroyedOriginDescription(Notification<TradeRoadDestroyedOriginNotificationData> notif, NotificationContext context)
 			{
 				Cyrotor.UI.UIMapper notificationUIMapper = Utils.DataUtils.GetNotificationUIMapper<TradeRoadDestroyedOriginNotificationData>();
 				string empireName = Utils.GameUtils.GetEmpireName(notif.Data.DestinationEmpireIndex, global::Cyrotor.Mercury.UI.EmpireColor.PrimaryAlt);
@@ -378,7 +378,7 @@ namespace Cyrotor.Mercury.UI
 			/// extractor; otherwise the camera centers on the resource tile, provided it is not
 			/// negative.
 			/// </summary>
-			internal bool dgd(Notification<TradeRoadDestroyedOriginNotificationData> notif, NotificationContext context)
+			internal bool OnTradeRoadDestroyedOriginClicked(Notification<TradeRoadDestroyedOriginNotificationData> notif, NotificationContext context)
 			{
 				if (notif.Data.ExtractorGUID == SimulationEntityGUID.Zero)
 				{
@@ -399,7 +399,7 @@ namespace Cyrotor.Mercury.UI
 				return true;
 			}
 
-			internal string dge(Notification<TradeRoadDestroyedDestinationNotificationData> notif, NotificationContext context)
+			internal string GetTradeRoadDestroyedDestinationDescription(Notification<TradeRoadDestroyedDestinationNotificationData> notif, NotificationContext context)
 			{
 				Cyrotor.UI.UIMapper notificationUIMapper = Utils.DataUtils.GetNotificationUIMapper<TradeRoadDestroyedDestinationNotificationData>();
 				string empireName = Utils.GameUtils.GetEmpireName(notif.Data.OriginEmpireIndex, global::Cyrotor.Mercury.UI.EmpireColor.PrimaryAlt);
@@ -411,7 +411,7 @@ namespace Cyrotor.Mercury.UI
 			/// Same rule as the origin handler, but keyed on the origin empire, because this notice
 			/// is shown to the destination side of the route.
 			/// </summary>
-			internal bool dgf(Notification<TradeRoadDestroyedDestinationNotificationData> notif, NotificationContext context)
+			internal bool OnTradeRoadDestroyedDestinationClicked(Notification<TradeRoadDestroyedDestinationNotificationData> notif, NotificationContext context)
 			{
 				if (notif.Data.ExtractorGUID == SimulationEntityGUID.Zero)
 				{
@@ -432,7 +432,7 @@ namespace Cyrotor.Mercury.UI
 				return true;
 			}
 
-			internal string dgg(Notification<TradeRoadFreezedOriginNotificationData> notif, NotificationContext context)
+			internal string GetTradeRoadFreezedOriginDescription(Notification<TradeRoadFreezedOriginNotificationData> notif, NotificationContext context)
 			{
 				Cyrotor.UI.UIMapper notificationUIMapper = Utils.DataUtils.GetNotificationUIMapper<TradeRoadFreezedOriginNotificationData>();
 				string empireName = Utils.GameUtils.GetEmpireName(notif.Data.OtherEmpireIndex, global::Cyrotor.Mercury.UI.EmpireColor.PrimaryAlt);
@@ -444,7 +444,7 @@ namespace Cyrotor.Mercury.UI
 			/// Same extractor, major-empire and tile rules as the destroyed-route handlers, keyed
 			/// on OtherEmpireIndex.
 			/// </summary>
-			internal bool dgh(Notification<TradeRoadFreezedOriginNotificationData> notif, NotificationContext context)
+			internal bool OnTradeRoadFreezedOriginClicked(Notification<TradeRoadFreezedOriginNotificationData> notif, NotificationContext context)
 			{
 				if (notif.Data.ExtractorGUID == SimulationEntityGUID.Zero)
 				{
@@ -465,7 +465,7 @@ namespace Cyrotor.Mercury.UI
 				return true;
 			}
 
-			internal string dgi(Notification<TradeRoadFreezedDestinationNotificationData> notif, NotificationContext context)
+			internal string GetTradeRoadFreezedDestinationDescription(Notification<TradeRoadFreezedDestinationNotificationData> notif, NotificationContext context)
 			{
 				Cyrotor.UI.UIMapper notificationUIMapper = Utils.DataUtils.GetNotificationUIMapper<TradeRoadFreezedDestinationNotificationData>();
 				string empireName = Utils.GameUtils.GetEmpireName(notif.Data.OtherEmpireIndex, global::Cyrotor.Mercury.UI.EmpireColor.PrimaryAlt);
@@ -476,7 +476,7 @@ namespace Cyrotor.Mercury.UI
 			/// <summary>
 			/// Same extractor, major-empire and tile rules as the other frozen-route handler.
 			/// </summary>
-			internal bool dgj(Notification<TradeRoadFreezedDestinationNotificationData> notif, NotificationContext context)
+			internal bool OnTradeRoadFreezedDestinationClicked(Notification<TradeRoadFreezedDestinationNotificationData> notif, NotificationContext context)
 			{
 				if (notif.Data.ExtractorGUID == SimulationEntityGUID.Zero)
 				{
@@ -503,7 +503,7 @@ namespace Cyrotor.Mercury.UI
 			/// TradeRansackGainedNotificationData notification, or the cast throws. A length of 0
 			/// yields FixedPoint.Zero.
 			/// </summary>
-			internal string dgk(global::Cyrotor.Mercury.Interop.Notification[] notifs, int length)
+			internal string GetTradeRansackGainedStackableDescription(global::Cyrotor.Mercury.Interop.Notification[] notifs, int length)
 			{
 				FixedPoint fixedPoint = FixedPoint.Zero;
 				for (int i = 0; i < length; i++)
@@ -526,7 +526,7 @@ namespace Cyrotor.Mercury.UI
 			/// Prefers the ransacked tile and falls back to the resource tile when it is negative.
 			/// If both are negative the camera stays put and false is returned.
 			/// </summary>
-			internal bool dgl(Notification<TradeRansackGainedNotificationData> notif, NotificationContext context)
+			internal bool OnTradeRansackGainedClicked(Notification<TradeRansackGainedNotificationData> notif, NotificationContext context)
 			{
 				int num = notif.Data.RansackedTileIndex;
 				if (num < 0)
@@ -541,7 +541,7 @@ namespace Cyrotor.Mercury.UI
 				return false;
 			}
 
-			internal IIntrusiveWindow dgm()
+			internal IIntrusiveWindow GetYourEmpireHasBeenEliminatedIntrusiveWindow()
 			{
 				return Helpers.WindowsUtils.GetWindow<NotificationImmersiveWindow>();
 			}
@@ -550,7 +550,7 @@ namespace Cyrotor.Mercury.UI
 			/// A negative initiator means no empire caused the elimination, so the template without
 			/// the initiator is used and takes no arguments.
 			/// </summary>
-			internal string dgn(Notification<YourEmpireHasBeenEliminatedNotificationData> notif, NotificationContext context)
+			internal string GetYourEmpireHasBeenEliminatedDescription(Notification<YourEmpireHasBeenEliminatedNotificationData> notif, NotificationContext context)
 			{
 				if (notif.Data.EliminationInitiator >= 0)
 				{
@@ -566,7 +566,7 @@ namespace Cyrotor.Mercury.UI
 			/// The fame gain goes into the template as text through ToString, not through amount
 			/// formatting.
 			/// </summary>
-			internal string dgo(Notification<FameChallengeResultNotificationData> notif, NotificationContext context)
+			internal string GetFameChallengeResultDescription(Notification<FameChallengeResultNotificationData> notif, NotificationContext context)
 			{
 				Cyrotor.UI.UIMapper notificationUIMapper = Utils.DataUtils.GetNotificationUIMapper<FameChallengeResultNotificationData>();
 				if (notificationUIMapper == null)
@@ -581,7 +581,7 @@ namespace Cyrotor.Mercury.UI
 			/// <summary>
 			/// No navigation; it returns true only to report the click as handled.
 			/// </summary>
-			internal bool dgp(Notification<FameChallengeResultNotificationData> n, NotificationContext c)
+			internal bool OnFameChallengeResultClicked(Notification<FameChallengeResultNotificationData> n, NotificationContext c)
 			{
 				return true;
 			}
