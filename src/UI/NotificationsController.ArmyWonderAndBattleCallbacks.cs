@@ -12,18 +12,18 @@ namespace Cyrotor.Mercury.UI
 		
 		private static bool FocusArmyLostAtSea(Interop.Notification<ArmyLostAtSeaNotificationData> notif, NotificationContext context)
 		{
-			int num;
+			int armyIndex;
 			// The army may already be gone from the presentation snapshot by the time the
 			// notification is clicked; in that case no focus happens and false is returned.
-			if (!Snapshots.GameSnapshot.PresentationData.TryGetIndexForArmy(notif.Data.ArmyGUID, out num))
+			if (!Snapshots.GameSnapshot.PresentationData.TryGetIndexForArmy(notif.Data.ArmyGUID, out armyIndex))
 			{
 				return false;
 			}
 			// The viewport point at the centre of the screen, so the army's tile is placed
 			// mid-view.
-			Vector2 vector = new Vector2(0.5f, 0.5f);
-			WorldPosition position = new WorldPosition(Snapshots.GameSnapshot.PresentationData.ArmyInfo[num].TileIndex);
-			Cyrotor.Mercury.Presentation.Presentation.PresentationCameraController.FocusCameraAt(position, vector, 0.05f, 1f);
+			Vector2 screenCenter = new Vector2(0.5f, 0.5f);
+			WorldPosition position = new WorldPosition(Snapshots.GameSnapshot.PresentationData.ArmyInfo[armyIndex].TileIndex);
+			Cyrotor.Mercury.Presentation.Presentation.PresentationCameraController.FocusCameraAt(position, screenCenter, 0.05f, 1f);
 			// After focusing, the cursor switches to this army so the player can act on it right
 			// away.
 			Cyrotor.Mercury.Presentation.Presentation.PresentationCursorController.ChangeToArmyCursor(notif.Data.ArmyGUID);
@@ -38,9 +38,9 @@ namespace Cyrotor.Mercury.UI
 			{
 				return false;
 			}
-			Vector2 vector = new Vector2(0.5f, 0.5f);
+			Vector2 screenCenter = new Vector2(0.5f, 0.5f);
 			WorldPosition position = new WorldPosition(notif.Data.TileIndex);
-			Cyrotor.Mercury.Presentation.Presentation.PresentationCameraController.FocusCameraAt(position, vector, 0.05f, 1f);
+			Cyrotor.Mercury.Presentation.Presentation.PresentationCameraController.FocusCameraAt(position, screenCenter, 0.05f, 1f);
 			return true;
 		}
 
@@ -50,9 +50,9 @@ namespace Cyrotor.Mercury.UI
 			{
 				return false;
 			}
-			Vector2 vector = new Vector2(0.5f, 0.5f);
+			Vector2 screenCenter = new Vector2(0.5f, 0.5f);
 			WorldPosition position = new WorldPosition(notif.Data.TileIndex);
-			Cyrotor.Mercury.Presentation.Presentation.PresentationCameraController.FocusCameraAt(position, vector, 0.05f, 1f);
+			Cyrotor.Mercury.Presentation.Presentation.PresentationCameraController.FocusCameraAt(position, screenCenter, 0.05f, 1f);
 			return true;
 		}
 
@@ -62,9 +62,9 @@ namespace Cyrotor.Mercury.UI
 			{
 				return false;
 			}
-			Vector2 vector = new Vector2(0.5f, 0.5f);
+			Vector2 screenCenter = new Vector2(0.5f, 0.5f);
 			WorldPosition position = new WorldPosition(notif.Data.TileIndex);
-			Cyrotor.Mercury.Presentation.Presentation.PresentationCameraController.FocusCameraAt(position, vector, 0.05f, 1f);
+			Cyrotor.Mercury.Presentation.Presentation.PresentationCameraController.FocusCameraAt(position, screenCenter, 0.05f, 1f);
 			return true;
 		}
 
@@ -92,30 +92,30 @@ namespace Cyrotor.Mercury.UI
 			UIMapper notificationUIMapper = Utils.DataUtils.GetNotificationUIMapper<ArtificialWonderCompletedByYouNotificationData>();
 			// The wonder index is used directly into the snapshot array, so it has to be in range
 			// for the current wonders snapshot.
-			ref ArtificialWonderInfo ptr = ref Snapshots.ArtificialWondersSnapshot.PresentationData.ArtificialWonderInfo[notif.Data.ArtificialWonderIndex];
-			return Utils.TextUtils.Localize(notificationUIMapper.Title, Utils.DataUtils.GetLocalizedTitle(ptr.Definition.Name), false);
+			ref ArtificialWonderInfo wonderInfo = ref Snapshots.ArtificialWondersSnapshot.PresentationData.ArtificialWonderInfo[notif.Data.ArtificialWonderIndex];
+			return Utils.TextUtils.Localize(notificationUIMapper.Title, Utils.DataUtils.GetLocalizedTitle(wonderInfo.Definition.Name), false);
 		}
 
 		private static UITexture GetArtificialWonderCompletedImage(Interop.Notification<ArtificialWonderCompletedByYouNotificationData> notif, NotificationContext context)
 		{
-			ref ArtificialWonderInfo ptr = ref Snapshots.ArtificialWondersSnapshot.PresentationData.ArtificialWonderInfo[notif.Data.ArtificialWonderIndex];
-			return Utils.DataUtils.GetImage(ptr.Definition.Name, Helpers.DataUtils.ImageSize.Tooltip);
+			ref ArtificialWonderInfo wonderInfo = ref Snapshots.ArtificialWondersSnapshot.PresentationData.ArtificialWonderInfo[notif.Data.ArtificialWonderIndex];
+			return Utils.DataUtils.GetImage(wonderInfo.Definition.Name, Helpers.DataUtils.ImageSize.Tooltip);
 		}
 
 		private static NarratorData GetArtificialWonderCompletedNarrator(Interop.Notification<ArtificialWonderCompletedByYouNotificationData> notif, NotificationContext context)
 		{
-			ref ArtificialWonderInfo ptr = ref Snapshots.ArtificialWondersSnapshot.PresentationData.ArtificialWonderInfo[notif.Data.ArtificialWonderIndex];
+			ref ArtificialWonderInfo wonderInfo = ref Snapshots.ArtificialWondersSnapshot.PresentationData.ArtificialWonderInfo[notif.Data.ArtificialWonderIndex];
 			return new NarratorData
 			{
-				Name = ptr.Definition.Name,
+				Name = wonderInfo.Definition.Name,
 				EntryType = NarratorEntryType.ArtificialWonder
 			};
 		}
 
 		private static bool FocusArtificialWonderCompleted(Interop.Notification<ArtificialWonderCompletedByYouNotificationData> notif, NotificationContext context)
 		{
-			ref ArtificialWonderInfo ptr = ref Snapshots.ArtificialWondersSnapshot.PresentationData.ArtificialWonderInfo[notif.Data.ArtificialWonderIndex];
-			Cyrotor.Mercury.Presentation.Presentation.PresentationCameraController.CenterCameraAt(ptr.TileIndex);
+			ref ArtificialWonderInfo wonderInfo = ref Snapshots.ArtificialWondersSnapshot.PresentationData.ArtificialWonderInfo[notif.Data.ArtificialWonderIndex];
+			Cyrotor.Mercury.Presentation.Presentation.PresentationCameraController.CenterCameraAt(wonderInfo.TileIndex);
 			return true;
 		}
 
@@ -142,26 +142,26 @@ namespace Cyrotor.Mercury.UI
 				// third argument depends on the context.
 				Utils.GameUtils.StringBuilder.AppendLine(Utils.TextUtils.Localize("%DiplomaticCrisisPanelSurrenderPanelSubmissionVassalTitle", Utils.GameUtils.GetEmpireName(notif.Data.OtherEmpireIndex, EmpireColor.Highlighted, context == NotificationContext.Immersive, false), false));
 			}
-			int num = notif.Data.IncludedDemands.Length;
-			for (int i = 0; i < num; i++)
+			int demandCount = notif.Data.IncludedDemands.Length;
+			for (int i = 0; i < demandCount; i++)
 			{
-				ref SurrenderDemandInfo ptr = ref notif.Data.IncludedDemands[i];
-				Utils.GameUtils.StringBuilder.AppendLine(Utils.GameUtils.Diplomacy.LocalizeDemandGainTitle(ptr.DemandGainType, ref ptr.DemandGain, notif.Data.OtherEmpireIndex));
+				ref SurrenderDemandInfo demandInfo = ref notif.Data.IncludedDemands[i];
+				Utils.GameUtils.StringBuilder.AppendLine(Utils.GameUtils.Diplomacy.LocalizeDemandGainTitle(demandInfo.DemandGainType, ref demandInfo.DemandGain, notif.Data.OtherEmpireIndex));
 			}
-			int num2 = notif.Data.SurrenderTerritories.Length;
-			for (int j = 0; j < num2; j++)
+			int territoryCount = notif.Data.SurrenderTerritories.Length;
+			for (int j = 0; j < territoryCount; j++)
 			{
-				ref SurrenderTerritoryInfo ptr2 = ref notif.Data.SurrenderTerritories[j];
+				ref SurrenderTerritoryInfo surrenderTerritory = ref notif.Data.SurrenderTerritories[j];
 				// Only territories flagged as included are listed; the surrender array may carry
 				// territories that were offered but not taken.
-				if (ptr2.Included)
+				if (surrenderTerritory.Included)
 				{
 					// The territory index from the surrender entry reads the presentation snapshot
 					// directly, so it must be valid in the current territory table or this throws.
-					ref TerritoryInfo ptr3 = ref Snapshots.GameSnapshot.PresentationData.TerritoryInfo.Data[ptr2.TerritoryIndex];
+					ref TerritoryInfo territoryInfo = ref Snapshots.GameSnapshot.PresentationData.TerritoryInfo.Data[surrenderTerritory.TerritoryIndex];
 					DemandGain demandGain = new DemandGain
 					{
-						GainGuid = ptr3.GUID
+						GainGuid = territoryInfo.GUID
 					};
 					Utils.GameUtils.StringBuilder.AppendLine(Utils.GameUtils.Diplomacy.LocalizeDemandGainTitle(DemandGainType.Territory, ref demandGain, notif.Data.OtherEmpireIndex));
 				}
@@ -195,8 +195,8 @@ namespace Cyrotor.Mercury.UI
 		private static string GetArtificialWonderDestroyedTitle(Interop.Notification<ArtificialWonderDestroyedNotificationData> notif, NotificationContext context)
 		{
 			UIMapper notificationUIMapper = Utils.DataUtils.GetNotificationUIMapper<ArtificialWonderDestroyedNotificationData>();
-			ref ArtificialWonderInfo ptr = ref Snapshots.ArtificialWondersSnapshot.PresentationData.ArtificialWonderInfo[notif.Data.ArtificialWonderIndex];
-			return Utils.TextUtils.Localize(notificationUIMapper.Title, Utils.DataUtils.GetTitle(ptr.Definition.Name), false);
+			ref ArtificialWonderInfo wonderInfo = ref Snapshots.ArtificialWondersSnapshot.PresentationData.ArtificialWonderInfo[notif.Data.ArtificialWonderIndex];
+			return Utils.TextUtils.Localize(notificationUIMapper.Title, Utils.DataUtils.GetTitle(wonderInfo.Definition.Name), false);
 		}
 
 		private static string GetArtificialWonderDestroyedDescription(Interop.Notification<ArtificialWonderDestroyedNotificationData> notif, NotificationContext context)
@@ -227,14 +227,14 @@ namespace Cyrotor.Mercury.UI
 
 		private static bool FocusArtificialWonderDestroyed(Interop.Notification<ArtificialWonderDestroyedNotificationData> notif, NotificationContext context)
 		{
-			ref ArtificialWonderInfo ptr = ref Snapshots.ArtificialWondersSnapshot.PresentationData.ArtificialWonderInfo[notif.Data.ArtificialWonderIndex];
+			ref ArtificialWonderInfo wonderInfo = ref Snapshots.ArtificialWondersSnapshot.PresentationData.ArtificialWonderInfo[notif.Data.ArtificialWonderIndex];
 			// The camera only moves to an explored tile so that clicking the notification cannot
 			// reveal unexplored map; returning false reports that nothing was focused.
-			if (!Cyrotor.Mercury.Presentation.Presentation.PresentationVisibilityController.IsTileExplored(ptr.TileIndex))
+			if (!Cyrotor.Mercury.Presentation.Presentation.PresentationVisibilityController.IsTileExplored(wonderInfo.TileIndex))
 			{
 				return false;
 			}
-			Cyrotor.Mercury.Presentation.Presentation.PresentationCameraController.CenterCameraAt(ptr.TileIndex);
+			Cyrotor.Mercury.Presentation.Presentation.PresentationCameraController.CenterCameraAt(wonderInfo.TileIndex);
 			return true;
 		}
 
@@ -319,32 +319,32 @@ namespace Cyrotor.Mercury.UI
 		/// </summary>
 		private static bool IsBattleWonSiegeWithoutSettlement(Interop.Notification<BattleWonNotificationData> notif)
 		{
-			ref TileInfo ptr = ref Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.TileInfo.Data[notif.Data.BattlePosition.ToTileIndex()];
+			ref TileInfo tileInfo = ref Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.TileInfo.Data[notif.Data.BattlePosition.ToTileIndex()];
 			// The territory index from the tile info is cast to int because the tile stores it in
 			// a narrower type.
-			ref TerritoryInfo ptr2 = ref Snapshots.GameSnapshot.PresentationData.TerritoryInfo.Data[(int)ptr.TerritoryIndex];
-			return Snapshots.GameSnapshot.PresentationData.GetIndexForSettlement(ptr2.SettlementGUID) < 0 && notif.Data.IsSiege;
+			ref TerritoryInfo territoryInfo = ref Snapshots.GameSnapshot.PresentationData.TerritoryInfo.Data[(int)tileInfo.TerritoryIndex];
+			return Snapshots.GameSnapshot.PresentationData.GetIndexForSettlement(territoryInfo.SettlementGUID) < 0 && notif.Data.IsSiege;
 		}
 
 		private static string GetBattleWonTitle(Interop.Notification<BattleWonNotificationData> notif, NotificationContext context)
 		{
 			UIMapper notificationUIMapper = Utils.DataUtils.GetNotificationUIMapper<BattleWonNotificationData>();
-			ref TileInfo ptr = ref Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.TileInfo.Data[notif.Data.BattlePosition.ToTileIndex()];
-			ref TerritoryInfo ptr2 = ref Snapshots.GameSnapshot.PresentationData.TerritoryInfo.Data[(int)ptr.TerritoryIndex];
-			int settlementIndex = Snapshots.GameSnapshot.PresentationData.GetIndexForSettlement(ptr2.SettlementGUID);
+			ref TileInfo tileInfo = ref Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.TileInfo.Data[notif.Data.BattlePosition.ToTileIndex()];
+			ref TerritoryInfo territoryInfo = ref Snapshots.GameSnapshot.PresentationData.TerritoryInfo.Data[(int)tileInfo.TerritoryIndex];
+			int settlementIndex = Snapshots.GameSnapshot.PresentationData.GetIndexForSettlement(territoryInfo.SettlementGUID);
 			// The battle name depends on the territory, the settlement, which may be negative when
 			// absent, and whether it was a siege.
-			string localizedBattleName = Utils.GameUtils.MilitaryForce.GetLocalizedBattleName((int)ptr.TerritoryIndex, settlementIndex, notif.Data.IsSiege, false);
+			string localizedBattleName = Utils.GameUtils.MilitaryForce.GetLocalizedBattleName((int)tileInfo.TerritoryIndex, settlementIndex, notif.Data.IsSiege, false);
 			return Utils.TextUtils.Localize(notificationUIMapper.Title, localizedBattleName, false);
 		}
 
 		private static string GetBattleWonDescription(Interop.Notification<BattleWonNotificationData> notif, NotificationContext context)
 		{
 			UIMapper notificationUIMapper = Utils.DataUtils.GetNotificationUIMapper<BattleWonNotificationData>();
-			ref TileInfo ptr = ref Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.TileInfo.Data[notif.Data.BattlePosition.ToTileIndex()];
-			ref TerritoryInfo ptr2 = ref Snapshots.GameSnapshot.PresentationData.TerritoryInfo.Data[(int)ptr.TerritoryIndex];
-			int settlementIndex = Snapshots.GameSnapshot.PresentationData.GetIndexForSettlement(ptr2.SettlementGUID);
-			string localizedBattleName = Utils.GameUtils.MilitaryForce.GetLocalizedBattleName((int)ptr.TerritoryIndex, settlementIndex, notif.Data.IsSiege, false);
+			ref TileInfo tileInfo = ref Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.TileInfo.Data[notif.Data.BattlePosition.ToTileIndex()];
+			ref TerritoryInfo territoryInfo = ref Snapshots.GameSnapshot.PresentationData.TerritoryInfo.Data[(int)tileInfo.TerritoryIndex];
+			int settlementIndex = Snapshots.GameSnapshot.PresentationData.GetIndexForSettlement(territoryInfo.SettlementGUID);
+			string localizedBattleName = Utils.GameUtils.MilitaryForce.GetLocalizedBattleName((int)tileInfo.TerritoryIndex, settlementIndex, notif.Data.IsSiege, false);
 			string empireName = Utils.GameUtils.GetEmpireName(notif.Data.OtherEmpireIndex, EmpireColor.Highlighted, false, false);
 			// The moral gain is passed as a float so the localized template can format it as a
 			// number.
@@ -370,18 +370,18 @@ namespace Cyrotor.Mercury.UI
 			{
 				uIMapper = Utils.DataUtils.GetNotificationUIMapper<BattleLostNotificationData>();
 			}
-			ref TileInfo ptr = ref Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.TileInfo.Data[notif.Data.BattlePosition.ToTileIndex()];
-			ref TerritoryInfo ptr2 = ref Snapshots.GameSnapshot.PresentationData.TerritoryInfo.Data[(int)ptr.TerritoryIndex];
-			int settlementIndex = Snapshots.GameSnapshot.PresentationData.GetIndexForSettlement(ptr2.SettlementGUID);
-			string localizedBattleName = Utils.GameUtils.MilitaryForce.GetLocalizedBattleName((int)ptr.TerritoryIndex, settlementIndex, notif.Data.IsSiege, false);
+			ref TileInfo tileInfo = ref Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.TileInfo.Data[notif.Data.BattlePosition.ToTileIndex()];
+			ref TerritoryInfo territoryInfo = ref Snapshots.GameSnapshot.PresentationData.TerritoryInfo.Data[(int)tileInfo.TerritoryIndex];
+			int settlementIndex = Snapshots.GameSnapshot.PresentationData.GetIndexForSettlement(territoryInfo.SettlementGUID);
+			string localizedBattleName = Utils.GameUtils.MilitaryForce.GetLocalizedBattleName((int)tileInfo.TerritoryIndex, settlementIndex, notif.Data.IsSiege, false);
 			return Utils.TextUtils.Localize(uIMapper.Title, localizedBattleName, false);
 		}
 
 		private static bool IsBattleLostSiegeWithoutSettlement(Interop.Notification<BattleLostNotificationData> notif)
 		{
-			ref TileInfo ptr = ref Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.TileInfo.Data[notif.Data.BattlePosition.ToTileIndex()];
-			ref TerritoryInfo ptr2 = ref Snapshots.GameSnapshot.PresentationData.TerritoryInfo.Data[(int)ptr.TerritoryIndex];
-			return Snapshots.GameSnapshot.PresentationData.GetIndexForSettlement(ptr2.SettlementGUID) < 0 && notif.Data.IsSiege;
+			ref TileInfo tileInfo = ref Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.TileInfo.Data[notif.Data.BattlePosition.ToTileIndex()];
+			ref TerritoryInfo territoryInfo = ref Snapshots.GameSnapshot.PresentationData.TerritoryInfo.Data[(int)tileInfo.TerritoryIndex];
+			return Snapshots.GameSnapshot.PresentationData.GetIndexForSettlement(territoryInfo.SettlementGUID) < 0 && notif.Data.IsSiege;
 		}
 
 		private static string GetBattleLostDescription(Interop.Notification<BattleLostNotificationData> notif, NotificationContext context)
@@ -410,20 +410,20 @@ namespace Cyrotor.Mercury.UI
 		private static string GetBombardmentSufferedTitle(Interop.Notification<BombardmentSufferedNotificationData> notif, NotificationContext context)
 		{
 			UIMapper notificationUIMapper = Utils.DataUtils.GetNotificationUIMapper<BombardmentSufferedNotificationData>();
-			ref BombardmentAftermathStack ptr = ref Snapshots.BombardmentAftermathSnapshot.PresentationData.BombardmentAftermathStack.Data[notif.Data.StackPoolAllocationIndex];
+			ref BombardmentAftermathStack aftermathStack = ref Snapshots.BombardmentAftermathSnapshot.PresentationData.BombardmentAftermathStack.Data[notif.Data.StackPoolAllocationIndex];
 			// The title shows how many aftermath entries the bombardment stack holds, cast to
 			// float for the number formatter.
-			return Utils.TextUtils.Localize(notificationUIMapper.Title, (float)ptr.AftermathAllocationIndexCount, false);
+			return Utils.TextUtils.Localize(notificationUIMapper.Title, (float)aftermathStack.AftermathAllocationIndexCount, false);
 		}
 
 		private static string GetBombardmentSufferedDescription(Interop.Notification<BombardmentSufferedNotificationData> notif, NotificationContext context)
 		{
 			UIMapper notificationUIMapper = Utils.DataUtils.GetNotificationUIMapper<BombardmentSufferedNotificationData>();
-			ref BombardmentAftermathStack ptr = ref Snapshots.BombardmentAftermathSnapshot.PresentationData.BombardmentAftermathStack.Data[notif.Data.StackPoolAllocationIndex];
+			ref BombardmentAftermathStack aftermathStack = ref Snapshots.BombardmentAftermathSnapshot.PresentationData.BombardmentAftermathStack.Data[notif.Data.StackPoolAllocationIndex];
 			string term = string.Empty;
 			// One striker is named, with stealth applied so a hidden attacker's identity is
 			// masked; when strikes came from several empires a generic key is used instead.
-			if (ptr.IsFromTheSameStriker())
+			if (aftermathStack.IsFromTheSameStriker())
 			{
 				term = Utils.GameUtils.GetEmpireName(notif.Data.StrikerEmpire, EmpireColor.Highlighted, false, notif.Data.IsStealthy);
 			}
@@ -444,9 +444,9 @@ namespace Cyrotor.Mercury.UI
 			{
 				return false;
 			}
-			Vector2 vector = new Vector2(0.5f, 0.5f);
+			Vector2 screenCenter = new Vector2(0.5f, 0.5f);
 			WorldPosition position = new WorldPosition(presentationData.BombardmentAftermathStack[stackPoolAllocationIndex].TileIndex);
-			Cyrotor.Mercury.Presentation.Presentation.PresentationCameraController.FocusCameraAt(position, vector, 0.05f, 1f);
+			Cyrotor.Mercury.Presentation.Presentation.PresentationCameraController.FocusCameraAt(position, screenCenter, 0.05f, 1f);
 			return true;
 		}
 
@@ -463,9 +463,9 @@ namespace Cyrotor.Mercury.UI
 			string empireName = Utils.GameUtils.GetEmpireName(notif.Data.OtherEmpireIndex, EmpireColor.Highlighted, context == NotificationContext.Immersive, false);
 			// Both morals are formatted the same way, with no rounding, so the two numbers in the
 			// description can be compared directly.
-			string text = Utils.FormatUtils.FormatAmount(notif.Data.EmpireMoral, false, Rounding.None, false, 0, false);
-			string text2 = Utils.FormatUtils.FormatAmount(notif.Data.OtherEmpireMoral, false, Rounding.None, false, 0, false);
-			return Utils.TextUtils.Localize(notificationUIMapper.Description, empireName, text, text2, false, false, false);
+			string empireMoral = Utils.FormatUtils.FormatAmount(notif.Data.EmpireMoral, false, Rounding.None, false, 0, false);
+			string otherEmpireMoral = Utils.FormatUtils.FormatAmount(notif.Data.OtherEmpireMoral, false, Rounding.None, false, 0, false);
+			return Utils.TextUtils.Localize(notificationUIMapper.Description, empireName, empireMoral, otherEmpireMoral, false, false, false);
 		}
 	}
 }

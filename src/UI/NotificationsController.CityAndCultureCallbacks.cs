@@ -143,13 +143,13 @@ namespace Cyrotor.Mercury.UI
 
 			internal bool OnCityStagnationClicked(Notification<CityStagnationNotificationData> notif, NotificationContext context)
 			{
-				int num = -1;
-				if (!Snapshots.GameSnapshot.PresentationData.TryGetIndexForSettlement(notif.Data.SettlementGUID, out num))
+				int settlementIndex = -1;
+				if (!Snapshots.GameSnapshot.PresentationData.TryGetIndexForSettlement(notif.Data.SettlementGUID, out settlementIndex))
 				{
 					return false;
 				}
 				Vector2 centerOffset = new Vector2(0.5f, 0.5f);
-				WorldPosition worldPosition = new WorldPosition(Snapshots.GameSnapshot.PresentationData.SettlementInfo[num].TileIndex);
+				WorldPosition worldPosition = new WorldPosition(Snapshots.GameSnapshot.PresentationData.SettlementInfo[settlementIndex].TileIndex);
 				Presentation.Presentation.PresentationCameraController.FocusCameraAt(worldPosition, centerOffset, 0.05f, 1f);
 				return true;
 			}
@@ -178,13 +178,13 @@ namespace Cyrotor.Mercury.UI
 
 			internal bool OnCityStarvationClicked(Notification<CityStarvationNotificationData> notif, NotificationContext context)
 			{
-				int num = -1;
-				if (!Snapshots.GameSnapshot.PresentationData.TryGetIndexForSettlement(notif.Data.SettlementGUID, out num))
+				int settlementIndex = -1;
+				if (!Snapshots.GameSnapshot.PresentationData.TryGetIndexForSettlement(notif.Data.SettlementGUID, out settlementIndex))
 				{
 					return false;
 				}
 				Vector2 centerOffset = new Vector2(0.5f, 0.5f);
-				WorldPosition worldPosition = new WorldPosition(Snapshots.GameSnapshot.PresentationData.SettlementInfo[num].TileIndex);
+				WorldPosition worldPosition = new WorldPosition(Snapshots.GameSnapshot.PresentationData.SettlementInfo[settlementIndex].TileIndex);
 				Presentation.Presentation.PresentationCameraController.FocusCameraAt(worldPosition, centerOffset, 0.05f, 1f);
 				return true;
 			}
@@ -210,13 +210,13 @@ namespace Cyrotor.Mercury.UI
 
 			internal bool OnCityThreatOfStarvationClicked(Notification<CityThreatOfStarvationNotificationData> notif, NotificationContext context)
 			{
-				int num = -1;
-				if (!Snapshots.GameSnapshot.PresentationData.TryGetIndexForSettlement(notif.Data.SettlementGUID, out num))
+				int settlementIndex = -1;
+				if (!Snapshots.GameSnapshot.PresentationData.TryGetIndexForSettlement(notif.Data.SettlementGUID, out settlementIndex))
 				{
 					return false;
 				}
 				Vector2 centerOffset = new Vector2(0.5f, 0.5f);
-				WorldPosition worldPosition = new WorldPosition(Snapshots.GameSnapshot.PresentationData.SettlementInfo[num].TileIndex);
+				WorldPosition worldPosition = new WorldPosition(Snapshots.GameSnapshot.PresentationData.SettlementInfo[settlementIndex].TileIndex);
 				Presentation.Presentation.PresentationCameraController.FocusCameraAt(worldPosition, centerOffset, 0.05f, 1f);
 				return true;
 			}
@@ -242,17 +242,17 @@ namespace Cyrotor.Mercury.UI
 
 			internal string GetCompetitiveDeedLockedDescription(Notification<CompetitiveDeedLockedNotificationData> n, NotificationContext c)
 			{
-				ref CompetitiveDeedInfo ptr = ref Snapshots.FameSnapshot.PresentationData.CompetitiveDeedInfo.Data[n.Data.CompetitiveDeedIndex];
-				string text = GameUtils.CompetitiveDeeds.LocalizeTitle(ref ptr, true);
+				ref CompetitiveDeedInfo deedInfo = ref Snapshots.FameSnapshot.PresentationData.CompetitiveDeedInfo.Data[n.Data.CompetitiveDeedIndex];
+				string deedTitle = GameUtils.CompetitiveDeeds.LocalizeTitle(ref deedInfo, true);
 				NotificationUIMapper notificationUIMapper = DataUtils.GetNotificationUIMapper<CompetitiveDeedLockedNotificationData>();
 				// Without this check a missing mapper would throw on the Description access below;
 				// the error text carries the already localized deed title to show which deed
 				// lacked data.
 				if (notificationUIMapper == null)
 				{
-					return TextUtils.ErrorText("Missing NotificationUIMapper '" + "CompetitiveDeedLockedNotificationData" + "' (" + text + ")");
+					return TextUtils.ErrorText("Missing NotificationUIMapper '" + "CompetitiveDeedLockedNotificationData" + "' (" + deedTitle + ")");
 				}
-				return TextUtils.StartLocalize(notificationUIMapper.Description, 1).AddParam(text, true).Translate(null);
+				return TextUtils.StartLocalize(notificationUIMapper.Description, 1).AddParam(deedTitle, true).Translate(null);
 			}
 
 			internal NarratorData GetCompetitiveDeedLockedNarratorData(Notification<CompetitiveDeedLockedNotificationData> n, NotificationContext c)
@@ -347,11 +347,11 @@ namespace Cyrotor.Mercury.UI
 					Diagnostics.LogWarning("Invalid Deed index?");
 					return string.Empty;
 				}
-				ref CompetitiveDeedInfo ptr = ref Snapshots.FameSnapshot.PresentationData.CompetitiveDeedInfo.Data[notif.Data.CompetitiveDeedIndex];
+				ref CompetitiveDeedInfo deedInfo = ref Snapshots.FameSnapshot.PresentationData.CompetitiveDeedInfo.Data[notif.Data.CompetitiveDeedIndex];
 				NotificationUIMapper notificationUIMapper = DataUtils.GetNotificationUIMapper<CompetitiveDeedWonByYouNotificationData>();
 				// A missing mapper yields an error text built from the deed definition name, so a
 				// gap in the UI data is visible on screen rather than blank.
-				return notificationUIMapper != null ? TextUtils.Localize(notificationUIMapper.Title, false) : TextUtils.ErrorText(ptr.DeedDefinitionName.ToString());
+				return notificationUIMapper != null ? TextUtils.Localize(notificationUIMapper.Title, false) : TextUtils.ErrorText(deedInfo.DeedDefinitionName.ToString());
 			}
 
 			internal string GetCompetitiveDeedWonByYouDescription(Notification<CompetitiveDeedWonByYouNotificationData> notif, NotificationContext context)
@@ -362,7 +362,7 @@ namespace Cyrotor.Mercury.UI
 					Diagnostics.LogWarning("Invalid Deed index?");
 					return string.Empty;
 				}
-				ref CompetitiveDeedInfo ptr = ref Snapshots.FameSnapshot.PresentationData.CompetitiveDeedInfo.Data[notif.Data.CompetitiveDeedIndex];
+				ref CompetitiveDeedInfo deedInfo = ref Snapshots.FameSnapshot.PresentationData.CompetitiveDeedInfo.Data[notif.Data.CompetitiveDeedIndex];
 				NotificationUIMapper notificationUIMapper = DataUtils.GetNotificationUIMapper<CompetitiveDeedWonByYouNotificationData>();
 				// The builder is shared through GameUtils, so it must be cleared first or text
 				// left by an earlier caller would be prepended to this description.
@@ -371,7 +371,7 @@ namespace Cyrotor.Mercury.UI
 				GameUtils.StringBuilder.AppendLine(TextUtils.Localize(notificationUIMapper.Description, false));
 				// The deed's own localized description is appended after the generic line, giving
 				// the mapper text first and the deed details below it.
-				GameUtils.CompetitiveDeeds.LocalizeDescription(ref ptr, true, GameUtils.StringBuilder);
+				GameUtils.CompetitiveDeeds.LocalizeDescription(ref deedInfo, true, GameUtils.StringBuilder);
 				return GameUtils.StringBuilder.ToString();
 			}
 
@@ -384,13 +384,13 @@ namespace Cyrotor.Mercury.UI
 					Diagnostics.LogWarning("Invalid Deed index?");
 					return UITexture.None;
 				}
-				ref CompetitiveDeedInfo ptr = ref Snapshots.FameSnapshot.PresentationData.CompetitiveDeedInfo.Data[notif.Data.CompetitiveDeedIndex];
+				ref CompetitiveDeedInfo deedInfo = ref Snapshots.FameSnapshot.PresentationData.CompetitiveDeedInfo.Data[notif.Data.CompetitiveDeedIndex];
 				// Natural wonder deeds show the wonder's own picture at tooltip size; every other
 				// deed type uses the mapper's notification background image.
-				if (ptr.Type == CompetitiveDeedInfo.DeedType.NaturalWonder)
+				if (deedInfo.Type == CompetitiveDeedInfo.DeedType.NaturalWonder)
 				{
-					ref NaturalWonderInfo ptr2 = ref Snapshots.GameSnapshot.PresentationData.NaturalWonderInfo.Data[ptr.ElementIndex];
-					return DataUtils.GetImage(ptr2.NaturalWonderDefinitionName, Helpers.DataUtils.ImageSize.Tooltip);
+					ref NaturalWonderInfo naturalWonderInfo = ref Snapshots.GameSnapshot.PresentationData.NaturalWonderInfo.Data[deedInfo.ElementIndex];
+					return DataUtils.GetImage(naturalWonderInfo.NaturalWonderDefinitionName, Helpers.DataUtils.ImageSize.Tooltip);
 				}
 				NotificationUIMapper notificationUIMapper = DataUtils.GetNotificationUIMapper<CompetitiveDeedWonByYouNotificationData>();
 				if (notificationUIMapper == null)

@@ -365,11 +365,11 @@ namespace Cyrotor.Mercury.UI
                 string empireName = Utils.GameUtils.GetEmpireName(notif.Data.OtherEmpireIndex);
                 // If the badge has no enum mapper, the raw enum name is shown instead, so the text
                 // is never null but may be untranslated.
-                string text = enumUIMapper?.Title ?? notif.Data.Badge.ToString();
+                string badgeTitle = enumUIMapper?.Title ?? notif.Data.Badge.ToString();
                 // The arguments fill the description's placeholders in this order: empire name,
                 // badge label, badge level. Reordering them changes which value lands in which
                 // slot of every translation.
-                return Utils.TextUtils.Localize(notificationUIMapper.Description, empireName, text, notif.Data.BadgeLevel);
+                return Utils.TextUtils.Localize(notificationUIMapper.Description, empireName, badgeTitle, notif.Data.BadgeLevel);
             }
 
             /// <summary>
@@ -456,11 +456,11 @@ namespace Cyrotor.Mercury.UI
                 // Both level labels fall back to the enum's own name when no mapper is registered
                 // for that value. For example, a level with no mapper is shown as its identifier,
                 // not as an empty slot.
-                string text = enumUIMapper?.Title ?? notif.Data.OldMilitaryAgreementsLevel.ToString();
-                string text2 = enumUIMapper2?.Title ?? notif.Data.NewMilitaryAgreementsLevel.ToString();
+                string oldLevelTitle = enumUIMapper?.Title ?? notif.Data.OldMilitaryAgreementsLevel.ToString();
+                string newLevelTitle = enumUIMapper2?.Title ?? notif.Data.NewMilitaryAgreementsLevel.ToString();
                 // The old level fills the first placeholder and the new level the second. Swapping
                 // them would make a downgrade read as an upgrade.
-                return Utils.TextUtils.Localize(notificationUIMapper.Description, text, text2);
+                return Utils.TextUtils.Localize(notificationUIMapper.Description, oldLevelTitle, newLevelTitle);
             }
 
             /// <summary>
@@ -497,11 +497,11 @@ namespace Cyrotor.Mercury.UI
                 UIMapper enumUIMapper2 = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(notif.Data.NewEconomicalAgreementsLevel);
                 // The same fallback rule as the military levels: an unmapped level shows its enum
                 // name.
-                string text = enumUIMapper?.Title ?? notif.Data.OldEconomicalAgreementsLevel.ToString();
-                string text2 = enumUIMapper2?.Title ?? notif.Data.NewEconomicalAgreementsLevel.ToString();
+                string oldLevelTitle = enumUIMapper?.Title ?? notif.Data.OldEconomicalAgreementsLevel.ToString();
+                string newLevelTitle = enumUIMapper2?.Title ?? notif.Data.NewEconomicalAgreementsLevel.ToString();
                 // Argument order is old level, then new level, to match the description
                 // placeholders.
-                return Utils.TextUtils.Localize(notificationUIMapper.Description, text, text2);
+                return Utils.TextUtils.Localize(notificationUIMapper.Description, oldLevelTitle, newLevelTitle);
             }
 
             /// <summary>
@@ -537,10 +537,10 @@ namespace Cyrotor.Mercury.UI
                 UIMapper enumUIMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(notif.Data.OldCulturalAgreementsLevel);
                 UIMapper enumUIMapper2 = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(notif.Data.NewCulturalAgreementsLevel);
                 // An unmapped cultural level shows its enum name rather than a translated label.
-                string text = enumUIMapper?.Title ?? notif.Data.OldCulturalAgreementsLevel.ToString();
-                string text2 = enumUIMapper2?.Title ?? notif.Data.NewCulturalAgreementsLevel.ToString();
+                string oldLevelTitle = enumUIMapper?.Title ?? notif.Data.OldCulturalAgreementsLevel.ToString();
+                string newLevelTitle = enumUIMapper2?.Title ?? notif.Data.NewCulturalAgreementsLevel.ToString();
                 // Old level first, new level second, matching the placeholder order.
-                return Utils.TextUtils.Localize(notificationUIMapper.Description, text, text2);
+                return Utils.TextUtils.Localize(notificationUIMapper.Description, oldLevelTitle, newLevelTitle);
             }
 
             /// <summary>
@@ -577,10 +577,10 @@ namespace Cyrotor.Mercury.UI
                 UIMapper enumUIMapper2 = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(notif.Data.NewInformationAgreementsLevel);
                 // An unmapped information level shows its enum name rather than a translated
                 // label.
-                string text = enumUIMapper?.Title ?? notif.Data.OldInformationAgreementsLevel.ToString();
-                string text2 = enumUIMapper2?.Title ?? notif.Data.NewInformationAgreementsLevel.ToString();
+                string oldLevelTitle = enumUIMapper?.Title ?? notif.Data.OldInformationAgreementsLevel.ToString();
+                string newLevelTitle = enumUIMapper2?.Title ?? notif.Data.NewInformationAgreementsLevel.ToString();
                 // Old level first, new level second, matching the placeholder order.
-                return Utils.TextUtils.Localize(notificationUIMapper.Description, text, text2);
+                return Utils.TextUtils.Localize(notificationUIMapper.Description, oldLevelTitle, newLevelTitle);
             }
 
             /// <summary>

@@ -97,9 +97,9 @@ namespace Cyrotor.Mercury.UI
 				string initiatorEmpireName = GameUtils.GetEmpireName(notif.Data.InitiatorEmpireIndex, EmpireColor.Faction, false, false);
 				// If either level has no mapper, a formatted error string naming the category and
 				// level is used in its place, so Localize always gets non-null arguments.
-				string text = ((agreementUIMapper == null) ? null : agreementUIMapper.Title) ?? string.Format("Invalid agreement uiMapper for '{0}' at level '{1}'", notif.Data.AgreementCategory, notif.Data.CurrentAgreementsLevel);
+				string agreementTitle = ((agreementUIMapper == null) ? null : agreementUIMapper.Title) ?? string.Format("Invalid agreement uiMapper for '{0}' at level '{1}'", notif.Data.AgreementCategory, notif.Data.CurrentAgreementsLevel);
 				string newLevel = ((agreementUIMapper2 != null) ? agreementUIMapper2.Title : null) ?? string.Format("Invalid agreement uiMapper for '{0}' at level '{1}'", notif.Data.AgreementCategory, notif.Data.CurrentAgreementsLevel + 1);
-				return TextUtils.Localize(notificationUIMapper.Description, initiatorEmpireName, text, newLevel, false, false, false);
+				return TextUtils.Localize(notificationUIMapper.Description, initiatorEmpireName, agreementTitle, newLevel, false, false, false);
 			}
 
 			internal bool OnDiplomaticAgreementRefusedClicked(Notification<DiplomaticAgreementRefusedNotificationData> notif, Context context)
@@ -137,8 +137,8 @@ namespace Cyrotor.Mercury.UI
 				}
 				// Only the level actually signed is described, unlike the refusal text, which also
 				// names the next level.
-				string text = GameUtils.GetAgreementUIMapper(notif.Data.SignedAgreementCategory, notif.Data.SignedAgreementsLevel)?.Title ?? string.Format("Invalid agreement uiMapper for '{0}' at level '{1}'", notif.Data.SignedAgreementCategory, notif.Data.SignedAgreementsLevel);
-				return TextUtils.Localize(notificationUIMapper.Description, text, false);
+				string agreementTitle = GameUtils.GetAgreementUIMapper(notif.Data.SignedAgreementCategory, notif.Data.SignedAgreementsLevel)?.Title ?? string.Format("Invalid agreement uiMapper for '{0}' at level '{1}'", notif.Data.SignedAgreementCategory, notif.Data.SignedAgreementsLevel);
+				return TextUtils.Localize(notificationUIMapper.Description, agreementTitle, false);
 			}
 
 			internal bool OnDiplomaticAgreementSignedClicked(Notification<DiplomaticAgreementSignedNotificationData> notif, Context context)
@@ -182,15 +182,15 @@ namespace Cyrotor.Mercury.UI
 				// Empire names are built differently for the immersive window than for the regular
 				// notification; the third argument of GetEmpireName is driven by the context.
 				string empireName = GameUtils.GetEmpireName(notif.Data.EliminatedEmpireIndex, EmpireColor.Faction, context == Context.Immersive, false);
-				string text;
+				string descriptionKey;
 				string variableValue;
 				// A negative EliminationInitiator means no empire caused the elimination, and the
 				// description without an initiator is used.
 				if (notif.Data.EliminationInitiator >= 0)
 				{
-					text = "%EmpireHasBeenEliminatedNotificationDescriptionWithInitiator";
+					descriptionKey = "%EmpireHasBeenEliminatedNotificationDescriptionWithInitiator";
 					variableValue = GameUtils.GetEmpireName(notif.Data.EliminationInitiator, EmpireColor.Faction, context == Context.Immersive, false);
-					return TextUtils.Localize(text, empireName, variableValue, false, false);
+					return TextUtils.Localize(descriptionKey, empireName, variableValue, false, false);
 				}
 				string key = "%EmpireHasBeenEliminatedNotificationDescriptionWithoutInitiator";
 				return TextUtils.Localize(key, empireName, false);
@@ -402,10 +402,10 @@ namespace Cyrotor.Mercury.UI
 
 			internal bool OnFirstArmyRespawnedClicked(Notification<FirstArmyRespawnedNotificationData> notif, Context context)
 			{
-				int num;
+				int armyIndex;
 				// The click is ignored (returns false) when the army is no longer in the snapshot,
 				// so the cursor is never set to a missing army. The found index itself is unused.
-				if (!Snapshots.GameSnapshot.PresentationData.TryGetIndexForArmy(notif.Data.ArmyGuid, out num))
+				if (!Snapshots.GameSnapshot.PresentationData.TryGetIndexForArmy(notif.Data.ArmyGuid, out armyIndex))
 				{
 					return false;
 				}
@@ -440,19 +440,19 @@ namespace Cyrotor.Mercury.UI
 
 			internal string GetFirstNationalProjectFinishedDescription(Notification<FirstNationalProjectFinishedNotificationData> notif, Context context)
 			{
-				string text = NotificationsController.FindFirstNationalProjectFinishedUIMapper(notif.Data.Family).Description;
+				string descriptionKey = NotificationsController.FindFirstNationalProjectFinishedUIMapper(notif.Data.Family).Description;
 				// When the space race victory is active, the first space race project uses a
 				// variant description that also announces the victory condition; all other
 				// families use their mapper's description.
 				if (notif.Data.Family == NotificationsController.spaceRaceFamilyName && notif.Data.IsSpaceRaceVictoryActive)
 				{
-					text = NotificationsController.spaceRaceFirstAndVictoryDescriptionVariant;
+					descriptionKey = NotificationsController.spaceRaceFirstAndVictoryDescriptionVariant;
 				}
 				// Both the description and the long description pass the empire name first and the
 				// family title second, matching the placeholder order of these keys.
 				string variableValue = DataUtils.GetLocalizedTitle(notif.Data.Family);
 				string empireName = GameUtils.GetEmpireName(notif.Data.EmpireIndex, EmpireColor.Faction, context == Context.Immersive, false);
-				return TextUtils.Localize(text, empireName, variableValue, false, false);
+				return TextUtils.Localize(descriptionKey, empireName, variableValue, false, false);
 			}
 
 			internal string GetFirstNationalProjectFinishedLongDescription(Notification<FirstNationalProjectFinishedNotificationData> notif, Context context)
@@ -518,29 +518,29 @@ namespace Cyrotor.Mercury.UI
 				{
 					GameUtils.StringBuilder.AppendLine(TextUtils.Localize("%DiplomaticCrisisPanelSurrenderPanelSubmissionVassalTitle", GameUtils.GetEmpireName(notif.Data.OtherEmpireIndex, EmpireColor.Faction, context == Context.Immersive, false), false));
 				}
-				int num = notif.Data.IncludedDemands.Length;
-				for (int i = 0; i < num; i++)
+				int demandCount = notif.Data.IncludedDemands.Length;
+				for (int i = 0; i < demandCount; i++)
 				{
 					// Elements are taken by reference because LocalizeDemandGainTitle takes the
 					// gain by ref.
-					ref SurrenderDemandInfo ptr = ref notif.Data.IncludedDemands[i];
-					GameUtils.StringBuilder.AppendLine(GameUtils.Diplomacy.LocalizeDemandGainTitle(ptr.DemandGainType, ref ptr.DemandGain, notif.Data.OtherEmpireIndex));
+					ref SurrenderDemandInfo demandInfo = ref notif.Data.IncludedDemands[i];
+					GameUtils.StringBuilder.AppendLine(GameUtils.Diplomacy.LocalizeDemandGainTitle(demandInfo.DemandGainType, ref demandInfo.DemandGain, notif.Data.OtherEmpireIndex));
 				}
-				int num2 = notif.Data.SurrenderTerritories.Length;
-				for (int j = 0; j < num2; j++)
+				int territoryCount = notif.Data.SurrenderTerritories.Length;
+				for (int j = 0; j < territoryCount; j++)
 				{
-					ref SurrenderTerritoryInfo ptr2 = ref notif.Data.SurrenderTerritories[j];
+					ref SurrenderTerritoryInfo surrenderTerritory = ref notif.Data.SurrenderTerritories[j];
 					// Only territories flagged as Included appear; the others are listed in the
 					// data but were not ceded.
-					if (ptr2.Included)
+					if (surrenderTerritory.Included)
 					{
 						// The territory index is cast from its stored type into the snapshot's
 						// TerritoryInfo array, and its GUID becomes a territory demand gain so it
 						// is worded like other demands.
-						ref TerritoryInfo ptr3 = ref Snapshots.GameSnapshot.PresentationData.TerritoryInfo.Data[(int)ptr2.TerritoryIndex];
+						ref TerritoryInfo territoryInfo = ref Snapshots.GameSnapshot.PresentationData.TerritoryInfo.Data[(int)surrenderTerritory.TerritoryIndex];
 						DemandGain demandGain = new DemandGain
 						{
-							GainGuid = ptr3.GUID
+							GainGuid = territoryInfo.GUID
 						};
 						GameUtils.StringBuilder.AppendLine(GameUtils.Diplomacy.LocalizeDemandGainTitle(DemandGainType.Territory, ref demandGain, notif.Data.OtherEmpireIndex));
 					}

@@ -60,16 +60,16 @@ namespace Cyrotor.Mercury.UI
 
             internal string GetNoRemainingCityOrArmyTitle(Cyrotor.Mercury.Interop.Notification<Cyrotor.Mercury.Interop.NoRemainingCityOrArmyNotificationData> notif, Cyrotor.Mercury.UI.NotificationContext context)
             {
-                string text = Utils.DataUtils.GetNotificationUIMapper<Cyrotor.Mercury.Interop.NoRemainingCityOrArmyNotificationData>().Title;
-                return Utils.TextUtils.Localize(text);
+                string title = Utils.DataUtils.GetNotificationUIMapper<Cyrotor.Mercury.Interop.NoRemainingCityOrArmyNotificationData>().Title;
+                return Utils.TextUtils.Localize(title);
             }
 
             internal string GetNoRemainingCityOrArmyDescription(Cyrotor.Mercury.Interop.Notification<Cyrotor.Mercury.Interop.NoRemainingCityOrArmyNotificationData> notif, Cyrotor.Mercury.UI.NotificationContext context)
             {
-                string text = Utils.DataUtils.GetNotificationUIMapper<Cyrotor.Mercury.Interop.NoRemainingCityOrArmyNotificationData>().Description;
+                string description = Utils.DataUtils.GetNotificationUIMapper<Cyrotor.Mercury.Interop.NoRemainingCityOrArmyNotificationData>().Description;
                 // The description names the victor empire. Clicking switches the diplomatic cursor
                 // to that same empire.
-                return Utils.TextUtils.Localize(text, Utils.GameUtils.GetEmpireName(notif.Data.VictorEmpireIndex));
+                return Utils.TextUtils.Localize(description, Utils.GameUtils.GetEmpireName(notif.Data.VictorEmpireIndex));
             }
 
             internal bool OnNoRemainingCityOrArmyClicked(Cyrotor.Mercury.Interop.Notification<Cyrotor.Mercury.Interop.NoRemainingCityOrArmyNotificationData> n, Cyrotor.Mercury.UI.NotificationContext c)
@@ -205,8 +205,8 @@ namespace Cyrotor.Mercury.UI
             internal string GetNaturalWonderDiscoveredTitle(Cyrotor.Mercury.Interop.Notification<Cyrotor.Mercury.Interop.NaturalWonderDiscoveredNotificationData> notif, Cyrotor.Mercury.UI.NotificationContext context)
             {
                 Cyrotor.UI.UIMapper notificationUIMapper = Utils.DataUtils.GetNotificationUIMapper<Cyrotor.Mercury.Interop.NaturalWonderDiscoveredNotificationData>();
-                string text = notif.Data.IsFirstToDiscover ? "%NaturalWonderDiscoveredFirstTitle" : notificationUIMapper.Title;
-                return Utils.TextUtils.Localize(text, Utils.DataUtils.GetTitle(notif.Data.NaturalWonderDefinitionName));
+                string title = notif.Data.IsFirstToDiscover ? "%NaturalWonderDiscoveredFirstTitle" : notificationUIMapper.Title;
+                return Utils.TextUtils.Localize(title, Utils.DataUtils.GetTitle(notif.Data.NaturalWonderDefinitionName));
             }
 
             /// <summary>
@@ -240,18 +240,18 @@ namespace Cyrotor.Mercury.UI
                     Utils.GameUtils.StringBuilder.Append(Utils.FormatUtils.FormatCost(notif.Data.ScienceGain, UIResourceType.Science));
                 }
 
-                string text = Utils.GameUtils.StringBuilder.ToString();
+                string rewards = Utils.GameUtils.StringBuilder.ToString();
                 // The English fallback for the gains sentence is given inline. It is skipped
                 // entirely when no reward was listed.
-                string text2 = string.IsNullOrEmpty(text) ? string.Empty : Utils.TextUtils.StartLocalize("%NaturalWonderDiscoveredGainsFormat").AddParam(text).Translate("You gained {0}");
-                string text3 = notif.Data.IsFirstToDiscover ? "%NaturalWonderDiscoveredFirstDescription" : notificationUIMapper.Description;
-                string text4 = Utils.TextUtils.Localize(text3, Utils.DataUtils.GetTitle(notif.Data.NaturalWonderDefinitionName));
-                if (!string.IsNullOrEmpty(text2))
+                string gainsSentence = string.IsNullOrEmpty(rewards) ? string.Empty : Utils.TextUtils.StartLocalize("%NaturalWonderDiscoveredGainsFormat").AddParam(rewards).Translate("You gained {0}");
+                string descriptionKey = notif.Data.IsFirstToDiscover ? "%NaturalWonderDiscoveredFirstDescription" : notificationUIMapper.Description;
+                string baseDescription = Utils.TextUtils.Localize(descriptionKey, Utils.DataUtils.GetTitle(notif.Data.NaturalWonderDefinitionName));
+                if (!string.IsNullOrEmpty(gainsSentence))
                 {
-                    return text4 + " " + text2;
+                    return baseDescription + " " + gainsSentence;
                 }
 
-                return text4;
+                return baseDescription;
             }
 
             internal Cyrotor.Mercury.UI.NarratorData GetNaturalWonderDiscoveredNarratorData(Cyrotor.Mercury.Interop.Notification<Cyrotor.Mercury.Interop.NaturalWonderDiscoveredNotificationData> notif, Cyrotor.Mercury.UI.NotificationContext context)
@@ -384,8 +384,8 @@ namespace Cyrotor.Mercury.UI
                 Cyrotor.UI.UIMapper resourceUIMapper = Utils.GameUtils.Resources.GetUIMapper(notif.Data.ResourceType);
                 // If the resource has no UIMapper, a marked error text naming the resource type is
                 // shown. The rest of the sentence is still built.
-                string text = (UnityEngine.Object)resourceUIMapper != (UnityEngine.Object)null ? resourceUIMapper.Symbol + " " + Utils.TextUtils.Localize(resourceUIMapper.Title) : Utils.TextUtils.ErrorText($"Resource {notif.Data.ResourceType}");
-                return Utils.TextUtils.Localize(notificationUIMapper.Description, empireName, text, Utils.FormatUtils.FormatAmount(notif.Data.MoneyGained));
+                string resourceName = (UnityEngine.Object)resourceUIMapper != (UnityEngine.Object)null ? resourceUIMapper.Symbol + " " + Utils.TextUtils.Localize(resourceUIMapper.Title) : Utils.TextUtils.ErrorText($"Resource {notif.Data.ResourceType}");
+                return Utils.TextUtils.Localize(notificationUIMapper.Description, empireName, resourceName, Utils.FormatUtils.FormatAmount(notif.Data.MoneyGained));
             }
 
             internal bool CanFocusResourceInvestment(Cyrotor.Mercury.Interop.Notification<Cyrotor.Mercury.Interop.OtherEmpireInvestedInYourResourceNotificationData> notif, Cyrotor.Mercury.UI.NotificationContext context)
@@ -415,8 +415,8 @@ namespace Cyrotor.Mercury.UI
 
                 string empireName = Utils.GameUtils.GetEmpireName(notif.Data.OtherEmpireIndex);
                 Cyrotor.UI.UIMapper resourceUIMapper = Utils.GameUtils.Resources.GetUIMapper(notif.Data.ResourceType);
-                string text = (UnityEngine.Object)resourceUIMapper != (UnityEngine.Object)null ? resourceUIMapper.Symbol + " " + Utils.TextUtils.Localize(resourceUIMapper.Title) : Utils.TextUtils.ErrorText($"Resource {notif.Data.ResourceType}");
-                return Utils.TextUtils.Localize(notificationUIMapper.Description, empireName, text);
+                string resourceName = (UnityEngine.Object)resourceUIMapper != (UnityEngine.Object)null ? resourceUIMapper.Symbol + " " + Utils.TextUtils.Localize(resourceUIMapper.Title) : Utils.TextUtils.ErrorText($"Resource {notif.Data.ResourceType}");
+                return Utils.TextUtils.Localize(notificationUIMapper.Description, empireName, resourceName);
             }
 
             internal bool CanFocusResourceDepositBought(Cyrotor.Mercury.Interop.Notification<Cyrotor.Mercury.Interop.OtherEmpireBoughtYouAResourceDepositNotificationData> notif, Cyrotor.Mercury.UI.NotificationContext context)

@@ -42,10 +42,10 @@ namespace Cyrotor.Mercury.UI
 			{
 				int victimSettlementIndex = Cyrotor.Mercury.Interop.Snapshots.GameSnapshot.PresentationData.GetIndexForSettlement(notif.Data.VictimSettlement);
 				ref readonly SettlementInfo settlementInfo = ref Cyrotor.Mercury.Interop.Snapshots.GameSnapshot.PresentationData.SettlementInfo[victimSettlementIndex];
-				string text = settlementInfo.EntityName.ToString();
+				string victimSettlementName = settlementInfo.EntityName.ToString();
 				int stealingSettlementIndex = Cyrotor.Mercury.Interop.Snapshots.GameSnapshot.PresentationData.GetIndexForSettlement(notif.Data.StealingSettlement);
-				string text2 = Cyrotor.Mercury.Interop.Snapshots.GameSnapshot.PresentationData.SettlementInfo.Data[stealingSettlementIndex].EntityName.ToString();
-				return Utils.TextUtils.Localize(Utils.DataUtils.GetNotificationUIMapper<PopulationStolenNotificationData>().Description, notif.Data.PopulationStolen, text, text2);
+				string stealingSettlementName = Cyrotor.Mercury.Interop.Snapshots.GameSnapshot.PresentationData.SettlementInfo.Data[stealingSettlementIndex].EntityName.ToString();
+				return Utils.TextUtils.Localize(Utils.DataUtils.GetNotificationUIMapper<PopulationStolenNotificationData>().Description, notif.Data.PopulationStolen, victimSettlementName, stealingSettlementName);
 			}
 
 			/// <summary>
@@ -65,15 +65,15 @@ namespace Cyrotor.Mercury.UI
 			/// </summary>
 			internal string GetPreparingNuclearStrikeTitle(Notification<PreparingNuclearStrikeNotificationData> notif, NotificationContext context)
 			{
-				string text = Utils.GameUtils.GetEmpireName(notif.Data.EmpireIndex, global::Cyrotor.Mercury.UI.EmpireColor.PrimaryAlt);
-				return Utils.TextUtils.Localize(Utils.DataUtils.GetNotificationUIMapper<PreparingNuclearStrikeNotificationData>().Title, text);
+				string empireName = Utils.GameUtils.GetEmpireName(notif.Data.EmpireIndex, global::Cyrotor.Mercury.UI.EmpireColor.PrimaryAlt);
+				return Utils.TextUtils.Localize(Utils.DataUtils.GetNotificationUIMapper<PreparingNuclearStrikeNotificationData>().Title, empireName);
 			}
 
 			internal string GetPreparingNuclearStrikeDescription(Notification<PreparingNuclearStrikeNotificationData> notif, NotificationContext context)
 			{
-				string text = Utils.GameUtils.GetEmpireName(notif.Data.TargetEmpireIndex, global::Cyrotor.Mercury.UI.EmpireColor.PrimaryAlt);
-				string text2 = Utils.DataUtils.GetTitle(notif.Data.UnitDefinitionName);
-				return Utils.TextUtils.Localize(Utils.DataUtils.GetNotificationUIMapper<PreparingNuclearStrikeNotificationData>().Description, text, text2);
+				string targetEmpireName = Utils.GameUtils.GetEmpireName(notif.Data.TargetEmpireIndex, global::Cyrotor.Mercury.UI.EmpireColor.PrimaryAlt);
+				string unitTitle = Utils.DataUtils.GetTitle(notif.Data.UnitDefinitionName);
+				return Utils.TextUtils.Localize(Utils.DataUtils.GetNotificationUIMapper<PreparingNuclearStrikeNotificationData>().Description, targetEmpireName, unitTitle);
 			}
 
 			internal bool OnPreparingNuclearStrikeClicked(Notification<PreparingNuclearStrikeNotificationData> notif, NotificationContext context)
@@ -88,9 +88,9 @@ namespace Cyrotor.Mercury.UI
 			/// </summary>
 			internal bool OnRansackedClicked(Notification<RansackedNotificationData> notif, NotificationContext context)
 			{
-				Vector2 vector = new Vector2(0.5f, 0.5f);
+				Vector2 screenCenter = new Vector2(0.5f, 0.5f);
 				WorldPosition position = new WorldPosition(notif.Data.TileIndex);
-				Presentation.Presentation.PresentationCameraController.FocusCameraAt(position, vector);
+				Presentation.Presentation.PresentationCameraController.FocusCameraAt(position, screenCenter);
 				return true;
 			}
 
@@ -99,9 +99,9 @@ namespace Cyrotor.Mercury.UI
 			/// </summary>
 			internal bool OnRansackSuccessfulByYouClicked(Notification<RansackSuccessfulByYouNotificationData> notif, NotificationContext context)
 			{
-				Vector2 vector = new Vector2(0.5f, 0.5f);
+				Vector2 screenCenter = new Vector2(0.5f, 0.5f);
 				WorldPosition position = new WorldPosition(notif.Data.TileIndex);
-				Presentation.Presentation.PresentationCameraController.FocusCameraAt(position, vector, Presentation.Presentation.PresentationCameraController.ZoomRatio);
+				Presentation.Presentation.PresentationCameraController.FocusCameraAt(position, screenCenter, Presentation.Presentation.PresentationCameraController.ZoomRatio);
 				return true;
 			}
 
@@ -119,9 +119,9 @@ namespace Cyrotor.Mercury.UI
 			/// </summary>
 			internal bool OnRansackSuccessfulOnYouClicked(Notification<RansackSuccessfulOnYouNotificationData> notif, NotificationContext context)
 			{
-				Vector2 vector = new Vector2(0.5f, 0.5f);
+				Vector2 screenCenter = new Vector2(0.5f, 0.5f);
 				WorldPosition position = new WorldPosition(notif.Data.TileIndex);
-				Presentation.Presentation.PresentationCameraController.FocusCameraAt(position, vector, Presentation.Presentation.PresentationCameraController.ZoomRatio);
+				Presentation.Presentation.PresentationCameraController.FocusCameraAt(position, screenCenter, Presentation.Presentation.PresentationCameraController.ZoomRatio);
 				return true;
 			}
 
@@ -185,9 +185,9 @@ namespace Cyrotor.Mercury.UI
 			{
 				if (Cyrotor.Mercury.Interop.Snapshots.GameSnapshot.PresentationData.TryGetIndexForArmy(notif.Data.ArmyGUID, out var armyIndex))
 				{
-					Vector2 vector = new Vector2(0.5f, 0.5f);
+					Vector2 screenCenter = new Vector2(0.5f, 0.5f);
 					WorldPosition position = new WorldPosition(Cyrotor.Mercury.Interop.Snapshots.GameSnapshot.PresentationData.ArmyInfo[armyIndex].TileIndex);
-					Presentation.Presentation.PresentationCameraController.FocusCameraAt(position, vector);
+					Presentation.Presentation.PresentationCameraController.FocusCameraAt(position, screenCenter);
 					Presentation.Presentation.PresentationCursorController.ChangeToArmyCursor(Cyrotor.Mercury.Interop.Snapshots.GameSnapshot.PresentationData.ArmyInfo[armyIndex].SimulationEntityGUID);
 					return true;
 				}
@@ -327,31 +327,31 @@ namespace Cyrotor.Mercury.UI
 				// This null check repeats the one above and can only take the Symbol-and-title
 				// branch, so the resource argument is the symbol, a space, then the localized
 				// resource title.
-				string arg = ((!(uIMapper != null)) ? Utils.TextUtils.ErrorText($"Resource {resource}") : (uIMapper.Symbol + " " + Utils.TextUtils.Localize(uIMapper.Title)));
+				string resourceName = ((!(uIMapper != null)) ? Utils.TextUtils.ErrorText($"Resource {resource}") : (uIMapper.Symbol + " " + Utils.TextUtils.Localize(uIMapper.Title)));
 				string empireName = Utils.GameUtils.GetEmpireName(notif.Data.OtherEmpireIndex, global::Cyrotor.Mercury.UI.EmpireColor.PrimarySlot0);
-				string arg2 = Utils.FormatUtils.FormatAmount(notif.Data.SellingPrice);
+				string sellingPrice = Utils.FormatUtils.FormatAmount(notif.Data.SellingPrice);
 				// A forwarded trade uses a four-parameter template whose third argument is the
 				// empire that forwarded the trade. The order of AddParam calls must match the
 				// placeholders in that template.
 				if (notif.Data.IsForwardingTrade)
 				{
-					return Utils.TextUtils.StartLocalize(tradeForwardNotificationDataDescription, 4u).AddParam(arg).AddParam(empireName)
+					return Utils.TextUtils.StartLocalize(tradeForwardNotificationDataDescription, 4u).AddParam(resourceName).AddParam(empireName)
 						.AddParam(Utils.GameUtils.GetEmpireName(notif.Data.SourceForwardedEmpireIndex, global::Cyrotor.Mercury.UI.EmpireColor.PrimarySlot0))
-						.AddParam(arg2)
+						.AddParam(sellingPrice)
 						.Translate();
 				}
 				// A direct trade passes three parameters in the order resource, other empire,
 				// price; reordering them changes which value fills each placeholder.
-				return Utils.TextUtils.StartLocalize(Utils.DataUtils.GetNotificationUIMapper<TradeNotificationData>().Description).AddParam(arg).AddParam(empireName)
-					.AddParam(arg2)
+				return Utils.TextUtils.StartLocalize(Utils.DataUtils.GetNotificationUIMapper<TradeNotificationData>().Description).AddParam(resourceName).AddParam(empireName)
+					.AddParam(sellingPrice)
 					.Translate();
 			}
 
 			internal bool OnTradeClicked(Notification<TradeNotificationData> notif, NotificationContext context)
 			{
-				Vector2 vector = new Vector2(0.5f, 0.5f);
+				Vector2 screenCenter = new Vector2(0.5f, 0.5f);
 				WorldPosition position = new WorldPosition(notif.Data.ResourceTileIndex);
-				Presentation.Presentation.PresentationCameraController.FocusCameraAt(position, vector);
+				Presentation.Presentation.PresentationCameraController.FocusCameraAt(position, screenCenter);
 				// The camera always moves. The diplomatic trade cursor opens only when the
 				// resource tile belongs to one of the local empire's districts, which a negative
 				// index rules out.
@@ -528,14 +528,14 @@ namespace Cyrotor.Mercury.UI
 			/// </summary>
 			internal bool OnTradeRansackGainedClicked(Notification<TradeRansackGainedNotificationData> notif, NotificationContext context)
 			{
-				int num = notif.Data.RansackedTileIndex;
-				if (num < 0)
+				int tileIndex = notif.Data.RansackedTileIndex;
+				if (tileIndex < 0)
 				{
-					num = notif.Data.ResourceTileIndex;
+					tileIndex = notif.Data.ResourceTileIndex;
 				}
-				if (num >= 0)
+				if (tileIndex >= 0)
 				{
-					Presentation.Presentation.PresentationCameraController.CenterCameraAt(new WorldPosition(num));
+					Presentation.Presentation.PresentationCameraController.CenterCameraAt(new WorldPosition(tileIndex));
 					return true;
 				}
 				return false;
@@ -554,12 +554,12 @@ namespace Cyrotor.Mercury.UI
 			{
 				if (notif.Data.EliminationInitiator >= 0)
 				{
-					string arg = "%YourEmpireHasBeenEliminatedNotificationDescriptionWithInitiator";
+					string keyWithInitiator = "%YourEmpireHasBeenEliminatedNotificationDescriptionWithInitiator";
 					string empireName = Utils.GameUtils.GetEmpireName(notif.Data.EliminationInitiator, global::Cyrotor.Mercury.UI.EmpireColor.PrimaryAlt, context == NotificationContext.Immersive);
-					return Utils.TextUtils.Localize(arg, empireName);
+					return Utils.TextUtils.Localize(keyWithInitiator, empireName);
 				}
-				string arg2 = "%YourEmpireHasBeenEliminatedNotificationDescriptionWithoutInitiator";
-				return Utils.TextUtils.Localize(arg2);
+				string keyWithoutInitiator = "%YourEmpireHasBeenEliminatedNotificationDescriptionWithoutInitiator";
+				return Utils.TextUtils.Localize(keyWithoutInitiator);
 			}
 
 			/// <summary>

@@ -51,11 +51,11 @@ namespace Cyrotor.Mercury.UI
 			}
 			if (notification.NotificationStatus == NotificationStatus.Opened && notification.NotificationDataType == typeof(TechnologyCompletedNotificationData))
 			{
-				string text;
+				string technologyMovie;
 				NarratorData narratorData;
 				// The out values are discarded here. StartTechnologyCompletedMovie looks them up
 				// again when it plays.
-				if (this.currentMovieToStart == null && this.TryGetTechnologyCompletedMovie(notification, out text, out narratorData))
+				if (this.currentMovieToStart == null && this.TryGetTechnologyCompletedMovie(notification, out technologyMovie, out narratorData))
 				{
 					this.currentMovieToStart = new Action<Notification>(this.StartTechnologyCompletedMovie);
 					this.currentMovieNotification = notification;
@@ -328,8 +328,8 @@ namespace Cyrotor.Mercury.UI
 		private int IndexOfConfig(Type notificationDataType)
 		{
 			NotificationDataConfig[] allConfigs = NotificationsController.AllConfigs;
-			int num = ((allConfigs != null) ? allConfigs.Length : 0);
-			for (int i = 0; i < num; i++)
+			int configCount = ((allConfigs != null) ? allConfigs.Length : 0);
+			for (int i = 0; i < configCount; i++)
 			{
 				if (NotificationsController.AllConfigs[i].NotificationDataType == notificationDataType)
 				{
@@ -387,20 +387,20 @@ namespace Cyrotor.Mercury.UI
 				Notification notification = allNotifications[i];
 				if (notification.NotificationStatus != NotificationStatus.Closed && (notification.NotificationFlags & NotificationFlags.NoToast) == NotificationFlags.None)
 				{
-					int num = this.IndexOfWrapper(notification);
-					if (num >= 0)
+					int wrapperIndex = this.IndexOfWrapper(notification);
+					if (wrapperIndex >= 0)
 					{
-						result |= this.allWrappers[num].Refresh(notification);
+						result |= this.allWrappers[wrapperIndex].Refresh(notification);
 					}
 					else
 					{
-						int num2 = this.IndexOfConfig(notification.NotificationDataType);
-						if (num2 >= 0)
+						int configIndex = this.IndexOfConfig(notification.NotificationDataType);
+						if (configIndex >= 0)
 						{
-							NotificationDataConfig notificationDataConfig = NotificationsController.AllConfigs[num2];
+							NotificationDataConfig notificationDataConfig = NotificationsController.AllConfigs[configIndex];
 							if (notificationDataConfig.ShouldIgnore == null || !notificationDataConfig.ShouldIgnore(notification))
 							{
-								this.GetOrCreateNotificationWrapper(num2).Add(notification);
+								this.GetOrCreateNotificationWrapper(configIndex).Add(notification);
 								result = true;
 								// OnAdded runs only for notifications new to every wrapper, so a
 								// movie is queued once per notification, not on every refresh.
@@ -448,9 +448,9 @@ namespace Cyrotor.Mercury.UI
 			}
 			// Safe to index allWrappers by the stored position because nothing is added to or
 			// removed from the list until this loop ends.
-			foreach (KeyValuePair<int, int> keyValuePair in this.workingWrapperIndexPerObsoleteId)
+			foreach (KeyValuePair<int, int> obsoleteIdAndWrapperIndex in this.workingWrapperIndexPerObsoleteId)
 			{
-				this.allWrappers[keyValuePair.Value].Remove(keyValuePair.Key);
+				this.allWrappers[obsoleteIdAndWrapperIndex.Value].Remove(obsoleteIdAndWrapperIndex.Key);
 			}
 			return this.workingWrapperIndexPerObsoleteId.Count > 0;
 		}
@@ -477,10 +477,10 @@ namespace Cyrotor.Mercury.UI
 			NotificationDataConfig notificationDataConfig = NotificationsController.AllConfigs[configIndex];
 			if (notificationDataConfig.IsStackable)
 			{
-				int num = this.IndexOfWrapper(notificationDataConfig.NotificationDataType);
-				if (num >= 0)
+				int wrapperIndex = this.IndexOfWrapper(notificationDataConfig.NotificationDataType);
+				if (wrapperIndex >= 0)
 				{
-					return this.allWrappers[num];
+					return this.allWrappers[wrapperIndex];
 				}
 			}
 			NotificationDataWrapper notificationDataWrapper = null;
