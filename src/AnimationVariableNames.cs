@@ -22,12 +22,12 @@ namespace Cyrotor.Mercury {
 		/// </summary>
 		static int StringToHash(string name)
 		{
-			int num = Animator.StringToHash(name);
-			if (!AnimationVariableNames.ParametersNameByHash.ContainsKey(num))
+			int hash = Animator.StringToHash(name);
+			if (!AnimationVariableNames.ParametersNameByHash.ContainsKey(hash))
 			{
-				AnimationVariableNames.ParametersNameByHash.Add(num, name);
+				AnimationVariableNames.ParametersNameByHash.Add(hash, name);
 			}
-			return num;
+			return hash;
 		}
 
 		/// <summary>

@@ -7,12 +7,12 @@ namespace Cyrotor.Mercury
 		/// </summary>
 		public static string ExportSymbol()
 		{
-			string text = "false";
-			string text2 = "false";
-			string text3 = "false";
-			string text4 = "false";
-			string text5 = "false";
-			return $"ASSERT = {text}, ENABLE_LOG = {text2}, DEBUG = {text3}, ENABLE_PROFILER = {text4}, ENABLE_TRACE = {text5}";
+			string assertEnabled = "false";
+			string logEnabled = "false";
+			string debugEnabled = "false";
+			string profilerEnabled = "false";
+			string traceEnabled = "false";
+			return $"ASSERT = {assertEnabled}, ENABLE_LOG = {logEnabled}, DEBUG = {debugEnabled}, ENABLE_PROFILER = {profilerEnabled}, ENABLE_TRACE = {traceEnabled}";
 		}
 	}
 }

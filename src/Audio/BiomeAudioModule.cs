@@ -184,14 +184,14 @@ namespace Cyrotor.Mercury.Audio
 			}
 			// Slots 0..N-1 mirror the biome definitions; two extra slots at the end hold the fake
 			// ocean and unexplored buckets, so tile biome bytes index straight into these arrays.
-			int num = Snapshots.WorldSnapshot.PresentationData.BiomeDefinitions.Length + 2;
-			BiomeDatas = new BiomeData[num];
-			previousBiomeData = new BiomeData[num];
-			indexedBiomeRTPCSets = new BiomeRTPCSet[num];
+			int biomeSlotCount = Snapshots.WorldSnapshot.PresentationData.BiomeDefinitions.Length + 2;
+			BiomeDatas = new BiomeData[biomeSlotCount];
+			previousBiomeData = new BiomeData[biomeSlotCount];
+			indexedBiomeRTPCSets = new BiomeRTPCSet[biomeSlotCount];
 			// Indices are cast to byte, so this layout assumes at most 256 slots in total,
 			// including the two fake ones.
-			FakeOceanBiomeIndex = (byte)(num - 2);
-			FakeTerraIncognitaBiomeIndex = (byte)(num - 1);
+			FakeOceanBiomeIndex = (byte)(biomeSlotCount - 2);
+			FakeTerraIncognitaBiomeIndex = (byte)(biomeSlotCount - 1);
 			// Sets with names matching no biome are ignored; a later set with the same name
 			// replaces an earlier one.
 			for (int i = 0; i < biomeRTPCSets.Length; i++)
@@ -254,13 +254,13 @@ namespace Cyrotor.Mercury.Audio
 					// The column count follows the aspect ratio so samples stay roughly square,
 					// e.g. 10 rows on a 1920x1080 screen give round(10*1.777)=18 columns, 180
 					// rays.
-					int num = Mathf.RoundToInt((float)verticalNumRaycasts * ((float)Screen.width / (float)Screen.height));
+					int horizontalNumRaycasts = Mathf.RoundToInt((float)verticalNumRaycasts * ((float)Screen.width / (float)Screen.height));
 					TotalHits = 0;
-					for (int j = 0; j < num; j++)
+					for (int j = 0; j < horizontalNumRaycasts; j++)
 					{
 						// Samples start at the left and top edges and stop one step short of 1, so
 						// the right and bottom edges are never sampled.
-						float viewportX = (float)j / (float)num;
+						float viewportX = (float)j / (float)horizontalNumRaycasts;
 						for (int k = 0; k < verticalNumRaycasts; k++)
 						{
 							Vector3 viewportPosition = new Vector3(viewportX, (float)k / (float)verticalNumRaycasts, 0f);

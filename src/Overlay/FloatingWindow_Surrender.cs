@@ -127,12 +127,12 @@ public class FloatingWindow_Surrender : FloatingWindow, IPopupWindowWithAdjustab
     {
         // The incoming enabled state carries the pending rule. It is combined here and restored at
         // the end.
-        bool guienabled = GUI.enabled;
+        bool wasGuiEnabled = GUI.enabled;
         // Demand toggles are editable only when the full cost of all demands reaches the winner's
         // war score, and only while the proposition is pending. Territory toggles use the opposite
         // test, so at most one of the two groups can be edited at a time.
-        bool flag = guienabled && surrenderProposition.OverralDemandCost >= surrenderProposition.WinnerWarScore;
-        GUI.enabled = flag;
+        bool demandsEditable = wasGuiEnabled && surrenderProposition.OverralDemandCost >= surrenderProposition.WinnerWarScore;
+        GUI.enabled = demandsEditable;
         
         for (int i = 0; i < surrenderProposition.IncludedDemands.Length; i++)
         {
@@ -145,35 +145,35 @@ public class FloatingWindow_Surrender : FloatingWindow, IPopupWindowWithAdjustab
                     // The slot index is the grievance type, so empty slots still show their type
                     // name.
                     GUILayout.Toggle(value: false, $"No {(DiplomaticGrievanceType)i} demand");
-                    GUI.enabled = flag;
+                    GUI.enabled = demandsEditable;
                 }
                 else
                 {
-                    bool flag2 = GUILayout.Toggle(surrenderDemandInfo.Included, $"{(DiplomaticGrievanceType)i} demand. Cost={surrenderDemandInfo.WarCostPerGrievance * surrenderDemandInfo.NumberOfGrievances}. NumberOfGrievance={surrenderDemandInfo.NumberOfGrievances}");
+                    bool isIncluded = GUILayout.Toggle(surrenderDemandInfo.Included, $"{(DiplomaticGrievanceType)i} demand. Cost={surrenderDemandInfo.WarCostPerGrievance * surrenderDemandInfo.NumberOfGrievances}. NumberOfGrievance={surrenderDemandInfo.NumberOfGrievances}");
                     // An order is posted only when the player changes the toggle. It is sent as
                     // the loser empire, with the winner as the other party.
-                    if (surrenderDemandInfo.Included != flag2)
+                    if (surrenderDemandInfo.Included != isIncluded)
                     {
                         SandboxManager.PostOrder(new OrderChangeSurrenderDemandState
                         {
                             GrievanceType = (DiplomaticGrievanceType)i,
-                            Included = flag2,
+                            Included = isIncluded,
                             OtherEmpireIndex = surrenderProposition.WinnerEmpire
                         }, surrenderProposition.LoserEmpire);
                     }
                 }
             }
         }
-        GUI.enabled = guienabled;
+        GUI.enabled = wasGuiEnabled;
     }
     
     private void DisplayTerritories(ref SurrenderProposition surrenderProposition)
     {
-        bool guienabled = GUI.enabled;
+        bool wasGuiEnabled = GUI.enabled;
         // Mirror of the demand rule: territories can be edited only while the full demand cost
         // stays below the winner's war score.
-        bool flag = guienabled && surrenderProposition.OverralDemandCost < surrenderProposition.WinnerWarScore;
-        GUI.enabled = flag;
+        bool territoriesEditable = wasGuiEnabled && surrenderProposition.OverralDemandCost < surrenderProposition.WinnerWarScore;
+        GUI.enabled = territoriesEditable;
         for (int i = 0; i < surrenderProposition.SurrenderTerritories.Length; i++)
         {
             ref SurrenderTerritoryInfo surrenderTerritoryInfo = ref surrenderProposition.SurrenderTerritories[i];
@@ -197,20 +197,20 @@ public class FloatingWindow_Surrender : FloatingWindow, IPopupWindowWithAdjustab
                     GUI.enabled = false;
                 }
 
-                bool flag2 = GUILayout.Toggle(surrenderTerritoryInfo.Included, $"Territory {i}. Cost={surrenderTerritoryInfo.WarCost}. FailureFlag={surrenderTerritoryInfo.FailureFlags}, Connectivity={surrenderTerritoryInfo.Connectivity}");
-                if (surrenderTerritoryInfo.Included != flag2)
+                bool isIncluded = GUILayout.Toggle(surrenderTerritoryInfo.Included, $"Territory {i}. Cost={surrenderTerritoryInfo.WarCost}. FailureFlag={surrenderTerritoryInfo.FailureFlags}, Connectivity={surrenderTerritoryInfo.Connectivity}");
+                if (surrenderTerritoryInfo.Included != isIncluded)
                 {
                     SandboxManager.PostOrder(new OrderChangeSurrenderTerritoryState
                     {
                         TerritoryIndex = i,
-                        Included = flag2,
+                        Included = isIncluded,
                         OtherEmpireIndex = surrenderProposition.WinnerEmpire
                     }, surrenderProposition.LoserEmpire);
                 }
                 
                 // Undo any per-territory disabling so the next row starts from the group state
                 // again.
-                GUI.enabled = flag;
+                GUI.enabled = territoriesEditable;
             }
         }
 
@@ -242,7 +242,7 @@ public class FloatingWindow_Surrender : FloatingWindow, IPopupWindowWithAdjustab
         }
         
         
-        GUI.enabled = guienabled;
+        GUI.enabled = wasGuiEnabled;
     }
     
     private void DisplayMoneyRetribution(ref SurrenderProposition surrenderProposition)
@@ -250,30 +250,30 @@ public class FloatingWindow_Surrender : FloatingWindow, IPopupWindowWithAdjustab
         using (new GUILayout.HorizontalScope())
         {
             FixedPoint moneyGained = surrenderProposition.MoneyRetribution.NumberOfRetribution * surrenderProposition.MoneyRetribution.MoneyGainPerRetribution;
-            FixedPoint roralCost = surrenderProposition.MoneyRetribution.NumberOfRetribution * surrenderProposition.MoneyRetribution.WarMoralCostPerRetribution;
-            GUILayout.Toggle(surrenderProposition.MoneyRetribution.IsIncluded, $"Include money retribution (Money={moneyGained}, WarCost={roralCost})");
+            FixedPoint moralCost = surrenderProposition.MoneyRetribution.NumberOfRetribution * surrenderProposition.MoneyRetribution.WarMoralCostPerRetribution;
+            GUILayout.Toggle(surrenderProposition.MoneyRetribution.IsIncluded, $"Include money retribution (Money={moneyGained}, WarCost={moralCost})");
         }
     }
     
     private void DisplaySubmission(ref SurrenderProposition surrenderProposition)
     {
         ref readonly SurrenderSubmissionDemand submissionDemand = ref surrenderProposition.SubmissionDemand;
-        bool guienabled = GUI.enabled;
+        bool wasGuiEnabled = GUI.enabled;
         // Any submission failure flag makes the toggle read-only.
         if (submissionDemand.FailureFlags != SurrenderSubmissionFailureFlags.None)
         {
             GUI.enabled = false;
         }
         
-        bool flag = GUILayout.Toggle(submissionDemand.Included, $"Submission. Cost={submissionDemand.WarCost}. FailureFlag={submissionDemand.FailureFlags}s");
-        if (submissionDemand.Included != flag)
+        bool isIncluded = GUILayout.Toggle(submissionDemand.Included, $"Submission. Cost={submissionDemand.WarCost}. FailureFlag={submissionDemand.FailureFlags}s");
+        if (submissionDemand.Included != isIncluded)
         {
             SandboxManager.PostOrder(new OrderChangeSurrenderSubmissionState
             {
-                Included = flag,
+                Included = isIncluded,
                 OtherEmpireIndex = surrenderProposition.WinnerEmpire
             }, surrenderProposition.LoserEmpire);
         }
-        GUI.enabled = guienabled;
+        GUI.enabled = wasGuiEnabled;
     }
 }

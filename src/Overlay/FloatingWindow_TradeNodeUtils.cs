@@ -96,12 +96,12 @@ public class FloatingWindow_TradeNodeUtils : FloatingWindow, IPopupWindowWithAdj
         }
 
         bool enabled = Snapshots.TradeNodeSnapshot.Enabled;
-        bool flag = GUILayout.Toggle(enabled, "Enable Trade Node Snapshot");
+        bool enableSnapshot = GUILayout.Toggle(enabled, "Enable Trade Node Snapshot");
         // Start and Stop run only when the toggle changes, so each call happens once per click and
         // not once per frame.
-        if (enabled != flag)
+        if (enabled != enableSnapshot)
         {
-            if (flag)
+            if (enableSnapshot)
             {
                 Snapshots.TradeNodeSnapshot.Start(TradeNodeSnapshot.ActivationFlags.Presentation);
             }
@@ -118,13 +118,13 @@ public class FloatingWindow_TradeNodeUtils : FloatingWindow, IPopupWindowWithAdj
             return;
         }
 
-        bool flag2 = GUILayout.Toggle(highLightTradeNodes, "Highlight trade nodes");
+        bool shouldHighlight = GUILayout.Toggle(highLightTradeNodes, "Highlight trade nodes");
         // Showing the layer or clearing its hexagons happens only on change; colours set below are
         // still written every frame, whatever the toggle says.
-        if (flag2 != highLightTradeNodes)
+        if (shouldHighlight != highLightTradeNodes)
         {
-            highLightTradeNodes = flag2;
-            if (flag2)
+            highLightTradeNodes = shouldHighlight;
+            if (shouldHighlight)
             {
                 terrainDebuggingService?.DisplayDebugLayer(debugLayerID);
             }
@@ -135,19 +135,19 @@ public class FloatingWindow_TradeNodeUtils : FloatingWindow, IPopupWindowWithAdj
         }
 
         TradeNodeSnapshot.Data presentationData = Snapshots.TradeNodeSnapshot.PresentationData;
-        int num = presentationData.TradeNodes.Length;
-        for (int i = 0; i < num; i++)
+        int tradeNodeCount = presentationData.TradeNodes.Length;
+        for (int i = 0; i < tradeNodeCount; i++)
         {
-            ref TerritoryTradeNodeInfo ptr = ref presentationData.TradeNodes[i];
-            if (ptr.NumberOfTradeRoads >= 1)
+            ref TerritoryTradeNodeInfo tradeNode = ref presentationData.TradeNodes[i];
+            if (tradeNode.NumberOfTradeRoads >= 1)
             {
                 this.workingStringBuilder.Clear();
-                this.workingStringBuilder.Append($"Node {ptr.NodeIndex} - Territory {ptr.TerritoryIndex} - Number of trade roads {ptr.NumberOfTradeRoads} - Flags {ptr.Flags}");
+                this.workingStringBuilder.Append($"Node {tradeNode.NodeIndex} - Territory {tradeNode.TerritoryIndex} - Number of trade roads {tradeNode.NumberOfTradeRoads} - Flags {tradeNode.Flags}");
                 GUILayout.Label(this.workingStringBuilder.ToString());
                 // Flag bit 4 selects the airport tile instead of the territory centre. For
                 // example, Flags 5 has that bit set and uses AirportTileIndex, while Flags 3 does
                 // not and uses CenterTileIndex.
-                int indice = (((uint)ptr.Flags & 4u) != 0) ? ptr.AirportTileIndex : ptr.CenterTileIndex;
+                int indice = (((uint)tradeNode.Flags & 4u) != 0) ? tradeNode.AirportTileIndex : tradeNode.CenterTileIndex;
                 terrainDebuggingService?.SetHexagonColor(debugLayerID, indice, Color.yellow);
             }
         }

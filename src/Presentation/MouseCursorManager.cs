@@ -127,8 +127,8 @@ namespace Cyrotor.Mercury.Presentation
       Vector2 screenPosition = new Vector2(this.cursorRenderPosition.x, (float) Screen.height - this.cursorRenderPosition.y);
       // Scaling is relative to a 1080-pixel-high screen: at 2160 both the size and the hotspot
       // offset double.
-      float num = this.enableVirtualCursorScaling ? (float) Screen.height / 1080f : 1f;
-      GUI.DrawTexture(new Rect(screenPosition - this.virtualCursorHotspot * num, this.virtualCursorSize * num), (Texture) this.virtualCursorTexture);
+      float cursorScale = this.enableVirtualCursorScaling ? (float) Screen.height / 1080f : 1f;
+      GUI.DrawTexture(new Rect(screenPosition - this.virtualCursorHotspot * cursorScale, this.virtualCursorSize * cursorScale), (Texture) this.virtualCursorTexture);
     }
 
     public enum VirtualCursorDisplayMode

@@ -178,7 +178,7 @@ namespace Cyrotor.Mercury.Presentation
             this.smoothMergePath = smoothMergePath;
             int i = 0;
             // Appended points extend the path, so no earlier segment can remain the last.
-            for (int num = SegmentInfos?.Length ?? 0; i < num; i++)
+            for (int segmentCount = SegmentInfos?.Length ?? 0; i < segmentCount; i++)
             {
                 SegmentInfos[i].IsLastSegment = false;
             }
@@ -234,8 +234,8 @@ namespace Cyrotor.Mercury.Presentation
                 blendToChargePreviousMoveTypeY = 0.5f;
             }
             // Rounds the movement variation to the nearest multiple of 0.5, e.g. 0.8 becomes 1.0.
-            float num = Mathf.Round(subPawns[0].PawnAnimator.GetFloat(AnimationVariableNames.VariationMovement) / 0.5f) * 0.5f;
-            SetAnimationValue(AnimationVariableNames.VariationMovement, num, VariableType.Float, PawnAnimationCapability.Required, false);
+            float roundedVariation = Mathf.Round(subPawns[0].PawnAnimator.GetFloat(AnimationVariableNames.VariationMovement) / 0.5f) * 0.5f;
+            SetAnimationValue(AnimationVariableNames.VariationMovement, roundedVariation, VariableType.Float, PawnAnimationCapability.Required, false);
         }
         public void SetBankingEnable(bool enable, bool neutralBanking, bool resetVariation)
         {
@@ -376,8 +376,8 @@ namespace Cyrotor.Mercury.Presentation
         }
         private static bool StepWaitAdditionalDelayPerRow(MovementAnimationStateMachine fsm, bool isFirstRun)
         {
-            bool flag = fsm.forceFastSteps || fsm.ownerPawn.IsCharging;
-            if (!fsm.forceMovement && fsm.additionalDelayPerRow && fsm.ownerPawn.FormationRow > 0 && !flag)
+            bool isFastOrCharging = fsm.forceFastSteps || fsm.ownerPawn.IsCharging;
+            if (!fsm.forceMovement && fsm.additionalDelayPerRow && fsm.ownerPawn.FormationRow > 0 && !isFastOrCharging)
             {
                 // Rear rows start later: the random delay is scaled by (row + 1) over the grid
                 // length, e.g. row 1 of a 4-long grid gets half of it.
@@ -416,24 +416,24 @@ namespace Cyrotor.Mercury.Presentation
             {
                 return true;
             }
-            int num = 0;
-            bool flag = false;
+            int tickCount = 0;
+            bool allOnMoveState = false;
             // Forced movement fast-forwards animators in quarter-second ticks, up to 100 ticks,
             // until all reach a move state; if they never do, the move state is played directly.
-            while (num < 100)
+            while (tickCount < 100)
             {
                 for (int i = 0; i < fsm.subPawnsCount; i++)
                 {
                     fsm.subPawns[i].PawnAnimator.Update(0.25f);
                 }
-                num++;
-                flag = fsm.AreAllAnimatorsOnState(fsm.ownerPawn.MoveTag, isFirstRun);
-                if (flag)
+                tickCount++;
+                allOnMoveState = fsm.AreAllAnimatorsOnState(fsm.ownerPawn.MoveTag, isFirstRun);
+                if (allOnMoveState)
                 {
                     break;
                 }
             }
-            if (!flag)
+            if (!allOnMoveState)
             {
                 int moveState = fsm.GetMoveState();
                 for (int j = 0; j < fsm.subPawnsCount; j++)
@@ -454,10 +454,10 @@ namespace Cyrotor.Mercury.Presentation
             if (isFirstRun)
             {
                 fsm.MoveAlongState = PresentationUnit.MoveAlongPathState.MoveLoop;
-                bool flag = fsm.forceFastSteps || fsm.ownerPawn.IsCharging;
+                bool isFastOrCharging = fsm.forceFastSteps || fsm.ownerPawn.IsCharging;
                 // The animation frame is randomized so figures do not move in sync, except when a
                 // charge blend is running or a short fast move follows on.
-                if (!fsm.blendToCharge && (!flag || fsm.TotalPathLength > Presentation.PresentationChoreographyController.ChargeBlendDistance))
+                if (!fsm.blendToCharge && (!isFastOrCharging || fsm.TotalPathLength > Presentation.PresentationChoreographyController.ChargeBlendDistance))
                 {
                     fsm.ownerPawn.RandomizeCurrentAnimationFrame(true, false);
                 }
@@ -501,7 +501,7 @@ namespace Cyrotor.Mercury.Presentation
         }
         private static bool StepWaitIdleAfterMovement(MovementAnimationStateMachine fsm, bool isFirstRun)
         {
-            bool flag = fsm.forceFastSteps || fsm.ownerPawn.IsCharging;
+            bool isFastOrCharging = fsm.forceFastSteps || fsm.ownerPawn.IsCharging;
             if (isFirstRun)
             {
                 fsm.MoveAlongState = PresentationUnit.MoveAlongPathState.Finalize;
@@ -509,7 +509,7 @@ namespace Cyrotor.Mercury.Presentation
                 fsm.IsWaitingIdleAfterMovement = true;
                 // Full stop to idle happens unless the unit keeps charging or fast-stepping and
                 // its animators can blend idle on their own.
-                if (!flag || fsm.FinishedMovementNotCharging || (fsm.ownerPawn.AnimationCapabilitiesAny & PawnAnimationCapability.BlendIdle) == 0)
+                if (!isFastOrCharging || fsm.FinishedMovementNotCharging || (fsm.ownerPawn.AnimationCapabilitiesAny & PawnAnimationCapability.BlendIdle) == 0)
                 {
                     fsm.StopMovement();
                     float variationValue = fsm.ownerPawn.GetVariationValue(PawnAnimationVariationType.Idle);
@@ -520,7 +520,7 @@ namespace Cyrotor.Mercury.Presentation
                     fsm.ownerPawn.UpdateAnimationMetaState(false);
                 }
             }
-            if (!flag)
+            if (!isFastOrCharging)
             {
                 // Only a non-charging finish waits for an idle state before completing.
                 return fsm.IsAnyAnimatorOnState(fsm.ownerPawn.IdleTag, isFirstRun);
@@ -529,18 +529,18 @@ namespace Cyrotor.Mercury.Presentation
         }
         private bool Move(bool useExtraDistance)
         {
-            float num = distancePercent;
-            float num2;
+            float previousDistancePercent = distancePercent;
+            float stepDistance;
             if (!useExtraDistance)
             {
-                num2 = movementSpeed * phaseMultiplier * changeMoveSpeedMultiplier * turnSpeedMultiplier * ownerPawn.UnitSpeedMultiplier;
-                num2 *= ownerPawn.GetAnimationDeltaTime();
+                stepDistance = movementSpeed * phaseMultiplier * changeMoveSpeedMultiplier * turnSpeedMultiplier * ownerPawn.UnitSpeedMultiplier;
+                stepDistance *= ownerPawn.GetAnimationDeltaTime();
             }
             else
             {
-                num2 = extraDistance;
+                stepDistance = extraDistance;
             }
-            distancePercent = PresentationUnit.PerformMovementStep(transform, segmentInfo.Direction, num2, distancePercent);
+            distancePercent = PresentationUnit.PerformMovementStep(transform, segmentInfo.Direction, stepDistance, distancePercent);
             ownerPawn.ApplyAudioModifier(transform.position);
             if (distancePercent > 1f)
             {
@@ -553,33 +553,33 @@ namespace Cyrotor.Mercury.Presentation
             {
                 extraDistance = 0f;
             }
-            currentDistanceTraveled += (distancePercent - num) * segmentInfo.Length;
+            currentDistanceTraveled += (distancePercent - previousDistancePercent) * segmentInfo.Length;
             // Divides by TotalPathLength with no guard, so a path of one point or of coincident
             // points gives a zero length here.
             TotalPathProgressionPercent = currentDistanceTraveled / TotalPathLength;
             SegmentInfos[currentSegmentIndex].CurrentPercentage = distancePercent;
-            float num3 = Mathf.LerpAngle(angleStart, angleEnd, distancePercent);
+            float yaw = Mathf.LerpAngle(angleStart, angleEnd, distancePercent);
             if (MovementType != UnitMovementType.None)
             {
                 if (!doFaceOff || currentSegmentIndex > 1)
                 {
                     if (!doFasterRotation)
                     {
-                        float value = Mathf.Abs(Mathf.DeltaAngle(transform.eulerAngles.y, num3));
-                        turnSpeedMultiplier = Presentation.PresentationChoreographyController.SpeedMultiplierByDeltaAngle.Evaluate(value);
+                        float absoluteDeltaAngle = Mathf.Abs(Mathf.DeltaAngle(transform.eulerAngles.y, yaw));
+                        turnSpeedMultiplier = Presentation.PresentationChoreographyController.SpeedMultiplierByDeltaAngle.Evaluate(absoluteDeltaAngle);
                     }
                 }
-                transform.eulerAngles = Vector3.up * num3;
+                transform.eulerAngles = Vector3.up * yaw;
                 if (ownerPawn.PresentationUnit.IsAerial)
                 {
-                    float num4 = Mathf.LerpAngle(pitchStart, pitchEnd, distancePercent);
-                    transform.eulerAngles += Vector3.right * num4;
+                    float pitch = Mathf.LerpAngle(pitchStart, pitchEnd, distancePercent);
+                    transform.eulerAngles += Vector3.right * pitch;
                 }
                 UpdateBankingAndBending();
             }
             else if (!doFaceOff)
             {
-                transform.eulerAngles = Vector3.up * num3;
+                transform.eulerAngles = Vector3.up * yaw;
             }
             if (distancePercent >= 1f)
             {
@@ -658,7 +658,7 @@ namespace Cyrotor.Mercury.Presentation
             {
                 movementSpeed = definition.GetMovementSpeed(UnitMovementType.None);
             }
-            float num = segmentInfo.DeltaAngle;
+            float turnAngle = segmentInfo.DeltaAngle;
             // A fixed final angle or the dummy's heading only overrides the last segment when
             // there is no look-at target; a look-at target takes precedence through the branch
             // below.
@@ -698,11 +698,11 @@ namespace Cyrotor.Mercury.Presentation
                         }
                     }
                     Vector3 rhs = PawnHelper.Flatten(to);
-                    // The angle is measured from the current facing, so num now holds the turn
+                    // The angle is measured from the current facing, so turnAngle now holds the turn
                     // still to be made rather than the segment's stored DeltaAngle; banking and
                     // bending below use it.
-                    num = Vector3.SignedAngle(PawnHelper.Flatten(transform.forward), rhs, Vector3.up);
-                    angleEnd = angleStart + num;
+                    turnAngle = Vector3.SignedAngle(PawnHelper.Flatten(transform.forward), rhs, Vector3.up);
+                    angleEnd = angleStart + turnAngle;
                 }
                 if (ownerPawn.PresentationUnit.IsAerial)
                 {
@@ -724,18 +724,18 @@ namespace Cyrotor.Mercury.Presentation
             }
             else
             {
-                float num2 = Presentation.PresentationChoreographyController.BankingMaximumAngle;
+                float maxBankingAngle = Presentation.PresentationChoreographyController.BankingMaximumAngle;
                 if (ownerPawn.PresentationUnit.IsAerial)
                 {
-                    num2 = Presentation.PresentationChoreographyController.AerialBankingMaximumAngle;
+                    maxBankingAngle = Presentation.PresentationChoreographyController.AerialBankingMaximumAngle;
                 }
                 // Maps the turn to a 0..1 banking value with 0.5 as level, e.g. a turn of half the
                 // maximum angle gives 0.25 / 2 + 0.5 = 0.75; larger turns clamp at 0 or 1.
-                bankingEnd = num / num2;
+                bankingEnd = turnAngle / maxBankingAngle;
                 bankingEnd = Mathf.Clamp01(bankingEnd / 2f + 0.5f);
-                float num3 = Presentation.PresentationChoreographyController.BendingMaximumAngle;
-                bendingEnd = num * Presentation.PresentationChoreographyController.BendingFactor;
-                bendingEnd = Mathf.Clamp(bendingEnd, 0f - num3, num3);
+                float maxBendingAngle = Presentation.PresentationChoreographyController.BendingMaximumAngle;
+                bendingEnd = turnAngle * Presentation.PresentationChoreographyController.BendingFactor;
+                bendingEnd = Mathf.Clamp(bendingEnd, 0f - maxBendingAngle, maxBendingAngle);
             }
             // Face-off ends once the figure has travelled the return distance; the meta state is
             // switched back to safe and OnFaceOffEnded restores run speed.
@@ -791,8 +791,8 @@ namespace Cyrotor.Mercury.Presentation
                     {
                         // Progress through acceleration is distance covered over the transition
                         // length, e.g. 1.5 units into a 3-unit transition gives 0.5.
-                        float num2 = movementPhasePercentage = Mathf.Clamp01(TotalPathLength * TotalPathProgressionPercent / movementTransitionLength);
-                        if (num2 >= 1f)
+                        float accelerationProgress = movementPhasePercentage = Mathf.Clamp01(TotalPathLength * TotalPathProgressionPercent / movementTransitionLength);
+                        if (accelerationProgress >= 1f)
                         {
                             SetMovementPhase(UnitMovementPhase.Steady);
                         }
@@ -800,19 +800,19 @@ namespace Cyrotor.Mercury.Presentation
                     }
                 case UnitMovementPhase.Steady:
                     {
-                        bool flag = forceFastSteps || ownerPawn.IsCharging;
+                        bool isFastOrCharging = forceFastSteps || ownerPawn.IsCharging;
                         // Deceleration starts when the remaining distance fits inside the
                         // transition length; charging or forced fast steps keep moving at full
                         // pace instead.
                         if (!forbidDeceleration && movementTransitionLength > 0f && TotalPathLength * (1f - TotalPathProgressionPercent) <= movementTransitionLength)
                         {
-                            if (!flag)
+                            if (!isFastOrCharging)
                             {
                                 FinishedMovementNotCharging = true;
                                 SetMovementPhase(UnitMovementPhase.Deceleration);
                             }
                         }
-                        else if (TotalPathProgressionPercent >= 1f && !flag)
+                        else if (TotalPathProgressionPercent >= 1f && !isFastOrCharging)
                         {
                             SetMovementPhase(UnitMovementPhase.Finished);
                         }
@@ -820,11 +820,11 @@ namespace Cyrotor.Mercury.Presentation
                     }
                 case UnitMovementPhase.Deceleration:
                     {
-                        float num = TotalPathLength * (1f - TotalPathProgressionPercent);
+                        float remainingDistance = TotalPathLength * (1f - TotalPathProgressionPercent);
                         // Mirrors acceleration on the remaining distance: 1 unit left of a 4-unit
                         // transition gives 0.75.
-                        float num3 = movementPhasePercentage = 1f - Mathf.Clamp01(num / movementTransitionLength);
-                        if (num3 >= 1f)
+                        float decelerationProgress = movementPhasePercentage = 1f - Mathf.Clamp01(remainingDistance / movementTransitionLength);
+                        if (decelerationProgress >= 1f)
                         {
                             SetMovementPhase(UnitMovementPhase.Finished);
                         }
@@ -844,9 +844,9 @@ namespace Cyrotor.Mercury.Presentation
                 return;
             }
             Vector3 direction = (segmentInfo.PointEnd - segmentInfo.PointStart).normalized;
-            Vector3 vector = transform.InverseTransformDirection(direction);
-            SetAnimationValue(AnimationVariableNames.MoveX, vector.x, VariableType.Float, PawnAnimationCapability.Required, false);
-            SetAnimationValue(AnimationVariableNames.MoveY, vector.z, VariableType.Float, PawnAnimationCapability.Required, false);
+            Vector3 localDirection = transform.InverseTransformDirection(direction);
+            SetAnimationValue(AnimationVariableNames.MoveX, localDirection.x, VariableType.Float, PawnAnimationCapability.Required, false);
+            SetAnimationValue(AnimationVariableNames.MoveY, localDirection.z, VariableType.Float, PawnAnimationCapability.Required, false);
         }
         private void UpdateChangeMoveType(bool isFirstRun)
         {
@@ -855,14 +855,14 @@ namespace Cyrotor.Mercury.Presentation
                 return;
             }
             changeMoveTypeProgress += Time.deltaTime * ownerPawn.PresentationUnit.PresentationEntityHolder.GetTimescale();
-            float num = Mathf.Clamp01(changeMoveTypeProgress / changeMoveTypeDuration);
+            float progress = Mathf.Clamp01(changeMoveTypeProgress / changeMoveTypeDuration);
             // Lerps from the old-to-new speed ratio back to 1, so the effective speed starts at
             // the old value and eases into the new one over the duration.
-            float num2 = previousAnimationSpeed / animationSpeed;
-            changeMoveAnimMultiplier = Mathf.Lerp(num2, 1f, num);
-            float num3 = previousMovementSpeed / movementSpeed;
-            changeMoveSpeedMultiplier = Mathf.Lerp(num3, 1f, num);
-            if (num >= 1f)
+            float startAnimMultiplier = previousAnimationSpeed / animationSpeed;
+            changeMoveAnimMultiplier = Mathf.Lerp(startAnimMultiplier, 1f, progress);
+            float startSpeedMultiplier = previousMovementSpeed / movementSpeed;
+            changeMoveSpeedMultiplier = Mathf.Lerp(startSpeedMultiplier, 1f, progress);
+            if (progress >= 1f)
             {
                 changeMoveAnimMultiplier = 1f;
                 changeMoveSpeedMultiplier = 1f;
@@ -898,20 +898,20 @@ namespace Cyrotor.Mercury.Presentation
         private void UpdateSafeMovementAnimationToCharge(bool isFirstRun)
         {
             blendToChargeProgress += Time.deltaTime * ownerPawn.PresentationUnit.PresentationEntityHolder.GetTimescale();
-            float num = Mathf.Clamp01(blendToChargeProgress / blendToChargeDuration);
-            float value = Mathf.Lerp(blendToChargePreviousMoveTypeY, 1f, num);
+            float progress = Mathf.Clamp01(blendToChargeProgress / blendToChargeDuration);
+            float value = Mathf.Lerp(blendToChargePreviousMoveTypeY, 1f, progress);
             SetAnimationValue(AnimationVariableNames.MoveY, value, VariableType.Float, PawnAnimationCapability.Required, false);
         }
         private void UpdateBankingAndBending()
         {
-            float num = 0.5f;
+            float bankingValue = 0.5f;
             if (neutralBanking)
             {
                 neutralBankingProgress += Time.deltaTime * ownerPawn.PresentationUnit.PresentationEntityHolder.GetTimescale();
                 float t = Mathf.Clamp01(neutralBankingProgress / neutralBankingDuration);
                 // With banking disabled the lean eases back to level (0.5); otherwise it eases
                 // from its old value into the current segment target.
-                num = ((!bankingEnabled) ? Mathf.SmoothStep(neutralBankingPreviousValue, 0.5f, t) : Mathf.SmoothStep(neutralBankingPreviousValue, bankingEnd, t));
+                bankingValue = ((!bankingEnabled) ? Mathf.SmoothStep(neutralBankingPreviousValue, 0.5f, t) : Mathf.SmoothStep(neutralBankingPreviousValue, bankingEnd, t));
                 if (t >= 1f)
                 {
                     neutralBanking = false;
@@ -919,11 +919,11 @@ namespace Cyrotor.Mercury.Presentation
             }
             else if (bankingEnabled)
             {
-                num = Mathf.SmoothStep(bankingStart, bankingEnd, distancePercent);
+                bankingValue = Mathf.SmoothStep(bankingStart, bankingEnd, distancePercent);
             }
             if (MovementType != UnitMovementType.None)
             {
-                SetAnimationValue(AnimationVariableNames.Banking, num, VariableType.Float, PawnAnimationCapability.Required, false);
+                SetAnimationValue(AnimationVariableNames.Banking, bankingValue, VariableType.Float, PawnAnimationCapability.Required, false);
                 bendingValue = Mathf.SmoothStep(bendingStart, bendingEnd, distancePercent);
                 ownerPawn.ApplyBending(bendingValue);
             }
@@ -948,28 +948,28 @@ namespace Cyrotor.Mercury.Presentation
             {
                 return;
             }
-            int movementTypeHash = GetMovementTypeHash(previousMovementType);
-            int movementTypeHash2 = GetMovementTypeHash(movementType);
+            int previousMovementTypeHash = GetMovementTypeHash(previousMovementType);
+            int newMovementTypeHash = GetMovementTypeHash(movementType);
             int subPawnCount = ownerPawn.SubPawnCount;
             for (int i = 0; i < subPawnCount; i++)
             {
                 PresentationSubPawn presentationSubPawn = ownerPawn.SubPawns[i];
                 // A sub-pawn stops the previous event only while one is marked as ongoing and it
                 // accepts that event's hash.
-                bool num = presentationSubPawn.AcceptsFreeEventHash(movementTypeHash) && ongoingFreeEvent;
-                bool flag = presentationSubPawn.AcceptsFreeEventHash(movementTypeHash2);
-                if (num)
+                bool stopsPreviousEvent = presentationSubPawn.AcceptsFreeEventHash(previousMovementTypeHash) && ongoingFreeEvent;
+                bool startsNewEvent = presentationSubPawn.AcceptsFreeEventHash(newMovementTypeHash);
+                if (stopsPreviousEvent)
                 {
-                    presentationSubPawn.StopFreeEvent(movementTypeHash);
+                    presentationSubPawn.StopFreeEvent(previousMovementTypeHash);
                 }
-                if (flag)
+                if (startsNewEvent)
                 {
-                    presentationSubPawn.StartFreeEvent(movementTypeHash2);
+                    presentationSubPawn.StartFreeEvent(newMovementTypeHash);
                     ongoingFreeEvent = true;
                 }
                 // The ongoing flag clears only when the old event stopped and no new one started
                 // on this sub-pawn.
-                if (num && !flag)
+                if (stopsPreviousEvent && !startsNewEvent)
                 {
                     ongoingFreeEvent = false;
                 }
@@ -1089,8 +1089,8 @@ namespace Cyrotor.Mercury.Presentation
                 TotalPathLength += pathSegmentInfo.Length;
                 // The first segment's turn is measured from the current facing, later ones from
                 // the previous segment's direction.
-                Vector3 vector = ((i == 0) ? transform.forward : SegmentInfos[i - 1].Direction);
-                pathSegmentInfo.DeltaAngle = Vector3.SignedAngle(PawnHelper.Flatten(vector), PawnHelper.Flatten(pathSegmentInfo.Direction), Vector3.up);
+                Vector3 previousDirection = ((i == 0) ? transform.forward : SegmentInfos[i - 1].Direction);
+                pathSegmentInfo.DeltaAngle = Vector3.SignedAngle(PawnHelper.Flatten(previousDirection), PawnHelper.Flatten(pathSegmentInfo.Direction), Vector3.up);
                 SegmentInfos[i] = pathSegmentInfo;
             }
             if (PresentationPawn.RecordPawnAnimationTimeline)

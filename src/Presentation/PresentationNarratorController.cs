@@ -114,14 +114,14 @@ namespace Cyrotor.Mercury.Presentation
 			for (int j = 0; j < values.Length; j++)
 			{
 				NarratorNotificationDefinition narratorNotificationDefinition = values[j];
-				Dictionary<StaticString, AudioEventHandleReference> dictionary = this.entryDictionaries[(int)narratorNotificationDefinition.NarratorEntryType];
+				Dictionary<StaticString, AudioEventHandleReference> entriesByName = this.entryDictionaries[(int)narratorNotificationDefinition.NarratorEntryType];
 				for (int k = 0; k < narratorNotificationDefinition.Entries.Length; k++)
 				{
 					NarratorEntry narratorEntry = narratorNotificationDefinition.Entries[k];
 					StaticString key = new StaticString(narratorEntry.Name);
-					if (!dictionary.ContainsKey(key))
+					if (!entriesByName.ContainsKey(key))
 					{
-						dictionary.Add(key, narratorEntry.AudioEventHandleReference);
+						entriesByName.Add(key, narratorEntry.AudioEventHandleReference);
 					}
 				}
 			}
@@ -131,9 +131,9 @@ namespace Cyrotor.Mercury.Presentation
 			NarratorMapDefinitionTable[]  narratorMapDefinitionTables = Databases.GetDatabase<NarratorMapDefinitionTable>(false).GetValues();
 			
 			this.mapDefinitionTables = new Dictionary<StaticString, Dictionary<StaticString, AudioEventHandleReference>>();
-			for (int num7 = 0; num7 < narratorMapDefinitionTables.Length; num7++)
+			for (int tableIndex = 0; tableIndex < narratorMapDefinitionTables.Length; tableIndex++)
 			{
-				NarratorMapDefinitionTable table = narratorMapDefinitionTables[num7];
+				NarratorMapDefinitionTable table = narratorMapDefinitionTables[tableIndex];
 				// Tables that share a name are merged into one dictionary. Within the merged
 				// table, the first key wins.
 				if (!this.mapDefinitionTables.ContainsKey(table.Name))
@@ -141,9 +141,9 @@ namespace Cyrotor.Mercury.Presentation
 					this.mapDefinitionTables.Add(table.Name, new Dictionary<StaticString, AudioEventHandleReference>());
 				}
 				Dictionary<StaticString, AudioEventHandleReference> elementReferenceDictionary = this.mapDefinitionTables[table.Name];
-				for (int num9 = 0; num9 < table.Definitions.Length; num9++)
+				for (int elementIndex = 0; elementIndex < table.Definitions.Length; elementIndex++)
 				{
-					NarratorMapDefinitionTableElement narratorNotificationTableElement = table.Definitions[num9];
+					NarratorMapDefinitionTableElement narratorNotificationTableElement = table.Definitions[elementIndex];
 					StaticString key = new StaticString(narratorNotificationTableElement.Key);
 					if (!elementReferenceDictionary.ContainsKey(key))
 					{
@@ -164,14 +164,14 @@ namespace Cyrotor.Mercury.Presentation
 			for (int j = 0; j < narratorCameraSequenceDefinitions.Length; j++)
 			{
 				NarratorCameraSequenceDefinition narratorCameraSequenceDefinition = narratorCameraSequenceDefinitions[j];
-				Dictionary<StaticString, AudioEventHandleReference> dictionary = this.cameraSequenceEntryDictionaries[(int)narratorCameraSequenceDefinition.NarratorCameraSequenceEntryType];
+				Dictionary<StaticString, AudioEventHandleReference> entriesByName = this.cameraSequenceEntryDictionaries[(int)narratorCameraSequenceDefinition.NarratorCameraSequenceEntryType];
 				for (int k = 0; k < narratorCameraSequenceDefinition.Entries.Length; k++)
 				{
 					NarratorEntry narratorEntry = narratorCameraSequenceDefinition.Entries[k];
 					StaticString key = new StaticString(narratorEntry.Name);
-					if (!dictionary.ContainsKey(key))
+					if (!entriesByName.ContainsKey(key))
 					{
-						dictionary.Add(key, narratorEntry.AudioEventHandleReference);
+						entriesByName.Add(key, narratorEntry.AudioEventHandleReference);
 					}
 				}
 			}
@@ -251,8 +251,8 @@ namespace Cyrotor.Mercury.Presentation
 				return;
 			}
 			AudioEventHandleReference audioEventHandleReference;
-			Dictionary<StaticString, AudioEventHandleReference> dictionary = this.cameraSequenceEntryDictionaries[(int)narratorData.EntryType];
-			if (dictionary != null && dictionary.TryGetValue(narratorData.Name, out audioEventHandleReference))
+			Dictionary<StaticString, AudioEventHandleReference> entriesByName = this.cameraSequenceEntryDictionaries[(int)narratorData.EntryType];
+			if (entriesByName != null && entriesByName.TryGetValue(narratorData.Name, out audioEventHandleReference))
 			{
 				this.PlayAudioEvent(audioEventHandleReference.Value, PresentationNarratorController.Priority.Cinematic);
 			}
@@ -340,11 +340,11 @@ namespace Cyrotor.Mercury.Presentation
 					}
 					else
 					{
-						Dictionary<StaticString, AudioEventHandleReference>dictionary;
-						if (this.mapDefinitionTables.TryGetValue(mapSentenceData.TableElementName, out dictionary))
+						Dictionary<StaticString, AudioEventHandleReference>tableEntries;
+						if (this.mapDefinitionTables.TryGetValue(mapSentenceData.TableElementName, out tableEntries))
 						{
 							AudioEventHandleReference audioEventHandleReference;
-							if (dictionary.TryGetValue(mapSentenceData.Key, out audioEventHandleReference))
+							if (tableEntries.TryGetValue(mapSentenceData.Key, out audioEventHandleReference))
 							{
 								// The key is looked up in the named table first. If it is not
 								// there, the infrastructure-built table is tried next.
