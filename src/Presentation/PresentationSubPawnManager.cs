@@ -48,11 +48,11 @@ namespace Cyrotor.Mercury.Presentation
 		}
 		protected override bool ResolveDependencies()
 		{
-			bool flag = base.ResolveDependencies();
+			bool baseDependenciesResolved = base.ResolveDependencies();
 			// Keeps an already resolved provider; otherwise fetches the shared one at slot 0.
 			// Dependencies fail if none is found.
 			renderFeatureProvider = renderFeatureProvider != null ? renderFeatureProvider : GetInstance<global::Cyrotor.Mercury.Fx.RenderFeatureProvider>(0);
-			return flag && renderFeatureProvider != null;
+			return baseDependenciesResolved && renderFeatureProvider != null;
 		}
 		protected void OnEnable()
 		{

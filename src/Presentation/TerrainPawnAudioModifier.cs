@@ -202,32 +202,32 @@ namespace Cyrotor.Mercury.Presentation
             }
         }
         /// <summary>
-        /// Looks up name in array by exact string match; a null array counts as empty and is
+        /// Looks up name in materialSwitches by exact string match; a null array counts as empty and is
         /// replaced by a one-element array.
         /// </summary>
-        private AudioSwitchHandle GetAudioSwitch(string name, AudioSwitchHandle defaultSwitch, ref MaterialAudioSwitch[] array)
+        private AudioSwitchHandle GetAudioSwitch(string name, AudioSwitchHandle defaultSwitch, ref MaterialAudioSwitch[] materialSwitches)
         {
-            int length = (array != null) ? array.Length : 0;
+            int length = (materialSwitches != null) ? materialSwitches.Length : 0;
             for (int iAudio = 0; iAudio < length; ++iAudio)
             {
-                if (array[iAudio].Material == name)
+                if (materialSwitches[iAudio].Material == name)
                 {
                     // An entry that exists without a switch is filled with the default in place,
                     // so later lookups return the same handle.
-                    if(array[iAudio].AudioSwitchHandle == null)
+                    if(materialSwitches[iAudio].AudioSwitchHandle == null)
                     {
-                        array[iAudio].AudioSwitchHandle = defaultSwitch;
+                        materialSwitches[iAudio].AudioSwitchHandle = defaultSwitch;
                     }
-                    return array[iAudio].AudioSwitchHandle;
+                    return materialSwitches[iAudio].AudioSwitchHandle;
                 }
             }
             // An unmapped name is appended with the default switch, so after a load every terrain
             // type and biome name appears in the serialized table and can be assigned in the
             // inspector.
-            Array.Resize(ref array, length + 1);
-            array[length].Material = name;
-            array[length].AudioSwitchHandle = defaultSwitch;
-            return array[length].AudioSwitchHandle;
+            Array.Resize(ref materialSwitches, length + 1);
+            materialSwitches[length].Material = name;
+            materialSwitches[length].AudioSwitchHandle = defaultSwitch;
+            return materialSwitches[length].AudioSwitchHandle;
         }
 
         [Serializable]

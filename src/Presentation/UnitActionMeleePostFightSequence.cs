@@ -115,7 +115,7 @@ namespace Cyrotor.Mercury.Presentation
             }
 
             int count = 0;
-            int num;
+            int defenderPawnCount;
             if (!attackerUnitDies)
             {
                 // Action for the attackerUnit living pawns : 
@@ -162,8 +162,8 @@ namespace Cyrotor.Mercury.Presentation
 
                 enemyToFace2 = this.defenderUnit.GetEnemyToFace(this.attackerUnit, true);
                 j = 0;
-                num = this.defenderUnit.Pawns.Count;
-                while (j < num)
+                defenderPawnCount = this.defenderUnit.Pawns.Count;
+                while (j < defenderPawnCount)
                 {
                     PresentationPawn presentationPawn = this.defenderUnit.Pawns[j];
                     if (!presentationPawn.IsDead)

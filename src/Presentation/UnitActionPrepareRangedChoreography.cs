@@ -195,10 +195,10 @@ namespace Cyrotor.Mercury.Presentation
 			SimulationEntityGUID rangedAttackerBattleGuid = this.AttackerBattleUnit.SimulationEntityGuid;
 			// Teleports only when the move order and the starting orientation were both reported
 			// no later than the ranged attack in the battle report.
-			int num = this.battle.GetReportedActionIndex(BattleReportActionTypes.MoveOrder, rangedAttackerBattleGuid);
-			int num2 = this.battle.GetReportedActionIndex(BattleReportActionTypes.FormationStartingOrientation, rangedAttackerBattleGuid);
-			int num3 = this.battle.GetReportedActionIndex(BattleReportActionTypes.RangedAttack);
-			return num <= num3 && num2 <= num3;
+			int moveOrderIndex = this.battle.GetReportedActionIndex(BattleReportActionTypes.MoveOrder, rangedAttackerBattleGuid);
+			int startingOrientationIndex = this.battle.GetReportedActionIndex(BattleReportActionTypes.FormationStartingOrientation, rangedAttackerBattleGuid);
+			int rangedAttackIndex = this.battle.GetReportedActionIndex(BattleReportActionTypes.RangedAttack);
+			return moveOrderIndex <= rangedAttackIndex && startingOrientationIndex <= rangedAttackIndex;
 		}
 
 		private bool DoesDefenderNeedTeleport(FormationMoveBehaviour attackerFormationMoveBehaviour)

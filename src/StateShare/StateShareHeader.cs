@@ -124,25 +124,25 @@ namespace Cyrotor.Mercury.StateShare
 			}
 		}
 
-		private static void WriteArray(BinaryMemoryStream stream, byte[] array, int count)
+		private static void WriteArray(BinaryMemoryStream stream, byte[] bytes, int count)
 		{
 			stream.Write((byte)count);
 			for (int index = 0; index < count; index++)
 			{
-				stream.Write(array[index]);
+				stream.Write(bytes[index]);
 			}
 		}
 
 		private static byte[] ReadArray(BinaryMemoryStream stream)
 		{
 			int count = stream.ReadByte();
-			byte[] array = new byte[count];
+			byte[] bytes = new byte[count];
 			for (int index = 0; index < count; index++)
 			{
-				array[index] = stream.ReadByte();
+				bytes[index] = stream.ReadByte();
 			}
 
-			return array;
+			return bytes;
 		}
 	}
 }

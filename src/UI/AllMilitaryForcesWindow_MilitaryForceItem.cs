@@ -429,22 +429,22 @@ namespace Cyrotor.Mercury.UI
 		private void RefreshUnitItems(UnitInfo[] unitInfos)
 		{
 			int count = currentUnitItems.Count;
-			int num = unitInfos?.Length ?? 0;
-			int num2 = 0;
-			for (int i = 0; i < num; i++)
+			int unitCount = unitInfos?.Length ?? 0;
+			int placedCount = 0;
+			for (int i = 0; i < unitCount; i++)
 			{
 				ref UnitInfo reference = ref unitInfos[i];
 				if (reference.SimulationEntityGUID.IsValid)
 				{
 					UnitItem2 unitItem = null;
-					// The search starts at num2 because slots before it already hold items placed
+					// The search starts at placedCount because slots before it already hold items placed
 					// in this pass. A match is nulled in its old slot so a later search can't pick
 					// it again and so ReleaseUnitItems doesn't release it.
-					int num3 = IndexOfUnitItem(reference.SimulationEntityGUID, num2);
-					if (num3 >= 0)
+					int existingIndex = IndexOfUnitItem(reference.SimulationEntityGUID, placedCount);
+					if (existingIndex >= 0)
 					{
-						unitItem = currentUnitItems[num3];
-						currentUnitItems[num3] = null;
+						unitItem = currentUnitItems[existingIndex];
+						currentUnitItems[existingIndex] = null;
 						RefreshUnitItem(unitItem, ref reference);
 					}
 					else
@@ -453,24 +453,24 @@ namespace Cyrotor.Mercury.UI
 						unitItem.Bind(reference.EmpireIndex, reference.SimulationEntityGUID, reference.UnitDefinitionName);
 						RefreshUnitItem(unitItem, ref reference);
 					}
-					// Inserting at num2 shifts the remaining old items, including the nulled slot,
-					// one place right. That is why the search and the release both begin at num2
+					// Inserting at placedCount shifts the remaining old items, including the nulled slot,
+					// one place right. That is why the search and the release both begin at placedCount
 					// and skip null entries.
-					currentUnitItems.Insert(num2++, unitItem);
+					currentUnitItems.Insert(placedCount++, unitItem);
 				}
 			}
-			// Everything from num2 on is either a nulled slot that has been reused or an item
+			// Everything from placedCount on is either a nulled slot that has been reused or an item
 			// whose unit is gone.
-			ReleaseUnitItems(num2);
+			ReleaseUnitItems(placedCount);
 			// Sets the transform order to match the snapshot order. Reused items may sit anywhere
 			// under the table.
-			for (int j = 0; j < num2; j++)
+			for (int j = 0; j < placedCount; j++)
 			{
 				currentUnitItems[j].transform.SetSiblingIndex(j);
 			}
 			// The height is recomputed only when the item count changes. While expanded, the view
 			// snaps shut and animates open again so it picks up the new animator height.
-			if (count != num2)
+			if (count != placedCount)
 			{
 				SetAnimationHeight(GetScrollviewPreferredHeight());
 				if (IsExpanded)
@@ -548,12 +548,12 @@ namespace Cyrotor.Mercury.UI
 			{
 				return 0f;
 			}
-			int num = count / unitItemsTable.FixedLinesCount;
+			int lineCount = count / unitItemsTable.FixedLinesCount;
 			if (count % unitItemsTable.FixedLinesCount > 0)
 			{
-				num++;
+				lineCount++;
 			}
-			return (float)num * currentUnitItems[0].UITransform.Height + (float)(num - 1) * unitItemsTable.VerticalSpacing + 2f * unitItemsTable.VerticalMargin;
+			return (float)lineCount * currentUnitItems[0].UITransform.Height + (float)(lineCount - 1) * unitItemsTable.VerticalSpacing + 2f * unitItemsTable.VerticalMargin;
 		}
 
 		/// <summary>

@@ -48,11 +48,11 @@ namespace Cyrotor.Mercury.UI
 			{
 				return false;
 			}
-			int num = Snapshots.GameSnapshot.PresentationData.VisibilityInfo.ExplorationMap[info.TileIndex];
+			int exploredBits = Snapshots.GameSnapshot.PresentationData.VisibilityInfo.ExplorationMap[info.TileIndex];
 			int explorationBits = Cyrotor.Mercury.UI.Utils.GameUtils.GetCurrentEmpireInfo().ExplorationBits;
 			// The tile must carry at least one of the current empire's exploration bits; tiles
 			// explored only by other empires stay hidden.
-			if ((num & explorationBits) == 0)
+			if ((exploredBits & explorationBits) == 0)
 			{
 				return false;
 			}

@@ -374,9 +374,9 @@ namespace Cyrotor.Mercury.UI
         /// </summary>
         private void RefreshUnitItems()
         {
-            int num = workingBattleExternalUnitInfos?.Length ?? 0;
-            int num2 = 0;
-            for (int i = 0; i < num; i++)
+            int unitCount = workingBattleExternalUnitInfos?.Length ?? 0;
+            int placedCount = 0;
+            for (int i = 0; i < unitCount; i++)
             {
                 ref BattleExternalUnit battleExternalUnitInfo = ref workingBattleExternalUnitInfos.Data[i];
                 if (battleExternalUnitInfo.UnitGuid.IsValid)
@@ -384,13 +384,13 @@ namespace Cyrotor.Mercury.UI
                     UnitItem_Toggle unitItem_Toggle = null;
                     // The search starts at the write index, so a toggle already placed this pass
                     // is never matched twice.
-                    int num3 = IndexOfUnitItem(battleExternalUnitInfo.UnitGuid, num2);
-                    if (num3 >= 0)
+                    int existingIndex = IndexOfUnitItem(battleExternalUnitInfo.UnitGuid, placedCount);
+                    if (existingIndex >= 0)
                     {
-                        unitItem_Toggle = currentUnitItems[num3];
+                        unitItem_Toggle = currentUnitItems[existingIndex];
                         // The null marks the slot as taken, so ReleaseUnitItems skips it and a
                         // reused toggle is not sent back to the pool.
-                        currentUnitItems[num3] = null;
+                        currentUnitItems[existingIndex] = null;
                         RefreshUnitItem(unitItem_Toggle, ref battleExternalUnitInfo);
                     }
                     else
@@ -399,13 +399,13 @@ namespace Cyrotor.Mercury.UI
                         unitItem_Toggle.Bind(battleExternalUnitInfo.EmpireIndex, battleExternalUnitInfo.UnitGuid, battleExternalUnitInfo.UnitDefinition);
                         RefreshUnitItem(unitItem_Toggle, ref battleExternalUnitInfo);
                     }
-                    currentUnitItems.Insert(num2++, unitItem_Toggle);
+                    currentUnitItems.Insert(placedCount++, unitItem_Toggle);
                 }
             }
             // Everything past the placed toggles is a unit that no longer exists; it goes back to
             // the pool and is removed from the list.
-            ReleaseUnitItems(num2);
-            for (int j = 0; j < num; j++)
+            ReleaseUnitItems(placedCount);
+            for (int j = 0; j < unitCount; j++)
             {
                 // Sibling order drives the layout, so this makes the on-screen grid follow the
                 // unit data order.
@@ -419,14 +419,14 @@ namespace Cyrotor.Mercury.UI
             sourceUnitItem.Appendix<UnitItemAppendix_HealthGauge>()?.Refresh(battleExternalUnitInfo.HealthRatio, FixedPoint.Zero);
             sourceUnitItem.Appendix<UnitItemAppendix_Veterancy>()?.Refresh(battleExternalUnitInfo.UnitGuid, (int)battleExternalUnitInfo.VeterancyLevel);
             sourceUnitItem.UnitItemTooltipTarget.Refresh(ref battleExternalUnitInfo);
-            bool flag = battleArmyScreen.IsExternalEntitySelected(battleExternalUnitInfo.UnitGuid);
+            bool isSelected = battleArmyScreen.IsExternalEntitySelected(battleExternalUnitInfo.UnitGuid);
             // Styles are cleared first, so a reused toggle never keeps a stale Selected tag.
             sourceUnitItem.ClearAdditionalStyles();
-            if (flag)
+            if (isSelected)
             {
                 sourceUnitItem.ApplyNewTag(StyleAdditionalTagsIdentifiers.Selected);
             }
-            sourceUnitItem.SetState(flag);
+            sourceUnitItem.SetState(isSelected);
         }
 
         private void ReleaseUnitItems(int startIndex = 0)
@@ -484,17 +484,17 @@ namespace Cyrotor.Mercury.UI
         /// </summary>
         private float GetScrollviewPreferredHeight()
         {
-            int num = currentUnitItems.Count;
-            if (num == 0)
+            int itemCount = currentUnitItems.Count;
+            if (itemCount == 0)
             {
                 return 0f;
             }
-            int num2 = num / unitItemsTable.FixedLinesCount;
-            if (num % unitItemsTable.FixedLinesCount > 0)
+            int lineCount = itemCount / unitItemsTable.FixedLinesCount;
+            if (itemCount % unitItemsTable.FixedLinesCount > 0)
             {
-                num2++;
+                lineCount++;
             }
-            return (float)num2 * currentUnitItems[0].UITransform.Height + (float)(num2 - 1) * unitItemsTable.VerticalSpacing + 2f * unitItemsTable.VerticalMargin;
+            return (float)lineCount * currentUnitItems[0].UITransform.Height + (float)(lineCount - 1) * unitItemsTable.VerticalSpacing + 2f * unitItemsTable.VerticalMargin;
         }
 
         private void CenterCameraToButton_LeftClick(IUIButton button)
@@ -520,21 +520,21 @@ namespace Cyrotor.Mercury.UI
                 return;
             }
             // IndexOfUnitItem returns -1 when the anchor is unset or its unit is gone.
-            int num = IndexOfUnitItem(lastPickedGuid);
-            int num2 = IndexOfUnitItem(sourceUnitItem.SimulationEntityGUID);
+            int anchorIndex = IndexOfUnitItem(lastPickedGuid);
+            int clickedIndex = IndexOfUnitItem(sourceUnitItem.SimulationEntityGUID);
             if (externalSupportPanel.IsShiftBehaviorActivated)
             {
                 // A missing anchor is clamped to 0, so the range then starts at the first toggle.
                 // Example: anchor at 4, click at 1 selects toggles 1 to 4 and unselects all
                 // others.
-                num = UnityEngine.Mathf.Max(0, num);
-                int num3 = UnityEngine.Mathf.Min(num, num2);
-                int num4 = UnityEngine.Mathf.Max(num, num2);
+                anchorIndex = UnityEngine.Mathf.Max(0, anchorIndex);
+                int rangeStart = UnityEngine.Mathf.Min(anchorIndex, clickedIndex);
+                int rangeEnd = UnityEngine.Mathf.Max(anchorIndex, clickedIndex);
                 int count = currentUnitItems.Count;
                 for (int i = 0; i < count; i++)
                 {
                     UnitItem_Toggle unitItem_Toggle = currentUnitItems[i];
-                    if (i >= num3 && i <= num4)
+                    if (i >= rangeStart && i <= rangeEnd)
                     {
                         externalSupportPanel.SelectUnitItem(unitItem_Toggle, battleExternalSupportInfo.EntityGuid);
                     }
@@ -545,7 +545,7 @@ namespace Cyrotor.Mercury.UI
                 }
                 // The anchor moves only when the range is a single toggle; a wider range keeps the
                 // old anchor, so repeated shift-clicks pivot around it.
-                if (num3 == num4)
+                if (rangeStart == rangeEnd)
                 {
                     lastPickedGuid = sourceUnitItem.SimulationEntityGUID;
                     return;
@@ -569,12 +569,12 @@ namespace Cyrotor.Mercury.UI
                 }
                 // Read before UnselectAll, so it reflects the selection as it was before this
                 // click.
-                bool num5 = Snapshots.BattleExternalSupportSnapshot.PresentationData.SelectedUnitCount > 1;
+                bool hadMultipleSelected = Snapshots.BattleExternalSupportSnapshot.PresentationData.SelectedUnitCount > 1;
                 externalSupportPanel.UnselectAll(battleExternalSupportInfo.EntityGuid);
                 // Clicking an already selected toggle inside a multi-selection turns off state,
                 // yet it keeps that unit as the only selection. Clicking the only selected toggle
                 // leaves nothing selected.
-                if (state || num5)
+                if (state || hadMultipleSelected)
                 {
                     lastPickedGuid = sourceUnitItem.SimulationEntityGUID;
                     externalSupportPanel.SelectUnitItem(sourceUnitItem, battleExternalSupportInfo.EntityGuid);

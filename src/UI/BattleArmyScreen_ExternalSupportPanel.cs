@@ -189,9 +189,9 @@ namespace Cyrotor.Mercury.UI
 			RefreshExpandToggle();
 			// A modifier held while the panel was hidden is reflected on show: the toggle is
 			// forced on and made non-interactive so clicking cannot contradict the held key.
-			bool num = isCtrlBehaviorPressed || isShiftBehaviorPressed;
-			multiSelectionToggle.UITransform.InteractiveSelf = !num;
-			multiSelectionToggle.SetState(num, true);
+			bool isModifierHeld = isCtrlBehaviorPressed || isShiftBehaviorPressed;
+			multiSelectionToggle.UITransform.InteractiveSelf = !isModifierHeld;
+			multiSelectionToggle.SetState(isModifierHeld, true);
 		}
 
 		protected override void Refresh()
@@ -206,17 +206,17 @@ namespace Cyrotor.Mercury.UI
 			armiesItemsGroup.Refresh(presentationData, presentationData.ArmySupports, presentationData.ArmySupportCount);
 			// A group with no filtered supports hides its separator and items; the title count is
 			// only localized when it is shown.
-			bool num = squadronsItemsGroup.NumberOfFilteredExternalSupports > 0;
-			squadronsTitleSeparator.UITransform.VisibleSelf = num;
-			squadronsItemsGroup.UpdateVisibility(num);
-			if (num)
+			bool hasSquadrons = squadronsItemsGroup.NumberOfFilteredExternalSupports > 0;
+			squadronsTitleSeparator.UITransform.VisibleSelf = hasSquadrons;
+			squadronsItemsGroup.UpdateVisibility(hasSquadrons);
+			if (hasSquadrons)
 			{
 				squadronsTitleSeparator.Title = TextUtils.Localize("%BattleArmyScreeExternalSupportSquadronsFormat", squadronsItemsGroup.NumberOfFilteredExternalSupports);
 			}
-			bool num2 = armiesItemsGroup.NumberOfFilteredExternalSupports > 0;
-			armiesTitleSeparator.UITransform.VisibleSelf = num2;
-			armiesItemsGroup.UpdateVisibility(num2);
-			if (num2)
+			bool hasArmies = armiesItemsGroup.NumberOfFilteredExternalSupports > 0;
+			armiesTitleSeparator.UITransform.VisibleSelf = hasArmies;
+			armiesItemsGroup.UpdateVisibility(hasArmies);
+			if (hasArmies)
 			{
 				armiesTitleSeparator.Title = TextUtils.Localize("%BattleArmyScreeExternalSupportArmiesFormat", armiesItemsGroup.NumberOfFilteredExternalSupports);
 			}
@@ -292,21 +292,21 @@ namespace Cyrotor.Mercury.UI
 		private void RefreshMultiSelectionToggle()
 		{
 			string activateOrSelectSymbol = InputUtils.GetActivateOrSelectSymbol();
-			string actionSymbol = InputUtils.GetActionSymbol(InputAction.MultiSelectionCtrlBehaviorInputAction);
-			string actionSymbol2 = InputUtils.GetActionSymbol(InputAction.MultiSelectionShiftBehaviorInputAction);
+			string ctrlActionSymbol = InputUtils.GetActionSymbol(InputAction.MultiSelectionCtrlBehaviorInputAction);
+			string shiftActionSymbol = InputUtils.GetActionSymbol(InputAction.MultiSelectionShiftBehaviorInputAction);
 			GameUtils.StringBuilder.Clear();
 			// Each modifier hint is appended only when its action has a bound symbol; an unbound
 			// action adds no line.
 			GameUtils.StringBuilder.AppendInNewLine(TextUtils.Localize("%MilitaryForceScreenMultiSelectionToggleDescription", false), "\n");
-			if (!string.IsNullOrEmpty(actionSymbol))
+			if (!string.IsNullOrEmpty(ctrlActionSymbol))
 			{
-				string item = TextUtils.Localize("%MilitaryForceScreenMultiSelectionCtrlBehaviorDescription", actionSymbol, activateOrSelectSymbol, false, false);
-				GameUtils.StringBuilder.AppendInNewLine(item, "\n\n");
+				string ctrlHint = TextUtils.Localize("%MilitaryForceScreenMultiSelectionCtrlBehaviorDescription", ctrlActionSymbol, activateOrSelectSymbol, false, false);
+				GameUtils.StringBuilder.AppendInNewLine(ctrlHint, "\n\n");
 			}
-			if (!string.IsNullOrEmpty(actionSymbol2))
+			if (!string.IsNullOrEmpty(shiftActionSymbol))
 			{
-				string item2 = TextUtils.Localize("%MilitaryForceScreenMultiSelectionShiftBehaviorDescription", actionSymbol2, activateOrSelectSymbol, false, false);
-				GameUtils.StringBuilder.AppendInNewLine(item2, "\n\n");
+				string shiftHint = TextUtils.Localize("%MilitaryForceScreenMultiSelectionShiftBehaviorDescription", shiftActionSymbol, activateOrSelectSymbol, false, false);
+				GameUtils.StringBuilder.AppendInNewLine(shiftHint, "\n\n");
 			}
 			multiSelectionToggleTooltip.Message = GameUtils.StringBuilder.ToString();
 		}
@@ -315,38 +315,38 @@ namespace Cyrotor.Mercury.UI
 		{
 			// The pressed state is recorded even when hidden, so OnBeginShow can sync the toggle
 			// later.
-			bool flag = actionState == ActionState.Pressed;
-			isCtrlBehaviorPressed = flag;
+			bool isPressed = actionState == ActionState.Pressed;
+			isCtrlBehaviorPressed = isPressed;
 			// While the other modifier is held, this one does not change the toggle, so releasing
 			// one key does not turn it off under the other.
 			if (!base.Shown || actionState == ActionState.All || isShiftBehaviorPressed)
 			{
 				return;
 			}
-			if (multiSelectionToggle.Toggle.State != flag)
+			if (multiSelectionToggle.Toggle.State != isPressed)
 			{
-				multiSelectionToggle.SetState(flag, false);
-				multiSelectionToggle.Toggle.TryTriggerAudioEvent(flag ? InteractivityEventIdentifiers.SwitchOn : InteractivityEventIdentifiers.SwitchOff);
+				multiSelectionToggle.SetState(isPressed, false);
+				multiSelectionToggle.Toggle.TryTriggerAudioEvent(isPressed ? InteractivityEventIdentifiers.SwitchOn : InteractivityEventIdentifiers.SwitchOff);
 			}
 			// While the key is held the toggle is locked so the mouse cannot fight the key state.
-			multiSelectionToggle.UITransform.InteractiveSelf = !flag;
-			isCtrlBehaviorPressed = flag;
+			multiSelectionToggle.UITransform.InteractiveSelf = !isPressed;
+			isCtrlBehaviorPressed = isPressed;
 		}
 
 		private void OnMultiSelectionShiftAction(Cyrotor.Framework.Input.ActionDefinition actionDefinition, ActionState actionState)
 		{
-			bool flag = actionState == ActionState.Pressed;
-			isShiftBehaviorPressed = flag;
+			bool isPressed = actionState == ActionState.Pressed;
+			isShiftBehaviorPressed = isPressed;
 			if (!base.Shown || actionState == ActionState.All || isCtrlBehaviorPressed)
 			{
 				return;
 			}
-			if (multiSelectionToggle.Toggle.State != flag)
+			if (multiSelectionToggle.Toggle.State != isPressed)
 			{
-				multiSelectionToggle.SetState(flag, false);
-				multiSelectionToggle.Toggle.TryTriggerAudioEvent(flag ? InteractivityEventIdentifiers.SwitchOn : InteractivityEventIdentifiers.SwitchOff);
+				multiSelectionToggle.SetState(isPressed, false);
+				multiSelectionToggle.Toggle.TryTriggerAudioEvent(isPressed ? InteractivityEventIdentifiers.SwitchOn : InteractivityEventIdentifiers.SwitchOff);
 			}
-			multiSelectionToggle.UITransform.InteractiveSelf = !flag;
+			multiSelectionToggle.UITransform.InteractiveSelf = !isPressed;
 		}
 	}
 }

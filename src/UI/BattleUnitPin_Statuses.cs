@@ -55,26 +55,24 @@ namespace Cyrotor.Mercury.UI
 
 		private void FetchStatusCategories(ref EntityStatusSummary entityStatusSummary)
 		{
-			int num = 0;
+			int visibleCount = 0;
 			this.multipleStatusCategoryInfos.Clear();
 			this.currentStatusCategoryInfos.Clear();
 			// A category is shown only if it is not hidden, not all its statuses have timed out,
 			// and it is flagged for the battle UI.
 			for (int i = entityStatusSummary.Count, j = 0; j < i; j++)
 			{
-				ref EntityStatusSummary.StatusCategoryInfo ptr = ref entityStatusSummary.Data[j];
-				bool flag = !ptr.Hidden;
-				bool flag2 = !ptr.AllStatusAreTimedOut;
-				bool shouldBeShownInBattleUI = ptr.ShouldBeShownInBattleUI;
-				bool flag3 = flag && flag2 && shouldBeShownInBattleUI;
-				if (flag3)
+				ref EntityStatusSummary.StatusCategoryInfo categoryInfo = ref entityStatusSummary.Data[j];
+				bool isNotHidden = !categoryInfo.Hidden;
+				bool hasStatusNotTimedOut = !categoryInfo.AllStatusAreTimedOut;
+				bool shouldBeShownInBattleUI = categoryInfo.ShouldBeShownInBattleUI;
+				if (isNotHidden && hasStatusNotTimedOut && shouldBeShownInBattleUI)
 				{
-					this.currentStatusCategoryInfos.Add(ref ptr);
-					num++;
+					this.currentStatusCategoryInfos.Add(ref categoryInfo);
+					visibleCount++;
 				}
 			}
-			bool flag4 = num > this.maximumNumberOfPustule;
-			if (flag4)
+			if (visibleCount > this.maximumNumberOfPustule)
 			{
 				// The overflow starts at index max minus one, so it takes the last slot too. With
 				// a maximum of 3 and 5 visible categories, two get icons and three go to the
@@ -90,39 +88,38 @@ namespace Cyrotor.Mercury.UI
 
 		private void RefreshPustuleStatusItems(SimulationEntityGUID entityGUID)
 		{
-			int num = 0;
+			int placedCount = 0;
 			// With overflow, one slot is kept for the overflow item; without it every visible
 			// category gets an icon, which can never exceed the maximum.
-			int num2 = (this.multipleStatusCategoryInfos.Length > 0) ? (this.maximumNumberOfPustule - 1) : this.currentStatusCategoryInfos.Length;
-			for (int i = 0; i < num2; i++)
+			int iconCount = (this.multipleStatusCategoryInfos.Length > 0) ? (this.maximumNumberOfPustule - 1) : this.currentStatusCategoryInfos.Length;
+			for (int i = 0; i < iconCount; i++)
 			{
-				ref EntityStatusSummary.StatusCategoryInfo ptr = ref this.currentStatusCategoryInfos.Data[i];
+				ref EntityStatusSummary.StatusCategoryInfo categoryInfo = ref this.currentStatusCategoryInfos.Data[i];
 				BattleUnitPin_PustuleStatusItem battleUnitPin_PustuleStatusItem = null;
 				// The search starts at the current write position, so items already placed this
 				// pass are never matched again.
-				int num3 = this.IndexOfPustuleStatusItem(entityGUID, ptr.CategoryName, num);
-				bool flag = num3 >= 0;
-				if (flag)
+				int existingIndex = this.IndexOfPustuleStatusItem(entityGUID, categoryInfo.CategoryName, placedCount);
+				if (existingIndex >= 0)
 				{
-					battleUnitPin_PustuleStatusItem = this.currentPustuleStatusItems[num3];
+					battleUnitPin_PustuleStatusItem = this.currentPustuleStatusItems[existingIndex];
 					// The matched slot is nulled before inserting at the front, so the old entry
 					// is not released or matched twice. Insert shifts unplaced items right.
-					this.currentPustuleStatusItems[num3] = null;
-					battleUnitPin_PustuleStatusItem.Refresh(ref ptr);
+					this.currentPustuleStatusItems[existingIndex] = null;
+					battleUnitPin_PustuleStatusItem.Refresh(ref categoryInfo);
 				}
 				else
 				{
 					battleUnitPin_PustuleStatusItem = this.pinsSubset.GetOrCreatePustuleStatusItem(this.pustuleLayout.UITransform);
-					battleUnitPin_PustuleStatusItem.Bind(entityGUID, ref ptr);
-					battleUnitPin_PustuleStatusItem.Refresh(ref ptr);
+					battleUnitPin_PustuleStatusItem.Bind(entityGUID, ref categoryInfo);
+					battleUnitPin_PustuleStatusItem.Refresh(ref categoryInfo);
 					battleUnitPin_PustuleStatusItem.Show(false);
 				}
-				this.currentPustuleStatusItems.Insert(num++, battleUnitPin_PustuleStatusItem);
+				this.currentPustuleStatusItems.Insert(placedCount++, battleUnitPin_PustuleStatusItem);
 			}
 			// Everything past the placed items is either a null slot or an item no longer needed,
 			// and it goes back to the pool.
-			this.ReleasePustuleStatusItems(num2);
-			for (int j = 0; j < num2; j++)
+			this.ReleasePustuleStatusItems(iconCount);
+			for (int j = 0; j < iconCount; j++)
 			{
 				// Sibling order is forced to match the sorted category order, which drives the
 				// circular layout order.
@@ -132,17 +129,14 @@ namespace Cyrotor.Mercury.UI
 
 		private void RefreshMultipleStatuses(SimulationEntityGUID validGUID)
 		{
-			bool flag = this.multipleStatusCategoryInfos.Length > 0;
-			if (flag)
+			if (this.multipleStatusCategoryInfos.Length > 0)
 			{
-				bool flag2 = this.pustuleMultipleStatusesItem == null;
-				if (flag2)
+				if (this.pustuleMultipleStatusesItem == null)
 				{
 					this.pustuleMultipleStatusesItem = this.pinsSubset.GetOrCreatePustuleMultipleStatusesItem(this.pustuleLayout.UITransform);
 					this.pustuleMultipleStatusesItem.Bind(validGUID, this.multipleStatusCategoryInfos);
 				}
-				bool flag3 = !this.pustuleMultipleStatusesItem.IsBoundTo(validGUID);
-				if (flag3)
+				if (!this.pustuleMultipleStatusesItem.IsBoundTo(validGUID))
 				{
 					this.pustuleMultipleStatusesItem.Unbind();
 					this.pustuleMultipleStatusesItem.Bind(validGUID, this.multipleStatusCategoryInfos);
@@ -154,8 +148,7 @@ namespace Cyrotor.Mercury.UI
 			}
 			else
 			{
-				bool flag4 = this.pustuleMultipleStatusesItem != null;
-				if (flag4)
+				if (this.pustuleMultipleStatusesItem != null)
 				{
 					this.pinsSubset.ReleasePustuleMultipleStatusesItem(this.pustuleMultipleStatusesItem);
 					this.pustuleMultipleStatusesItem = null;
@@ -169,8 +162,7 @@ namespace Cyrotor.Mercury.UI
 			for (int i = startingIndex; i < count; i++)
 			{
 				BattleUnitPin_PustuleStatusItem battleUnitPin_PustuleStatusItem = this.currentPustuleStatusItems[i];
-				bool flag = battleUnitPin_PustuleStatusItem != null && battleUnitPin_PustuleStatusItem.IsBoundTo(entityGUID, statusCategoryName);
-				if (flag)
+				if (battleUnitPin_PustuleStatusItem != null && battleUnitPin_PustuleStatusItem.IsBoundTo(entityGUID, statusCategoryName))
 				{
 					return i;
 				}
@@ -188,8 +180,7 @@ namespace Cyrotor.Mercury.UI
 			for (int i = startingIndex; i < count; i++)
 			{
 				BattleUnitPin_PustuleStatusItem battleUnitPin_PustuleStatusItem = this.currentPustuleStatusItems[i];
-				bool flag = battleUnitPin_PustuleStatusItem != null;
-				if (flag)
+				if (battleUnitPin_PustuleStatusItem != null)
 				{
 					this.pinsSubset.ReleasePustuleStatusItem(battleUnitPin_PustuleStatusItem);
 				}
