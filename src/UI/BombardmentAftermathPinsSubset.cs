@@ -170,10 +170,10 @@ public class BombardmentAftermathPinsSubset : PinsSubset_Old<BombardmentAftermat
         float scale = 0f;
         PositioningUtils.ComputePinPositionData(pin.PresentationInfoRef.TileIndex, CameraGraphicService.Camera, ref position3D, ref scale, ref position5D);
         bombardmentAftermathPin.PinLine.Height = pinLineHeightFactor / scale;
-        float num = offsetFactor / scale;
+        float scaledOffset = offsetFactor / scale;
         // The pin is shifted right and down (y decreases) by the same scaled offset.
-        position5D.x += num;
-        position5D.y -= num;
+        position5D.x += scaledOffset;
+        position5D.y -= scaledOffset;
         bombardmentAftermathPin.UITransform.Position2D = position5D;
     }
 
@@ -184,19 +184,19 @@ public class BombardmentAftermathPinsSubset : PinsSubset_Old<BombardmentAftermat
 
     private void ResetSelectedStackIfDeprecated()
     {
-        bool flag = false;
+        bool isSelectedStackAlive = false;
         int length = Snapshots.BombardmentAftermathSnapshot.PresentationData.BombardmentAftermathStack.Length;
         for (int i = 0; i < length; i++)
         {
             ref BombardmentAftermathStack data = ref Snapshots.BombardmentAftermathSnapshot.PresentationData.BombardmentAftermathStack.Data[i];
             if (data.PoolAllocationIndex >= 0 && data.PoolAllocationIndex == selectedBombardmentAftermathStackPoolAllocationIndex)
             {
-                flag = true;
+                isSelectedStackAlive = true;
                 break;
             }
         }
         // Clears the selection when no live stack still has the selected pool allocation index.
-        if (selectedBombardmentAftermathStackPoolAllocationIndex >= 0 && !flag)
+        if (selectedBombardmentAftermathStackPoolAllocationIndex >= 0 && !isSelectedStackAlive)
         {
             SelectedBombardmentAftermathStackPoolAllocationIndex = -1;
         }
@@ -235,11 +235,11 @@ public class BombardmentAftermathPinsSubset : PinsSubset_Old<BombardmentAftermat
         }
         // A negative index means no notification banner exists for this stack, so only the
         // acknowledge order is posted.
-        int num = Snapshots.NotificationBannerSnapshot.PresentationData.IndexOfBombardmentSufferedStack(poolAllocationIndex);
-        if (num >= 0)
+        int notificationIndex = Snapshots.NotificationBannerSnapshot.PresentationData.IndexOfBombardmentSufferedStack(poolAllocationIndex);
+        if (notificationIndex >= 0)
         {
             Cyrotor.Mercury.Interop.OrderChangeNotificationStatus orderChangeNotificationStatus = new Cyrotor.Mercury.Interop.OrderChangeNotificationStatus();
-            orderChangeNotificationStatus.NotificationId = Snapshots.NotificationBannerSnapshot.PresentationData.Notifications[num].NotificationId;
+            orderChangeNotificationStatus.NotificationId = Snapshots.NotificationBannerSnapshot.PresentationData.Notifications[notificationIndex].NotificationId;
             orderChangeNotificationStatus.NewStatus = NotificationStatus.Hidden;
             Cyrotor.Mercury.Interop.OrderChangeNotificationStatus order = orderChangeNotificationStatus;
             SandboxManager.PostOrder(order);

@@ -72,10 +72,10 @@ public class CommunityScreen : UIWindow
 		// would dereference null.
 		playerProfileService.ConnexionUpdated += PlayerProfileService_ConnexionUpdated;
 		menuToggles = menuTogglesTable.GetComponentsInChildren<UIToggle>();
-		int num = menuToggles.Length;
+		int toggleCount = menuToggles.Length;
 		// Toggles and menus are paired by index, so the table must hold no more toggles than the
 		// menus list has entries.
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < toggleCount; i++)
 		{
 			UIToggle uIToggle = menuToggles[i];
 			_ = menus[i];
@@ -105,8 +105,8 @@ public class CommunityScreen : UIWindow
 
 	protected override void PreUnload()
 	{
-		int num = menuToggles.Length;
-		for (int i = 0; i < num; i++)
+		int toggleCount = menuToggles.Length;
+		for (int i = 0; i < toggleCount; i++)
 		{
 			// Only visible toggles are unsubscribed; PostLoad makes every toggle visible, so all
 			// of them are detached unless visibility was changed later.
@@ -197,7 +197,7 @@ public class CommunityScreen : UIWindow
 		BrowserModalWindow.OpenAddress(encyclopediaService.WikiEndPoint, null, "QRCodeEncyclopedia");
 	}
 
-	private void G2gConnectionButton_LeftClick(IUIButton obj)
+	private void G2gConnectionButton_LeftClick(IUIButton button)
 	{
 		WindowsUtils.ShowWindow<G2GConnectionScreen>(false);
 	}
@@ -207,14 +207,14 @@ public class CommunityScreen : UIWindow
 		// If the toggle is not in the array, the index becomes -1; the loop then turns every
 		// toggle off and hides every menu.
 		currentMenuIndex = Array.IndexOf(menuToggles, toggle);
-		int num = menuToggles.Length;
-		for (int i = 0; i < num; i++)
+		int toggleCount = menuToggles.Length;
+		for (int i = 0; i < toggleCount; i++)
 		{
 			// Only one toggle and one menu are active at a time, and the toggle passed in is
 			// forced on even if its new state is false.
-			bool flag = i == currentMenuIndex;
-			menuToggles[i].State = flag;
-			menus[i].UpdateVisibility(flag);
+			bool isCurrentMenu = i == currentMenuIndex;
+			menuToggles[i].State = isCurrentMenu;
+			menus[i].UpdateVisibility(isCurrentMenu);
 		}
 	}
 }

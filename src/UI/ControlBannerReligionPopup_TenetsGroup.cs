@@ -131,9 +131,9 @@ namespace Cyrotor.Mercury.UI
 		/// </summary>
 		private void AdjustExpansion()
 		{
-			float num = this.scrollview.MaxHeight - this.scrollview.TopMargin - this.scrollview.BottomMargin;
-			float num2 = this.ComputeExpandedHeight();
-			bool expand = num > num2;
+			float usableHeight = this.scrollview.MaxHeight - this.scrollview.TopMargin - this.scrollview.BottomMargin;
+			float expandedHeight = this.ComputeExpandedHeight();
+			bool expand = usableHeight > expandedHeight;
 			int count = this.tenetItems.Count;
 			for (int i = 0; i < count; i++)
 			{
@@ -147,12 +147,12 @@ namespace Cyrotor.Mercury.UI
 			// Two outer margins plus one spacing between each pair of items; with 3 items, margin
 			// 4 and spacing 2 that gives 8 + 4 = 12 before item heights. With zero items the
 			// spacing term goes negative.
-			float num = this.table.Margin * 2f + this.table.Spacing * (float)(count - 1);
+			float totalHeight = this.table.Margin * 2f + this.table.Spacing * (float)(count - 1);
 			for (int i = 0; i < count; i++)
 			{
-				num += this.tenetItems[i].ComputeHeight(true);
+				totalHeight += this.tenetItems[i].ComputeHeight(true);
 			}
-			return num;
+			return totalHeight;
 		}
 	}
 }

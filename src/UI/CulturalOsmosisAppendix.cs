@@ -106,8 +106,8 @@ namespace Cyrotor.Mercury.UI
 			culturalOsmosisEventTypeTitle.Text = (enumUIMapper?.Title ?? string.Empty);
 			// A negative proposing empire index leaves the name null, which is passed as is to the
 			// localized text.
-			string text = (culturalOsmosisEventInfo.ProposingEmpireIndex >= 0) ? Utils.GameUtils.GetEmpireName(culturalOsmosisEventInfo.ProposingEmpireIndex, EmpireColor.Secondary, false, false) : null;
-			string text2 = (!StaticString.IsNullOrEmpty(culturalOsmosisEventInfo.ItemName)) ? Utils.DataUtils.GetLocalizedTitle(culturalOsmosisEventInfo.ItemName) : null;
+			string proposingEmpireName = (culturalOsmosisEventInfo.ProposingEmpireIndex >= 0) ? Utils.GameUtils.GetEmpireName(culturalOsmosisEventInfo.ProposingEmpireIndex, EmpireColor.Secondary, false, false) : null;
+			string itemTitle = (!StaticString.IsNullOrEmpty(culturalOsmosisEventInfo.ItemName)) ? Utils.DataUtils.GetLocalizedTitle(culturalOsmosisEventInfo.ItemName) : null;
 			// Only tech sales can open the technology screen, and only civics offers can open the
 			// civics screen.
 			openTechnologyScreenButton.UITransform.VisibleSelf = (osmosisEventInfo.EventType == CulturalOsmosisEventInfo.Type.TechSale);
@@ -119,10 +119,10 @@ namespace Cyrotor.Mercury.UI
 				openToggleTooltip.Message = Utils.TextUtils.Localize("%CulturalOsmosisPanelToggleDescriptionTechnology", culturalOsmosisEventInfo.DiscardScienceBoost.Format(), true);
 				break;
 			case CulturalOsmosisEventInfo.Type.TechSale:
-				openToggleTooltip.Message = Utils.TextUtils.Localize("%CulturalOsmosisPanelToggleDescriptionTechnologySale", text2, text, false, false);
+				openToggleTooltip.Message = Utils.TextUtils.Localize("%CulturalOsmosisPanelToggleDescriptionTechnologySale", itemTitle, proposingEmpireName, false, false);
 				break;
 			case CulturalOsmosisEventInfo.Type.ProposeCivicsShakedown:
-				openToggleTooltip.Message = Utils.TextUtils.Localize("%CulturalOsmosisPanelToggleCivicsShakedownDescription", text2, text, false, false);
+				openToggleTooltip.Message = Utils.TextUtils.Localize("%CulturalOsmosisPanelToggleCivicsShakedownDescription", itemTitle, proposingEmpireName, false, false);
 				break;
 			default:
 				Diagnostics.LogError($"Invalid Osmosis EventType '{osmosisEventInfo.EventType}'");

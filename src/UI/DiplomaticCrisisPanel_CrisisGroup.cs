@@ -184,22 +184,22 @@ public class DiplomaticCrisisPanel_CrisisGroup : UIShowable
         // The cursor holds one empire index for grievances and one for demands. Only the matching
         // side gets the selected index; the other side gets -1, so at most one item is highlighted
         // across the two panels.
-        bool num = grievanceEmpireIndex == empireIndex;
-        bool flag = demandEmpireIndex == empireIndex;
-        myGrievances.Refresh(relationDetails.LocalCrisisEmpireIndex, ref relationDetails.LocalGrievanceInfo, relationDetails.IsLocalGrievanceValidPerGrievanceIndex, ref relationDetails.LocalAvailableGrievances, num ? grievanceIndex : (-1));
+        bool grievanceSelectedOnMySide = grievanceEmpireIndex == empireIndex;
+        bool demandSelectedOnMySide = demandEmpireIndex == empireIndex;
+        myGrievances.Refresh(relationDetails.LocalCrisisEmpireIndex, ref relationDetails.LocalGrievanceInfo, relationDetails.IsLocalGrievanceValidPerGrievanceIndex, ref relationDetails.LocalAvailableGrievances, grievanceSelectedOnMySide ? grievanceIndex : (-1));
         myGrievancesTitle.Text = TextUtils.Localize("%DiplomaticCrisisPanelMyGrievancesTitle", myGrievances.GrievanceItemsCount);
-        myDemands.Refresh(relationDetails.LocalCrisisEmpireIndex, ref relationDetails.LocalDemandInfo, relationDetails.IsLocalDemandValidPerDemandIndex, ref relationDetails.LocalOnGoingDemands, relationDetails.LocalOnGoingDemandMoralGain, flag ? demandIndex : (-1));
+        myDemands.Refresh(relationDetails.LocalCrisisEmpireIndex, ref relationDetails.LocalDemandInfo, relationDetails.IsLocalDemandValidPerDemandIndex, ref relationDetails.LocalOnGoingDemands, relationDetails.LocalOnGoingDemandMoralGain, demandSelectedOnMySide ? demandIndex : (-1));
         myDemandsTitle.Text = TextUtils.Localize("%DiplomaticCrisisPanelMyDemandsTitle", myDemands.DemandItemsCount);
-        theirGrievances.Refresh(relationDetails.OtherCrisisEmpireIndex, ref relationDetails.OtherGrievanceInfo, relationDetails.IsOtherGrievanceValidPerGrievanceIndex, ref relationDetails.OtherAvailableGrievances, num ? (-1) : grievanceIndex);
+        theirGrievances.Refresh(relationDetails.OtherCrisisEmpireIndex, ref relationDetails.OtherGrievanceInfo, relationDetails.IsOtherGrievanceValidPerGrievanceIndex, ref relationDetails.OtherAvailableGrievances, grievanceSelectedOnMySide ? (-1) : grievanceIndex);
         theirGrievancesTitle.Text = TextUtils.Localize("%DiplomaticCrisisPanelTheirGrievancesTitle", theirGrievances.GrievanceItemsCount);
-        theirDemands.Refresh(relationDetails.OtherCrisisEmpireIndex, ref relationDetails.OtherDemandInfo, relationDetails.IsOtherDemandValidPerDemandIndex, ref relationDetails.OtherOnGoingDemands, relationDetails.OtherOnGoingDemandMoralGain, flag ? (-1) : demandIndex);
+        theirDemands.Refresh(relationDetails.OtherCrisisEmpireIndex, ref relationDetails.OtherDemandInfo, relationDetails.IsOtherDemandValidPerDemandIndex, ref relationDetails.OtherOnGoingDemands, relationDetails.OtherOnGoingDemandMoralGain, demandSelectedOnMySide ? (-1) : demandIndex);
         theirDemandsTitle.Text = TextUtils.Localize("%DiplomaticCrisisPanelTheirDemandsTitle", theirDemands.DemandItemsCount);
         int grievanceItemsCount = myGrievances.GrievanceItemsCount;
         // These flags count both sides. A toggle stays interactive while either side has entries.
-        bool flag2 = myGrievances.GrievanceItemsCount > 0 || theirGrievances.GrievanceItemsCount > 0;
-        bool flag3 = myDemands.DemandItemsCount > 0 || theirDemands.DemandItemsCount > 0;
-        allGrievancesToggle.UITransform.InteractiveSelf = flag2;
-        allDemandsToggle.UITransform.InteractiveSelf = flag3;
+        bool hasGrievances = myGrievances.GrievanceItemsCount > 0 || theirGrievances.GrievanceItemsCount > 0;
+        bool hasDemands = myDemands.DemandItemsCount > 0 || theirDemands.DemandItemsCount > 0;
+        allGrievancesToggle.UITransform.InteractiveSelf = hasGrievances;
+        allDemandsToggle.UITransform.InteractiveSelf = hasDemands;
         if (grievanceIndex >= 0)
         {
             UpdateGrievancesVisibility(value: true, instant: false);
@@ -215,11 +215,11 @@ public class DiplomaticCrisisPanel_CrisisGroup : UIShowable
             _ = theirDemands.DemandItemsCount;
             // Demands open first only when the local side has no grievances and some demands
             // exist. In every other case where grievances exist on either side, grievances open.
-            if (grievanceItemsCount == 0 && flag3)
+            if (grievanceItemsCount == 0 && hasDemands)
             {
                 UpdateDemandsVisibility(value: true, instant: true);
             }
-            else if (flag2)
+            else if (hasGrievances)
             {
                 UpdateGrievancesVisibility(value: true, instant: true);
             }
@@ -227,18 +227,18 @@ public class DiplomaticCrisisPanel_CrisisGroup : UIShowable
         }
         // These checks run after the selection and auto-expand branches, so an empty group is
         // forced closed even if it was just expanded above.
-        if (!flag2)
+        if (!hasGrievances)
         {
             UpdateGrievancesVisibility(value: false, instant: true);
-            if (flag3)
+            if (hasDemands)
             {
                 UpdateDemandsVisibility(value: true, instant: false);
             }
         }
-        if (!flag3)
+        if (!hasDemands)
         {
             UpdateDemandsVisibility(value: false, instant: true);
-            if (flag2)
+            if (hasGrievances)
             {
                 UpdateGrievancesVisibility(value: true, instant: false);
             }
@@ -360,23 +360,23 @@ public class DiplomaticCrisisPanel_CrisisGroup : UIShowable
         }
         DiplomaticCrisisPanel_DemandsPanel diplomaticCrisisPanel_DemandsPanel = ((empireIndex == demandEmpireIndex) ? myDemands : theirDemands);
         int demandItemsCount = diplomaticCrisisPanel_DemandsPanel.DemandItemsCount;
-        int num = diplomaticCrisisPanel_DemandsPanel.IndexOfDemand(demandIndex);
+        int itemPosition = diplomaticCrisisPanel_DemandsPanel.IndexOfDemand(demandIndex);
         // C# % keeps the sign of the dividend, so a backward step from the first item gives a
         // negative result that has to be folded back into range. For example, with 4 items, index
         // 0 and delta -1 give -1 % 4 = -1, and adding 4 gives 3, the last item.
-        num = (num + delta) % demandItemsCount;
-        if (num < 0)
+        itemPosition = (itemPosition + delta) % demandItemsCount;
+        if (itemPosition < 0)
         {
-            num += demandItemsCount;
+            itemPosition += demandItemsCount;
         }
         // The wrapped value is a position in the displayed list. It is turned back into a demand
         // index before the cursor changes, because the cursor stores demand indices and not list
         // positions.
-        int demandIndex2 = diplomaticCrisisPanel_DemandsPanel.FindDemandIndexAt(num);
+        int nextDemandIndex = diplomaticCrisisPanel_DemandsPanel.FindDemandIndexAt(itemPosition);
         Cyrotor.Mercury.Presentation.Presentation.PresentationCursorController.ChangeToDiplomaticCursor(Snapshots.DiplomaticCursorSnapshot.PresentationData.OtherEmpireIndex, new DiplomaticDemandSelection
         {
             EmpireIndex = demandEmpireIndex,
-            DemandIndex = demandIndex2
+            DemandIndex = nextDemandIndex
         });
     }
 
@@ -399,19 +399,19 @@ public class DiplomaticCrisisPanel_CrisisGroup : UIShowable
         }
         DiplomaticCrisisPanel_GrievancesPanel diplomaticCrisisPanel_GrievancesPanel = ((empireIndex == grievanceEmpireIndex) ? myGrievances : theirGrievances);
         int grievanceItemsCount = diplomaticCrisisPanel_GrievancesPanel.GrievanceItemsCount;
-        int num = diplomaticCrisisPanel_GrievancesPanel.IndexOfGrievance(grievanceIndex);
+        int itemPosition = diplomaticCrisisPanel_GrievancesPanel.IndexOfGrievance(grievanceIndex);
         // With 5 items, index 4 and delta +1 give 5 % 5 = 0, so stepping forward from the last
         // item goes back to the first.
-        num = (num + delta) % grievanceItemsCount;
-        if (num < 0)
+        itemPosition = (itemPosition + delta) % grievanceItemsCount;
+        if (itemPosition < 0)
         {
-            num += grievanceItemsCount;
+            itemPosition += grievanceItemsCount;
         }
-        int grievanceIndex2 = diplomaticCrisisPanel_GrievancesPanel.FindGrievanceIndexAt(num);
+        int nextGrievanceIndex = diplomaticCrisisPanel_GrievancesPanel.FindGrievanceIndexAt(itemPosition);
         Cyrotor.Mercury.Presentation.Presentation.PresentationCursorController.ChangeToDiplomaticCursor(Snapshots.DiplomaticCursorSnapshot.PresentationData.OtherEmpireIndex, new DiplomaticGrievanceSelection
         {
             EmpireIndex = grievanceEmpireIndex,
-            GrievanceIndex = grievanceIndex2
+            GrievanceIndex = nextGrievanceIndex
         });
     }
 
@@ -435,15 +435,15 @@ public class DiplomaticCrisisPanel_CrisisGroup : UIShowable
         // details, and it shows that treaty's description.
         defusalWaitingLabel.UITransform.VisibleSelf = GameUtils.Diplomacy.TryExtractTreaty(ref relationDetails, out icon, out description);
         defusalWaitingLabel.Text = description;
-        bool flag = reference.CurrentState == DiplomaticStateType.Defusal;
+        bool isInDefusal = reference.CurrentState == DiplomaticStateType.Defusal;
         _ = Snapshots.DiplomaticCursorSnapshot.PresentationData.RelationDetails;
         Cyrotor.Mercury.Simulation.TreatyType treatyType = relationDetails.TreatyInfo.TreatyType;
         TreatyStatus status = relationDetails.TreatyInfo.PropositionInfo.Status;
         // A proposal counts as pending while it is still proposed or waiting for a signature. In
         // either case the request and offer buttons are replaced by the signing actions.
-        bool flag2 = status == TreatyStatus.OnGoingProposition || status == TreatyStatus.WaitingForEmpireSignature;
-        bool flag3 = relationDetails.TreatyInfo.PropositionInfo.EmpireIndexWhoNeedToSign == empireIndex;
-        if (!flag)
+        bool isProposalPending = status == TreatyStatus.OnGoingProposition || status == TreatyStatus.WaitingForEmpireSignature;
+        bool isLocalSignatureNeeded = relationDetails.TreatyInfo.PropositionInfo.EmpireIndexWhoNeedToSign == empireIndex;
+        if (!isInDefusal)
         {
             if (myDemands.DemandItemsCount > 0)
             {
@@ -461,9 +461,9 @@ public class DiplomaticCrisisPanel_CrisisGroup : UIShowable
             {
                 theirDemandsActions.Clear();
             }
-            if (treatyType == Cyrotor.Mercury.Simulation.TreatyType.Surrender && flag2)
+            if (treatyType == Cyrotor.Mercury.Simulation.TreatyType.Surrender && isProposalPending)
             {
-                if (flag3)
+                if (isLocalSignatureNeeded)
                 {
                     defusalActions.Refresh(DiplomaticAction.AcceptDefusal, DiplomaticAction.WithdrawDefusal, DiplomaticActionFailureFlags.None);
                 }
@@ -480,9 +480,9 @@ public class DiplomaticCrisisPanel_CrisisGroup : UIShowable
         }
         myDemandsActions.Clear();
         theirDemandsActions.Clear();
-        if (treatyType == Cyrotor.Mercury.Simulation.TreatyType.Vassalization && flag2)
+        if (treatyType == Cyrotor.Mercury.Simulation.TreatyType.Vassalization && isProposalPending)
         {
-            if (flag3)
+            if (isLocalSignatureNeeded)
             {
                 defusalActions.Refresh(DiplomaticAction.AcceptDefusal, DiplomaticAction.WithdrawDefusal, DiplomaticActionFailureFlags.None);
             }

@@ -70,10 +70,10 @@ namespace Cyrotor.Mercury.UI
             int count = diplomaticPortraitsGroup.Children.Count;
             for (int i = 0; i < count; i++)
             {
-                UILabel component = diplomaticPortraitsGroup.Children.Data[i].GetComponent<UILabel>();
-                if ((UnityEngine.Object)component != (UnityEngine.Object)null)
+                UILabel label = diplomaticPortraitsGroup.Children.Data[i].GetComponent<UILabel>();
+                if ((UnityEngine.Object)label != (UnityEngine.Object)null)
                 {
-                    allStateTypeTitles.Add(component);
+                    allStateTypeTitles.Add(label);
                 }
             }
             portraitsPool.Load(diplomaticPortraitsGroup, diplomaticPortraitSample, LoadDiplomaticPortrait, UnloadDiplomaticPortrait);
@@ -143,21 +143,21 @@ namespace Cyrotor.Mercury.UI
                     Diagnostics.LogWarning($"DiplomaticStateType '{lhsState}' is not handled properly");
                     return 1;
                 }
-                int num = Array.IndexOf(StateTypesSort, rhsState);
-                if (num < 0)
+                int rhsSortIndex = Array.IndexOf(StateTypesSort, rhsState);
+                if (rhsSortIndex < 0)
                 {
                     Diagnostics.LogWarning($"DiplomaticStateType '{rhsState}' is not handled properly");
                     return -1;
                 }
-                return index.CompareTo(num);
+                return index.CompareTo(rhsSortIndex);
             }
             // Group key: a vassal uses its liege's index, so it sits right after that liege. For
             // example, empire 2 with liege 0 groups with 0, not with 1.
-            int num2 = ((lhs.LiegeIndex >= 0) ? lhs.LiegeIndex : lhs.EmpireIndex);
-            int value = ((rhs.LiegeIndex >= 0) ? rhs.LiegeIndex : rhs.EmpireIndex);
-            if (num2 != value)
+            int lhsGroup = ((lhs.LiegeIndex >= 0) ? lhs.LiegeIndex : lhs.EmpireIndex);
+            int rhsGroup = ((rhs.LiegeIndex >= 0) ? rhs.LiegeIndex : rhs.EmpireIndex);
+            if (lhsGroup != rhsGroup)
             {
-                return num2.CompareTo(value);
+                return lhsGroup.CompareTo(rhsGroup);
             }
             if (lhsIsVassal ^ rhsIsVassal)
             {
@@ -219,34 +219,34 @@ namespace Cyrotor.Mercury.UI
             // Sorting must happen before the walk below, which adds a heading wherever two
             // neighbouring portraits differ in state.
             currentPortraits.Sort(SortDiplomaticPortrait);
-            int num = 0;
+            int titleCount = 0;
             int count = currentPortraits.Count;
             for (int i = 0; i < count; i++)
             {
                 DiplomaticPortrait diplomaticPortrait = currentPortraits[i];
                 if (i == 0 || !SharesStateType(diplomaticPortrait, currentPortraits[i - 1]))
                 {
-                    if (num >= allStateTypeTitles.Count)
+                    if (titleCount >= allStateTypeTitles.Count)
                     {
                         // More groups than reserved headings: a new title is instantiated from the
                         // sample and kept for reuse.
                         allStateTypeTitles.Add(diplomaticPortraitsGroup.InstantiateChild(stateTypeTitleSample.transform).GetComponent<UILabel>());
                     }
-                    UILabel stateTypeLabel = allStateTypeTitles[num];
+                    UILabel stateTypeLabel = allStateTypeTitles[titleCount];
                     stateTypeLabel.Text = LocalizeStateType(diplomaticPortrait);
                     // Headings and portraits are interleaved by sibling index. With portraits A
                     // and B in state X and C in state Y, the order is title0, A, B, title1, C
                     // (indices 0 to 4).
-                    stateTypeLabel.transform.SetSiblingIndex(i + num);
+                    stateTypeLabel.transform.SetSiblingIndex(i + titleCount);
                     stateTypeLabel.UITransform.VisibleSelf = true;
-                    num++;
+                    titleCount++;
                 }
-                diplomaticPortrait.transform.SetSiblingIndex(i + num);
+                diplomaticPortrait.transform.SetSiblingIndex(i + titleCount);
             }
-            int count2 = allStateTypeTitles.Count;
+            int reservedTitleCount = allStateTypeTitles.Count;
             // Leftover headings from an earlier refresh with more groups are hidden, not
             // destroyed.
-            for (int j = num; j < count2; j++)
+            for (int j = titleCount; j < reservedTitleCount; j++)
             {
                 allStateTypeTitles[j].UITransform.VisibleSelf = false;
             }
@@ -256,7 +256,7 @@ namespace Cyrotor.Mercury.UI
         {
             int numberOfMajorEmpires = Cyrotor.Mercury.Interop.Snapshots.GameSnapshot.PresentationData.NumberOfMajorEmpires;
             int empireIndex = Utils.GameUtils.GetCurrentEmpireInfo().EmpireIndex;
-            int num = 0;
+            int placedCount = 0;
             for (int i = 0; i < numberOfMajorEmpires; i++)
             {
                 // The summary's owner is skipped. The current empire is listed whenever the owner
@@ -264,15 +264,15 @@ namespace Cyrotor.Mercury.UI
                 if (diplomaticSummary.OwnerEmpireIndex != i && Utils.GameUtils.IsMajorEmpireKnown(ref diplomaticSummary, i) && (i == empireIndex || (Utils.GameUtils.IsMajorEmpireKnownByLocalEmpire(i) && !diplomaticSummary.RelationSummaries[i].AnyEliminated())))
                 {
                     DiplomaticPortrait diplomaticPortrait = null;
-                    // The search starts at num, because entries before it were already placed in
+                    // The search starts at placedCount, because entries before it were already placed in
                     // this pass.
-                    int num2 = IndexOfPortrait(i, num);
-                    if (num2 >= 0)
+                    int existingIndex = IndexOfPortrait(i, placedCount);
+                    if (existingIndex >= 0)
                     {
-                        diplomaticPortrait = currentPortraits[num2];
+                        diplomaticPortrait = currentPortraits[existingIndex];
                         // The old slot is nulled rather than removed, so later indices stay valid.
                         // ReleasePortraits skips these nulls.
-                        currentPortraits[num2] = null;
+                        currentPortraits[existingIndex] = null;
                     }
                     else
                     {
@@ -285,13 +285,13 @@ namespace Cyrotor.Mercury.UI
                     // otherEmpireIndex becomes non-interactive, and nothing here turns it back on.
                     diplomaticPortrait.UITransform.InteractiveSelf &= i != otherEmpireIndex;
                     // Kept portraits are packed at the front, in empire-index order. Everything
-                    // from num onward is stale.
-                    currentPortraits.Insert(num, diplomaticPortrait);
-                    num++;
+                    // from placedCount onward is stale.
+                    currentPortraits.Insert(placedCount, diplomaticPortrait);
+                    placedCount++;
                 }
             }
             // Releases the portraits of empires no longer listed, along with the nulled slots.
-            ReleasePortraits(num);
+            ReleasePortraits(placedCount);
         }
 
         private int IndexOfPortrait(int empireIndex, int startingIndex = 0)

@@ -66,9 +66,9 @@ namespace Cyrotor.Mercury.UI
 		/// </summary>
 		private static bool TryRefreshBadgeAt(int[] badgesLevel, int[] badgesTimeOut, DiplomaticBadge badge, DiplomaticScreen_BadgeItem item)
 		{
-			int num = (int)badge;
-			int num2 = badgesLevel[num];
-			int timeOut = (badgesTimeOut != null) ? badgesTimeOut[num] : -1;
+			int badgeIndex = (int)badge;
+			int badgeLevel = badgesLevel[badgeIndex];
+			int timeOut = (badgesTimeOut != null) ? badgesTimeOut[badgeIndex] : -1;
 			// The tutorial stamp is cleared first and then tagged enabled only when the badge is
 			// shown. This keeps the tag from staying on an empty slot.
 			if (item.Stamp.IsLoaded)
@@ -76,7 +76,7 @@ namespace Cyrotor.Mercury.UI
 				item.Stamp.ClearTags();
 			}
 			bool result;
-			if (num2 <= 0)
+			if (badgeLevel <= 0)
 			{
 				result = false;
 			}
@@ -93,7 +93,7 @@ namespace Cyrotor.Mercury.UI
 				{
 					item.Stamp.AddTag(Cyrotor.Mercury.Data.Tutorial.TutorialTags.EnabledTag);
 				}
-				item.Refresh(num2, timeOut);
+				item.Refresh(badgeLevel, timeOut);
 				result = true;
 			}
 			return result;
@@ -103,8 +103,7 @@ namespace Cyrotor.Mercury.UI
 			DiplomaticScreen_BadgeItem diplomaticScreen_BadgeItem = this.allBadgeItems[itemIndex];
 			// The short-circuit means the second badge is tried only when the first is not held.
 			// When both are held, the first one listed wins.
-			bool flag = DiplomaticScreen_BadgesGroup.TryRefreshBadgeAt(badgesLevel, badgesTimeOut, badge1, diplomaticScreen_BadgeItem) || DiplomaticScreen_BadgesGroup.TryRefreshBadgeAt(badgesLevel, badgesTimeOut, badge2, diplomaticScreen_BadgeItem);
-			if (!flag)
+			if (!(DiplomaticScreen_BadgesGroup.TryRefreshBadgeAt(badgesLevel, badgesTimeOut, badge1, diplomaticScreen_BadgeItem) || DiplomaticScreen_BadgesGroup.TryRefreshBadgeAt(badgesLevel, badgesTimeOut, badge2, diplomaticScreen_BadgeItem)))
 			{
 				diplomaticScreen_BadgeItem.Unbind();
 				diplomaticScreen_BadgeItem.TooltipTarget.Title = Utils.TextUtils.Localize("%DiplomaticBadgeTitle", false);

@@ -85,17 +85,17 @@ namespace Cyrotor.Mercury.UI
 		{
 			EmpireInfo currentEmpireInfo = Utils.GameUtils.GetCurrentEmpireInfo();
 			ExoticDiplomaticAbility exoticDiplomaticAbilityFlags = currentEmpireInfo.ExoticDiplomaticAbilityFlags;
-			bool flag = relationSummary.CurrentState != DiplomaticStateType.None && relationSummary.CurrentState != DiplomaticStateType.Pending;
-			bool flag2 = relationSummary.CurrentState == DiplomaticStateType.WarFight;
-			bool flag3 = (exoticDiplomaticAbilityFlags & ExoticDiplomaticAbility.WarIsPeace) != 0;
+			bool hasRelation = relationSummary.CurrentState != DiplomaticStateType.None && relationSummary.CurrentState != DiplomaticStateType.Pending;
+			bool isAtWar = relationSummary.CurrentState == DiplomaticStateType.WarFight;
+			bool warIsPeace = (exoticDiplomaticAbilityFlags & ExoticDiplomaticAbility.WarIsPeace) != 0;
 			UIFailureFlags uIFailureFlags = 0;
 			// The checks run in sequence: with no established relation at all, the war flag is not
 			// checked. The WarIsPeace ability lifts only the war restriction.
-			if (!flag)
+			if (!hasRelation)
 			{
 				uIFailureFlags |= UIFailureFlags.TradeFailure_NotPossible;
 			}
-			else if (flag2 && !flag3)
+			else if (isAtWar && !warIsPeace)
 			{
 				uIFailureFlags |= UIFailureFlags.TradeFailure_War;
 			}
@@ -121,7 +121,7 @@ namespace Cyrotor.Mercury.UI
 			this.myLuxuryResources.OtherEmpireIndex = otherEmpireIndex;
 			this.myLuxuryResources.Refresh(resourceInfo);
 			this.myLuxuryLabel.Text = Utils.TextUtils.Localize("%DiplomaticTradePanelLuxuriesTitle", reference.LuxuryResourceAccessCount.Format());
-			int num = 0;
+			int numberOfResourceItems = 0;
 			this.numberOfTheirStrategics = 0;
 			this.numberOfTheirLuxuries = 0;
 			// The order matters. Both collection passes fill allResourceItemsPerType and pack
@@ -129,9 +129,9 @@ namespace Cyrotor.Mercury.UI
 			// released. RefreshTradeRoads looks items up by type, so it must run after them, and
 			// ApplyResourceItemsCounters closes every item's refresh and sets its sibling order
 			// last.
-			this.RefreshAvailableTradeRoads(ref num);
-			this.RefreshForwardTradeRoads(ref num);
-			this.ReleaseTheirResourceItems(num);
+			this.RefreshAvailableTradeRoads(ref numberOfResourceItems);
+			this.RefreshForwardTradeRoads(ref numberOfResourceItems);
+			this.ReleaseTheirResourceItems(numberOfResourceItems);
 			this.RefreshTradeRoads();
 			this.ApplyResourceItemsCounters();
 			this.theirStrategicLabel.Text = Utils.TextUtils.Localize("%DiplomaticTradePanelStrategicsTitle", (float)this.numberOfTheirStrategics);
@@ -142,20 +142,17 @@ namespace Cyrotor.Mercury.UI
 			// can be detected. The map only switches to the selected extractor's road when the
 			// tile actually changes, and only reverts to the import/export view when the panel has
 			// just closed.
-			bool flag = this.selectionPanel.Refresh();
-			this.selectionPanel.UpdateVisibility(flag);
-			if (shown != flag)
+			bool isSelectionShown = this.selectionPanel.Refresh();
+			this.selectionPanel.UpdateVisibility(isSelectionShown);
+			if (shown != isSelectionShown)
 			{
 				PreferredHeightChanged?.Invoke(PreferredHeight);
 			}
-			if (flag)
+			if (isSelectionShown)
 			{
 				if (this.selectionPanel.ExtractorTileIndex != extractorTileIndex)
 				{
-					PresentationTradeRoadController.TradeRoadDisplayType selectedExtractor = PresentationTradeRoadController.TradeRoadDisplayType.SelectedExtractor;
-					int otherEmpireIndex1 = otherEmpireIndex;
-					int extractorTileIndex1 = this.selectionPanel.ExtractorTileIndex;
-					Presentation.PresentationTradeRoadController.ChangeTradeRoadVisibility(selectedExtractor, otherEmpireIndex1, extractorTileIndex1);
+					Presentation.PresentationTradeRoadController.ChangeTradeRoadVisibility(PresentationTradeRoadController.TradeRoadDisplayType.SelectedExtractor, otherEmpireIndex, this.selectionPanel.ExtractorTileIndex);
 				}
 			}
 			else if (shown)
@@ -164,10 +161,10 @@ namespace Cyrotor.Mercury.UI
 			}
 			// While the selection panel is open the main content stops taking input and the mouse
 			// catcher absorbs clicks.
-			this.contentGroup.InteractiveSelf = !flag;
-			this.contentGroup.GetComponentInChildren<WindowMouseCatcher>().enabled = flag;
+			this.contentGroup.InteractiveSelf = !isSelectionShown;
+			this.contentGroup.GetComponentInChildren<WindowMouseCatcher>().enabled = isSelectionShown;
 			this.RefreshHeight();
-			if (flag)
+			if (isSelectionShown)
 			{
 				Presentation.PresentationTutorialController.NotifyDiplomacyTradeSelectionWindowOpened();
 			}
@@ -290,10 +287,10 @@ namespace Cyrotor.Mercury.UI
 			System.Array.Clear(allResourceItemsPerType, 0, 32);
 			
 			AvailableTradeRoadInfo[] currentEmpireAvailableTradeRoad = Snapshots.TradeAvailableSnapshot.PresentationData.CurrentEmpireAvailableTradeRoad;
-			int num = ((currentEmpireAvailableTradeRoad != null) ? currentEmpireAvailableTradeRoad.Length : 0);
+			int availableTradeRoadCount = ((currentEmpireAvailableTradeRoad != null) ? currentEmpireAvailableTradeRoad.Length : 0);
 			int myEmpireIndex = Snapshots.DiplomaticCursorSnapshot.PresentationData.MyEmpireIndex;
 			int otherEmpireIndex = Snapshots.DiplomaticCursorSnapshot.PresentationData.OtherEmpireIndex;
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < availableTradeRoadCount; i++)
 			{
 				ref AvailableTradeRoadInfo reference = ref currentEmpireAvailableTradeRoad[i];
 				// Only roads where we buy from the other empire and that carry an actual extractor
@@ -382,12 +379,12 @@ namespace Cyrotor.Mercury.UI
 				// Reuses an item left over from the previous refresh so its expand state and
 				// extractor children survive. The slot is nulled so the tail release in
 				// ReleaseTheirResourceItems skips it and it cannot be matched twice.
-				int num = IndexOfResourceItem(resourceDefinition.ResourceType, numberOfResourceItems);
-				if (num >= 0)
+				int existingIndex = IndexOfResourceItem(resourceDefinition.ResourceType, numberOfResourceItems);
+				if (existingIndex >= 0)
 				{
-					tradePanel_ResourceItem = this.currentResourceItems[num];
+					tradePanel_ResourceItem = this.currentResourceItems[existingIndex];
 					tradePanel_ResourceItem.OnRefreshBegin();
-					this.currentResourceItems[num] = null;
+					this.currentResourceItems[existingIndex] = null;
 				}
 				else
 				{
@@ -472,28 +469,28 @@ namespace Cyrotor.Mercury.UI
 
 		private void RefreshHeight()
 		{
-			float num = 0f;
-			num = Mathf.Max(this.myStrategicResources.UITransform.Y + this.myStrategicResources.UITransform.Height, num);
-			num = Mathf.Max(this.myLuxuryResources.UITransform.Y + this.myLuxuryResources.UITransform.Height, num);
-			num += this.bottomPadding;
-			this.mySideGroup.Height = num;
+			float mySideHeight = 0f;
+			mySideHeight = Mathf.Max(this.myStrategicResources.UITransform.Y + this.myStrategicResources.UITransform.Height, mySideHeight);
+			mySideHeight = Mathf.Max(this.myLuxuryResources.UITransform.Y + this.myLuxuryResources.UITransform.Height, mySideHeight);
+			mySideHeight += this.bottomPadding;
+			this.mySideGroup.Height = mySideHeight;
 			// The group's own height excludes its Y offset. The offset is added only to the panel
 			// height.
-			num += this.mySideGroup.Y;
-			float num2 = 0f;
-			num2 = Mathf.Max(this.theirStrategicScrollview.UITransform.Y + this.theirStrategicScrollview.UITransform.Height, num2);
-			num2 = Mathf.Max(this.theirLuxuryScrollview.UITransform.Y + this.theirLuxuryScrollview.UITransform.Height, num2);
-			num2 += this.bottomPadding;
-			this.theirSideGroup.Height = num2;
-			num2 += this.theirSideGroup.Y;
-			float num3 = Mathf.Max(num, num2);
+			mySideHeight += this.mySideGroup.Y;
+			float theirSideHeight = 0f;
+			theirSideHeight = Mathf.Max(this.theirStrategicScrollview.UITransform.Y + this.theirStrategicScrollview.UITransform.Height, theirSideHeight);
+			theirSideHeight = Mathf.Max(this.theirLuxuryScrollview.UITransform.Y + this.theirLuxuryScrollview.UITransform.Height, theirSideHeight);
+			theirSideHeight += this.bottomPadding;
+			this.theirSideGroup.Height = theirSideHeight;
+			theirSideHeight += this.theirSideGroup.Y;
+			float panelHeight = Mathf.Max(mySideHeight, theirSideHeight);
 			// Capped by maxPreferredHeight; the height change event fires only when the height
 			// really changes. Example: sides of 300 and 620 with a cap of 540 give 540.
-			num3 = Mathf.Min(this.maxPreferredHeight, num3);
-			if (!Mathf.Approximately(num3, UITransform.Height))
+			panelHeight = Mathf.Min(this.maxPreferredHeight, panelHeight);
+			if (!Mathf.Approximately(panelHeight, UITransform.Height))
 			{
-				this.UITransform.Height = num3;
-				PreferredHeightChanged?.Invoke(num3);
+				this.UITransform.Height = panelHeight;
+				PreferredHeightChanged?.Invoke(panelHeight);
 			}
 		}
 
@@ -536,8 +533,8 @@ namespace Cyrotor.Mercury.UI
 				// otherwise all are collapsed. It does nothing unless GodMode is enabled.
 				if (allExpandedResources.Count == 0)
 				{
-					int num = 32;
-					for (int i = 0; i < num; i++)
+					int resourceTypeCount = 32;
+					for (int i = 0; i < resourceTypeCount; i++)
 					{
 						if (this.allResourceItemsPerType[i] != null)
 						{

@@ -474,18 +474,18 @@ namespace Cyrotor.Mercury.UI
       this.orderedEmpireIndices.Clear();
       this.orderedEmpireIndices.Add(endGameData.PlayerEmpireIndex);
       int length = endGameData.RankedEmpireIndexes.Length;
-      bool flag = false;
-      int num = Mathf.Min(length, 3);
-      for (int index = 0; index < num; ++index)
+      bool isPlayerInTopThree = false;
+      int topCount = Mathf.Min(length, 3);
+      for (int index = 0; index < topCount; ++index)
       {
         int rankedEmpireIndex = endGameData.RankedEmpireIndexes[index];
         if (rankedEmpireIndex == endGameData.PlayerEmpireIndex)
-          flag = true;
+          isPlayerInTopThree = true;
         else
           this.orderedEmpireIndices.Add(rankedEmpireIndex);
       }
       // Needs more than three ranked empires before index 3 is read.
-      if (!flag || 3 >= length)
+      if (!isPlayerInTopThree || 3 >= length)
         return;
       this.orderedEmpireIndices.Add(endGameData.RankedEmpireIndexes[3]);
     }
