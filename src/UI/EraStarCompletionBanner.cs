@@ -64,7 +64,7 @@ public class EraStarCompletionBanner : GameWindow
 	{
 		WindowsUtils.GetWindow<EmpireBanner>().BottomPositionChange -= EmpireBanner_BottomPositionChange;
 		int i = 0;
-		for (int num = currentItems?.Count ?? 0; i < num; i++)
+		for (int itemCount = currentItems?.Count ?? 0; i < itemCount; i++)
 		{
 			currentItems[i].Unbind();
 			itemsPool.ReleaseItem(currentItems[i]);
@@ -92,25 +92,25 @@ public class EraStarCompletionBanner : GameWindow
 			{
 				continue;
 			}
-			Cyrotor.FixedPoint x = Utils.GameUtils.EraStars.FindPreviousThreshold(ref reference);
-			Cyrotor.FixedPoint x2 = Utils.GameUtils.EraStars.FindNextThreshold(ref reference);
-			Cyrotor.FixedPoint right = Cyrotor.FixedPoint.One;
+			Cyrotor.FixedPoint previousThreshold = Utils.GameUtils.EraStars.FindPreviousThreshold(ref reference);
+			Cyrotor.FixedPoint nextThreshold = Utils.GameUtils.EraStars.FindNextThreshold(ref reference);
+			Cyrotor.FixedPoint progress = Cyrotor.FixedPoint.One;
 			// Equal thresholds leave progress at one; otherwise progress is the share of the gap
 			// covered, e.g. score 85 between 70 and 90 gives 0.75.
-			if (x < x2)
+			if (previousThreshold < nextThreshold)
 			{
-				right = Cyrotor.FixedPoint.Clamp((reference.Score - x) / (x2 - x), Cyrotor.FixedPoint.Zero, Cyrotor.FixedPoint.One);
+				progress = Cyrotor.FixedPoint.Clamp((reference.Score - previousThreshold) / (nextThreshold - previousThreshold), Cyrotor.FixedPoint.Zero, Cyrotor.FixedPoint.One);
 			}
 			// Shown once progress reaches the minimum or the score is exactly one short of the
 			// next threshold, excluding zero scores and stars already past their last threshold.
-			if ((right >= minimumCompletion || x2 - reference.Score == Cyrotor.FixedPoint.One) && reference.Score != Cyrotor.FixedPoint.Zero && reference.Level < reference.Thresholds.Length)
+			if ((progress >= minimumCompletion || nextThreshold - reference.Score == Cyrotor.FixedPoint.One) && reference.Score != Cyrotor.FixedPoint.Zero && reference.Level < reference.Thresholds.Length)
 			{
 				EraStarCompletionBanner_Item eraStarCompletionBanner_Item = null;
 				int insertIndex;
-				int num = ItemIndexOfOrBestSiblingIndex(reference.EraStarDefinitionName, reference.Level, right, out insertIndex);
-				if (num >= 0)
+				int itemIndex = ItemIndexOfOrBestSiblingIndex(reference.EraStarDefinitionName, reference.Level, progress, out insertIndex);
+				if (itemIndex >= 0)
 				{
-					eraStarCompletionBanner_Item = currentItems[num];
+					eraStarCompletionBanner_Item = currentItems[itemIndex];
 				}
 				else
 				{
@@ -120,18 +120,18 @@ public class EraStarCompletionBanner : GameWindow
 					currentItems.Insert(insertIndex, eraStarCompletionBanner_Item);
 					eraStarCompletionBanner_Item.Show(instant: false);
 				}
-				eraStarCompletionBanner_Item.Refresh(ref reference, right, eraStarInfo.Frame, instant: false);
+				eraStarCompletionBanner_Item.Refresh(ref reference, progress, eraStarInfo.Frame, instant: false);
 			}
 			// Lower levels still shown for this star are driven to full, walking down until the
 			// first level that has no item.
-			for (int num2 = reference.Level - 1; num2 >= 0; num2--)
+			for (int lowerLevel = reference.Level - 1; lowerLevel >= 0; lowerLevel--)
 			{
-				EraStarCompletionBanner_Item eraStarCompletionBanner_Item2 = null;
-				int num3 = ItemIndexOf(reference.EraStarDefinitionName, num2);
-				if (num3 >= 0)
+				EraStarCompletionBanner_Item lowerLevelItem = null;
+				int lowerItemIndex = ItemIndexOf(reference.EraStarDefinitionName, lowerLevel);
+				if (lowerItemIndex >= 0)
 				{
-					eraStarCompletionBanner_Item2 = currentItems[num3];
-					eraStarCompletionBanner_Item2.Refresh(ref reference, Cyrotor.FixedPoint.One, eraStarInfo.Frame);
+					lowerLevelItem = currentItems[lowerItemIndex];
+					lowerLevelItem.Refresh(ref reference, Cyrotor.FixedPoint.One, eraStarInfo.Frame);
 					continue;
 				}
 				break;
@@ -140,12 +140,12 @@ public class EraStarCompletionBanner : GameWindow
 		// Items not refreshed with this frame lost their qualifying star and fade out; release
 		// happens when they reach Hidden.
 		int j = 0;
-		for (int num4 = currentItems?.Count ?? 0; j < num4; j++)
+		for (int itemCount = currentItems?.Count ?? 0; j < itemCount; j++)
 		{
-			EraStarCompletionBanner_Item eraStarCompletionBanner_Item3 = currentItems[j];
-			if (eraStarCompletionBanner_Item3.LastUpdateFrame != eraStarInfo.Frame && eraStarCompletionBanner_Item3.Shown)
+			EraStarCompletionBanner_Item bannerItem = currentItems[j];
+			if (bannerItem.LastUpdateFrame != eraStarInfo.Frame && bannerItem.Shown)
 			{
-				eraStarCompletionBanner_Item3.Hide(instant: false);
+				bannerItem.Hide(instant: false);
 			}
 		}
 		RefreshStampTags(currentEmpireInfo);
@@ -159,7 +159,7 @@ public class EraStarCompletionBanner : GameWindow
 	private int ItemIndexOf(Cyrotor.StaticString eraStarDefinitonName, int level)
 	{
 		int i = 0;
-		for (int num = currentItems?.Count ?? 0; i < num; i++)
+		for (int itemCount = currentItems?.Count ?? 0; i < itemCount; i++)
 		{
 			EraStarCompletionBanner_Item eraStarCompletionBanner_Item = currentItems[i];
 			if (eraStarCompletionBanner_Item.EraStarDefinitionName == eraStarDefinitonName && eraStarCompletionBanner_Item.EraStarLevel == level)
@@ -178,7 +178,7 @@ public class EraStarCompletionBanner : GameWindow
 	{
 		bestSiblingIndex = 0;
 		int i = 0;
-		for (int num = currentItems?.Count ?? 0; i < num; i++)
+		for (int itemCount = currentItems?.Count ?? 0; i < itemCount; i++)
 		{
 			EraStarCompletionBanner_Item eraStarCompletionBanner_Item = currentItems[i];
 			if (eraStarCompletionBanner_Item.EraStarDefinitionName == eraStarDefinitonName && eraStarCompletionBanner_Item.EraStarLevel == level)

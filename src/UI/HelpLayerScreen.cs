@@ -87,21 +87,21 @@ namespace Cyrotor.Mercury.UI
       this.allCategoriesDefinitions = Databases.GetDatabase<HelpLayerCategoryDefinition>(false);
       this.actionMappingService = Services.GetService<IActionMappingService>();
       this.resetInteractionService = Services.GetService<IUIResetInteractionService>();
-      string str;
+      string toggleActionName;
       if (Cyrotor.Framework.Application.Version.Accessibility >= VersionAccessibility.Experimental)
       {
         this.helpLayerActionMapName = "Presentation.HelpLayer";
-        str = "Presentation.HelpLayer.ShortcutToggleHelpLayer";
+        toggleActionName = "Presentation.HelpLayer.ShortcutToggleHelpLayer";
       }
       else
       {
         this.helpLayerActionMapName = "Presentation.HelpLayer.Internal";
-        str = "Presentation.HelpLayer.Internal.ToggleHelpLayer";
+        toggleActionName = "Presentation.HelpLayer.Internal.ToggleHelpLayer";
       }
       // Which map and toggle action are used depends on the version accessibility level. The same
       // name is stored so PreUnload deactivates the map that was actually activated.
       this.helpLayerActionMap = this.actionMappingService.Activate(this.helpLayerActionMapName, (ushort) 40, (ushort) 1);
-      this.helpLayerToggleAction = this.actionMappingService.Subscribe(new ActionStateCallback(this.ToggleHelpLayer), new Cyrotor.StaticString(str), ActionState.Started);
+      this.helpLayerToggleAction = this.actionMappingService.Subscribe(new ActionStateCallback(this.ToggleHelpLayer), new Cyrotor.StaticString(toggleActionName), ActionState.Started);
       this.textBox.PostLoad();
     }
 
@@ -168,31 +168,31 @@ namespace Cyrotor.Mercury.UI
     private void FindAllHighlights(ref Dictionary<HelpLayerPriorityLayer, List<UITarget>> allUITargets, ref Dictionary<UITarget, List<UIComponent>> allTargets, ref Dictionary<UITarget, HelpLayerElementDefinition> allDefinitions)
     {
       HelpLayerElementDefinition[] orderedValues = this.allElementDefinitions.GetOrderedValues<HelpLayerElementDefinition>();
-      int num1 = orderedValues != null ? orderedValues.Length : 0;
-      for (int index1 = 0; index1 < num1; ++index1)
+      int definitionCount = orderedValues != null ? orderedValues.Length : 0;
+      for (int index1 = 0; index1 < definitionCount; ++index1)
       {
-        HelpLayerElementDefinition key = orderedValues[index1];
-        int num2 = key.UITargets?.Length ?? 0;
-        for (int index2 = 0; index2 < num2; ++index2)
+        HelpLayerElementDefinition definition = orderedValues[index1];
+        int targetCount = definition.UITargets?.Length ?? 0;
+        for (int index2 = 0; index2 < targetCount; ++index2)
         {
-          ref UITarget local = ref key.UITargets[index2];
+          ref UITarget uiTarget = ref definition.UITargets[index2];
           List<UIComponent> stampResult = new List<UIComponent>();
-          this.FillStampsResearchResult(ref local, ref stampResult);
+          this.FillStampsResearchResult(ref uiTarget, ref stampResult);
           List<UITarget> uiTargetList;
-          if (allUITargets.TryGetValue(local.PriorityLayer, out uiTargetList))
+          if (allUITargets.TryGetValue(uiTarget.PriorityLayer, out uiTargetList))
           {
-            uiTargetList.Add(local);
+            uiTargetList.Add(uiTarget);
           }
           else
           {
             uiTargetList = new List<UITarget>();
-            uiTargetList.Add(local);
-            allUITargets.Add(local.PriorityLayer, uiTargetList);
+            uiTargetList.Add(uiTarget);
+            allUITargets.Add(uiTarget.PriorityLayer, uiTargetList);
           }
           // Dictionary.Add throws on a duplicate key, so two element definitions whose UITargets
           // compare equal would abort the whole refresh.
-          allTargets.Add(local, stampResult);
-          allDefinitions.Add(local, key);
+          allTargets.Add(uiTarget, stampResult);
+          allDefinitions.Add(uiTarget, definition);
         }
       }
     }
@@ -215,8 +215,8 @@ namespace Cyrotor.Mercury.UI
             List<UIComponent> uiComponentList;
             if (allTargets.TryGetValue(target, out uiComponentList))
             {
-              int num1 = uiComponentList.Count;
-              for (int index2 = 0; index2 < num1; ++index2)
+              int componentCount = uiComponentList.Count;
+              for (int index2 = 0; index2 < componentCount; ++index2)
               {
                 Rect globalRect = uiComponentList[index2].UITransform.GlobalRect;
                 if (target.UseCustomOffset)
@@ -271,8 +271,8 @@ namespace Cyrotor.Mercury.UI
     private void RefreshHighlights(ref Dictionary<HelpLayerPriorityLayer, List<UITarget>> allUITargets, ref Dictionary<UITarget, List<UIComponent>> allTargets, ref Dictionary<UITarget, HelpLayerElementDefinition> allDefinitions)
     {
       // Highlights are attached from layer 0 upward, so higher-layer highlights are created last.
-      int num1 = 4;
-      for (int index1 = 0; index1 < num1; ++index1)
+      int layerCount = 4;
+      for (int index1 = 0; index1 < layerCount; ++index1)
       {
         List<UITarget> uiTargetList;
         if (allUITargets.TryGetValue((HelpLayerPriorityLayer) index1, out uiTargetList))
@@ -314,20 +314,20 @@ namespace Cyrotor.Mercury.UI
     /// </summary>
     private UIComponent GetClosestTargetToPosition(List<UIComponent> stampResearchResult, Vector2 position)
     {
-      UIComponent uiComponent1 = (UIComponent) null;
-      float num1 = float.PositiveInfinity;
+      UIComponent closestComponent = (UIComponent) null;
+      float closestDistance = float.PositiveInfinity;
       int count = stampResearchResult.Count;
       for (int index = 0; index < count; ++index)
       {
-        UIComponent uiComponent2 = stampResearchResult[index];
-        float num2 = Vector2.Distance(uiComponent2.UITransform.GlobalPosition, position);
-        if ((double) num2 < (double) num1)
+        UIComponent candidate = stampResearchResult[index];
+        float distance = Vector2.Distance(candidate.UITransform.GlobalPosition, position);
+        if ((double) distance < (double) closestDistance)
         {
-          uiComponent1 = uiComponent2;
-          num1 = num2;
+          closestComponent = candidate;
+          closestDistance = distance;
         }
       }
-      return uiComponent1;
+      return closestComponent;
     }
 
     private void FillStampsResearchResult(ref UITarget uiTarget, ref List<UIComponent> stampResearchResult)
@@ -338,11 +338,11 @@ namespace Cyrotor.Mercury.UI
       UIStampsManager.Instance.FindStamps(uiTarget.Stamp, uiTarget.GUITags, ref stampResearchResult);
       StaticString[] guiTagsBlacklist = uiTarget.GUITagsBlacklist;
       // The blacklist is only consulted when it exists and is non-empty.
-      int num1 = guiTagsBlacklist != null ? (guiTagsBlacklist.Length != 0 ? 1 : 0) : 0;
+      int hasBlacklist = guiTagsBlacklist != null ? (guiTagsBlacklist.Length != 0 ? 1 : 0) : 0;
       for (int index = stampResearchResult.Count - 1; index >= 0; --index)
       {
         UIComponent uiComponent = stampResearchResult[index];
-        if (!uiComponent.UITransform.VisibleGlobally || num1 != 0 && UIStampsManager.Instance.ContainsAnyTags(uiComponent.Stamp.RegistrationId, uiTarget.GUITagsBlacklist))
+        if (!uiComponent.UITransform.VisibleGlobally || hasBlacklist != 0 && UIStampsManager.Instance.ContainsAnyTags(uiComponent.Stamp.RegistrationId, uiTarget.GUITagsBlacklist))
           stampResearchResult.RemoveAt(index);
       }
       // Selection happens after filtering, so a hidden or blacklisted component can never be

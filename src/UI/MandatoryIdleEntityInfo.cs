@@ -62,8 +62,8 @@ namespace Cyrotor.Mercury.UI
             }
             // Wraps around the list; with 3 idle entities and the last one at index 2, this gives
             // (2 + 1) % 3 = 0.
-            int num = (index + 1) % this.idleEntitiesGuid.Length;
-            this.lastSelectedEntityGuid = this.idleEntitiesGuid.Data[num];
+            int nextIndex = (index + 1) % this.idleEntitiesGuid.Length;
+            this.lastSelectedEntityGuid = this.idleEntitiesGuid.Data[nextIndex];
             Select(this.lastSelectedEntityGuid);
         }
 

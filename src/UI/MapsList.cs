@@ -91,9 +91,9 @@ namespace Cyrotor.Mercury.UI
       this.ReleaseItems(startingIndex);
 
       // An empty descriptor array releases every entry and shows the empty-list content instead.
-      bool flag = startingIndex > 0;
-      this.populatedContentGroup.VisibleSelf = flag;
-      this.emptyListContent.VisibleSelf = !flag;
+      bool hasMaps = startingIndex > 0;
+      this.populatedContentGroup.VisibleSelf = hasMaps;
+      this.emptyListContent.VisibleSelf = !hasMaps;
     }
 
     public void Clear()

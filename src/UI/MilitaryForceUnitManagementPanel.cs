@@ -157,36 +157,36 @@ namespace Cyrotor.Mercury.UI
 			// BelongsToLocalEmpire from it.
 			RefreshCache(data);
 			// A null list counts as no selection.
-			int num = selectedUnitInfos?.Length ?? 0;
-			bool flag = num > 0;
-			bool flag2 = num == 1;
-			bool flag3 = flag && !flag2;
+			int selectedCount = selectedUnitInfos?.Length ?? 0;
+			bool hasSelection = selectedCount > 0;
+			bool isSingleSelection = selectedCount == 1;
+			bool isMultipleSelection = hasSelection && !isSingleSelection;
 			// Replays the show animation when the count changes from none or one unit to a
 			// different count. Changes among counts above one skip it, e.g. 3 to 5 does not flash,
 			// but 1 to 3 does.
-			if (previousNumberOfSelectedUnits != num && previousNumberOfSelectedUnits <= 1)
+			if (previousNumberOfSelectedUnits != selectedCount && previousNumberOfSelectedUnits <= 1)
 			{
 				contentShowable.Hide(true);
 				contentShowable.Show();
 			}
-			selectUnitsAdvice.UITransform.VisibleSelf = !flag;
-			title.UITransform.VisibleSelf = flag2;
+			selectUnitsAdvice.UITransform.VisibleSelf = !hasSelection;
+			title.UITransform.VisibleSelf = isSingleSelection;
 			if (unitRenameButton != null)
 			{
-				unitRenameButton.UITransform.VisibleSelf = flag2;
+				unitRenameButton.UITransform.VisibleSelf = isSingleSelection;
 			}
-			numberOfSelectedUnits.UITransform.VisibleSelf = flag3;
-			additionalDetailsGroup.VisibleSelf = flag2;
-			closeButton.UITransform.VisibleSelf = flag;
+			numberOfSelectedUnits.UITransform.VisibleSelf = isMultipleSelection;
+			additionalDetailsGroup.VisibleSelf = isSingleSelection;
+			closeButton.UITransform.VisibleSelf = hasSelection;
 			// Actions appear only for the local empire's forces.
-			unitActionsPanel.UITransform.VisibleSelf = militaryForceCache.BelongsToLocalEmpire && flag;
+			unitActionsPanel.UITransform.VisibleSelf = militaryForceCache.BelongsToLocalEmpire && hasSelection;
 			// Stored before the early return so an empty selection is remembered too.
-			previousNumberOfSelectedUnits = num;
-			if (!flag)
+			previousNumberOfSelectedUnits = selectedCount;
+			if (!hasSelection)
 			{
 				return;
 			}
-			if (flag2)
+			if (isSingleSelection)
 			{
 				// Single-unit details are refreshed only for exactly one unit; with several, only
 				// the count and actions update.
@@ -200,8 +200,8 @@ namespace Cyrotor.Mercury.UI
 			{
 				// Shows selected out of total, e.g. 3 of 8 units, using the NumberOfUnits that
 				// RefreshCache just set.
-				string arg = Utils.FormatUtils.FormatRatio(num, militaryForceCache.NumberOfUnits);
-				numberOfSelectedUnits.Text = Utils.TextUtils.StartLocalize("%MilitaryForceManagementPanelSelectedUnitCountFormat").AddParam(arg, num).Translate(arg + " units selected");
+				string selectedRatio = Utils.FormatUtils.FormatRatio(selectedCount, militaryForceCache.NumberOfUnits);
+				numberOfSelectedUnits.Text = Utils.TextUtils.StartLocalize("%MilitaryForceManagementPanelSelectedUnitCountFormat").AddParam(selectedRatio, selectedCount).Translate(selectedRatio + " units selected");
 			}
 		}
 
@@ -260,8 +260,8 @@ namespace Cyrotor.Mercury.UI
 			RefreshRename(ref unitInfo);
 			classAndSpecialty.Refresh(unitInfo.UnitDefinitionName);
 			unitStatsPanel.RefreshStats(ref unitInfo);
-			bool flag = entityStatusPanel.ShouldBeShown(ref unitInfo.EntityStatusSummary);
-			if (flag)
+			bool shouldShowStatus = entityStatusPanel.ShouldBeShown(ref unitInfo.EntityStatusSummary);
+			if (shouldShowStatus)
 			{
 				if (!entityStatusPanel.IsBoundTo(unitInfo.SimulationEntityGUID))
 				{
@@ -271,11 +271,11 @@ namespace Cyrotor.Mercury.UI
 				entityStatusPanel.Refresh(ref unitInfo.EntityStatusSummary, statsAndStatusLayout);
 			}
 			// Unbinds the status panel when it is not needed and is still bound to some entity.
-			if (!flag && !entityStatusPanel.IsBoundTo(Cyrotor.Mercury.Simulation.SimulationEntityGUID.Zero))
+			if (!shouldShowStatus && !entityStatusPanel.IsBoundTo(Cyrotor.Mercury.Simulation.SimulationEntityGUID.Zero))
 			{
 				entityStatusPanel.Unbind();
 			}
-			entityStatusPanel.UpdateVisibility(flag);
+			entityStatusPanel.UpdateVisibility(shouldShowStatus);
 		}
 
 		private void UnitRenameAction()

@@ -481,8 +481,8 @@ public class ModIOPanel : UIPanel
 			emailAuthentification.UITransform,
 			authentificated.UITransform
 		};
-		int num = allContents.Length;
-		for (int i = 0; i < num; i++)
+		int contentCount = allContents.Length;
+		for (int i = 0; i < contentCount; i++)
 		{
 			UITransform uITransform = allContents[i];
 			uITransform.VisibleGloballyChange += PanelContent_VisibleGloballyChange;
@@ -492,8 +492,8 @@ public class ModIOPanel : UIPanel
 
 	private void UnloadContents()
 	{
-		int num = allContents.Length;
-		for (int i = 0; i < num; i++)
+		int contentCount = allContents.Length;
+		for (int i = 0; i < contentCount; i++)
 		{
 			UITransform uITransform = allContents[i];
 			uITransform.VisibleGloballyChange -= PanelContent_VisibleGloballyChange;
@@ -504,8 +504,8 @@ public class ModIOPanel : UIPanel
 
 	private int IndexOfVisibleContent()
 	{
-		int num = allContents.Length;
-		for (int i = 0; i < num; i++)
+		int contentCount = allContents.Length;
+		for (int i = 0; i < contentCount; i++)
 		{
 			if (allContents[i].VisibleSelf)
 			{
@@ -524,10 +524,10 @@ public class ModIOPanel : UIPanel
 		{
 			return;
 		}
-		float num = allContents[i].Height;
+		float contentHeight = allContents[i].Height;
 		// A non-instant request for an unchanged height is skipped, so the fade does not restart
 		// when sizes only look equal.
-		if (!instant && Mathf.Approximately(num, BackgroundHeight))
+		if (!instant && Mathf.Approximately(contentHeight, BackgroundHeight))
 		{
 			return;
 		}
@@ -539,7 +539,7 @@ public class ModIOPanel : UIPanel
 		{
 			fadeInAnimator.ResetToBeginning();
 		}
-		backgroundHeightAnimator.AnimateTo(num, instant);
+		backgroundHeightAnimator.AnimateTo(contentHeight, instant);
 	}
 
 	private void SetModIOBrowserVisible(bool visible)

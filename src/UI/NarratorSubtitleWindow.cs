@@ -51,10 +51,10 @@ namespace Cyrotor.Mercury.UI
 			StaticString staticString = new StaticString(subtitleLocalizationMarker);
 			// A marker with no UI mapper still shows something, an error text naming the marker,
 			// rather than an empty subtitle that would hide the window.
-			string text = Cyrotor.Mercury.UI.Utils.DataUtils.GetUIMapper(staticString)?.Title ?? Cyrotor.Mercury.UI.Utils.TextUtils.ErrorText("Missing UIMapper " + subtitleLocalizationMarker);
-			string text2 = Cyrotor.Mercury.UI.Utils.TextUtils.DebugInfoText("Audio Key: " + subtitleLocalizationMarker + "\nLoc Key: " + text);
-			window.gameSubtitleText = text;
-			window.gameDebugSubtitleText = text2;
+			string subtitleText = Cyrotor.Mercury.UI.Utils.DataUtils.GetUIMapper(staticString)?.Title ?? Cyrotor.Mercury.UI.Utils.TextUtils.ErrorText("Missing UIMapper " + subtitleLocalizationMarker);
+			string debugSubtitleText = Cyrotor.Mercury.UI.Utils.TextUtils.DebugInfoText("Audio Key: " + subtitleLocalizationMarker + "\nLoc Key: " + subtitleText);
+			window.gameSubtitleText = subtitleText;
+			window.gameDebugSubtitleText = debugSubtitleText;
 			WindowsUtils.ShowWindow(window);
 			// Showing alone does not update the label. Dirtyfy makes Refresh copy the new text and
 			// resize the group.
@@ -131,8 +131,8 @@ namespace Cyrotor.Mercury.UI
 
 		protected override void Refresh()
 		{
-			bool flag = !string.IsNullOrEmpty(gameSubtitleText);
-			if (flag)
+			bool hasSubtitle = !string.IsNullOrEmpty(gameSubtitleText);
+			if (hasSubtitle)
 			{
 				gameSubtitleLabel.Text = (GodMode.Enabled ? gameDebugSubtitleText : gameSubtitleText);
 				// The group is sized to the label's text plus margins every refresh, because text
@@ -140,8 +140,8 @@ namespace Cyrotor.Mercury.UI
 				gameSubtitleGroup.UITransform.WidthHeight = new Vector2(gameSubtitleLabel.TextWidthWithMargins, gameSubtitleLabel.TextHeightWithMargins);
 			}
 			RefreshGameSubtitlePosition();
-			gameSubtitleGroup.UpdateVisibility(flag);
-			if (!flag)
+			gameSubtitleGroup.UpdateVisibility(hasSubtitle);
+			if (!hasSubtitle)
 			{
 				WindowsUtils.HideWindow(this);
 			}
@@ -218,26 +218,26 @@ namespace Cyrotor.Mercury.UI
 
 		private float GetPreferredBottomOffset()
 		{
-			float num = 0f;
-			UserInstructionWindow window = WindowsUtils.GetWindow<UserInstructionWindow>();
-			if (window != null && window.Shown && window.Visibility != VisibilityState.Hiding)
+			float bottomPush = 0f;
+			UserInstructionWindow instructionWindow = WindowsUtils.GetWindow<UserInstructionWindow>();
+			if (instructionWindow != null && instructionWindow.Shown && instructionWindow.Visibility != VisibilityState.Hiding)
 			{
 				// Push up by how far this window's bottom overlaps the instruction panel's top. A
 				// negative overlap is ignored by the Max with 0.
-				float num2 = base.UITransform.Bottom - window.UITransform.Top;
-				num = Mathf.Max(num, num2);
+				float instructionOverlap = base.UITransform.Bottom - instructionWindow.UITransform.Top;
+				bottomPush = Mathf.Max(bottomPush, instructionOverlap);
 			}
-			BlackBarsWindow window2 = WindowsUtils.GetWindow<BlackBarsWindow>();
-			if (window2 != null && window2.Shown)
+			BlackBarsWindow blackBarsWindow = WindowsUtils.GetWindow<BlackBarsWindow>();
+			if (blackBarsWindow != null && blackBarsWindow.Shown)
 			{
 				// Half of the space left after the visible bar height, presumably the bottom bar's
 				// share. Example: Bottom 1080 with 880 visible gives 100.
-				float num3 = (base.UITransform.Bottom - window2.VisibleHeight) / 2f;
-				num = Mathf.Max(num, num3);
+				float blackBarShare = (base.UITransform.Bottom - blackBarsWindow.VisibleHeight) / 2f;
+				bottomPush = Mathf.Max(bottomPush, blackBarShare);
 			}
 			// Negated because a positive push means moving up, which here is a negative pivot
 			// offset.
-			return 0f - num;
+			return 0f - bottomPush;
 		}
 
 		private void GodMode_Toggled(bool isGodMode)

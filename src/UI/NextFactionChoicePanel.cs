@@ -1332,14 +1332,14 @@ namespace Cyrotor.Mercury.UI {
 			this.MoveToNextFactionCard(offset, CauseOfMove.Scroll);
 		}
 
-		private void PreviousButton_LeftClick(IUIButton obj) {
+		private void PreviousButton_LeftClick(IUIButton button) {
 			if(this.causeOfMove == CauseOfMove.Drag)
 				return;
 
 			this.MoveToNextFactionCard(-1, CauseOfMove.NextPreviousButtons);
 		}
 
-		private void NextButton_LeftClick(IUIButton obj) {
+		private void NextButton_LeftClick(IUIButton button) {
 			if(this.causeOfMove == CauseOfMove.Drag)
 				return;
 

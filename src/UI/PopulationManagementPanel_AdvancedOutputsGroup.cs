@@ -57,13 +57,13 @@ namespace Cyrotor.Mercury.UI
 			// output must sit at index 0; an empty array throws IndexOutOfRangeException.
 			this.RefreshGrowth(ref allDataPerWorkplaceType[0]);
 			this.RefreshFaithCulture();
-			bool flag = Snapshots.SettlementCursorSnapshot.PresentationData.SettlementStatus == SettlementStatuses.City;
-			this.assignmentPolicy.UpdateVisibility(flag, false);
-			if (flag)
+			bool isCity = Snapshots.SettlementCursorSnapshot.PresentationData.SettlementStatus == SettlementStatuses.City;
+			this.assignmentPolicy.UpdateVisibility(isCity, false);
+			if (isCity)
 			{
 				this.assignmentPolicy.RefreshNow();
 			}
-			this.RefreshStampTags(flag);
+			this.RefreshStampTags(isCity);
 		}
 
 		public void Refresh(PopulationManagementPanel.OutputData[] allDataPerWorkplaceType, PopulationManagementPanel.OutputData[] allPreviewPerWorkplaceType)
@@ -75,13 +75,13 @@ namespace Cyrotor.Mercury.UI
 			// from it.
 			this.RefreshGrowth(ref allDataPerWorkplaceType[0], ref allPreviewPerWorkplaceType[0]);
 			this.RefreshFaithCulture();
-			bool flag = Snapshots.SettlementCursorSnapshot.PresentationData.SettlementStatus == SettlementStatuses.City;
-			this.assignmentPolicy.UpdateVisibility(flag, false);
-			if (flag)
+			bool isCity = Snapshots.SettlementCursorSnapshot.PresentationData.SettlementStatus == SettlementStatuses.City;
+			this.assignmentPolicy.UpdateVisibility(isCity, false);
+			if (isCity)
 			{
 				this.assignmentPolicy.RefreshNow();
 			}
-			this.RefreshStampTags(flag);
+			this.RefreshStampTags(isCity);
 		}
 
 		protected override void Load()
@@ -92,14 +92,14 @@ namespace Cyrotor.Mercury.UI
 			this.populationDebugButton.LoadIfNecessary();
 			base.Load();
 			PopulationManagementPanel_AdvancedOutputsGroup.CultureTooltipTarget cultureTooltipTarget = this.cultureTooltipTarget;
-			string text;
+			string cultureTitle;
 			// If the enum has no UI mapper or no title, the raw enum name is shown so the tooltip
 			// never has an empty title.
-			if ((text = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(UIResourceType.CoreCulture)?.Title) == null)
+			if ((cultureTitle = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(UIResourceType.CoreCulture)?.Title) == null)
 			{
-				text = UIResourceType.CoreCulture.ToString();
+				cultureTitle = UIResourceType.CoreCulture.ToString();
 			}
-			cultureTooltipTarget.Title = text;
+			cultureTooltipTarget.Title = cultureTitle;
 			this.cultureTooltipTarget.Description = "%PopulationManagementPanelCultureDescription";
 			this.cultureTooltip.Bind(TooltipUtils.Influence, this.cultureTooltipTarget, null);
 			this.faithTooltipTarget.Title = "%PopulationManagementPanelFaithTitle";
@@ -135,29 +135,29 @@ namespace Cyrotor.Mercury.UI
 				});
 				return;
 			}
-			List<int> list = new List<int>();
-			int[] array = new int[2];
+			List<int> thresholds = new List<int>();
+			int[] rangeBounds = new int[2];
 			foreach (PublicOrderEffectDefinition publicOrderEffectDefinition in database)
 			{
-				array[0] = publicOrderEffectDefinition.PublicOrderRangeMin;
-				array[1] = publicOrderEffectDefinition.PublicOrderRangeMax;
+				rangeBounds[0] = publicOrderEffectDefinition.PublicOrderRangeMin;
+				rangeBounds[1] = publicOrderEffectDefinition.PublicOrderRangeMax;
 				for (int i = 0; i < 2; i++)
 				{
-					int num = array[i];
+					int threshold = rangeBounds[i];
 					// Only thresholds strictly inside 0..100 get a marker, since 0 and 100 are the
 					// ends of the gauge itself. Duplicates shared by adjacent ranges are kept
 					// once.
-					if (num > 0 && num < 100 && !list.Contains(num))
+					if (threshold > 0 && threshold < 100 && !thresholds.Contains(threshold))
 					{
-						list.Add(num);
+						thresholds.Add(threshold);
 					}
 				}
 			}
-			list.Sort();
+			thresholds.Sort();
 			// Children are reserved before they are refreshed, so there is one marker per distinct
 			// threshold, placed in ascending order.
-			this.publicOrderThresholdGroup.UITransform.ReserveChildren(list.Count, this.publicOrderThresholdSample.transform, "Item");
-			this.publicOrderThresholdGroup.UITransform.RefreshChildren<int>(list, delegate(UITransform transform, int value, int i)
+			this.publicOrderThresholdGroup.UITransform.ReserveChildren(thresholds.Count, this.publicOrderThresholdSample.transform, "Item");
+			this.publicOrderThresholdGroup.UITransform.RefreshChildren<int>(thresholds, delegate(UITransform transform, int value, int i)
 			{
 				// Thresholds are whole percents while the anchor takes a 0..1 fraction. For
 				// example, 30 becomes 0.3.
@@ -175,9 +175,9 @@ namespace Cyrotor.Mercury.UI
 		private void RefreshPublicOrder()
 		{
 			SettlementCursorSnapshot.Data presentationData = Snapshots.SettlementCursorSnapshot.PresentationData;
-			bool flag = presentationData.SettlementStatus == SettlementStatuses.City;
-			this.publicOrderGroup.VisibleSelf = flag;
-			if (!flag)
+			bool isCity = presentationData.SettlementStatus == SettlementStatuses.City;
+			this.publicOrderGroup.VisibleSelf = isCity;
+			if (!isCity)
 			{
 				return;
 			}
@@ -201,25 +201,25 @@ namespace Cyrotor.Mercury.UI
 			this.publicOrderTooltipTarget.SettlementGUID = this.settlementGuid;
 			// This parameter array comes from a shared pool keyed by length, so it is overwritten
 			// and must be fully filled before each Localize call.
-			LocalizedStringParameter[] array = TextUtils.LocalizationParametersByLength[3];
-			array[0] = new LocalizedStringParameter
+			LocalizedStringParameter[] parameters = TextUtils.LocalizationParametersByLength[3];
+			parameters[0] = new LocalizedStringParameter
 			{
 				StringValue = stock.Format(0, true, false)
 			};
-			array[1] = new LocalizedStringParameter
+			parameters[1] = new LocalizedStringParameter
 			{
 				StringValue = net.Format(0, true, false)
 			};
-			array[2] = new LocalizedStringParameter
+			parameters[2] = new LocalizedStringParameter
 			{
 				StringValue = target.Format(0, true, false)
 			};
-			Cyrotor.Mercury.UI.Helpers.TextUtils.SetParametersAsVariableFormat(ref array);
+			Cyrotor.Mercury.UI.Helpers.TextUtils.SetParametersAsVariableFormat(ref parameters);
 			// The builder is shared and static, so it is cleared first and read out before any
 			// other code can reuse it.
 			global::Cyrotor.Mercury.UI.Utils.GameUtils.StringBuilder.Clear();
 			global::Cyrotor.Mercury.UI.Utils.GameUtils.StringBuilder.AppendLine(TextUtils.Localize("%WorkplaceTypePublicOrderDescription", false));
-			global::Cyrotor.Mercury.UI.Utils.GameUtils.StringBuilder.Append(TextUtils.Localize("%PopulationManagementPanelPublicOrderGaugeDescription", array));
+			global::Cyrotor.Mercury.UI.Utils.GameUtils.StringBuilder.Append(TextUtils.Localize("%PopulationManagementPanelPublicOrderGaugeDescription", parameters));
 			if (useGodMode)
 			{
 				global::Cyrotor.Mercury.UI.Utils.GameUtils.StringBuilder.AppendLine();
@@ -236,10 +236,10 @@ namespace Cyrotor.Mercury.UI
 			// The float conversion can leave tiny differences, so an approximate comparison stops
 			// a near-zero target bar and arrow from flickering. The growth gauge uses exact
 			// equality instead.
-			bool flag = !Mathf.Approximately(stock, target);
-			this.publicOrderTargetGauge.VisibleSelf = flag;
-			this.publicOrderValuePicto.UITransform.VisibleSelf = flag;
-			if (flag)
+			bool showsTarget = !Mathf.Approximately(stock, target);
+			this.publicOrderTargetGauge.VisibleSelf = showsTarget;
+			this.publicOrderValuePicto.UITransform.VisibleSelf = showsTarget;
+			if (showsTarget)
 			{
 				// The arrow is mirrored on X: it points right when the target is above the stock
 				// and left when it is below.
@@ -297,31 +297,29 @@ namespace Cyrotor.Mercury.UI
 			SettlementCursorSnapshot.Data presentationData = Snapshots.SettlementCursorSnapshot.PresentationData;
 			int population = presentationData.Population;
 			int populationLimit = presentationData.PopulationLimit;
-			FixedPoint fixedPoint;
-			FixedPoint fixedPoint2;
-			int turnToNextPopulation;
-			int turnToNextPopulation2;
-			// The out values are gain, stock, pops added and turns to next pop, in that order. The
-			// local names here do not match that order, so the second pair holds turn counts even
-			// though the first pair's names suggest otherwise.
-			foodData.ComputeGrowthData(out fixedPoint, out fixedPoint2, out turnToNextPopulation, out turnToNextPopulation2);
-			FixedPoint fixedPoint3;
-			FixedPoint fixedPoint4;
-			int turnToNextPopulation3;
-			int turnToNextPopulation4;
-			foodPreview.ComputeGrowthData(out fixedPoint3, out fixedPoint4, out turnToNextPopulation3, out turnToNextPopulation4);
-			bool flag = fixedPoint3 != FixedPoint.Zero;
-			bool flag2 = fixedPoint3 < FixedPoint.Zero;
-			bool flag3 = population >= populationLimit;
-			float num = (float)fixedPoint4;
-			float num2 = (float)FixedPoint.Clamp(fixedPoint4 + fixedPoint3, FixedPoint.Zero, FixedPoint.One);
+			FixedPoint growthGain;
+			FixedPoint growthStock;
+			int numberOfPopAdded;
+			int numberOfTurnsUntilNextPop;
+			// The out values are gain, stock, pops added and turns to next pop, in that order.
+			foodData.ComputeGrowthData(out growthGain, out growthStock, out numberOfPopAdded, out numberOfTurnsUntilNextPop);
+			FixedPoint previewGrowthGain;
+			FixedPoint previewGrowthStock;
+			int previewNumberOfPopAdded;
+			int previewNumberOfTurnsUntilNextPop;
+			foodPreview.ComputeGrowthData(out previewGrowthGain, out previewGrowthStock, out previewNumberOfPopAdded, out previewNumberOfTurnsUntilNextPop);
+			bool anyGrowth = previewGrowthGain != FixedPoint.Zero;
+			bool starvation = previewGrowthGain < FixedPoint.Zero;
+			bool overpopulation = population >= populationLimit;
+			float stock = (float)previewGrowthStock;
+			float target = (float)FixedPoint.Clamp(previewGrowthStock + previewGrowthGain, FixedPoint.Zero, FixedPoint.One);
 			this.RefreshGrowthPopCount(population, populationLimit);
 			// Each number is styled as a preview only when the preview differs from the current
 			// value. Otherwise it gets the normal variable format.
-			this.RefreshGrowthLabel(flag, turnToNextPopulation3, turnToNextPopulation != turnToNextPopulation3, turnToNextPopulation4, turnToNextPopulation2 != turnToNextPopulation4);
-			this.RefreshGrowthGauge(num, num2);
-			this.RefreshGrowthStyleTags(flag, flag2, flag3);
-			this.RefreshGrowthTooltip(fixedPoint4, fixedPoint3);
+			this.RefreshGrowthLabel(anyGrowth, previewNumberOfPopAdded, numberOfPopAdded != previewNumberOfPopAdded, previewNumberOfTurnsUntilNextPop, numberOfTurnsUntilNextPop != previewNumberOfTurnsUntilNextPop);
+			this.RefreshGrowthGauge(stock, target);
+			this.RefreshGrowthStyleTags(anyGrowth, starvation, overpopulation);
+			this.RefreshGrowthTooltip(previewGrowthStock, previewGrowthGain);
 		}
 
 		private void RefreshGrowthPopCount(int population, int populationLimit)
@@ -343,32 +341,32 @@ namespace Cyrotor.Mercury.UI
 			{
 				return;
 			}
-			LocalizedStringParameter[] array = TextUtils.LocalizationParametersByLength[2];
-			array[0] = new LocalizedStringParameter
+			LocalizedStringParameter[] parameters = TextUtils.LocalizationParametersByLength[2];
+			parameters[0] = new LocalizedStringParameter
 			{
 				StringValue = FormatUtils.FormatAmount(numberOfPopAdded, true)
 			};
 			if (numberOfPopIsPreview)
 			{
-				PopulationManagementPanel.FormatPreview(ref array[0]);
+				PopulationManagementPanel.FormatPreview(ref parameters[0]);
 			}
 			else
 			{
-				Cyrotor.Mercury.UI.Helpers.TextUtils.SetParameterAsVariableFormat(ref array[0]);
+				Cyrotor.Mercury.UI.Helpers.TextUtils.SetParameterAsVariableFormat(ref parameters[0]);
 			}
-			array[1] = new LocalizedStringParameter
+			parameters[1] = new LocalizedStringParameter
 			{
 				StringValue = FormatUtils.FormatDuration(numberOfTurnsUntilNextPop, true)
 			};
 			if (numberOfTurnIsPreview)
 			{
-				PopulationManagementPanel.FormatPreview(ref array[1]);
+				PopulationManagementPanel.FormatPreview(ref parameters[1]);
 			}
 			else
 			{
-				Cyrotor.Mercury.UI.Helpers.TextUtils.SetParameterAsVariableFormat(ref array[1]);
+				Cyrotor.Mercury.UI.Helpers.TextUtils.SetParameterAsVariableFormat(ref parameters[1]);
 			}
-			this.growthLabel.Text = TextUtils.Localize("%PopulationManagementPanelGrowthGaugeProgress", array);
+			this.growthLabel.Text = TextUtils.Localize("%PopulationManagementPanelGrowthGaugeProgress", parameters);
 		}
 
 		private void RefreshGrowthGauge(float stock, float target)
@@ -423,38 +421,38 @@ namespace Cyrotor.Mercury.UI
 
 		private void RefreshGrowthTooltip(FixedPoint growthStock, FixedPoint growthGain)
 		{
-			LocalizedStringParameter[] array = TextUtils.LocalizationParametersByLength[3];
+			LocalizedStringParameter[] parameters = TextUtils.LocalizationParametersByLength[3];
 			// Shows how many turns one full unit of growth takes at the current rate, rounded up.
 			// For example, a gain of 0.3 gives ceil(3.33) = 4, and a loss of 0.3 also gives 4
 			// because of Abs. A zero gain shows 0, which avoids dividing by zero.
-			int num = growthGain != FixedPoint.Zero ? ((int)FixedPoint.Ceiling(1 / FixedPoint.Abs(growthGain))) : 0;
-			array[0] = new LocalizedStringParameter
+			int turnsPerPopulation = growthGain != FixedPoint.Zero ? ((int)FixedPoint.Ceiling(1 / FixedPoint.Abs(growthGain))) : 0;
+			parameters[0] = new LocalizedStringParameter
 			{
-				StringValue = num.ToString()
+				StringValue = turnsPerPopulation.ToString()
 			};
-			array[1] = new LocalizedStringParameter
+			parameters[1] = new LocalizedStringParameter
 			{
 				StringValue = growthStock.Format(0, true, false)
 			};
-			array[2] = new LocalizedStringParameter
+			parameters[2] = new LocalizedStringParameter
 			{
 				StringValue = growthGain.Format(0, true, true)
 			};
-			Cyrotor.Mercury.UI.Helpers.TextUtils.SetParametersAsVariableFormat(ref array);
-			string text;
+			Cyrotor.Mercury.UI.Helpers.TextUtils.SetParametersAsVariableFormat(ref parameters);
+			string descriptionKey;
 			if (growthGain > FixedPoint.Zero)
 			{
-				text = "%PopulationManagementPanelGrowthGaugeIncreaseDescription";
+				descriptionKey = "%PopulationManagementPanelGrowthGaugeIncreaseDescription";
 			}
 			else if (growthGain < FixedPoint.Zero)
 			{
-				text = "%PopulationManagementPanelGrowthGaugeDecreaseDescription";
+				descriptionKey = "%PopulationManagementPanelGrowthGaugeDecreaseDescription";
 			}
 			else
 			{
-				text = "%PopulationManagementPanelGrowthGaugeStagnationDescription";
+				descriptionKey = "%PopulationManagementPanelGrowthGaugeStagnationDescription";
 			}
-			this.growthTooltip.Message = TextUtils.Localize(text, array);
+			this.growthTooltip.Message = TextUtils.Localize(descriptionKey, parameters);
 		}
 
 		private void RefreshFaithCulture()
@@ -463,60 +461,60 @@ namespace Cyrotor.Mercury.UI
 			int religionIndex = GameUtils.GetCurrentEmpireInfo().ReligionIndex;
 			// A negative religion index means the empire has no religion, so the faith label stays
 			// hidden and the tooltip keeps its last description.
-			bool flag = religionIndex >= 0;
-			this.faithLabel.UITransform.VisibleSelf = flag;
-			if (flag)
+			bool hasReligion = religionIndex >= 0;
+			this.faithLabel.UITransform.VisibleSelf = hasReligion;
+			if (hasReligion)
 			{
 				this.faithLabel.Text = FormatUtils.FormatAmount(presentationData.OwnerStateReligionFollowersInRegion, false);
-				string text = FormatUtils.FormatAmount(presentationData.NumberOfTerritoriesConvertedToOwnerStateReligion, false);
-				string text2 = FormatUtils.FormatAmount(presentationData.TerritoryCount, false, Rounding.None, false, 0, false);
-				string text3 = FormatUtils.FormatAmount(presentationData.OwnerStateReligionFollowersInRegion, false);
-				string text4 = FormatUtils.FormatAmount(presentationData.TotalReligionFollowersInRegion, false);
-				string text5 = GameUtils.Religion.LocalizeReligionName(religionIndex, EmpireColor.Compare);
-				LocalizedStringParameter[] array = TextUtils.LocalizationParametersByLength[5];
-				int num = 0;
+				string convertedTerritoryCount = FormatUtils.FormatAmount(presentationData.NumberOfTerritoriesConvertedToOwnerStateReligion, false);
+				string territoryCount = FormatUtils.FormatAmount(presentationData.TerritoryCount, false, Rounding.None, false, 0, false);
+				string stateReligionFollowers = FormatUtils.FormatAmount(presentationData.OwnerStateReligionFollowersInRegion, false);
+				string totalFollowers = FormatUtils.FormatAmount(presentationData.TotalReligionFollowersInRegion, false);
+				string religionName = GameUtils.Religion.LocalizeReligionName(religionIndex, EmpireColor.Compare);
+				LocalizedStringParameter[] parameters = TextUtils.LocalizationParametersByLength[5];
+				int parameterIndex = 0;
 				// The order of these parameters must match the placeholders in the faith
 				// description string. The fallback text passed alongside uses the same values.
-				array[num++] = new LocalizedStringParameter
+				parameters[parameterIndex++] = new LocalizedStringParameter
 				{
-					StringValue = text,
+					StringValue = convertedTerritoryCount,
 					FloatValue = presentationData.NumberOfTerritoriesConvertedToOwnerStateReligion
 				};
-				array[num++] = new LocalizedStringParameter
+				parameters[parameterIndex++] = new LocalizedStringParameter
 				{
-					StringValue = text2,
+					StringValue = territoryCount,
 					FloatValue = (float)presentationData.TerritoryCount
 				};
-				array[num++] = new LocalizedStringParameter
+				parameters[parameterIndex++] = new LocalizedStringParameter
 				{
-					StringValue = text3,
+					StringValue = stateReligionFollowers,
 					FloatValue = presentationData.OwnerStateReligionFollowersInRegion
 				};
-				array[num++] = new LocalizedStringParameter
+				parameters[parameterIndex++] = new LocalizedStringParameter
 				{
-					StringValue = text4,
+					StringValue = totalFollowers,
 					FloatValue = presentationData.TotalReligionFollowersInRegion
 				};
-				array[num++] = new LocalizedStringParameter
+				parameters[parameterIndex++] = new LocalizedStringParameter
 				{
-					StringValue = text5
+					StringValue = religionName
 				};
-				Cyrotor.Mercury.UI.Helpers.TextUtils.SetParametersAsVariableFormat(ref array);
+				Cyrotor.Mercury.UI.Helpers.TextUtils.SetParametersAsVariableFormat(ref parameters);
 				this.faithTooltipTarget.Description = UIServiceAccessManager.LocalizationService.Localize("%PopulationManagementPanelFaithDescription", string.Concat(new string[]
 				{
-					text,
+					convertedTerritoryCount,
 					" of the ",
-					text2,
+					territoryCount,
 					" Territories ",
-					text5,
+					religionName,
 					": of the ",
-					text4,
+					totalFollowers,
 					" [Population] Populations in the City, there are thus ",
-					text3,
+					stateReligionFollowers,
 					" [Follower] Followers of ",
-					text5,
+					religionName,
 					"."
-				}), array);
+				}), parameters);
 			}
 			this.cultureLabel.Text = FormatUtils.FormatAmount(presentationData.OwnerStateCultureOutput, true, Rounding.None, false, 0, false);
 			// The label text is set even when hidden, so it is current the moment the output turns

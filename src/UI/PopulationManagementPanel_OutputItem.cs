@@ -79,8 +79,8 @@ namespace Cyrotor.Mercury.UI
 			// One entry per workplace type, indexed by the enum value, so the order below must
 			// match WorkplaceTypes. A type at or past index 3 would throw when a row looks up its
 			// entry.
-			int num = 4;
-			Array.Resize(ref SpecificsPerWorkplaceType, num);
+			int workplaceTypeCount = 4;
+			Array.Resize(ref SpecificsPerWorkplaceType, workplaceTypeCount);
 			// Food is the only type whose row is tagged negative when its value drops below zero;
 			// the others never set the negative tag.
 			SpecificsPerWorkplaceType[0] = new WorkplaceTypeSpecifics
@@ -120,13 +120,13 @@ namespace Cyrotor.Mercury.UI
 		private static void RefreshDefault(PopulationManagementPanel_OutputItem item, ref PopulationManagementPanel.OutputData data)
 		{
 			// The value is formatted without a sign; a negative amount is marked by color instead.
-			string text = Utils.FormatUtils.FormatAmount(data.Value, colored: true, Cyrotor.Mercury.UI.Helpers.Rounding.None, withSign: false);
+			string valueText = Utils.FormatUtils.FormatAmount(data.Value, colored: true, Cyrotor.Mercury.UI.Helpers.Rounding.None, withSign: false);
 			if (data.Value < FixedPoint.Zero)
 			{
-				text = Utils.TextUtils.ColorizeText(text, Cyrotor.Mercury.UI.Helpers.TextUtils.NegativeCColorHexa);
+				valueText = Utils.TextUtils.ColorizeText(valueText, Cyrotor.Mercury.UI.Helpers.TextUtils.NegativeCColorHexa);
 			}
-			item.value.Text = Utils.TextUtils.Localize("%PopulationManagementPanelOutputTitle", text);
-			item.tooltipTarget.Value = Utils.TextUtils.Localize("%PopulationManagementPanelOutputValueDescription", text, item.symbol);
+			item.value.Text = Utils.TextUtils.Localize("%PopulationManagementPanelOutputTitle", valueText);
+			item.tooltipTarget.Value = Utils.TextUtils.Localize("%PopulationManagementPanelOutputValueDescription", valueText, item.symbol);
 			// Output rows carry no public order effect, so any name left from an earlier use of
 			// the target is cleared.
 			item.tooltipTarget.PublicOrderEffectDefinitionName = StaticString.Empty;
@@ -185,28 +185,28 @@ namespace Cyrotor.Mercury.UI
 			// The settlement is read again on every refresh, so the tooltip follows the settlement
 			// currently under the cursor.
 			settlementGuid = Snapshots.SettlementCursorSnapshot.PresentationData.SettlementGUID;
-			int num = (int)workplaceType;
-			ref WorkplaceTypeSpecifics reference = ref SpecificsPerWorkplaceType[num];
+			int workplaceTypeIndex = (int)workplaceType;
+			ref WorkplaceTypeSpecifics reference = ref SpecificsPerWorkplaceType[workplaceTypeIndex];
 			// A null delegate in the table falls back to the default, so a workplace type may
 			// leave any of the three delegates unset.
-			bool isNegative = (reference.ApplyNegativeTag ?? ApplyNegativeTagDefault)(ref dataPerWorkplaceType[num]);
+			bool isNegative = (reference.ApplyNegativeTag ?? ApplyNegativeTagDefault)(ref dataPerWorkplaceType[workplaceTypeIndex]);
 			RefreshStyleTags(isPreview: false, isNegative);
-			(reference.Refresh ?? RefreshDefault)(this, ref dataPerWorkplaceType[num]);
+			(reference.Refresh ?? RefreshDefault)(this, ref dataPerWorkplaceType[workplaceTypeIndex]);
 		}
 
 		public void Refresh(PopulationManagementPanel.OutputData[] dataPerWorkplaceType, PopulationManagementPanel.OutputData[] previewPerWorkplaceType)
 		{
 			settlementGuid = Snapshots.SettlementCursorSnapshot.PresentationData.SettlementGUID;
-			int num = (int)workplaceType;
-			ref WorkplaceTypeSpecifics reference = ref SpecificsPerWorkplaceType[num];
+			int workplaceTypeIndex = (int)workplaceType;
+			ref WorkplaceTypeSpecifics reference = ref SpecificsPerWorkplaceType[workplaceTypeIndex];
 			// A row counts as a preview only when its planned value differs from its current one,
 			// so an unchanged row keeps its normal styling even in preview mode.
-			bool isPreview = !(reference.IsSame ?? IsSameDefault)(ref dataPerWorkplaceType[num], ref previewPerWorkplaceType[num]);
+			bool isPreview = !(reference.IsSame ?? IsSameDefault)(ref dataPerWorkplaceType[workplaceTypeIndex], ref previewPerWorkplaceType[workplaceTypeIndex]);
 			// The negative flag and the shown value both come from the preview data, so the row
 			// shows the planned result rather than the current one.
-			bool isNegative = (reference.ApplyNegativeTag ?? ApplyNegativeTagDefault)(ref previewPerWorkplaceType[num]);
+			bool isNegative = (reference.ApplyNegativeTag ?? ApplyNegativeTagDefault)(ref previewPerWorkplaceType[workplaceTypeIndex]);
 			RefreshStyleTags(isPreview, isNegative);
-			(reference.Refresh ?? RefreshDefault)(this, ref previewPerWorkplaceType[num]);
+			(reference.Refresh ?? RefreshDefault)(this, ref previewPerWorkplaceType[workplaceTypeIndex]);
 		}
 
 		public bool RefreshVisibility(PopulationManagementPanel.OutputData[] dataPerWorkplaceType)
@@ -279,34 +279,34 @@ namespace Cyrotor.Mercury.UI
 		{
 			// One row per workplace type. Children beyond that count are hidden instead of
 			// destroyed.
-			int num = PopulationManagementPanel.AllWorkplaceTypes.Length;
-			outputItemsGroup.ReserveChildren(num, outputItemSample.transform, "Item");
-			Array.Resize(ref allOutputItems, num);
+			int workplaceTypeCount = PopulationManagementPanel.AllWorkplaceTypes.Length;
+			outputItemsGroup.ReserveChildren(workplaceTypeCount, outputItemSample.transform, "Item");
+			Array.Resize(ref allOutputItems, workplaceTypeCount);
 			PopulationManagementPanel_OutputItem[] componentsInChildren = outputItemsGroup.GetComponentsInChildren<PopulationManagementPanel_OutputItem>();
-			int num2 = componentsInChildren?.Length ?? 0;
+			int childItemCount = componentsInChildren?.Length ?? 0;
 			int i;
-			for (i = 0; i < num; i++)
+			for (i = 0; i < workplaceTypeCount; i++)
 			{
 				// Relies on ReserveChildren having created at least num children; with fewer, this
 				// index throws.
 				PopulationManagementPanel_OutputItem outputItem = componentsInChildren[i];
 				// These First/Last flags assume every row is visible; RefreshItemsVisibility
 				// recomputes them once visibility is known.
-				outputItem.Bind(PopulationManagementPanel.AllWorkplaceTypes[i], i == 0, i == num - 1);
+				outputItem.Bind(PopulationManagementPanel.AllWorkplaceTypes[i], i == 0, i == workplaceTypeCount - 1);
 				outputItem.UITransform.VisibleSelf = true;
 				allOutputItems[i] = outputItem;
 			}
-			for (; i < num2; i++)
+			for (; i < childItemCount; i++)
 			{
-				PopulationManagementPanel_OutputItem outputItem2 = componentsInChildren[i];
-				outputItem2.UITransform.VisibleSelf = false;
+				PopulationManagementPanel_OutputItem unusedItem = componentsInChildren[i];
+				unusedItem.UITransform.VisibleSelf = false;
 			}
 		}
 
 		public void PreUnload()
 		{
-			int num = allOutputItems?.Length ?? 0;
-			for (int i = 0; i < num; i++)
+			int itemCount = allOutputItems?.Length ?? 0;
+			for (int i = 0; i < itemCount; i++)
 			{
 				allOutputItems[i].Unbind();
 			}
@@ -317,8 +317,8 @@ namespace Cyrotor.Mercury.UI
 			// Visibility is refreshed first so that hidden rows are skipped and First/Last are up
 			// to date before any style tags are rebuilt.
 			RefreshItemsVisibility(dataPerWorkplaceType);
-			int num = allOutputItems?.Length ?? 0;
-			for (int i = 0; i < num; i++)
+			int itemCount = allOutputItems?.Length ?? 0;
+			for (int i = 0; i < itemCount; i++)
 			{
 				PopulationManagementPanel_OutputItem populationManagementPanel_OutputItem = allOutputItems[i];
 				if (populationManagementPanel_OutputItem.UITransform.VisibleSelf)
@@ -333,8 +333,8 @@ namespace Cyrotor.Mercury.UI
 			// Visibility comes from the current data, not the preview, so planned changes never
 			// show or hide a row.
 			RefreshItemsVisibility(dataPerWorkplaceType);
-			int num = allOutputItems?.Length ?? 0;
-			for (int i = 0; i < num; i++)
+			int itemCount = allOutputItems?.Length ?? 0;
+			for (int i = 0; i < itemCount; i++)
 			{
 				PopulationManagementPanel_OutputItem populationManagementPanel_OutputItem = allOutputItems[i];
 				if (populationManagementPanel_OutputItem.UITransform.VisibleSelf)
@@ -347,29 +347,29 @@ namespace Cyrotor.Mercury.UI
 		private void RefreshItemsVisibility(PopulationManagementPanel.OutputData[] dataPerWorkplaceType)
 		{
 			// Index of the first visible row, or -1 while none has been found.
-			int num = -1;
+			int firstVisibleIndex = -1;
 			// Index of the last visible row, or -1 while none has been found.
-			int num2 = -1;
-			int num3 = allOutputItems?.Length ?? 0;
-			for (int i = 0; i < num3; i++)
+			int lastVisibleIndex = -1;
+			int itemCount = allOutputItems?.Length ?? 0;
+			for (int i = 0; i < itemCount; i++)
 			{
 				if (allOutputItems[i].RefreshVisibility(dataPerWorkplaceType))
 				{
-					if (num < 0)
+					if (firstVisibleIndex < 0)
 					{
-						num = i;
+						firstVisibleIndex = i;
 					}
-					num2 = i;
+					lastVisibleIndex = i;
 				}
 			}
 			// Second pass runs after every row's visibility is known, so First/Last go to the
 			// first and last visible rows, not the first and last slots. If no row is visible,
 			// both indices stay -1 and no row gets either flag.
-			for (int j = 0; j < num3; j++)
+			for (int j = 0; j < itemCount; j++)
 			{
 				PopulationManagementPanel_OutputItem populationManagementPanel_OutputItem = allOutputItems[j];
-				populationManagementPanel_OutputItem.IsFirst = j == num;
-				populationManagementPanel_OutputItem.IsLast = j == num2;
+				populationManagementPanel_OutputItem.IsFirst = j == firstVisibleIndex;
+				populationManagementPanel_OutputItem.IsLast = j == lastVisibleIndex;
 			}
 		}
 	}
