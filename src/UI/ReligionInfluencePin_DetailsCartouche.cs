@@ -80,12 +80,12 @@ namespace Cyrotor.Mercury.UI
     int IComparable<ReligionInfluencePin_DetailsCartouche>.CompareTo(
       ReligionInfluencePin_DetailsCartouche other)
     {
-      int num = this.faithValue.CompareTo(other.faithValue);
-      if (num != 0)
-        return -num;
-      num = this.holySitesCount.CompareTo(other.holySitesCount);
-      if (num != 0)
-        return -num;
+      int comparison = this.faithValue.CompareTo(other.faithValue);
+      if (comparison != 0)
+        return -comparison;
+      comparison = this.holySitesCount.CompareTo(other.holySitesCount);
+      if (comparison != 0)
+        return -comparison;
       // The final key is the religion index, so rows with equal faith and holy sites still get a
       // stable, repeatable order.
       return this.ReligionIndex.CompareTo(other.ReligionIndex);

@@ -36,20 +36,20 @@ namespace Cyrotor.Mercury.UI
 		/// </summary>
 		public bool UpdateVisibility(SettlementCursorSnapshot.Data settlementCursorSnapshotData)
 		{
-			bool flag = false;
+			bool isApplicable = false;
 			switch (settlementDetailItemType)
 			{
 				case SettlementDetailItemType.Population:
 				case SettlementDetailItemType.Fortification:
 				case SettlementDetailItemType.Extension:
-					flag = true;
+					isApplicable = true;
 					break;
 				case SettlementDetailItemType.Lifetime:
-					flag = settlementCursorSnapshotData.IsOwnedByMinorFaction();
+					isApplicable = settlementCursorSnapshotData.IsOwnedByMinorFaction();
 					break;
 				case SettlementDetailItemType.Territories:
 					// Territory count is shown only for settlements of the local empire.
-					flag = settlementCursorSnapshotData.EmpireIndex == Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex;
+					isApplicable = settlementCursorSnapshotData.EmpireIndex == Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex;
 					break;
 				case SettlementDetailItemType.None:
 					// None is the value PreUnload leaves behind, so reaching here means Refresh or
@@ -60,8 +60,8 @@ namespace Cyrotor.Mercury.UI
 					Diagnostics.LogError($"{settlementDetailItemType.GetType()} value :'{settlementDetailItemType}'. Please handle it.'");
 					break;
 			}
-			base.UITransform.VisibleSelf = flag;
-			return flag;
+			base.UITransform.VisibleSelf = isApplicable;
+			return isApplicable;
 		}
 
 		/// <summary>
@@ -116,27 +116,27 @@ namespace Cyrotor.Mercury.UI
 			{
 				return;
 			}
-			string text = string.Empty;
+			string valueText = string.Empty;
 			switch (settlementDetailItemType)
 			{
 				case SettlementDetailItemType.Population:
-					text = Utils.FormatUtils.FormatRatio(settlementData.Population, settlementData.PopulationLimit);
+					valueText = Utils.FormatUtils.FormatRatio(settlementData.Population, settlementData.PopulationLimit);
 					// Inactive when empty or full: with a limit of 5, a population of 0 or 5 is
 					// inactive and 3 is active.
 					SetInactiveTag(settlementData.Population <= 0 || !(settlementData.Population < settlementData.PopulationLimit));
 					break;
 				case SettlementDetailItemType.Fortification:
-					text = settlementData.Fortification.ToString();
+					valueText = settlementData.Fortification.ToString();
 					SetInactiveTag(settlementData.Fortification <= 0);
 					break;
 				case SettlementDetailItemType.Extension:
-					text = settlementData.ExtensionDistrictsCount.ToString();
+					valueText = settlementData.ExtensionDistrictsCount.ToString();
 					break;
 				case SettlementDetailItemType.Lifetime:
-					text = Snapshots.GameSnapshot.PresentationData.EmpireInfo[settlementData.EmpireIndex].RemainingLifeTimeInTurns.Format();
+					valueText = Snapshots.GameSnapshot.PresentationData.EmpireInfo[settlementData.EmpireIndex].RemainingLifeTimeInTurns.Format();
 					break;
 				case SettlementDetailItemType.Territories:
-					text = Utils.FormatUtils.FormatAmount(settlementData.TerritoryCount);
+					valueText = Utils.FormatUtils.FormatAmount(settlementData.TerritoryCount);
 					break;
 				case SettlementDetailItemType.None:
 					Diagnostics.LogError($"A {GetType().Name} should never be bound to {settlementDetailItemType.GetType()} value :'{settlementDetailItemType}'.");
@@ -147,10 +147,10 @@ namespace Cyrotor.Mercury.UI
 			}
 			// None or an unhandled type leaves the text empty, which hides the label instead of
 			// showing a blank value.
-			label.UITransform.VisibleSelf = !string.IsNullOrEmpty(text);
+			label.UITransform.VisibleSelf = !string.IsNullOrEmpty(valueText);
 			if (label.UITransform.VisibleSelf)
 			{
-				label.Text = text;
+				label.Text = valueText;
 			}
 		}
 

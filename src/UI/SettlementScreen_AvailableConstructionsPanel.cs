@@ -183,7 +183,7 @@ namespace Cyrotor.Mercury.UI {
         /// while the screen's available-constructions toggle is on.
         /// </summary>
         bool ISettlementScreenPanel.ShouldBeShown(SettlementCursorSnapshot.Data settlementData) {
-            bool flag = settlementData.SettlementStatus == SettlementStatuses.Outpost
+            bool isOutpostOrCity = settlementData.SettlementStatus == SettlementStatuses.Outpost
                         || settlementData.SettlementStatus == SettlementStatuses.City;
             bool isLocalEmpire = settlementData.EmpireIndex
                                  == Snapshots
@@ -191,10 +191,10 @@ namespace Cyrotor.Mercury.UI {
                                      .PresentationData
                                      .LocalEmpireInfo
                                      .EmpireIndex;
-            bool flag2 = (settlementData.CityFlags
+            bool isUnderSiege = (settlementData.CityFlags
                           & SettlementFlags.IsUnderSiege)
                          != 0;
-            return (flag && isLocalEmpire) && (!flag2 && settlementScreen.AvailableConstructionsToggleState);
+            return (isOutpostOrCity && isLocalEmpire) && (!isUnderSiege && settlementScreen.AvailableConstructionsToggleState);
         }
 
         /// <summary>
@@ -208,10 +208,10 @@ namespace Cyrotor.Mercury.UI {
             // The viewing mode comes from the persisted setting, so the list or tile choice
             // carries across settlements.
             viewingModeToggle.SetState(state, true);
-            ref SettlementScreen.LastSelectedSettlementInfo ptr = ref this
+            ref SettlementScreen.LastSelectedSettlementInfo lastSelectedInfo = ref this
                 .settlementScreen.LastSelectedSettlementInfo;
             bool sameSettlementWasSelectedLast = settlementData.SettlementGUID
-                                                 == ptr.LastSelectedSettlementGUID;
+                                                 == lastSelectedInfo.LastSelectedSettlementGUID;
             // Droplist index 0 is the first ConstructibleCategory value, which Refresh casts back
             // to a category.
             if (!sameSettlementWasSelectedLast)
@@ -363,19 +363,19 @@ namespace Cyrotor.Mercury.UI {
 
             // Updates the toggle and the setting here, because this path calls ChangeViewingMode
             // itself instead of relying on the toggle's Switch event.
-            bool flag = !availableConstructionsWindow.viewingModeToggle.Toggle
+            bool isListMode = !availableConstructionsWindow.viewingModeToggle.Toggle
                                     .State;
             availableConstructionsWindow.viewingModeToggle.SetState(
-                    flag,
+                    isListMode,
                     false);
             availableConstructionsWindow.ChangeViewingMode(
-                    flag
+                    isListMode
                             ? ViewingMode.List
                             : ViewingMode.Item,
                     true);
             availableConstructionsWindow.viewingModeToggle.Toggle
                     .TryTriggerAudioEvent(
-                            flag
+                            isListMode
                                     ? InteractivityEventIdentifiers.SwitchOn
                                     : InteractivityEventIdentifiers.SwitchOff);
         }
@@ -400,14 +400,14 @@ namespace Cyrotor.Mercury.UI {
                                 .UITransform.InteractiveSelf))
                 return;
 
-            bool flag = !availableConstructionsWindow.buyoutModeToggle.Toggle
+            bool isBuyoutMode = !availableConstructionsWindow.buyoutModeToggle.Toggle
                                     .State;
             availableConstructionsWindow.buyoutModeToggle.SetState(
-                    flag,
+                    isBuyoutMode,
                     false);
             availableConstructionsWindow.buyoutModeToggle.Toggle
                     .TryTriggerAudioEvent(
-                            flag
+                            isBuyoutMode
                                     ? InteractivityEventIdentifiers.SwitchOn
                                     : InteractivityEventIdentifiers.SwitchOff);
             // Dirtied here directly, because this path sets the toggle state itself rather than
@@ -486,7 +486,7 @@ namespace Cyrotor.Mercury.UI {
                 allTabsPerConstructibleSection[j] = renderer;
             }
 
-            for (int num = componentsInChildren.Length; index < num; index++)
+            for (int childCount = componentsInChildren.Length; index < childCount; index++)
                 componentsInChildren[index].UITransform.VisibleSelf = false;
 
             // Display order is by mapper SortPriority, then by section value. Sibling indices are
@@ -494,18 +494,18 @@ namespace Cyrotor.Mercury.UI {
             Array.Sort(
                     allTabsPerConstructibleSection,
                     constructibleSectionTabItemComparer);
-            int num1 = allTabsPerConstructibleSection.Length;
-            for (int index1 = 0; index1 < num1; ++index1)
+            int tabCount = allTabsPerConstructibleSection.Length;
+            for (int index1 = 0; index1 < tabCount; ++index1)
                 allTabsPerConstructibleSection[index1]
                         .UITransform.transform.SetSiblingIndex(
                                 index1);
         }
 
         private void ReleaseTabItems() {
-            int num = (allTabsPerConstructibleSection == null
+            int tabCount = (allTabsPerConstructibleSection == null
                                ? 0
                                : allTabsPerConstructibleSection.Length);
-            for (int index = 0; index < num; index++) {
+            for (int index = 0; index < tabCount; index++) {
                 SettlementScreen_ConstructibleSectionTabItem
                         buttonRenderer =
                                 allTabsPerConstructibleSection[index];
@@ -526,39 +526,39 @@ namespace Cyrotor.Mercury.UI {
         /// non-interactive.
         /// </summary>
         private void RefreshTabs(SettlementCursorSnapshot.Data settlementData) {
-            int variable = 0;
+            int visibleTabCount = 0;
             // Example: width 500 and margin 10 leave 480. Three tabs of 150 plus two spacings of 8
             // leave 14, so no reduction. Any tab wider and the result drops to 0 or below, and
             // every visible tab is reduced.
             float availableWidthForTabs = tabsLayout.UITransform.Width
                                           - tabsLayout.Margin * 2f;
-            int num = (allTabsPerConstructibleSection == null
+            int tabCount = (allTabsPerConstructibleSection == null
                                ? 0
                                : allTabsPerConstructibleSection.Length);
-            for (int index = 0; index < num; index++) {
-                var field = allTabsPerConstructibleSection[index];
-                if (field != null) {
-                    bool flag = field.ShouldBeShown(
+            for (int index = 0; index < tabCount; index++) {
+                var tabItem = allTabsPerConstructibleSection[index];
+                if (tabItem != null) {
+                    bool isShown = tabItem.ShouldBeShown(
                             settlementData
                                     .SettlementStatus);
-                    field.UITransform.VisibleSelf = flag;
-                    if (flag) {
+                    tabItem.UITransform.VisibleSelf = isShown;
+                    if (isShown) {
                         int constructionCount =
                                 filteredAvailableConstructionInfos[
-                                        (int)field
+                                        (int)tabItem
                                                 .ConstructibleSection].Length;
-                        field.Refresh(constructionCount);
-                        field.UITransform.InteractiveSelf =
+                        tabItem.Refresh(constructionCount);
+                        tabItem.UITransform.InteractiveSelf =
                                 constructionCount
                                 > 0;
                         availableWidthForTabs -=
-                                field.ComputeWantedWidth();
+                                tabItem.ComputeWantedWidth();
                         // Spacing is counted only between tabs, so it applies from the second
                         // visible tab onwards.
-                        if (variable >= 1)
+                        if (visibleTabCount >= 1)
                             availableWidthForTabs -= tabsLayout.Spacing;
 
-                        variable++;
+                        visibleTabCount++;
                     }
                 }
             }
@@ -580,10 +580,10 @@ namespace Cyrotor.Mercury.UI {
         }
 
         private void ReduceTabs() {
-            int num = (allTabsPerConstructibleSection == null
+            int tabCount = (allTabsPerConstructibleSection == null
                                ? 0
                                : allTabsPerConstructibleSection.Length);
-            for (int index = 0; index < num; index++) {
+            for (int index = 0; index < tabCount; index++) {
                 SettlementScreen_ConstructibleSectionTabItem
                         tabItem =
                                 allTabsPerConstructibleSection[index];
@@ -606,21 +606,21 @@ namespace Cyrotor.Mercury.UI {
         private void RefreshBuyoutMode(
                 SettlementStatuses settlementStatus,
                 bool canResetState) {
-            bool flag = settlementStatus == SettlementStatuses.City;
-            buyoutModeToggle.UITransform.VisibleSelf = flag;
+            bool isCity = settlementStatus == SettlementStatuses.City;
+            buyoutModeToggle.UITransform.VisibleSelf = isCity;
             if (canResetState)
-                buyoutModeToggle.SetState(!flag, true);
+                buyoutModeToggle.SetState(!isCity, true);
 
             if (buyoutModeToggle.Toggle.State) {
                 // A city with no cost type chosen defaults to the exploitation cost. A non-city is
                 // always forced to the influence cost. With the toggle off, the type is cleared to
                 // None.
-                if (flag
+                if (isCity
                     && currentBuyoutActionType == ActionType.None)
                     SetBuyoutActionType(
                             ActionType.SettlementBuyoutExploitationCost,
                             false);
-                else if (!flag)
+                else if (!isCity)
                     SetBuyoutActionType(
                             ActionType.SettlementBuyoutInfluenceCost,
                             false);
@@ -685,10 +685,10 @@ namespace Cyrotor.Mercury.UI {
             }
 
             currentConstructibleSection = constructibleSection;
-            int num = (allTabsPerConstructibleSection == null
+            int tabCount = (allTabsPerConstructibleSection == null
                                ? 0
                                : allTabsPerConstructibleSection.Length);
-            for (int index = 0; index < num; index++)
+            for (int index = 0; index < tabCount; index++)
                 allTabsPerConstructibleSection[index]
                         ?.SetState(
                                 allTabsPerConstructibleSection[index]
@@ -708,10 +708,10 @@ namespace Cyrotor.Mercury.UI {
 
         private int GetConstructibleSectionTabItemIndex(
                 ConstructibleSection constructibleSection) {
-            int num = (allTabsPerConstructibleSection == null
+            int tabCount = (allTabsPerConstructibleSection == null
                                ? 0
                                : allTabsPerConstructibleSection.Length);
-            for (int index = 0; index < num; index++) {
+            for (int index = 0; index < tabCount; index++) {
                 if (allTabsPerConstructibleSection[index]
                             .ConstructibleSection
                     == constructibleSection)
@@ -740,15 +740,15 @@ namespace Cyrotor.Mercury.UI {
             SettlementCursorSnapshot.Data presentationData = Snapshots
                                                              .SettlementCursorSnapshot
                                                              .PresentationData;
-            int length1 = filteredAvailableConstructionInfos.Length;
-            for (int index = 0; index < length1; ++index)
+            int filteredInfoCount = filteredAvailableConstructionInfos.Length;
+            for (int index = 0; index < filteredInfoCount; ++index)
                 filteredAvailableConstructionInfos[index].Clear();
 
-            int num1 = (constructibleCountPerConstructibleCategory == null
+            int categoryCount = (constructibleCountPerConstructibleCategory == null
                                 ? 0
                                 : constructibleCountPerConstructibleCategory
                                         .Length);
-            for (int index = 0; index < num1; index++)
+            for (int index = 0; index < categoryCount; index++)
                 constructibleCountPerConstructibleCategory[index] = 0;
 
             presentationData.AvailableConstructionInfos.CopyTo(
@@ -858,21 +858,21 @@ namespace Cyrotor.Mercury.UI {
                 ConstructionFailureFlags availableConstructionFailureFlags,
                 ConstructibleDefinition constructibleDefinition) {
             // With buildable-only on, any failure flag hides the entry.
-            bool flag1 = viewOnlyBuildableToggle.State
+            bool isHiddenAsUnbuildable = viewOnlyBuildableToggle.State
                          && availableConstructionFailureFlags
                          != ConstructionFailureFlags.None;
-            bool flag2 = false;
+            bool isNodeUnavailable = false;
             // Quarters and mining districts whose node cannot be built on are hidden whether or
             // not the toggle is on.
             if (constructibleDefinition.ConstructibleType
                 == ConstructibleType.Quarter
                 || constructibleDefinition.ConstructibleType
                 == ConstructibleType.MiningDistrict)
-                flag2 = (availableConstructionFailureFlags
+                isNodeUnavailable = (availableConstructionFailureFlags
                          & ConstructionFailureFlags
                                  .NodeNotAvailableToConstruct)
                         != 0;
-            if (flag1 | flag2)
+            if (isHiddenAsUnbuildable | isNodeUnavailable)
                 return false;
 
             ExtensionDistrictDefinition extensionDistrictDefinition =
@@ -943,19 +943,19 @@ namespace Cyrotor.Mercury.UI {
                 ++index1;
             }
 
-            for (int num = componentsInChildren != null
+            for (int childCount = componentsInChildren != null
                                    ? componentsInChildren.Length
                                    : 0;
-                 index1 < num;
+                 index1 < childCount;
                  ++index1)
                 componentsInChildren[index1].UITransform.VisibleSelf = false;
         }
 
         private void ReleaseBuyoutActionTypeItems() {
-            int num = (allBuyoutActionTypeItems == null
+            int itemCount = (allBuyoutActionTypeItems == null
                                ? 0
                                : allBuyoutActionTypeItems.Length);
-            for (int index = 0; index < num; index++) {
+            for (int index = 0; index < itemCount; index++) {
                 SettlementScreen_BuyoutActionTypeItem
                         buttonRenderer =
                                 allBuyoutActionTypeItems[index];
@@ -991,10 +991,10 @@ namespace Cyrotor.Mercury.UI {
         private void RefreshBuyoutActionTypeItems(
                 SettlementCursorSnapshot.Data settlementData,
                 ActionType buyoutActionType) {
-            int num = (allBuyoutActionTypeItems == null
+            int itemCount = (allBuyoutActionTypeItems == null
                                ? 0
                                : allBuyoutActionTypeItems.Length);
-            for (int index = 0; index < num; index++) {
+            for (int index = 0; index < itemCount; index++) {
                 SettlementScreen_BuyoutActionTypeItem
                         renderer =
                                 allBuyoutActionTypeItems[index];
@@ -1036,13 +1036,13 @@ namespace Cyrotor.Mercury.UI {
         private void BindConstructibleFiltersDropListItem(
                 UITransform item,
                 object entry) {
-            ConstructibleCategoryFilterItem component = ((Component)item)
+            ConstructibleCategoryFilterItem filterItem = ((Component)item)
                     .GetComponent<ConstructibleCategoryFilterItem>();
-            ((UIBehaviour)component).LoadIfNecessary();
+            ((UIBehaviour)filterItem).LoadIfNecessary();
             ConstructibleCategory constructibleCategory = (ConstructibleCategory)entry;
-            component.Bind(constructibleCategory);
+            filterItem.Bind(constructibleCategory);
             // Uses counts from the last collection. Bindings made before any refresh show 0.
-            component.Refresh(
+            filterItem.Refresh(
                     constructibleCountPerConstructibleCategory[
                             (int)constructibleCategory]);
         }
@@ -1060,13 +1060,13 @@ namespace Cyrotor.Mercury.UI {
             currentConstructibleCategoryFilterItem.Refresh(
                     constructibleCountPerConstructibleCategory[
                             (int)currentConstructibleCategoryFilter]);
-            int num1 = (constructibleCategoryFilterItems == null
+            int filterItemCount = (constructibleCategoryFilterItems == null
                                 ? 0
                                 : constructibleCategoryFilterItems
                                         .Length);
             // The table item index is cast to the category, which relies on items being bound in
             // enum value order.
-            for (int index = 0; index < num1; index++) {
+            for (int index = 0; index < filterItemCount; index++) {
                 ConstructibleCategory constructibleCategory =
                         (ConstructibleCategory)index;
                 constructibleCategoryFilterItems[index]

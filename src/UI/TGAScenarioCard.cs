@@ -69,7 +69,7 @@ namespace Cyrotor.Mercury.UI
 			hoverShowable.Show();
 		}
 
-		private void HoverArea_MouseLeave(IUIControl arg1, Vector2 arg2)
+		private void HoverArea_MouseLeave(IUIControl control, Vector2 position)
 		{
 			hoverShowable.Hide();
 		}

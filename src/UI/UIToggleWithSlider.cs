@@ -161,13 +161,13 @@ namespace Cyrotor.Mercury.UI
 			}
 			this.startTagListeners.ClearTags(false, false);
 			this.endTagListeners.ClearTags(false, false);
-			float num = source.ComputeCurrentRatio();
-			if (Mathf.Approximately(num, 0f) || num <= 0f)
+			float ratio = source.ComputeCurrentRatio();
+			if (Mathf.Approximately(ratio, 0f) || ratio <= 0f)
 			{
 				this.startTagListeners.AddTag(StyleAdditionalTagsIdentifiers.Active, false, false);
 				this.endTagListeners.AddTag(StyleAdditionalTagsIdentifiers.Inactive, false, false);
 			}
-			if (Mathf.Approximately(num, 1f) || num >= 1f)
+			if (Mathf.Approximately(ratio, 1f) || ratio >= 1f)
 			{
 				this.startTagListeners.AddTag(StyleAdditionalTagsIdentifiers.Inactive, false, false);
 				this.endTagListeners.AddTag(StyleAdditionalTagsIdentifiers.Active, false, false);

@@ -43,8 +43,8 @@ namespace Cyrotor.Mercury.UI
 		void IUnitStatsPanel<BattleExternalUnit>.PreUnload()
 		{
 			// A null array, when PreUnload runs without PostLoad, gives zero iterations.
-			int num = singleStatsItems?.Length ?? 0;
-			for (int i = 0; i < num; i++)
+			int itemCount = singleStatsItems?.Length ?? 0;
+			for (int i = 0; i < itemCount; i++)
 			{
 				singleStatsItems[i].Unbind();
 			}
@@ -56,9 +56,9 @@ namespace Cyrotor.Mercury.UI
 			combatStrengthStatItem.Refresh(battleExternalUnitInfo.UnitCollectionGuid, battleExternalUnitInfo.UnitGuid, battleExternalUnitInfo.CombatStrength);
 			// Strength below its base marks the unit as weakened; for example base 120 and combat
 			// 90 shows the inactive tag and the down arrow.
-			bool flag = battleExternalUnitInfo.BaseStrength > battleExternalUnitInfo.CombatStrength;
-			combatStrengthStatItem.SetInactiveTag(flag);
-			combatStrengthStatItem.SetArrowVisibility(flag, !flag);
+			bool isWeakened = battleExternalUnitInfo.BaseStrength > battleExternalUnitInfo.CombatStrength;
+			combatStrengthStatItem.SetInactiveTag(isWeakened);
+			combatStrengthStatItem.SetArrowVisibility(isWeakened, !isWeakened);
 			veterancyStatItem.Refresh(battleExternalUnitInfo.UnitCollectionGuid, battleExternalUnitInfo.UnitGuid, battleExternalUnitInfo.VeterancyLevel);
 			// Upkeep is refreshed only when visible, so hidden upkeep values are never pushed to
 			// the item.

@@ -51,11 +51,11 @@ public class NarrativeEventWrapper : ContractWrapper<NarrativeEventDefinition>
 		{
 			// Turns the asset path into an absolute path by taking "Assets" out of the data path.
 			// Replace removes every occurrence, not just the trailing folder.
-			string text = UnityEngine.Application.dataPath.Replace("Assets", string.Empty) + image.AssetPath;
-			MediaPaths.Add(text);
+			string imagePath = UnityEngine.Application.dataPath.Replace("Assets", string.Empty) + image.AssetPath;
+			MediaPaths.Add(imagePath);
 			// Path.GetExtension keeps its leading dot, so a title "Flood" with a .png image gives
 			// "Flood_.png".
-			MediasName.Add(Title + "_" + Path.GetExtension(text));
+			MediasName.Add(Title + "_" + Path.GetExtension(imagePath));
 		}
 		if (propertyMapperDatabase == null)
 		{

@@ -38,38 +38,38 @@ namespace Cyrotor.Mercury.UI.Tooltips
 
 		private bool BindDuration(IConstructibleDurationProvider constructibleDurationProvider)
 		{
-			bool flag = constructibleDurationProvider.BaseDuration > 0;
-			bool flag2 = constructibleDurationProvider.RemainingProductionTurn > 0;
+			bool hasBaseDuration = constructibleDurationProvider.BaseDuration > 0;
+			bool hasRemainingTurns = constructibleDurationProvider.RemainingProductionTurn > 0;
 			// The gauge appears only for a queued item with a positive production cost.
-			bool flag3 = constructibleDurationProvider.IsQueued && constructibleDurationProvider.ProductionCost > FixedPoint.Zero;
+			bool showsIndustryGauge = constructibleDurationProvider.IsQueued && constructibleDurationProvider.ProductionCost > FixedPoint.Zero;
 			// With nothing to show the brick reports failure rather than rendering an empty block.
-			if (!(flag || flag2 || flag3))
+			if (!(hasBaseDuration || hasRemainingTurns || showsIndustryGauge))
 			{
 				return false;
 			}
-			baseTurnsLabel.UITransform.VisibleSelf = flag;
-			if (flag)
+			baseTurnsLabel.UITransform.VisibleSelf = hasBaseDuration;
+			if (hasBaseDuration)
 			{
-				string value = Utils.FormatUtils.FormatDuration(constructibleDurationProvider.BaseDuration);
-				baseTurnsLabel.Text = Utils.TextUtils.Localize("%TooltipConstructibleDurationBaseTurnsFormat", value, true);
+				string baseTurns = Utils.FormatUtils.FormatDuration(constructibleDurationProvider.BaseDuration);
+				baseTurnsLabel.Text = Utils.TextUtils.Localize("%TooltipConstructibleDurationBaseTurnsFormat", baseTurns, true);
 			}
-			remainingTurnsLabel.UITransform.VisibleSelf = flag2;
-			if (flag2)
+			remainingTurnsLabel.UITransform.VisibleSelf = hasRemainingTurns;
+			if (hasRemainingTurns)
 			{
-				string value2 = Utils.FormatUtils.FormatDuration(constructibleDurationProvider.RemainingProductionTurn);
-				remainingTurnsLabel.Text = Utils.TextUtils.Localize("%TooltipConstructibleDurationRemainingTurnsFormat", value2, true);
+				string remainingTurns = Utils.FormatUtils.FormatDuration(constructibleDurationProvider.RemainingProductionTurn);
+				remainingTurnsLabel.Text = Utils.TextUtils.Localize("%TooltipConstructibleDurationRemainingTurnsFormat", remainingTurns, true);
 			}
 			// Visibility is set on every bind, so a pooled brick never keeps a section from a
 			// previous target.
-			industryGaugeGroup.VisibleSelf = flag3;
-			if (flag3)
+			industryGaugeGroup.VisibleSelf = showsIndustryGauge;
+			if (showsIndustryGauge)
 			{
 				industryGauge.MainValue = (float)constructibleDurationProvider.CurrentProgressPercent;
 				industryGauge.NextValue = (float)constructibleDurationProvider.NextProgressPercent;
 				industryGauge.ShowLock = constructibleDurationProvider.IsFrozen;
-				string value3 = Utils.FormatUtils.FormatAmount(constructibleDurationProvider.ProductionInvested, colored: true, Rounding.Floor, false, 0, false);
-				string value4 = Utils.FormatUtils.FormatCost(constructibleDurationProvider.ProductionCost);
-				industryProgressLabel.Text = Utils.TextUtils.Localize("%SettlementScreenIndustryFormat", value3, value4);
+				string productionInvested = Utils.FormatUtils.FormatAmount(constructibleDurationProvider.ProductionInvested, colored: true, Rounding.Floor, false, 0, false);
+				string productionCost = Utils.FormatUtils.FormatCost(constructibleDurationProvider.ProductionCost);
+				industryProgressLabel.Text = Utils.TextUtils.Localize("%SettlementScreenIndustryFormat", productionInvested, productionCost);
 			}
 			return true;
 		}

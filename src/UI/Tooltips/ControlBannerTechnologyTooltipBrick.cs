@@ -39,8 +39,8 @@ namespace Cyrotor.Mercury.UI.Tooltips
 			ref TechnologyInfo currentTechnologyInfo = ref Utils.GameUtils.GetCurrentEmpireInfo().CurrentTechnologyInfo;
 			// An empty technology name means nothing is being researched, and the fallback group
 			// is shown.
-			bool flag = !StaticString.IsNullOrEmpty(currentTechnologyInfo.TechnologyDefinitionName);
-			if (flag)
+			bool isResearching = !StaticString.IsNullOrEmpty(currentTechnologyInfo.TechnologyDefinitionName);
+			if (isResearching)
 			{
 				technologyItem.Bind(ref currentTechnologyInfo);
 				technologyItem.Refresh(ref currentTechnologyInfo, instant: true);
@@ -50,8 +50,8 @@ namespace Cyrotor.Mercury.UI.Tooltips
                 // showing an empty texture.
                 artwork.enabled = (uIMapper != null);
 			}
-			noTechnologyGroup.VisibleSelf = !flag;
-			technologyItemGroup.VisibleSelf = flag;
+			noTechnologyGroup.VisibleSelf = !isResearching;
+			technologyItemGroup.VisibleSelf = isResearching;
 			return true;
 		}
 	}
