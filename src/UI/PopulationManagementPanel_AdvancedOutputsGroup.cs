@@ -325,12 +325,12 @@ namespace Cyrotor.Mercury.UI
 		private void RefreshGrowthPopCount(int population, int populationLimit)
 		{
 			this.populationCountLabel.Text = population.ToString();
-			string text = FormatUtils.FormatAmount(populationLimit, false);
+			string populationLimitText = FormatUtils.FormatAmount(populationLimit, false);
 			if (population > populationLimit)
 			{
-				text = TextUtils.ColorizeText(text, Cyrotor.Mercury.UI.Helpers.TextUtils.NegativeCColorHexa);
+				populationLimitText = TextUtils.ColorizeText(populationLimitText, Cyrotor.Mercury.UI.Helpers.TextUtils.NegativeCColorHexa);
 			}
-			this.populationMaxLabel.Text = "/" + text;
+			this.populationMaxLabel.Text = "/" + populationLimitText;
 		}
 
 		private void RefreshGrowthLabel(bool anyGrowth, int numberOfPopAdded, bool numberOfPopIsPreview, int numberOfTurnsUntilNextPop, bool numberOfTurnIsPreview)
@@ -374,10 +374,10 @@ namespace Cyrotor.Mercury.UI
 			this.growthValueGauge.RightAnchor = this.growthValueGauge.RightAnchor.SetPercent(stock);
 			this.growthValueSpot.PivotXAnchor = this.growthValueSpot.PivotXAnchor.SetPercent(stock);
 			this.growthValueSpot.Pivot = new Vector2(stock, this.growthValueSpot.Pivot.y);
-			bool flag = stock != target;
-			this.growthTargetGauge.VisibleSelf = flag;
-			this.growthValuePicto.UITransform.VisibleSelf = flag;
-			if (flag)
+			bool showsTarget = stock != target;
+			this.growthTargetGauge.VisibleSelf = showsTarget;
+			this.growthValuePicto.UITransform.VisibleSelf = showsTarget;
+			if (showsTarget)
 			{
 				this.growthValuePicto.UITransform.Scale = new Vector3(Mathf.Sign(target - stock), 1f, 1f);
 				if (stock > target)
