@@ -103,28 +103,28 @@ namespace Cyrotor.Mercury.Audio
 			if (presentationData.Pings.Frame > lastFrame)
 			{
 				lastFrame = presentationData.Pings.Frame;
-				int num = previousPingInfos.Length;
-				int num2 = presentationData.Pings.Data.Length;
-				if (num < num2)
+				int previousPingCount = previousPingInfos.Length;
+				int pingCount = presentationData.Pings.Data.Length;
+				if (previousPingCount < pingCount)
 				{
-					Array.Resize(ref previousPingInfos, num2);
+					Array.Resize(ref previousPingInfos, pingCount);
 					// Newly appended slots copy the current data, so they are treated as already
 					// known and make no sound this frame.
-					Array.Copy(presentationData.Pings.Data, num, previousPingInfos, num, num2 - num);
+					Array.Copy(presentationData.Pings.Data, previousPingCount, previousPingInfos, previousPingCount, pingCount - previousPingCount);
 				}
-				for (int i = 0; i < num2; i++)
+				for (int i = 0; i < pingCount; i++)
 				{
-					ref PingInfo reference = ref presentationData.Pings.Data[i];
-					ref PingInfo reference2 = ref previousPingInfos[i];
+					ref PingInfo pingInfo = ref presentationData.Pings.Data[i];
+					ref PingInfo previousPingInfo = ref previousPingInfos[i];
 					// A ping sounds only when its slot goes from unallocated (negative index) to
 					// allocated since the last frame.
-					if (reference.PoolAllocationIndex >= 0 && reference2.PoolAllocationIndex < 0)
+					if (pingInfo.PoolAllocationIndex >= 0 && previousPingInfo.PoolAllocationIndex < 0)
 					{
-						AudioEventHandleReference pingAudioEvent = pingAudioEvents[(int)reference.PingContent];
-						NotifyNewPing(pingAudioEvent, new WorldPosition(reference.TileIndex).ToVector3(false));
+						AudioEventHandleReference pingAudioEvent = pingAudioEvents[(int)pingInfo.PingContent];
+						NotifyNewPing(pingAudioEvent, new WorldPosition(pingInfo.TileIndex).ToVector3(false));
 					}
 				}
-				Array.Copy(presentationData.Pings.Data, previousPingInfos, num2);
+				Array.Copy(presentationData.Pings.Data, previousPingInfos, pingCount);
 			}
 		}
 
@@ -132,35 +132,35 @@ namespace Cyrotor.Mercury.Audio
 		{
 			// The first free emitter is used; if all are busy the pool grows and the first new
 			// slot is returned.
-			int num = -1;
+			int emitterIndex = -1;
 			for (int i = 0; i < pingEmitterPool.Length; i++)
 			{
 				if (!pingEmitterPool[i].IsPlaying)
 				{
-					num = i;
+					emitterIndex = i;
 					break;
 				}
 			}
-			if (num < 0)
+			if (emitterIndex < 0)
 			{
-				num = GrowPingPool();
+				emitterIndex = GrowPingPool();
 			}
-			pingEmitterPool[num].Play(audioEvent.Value, position);
+			pingEmitterPool[emitterIndex].Play(audioEvent.Value, position);
 		}
 
 		private int GrowPingPool(int minSize = 0)
 		{
-			int result = pingEmitterPool.Length;
+			int oldLength = pingEmitterPool.Length;
 			// Doubles the size, at least minSize and at least one; for example 4 becomes 8, and 0
 			// with minSize 4 becomes 4.
-			int num = Math.Max(Math.Max(result * 2, minSize), 1);
-			Array.Resize(ref pingEmitterPool, num);
-			for (int i = result; i < pingEmitterPool.Length; i++)
+			int newSize = Math.Max(Math.Max(oldLength * 2, minSize), 1);
+			Array.Resize(ref pingEmitterPool, newSize);
+			for (int i = oldLength; i < pingEmitterPool.Length; i++)
 			{
 				pingEmitterPool[i] = new PingEmitter(audioService);
 			}
 			// Returns the old length, which is the index of the first newly created emitter.
-			return result;
+			return oldLength;
 		}
 	}
 }
