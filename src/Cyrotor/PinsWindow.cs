@@ -123,11 +123,11 @@ namespace Cyrotor {
                 System.Int32 pinsSubsetLength = AllPinsSubsetsLength;
                 for (System.Int32 index = 0; index < pinsSubsetLength; index++)
                 {
-                    Cyrotor.Mercury.UI.IPinsSubset current = allPinsSubsets[index];
-                    yield return current.OnPresentationStarted();
+                    Cyrotor.Mercury.UI.IPinsSubset pinsSubset = allPinsSubsets[index];
+                    yield return pinsSubset.OnPresentationStarted();
                     // CameraLayerChanged only fires on a change, so each subset is given the
                     // current layer and modifier here to start from a known state.
-                    current.OnCameraLayerChanged(presentationCameraController.CameraLayerName, presentationCameraController.CameraLayerModifier.ID);
+                    pinsSubset.OnCameraLayerChanged(presentationCameraController.CameraLayerName, presentationCameraController.CameraLayerModifier.ID);
                 }
 
                 // MandatoriesController may be null, and then narrative pins get no activity
@@ -398,20 +398,20 @@ namespace Cyrotor {
                 System.Int32 index = 0;
                 while (index < pinsSubsetLength)
                 {
-                    Cyrotor.Mercury.UI.IPinsSubset current = allPinsSubsets[index];
+                    Cyrotor.Mercury.UI.IPinsSubset pinsSubset = allPinsSubsets[index];
                     // Reaching a null means only removed subsets are left in the array, so the
                     // scan stops.
-                    if (current == null)
+                    if (pinsSubset == null)
                     {
                         break;
                     }
 
-                    yield return current.DoPostLoad();
+                    yield return pinsSubset.DoPostLoad();
 
-                    if (!current.Loaded)
+                    if (!pinsSubset.Loaded)
                     {
                         numberOfInvalidSubsets++;
-                        current.SetPinsWindow(null);
+                        pinsSubset.SetPinsWindow(null);
                         allPinsSubsets[index] = null;
 
                         // Move the removed subset to the end of the array.
