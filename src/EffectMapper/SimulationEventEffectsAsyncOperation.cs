@@ -42,13 +42,13 @@ namespace Cyrotor.Mercury.EffectMapper
 			sandboxEvaluationRequest.EmpireIndex = -1;
 			// A null array is treated as empty: the request array is resized to length 0 and
 			// nothing is copied.
-			int num = ((simulationEventEffects != null) ? simulationEventEffects.Length : 0);
+			int effectCount = ((simulationEventEffects != null) ? simulationEventEffects.Length : 0);
 			// The effects are copied into the request's own array, so later changes to the
 			// caller's array do not reach the pending request.
-			Array.Resize(ref sandboxEvaluationRequest.SimulationEventEffects, num);
-			if (num > 0)
+			Array.Resize(ref sandboxEvaluationRequest.SimulationEventEffects, effectCount);
+			if (effectCount > 0)
 			{
-				Array.Copy(simulationEventEffects, (Array)sandboxEvaluationRequest.SimulationEventEffects, num);
+				Array.Copy(simulationEventEffects, (Array)sandboxEvaluationRequest.SimulationEventEffects, effectCount);
 			}
 			SendRequestToSandbox(sandboxEvaluationRequest);
 		}
@@ -60,11 +60,11 @@ namespace Cyrotor.Mercury.EffectMapper
 			workingCostModifierEvaluation.Clear();
 			CreateRequestIfNecessary();
 			sandboxEvaluationRequest.EmpireIndex = majorEmpireIndex;
-			int num = ((simulationEventEffects != null) ? simulationEventEffects.Length : 0);
-			Array.Resize(ref sandboxEvaluationRequest.SimulationEventEffects, num);
-			if (num > 0)
+			int effectCount = ((simulationEventEffects != null) ? simulationEventEffects.Length : 0);
+			Array.Resize(ref sandboxEvaluationRequest.SimulationEventEffects, effectCount);
+			if (effectCount > 0)
 			{
-				Array.Copy(simulationEventEffects, (Array)sandboxEvaluationRequest.SimulationEventEffects, num);
+				Array.Copy(simulationEventEffects, (Array)sandboxEvaluationRequest.SimulationEventEffects, effectCount);
 			}
 			SendRequestToSandbox(sandboxEvaluationRequest);
 		}

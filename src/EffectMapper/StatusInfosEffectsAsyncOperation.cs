@@ -79,13 +79,13 @@ namespace Cyrotor.Mercury.EffectMapper
 
 		protected override void Reset()
 		{
-			int num = EffectEvaluations?.Length ?? 0;
-			for (int i = 0; i < num; i++)
+			int effectEvaluationCount = EffectEvaluations?.Length ?? 0;
+			for (int i = 0; i < effectEvaluationCount; i++)
 			{
 				EffectEvaluations[i].Reset();
 			}
-			int num2 = LocalizedCostModifierLineCollections?.Length ?? 0;
-			for (int j = 0; j < num2; j++)
+			int costModifierLineCollectionCount = LocalizedCostModifierLineCollections?.Length ?? 0;
+			for (int j = 0; j < costModifierLineCollectionCount; j++)
 			{
 				// Setting the count to zero empties the collection while keeping its storage for
 				// reuse.
@@ -100,13 +100,13 @@ namespace Cyrotor.Mercury.EffectMapper
 		protected override void Close()
 		{
 			// Iterates over the full working array length, which Start sets to the category count.
-			int num = workingEffectEvaluations?.Length ?? 0;
-			for (int i = 0; i < num; i++)
+			int effectEvaluationCount = workingEffectEvaluations?.Length ?? 0;
+			for (int i = 0; i < effectEvaluationCount; i++)
 			{
 				workingEffectEvaluations[i].FillOutputEvaluation(ref EffectEvaluations[i]);
 			}
-			int num2 = workingCostModifierEvaluations?.Length ?? 0;
-			for (int j = 0; j < num2; j++)
+			int costModifierEvaluationCount = workingCostModifierEvaluations?.Length ?? 0;
+			for (int j = 0; j < costModifierEvaluationCount; j++)
 			{
 				workingCostModifierEvaluations[j].FillOutput(ref LocalizedCostModifierLineCollections[j]);
 			}
