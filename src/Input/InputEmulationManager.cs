@@ -149,21 +149,21 @@ namespace Cyrotor.Mercury.Input
     private void InitGamepadEmulation()
     {
       IInteractionService service = Services.GetService<IInteractionService>();
-      IActionMappingService service2 = Services.GetService<IActionMappingService>();
+      IActionMappingService mappingService = Services.GetService<IActionMappingService>();
       this.postUIInteractionID = service.Subscribe("PostUIGamepadToMouseEmulation", new InteractionManager.Callback(this.PostUIMessageHandler), 200, 102);
-      this.actionCenterMouse = service2.Subscribe(new ActionMapper.ActionStateCallback(this.ActionCenterVirtualCursor), new StaticString("Presentation.Generic.CenterVirtualCursor"), ActionState.Down);
-      this.actionZoomInButton = service2.Subscribe(new ActionMapper.ActionStateCallback(this.ActionSimulateZoomInCamera), new StaticString("Presentation.Generic.CameraZoomInButton"), ActionState.Down);
-      this.actionZoomInButton = service2.Subscribe(new ActionMapper.ActionStateCallback(this.ActionSimulateZoomInCamera), new StaticString("Presentation.Generic.CameraZoomInButton"), ActionState.Up);
-      this.actionZoomOutButton = service2.Subscribe(new ActionMapper.ActionStateCallback(this.ActionSimulateZoomOutCamera), new StaticString("Presentation.Generic.CameraZoomOutButton"), ActionState.Down);
-      this.actionZoomOutButton = service2.Subscribe(new ActionMapper.ActionStateCallback(this.ActionSimulateZoomOutCamera), new StaticString("Presentation.Generic.CameraZoomOutButton"), ActionState.Up);
-      service2.TryGetAction(new StaticString("Presentation.Generic.MoveCursorLeftAndRight"), ref this.virtualCursorHorizontalActionID);
-      service2.TryGetAction(new StaticString("Presentation.Generic.MoveCursorDownAndUp"), ref this.virtualCursorVerticalActionID);
-      service2.TryGetAction(new StaticString("Presentation.Generic.UIScroll"), ref this.verticalActionScroll);
-      service2.TryGetAction(new StaticString("Presentation.Generic.HorizontalUIScroll"), ref this.horizontalActionScroll);
-      service2.TryGetAction(new StaticString("Presentation.Generic.CameraZoomInAxis"), ref this.actionZoomInAxis);
-      service2.TryGetAction(new StaticString("Presentation.Generic.CameraZoomOutAxis"), ref this.actionZoomOutAxis);
-      service2.TryGetAction(new StaticString("Presentation.Camera.CameraPanFrontAndBackAxis"), ref this.actionPanFrontAndBackAxis);
-      service2.TryGetAction(new StaticString("Presentation.Camera.CameraPanRightAndLeftAxis"), ref this.actionPanRightAndLeftAxis);
+      this.actionCenterMouse = mappingService.Subscribe(new ActionMapper.ActionStateCallback(this.ActionCenterVirtualCursor), new StaticString("Presentation.Generic.CenterVirtualCursor"), ActionState.Down);
+      this.actionZoomInButton = mappingService.Subscribe(new ActionMapper.ActionStateCallback(this.ActionSimulateZoomInCamera), new StaticString("Presentation.Generic.CameraZoomInButton"), ActionState.Down);
+      this.actionZoomInButton = mappingService.Subscribe(new ActionMapper.ActionStateCallback(this.ActionSimulateZoomInCamera), new StaticString("Presentation.Generic.CameraZoomInButton"), ActionState.Up);
+      this.actionZoomOutButton = mappingService.Subscribe(new ActionMapper.ActionStateCallback(this.ActionSimulateZoomOutCamera), new StaticString("Presentation.Generic.CameraZoomOutButton"), ActionState.Down);
+      this.actionZoomOutButton = mappingService.Subscribe(new ActionMapper.ActionStateCallback(this.ActionSimulateZoomOutCamera), new StaticString("Presentation.Generic.CameraZoomOutButton"), ActionState.Up);
+      mappingService.TryGetAction(new StaticString("Presentation.Generic.MoveCursorLeftAndRight"), ref this.virtualCursorHorizontalActionID);
+      mappingService.TryGetAction(new StaticString("Presentation.Generic.MoveCursorDownAndUp"), ref this.virtualCursorVerticalActionID);
+      mappingService.TryGetAction(new StaticString("Presentation.Generic.UIScroll"), ref this.verticalActionScroll);
+      mappingService.TryGetAction(new StaticString("Presentation.Generic.HorizontalUIScroll"), ref this.horizontalActionScroll);
+      mappingService.TryGetAction(new StaticString("Presentation.Generic.CameraZoomInAxis"), ref this.actionZoomInAxis);
+      mappingService.TryGetAction(new StaticString("Presentation.Generic.CameraZoomOutAxis"), ref this.actionZoomOutAxis);
+      mappingService.TryGetAction(new StaticString("Presentation.Camera.CameraPanFrontAndBackAxis"), ref this.actionPanFrontAndBackAxis);
+      mappingService.TryGetAction(new StaticString("Presentation.Camera.CameraPanRightAndLeftAxis"), ref this.actionPanRightAndLeftAxis);
       this.AddMouseButtonEmulationFromAction(new StaticString("Presentation.Generic.SimulateLeftClick"), 0, InputDeviceID.Gamepad, this.inputEmulationInteractionID, null);
       // The same right-click source is registered several times with mutually exclusive
       // preconditions, so depending on cursor and intrusive UI it becomes a game right click, a UI
@@ -288,10 +288,10 @@ namespace Cyrotor.Mercury.Input
     {
       if (this.verticalActionScroll.UID != 0U)
       {
-        float value = this.verticalActionScroll.Value;
-        if (value != 0f)
+        float verticalScrollValue = this.verticalActionScroll.Value;
+        if (verticalScrollValue != 0f)
         {
-          this.SimulateWheelScoll(0f, value, 3, this.inputEmulationInteractionID);
+          this.SimulateWheelScoll(0f, verticalScrollValue, 3, this.inputEmulationInteractionID);
           // When the UI consumed the scroll, the matching camera pan axis is reset and the next
           // message with ID 40 is blocked, so the same stick does not pan the camera as well as
           // scroll a list.
@@ -304,10 +304,10 @@ namespace Cyrotor.Mercury.Input
       }
       if (this.horizontalActionScroll.UID != 0U)
       {
-        float value2 = this.horizontalActionScroll.Value;
-        if (value2 != 0f)
+        float horizontalScrollValue = this.horizontalActionScroll.Value;
+        if (horizontalScrollValue != 0f)
         {
-          this.SimulateWheelScoll(value2, 0f, 3, this.inputEmulationInteractionID);
+          this.SimulateWheelScoll(horizontalScrollValue, 0f, 3, this.inputEmulationInteractionID);
           if (UIInteractivityManager.Instance.HasCaughtLastMessage)
           {
             this.blockNextMouseUpdateMessage = true;
@@ -319,21 +319,21 @@ namespace Cyrotor.Mercury.Input
       {
         // A missing axis, or an axis reading exactly zero as with a plain button press, counts as
         // full strength 1 so the zoom still advances.
-        float num = (this.actionZoomInAxis.UID == 0U || this.actionZoomInAxis.Value == 0f) ? 1f : this.actionZoomInAxis.Value;
-        if (num > 0f)
+        float zoomInStrength = (this.actionZoomInAxis.UID == 0U || this.actionZoomInAxis.Value == 0f) ? 1f : this.actionZoomInAxis.Value;
+        if (zoomInStrength > 0f)
         {
-          this.zoomAccumulator += num * this.zoomSpeed * Time.deltaTime;
+          this.zoomAccumulator += zoomInStrength * this.zoomSpeed * Time.deltaTime;
         }
       }
       if (this.zoomingOut)
       {
-        float num2 = (this.actionZoomOutAxis.UID == 0U || this.actionZoomOutAxis.Value == 0f) ? 1f : this.actionZoomOutAxis.Value;
-        if (num2 > 0f)
+        float zoomOutStrength = (this.actionZoomOutAxis.UID == 0U || this.actionZoomOutAxis.Value == 0f) ? 1f : this.actionZoomOutAxis.Value;
+        if (zoomOutStrength > 0f)
         {
-          this.zoomAccumulator -= num2 * this.zoomSpeed * Time.deltaTime;
+          this.zoomAccumulator -= zoomOutStrength * this.zoomSpeed * Time.deltaTime;
         }
       }
-      int num3 = (int)this.zoomAccumulator;
+      int zoomSteps = (int)this.zoomAccumulator;
       // Below a magnitude of 1 nothing is removed, so partial steps carry over into the next
       // frames until they add up to a full step.
       if (Mathf.Abs(this.zoomAccumulator) >= 1f)
@@ -342,11 +342,11 @@ namespace Cyrotor.Mercury.Input
         // of 2.3 sends 2 steps and keeps 0.3, and -1.7 sends -1 and keeps -0.7.
         this.zoomAccumulator %= 1f * Mathf.Sign(this.zoomAccumulator);
       }
-      if (num3 != 0)
+      if (zoomSteps != 0)
       {
         // Zoom goes out through the post-UI interaction, unlike list scrolling, and
         // PostUIMessageHandler stops it there after it was sent.
-        this.SimulateWheelScoll(0f, (float)num3, 3, this.postUIInteractionID);
+        this.SimulateWheelScoll(0f, (float)zoomSteps, 3, this.postUIInteractionID);
       }
     }
 
@@ -373,50 +373,50 @@ namespace Cyrotor.Mercury.Input
 
     private Vector2 ComputeVirtualCursorDelta()
     {
-      Vector2 vector;
-      vector.x = this.virtualCursorHorizontalActionID.Value;
-      vector.y = this.virtualCursorVerticalActionID.Value;
+      Vector2 stickInput;
+      stickInput.x = this.virtualCursorHorizontalActionID.Value;
+      stickInput.y = this.virtualCursorVerticalActionID.Value;
       // Speed is scaled by screen height against a 1080 reference, so the cursor crosses the
       // screen in the same time at any resolution: at 2160 pixels high, a base speed of 200
       // becomes 400.
-      float num = (float)Screen.height / 1080f * this.cursorBaseSpeed;
-      float num2 = this.cursorSpeedCurve.Evaluate(vector.magnitude);
-      float num3;
-      if (num2 >= this.cursorAccelerationThreshold)
+      float scaledBaseSpeed = (float)Screen.height / 1080f * this.cursorBaseSpeed;
+      float speedFactor = this.cursorSpeedCurve.Evaluate(stickInput.magnitude);
+      float accelerationTime;
+      if (speedFactor >= this.cursorAccelerationThreshold)
       {
-        float num4 = Time.unscaledTime - this.cursorAccelerationBufferDuration;
+        float bufferStartTime = Time.unscaledTime - this.cursorAccelerationBufferDuration;
         // Entries older than cursorAccelerationBufferDuration seconds are dropped first, so the
         // comparison uses the direction held about that long ago rather than the first one ever
         // recorded.
-        while (this.virtualCursorInputBuffer.Count > 0 && this.virtualCursorInputBuffer.Peek().UnscaledTime < num4)
+        while (this.virtualCursorInputBuffer.Count > 0 && this.virtualCursorInputBuffer.Peek().UnscaledTime < bufferStartTime)
         {
           this.virtualCursorInputBuffer.Dequeue();
         }
         // Acceleration restarts when the buffer is empty or the stick has turned more than
         // cursorAccelerationAngleBuffer degrees from the oldest buffered direction, so curving the
         // stick slowly keeps the built-up speed while a sharp turn resets it.
-        if (this.virtualCursorInputBuffer.Count == 0 || Mathf.Abs(Vector2.SignedAngle(vector, this.virtualCursorInputBuffer.Peek().Input)) > this.cursorAccelerationAngleBuffer)
+        if (this.virtualCursorInputBuffer.Count == 0 || Mathf.Abs(Vector2.SignedAngle(stickInput, this.virtualCursorInputBuffer.Peek().Input)) > this.cursorAccelerationAngleBuffer)
         {
           this.startAcellerationTime = Time.unscaledTime;
         }
         this.virtualCursorInputBuffer.Enqueue(new InputEmulationManager.InputBufferEntry
         {
-          Input = vector,
+          Input = stickInput,
           UnscaledTime = Time.unscaledTime
         });
-        num3 = Time.unscaledTime - this.startAcellerationTime;
+        accelerationTime = Time.unscaledTime - this.startAcellerationTime;
       }
       else
       {
         // Falling below the threshold resets the history and the elapsed time, so acceleration
         // always starts from the curve's value at zero.
         this.virtualCursorInputBuffer.Clear();
-        num3 = 0f;
+        accelerationTime = 0f;
       }
-      float num5 = this.cursorAccelerationCurve.Evaluate(num3);
+      float accelerationFactor = this.cursorAccelerationCurve.Evaluate(accelerationTime);
       // Final delta is stick direction times speed-curve value times acceleration-curve value
       // times the resolution-scaled base speed.
-      return vector * num2 * num5 * num;
+      return stickInput * speedFactor * accelerationFactor * scaledBaseSpeed;
     }
 
     public void AddKeyCodeEmulationFromAction(StaticString actionName, KeyCode keycodeToEmulate, InputDeviceID inputDeviceType, InteractionID interactionID, Func<bool> precondition = null)
@@ -437,15 +437,15 @@ namespace Cyrotor.Mercury.Input
 
     public void AddPositiveAndNegativeKeyCodeEmulationFromAxis(StaticString actionName, KeyCode positiveKeycodeToEmulate, KeyCode negativeKeycodeToEmulate, InputDeviceID inputDeviceType, InteractionID interactionID, Func<bool> precondition = null)
     {
-      InputEmulationManager.EmulationKey emulationKey = this.CreateEmulationKey(actionName, (ushort)positiveKeycodeToEmulate, inputDeviceType, InputEmulationManager.EmulationMessageTypes.KeyUpAndDown, interactionID);
-      InputEmulationManager.EmulationKey emulationKey2 = this.CreateEmulationKey(actionName, (ushort)negativeKeycodeToEmulate, inputDeviceType, InputEmulationManager.EmulationMessageTypes.KeyUpAndDown, interactionID);
+      InputEmulationManager.EmulationKey positiveEmulationKey = this.CreateEmulationKey(actionName, (ushort)positiveKeycodeToEmulate, inputDeviceType, InputEmulationManager.EmulationMessageTypes.KeyUpAndDown, interactionID);
+      InputEmulationManager.EmulationKey negativeEmulationKey = this.CreateEmulationKey(actionName, (ushort)negativeKeycodeToEmulate, inputDeviceType, InputEmulationManager.EmulationMessageTypes.KeyUpAndDown, interactionID);
       this.emulationKeysPerActionName.Add(new InputEmulationManager.ActionNameAndEmulatedKeys
       {
         ActionName = actionName,
         EmulationKeys = new InputEmulationManager.EmulationKey[]
         {
-          emulationKey,
-          emulationKey2
+          positiveEmulationKey,
+          negativeEmulationKey
         },
         EmulationPrecondition = precondition
       });
@@ -508,16 +508,16 @@ namespace Cyrotor.Mercury.Input
         }
         else if (actionNameAndEmulatedKeys.EmulationKeys.Length == 2)
         {
-          InputEmulationManager.EmulationKey emulationKey2 = actionNameAndEmulatedKeys.EmulationKeys[0];
-          InputEmulationManager.EmulationKey emulationKey3 = actionNameAndEmulatedKeys.EmulationKeys[1];
+          InputEmulationManager.EmulationKey positiveEmulationKey = actionNameAndEmulatedKeys.EmulationKeys[0];
+          InputEmulationManager.EmulationKey negativeEmulationKey = actionNameAndEmulatedKeys.EmulationKeys[1];
           // A two-key entry splits one axis: the second key follows negative values and the first
           // key positive ones, each with its own press and release edges.
-          emulationKey3.KeyStates[1] = (!emulationKey3.KeyStates[0] && emulationKey3.ActionID.Value < 0f);
-          emulationKey3.KeyStates[2] = (emulationKey3.KeyStates[0] && emulationKey3.ActionID.Value >= 0f);
-          emulationKey3.KeyStates[0] = (emulationKey3.ActionID.Value < 0f);
-          emulationKey2.KeyStates[1] = (!emulationKey2.KeyStates[0] && emulationKey2.ActionID.Value > 0f);
-          emulationKey2.KeyStates[2] = (emulationKey2.KeyStates[0] && emulationKey2.ActionID.Value <= 0f);
-          emulationKey2.KeyStates[0] = (emulationKey2.ActionID.Value > 0f);
+          negativeEmulationKey.KeyStates[1] = (!negativeEmulationKey.KeyStates[0] && negativeEmulationKey.ActionID.Value < 0f);
+          negativeEmulationKey.KeyStates[2] = (negativeEmulationKey.KeyStates[0] && negativeEmulationKey.ActionID.Value >= 0f);
+          negativeEmulationKey.KeyStates[0] = (negativeEmulationKey.ActionID.Value < 0f);
+          positiveEmulationKey.KeyStates[1] = (!positiveEmulationKey.KeyStates[0] && positiveEmulationKey.ActionID.Value > 0f);
+          positiveEmulationKey.KeyStates[2] = (positiveEmulationKey.KeyStates[0] && positiveEmulationKey.ActionID.Value <= 0f);
+          positiveEmulationKey.KeyStates[0] = (positiveEmulationKey.ActionID.Value > 0f);
         }
       }
       this.EmulationKeyUpdateMessage();
@@ -661,10 +661,10 @@ namespace Cyrotor.Mercury.Input
     {
       this.UpdateInputEmulation();
       this.UpdateGamepadEmulation();
-      bool flag = this.keyboardService?.HasAcquiredKeyboard() ?? false;
-      if (this.isAcquiringKeyboard != flag)
+      bool hasAcquiredKeyboard = this.keyboardService?.HasAcquiredKeyboard() ?? false;
+      if (this.isAcquiringKeyboard != hasAcquiredKeyboard)
       {
-        this.isAcquiringKeyboard = flag;
+        this.isAcquiringKeyboard = hasAcquiredKeyboard;
       }
     }
 
@@ -684,15 +684,15 @@ namespace Cyrotor.Mercury.Input
         case InputType.CustomSchema:
         case InputType.Any:
           {
-            Vector2 vector = this.ComputeVirtualCursorDelta();
+            Vector2 cursorDelta = this.ComputeVirtualCursorDelta();
             // Compared against the smallest positive float, so only an exactly zero delta leaves
             // the position untouched.
-            if (vector.sqrMagnitude > 1.401298E-45f)
+            if (cursorDelta.sqrMagnitude > 1.401298E-45f)
             {
-              this.virtualCursorPosition.x = Mathf.Clamp(this.virtualCursorPosition.x + vector.x, (float)this.cursorScreenMarginPixel, (float)(Screen.width - this.cursorScreenMarginPixel));
+              this.virtualCursorPosition.x = Mathf.Clamp(this.virtualCursorPosition.x + cursorDelta.x, (float)this.cursorScreenMarginPixel, (float)(Screen.width - this.cursorScreenMarginPixel));
               // Screen y runs opposite to stick y, hence the subtraction; both axes stay at least
               // cursorScreenMarginPixel pixels inside the screen.
-              this.virtualCursorPosition.y = Mathf.Clamp(this.virtualCursorPosition.y - vector.y, (float)this.cursorScreenMarginPixel, (float)(Screen.height - this.cursorScreenMarginPixel));
+              this.virtualCursorPosition.y = Mathf.Clamp(this.virtualCursorPosition.y - cursorDelta.y, (float)this.cursorScreenMarginPixel, (float)(Screen.height - this.cursorScreenMarginPixel));
             }
             // The stored position is written into the message so every later handler sees the
             // virtual cursor instead of the physical mouse.
