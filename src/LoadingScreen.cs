@@ -118,23 +118,23 @@ namespace Cyrotor.Mercury {
 		{
 			if (LoadingScreen.ranges != null && LoadingScreen.ranges.Count > 0)
 			{
-				float num = 0f;
-				using (Dictionary<string, float>.ValueCollection.Enumerator enumerator = LoadingScreen.ranges.Values.GetEnumerator())
+				float rangeSum = 0f;
+				using (Dictionary<string, float>.ValueCollection.Enumerator rangeEnumerator = LoadingScreen.ranges.Values.GetEnumerator())
 				{
-					while (enumerator.MoveNext())
+					while (rangeEnumerator.MoveNext())
 					{
-						float num2 = enumerator.Current;
-						num += num2;
+						float range = rangeEnumerator.Current;
+						rangeSum += range;
 					}
 				}
 				// The keys are copied first, because writing to the dictionary while enumerating
 				// its keys would throw.
-				string[] array = new string[LoadingScreen.ranges.Keys.Count];
-				LoadingScreen.ranges.Keys.CopyTo(array, 0);
-				for (int i = 0; i < array.Length; i++)
+				string[] rangeKeys = new string[LoadingScreen.ranges.Keys.Count];
+				LoadingScreen.ranges.Keys.CopyTo(rangeKeys, 0);
+				for (int i = 0; i < rangeKeys.Length; i++)
 				{
-					string key = array[i];
-					LoadingScreen.ranges[key] /= num;
+					string key = rangeKeys[i];
+					LoadingScreen.ranges[key] /= rangeSum;
 					LoadingScreen.TaskProgression taskProgression;
 					if (LoadingScreen.taskProgressions.TryGetValue(key, out taskProgression))
 					{
@@ -372,18 +372,18 @@ namespace Cyrotor.Mercury {
 			LoadingScreen.globalProgress = 0f;
 			if (LoadingScreen.taskProgressions.Count > 0)
 			{
-				foreach (KeyValuePair<string, LoadingScreen.TaskProgression> keyValuePair in LoadingScreen.taskProgressions)
+				foreach (KeyValuePair<string, LoadingScreen.TaskProgression> taskEntry in LoadingScreen.taskProgressions)
 				{
-					float num = keyValuePair.Value.Value / keyValuePair.Value.MaximumValue;
-					LoadingScreen.tasksProgressStringBuilder.AppendInNewLine(string.Format(string.Format("{0}\t{1}%", keyValuePair.Key, (int)(num * 100f)), Array.Empty<object>()), "\n");
-					LoadingScreen.globalProgress += num * keyValuePair.Value.Range;
+					float taskRatio = taskEntry.Value.Value / taskEntry.Value.MaximumValue;
+					LoadingScreen.tasksProgressStringBuilder.AppendInNewLine(string.Format(string.Format("{0}\t{1}%", taskEntry.Key, (int)(taskRatio * 100f)), Array.Empty<object>()), "\n");
+					LoadingScreen.globalProgress += taskRatio * taskEntry.Value.Range;
 				}
 			}
 			LoadingScreen.globalProgress = Mathf.Clamp01(LoadingScreen.globalProgress);
-			Action<float> action = LoadingScreen.ProgressChanged;
-			if (action != null)
+			Action<float> progressChangedHandler = LoadingScreen.ProgressChanged;
+			if (progressChangedHandler != null)
 			{
-				action(LoadingScreen.globalProgress);
+				progressChangedHandler(LoadingScreen.globalProgress);
 			}
 			LoadingScreen.instance?.Dirtyfy();
 		}
@@ -391,16 +391,15 @@ namespace Cyrotor.Mercury {
 		private IEnumerator DoWaitForLocalizationService()
 		{
 			yield return Cyrotor.Framework.Services.DoWaitForBindService<Cyrotor.Framework.Localization.ILocalizationService>();
-			UILabel[] array = base.GetComponentsInChildren<UILabel>();
+			UILabel[] labels = base.GetComponentsInChildren<UILabel>();
 			int i = 0;
-			int num = array.Length;
-			while (i < num)
+			int labelCount = labels.Length;
+			while (i < labelCount)
 			{
 				// Labels refresh their text once the localization service is bound, in case they
 				// were built before it existed.
-				array[i].OnLocalizationChanged();
-				int num2 = i;
-				i = num2 + 1;
+				labels[i].OnLocalizationChanged();
+				i = i + 1;
 			}
 			yield break;
 		}
@@ -555,10 +554,10 @@ namespace Cyrotor.Mercury {
 			{
 				this.TaskName = taskName;
 				this.LocalizationKey = "%" + taskName;
-				int num = this.LocalizationKey.IndexOf("||");
-				if (num >= 0)
+				int separatorIndex = this.LocalizationKey.IndexOf("||");
+				if (separatorIndex >= 0)
 				{
-					this.LocalizationKey = this.LocalizationKey.Substring(0, num);
+					this.LocalizationKey = this.LocalizationKey.Substring(0, separatorIndex);
 				}
 				this.Value = 0f;
 				this.MaximumValue = 1f;
