@@ -543,9 +543,9 @@ namespace Cyrotor.Mercury
 										// Key binding names are "<map>;<action>", so the prefix
 										// selects this map's bindings.
 										var prefix = $"{e.ActionMapName};";
-										foreach (var enumerator in actionMappingService.EnumerateKeyBindings().Where(enumerator => enumerator.StartsWith(prefix)))
+										foreach (var bindingName in actionMappingService.EnumerateKeyBindings().Where(bindingName => bindingName.StartsWith(prefix)))
 										{
-											var actionName = enumerator.Substring(prefix.Length);
+											var actionName = bindingName.Substring(prefix.Length);
 											ActionMapDefinition.KeyBinding keyBinding = default(ActionMapDefinition.KeyBinding);
 											if (actionMappingService.TryGetActionKeyBinding(e.ActionMapName, actionName, ref keyBinding))
 											{
