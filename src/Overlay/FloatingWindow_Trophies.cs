@@ -66,8 +66,7 @@ public class FloatingWindow_Trophies : FloatingWindow, IPopupWindowWithAdjustabl
         this.scrollViewPosition = GUILayout.BeginScrollView(this.scrollViewPosition, GUILayout.Height(400f));
         // trophies comes from the database lookup done with the services; if that lookup returns
         // null, this loop throws.
-        TrophyDefinition[] array = this.trophies;
-        foreach (TrophyDefinition trophyDefinition in array)
+        foreach (TrophyDefinition trophyDefinition in this.trophies)
         {
             GUILayout.BeginHorizontal();
             GUILayout.Label($"{trophyDefinition.Name}: {trophyDefinition.AchievementReference.ElementName} ");
