@@ -125,10 +125,10 @@ public class FloatingWindow_TutorialInfo : FloatingWindow, IPopupWindowWithAdjus
         {
             // Search bar
             GUILayout.Space(5f);
-            string text = GUILayout.TextField(this.search, GUILayout.Width(TutorialNameWidth));
-            if (text != this.search)
+            string searchText = GUILayout.TextField(this.search, GUILayout.Width(TutorialNameWidth));
+            if (searchText != this.search)
             {
-                this.search = text;
+                this.search = searchText;
                 this.updateNeeded = true;
             }
 
@@ -168,14 +168,14 @@ public class FloatingWindow_TutorialInfo : FloatingWindow, IPopupWindowWithAdjus
 
             scrollPosition = GUILayout.BeginScrollView(this.scrollPosition, GUILayout.ExpandWidth(true));
             // elements is non-null here because UpdateElements allocates it whenever it was null.
-            int num = this.elements.Length;
-            for (int i = 0; i < num; i++)
+            int elementCount = this.elements.Length;
+            for (int i = 0; i < elementCount; i++)
             {
-                ref TutorialElement ptr = ref this.elements[i];
+                ref TutorialElement element = ref this.elements[i];
                 using (new GUILayout.HorizontalScope())
                 {
-                    GUILayout.Label(ptr.Definition.Name.ToString(), GUILayout.Width(TutorialNameWidth));
-                    GUILayout.Label(ptr.State.ToString(), GUILayout.Width(TutorialStatusWidth));
+                    GUILayout.Label(element.Definition.Name.ToString(), GUILayout.Width(TutorialNameWidth));
+                    GUILayout.Label(element.State.ToString(), GUILayout.Width(TutorialStatusWidth));
                 }
             }
 
@@ -317,14 +317,14 @@ public class FloatingWindow_TutorialInfo : FloatingWindow, IPopupWindowWithAdjus
         this.workingList.Clear();
         // Both sides are lowercased with the current culture, so matching ignores case. For
         // example, "Pop" matches "Population".
-        string text = this.search.ToLower();
-        int num = this.elements.Length;
-        for (int i = 0; i < num; i++)
+        string lowerSearch = this.search.ToLower();
+        int elementCount = this.elements.Length;
+        for (int i = 0; i < elementCount; i++)
         {
-            ref TutorialElement ptr = ref this.elements[i];
-            if (ptr.Definition.Name.ToString().ToLower().Contains(text))
+            ref TutorialElement element = ref this.elements[i];
+            if (element.Definition.Name.ToString().ToLower().Contains(lowerSearch))
             {
-                this.workingList.Add(ptr);
+                this.workingList.Add(element);
             }
         }
 
