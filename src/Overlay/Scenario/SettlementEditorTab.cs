@@ -105,11 +105,11 @@ namespace Cyrotor.Mercury.Overlay.Scenario
 			// switching cursors elsewhere updates the checkboxes on the next frame. Only a change
 			// in the toggle value triggers a cursor switch, which avoids re-creating the cursor
 			// every frame.
-			bool flag = editorSettlementPlacementCursor != null && !editorSettlementPlacementCursor.IsCity;
-			bool flag2 = GUILayout.Toggle(flag, "Create camp cursor");
-			if (flag2 != flag)
+			bool isCampCursor = editorSettlementPlacementCursor != null && !editorSettlementPlacementCursor.IsCity;
+			bool isToggled = GUILayout.Toggle(isCampCursor, "Create camp cursor");
+			if (isToggled != isCampCursor)
 			{
-				if (flag2)
+				if (isToggled)
 				{
 					Presentation.Presentation.PresentationCursorController.ChangeToEditorSettlementPlacementCursor(base.empireIndex, isCity: false);
 				}
@@ -118,11 +118,11 @@ namespace Cyrotor.Mercury.Overlay.Scenario
 					Presentation.Presentation.PresentationCursorController.ChangeToDefaultCursor();
 				}
 			}
-			bool flag3 = editorSettlementPlacementCursor != null && editorSettlementPlacementCursor.IsCity;
-			flag2 = GUILayout.Toggle(flag3, "Create city cursor");
-			if (flag2 != flag3)
+			bool isCityCursor = editorSettlementPlacementCursor != null && editorSettlementPlacementCursor.IsCity;
+			isToggled = GUILayout.Toggle(isCityCursor, "Create city cursor");
+			if (isToggled != isCityCursor)
 			{
-				if (flag2)
+				if (isToggled)
 				{
 					Presentation.Presentation.PresentationCursorController.ChangeToEditorSettlementPlacementCursor(base.empireIndex, isCity: true);
 				}
@@ -133,13 +133,13 @@ namespace Cyrotor.Mercury.Overlay.Scenario
 			}
 			// Returning early is fine here only because this is the last control drawn by the
 			// method.
-			bool flag4 = Presentation.Presentation.PresentationCursorController.CurrentCursor is EditorRemoveDistrictCursor;
-			flag2 = GUILayout.Toggle(flag4, "Remove district cursor");
-			if (flag2 == flag4)
+			bool isRemoveDistrictCursor = Presentation.Presentation.PresentationCursorController.CurrentCursor is EditorRemoveDistrictCursor;
+			isToggled = GUILayout.Toggle(isRemoveDistrictCursor, "Remove district cursor");
+			if (isToggled == isRemoveDistrictCursor)
 			{
 				return;
 			}
-			if (flag2)
+			if (isToggled)
 			{
 				Presentation.Presentation.PresentationCursorController.ChangeToEditorRemoveDistrictCursor();
 				return;
@@ -167,13 +167,13 @@ namespace Cyrotor.Mercury.Overlay.Scenario
 			}
 			else if (presentationData.SettlementStatus == SettlementStatuses.City)
 			{
-				bool flag = GUILayout.Toggle(showRenameField, "Rename settlement");
-				if (flag != showRenameField)
+				bool renameToggled = GUILayout.Toggle(showRenameField, "Rename settlement");
+				if (renameToggled != showRenameField)
 				{
 					// The buffer is reloaded from the settlement only when the field is opened or
 					// closed, so edits typed into it survive between frames.
 					settlementName = presentationData.EntityName.UserDefinedName;
-					showRenameField = flag;
+					showRenameField = renameToggled;
 				}
 				if (showRenameField)
 				{
@@ -240,19 +240,19 @@ namespace Cyrotor.Mercury.Overlay.Scenario
 				}
 				GUILayout.EndHorizontal();
 				EditorTerritoryAttachementCursor editorTerritoryAttachementCursor = Presentation.Presentation.PresentationCursorController.CurrentCursor as EditorTerritoryAttachementCursor;
-				bool flag2 = false;
-				bool flag3 = false;
+				bool isAttachCursor = false;
+				bool isDetachCursor = false;
 				if (editorTerritoryAttachementCursor != null)
 				{
 					// Attach and detach share one cursor type, so the Operation decides which
 					// toggle shows as on.
-					flag2 = editorTerritoryAttachementCursor.Operation == EditorTerritoryAttachementCursor.Operations.Attach;
-					flag3 = editorTerritoryAttachementCursor.Operation == EditorTerritoryAttachementCursor.Operations.Detach;
+					isAttachCursor = editorTerritoryAttachementCursor.Operation == EditorTerritoryAttachementCursor.Operations.Attach;
+					isDetachCursor = editorTerritoryAttachementCursor.Operation == EditorTerritoryAttachementCursor.Operations.Detach;
 				}
-				bool flag4 = GUILayout.Toggle(flag2, "Attach territory cursor");
-				if (flag4 != flag2)
+				bool isToggled = GUILayout.Toggle(isAttachCursor, "Attach territory cursor");
+				if (isToggled != isAttachCursor)
 				{
-					if (flag4)
+					if (isToggled)
 					{
 						Presentation.Presentation.PresentationCursorController.ChangeToEditorTerritoryAttachementCursor(presentationData.SettlementGUID, EditorTerritoryAttachementCursor.Operations.Attach);
 					}
@@ -264,10 +264,10 @@ namespace Cyrotor.Mercury.Overlay.Scenario
 						editorTerritoryAttachementCursor.Back();
 					}
 				}
-				flag4 = GUILayout.Toggle(flag3, "Detach territory cursor");
-				if (flag4 != flag3)
+				isToggled = GUILayout.Toggle(isDetachCursor, "Detach territory cursor");
+				if (isToggled != isDetachCursor)
 				{
-					if (flag4)
+					if (isToggled)
 					{
 						Presentation.Presentation.PresentationCursorController.ChangeToEditorTerritoryAttachementCursor(presentationData.SettlementGUID, EditorTerritoryAttachementCursor.Operations.Detach);
 					}
@@ -328,25 +328,25 @@ namespace Cyrotor.Mercury.Overlay.Scenario
 				// the tab; definitions added later will not appear.
 				GenerateConstructibleList();
 			}
-			string item = null;
+			string cursorDefinitionName = null;
 			EditorDistrictPlacementCursor editorDistrictPlacementCursor = Presentation.Presentation.PresentationCursorController.CurrentCursor as EditorDistrictPlacementCursor;
 			if (editorDistrictPlacementCursor != null)
 			{
-				item = editorDistrictPlacementCursor.DistrictDefinitionName.ToString();
+				cursorDefinitionName = editorDistrictPlacementCursor.DistrictDefinitionName.ToString();
 			}
 			// The list reflects the active district placement cursor, so its highlighted entry
 			// follows the cursor. An empty result means the user cleared the selection; the cursor
 			// must then exist because the previous selection came from it.
-			string text = districtList.Draw(item);
-			if (text != item)
+			string selectedName = districtList.Draw(cursorDefinitionName);
+			if (selectedName != cursorDefinitionName)
 			{
-				if (string.IsNullOrEmpty(text))
+				if (string.IsNullOrEmpty(selectedName))
 				{
 					editorDistrictPlacementCursor.Back();
 					return;
 				}
 				SimulationEntityGUID settlementGUID = Snapshots.SettlementCursorSnapshot.PresentationData.SettlementGUID;
-				Presentation.Presentation.PresentationCursorController.ChangeToEditorDistrictPlacementCursor(settlementGUID, new StaticString(text), EditorDistrictPlacementCursor.Actions.CreateDistrict);
+				Presentation.Presentation.PresentationCursorController.ChangeToEditorDistrictPlacementCursor(settlementGUID, new StaticString(selectedName), EditorDistrictPlacementCursor.Actions.CreateDistrict);
 			}
 		}
 
@@ -356,22 +356,22 @@ namespace Cyrotor.Mercury.Overlay.Scenario
 			{
 				GenerateConstructibleList();
 			}
-			string item = null;
+			string cursorDefinitionName = null;
 			EditorDistrictPlacementCursor editorDistrictPlacementCursor = Presentation.Presentation.PresentationCursorController.CurrentCursor as EditorDistrictPlacementCursor;
 			if (editorDistrictPlacementCursor != null)
 			{
-				item = editorDistrictPlacementCursor.DistrictDefinitionName.ToString();
+				cursorDefinitionName = editorDistrictPlacementCursor.DistrictDefinitionName.ToString();
 			}
-			string text = artificialWonderList.Draw(item);
-			if (text != item)
+			string selectedName = artificialWonderList.Draw(cursorDefinitionName);
+			if (selectedName != cursorDefinitionName)
 			{
-				if (string.IsNullOrEmpty(text))
+				if (string.IsNullOrEmpty(selectedName))
 				{
 					editorDistrictPlacementCursor.Back();
 					return;
 				}
 				SimulationEntityGUID settlementGUID = Snapshots.SettlementCursorSnapshot.PresentationData.SettlementGUID;
-				Presentation.Presentation.PresentationCursorController.ChangeToEditorDistrictPlacementCursor(settlementGUID, new StaticString(text), EditorDistrictPlacementCursor.Actions.CreateArtificialWonder);
+				Presentation.Presentation.PresentationCursorController.ChangeToEditorDistrictPlacementCursor(settlementGUID, new StaticString(selectedName), EditorDistrictPlacementCursor.Actions.CreateArtificialWonder);
 			}
 		}
 
@@ -408,12 +408,12 @@ namespace Cyrotor.Mercury.Overlay.Scenario
 					});
 				}
 				GUILayout.EndHorizontal();
-				int num = settlementImprovementFamilyDefinition.ConstructiblesByLevel.Length;
-				for (int num2 = 0; num2 < num; num2++)
+				int levelCount = settlementImprovementFamilyDefinition.ConstructiblesByLevel.Length;
+				for (int levelIndex = 0; levelIndex < levelCount; levelIndex++)
 				{
 					// Only the first element of each level is offered for setting; other
 					// alternatives at the same level are not listed.
-					SettlementImprovementDefinition settlementImprovementDefinition = settlementImprovementFamilyDefinition.ConstructiblesByLevel[num2].Elements[0];
+					SettlementImprovementDefinition settlementImprovementDefinition = settlementImprovementFamilyDefinition.ConstructiblesByLevel[levelIndex].Elements[0];
 					GUILayout.BeginHorizontal();
 					GUI.enabled = true;
 					GUILayout.Space(25f);
@@ -444,15 +444,15 @@ namespace Cyrotor.Mercury.Overlay.Scenario
 			SettlementCursorSnapshot.Data presentationData = Snapshots.SettlementCursorSnapshot.PresentationData;
 			// A Remove click passes the row index, so the order is posted against the queue order
 			// as captured in this snapshot.
-			int num = presentationData.CurrentConstructionInfos.Length;
-			if (num > 0)
+			int constructionCount = presentationData.CurrentConstructionInfos.Length;
+			if (constructionCount > 0)
 			{
 				GUILayout.Label("Construction queue :");
-				for (int i = 0; i < num; i++)
+				for (int i = 0; i < constructionCount; i++)
 				{
-					ref ConstructionInfo reference = ref presentationData.CurrentConstructionInfos[i];
+					ref ConstructionInfo constructionInfo = ref presentationData.CurrentConstructionInfos[i];
 					GUILayout.BeginHorizontal();
-					GUILayout.Label(reference.ConstructibleDefinitionName.ToString());
+					GUILayout.Label(constructionInfo.ConstructibleDefinitionName.ToString());
 					GUILayout.FlexibleSpace();
 					if (GUILayout.Button("Remove", GUILayout.Width(80f)))
 					{
@@ -466,30 +466,30 @@ namespace Cyrotor.Mercury.Overlay.Scenario
 				}
 			}
 			GUILayout.Space(10f);
-			string item = null;
+			string cursorDefinitionName = null;
 			EditorDistrictPlacementCursor editorDistrictPlacementCursor = Presentation.Presentation.PresentationCursorController.CurrentCursor as EditorDistrictPlacementCursor;
 			if (editorDistrictPlacementCursor != null)
 			{
-				item = editorDistrictPlacementCursor.DistrictDefinitionName.ToString();
+				cursorDefinitionName = editorDistrictPlacementCursor.DistrictDefinitionName.ToString();
 			}
-			string text = allConstructibleList.Draw(item);
-			if (text == item)
+			string selectedName = allConstructibleList.Draw(cursorDefinitionName);
+			if (selectedName == cursorDefinitionName)
 			{
 				return;
 			}
-			if (string.IsNullOrEmpty(text))
+			if (string.IsNullOrEmpty(selectedName))
 			{
 				editorDistrictPlacementCursor.Back();
 				return;
 			}
-			StaticString staticString = new StaticString(text);
+			StaticString staticString = new StaticString(selectedName);
 			IDatabase<ConstructibleDefinition> database = Databases.GetDatabase<ConstructibleDefinition>();
 			// Positionable constructibles need a tile chosen on the map, so they go through a
 			// placement cursor; others are enqueued directly.
 			if (database.GetValue(staticString).IsPositionable)
 			{
 				SimulationEntityGUID settlementGUID = Snapshots.SettlementCursorSnapshot.PresentationData.SettlementGUID;
-				Presentation.Presentation.PresentationCursorController.ChangeToEditorDistrictPlacementCursor(settlementGUID, new StaticString(text), EditorDistrictPlacementCursor.Actions.EnqueueConstructible);
+				Presentation.Presentation.PresentationCursorController.ChangeToEditorDistrictPlacementCursor(settlementGUID, new StaticString(selectedName), EditorDistrictPlacementCursor.Actions.EnqueueConstructible);
 			}
 			else
 			{
@@ -504,45 +504,45 @@ namespace Cyrotor.Mercury.Overlay.Scenario
 		private void GenerateConstructibleList()
 		{
 			IDatabase<ConstructibleDefinition> database = Databases.GetDatabase<ConstructibleDefinition>();
-			List<string> list = new List<string>();
-			List<string> list2 = new List<string>();
-			List<string> list3 = new List<string>();
+			List<string> constructibleNames = new List<string>();
+			List<string> districtNames = new List<string>();
+			List<string> artificialWonderNames = new List<string>();
 			// Sorts definitions into three lists: every non-obsolete, non-empire-wide
 			// constructible for the queue; non-obsolete extension districts for the district tab;
 			// and artificial wonders, which are empire-wide extension districts. Wonders are not
 			// filtered for obsolescence.
-			foreach (ConstructibleDefinition item in database)
+			foreach (ConstructibleDefinition constructibleDefinition in database)
 			{
-				bool flag = item is EmpireWideConstructionDefinition;
-				if (!flag && !item.IsObsolete)
+				bool isEmpireWide = constructibleDefinition is EmpireWideConstructionDefinition;
+				if (!isEmpireWide && !constructibleDefinition.IsObsolete)
 				{
-					list.Add(item.name);
+					constructibleNames.Add(constructibleDefinition.name);
 				}
-				if (!(item is ExtensionDistrictDefinition extensionDistrictDefinition))
+				if (!(constructibleDefinition is ExtensionDistrictDefinition extensionDistrictDefinition))
 				{
 					continue;
 				}
-				if (!flag)
+				if (!isEmpireWide)
 				{
 					if (!extensionDistrictDefinition.IsObsolete)
 					{
-						list2.Add(extensionDistrictDefinition.name);
+						districtNames.Add(extensionDistrictDefinition.name);
 					}
 				}
 				else if (extensionDistrictDefinition is ArtificialWonderDefinition)
 				{
-					list3.Add(extensionDistrictDefinition.name);
+					artificialWonderNames.Add(extensionDistrictDefinition.name);
 				}
 			}
-			list.Sort();
+			constructibleNames.Sort();
 			allConstructibleList = new FilteredSelectionList();
-			allConstructibleList.Names = list.ToArray();
-			list2.Sort();
+			allConstructibleList.Names = constructibleNames.ToArray();
+			districtNames.Sort();
 			districtList = new FilteredSelectionList();
-			districtList.Names = list2.ToArray();
-			list3.Sort();
+			districtList.Names = districtNames.ToArray();
+			artificialWonderNames.Sort();
 			artificialWonderList = new FilteredSelectionList();
-			artificialWonderList.Names = list3.ToArray();
+			artificialWonderList.Names = artificialWonderNames.ToArray();
 		}
 
 		/// <summary>
@@ -552,15 +552,15 @@ namespace Cyrotor.Mercury.Overlay.Scenario
 		private void GenerateSettlementImprovements()
 		{
 			IDatabase<SettlementImprovementFamilyDefinition> database = Databases.GetDatabase<SettlementImprovementFamilyDefinition>();
-			List<SettlementImprovementFamilyDefinition> list = new List<SettlementImprovementFamilyDefinition>();
-			foreach (SettlementImprovementFamilyDefinition item in database)
+			List<SettlementImprovementFamilyDefinition> families = new List<SettlementImprovementFamilyDefinition>();
+			foreach (SettlementImprovementFamilyDefinition familyDefinition in database)
 			{
-				if (!item.IsObsolete)
+				if (!familyDefinition.IsObsolete)
 				{
-					list.Add(item);
+					families.Add(familyDefinition);
 				}
 			}
-			settlementImprovementFamilies = list.ToArray();
+			settlementImprovementFamilies = families.ToArray();
 		}
 	}
 }
