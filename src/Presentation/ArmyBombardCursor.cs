@@ -76,14 +76,14 @@ namespace Cyrotor.Mercury.Presentation
 				if (battleAt != null)
 				{
 					List<WorldPosition> positions = battleAt.Arena.Area.Positions;
-					for (int num = positions.Count - 1; num >= 0; num--)
+					for (int positionIndex = positions.Count - 1; positionIndex >= 0; positionIndex--)
 					{
-						WorldPosition position2 = positions[num];
+						WorldPosition arenaPosition = positions[positionIndex];
 						// Over an existing battle, only arena tiles at distance 1 from the hovered
 						// tile are tinted, plus the hovered tile itself.
-						if (position2.GetDistance(position) == 1)
+						if (arenaPosition.GetDistance(position) == 1)
 						{
-							terrainDebuggingService.SetHexagonColor(debugLayerID, position2.ToHexagonOffsetCoords(), hexagonColor);
+							terrainDebuggingService.SetHexagonColor(debugLayerID, arenaPosition.ToHexagonOffsetCoords(), hexagonColor);
 						}
 					}
 					terrainDebuggingService.SetHexagonColor(debugLayerID, position.ToHexagonOffsetCoords(), hexagonColor);
@@ -91,15 +91,15 @@ namespace Cyrotor.Mercury.Presentation
 				else
 				{
 					circleWorldArea.Update(position);
-					List<WorldPosition> positions2 = circleWorldArea.Positions;
-					for (int num2 = positions2.Count - 1; num2 >= 0; num2--)
+					List<WorldPosition> circlePositions = circleWorldArea.Positions;
+					for (int circleIndex = circlePositions.Count - 1; circleIndex >= 0; circleIndex--)
 					{
-						WorldPosition position3 = positions2[num2];
+						WorldPosition circlePosition = circlePositions[circleIndex];
 						// Outside a battle, circle tiles that are off the map or already belong to
 						// a battle are left unpainted.
-						if (position3.IsWorldPositionValid() && Presentation.PresentationBattleReportController.GetBattleAt(position3) == null)
+						if (circlePosition.IsWorldPositionValid() && Presentation.PresentationBattleReportController.GetBattleAt(circlePosition) == null)
 						{
-							terrainDebuggingService.SetHexagonColor(debugLayerID, position3.ToHexagonOffsetCoords(), hexagonColor);
+							terrainDebuggingService.SetHexagonColor(debugLayerID, circlePosition.ToHexagonOffsetCoords(), hexagonColor);
 						}
 					}
 				}
@@ -199,8 +199,8 @@ namespace Cyrotor.Mercury.Presentation
 				}
 				GUILayout.Label("TileIndex: " + requestBombardPreview.CenterTileIndex);
 				GUILayout.Label("Result count: " + requestBombardPreview.Results.Length);
-				int num = requestBombardPreview.Results.Length;
-				for (int i = 0; i < num; i++)
+				int resultCount = requestBombardPreview.Results.Length;
+				for (int i = 0; i < resultCount; i++)
 				{
 					RequestBombardPreview.BombardResultPreview bombardResultPreview = requestBombardPreview.Results[i];
 					GUILayout.Label($"  Result #{i}: tileIndex={bombardResultPreview.TileIndex} guid={bombardResultPreview.EntityGUID} damage={bombardResultPreview.TotalMinimumDamage}/{bombardResultPreview.TotalMaximumDamage}");
@@ -219,17 +219,17 @@ namespace Cyrotor.Mercury.Presentation
 			// Index 19 of ArmyActions is the action slot this cursor reads everywhere; targets,
 			// failure flags and available units all come from it.
 			ArmyActionInfo armyActionInfo = Snapshots.ArmyCursorSnapshot.PresentationData.ArmyActions[19];
-			Color c = new Color(1f, 1f, 1f, 0.3f);
-			Color arg = new Color(1f, 0f, 0f, 0.5f);
-			for (int num = armyActionInfo.TargetsCount - 1; num >= 0; num--)
+			Color validColor = new Color(1f, 1f, 1f, 0.3f);
+			Color invalidColor = new Color(1f, 0f, 0f, 0.5f);
+			for (int targetIndex = armyActionInfo.TargetsCount - 1; targetIndex >= 0; targetIndex--)
 			{
 				// Targets the player cannot see are skipped entirely, so they show neither the
 				// valid nor the invalid colour.
-				if (armyActionInfo.TargetsFailureFlags[num] != ArmyActionFailureFlags.TargetNotVisible)
+				if (armyActionInfo.TargetsFailureFlags[targetIndex] != ArmyActionFailureFlags.TargetNotVisible)
 				{
-					WorldPosition position = new WorldPosition(armyActionInfo.TargetsPositions[num]);
-					bool flag = (armyActionInfo.TargetsFailureFlags[num] & ~ValidActionFailureFlags) == ArmyActionFailureFlags.None;
-					terrainDebuggingService.SetHexagonColor(debugLayerID, position.ToHexagonOffsetCoords(), flag ? c : arg);
+					WorldPosition position = new WorldPosition(armyActionInfo.TargetsPositions[targetIndex]);
+					bool isValid = (armyActionInfo.TargetsFailureFlags[targetIndex] & ~ValidActionFailureFlags) == ArmyActionFailureFlags.None;
+					terrainDebuggingService.SetHexagonColor(debugLayerID, position.ToHexagonOffsetCoords(), isValid ? validColor : invalidColor);
 				}
 			}
 		}
@@ -245,11 +245,11 @@ namespace Cyrotor.Mercury.Presentation
 				armyActionFailureFlags = ArmyActionFailureFlags.WorldPositionNotVisible;
 				return false;
 			}
-			for (int num = armyActionInfo.TargetsCount - 1; num >= 0; num--)
+			for (int targetIndex = armyActionInfo.TargetsCount - 1; targetIndex >= 0; targetIndex--)
 			{
-				if (armyActionInfo.TargetsPositions[num] == tileIndex)
+				if (armyActionInfo.TargetsPositions[targetIndex] == tileIndex)
 				{
-					armyActionFailureFlags = armyActionInfo.TargetsFailureFlags[num];
+					armyActionFailureFlags = armyActionInfo.TargetsFailureFlags[targetIndex];
 					return true;
 				}
 			}
@@ -266,8 +266,8 @@ namespace Cyrotor.Mercury.Presentation
 			feedbackEnabled = false;
 			// All feedback slots start at -1, which the feedback helper receives along with
 			// feedbackEnabled set to false.
-			int num = feedbackIds.Length;
-			for (int i = 0; i < num; i++)
+			int feedbackCount = feedbackIds.Length;
+			for (int i = 0; i < feedbackCount; i++)
 			{
 				feedbackIds[i] = -1;
 			}
@@ -321,36 +321,36 @@ namespace Cyrotor.Mercury.Presentation
 		{
 			if (requestBombardPreview != null && (requestBombardPreview.FailureFlags & ~ValidActionFailureFlags) == ArmyActionFailureFlags.None)
 			{
-				Color arg = new Color(1f, 0.1f, 0.1f, 0.5f);
-				for (int num = requestBombardPreview.AntiAirSourcesCount - 1; num >= 0; num--)
+				Color damageColor = new Color(1f, 0.1f, 0.1f, 0.5f);
+				for (int sourceIndex = requestBombardPreview.AntiAirSourcesCount - 1; sourceIndex >= 0; sourceIndex--)
 				{
-					ref RequestBombardPreview.AntiAirDefenderSource reference = ref requestBombardPreview.AntiAirSources[num];
-					WorldPosition position = new WorldPosition(reference.TileIndex);
+					ref RequestBombardPreview.AntiAirDefenderSource antiAirSource = ref requestBombardPreview.AntiAirSources[sourceIndex];
+					WorldPosition position = new WorldPosition(antiAirSource.TileIndex);
 					// Opacity follows anti-air strength relative to the attacker, kept between 0.2
 					// and 0.9. For example, 30 against 100 gives 0.3, and 150 against 100 is
 					// capped at 0.9.
-					float num2 = (float)(reference.AntiAirCombatStrength / requestBombardPreview.AttackerCombatStrength);
-					num2 = Mathf.Min(num2, 0.9f);
-					num2 = Mathf.Max(num2, 0.2f);
-					Color hexagonColor = new Color(0.5f, 0f, 1f, num2);
+					float opacity = (float)(antiAirSource.AntiAirCombatStrength / requestBombardPreview.AttackerCombatStrength);
+					opacity = Mathf.Min(opacity, 0.9f);
+					opacity = Mathf.Max(opacity, 0.2f);
+					Color hexagonColor = new Color(0.5f, 0f, 1f, opacity);
 					terrainDebuggingService.SetHexagonColor(debugLayerID, position.ToHexagonOffsetCoords(), hexagonColor);
 				}
-				for (int num3 = requestBombardPreview.ResultsCount - 1; num3 >= 0; num3--)
+				for (int resultIndex = requestBombardPreview.ResultsCount - 1; resultIndex >= 0; resultIndex--)
 				{
-					ref RequestBombardPreview.BombardResultPreview reference2 = ref requestBombardPreview.Results[num3];
-					int tileIndex = reference2.TileIndex;
-					WorldPosition position2 = new WorldPosition(tileIndex);
+					ref RequestBombardPreview.BombardResultPreview resultPreview = ref requestBombardPreview.Results[resultIndex];
+					int tileIndex = resultPreview.TileIndex;
+					WorldPosition resultPosition = new WorldPosition(tileIndex);
 					// Tiles of the local empire are hatched and all other tiles get a border, so
 					// friendly damage can be told apart.
-					if (reference2.EmpireIndex == Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex)
+					if (resultPreview.EmpireIndex == Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex)
 					{
-						terrainDebuggingService.SetHexagonHatchingColor(debugLayerID, position2.ToHexagonOffsetCoords(), arg);
-						terrainDebuggingService.SetHexagonHatchingWidth(debugLayerID, position2.ToHexagonOffsetCoords(), 0.2f);
+						terrainDebuggingService.SetHexagonHatchingColor(debugLayerID, resultPosition.ToHexagonOffsetCoords(), damageColor);
+						terrainDebuggingService.SetHexagonHatchingWidth(debugLayerID, resultPosition.ToHexagonOffsetCoords(), 0.2f);
 					}
 					else
 					{
-						terrainDebuggingService.SetHexagonBorderColor(debugLayerID, position2.ToHexagonOffsetCoords(), arg);
-						terrainDebuggingService.SetHexagonBorderWidth(debugLayerID, position2.ToHexagonOffsetCoords(), 0.2f);
+						terrainDebuggingService.SetHexagonBorderColor(debugLayerID, resultPosition.ToHexagonOffsetCoords(), damageColor);
+						terrainDebuggingService.SetHexagonBorderWidth(debugLayerID, resultPosition.ToHexagonOffsetCoords(), 0.2f);
 					}
 				}
 			}
@@ -365,38 +365,38 @@ namespace Cyrotor.Mercury.Presentation
 		{
 			UnitGUID = SimulationEntityGUID.Zero;
 			ArmyCursorSnapshot.Data presentationData = Snapshots.ArmyCursorSnapshot.PresentationData;
-			int num = 0;
-			int num2 = -1;
-			int num3 = -1;
-			SimulationEntityGUID x = SimulationEntityGUID.Zero;
+			int eligibleUnitCount = 0;
+			int bestUnitIndex = -1;
+			int bestLeaderPriority = -1;
+			SimulationEntityGUID bestUnitGUID = SimulationEntityGUID.Zero;
 			SimulationEntityGUID[] availableUnitsGUIDs = presentationData.ArmyActions[19].AvailableUnitsGUIDs;
 			int availableUnitsCount = presentationData.ArmyActions[19].AvailableUnitsCount;
 			if (availableUnitsCount > 0)
 			{
 				for (int i = 0; i < UnitCount; i++)
 				{
-					ref UnitInfo reference = ref presentationData.UnitInfo[i];
-					if (Array.IndexOf(availableUnitsGUIDs, reference.SimulationEntityGUID, 0, availableUnitsCount) >= 0 && (SelectedUnitCount <= 0 || Array.IndexOf(SelectedUnits, reference.SimulationEntityGUID, 0, SelectedUnitCount) >= 0))
+					ref UnitInfo unitInfo = ref presentationData.UnitInfo[i];
+					if (Array.IndexOf(availableUnitsGUIDs, unitInfo.SimulationEntityGUID, 0, availableUnitsCount) >= 0 && (SelectedUnitCount <= 0 || Array.IndexOf(SelectedUnits, unitInfo.SimulationEntityGUID, 0, SelectedUnitCount) >= 0))
 					{
 						// Counts every eligible unit, not just the chosen one; the total is passed
 						// to the helper.
-						num++;
-						int num4 = (int)reference.LeaderPriority;
-						if (num4 >= num3 && (num4 != num3 || x.CompareTo(reference.SimulationEntityGUID) > 0))
+						eligibleUnitCount++;
+						int leaderPriority = (int)unitInfo.LeaderPriority;
+						if (leaderPriority >= bestLeaderPriority && (leaderPriority != bestLeaderPriority || bestUnitGUID.CompareTo(unitInfo.SimulationEntityGUID) > 0))
 						{
-							num2 = i;
-							num3 = num4;
-							x = reference.SimulationEntityGUID;
+							bestUnitIndex = i;
+							bestLeaderPriority = leaderPriority;
+							bestUnitGUID = unitInfo.SimulationEntityGUID;
 						}
 					}
 				}
 			}
-			if (num2 < 0)
+			if (bestUnitIndex < 0)
 			{
 				return false;
 			}
-			UnitGUID = x;
-			BombardmentCursorHelper.ArmyBombardCursor_NextAvailableUnitChanged(num);
+			UnitGUID = bestUnitGUID;
+			BombardmentCursorHelper.ArmyBombardCursor_NextAvailableUnitChanged(eligibleUnitCount);
 			return true;
 		}
 
