@@ -329,40 +329,40 @@ namespace Cyrotor.Mercury.Presentation
 			List<Cyrotor.Mercury.WorldPosition> positions = this.battle.Arena.Area.Positions;
 			for (int i = positions.Count - 1; i >= 0; i--)
 			{
-				Cyrotor.Mercury.WorldPosition worldPosition = positions[i];
-				if (worldPosition.GetDistance(this.worldPosition) <= 1)
+				Cyrotor.Mercury.WorldPosition areaPosition = positions[i];
+				if (areaPosition.GetDistance(this.worldPosition) <= 1)
 				{
-					this.terrainDebuggingService.SetHexagonColor(this.debugLayerID, worldPosition.ToHexagonOffsetCoords(), areaColor);
+					this.terrainDebuggingService.SetHexagonColor(this.debugLayerID, areaPosition.ToHexagonOffsetCoords(), areaColor);
 				}
 			}
 			for (int j = this.requestBombardPreview.AntiAirSourcesCount - 1; j >= 0; j--)
 			{
 				ref Cyrotor.Mercury.Interop.RequestBombardPreview.AntiAirDefenderSource antiAirSource = ref this.requestBombardPreview.AntiAirSources[j];
-				Cyrotor.Mercury.WorldPosition worldPosition2 = new Cyrotor.Mercury.WorldPosition(antiAirSource.TileIndex);
+				Cyrotor.Mercury.WorldPosition antiAirPosition = new Cyrotor.Mercury.WorldPosition(antiAirSource.TileIndex);
 				// Alpha scales with anti-air strength against attacker strength and is held to
 				// 0.2–0.9. Example: 30 against 60 gives 0.5, and 200 against 50 gives 0.9.
 				float alpha = (float)(antiAirSource.AntiAirCombatStrength / this.requestBombardPreview.AttackerCombatStrength);
 				alpha = Mathf.Min(alpha, 0.9f);
 				alpha = Mathf.Max(alpha, 0.2f);
 				Color antiAirColor = new Color(0.5f, 0f, 1f, alpha);
-				this.terrainDebuggingService.SetHexagonColor(this.debugLayerID, worldPosition2.ToHexagonOffsetCoords(), antiAirColor);
+				this.terrainDebuggingService.SetHexagonColor(this.debugLayerID, antiAirPosition.ToHexagonOffsetCoords(), antiAirColor);
 			}
 			for (int k = this.requestBombardPreview.ResultsCount - 1; k >= 0; k--)
 			{
 				ref Cyrotor.Mercury.Interop.RequestBombardPreview.BombardResultPreview resultPreview = ref this.requestBombardPreview.Results[k];
 				int tileIndex = resultPreview.TileIndex;
-				Cyrotor.Mercury.WorldPosition worldPosition3 = new Cyrotor.Mercury.WorldPosition(tileIndex);
+				Cyrotor.Mercury.WorldPosition resultPosition = new Cyrotor.Mercury.WorldPosition(tileIndex);
 				// Local empire tiles get hatching and other empires get a border, so friendly fire
 				// can be told apart.
 				if (resultPreview.EmpireIndex == Cyrotor.Mercury.Interop.Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex)
 				{
-					this.terrainDebuggingService.SetHexagonHatchingColor(this.debugLayerID, worldPosition3.ToHexagonOffsetCoords(), damageColor);
-					this.terrainDebuggingService.SetHexagonHatchingWidth(this.debugLayerID, worldPosition3.ToHexagonOffsetCoords(), 0.2f);
+					this.terrainDebuggingService.SetHexagonHatchingColor(this.debugLayerID, resultPosition.ToHexagonOffsetCoords(), damageColor);
+					this.terrainDebuggingService.SetHexagonHatchingWidth(this.debugLayerID, resultPosition.ToHexagonOffsetCoords(), 0.2f);
 				}
 				else
 				{
-					this.terrainDebuggingService.SetHexagonBorderColor(this.debugLayerID, worldPosition3.ToHexagonOffsetCoords(), damageColor);
-					this.terrainDebuggingService.SetHexagonBorderWidth(this.debugLayerID, worldPosition3.ToHexagonOffsetCoords(), 0.2f);
+					this.terrainDebuggingService.SetHexagonBorderColor(this.debugLayerID, resultPosition.ToHexagonOffsetCoords(), damageColor);
+					this.terrainDebuggingService.SetHexagonBorderWidth(this.debugLayerID, resultPosition.ToHexagonOffsetCoords(), 0.2f);
 				}
 			}
 		}
