@@ -91,8 +91,8 @@ namespace Cyrotor.Mercury.Presentation
 		{
 			int localEmpireIndex = Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex;
 			GameSnapshot.Data presentationData = Snapshots.GameSnapshot.PresentationData;
-			int num = presentationData.NationalProjectInfo.Length;
-			for (int i = 0; i < num; i++)
+			int projectCount = presentationData.NationalProjectInfo.Length;
+			for (int i = 0; i < projectCount; i++)
 			{
 				ref NationalProjectInfo presentationNationalProjectInfo = ref presentationData.NationalProjectInfo.Data[i];
 				// Only the first allocated space race project owned by the local empire decides
@@ -130,27 +130,27 @@ namespace Cyrotor.Mercury.Presentation
 				return false;
 			}
 			int localEmpireIndex = Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex;
-			FixedPoint x = FixedPoint.Zero;
-			FixedPoint x2 = FixedPoint.MaxValue;
-			// Only living participants are compared. x2 tracks the lowest net pollution seen so
-			// far, and x holds the local value once reached. Iteration runs backwards, so
-			// participants visited before the local one leave x at zero. Any comparison that puts
+			FixedPoint localPollutionNet = FixedPoint.Zero;
+			FixedPoint lowestPollutionNet = FixedPoint.MaxValue;
+			// Only living participants are compared. lowestPollutionNet tracks the lowest net pollution seen so
+			// far, and localPollutionNet holds the local value once reached. Iteration runs backwards, so
+			// participants visited before the local one leave localPollutionNet at zero. Any comparison that puts
 			// the local empire above another's net pollution, or above the minimum, returns false
 			// at once.
-			for (int num = presentationData.PollutionParticipants.Length - 1; num >= 0; num--)
+			for (int participantIndex = presentationData.PollutionParticipants.Length - 1; participantIndex >= 0; participantIndex--)
 			{
-				int empireIndex = presentationData.PollutionParticipants[num].EmpireIndex;
+				int empireIndex = presentationData.PollutionParticipants[participantIndex].EmpireIndex;
 				if (Snapshots.GameSnapshot.PresentationData.EmpireInfo[empireIndex].IsAlive)
 				{
-					if (x2 > presentationData.PollutionParticipants[num].PollutionNet)
+					if (lowestPollutionNet > presentationData.PollutionParticipants[participantIndex].PollutionNet)
 					{
-						x2 = presentationData.PollutionParticipants[num].PollutionNet;
+						lowestPollutionNet = presentationData.PollutionParticipants[participantIndex].PollutionNet;
 					}
 					if (empireIndex == localEmpireIndex)
 					{
-						x = presentationData.PollutionParticipants[num].PollutionNet;
+						localPollutionNet = presentationData.PollutionParticipants[participantIndex].PollutionNet;
 					}
-					if (x > presentationData.PollutionParticipants[num].PollutionNet || x > x2)
+					if (localPollutionNet > presentationData.PollutionParticipants[participantIndex].PollutionNet || localPollutionNet > lowestPollutionNet)
 					{
 						return false;
 					}
@@ -163,7 +163,7 @@ namespace Cyrotor.Mercury.Presentation
 		{
 			int localEmpireIndex = Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex;
 			ArtificialWondersSnapshot.Data presentationData = Snapshots.ArtificialWondersSnapshot.PresentationData;
-			for (int num = presentationData.ArtificialWonderInfo.Length, i = 0; i < num; i++)
+			for (int wonderCount = presentationData.ArtificialWonderInfo.Length, i = 0; i < wonderCount; i++)
 			{
 				ref ArtificialWonderInfo presentationArtificialWonderInfo = ref presentationData.ArtificialWonderInfo[i];
 				// The wonder must be obtained, claimed by the local empire, and still held by it.
@@ -186,7 +186,7 @@ namespace Cyrotor.Mercury.Presentation
 		{
 			int localEmpireIndex = Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex;
 			ref EmpireStatistics empireStatistics = ref Snapshots.GameStatisticsSnapshot.PresentationData.EmpireStatistics[localEmpireIndex];
-			int num = 0;
+			int bestStarCount = 0;
 			GameplayOrientation result = GameplayOrientation.None;
 			// This scans the 7 orientation slots by index, and the index is cast straight to
 			// GameplayOrientation. An orientation wins only if it leads the previous best by more
@@ -194,10 +194,10 @@ namespace Cyrotor.Mercury.Presentation
 			// later count within 2 below the leader also resets the result to None.
 			for (int i = 0; i < 7; i++)
 			{
-				int num2 = empireStatistics.EraStarEarnedByGameplayOrientation[i];
-				if (num2 >= num)
+				int starCount = empireStatistics.EraStarEarnedByGameplayOrientation[i];
+				if (starCount >= bestStarCount)
 				{
-					if (num2 - num > 2)
+					if (starCount - bestStarCount > 2)
 					{
 						result = (GameplayOrientation)i;
 					}
@@ -205,9 +205,9 @@ namespace Cyrotor.Mercury.Presentation
 					{
 						result = GameplayOrientation.None;
 					}
-					num = num2;
+					bestStarCount = starCount;
 				}
-				else if (num - num2 <= 2)
+				else if (bestStarCount - starCount <= 2)
 				{
 					result = GameplayOrientation.None;
 				}
