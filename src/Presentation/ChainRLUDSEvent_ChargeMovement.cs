@@ -25,22 +25,22 @@ namespace Cyrotor.Mercury.Presentation
             }
 
             // Both positions are flattened, so height differences do not lengthen the approach.
-            Vector3 vector3 = PawnHelper.Flatten(this.Target.Transform.position) - PawnHelper.Flatten(this.pawn.Transform.position);
+            Vector3 toTarget = PawnHelper.Flatten(this.Target.Transform.position) - PawnHelper.Flatten(this.pawn.Transform.position);
             float fightDistance = Presentation.PresentationChoreographyController.GetFightDistance(pawn, Target, false, true);
             // Remaining distance to cover. For example, targets 10 apart with a fight distance of
             // 2 give a run of 8.
-            float num2 = vector3.magnitude - fightDistance;
+            float runDistance = toTarget.magnitude - fightDistance;
 
             // When the pawn is already within fight distance, the event still succeeds but sets no
             // pawn action.
-            if (num2 > 0f)
+            if (runDistance > 0f)
             {
                 // Two-point path: the current position and the stopping point along the line to
                 // the target.
                 List<Vector3> points = new List<Vector3>(2)
                 {
                     this.pawn.Transform.position,
-                    this.pawn.Transform.position + vector3.normalized * num2
+                    this.pawn.Transform.position + toTarget.normalized * runDistance
                 };
 
 

@@ -63,10 +63,10 @@ namespace Cyrotor.Mercury.Presentation
             // With full unset, only running actions are listed; others give an empty string.
             if (full || base.ActionStatus == ActionStatus.Running)
             {
-                string text = base.ActionStatus.ToString();
+                string statusText = base.ActionStatus.ToString();
                 // Dead or missing pawns are shown as empty text.
-                string text2 = ((pawn != null && !pawn.IsDead) ? ((object)pawn).ToString() : string.Empty);
-                stringBuilder.AppendFormat("{1} {2} {7} ({9}) {3:0.##} [{4:0.##}/{5:0.##}/{6:0.##}/{8}]", DebugColors[(int)base.ActionStatus], text, ShortPawnActionName, Lifetime, CreationTime, StartTime, StartTime + Lifetime, base.ActionScope.ToShortString(), startFrame, text2);
+                string pawnText = ((pawn != null && !pawn.IsDead) ? ((object)pawn).ToString() : string.Empty);
+                stringBuilder.AppendFormat("{1} {2} {7} ({9}) {3:0.##} [{4:0.##}/{5:0.##}/{6:0.##}/{8}]", DebugColors[(int)base.ActionStatus], statusText, ShortPawnActionName, Lifetime, CreationTime, StartTime, StartTime + Lifetime, base.ActionScope.ToShortString(), startFrame, pawnText);
             }
             return stringBuilder.ToString();
         }
