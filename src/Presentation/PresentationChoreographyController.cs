@@ -375,17 +375,17 @@ namespace Cyrotor.Mercury.Presentation {
             {
                 if (full || !valid)
                 {
-                    String arg = presentationChoreographyActionContainer.Dump(true);
+                    String choreographyDump = presentationChoreographyActionContainer.Dump(true);
                     if (valid)
                     {
                         if (PresentationChoreographyAction.VerboseLog)
                         {
-                            strBuilder.AppendFormat("[PresentationChoreography] Attacker {0} choreography ended correctly:\n{1}", attackerGUID, arg);
+                            strBuilder.AppendFormat("[PresentationChoreography] Attacker {0} choreography ended correctly:\n{1}", attackerGUID, choreographyDump);
                         }
                     }
                     else
                     {
-                        strBuilder.AppendFormat("[PresentationChoreography] Attacker {0} choreography did not end correctly:\n{1}", attackerGUID, arg);
+                        strBuilder.AppendFormat("[PresentationChoreography] Attacker {0} choreography did not end correctly:\n{1}", attackerGUID, choreographyDump);
                     }
                 }
                 else if (PresentationChoreographyAction.VerboseLog)
@@ -441,17 +441,17 @@ namespace Cyrotor.Mercury.Presentation {
 
         public Boolean IsChoreographyRunning(SimulationEntityGUID battleGUID)
         {
-            Boolean flag = false;
+            Boolean isRunning = false;
             foreach (KeyValuePair<SimulationEntityGUID, PresentationChoreographyActionContainer> pair in this.presentationChoreographyActions)
             {
                 PresentationChoreographyActionContainer value = pair.Value;
                 if (value.BattleGUID == battleGUID)
                 {
-                    flag = (flag || value.IsRunning);
+                    isRunning = (isRunning || value.IsRunning);
                 }
             }
 
-            return flag;
+            return isRunning;
         }
 
         protected void UpdateActionContainers()
@@ -557,15 +557,15 @@ namespace Cyrotor.Mercury.Presentation {
             Vector3 previousPosition = startPosition;
 
             WorldPosition worldPosition = fightData.DefenderBattleUnit.WorldPosition;
-            WorldPosition worldPosition2 = fightData.AttackerBattleUnit.WorldPosition;
+            WorldPosition attackerWorldPosition = fightData.AttackerBattleUnit.WorldPosition;
             // With a multi-step path, the attacker tile is the path's last step rather than the
             // current tile.
             if (fightData.AttackerBattleUnit.PresentationUnit.CurrentMovementPath.StepCount > 1)
             {
-                worldPosition2 = new WorldPosition(fightData.AttackerBattleUnit.PresentationUnit.CurrentMovementPath.Steps[fightData.AttackerBattleUnit.PresentationUnit.CurrentMovementPath.StepCount - 1].TileIndex);
+                attackerWorldPosition = new WorldPosition(fightData.AttackerBattleUnit.PresentationUnit.CurrentMovementPath.Steps[fightData.AttackerBattleUnit.PresentationUnit.CurrentMovementPath.StepCount - 1].TileIndex);
             }
 
-            Vector3 attackerPosition = WorldPositionExtensions.ToVector3(worldPosition2, true);
+            Vector3 attackerPosition = WorldPositionExtensions.ToVector3(attackerWorldPosition, true);
             Vector3 defenderPosition = WorldPositionExtensions.ToVector3(worldPosition, true);
             Presentation.PresentationWorldController.UnifyPositionCyclicity(previousPosition, ref attackerPosition);
             Presentation.PresentationWorldController.UnifyPositionCyclicity(previousPosition, ref defenderPosition);
@@ -576,7 +576,7 @@ namespace Cyrotor.Mercury.Presentation {
             Single curveOutWidth = this.Cavalry1HorseCurveWidth;
             Single radiusReductor = this.Cavalry1HorseRadiusReductor;
 
-            var direction = worldPosition.GetDirectionToNeighbour(worldPosition2);
+            var direction = worldPosition.GetDirectionToNeighbour(attackerWorldPosition);
             // forward points from the attacker's tile toward the defender's. The corner index
             // below equals the direction value, and adding k mod 6 walks the hexagon corners.
             Vector3 forward = -UnityExtensions.ToXZVector3(HexagonExtension.ToVector2(direction)) / 1.7f;
@@ -657,13 +657,13 @@ namespace Cyrotor.Mercury.Presentation {
             Vector3 previousPosition = startPosition;
 
             WorldPosition worldPosition = fightData.DefenderBattleUnit.WorldPosition;
-            WorldPosition worldPosition2 = fightData.AttackerBattleUnit.WorldPosition;
+            WorldPosition attackerWorldPosition = fightData.AttackerBattleUnit.WorldPosition;
             if (fightData.AttackerBattleUnit.PresentationUnit.CurrentMovementPath.StepCount > 1)
             {
-                worldPosition2 = new WorldPosition(fightData.AttackerBattleUnit.PresentationUnit.CurrentMovementPath.Steps[fightData.AttackerBattleUnit.PresentationUnit.CurrentMovementPath.StepCount - 1].TileIndex);
+                attackerWorldPosition = new WorldPosition(fightData.AttackerBattleUnit.PresentationUnit.CurrentMovementPath.Steps[fightData.AttackerBattleUnit.PresentationUnit.CurrentMovementPath.StepCount - 1].TileIndex);
             }
 
-            Vector3 attackerPosition = WorldPositionExtensions.ToVector3(worldPosition2, true);
+            Vector3 attackerPosition = WorldPositionExtensions.ToVector3(attackerWorldPosition, true);
             Vector3 defenderPosition = WorldPositionExtensions.ToVector3(worldPosition, true);
             Presentation.PresentationWorldController.UnifyPositionCyclicity(previousPosition, ref attackerPosition);
             Presentation.PresentationWorldController.UnifyPositionCyclicity(previousPosition, ref defenderPosition);
@@ -694,7 +694,7 @@ namespace Cyrotor.Mercury.Presentation {
                 innerFactor = 1f - this.Cavalry1ChariotInnerFactor;
             }
 
-            var direction = worldPosition.GetDirectionToNeighbour(worldPosition2);
+            var direction = worldPosition.GetDirectionToNeighbour(attackerWorldPosition);
             Vector3 forward = -UnityExtensions.ToXZVector3(HexagonExtension.ToVector2(direction)) / 1.7f;
 
             Vector3 backOffset = forward * curveBackOffset;
@@ -753,13 +753,13 @@ namespace Cyrotor.Mercury.Presentation {
             Vector3 previousPosition = startPosition;
 
             WorldPosition worldPosition = fightData.DefenderBattleUnit.WorldPosition;
-            WorldPosition worldPosition2 = fightData.AttackerBattleUnit.WorldPosition;
+            WorldPosition attackerWorldPosition = fightData.AttackerBattleUnit.WorldPosition;
             if (fightData.AttackerBattleUnit.PresentationUnit.CurrentMovementPath.StepCount > 1)
             {
-                worldPosition2 = new WorldPosition(fightData.AttackerBattleUnit.PresentationUnit.CurrentMovementPath.Steps[fightData.AttackerBattleUnit.PresentationUnit.CurrentMovementPath.StepCount - 1].TileIndex);
+                attackerWorldPosition = new WorldPosition(fightData.AttackerBattleUnit.PresentationUnit.CurrentMovementPath.Steps[fightData.AttackerBattleUnit.PresentationUnit.CurrentMovementPath.StepCount - 1].TileIndex);
             }
 
-            Vector3 attackerPosition = WorldPositionExtensions.ToVector3(worldPosition2, true);
+            Vector3 attackerPosition = WorldPositionExtensions.ToVector3(attackerWorldPosition, true);
             Vector3 defenderPosition = WorldPositionExtensions.ToVector3(worldPosition, true);
             Presentation.PresentationWorldController.UnifyPositionCyclicity(previousPosition, ref attackerPosition);
             Presentation.PresentationWorldController.UnifyPositionCyclicity(previousPosition, ref defenderPosition);
@@ -808,7 +808,7 @@ namespace Cyrotor.Mercury.Presentation {
             curveFrontOffset = this.Cavalry2HorsesCurveFrontOffset;
             curveHalfLength = this.Cavalry2HorsesCurveBackOffset;
 
-            var direction = worldPosition.GetDirectionToNeighbour(worldPosition2);
+            var direction = worldPosition.GetDirectionToNeighbour(attackerWorldPosition);
             Vector3 forward = -UnityExtensions.ToXZVector3(HexagonExtension.ToVector2(direction)) / 1.7f;
 
             Vector3 frontOffset = -forward * curveFrontOffset;
@@ -936,13 +936,13 @@ namespace Cyrotor.Mercury.Presentation {
             Vector3 previousPosition = startPosition;
 
             WorldPosition worldPosition = fightData.DefenderBattleUnit.WorldPosition;
-            WorldPosition worldPosition2 = fightData.AttackerBattleUnit.WorldPosition;
+            WorldPosition attackerWorldPosition = fightData.AttackerBattleUnit.WorldPosition;
             if (fightData.AttackerBattleUnit.PresentationUnit.CurrentMovementPath.StepCount > 1)
             {
-                worldPosition2 = new WorldPosition(fightData.AttackerBattleUnit.PresentationUnit.CurrentMovementPath.Steps[fightData.AttackerBattleUnit.PresentationUnit.CurrentMovementPath.StepCount - 1].TileIndex);
+                attackerWorldPosition = new WorldPosition(fightData.AttackerBattleUnit.PresentationUnit.CurrentMovementPath.Steps[fightData.AttackerBattleUnit.PresentationUnit.CurrentMovementPath.StepCount - 1].TileIndex);
             }
 
-            Vector3 attackerPosition = WorldPositionExtensions.ToVector3(worldPosition2, true);
+            Vector3 attackerPosition = WorldPositionExtensions.ToVector3(attackerWorldPosition, true);
             Vector3 defenderPosition = WorldPositionExtensions.ToVector3(worldPosition, true);
             Presentation.PresentationWorldController.UnifyPositionCyclicity(previousPosition, ref attackerPosition);
             Presentation.PresentationWorldController.UnifyPositionCyclicity(previousPosition, ref defenderPosition);
@@ -980,7 +980,7 @@ namespace Cyrotor.Mercury.Presentation {
                 outerFactor = this.Cavalry3HorsesCenterOutCurveWidth;
             }
 
-            var direction = worldPosition.GetDirectionToNeighbour(worldPosition2);
+            var direction = worldPosition.GetDirectionToNeighbour(attackerWorldPosition);
             Vector3 forward = -UnityExtensions.ToXZVector3(HexagonExtension.ToVector2(direction)) / 1.7f;
 
             Vector3 frontOffset = -forward * curveFrontOffset;
@@ -1307,8 +1307,8 @@ namespace Cyrotor.Mercury.Presentation {
                         // the splash is measured where the hit actually happens.
                         if (distanceToTarget > this.MinDistanceForMovement)
                         {
-                            Vector3 vector = targetPosition - strikerPosition;
-                            targetPosition = strikerPosition + vector.normalized * this.GetFightDistance(striker, enemyToChain, false, false);
+                            Vector3 toTarget = targetPosition - strikerPosition;
+                            targetPosition = strikerPosition + toTarget.normalized * this.GetFightDistance(striker, enemyToChain, false, false);
                         }
 
                         // Compute the pawns that may be killed extra by the striker
@@ -1485,12 +1485,12 @@ namespace Cyrotor.Mercury.Presentation {
             PresentationChoreographyController.attackStateNameHash = new Int32[25];
             for (Int32 i = 0; i < 5; i++)
             {
-                String text = PresentationChoreographyController.RLUDSNames[i];
+                String directionName = PresentationChoreographyController.RLUDSNames[i];
                 for (Int32 j = 0; j < 5; j++)
                 {
-                    String name = String.Format(PresentationChoreographyController.RLUDSStateNames[j], text);
-                    Int32 num = i * 5 + j;
-                    PresentationChoreographyController.attackStateNameHash[num] = Animator.StringToHash(name);
+                    String name = String.Format(PresentationChoreographyController.RLUDSStateNames[j], directionName);
+                    Int32 stateIndex = i * 5 + j;
+                    PresentationChoreographyController.attackStateNameHash[stateIndex] = Animator.StringToHash(name);
                 }
             }
 
@@ -2101,15 +2101,15 @@ namespace Cyrotor.Mercury.Presentation {
 
         public Dictionary<Int32, String> LoadAnimatorStatesNameByHash()
         {
-            Int32 num = this.AnimatorStatesNameByHash.Length;
-            Dictionary<Int32, String> dictionary = new Dictionary<Int32, String>(num / 2);
+            Int32 entryCount = this.AnimatorStatesNameByHash.Length;
+            Dictionary<Int32, String> dictionary = new Dictionary<Int32, String>(entryCount / 2);
             // The array holds alternating hash and name entries. For example, {"123", "Idle"} maps
             // 123 to "Idle".
-            for (Int32 i = 0; i < num; i += 2)
+            for (Int32 i = 0; i < entryCount; i += 2)
             {
-                Int32 num2 = Int32.Parse(this.AnimatorStatesNameByHash[i]);
+                Int32 hash = Int32.Parse(this.AnimatorStatesNameByHash[i]);
                 String value = this.AnimatorStatesNameByHash[i + 1];
-                dictionary.Add(num2, value);
+                dictionary.Add(hash, value);
             }
 
             return dictionary;
@@ -2117,15 +2117,15 @@ namespace Cyrotor.Mercury.Presentation {
 
         protected void UpdateDebug()
         {
-            Boolean flag = BattleDebug.GetCheat(BattleCheatType.DebugFights) || BattleDebug.GetCheat(BattleCheatType.DebugPresentationFightSequences) || BattleDebug.GetCheat(BattleCheatType.DebugFormations) || BattleDebug.GetCheat(BattleCheatType.DebugPresentationUnitsSpeed);
+            Boolean isDebugCheatOn = BattleDebug.GetCheat(BattleCheatType.DebugFights) || BattleDebug.GetCheat(BattleCheatType.DebugPresentationFightSequences) || BattleDebug.GetCheat(BattleCheatType.DebugFormations) || BattleDebug.GetCheat(BattleCheatType.DebugPresentationUnitsSpeed);
             // The debug display follows the cheats, toggling only when the combined state changes.
-            if (this.debugOn != flag)
+            if (this.debugOn != isDebugCheatOn)
             {
                 if (this.debugOn)
                 {
                     this.DisableDebugChoreography();
                 }
-                if (flag)
+                if (isDebugCheatOn)
                 {
                     this.EnableDebugChoreography();
                 }
@@ -2142,19 +2142,19 @@ namespace Cyrotor.Mercury.Presentation {
 
         private void EnableDebugChoreography()
         {
-            CameraGraphicService instance = RenderContextAccess.GetInstance<CameraGraphicService>(this.renderContextAccess);
-            IFxManager instance2 = RenderContextAccess.GetInstance<IFxManager>(this.renderContextAccess);
+            CameraGraphicService cameraService = RenderContextAccess.GetInstance<CameraGraphicService>(this.renderContextAccess);
+            IFxManager fxManager = RenderContextAccess.GetInstance<IFxManager>(this.renderContextAccess);
             FxComponentVisualParticleAdder fxComponentVisualParticleAdder = null;
-            if (instance2 != null)
+            if (fxManager != null)
             {
-                fxComponentVisualParticleAdder = instance2.GetFxComponent<FxComponentVisualParticleAdder>();
+                fxComponentVisualParticleAdder = fxManager.GetFxComponent<FxComponentVisualParticleAdder>();
             }
             // Debug is enabled only when both services exist; otherwise debugOn stays false and it
             // is retried every update.
-            if (fxComponentVisualParticleAdder != null && instance != null)
+            if (fxComponentVisualParticleAdder != null && cameraService != null)
             {
-                instance.RegisterPreCullEvent(new EventContainer<Camera>.EventDelegate(this.CameraPreCullEvent), -100f, this);
-                this.cameraGraphicService = instance;
+                cameraService.RegisterPreCullEvent(new EventContainer<Camera>.EventDelegate(this.CameraPreCullEvent), -100f, this);
+                this.cameraGraphicService = cameraService;
                 this.visualParticleAdder = fxComponentVisualParticleAdder;
                 this.debugOn = true;
             }
@@ -2233,8 +2233,8 @@ namespace Cyrotor.Mercury.Presentation {
                 if (presentationUnit.FormationOrientationIndex != 0)
                 {
                     // Marks the orientation index as a 60° step from the formation's forward axis.
-                    Vector3 vector = Quaternion.Euler(0f, 60f * (Single)presentationUnit.FormationOrientationIndex, 0f) * presentationUnit.Formation.Transform.forward;
-                    this.CreateParticuleDebug(PresentationChoreographyController.ParticleDebugShape.Segment, Color.red, 3f, presentationUnit.Formation.Transform.position + vector * 1.5f, vector, Vector3.up);
+                    Vector3 orientationDirection = Quaternion.Euler(0f, 60f * (Single)presentationUnit.FormationOrientationIndex, 0f) * presentationUnit.Formation.Transform.forward;
+                    this.CreateParticuleDebug(PresentationChoreographyController.ParticleDebugShape.Segment, Color.red, 3f, presentationUnit.Formation.Transform.position + orientationDirection * 1.5f, orientationDirection, Vector3.up);
                 }
             }
         }
@@ -2286,13 +2286,13 @@ namespace Cyrotor.Mercury.Presentation {
             {
                 for (Int32 i = 0; i < presentationUnitsFightData.AttackerAvailablePawns.Count; i++)
                 {
-                    PresentationPawn presentationPawn = presentationUnitsFightData.AttackerAvailablePawns[i];
-                    this.DebugOneTransform(presentationPawn.Transform, PresentationChoreographyController.ParticleDebugShape.CircleXY, 0.3f, new Vector4(0.5f, 0.5f, 0.5f, 0.5f));
+                    PresentationPawn attackerPawn = presentationUnitsFightData.AttackerAvailablePawns[i];
+                    this.DebugOneTransform(attackerPawn.Transform, PresentationChoreographyController.ParticleDebugShape.CircleXY, 0.3f, new Vector4(0.5f, 0.5f, 0.5f, 0.5f));
                 }
                 for (Int32 j = 0; j < presentationUnitsFightData.DefenderAvailablePawns.Count; j++)
                 {
-                    PresentationPawn presentationPawn2 = presentationUnitsFightData.DefenderAvailablePawns[j];
-                    this.DebugOneTransform(presentationPawn2.Transform, PresentationChoreographyController.ParticleDebugShape.CircleXY, 0.3f, new Vector4(0.5f, 0.5f, 0.5f, 0.5f));
+                    PresentationPawn defenderPawn = presentationUnitsFightData.DefenderAvailablePawns[j];
+                    this.DebugOneTransform(defenderPawn.Transform, PresentationChoreographyController.ParticleDebugShape.CircleXY, 0.3f, new Vector4(0.5f, 0.5f, 0.5f, 0.5f));
                 }
                 Int32 count = presentationUnitsFightData.PawnPairs.Count;
                 for (Int32 k = 0; k < count; k++)
@@ -2308,49 +2308,49 @@ namespace Cyrotor.Mercury.Presentation {
 
         private void DebugOnePawnPair(PawnPair pawnPair, PresentationUnitsFightData presentationUnitsFightData, Color color)
         {
-            Boolean flag = pawnPair.AttackerPawn != null && !pawnPair.AttackerPawn.IsDead;
-            Boolean flag2 = pawnPair.DefenderPawn != null && !pawnPair.DefenderPawn.IsDead;
-            if (flag)
+            Boolean isAttackerAlive = pawnPair.AttackerPawn != null && !pawnPair.AttackerPawn.IsDead;
+            Boolean isDefenderAlive = pawnPair.DefenderPawn != null && !pawnPair.DefenderPawn.IsDead;
+            if (isAttackerAlive)
             {
-                PresentationChoreographyController.ParticleDebugShape particleDebugShape = (((pawnPair.FatalitiesFlag & PawnPair.PawnPairFatalityFlag.Attacker) == PawnPair.PawnPairFatalityFlag.Attacker) ? PresentationChoreographyController.ParticleDebugShape.RectangleXY : PresentationChoreographyController.ParticleDebugShape.CircleXY);
-                Single num = (particleDebugShape == PresentationChoreographyController.ParticleDebugShape.RectangleXY ? 0.5f : 0.25f);
-                this.DebugOneTransform(pawnPair.AttackerPawn.Transform, particleDebugShape, num, color);
+                PresentationChoreographyController.ParticleDebugShape attackerShape = (((pawnPair.FatalitiesFlag & PawnPair.PawnPairFatalityFlag.Attacker) == PawnPair.PawnPairFatalityFlag.Attacker) ? PresentationChoreographyController.ParticleDebugShape.RectangleXY : PresentationChoreographyController.ParticleDebugShape.CircleXY);
+                Single attackerMarkerSize = (attackerShape == PresentationChoreographyController.ParticleDebugShape.RectangleXY ? 0.5f : 0.25f);
+                this.DebugOneTransform(pawnPair.AttackerPawn.Transform, attackerShape, attackerMarkerSize, color);
             }
-            if (flag2)
+            if (isDefenderAlive)
             {
-                PresentationChoreographyController.ParticleDebugShape particleDebugShape2 = (((pawnPair.FatalitiesFlag & PawnPair.PawnPairFatalityFlag.Defender) == PawnPair.PawnPairFatalityFlag.Defender) ? PresentationChoreographyController.ParticleDebugShape.RectangleXY : PresentationChoreographyController.ParticleDebugShape.CircleXY);
-                Single num2 = (particleDebugShape2 == PresentationChoreographyController.ParticleDebugShape.RectangleXY ? 0.5f : 0.25f);
-                this.DebugOneTransform(pawnPair.DefenderPawn.Transform, particleDebugShape2, num2, color);
+                PresentationChoreographyController.ParticleDebugShape defenderShape = (((pawnPair.FatalitiesFlag & PawnPair.PawnPairFatalityFlag.Defender) == PawnPair.PawnPairFatalityFlag.Defender) ? PresentationChoreographyController.ParticleDebugShape.RectangleXY : PresentationChoreographyController.ParticleDebugShape.CircleXY);
+                Single defenderMarkerSize = (defenderShape == PresentationChoreographyController.ParticleDebugShape.RectangleXY ? 0.5f : 0.25f);
+                this.DebugOneTransform(pawnPair.DefenderPawn.Transform, defenderShape, defenderMarkerSize, color);
             }
-            if (flag && flag2)
+            if (isAttackerAlive && isDefenderAlive)
             {
                 this.DebugOneSegment(pawnPair.AttackerPawn.Transform.position, pawnPair.DefenderPawn.Transform.position, color);
                 AttackTrajectoryInfo attackTrajectoryInfo = presentationUnitsFightData.GetAttackTrajectoryInfo(pawnPair);
                 if (attackTrajectoryInfo.Pair != null)
                 {
-                    Vector3 vector = (pawnPair.DefenderPawn.Transform.position - pawnPair.AttackerPawn.Transform.position).normalized;
+                    Vector3 markerDirection = (pawnPair.DefenderPawn.Transform.position - pawnPair.AttackerPawn.Transform.position).normalized;
                     Vector3 intermediatePosition = (pawnPair.AttackerPawn.Transform.position + pawnPair.DefenderPawn.Transform.position) * 0.5f;
                     PresentationChoreographyController.ParticleDebugShape shape = PresentationChoreographyController.ParticleDebugShape.None;
-                    Single num3 = 0f;
+                    Single markerSize = 0f;
                     switch (attackTrajectoryInfo.Type)
                     {
                         case ChoreographyAttackTrajectory.Side:
                             shape = PresentationChoreographyController.ParticleDebugShape.HalfCircleXY;
-                            vector = Quaternion.Euler(0f, 90f, 0f) * vector;
-                            num3 = 0.2f;
+                            markerDirection = Quaternion.Euler(0f, 90f, 0f) * markerDirection;
+                            markerSize = 0.2f;
                             break;
                         case ChoreographyAttackTrajectory.Back:
                             shape = PresentationChoreographyController.ParticleDebugShape.HalfCircleXY;
-                            num3 = 0.2f;
+                            markerSize = 0.2f;
                             break;
                         case ChoreographyAttackTrajectory.FrontThrough:
                             shape = PresentationChoreographyController.ParticleDebugShape.CircleXY;
-                            num3 = 0.1f;
+                            markerSize = 0.1f;
                             break;
                     }
                     if (shape != PresentationChoreographyController.ParticleDebugShape.None)
                     {
-                        this.CreateParticuleDebug(shape, color, num3, intermediatePosition, Vector3.up, vector);
+                        this.CreateParticuleDebug(shape, color, markerSize, intermediatePosition, Vector3.up, markerDirection);
                     }
                 }
             }
@@ -2388,8 +2388,8 @@ namespace Cyrotor.Mercury.Presentation {
             particleGPUData.XAxis = xAxis;
             particleGPUData.YAxis = yAxis;
             // This marker lasts one frame; the persistent variant must be released explicitly.
-            Int32 num = this.visualParticleAdder.ReserveIndexForOneFrame();
-            this.visualParticleAdder.ParticleGPUDatas[num] = particleGPUData;
+            Int32 particleIndex = this.visualParticleAdder.ReserveIndexForOneFrame();
+            this.visualParticleAdder.ParticleGPUDatas[particleIndex] = particleGPUData;
         }
 
         private Int32 CreatePersistentParticleDebug(PresentationChoreographyController.ParticleDebugShape shape, Vector4 color, Single size, Vector3 position, Vector3 xAxis, Vector3 yAxis)
@@ -2406,9 +2406,9 @@ namespace Cyrotor.Mercury.Presentation {
             particleGPUData.TextureLayerIndex = 0u;
             particleGPUData.XAxis = xAxis;
             particleGPUData.YAxis = yAxis;
-            Int32 num = this.visualParticleAdder.ReserveIndex();
-            this.visualParticleAdder.ParticleGPUDatas[num] = particleGPUData;
-            return num;
+            Int32 particleIndex = this.visualParticleAdder.ReserveIndex();
+            this.visualParticleAdder.ParticleGPUDatas[particleIndex] = particleGPUData;
+            return particleIndex;
         }
 
         private void ReleasePersistentParticleDebug(Int32 index)
@@ -2429,8 +2429,8 @@ namespace Cyrotor.Mercury.Presentation {
         private void DrawPersistentDirection(Transform direction, Color color, Single size)
         {
             Vector3 position = direction.position + direction.forward * size * 0.5f;
-            Int32 item = this.CreatePersistentParticleDebug(PresentationChoreographyController.ParticleDebugShape.Segment, color, size, position, direction.forward, direction.up);
-            this.persistentParticleDebugIndex.Add(item);
+            Int32 particleIndex = this.CreatePersistentParticleDebug(PresentationChoreographyController.ParticleDebugShape.Segment, color, size, position, direction.forward, direction.up);
+            this.persistentParticleDebugIndex.Add(particleIndex);
         }
         #endregion
 
@@ -2439,9 +2439,9 @@ namespace Cyrotor.Mercury.Presentation {
             UnityEngine.AnimatorOverrideController animatorOverrideController = controller as UnityEngine.AnimatorOverrideController;
             if (animatorOverrideController != null)
             {
-                List<KeyValuePair<AnimationClip, AnimationClip>> list = new List<KeyValuePair<AnimationClip, AnimationClip>>(animatorOverrideController.overridesCount);
-                animatorOverrideController.GetOverrides(list);
-                foreach (KeyValuePair<AnimationClip, AnimationClip> pair in list)
+                List<KeyValuePair<AnimationClip, AnimationClip>> overrides = new List<KeyValuePair<AnimationClip, AnimationClip>>(animatorOverrideController.overridesCount);
+                animatorOverrideController.GetOverrides(overrides);
+                foreach (KeyValuePair<AnimationClip, AnimationClip> pair in overrides)
                 {
                     if (pair.Value != null)
                     {
@@ -2533,20 +2533,20 @@ namespace Cyrotor.Mercury.Presentation {
             // Sample count is count × round(smoothness) - 1 intervals. For example, 4 points at 3
             // give 11 intervals and 12 samples, evaluated by repeated lerping (a Bezier curve
             // through the control points).
-            Int32 num = count * Mathf.RoundToInt(curveSmoothness) - 1;
-            curve.Capacity = num;
+            Int32 intervalCount = count * Mathf.RoundToInt(curveSmoothness) - 1;
+            curve.Capacity = intervalCount;
             this.workingCurvedPoints.Clear();
-            Single num2 = 0f;
-            for (Int32 i = 0; i < num + 1; i++)
+            Single lerpFactor = 0f;
+            for (Int32 i = 0; i < intervalCount + 1; i++)
             {
-                num2 = Mathf.InverseLerp(0f, (Single)num, (Single)i);
+                lerpFactor = Mathf.InverseLerp(0f, (Single)intervalCount, (Single)i);
                 this.workingPoints.Clear();
                 this.workingPoints.AddRange(curve);
                 for (Int32 j = count - 1; j > 0; j--)
                 {
                     for (Int32 k = 0; k < j; k++)
                     {
-                        this.workingPoints[k] = (1f - num2) * this.workingPoints[k] + num2 * this.workingPoints[k + 1];
+                        this.workingPoints[k] = (1f - lerpFactor) * this.workingPoints[k] + lerpFactor * this.workingPoints[k + 1];
                     }
                 }
                 this.workingCurvedPoints.Add(this.workingPoints[0]);
@@ -2561,43 +2561,43 @@ namespace Cyrotor.Mercury.Presentation {
             {
                 return;
             }
-            Int32 num = curve.Count;
+            Int32 pointCount = curve.Count;
             this.workingPoints.Clear();
             this.workingPoints.AddRange(curve);
             this.workingCurvedPoints.Clear();
             this.workingCurvedPoints.Add(curve[0]);
-            Int32 num2 = 0;
-            Int32 num3 = num - 1;
+            Int32 firstSegment = 0;
+            Int32 lastSegment = pointCount - 1;
             // A path whose ends lie within 0.1 units is treated as a closed loop: the duplicate
             // end is dropped and indices wrap.
-            Boolean isClosed = Vector3.Distance(curve[0], curve[num - 1]) < 0.1f;
+            Boolean isClosed = Vector3.Distance(curve[0], curve[pointCount - 1]) < 0.1f;
             if (!isClosed)
             {
-                num2 = 1;
+                firstSegment = 1;
                 // An open path keeps its first two and last points as they are and interpolates
                 // only the segments from point 1 to point count - 2.
-                num3 = num - 3;
+                lastSegment = pointCount - 3;
                 this.workingCurvedPoints.Add(curve[1]);
             }
             else
             {
-                this.workingPoints.RemoveAt(num3);
-                num = this.workingPoints.Count;
-                num3 = num - 1;
+                this.workingPoints.RemoveAt(lastSegment);
+                pointCount = this.workingPoints.Count;
+                lastSegment = pointCount - 1;
             }
-            Int32 num4 = curveSmoothness;
-            Single num5 = 1f / (Single)num4;
-            for (Int32 i = num2; i <= num3; i++)
+            Int32 stepCount = curveSmoothness;
+            Single stepSize = 1f / (Single)stepCount;
+            for (Int32 i = firstSegment; i <= lastSegment; i++)
             {
-                Vector3 p = this.workingPoints[this.ClampListPos(i - 1, num)];
+                Vector3 p = this.workingPoints[this.ClampListPos(i - 1, pointCount)];
                 Vector3 p2 = this.workingPoints[i];
-                Vector3 p3 = this.workingPoints[this.ClampListPos(i + 1, num)];
-                Vector3 p4 = this.workingPoints[this.ClampListPos(i + 2, num)];
+                Vector3 p3 = this.workingPoints[this.ClampListPos(i + 1, pointCount)];
+                Vector3 p4 = this.workingPoints[this.ClampListPos(i + 2, pointCount)];
                 // Each segment adds smoothness - 1 inner points plus its end point. For example, 5
                 // gives 4 new points per segment.
-                for (Int32 j = 1; j < num4; j++)
+                for (Int32 j = 1; j < stepCount; j++)
                 {
-                    Single t = (Single)j * num5;
+                    Single t = (Single)j * stepSize;
                     Vector3 catmullRomPosition = this.GetCatmullRomPosition(t, p, p2, p3, p4);
                     this.workingCurvedPoints.Add(catmullRomPosition);
                 }
@@ -2605,7 +2605,7 @@ namespace Cyrotor.Mercury.Presentation {
             }
             if (!isClosed)
             {
-                this.workingCurvedPoints.Add(curve[num - 1]);
+                this.workingCurvedPoints.Add(curve[pointCount - 1]);
             }
             curve.Clear();
             curve.AddRange(this.workingCurvedPoints);
@@ -2634,12 +2634,12 @@ namespace Cyrotor.Mercury.Presentation {
 
         private Vector3 GetCatmullRomPosition(Single t, Vector3 p0, Vector3 p1, Vector3 p2, Vector3 p3)
         {
-            Vector3 vector = 2f * p1;
-            Vector3 vector2 = p2 - p0;
-            Vector3 vector3 = 2f * p0 - 5f * p1 + 4f * p2 - p3;
-            Vector3 vector4 = -p0 + 3f * p1 - 3f * p2 + p3;
+            Vector3 constantTerm = 2f * p1;
+            Vector3 linearTerm = p2 - p0;
+            Vector3 quadraticTerm = 2f * p0 - 5f * p1 + 4f * p2 - p3;
+            Vector3 cubicTerm = -p0 + 3f * p1 - 3f * p2 + p3;
             // Uniform Catmull-Rom: t = 0 gives p1, t = 1 gives p2.
-            return 0.5f * (vector + vector2 * t + vector3 * t * t + vector4 * t * t * t);
+            return 0.5f * (constantTerm + linearTerm * t + quadraticTerm * t * t + cubicTerm * t * t * t);
         }
 
         #endregion
@@ -2791,51 +2791,51 @@ namespace Cyrotor.Mercury.Presentation {
             }
             if (pawnFromDefender == null || pawnFromDefender.IsDead)
             {
-                PresentationPawn presentationPawn = null;
-                Single num = Single.MaxValue;
+                PresentationPawn closestDefender = null;
+                Single closestDistance = Single.MaxValue;
                 Int32 count = defenderAvailablePawns.Count;
                 for (Int32 i = 0; i < count; i++)
                 {
-                    PresentationPawn presentationPawn2 = defenderAvailablePawns[i];
-                    if (this.IsPawnFitForFight(presentationPawn2, pairs, false, false))
+                    PresentationPawn candidate = defenderAvailablePawns[i];
+                    if (this.IsPawnFitForFight(candidate, pairs, false, false))
                     {
-                        Vector3 vector = pawnFromAttacker.Transform.position;
-                        Vector3 vector2 = presentationPawn2.Transform.position;
-                        Single num2 = Vector3.Distance(vector, vector2);
-                        if (num2 < num)
+                        Vector3 attackerPosition = pawnFromAttacker.Transform.position;
+                        Vector3 candidatePosition = candidate.Transform.position;
+                        Single distance = Vector3.Distance(attackerPosition, candidatePosition);
+                        if (distance < closestDistance)
                         {
-                            PresentationPawn presentationPawn3 = null;
-                            Single fightDistance = this.GetFightDistance(pawnFromAttacker, presentationPawn2, false, false);
+                            PresentationPawn blockingPawn = null;
+                            Single fightDistance = this.GetFightDistance(pawnFromAttacker, candidate, false, false);
                             // Line of sight is checked only for candidates beyond fight distance.
                             // A candidate is rejected if another available defender's sphere
                             // blocks the ray.
-                            if (checkRaycast && num2 > fightDistance)
+                            if (checkRaycast && distance > fightDistance)
                             {
-                                Vector3 vector3 = vector2 - vector;
-                                Single magnitude = vector3.magnitude;
+                                Vector3 toCandidate = candidatePosition - attackerPosition;
+                                Single magnitude = toCandidate.magnitude;
 
                                 // Ray targets must be ordered and only the first valid ally can be selected
-                                Ray ray = new Ray(vector, vector3);
+                                Ray ray = new Ray(attackerPosition, toCandidate);
                                 for (Int32 j = 0; j < count; j++)
                                 {
-                                    PresentationPawn presentationPawn4 = defenderAvailablePawns[j];
+                                    PresentationPawn otherDefender = defenderAvailablePawns[j];
                                     RaycastHit raycastHit;
-                                    if (presentationPawn4 != presentationPawn2 && presentationPawn4.SphereCollider != null && presentationPawn4.SphereCollider.Raycast(ray, out raycastHit, magnitude))
+                                    if (otherDefender != candidate && otherDefender.SphereCollider != null && otherDefender.SphereCollider.Raycast(ray, out raycastHit, magnitude))
                                     {
-                                        presentationPawn3 = presentationPawn4;
+                                        blockingPawn = otherDefender;
                                         break;
                                     }
                                 }
                             }
-                            if (presentationPawn3 == null)
+                            if (blockingPawn == null)
                             {
-                                presentationPawn = presentationPawn2;
-                                num = num2;
+                                closestDefender = candidate;
+                                closestDistance = distance;
                             }
                         }
                     }
                 }
-                pawnFromDefender = presentationPawn;
+                pawnFromDefender = closestDefender;
             }
             // The pair is only rewritten when both sides resolved.
             if (pawnFromAttacker != null && pawnFromDefender != null)
@@ -2860,45 +2860,45 @@ namespace Cyrotor.Mercury.Presentation {
             if (attackerAvailablePawns.Count != 0)
             {
                 this.ComputeExtraAttackerPositions(attackerUnit, defenderUnit, attackerAvailablePawns, fightData);
-                List<Vector3> list = new List<Vector3>(2);
-                Int32 count2 = attackerAvailablePawns.Count;
-                for (Int32 j = 0; j < count2; j++)
+                List<Vector3> path = new List<Vector3>(2);
+                Int32 extraAttackerCount = attackerAvailablePawns.Count;
+                for (Int32 j = 0; j < extraAttackerCount; j++)
                 {
-                    PresentationPawn presentationPawn2 = attackerAvailablePawns[j];
-                    presentationPawn2.IsCharging = false;
-                    Vector3 position = presentationPawn2.Transform.position;
+                    PresentationPawn extraAttacker = attackerAvailablePawns[j];
+                    extraAttacker.IsCharging = false;
+                    Vector3 position = extraAttacker.Transform.position;
                     // Entry j of the working arrays matches attackerAvailablePawns[j] only after
                     // the grid sort done inside ComputeExtraAttackerPositions.
-                    Vector3 item = PresentationChoreographyController.workingAttackerStartPositions[j];
-                    Vector3 vector = PresentationChoreographyController.workingAttackerEndPositions[j];
-                    Transform targetTransform = PawnHelper.GetNearestPawnTo(vector, defenderUnit.Pawns, -1).Transform;
-                    Vector3 vector2 = PawnHelper.Flatten(targetTransform.position);
-                    Presentation.PresentationWorldController.UnifyPositionCyclicity(position, ref vector2);
+                    Vector3 startPosition = PresentationChoreographyController.workingAttackerStartPositions[j];
+                    Vector3 endPosition = PresentationChoreographyController.workingAttackerEndPositions[j];
+                    Transform targetTransform = PawnHelper.GetNearestPawnTo(endPosition, defenderUnit.Pawns, -1).Transform;
+                    Vector3 targetPosition = PawnHelper.Flatten(targetTransform.position);
+                    Presentation.PresentationWorldController.UnifyPositionCyclicity(position, ref targetPosition);
                     // Approaches via a point pushed back from the end, so the final step faces the
                     // nearest defender.
-                    Vector3 direction = (vector - vector2).normalized * this.FaceOffPushBackDistanceFight;
-                    list.Clear();
-                    list.Add(vector + direction);
-                    list.Add(vector);
-                    if (presentationPawn2.CanModifyPath())
+                    Vector3 direction = (endPosition - targetPosition).normalized * this.FaceOffPushBackDistanceFight;
+                    path.Clear();
+                    path.Add(endPosition + direction);
+                    path.Add(endPosition);
+                    if (extraAttacker.CanModifyPath())
                     {
-                        presentationPawn2.AppendPath(list, targetTransform, Int32.MaxValue, new PawnActionComplete(this.OnExtraAttackerMovementCompleted), true);
+                        extraAttacker.AppendPath(path, targetTransform, Int32.MaxValue, new PawnActionComplete(this.OnExtraAttackerMovementCompleted), true);
                     }
                     else
                     {
-                        list.Insert(0, item);
-                        Presentation.PresentationWorldController.UnifyPositionsCyclicity(position, list);
+                        path.Insert(0, startPosition);
+                        Presentation.PresentationWorldController.UnifyPositionsCyclicity(position, path);
                         if (!isCavalry)
                         {
                             // Cavalry keeps its sharp path; other units get the Bezier smoothing.
-                            this.SmoothCurve(list, -1f);
+                            this.SmoothCurve(path, -1f);
                         }
-                        Single percentage = this.ComputeSpeedPercentageFromPath(list, this.ChargeFightDistance);
-                        PresentationPawn.MoveAlongPoints moveAlongPoints = new PresentationPawn.MoveAlongPoints(list, percentage, attackerUnit.PresentationUnitDefinition.CoordinationValues.CoordinateAttackMovement, false, true, false, targetTransform, Int32.MaxValue)
+                        Single percentage = this.ComputeSpeedPercentageFromPath(path, this.ChargeFightDistance);
+                        PresentationPawn.MoveAlongPoints moveAlongPoints = new PresentationPawn.MoveAlongPoints(path, percentage, attackerUnit.PresentationUnitDefinition.CoordinationValues.CoordinateAttackMovement, false, true, false, targetTransform, Int32.MaxValue)
                         {
                             ForbidDeceleration = true
                         };
-                        presentationPawn2.DoMoveAlongPoints(ref moveAlongPoints, new PawnActionComplete(this.OnExtraAttackerMovementCompleted));
+                        extraAttacker.DoMoveAlongPoints(ref moveAlongPoints, new PawnActionComplete(this.OnExtraAttackerMovementCompleted));
                     }
                 }
             }
@@ -2906,64 +2906,64 @@ namespace Cyrotor.Mercury.Presentation {
 
         public List<PresentationPawn> GetDefenderAvailablePawns(PresentationBattleUnit defenderBattleUnit, Int32 defenderPawnsToKill)
         {
-            List<PresentationPawn> list = new List<PresentationPawn>();
+            List<PresentationPawn> availablePawns = new List<PresentationPawn>();
             if (!defenderBattleUnit.PresentationUnit.ShouldUseFormationBehaviour(false))
             {
-                list.AddRange(defenderBattleUnit.PresentationUnit.Pawns);
-                return list;
+                availablePawns.AddRange(defenderBattleUnit.PresentationUnit.Pawns);
+                return availablePawns;
             }
 
-            List<PresentationPawn> list2 = new List<PresentationPawn>(defenderBattleUnit.PresentationUnit.Pawns);
-            Int32 num = -1;
-            Int32 num2 = -1;
-            // Collects defenders by formation priority 0–4. num is -1 (no limit) until the first
+            List<PresentationPawn> remainingPawns = new List<PresentationPawn>(defenderBattleUnit.PresentationUnit.Pawns);
+            Int32 pawnCap = -1;
+            Int32 firstPriority = -1;
+            // Collects defenders by formation priority 0–4. pawnCap is -1 (no limit) until the first
             // priority that yields pawns sets a cap.
             for (Int32 i = 0; i <= 4; i++)
             {
-                for (Int32 j = list2.Count - 1; j >= 0 && num != 0; j--)
+                for (Int32 j = remainingPawns.Count - 1; j >= 0 && pawnCap != 0; j--)
                 {
-                    PresentationPawn presentationPawn = list2[j];
+                    PresentationPawn presentationPawn = remainingPawns[j];
                     if (presentationPawn.FormationAnimationInfo.GetPriority() == i)
                     {
-                        list.Add(presentationPawn);
-                        list2.RemoveAt(j);
-                        if (num > 0)
+                        availablePawns.Add(presentationPawn);
+                        remainingPawns.RemoveAt(j);
+                        if (pawnCap > 0)
                         {
-                            num--;
+                            pawnCap--;
                         }
-                        if (num2 == -1)
+                        if (firstPriority == -1)
                         {
-                            num2 = i;
+                            firstPriority = i;
                         }
                     }
                 }
-                if (i == num2)
+                if (i == firstPriority)
                 {
                     // The cap is a third of the kills still unassigned, truncated. For example, 10
                     // kills with 4 already picked gives 2. A zero cap with pawns already picked
                     // stops the collection.
-                    num = (Int32)((defenderPawnsToKill - list.Count) / 3f);
-                    if (num <= 0 && list.Count > 0)
+                    pawnCap = (Int32)((defenderPawnsToKill - availablePawns.Count) / 3f);
+                    if (pawnCap <= 0 && availablePawns.Count > 0)
                     {
                         break;
                     }
                     // After the first priority, the remaining pawns are taken in reverse grid
                     // order.
-                    AllocFreeSorter.Sort<PresentationPawn>(list2, PresentationUnit.ComparePawnsByGridPositionDelegate);
-                    list2.Reverse();
+                    AllocFreeSorter.Sort<PresentationPawn>(remainingPawns, PresentationUnit.ComparePawnsByGridPositionDelegate);
+                    remainingPawns.Reverse();
                 }
             }
-            return list;
+            return availablePawns;
         }
 
         public void FillInitialMeleePawnPairing(PresentationBattleUnit attackerBattleUnit, PresentationBattleUnit defenderBattleUnit, ref List<PresentationPawn> attackerAvailablePawns, ref List<PresentationPawn> defenderAvailablePawns, Int32 pawnPairCount, out List<PawnPair> pawnPairs, out List<PawnPair> fakePawnPairs)
         {
             Single fromOrientationAngle = attackerBattleUnit.PresentationUnit.FormationAngle;
-            Int32 num = Mathf.Max(attackerBattleUnit.PresentationUnit.Pawns.Count, defenderBattleUnit.PresentationUnit.Pawns.Count);
+            Int32 largestPawnCount = Mathf.Max(attackerBattleUnit.PresentationUnit.Pawns.Count, defenderBattleUnit.PresentationUnit.Pawns.Count);
             pawnPairs = new List<PawnPair>(pawnPairCount);
             // Capacity is max(pawns) - pawnPairCount, which assumes pawnPairCount is no more than
             // the larger unit.
-            fakePawnPairs = new List<PawnPair>(num - pawnPairCount);
+            fakePawnPairs = new List<PawnPair>(largestPawnCount - pawnPairCount);
 
             // Sort pawns to approximately respect inner position
             AllocFreeSorter.Sort<PresentationPawn>(attackerAvailablePawns, PresentationUnit.ComparePawnsByGridPositionDelegate);
@@ -2987,7 +2987,7 @@ namespace Cyrotor.Mercury.Presentation {
                     availableAttackerDummyPositions.Add(dummy.GetTheoreticalPosition(defenderPosition, fromOrientationAngle, true));
                 }
             }
-            List<Vector3> availableAttackerDummyPositions2 = new List<Vector3>(availableAttackerDummyPositions);
+            List<Vector3> fakePairDummyPositions = new List<Vector3>(availableAttackerDummyPositions);
             List<PresentationPawn> availableAttackerPawns = new List<PresentationPawn>(attackerAvailablePawns);
             Int32 defenderPawnCount = defenderAvailablePawns.Count;
             for (Int32 j = 0; j < defenderPawnCount; j++)
@@ -2996,16 +2996,16 @@ namespace Cyrotor.Mercury.Presentation {
                 //     and don't stop when attackers are finished
                 // then build "fake" pairs
                 Boolean isNormalPair = j < pawnPairCount; // Is real PawnPair
-                PresentationPawn presentationPawn = defenderAvailablePawns[j];
-                Vector3 position = presentationPawn.Transform.position;
+                PresentationPawn defenderPawn = defenderAvailablePawns[j];
+                Vector3 position = defenderPawn.Transform.position;
 
                 List<PresentationPawn> availablePawns = isNormalPair ? attackerAvailablePawns : availableAttackerPawns;
-                List<Vector3> availablePositions = isNormalPair ? availableAttackerDummyPositions : availableAttackerDummyPositions2;
+                List<Vector3> availablePositions = isNormalPair ? availableAttackerDummyPositions : fakePairDummyPositions;
                 List<PawnPair> outputPairs = isNormalPair ? pawnPairs : fakePawnPairs;
 
                 Int32 nearestPositionIndexTo = PawnHelper.GetNearestPositionIndexTo(position, availablePositions);
-                PresentationPawn presentationPawn2 = availablePawns[nearestPositionIndexTo];
-                outputPairs.Add(new PawnPair(presentationPawn2, presentationPawn, true, !isNormalPair));
+                PresentationPawn attackerPawn = availablePawns[nearestPositionIndexTo];
+                outputPairs.Add(new PawnPair(attackerPawn, defenderPawn, true, !isNormalPair));
                 if (isNormalPair)
                 {
                     availablePositions.RemoveAt(nearestPositionIndexTo);
@@ -3016,18 +3016,18 @@ namespace Cyrotor.Mercury.Presentation {
 
         public void FillInitialCavalryPawnPairing(PresentationBattleUnit attackerBattleUnit, PresentationBattleUnit defenderBattleUnit, ref List<PresentationPawn> attackerAvailablePawns, ref List<PresentationPawn> defenderAvailablePawns, Int32 pawnPairCount, out List<PawnPair> pawnPairs, out List<PawnPair> fakePawnPairs)
         {
-            Int32 num = Mathf.Max(attackerBattleUnit.PresentationUnit.Pawns.Count, defenderBattleUnit.PresentationUnit.Pawns.Count);
+            Int32 largestPawnCount = Mathf.Max(attackerBattleUnit.PresentationUnit.Pawns.Count, defenderBattleUnit.PresentationUnit.Pawns.Count);
             pawnPairs = new List<PawnPair>(pawnPairCount);
-            fakePawnPairs = new List<PawnPair>(num - pawnPairCount);
+            fakePawnPairs = new List<PawnPair>(largestPawnCount - pawnPairCount);
 
             Int32 attackerPawnCount = attackerAvailablePawns.Count;
             for (Int32 i = 0; i < attackerPawnCount; i++)
             {
                 // Cavalry pairs leave the defender null; it is resolved later.
                 Boolean isNormalPair = i < pawnPairCount;
-                PresentationPawn item = attackerAvailablePawns[i];
+                PresentationPawn attackerPawn = attackerAvailablePawns[i];
                 List<PawnPair> outputPairs = isNormalPair ? pawnPairs : fakePawnPairs;
-                outputPairs.Add(new PawnPair(item, null, true, !isNormalPair));
+                outputPairs.Add(new PawnPair(attackerPawn, null, true, !isNormalPair));
             }
         }
 
@@ -3055,8 +3055,8 @@ namespace Cyrotor.Mercury.Presentation {
         {
             // Sorts the caller's list in place.
             AllocFreeSorter.Sort<PresentationPawn>(pawns, PresentationUnit.ComparePawnsByGridPositionDelegate);
-            Int32 num = pawns.Count;
-            for (Int32 i = 0; i < num; i++)
+            Int32 pawnCount = pawns.Count;
+            for (Int32 i = 0; i < pawnCount; i++)
             {
                 if (this.IsPawnFitForFight(pawns[i], pawnPairs, ignoreUnitMoving, ignorePawnMoving))
                 {
@@ -3091,8 +3091,8 @@ namespace Cyrotor.Mercury.Presentation {
             Int32 attackerPairLength = fightData.AttackTrajectoryByAttacker.Count;
             Int32 length = attackerAvailablePawns.Count;
             workingObstacles.Clear();
-            Int32 num2 = defenderUnit.Pawns.Count;
-            for (Int32 i = 0; i < num2; i++)
+            Int32 defenderCount = defenderUnit.Pawns.Count;
+            for (Int32 i = 0; i < defenderCount; i++)
             {
                 PresentationPawn pawn = defenderUnit.Pawns[i];
                 // Defender obstacles are widened by FightDistance, so extra attackers stop at
@@ -3107,45 +3107,45 @@ namespace Cyrotor.Mercury.Presentation {
             foreach (var trajectoryPair in fightData.AttackTrajectoryByAttacker)
             {
                 List<Vector3> pathPositions = trajectoryPair.Value;
-                Vector3 vector3 = PawnHelper.Flatten(pathPositions[0]);
-                Vector3 vector4 = PawnHelper.Flatten(pathPositions[pathPositions.Count - 1]);
-                workingObstacles.Add(new Bounds(vector4, trajectoryPair.Key.SphereCollider.bounds.size));
-                Vector3 vector5 = vector4 - vector3;
+                Vector3 pathStart = PawnHelper.Flatten(pathPositions[0]);
+                Vector3 pathEnd = PawnHelper.Flatten(pathPositions[pathPositions.Count - 1]);
+                workingObstacles.Add(new Bounds(pathEnd, trajectoryPair.Key.SphereCollider.bounds.size));
+                Vector3 pathDelta = pathEnd - pathStart;
                 // With a single trajectory, its direction and length are used directly. Otherwise
                 // the unit-to-unit direction is used, with the shortest trajectory length.
                 if (attackerPairLength == 1)
                 {
-                    direction = vector5;
-                    distance = vector5.magnitude;
+                    direction = pathDelta;
+                    distance = pathDelta.magnitude;
                     break;
                 }
-                distance = Mathf.Min(distance, vector5.magnitude);
+                distance = Mathf.Min(distance, pathDelta.magnitude);
             }
 
             Int32 stepCount = attackerUnit.CurrentMovementPath.StepCount;
-            WorldPosition worldPosition2;
+            WorldPosition attackerDestination;
             if (stepCount > 0)
             {
-                worldPosition2 = new WorldPosition(attackerUnit.CurrentMovementPath.Steps[stepCount - 1].TileIndex);
+                attackerDestination = new WorldPosition(attackerUnit.CurrentMovementPath.Steps[stepCount - 1].TileIndex);
             }
             else
             {
-                worldPosition2 = attackerUnit.WorldPosition;
+                attackerDestination = attackerUnit.WorldPosition;
             }
-            Vector3 direction2;
+            Vector3 unitDirection;
             if (attackerPairLength == 1)
             {
-                direction2 = direction.normalized;
+                unitDirection = direction.normalized;
             }
             else
             {
-                Vector3 vector6 = WorldPositionExtensions.ToVector3(defenderUnit.WorldPosition, false);
-                Vector3 vector7 = WorldPositionExtensions.ToVector3(worldPosition2, false);
-                Presentation.PresentationWorldController.UnifyPositionCyclicity(worldPosition, ref vector6);
-                Presentation.PresentationWorldController.UnifyPositionCyclicity(worldPosition, ref vector7);
-                Vector3 vector8 = vector6 - vector7;
-                direction2 = vector8.normalized;
-                direction = direction2 * distance;
+                Vector3 defenderUnitPosition = WorldPositionExtensions.ToVector3(defenderUnit.WorldPosition, false);
+                Vector3 attackerDestinationPosition = WorldPositionExtensions.ToVector3(attackerDestination, false);
+                Presentation.PresentationWorldController.UnifyPositionCyclicity(worldPosition, ref defenderUnitPosition);
+                Presentation.PresentationWorldController.UnifyPositionCyclicity(worldPosition, ref attackerDestinationPosition);
+                Vector3 attackerToDefender = defenderUnitPosition - attackerDestinationPosition;
+                unitDirection = attackerToDefender.normalized;
+                direction = unitDirection * distance;
             }
             AllocFreeSorter.Sort<PresentationPawn>(attackerAvailablePawns, PresentationUnit.ComparePawnsByGridPositionDelegate);
             // The shared static arrays grow to twice the needed size, to avoid resizing on every
@@ -3158,83 +3158,83 @@ namespace Cyrotor.Mercury.Presentation {
             }
             for (Int32 j = 0; j < length; j++)
             {
-                PresentationPawn presentationPawn = attackerAvailablePawns[j];
-                Vector3 vector10 = (presentationPawn.IsMoving(false, false) ? presentationPawn.GetCurrentDestinationPoint(true) : presentationPawn.Transform.position);
-                PawnHelper.Flatten(ref vector10);
-                Presentation.PresentationWorldController.UnifyPositionCyclicity(worldPosition, ref vector10);
-                PresentationChoreographyController.workingAttackerStartPositions[j] = vector10;
-                PresentationChoreographyController.workingAttackerEndPositions[j] = vector10;
+                PresentationPawn attackerPawn = attackerAvailablePawns[j];
+                Vector3 startPosition = (attackerPawn.IsMoving(false, false) ? attackerPawn.GetCurrentDestinationPoint(true) : attackerPawn.Transform.position);
+                PawnHelper.Flatten(ref startPosition);
+                Presentation.PresentationWorldController.UnifyPositionCyclicity(worldPosition, ref startPosition);
+                PresentationChoreographyController.workingAttackerStartPositions[j] = startPosition;
+                PresentationChoreographyController.workingAttackerEndPositions[j] = startPosition;
             }
-            Vector3 position = attackerUnit.Formation.ComputeCenterFrontDummyPosition(attackerUnit.FormationOrientationIndex);
-            Vector3 position2;
-            if (num2 > 1)
+            Vector3 attackerFrontPosition = attackerUnit.Formation.ComputeCenterFrontDummyPosition(attackerUnit.FormationOrientationIndex);
+            Vector3 defenderFrontPosition;
+            if (defenderCount > 1)
             {
-                position2 = defenderUnit.Formation.ComputeCenterFrontDummyPosition(defenderUnit.FormationOrientationIndex);
+                defenderFrontPosition = defenderUnit.Formation.ComputeCenterFrontDummyPosition(defenderUnit.FormationOrientationIndex);
             }
             else
             {
-                position2 = PawnHelper.Flatten(defenderUnit.Pawns[0].Transform.position);
+                defenderFrontPosition = PawnHelper.Flatten(defenderUnit.Pawns[0].Transform.position);
             }
-            Presentation.PresentationWorldController.UnifyPositionCyclicity(worldPosition, ref position);
-            Presentation.PresentationWorldController.UnifyPositionCyclicity(worldPosition, ref position2);
+            Presentation.PresentationWorldController.UnifyPositionCyclicity(worldPosition, ref attackerFrontPosition);
+            Presentation.PresentationWorldController.UnifyPositionCyclicity(worldPosition, ref defenderFrontPosition);
             Transform transform = attackerUnit.PresentationEntityHolder.Transform;
             for (Int32 k = 0; k < length; k++)
             {
-                PresentationPawn presentationPawn2 = attackerAvailablePawns[k];
-                Vector3 vector11 = PawnHelper.Flatten(presentationPawn2.Dummy.Transform.position);
-                Presentation.PresentationWorldController.UnifyPositionCyclicity(worldPosition, ref vector11);
+                PresentationPawn attackerPawn = attackerAvailablePawns[k];
+                Vector3 dummyPosition = PawnHelper.Flatten(attackerPawn.Dummy.Transform.position);
+                Presentation.PresentationWorldController.UnifyPositionCyclicity(worldPosition, ref dummyPosition);
                 // Higher coordination lerps toward the minimum dilatation.
-                Single num3 = Mathf.Lerp(MaximumExtraAttackersDilatation, MinimumExtraAttackersDilatation, attackerUnit.PresentationUnitDefinition.CoordinationMasterValue);
+                Single dilatation = Mathf.Lerp(MaximumExtraAttackersDilatation, MinimumExtraAttackersDilatation, attackerUnit.PresentationUnitDefinition.CoordinationMasterValue);
                 if (FormationDilatationType == AttackFormationDilatationType.Triangular)
                 {
                     // Triangular spread scales with row over last column index; the front row gets
                     // none.
-                    Single num4 = (Single)presentationPawn2.FormationRow / (Single)(attackerUnit.PawnsGrid[presentationPawn2.FormationRow].Length - 1);
-                    num3 *= num4 * TriangularDilatationCoefficient;
+                    Single rowRatio = (Single)attackerPawn.FormationRow / (Single)(attackerUnit.PawnsGrid[attackerPawn.FormationRow].Length - 1);
+                    dilatation *= rowRatio * TriangularDilatationCoefficient;
                 }
-                Vector3 vector12 = vector11 - position;
-                Vector3 vector13 = vector12.normalized;
-                vector13 = transform.InverseTransformDirection(vector13);
-                vector13 += UnityExtensions.ToXZVector3(attackerUnit.GetRandomDummyOffset(false));
-                vector13 *= num3;
-                PresentationChoreographyController.workingAttackerLocalDilatation[k] = vector13;
+                Vector3 fromFront = dummyPosition - attackerFrontPosition;
+                Vector3 localDilatation = fromFront.normalized;
+                localDilatation = transform.InverseTransformDirection(localDilatation);
+                localDilatation += UnityExtensions.ToXZVector3(attackerUnit.GetRandomDummyOffset(false));
+                localDilatation *= dilatation;
+                PresentationChoreographyController.workingAttackerLocalDilatation[k] = localDilatation;
                 // Only the lateral (x) part of the dilatation is applied now. The forward (z) part
                 // is added after the obstacle cast.
-                PresentationChoreographyController.workingAttackerEndPositions[k] += transform.TransformVector(new Vector3(vector13.x, 0f, 0f));
+                PresentationChoreographyController.workingAttackerEndPositions[k] += transform.TransformVector(new Vector3(localDilatation.x, 0f, 0f));
             }
             for (Int32 l = 0; l < length; l++)
             {
-                PresentationPawn presentationPawn3 = attackerAvailablePawns[l];
-                Vector3 vector14 = PresentationChoreographyController.workingAttackerEndPositions[l];
-                Vector3 vector16 = Vector3.Project(position2 - vector14, direction2);
-                Single magnitude = vector16.magnitude;
-                Ray ray = new Ray(vector14, direction2);
-                Single num5 = magnitude;
+                PresentationPawn attackerPawn = attackerAvailablePawns[l];
+                Vector3 endPosition = PresentationChoreographyController.workingAttackerEndPositions[l];
+                Vector3 toDefenderFront = Vector3.Project(defenderFrontPosition - endPosition, unitDirection);
+                Single magnitude = toDefenderFront.magnitude;
+                Ray ray = new Ray(endPosition, unitDirection);
+                Single travelDistance = magnitude;
                 for (Int32 m = workingObstacles.Count - 1; m >= 0; m--)
                 {
-                    Bounds bounds2 = workingObstacles[m];
-                    Single num6;
-                    if (bounds2.IntersectRay(ray, out num6) && num6 < num5)
+                    Bounds obstacle = workingObstacles[m];
+                    Single hitDistance;
+                    if (obstacle.IntersectRay(ray, out hitDistance) && hitDistance < travelDistance)
                     {
-                        num5 = num6;
-                        // The first num2 obstacles are defenders. Their hit distance is clamped at
+                        travelDistance = hitDistance;
+                        // The first defenderCount obstacles are defenders. Their hit distance is clamped at
                         // 0, so a pawn already inside one does not move backward.
-                        if (m < num2)
+                        if (m < defenderCount)
                         {
-                            num5 = Mathf.Max(0f, num5);
+                            travelDistance = Mathf.Max(0f, travelDistance);
                         }
                     }
                 }
-                vector14 += num5 * direction2;
+                endPosition += travelDistance * unitDirection;
                 if (this.FormationDilatationType != AttackFormationDilatationType.NoDilatation)
                 {
-                    Vector3 vector15 = PresentationChoreographyController.workingAttackerLocalDilatation[l];
-                    vector14 += transform.TransformVector(new Vector3(0f, 0f, vector15.z));
+                    Vector3 localDilatation = PresentationChoreographyController.workingAttackerLocalDilatation[l];
+                    endPosition += transform.TransformVector(new Vector3(0f, 0f, localDilatation.z));
                 }
-                PresentationChoreographyController.workingAttackerEndPositions[l] = vector14;
+                PresentationChoreographyController.workingAttackerEndPositions[l] = endPosition;
                 // Each placed attacker becomes an obstacle for the ones after it, which keeps end
                 // positions from overlapping.
-                workingObstacles.Add(new Bounds(vector14, presentationPawn3.SphereCollider.bounds.size));
+                workingObstacles.Add(new Bounds(endPosition, attackerPawn.SphereCollider.bounds.size));
             }
         }
 
@@ -3324,14 +3324,14 @@ namespace Cyrotor.Mercury.Presentation {
         #region Useful Methods
         public Single ComputeSpeedPercentageFromPath(List<Vector3> path, Single addedLength = 0f)
         {
-            Single num = addedLength;
+            Single pathLength = addedLength;
             Int32 count = path.Count;
             for (Int32 i = 1; i < count; i++)
             {
-                num += (path[i] - path[i - 1]).magnitude;
+                pathLength += (path[i] - path[i - 1]).magnitude;
             }
             // Longer paths read the speed curve further along. The result is clamped to 0–1.
-            return Mathf.Clamp01(this.AttackTrajectorySpeedByDistanceCurve.Evaluate(num));
+            return Mathf.Clamp01(this.AttackTrajectorySpeedByDistanceCurve.Evaluate(pathLength));
         }
 
         public void CutPathUntilDistanceTo(Vector3 target, Single distance, ref List<Vector3> positions, Single step = 0.05f)
@@ -3346,17 +3346,17 @@ namespace Cyrotor.Mercury.Presentation {
             }
             for (Int32 i = positions.Count - 2; i >= 0; i--)
             {
-                Vector3 vector = positions[i + 1];
-                Vector3 vector2 = positions[i];
+                Vector3 segmentEnd = positions[i + 1];
+                Vector3 segmentStart = positions[i];
                 // Steps from the later point toward the earlier one in 0.05 increments. The first
                 // sample at or beyond the distance becomes the new end; segments entirely too
                 // close are dropped.
-                for (Single num = 0f; num <= 1f; num += step)
+                for (Single lerpFactor = 0f; lerpFactor <= 1f; lerpFactor += step)
                 {
-                    Vector3 vector3 = Vector3.Lerp(vector, vector2, num);
-                    if (Vector3.Distance(target, vector3) >= distance)
+                    Vector3 sample = Vector3.Lerp(segmentEnd, segmentStart, lerpFactor);
+                    if (Vector3.Distance(target, sample) >= distance)
                     {
-                        positions[i + 1] = vector3;
+                        positions[i + 1] = sample;
                         return;
                     }
                 }
@@ -3368,10 +3368,10 @@ namespace Cyrotor.Mercury.Presentation {
         {
             for (Int32 count = positions.Count; 0 < count; count--)
             {
-                Vector3 vector = positions[0];
+                Vector3 firstPoint = positions[0];
                 // Drops leading points that lie behind minValue along the transform's forward
                 // axis.
-                if (transform.InverseTransformPoint(vector).z >= minValue)
+                if (transform.InverseTransformPoint(firstPoint).z >= minValue)
                 {
                     break;
                 }
@@ -3383,8 +3383,8 @@ namespace Cyrotor.Mercury.Presentation {
         {
             for (Int32 count = positions.Count; 0 < count; count--)
             {
-                Vector3 vector = positions[positions.Count - 1];
-                if (transform.InverseTransformPoint(vector).z <= maxValue)
+                Vector3 lastPoint = positions[positions.Count - 1];
+                if (transform.InverseTransformPoint(lastPoint).z <= maxValue)
                 {
                     break;
                 }
@@ -3394,19 +3394,19 @@ namespace Cyrotor.Mercury.Presentation {
 
         public void CutStrayPointsFromPath(ref List<Vector3> positions, Vector3 referencePoint)
         {
-            Single num = Single.MaxValue;
+            Single previousDistance = Single.MaxValue;
             // Walking back from the end, distances should shrink. At the first increase, every
             // point before it is removed.
             for (Int32 count = positions.Count - 1; 0 <= count; count--)
             {
-                Vector3 vector = positions[count];
-                Single num2 = Vector3.Distance(vector, referencePoint);
-                if (num2 > num)
+                Vector3 point = positions[count];
+                Single pointDistance = Vector3.Distance(point, referencePoint);
+                if (pointDistance > previousDistance)
                 {
                     positions.RemoveRange(0, count);
                     break;
                 }
-                num = num2;
+                previousDistance = pointDistance;
             }
         }
         #endregion
@@ -3504,13 +3504,13 @@ namespace Cyrotor.Mercury.Presentation {
             }
             if (pawnFromAttacker.PresentationUnit == fightData.AttackerBattleUnit.PresentationUnit)
             {
-                List<AttackTrajectoryInfo> list;
-                if (!fightData.AttackTrajectoryInfosByDefender.TryGetValue(pawnFromDefender, out list))
+                List<AttackTrajectoryInfo> defenderTrajectoryInfos;
+                if (!fightData.AttackTrajectoryInfosByDefender.TryGetValue(pawnFromDefender, out defenderTrajectoryInfos))
                 {
-                    list = new List<AttackTrajectoryInfo>();
-                    fightData.AttackTrajectoryInfosByDefender.Add(pawnFromDefender, list);
+                    defenderTrajectoryInfos = new List<AttackTrajectoryInfo>();
+                    fightData.AttackTrajectoryInfosByDefender.Add(pawnFromDefender, defenderTrajectoryInfos);
                 }
-                list.Add(trajectoryInfo);
+                defenderTrajectoryInfos.Add(trajectoryInfo);
             }
 
             return trajectoryInfo;
@@ -3527,19 +3527,19 @@ namespace Cyrotor.Mercury.Presentation {
             }
             DirectionFlag pawnNeighbourDirections = defender.PresentationUnit.GetPawnNeighbourDirections(defender, false);
             DirectionFlag directionFlag = pawnNeighbourDirections & DirectionFlag.Horizontal;
-            Boolean flag = (directionFlag & DirectionFlag.Left) == DirectionFlag.Left || (directionFlag & DirectionFlag.Right) == DirectionFlag.Right || directionFlag == DirectionFlag.None;
-            Boolean flag2 = (pawnNeighbourDirections & DirectionFlag.Down) != DirectionFlag.Down;
+            Boolean canAttackFromSide = (directionFlag & DirectionFlag.Left) == DirectionFlag.Left || (directionFlag & DirectionFlag.Right) == DirectionFlag.Right || directionFlag == DirectionFlag.None;
+            Boolean canAttackFromBack = (pawnNeighbourDirections & DirectionFlag.Down) != DirectionFlag.Down;
             Array values = PresentationChoreographyController.AttackTrajectoryTypes;
-            Single[] array = new Single[values.Length];
+            Single[] weights = new Single[values.Length];
             for (Int32 i = 0; i < values.Length; i++)
             {
                 ChoreographyAttackTrajectory choreographyAttackTrajectory = (ChoreographyAttackTrajectory)values.GetValue(i);
-                Single num = 0f;
+                Single weight = 0f;
                 // When exactly one type is left unforbidden, it gets weight 1 and the loop stops.
                 // Entries after it stay at weight 0.
                 if (~(Int32)forbiddenTypeFlag == (Int32)choreographyAttackTrajectory)
                 {
-                    array[i] = 1f;
+                    weights[i] = 1f;
                     break;
                 }
                 if ((forbiddenTypeFlag & choreographyAttackTrajectory) != choreographyAttackTrajectory)
@@ -3552,90 +3552,90 @@ namespace Cyrotor.Mercury.Presentation {
                         case ChoreographyAttackTrajectory.Straight:
                             // Front-row defenders give Straight an overwhelming weight, so it is
                             // practically always chosen for them.
-                            num = ((defender.FormationRow == 0) ? Single.MaxValue : 0f);
+                            weight = ((defender.FormationRow == 0) ? Single.MaxValue : 0f);
                             break;
                         case ChoreographyAttackTrajectory.FrontThrough:
-                            num = ((defender.FormationRow > 0) ? this.FrontThroughAttackTrajectoryChance : 0f);
+                            weight = ((defender.FormationRow > 0) ? this.FrontThroughAttackTrajectoryChance : 0f);
                             break;
                         case ChoreographyAttackTrajectory.Side:
-                            num = (flag ? this.SideAttackTrajectoryChance : 0f);
+                            weight = (canAttackFromSide ? this.SideAttackTrajectoryChance : 0f);
                             break;
                         case ChoreographyAttackTrajectory.Back:
-                            num = (flag2 ? this.BackAttackTrajectoryChance : 0f);
+                            weight = (canAttackFromBack ? this.BackAttackTrajectoryChance : 0f);
                             break;
                     }
                 }
-                array[i] = num;
+                weights[i] = weight;
             }
-            Boolean[] array2 = new Boolean[values.Length];
-            DirectionFlag directionFlag2 = directionFlag;
-            DirectionFlag directionFlag3 = directionFlag;
-            List<AttackTrajectoryInfo> list;
-            if (fightData.AttackTrajectoryInfosByDefender.TryGetValue(defender, out list))
+            Boolean[] usedTypes = new Boolean[values.Length];
+            DirectionFlag freeSideDirections = directionFlag;
+            DirectionFlag freeBackDirections = directionFlag;
+            List<AttackTrajectoryInfo> defenderTrajectoryInfos;
+            if (fightData.AttackTrajectoryInfosByDefender.TryGetValue(defender, out defenderTrajectoryInfos))
             {
-                for (Int32 j = 0; j < list.Count; j++)
+                for (Int32 j = 0; j < defenderTrajectoryInfos.Count; j++)
                 {
-                    AttackTrajectoryInfo attackTrajectoryInfo = list[j];
+                    AttackTrajectoryInfo attackTrajectoryInfo = defenderTrajectoryInfos[j];
                     for (Int32 k = 0; k < values.Length; k++)
                     {
-                        ChoreographyAttackTrajectory choreographyAttackTrajectory2 = (ChoreographyAttackTrajectory)values.GetValue(k);
-                        if (choreographyAttackTrajectory2 == attackTrajectoryInfo.Type && array[k] > 0f)
+                        ChoreographyAttackTrajectory candidateType = (ChoreographyAttackTrajectory)values.GetValue(k);
+                        if (candidateType == attackTrajectoryInfo.Type && weights[k] > 0f)
                         {
-                            DirectionFlag directionFlag4 = DirectionFlag.None;
-                            if (choreographyAttackTrajectory2 == ChoreographyAttackTrajectory.Side)
+                            DirectionFlag remainingDirections = DirectionFlag.None;
+                            if (candidateType == ChoreographyAttackTrajectory.Side)
                             {
-                                directionFlag2 &= ~attackTrajectoryInfo.SideDirection;
-                                directionFlag4 = directionFlag2;
+                                freeSideDirections &= ~attackTrajectoryInfo.SideDirection;
+                                remainingDirections = freeSideDirections;
                             }
-                            else if (choreographyAttackTrajectory2 == ChoreographyAttackTrajectory.Back)
+                            else if (candidateType == ChoreographyAttackTrajectory.Back)
                             {
-                                directionFlag3 &= ~attackTrajectoryInfo.SideDirection;
-                                directionFlag4 = directionFlag3;
+                                freeBackDirections &= ~attackTrajectoryInfo.SideDirection;
+                                remainingDirections = freeBackDirections;
                             }
-                            Boolean flag3 = choreographyAttackTrajectory2 == ChoreographyAttackTrajectory.Side || choreographyAttackTrajectory2 == ChoreographyAttackTrajectory.Back;
-                            if (!flag3 || (flag3 && directionFlag4 == DirectionFlag.None) || attackTrajectoryInfo.SideDirection == directionFlag4)
+                            Boolean isSideOrBack = candidateType == ChoreographyAttackTrajectory.Side || candidateType == ChoreographyAttackTrajectory.Back;
+                            if (!isSideOrBack || (isSideOrBack && remainingDirections == DirectionFlag.None) || attackTrajectoryInfo.SideDirection == remainingDirections)
                             {
-                                array2[k] = true;
+                                usedTypes[k] = true;
                                 // A type already used against this defender keeps only Epsilon
                                 // weight. It is picked only when nothing else is available, and
                                 // never dropped to zero.
-                                array[k] = Single.Epsilon;
+                                weights[k] = Single.Epsilon;
                             }
                         }
                     }
                 }
             }
 
-            Single num2 = 0f;
+            Single totalWeight = 0f;
             for (Int32 l = 0; l < values.Length; l++)
             {
-                num2 += array[l];
+                totalWeight += weights[l];
             }
             // All weights zero falls back to Straight rather than failing.
-            if (num2 <= 0f)
+            if (totalWeight <= 0f)
             {
                 Diagnostics.LogWarning(String.Format("Cannot find any valid attack trajectory type for {0} vs {1}", pair.AttackerPawn, pair.DefenderPawn));
                 trajectoryInfo.Type = ChoreographyAttackTrajectory.Straight;
                 return;
             }
-            Single num3 = RandomExtension.NextFloat(attacker.Random, 0f, num2);
-            Single num4 = 0f;
-            Int32 num5 = -1;
-            for (Int32 m = 0; m < array.Length; m++)
+            Single roll = RandomExtension.NextFloat(attacker.Random, 0f, totalWeight);
+            Single cumulativeWeight = 0f;
+            Int32 pickedIndex = -1;
+            for (Int32 m = 0; m < weights.Length; m++)
             {
-                num4 += array[m];
-                // The num4 > 0 check stops zero-weight leading entries from matching a roll of
+                cumulativeWeight += weights[m];
+                // The cumulativeWeight > 0 check stops zero-weight leading entries from matching a roll of
                 // exactly 0.
-                if (num4 > 0f && num3 <= num4)
+                if (cumulativeWeight > 0f && roll <= cumulativeWeight)
                 {
-                    num5 = m;
+                    pickedIndex = m;
                     break;
                 }
             }
-            trajectoryInfo.Type = (ChoreographyAttackTrajectory)values.GetValue(num5);
+            trajectoryInfo.Type = (ChoreographyAttackTrajectory)values.GetValue(pickedIndex);
             if (trajectoryInfo.Type == ChoreographyAttackTrajectory.Side || trajectoryInfo.Type == ChoreographyAttackTrajectory.Back)
             {
-                pawnNeighbourDirections = ((trajectoryInfo.Type == ChoreographyAttackTrajectory.Back) ? directionFlag3 : directionFlag2);
+                pawnNeighbourDirections = ((trajectoryInfo.Type == ChoreographyAttackTrajectory.Back) ? freeBackDirections : freeSideDirections);
                 // No usable neighbour side is left (both or neither): the side is chosen by
                 // whether the attacker lies right or left of the defender.
                 if (pawnNeighbourDirections == DirectionFlag.Horizontal || pawnNeighbourDirections == DirectionFlag.None)
@@ -3648,9 +3648,9 @@ namespace Cyrotor.Mercury.Presentation {
 
         private Boolean ComputeAttackTrajectory(PresentationPawn attacker, Vector3 attackerPosition, Vector3 attackerUnitPosition, PresentationPawn defender, Vector3 defenderPosition, Vector3 defenderUnitPosition, ref Dictionary<Vector2Int, Byte> breachPointsByTime, ref AttackTrajectoryInfo trajectoryInfo)
         {
-            Vector3 vector = attacker.Transform.position;
-            Vector3 vector2 = defender.Transform.position;
-            Presentation.PresentationWorldController.UnifyPositionCyclicity(vector, ref vector2);
+            Vector3 attackerCurrentPosition = attacker.Transform.position;
+            Vector3 defenderCurrentPosition = defender.Transform.position;
+            Presentation.PresentationWorldController.UnifyPositionCyclicity(attackerCurrentPosition, ref defenderCurrentPosition);
             Boolean isFight = !trajectoryInfo.Pair.IsFakePair;
             ChoreographyAttackTrajectory type = trajectoryInfo.Type;
             List<Vector3> path = new List<Vector3>();
@@ -3667,7 +3667,7 @@ namespace Cyrotor.Mercury.Presentation {
                 while (i < defender.FormationRow - 1 || breachStartPosition != Vector3.zero)
                 {
                     Vector3 breachPointPosition;
-                    if (!this.FindRowBreachPoint(attacker, breachStartPosition, defender, vector2, ref i, ref breachPointsByTime, out breachPointPosition))
+                    if (!this.FindRowBreachPoint(attacker, breachStartPosition, defender, defenderCurrentPosition, ref i, ref breachPointsByTime, out breachPointPosition))
                     {
                         // Failure here is the only way this method returns false, so only
                         // FrontThrough can be rejected.
@@ -3685,48 +3685,48 @@ namespace Cyrotor.Mercury.Presentation {
             {
                 // +1 for a right-side curve and -1 for left; this sign drives every lateral offset
                 // below.
-                Int32 num = (trajectoryInfo.SideDirection == DirectionFlag.Right) ? 1 : -1;
-                Int32 num2 = 0;
-                PresentationPawn presentationPawn = defender;
+                Int32 sideSign = (trajectoryInfo.SideDirection == DirectionFlag.Right) ? 1 : -1;
+                Int32 widestColumnOffset = 0;
+                PresentationPawn outermostFrontPawn = defender;
                 Int32 count = defender.PresentationUnit.Pawns.Count;
                 for (Int32 j = 0; j < count; j++)
                 {
-                    PresentationPawn presentationPawn2 = defender.PresentationUnit.Pawns[j];
+                    PresentationPawn otherPawn = defender.PresentationUnit.Pawns[j];
                     // Finds the pawn in front of the defender that lies furthest out on the chosen
                     // side. The curve must clear it.
-                    if (presentationPawn2.FormationRow < defender.FormationRow)
+                    if (otherPawn.FormationRow < defender.FormationRow)
                     {
-                        Int32 num3 = defender.FormationColumn - presentationPawn2.FormationColumn;
-                        Int32 num4 = Mathf.Abs(num3);
-                        if (num4 > num2 && Mathf.Sign((Single)num3) == (Single)num)
+                        Int32 columnOffset = defender.FormationColumn - otherPawn.FormationColumn;
+                        Int32 columnDistance = Mathf.Abs(columnOffset);
+                        if (columnDistance > widestColumnOffset && Mathf.Sign((Single)columnOffset) == (Single)sideSign)
                         {
-                            num2 = num4;
-                            presentationPawn = presentationPawn2;
+                            widestColumnOffset = columnDistance;
+                            outermostFrontPawn = otherPawn;
                         }
                     }
                 }
-                Vector3 position = presentationPawn.Transform.position;
-                Presentation.PresentationWorldController.UnifyPositionCyclicity(vector, ref position);
-                Vector3 normalized = (defenderUnitPosition - attackerUnitPosition).normalized;
-                Single num5 = Vector3.Angle(Vector3.forward, normalized);
-                Vector3 upVector = Matrix4x4.Rotate(Quaternion.Euler(90f * Vector3.up)) * (Vector4)normalized;
-                Matrix4x4 matrix4x = Matrix4x4.Rotate(Quaternion.Euler(num5 * Vector3.up));
-                Single x = (matrix4x * (Vector4)(attackerPosition - attackerUnitPosition)).x;
-                Single num6 = Mathf.Abs((matrix4x * (Vector4)(position - attackerUnitPosition)).x - x);
+                Vector3 position = outermostFrontPawn.Transform.position;
+                Presentation.PresentationWorldController.UnifyPositionCyclicity(attackerCurrentPosition, ref position);
+                Vector3 unitDirection = (defenderUnitPosition - attackerUnitPosition).normalized;
+                Single unitAngle = Vector3.Angle(Vector3.forward, unitDirection);
+                Vector3 upVector = Matrix4x4.Rotate(Quaternion.Euler(90f * Vector3.up)) * (Vector4)unitDirection;
+                Matrix4x4 unitRotation = Matrix4x4.Rotate(Quaternion.Euler(unitAngle * Vector3.up));
+                Single attackerLateralOffset = (unitRotation * (Vector4)(attackerPosition - attackerUnitPosition)).x;
+                Single lateralSpread = Mathf.Abs((unitRotation * (Vector4)(position - attackerUnitPosition)).x - attackerLateralOffset);
                 // Curvature grows by the lateral spread between the attacker and that outermost
                 // front pawn.
-                Single max = this.AttackTrajectorySideCurvature + num6;
-                Vector3 vector3 = (attackerPosition + defenderPosition) / 2f;
-                vector3 += upVector * (Single)num * max * RandomExtension.NextFloat(attacker.Random, this.CurveAttackRandomMultiplier);
-                path.Add(vector3);
+                Single max = this.AttackTrajectorySideCurvature + lateralSpread;
+                Vector3 curvePoint = (attackerPosition + defenderPosition) / 2f;
+                curvePoint += upVector * (Single)sideSign * max * RandomExtension.NextFloat(attacker.Random, this.CurveAttackRandomMultiplier);
+                path.Add(curvePoint);
                 if (type == ChoreographyAttackTrajectory.Back)
                 {
                     Int32 formationColumn = defender.FormationColumn;
                     PresentationPawn[][] pawnsGrid = defender.PresentationUnit.PawnsGrid;
-                    Int32 num7 = pawnsGrid[defender.FormationRow].Length;
+                    Int32 rowLength = pawnsGrid[defender.FormationRow].Length;
                     // Scans the defender's row toward the chosen side and keeps the last occupied
                     // column, so a back attack swings past the row's end.
-                    for (Int32 k = defender.FormationColumn; k >= 0 && k < num7; k += num)
+                    for (Int32 k = defender.FormationColumn; k >= 0 && k < rowLength; k += sideSign)
                     {
                         if (pawnsGrid[defender.FormationRow][k] != null)
                         {
@@ -3734,20 +3734,20 @@ namespace Cyrotor.Mercury.Presentation {
                         }
                     }
                     max += Mathf.Abs(defender.FormationColumn - formationColumn);
-                    Vector3 vector4 = upVector * (Single)num * max * RandomExtension.NextFloat(attacker.Random, this.CurveAttackRandomMultiplier);
-                    Vector3 vector5 = normalized * this.AttackTrajectoryBackCurvature * RandomExtension.NextFloat(attacker.Random, this.CurveAttackRandomMultiplier) * attacker.HalfRadius;
-                    path.Add(defenderPosition + vector4);
-                    path.Add(defenderPosition + vector4 + vector5);
-                    path.Add(defenderPosition + vector5 - upVector * (Single)num * defender.SphereCollider.radius);
+                    Vector3 sideOffset = upVector * (Single)sideSign * max * RandomExtension.NextFloat(attacker.Random, this.CurveAttackRandomMultiplier);
+                    Vector3 backOffset = unitDirection * this.AttackTrajectoryBackCurvature * RandomExtension.NextFloat(attacker.Random, this.CurveAttackRandomMultiplier) * attacker.HalfRadius;
+                    path.Add(defenderPosition + sideOffset);
+                    path.Add(defenderPosition + sideOffset + backOffset);
+                    path.Add(defenderPosition + backOffset - upVector * (Single)sideSign * defender.SphereCollider.radius);
                 }
             }
 
             // Adds a point pushed away from the defender's current spot when the target is its
             // destination rather than its position. Back paths skip this.
-            if (type != ChoreographyAttackTrajectory.Back && defenderPosition != vector2 && Vector3.Distance(attackerPosition, defenderPosition) > FaceOffPushBackDistanceFight)
+            if (type != ChoreographyAttackTrajectory.Back && defenderPosition != defenderCurrentPosition && Vector3.Distance(attackerPosition, defenderPosition) > FaceOffPushBackDistanceFight)
             {
-                Vector3 normalized2 = PawnHelper.Flatten(defenderPosition - vector2).normalized;
-                path.Add(defenderPosition + normalized2 * FaceOffPushBackDistanceFight);
+                Vector3 pushBackDirection = PawnHelper.Flatten(defenderPosition - defenderCurrentPosition).normalized;
+                path.Add(defenderPosition + pushBackDirection * FaceOffPushBackDistanceFight);
             }
             path.Add(defenderPosition);
             if (isFight)
@@ -3765,39 +3765,39 @@ namespace Cyrotor.Mercury.Presentation {
         {
             Vector3 position = attacker.Transform.position;
             PresentationUnit presentationUnit = target.PresentationUnit;
-            Int32 num = target.FormationRow;
+            Int32 nearestRow = target.FormationRow;
             Vector3 direction = targetPosition - attackerPosition;
             Ray ray = new Ray(attackerPosition, direction);
             Single magnitude = direction.magnitude;
-            PresentationPawn presentationPawn = null;
-            Single num2 = Single.MaxValue;
+            PresentationPawn blockingPawn = null;
+            Single nearestDistance = Single.MaxValue;
             Int32 count = presentationUnit.Pawns.Count;
             for (Int32 i = 0; i < count; i++)
             {
-                PresentationPawn presentationPawn2 = presentationUnit.Pawns[i];
+                PresentationPawn candidate = presentationUnit.Pawns[i];
                 RaycastHit raycastHit;
-                if (presentationPawn2 != null && presentationPawn2 != target && presentationPawn2.FormationRow > reachableRow && presentationPawn2.SphereCollider != null && presentationPawn2.SphereCollider.Raycast(ray, out raycastHit, magnitude))
+                if (candidate != null && candidate != target && candidate.FormationRow > reachableRow && candidate.SphereCollider != null && candidate.SphereCollider.Raycast(ray, out raycastHit, magnitude))
                 {
-                    Vector3 vector2 = presentationPawn2.Transform.position;
-                    Presentation.PresentationWorldController.UnifyPositionCyclicity(position, ref vector2);
-                    Single num3 = Vector3.Distance(vector2, targetPosition);
-                    if (presentationPawn2.FormationRow < num || (presentationPawn2.FormationRow == num && num3 < num2))
+                    Vector3 candidatePosition = candidate.Transform.position;
+                    Presentation.PresentationWorldController.UnifyPositionCyclicity(position, ref candidatePosition);
+                    Single candidateDistance = Vector3.Distance(candidatePosition, targetPosition);
+                    if (candidate.FormationRow < nearestRow || (candidate.FormationRow == nearestRow && candidateDistance < nearestDistance))
                     {
-                        presentationPawn = presentationPawn2;
-                        num = presentationPawn.FormationRow;
-                        num2 = num3;
+                        blockingPawn = candidate;
+                        nearestRow = blockingPawn.FormationRow;
+                        nearestDistance = candidateDistance;
                     }
                 }
             }
-            if (presentationPawn == null)
+            if (blockingPawn == null)
             {
                 reachableRow = target.FormationRow;
                 breachPoint = Vector3.zero;
             }
             else
             {
-                reachableRow = presentationPawn.FormationRow;
-                breachPoint = this.CircumventPawn(attacker, attackerPosition, presentationPawn, targetPosition, ref breachPointsByTime);
+                reachableRow = blockingPawn.FormationRow;
+                breachPoint = this.CircumventPawn(attacker, attackerPosition, blockingPawn, targetPosition, ref breachPointsByTime);
                 if (breachPoint == Vector3.zero)
                 {
                     return false;
@@ -3812,93 +3812,93 @@ namespace Cyrotor.Mercury.Presentation {
             Transform transform = attacker.PresentationUnit.Formation.Transform;
             Single halfRadius = attacker.HalfRadius;
             Int32 formationRow = defenderObstacle.FormationRow;
-            PresentationPawn[] array = defenderObstacle.PresentationUnit.PawnsGrid[formationRow];
+            PresentationPawn[] obstacleRowPawns = defenderObstacle.PresentationUnit.PawnsGrid[formationRow];
             // One bit per pairing of attacker row and obstacle row, at position attackerRow +
             // obstacleRow. For example, rows 1 and 2 give the mask 0b1000. The byte only holds
             // sums up to 7.
-            Byte b = (Byte)(1 << attacker.FormationRow + defenderObstacle.FormationRow);
-            Vector3 vector = Vector3.zero;
-            Single num2 = 0f;
-            Int32 num3 = 0;
+            Byte rowPairMask = (Byte)(1 << attacker.FormationRow + defenderObstacle.FormationRow);
+            Vector3 bestBreachPoint = Vector3.zero;
+            Single bestCost = 0f;
+            Int32 bestHalfColumn = 0;
             for (Int32 i = 0; i < 2; i++)
             {
-                Boolean flag = false;
-                Int32 num4 = (i == 0) ? 1 : -1;
+                Boolean reachedRowEnd = false;
+                Int32 walkStep = (i == 0) ? 1 : -1;
                 // Walks half-column indices: even values are pawn slots and odd values are the
                 // gaps between them. For column 2, the walk starts at 5 (right gap) when i is 0
                 // and at 3 (left gap) when i is 1.
-                Int32 num5 = defenderObstacle.FormationColumn * 2 + num4;
-                while (!flag)
+                Int32 halfColumn = defenderObstacle.FormationColumn * 2 + walkStep;
+                while (!reachedRowEnd)
                 {
-                    Boolean flag2 = num5 % 2 != 0;
+                    Boolean isGap = halfColumn % 2 != 0;
                     // Converts the half-column index back to a slot. Adding i rounds the left walk
                     // onto the slot it came from.
-                    Int32 num6 = (Int32)((num5 + i) / 2f);
+                    Int32 slotColumn = (Int32)((halfColumn + i) / 2f);
                     // -1 and 2 * length - 1 are the gaps outside the row's ends; reaching either
                     // ends this direction's walk.
-                    flag = (num5 == -1 || num5 == array.Length * 2 - 1);
-                    Vector2Int key = new Vector2Int(formationRow, num5);
-                    Byte b2;
+                    reachedRowEnd = (halfColumn == -1 || halfColumn == obstacleRowPawns.Length * 2 - 1);
+                    Vector2Int key = new Vector2Int(formationRow, halfColumn);
+                    Byte usedMask;
                     // Skips a gap already used by another attacker with the same row pairing, so
                     // two paths do not breach through the same hole.
-                    if (!breachPointsByTime.TryGetValue(key, out b2) || (b2 & b) != b)
+                    if (!breachPointsByTime.TryGetValue(key, out usedMask) || (usedMask & rowPairMask) != rowPairMask)
                     {
-                        Vector3 item = Vector3.zero;
-                        Vector3 defenderPosition = this.GetDefenderPosition(array, defenderObstacle, num6, formationRow);
+                        Vector3 candidatePoint = Vector3.zero;
+                        Vector3 defenderPosition = this.GetDefenderPosition(obstacleRowPawns, defenderObstacle, slotColumn, formationRow);
                         Presentation.PresentationWorldController.UnifyPositionCyclicity(position, ref defenderPosition);
-                        if (!flag2)
+                        if (!isGap)
                         {
-                            if (array[num6] == null)
+                            if (obstacleRowPawns[slotColumn] == null)
                             {
-                                item = defenderPosition;
+                                candidatePoint = defenderPosition;
                             }
                         }
-                        else if (!flag)
+                        else if (!reachedRowEnd)
                         {
-                            Vector3 defenderPosition2 = this.GetDefenderPosition(array, defenderObstacle, num6 + num4, formationRow);
-                            Presentation.PresentationWorldController.UnifyPositionCyclicity(position, ref defenderPosition2);
+                            Vector3 nextDefenderPosition = this.GetDefenderPosition(obstacleRowPawns, defenderObstacle, slotColumn + walkStep, formationRow);
+                            Presentation.PresentationWorldController.UnifyPositionCyclicity(position, ref nextDefenderPosition);
                             // A gap counts only if the neighbours are at least half the attacker's
                             // radius apart.
-                            if (Vector3.Distance(defenderPosition, defenderPosition2) >= halfRadius)
+                            if (Vector3.Distance(defenderPosition, nextDefenderPosition) >= halfRadius)
                             {
-                                item = (defenderPosition + defenderPosition2) / 2f;
+                                candidatePoint = (defenderPosition + nextDefenderPosition) / 2f;
                             }
                         }
                         else
                         {
                             // At a row end, the breach point is pushed outward by half the
                             // attacker's radius along the formation's right axis.
-                            item = defenderPosition + transform.right * halfRadius * (Single)(-num4);
+                            candidatePoint = defenderPosition + transform.right * halfRadius * (Single)(-walkStep);
                         }
-                        if (item != Vector3.zero)
+                        if (candidatePoint != Vector3.zero)
                         {
                             // Cost is the mean of the distances to target and to attacker; the
                             // cheapest gap across both directions wins.
-                            Single num7 = (Vector3.Distance(item, targetPosition) + Vector3.Distance(item, attackerPosition)) / 2f;
-                            if (vector == Vector3.zero || num7 < num2)
+                            Single cost = (Vector3.Distance(candidatePoint, targetPosition) + Vector3.Distance(candidatePoint, attackerPosition)) / 2f;
+                            if (bestBreachPoint == Vector3.zero || cost < bestCost)
                             {
-                                vector = item;
-                                num2 = num7;
-                                num3 = num5;
+                                bestBreachPoint = candidatePoint;
+                                bestCost = cost;
+                                bestHalfColumn = halfColumn;
                             }
                         }
                     }
-                    num5 += num4;
+                    halfColumn += walkStep;
                 }
             }
-            if (vector != Vector3.zero)
+            if (bestBreachPoint != Vector3.zero)
             {
-                Vector2Int key2 = new Vector2Int(formationRow, num3);
-                if (!breachPointsByTime.ContainsKey(key2))
+                Vector2Int bestKey = new Vector2Int(formationRow, bestHalfColumn);
+                if (!breachPointsByTime.ContainsKey(bestKey))
                 {
-                    breachPointsByTime.Add(key2, 0);
+                    breachPointsByTime.Add(bestKey, 0);
                 }
                 // Records the chosen gap for this row pairing, so later calls skip it through the
                 // check above.
-                breachPointsByTime[key2] |= b;
+                breachPointsByTime[bestKey] |= rowPairMask;
             }
             // Vector3.zero means no passable gap was found.
-            return vector;
+            return bestBreachPoint;
         }
 
         private Vector3 GetDefenderPosition(PresentationPawn[] defenderUnitRow, PresentationPawn defender, Int32 columnIndex, Int32 defenderRow)
@@ -3915,64 +3915,64 @@ namespace Cyrotor.Mercury.Presentation {
         #region Sound
         public static Single[] ExtractProjectileTimes(MecanimEventData mecanimEventData, Boolean isSimpleAttack, Boolean canUseAlt)
         {
-            Int32 num;
-            Int32 num2;
-            Single[] array;
+            Int32 endIndex;
+            Int32 startIndex;
+            Single[] projectileTimes;
             if (isSimpleAttack)
             {
                 // Simple attacks read entries 2–3, or 2–5 with the alt variant, into a 4-slot
                 // array. Other attacks read 0–1 into 2 slots. A simple attack without alt leaves
                 // slots 2–3 at 0.
-                num = ((!canUseAlt) ? 4 : 6);
-                num2 = 2;
-                array = new Single[4];
+                endIndex = ((!canUseAlt) ? 4 : 6);
+                startIndex = 2;
+                projectileTimes = new Single[4];
             }
             else
             {
-                num = 2;
-                num2 = 0;
-                array = new Single[2];
+                endIndex = 2;
+                startIndex = 0;
+                projectileTimes = new Single[2];
             }
             if (mecanimEventData == null)
             {
-                return array;
+                return projectileTimes;
             }
-            Int32 num3 = mecanimEventData.Data.Length;
-            Int32 num4 = 0;
-            for (Int32 i = num2; i < num; i++)
+            Int32 entryCount = mecanimEventData.Data.Length;
+            Int32 slotIndex = 0;
+            for (Int32 i = startIndex; i < endIndex; i++)
             {
-                Int32 num5 = PresentationChoreographyController.PreparedAttackStateNames[i];
-                Single num6 = -1f;
-                for (Int32 j = 0; j < num3; j++)
+                Int32 stateNameHash = PresentationChoreographyController.PreparedAttackStateNames[i];
+                Single projectileTime = -1f;
+                for (Int32 j = 0; j < entryCount; j++)
                 {
                     MecanimEventData.MecanimEntry mecanimEntry = mecanimEventData.Data[j];
-                    if (mecanimEntry.NameHash == num5)
+                    if (mecanimEntry.NameHash == stateNameHash)
                     {
-                        Int32 num7 = 0;
+                        Int32 eventIndex = 0;
                         Int32 length = mecanimEntry.Events.Length;
-                        while (num7 < length)
+                        while (eventIndex < length)
                         {
-                            MecanimEvent mecanimEvent = mecanimEntry.Events[num7];
+                            MecanimEvent mecanimEvent = mecanimEntry.Events[eventIndex];
                             if ((mecanimEvent.TypeFlags & MecanimEvent.EventFlags.Alteration) != MecanimEvent.EventFlags.None && mecanimEvent.Alteration.AlterationType == MecanimEvent.AlterationType.FireProjectile)
                             {
-                                num6 = mecanimEvent.NormalizedTime;
+                                projectileTime = mecanimEvent.NormalizedTime;
                                 break;
                             }
-                            num7++;
+                            eventIndex++;
                         }
                         break;
                     }
                 }
                 // A state without a FireProjectile event logs an error and fires at time 0.
-                if (num6 == -1f)
+                if (projectileTime == -1f)
                 {
-                    num6 = 0f;
+                    projectileTime = 0f;
                     Diagnostics.LogError("'" + mecanimEventData.name + "' is missing a FireProjectile event for state '" + PresentationChoreographyController.GetPreparedAttackStateName(i) + "'.");
                 }
-                array[num4] = num6;
-                num4++;
+                projectileTimes[slotIndex] = projectileTime;
+                slotIndex++;
             }
-            return array;
+            return projectileTimes;
         }
 
         /// <summary>
