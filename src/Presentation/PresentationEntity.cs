@@ -133,9 +133,9 @@ namespace Cyrotor.Mercury.Presentation
     /// </summary>
     protected static bool TitleOnGUI(string label, ref bool isExpanded)
     {
-      float num = 18f;
-      Rect rect = GUILayoutUtility.GetRect(0f, num);
-      rect.height = num;
+      float headerHeight = 18f;
+      Rect rect = GUILayoutUtility.GetRect(0f, headerHeight);
+      rect.height = headerHeight;
       // The style is built lazily once and shared, because a white background texture lets
       // GUI.color tint the box.
       if (PresentationEntity.colorBlockStyle == null)

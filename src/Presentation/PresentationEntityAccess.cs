@@ -17,16 +17,16 @@ namespace Cyrotor.Mercury.Presentation
       // than 0.
       this.Content = new PresentationEntityAccess<T>.EntityAccess[(int)size];
       PresentationEntityAccess<T>.EntityAccess emptyAccess = new PresentationEntityAccess<T>.EntityAccess(true);
-      for (ulong num = 0UL; num < (ulong)size; num += 1UL)
+      for (ulong slotIndex = 0UL; slotIndex < (ulong)size; slotIndex += 1UL)
       {
-        this.Content[(int)num] = emptyAccess;
+        this.Content[(int)slotIndex] = emptyAccess;
       }
     }
 
     public void Release(PresentationEntity.ReleasePolicy releasePolicy)
     {
-      int num = this.Content.Length;
-      for (int i = 0; i < num; i++)
+      int slotCount = this.Content.Length;
+      for (int i = 0; i < slotCount; i++)
       {
         this.Content[i].ReleaseEntity(releasePolicy);
       }
@@ -34,16 +34,16 @@ namespace Cyrotor.Mercury.Presentation
 
     public void ResizeIFN(int size)
     {
-      int num = this.Content.Length;
-      if (num >= size)
+      int currentLength = this.Content.Length;
+      if (currentLength >= size)
       {
         return;
       }
       // Grows by at least 256 slots to avoid frequent resizes. From a length of 10, a request for
       // 20 grows to 266, and new slots are marked empty.
-      int num2 = Math.Max(num + 256, size);
-      Array.Resize<PresentationEntityAccess<T>.EntityAccess>(ref this.Content, num2);
-      for (int i = num; i < num2; i++)
+      int newLength = Math.Max(currentLength + 256, size);
+      Array.Resize<PresentationEntityAccess<T>.EntityAccess>(ref this.Content, newLength);
+      for (int i = currentLength; i < newLength; i++)
       {
         this.Content[i] = new PresentationEntityAccess<T>.EntityAccess(true);
       }
@@ -67,10 +67,10 @@ namespace Cyrotor.Mercury.Presentation
 
     public T FindByPosition(WorldPosition worldPosition)
     {
-      int num = worldPosition.ToTileIndex();
+      int tileIndex = worldPosition.ToTileIndex();
       for (int i = 0; i < this.Content.Length; i++)
       {
-        if (num == this.Content[i].TileIndex)
+        if (tileIndex == this.Content[i].TileIndex)
         {
           return this.Content[i].Entity;
         }
@@ -99,45 +99,45 @@ namespace Cyrotor.Mercury.Presentation
       }
       for (int i = 0; i < count; i++)
       {
-        int num = positions[i].ToTileIndex();
-        PresentationEntityAccess<T>.tileIndexCache[i] = num;
+        int positionTileIndex = positions[i].ToTileIndex();
+        PresentationEntityAccess<T>.tileIndexCache[i] = positionTileIndex;
       }
       AllocFreeSorter.Sort<int>(PresentationEntityAccess<T>.tileIndexCache, count, PresentationEntityAccess<T>.compareIntDelegate);
       // The smallest and largest tiles bound the check; empty slots with tile -1 fall outside that
       // range because tile indices are non-negative.
-      int num2 = PresentationEntityAccess<T>.tileIndexCache[0];
-      int num3 = PresentationEntityAccess<T>.tileIndexCache[count - 1];
-      int num4 = this.Content.Length;
-      for (int i = 0; i < num4; i++)
+      int minTileIndex = PresentationEntityAccess<T>.tileIndexCache[0];
+      int maxTileIndex = PresentationEntityAccess<T>.tileIndexCache[count - 1];
+      int slotCount = this.Content.Length;
+      for (int i = 0; i < slotCount; i++)
       {
         PresentationEntityAccess<T>.EntityAccess entityAccess = this.Content[i];
         int tileIndex = entityAccess.TileIndex;
-        bool flag = false;
-        if (tileIndex >= num2 && tileIndex <= num3)
+        bool isInPositions = false;
+        if (tileIndex >= minTileIndex && tileIndex <= maxTileIndex)
         {
           int j = 0;
-          int num5 = count;
-          while (j < num5)
+          int high = count;
+          while (j < high)
           {
-            int num6 = (j + num5) / 2;
-            int num7 = PresentationEntityAccess<T>.tileIndexCache[num6];
-            if (tileIndex == num7)
+            int middle = (j + high) / 2;
+            int middleTileIndex = PresentationEntityAccess<T>.tileIndexCache[middle];
+            if (tileIndex == middleTileIndex)
             {
-              flag = true;
+              isInPositions = true;
               break;
             }
-            if (num7 < tileIndex)
+            if (middleTileIndex < tileIndex)
             {
-              j = num6 + 1;
+              j = middle + 1;
             }
             else
             {
-              num5 = num6;
+              high = middle;
             }
           }
         }
         // The implicit bool test skips slots whose entity is missing or destroyed.
-        if (flag && entityAccess.Entity)
+        if (isInPositions && entityAccess.Entity)
         {
           entities.Add(entityAccess.Entity);
         }
@@ -162,11 +162,11 @@ namespace Cyrotor.Mercury.Presentation
     /// </summary>
     public void FillEntityAtPosition(WorldPosition worldPosition, List<PresentationEntity> entities)
     {
-      int num = worldPosition.ToTileIndex();
-      int num2 = this.Content.Length;
-      for (int i = 0; i < num2; i++)
+      int tileIndex = worldPosition.ToTileIndex();
+      int slotCount = this.Content.Length;
+      for (int i = 0; i < slotCount; i++)
       {
-        if (num == this.Content[i].TileIndex)
+        if (tileIndex == this.Content[i].TileIndex)
         {
           entities.Add(this.Content[i].Entity);
         }
