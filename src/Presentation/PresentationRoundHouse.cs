@@ -48,15 +48,15 @@ public class PresentationRoundHouse : PresentationEntityLevelBuild
 	public void UpdateFromRoundHouseInfo(ref RoundHouseInfo roundHouseInfo, bool isStartOrEmpireChange)
 	{
 		// All three flags are computed against the stored state before any of it is updated.
-		bool flag = base.WorldPosition.ToTileIndex() != roundHouseInfo.TileIndex;
-		bool flag2 = healthRatio != roundHouseInfo.RansackHealthRatio;
-		bool num = era != roundHouseInfo.BuyerEraIndex;
+		bool hasTileChanged = base.WorldPosition.ToTileIndex() != roundHouseInfo.TileIndex;
+		bool hasHealthChanged = healthRatio != roundHouseInfo.RansackHealthRatio;
+		bool hasEraChanged = era != roundHouseInfo.BuyerEraIndex;
 		// No effect is replayed when neither tile, ransack health nor era differs.
-		if (!flag && !flag2 && !num)
+		if (!hasTileChanged && !hasHealthChanged && !hasEraChanged)
 		{
 			return;
 		}
-		if (flag)
+		if (hasTileChanged)
 		{
 			UpdatePosition(new WorldPosition(roundHouseInfo.TileIndex));
 		}
@@ -67,7 +67,7 @@ public class PresentationRoundHouse : PresentationEntityLevelBuild
 		{
 			eventNameEnum = HgFxAnchorComponent.EventNameEnum.Start;
 		}
-		if (num)
+		if (hasEraChanged)
 		{
 			eventNameEnum = HgFxAnchorComponent.EventNameEnum.Replacing;
 			era = roundHouseInfo.BuyerEraIndex;
@@ -75,7 +75,7 @@ public class PresentationRoundHouse : PresentationEntityLevelBuild
 		}
 		// A health change wins over Replacing or Start. Lower health plays Ransack, higher plays
 		// Created, and an equal ratio keeps the earlier event.
-		if (flag2)
+		if (hasHealthChanged)
 		{
 			if (roundHouseInfo.RansackHealthRatio < healthRatio)
 			{

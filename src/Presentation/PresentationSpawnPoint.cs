@@ -44,14 +44,14 @@ public class PresentationSpawnPoint : PresentationEntityLevelBuild
 	{
 		// buildingVisualAffinity is neither compared nor refreshed here, so it keeps its creation
 		// value.
-		bool num = visualAffinity != spawnPointInfo.VisualAffinity;
-		bool flag = era != spawnPointInfo.Era;
-		bool flag2 = base.WorldPosition.ToTileIndex() != spawnPointInfo.TileIndex;
-		if (num || flag || flag2)
+		bool hasVisualAffinityChanged = visualAffinity != spawnPointInfo.VisualAffinity;
+		bool hasEraChanged = era != spawnPointInfo.Era;
+		bool hasTileChanged = base.WorldPosition.ToTileIndex() != spawnPointInfo.TileIndex;
+		if (hasVisualAffinityChanged || hasEraChanged || hasTileChanged)
 		{
 			visualAffinity = spawnPointInfo.VisualAffinity;
 			era = spawnPointInfo.Era;
-			if (flag2)
+			if (hasTileChanged)
 			{
 				UpdatePosition(new WorldPosition(spawnPointInfo.TileIndex));
 			}
