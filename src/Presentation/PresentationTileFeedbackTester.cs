@@ -84,19 +84,19 @@ namespace Cyrotor.Mercury.Presentation
 					Presentation.PresentationTileFeedbackController.StopFeedback(ref this.currentFxIndex, 0f);
 					this.idstaticString = new StaticString(this.Id);
 				}
-				int num;
-				float num2;
-				this.ComputeInfo(out num, out num2);
+				int nextTileIndex;
+				float nextAngle;
+				this.ComputeInfo(out nextTileIndex, out nextAngle);
 				// Any change in tile, angle, effect choice, value or loaded definition restarts
 				// the effect. The fields are copied before StopOrReplace because the replace call
 				// reads the current tile and angle, not the inspector values.
-				if (this.currentTileIndex != num || this.currentTileFeedback != this.TileFeedback || this.currentIconTileFeedback != this.IconTileFeedback || this.currentTileFeedbackDefinition != this.loadedTileFeedbackDefinition || this.currentAngle != num2 || this.currentNumericalValue0 != this.NumericalValue0)
+				if (this.currentTileIndex != nextTileIndex || this.currentTileFeedback != this.TileFeedback || this.currentIconTileFeedback != this.IconTileFeedback || this.currentTileFeedbackDefinition != this.loadedTileFeedbackDefinition || this.currentAngle != nextAngle || this.currentNumericalValue0 != this.NumericalValue0)
 				{
-					this.currentTileIndex = num;
+					this.currentTileIndex = nextTileIndex;
 					this.currentTileFeedback = this.TileFeedback;
 					this.currentIconTileFeedback = this.IconTileFeedback;
 					this.currentTileFeedbackDefinition = this.loadedTileFeedbackDefinition;
-					this.currentAngle = num2;
+					this.currentAngle = nextAngle;
 					this.currentNumericalValue0 = NumericalValue0;
 					this.StopOrReplace();
 				}
@@ -178,8 +178,8 @@ namespace Cyrotor.Mercury.Presentation
 			Vector3 position = transform.position;
 			// The position is first brought into the map's wrapped width, so a tile index is found
 			// for points past the seam.
-			Vector3 position2 = TerrainHexagonMath.RemoveCyclicity(Presentation.WorldMapProvider.MapWidth, position);
-			Hexagon.OffsetCoords offsetCoords = TerrainHexagonMath.PlanePositionToOffsetHex(new Vector2(position2.x, position2.z));
+			Vector3 wrappedPosition = TerrainHexagonMath.RemoveCyclicity(Presentation.WorldMapProvider.MapWidth, position);
+			Hexagon.OffsetCoords offsetCoords = TerrainHexagonMath.PlanePositionToOffsetHex(new Vector2(wrappedPosition.x, wrappedPosition.z));
 			global::Cyrotor.Mercury.WorldPosition worldPosition = new global::Cyrotor.Mercury.WorldPosition(offsetCoords.Column, offsetCoords.Row);
 			nextTileIndex = worldPosition.ToTileIndex();
 			// Only the yaw is used. Tilt or roll of the object does not turn the effect.

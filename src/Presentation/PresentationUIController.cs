@@ -141,14 +141,14 @@ namespace Cyrotor.Mercury.Presentation
             // throws.
             this.resourcesDefinitions = new Cyrotor.Mercury.Data.Simulation.ResourceDefinition[32];
 
-            ResourceDefinition[] resourceDefinitions2 = resourceDefinitions.GetValues();
+            ResourceDefinition[] definitions = resourceDefinitions.GetValues();
             // Min/max sentinels: if no luxury definition exists, Starting stays int.MaxValue and
             // Ending int.MinValue, an empty range.
             this.StartingLuxuryResourceIndex = int.MaxValue;
             this.EndingLuxuryResourceIndex = int.MinValue;
-            for (int i = 0, num = resourceDefinitions2.Length; i < num; i++)
+            for (int i = 0, definitionCount = definitions.Length; i < definitionCount; i++)
             {
-                ResourceDefinition resourceDefinition = resourceDefinitions2[i];
+                ResourceDefinition resourceDefinition = definitions[i];
                 int resourceType = (int)resourceDefinition.ResourceType;
                 // On a duplicate resource type the first definition kept wins; later ones are only
                 // logged.
