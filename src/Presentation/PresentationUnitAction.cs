@@ -162,9 +162,9 @@ namespace Cyrotor.Mercury.Presentation
             {
                 return;
             }
-            foreach (KeyValuePair<int, List<PawnAction>> keyValuePair in choreographyPawnActionsDictionary)
+            foreach (KeyValuePair<int, List<PawnAction>> groupEntry in choreographyPawnActionsDictionary)
             {
-                List<PawnAction> pawnActions = keyValuePair.Value;
+                List<PawnAction> pawnActions = groupEntry.Value;
                 if (pawnActions != null)
                 {
                     int count = pawnActions.Count;
@@ -192,9 +192,9 @@ namespace Cyrotor.Mercury.Presentation
                 // flag.
                 return IsBlockingAction;
             }
-            foreach (KeyValuePair<int, List<PawnAction>> keyValuePair in choreographyPawnActionsDictionary)
+            foreach (KeyValuePair<int, List<PawnAction>> groupEntry in choreographyPawnActionsDictionary)
             {
-                List<PawnAction> pawnActions = keyValuePair.Value;
+                List<PawnAction> pawnActions = groupEntry.Value;
                 // Every list in the dictionary is assumed to be non-null here, unlike in the draw
                 // and dump loops, which skip null lists.
                 for (int i = pawnActions.Count - 1; i >= 0; i--)
@@ -222,8 +222,8 @@ namespace Cyrotor.Mercury.Presentation
             if (choreographyPawnActionsDictionary == null || !choreographyPawnActionsDictionary.TryGetValue(group, out pawnActions)) {
                 return null;
             }
-            int num = pawnActions.Count;
-            for (int i = 0; i < num; i++)
+            int actionCount = pawnActions.Count;
+            for (int i = 0; i < actionCount; i++)
             {
                 PawnAction pawnAction = pawnActions[i];
                 // Returns the first live action of the given type for the pawn. Ended or
@@ -248,9 +248,9 @@ namespace Cyrotor.Mercury.Presentation
             {
                 return;
             }
-            foreach (KeyValuePair<int, List<PawnAction>> keyValuePair in choreographyPawnActionsDictionary)
+            foreach (KeyValuePair<int, List<PawnAction>> groupEntry in choreographyPawnActionsDictionary)
             {
-                int key = keyValuePair.Key;
+                int key = groupEntry.Key;
                 StartNextPawnActions(0, key);
             }
         }
@@ -267,18 +267,18 @@ namespace Cyrotor.Mercury.Presentation
             }
             this.hasCreatedNewPawnActionGroup = false;
             int frameCount = Time.frameCount;
-            bool flag = true;
+            bool noActionUpdated = true;
             // Stays true only if no pawn action in any group was updated or started this frame;
             // when it is still true after the loop, OnPawnActionsEnd fires.
-            foreach (KeyValuePair<int, List<PawnAction>> keyValuePair in choreographyPawnActionsDictionary)
+            foreach (KeyValuePair<int, List<PawnAction>> groupEntry in choreographyPawnActionsDictionary)
             {
-                int key = keyValuePair.Key;
-                List<PawnAction> value = keyValuePair.Value;
-                bool flag2 = false;
-                bool flag3 = false;
-                for (int i = 0; i < value.Count; i++)
+                int key = groupEntry.Key;
+                List<PawnAction> groupActions = groupEntry.Value;
+                bool isBlocked = false;
+                bool hasGroupStarted = false;
+                for (int i = 0; i < groupActions.Count; i++)
                 {
-                    PawnAction pawnAction = value[i];
+                    PawnAction pawnAction = groupActions[i];
                     if (pawnAction != null)
                     {
                         // A group may only start its Created actions once its first action has run
@@ -286,7 +286,7 @@ namespace Cyrotor.Mercury.Presentation
                         // StartPawnActions call.
                         if (i == 0 && (pawnAction.ActionStatus == ActionStatus.Running || pawnAction.ActionStatus == ActionStatus.Ended))
                         {
-                            flag3 = true;
+                            hasGroupStarted = true;
                         }
                         // LastFrameUpdated keeps an action from being updated twice in one frame,
                         // which can happen when the method calls itself again after a new group
@@ -302,7 +302,7 @@ namespace Cyrotor.Mercury.Presentation
                                 // and no frame is left idle.
                                 if (pawnAction.ActionStatus == ActionStatus.Ended)
                                 {
-                                    if (i + 1 < value.Count)
+                                    if (i + 1 < groupActions.Count)
                                     {
                                         this.StartNextPawnActions(i + 1, key);
                                     }
@@ -310,18 +310,18 @@ namespace Cyrotor.Mercury.Presentation
                                 }
                                 if (pawnAction.IsBlockingAction)
                                 {
-                                    flag2 = true;
+                                    isBlocked = true;
                                 }
                             }
-                            else if (pawnAction.ActionStatus == ActionStatus.Created && !flag2 && flag3)
+                            else if (pawnAction.ActionStatus == ActionStatus.Created && !isBlocked && hasGroupStarted)
                             {
                                 this.StartNextPawnActions(i, key);
                                 if (pawnAction.IsBlockingAction)
                                 {
-                                    flag2 = true;
+                                    isBlocked = true;
                                 }
                             }
-                            flag = false;
+                            noActionUpdated = false;
                         }
                     }
                 }
@@ -334,7 +334,7 @@ namespace Cyrotor.Mercury.Presentation
                     return;
                 }
             }
-            if (flag)
+            if (noActionUpdated)
             {
                 this.OnPawnActionsEnd();
             }
@@ -350,13 +350,13 @@ namespace Cyrotor.Mercury.Presentation
             {
                 return;
             }
-            foreach (KeyValuePair<int, List<PawnAction>> keyValuePair in choreographyPawnActionsDictionary)
+            foreach (KeyValuePair<int, List<PawnAction>> groupEntry in choreographyPawnActionsDictionary)
             {
                 // Only groups numbered 100 or higher are cleared. Lower groups keep their
                 // unfinished actions of this pawn.
-                if (keyValuePair.Key >= 100)
+                if (groupEntry.Key >= 100)
                 {
-                    List<PawnAction> pawnActions = keyValuePair.Value;
+                    List<PawnAction> pawnActions = groupEntry.Value;
                     if (pawnActions != null)
                     {
                         int count = pawnActions.Count;
