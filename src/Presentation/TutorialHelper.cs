@@ -2616,38 +2616,38 @@ namespace Cyrotor.Mercury.Presentation
 		public static void InitializeConstructibleSlotItemTags()
 		{
 			constructibleTagsDictionary = new Dictionary<StaticString, StaticString[]>();
-			List<StaticString> list = new List<StaticString>();
+			List<StaticString> tags = new List<StaticString>();
 			IDatabase<ConstructibleDefinition> constructibleDatabase = Databases.GetDatabase<ConstructibleDefinition>();
 			IDatabase<PointOfInterestDefinition> pointOfInterestDatabase = Databases.GetDatabase<PointOfInterestDefinition>();
-			foreach (ConstructibleDefinition item in constructibleDatabase)
+			foreach (ConstructibleDefinition constructibleDefinition in constructibleDatabase)
 			{
-				list.Clear();
-				list.Add(item.Name);
-				list.Add(TutorialTags.ConstructibleTag);
-				if (item is ExtensionDistrictDefinition extensionDistrictDefinition)
+				tags.Clear();
+				tags.Add(constructibleDefinition.Name);
+				tags.Add(TutorialTags.ConstructibleTag);
+				if (constructibleDefinition is ExtensionDistrictDefinition extensionDistrictDefinition)
 				{
-					list.Add(TutorialTags.ConstructibleExtensionTag);
-					if (TutorialTags.IsFIMSExtensionDefinition(item.Name))
+					tags.Add(TutorialTags.ConstructibleExtensionTag);
+					if (TutorialTags.IsFIMSExtensionDefinition(constructibleDefinition.Name))
 					{
-						list.Add(TutorialTags.ConstructibleFIMSTag);
-						list.Add(TutorialTags.ConstructibleExtendedFIMSTag);
+						tags.Add(TutorialTags.ConstructibleFIMSTag);
+						tags.Add(TutorialTags.ConstructibleExtendedFIMSTag);
 					}
-					if (item.FactionPrerequisite.Operator != FactionPrerequisite.Operators.None && item.FactionPrerequisite.FactionNames.Length != 0)
+					if (constructibleDefinition.FactionPrerequisite.Operator != FactionPrerequisite.Operators.None && constructibleDefinition.FactionPrerequisite.FactionNames.Length != 0)
 					{
-						list.Add(TutorialTags.ConstructibleFactionSpecificTag);
-						list.Add(TutorialTags.ConstructibleExtendedFIMSTag);
+						tags.Add(TutorialTags.ConstructibleFactionSpecificTag);
+						tags.Add(TutorialTags.ConstructibleExtendedFIMSTag);
 					}
-					if (item is HolySiteDefinition)
+					if (constructibleDefinition is HolySiteDefinition)
 					{
-						list.Add(TutorialTags.ConstructibleHolySiteTag);
+						tags.Add(TutorialTags.ConstructibleHolySiteTag);
 					}
 					if (extensionDistrictDefinition.UnitSpawnType == UnitSpawnType.Naval)
 					{
-						list.Add(TutorialTags.ConstructibleHarbourExtensionTag);
+						tags.Add(TutorialTags.ConstructibleHarbourExtensionTag);
 					}
 					if (extensionDistrictDefinition.ExtractResource)
 					{
-						list.Add(TutorialTags.ConstructibleExtractorTag);
+						tags.Add(TutorialTags.ConstructibleExtractorTag);
 						if (extensionDistrictDefinition.PointOfInterestPrerequisite.Constraint == PointOfInterestPrerequisite.POIConstraint.RequireSomeOfThem)
 						{
 							int pointOfInterestCount = extensionDistrictDefinition.PointOfInterestPrerequisite.PointOfInterestNames.Length;
@@ -2663,77 +2663,77 @@ namespace Cyrotor.Mercury.Presentation
 									StaticString elementName = resourceDepositDefinition.ExploitationDescriptorReferences[j].ElementName;
 									if (elementName == TutorialTags.StrategicDepositDescriptorName)
 									{
-										if (list.Contains(TutorialTags.ConstructibleStrategicExtractorTag))
+										if (tags.Contains(TutorialTags.ConstructibleStrategicExtractorTag))
 										{
 											continue;
 										}
-										list.Add(TutorialTags.ConstructibleStrategicExtractorTag);
+										tags.Add(TutorialTags.ConstructibleStrategicExtractorTag);
 									}
-									if (elementName == TutorialTags.LuxuryDepositDescriptorName && !list.Contains(TutorialTags.ConstructibleLuxuryExtractorTag))
+									if (elementName == TutorialTags.LuxuryDepositDescriptorName && !tags.Contains(TutorialTags.ConstructibleLuxuryExtractorTag))
 									{
-										list.Add(TutorialTags.ConstructibleLuxuryExtractorTag);
+										tags.Add(TutorialTags.ConstructibleLuxuryExtractorTag);
 									}
 								}
 							}
 						}
 						if (extensionDistrictDefinition.PointOfInterestPrerequisite.Constraint == PointOfInterestPrerequisite.POIConstraint.RequireAllStrategics)
 						{
-							if (list.Contains(TutorialTags.ConstructibleStrategicExtractorTag))
+							if (tags.Contains(TutorialTags.ConstructibleStrategicExtractorTag))
 							{
 								// continue skips the rest of this item, including the Add below,
 								// so a definition already tagged strategic by a RequireSomeOfThem
 								// list never enters the dictionary.
 								continue;
 							}
-							list.Add(TutorialTags.ConstructibleStrategicExtractorTag);
+							tags.Add(TutorialTags.ConstructibleStrategicExtractorTag);
 						}
 						if (extensionDistrictDefinition.PointOfInterestPrerequisite.Constraint == PointOfInterestPrerequisite.POIConstraint.RequireAllLuxuries)
 						{
-							if (list.Contains(TutorialTags.ConstructibleLuxuryExtractorTag))
+							if (tags.Contains(TutorialTags.ConstructibleLuxuryExtractorTag))
 							{
 								continue;
 							}
-							list.Add(TutorialTags.ConstructibleLuxuryExtractorTag);
+							tags.Add(TutorialTags.ConstructibleLuxuryExtractorTag);
 						}
 						if (extensionDistrictDefinition.IsWondrous)
 						{
-							list.Add(TutorialTags.ConstructibleWondrousExtractorTag);
+							tags.Add(TutorialTags.ConstructibleWondrousExtractorTag);
 						}
 					}
-					constructibleTagsDictionary.Add(item.Name, list.ToArray());
+					constructibleTagsDictionary.Add(constructibleDefinition.Name, tags.ToArray());
 				}
-				else if (item is SettlementImprovementDefinition)
+				else if (constructibleDefinition is SettlementImprovementDefinition)
 				{
-					list.Add(TutorialTags.ConstructibleInfrastructureTag);
-					constructibleTagsDictionary.Add(item.Name, list.ToArray());
+					tags.Add(TutorialTags.ConstructibleInfrastructureTag);
+					constructibleTagsDictionary.Add(constructibleDefinition.Name, tags.ToArray());
 				}
-				else if (item is SettlementEvolutionDefinition)
+				else if (constructibleDefinition is SettlementEvolutionDefinition)
 				{
-					list.Add(TutorialTags.ConstructibleSettlementEvolutionTag);
-					constructibleTagsDictionary.Add(item.Name, list.ToArray());
+					tags.Add(TutorialTags.ConstructibleSettlementEvolutionTag);
+					constructibleTagsDictionary.Add(constructibleDefinition.Name, tags.ToArray());
 				}
-				else if (item is UnitDefinition)
+				else if (constructibleDefinition is UnitDefinition)
 				{
-					list.Add(TutorialTags.ContructibleUnitTag);
-					constructibleTagsDictionary.Add(item.Name, list.ToArray());
+					tags.Add(TutorialTags.ContructibleUnitTag);
+					constructibleTagsDictionary.Add(constructibleDefinition.Name, tags.ToArray());
 				}
-				else if (item is RepeatableDefinition)
+				else if (constructibleDefinition is RepeatableDefinition)
 				{
-					list.Add(TutorialTags.ConstructibleRepeatableTag);
-					constructibleTagsDictionary.Add(item.Name, list.ToArray());
+					tags.Add(TutorialTags.ConstructibleRepeatableTag);
+					constructibleTagsDictionary.Add(constructibleDefinition.Name, tags.ToArray());
 				}
-				else if (item is ConstructibleActionDefinition constructibleActionDefinition)
+				else if (constructibleDefinition is ConstructibleActionDefinition constructibleActionDefinition)
 				{
-					list.Add(TutorialTags.ConstructibleActionTag);
+					tags.Add(TutorialTags.ConstructibleActionTag);
 					if (constructibleActionDefinition.ConstructibleActionType == ConstructibleActionTypes.Relocate)
 					{
-						list.Add(TutorialTags.ConstructibleRelocationActionTag);
+						tags.Add(TutorialTags.ConstructibleRelocationActionTag);
 					}
-					constructibleTagsDictionary.Add(item.Name, list.ToArray());
+					constructibleTagsDictionary.Add(constructibleDefinition.Name, tags.ToArray());
 				}
 				else
 				{
-					constructibleTagsDictionary.Add(item.Name, list.ToArray());
+					constructibleTagsDictionary.Add(constructibleDefinition.Name, tags.ToArray());
 				}
 			}
 		}
