@@ -466,12 +466,12 @@ namespace Cyrotor.Mercury.Runtime
 					runtimeService.Runtime.FiniteStateMachine.PostStateChange(typeof(RuntimeState_OutGame), popup);
 					break;
 				case "Cyrotor.Photon.PhotonClientConnectException":
-					RuntimeStatePopup popup2 = new RuntimeStatePopup
+					RuntimeStatePopup connectionPopup = new RuntimeStatePopup
 					{
 						Title = "%UIGameClientStateDisconnectedTitle",
 						Message = "%CheckYourInternetNetworkConnection",
 					};
-					runtimeService.Runtime.FiniteStateMachine.PostStateChange(typeof(RuntimeState_OutGame), popup2);
+					runtimeService.Runtime.FiniteStateMachine.PostStateChange(typeof(RuntimeState_OutGame), connectionPopup);
 					break;
 				default:
 					Diagnostics.LogException(e.Exception);

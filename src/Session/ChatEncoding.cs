@@ -124,7 +124,7 @@ namespace Cyrotor.Mercury.Session
             {
                 // Only contents whose Accessibility includes the Available flag are counted;
                 // partial accessibility does not qualify.
-                List<DownloadableContent> list = Services.GetService<IDownloadableContentService>().Where(
+                List<DownloadableContent> availableContents = Services.GetService<IDownloadableContentService>().Where(
                     (DownloadableContent d) =>
                     {
                         return (d.Accessibility & DownloadableContentAccessibility.Available) == DownloadableContentAccessibility.Available;
@@ -134,7 +134,7 @@ namespace Cyrotor.Mercury.Session
                 // Each available content sets the bit for its Number, so Numbers 0 and 3 give 1 |
                 // 8 = 9. A Number of 32 or more wraps, because int shifts use only the low five
                 // bits.
-                list.ForEach(
+                availableContents.ForEach(
                     delegate(DownloadableContent d)
                     {
                         downloadableContents |= 1 << d.Number;

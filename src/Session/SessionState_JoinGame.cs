@@ -40,18 +40,18 @@ namespace Cyrotor.Mercury.Session
 			{
 				// The host kicks every member that holds no slot. Identifiers are collected first
 				// so that Members is not changed while it is being enumerated.
-				List<NetworkIdentifier> list = new List<NetworkIdentifier>();
-				foreach (Member current in base.Session.Members)
+				List<NetworkIdentifier> identifiersToKick = new List<NetworkIdentifier>();
+				foreach (Member member in base.Session.Members)
 				{
 					SessionSlot sessionSlot;
-					if (!base.Session.Slots.TryGetSlot(current.NetworkIdentifier, out sessionSlot))
+					if (!base.Session.Slots.TryGetSlot(member.NetworkIdentifier, out sessionSlot))
 					{
-						list.Add(current.NetworkIdentifier);
+						identifiersToKick.Add(member.NetworkIdentifier);
 					}
 				}
-				foreach (NetworkIdentifier current2 in list)
+				foreach (NetworkIdentifier identifier in identifiersToKick)
 				{
-					((Cyrotor.Framework.Session.Session)base.Session).Kick(current2, 3);
+					((Cyrotor.Framework.Session.Session)base.Session).Kick(identifier, 3);
 				}
 			}
 			IUIService uiService = Services.GetService<IUIService>();
