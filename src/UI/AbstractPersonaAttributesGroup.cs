@@ -68,35 +68,35 @@ namespace Cyrotor.Mercury.UI
 		{
 			hasAnyAttribute = false;
 			IPersonaDatabaseService service = Cyrotor.Framework.Services.GetService<IPersonaDatabaseService>();
-			int num = personaContent.ArchetypeValues.Length;
-			int num2 = 0;
-			PersonaArchetypeValue[] array = new PersonaArchetypeValue[num];
-			for (int i = 0; i < num; i++)
+			int archetypeCount = personaContent.ArchetypeValues.Length;
+			int nonNeutralCount = 0;
+			PersonaArchetypeValue[] archetypeValues = new PersonaArchetypeValue[archetypeCount];
+			for (int i = 0; i < archetypeCount; i++)
 			{
-				byte b = personaContent.ArchetypeValues[i];
-				array[i] = (PersonaArchetypeValue)b;
+				byte storedValue = personaContent.ArchetypeValues[i];
+				archetypeValues[i] = (PersonaArchetypeValue)storedValue;
 				// A stored byte of 1 is counted as a non-neutral archetype when sizing the slots;
 				// the layout methods skip Neutral values.
-				if (b != 1)
+				if (storedValue != 1)
 				{
-					num2++;
+					nonNeutralCount++;
 				}
 			}
 			int biasCount = personaContent.BiasCount;
-			PersonaBiasDefinition[] array2 = new PersonaBiasDefinition[biasCount];
+			PersonaBiasDefinition[] biasDefinitions = new PersonaBiasDefinition[biasCount];
 			for (int j = 0; j < biasCount; j++)
 			{
-				service.TryGet(personaContent.Biases[j], out array2[j]);
+				service.TryGet(personaContent.Biases[j], out biasDefinitions[j]);
 			}
 			int strengthCount = personaContent.StrengthCount;
-			PersonaStrengthDefinition[] array3 = new PersonaStrengthDefinition[strengthCount];
+			PersonaStrengthDefinition[] strengthDefinitions = new PersonaStrengthDefinition[strengthCount];
 			for (int k = 0; k < strengthCount; k++)
 			{
-				service.TryGet(personaContent.Strengths[k], out array3[k]);
+				service.TryGet(personaContent.Strengths[k], out strengthDefinitions[k]);
 			}
-			RefreshArchetypes(num2, array);
-			RefreshBiases(biasCount, array2, out var biasesValue);
-			RefreshStrengths(strengthCount, array3, out var strengthsValue);
+			RefreshArchetypes(nonNeutralCount, archetypeValues);
+			RefreshBiases(biasCount, biasDefinitions, out var biasesValue);
+			RefreshStrengths(strengthCount, strengthDefinitions, out var strengthsValue);
 			RefreshQuality(biasesValue, strengthsValue);
 		}
 
@@ -112,17 +112,17 @@ namespace Cyrotor.Mercury.UI
 		public void Refresh(ref PersonaInfo personaInfo)
 		{
 			hasAnyAttribute = false;
-			int num = 0;
+			int nonNeutralCount = 0;
 			// The slot count equals the number of non-neutral categories, so no archetype slot is
 			// shown empty.
-			for (int num2 = personaInfo.ArchetypeValuePerCategory.Length, num3 = 0; num3 < num2; num3++)
+			for (int categoryCount = personaInfo.ArchetypeValuePerCategory.Length, categoryIndex = 0; categoryIndex < categoryCount; categoryIndex++)
 			{
-				if (personaInfo.ArchetypeValuePerCategory[num3] != PersonaArchetypeValue.Neutral)
+				if (personaInfo.ArchetypeValuePerCategory[categoryIndex] != PersonaArchetypeValue.Neutral)
 				{
-					num++;
+					nonNeutralCount++;
 				}
 			}
-			RefreshArchetypes(num, personaInfo.ArchetypeValuePerCategory);
+			RefreshArchetypes(nonNeutralCount, personaInfo.ArchetypeValuePerCategory);
 			RefreshBiases(personaInfo.UsedBiasesCount, personaInfo.Biases, out var biasesValue);
 			RefreshStrengths(personaInfo.UsedStrengthCount, personaInfo.Strengths, out var strengthsValue);
 			RefreshQuality(biasesValue, strengthsValue);
@@ -160,13 +160,13 @@ namespace Cyrotor.Mercury.UI
 		{
 			if (!(qualityLevelLabel == null))
 			{
-				int num = biasesValue + strengthsValue;
+				int totalQuality = biasesValue + strengthsValue;
 				PersonaDifficultyLevel personaDifficultyLevel = PersonaDifficultyLevel.Easy;
-				if (num > 70)
+				if (totalQuality > 70)
 				{
 					personaDifficultyLevel = PersonaDifficultyLevel.Hard;
 				}
-				else if (num > 35)
+				else if (totalQuality > 35)
 				{
 					personaDifficultyLevel = PersonaDifficultyLevel.Medium;
 				}
@@ -180,20 +180,20 @@ namespace Cyrotor.Mercury.UI
 
 		private void RefreshArchetypes(int archetypeSlotCount, PersonaArchetypeValue[] archetypeValuePerCategory)
 		{
-			int num = allArchetypeItems?.Length ?? 0;
+			int itemCount = allArchetypeItems?.Length ?? 0;
 			// Item views only grow. Surplus items are hidden, not destroyed, and are reused on
 			// later refreshes.
-			if (num < archetypeSlotCount)
+			if (itemCount < archetypeSlotCount)
 			{
 				archetypeItemsContainer.ReserveChildren(archetypeSlotCount, ((Component)archetypeItemSample).transform, "Item");
 				// The cache is rebuilt from the container's children, so the sample must not be a
 				// child of it or it would be counted as an item.
 				allArchetypeItems = ((Component)archetypeItemsContainer).GetComponentsInChildren<ProfileScreen_PersonaAttributeArchetypeItem>();
 			}
-			int num2 = archetypeValuePerCategory.Length;
-			int num3 = 0;
-			num = (allArchetypeItems?.Length ?? 0);
-			for (int i = 0; i < num; i++)
+			int categoryCount = archetypeValuePerCategory.Length;
+			int categoryIndex = 0;
+			itemCount = (allArchetypeItems?.Length ?? 0);
+			for (int i = 0; i < itemCount; i++)
 			{
 				ProfileScreen_PersonaAttributeArchetypeItem profileScreen_PersonaAttributeArchetypeItem = allArchetypeItems[i];
 				if (i >= archetypeSlotCount)
@@ -204,23 +204,23 @@ namespace Cyrotor.Mercury.UI
 				profileScreen_PersonaAttributeArchetypeItem.UITransform.VisibleSelf = true;
 				// Walks categories with a cursor that persists across slots, so each visible slot
 				// takes the next non-neutral category in category order.
-				while (num3 < num2)
+				while (categoryIndex < categoryCount)
 				{
-					if (archetypeValuePerCategory[num3] != PersonaArchetypeValue.Neutral)
+					if (archetypeValuePerCategory[categoryIndex] != PersonaArchetypeValue.Neutral)
 					{
 						// The category index doubles as the enum value, so the array order must
 						// follow PersonaArchetypeCategories.
-						profileScreen_PersonaAttributeArchetypeItem.Bind((PersonaArchetypeCategories)num3, archetypeValuePerCategory[num3]);
+						profileScreen_PersonaAttributeArchetypeItem.Bind((PersonaArchetypeCategories)categoryIndex, archetypeValuePerCategory[categoryIndex]);
 						hasAnyAttribute = true;
 						break;
 					}
-					num3++;
+					categoryIndex++;
 				}
 				// After a bind, the cursor steps past the bound category. When categories run out,
 				// the remaining slots show as empty.
-				if (num3 < num2)
+				if (categoryIndex < categoryCount)
 				{
-					num3++;
+					categoryIndex++;
 				}
 				else
 				{
@@ -231,16 +231,16 @@ namespace Cyrotor.Mercury.UI
 
 		private void RefreshArchetypes(int archetypeSlotCount, AvailableArchetype[] availableArchetypes)
 		{
-			int num = allArchetypeItems?.Length ?? 0;
-			if (num < archetypeSlotCount)
+			int itemCount = allArchetypeItems?.Length ?? 0;
+			if (itemCount < archetypeSlotCount)
 			{
 				archetypeItemsContainer.ReserveChildren(archetypeSlotCount, ((Component)archetypeItemSample).transform, "Item");
 				allArchetypeItems = ((Component)archetypeItemsContainer).GetComponentsInChildren<ProfileScreen_PersonaAttributeArchetypeItem>();
 			}
-			int num2 = availableArchetypes.Length;
-			int num3 = 0;
-			num = (allArchetypeItems?.Length ?? 0);
-			for (int i = 0; i < num; i++)
+			int availableCount = availableArchetypes.Length;
+			int availableIndex = 0;
+			itemCount = (allArchetypeItems?.Length ?? 0);
+			for (int i = 0; i < itemCount; i++)
 			{
 				ProfileScreen_PersonaAttributeArchetypeItem profileScreen_PersonaAttributeArchetypeItem = allArchetypeItems[i];
 				if (i >= archetypeSlotCount)
@@ -249,20 +249,20 @@ namespace Cyrotor.Mercury.UI
 					continue;
 				}
 				profileScreen_PersonaAttributeArchetypeItem.UITransform.VisibleSelf = true;
-				while (num3 < num2)
+				while (availableIndex < availableCount)
 				{
-					ref AvailableArchetype reference = ref availableArchetypes[num3];
-					if (reference.CurrentValue != PersonaArchetypeValue.Neutral)
+					ref AvailableArchetype availableArchetype = ref availableArchetypes[availableIndex];
+					if (availableArchetype.CurrentValue != PersonaArchetypeValue.Neutral)
 					{
-						profileScreen_PersonaAttributeArchetypeItem.Bind(reference.Category, reference.CurrentValue);
+						profileScreen_PersonaAttributeArchetypeItem.Bind(availableArchetype.Category, availableArchetype.CurrentValue);
 						hasAnyAttribute = true;
 						break;
 					}
-					num3++;
+					availableIndex++;
 				}
-				if (num3 < num2)
+				if (availableIndex < availableCount)
 				{
-					num3++;
+					availableIndex++;
 				}
 				else
 				{
@@ -274,15 +274,15 @@ namespace Cyrotor.Mercury.UI
 		private void RefreshBiases(int biasSlotCount, PersonaBiasDefinition[] biasesDefinitions, out int biasesValue)
 		{
 			biasesValue = 0;
-			int num = allBiasItems?.Length ?? 0;
-			if (num < biasSlotCount)
+			int itemCount = allBiasItems?.Length ?? 0;
+			if (itemCount < biasSlotCount)
 			{
 				biasItemsContainer.ReserveChildren(biasSlotCount, ((Component)biasItemSample).transform, "Item");
 				allBiasItems = ((Component)biasItemsContainer).GetComponentsInChildren<ProfileScreen_PersonaAttributeItem>();
 			}
-			int num2 = biasesDefinitions.Length;
-			num = (allBiasItems?.Length ?? 0);
-			for (int i = 0; i < num; i++)
+			int definitionCount = biasesDefinitions.Length;
+			itemCount = (allBiasItems?.Length ?? 0);
+			for (int i = 0; i < itemCount; i++)
 			{
 				ProfileScreen_PersonaAttributeItem profileScreen_PersonaAttributeItem = allBiasItems[i];
 				if (i >= biasSlotCount)
@@ -294,7 +294,7 @@ namespace Cyrotor.Mercury.UI
 					profileScreen_PersonaAttributeItem.UITransform.VisibleSelf = true;
 					// Definitions fill slots in array order; slots beyond the definition count
 					// show as empty.
-					if (i < num2)
+					if (i < definitionCount)
 					{
 						profileScreen_PersonaAttributeItem.Bind(biasesDefinitions[i]);
 						biasesValue += biasesDefinitions[i].BiasQuality;
@@ -310,16 +310,16 @@ namespace Cyrotor.Mercury.UI
 		private void RefreshBiases(int biasSlotCount, AvailableBias[] availableBiases, out int biasesValue)
 		{
 			biasesValue = 0;
-			int num = allBiasItems?.Length ?? 0;
-			if (num < biasSlotCount)
+			int itemCount = allBiasItems?.Length ?? 0;
+			if (itemCount < biasSlotCount)
 			{
 				biasItemsContainer.ReserveChildren(biasSlotCount, ((Component)biasItemSample).transform, "Item");
 				allBiasItems = ((Component)biasItemsContainer).GetComponentsInChildren<ProfileScreen_PersonaAttributeItem>();
 			}
-			int num2 = availableBiases.Length;
-			int num3 = 0;
-			num = (allBiasItems?.Length ?? 0);
-			for (int i = 0; i < num; i++)
+			int availableCount = availableBiases.Length;
+			int availableIndex = 0;
+			itemCount = (allBiasItems?.Length ?? 0);
+			for (int i = 0; i < itemCount; i++)
 			{
 				ProfileScreen_PersonaAttributeItem profileScreen_PersonaAttributeItem = allBiasItems[i];
 				if (i >= biasSlotCount)
@@ -328,22 +328,22 @@ namespace Cyrotor.Mercury.UI
 					continue;
 				}
 				profileScreen_PersonaAttributeItem.UITransform.VisibleSelf = true;
-				while (num3 < num2)
+				while (availableIndex < availableCount)
 				{
-					ref AvailableBias reference = ref availableBiases[num3];
+					ref AvailableBias availableBias = ref availableBiases[availableIndex];
 					// A negative IndexInPersona marks an available bias that is not chosen; such
 					// entries are skipped.
-					if (reference.IndexInPersona >= 0)
+					if (availableBias.IndexInPersona >= 0)
 					{
-						profileScreen_PersonaAttributeItem.Bind(reference);
-						biasesValue += reference.BiasQuality;
+						profileScreen_PersonaAttributeItem.Bind(availableBias);
+						biasesValue += availableBias.BiasQuality;
 						break;
 					}
-					num3++;
+					availableIndex++;
 				}
-				if (num3 < num2)
+				if (availableIndex < availableCount)
 				{
-					num3++;
+					availableIndex++;
 				}
 				else
 				{
@@ -355,15 +355,15 @@ namespace Cyrotor.Mercury.UI
 		private void RefreshStrengths(int strengthSlotCount, PersonaStrengthDefinition[] strengthsDefinitions, out int strengthsValue)
 		{
 			strengthsValue = 0;
-			int num = allStrengthItems?.Length ?? 0;
-			if (num < strengthSlotCount)
+			int itemCount = allStrengthItems?.Length ?? 0;
+			if (itemCount < strengthSlotCount)
 			{
 				strengthItemsContainer.ReserveChildren(strengthSlotCount, ((Component)strengthItemSample).transform, "Item");
 				allStrengthItems = ((Component)strengthItemsContainer).GetComponentsInChildren<ProfileScreen_PersonaAttributeItem>();
 			}
-			int num2 = strengthsDefinitions.Length;
-			num = (allStrengthItems?.Length ?? 0);
-			for (int i = 0; i < num; i++)
+			int definitionCount = strengthsDefinitions.Length;
+			itemCount = (allStrengthItems?.Length ?? 0);
+			for (int i = 0; i < itemCount; i++)
 			{
 				ProfileScreen_PersonaAttributeItem profileScreen_PersonaAttributeItem = allStrengthItems[i];
 				if (i >= strengthSlotCount)
@@ -373,7 +373,7 @@ namespace Cyrotor.Mercury.UI
 				else
 				{
 					profileScreen_PersonaAttributeItem.UITransform.VisibleSelf = true;
-					if (i < num2)
+					if (i < definitionCount)
 					{
 						profileScreen_PersonaAttributeItem.Bind(strengthsDefinitions[i]);
 						strengthsValue += strengthsDefinitions[i].StrengthQuality;
@@ -389,16 +389,16 @@ namespace Cyrotor.Mercury.UI
 		private void RefreshStrengths(int strengthSlotCount, AvailableStrength[] availableStrengths, out int strengthsValue)
 		{
 			strengthsValue = 0;
-			int num = allStrengthItems?.Length ?? 0;
-			if (num < strengthSlotCount)
+			int itemCount = allStrengthItems?.Length ?? 0;
+			if (itemCount < strengthSlotCount)
 			{
 				strengthItemsContainer.ReserveChildren(strengthSlotCount, ((Component)strengthItemSample).transform, "Item");
 				allStrengthItems = ((Component)strengthItemsContainer).GetComponentsInChildren<ProfileScreen_PersonaAttributeItem>();
 			}
-			int num2 = availableStrengths.Length;
-			int num3 = 0;
-			num = (allStrengthItems?.Length ?? 0);
-			for (int i = 0; i < num; i++)
+			int availableCount = availableStrengths.Length;
+			int availableIndex = 0;
+			itemCount = (allStrengthItems?.Length ?? 0);
+			for (int i = 0; i < itemCount; i++)
 			{
 				ProfileScreen_PersonaAttributeItem profileScreen_PersonaAttributeItem = allStrengthItems[i];
 				if (i >= strengthSlotCount)
@@ -407,22 +407,22 @@ namespace Cyrotor.Mercury.UI
 					continue;
 				}
 				profileScreen_PersonaAttributeItem.UITransform.VisibleSelf = true;
-				while (num3 < num2)
+				while (availableIndex < availableCount)
 				{
-					ref AvailableStrength reference = ref availableStrengths[num3];
+					ref AvailableStrength availableStrength = ref availableStrengths[availableIndex];
 					// Only strengths with a non-negative IndexInPersona are bound and counted
 					// toward the quality total.
-					if (reference.IndexInPersona >= 0)
+					if (availableStrength.IndexInPersona >= 0)
 					{
-						profileScreen_PersonaAttributeItem.Bind(reference);
-						strengthsValue += reference.StrengthQuality;
+						profileScreen_PersonaAttributeItem.Bind(availableStrength);
+						strengthsValue += availableStrength.StrengthQuality;
 						break;
 					}
-					num3++;
+					availableIndex++;
 				}
-				if (num3 < num2)
+				if (availableIndex < availableCount)
 				{
-					num3++;
+					availableIndex++;
 				}
 				else
 				{
