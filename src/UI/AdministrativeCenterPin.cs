@@ -214,9 +214,9 @@ namespace Cyrotor.Mercury.UI
 		{
 			// byte.MaxValue means the territory has no owner empire; the owner block is then
 			// hidden and its icon and gradient are left as they were.
-			bool flag = administrativeCenterInfo.TerritoryOwnerEmpireIndex != byte.MaxValue;
-			ownerShowable.UpdateVisibility(flag, instant);
-			if (flag)
+			bool hasOwner = administrativeCenterInfo.TerritoryOwnerEmpireIndex != byte.MaxValue;
+			ownerShowable.UpdateVisibility(hasOwner, instant);
+			if (hasOwner)
 			{
 				ownerIcon.Texture = Utils.GameUtils.GetEmpireIcon(administrativeCenterInfo.TerritoryOwnerEmpireIndex);
 				Utils.GameUtils.FillEmpireGradient(administrativeCenterInfo.TerritoryOwnerEmpireIndex, ownerBackground.Gradient);
@@ -225,9 +225,9 @@ namespace Cyrotor.Mercury.UI
 
 		private void RefreshTerritoryName(ref AdministrativeCenterInfo administrativeCenterInfo, AdministrativeCenterPinsConfig.Flags configFlags, bool instant = false)
 		{
-			bool flag = (configFlags & AdministrativeCenterPinsConfig.Flags.TerritoryName) == AdministrativeCenterPinsConfig.Flags.TerritoryName;
-			territoryNameShowable.UpdateVisibility(flag, instant);
-			if (flag)
+			bool showTerritoryName = (configFlags & AdministrativeCenterPinsConfig.Flags.TerritoryName) == AdministrativeCenterPinsConfig.Flags.TerritoryName;
+			territoryNameShowable.UpdateVisibility(showTerritoryName, instant);
+			if (showTerritoryName)
 			{
 				territoryNameLabel.Text = administrativeCenterInfo.TerritoryLocalizedName;
 			}
@@ -235,9 +235,9 @@ namespace Cyrotor.Mercury.UI
 
 		private void RefreshDetails(ref AdministrativeCenterInfo administrativeCenterInfo, AdministrativeCenterPinsConfig.Flags configFlags, bool instant = false)
 		{
-			bool flag = (configFlags & AdministrativeCenterPinsConfig.Flags.Details) == AdministrativeCenterPinsConfig.Flags.Details;
-			details.UpdateVisibility(flag, instant);
-			if (flag)
+			bool showDetails = (configFlags & AdministrativeCenterPinsConfig.Flags.Details) == AdministrativeCenterPinsConfig.Flags.Details;
+			details.UpdateVisibility(showDetails, instant);
+			if (showDetails)
 			{
 				details.Refresh(configFlags, instant);
 			}
@@ -247,9 +247,9 @@ namespace Cyrotor.Mercury.UI
 		{
 			// The config flag is checked first, so the button's own failure check runs only when
 			// the config allows the button at all.
-			bool flag = (configFlags & AdministrativeCenterPinsConfig.Flags.DetachTerritoryButton) == AdministrativeCenterPinsConfig.Flags.DetachTerritoryButton && detachTerritoryButton.UpdateVisibility(settlementActionInfo.FailureFlags);
-			detachTerritoryShowable.UpdateVisibility(flag, instant);
-			if (flag)
+			bool showDetachButton = (configFlags & AdministrativeCenterPinsConfig.Flags.DetachTerritoryButton) == AdministrativeCenterPinsConfig.Flags.DetachTerritoryButton && detachTerritoryButton.UpdateVisibility(settlementActionInfo.FailureFlags);
+			detachTerritoryShowable.UpdateVisibility(showDetachButton, instant);
+			if (showDetachButton)
 			{
 				// Stays disabled while a detach order is in flight, so repeated clicks cannot post
 				// a second order before the first resolves.
@@ -262,9 +262,9 @@ namespace Cyrotor.Mercury.UI
 		private void RefreshCultureConversionButton(ref AdministrativeCenterInfo administrativeCenterInfo, AdministrativeCenterPinsConfig.Flags configFlags, bool instant = false)
 		{
 			// A count of zero turns means no conversion is pending, so the button hides.
-			bool flag = (configFlags & AdministrativeCenterPinsConfig.Flags.CultureConversionButton) == AdministrativeCenterPinsConfig.Flags.CultureConversionButton && administrativeCenterInfo.NumberOfTurnBeforeCultureConversion > 0 && ControlBanner.CanShowSocietyButton();
-			cultureConversionShowable.UpdateVisibility(flag, instant);
-			if (flag)
+			bool showCultureConversion = (configFlags & AdministrativeCenterPinsConfig.Flags.CultureConversionButton) == AdministrativeCenterPinsConfig.Flags.CultureConversionButton && administrativeCenterInfo.NumberOfTurnBeforeCultureConversion > 0 && ControlBanner.CanShowSocietyButton();
+			cultureConversionShowable.UpdateVisibility(showCultureConversion, instant);
+			if (showCultureConversion)
 			{
 				cultureConversionButtonTooltip.Message = Utils.TextUtils.Localize("%AdministrativeCenterPin_CultureConversionDescription", Utils.FormatUtils.FormatDuration(administrativeCenterInfo.NumberOfTurnBeforeCultureConversion));
 			}
@@ -274,9 +274,9 @@ namespace Cyrotor.Mercury.UI
 		{
 			// The religion button is gated by the same CultureConversionButton config flag as the
 			// culture button, not by a flag of its own.
-			bool flag = (configFlags & AdministrativeCenterPinsConfig.Flags.CultureConversionButton) == AdministrativeCenterPinsConfig.Flags.CultureConversionButton && administrativeCenterInfo.NumberOfTurnBeforeReligionConversion > 0 && ControlBanner.CanShowReligionButton();
-			religionConversionShowable.UpdateVisibility(flag, instant);
-			if (flag)
+			bool showReligionConversion = (configFlags & AdministrativeCenterPinsConfig.Flags.CultureConversionButton) == AdministrativeCenterPinsConfig.Flags.CultureConversionButton && administrativeCenterInfo.NumberOfTurnBeforeReligionConversion > 0 && ControlBanner.CanShowReligionButton();
+			religionConversionShowable.UpdateVisibility(showReligionConversion, instant);
+			if (showReligionConversion)
 			{
 				religionConversionButtonTooltip.Message = Utils.TextUtils.Localize("%AdministrativeCenterPin_ReligionConversionDescription", Utils.FormatUtils.FormatDuration(administrativeCenterInfo.NumberOfTurnBeforeReligionConversion));
 			}
@@ -314,10 +314,10 @@ namespace Cyrotor.Mercury.UI
 			ref AdministrativeCenterInfo presentationInfoRef = ref PresentationInfoRef;
 			// The city GUID comes from the settlement snapshot indexed by SettlementIndex, not
 			// from the pin's own entity GUID.
-			ref SettlementInfo reference = ref Cyrotor.Mercury.Interop.Snapshots.GameSnapshot.PresentationData.SettlementInfo.Data[presentationInfoRef.SettlementIndex];
+			ref SettlementInfo settlementInfo = ref Cyrotor.Mercury.Interop.Snapshots.GameSnapshot.PresentationData.SettlementInfo.Data[presentationInfoRef.SettlementIndex];
 			OrderDetachTerritoryFromCity order = new OrderDetachTerritoryFromCity
 			{
-				CityGUID = reference.SimulationEntityGUID,
+				CityGUID = settlementInfo.SimulationEntityGUID,
 				TerritoryToDetach = presentationInfoRef.TerritoryIndex,
 				CreateNewSettlement = true
 			};
@@ -342,11 +342,11 @@ namespace Cyrotor.Mercury.UI
 				new MessageBoxButton.Data(MessageBox.Choice.Yes, () => OnDetachTerritoryConfirmation(action), isDismiss: false)
 			};
 			ref AdministrativeCenterInfo presentationInfoRef = ref PresentationInfoRef;
-			ref SettlementInfo reference = ref Cyrotor.Mercury.Interop.Snapshots.GameSnapshot.PresentationData.SettlementInfo.Data[presentationInfoRef.SettlementIndex];
+			ref SettlementInfo settlementInfo = ref Cyrotor.Mercury.Interop.Snapshots.GameSnapshot.PresentationData.SettlementInfo.Data[presentationInfoRef.SettlementIndex];
 			// The text passed to Translate is the fallback used if the key has no localization;
 			// both strings insert the settlement name as a parameter.
-			string title = Utils.TextUtils.StartLocalize("%SettlementPinDetachTerritoryConfirmationTitle").AddParam(reference.EntityName.ToString()).Translate("Detach Territory " + reference.EntityName.ToString());
-			string description = Utils.TextUtils.StartLocalize("%SettlementPinDetachTerritoryConfirmationDescription").AddParam(reference.EntityName.ToString()).Translate("This territory will cease to produce resources for " + reference.EntityName.ToString() + " and you will to pay to re-attach it. Are you sure?");
+			string title = Utils.TextUtils.StartLocalize("%SettlementPinDetachTerritoryConfirmationTitle").AddParam(settlementInfo.EntityName.ToString()).Translate("Detach Territory " + settlementInfo.EntityName.ToString());
+			string description = Utils.TextUtils.StartLocalize("%SettlementPinDetachTerritoryConfirmationDescription").AddParam(settlementInfo.EntityName.ToString()).Translate("This territory will cease to produce resources for " + settlementInfo.EntityName.ToString() + " and you will to pay to re-attach it. Are you sure?");
 			MessageModalWindow.ShowMessage(new MessageModalWindow.Message
 			{
 				Title = title,
