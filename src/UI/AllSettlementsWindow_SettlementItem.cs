@@ -279,7 +279,7 @@ namespace Cyrotor.Mercury.UI
       // Any other selection status leaves the action as None.
       SettlementActionType settlementActionType = SettlementActionType.None;
       // Empires with this flag pay the attach cost in gold. All others pay it in culture.
-      bool flag = (GameUtils.GetCurrentEmpireInfo().MiscFlags & EmpireMiscFlags.BuiltByEmpire) != 0;
+      bool paysInGold = (GameUtils.GetCurrentEmpireInfo().MiscFlags & EmpireMiscFlags.BuiltByEmpire) != 0;
       switch (this.Cache.AttachSelectionSettlementStatus)
       {
         case SettlementStatuses.Camp:
@@ -306,18 +306,18 @@ namespace Cyrotor.Mercury.UI
       IFailureWorker<FailureFlags> byHandle = this.mergeTerritoriesButton.GenerateFailures(this.Cache.AttachFailureFlags);
       // The cost is added as a parameter only to the failure line that matches the currency being
       // used.
-      if (flag)
+      if (paysInGold)
         byHandle.AppendParam(FailureFlags.GoldCost, FormatUtils.FormatMoneyCost(this.Cache.AttachCost, true));
       else
         byHandle.AppendParam(FailureFlags.CultureCost, FormatUtils.FormatCultureCost(this.Cache.AttachCost, true));
       this.mergeTerritoriesButton.SetFailures((IFailureWorker) byHandle);
       // Only one of the two instant costs is non-zero. For example, a gold-paying empire with a
       // cost of 50 shows money 50 and culture 0.
-      this.mergeTerritoriesButton.TooltipTarget.MoneyInstantCost = flag ? this.Cache.AttachCost : FixedPoint.Zero;
-      this.mergeTerritoriesButton.TooltipTarget.CultureInstantCost = flag ? FixedPoint.Zero : this.Cache.AttachCost;
+      this.mergeTerritoriesButton.TooltipTarget.MoneyInstantCost = paysInGold ? this.Cache.AttachCost : FixedPoint.Zero;
+      this.mergeTerritoriesButton.TooltipTarget.CultureInstantCost = paysInGold ? FixedPoint.Zero : this.Cache.AttachCost;
       // Culture affordability is only reported for culture payers. It is false whenever the
       // CultureCost failure bit is set.
-      this.mergeTerritoriesButton.TooltipTarget.CanAffordCultureCost = !flag && (this.Cache.AttachFailureFlags & FailureFlags.CultureCost) == FailureFlags.None;
+      this.mergeTerritoriesButton.TooltipTarget.CanAffordCultureCost = !paysInGold && (this.Cache.AttachFailureFlags & FailureFlags.CultureCost) == FailureFlags.None;
     }
 
     private void ExpandToggle_Switch(IUIToggle source, bool state)
@@ -357,9 +357,9 @@ namespace Cyrotor.Mercury.UI
       // On acceptance the toggle is not refreshed here and stays non-interactive. It only becomes
       // usable again when the empire-wide Refresh overload runs with updated data. Refreshing now
       // would reapply the stale cache and flip the toggle back.
-      bool flag = this.empireWideOrderTicket.Result == PostOrderResponse.Accepted;
+      bool wasAccepted = this.empireWideOrderTicket.Result == PostOrderResponse.Accepted;
       this.empireWideOrderTicket = (PostOrderTicket) null;
-      if (flag)
+      if (wasAccepted)
         return;
       this.RefreshEmpireWideState();
     }
@@ -385,11 +385,11 @@ namespace Cyrotor.Mercury.UI
         case SettlementActionType.AttachSettlement:
           // The attach order always needs one camp side and one city side. When the selected
           // settlement is the city, this row's settlement is the camp, and the other way round.
-          bool flag = this.Cache.AttachSelectionSettlementStatus == SettlementStatuses.City;
+          bool isSelectionCity = this.Cache.AttachSelectionSettlementStatus == SettlementStatuses.City;
           order = (Order) new OrderAttachTerritoryToCity()
           {
-            CampSettlementGUID = flag ? this.Cache.SettlementGuid : this.Cache.AttachSelectionSettlementGuid,
-            CitySettlementGUID = flag ? this.Cache.AttachSelectionSettlementGuid : this.Cache.SettlementGuid
+            CampSettlementGUID = isSelectionCity ? this.Cache.SettlementGuid : this.Cache.AttachSelectionSettlementGuid,
+            CitySettlementGUID = isSelectionCity ? this.Cache.AttachSelectionSettlementGuid : this.Cache.SettlementGuid
           };
           break;
         case SettlementActionType.MergeSettlements:
@@ -445,9 +445,9 @@ namespace Cyrotor.Mercury.UI
       // The camera moves to the settlement before the confirmation appears, so the player can see
       // what is being liberated.
       Cyrotor.Mercury.Presentation.Presentation.PresentationCameraController.FocusCameraAt(new WorldPosition(this.Cache.TileIndex));
-      bool flag = this.Cache.SettlementStatus == SettlementStatuses.City;
+      bool isCity = this.Cache.SettlementStatus == SettlementStatuses.City;
       // The untranslated string is only a fallback used when the key has no translation.
-      string str1 = TextUtils.StartLocalize("%ModalConfirmLiberateSettlementTitle").AddParam(this.title.Text, false).Translate("Liberate " + this.title.Text);
+      string modalTitle = TextUtils.StartLocalize("%ModalConfirmLiberateSettlementTitle").AddParam(this.title.Text, false).Translate("Liberate " + this.title.Text);
       GameUtils.StringBuilder.Clear();
       // Warnings go before the question, followed by a line break. With no warning, the
       // description reads straight into the question.
@@ -456,11 +456,11 @@ namespace Cyrotor.Mercury.UI
         FailureUtils.GenerateFailures<SettlementActionWarning>(this.Cache.LiberateActionWarning).Translate(GameUtils.StringBuilder, false);
         GameUtils.StringBuilder.AppendLine();
       }
-      string str2 = TextUtils.StartLocalize(flag ? "%ModalConfirmLiberateCityDescription" : "%ModalConfirmLiberateOutpostDescription").AddParam(GameUtils.StringBuilder.ToString(), false).Translate("You will lose control over this " + (flag ? "City" : "Outpost") + ". " + GameUtils.StringBuilder.ToString() + "Are you sure?");
+      string modalDescription = TextUtils.StartLocalize(isCity ? "%ModalConfirmLiberateCityDescription" : "%ModalConfirmLiberateOutpostDescription").AddParam(GameUtils.StringBuilder.ToString(), false).Translate("You will lose control over this " + (isCity ? "City" : "Outpost") + ". " + GameUtils.StringBuilder.ToString() + "Are you sure?");
       MessageModalWindow.ShowMessage(new MessageModalWindow.Message()
       {
-        Title = str1,
-        Description = str2,
+        Title = modalTitle,
+        Description = modalDescription,
         Buttons = new MessageBoxButton.Data[2]
         {
           new MessageBoxButton.Data(MessageBox.Choice.No, (Func<bool>) null, true),
@@ -574,8 +574,8 @@ namespace Cyrotor.Mercury.UI
         this.IsParticipatingToEmpireWide = false;
         // A null index list counts as zero entries, so the settlement is then treated as not
         // participating.
-        int num = empireWideInfo.SettlementParticipationIndices?.Count ?? 0;
-        for (int index = 0; index < num; ++index)
+        int participationCount = empireWideInfo.SettlementParticipationIndices?.Count ?? 0;
+        for (int index = 0; index < participationCount; ++index)
         {
           int participationIndex = empireWideInfo.SettlementParticipationIndices[index];
           // Participation indices point into the snapshot's settlement table, not at settlements
