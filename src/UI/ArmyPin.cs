@@ -85,8 +85,8 @@ namespace Cyrotor.Mercury.UI
 		{
 			if (armyInfoIndex >= 0)
 			{
-				ref ArmyInfo reference = ref ArmyPinsSubset.GetData(armyInfoIndex);
-				this.presentationBattlePreview = (shown && IsConcernedByBattlePreview(ref reference, presentationBattlePreview)) ? presentationBattlePreview : null;
+				ref ArmyInfo armyInfo = ref ArmyPinsSubset.GetData(armyInfoIndex);
+				this.presentationBattlePreview = (shown && IsConcernedByBattlePreview(ref armyInfo, presentationBattlePreview)) ? presentationBattlePreview : null;
 			}
 			else
 			{
@@ -248,10 +248,10 @@ namespace Cyrotor.Mercury.UI
 			pinAlphaAnimator.SpecificUpdate();
 			// Hover on the 3D army is polled each frame; only a change triggers a tag refresh, so
 			// the style system is not touched every frame.
-			bool flag = presentationArmy?.PresentationEntityFeedback.Hovered ?? false;
-			if (flag != isPresentationArmyHovered)
+			bool isHovered = presentationArmy?.PresentationEntityFeedback.Hovered ?? false;
+			if (isHovered != isPresentationArmyHovered)
 			{
-				isPresentationArmyHovered = flag;
+				isPresentationArmyHovered = isHovered;
 				RefreshHighlighted();
 			}
 		}
@@ -263,30 +263,30 @@ namespace Cyrotor.Mercury.UI
 			{
 				return;
 			}
-			ref ArmyInfo reference = ref ArmyPinsSubset.GetData(armyInfoIndex);
+			ref ArmyInfo armyInfo = ref ArmyPinsSubset.GetData(armyInfoIndex);
 			// With no pins config, all flags are zero: no strength ornament, no bottom group, no
 			// cut-forest marker.
 			ArmyPinsConfig.Flags flags = ArmyPinsSubset.GetPinsConfig<ArmyPinsConfig>()?.ConfigFlags ?? ((ArmyPinsConfig.Flags)0);
 			MilitaryForcePin_Core.Args args = new MilitaryForcePin_Core.Args
 			{
-				EmpireIndex = reference.EmpireIndex,
+				EmpireIndex = armyInfo.EmpireIndex,
 				MilitaryForceType = MilitaryForcePin_Core.MilitaryForceTypes.Army,
-				CombatStrength = reference.CombatStrength,
-				NumberOfUnits = ComputeNumberOfUnits(ref reference),
-				Health = ComputeHealthRatio(ref reference),
-				HealthRegen = reference.HealthRegen.ToFloat(),
-				IsDying = (reference.IsLostAtSeaFatal || reference.IsTrespassingFatal),
-				ArmyFlags = reference.ArmyFlags,
+				CombatStrength = armyInfo.CombatStrength,
+				NumberOfUnits = ComputeNumberOfUnits(ref armyInfo),
+				Health = ComputeHealthRatio(ref armyInfo),
+				HealthRegen = armyInfo.HealthRegen.ToFloat(),
+				IsDying = (armyInfo.IsLostAtSeaFatal || armyInfo.IsTrespassingFatal),
+				ArmyFlags = armyInfo.ArmyFlags,
 				IsStrengthOrnamentShown = ((flags & ArmyPinsConfig.Flags.CombatStrength) != 0)
 			};
 			// Changes animate only while the pin is not fully visible and snap once it is Visible,
 			// as the code is written.
 			bool instant = base.Visibility == UIAbstractShowable.VisibilityState.Visible;
 			core.Refresh(ref args, instant);
-			RefreshBottom(ref reference, flags, instant);
-			RefreshCutForest(ref reference, flags);
+			RefreshBottom(ref armyInfo, flags, instant);
+			RefreshCutForest(ref armyInfo, flags);
 			RefreshHighlighted(instant);
-			pinAlphaAnimator.AnimateTo(FindConfigOpacity(ref reference));
+			pinAlphaAnimator.AnimateTo(FindConfigOpacity(ref armyInfo));
 		}
 
 		private void BindData(ref ArmyInfo armyInfo, int dataIndex)
@@ -317,16 +317,16 @@ namespace Cyrotor.Mercury.UI
 		{
 			// The cut-forest marker is taken from the subset pool only while the army is cutting
 			// forest, and returned as soon as that state ends, so idle pins hold no extra child.
-			bool flag = armyInfo.ArmyState == ArmyState.CutForest;
-			bool flag2 = (configFlags & ArmyPinsConfig.Flags.CutForest) != 0;
-			if (flag)
+			bool isCuttingForest = armyInfo.ArmyState == ArmyState.CutForest;
+			bool showCutForest = (configFlags & ArmyPinsConfig.Flags.CutForest) != 0;
+			if (isCuttingForest)
 			{
 				if (cutForest == null)
 				{
 					cutForest = ArmyPinsSubset.GetOrCreateCutForest(UITransform);
 				}
-				cutForest.UpdateVisibility(flag2);
-				if (flag2)
+				cutForest.UpdateVisibility(showCutForest);
+				if (showCutForest)
 				{
 					cutForest.Refresh(ref armyInfo);
 				}
@@ -348,12 +348,12 @@ namespace Cyrotor.Mercury.UI
 			// Presentation health is preferred over the snapshot value; if the army is invisible
 			// and its tile is not detected, the value seen from outside replaces both. The result
 			// is clamped to 0..1.
-			float num = presentationArmy?.GetHealthRatio() ?? ((float)armyInfo.HealthRatio);
+			float healthRatio = presentationArmy?.GetHealthRatio() ?? ((float)armyInfo.HealthRatio);
 			if (armyInfo.InvisibilityAvailability != 0 && !Cyrotor.Mercury.Presentation.Presentation.PresentationVisibilityController.IsTileDetected(armyInfo.TileIndex))
 			{
-				num = armyInfo.HealthRatioNotInvisible.ToFloat();
+				healthRatio = armyInfo.HealthRatioNotInvisible.ToFloat();
 			}
-			return Mathf.Clamp01(num);
+			return Mathf.Clamp01(healthRatio);
 		}
 
 		private int ComputeNumberOfUnits(ref ArmyInfo armyInfo)
@@ -370,7 +370,7 @@ namespace Cyrotor.Mercury.UI
 		private float FindConfigOpacity(ref ArmyInfo armyInfo)
 		{
 			ArmyPinsSubsetConfigDefinition armyPinsSubsetConfigDefinition = ArmyPinsSubset.ConfigDefinition as ArmyPinsSubsetConfigDefinition;
-			bool flag = armyInfo.EmpireIndex == Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex;
+			bool isLocalEmpire = armyInfo.EmpireIndex == Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex;
 			// A battle-locked army always uses the MyExhaustedArmy opacity, even when it belongs
 			// to another empire.
 			if (armyInfo.IsLockedByBattle)
@@ -380,26 +380,26 @@ namespace Cyrotor.Mercury.UI
 			// An army counts as active only if it has movement left, is awake and idle, and either
 			// has no go-to order or still has full movement. For example, an army with a go-to
 			// order and movement ratio 0.5 fades as exhausted.
-			bool flag2 = armyInfo.MovementRatio > FixedPoint.Zero && armyInfo.AwakeState == AwakeState.Awake && armyInfo.ArmyState == ArmyState.Idle && (!armyInfo.HasGoToAction || armyInfo.MovementRatio == FixedPoint.One);
-			if (flag)
+			bool isActive = armyInfo.MovementRatio > FixedPoint.Zero && armyInfo.AwakeState == AwakeState.Awake && armyInfo.ArmyState == ArmyState.Idle && (!armyInfo.HasGoToAction || armyInfo.MovementRatio == FixedPoint.One);
+			if (isLocalEmpire)
 			{
-				return flag2 ? armyPinsSubsetConfigDefinition.MyActiveArmy : armyPinsSubsetConfigDefinition.MyExhaustedArmy;
+				return isActive ? armyPinsSubsetConfigDefinition.MyActiveArmy : armyPinsSubsetConfigDefinition.MyExhaustedArmy;
 			}
-			return flag2 ? armyPinsSubsetConfigDefinition.OtherActiveArmy : armyPinsSubsetConfigDefinition.OtherExhaustedArmy;
+			return isActive ? armyPinsSubsetConfigDefinition.OtherActiveArmy : armyPinsSubsetConfigDefinition.OtherExhaustedArmy;
 		}
 
 		private void RefreshHighlighted(bool instant = false)
 		{
 			// The highlight is on while the pin is shown and either the army is hovered on the map
 			// or it takes part in the shown battle preview.
-			bool flag = base.Shown && (isPresentationArmyHovered || presentationBattlePreview != null);
-			if (flag != isHighlighted)
+			bool shouldHighlight = base.Shown && (isPresentationArmyHovered || presentationBattlePreview != null);
+			if (shouldHighlight != isHighlighted)
 			{
-				isHighlighted = flag;
+				isHighlighted = shouldHighlight;
 				// All extra tags are cleared and then re-added, so Highlighted is the only extra
 				// tag this pin keeps.
 				additionalTagListeners.ClearTags(apply: false, instant: false);
-				if (flag)
+				if (shouldHighlight)
 				{
 					additionalTagListeners.AddTag(StyleAdditionalTagsIdentifiers.Highlighted, instant: false, apply: false);
 				}
