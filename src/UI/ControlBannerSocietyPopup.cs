@@ -257,8 +257,8 @@ namespace Cyrotor.Mercury.UI
 		protected override void SpecificUpdate()
 		{
 			base.SpecificUpdate();
-			int num = (this.allIdeologyAxisRulers != null) ? this.allIdeologyAxisRulers.Length : 0;
-			for (int i = 0; i < num; i++)
+			int rulerCount = (this.allIdeologyAxisRulers != null) ? this.allIdeologyAxisRulers.Length : 0;
+			for (int i = 0; i < rulerCount; i++)
 			{
 				this.allIdeologyAxisRulers[i].SpecificUpdate();
 			}
@@ -268,10 +268,10 @@ namespace Cyrotor.Mercury.UI
 		{
 			base.Refresh();
 			ref EmpireInfo currentEmpireInfo = ref GameUtils.GetCurrentEmpireInfo();
-			int num = (int)Snapshots.SocietyCursorSnapshot.PresentationData.ComputeTerritoriesCountUnderInfluence(currentEmpireInfo.EmpireIndex);
+			int territoryCount = (int)Snapshots.SocietyCursorSnapshot.PresentationData.ComputeTerritoriesCountUnderInfluence(currentEmpireInfo.EmpireIndex);
 			this.influenceStockLabel.Text = FormatUtils.FormatAmount(currentEmpireInfo.InfluenceStock, true, Rounding.Integer, false, 0, false);
 			// The formatted string is the fallback text used when the localization key is missing.
-			this.territoriesCountLabel.Text = TextUtils.StartLocalize("%SocietyPopupInfluencedTerritoriesCountTitle").AddParam(FormatUtils.FormatAmount(num, false), (float)num, true).Translate(string.Format("Your Empire influences <b>{0}</b> [Territory] Territories.", num));
+			this.territoriesCountLabel.Text = TextUtils.StartLocalize("%SocietyPopupInfluencedTerritoriesCountTitle").AddParam(FormatUtils.FormatAmount(territoryCount, false), (float)territoryCount, true).Translate(string.Format("Your Empire influences <b>{0}</b> [Territory] Territories.", territoryCount));
 			this.RefreshIdeologies(ref currentEmpireInfo);
 			this.RefreshStabilityAndCivics();
 			this.influenceStockTooltipTarget.CultureStock = currentEmpireInfo.InfluenceStock;
@@ -288,8 +288,8 @@ namespace Cyrotor.Mercury.UI
 				return;
 			}
 			int length = currentEmpireInfo.IdeologyInfo.AxisInfo.Length;
-			int num = (this.allIdeologyAxisRulers != null) ? this.allIdeologyAxisRulers.Length : 0;
-			for (int i = 0; i < num; i++)
+			int rulerCount = (this.allIdeologyAxisRulers != null) ? this.allIdeologyAxisRulers.Length : 0;
+			for (int i = 0; i < rulerCount; i++)
 			{
 				// Rulers are matched to axis data by name, not position, because the definition
 				// order and the data order can differ.
