@@ -55,13 +55,13 @@ namespace Cyrotor.Mercury.UI
 			// A valid territory index means a territory is selected in the society cursor; the
 			// contestant bubble is then hidden whatever RefreshContestant returns.
 			int territoryIndex = this.BeliefSnapshotData.TerritoryIndex;
-			bool flag = territoryIndex >= 0;
-			bool flag2 = false;
-			flag2 |= this.bubble.RefreshContestant(ref this.BeliefSnapshotData.BeliefInfoPerTerritory.Data[base.PresentationInfoIndex]);
-			flag2 &= !flag;
+			bool hasSelectedTerritory = territoryIndex >= 0;
+			bool showBubble = false;
+			showBubble |= this.bubble.RefreshContestant(ref this.BeliefSnapshotData.BeliefInfoPerTerritory.Data[base.PresentationInfoIndex]);
+			showBubble &= !hasSelectedTerritory;
 			// The bubble appears instantly except while the pin is in its own show transition, so
 			// it animates together with the pin.
-			this.bubble.UpdateVisibility(flag2, base.Visibility != Cyrotor.UI.UIAbstractShowable.VisibilityState.VisibleTransition);
+			this.bubble.UpdateVisibility(showBubble, base.Visibility != Cyrotor.UI.UIAbstractShowable.VisibilityState.VisibleTransition);
 		}
 
 		protected override void RefreshTooltip(UITooltip tooltip)
@@ -71,28 +71,28 @@ namespace Cyrotor.Mercury.UI
 			int contestantBeliefIndex = this.PresentationInfo.ContestantBeliefIndex;
 			int ownerBeliefIndex = this.PresentationInfo.OwnerBeliefIndex;
 			GameUtils.StringBuilder.Clear();
-			LocalizedStringParameter[] array = null;
-			bool flag = influencerBeliefIndex >= 0;
-			if (flag)
+			LocalizedStringParameter[] parameters = null;
+			bool hasInfluencer = influencerBeliefIndex >= 0;
+			if (hasInfluencer)
 			{
 				string empireName = GameUtils.GetEmpireName(influencerBeliefIndex, EmpireColor.Foreground, false, false);
 				// Influences are stored flat, one row per territory with beliefCount entries. With
 				// 4 beliefs, territory 2 and empire 1, the index is 4 × 2 + 1 = 9.
-				int num = beliefCount * base.PresentationInfoIndex + influencerBeliefIndex;
-				FixedPoint fixedPoint = Snapshots.SocietyCursorSnapshot.PresentationData.BeliefRelativeInfluencesOnTerritories[num];
-				string hoveredAmount = FormatUtils.FormatAmount(fixedPoint, false, Rounding.Default, false, 0, true);
+				int influencerInfluenceIndex = beliefCount * base.PresentationInfoIndex + influencerBeliefIndex;
+				FixedPoint influencerInfluence = Snapshots.SocietyCursorSnapshot.PresentationData.BeliefRelativeInfluencesOnTerritories[influencerInfluenceIndex];
+				string hoveredAmount = FormatUtils.FormatAmount(influencerInfluence, false, Rounding.Default, false, 0, true);
 				// The parameter arrays come from a shared pool by length and are overwritten for
 				// each paragraph; each one is used at once by Localize before being reused.
-				array = Utils.TextUtils.LocalizationParametersByLength[2];
-				array[0] = new LocalizedStringParameter
+				parameters = Utils.TextUtils.LocalizationParametersByLength[2];
+				parameters[0] = new LocalizedStringParameter
 				{
 					StringValue = empireName
 				};
-				array[1] = new LocalizedStringParameter
+				parameters[1] = new LocalizedStringParameter
 				{
 					StringValue = hoveredAmount
 				};
-				Cyrotor.Mercury.UI.Helpers.TextUtils.SetParametersAsVariableFormat(ref array);
+				Cyrotor.Mercury.UI.Helpers.TextUtils.SetParametersAsVariableFormat(ref parameters);
 				GameUtils.StringBuilder.Append(UIServiceAccessManager.LocalizationService.Localize("%CultureInfluencePinInfluencerDescription", string.Concat(new string[]
 				{
 					"This Territory is currently part of ",
@@ -100,68 +100,68 @@ namespace Cyrotor.Mercury.UI
 					"'s Sphere of Influence: this Empire has a ",
 					hoveredAmount,
 					" hold over the Territory"
-				}), array));
+				}), parameters));
 			}
-			bool flag2 = contestantBeliefIndex >= 0;
-			if (flag2)
+			bool hasContestant = contestantBeliefIndex >= 0;
+			if (hasContestant)
 			{
-				string empireName2 = GameUtils.GetEmpireName(contestantBeliefIndex, EmpireColor.Foreground, false, false);
+				string contestantName = GameUtils.GetEmpireName(contestantBeliefIndex, EmpireColor.Foreground, false, false);
 				int numberOfTurnBeforeConversion = this.PresentationInfo.NumberOfTurnBeforeConversion;
-				array = Utils.TextUtils.LocalizationParametersByLength[2];
-				array[0] = new LocalizedStringParameter
+				parameters = Utils.TextUtils.LocalizationParametersByLength[2];
+				parameters[0] = new LocalizedStringParameter
 				{
-					StringValue = empireName2
+					StringValue = contestantName
 				};
-				array[1] = new LocalizedStringParameter
+				parameters[1] = new LocalizedStringParameter
 				{
 					StringValue = numberOfTurnBeforeConversion.ToString(),
 					FloatValue = (float)numberOfTurnBeforeConversion
 				};
-				Cyrotor.Mercury.UI.Helpers.TextUtils.SetParametersAsVariableFormat(ref array);
-				GameUtils.StringBuilder.AppendInNewLine(UIServiceAccessManager.LocalizationService.Localize("%CultureInfluencePinContestantDescription", string.Format("{0} has recently became the most influential in this Territory. The Integration of its population will be completed in {1}.", empireName2, numberOfTurnBeforeConversion), array), "\n");
+				Cyrotor.Mercury.UI.Helpers.TextUtils.SetParametersAsVariableFormat(ref parameters);
+				GameUtils.StringBuilder.AppendInNewLine(UIServiceAccessManager.LocalizationService.Localize("%CultureInfluencePinContestantDescription", string.Format("{0} has recently became the most influential in this Territory. The Integration of its population will be completed in {1}.", contestantName, numberOfTurnBeforeConversion), parameters), "\n");
 			}
 			// The owner paragraph is only for major empires, and it is left out when the owner is
 			// also the influencer so the same hold is not stated twice.
-			bool flag3 = ownerBeliefIndex >= 0 && ownerBeliefIndex < Snapshots.GameSnapshot.PresentationData.NumberOfMajorEmpires && influencerBeliefIndex != ownerBeliefIndex;
-			if (flag3)
+			bool showOwner = ownerBeliefIndex >= 0 && ownerBeliefIndex < Snapshots.GameSnapshot.PresentationData.NumberOfMajorEmpires && influencerBeliefIndex != ownerBeliefIndex;
+			if (showOwner)
 			{
-				string empireName3 = GameUtils.GetEmpireName(ownerBeliefIndex, EmpireColor.Foreground, false, false);
-				int num2 = beliefCount * base.PresentationInfoIndex + ownerBeliefIndex;
-				FixedPoint fixedPoint2 = Snapshots.SocietyCursorSnapshot.PresentationData.BeliefRelativeInfluencesOnTerritories[num2];
-				string hoveredAmount2 = FormatUtils.FormatAmount(fixedPoint2, false, Rounding.Default, false, 0, true);
-				array = Utils.TextUtils.LocalizationParametersByLength[2];
-				array[0] = new LocalizedStringParameter
+				string ownerName = GameUtils.GetEmpireName(ownerBeliefIndex, EmpireColor.Foreground, false, false);
+				int ownerInfluenceIndex = beliefCount * base.PresentationInfoIndex + ownerBeliefIndex;
+				FixedPoint ownerInfluence = Snapshots.SocietyCursorSnapshot.PresentationData.BeliefRelativeInfluencesOnTerritories[ownerInfluenceIndex];
+				string ownerAmount = FormatUtils.FormatAmount(ownerInfluence, false, Rounding.Default, false, 0, true);
+				parameters = Utils.TextUtils.LocalizationParametersByLength[2];
+				parameters[0] = new LocalizedStringParameter
 				{
-					StringValue = empireName3
+					StringValue = ownerName
 				};
-				array[1] = new LocalizedStringParameter
+				parameters[1] = new LocalizedStringParameter
 				{
-					StringValue = hoveredAmount2
+					StringValue = ownerAmount
 				};
-				Cyrotor.Mercury.UI.Helpers.TextUtils.SetParametersAsVariableFormat(ref array);
+				Cyrotor.Mercury.UI.Helpers.TextUtils.SetParametersAsVariableFormat(ref parameters);
 				GameUtils.StringBuilder.AppendInNewLine(UIServiceAccessManager.LocalizationService.Localize("%CultureInfluencePinOwnerDescription", string.Concat(new string[]
 				{
 					"The Territory's owner, ",
-					empireName3,
+					ownerName,
 					", has a ",
-					hoveredAmount2,
+					ownerAmount,
 					" hold."
-				}), array), "\n");
+				}), parameters), "\n");
 			}
 			// A blank line divides the description from the click instructions, but only if some
 			// description was written.
-			bool flag4 = GameUtils.StringBuilder.Length > 0;
-			if (flag4)
+			bool hasDescription = GameUtils.StringBuilder.Length > 0;
+			if (hasDescription)
 			{
 				GameUtils.StringBuilder.AppendLine();
 				GameUtils.StringBuilder.AppendLine();
 			}
-			array = Utils.TextUtils.LocalizationParametersByLength[1];
-			array[0] = new LocalizedStringParameter
+			parameters = Utils.TextUtils.LocalizationParametersByLength[1];
+			parameters[0] = new LocalizedStringParameter
 			{
 				StringValue = InputUtils.GetActivateOrSelectSymbol()
 			};
-			GameUtils.StringBuilder.Append(UIServiceAccessManager.LocalizationService.Localize("%CultureInfluencePinInstructions", "(click) to see a breakdown of the Empires which are attempting to gain a hold over that Territory.", array));
+			GameUtils.StringBuilder.Append(UIServiceAccessManager.LocalizationService.Localize("%CultureInfluencePinInstructions", "(click) to see a breakdown of the Empires which are attempting to gain a hold over that Territory.", parameters));
 			tooltip.Message = GameUtils.StringBuilder.ToString();
 		}
 
