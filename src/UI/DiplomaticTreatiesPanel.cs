@@ -138,9 +138,9 @@ namespace Cyrotor.Mercury.UI
 			int i = 0;
 			// The null check covers an unload that comes before DoPostLoad has built the section
 			// array.
-			int num = this.allSections?.Length ?? 0;
+			int sectionCount = this.allSections?.Length ?? 0;
 
-			for (; i < num; i++)
+			for (; i < sectionCount; i++)
 			{
 				this.allSections[i].OnAgreementClick -= this.AgreementItem_OnClick;
 				this.allSections[i].Unbind();
@@ -160,9 +160,9 @@ namespace Cyrotor.Mercury.UI
 		public void OnPresentationShuttingDown()
 		{
 			int i = 0;
-			int num = this.allSections?.Length ?? 0;
+			int sectionCount = this.allSections?.Length ?? 0;
 
-			for (; i < num; i++)
+			for (; i < sectionCount; i++)
 			{
 				this.allSections[i].Clear();
 			}
@@ -174,13 +174,13 @@ namespace Cyrotor.Mercury.UI
 		{
 			// The treaty tab is flagged as failing in every relation state except NEUTRAL and
 			// FRIEND.
-			bool flag = relationSummary.CurrentState != DiplomaticStateType.NEUTRAL && relationSummary.CurrentState != DiplomaticStateType.FRIEND;
-			UIFailureFlags uIFailureFlags = UIFailureFlags.None;
-			if (flag)
+			bool isBadDiplomaticState = relationSummary.CurrentState != DiplomaticStateType.NEUTRAL && relationSummary.CurrentState != DiplomaticStateType.FRIEND;
+			UIFailureFlags tabFailures = UIFailureFlags.None;
+			if (isBadDiplomaticState)
 			{
-				uIFailureFlags |= UIFailureFlags.BadDiplomaticState;
+				tabFailures |= UIFailureFlags.BadDiplomaticState;
 			}
-			return uIFailureFlags;
+			return tabFailures;
 		}
 
 		public void RefreshNow()
@@ -339,8 +339,8 @@ namespace Cyrotor.Mercury.UI
 				this.ResetSelection();
 			}
 			int i = 0;
-			int num = this.allSections?.Length ?? 0;
-			while (i < num)
+			int sectionCount = this.allSections?.Length ?? 0;
+			while (i < sectionCount)
 			{
 				DiplomaticTreatiesPanel_Section section = this.allSections[i];
 				// A section receives the selected level only when it owns the selected category,
@@ -446,7 +446,7 @@ namespace Cyrotor.Mercury.UI
 
 		private void RefreshActionBlocker(ref DiplomaticRelationSummaryInfo summary, ref DiplomaticPropositionInfo propositionInfo)
 		{
-			string text = null;
+			string blockerText = null;
 			switch (propositionInfo.Status)
 			{
 				case TreatyStatus.None:
@@ -454,37 +454,37 @@ namespace Cyrotor.Mercury.UI
 					{
 						case DiplomaticStateType.SUBJECT:
 						case DiplomaticStateType.ALLIED_VASSAL:
-							text = "%DiplomaticTreatiesPanelActionsBlockerVassal";
+							blockerText = "%DiplomaticTreatiesPanelActionsBlockerVassal";
 							break;
 						case DiplomaticStateType.INTEGRATED_LIEGE:
-							text = (summary.OwnerIsLiege ? "%DiplomaticTreatiesPanelActionsBlockerLiege" : "%DiplomaticTreatiesPanelActionsBlockerVassal");
+							blockerText = (summary.OwnerIsLiege ? "%DiplomaticTreatiesPanelActionsBlockerLiege" : "%DiplomaticTreatiesPanelActionsBlockerVassal");
 							break;
 						case DiplomaticStateType.ENEMY:
-							text = "%DiplomaticTreatiesPanelActionsBlockerWar";
+							blockerText = "%DiplomaticTreatiesPanelActionsBlockerWar";
 							break;
 						default:
-							text = "%DiplomaticTreatiesPanelActionsBlockerPrompt";
+							blockerText = "%DiplomaticTreatiesPanelActionsBlockerPrompt";
 							break;
 					}
 					break;
 				case TreatyStatus.ProposedByOther:
 					{
 						string empireName = GameUtils.GetEmpireName(Snapshots.DiplomaticCursorSnapshot.PresentationData.OtherEmpireIndex, EmpireColor.Self, separateExtinctEmpires: false, forceDarkMode: false);
-						text = TextUtils.StartLocalize("%DiplomaticTreatiesPanelProposedByYouInstructions").AddParam(empireName).Translate();
+						blockerText = TextUtils.StartLocalize("%DiplomaticTreatiesPanelProposedByYouInstructions").AddParam(empireName).Translate();
 						break;
 					}
 				case TreatyStatus.CounteredByOther:
 					{
 						string empireName = GameUtils.GetEmpireName(Snapshots.DiplomaticCursorSnapshot.PresentationData.OtherEmpireIndex, EmpireColor.Self, separateExtinctEmpires: false, forceDarkMode: false);
-						text = TextUtils.StartLocalize("%DiplomaticTreatiesPanelCounteredByYouInstructions").AddParam(empireName).AddParam(FormatUtils.FormatAmount(propositionInfo.Bribe))
+						blockerText = TextUtils.StartLocalize("%DiplomaticTreatiesPanelCounteredByYouInstructions").AddParam(empireName).AddParam(FormatUtils.FormatAmount(propositionInfo.Bribe))
 							.Translate();
 						break;
 					}
 			}
 			// The blocker shows only when some text was chosen; statuses with no case leave text
 			// null and hide it.
-			this.actionsBlockerShowable.UpdateVisibility(!string.IsNullOrEmpty(text));
-			this.actionsBlockerLabel.Text = text;
+			this.actionsBlockerShowable.UpdateVisibility(!string.IsNullOrEmpty(blockerText));
+			this.actionsBlockerLabel.Text = blockerText;
 		}
 
 		private void AgreementItem_OnClick(AgreementCategory agreementCategory, int level)
