@@ -522,17 +522,17 @@ namespace Cyrotor.Mercury.UI
 		{
 			IDigitalDistributionService digitalDistributionService = Services.GetService<IDigitalDistributionService>();
 			// Platform id defaults to "0" for platforms other than Steam and Epic Games.
-			string text = ((ulong)digitalDistributionService.GetUserIdentifier()).ToString();
-			string text2 = "0";
+			string userId = ((ulong)digitalDistributionService.GetUserIdentifier()).ToString();
+			string platformId = "0";
 			if (digitalDistributionService.GetDigitalPlatform() == DigitalPlatform.Steam)
 			{
-				text2 = "1";
+				platformId = "1";
 			}
 			else if (digitalDistributionService.GetDigitalPlatform() == DigitalPlatform.EpicGames)
 			{
-				text2 = "8";
+				platformId = "8";
 			}
-			string address = "https://survey.example/?userId=" + text + "&platformId=" + text2;
+			string address = "https://survey.example/?userId=" + userId + "&platformId=" + platformId;
 			string endURI = "https://survey.example/close";
 			BrowserModalWindow.OpenAddress(address, endURI, null);
 			// The state change to out-of-game is posted right after the browser opens, so the
