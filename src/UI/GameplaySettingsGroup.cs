@@ -71,8 +71,8 @@ namespace Cyrotor.Mercury.UI
 			// Silenced categories are filtered out and the rest sorted with the comparer; Refresh
 			// indexes tutorialCategorySettingToggles in parallel with this array, so both must
 			// keep the same order and length.
-			List<TutorialCategory> list = new List<TutorialCategory>((TutorialCategory[])Enum.GetValues(typeof(TutorialCategory)));
-			tutorialCategoryValues = list.Where(delegate(TutorialCategory category)
+			List<TutorialCategory> allCategories = new List<TutorialCategory>((TutorialCategory[])Enum.GetValues(typeof(TutorialCategory)));
+			tutorialCategoryValues = allCategories.Where(delegate(TutorialCategory category)
 			{
 				return FailureUtils.IsValueNotSilenced(category);
 			}).ToArray();
@@ -123,26 +123,26 @@ namespace Cyrotor.Mercury.UI
 			});
 			// Holds the sibling index of the first category toggle. The All toggle is moved to
 			// that slot, so it appears first wherever the comparer sorted it. If the first
-			// toggle's index is 0, num stays 0 and the next toggle's index is taken instead.
-			int num = 0;
-			for (int num2 = tutorialCategoryValues.Length, i = 0; i < num2; i++)
+			// toggle's index is 0, firstToggleSiblingIndex stays 0 and the next toggle's index is taken instead.
+			int firstToggleSiblingIndex = 0;
+			for (int categoryCount = tutorialCategoryValues.Length, i = 0; i < categoryCount; i++)
 			{
 				TutorialCategory tutorialCategory = tutorialCategoryValues[i];
-				SettingToggle item = AddToggle(new StaticString(tutorialCategory.ToString()), (tutorialService.Category & tutorialCategory) != 0, delegate(bool value)
+				SettingToggle categoryToggle = AddToggle(new StaticString(tutorialCategory.ToString()), (tutorialService.Category & tutorialCategory) != 0, delegate(bool value)
 				{
 					AddOrRemoveTutorialCategory(tutorialCategory, value);
 				});
 				// A new toggle starts non-interactive when tutorials are off; Refresh keeps this
 				// in step afterwards.
-				item.SetInteractive(tutorialSettingsService.ActivateTutorialSetting);
-				tutorialCategorySettingToggles.Add(item);
-				if (num == 0)
+				categoryToggle.SetInteractive(tutorialSettingsService.ActivateTutorialSetting);
+				tutorialCategorySettingToggles.Add(categoryToggle);
+				if (firstToggleSiblingIndex == 0)
 				{
-					num = item.transform.GetSiblingIndex();
+					firstToggleSiblingIndex = categoryToggle.transform.GetSiblingIndex();
 				}
 				if (tutorialCategory == TutorialCategory.All)
 				{
-					item.transform.SetSiblingIndex(num);
+					categoryToggle.transform.SetSiblingIndex(firstToggleSiblingIndex);
 				}
 			}
 			resetTutorialSettingButton = AddButton(ResetTutorial, ResetTutorialAction);
@@ -194,9 +194,9 @@ namespace Cyrotor.Mercury.UI
 			autoSaveFrequencySlider.Visible = activateAutoSave;
 			autoSaveFrequencySlider.SetInteractive(activateAutoSave);
 			bool activateTutorialSetting = tutorialSettingsService.ActivateTutorialSetting;
-			SettingItem settingItem2 = GetSettingItem(TutorialLevel);
-			settingItem2.Visible = activateTutorialSetting;
-			settingItem2.SetInteractive(activateTutorialSetting);
+			SettingItem tutorialLevelItem = GetSettingItem(TutorialLevel);
+			tutorialLevelItem.Visible = activateTutorialSetting;
+			tutorialLevelItem.SetInteractive(activateTutorialSetting);
 			for (int i = 0; i < tutorialCategoryValues.Length; i++)
 			{
 				TutorialCategory tutorialCategory = tutorialCategoryValues[i];
