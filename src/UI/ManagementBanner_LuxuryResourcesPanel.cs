@@ -67,25 +67,25 @@ namespace Cyrotor.Mercury.UI
 			yield return this.firstLuxuryResourcesTable.UITransform.DoReserveChildren(this.numberOfLuxuryResourcesInTheFirstTable, this.luxuryResourceItem, "Item");
 			yield return this.secondLuxuryResourcesTable.UITransform.DoReserveChildren(luxuryCount - this.numberOfLuxuryResourcesInTheFirstTable, this.luxuryResourceItem, "Item");
 
-			ResourceItem[] array = this.firstLuxuryResourcesTable.GetComponentsInChildren<ResourceItem>();
-			ResourceItem[] array2 = this.secondLuxuryResourcesTable.GetComponentsInChildren<ResourceItem>();
-			int num = array.Length;
+			ResourceItem[] firstTableItems = this.firstLuxuryResourcesTable.GetComponentsInChildren<ResourceItem>();
+			ResourceItem[] secondTableItems = this.secondLuxuryResourcesTable.GetComponentsInChildren<ResourceItem>();
+			int firstTableCount = firstTableItems.Length;
 
 
 			// Items fill the first table, then continue in the second. For example, with 12 items
-			// in the first table and 15 luxuries, entries 12 to 14 go to array2[0] to array2[2].
+			// in the first table and 15 luxuries, entries 12 to 14 go to secondTableItems[0] to secondTableItems[2].
 			for (int i = 0; i < luxuryCount; i++)
 			{
-				if (i < num)
+				if (i < firstTableCount)
 				{
-					this.allLuxuryResourceItems.Add(array[i]);
-					array[i].Bind(this.allLuxuryResources[i].Name, null);
+					this.allLuxuryResourceItems.Add(firstTableItems[i]);
+					firstTableItems[i].Bind(this.allLuxuryResources[i].Name, null);
 				}
 				else
 				{
-					int num3 = i - num;
-					this.allLuxuryResourceItems.Add(array2[num3]);
-					array2[num3].Bind(this.allLuxuryResources[i].Name, null);
+					int secondTableIndex = i - firstTableCount;
+					this.allLuxuryResourceItems.Add(secondTableItems[secondTableIndex]);
+					secondTableItems[secondTableIndex].Bind(this.allLuxuryResources[i].Name, null);
 				}
 			}
 		}
@@ -135,32 +135,32 @@ namespace Cyrotor.Mercury.UI
 			ref EmpireInfo currentEmpireInfo = ref Utils.GameUtils.GetCurrentEmpireInfo();
 			int startingLuxuryResourceIndex = Cyrotor.Mercury.Presentation.Presentation.PresentationUIController.StartingLuxuryResourceIndex;
 			int endingLuxuryResourceIndex = Cyrotor.Mercury.Presentation.Presentation.PresentationUIController.EndingLuxuryResourceIndex;
-			int num = 0;
+			int visibleCount = 0;
 			for (int i = startingLuxuryResourceIndex; i < endingLuxuryResourceIndex + 1; i++)
 			{
-				// num counts only visible resources, so visible entries are packed into the first
+				// visibleCount counts only visible resources, so visible entries are packed into the first
 				// items. Because of this, an item can be showing a different resource than it did
 				// last time.
-				ResourceItem resourceItem = this.allLuxuryResourceItems[num];
-				ref ResourceInfo ptr = ref currentEmpireInfo.ResourceInfo[i];
-				bool flag = ptr.AccessCount >= FixedPoint.One || GodMode.Enabled;
-				resourceItem.UITransform.VisibleSelf = flag;
-				if (flag)
+				ResourceItem resourceItem = this.allLuxuryResourceItems[visibleCount];
+				ref ResourceInfo resourceInfo = ref currentEmpireInfo.ResourceInfo[i];
+				bool isAccessible = resourceInfo.AccessCount >= FixedPoint.One || GodMode.Enabled;
+				resourceItem.UITransform.VisibleSelf = isAccessible;
+				if (isAccessible)
 				{
-					resourceItem.TooltipTarget.Failures = FailureUtils.GenerateFailures(ptr.ResourceFailureFlags, ref ptr.ResourceUnlockInfo).Translate(false);
+					resourceItem.TooltipTarget.Failures = FailureUtils.GenerateFailures(resourceInfo.ResourceFailureFlags, ref resourceInfo.ResourceUnlockInfo).Translate(false);
 					// Rebinds only when the item currently shows a different resource name.
 					if (!resourceItem.IsBoundTo(this.allLuxuryResources[i - startingLuxuryResourceIndex].Name))
 					{
 						resourceItem.Unbind();
 						resourceItem.Bind(this.allLuxuryResources[i - startingLuxuryResourceIndex].Name, null);
 					}
-					resourceItem.Refresh(ref ptr);
-					num++;
+					resourceItem.Refresh(ref resourceInfo);
+					visibleCount++;
 				}
 			}
 			// Items beyond the visible ones are cleared and hidden, so stale entries do not
 			// linger.
-			for (int j = num; j < count; j++)
+			for (int j = visibleCount; j < count; j++)
 			{
 				this.allLuxuryResourceItems[j].Clear();
 				this.allLuxuryResourceItems[j].UITransform.VisibleSelf = false;
