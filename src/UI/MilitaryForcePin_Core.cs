@@ -145,8 +145,8 @@ namespace Cyrotor.Mercury.UI
 			innerShield.BackgroundGradient = empireGradientCache;
 			pinLineColorMixer.DynamicColor = empireInfo.PrimaryColor;
 			// The mixer array and its entries may be null, in which case they are skipped.
-			int num = strengthOrnamentColorMixers?.Length ?? 0;
-			for (int i = 0; i < num; i++)
+			int mixerCount = strengthOrnamentColorMixers?.Length ?? 0;
+			for (int i = 0; i < mixerCount; i++)
 			{
 				DynamicColorMixerComponent dynamicColorMixerComponent = strengthOrnamentColorMixers[i];
 				if ((UnityEngine.Object)dynamicColorMixerComponent != (UnityEngine.Object)null)

@@ -72,7 +72,7 @@ namespace Cyrotor.Mercury.UI
                 ref ((Snapshot<DiplomaticSnapshot.Data>)Snapshots.DiplomaticSnapshot).PresentationData
                 .LocalEmpireDiplomaticSummary;
             bool isAPingVisible = false;
-            for (int i = 0, num = info.PingCount; i < num; i++)
+            for (int i = 0, pingCount = info.PingCount; i < pingCount; i++)
             {
                 int pingIndex = info.PingInfoIndexes[i];
                 ref PingInfo pingInfo = ref data.Pings.Data[pingIndex];
