@@ -82,8 +82,8 @@ namespace Cyrotor.Mercury.UI
 			// Contents are collected once and hidden instantly so none leaks from the prefab into
 			// the first notification.
 			allContents = GetComponentsInChildren<INotificationIntrusiveContent>();
-			int num = allContents.Length;
-			for (int i = 0; i < num; i++)
+			int contentCount = allContents.Length;
+			for (int i = 0; i < contentCount; i++)
 			{
 				INotificationIntrusiveContent notificationIntrusiveContent = allContents[i];
 				notificationIntrusiveContent.LoadIfNecessary();
@@ -138,8 +138,8 @@ namespace Cyrotor.Mercury.UI
 				Bind_Default(notificationDataWrapper);
 			}
 			// A content block is visible only if the type binder bound it during this Bind.
-			int num = allContents.Length;
-			for (int i = 0; i < num; i++)
+			int contentCount = allContents.Length;
+			for (int i = 0; i < contentCount; i++)
 			{
 				INotificationIntrusiveContent notificationIntrusiveContent = allContents[i];
 				notificationIntrusiveContent.UpdateVisibility(notificationIntrusiveContent.IsBound, true);
@@ -150,8 +150,8 @@ namespace Cyrotor.Mercury.UI
 
 		protected sealed override void Unbind()
 		{
-			int num = allContents.Length;
-			for (int i = 0; i < num; i++)
+			int contentCount = allContents.Length;
+			for (int i = 0; i < contentCount; i++)
 			{
 				allContents[i].Unbind();
 			}
@@ -179,8 +179,8 @@ namespace Cyrotor.Mercury.UI
 			base.OnEndHide(instant);
 			// Contents are hidden instantly after the window finishes hiding, ready for the next
 			// bind.
-			int num = allContents.Length;
-			for (int i = 0; i < num; i++)
+			int contentCount = allContents.Length;
+			for (int i = 0; i < contentCount; i++)
 			{
 				allContents[i].Hide(true);
 			}
@@ -195,15 +195,15 @@ namespace Cyrotor.Mercury.UI
 			Bind_Default(wrapper);
 			// The deed index points into the fame snapshot's deed array; the fame shown includes
 			// the current empire's bonus.
-			ref CompetitiveDeedInfo reference = ref Snapshots.FameSnapshot.PresentationData.CompetitiveDeedInfo.Data[notif.Data.CompetitiveDeedIndex];
-			CompetitiveDeedUIMapper uIMapper = global::Cyrotor.Mercury.UI.Utils.DataUtils.GetUIMapper<CompetitiveDeedUIMapper>(reference.CompetitiveDeedDefinitionName);
-			if ((UnityEngine.Object)uIMapper != (UnityEngine.Object)null && (UnityEngine.Object)uIMapper.ImmersiveAudioController.Profile != (UnityEngine.Object)null)
+			ref CompetitiveDeedInfo deedInfo = ref Snapshots.FameSnapshot.PresentationData.CompetitiveDeedInfo.Data[notif.Data.CompetitiveDeedIndex];
+			CompetitiveDeedUIMapper deedMapper = global::Cyrotor.Mercury.UI.Utils.DataUtils.GetUIMapper<CompetitiveDeedUIMapper>(deedInfo.CompetitiveDeedDefinitionName);
+			if ((UnityEngine.Object)deedMapper != (UnityEngine.Object)null && (UnityEngine.Object)deedMapper.ImmersiveAudioController.Profile != (UnityEngine.Object)null)
 			{
-				((UIWindow)this).SetAudioProfile(uIMapper.ImmersiveAudioController.Profile);
+				((UIWindow)this).SetAudioProfile(deedMapper.ImmersiveAudioController.Profile);
 			}
-			fameGain.Bind(global::Cyrotor.Mercury.UI.Utils.GameUtils.GetCurrentEmpireInfo().ComputeFameRewardWithBonus(reference.FameReward));
+			fameGain.Bind(global::Cyrotor.Mercury.UI.Utils.GameUtils.GetCurrentEmpireInfo().ComputeFameRewardWithBonus(deedInfo.FameReward));
 			glowFx?.StartUIFx();
-			((Behaviour)artworkTopFadeOut).enabled = reference.Type == CompetitiveDeedInfo.DeedType.Unique;
+			((Behaviour)artworkTopFadeOut).enabled = deedInfo.Type == CompetitiveDeedInfo.DeedType.Unique;
 		}
 
 		private void Bind_ArtificialWonderUnlocked(NotificationDataWrapper wrapper, Notification<ArtificialWonderUnlockedNotificationData> notif)
@@ -232,29 +232,29 @@ namespace Cyrotor.Mercury.UI
 		private void Bind_OtherEmpireResigned(NotificationDataWrapper wrapper, Notification<OtherEmpireResignedNotificationData> notif)
 		{
 			Bind_Default(wrapper);
-			int num = 0;
+			int undecidedCount = 0;
 			// Counts major empires whose end-game status is still undecided.
 			int numberOfMajorEmpires = Snapshots.GameSnapshot.PresentationData.NumberOfMajorEmpires;
 			for (int i = 0; i < numberOfMajorEmpires; i++)
 			{
 				if (Snapshots.GameSnapshot.PresentationData.EmpireInfo[i].EmpireEndGameStatus == EmpireEndGameStatus.Undecided)
 				{
-					num++;
+					undecidedCount++;
 				}
 			}
-			UIFailureFlags uIFailureFlags = UIFailureFlags.None;
+			UIFailureFlags quitFailures = UIFailureFlags.None;
 			// More than one undecided empire means others are still playing, which blocks the quit
-			// button; the tooltip then names num - 1 of them, e.g. 3 undecided gives 2.
-			if (num > 1)
+			// button; the tooltip then names undecidedCount - 1 of them, e.g. 3 undecided gives 2.
+			if (undecidedCount > 1)
 			{
-				uIFailureFlags |= UIFailureFlags.IsConnectedWithOtherPlayers;
+				quitFailures |= UIFailureFlags.IsConnectedWithOtherPlayers;
 			}
 			// Shared builder is cleared first; the tooltip is the resign description followed by
 			// any failure text.
 			global::Cyrotor.Mercury.UI.Utils.GameUtils.StringBuilder.Clear();
 			global::Cyrotor.Mercury.UI.Utils.TextUtils.StartLocalize("%PauseMenuResignToggleDescription").Translate(global::Cyrotor.Mercury.UI.Utils.GameUtils.StringBuilder);
-			((IFailureWorker)FailureUtils.GenerateFailures(uIFailureFlags).AppendParam(UIFailureFlags.IsConnectedWithOtherPlayers, global::Cyrotor.Mercury.UI.Utils.FormatUtils.FormatAmount(num - 1, false))).Translate(global::Cyrotor.Mercury.UI.Utils.GameUtils.StringBuilder, true);
-			((UIComponent)quitGameButton).UITransform.InteractiveSelf = uIFailureFlags == UIFailureFlags.None;
+			((IFailureWorker)FailureUtils.GenerateFailures(quitFailures).AppendParam(UIFailureFlags.IsConnectedWithOtherPlayers, global::Cyrotor.Mercury.UI.Utils.FormatUtils.FormatAmount(undecidedCount - 1, false))).Translate(global::Cyrotor.Mercury.UI.Utils.GameUtils.StringBuilder, true);
+			((UIComponent)quitGameButton).UITransform.InteractiveSelf = quitFailures == UIFailureFlags.None;
 			quitGameButtonTooltip.Message = global::Cyrotor.Mercury.UI.Utils.GameUtils.StringBuilder.ToString();
 			((UIComponent)quitGameButton).UITransform.VisibleSelf = true;
 		}
@@ -263,8 +263,8 @@ namespace Cyrotor.Mercury.UI
 		{
 			string title = wrapper.GetTitle(NotificationContext.Immersive);
 			// Every title label gets the same text.
-			int num = allTitles?.Length ?? 0;
-			for (int i = 0; i < num; i++)
+			int titleCount = allTitles?.Length ?? 0;
+			for (int i = 0; i < titleCount; i++)
 			{
 				allTitles[i].Text = title;
 			}
