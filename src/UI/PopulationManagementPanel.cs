@@ -154,13 +154,13 @@ namespace Cyrotor.Mercury.UI
 
 		public void Refresh()
 		{
-			bool flag = Snapshots.SettlementCursorSnapshot.PresentationData.SettlementStatus == SettlementStatuses.City;
+			bool isCity = Snapshots.SettlementCursorSnapshot.PresentationData.SettlementStatus == SettlementStatuses.City;
 			RefreshAllDataPerWorkplaceTypes();
-			expandButton.UITransform.VisibleSelf = flag;
+			expandButton.UITransform.VisibleSelf = isCity;
 			bool state = expandButton.State;
 			// The assignment panel is told whether the city is expanded and, separately, whether
 			// this is a camp.
-			populationAssignation.UpdateVisibility(flag && state, !flag);
+			populationAssignation.UpdateVisibility(isCity && state, !isCity);
 			SettlementOutputsPreviewAsyncOperation settlementOutputsPreviewAsyncOperation = null;
 			// A preview is adopted only once it has succeeded; the previously shown one is
 			// dismissed first so at most one result is displayed and the dismissed operation can
@@ -191,23 +191,23 @@ namespace Cyrotor.Mercury.UI
 				populationAssignation.Refresh(allOutputDataPerWorkplaceTypes);
 				advancedOutputsGroup.Refresh(allOutputDataPerWorkplaceTypes);
 			}
-			cityResourcesGroup.UITransform.VisibleSelf = flag;
-			campResourcesGroup.VisibleSelf = !flag;
-			bool flag2 = false;
-			if (flag)
+			cityResourcesGroup.UITransform.VisibleSelf = isCity;
+			campResourcesGroup.VisibleSelf = !isCity;
+			bool hasResources = false;
+			if (isCity)
 			{
-				flag2 = cityResourcesGroup.Refresh(Snapshots.SettlementCursorSnapshot.PresentationData.ResourceInfo);
+				hasResources = cityResourcesGroup.Refresh(Snapshots.SettlementCursorSnapshot.PresentationData.ResourceInfo);
 			}
 			else
 			{
-				flag2 |= campStrategicResourcesGroup.Refresh(Snapshots.SettlementCursorSnapshot.PresentationData.ResourceInfo);
-				flag2 |= campLuxuriesResourcesGroup.Refresh(Snapshots.SettlementCursorSnapshot.PresentationData.ResourceInfo);
+				hasResources |= campStrategicResourcesGroup.Refresh(Snapshots.SettlementCursorSnapshot.PresentationData.ResourceInfo);
+				hasResources |= campLuxuriesResourcesGroup.Refresh(Snapshots.SettlementCursorSnapshot.PresentationData.ResourceInfo);
 			}
-			bool flag3 = actionsGroup.Refresh();
-			actionsGroup.UITransform.VisibleSelf = flag3;
+			bool hasActions = actionsGroup.Refresh();
+			actionsGroup.UITransform.VisibleSelf = hasActions;
 			// The footer shows only when the resources or actions group has something to show.
-			footerGroup.VisibleSelf = flag2 || flag3;
-			RefreshStampTags(flag, state);
+			footerGroup.VisibleSelf = hasResources || hasActions;
+			RefreshStampTags(isCity, state);
 		}
 
 		internal void RequestPreview(WorkplaceTypes originWorkplace, WorkplaceTypes destinationWorkplace, uint count)
@@ -231,13 +231,13 @@ namespace Cyrotor.Mercury.UI
 		{
 			// Workplace enum values are used directly as indices, so the enum order must match
 			// AllWorkplaceTypes and the slot order filled in RefreshAllDataPerWorkplaceTypes.
-			ref OutputData reference = ref allOutputDataPerWorkplaceTypes[(int)originWorkplace];
-			ref OutputData reference2 = ref allOutputDataPerWorkplaceTypes[(int)destinationWorkplace];
+			ref OutputData originOutput = ref allOutputDataPerWorkplaceTypes[(int)originWorkplace];
+			ref OutputData destinationOutput = ref allOutputDataPerWorkplaceTypes[(int)destinationWorkplace];
 			// The count is clamped to the people available at the origin and the free slots at the
 			// destination, e.g. origin Pop 3, destination MaxPop 5 with Pop 4: a request of 6
 			// becomes 3, then 1.
-			count = Mathf.Min(reference.Pop, count);
-			count = Mathf.Min(reference2.MaxPop - reference2.Pop, count);
+			count = Mathf.Min(originOutput.Pop, count);
+			count = Mathf.Min(destinationOutput.MaxPop - destinationOutput.Pop, count);
 			// Previews are dropped before the order is posted, because they describe a state the
 			// order is about to change.
 			currentPreviewAsyncOperation?.Cancel();
@@ -297,38 +297,38 @@ namespace Cyrotor.Mercury.UI
 			presentationData.ExtractModesInfo(out var isIndustryVisible, out var isScienceVisible, out var isMoneyVisible);
 			// Slot 0 is Food and alone carries growth data; its value is the growth net, not a
 			// food net.
-			ref OutputData reference = ref allOutputDataPerWorkplaceTypes[0];
-			reference.IsVisible = true;
-			reference.Value = presentationData.GrowthNet;
-			reference.ValuePerPop = presentationData.FoodWorkplaceGainPerPopulation;
-			reference.ValuePerPopProperty = "FoodWorkplaceGainPerPopulation";
-			reference.Pop = presentationData.PopulationAssignedToFood;
-			reference.MaxPop = presentationData.FoodWorkplaceNumberOfSlots;
-			reference.GrowthGainInPercent = presentationData.GrowthGainInPercent;
-			reference.GrowthStockInPercent = presentationData.GrowthStockInPercent;
-			ref OutputData reference2 = ref allOutputDataPerWorkplaceTypes[1];
-			reference2.IsVisible = true;
+			ref OutputData foodOutput = ref allOutputDataPerWorkplaceTypes[0];
+			foodOutput.IsVisible = true;
+			foodOutput.Value = presentationData.GrowthNet;
+			foodOutput.ValuePerPop = presentationData.FoodWorkplaceGainPerPopulation;
+			foodOutput.ValuePerPopProperty = "FoodWorkplaceGainPerPopulation";
+			foodOutput.Pop = presentationData.PopulationAssignedToFood;
+			foodOutput.MaxPop = presentationData.FoodWorkplaceNumberOfSlots;
+			foodOutput.GrowthGainInPercent = presentationData.GrowthGainInPercent;
+			foodOutput.GrowthStockInPercent = presentationData.GrowthStockInPercent;
+			ref OutputData industryOutput = ref allOutputDataPerWorkplaceTypes[1];
+			industryOutput.IsVisible = true;
 			// Outputs whose mode is not visible show zero, while population and slot counts are
 			// still filled so assignment keeps working.
-			reference2.Value = (isIndustryVisible ? presentationData.ProductionNet : FixedPoint.Zero);
-			reference2.ValuePerPop = presentationData.IndustryWorkplaceGainPerPopulation;
-			reference2.ValuePerPopProperty = "IndustryWorkplaceGainPerPopulation";
-			reference2.Pop = presentationData.PopulationAssignedToIndustry;
-			reference2.MaxPop = presentationData.IndustryWorkplaceNumberOfSlots;
-			ref OutputData reference3 = ref allOutputDataPerWorkplaceTypes[2];
-			reference3.IsVisible = true;
-			reference3.Value = (isMoneyVisible ? presentationData.MoneyNet : FixedPoint.Zero);
-			reference3.ValuePerPop = presentationData.MoneyWorkplaceGainPerPopulation;
-			reference3.ValuePerPopProperty = "MoneyWorkplaceGainPerPopulation";
-			reference3.Pop = presentationData.PopulationAssignedToMoney;
-			reference3.MaxPop = presentationData.MoneyWorkplaceNumberOfSlots;
-			ref OutputData reference4 = ref allOutputDataPerWorkplaceTypes[3];
-			reference4.IsVisible = true;
-			reference4.Value = (isScienceVisible ? presentationData.ScienceNet : FixedPoint.Zero);
-			reference4.ValuePerPop = presentationData.ScienceWorkplaceGainPerPopulation;
-			reference4.ValuePerPopProperty = "ScienceWorkplaceGainPerPopulation";
-			reference4.Pop = presentationData.PopulationAssignedToScience;
-			reference4.MaxPop = presentationData.ScienceWorkplaceNumberOfSlots;
+			industryOutput.Value = (isIndustryVisible ? presentationData.ProductionNet : FixedPoint.Zero);
+			industryOutput.ValuePerPop = presentationData.IndustryWorkplaceGainPerPopulation;
+			industryOutput.ValuePerPopProperty = "IndustryWorkplaceGainPerPopulation";
+			industryOutput.Pop = presentationData.PopulationAssignedToIndustry;
+			industryOutput.MaxPop = presentationData.IndustryWorkplaceNumberOfSlots;
+			ref OutputData moneyOutput = ref allOutputDataPerWorkplaceTypes[2];
+			moneyOutput.IsVisible = true;
+			moneyOutput.Value = (isMoneyVisible ? presentationData.MoneyNet : FixedPoint.Zero);
+			moneyOutput.ValuePerPop = presentationData.MoneyWorkplaceGainPerPopulation;
+			moneyOutput.ValuePerPopProperty = "MoneyWorkplaceGainPerPopulation";
+			moneyOutput.Pop = presentationData.PopulationAssignedToMoney;
+			moneyOutput.MaxPop = presentationData.MoneyWorkplaceNumberOfSlots;
+			ref OutputData scienceOutput = ref allOutputDataPerWorkplaceTypes[3];
+			scienceOutput.IsVisible = true;
+			scienceOutput.Value = (isScienceVisible ? presentationData.ScienceNet : FixedPoint.Zero);
+			scienceOutput.ValuePerPop = presentationData.ScienceWorkplaceGainPerPopulation;
+			scienceOutput.ValuePerPopProperty = "ScienceWorkplaceGainPerPopulation";
+			scienceOutput.Pop = presentationData.PopulationAssignedToScience;
+			scienceOutput.MaxPop = presentationData.ScienceWorkplaceNumberOfSlots;
 		}
 
 		private void RefreshAllPreviewsPerWorkplaceType(SettlementOutputsPreviewAsyncOperation asyncOperation)
@@ -341,19 +341,19 @@ namespace Cyrotor.Mercury.UI
 			// are now.
 			Array.Copy(allOutputDataPerWorkplaceTypes, allOutputPreviewPerWorkplaceTypes, AllWorkplaceTypes.Length);
 			RequestSettlementOutputsPreview settlementOutputsPreviewRequest = asyncOperation.SettlementOutputsPreviewRequest;
-			ref OutputData reference = ref allOutputPreviewPerWorkplaceTypes[0];
-			reference.Value = settlementOutputsPreviewRequest.GrowthNet;
-			reference.Pop = settlementOutputsPreviewRequest.PopulationAssignedToFood;
-			reference.GrowthGainInPercent = settlementOutputsPreviewRequest.GrowthGainInPercent;
-			ref OutputData reference2 = ref allOutputPreviewPerWorkplaceTypes[1];
-			reference2.Value = (isIndustryVisible ? settlementOutputsPreviewRequest.ProductionNet : FixedPoint.Zero);
-			reference2.Pop = settlementOutputsPreviewRequest.PopulationAssignedToIndustry;
-			ref OutputData reference3 = ref allOutputPreviewPerWorkplaceTypes[2];
-			reference3.Value = (isMoneyVisible ? settlementOutputsPreviewRequest.MoneyNet : FixedPoint.Zero);
-			reference3.Pop = settlementOutputsPreviewRequest.PopulationAssignedToMoney;
-			ref OutputData reference4 = ref allOutputPreviewPerWorkplaceTypes[3];
-			reference4.Value = (isScienceVisible ? settlementOutputsPreviewRequest.ScienceNet : FixedPoint.Zero);
-			reference4.Pop = settlementOutputsPreviewRequest.PopulationAssignedToScience;
+			ref OutputData foodOutput = ref allOutputPreviewPerWorkplaceTypes[0];
+			foodOutput.Value = settlementOutputsPreviewRequest.GrowthNet;
+			foodOutput.Pop = settlementOutputsPreviewRequest.PopulationAssignedToFood;
+			foodOutput.GrowthGainInPercent = settlementOutputsPreviewRequest.GrowthGainInPercent;
+			ref OutputData industryOutput = ref allOutputPreviewPerWorkplaceTypes[1];
+			industryOutput.Value = (isIndustryVisible ? settlementOutputsPreviewRequest.ProductionNet : FixedPoint.Zero);
+			industryOutput.Pop = settlementOutputsPreviewRequest.PopulationAssignedToIndustry;
+			ref OutputData moneyOutput = ref allOutputPreviewPerWorkplaceTypes[2];
+			moneyOutput.Value = (isMoneyVisible ? settlementOutputsPreviewRequest.MoneyNet : FixedPoint.Zero);
+			moneyOutput.Pop = settlementOutputsPreviewRequest.PopulationAssignedToMoney;
+			ref OutputData scienceOutput = ref allOutputPreviewPerWorkplaceTypes[3];
+			scienceOutput.Value = (isScienceVisible ? settlementOutputsPreviewRequest.ScienceNet : FixedPoint.Zero);
+			scienceOutput.Pop = settlementOutputsPreviewRequest.PopulationAssignedToScience;
 		}
 
 		private void RefreshStampTags(bool isCity, bool isExpanded)
