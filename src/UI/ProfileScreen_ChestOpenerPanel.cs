@@ -216,18 +216,18 @@ namespace Cyrotor.Mercury.UI
 			AvatarManager.AvatarSlotPrefixes elementPrefix = reference.ElementPrefix;
 			byte subElementType = reference.SubElementType;
 			byte elementKey = reference.ElementKey;
-			DatatableElementWithByteKey[] array;
+			DatatableElementWithByteKey[] elementDefinitions;
 			switch (elementPrefix)
 			{
 			case AvatarManager.AvatarSlotPrefixes.Body:
-				array = AvatarManager.AvatarBodyDefinitions;
-				return TryGetElementByKey(elementKey, array, out avatarElement);
+				elementDefinitions = AvatarManager.AvatarBodyDefinitions;
+				return TryGetElementByKey(elementKey, elementDefinitions, out avatarElement);
 			case AvatarManager.AvatarSlotPrefixes.Personality:
-				array = AvatarManager.AvatarPersonalityDefinitions;
-				return TryGetElementByKey(elementKey, array, out avatarElement);
+				elementDefinitions = AvatarManager.AvatarPersonalityDefinitions;
+				return TryGetElementByKey(elementKey, elementDefinitions, out avatarElement);
 			case AvatarManager.AvatarSlotPrefixes.BeardMorph:
-				array = AvatarManager.AvatarBeardMorphDefinitions;
-				return TryGetElementByKey(elementKey, array, out avatarElement);
+				elementDefinitions = AvatarManager.AvatarBeardMorphDefinitions;
+				return TryGetElementByKey(elementKey, elementDefinitions, out avatarElement);
 			case AvatarManager.AvatarSlotPrefixes.Morph:
 				return TryGetMorphByKey(elementKey, subElementType, AvatarManager.AvatarMorphDefinitions, out avatarElement);
 			case AvatarManager.AvatarSlotPrefixes.Fragment:
@@ -253,8 +253,8 @@ namespace Cyrotor.Mercury.UI
 			{
 				return false;
 			}
-			int num = parts.Length;
-			for (int i = 0; i < num; i++)
+			int partCount = parts.Length;
+			for (int i = 0; i < partCount; i++)
 			{
 				AvatarMorphDefinition avatarMorphDefinition = parts[i];
 				if (avatarMorphDefinition.DepictionMorph == depictionMorph && avatarMorphDefinition.Key == key)
@@ -274,8 +274,8 @@ namespace Cyrotor.Mercury.UI
 			{
 				return false;
 			}
-			int num = parts.Length;
-			for (int i = 0; i < num; i++)
+			int partCount = parts.Length;
+			for (int i = 0; i < partCount; i++)
 			{
 				AvatarFragmentDefinition avatarFragmentDefinition = parts[i];
 				if (avatarFragmentDefinition.AvatarFragmentSlot == avatarFragmentSlot && avatarFragmentDefinition.Key == key)
@@ -290,8 +290,8 @@ namespace Cyrotor.Mercury.UI
 		private bool TryGetElementByKey(byte key, DatatableElementWithByteKey[] parts, out DatatableElementWithByteKey element)
 		{
 			element = null;
-			int num = parts.Length;
-			for (int i = 0; i < num; i++)
+			int partCount = parts.Length;
+			for (int i = 0; i < partCount; i++)
 			{
 				DatatableElementWithByteKey datatableElementWithByteKey = parts[i];
 				if (datatableElementWithByteKey.Key == key)

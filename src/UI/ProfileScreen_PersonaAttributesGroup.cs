@@ -68,8 +68,8 @@ namespace Cyrotor.Mercury.UI
 			}
 			// The persona total is the sum of both groups, e.g. 2 for biases and 3 for strengths
 			// shows 5.
-			int num = biasesValue + strengthsValue;
-			this.personaQualityValueLabel.Text = Utils.FormatUtils.FormatAmount(num, false);
+			int totalQuality = biasesValue + strengthsValue;
+			this.personaQualityValueLabel.Text = Utils.FormatUtils.FormatAmount(totalQuality, false);
 		}
 
 		[Space(1f)]

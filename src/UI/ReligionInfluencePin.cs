@@ -75,28 +75,28 @@ namespace Cyrotor.Mercury.UI
         // 5 beliefs, territory 3, belief 2 gives 5*3+2 = 17.
         int influencerIndex = beliefCount * PresentationInfoIndex + influencerBeliefIndex;
         string influencerName = Utils.TextUtils.ColorizeText(influencerReligionInfo.Name.ToString(), Utils.GameUtils.Religion.FindColor(ref influencerReligionInfo, ref tenetInfos));
-        FixedPoint beliefRelativeInfluencesOnTerritory1 = Snapshots.ReligionCursorSnapshot.PresentationData.BeliefRelativeInfluencesOnTerritories[influencerIndex];
+        FixedPoint influencerInfluence = Snapshots.ReligionCursorSnapshot.PresentationData.BeliefRelativeInfluencesOnTerritories[influencerIndex];
         // A negative owner index means no religion owns the territory yet, so only the influencer
         // is described.
         if (ownerBeliefIndex < 0)
         {
-          description.AppendInNewLine(Utils.TextUtils.Localize("%ReligionInfluencePinNoOwnerDescription", influencerName, beliefRelativeInfluencesOnTerritory1.Format(0, true), false, false), "\n");
+          description.AppendInNewLine(Utils.TextUtils.Localize("%ReligionInfluencePinNoOwnerDescription", influencerName, influencerInfluence.Format(0, true), false, false), "\n");
         }
         else
         {
           if (influencerBeliefIndex == ownerBeliefIndex)
           {
-            description.AppendInNewLine(Utils.TextUtils.Localize("%ReligionInfluencePinOwnerIsInfluencerDescription", influencerName, beliefRelativeInfluencesOnTerritory1.Format(0, true), false, false), "\n");
+            description.AppendInNewLine(Utils.TextUtils.Localize("%ReligionInfluencePinOwnerIsInfluencerDescription", influencerName, influencerInfluence.Format(0, true), false, false), "\n");
           }
           else
           {
             ref ReligionInfo ownerReligionInfo = ref Snapshots.ReligionSnapshot.PresentationData.ReligionInfo.Data[ownerBeliefIndex];
             int ownerIndex = beliefCount * PresentationInfoIndex + ownerBeliefIndex;
             string ownerName = Utils.TextUtils.ColorizeText(ownerReligionInfo.Name.ToString(), Utils.GameUtils.Religion.FindColor(ref ownerReligionInfo, ref tenetInfos));
-            FixedPoint beliefRelativeInfluencesOnTerritory2 = Snapshots.ReligionCursorSnapshot.PresentationData.BeliefRelativeInfluencesOnTerritories[ownerIndex];
+            FixedPoint ownerInfluence = Snapshots.ReligionCursorSnapshot.PresentationData.BeliefRelativeInfluencesOnTerritories[ownerIndex];
             // On a tie the owner wording is chosen, because the influencer text needs a strictly
             // greater share.
-            description.AppendInNewLine(Utils.TextUtils.Localize(beliefRelativeInfluencesOnTerritory1 > beliefRelativeInfluencesOnTerritory2 ? "%ReligionInfluencePinStrongInfluencerDescription" : "%ReligionInfluencePinStrongOwnerDescription", influencerName, beliefRelativeInfluencesOnTerritory1.Format(0, true), ownerName, beliefRelativeInfluencesOnTerritory2.Format(0, true), false, false, false, false), "\n");
+            description.AppendInNewLine(Utils.TextUtils.Localize(influencerInfluence > ownerInfluence ? "%ReligionInfluencePinStrongInfluencerDescription" : "%ReligionInfluencePinStrongOwnerDescription", influencerName, influencerInfluence.Format(0, true), ownerName, ownerInfluence.Format(0, true), false, false, false, false), "\n");
           }
         }
       }
