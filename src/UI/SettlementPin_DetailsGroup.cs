@@ -64,12 +64,12 @@ namespace Cyrotor.Mercury.UI
             if (SettlementPinsConfig.ContainsFlags(this.lastPinState, AllDetailsFlags))
             {
                 // Display all details
-                float width1 = this.populationItem.UITransform.Width +
+                float detailsWidth = this.populationItem.UITransform.Width +
                                this.fortificationItem.UITransform.Width +
                                (this.detailItemsTable.UITransform.Children.Count - 1) * this.detailItemsTable.Spacing +
                                2f * this.detailItemsTable.Margin;
-                float width2 = this.settlementNameLabel.TextWidthWithMargins;
-                this.UITransform.Width = width2 >= width1 ? width2 : width1;
+                float nameWidth = this.settlementNameLabel.TextWidthWithMargins;
+                this.UITransform.Width = nameWidth >= detailsWidth ? nameWidth : detailsWidth;
             }
             else
             {

@@ -256,8 +256,8 @@ namespace Cyrotor.Mercury.UI
 			// Limits the scroll view to the space left below its top inside the right panel area.
 			// For example, 800 maximum with the view 300 below the parent top gives 500. Unlike
 			// the available-constructions list, this is not clamped at zero.
-			float num = settlementScreen.MaximumHeight - (itemsScrollview.UITransform.GlobalRect.y - settlementScreen.RightPanelsParent.GlobalRect.y);
-			itemsScrollview.MaxHeight = num;
+			float availableHeight = settlementScreen.MaximumHeight - (itemsScrollview.UITransform.GlobalRect.y - settlementScreen.RightPanelsParent.GlobalRect.y);
+			itemsScrollview.MaxHeight = availableHeight;
 		}
 
 		private void LoadItem(SettlementScreen_CompletedConstructibleItem item)
@@ -272,11 +272,11 @@ namespace Cyrotor.Mercury.UI
 
 		private void BindConstructibleFiltersDropListItem(UITransform item, object entry)
 		{
-			ConstructibleCategoryFilterItem component = item.GetComponent<ConstructibleCategoryFilterItem>();
-			component.LoadIfNecessary();
+			ConstructibleCategoryFilterItem filterItem = item.GetComponent<ConstructibleCategoryFilterItem>();
+			filterItem.LoadIfNecessary();
 			ConstructibleCategory constructibleCategory = (ConstructibleCategory)entry;
-			component.Bind(constructibleCategory);
-			component.Refresh(constructibleCountPerConstructibleCategory[(int)constructibleCategory]);
+			filterItem.Bind(constructibleCategory);
+			filterItem.Refresh(constructibleCountPerConstructibleCategory[(int)constructibleCategory]);
 		}
 
 		private void UnbindDropListItem(UITransform item)
