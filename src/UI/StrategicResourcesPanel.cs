@@ -79,8 +79,8 @@ namespace Cyrotor.Mercury.UI
 			{
 				return;
 			}
-			int num = allResourceItems.Length;
-			for (int i = 0; i < num; i++)
+			int itemCount = allResourceItems.Length;
+			for (int i = 0; i < itemCount; i++)
 			{
 				allResourceItems[i].Unbind();
 			}
@@ -98,14 +98,14 @@ namespace Cyrotor.Mercury.UI
 			{
 				ref EmpireInfo currentEmpireInfo = ref GameUtils.GetCurrentEmpireInfo();
 				numberOfVisibleResources = 0;
-				int num = allResourceItems.Length;
-				for (int i = 0; i < num; i++)
+				int itemCount = allResourceItems.Length;
+				for (int i = 0; i < itemCount; i++)
 				{
 					ResourceItem resourceItem = allResourceItems[i];
 					ref ResourceInfo resourceInfo = ref currentEmpireInfo.ResourceInfo[i];
 					// In god mode every resource is shown, whatever its visibility.
-					bool flag = GameUtils.Resources.IsResourceVisible(ref resourceInfo) || GodMode.Enabled;
-					bool visibleSelf = (resourceItem.UITransform.VisibleSelf = flag);
+					bool isVisible = GameUtils.Resources.IsResourceVisible(ref resourceInfo) || GodMode.Enabled;
+					bool visibleSelf = (resourceItem.UITransform.VisibleSelf = isVisible);
 					if (visibleSelf)
 					{
 						// Rebinds with a null provider whenever the item is bound to another

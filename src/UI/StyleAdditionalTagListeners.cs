@@ -22,8 +22,8 @@ namespace Cyrotor.Mercury.UI
     /// </summary>
     public void Reload()
     {
-      int num = this.listeners != null ? this.listeners.Length : 0;
-      for (int index = 0; index < num; ++index)
+      int listenerCount = this.listeners != null ? this.listeners.Length : 0;
+      for (int index = 0; index < listenerCount; ++index)
         this.listeners[index]?.LoadIfNecessary();
       this.RefreshList();
     }
@@ -65,8 +65,8 @@ namespace Cyrotor.Mercury.UI
     {
       // styleTargets is compacted to only style targets, yet is indexed alongside listeners. The
       // two indices line up only when every listener is a style target.
-      int num = this.styleTargets != null ? this.styleTargets.Length : 0;
-      for (int index = 0; index < num; ++index)
+      int targetCount = this.styleTargets != null ? this.styleTargets.Length : 0;
+      for (int index = 0; index < targetCount; ++index)
       {
         UIComponent listener = this.listeners[index];
         if (!((UnityEngine.Object) listener == (UnityEngine.Object) null) && ((UIBehaviour) listener).Loaded)
@@ -80,17 +80,17 @@ namespace Cyrotor.Mercury.UI
     /// </summary>
     private void RefreshList()
     {
-      int num = 0;
+      int styleTargetCount = 0;
       int length = this.listeners != null ? this.listeners.Length : 0;
       this.styleTargets = new IUIStyleTarget[length];
       for (int index = 0; index < length; ++index)
       {
         if (this.listeners[index] is IUIStyleTarget listener)
-          this.styleTargets[num++] = listener;
+          this.styleTargets[styleTargetCount++] = listener;
       }
-      if (num == length)
+      if (styleTargetCount == length)
         return;
-      Array.Resize<IUIStyleTarget>(ref this.styleTargets, num);
+      Array.Resize<IUIStyleTarget>(ref this.styleTargets, styleTargetCount);
     }
   }
 }
