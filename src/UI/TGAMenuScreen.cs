@@ -228,9 +228,9 @@ namespace Cyrotor.Mercury.UI
 		{
 			base.Refresh();
 			RefreshCompetitorSlots();
-			bool flag = Services.GetService<IGameSerializationService>()?.GetLatestValidGameSaveDescriptor() != null;
-			loadPreviousButton.UITransform.VisibleSelf = flag;
-			gettingStartedButton.UITransform.VisibleSelf = !flag;
+			bool hasSavedGame = Services.GetService<IGameSerializationService>()?.GetLatestValidGameSaveDescriptor() != null;
+			loadPreviousButton.UITransform.VisibleSelf = hasSavedGame;
+			gettingStartedButton.UITransform.VisibleSelf = !hasSavedGame;
 		}
 
 		/// <summary>
@@ -308,17 +308,17 @@ namespace Cyrotor.Mercury.UI
 		/// </summary>
 		private void RefreshCompetitorSlots()
 		{
-			foreach (TGACompetitorSlot item in competitorSlotsTable.GetChildren<TGACompetitorSlot>(includeInactives: true))
+			foreach (TGACompetitorSlot competitorRow in competitorSlotsTable.GetChildren<TGACompetitorSlot>(includeInactives: true))
 			{
-				item.Unbind();
+				competitorRow.Unbind();
 			}
 			ISessionSlotController slots = session.Slots;
 			sessionSlots.Clear();
 			// Keeps a copy of the slots so the difficulty change can write to the same list the
 			// rows were bound to.
-			foreach (SessionSlot item2 in slots)
+			foreach (SessionSlot slot in slots)
 			{
-				sessionSlots.Add(item2);
+				sessionSlots.Add(slot);
 			}
 			competitorSlotsTable.ReserveChildren(sessionSlots.Count, competitorSlotsPrefab);
 			competitorSlotsTable.RefreshChildren<TGACompetitorSlot, SessionSlot>(sessionSlots, delegate(TGACompetitorSlot competitorSlot, SessionSlot sessionSlot, int index)
@@ -330,12 +330,12 @@ namespace Cyrotor.Mercury.UI
 		private void BindAIDifficultyDroplistItem(UITransform item, object entry)
 		{
 			OptionState optionState = (OptionState)entry;
-			StaticString arg = new StaticString("GameDifficulty_" + optionState.Value);
-			UIMapper uIMapper = Utils.DataUtils.GetUIMapper(arg);
+			StaticString difficultyKey = new StaticString("GameDifficulty_" + optionState.Value);
+			UIMapper difficultyMapper = Utils.DataUtils.GetUIMapper(difficultyKey);
 			// Falls back to the mapper name, then to error text built from the key, so a missing
 			// mapper still shows a visible label.
-			item.GetComponent<UILabel>().Text = uIMapper?.Title ?? uIMapper?.Name.ToString() ?? Utils.TextUtils.ErrorText(arg.ToString());
-			item.GetComponent<UITooltip>().Message = uIMapper?.Description ?? Utils.TextUtils.ErrorText($"Missing UIMapper for '{arg}'");
+			item.GetComponent<UILabel>().Text = difficultyMapper?.Title ?? difficultyMapper?.Name.ToString() ?? Utils.TextUtils.ErrorText(difficultyKey.ToString());
+			item.GetComponent<UITooltip>().Message = difficultyMapper?.Description ?? Utils.TextUtils.ErrorText($"Missing UIMapper for '{difficultyKey}'");
 		}
 
 		/// <summary>
@@ -438,12 +438,12 @@ namespace Cyrotor.Mercury.UI
 		{
 			OptionState optionState = (OptionState)aiDifficultyDroplist.SelectedEntry;
 			StaticString staticString = new StaticString("GameDifficulty_" + optionState.Value);
-			int num = 0;
+			int slotIndex = 0;
 			int count = sessionSlots.Count;
-			while (num < count)
+			while (slotIndex < count)
 			{
-				sessionSlots[num].GameDifficulty = staticString;
-				num++;
+				sessionSlots[slotIndex].GameDifficulty = staticString;
+				slotIndex++;
 			}
 			session.Slots.Commit();
 			Application.Registry.SetValue(GameOptionsManager.BuildRegistryPath(((DatatableElement)gameDifficultyGameOption.OptionDefinition).Name.ToString()), optionState.Value);
