@@ -120,9 +120,9 @@ namespace Cyrotor.Mercury.UI
     {
       base.Refresh();
       float height = this.ComputeOccupiedHeight();
-      float num = this.UITransform.Height - height;
-      this.RefreshToastNotifications(ref num);
-      this.RefreshMetagameNotifications(ref num);
+      float remainingSpace = this.UITransform.Height - height;
+      this.RefreshToastNotifications(ref remainingSpace);
+      this.RefreshMetagameNotifications(ref remainingSpace);
     }
 
     /// <summary>
@@ -247,7 +247,7 @@ namespace Cyrotor.Mercury.UI
     /// </summary>
     private int ReleaseAllItems(bool onlyReleasable)
     {
-      int num = 0;
+      int releasedCount = 0;
       for (int index = this.currentItems.Count - 1; index >= 0; --index)
       {
         IToastBannerItem currentItem = this.currentItems[index];
@@ -261,10 +261,10 @@ namespace Cyrotor.Mercury.UI
             this.metagamesPool.ReleaseItem((ToastBannerItem_Metagame) currentItem);
           else
             Diagnostics.LogError(string.Format("Leaking item '{0}'?", (object) ((object) currentItem).GetType()));
-          ++num;
+          ++releasedCount;
         }
       }
-      return num;
+      return releasedCount;
     }
 
     private void EraStarCompletionBanner_PositionOrSizeChange(bool positionChanged, bool sizeChanged) => this.RefreshHeight();
