@@ -30,24 +30,24 @@ namespace Cyrotor.Mercury.UI.Tooltips
 				return false;
 			}
 			// -1 marks an unknown empire and is rejected by the range check below.
-			int num = -1;
+			int empireIndex = -1;
 			if (target is IEmpireInfoProvider empireInfoProvider)
 			{
-				num = empireInfoProvider.EmpireInfo.EmpireIndex;
+				empireIndex = empireInfoProvider.EmpireInfo.EmpireIndex;
 			}
 			// When the target gives both, the empire index provider takes priority because it is
 			// read last.
 			if (target is IEmpireIndexProvider empireIndexProvider)
 			{
-				num = empireIndexProvider.EmpireIndex;
+				empireIndex = empireIndexProvider.EmpireIndex;
 			}
 			// Only major empires are accepted: indices from 0 to NumberOfMajorEmpires - 1.
-			if (num < 0 || num >= Mercury.Interop.Snapshots.GameSnapshot.PresentationData.NumberOfMajorEmpires)
+			if (empireIndex < 0 || empireIndex >= Mercury.Interop.Snapshots.GameSnapshot.PresentationData.NumberOfMajorEmpires)
 			{
 				return false;
 			}
 			IEffectMapperService service = Framework.Services.GetService<IEffectMapperService>();
-			TrackAsyncOperation(service.GetConstructibleResourcePrerequisiteAsyncOperation(constructibleDefinition, num).UponCompletion(OnAsyncOperationCompleted).UponException(OnAsyncOperationFailed));
+			TrackAsyncOperation(service.GetConstructibleResourcePrerequisiteAsyncOperation(constructibleDefinition, empireIndex).UponCompletion(OnAsyncOperationCompleted).UponException(OnAsyncOperationFailed));
 			return true;
 		}
 

@@ -52,20 +52,20 @@ namespace Cyrotor.Mercury.UI.Tooltips
 			case ProductionCostType.Industry:
 			case ProductionCostType.IndustryFixed:
 				stringBuilder.AppendInNewLine("[IndustryColored] ", "\n");
-				string value = Utils.FormatUtils.FormatCost(costProvider.ProductionCost);
+				string totalCostText = Utils.FormatUtils.FormatCost(costProvider.ProductionCost);
 				if (remainingProductionStockProvider != null && remainingProductionStockProvider.RemainingProductionStock > FixedPoint.Zero)
 				{
 					// Stock covers up to the full cost. Cost 100 with stock 30: shows 70 left, 100
 					// total and 30 from stock. With stock 150, it shows 0 left.
-					FixedPoint fixedPoint = FixedPoint.Min(costProvider.ProductionCost, remainingProductionStockProvider.RemainingProductionStock);
-					string value2 = Utils.FormatUtils.FormatAmount(fixedPoint, colored: true, Rounding.Floor, false, 0, false);
-					FixedPoint rightValue = costProvider.ProductionCost - fixedPoint;
-					string value3 = Utils.FormatUtils.FormatCost(rightValue);
-					stringBuilder.Append(Utils.TextUtils.Localize("%TooltipProductionCostWithRemainingStockFormat", value3, value, value2));
+					FixedPoint stockUsed = FixedPoint.Min(costProvider.ProductionCost, remainingProductionStockProvider.RemainingProductionStock);
+					string stockUsedText = Utils.FormatUtils.FormatAmount(stockUsed, colored: true, Rounding.Floor, false, 0, false);
+					FixedPoint remainingCost = costProvider.ProductionCost - stockUsed;
+					string remainingCostText = Utils.FormatUtils.FormatCost(remainingCost);
+					stringBuilder.Append(Utils.TextUtils.Localize("%TooltipProductionCostWithRemainingStockFormat", remainingCostText, totalCostText, stockUsedText));
 				}
 				else
 				{
-					stringBuilder.Append(value);
+					stringBuilder.Append(totalCostText);
 				}
 				break;
 			case ProductionCostType.TurnsToCompletion:
@@ -98,8 +98,8 @@ namespace Cyrotor.Mercury.UI.Tooltips
 			if (cultureCostProvider != null && cultureCostProvider.CultureInstantCost > FixedPoint.Zero && cultureCostProvider.CultureInstantCost < FixedPoint.MaxValue)
 			{
 				stringBuilder.AppendInNewLine("[CultureColored] ", "\n");
-				string text = Utils.FormatUtils.FormatCultureCost(cultureCostProvider.CultureInstantCost);
-				stringBuilder.Append(cultureCostProvider.CanAffordCultureCost ? text : Utils.FormatUtils.FormatAsUnaffordable(text));
+				string cultureCostText = Utils.FormatUtils.FormatCultureCost(cultureCostProvider.CultureInstantCost);
+				stringBuilder.Append(cultureCostProvider.CanAffordCultureCost ? cultureCostText : Utils.FormatUtils.FormatAsUnaffordable(cultureCostText));
 			}
 		}
 
@@ -109,8 +109,8 @@ namespace Cyrotor.Mercury.UI.Tooltips
 			{
 				stringBuilder.AppendInNewLine("[Population] ", "\n");
 				// Negated so the amount shows as a loss of population.
-				string text = Utils.FormatUtils.FormatPopulationCost(-populationCostProvider.PopulationInstantCost);
-				stringBuilder.Append(populationCostProvider.CanAffordPopulationCost ? text : Utils.FormatUtils.FormatAsUnaffordable(text));
+				string populationCostText = Utils.FormatUtils.FormatPopulationCost(-populationCostProvider.PopulationInstantCost);
+				stringBuilder.Append(populationCostProvider.CanAffordPopulationCost ? populationCostText : Utils.FormatUtils.FormatAsUnaffordable(populationCostText));
 			}
 		}
 
