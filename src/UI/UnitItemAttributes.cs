@@ -422,13 +422,13 @@ namespace Cyrotor.Mercury.UI
         {
             Rect rect = UITransform.LocalRect;
             Rect result = rect;
-            float num = rect.height / (float)NumberOfLevels;
-            float num2 = rect.width * eraLabelRelativeWidth;
-            float num3 = num * eraLabelRelativeHeight;
-            result.yMin = rect.yMax - num;
-            result.yMax = result.yMin + num3;
-            result.xMin += rect.width * 0.5f - num2 * 0.5f;
-            result.xMax = result.xMin + num2;
+            float levelHeight = rect.height / (float)NumberOfLevels;
+            float labelWidth = rect.width * eraLabelRelativeWidth;
+            float labelHeight = levelHeight * eraLabelRelativeHeight;
+            result.yMin = rect.yMax - levelHeight;
+            result.yMax = result.yMin + labelHeight;
+            result.xMin += rect.width * 0.5f - labelWidth * 0.5f;
+            result.xMax = result.xMin + labelWidth;
             return result;
         }
 

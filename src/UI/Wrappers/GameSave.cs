@@ -146,22 +146,22 @@ namespace Cyrotor.Mercury.UI.Wrappers
             // stored one, so calling Bind twice starts again from the container's metadata.
             if (this.IsAutoSave)
             {
-                string data = this.gameSaveMetadata.Title.Replace("auto-save", TextUtils.StartLocalize("%GameSavesAutoSaveTitle").Translate("auto-save"));
+                string autoSaveTitle = this.gameSaveMetadata.Title.Replace("auto-save", TextUtils.StartLocalize("%GameSavesAutoSaveTitle").Translate("auto-save"));
                 this.gameSaveMetadata.Title = TextUtils.Localize("%GameSavesAutoSaveTitleFormat", new object[]
                 {
                     this.FactionName,
                     this.Turn,
-                    data
+                    autoSaveTitle
                 });
             }
             else if (this.IsQuicksave)
             {
-                string data2 = this.gameSaveMetadata.Title.Replace("quick-save", TextUtils.StartLocalize("%GameSavesQuickSaveTitle").Translate("quick-save"));
+                string quickSaveTitle = this.gameSaveMetadata.Title.Replace("quick-save", TextUtils.StartLocalize("%GameSavesQuickSaveTitle").Translate("quick-save"));
                 this.gameSaveMetadata.Title = TextUtils.Localize("%GameSavesQuickSaveTitleFormat", new object[]
                 {
                     this.FactionName,
                     this.Turn,
-                    data2
+                    quickSaveTitle
                 });
             }
             // Below Preview accessibility every save counts as valid; otherwise validity is
@@ -204,9 +204,9 @@ namespace Cyrotor.Mercury.UI.Wrappers
             {
                 // ModsLoadedVersion is indexed with the length of ModsLoaded, so both arrays are
                 // expected to be the same length.
-                int num = (gameSaveDescriptor.ModsLoaded != null) ? gameSaveDescriptor.ModsLoaded.Length : 0;
-                this.LoadedModsInfos.Reserve(num);
-                for (int i = 0; i < num; i++)
+                int loadedModCount = (gameSaveDescriptor.ModsLoaded != null) ? gameSaveDescriptor.ModsLoaded.Length : 0;
+                this.LoadedModsInfos.Reserve(loadedModCount);
+                for (int i = 0; i < loadedModCount; i++)
                 {
                     this.LoadedModsInfos.Add(new GameSave.LoadedModInfo
                     {
