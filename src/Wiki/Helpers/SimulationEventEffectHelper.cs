@@ -20,7 +20,7 @@ namespace Cyrotor.Mercury.Wiki.Helpers
 		/// </summary>
 		public static string[] Translate(SimulationEventEffect[] simulationEvents, List<Type> ignoredTypes = null)
 		{
-			List<string> list = new List<string>();
+			List<string> translationKeys = new List<string>();
 			for (int i = 0; i < simulationEvents.Length; i++)
 			{
 				SimulationEventEffect simulationEventEffect = simulationEvents[i];
@@ -42,18 +42,18 @@ namespace Cyrotor.Mercury.Wiki.Helpers
 					// mapper exists for every override name used in the data.
 					UIMappersHelper.TryGetValue(new StaticString(simulationEventEffect.UIMapperOverride), out uimapper);
 					UIMappersHelper.SaveTranslationValue(uimapper.Description, null, null);
-					list.Add(uimapper.Description);
+					translationKeys.Add(uimapper.Description);
 				}
 				else
 				{
-					string text = SimulationEventEffectHelper.Translate(simulationEventEffect);
-					if (text != null)
+					string translationKey = SimulationEventEffectHelper.Translate(simulationEventEffect);
+					if (translationKey != null)
 					{
-						list.Add(text);
+						translationKeys.Add(translationKey);
 					}
 				}
 			}
-			return list.ToArray();
+			return translationKeys.ToArray();
 		}
 
 		/// <summary>
@@ -65,14 +65,14 @@ namespace Cyrotor.Mercury.Wiki.Helpers
 		{
 			// A null or empty localized text means the effect has nothing to show, so no key is
 			// made and the caller leaves it out of the list.
-			string text = SimulationEvaluatorHelper.LocalizeSimulationEventEffect(eventEffect);
-			if (string.IsNullOrEmpty(text))
+			string localizedText = SimulationEvaluatorHelper.LocalizeSimulationEventEffect(eventEffect);
+			if (string.IsNullOrEmpty(localizedText))
 			{
 				return null;
 			}
 			// Fallback key for effect types that match no branch below; every such effect then
 			// shares this one key, and the last text saved under it wins.
-			string text2 = "[NOLOCKEY]";
+			string localizationKey = "[NOLOCKEY]";
 			// The type checks run in order and the first match wins. A new effect type that
 			// derives from one listed here must be placed before its base type, or it will take
 			// the base type's key.
@@ -81,26 +81,26 @@ namespace Cyrotor.Mercury.Wiki.Helpers
 				// Lists of several references are hashed into one fixed-length suffix, so the key
 				// stays short and is the same every time the same names come in the same order; a
 				// different order gives a different key.
-				string text3 = Hash128.Compute(ContractWrapper<DatatableElement>.ListToString<StaticString>(from r in simulationEventEffect_UnlockResource.ResourceReferences
+				string resourcesHash = Hash128.Compute(ContractWrapper<DatatableElement>.ListToString<StaticString>(from r in simulationEventEffect_UnlockResource.ResourceReferences
 				select r.ElementName)).ToString();
-				text2 = "%Effect_UnlockResource_" + text3;
+				localizationKey = "%Effect_UnlockResource_" + resourcesHash;
 			}
 			else if (eventEffect is SimulationEventEffect_UnlockCivics simulationEventEffect_UnlockCivics)
 			{
-				text2 = string.Format("%Effect_UnlockCivics_{0}", new object[]
+				localizationKey = string.Format("%Effect_UnlockCivics_{0}", new object[]
 				{
 					simulationEventEffect_UnlockCivics.CivicReference.ElementName
 				});
 			}
 			else if (eventEffect is SimulationEventEffect_UnlockConstructible simulationEventEffect_UnlockConstructible)
 			{
-				string text4 = Hash128.Compute(ContractWrapper<DatatableElement>.ListToString<StaticString>(from c in simulationEventEffect_UnlockConstructible.ConstructibleReferences
+				string constructiblesHash = Hash128.Compute(ContractWrapper<DatatableElement>.ListToString<StaticString>(from c in simulationEventEffect_UnlockConstructible.ConstructibleReferences
 				select c.ElementName)).ToString();
-				text2 = "%Effect_UnlockConstructible_" + text4;
+				localizationKey = "%Effect_UnlockConstructible_" + constructiblesHash;
 			}
 			else if (eventEffect is SimulationEventEffect_UnlockAction simulationEventEffect_UnlockAction)
 			{
-				text2 = string.Format("%Effect_UnlockAction_{0}", new object[]
+				localizationKey = string.Format("%Effect_UnlockAction_{0}", new object[]
 				{
 					simulationEventEffect_UnlockAction.ActionType
 				});
@@ -109,29 +109,29 @@ namespace Cyrotor.Mercury.Wiki.Helpers
 			{
 				// When the descriptor reference has no name, the description override becomes the
 				// key suffix, so two such effects with the same override share one key.
-				string str = simulationEventEffect_ApplyDescriptor.Descriptor.ElementName.ToString();
-				if (string.IsNullOrEmpty(str))
+				string descriptorName = simulationEventEffect_ApplyDescriptor.Descriptor.ElementName.ToString();
+				if (string.IsNullOrEmpty(descriptorName))
 				{
-					str = simulationEventEffect_ApplyDescriptor.SimulationEffectDescriptionOverride;
+					descriptorName = simulationEventEffect_ApplyDescriptor.SimulationEffectDescriptionOverride;
 				}
-				text2 = "%Effect_ApplyDescriptor_" + str;
+				localizationKey = "%Effect_ApplyDescriptor_" + descriptorName;
 			}
 			else if (eventEffect is SimulationEventEffect_ApplyCostModifier simulationEventEffect_ApplyCostModifier)
 			{
-				text2 = string.Format("%Effect_ApplyCostModifier_{0}", new object[]
+				localizationKey = string.Format("%Effect_ApplyCostModifier_{0}", new object[]
 				{
 					simulationEventEffect_ApplyCostModifier.CostModifierReference.ElementName
 				});
 			}
 			else if (eventEffect is SimulationEventEffect_ProhibitConstructibles simulationEventEffect_ProhibitConstructibles)
 			{
-				string text5 = Hash128.Compute(ContractWrapper<DatatableElement>.ListToString<StaticString>(from c in simulationEventEffect_ProhibitConstructibles.ConstructibleReferences
+				string prohibitedConstructiblesHash = Hash128.Compute(ContractWrapper<DatatableElement>.ListToString<StaticString>(from c in simulationEventEffect_ProhibitConstructibles.ConstructibleReferences
 				select c.ElementName)).ToString();
-				text2 = "%Effect_ProhibitConstructible_" + text5;
+				localizationKey = "%Effect_ProhibitConstructible_" + prohibitedConstructiblesHash;
 			}
 			else if (eventEffect is SimulationEventEffect_RemoveSettlementImprovement simulationEventEffect_RemoveSettlementImprovement)
 			{
-				text2 = string.Format("%Effect_RemoveSettlementImprovment_{0}", new object[]
+				localizationKey = string.Format("%Effect_RemoveSettlementImprovment_{0}", new object[]
 				{
 					simulationEventEffect_RemoveSettlementImprovement.ImprovementDefinition.ElementName
 				});
@@ -140,7 +140,7 @@ namespace Cyrotor.Mercury.Wiki.Helpers
 			{
 				// Numeric values are part of the key, so a change of +1 and a change of +2 on the
 				// same axis give two separate keys, e.g. "_AxisName_1" and "_AxisName_2".
-				text2 = string.Format("%Effect_ModifyIdeologicalAxis_{0}_{1}", new object[]
+				localizationKey = string.Format("%Effect_ModifyIdeologicalAxis_{0}_{1}", new object[]
 				{
 					simulationEventEffect_ModifyIdeologicalAxis.IdeologicalAxisReference.ElementName,
 					simulationEventEffect_ModifyIdeologicalAxis.Delta
@@ -148,7 +148,7 @@ namespace Cyrotor.Mercury.Wiki.Helpers
 			}
 			else if (eventEffect is SimulationEventEffect_AddOrRemoveMoney simulationEventEffect_AddOrRemoveMoney)
 			{
-				text2 = string.Format("%Effect_AddOrRemoveMoney_{0}_{1}", new object[]
+				localizationKey = string.Format("%Effect_AddOrRemoveMoney_{0}_{1}", new object[]
 				{
 					simulationEventEffect_AddOrRemoveMoney.TargetID,
 					simulationEventEffect_AddOrRemoveMoney.Amount
@@ -156,36 +156,36 @@ namespace Cyrotor.Mercury.Wiki.Helpers
 			}
 			else if (eventEffect is SimulationEventEffect_AddFame simulationEventEffect_AddFame)
 			{
-				text2 = string.Format("%Effect_AddFame_{0}", new object[]
+				localizationKey = string.Format("%Effect_AddFame_{0}", new object[]
 				{
 					simulationEventEffect_AddFame.Amount
 				});
 			}
 			else if (eventEffect is SimulationEventEffect_AddGrowth simulationEventEffect_AddGrowth)
 			{
-				text2 = string.Format("%Effect_AddGrowth_{0}", new object[]
+				localizationKey = string.Format("%Effect_AddGrowth_{0}", new object[]
 				{
 					simulationEventEffect_AddGrowth.Amount
 				});
 			}
 			else if (eventEffect is SimulationEventEffect_AddInfluence simulationEventEffect_AddInfluence)
 			{
-				text2 = string.Format("%Effect_AddInfluence_{0}", new object[]
+				localizationKey = string.Format("%Effect_AddInfluence_{0}", new object[]
 				{
 					simulationEventEffect_AddInfluence.Amount
 				});
 			}
 			else if (eventEffect is SimulationEventEffect_SpawnNavalArmyOnSettlement simulationEventEffect_SpawnNavalArmyOnSettlement)
 			{
-				text2 = "%Effect_SpawnNaval_" + simulationEventEffect_SpawnNavalArmyOnSettlement.ArmyName;
+				localizationKey = "%Effect_SpawnNaval_" + simulationEventEffect_SpawnNavalArmyOnSettlement.ArmyName;
 			}
 			else if (eventEffect is SimulationEventEffect_SpawnArmy simulationEventEffect_SpawnArmy)
 			{
-				text2 = "%Effect_SpawnArmy_" + simulationEventEffect_SpawnArmy.ArmyName;
+				localizationKey = "%Effect_SpawnArmy_" + simulationEventEffect_SpawnArmy.ArmyName;
 			}
 			else if (eventEffect is SimulationEventEffect_ForceCivicChoice simulationEventEffect_ForceCivicChoice)
 			{
-				text2 = string.Format("%Effect_ForceCivicChoice_{0}_{1}", new object[]
+				localizationKey = string.Format("%Effect_ForceCivicChoice_{0}_{1}", new object[]
 				{
 					simulationEventEffect_ForceCivicChoice.CivicDefinition.ElementName,
 					simulationEventEffect_ForceCivicChoice.ChoiceIndex
@@ -193,14 +193,14 @@ namespace Cyrotor.Mercury.Wiki.Helpers
 			}
 			else if (eventEffect is SimulationEventEffect_UnlockTechnology simulationEventEffect_UnlockTechnology)
 			{
-				text2 = string.Format("%Effect_UnlockTechnology_{0}", new object[]
+				localizationKey = string.Format("%Effect_UnlockTechnology_{0}", new object[]
 				{
 					simulationEventEffect_UnlockTechnology.TechnologyReference.ElementName
 				});
 			}
 			else if (eventEffect is SimulationEventEffect_AddOrRemovePopulation simulationEventEffect_AddOrRemovePopulation)
 			{
-				text2 = string.Format("%Effect_AddOrRemovePopulation_{0}_{1}", new object[]
+				localizationKey = string.Format("%Effect_AddOrRemovePopulation_{0}_{1}", new object[]
 				{
 					simulationEventEffect_AddOrRemovePopulation.Population,
 					simulationEventEffect_AddOrRemovePopulation.TargetID
@@ -208,18 +208,18 @@ namespace Cyrotor.Mercury.Wiki.Helpers
 			}
 			else if (eventEffect is SimulationEventEffect_RevealNewWorld)
 			{
-				text2 = "%Effect_RevealNewWorld";
+				localizationKey = "%Effect_RevealNewWorld";
 			}
 			else if (eventEffect is SimulationEventEffect_TriggerNarrativeEvent simulationEventEffect_TriggerNarrativeEvent)
 			{
 				// An override here is used as the full key without the "%Effect_" prefix. With no
 				// override, every narrative-event effect shares the single key
 				// "Effect_TriggerNarrativeEvent".
-				text2 = ((!string.IsNullOrEmpty(simulationEventEffect_TriggerNarrativeEvent.SimulationEffectDescriptionOverride)) ? simulationEventEffect_TriggerNarrativeEvent.SimulationEffectDescriptionOverride : "Effect_TriggerNarrativeEvent");
+				localizationKey = ((!string.IsNullOrEmpty(simulationEventEffect_TriggerNarrativeEvent.SimulationEffectDescriptionOverride)) ? simulationEventEffect_TriggerNarrativeEvent.SimulationEffectDescriptionOverride : "Effect_TriggerNarrativeEvent");
 			}
 			else if (eventEffect is SimulationEventEffect_ApplyStatus simulationEventEffect_ApplyStatus)
 			{
-				text2 = string.Format("%Effect_ApplyStatus_{0}_{1}_{2}", new object[]
+				localizationKey = string.Format("%Effect_ApplyStatus_{0}_{1}_{2}", new object[]
 				{
 					simulationEventEffect_ApplyStatus.StatusDefinition.ElementName,
 					simulationEventEffect_ApplyStatus.TargetID,
@@ -228,43 +228,43 @@ namespace Cyrotor.Mercury.Wiki.Helpers
 			}
 			else if (eventEffect is SimulationEventEffect_DeactivateDistrict simulationEventEffect_DeactivateDistrict)
 			{
-				text2 = "%Effect_DeactivateDistrict_" + simulationEventEffect_DeactivateDistrict.TargetID;
+				localizationKey = "%Effect_DeactivateDistrict_" + simulationEventEffect_DeactivateDistrict.TargetID;
 			}
 			else if (eventEffect is SimulationEventEffect_AddOrRemoveRevolutionPoint simulationEventEffect_AddOrRemoveRevolutionPoint)
 			{
-				text2 = string.Format("%Effect_AddOrRemoveRevolution_{0}", new object[]
+				localizationKey = string.Format("%Effect_AddOrRemoveRevolution_{0}", new object[]
 				{
 					simulationEventEffect_AddOrRemoveRevolutionPoint.Amount
 				});
 			}
 			else if (eventEffect is SimulationEventEffect_AddCivicPoints simulationEventEffect_AddCivicPoints)
 			{
-				text2 = string.Format("%Effect_AddCivicPoint_{0}", new object[]
+				localizationKey = string.Format("%Effect_AddCivicPoint_{0}", new object[]
 				{
 					simulationEventEffect_AddCivicPoints.Amount
 				});
 			}
 			else if (eventEffect is SimulationEventEffect_ForceSecular)
 			{
-				text2 = "%Effect_ForceSecular";
+				localizationKey = "%Effect_ForceSecular";
 			}
 			else if (eventEffect is SimulationEventEffect_ForceAtheism)
 			{
-				text2 = "%Effect_ForceAtheism";
+				localizationKey = "%Effect_ForceAtheism";
 			}
 			else if (eventEffect is SimulationEventEffect_ForceAntiImperialism)
 			{
 				// This key string is matched against recorded translations as written, so changing
 				// its spelling splits it from text already saved under the old key.
-				text2 = "%Effect_ForceAntiImerialism";
+				localizationKey = "%Effect_ForceAntiImerialism";
 			}
 			else if (eventEffect is SimulationEventEffect_ForceImperialism)
 			{
-				text2 = "%Effect_ForceImerialism";
+				localizationKey = "%Effect_ForceImerialism";
 			}
 			else if (eventEffect is SimulationEventEffect_AddSettlementEventStatus simulationEventEffect_AddSettlementEventStatus)
 			{
-				text2 = string.Format("%Effect_AddSettlementEventStatus_{0}_{1}_{2}", new object[]
+				localizationKey = string.Format("%Effect_AddSettlementEventStatus_{0}_{1}_{2}", new object[]
 				{
 					simulationEventEffect_AddSettlementEventStatus.SettlementEvent,
 					simulationEventEffect_AddSettlementEventStatus.StatusToApply.ElementName,
@@ -273,51 +273,51 @@ namespace Cyrotor.Mercury.Wiki.Helpers
 			}
 			else if (eventEffect is SimulationEventEffect_ApplyDiplomaticDescriptor simulationEventEffect_ApplyDiplomaticDescriptor)
 			{
-				text2 = string.Format("%Effect_ApplyDiplomaticDescriptor_{0}", new object[]
+				localizationKey = string.Format("%Effect_ApplyDiplomaticDescriptor_{0}", new object[]
 				{
 					simulationEventEffect_ApplyDiplomaticDescriptor.Descriptor.ElementName
 				});
 			}
 			else if (eventEffect is SimulationEventEffect_AddEmpireExoticDiplomaticAbility simulationEventEffect_AddEmpireExoticDiplomaticAbility)
 			{
-				text2 = string.Format("%Effect_AddEmpireExoticDiplomaticAbility_{0}", new object[]
+				localizationKey = string.Format("%Effect_AddEmpireExoticDiplomaticAbility_{0}", new object[]
 				{
 					simulationEventEffect_AddEmpireExoticDiplomaticAbility.DiplomaticAbilities
 				});
 			}
 			else if (eventEffect is SimulationEventEffect_RaiseOveruseFlag simulationEventEffect_RaiseOveruseFlag)
 			{
-				text2 = "%Effect_RaiseOveruseFlag_" + simulationEventEffect_RaiseOveruseFlag.TargetID;
+				localizationKey = "%Effect_RaiseOveruseFlag_" + simulationEventEffect_RaiseOveruseFlag.TargetID;
 			}
 			else if (eventEffect is SimulationEventEffect_SupressRevolutionGauge simulationEventEffect_SupressRevolutionGauge)
 			{
-				text2 = "%Effect_SuppressRevolutionGauge_" + simulationEventEffect_SupressRevolutionGauge.TargetID;
+				localizationKey = "%Effect_SuppressRevolutionGauge_" + simulationEventEffect_SupressRevolutionGauge.TargetID;
 			}
 			else if (eventEffect is SimulationEventEffect_AddAutoBuilder simulationEventEffect_AddAutoBuilder)
 			{
 				// The constructible name and the prerequisite are joined with no separator before
 				// hashing, so different pairs whose joined text is the same get the same key.
-				string text6 = Hash128.Compute(string.Format("{0}{1}", simulationEventEffect_AddAutoBuilder.ConstructibleReference.ElementName, simulationEventEffect_AddAutoBuilder.SettlementStatusPrerequisite)).ToString();
-				text2 = "%Effect_AddAutoBuilder_" + text6;
+				string autoBuilderHash = Hash128.Compute(string.Format("{0}{1}", simulationEventEffect_AddAutoBuilder.ConstructibleReference.ElementName, simulationEventEffect_AddAutoBuilder.SettlementStatusPrerequisite)).ToString();
+				localizationKey = "%Effect_AddAutoBuilder_" + autoBuilderHash;
 			}
 			else if (eventEffect is SimulationEventEffect_ProhibitAction simulationEventEffect_ProhibitAction)
 			{
-				text2 = string.Format("%Effect_ProhibitAction_{0}", new object[]
+				localizationKey = string.Format("%Effect_ProhibitAction_{0}", new object[]
 				{
 					simulationEventEffect_ProhibitAction.ActionType
 				});
 			}
 			else if (eventEffect is SimulationEventEffect_ResetAllCivics)
 			{
-				text2 = "%Effect_ResetAllCivics";
+				localizationKey = "%Effect_ResetAllCivics";
 			}
 			else if (eventEffect is SimulationEventEffect_UpgradeAllRoads)
 			{
-				text2 = "%Effect_UpgradeRoads";
+				localizationKey = "%Effect_UpgradeRoads";
 			}
 			else if (eventEffect is SimulationEventEffect_AddEmpireWidePathfindingFlags simulationEventEffect_AddEmpireWidePathfindingFlags)
 			{
-				text2 = string.Format("%Effect_AddPathfindingFlags_{0}", new object[]
+				localizationKey = string.Format("%Effect_AddPathfindingFlags_{0}", new object[]
 				{
 					simulationEventEffect_AddEmpireWidePathfindingFlags.PathfindingFlag
 				});
@@ -326,7 +326,7 @@ namespace Cyrotor.Mercury.Wiki.Helpers
 			{
 				// From here on keys have no leading "%", unlike the ones above; code that looks
 				// keys up by prefix has to handle both forms.
-				text2 = string.Format("Effect_AddResearch_{0}_{1}", new object[]
+				localizationKey = string.Format("Effect_AddResearch_{0}_{1}", new object[]
 				{
 					simulationEventEffect_AddResearch.Amount,
 					simulationEventEffect_AddResearch.TargetID
@@ -334,7 +334,7 @@ namespace Cyrotor.Mercury.Wiki.Helpers
 			}
 			else if (eventEffect is SimulationEventEffect_AddKnowledge simulationEventEffect_AddKnowledge)
 			{
-				text2 = string.Format("Effect_AddKnowledge_{0}_{1}", new object[]
+				localizationKey = string.Format("Effect_AddKnowledge_{0}_{1}", new object[]
 				{
 					simulationEventEffect_AddKnowledge.Amount,
 					simulationEventEffect_AddKnowledge.TargetID
@@ -342,33 +342,33 @@ namespace Cyrotor.Mercury.Wiki.Helpers
 			}
 			else if (eventEffect is SimulationEventEffect_AddEmpirePermanentFactionTrait simulationEventEffect_AddEmpirePermanentFactionTrait)
 			{
-				text2 = string.Format("Effect_AddFactionTrait_{0}", new object[]
+				localizationKey = string.Format("Effect_AddFactionTrait_{0}", new object[]
 				{
 					simulationEventEffect_AddEmpirePermanentFactionTrait.FactionTrait.ElementName
 				});
 			}
 			else if (eventEffect is SimulationEventEffect_DestroyEntity simulationEventEffect_DestroyEntity)
 			{
-				text2 = "Effect_DestroyEntity_" + simulationEventEffect_DestroyEntity.TargetID;
+				localizationKey = "Effect_DestroyEntity_" + simulationEventEffect_DestroyEntity.TargetID;
 			}
 			else if (eventEffect is SimulationEventEffect_ApplyExperienceModifier simulationEventEffect_ApplyExperienceModifier)
 			{
-				text2 = string.Format("Effect_ApplyExpModifier_{0}", new object[]
+				localizationKey = string.Format("Effect_ApplyExpModifier_{0}", new object[]
 				{
 					simulationEventEffect_ApplyExperienceModifier.ExperienceModifierReference.ElementName
 				});
 			}
 			else if (eventEffect is SimulationEventEffect_LaunchSatellite)
 			{
-				text2 = "Effect_LaunchSatellite";
+				localizationKey = "Effect_LaunchSatellite";
 			}
 			else if (eventEffect is SimulationEventEffect_ForceBuyOutpostWithMoney)
 			{
-				text2 = "Effect_ForceBuyOutpostWithMoney";
+				localizationKey = "Effect_ForceBuyOutpostWithMoney";
 			}
 			else if (eventEffect is SimulationEventEffect_UnlockSettlementStartingPackage simulationEventEffect_UnlockSettlementStartingPackage)
 			{
-				text2 = string.Format("Effect_UnlockSettlementStartingPackage_{0}", new object[]
+				localizationKey = string.Format("Effect_UnlockSettlementStartingPackage_{0}", new object[]
 				{
 					simulationEventEffect_UnlockSettlementStartingPackage.StartingPackageReference.ElementName
 				});
@@ -377,22 +377,22 @@ namespace Cyrotor.Mercury.Wiki.Helpers
 			{
 				// This key has the same prefix as the starting-package key above, so a battle
 				// ability and a starting package with the same element name end up on one key.
-				text2 = string.Format("Effect_UnlockSettlementStartingPackage_{0}", new object[]
+				localizationKey = string.Format("Effect_UnlockSettlementStartingPackage_{0}", new object[]
 				{
 					simulationEventEffect_AddEmpireBattleAbility.BattleAbilityDefinition.ElementName
 				});
 			}
 			else if (eventEffect is SimulationEventEffect_DestroyDistrict simulationEventEffect_DestroyDistrict)
 			{
-				text2 = "Effect_DestroyDistrict_" + simulationEventEffect_DestroyDistrict.TargetID;
+				localizationKey = "Effect_DestroyDistrict_" + simulationEventEffect_DestroyDistrict.TargetID;
 			}
 			else if (eventEffect is SimulationEventEffect_KillUnitFromArmy simulationEventEffect_KillUnitFromArmy)
 			{
-				text2 = "Effect_KillUnitFromArmy_" + simulationEventEffect_KillUnitFromArmy.UnitsToKill;
+				localizationKey = "Effect_KillUnitFromArmy_" + simulationEventEffect_KillUnitFromArmy.UnitsToKill;
 			}
 			else if (eventEffect is SimulationEventEffect_SpaceRaceEndGame)
 			{
-				text2 = "Effect_SpaceRaceEndgame";
+				localizationKey = "Effect_SpaceRaceEndgame";
 			}
 			else
 			{
@@ -405,8 +405,8 @@ namespace Cyrotor.Mercury.Wiki.Helpers
 			}
 			// Saving after every match means the last effect translated under a given key decides
 			// that key's recorded text.
-			UIMappersHelper.SaveTranslationValue(text2, text);
-			return text2;
+			UIMappersHelper.SaveTranslationValue(localizationKey, localizedText);
+			return localizationKey;
 		}
 
 		/// <summary>
@@ -422,10 +422,10 @@ namespace Cyrotor.Mercury.Wiki.Helpers
 				SimulationEventEffect_UnlockConstructible simulationEventEffect_UnlockConstructible = simulationEventEffect as SimulationEventEffect_UnlockConstructible;
 				if (simulationEventEffect_UnlockConstructible != null)
 				{
-					foreach (DatatableElementReference datatableElementReference in simulationEventEffect_UnlockConstructible.ConstructibleReferences)
+					foreach (DatatableElementReference constructibleReference in simulationEventEffect_UnlockConstructible.ConstructibleReferences)
 					{
-						ConstructibleDefinition datatableElement = datatableElementReference.GetDatatableElement<ConstructibleDefinition>();
-						unlocks.Add(TitleHelper.GetTitle(datatableElement));
+						ConstructibleDefinition constructibleDefinition = constructibleReference.GetDatatableElement<ConstructibleDefinition>();
+						unlocks.Add(TitleHelper.GetTitle(constructibleDefinition));
 					}
 				}
 				else
@@ -433,13 +433,13 @@ namespace Cyrotor.Mercury.Wiki.Helpers
 					SimulationEventEffect_UnlockResource simulationEventEffect_UnlockResource = simulationEventEffect as SimulationEventEffect_UnlockResource;
 					if (simulationEventEffect_UnlockResource != null)
 					{
-						foreach (DatatableElementReference datatableElementReference2 in simulationEventEffect_UnlockResource.ResourceReferences)
+						foreach (DatatableElementReference resourceReference in simulationEventEffect_UnlockResource.ResourceReferences)
 						{
-							ResourceDefinition datatableElement2 = datatableElementReference2.GetDatatableElement<ResourceDefinition>();
+							ResourceDefinition resourceDefinition = resourceReference.GetDatatableElement<ResourceDefinition>();
 							// Resources take their title from their resource type rather than
 							// their definition, so two definitions with the same type give the
 							// same title.
-							unlocks.Add(ConstructibleWrapper<ConstructibleDefinition>.GetResourceTitle(datatableElement2.ResourceType));
+							unlocks.Add(ConstructibleWrapper<ConstructibleDefinition>.GetResourceTitle(resourceDefinition.ResourceType));
 						}
 					}
 				}
