@@ -108,12 +108,11 @@ namespace Cyrotor.Mercury.UI
 		{
 			if (inputEvent.IsExitEvent())
 			{
-				UIDropList[] componentsInChildren = GetComponentsInChildren<UIDropList>();
-				foreach (UIDropList uIDropList in componentsInChildren)
+				foreach (UIDropList dropList in GetComponentsInChildren<UIDropList>())
 				{
-					if (uIDropList.Popup.VisibleSelf)
+					if (dropList.Popup.VisibleSelf)
 					{
-						uIDropList.UpdatePopupVisibility();
+						dropList.UpdatePopupVisibility();
 						return true;
 					}
 				}
