@@ -1404,8 +1404,8 @@ namespace Cyrotor.Mercury.Presentation {
             #endregion
 
             // UpdateChainRLUDS
-            PresentationPawn enemyToChain2 = pawnWithExtras[0].Pawn;
-            PawnPair fightPair = isRoleAttacker ? new PawnPair(striker, enemyToChain2, false, false) : new PawnPair(enemyToChain2, striker, false, false);
+            PresentationPawn firstEnemyToChain = pawnWithExtras[0].Pawn;
+            PawnPair fightPair = isRoleAttacker ? new PawnPair(striker, firstEnemyToChain, false, false) : new PawnPair(firstEnemyToChain, striker, false, false);
             fightPair.IsLockedByChoreography = true;
             ChainRLUDSEvent_RLUDS rLUDS = new ChainRLUDSEvent_RLUDS(striker, maxEndTime, minStartTime, pawnWithExtras, fightPair, animationFightActions, chainActionCount, strikerUnitRole, fightData);
             eventList.Add(rLUDS);

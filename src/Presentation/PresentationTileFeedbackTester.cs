@@ -212,8 +212,8 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				if (!this.loadedTileFeedbackDefinition.Loaded)
 				{
-					IFxManager instance = RenderContextAccess.GetInstance<IFxManager>(0);
-					this.loadedTileFeedbackDefinition.LoadIFN(instance, FxEvolverMaterial.NextDoublonAvoidanceIndex());
+					IFxManager fxManager = RenderContextAccess.GetInstance<IFxManager>(0);
+					this.loadedTileFeedbackDefinition.LoadIFN(fxManager, FxEvolverMaterial.NextDoublonAvoidanceIndex());
 				}
 				return this.loadedTileFeedbackDefinition.Loaded;
 			}

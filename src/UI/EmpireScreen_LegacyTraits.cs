@@ -41,14 +41,14 @@ namespace Cyrotor.Mercury.UI
       int endEraIndex = Snapshots.CivilizationSnapshot.PresentationData.EndingEraIndex;
       while (eraIndex < eraCount)
       {
-        EmpireScreen_LegacyTraitItem instance = legacyTraitItems[eraIndex];
-        instance.UITransform.VisibleSelf = true;
-        instance.SetEra(eraIndex, eraIndex == 0, eraIndex == eraCount - 1);
+        EmpireScreen_LegacyTraitItem traitItem = legacyTraitItems[eraIndex];
+        traitItem.UITransform.VisibleSelf = true;
+        traitItem.SetEra(eraIndex, eraIndex == 0, eraIndex == eraCount - 1);
         // Eras outside the empire's start..end range stay bound as invalid. Bind only rebinds
         // items inside that range.
         if (eraIndex < startEraIndex || eraIndex > endEraIndex)
-          instance.BindAsInvalid();
-        this.allLegacyTraitItemsPerEraIndex[eraIndex] = instance;
+          traitItem.BindAsInvalid();
+        this.allLegacyTraitItemsPerEraIndex[eraIndex] = traitItem;
         ++eraIndex;
       }
       // The loop continues from eraCount, so only the surplus children get hidden here.
