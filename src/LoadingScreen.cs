@@ -318,10 +318,10 @@ namespace Cyrotor.Mercury {
 			{
 				this.TryStopBlockingAllInteractions();
 			}
-			Action<bool> action = LoadingScreen.VisibilityChanged;
-			if (action != null)
+			Action<bool> visibilityChangedHandler = LoadingScreen.VisibilityChanged;
+			if (visibilityChangedHandler != null)
 			{
-				action(false);
+				visibilityChangedHandler(false);
 			}
 			// Zeroing the width makes the bar draw empty on any refresh while the screen is
 			// hidden.
