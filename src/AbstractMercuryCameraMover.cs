@@ -336,10 +336,10 @@ public abstract class AbstractMercuryCameraMover : BaseCameraMover, ICameraZoomR
 			sharedOnGUIAccess.RegisterOnGUIEvent(OnGUIEvent, OnGUIPriority, this);
 			usedOnGUIPriority = OnGUIPriority;
 		}
-		int num = ((profileInstances != null) ? profileInstances.Length : 0);
+		int profileCount = ((profileInstances != null) ? profileInstances.Length : 0);
 		// Returns before moving the camera when the curve profile index has no loaded profile. The
 		// other handlers index profileInstances without bounds checks.
-		if (CurveProfileIndex >= num)
+		if (CurveProfileIndex >= profileCount)
 		{
 			return;
 		}
@@ -354,19 +354,19 @@ public abstract class AbstractMercuryCameraMover : BaseCameraMover, ICameraZoomR
 		// The index is clamped so that a stale DampingProfileIndex cannot go out of range.
 		// DampingProfiles must hold at least one entry.
 		DampingProfile dampingProfile = DampingProfiles[Math.Max(0, Math.Min(DampingProfiles.Length - 1, DampingProfileIndex))];
-		Vector3 vector = Vector3.SmoothDamp(currentMousePosition, mousePosition, ref mouseVelocity, dampingProfile.MousePositionDampingDuration, LowMaxVelocity, dt);
-		currentMousePosition = vector;
+		Vector3 smoothedMousePosition = Vector3.SmoothDamp(currentMousePosition, mousePosition, ref mouseVelocity, dampingProfile.MousePositionDampingDuration, LowMaxVelocity, dt);
+		currentMousePosition = smoothedMousePosition;
 		float mouseScrollValue = GetMouseScrollValue();
 		Vector4 baseKeyboardAndControllerMove = GetBaseKeyboardAndControllerMove();
-		Matrix4x4 matrix4x = cameraTransform.localToWorldMatrix;
+		Matrix4x4 currentCameraMatrix = cameraTransform.localToWorldMatrix;
 		// Any outside change to the transform since the last frame resets the theoretical pose, so
 		// the transform is adopted instead of being overwritten.
-		if (saveCameraPosition != matrix4x)
+		if (saveCameraPosition != currentCameraMatrix)
 		{
 			theoricalCameraPosition = cameraTransform.position;
 			theoricalCameraEulerAngles = cameraTransform.eulerAngles;
 		}
-		CameraUpdateContext cameraUpdateContext = CreateCameraUpdateContext(dt, dampingProfile, vector, mouseScrollValue, baseKeyboardAndControllerMove);
+		CameraUpdateContext cameraUpdateContext = CreateCameraUpdateContext(dt, dampingProfile, smoothedMousePosition, mouseScrollValue, baseKeyboardAndControllerMove);
 		// The order matters. Zoom targets are settled before the bounds and grab pass, and
 		// rotation is applied before translation. Clip planes are computed last, from the final
 		// pose.
@@ -387,21 +387,21 @@ public abstract class AbstractMercuryCameraMover : BaseCameraMover, ICameraZoomR
 	}
 	protected override bool ResolveDependencies()
 	{
-		bool flag = base.ResolveDependencies();
-		bool flag2 = ShowChangeOnGUI || ShowChangeDebugValue;
-		sharedOnGUIAccess = flag2 ? RenderContextAccess.GetInstance<SharedOnGUIAccess>() : null;
+		bool areBaseDependenciesResolved = base.ResolveDependencies();
+		bool isOnGUIAccessNeeded = ShowChangeOnGUI || ShowChangeDebugValue;
+		sharedOnGUIAccess = isOnGUIAccessNeeded ? RenderContextAccess.GetInstance<SharedOnGUIAccess>() : null;
 		pickableZone = pickableZone ?? RenderContextAccess.GetInstance<IPickableZone>();
-		int num = ((Profiles != null) ? Profiles.Length : 0);
+		int profileCount = ((Profiles != null) ? Profiles.Length : 0);
 		// Resizing keeps already loaded entries, so only missing ones are loaded. It returns false
 		// until every profile resolves.
-		Array.Resize(ref profileInstances, num);
-		bool flag3 = num > 0;
-		for (int i = 0; i < num; i++)
+		Array.Resize(ref profileInstances, profileCount);
+		bool areProfilesLoaded = profileCount > 0;
+		for (int i = 0; i < profileCount; i++)
 		{
 			profileInstances[i] = ((profileInstances[i] != null) ? profileInstances[i] : AssetDatabase.LoadAsset<MercuryCameraMoverProfile>(Profiles[i]));
-			flag3 = flag3 && profileInstances[i] != null;
+			areProfilesLoaded = areProfilesLoaded && profileInstances[i] != null;
 		}
-		return flag && (!flag2 || sharedOnGUIAccess != null) && pickableZone != null && flag3;
+		return areBaseDependenciesResolved && (!isOnGUIAccessNeeded || sharedOnGUIAccess != null) && pickableZone != null && areProfilesLoaded;
 	}
 	protected override void Load()
 	{
@@ -433,14 +433,14 @@ public abstract class AbstractMercuryCameraMover : BaseCameraMover, ICameraZoomR
 	{
 		// Only when the current zoom falls outside the new range, this queues a zoom back inside
 		// it. It is anchored at the profile's unzoom screen point with zero dt.
-		float num = Mathf.Clamp(abscissa, minZoomRatio, maxZoomRatio);
-		if (num != abscissa)
+		float clampedAbscissa = Mathf.Clamp(abscissa, minZoomRatio, maxZoomRatio);
+		if (clampedAbscissa != abscissa)
 		{
-			Vector2 vector = new Vector2(0.5f, profileInstances[CurveProfileIndex].UnzoomWithoutMousePositionYPosition);
-			Vector3 mousePosition = new Vector2(vector.x * (float)Screen.width, vector.y * (float)Screen.height);
+			Vector2 unzoomScreenPosition01 = new Vector2(0.5f, profileInstances[CurveProfileIndex].UnzoomWithoutMousePositionYPosition);
+			Vector3 mousePosition = new Vector2(unzoomScreenPosition01.x * (float)Screen.width, unzoomScreenPosition01.y * (float)Screen.height);
 			DampingProfile dampingProfile = DampingProfiles[Math.Max(0, Math.Min(DampingProfiles.Length - 1, DampingProfileIndex))];
 			CameraUpdateContext cameraUpdateContext = CreateCameraUpdateContext(0f, dampingProfile, mousePosition, 0f, Vector4.zero);
-			ComputeAbscissaChange(cameraUpdateContext, num);
+			ComputeAbscissaChange(cameraUpdateContext, clampedAbscissa);
 		}
 	}
 	private CameraUpdateContext CreateCameraUpdateContext(float dt, DampingProfile dampingProfile, Vector3 filteredMousePosition, float scrollWheel, Vector4 keyboardAndControllerPropulsion)
@@ -472,13 +472,13 @@ public abstract class AbstractMercuryCameraMover : BaseCameraMover, ICameraZoomR
 		}
 		if (cameraUpdateContext.ScrollWheel != 0f)
 		{
-			int num = Math.Max(1, profileInstances[CurveProfileIndex].ScrollWheelAbscissaStepCount);
-			float num2 = -cameraUpdateContext.ScrollWheel / (float)num;
+			int stepCount = Math.Max(1, profileInstances[CurveProfileIndex].ScrollWheelAbscissaStepCount);
+			float abscissaStep = -cameraUpdateContext.ScrollWheel / (float)stepCount;
 			// Snaps the pending target zoom to the step grid. Example: with 4 steps, a current
 			// target of 0.3 and one scroll notch of -1, 0.3 + 0.25 = 0.55 rounds to 0.5. The
 			// result is clamped to [0,1].
-			float num3 = Mathf.Clamp01(Mathf.Round((abscissa + scrollWheelAbscissaToDo + focusAbscissaToDo + num2) * (float)num) / (float)num);
-			ComputeAbscissaChange(cameraUpdateContext, num3);
+			float snappedAbscissa = Mathf.Clamp01(Mathf.Round((abscissa + scrollWheelAbscissaToDo + focusAbscissaToDo + abscissaStep) * (float)stepCount) / (float)stepCount);
+			ComputeAbscissaChange(cameraUpdateContext, snappedAbscissa);
 		}
 	}
 	private void HandleMinHeightAboveGround(CameraUpdateContext cameraUpdateContext)
@@ -498,37 +498,37 @@ public abstract class AbstractMercuryCameraMover : BaseCameraMover, ICameraZoomR
 		}
 		// The zoom is raised only when the pending zoom's altitude sits below the ground plus the
 		// required clearance.
-		float num = hitInfo.point.y + cameraUpdateContext.MoverProfile.MinAltitudeAboveGround;
-		float num2 = abscissa + scrollWheelAbscissaToDo + focusAbscissaToDo;
-		if (!(cameraUpdateContext.MoverProfile.Altitude.Evaluate(num2) < num))
+		float minAltitude = hitInfo.point.y + cameraUpdateContext.MoverProfile.MinAltitudeAboveGround;
+		float pendingAbscissa = abscissa + scrollWheelAbscissaToDo + focusAbscissaToDo;
+		if (!(cameraUpdateContext.MoverProfile.Altitude.Evaluate(pendingAbscissa) < minAltitude))
 		{
 			return;
 		}
-		float num3 = num2;
-		float num4 = 0.05f;
+		float lowAbscissa = pendingAbscissa;
+		float searchStep = 0.05f;
 		// Walks up in 0.05 steps to find a zoom value whose altitude clears the ground. The
-		// bisection below then narrows the bracket ten times, to within about 0.05/1024. num6
+		// bisection below then narrows the bracket ten times, to within about 0.05/1024. highAbscissa
 		// always stays on the clearing side and is capped at 1.
-		float num5 = num3 + num4;
-		while (cameraUpdateContext.MoverProfile.Altitude.Evaluate(num5) < num && num5 <= 1f)
+		float probeAbscissa = lowAbscissa + searchStep;
+		while (cameraUpdateContext.MoverProfile.Altitude.Evaluate(probeAbscissa) < minAltitude && probeAbscissa <= 1f)
 		{
-			num3 = num5;
-			num5 += num4;
+			lowAbscissa = probeAbscissa;
+			probeAbscissa += searchStep;
 		}
-		float num6 = Math.Min(1f, num5);
+		float highAbscissa = Math.Min(1f, probeAbscissa);
 		for (int i = 0; i < 10; i++)
 		{
-			float num7 = (num6 + num3) * 0.5f;
-			if (cameraUpdateContext.MoverProfile.Altitude.Evaluate(num7) < num)
+			float middleAbscissa = (highAbscissa + lowAbscissa) * 0.5f;
+			if (cameraUpdateContext.MoverProfile.Altitude.Evaluate(middleAbscissa) < minAltitude)
 			{
-				num3 = num7;
+				lowAbscissa = middleAbscissa;
 			}
 			else
 			{
-				num6 = num7;
+				highAbscissa = middleAbscissa;
 			}
 		}
-		ComputeAbscissaChange(cameraUpdateContext, num6);
+		ComputeAbscissaChange(cameraUpdateContext, highAbscissa);
 	}
 	private void HandleKeyboardAbscissaChange(CameraUpdateContext cameraUpdateContext)
 	{
@@ -537,80 +537,80 @@ public abstract class AbstractMercuryCameraMover : BaseCameraMover, ICameraZoomR
 			focusedElement = null;
 		}
 		keyboardAbscissaVelocity = Mathf.SmoothDamp(keyboardAbscissaVelocity, cameraUpdateContext.KeyboardAndControllerPropulsion.y, ref keyboardAbscissaAcceleration, cameraUpdateContext.DampingProfile.KeyboardAbscissaDampingDuration, LowMaxVelocity, cameraUpdateContext.Dt);
-		float num = keyboardAbscissaVelocity * cameraUpdateContext.DampingProfile.KeyboardAbscissaSpeed * cameraUpdateContext.Dt;
-		num = Mathf.Clamp(abscissa + num, Mathf.Min(abscissa, minZoomRatio), Mathf.Max(abscissa, maxZoomRatio)) - abscissa;
+		float keyboardAbscissaDelta = keyboardAbscissaVelocity * cameraUpdateContext.DampingProfile.KeyboardAbscissaSpeed * cameraUpdateContext.Dt;
+		keyboardAbscissaDelta = Mathf.Clamp(abscissa + keyboardAbscissaDelta, Mathf.Min(abscissa, minZoomRatio), Mathf.Max(abscissa, maxZoomRatio)) - abscissa;
 		// Each pending amount is consumed by the step SmoothDamp takes from 0 toward it this
 		// frame, so the remainder shrinks toward zero.
-		float num2 = Mathf.SmoothDamp(0f, scrollWheelAbscissaToDo, ref scrollWheelAbscissaToDoVelocity, cameraUpdateContext.DampingProfile.ScrollWheelAbscissaDampingDuration, LowMaxVelocity, cameraUpdateContext.Dt);
-		scrollWheelAbscissaToDo -= num2;
-		float num3 = Mathf.SmoothDamp(0f, focusAbscissaToDo, ref focusAbscissaToDoVelocity, cameraUpdateContext.DampingProfile.FocusDampingDuration * focusTimeMultiplier, LowMaxVelocity, cameraUpdateContext.Dt);
-		focusAbscissaToDo -= num3;
+		float wheelAbscissaDelta = Mathf.SmoothDamp(0f, scrollWheelAbscissaToDo, ref scrollWheelAbscissaToDoVelocity, cameraUpdateContext.DampingProfile.ScrollWheelAbscissaDampingDuration, LowMaxVelocity, cameraUpdateContext.Dt);
+		scrollWheelAbscissaToDo -= wheelAbscissaDelta;
+		float focusAbscissaDelta = Mathf.SmoothDamp(0f, focusAbscissaToDo, ref focusAbscissaToDoVelocity, cameraUpdateContext.DampingProfile.FocusDampingDuration * focusTimeMultiplier, LowMaxVelocity, cameraUpdateContext.Dt);
+		focusAbscissaToDo -= focusAbscissaDelta;
 		// During a camera sequence only the focus zoom is applied. Keyboard and wheel zoom are
 		// still drained from their pending values, so they are lost rather than deferred.
 		if (cameraSequenceTranslationToDoTimeRemaining > 0f)
 		{
-			abscissa = Mathf.Clamp(abscissa + num3, 0f, 1f);
+			abscissa = Mathf.Clamp(abscissa + focusAbscissaDelta, 0f, 1f);
 		}
 		else
 		{
-			abscissa = Mathf.Clamp(abscissa + num + num2 + num3, 0f, 1f);
+			abscissa = Mathf.Clamp(abscissa + keyboardAbscissaDelta + wheelAbscissaDelta + focusAbscissaDelta, 0f, 1f);
 		}
 	}
 	private void HandleStayInVisibleZone(CameraUpdateContext cameraUpdateContext)
 	{
-		bool flag = false;
+		bool hasFootprint = false;
 		Vector3 min = Vector3.zero;
-		Vector3 vector = Vector3.zero;
+		Vector3 footprintMax = Vector3.zero;
 		Matrix4x4 cameraLocalToWorldMatrix = cameraUpdateContext.CameraLocalToWorldMatrix;
 		// Bounds are tested with the pending grab offset applied, so a drag is limited before it
 		// lands.
 		Vector3 cameraPosition = cameraUpdateContext.CameraPosition + mouseGrabTranslationToDo;
 		cameraLocalToWorldMatrix.SetColumn(3, new Vector4(cameraPosition.x, cameraPosition.y, cameraPosition.z, 1f));
-		float num = cameraUpdateContext.MoverProfile.UpperScreenPartInMap.Evaluate(abscissa);
-		float num2 = cameraUpdateContext.MoverProfile.LowerScreenPartInMap.Evaluate(abscissa);
+		float upperScreenPart = cameraUpdateContext.MoverProfile.UpperScreenPartInMap.Evaluate(abscissa);
+		float lowerScreenPart = cameraUpdateContext.MoverProfile.LowerScreenPartInMap.Evaluate(abscissa);
 		for (int i = 0; i < 4; i++)
 		{
 			// The four corners come from x in {0,1} and y at the lower and upper screen fractions.
 			// i/2 is integer division, so it gives 0 for the first two and 1 for the last two.
-			Vector2 mousePositionIn = new Vector2(i % 2, Mathf.Lerp(num2, num, i / 2));
+			Vector2 mousePositionIn = new Vector2(i % 2, Mathf.Lerp(lowerScreenPart, upperScreenPart, i / 2));
 			Ray cameraRay = GetCameraRay(mousePositionIn, cameraLocalToWorldMatrix, camera.aspect, cameraUpdateContext.CameraHalfTanFieldOfView);
 			RaycastHit hitInfo = default(RaycastHit);
 			if (pickableZone.PickInfinitePlane(cameraRay, ref hitInfo))
 			{
-				if (!flag)
+				if (!hasFootprint)
 				{
 					min = new Vector3(hitInfo.point.x, 0f, hitInfo.point.z);
-					vector = min;
-					flag = true;
+					footprintMax = min;
+					hasFootprint = true;
 				}
 				else
 				{
 					min = new Vector3(Mathf.Min(hitInfo.point.x, min.x), 0f, Mathf.Min(hitInfo.point.z, min.z));
-					vector = new Vector3(Mathf.Max(hitInfo.point.x, vector.x), 0f, Mathf.Max(hitInfo.point.z, vector.z));
+					footprintMax = new Vector3(Mathf.Max(hitInfo.point.x, footprintMax.x), 0f, Mathf.Max(hitInfo.point.z, footprintMax.z));
 				}
 			}
 		}
 		Bounds visibleZoneBounds = pickableZone.GetVisibleZoneBounds();
 		Vector3 extents = visibleZoneBounds.extents;
-		float num3 = (vector.x - min.x) * maxLeftRightEdgeOfTheWorldScreenProportion;
+		float extraWidth = (footprintMax.x - min.x) * maxLeftRightEdgeOfTheWorldScreenProportion;
 		if (pickableZone.UseMapCycling)
 		{
-			num3 = MapCyclicRangeExtention;
+			extraWidth = MapCyclicRangeExtention;
 		}
 		// Widens the allowed area in x only. It allows a share of the screen width past each side,
 		// or a very large range when the map cycles so that x is almost never pulled back.
-		extents.x += num3;
+		extents.x += extraWidth;
 		visibleZoneBounds.extents = extents;
-		Vector3 vector2 = new Vector3(visibleZoneBounds.min.x, 0f, visibleZoneBounds.min.z);
-		Vector3 vector3 = new Vector3(visibleZoneBounds.max.x, 0f, visibleZoneBounds.max.z);
-		Vector3 lhs = vector3 - vector2;
-		Vector3 vector4 = vector - min;
-		// vector5 is how far the visible footprint exceeds the map bounds. Half of it is taken off
+		Vector3 zoneMin = new Vector3(visibleZoneBounds.min.x, 0f, visibleZoneBounds.min.z);
+		Vector3 zoneMax = new Vector3(visibleZoneBounds.max.x, 0f, visibleZoneBounds.max.z);
+		Vector3 zoneSize = zoneMax - zoneMin;
+		Vector3 footprintSize = footprintMax - min;
+		// overflow is how far the visible footprint exceeds the map bounds. Half of it is taken off
 		// each side, so a view wider than the map stays centred instead of being pushed both ways.
-		Vector3 vector5 = Vector3.Max(Vector3.zero, vector4 - lhs);
-		Vector3 vector6 = Vector3.Max(Vector3.zero, vector2 - min - vector5 * 0.5f);
-		Vector3 vector7 = Vector3.Max(Vector3.zero, vector - vector3 - vector5 * 0.5f);
-		stayInVisibleZoneTranslationToDo = vector6 - vector7;
+		Vector3 overflow = Vector3.Max(Vector3.zero, footprintSize - zoneSize);
+		Vector3 minSideExcess = Vector3.Max(Vector3.zero, zoneMin - min - overflow * 0.5f);
+		Vector3 maxSideExcess = Vector3.Max(Vector3.zero, footprintMax - zoneMax - overflow * 0.5f);
+		stayInVisibleZoneTranslationToDo = minSideExcess - maxSideExcess;
 	}
 	private void HandleMouseGrab(CameraUpdateContext cameraUpdateContext)
 	{
@@ -618,7 +618,7 @@ public abstract class AbstractMercuryCameraMover : BaseCameraMover, ICameraZoomR
 		{
 			return;
 		}
-		bool flag = mouseGrabbing;
+		bool wasMouseGrabbing = mouseGrabbing;
 		if (GetActionMouseGrabbing())
 		{
 			// The cursor is normalised to 0..1 and clamped, so off-screen positions pick along the
@@ -643,8 +643,8 @@ public abstract class AbstractMercuryCameraMover : BaseCameraMover, ICameraZoomR
 				// Slides along the current ray until it reaches the camera height above the grab
 				// point, so the grabbed ground point stays under the cursor. Dividing by
 				// direction.y assumes the ray is not horizontal.
-				Vector3 vector = mouseGrabPosition + focusTranslationToDo + cameraRay.direction * d / cameraRay.direction.y;
-				mouseGrabTranslationToDo = vector - cameraPosition;
+				Vector3 grabbedCameraPosition = mouseGrabPosition + focusTranslationToDo + cameraRay.direction * d / cameraRay.direction.y;
+				mouseGrabTranslationToDo = grabbedCameraPosition - cameraPosition;
 				mouseGrabTranslationToDo.y = 0f;
 			}
 		}
@@ -653,7 +653,7 @@ public abstract class AbstractMercuryCameraMover : BaseCameraMover, ICameraZoomR
 			mouseGrabbing = false;
 		}
 		// On release the grab remainder is discarded. Only the damped velocity carries on.
-		if (!mouseGrabbing & flag)
+		if (!mouseGrabbing & wasMouseGrabbing)
 		{
 			mouseGrabTranslationToDoAcceleration = Vector3.zero;
 			mouseGrabTranslationToDo = Vector3.zero;
@@ -662,40 +662,40 @@ public abstract class AbstractMercuryCameraMover : BaseCameraMover, ICameraZoomR
 	private void ApplyAzimuthRotation(ref CameraUpdateContext cameraUpdateContext)
 	{
 		Vector3 cameraEulerAngles = cameraUpdateContext.CameraEulerAngles;
-		Vector3 vector = cameraEulerAngles;
+		Vector3 targetEulerAngles = cameraEulerAngles;
 		float z = cameraUpdateContext.KeyboardAndControllerPropulsion.w;
 		// With auto reset, any frame without rotation input queues a return to yaw 0. Otherwise
 		// the queue is cleared each frame.
-		if (GetResetRotation() || (AutoResetRotation && z == 0f && vector.y != 0f))
+		if (GetResetRotation() || (AutoResetRotation && z == 0f && targetEulerAngles.y != 0f))
 		{
-			resetRotationToDo = 0f - vector.y;
+			resetRotationToDo = 0f - targetEulerAngles.y;
 		}
 		else if (AutoResetRotation)
 		{
 			resetRotationToDo = 0f;
 		}
-		vector.x = cameraUpdateContext.MoverProfile.CameraAngle.Evaluate(abscissa);
-		float num = GetKeyboardSmoothDampRotation(ref cameraUpdateContext, vector);
-		float num2 = Mathf.SmoothDamp(0f, resetRotationToDo, ref resetRotationToDoVelocity, cameraUpdateContext.DampingProfile.ResetRotationDampingDuration, LowMaxVelocity, cameraUpdateContext.Dt);
-		resetRotationToDo -= num2;
-		num += num2;
+		targetEulerAngles.x = cameraUpdateContext.MoverProfile.CameraAngle.Evaluate(abscissa);
+		float yawDelta = GetKeyboardSmoothDampRotation(ref cameraUpdateContext, targetEulerAngles);
+		float resetYawStep = Mathf.SmoothDamp(0f, resetRotationToDo, ref resetRotationToDoVelocity, cameraUpdateContext.DampingProfile.ResetRotationDampingDuration, LowMaxVelocity, cameraUpdateContext.Dt);
+		resetRotationToDo -= resetYawStep;
+		yawDelta += resetYawStep;
 		// The yaw clamp keeps a small epsilon beyond the theoretical maximum so the damped reset
 		// and input can overshoot slightly.
-		vector.y = (AutoResetRotation ? Mathf.Clamp(vector.y, -(MaxRotationDegTheorical + AngleDeltaEpsilon), MaxRotationDegTheorical + AngleDeltaEpsilon) : vector.y);
-		vector.y += num;
-		if (!(vector != cameraEulerAngles))
+		targetEulerAngles.y = (AutoResetRotation ? Mathf.Clamp(targetEulerAngles.y, -(MaxRotationDegTheorical + AngleDeltaEpsilon), MaxRotationDegTheorical + AngleDeltaEpsilon) : targetEulerAngles.y);
+		targetEulerAngles.y += yawDelta;
+		if (!(targetEulerAngles != cameraEulerAngles))
 		{
 			return;
 		}
-		if (Mathf.Abs(num) > 0f)
+		if (Mathf.Abs(yawDelta) > 0f)
 		{
-			Vector3 vector2 = Vector3.zero;
-			bool flag = false;
+			Vector3 pivotPosition = Vector3.zero;
+			bool hasPivot = false;
 			if (focusedElement != null)
 			{
-				flag = true;
+				hasPivot = true;
 				Matrix4x4 localToWorldMatrix = focusedElement.localToWorldMatrix;
-				vector2 = localToWorldMatrix.MultiplyPoint(focusedElementCenter);
+				pivotPosition = localToWorldMatrix.MultiplyPoint(focusedElementCenter);
 			}
 			else
 			{
@@ -706,210 +706,210 @@ public abstract class AbstractMercuryCameraMover : BaseCameraMover, ICameraZoomR
 				RaycastHit hitInfo = default(RaycastHit);
 				if (pickableZone.Pick(cameraRay, ref hitInfo))
 				{
-					vector2 = hitInfo.point;
-					flag = true;
+					pivotPosition = hitInfo.point;
+					hasPivot = true;
 				}
 			}
-			if (flag)
+			if (hasPivot)
 			{
 				// Orbits the camera position around the pivot by this frame's yaw delta. The pivot
 				// is the focused element or the ground under the rotation pick point. The
 				// transform is moved directly here.
-				Vector3 vector3 = cameraUpdateContext.CameraPosition - vector2;
-				Quaternion rotation = Quaternion.Euler(0f, num, 0f);
-				Matrix4x4 matrix4x = Matrix4x4.TRS(Vector3.zero, rotation, Vector3.one);
-				Vector3 vector4 = matrix4x.MultiplyVector(vector3);
-				cameraTransform.position += vector4 - vector3;
+				Vector3 pivotToCamera = cameraUpdateContext.CameraPosition - pivotPosition;
+				Quaternion rotation = Quaternion.Euler(0f, yawDelta, 0f);
+				Matrix4x4 yawRotationMatrix = Matrix4x4.TRS(Vector3.zero, rotation, Vector3.one);
+				Vector3 rotatedPivotToCamera = yawRotationMatrix.MultiplyVector(pivotToCamera);
+				cameraTransform.position += rotatedPivotToCamera - pivotToCamera;
 				cameraUpdateContext.CameraPosition = cameraTransform.position;
 			}
 		}
 		// Wraps yaw into (-180, 180]. Example: -190 becomes -190 + round(370/360)*360 = 170; 200
 		// becomes 200 - round(380/360)*360 = -160.
-		vector.y = ((vector.y <= -180f) ? (vector.y + Mathf.Round((180f - vector.y) / 360f) * 360f) : vector.y);
-		vector.y = ((vector.y > 180f) ? (vector.y - Mathf.Round((vector.y + 180f) / 360f) * 360f) : vector.y);
-		theoricalCameraEulerAngles = vector;
+		targetEulerAngles.y = ((targetEulerAngles.y <= -180f) ? (targetEulerAngles.y + Mathf.Round((180f - targetEulerAngles.y) / 360f) * 360f) : targetEulerAngles.y);
+		targetEulerAngles.y = ((targetEulerAngles.y > 180f) ? (targetEulerAngles.y - Mathf.Round((targetEulerAngles.y + 180f) / 360f) * 360f) : targetEulerAngles.y);
+		theoricalCameraEulerAngles = targetEulerAngles;
 		cameraUpdateContext.CameraLocalToWorldMatrix = Matrix4x4.TRS(theoricalCameraPosition, Quaternion.Euler(theoricalCameraEulerAngles), Vector3.one);
-		cameraUpdateContext.CameraEulerAngles = vector;
+		cameraUpdateContext.CameraEulerAngles = targetEulerAngles;
 	}
 	private void ApplyTranslation(ref CameraUpdateContext cameraUpdateContext)
 	{
-		Vector3 vector = new Vector3(cameraUpdateContext.KeyboardAndControllerPropulsion.x, 0f, cameraUpdateContext.KeyboardAndControllerPropulsion.z);
-		vector.x *= keyboardPanningRate.x * MaxKeyboardPropulsion;
-		vector.z *= keyboardPanningRate.y * MaxKeyboardPropulsion;
+		Vector3 propulsion = new Vector3(cameraUpdateContext.KeyboardAndControllerPropulsion.x, 0f, cameraUpdateContext.KeyboardAndControllerPropulsion.z);
+		propulsion.x *= keyboardPanningRate.x * MaxKeyboardPropulsion;
+		propulsion.z *= keyboardPanningRate.y * MaxKeyboardPropulsion;
 		if (UnityEngine.Application.isPlaying && enablePanning)
 		{
-			AddEdgePropulsion(ref vector, cameraUpdateContext);
+			AddEdgePropulsion(ref propulsion, cameraUpdateContext);
 		}
-		float num = Mathf.Max(keyboardPanningRate.x, keyboardPanningRate.y);
-		num = Mathf.Clamp01(num);
+		float maxPanningRate = Mathf.Max(keyboardPanningRate.x, keyboardPanningRate.y);
+		maxPanningRate = Mathf.Clamp01(maxPanningRate);
 		// Keyboard plus edge push is capped at the largest panning rate (at most 1) times
 		// MaxKeyboardPropulsion.
-		vector = Vector3.ClampMagnitude(vector, num * MaxKeyboardPropulsion);
-		keyboardTranslationVelocity = ((!enablePanning) ? Vector3.zero : Vector3.SmoothDamp(keyboardTranslationVelocity, vector, ref keyboardTranslationAcceleration, cameraUpdateContext.DampingProfile.KeyboardTranslationDampingDuration, LowMaxVelocity, cameraUpdateContext.Dt));
-		Vector3 vector2 = keyboardTranslationVelocity * cameraUpdateContext.MoverProfile.TranslationSpeed.Evaluate(abscissa) * cameraUpdateContext.Dt;
+		propulsion = Vector3.ClampMagnitude(propulsion, maxPanningRate * MaxKeyboardPropulsion);
+		keyboardTranslationVelocity = ((!enablePanning) ? Vector3.zero : Vector3.SmoothDamp(keyboardTranslationVelocity, propulsion, ref keyboardTranslationAcceleration, cameraUpdateContext.DampingProfile.KeyboardTranslationDampingDuration, LowMaxVelocity, cameraUpdateContext.Dt));
+		Vector3 keyboardMove = keyboardTranslationVelocity * cameraUpdateContext.MoverProfile.TranslationSpeed.Evaluate(abscissa) * cameraUpdateContext.Dt;
 		// Pan input is rotated by yaw only, so pitch does not tilt movement into the ground.
 		Matrix4x4 matrix = Matrix4x4.TRS(theoricalCameraPosition, Quaternion.Euler(0f, theoricalCameraEulerAngles.y, 0f), Vector3.one);
-		Vector3 vector3 = matrix.MultiplyVector(vector2);
+		Vector3 worldKeyboardMove = matrix.MultiplyVector(keyboardMove);
 		float maxMagnitude = cameraUpdateContext.MoverProfile.ScrollWheelMaxVelocity.Evaluate(abscissa);
-		Vector3 vector4 = Vector3.SmoothDamp(Vector3.zero, scrollWheelTranslationToDo, ref scrollWheelTranslationToDoVelocity, cameraUpdateContext.DampingProfile.ScrollWheelAbscissaDampingDuration, maxMagnitude, cameraUpdateContext.Dt);
-		scrollWheelTranslationToDo -= vector4;
-		Vector3 vector5 = Vector3.zero;
+		Vector3 wheelMove = Vector3.SmoothDamp(Vector3.zero, scrollWheelTranslationToDo, ref scrollWheelTranslationToDoVelocity, cameraUpdateContext.DampingProfile.ScrollWheelAbscissaDampingDuration, maxMagnitude, cameraUpdateContext.Dt);
+		scrollWheelTranslationToDo -= wheelMove;
+		Vector3 grabMove = Vector3.zero;
 		if (mouseGrabbing)
 		{
-			vector5 = Vector3.SmoothDamp(Vector3.zero, mouseGrabTranslationToDo, ref mouseGrabTranslationToDoVelocity, cameraUpdateContext.DampingProfile.MouseGrabDampingDuration, LowMaxVelocity, cameraUpdateContext.Dt);
-			mouseGrabTranslationToDo -= vector5;
+			grabMove = Vector3.SmoothDamp(Vector3.zero, mouseGrabTranslationToDo, ref mouseGrabTranslationToDoVelocity, cameraUpdateContext.DampingProfile.MouseGrabDampingDuration, LowMaxVelocity, cameraUpdateContext.Dt);
+			mouseGrabTranslationToDo -= grabMove;
 		}
 		else
 		{
 			// After release, the grab velocity decays toward zero, which gives a coasting glide.
 			mouseGrabTranslationToDoVelocity = Vector3.SmoothDamp(mouseGrabTranslationToDoVelocity, Vector3.zero, ref mouseGrabTranslationToDoAcceleration, cameraUpdateContext.DampingProfile.MouseGrabReleasedDampingDuration, LowMaxVelocity, cameraUpdateContext.Dt);
-			vector5 = mouseGrabTranslationToDoVelocity * cameraUpdateContext.Dt;
+			grabMove = mouseGrabTranslationToDoVelocity * cameraUpdateContext.Dt;
 		}
-		Vector3 vector6 = Vector3.zero;
+		Vector3 sequenceMove = Vector3.zero;
 		if (cameraSequenceTranslationToDoTimeRemaining > 0f)
 		{
-			vector6 = Vector3.SmoothDamp(Vector3.zero, cameraSequenceTranslationToDo, ref cameraSequenceTranslationToDoVelocity, cameraSequenceTranslationToDoDampingTime, cameraSequenceTranslationToDoMaxVelocity, cameraUpdateContext.Dt);
-			cameraSequenceTranslationToDo -= vector6;
+			sequenceMove = Vector3.SmoothDamp(Vector3.zero, cameraSequenceTranslationToDo, ref cameraSequenceTranslationToDoVelocity, cameraSequenceTranslationToDoDampingTime, cameraSequenceTranslationToDoMaxVelocity, cameraUpdateContext.Dt);
+			cameraSequenceTranslationToDo -= sequenceMove;
 			cameraSequenceTranslationToDoTimeRemaining -= cameraUpdateContext.Dt;
 		}
-		Vector3 vector7 = Vector3.zero;
-		Vector3 vector8 = Vector3.zero;
+		Vector3 visibleZoneMove = Vector3.zero;
+		Vector3 focusMove = Vector3.zero;
 		if (!mouseGrabbing)
 		{
-			vector7 = Vector3.SmoothDamp(Vector3.zero, stayInVisibleZoneTranslationToDo, ref stayInVisibleZoneTranslationToDoVelocity, cameraUpdateContext.DampingProfile.StayInVisibleZoneDampingDuration, LowMaxVelocity, cameraUpdateContext.Dt);
-			stayInVisibleZoneTranslationToDo -= vector7;
+			visibleZoneMove = Vector3.SmoothDamp(Vector3.zero, stayInVisibleZoneTranslationToDo, ref stayInVisibleZoneTranslationToDoVelocity, cameraUpdateContext.DampingProfile.StayInVisibleZoneDampingDuration, LowMaxVelocity, cameraUpdateContext.Dt);
+			stayInVisibleZoneTranslationToDo -= visibleZoneMove;
 			// focusTimeMultiplier 0, as set by StopFocusing, applies any remaining focus
 			// translation at once instead of damping it.
 			if (focusTimeMultiplier == 0f)
 			{
-				vector8 = focusTranslationToDo;
+				focusMove = focusTranslationToDo;
 				focusTranslationToDoVelocity = Vector3.zero;
 			}
 			else
 			{
-				vector8 = Vector3.SmoothDamp(Vector3.zero, focusTranslationToDo, ref focusTranslationToDoVelocity, cameraUpdateContext.DampingProfile.FocusDampingDuration * focusTimeMultiplier, HighMaxVelocity, cameraUpdateContext.Dt);
+				focusMove = Vector3.SmoothDamp(Vector3.zero, focusTranslationToDo, ref focusTranslationToDoVelocity, cameraUpdateContext.DampingProfile.FocusDampingDuration * focusTimeMultiplier, HighMaxVelocity, cameraUpdateContext.Dt);
 			}
-			focusTranslationToDo -= vector8;
+			focusTranslationToDo -= focusMove;
 		}
 		// A moving focused element drags the camera by its own displacement each frame.
 		if (focusedElement != null)
 		{
-			Vector3 vector9 = focusedElement.transform.localToWorldMatrix.MultiplyPoint(focusedElementCenter);
-			vector8 += vector9 - lastFocusedElementPos;
-			lastFocusedElementPos = vector9;
+			Vector3 focusedElementPosition = focusedElement.transform.localToWorldMatrix.MultiplyPoint(focusedElementCenter);
+			focusMove += focusedElementPosition - lastFocusedElementPos;
+			lastFocusedElementPos = focusedElementPosition;
 		}
-		Vector3 vector10 = cameraUpdateContext.CameraPosition + vector3 + vector4 + vector5 + vector7 + vector8 + vector6;
+		Vector3 newCameraPosition = cameraUpdateContext.CameraPosition + worldKeyboardMove + wheelMove + grabMove + visibleZoneMove + focusMove + sequenceMove;
 		// Height always comes from the Altitude curve at the current zoom, never from the summed
 		// offsets.
-		vector10.y = cameraUpdateContext.MoverProfile.Altitude.Evaluate(abscissa);
-		theoricalCameraPosition = vector10;
+		newCameraPosition.y = cameraUpdateContext.MoverProfile.Altitude.Evaluate(abscissa);
+		theoricalCameraPosition = newCameraPosition;
 	}
 	private void ComputeNearFarPlane(float cameraHalfTanFieldOfView)
 	{
-		Vector3 lhs = theoricalCameraPosition - camera.transform.position;
-		Vector3 vector = theoricalCameraEulerAngles - camera.transform.eulerAngles;
-		float num = 0.0001f;
+		Vector3 positionDelta = theoricalCameraPosition - camera.transform.position;
+		Vector3 eulerAnglesDelta = theoricalCameraEulerAngles - camera.transform.eulerAngles;
+		float angleEpsilon = 0.0001f;
 		// Writes the pose and recomputes clip planes only on a noticeable move or a change in any
 		// angle above 0.0001 degrees.
-		if (!(lhs.magnitude <= MinDeltaMove) || Mathf.Abs(vector.x) > num || Mathf.Abs(vector.y) > num || Mathf.Abs(vector.z) > num)
+		if (!(positionDelta.magnitude <= MinDeltaMove) || Mathf.Abs(eulerAnglesDelta.x) > angleEpsilon || Mathf.Abs(eulerAnglesDelta.y) > angleEpsilon || Mathf.Abs(eulerAnglesDelta.z) > angleEpsilon)
 		{
 			camera.transform.position = theoricalCameraPosition;
 			camera.transform.eulerAngles = theoricalCameraEulerAngles;
-			Vector2 vector2 = ComputeNearFar(theoricalCameraPosition, theoricalCameraEulerAngles, cameraHalfTanFieldOfView, pickableZone, cameraNearFarClipPlaneMargin, minCameraNearClipPlane, maxCameraFarClipPlane);
-			camera.nearClipPlane = vector2.x;
-			camera.farClipPlane = vector2.y;
+			Vector2 nearFar = ComputeNearFar(theoricalCameraPosition, theoricalCameraEulerAngles, cameraHalfTanFieldOfView, pickableZone, cameraNearFarClipPlaneMargin, minCameraNearClipPlane, maxCameraFarClipPlane);
+			camera.nearClipPlane = nearFar.x;
+			camera.farClipPlane = nearFar.y;
 		}
 	}
 	private Vector3 ComputeTranslationToDo(IPickableZone pickableZone, float destinationAbscissa, Vector3 cameraPosition, Vector3 cameraEulerAngles, Vector3 targetPositionInWorld, Vector2 targetPositionInScreen01)
 	{
-		int num = Math.Max(0, Math.Min(profileInstances.Length - 1, CurveProfileIndex));
-		float num2 = Mathf.Tan((float)Math.PI / 180f * camera.fieldOfView * 0.5f);
+		int profileIndex = Math.Max(0, Math.Min(profileInstances.Length - 1, CurveProfileIndex));
+		float halfTanFieldOfView = Mathf.Tan((float)Math.PI / 180f * camera.fieldOfView * 0.5f);
 		Vector3 euler = cameraEulerAngles;
-		euler.x = profileInstances[num].CameraAngle.Evaluate(destinationAbscissa);
+		euler.x = profileInstances[profileIndex].CameraAngle.Evaluate(destinationAbscissa);
 		Quaternion rotation = Quaternion.Euler(euler);
 		Matrix4x4 localToWorldMatrix = Matrix4x4.TRS(Vector3.zero, rotation, Vector3.one);
-		Ray cameraRay = GetCameraRay(targetPositionInScreen01, localToWorldMatrix, camera.aspect, num2);
-		float num3 = profileInstances[num].Altitude.Evaluate(destinationAbscissa) - targetPositionInWorld.y;
+		Ray cameraRay = GetCameraRay(targetPositionInScreen01, localToWorldMatrix, camera.aspect, halfTanFieldOfView);
+		float altitudeAboveTarget = profileInstances[profileIndex].Altitude.Evaluate(destinationAbscissa) - targetPositionInWorld.y;
 		// Steps back from the target along the view ray to the destination altitude. Example: if
 		// the altitude is 50 above the target and direction.y is -0.5, the camera ends up 100
 		// units back along the ray. The y part is dropped because ApplyTranslation sets height
 		// from the Altitude curve.
-		Vector3 result = targetPositionInWorld + cameraRay.direction * num3 / cameraRay.direction.y - cameraPosition;
+		Vector3 result = targetPositionInWorld + cameraRay.direction * altitudeAboveTarget / cameraRay.direction.y - cameraPosition;
 		result.y = 0f;
 		return result;
 	}
 	private Vector2 ComputeNearFar(Vector3 cameraPosition, Vector3 cameraEulerAngles, float cameraHalfTanFieldOfView, IPickableZone pickableZone, float margin, float minNear, float maxFar)
 	{
-		float num = 0f;
-		float num2 = 0f;
-		bool flag = true;
-		bool flag2 = true;
+		float nearDistance = 0f;
+		float farDistance = 0f;
+		bool isNearUnset = true;
+		bool isFarUnset = true;
 		Matrix4x4 localToWorldMatrix = Matrix4x4.TRS(cameraPosition, Quaternion.Euler(cameraEulerAngles), Vector3.one);
 		Vector3 normalized = localToWorldMatrix.MultiplyVector(new Vector3(0f, 0f, 1f));
-		bool flag3 = false;
+		bool hasHigherPlaneHit = false;
 		// Samples the left and right screen edges at 11 heights. The 1.01 bound allows for float
 		// drift so that the top row is still included.
-		for (float num3 = 0f; num3 <= 1.01f; num3 += 0.1f)
+		for (float screenY = 0f; screenY <= 1.01f; screenY += 0.1f)
 		{
 			for (int i = 0; i <= 1; i++)
 			{
-				Ray cameraRay = GetCameraRay(new Vector2(i, num3), localToWorldMatrix, camera.aspect, cameraHalfTanFieldOfView);
+				Ray cameraRay = GetCameraRay(new Vector2(i, screenY), localToWorldMatrix, camera.aspect, cameraHalfTanFieldOfView);
 				RaycastHit hitInfo = default(RaycastHit);
 				if (pickableZone.PickLowerPlaneHeight(cameraRay, ref hitInfo))
 				{
-					Vector3 lhs = hitInfo.point - cameraPosition;
-					float num4 = Vector3.Dot(normalized, lhs);
-					if (num4 < num || flag)
+					Vector3 lowerPlaneOffset = hitInfo.point - cameraPosition;
+					float lowerPlaneDepth = Vector3.Dot(normalized, lowerPlaneOffset);
+					if (lowerPlaneDepth < nearDistance || isNearUnset)
 					{
-						num = num4;
-						flag = false;
+						nearDistance = lowerPlaneDepth;
+						isNearUnset = false;
 					}
-					if (num4 > num2 || flag2)
+					if (lowerPlaneDepth > farDistance || isFarUnset)
 					{
-						num2 = num4;
-						flag2 = false;
+						farDistance = lowerPlaneDepth;
+						isFarUnset = false;
 					}
 				}
 				if (!pickableZone.PickHigherPlaneHeight(cameraRay, ref hitInfo))
 				{
 					continue;
 				}
-				flag3 = true;
-				Vector3 lhs2 = hitInfo.point - cameraPosition;
-				float num5 = Vector3.Dot(normalized, lhs2);
-				if (num5 < num || flag)
+				hasHigherPlaneHit = true;
+				Vector3 higherPlaneOffset = hitInfo.point - cameraPosition;
+				float higherPlaneDepth = Vector3.Dot(normalized, higherPlaneOffset);
+				if (higherPlaneDepth < nearDistance || isNearUnset)
 				{
-					num = num5;
-					flag = false;
+					nearDistance = higherPlaneDepth;
+					isNearUnset = false;
 				}
-				if (num5 > num2 || flag2)
+				if (higherPlaneDepth > farDistance || isFarUnset)
 				{
-					num2 = num5;
-					flag2 = false;
+					farDistance = higherPlaneDepth;
+					isFarUnset = false;
 				}
 			}
 		}
 		// The near plane comes from a sampled hit only when the higher plane was hit. Otherwise it
 		// falls back to minNear. Both planes then get the margin and are clamped to [minNear,
 		// maxFar].
-		if (!flag3)
+		if (!hasHigherPlaneHit)
 		{
-			num = minNear;
+			nearDistance = minNear;
 		}
 		else
 		{
-			num -= margin;
+			nearDistance -= margin;
 		}
-		num2 += margin;
-		if (flag || num < minNear)
+		farDistance += margin;
+		if (isNearUnset || nearDistance < minNear)
 		{
-			num = minNear;
+			nearDistance = minNear;
 		}
-		if (flag2 || num2 > maxFar)
+		if (isFarUnset || farDistance > maxFar)
 		{
-			num2 = maxFar;
+			farDistance = maxFar;
 		}
-		return new Vector2(num, num2);
+		return new Vector2(nearDistance, farDistance);
 	}
 	private void ComputeAbscissaChange(CameraUpdateContext cameraUpdateContext, float wantedDestinationZoomRatio)
 	{
@@ -924,26 +924,26 @@ public abstract class AbstractMercuryCameraMover : BaseCameraMover, ICameraZoomR
 			scrollWheelTranslationToDo = ComputeTranslationToDo(pickableZone, abscissa + scrollWheelAbscissaToDo + focusAbscissaToDo, cameraUpdateContext.CameraPosition + focusTranslationToDo + stayInVisibleZoneTranslationToDo + mouseGrabTranslationToDo, cameraUpdateContext.CameraEulerAngles, focusedElement.localToWorldMatrix.MultiplyPoint(focusedElementCenter), focusedElementPosInScreenIn01);
 			return;
 		}
-		Vector2 vector = Vector2.zero;
+		Vector2 anchorScreenPosition01 = Vector2.zero;
 		// When zooming out without the mouse option, the zoom anchors to a fixed screen point
 		// instead of the cursor.
 		if (scrollWheelAbscissaToDo > 0f && !profileInstances[CurveProfileIndex].UnzoomUseMousePosition)
 		{
-			vector.x = 0.5f;
-			vector.y = profileInstances[CurveProfileIndex].UnzoomWithoutMousePositionYPosition;
+			anchorScreenPosition01.x = 0.5f;
+			anchorScreenPosition01.y = profileInstances[CurveProfileIndex].UnzoomWithoutMousePositionYPosition;
 		}
 		else
 		{
-			vector = new Vector2(cameraUpdateContext.FilteredMousePosition.x / (float)Screen.width, cameraUpdateContext.FilteredMousePosition.y / (float)Screen.height);
-			vector = Vector2.Max(Vector2.zero, vector);
-			vector = Vector2.Min(Vector2.one, vector);
+			anchorScreenPosition01 = new Vector2(cameraUpdateContext.FilteredMousePosition.x / (float)Screen.width, cameraUpdateContext.FilteredMousePosition.y / (float)Screen.height);
+			anchorScreenPosition01 = Vector2.Max(Vector2.zero, anchorScreenPosition01);
+			anchorScreenPosition01 = Vector2.Min(Vector2.one, anchorScreenPosition01);
 		}
-		highlightScreenPositionIn01 = vector;
-		Ray cameraRay = GetCameraRay(vector, cameraUpdateContext.CameraLocalToWorldMatrix, camera.aspect, cameraUpdateContext.CameraHalfTanFieldOfView);
+		highlightScreenPositionIn01 = anchorScreenPosition01;
+		Ray cameraRay = GetCameraRay(anchorScreenPosition01, cameraUpdateContext.CameraLocalToWorldMatrix, camera.aspect, cameraUpdateContext.CameraHalfTanFieldOfView);
 		RaycastHit hitInfo = default(RaycastHit);
 		if (pickableZone.Pick(cameraRay, ref hitInfo))
 		{
-			scrollWheelTranslationToDo = ComputeTranslationToDo(pickableZone, abscissa + scrollWheelAbscissaToDo + focusAbscissaToDo, cameraUpdateContext.CameraPosition + focusTranslationToDo + stayInVisibleZoneTranslationToDo + mouseGrabTranslationToDo, cameraUpdateContext.CameraEulerAngles, hitInfo.point, vector);
+			scrollWheelTranslationToDo = ComputeTranslationToDo(pickableZone, abscissa + scrollWheelAbscissaToDo + focusAbscissaToDo, cameraUpdateContext.CameraPosition + focusTranslationToDo + stayInVisibleZoneTranslationToDo + mouseGrabTranslationToDo, cameraUpdateContext.CameraEulerAngles, hitInfo.point, anchorScreenPosition01);
 		}
 	}
 	private void OnGUIEvent(UnityEngine.Event unityEvent)
@@ -968,9 +968,9 @@ public abstract class AbstractMercuryCameraMover : BaseCameraMover, ICameraZoomR
 	{
 		// Maps 0..1 screen coordinates to -1..1 and scales them by the FOV tangent, and by aspect
 		// in x, into a view-space direction with z = 1.
-		Vector2 vector = new Vector3(2f * (mousePositionIn01.x - 0.5f), 2f * (mousePositionIn01.y - 0.5f));
-		Vector3 vector2 = new Vector3(vector.x * cameraAspect * cameraTanHalfFieldOfView, vector.y * cameraTanHalfFieldOfView, 1f);
-		Ray result = new Ray(localToWorldMatrix.MultiplyPoint(Vector3.zero), localToWorldMatrix.MultiplyVector(vector2));
+		Vector2 centeredScreenPosition = new Vector3(2f * (mousePositionIn01.x - 0.5f), 2f * (mousePositionIn01.y - 0.5f));
+		Vector3 viewDirection = new Vector3(centeredScreenPosition.x * cameraAspect * cameraTanHalfFieldOfView, centeredScreenPosition.y * cameraTanHalfFieldOfView, 1f);
+		Ray result = new Ray(localToWorldMatrix.MultiplyPoint(Vector3.zero), localToWorldMatrix.MultiplyVector(viewDirection));
 		result.direction = result.direction.normalized;
 		return result;
 	}
@@ -1001,39 +1001,39 @@ public abstract class AbstractMercuryCameraMover : BaseCameraMover, ICameraZoomR
 			Ray cameraRay = GetCameraRay(mousePositionIn, cameraLocalToWorldMatrix, camera.aspect, cameraTanHalfFieldOfView);
 			RaycastHit hitInfo = default(RaycastHit);
 			// Hex snapping is done only when nothing was focused before this action.
-			bool flag = focusedElement == null;
+			bool canSnapToHex = focusedElement == null;
 			if (raycastHitsCache == null)
 			{
 				raycastHitsCache = new RaycastHit[64];
 			}
-			int num = Physics.RaycastNonAlloc(cameraRay, raycastHitsCache);
-			if (num > 0)
+			int hitCount = Physics.RaycastNonAlloc(cameraRay, raycastHitsCache);
+			if (hitCount > 0)
 			{
-				Transform bestObjectToFocusOn = GetBestObjectToFocusOn(num, raycastHitsCache, ref focusedElementCenter);
+				Transform bestObjectToFocusOn = GetBestObjectToFocusOn(hitCount, raycastHitsCache, ref focusedElementCenter);
 				FocusAt(bestObjectToFocusOn, new Vector2(0.5f, 0.5f), -1f, 1f, false);
 			}
 			else
 			{
 				focusedElement = null;
 			}
-			if (flag && pickableZone.Pick(cameraRay, ref hitInfo))
+			if (canSnapToHex && pickableZone.Pick(cameraRay, ref hitInfo))
 			{
 				Vector3 point = hitInfo.point;
-				Vector2 vector = new Vector2(point.x, point.z);
-				OffsetCoords offsetCoords = HexagonMath.PlanePositionToOffsetHex(vector);
-				Vector2 vector2 = HexagonMath.OffsetHexToPlanePosition(offsetCoords);
-				float magnitude = (camera.transform.position - point).magnitude;
+				Vector2 planePoint = new Vector2(point.x, point.z);
+				OffsetCoords offsetCoords = HexagonMath.PlanePositionToOffsetHex(planePoint);
+				Vector2 hexCenter = HexagonMath.OffsetHexToPlanePosition(offsetCoords);
+				float cameraDistance = (camera.transform.position - point).magnitude;
 				// The snap radius grows with the camera distance, from 0 up to 4 at 50 units or
 				// more. Closer clicks must land nearer the hex centre to snap.
-				float b = Mathf.Lerp(0f, 4f, Mathf.Clamp01(magnitude / 50f));
-				if ((vector - vector2).magnitude < b)
+				float snapRadius = Mathf.Lerp(0f, 4f, Mathf.Clamp01(cameraDistance / 50f));
+				if ((planePoint - hexCenter).magnitude < snapRadius)
 				{
-					ITerrainPickingService instance = RenderContextAccess.GetInstance<ITerrainPickingService>();
-					if (instance != null)
+					ITerrainPickingService terrainPickingService = RenderContextAccess.GetInstance<ITerrainPickingService>();
+					if (terrainPickingService != null)
 					{
-						instance.GetTheoreticalElevation(vector2, out point.y);
-						point.x = vector2.x;
-						point.z = vector2.y;
+						terrainPickingService.GetTheoreticalElevation(hexCenter, out point.y);
+						point.x = hexCenter.x;
+						point.z = hexCenter.y;
 					}
 					if (Cyrotor.Framework.Application.Version.Accessibility <= Accessibility.Internal)
 					{
@@ -1051,8 +1051,8 @@ public abstract class AbstractMercuryCameraMover : BaseCameraMover, ICameraZoomR
 	}
 	private Transform GetBestObjectToFocusOn(int raycastHitsCount, RaycastHit[] hits, ref Vector3 focusedElementCenter)
 	{
-		Transform transform = null;
-		Vector3 zero = Vector3.zero;
+		Transform bestTransform = null;
+		Vector3 colliderCenter = Vector3.zero;
 		for (int i = 0; i < raycastHitsCount; i++)
 		{
 			// The first hit is always taken. Later hits replace it only when they belong to a
@@ -1062,37 +1062,37 @@ public abstract class AbstractMercuryCameraMover : BaseCameraMover, ICameraZoomR
 				continue;
 			}
 			Collider collider = raycastHitsCache[i].collider;
-			transform = collider.transform;
+			bestTransform = collider.transform;
 			BoxCollider boxCollider = collider as BoxCollider;
 			SphereCollider sphereCollider = collider as SphereCollider;
 			CapsuleCollider capsuleCollider = collider as CapsuleCollider;
 			MeshCollider meshCollider = collider as MeshCollider;
 			if (boxCollider != null)
 			{
-				zero = boxCollider.center;
+				colliderCenter = boxCollider.center;
 			}
 			else if (sphereCollider != null)
 			{
-				zero = sphereCollider.center;
+				colliderCenter = sphereCollider.center;
 			}
 			else if (capsuleCollider != null)
 			{
-				zero = capsuleCollider.center;
+				colliderCenter = capsuleCollider.center;
 			}
 			else if (meshCollider != null)
 			{
-				zero = meshCollider.sharedMesh.bounds.center;
+				colliderCenter = meshCollider.sharedMesh.bounds.center;
 			}
 			else
 			{
-				zero = Vector3.zero;
+				colliderCenter = Vector3.zero;
 			}
 		}
-		if (transform != null)
+		if (bestTransform != null)
 		{
-			focusedElementCenter = zero;
+			focusedElementCenter = colliderCenter;
 		}
-		return transform;
+		return bestTransform;
 	}
 	private void GUIShowCross()
 	{
@@ -1114,9 +1114,9 @@ public abstract class AbstractMercuryCameraMover : BaseCameraMover, ICameraZoomR
 	}
 	private void AddEdgePropulsion(ref Vector3 currentPropulsion, CameraUpdateContext cameraUpdateContext)
 	{
-		float num = Mathf.Clamp01(edgePanningRate);
-		float num2 = EdgePanningMaxPropulsion * num;
-		float num3 = Mathf.Lerp(EdgePanningMinMargin, EdgePanningMaxMargin, num);
+		float clampedRate = Mathf.Clamp01(edgePanningRate);
+		float edgePropulsion = EdgePanningMaxPropulsion * clampedRate;
+		float edgeMargin = Mathf.Lerp(EdgePanningMinMargin, EdgePanningMaxMargin, clampedRate);
 		// A cursor beyond the screen, or more than a pixel outside it, resets the timer, so
 		// leaving the window does not pan.
 		if (cameraUpdateContext.FilteredMousePosition.x < EdgeMinThreshold || cameraUpdateContext.FilteredMousePosition.x > (float)Screen.width || cameraUpdateContext.FilteredMousePosition.y < EdgeMinThreshold || cameraUpdateContext.FilteredMousePosition.y > (float)Screen.height)
@@ -1124,35 +1124,35 @@ public abstract class AbstractMercuryCameraMover : BaseCameraMover, ICameraZoomR
 			timeInPanningArea = 0f;
 			return;
 		}
-		bool flag = cameraUpdateContext.FilteredMousePosition.x >= EdgeMinThreshold && cameraUpdateContext.FilteredMousePosition.x <= num3;
-		bool flag2 = cameraUpdateContext.FilteredMousePosition.x >= (float)Screen.width - num3 && cameraUpdateContext.FilteredMousePosition.x <= (float)Screen.width;
-		bool flag3 = cameraUpdateContext.FilteredMousePosition.y >= EdgeMinThreshold && cameraUpdateContext.FilteredMousePosition.y <= num3;
-		bool flag4 = cameraUpdateContext.FilteredMousePosition.y >= (float)Screen.height - num3 && cameraUpdateContext.FilteredMousePosition.y <= (float)Screen.height;
-		if (flag || flag2 || flag3 || flag4)
+		bool isAtLeftEdge = cameraUpdateContext.FilteredMousePosition.x >= EdgeMinThreshold && cameraUpdateContext.FilteredMousePosition.x <= edgeMargin;
+		bool isAtRightEdge = cameraUpdateContext.FilteredMousePosition.x >= (float)Screen.width - edgeMargin && cameraUpdateContext.FilteredMousePosition.x <= (float)Screen.width;
+		bool isAtBottomEdge = cameraUpdateContext.FilteredMousePosition.y >= EdgeMinThreshold && cameraUpdateContext.FilteredMousePosition.y <= edgeMargin;
+		bool isAtTopEdge = cameraUpdateContext.FilteredMousePosition.y >= (float)Screen.height - edgeMargin && cameraUpdateContext.FilteredMousePosition.y <= (float)Screen.height;
+		if (isAtLeftEdge || isAtRightEdge || isAtBottomEdge || isAtTopEdge)
 		{
 			timeInPanningArea += cameraUpdateContext.Dt;
 			// No push happens until the delay has passed. After that it ramps linearly over the
 			// acceleration time. Example: with delay 0.3 and time 1, at 0.8 s the push is half of
 			// max times rate.
-			num2 *= ((timeInPanningArea >= EdgePanningDelay && EdgePanningAccelerationTime > 0f) ? Mathf.Clamp01((timeInPanningArea - EdgePanningDelay) / EdgePanningAccelerationTime) : 1f);
-			num2 = Mathf.Clamp(num2, 0f, EdgePanningMaxPropulsion);
+			edgePropulsion *= ((timeInPanningArea >= EdgePanningDelay && EdgePanningAccelerationTime > 0f) ? Mathf.Clamp01((timeInPanningArea - EdgePanningDelay) / EdgePanningAccelerationTime) : 1f);
+			edgePropulsion = Mathf.Clamp(edgePropulsion, 0f, EdgePanningMaxPropulsion);
 			if (timeInPanningArea >= EdgePanningDelay)
 			{
-				if (flag)
+				if (isAtLeftEdge)
 				{
-					currentPropulsion.x -= num2;
+					currentPropulsion.x -= edgePropulsion;
 				}
-				if (flag2)
+				if (isAtRightEdge)
 				{
-					currentPropulsion.x += num2;
+					currentPropulsion.x += edgePropulsion;
 				}
-				if (flag3)
+				if (isAtBottomEdge)
 				{
-					currentPropulsion.z -= num2;
+					currentPropulsion.z -= edgePropulsion;
 				}
-				if (flag4)
+				if (isAtTopEdge)
 				{
-					currentPropulsion.z += num2;
+					currentPropulsion.z += edgePropulsion;
 				}
 			}
 		}
@@ -1163,10 +1163,10 @@ public abstract class AbstractMercuryCameraMover : BaseCameraMover, ICameraZoomR
 	}
 	private float GetKeyboardSmoothDampRotation(ref CameraUpdateContext cameraUpdateContext, Vector2 currentEulerAngles)
 	{
-		float num = cameraUpdateContext.KeyboardAndControllerPropulsion.w;
+		float rotationInput = cameraUpdateContext.KeyboardAndControllerPropulsion.w;
 		// Near the yaw limit, at 80% of the maximum, the rotation input is ignored and the damping
 		// target is 0.
-		float target = ((!AutoResetRotation || !(Math.Abs(currentEulerAngles.y) > MaxRotationDegTheorical * 0.8f)) ? num : 0f);
+		float target = ((!AutoResetRotation || !(Math.Abs(currentEulerAngles.y) > MaxRotationDegTheorical * 0.8f)) ? rotationInput : 0f);
 		keyboardRotationVelocity = Mathf.SmoothDamp(keyboardRotationVelocity, target, ref keyboardRotationAcceleration, cameraUpdateContext.DampingProfile.KeyboardRotationDampingDuration, LowMaxVelocity, cameraUpdateContext.Dt);
 		return keyboardRotationVelocity * cameraUpdateContext.MoverProfile.KeyboardRotationSpeed * cameraUpdateContext.Dt;
 	}
