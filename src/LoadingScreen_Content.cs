@@ -291,12 +291,12 @@ namespace Cyrotor.Mercury
 		{
 			// ShouldBeShown is read once so binding, snapshot subscription, refresh and visibility
 			// all use the same answer.
-			bool flag = sessionSlots.ShouldBeShown(Session);
-			if (flag && !sessionSlots.IsBoundTo(Session))
+			bool shouldShowSessionSlots = sessionSlots.ShouldBeShown(Session);
+			if (shouldShowSessionSlots && !sessionSlots.IsBoundTo(Session))
 			{
 				sessionSlots.Bind(Session);
 			}
-			if (flag)
+			if (shouldShowSessionSlots)
 			{
 				// Subscribed at most once, guarded by isRegisteredToSandboxSandboxSnapshot, so
 				// repeated refreshes do not stack handlers.
@@ -307,7 +307,7 @@ namespace Cyrotor.Mercury
 				}
 				sessionSlots.RefreshNow();
 			}
-			sessionSlots.UpdateVisibility(flag);
+			sessionSlots.UpdateVisibility(shouldShowSessionSlots);
 		}
 
 		private void ShowScenarioCardAndArtwork(GameScenarioDefinition gameScenarioDefinition)
@@ -348,16 +348,16 @@ namespace Cyrotor.Mercury
 					factionDefinitionName = new StaticString(gameSaveDescriptor.GameSaveSessionSlotDescriptors[0].FactionDefinitionName);
 				}
 			}
-			bool flag = !StaticString.IsNullOrEmpty(factionDefinitionName);
-			cultureCard.VisibleSelf = flag;
+			bool hasFactionDefinition = !StaticString.IsNullOrEmpty(factionDefinitionName);
+			cultureCard.VisibleSelf = hasFactionDefinition;
 			scenarioCard.VisibleSelf = false;
-			if (!flag)
+			if (!hasFactionDefinition)
 			{
 				return;
 			}
 			title.Text = "%LoadingScreenTitle";
 			adviceLabel.Text = localizedTipText;
-			// Redundant with the VisibleSelf = flag assignment above, since flag is true at this
+			// Redundant with the VisibleSelf = hasFactionDefinition assignment above, since hasFactionDefinition is true at this
 			// point.
 			cultureCard.VisibleSelf = true;
 			cultureTitle.Text = "%LoadingScreenCultureCardTitle";
@@ -406,17 +406,17 @@ namespace Cyrotor.Mercury
 		/// </summary>
 		private void TryShowLeaveYourMarkCardFromHeader()
 		{
-			bool flag = false;
+			bool hasStateShareHeader = false;
 			if (stateShareBufferService != null)
 			{
 				StateShareHeader stateShareHeader = stateShareBufferService.GetStateShareHeader();
-				flag = stateShareHeader != null;
-				if (flag)
+				hasStateShareHeader = stateShareHeader != null;
+				if (hasStateShareHeader)
 				{
 					RefreshLeaveYourMarkCard(stateShareHeader.UserName, stateShareHeader.Fame.ToString());
 				}
 			}
-			ShowLeaveYourMarkCard(flag);
+			ShowLeaveYourMarkCard(hasStateShareHeader);
 		}
 
 		/// <summary>

@@ -30,22 +30,22 @@ namespace Cyrotor.Mercury.Audio
 			// screen corner.
 			if (AudioScoreHelper.IsInViewport(ref position, ref sharedContext, out var viewportPosition))
 			{
-				HeuristicFloat value = new HeuristicFloat(HeuristicFloat.Type.ValueBased, 0f, sharedContext.NoAudioScoreDebug);
-				value.Add(AudioScoreHelper.GetFrustumNormalizedDistanceFromCameraFocalPoint(ref position, ref sharedContext));
-				value.Power(2f);
-				value.Multiply(-0.5f);
-				heuristicFloat.Boost(value);
+				HeuristicFloat onScreenPenalty = new HeuristicFloat(HeuristicFloat.Type.ValueBased, 0f, sharedContext.NoAudioScoreDebug);
+				onScreenPenalty.Add(AudioScoreHelper.GetFrustumNormalizedDistanceFromCameraFocalPoint(ref position, ref sharedContext));
+				onScreenPenalty.Power(2f);
+				onScreenPenalty.Multiply(-0.5f);
+				heuristicFloat.Boost(onScreenPenalty);
 			}
 			else
 			{
 				// Off screen the penalty is -0.5 × (d² + 1), d on the world scale, so it is always
 				// at least -0.5 and at most -1.
-				HeuristicFloat value2 = new HeuristicFloat(HeuristicFloat.Type.ValueBased, 0f, sharedContext.NoAudioScoreDebug);
-				value2.Add(AudioScoreHelper.GetWorldNormalizedDistanceFromCameraFocalPoint(ref position, ref sharedContext));
-				value2.Power(2f);
-				value2.Add(1f);
-				value2.Multiply(-0.5f);
-				heuristicFloat.Boost(value2);
+				HeuristicFloat offScreenPenalty = new HeuristicFloat(HeuristicFloat.Type.ValueBased, 0f, sharedContext.NoAudioScoreDebug);
+				offScreenPenalty.Add(AudioScoreHelper.GetWorldNormalizedDistanceFromCameraFocalPoint(ref position, ref sharedContext));
+				offScreenPenalty.Power(2f);
+				offScreenPenalty.Add(1f);
+				offScreenPenalty.Multiply(-0.5f);
+				heuristicFloat.Boost(offScreenPenalty);
 			}
 			// Target outranks targeted-by; only one of them applies.
 			if (AudioScoreHelper.IsBattleFocused(context.PresentationBattle))
