@@ -82,13 +82,13 @@ namespace Cyrotor.Mercury.Overlay
 					int empireIndex = presentationData.LocalEmpireInfo.EmpireIndex;
 					IdeologyInfo ideologyInfo = presentationData.EmpireInfo[empireIndex].IdeologyInfo;
 					// This is true when any axis carries a debug value. It enables "Clear debug".
-					bool flag = false;
-					int num = ideologyInfo.AxisInfo.Length;
-					for (int i = 0; i < num; i++)
+					bool hasAnyDebugValue = false;
+					int rowCount = ideologyInfo.AxisInfo.Length;
+					for (int i = 0; i < rowCount; i++)
 					{
 						if (ideologyInfo.AxisInfo[i].HasDebugValue)
 						{
-							flag = true;
+							hasAnyDebugValue = true;
 						}
 					}
 					using (new GUILayout.HorizontalScope())
@@ -101,14 +101,14 @@ namespace Cyrotor.Mercury.Overlay
 						}
 						// GUI.enabled is global IMGUI state. It is reset after this row, or every
 						// control below would stay disabled.
-						GUI.enabled = flag;
+						GUI.enabled = hasAnyDebugValue;
 						if (GUILayout.Button("Clear debug", "PopupWindow.ToolbarButton", GUILayout.Width(125f)))
 						{
 							SandboxManager.PostOrder(new OrderClearIdeologicalAxesDebug());
 						}
 					}
 					GUI.enabled = true;
-					for (int j = 0; j < num; j++)
+					for (int j = 0; j < rowCount; j++)
 					{
 						IdeologicalAxisInfo ideologicalAxisInfo = ideologyInfo.AxisInfo[j];
 						using (new GUILayout.HorizontalScope())
@@ -160,10 +160,10 @@ namespace Cyrotor.Mercury.Overlay
 					GUI.enabled = true;
 					GUILayout.Space(10f);
 					GUILayout.Label("Cultural proximities :");
-					// num now counts empires. The index k is an empire index, so the local
+					// rowCount now counts empires. The index k is an empire index, so the local
 					// empire's row is greyed and shows "-".
-					num = ideologyInfo.CulturalProximityPerEmpire.Length;
-					for (int k = 0; k < num; k++)
+					rowCount = ideologyInfo.CulturalProximityPerEmpire.Length;
+					for (int k = 0; k < rowCount; k++)
 					{
 						using (new GUILayout.HorizontalScope())
 						{

@@ -115,12 +115,12 @@ public class FloatingWindow_NetworkSynchronization : FloatingWindow, IPopupWindo
 						text = " (host)";
 					}
 					GUILayout.Label(sessionSlotController.GetSlot(remoteSandboxReplicatedData.NetworkIdentifier).UserName + text, "PopupWindow.Grid", GUILayout.Width(ColumnsWidth[1]));
-					string text2 = "No checksum available on retail";
+					string checksumLabel = "No checksum available on retail";
 					if (!service.Session.IsHosting)
 					{
-						GUILayout.Label(text2, "PopupWindow.Grid", GUILayout.ExpandWidth(expand: true));
+						GUILayout.Label(checksumLabel, "PopupWindow.Grid", GUILayout.ExpandWidth(expand: true));
 					}
-					else if (GUILayout.Toggle(differenceSelection.Contains(remoteSandboxReplicatedData.NetworkIdentifier.ToString()), text2, "PopupWindow.Grid", GUILayout.ExpandWidth(expand: true)))
+					else if (GUILayout.Toggle(differenceSelection.Contains(remoteSandboxReplicatedData.NetworkIdentifier.ToString()), checksumLabel, "PopupWindow.Grid", GUILayout.ExpandWidth(expand: true)))
 					{
 						differenceSelection.Add(remoteSandboxReplicatedData.NetworkIdentifier.ToString());
 					}
@@ -203,13 +203,13 @@ public class FloatingWindow_NetworkSynchronization : FloatingWindow, IPopupWindo
 		if (!textureMap.TryGetValue(key, out var value))
 		{
 			Texture2D texture2D = new Texture2D(50, 30);
-			Color[] array = new Color[texture2D.height * texture2D.width];
+			Color[] pixels = new Color[texture2D.height * texture2D.width];
 			// This works only because the array length matches width*height.
 			for (int i = 0; i < texture2D.GetPixels().Length; i++)
 			{
-				array[i] = key;
+				pixels[i] = key;
 			}
-			texture2D.SetPixels(array);
+			texture2D.SetPixels(pixels);
 			texture2D.Apply();
 			textureMap.Add(key, texture2D);
 			value = texture2D;

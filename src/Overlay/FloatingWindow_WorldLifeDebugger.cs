@@ -91,20 +91,20 @@ namespace Cyrotor.Mercury.Overlay
 
 				Rect
 					position = GUILayoutUtility.GetRect(0f, 20f),
-					position2 = position;
-				Rect rect3 = position;
-				Rect rect4 = position;
+					nameRect = position;
+				Rect countRect = position;
+				Rect toggleRect = position;
 
 				// Each row runs left to right: 32 px foldout toggle, 96 px count, then the name in
 				// the remaining width.
-				rect4.width = popuToggleWidth;
-				rect3.x = rect4.xMax;
-				rect3.width = popuValueWidth;
+				toggleRect.width = popuToggleWidth;
+				countRect.x = toggleRect.xMax;
+				countRect.width = popuValueWidth;
 
-				position2.xMin = rect3.xMax;
-				GUI.Label(position2, populations[i].PopulationName, "PopupWindow.Grid+Header");
-				GUI.Label(rect3, statistics[populationOffset].PopulationCount.ToString(), "PopupWindow.Grid");
-				this.showPop[i] = GUI.Toggle(rect4, this.showPop[i], this.showPop[i] ? "-" : "+", "PopupWindow.Button");
+				nameRect.xMin = countRect.xMax;
+				GUI.Label(nameRect, populations[i].PopulationName, "PopupWindow.Grid+Header");
+				GUI.Label(countRect, statistics[populationOffset].PopulationCount.ToString(), "PopupWindow.Grid");
+				this.showPop[i] = GUI.Toggle(toggleRect, this.showPop[i], this.showPop[i] ? "-" : "+", "PopupWindow.Button");
 				if (showPop[i])
                 {
                     //first get species stats
