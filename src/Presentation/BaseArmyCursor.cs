@@ -99,29 +99,29 @@ namespace Cyrotor.Mercury.Presentation
 		public static void FillDestroyTrade(StringBuilder stringBuilder, StringBuilder empireStringBuilder, int[] affectedEmpires, int numberOfAffectedEmpires)
 		{
 			int empireIndex = Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex;
-			bool flag = false;
-			int num = 0;
+			bool isLocalEmpireAffected = false;
+			int listedEmpireCount = 0;
 			for (int i = 0; i < numberOfAffectedEmpires; i++)
 			{
-				int num2 = affectedEmpires[i];
-				if (num2 < Snapshots.GameSnapshot.PresentationData.NumberOfMajorEmpires)
+				int affectedEmpireIndex = affectedEmpires[i];
+				if (affectedEmpireIndex < Snapshots.GameSnapshot.PresentationData.NumberOfMajorEmpires)
 				{
-					if (num2 == empireIndex)
+					if (affectedEmpireIndex == empireIndex)
 					{
-						flag = true;
+						isLocalEmpireAffected = true;
 					}
 					else
 					{
-						if (num > 0)
+						if (listedEmpireCount > 0)
 						{
 							empireStringBuilder.AppendString(", ");
 						}
-						num++;
-						empireStringBuilder.AppendString(GameUtils.GetEmpireName(num2, EmpireColor.Hud, false, false));
+						listedEmpireCount++;
+						empireStringBuilder.AppendString(GameUtils.GetEmpireName(affectedEmpireIndex, EmpireColor.Hud, false, false));
 					}
 				}
 			}
-			if (flag)
+			if (isLocalEmpireAffected)
 			{
 				stringBuilder.AppendString(TextUtils.Localize("%ModalConfirmRansackAlliedTradeRoadContent", false));
 				stringBuilder.AppendString("\n");
@@ -217,14 +217,14 @@ namespace Cyrotor.Mercury.Presentation
 			this.LastArmyActionParam.ArmyActionAtPosition = PathArmyAction.None;
 			// A SelectedUnitCount of zero means the whole army is acting, so the query uses the
 			// army's full unit count instead.
-			int num = this.SelectedUnitCount;
-			if (num == 0)
+			int queriedUnitCount = this.SelectedUnitCount;
+			if (queriedUnitCount == 0)
 			{
-				num = this.SelectedPresentationArmy.ArmyInfo.NumberOfUnits;
+				queriedUnitCount = this.SelectedPresentationArmy.ArmyInfo.NumberOfUnits;
 			}
 			this.lastForcedPathArmyAction = forcedPathArmyAction;
 			this.lastPenultimateTileIndex = penultimateTileIndex;
-			this.currentArmyActionAtOperation = Presentation.PresentationPathfindingController.GetArmyActionAt(this.selectedArmyGuid, this.SelectedUnits, num, this.worldPosition.ToTileIndex(), forcedPathArmyAction, penultimateTileIndex);
+			this.currentArmyActionAtOperation = Presentation.PresentationPathfindingController.GetArmyActionAt(this.selectedArmyGuid, this.SelectedUnits, queriedUnitCount, this.worldPosition.ToTileIndex(), forcedPathArmyAction, penultimateTileIndex);
 			this.currentArmyActionAtOperation.UponCompletion(this.armyActionAtUponCompletion);
 			this.StopBattlePreviewFeedback();
 		}
@@ -416,60 +416,60 @@ namespace Cyrotor.Mercury.Presentation
 			}
 			// The last entry is the target and the one before it the tile reached just before it;
 			// with fewer entries the indexes go negative and are skipped.
-			int num = Presentation.PresentationPathfindRenderingController.VisualInfoCount - 1;
-			int num2 = Presentation.PresentationPathfindRenderingController.VisualInfoCount - 2;
-			bool flag = false;
+			int targetInfoIndex = Presentation.PresentationPathfindRenderingController.VisualInfoCount - 1;
+			int penultimateInfoIndex = Presentation.PresentationPathfindRenderingController.VisualInfoCount - 2;
+			bool isCombatAction = false;
 			PresentationPathfindRenderingController.LineStyleFlags lineStyleFlags = PresentationPathfindRenderingController.LineStyleFlags.None;
 			PresentationPathfindRenderingController.IconType iconType = PresentationPathfindRenderingController.IconType.None;
-			PresentationPathfindRenderingController.IconType iconType2 = PresentationPathfindRenderingController.IconType.None;
+			PresentationPathfindRenderingController.IconType penultimateIconType = PresentationPathfindRenderingController.IconType.None;
 			switch (armyAction)
 			{
 			case PathArmyAction.Attack:
 				iconType = PresentationPathfindRenderingController.IconType.Attack;
 				lineStyleFlags = (PresentationPathfindRenderingController.LineStyleFlags.Curved | PresentationPathfindRenderingController.LineStyleFlags.Dotted | PresentationPathfindRenderingController.LineStyleFlags.Arrow);
-				iconType2 = PresentationPathfindRenderingController.IconType.None;
-				flag = true;
+				penultimateIconType = PresentationPathfindRenderingController.IconType.None;
+				isCombatAction = true;
 				break;
 			case PathArmyAction.Siege:
 				iconType = PresentationPathfindRenderingController.IconType.Siege;
 				lineStyleFlags = (PresentationPathfindRenderingController.LineStyleFlags.Curved | PresentationPathfindRenderingController.LineStyleFlags.Dotted | PresentationPathfindRenderingController.LineStyleFlags.Arrow);
-				iconType2 = PresentationPathfindRenderingController.IconType.None;
-				flag = true;
+				penultimateIconType = PresentationPathfindRenderingController.IconType.None;
+				isCombatAction = true;
 				break;
 			case PathArmyAction.SettleCampCursor:
 				iconType = PresentationPathfindRenderingController.IconType.SettleCamp;
-				iconType2 = PresentationPathfindRenderingController.IconType.None;
+				penultimateIconType = PresentationPathfindRenderingController.IconType.None;
 				break;
 			case PathArmyAction.SettleCityCursor:
 				iconType = PresentationPathfindRenderingController.IconType.SettleCapital;
-				iconType2 = PresentationPathfindRenderingController.IconType.None;
+				penultimateIconType = PresentationPathfindRenderingController.IconType.None;
 				break;
 			case PathArmyAction.TransferUnit:
 				iconType = PresentationPathfindRenderingController.IconType.Transfert;
 				lineStyleFlags = (PresentationPathfindRenderingController.LineStyleFlags.Curved | PresentationPathfindRenderingController.LineStyleFlags.Dotted | PresentationPathfindRenderingController.LineStyleFlags.Arrow);
-				iconType2 = PresentationPathfindRenderingController.IconType.None;
+				penultimateIconType = PresentationPathfindRenderingController.IconType.None;
 				break;
 			case PathArmyAction.Ransack:
 				iconType = PresentationPathfindRenderingController.IconType.Ransack;
-				iconType2 = PresentationPathfindRenderingController.IconType.None;
+				penultimateIconType = PresentationPathfindRenderingController.IconType.None;
 				break;
 			case PathArmyAction.CutForest:
 				iconType = PresentationPathfindRenderingController.IconType.CutForest;
-				iconType2 = PresentationPathfindRenderingController.IconType.None;
+				penultimateIconType = PresentationPathfindRenderingController.IconType.None;
 				break;
 			case PathArmyAction.JoinBattle:
 				iconType = PresentationPathfindRenderingController.IconType.BattleMove;
 				lineStyleFlags = (PresentationPathfindRenderingController.LineStyleFlags.Curved | PresentationPathfindRenderingController.LineStyleFlags.Arrow);
-				iconType2 = PresentationPathfindRenderingController.IconType.None;
-				flag = true;
+				penultimateIconType = PresentationPathfindRenderingController.IconType.None;
+				isCombatAction = true;
 				break;
 			case PathArmyAction.Unavailable:
 				iconType = PresentationPathfindRenderingController.IconType.ActionFailed;
-				iconType2 = PresentationPathfindRenderingController.IconType.None;
+				penultimateIconType = PresentationPathfindRenderingController.IconType.None;
 				break;
 			case PathArmyAction.StealTerritory:
 				iconType = PresentationPathfindRenderingController.IconType.Ransack;
-				iconType2 = PresentationPathfindRenderingController.IconType.None;
+				penultimateIconType = PresentationPathfindRenderingController.IconType.None;
 				break;
 			}
 			// Any failure replaces the action icon with the failed icon, but the line style chosen
@@ -478,18 +478,18 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				iconType = PresentationPathfindRenderingController.IconType.ActionFailed;
 			}
-			if (num >= 0)
+			if (targetInfoIndex >= 0)
 			{
-				ref PresentationPathfindRenderingController.PathfindVisualInfo ptr = ref Presentation.PresentationPathfindRenderingController.PathFindVisualInfos[num];
-				ptr.IconType = iconType;
-				ptr.IconOnLine = false;
+				ref PresentationPathfindRenderingController.PathfindVisualInfo targetVisualInfo = ref Presentation.PresentationPathfindRenderingController.PathFindVisualInfos[targetInfoIndex];
+				targetVisualInfo.IconType = iconType;
+				targetVisualInfo.IconOnLine = false;
 				if (lineStyleFlags != PresentationPathfindRenderingController.LineStyleFlags.None)
 				{
-					ptr.LineStyle = lineStyleFlags;
+					targetVisualInfo.LineStyle = lineStyleFlags;
 				}
-				if (flag)
+				if (isCombatAction)
 				{
-					bool flag2 = false;
+					bool isReachedOnFirstTurn = false;
 					int stepCount = path.StepCount;
 					if (isSuccessful)
 					{
@@ -498,28 +498,28 @@ namespace Cyrotor.Mercury.Presentation
 						// both lines.
 						if (stepCount <= 1)
 						{
-							flag2 = true;
+							isReachedOnFirstTurn = true;
 						}
 						else
 						{
-							flag2 = (path.Steps[path.StepCount - 2].Turn < 2);
+							isReachedOnFirstTurn = (path.Steps[path.StepCount - 2].Turn < 2);
 						}
 					}
-					if (flag2)
+					if (isReachedOnFirstTurn)
 					{
-						ptr.TurnToReach = 1;
-						ptr.SecondLineTurnToReach = 1;
+						targetVisualInfo.TurnToReach = 1;
+						targetVisualInfo.SecondLineTurnToReach = 1;
 					}
 				}
 			}
-			if (num2 >= 0)
+			if (penultimateInfoIndex >= 0)
 			{
-				bool flag3 = iconType2 != PresentationPathfindRenderingController.IconType.None;
-				if (flag3)
+				bool hasPenultimateIcon = penultimateIconType != PresentationPathfindRenderingController.IconType.None;
+				if (hasPenultimateIcon)
 				{
-					ref PresentationPathfindRenderingController.PathfindVisualInfo ptr3 = ref Presentation.PresentationPathfindRenderingController.PathFindVisualInfos[num2];
-					ptr3.IconType = iconType2;
-					ptr3.IconOnLine = false;
+					ref PresentationPathfindRenderingController.PathfindVisualInfo penultimateVisualInfo = ref Presentation.PresentationPathfindRenderingController.PathFindVisualInfos[penultimateInfoIndex];
+					penultimateVisualInfo.IconType = penultimateIconType;
+					penultimateVisualInfo.IconOnLine = false;
 				}
 			}
 		}
@@ -542,29 +542,29 @@ namespace Cyrotor.Mercury.Presentation
 				}
 			}
 			Presentation.PresentationPathfindRenderingController.FillVisualPathForPreview(this.SelectedPresentationArmy, ref this.LastArmyActionParam.PathToMousePosition, PathfindType.AllPlayerController);
-			bool flag = this.LastArmyActionParam.PathArmyActionFailureFlags == PathArmyActionFailureFlags.None && this.LastArmyActionParam.ArmyActionFailureFlags == ArmyActionFailureFlags.None && this.LastArmyActionParam.AirportFailureFlags == AvailableAirportFailureFlags.None && this.LastArmyActionParam.BattleReinforcementFailureFlags == BattleReinforcementFailureFlags.None;
+			bool hasNoFailure = this.LastArmyActionParam.PathArmyActionFailureFlags == PathArmyActionFailureFlags.None && this.LastArmyActionParam.ArmyActionFailureFlags == ArmyActionFailureFlags.None && this.LastArmyActionParam.AirportFailureFlags == AvailableAirportFailureFlags.None && this.LastArmyActionParam.BattleReinforcementFailureFlags == BattleReinforcementFailureFlags.None;
 			// A partial selection is one with units selected but fewer than the army holds; its
 			// split point is drawn on the second visual entry.
-			bool flag2 = this.SelectedUnitCount != this.UnitCount && this.SelectedUnitCount > 0;
-			BaseArmyCursor.ApplyActionToCurrentVisualPath(this.LastArmyActionParam.ArmyActionAtPosition, ref this.LastArmyActionParam.PathToMousePosition, flag);
-			if (flag2)
+			bool isPartialSelection = this.SelectedUnitCount != this.UnitCount && this.SelectedUnitCount > 0;
+			BaseArmyCursor.ApplyActionToCurrentVisualPath(this.LastArmyActionParam.ArmyActionAtPosition, ref this.LastArmyActionParam.PathToMousePosition, hasNoFailure);
+			if (isPartialSelection)
 			{
-				bool flag3 = (this.LastArmyActionParam.PathArmyActionFailureFlags & PathArmyActionFailureFlags.NoSettlerInSelectedForces) == PathArmyActionFailureFlags.None && (this.LastArmyActionParam.ArmyActionFailureFlags & ArmyActionFailureFlags.TargetTransformInvalid) == ArmyActionFailureFlags.None;
+				bool canSelectionDoAction = (this.LastArmyActionParam.PathArmyActionFailureFlags & PathArmyActionFailureFlags.NoSettlerInSelectedForces) == PathArmyActionFailureFlags.None && (this.LastArmyActionParam.ArmyActionFailureFlags & ArmyActionFailureFlags.TargetTransformInvalid) == ArmyActionFailureFlags.None;
 				// The split marker is drawn on a multi-step path, a plain move, no action, or when
 				// the selection cannot do the action, in which case it shows a forbidden move.
-				if (this.LastArmyActionParam.PathToMousePosition.StepCount > 1 || this.LastArmyActionParam.ArmyActionAtPosition == PathArmyAction.Move || this.LastArmyActionParam.ArmyActionAtPosition == PathArmyAction.None || !flag3)
+				if (this.LastArmyActionParam.PathToMousePosition.StepCount > 1 || this.LastArmyActionParam.ArmyActionAtPosition == PathArmyAction.Move || this.LastArmyActionParam.ArmyActionAtPosition == PathArmyAction.None || !canSelectionDoAction)
 				{
-					ref PresentationPathfindRenderingController.PathfindVisualInfo ptr = ref Presentation.PresentationPathfindRenderingController.PathFindVisualInfos[1];
-					if (flag3)
+					ref PresentationPathfindRenderingController.PathfindVisualInfo splitVisualInfo = ref Presentation.PresentationPathfindRenderingController.PathFindVisualInfos[1];
+					if (canSelectionDoAction)
 					{
-						ptr.IconType = PresentationPathfindRenderingController.IconType.Split;
+						splitVisualInfo.IconType = PresentationPathfindRenderingController.IconType.Split;
 					}
 					else
 					{
-						ptr.IconType = PresentationPathfindRenderingController.IconType.ForbiddenMove;
+						splitVisualInfo.IconType = PresentationPathfindRenderingController.IconType.ForbiddenMove;
 					}
-					ptr.LineStyle = (PresentationPathfindRenderingController.LineStyleFlags.Curved | PresentationPathfindRenderingController.LineStyleFlags.Dotted | PresentationPathfindRenderingController.LineStyleFlags.Arrow);
-					ptr.IconOnLine = false;
+					splitVisualInfo.LineStyle = (PresentationPathfindRenderingController.LineStyleFlags.Curved | PresentationPathfindRenderingController.LineStyleFlags.Dotted | PresentationPathfindRenderingController.LineStyleFlags.Arrow);
+					splitVisualInfo.IconOnLine = false;
 				}
 			}
 			Presentation.PresentationPathfindRenderingController.UpdateVisualPath();
@@ -764,16 +764,16 @@ namespace Cyrotor.Mercury.Presentation
 			{
 			case PathArmyAction.Move:
 			{
-				bool flag = false;
+				bool hasMoveTransition = false;
 				int i = 0;
 				// A path with any Move transition plays the tentative move voice rather than the
 				// plain one.
 				while (i < this.LastArmyActionParam.PathToMousePosition.StepCount)
 				{
-					flag |= ((this.LastArmyActionParam.PathToMousePosition.Steps[i].Transition & Transition.Move) > Transition.None);
+					hasMoveTransition |= ((this.LastArmyActionParam.PathToMousePosition.Steps[i].Transition & Transition.Move) > Transition.None);
 					i++;
 				}
-				if (flag)
+				if (hasMoveTransition)
 				{
 					this.selectedPresentationArmy.PlayUnitVoice(UnitVoiceKey.OnMoveTry);
 					return;
@@ -1077,9 +1077,9 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				if (this.SelectedUnitCount != this.UnitCount && this.SelectedUnitCount > 0)
 				{
-					SimulationEntityGUID[] array = new SimulationEntityGUID[this.SelectedUnitCount];
-					Array.Copy(this.SelectedUnits, array, this.SelectedUnitCount);
-					return new OrderSplitAndGoTo(Snapshots.ArmyCursorSnapshot.PresentationData.EntityGUID, ref astarResults, array);
+					SimulationEntityGUID[] selectedUnitGuids = new SimulationEntityGUID[this.SelectedUnitCount];
+					Array.Copy(this.SelectedUnits, selectedUnitGuids, this.SelectedUnitCount);
+					return new OrderSplitAndGoTo(Snapshots.ArmyCursorSnapshot.PresentationData.EntityGUID, ref astarResults, selectedUnitGuids);
 				}
 				return new OrderGoTo(Snapshots.ArmyCursorSnapshot.PresentationData.EntityGUID, ref astarResults);
 			}
@@ -1087,10 +1087,10 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				if (this.SelectedUnitCount != this.UnitCount && this.SelectedUnitCount > 0)
 				{
-					SimulationEntityGUID[] array2 = new SimulationEntityGUID[this.SelectedUnitCount];
-					Array.Copy(this.SelectedUnits, array2, this.SelectedUnitCount);
+					SimulationEntityGUID[] selectedUnitGuids = new SimulationEntityGUID[this.SelectedUnitCount];
+					Array.Copy(this.SelectedUnits, selectedUnitGuids, this.SelectedUnitCount);
 					int tileIndex = astarResults.Steps[0].TileIndex;
-					return new OrderSplitArmy(Snapshots.ArmyCursorSnapshot.PresentationData.EntityGUID, new WorldPosition(tileIndex), array2);
+					return new OrderSplitArmy(Snapshots.ArmyCursorSnapshot.PresentationData.EntityGUID, new WorldPosition(tileIndex), selectedUnitGuids);
 				}
 				return new OrderGoTo(Snapshots.ArmyCursorSnapshot.PresentationData.EntityGUID, ref astarResults);
 			}
@@ -1103,14 +1103,14 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				return null;
 			}
-			SimulationEntityGUID[] array = new SimulationEntityGUID[this.SelectedUnitCount];
-			Array.Copy(this.SelectedUnits, array, this.SelectedUnitCount);
+			SimulationEntityGUID[] selectedUnitGuids = new SimulationEntityGUID[this.SelectedUnitCount];
+			Array.Copy(this.SelectedUnits, selectedUnitGuids, this.SelectedUnitCount);
 			SimulationEntityGUID entityGUID = this.EntityGUID;
 			if (path.StepCount <= 1)
 			{
-				return new OrderTransferUnits(entityGUID, targetGuid, array);
+				return new OrderTransferUnits(entityGUID, targetGuid, selectedUnitGuids);
 			}
-			return new OrderGoToAndMerge(entityGUID, ref path, targetGuid, array);
+			return new OrderGoToAndMerge(entityGUID, ref path, targetGuid, selectedUnitGuids);
 		}
 
 		protected Order GetAttackOrder(ref AStarResults path, SimulationEntityGUID targetGUID)
@@ -1189,13 +1189,13 @@ namespace Cyrotor.Mercury.Presentation
 		{
 			// The settler is taken from the selected units first, or from the whole army when
 			// nothing is selected.
-			int num;
-			if (!this.TryFindAnySettlerUnitInfoIndex(out num))
+			int settlerUnitInfoIndex;
+			if (!this.TryFindAnySettlerUnitInfoIndex(out settlerUnitInfoIndex))
 			{
 				Diagnostics.LogWarning(string.Format("Army '{0}' has no Settler but SettlementPlacementCursor was started in AdvancedCity mode.", this.EntityGUID));
 				return null;
 			}
-			SimulationEntityGUID simulationEntityGUID = Snapshots.ArmyCursorSnapshot.PresentationData.UnitInfo[num].SimulationEntityGUID;
+			SimulationEntityGUID simulationEntityGUID = Snapshots.ArmyCursorSnapshot.PresentationData.UnitInfo[settlerUnitInfoIndex].SimulationEntityGUID;
 			if (path.StepCount < 1)
 			{
 				return new OrderUseSettlerAbility
@@ -1313,9 +1313,9 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				if (this.SelectedUnits[i] == unitGuid)
 				{
-					int num = this.SelectedUnitCount - 1;
-					this.SelectedUnits[i] = this.SelectedUnits[num];
-					this.SelectedUnits[num] = SimulationEntityGUID.Zero;
+					int lastSelectedIndex = this.SelectedUnitCount - 1;
+					this.SelectedUnits[i] = this.SelectedUnits[lastSelectedIndex];
+					this.SelectedUnits[lastSelectedIndex] = SimulationEntityGUID.Zero;
 					this.SelectedUnitCount--;
 					Snapshots.ArmyCursorSnapshot.Start(this.EntityGUID, this.SelectedUnits, this.SelectedUnitCount);
 					break;
@@ -1464,8 +1464,8 @@ namespace Cyrotor.Mercury.Presentation
 			}
 			else
 			{
-				int num = Snapshots.ArmyCursorSnapshot.PresentationData.UnitInfo.Length;
-				for (int j = 0; j < num; j++)
+				int unitInfoCount = Snapshots.ArmyCursorSnapshot.PresentationData.UnitInfo.Length;
+				for (int j = 0; j < unitInfoCount; j++)
 				{
 					if (Snapshots.ArmyCursorSnapshot.PresentationData.UnitInfo[j].IsSettler)
 					{
@@ -1490,12 +1490,12 @@ namespace Cyrotor.Mercury.Presentation
 			Snapshots.AffinityPanelSnapshot.SelectArmy(armyGuid);
 			GameSnapshot.Data presentationData = Snapshots.GameSnapshot.PresentationData;
 			int indexForArmy = presentationData.GetIndexForArmy((ulong)armyGuid);
-			ref ArmyInfo ptr = ref presentationData.ArmyInfo.Data[indexForArmy];
+			ref ArmyInfo armyInfo = ref presentationData.ArmyInfo.Data[indexForArmy];
 			// A mercenary army is judged by the empire that lends it, not the one shown as owner.
-			int num = (ptr.MercenaryIndex >= 0) ? presentationData.MercenaryInfo[ptr.MercenaryIndex].LenderEmpireIndex : ptr.EmpireIndex;
-			if (GameUtils.IsMinorEmpire(num) && !Snapshots.MinorPatronageSnapshot.HasBeenRefreshedSinceStarted)
+			int ownerEmpireIndex = (armyInfo.MercenaryIndex >= 0) ? presentationData.MercenaryInfo[armyInfo.MercenaryIndex].LenderEmpireIndex : armyInfo.EmpireIndex;
+			if (GameUtils.IsMinorEmpire(ownerEmpireIndex) && !Snapshots.MinorPatronageSnapshot.HasBeenRefreshedSinceStarted)
 			{
-				Snapshots.MinorPatronageSnapshot.Start(num, MinorPatronageSnapshot.ActivationFlags.ImperialPanel);
+				Snapshots.MinorPatronageSnapshot.Start(ownerEmpireIndex, MinorPatronageSnapshot.ActivationFlags.ImperialPanel);
 			}
 			this.CanSendOrder = false;
 			this.isMouseCovered = false;
@@ -1545,10 +1545,10 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				if (goToActionInfoIndex >= 0)
 				{
-					ref ArmyGoToActionInfo ptr = ref Snapshots.GameSnapshot.PresentationData.ArmyGoToActionInfo.Data[goToActionInfoIndex];
-					if (ptr.ActionType == ArmyGoToActionType.PrepareBattle && ptr.ActionStatus == Interop.ActionStatus.Finished)
+					ref ArmyGoToActionInfo goToActionInfo = ref Snapshots.GameSnapshot.PresentationData.ArmyGoToActionInfo.Data[goToActionInfoIndex];
+					if (goToActionInfo.ActionType == ArmyGoToActionType.PrepareBattle && goToActionInfo.ActionStatus == Interop.ActionStatus.Finished)
 					{
-						SimulationEntityGUID actionTarget = ptr.ActionTarget;
+						SimulationEntityGUID actionTarget = goToActionInfo.ActionTarget;
 						this.ChangeEntity(actionTarget);
 						return;
 					}
@@ -1657,11 +1657,11 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				return;
 			}
-			bool flag = !isLastTile;
-			if (flag != this.selectedArmyIsMoving)
+			bool isMoving = !isLastTile;
+			if (isMoving != this.selectedArmyIsMoving)
 			{
-				this.selectedArmyIsMoving = flag;
-				if (!flag)
+				this.selectedArmyIsMoving = isMoving;
+				if (!isMoving)
 				{
 					this.RefreshAsyncRequestDynamicPathfindingFeedback();
 				}
