@@ -38,12 +38,12 @@ namespace Cyrotor.Mercury.Presentation
 			pawnActions = new PawnAction[count];
 			// Scans from the end so the last attack event is the one that raises the UI
 			// synchronization point.
-			for (int num = count - 1; num >= 0; num--)
+			for (int eventIndex = count - 1; eventIndex >= 0; eventIndex--)
 			{
-				ChainRLUDSEvent_Attack chainRLUDSEvent_Attack = timeline.Events[num] as ChainRLUDSEvent_Attack;
-				if (chainRLUDSEvent_Attack != null)
+				ChainRLUDSEvent_Attack attackEvent = timeline.Events[eventIndex] as ChainRLUDSEvent_Attack;
+				if (attackEvent != null)
 				{
-					lastAttackEvent = chainRLUDSEvent_Attack;
+					lastAttackEvent = attackEvent;
 					break;
 				}
 			}
@@ -88,9 +88,9 @@ namespace Cyrotor.Mercury.Presentation
 				timeline.CurrentTime -= timeline.CurrentTime - chainRLUDSEvent.Time;
 			}
 			// Null slots belong to events that made no action and do not hold up completion.
-			for (int num = pawnActions.Length - 1; num >= 0; num--)
+			for (int actionIndex = pawnActions.Length - 1; actionIndex >= 0; actionIndex--)
 			{
-				if (pawnActions[num] != null && pawnActions[num].ActionStatus != ActionStatus.Ended)
+				if (pawnActions[actionIndex] != null && pawnActions[actionIndex].ActionStatus != ActionStatus.Ended)
 				{
 					return;
 				}

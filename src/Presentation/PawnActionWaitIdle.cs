@@ -33,18 +33,18 @@ namespace Cyrotor.Mercury.Presentation
 				return;
 			}
 
-			var flag = parameter.Flag;
+			var tagMatchType = parameter.Flag;
 			// Any sub-pawn with the alternate capability switches the wait to the pawn's own idle
 			// tag.
 			if ((pawn.AnimationCapabilitiesAny & PawnAnimationCapability.Alt) != 0)
 			{
 				pawn.DoWaitForAnimationState(pawn.IdleTag, parameter.SubPawns,
-					parameter.SubPawnsCount, OnPawnInIdle, PawnAnimationCapability.Alt, flag);
+					parameter.SubPawnsCount, OnPawnInIdle, PawnAnimationCapability.Alt, tagMatchType);
 			}
 			else
 			{
 				pawn.DoWaitForAnimationState(AnimationVariableNames.TagSafe, parameter.SubPawns,
-					parameter.SubPawnsCount, OnPawnInIdle, default(PawnAnimationCapability), flag);
+					parameter.SubPawnsCount, OnPawnInIdle, default(PawnAnimationCapability), tagMatchType);
 			}
 		}
 
