@@ -1182,7 +1182,7 @@ namespace Cyrotor.Mercury.Presentation
       int count1 = entities.Count;
       for (int index1 = 0; index1 < count1; ++index1)
       {
-        bool flag = false;
+        bool isDuplicate = false;
         // The duplicate check only scans entities already kept. An entity dropped for its flag can
         // be seen again and is then added to notFilteredPresentationEntity once more. The scan is
         // linear, so the cost grows with the square of the number of picks.
@@ -1190,11 +1190,11 @@ namespace Cyrotor.Mercury.Presentation
         {
           if ((UnityEngine.Object) this.presentationEntityWithPriorities.Data[index2].Entity == (UnityEngine.Object) entities[index1])
           {
-            flag = true;
+            isDuplicate = true;
             break;
           }
         }
-        if (!flag)
+        if (!isDuplicate)
         {
           // notFilteredPresentationEntity records every non-duplicate pick, kept or not, and is
           // only read by the inspector view.
@@ -1312,11 +1312,11 @@ namespace Cyrotor.Mercury.Presentation
     private void UpdateCursor(Vector3 mousePosition)
     {
       OffsetCoords offsetCoords = this.CurrentHighlightedPosition.ToHexagonOffsetCoords();
-      bool flag = this.terrainPickingService.ScreenPositionToHexagonOffsetCoords((Vector2) mousePosition, ref offsetCoords);
+      bool isHexagonPicked = this.terrainPickingService.ScreenPositionToHexagonOffsetCoords((Vector2) mousePosition, ref offsetCoords);
       WorldPosition highlightedPosition = this.CurrentHighlightedPosition;
       bool highlightedPositionValidity = this.currentHighlightedPositionValidity;
-      this.CurrentHighlightedPosition = flag ? new WorldPosition(offsetCoords) : this.CurrentHighlightedPosition;
-      this.currentHighlightedPositionValidity = flag;
+      this.CurrentHighlightedPosition = isHexagonPicked ? new WorldPosition(offsetCoords) : this.CurrentHighlightedPosition;
+      this.currentHighlightedPositionValidity = isHexagonPicked;
       this.nextHoveredPresentationEntities.Clear();
       // On a tile that is not visible, the next list stays empty, so the hovered list becomes
       // empty and reports a change when it was not already empty.
@@ -1459,18 +1459,18 @@ namespace Cyrotor.Mercury.Presentation
             // Message 40 is handled every time it arrives. Hover is refreshed only while
             // uncovered, so HoveredPresentationEntites keeps its last value while the mouse is
             // over covering UI.
-            bool flag = ((int) message.Parameter.UInt16_3 & 16) > 0;
-            // num is 1 only on a covered/uncovered transition, so OnMouseCoveredChanged fires once
+            bool isMouseCovered = ((int) message.Parameter.UInt16_3 & 16) > 0;
+            // coveredChange is 1 only on a covered/uncovered transition, so OnMouseCoveredChanged fires once
             // per change and not on every message.
-            int num = this.mouseCovered == flag ? 0 : 1;
-            this.mouseCovered = flag;
+            int coveredChange = this.mouseCovered == isMouseCovered ? 0 : 1;
+            this.mouseCovered = isMouseCovered;
             if (!this.mouseCovered)
               this.UpdateCursor(this.inputService.MousePosition);
-            if (num != 0)
+            if (coveredChange != 0)
             {
               Cyrotor.Mercury.Presentation.Cursor currentCursor = this.CurrentCursor;
               if (currentCursor != null)
-                currentCursor.OnMouseCoveredChanged(flag);
+                currentCursor.OnMouseCoveredChanged(isMouseCovered);
             }
             // Drag state is advanced for all three buttons before the cursor's own Update, so
             // Update sees HasDrag already set for this message.
@@ -1501,10 +1501,10 @@ namespace Cyrotor.Mercury.Presentation
       ref List<PresentationEntity> next)
     {
       int count = current.Count;
-      bool flag = false;
+      bool hasChanged = false;
       if (current.Count != next.Count)
       {
-        flag = true;
+        hasChanged = true;
       }
       else
       {
@@ -1512,19 +1512,19 @@ namespace Cyrotor.Mercury.Presentation
         {
           if ((UnityEngine.Object) current[index] != (UnityEngine.Object) next[index])
           {
-            flag = true;
+            hasChanged = true;
             break;
           }
         }
       }
-      if (flag)
+      if (hasChanged)
       {
-        List<PresentationEntity> presentationEntityList = current;
+        List<PresentationEntity> previousList = current;
         current = next;
-        next = presentationEntityList;
+        next = previousList;
         next.Clear();
       }
-      return flag;
+      return hasChanged;
     }
 
         /// <summary>
