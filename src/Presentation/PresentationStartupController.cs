@@ -143,9 +143,9 @@ namespace Cyrotor.Mercury.Presentation
 
     private string GetIntroVideoToPlay()
     {
-      // flag is true when no save descriptor is present, which is taken as a new game. A missing
+      // isNewGame is true when no save descriptor is present, which is taken as a new game. A missing
       // service also yields true.
-      bool flag = Cyrotor.Framework.Services.GetService<IGameSerializationService>()?.GameSaveDescriptor == null;
+      bool isNewGame = Cyrotor.Framework.Services.GetService<IGameSerializationService>()?.GameSaveDescriptor == null;
       GameScenarioDefinition definition = Cyrotor.Framework.Services.GetService<IGameScenarioService>()?.GameScenarioDefinition;
       if (definition != null)
       {
@@ -154,7 +154,7 @@ namespace Cyrotor.Mercury.Presentation
           case GameScenarioDefinition.IntroVideoRestrictions.NoIntro:
             return string.Empty;
           case GameScenarioDefinition.IntroVideoRestrictions.OnlyOnNewGameAndPlayerFirstEra:
-            if (!flag)
+            if (!isNewGame)
               return string.Empty;
             if (!string.IsNullOrEmpty(definition.OverrideIntroVideoWith))
               return definition.OverrideIntroVideoWith;
@@ -171,7 +171,7 @@ namespace Cyrotor.Mercury.Presentation
       else
       {
         // With no scenario definition, the intro plays only for a new game that begins in era 0.
-        if (!flag)
+        if (!isNewGame)
           return string.Empty;
         if (Mercury.Interop.Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EraIndex == 0)
           return PresentationStartupController.era0IntroVideoPath;

@@ -73,34 +73,34 @@ namespace Cyrotor.Mercury.Presentation
 		/// </summary>
 		public void RefreshConfigEnum()
 		{
-			int num = 10;
-			PresentationSubPawnVisualConfig.ShaderValueConfig[] array = new PresentationSubPawnVisualConfig.ShaderValueConfig[num];
+			int statusCount = 10;
+			PresentationSubPawnVisualConfig.ShaderValueConfig[] configsByStatus = new PresentationSubPawnVisualConfig.ShaderValueConfig[statusCount];
 			if (this.shaderValueConfigs == null)
 			{
-				this.shaderValueConfigs = array;
+				this.shaderValueConfigs = configsByStatus;
 				return;
 			}
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < statusCount; i++)
 			{
 				PresentationVisualStatus presentationVisualStatus = (PresentationVisualStatus)i;
-				bool flag = false;
-				int num2 = this.shaderValueConfigs.Length;
-				for (int j = 0; j < num2; j++)
+				bool isFound = false;
+				int configCount = this.shaderValueConfigs.Length;
+				for (int j = 0; j < configCount; j++)
 				{
-					ref PresentationSubPawnVisualConfig.ShaderValueConfig ptr = ref this.shaderValueConfigs[j];
-					if (ptr.Status == presentationVisualStatus)
+					ref PresentationSubPawnVisualConfig.ShaderValueConfig existingConfig = ref this.shaderValueConfigs[j];
+					if (existingConfig.Status == presentationVisualStatus)
 					{
-						array[i] = ptr;
-						flag = true;
+						configsByStatus[i] = existingConfig;
+						isFound = true;
 						break;
 					}
 				}
-				if (!flag)
+				if (!isFound)
 				{
-					array[i] = new PresentationSubPawnVisualConfig.ShaderValueConfig(presentationVisualStatus);
+					configsByStatus[i] = new PresentationSubPawnVisualConfig.ShaderValueConfig(presentationVisualStatus);
 				}
 			}
-			this.shaderValueConfigs = array;
+			this.shaderValueConfigs = configsByStatus;
 		}
 		/// <summary>
 		/// Relies on the array being indexed by status, as RefreshConfigEnum arranges; a status
@@ -110,32 +110,32 @@ namespace Cyrotor.Mercury.Presentation
 		public float AnimationDuration(PresentationVisualStatus status, PresentationVisualStatus previousStatus)
 		{
 			float result = 0f;
-			int num = (int)status;
-			ref PresentationSubPawnVisualConfig.ShaderValueConfig ptr = ref this.shaderValueConfigs[num];
-			if (ptr.EnableAnimationDuration)
+			int statusIndex = (int)status;
+			ref PresentationSubPawnVisualConfig.ShaderValueConfig statusConfig = ref this.shaderValueConfigs[statusIndex];
+			if (statusConfig.EnableAnimationDuration)
 			{
-				if (ptr.AnimationDuration.UsePreviousStatusVariation)
+				if (statusConfig.AnimationDuration.UsePreviousStatusVariation)
 				{
-					bool flag = false;
-					int num2 = ptr.AnimationDuration.Variations.Length;
-					for (int i = 0; i < num2; i++)
+					bool hasVariation = false;
+					int variationCount = statusConfig.AnimationDuration.Variations.Length;
+					for (int i = 0; i < variationCount; i++)
 					{
-						ref PresentationSubPawnVisualConfig.AnimationDurationFromStatus ptr2 = ref ptr.AnimationDuration.Variations[i];
-						if (ptr2.PreviousStatus == previousStatus)
+						ref PresentationSubPawnVisualConfig.AnimationDurationFromStatus statusVariation = ref statusConfig.AnimationDuration.Variations[i];
+						if (statusVariation.PreviousStatus == previousStatus)
 						{
-							result = ptr2.AnimationDuration;
-							flag = true;
+							result = statusVariation.AnimationDuration;
+							hasVariation = true;
 							break;
 						}
 					}
-					if (!flag)
+					if (!hasVariation)
 					{
-						result = ptr.AnimationDuration.DefaultAnimationDuration;
+						result = statusConfig.AnimationDuration.DefaultAnimationDuration;
 					}
 				}
 				else
 				{
-					result = ptr.AnimationDuration.DefaultAnimationDuration;
+					result = statusConfig.AnimationDuration.DefaultAnimationDuration;
 				}
 			}
 			return result;
@@ -146,15 +146,15 @@ namespace Cyrotor.Mercury.Presentation
 			result.Date = date;
 			// Transparent black unless the status enables a colour.
 			result.Color = new Color(0f, 0f, 0f, 0f);
-			int num = (int)status;
-			ref PresentationSubPawnVisualConfig.ShaderValueConfig ptr = ref this.shaderValueConfigs[num];
-			result.Visibility = (ptr.EnableVisibility ? ptr.Visibility : 0f);
-			result.Opacity = (ptr.EnableOpacity ? ptr.Opacity : 0f);
-			result.Additive = (ptr.EnableAdditive ? ptr.Additive : 0f);
-			result.PulseAdditive = (ptr.EnablePulseAdditive ? ptr.PulseAdditive : 0f);
-			if (ptr.EnableColor)
+			int statusIndex = (int)status;
+			ref PresentationSubPawnVisualConfig.ShaderValueConfig statusConfig = ref this.shaderValueConfigs[statusIndex];
+			result.Visibility = (statusConfig.EnableVisibility ? statusConfig.Visibility : 0f);
+			result.Opacity = (statusConfig.EnableOpacity ? statusConfig.Opacity : 0f);
+			result.Additive = (statusConfig.EnableAdditive ? statusConfig.Additive : 0f);
+			result.PulseAdditive = (statusConfig.EnablePulseAdditive ? statusConfig.PulseAdditive : 0f);
+			if (statusConfig.EnableColor)
 			{
-				result.Color = (ptr.Color.UseEmpireColor ? empireColor : ptr.Color.Color);
+				result.Color = (statusConfig.Color.UseEmpireColor ? empireColor : statusConfig.Color.Color);
 			}
 			return result;
 		}
