@@ -167,15 +167,15 @@ namespace Cyrotor.Mercury.Presentation
       particle.Particle.LifetimeMultiplier = 1f;
       particle.Particle.Speed = 0.0f;
       particle.Particle.Flag = ShurikenNewParticle.LocalParticleFlag;
-      int num1 = 0;
-      // Slot 0 is reserved in DoStart, so the scan starts at 1. num1 ends as the highest slot
+      int highestUsedIndex = 0;
+      // Slot 0 is reserved in DoStart, so the scan starts at 1. highestUsedIndex ends as the highest slot
       // still in use after this frame, so maxIndex shrinks as trailing feedbacks expire and later
       // scans stay short.
       for (int index = 1; index <= this.maxIndex; ++index)
       {
         if (this.oneTileFeedbacks[index].Used)
         {
-          num1 = index;
+          highestUsedIndex = index;
           // A false return means the feedback has outlived its stop time plus fade-out and
           // keep-alive. Its blob anchor and its index are released in the same frame.
           if (!this.oneTileFeedbacks[index].AddParticle(adder, dt, ref particle))
@@ -185,7 +185,7 @@ namespace Cyrotor.Mercury.Presentation
           }
         }
       }
-      this.maxIndex = num1;
+      this.maxIndex = highestUsedIndex;
     }
 
     public int StartFeedback(
@@ -259,17 +259,17 @@ namespace Cyrotor.Mercury.Presentation
     /// </summary>
     public bool StopFeedback(int tileIndex, ref StaticString id, float stopTimeDuration = 0.0f)
     {
-      bool flag = false;
+      bool hasStopped = false;
       for (int index = 1; index <= this.maxIndex; ++index)
       {
-        ref PresentationTileFeedbackController.OneTileFeedback local = ref this.oneTileFeedbacks[index];
-        if (local.Used && local.TileIndex == tileIndex && local.Id.Handle == id.Handle)
+        ref PresentationTileFeedbackController.OneTileFeedback liveFeedback = ref this.oneTileFeedbacks[index];
+        if (liveFeedback.Used && liveFeedback.TileIndex == tileIndex && liveFeedback.Id.Handle == id.Handle)
         {
-          local.Stop(stopTimeDuration);
-          flag = true;
+          liveFeedback.Stop(stopTimeDuration);
+          hasStopped = true;
         }
       }
-      return flag;
+      return hasStopped;
     }
 
     /// <summary>
@@ -277,17 +277,17 @@ namespace Cyrotor.Mercury.Presentation
     /// </summary>
     public bool Stop(ref StaticString id, float stopTimeDuration = 0.0f)
     {
-      bool flag = false;
+      bool hasStopped = false;
       for (int index = 1; index <= this.maxIndex; ++index)
       {
-        ref PresentationTileFeedbackController.OneTileFeedback local = ref this.oneTileFeedbacks[index];
-        if (local.Used && local.Id.Handle == id.Handle)
+        ref PresentationTileFeedbackController.OneTileFeedback liveFeedback = ref this.oneTileFeedbacks[index];
+        if (liveFeedback.Used && liveFeedback.Id.Handle == id.Handle)
         {
-          local.Stop(stopTimeDuration);
-          flag = true;
+          liveFeedback.Stop(stopTimeDuration);
+          hasStopped = true;
         }
       }
-      return flag;
+      return hasStopped;
     }
 
     public override IEnumerator DoStart()
@@ -432,7 +432,7 @@ namespace Cyrotor.Mercury.Presentation
       {
         TileFeedbackDefinition.OptionsEnum options = this.tileFeedbackDefinition.Options;
         baseParticle.Particle.CentroidId = this.anchorIndex;
-        float num1 = this.lifetime + dt;
+        float nextLifetime = this.lifetime + dt;
         FxEvolverMaterial start = this.tileFeedbackDefinition.Start;
         // The start burst is emitted once, on the first frame with a positive dt. lifetime is only
         // advanced at the end of this method, so it stays 0 until then.
@@ -450,13 +450,13 @@ namespace Cyrotor.Mercury.Presentation
           ((FxComponentCPUParticleAdder<CPUShurikenNewParticle>) adder).AddCPUParticle(ref baseParticle);
         }
         FxEvolverMaterial continuous = this.tileFeedbackDefinition.Continuous;
-        float num2 = 0.0f;
+        float continuousFadeOutDuration = 0.0f;
         if ((UnityEngine.Object) continuous != (UnityEngine.Object) null)
         {
-          bool flag1 = (options & TileFeedbackDefinition.FadeInOptions) != TileFeedbackDefinition.OptionsEnum.None;
-          bool flag2 = (options & TileFeedbackDefinition.FadeOutOptions) != TileFeedbackDefinition.OptionsEnum.None;
-          float fadeOutDuration = flag2 ? this.tileFeedbackDefinition.FadeOutDuration : 0.0f;
-          num2 = fadeOutDuration;
+          bool hasFadeIn = (options & TileFeedbackDefinition.FadeInOptions) != TileFeedbackDefinition.OptionsEnum.None;
+          bool hasFadeOut = (options & TileFeedbackDefinition.FadeOutOptions) != TileFeedbackDefinition.OptionsEnum.None;
+          float fadeOutDuration = hasFadeOut ? this.tileFeedbackDefinition.FadeOutDuration : 0.0f;
+          continuousFadeOutDuration = fadeOutDuration;
           // The continuous particle is re-emitted every frame as a one-frame particle, with
           // StartLifetime carrying the real age. It keeps being emitted until the fade-out has run
           // past stopTime.
@@ -466,40 +466,40 @@ namespace Cyrotor.Mercury.Presentation
             baseParticle.Particle.EvolverMaterialIndex = continuous.MaterialIndex;
             baseParticle.Particle.Flag = ShurikenNewParticle.LocalParticleFlag | ShurikenNewParticle.OneFrameParticleFlag;
             baseParticle.Particle.StartLifetime = this.lifetime;
-            Color white = Color.white;
-            Vector3 one = Vector3.one;
+            Color particleColor = Color.white;
+            Vector3 particleSize = Vector3.one;
             // Fade-in factor is lifetime / FadeInDuration. For example, with a duration of 0.5 s
             // and a lifetime of 0.25 s, the factor is 0.5, applied to alpha, to RGB, and/or to
             // size.
-            if ((double) this.lifetime < (double) this.tileFeedbackDefinition.FadeInDuration & flag1)
+            if ((double) this.lifetime < (double) this.tileFeedbackDefinition.FadeInDuration & hasFadeIn)
             {
-              float num3 = this.lifetime / this.tileFeedbackDefinition.FadeInDuration;
+              float fadeInFactor = this.lifetime / this.tileFeedbackDefinition.FadeInDuration;
               if ((options & TileFeedbackDefinition.OptionsEnum.FadeInOpacity) != TileFeedbackDefinition.OptionsEnum.None)
-                white.a = num3;
+                particleColor.a = fadeInFactor;
               if ((options & TileFeedbackDefinition.OptionsEnum.FadeInColor) != TileFeedbackDefinition.OptionsEnum.None)
-                white.r = white.g = white.b = num3;
+                particleColor.r = particleColor.g = particleColor.b = fadeInFactor;
               if ((options & TileFeedbackDefinition.OptionsEnum.FadeInSize) != TileFeedbackDefinition.OptionsEnum.None)
-                one *= num3;
+                particleSize *= fadeInFactor;
             }
             // Fade-out runs after fade-in, so its factor replaces the alpha and color set by
             // fade-in and multiplies size again. Factor = 1 - (lifetime - stopTime) /
             // FadeOutDuration, clamped at 0. For example, with a stop at 2 s, a duration of 0.5 s
             // and a lifetime of 2.25 s, the factor is 0.5.
-            if ((double) this.stopTime >= 0.0 && (double) this.lifetime >= (double) this.stopTime && flag2)
+            if ((double) this.stopTime >= 0.0 && (double) this.lifetime >= (double) this.stopTime && hasFadeOut)
             {
               float outDuration = this.tileFeedbackDefinition.FadeOutDuration;
-              float num3 = (float) (1.0 - ((double) this.lifetime - (double) this.stopTime) / (double) outDuration);
-              if ((double) num3 < 0.0)
-                num3 = 0.0f;
+              float fadeOutFactor = (float) (1.0 - ((double) this.lifetime - (double) this.stopTime) / (double) outDuration);
+              if ((double) fadeOutFactor < 0.0)
+                fadeOutFactor = 0.0f;
               if ((options & TileFeedbackDefinition.OptionsEnum.FadeOutOpacity) != TileFeedbackDefinition.OptionsEnum.None)
-                white.a = num3;
+                particleColor.a = fadeOutFactor;
               if ((options & TileFeedbackDefinition.OptionsEnum.FadeOutColor) != TileFeedbackDefinition.OptionsEnum.None)
-                white.r = white.g = white.b = num3;
+                particleColor.r = particleColor.g = particleColor.b = fadeOutFactor;
               if ((options & TileFeedbackDefinition.OptionsEnum.FadeOutSize) != TileFeedbackDefinition.OptionsEnum.None)
-                one *= num3;
+                particleSize *= fadeOutFactor;
             }
-            baseParticle.Particle.Color = (Vector4) white;
-            baseParticle.Particle.Size = one;
+            baseParticle.Particle.Color = (Vector4) particleColor;
+            baseParticle.Particle.Size = particleSize;
             bool alternate1 = (options & TileFeedbackDefinition.OptionsEnum.OscillateContinuousDirection) != TileFeedbackDefinition.OptionsEnum.None;
             bool alternate2 = (options & TileFeedbackDefinition.OptionsEnum.OscillateContinuousUp) != TileFeedbackDefinition.OptionsEnum.None;
             PresentationTileFeedbackController.OneTileFeedback.FillAxis(alternate1, alternate2, ref baseParticle.Particle.Direction, ref baseParticle.Particle.Up);
@@ -509,7 +509,7 @@ namespace Cyrotor.Mercury.Presentation
         FxEvolverMaterial end = this.tileFeedbackDefinition.End;
         // The end burst fires on exactly one frame: the one whose step crosses stopTime (lifetime
         // <= stopTime < lifetime + dt).
-        if ((UnityEngine.Object) end != (UnityEngine.Object) null && (double) this.stopTime >= 0.0 && (double) this.lifetime <= (double) this.stopTime && (double) num1 > (double) this.stopTime)
+        if ((UnityEngine.Object) end != (UnityEngine.Object) null && (double) this.stopTime >= 0.0 && (double) this.lifetime <= (double) this.stopTime && (double) nextLifetime > (double) this.stopTime)
         {
           baseParticle.EvolverIndex = end.EvolverIndex;
           baseParticle.Particle.EvolverMaterialIndex = end.MaterialIndex;
@@ -526,10 +526,10 @@ namespace Cyrotor.Mercury.Presentation
         // fade-out counts only when a continuous effect with fade-out is set. For example, with a
         // stop at 2 s, a keep-alive of 1 s and a fade-out of 0.5 s, the slot is freed on the first
         // frame after 3.5 s.
-        float num4 = this.tileFeedbackDefinition.KeepAliveDuration + num2;
-        bool flag = (double) this.stopTime < 0.0 || (double) this.lifetime <= (double) this.stopTime + (double) num4;
-        this.lifetime = num1;
-        return flag;
+        float keepAliveDuration = this.tileFeedbackDefinition.KeepAliveDuration + continuousFadeOutDuration;
+        bool isAlive = (double) this.stopTime < 0.0 || (double) this.lifetime <= (double) this.stopTime + (double) keepAliveDuration;
+        this.lifetime = nextLifetime;
+        return isAlive;
       }
 
       /// <summary>
@@ -538,8 +538,8 @@ namespace Cyrotor.Mercury.Presentation
       /// </summary>
       public void Stop(float inDuration)
       {
-        float num = this.lifetime + inDuration;
-        this.stopTime = (double) this.stopTime < 0.0 || (double) this.stopTime > (double) num ? num : this.stopTime;
+        float requestedStopTime = this.lifetime + inDuration;
+        this.stopTime = (double) this.stopTime < 0.0 || (double) this.stopTime > (double) requestedStopTime ? requestedStopTime : this.stopTime;
       }
 
       /// <summary>
@@ -553,16 +553,16 @@ namespace Cyrotor.Mercury.Presentation
         ref Vector3 up)
       {
         Vector3 forward = Vector3.forward;
-        Vector3 vector3 = alternate2 ? Vector3.right : Vector3.up;
+        Vector3 alternateAxis = alternate2 ? Vector3.right : Vector3.up;
         if (alternate1)
         {
-          direction = vector3;
+          direction = alternateAxis;
           up = forward;
         }
         else
         {
           direction = forward;
-          up = vector3;
+          up = alternateAxis;
         }
       }
 
@@ -574,9 +574,9 @@ namespace Cyrotor.Mercury.Presentation
       {
         WorldPosition worldPosition = new WorldPosition(tileIndex);
         OffsetCoords coords = new OffsetCoords(worldPosition.Column, worldPosition.Row);
-        Vector2 vector2 = TerrainHexagonMath.OffsetHexToPlanePosition(coords);
-        float num = TerrainHexagonMath.HexElevationStepToTerrainElevation(Presentation.WorldMapProvider.WorldMapElevationProvider.GetElevation(coords));
-        Vector3 position = new Vector3(vector2.x, num, vector2.y);
+        Vector2 planePosition = TerrainHexagonMath.OffsetHexToPlanePosition(coords);
+        float terrainElevation = TerrainHexagonMath.HexElevationStepToTerrainElevation(Presentation.WorldMapProvider.WorldMapElevationProvider.GetElevation(coords));
+        Vector3 position = new Vector3(planePosition.x, terrainElevation, planePosition.y);
         Quaternion rotation = Quaternion.identity;
         if ((double) angleInDeg != 0.0)
           rotation = Quaternion.Euler(0.0f, angleInDeg, 0.0f);
