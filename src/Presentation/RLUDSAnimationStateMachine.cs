@@ -91,7 +91,7 @@ public class RLUDSAnimationStateMachine : AbstractAnimationStateMachine
 				}
 			}
 		}
-		bool flag = false;
+		bool isRestart = false;
 		if (fsm.isCountered)
 		{
 			fsm.SetAnimationValue(AnimationVariableNames.Interrupt, true, VariableType.Trigger, PawnAnimationCapability.Requires, true);
@@ -103,7 +103,7 @@ public class RLUDSAnimationStateMachine : AbstractAnimationStateMachine
 			if (fsm.rludsChoice == fsm.nextRLUDSChoice)
 			{
 				fsm.SetAnimationValue(AnimationVariableNames.RestartAttack, true, VariableType.Trigger, PawnAnimationCapability.Requires, true);
-				flag = true;
+				isRestart = true;
 			}
 			else
 			{
@@ -112,16 +112,16 @@ public class RLUDSAnimationStateMachine : AbstractAnimationStateMachine
 		}
 		if (fsm.isStriker)
 		{
-			bool flag2 = fsm.nextRLUDSChoice >= 0;
-			fsm.SetAnimationValue(AnimationVariableNames.AttackRLUDS, flag2, VariableType.Bool, PawnAnimationCapability.Requires, true);
+			bool hasNextChoice = fsm.nextRLUDSChoice >= 0;
+			fsm.SetAnimationValue(AnimationVariableNames.AttackRLUDS, hasNextChoice, VariableType.Bool, PawnAnimationCapability.Requires, true);
 			fsm.SetAnimationValue(AnimationVariableNames.Choice, (float)fsm.nextRLUDSChoice, VariableType.Int, PawnAnimationCapability.Requires, true);
 			// End target: no follow-up gives the clash idle state, matched by state ID; a restart
 			// gives TagRestart; any other chained move gives TagAttackEnd.
-			if (!flag2)
+			if (!hasNextChoice)
 			{
 				fsm.endStateID = AnimationVariableNames.ClashIdleState;
 			}
-			else if (flag)
+			else if (isRestart)
 			{
 				fsm.endStateID = AnimationVariableNames.TagRestart;
 			}

@@ -25,18 +25,18 @@ namespace Cyrotor.Mercury.Presentation
 			base.OnClick(mouseButton);
 			if (mouseButton == MouseButton.Left)
 			{
-				int num = this.worldPosition.ToTileIndex();
-				if (num < 0)
+				int tileIndex = this.worldPosition.ToTileIndex();
+				if (tileIndex < 0)
 				{
 					return;
 				}
 				// Unexplored tiles are ignored, so territories the player has not seen cannot be
 				// bought.
-				if (!Presentation.PresentationVisibilityController.IsTileExplored(num))
+				if (!Presentation.PresentationVisibilityController.IsTileExplored(tileIndex))
 				{
 					return;
 				}
-				int territoryIndex = Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.TileInfo[num].TerritoryIndex;
+				int territoryIndex = Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.TileInfo[tileIndex].TerritoryIndex;
 				// A territory index of -1 means the tile belongs to no territory.
 				if (territoryIndex > -1)
 				{

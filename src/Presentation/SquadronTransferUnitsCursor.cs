@@ -41,25 +41,25 @@ namespace Cyrotor.Mercury.Presentation
 			// Only the first squadron action is read; the list is assumed non-empty while this
 			// cursor is active.
 			SquadronActionInfo squadronActionInfo = Snapshots.SquadronCursorSnapshot.PresentationData.SquadronActions[0];
-			UnityEngine.Color color = new UnityEngine.Color(0f, 1f, 1f, 0.5f);
-			UnityEngine.Color color2 = new UnityEngine.Color(1f, 0f, 0f, 0.5f);
-			for (int num = squadronActionInfo.ValidTargetsCount - 1; num >= 0; num--)
+			UnityEngine.Color validTargetColor = new UnityEngine.Color(0f, 1f, 1f, 0.5f);
+			UnityEngine.Color invalidTargetColor = new UnityEngine.Color(1f, 0f, 0f, 0.5f);
+			for (int targetIndex = squadronActionInfo.ValidTargetsCount - 1; targetIndex >= 0; targetIndex--)
 			{
-				WorldPosition worldPosition = new WorldPosition(squadronActionInfo.ValidPositions[num]);
+				WorldPosition worldPosition = new WorldPosition(squadronActionInfo.ValidPositions[targetIndex]);
 				// Zero flags mean the tile is usable (cyan); any flag marks it red.
-				bool flag = squadronActionInfo.TargetsFailureFlags[num] == (SquadronActionFailureFlags)0;
-				terrainDebuggingService.SetHexagonColor(debugLayerID, worldPosition.ToHexagonOffsetCoords(), flag ? color : color2);
+				bool isValidTarget = squadronActionInfo.TargetsFailureFlags[targetIndex] == (SquadronActionFailureFlags)0;
+				terrainDebuggingService.SetHexagonColor(debugLayerID, worldPosition.ToHexagonOffsetCoords(), isValidTarget ? validTargetColor : invalidTargetColor);
 			}
 		}
 
         protected override bool IsTargetAtPosition(int tileIndex, out SquadronActionFailureFlags squadronActionFailureFlags)
 		{
 			SquadronActionInfo squadronActionInfo = Snapshots.SquadronCursorSnapshot.PresentationData.SquadronActions[0];
-			for (int num = squadronActionInfo.ValidTargetsCount - 1; num >= 0; num--)
+			for (int targetIndex = squadronActionInfo.ValidTargetsCount - 1; targetIndex >= 0; targetIndex--)
 			{
-				if (squadronActionInfo.ValidPositions[num] == tileIndex)
+				if (squadronActionInfo.ValidPositions[targetIndex] == tileIndex)
 				{
-					squadronActionFailureFlags = squadronActionInfo.TargetsFailureFlags[num];
+					squadronActionFailureFlags = squadronActionInfo.TargetsFailureFlags[targetIndex];
 					return true;
 				}
 			}
@@ -78,17 +78,17 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				// Copies only the first SelectedUnitCount entries, so any unused tail of
 				// SelectedUnits stays out of the order.
-				SimulationEntityGUID[] array = new SimulationEntityGUID[SelectedUnitCount];
-                Array.Copy(SelectedUnits, array, SelectedUnitCount);
-				return new OrderFlyToAndMerge(EntityGUID, worldPosition, TargetGUID, array);
+				SimulationEntityGUID[] selectedUnitGuids = new SimulationEntityGUID[SelectedUnitCount];
+                Array.Copy(SelectedUnits, selectedUnitGuids, SelectedUnitCount);
+				return new OrderFlyToAndMerge(EntityGUID, worldPosition, TargetGUID, selectedUnitGuids);
 			}
 			// A split needs a strict subset: with 3 units, selecting 1 or 2 splits, while 0 or 3
 			// moves the whole squadron.
 			if (this.SelectedUnitCount > 0 && this.SelectedUnitCount < this.UnitCount)
 			{
-				SimulationEntityGUID[] array2 = new SimulationEntityGUID[SelectedUnitCount];
-                Array.Copy(SelectedUnits, array2, SelectedUnitCount);
-				return new OrderSplitAndFlyTo(EntityGUID, worldPosition, array2);
+				SimulationEntityGUID[] selectedUnitGuids = new SimulationEntityGUID[SelectedUnitCount];
+                Array.Copy(SelectedUnits, selectedUnitGuids, SelectedUnitCount);
+				return new OrderSplitAndFlyTo(EntityGUID, worldPosition, selectedUnitGuids);
 			}
 			return new OrderFlyTo(EntityGUID, worldPosition);
 		}

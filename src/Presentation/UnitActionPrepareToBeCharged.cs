@@ -43,8 +43,8 @@ namespace Cyrotor.Mercury.Presentation
                 // give 0.25.
                 float duration = (this.attackerUnit.CurrentMovementPath.StepCount == 2) ? 0.5f : 0.25f;
                 int i = 0;
-                int num = this.defenderUnit.Pawns.Count;
-                while (i < num)
+                int pawnCount = this.defenderUnit.Pawns.Count;
+                while (i < pawnCount)
                 {
                     this.defenderUnit.Pawns[i].TeleportToIdleAnimation(duration);
                     i++;

@@ -98,17 +98,17 @@ namespace Cyrotor.Mercury.Runtime
 
 			if (sessionService != null)
 			{
-				object[] obj = parameters;
-				object obj2;
-				if (obj == null)
+				object[] stateParameters = parameters;
+				object rehostParameter;
+				if (stateParameters == null)
 				{
-					obj2 = null;
+					rehostParameter = null;
 				}
 				else
 				{
-					obj2 = obj.FirstOrDefault((parameter) => parameter is RuntimeStateRehostParameter);
+					rehostParameter = stateParameters.FirstOrDefault((parameter) => parameter is RuntimeStateRehostParameter);
 				}
-				if (obj2 is RuntimeStateRehostParameter)
+				if (rehostParameter is RuntimeStateRehostParameter)
 				{
 					Diagnostics.Log("Preventing the session from shutting down because we are rehosting.");
 				}
