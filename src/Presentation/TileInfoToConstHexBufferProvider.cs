@@ -123,10 +123,10 @@ namespace Cyrotor.Mercury.Presentation
 			if (this.poiNames == null)
 			{
 				PointOfInterestDefinition[] pointOfInterestDefinitions = Snapshots.WorldSnapshot.PresentationData.PointOfInterestDefinitions;
-				int num = pointOfInterestDefinitions.Length;
-				this.poiNames = new string[num + 1];
+				int poiDefinitionCount = pointOfInterestDefinitions.Length;
+				this.poiNames = new string[poiDefinitionCount + 1];
 				this.poiNames[0] = "None";
-				for (int i = 0; i < num; i++)
+				for (int i = 0; i < poiDefinitionCount; i++)
 				{
 					this.poiNames[i + 1] = pointOfInterestDefinitions[i].name;
 				}
@@ -145,8 +145,8 @@ namespace Cyrotor.Mercury.Presentation
 		/// </summary>
 		public int GetPOIIndex(OffsetCoords offsetCoords)
 		{
-			int num = offsetCoords.Column + offsetCoords.Row * this.MapWidth;
-			byte pointOfInterest = Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.TileInfo[num].PointOfInterest;
+			int tileIndex = offsetCoords.Column + offsetCoords.Row * this.MapWidth;
+			byte pointOfInterest = Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.TileInfo[tileIndex].PointOfInterest;
 			if (pointOfInterest != byte.MaxValue)
 			{
 				return pointOfInterest + 1;
@@ -157,8 +157,8 @@ namespace Cyrotor.Mercury.Presentation
 		public void SetPOIIndex(OffsetCoords offsetCoords, int value)
 		{
 			this.RefreshTileCacheIFN();
-			int num = offsetCoords.Column + offsetCoords.Row * this.MapWidth;
-			ref TileInfo reference = ref this.tilesCache[num];
+			int tileIndex = offsetCoords.Column + offsetCoords.Row * this.MapWidth;
+			ref TileInfo reference = ref this.tilesCache[tileIndex];
 			// Reverses the +1 shift used by GetPOIIndex, and 0 is stored as 255.
 			reference.PointOfInterest = (byte)((value == 0) ? 255 : (value - 1));
 			this.tileCacheEditionCount++;
@@ -193,7 +193,7 @@ namespace Cyrotor.Mercury.Presentation
 		/// </summary>
 		public void SetVisibilityStatus(OffsetCoords offsetCoords, int value)
 		{
-			int num = offsetCoords.Column + offsetCoords.Row * this.MapWidth;
+			int tileIndex = offsetCoords.Column + offsetCoords.Row * this.MapWidth;
 			LocalEmpireInfo localEmpireInfo = Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo;
 			Cyrotor.Mercury.Simulation.VisibilityStatus status;
 			switch (value)
@@ -211,15 +211,15 @@ namespace Cyrotor.Mercury.Presentation
 				Diagnostics.LogWarning("Not handeld VisibilityStatus Value: " + value);
 				return;
 			}
-			ForceTileStatus item = new ForceTileStatus(status, num, localEmpireInfo.EmpireIndex);
-			int num2 = ((this.visibilityCache != null) ? this.visibilityCache.Length : 0);
+			ForceTileStatus forcedTileStatus = new ForceTileStatus(status, tileIndex, localEmpireInfo.EmpireIndex);
+			int cacheCapacity = ((this.visibilityCache != null) ? this.visibilityCache.Length : 0);
 			// Grows the array by doubling, starting at 1, so appending a change costs amortised
 			// constant time. For example, capacities go 1, 2, 4, 8.
-			if (num2 <= this.visibilityCacheCount)
+			if (cacheCapacity <= this.visibilityCacheCount)
 			{
-				Array.Resize(ref this.visibilityCache, Math.Max(1, num2 * 2));
+				Array.Resize(ref this.visibilityCache, Math.Max(1, cacheCapacity * 2));
 			}
-			this.visibilityCache[this.visibilityCacheCount] = item;
+			this.visibilityCache[this.visibilityCacheCount] = forcedTileStatus;
 			this.visibilityCacheCount++;
 			this.SendVisibilityRequestIFN();
 		}
@@ -231,7 +231,7 @@ namespace Cyrotor.Mercury.Presentation
 		/// </summary>
 		public int GetVisibilityStatus(OffsetCoords offsetCoords)
 		{
-			int num = offsetCoords.Column + offsetCoords.Row * this.MapWidth;
+			int tileIndex = offsetCoords.Column + offsetCoords.Row * this.MapWidth;
 			GameSnapshot.Data presentationData = Snapshots.GameSnapshot.PresentationData;
 			if (!presentationData.IsPresentationFogOfWarEnabled)
 			{
@@ -240,16 +240,16 @@ namespace Cyrotor.Mercury.Presentation
 			LocalEmpireInfo localEmpireInfo = presentationData.LocalEmpireInfo;
 			int visibilityBits = presentationData.EmpireInfo[localEmpireInfo.EmpireIndex].VisibilityBits;
 			int explorationBits = presentationData.EmpireInfo[localEmpireInfo.EmpireIndex].ExplorationBits;
-			int num2 = presentationData.VisibilityInfo.VisibilityMap[num];
-			int num3 = presentationData.VisibilityInfo.ExplorationMap[num];
-			int num4 = presentationData.VisibilityInfo.VisibleByPatrolMap[num];
-			if ((num3 & explorationBits) != 0)
+			int tileVisibility = presentationData.VisibilityInfo.VisibilityMap[tileIndex];
+			int tileExploration = presentationData.VisibilityInfo.ExplorationMap[tileIndex];
+			int tilePatrolVisibility = presentationData.VisibilityInfo.VisibleByPatrolMap[tileIndex];
+			if ((tileExploration & explorationBits) != 0)
 			{
-				if ((num2 & visibilityBits) != 0)
+				if ((tileVisibility & visibilityBits) != 0)
 				{
 					return 255;
 				}
-				if ((num4 & visibilityBits) != 0)
+				if ((tilePatrolVisibility & visibilityBits) != 0)
 				{
 					return 255;
 				}
@@ -264,15 +264,15 @@ namespace Cyrotor.Mercury.Presentation
 		/// </summary>
 		private void CreateOrUpdateVisibilityBuffer()
 		{
-			int num = this.MapWidth * this.MapHeight;
-			if (this.perHexVisibilityBuffer != null && this.perHexVisibilityBuffer.Size != num)
+			int hexCount = this.MapWidth * this.MapHeight;
+			if (this.perHexVisibilityBuffer != null && this.perHexVisibilityBuffer.Size != hexCount)
 			{
 				this.perHexVisibilityBuffer.Release();
 				this.perHexVisibilityBuffer = null;
 			}
 			if (this.perHexVisibilityBuffer == null)
 			{
-				this.perHexVisibilityBuffer = new ReadWriteBuffer1D<VisibilityEntry>($"{base.GetType()}.perHexVisibilityBuffer", num, VisibilityEntry.DefaultValue(), ReadWriteBuffer1DOption.KeepDataInVRAMForReadback);
+				this.perHexVisibilityBuffer = new ReadWriteBuffer1D<VisibilityEntry>($"{base.GetType()}.perHexVisibilityBuffer", hexCount, VisibilityEntry.DefaultValue(), ReadWriteBuffer1DOption.KeepDataInVRAMForReadback);
 				this.perHexVisibilityBuffer.Create();
 				this.ApplyVisibilityBuffer();
 			}
@@ -368,14 +368,14 @@ namespace Cyrotor.Mercury.Presentation
 
 		public int GetBiomeIndex(OffsetCoords offsetCoords)
 		{
-			int num = offsetCoords.Column + offsetCoords.Row * this.MapWidth;
-			return Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.TileInfo[num].Biome;
+			int tileIndex = offsetCoords.Column + offsetCoords.Row * this.MapWidth;
+			return Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.TileInfo[tileIndex].Biome;
 		}
 
 		public int GetElevation(OffsetCoords offsetCoords)
 		{
-			int num = offsetCoords.Column + offsetCoords.Row * this.MapWidth;
-			return Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.TileInfo[num].Elevation;
+			int tileIndex = offsetCoords.Column + offsetCoords.Row * this.MapWidth;
+			return Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.TileInfo[tileIndex].Elevation;
 		}
 
 		public int GetFreeRiverId()
@@ -390,14 +390,14 @@ namespace Cyrotor.Mercury.Presentation
 
 		public bool GetIsAMountain(OffsetCoords offsetCoords)
 		{
-			int num = offsetCoords.Column + offsetCoords.Row * this.MapWidth;
-			return Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.TileInfo[num].HasRidge != 0;
+			int tileIndex = offsetCoords.Column + offsetCoords.Row * this.MapWidth;
+			return Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.TileInfo[tileIndex].HasRidge != 0;
 		}
 
 		public HexagonRiverData GetRiverData(OffsetCoords offsetCoords)
 		{
-			int num = offsetCoords.Column + offsetCoords.Row * this.MapWidth;
-			TileInfo tileInfo = Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.TileInfo[num];
+			int tileIndex = offsetCoords.Column + offsetCoords.Row * this.MapWidth;
+			TileInfo tileInfo = Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.TileInfo[tileIndex];
 			if (tileInfo.RiverIndex != byte.MaxValue)
 			{
 				HexagonRiverData result = default(HexagonRiverData);
@@ -411,8 +411,8 @@ namespace Cyrotor.Mercury.Presentation
 
 		public int GetTerrainTypeIndex(OffsetCoords offsetCoords)
 		{
-			int num = offsetCoords.Column + offsetCoords.Row * this.MapWidth;
-			return Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.TileInfo[num].TerrainType;
+			int tileIndex = offsetCoords.Column + offsetCoords.Row * this.MapWidth;
+			return Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.TileInfo[tileIndex].TerrainType;
 		}
 
 		public bool IsLake(OffsetCoords offsetCoords)
@@ -422,8 +422,8 @@ namespace Cyrotor.Mercury.Presentation
 
 		public int GetTerritoryIndex(OffsetCoords offsetCoords)
 		{
-			int num = offsetCoords.Column + offsetCoords.Row * this.MapWidth;
-			return Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.TileInfo[num].TerritoryIndex;
+			int tileIndex = offsetCoords.Column + offsetCoords.Row * this.MapWidth;
+			return Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.TileInfo[tileIndex].TerritoryIndex;
 		}
 
 		public int GetTerritoryCount()
@@ -458,19 +458,19 @@ namespace Cyrotor.Mercury.Presentation
 		/// </summary>
 		public bool GetMountainData(OffsetCoords offsetCoords, out NeighbourDirection mountainNeighbour0, out NeighbourDirection mountainNeighbour1)
 		{
-			int num = offsetCoords.Column + offsetCoords.Row * this.MapWidth;
-			byte hasRidge = Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.TileInfo[num].HasRidge;
+			int tileIndex = offsetCoords.Column + offsetCoords.Row * this.MapWidth;
+			byte hasRidge = Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.TileInfo[tileIndex].HasRidge;
 			mountainNeighbour0 = (mountainNeighbour1 = NeighbourDirection.Invalid);
 			// Shifts out the mountain flag and keeps the six direction bits.
-			uint num2 = (uint)((int)(hasRidge >> 1) & 0x3F);
-			uint num3 = 0u;
+			uint directionBits = (uint)((int)(hasRidge >> 1) & 0x3F);
+			uint foundNeighbourCount = 0u;
 			for (int i = 0; i < 6; i++)
 			{
-				if (((num2 >> i) & 1) != 0)
+				if (((directionBits >> i) & 1) != 0)
 				{
-					mountainNeighbour0 = ((num3 == 0) ? ((NeighbourDirection)i) : mountainNeighbour0);
-					mountainNeighbour1 = ((num3 == 1) ? ((NeighbourDirection)i) : mountainNeighbour1);
-					num3++;
+					mountainNeighbour0 = ((foundNeighbourCount == 0) ? ((NeighbourDirection)i) : mountainNeighbour0);
+					mountainNeighbour1 = ((foundNeighbourCount == 1) ? ((NeighbourDirection)i) : mountainNeighbour1);
+					foundNeighbourCount++;
 				}
 			}
 			return hasRidge != 0;
@@ -483,17 +483,17 @@ namespace Cyrotor.Mercury.Presentation
 		public bool SetMountainData(OffsetCoords offsetCoords, bool isAMountain, NeighbourDirection mountainNeighbour0, NeighbourDirection mountainNeighbour1)
 		{
 			this.RefreshTileCacheIFN();
-			int num = offsetCoords.Column + offsetCoords.Row * this.MapWidth;
-			byte b = (byte)(isAMountain ? 1 : 0);
+			int tileIndex = offsetCoords.Column + offsetCoords.Row * this.MapWidth;
+			byte ridgeBits = (byte)(isAMountain ? 1 : 0);
 			if (isAMountain && mountainNeighbour0 != NeighbourDirection.Invalid)
 			{
-				b = (byte)(b | (1 << 1 + (int)mountainNeighbour0));
+				ridgeBits = (byte)(ridgeBits | (1 << 1 + (int)mountainNeighbour0));
 			}
 			if (isAMountain && mountainNeighbour1 != NeighbourDirection.Invalid)
 			{
-				b = (byte)(b | (1 << 1 + (int)mountainNeighbour1));
+				ridgeBits = (byte)(ridgeBits | (1 << 1 + (int)mountainNeighbour1));
 			}
-			this.tilesCache[num].HasRidge = b;
+			this.tilesCache[tileIndex].HasRidge = ridgeBits;
 			this.tileCacheEditionCount++;
 			this.SendRequestIFN();
 			return true;
@@ -532,8 +532,8 @@ namespace Cyrotor.Mercury.Presentation
 		public void SetBiomeIndex(OffsetCoords offsetCoords, int biomeIndex)
 		{
 			this.RefreshTileCacheIFN();
-			int num = offsetCoords.Column + offsetCoords.Row * this.MapWidth;
-			this.tilesCache[num].Biome = (byte)biomeIndex;
+			int tileIndex = offsetCoords.Column + offsetCoords.Row * this.MapWidth;
+			this.tilesCache[tileIndex].Biome = (byte)biomeIndex;
 			this.tileCacheEditionCount++;
 			this.SendRequestIFN();
 		}
@@ -541,8 +541,8 @@ namespace Cyrotor.Mercury.Presentation
 		public void SetElevation(OffsetCoords offsetCoords, int elevation)
 		{
 			this.RefreshTileCacheIFN();
-			int num = offsetCoords.Column + offsetCoords.Row * this.MapWidth;
-			this.tilesCache[num].Elevation = (sbyte)elevation;
+			int tileIndex = offsetCoords.Column + offsetCoords.Row * this.MapWidth;
+			this.tilesCache[tileIndex].Elevation = (sbyte)elevation;
 			this.tileCacheEditionCount++;
 			this.SendRequestIFN();
 		}
@@ -553,9 +553,9 @@ namespace Cyrotor.Mercury.Presentation
 		public void SetIsAMountain(OffsetCoords offsetCoords, bool isAMountain)
 		{
 			this.RefreshTileCacheIFN();
-			int num = offsetCoords.Column + offsetCoords.Row * this.MapWidth;
-			ref TileInfo reference = ref this.tilesCache[num];
-			reference.HasRidge = (byte)(isAMountain ? 1 : 0);
+			int tileIndex = offsetCoords.Column + offsetCoords.Row * this.MapWidth;
+			ref TileInfo cachedTile = ref this.tilesCache[tileIndex];
+			cachedTile.HasRidge = (byte)(isAMountain ? 1 : 0);
 			this.tileCacheEditionCount++;
 			this.SendRequestIFN();
 		}
@@ -563,14 +563,14 @@ namespace Cyrotor.Mercury.Presentation
 		public void SetRiverData(OffsetCoords offsetCoords, ref HexagonRiverData riverData)
 		{
 			this.RefreshTileCacheIFN();
-			int num = offsetCoords.Column + offsetCoords.Row * this.MapWidth;
-			ref TileInfo reference = ref this.tilesCache[num];
+			int tileIndex = offsetCoords.Column + offsetCoords.Row * this.MapWidth;
+			ref TileInfo reference = ref this.tilesCache[tileIndex];
 			// A tile that is not a river stores 255 in all three river fields. GetRiverData treats
 			// RiverIndex 255 as no river.
 			reference.RiverIndex = (riverData.IsARiver ? ((byte)riverData.Index) : byte.MaxValue);
-			ref TileInfo reference2 = ref this.tilesCache[num];
+			ref TileInfo reference2 = ref this.tilesCache[tileIndex];
 			reference2.RiverDistance = (riverData.IsARiver ? ((byte)riverData.Distance) : byte.MaxValue);
-			ref TileInfo reference3 = ref this.tilesCache[num];
+			ref TileInfo reference3 = ref this.tilesCache[tileIndex];
 			reference3.RiverDownstream = (riverData.IsARiver ? ((byte)riverData.Downstream) : byte.MaxValue);
 			this.tileCacheEditionCount++;
 			this.SendRequestIFN();
@@ -579,8 +579,8 @@ namespace Cyrotor.Mercury.Presentation
 		public void SetTerrainTypeIndex(OffsetCoords offsetCoords, int terrainTypeIndex)
 		{
 			this.RefreshTileCacheIFN();
-			int num = offsetCoords.Column + offsetCoords.Row * this.MapWidth;
-			this.tilesCache[num].TerrainType = (byte)terrainTypeIndex;
+			int tileIndex = offsetCoords.Column + offsetCoords.Row * this.MapWidth;
+			this.tilesCache[tileIndex].TerrainType = (byte)terrainTypeIndex;
 			this.tileCacheEditionCount++;
 			this.SendRequestIFN();
 		}
@@ -592,12 +592,12 @@ namespace Cyrotor.Mercury.Presentation
 		public void SetTerritoryIndex(OffsetCoords offsetCoords, int territoryIndex)
 		{
 			this.RefreshTileCacheIFN();
-			int num = offsetCoords.ToBufferIndex((int)this.constHexBufferWidth);
-			int territoryIndex2 = this.tilesCache[num].TerritoryIndex;
-			if (territoryIndex2 != territoryIndex)
+			int tileIndex = offsetCoords.ToBufferIndex((int)this.constHexBufferWidth);
+			int previousTerritoryIndex = this.tilesCache[tileIndex].TerritoryIndex;
+			if (previousTerritoryIndex != territoryIndex)
 			{
-				this.tilesCache[num].TerritoryIndex = (short)territoryIndex;
-				this.territoryDatabase.SetHexagonTerritory(offsetCoords, territoryIndex2, territoryIndex);
+				this.tilesCache[tileIndex].TerritoryIndex = (short)territoryIndex;
+				this.territoryDatabase.SetHexagonTerritory(offsetCoords, previousTerritoryIndex, territoryIndex);
 				this.tileCacheEditionCount++;
 				this.SendRequestIFN();
 			}
@@ -609,19 +609,19 @@ namespace Cyrotor.Mercury.Presentation
 		public void SetNaturalWonderData(OffsetCoords offsetCoords, HexagonNaturalWonderData value)
 		{
 			this.RefreshTileCacheIFN();
-			int num = offsetCoords.Column + offsetCoords.Row * this.MapWidth;
-			byte b = (byte)((value.LocalPosition == NeighbourDirection.Invalid) ? 0 : (1 + value.LocalPosition));
-			byte num2 = (byte)value.NaturalWonderIndex;
-			this.tilesCache[num].SetNaturalWonderData(value.IsANaturalWonder, num2, b);
+			int tileIndex = offsetCoords.Column + offsetCoords.Row * this.MapWidth;
+			byte localPositionCode = (byte)((value.LocalPosition == NeighbourDirection.Invalid) ? 0 : (1 + value.LocalPosition));
+			byte naturalWonderIndex = (byte)value.NaturalWonderIndex;
+			this.tilesCache[tileIndex].SetNaturalWonderData(value.IsANaturalWonder, naturalWonderIndex, localPositionCode);
 			this.tileCacheEditionCount++;
 			this.SendRequestIFN();
 		}
 
 		public HexagonNaturalWonderData GetNaturalWonderData(OffsetCoords offsetCoords)
 		{
-			int num = offsetCoords.Column + offsetCoords.Row * this.MapWidth;
-			byte naturalWonderDirection = Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.TileInfo[num].GetNaturalWonderDirection();
-			byte naturalWonderDefinitionIndex = Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.TileInfo[num].GetNaturalWonderDefinitionIndex();
+			int tileIndex = offsetCoords.Column + offsetCoords.Row * this.MapWidth;
+			byte naturalWonderDirection = Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.TileInfo[tileIndex].GetNaturalWonderDirection();
+			byte naturalWonderDefinitionIndex = Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.TileInfo[tileIndex].GetNaturalWonderDefinitionIndex();
 			HexagonNaturalWonderData result = default(HexagonNaturalWonderData);
 			result.NaturalWonderIndex = naturalWonderDefinitionIndex;
 			// Both 0 and 255 decode to no position. Any other value is 1 + direction, the encoding
@@ -671,15 +671,14 @@ namespace Cyrotor.Mercury.Presentation
 		public void SetHexagonLandmark(OffsetCoords offsetCoords, int landmarkIndex)
 		{
 			this.RefreshTileCacheIFN();
-			int num = offsetCoords.ToBufferIndex((int)this.constHexBufferWidth);
-			byte b = this.tilesCache[num].LandmarkIndex;
-			int num2 = ((b == byte.MaxValue) ? (-1) : ((int)b));
-			int num3 = num2;
-			if (num3 != landmarkIndex)
+			int tileIndex = offsetCoords.ToBufferIndex((int)this.constHexBufferWidth);
+			byte storedLandmarkIndex = this.tilesCache[tileIndex].LandmarkIndex;
+			int previousLandmarkIndex = ((storedLandmarkIndex == byte.MaxValue) ? (-1) : ((int)storedLandmarkIndex));
+			if (previousLandmarkIndex != landmarkIndex)
 			{
-				ref TileInfo reference = ref this.tilesCache[num];
-				reference.LandmarkIndex = ((landmarkIndex < 0) ? byte.MaxValue : ((byte)landmarkIndex));
-				this.landmarkDatabase.SetHexagonLandmark(offsetCoords, num3, landmarkIndex);
+				ref TileInfo cachedTile = ref this.tilesCache[tileIndex];
+				cachedTile.LandmarkIndex = ((landmarkIndex < 0) ? byte.MaxValue : ((byte)landmarkIndex));
+				this.landmarkDatabase.SetHexagonLandmark(offsetCoords, previousLandmarkIndex, landmarkIndex);
 				this.tileCacheEditionCount++;
 				this.SendRequestIFN();
 			}
@@ -856,9 +855,9 @@ namespace Cyrotor.Mercury.Presentation
 			if (this.biomeNames == null)
 			{
 				BiomeDefinition[] biomeDefinitions = Snapshots.WorldSnapshot.PresentationData.BiomeDefinitions;
-				int num = ((biomeDefinitions != null) ? biomeDefinitions.Length : 0);
-				this.biomeNames = new string[num];
-				for (int i = 0; i < num; i++)
+				int biomeCount = ((biomeDefinitions != null) ? biomeDefinitions.Length : 0);
+				this.biomeNames = new string[biomeCount];
+				for (int i = 0; i < biomeCount; i++)
 				{
 					this.biomeNames[i] = biomeDefinitions[i].name.Replace("Biome_", string.Empty);
 				}
@@ -871,9 +870,9 @@ namespace Cyrotor.Mercury.Presentation
 			if (this.terrainTypeNames == null)
 			{
 				TerrainTypeDefinition[] terrainTypeDefinitions = Snapshots.WorldSnapshot.PresentationData.TerrainTypeDefinitions;
-				int num = ((terrainTypeDefinitions != null) ? terrainTypeDefinitions.Length : 0);
-				this.terrainTypeNames = new string[num];
-				for (int i = 0; i < num; i++)
+				int terrainTypeCount = ((terrainTypeDefinitions != null) ? terrainTypeDefinitions.Length : 0);
+				this.terrainTypeNames = new string[terrainTypeCount];
+				for (int i = 0; i < terrainTypeCount; i++)
 				{
 					this.terrainTypeNames[i] = terrainTypeDefinitions[i].name.Replace("TerrainType_", string.Empty);
 				}
@@ -886,9 +885,9 @@ namespace Cyrotor.Mercury.Presentation
 			if (this.naturalWonderNames == null)
 			{
 				NaturalWonderDefinition[] naturalWonderDefinitions = Snapshots.WorldSnapshot.PresentationData.NaturalWonderDefinitions;
-				int num = ((naturalWonderDefinitions != null) ? naturalWonderDefinitions.Length : 0);
-				this.naturalWonderNames = new string[num];
-				for (int i = 0; i < num; i++)
+				int naturalWonderCount = ((naturalWonderDefinitions != null) ? naturalWonderDefinitions.Length : 0);
+				this.naturalWonderNames = new string[naturalWonderCount];
+				for (int i = 0; i < naturalWonderCount; i++)
 				{
 					this.naturalWonderNames[i] = naturalWonderDefinitions[i].name.Replace("NaturalWonder_", string.Empty);
 				}
@@ -901,9 +900,9 @@ namespace Cyrotor.Mercury.Presentation
 			if (this.landmarkDefinitionNames == null)
 			{
 				LandmarkDefinition[] values = Databases.GetDatabase<LandmarkDefinition>().GetValues();
-				int num = ((values != null) ? values.Length : 0);
-				Array.Resize(ref this.landmarkDefinitionNames, num);
-				for (int i = 0; i < num; i++)
+				int landmarkDefinitionCount = ((values != null) ? values.Length : 0);
+				Array.Resize(ref this.landmarkDefinitionNames, landmarkDefinitionCount);
+				for (int i = 0; i < landmarkDefinitionCount; i++)
 				{
 					this.landmarkDefinitionNames[i] = values[i].name;
 				}
@@ -938,16 +937,16 @@ namespace Cyrotor.Mercury.Presentation
 			}
 			int worldWidth = Snapshots.WorldSnapshot.PresentationData.WorldWidth;
 			// The loop stops before index 0, so tile 0 never has its road data set.
-			for (int num = tileTransits.Length - 1; num > 0; num--)
+			for (int tileIndex = tileTransits.Length - 1; tileIndex > 0; tileIndex--)
 			{
-				if (tileTransits[num].RoadData >= 0)
+				if (tileTransits[tileIndex].RoadData >= 0)
 				{
 					OffsetCoords offsetCoords = default(OffsetCoords);
 					// Splits the flat index into row and column. For example, with width 80, index
 					// 165 becomes row 2, column 5.
-					offsetCoords.Row = num / worldWidth;
-					offsetCoords.Column = num - offsetCoords.Row * worldWidth;
-					this.worldMapFeedbackProvider.SetRoadData(offsetCoords, tileTransits[num].RoadData);
+					offsetCoords.Row = tileIndex / worldWidth;
+					offsetCoords.Column = tileIndex - offsetCoords.Row * worldWidth;
+					this.worldMapFeedbackProvider.SetRoadData(offsetCoords, tileTransits[tileIndex].RoadData);
 				}
 			}
 			this.synchronizeNecessary = true;
@@ -959,10 +958,10 @@ namespace Cyrotor.Mercury.Presentation
 		/// </summary>
 		public override void SynchronizeMapData()
 		{
-			string[] array = this.GetBiomeNames();
-			string[] array2 = this.GetTerrainTypeNames();
-			int num = array.Length;
-			int num2 = array2.Length;
+			string[] loadedBiomeNames = this.GetBiomeNames();
+			string[] loadedTerrainTypeNames = this.GetTerrainTypeNames();
+			int biomeCount = loadedBiomeNames.Length;
+			int terrainTypeCount = loadedTerrainTypeNames.Length;
 			if (this.computeShaderSettingsLoaded.SynchronizeMapDataComputeShader.IsValid)
 			{
 				this.computeShaderSettingsLoaded.SynchronizeMapDataComputeShader.SetFrontBuffer(ShaderIds.TileInfoBuffer, ShaderNames.TileInfoBuffer, this.tileInfoBuffer, ComputeShaderMaterial.SetUniformOptions.FrontAndBackKeywords);
@@ -982,9 +981,9 @@ namespace Cyrotor.Mercury.Presentation
 		/// </summary>
 		protected override bool ResolveDependencies()
 		{
-			bool num = base.ResolveDependencies();
-			bool flag = Snapshots.WorldSnapshot != null && Snapshots.WorldSnapshot.PresentationData != null && Snapshots.WorldSnapshot.PresentationData.WorldWidth > 0 && Snapshots.WorldSnapshot.PresentationData.WorldHeight > 0;
-			if (flag)
+			bool isBaseResolved = base.ResolveDependencies();
+			bool isSyncDataReady = Snapshots.WorldSnapshot != null && Snapshots.WorldSnapshot.PresentationData != null && Snapshots.WorldSnapshot.PresentationData.WorldWidth > 0 && Snapshots.WorldSnapshot.PresentationData.WorldHeight > 0;
+			if (isSyncDataReady)
 			{
 				this.constHexBufferWidth = (uint)Snapshots.WorldSnapshot.PresentationData.WorldWidth;
 				this.constHexBufferHeight = (uint)Snapshots.WorldSnapshot.PresentationData.WorldHeight;
@@ -995,13 +994,13 @@ namespace Cyrotor.Mercury.Presentation
 				}
 			}
 			this.worldMapFeedbackProvider = this.worldMapFeedbackProvider ?? new HexMapFeedbackProvider();
-			bool flag2 = this.worldMapFeedbackProvider != null && this.worldMapFeedbackProvider.DependenciesResolved();
-			bool flag3 = num && flag && flag2;
-			if (!flag3 && RenderContextAccess.WarnAboutFailedDependencies > 0)
+			bool isFeedbackProviderResolved = this.worldMapFeedbackProvider != null && this.worldMapFeedbackProvider.DependenciesResolved();
+			bool isResolved = isBaseResolved && isSyncDataReady && isFeedbackProviderResolved;
+			if (!isResolved && RenderContextAccess.WarnAboutFailedDependencies > 0)
 			{
-				Diagnostics.Log("    Unable to resolve {0} dependencies. baseResolved [{1}], syncDataReady [{2}] worldMapFeedbackProvider S[{2}] ", base.GetType(), num ? "Ok" : "NOK", flag ? "Ok" : "NOK", flag2 ? "Ok" : "NOK");
+				Diagnostics.Log("    Unable to resolve {0} dependencies. baseResolved [{1}], syncDataReady [{2}] worldMapFeedbackProvider S[{2}] ", base.GetType(), isBaseResolved ? "Ok" : "NOK", isSyncDataReady ? "Ok" : "NOK", isFeedbackProviderResolved ? "Ok" : "NOK");
 			}
-			return flag3;
+			return isResolved;
 		}
 
 		/// <summary>
