@@ -696,15 +696,15 @@ namespace Cyrotor.Mercury.Session {
 				}
 			}
 			if (e.SessionChangeAction == SessionChangeAction.Hosting && base.SessionMode == SessionMode.SinglePlayer) {
-				IEnumerator<SessionSlot> enumerator = this.Slots.GetEnumerator();
+				IEnumerator<SessionSlot> slotEnumerator = this.Slots.GetEnumerator();
 				try {
-					while (enumerator.MoveNext()) {
-						SessionSlot sessionSlot = enumerator.Current;
+					while (slotEnumerator.MoveNext()) {
+						SessionSlot sessionSlot = slotEnumerator.Current;
 						sessionSlot.IsLocked = false;
 					}
 				} finally {
-					if (enumerator != null) {
-						enumerator.Dispose();
+					if (slotEnumerator != null) {
+						slotEnumerator.Dispose();
 					}
 				}
 			}
@@ -1245,8 +1245,8 @@ namespace Cyrotor.Mercury.Session {
 					int downloadableContents = 0;
 					if (int.TryParse(e.Value, out downloadableContents)) {
 						foreach (DownloadableContent downloadableContent in service) {
-							int flag = 1 << downloadableContent.Number;
-							if ((downloadableContents & flag) != 0) {
+							int dlcBit = 1 << downloadableContent.Number;
+							if ((downloadableContents & dlcBit) != 0) {
 								downloadableContent.Accessibility |= DownloadableContentAccessibility.Shared;
 							} else {
 								downloadableContent.Accessibility &= ~DownloadableContentAccessibility.Shared;
@@ -1340,16 +1340,16 @@ namespace Cyrotor.Mercury.Session {
 				this.SendChatMessage(ChatEncoding.QueryColorResponse.Encode(slot.Index, slot.ColorIndex, false));
 				return;
 			}
-			IEnumerator<SessionSlot> enumerator = this.Slots.GetEnumerator();
+			IEnumerator<SessionSlot> slotEnumerator = this.Slots.GetEnumerator();
 			try {
-				while (enumerator.MoveNext()) {
-					SessionSlot current = enumerator.Current;
-					if (current != slot && current.ColorIndex == colorIndex) {
-						if (current.AssignedUser == null || (current.AssignedUser == base.LocalMember && slot.AssignedUser == null)) {
+				while (slotEnumerator.MoveNext()) {
+					SessionSlot otherSlot = slotEnumerator.Current;
+					if (otherSlot != slot && otherSlot.ColorIndex == colorIndex) {
+						if (otherSlot.AssignedUser == null || (otherSlot.AssignedUser == base.LocalMember && slot.AssignedUser == null)) {
 							if (saveInRegistry) {
-								Application.Registry.SetValue(string.Format(Registers.SlotColorName, current.Index), slot.ColorIndex.ToString());
+								Application.Registry.SetValue(string.Format(Registers.SlotColorName, otherSlot.Index), slot.ColorIndex.ToString());
 							}
-							current.ColorIndex = slot.ColorIndex;
+							otherSlot.ColorIndex = slot.ColorIndex;
 							break;
 						}
 						this.SendChatMessage(ChatEncoding.QueryColorResponse.Encode(slot.Index, slot.ColorIndex, false));
@@ -1357,8 +1357,8 @@ namespace Cyrotor.Mercury.Session {
 					}
 				}
 			} finally {
-				if (enumerator != null) {
-					enumerator.Dispose();
+				if (slotEnumerator != null) {
+					slotEnumerator.Dispose();
 				}
 			}
 			if (saveInRegistry) {
@@ -1382,13 +1382,13 @@ namespace Cyrotor.Mercury.Session {
 				return;
 			}
 			if (factionDefinition.IsExclusive) {
-				IEnumerator<SessionSlot> enumerator = this.Slots.GetEnumerator();
+				IEnumerator<SessionSlot> slotEnumerator = this.Slots.GetEnumerator();
 				try {
-					while (enumerator.MoveNext()) {
-						SessionSlot current = enumerator.Current;
-						if (current != slot && current.FactionName == newFactionName) {
-							if (current.AssignedUser == null || (current.AssignedUser == base.LocalMember && slot.AssignedUser == null)) {
-								current.FactionName = slot.FactionName;
+					while (slotEnumerator.MoveNext()) {
+						SessionSlot otherSlot = slotEnumerator.Current;
+						if (otherSlot != slot && otherSlot.FactionName == newFactionName) {
+							if (otherSlot.AssignedUser == null || (otherSlot.AssignedUser == base.LocalMember && slot.AssignedUser == null)) {
+								otherSlot.FactionName = slot.FactionName;
 								break;
 							}
 							this.SendChatMessage(ChatEncoding.QueryFactionResponse.Encode(slot.Index, slot.FactionName.ToString(), false));
@@ -1396,8 +1396,8 @@ namespace Cyrotor.Mercury.Session {
 						}
 					}
 				} finally {
-					if (enumerator != null) {
-						enumerator.Dispose();
+					if (slotEnumerator != null) {
+						slotEnumerator.Dispose();
 					}
 				}
 			}
@@ -1450,15 +1450,15 @@ namespace Cyrotor.Mercury.Session {
 				Diagnostics.LogError(string.Format("Could not find EmpireSymbol '{0}'", newSymbolName));
 				return;
 			}
-			using (IEnumerator<SessionSlot> enumerator = this.Slots.GetEnumerator()) {
-				while (enumerator.MoveNext()) {
-					SessionSlot current = enumerator.Current;
-					if (current != slot && current.EmpireSymbol == newSymbolName) {
-						if (current.AssignedUser == null || (current.AssignedUser == base.LocalMember && slot.AssignedUser == null)) {
+			using (IEnumerator<SessionSlot> slotEnumerator = this.Slots.GetEnumerator()) {
+				while (slotEnumerator.MoveNext()) {
+					SessionSlot otherSlot = slotEnumerator.Current;
+					if (otherSlot != slot && otherSlot.EmpireSymbol == newSymbolName) {
+						if (otherSlot.AssignedUser == null || (otherSlot.AssignedUser == base.LocalMember && slot.AssignedUser == null)) {
 							if (saveInRegistry) {
-								Application.Registry.SetValue<StaticString>(string.Format(Registers.SlotEmpireSymbolName, current.Index), slot.EmpireSymbol);
+								Application.Registry.SetValue<StaticString>(string.Format(Registers.SlotEmpireSymbolName, otherSlot.Index), slot.EmpireSymbol);
 							}
-							current.EmpireSymbol = slot.EmpireSymbol;
+							otherSlot.EmpireSymbol = slot.EmpireSymbol;
 							break;
 						}
 						this.SendChatMessage(ChatEncoding.QueryEmpireSymbolResponse.Encode(slot.Index, slot.EmpireSymbol.ToString(), false));
@@ -1584,10 +1584,10 @@ namespace Cyrotor.Mercury.Session {
 				foreach (DownloadableContent downloadableContent in from d in service
 				where d.Sharing == DownloadableContentSharing.SharedByClient
 				select d) {
-					int flag = 1 << downloadableContent.Number;
+					int dlcBit = 1 << downloadableContent.Number;
 					foreach (SessionSlot sessionSlot in this.Slots) {
-						if ((sessionSlot.DownloadableContents & flag) != 0) {
-							sharedByClients |= flag;
+						if ((sessionSlot.DownloadableContents & dlcBit) != 0) {
+							sharedByClients |= dlcBit;
 							break;
 						}
 					}
@@ -1618,23 +1618,23 @@ namespace Cyrotor.Mercury.Session {
 					{
 						return ChatMessageHookResult.Reject;
 					}
-					string[] array = message.Split(String.Separators);
-					if (array.Length == 1)
+					string[] messageParts = message.Split(String.Separators);
+					if (messageParts.Length == 1)
 					{
 						message = service.Localize(message) ?? message;
 					}
 					else
 					{
-						LocalizedStringParameter[] parameters = new LocalizedStringParameter[array.Length - 1];
+						LocalizedStringParameter[] parameters = new LocalizedStringParameter[messageParts.Length - 1];
 						for (int i = 0; i < parameters.Length; i++)
 						{
 							parameters[i] = new LocalizedStringParameter
 							{
-								StringValue = array[i + 1]
+								StringValue = messageParts[i + 1]
 							};
 						}
 
-						message = service.Localize(array[0], parameters) ?? message;
+						message = service.Localize(messageParts[0], parameters) ?? message;
 					}
 				}
 
