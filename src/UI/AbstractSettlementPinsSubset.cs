@@ -184,11 +184,11 @@ namespace Cyrotor.Mercury.UI
 		protected sealed override void SetPinPosition(IPin pin, int dataIndex, ref Vector3 worldPosition, ref Vector2 screenPosition, Camera camera)
 		{
 			AbstractSettlementPin abstractSettlementPin = (AbstractSettlementPin)pin;
-			float a = Vector3.Distance(camera.transform.position, worldPosition);
-			float pinLineHeight = pinLineHeightFactor / a;
-			float num = offsetFactor / a;
+			float cameraDistance = Vector3.Distance(camera.transform.position, worldPosition);
+			float pinLineHeight = pinLineHeightFactor / cameraDistance;
+			float pinOffset = offsetFactor / cameraDistance;
 			abstractSettlementPin.PinLineHeight = pinLineHeight;
-			abstractSettlementPin.UITransform.Position2D = screenPosition + new Vector2(num, 0f - num);
+			abstractSettlementPin.UITransform.Position2D = screenPosition + new Vector2(pinOffset, 0f - pinOffset);
 		}
 
 		protected override void OnPinShown(IPin pin, ref PinCache pinCache, bool instant)

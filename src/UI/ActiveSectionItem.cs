@@ -104,9 +104,9 @@ namespace Cyrotor.Mercury.UI
 			// Width of one graduation: the table width, minus the gaps between the range+1 cells,
 			// shared among those cells. For a width of 300, range 4 and spacing 5 that is
 			// round(280 / 5) = 56, and the step between cells is 61.
-			float num = Mathf.Round((this.SectionsTableWidth - this.IdeologicalAxisRange * spacing) / (this.IdeologicalAxisRange + 1f));
-			float num2 = num + spacing;
-			int num3 = currentValue - this.axisMinValue;
+			float graduationWidth = Mathf.Round((this.SectionsTableWidth - this.IdeologicalAxisRange * spacing) / (this.IdeologicalAxisRange + 1f));
+			float graduationStep = graduationWidth + spacing;
+			int activeGraduationIndex = currentValue - this.axisMinValue;
 			if (this.oldGraduation != null)
 			{
 				this.oldGraduation.VisibleSelf = false;
@@ -114,16 +114,16 @@ namespace Cyrotor.Mercury.UI
 				// moves to the preview value.
 				if (previewValue >= this.axisMinValue)
 				{
-					int num4 = num3;
-					num3 = previewValue - this.axisMinValue;
-					this.oldGraduation.X = (float)num4 * num2;
-					this.oldGraduation.Width = num;
+					int oldGraduationIndex = activeGraduationIndex;
+					activeGraduationIndex = previewValue - this.axisMinValue;
+					this.oldGraduation.X = (float)oldGraduationIndex * graduationStep;
+					this.oldGraduation.Width = graduationWidth;
 					this.oldGraduation.VisibleSelf = true;
 				}
 			}
-			this.activeGraduation.X = (float)num3 * num2;
-			this.activeGraduation.Width = num;
-			this.ComputeHighlightAnimationValues(num2);
+			this.activeGraduation.X = (float)activeGraduationIndex * graduationStep;
+			this.activeGraduation.Width = graduationWidth;
+			this.ComputeHighlightAnimationValues(graduationStep);
 			this.RefreshHighlight(true);
 		}
 
@@ -131,9 +131,9 @@ namespace Cyrotor.Mercury.UI
 		{
 			// The mask is animated only when its target differs from where it already stands, so
 			// repeated calls do not restart the animation.
-			float value = this.ShouldHighlightPreview ? this.highlightPreviewPosition : this.highlightActivePosition;
-			float value2 = this.ShouldHighlightPreview ? this.highlightPreviewWidth : this.highlightActiveWidth;
-			if (!Mathf.Approximately(this.maskTransform.X, value) || !Mathf.Approximately(this.maskTransform.Width, value2))
+			float targetPosition = this.ShouldHighlightPreview ? this.highlightPreviewPosition : this.highlightActivePosition;
+			float targetWidth = this.ShouldHighlightPreview ? this.highlightPreviewWidth : this.highlightActiveWidth;
+			if (!Mathf.Approximately(this.maskTransform.X, targetPosition) || !Mathf.Approximately(this.maskTransform.Width, targetWidth))
 			{
 				if (this.ShouldHighlightPreview)
 				{

@@ -38,13 +38,13 @@ namespace Cyrotor.Mercury.UI
 		protected override void Refresh()
 		{
 			base.Refresh();
-			ref ArmyStealTerritoryActionInfo ptr = ref base.PresentationInfoRef;
+			ref ArmyStealTerritoryActionInfo stealTerritoryInfo = ref base.PresentationInfoRef;
 			// One is added so the countdown includes the current turn; with 3 turns to steal,
 			// started on turn 10 and now on turn 11, the label reads 3/4.
-			int num = ptr.NumberOfTurnsToStealTerritory + 1;
+			int totalTurnCount = stealTerritoryInfo.NumberOfTurnsToStealTerritory + 1;
 			int currentTurn = Snapshots.GameSnapshot.PresentationData.CurrentTurn;
-			int num2 = ptr.TurnAtStart - currentTurn + num;
-			this.turnCounterLabel.Text = Utils.FormatUtils.FormatDuration(Utils.FormatUtils.FormatRatio(num2, num));
+			int remainingTurnCount = stealTerritoryInfo.TurnAtStart - currentTurn + totalTurnCount;
+			this.turnCounterLabel.Text = Utils.FormatUtils.FormatDuration(Utils.FormatUtils.FormatRatio(remainingTurnCount, totalTurnCount));
 		}
 
 		[SerializeField]
