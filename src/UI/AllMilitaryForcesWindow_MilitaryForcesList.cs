@@ -166,37 +166,37 @@ namespace Cyrotor.Mercury.UI
 
 		/// <summary>
 		/// Reuses the entry already showing the same GUID and binds a pooled entry only for new
-		/// armies. Entries before num are the ones kept this pass; matches are searched from num
+		/// armies. Entries before keptItemCount are the ones kept this pass; matches are searched from keptItemCount
 		/// onward.
 		/// </summary>
 		public void Refresh(ArrayWithFrame<ArmyInfoWithUnits> armyInfos, int numberOfArmies)
 		{
-			int num = 0;
+			int keptItemCount = 0;
 			for (int i = 0; i < numberOfArmies; i++)
 			{
-				ref ArmyInfoWithUnits reference = ref armyInfos.Data[i];
-				AllMilitaryForcesWindow_MilitaryForceItem allMilitaryForcesWindow_MilitaryForceItem = null;
-				int num2 = IndexOfMilitaryForceItem(reference.SimulationEntityGUID, startingIndex: num);
-				if (num2 >= 0)
+				ref ArmyInfoWithUnits armyInfo = ref armyInfos.Data[i];
+				AllMilitaryForcesWindow_MilitaryForceItem militaryForceItem = null;
+				int existingItemIndex = IndexOfMilitaryForceItem(armyInfo.SimulationEntityGUID, startingIndex: keptItemCount);
+				if (existingItemIndex >= 0)
 				{
-					allMilitaryForcesWindow_MilitaryForceItem = currentMilitaryForceItems[num2];
-					// The old slot is nulled rather than removed, so indices after num stay valid
+					militaryForceItem = currentMilitaryForceItems[existingItemIndex];
+					// The old slot is nulled rather than removed, so indices after keptItemCount stay valid
 					// during this pass, and the entry cannot be matched twice.
-					currentMilitaryForceItems[num2] = null;
-					allMilitaryForcesWindow_MilitaryForceItem.Refresh(ref reference);
+					currentMilitaryForceItems[existingItemIndex] = null;
+					militaryForceItem.Refresh(ref armyInfo);
 				}
 				else
 				{
-					allMilitaryForcesWindow_MilitaryForceItem = militaryForceItemsPool.GetOrCreateItem(false);
-					allMilitaryForcesWindow_MilitaryForceItem.Bind(ref reference);
+					militaryForceItem = militaryForceItemsPool.GetOrCreateItem(false);
+					militaryForceItem.Bind(ref armyInfo);
 				}
 				// Inserting shifts the remaining unclaimed entries right. For example, with 3 old
 				// entries and 2 armies, the list ends up as the 2 kept entries followed by the old
 				// ones, which are released from index 2.
-				currentMilitaryForceItems.Insert(num++, allMilitaryForcesWindow_MilitaryForceItem);
+				currentMilitaryForceItems.Insert(keptItemCount++, militaryForceItem);
 
 			}
-			ReleaseMilitaryForceItems(num);
+			ReleaseMilitaryForceItems(keptItemCount);
 			SortMilitaryForceItems();
 		}
 
@@ -205,27 +205,27 @@ namespace Cyrotor.Mercury.UI
 		/// </summary>
 		public void Refresh(ArrayWithFrame<SquadronInfoWithUnits> squadronInfos, int numberOfSquadrons)
 		{
-			int num = 0;
+			int keptItemCount = 0;
 			for (int i = 0; i < numberOfSquadrons; i++)
 			{
-				ref SquadronInfoWithUnits reference = ref squadronInfos.Data[i];
-				AllMilitaryForcesWindow_MilitaryForceItem allMilitaryForcesWindow_MilitaryForceItem = null;
-				int num2 = IndexOfMilitaryForceItem(reference.SimulationEntityGUID, startingIndex: num);
-				if (num2 >= 0)
+				ref SquadronInfoWithUnits squadronInfo = ref squadronInfos.Data[i];
+				AllMilitaryForcesWindow_MilitaryForceItem militaryForceItem = null;
+				int existingItemIndex = IndexOfMilitaryForceItem(squadronInfo.SimulationEntityGUID, startingIndex: keptItemCount);
+				if (existingItemIndex >= 0)
 				{
-					allMilitaryForcesWindow_MilitaryForceItem = currentMilitaryForceItems[num2];
-					currentMilitaryForceItems[num2] = null;
-					allMilitaryForcesWindow_MilitaryForceItem.Refresh(ref reference);
+					militaryForceItem = currentMilitaryForceItems[existingItemIndex];
+					currentMilitaryForceItems[existingItemIndex] = null;
+					militaryForceItem.Refresh(ref squadronInfo);
 				}
 				else
 				{
-					allMilitaryForcesWindow_MilitaryForceItem = militaryForceItemsPool.GetOrCreateItem(false);
-					allMilitaryForcesWindow_MilitaryForceItem.Bind(ref reference);
+					militaryForceItem = militaryForceItemsPool.GetOrCreateItem(false);
+					militaryForceItem.Bind(ref squadronInfo);
 				}
-				currentMilitaryForceItems.Insert(num++, allMilitaryForcesWindow_MilitaryForceItem);
+				currentMilitaryForceItems.Insert(keptItemCount++, militaryForceItem);
 
 			}
-			ReleaseMilitaryForceItems(num);
+			ReleaseMilitaryForceItems(keptItemCount);
 			SortMilitaryForceItems();
 		}
 
@@ -244,17 +244,17 @@ namespace Cyrotor.Mercury.UI
 			}
 			// Equal values fall back to comparing GUIDs, so the order stays stable between
 			// refreshes.
-			int num = MilitaryForceComparersPerSort[(int)allMilitaryForcesWindow.CurrentSort]?.Invoke(lhs, rhs) ?? 0;
-			if (num == 0)
+			int comparison = MilitaryForceComparersPerSort[(int)allMilitaryForcesWindow.CurrentSort]?.Invoke(lhs, rhs) ?? 0;
+			if (comparison == 0)
 			{
-				num = lhs.Cache.SimulationEntityGUID.CompareTo(rhs.Cache.SimulationEntityGUID);
+				comparison = lhs.Cache.SimulationEntityGUID.CompareTo(rhs.Cache.SimulationEntityGUID);
 			}
 			if (allMilitaryForcesWindow.DescendingToggleState)
 			{
 				// Descending flips the whole result, including the GUID tie-break.
-				num *= -1;
+				comparison *= -1;
 			}
-			return num;
+			return comparison;
 		}
 	}
 }

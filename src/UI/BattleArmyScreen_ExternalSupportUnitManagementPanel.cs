@@ -114,30 +114,30 @@ namespace Cyrotor.Mercury.UI
 
 		public void Refresh(BattleExternalSupportSnapshot.Data externalSupportData, ref BattleExternalSupport selectedBattleExternalSupport, ListOfStruct<BattleExternalUnit> selectedExternalUnits)
 		{
-			int num = (selectedExternalUnits != null) ? selectedExternalUnits.Length : 0;
-			bool flag = num > 0;
-			bool flag2 = num == 1;
-			bool flag3 = flag && !flag2;
+			int selectedUnitCount = (selectedExternalUnits != null) ? selectedExternalUnits.Length : 0;
+			bool hasSelection = selectedUnitCount > 0;
+			bool isSingleSelection = selectedUnitCount == 1;
+			bool isMultipleSelection = hasSelection && !isSingleSelection;
 			// The content animation replays only when coming from zero or one selected unit;
 			// changing between multiple counts (e.g. 3 to 4) keeps it still.
-			if (previousNumberOfSelectedUnits != num && previousNumberOfSelectedUnits <= 1)
+			if (previousNumberOfSelectedUnits != selectedUnitCount && previousNumberOfSelectedUnits <= 1)
 			{
 				contentShowable.Hide(true);
 				contentShowable.Show(false);
 			}
-			selectUnitsAdvice.UITransform.VisibleSelf = !flag;
-			title.UITransform.VisibleSelf = flag2;
-			availableUnitActionsLabel.UITransform.VisibleSelf = flag3;
-			numberOfSelectedUnits.UITransform.VisibleSelf = flag3;
-			classAndSpecialty.UITransform.VisibleSelf = flag2;
-			statsAndStatusLayout.UITransform.VisibleSelf = flag2;
-			closeButton.UITransform.VisibleSelf = flag;
+			selectUnitsAdvice.UITransform.VisibleSelf = !hasSelection;
+			title.UITransform.VisibleSelf = isSingleSelection;
+			availableUnitActionsLabel.UITransform.VisibleSelf = isMultipleSelection;
+			numberOfSelectedUnits.UITransform.VisibleSelf = isMultipleSelection;
+			classAndSpecialty.UITransform.VisibleSelf = isSingleSelection;
+			statsAndStatusLayout.UITransform.VisibleSelf = isSingleSelection;
+			closeButton.UITransform.VisibleSelf = hasSelection;
 			// Actions are only offered for supports owned by the local empire.
-			unitActionsPanel.UITransform.VisibleSelf = (selectedBattleExternalSupport.EmpireIndex == Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex && flag);
-			previousNumberOfSelectedUnits = num;
-			if (flag)
+			unitActionsPanel.UITransform.VisibleSelf = (selectedBattleExternalSupport.EmpireIndex == Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex && hasSelection);
+			previousNumberOfSelectedUnits = selectedUnitCount;
+			if (hasSelection)
 			{
-				if (flag2)
+				if (isSingleSelection)
 				{
 					RefreshSingleUnit(ref selectedExternalUnits.Data[0]);
 				}
@@ -149,8 +149,8 @@ namespace Cyrotor.Mercury.UI
 				{
 					// The ratio is selected over the support's total units, e.g. 2 of 5 units
 					// gives "2/5".
-					string text = FormatUtils.FormatRatio(num, selectedBattleExternalSupport.UnitCount);
-					numberOfSelectedUnits.Text = TextUtils.StartLocalize("%MilitaryForceManagementPanelSelectedUnitCountFormat").AddParam(text, num, true).Translate(text + " units selected");
+					string text = FormatUtils.FormatRatio(selectedUnitCount, selectedBattleExternalSupport.UnitCount);
+					numberOfSelectedUnits.Text = TextUtils.StartLocalize("%MilitaryForceManagementPanelSelectedUnitCountFormat").AddParam(text, selectedUnitCount, true).Translate(text + " units selected");
 				}
 			}
 		}
@@ -172,8 +172,8 @@ namespace Cyrotor.Mercury.UI
 			title.Text = battleExternalUnit.EntityName.ToString();
 			classAndSpecialty.Refresh(battleExternalUnit.UnitDefinition);
 			unitStatsPanel.RefreshStats(ref battleExternalUnit);
-			bool num = entityStatusPanel.ShouldBeShown(ref battleExternalUnit.EntityStatusSummary);
-			if (num)
+			bool shouldShowStatusPanel = entityStatusPanel.ShouldBeShown(ref battleExternalUnit.EntityStatusSummary);
+			if (shouldShowStatusPanel)
 			{
 				// Rebinding only happens when the unit changes, so refreshing the same unit keeps
 				// its binding.
@@ -186,11 +186,11 @@ namespace Cyrotor.Mercury.UI
 			}
 			// With no status to show, any existing binding is dropped; an unbound panel (Zero) is
 			// left alone.
-			if (!num && !entityStatusPanel.IsBoundTo(SimulationEntityGUID.Zero))
+			if (!shouldShowStatusPanel && !entityStatusPanel.IsBoundTo(SimulationEntityGUID.Zero))
 			{
 				entityStatusPanel.Unbind();
 			}
-			entityStatusPanel.UpdateVisibility(num, false);
+			entityStatusPanel.UpdateVisibility(shouldShowStatusPanel, false);
 		}
 
 		private void CloseButton_LeftClick(IUIButton button)

@@ -27,12 +27,12 @@ namespace Cyrotor.Mercury.UI
 				// Uses the largest height the show animation reaches, so callers get the fully
 				// open size even while the bars are still animating; falls back to the transform's
 				// current height when no such animation item exists.
-				float? num = base.ShowAnimator?.FindItem<float>(Cyrotor.UI.Styles.ItemIdentifiers.Height, visibleGroup)?.Max;
-				if (!num.HasValue)
+				float? maxAnimatedHeight = base.ShowAnimator?.FindItem<float>(Cyrotor.UI.Styles.ItemIdentifiers.Height, visibleGroup)?.Max;
+				if (!maxAnimatedHeight.HasValue)
 				{
 					return visibleGroup.Height;
 				}
-				return num.GetValueOrDefault();
+				return maxAnimatedHeight.GetValueOrDefault();
 			}
 		}
 
