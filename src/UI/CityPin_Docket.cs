@@ -202,14 +202,14 @@ namespace Cyrotor.Mercury.UI
 			}
 			AllSettlementsWindow window = WindowsUtils.GetWindow<AllSettlementsWindow>();
 			// The toggle shows as on only if the window is open in merge mode for this very city.
-			bool flag = window.Shown && window.CurrentMode == AllSettlementsWindow.Mode.MergeTerritories && window.CurrentMergeTerritoriesCache.SettlementGuid == settlementInfo.SimulationEntityGUID;
-			attachTerritoryModeToggle.State = flag;
+			bool isMergeModeActive = window.Shown && window.CurrentMode == AllSettlementsWindow.Mode.MergeTerritories && window.CurrentMergeTerritoriesCache.SettlementGuid == settlementInfo.SimulationEntityGUID;
+			attachTerritoryModeToggle.State = isMergeModeActive;
 			Utils.GameUtils.StringBuilder.Clear();
-			bool flag2 = Utils.GameUtils.Settlement.Merge.IsAbsorbCityModeVisible(ref settlementInfo);
-			bool flag3 = Utils.GameUtils.Settlement.Merge.IsAttachOutpostModeVisible(ref settlementInfo);
+			bool isAbsorbCityModeVisible = Utils.GameUtils.Settlement.Merge.IsAbsorbCityModeVisible(ref settlementInfo);
+			bool isAttachOutpostModeVisible = Utils.GameUtils.Settlement.Merge.IsAttachOutpostModeVisible(ref settlementInfo);
 			// The label and picto describe absorbing when absorbing is possible; otherwise they
 			// describe attaching a camp.
-			if (flag2)
+			if (isAbsorbCityModeVisible)
 			{
 				attachTerritoryModePicto.Texture = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(SettlementActionType.AbsorbCity)?.GetImage(DataUtils.ImageSize.Picto) ?? UITexture.None;
 				Utils.TextUtils.StartLocalize("%SettlementPinAttachTerritoryModeCityAbsorbCity").Translate(Utils.GameUtils.StringBuilder);
@@ -222,13 +222,13 @@ namespace Cyrotor.Mercury.UI
 			FailureFlags failureFlags = (FailureFlags)0L;
 			// While the mode is active, failures are ignored, so the toggle stays interactive and
 			// the user can turn it off.
-			if (!flag)
+			if (!isMergeModeActive)
 			{
-				if (flag2)
+				if (isAbsorbCityModeVisible)
 				{
 					failureFlags |= settlementInfo.CanAbsorbAnyCitiesFailures;
 				}
-				if (flag3)
+				if (isAttachOutpostModeVisible)
 				{
 					failureFlags |= settlementInfo.CanAttachAnyTerritoryFailures;
 				}
@@ -245,25 +245,25 @@ namespace Cyrotor.Mercury.UI
 		{
 			FixedPoint cost = (FixedPoint)0;
 			FailureFlags failures = (FailureFlags)0L;
-			bool flag = IsAbsorbCityButtonShown(ref settlementInfo, out cost, out failures);
-			absorbCityButton.UITransform.VisibleSelf = flag;
-			if (!flag)
+			bool isButtonShown = IsAbsorbCityButtonShown(ref settlementInfo, out cost, out failures);
+			absorbCityButton.UITransform.VisibleSelf = isButtonShown;
+			if (!isButtonShown)
 			{
 				return;
 			}
 			absorbCityButton.UITransform.InteractiveSelf = failures == (FailureFlags)0L;
 			// The action slot index must match the one read in IsAbsorbCityButtonShown, so the
 			// cost currency matches the failures checked there.
-			ref SettlementActionInfo reference = ref Snapshots.SettlementCursorSnapshot.PresentationData.SettlementActionInfos[5];
+			ref SettlementActionInfo absorbCityActionInfo = ref Snapshots.SettlementCursorSnapshot.PresentationData.SettlementActionInfos[5];
 			IFailureWorker<FailureFlags> failureWorker = FailureUtils.GenerateFailures(failures);
 			string text = string.Empty;
-			bool flag2 = true;
-			if (reference.AttachWithMoney)
+			bool canAfford = true;
+			if (absorbCityActionInfo.AttachWithMoney)
 			{
 				text = Utils.FormatUtils.FormatMoneyCost(cost);
 				// Affordability is judged only by the failure bit for the currency actually
 				// charged. The other cost is zeroed so the tooltip shows one currency.
-				flag2 = (failures & FailureFlags.CantAffordMoney) == 0;
+				canAfford = (failures & FailureFlags.CantAffordMoney) == 0;
 				failureWorker.AppendParam(FailureFlags.CantAffordMoney, text);
 				absorbCityTooltipTarget.MoneyInstantCost = cost;
 				absorbCityTooltipTarget.CultureInstantCost = (FixedPoint)0;
@@ -271,14 +271,14 @@ namespace Cyrotor.Mercury.UI
 			else
 			{
 				text = Utils.FormatUtils.FormatCultureCost(cost);
-				flag2 = (failures & FailureFlags.CantAffordCulture) == 0;
+				canAfford = (failures & FailureFlags.CantAffordCulture) == 0;
 				failureWorker.AppendParam(FailureFlags.CantAffordCulture, text);
 				absorbCityTooltipTarget.MoneyInstantCost = (FixedPoint)0;
 				absorbCityTooltipTarget.CultureInstantCost = cost;
-				absorbCityTooltipTarget.CanAffordCultureCost = flag2;
+				absorbCityTooltipTarget.CanAffordCultureCost = canAfford;
 			}
 			absorbCityTooltipTarget.Failures = failureWorker.Translate();
-			if (!flag2)
+			if (!canAfford)
 			{
 				// An unaffordable cost still shows its amount, just formatted as unaffordable.
 				text = Utils.FormatUtils.FormatAsUnaffordable(text);
@@ -307,24 +307,24 @@ namespace Cyrotor.Mercury.UI
 				{
 					return false;
 				}
-				ref SettlementActionInfo reference = ref presentationData.SettlementActionInfos[5];
-				failures = reference.FailureFlags;
+				ref SettlementActionInfo absorbCityActionInfo = ref presentationData.SettlementActionInfos[5];
+				failures = absorbCityActionInfo.FailureFlags;
 				if ((failures & AbsorbCityHidingFailureFlags) != 0)
 				{
 					return false;
 				}
 				// This pin's city must be in the cursor's list of adjacent absorbable cities. A
 				// negative index hides the button.
-				int num = presentationData.IndexOfAbsorbAdjacentCityInfo(simulationEntityGUID);
-				if (num < 0)
+				int absorbInfoIndex = presentationData.IndexOfAbsorbAdjacentCityInfo(simulationEntityGUID);
+				if (absorbInfoIndex < 0)
 				{
 					return false;
 				}
-				ref MergeSettlementInfo reference2 = ref presentationData.AbsorbAdjacentCityInfo[num];
-				cost = reference2.Cost;
+				ref MergeSettlementInfo absorbCityInfo = ref presentationData.AbsorbAdjacentCityInfo[absorbInfoIndex];
+				cost = absorbCityInfo.Cost;
 				// Per-city failures are added to the general action failures. The hiding mask is
 				// checked again after merging.
-				failures |= reference2.FailureFlags;
+				failures |= absorbCityInfo.FailureFlags;
 				return (failures & AbsorbCityHidingFailureFlags) == 0;
 			}
 			return false;
