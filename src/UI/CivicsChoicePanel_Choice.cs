@@ -209,9 +209,9 @@ namespace Cyrotor.Mercury.UI
 			this.civicsChoiceDescription.Text = text;
 			// This panel only ever handles two choices, so the other side's index is the opposite
 			// of this one (0 gives 1, 1 gives 0).
-			int num = (this.choiceIndex != 0) ? 0 : 1;
+			int otherChoiceIndex = (this.choiceIndex != 0) ? 0 : 1;
 			ref CivicChoiceInfo civicInfoChoice = ref civicsInfo.Choices[this.choiceIndex];
-			ref CivicChoiceInfo otherCivicsInfoChoice = ref civicsInfo.Choices[num];
+			ref CivicChoiceInfo otherCivicsInfoChoice = ref civicsInfo.Choices[otherChoiceIndex];
 			this.RefreshEffects(ref civicInfoChoice);
 			this.RefreshIdeologicalAxisRulers(ref civicsInfo, ref civicInfoChoice, ref otherCivicsInfoChoice);
 			this.RefreshStatus(ref civicsInfo);
@@ -254,11 +254,11 @@ namespace Cyrotor.Mercury.UI
 			int indexOfCivicInfo = Cyrotor.Mercury.Interop.Snapshots.CivicsScreenSnapshot.PresentationData.IndexOfCivicInfo(this.civicsDefinitionName);
 			ref CivicInfo civicInfo = ref Cyrotor.Mercury.Interop.Snapshots.CivicsScreenSnapshot.PresentationData.CivicInfo[indexOfCivicInfo];
 			this.RefreshStatus(ref civicInfo);
-			ref CivicChoiceInfo ptr = ref civicInfo.Choices[this.choiceIndex];
-			StaticString modifiedIdeologicalAxis = ptr.ModifiedIdeologicalAxis;
-			int num = this.ideologicalAxisRulers?.Count ?? 0;
+			ref CivicChoiceInfo choiceInfo = ref civicInfo.Choices[this.choiceIndex];
+			StaticString modifiedIdeologicalAxis = choiceInfo.ModifiedIdeologicalAxis;
+			int rulerCount = this.ideologicalAxisRulers?.Count ?? 0;
 			int i = 0;
-			while (i < num)
+			while (i < rulerCount)
 			{
 				IdeologicalAxisRuler ideologicalAxisRuler = this.ideologicalAxisRulers[i];
 				if (ideologicalAxisRuler.AxisName == modifiedIdeologicalAxis)
@@ -275,8 +275,8 @@ namespace Cyrotor.Mercury.UI
 
 		public void SpecificUpdate()
 		{
-			int num = this.ideologicalAxisRulers?.Count ?? 0;
-			for (int i = 0; i < num; i++)
+			int rulerCount = this.ideologicalAxisRulers?.Count ?? 0;
+			for (int i = 0; i < rulerCount; i++)
 			{
 				this.ideologicalAxisRulers[i].SpecificUpdate();
 			}
@@ -318,58 +318,58 @@ namespace Cyrotor.Mercury.UI
 
 		private void RefreshEffects(ref CivicChoiceInfo civicChoiceInfo)
 		{
-			int num = civicChoiceInfo.SimulationEventEffectInfo?.Length ?? 0;
-			bool flag = !civicChoiceInfo.EffectOutput.IsEmpty;
-			bool flag2 = !civicChoiceInfo.CostModifierOutput.IsEmpty;
+			int eventEffectCount = civicChoiceInfo.SimulationEventEffectInfo?.Length ?? 0;
+			bool hasEffectText = !civicChoiceInfo.EffectOutput.IsEmpty;
+			bool hasCostModifierText = !civicChoiceInfo.CostModifierOutput.IsEmpty;
 			// One capsule per simulation event effect, plus one for the combined effect text and
 			// one for cost modifiers, each only when not empty. Example: 3 events with both texts
 			// present needs 5 capsules.
-			int num2 = num + (flag ? 1 : 0) + (flag2 ? 1 : 0);
-			this.ReserveEffectItems(num2);
-			int num3 = 0;
+			int capsuleCount = eventEffectCount + (hasEffectText ? 1 : 0) + (hasCostModifierText ? 1 : 0);
+			this.ReserveEffectItems(capsuleCount);
+			int usedCapsuleCount = 0;
 			// The combined effect text and the cost modifier text always take the first slots,
 			// ahead of the per-event capsules.
-			if (flag)
+			if (hasEffectText)
 			{
 				// GameUtils.StringBuilder is shared, so it has to be cleared before each use or
 				// earlier text would carry over.
 				GameUtils.StringBuilder.Clear();
 				civicChoiceInfo.EffectOutput.BuildEffectsString(GameUtils.StringBuilder);
-				SimulationEventEffectCapsule simulationEventEffectCapsule = this.allEffectItems[num3++];
+				SimulationEventEffectCapsule simulationEventEffectCapsule = this.allEffectItems[usedCapsuleCount++];
 				simulationEventEffectCapsule.Refresh(GameUtils.StringBuilder.ToString());
 				this.SetupItem(simulationEventEffectCapsule);
 			}
-			if (flag2)
+			if (hasCostModifierText)
 			{
 				GameUtils.StringBuilder.Clear();
 				civicChoiceInfo.CostModifierOutput.BuildCostModifiersString(GameUtils.StringBuilder);
-				SimulationEventEffectCapsule simulationEventEffectCapsule2 = this.allEffectItems[num3++];
-				simulationEventEffectCapsule2.Refresh(GameUtils.StringBuilder.ToString());
-				this.SetupItem(simulationEventEffectCapsule2);
+				SimulationEventEffectCapsule costModifierCapsule = this.allEffectItems[usedCapsuleCount++];
+				costModifierCapsule.Refresh(GameUtils.StringBuilder.ToString());
+				this.SetupItem(costModifierCapsule);
 			}
-			int num4 = 0;
-			for (int i = 0; i < num; i++)
+			int constructibleCount = 0;
+			for (int i = 0; i < eventEffectCount; i++)
 			{
-				ref SimulationEventEffectInfo ptr = ref civicChoiceInfo.SimulationEventEffectInfo[i];
+				ref SimulationEventEffectInfo effectInfo = ref civicChoiceInfo.SimulationEventEffectInfo[i];
 				// Improvement effects that name an entity are shown as building portraits, not as
 				// effect capsules. They are only counted here so that enough portraits can be
 				// reserved. RefreshConstructible must use this same test, or the portrait count
 				// and the reserved pool will not match.
-				if (ptr.EntityType == SimulationEventEffectInfo.EntityTypes.Improvement && !StaticString.IsNullOrEmpty(ptr.EntityName))
+				if (effectInfo.EntityType == SimulationEventEffectInfo.EntityTypes.Improvement && !StaticString.IsNullOrEmpty(effectInfo.EntityName))
 				{
-					num4++;
+					constructibleCount++;
 				}
 				else
 				{
-					SimulationEventEffectCapsule simulationEventEffectCapsule3 = this.allEffectItems[num3++];
-					simulationEventEffectCapsule3.Refresh(ref ptr);
-					this.SetupItem(simulationEventEffectCapsule3);
+					SimulationEventEffectCapsule eventEffectCapsule = this.allEffectItems[usedCapsuleCount++];
+					eventEffectCapsule.Refresh(ref effectInfo);
+					this.SetupItem(eventEffectCapsule);
 				}
 			}
 			// Only the capsules filled above stay visible. Leftover pooled capsules from an
 			// earlier, longer bind are hidden and cleared.
-			this.ClearEffects(num3);
-			this.ReserveConstructibleItems(num4);
+			this.ClearEffects(usedCapsuleCount);
+			this.ReserveConstructibleItems(constructibleCount);
 			this.RefreshConstructible(civicChoiceInfo.SimulationEventEffectInfo);
 		}
 
@@ -396,14 +396,14 @@ namespace Cyrotor.Mercury.UI
 		/// </summary>
 		private int ReserveEffectItems(int numberOfEffects)
 		{
-			int num = this.allEffectItems.Count;
-			if (num < numberOfEffects)
+			int effectItemCount = this.allEffectItems.Count;
+			if (effectItemCount < numberOfEffects)
 			{
 				this.effectItemsGroup.ReserveChildren(numberOfEffects, this.effectItemSample.transform, "Item");
 				this.effectItemsGroup.GetComponentsInChildren<SimulationEventEffectCapsule>(this.allEffectItems);
-				num = this.allEffectItems.Count;
+				effectItemCount = this.allEffectItems.Count;
 			}
-			return num;
+			return effectItemCount;
 		}
 
 		/// <summary>
@@ -413,8 +413,8 @@ namespace Cyrotor.Mercury.UI
 		/// </summary>
 		private int ReserveConstructibleItems(int numberOfConstructibles)
 		{
-			int num = this.allConstructibleItems.Length;
-			if (num < numberOfConstructibles)
+			int constructibleItemCount = this.allConstructibleItems.Length;
+			if (constructibleItemCount < numberOfConstructibles)
 			{
 				this.constructiblePortraitsGroup.ReserveChildren(numberOfConstructibles, this.constructiblePortraitSample.transform, "Item");
 				this.constructiblePortraitsGroup.GetComponentsInChildren<ConstructibleItemPortrait>(this.workingConstructibleItemPortraits);
@@ -426,35 +426,35 @@ namespace Cyrotor.Mercury.UI
 				}
 				this.workingConstructibleItemPortraits.Clear();
 			}
-			return num;
+			return constructibleItemCount;
 		}
 
 		private void RefreshConstructible(SimulationEventEffectInfo[] allInfo)
 		{
-			int num = 0;
-			int num2 = (allInfo != null) ? allInfo.Length : 0;
-			for (int i = 0; i < num2; i++)
+			int shownConstructibleCount = 0;
+			int effectInfoCount = (allInfo != null) ? allInfo.Length : 0;
+			for (int i = 0; i < effectInfoCount; i++)
 			{
-				ref SimulationEventEffectInfo ptr = ref allInfo[i];
-				if (ptr.EntityType == SimulationEventEffectInfo.EntityTypes.Improvement && !StaticString.IsNullOrEmpty(ptr.EntityName))
+				ref SimulationEventEffectInfo effectInfo = ref allInfo[i];
+				if (effectInfo.EntityType == SimulationEventEffectInfo.EntityTypes.Improvement && !StaticString.IsNullOrEmpty(effectInfo.EntityName))
 				{
-					ConstructibleDefinition constructibleDefinition = Utils.GameUtils.GetConstructibleDefinition(ptr.EntityName);
-					ref CivicsChoicePanel_Choice.ConstructibleItem ptr2 = ref this.allConstructibleItems.Data[num++];
-					ptr2.Portrait.Refresh(constructibleDefinition);
-					ptr2.Portrait.ConstructibleTexture = DataUtils.GetImage(ptr.EntityName, Cyrotor.Mercury.UI.Helpers.DataUtils.ImageSize.Small);
-					ptr2.TooltipTarget.Refresh(constructibleDefinition);
-					UITooltip tooltip = ptr2.Portrait.GetTooltip();
+					ConstructibleDefinition constructibleDefinition = Utils.GameUtils.GetConstructibleDefinition(effectInfo.EntityName);
+					ref CivicsChoicePanel_Choice.ConstructibleItem constructibleItem = ref this.allConstructibleItems.Data[shownConstructibleCount++];
+					constructibleItem.Portrait.Refresh(constructibleDefinition);
+					constructibleItem.Portrait.ConstructibleTexture = DataUtils.GetImage(effectInfo.EntityName, Cyrotor.Mercury.UI.Helpers.DataUtils.ImageSize.Small);
+					constructibleItem.TooltipTarget.Refresh(constructibleDefinition);
+					UITooltip tooltip = constructibleItem.Portrait.GetTooltip();
 					if (tooltip != null)
 					{
-						tooltip.Bind(TooltipUtils.Constructible, ptr2.TooltipTarget, null);
+						tooltip.Bind(TooltipUtils.Constructible, constructibleItem.TooltipTarget, null);
 						tooltip.AnchorMode = this.EffectsTooltipAnchorMode;
 					}
-					ptr2.Portrait.UITransform.VisibleSelf = true;
+					constructibleItem.Portrait.UITransform.VisibleSelf = true;
 				}
 			}
 			// The whole scroll view is hidden when this choice unlocks no buildings.
-			this.constructiblePortraitScrollview.UITransform.VisibleSelf = (num > 0);
-			this.ClearConstructibles(num);
+			this.constructiblePortraitScrollview.UITransform.VisibleSelf = (shownConstructibleCount > 0);
+			this.ClearConstructibles(shownConstructibleCount);
 		}
 
 		private void ClearConstructibles(int startingIndex = 0)
@@ -462,40 +462,40 @@ namespace Cyrotor.Mercury.UI
 			int length = this.allConstructibleItems.Length;
 			for (int i = startingIndex; i < length; i++)
 			{
-				ref CivicsChoicePanel_Choice.ConstructibleItem ptr = ref this.allConstructibleItems.Data[i];
-				ptr.Portrait.UITransform.VisibleSelf = false;
-				UITooltip tooltip = ptr.Portrait.GetTooltip();
+				ref CivicsChoicePanel_Choice.ConstructibleItem constructibleItem = ref this.allConstructibleItems.Data[i];
+				constructibleItem.Portrait.UITransform.VisibleSelf = false;
+				UITooltip tooltip = constructibleItem.Portrait.GetTooltip();
 				if (tooltip != null)
 				{
 					tooltip.Unbind(true);
 				}
-				ptr.TooltipTarget.Clear();
+				constructibleItem.TooltipTarget.Clear();
 			}
 		}
 
 		private void RefreshIdeologicalAxisRulers(ref global::Cyrotor.Mercury.Interop.CivicInfo civicInfo, ref CivicChoiceInfo civicsInfoChoice, ref CivicChoiceInfo otherCivicsInfoChoice)
 		{
-			ref EmpireInfo ptr = ref Utils.GameUtils.GetCurrentEmpireInfo();
-			int num = ptr.IdeologyInfo.AxisInfo.Length;
-			for (int i = 0; i < num; i++)
+			ref EmpireInfo empireInfo = ref Utils.GameUtils.GetCurrentEmpireInfo();
+			int axisCount = empireInfo.IdeologyInfo.AxisInfo.Length;
+			for (int i = 0; i < axisCount; i++)
 			{
-				ref IdeologicalAxisInfo ptr2 = ref ptr.IdeologyInfo.AxisInfo.Data[i];
-				int num2 = this.IndexOfAxisRuler(ptr2.AxisName);
-				if (num2 < 0)
+				ref IdeologicalAxisInfo currentAxisInfo = ref empireInfo.IdeologyInfo.AxisInfo.Data[i];
+				int rulerIndex = this.IndexOfAxisRuler(currentAxisInfo.AxisName);
+				if (rulerIndex < 0)
 				{
 					// The axis is logged and skipped, so the remaining rulers still refresh.
-					global::Cyrotor.Diagnostics.LogError(string.Format("No {0} for Axis '{1}'", "IdeologicalAxisRuler", ptr2.AxisName));
+					global::Cyrotor.Diagnostics.LogError(string.Format("No {0} for Axis '{1}'", "IdeologicalAxisRuler", currentAxisInfo.AxisName));
 				}
 				else
 				{
-					IdeologicalAxisRuler ideologicalAxisRuler = this.ideologicalAxisRulers[num2];
-					bool flag = ptr2.AxisName == civicsInfoChoice.ModifiedIdeologicalAxis;
+					IdeologicalAxisRuler ideologicalAxisRuler = this.ideologicalAxisRulers[rulerIndex];
+					bool isModifiedAxis = currentAxisInfo.AxisName == civicsInfoChoice.ModifiedIdeologicalAxis;
 					// Only the axis this choice changes is shown at full opacity; the others are
 					// faded to fadeAlpha.
-					ideologicalAxisRuler.MaterialModifier.SetAlpha(flag ? 1f : this.fadeAlpha);
-					if (!flag)
+					ideologicalAxisRuler.MaterialModifier.SetAlpha(isModifiedAxis ? 1f : this.fadeAlpha);
+					if (!isModifiedAxis)
 					{
-						ideologicalAxisRuler.Refresh(ref ptr2);
+						ideologicalAxisRuler.Refresh(ref currentAxisInfo);
 					}
 					else
 					{
@@ -504,26 +504,26 @@ namespace Cyrotor.Mercury.UI
 						// becomes -2. Otherwise the preview is a switch from the other side, so
 						// that side's delta is taken off. Example: +2 here and -3 on the other
 						// side gives 2 - (-3) = 5.
-						int num3 = civicsInfoChoice.ModifiedIdeologicalAxisDelta;
+						int previewDelta = civicsInfoChoice.ModifiedIdeologicalAxisDelta;
 						if (this.civicsStatus == CivicStatuses.Current)
 						{
-							uint num4 = civicInfo.ActiveChoiceIndexPerMajorEmpire[(int)ptr.EmpireIndex];
-							if (this.choiceIndex == (int)num4)
+							uint activeChoiceIndex = civicInfo.ActiveChoiceIndexPerMajorEmpire[(int)empireInfo.EmpireIndex];
+							if (this.choiceIndex == (int)activeChoiceIndex)
 							{
-								num3 *= -1;
+								previewDelta *= -1;
 							}
 							else
 							{
-								num3 -= otherCivicsInfoChoice.ModifiedIdeologicalAxisDelta;
+								previewDelta -= otherCivicsInfoChoice.ModifiedIdeologicalAxisDelta;
 							}
 						}
 						// IdeologicalAxisInfo is a struct, so this is a copy. The simulated value
 						// is written into the copy and the live axis info passed next to it stays
 						// unchanged, which lets the ruler draw both the current and the previewed
 						// value.
-						global::Cyrotor.Mercury.Interop.IdeologicalAxisInfo ideologicalAxisInfo = ptr2;
-						this.SimulateNewValue(ref ideologicalAxisInfo, num3);
-						ideologicalAxisRuler.Refresh(ref ptr2, ref ideologicalAxisInfo);
+						global::Cyrotor.Mercury.Interop.IdeologicalAxisInfo ideologicalAxisInfo = currentAxisInfo;
+						this.SimulateNewValue(ref ideologicalAxisInfo, previewDelta);
+						ideologicalAxisRuler.Refresh(ref currentAxisInfo, ref ideologicalAxisInfo);
 					}
 				}
 			}
@@ -531,8 +531,8 @@ namespace Cyrotor.Mercury.UI
 
 		private int IndexOfAxisRuler(global::Cyrotor.StaticString axisDefinitionName)
 		{
-			int num = this.ideologicalAxisRulers?.Count ?? 0;
-			for (int i = 0; i < num; i++)
+			int rulerCount = this.ideologicalAxisRulers?.Count ?? 0;
+			for (int i = 0; i < rulerCount; i++)
 			{
 				IdeologicalAxisRuler ideologicalAxisRuler = this.ideologicalAxisRulers[i];
 				if (ideologicalAxisRuler.AxisName == axisDefinitionName)
@@ -545,26 +545,26 @@ namespace Cyrotor.Mercury.UI
 
 		private void SimulateNewValue(ref global::Cyrotor.Mercury.Interop.IdeologicalAxisInfo axisInfo, int delta)
 		{
-			IdeologicalAxisDefinition value = Cyrotor.Framework.Databases.GetDatabase<IdeologicalAxisDefinition>(true).GetValue(axisInfo.AxisName);
+			IdeologicalAxisDefinition axisDefinition = Cyrotor.Framework.Databases.GetDatabase<IdeologicalAxisDefinition>(true).GetValue(axisInfo.AxisName);
 			// The previewed value is clamped to the axis range. Example: with a range of -10..10,
 			// a value of 8 and a delta of +5 gives 10, not 13.
-			int num = Mathf.Clamp(axisInfo.Value + delta, value.MinValue, value.MaxValue);
-			axisInfo.Value = num;
+			int simulatedValue = Mathf.Clamp(axisInfo.Value + delta, axisDefinition.MinValue, axisDefinition.MaxValue);
+			axisInfo.Value = simulatedValue;
 			// Orientation and section are looked up again for the clamped value. If no orientation
 			// or section range holds it, the copy keeps the orientation or section of the current
 			// value.
-			for (int i = 0; i < value.Orientations.Length; i++)
+			for (int i = 0; i < axisDefinition.Orientations.Length; i++)
 			{
-				IdeologicalOrientationDefinition ideologicalOrientationDefinition = value.Orientations[i];
-				if (num >= ideologicalOrientationDefinition.MinValue && num <= ideologicalOrientationDefinition.MaxValue)
+				IdeologicalOrientationDefinition ideologicalOrientationDefinition = axisDefinition.Orientations[i];
+				if (simulatedValue >= ideologicalOrientationDefinition.MinValue && simulatedValue <= ideologicalOrientationDefinition.MaxValue)
 				{
 					axisInfo.OrientationName = ideologicalOrientationDefinition.Name;
 					int j = 0;
-					int num2 = ideologicalOrientationDefinition.Sections.Length;
-					while (j < num2)
+					int sectionCount = ideologicalOrientationDefinition.Sections.Length;
+					while (j < sectionCount)
 					{
 						IdeologicalSectionDefinition ideologicalSectionDefinition = ideologicalOrientationDefinition.Sections[j];
-						if (num >= ideologicalSectionDefinition.MinValue && num <= ideologicalSectionDefinition.MaxValue)
+						if (simulatedValue >= ideologicalSectionDefinition.MinValue && simulatedValue <= ideologicalSectionDefinition.MaxValue)
 						{
 							axisInfo.SectionIndex = j;
 							return;
