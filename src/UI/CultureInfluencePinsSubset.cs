@@ -100,7 +100,7 @@ public class CultureInfluencePinsSubset : BeliefInfluencePinSubset
 
     protected override void Refresh()
     {
-        bool flag = false;
+        bool hasSelectionChanged = false;
         int territoryIndex = Snapshots.SocietyCursorSnapshot.PresentationData.TerritoryIndex;
         // Work runs only when the selection changes; a changed selection also forces a full pin
         // refresh so every pin is checked again against the new filter.
@@ -121,11 +121,11 @@ public class CultureInfluencePinsSubset : BeliefInfluencePinSubset
                 cultureInfluencePinPanel.DetachIfNecessary(instant: false);
             }
             lastTerritoryIndex = territoryIndex;
-            flag = true;
+            hasSelectionChanged = true;
         }
         // The panel is dirtied on every refresh so its contents follow snapshot changes even when
         // the selection stays the same.
         cultureInfluencePinPanel.Dirtyfy();
-        SetPresentationInfo(Snapshots.SocietyCursorSnapshot.PresentationData.BeliefInfoPerTerritory, flag);
+        SetPresentationInfo(Snapshots.SocietyCursorSnapshot.PresentationData.BeliefInfoPerTerritory, hasSelectionChanged);
     }
 }

@@ -317,9 +317,9 @@ namespace Cyrotor.Mercury.UI
         private RectMargins ComputeLocalMargins()
         {
             Rect localRect = this.UITransform.LocalRect;
-            Vector2 vector = this.shape.WidthHeight;
-            Vector2 vector2 = new Vector2(localRect.height * this.shape.Aspect, localRect.width / this.shape.Aspect);
-            return new RectMargins(localRect.xMin + this.textureSlicingUvs.Left * vector2.x, localRect.xMax - this.textureSlicingUvs.Right * vector2.x, localRect.yMin + this.textureSlicingUvs.Top * vector2.y, localRect.yMax - this.textureSlicingUvs.Bottom * vector2.y);
+            Vector2 shapeSize = this.shape.WidthHeight;
+            Vector2 aspectScaledSize = new Vector2(localRect.height * this.shape.Aspect, localRect.width / this.shape.Aspect);
+            return new RectMargins(localRect.xMin + this.textureSlicingUvs.Left * aspectScaledSize.x, localRect.xMax - this.textureSlicingUvs.Right * aspectScaledSize.x, localRect.yMin + this.textureSlicingUvs.Top * aspectScaledSize.y, localRect.yMax - this.textureSlicingUvs.Bottom * aspectScaledSize.y);
         }
         /// <summary>
         /// Rebuilds the inset rect and the stroke overrides, then all four atoms. Steps must run in

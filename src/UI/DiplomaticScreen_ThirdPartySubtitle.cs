@@ -158,15 +158,15 @@ namespace Cyrotor.Mercury.UI
 
         private static string TranslateChangeDiplomaticState(ref DiplomaticTransaction diplomaticTransaction)
         {
-            DiplomaticState diplomaticState = (DiplomaticState)diplomaticTransaction.PrimaryTransactionInfo;
-            DiplomaticState diplomaticState2 = (DiplomaticState)diplomaticTransaction.SecondaryTransactionInfo;
-            UIMapper enumUIMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(diplomaticState);
-            string arg = (enumUIMapper != null) ? Utils.TextUtils.Localize(enumUIMapper.Title, false) : Utils.TextUtils.ErrorText(diplomaticState.ToString());
-            UIMapper enumUIMapper2 = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(diplomaticState2);
-            string arg2 = (enumUIMapper2 != null) ? Utils.TextUtils.Localize(enumUIMapper2.Title, false) : Utils.TextUtils.ErrorText(diplomaticState2.ToString());
+            DiplomaticState fromState = (DiplomaticState)diplomaticTransaction.PrimaryTransactionInfo;
+            DiplomaticState toState = (DiplomaticState)diplomaticTransaction.SecondaryTransactionInfo;
+            UIMapper fromStateMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(fromState);
+            string fromStateName = (fromStateMapper != null) ? Utils.TextUtils.Localize(fromStateMapper.Title, false) : Utils.TextUtils.ErrorText(fromState.ToString());
+            UIMapper toStateMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(toState);
+            string toStateName = (toStateMapper != null) ? Utils.TextUtils.Localize(toStateMapper.Title, false) : Utils.TextUtils.ErrorText(toState.ToString());
             // Arguments are from-state then to-state; the English string is the fallback when the
             // key is missing.
-            return Utils.TextUtils.StartLocalize("%DiplomaticScreenThirdPersonSubtitleChangeDiplomaticState", 2).AddParam(arg, true).AddParam(arg2, true).Translate("Your Diplomatic State has changed from {0} to {1}.");
+            return Utils.TextUtils.StartLocalize("%DiplomaticScreenThirdPersonSubtitleChangeDiplomaticState", 2).AddParam(fromStateName, true).AddParam(toStateName, true).Translate("Your Diplomatic State has changed from {0} to {1}.");
         }
 
         private static string TranslateBadgeEarned(ref DiplomaticTransaction diplomaticTransaction)

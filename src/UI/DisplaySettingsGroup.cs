@@ -144,11 +144,11 @@ namespace Cyrotor.Mercury.UI
 			SettingItem settingItem = base.GetSettingItem(DisplaySettingsGroup.MaxFrameRate);
 			// A negative MaxFrameRate means there is no cap; 0 or higher counts as capped here,
 			// which hides the slider when there is no cap and locks V-sync off when there is one.
-			bool flag = this.displaySettingsService.MaxFrameRate >= 0;
-			settingItem.Visible = flag;
+			bool isFrameRateCapped = this.displaySettingsService.MaxFrameRate >= 0;
+			settingItem.Visible = isFrameRateCapped;
 			SettingToggle settingToggle = base.GetSettingItem(DisplaySettingsGroup.VSync) as SettingToggle;
-			settingToggle.SetInteractive(!flag, UIFailureFlags.SettingLocked);
-			if (flag)
+			settingToggle.SetInteractive(!isFrameRateCapped, UIFailureFlags.SettingLocked);
+			if (isFrameRateCapped)
 			{
 				// A frame-rate cap and V-sync are kept mutually exclusive: V-sync is forced to 0
 				// and the toggle is unticked without firing its callback.
@@ -206,8 +206,8 @@ namespace Cyrotor.Mercury.UI
 			base.AddToggle(DisplaySettingsGroup.MonoPawnMode, this.gameplaySettingsService.MonoPawnMode, new Action<bool>(this.MonoPawnMode_ValueChange));
 			// A cap above zero is loaded into the slider; otherwise the slider starts at the last
 			// remembered value, which is 30 by default.
-			bool flag = this.displaySettingsService.MaxFrameRate > 0;
-			if (flag)
+			bool hasFrameRateCap = this.displaySettingsService.MaxFrameRate > 0;
+			if (hasFrameRateCap)
 			{
 				this.initialFrameRate = this.displaySettingsService.MaxFrameRate;
 			}
@@ -215,7 +215,7 @@ namespace Cyrotor.Mercury.UI
 			{
 				this.displaySettingsService.VSyncCount = ((!value) ? 0 : 1);
 			} );
-			base.AddToggle(DisplaySettingsGroup.ActivateMaxFrameRate, flag, new Action<bool>(this.ActivateFrameRate_ValueChange));
+			base.AddToggle(DisplaySettingsGroup.ActivateMaxFrameRate, hasFrameRateCap, new Action<bool>(this.ActivateFrameRate_ValueChange));
 			base.AddSlider(DisplaySettingsGroup.MaxFrameRate, (float)this.minFrameRate, (float)this.maxFrameRate, 10f, SettingSlider.ShowText.Int, (float)this.initialFrameRate, delegate(float value)
 			{
 				this.displaySettingsService.MaxFrameRate = (int)value;
@@ -276,10 +276,10 @@ namespace Cyrotor.Mercury.UI
 		{
 			// A space at index 0 is not treated as a separator, so the string is returned
 			// unchanged.
-			int num = resolution.IndexOf(' ');
-			if (num > 0)
+			int spaceIndex = resolution.IndexOf(' ');
+			if (spaceIndex > 0)
 			{
-				return resolution.Substring(0, num);
+				return resolution.Substring(0, spaceIndex);
 			}
 			return resolution;
 		}

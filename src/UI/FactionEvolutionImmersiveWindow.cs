@@ -99,13 +99,13 @@ namespace Cyrotor.Mercury.UI
 			// Only the era star matching the faction's gameplay orientation is shown; the first
 			// match wins.
 			GameplayOrientation gameplayOrientation = factionDefinition.GameplayOrientation;
-			int num = currentEmpireInfo.EraStarInfo.Length;
-			for (int i = 0; i < num; i++)
+			int eraStarCount = currentEmpireInfo.EraStarInfo.Length;
+			for (int i = 0; i < eraStarCount; i++)
 			{
-				ref EraStarInfo reference = ref currentEmpireInfo.EraStarInfo.Data[i];
-				if (reference.GameplayOrientation == gameplayOrientation)
+				ref EraStarInfo eraStarInfo = ref currentEmpireInfo.EraStarInfo.Data[i];
+				if (eraStarInfo.GameplayOrientation == gameplayOrientation)
 				{
-					eraStarAffinityItem.Bind(ref reference);
+					eraStarAffinityItem.Bind(ref eraStarInfo);
 					break;
 				}
 			}
@@ -126,17 +126,17 @@ namespace Cyrotor.Mercury.UI
 		/// </summary>
 		private void BindCityCreation(EraDefinition eraDefinition)
 		{
-			bool flag = eraDefinition.EraIndex == 1;
+			bool showCityCreation = eraDefinition.EraIndex == 1;
 			ConstructibleDefinition constructibleDefinition = null;
 			// A missing constructible turns the hint off with a warning instead of binding null
 			// data.
-			if (flag && !global::Cyrotor.Mercury.UI.Utils.GameUtils.TryGetConstructibleDefinition(InstantiateExtensionCityCampCenter, ref constructibleDefinition))
+			if (showCityCreation && !global::Cyrotor.Mercury.UI.Utils.GameUtils.TryGetConstructibleDefinition(InstantiateExtensionCityCampCenter, ref constructibleDefinition))
 			{
 				Diagnostics.LogWarning($"Constructible '{InstantiateExtensionCityCampCenter}' not longer exists. I therefore, no longer know how to explain how City can be built...");
-				flag = false;
+				showCityCreation = false;
 			}
-			((UIComponent)cityCreationGroup).UITransform.VisibleSelf = flag;
-			if (flag)
+			((UIComponent)cityCreationGroup).UITransform.VisibleSelf = showCityCreation;
+			if (showCityCreation)
 			{
 				UIMapper uIMapper = global::Cyrotor.Mercury.UI.Utils.DataUtils.GetUIMapper(InstantiateExtensionCityCampCenter);
 				((UIComponent)cityCreationGroup).UITransform.VisibleSelf = eraDefinition.EraIndex == 1;
