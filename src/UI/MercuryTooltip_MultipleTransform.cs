@@ -21,13 +21,13 @@ public class MercuryTooltip_MultipleTransform : UITooltip
 
 	public void BindHitboxes(UITransform[] targets)
 	{
-		int num = targets?.Length ?? 0;
+		int targetCount = targets?.Length ?? 0;
 		// Copies the array, so later changes to the caller's array do not affect the hitboxes. A
 		// null or empty input leaves an empty array.
-		Array.Resize(ref hitboxes, num);
-		if (num > 0)
+		Array.Resize(ref hitboxes, targetCount);
+		if (targetCount > 0)
 		{
-			Array.Copy(targets, hitboxes, num);
+			Array.Copy(targets, hitboxes, targetCount);
 		}
 	}
 
@@ -38,15 +38,15 @@ public class MercuryTooltip_MultipleTransform : UITooltip
 
 	public override bool Contains(Vector2 standardizedPosition)
 	{
-		int num = hitboxes?.Length ?? 0;
+		int hitboxCount = hitboxes?.Length ?? 0;
 		// With no hitboxes bound, the tooltip never reports a hit.
-		if (num <= 0)
+		if (hitboxCount <= 0)
 		{
 			return false;
 		}
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < hitboxCount; i++)
 		{
-			if (!((UIComponent)hitboxes[i] == (UIComponent)null) && ((UITransform)hitboxes[i]).VisibleGlobally && ((UITransform)hitboxes[i]).Contains(standardizedPosition))
+			if (!((UIComponent)hitboxes[i] == (UIComponent)null) && hitboxes[i].VisibleGlobally && hitboxes[i].Contains(standardizedPosition))
 			{
 				return true;
 			}

@@ -143,9 +143,9 @@ namespace Cyrotor.Mercury.UI
       this.settlementGUID = Snapshots.SettlementCursorSnapshot.PresentationData.SettlementGUID;
       this.minorFactionHeaderPanel.Show(instant);
       // A pending extractor selection opens on the trade tab; otherwise relations is the default.
-      bool flag = this.pendingExtractorSelection.IsValid;
-      this.minorFactionRelationsPanelToggle.State = !flag;
-      this.minorFactionTradePanelToggle.State = flag;
+      bool hasPendingExtractorSelection = this.pendingExtractorSelection.IsValid;
+      this.minorFactionRelationsPanelToggle.State = !hasPendingExtractorSelection;
+      this.minorFactionTradePanelToggle.State = hasPendingExtractorSelection;
       this.settlementScreenDebugPanel.Bind(Snapshots.SettlementCursorSnapshot.PresentationData);
     }
 
