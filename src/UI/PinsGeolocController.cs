@@ -45,7 +45,7 @@ namespace Cyrotor.Mercury.UI
 		public void Refresh(TGeolocInfo[] allInfo, int allInfoLength, bool isHiddenByConfig, ref Vector2 pinWidthHeight, Camera camera)
 		{
 			// Count of pins kept this refresh; entries before it are the live, ordered pins.
-			int num = 0;
+			int keptCount = 0;
 			if (!isHiddenByConfig && CanDisplayGeoloc())
 			{
 				OnBeginRefresh();
@@ -54,31 +54,31 @@ namespace Cyrotor.Mercury.UI
 					ref TGeolocInfo info = ref allInfo[i];
 					if (IsRelevant(ref info, i))
 					{
-						TGeoloc val = null;
+						TGeoloc geoloc = null;
 						// The search starts past the kept pins, so a pin matched once is not
 						// matched again.
-						int num2 = IndexOfGeoloc(ref info, num);
-						if (num2 >= 0)
+						int existingIndex = IndexOfGeoloc(ref info, keptCount);
+						if (existingIndex >= 0)
 						{
-							val = currentGeolocs[num2];
+							geoloc = currentGeolocs[existingIndex];
 							// The old slot is nulled so the release pass does not hand this pin
 							// back to the pool.
-							currentGeolocs[num2] = null;
+							currentGeolocs[existingIndex] = null;
 						}
 						else
 						{
-							val = geolocPool.GetOrCreateItem();
-							BindItem(val, ref info, i);
+							geoloc = geolocPool.GetOrCreateItem();
+							BindItem(geoloc, ref info, i);
 						}
-						RefreshItem(val, ref info, i);
+						RefreshItem(geoloc, ref info, i);
 						// Inserting at the kept count moves reused and new pins ahead of unmatched
 						// ones, which then form the tail.
-						currentGeolocs.Insert(num++, val);
+						currentGeolocs.Insert(keptCount++, geoloc);
 					}
 				}
 				// Everything past the kept count was not matched this refresh and goes back to the
 				// pool.
-				ReleaseGeolocs(num);
+				ReleaseGeolocs(keptCount);
 				OnEndRefresh();
 			}
 			else
@@ -115,8 +115,8 @@ namespace Cyrotor.Mercury.UI
 			int count = currentGeolocs.Count;
 			for (int i = startIndex; i < count; i++)
 			{
-				TGeoloc val = currentGeolocs[i];
-				if ((UnityEngine.Object)val != (UnityEngine.Object)null && val.IsBoundTo(ref info))
+				TGeoloc geoloc = currentGeolocs[i];
+				if ((UnityEngine.Object)geoloc != (UnityEngine.Object)null && geoloc.IsBoundTo(ref info))
 				{
 					return i;
 				}
@@ -130,41 +130,41 @@ namespace Cyrotor.Mercury.UI
 			int count = currentGeolocs.Count;
 			for (int i = 0; i < count; i++)
 			{
-				TGeoloc val = currentGeolocs[i];
-				Vector3 position = Helpers.PositioningUtils.ComputeWorldPosition(((PinGeolocItem<TGeolocInfo>)val).WorldPosition.ToTileIndex());
-				Vector2 vector = Helpers.PositioningUtils.ComputeScreenPosition(ref position, camera);
+				TGeoloc geoloc = currentGeolocs[i];
+				Vector3 position = Helpers.PositioningUtils.ComputeWorldPosition(((PinGeolocItem<TGeolocInfo>)geoloc).WorldPosition.ToTileIndex());
+				Vector2 screenPosition = Helpers.PositioningUtils.ComputeScreenPosition(ref position, camera);
 				// Raises the anchor by half the pin height.
-				vector.y -= pinWidthHeight.y * 0.5f;
-				Vector2 widthHeight = ((UIComponent)val).UITransform.WidthHeight;
-				Rect rect2 = new Rect(vector, widthHeight);
-				Vector2 pivot = ((UIComponent)val).UITransform.Pivot;
+				screenPosition.y -= pinWidthHeight.y * 0.5f;
+				Vector2 widthHeight = ((UIComponent)geoloc).UITransform.WidthHeight;
+				Rect pinRect = new Rect(screenPosition, widthHeight);
+				Vector2 pivot = ((UIComponent)geoloc).UITransform.Pivot;
 				GeolocClamping geolocClamping = GeolocClamping.None;
 				// Only one side per axis is clamped; a pin wider than the screen is pushed right
 				// and never also left.
-				if (rect2.xMin < rect.xMin)
+				if (pinRect.xMin < rect.xMin)
 				{
-					rect2.x += rect.xMin - rect2.xMin;
+					pinRect.x += rect.xMin - pinRect.xMin;
 					geolocClamping |= GeolocClamping.Left;
 				}
-				else if (rect2.xMax > rect.xMax)
+				else if (pinRect.xMax > rect.xMax)
 				{
-					rect2.x -= rect2.xMax - rect.xMax;
+					pinRect.x -= pinRect.xMax - rect.xMax;
 					geolocClamping |= GeolocClamping.Right;
 				}
-				if (rect2.yMin < rect.yMin)
+				if (pinRect.yMin < rect.yMin)
 				{
-					rect2.y += rect.yMin - rect2.yMin;
+					pinRect.y += rect.yMin - pinRect.yMin;
 					geolocClamping |= GeolocClamping.Top;
 				}
-				else if (rect2.yMax > rect.yMax)
+				else if (pinRect.yMax > rect.yMax)
 				{
-					rect2.y -= rect2.yMax - rect.yMax;
+					pinRect.y -= pinRect.yMax - rect.yMax;
 					geolocClamping |= GeolocClamping.Bottom;
 				}
 				// Turns the clamped rect's corner back into a pivot-based position.
-				Vector2 position2 = new Vector2(rect2.xMin + widthHeight.x * pivot.x, rect2.yMin + widthHeight.y * pivot.y);
-				((PinGeolocItem<TGeolocInfo>)val).SetPosition(ref vector, ref position2);
-				((PinGeolocItem<TGeolocInfo>)val).CurrentClamping = geolocClamping;
+				Vector2 clampedPosition = new Vector2(pinRect.xMin + widthHeight.x * pivot.x, pinRect.yMin + widthHeight.y * pivot.y);
+				((PinGeolocItem<TGeolocInfo>)geoloc).SetPosition(ref screenPosition, ref clampedPosition);
+				((PinGeolocItem<TGeolocInfo>)geoloc).CurrentClamping = geolocClamping;
 			}
 			HandleCollisions();
 		}
@@ -179,9 +179,9 @@ namespace Cyrotor.Mercury.UI
 			int count = currentGeolocs.Count;
 			for (int i = 0; i < count; i++)
 			{
-				TGeoloc val = currentGeolocs[i];
-				Rect coreBorders = ((PinGeolocItem<TGeolocInfo>)val).ComputeCoreRect();
-				workingCluster.Add(val);
+				TGeoloc geoloc = currentGeolocs[i];
+				Rect coreBorders = ((PinGeolocItem<TGeolocInfo>)geoloc).ComputeCoreRect();
+				workingCluster.Add(geoloc);
 				for (int j = i + 1; j < count; j++)
 				{
 					TGeoloc val2 = currentGeolocs[j];
@@ -205,20 +205,20 @@ namespace Cyrotor.Mercury.UI
 
 		private void SortCurrentCluster()
 		{
-			Vector2 vector = geolocGroup.WidthHeight;
+			Vector2 groupSize = geolocGroup.WidthHeight;
 			int count = workingCluster.Count;
 			for (int i = 0; i < count; i++)
 			{
-				TGeoloc val = workingCluster[i];
-				Rect rect = ((PinGeolocItem<TGeolocInfo>)val).ComputeCoreRect();
-				Vector2 vector2 = rect.center - vector * 0.5f;
+				TGeoloc geoloc = workingCluster[i];
+				Rect rect = ((PinGeolocItem<TGeolocInfo>)geoloc).ComputeCoreRect();
+				Vector2 offsetFromCenter = rect.center - groupSize * 0.5f;
 				// Y is flipped so angles run in the usual math direction from the screen centre.
-				vector2.y *= -1f;
-				float num = Vector2.Distance(Vector2.zero, vector2);
+				offsetFromCenter.y *= -1f;
+				float distanceFromCenter = Vector2.Distance(Vector2.zero, offsetFromCenter);
 				// A core centred exactly on the screen centre gives a zero distance and a NaN
 				// angle.
-				Vector2 vector3 = vector2 / num;
-				((PinGeolocItem<TGeolocInfo>)val).Angle = Mathf.Atan2(vector3.y, vector3.x);
+				Vector2 directionFromCenter = offsetFromCenter / distanceFromCenter;
+				((PinGeolocItem<TGeolocInfo>)geoloc).Angle = Mathf.Atan2(directionFromCenter.y, directionFromCenter.x);
 			}
 			workingCluster.Sort(PinGeolocItem<TGeolocInfo>.CompareByAngle);
 		}
@@ -227,31 +227,31 @@ namespace Cyrotor.Mercury.UI
 		{
 			SortCurrentCluster();
 			int count = workingCluster.Count;
-			int num = -1;
-			int num2 = count;
-			int num3 = 0;
+			int anchorIndex = -1;
+			int firstCornerClampedIndex = count;
+			int cornerClampedCount = 0;
 			for (int i = 0; i < count; i++)
 			{
-				TGeoloc val = workingCluster[i];
-				if (((PinGeolocItem<TGeolocInfo>)val).ClampedHorizontally && ((PinGeolocItem<TGeolocInfo>)val).ClampedVertically)
+				TGeoloc geoloc = workingCluster[i];
+				if (((PinGeolocItem<TGeolocInfo>)geoloc).ClampedHorizontally && ((PinGeolocItem<TGeolocInfo>)geoloc).ClampedVertically)
 				{
-					num2 = Mathf.Min(i, num2);
-					num3++;
+					firstCornerClampedIndex = Mathf.Min(i, firstCornerClampedIndex);
+					cornerClampedCount++;
 				}
 			}
 			// The anchor stays put: the middle of corner-clamped pins if any, else the middle of
 			// the cluster, e.g. 5 pins with none clamped on both axes gives index 2.
-			num = ((num3 <= 0) ? (count / 2) : (num2 + num3 / 2));
-			Rect lhs = ((PinGeolocItem<TGeolocInfo>)workingCluster[num]).ComputeCoreRect();
-			Rect previousRect = lhs;
+			anchorIndex = ((cornerClampedCount <= 0) ? (count / 2) : (firstCornerClampedIndex + cornerClampedCount / 2));
+			Rect anchorRect = ((PinGeolocItem<TGeolocInfo>)workingCluster[anchorIndex]).ComputeCoreRect();
+			Rect previousRect = anchorRect;
 			// Pins before the anchor are chained one after another, each placed next to the one
 			// moved before it.
-			for (int num4 = num - 1; num4 >= 0; num4--)
+			for (int clusterIndex = anchorIndex - 1; clusterIndex >= 0; clusterIndex--)
 			{
-				MoveClockwise(workingCluster[num4], ref previousRect);
+				MoveClockwise(workingCluster[clusterIndex], ref previousRect);
 			}
-			previousRect = lhs;
-			for (int j = num + 1; j < count; j++)
+			previousRect = anchorRect;
+			for (int j = anchorIndex + 1; j < count; j++)
 			{
 				MoveCounterClockwise(workingCluster[j], ref previousRect);
 			}
@@ -259,7 +259,7 @@ namespace Cyrotor.Mercury.UI
 
 		private void MoveClockwise(TGeoloc item, ref Rect previousRect)
 		{
-			Rect lhs = ((PinGeolocItem<TGeolocInfo>)item).ComputeCoreRect();
+			Rect itemRect = ((PinGeolocItem<TGeolocInfo>)item).ComputeCoreRect();
 			GeolocClamping geolocClamping = ((PinGeolocItem<TGeolocInfo>)item).CurrentClamping;
 			switch (geolocClamping)
 			{
@@ -282,19 +282,19 @@ namespace Cyrotor.Mercury.UI
 			if ((geolocClamping & GeolocClamping.Left) != 0)
 			{
 				// Y moves until the two core rects just touch on the given side.
-				position2D.y -= lhs.yMax - previousRect.yMin;
+				position2D.y -= itemRect.yMax - previousRect.yMin;
 			}
 			else if ((geolocClamping & GeolocClamping.Right) != 0)
 			{
-				position2D.y += previousRect.yMax - lhs.yMin;
+				position2D.y += previousRect.yMax - itemRect.yMin;
 			}
 			if ((geolocClamping & GeolocClamping.Top) != 0)
 			{
-				position2D.x += previousRect.xMax - lhs.xMin;
+				position2D.x += previousRect.xMax - itemRect.xMin;
 			}
 			else if ((geolocClamping & GeolocClamping.Bottom) != 0)
 			{
-				position2D.x -= lhs.xMax - previousRect.xMin;
+				position2D.x -= itemRect.xMax - previousRect.xMin;
 			}
 			((PinGeolocItem<TGeolocInfo>)item).SetPosition(ref position2D);
 			previousRect = ((PinGeolocItem<TGeolocInfo>)item).ComputeCoreRect();
@@ -302,7 +302,7 @@ namespace Cyrotor.Mercury.UI
 
 		private void MoveCounterClockwise(TGeoloc item, ref Rect previousRect)
 		{
-			Rect lhs = ((PinGeolocItem<TGeolocInfo>)item).ComputeCoreRect();
+			Rect itemRect = ((PinGeolocItem<TGeolocInfo>)item).ComputeCoreRect();
 			GeolocClamping geolocClamping = ((PinGeolocItem<TGeolocInfo>)item).CurrentClamping;
 			switch (geolocClamping)
 			{
@@ -323,19 +323,19 @@ namespace Cyrotor.Mercury.UI
 			Vector2 position2D = ((UIComponent)item).UITransform.Position2D;
 			if ((geolocClamping & GeolocClamping.Left) != 0)
 			{
-				position2D.y += previousRect.yMax - lhs.yMin;
+				position2D.y += previousRect.yMax - itemRect.yMin;
 			}
 			else if ((geolocClamping & GeolocClamping.Right) != 0)
 			{
-				position2D.y -= lhs.yMax - previousRect.yMin;
+				position2D.y -= itemRect.yMax - previousRect.yMin;
 			}
 			if ((geolocClamping & GeolocClamping.Top) != 0)
 			{
-				position2D.x -= lhs.xMax - previousRect.xMin;
+				position2D.x -= itemRect.xMax - previousRect.xMin;
 			}
 			else if ((geolocClamping & GeolocClamping.Bottom) != 0)
 			{
-				position2D.x += previousRect.xMax - lhs.xMin;
+				position2D.x += previousRect.xMax - itemRect.xMin;
 			}
 			((PinGeolocItem<TGeolocInfo>)item).SetPosition(ref position2D);
 			previousRect = ((PinGeolocItem<TGeolocInfo>)item).ComputeCoreRect();
@@ -346,12 +346,12 @@ namespace Cyrotor.Mercury.UI
 			int count = currentGeolocs.Count;
 			for (int i = startIndex; i < count; i++)
 			{
-				TGeoloc val = currentGeolocs[i];
-				if ((UnityEngine.Object)val != (UnityEngine.Object)null)
+				TGeoloc geoloc = currentGeolocs[i];
+				if ((UnityEngine.Object)geoloc != (UnityEngine.Object)null)
 				{
-					((UIShowable)val).Hide(instant: false);
-					((PinGeolocItem<TGeolocInfo>)val).Unbind();
-					geolocPool.ReleaseItem(val);
+					((UIShowable)geoloc).Hide(instant: false);
+					((PinGeolocItem<TGeolocInfo>)geoloc).Unbind();
+					geolocPool.ReleaseItem(geoloc);
 				}
 			}
 			// Nulled slots are still removed here even when nothing needed releasing.
