@@ -254,14 +254,14 @@ namespace Cyrotor.Mercury.UI
 		/// an edge. A value exactly equal to an inner position matches no interval and returns (-1,
 		/// -1).
 		/// </summary>
-		private static Vector2Int FindNeighbours(float[] array, float value)
+		private static Vector2Int FindNeighbours(float[] slotPositions, float value)
 		{
-			int length = array?.Length ?? 0;
-			if (value <= array[0])
+			int length = slotPositions?.Length ?? 0;
+			if (value <= slotPositions[0])
 			{
 				return new Vector2Int(-1, 0);
 			}
-			else if (value > array[length - 1])
+			else if (value > slotPositions[length - 1])
 			{
 				return new Vector2Int(length - 1, -1);
 			}
@@ -270,7 +270,7 @@ namespace Cyrotor.Mercury.UI
 			int next = -1;
 			for (int i = 1; i < length; ++i)
 			{
-				if (value > array[i - 1] && value < array[i])
+				if (value > slotPositions[i - 1] && value < slotPositions[i])
 				{
 					found = i - 1;
 					next = i;

@@ -63,26 +63,26 @@ namespace Cyrotor.Mercury.UI
             for (var i = 0; i < size; i++)
             {
                 var currentAction = AllSettlementActions[i];
-                var current = snapshotsToggles[i];
+                var actionToggle = snapshotsToggles[i];
                 // Loaded before Bind, because Bind only sets tutorial tags when the stamp is
                 // already loaded.
-                current.LoadIfNecessary();
+                actionToggle.LoadIfNecessary();
 
                 if(currentAction == SettlementActionType.SacrificePopulation)
                 {
-                    current.Bind(currentAction, Helpers.TooltipUtils.ActionControlsWithCosts, SacrificePopulationHidingFailures);
+                    actionToggle.Bind(currentAction, Helpers.TooltipUtils.ActionControlsWithCosts, SacrificePopulationHidingFailures);
                 }
                 else
                 {
-                    current.Bind(currentAction, Helpers.TooltipUtils.ActionControlsWithCosts, DefaultHidingFailures);
+                    actionToggle.Bind(currentAction, Helpers.TooltipUtils.ActionControlsWithCosts, DefaultHidingFailures);
                 }
                 
 
                 // Unsubscribed in PreUnload; subscribing twice without an unload in between would
                 // post the order twice per switch.
-                current.SwitchOn += this.SettlementToggleAction_SwitchOn;
+                actionToggle.SwitchOn += this.SettlementToggleAction_SwitchOn;
 
-                allToggles[i] = current;
+                allToggles[i] = actionToggle;
             }
         }
 
@@ -93,11 +93,11 @@ namespace Cyrotor.Mercury.UI
 
             for (var i = 0; i < size; i++)
             {
-                var current = allToggles[i];
+                var actionToggle = allToggles[i];
 
                 // Mirrors PostLoad, which subscribed this handler and bound each toggle.
-                current.SwitchOn -= this.SettlementToggleAction_SwitchOn;
-                current.Unbind();
+                actionToggle.SwitchOn -= this.SettlementToggleAction_SwitchOn;
+                actionToggle.Unbind();
             }
 
             // A later Refresh sees a size of zero and does nothing until PostLoad runs again.
@@ -131,18 +131,18 @@ namespace Cyrotor.Mercury.UI
             {
                 ref var info = ref Snapshots.SettlementCursorSnapshot.PresentationData.GetSettlementActionInfo(AllSettlementActions[i]);
 
-                var current = this.allToggles[i];
+                var actionToggle = this.allToggles[i];
 
                 // A toggle whose failures are all among its hiding flags stays hidden and keeps
                 // its previous state and texts.
-                if (current.UpdateVisibility(info.FailureFlags, ref info.ActionUnlockInfo))
+                if (actionToggle.UpdateVisibility(info.FailureFlags, ref info.ActionUnlockInfo))
                 {
-                    current.State = info.IsToggledOn;
+                    actionToggle.State = info.IsToggledOn;
                     // An action already on cannot be toggled again, since switching a toggle off
                     // is treated as an error.
-                    current.SetInteractive(info.IsValid && !info.IsToggledOn);
-                    RefreshAppendices(ref info, current, ref empireInfo);
-                    RefreshTooltip(ref info, current);
+                    actionToggle.SetInteractive(info.IsValid && !info.IsToggledOn);
+                    RefreshAppendices(ref info, actionToggle, ref empireInfo);
+                    RefreshTooltip(ref info, actionToggle);
                     refreshSuccess = true;
                 }
             }
