@@ -310,12 +310,12 @@ namespace Cyrotor.Mercury.UI
         /// </summary>
         private void UpdateAvatarItemsTableWidth()
         {
-            int num = avatarItems.Length;
-            if (num > 0)
+            int avatarItemCount = avatarItems.Length;
+            if (avatarItemCount > 0)
             {
                 float width = avatarItems[0].UITransform.Width;
-                int num2 = (num + 1) / 2;
-                avatarItemsTable.UITransform.Width = (float)avatarItemsTable.HorizontalSpacing * (float)(num2 - 1) + width * (float)num2;
+                int columnCount = (avatarItemCount + 1) / 2;
+                avatarItemsTable.UITransform.Width = (float)avatarItemsTable.HorizontalSpacing * (float)(columnCount - 1) + width * (float)columnCount;
             }
         }
 
@@ -324,14 +324,14 @@ namespace Cyrotor.Mercury.UI
             // The attributes count as present only if the persona info was filled and at least one
             // attribute exists. This choice sets the label's visibility and whether the button
             // reads edit or create.
-            bool flag = OutgameUtils.PlayerProfile.TryFillLocalPersonaInfo(ref personaInfo, customPersonaeService, playerProfileService, personaService);
-            if (flag)
+            bool hasAttributes = OutgameUtils.PlayerProfile.TryFillLocalPersonaInfo(ref personaInfo, customPersonaeService, playerProfileService, personaService);
+            if (hasAttributes)
             {
                 personaAttributesGroup.Refresh(ref personaInfo);
-                flag = personaAttributesGroup.HasAnyAttribute;
+                hasAttributes = personaAttributesGroup.HasAnyAttribute;
             }
-            personaQualityLabel.UITransform.VisibleSelf = flag;
-            personaEditorButtonLabel.Text = (flag ? "%ProfileScreen_EditPersonaButtonTitle" : "%ProfileScreen_CreatePersonaButtonTitle");
+            personaQualityLabel.UITransform.VisibleSelf = hasAttributes;
+            personaEditorButtonLabel.Text = (hasAttributes ? "%ProfileScreen_EditPersonaButtonTitle" : "%ProfileScreen_CreatePersonaButtonTitle");
         }
 
         private void RefreshDroppablesGroup()
@@ -363,10 +363,10 @@ namespace Cyrotor.Mercury.UI
             droppablesGauge.MainValue = mainValue;
             droppablesGaugeTooltipTarget.Description = TextUtils.StartLocalize("$ProfileScreenNextDroppableGaugeDescription").Translate("Play and earn era star to get a chance to unlock the next droppable!");
             TitleAndDescription titleAndDescription = droppablesGaugeTooltipTarget;
-            int num = (int)result;
-            float num2 = mainValue * 100f;
+            int turnCount = (int)result;
+            float gaugePercent = mainValue * 100f;
             // Debug text, for example "3 / 10[turn] (30%)".
-            titleAndDescription.DebugInfo = $"{num} / {maxNumberOfTurnToUnlockDroppable}[turn] ({num2}%)";
+            titleAndDescription.DebugInfo = $"{turnCount} / {maxNumberOfTurnToUnlockDroppable}[turn] ({gaugePercent}%)";
         }
 
         private void UpdateDroppableMedalAndButtons(DroppableModifiers currentEvent, UIMapper currentEventUIMapper)
@@ -375,14 +375,14 @@ namespace Cyrotor.Mercury.UI
             // unless the current event already was. Once the current event is picked it stays
             // selected, so a later type cannot replace it.
             droppableTypeToOpen = DroppableModifiers.Unknown;
-            int num = 0;
+            int chestCount = 0;
             cachedChestCountPerDroppableType = droppableService.AvailableChestsByDroppableType;
             for (int i = 0; i < 3; i++)
             {
                 int value = 0;
                 if (cachedChestCountPerDroppableType.TryGetValue(i, out value))
                 {
-                    num += value;
+                    chestCount += value;
                     if (value > 0 && droppableTypeToOpen != currentEvent)
                     {
                         droppableTypeToOpen = (DroppableModifiers)i;
@@ -401,16 +401,16 @@ namespace Cyrotor.Mercury.UI
             }
             // Unlock-one is usable with at least one chest. The count label and unlock-all appear
             // only with more than one.
-            bool flag = num > 0;
-            droppablesChestMedal.RefreshStyle(!flag);
-            droppablesUnlockOneButton.UITransform.InteractiveSelf = flag;
-            flag = (num > 1);
-            droppablesCountLabel.UITransform.VisibleSelf = flag;
-            droppablesUnlockAllButton.UITransform.VisibleSelf = flag;
-            droppablesUnlockAllButton.UITransform.InteractiveSelf = flag;
-            if (flag)
+            bool hasEnoughChests = chestCount > 0;
+            droppablesChestMedal.RefreshStyle(!hasEnoughChests);
+            droppablesUnlockOneButton.UITransform.InteractiveSelf = hasEnoughChests;
+            hasEnoughChests = (chestCount > 1);
+            droppablesCountLabel.UITransform.VisibleSelf = hasEnoughChests;
+            droppablesUnlockAllButton.UITransform.VisibleSelf = hasEnoughChests;
+            droppablesUnlockAllButton.UITransform.InteractiveSelf = hasEnoughChests;
+            if (hasEnoughChests)
             {
-                droppablesCountLabel.Text = FormatUtils.FormatAmount(num);
+                droppablesCountLabel.Text = FormatUtils.FormatAmount(chestCount);
             }
         }
 
@@ -419,9 +419,9 @@ namespace Cyrotor.Mercury.UI
             // The flag is cleared before refreshing, so a data update raised during the refresh
             // marks the group dirty again.
             trophyGroupIsDirty = false;
-            bool flag = trophyProvider.RefreshRecentTrophiesIfAny(trophyItems);
-            trophyItemsTable.VisibleSelf = flag;
-            trophyNoneUnlockedLabel.VisibleSelf = !flag;
+            bool hasRecentTrophies = trophyProvider.RefreshRecentTrophiesIfAny(trophyItems);
+            trophyItemsTable.VisibleSelf = hasRecentTrophies;
+            trophyNoneUnlockedLabel.VisibleSelf = !hasRecentTrophies;
         }
 
         private void TrophyProvider_TrophyDataRefreshed()

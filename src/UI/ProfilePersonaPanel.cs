@@ -361,9 +361,9 @@ namespace Cyrotor.Mercury.UI
       int length = this.personaTabToggles.Length;
       for (int index = 0; index < length; ++index)
       {
-        bool flag = index == this.currentTabIndex;
-        this.personaTabToggles[index].State = flag;
-        this.personaTabContents[index].UpdateVisibility(flag, false);
+        bool isCurrentTab = index == this.currentTabIndex;
+        this.personaTabToggles[index].State = isCurrentTab;
+        this.personaTabContents[index].UpdateVisibility(isCurrentTab, false);
       }
     }
   }

@@ -104,30 +104,30 @@ namespace Cyrotor.Mercury.UI
     {
       this.currentValue = availableArchetype.CurrentValue;
       int index = (int) availableArchetype.CurrentValue;
-      PersonaElementAvailableFailureFlag failureFlag1 = PersonaElementAvailableFailureFlag.InPersonaIsFull;
+      PersonaElementAvailableFailureFlag outOfSlotsFailure = PersonaElementAvailableFailureFlag.InPersonaIsFull;
       // Every failure flag except NoMoreSlot; a side is drawn as locked only for these. Running
       // out of slots marks the whole card as unavailable.
-      PersonaElementAvailableFailureFlag failureFlag2 = ~PersonaElementAvailableFailureFlag.InPersonaIsFull;
-      bool isOutOfSlots = (availableArchetype.LeftFailureFlags & failureFlag1) != PersonaElementAvailableFailureFlag.None || (availableArchetype.RightFailureFlags & failureFlag1) != PersonaElementAvailableFailureFlag.None;
+      PersonaElementAvailableFailureFlag lockingFailures = ~PersonaElementAvailableFailureFlag.InPersonaIsFull;
+      bool isOutOfSlots = (availableArchetype.LeftFailureFlags & outOfSlotsFailure) != PersonaElementAvailableFailureFlag.None || (availableArchetype.RightFailureFlags & outOfSlotsFailure) != PersonaElementAvailableFailureFlag.None;
       bool isLeftLocked = false;
       bool isRightLocked = false;
       int length = this.archetypeToggles.Length;
-      for (int index1 = 0; index1 < length; ++index1)
+      for (int toggleIndex = 0; toggleIndex < length; ++toggleIndex)
       {
-        bool flag = index1 == index;
-        this.archetypeToggles[index1].State = flag;
-        if (index1 == 0)
+        bool isToggleOn = toggleIndex == index;
+        this.archetypeToggles[toggleIndex].State = isToggleOn;
+        if (toggleIndex == 0)
         {
-          isLeftLocked = (availableArchetype.LeftFailureFlags & failureFlag2) != PersonaElementAvailableFailureFlag.None;
+          isLeftLocked = (availableArchetype.LeftFailureFlags & lockingFailures) != PersonaElementAvailableFailureFlag.None;
           // Any failure flag, NoMoreSlot included, makes the side non-interactive even if it is
           // not drawn as locked.
-          this.archetypeToggles[index1].UITransform.InteractiveSelf = availableArchetype.LeftFailureFlags == PersonaElementAvailableFailureFlag.None;
+          this.archetypeToggles[toggleIndex].UITransform.InteractiveSelf = availableArchetype.LeftFailureFlags == PersonaElementAvailableFailureFlag.None;
           this.RefreshTooltipGroup(this.leftTooltips, this.GetTooltipMessage(this.leftDescription, availableArchetype.LeftFailureFlags));
         }
-        else if (index1 == 2)
+        else if (toggleIndex == 2)
         {
-          isRightLocked = (availableArchetype.RightFailureFlags & failureFlag2) != PersonaElementAvailableFailureFlag.None;
-          this.archetypeToggles[index1].UITransform.InteractiveSelf = availableArchetype.RightFailureFlags == PersonaElementAvailableFailureFlag.None;
+          isRightLocked = (availableArchetype.RightFailureFlags & lockingFailures) != PersonaElementAvailableFailureFlag.None;
+          this.archetypeToggles[toggleIndex].UITransform.InteractiveSelf = availableArchetype.RightFailureFlags == PersonaElementAvailableFailureFlag.None;
           this.RefreshTooltipGroup(this.rightTooltips, this.GetTooltipMessage(this.rightDescription, availableArchetype.RightFailureFlags));
         }
       }
@@ -215,8 +215,8 @@ namespace Cyrotor.Mercury.UI
     /// </summary>
     private void ArchetypeToggle_Switch(IUIToggle toggle, bool state)
     {
-      int num = Array.IndexOf<IUIToggle>(this.archetypeToggles, toggle);
-      this.OnItemChanged((ProfilePersonaPanel_ArchetypeCard) this, (PersonaArchetypeValue) num);
+      int toggleIndex = Array.IndexOf<IUIToggle>(this.archetypeToggles, toggle);
+      this.OnItemChanged(this, (PersonaArchetypeValue) toggleIndex);
     }
   }
 }
