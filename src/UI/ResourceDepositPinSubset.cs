@@ -65,36 +65,36 @@ namespace Cyrotor.Mercury.UI
 				{
 					return false;
 				}
-				ref ResourceInfo reference = ref Utils.GameUtils.GetCurrentEmpireInfo().ResourceInfo[(int)info.Resource];
-				if (!reference.HasAppeared || !reference.IsDiscovered)
+				ref ResourceInfo resourceInfo = ref Utils.GameUtils.GetCurrentEmpireInfo().ResourceInfo[(int)info.Resource];
+				if (!resourceInfo.HasAppeared || !resourceInfo.IsDiscovered)
 				{
 					return false;
 				}
 				// BindItem and RefreshItem read this cached index, so they depend on IsRelevant
 				// having run for the same resource in the same pass.
-				int num = workingExtractorConstructionIndicesPerResourceType[(int)info.Resource];
-				if (num < 0)
+				int constructionIndex = workingExtractorConstructionIndicesPerResourceType[(int)info.Resource];
+				if (constructionIndex < 0)
 				{
-					num = Snapshots.SettlementCursorSnapshot.PresentationData.GetExtractorAvailableConstructionIndex(info.Resource);
-					workingExtractorConstructionIndicesPerResourceType[(int)info.Resource] = num;
+					constructionIndex = Snapshots.SettlementCursorSnapshot.PresentationData.GetExtractorAvailableConstructionIndex(info.Resource);
+					workingExtractorConstructionIndicesPerResourceType[(int)info.Resource] = constructionIndex;
 				}
 				return true;
 			}
 
 			protected override void BindItem(ResourceDepositGeolocItem item, ref ResourceDepositInfo info, int infoIndex)
 			{
-				int num = workingExtractorConstructionIndicesPerResourceType[(int)info.Resource];
-				ref AvailableConstructionInfo reference = ref Snapshots.SettlementCursorSnapshot.PresentationData.AvailableConstructionInfos[num];
+				int constructionIndex = workingExtractorConstructionIndicesPerResourceType[(int)info.Resource];
+				ref AvailableConstructionInfo constructionInfo = ref Snapshots.SettlementCursorSnapshot.PresentationData.AvailableConstructionInfos[constructionIndex];
 				SimulationEntityGUID settlementGuid = Snapshots.SettlementCursorSnapshot.PresentationData.SettlementGUID;
-				item.Bind(ref info, ref reference, settlementGuid);
+				item.Bind(ref info, ref constructionInfo, settlementGuid);
 				item.Show(animated: false);
 			}
 
 			protected override void RefreshItem(ResourceDepositGeolocItem item, ref ResourceDepositInfo info, int infoIndex)
 			{
-				int num = workingExtractorConstructionIndicesPerResourceType[(int)info.Resource];
-				ref AvailableConstructionInfo reference = ref Snapshots.SettlementCursorSnapshot.PresentationData.AvailableConstructionInfos[num];
-				item.Refresh(reference.FailureFlags);
+				int constructionIndex = workingExtractorConstructionIndicesPerResourceType[(int)info.Resource];
+				ref AvailableConstructionInfo constructionInfo = ref Snapshots.SettlementCursorSnapshot.PresentationData.AvailableConstructionInfos[constructionIndex];
+				item.Refresh(constructionInfo.FailureFlags);
 			}
 		}
 
@@ -274,8 +274,8 @@ namespace Cyrotor.Mercury.UI
 			tileIndicesWithExtractor.Clear();
 			int empireIndex = Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex;
 			AvailableTradeRoadInfo[] currentEmpireAvailableTradeRoad = Snapshots.TradeAvailableSnapshot.PresentationData.CurrentEmpireAvailableTradeRoad;
-			int num = currentEmpireAvailableTradeRoad.Length;
-			for (int i = 0; i < num; i++)
+			int tradeRoadCount = currentEmpireAvailableTradeRoad.Length;
+			for (int i = 0; i < tradeRoadCount; i++)
 			{
 				if (!Utils.GameUtils.Resources.IsAvailableTradeRoadDiscardable(ref currentEmpireAvailableTradeRoad[i], empireIndex))
 				{

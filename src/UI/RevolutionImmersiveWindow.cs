@@ -133,8 +133,8 @@ namespace Cyrotor.Mercury.UI
 		private void Refresh(NotificationDataWrapper notifWrapper)
 		{
 			string title = notifWrapper.GetTitle(NotificationContext.Immersive);
-			int num = titleLabels?.Length ?? 0;
-			for (int i = 0; i < num; i++)
+			int titleLabelCount = titleLabels?.Length ?? 0;
+			for (int i = 0; i < titleLabelCount; i++)
 			{
 				titleLabels[i].Text = title;
 			}
