@@ -151,8 +151,8 @@ namespace Cyrotor.Mercury.UI
 			}
 
 			// Hide the other reserved items
-			int num = componentsInChildren.Length;
-			while (itemIndex < num)
+			int reservedItemCount = componentsInChildren.Length;
+			while (itemIndex < reservedItemCount)
 			{
 				componentsInChildren[itemIndex].UITransform.VisibleSelf = false;
 				itemIndex++;
@@ -160,8 +160,8 @@ namespace Cyrotor.Mercury.UI
 
 			// Reorder items
 			Array.Sort(constructibleSectionItems, constructibleSectionItemComparer);
-			int num2 = constructibleSectionItems.Length;
-			for (int i = 0; i < num2; i++)
+			int sectionItemCount = constructibleSectionItems.Length;
+			for (int i = 0; i < sectionItemCount; i++)
 			{
 				constructibleSectionItems[i].UITransform.transform.SetSiblingIndex(i);
 			}
@@ -175,8 +175,8 @@ namespace Cyrotor.Mercury.UI
 		/// </summary>
 		private void ReleaseConstructibleSectionItems()
 		{
-			int num = constructibleSectionItems.Length;
-			for (int i = 0; i < num; i++)
+			int sectionItemCount = constructibleSectionItems.Length;
+			for (int i = 0; i < sectionItemCount; i++)
 			{
 				SettlementScreen_ConstructibleSectionItem settlementScreen_ConstructibleSectionItem = constructibleSectionItems[i];
 				if (settlementScreen_ConstructibleSectionItem != null)
@@ -198,14 +198,14 @@ namespace Cyrotor.Mercury.UI
 
 			// A null array refreshes no section. Index i is taken as the ConstructibleSection
 			// value, and sections without an item, such as 0, are skipped.
-			int num = filteredAvailableConstructionInfos?.Length ?? 0;
-			for (int i = 0; i < num; i++)
+			int sectionCount = filteredAvailableConstructionInfos?.Length ?? 0;
+			for (int i = 0; i < sectionCount; i++)
 			{
 				ConstructibleSection constructibleSection = (ConstructibleSection)i;
-				int num2 = IndexOfItem(constructibleSection);
-				if (num2 >= 0)
+				int sectionItemIndex = IndexOfItem(constructibleSection);
+				if (sectionItemIndex >= 0)
 				{
-					SettlementScreen_ConstructibleSectionItem settlementScreen_ConstructibleSectionItem = constructibleSectionItems[num2];
+					SettlementScreen_ConstructibleSectionItem settlementScreen_ConstructibleSectionItem = constructibleSectionItems[sectionItemIndex];
 					int length = filteredAvailableConstructionInfos[i].Length;
 					// Sections with no constructions are hidden and are not refreshed.
 					settlementScreen_ConstructibleSectionItem.UITransform.VisibleSelf = length > 0;
@@ -241,8 +241,8 @@ namespace Cyrotor.Mercury.UI
 		/// </summary>
 		private int IndexOfItem(ConstructibleSection constructibleSection, int startingIndex = 0)
 		{
-			int num = constructibleSectionItems.Length;
-			for (int i = startingIndex; i < num; i++)
+			int sectionItemCount = constructibleSectionItems.Length;
+			for (int i = startingIndex; i < sectionItemCount; i++)
 			{
 				SettlementScreen_ConstructibleSectionItem settlementScreen_ConstructibleSectionItem = constructibleSectionItems[i];
 				if (!(settlementScreen_ConstructibleSectionItem == null) && settlementScreen_ConstructibleSectionItem.ConstructibleSection == constructibleSection)
@@ -261,17 +261,16 @@ namespace Cyrotor.Mercury.UI
 		{
 			public int Compare(SettlementScreen_ConstructibleSectionItem lhs, SettlementScreen_ConstructibleSectionItem rhs)
 			{
-				ConstructibleSectionUIMapper enumUIMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper<ConstructibleSectionUIMapper>(lhs.ConstructibleSection);
-				ConstructibleSectionUIMapper enumUIMapper2 = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper<ConstructibleSectionUIMapper>(rhs.ConstructibleSection);
+				ConstructibleSectionUIMapper lhsMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper<ConstructibleSectionUIMapper>(lhs.ConstructibleSection);
+				ConstructibleSectionUIMapper rhsMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper<ConstructibleSectionUIMapper>(rhs.ConstructibleSection);
 				// Priority is used only when both mappers exist and differ; otherwise the enum
 				// value breaks the tie, so the order is total and stable.
-				if (enumUIMapper != null && enumUIMapper2 != null && enumUIMapper.SortPriority != enumUIMapper2.SortPriority)
+				if (lhsMapper != null && rhsMapper != null && lhsMapper.SortPriority != rhsMapper.SortPriority)
 				{
-					return enumUIMapper.SortPriority.CompareTo(enumUIMapper2.SortPriority);
+					return lhsMapper.SortPriority.CompareTo(rhsMapper.SortPriority);
 				}
-				int num = (int)lhs.ConstructibleSection;
-				ConstructibleSection constructibleSection = rhs.ConstructibleSection;
-				return num.CompareTo((int)constructibleSection);
+				int lhsSection = (int)lhs.ConstructibleSection;
+				return lhsSection.CompareTo((int)rhs.ConstructibleSection);
 			}
 		}
 
