@@ -170,10 +170,10 @@ namespace Cyrotor.Mercury.UI
 
 		private void RefreshDroplistMaximumHeight()
 		{
-			float num = settlementScreen.MaximumHeight - (itemsScrollview.UITransform.GlobalRect.y - settlementScreen.RightPanelsParent.GlobalRect.y);
+			float maxHeight = settlementScreen.MaximumHeight - (itemsScrollview.UITransform.GlobalRect.y - settlementScreen.RightPanelsParent.GlobalRect.y);
 			// Clamped at zero so a section placed below the available height gets no negative
 			// height.
-			itemsScrollview.MaxHeight = Mathf.Max(0f, num);
+			itemsScrollview.MaxHeight = Mathf.Max(0f, maxHeight);
 		}
 
 		private int IndexOfItem(StaticString definitionName, int startingIndex)

@@ -366,48 +366,48 @@ namespace Cyrotor.Mercury.UI
         /// <summary>
         /// Reuses existing tiles by UnlockElementName and takes new ones from the pool only for
         /// unmatched unlocks. It returns true when any tile was released or the count changed.
-        /// Matched tiles are moved in front of the cursor num2 and their old slots set to null, so
-        /// everything from num2 onward is either null or stale, and ReleaseItems frees it.
+        /// Matched tiles are moved in front of the cursor placedCount and their old slots set to null, so
+        /// everything from placedCount onward is either null or stale, and ReleaseItems frees it.
         /// </summary>
         public static bool RefreshItems(ref Pool<TechnologyUnlockItem> itemsPool, List<TechnologyUnlockItem> currentUnlockItems, UnlockInfo[] allUnlocks)
         {
             // A null allUnlocks is treated as empty, which releases every current tile.
-            int num = allUnlocks?.Length ?? 0;
+            int unlockCount = allUnlocks?.Length ?? 0;
             int count = currentUnlockItems.Count;
-            int num2 = 0;
-            for (int i = 0; i < num; i++)
+            int placedCount = 0;
+            for (int i = 0; i < unlockCount; i++)
             {
-                ref UnlockInfo reference = ref allUnlocks[i];
+                ref UnlockInfo currentUnlock = ref allUnlocks[i];
                 TechnologyUnlockItem technologyUnlockItem = null;
-                // Searching starts at num2 so that tiles already placed are not matched twice. If
+                // Searching starts at placedCount so that tiles already placed are not matched twice. If
                 // two unlocks share a name, the second one gets a fresh tile.
-                int num3 = IndexOfUnlockItem(currentUnlockItems, reference.UnlockElementName, num2);
-                if (num3 >= 0)
+                int matchIndex = IndexOfUnlockItem(currentUnlockItems, currentUnlock.UnlockElementName, placedCount);
+                if (matchIndex >= 0)
                 {
-                    technologyUnlockItem = currentUnlockItems[num3];
+                    technologyUnlockItem = currentUnlockItems[matchIndex];
                     // This null marks the old slot as consumed. Because Insert shifts later
                     // entries, the match index has to be looked up again for every unlock.
-                    currentUnlockItems[num3] = null;
+                    currentUnlockItems[matchIndex] = null;
                 }
                 else
                 {
                     technologyUnlockItem = itemsPool.GetOrCreateItem();
                     // Only new tiles are bound. A reused tile keeps its previous binding even when
                     // the UnlockInfo fields other than the name have changed.
-                    technologyUnlockItem.Bind(ref reference);
+                    technologyUnlockItem.Bind(ref currentUnlock);
                 }
 
                 // Example: current [A,B] with unlocks [B,C]. B is found at index 1 and inserted at
                 // 0, giving [B,A,null]. C comes from the pool and is inserted at 1, giving
                 // [B,C,A,null]. Releasing from index 2 frees A.
-                currentUnlockItems.Insert(num2++, technologyUnlockItem);
+                currentUnlockItems.Insert(placedCount++, technologyUnlockItem);
             }
 
             // Releasing has to happen before sorting, because after the release the list holds
-            // exactly num non-null tiles.
-            bool result = ReleaseItems(ref itemsPool, currentUnlockItems, num2) || count != num2;
+            // exactly unlockCount non-null tiles.
+            bool result = ReleaseItems(ref itemsPool, currentUnlockItems, placedCount) || count != placedCount;
             currentUnlockItems.Sort(TechnologyItem.UnlockItemComparer);
-            for (int j = 0; j < num; j++)
+            for (int j = 0; j < unlockCount; j++)
             {
                 // The sibling order follows the sorted list so that the layout matches the
                 // comparer's order.
@@ -557,10 +557,10 @@ namespace Cyrotor.Mercury.UI
             this.widget.StyleController.SetAdditionalTags(ref Utils.DataUtils.AdditionalTagAcc, (base.AdditionalUITags == null) ? null : base.AdditionalUITags.UITags);
             // The overlay image and the widget's HasOverlay flag are set together from whether a
             // texture is defined.
-            bool flag = overlayPicto.IsDefined;
-            ((UIComponent)this.overlayPicto).UITransform.VisibleSelf = flag;
+            bool hasOverlay = overlayPicto.IsDefined;
+            ((UIComponent)this.overlayPicto).UITransform.VisibleSelf = hasOverlay;
             ((UIAbstractImage)this.overlayPicto).Texture = overlayPicto;
-            this.widget.HasOverlay = flag;
+            this.widget.HasOverlay = hasOverlay;
             if (this.emblematicBlink != null)
             {
                 RefreshEmblematicBlinkStyle(unlockType);
