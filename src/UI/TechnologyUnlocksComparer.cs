@@ -36,47 +36,47 @@ namespace Cyrotor.Mercury.UI
 
 		public int Compare(ref UnlockInfo lhs, ref UnlockInfo rhs)
 		{
-			UnlockTypes unlockType = lhs.UnlockType;
-			UnlockTypes unlockType2 = rhs.UnlockType;
-			if (unlockType == UnlockTypes.Constructible && unlockType2 == UnlockTypes.Constructible)
+			UnlockTypes lhsUnlockType = lhs.UnlockType;
+			UnlockTypes rhsUnlockType = rhs.UnlockType;
+			if (lhsUnlockType == UnlockTypes.Constructible && rhsUnlockType == UnlockTypes.Constructible)
 			{
-				ConstructibleUIMapper uIMapper = lhs.UnlockElementName.GetUIMapper<ConstructibleUIMapper>();
-				ConstructibleUIMapper uIMapper2 = rhs.UnlockElementName.GetUIMapper<ConstructibleUIMapper>();
+				ConstructibleUIMapper lhsMapper = lhs.UnlockElementName.GetUIMapper<ConstructibleUIMapper>();
+				ConstructibleUIMapper rhsMapper = rhs.UnlockElementName.GetUIMapper<ConstructibleUIMapper>();
 				// Sort priority is used only when both constructibles have a mapper; otherwise the
 				// comparer falls back to the definitions.
-				if (uIMapper != null && uIMapper2 != null)
+				if (lhsMapper != null && rhsMapper != null)
 				{
-					return uIMapper.SortPriority.CompareTo(uIMapper2.SortPriority);
+					return lhsMapper.SortPriority.CompareTo(rhsMapper.SortPriority);
 				}
 				if (constructiblesDatabase == null)
 				{
 					constructiblesDatabase = Databases.GetDatabase<ConstructibleDefinition>(false);
 				}
-				ConstructibleDefinition value = constructiblesDatabase.GetValue(lhs.UnlockElementName);
-				ConstructibleDefinition value2 = constructiblesDatabase.GetValue(rhs.UnlockElementName);
+				ConstructibleDefinition lhsDefinition = constructiblesDatabase.GetValue(lhs.UnlockElementName);
+				ConstructibleDefinition rhsDefinition = constructiblesDatabase.GetValue(rhs.UnlockElementName);
 				// A definition that is not found ranks after every listed type, at
 				// ConstructibleTypesOrder.Length; a type that is not listed gets -1 from IndexOf
 				// and ranks first.
-				int num = ((value != null) ? Array.IndexOf(ConstructibleTypesOrder, value.ConstructibleType) : ConstructibleTypesOrder.Length);
-				int num2 = ((value2 != null) ? Array.IndexOf(ConstructibleTypesOrder, value2.ConstructibleType) : ConstructibleTypesOrder.Length);
-				int num3 = num.CompareTo(num2);
-				if (num3 == 0)
+				int lhsConstructibleTypeRank = ((lhsDefinition != null) ? Array.IndexOf(ConstructibleTypesOrder, lhsDefinition.ConstructibleType) : ConstructibleTypesOrder.Length);
+				int rhsConstructibleTypeRank = ((rhsDefinition != null) ? Array.IndexOf(ConstructibleTypesOrder, rhsDefinition.ConstructibleType) : ConstructibleTypesOrder.Length);
+				int constructibleComparison = lhsConstructibleTypeRank.CompareTo(rhsConstructibleTypeRank);
+				if (constructibleComparison == 0)
 				{
 					// Name only breaks ties between equal ranks; when the definitions are
 					// missing, the element name is used.
-					num3 = ((value != null && value2 != null) ? value.Name.CompareTo(value2.Name) : lhs.UnlockElementName.CompareTo(rhs.UnlockElementName));
+					constructibleComparison = ((lhsDefinition != null && rhsDefinition != null) ? lhsDefinition.Name.CompareTo(rhsDefinition.Name) : lhs.UnlockElementName.CompareTo(rhs.UnlockElementName));
 				}
-				return num3;
+				return constructibleComparison;
 			}
 			// An unlock type that is not in UnlockTypeOrder gets -1 and sorts first.
-			int num4 = Array.IndexOf(UnlockTypeOrder, lhs.UnlockType);
-			int num5 = Array.IndexOf(UnlockTypeOrder, rhs.UnlockType);
-			int num6 = num4.CompareTo(num5);
-			if (num6 == 0)
+			int lhsUnlockTypeRank = Array.IndexOf(UnlockTypeOrder, lhs.UnlockType);
+			int rhsUnlockTypeRank = Array.IndexOf(UnlockTypeOrder, rhs.UnlockType);
+			int typeComparison = lhsUnlockTypeRank.CompareTo(rhsUnlockTypeRank);
+			if (typeComparison == 0)
 			{
-				num6 = lhs.UnlockElementName.CompareTo(rhs.UnlockElementName);
+				typeComparison = lhs.UnlockElementName.CompareTo(rhs.UnlockElementName);
 			}
-			return num6;
+			return typeComparison;
 		}
 	}
 }
