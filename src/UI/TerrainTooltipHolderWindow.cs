@@ -190,8 +190,8 @@ namespace Cyrotor.Mercury.UI
 			}
 			// battleAt is only dereferenced when a report cursor exists, and the checks above
 			// already guarantee it is non-null and matching.
-			bool flag = battleReportCursor != null && battleAt.BattleGuid == battleReportCursor.BattleGuid;
-			if (flag)
+			bool isReportedBattle = battleReportCursor != null && battleAt.BattleGuid == battleReportCursor.BattleGuid;
+			if (isReportedBattle)
 			{
 				FillBattleTerrainTooltipTargetIFN(battleAt);
 			}
@@ -199,7 +199,7 @@ namespace Cyrotor.Mercury.UI
 			{
 				battleTerrainTooltipTarget.Clear();
 			}
-			BindTerrainTooltip(flag);
+			BindTerrainTooltip(isReportedBattle);
 		}
 
 		private void BindTerrainTooltip(bool isBattle)
@@ -224,10 +224,10 @@ namespace Cyrotor.Mercury.UI
 		private void AnchorTooltipOnHoveredTile()
 		{
 			tooltip.Anchor = tileAnchor;
-			Rect rect2 = tileAnchor.Rect = PositioningUtils.Get2DBoundingBoxFromWorldPosition(Cyrotor.Mercury.Presentation.Presentation.PresentationCursorController.CurrentHighlightedPosition, cameraGraphicService.Camera);
+			Rect tileRect = tileAnchor.Rect = PositioningUtils.Get2DBoundingBoxFromWorldPosition(Cyrotor.Mercury.Presentation.Presentation.PresentationCursorController.CurrentHighlightedPosition, cameraGraphicService.Camera);
 			// Example: on a 1920-wide tooltip window, a tile ending before x = 1560 puts the
 			// tooltip to its right. Otherwise it flips left so it stays on screen.
-			if (rect2.xMax < tooltipWindow.UITransform.Width - 360f)
+			if (tileRect.xMax < tooltipWindow.UITransform.Width - 360f)
 			{
 				tooltip.AnchorMode = UITooltipAnchorMode.RightOutsideVertical;
 			}

@@ -49,15 +49,15 @@ namespace Cyrotor.Mercury.UI.Tooltips
       GameUtils.StringBuilder.Clear();
       request.Effects.BuildEffectsString(GameUtils.StringBuilder);
       this.effects.Text = GameUtils.StringBuilder.ToString();
-      bool flag1 = GameUtils.StringBuilder.Length > 0;
-      this.effects.UITransform.VisibleSelf = flag1;
+      bool hasEffects = GameUtils.StringBuilder.Length > 0;
+      this.effects.UITransform.VisibleSelf = hasEffects;
       GameUtils.StringBuilder.Clear();
       request.WondrousEffects.BuildEffectsString(GameUtils.StringBuilder);
       this.wondrousEffects.Text = GameUtils.StringBuilder.ToString();
-      bool flag2 = GameUtils.StringBuilder.Length > 0;
-      this.wondrousGroup.VisibleSelf = flag2;
+      bool hasWondrousEffects = GameUtils.StringBuilder.Length > 0;
+      this.wondrousGroup.VisibleSelf = hasWondrousEffects;
       GameUtils.StringBuilder.Clear();
-      if (flag2)
+      if (hasWondrousEffects)
       {
         GameUtils.StringBuilder.Clear();
         int ownerEmpireIndex = request.WondrousOwnerEmpireIndex;
@@ -75,7 +75,7 @@ namespace Cyrotor.Mercury.UI.Tooltips
         GameUtils.StringBuilder.Clear();
       }
       // The brick shows if either group has text. The hint alone never makes it visible.
-      return flag1 | flag2;
+      return hasEffects | hasWondrousEffects;
     }
   }
 }

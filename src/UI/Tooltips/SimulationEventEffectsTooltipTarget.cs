@@ -18,11 +18,11 @@ namespace Cyrotor.Mercury.UI.Tooltips
 		{
 			if (effects != null)
 			{
-				int num = ((effects == null) ? 0 : effects.Length);
+				int effectCount = ((effects == null) ? 0 : effects.Length);
 				// Resize reuses or reallocates the owned array to exactly the source length, e.g.
 				// 3 effects gives a 3-slot array.
-				global::System.Array.Resize<Cyrotor.Mercury.Data.Simulation.SimulationEventEffect>(ref this.simulationEventEffects, num);
-				global::System.Array.Copy(effects, this.simulationEventEffects, num);
+				global::System.Array.Resize<Cyrotor.Mercury.Data.Simulation.SimulationEventEffect>(ref this.simulationEventEffects, effectCount);
+				global::System.Array.Copy(effects, this.simulationEventEffects, effectCount);
 			}
 		}
 

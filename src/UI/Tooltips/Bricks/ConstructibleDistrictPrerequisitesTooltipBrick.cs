@@ -99,12 +99,12 @@ namespace Cyrotor.Mercury.UI.Tooltips.Bricks
 			// order.
 			AllocFreeSorter.Sort<RequestConstructibleDistrictPrerequisites.ConstructibleDistrictPrerequisiteEvaluation>(this.workingDistrictMissingOutputs, ConstructibleDistrictPrerequisitesTooltipBrick.DistrictMissingOutputComparer.CompareRefDelegate);
 			Utils.GameUtils.StringBuilder.Clear();
-			for (int num = 0; num < districtPrerequisiteOutputsCount; num++)
+			for (int outputIndex = 0; outputIndex < districtPrerequisiteOutputsCount; outputIndex++)
 			{
-				ref RequestConstructibleDistrictPrerequisites.ConstructibleDistrictPrerequisiteEvaluation ptr = ref this.workingDistrictMissingOutputs[num];
+				ref RequestConstructibleDistrictPrerequisites.ConstructibleDistrictPrerequisiteEvaluation evaluation = ref this.workingDistrictMissingOutputs[outputIndex];
 				// Prerequisites that are not met are coloured with the failure colour; met ones
 				// keep plain text.
-				Utils.GameUtils.StringBuilder.AppendInNewLine(ptr.IsValid ? ptr.Text : Utils.TextUtils.ColorizeText(ptr.Text, TextUtils.FailureColorHexa), "\n");
+				Utils.GameUtils.StringBuilder.AppendInNewLine(evaluation.IsValid ? evaluation.Text : Utils.TextUtils.ColorizeText(evaluation.Text, TextUtils.FailureColorHexa), "\n");
 			}
 			this.districtCountMissing.Text = Utils.GameUtils.StringBuilder.ToString();
 			// The brick shows only if at least one line was written.
