@@ -153,21 +153,21 @@ namespace Cyrotor.Mercury.UI
 				currentActivationTimeOut = activationTimeOut;
 			}
 			TutorialElementDefinition definition = PresentationTutorialController.AllTutorialElements[topTutorialElementIndex].Definition;
-			bool flag = !string.IsNullOrEmpty(definition.TitleLocalization) || !string.IsNullOrEmpty(definition.DescriptionLocalization);
+			bool hasText = !string.IsNullOrEmpty(definition.TitleLocalization) || !string.IsNullOrEmpty(definition.DescriptionLocalization);
 			// Non-short-circuit '&' evaluates both sides; content is rebound only when the step
 			// changed and there is a title or description.
-			if (textBox.TutorialElementDefinitionName != definition.Name & flag)
+			if (textBox.TutorialElementDefinitionName != definition.Name & hasText)
 			{
 				textBox.BindContent(definition);
 			}
 			int numberOfHighlights = 0;
-			int num = definition.UITargets.Length;
-			for (int i = 0; i < num; i++)
+			int uiTargetCount = definition.UITargets.Length;
+			for (int i = 0; i < uiTargetCount; i++)
 			{
 				ref UITarget uiTarget = ref definition.UITargets[i];
 				// A target is only searched if it is highlighted, or if it anchors the text box
 				// and the step has text to show.
-				if (!uiTarget.Highlight && (!flag || !uiTarget.TextAnchor))
+				if (!uiTarget.Highlight && (!hasText || !uiTarget.TextAnchor))
 				{
 					continue;
 				}
@@ -178,7 +178,7 @@ namespace Cyrotor.Mercury.UI
 				}
 				// The text box anchor is only chosen while activating; once active it stays where
 				// it was placed, even if stamps change.
-				if (uiTarget.TextAnchor && currentStatus == Status.Activating && flag)
+				if (uiTarget.TextAnchor && currentStatus == Status.Activating && hasText)
 				{
 					RefreshTextAnchor(definition, ref uiTarget);
 				}
@@ -222,11 +222,11 @@ namespace Cyrotor.Mercury.UI
 			}
 			// Iterating backwards keeps the remaining indices valid while blacklisted stamps are
 			// removed.
-			for (int num = stampResearchResult.Count - 1; num >= 0; num--)
+			for (int stampIndex = stampResearchResult.Count - 1; stampIndex >= 0; stampIndex--)
 			{
-				if (UIStampsManager.Instance.ContainsAnyTags(stampResearchResult[num].Stamp.RegistrationId, uiTarget.GUITagsBlacklist))
+				if (UIStampsManager.Instance.ContainsAnyTags(stampResearchResult[stampIndex].Stamp.RegistrationId, uiTarget.GUITagsBlacklist))
 				{
-					stampResearchResult.RemoveAt(num);
+					stampResearchResult.RemoveAt(stampIndex);
 				}
 			}
 		}
@@ -236,23 +236,23 @@ namespace Cyrotor.Mercury.UI
 			int topTutorialElementIndex = PresentationTutorialController.TopTutorialElementIndex;
 			UITarget[] uITargets = PresentationTutorialController.AllTutorialElements[topTutorialElementIndex].Definition.UITargets;
 			int count = currentHighlights.Count;
-			int num = 0;
-			bool flag = false;
-			int num2 = ((uITargets != null) ? uITargets.Length : 0);
-			for (int i = 0; i < num2; i++)
+			int mandatoryTargetCount = 0;
+			bool hasHighlightedTarget = false;
+			int uiTargetCount = ((uITargets != null) ? uITargets.Length : 0);
+			for (int i = 0; i < uiTargetCount; i++)
 			{
-				ref UITarget reference = ref uITargets[i];
-				if (!reference.Highlight)
+				ref UITarget uiTarget = ref uITargets[i];
+				if (!uiTarget.Highlight)
 				{
 					continue;
 				}
-				flag = true;
-				if (!reference.HighlightMandatory)
+				hasHighlightedTarget = true;
+				if (!uiTarget.HighlightMandatory)
 				{
 					continue;
 				}
-				num++;
-				bool flag2 = false;
+				mandatoryTargetCount++;
+				bool hasShowableHighlight = false;
 				// A mandatory target counts only if one of its attached highlights can currently
 				// be shown; a single missing one blocks the whole step.
 				for (int j = 0; j < count; j++)
@@ -260,11 +260,11 @@ namespace Cyrotor.Mercury.UI
 					ITutorialHighlight tutorialHighlight = currentHighlights[j];
 					if (tutorialHighlight.TargetIndex == i && tutorialHighlight.CanBeShown())
 					{
-						flag2 = true;
+						hasShowableHighlight = true;
 						break;
 					}
 				}
-				if (!flag2)
+				if (!hasShowableHighlight)
 				{
 					return false;
 				}
@@ -274,7 +274,7 @@ namespace Cyrotor.Mercury.UI
 			// nothing at all. Once active, only the mandatory check above can hide it again.
 			if (currentStatus == Status.Activating)
 			{
-				if (num > 0)
+				if (mandatoryTargetCount > 0)
 				{
 					return true;
 				}
@@ -285,7 +285,7 @@ namespace Cyrotor.Mercury.UI
 						return true;
 					}
 				}
-				return !flag;
+				return !hasHighlightedTarget;
 			}
 			return true;
 		}
@@ -307,8 +307,8 @@ namespace Cyrotor.Mercury.UI
 				textBox.BindAnchor(tutorialAnchorSpecific);
 				textBox.UITransform.LayerIdentifierSelf = LayerUtils.Inherit;
 			}
-			int num = currentHighlights.Count;
-			for (int i = 0; i < num; i++)
+			int highlightCount = currentHighlights.Count;
+			for (int i = 0; i < highlightCount; i++)
 			{
 				ITutorialHighlight tutorialHighlight = currentHighlights[i];
 				tutorialHighlight.UpdateVisibility(tutorialHighlight.CanBeShown(), instant);
@@ -319,8 +319,8 @@ namespace Cyrotor.Mercury.UI
 		private void HideTutorial(bool instant)
 		{
 			textBox.Hide(instant);
-			int num = currentHighlights.Count;
-			for (int i = 0; i < num; i++)
+			int highlightCount = currentHighlights.Count;
+			for (int i = 0; i < highlightCount; i++)
 			{
 				currentHighlights[i].Hide(instant);
 			}
@@ -328,26 +328,26 @@ namespace Cyrotor.Mercury.UI
 
 		private void UpdateTutorial()
 		{
-			bool flag = false;
-			int num = currentHighlights.Count;
-			for (int i = 0; i < num; i++)
+			bool hasLostHighlight = false;
+			int highlightCount = currentHighlights.Count;
+			for (int i = 0; i < highlightCount; i++)
 			{
 				ITutorialHighlight tutorialHighlight = currentHighlights[i];
-				bool flag2 = tutorialHighlight.CanBeShown();
+				bool canBeShown = tutorialHighlight.CanBeShown();
 				// Only highlights whose visibility flipped are updated; hiding happens instantly
-				// (second argument is !flag2) while showing animates.
-				if (flag2 ^ tutorialHighlight.Shown)
+				// (second argument is !canBeShown) while showing animates.
+				if (canBeShown ^ tutorialHighlight.Shown)
 				{
-					tutorialHighlight.UpdateVisibility(flag2, !flag2);
-					if (!flag2)
+					tutorialHighlight.UpdateVisibility(canBeShown, !canBeShown);
+					if (!canBeShown)
 					{
-						flag = true;
+						hasLostHighlight = true;
 					}
 				}
 			}
 			// A lost highlight triggers a full refresh so CanShowTutorial can re-evaluate the
 			// mandatory targets.
-			if (flag)
+			if (hasLostHighlight)
 			{
 				Dirtyfy();
 			}
@@ -377,18 +377,18 @@ namespace Cyrotor.Mercury.UI
 
 		private void RefreshHighlights(TutorialElementDefinition definition, ref UITarget uiTarget, int targetIndex, ref int numberOfHighlights)
 		{
-			int num = stampResearchResult.Count;
-			for (int i = 0; i < num; i++)
+			int stampCount = stampResearchResult.Count;
+			for (int i = 0; i < stampCount; i++)
 			{
 				UIComponent uIComponent = stampResearchResult[i];
 				ITutorialHighlight tutorialHighlight = null;
 				// The search starts at numberOfHighlights so highlights already claimed during
 				// this refresh are not matched again.
-				int num2 = IndexOfHighlight(uIComponent, numberOfHighlights);
-				if (num2 >= 0)
+				int highlightIndex = IndexOfHighlight(uIComponent, numberOfHighlights);
+				if (highlightIndex >= 0)
 				{
-					tutorialHighlight = currentHighlights[num2];
-					currentHighlights[num2] = null;
+					tutorialHighlight = currentHighlights[highlightIndex];
+					currentHighlights[highlightIndex] = null;
 				}
 				else
 				{
@@ -498,10 +498,10 @@ namespace Cyrotor.Mercury.UI
 		private void RefreshTextAnchor(TutorialElementDefinition definition, ref UITarget uiTarget)
 		{
 			UIComponent uIComponent = null;
-			int num = stampResearchResult.Count;
+			int stampCount = stampResearchResult.Count;
 			// The first globally visible match becomes the anchor; if none is visible, the earlier
 			// anchor binding is kept.
-			for (int i = 0; i < num && uIComponent == null; i++)
+			for (int i = 0; i < stampCount && uIComponent == null; i++)
 			{
 				if (stampResearchResult[i].UITransform.VisibleGlobally)
 				{
