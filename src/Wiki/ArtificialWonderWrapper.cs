@@ -26,17 +26,17 @@ namespace Cyrotor.Mercury.Wiki
 			base.Characteristics.Add("SimulationEventEffects", ListToString(wonder.SimulationEventEffects));
 			string[] values = SimulationEventEffectHelper.Translate(wonder.SimulationEventEffects);
 			base.Characteristics.Add("Effects_Wonder", ListToString(values));
-			List<string> list = new List<string>();
-			List<string> list2 = new List<string>();
+			List<string> archetypeWeights = new List<string>();
+			List<string> archetypeValues = new List<string>();
 			// Values and weights are added in the same order, so entries at the same index belong
 			// together.
 			foreach (ArtificialWonderDefinition.ArchetypeWeight archetype in wonder.Archetypes)
 			{
-				list2.Add(archetype.Archetype.ToString());
-				list.Add(archetype.Weight.ToString());
+				archetypeValues.Add(archetype.Archetype.ToString());
+				archetypeWeights.Add(archetype.Weight.ToString());
 			}
-			base.Characteristics.Add("Archetypes_Values", ListToString(list2));
-			base.Characteristics.Add("Archetypes_Weights", ListToString(list));
+			base.Characteristics.Add("Archetypes_Values", ListToString(archetypeValues));
+			base.Characteristics.Add("Archetypes_Weights", ListToString(archetypeWeights));
 		}
 	}
 }
