@@ -845,51 +845,51 @@ namespace Cyrotor.Mercury.Presentation
     {
       if (this.mouseCovered)
         return;
-      PresentationBattleUnit result1;
-      if (this.TryFindSelectableBattleUnit(out result1))
+      PresentationBattleUnit battleUnit;
+      if (this.TryFindSelectableBattleUnit(out battleUnit))
       {
-        this.ChangeToBattleReportUnitCursor(result1);
+        this.ChangeToBattleReportUnitCursor(battleUnit);
       }
       else
       {
-        PresentationParticipant result2;
-        if (this.TryFindSelectableParticipant(out result2))
+        PresentationParticipant participant;
+        if (this.TryFindSelectableParticipant(out participant))
         {
-          this.ChangeToBattleReportParticipantCursor(result2);
+          this.ChangeToBattleReportParticipantCursor(participant);
         }
         else
         {
-          Cyrotor.Mercury.Simulation.SimulationEntityGUID result3;
-          if (this.TryFindSelectableBattle(out result3))
+          Cyrotor.Mercury.Simulation.SimulationEntityGUID battleGuid;
+          if (this.TryFindSelectableBattle(out battleGuid))
           {
-            this.ChangeToBattleReportCursor(result3);
+            this.ChangeToBattleReportCursor(battleGuid);
           }
           else
           {
-            Cyrotor.Mercury.Simulation.SimulationEntityGUID result4;
             Cyrotor.Mercury.Simulation.SimulationEntityGUID armyGuid;
-            if (this.TryFindSelectableMilitaryForce(out result4, out armyGuid))
+            Cyrotor.Mercury.Simulation.SimulationEntityGUID squadronGuid;
+            if (this.TryFindSelectableMilitaryForce(out armyGuid, out squadronGuid))
             {
               // TryFindSelectableMilitaryForce returns the army through its first out and the
               // squadron through its second. Only one of the two is valid, because the scan stops
               // at the first match of either kind.
-              if (result4.IsValid)
+              if (armyGuid.IsValid)
               {
-                this.ChangeToArmyCursor(result4);
+                this.ChangeToArmyCursor(armyGuid);
               }
               else
               {
-                if (!armyGuid.IsValid)
+                if (!squadronGuid.IsValid)
                   return;
-                this.ChangeToSquadronCursor(armyGuid);
+                this.ChangeToSquadronCursor(squadronGuid);
               }
             }
             else
             {
-              Cyrotor.Mercury.Simulation.SimulationEntityGUID result5;
-              if (!this.TryFindSelectableSettlement(out result5))
+              Cyrotor.Mercury.Simulation.SimulationEntityGUID settlementGuid;
+              if (!this.TryFindSelectableSettlement(out settlementGuid))
                 return;
-              this.ChangeToSettlementCursor(result5);
+              this.ChangeToSettlementCursor(settlementGuid);
             }
           }
         }
@@ -905,15 +905,15 @@ namespace Cyrotor.Mercury.Presentation
     {
       if (this.mouseCovered)
         return Cyrotor.Mercury.Simulation.SimulationEntityGUID.Zero;
-      PresentationBattleUnit result1;
-      PresentationParticipant result2;
-      Cyrotor.Mercury.Simulation.SimulationEntityGUID result3;
-      Cyrotor.Mercury.Simulation.SimulationEntityGUID result4;
-      Cyrotor.Mercury.Simulation.SimulationEntityGUID result5;
-      if (this.TryFindSelectableBattleUnit(out result1) || this.TryFindSelectableParticipant(out result2) || this.TryFindSelectableBattle(out result3) || this.TryFindSelectableMilitaryForce(out result4, out result5))
+      PresentationBattleUnit battleUnit;
+      PresentationParticipant participant;
+      Cyrotor.Mercury.Simulation.SimulationEntityGUID battleGuid;
+      Cyrotor.Mercury.Simulation.SimulationEntityGUID armyGuid;
+      Cyrotor.Mercury.Simulation.SimulationEntityGUID squadronGuid;
+      if (this.TryFindSelectableBattleUnit(out battleUnit) || this.TryFindSelectableParticipant(out participant) || this.TryFindSelectableBattle(out battleGuid) || this.TryFindSelectableMilitaryForce(out armyGuid, out squadronGuid))
         return Cyrotor.Mercury.Simulation.SimulationEntityGUID.Zero;
-      Cyrotor.Mercury.Simulation.SimulationEntityGUID result6 = Cyrotor.Mercury.Simulation.SimulationEntityGUID.Zero;
-      return this.TryFindSelectableSettlement(out result6) ? result6 : Cyrotor.Mercury.Simulation.SimulationEntityGUID.Zero;
+      Cyrotor.Mercury.Simulation.SimulationEntityGUID settlementGuid = Cyrotor.Mercury.Simulation.SimulationEntityGUID.Zero;
+      return this.TryFindSelectableSettlement(out settlementGuid) ? settlementGuid : Cyrotor.Mercury.Simulation.SimulationEntityGUID.Zero;
     }
 
     /// <summary>
@@ -1022,10 +1022,10 @@ namespace Cyrotor.Mercury.Presentation
         PresentationEntity hoveredPresentationEntite = this.HoveredPresentationEntites[index];
         if (hoveredPresentationEntite is PresentationArmy presentationArmy)
         {
-          ref ArmyInfo local = ref presentationArmy.ArmyInfo;
+          ref ArmyInfo armyInfo = ref presentationArmy.ArmyInfo;
           // Another empire's army whose invisibility is available is skipped unless its tile is
           // detected, so hidden armies cannot be picked. Squadrons have no such check.
-          if (local.InvisibilityAvailability != UnitTagAvailability.Available || local.EmpireIndex == empireIndex || Presentation.PresentationVisibilityController.IsTileDetected(hoveredPresentationEntite.WorldPosition))
+          if (armyInfo.InvisibilityAvailability != UnitTagAvailability.Available || armyInfo.EmpireIndex == empireIndex || Presentation.PresentationVisibilityController.IsTileDetected(hoveredPresentationEntite.WorldPosition))
           {
             armyGuid = (Cyrotor.Mercury.Simulation.SimulationEntityGUID) presentationArmy.SimulationEntityGuid;
             break;
@@ -1049,10 +1049,10 @@ namespace Cyrotor.Mercury.Presentation
         PresentationEntity hoveredPresentationEntite = this.HoveredPresentationEntites[index];
         if (hoveredPresentationEntite is PresentationDistrict presentationDistrict)
         {
-          Cyrotor.Mercury.Simulation.SimulationEntityGUID settlementGuid1 = presentationDistrict.SettlementGUID;
+          Cyrotor.Mercury.Simulation.SimulationEntityGUID districtSettlementGuid = presentationDistrict.SettlementGUID;
           // Districts with DistrictType None or without a valid settlement are passed over, and
           // the scan goes on to the next entity.
-          if (settlementGuid1.IsValid && presentationDistrict.DistrictType != DistrictTypes.None)
+          if (districtSettlementGuid.IsValid && presentationDistrict.DistrictType != DistrictTypes.None)
           {
             settlementGuid = presentationDistrict.SettlementGUID;
             break;
@@ -1179,16 +1179,16 @@ namespace Cyrotor.Mercury.Presentation
     {
       this.notFilteredPresentationEntity.Clear();
       this.presentationEntityWithPriorities.Clear();
-      int count1 = entities.Count;
-      for (int index1 = 0; index1 < count1; ++index1)
+      int entityCount = entities.Count;
+      for (int entityIndex = 0; entityIndex < entityCount; ++entityIndex)
       {
         bool isDuplicate = false;
         // The duplicate check only scans entities already kept. An entity dropped for its flag can
         // be seen again and is then added to notFilteredPresentationEntity once more. The scan is
         // linear, so the cost grows with the square of the number of picks.
-        for (int index2 = 0; index2 < this.presentationEntityWithPriorities.Length; ++index2)
+        for (int keptIndex = 0; keptIndex < this.presentationEntityWithPriorities.Length; ++keptIndex)
         {
-          if ((UnityEngine.Object) this.presentationEntityWithPriorities.Data[index2].Entity == (UnityEngine.Object) entities[index1])
+          if ((UnityEngine.Object) this.presentationEntityWithPriorities.Data[keptIndex].Entity == (UnityEngine.Object) entities[entityIndex])
           {
             isDuplicate = true;
             break;
@@ -1198,13 +1198,13 @@ namespace Cyrotor.Mercury.Presentation
         {
           // notFilteredPresentationEntity records every non-duplicate pick, kept or not, and is
           // only read by the inspector view.
-          this.notFilteredPresentationEntity.Add(entities[index1]);
+          this.notFilteredPresentationEntity.Add(entities[entityIndex]);
           int cursorPriority;
           bool shouldAddToListIfNoPriority;
-          entities[index1].GetCursorInfo(out cursorPriority, out shouldAddToListIfNoPriority);
+          entities[entityIndex].GetCursorInfo(out cursorPriority, out shouldAddToListIfNoPriority);
           if (shouldAddToListIfNoPriority)
           {
-            PresentationCursorController.PresentationEntityWithPriority init = new PresentationCursorController.PresentationEntityWithPriority(entities[index1], cursorPriority);
+            PresentationCursorController.PresentationEntityWithPriority init = new PresentationCursorController.PresentationEntityWithPriority(entities[entityIndex], cursorPriority);
             this.presentationEntityWithPriorities.Add(ref init);
           }
         }
@@ -1213,8 +1213,8 @@ namespace Cyrotor.Mercury.Presentation
       // not guaranteed to follow pick order.
       AllocFreeSorter.Sort<PresentationCursorController.PresentationEntityWithPriority>(this.presentationEntityWithPriorities.Data, this.presentationEntityWithPriorities.Length, PresentationCursorController.PresentationEntityWithPriority.CompareRefDelegate);
       entities.Clear();
-      int count2 = this.presentationEntityWithPriorities.Length;
-      for (int index = 0; index < count2; ++index)
+      int keptCount = this.presentationEntityWithPriorities.Length;
+      for (int index = 0; index < keptCount; ++index)
         entities.Add(this.presentationEntityWithPriorities.Data[index].Entity);
     }
 
