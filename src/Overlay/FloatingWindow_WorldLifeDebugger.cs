@@ -124,16 +124,16 @@ namespace Cyrotor.Mercury.Overlay
 					speciesEntries.Sort(SpeciesEntry.Compare);
 					for (int j = 0; j < speciesEntries.Count; j++)
                     {
-						Rect pos1 = GUILayoutUtility.GetRect(0f, 20f);
+						Rect speciesRect = GUILayoutUtility.GetRect(0f, 20f);
 						// Species rows are indented by the toggle width so counts line up under
 						// the population count.
-						pos1.xMin += popuToggleWidth;
-						Rect pos2 = pos1;
-						Rect pos3 = pos1;
-						pos3.width = popuValueWidth;
-						pos2.xMin = pos3.xMax;
-						GUI.Label(pos3, speciesEntries[j].Count.ToString(), "PopupWindow.Grid");
-						GUI.Label(pos2, speciesEntries[j].Name, "PopupWindow.Grid");
+						speciesRect.xMin += popuToggleWidth;
+						Rect speciesNameRect = speciesRect;
+						Rect speciesCountRect = speciesRect;
+						speciesCountRect.width = popuValueWidth;
+						speciesNameRect.xMin = speciesCountRect.xMax;
+						GUI.Label(speciesCountRect, speciesEntries[j].Count.ToString(), "PopupWindow.Grid");
+						GUI.Label(speciesNameRect, speciesEntries[j].Name, "PopupWindow.Grid");
 					}
 				}
 				

@@ -826,10 +826,10 @@ namespace Cyrotor.Mercury.Presentation
 				TutorialCompletionActionType value;
 				if (TutorialHelper.TryGetCompletionActionOnArmyAttack(this.LastArmyActionParam.TargetedEntityGuid, out value))
 				{
-					Cyrotor.Mercury.Presentation.PresentationTutorialController presentationTutorialController2 = Presentation.PresentationTutorialController;
-					if (presentationTutorialController2 != null)
+					Cyrotor.Mercury.Presentation.PresentationTutorialController tutorialController = Presentation.PresentationTutorialController;
+					if (tutorialController != null)
 					{
-						presentationTutorialController2.OnCompletionActionCallback(value, this.SelectedPresentationArmy.SimulationEntityGuid, true);
+						tutorialController.OnCompletionActionCallback(value, this.SelectedPresentationArmy.SimulationEntityGuid, true);
 					}
 				}
 				break;
@@ -946,10 +946,10 @@ namespace Cyrotor.Mercury.Presentation
 			OrderSplitArmy orderSplitArmy = this.orderTicket.Billet as OrderSplitArmy;
 			if (orderSplitArmy != null)
 			{
-				Cyrotor.Mercury.Presentation.PresentationTutorialController presentationTutorialController2 = Presentation.PresentationTutorialController;
-				if (presentationTutorialController2 != null)
+				Cyrotor.Mercury.Presentation.PresentationTutorialController tutorialController = Presentation.PresentationTutorialController;
+				if (tutorialController != null)
 				{
-					presentationTutorialController2.OnCompletionActionCallback(TutorialCompletionActionType.SplitArmy, orderSplitArmy.ArmySimulationEntityGUID, true);
+					tutorialController.OnCompletionActionCallback(TutorialCompletionActionType.SplitArmy, orderSplitArmy.ArmySimulationEntityGUID, true);
 				}
 			}
 			OrderSplitAndGoTo orderSplitAndGoTo = this.orderTicket.Billet as OrderSplitAndGoTo;
@@ -1562,8 +1562,8 @@ namespace Cyrotor.Mercury.Presentation
 			}
 			if (goToActionInfoIndex >= 0)
 			{
-				ref ArmyGoToActionInfo ptr2 = ref Snapshots.GameSnapshot.PresentationData.ArmyGoToActionInfo.Data[goToActionInfoIndex];
-				this.HandleFinishedGoToActionIFN(ref ptr2);
+				ref ArmyGoToActionInfo currentGoToActionInfo = ref Snapshots.GameSnapshot.PresentationData.ArmyGoToActionInfo.Data[goToActionInfoIndex];
+				this.HandleFinishedGoToActionIFN(ref currentGoToActionInfo);
 			}
 			if (this.selectedArmyGuid != Snapshots.ArmyCursorSnapshot.PresentationData.EntityGUID)
 			{
@@ -1573,10 +1573,10 @@ namespace Cyrotor.Mercury.Presentation
 			// Iterated backwards because UnselectUnit swaps the last entry into the removed slot.
 			for (int i = selectedUnitCount - 1; i >= 0; i--)
 			{
-				ref SimulationEntityGUID ptr3 = ref this.SelectedUnits[i];
-				if (Snapshots.ArmyCursorSnapshot.PresentationData.IndexOfUnitInfo(ptr3) < 0)
+				ref SimulationEntityGUID selectedUnitGuid = ref this.SelectedUnits[i];
+				if (Snapshots.ArmyCursorSnapshot.PresentationData.IndexOfUnitInfo(selectedUnitGuid) < 0)
 				{
-					this.UnselectUnit(ptr3);
+					this.UnselectUnit(selectedUnitGuid);
 				}
 			}
 			// Orders can only be sent for armies of the local empire.

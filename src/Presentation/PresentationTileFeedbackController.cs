@@ -444,9 +444,9 @@ namespace Cyrotor.Mercury.Presentation
           baseParticle.Particle.StartLifetime = 0.0f;
           baseParticle.Particle.Color = (Vector4) Color.white;
           baseParticle.Particle.Size = Vector3.one;
-          bool alternate1 = (options & TileFeedbackDefinition.OptionsEnum.AlternateStartDirection) != TileFeedbackDefinition.OptionsEnum.None;
-          bool alternate2 = (options & TileFeedbackDefinition.OptionsEnum.AlternateStartUp) != TileFeedbackDefinition.OptionsEnum.None;
-          PresentationTileFeedbackController.OneTileFeedback.FillAxis(alternate1, alternate2, ref baseParticle.Particle.Direction, ref baseParticle.Particle.Up);
+          bool alternateDirection = (options & TileFeedbackDefinition.OptionsEnum.AlternateStartDirection) != TileFeedbackDefinition.OptionsEnum.None;
+          bool alternateUp = (options & TileFeedbackDefinition.OptionsEnum.AlternateStartUp) != TileFeedbackDefinition.OptionsEnum.None;
+          PresentationTileFeedbackController.OneTileFeedback.FillAxis(alternateDirection, alternateUp, ref baseParticle.Particle.Direction, ref baseParticle.Particle.Up);
           ((FxComponentCPUParticleAdder<CPUShurikenNewParticle>) adder).AddCPUParticle(ref baseParticle);
         }
         FxEvolverMaterial continuous = this.tileFeedbackDefinition.Continuous;
@@ -500,9 +500,9 @@ namespace Cyrotor.Mercury.Presentation
             }
             baseParticle.Particle.Color = (Vector4) particleColor;
             baseParticle.Particle.Size = particleSize;
-            bool alternate1 = (options & TileFeedbackDefinition.OptionsEnum.OscillateContinuousDirection) != TileFeedbackDefinition.OptionsEnum.None;
-            bool alternate2 = (options & TileFeedbackDefinition.OptionsEnum.OscillateContinuousUp) != TileFeedbackDefinition.OptionsEnum.None;
-            PresentationTileFeedbackController.OneTileFeedback.FillAxis(alternate1, alternate2, ref baseParticle.Particle.Direction, ref baseParticle.Particle.Up);
+            bool alternateDirection = (options & TileFeedbackDefinition.OptionsEnum.OscillateContinuousDirection) != TileFeedbackDefinition.OptionsEnum.None;
+            bool alternateUp = (options & TileFeedbackDefinition.OptionsEnum.OscillateContinuousUp) != TileFeedbackDefinition.OptionsEnum.None;
+            PresentationTileFeedbackController.OneTileFeedback.FillAxis(alternateDirection, alternateUp, ref baseParticle.Particle.Direction, ref baseParticle.Particle.Up);
             ((FxComponentCPUParticleAdder<CPUShurikenNewParticle>) adder).AddCPUParticle(ref baseParticle);
           }
         }
@@ -517,9 +517,9 @@ namespace Cyrotor.Mercury.Presentation
           baseParticle.Particle.StartLifetime = 0.0f;
           baseParticle.Particle.Color = (Vector4) Color.white;
           baseParticle.Particle.Size = Vector3.one;
-          bool alternate1 = (options & TileFeedbackDefinition.OptionsEnum.AlternateEndDirection) != TileFeedbackDefinition.OptionsEnum.None;
-          bool alternate2 = (options & TileFeedbackDefinition.OptionsEnum.AlternateEndUp) != TileFeedbackDefinition.OptionsEnum.None;
-          PresentationTileFeedbackController.OneTileFeedback.FillAxis(alternate1, alternate2, ref baseParticle.Particle.Direction, ref baseParticle.Particle.Up);
+          bool alternateDirection = (options & TileFeedbackDefinition.OptionsEnum.AlternateEndDirection) != TileFeedbackDefinition.OptionsEnum.None;
+          bool alternateUp = (options & TileFeedbackDefinition.OptionsEnum.AlternateEndUp) != TileFeedbackDefinition.OptionsEnum.None;
+          PresentationTileFeedbackController.OneTileFeedback.FillAxis(alternateDirection, alternateUp, ref baseParticle.Particle.Direction, ref baseParticle.Particle.Up);
           ((FxComponentCPUParticleAdder<CPUShurikenNewParticle>) adder).AddCPUParticle(ref baseParticle);
         }
         // The entry stays alive until lifetime passes stopTime + KeepAliveDuration + fade-out. The
@@ -543,18 +543,18 @@ namespace Cyrotor.Mercury.Presentation
       }
 
       /// <summary>
-      /// With no flags, direction is forward and up is up. alternate2 swaps up for right, and
-      /// alternate1 swaps the roles so that direction takes that axis and up becomes forward.
+      /// With no flags, direction is forward and up is up. alternateUp swaps up for right, and
+      /// alternateDirection swaps the roles so that direction takes that axis and up becomes forward.
       /// </summary>
       private static void FillAxis(
-        bool alternate1,
-        bool alternate2,
+        bool alternateDirection,
+        bool alternateUp,
         ref Vector3 direction,
         ref Vector3 up)
       {
         Vector3 forward = Vector3.forward;
-        Vector3 alternateAxis = alternate2 ? Vector3.right : Vector3.up;
-        if (alternate1)
+        Vector3 alternateAxis = alternateUp ? Vector3.right : Vector3.up;
+        if (alternateDirection)
         {
           direction = alternateAxis;
           up = forward;

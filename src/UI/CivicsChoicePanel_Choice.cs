@@ -581,7 +581,7 @@ namespace Cyrotor.Mercury.UI
 		/// </summary>
 		private void RefreshStatus(ref global::Cyrotor.Mercury.Interop.CivicInfo civicInfo)
 		{
-			ref EmpireInfo ptr = ref Utils.GameUtils.GetCurrentEmpireInfo();
+			ref EmpireInfo empireInfo = ref Utils.GameUtils.GetCurrentEmpireInfo();
 			this.styleTagListeners.ClearTags(false, false);
 			CivicStatuses civicStatuses = this.civicsStatus;
 			if (civicStatuses != CivicStatuses.Available)
@@ -612,21 +612,21 @@ namespace Cyrotor.Mercury.UI
 					// For Current or Cancelable, the button on this side acts as a cancel button
 					// and only appears when this is the local empire's active choice. The other
 					// side is tagged Locked instead.
-					bool visibleSelf = this.choiceIndex == (int)civicInfo.ActiveChoiceIndexPerMajorEmpire[(int)ptr.EmpireIndex];
+					bool visibleSelf = this.choiceIndex == (int)civicInfo.ActiveChoiceIndexPerMajorEmpire[(int)empireInfo.EmpireIndex];
 					this.enactButton.UITransform.Parent.VisibleSelf = visibleSelf;
 					if (visibleSelf)
 					{
 						this.enactButtonLabel.Text = TextUtils.StartLocalize("%CivicsScreenCancelButtonTitle", 1).AddParam(this.localizedTitle, false).Translate("Cancel '" + this.localizedTitle + "'");
 						GameUtils.StringBuilder.Clear();
 						TextUtils.StartLocalize("%CivicsScreenCancelButtonDecription").Translate(GameUtils.StringBuilder, null);
-						CivicActionFailureFlag civicActionFailureFlag = civicInfo.CancelCivicFailureFlags;
+						CivicActionFailureFlag cancelFailureFlags = civicInfo.CancelCivicFailureFlags;
 						// Failure reasons are added under the description, with the influence cost
 						// filled in for NotEnoughInfluence. The button stays interactive only when
 						// there are no failures.
-						civicActionFailureFlag.GenerateFailures<CivicActionFailureFlag>().AppendParam(CivicActionFailureFlag.NotEnoughInfluence, FormatUtils.FormatCultureCost(ptr.CancelCivicInfluenceCost, false)).Translate(GameUtils.StringBuilder, true);
-						this.enactButton.UITransform.InteractiveSelf = (civicActionFailureFlag == CivicActionFailureFlag.None);
+						cancelFailureFlags.GenerateFailures<CivicActionFailureFlag>().AppendParam(CivicActionFailureFlag.NotEnoughInfluence, FormatUtils.FormatCultureCost(empireInfo.CancelCivicInfluenceCost, false)).Translate(GameUtils.StringBuilder, true);
+						this.enactButton.UITransform.InteractiveSelf = (cancelFailureFlags == CivicActionFailureFlag.None);
 						this.enactButton.GetTooltip().Message = GameUtils.StringBuilder.ToString();
-						this.enactPriceLabel.Text = FormatUtils.FormatCultureCost(ptr.CancelCivicInfluenceCost, true);
+						this.enactPriceLabel.Text = FormatUtils.FormatCultureCost(empireInfo.CancelCivicInfluenceCost, true);
 					}
 					else
 					{
@@ -644,12 +644,12 @@ namespace Cyrotor.Mercury.UI
 				this.enactButtonLabel.Text = TextUtils.StartLocalize("%CivicsScreenEnactButtonTitle", 1).AddParam(this.localizedTitle, false).Translate("Enact '{0}'");
 				GameUtils.StringBuilder.Clear();
 				TextUtils.StartLocalize("%CivicsScreenEnactButtonDecription").Translate(GameUtils.StringBuilder, null);
-				CivicActionFailureFlag civicActionFailureFlag2 = civicInfo.ActivateCivicFailureFlags;
-				civicActionFailureFlag2.GenerateFailures<CivicActionFailureFlag>().AppendParam(CivicActionFailureFlag.NotEnoughInfluence, FormatUtils.FormatCultureCost(ptr.EnactCivicInfluenceCost, false)).Translate(GameUtils.StringBuilder, true);
+				CivicActionFailureFlag enactFailureFlags = civicInfo.ActivateCivicFailureFlags;
+				enactFailureFlags.GenerateFailures<CivicActionFailureFlag>().AppendParam(CivicActionFailureFlag.NotEnoughInfluence, FormatUtils.FormatCultureCost(empireInfo.EnactCivicInfluenceCost, false)).Translate(GameUtils.StringBuilder, true);
 				this.enactButton.UITransform.Parent.VisibleSelf = true;
-				this.enactButton.UITransform.InteractiveSelf = (civicActionFailureFlag2 == CivicActionFailureFlag.None);
+				this.enactButton.UITransform.InteractiveSelf = (enactFailureFlags == CivicActionFailureFlag.None);
 				this.enactButton.GetTooltip().Message = GameUtils.StringBuilder.ToString();
-				this.enactPriceLabel.Text = FormatUtils.FormatCultureCost(ptr.EnactCivicInfluenceCost, true);
+				this.enactPriceLabel.Text = FormatUtils.FormatCultureCost(empireInfo.EnactCivicInfluenceCost, true);
 			}
 			this.styleTagListeners.ApplyTags(false);
 		}

@@ -86,11 +86,11 @@ namespace Cyrotor.Mercury.UI
             {
                 return Utils.TextUtils.ErrorText(string.Format("Missing {0} '{1}'", typeof(DiplomaticActionUIMapper).Name, diplomaticAction));
             }
-            string empireName = Utils.GameUtils.GetEmpireName(diplomaticTransaction.OtherEmpire, EmpireColor.All, false, false);
-            string empireName2 = Utils.GameUtils.GetEmpireName(diplomaticTransaction.MyEmpire, EmpireColor.All, false, false);
+            string otherEmpireName = Utils.GameUtils.GetEmpireName(diplomaticTransaction.OtherEmpire, EmpireColor.All, false, false);
+            string myEmpireName = Utils.GameUtils.GetEmpireName(diplomaticTransaction.MyEmpire, EmpireColor.All, false, false);
             // Parameter order is other empire then my empire; the Translate argument is the debug
             // text used when localization has no entry.
-            return Utils.TextUtils.StartLocalize(diplomaticActionUIMapper.RecordMessageTitle).AddParam(empireName, false).AddParam(empireName2, false).Translate(Utils.TextUtils.DebugInfoText(string.Format("{0} : {1} / {2}", diplomaticTransaction.Transaction, diplomaticAction, empireName)));
+            return Utils.TextUtils.StartLocalize(diplomaticActionUIMapper.RecordMessageTitle).AddParam(otherEmpireName, false).AddParam(myEmpireName, false).Translate(Utils.TextUtils.DebugInfoText(string.Format("{0} : {1} / {2}", diplomaticTransaction.Transaction, diplomaticAction, otherEmpireName)));
         }
 
         private static string TranslateGrievanceAction(ref DiplomaticTransaction diplomaticTransaction)

@@ -87,13 +87,13 @@ namespace Cyrotor.Mercury.UI
 			WindowsUtils.NotificationsController.FindNotificationDataWrapper(data.Id);
 			ref EmpireInfo currentEmpireInfo = ref global::Cyrotor.Mercury.UI.Utils.GameUtils.GetCurrentEmpireInfo();
 			FactionDefinition factionDefinition = global::Cyrotor.Mercury.UI.Utils.GameUtils.GetFactionDefinition((int)currentEmpireInfo.EmpireIndex);
-			FactionUIMapper uIMapper = global::Cyrotor.Mercury.UI.Utils.DataUtils.GetUIMapper<FactionUIMapper>(((OdinDatatableElement)factionDefinition).Name);
+			FactionUIMapper factionUIMapper = global::Cyrotor.Mercury.UI.Utils.DataUtils.GetUIMapper<FactionUIMapper>(((OdinDatatableElement)factionDefinition).Name);
 			EraDefinition eraDefinitionFromEmpireIndex = global::Cyrotor.Mercury.UI.Utils.GameUtils.GetEraDefinitionFromEmpireIndex((int)currentEmpireInfo.EmpireIndex);
 			BindCityCreation(eraDefinitionFromEmpireIndex);
-			EraUIMapper uIMapper2 = global::Cyrotor.Mercury.UI.Utils.DataUtils.GetUIMapper<EraUIMapper>(((DatatableElement)eraDefinitionFromEmpireIndex).Name);
+			EraUIMapper eraUIMapper = global::Cyrotor.Mercury.UI.Utils.DataUtils.GetUIMapper<EraUIMapper>(((DatatableElement)eraDefinitionFromEmpireIndex).Name);
 			// A missing faction or era UI mapper falls back to error text built from the
 			// definition name rather than failing the bind.
-			description.Text = global::Cyrotor.Mercury.UI.Utils.TextUtils.Localize("%FactionEvolutionImmersiveWindowDescription", (UnityEngine.Object)uIMapper != (UnityEngine.Object)null ? global::Cyrotor.Mercury.UI.Utils.TextUtils.Localize(((UIMapper)uIMapper).Title, false) : global::Cyrotor.Mercury.UI.Utils.TextUtils.ErrorText(((OdinDatatableElement)factionDefinition).Name.ToString()), (UnityEngine.Object)uIMapper2 != (UnityEngine.Object)null ? global::Cyrotor.Mercury.UI.Utils.TextUtils.Localize(uIMapper2.EraFullName, false) : global::Cyrotor.Mercury.UI.Utils.TextUtils.ErrorText(((DatatableElement)eraDefinitionFromEmpireIndex).Name.ToString()), false, false);
+			description.Text = global::Cyrotor.Mercury.UI.Utils.TextUtils.Localize("%FactionEvolutionImmersiveWindowDescription", (UnityEngine.Object)factionUIMapper != (UnityEngine.Object)null ? global::Cyrotor.Mercury.UI.Utils.TextUtils.Localize(((UIMapper)factionUIMapper).Title, false) : global::Cyrotor.Mercury.UI.Utils.TextUtils.ErrorText(((OdinDatatableElement)factionDefinition).Name.ToString()), (UnityEngine.Object)eraUIMapper != (UnityEngine.Object)null ? global::Cyrotor.Mercury.UI.Utils.TextUtils.Localize(eraUIMapper.EraFullName, false) : global::Cyrotor.Mercury.UI.Utils.TextUtils.ErrorText(((DatatableElement)eraDefinitionFromEmpireIndex).Name.ToString()), false, false);
 			((UIAbstractImage)artwork).Texture = global::Cyrotor.Mercury.UI.Utils.DataUtils.GetUIMapper(((OdinDatatableElement)factionDefinition).Name)?.GetImage(DataUtils.ImageSize.Tooltip) ?? UITexture.None;
 			((UnityEngine.Behaviour)artwork).enabled = ((UIAbstractImage)artwork).TextureRef.IsDefined;
 			// Only the era star matching the faction's gameplay orientation is shown; the first

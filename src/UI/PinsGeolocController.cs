@@ -184,11 +184,11 @@ namespace Cyrotor.Mercury.UI
 				workingCluster.Add(geoloc);
 				for (int j = i + 1; j < count; j++)
 				{
-					TGeoloc val2 = currentGeolocs[j];
-					Rect rect = ((PinGeolocItem<TGeolocInfo>)val2).ComputeCoreRect();
+					TGeoloc otherGeoloc = currentGeolocs[j];
+					Rect rect = ((PinGeolocItem<TGeolocInfo>)otherGeoloc).ComputeCoreRect();
 					if (coreBorders.Overlaps(rect))
 					{
-						workingCluster.Add(val2);
+						workingCluster.Add(otherGeoloc);
 						coreBorders.xMin = Mathf.Min(coreBorders.xMin, rect.xMin);
 						coreBorders.xMax = Mathf.Max(coreBorders.xMax, rect.xMax);
 						coreBorders.yMin = Mathf.Min(coreBorders.yMin, rect.yMin);

@@ -336,15 +336,15 @@ namespace Cyrotor.Mercury.UI
 
         private void RefreshDroppablesGroup()
         {
-            IChestService service = Services.GetService<IChestService>();
-            IStatisticsAndAchievementsService service2 = Services.GetService<IStatisticsAndAchievementsService>();
+            IChestService chestService = Services.GetService<IChestService>();
+            IStatisticsAndAchievementsService statisticsService = Services.GetService<IStatisticsAndAchievementsService>();
             // The medal and text always use the Default event. A missing mapper shows error text
             // instead of failing.
             DroppableModifiers modifier = DroppableModifiers.Default;
             UIMapper eventUIMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(modifier);
             droppableEventTitle.Text = (eventUIMapper?.Title ?? TextUtils.ErrorText(modifier.ToString()));
             droppableEventDescription.Text = (eventUIMapper?.Description ?? TextUtils.ErrorText("Missing UIMapper"));
-            UpdateDroppableGauge(service, service2);
+            UpdateDroppableGauge(chestService, statisticsService);
             UpdateDroppableMedalAndButtons(modifier, eventUIMapper);
         }
 
@@ -507,8 +507,7 @@ namespace Cyrotor.Mercury.UI
             isUnlockingAllChests = true;
             Dictionary<int, int> dictionary = cachedChestCountPerDroppableType;
             DroppableModifiers key = droppableTypeToOpen;
-            DroppableModifiers key2 = key;
-            int value = dictionary[(int)key2];
+            int value = dictionary[(int)key];
             dictionary[(int)key] = value - 1;
             droppableService.OpenChest(droppableTypeToOpen);
         }

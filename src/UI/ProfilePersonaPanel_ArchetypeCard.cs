@@ -73,12 +73,12 @@ namespace Cyrotor.Mercury.UI
       }
       else
         this.titleLabel.Text = Utils.TextUtils.ErrorText(availableArchetype.Category.ToString());
-      UIMapper enumUiMapper1 = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper((System.Enum) availableArchetype.LeftValue);
-      this.leftLabel.Text = enumUiMapper1?.Title ?? Utils.TextUtils.ErrorText(availableArchetype.LeftValue.ToString());
-      this.leftDescription = enumUiMapper1?.Description ?? Utils.TextUtils.ErrorText("Missing UIMapper");
-      UIMapper enumUiMapper2 = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper((System.Enum) availableArchetype.RightValue);
-      this.rightLabel.Text = enumUiMapper2?.Title ?? Utils.TextUtils.ErrorText(availableArchetype.RightValue.ToString());
-      this.rightDescription = enumUiMapper2?.Description ?? Utils.TextUtils.ErrorText("Missing UIMapper");
+      UIMapper leftMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper((System.Enum) availableArchetype.LeftValue);
+      this.leftLabel.Text = leftMapper?.Title ?? Utils.TextUtils.ErrorText(availableArchetype.LeftValue.ToString());
+      this.leftDescription = leftMapper?.Description ?? Utils.TextUtils.ErrorText("Missing UIMapper");
+      UIMapper rightMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper((System.Enum) availableArchetype.RightValue);
+      this.rightLabel.Text = rightMapper?.Title ?? Utils.TextUtils.ErrorText(availableArchetype.RightValue.ToString());
+      this.rightDescription = rightMapper?.Description ?? Utils.TextUtils.ErrorText("Missing UIMapper");
       this.centerLabel.Text = "%PersonaMenu_ArchetypeCardBalancedToggleTitle";
       this.RefreshTooltipGroup(this.centerTooltips, "%ArchetypeNoneDescription");
     }
