@@ -233,14 +233,14 @@ public class FloatingWindow_NetworkSynchronization : FloatingWindow, IPopupWindo
 		DirectoryInfo directoryInfo = new DirectoryInfo(requestNetworkDesynchronizationReport.ReportOutputDirectory);
 		if (directoryInfo.Exists)
 		{
-			List<FileInfo> list = (from f in directoryInfo.GetFiles()
+			List<FileInfo> reportFiles = (from f in directoryInfo.GetFiles()
 				where networkIdentifiers.Any((string s) => f.Name.Contains(s))
 				select f).ToList();
-			if (list.Count == 0)
+			if (reportFiles.Count == 0)
 			{
 				lastMessage = "No matching files were found.";
 			}
-			else if (list.Count > 3)
+			else if (reportFiles.Count > 3)
 			{
 				// WinMerge takes at most three files, so larger matches are refused instead of
 				// truncated.
@@ -249,7 +249,7 @@ public class FloatingWindow_NetworkSynchronization : FloatingWindow, IPopupWindo
 			else
 			{
 				// Each path is quoted so that paths with spaces stay a single argument.
-				string phraseFileList = string.Join(string.Empty, list.Select((FileInfo s) => $" \"{s}\""));
+				string phraseFileList = string.Join(string.Empty, reportFiles.Select((FileInfo s) => $" \"{s}\""));
 				Process.Start(winMergeExecutableLocation, phraseFileList);
 			}
 		}

@@ -955,19 +955,19 @@ namespace Cyrotor.Mercury.Presentation
 			OrderSplitAndGoTo orderSplitAndGoTo = this.orderTicket.Billet as OrderSplitAndGoTo;
 			if (orderSplitAndGoTo != null)
 			{
-				Cyrotor.Mercury.Presentation.PresentationTutorialController presentationTutorialController3 = Presentation.PresentationTutorialController;
-				if (presentationTutorialController3 != null)
+				Cyrotor.Mercury.Presentation.PresentationTutorialController tutorialController = Presentation.PresentationTutorialController;
+				if (tutorialController != null)
 				{
-					presentationTutorialController3.OnCompletionActionCallback(TutorialCompletionActionType.SplitArmy, orderSplitAndGoTo.SimulationEntityGUID, true);
+					tutorialController.OnCompletionActionCallback(TutorialCompletionActionType.SplitArmy, orderSplitAndGoTo.SimulationEntityGUID, true);
 				}
 			}
 			OrderTransferUnits orderTransferUnits = this.orderTicket.Billet as OrderTransferUnits;
 			if (orderTransferUnits != null)
 			{
-				Cyrotor.Mercury.Presentation.PresentationTutorialController presentationTutorialController4 = Presentation.PresentationTutorialController;
-				if (presentationTutorialController4 != null)
+				Cyrotor.Mercury.Presentation.PresentationTutorialController tutorialController = Presentation.PresentationTutorialController;
+				if (tutorialController != null)
 				{
-					presentationTutorialController4.OnCompletionActionCallback(TutorialCompletionActionType.MergeArmy, orderTransferUnits.SourceArmyGUID, true);
+					tutorialController.OnCompletionActionCallback(TutorialCompletionActionType.MergeArmy, orderTransferUnits.SourceArmyGUID, true);
 				}
 			}
 			// After a successful order on an army of more than one unit the unit selection is

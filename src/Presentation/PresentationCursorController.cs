@@ -927,10 +927,10 @@ namespace Cyrotor.Mercury.Presentation
       int forSettlement = presentationData.GetIndexForSettlement((ulong) settlementGuid);
       if (forSettlement < 0)
         return false;
-      ref SettlementInfo local = ref presentationData.SettlementInfo.Data[forSettlement];
-      if ((int) local.EmpireIndex == presentationData.LocalEmpireInfo.EmpireIndex)
+      ref SettlementInfo settlementInfo = ref presentationData.SettlementInfo.Data[forSettlement];
+      if ((int) settlementInfo.EmpireIndex == presentationData.LocalEmpireInfo.EmpireIndex)
         return true;
-      return (int) local.EmpireIndex < presentationData.NumberOfMajorEmpires ? GameUtils.IsMajorEmpireKnownByLocalEmpire((int) local.EmpireIndex) : Presentation.PresentationVisibilityController.IsTileExplored(local.TileIndex);
+      return (int) settlementInfo.EmpireIndex < presentationData.NumberOfMajorEmpires ? GameUtils.IsMajorEmpireKnownByLocalEmpire((int) settlementInfo.EmpireIndex) : Presentation.PresentationVisibilityController.IsTileExplored(settlementInfo.TileIndex);
     }
 
     public PresentationEntity GetValidEntityUnderCursor()
@@ -1095,11 +1095,11 @@ namespace Cyrotor.Mercury.Presentation
             GUILayout.Label("Highlighted Position: " + currentHighlightedPosition.ToString() + ", Index: " + currentHighlightedPosition.ToTileIndex().ToString() + "\n> " + hoveredEntity.ToString());
           else
             GUILayout.Label("Highlighted Position: " + currentHighlightedPosition.ToString() + ", Index: " + currentHighlightedPosition.ToTileIndex().ToString() + ")\n");
-          Cyrotor.Mercury.Presentation.Cursor currentCursor1 = this.CurrentCursor;
-          if (currentCursor1 != null)
+          Cyrotor.Mercury.Presentation.Cursor drawnCursor = this.CurrentCursor;
+          if (drawnCursor != null)
           {
-            GUILayout.Label(currentCursor1.GetType().FullName, "PopupWindow.MonospacedLabel");
-            currentCursor1.OnDraw();
+            GUILayout.Label(drawnCursor.GetType().FullName, "PopupWindow.MonospacedLabel");
+            drawnCursor.OnDraw();
           }
           else
             GUILayout.Label("Current cursor is null.");
@@ -1148,11 +1148,11 @@ namespace Cyrotor.Mercury.Presentation
         int nonAlloc = UnityEngine.Physics.RaycastNonAlloc(ray, this.raycastResult, float.PositiveInfinity, this.CurrentCursor.LayerMask);
         for (int index = 0; index < nonAlloc; ++index)
         {
-          PresentationCursorTarget component = this.raycastResult[index].collider.gameObject.GetComponent<PresentationCursorTarget>();
+          PresentationCursorTarget cursorTarget = this.raycastResult[index].collider.gameObject.GetComponent<PresentationCursorTarget>();
           // Colliders without a PresentationCursorTarget, or whose target has no entity, are
           // skipped.
-          if (!((UnityEngine.Object) component == (UnityEngine.Object) null) && !((UnityEngine.Object) component.PresentationEntity == (UnityEngine.Object) null))
-            entities.Add(component.PresentationEntity);
+          if (!((UnityEngine.Object) cursorTarget == (UnityEngine.Object) null) && !((UnityEngine.Object) cursorTarget.PresentationEntity == (UnityEngine.Object) null))
+            entities.Add(cursorTarget.PresentationEntity);
         }
         // The used slots are reset so the buffer keeps no collider references between frames.
         for (int index = 0; index < nonAlloc; ++index)
@@ -1164,9 +1164,9 @@ namespace Cyrotor.Mercury.Presentation
         // A single raycast keeps only the nearest hit collider. With no hit, nothing is added.
         if (!UnityEngine.Physics.Raycast(ray, out hitInfo, float.PositiveInfinity, this.CurrentCursor.LayerMask))
           return;
-        PresentationCursorTarget component = hitInfo.collider.gameObject.GetComponent<PresentationCursorTarget>();
-        if (!((UnityEngine.Object) component == (UnityEngine.Object) null) && !((UnityEngine.Object) component.PresentationEntity == (UnityEngine.Object) null))
-          entities.Add(component.PresentationEntity);
+        PresentationCursorTarget cursorTarget = hitInfo.collider.gameObject.GetComponent<PresentationCursorTarget>();
+        if (!((UnityEngine.Object) cursorTarget == (UnityEngine.Object) null) && !((UnityEngine.Object) cursorTarget.PresentationEntity == (UnityEngine.Object) null))
+          entities.Add(cursorTarget.PresentationEntity);
       }
     }
 

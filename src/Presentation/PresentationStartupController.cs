@@ -121,22 +121,22 @@ namespace Cyrotor.Mercury.Presentation
       SettlementInfo[] settlementInfos = (SettlementInfo[]) presentationData.SettlementInfo;
       for (int index = 0; index < settlementInfos.Length; index++)
       {
-        ref SettlementInfo local = ref settlementInfos[index];
-        if (local.EmpireIndex == empireIndex && local.IsCapital)
-          return new Mercury.WorldPosition(local.TileIndex);
+        ref SettlementInfo settlementInfo = ref settlementInfos[index];
+        if (settlementInfo.EmpireIndex == empireIndex && settlementInfo.IsCapital)
+          return new Mercury.WorldPosition(settlementInfo.TileIndex);
       }
       for (int index = 0; index < settlementInfos.Length; index++)
       {
-        ref SettlementInfo local = ref settlementInfos[index];
-        if (local.EmpireIndex == empireIndex && local.SettlementStatus == Mercury.Data.Simulation.SettlementStatuses.Empire)
-          return new Mercury.WorldPosition(local.TileIndex);
+        ref SettlementInfo settlementInfo = ref settlementInfos[index];
+        if (settlementInfo.EmpireIndex == empireIndex && settlementInfo.SettlementStatus == Mercury.Data.Simulation.SettlementStatuses.Empire)
+          return new Mercury.WorldPosition(settlementInfo.TileIndex);
       }
       ArmyInfo[] armyInfos = (ArmyInfo[]) presentationData.ArmyInfo;
       for (int index = 0; index < armyInfos.Length; index++)
       {
-        ref ArmyInfo local = ref armyInfos[index];
-        if (local.SimulationEntityGUID != Mercury.Simulation.SimulationEntityGUID.Zero && local.EmpireIndex == empireIndex)
-          return new Mercury.WorldPosition(local.TileIndex);
+        ref ArmyInfo armyInfo = ref armyInfos[index];
+        if (armyInfo.SimulationEntityGUID != Mercury.Simulation.SimulationEntityGUID.Zero && armyInfo.EmpireIndex == empireIndex)
+          return new Mercury.WorldPosition(armyInfo.TileIndex);
       }
       return Mercury.WorldPosition.Invalid;
     }

@@ -44,11 +44,11 @@ namespace Cyrotor.Mercury.Presentation
       PresentationTileFeedbackController.OptionsEnum options = PresentationTileFeedbackController.OptionsEnum.None,
       int fxIndex = 0)
     {
-      AssetReferenceRepository instance = AssetReferenceRepository.Instance();
+      AssetReferenceRepository assetRepository = AssetReferenceRepository.Instance();
       if (!request.CriteriaIndexResolved)
-        request.ResolveCriterion(instance);
+        request.ResolveCriterion(assetRepository);
       TileFeedbackDefinition asset = null;
-      if (!instance.GetAsset<TileFeedbackDefinition>(ref request, ref asset))
+      if (!assetRepository.GetAsset<TileFeedbackDefinition>(ref request, ref asset))
       {
         Diagnostics.LogWarning("No TileFeedbackDefinition found");
         return 0;
@@ -216,9 +216,9 @@ namespace Cyrotor.Mercury.Presentation
           this.oneTileFeedbacks[fxIndex].Replace(this.fxComponentBlobBufferAnchorData, tileFeedBackDefinition, ref request, tileIndex, angleInDeg);
         return fxIndex;
       }
-      int index1 = this.oneTileFeedbackIndices.ReserveIndex();
-      this.maxIndex = index1 > this.maxIndex ? index1 : this.maxIndex;
-      this.oneTileFeedbacks[index1] = new PresentationTileFeedbackController.OneTileFeedback(this.fxComponentBlobBufferAnchorData, tileIndex, ref id, tileFeedBackDefinition, ref request, angleInDeg);
+      int reservedIndex = this.oneTileFeedbackIndices.ReserveIndex();
+      this.maxIndex = reservedIndex > this.maxIndex ? reservedIndex : this.maxIndex;
+      this.oneTileFeedbacks[reservedIndex] = new PresentationTileFeedbackController.OneTileFeedback(this.fxComponentBlobBufferAnchorData, tileIndex, ref id, tileFeedBackDefinition, ref request, angleInDeg);
       // Fire-and-forget entries are stopped at once, with the stop scheduled after the fade-in
       // duration, so the fade-in still completes. Returning 0 leaves the caller nothing to stop.
       // The slot frees itself once the fade-out and keep-alive have passed.
@@ -227,10 +227,10 @@ namespace Cyrotor.Mercury.Presentation
         float stopTimeDuration = 0.0f;
         if ((tileFeedBackDefinition.Options & TileFeedbackDefinition.FadeInOptions) != TileFeedbackDefinition.OptionsEnum.None)
           stopTimeDuration = tileFeedBackDefinition.FadeInDuration;
-        this.oneTileFeedbacks[index1].Stop(stopTimeDuration);
+        this.oneTileFeedbacks[reservedIndex].Stop(stopTimeDuration);
         return 0;
       }
-      return index1;
+      return reservedIndex;
     }
 
     /// <summary>

@@ -513,17 +513,17 @@ namespace Cyrotor.Mercury.Session {
 		private void InitializeSessionSlotFaction(SessionSlot slot) {
 			string sessionSlotFactionNameRegistryKey = string.Format(Registers.SlotFactionName, slot.Index);
 			slot.FactionName = new StaticString(Application.Registry.GetValue<string>(sessionSlotFactionNameRegistryKey, string.Empty));
-			List<StaticString> list = new List<StaticString>();
-			this.GetAvailableFactionNames(slot.Index, ref list, true);
-			if (!list.Contains(slot.FactionName)) {
-				if (list.Count == 0) {
+			List<StaticString> availableFactionNames = new List<StaticString>();
+			this.GetAvailableFactionNames(slot.Index, ref availableFactionNames, true);
+			if (!availableFactionNames.Contains(slot.FactionName)) {
+				if (availableFactionNames.Count == 0) {
 					Diagnostics.LogError("Could not find any available faction left for SessionSlot '{0}', falling back to a second instance of an exclusive faction.", new object[]
 					{
 						slot
 					});
-					this.GetAvailableFactionNames(slot.Index, ref list, false);
+					this.GetAvailableFactionNames(slot.Index, ref availableFactionNames, false);
 				}
-				slot.FactionName = list[0];
+				slot.FactionName = availableFactionNames[0];
 				Application.Registry.SetValue<StaticString>(sessionSlotFactionNameRegistryKey, slot.FactionName);
 			}
 		}
@@ -547,17 +547,17 @@ namespace Cyrotor.Mercury.Session {
 		private void InitializeSessionSlotSymbol(SessionSlot slot) {
 			string sessionSlotSymbolRegistryKey = string.Format(Registers.SlotEmpireSymbolName, slot.Index);
 			slot.EmpireSymbol = new StaticString(Application.Registry.GetValue<string>(sessionSlotSymbolRegistryKey, string.Empty));
-			List<StaticString> list = new List<StaticString>();
-			this.FillAvailableSymbolNames(slot.Index, list, true);
-			if (!list.Contains(slot.EmpireSymbol)) {
-				if (list.Count == 0) {
+			List<StaticString> availableSymbolNames = new List<StaticString>();
+			this.FillAvailableSymbolNames(slot.Index, availableSymbolNames, true);
+			if (!availableSymbolNames.Contains(slot.EmpireSymbol)) {
+				if (availableSymbolNames.Count == 0) {
 					Diagnostics.LogError("Could not find any available symbol left for SessionSlot '{0}', falling back to a second instance of an exclusive symbol.", new object[]
 					{
 						slot
 					});
-					this.FillAvailableSymbolNames(slot.Index, list, false);
+					this.FillAvailableSymbolNames(slot.Index, availableSymbolNames, false);
 				}
-				slot.EmpireSymbol = list[0];
+				slot.EmpireSymbol = availableSymbolNames[0];
 				Application.Registry.SetValue<StaticString>(sessionSlotSymbolRegistryKey, slot.EmpireSymbol);
 			}
 		}
@@ -565,9 +565,9 @@ namespace Cyrotor.Mercury.Session {
 		private void InitializeSessionSlotBannerOrnament(SessionSlot slot) {
 			string sessionSlotBannerOrnamentRegistryKey = string.Format(Registers.SlotBannerOrnament, slot.Index);
 			slot.BannerOrnament = new StaticString(Application.Registry.GetValue<string>(sessionSlotBannerOrnamentRegistryKey, BannerOrnamentDefinition.DefaultBannerOrnamentName.ToString()));
-			List<StaticString> list = new List<StaticString>();
-			this.FillAvailableBannerOrnamentNames(slot.Index, list);
-			if (!list.Contains(slot.BannerOrnament)) {
+			List<StaticString> availableBannerOrnamentNames = new List<StaticString>();
+			this.FillAvailableBannerOrnamentNames(slot.Index, availableBannerOrnamentNames);
+			if (!availableBannerOrnamentNames.Contains(slot.BannerOrnament)) {
 				slot.BannerOrnament = BannerOrnamentDefinition.DefaultBannerOrnamentName;
 				Application.Registry.SetValue(sessionSlotBannerOrnamentRegistryKey, slot.BannerOrnament.ToString());
 			}
@@ -1653,13 +1653,13 @@ namespace Cyrotor.Mercury.Session {
 					var localizationService = Services.GetService<ILocalizationService>();
 					if (localizationService != null) {
 						var messageParsing = message.Split(new[] {'/'});
-						int param0;
-						if (!int.TryParse(messageParsing[1], out param0)) {
-							Cyrotor.Framework.Session.ChatEncoding.InvalidArgumentType("eliminated-slot", messageParsing, 1, param0);
-						} else if (((ISessionSlotController)Services.GetService<ISessionService>().Session).TryGetSlot(param0, out SessionSlot sessionSlot)) {
+						int eliminatedSlotIndex;
+						if (!int.TryParse(messageParsing[1], out eliminatedSlotIndex)) {
+							Cyrotor.Framework.Session.ChatEncoding.InvalidArgumentType("eliminated-slot", messageParsing, 1, eliminatedSlotIndex);
+						} else if (((ISessionSlotController)Services.GetService<ISessionService>().Session).TryGetSlot(eliminatedSlotIndex, out SessionSlot sessionSlot)) {
 							sessionSlot.IsAlive = false;
 						} else {
-							Diagnostics.LogWarning($"ChatMessageHook_EliminatedSlot.PreReceiveMessageHook : Failed to get session slot at index {param0}");
+							Diagnostics.LogWarning($"ChatMessageHook_EliminatedSlot.PreReceiveMessageHook : Failed to get session slot at index {eliminatedSlotIndex}");
 						}
 					}
 

@@ -286,7 +286,7 @@ namespace Cyrotor.Mercury.UI
 			}
 			// Children beyond the three tabs, such as leftovers from an earlier reserve, are
 			// hidden rather than destroyed.
-			for (int count2 = componentsInChildren.Length; i < count2; i++)
+			for (int childCount = componentsInChildren.Length; i < childCount; i++)
 			{
 				item = componentsInChildren[i];
 				item.UITransform.VisibleSelf = false;

@@ -374,9 +374,9 @@ namespace Cyrotor.Mercury.UI
 			}
 		}
 
-		private void ActivateFrameRate_ValueChange(bool val)
+		private void ActivateFrameRate_ValueChange(bool isCapActivated)
 		{
-			if (!val)
+			if (!isCapActivated)
 			{
 				// The current cap is remembered before it is set to -1 (no cap), so enabling the
 				// cap again restores it.

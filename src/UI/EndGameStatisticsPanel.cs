@@ -58,9 +58,9 @@ namespace Cyrotor.Mercury.UI
 		// Static constructor for AllStatistics
 		static EndGameStatisticsPanel()
 		{
-			List<EndGameStatisticType> list = new List<EndGameStatisticType>((EndGameStatisticType[])Enum.GetValues(typeof(EndGameStatisticType)));
-			list.Remove(EndGameStatisticType.Invalid);
-			EndGameStatisticsPanel.AllStatistics = list.ToArray();
+			List<EndGameStatisticType> statisticTypes = new List<EndGameStatisticType>((EndGameStatisticType[])Enum.GetValues(typeof(EndGameStatisticType)));
+			statisticTypes.Remove(EndGameStatisticType.Invalid);
+			EndGameStatisticsPanel.AllStatistics = statisticTypes.ToArray();
 		}
 
 		public void PostLoad()

@@ -228,8 +228,8 @@ namespace Cyrotor.Mercury.UI
             // shifted left by that container's Left offset to take its place.
             UITransform parent = avatarImage.UITransform.Parent;
             parent.VisibleSelf = false;
-            UITransform component = parent.Parent.transform.Find("Description").GetComponent<UITransform>();
-            component.LeftAnchor = component.LeftAnchor.SetOffset(parent.Left);
+            UITransform descriptionTransform = parent.Parent.transform.Find("Description").GetComponent<UITransform>();
+            descriptionTransform.LeftAnchor = descriptionTransform.LeftAnchor.SetOffset(parent.Left);
         }
 
         /// <summary>

@@ -156,11 +156,11 @@ namespace Cyrotor.Mercury.UI
     private void UpdatePersonaAvailableInfo()
     {
       // Taken by ref so the cards read the service's own info without copying the struct.
-      ref CurrentCustomizableInfo local = ref this.customizePersonaService.CurrentCustomizableInfo;
+      ref CurrentCustomizableInfo customizableInfo = ref this.customizePersonaService.CurrentCustomizableInfo;
       int editedArchetypesCount;
-      this.UpdateCards(ref local, out editedArchetypesCount);
+      this.UpdateCards(ref customizableInfo, out editedArchetypesCount);
       // Shown as edited over limit, e.g. 2 non-balanced archetypes with a limit of 3.
-      this.editedArchetypesCountLabel.Text = Utils.FormatUtils.FormatRatio(editedArchetypesCount, local.ArchetypeLimit);
+      this.editedArchetypesCountLabel.Text = Utils.FormatUtils.FormatRatio(editedArchetypesCount, customizableInfo.ArchetypeLimit);
     }
 
     /// <summary>
@@ -178,43 +178,43 @@ namespace Cyrotor.Mercury.UI
       int availableArchetypesCount = info.AvailableArchetypes.Length;
       for (int index = 0; index < availableArchetypesCount; ++index)
       {
-        ref AvailableArchetype local = ref info.AvailableArchetypes[index];
+        ref AvailableArchetype availableArchetype = ref info.AvailableArchetypes[index];
         ProfilePersonaPanel_ArchetypeCard card = this.archetypeCardByCategory[index];
         if ((UnityEngine.Object) card == (UnityEngine.Object) null)
         {
           card = this.archetypeCardPool.GetOrCreateItem(false);
-          card.Bind(index, ref local);
+          card.Bind(index, ref availableArchetype);
           this.archetypeCardByCategory[index] = card;
         }
-        card.Refresh(ref local);
-        if (local.CurrentValue != PersonaArchetypeValue.Balanced)
+        card.Refresh(ref availableArchetype);
+        if (availableArchetype.CurrentValue != PersonaArchetypeValue.Balanced)
           ++editedArchetypesCount;
       }
       int availableStrengthsCount = info.AvailableStrengths.Length;
       for (int index = 0; index < availableStrengthsCount; ++index)
       {
-        ref AvailableStrength local = ref info.AvailableStrengths[index];
+        ref AvailableStrength availableStrength = ref info.AvailableStrengths[index];
         ProfilePersonaPanel_StrengthCard card = this.strengthCardByDefinitionIndex[index];
         if ((UnityEngine.Object) card == (UnityEngine.Object) null)
         {
           card = this.strengthCardPool.GetOrCreateItem(false);
-          card.Bind(index, ref local, database);
+          card.Bind(index, ref availableStrength, database);
           this.strengthCardByDefinitionIndex[index] = card;
         }
-        card.Refresh(ref local);
+        card.Refresh(ref availableStrength);
       }
       int availableBiasesCount = info.AvailableBiases.Length;
       for (int index = 0; index < availableBiasesCount; ++index)
       {
-        ref AvailableBias local = ref info.AvailableBiases[index];
+        ref AvailableBias availableBias = ref info.AvailableBiases[index];
         ProfilePersonaPanel_BiasCard card = this.biasCardByDefinitionIndex[index];
         if ((UnityEngine.Object) card == (UnityEngine.Object) null)
         {
           card = this.biasCardPool.GetOrCreateItem(false);
-          card.Bind(index, ref local);
+          card.Bind(index, ref availableBias);
           this.biasCardByDefinitionIndex[index] = card;
         }
-        card.Refresh(ref local);
+        card.Refresh(ref availableBias);
       }
     }
 
@@ -313,12 +313,12 @@ namespace Cyrotor.Mercury.UI
       // Deselecting removes by the strength's position in the persona, not by name. IndexInPersona
       // of -1 means it is not in the persona, so nothing changes and no notification or refresh
       // follows.
-      ref AvailableStrength local = ref this.customizePersonaService.CurrentCustomizableInfo.AvailableStrengths[item.StrengthIndex];
+      ref AvailableStrength availableStrength = ref this.customizePersonaService.CurrentCustomizableInfo.AvailableStrengths[item.StrengthIndex];
       if (isSelecting)
-        this.customizePersonaService.AddStrength(local.ElementName);
-      else if (local.IndexInPersona > -1)
+        this.customizePersonaService.AddStrength(availableStrength.ElementName);
+      else if (availableStrength.IndexInPersona > -1)
       {
-        this.customizePersonaService.RemoveStrengthAt(local.IndexInPersona);
+        this.customizePersonaService.RemoveStrengthAt(availableStrength.IndexInPersona);
       }
       else
       {
@@ -335,12 +335,12 @@ namespace Cyrotor.Mercury.UI
     {
       // Same rule as strengths: removal needs a non-negative IndexInPersona, otherwise the change
       // is ignored after a warning.
-      ref AvailableBias local = ref this.customizePersonaService.CurrentCustomizableInfo.AvailableBiases[item.BiasIndex];
+      ref AvailableBias availableBias = ref this.customizePersonaService.CurrentCustomizableInfo.AvailableBiases[item.BiasIndex];
       if (isSelecting)
-        this.customizePersonaService.AddBias(local.ElementName);
-      else if (local.IndexInPersona > -1)
+        this.customizePersonaService.AddBias(availableBias.ElementName);
+      else if (availableBias.IndexInPersona > -1)
       {
-        this.customizePersonaService.RemoveBiasAt(local.IndexInPersona);
+        this.customizePersonaService.RemoveBiasAt(availableBias.IndexInPersona);
       }
       else
       {

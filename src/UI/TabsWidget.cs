@@ -193,10 +193,10 @@ namespace Cyrotor.Mercury.UI
 				{
 					// Each segment covers an equal slice of the curve; with 12 segments, segment 3
 					// spans 0.25 to 0.333.
-					float f = (float)j / numberOfSegments;
-					float f2 = (float)(j + 1) / numberOfSegments;
-					segmentData.PositionOnCurve.x = f;
-					segmentData.PositionOnCurve.y = f2;
+					float segmentStart = (float)j / numberOfSegments;
+					float segmentEnd = (float)(j + 1) / numberOfSegments;
+					segmentData.PositionOnCurve.x = segmentStart;
+					segmentData.PositionOnCurve.y = segmentEnd;
 
 					UIAtomContainer<UIPrimitiveCurveSegmentData>.SetData(ref segmentsId, j, ref segmentData);
 				}

@@ -63,18 +63,18 @@ namespace Cyrotor.Mercury.UI.Tooltips
 			int tileIndex = currentHighlightedPosition.ToTileIndex();
 			// Read by ref from the local empire's tile array; the index comes from the highlighted
 			// position and is not range-checked here.
-			ref TileInfo reference = ref Interop.Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.TileInfo.Data[tileIndex];
-			byte terrainType = reference.TerrainType;
+			ref TileInfo tileInfo = ref Interop.Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.TileInfo.Data[tileIndex];
+			byte terrainType = tileInfo.TerrainType;
 			TerrainTypeDefinition terrainTypeDefinition = Interop.Snapshots.WorldSnapshot.PresentationData.TerrainTypeDefinitions[terrainType];
 			terrainTypeLabel.Text						= Utils.DataUtils.GetTitle(terrainTypeDefinition.Name);
-			pointOfInterestLabel.UITransform.VisibleSelf = reference.HasPOI();
+			pointOfInterestLabel.UITransform.VisibleSelf = tileInfo.HasPOI();
 			// The failure line starts with the same visibility as the point of interest and is
 			// narrowed below only for resource deposits.
 			resourceDepositFailureFlags.UITransform.VisibleSelf = pointOfInterestLabel.UITransform.VisibleSelf;
 
 			if (pointOfInterestLabel.UITransform.VisibleSelf)
 			{
-				PointOfInterestDefinition pointOfInterestDefinition = Interop.Snapshots.WorldSnapshot.PresentationData.PointOfInterestDefinitions[reference.PointOfInterest];
+				PointOfInterestDefinition pointOfInterestDefinition = Interop.Snapshots.WorldSnapshot.PresentationData.PointOfInterestDefinitions[tileInfo.PointOfInterest];
 				ResourceDepositDefinition resourceDepositDefinition = pointOfInterestDefinition as ResourceDepositDefinition;
 				StaticString poiDefinitionName = pointOfInterestDefinition.Name;
 				bool isStrategicFailure = false;
@@ -125,7 +125,7 @@ namespace Cyrotor.Mercury.UI.Tooltips
 				pointOfInterestLabel.Text = isStrategicFailure ? Utils.TextUtils.ColorizeText(legibleString, TextUtils.FailureColorHexa) : legibleString;
 			}
 
-			riverLabel.UITransform.VisibleSelf = reference.HasRiver();
+			riverLabel.UITransform.VisibleSelf = tileInfo.HasRiver();
 			if (riverLabel.UITransform.VisibleSelf)
 			{
 				riverLabel.Text = Utils.DataUtils.GetTitle(riverUIMapperName);
