@@ -135,7 +135,7 @@ namespace Cyrotor.Mercury.Presentation
 			}
 		}
 
-		private void Presentation_PresentationChange(PresentationChangeEventArgs obj)
+		private void Presentation_PresentationChange(PresentationChangeEventArgs eventArgs)
 		{
 			// Handles only the first presentation change, then pulls in the strikes already
 			// present in the snapshot.

@@ -334,7 +334,7 @@ namespace Cyrotor.Mercury.Presentation
 			}
 		}
 
-		private void Presentation_PresentationChange(PresentationChangeEventArgs obj)
+		private void Presentation_PresentationChange(PresentationChangeEventArgs eventArgs)
 		{
 			// Handles only the first presentation change: it unsubscribes itself, then picks up
 			// any reports already present.
