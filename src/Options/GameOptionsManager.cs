@@ -441,15 +441,15 @@ namespace Cyrotor.Mercury.Options
                         {
                             if (field.FieldType.IsEnum)
                             {
-                                object o = System.Enum.Parse(field.FieldType, value);
-                                field.SetValue(input.Options, o);
+                                object enumValue = System.Enum.Parse(field.FieldType, value);
+                                field.SetValue(input.Options, enumValue);
                             }
                             else
                             {
                                 // Parsing uses invariant number formatting, so a value such as
                                 // "0.5" gives the same result on every machine locale.
-                                object o = System.Convert.ChangeType(value, field.FieldType, System.Globalization.NumberFormatInfo.InvariantInfo);
-                                field.SetValue(input.Options, o);
+                                object convertedValue = System.Convert.ChangeType(value, field.FieldType, System.Globalization.NumberFormatInfo.InvariantInfo);
+                                field.SetValue(input.Options, convertedValue);
                             }
                         }
                         catch (System.Exception ex)
