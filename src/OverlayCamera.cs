@@ -25,10 +25,10 @@ namespace Cyrotor.Mercury
 						string tag = tags[i];
 						if (!string.IsNullOrEmpty(tag))
 						{
-							string item = tag.ToLowerInvariant();
-							if (!this.tags.Contains(item))
+							string lowerCaseTag = tag.ToLowerInvariant();
+							if (!this.tags.Contains(lowerCaseTag))
 							{
-								this.tags.Add(item);
+								this.tags.Add(lowerCaseTag);
 							}
 						}
 					}
@@ -44,11 +44,11 @@ namespace Cyrotor.Mercury
 			{
 				for (int j = 0; j < tags.Length; j++)
 				{
-					string tag2 = tags[j];
-					if (!string.IsNullOrEmpty(tag2))
+					string releasedTag = tags[j];
+					if (!string.IsNullOrEmpty(releasedTag))
 					{
-						string item2 = tag2.ToLowerInvariant();
-						this.tags.Remove(item2);
+						string lowerCaseTag = releasedTag.ToLowerInvariant();
+						this.tags.Remove(lowerCaseTag);
 					}
 				}
 			}

@@ -377,15 +377,15 @@ namespace Cyrotor.Mercury.Audio
 				// args[0] is the panel and args[1] is a flag. Both casts throw if the event is
 				// raised without these arguments.
 				EndGamePanel endGamePanel = (EndGamePanel)args[0];
-				bool flag = (bool)args[1];
+				bool isGameFinished = (bool)args[1];
 				// With the flag set, the podium replaces the camera-sequence layer. Without it,
 				// the stats panel starts the resign layer.
-				if (flag && endGamePanel == EndGamePanel.Podium)
+				if (isGameFinished && endGamePanel == EndGamePanel.Podium)
 				{
 					musicService.StopMusicLayer(3);
 					musicService.StartMusicLayer(4);
 				}
-				else if (!flag && endGamePanel == EndGamePanel.Stats)
+				else if (!isGameFinished && endGamePanel == EndGamePanel.Stats)
 				{
 					musicService.StartMusicLayer(5);
 					audioService.SetState(EndGameEnabledState.Value);
@@ -393,15 +393,15 @@ namespace Cyrotor.Mercury.Audio
 			}
 			else if (audioEventName == AudioEvents.EndGamePanelHidden)
 			{
-				EndGamePanel endGamePanel2 = (EndGamePanel)args[0];
-				bool flag2 = (bool)args[1];
+				EndGamePanel hiddenEndGamePanel = (EndGamePanel)args[0];
+				bool isGameFinished = (bool)args[1];
 				// Only hiding the stats panel stops end-game music. The flag chooses which of the
 				// two end-game layers to stop.
-				if (endGamePanel2 != EndGamePanel.Stats)
+				if (hiddenEndGamePanel != EndGamePanel.Stats)
 				{
 					return;
 				}
-				if (flag2)
+				if (isGameFinished)
 				{
 					musicService.StopMusicLayer(4);
 					audioService.SetState(EndGameDisabledState.Value);
@@ -418,27 +418,27 @@ namespace Cyrotor.Mercury.Audio
 		{
 			// The enum value is used as the layer id. ProcessAudioEvent starts and stops layers by
 			// the same raw integers.
-			MusicLayer orCreateMusicLayer = musicService.GetOrCreateMusicLayer((int)musicLayerName, musicLayerName.ToString());
+			MusicLayer musicLayer = musicService.GetOrCreateMusicLayer((int)musicLayerName, musicLayerName.ToString());
 			if (silenceBetweenTracks)
 			{
 				// The silence between tracks is drawn between the option's interval scaled by the
 				// ratio and the full interval. For example, a 20 s interval with ratio 0.25 gives
 				// 5 to 20 s.
-				orCreateMusicLayer.MinimumSilenceDurationBetweenTracks = audioOptionService.MusicIntervalDuration * minimumSilenceDurationBetweenTracksRatio;
-				orCreateMusicLayer.MaximumSilenceDurationBetweenTracks = audioOptionService.MusicIntervalDuration;
+				musicLayer.MinimumSilenceDurationBetweenTracks = audioOptionService.MusicIntervalDuration * minimumSilenceDurationBetweenTracksRatio;
+				musicLayer.MaximumSilenceDurationBetweenTracks = audioOptionService.MusicIntervalDuration;
 			}
 			else
 			{
 				// Layers created without silence play their tracks back to back.
-				orCreateMusicLayer.MinimumSilenceDurationBetweenTracks = (orCreateMusicLayer.MaximumSilenceDurationBetweenTracks = 0f);
+				musicLayer.MinimumSilenceDurationBetweenTracks = (musicLayer.MaximumSilenceDurationBetweenTracks = 0f);
 			}
-			orCreateMusicLayer.TransitionCurveInterpolation = transitionCurveInterpolation;
+			musicLayer.TransitionCurveInterpolation = transitionCurveInterpolation;
 			// Seconds are converted to whole milliseconds, so the default of 1 s becomes 1000 ms.
-			orCreateMusicLayer.TransitionDurationInMilliseconds = Mathf.RoundToInt(transitionDuration * 1000f);
-			orCreateMusicLayer.FillPlaylist = fillPlaylistDelegate;
-			orCreateMusicLayer.Repeat = repeat;
-			musicLayers.Add(orCreateMusicLayer);
-			return orCreateMusicLayer;
+			musicLayer.TransitionDurationInMilliseconds = Mathf.RoundToInt(transitionDuration * 1000f);
+			musicLayer.FillPlaylist = fillPlaylistDelegate;
+			musicLayer.Repeat = repeat;
+			musicLayers.Add(musicLayer);
+			return musicLayer;
 		}
 
 		private void FillPlaylist_Ambiance(List<AudioEventHandle> audioHandles, List<AudioEventHandle> playlist, Random random)
@@ -455,96 +455,94 @@ namespace Cyrotor.Mercury.Audio
 			StringBuilder stringBuilder = ((!verbose) ? null : new StringBuilder());
 			if (stringBuilder != null)
 			{
-				string text = string.Empty;
+				string previousFactionNames = string.Empty;
 				for (int i = 0; i < empireAudioContext.CivilizationInfo.EraSummariesLength; i++)
 				{
 					StaticString factionDefinitionName = empireAudioContext.CivilizationInfo.EraSummariesByEraIndex[i].FactionDefinitionName;
 					if (factionDefinitionName != StaticString.Empty)
 					{
-						string text2 = text;
-						StaticString staticString = factionDefinitionName;
-						text = text2 + staticString.ToString() + ", ";
+						previousFactionNames = previousFactionNames + factionDefinitionName.ToString() + ", ";
 					}
 				}
 				stringBuilder.AppendLine($"Local empire index: {empireAudioContext.LocalEmpireIndex}");
 				stringBuilder.AppendLine($"Current era: {empireAudioContext.CurrentEraName} ({empireAudioContext.CurrentEraIndex})");
 				stringBuilder.AppendLine("Current civilization: " + empireAudioContext.CurrentFactionName);
-				stringBuilder.AppendLine("Previous civcivilizations: " + text);
+				stringBuilder.AppendLine("Previous civcivilizations: " + previousFactionNames);
 			}
-			AudioEventShufflePool audioEventShufflePool = new AudioEventShufflePool();
+			AudioEventShufflePool soundscapePool = new AudioEventShufflePool();
 			// The soundscape pool takes tracks tagged Soundscape together with either the current
 			// era name or the current faction name.
-			audioEventShufflePool.AddRange(audioHandles.Where((AudioEventHandle t) => t.HasTags("Soundscape", empireAudioContext.CurrentEraName) || t.HasTags("Soundscape", empireAudioContext.CurrentFactionName)));
-			audioEventShufflePool.Shuffle();
-			AudioEventShufflePool audioEventShufflePool2 = new AudioEventShufflePool();
+			soundscapePool.AddRange(audioHandles.Where((AudioEventHandle t) => t.HasTags("Soundscape", empireAudioContext.CurrentEraName) || t.HasTags("Soundscape", empireAudioContext.CurrentFactionName)));
+			soundscapePool.Shuffle();
+			AudioEventShufflePool orchestralPool = new AudioEventShufflePool();
 			// The orchestral pool also accepts the faction's ".PreviouslyPlayed" tag, alongside
 			// the plain era and faction tags.
-			audioEventShufflePool2.AddRange(audioHandles.Where((AudioEventHandle t) => t.HasTags("Orchestral", empireAudioContext.CurrentEraName) || t.HasTags("Orchestral", empireAudioContext.CurrentFactionName) || t.HasTags("Orchestral", empireAudioContext.CurrentFactionName + ".PreviouslyPlayed")));
-			audioEventShufflePool2.Shuffle();
-			AudioEventShufflePool audioEventShufflePool3 = new AudioEventShufflePool();
+			orchestralPool.AddRange(audioHandles.Where((AudioEventHandle t) => t.HasTags("Orchestral", empireAudioContext.CurrentEraName) || t.HasTags("Orchestral", empireAudioContext.CurrentFactionName) || t.HasTags("Orchestral", empireAudioContext.CurrentFactionName + ".PreviouslyPlayed")));
+			orchestralPool.Shuffle();
+			AudioEventShufflePool startPool = new AudioEventShufflePool();
 			// The start pool holds orchestrals tagged with the era plus ".OnStart".
-			audioEventShufflePool3.AddRange(audioHandles.Where((AudioEventHandle t) => t.HasTags("Orchestral", empireAudioContext.CurrentEraName + ".OnStart")));
-			audioEventShufflePool3.Shuffle();
+			startPool.AddRange(audioHandles.Where((AudioEventHandle t) => t.HasTags("Orchestral", empireAudioContext.CurrentEraName + ".OnStart")));
+			startPool.Shuffle();
 			if (stringBuilder != null)
 			{
-				string text3 = "(Soundscape & " + empireAudioContext.CurrentEraName + ") | (Soundscape & " + empireAudioContext.CurrentFactionName + ")";
-				string text4 = "(Orchestral & " + empireAudioContext.CurrentEraName + ") | (Orchestral & " + empireAudioContext.CurrentFactionName + ") | (Orchestral & " + empireAudioContext.CurrentFactionName + ".PreviouslyPlayed)";
-				string text5 = "(Orchestral & " + empireAudioContext.CurrentEraName + ".OnStart)";
-				stringBuilder.AppendLine("Soundscape tags: " + text3);
+				string soundscapeTags = "(Soundscape & " + empireAudioContext.CurrentEraName + ") | (Soundscape & " + empireAudioContext.CurrentFactionName + ")";
+				string orchestralTags = "(Orchestral & " + empireAudioContext.CurrentEraName + ") | (Orchestral & " + empireAudioContext.CurrentFactionName + ") | (Orchestral & " + empireAudioContext.CurrentFactionName + ".PreviouslyPlayed)";
+				string startTags = "(Orchestral & " + empireAudioContext.CurrentEraName + ".OnStart)";
+				stringBuilder.AppendLine("Soundscape tags: " + soundscapeTags);
 				stringBuilder.AppendLine("Soundscape pool:");
-				audioEventShufflePool.Dump(stringBuilder);
-				stringBuilder.AppendLine("Orchestral tags: " + text4);
+				soundscapePool.Dump(stringBuilder);
+				stringBuilder.AppendLine("Orchestral tags: " + orchestralTags);
 				stringBuilder.AppendLine("Orchestral pool:");
-				audioEventShufflePool2.Dump(stringBuilder);
-				stringBuilder.AppendLine("Start tags: " + text5);
+				orchestralPool.Dump(stringBuilder);
+				stringBuilder.AppendLine("Start tags: " + startTags);
 				stringBuilder.AppendLine("Start pool:");
-				audioEventShufflePool3.Dump(stringBuilder);
+				startPool.Dump(stringBuilder);
 				stringBuilder.AppendLine($"Era settings: {eraSettings.MinimumSoundscapesBetweenOrchestrals}-{eraSettings.MaximumSoundscapesBetweenOrchestrals} soundscapes/orchestral");
 			}
-			if (!audioEventShufflePool3.IsEmpty)
+			if (!startPool.IsEmpty)
 			{
-				playlist.Add(audioEventShufflePool3.Peek());
+				playlist.Add(startPool.Peek());
 			}
 			// When only one pool has tracks, that pool is played whole with no interleaving. When
 			// both are empty, only the start tracks can be in the playlist.
-			if (audioEventShufflePool2.IsEmpty && audioEventShufflePool.IsEmpty)
+			if (orchestralPool.IsEmpty && soundscapePool.IsEmpty)
 			{
 				Diagnostics.LogError("[Music] No soundscape and orchestrals match the situation (era: " + empireAudioContext.CurrentEraName + ", civ: " + empireAudioContext.CurrentFactionName + ").");
 			}
-			else if (audioEventShufflePool2.IsEmpty)
+			else if (orchestralPool.IsEmpty)
 			{
-				playlist.AddRange(audioEventShufflePool);
+				playlist.AddRange(soundscapePool);
 			}
-			else if (audioEventShufflePool.IsEmpty)
+			else if (soundscapePool.IsEmpty)
 			{
-				playlist.AddRange(audioEventShufflePool2);
+				playlist.AddRange(orchestralPool);
 			}
 			else
 			{
 				// This watchdog caps the number of interleave passes at 1000.
-				int num = 1000;
-				while (!audioEventShufflePool.IsEmpty && !audioEventShufflePool2.IsEmpty && num-- > 0)
+				int remainingPasses = 1000;
+				while (!soundscapePool.IsEmpty && !orchestralPool.IsEmpty && remainingPasses-- > 0)
 				{
 					// Each pass takes a random run of soundscapes and then exactly one orchestral.
 					// The loop therefore ends once the orchestral pool runs dry, even if the
 					// soundscape range is zero.
-					playlist.AddRange(audioEventShufflePool.PeekRange(eraSettings.MinimumSoundscapesBetweenOrchestrals, eraSettings.MaximumSoundscapesBetweenOrchestrals));
-					playlist.Add(audioEventShufflePool2.Peek());
+					playlist.AddRange(soundscapePool.PeekRange(eraSettings.MinimumSoundscapesBetweenOrchestrals, eraSettings.MaximumSoundscapesBetweenOrchestrals));
+					playlist.Add(orchestralPool.Peek());
 				}
-				if (num == 0)
+				if (remainingPasses == 0)
 				{
 					Diagnostics.LogWarning("[Music] Watchdog broke the loop ; check for infinite loop.");
 				}
 			}
-			while (!audioEventShufflePool3.IsEmpty)
+			while (!startPool.IsEmpty)
 			{
 				// This computes the rounded-up half of the playlist, so each start track is
 				// inserted somewhere in the second half or at the end. For example, with 5 tracks
 				// the start index is 3 and the insert index is drawn from 3 to 5. With an empty
 				// playlist both bounds are 0.
-				int num2 = playlist.Count / 2 + playlist.Count % 2;
-				int index = random.Next(num2, playlist.Count + 1);
-				playlist.Insert(index, audioEventShufflePool3.Peek());
+				int secondHalfStartIndex = playlist.Count / 2 + playlist.Count % 2;
+				int index = random.Next(secondHalfStartIndex, playlist.Count + 1);
+				playlist.Insert(index, startPool.Peek());
 			}
 			if (stringBuilder != null)
 			{

@@ -305,8 +305,8 @@ namespace Cyrotor.Mercury.Overlay
 			{
 				if (this.enabledRuntimeModuleInfos[i])
 				{
-					RuntimeModuleConfiguration item = new RuntimeModuleConfiguration(this.runtimeModuleInfos[i].Name.ToString());
-					runtimeModuleConfigurationList.Add(item);
+					RuntimeModuleConfiguration moduleConfiguration = new RuntimeModuleConfiguration(this.runtimeModuleInfos[i].Name.ToString());
+					runtimeModuleConfigurationList.Add(moduleConfiguration);
 				}
 			}
 
@@ -408,9 +408,9 @@ namespace Cyrotor.Mercury.Overlay
 			
 			
 			// Sorted by module type, so mods of the same type sit together in the list.
-			List<RuntimeModuleInfo> list = new List<RuntimeModuleInfo>(runtimeService.GetRuntimeModuleDatabase().Values);
-			list.Sort(CompareRuntimeModuleInfoByType);
-			runtimeModuleInfos = list.ToArray();
+			List<RuntimeModuleInfo> sortedRuntimeModuleInfos = new List<RuntimeModuleInfo>(runtimeService.GetRuntimeModuleDatabase().Values);
+			sortedRuntimeModuleInfos.Sort(CompareRuntimeModuleInfoByType);
+			runtimeModuleInfos = sortedRuntimeModuleInfos.ToArray();
 			
 			enabledRuntimeModuleInfos = new bool[runtimeModuleInfos.Length];
 			// Pre-checks every module named in the current runtime configuration; configured names
@@ -419,7 +419,7 @@ namespace Cyrotor.Mercury.Overlay
 			for (int i = 0; i < configuration.Length; i++)
 			{
 				RuntimeModuleConfiguration currentRuntimeModelConfig = configuration[i];
-				int index = list.FindIndex((RuntimeModuleInfo runtimeModuleInfo) => runtimeModuleInfo.Name == currentRuntimeModelConfig.ModuleName);
+				int index = sortedRuntimeModuleInfos.FindIndex((RuntimeModuleInfo runtimeModuleInfo) => runtimeModuleInfo.Name == currentRuntimeModelConfig.ModuleName);
 				if (index > -1)
 				{
 					enabledRuntimeModuleInfos[index] = true;
@@ -460,8 +460,8 @@ namespace Cyrotor.Mercury.Overlay
 			{
 				if (this.enabledRuntimeModuleInfos[i])
 				{
-					RuntimeModuleConfiguration item = new RuntimeModuleConfiguration(this.runtimeModuleInfos[i].Name.ToString());
-					runtimeModuleConfigurationList.Add(item);
+					RuntimeModuleConfiguration moduleConfiguration = new RuntimeModuleConfiguration(this.runtimeModuleInfos[i].Name.ToString());
+					runtimeModuleConfigurationList.Add(moduleConfiguration);
 				}
 			}
 

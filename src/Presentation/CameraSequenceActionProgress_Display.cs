@@ -24,55 +24,55 @@ namespace Cyrotor.Mercury.Presentation
 
 		protected override void OnActionStart()
 		{
-			int num = action.Displays.Length;
-			for (int i = 0; i < num; i++)
+			int displayCount = action.Displays.Length;
+			for (int i = 0; i < displayCount; i++)
 			{
-				ref CameraSequenceAction_Display.DisplayPerType reference = ref action.Displays[i];
-				switch (reference.Type)
+				ref CameraSequenceAction_Display.DisplayPerType display = ref action.Displays[i];
+				switch (display.Type)
 				{
 				case CameraSequenceAction_Display.DisplayType.Frontier:
 					FrontiersWereVisible = Presentation.PresentationFrontiersController.FrontiersDisplayed;
 					// Toggles are called only when the state actually differs, which avoids
 					// redundant display calls.
-					if (FrontiersWereVisible != reference.Display)
+					if (FrontiersWereVisible != display.Display)
 					{
-						Presentation.PresentationFrontiersController.DisplayAllFrontiers(reference.Display);
+						Presentation.PresentationFrontiersController.DisplayAllFrontiers(display.Display);
 					}
 					break;
 				case CameraSequenceAction_Display.DisplayType.Grid:
 					GridWasVisible = Presentation.PresentationGridController.GridDisplayed;
-					if (GridWasVisible != reference.Display)
+					if (GridWasVisible != display.Display)
 					{
-						Presentation.PresentationGridController.DisplayGrid(reference.Display);
+						Presentation.PresentationGridController.DisplayGrid(display.Display);
 					}
 					break;
 				case CameraSequenceAction_Display.DisplayType.Resources:
 					ResourcesWereVisible = Presentation.PresentationFimsController.IsFimsRendererVisible;
-					if (ResourcesWereVisible != reference.Display)
+					if (ResourcesWereVisible != display.Display)
 					{
-						Presentation.PresentationFimsController.SetOverrallFIMS(reference.Display);
+						Presentation.PresentationFimsController.SetOverrallFIMS(display.Display);
 					}
 					break;
 				case CameraSequenceAction_Display.DisplayType.Feedbacks:
 					// Feedbacks and hexagon icons are stored as "visible", so they are the inverse
 					// of the Hide and hidden-feature flags.
 					FeedbacksWereVisible = !Presentation.PresentationCursorController.PresentationUnitFeedbackHolderManager.Hide;
-					if (FeedbacksWereVisible != reference.Display)
+					if (FeedbacksWereVisible != display.Display)
 					{
-						Presentation.PresentationCursorController.PresentationUnitFeedbackHolderManager.Hide = !reference.Display;
+						Presentation.PresentationCursorController.PresentationUnitFeedbackHolderManager.Hide = !display.Display;
 					}
 					break;
 				case CameraSequenceAction_Display.DisplayType.HexagonIcons:
 					HexagonIconWereVisible = !Presentation.PresentationCameraController.IsRenderFeatureHidden(RenderFeatures.AllImprovementTierIcon);
-					if (HexagonIconWereVisible != reference.Display)
+					if (HexagonIconWereVisible != display.Display)
 					{
-						Presentation.PresentationCameraController.SetRenderFeatureHidden(RenderFeatures.AllImprovementTierIcon, !reference.Display);
+						Presentation.PresentationCameraController.SetRenderFeatureHidden(RenderFeatures.AllImprovementTierIcon, !display.Display);
 					}
 					break;
 				case CameraSequenceAction_Display.DisplayType.FogOfWar:
 					// Fog of war keeps no prior state. On stop it is set to the opposite of the
 					// requested value, not to what it was before.
-					Snapshots.GameSnapshot.SetFogOfWarEnabled(reference.Display);
+					Snapshots.GameSnapshot.SetFogOfWarEnabled(display.Display);
 					break;
 				default:
 					throw new ArgumentOutOfRangeException();
@@ -94,11 +94,11 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				return;
 			}
-			int num = action.Displays.Length;
-			for (int i = 0; i < num; i++)
+			int displayCount = action.Displays.Length;
+			for (int i = 0; i < displayCount; i++)
 			{
-				ref CameraSequenceAction_Display.DisplayPerType reference = ref action.Displays[i];
-				switch (reference.Type)
+				ref CameraSequenceAction_Display.DisplayPerType display = ref action.Displays[i];
+				switch (display.Type)
 				{
 				case CameraSequenceAction_Display.DisplayType.Frontier:
 					// Each overlay is compared with its current state before restoring, so a
@@ -134,7 +134,7 @@ namespace Cyrotor.Mercury.Presentation
 					}
 					break;
 				case CameraSequenceAction_Display.DisplayType.FogOfWar:
-					Snapshots.GameSnapshot.SetFogOfWarEnabled(!reference.Display);
+					Snapshots.GameSnapshot.SetFogOfWarEnabled(!display.Display);
 					break;
 				default:
 					throw new ArgumentOutOfRangeException();

@@ -41,11 +41,11 @@ namespace Cyrotor.Mercury.Presentation
             // these are the districts still waiting to be revealed.
             for (int i = 0; i < districtInfo.Length; i++)
             {
-                ref DistrictInfo districtInfo2 = ref districtInfo[i];
-                if (districtInfo2.IsAllocated && districtInfo2.PoolAllocationIndex >= 0 && districtInfo2.SettlementSimulationEntityGUID == settlementInfo.SimulationEntityGUID)
+                ref DistrictInfo currentDistrictInfo = ref districtInfo[i];
+                if (currentDistrictInfo.IsAllocated && currentDistrictInfo.PoolAllocationIndex >= 0 && currentDistrictInfo.SettlementSimulationEntityGUID == settlementInfo.SimulationEntityGUID)
                     this.WorkingPoolIndexList.Add(i);
             }
-            Vector3 vector = Vector3.zero;
+            Vector3 panOffset = Vector3.zero;
             switch (this.action.PanType)
             {
                 case CameraSequencePanType.RightToLeft:
@@ -55,11 +55,11 @@ namespace Cyrotor.Mercury.Presentation
                     // The first focus is offset by TileBefore tiles against the pan direction, so
                     // the pan starts outside the settlement. For example, 3 tiles at a uniform
                     // scale of 2 gives an offset of 6 units.
-                    vector.x += (float)this.action.TileBefore * TerrainHexagonMath.TerrainUniformScale;
+                    panOffset.x += (float)this.action.TileBefore * TerrainHexagonMath.TerrainUniformScale;
                     break;
                 case CameraSequencePanType.LeftToRight:
                     this.WorkingPoolIndexList.Sort(new Comparison<int>(this.LeftToRight));
-                    vector.x -= (float)this.action.TileBefore * TerrainHexagonMath.TerrainUniformScale;
+                    panOffset.x -= (float)this.action.TileBefore * TerrainHexagonMath.TerrainUniformScale;
                     break;
                 case CameraSequencePanType.TopDown:
                 case CameraSequencePanType.DownUp:
@@ -71,23 +71,23 @@ namespace Cyrotor.Mercury.Presentation
 
             // Stays -1 when no main city borough is in the list, and is then passed to the world
             // position lookup as is.
-            int num = -1;
+            int mainBoroughTileIndex = -1;
             int j = 0;
             int count = this.WorkingPoolIndexList.Count;
             while (j < count)
             {
                 int index = this.WorkingPoolIndexList[j];
-                ref DistrictInfo districtInfo3 = ref districtInfo[index];
-                if (districtInfo3.DistrictType == DistrictTypes.City && districtInfo3.IsMainBorough)
+                ref DistrictInfo currentDistrictInfo = ref districtInfo[index];
+                if (currentDistrictInfo.DistrictType == DistrictTypes.City && currentDistrictInfo.IsMainBorough)
                 {
-                    num = districtInfo3.TileIndex;
+                    mainBoroughTileIndex = currentDistrictInfo.TileIndex;
                     break;
                 }
                 j++;
             }
-            Vector3 vector2 = Presentation.PresentationWorldController.GetWorldPositionInUnityWorld(num, true);
-            vector2 += vector;
-            Presentation.PresentationCameraController.FocusCameraAt(vector2, this.action.PosOnScreen, this.action.ZoomLevel, 0f);
+            Vector3 firstFocusPosition = Presentation.PresentationWorldController.GetWorldPositionInUnityWorld(mainBoroughTileIndex, true);
+            firstFocusPosition += panOffset;
+            Presentation.PresentationCameraController.FocusCameraAt(firstFocusPosition, this.action.PosOnScreen, this.action.ZoomLevel, 0f);
             this.SecondFocusLaunched = false;
             // The second focus waits until WaitAtStart has elapsed and the first focus has
             // settled.
@@ -102,28 +102,28 @@ namespace Cyrotor.Mercury.Presentation
                 this.SecondFocusDelay -= Time.deltaTime;
                 if (!Presentation.PresentationCameraController.IsFocusing() && this.SecondFocusDelay <= 0f)
                 {
-                    int num = -1;
+                    int mainBoroughTileIndex = -1;
                     // Searches the list from the end, so the tile matches the one found from the
                     // front as long as there is a single main borough.
                     for (int i = this.WorkingPoolIndexList.Count - 1; i >= 0; i--)
                     {
                         int index = this.WorkingPoolIndexList[i];
-                        ref DistrictInfo districtInfo2 = ref districtInfo[index];
-                        if (districtInfo2.DistrictType == DistrictTypes.City && districtInfo2.IsMainBorough)
+                        ref DistrictInfo currentDistrictInfo = ref districtInfo[index];
+                        if (currentDistrictInfo.DistrictType == DistrictTypes.City && currentDistrictInfo.IsMainBorough)
                         {
-                            num = districtInfo2.TileIndex;
+                            mainBoroughTileIndex = currentDistrictInfo.TileIndex;
                             break;
                         }
                     }
-                    Vector3 vector = Presentation.PresentationWorldController.GetWorldPositionInUnityWorld(num, true);
-                    Vector3 vector2 = Vector3.zero;
+                    Vector3 secondFocusPosition = Presentation.PresentationWorldController.GetWorldPositionInUnityWorld(mainBoroughTileIndex, true);
+                    Vector3 panOffset = Vector3.zero;
                     switch (this.action.PanType)
                     {
                         case CameraSequencePanType.RightToLeft:
-                            vector2.x -= (float)this.action.TileAfter * TerrainHexagonMath.TerrainUniformScale;
+                            panOffset.x -= (float)this.action.TileAfter * TerrainHexagonMath.TerrainUniformScale;
                             break;
                         case CameraSequencePanType.LeftToRight:
-                            vector2.x += (float)this.action.TileAfter * TerrainHexagonMath.TerrainUniformScale;
+                            panOffset.x += (float)this.action.TileAfter * TerrainHexagonMath.TerrainUniformScale;
                             break;
                         case CameraSequencePanType.TopDown:
                         case CameraSequencePanType.DownUp:
@@ -132,12 +132,12 @@ namespace Cyrotor.Mercury.Presentation
                         default:
                             throw new ArgumentOutOfRangeException();
                     }
-                    vector += vector2;
+                    secondFocusPosition += panOffset;
                     float focusDampingDuration = Presentation.PresentationCameraController.FocusDampingDuration;
                     // Expresses the time left after the wait as a multiple of the focus damping
                     // duration. For example, (10 - 2) / 0.5 gives 16.
                     float zoomDampingDuration = (this.action.Duration - this.action.WaitAtStart) / focusDampingDuration;
-                    Presentation.PresentationCameraController.FocusCameraAt(vector, this.action.PosOnScreen, this.action.ZoomLevel, zoomDampingDuration);
+                    Presentation.PresentationCameraController.FocusCameraAt(secondFocusPosition, this.action.PosOnScreen, this.action.ZoomLevel, zoomDampingDuration);
                     this.SecondFocusLaunched = true;
                 }
                 return;
@@ -148,26 +148,26 @@ namespace Cyrotor.Mercury.Presentation
             // Iterates backwards so that RemoveAt does not skip entries.
             for (int j = this.WorkingPoolIndexList.Count - 1; j >= 0; j--)
             {
-                int index2 = this.WorkingPoolIndexList[j];
-                ref DistrictInfo districtInfo3 = ref districtInfo[index2];
+                int poolIndex = this.WorkingPoolIndexList[j];
+                ref DistrictInfo currentDistrictInfo = ref districtInfo[poolIndex];
                 // Districts freed during the sequence are dropped without an update.
-                if (!districtInfo3.IsAllocated || districtInfo3.PoolAllocationIndex < 0)
+                if (!currentDistrictInfo.IsAllocated || currentDistrictInfo.PoolAllocationIndex < 0)
                     this.WorkingPoolIndexList.RemoveAt(j);
                 else
                 {
-                    int tileIndex = districtInfo3.TileIndex;
+                    int tileIndex = currentDistrictInfo.TileIndex;
                     Vector3 worldPositionInUnityWorld = Presentation.PresentationWorldController.GetWorldPositionInUnityWorld(tileIndex, true);
-                    bool flag = false;
+                    bool isRevealed = false;
                     switch (this.action.PanType)
                     {
                         case CameraSequencePanType.RightToLeft:
                             // A district is revealed once it lies within RevealDistance ahead of
                             // the camera along the pan. The other pan types never set the flag, so
                             // their districts wait until the action stops.
-                            flag = ((position.x - this.action.RevealDistance) < worldPositionInUnityWorld.x);
+                            isRevealed = ((position.x - this.action.RevealDistance) < worldPositionInUnityWorld.x);
                             break;
                         case CameraSequencePanType.LeftToRight:
-                            flag = ((position.x + this.action.RevealDistance) > worldPositionInUnityWorld.x);
+                            isRevealed = ((position.x + this.action.RevealDistance) > worldPositionInUnityWorld.x);
                             break;
                         case CameraSequencePanType.TopDown:
                         case CameraSequencePanType.DownUp:
@@ -176,11 +176,11 @@ namespace Cyrotor.Mercury.Presentation
                         default:
                             throw new ArgumentOutOfRangeException();
                     }
-                    if (flag)
+                    if (isRevealed)
                     {
-                        PresentationDistrict district = Presentation.PresentationEntityFactoryController.GetDistrict(districtInfo3.SimulationEntityGUID);
+                        PresentationDistrict district = Presentation.PresentationEntityFactoryController.GetDistrict(currentDistrictInfo.SimulationEntityGUID);
                         if (district != null)
-                            district.UpdateFromDistrictInfo(ref districtInfo3, false, false);
+                            district.UpdateFromDistrictInfo(ref currentDistrictInfo, false, false);
 
                         this.WorkingPoolIndexList.RemoveAt(j);
                     }
@@ -203,12 +203,12 @@ namespace Cyrotor.Mercury.Presentation
             {
                 int index = this.WorkingPoolIndexList[i];
                 this.WorkingPoolIndexList.RemoveAt(i);
-                ref DistrictInfo districtInfo2 = ref districtInfo[index];
-                if (districtInfo2.IsAllocated && districtInfo2.PoolAllocationIndex >= 0)
+                ref DistrictInfo currentDistrictInfo = ref districtInfo[index];
+                if (currentDistrictInfo.IsAllocated && currentDistrictInfo.PoolAllocationIndex >= 0)
                 {
-                    PresentationDistrict district = Presentation.PresentationEntityFactoryController.GetDistrict(districtInfo2.SimulationEntityGUID);
+                    PresentationDistrict district = Presentation.PresentationEntityFactoryController.GetDistrict(currentDistrictInfo.SimulationEntityGUID);
                     if (district != null)
-                        district.UpdateFromDistrictInfo(ref districtInfo2, false, false);
+                        district.UpdateFromDistrictInfo(ref currentDistrictInfo, false, false);
                 }
             }
         }
@@ -221,13 +221,13 @@ namespace Cyrotor.Mercury.Presentation
         int RightToLeft(int a, int b)
         {
             int tileIndex = Snapshots.GameSnapshot.PresentationData.DistrictInfo[a].TileIndex;
-            int tileIndex2 = Snapshots.GameSnapshot.PresentationData.DistrictInfo[b].TileIndex;
+            int otherTileIndex = Snapshots.GameSnapshot.PresentationData.DistrictInfo[b].TileIndex;
             WorldPosition worldPosition = new WorldPosition(tileIndex);
-            WorldPosition worldPosition2 = new WorldPosition(tileIndex2);
-            if (worldPosition.Column == worldPosition2.Column)
+            WorldPosition otherWorldPosition = new WorldPosition(otherTileIndex);
+            if (worldPosition.Column == otherWorldPosition.Column)
                 return 0;
 
-            Direction directionToTileIndex = WorldPosition.GetDirectionToTileIndex(tileIndex, tileIndex2);
+            Direction directionToTileIndex = WorldPosition.GetDirectionToTileIndex(tileIndex, otherTileIndex);
             if (directionToTileIndex == Direction.East || directionToTileIndex == Direction.SouthEast || directionToTileIndex == Direction.NorthEast)
                 return 1;
 
@@ -240,13 +240,13 @@ namespace Cyrotor.Mercury.Presentation
         int LeftToRight(int a, int b)
         {
             int tileIndex = Snapshots.GameSnapshot.PresentationData.DistrictInfo[a].TileIndex;
-            int tileIndex2 = Snapshots.GameSnapshot.PresentationData.DistrictInfo[b].TileIndex;
+            int otherTileIndex = Snapshots.GameSnapshot.PresentationData.DistrictInfo[b].TileIndex;
             WorldPosition worldPosition = new WorldPosition(tileIndex);
-            WorldPosition worldPosition2 = new WorldPosition(tileIndex2);
-            if (worldPosition.Column == worldPosition2.Column)
+            WorldPosition otherWorldPosition = new WorldPosition(otherTileIndex);
+            if (worldPosition.Column == otherWorldPosition.Column)
                 return 0;
 
-            Direction directionToTileIndex = WorldPosition.GetDirectionToTileIndex(tileIndex, tileIndex2);
+            Direction directionToTileIndex = WorldPosition.GetDirectionToTileIndex(tileIndex, otherTileIndex);
             if (directionToTileIndex == Direction.West || directionToTileIndex == Direction.SouthWest || directionToTileIndex == Direction.NorthWest)
                 return 1;
 
@@ -265,8 +265,8 @@ namespace Cyrotor.Mercury.Presentation
             SettlementInfo[] settlementInfo = Snapshots.GameSnapshot.PresentationData.SettlementInfo;
             for (int i = 0; i < settlementInfo.Length; i++)
             {
-                ref SettlementInfo settlementInfo2 = ref settlementInfo[i];
-                if (settlementInfo2.PoolAllocationIndex >= 0 && settlementInfo2.EmpireIndex == empireIndex && settlementInfo2.IsCapital)
+                ref SettlementInfo currentSettlementInfo = ref settlementInfo[i];
+                if (currentSettlementInfo.PoolAllocationIndex >= 0 && currentSettlementInfo.EmpireIndex == empireIndex && currentSettlementInfo.IsCapital)
                 {
                     this.SettlementInfoIndex = i;
                     break;
