@@ -254,30 +254,30 @@ namespace Cyrotor.Mercury.Presentation
                     continue;
                 // Linear search over live entries; a tile index found here keeps its existing
                 // feedback id.
-                Int32 num = Array.IndexOf<Int32>(this.tileIndexPerTileFeedback, validTile.TileIndex, 0, this.count);
-                if (num < 0)
+                Int32 tileFeedbackIndex = Array.IndexOf<Int32>(this.tileIndexPerTileFeedback, validTile.TileIndex, 0, this.count);
+                if (tileFeedbackIndex < 0)
                 {
                     if (this.count == this.tileFeedbacks.Length)
                     {
                         // Doubles the capacity, for example 5 to 10, and marks the new slots as
                         // free with -1.
-                        Int32 num2 = this.count * 2;
-                        Array.Resize<TileFeedback>(ref this.tileFeedbacks, num2);
-                        Array.Resize<Int32>(ref this.tileIndexPerTileFeedback, num2);
-                        Array.Resize<Boolean>(ref this.stillValidPerTileFeedback, num2);
-                        for (Int32 j = this.count; j < num2; j++)
+                        Int32 newCapacity = this.count * 2;
+                        Array.Resize<TileFeedback>(ref this.tileFeedbacks, newCapacity);
+                        Array.Resize<Int32>(ref this.tileIndexPerTileFeedback, newCapacity);
+                        Array.Resize<Boolean>(ref this.stillValidPerTileFeedback, newCapacity);
+                        for (Int32 j = this.count; j < newCapacity; j++)
                         {
                             this.tileFeedbacks[j].FeedbackId = -1;
                             this.tileIndexPerTileFeedback[j] = -1;
                             this.stillValidPerTileFeedback[j] = false;
                         }
                     }
-                    num = this.count;
-                    this.tileIndexPerTileFeedback[num] = validTile.TileIndex;
+                    tileFeedbackIndex = this.count;
+                    this.tileIndexPerTileFeedback[tileFeedbackIndex] = validTile.TileIndex;
                     this.count++;
                 }
-                this.stillValidPerTileFeedback[num] = true;
-                ref var tile = ref this.tileFeedbacks[num];
+                this.stillValidPerTileFeedback[tileFeedbackIndex] = true;
+                ref var tile = ref this.tileFeedbacks[tileFeedbackIndex];
                 // A FimsTier below 3 counts as recommended.
                 tile.Recommanded = (validTile.FimsTier < 3);
                 tile.Selected = (selectedTileIndex == -1 || selectedTileIndex == validTile.TileIndex);

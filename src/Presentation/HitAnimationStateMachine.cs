@@ -63,13 +63,13 @@ namespace Cyrotor.Mercury.Presentation
 
     protected static bool StepWaitingStart(HitAnimationStateMachine fsm, bool isFirstRun)
     {
-      bool flag = fsm.ownerPawn.MainSubPawn.PawnAnimator.GetInteger(AnimationVariableNames.ChoiceProtect) > 0;
+      bool isProtectionActive = fsm.ownerPawn.MainSubPawn.PawnAnimator.GetInteger(AnimationVariableNames.ChoiceProtect) > 0;
       // If the pawn became an idle fighter since Start, the requested protection is dropped.
       if (fsm.needsProtection && fsm.ownerPawn.AnimationMetaState != fsm.previousMetaState && fsm.ownerPawn.AnimationMetaState == AnimationMetaState.IdleAsFighter)
         fsm.needsProtection = false;
       // Protection plays only when none is active. It is triggered by a request, or by a fresh
       // switch into Attack while AttackRLUDS is false.
-      if (!flag && (fsm.needsProtection || fsm.ownerPawn.AnimationMetaState != fsm.previousMetaState && fsm.ownerPawn.AnimationMetaState == AnimationMetaState.Attack && !fsm.ownerPawn.MainSubPawn.PawnAnimator.GetBool(AnimationVariableNames.AttackRLUDS)))
+      if (!isProtectionActive && (fsm.needsProtection || fsm.ownerPawn.AnimationMetaState != fsm.previousMetaState && fsm.ownerPawn.AnimationMetaState == AnimationMetaState.Attack && !fsm.ownerPawn.MainSubPawn.PawnAnimator.GetBool(AnimationVariableNames.AttackRLUDS)))
       {
         ProtectAnimationType variableValue = !fsm.isFrontHit ? ProtectAnimationType.Up : ProtectAnimationType.Front;
         fsm.ownerPawn.ProtectFSM.Start((int) variableValue, fsm.ownerPawn.FighterSubPawns);
@@ -94,23 +94,23 @@ namespace Cyrotor.Mercury.Presentation
       if (!this.isWithServants || this.strikerPosition == Vector3.zero)
         return;
       int statesCount = this.subPawnsCount;
-      PresentationSubPawn presentationSubPawn1 = (PresentationSubPawn) null;
+      PresentationSubPawn closestSubPawn = null;
       // Starts at float.MaxValue so the first servant always wins the first comparison. Squared
       // distance avoids a square root.
-      float num1 = float.MaxValue;
+      float closestSqrDistance = float.MaxValue;
       for (int index = 0; index < statesCount; ++index)
       {
         PresentationSubPawn subPawn = this.subPawns[index];
-        double num2 = (double) Vector3.SqrMagnitude(subPawn.CenterPos - this.strikerPosition);
-        if ((double) num1 > num2)
+        double sqrDistance = (double) Vector3.SqrMagnitude(subPawn.CenterPos - this.strikerPosition);
+        if ((double) closestSqrDistance > sqrDistance)
         {
-          presentationSubPawn1 = subPawn;
-          num1 = (float) num2;
+          closestSubPawn = subPawn;
+          closestSqrDistance = (float) sqrDistance;
         }
       }
-      this.subPawns[0] = presentationSubPawn1;
+      this.subPawns[0] = closestSubPawn;
       this.subPawnsCount = 1;
-      this.idPairs = PresentationPawn.GetHitIDPairs(presentationSubPawn1.AnimationCapabilities);
+      this.idPairs = PresentationPawn.GetHitIDPairs(closestSubPawn.AnimationCapabilities);
       this.idPairsCount = this.idPairs.Length;
     }
 

@@ -198,10 +198,10 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				// Exchanges beyond the number of targets fall back to target 0; for example with 2
 				// targets and 4 exchanges, exchanges 2 and 3 hit target 0.
-				int num = ((sequenceIndex < targetsCount) ? sequenceIndex : 0);
-				ref PawnWithExtra reference = ref targets[num];
-				currentTarget = reference.Pawn;
-				currentExtraTargets = reference.ExtraPawns;
+				int targetIndex = ((sequenceIndex < targetsCount) ? sequenceIndex : 0);
+				ref PawnWithExtra target = ref targets[targetIndex];
+				currentTarget = target.Pawn;
+				currentExtraTargets = target.ExtraPawns;
 			}
 		}
 
@@ -420,7 +420,7 @@ namespace Cyrotor.Mercury.Presentation
 			if (currentExtraTargets != null)
 			{
 				int i = 0;
-				for (int num = currentExtraTargets.Length; i < num; i++)
+				for (int extraTargetCount = currentExtraTargets.Length; i < extraTargetCount; i++)
 				{
 					PresentationPawn extraTarget = currentExtraTargets[i];
 					Presentation.PresentationChoreographyController.KillPawn(extraTarget, striker, true);

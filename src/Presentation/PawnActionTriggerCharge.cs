@@ -168,14 +168,14 @@ namespace Cyrotor.Mercury.Presentation
 			// is left to the target's counter-attack alone.
 			if (!chargeRunnerDies || chargeTargetDies)
 			{
-				bool flag = pawn.ChargeFSM.IsAnyAnimatorOnStateToStart(pawn.SubPawns);
-				bool flag2 = pawn.MainSubPawn.PawnAnimator.GetBool(AnimationVariableNames.Moving);
+				bool isAnimatorOnStartState = pawn.ChargeFSM.IsAnyAnimatorOnStateToStart(pawn.SubPawns);
+				bool isAnimatorMoving = pawn.MainSubPawn.PawnAnimator.GetBool(AnimationVariableNames.Moving);
 				bool isMoving = pawn.MovementFSM.IsRunning;
 				bool isCharging = pawn.IsCharging;
 				// A charge can start only if an animator is on its start state and the pawn is
 				// still flagged as moving; otherwise the action falls back to an ordinary attack.
-				bool flag3 = flag && flag2;
-				if (flag3)
+				bool canStartCharge = isAnimatorOnStartState && isAnimatorMoving;
+				if (canStartCharge)
 				{
 					localPawnActionState = PawnActionTriggerChargeState.WaitForChargeCompletion;
 					// 0.9 stops the charge near its end so a surviving target is not run through;
@@ -191,10 +191,10 @@ namespace Cyrotor.Mercury.Presentation
 					int currentStateNameHash = pawn.MainSubPawn.PawnAnimator.GetCurrentStateNameHash();
 					Diagnostics.LogWarning($"[PresentationChoreography] {pawn} TriggerCharge impossible as pawn is not in good anim state! tagHash={currentStateTagHash}/tagName={currentStateTag} shortNameHash={currentStateNameHash}/shortName={currentStateName}");
 					localPawnActionState = PawnActionTriggerChargeState.WaitForNonChargeAttack;
-					bool flag4 = pawn.RLUDS != RLUDSFlag.None;
+					bool hasRLUDS = pawn.RLUDS != RLUDSFlag.None;
 					// A prepared attack is used only when the pawn is not already flagged for
 					// RLUDS; otherwise RLUDS plays in the attack meta state.
-					bool flag5 = pawn.CanUsePreparedAttack() && !flag4;
+					bool usePreparedAttack = pawn.CanUsePreparedAttack() && !hasRLUDS;
 
 					// Movement is stopped so the fallback attack does not play while the pawn
 					// slides on.
@@ -202,7 +202,7 @@ namespace Cyrotor.Mercury.Presentation
 					{
 						pawn.MovementFSM.Stop();
 					}
-					if (flag5)
+					if (usePreparedAttack)
 					{
 						pawn.AttackFSM.Start(1, false, false, false, null, OnAttackCompleted, false);
 					}
@@ -320,24 +320,24 @@ namespace Cyrotor.Mercury.Presentation
 			// reaches the death point; 0 means die at once.
 			if (pawn.IsMoving())
 			{
-				float num;
+				float deathNormalizedTime;
 				if (canTargetRLUDS)
 				{
-					num = PresentationChoreographyController.RLUDSAttackDeathNormalizedTime;
+					deathNormalizedTime = PresentationChoreographyController.RLUDSAttackDeathNormalizedTime;
 				}
 				else if ((target.AnimationCapabilitiesAllFighters & PawnAnimationCapability.PreparedAttack) != 0)
 				{
-					num = PresentationChoreographyController.PreparedAttackDeathNormalizedTime;
+					deathNormalizedTime = PresentationChoreographyController.PreparedAttackDeathNormalizedTime;
 				}
 				else
 				{
-					num = 0f;
+					deathNormalizedTime = 0f;
 				}
 				PawnAnimator pawnAnimator = target.FighterSubPawns[0].PawnAnimator;
 				int currentStateNameHash = pawnAnimator.GetCurrentStateNameHash();
 				// A change of target animation state also releases the death, in case the attack
 				// clip ended before reaching the threshold.
-				if (pawnAnimator.GetCurrentStateNormalizeTime() < num && (currentStateNameHash == previousAnimationHash || previousAnimationHash == 0))
+				if (pawnAnimator.GetCurrentStateNormalizeTime() < deathNormalizedTime && (currentStateNameHash == previousAnimationHash || previousAnimationHash == 0))
 				{
 					previousAnimationHash = currentStateNameHash;
 					return;

@@ -107,33 +107,33 @@ public class PresentationAirFormation {
                     continue;
                 }
 
-                Vector3 xZVector = adjacentTerritoryInfo.VisualCenter.ToVector3(false);
-                Vector3 xZVector2 = adjacentTerritoryInfo.VisualCenter.ToVector3SamePatch(territoryInfo.VisualCenter, false);
+                Vector3 neighbourPosition = adjacentTerritoryInfo.VisualCenter.ToVector3(false);
+                Vector3 neighbourSamePatchPosition = adjacentTerritoryInfo.VisualCenter.ToVector3SamePatch(territoryInfo.VisualCenter, false);
                 // On a wrapping map a neighbour can have two positions. Keep whichever is closer
                 // on x to the centre, so the loop does not stretch across the whole map.
-                if (Mathf.Abs(patrollingCenter.x - xZVector.x) > Mathf.Abs(patrollingCenter.x - xZVector2.x))
+                if (Mathf.Abs(patrollingCenter.x - neighbourPosition.x) > Mathf.Abs(patrollingCenter.x - neighbourSamePatchPosition.x))
                 {
-                    xZVector = xZVector2;
+                    neighbourPosition = neighbourSamePatchPosition;
                 }
 
-                Vector3 vector = patrollingCenter - xZVector;
+                Vector3 toCenter = patrollingCenter - neighbourPosition;
                 // Pulls the neighbour point toward the home centre by the inward ratio. With a
                 // ratio of 0.3, a neighbour 100 units away ends up 70 units away.
-                xZVector += vector * Presentation.PresentationChoreographyController.AirPatrollingInwardRatio;
+                neighbourPosition += toCenter * Presentation.PresentationChoreographyController.AirPatrollingInwardRatio;
                 // Snaps the pulled point to the centre of its hex, so patrol points sit on tile
                 // centres.
-                OffsetCoords offsetCoords = TerrainHexagonMath.PlanePositionToOffsetHex(xZVector.ToXZVector2());
+                OffsetCoords offsetCoords = TerrainHexagonMath.PlanePositionToOffsetHex(neighbourPosition.ToXZVector2());
                 WorldPosition worldPosition = new WorldPosition(offsetCoords);
-                xZVector = worldPosition.ToVector3(true);
-                xZVector2 = worldPosition.ToVector3SamePatch(territoryInfo.VisualCenter, false);
+                neighbourPosition = worldPosition.ToVector3(true);
+                neighbourSamePatchPosition = worldPosition.ToVector3SamePatch(territoryInfo.VisualCenter, false);
                 // Snapping can move the point across the wrap seam, so the nearer copy is chosen
                 // again.
-                if (Mathf.Abs(patrollingCenter.x - xZVector.x) > Mathf.Abs(patrollingCenter.x - xZVector2.x))
+                if (Mathf.Abs(patrollingCenter.x - neighbourPosition.x) > Mathf.Abs(patrollingCenter.x - neighbourSamePatchPosition.x))
                 {
-                    xZVector = xZVector2;
+                    neighbourPosition = neighbourSamePatchPosition;
                 }
 
-                sortedTerritoryCenters.Add(xZVector + Vector3.up * Presentation.PresentationChoreographyController.AirPatrollingHeight);
+                sortedTerritoryCenters.Add(neighbourPosition + Vector3.up * Presentation.PresentationChoreographyController.AirPatrollingHeight);
             }
 
             // Sorts the points by angle around patrollingCenter. Without the sort the spline would
@@ -152,8 +152,8 @@ public class PresentationAirFormation {
             Presentation.PresentationChoreographyController.SmoothCurveCatmullRom(patrollingPoints, 10);
             // Restarts the take-off stagger, so the first unit to launch has no delay.
             delayCounter = 0;
-            int num = airFormationUnits.Count;
-            for (int j = 0; j < num; j++)
+            int airUnitCount = airFormationUnits.Count;
+            for (int j = 0; j < airUnitCount; j++)
             {
                 PresentationAirUnit presentationAirUnit = airFormationUnits[j];
                 if (presentationAirUnit == null)
@@ -194,22 +194,22 @@ public class PresentationAirFormation {
         /// </summary>
         private int ClockWiseCompare(UnityEngine.Vector3 a, UnityEngine.Vector3 b)
         {
-            Vector3 vector = patrollingCenter;
-            if (a.x - vector.x >= 0f && b.x - vector.x < 0f)
+            Vector3 center = patrollingCenter;
+            if (a.x - center.x >= 0f && b.x - center.x < 0f)
             {
                 return 1;
             }
 
-            if (a.x - vector.x < 0f && b.x - vector.x >= 0f)
+            if (a.x - center.x < 0f && b.x - center.x >= 0f)
             {
                 return -1;
             }
 
             // Both points lie on the vertical line through the centre, where the cross product
             // cannot separate them, so they are ordered by z.
-            if (a.x - vector.x == 0f && b.x - vector.x == 0f)
+            if (a.x - center.x == 0f && b.x - center.x == 0f)
             {
-                if (a.z - vector.z >= 0f || b.z - vector.z >= 0f)
+                if (a.z - center.z >= 0f || b.z - center.z >= 0f)
                 {
                     return a.z > b.z ? 1 : -1;
                 }
@@ -219,21 +219,21 @@ public class PresentationAirFormation {
 
             // 2D cross product of a and b relative to the centre. Its sign says which side of the
             // ray to a the point b lies on.
-            float num = (a.x - vector.x) * (b.z - vector.z) - (b.x - vector.x) * (a.z - vector.z);
-            if (num < 0f)
+            float crossProduct = (a.x - center.x) * (b.z - center.z) - (b.x - center.x) * (a.z - center.z);
+            if (crossProduct < 0f)
             {
                 return 1;
             }
 
-            if (num > 0f)
+            if (crossProduct > 0f)
             {
                 return -1;
             }
 
             // Collinear points: the one farther from the centre sorts later.
-            float num2 = (a.x - vector.x) * (a.x - vector.x) + (a.z - vector.z) * (a.z - vector.z);
-            float num3 = (b.x - vector.x) * (b.x - vector.x) + (b.z - vector.z) * (b.z - vector.z);
-            return num2 > num3 ? 1 : -1;
+            float aSqrDistance = (a.x - center.x) * (a.x - center.x) + (a.z - center.z) * (a.z - center.z);
+            float bSqrDistance = (b.x - center.x) * (b.x - center.x) + (b.z - center.z) * (b.z - center.z);
+            return aSqrDistance > bSqrDistance ? 1 : -1;
         }
         
         /// <summary>
@@ -246,53 +246,53 @@ public class PresentationAirFormation {
             PresentationPawn presentationPawn = airFormationUnits[unitIndex].MainPawn;
             presentationPawn.SetVisualStatus(PresentationVisualStatus.Standard, false);
             workingPoints.Clear();
-            int num = airFormationUnits.Count;
+            int airUnitCount = airFormationUnits.Count;
             // Number of distinct loop points; the closing duplicate is excluded.
-            int num2 = patrollingPoints.Count - 1;
+            int loopPointCount = patrollingPoints.Count - 1;
             // Spreads units evenly around the loop. Example: 20 distinct points and 4 units give a
             // spacing of 5, so unit 3 enters at index 15. With more units than points the spacing
             // is 0 and every unit enters at index 0.
-            int num3 = unitIndex * (num2 / num) % num2;
+            int entryIndex = unitIndex * (loopPointCount / airUnitCount) % loopPointCount;
             // The two points before the entry index wrap around the distinct range. Example: entry
             // 0 with 20 points gives 19 and 18.
-            int num4 = (num3 - 1 + num2) % num2;
-            int num5 = (num3 - 2 + num2) % num2;
+            int beforeEntryIndex = (entryIndex - 1 + loopPointCount) % loopPointCount;
+            int twoBeforeEntryIndex = (entryIndex - 2 + loopPointCount) % loopPointCount;
             // Loop direction at the entry point, flattened so height does not tilt the side
             // offset.
-            Vector3 vector = PawnHelper.Flatten(patrollingPoints[num3] - patrollingPoints[num4]);
-            vector.Normalize();
-            Vector2 vector4 = MainDirection.ToVector2();
-            Vector3 vector2 = new Vector3(vector4.x, 0f, vector4.y);
-            vector2 = Vector3.Normalize(vector2);
+            Vector3 loopDirection = PawnHelper.Flatten(patrollingPoints[entryIndex] - patrollingPoints[beforeEntryIndex]);
+            loopDirection.Normalize();
+            Vector2 mainDirection2D = MainDirection.ToVector2();
+            Vector3 direction = new Vector3(mainDirection2D.x, 0f, mainDirection2D.y);
+            direction = Vector3.Normalize(direction);
             PresentationSquadron presentationSquadron = Presentation.PresentationEntityFactoryController.GetSquadron((ulong)SquadronGuid);
             Vector3 position = presentationSquadron.WorldPosition.ToVector3(true);
             // Moves the start onto the wrap copy that matches the patrol loop.
             position += patrollingCenterDelta;
             workingPoints.Add(position);
-            Vector3 vector3 = PawnHelper.Flatten(patrollingPoints[num3] - position);
-            vector3.Normalize();
-            position += vector2 * Presentation.PresentationChoreographyController.AirTakeOffLength;
+            Vector3 toEntry = PawnHelper.Flatten(patrollingPoints[entryIndex] - position);
+            toEntry.Normalize();
+            position += direction * Presentation.PresentationChoreographyController.AirTakeOffLength;
             workingPoints.Add(position);
-            position = position + vector2 * Presentation.PresentationChoreographyController.AirTakeOffOutOfSightLength + Vector3.up * Presentation.PresentationChoreographyController.AirPatrollingHeight;
+            position = position + direction * Presentation.PresentationChoreographyController.AirTakeOffOutOfSightLength + Vector3.up * Presentation.PresentationChoreographyController.AirPatrollingHeight;
             workingPoints.Add(position);
             // The sign of this cross product's y tells whether the loop entry is to the left or
             // right of the take-off heading. It picks the side the climb curves toward.
-            Vector3 vector5 = Vector3.Cross(vector2, vector3);
-            vector2 = Vector3.Cross(vector2, Vector3.up);
+            Vector3 entrySide = Vector3.Cross(direction, toEntry);
+            direction = Vector3.Cross(direction, Vector3.up);
             // Swings the climb point sideways toward the entry side by AirCurveSidePower.
-            position -= vector2 * Presentation.PresentationChoreographyController.AirCurveSidePower * Mathf.Sign(vector5.y);
+            position -= direction * Presentation.PresentationChoreographyController.AirCurveSidePower * Mathf.Sign(entrySide.y);
             workingPoints.Add(position);
-            vector2 = Vector3.Cross(vector, Vector3.up);
-            position = patrollingPoints[num5];
+            direction = Vector3.Cross(loopDirection, Vector3.up);
+            position = patrollingPoints[twoBeforeEntryIndex];
             // Offsets the approach point sideways from the loop, so the plane curves in rather
             // than joining head-on.
-            position += vector2 * Presentation.PresentationChoreographyController.AirCurveSidePower;
+            position += direction * Presentation.PresentationChoreographyController.AirCurveSidePower;
             workingPoints.Add(position);
-            workingPoints.Add(patrollingPoints[num5]);
-            workingPoints.Add(patrollingPoints[num4]);
-            workingPoints.Add(patrollingPoints[num3]);
-            Vector3 position2 = presentationSquadron.Transform.position;
-            Presentation.PresentationWorldController.UnifyPositionsCyclicity(position2, workingPoints);
+            workingPoints.Add(patrollingPoints[twoBeforeEntryIndex]);
+            workingPoints.Add(patrollingPoints[beforeEntryIndex]);
+            workingPoints.Add(patrollingPoints[entryIndex]);
+            Vector3 squadronPosition = presentationSquadron.Transform.position;
+            Presentation.PresentationWorldController.UnifyPositionsCyclicity(squadronPosition, workingPoints);
             Presentation.PresentationChoreographyController.SmoothCurve(workingPoints, -1f);
             // Places and faces the pawn at the path start before moving, so the first frame does
             // not jump.
@@ -300,7 +300,7 @@ public class PresentationAirFormation {
             presentationPawn.Transform.forward = Vector3.Normalize(workingPoints[1] - workingPoints[0]);
             // Appends the loop from just after the entry up to the closing point. Example: entry
             // 15 of 20 appends indices 16 to 20.
-            workingPoints.AddRange(patrollingPoints.GetRange(num3 + 1, num2 - num3));
+            workingPoints.AddRange(patrollingPoints.GetRange(entryIndex + 1, loopPointCount - entryIndex));
             UnitMovementType unitMovementType = Presentation.PresentationChoreographyController.AirPatrolTakeOffMovementType;
             PresentationPawn.MoveAlongPoints moveAlongPoints = new PresentationPawn.MoveAlongPoints(workingPoints, unitMovementType, true, false, true, false, null, int.MaxValue);
             moveAlongPoints.ForceFlatten = false;
@@ -362,37 +362,37 @@ public class PresentationAirFormation {
             Vector3 forward = PawnHelper.Flatten(mainPawn.Transform.forward);
             forward = Vector3.Normalize(forward);
             Vector3 position = mainPawn.Transform.position;
-            Vector3 vector = position;
-            workingPoints.Add(vector);
+            Vector3 pathPoint = position;
+            workingPoints.Add(pathPoint);
             // Keeps going straight for a short distance first, so the turn starts from the current
             // heading.
-            vector += forward * Presentation.PresentationChoreographyController.AirCurveForwardPower;
-            workingPoints.Add(vector);
-            Vector2 vector3 = MainDirection.ToVector2();
-            Vector3 vector2 = new Vector3(vector3.x, 0f, vector3.y);
-            vector2 = Vector3.Normalize(vector2);
-            Vector3 vector4 = Presentation.PresentationEntityFactoryController.GetSquadron((ulong)SquadronGuid).WorldPosition.ToVector3(true);
-            Vector3 vector5 = vector4 + vector2 * Presentation.PresentationChoreographyController.AirTakeOffLength;
+            pathPoint += forward * Presentation.PresentationChoreographyController.AirCurveForwardPower;
+            workingPoints.Add(pathPoint);
+            Vector2 mainDirection2D = MainDirection.ToVector2();
+            Vector3 direction = new Vector3(mainDirection2D.x, 0f, mainDirection2D.y);
+            direction = Vector3.Normalize(direction);
+            Vector3 squadronPosition = Presentation.PresentationEntityFactoryController.GetSquadron((ulong)SquadronGuid).WorldPosition.ToVector3(true);
+            Vector3 takeOffPoint = squadronPosition + direction * Presentation.PresentationChoreographyController.AirTakeOffLength;
             // Puts the landing tile on the pawn's side of the wrap before the direction to it is
             // computed.
-            Presentation.PresentationWorldController.UnifyPositionCyclicity(position, ref vector4);
-            vector2 = Vector3.Normalize(PawnHelper.Flatten(vector4 - position));
+            Presentation.PresentationWorldController.UnifyPositionCyclicity(position, ref squadronPosition);
+            direction = Vector3.Normalize(PawnHelper.Flatten(squadronPosition - position));
             // Horizontal perpendicular to the direction home, rotated 90 degrees about up.
-            Vector3 vector6 = Quaternion.AngleAxis(90f, Vector3.up) * vector2;
-            Vector3 vector7 = vector5 + vector6 * Presentation.PresentationChoreographyController.AirTakeOffLength + Vector3.up * Presentation.PresentationChoreographyController.AirPatrollingHeight;
-            float num = Vector3.Dot(vector2, forward);
+            Vector3 sideDirection = Quaternion.AngleAxis(90f, Vector3.up) * direction;
+            Vector3 approachPoint = takeOffPoint + sideDirection * Presentation.PresentationChoreographyController.AirTakeOffLength + Vector3.up * Presentation.PresentationChoreographyController.AirPatrollingHeight;
+            float facingHomeDot = Vector3.Dot(direction, forward);
             // Side bulge grows as the pawn faces away from home. Heading straight home (dot 1)
             // gives 0. Heading directly away (dot -1) gives the full AirCurveSidePower, for
             // example 40.
-            float num2 = (1f - num) * Presentation.PresentationChoreographyController.AirCurveSidePower / 2f;
-            vector += vector6 * num2;
-            workingPoints.Add(vector);
-            vector = vector7 + vector6 * num2;
-            workingPoints.Add(vector);
-            workingPoints.Add(vector7);
-            workingPoints.Add(vector5);
+            float sideBulge = (1f - facingHomeDot) * Presentation.PresentationChoreographyController.AirCurveSidePower / 2f;
+            pathPoint += sideDirection * sideBulge;
+            workingPoints.Add(pathPoint);
+            pathPoint = approachPoint + sideDirection * sideBulge;
+            workingPoints.Add(pathPoint);
+            workingPoints.Add(approachPoint);
+            workingPoints.Add(takeOffPoint);
             // Ends on the squadron tile itself. OnLandComplete hides the pawn there.
-            workingPoints.Add(vector4);
+            workingPoints.Add(squadronPosition);
             Vector3 transformPosition = mainPawn.Transform.position;
             Presentation.PresentationWorldController.UnifyPositionsCyclicity(transformPosition, workingPoints);
             Presentation.PresentationChoreographyController.SmoothCurve(workingPoints, -1f);
@@ -415,16 +415,16 @@ public class PresentationAirFormation {
             mainPawn.SetVisualStatus(PresentationVisualStatus.Standard, false);
             workingPoints.Clear();
             Vector3 forward = mainPawn.Transform.forward;
-            Vector3 vector = new Vector3(forward.x, 0f, forward.z);
-            vector = Vector3.Normalize(vector);
+            Vector3 flatForward = new Vector3(forward.x, 0f, forward.z);
+            flatForward = Vector3.Normalize(flatForward);
             Vector3 position = mainPawn.Transform.position;
             workingPoints.Add(position);
-            position += vector * Presentation.PresentationChoreographyController.AirTakeOffLength;
+            position += flatForward * Presentation.PresentationChoreographyController.AirTakeOffLength;
             workingPoints.Add(position);
-            position = position + vector * Presentation.PresentationChoreographyController.AirTakeOffOutOfSightLength + Vector3.up * Presentation.PresentationChoreographyController.AirOutOfSightHeight;
+            position = position + flatForward * Presentation.PresentationChoreographyController.AirTakeOffOutOfSightLength + Vector3.up * Presentation.PresentationChoreographyController.AirOutOfSightHeight;
             workingPoints.Add(position);
-            Vector3 position2 = mainPawn.Transform.position;
-            Presentation.PresentationWorldController.UnifyPositionsCyclicity(position2, workingPoints);
+            Vector3 pawnPosition = mainPawn.Transform.position;
+            Presentation.PresentationWorldController.UnifyPositionsCyclicity(pawnPosition, workingPoints);
             Presentation.PresentationChoreographyController.SmoothCurve(workingPoints, -1f);
             UnitMovementType unitMovementType = Presentation.PresentationChoreographyController.AirPatrolLiftOffMovementType;
             PresentationPawn.MoveAlongPoints moveAlongPoints = new PresentationPawn.MoveAlongPoints(workingPoints, unitMovementType, false, false, true, false, null, int.MaxValue);
@@ -462,29 +462,29 @@ public class PresentationAirFormation {
             workingPoints.Clear();
             // Unlike StartPatrolling this uses the full count, so the closing duplicate can be
             // chosen. Example: 21 points and 4 units give a spacing of 5, so unit 2 enters at 10.
-            int num = patrollingPoints.Count;
-            int num2 = airFormationUnits.Count;
-            int num3 = unitIndex * (num / num2) % num;
+            int loopPointCount = patrollingPoints.Count;
+            int airUnitCount = airFormationUnits.Count;
+            int entryIndex = unitIndex * (loopPointCount / airUnitCount) % loopPointCount;
             // At index 0 there is no previous point, so the direction comes from the next point
             // instead.
-            Vector3 vector = num3 == 0 ? patrollingPoints[num3 + 1] - patrollingPoints[num3] : patrollingPoints[num3] - patrollingPoints[num3 - 1];
-            vector = Vector3.Normalize(vector);
-            Vector3 position = patrollingPoints[num3];
-            Vector3 vector3 = position - vector * Presentation.PresentationChoreographyController.AirTakeOffLength;
+            Vector3 loopDirection = entryIndex == 0 ? patrollingPoints[entryIndex + 1] - patrollingPoints[entryIndex] : patrollingPoints[entryIndex] - patrollingPoints[entryIndex - 1];
+            loopDirection = Vector3.Normalize(loopDirection);
+            Vector3 position = patrollingPoints[entryIndex];
+            Vector3 approachPoint = position - loopDirection * Presentation.PresentationChoreographyController.AirTakeOffLength;
             // Starts behind the entry point, up at out-of-sight height, so the plane appears to
             // descend into the loop.
-            Vector3 vector4 = vector3 - vector * Presentation.PresentationChoreographyController.AirTakeOffOutOfSightLength + Vector3.up * Presentation.PresentationChoreographyController.AirOutOfSightHeight;
-            workingPoints.Add(vector4);
-            workingPoints.Add(vector3);
+            Vector3 outOfSightPoint = approachPoint - loopDirection * Presentation.PresentationChoreographyController.AirTakeOffOutOfSightLength + Vector3.up * Presentation.PresentationChoreographyController.AirOutOfSightHeight;
+            workingPoints.Add(outOfSightPoint);
+            workingPoints.Add(approachPoint);
             workingPoints.Add(position);
-            Vector3 position2 = Presentation.PresentationEntityFactoryController.GetSquadron((ulong)SquadronGuid).Transform.position;
-            Presentation.PresentationWorldController.UnifyPositionsCyclicity(position2, workingPoints);
+            Vector3 squadronPosition = Presentation.PresentationEntityFactoryController.GetSquadron((ulong)SquadronGuid).Transform.position;
+            Presentation.PresentationWorldController.UnifyPositionsCyclicity(squadronPosition, workingPoints);
             Presentation.PresentationChoreographyController.SmoothCurve(workingPoints, -1f);
             mainPawn.Transform.position = workingPoints[0];
             mainPawn.Transform.forward = Vector3.Normalize(workingPoints[1] - workingPoints[0]);
             // Appends the loop from the entry point to the end. The entry point is already the
             // last path point, so it appears twice.
-            workingPoints.AddRange(patrollingPoints.GetRange(num3, num - num3));
+            workingPoints.AddRange(patrollingPoints.GetRange(entryIndex, loopPointCount - entryIndex));
             UnitMovementType unitMovementType = Presentation.PresentationChoreographyController.AirPatrolLoopMovementType;
             PresentationPawn.MoveAlongPoints moveAlongPoints = new PresentationPawn.MoveAlongPoints(workingPoints, unitMovementType, false, false, true, false, null, int.MaxValue);
             moveAlongPoints.ForceFlatten = false;
@@ -500,28 +500,28 @@ public class PresentationAirFormation {
         /// </summary>
         private void RefreshPatrolRide(Cyrotor.Mercury.Simulation.SimulationEntityGUID simulationEntityGUID, Cyrotor.Mercury.Simulation.SquadronState squadronState)
         {
-            int num = GetUnitIndexFromUnitGUID(simulationEntityGUID);
-            if (num != -1)
+            int unitIndex = GetUnitIndexFromUnitGUID(simulationEntityGUID);
+            if (unitIndex != -1)
             {
                 if (squadronState == SquadronState.Idle)
                 {
-                    StopPatrolling(num);
+                    StopPatrolling(unitIndex);
                     return;
                 }
 
                 if (squadronState == SquadronState.Patrolling)
                 {
-                    StartPatrolling(num);
+                    StartPatrolling(unitIndex);
                 }
             }
             else
             {
                 // Creates every missing unit of the squadron, then looks this one up again.
                 CreatePresentationAirFormationUnits();
-                num = GetUnitIndexFromUnitGUID(simulationEntityGUID);
+                unitIndex = GetUnitIndexFromUnitGUID(simulationEntityGUID);
                 if (squadronState == SquadronState.Patrolling)
                 {
-                    StartPatrolling(num);
+                    StartPatrolling(unitIndex);
                 }
             }
         }
@@ -546,8 +546,8 @@ public class PresentationAirFormation {
                 return false;
             }
 
-            int num = airFormationUnits.Count;
-            for (int i = 0; i < num; i++)
+            int airUnitCount = airFormationUnits.Count;
+            for (int i = 0; i < airUnitCount; i++)
             {
                 if (airFormationUnits[i].CurrentStatus == PresentationAirUnit.Status.AirStrikeDefense)
                 {
@@ -568,8 +568,8 @@ public class PresentationAirFormation {
                 return false;
             }
 
-            int num = airFormationUnits.Count;
-            for (int i = 0; i < num; i++)
+            int airUnitCount = airFormationUnits.Count;
+            for (int i = 0; i < airUnitCount; i++)
             {
                 if (airFormationUnits[i].CurrentStatus == PresentationAirUnit.Status.AirStrikeCrashing)
                 {
@@ -590,8 +590,8 @@ public class PresentationAirFormation {
                 return false;
             }
 
-            int num = airFormationUnits.Count;
-            for (int i = 0; i < num; i++)
+            int airUnitCount = airFormationUnits.Count;
+            for (int i = 0; i < airUnitCount; i++)
             {
                 PresentationAirUnit presentationAirUnit = airFormationUnits[i];
                 if (presentationAirUnit.CurrentStatus == PresentationAirUnit.Status.AirStrikeJoinPath
@@ -615,8 +615,8 @@ public class PresentationAirFormation {
                 return false;
             }
 
-            int num = airFormationUnits.Count;
-            for (int i = 0; i < num; i++)
+            int airUnitCount = airFormationUnits.Count;
+            for (int i = 0; i < airUnitCount; i++)
             {
                 PresentationAirUnit presentationAirUnit = airFormationUnits[i];
                 if (presentationAirUnit.CurrentStatus != PresentationAirUnit.Status.None && presentationAirUnit.CurrentStatus != PresentationAirUnit.Status.AirStrikeCrashed)
@@ -639,16 +639,16 @@ public class PresentationAirFormation {
                 return false;
             }
 
-            int num = airFormationUnits.Count;
-            for (int i = 0; i < num; i++)
+            int airUnitCount = airFormationUnits.Count;
+            for (int i = 0; i < airUnitCount; i++)
             {
                 PresentationPawn mainPawn = airFormationUnits[i].MainPawn;
                 Vector3 position = targetPosition;
-                Vector3 vector = ((Component)mainPawn).transform.position;
+                Vector3 pawnPosition = ((Component)mainPawn).transform.position;
                 // Compares against the target copy nearest this pawn on the wrapping map.
-                Presentation.PresentationWorldController.UnifyPositionCyclicity(targetPosition, ref vector);
-                Vector2 vector2 = position.ToXZVector2();
-                if (Vector2.Distance(vector.ToXZVector2(), vector2) < Presentation.PresentationChoreographyController.AirStrikeDefenderRange)
+                Presentation.PresentationWorldController.UnifyPositionCyclicity(targetPosition, ref pawnPosition);
+                Vector2 targetPosition2D = position.ToXZVector2();
+                if (Vector2.Distance(pawnPosition.ToXZVector2(), targetPosition2D) < Presentation.PresentationChoreographyController.AirStrikeDefenderRange)
                 {
                     return true;
                 }
@@ -663,8 +663,8 @@ public class PresentationAirFormation {
         /// </summary>
         public void LaunchBomb()
         {
-            int num = airFormationUnits.Count;
-            for (int i = 0; i < num; i++)
+            int airUnitCount = airFormationUnits.Count;
+            for (int i = 0; i < airUnitCount; i++)
             {
                 PresentationAirUnit presentationAirUnit = airFormationUnits[i];
                 if (presentationAirUnit == null
@@ -688,12 +688,12 @@ public class PresentationAirFormation {
                 // Aim point: the target tile plus three quarters of the unit's formation offset,
                 // so bombs land close together but not on one point.
                 Vector3 airStrikeFormationOffset = new WorldPosition(targetTile).ToVector3NoCyclicity(true) + presentationAirUnit.AirStrikeFormationOffset * 0.75f;
-                Vector3 vector = airStrikeFormationOffset;
-                Presentation.PresentationWorldController.UnifyPositionCyclicity(position, ref vector);
+                Vector3 aimPoint = airStrikeFormationOffset;
+                Presentation.PresentationWorldController.UnifyPositionCyclicity(position, ref aimPoint);
                 float speed = secondProjectile.Speed;
                 // Flight time is distance over projectile speed. Example: 300 units at speed 150
                 // take 2 seconds, which is also the hit delay.
-                float speed2 = (position - vector).magnitude / speed;
+                float flightDuration = (position - aimPoint).magnitude / speed;
                 OffsetCoords tileCoords = TerrainHexagonMath.PlanePositionToOffsetHex(airStrikeFormationOffset.ToXZVector2());
                 float shoreElevation = TerrainHexagonMath.HexElevationStepToTerrainElevation(TerrainHexagonMath.ShoreElevationStep);
                 // The impact material is water when the tile is below shore elevation or is a
@@ -701,9 +701,9 @@ public class PresentationAirFormation {
                 bool isBelowShore = Presentation.WorldMapProvider.WorldMapElevationProvider.GetElevation(tileCoords) < shoreElevation;
                 bool isLake = Presentation.WorldMapProvider.WorldMapTerrainTypeProvider.IsLake(tileCoords);
                 int tileIndex = isBelowShore || isLake ? ProjectileAsset.WaterMaterial.GetHashCode() : ProjectileAsset.GroundMaterial.GetHashCode();
-                PresentationProjectileManager.Instance.LaunchProjectile(secondProjectile, position, forward, up, vector, speed2, tileIndex, PresentationProjectileManager.ProjectileTrajectory.Ballistics);
+                PresentationProjectileManager.Instance.LaunchProjectile(secondProjectile, position, forward, up, aimPoint, flightDuration, tileIndex, PresentationProjectileManager.ProjectileTrajectory.Ballistics);
                 PresentationAirStrike presentationAirStrike = Presentation.PresentationAirStrikeReportController.GetAirStrikeFromAttackerUnit(presentationAirUnit);
-                Presentation.PresentationAirStrikeReportController.ScheduleAirStrikeHit(presentationAirStrike, speed2);
+                Presentation.PresentationAirStrikeReportController.ScheduleAirStrikeHit(presentationAirStrike, flightDuration);
             }
         }
         
@@ -712,8 +712,8 @@ public class PresentationAirFormation {
         /// </summary>
         public void LandAfterAirStrike()
         {
-            int num = airFormationUnits.Count;
-            for (int i = 0; i < num; i++)
+            int airUnitCount = airFormationUnits.Count;
+            for (int i = 0; i < airUnitCount; i++)
             {
                 PresentationAirUnit presentationAirUnit = airFormationUnits[i];
                 if (presentationAirUnit != null
@@ -735,51 +735,51 @@ public class PresentationAirFormation {
             this.targetTile = targetTile;
             WorldPosition worldPosition = new WorldPosition(targetTile);
             // The target point is raised to strike height. The out-path begins here too.
-            Vector3 vector = worldPosition.ToVector3(true) + Vector3.up * Presentation.PresentationChoreographyController.AirStrikeHeight;
-            targetPosition = vector;
-            Vector3 vector2 = new Vector3(direction.ToVector2().x, 0f, direction.ToVector2().y);
-            vector2.Normalize();
-            Vector3 vector3 = vector - vector2 * Presentation.PresentationChoreographyController.AirStrikeLengthBeforeBombing;
-            Vector3 vector4 = vector3 - vector2 * Presentation.PresentationChoreographyController.AirTakeOffLength;
+            Vector3 strikePoint = worldPosition.ToVector3(true) + Vector3.up * Presentation.PresentationChoreographyController.AirStrikeHeight;
+            targetPosition = strikePoint;
+            Vector3 strikeDirection = new Vector3(direction.ToVector2().x, 0f, direction.ToVector2().y);
+            strikeDirection.Normalize();
+            Vector3 bombingStartPoint = strikePoint - strikeDirection * Presentation.PresentationChoreographyController.AirStrikeLengthBeforeBombing;
+            Vector3 approachPoint = bombingStartPoint - strikeDirection * Presentation.PresentationChoreographyController.AirTakeOffLength;
             // First in-path point: behind the target, beyond the take-off length, up at
             // out-of-sight height.
-            Vector3 vector5 = vector4 - vector2 * Presentation.PresentationChoreographyController.AirTakeOffOutOfSightLength + Vector3.up * Presentation.PresentationChoreographyController.AirOutOfSightHeight;
+            Vector3 outOfSightPoint = approachPoint - strikeDirection * Presentation.PresentationChoreographyController.AirTakeOffOutOfSightLength + Vector3.up * Presentation.PresentationChoreographyController.AirOutOfSightHeight;
             strikeBeginPathPoints.Clear();
-            strikeBeginPathPoints.Add(vector5);
-            strikeBeginPathPoints.Add(vector4);
-            strikeBeginPathPoints.Add(vector3);
-            strikeBeginPathPoints.Add(vector);
-            Vector3 vector6 = worldPosition.ToVector3(true);
-            Presentation.PresentationWorldController.UnifyPositionsCyclicity(vector6, strikeBeginPathPoints);
+            strikeBeginPathPoints.Add(outOfSightPoint);
+            strikeBeginPathPoints.Add(approachPoint);
+            strikeBeginPathPoints.Add(bombingStartPoint);
+            strikeBeginPathPoints.Add(strikePoint);
+            Vector3 targetTilePosition = worldPosition.ToVector3(true);
+            Presentation.PresentationWorldController.UnifyPositionsCyclicity(targetTilePosition, strikeBeginPathPoints);
             Presentation.PresentationChoreographyController.SmoothCurve(strikeBeginPathPoints, -1f);
-            Vector3 vector7 = vector + vector2 * Presentation.PresentationChoreographyController.AirStrikeLengthAfterBombing;
-            Vector3 vector8 = vector7 + vector2 * Presentation.PresentationChoreographyController.AirTakeOffLength;
+            Vector3 bombingEndPoint = strikePoint + strikeDirection * Presentation.PresentationChoreographyController.AirStrikeLengthAfterBombing;
+            Vector3 exitPoint = bombingEndPoint + strikeDirection * Presentation.PresentationChoreographyController.AirTakeOffLength;
             // Last out-path point: past the target, climbing out of sight.
-            vector5 = vector8 + vector2 * Presentation.PresentationChoreographyController.AirTakeOffOutOfSightLength + Vector3.up * Presentation.PresentationChoreographyController.AirOutOfSightHeight;
+            outOfSightPoint = exitPoint + strikeDirection * Presentation.PresentationChoreographyController.AirTakeOffOutOfSightLength + Vector3.up * Presentation.PresentationChoreographyController.AirOutOfSightHeight;
             strikeEndPathPoints.Clear();
-            strikeEndPathPoints.Add(vector);
-            strikeEndPathPoints.Add(vector7);
-            strikeEndPathPoints.Add(vector8);
-            strikeEndPathPoints.Add(vector5);
+            strikeEndPathPoints.Add(strikePoint);
+            strikeEndPathPoints.Add(bombingEndPoint);
+            strikeEndPathPoints.Add(exitPoint);
+            strikeEndPathPoints.Add(outOfSightPoint);
             // The out-path is not smoothed here. OnJoinPathComplete smooths each unit's copy after
             // adding its offset.
-            Presentation.PresentationWorldController.UnifyPositionsCyclicity(vector6, strikeEndPathPoints);
+            Presentation.PresentationWorldController.UnifyPositionsCyclicity(targetTilePosition, strikeEndPathPoints);
             int count = airFormationUnits.Count;
             // Picks the formation layout made for exactly this many units. The list must hold a
             // definition for every possible size, and an empty formation would index -1.
             Cyrotor.Mercury.Data.PresentationFormationDefinition presentationFormationDefinition = Presentation.PresentationChoreographyController.AirStrikeFormations[count - 1];
-            for (int num = 0; num < count; num++)
+            for (int unitIndex = 0; unitIndex < count; unitIndex++)
             {
-                PresentationAirUnit presentationAirUnit = airFormationUnits[num];
+                PresentationAirUnit presentationAirUnit = airFormationUnits[unitIndex];
                 if (presentationAirUnit == null)
                 {
                     continue;
                 }
 
                 // Unit n uses dummy n of that layout, scaled by the formation multiplier.
-                Vector3 position = presentationFormationDefinition.Dummies[num].Position * Presentation.PresentationChoreographyController.AirStrikeFormationMultiplier;
+                Vector3 position = presentationFormationDefinition.Dummies[unitIndex].Position * Presentation.PresentationChoreographyController.AirStrikeFormationMultiplier;
                 presentationAirUnit.AirStrikeFormationOffset = position;
-                StartJoiningPath(num);
+                StartJoiningPath(unitIndex);
             }
         }
         
@@ -792,18 +792,18 @@ public class PresentationAirFormation {
             WorldPosition worldPosition = airStrikeReportEntityInfo.WorldPosition;
             int squadronUnitPoolIndex = airStrikeReportEntityInfo.SquadronUnitPoolIndex;
             SquadronUnitInfo squadronUnitInfo = Snapshots.GameSnapshot.PresentationData.SquadronUnitInfo[squadronUnitPoolIndex];
-            int num = -1;
-            int num2 = airFormationUnits.Count;
-            for (int i = 0; i < num2; i++)
+            int existingUnitIndex = -1;
+            int airUnitCount = airFormationUnits.Count;
+            for (int i = 0; i < airUnitCount; i++)
             {
                 if ((SimulationEntityGUID)airFormationUnits[i].SimulationEntityGuid == airStrikeReportEntityInfo.EntityGuid)
                 {
-                    num = i;
+                    existingUnitIndex = i;
                     break;
                 }
             }
 
-            if (num == -1)
+            if (existingUnitIndex == -1)
             {
                 CreateAirFormationUnit(squadronUnitInfo, worldPosition);
             }
@@ -826,15 +826,15 @@ public class PresentationAirFormation {
             Vector3 forward = ((Component)pawn).transform.forward;
             Vector3 position = ((Component)pawn).transform.position;
             workingPoints.Add(position);
-            Vector3 vector = position + forward * Presentation.PresentationChoreographyController.AirTakeOffLength;
-            workingPoints.Add(vector);
-            Vector3 vector2 = vector + forward * Presentation.PresentationChoreographyController.AirTakeOffOutOfSightLength;
-            OffsetCoords offsetCoords = TerrainHexagonMath.PlanePositionToOffsetHex(vector2.ToXZVector2());
+            Vector3 forwardPoint = position + forward * Presentation.PresentationChoreographyController.AirTakeOffLength;
+            workingPoints.Add(forwardPoint);
+            Vector3 crashPoint = forwardPoint + forward * Presentation.PresentationChoreographyController.AirTakeOffOutOfSightLength;
+            OffsetCoords offsetCoords = TerrainHexagonMath.PlanePositionToOffsetHex(crashPoint.ToXZVector2());
             // Snaps the end to the ground height of its hex, so the fall ends on the terrain.
-            vector2 = new WorldPosition(offsetCoords).ToVector3(true);
-            workingPoints.Add(vector2);
-            Vector3 position2 = ((Component)pawn).transform.position;
-            Presentation.PresentationWorldController.UnifyPositionsCyclicity(position2, workingPoints);
+            crashPoint = new WorldPosition(offsetCoords).ToVector3(true);
+            workingPoints.Add(crashPoint);
+            Vector3 pawnPosition = ((Component)pawn).transform.position;
+            Presentation.PresentationWorldController.UnifyPositionsCyclicity(pawnPosition, workingPoints);
             Presentation.PresentationChoreographyController.SmoothCurve(workingPoints, -1f);
             // The crash uses the default movement type, not one set by the choreography
             // controller.
@@ -886,18 +886,18 @@ public class PresentationAirFormation {
             PresentationPawn mainPawn = airFormationUnits[unitIndex].MainPawn;
             mainPawn.SetVisualStatus(PresentationVisualStatus.Standard, false);
             workingPoints.Clear();
-            Vector2 vector = MainDirection.ToVector2();
-            Vector3 vector2 = new Vector3(vector.x, 0f, vector.y);
-            vector2 = Vector3.Normalize(vector2);
+            Vector2 mainDirection2D = MainDirection.ToVector2();
+            Vector3 direction = new Vector3(mainDirection2D.x, 0f, mainDirection2D.y);
+            direction = Vector3.Normalize(direction);
             PresentationSquadron presentationSquadron = Presentation.PresentationEntityFactoryController.GetSquadron((ulong)SquadronGuid);
             Vector3 position = presentationSquadron.WorldPosition.ToVector3(true);
             workingPoints.Add(position);
-            position += vector2 * Presentation.PresentationChoreographyController.AirTakeOffLength;
+            position += direction * Presentation.PresentationChoreographyController.AirTakeOffLength;
             workingPoints.Add(position);
-            position = position + vector2 * Presentation.PresentationChoreographyController.AirTakeOffOutOfSightLength + Vector3.up * Presentation.PresentationChoreographyController.AirOutOfSightHeight;
+            position = position + direction * Presentation.PresentationChoreographyController.AirTakeOffOutOfSightLength + Vector3.up * Presentation.PresentationChoreographyController.AirOutOfSightHeight;
             workingPoints.Add(position);
-            Vector3 position2 = presentationSquadron.Transform.position;
-            Presentation.PresentationWorldController.UnifyPositionsCyclicity(position2, workingPoints);
+            Vector3 squadronPosition = presentationSquadron.Transform.position;
+            Presentation.PresentationWorldController.UnifyPositionsCyclicity(squadronPosition, workingPoints);
             Presentation.PresentationChoreographyController.SmoothCurve(workingPoints, -1f);
             mainPawn.Transform.position = workingPoints[0];
             mainPawn.Transform.forward = Vector3.Normalize(workingPoints[1] - workingPoints[0]);
@@ -938,17 +938,17 @@ public class PresentationAirFormation {
             PresentationPawn mainPawn = airFormationUnits[unitIndex].MainPawn;
             // The pawn faces along the whole in-path first, so TransformDirection turns the
             // formation offset into that heading rather than the pawn's old one.
-            Vector3 normalized = strikeBeginPathPoints[strikeBeginPathPoints.Count - 1] - strikeBeginPathPoints[0];
-            normalized.Normalize();
-            mainPawn.Transform.forward = normalized;
+            Vector3 inPathDirection = strikeBeginPathPoints[strikeBeginPathPoints.Count - 1] - strikeBeginPathPoints[0];
+            inPathDirection.Normalize();
+            mainPawn.Transform.forward = inPathDirection;
             mainPawn.SetVisualStatus(PresentationVisualStatus.Standard, false);
-            Vector3 vector2 = mainPawn.Transform.TransformDirection(airFormationUnits[unitIndex].AirStrikeFormationOffset);
+            Vector3 formationOffset = mainPawn.Transform.TransformDirection(airFormationUnits[unitIndex].AirStrikeFormationOffset);
             workingPoints.Clear();
             int count = strikeBeginPathPoints.Count;
             for (int i = 0; i < count; i++)
             {
-                Vector3 vector3 = strikeBeginPathPoints[i] + vector2;
-                workingPoints.Add(vector3);
+                Vector3 pathPoint = strikeBeginPathPoints[i] + formationOffset;
+                workingPoints.Add(pathPoint);
             }
 
             mainPawn.Transform.position = workingPoints[0];
@@ -990,20 +990,20 @@ public class PresentationAirFormation {
             }
 
             airFormationUnits[unitIndexFromUnitGUID].CurrentStatus = PresentationAirUnit.Status.AirStrikeExitPath;
-            Vector3 vector = pawn.Transform.TransformDirection(airFormationUnits[unitIndexFromUnitGUID].AirStrikeFormationOffset);
+            Vector3 formationOffset = pawn.Transform.TransformDirection(airFormationUnits[unitIndexFromUnitGUID].AirStrikeFormationOffset);
             workingPoints.Clear();
             int count = strikeEndPathPoints.Count;
             for (int i = 0; i < count; i++)
             {
-                Vector3 vector2 = strikeEndPathPoints[i] + vector;
+                Vector3 pathPoint = strikeEndPathPoints[i] + formationOffset;
                 // The last point is pushed farther along the offset, so the formation fans out as
                 // it leaves.
                 if (i == count - 1)
                 {
-                    vector2 += vector * Presentation.PresentationChoreographyController.AirStrikeEndSidePower;
+                    pathPoint += formationOffset * Presentation.PresentationChoreographyController.AirStrikeEndSidePower;
                 }
 
-                workingPoints.Add(vector2);
+                workingPoints.Add(pathPoint);
             }
 
             Presentation.PresentationChoreographyController.SmoothCurve(workingPoints, -1f);
@@ -1052,11 +1052,11 @@ public class PresentationAirFormation {
 
             airFormationUnits[unitIndexFromUnitGUID].CurrentStatus = PresentationAirUnit.Status.AirStrikeLanding;
             pawn.SetVisualStatus(PresentationVisualStatus.Standard, false);
-            Vector3 vector = pawn.Transform.TransformDirection(airFormationUnits[unitIndexFromUnitGUID].AirStrikeFormationOffset);
+            Vector3 formationOffset = pawn.Transform.TransformDirection(airFormationUnits[unitIndexFromUnitGUID].AirStrikeFormationOffset);
             workingPoints.Clear();
-            Vector2 vector2 = MainDirection.ToVector2();
-            Vector3 vector3 = new Vector3(vector2.x, 0f, vector2.y);
-            vector3 = Vector3.Normalize(vector3);
+            Vector2 mainDirection2D = MainDirection.ToVector2();
+            Vector3 direction = new Vector3(mainDirection2D.x, 0f, mainDirection2D.y);
+            direction = Vector3.Normalize(direction);
             PresentationSquadron presentationSquadron = Presentation.PresentationEntityFactoryController.GetSquadron((ulong)SquadronGuid);
             // With no squadron to land on, the landing finishes at once. The status is already
             // AirStrikeLanding, so OnLandComplete accepts it.
@@ -1067,19 +1067,19 @@ public class PresentationAirFormation {
             }
 
             Vector3 position = presentationSquadron.WorldPosition.ToVector3(true);
-            Vector3 vector4 = position + vector3 * Presentation.PresentationChoreographyController.AirTakeOffLength;
+            Vector3 takeOffPoint = position + direction * Presentation.PresentationChoreographyController.AirTakeOffLength;
             // The descent is split into two half steps of length and height. The offset is applied
             // to the upper points only, so all units converge on the tile.
-            Vector3 vector5 = vector4 + vector3 * Presentation.PresentationChoreographyController.AirTakeOffOutOfSightLength * 0.5f + Vector3.up * Presentation.PresentationChoreographyController.AirOutOfSightHeight * 0.5f;
-            vector5 += vector;
-            Vector3 vector6 = vector5 + vector3 * Presentation.PresentationChoreographyController.AirTakeOffOutOfSightLength * 0.5f + Vector3.up * Presentation.PresentationChoreographyController.AirOutOfSightHeight * 0.5f;
-            vector6 += vector;
-            workingPoints.Add(vector6);
-            workingPoints.Add(vector5);
-            workingPoints.Add(vector4);
+            Vector3 midDescentPoint = takeOffPoint + direction * Presentation.PresentationChoreographyController.AirTakeOffOutOfSightLength * 0.5f + Vector3.up * Presentation.PresentationChoreographyController.AirOutOfSightHeight * 0.5f;
+            midDescentPoint += formationOffset;
+            Vector3 descentStartPoint = midDescentPoint + direction * Presentation.PresentationChoreographyController.AirTakeOffOutOfSightLength * 0.5f + Vector3.up * Presentation.PresentationChoreographyController.AirOutOfSightHeight * 0.5f;
+            descentStartPoint += formationOffset;
+            workingPoints.Add(descentStartPoint);
+            workingPoints.Add(midDescentPoint);
+            workingPoints.Add(takeOffPoint);
             workingPoints.Add(position);
-            Vector3 position2 = presentationSquadron.Transform.position;
-            Presentation.PresentationWorldController.UnifyPositionsCyclicity(position2, workingPoints);
+            Vector3 squadronPosition = presentationSquadron.Transform.position;
+            Presentation.PresentationWorldController.UnifyPositionsCyclicity(squadronPosition, workingPoints);
             Presentation.PresentationChoreographyController.SmoothCurve(workingPoints, -1f);
             pawn.Transform.position = workingPoints[0];
             pawn.Transform.forward = Vector3.Normalize(workingPoints[1] - workingPoints[0]);
@@ -1143,11 +1143,11 @@ public class PresentationAirFormation {
         {
             this.targetTile = targetTile;
             int count = airFormationUnits.Count;
-            for (int num = 0; num < count; num++)
+            for (int unitIndex = 0; unitIndex < count; unitIndex++)
             {
-                if (airFormationUnits[num] != null)
+                if (airFormationUnits[unitIndex] != null)
                 {
-                    StartMissileStrikePath(num);
+                    StartMissileStrikePath(unitIndex);
                 }
             }
         }
@@ -1162,18 +1162,18 @@ public class PresentationAirFormation {
             PresentationPawn mainPawn = airFormationUnits[unitIndex].MainPawn;
             airFormationUnits[unitIndex].PresentationUnit.SetVisualStatus(PresentationVisualStatus.Standard);
             workingPoints.Clear();
-            Vector2 vector = MainDirection.ToVector2();
-            Vector3 vector2 = new Vector3(vector.x, 0f, vector.y);
-            vector2 = Vector3.Normalize(vector2);
+            Vector2 mainDirection2D = MainDirection.ToVector2();
+            Vector3 direction = new Vector3(mainDirection2D.x, 0f, mainDirection2D.y);
+            direction = Vector3.Normalize(direction);
             PresentationSquadron presentationSquadron = Presentation.PresentationEntityFactoryController.GetSquadron((ulong)SquadronGuid);
             Vector3 position = presentationSquadron.WorldPosition.ToVector3(true) - Vector3.up * Presentation.PresentationChoreographyController.MissileSiloDepth;
             workingPoints.Add(position);
             position += Vector3.up * Presentation.PresentationChoreographyController.AirOutOfSightHeight;
             workingPoints.Add(position);
-            position = position + vector2 * Presentation.PresentationChoreographyController.AirTakeOffOutOfSightLength + Vector3.up * Presentation.PresentationChoreographyController.AirOutOfSightHeight;
+            position = position + direction * Presentation.PresentationChoreographyController.AirTakeOffOutOfSightLength + Vector3.up * Presentation.PresentationChoreographyController.AirOutOfSightHeight;
             workingPoints.Add(position);
-            Vector3 position2 = presentationSquadron.Transform.position;
-            Presentation.PresentationWorldController.UnifyPositionsCyclicity(position2, workingPoints);
+            Vector3 squadronPosition = presentationSquadron.Transform.position;
+            Presentation.PresentationWorldController.UnifyPositionsCyclicity(squadronPosition, workingPoints);
             Presentation.PresentationChoreographyController.SmoothCurve(workingPoints, -1f);
             mainPawn.Transform.position = workingPoints[0];
             mainPawn.Transform.forward = Vector3.Normalize(workingPoints[1] - workingPoints[0]);
@@ -1219,18 +1219,18 @@ public class PresentationAirFormation {
             PresentationPawn mainPawn = airFormationUnits[unitIndex].MainPawn;
             airFormationUnits[unitIndex].PresentationUnit.ForceVisualStatus(PresentationVisualStatus.Standard);
             workingPoints.Clear();
-            Vector2 vector = MainDirection.GetOppositeDirection().ToVector2();
-            Vector3 vector2 = new Vector3(vector.x, 0f, vector.y);
-            vector2 = Vector3.Normalize(vector2);
+            Vector2 oppositeDirection2D = MainDirection.GetOppositeDirection().ToVector2();
+            Vector3 direction = new Vector3(oppositeDirection2D.x, 0f, oppositeDirection2D.y);
+            direction = Vector3.Normalize(direction);
             Vector3 position = worldPosition.ToVector3(true);
             position -= Vector3.up * Presentation.PresentationChoreographyController.MissileSiloDepth;
-            Vector3 vector3 = position + Vector3.up * Presentation.PresentationChoreographyController.AirOutOfSightHeight;
-            Vector3 vector4 = vector3 + vector2 * Presentation.PresentationChoreographyController.AirTakeOffOutOfSightLength + Vector3.up * Presentation.PresentationChoreographyController.AirOutOfSightHeight;
-            workingPoints.Add(vector4);
-            workingPoints.Add(vector3);
+            Vector3 risePoint = position + Vector3.up * Presentation.PresentationChoreographyController.AirOutOfSightHeight;
+            Vector3 outOfSightPoint = risePoint + direction * Presentation.PresentationChoreographyController.AirTakeOffOutOfSightLength + Vector3.up * Presentation.PresentationChoreographyController.AirOutOfSightHeight;
+            workingPoints.Add(outOfSightPoint);
+            workingPoints.Add(risePoint);
             workingPoints.Add(position);
-            Vector3 position2 = worldPosition.ToVector3(true);
-            Presentation.PresentationWorldController.UnifyPositionsCyclicity(position2, workingPoints);
+            Vector3 targetTilePosition = worldPosition.ToVector3(true);
+            Presentation.PresentationWorldController.UnifyPositionsCyclicity(targetTilePosition, workingPoints);
             Presentation.PresentationChoreographyController.SmoothCurve(workingPoints, -1f);
             mainPawn.Transform.position = workingPoints[0];
             mainPawn.Transform.forward = Vector3.Normalize(workingPoints[1] - workingPoints[0]);
@@ -1280,12 +1280,12 @@ public class PresentationAirFormation {
         {
             this.targetTile = targetTile;
             int count = airFormationUnits.Count;
-            for (int num = 0; num < count; num++)
+            for (int unitIndex = 0; unitIndex < count; unitIndex++)
             {
-                PresentationAirUnit presentationAirUnit = airFormationUnits[num];
+                PresentationAirUnit presentationAirUnit = airFormationUnits[unitIndex];
                 if (presentationAirUnit != null && presentationAirUnit.CurrentStatus == PresentationAirUnit.Status.NuclearStrikePreparation)
                 {
-                    StartMissileStrikeTakeOff(num);
+                    StartMissileStrikeTakeOff(unitIndex);
                 }
             }
         }
@@ -1296,11 +1296,11 @@ public class PresentationAirFormation {
         public void CancelNuclearStrike()
         {
             int count = airFormationUnits.Count;
-            for (int num = 0; num < count; num++)
+            for (int unitIndex = 0; unitIndex < count; unitIndex++)
             {
-                if (airFormationUnits[num] != null)
+                if (airFormationUnits[unitIndex] != null)
                 {
-                    CancelNuclearStrike(num);
+                    CancelNuclearStrike(unitIndex);
                 }
             }
         }
@@ -1363,13 +1363,13 @@ public class PresentationAirFormation {
             SquadronInfo squadronInfo = Presentation.PresentationEntityFactoryController.GetSquadron((ulong)SquadronGuid).SquadronInfo;
             for (int i = airFormationUnits.Count - 1; i >= 0; i--)
             {
-                int num = -1;
-                PresentationAirUnit current = airFormationUnits[i];
-                SimulationEntityGUID simulationEntityGUID = (SimulationEntityGUID)current.SimulationEntityGuid;
-                int num2 = squadronInfo.AirUnitIndexes.Length;
-                for (int num3 = 0; num3 < num2; num3++)
+                int matchingSlotIndex = -1;
+                PresentationAirUnit airUnit = airFormationUnits[i];
+                SimulationEntityGUID simulationEntityGUID = (SimulationEntityGUID)airUnit.SimulationEntityGuid;
+                int slotCount = squadronInfo.AirUnitIndexes.Length;
+                for (int slotIndex = 0; slotIndex < slotCount; slotIndex++)
                 {
-                    int squadronUnitIndex = squadronInfo.AirUnitIndexes[num3];
+                    int squadronUnitIndex = squadronInfo.AirUnitIndexes[slotIndex];
                     if (squadronUnitIndex < 0)
                     {
                         continue;
@@ -1379,18 +1379,18 @@ public class PresentationAirFormation {
                     if ((SimulationEntityGUID)squadronUnitInfo.UnitGUID == simulationEntityGUID)
                     {
                         // Same GUID but a different definition name means the presentation is out
-                        // of date. Leaving num at -1 removes it.
-                        if (squadronUnitInfo.UnitInfo.UnitDefinitionName != ((Cyrotor.Mercury.Data.OdinDatatableElement)current.Definition).Name)
+                        // of date. Leaving matchingSlotIndex at -1 removes it.
+                        if (squadronUnitInfo.UnitInfo.UnitDefinitionName != ((Cyrotor.Mercury.Data.OdinDatatableElement)airUnit.Definition).Name)
                         {
                             break;
                         }
 
-                        num = num3;
+                        matchingSlotIndex = slotIndex;
                         break;
                     }
                 }
 
-                if (num == -1)
+                if (matchingSlotIndex == -1)
                 {
                     RemoveAirUnit(simulationEntityGUID);
                 }
@@ -1406,9 +1406,9 @@ public class PresentationAirFormation {
             SquadronInfo squadronInfo = Presentation.PresentationEntityFactoryController.GetSquadron((ulong)SquadronGuid).SquadronInfo;
             int count = squadronInfo.AirUnitIndexes.Length;
             delayCounter = 0;
-            for (int num = 0; num < count; num++)
+            for (int slotIndex = 0; slotIndex < count; slotIndex++)
             {
-                int squadronUnitIndex = squadronInfo.AirUnitIndexes[num];
+                int squadronUnitIndex = squadronInfo.AirUnitIndexes[slotIndex];
                 if (squadronUnitIndex == -1)
                 {
                     continue;
@@ -1456,14 +1456,14 @@ public class PresentationAirFormation {
             if (role == BattleGroupRoleType.Defender)
             {
                 int count = airFormationUnits.Count;
-                for (int num2 = 0; num2 < count; num2++)
+                for (int unitIndex = 0; unitIndex < count; unitIndex++)
                 {
-                    PresentationAirUnit current = airFormationUnits[num2];
-                    if (unitGUIDs.Contains((SimulationEntityGUID)current.SimulationEntityGuid)
-                        && current.Definition.TagAsAbilities[19]
-                        && current.CurrentStatus != PresentationAirUnit.Status.None)
+                    PresentationAirUnit airUnit = airFormationUnits[unitIndex];
+                    if (unitGUIDs.Contains((SimulationEntityGUID)airUnit.SimulationEntityGuid)
+                        && airUnit.Definition.TagAsAbilities[19]
+                        && airUnit.CurrentStatus != PresentationAirUnit.Status.None)
                     {
-                        StartAirPatrolLiftOff(num2);
+                        StartAirPatrolLiftOff(unitIndex);
                     }
                 }
 
@@ -1473,45 +1473,45 @@ public class PresentationAirFormation {
             if (role == BattleGroupRoleType.Attacker)
             {
                 delayCounter = 0;
-                int count2 = airFormationUnits.Count;
-                for (int num4 = 0; num4 < count2; num4++)
+                int count = airFormationUnits.Count;
+                for (int unitIndex = 0; unitIndex < count; unitIndex++)
                 {
-                    PresentationAirUnit current2 = airFormationUnits[num4];
-                    if (!unitGUIDs.Contains((SimulationEntityGUID)current2.SimulationEntityGuid))
+                    PresentationAirUnit airUnit = airFormationUnits[unitIndex];
+                    if (!unitGUIDs.Contains((SimulationEntityGUID)airUnit.SimulationEntityGuid))
                     {
                         continue;
                     }
 
-                    if (current2.Definition.TagAsAbilities[19])
+                    if (airUnit.Definition.TagAsAbilities[19])
                     {
                         // Already airborne on patrol, so the unit climbs away from where it is
                         // rather than taking off again.
-                        if (current2.CurrentStatus != PresentationAirUnit.Status.None)
+                        if (airUnit.CurrentStatus != PresentationAirUnit.Status.None)
                         {
-                            StartAirPatrolLiftOff(num4);
+                            StartAirPatrolLiftOff(unitIndex);
                         }
                         else
                         {
-                            StartAirStrikeTakeOff(num4);
+                            StartAirStrikeTakeOff(unitIndex);
                         }
                     }
                     else
                     {
                         // These checks are not exclusive. After one starts, the status is no
                         // longer None, so a later flag does not fire for the same unit.
-                        if (current2.Definition.TagAsAbilities[1] && current2.CurrentStatus == PresentationAirUnit.Status.None)
+                        if (airUnit.Definition.TagAsAbilities[1] && airUnit.CurrentStatus == PresentationAirUnit.Status.None)
                         {
-                            StartAirStrikeTakeOff(num4);
+                            StartAirStrikeTakeOff(unitIndex);
                         }
 
-                        if (current2.Definition.TagAsAbilities[18] && current2.CurrentStatus == PresentationAirUnit.Status.None)
+                        if (airUnit.Definition.TagAsAbilities[18] && airUnit.CurrentStatus == PresentationAirUnit.Status.None)
                         {
-                            StartMissileStrikeTakeOff(num4);
+                            StartMissileStrikeTakeOff(unitIndex);
                         }
 
-                        if (current2.Definition.TagAsAbilities[17] && current2.CurrentStatus == PresentationAirUnit.Status.None)
+                        if (airUnit.Definition.TagAsAbilities[17] && airUnit.CurrentStatus == PresentationAirUnit.Status.None)
                         {
-                            StartNuclearPreparation(num4);
+                            StartNuclearPreparation(unitIndex);
                         }
                     }
                 }
@@ -1526,9 +1526,9 @@ public class PresentationAirFormation {
         {
             PresentationSquadron presentationSquadron = Presentation.PresentationEntityFactoryController.GetSquadron((ulong)SquadronGuid);
             int count = airFormationUnits.Count;
-            for (int num = 0; num < count; num++)
+            for (int unitIndex = 0; unitIndex < count; unitIndex++)
             {
-                airFormationUnits[num].UpdatePosition(presentationSquadron.WorldPosition);
+                airFormationUnits[unitIndex].UpdatePosition(presentationSquadron.WorldPosition);
             }
 
             LaunchPatrolRide();
@@ -1541,9 +1541,9 @@ public class PresentationAirFormation {
         public bool IsPreparingAirStrike(List<Cyrotor.Mercury.Simulation.SimulationEntityGUID> unitGUIDs)
         {
             int count = airFormationUnits.Count;
-            for (int num = 0; num < count; num++)
+            for (int unitIndex = 0; unitIndex < count; unitIndex++)
             {
-                PresentationAirUnit presentationAirUnit = airFormationUnits[num];
+                PresentationAirUnit presentationAirUnit = airFormationUnits[unitIndex];
                 if (unitGUIDs.Contains((SimulationEntityGUID)presentationAirUnit.SimulationEntityGuid)
                     && presentationAirUnit.CurrentStatus != PresentationAirUnit.Status.None
                     && presentationAirUnit.CurrentStatus != PresentationAirUnit.Status.NuclearStrikePreparation)
@@ -1562,14 +1562,14 @@ public class PresentationAirFormation {
         public void PatrolAfterAirStrike()
         {
             int count = airFormationUnits.Count;
-            for (int num = 0; num < count; num++)
+            for (int unitIndex = 0; unitIndex < count; unitIndex++)
             {
-                PresentationAirUnit presentationAirUnit = airFormationUnits[num];
+                PresentationAirUnit presentationAirUnit = airFormationUnits[unitIndex];
                 if (presentationAirUnit != null
                     && presentationAirUnit.Definition.TagAsAbilities[19]
                     && presentationAirUnit.SquadronUnitInfo.UnitState == SquadronState.Patrolling)
                 {
-                    JoinAirPatrolLoop(num);
+                    JoinAirPatrolLoop(unitIndex);
                 }
             }
         }
@@ -1577,11 +1577,11 @@ public class PresentationAirFormation {
         public bool TryGetAirUnit(Cyrotor.Mercury.Simulation.SimulationEntityGUID entityGuid, out PresentationAirUnit airUnit)
         {
             int count = airFormationUnits.Count;
-            for (int num = 0; num < count; num++)
+            for (int unitIndex = 0; unitIndex < count; unitIndex++)
             {
-                if ((SimulationEntityGUID)airFormationUnits[num].SimulationEntityGuid == entityGuid)
+                if ((SimulationEntityGUID)airFormationUnits[unitIndex].SimulationEntityGuid == entityGuid)
                 {
-                    airUnit = airFormationUnits[num];
+                    airUnit = airFormationUnits[unitIndex];
                     return true;
                 }
             }
@@ -1593,18 +1593,18 @@ public class PresentationAirFormation {
         internal void OnUpdate()
         {
             int count = airFormationUnits.Count;
-            for (int num = 0; num < count; num++)
+            for (int unitIndex = 0; unitIndex < count; unitIndex++)
             {
-                airFormationUnits[num].OnUpdate();
+                airFormationUnits[unitIndex].OnUpdate();
             }
         }
         
         internal void OnLateUpdate()
         {
             int count = airFormationUnits.Count;
-            for (int num = 0; num < count; num++)
+            for (int unitIndex = 0; unitIndex < count; unitIndex++)
             {
-                airFormationUnits[num].OnLateUpdate();
+                airFormationUnits[unitIndex].OnLateUpdate();
             }
         }
         
@@ -1618,27 +1618,27 @@ public class PresentationAirFormation {
             // New units start on the squadron's tile.
             WorldPosition worldPosition = new WorldPosition(squadronInfo.TileIndex);
             int count = squadronInfo.AirUnitIndexes.Length;
-            for (int num3 = 0; num3 < count; num3++)
+            for (int slotIndex = 0; slotIndex < count; slotIndex++)
             {
-                int squadronUnitIndex = squadronInfo.AirUnitIndexes[num3];
+                int squadronUnitIndex = squadronInfo.AirUnitIndexes[slotIndex];
                 if (squadronUnitIndex < 0)
                 {
                     continue;
                 }
 
                 SquadronUnitInfo squadronUnitInfo = Snapshots.GameSnapshot.PresentationData.SquadronUnitInfo[squadronUnitIndex];
-                int num = -1;
+                int existingUnitIndex = -1;
                 int unitCount = airFormationUnits.Count;
-                for (int num2 = 0; num2 < unitCount; num2++)
+                for (int unitIndex = 0; unitIndex < unitCount; unitIndex++)
                 {
-                    if (airFormationUnits[num2].SimulationEntityGuid == squadronUnitInfo.UnitGUID)
+                    if (airFormationUnits[unitIndex].SimulationEntityGuid == squadronUnitInfo.UnitGUID)
                     {
-                        num = num2;
+                        existingUnitIndex = unitIndex;
                         break;
                     }
                 }
 
-                if (num == -1)
+                if (existingUnitIndex == -1)
                 {
                     CreateAirFormationUnit(squadronUnitInfo, worldPosition);
                 }
@@ -1663,9 +1663,9 @@ public class PresentationAirFormation {
         private void DestroyPresentationAirUnits()
         {
             int count = airFormationUnits.Count;
-            for (int num = 0; num < count; num++)
+            for (int unitIndex = 0; unitIndex < count; unitIndex++)
             {
-                airFormationUnits[num].Release(PresentationEntity.ReleasePolicy.Default);
+                airFormationUnits[unitIndex].Release(PresentationEntity.ReleasePolicy.Default);
             }
         }
         
@@ -1676,12 +1676,12 @@ public class PresentationAirFormation {
         private int GetUnitIndexFromUnitGUID(Cyrotor.Mercury.Simulation.SimulationEntityGUID unitGUID)
         {
             int count = airFormationUnits.Count;
-            for (int num = 0; num < count; num++)
+            for (int unitIndex = 0; unitIndex < count; unitIndex++)
             {
-                PresentationAirUnit presentationAirUnit = airFormationUnits[num];
+                PresentationAirUnit presentationAirUnit = airFormationUnits[unitIndex];
                 if (presentationAirUnit != null && (SimulationEntityGUID)presentationAirUnit.SimulationEntityGuid == unitGUID)
                 {
-                    return num;
+                    return unitIndex;
                 }
             }
 

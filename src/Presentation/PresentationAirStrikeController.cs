@@ -95,9 +95,9 @@ namespace Cyrotor.Mercury.Presentation
 		{
 			// Walks backwards, so the newest matching strike is found first; only strikes short of
 			// Finished and not waiting for a battle action count as in progress.
-			for (int num = airStrikes.Count - 1; num >= 0; num--)
+			for (int airStrikeIndex = airStrikes.Count - 1; airStrikeIndex >= 0; airStrikeIndex--)
 			{
-				if (airStrikes[num].Defender.MainEntityGUID == battleGUID && airStrikes[num].CurrentAirStrikeState < PresentationAirStrikeStatus.Finished && !airStrikes[num].WaitingForBattleAction)
+				if (airStrikes[airStrikeIndex].Defender.MainEntityGUID == battleGUID && airStrikes[airStrikeIndex].CurrentAirStrikeState < PresentationAirStrikeStatus.Finished && !airStrikes[airStrikeIndex].WaitingForBattleAction)
 				{
 					return true;
 				}
@@ -133,10 +133,10 @@ namespace Cyrotor.Mercury.Presentation
 			}
 			// Iterates backwards because finished entries are removed in place; a forward loop
 			// would skip the element after each removal.
-			int num = airStrikes.Count - 1;
-			while (num >= 0)
+			int airStrikeIndex = airStrikes.Count - 1;
+			while (airStrikeIndex >= 0)
 			{
-				PresentationAirStrike presentationAirStrike = airStrikes[num];
+				PresentationAirStrike presentationAirStrike = airStrikes[airStrikeIndex];
 				presentationAirStrike.Synchronize();
 				presentationAirStrike.OnUpdate();
 				// A Zero GUID marks a strike destroyed during Synchronize; it is unhooked before
@@ -144,13 +144,13 @@ namespace Cyrotor.Mercury.Presentation
 				if (presentationAirStrike.AirStrikeGuid == SimulationEntityGUID.Zero)
 				{
 					presentationAirStrike.ActionExecuted -= AirStrikeReport_AirStrikeReportActionExecuted;
-					airStrikes.RemoveAt(num);
+					airStrikes.RemoveAt(airStrikeIndex);
 					if (this.AirStrikesCollectionChanged != null)
 					{
 						this.AirStrikesCollectionChanged();
 					}
 				}
-				num--;
+				airStrikeIndex--;
 			}
 		}
 
