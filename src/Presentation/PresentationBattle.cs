@@ -292,40 +292,40 @@ namespace Cyrotor.Mercury.Presentation
             // shown.
             if (this.CurrentBattleState >= PresentationBattleStatus.ContenderRound || presentationParticipant.EmpireIndex == empireIndex)
             {
-              bool flag = false;
+              bool hasDeployedUnitOnTile = false;
               if (this.Arena.TryGetUnitAt(worldPosition, out var unit) && unit.BattleUnitInfo.BattleUnitState == BattleUnitState.Participant)
               {
-                flag = true;
+                hasDeployedUnitOnTile = true;
               }
-              presentationParticipant.HasDeployedUnitOnTile = flag;
-              int num = Array.IndexOf(this.tileIndexPerTileFeedback, tileIndex, 0, this.tileFeedbackCount);
-              if (num < 0)
+              presentationParticipant.HasDeployedUnitOnTile = hasDeployedUnitOnTile;
+              int tileFeedbackIndex = Array.IndexOf(this.tileIndexPerTileFeedback, tileIndex, 0, this.tileFeedbackCount);
+              if (tileFeedbackIndex < 0)
               {
                 // The three parallel arrays grow together by doubling, for example 5 to 10, and
                 // the new slots are marked empty with -1.
                 if (this.tileFeedbackCount == this.tileFeedbacks.Length)
                 {
-                  int num2 = this.tileFeedbackCount * 2;
-                  Array.Resize(ref this.tileFeedbacks, num2);
-                  Array.Resize(ref this.tileIndexPerTileFeedback, num2);
-                  Array.Resize(ref this.stillValidPerTileFeedback, num2);
-                  for (int j = this.tileFeedbackCount; j < num2; j++)
+                  int newCapacity = this.tileFeedbackCount * 2;
+                  Array.Resize(ref this.tileFeedbacks, newCapacity);
+                  Array.Resize(ref this.tileIndexPerTileFeedback, newCapacity);
+                  Array.Resize(ref this.stillValidPerTileFeedback, newCapacity);
+                  for (int j = this.tileFeedbackCount; j < newCapacity; j++)
                   {
                     this.tileFeedbacks[j].FeedbackId = -1;
                     this.tileIndexPerTileFeedback[j] = -1;
                     this.stillValidPerTileFeedback[j] = false;
                   }
                 }
-                num = this.tileFeedbackCount;
-                this.tileIndexPerTileFeedback[num] = tileIndex;
+                tileFeedbackIndex = this.tileFeedbackCount;
+                this.tileIndexPerTileFeedback[tileFeedbackIndex] = tileIndex;
                 this.tileFeedbackCount++;
               }
-              this.stillValidPerTileFeedback[num] = true;
-              ref BattleReinforceTileFeedback reference = ref this.tileFeedbacks[num];
-              reference.IsLocked = flag;
-              int empireIndex2 = presentationParticipant.EmpireIndex;
-              ref EmpireInfo reference2 = ref Snapshots.GameSnapshot.PresentationData.EmpireInfo[empireIndex2];
-              reference.Color = reference2.PrimaryColor;
+              this.stillValidPerTileFeedback[tileFeedbackIndex] = true;
+              ref BattleReinforceTileFeedback tileFeedback = ref this.tileFeedbacks[tileFeedbackIndex];
+              tileFeedback.IsLocked = hasDeployedUnitOnTile;
+              int participantEmpireIndex = presentationParticipant.EmpireIndex;
+              ref EmpireInfo empireInfo = ref Snapshots.GameSnapshot.PresentationData.EmpireInfo[participantEmpireIndex];
+              tileFeedback.Color = empireInfo.PrimaryColor;
             }
           }
         }
@@ -333,17 +333,17 @@ namespace Cyrotor.Mercury.Presentation
       // Entries are removed by swapping in the last entry, so iteration runs backwards to keep the
       // swapped-in entry already visited. Only entries with a started feedback (id > 0) are
       // removed. Stale entries that were never started remain counted.
-      for (int num3 = this.tileFeedbackCount - 1; num3 >= 0; num3--)
+      for (int tileFeedbackIndex = this.tileFeedbackCount - 1; tileFeedbackIndex >= 0; tileFeedbackIndex--)
       {
-        if (!this.stillValidPerTileFeedback[num3])
+        if (!this.stillValidPerTileFeedback[tileFeedbackIndex])
         {
-          ref BattleReinforceTileFeedback reference3 = ref this.tileFeedbacks[num3];
-          if (reference3.FeedbackId > 0)
+          ref BattleReinforceTileFeedback tileFeedback = ref this.tileFeedbacks[tileFeedbackIndex];
+          if (tileFeedback.FeedbackId > 0)
           {
-            Presentation.PresentationTileFeedbackController.StopFeedback(ref reference3.FeedbackId);
+            Presentation.PresentationTileFeedbackController.StopFeedback(ref tileFeedback.FeedbackId);
             this.tileFeedbackCount--;
-            this.tileIndexPerTileFeedback[num3] = this.tileIndexPerTileFeedback[this.tileFeedbackCount];
-            this.tileFeedbacks[num3] = this.tileFeedbacks[this.tileFeedbackCount];
+            this.tileIndexPerTileFeedback[tileFeedbackIndex] = this.tileIndexPerTileFeedback[this.tileFeedbackCount];
+            this.tileFeedbacks[tileFeedbackIndex] = this.tileFeedbacks[this.tileFeedbackCount];
             this.tileIndexPerTileFeedback[this.tileFeedbackCount] = -1;
             this.tileFeedbacks[this.tileFeedbackCount].FeedbackId = -1;
           }
@@ -352,21 +352,21 @@ namespace Cyrotor.Mercury.Presentation
       for (int k = 0; k < this.tileFeedbackCount; k++)
       {
         PresentationTileFeedbackController.OptionsEnum options = PresentationTileFeedbackController.OptionsEnum.None;
-        ref BattleReinforceTileFeedback reference4 = ref this.tileFeedbacks[k];
+        ref BattleReinforceTileFeedback tileFeedback = ref this.tileFeedbacks[k];
         // A running feedback is restarted with Replace only when its locked state has flipped.
         // Unchanged ones are left alone.
-        if (reference4.FeedbackId > 0)
+        if (tileFeedback.FeedbackId > 0)
         {
-          if (reference4.IsLocked == reference4.WasLocked)
+          if (tileFeedback.IsLocked == tileFeedback.WasLocked)
           {
             continue;
           }
           options = PresentationTileFeedbackController.OptionsEnum.Replace;
         }
-        PresentationEntityLevelBuildEnums.TileFeedback eventName = (!reference4.IsLocked) ? PresentationEntityLevelBuildEnums.TileFeedback.ReinforceUnlocked : PresentationEntityLevelBuildEnums.TileFeedback.ReinforceLocked;
+        PresentationEntityLevelBuildEnums.TileFeedback eventName = (!tileFeedback.IsLocked) ? PresentationEntityLevelBuildEnums.TileFeedback.ReinforceUnlocked : PresentationEntityLevelBuildEnums.TileFeedback.ReinforceLocked;
         int position = this.tileIndexPerTileFeedback[k];
-        reference4.FeedbackId = Presentation.PresentationTileFeedbackController.StartFeedback(position, 0f, ref this.feedbackGroupName, eventName, reference4.Color, options, reference4.FeedbackId);
-        reference4.WasLocked = reference4.IsLocked;
+        tileFeedback.FeedbackId = Presentation.PresentationTileFeedbackController.StartFeedback(position, 0f, ref this.feedbackGroupName, eventName, tileFeedback.Color, options, tileFeedback.FeedbackId);
+        tileFeedback.WasLocked = tileFeedback.IsLocked;
       }
     }
 
@@ -374,9 +374,9 @@ namespace Cyrotor.Mercury.Presentation
     {
       for (int i = 0; i < this.tileFeedbackCount; i++)
       {
-        ref BattleReinforceTileFeedback reference = ref this.tileFeedbacks[i];
-        Presentation.PresentationTileFeedbackController.StopFeedback(ref reference.FeedbackId);
-        reference.FeedbackId = -1;
+        ref BattleReinforceTileFeedback tileFeedback = ref this.tileFeedbacks[i];
+        Presentation.PresentationTileFeedbackController.StopFeedback(ref tileFeedback.FeedbackId);
+        tileFeedback.FeedbackId = -1;
         this.tileIndexPerTileFeedback[i] = -1;
       }
       this.tileFeedbackCount = 0;
@@ -416,12 +416,12 @@ namespace Cyrotor.Mercury.Presentation
         return;
       }
       Snapshots.BattleReportSnapshot.PresentationData.TryGetBattleReport(this.BattleGuid, out this.battleReport);
-      bool flag = this.CanStateParallelizeActions();
-      bool flag2 = this.IsActionInProgress(this.debugStringBuilder);
+      bool canParallelize = this.CanStateParallelizeActions();
+      bool isActionInProgress = this.IsActionInProgress(this.debugStringBuilder);
       // In states that allow parallel actions, a blocking action still in progress stops this
       // frame's replay. If it has stalled past MaximumDeltaTime, the battle has already been
       // reloaded.
-      if (flag && flag2 && this.DeltaTimeExceeded())
+      if (canParallelize && isActionInProgress && this.DeltaTimeExceeded())
       {
         return;
       }
@@ -453,14 +453,14 @@ namespace Cyrotor.Mercury.Presentation
         }
         // In a state that cannot parallelize, any in-progress action blocks everything after it.
         // The stall timer keeps counting so a stuck action eventually triggers a reload.
-        if (flag2 && !flag)
+        if (isActionInProgress && !canParallelize)
         {
           this.DeltaTimeExceeded();
           break;
         }
-        ref BattleReportAction reference = ref this.battleReport.BattleActions[i];
-        bool flag3 = this.IsActionTypeParallelizable(ref reference);
-        if (flag2 && !flag3)
+        ref BattleReportAction battleAction = ref this.battleReport.BattleActions[i];
+        bool isParallelizable = this.IsActionTypeParallelizable(ref battleAction);
+        if (isActionInProgress && !isParallelizable)
         {
           // While participants deploy, non-parallelizable actions are skipped for now, not
           // blocking the scan. Later parallelizable actions can still run out of order.
@@ -483,8 +483,8 @@ namespace Cyrotor.Mercury.Presentation
           this.highestAlreadyExecutedActionIndex = i;
         }
         this.workingAstarResult.Clear();
-        this.initialActionType = reference.Type;
-        this.ExecuteAction(ref reference);
+        this.initialActionType = battleAction.Type;
+        this.ExecuteAction(ref battleAction);
         this.ActionExecuted?.Invoke(this);
         // Stop after an action that queued async creation. The next Synchronize resumes once the
         // queues drain, at its early-return guard.
@@ -492,8 +492,8 @@ namespace Cyrotor.Mercury.Presentation
         {
           break;
         }
-        flag = this.CanStateParallelizeActions();
-        flag2 = this.IsActionInProgress();
+        canParallelize = this.CanStateParallelizeActions();
+        isActionInProgress = this.IsActionInProgress();
       }
       // Once the contiguous cursor passes every action executed out of order, the bookkeeping set
       // is no longer needed and is reset.
@@ -520,7 +520,7 @@ namespace Cyrotor.Mercury.Presentation
 
     public bool IsActionInProgress(StringBuilder str = null)
     {
-      bool flag = false;
+      bool isInProgress = false;
       if (this.CurrentBattleState == PresentationBattleStatus.Destroyed)
       {
         str?.AppendFormat(" - Battle Destroyed!\n");
@@ -529,38 +529,38 @@ namespace Cyrotor.Mercury.Presentation
       if (this.DelayActionForcedTimer > 0f)
       {
         str?.AppendFormat($" - DelayActionForcedTimer = {this.DelayActionForcedTimer}.\n");
-        flag = true;
+        isInProgress = true;
       }
       if (this.swapUnitOwnerDatas.Length > 0)
       {
         str?.AppendFormat($" - swapUnitOwnerDatas count = {this.swapUnitOwnerDatas.Length}.\n");
-        flag = true;
+        isInProgress = true;
       }
       if (this.IsWaitingForEndOfRound && (this.CurrentBattleState == PresentationBattleStatus.ContenderRound || this.CurrentBattleState == PresentationBattleStatus.Finished) && !this.IsContenderRoundFinished())
       {
         str?.AppendFormat(" - ContenderRound not finished.\n");
-        flag = true;
+        isInProgress = true;
       }
-      return flag;
+      return isInProgress;
     }
 
     public bool IsContenderRoundFinished(StringBuilder str = null)
     {
-      bool flag = true;
+      bool isFinished = true;
       str?.AppendFormat($" - IsWaitingForEndOfRound: {this.IsWaitingForEndOfRound}.\n");
-      for (int num = this.AllUnits.Count - 1; num >= 0; num--)
+      for (int unitIndex = this.AllUnits.Count - 1; unitIndex >= 0; unitIndex--)
       {
-        if (this.AllUnits[num] != null && this.AllUnits[num].IsExecutingBlockingAction(str))
+        if (this.AllUnits[unitIndex] != null && this.AllUnits[unitIndex].IsExecutingBlockingAction(str))
         {
-          flag = false;
+          isFinished = false;
         }
       }
       if (Presentation.PresentationChoreographyController.IsFightSequenceInProgress(this.BattleGuid))
       {
         str?.AppendFormat(" - FightSequenceInProgress.\n");
-        flag = false;
+        isFinished = false;
       }
-      return flag;
+      return isFinished;
     }
 
     public void StartDelayActionForcedTimer(float additionalDelay = 0f)
@@ -588,12 +588,12 @@ namespace Cyrotor.Mercury.Presentation
 
     public int GetReportedActionIndex(BattleReportActionTypes type, SimulationEntityGUID entityGUID)
     {
-      for (int num = this.battleReport.BattleActions.Length - 1; num >= 0; num--)
+      for (int actionIndex = this.battleReport.BattleActions.Length - 1; actionIndex >= 0; actionIndex--)
       {
-        ref readonly BattleReportAction reference = ref this.battleReport.BattleActions[num];
-        if (reference.Type == type && (reference.EntityGUID == entityGUID || entityGUID == SimulationEntityGUID.Zero))
+        ref readonly BattleReportAction battleAction = ref this.battleReport.BattleActions[actionIndex];
+        if (battleAction.Type == type && (battleAction.EntityGUID == entityGUID || entityGUID == SimulationEntityGUID.Zero))
         {
-          return num;
+          return actionIndex;
         }
       }
       return -1;
@@ -675,10 +675,10 @@ namespace Cyrotor.Mercury.Presentation
       stringBuilder.Append("\n ----------------------------------------------- \n");
       stringBuilder.Append("PresentationUnitsFightDatas :\n");
       Presentation.PresentationChoreographyController.DumpFightDatas(stringBuilder, this.BattleGuid);
-      string path = string.Format("battle_timeout_report_{0}.txt", UnityEngine.Time.realtimeSinceStartup);
-      string path2 = System.IO.Path.Combine((Cyrotor.Framework.Automation.Session.SessionConfiguration != null ? Cyrotor.Framework.Automation.Session.SessionConfiguration.OutputFolder : Cyrotor.Framework.Application.TempDirectory), path);
-      System.IO.File.WriteAllText(path2, stringBuilder.ToString());
-      Diagnostics.LogWarning("OnTimeOut generate a report at " + path2);
+      string fileName = string.Format("battle_timeout_report_{0}.txt", UnityEngine.Time.realtimeSinceStartup);
+      string reportPath = System.IO.Path.Combine((Cyrotor.Framework.Automation.Session.SessionConfiguration != null ? Cyrotor.Framework.Automation.Session.SessionConfiguration.OutputFolder : Cyrotor.Framework.Application.TempDirectory), fileName);
+      System.IO.File.WriteAllText(reportPath, stringBuilder.ToString());
+      Diagnostics.LogWarning("OnTimeOut generate a report at " + reportPath);
       if (PresentationPawn.RecordPawnAnimationTimeline)
       {
         this.WriteAnimationTimelines();
@@ -701,8 +701,8 @@ namespace Cyrotor.Mercury.Presentation
       else
       {
         strBuilder.AppendFormat($"CurrentActionIndex {this.CurrentActionIndex} of {this.battleReport.BattleActionCount - 1}:\n");
-        int num = ((this.CurrentActionIndex >= 0) ? this.CurrentActionIndex : 0);
-        for (int i = num; i < this.battleReport.BattleActionCount; i++)
+        int firstActionIndex = ((this.CurrentActionIndex >= 0) ? this.CurrentActionIndex : 0);
+        for (int i = firstActionIndex; i < this.battleReport.BattleActionCount; i++)
         {
           strBuilder.AppendFormat($" - [{i}] {this.battleReport.BattleActions[i].Type}\n");
         }
@@ -728,19 +728,19 @@ namespace Cyrotor.Mercury.Presentation
       {
         return;
       }
-      AnimationTimelineHolder[] array = new AnimationTimelineHolder[stuckPawnsDebug.Count];
-      for (int num = stuckPawnsDebug.Count - 1; num >= 0; num--)
+      AnimationTimelineHolder[] timelineHolders = new AnimationTimelineHolder[stuckPawnsDebug.Count];
+      for (int pawnIndex = stuckPawnsDebug.Count - 1; pawnIndex >= 0; pawnIndex--)
       {
-        array[num] = stuckPawnsDebug[num].CreateAnimationTimelineHolder();
+        timelineHolders[pawnIndex] = stuckPawnsDebug[pawnIndex].CreateAnimationTimelineHolder();
       }
-      string arg = ((Cyrotor.Framework.Automation.Session.SessionConfiguration != null) ? Cyrotor.Framework.Automation.Session.SessionConfiguration.OutputFolder : Cyrotor.Framework.Application.TempDirectory);
+      string outputFolder = ((Cyrotor.Framework.Automation.Session.SessionConfiguration != null) ? Cyrotor.Framework.Automation.Session.SessionConfiguration.OutputFolder : Cyrotor.Framework.Application.TempDirectory);
       DateTime now = DateTime.Now;
-      string text = "animation_timeline_" + now.Hour.ToString("D2") + "h" + now.Minute.ToString("D2") + "m.bin";
-      string path = System.IO.Path.Combine(arg, text);
+      string fileName = "animation_timeline_" + now.Hour.ToString("D2") + "h" + now.Minute.ToString("D2") + "m.bin";
+      string path = System.IO.Path.Combine(outputFolder, fileName);
       SerializationFormat serializationFormatFromPath = Cyrotor.Path.GetSerializationFormatFromPath(path);
       using FileStream stream = System.IO.File.Open(path, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite);
       using Serializer serializer = Cyrotor.Mercury.Serialization.Serializer.Create(serializationFormatFromPath, stream, SerializationMode.Write);
-      serializer.SerializeElement("timelineHolders", array);
+      serializer.SerializeElement("timelineHolders", timelineHolders);
     }
 
     public void OnStrikeHit(ref BattleReportAction battleReportAction)
@@ -774,9 +774,9 @@ namespace Cyrotor.Mercury.Presentation
       {
         this.DelayActionForcedTimer -= UnityEngine.Time.deltaTime;
       }
-      for (int num = this.AllUnits.Count - 1; num >= 0; num--)
+      for (int unitIndex = this.AllUnits.Count - 1; unitIndex >= 0; unitIndex--)
       {
-        this.AllUnits[num]?.OnUpdate();
+        this.AllUnits[unitIndex]?.OnUpdate();
       }
       // The 60 s per-state timeout applies only when the automated-test preference enables it, and
       // fires once per state start.
@@ -791,9 +791,9 @@ namespace Cyrotor.Mercury.Presentation
     {
       // Besides clearing, the pending unit-action, round and result acknowledgements are re-sent
       // with an empty action, so the server is not left waiting.
-      bool flag = Presentation.PresentationChoreographyController.IsChoreographyRunning(this.BattleGuid);
-      bool flag2 = Presentation.PresentationChoreographyController.IsFightSequenceInProgress(this.BattleGuid);
-      Diagnostics.LogWarning($"ClearForReload has been called for battle {this.BattleGuid}, choreography is running: {flag}, fight sequence in progress: {flag2}.");
+      bool isChoreographyRunning = Presentation.PresentationChoreographyController.IsChoreographyRunning(this.BattleGuid);
+      bool isFightSequenceInProgress = Presentation.PresentationChoreographyController.IsFightSequenceInProgress(this.BattleGuid);
+      Diagnostics.LogWarning($"ClearForReload has been called for battle {this.BattleGuid}, choreography is running: {isChoreographyRunning}, fight sequence in progress: {isFightSequenceInProgress}.");
       this.ClearUIForReload();
       this.Clear();
       BattleReportAction emptyAction = BattleReportAction.Empty;
@@ -807,9 +807,9 @@ namespace Cyrotor.Mercury.Presentation
 
     public void CleanCurrentFight()
     {
-      bool flag = Presentation.PresentationChoreographyController.IsChoreographyRunning(this.BattleGuid);
-      bool flag2 = Presentation.PresentationChoreographyController.IsFightSequenceInProgress(this.BattleGuid);
-      Diagnostics.LogWarning($"CleanCurrentFight has been called for battle {this.BattleGuid}, choreography is running: {flag}, fight sequence in progress: {flag2}.");
+      bool isChoreographyRunning = Presentation.PresentationChoreographyController.IsChoreographyRunning(this.BattleGuid);
+      bool isFightSequenceInProgress = Presentation.PresentationChoreographyController.IsFightSequenceInProgress(this.BattleGuid);
+      Diagnostics.LogWarning($"CleanCurrentFight has been called for battle {this.BattleGuid}, choreography is running: {isChoreographyRunning}, fight sequence in progress: {isFightSequenceInProgress}.");
       Presentation.PresentationChoreographyController.StopChoreographies(this.BattleGuid);
       Presentation.PresentationChoreographyController.CleanFight(this.BattleGuid);
       this.doCleanCurrentFight = false;
@@ -818,9 +818,9 @@ namespace Cyrotor.Mercury.Presentation
     internal void OnLateUpdate()
     {
       int count = this.AllUnits.Count;
-      for (int num = count - 1; num >= 0; num--)
+      for (int unitIndex = count - 1; unitIndex >= 0; unitIndex--)
       {
-        this.AllUnits[num]?.OnLateUpdate();
+        this.AllUnits[unitIndex]?.OnLateUpdate();
       }
     }
 
@@ -828,10 +828,10 @@ namespace Cyrotor.Mercury.Presentation
     {
       StringBuilder stringBuilder = new StringBuilder("----- Battle Reload. \n");
       this.OnTimeOut(ref stringBuilder);
-      string path = string.Format("battle_reload_dump_{0}.txt", UnityEngine.Time.realtimeSinceStartup);
-      string path2 = System.IO.Path.Combine((Cyrotor.Framework.Automation.Session.SessionConfiguration != null) ? Cyrotor.Framework.Automation.Session.SessionConfiguration.OutputFolder : Cyrotor.Framework.Application.TempDirectory, path);
-      System.IO.File.WriteAllText(path2, stringBuilder.ToString());
-      Diagnostics.LogWarning("OnReload generate a report at " + path2);
+      string fileName = string.Format("battle_reload_dump_{0}.txt", UnityEngine.Time.realtimeSinceStartup);
+      string reportPath = System.IO.Path.Combine((Cyrotor.Framework.Automation.Session.SessionConfiguration != null) ? Cyrotor.Framework.Automation.Session.SessionConfiguration.OutputFolder : Cyrotor.Framework.Application.TempDirectory, fileName);
+      System.IO.File.WriteAllText(reportPath, stringBuilder.ToString());
+      Diagnostics.LogWarning("OnReload generate a report at " + reportPath);
     }
 
     private void DoSwapPresentationUnitOwner(PresentationBattleUnit battleUnit, PresentationArmy army, UnitActionComplete uponCompletion = null)
@@ -1655,10 +1655,10 @@ namespace Cyrotor.Mercury.Presentation
       int length = battleReportAction.DistrictGUIDs.Length;
       for (int j = 0; j < length; j++)
       {
-        SimulationEntityGUID districtGuid2 = battleReportAction.DistrictGUIDs[j];
-        if (!this.PresentationDistrictsInBattle.Contains(districtGuid2))
+        SimulationEntityGUID reportedDistrictGuid = battleReportAction.DistrictGUIDs[j];
+        if (!this.PresentationDistrictsInBattle.Contains(reportedDistrictGuid))
         {
-          PresentationDistrict district = Presentation.PresentationEntityFactoryController.GetDistrict(districtGuid2);
+          PresentationDistrict district = Presentation.PresentationEntityFactoryController.GetDistrict(reportedDistrictGuid);
           if (district != null)
           {
             this.PresentationDistrictsInBattle.Add(district);
@@ -2255,15 +2255,15 @@ namespace Cyrotor.Mercury.Presentation
       }
       if (battleReportAction.DistrictInfo != null)
       {
-        ref BattleReportDistrictInfo districtInfo2 = ref battleReportAction.DistrictInfo[0];
+        ref BattleReportDistrictInfo attackedDistrictInfo = ref battleReportAction.DistrictInfo[0];
         if (district != null)
         {
-          this.OnDistrictInfoChanged(ref districtInfo2, district);
+          this.OnDistrictInfoChanged(ref attackedDistrictInfo, district);
         }
-        if (!attackHandled && districtInfo2.SimulationEntityGUID == targetGuid)
+        if (!attackHandled && attackedDistrictInfo.SimulationEntityGUID == targetGuid)
         {
-          int battleOrderIndex2 = battleReportAction.BattleOrderIndex;
-          attacker.AttackDistrict(ref attackerInfo, targetPosition, attackerPosition, battleOrderIndex2);
+          int attackBattleOrderIndex = battleReportAction.BattleOrderIndex;
+          attacker.AttackDistrict(ref attackerInfo, targetPosition, attackerPosition, attackBattleOrderIndex);
           attackHandled = true;
         }
       }
@@ -2424,10 +2424,10 @@ namespace Cyrotor.Mercury.Presentation
         int count = contender.Units.Count;
         for (int k = 0; k < count; k++)
         {
-          PresentationBattleUnit battleUnit2 = contender.Units[k];
-          if (battleUnit2 != null)
+          PresentationBattleUnit contenderUnit = contender.Units[k];
+          if (contenderUnit != null)
           {
-            battleUnit2.UpdatePawnsVisibility();
+            contenderUnit.UpdatePawnsVisibility();
           }
         }
       }
@@ -3131,10 +3131,10 @@ namespace Cyrotor.Mercury.Presentation
           {
             for (int k = unitAction.DefenderBattleUnit.PresentationUnit.Pawns.Count - 1; k >= 0; k--)
             {
-              PresentationPawn pawn2 = unitAction.DefenderBattleUnit.PresentationUnit.Pawns[k];
-              if (pawn2 != null && !stuckPawns.Contains(pawn2))
+              PresentationPawn defenderPawn = unitAction.DefenderBattleUnit.PresentationUnit.Pawns[k];
+              if (defenderPawn != null && !stuckPawns.Contains(defenderPawn))
               {
-                stuckPawns.Add(pawn2);
+                stuckPawns.Add(defenderPawn);
               }
             }
           }
@@ -3149,10 +3149,10 @@ namespace Cyrotor.Mercury.Presentation
         }
         for (int m = battleUnit.PresentationUnit.Pawns.Count - 1; m >= 0; m--)
         {
-          PresentationPawn pawn3 = battleUnit.PresentationUnit.Pawns[m];
-          if (pawn3 != null && !stuckPawns.Contains(pawn3))
+          PresentationPawn unitPawn = battleUnit.PresentationUnit.Pawns[m];
+          if (unitPawn != null && !stuckPawns.Contains(unitPawn))
           {
-            stuckPawns.Add(pawn3);
+            stuckPawns.Add(unitPawn);
           }
         }
       }
@@ -3165,9 +3165,9 @@ namespace Cyrotor.Mercury.Presentation
       // at most once at a time; the in-flight request blocks repeats.
       if (this.CurrentBattleState == PresentationBattleStatus.ResultAcknowledge)
       {
-        for (int num = this.AllUnits.Count - 1; num >= 0; num--)
+        for (int unitIndex = this.AllUnits.Count - 1; unitIndex >= 0; unitIndex--)
         {
-          PresentationBattleUnit presentationBattleUnit = this.AllUnits[num];
+          PresentationBattleUnit presentationBattleUnit = this.AllUnits[unitIndex];
           if (presentationBattleUnit.IsMoving())
           {
             presentationBattleUnit.PresentationUnit.StopMovement();
@@ -3210,12 +3210,12 @@ namespace Cyrotor.Mercury.Presentation
         return false;
       }
       int length = this.Contenders.Length;
-      for (int num = 0; num < length; num++)
+      for (int contenderIndex = 0; contenderIndex < length; contenderIndex++)
       {
-        ref PresentationBattleContender reference = ref this.Contenders.Data[num];
-        if (reference.EmpireIndex == empireIndex)
+        ref PresentationBattleContender contender = ref this.Contenders.Data[contenderIndex];
+        if (contender.EmpireIndex == empireIndex)
         {
-          return !reference.DeploymentEnded;
+          return !contender.DeploymentEnded;
         }
       }
       return false;
@@ -3228,12 +3228,12 @@ namespace Cyrotor.Mercury.Presentation
         return false;
       }
       int length = this.Contenders.Length;
-      for (int num = 0; num < length; num++)
+      for (int contenderIndex = 0; contenderIndex < length; contenderIndex++)
       {
-        ref PresentationBattleContender reference = ref this.Contenders.Data[num];
-        if (reference.EmpireIndex == empireIndex)
+        ref PresentationBattleContender contender = ref this.Contenders.Data[contenderIndex];
+        if (contender.EmpireIndex == empireIndex)
         {
-          return !reference.HasConfirmed;
+          return !contender.HasConfirmed;
         }
       }
       return false;
@@ -3242,12 +3242,12 @@ namespace Cyrotor.Mercury.Presentation
     public bool HasContenderConfirmed(int empireIndex)
     {
       int length = this.Contenders.Length;
-      for (int num = 0; num < length; num++)
+      for (int contenderIndex = 0; contenderIndex < length; contenderIndex++)
       {
-        ref PresentationBattleContender reference = ref this.Contenders.Data[num];
-        if (reference.EmpireIndex == empireIndex)
+        ref PresentationBattleContender contender = ref this.Contenders.Data[contenderIndex];
+        if (contender.EmpireIndex == empireIndex)
         {
-          return reference.HasConfirmed;
+          return contender.HasConfirmed;
         }
       }
       return false;
@@ -3304,10 +3304,10 @@ namespace Cyrotor.Mercury.Presentation
       int length = this.Contenders.Length;
       for (int i = 0; i < length; i++)
       {
-        ref PresentationBattleContender reference = ref this.Contenders.Data[i];
-        if (reference.EmpireIndex == empireIndex)
+        ref PresentationBattleContender contender = ref this.Contenders.Data[i];
+        if (contender.EmpireIndex == empireIndex)
         {
-          return reference.Role;
+          return contender.Role;
         }
       }
       return BattleGroupRoleType.None;
@@ -3335,23 +3335,23 @@ namespace Cyrotor.Mercury.Presentation
     {
       // Both strengths are zero when there are no contenders.
       defenderCombatStrength = (attackerCombatStrength = 0);
-      int num = this.Contenders?.Length ?? 0;
-      for (int i = 0; i < num; i++)
+      int contenderCount = this.Contenders?.Length ?? 0;
+      for (int i = 0; i < contenderCount; i++)
       {
-        ref PresentationBattleContender reference = ref this.Contenders.Data[i];
-        if (reference.Role == BattleGroupRoleType.None)
+        ref PresentationBattleContender contender = ref this.Contenders.Data[i];
+        if (contender.Role == BattleGroupRoleType.None)
         {
           continue;
         }
-        if (reference.Role == BattleGroupRoleType.Attacker)
+        if (contender.Role == BattleGroupRoleType.Attacker)
         {
           // Strength comes from participants until deployment is acknowledged, and from battle
           // units after that.
-          attackerCombatStrength += ((this.CurrentBattleState <= PresentationBattleStatus.DeploymentAcknowledge) ? reference.GetCombatStrengthFromParticipants() : reference.GetCombatStrengthFromUnits());
+          attackerCombatStrength += ((this.CurrentBattleState <= PresentationBattleStatus.DeploymentAcknowledge) ? contender.GetCombatStrengthFromParticipants() : contender.GetCombatStrengthFromUnits());
         }
         else
         {
-          defenderCombatStrength += ((this.CurrentBattleState <= PresentationBattleStatus.DeploymentAcknowledge) ? reference.GetCombatStrengthFromParticipants() : reference.GetCombatStrengthFromUnits());
+          defenderCombatStrength += ((this.CurrentBattleState <= PresentationBattleStatus.DeploymentAcknowledge) ? contender.GetCombatStrengthFromParticipants() : contender.GetCombatStrengthFromUnits());
         }
       }
     }

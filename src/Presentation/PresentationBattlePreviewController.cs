@@ -455,11 +455,11 @@ namespace Cyrotor.Mercury.Presentation
         // Private Methods
 
         // Requests
-        private void RequestAsyncOperation_Completed(RequestAsyncOperation obj)
+        private void RequestAsyncOperation_Completed(RequestAsyncOperation operation)
         {
             // Only the regular request is handled here. Its result is stored so that Hide and Lock
             // can find the matching preview.
-            Diagnostics.Log($"RequestAsyncOperation_Completed for ticket #{(obj as BattlePreviewRequestAsyncOperation).TicketNumber}.");
+            Diagnostics.Log($"RequestAsyncOperation_Completed for ticket #{(operation as BattlePreviewRequestAsyncOperation).TicketNumber}.");
 
             battlePreviewRequest = requestAsyncOperation.Request;
 
@@ -478,11 +478,11 @@ namespace Cyrotor.Mercury.Presentation
             requestAsyncOperation.Dismiss();
         }
 
-        private void RequestAsyncOperation_Dismissed(RequestAsyncOperation obj)
+        private void RequestAsyncOperation_Dismissed(RequestAsyncOperation operation)
         {
-            Diagnostics.Log($"RequestAsyncOperation_Dismissed for ticket #{(obj as BattlePreviewRequestAsyncOperation).TicketNumber}.");
+            Diagnostics.Log($"RequestAsyncOperation_Dismissed for ticket #{(operation as BattlePreviewRequestAsyncOperation).TicketNumber}.");
 
-            // Pools the current field rather than obj, so this assumes the dismissed operation is
+            // Pools the current field rather than operation, so this assumes the dismissed operation is
             // the active one.
             freeRequestBattlePreviews.Enqueue(requestAsyncOperation);
             requestAsyncOperation = null;
@@ -546,9 +546,9 @@ namespace Cyrotor.Mercury.Presentation
             Diagnostics.Log($"RestorePresentationBattlePreview created ticket #{asyncOperation.TicketNumber}.");
         }
 
-        private void RequestRestoreAsyncOperation_Completed(RequestAsyncOperation obj)
+        private void RequestRestoreAsyncOperation_Completed(RequestAsyncOperation operation)
         {
-            BattlePreviewRequestAsyncOperation asyncOperation = obj as BattlePreviewRequestAsyncOperation;
+            BattlePreviewRequestAsyncOperation asyncOperation = operation as BattlePreviewRequestAsyncOperation;
             Diagnostics.Log($"RequestRestoreAsyncOperation_Completed for ticket #{asyncOperation.TicketNumber}.");
 
             RequestBattlePreview battleRequest = asyncOperation.Request;
@@ -564,9 +564,9 @@ namespace Cyrotor.Mercury.Presentation
             asyncOperation.Dismiss();
         }
 
-        private void RequestRestoreAsyncOperation_Dismissed(RequestAsyncOperation obj)
+        private void RequestRestoreAsyncOperation_Dismissed(RequestAsyncOperation operation)
         {
-            BattlePreviewRequestAsyncOperation asyncOperation = obj as BattlePreviewRequestAsyncOperation;
+            BattlePreviewRequestAsyncOperation asyncOperation = operation as BattlePreviewRequestAsyncOperation;
             Diagnostics.Log($"RequestAsyncOperation_Dismissed for ticket #{asyncOperation.TicketNumber}.");
 
             freeRequestRestoreBattlePreviews.Enqueue(asyncOperation);

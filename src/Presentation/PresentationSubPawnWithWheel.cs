@@ -40,9 +40,9 @@ namespace Cyrotor.Mercury.Presentation
 				// The wheel centre's height above the root stands in for its radius. Example:
 				// height 0.5 gives a circumference of about 3.14, so about 0.318 turns per unit. A
 				// height of zero gives an infinite rate.
-				float num = rootTransform.worldToLocalMatrix.MultiplyPoint(wheelTransform.position).y;
-				float num2 = (float)Math.PI * 2f * num;
-				wheelTurnsPerUnit = 1f / num2;
+				float wheelRadius = rootTransform.worldToLocalMatrix.MultiplyPoint(wheelTransform.position).y;
+				float wheelCircumference = (float)Math.PI * 2f * wheelRadius;
+				wheelTurnsPerUnit = 1f / wheelCircumference;
 			}
 			public void Init(int index)
 			{
@@ -59,8 +59,8 @@ namespace Cyrotor.Mercury.Presentation
 					// whole distance from the origin.
 					float magnitude = (position - lastPosition).magnitude;
 					// Example: moving 2 units at 0.318 turns per unit adds about 229 degrees.
-					float num = 360f * magnitude * wheelTurnsPerUnit;
-					eulerAngles.x += num;
+					float rotationDegrees = 360f * magnitude * wheelTurnsPerUnit;
+					eulerAngles.x += rotationDegrees;
 					transform.localEulerAngles = eulerAngles;
 					lastPosition = position;
 				}
@@ -87,8 +87,8 @@ namespace Cyrotor.Mercury.Presentation
 		}
 		private void InitializeWheels()
 		{
-			int num = ((this.wheels != null) ? this.wheels.Length : 0);
-			for (int i = 0; i < num; i++)
+			int wheelCount = ((this.wheels != null) ? this.wheels.Length : 0);
+			for (int i = 0; i < wheelCount; i++)
 			{
 				// Indexing the array writes back to the struct element; a copied element would
 				// lose the change.
@@ -97,8 +97,8 @@ namespace Cyrotor.Mercury.Presentation
 		}
 		private void UpdateWheels()
 		{
-			int num = ((this.wheels != null) ? this.wheels.Length : 0);
-			for (int i = 0; i < num; i++)
+			int wheelCount = ((this.wheels != null) ? this.wheels.Length : 0);
+			for (int i = 0; i < wheelCount; i++)
 			{
 				this.wheels[i].Update();
 			}

@@ -109,8 +109,8 @@ namespace Cyrotor.Mercury.Presentation
 		{
 			// Tolerates an array that is already null, such as when Unload runs without a
 			// completed Load.
-			int num = this.terrainLabels?.Length ?? 0;
-			for (int i = 0; i < num; i++)
+			int labelCount = this.terrainLabels?.Length ?? 0;
+			for (int i = 0; i < labelCount; i++)
 			{
 				this.terrainLabels[i].Release();
 			}

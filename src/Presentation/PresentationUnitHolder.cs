@@ -327,15 +327,15 @@ namespace Cyrotor.Mercury.Presentation
             if (!audioEmitter.Initialized)
                 return;
  
-            int current = Snapshots.GameSnapshot.PresentationData.CurrentTurn;
+            int currentTurn = Snapshots.GameSnapshot.PresentationData.CurrentTurn;
 
             // Plays at most once per turn per tile. A new turn or a different position allows the
             // sound again.
-            if (this.lastTurnStealthRevealWasPlayed < current || this.lastPositionStealthRevealWasPlayed != this.WorldPosition)
+            if (this.lastTurnStealthRevealWasPlayed < currentTurn || this.lastPositionStealthRevealWasPlayed != this.WorldPosition)
             {
                 // The turn and tile are recorded even when the sound is missing, so the error is
                 // logged only once per turn and tile.
-                lastTurnStealthRevealWasPlayed = current;
+                lastTurnStealthRevealWasPlayed = currentTurn;
                 this.lastPositionStealthRevealWasPlayed = WorldPosition;
 
                 AudioEventHandleReference stealthRevealSound = PresentationUnit.PresentationUnitDefinition.StealthRevealAudioEvent;
