@@ -21,9 +21,9 @@ namespace Cyrotor.Mercury.Session
       // The builder is shared static state, so encoding is not reentrant or thread-safe; it is
       // cleared after every use so the next call starts empty.
       ChatEncodingHelper.FillBufferWith(guids);
-      string str = ChatEncodingHelper.workingCyrotorStringBuilder.ToString();
+      string encoded = ChatEncodingHelper.workingCyrotorStringBuilder.ToString();
       ChatEncodingHelper.workingCyrotorStringBuilder.Clear();
-      return str;
+      return encoded;
     }
 
     public static bool TryDecode(string message, out byte[] guids)
@@ -56,9 +56,9 @@ namespace Cyrotor.Mercury.Session
       ChatEncodingHelper.workingCyrotorStringBuilder.AppendInt((int) avatarSummary.Version);
       ChatEncodingHelper.workingCyrotorStringBuilder.AppendChar(ChatEncodingHelper.separatorChar);
       ChatEncodingHelper.FillBufferWith(avatarSummary.ElementKeyBySlots);
-      string str = ChatEncodingHelper.workingCyrotorStringBuilder.ToString();
+      string encoded = ChatEncodingHelper.workingCyrotorStringBuilder.ToString();
       ChatEncodingHelper.workingCyrotorStringBuilder.Clear();
-      return str;
+      return encoded;
     }
 
     public static bool TryDecode(string message, out AvatarSummary avatarSummary)
@@ -106,9 +106,9 @@ namespace Cyrotor.Mercury.Session
       ChatEncodingHelper.workingCyrotorStringBuilder.AppendInt(personaSummary.AvatarSummary.ElementKeyBySlots == null ? 255 : (int) personaSummary.AvatarSummary.Version);
       ChatEncodingHelper.workingCyrotorStringBuilder.AppendChar(ChatEncodingHelper.separatorChar);
       ChatEncodingHelper.FillBufferWith(personaSummary.AvatarSummary.ElementKeyBySlots ?? new byte[0]);
-      string str = ChatEncodingHelper.workingCyrotorStringBuilder.ToString();
+      string encoded = ChatEncodingHelper.workingCyrotorStringBuilder.ToString();
       ChatEncodingHelper.workingCyrotorStringBuilder.Clear();
-      return str;
+      return encoded;
     }
 
     public static string Encode(ref PersonaContent personaContent)
@@ -123,9 +123,9 @@ namespace Cyrotor.Mercury.Session
       ChatEncodingHelper.FillBufferWith(personaContent.ArchetypeValues);
       ChatEncodingHelper.FillBufferWith(personaContent.Biases, personaContent.BiasCount);
       ChatEncodingHelper.FillBufferWith(personaContent.Strengths, personaContent.StrengthCount);
-      string str = ChatEncodingHelper.workingCyrotorStringBuilder.ToString();
+      string encoded = ChatEncodingHelper.workingCyrotorStringBuilder.ToString();
       ChatEncodingHelper.workingCyrotorStringBuilder.Clear();
-      return str;
+      return encoded;
     }
 
     public static bool TryDecode(string message, out PersonaSummary personaSummary)
@@ -221,7 +221,7 @@ namespace Cyrotor.Mercury.Session
       }
     }
 
-    private static void Parse(string[] tokens, ref int currentTokenIndex, ref byte[] array)
+    private static void Parse(string[] tokens, ref int currentTokenIndex, ref byte[] bytes)
     {
       int length = int.Parse(tokens[currentTokenIndex]);
       ++currentTokenIndex;
@@ -232,21 +232,21 @@ namespace Cyrotor.Mercury.Session
 
       if (length > 0)
       {
-        Array.Resize<byte>(ref array, length);
+        Array.Resize<byte>(ref bytes, length);
         for (int index = 0; index < length; ++index)
         {
-          array[index] = byte.Parse(tokens[currentTokenIndex]);
+          bytes[index] = byte.Parse(tokens[currentTokenIndex]);
           ++currentTokenIndex;
         }
       }
       else
-        Array.Resize<byte>(ref array, 0);
+        Array.Resize<byte>(ref bytes, 0);
     }
 
     private static void Parse(
       string[] tokens,
       ref int currentTokenIndex,
-      ref byte[] array,
+      ref byte[] bytes,
       ref byte length)
     {
       // The cast to byte truncates counts above 255, and there is no token-count check here, so a
@@ -257,17 +257,17 @@ namespace Cyrotor.Mercury.Session
       {
         // An existing array that is large enough is reused and may keep stale entries past length;
         // only the counted prefix is meaningful.
-        if (array == null || array.Length < (int) length)
-          Array.Resize<byte>(ref array, (int) length);
+        if (bytes == null || bytes.Length < (int) length)
+          Array.Resize<byte>(ref bytes, (int) length);
 
         for (int index = 0; index < (int) length; ++index)
         {
-          array[index] = byte.Parse(tokens[currentTokenIndex]);
+          bytes[index] = byte.Parse(tokens[currentTokenIndex]);
           ++currentTokenIndex;
         }
       }
       else
-        Array.Resize<byte>(ref array, 0);
+        Array.Resize<byte>(ref bytes, 0);
     }
 
     /// <summary>

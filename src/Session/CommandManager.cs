@@ -91,37 +91,37 @@ namespace Cyrotor.Mercury.Session
 			// The parser yields whole quoted spans or whitespace-free tokens; only the first is
 			// the command name, with surrounding quotes stripped. For "/Whisper Bob hi" the name
 			// is "/Whisper" and the rest becomes "Bob hi".
-			string text = (from match in parser.Matches(commandLine).Cast<Match>()
+			string commandName = (from match in parser.Matches(commandLine).Cast<Match>()
 				select match.Value into match
 				select (match.Length < 2 || !match.StartsWith("\"") || !match.EndsWith("\"")) ? match : match.Substring(1, match.Length - 2)).First();
-			string text2 = string.Empty;
+			string commandArgs = string.Empty;
 			// Skips the space after the name; when the line is only the name, arguments stay
 			// empty.
-			if (commandLine.Length > text.Length)
+			if (commandLine.Length > commandName.Length)
 			{
-				text2 = commandLine.Substring(text.Length + 1).Trim(' ');
+				commandArgs = commandLine.Substring(commandName.Length + 1).Trim(' ');
 			}
-			if (string.IsNullOrEmpty(text))
+			if (string.IsNullOrEmpty(commandName))
 			{
 				result = default(Result);
 				return false;
 			}
-			return Execute(text, text2, out result);
+			return Execute(commandName, commandArgs, out result);
 		}
 
 		public bool Execute(string command, string args, out Result result)
 		{
 			if (!string.IsNullOrEmpty(command))
 			{
-				CommandDescriptor value = null;
+				CommandDescriptor commandDescriptor = null;
 				// Lookup tries the exact name first, then the lower-case alias, so "/WHISPER"
 				// still finds "/Whisper".
-				if (!commands.TryGetValue(command, out value))
+				if (!commands.TryGetValue(command, out commandDescriptor))
 				{
-					string text = command.ToLowerInvariant();
-					if (text != command)
+					string lowerCaseName = command.ToLowerInvariant();
+					if (lowerCaseName != command)
 					{
-						commands.TryGetValue(text, out value);
+						commands.TryGetValue(lowerCaseName, out commandDescriptor);
 					}
 					else
 					{
@@ -133,9 +133,9 @@ namespace Cyrotor.Mercury.Session
 				}
 				// Reached with no match when a mixed-case name also misses its lower-case alias;
 				// the call then returns false with an empty result.
-				if (value != null)
+				if (commandDescriptor != null)
 				{
-					result = value.Function(args);
+					result = commandDescriptor.Function(args);
 					return true;
 				}
 			}
@@ -163,10 +163,10 @@ namespace Cyrotor.Mercury.Session
 			// The exact name is added before the alias; a later command whose name equals an
 			// existing alias would clash on that key and throw instead of returning false.
 			commands.Add(command.Name, new CommandDescriptor(command, function));
-			string text = command.Name.ToLowerInvariant();
-			if (text != command.Name)
+			string lowerCaseName = command.Name.ToLowerInvariant();
+			if (lowerCaseName != command.Name)
 			{
-				commands.Add(text, new CommandDescriptor(command, function, alias: true));
+				commands.Add(lowerCaseName, new CommandDescriptor(command, function, alias: true));
 			}
 			return true;
 		}
@@ -176,10 +176,10 @@ namespace Cyrotor.Mercury.Session
 			// Removes both the exact entry and its lower-case alias, matching what registration
 			// added.
 			commands.Remove(commandName);
-			string text = commandName.ToLowerInvariant();
-			if (text != commandName)
+			string lowerCaseName = commandName.ToLowerInvariant();
+			if (lowerCaseName != commandName)
 			{
-				commands.Remove(text);
+				commands.Remove(lowerCaseName);
 			}
 		}
 
@@ -204,22 +204,22 @@ namespace Cyrotor.Mercury.Session
 		private Result Format(ReturnType returnType, string localisationKey, params string[] parameters)
 		{
 			// Without parameters the key is localised plainly, avoiding an empty parameter array.
-			int num = parameters.Length;
-			if (num > 0)
+			int parameterCount = parameters.Length;
+			if (parameterCount > 0)
 			{
-				LocalizedStringParameter[] array = new LocalizedStringParameter[num];
-				for (int i = 0; i < num; i++)
+				LocalizedStringParameter[] localizedParameters = new LocalizedStringParameter[parameterCount];
+				for (int i = 0; i < parameterCount; i++)
 				{
-					array[i] = new LocalizedStringParameter
+					localizedParameters[i] = new LocalizedStringParameter
 					{
 						StringValue = parameters[i]
 					};
 				}
-				string message = localizationService.Localize(localisationKey, array);
+				string message = localizationService.Localize(localisationKey, localizedParameters);
 				return new Result(returnType, message);
 			}
-			string message2 = localizationService.Localize(localisationKey);
-			return new Result(returnType, message2);
+			string plainMessage = localizationService.Localize(localisationKey);
+			return new Result(returnType, plainMessage);
 		}
 
 		private Result Command_Block(string commandLineArgs)
@@ -276,13 +276,13 @@ namespace Cyrotor.Mercury.Session
 
 		private Result Command_Whisper(string commandLineArgs)
 		{
-			string text = commandLineArgs.TrimStart(Array.Empty<char>());
+			string whisperText = commandLineArgs.TrimStart(Array.Empty<char>());
 			Session session = sessionService.Session as Session;
 			foreach (Member member in session.Members)
 			{
 				// Matches the first member whose user name prefixes the text; with names like "Al"
 				// and "Alice" the earlier member in the list wins.
-				if (!session.TryGetMemberData(member.NetworkIdentifier, out MemberData data) || !text.StartsWith(data.UserName))
+				if (!session.TryGetMemberData(member.NetworkIdentifier, out MemberData data) || !whisperText.StartsWith(data.UserName))
 				{
 					continue;
 				}
@@ -291,7 +291,7 @@ namespace Cyrotor.Mercury.Session
 					return Format(ReturnType.Error, "%WhisperCommand_CantSelfWhisper", new string[0]);
 				}
 				// The rest after the name, without leading spaces, becomes the message body.
-				session.FormatMessage(text.Substring(data.UserName.Length).TrimStart(Array.Empty<char>()), out string messageBody);
+				session.FormatMessage(whisperText.Substring(data.UserName.Length).TrimStart(Array.Empty<char>()), out string messageBody);
 				// The recipient's network identifier is carried in the "/w/<id>/" prefix of the
 				// posted message.
 				sessionService.Session.Chat.PostMessage("/w/" + member.NetworkIdentifier.ToString() + "/" + messageBody, ChatMessageFlags.None);

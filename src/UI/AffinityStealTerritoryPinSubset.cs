@@ -68,9 +68,9 @@ namespace Cyrotor.Mercury.UI
 			PositioningUtils.ComputePinPositionData(tileIndex, CameraGraphicService.Camera, ref pivotPos, ref pivotToCameraDistance, ref position);
 			// Line height grows as the camera gets closer; for example, 3500 at a distance of 100
 			// gives 35.
-			float num = pinLineHeightFactor / pivotToCameraDistance;
+			float lineHeight = pinLineHeightFactor / pivotToCameraDistance;
 			Vector2 widthAndHeight = defaultPinWidthAndHeightWithoutLine;
-			widthAndHeight.y += num;
+			widthAndHeight.y += lineHeight;
 			return PositioningUtils.IsPinInsideScreen(position, widthAndHeight);
 		}
 

@@ -70,32 +70,32 @@ namespace Cyrotor.Mercury.UI
         /// </summary>
         public void BindSummary(EntityStatusSummary.StatusCategoryInfo[] statusCategoryInfo, int length, int startingIndex)
         {
-            int num = CountVisibleCategories(statusCategoryInfo, length, startingIndex);
-            this.label.Text = Utils.FormatUtils.FormatAmount(num, true);
+            int visibleCategoryCount = CountVisibleCategories(statusCategoryInfo, length, startingIndex);
+            this.label.Text = Utils.FormatUtils.FormatAmount(visibleCategoryCount, true);
             this.UITransform.VisibleSelf = true;
         }
 
         private static int CountVisibleCategories(EntityStatusSummary.StatusCategoryInfo[] statusCategoryInfo, int length, int startingIndex)
         {
-            int num = 0;
+            int visibleCategoryCount = 0;
             for (int i = startingIndex; i < length; i++)
             {
                 if (!statusCategoryInfo[i].Hidden)
                 {
-                    num++;
+                    visibleCategoryCount++;
                 }
             }
-            return num;
+            return visibleCategoryCount;
         }
 
         public void BindSummaryTooltip(EntityStatusSummary.StatusCategoryInfo[] statusCategoryInfo, int length, int startingIndex)
         {
             // This count skips hidden categories, so the header matches the bulleted
             // list and the number BindSummary shows.
-            int num = CountVisibleCategories(statusCategoryInfo, length, startingIndex);
+            int visibleCategoryCount = CountVisibleCategories(statusCategoryInfo, length, startingIndex);
             // The shared builder is cleared first because other callers leave their text in it.
             Utils.GameUtils.StringBuilder.Clear();
-            Utils.GameUtils.StringBuilder.Append($"{num} extra statuses:");
+            Utils.GameUtils.StringBuilder.Append($"{visibleCategoryCount} extra statuses:");
             for (int i = startingIndex; i < length; i++)
             {
                 if (!statusCategoryInfo[i].Hidden)

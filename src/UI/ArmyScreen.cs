@@ -80,11 +80,11 @@ namespace Cyrotor.Mercury.UI
 			{
 				return -1;
 			}
-			int num = sortedUnitInfos?.Length ?? 0;
-			for (int i = 0; i < num; i++)
+			int unitCount = sortedUnitInfos?.Length ?? 0;
+			for (int i = 0; i < unitCount; i++)
 			{
-				ref UnitInfo reference = ref sortedUnitInfos.Data[i];
-				if (unitGUID == reference.SimulationEntityGUID)
+				ref UnitInfo unitInfo = ref sortedUnitInfos.Data[i];
+				if (unitGUID == unitInfo.SimulationEntityGUID)
 				{
 					return i;
 				}
@@ -170,12 +170,12 @@ namespace Cyrotor.Mercury.UI
 			// Wraps around the sorted list in both directions. With 5 armies, index 4 and delta +1
 			// gives (4+1+5)%5 = 0, and index 0 and delta -1 gives (0-1+5)%5 = 4. If the current
 			// army is not in the list, IndexOf returns -1, so delta +1 starts at the first army.
-			int num = Array.IndexOf(sortedArmyGUIDs, armyCursor.EntityGUID) + delta;
-			num += sortedArmyGUIDsLength;
-			num %= sortedArmyGUIDsLength;
-			if (!Snapshots.GameSnapshot.PresentationData.TryGetIndexForArmy((ulong)sortedArmyGUIDs[num], out armyInfoIndex))
+			int nextArmyIndex = Array.IndexOf(sortedArmyGUIDs, armyCursor.EntityGUID) + delta;
+			nextArmyIndex += sortedArmyGUIDsLength;
+			nextArmyIndex %= sortedArmyGUIDsLength;
+			if (!Snapshots.GameSnapshot.PresentationData.TryGetIndexForArmy((ulong)sortedArmyGUIDs[nextArmyIndex], out armyInfoIndex))
 			{
-				Diagnostics.LogError("Couldn't find index for army with GUID " + sortedArmyGUIDs[num].ToString());
+				Diagnostics.LogError("Couldn't find index for army with GUID " + sortedArmyGUIDs[nextArmyIndex].ToString());
 				return false;
 			}
 			return true;
@@ -190,14 +190,14 @@ namespace Cyrotor.Mercury.UI
 			}
 			SimulationEntityGUID[] sortedArmyGUIDs = Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.SortedArmyGUIDs;
 			int sortedArmyGUIDsLength = Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.SortedArmyGUIDsLength;
-			int num = Array.IndexOf(sortedArmyGUIDs, armyCursor.EntityGUID);
-			int num2 = Mathf.Clamp(num + delta, 0, sortedArmyGUIDsLength - 1);
+			int currentArmyIndex = Array.IndexOf(sortedArmyGUIDs, armyCursor.EntityGUID);
+			int candidateArmyIndex = Mathf.Clamp(currentArmyIndex + delta, 0, sortedArmyGUIDsLength - 1);
 			// The start is clamped into range rather than wrapped, then later steps wrap with the
 			// modulo. The loop visits at most SortedArmyGUIDsLength entries, so it ends even when
 			// no army is eligible.
-			for (int i = 0; i < sortedArmyGUIDsLength; num2 = (num2 + delta + sortedArmyGUIDsLength) % sortedArmyGUIDsLength, i++)
+			for (int i = 0; i < sortedArmyGUIDsLength; candidateArmyIndex = (candidateArmyIndex + delta + sortedArmyGUIDsLength) % sortedArmyGUIDsLength, i++)
 			{
-				if (Snapshots.GameSnapshot.PresentationData.TryGetIndexForArmy((ulong)sortedArmyGUIDs[num2], out var result))
+				if (Snapshots.GameSnapshot.PresentationData.TryGetIndexForArmy((ulong)sortedArmyGUIDs[candidateArmyIndex], out var result))
 				{
 					ref ArmyInfo armyInfo = ref Snapshots.GameSnapshot.PresentationData.ArmyInfo.Data[result];
 					if (!Utils.GameUtils.MilitaryForce.IsEligibleToIdleSelection(ref armyInfo))
@@ -209,12 +209,12 @@ namespace Cyrotor.Mercury.UI
 				}
 				else
 				{
-					Diagnostics.LogError("Couldn't find index for army with GUID " + sortedArmyGUIDs[num2].ToString());
+					Diagnostics.LogError("Couldn't find index for army with GUID " + sortedArmyGUIDs[candidateArmyIndex].ToString());
 				}
 			}
 			// Success needs an eligible army at a position other than the current army's. Landing
 			// back on the current one counts as no other idle army.
-			return armyInfoIndex != -1 && num2 != num;
+			return armyInfoIndex != -1 && candidateArmyIndex != currentArmyIndex;
 		}
 
 		internal static void SelectNextArmy(int delta)
@@ -308,8 +308,8 @@ namespace Cyrotor.Mercury.UI
 			}
 			// Showing waits until the cursor snapshot has data. Otherwise the panels would bind to
 			// stale or empty presentation data.
-			bool flag = base.IsReadyForShowing() && Snapshots.ArmyCursorSnapshot.HasBeenRefreshedSinceStarted;
-			if (!flag)
+			bool isReady = base.IsReadyForShowing() && Snapshots.ArmyCursorSnapshot.HasBeenRefreshedSinceStarted;
+			if (!isReady)
 			{
 				return false;
 			}
@@ -319,9 +319,9 @@ namespace Cyrotor.Mercury.UI
 			if (Utils.GameUtils.IsMinorEmpire(empireIndex))
 			{
 				// Minor empires also need the patronage snapshot before the screen can show.
-				flag &= Snapshots.MinorPatronageSnapshot.HasBeenRefreshedSinceStarted;
+				isReady &= Snapshots.MinorPatronageSnapshot.HasBeenRefreshedSinceStarted;
 			}
-			return flag;
+			return isReady;
 		}
 
 		protected override void OnBeginShow(bool instant)
@@ -375,12 +375,12 @@ namespace Cyrotor.Mercury.UI
 			headerPanel.Refresh(presentationData);
 			// Army actions are refreshed only for the local empire's armies. For other armies the
 			// actions panel is hidden.
-			bool flag = Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex == presentationData.EmpireIndex;
-			if (flag)
+			bool isLocalEmpireArmy = Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex == presentationData.EmpireIndex;
+			if (isLocalEmpireArmy)
 			{
 				armyActionsPanel.RefreshNow();
 			}
-			armyActionsPanel.UpdateVisibility(flag, false);
+			armyActionsPanel.UpdateVisibility(isLocalEmpireArmy, false);
 			CollectAndSortUnitInfos(presentationData);
 			militaryForceManagementPanel.Refresh(presentationData, sortedUnitInfos);
 			unitManagementPanel.Refresh(presentationData, selectedUnitInfos);
@@ -392,8 +392,8 @@ namespace Cyrotor.Mercury.UI
 				int empireIndex = ((presentationData.MercenaryIndex >= 0) ? Snapshots.GameSnapshot.PresentationData.MercenaryInfo[presentationData.MercenaryIndex].LenderEmpireIndex : presentationData.EmpireIndex);
 				// The panel shows only when the owning empire is minor and neither hide flag is
 				// set. For a mercenary army, the lender empire is the one checked.
-				bool flag2 = Utils.GameUtils.IsMinorEmpire(empireIndex) && (HideMercenaryPanelCondition & failureFlags) == ArmyActionFailureFlags.OK;
-				armyScreenMercenaryManagementPanel.UpdateVisibility(flag2, !flag2);
+				bool showMercenaryPanel = Utils.GameUtils.IsMinorEmpire(empireIndex) && (HideMercenaryPanelCondition & failureFlags) == ArmyActionFailureFlags.OK;
+				armyScreenMercenaryManagementPanel.UpdateVisibility(showMercenaryPanel, !showMercenaryPanel);
 				armyScreenMercenaryManagementPanel.Dirtyfy();
 			}
 			float maximumHeight = MaximumHeight;
@@ -401,9 +401,9 @@ namespace Cyrotor.Mercury.UI
 			// Space left for the force panel once the unit panel has its full height. With a
 			// maximum of 800, Y at 100 and a unit panel wanting 200, the force panel is capped at
 			// 500.
-			float val = maximumHeight - (militaryForceManagementPanel.UITransform.Y + wantedHeight);
-			float wantedHeight2 = militaryForceManagementPanel.GetWantedHeight();
-			militaryForceManagementPanel.UITransform.Height = Mathf.Min(wantedHeight2, val);
+			float availableHeight = maximumHeight - (militaryForceManagementPanel.UITransform.Y + wantedHeight);
+			float forcePanelWantedHeight = militaryForceManagementPanel.GetWantedHeight();
+			militaryForceManagementPanel.UITransform.Height = Mathf.Min(forcePanelWantedHeight, availableHeight);
 		}
 
 		private void BindPanels()
@@ -430,32 +430,32 @@ namespace Cyrotor.Mercury.UI
 			// Stealth units are left out only when all three hold: the army's tile is not
 			// detected, the army belongs to another empire, and its invisibility is always
 			// available.
-			bool num = !Presentation.Presentation.PresentationVisibilityController.IsTileDetected(armyData.TileIndex) && empireIndex != armyData.EmpireIndex && armyData.InvisibilityAvailability == UnitTagAvailability.Always;
-			int num2 = armyData.UnitInfo.Length;
-			for (int i = 0; i < num2; i++)
+			bool hideStealthUnits = !Presentation.Presentation.PresentationVisibilityController.IsTileDetected(armyData.TileIndex) && empireIndex != armyData.EmpireIndex && armyData.InvisibilityAvailability == UnitTagAvailability.Always;
+			int unitCount = armyData.UnitInfo.Length;
+			for (int i = 0; i < unitCount; i++)
 			{
-				ref UnitInfo reference = ref armyData.UnitInfo[i];
-				if (!reference.SimulationEntityGUID.IsValid || (num && reference.IsStealth))
+				ref UnitInfo unitInfo = ref armyData.UnitInfo[i];
+				if (!unitInfo.SimulationEntityGUID.IsValid || (hideStealthUnits && unitInfo.IsStealth))
 				{
 					continue;
 				}
-				sortedUnitInfos.Add(ref reference);
+				sortedUnitInfos.Add(ref unitInfo);
 			}
 			sortedUnitInfos.Sort(Utils.GameUtils.Comparers.CompareUnitInfoRef);
-			BaseArmyCursor obj = Presentation.Presentation.PresentationCursorController.CurrentCursor as BaseArmyCursor;
+			BaseArmyCursor armyCursor = Presentation.Presentation.PresentationCursorController.CurrentCursor as BaseArmyCursor;
 			// Selected infos are rebuilt in the sorted display order, not in the order the cursor
 			// selected them. Selected GUIDs that are not in the sorted list are dropped.
 			selectedUnitInfos.Clear();
-			int selectedUnitCount = obj.SelectedUnitCount;
-			int num3 = sortedUnitInfos.Length;
-			for (int j = 0; j < num3; j++)
+			int selectedUnitCount = armyCursor.SelectedUnitCount;
+			int sortedUnitCount = sortedUnitInfos.Length;
+			for (int j = 0; j < sortedUnitCount; j++)
 			{
-				ref UnitInfo reference2 = ref sortedUnitInfos.Data[j];
+				ref UnitInfo sortedUnitInfo = ref sortedUnitInfos.Data[j];
 				for (int k = 0; k < selectedUnitCount; k++)
 				{
-					if (reference2.SimulationEntityGUID == obj.SelectedUnits[k])
+					if (sortedUnitInfo.SimulationEntityGUID == armyCursor.SelectedUnits[k])
 					{
-						selectedUnitInfos.Add(ref reference2);
+						selectedUnitInfos.Add(ref sortedUnitInfo);
 					}
 				}
 			}

@@ -235,8 +235,8 @@ namespace Cyrotor.Mercury.UI
 		private void SetProgressLabelText(string value)
 		{
 			// A null label array is treated as empty.
-			int num = ((progressLabels != null) ? progressLabels.Length : 0);
-			for (int i = 0; i < num; i++)
+			int labelCount = ((progressLabels != null) ? progressLabels.Length : 0);
+			for (int i = 0; i < labelCount; i++)
 			{
 				progressLabels[i].Text = value;
 			}
@@ -246,8 +246,8 @@ namespace Cyrotor.Mercury.UI
 		{
 			ref EmpireInfo currentEmpireInfo = ref Utils.GameUtils.GetCurrentEmpireInfo();
 			EraStarInfo eraStarInfo = default(EraStarInfo);
-			int num = currentEmpireInfo.EraStarInfo.Length;
-			for (int i = 0; i < num; i++)
+			int eraStarCount = currentEmpireInfo.EraStarInfo.Length;
+			for (int i = 0; i < eraStarCount; i++)
 			{
 				// Only entries with a non-negative pool index count as active.
 				if (currentEmpireInfo.EraStarInfo[i].PoolAllocationIndex >= 0 && currentEmpireInfo.EraStarInfo[i].EraStarDefinitionName == EraStarPrehistoricMilitary)
@@ -266,20 +266,20 @@ namespace Cyrotor.Mercury.UI
 			}
 			// The level is clamped to the last threshold, so a star past its final level still
 			// reads a value; with 3 thresholds and level 5, index 2 is used.
-			FixedPoint other = eraStarInfo.Thresholds[Mathf.Min(eraStarInfo.Thresholds.Length - 1, eraStarInfo.Level)];
+			FixedPoint levelThreshold = eraStarInfo.Thresholds[Mathf.Min(eraStarInfo.Thresholds.Length - 1, eraStarInfo.Level)];
 			FixedPoint growthLimit = Snapshots.ArmyCursorSnapshot.PresentationData.GrowthLimit;
 			FixedPoint growthStock = Snapshots.ArmyCursorSnapshot.PresentationData.GrowthStock;
-			tooltipTarget.Description = Utils.TextUtils.Localize("%UnitPreviewDescription", growthStock.Format(), growthLimit.Format(), other.Format(), false, false, false);
+			tooltipTarget.Description = Utils.TextUtils.Localize("%UnitPreviewDescription", growthStock.Format(), growthLimit.Format(), levelThreshold.Format(), false, false, false);
 		}
 
 		private void OnCurrentAnimationStateChanged()
 		{
 			// Refresh is frozen while an animation sequence runs, but not during ProgressReset or
 			// None.
-			bool flag = currentAnimationState != ProgressAnimationState.None && currentAnimationState != ProgressAnimationState.ProgressReset;
-			if (refreshFrozen != flag)
+			bool shouldFreezeRefresh = currentAnimationState != ProgressAnimationState.None && currentAnimationState != ProgressAnimationState.ProgressReset;
+			if (refreshFrozen != shouldFreezeRefresh)
 			{
-				refreshFrozen = flag;
+				refreshFrozen = shouldFreezeRefresh;
 				// Listeners are only told while the panel is shown, so state changes made during
 				// hide stay silent.
 				if (base.Shown)

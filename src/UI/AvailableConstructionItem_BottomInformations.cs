@@ -89,18 +89,18 @@ namespace Cyrotor.Mercury.UI {
         public void Bind(ConstructibleUIMapper constructibleUIMapper, SettlementScreen_AvailableConstructionsPanel panel, AvailableConstructionItem item) {
             settlementScreenAvailableConstructionsPanel = panel;
             availableConstructionItem = item;
-            Cyrotor.UI.Renderers.UILabel uILabel = constructibleTitle;
-            string text;
+            Cyrotor.UI.Renderers.UILabel titleLabel = constructibleTitle;
+            string titleText;
             if (constructibleUIMapper == null) {
-                text = null;
+                titleText = null;
             } else {
-                text = constructibleUIMapper.Title;
+                titleText = constructibleUIMapper.Title;
             }
             // A missing mapper or title shows error text rather than an empty label.
-            if (text == null) {
-                text = Utils.TextUtils.ErrorText("Missing UIMapper");
+            if (titleText == null) {
+                titleText = Utils.TextUtils.ErrorText("Missing UIMapper");
             }
-            uILabel.Text = text;
+            titleLabel.Text = titleText;
             // This reads settlementScreenAvailableConstructionsPanel, so the panel must be
             // assigned before it.
             BindTooltip();
@@ -240,11 +240,11 @@ namespace Cyrotor.Mercury.UI {
                 return;
             }
 
-            string text = Utils.FormatUtils.FormatCost(moneyCost);
-            moneyInstantCostResourceItem.Refresh(text, hasMoney);
+            string moneyCostText = Utils.FormatUtils.FormatCost(moneyCost);
+            moneyInstantCostResourceItem.Refresh(moneyCostText, hasMoney);
 
             if (!hasMoney) {
-                moneyInstantCostResourceItem.TooltipTarget.Failures = Cyrotor.Mercury.UI.Helpers.FailureUtils.GenerateFailures(ConstructionFailureFlags.SelectionEmpireDoesNotHaveEnoughMoney).AppendParam(ConstructionFailureFlags.SelectionEmpireDoesNotHaveEnoughMoney, text).Translate(false);
+                moneyInstantCostResourceItem.TooltipTarget.Failures = Cyrotor.Mercury.UI.Helpers.FailureUtils.GenerateFailures(ConstructionFailureFlags.SelectionEmpireDoesNotHaveEnoughMoney).AppendParam(ConstructionFailureFlags.SelectionEmpireDoesNotHaveEnoughMoney, moneyCostText).Translate(false);
             } else {
                 moneyInstantCostResourceItem.TooltipTarget.MoneyInstantCost = moneyCost;
             }
@@ -263,11 +263,11 @@ namespace Cyrotor.Mercury.UI {
                 return;
             }
 
-            string text = Utils.FormatUtils.FormatCost(influenceCost);
-            influenceInstantCostResourceItem.Refresh(text, hasCulture);
+            string influenceCostText = Utils.FormatUtils.FormatCost(influenceCost);
+            influenceInstantCostResourceItem.Refresh(influenceCostText, hasCulture);
 
             if (!hasCulture) {
-                influenceInstantCostResourceItem.TooltipTarget.Failures = Cyrotor.Mercury.UI.Helpers.FailureUtils.GenerateFailures(ConstructionFailureFlags.SelectionEmpireDoesNotHaveEnoughInfluence).AppendParam(ConstructionFailureFlags.SelectionEmpireDoesNotHaveEnoughInfluence, text).Translate(false);
+                influenceInstantCostResourceItem.TooltipTarget.Failures = Cyrotor.Mercury.UI.Helpers.FailureUtils.GenerateFailures(ConstructionFailureFlags.SelectionEmpireDoesNotHaveEnoughInfluence).AppendParam(ConstructionFailureFlags.SelectionEmpireDoesNotHaveEnoughInfluence, influenceCostText).Translate(false);
             } else {
                 influenceInstantCostResourceItem.TooltipTarget.CultureInstantCost = influenceCost;
             }
@@ -281,8 +281,8 @@ namespace Cyrotor.Mercury.UI {
             // A minimal-population prerequisite takes the place of the population cost when the
             // prerequisite failure flag is set. It is always shown as unaffordable.
             if (availableConstructionInfo.MinimalPopulationPrerequisite > 0 && populationCostOverrided) {
-                string text = Utils.FormatUtils.FormatCost(availableConstructionInfo.MinimalPopulationPrerequisite);
-                populationCostResourceItem.Refresh(text, false);
+                string populationCostText = Utils.FormatUtils.FormatCost(availableConstructionInfo.MinimalPopulationPrerequisite);
+                populationCostResourceItem.Refresh(populationCostText, false);
                 populationCostResourceItem.TooltipTarget.Failures = Cyrotor.Mercury.UI.Helpers.FailureUtils.GenerateFailures(ConstructionFailureFlags.SelectionConstructibleHasPopulationPrerequisite).Translate(false);
 
                 populationCostResourceItem.UITransform.VisibleSelf = true;
@@ -305,8 +305,8 @@ namespace Cyrotor.Mercury.UI {
             populationCostResourceItem.Refresh(formatedInstateCost, hasPopulation);
 
             if (!hasPopulation) {
-                string text = Utils.FormatUtils.FormatCost(populationCost);
-                populationCostResourceItem.TooltipTarget.Failures = Cyrotor.Mercury.UI.Helpers.FailureUtils.GenerateFailures(ConstructionFailureFlags.SelectionSettlementDoesNotHaveEnoughPopulation).AppendParam(ConstructionFailureFlags.SelectionSettlementDoesNotHaveEnoughPopulation, text).Translate(false);
+                string populationCostText = Utils.FormatUtils.FormatCost(populationCost);
+                populationCostResourceItem.TooltipTarget.Failures = Cyrotor.Mercury.UI.Helpers.FailureUtils.GenerateFailures(ConstructionFailureFlags.SelectionSettlementDoesNotHaveEnoughPopulation).AppendParam(ConstructionFailureFlags.SelectionSettlementDoesNotHaveEnoughPopulation, populationCostText).Translate(false);
             } else {
                 populationCostResourceItem.TooltipTarget.PopulationInstantCost = populationCost;
             }

@@ -79,21 +79,21 @@ namespace Cyrotor.Mercury.UI
 		{
 			// A negative index means nothing is selected. The panel only knows 0 or 1 selected
 			// units, and -1 at start forces the first refresh to replay the show animation.
-			bool flag = selectedUnitIndex >= 0;
-			int num = (flag ? 1 : 0);
-			if (previousNumberOfSelectedUnits != num)
+			bool hasSelectedUnit = selectedUnitIndex >= 0;
+			int selectedUnitCount = (hasSelectedUnit ? 1 : 0);
+			if (previousNumberOfSelectedUnits != selectedUnitCount)
 			{
 				// Hiding instantly and then showing animated replays the content transition
 				// whenever the selection switches between none and one unit.
 				contentShowable.Hide(instant: true);
 				contentShowable.Show(instant: false);
 			}
-			selectUnitsAdvice.UITransform.VisibleSelf = !flag;
-			title.UITransform.VisibleSelf = flag;
-			classAndSpecialty.UITransform.VisibleSelf = flag;
-			statsAndStatusLayout.UITransform.VisibleSelf = flag;
-			closeButton.UITransform.VisibleSelf = flag;
-			if (flag)
+			selectUnitsAdvice.UITransform.VisibleSelf = !hasSelectedUnit;
+			title.UITransform.VisibleSelf = hasSelectedUnit;
+			classAndSpecialty.UITransform.VisibleSelf = hasSelectedUnit;
+			statsAndStatusLayout.UITransform.VisibleSelf = hasSelectedUnit;
+			closeButton.UITransform.VisibleSelf = hasSelectedUnit;
+			if (hasSelectedUnit)
 			{
 				// selectedUnitIndex has to be inside battleReportUnitInfos, since Data is indexed
 				// without a bound check.
@@ -103,7 +103,7 @@ namespace Cyrotor.Mercury.UI
 			{
 				unitActionsPanel.UITransform.VisibleSelf = false;
 			}
-			previousNumberOfSelectedUnits = num;
+			previousNumberOfSelectedUnits = selectedUnitCount;
 		}
 
 		protected override void OnBeginShow(bool instant)
@@ -132,8 +132,8 @@ namespace Cyrotor.Mercury.UI
 			// The battle unit GUID wins when valid; otherwise the status panel falls back to the
 			// unit's own GUID.
 			SimulationEntityGUID simulationEntityGUID = ((!battleReportUnitInfo.BattleUnitGuid.IsValid) ? battleReportUnitInfo.UnitGuid : battleReportUnitInfo.BattleUnitGuid);
-			bool num = entityStatusPanel.ShouldBeShown(ref battleReportUnitInfo.StatusSummary);
-			if (num)
+			bool showStatus = entityStatusPanel.ShouldBeShown(ref battleReportUnitInfo.StatusSummary);
+			if (showStatus)
 			{
 				// Rebinds only when the target changes, so refreshing the same unit does not
 				// unbind it each time.
@@ -146,11 +146,11 @@ namespace Cyrotor.Mercury.UI
 			}
 			// When no status should show, an existing binding is dropped; IsBoundTo on Zero stands
 			// for not bound.
-			if (!num && !entityStatusPanel.IsBoundTo(SimulationEntityGUID.Zero))
+			if (!showStatus && !entityStatusPanel.IsBoundTo(SimulationEntityGUID.Zero))
 			{
 				entityStatusPanel.Unbind();
 			}
-			entityStatusPanel.UpdateVisibility(num);
+			entityStatusPanel.UpdateVisibility(showStatus);
 		}
 
 		private void CloseButton_LeftClick(IUIButton button)

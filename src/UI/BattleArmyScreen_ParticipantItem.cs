@@ -206,26 +206,26 @@ namespace Cyrotor.Mercury.UI
 				return;
 			}
 			// Number of rows, rounded up. The value is not read later in this method.
-			int num = currentUnitItems.Count / unitItemsTable.FixedLinesCount;
+			int rowCount = currentUnitItems.Count / unitItemsTable.FixedLinesCount;
 			if (currentUnitItems.Count % unitItemsTable.FixedLinesCount > 0)
 			{
-				num++;
+				rowCount++;
 			}
 			UITransform itemUITransform = dragDropWindow.DraggedItem.ItemUITransform;
-			float num2 = itemUITransform.X + itemUITransform.Width / 2f;
-			float num3 = itemUITransform.Y + itemUITransform.Height / 2f;
-			int num4 = Mathf.Clamp(Mathf.FloorToInt(num2 / itemUITransform.Width), 0, unitItemsTable.FixedLinesCount);
-			int num5 = Mathf.FloorToInt(num3 / itemUITransform.Height);
-			int num6 = num4 % unitItemsTable.FixedLinesCount + unitItemsTable.FixedLinesCount * num5;
-			if (draggedItemVirtualIndex != num6)
+			float centerX = itemUITransform.X + itemUITransform.Width / 2f;
+			float centerY = itemUITransform.Y + itemUITransform.Height / 2f;
+			int column = Mathf.Clamp(Mathf.FloorToInt(centerX / itemUITransform.Width), 0, unitItemsTable.FixedLinesCount);
+			int row = Mathf.FloorToInt(centerY / itemUITransform.Height);
+			int targetIndex = column % unitItemsTable.FixedLinesCount + unitItemsTable.FixedLinesCount * row;
+			if (draggedItemVirtualIndex != targetIndex)
 			{
 				// Clamped so a drop past the last item lands in the last slot rather than out of
 				// range.
-				num6 = Mathf.Clamp(num6, 0, draggedUnitItems.Count - 1);
+				targetIndex = Mathf.Clamp(targetIndex, 0, draggedUnitItems.Count - 1);
 				draggedUnitItems.RemoveAt(draggedItemVirtualIndex);
-				draggedUnitItems.Insert(num6, itemUITransform);
+				draggedUnitItems.Insert(targetIndex, itemUITransform);
 				RefreshUnitItemsAndGhostPosition();
-				draggedItemVirtualIndex = num6;
+				draggedItemVirtualIndex = targetIndex;
 			}
 		}
 
@@ -418,12 +418,12 @@ namespace Cyrotor.Mercury.UI
 			{
 				return 0f;
 			}
-			int num = count / unitItemsTable.FixedLinesCount;
+			int rowCount = count / unitItemsTable.FixedLinesCount;
 			if (count % unitItemsTable.FixedLinesCount > 0)
 			{
-				num++;
+				rowCount++;
 			}
-			return (float)num * currentUnitItems[0].UITransform.Height + (float)(num - 1) * unitItemsTable.VerticalSpacing + 2f * unitItemsTable.VerticalMargin;
+			return (float)rowCount * currentUnitItems[0].UITransform.Height + (float)(rowCount - 1) * unitItemsTable.VerticalSpacing + 2f * unitItemsTable.VerticalMargin;
 		}
 
 		private void ResetDragValues()
@@ -451,34 +451,34 @@ namespace Cyrotor.Mercury.UI
 		/// </summary>
 		private void RefreshUnitItemsAndGhostPosition()
 		{
-			UITransform uITransform = draggedItem.UITransform;
+			UITransform draggedItemTransform = draggedItem.UITransform;
 			float horizontalMargin = unitItemsTable.HorizontalMargin;
 			// The horizontal margin also serves as the column gap.
-			float num = unitItemsTable.HorizontalMargin;
+			float columnSpacing = unitItemsTable.HorizontalMargin;
 			float verticalMargin = unitItemsTable.VerticalMargin;
 			float verticalSpacing = unitItemsTable.VerticalSpacing;
-			float width = uITransform.Width;
-			float height = uITransform.Height;
-			bool flag = false;
+			float width = draggedItemTransform.Width;
+			float height = draggedItemTransform.Height;
+			bool isGhostPlaced = false;
 			int i = 0;
 			for (int count = draggedUnitItems.Count; i < count; i++)
 			{
-				float f = i % unitItemsTable.FixedLinesCount;
-				int num2 = Mathf.FloorToInt(i / unitItemsTable.FixedLinesCount);
-				float x = horizontalMargin + num * f + width * f;
-				float y = verticalMargin + verticalSpacing * (float)num2 + height * (float)num2;
+				float column = i % unitItemsTable.FixedLinesCount;
+				int row = Mathf.FloorToInt(i / unitItemsTable.FixedLinesCount);
+				float x = horizontalMargin + columnSpacing * column + width * column;
+				float y = verticalMargin + verticalSpacing * (float)row + height * (float)row;
 				Vector2 position = new Vector2(x, y);
-				if (draggedUnitItems[i] == uITransform)
+				if (draggedUnitItems[i] == draggedItemTransform)
 				{
 					draggedUnitItemGhost.Position2D = position;
-					flag = true;
+					isGhostPlaced = true;
 				}
 				else
 				{
 					draggedUnitItems[i].Position2D = position;
 				}
 			}
-			draggedUnitItemGhost.UITransform.VisibleSelf = flag;
+			draggedUnitItemGhost.UITransform.VisibleSelf = isGhostPlaced;
 		}
 
 		private UnitItem_DragArea GetHoveredUnitItem()
@@ -524,15 +524,15 @@ namespace Cyrotor.Mercury.UI
 			if (state)
 			{
 				float scrollviewPreferredHeight = GetScrollviewPreferredHeight();
-				IUIAnimationItem<float> uIAnimationItem = showUnitsAnimatorComponent.FindItem<float>(ItemIdentifiers.Height);
-				uIAnimationItem.Min = unitsScrollviewShowable.UITransform.Height;
-				uIAnimationItem.Max = scrollviewPreferredHeight;
+				IUIAnimationItem<float> showHeightAnimation = showUnitsAnimatorComponent.FindItem<float>(ItemIdentifiers.Height);
+				showHeightAnimation.Min = unitsScrollviewShowable.UITransform.Height;
+				showHeightAnimation.Max = scrollviewPreferredHeight;
 			}
 			else
 			{
-				IUIAnimationItem<float> uIAnimationItem2 = hideUnitsAnimatorComponent.FindItem<float>(ItemIdentifiers.Height);
-				uIAnimationItem2.Min = unitsScrollviewShowable.UITransform.Height;
-				uIAnimationItem2.Max = 0f;
+				IUIAnimationItem<float> hideHeightAnimation = hideUnitsAnimatorComponent.FindItem<float>(ItemIdentifiers.Height);
+				hideHeightAnimation.Min = unitsScrollviewShowable.UITransform.Height;
+				hideHeightAnimation.Max = 0f;
 			}
 			UpdateScrollviewVisibility(state);
 			RefreshExpandToggle();
@@ -545,13 +545,13 @@ namespace Cyrotor.Mercury.UI
 		private void FillBattleReportUnitInfos()
 		{
 			workingBattleReportUnitInfos.Clear();
-			int i = participantInfo.BattleReportUnitInfos?.Length ?? 0;
-			for (int j = 0; j < i; j++)
+			int unitInfoCount = participantInfo.BattleReportUnitInfos?.Length ?? 0;
+			for (int j = 0; j < unitInfoCount; j++)
 			{
-				ref BattleReportUnitInfo reference = ref participantInfo.BattleReportUnitInfos[j];
-				if (reference.UnitGuid.IsValid && reference.BattleUnitState != BattleUnitState.Dead && reference.BattleUnitState != BattleUnitState.MarkedForDeath)
+				ref BattleReportUnitInfo unitInfo = ref participantInfo.BattleReportUnitInfos[j];
+				if (unitInfo.UnitGuid.IsValid && unitInfo.BattleUnitState != BattleUnitState.Dead && unitInfo.BattleUnitState != BattleUnitState.MarkedForDeath)
 				{
-					workingBattleReportUnitInfos.Add(ref reference);
+					workingBattleReportUnitInfos.Add(ref unitInfo);
 				}
 			}
 		}
@@ -592,13 +592,13 @@ namespace Cyrotor.Mercury.UI
 
 		private FixedPoint GetWorkingInfosCombatStrength()
 		{
-			FixedPoint zero = FixedPoint.Zero;
+			FixedPoint combatStrength = FixedPoint.Zero;
 			int i = 0;
-			for (int num = workingBattleReportUnitInfos?.Length ?? 0; i < num; i++)
+			for (int unitInfoCount = workingBattleReportUnitInfos?.Length ?? 0; i < unitInfoCount; i++)
 			{
-				zero += workingBattleReportUnitInfos.Data[i].CombatStrength;
+				combatStrength += workingBattleReportUnitInfos.Data[i].CombatStrength;
 			}
-			return zero;
+			return combatStrength;
 		}
 
 		/// <summary>
@@ -609,38 +609,38 @@ namespace Cyrotor.Mercury.UI
 		/// </summary>
 		private void RefreshUnitItemsAndStyle()
 		{
-			int num = workingBattleReportUnitInfos?.Length ?? 0;
+			int unitInfoCount = workingBattleReportUnitInfos?.Length ?? 0;
 			int insertIndex = 0;
 			Helpers.PresentationUtils.MilitaryForce.GetDeployUnitInfo(battleArmyScreen.BattleScreen.PresentationBattle, ref participantInfo, out var showLockedSpawn, out var showDeploySpawn, out var deployUnitFailureFlags);
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < unitInfoCount; i++)
 			{
-				ref BattleReportUnitInfo reference = ref workingBattleReportUnitInfos.Data[i];
-				if (!reference.UnitGuid.IsValid)
+				ref BattleReportUnitInfo unitInfo = ref workingBattleReportUnitInfos.Data[i];
+				if (!unitInfo.UnitGuid.IsValid)
 				{
 					continue;
 				}
 				UnitItem_DragArea unitItem_DragArea = null;
-				int num2 = IndexOfUnitItem(reference.UnitGuid, insertIndex);
-				if (num2 >= 0)
+				int existingItemIndex = IndexOfUnitItem(unitInfo.UnitGuid, insertIndex);
+				if (existingItemIndex >= 0)
 				{
-					unitItem_DragArea = currentUnitItems[num2];
-					currentUnitItems[num2] = null;
-					RefreshUnitItem(unitItem_DragArea, ref reference, ref participantInfo, showLockedSpawn, showDeploySpawn, deployUnitFailureFlags);
+					unitItem_DragArea = currentUnitItems[existingItemIndex];
+					currentUnitItems[existingItemIndex] = null;
+					RefreshUnitItem(unitItem_DragArea, ref unitInfo, ref participantInfo, showLockedSpawn, showDeploySpawn, deployUnitFailureFlags);
 				}
 				else
 				{
 					unitItem_DragArea = unitItemsPool.GetOrCreateItem();
-					unitItem_DragArea.Bind(reference.EmpireIndex, reference.UnitGuid, reference.UnitDefinitionName);
+					unitItem_DragArea.Bind(unitInfo.EmpireIndex, unitInfo.UnitGuid, unitInfo.UnitDefinitionName);
 					unitItem_DragArea.SetDragDropContainer(UITransform);
-					RefreshUnitItem(unitItem_DragArea, ref reference, ref participantInfo, showLockedSpawn, showDeploySpawn, deployUnitFailureFlags);
+					RefreshUnitItem(unitItem_DragArea, ref unitInfo, ref participantInfo, showLockedSpawn, showDeploySpawn, deployUnitFailureFlags);
 				}
 				currentUnitItems.Insert(insertIndex++, unitItem_DragArea);
 			}
 			ReleaseUnitItems(insertIndex);
-			// Iterates num entries, which assumes every working info had a valid GUID.
+			// Iterates unitInfoCount entries, which assumes every working info had a valid GUID.
 			// FillBattleReportUnitInfos already filters invalid ones, so the item count equals
-			// num.
-			for (int j = 0; j < num; j++)
+			// unitInfoCount.
+			for (int j = 0; j < unitInfoCount; j++)
 			{
 				currentUnitItems[j].transform.SetSiblingIndex(j);
 				// Only the first slot gets the First tag; the rest are cleared so a reused item

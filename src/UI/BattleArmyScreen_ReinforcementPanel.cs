@@ -162,8 +162,8 @@ namespace Cyrotor.Mercury.UI
 			// Cleared first so entries from the previous refresh never carry over; a null
 			// participant list yields an empty result.
 			workingParticipantInfos.Clear();
-			int num = presentationBattleContender.Participants?.Count ?? 0;
-			for (int i = 0; i < num; i++)
+			int participantCount = presentationBattleContender.Participants?.Count ?? 0;
+			for (int i = 0; i < participantCount; i++)
 			{
 				PresentationParticipant presentationParticipant = presentationBattleContender.Participants[i];
 				if (!(presentationParticipant == null) && presentationParticipant.IsValidReinforcement(presentationBattle))
@@ -178,36 +178,36 @@ namespace Cyrotor.Mercury.UI
 			// The table is disabled while items are inserted and reordered so its layout isn't
 			// recomputed for every change.
 			participantItemsTable.enabled = false;
-			int num = workingParticipantInfos?.Length ?? 0;
-			int num2 = 0;
-			for (int i = 0; i < num; i++)
+			int participantCount = workingParticipantInfos?.Length ?? 0;
+			int insertIndex = 0;
+			for (int i = 0; i < participantCount; i++)
 			{
 				// Taken by ref so the struct is read from the list's storage without a copy.
-				ref ParticipantInfo readonlyItemRef = ref workingParticipantInfos.Data[i];
+				ref ParticipantInfo participantInfo = ref workingParticipantInfos.Data[i];
 				BattleArmyScreen_ParticipantItem battleArmyScreen_ParticipantItem = null;
-				// The search starts at num2 because slots below it already hold this pass's items;
+				// The search starts at insertIndex because slots below it already hold this pass's items;
 				// a match found above is nulled out so it cannot be claimed twice or released.
-				int num3 = IndexOfParticipantItem(readonlyItemRef.ParticipantGUID, num2);
-				if (num3 >= 0)
+				int existingItemIndex = IndexOfParticipantItem(participantInfo.ParticipantGUID, insertIndex);
+				if (existingItemIndex >= 0)
 				{
-					battleArmyScreen_ParticipantItem = currentParticipantItems[num3];
-					currentParticipantItems[num3] = null;
-					battleArmyScreen_ParticipantItem.Refresh(ref readonlyItemRef);
+					battleArmyScreen_ParticipantItem = currentParticipantItems[existingItemIndex];
+					currentParticipantItems[existingItemIndex] = null;
+					battleArmyScreen_ParticipantItem.Refresh(ref participantInfo);
 				}
 				else
 				{
 					battleArmyScreen_ParticipantItem = participantItemsPool.GetOrCreateItem();
-					battleArmyScreen_ParticipantItem.Bind(battleArmyScreen.BattleScreen.PresentationBattle.BattleGuid, ref readonlyItemRef);
+					battleArmyScreen_ParticipantItem.Bind(battleArmyScreen.BattleScreen.PresentationBattle.BattleGuid, ref participantInfo);
 				}
-				// Insert at num2 pushes leftover items from the last refresh to the back; for
+				// Insert at insertIndex pushes leftover items from the last refresh to the back; for
 				// example three kept items and two dropped ones leave the dropped pair after index
 				// 2, where ReleaseParticipantItems(3) frees them.
-				currentParticipantItems.Insert(num2++, battleArmyScreen_ParticipantItem);
+				currentParticipantItems.Insert(insertIndex++, battleArmyScreen_ParticipantItem);
 			}
-			ReleaseParticipantItems(num2);
-			// After the release the list holds exactly num items in data order, so sibling order
+			ReleaseParticipantItems(insertIndex);
+			// After the release the list holds exactly participantCount items in data order, so sibling order
 			// matches the participant order.
-			for (int k = 0; k < num; k++)
+			for (int k = 0; k < participantCount; k++)
 			{
 				currentParticipantItems[k].transform.SetSiblingIndex(k);
 			}
@@ -216,8 +216,8 @@ namespace Cyrotor.Mercury.UI
 
 		private int IndexOfParticipantItem(SimulationEntityGUID participantGUID, int startIndex = 0)
 		{
-			int num = currentParticipantItems.Count;
-			for (int i = startIndex; i < num; i++)
+			int itemCount = currentParticipantItems.Count;
+			for (int i = startIndex; i < itemCount; i++)
 			{
 				BattleArmyScreen_ParticipantItem battleArmyScreen_ParticipantItem = currentParticipantItems[i];
 				// Entries nulled during a refresh are skipped so a matched item is never returned
@@ -232,8 +232,8 @@ namespace Cyrotor.Mercury.UI
 
 		private void ReleaseParticipantItems(int startIndex = 0)
 		{
-			int num = currentParticipantItems.Count;
-			for (int i = startIndex; i < num; i++)
+			int itemCount = currentParticipantItems.Count;
+			for (int i = startIndex; i < itemCount; i++)
 			{
 				// Slots nulled during a refresh are skipped; only live items are unbound and
 				// returned to the pool.
@@ -244,7 +244,7 @@ namespace Cyrotor.Mercury.UI
 				}
 			}
 			// Trims from startIndex to the end, so a startIndex of 0 empties the list.
-			currentParticipantItems.RemoveRange(startIndex, num - startIndex);
+			currentParticipantItems.RemoveRange(startIndex, itemCount - startIndex);
 		}
 
 		private void RefreshBattleContenderActionToggle(BattleActionItem_ToggleWithSlider battleActionToggleWithSlider, PresentationBattle presentationBattle, ref PresentationBattleContender presentationBattleContender, UIBattleActionsType uiBattleActionsType, bool state, bool instant = false)

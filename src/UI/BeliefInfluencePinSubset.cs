@@ -47,10 +47,10 @@ public abstract class BeliefInfluencePinSubset : PinsSubset_Old<TerritoryBeliefI
 
     protected override bool PinMustBeShown(TerritoryBeliefInfo info, int index)
     {
-        ref TerritoryInfo reference = ref Snapshots.GameSnapshot.PresentationData.TerritoryInfo.Data[index];
+        ref TerritoryInfo territoryInfo = ref Snapshots.GameSnapshot.PresentationData.TerritoryInfo.Data[index];
         // An empire index of byte.MaxValue marks a territory with no owner, which never gets a
         // pin.
-        if (reference.EmpireIndex == byte.MaxValue)
+        if (territoryInfo.EmpireIndex == byte.MaxValue)
         {
             return false;
         }
@@ -59,8 +59,8 @@ public abstract class BeliefInfluencePinSubset : PinsSubset_Old<TerritoryBeliefI
         {
             // ExploredByEmpires is a bit mask with one bit per empire; for example, empire 3 tests
             // bit value 8.
-            int num = 1 << Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex;
-            if ((reference.ExploredByEmpires & num) == 0)
+            int localEmpireBit = 1 << Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex;
+            if ((territoryInfo.ExploredByEmpires & localEmpireBit) == 0)
             {
                 return false;
             }

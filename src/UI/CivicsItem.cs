@@ -181,19 +181,19 @@ namespace Cyrotor.Mercury.UI
 			if (civicsStatus == CivicStatuses.Enacted)
 			{
 				// Same rule as the title: an enacted civic must carry a valid choice index.
-				ref CivicChoiceInfo reference = ref choicesInfo[choiceIndex];
-				IdeologicalAxisUIMapper uIMapper = Utils.DataUtils.GetUIMapper<IdeologicalAxisUIMapper>(reference.ModifiedIdeologicalAxis);
-				if (uIMapper != null)
+				ref CivicChoiceInfo choiceInfo = ref choicesInfo[choiceIndex];
+				IdeologicalAxisUIMapper axisUIMapper = Utils.DataUtils.GetUIMapper<IdeologicalAxisUIMapper>(choiceInfo.ModifiedIdeologicalAxis);
+				if (axisUIMapper != null)
 				{
 					// The sign of the axis delta picks the side, so a negative delta shows the
 					// left icon and zero or positive the right one.
-					if (reference.ModifiedIdeologicalAxisDelta < 0)
+					if (choiceInfo.ModifiedIdeologicalAxisDelta < 0)
 					{
-						icon.Texture = uIMapper.LeftIcon;
+						icon.Texture = axisUIMapper.LeftIcon;
 					}
 					else
 					{
-						icon.Texture = uIMapper.RightIcon;
+						icon.Texture = axisUIMapper.RightIcon;
 					}
 					// Without an axis mapper the code falls through to the scope icon used for
 					// non-enacted civics.
@@ -207,7 +207,7 @@ namespace Cyrotor.Mercury.UI
 		{
 			// Only available civics with a failure flag are marked invalid; failures on other
 			// statuses are neither styled nor shown in the blip.
-			bool flag = civicsStatus == CivicStatuses.Available && actionFailure != CivicActionFailureFlag.None;
+			bool isInvalid = civicsStatus == CivicStatuses.Available && actionFailure != CivicActionFailureFlag.None;
 			// Tags are cleared every refresh so a tag from the previous status never lingers.
 			additionalTagListeners.ClearTags(apply: false, instant: false);
 			StaticString style = AdditionalTagPerStatus[(int)civicsStatus];
@@ -215,13 +215,13 @@ namespace Cyrotor.Mercury.UI
 			{
 				additionalTagListeners.AddTag(style, apply: false, instant: false);
 			}
-			if (flag)
+			if (isInvalid)
 			{
 				additionalTagListeners.AddTag(StyleAdditionalTagsIdentifiers.Invalid, apply: false, instant: false);
 			}
 			additionalTagListeners.ApplyTags(instant: false);
-			activateFailuresBlipTooltip.UITransform.VisibleSelf = flag;
-			if (flag)
+			activateFailuresBlipTooltip.UITransform.VisibleSelf = isInvalid;
+			if (isInvalid)
 			{
 				// The influence cost is appended as the parameter for the InsufficientInfluence
 				// message.
@@ -306,8 +306,8 @@ namespace Cyrotor.Mercury.UI
 				{
 					continue;
 				}
-				ref CulturalOsmosisEventInfo reference = ref Cyrotor.Mercury.Interop.Snapshots.CulturalOsmosisSnapshot.PresentationData.CulturalOsmosisEventInfo.Data[infoIndexFromEntityId_PresentationData];
-				if (reference.EventType != CulturalOsmosisEventInfo.Type.AdoptSocialPolicy || !(reference.ItemName == civicsDefinitionName))
+				ref CulturalOsmosisEventInfo osmosisEventInfo = ref Cyrotor.Mercury.Interop.Snapshots.CulturalOsmosisSnapshot.PresentationData.CulturalOsmosisEventInfo.Data[infoIndexFromEntityId_PresentationData];
+				if (osmosisEventInfo.EventType != CulturalOsmosisEventInfo.Type.AdoptSocialPolicy || !(osmosisEventInfo.ItemName == civicsDefinitionName))
 				{
 					continue;
 				}
