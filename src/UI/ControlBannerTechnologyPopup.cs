@@ -83,8 +83,8 @@ namespace Cyrotor.Mercury.UI
 			yield return DoReserveTechnologyItems();
 			Snapshots.GameSnapshot.PresentationDataChanged += Dirtyfy;
 			Snapshots.TechnologyScreenSnapshot.PresentationDataChanged += Dirtyfy;
-			ref EmpireInfo reference = ref Utils.GameUtils.GetCurrentEmpireInfo();
-			empireScienceNetTooltipTarget.EmpireGUID = reference.SimulationEntityGuid;
+			ref EmpireInfo empireInfo = ref Utils.GameUtils.GetCurrentEmpireInfo();
+			empireScienceNetTooltipTarget.EmpireGUID = empireInfo.SimulationEntityGuid;
 		}
 
 		public override void OnPresentationShuttingDown()
@@ -213,8 +213,8 @@ namespace Cyrotor.Mercury.UI
 			}
 			TechnologyInfo[] technologyInfo = Snapshots.TechnologyScreenSnapshot.PresentationData.TechnologyInfo;
 			int i = 0;
-			int num = technologyInfo.Length;
-			while (i < num)
+			int technologyCount = technologyInfo.Length;
+			while (i < technologyCount)
 			{
 				if (IsListed(ref technologyInfo[i]))
 				{
@@ -258,7 +258,7 @@ namespace Cyrotor.Mercury.UI
 
 		private void RefreshCurrentTechnology(ref TechnologyInfo currentTechnology, bool instant)
 		{
-			bool flag = !StaticString.IsNullOrEmpty(currentTechnology.TechnologyDefinitionName);
+			bool hasCurrentTechnology = !StaticString.IsNullOrEmpty(currentTechnology.TechnologyDefinitionName);
 			// When the current technology changes, the item is rebound and the animation reset to
 			// its midpoint, so the following Play or snap starts from a neutral point. With flag
 			// false the item stays unbound and the popup shows the empty label instead.
@@ -266,13 +266,13 @@ namespace Cyrotor.Mercury.UI
 			{
 				currentTechnologyItem.Unbind();
 				currentTechnologyShowAnimation.ResetAtRatio(0.5f);
-				if (flag)
+				if (hasCurrentTechnology)
 				{
 					currentTechnologyItem.Bind(ref currentTechnology);
 					currentTechnologyItem.Refresh(ref currentTechnology, refreshCost: true);
 				}
 			}
-			else if (flag)
+			else if (hasCurrentTechnology)
 			{
 				currentTechnologyItem.Refresh(ref currentTechnology, Visibility != VisibilityState.Visible);
 			}
@@ -280,13 +280,13 @@ namespace Cyrotor.Mercury.UI
 			{
 				// Snaps to fully shown when a technology is being researched and to fully hidden
 				// when none is.
-				currentTechnologyShowAnimation.ResetAtRatio(flag ? 1f : 0f);
+				currentTechnologyShowAnimation.ResetAtRatio(hasCurrentTechnology ? 1f : 0f);
 			}
 			else
 			{
 				// Playing reversed hides the current technology group when nothing is being
 				// researched.
-				currentTechnologyShowAnimation.IsReversed = !flag;
+				currentTechnologyShowAnimation.IsReversed = !hasCurrentTechnology;
 				currentTechnologyShowAnimation.Play();
 			}
 			// Reads the item's own binding rather than flag, so an unbound item can never be
@@ -296,48 +296,48 @@ namespace Cyrotor.Mercury.UI
 
 		private void RefreshAvailableTechnologies(TechnologyInfo[] allTechnologyInfo)
 		{
-			int num = 0;
+			int insertIndex = 0;
 			int i = 0;
 			int technologyInfoCount = Snapshots.TechnologyScreenSnapshot.PresentationData.TechnologyInfo.Length;
 			for (; i < technologyInfoCount; i++)
 			{
-				ref TechnologyInfo reference = ref Snapshots.TechnologyScreenSnapshot.PresentationData.TechnologyInfo[i];
-				if (!IsListed(ref reference))
+				ref TechnologyInfo technologyInfo = ref Snapshots.TechnologyScreenSnapshot.PresentationData.TechnologyInfo[i];
+				if (!IsListed(ref technologyInfo))
 				{
 					continue;
 				}
 				ControlBannerTechnologyPopup_TechnologyItem controlBannerTechnologyPopup_TechnologyItem = null;
-				// Searching only from num onward skips items already placed this refresh, so each
+				// Searching only from insertIndex onward skips items already placed this refresh, so each
 				// technology claims at most one previously shown item and keeps its binding
 				// instead of being rebound.
-				int num2 = IndexOfTechnologyItem(reference.TechnologyDefinitionName, num);
-				if (num2 >= 0)
+				int existingItemIndex = IndexOfTechnologyItem(technologyInfo.TechnologyDefinitionName, insertIndex);
+				if (existingItemIndex >= 0)
 				{
-					controlBannerTechnologyPopup_TechnologyItem = currentAvailableTechnologyItems[num2];
+					controlBannerTechnologyPopup_TechnologyItem = currentAvailableTechnologyItems[existingItemIndex];
 					// The vacated slot is nulled so ReleaseTechnologyItems leaves this item alone;
 					// without it the item would go back to the pool while still being shown.
-					currentAvailableTechnologyItems[num2] = null;
+					currentAvailableTechnologyItems[existingItemIndex] = null;
 				}
 				else
 				{
 					controlBannerTechnologyPopup_TechnologyItem = availableTechnologyItemPool.GetOrCreateItem();
-					controlBannerTechnologyPopup_TechnologyItem.Bind(ref reference);
+					controlBannerTechnologyPopup_TechnologyItem.Bind(ref technologyInfo);
 					controlBannerTechnologyPopup_TechnologyItem.UITransform.VisibleSelf = true;
 				}
-				controlBannerTechnologyPopup_TechnologyItem.Refresh(ref reference, refreshCost: true);
+				controlBannerTechnologyPopup_TechnologyItem.Refresh(ref technologyInfo, refreshCost: true);
 				controlBannerTechnologyPopup_TechnologyItem.UITransform.InteractiveSelf = true;
 				// Items reused from the list were nulled in place and kept items are inserted at
-				// the front, so after the loop the first num entries hold this refresh's items and
-				// everything past num is old leftovers or nulls.
-				currentAvailableTechnologyItems.Insert(num++, controlBannerTechnologyPopup_TechnologyItem);
+				// the front, so after the loop the first insertIndex entries hold this refresh's items and
+				// everything past insertIndex is old leftovers or nulls.
+				currentAvailableTechnologyItems.Insert(insertIndex++, controlBannerTechnologyPopup_TechnologyItem);
 			}
-			// Releases every item past the first num, that is, technologies no longer listed, then
-			// trims the list so its count equals num.
-			ReleaseTechnologyItems(num);
+			// Releases every item past the first insertIndex, that is, technologies no longer listed, then
+			// trims the list so its count equals insertIndex.
+			ReleaseTechnologyItems(insertIndex);
 			// Sorting runs after the trim so only live items are ordered; the sibling index loop
 			// then makes the layout follow the sorted list.
 			currentAvailableTechnologyItems.Sort(ControlBannerTechnologyPopup_TechnologyItem.CompareTechnologies);
-			for (int j = 0; j < num; j++)
+			for (int j = 0; j < insertIndex; j++)
 			{
 				currentAvailableTechnologyItems[j].transform.SetSiblingIndex(j);
 			}
@@ -345,9 +345,9 @@ namespace Cyrotor.Mercury.UI
 
 		private int IndexOfTechnologyItem(StaticString definitionName, int startingIndex = 0)
 		{
-			int num = currentAvailableTechnologyItems.Count;
+			int itemCount = currentAvailableTechnologyItems.Count;
 			int i = startingIndex;
-			while (i < num)
+			while (i < itemCount)
 			{
 				ControlBannerTechnologyPopup_TechnologyItem controlBannerTechnologyPopup_TechnologyItem = currentAvailableTechnologyItems[i];
 				if (!(controlBannerTechnologyPopup_TechnologyItem == null) && !(controlBannerTechnologyPopup_TechnologyItem.TechnologyDefinitionName != definitionName))
@@ -361,8 +361,8 @@ namespace Cyrotor.Mercury.UI
 
 		private void ReleaseTechnologyItems(int startingIndex = 0)
 		{
-			int num = currentAvailableTechnologyItems.Count;
-			for (int i = startingIndex; i < num; i++)
+			int itemCount = currentAvailableTechnologyItems.Count;
+			for (int i = startingIndex; i < itemCount; i++)
 			{
 				ControlBannerTechnologyPopup_TechnologyItem controlBannerTechnologyPopup_TechnologyItem = currentAvailableTechnologyItems[i];
 				if (controlBannerTechnologyPopup_TechnologyItem != null)
@@ -372,7 +372,7 @@ namespace Cyrotor.Mercury.UI
 					availableTechnologyItemPool.ReleaseItem(controlBannerTechnologyPopup_TechnologyItem);
 				}
 			}
-			currentAvailableTechnologyItems.RemoveRange(startingIndex, num - startingIndex);
+			currentAvailableTechnologyItems.RemoveRange(startingIndex, itemCount - startingIndex);
 		}
 
 		private void RefreshStampTags(ref EmpireInfo empireInfo)
@@ -406,35 +406,35 @@ namespace Cyrotor.Mercury.UI
 			{
 				int index = Snapshots.TechnologyScreenSnapshot.PresentationData.IndexOfTechnologyInfo(technologyName);
 				// Assumes the name is found in the snapshot; a negative index would throw here.
-				ref TechnologyInfo reference = ref Snapshots.TechnologyScreenSnapshot.PresentationData.TechnologyInfo[index];
+				ref TechnologyInfo technologyInfo = ref Snapshots.TechnologyScreenSnapshot.PresentationData.TechnologyInfo[index];
 				// A technology already queued behind the front is moved to index 0; one not queued
 				// yet is enqueued to start now.
-				if (reference.IndexInQueue > 0)
+				if (technologyInfo.IndexInQueue > 0)
 				{
-					OrderMoveTechnologyInQueue order2 = new OrderMoveTechnologyInQueue
+					OrderMoveTechnologyInQueue moveOrder = new OrderMoveTechnologyInQueue
 					{
-						FromTechnologyIndex = reference.IndexInQueue,
+						FromTechnologyIndex = technologyInfo.IndexInQueue,
 						ToTechnologyIndex = 0
 					};
-					Sandbox.SandboxManager.PostOrder(order2);
+					Sandbox.SandboxManager.PostOrder(moveOrder);
 				}
 				else
 				{
-					OrderEnqueueTechnology order3 = new OrderEnqueueTechnology
+					OrderEnqueueTechnology enqueueOrder = new OrderEnqueueTechnology
 					{
 						TechnologyName = technologyName,
 						EnqueuePosition = EnqueuePosition.Now
 					};
-					Sandbox.SandboxManager.PostOrder(order3);
+					Sandbox.SandboxManager.PostOrder(enqueueOrder);
 				}
 			}
 			else
 			{
-				OrderRemoveTechnologyByName order4 = new OrderRemoveTechnologyByName
+				OrderRemoveTechnologyByName removeOrder = new OrderRemoveTechnologyByName
 				{
 					TechnologyName = technologyName
 				};
-				Sandbox.SandboxManager.PostOrder(order4);
+				Sandbox.SandboxManager.PostOrder(removeOrder);
 			}
 			// Interaction stays off until the next Refresh sets InteractiveSelf again, which
 			// blocks repeat clicks while the posted order is pending. In god mode the early return

@@ -28,15 +28,15 @@ namespace Cyrotor.Mercury.UI
 			grievancesGroup = group;
 			DiplomaticScreen_GrievanceActionItem[] componentsInChildren = actionItemsGroup.GetComponentsInChildren<DiplomaticScreen_GrievanceActionItem>();
 
-			int num = componentsInChildren.Length;
-			int num2 = 0;
+			int childCount = componentsInChildren.Length;
+			int reusedChildCount = 0;
 
-			// num2 advances only when a child is reused, so with one existing child the renounce
+			// reusedChildCount advances only when a child is reused, so with one existing child the renounce
 			// item is instantiated fresh.
-			createDemandActionItem = (num2 < num) ? componentsInChildren[num2++] : actionItemsGroup.InstantiateChild(actionItemSample.transform).GetComponent<DiplomaticScreen_GrievanceActionItem>();
+			createDemandActionItem = (reusedChildCount < childCount) ? componentsInChildren[reusedChildCount++] : actionItemsGroup.InstantiateChild(actionItemSample.transform).GetComponent<DiplomaticScreen_GrievanceActionItem>();
 			createDemandActionItem.Bind(DiplomaticGrievanceAction.CreateDemand);
 
-			renounceActionItem = (num2 < num) ? componentsInChildren[num2++] : actionItemsGroup.InstantiateChild(actionItemSample.transform).GetComponent<DiplomaticScreen_GrievanceActionItem>();
+			renounceActionItem = (reusedChildCount < childCount) ? componentsInChildren[reusedChildCount++] : actionItemsGroup.InstantiateChild(actionItemSample.transform).GetComponent<DiplomaticScreen_GrievanceActionItem>();
 			renounceActionItem.Bind(DiplomaticGrievanceAction.Renounce);
 
 			// Refresh indexes GrievanceActionInfo by each item's bound action, so every item here
@@ -46,8 +46,8 @@ namespace Cyrotor.Mercury.UI
 				createDemandActionItem,
 				renounceActionItem,
 			};
-			int num3 = allActionItems.Length;
-			for (int i = 0; i < num3; i++)
+			int actionItemCount = allActionItems.Length;
+			for (int i = 0; i < actionItemCount; i++)
 			{
 				allActionItems[i].OnClick += Action_OnClick;
 			}
@@ -59,8 +59,8 @@ namespace Cyrotor.Mercury.UI
 		/// </summary>
 		public void PreUnload()
 		{
-			int num = allActionItems?.Length ?? 0;
-			for (int i = 0; i < num; i++)
+			int actionItemCount = allActionItems?.Length ?? 0;
+			for (int i = 0; i < actionItemCount; i++)
 			{
 				allActionItems[i].OnClick -= Action_OnClick;
 			}
@@ -166,13 +166,13 @@ namespace Cyrotor.Mercury.UI
 		{
 			// This index comes from the local available grievances, not the raw grievance index,
 			// and is passed to every action item.
-			int num = relationDetails.IndexOfLocalAvailableGrievance(grievanceIndex);
-			int num2 = allActionItems?.Length ?? 0;
-			for (int i = 0; i < num2; i++)
+			int localGrievanceIndex = relationDetails.IndexOfLocalAvailableGrievance(grievanceIndex);
+			int actionItemCount = allActionItems?.Length ?? 0;
+			for (int i = 0; i < actionItemCount; i++)
 			{
-				int num3 = (int)allActionItems[i].DiplomaticGrievanceAction;
-				ref DiplomaticGrievanceActionInfo grievanceActionInfo = ref relationDetails.GrievanceActionInfo[num3];
-				allActionItems[i].Refresh(ref grievanceActionInfo, num);
+				int actionIndex = (int)allActionItems[i].DiplomaticGrievanceAction;
+				ref DiplomaticGrievanceActionInfo grievanceActionInfo = ref relationDetails.GrievanceActionInfo[actionIndex];
+				allActionItems[i].Refresh(ref grievanceActionInfo, localGrievanceIndex);
 			}
 		}
 
@@ -301,14 +301,14 @@ namespace Cyrotor.Mercury.UI
 		/// </summary>
 		private void RefreshCycling(int itemsCount, int itemIndex)
 		{
-			bool flag = itemsCount > 1;
-			nextCycleButton.UITransform.VisibleSelf = flag;
-			previousCycleButton.UITransform.VisibleSelf = flag;
-			if (flag)
+			bool canCycle = itemsCount > 1;
+			nextCycleButton.UITransform.VisibleSelf = canCycle;
+			previousCycleButton.UITransform.VisibleSelf = canCycle;
+			if (canCycle)
 			{
 				cycleLabel.Text = Utils.FormatUtils.FormatRatio(itemIndex + 1, itemsCount);
 			}
-			cycleLabel.enabled = flag;
+			cycleLabel.enabled = canCycle;
 		}
 
 		/// <summary>

@@ -51,10 +51,10 @@ namespace Cyrotor.Mercury.UI
 			actionIndex = index;
 			// The flag means the viewing empire started the action; the target is then the other
 			// empire, otherwise the viewing empire itself.
-			bool flag = currentEmpireIndex == entry.InitiatorEmpireIndex;
+			bool isLocalEmpireInitiator = currentEmpireIndex == entry.InitiatorEmpireIndex;
 			int initiatorEmpireIndex = entry.InitiatorEmpireIndex;
-			int targetEmpireIndex = (flag ? otherEmpireIndex : currentEmpireIndex);
-			actionLabel.Text = GetLogText(initiatorEmpireIndex, targetEmpireIndex, flag, ref entry);
+			int targetEmpireIndex = (isLocalEmpireInitiator ? otherEmpireIndex : currentEmpireIndex);
+			actionLabel.Text = GetLogText(initiatorEmpireIndex, targetEmpireIndex, isLocalEmpireInitiator, ref entry);
 			// A row with empty text is hidden; the filters below return empty text for entries
 			// that only make sense from one side, and turn grouping ignores hidden rows.
 			UITransform.VisibleSelf = !string.IsNullOrEmpty(actionLabel.Text);
@@ -86,10 +86,10 @@ namespace Cyrotor.Mercury.UI
 			{
 				return -1;
 			}
-			int num = lhs.Turn.CompareTo(rhs.Turn);
-			if (num != 0)
+			int turnComparison = lhs.Turn.CompareTo(rhs.Turn);
+			if (turnComparison != 0)
 			{
-				return num;
+				return turnComparison;
 			}
 			return lhs.actionIndex.CompareTo(rhs.actionIndex);
 		}
@@ -104,48 +104,48 @@ namespace Cyrotor.Mercury.UI
 				GameUtils.StringBuilder.AppendInNewLine(string.Format("[{0}] {1} from Empire {2} at turn {3}:", actionIndex, entry.LogEntryType, entry.InitiatorEmpireIndex, entry.TurnNumber));
 				// Only Influence entries print the influence type by name; other types print its
 				// raw integer.
-				string value2 = ((entry.LogEntryType == DiplomaticLogEntryType.Influence) ? entry.InfluenceType.ToString() : ((int)entry.InfluenceType).ToString());
-				string text;
+				string influenceTypeText = ((entry.LogEntryType == DiplomaticLogEntryType.Influence) ? entry.InfluenceType.ToString() : ((int)entry.InfluenceType).ToString());
+				string parameterText;
 				if (entry.LogEntryType == DiplomaticLogEntryType.Resource)
 				{
 					ResourceType resourceType = (ResourceType)entry.DiplomaticParameter;
-					UIMapper uIMapper = GameUtils.Resources.GetUIMapper(resourceType);
-					text = ((uIMapper != null) ? (uIMapper.Symbol + " " + TextUtils.Localize(uIMapper.Title)) : resourceType.ToString());
+					UIMapper resourceUIMapper = GameUtils.Resources.GetUIMapper(resourceType);
+					parameterText = ((resourceUIMapper != null) ? (resourceUIMapper.Symbol + " " + TextUtils.Localize(resourceUIMapper.Title)) : resourceType.ToString());
 				}
 				else if (entry.LogEntryType == DiplomaticLogEntryType.DiplomaticAction)
 				{
-					text = ((DiplomaticAction)entry.DiplomaticParameter).ToString();
+					parameterText = ((DiplomaticAction)entry.DiplomaticParameter).ToString();
 				}
 				else if (entry.LogEntryType == DiplomaticLogEntryType.AIMood)
 				{
-					text = ((AIMoodMessage)entry.DiplomaticParameter).ToString();
+					parameterText = ((AIMoodMessage)entry.DiplomaticParameter).ToString();
 				}
 				else
 				{
-					text = entry.DiplomaticParameter.ToString();
+					parameterText = entry.DiplomaticParameter.ToString();
 				}
-				GameUtils.StringBuilder.AppendInNewLine(string.Format("{0} | {1} | {2}", text, entry.SecondaryParameter, value2));
+				GameUtils.StringBuilder.AppendInNewLine(string.Format("{0} | {1} | {2}", parameterText, entry.SecondaryParameter, influenceTypeText));
 				return TextUtils.DebugInfoText(GameUtils.StringBuilder.ToString());
 			}
-			string empireName = GameUtils.GetEmpireName(initiatorEmpireIndex, EmpireColor.Local);
-			string empireName2 = GameUtils.GetEmpireName(targetEmpireIndex, EmpireColor.Local);
+			string initiatorEmpireName = GameUtils.GetEmpireName(initiatorEmpireIndex, EmpireColor.Local);
+			string targetEmpireName = GameUtils.GetEmpireName(targetEmpireIndex, EmpireColor.Local);
 			DiplomaticLogEntryType logEntryType = entry.LogEntryType;
 			switch (logEntryType)
 			{
 			case DiplomaticLogEntryType.DiplomaticAction:
-				return GetDiplomaticTransactionText(isLocalEmpireSource, ref entry, empireName, empireName2);
+				return GetDiplomaticTransactionText(isLocalEmpireSource, ref entry, initiatorEmpireName, targetEmpireName);
 			case DiplomaticLogEntryType.Resource:
-				return GetResourceTradeText(ref entry, empireName, empireName2);
+				return GetResourceTradeText(ref entry, initiatorEmpireName, targetEmpireName);
 			case DiplomaticLogEntryType.AIMood:
-				return GetMoodMessageText(isLocalEmpireSource, ref entry, empireName);
+				return GetMoodMessageText(isLocalEmpireSource, ref entry, initiatorEmpireName);
 			case DiplomaticLogEntryType.Influence:
-				return GetInfluenceEventText(isLocalEmpireSource, ref entry, empireName, empireName2);
+				return GetInfluenceEventText(isLocalEmpireSource, ref entry, initiatorEmpireName, targetEmpireName);
 			}
 			// Any log type not covered above is logged and shown as error text, which keeps the
 			// row visible.
-			string text2 = $"Unhandled enum '{entry.LogEntryType.GetType()}' value: '{entry.LogEntryType}' ";
-			Diagnostics.LogError(text2);
-			return TextUtils.ErrorText(text2);
+			string errorMessage = $"Unhandled enum '{entry.LogEntryType.GetType()}' value: '{entry.LogEntryType}' ";
+			Diagnostics.LogError(errorMessage);
+			return TextUtils.ErrorText(errorMessage);
 		}
 
 		private string GetDiplomaticTransactionText(bool isLocalEmpireSource, ref DiplomaticLogEntry entry, string initiatorName, string targetName)
@@ -154,9 +154,9 @@ namespace Cyrotor.Mercury.UI
 			// value is visible in the list.
 			if (!Enum.IsDefined(typeof(DiplomaticAction), entry.DiplomaticParameter))
 			{
-				string text = $"Enum type '{"DiplomaticAction"}' have no value for '{entry.DiplomaticParameter}'.";
-				Diagnostics.LogError(text);
-				return TextUtils.ErrorText(text);
+				string errorMessage = $"Enum type '{"DiplomaticAction"}' have no value for '{entry.DiplomaticParameter}'.";
+				Diagnostics.LogError(errorMessage);
+				return TextUtils.ErrorText(errorMessage);
 			}
 			DiplomaticAction diplomaticAction = (DiplomaticAction)entry.DiplomaticParameter;
 			if (!DataUtils.EnumUIMappers.TryGetEnumUIMapper<DiplomaticActionUIMapper>(diplomaticAction, out var uiMapper))
@@ -164,7 +164,7 @@ namespace Cyrotor.Mercury.UI
 				// Actions without a UI mapper produce empty text and so hide the row.
 				return string.Empty;
 			}
-			string text2 = string.Empty;
+			string detailText = string.Empty;
 			switch (diplomaticAction)
 			{
 			case DiplomaticAction.PEACEFUL_CONTACT:
@@ -185,9 +185,9 @@ namespace Cyrotor.Mercury.UI
 			{
 				// For treaty actions the secondary parameter holds the treaty type; for agreement
 				// actions below it holds the agreement category.
-				TreatyType enumValue = (TreatyType)entry.SecondaryParameter;
-				DiplomaticTreatyTypeUIMapper enumUIMapper2 = DataUtils.EnumUIMappers.GetEnumUIMapper<DiplomaticTreatyTypeUIMapper>(enumValue);
-				text2 = ((enumUIMapper2 != null) ? TextUtils.Localize(enumUIMapper2.Title) : TextUtils.ErrorText($"Treaty {enumValue}"));
+				TreatyType treatyType = (TreatyType)entry.SecondaryParameter;
+				DiplomaticTreatyTypeUIMapper treatyUIMapper = DataUtils.EnumUIMappers.GetEnumUIMapper<DiplomaticTreatyTypeUIMapper>(treatyType);
+				detailText = ((treatyUIMapper != null) ? TextUtils.Localize(treatyUIMapper.Title) : TextUtils.ErrorText($"Treaty {treatyType}"));
 				break;
 			}
 			case DiplomaticAction.PROPOSE_AGREEMENT:
@@ -203,17 +203,17 @@ namespace Cyrotor.Mercury.UI
 			case DiplomaticAction.COUNTER_PROPOSAL_3:
 			case DiplomaticAction.COUNTER_PROPOSAL_4:
 			{
-				AgreementCategory enumValue2 = (AgreementCategory)entry.SecondaryParameter;
-				DiplomaticAgreementCategoryUIMapper enumUIMapper = DataUtils.EnumUIMappers.GetEnumUIMapper<DiplomaticAgreementCategoryUIMapper>(enumValue2);
-				text2 = ((enumUIMapper != null) ? TextUtils.Localize(enumUIMapper.Title) : TextUtils.ErrorText($"Agreement {enumValue2}"));
+				AgreementCategory agreementCategory = (AgreementCategory)entry.SecondaryParameter;
+				DiplomaticAgreementCategoryUIMapper agreementUIMapper = DataUtils.EnumUIMappers.GetEnumUIMapper<DiplomaticAgreementCategoryUIMapper>(agreementCategory);
+				detailText = ((agreementUIMapper != null) ? TextUtils.Localize(agreementUIMapper.Title) : TextUtils.ErrorText($"Agreement {agreementCategory}"));
 				break;
 			}
 			}
 			// The localized title receives the treaty or agreement name as a third argument only
 			// when one was resolved.
-			if (!string.IsNullOrEmpty(text2))
+			if (!string.IsNullOrEmpty(detailText))
 			{
-				return TextUtils.Localize(uiMapper.LogTitle, initiatorName, targetName, text2);
+				return TextUtils.Localize(uiMapper.LogTitle, initiatorName, targetName, detailText);
 			}
 			return TextUtils.Localize(uiMapper.LogTitle, initiatorName, targetName);
 		}
@@ -227,11 +227,11 @@ namespace Cyrotor.Mercury.UI
 				Diagnostics.LogError($"Enum type '{"ResourceType"}' have no value for '{entry.DiplomaticParameter}'.");
 			}
 			ResourceType resourceType = (ResourceType)entry.DiplomaticParameter;
-			UIMapper uIMapper = GameUtils.Resources.GetUIMapper(resourceType);
-			string text = ((uIMapper != null) ? (uIMapper.Symbol + " " + TextUtils.Localize(uIMapper.Title)) : TextUtils.ErrorText($"Resource {resourceType}"));
+			UIMapper resourceUIMapper = GameUtils.Resources.GetUIMapper(resourceType);
+			string resourceText = ((resourceUIMapper != null) ? (resourceUIMapper.Symbol + " " + TextUtils.Localize(resourceUIMapper.Title)) : TextUtils.ErrorText($"Resource {resourceType}"));
 			// Argument order is initiator, resource, target, unlike the other titles which pass
 			// both names first.
-			return TextUtils.Localize("%DiplomaticHistoryResourceTradeTitle", initiatorName, text, targetName);
+			return TextUtils.Localize("%DiplomaticHistoryResourceTradeTitle", initiatorName, resourceText, targetName);
 		}
 
 		private string GetMoodMessageText(bool isLocalEmpireSource, ref DiplomaticLogEntry entry, string initiatorName)
@@ -384,20 +384,20 @@ namespace Cyrotor.Mercury.UI
 		public void Refresh(bool force = false, bool withFadeInAnimation = true)
 		{
 			ref DiplomaticRelationDetailInfo relationDetails = ref Snapshots.DiplomaticCursorSnapshot.PresentationData.RelationDetails;
-			int num = relationDetails.DiplomaticLogEntries?.Length ?? 0;
-			int num2 = 0;
+			int entryCount = relationDetails.DiplomaticLogEntries?.Length ?? 0;
+			int bindStartIndex = 0;
 			// Skips rebinding only when the same empire pair is shown and the log length is
 			// unchanged; then the loop starts at the end and binds nothing. Any other change, or
 			// force, rebinds from index 0.
-			if (!force && currentEmpireIndex == relationDetails.LocalEmpireIndex && otherEmpireIndex == relationDetails.OtherEmpireIndex && previousActionEntriesCount == num)
+			if (!force && currentEmpireIndex == relationDetails.LocalEmpireIndex && otherEmpireIndex == relationDetails.OtherEmpireIndex && previousActionEntriesCount == entryCount)
 			{
-				num2 = previousActionEntriesCount;
+				bindStartIndex = previousActionEntriesCount;
 			}
-			BindActionEntries(num2, ref relationDetails);
+			BindActionEntries(bindStartIndex, ref relationDetails);
 			AddTurnEntries();
 			currentEmpireIndex = relationDetails.LocalEmpireIndex;
 			otherEmpireIndex = relationDetails.OtherEmpireIndex;
-			previousActionEntriesCount = num;
+			previousActionEntriesCount = entryCount;
 		}
 
 		protected override void Load()
@@ -454,9 +454,9 @@ namespace Cyrotor.Mercury.UI
 		private void BindActionEntries(int startingIndex, ref DiplomaticRelationDetailInfo relationInfo)
 		{
 			ListOfStruct<DiplomaticLogEntry> diplomaticLogEntries = relationInfo.DiplomaticLogEntries;
-			int num = diplomaticLogEntries?.Length ?? 0;
-			int num2 = startingIndex;
-			for (int i = startingIndex; i < num; i++)
+			int entryCount = diplomaticLogEntries?.Length ?? 0;
+			int boundEntryCount = startingIndex;
+			for (int i = startingIndex; i < entryCount; i++)
 			{
 				ref DiplomaticLogEntry entry = ref diplomaticLogEntries.Data[i];
 				DiplomaticScreen_HistoryEntryAction diplomaticScreen_HistoryEntryAction;
@@ -472,50 +472,50 @@ namespace Cyrotor.Mercury.UI
 					allEntryActions.Add(diplomaticScreen_HistoryEntryAction);
 				}
 				diplomaticScreen_HistoryEntryAction.Bind(relationInfo.LocalEmpireIndex, relationInfo.OtherEmpireIndex, ref entry, i);
-				num2++;
+				boundEntryCount++;
 			}
 			// Entries beyond the current log length are released, so a shorter log after a change
 			// of empire pair leaves no stale rows.
-			ReleaseActionEntries(num2);
+			ReleaseActionEntries(boundEntryCount);
 		}
 
 		private void AddTurnEntries()
 		{
 			int count = allEntryActions.Count;
-			int num = ((count > 0) ? allEntryActions.Data[0].Turn : 0);
+			int groupTurn = ((count > 0) ? allEntryActions.Data[0].Turn : 0);
 			int numberOfTurnEntries = 0;
-			DiplomaticScreen_HistoryEntryAction diplomaticScreen_HistoryEntryAction = null;
+			DiplomaticScreen_HistoryEntryAction previousVisibleEntry = null;
 			for (int i = 0; i < count; i++)
 			{
-				DiplomaticScreen_HistoryEntryAction diplomaticScreen_HistoryEntryAction2 = allEntryActions.Data[i];
-				if (!diplomaticScreen_HistoryEntryAction2.UITransform.VisibleSelf)
+				DiplomaticScreen_HistoryEntryAction entryAction = allEntryActions.Data[i];
+				if (!entryAction.UITransform.VisibleSelf)
 				{
 					continue;
 				}
 				// A turn header is emitted only when the turn changes after at least one visible
 				// entry, and it labels the turn just finished, not the new one. Entries hidden by
 				// empty text are skipped, so they never open or close a turn group.
-				if (num != diplomaticScreen_HistoryEntryAction2.Turn && diplomaticScreen_HistoryEntryAction != null)
+				if (groupTurn != entryAction.Turn && previousVisibleEntry != null)
 				{
-					Transform transform = AddTurnEntry(num, ref numberOfTurnEntries).transform;
-					num = diplomaticScreen_HistoryEntryAction2.Turn;
-					int siblingIndex = transform.GetSiblingIndex();
-					int siblingIndex2 = diplomaticScreen_HistoryEntryAction2.transform.GetSiblingIndex();
+					Transform transform = AddTurnEntry(groupTurn, ref numberOfTurnEntries).transform;
+					groupTurn = entryAction.Turn;
+					int headerSiblingIndex = transform.GetSiblingIndex();
+					int entrySiblingIndex = entryAction.transform.GetSiblingIndex();
 					// Moves the header to sit directly before the first entry of the next turn.
 					// When the header is currently above that entry, removing it shifts the entry
-					// up by one, hence siblingIndex2 - 1; e.g. header at 3 and entry at 7 puts the
+					// up by one, hence entrySiblingIndex - 1; e.g. header at 3 and entry at 7 puts the
 					// header at 6.
-					transform.SetSiblingIndex((siblingIndex < siblingIndex2) ? (siblingIndex2 - 1) : siblingIndex2);
+					transform.SetSiblingIndex((headerSiblingIndex < entrySiblingIndex) ? (entrySiblingIndex - 1) : entrySiblingIndex);
 				}
-				diplomaticScreen_HistoryEntryAction = diplomaticScreen_HistoryEntryAction2;
-				num = diplomaticScreen_HistoryEntryAction2.Turn;
+				previousVisibleEntry = entryAction;
+				groupTurn = entryAction.Turn;
 			}
 			int currentTurn = Snapshots.GameSnapshot.PresentationData.CurrentTurn;
 			// The last group gets its header only when its turn differs from the current turn, so
 			// actions from the turn in progress stay without a header at the end of the list.
-			if (diplomaticScreen_HistoryEntryAction != null && diplomaticScreen_HistoryEntryAction.Turn != currentTurn)
+			if (previousVisibleEntry != null && previousVisibleEntry.Turn != currentTurn)
 			{
-				AddTurnEntry(num, ref numberOfTurnEntries).transform.SetAsLastSibling();
+				AddTurnEntry(groupTurn, ref numberOfTurnEntries).transform.SetAsLastSibling();
 			}
 			// Every header not reused or created in this pass sits at or after numberOfTurnEntries
 			// and is unbound and returned to the pool.
@@ -528,11 +528,11 @@ namespace Cyrotor.Mercury.UI
 			// Reuses an existing header for the same turn so a refresh does not rebind or recreate
 			// it. The slot is nulled so the release pass skips it, while the Insert keeps reused
 			// headers packed at the front of the list.
-			int num = IndexOfTurnEntry(turn, numberOfTurnEntries);
-			if (num >= 0)
+			int existingTurnIndex = IndexOfTurnEntry(turn, numberOfTurnEntries);
+			if (existingTurnIndex >= 0)
 			{
-				diplomaticScreen_HistoryEntryTurn = allEntryTurns.Data[num];
-				allEntryTurns.Data[num] = null;
+				diplomaticScreen_HistoryEntryTurn = allEntryTurns.Data[existingTurnIndex];
+				allEntryTurns.Data[existingTurnIndex] = null;
 			}
 			else
 			{

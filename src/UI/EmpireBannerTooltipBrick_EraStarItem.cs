@@ -49,8 +49,8 @@ public class EmpireBannerTooltipBrick_EraStarItem : UIComponent, IEraStarItem
 	{
 		// The mapper is looked up from the name stored at Bind, not from the info passed in, so
 		// Bind must come first.
-		UIMapper uIMapper = Utils.DataUtils.GetUIMapper(eraStarDefinitionName);
-		((UIAbstractImage)picto).Texture = Utils.GameUtils.EraStars.FindPicto(uIMapper, eraStarInfo.Level);
+		UIMapper eraStarUIMapper = Utils.DataUtils.GetUIMapper(eraStarDefinitionName);
+		((UIAbstractImage)picto).Texture = Utils.GameUtils.EraStars.FindPicto(eraStarUIMapper, eraStarInfo.Level);
 		((Behaviour)picto).enabled = ((UIAbstractImage)picto).TextureRef.IsDefined;
 		// Uses the shared builder, so it is cleared before use and read straight away.
 		Utils.GameUtils.StringBuilder.Clear();
@@ -68,23 +68,23 @@ public class EmpireBannerTooltipBrick_EraStarItem : UIComponent, IEraStarItem
 		base.Load();
 		// The first pass only counts children that have a UIImage, so the array fits them exactly.
 		// Children without one are skipped in both passes.
-		int num = 0;
+		int imageChildCount = 0;
 		int childCount = ((Component)starsTable).transform.childCount;
 		for (int i = 0; i < childCount; i++)
 		{
 			if ((Object)((Component)((Component)starsTable).transform.GetChild(i)).GetComponent<UIImage>() != (Object)null)
 			{
-				num++;
+				imageChildCount++;
 			}
 		}
-		int num2 = 0;
-		allStars = new UIImage[num];
+		int nextStarIndex = 0;
+		allStars = new UIImage[imageChildCount];
 		for (int j = 0; j < childCount; j++)
 		{
 			UIImage component = ((Component)((Component)starsTable).transform.GetChild(j)).GetComponent<UIImage>();
 			if ((Object)component != (Object)null)
 			{
-				allStars[num2++] = component;
+				allStars[nextStarIndex++] = component;
 			}
 		}
 	}
@@ -97,16 +97,16 @@ public class EmpireBannerTooltipBrick_EraStarItem : UIComponent, IEraStarItem
 
 	private void RefreshStarsCount(ref EraStarInfo eraStarInfo)
 	{
-		int num = allStars.Length;
+		int starImageCount = allStars.Length;
 		// A null Thresholds array counts as zero stars, which always fits in the table.
-		int num2 = eraStarInfo.Thresholds?.Length ?? 0;
-		bool flag = num >= num2;
-		if (flag)
+		int thresholdCount = eraStarInfo.Thresholds?.Length ?? 0;
+		bool fitsInTable = starImageCount >= thresholdCount;
+		if (fitsInTable)
 		{
-			for (int i = 0; i < num2; i++)
+			for (int i = 0; i < thresholdCount; i++)
 			{
-				UIImage obj = allStars[i];
-				ref UIStyleController styleController = ref ((UIRenderer)obj).StyleController;
+				UIImage star = allStars[i];
+				ref UIStyleController styleController = ref ((UIRenderer)star).StyleController;
 				// Stars below Level get the unlocked tag; the rest are reset to their default
 				// look.
 				if (i < eraStarInfo.Level)
@@ -117,9 +117,9 @@ public class EmpireBannerTooltipBrick_EraStarItem : UIComponent, IEraStarItem
 				{
 					styleController.ClearAdditionalTags(includeDefaultStates: true);
 				}
-				((UIComponent)obj).UITransform.VisibleSelf = true;
+				((UIComponent)star).UITransform.VisibleSelf = true;
 			}
-			for (int j = num2; j < num; j++)
+			for (int j = thresholdCount; j < starImageCount; j++)
 			{
 				((UIComponent)allStars[j]).UITransform.VisibleSelf = false;
 			}
@@ -127,9 +127,9 @@ public class EmpireBannerTooltipBrick_EraStarItem : UIComponent, IEraStarItem
 		else
 		{
 			// For example, level 2 with 7 thresholds and only 5 images shows "2/7".
-			starsCountLabel.Text = Utils.FormatUtils.FormatRatio(eraStarInfo.Level, num2);
+			starsCountLabel.Text = Utils.FormatUtils.FormatRatio(eraStarInfo.Level, thresholdCount);
 		}
-		((UIComponent)starsTable).UITransform.VisibleSelf = flag;
-		((UIComponent)starsCountLabel).UITransform.VisibleSelf = !flag;
+		((UIComponent)starsTable).UITransform.VisibleSelf = fitsInTable;
+		((UIComponent)starsCountLabel).UITransform.VisibleSelf = !fitsInTable;
 	}
 }

@@ -162,7 +162,7 @@ namespace Cyrotor.Mercury.UI
 		{
 			ref AllSettlementsWindow.EmpireWideCache currentEmpireWideCache = ref allSettlementsWindow.CurrentEmpireWideCache;
 			// Every pin's switch state is recomputed whenever the window's visibility changes.
-			bool flag = allSettlementsWindow.Shown && allSettlementsWindow.CurrentMode == AllSettlementsWindow.Mode.EmpireWide;
+			bool isEmpireWideModeShown = allSettlementsWindow.Shown && allSettlementsWindow.CurrentMode == AllSettlementsWindow.Mode.EmpireWide;
 			int count = pins.Count;
 			for (int i = 0; i < count; i++)
 			{
@@ -171,7 +171,7 @@ namespace Cyrotor.Mercury.UI
 				{
 					// Pin slot i is compared with the cached pool index, so both lists must share
 					// indexing.
-					if (!flag || i != currentEmpireWideCache.PoolIndex)
+					if (!isEmpireWideModeShown || i != currentEmpireWideCache.PoolIndex)
 					{
 						empireWideConstructionPin.SetState(false);
 					}

@@ -86,10 +86,10 @@ namespace Cyrotor.Mercury.UI
             this.compagnon.Refresh();
             // The item is styled as bought when either failure flag is set: the target resource is
             // already available, or the same resource type is already forwarded.
-            bool flag = (this.forwardTradeRoadInfo.FailureFlags & TradeRoadFailureFlags.TargetResourceAlreadyAvailable) != 0 ||
+            bool isBought = (this.forwardTradeRoadInfo.FailureFlags & TradeRoadFailureFlags.TargetResourceAlreadyAvailable) != 0 ||
                         (this.forwardTradeRoadInfo.FailureFlags & TradeRoadFailureFlags.SameResourceTypeAlreadyForward) != 0;
             // An empty tag clears the bought style when neither flag applies.
-            this.compagnon.RefreshStyleTag(flag ? UI.Helpers.StyleAdditionalTagsIdentifiers.Bought : StaticString.Empty);
+            this.compagnon.RefreshStyleTag(isBought ? UI.Helpers.StyleAdditionalTagsIdentifiers.Bought : StaticString.Empty);
             Utils.GameUtils.FillEmpireGradient(this.forwardTradeRoadInfo.SellerIndex, this.empireBackground.Gradient);
         }
 

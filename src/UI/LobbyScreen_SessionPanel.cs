@@ -103,8 +103,8 @@ namespace Cyrotor.Mercury.UI
 			if (startingEraDropListOptionItem.UITransform.VisibleSelf)
 			{
 				IGameOption option = gameOptionService.GetOption(GameOptionsManager.StartingEraOptionName);
-				OptionUIMapper uIMapper = Utils.DataUtils.GetUIMapper<OptionUIMapper>(GameOptionsManager.StartingEraOptionName);
-				startingEraDropListOptionItem.Bind(option, uIMapper, lobbyScreen);
+				OptionUIMapper optionUIMapper = Utils.DataUtils.GetUIMapper<OptionUIMapper>(GameOptionsManager.StartingEraOptionName);
+				startingEraDropListOptionItem.Bind(option, optionUIMapper, lobbyScreen);
 			}
 		}
 
@@ -157,14 +157,14 @@ namespace Cyrotor.Mercury.UI
 		{
 			// Slot editing also locks once a map is selected, which the slots group lock in
 			// RefreshSessionNameTextField does not check.
-			bool flag = session.IsHosting && !lobbyScreen.IsMultiplayerSave && !lobbyScreen.IsMapSelected;
-			slotsCountTextField.UITransform.InteractiveSelf = flag;
+			bool canEditSlots = session.IsHosting && !lobbyScreen.IsMultiplayerSave && !lobbyScreen.IsMapSelected;
+			slotsCountTextField.UITransform.InteractiveSelf = canEditSlots;
 			slotsCountTextField.ReplaceText(session.Slots.Count.ToString());
-			slotsCountMinusButton.UITransform.VisibleSelf = flag;
+			slotsCountMinusButton.UITransform.VisibleSelf = canEditSlots;
 			// The minus button is enabled only above 2 and the plus button only below 10, matching
 			// the clamp range used by the handlers.
 			slotsCountMinusButton.UITransform.InteractiveSelf = session.Slots.Count > 2;
-			slotsCountPlusButton.UITransform.VisibleSelf = flag;
+			slotsCountPlusButton.UITransform.VisibleSelf = canEditSlots;
 			slotsCountPlusButton.UITransform.InteractiveSelf = session.Slots.Count < 10;
 		}
 
@@ -308,14 +308,14 @@ namespace Cyrotor.Mercury.UI
 
 		private void BindLobbyTypeDropListItem(UITransform item, object entry)
 		{
-			DropListItemText component = item.GetComponent<DropListItemText>();
-			string arg = ((LobbyType)entry).ToString();
-			UIMapper uIMapper = Utils.DataUtils.GetUIMapper(new StaticString("NewGameScreenLobbyType" + arg));
-			component.Label.Text = uIMapper.Title;
+			DropListItemText dropListItem = item.GetComponent<DropListItemText>();
+			string lobbyTypeName = ((LobbyType)entry).ToString();
+			UIMapper lobbyTypeUIMapper = Utils.DataUtils.GetUIMapper(new StaticString("NewGameScreenLobbyType" + lobbyTypeName));
+			dropListItem.Label.Text = lobbyTypeUIMapper.Title;
 			// The tooltip is optional on the item prefab.
-			if (component.Tooltip != null)
+			if (dropListItem.Tooltip != null)
 			{
-				component.Tooltip.Message = uIMapper.Description;
+				dropListItem.Tooltip.Message = lobbyTypeUIMapper.Description;
 			}
 		}
 
@@ -393,13 +393,13 @@ namespace Cyrotor.Mercury.UI
 
 		private void SlotsCountTextField_TextValidation(IUITextField slotsCountTextField, string text)
 		{
-			int num = default(int);
-			if (int.TryParse(text, out num))
+			int slotCount = default(int);
+			if (int.TryParse(text, out slotCount))
 			{
 				// The slot count is kept within 2..10, e.g. "15" becomes 10 and "1" becomes 2.
 				// Non-numeric text is ignored and the field keeps it until the next refresh.
-				num = Mathf.Clamp(num, 2, 10);
-				lobbyScreen.SetSlotCount(num);
+				slotCount = Mathf.Clamp(slotCount, 2, 10);
+				lobbyScreen.SetSlotCount(slotCount);
 			}
 		}
 
@@ -407,15 +407,15 @@ namespace Cyrotor.Mercury.UI
 		{
 			// The clamp keeps the count at 2 even if the click arrives while already at the lower
 			// bound.
-			int num = Mathf.Clamp(session.Slots.Count - 1, 2, 10);
-			lobbyScreen.SetSlotCount(num);
+			int slotCount = Mathf.Clamp(session.Slots.Count - 1, 2, 10);
+			lobbyScreen.SetSlotCount(slotCount);
 		}
 
 		private void SlotsCountPlusButton_LeftClick(IUIButton slotsCountPlusButton)
 		{
 			// The clamp keeps the count at 10 even if the click arrives at the upper bound.
-			int num = Mathf.Clamp(session.Slots.Count + 1, 2, 10);
-			lobbyScreen.SetSlotCount(num);
+			int slotCount = Mathf.Clamp(session.Slots.Count + 1, 2, 10);
+			lobbyScreen.SetSlotCount(slotCount);
 		}
 
 		private void SingleplayerToggle_Switch(IUIToggle singleplayerToggle, bool state)

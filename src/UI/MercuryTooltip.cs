@@ -67,28 +67,28 @@ public class MercuryTooltip : UITooltip
 	{
 		// When any hitbox is set, only the hitboxes are tested and the tooltip's own transform is
 		// ignored.
-		int num = hitboxes?.Length ?? 0;
-		if (num > 0)
+		int hitboxCount = hitboxes?.Length ?? 0;
+		if (hitboxCount > 0)
 		{
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < hitboxCount; i++)
 			{
-				UITransform uITransform = hitboxes[i];
+				UITransform hitbox = hitboxes[i];
 				// Null or hidden hitboxes never count as a hit.
-				if ((Object)uITransform == (Object)null || !uITransform.VisibleGlobally)
+				if ((Object)hitbox == (Object)null || !hitbox.VisibleGlobally)
 				{
 					continue;
 				}
-				bool flag = false;
+				bool isInside = false;
 				switch (shape)
 				{
 				case Shape.Rectangle:
-					flag = uITransform.Contains(standardizedPosition);
+					isInside = hitbox.Contains(standardizedPosition);
 					break;
 				case Shape.Ellipse:
-					flag = UIInteractable.IsContainedWithinInscribedEllipse(uITransform, standardizedPosition);
+					isInside = UIInteractable.IsContainedWithinInscribedEllipse(hitbox, standardizedPosition);
 					break;
 				}
-				if (flag)
+				if (isInside)
 				{
 					return true;
 				}

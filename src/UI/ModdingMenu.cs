@@ -66,17 +66,17 @@ namespace Cyrotor.Mercury.UI
 				Array.Clear(this.NumberOfSelectedModulesPerType, 0, this.NumberOfSelectedModulesPerType.Length);
 				RuntimeModuleConfiguration[] configuration = runtimeService.Runtime.Configuration;
 				ReadOnlyDictionary<StaticString, RuntimeModuleInfo> runtimeModuleDatabase = runtimeService.GetRuntimeModuleDatabase();
-				int num = -1;
-				foreach (KeyValuePair<StaticString, RuntimeModuleInfo> item in runtimeModuleDatabase)
+				int mercuryModuleSlot = -1;
+				foreach (KeyValuePair<StaticString, RuntimeModuleInfo> databaseEntry in runtimeModuleDatabase)
 				{
-					RuntimeModuleInfo value = item.Value;
-					StaticString name = value.Name;
-					int num2 = -1;
+					RuntimeModuleInfo runtimeModuleInfo = databaseEntry.Value;
+					StaticString name = runtimeModuleInfo.Name;
+					int configurationIndex = -1;
 					for (int i = 0; i < configuration.Length; i++)
 					{
 						if (configuration[i].ModuleName == name)
 						{
-							num2 = i;
+							configurationIndex = i;
 							break;
 						}
 					}
@@ -84,16 +84,16 @@ namespace Cyrotor.Mercury.UI
 					// never listed, counted per type or made selectable.
 					if (name == ProjectMercuryModule)
 					{
-						num = num2;
+						mercuryModuleSlot = configurationIndex;
 						continue;
 					}
-					RuntimeModuleType runtimeModuleType = value.RuntimeModule.RuntimeModuleType;
+					RuntimeModuleType runtimeModuleType = runtimeModuleInfo.RuntimeModule.RuntimeModuleType;
 					this.NumberOfModulesPerType[(int)runtimeModuleType]++;
-					if (num2 >= 0)
+					if (configurationIndex >= 0)
 					{
 						this.NumberOfSelectedModulesPerType[(int)runtimeModuleType]++;
 					}
-					this.AllModuleInfos.Add(new ModuleInfo(value, num2));
+					this.AllModuleInfos.Add(new ModuleInfo(runtimeModuleInfo, configurationIndex));
 				}
 				// Counts every configuration entry, including the base module, which the
 				// adjustment below takes back out.
@@ -103,14 +103,14 @@ namespace Cyrotor.Mercury.UI
 				// [project mercury, A, B], A and B go from loading indices 1 and 2 to 0 and 1, and
 				// the count goes from 3 to 2. This assumes the base module comes first in the
 				// configuration.
-				if (num >= 0)
+				if (mercuryModuleSlot >= 0)
 				{
 					for (int j = 0; j < this.AllModuleInfos.Count; j++)
 					{
-						ref ModuleInfo reference = ref this.AllModuleInfos.Data[j];
-						if (reference.LoadingIndex >= 0)
+						ref ModuleInfo moduleInfo = ref this.AllModuleInfos.Data[j];
+						if (moduleInfo.LoadingIndex >= 0)
 						{
-							reference.LoadingIndex--;
+							moduleInfo.LoadingIndex--;
 						}
 					}
 					this.NumberOfSelectedModules--;
@@ -127,30 +127,30 @@ namespace Cyrotor.Mercury.UI
 				ReadOnlyDictionary<StaticString, RuntimeModuleInfo> runtimeModuleDatabase = runtimeService.GetRuntimeModuleDatabase();
 				// Iterates backwards so that RemoveAt does not shift entries that have not been
 				// visited yet.
-				for (int num = this.AllModuleInfos.Count - 1; num >= 0; num--)
+				for (int moduleIndex = this.AllModuleInfos.Count - 1; moduleIndex >= 0; moduleIndex--)
 				{
-					ref ModuleInfo reference = ref this.AllModuleInfos.Data[num];
-					RuntimeModuleInfo value = null;
-					if (!runtimeModuleDatabase.TryGetValue(reference.RuntimeModuleInfo.Name, out value))
+					ref ModuleInfo moduleInfo = ref this.AllModuleInfos.Data[moduleIndex];
+					RuntimeModuleInfo runtimeModuleInfo = null;
+					if (!runtimeModuleDatabase.TryGetValue(moduleInfo.RuntimeModuleInfo.Name, out runtimeModuleInfo))
 					{
-						if (reference.LoadingIndex >= 0)
+						if (moduleInfo.LoadingIndex >= 0)
 						{
-							this.RemoveModule(num);
+							this.RemoveModule(moduleIndex);
 						}
-						this.AllModuleInfos.RemoveAt(num);
+						this.AllModuleInfos.RemoveAt(moduleIndex);
 					}
 				}
 				// Only the per-type totals are rebuilt here. The per-type selected counts stay
 				// correct because RemoveModule has already decremented them.
 				Array.Clear(this.NumberOfModulesPerType, 0, this.NumberOfModulesPerType.Length);
-				foreach (KeyValuePair<StaticString, RuntimeModuleInfo> item in runtimeModuleDatabase)
+				foreach (KeyValuePair<StaticString, RuntimeModuleInfo> databaseEntry in runtimeModuleDatabase)
 				{
-					if (!(item.Key == ProjectMercuryModule))
+					if (!(databaseEntry.Key == ProjectMercuryModule))
 					{
-						this.NumberOfModulesPerType[(int)item.Value.RuntimeModule.RuntimeModuleType]++;
-						if (this.IndexOfModuleInfo(item.Key) < 0)
+						this.NumberOfModulesPerType[(int)databaseEntry.Value.RuntimeModule.RuntimeModuleType]++;
+						if (this.IndexOfModuleInfo(databaseEntry.Key) < 0)
 						{
-							this.AllModuleInfos.Add(new ModuleInfo(item.Value, -1));
+							this.AllModuleInfos.Add(new ModuleInfo(databaseEntry.Value, -1));
 						}
 					}
 				}
@@ -176,12 +176,12 @@ namespace Cyrotor.Mercury.UI
 
 			public int ComputeMaxLoadingIndex()
 			{
-				int num = -1;
+				int maxLoadingIndex = -1;
 				for (int i = 0; i < this.AllModuleInfos.Count; i++)
 				{
-					num = Mathf.Max(num, this.AllModuleInfos.Data[i].LoadingIndex);
+					maxLoadingIndex = Mathf.Max(maxLoadingIndex, this.AllModuleInfos.Data[i].LoadingIndex);
 				}
-				return num;
+				return maxLoadingIndex;
 			}
 
 			public int IndexOfModuleInfo(StaticString moduleInfoName)
@@ -202,14 +202,14 @@ namespace Cyrotor.Mercury.UI
 			/// </summary>
 			public int IndexOfFirstSelectedModule(RuntimeModuleType moduleType)
 			{
-				int num = int.MaxValue;
+				int lowestLoadingIndex = int.MaxValue;
 				int result = -1;
 				for (int i = 0; i < this.AllModuleInfos.Count; i++)
 				{
-					ref ModuleInfo reference = ref this.AllModuleInfos.Data[i];
-					if (reference.LoadingIndex >= 0 && reference.RuntimeModuleType == moduleType && num > reference.LoadingIndex)
+					ref ModuleInfo moduleInfo = ref this.AllModuleInfos.Data[i];
+					if (moduleInfo.LoadingIndex >= 0 && moduleInfo.RuntimeModuleType == moduleType && lowestLoadingIndex > moduleInfo.LoadingIndex)
 					{
-						num = reference.LoadingIndex;
+						lowestLoadingIndex = moduleInfo.LoadingIndex;
 						result = i;
 					}
 				}
@@ -222,9 +222,9 @@ namespace Cyrotor.Mercury.UI
 			/// </summary>
 			public void AddModule(int moduleIndex)
 			{
-				ref ModuleInfo reference = ref this.AllModuleInfos.Data[moduleIndex];
-				this.NumberOfSelectedModulesPerType[(int)reference.RuntimeModuleType]++;
-				reference.LoadingIndex = this.NumberOfSelectedModules++;
+				ref ModuleInfo moduleInfo = ref this.AllModuleInfos.Data[moduleIndex];
+				this.NumberOfSelectedModulesPerType[(int)moduleInfo.RuntimeModuleType]++;
+				moduleInfo.LoadingIndex = this.NumberOfSelectedModules++;
 			}
 
 			/// <summary>
@@ -236,15 +236,15 @@ namespace Cyrotor.Mercury.UI
 			{
 				for (int i = 0; i < this.AllModuleInfos.Count; i++)
 				{
-					ref ModuleInfo reference = ref this.AllModuleInfos.Data[i];
+					ref ModuleInfo moduleInfo = ref this.AllModuleInfos.Data[i];
 					if (i == moduleIndex)
 					{
-						reference.LoadingIndex = loadingIndex;
-						this.NumberOfSelectedModulesPerType[(int)reference.RuntimeModuleType]++;
+						moduleInfo.LoadingIndex = loadingIndex;
+						this.NumberOfSelectedModulesPerType[(int)moduleInfo.RuntimeModuleType]++;
 					}
-					else if (reference.LoadingIndex >= loadingIndex)
+					else if (moduleInfo.LoadingIndex >= loadingIndex)
 					{
-						reference.LoadingIndex++;
+						moduleInfo.LoadingIndex++;
 					}
 				}
 				this.NumberOfSelectedModules++;
@@ -257,16 +257,16 @@ namespace Cyrotor.Mercury.UI
 			/// </summary>
 			public void RemoveModule(int moduleIndex)
 			{
-				ref ModuleInfo reference = ref this.AllModuleInfos.Data[moduleIndex];
-				int loadingIndex = reference.LoadingIndex;
-				reference.LoadingIndex = -1;
-				this.NumberOfSelectedModulesPerType[(int)reference.RuntimeModuleType]--;
+				ref ModuleInfo moduleInfo = ref this.AllModuleInfos.Data[moduleIndex];
+				int loadingIndex = moduleInfo.LoadingIndex;
+				moduleInfo.LoadingIndex = -1;
+				this.NumberOfSelectedModulesPerType[(int)moduleInfo.RuntimeModuleType]--;
 				for (int i = 0; i < this.AllModuleInfos.Count; i++)
 				{
-					ref ModuleInfo reference2 = ref this.AllModuleInfos.Data[i];
-					if (i != moduleIndex && reference2.LoadingIndex > loadingIndex)
+					ref ModuleInfo otherModuleInfo = ref this.AllModuleInfos.Data[i];
+					if (i != moduleIndex && otherModuleInfo.LoadingIndex > loadingIndex)
 					{
-						reference2.LoadingIndex--;
+						otherModuleInfo.LoadingIndex--;
 					}
 				}
 				this.NumberOfSelectedModules--;
@@ -281,11 +281,11 @@ namespace Cyrotor.Mercury.UI
 			{
 				for (int i = 0; i < this.AllModuleInfos.Count; i++)
 				{
-					ref ModuleInfo reference = ref this.AllModuleInfos.Data[i];
-					int loadingIndex = reference.LoadingIndex;
+					ref ModuleInfo moduleInfo = ref this.AllModuleInfos.Data[i];
+					int loadingIndex = moduleInfo.LoadingIndex;
 					if (loadingIndex >= 0)
 					{
-						configuration[loadingIndex + startingIndex] = new RuntimeModuleConfiguration(reference.RuntimeModuleInfo.Name.ToString());
+						configuration[loadingIndex + startingIndex] = new RuntimeModuleConfiguration(moduleInfo.RuntimeModuleInfo.Name.ToString());
 					}
 				}
 			}
@@ -432,8 +432,8 @@ namespace Cyrotor.Mercury.UI
 
 		private void UpdateFoldedFlag(FoldingState state, bool add)
 		{
-			FoldingState state2 = (add ? (currentFoldingState | state) : (currentFoldingState & ~state));
-			SetFoldingState(state2);
+			FoldingState newState = (add ? (currentFoldingState | state) : (currentFoldingState & ~state));
+			SetFoldingState(newState);
 		}
 
 		private void SetFoldingState(FoldingState state)
@@ -446,38 +446,38 @@ namespace Cyrotor.Mercury.UI
 
 		private void RefreshLayout(bool instant)
 		{
-			float num = 0f;
-			float num2 = 0f;
-			float y = selectedModsList.UITransform.Y;
-			float y2 = allModsList.UITransform.Y;
+			float selectedModsHeight = 0f;
+			float allModsHeight = 0f;
+			float selectedModsY = selectedModsList.UITransform.Y;
+			float allModsY = allModsList.UITransform.Y;
 			// The space available for both groups: the container height, minus the gap between
 			// them and the margins above and below.
-			float num3 = modsContentGroup.UITransform.Height - modsContentGroup.Spacing - 2f * modsContentGroup.Margin;
+			float availableHeight = modsContentGroup.UITransform.Height - modsContentGroup.Spacing - 2f * modsContentGroup.Margin;
 			switch (currentFoldingState)
 			{
 			case FoldingState.AllExpanded:
 				// The selected group shows two rows of content plus its header offset y, and the
 				// all-mods group gets the rest.
-				num = selectedModsList.ComputeContentHeight(2) + y;
-				num2 = num3 - num;
+				selectedModsHeight = selectedModsList.ComputeContentHeight(2) + selectedModsY;
+				allModsHeight = availableHeight - selectedModsHeight;
 				break;
 			case FoldingState.SelectedModsFolded:
-				num = y;
-				num2 = num3 - num;
+				selectedModsHeight = selectedModsY;
+				allModsHeight = availableHeight - selectedModsHeight;
 				break;
 			case FoldingState.AllModsFolded:
-				num2 = y2;
+				allModsHeight = allModsY;
 				// The selected group grows to fit all of its content, but is never smaller than
 				// two rows and never larger than the space left after the folded all-mods header.
-				num = Mathf.Min(Mathf.Max(selectedModsList.ComputeTotalContentHeight(), selectedModsList.ComputeContentHeight(2)), num3 - num2) + y;
+				selectedModsHeight = Mathf.Min(Mathf.Max(selectedModsList.ComputeTotalContentHeight(), selectedModsList.ComputeContentHeight(2)), availableHeight - allModsHeight) + selectedModsY;
 				break;
 			case FoldingState.AllFolded:
-				num = y;
-				num2 = y2;
+				selectedModsHeight = selectedModsY;
+				allModsHeight = allModsY;
 				break;
 			}
-			selectedModsHeightAnimator.AnimateTo(num, instant);
-			allModsHeightAnimator.AnimateTo(num2, instant);
+			selectedModsHeightAnimator.AnimateTo(selectedModsHeight, instant);
+			allModsHeightAnimator.AnimateTo(allModsHeight, instant);
 		}
 
 		public override bool CatchInputEvent(ref InputEvent inputEvent)
@@ -505,9 +505,9 @@ namespace Cyrotor.Mercury.UI
 
 		void IModdingMenu.SetSelected(StaticString moduleName, bool selected)
 		{
-			int num = currentSelection.IndexOfModuleInfo(moduleName);
-			ref ModuleInfo reference = ref currentSelection.AllModuleInfos.Data[num];
-			RuntimeModuleType runtimeModuleType = reference.RuntimeModuleType;
+			int moduleIndex = currentSelection.IndexOfModuleInfo(moduleName);
+			ref ModuleInfo moduleInfo = ref currentSelection.AllModuleInfos.Data[moduleIndex];
+			RuntimeModuleType runtimeModuleType = moduleInfo.RuntimeModuleType;
 			if (selected)
 			{
 				// At most one Standalone and one Conversion can be selected. Choosing another one
@@ -517,44 +517,44 @@ namespace Cyrotor.Mercury.UI
 				{
 				case RuntimeModuleType.Standalone:
 				{
-					int num2 = currentSelection.IndexOfFirstSelectedModule(runtimeModuleType);
-					if (num2 >= 0)
+					int replacedModuleIndex = currentSelection.IndexOfFirstSelectedModule(runtimeModuleType);
+					if (replacedModuleIndex >= 0)
 					{
-						ref ModuleInfo reference2 = ref currentSelection.AllModuleInfos.Data[num2];
-						reference.LoadingIndex = reference2.LoadingIndex;
-						reference2.LoadingIndex = -1;
+						ref ModuleInfo replacedModuleInfo = ref currentSelection.AllModuleInfos.Data[replacedModuleIndex];
+						moduleInfo.LoadingIndex = replacedModuleInfo.LoadingIndex;
+						replacedModuleInfo.LoadingIndex = -1;
 					}
 					else
 					{
 						// A Standalone always loads first.
-						currentSelection.InsertModuleAt(num, 0);
+						currentSelection.InsertModuleAt(moduleIndex, 0);
 					}
 					break;
 				}
 				case RuntimeModuleType.Conversion:
 				{
-					int num3 = currentSelection.IndexOfFirstSelectedModule(runtimeModuleType);
-					if (num3 >= 0)
+					int replacedModuleIndex = currentSelection.IndexOfFirstSelectedModule(runtimeModuleType);
+					if (replacedModuleIndex >= 0)
 					{
-						ref ModuleInfo reference3 = ref currentSelection.AllModuleInfos.Data[num3];
-						reference.LoadingIndex = reference3.LoadingIndex;
-						reference3.LoadingIndex = -1;
+						ref ModuleInfo replacedModuleInfo = ref currentSelection.AllModuleInfos.Data[replacedModuleIndex];
+						moduleInfo.LoadingIndex = replacedModuleInfo.LoadingIndex;
+						replacedModuleInfo.LoadingIndex = -1;
 						break;
 					}
 					// A Conversion loads directly after the Standalone if there is one, otherwise
 					// first.
 					int loadingIndex = ((currentSelection.GetNumberOfSelectedModules(RuntimeModuleType.Standalone) > 0) ? 1 : 0);
-					currentSelection.InsertModuleAt(num, loadingIndex);
+					currentSelection.InsertModuleAt(moduleIndex, loadingIndex);
 					break;
 				}
 				case RuntimeModuleType.Extension:
-					currentSelection.AddModule(num);
+					currentSelection.AddModule(moduleIndex);
 					break;
 				}
 			}
 			else
 			{
-				currentSelection.RemoveModule(num);
+				currentSelection.RemoveModule(moduleIndex);
 			}
 			Dirtyfy();
 		}
@@ -731,34 +731,34 @@ namespace Cyrotor.Mercury.UI
 		{
 			// The tab count is fixed at 2 here and not taken from Tabs.Count. Extra reserved
 			// children are hidden and made non-interactive.
-			int num = 2;
-			allTabsPerTab = new ModdingMenu_Tab[num];
-			tabGroup.ReserveChildren(num, tabSample.transform, "Item");
+			int tabCount = 2;
+			allTabsPerTab = new ModdingMenu_Tab[tabCount];
+			tabGroup.ReserveChildren(tabCount, tabSample.transform, "Item");
 			ModdingMenu_Tab[] componentsInChildren = tabGroup.GetComponentsInChildren<ModdingMenu_Tab>();
-			int num2 = 0;
-			while (num2 < num)
+			int tabIndex = 0;
+			while (tabIndex < tabCount)
 			{
-				ModdingMenu_Tab moddingMenu_Tab = componentsInChildren[num2];
-				Tabs tabs = (Tabs)num2;
+				ModdingMenu_Tab moddingMenu_Tab = componentsInChildren[tabIndex];
+				Tabs tabs = (Tabs)tabIndex;
 				moddingMenu_Tab.Bind(tabs);
 				moddingMenu_Tab.SwitchOn += Tab_SwitchOn;
 				moddingMenu_Tab.UITransform.VisibleSelf = true;
-				allTabsPerTab[num2] = moddingMenu_Tab;
-				num2++;
+				allTabsPerTab[tabIndex] = moddingMenu_Tab;
+				tabIndex++;
 			}
-			for (int length = componentsInChildren.Length; num2 < length; num2++)
+			for (int length = componentsInChildren.Length; tabIndex < length; tabIndex++)
 			{
-				ModdingMenu_Tab moddingMenu_Tab2 = componentsInChildren[num2];
-				moddingMenu_Tab2.UITransform.InteractiveSelf = false;
-				moddingMenu_Tab2.UITransform.VisibleSelf = false;
+				ModdingMenu_Tab unusedTab = componentsInChildren[tabIndex];
+				unusedTab.UITransform.InteractiveSelf = false;
+				unusedTab.UITransform.VisibleSelf = false;
 			}
 			RefreshTabs();
 		}
 
 		private void UnbindTabs()
 		{
-			int num = allTabsPerTab?.Length ?? 0;
-			for (int i = 0; i < num; i++)
+			int tabCount = allTabsPerTab?.Length ?? 0;
+			for (int i = 0; i < tabCount; i++)
 			{
 				ModdingMenu_Tab moddingMenu_Tab = allTabsPerTab[i];
 				moddingMenu_Tab.UITransform.VisibleSelf = false;
@@ -771,53 +771,53 @@ namespace Cyrotor.Mercury.UI
 
 		private void BindFilterDroplistItem(UITransform item, object entry)
 		{
-			DropListItemText component = item.GetComponent<DropListItemText>();
+			DropListItemText dropListItem = item.GetComponent<DropListItemText>();
 			FilterModes filterModes = (FilterModes)entry;
-			string text = null;
-			string text2 = null;
-			UIMapper uIMapper = null;
+			string titleText = null;
+			string descriptionText = null;
+			UIMapper filterUIMapper = null;
 			switch (filterModes)
 			{
 			case FilterModes.Standalones:
-				uIMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(RuntimeModuleType.Standalone);
+				filterUIMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(RuntimeModuleType.Standalone);
 				break;
 			case FilterModes.Conversions:
-				uIMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(RuntimeModuleType.Conversion);
+				filterUIMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(RuntimeModuleType.Conversion);
 				break;
 			case FilterModes.Extensions:
-				uIMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(RuntimeModuleType.Extension);
+				filterUIMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(RuntimeModuleType.Extension);
 				break;
 			}
-			if (uIMapper != null)
+			if (filterUIMapper != null)
 			{
-				text = uIMapper.Title;
-				text2 = uIMapper.Description;
+				titleText = filterUIMapper.Title;
+				descriptionText = filterUIMapper.Description;
 			}
 			else if (filterModes == FilterModes.All)
 			{
-				text = "%ModdingMenu_FilterType_AllTitle";
-				text2 = "%ModdingMenu_FilterType_AllDescription";
+				titleText = "%ModdingMenu_FilterType_AllTitle";
+				descriptionText = "%ModdingMenu_FilterType_AllDescription";
 			}
 			else
 			{
 				// This branch is hit only by a FilterModes value that has no mapping above.
-				text = Utils.TextUtils.ErrorText(filterModes.ToString());
-				text2 = Utils.TextUtils.ErrorText("Missing UIMapper");
+				titleText = Utils.TextUtils.ErrorText(filterModes.ToString());
+				descriptionText = Utils.TextUtils.ErrorText("Missing UIMapper");
 			}
-			component.Label.Text = text;
-			if (component.Tooltip != null)
+			dropListItem.Label.Text = titleText;
+			if (dropListItem.Tooltip != null)
 			{
-				component.Tooltip.Message = text2;
+				dropListItem.Tooltip.Message = descriptionText;
 			}
 		}
 
 		private void UnbindFilterDroplistItem(UITransform item)
 		{
-			DropListItemText component = item.GetComponent<DropListItemText>();
-			component.Label.Text = string.Empty;
-			if (component.Tooltip != null)
+			DropListItemText dropListItem = item.GetComponent<DropListItemText>();
+			dropListItem.Label.Text = string.Empty;
+			if (dropListItem.Tooltip != null)
 			{
-				component.Tooltip.Message = string.Empty;
+				dropListItem.Tooltip.Message = string.Empty;
 			}
 		}
 
@@ -843,17 +843,17 @@ namespace Cyrotor.Mercury.UI
 		private bool AnyConfigurationChange()
 		{
 			RuntimeModuleConfiguration[] configuration = runtimeService.Runtime.Configuration;
-			int num = configuration?.Length ?? 0;
-			int num2 = ((num > 0 && configuration[0].ModuleName == ProjectMercuryModule) ? 1 : 0);
-			if (currentSelection.NumberOfSelectedModules != num - num2)
+			int configurationCount = configuration?.Length ?? 0;
+			int baseModuleOffset = ((configurationCount > 0 && configuration[0].ModuleName == ProjectMercuryModule) ? 1 : 0);
+			if (currentSelection.NumberOfSelectedModules != configurationCount - baseModuleOffset)
 			{
 				return true;
 			}
-			for (int i = num2; i < num; i++)
+			for (int i = baseModuleOffset; i < configurationCount; i++)
 			{
 				RuntimeModuleConfiguration runtimeModuleConfiguration = configuration[i];
 				int moduleIndex = currentSelection.IndexOfModuleInfo(runtimeModuleConfiguration.ModuleName);
-				if (moduleIndex < 0 || currentSelection.AllModuleInfos.Data[moduleIndex].LoadingIndex != i - num2)
+				if (moduleIndex < 0 || currentSelection.AllModuleInfos.Data[moduleIndex].LoadingIndex != i - baseModuleOffset)
 				{
 					return true;
 				}
@@ -863,9 +863,9 @@ namespace Cyrotor.Mercury.UI
 
 		private void RefreshModIoButtons()
 		{
-			bool flag = modIoPanel != null;
-			modIoButtonsGroup.VisibleSelf = flag;
-			if (flag)
+			bool hasModIoPanel = modIoPanel != null;
+			modIoButtonsGroup.VisibleSelf = hasModIoPanel;
+			if (hasModIoPanel)
 			{
 				bool isUserLoggedIn = ModIOUtility.IsUserLoggedIn;
 				connectToModIoButton.UITransform.VisibleSelf = !isUserLoggedIn;
@@ -876,8 +876,8 @@ namespace Cyrotor.Mercury.UI
 
 		private void RefreshTabs()
 		{
-			int num = allTabsPerTab?.Length ?? 0;
-			for (int i = 0; i < num; i++)
+			int tabCount = allTabsPerTab?.Length ?? 0;
+			for (int i = 0; i < tabCount; i++)
 			{
 				allTabsPerTab[i].Refresh();
 			}
@@ -886,31 +886,31 @@ namespace Cyrotor.Mercury.UI
 		private void SetCurrentTab(Tabs tab)
 		{
 			currentTab = tab;
-			int num = (int)tab;
-			int num2 = allTabsPerTab?.Length ?? 0;
-			for (int i = 0; i < num2; i++)
+			int selectedTabIndex = (int)tab;
+			int tabCount = allTabsPerTab?.Length ?? 0;
+			for (int i = 0; i < tabCount; i++)
 			{
-				allTabsPerTab[i].State = i == num;
+				allTabsPerTab[i].State = i == selectedTabIndex;
 			}
 			Dirtyfy();
 		}
 
 		private void SetFilterMode(FilterModes value)
 		{
-			int num = Array.IndexOf(filterDroplistEntries, value);
+			int filterIndex = Array.IndexOf(filterDroplistEntries, value);
 			currentFilter = value;
-			filterDroplist.SelectIndex(num, instant: false, autoValidate: true);
+			filterDroplist.SelectIndex(filterIndex, instant: false, autoValidate: true);
 			Dirtyfy();
 		}
 
 		private void RefreshModuleInfo()
 		{
 			currentSelection.RefreshModuleInfo(runtimeService);
-			for (int num = 0; num < currentSelection.AllModuleInfos.Count; num++)
+			for (int moduleIndex = 0; moduleIndex < currentSelection.AllModuleInfos.Count; moduleIndex++)
 			{
-				ref ModuleInfo reference = ref currentSelection.AllModuleInfos.Data[num];
-				reference.IsListed = IsListed(ref reference);
-				reference.Failures = ComputeFailures(ref reference);
+				ref ModuleInfo moduleInfo = ref currentSelection.AllModuleInfos.Data[moduleIndex];
+				moduleInfo.IsListed = IsListed(ref moduleInfo);
+				moduleInfo.Failures = ComputeFailures(ref moduleInfo);
 			}
 		}
 
@@ -972,20 +972,20 @@ namespace Cyrotor.Mercury.UI
 			// With no Standalone selected, the base module takes slot 0 and everything else shifts
 			// by one. For example, with Conversion C and Extension E, the result is [project
 			// mercury, C, E].
-			int num = currentSelection.NumberOfSelectedModules;
-			int num2 = 0;
+			int configurationCount = currentSelection.NumberOfSelectedModules;
+			int baseModuleSlotCount = 0;
 			if (currentSelection.GetNumberOfSelectedModules(RuntimeModuleType.Standalone) == 0)
 			{
-				num++;
-				num2++;
+				configurationCount++;
+				baseModuleSlotCount++;
 			}
-			RuntimeModuleConfiguration[] array = new RuntimeModuleConfiguration[num];
-			currentSelection.FillConfigurations(array, num2);
-			if (num2 > 0)
+			RuntimeModuleConfiguration[] configurations = new RuntimeModuleConfiguration[configurationCount];
+			currentSelection.FillConfigurations(configurations, baseModuleSlotCount);
+			if (baseModuleSlotCount > 0)
 			{
-				array[0] = new RuntimeModuleConfiguration(ProjectMercuryModule.ToString());
+				configurations[0] = new RuntimeModuleConfiguration(ProjectMercuryModule.ToString());
 			}
-			RuntimeStateConfigurationParameter parameter = new RuntimeStateConfigurationParameter(array);
+			RuntimeStateConfigurationParameter parameter = new RuntimeStateConfigurationParameter(configurations);
 			// Applying reloads the whole runtime with the new configuration.
 			Services.GetService<IRuntimeConfigurationService>().ReloadRuntime(parameter);
 		}
@@ -994,41 +994,41 @@ namespace Cyrotor.Mercury.UI
 		{
 			// This checks that loading indices run 0..count-1 with no gaps, and that the
 			// Standalone and Conversion sit at the front of the order.
-			int num = currentSelection.ComputeMaxLoadingIndex();
+			int maxLoadingIndex = currentSelection.ComputeMaxLoadingIndex();
 			if (currentSelection.ComputeMaxLoadingIndex() != currentSelection.NumberOfSelectedModules - 1)
 			{
-				Diagnostics.LogError($"There may be gap in the Configuration array (max loading index={num}/number of selected modules={currentSelection.NumberOfSelectedModules}");
+				Diagnostics.LogError($"There may be gap in the Configuration array (max loading index={maxLoadingIndex}/number of selected modules={currentSelection.NumberOfSelectedModules}");
 				return false;
 			}
-			int numberOfSelectedModules = currentSelection.GetNumberOfSelectedModules(RuntimeModuleType.Standalone);
-			if (numberOfSelectedModules > 1)
+			int standaloneCount = currentSelection.GetNumberOfSelectedModules(RuntimeModuleType.Standalone);
+			if (standaloneCount > 1)
 			{
-				Diagnostics.LogError($"Expected one or less Standalone module (current={numberOfSelectedModules}");
+				Diagnostics.LogError($"Expected one or less Standalone module (current={standaloneCount}");
 				return false;
 			}
-			if (numberOfSelectedModules == 1)
+			if (standaloneCount == 1)
 			{
-				int num2 = currentSelection.IndexOfFirstSelectedModule(RuntimeModuleType.Standalone);
-				int loadingIndex = currentSelection.AllModuleInfos.Data[num2].LoadingIndex;
-				if (loadingIndex != 0)
+				int standaloneIndex = currentSelection.IndexOfFirstSelectedModule(RuntimeModuleType.Standalone);
+				int standaloneLoadingIndex = currentSelection.AllModuleInfos.Data[standaloneIndex].LoadingIndex;
+				if (standaloneLoadingIndex != 0)
 				{
-					Diagnostics.LogError($"Standalone module must be at index 0 (current={loadingIndex}");
+					Diagnostics.LogError($"Standalone module must be at index 0 (current={standaloneLoadingIndex}");
 					return false;
 				}
 			}
-			int numberOfSelectedModules2 = currentSelection.GetNumberOfSelectedModules(RuntimeModuleType.Conversion);
-			if (numberOfSelectedModules2 > 1)
+			int conversionCount = currentSelection.GetNumberOfSelectedModules(RuntimeModuleType.Conversion);
+			if (conversionCount > 1)
 			{
-				Diagnostics.LogError($"Expected one or less Conversion module (current={numberOfSelectedModules2}");
+				Diagnostics.LogError($"Expected one or less Conversion module (current={conversionCount}");
 				return false;
 			}
-			if (numberOfSelectedModules2 == 1)
+			if (conversionCount == 1)
 			{
-				int num3 = currentSelection.IndexOfFirstSelectedModule(RuntimeModuleType.Conversion);
-				int loadingIndex2 = currentSelection.AllModuleInfos.Data[num3].LoadingIndex;
-				if (loadingIndex2 != numberOfSelectedModules)
+				int conversionIndex = currentSelection.IndexOfFirstSelectedModule(RuntimeModuleType.Conversion);
+				int conversionLoadingIndex = currentSelection.AllModuleInfos.Data[conversionIndex].LoadingIndex;
+				if (conversionLoadingIndex != standaloneCount)
 				{
-					Diagnostics.LogError($"Conversion module must be at index 1 if there's a Standalone module, else 0 (current={loadingIndex2}");
+					Diagnostics.LogError($"Conversion module must be at index 1 if there's a Standalone module, else 0 (current={conversionLoadingIndex}");
 					return false;
 				}
 			}

@@ -184,17 +184,17 @@ namespace Cyrotor.Mercury.UI
 
 		private void RefreshLocalPersonaGroup()
 		{
-			bool flag = Cyrotor.Mercury.UI.Helpers.OutgameUtils.PlayerProfile.TryFillLocalPersonaInfo(ref localPersonaInfo);
-			if (flag)
+			bool showLocalPersona = Cyrotor.Mercury.UI.Helpers.OutgameUtils.PlayerProfile.TryFillLocalPersonaInfo(ref localPersonaInfo);
+			if (showLocalPersona)
 			{
 				localPersonaAttributes.Refresh(ref localPersonaInfo);
 				localPersonaName.Text = Cyrotor.Framework.Application.UserName;
 			}
 			// The persona group is shown only when a persona was found and it has at least one
 			// attribute. Otherwise the create-persona group is shown instead.
-			flag &= localPersonaAttributes.HasAnyAttribute;
-			localPersonaGroup.VisibleSelf = flag;
-			localPersonaEmptyGroup.VisibleSelf = !flag;
+			showLocalPersona &= localPersonaAttributes.HasAnyAttribute;
+			localPersonaGroup.VisibleSelf = showLocalPersona;
+			localPersonaEmptyGroup.VisibleSelf = !showLocalPersona;
 		}
 
 		/// <summary>
@@ -203,19 +203,19 @@ namespace Cyrotor.Mercury.UI
 		/// </summary>
 		private void CollectPersonaeByOrigin()
 		{
-			Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Persona.AvailablePersona> listOfStruct = new Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Persona.AvailablePersona>();
-			personaListingService.FillAvailablePersona(listOfStruct, true);
+			Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Persona.AvailablePersona> availablePersonae = new Cyrotor.Mercury.ListOfStruct<Cyrotor.Mercury.Persona.AvailablePersona>();
+			personaListingService.FillAvailablePersona(availablePersonae, true);
 			otherPlayersPersonae.Clear();
 			cyrotorPersonae.Clear();
-			for (int i = 0; i < listOfStruct.Length; i++)
+			for (int i = 0; i < availablePersonae.Length; i++)
 			{
-				ref Cyrotor.Mercury.Persona.AvailablePersona reference = ref listOfStruct.Data[i];
-				if (reference.FailureFlags != 0)
+				ref Cyrotor.Mercury.Persona.AvailablePersona persona = ref availablePersonae.Data[i];
+				if (persona.FailureFlags != 0)
 				{
-					Cyrotor.Diagnostics.LogWarning($"Persona {reference.Name} has failure flags {reference.FailureFlags}.");
+					Cyrotor.Diagnostics.LogWarning($"Persona {persona.Name} has failure flags {persona.FailureFlags}.");
 					continue;
 				}
-				Cyrotor.Mercury.Persona.PersonaSummary.PersonaDomain domain = reference.PersonaSummary.Key.Domain;
+				Cyrotor.Mercury.Persona.PersonaSummary.PersonaDomain domain = persona.PersonaSummary.Key.Domain;
 				switch (domain)
 				{
 				// The player's own persona is already shown in the local group, so it is skipped
@@ -223,15 +223,15 @@ namespace Cyrotor.Mercury.UI
 				case Cyrotor.Mercury.Persona.PersonaSummary.PersonaDomain.Local:
 					continue;
 				case Cyrotor.Mercury.Persona.PersonaSummary.PersonaDomain.Other:
-					otherPlayersPersonae.Add(ref reference);
+					otherPlayersPersonae.Add(ref persona);
 					continue;
 				case Cyrotor.Mercury.Persona.PersonaSummary.PersonaDomain.Cyrotor:
-					cyrotorPersonae.Add(ref reference);
+					cyrotorPersonae.Add(ref persona);
 					continue;
 				}
 				// Reached only for a domain outside the three handled above. That persona is
 				// logged and not listed.
-				Cyrotor.Diagnostics.LogError($"Persona {reference.Name} has invalid domain {reference.PersonaSummary.Key.Domain}.");
+				Cyrotor.Diagnostics.LogError($"Persona {persona.Name} has invalid domain {persona.PersonaSummary.Key.Domain}.");
 			}
 		}
 
@@ -272,9 +272,9 @@ namespace Cyrotor.Mercury.UI
 		{
 			// When connected, the connect button gives way to the go-to-site button. The copy-URL
 			// button is always hidden here.
-			bool flag = playerProfileService.ConnectionStatus == Cyrotor.Mercury.PlayerProfile.PlayerProfileConnectionStatus.Connected;
-			connectToG2GButton.UITransform.VisibleSelf = !flag;
-			gotoG2GButton.UITransform.VisibleSelf = flag;
+			bool isConnected = playerProfileService.ConnectionStatus == Cyrotor.Mercury.PlayerProfile.PlayerProfileConnectionStatus.Connected;
+			connectToG2GButton.UITransform.VisibleSelf = !isConnected;
+			gotoG2GButton.UITransform.VisibleSelf = isConnected;
 			copyG2GUrlButton.UITransform.VisibleSelf = false;
 		}
 

@@ -75,10 +75,10 @@ namespace Cyrotor.Mercury.UI
       this.biasToggle.State = availableBias.IndexInPersona >= 0;
       bool notCompatible = availableBias.FailureFlags != PersonaElementAvailableFailureFlag.None;
       bool noMoreSlot = ((int) availableBias.FailureFlags & 4) != 0;
-      bool flag = notCompatible && !noMoreSlot;
+      bool showAsNotCompatible = notCompatible && !noMoreSlot;
       this.UITransform.InteractiveSelf = !notCompatible;
       this.tooltip.Message = ((IFailureWorker) FailureUtils.GenerateFailures<PersonaElementAvailableFailureFlag>(availableBias.FailureFlags)).Translate(true);
-      this.RefreshStyle(noMoreSlot, flag);
+      this.RefreshStyle(noMoreSlot, showAsNotCompatible);
     }
 
     public string GetTitle() => this.titleLabel.Text;

@@ -55,8 +55,8 @@ namespace Cyrotor.Mercury.UI
             UIMapper uimapper = Utils.DataUtils.GetUIMapper(availableStrength.ElementName);
             if (uimapper != null)
             {
-                string text = Utils.TextUtils.Localize(uimapper.Title, false);
-                this.titleLabel.Text = Utils.TextUtils.Localize("%PersonaMenu_StrengthsCardTitle", text, false);
+                string strengthTitle = Utils.TextUtils.Localize(uimapper.Title, false);
+                this.titleLabel.Text = Utils.TextUtils.Localize("%PersonaMenu_StrengthsCardTitle", strengthTitle, false);
                 this.picto.Texture = uimapper.GetImage(DataUtils.ImageSize.Picto);
             }
             else
@@ -84,15 +84,15 @@ namespace Cyrotor.Mercury.UI
         public void Refresh(ref AvailableStrength availableStrength)
         {
             this.strengthToggle.State = (availableStrength.IndexInPersona >= 0);
-            bool flag = availableStrength.FailureFlags != 0;
+            bool hasFailure = availableStrength.FailureFlags != 0;
             // A card that failed only for lack of a slot is styled as NoMoreSlot, never as
             // NotCompatible; any other failure flag makes it NotCompatible.
-            bool flag2 = (availableStrength.FailureFlags & PersonaElementAvailableFailureFlag.InPersonaIsFull) != 0;
-            bool notCompatible = flag && !flag2;
+            bool noMoreSlot = (availableStrength.FailureFlags & PersonaElementAvailableFailureFlag.InPersonaIsFull) != 0;
+            bool notCompatible = hasFailure && !noMoreSlot;
             // Any failure flag makes the card non-interactive, including NoMoreSlot.
-            this.UITransform.InteractiveSelf = !flag;
+            this.UITransform.InteractiveSelf = !hasFailure;
             this.tooltip.Message = FailureUtils.GenerateFailures<PersonaElementAvailableFailureFlag>(availableStrength.FailureFlags).Translate(true);
-            this.RefreshStyle(flag2, notCompatible);
+            this.RefreshStyle(noMoreSlot, notCompatible);
         }
 
         protected override void Load()

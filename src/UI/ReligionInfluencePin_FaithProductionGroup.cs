@@ -83,11 +83,11 @@ namespace Cyrotor.Mercury.UI
     private void RefreshLocalReligion(int selectedTerritoryIndex)
     {
       int religionIndex = Snapshots.ReligionSnapshot.PresentationData.Local.ReligionIndex;
-      bool flag = religionIndex >= 0;
-      this.localReligionName.UITransform.VisibleSelf = flag;
-      this.localReligionDetailsCartoucheGroup.VisibleSelf = flag;
-      this.localReligionFaithDetailsItem.UITransform.VisibleSelf = flag;
-      if (!flag)
+      bool hasLocalReligion = religionIndex >= 0;
+      this.localReligionName.UITransform.VisibleSelf = hasLocalReligion;
+      this.localReligionDetailsCartoucheGroup.VisibleSelf = hasLocalReligion;
+      this.localReligionFaithDetailsItem.UITransform.VisibleSelf = hasLocalReligion;
+      if (!hasLocalReligion)
         return;
       ref ReligionInfo religionInfo = ref Snapshots.ReligionSnapshot.PresentationData.ReligionInfo.Data[religionIndex];
       ref ArrayWithFrame<TenetInfo> tenetInfos = ref Snapshots.ReligionSnapshot.PresentationData.TenetInfo;
@@ -144,8 +144,8 @@ namespace Cyrotor.Mercury.UI
       this.ReleaseDetailsCartouches(index);
       // After sorting, sibling order is updated so the layout table draws rows in sorted order.
       this.currentDetailsCartouches.Sort();
-      for (int index1 = 0; index1 < index; ++index1)
-        this.currentDetailsCartouches[index1].transform.SetSiblingIndex(index1);
+      for (int cartoucheIndex = 0; cartoucheIndex < index; ++cartoucheIndex)
+        this.currentDetailsCartouches[cartoucheIndex].transform.SetSiblingIndex(cartoucheIndex);
     }
 
     private void ReleaseDetailsCartouches(int startIndex = 0)

@@ -141,14 +141,14 @@ namespace Cyrotor.Mercury.UI
 			// The animation's max height follows the content height, which changes with the
 			// settlement status and the queue length. A mismatch means the panel has to animate
 			// again even while expanded.
-			bool flag = Mathf.Approximately(expandHeightAnimationItem.Max, preferredHeight);
-			if ((expand && currentExpandState == UIExpandState.Expanded) & flag)
+			bool isAtPreferredHeight = Mathf.Approximately(expandHeightAnimationItem.Max, preferredHeight);
+			if ((expand && currentExpandState == UIExpandState.Expanded) & isAtPreferredHeight)
 			{
 				return;
 			}
 			if (expand)
 			{
-				if (!flag)
+				if (!isAtPreferredHeight)
 				{
 					// When the panel is already expanded, growing or shrinking starts from its
 					// current height instead of from zero, so it does not snap shut first.
@@ -244,32 +244,32 @@ namespace Cyrotor.Mercury.UI
 			// width 100, X 130 gives floor(180/100) = 1. The same width is used as the slot stride
 			// for every item, and spacing and margin are not included, so the slot only matches
 			// the layout when both are small.
-			int num = Mathf.FloorToInt((itemUITransform.X + itemUITransform.Width / 2f) / itemUITransform.Width);
-			if (draggedItemVirtualIndex != num)
+			int targetIndex = Mathf.FloorToInt((itemUITransform.X + itemUITransform.Width / 2f) / itemUITransform.Width);
+			if (draggedItemVirtualIndex != targetIndex)
 			{
 				// The dragged item is in the list at most once, so the last valid slot is Count-1
 				// while it is in the list, or Count when it is being put back in after the
 				// current-construction target removed it.
-				int num2 = ((draggedItemVirtualIndex >= 0) ? (dragConstructionQueueItems.Count - 1) : dragConstructionQueueItems.Count);
-				num = Mathf.Clamp(num, 0, num2);
+				int lastValidIndex = ((draggedItemVirtualIndex >= 0) ? (dragConstructionQueueItems.Count - 1) : dragConstructionQueueItems.Count);
+				targetIndex = Mathf.Clamp(targetIndex, 0, lastValidIndex);
 				if (draggedItemVirtualIndex < 0)
 				{
-					if (num > dragConstructionQueueItems.Count - 1)
+					if (targetIndex > dragConstructionQueueItems.Count - 1)
 					{
 						dragConstructionQueueItems.Add(itemUITransform);
 					}
 					else
 					{
-						dragConstructionQueueItems.Insert(num, itemUITransform);
+						dragConstructionQueueItems.Insert(targetIndex, itemUITransform);
 					}
 				}
 				else
 				{
 					dragConstructionQueueItems.RemoveAt(draggedItemVirtualIndex);
-					dragConstructionQueueItems.Insert(num, itemUITransform);
+					dragConstructionQueueItems.Insert(targetIndex, itemUITransform);
 				}
 				RefreshConstructionQueueItemsAndGhostPosition();
-				draggedItemVirtualIndex = num;
+				draggedItemVirtualIndex = targetIndex;
 			}
 		}
 
@@ -404,8 +404,8 @@ namespace Cyrotor.Mercury.UI
 			RefreshConstructionQueueVisibility(settlementData, instant: true);
 			if ((settlementData.CurrentConstructionInfos?.Length ?? 0) > 0)
 			{
-				ref ConstructionInfo reference = ref settlementData.CurrentConstructionInfos[0];
-				currentConstructionItem.Bind(ref reference);
+				ref ConstructionInfo constructionInfo = ref settlementData.CurrentConstructionInfos[0];
+				currentConstructionItem.Bind(ref constructionInfo);
 			}
 			if (!StaticString.IsNullOrEmpty(settlementData.LastConstructionInfo.ConstructionDefinitionName))
 			{
@@ -467,13 +467,13 @@ namespace Cyrotor.Mercury.UI
 			}
 			base.Refresh();
 			SettlementCursorSnapshot.Data presentationData = Snapshots.SettlementCursorSnapshot.PresentationData;
-			int num = presentationData.CurrentConstructionInfos.Length;
-			bool flag = num > 0;
-			RefreshStampTags(flag);
-			title.Text = Utils.TextUtils.Localize("%SettlementScreenSettlementConstructionQueueHeaderTitle", (float)num);
-			bool flag2 = presentationData.MaximumConstructionQueueResourceStock > FixedPoint.Zero;
-			resourceStockLabel.UITransform.VisibleSelf = flag2;
-			if (flag2)
+			int constructionCount = presentationData.CurrentConstructionInfos.Length;
+			bool hasConstruction = constructionCount > 0;
+			RefreshStampTags(hasConstruction);
+			title.Text = Utils.TextUtils.Localize("%SettlementScreenSettlementConstructionQueueHeaderTitle", (float)constructionCount);
+			bool hasResourceStock = presentationData.MaximumConstructionQueueResourceStock > FixedPoint.Zero;
+			resourceStockLabel.UITransform.VisibleSelf = hasResourceStock;
+			if (hasResourceStock)
 			{
 				resourceStockLabel.Text = Utils.TextUtils.Localize("%SettlementScreenConstructionQueueResourceStockFormat", Utils.FormatUtils.FormatAmount(presentationData.RemainingConstructionQueueResourceStock));
 			}
@@ -483,45 +483,45 @@ namespace Cyrotor.Mercury.UI
 			{
 				return;
 			}
-			bool flag3 = flag;
-			currentConstructionItem.UITransform.VisibleSelf = flag;
-			if (flag)
+			bool showQueue = hasConstruction;
+			currentConstructionItem.UITransform.VisibleSelf = hasConstruction;
+			if (hasConstruction)
 			{
 				// The queue list is shown only for producing settlements that have at least one
 				// entry after the current construction, which is index 0.
-				flag3 &= presentationData.SettlementStatus == SettlementStatuses.Production && num > 1;
-				ref ConstructionInfo reference = ref presentationData.CurrentConstructionInfos[0];
-				if (!currentConstructionItem.IsBoundTo(in reference.ConstructibleDefinitionName))
+				showQueue &= presentationData.SettlementStatus == SettlementStatuses.Production && constructionCount > 1;
+				ref ConstructionInfo currentConstructionInfo = ref presentationData.CurrentConstructionInfos[0];
+				if (!currentConstructionItem.IsBoundTo(in currentConstructionInfo.ConstructibleDefinitionName))
 				{
 					currentConstructionItem.Unbind();
-					currentConstructionItem.Bind(ref reference);
+					currentConstructionItem.Bind(ref currentConstructionInfo);
 				}
-				currentConstructionItem.Refresh(ref reference);
-				if (flag3)
+				currentConstructionItem.Refresh(ref currentConstructionInfo);
+				if (showQueue)
 				{
 					RefreshConstructionQueueItems(presentationData);
 				}
 			}
 			else
 			{
-				ref LastConstructionInfo reference2 = ref presentationData.LastConstructionInfo;
-				bool flag4 = !StaticString.IsNullOrEmpty(reference2.ConstructionDefinitionName);
-				lastConstructionGroup.UITransform.VisibleSelf = flag4;
-				if (flag4)
+				ref LastConstructionInfo lastConstructionInfo = ref presentationData.LastConstructionInfo;
+				bool hasLastConstruction = !StaticString.IsNullOrEmpty(lastConstructionInfo.ConstructionDefinitionName);
+				lastConstructionGroup.UITransform.VisibleSelf = hasLastConstruction;
+				if (hasLastConstruction)
 				{
-					if (!lastConstructionItem.IsBoundTo(in reference2.ConstructionDefinitionName))
+					if (!lastConstructionItem.IsBoundTo(in lastConstructionInfo.ConstructionDefinitionName))
 					{
 						lastConstructionItem.Unbind();
-						lastConstructionItem.Bind(ref reference2);
+						lastConstructionItem.Bind(ref lastConstructionInfo);
 					}
-					WorldPosition worldPosition = new WorldPosition(reference2.TileIndex);
+					WorldPosition worldPosition = new WorldPosition(lastConstructionInfo.TileIndex);
 					zoomToLastConstructionButton.UITransform.VisibleSelf = worldPosition.IsWorldPositionValid() && Cyrotor.Mercury.Presentation.Presentation.PresentationVisibilityController.IsTileVisible(worldPosition);
 				}
 			}
-			noConstructionShowable.UpdateVisibility(!flag, instant: false);
-			constructionQueueItemsGroup.VisibleSelf = flag3;
-			bool flag5 = !flag3 && presentationData.SettlementStatus == SettlementStatuses.Production;
-			noPendingConstructionGroup.VisibleSelf = flag5;
+			noConstructionShowable.UpdateVisibility(!hasConstruction, instant: false);
+			constructionQueueItemsGroup.VisibleSelf = showQueue;
+			bool showNoPendingConstruction = !showQueue && presentationData.SettlementStatus == SettlementStatuses.Production;
+			noPendingConstructionGroup.VisibleSelf = showNoPendingConstruction;
 			bool activateDragDropMovementByClick = SettingUtils.ActivateDragDropMovementByClick;
 			// When click-to-move drag and drop is turned off in the settings, the dequeue mode is
 			// switched off as well, so it cannot stay active while its toggle is hidden.
@@ -586,32 +586,32 @@ namespace Cyrotor.Mercury.UI
 			UITransform itemUITransform = draggedItem.ItemUITransform;
 			float margin = ConstructionQueueItemsTable.Margin;
 			float spacing = ConstructionQueueItemsTable.Spacing;
-			float num = itemUITransform.Width;
-			bool flag = false;
+			float itemWidth = itemUITransform.Width;
+			bool isGhostPlaced = false;
 			int i = 0;
 			for (int count = dragConstructionQueueItems.Count; i < count; i++)
 			{
-				float num2 = margin + spacing * (float)i + num * (float)i;
+				float x = margin + spacing * (float)i + itemWidth * (float)i;
 				if (dragConstructionQueueItems[i] == itemUITransform)
 				{
-					draggedConstructionQueueItemGhost.X = num2;
-					flag = true;
+					draggedConstructionQueueItemGhost.X = x;
+					isGhostPlaced = true;
 				}
 				else
 				{
-					dragConstructionQueueItems[i].X = num2;
+					dragConstructionQueueItems[i].X = x;
 				}
 			}
-			draggedConstructionQueueItemGhost.VisibleSelf = flag;
+			draggedConstructionQueueItemGhost.VisibleSelf = isGhostPlaced;
 		}
 
 		private SettlementScreen_ConstructionQueueItem GetHoveredConstructionQueueItem()
 		{
 			Vector2 uIGlobalMousePosition = InputUtils.GetUIGlobalMousePosition();
-			UITransform uITransform = clickToDequeueToggle.UITransform;
+			UITransform dequeueToggleTransform = clickToDequeueToggle.UITransform;
 			// The pointer over the dequeue toggle counts as not hovering any item, even when the
 			// toggle overlaps one.
-			if (uITransform.VisibleGlobally && uITransform.Contains(uIGlobalMousePosition))
+			if (dequeueToggleTransform.VisibleGlobally && dequeueToggleTransform.Contains(uIGlobalMousePosition))
 			{
 				return null;
 			}
@@ -620,8 +620,8 @@ namespace Cyrotor.Mercury.UI
 			{
 				if (constructionQueueItems[i] != null)
 				{
-					UITransform uITransform2 = constructionQueueItems[i].UITransform;
-					if (uITransform2.VisibleGlobally && uITransform2.Contains(uIGlobalMousePosition))
+					UITransform itemTransform = constructionQueueItems[i].UITransform;
+					if (itemTransform.VisibleGlobally && itemTransform.Contains(uIGlobalMousePosition))
 					{
 						return constructionQueueItems[i];
 					}
@@ -632,9 +632,9 @@ namespace Cyrotor.Mercury.UI
 
 		private void RefreshExpandToggle()
 		{
-			bool flag = currentExpandState == UIExpandState.Expanding || currentExpandState == UIExpandState.Expanded;
-			expandToggleTooltip.Message = (flag ? "%SettlementScreenConstructionQueueReduceTitle" : "%SettlementScreenConstructionQueueExpandTitle");
-			expandToggle.State = flag;
+			bool isExpanded = currentExpandState == UIExpandState.Expanding || currentExpandState == UIExpandState.Expanded;
+			expandToggleTooltip.Message = (isExpanded ? "%SettlementScreenConstructionQueueReduceTitle" : "%SettlementScreenConstructionQueueExpandTitle");
+			expandToggle.State = isExpanded;
 		}
 
 		private float GetPreferredHeight(SettlementCursorSnapshot.Data settlementData)
@@ -676,50 +676,50 @@ namespace Cyrotor.Mercury.UI
 		{
 			constructionQueueItemsTable.enabled = false;
 			int count = constructionQueueItems.Count;
-			int num = 0;
-			bool flag = false;
-			int num2 = settlementData.CurrentConstructionInfos?.Length ?? 0;
-			for (int i = 0; i < num2; i++)
+			int insertIndex = 0;
+			bool needsSiblingRefresh = false;
+			int constructionCount = settlementData.CurrentConstructionInfos?.Length ?? 0;
+			for (int i = 0; i < constructionCount; i++)
 			{
 				if (i == 0)
 				{
 					continue;
 				}
-				ref ConstructionInfo reference = ref settlementData.CurrentConstructionInfos[i];
-				if (!reference.IsAllocated || !reference.IsInQueue)
+				ref ConstructionInfo constructionInfo = ref settlementData.CurrentConstructionInfos[i];
+				if (!constructionInfo.IsAllocated || !constructionInfo.IsInQueue)
 				{
 					continue;
 				}
 				SettlementScreen_ConstructionQueueItem settlementScreen_ConstructionQueueItem = null;
-				int num3 = IndexOfConstructionQueueItem(reference.ConstructibleDefinitionName, num);
-				if (num3 >= 0)
+				int existingItemIndex = IndexOfConstructionQueueItem(constructionInfo.ConstructibleDefinitionName, insertIndex);
+				if (existingItemIndex >= 0)
 				{
-					settlementScreen_ConstructionQueueItem = constructionQueueItems[num3];
+					settlementScreen_ConstructionQueueItem = constructionQueueItems[existingItemIndex];
 					// The old slot is set to null instead of removed, so indices after it stay
 					// valid during the pass and the slot cannot be matched twice.
 					// ReleaseConstructionQueueItems skips null entries.
-					constructionQueueItems[num3] = null;
-					settlementScreen_ConstructionQueueItem.Refresh(ref reference, i);
+					constructionQueueItems[existingItemIndex] = null;
+					settlementScreen_ConstructionQueueItem.Refresh(ref constructionInfo, i);
 				}
 				else
 				{
 					settlementScreen_ConstructionQueueItem = constructionQueueItemsPool.GetOrCreateItem();
-					settlementScreen_ConstructionQueueItem.Bind(ref reference, this);
-					settlementScreen_ConstructionQueueItem.Refresh(ref reference, i);
+					settlementScreen_ConstructionQueueItem.Bind(ref constructionInfo, this);
+					settlementScreen_ConstructionQueueItem.Refresh(ref constructionInfo, i);
 					settlementScreen_ConstructionQueueItem.UITransform.VisibleSelf = true;
-					flag = true;
+					needsSiblingRefresh = true;
 				}
 				settlementScreen_ConstructionQueueItem.UITransform.Y = 0f;
-				constructionQueueItems.Insert(num++, settlementScreen_ConstructionQueueItem);
+				constructionQueueItems.Insert(insertIndex++, settlementScreen_ConstructionQueueItem);
 			}
-			ReleaseConstructionQueueItems(num);
-			int count2 = constructionQueueItems.Count;
+			ReleaseConstructionQueueItems(insertIndex);
+			int itemCount = constructionQueueItems.Count;
 			// Sibling indices only need rewriting if an item was created or the count changed. A
 			// pure reordering of existing items does not trigger it.
-			flag |= count != count2;
-			if (flag)
+			needsSiblingRefresh |= count != itemCount;
+			if (needsSiblingRefresh)
 			{
-				for (int j = 0; j < count2; j++)
+				for (int j = 0; j < itemCount; j++)
 				{
 					constructionQueueItems[j].transform.SetSiblingIndex(j);
 				}

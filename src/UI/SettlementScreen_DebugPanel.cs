@@ -79,11 +79,11 @@ namespace Cyrotor.Mercury.UI
 			base.Refresh();
 			// Capture stays disabled in multiplayer sessions and on the local empire's own city,
 			// where taking ownership would change nothing.
-			bool flag = sessionService.Session.SessionMode == SessionMode.Multiplayer;
-			bool flag2 = Mercury.Interop.Snapshots.SettlementCursorSnapshot.PresentationData.EmpireIndex == Mercury.Interop.Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex;
+			bool isMultiplayer = sessionService.Session.SessionMode == SessionMode.Multiplayer;
+			bool isLocalEmpireCity = Mercury.Interop.Snapshots.SettlementCursorSnapshot.PresentationData.EmpireIndex == Mercury.Interop.Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex;
 			// Only the capture button is gated here; the destroy button keeps whatever
 			// interactivity it already had.
-			captureCityDebugButton.UITransform.InteractiveSelf = (!flag && !flag2);
+			captureCityDebugButton.UITransform.InteractiveSelf = (!isMultiplayer && !isLocalEmpireCity);
 		}
 
 		protected override void Load()

@@ -112,8 +112,8 @@ namespace Cyrotor.Mercury.UI
 		/// </summary>
 		void ISettlementScreenPanel.Bind(SettlementCursorSnapshot.Data settlementData)
 		{
-			int num = (this.detailItemsCache != null) ? this.detailItemsCache.Length : 0;
-			for (int i = 0; i < num; i++)
+			int detailItemCount = (this.detailItemsCache != null) ? this.detailItemsCache.Length : 0;
+			for (int i = 0; i < detailItemCount; i++)
 			{
 				if (this.detailItemsCache[i].UpdateVisibility(settlementData))
 				{
@@ -130,8 +130,8 @@ namespace Cyrotor.Mercury.UI
 
 		void ISettlementScreenPanel.Unbind()
 		{
-			int num = (this.detailItemsCache != null) ? this.detailItemsCache.Length : 0;
-			for (int i = 0; i < num; i++)
+			int detailItemCount = (this.detailItemsCache != null) ? this.detailItemsCache.Length : 0;
+			for (int i = 0; i < detailItemCount; i++)
 			{
 				// Items are hidden as well as unbound, so SpecificUpdate skips them until the next
 				// Bind makes them visible again.
@@ -196,8 +196,8 @@ namespace Cyrotor.Mercury.UI
 		protected override void SpecificUpdate()
 		{
 			base.SpecificUpdate();
-			int num = (this.detailItemsCache != null) ? this.detailItemsCache.Length : 0;
-			for (int i = 0; i < num; i++)
+			int detailItemCount = (this.detailItemsCache != null) ? this.detailItemsCache.Length : 0;
+			for (int i = 0; i < detailItemCount; i++)
 			{
 				// Only visible items tick, which also excludes unbound ones.
 				if (this.detailItemsCache[i].UITransform.VisibleSelf)
@@ -220,14 +220,14 @@ namespace Cyrotor.Mercury.UI
 			// The 30-unit left margin leaves room for the capital icon, which only shows on a
 			// capital.
 			this.settlementNameLabel.Margins = this.settlementNameLabel.Margins.SetLeft(presentationData.IsCapital ? 30f : 0f);
-			bool flag = ((Snapshot<SettlementCursorSnapshot.Data>)Snapshots.SettlementCursorSnapshot).PresentationData.EmpireIndex == ((Snapshot<GameSnapshot.Data>)Snapshots.GameSnapshot).PresentationData.LocalEmpireInfo.EmpireIndex;
+			bool isLocalSettlement = ((Snapshot<SettlementCursorSnapshot.Data>)Snapshots.SettlementCursorSnapshot).PresentationData.EmpireIndex == ((Snapshot<GameSnapshot.Data>)Snapshots.GameSnapshot).PresentationData.LocalEmpireInfo.EmpireIndex;
 			SettlementStatuses settlementStatus = presentationData.SettlementStatus;
 			int sortedSettlementGUIDsLength = ((Snapshot<GameSnapshot.Data>)Snapshots.GameSnapshot).PresentationData.LocalEmpireInfo.SortedSettlementGUIDsLength;
 			// Previous and next only appear on your own settlement with at least two settlements
 			// to cycle through. With one settlement, or on a foreign one, both stay hidden.
-			bool flag2 = flag && sortedSettlementGUIDsLength > 1;
-			this.nextSettlementButton.UITransform.VisibleSelf = flag2;
-			this.previousSettlementButton.UITransform.VisibleSelf = flag2;
+			bool canCycleSettlements = isLocalSettlement && sortedSettlementGUIDsLength > 1;
+			this.nextSettlementButton.UITransform.VisibleSelf = canCycleSettlements;
+			this.previousSettlementButton.UITransform.VisibleSelf = canCycleSettlements;
 			// Slot 1 is read as the change-capital action and slot 0 as rename, matching the
 			// parameter names.
 			this.RefreshRelocateCapitalButton(ref presentationData.SettlementActionInfos[1]);
@@ -237,15 +237,15 @@ namespace Cyrotor.Mercury.UI
 			// Both the relocate and navigation buttons showing shifts the name and rename field 15
 			// units left. This check must come after the two button refreshes above, since it
 			// reads the visibility they set.
-			bool flag3 = this.relocateCapitalButton.UITransform.VisibleSelf && this.nextSettlementButton.UITransform.VisibleSelf;
-			this.renameEntityComponent.UITransform.PivotXAnchor = this.renameEntityComponent.UITransform.PivotXAnchor.SetOffset(flag3 ? -15f : 0f);
-			this.settlementNameLabel.UITransform.PivotXAnchor = this.settlementNameLabel.UITransform.PivotXAnchor.SetOffset(flag3 ? -15f : 0f);
-			bool flag4 = this.entityStatusPanel.ShouldBeShown(ref presentationData.StatusSummary);
+			bool shiftNameLeft = this.relocateCapitalButton.UITransform.VisibleSelf && this.nextSettlementButton.UITransform.VisibleSelf;
+			this.renameEntityComponent.UITransform.PivotXAnchor = this.renameEntityComponent.UITransform.PivotXAnchor.SetOffset(shiftNameLeft ? -15f : 0f);
+			this.settlementNameLabel.UITransform.PivotXAnchor = this.settlementNameLabel.UITransform.PivotXAnchor.SetOffset(shiftNameLeft ? -15f : 0f);
+			bool showStatusPanel = this.entityStatusPanel.ShouldBeShown(ref presentationData.StatusSummary);
 			// Binding or unbinding happens only on a change, so a status panel already shown is
 			// not rebound every refresh.
-			if (flag4 != this.entityStatusPanel.Shown)
+			if (showStatusPanel != this.entityStatusPanel.Shown)
 			{
-				if (flag4)
+				if (showStatusPanel)
 				{
 					this.entityStatusPanel.Bind(presentationData.SettlementGUID);
 				}
@@ -254,15 +254,15 @@ namespace Cyrotor.Mercury.UI
 					this.entityStatusPanel.Unbind();
 				}
 			}
-			if (flag4)
+			if (showStatusPanel)
 			{
 				// The status panel gets the row width left after the detail items and one spacing.
 				// For example, 800 minus 10 minus 500 gives 290.
 				float width = this.detailItemAndStatusLayout.UITransform.Width - this.detailItemAndStatusLayout.Spacing - this.detailItemsLayout.UITransform.Width;
 				this.entityStatusPanel.Refresh(ref presentationData.StatusSummary, width);
 			}
-			this.entityStatusPanel.UpdateVisibility(flag4, false);
-			this.RefreshStampTags(flag, settlementStatus);
+			this.entityStatusPanel.UpdateVisibility(showStatusPanel, false);
+			this.RefreshStampTags(isLocalSettlement, settlementStatus);
 		}
 
 		/// <summary>
@@ -330,9 +330,9 @@ namespace Cyrotor.Mercury.UI
 		{
 			// The rename button is also hidden while a rename is in progress, so it does not sit
 			// beside the open text field.
-			bool flag = this.renameCityButton.UpdateVisibility(renameSettlementActionInfo.FailureFlags, ref renameSettlementActionInfo.ActionUnlockInfo) && !this.renameEntityComponent.IsRenamingInProgress;
-			this.renameCityButton.UITransform.VisibleSelf = flag;
-			if (!flag)
+			bool showRenameButton = this.renameCityButton.UpdateVisibility(renameSettlementActionInfo.FailureFlags, ref renameSettlementActionInfo.ActionUnlockInfo) && !this.renameEntityComponent.IsRenamingInProgress;
+			this.renameCityButton.UITransform.VisibleSelf = showRenameButton;
+			if (!showRenameButton)
 			{
 				return;
 			}
@@ -358,8 +358,8 @@ namespace Cyrotor.Mercury.UI
 
 		private void RefreshDetailItems(SettlementCursorSnapshot.Data settlementData)
 		{
-			int num = (this.detailItemsCache != null) ? this.detailItemsCache.Length : 0;
-			for (int i = 0; i < num; i++)
+			int detailItemCount = (this.detailItemsCache != null) ? this.detailItemsCache.Length : 0;
+			for (int i = 0; i < detailItemCount; i++)
 			{
 				this.detailItemsCache[i].Refresh(settlementData);
 			}
@@ -374,8 +374,8 @@ namespace Cyrotor.Mercury.UI
 		{
 			SettlementScreenHeader_DetailsItem settlementScreenHeader_DetailsItem = null;
 			SettlementScreenHeader_DetailsItem settlementScreenHeader_DetailsItem2 = null;
-			int num = (this.detailItemsCache != null) ? this.detailItemsCache.Length : 0;
-			for (int i = 0; i < num; i++)
+			int detailItemCount = (this.detailItemsCache != null) ? this.detailItemsCache.Length : 0;
+			for (int i = 0; i < detailItemCount; i++)
 			{
 				SettlementScreenHeader_DetailsItem settlementScreenHeader_DetailsItem3 = this.detailItemsCache[i];
 				// Every item is reset first, so stale first or last marks from an earlier binding

@@ -268,8 +268,8 @@ namespace Cyrotor.Mercury.UI.Helpers
 			{
 				return true;
 			}
-			int num = scenarioDefinition.EndConditions.Length;
-			for (int i = 0; i < num; i++)
+			int endConditionCount = scenarioDefinition.EndConditions.Length;
+			for (int i = 0; i < endConditionCount; i++)
 			{
 				// Only era-limit conditions triggered by era transition matter; all other end
 				// conditions are skipped.

@@ -179,18 +179,18 @@ namespace Cyrotor.Mercury.UI.Helpers
 			/// </summary>
 			public Context AddParam(object value, bool asLocalized = false, bool writeAsInput = false, bool shouldCapitalize = true, bool alwaysFullString = false, bool keyword = false, bool addsToFormatStack = true)
 			{
-				string text = (value != null) ? Convert.ToString(value, CultureInfo.InvariantCulture) : string.Empty;
+				string parameterText = (value != null) ? Convert.ToString(value, CultureInfo.InvariantCulture) : string.Empty;
 				if (asLocalized)
 				{
-					text = this.textUtils.Localize(text, false);
+					parameterText = this.textUtils.Localize(parameterText, false);
 				}
-				if (shouldCapitalize && text.Length > 0 && char.IsLower(text[0]) && asLocalized)
+				if (shouldCapitalize && parameterText.Length > 0 && char.IsLower(parameterText[0]) && asLocalized)
 				{
-					text = char.ToUpperInvariant(text[0]) + text.Substring(1);
+					parameterText = char.ToUpperInvariant(parameterText[0]) + parameterText.Substring(1);
 				}
 				LocalizedStringParameter parameter = new LocalizedStringParameter
 				{
-					StringValue = text
+					StringValue = parameterText
 				};
 				if (writeAsInput)
 				{
@@ -231,13 +231,12 @@ namespace Cyrotor.Mercury.UI.Helpers
 			/// </summary>
 			public string Translate(string defaultText = null, bool ignoreOverFlow = true)
 			{
-				LocalizedStringParameter[] array = this.parameters.ToArray();
+				LocalizedStringParameter[] localizedParameters = this.parameters.ToArray();
 				if (this.formatAllParamsAsVariables)
 				{
-					TextUtils.SetParametersAsVariableFormat(ref array);
+					TextUtils.SetParametersAsVariableFormat(ref localizedParameters);
 				}
-				string text = this.ApplyModifiers(this.textUtils.LocalizeWithParameters(this.key, array, defaultText, true));
-				return text;
+				return this.ApplyModifiers(this.textUtils.LocalizeWithParameters(this.key, localizedParameters, defaultText, true));
 			}
 
 			/// <summary>
@@ -254,12 +253,12 @@ namespace Cyrotor.Mercury.UI.Helpers
 			/// </summary>
 			public string Translate(bool textMappingError)
 			{
-				LocalizedStringParameter[] array = this.parameters.ToArray();
+				LocalizedStringParameter[] localizedParameters = this.parameters.ToArray();
 				if (this.formatAllParamsAsVariables)
 				{
-					TextUtils.SetParametersAsVariableFormat(ref array);
+					TextUtils.SetParametersAsVariableFormat(ref localizedParameters);
 				}
-				return this.ApplyModifiers(this.textUtils.LocalizeWithParameters(this.key, array, null, textMappingError));
+				return this.ApplyModifiers(this.textUtils.LocalizeWithParameters(this.key, localizedParameters, null, textMappingError));
 			}
 
 			/// <summary>
@@ -277,12 +276,12 @@ namespace Cyrotor.Mercury.UI.Helpers
 			/// </summary>
 			public void Translate(StringBuilder stringBuilder, string defaultText)
 			{
-				LocalizedStringParameter[] array = this.parameters.ToArray();
+				LocalizedStringParameter[] localizedParameters = this.parameters.ToArray();
 				if (this.formatAllParamsAsVariables)
 				{
-					TextUtils.SetParametersAsVariableFormat(ref array);
+					TextUtils.SetParametersAsVariableFormat(ref localizedParameters);
 				}
-				stringBuilder.Append(this.ApplyModifiers(this.textUtils.LocalizeWithParameters(this.key, array, defaultText, true)));
+				stringBuilder.Append(this.ApplyModifiers(this.textUtils.LocalizeWithParameters(this.key, localizedParameters, defaultText, true)));
 			}
 
 			private string ApplyModifiers(string text)
@@ -353,17 +352,17 @@ namespace Cyrotor.Mercury.UI.Helpers
 			{
 				textMappingError = (bool)parameters[firstOption];
 			}
-			LocalizedStringParameter[] array = new LocalizedStringParameter[firstOption];
+			LocalizedStringParameter[] localizedParameters = new LocalizedStringParameter[firstOption];
 			for (int i = 0; i < firstOption; i++)
 			{
 				object value = parameters[i];
 				if (value is LocalizedStringParameter localizedStringParameter)
 				{
-					array[i] = localizedStringParameter;
+					localizedParameters[i] = localizedStringParameter;
 				}
 				else if (value is float || value is double || value is int || value is long)
 				{
-					array[i] = new LocalizedStringParameter
+					localizedParameters[i] = new LocalizedStringParameter
 					{
 						FloatValue = Convert.ToSingle(value, CultureInfo.InvariantCulture),
 						StringValue = Convert.ToString(value, CultureInfo.InvariantCulture)
@@ -371,13 +370,13 @@ namespace Cyrotor.Mercury.UI.Helpers
 				}
 				else
 				{
-					array[i] = new LocalizedStringParameter
+					localizedParameters[i] = new LocalizedStringParameter
 					{
 						StringValue = (value != null) ? Convert.ToString(value, CultureInfo.InvariantCulture) : string.Empty
 					};
 				}
 			}
-			return this.LocalizeWithParameters(key, array, null, textMappingError);
+			return this.LocalizeWithParameters(key, localizedParameters, null, textMappingError);
 		}
 
 		/// <summary>
@@ -609,8 +608,8 @@ namespace Cyrotor.Mercury.UI.Helpers
 			{
 				return defaultText ?? key;
 			}
-			string text = (defaultText != null) ? localizationService.Localize(key, defaultText, parameters) : localizationService.Localize(key, parameters);
-			return text ?? defaultText ?? key;
+			string localizedText = (defaultText != null) ? localizationService.Localize(key, defaultText, parameters) : localizationService.Localize(key, parameters);
+			return localizedText ?? defaultText ?? key;
 		}
 	}
 }

@@ -113,10 +113,10 @@ namespace Cyrotor.Mercury.UI.Renderers
 			Rect localRect = ((UIComponent)this).UITransform.LocalRect;
 			UIView view = drawer.View;
 			Matrix4x4 localToGlobalMatrix = ((UIComponent)this).UITransform.LocalToGlobalMatrix;
-			Vector2 position = localToGlobalMatrix.MultiplyPoint(((UIComponent)this).UITransform.LocalRect.min);
-			Vector2 position2 = localToGlobalMatrix.MultiplyPoint(((UIComponent)this).UITransform.LocalRect.max);
-			Vector2 screenMin = view.StandardizedPositionToScreenPosition(position);
-			Vector2 screenMax = view.StandardizedPositionToScreenPosition(position2);
+			Vector2 minPosition = localToGlobalMatrix.MultiplyPoint(((UIComponent)this).UITransform.LocalRect.min);
+			Vector2 maxPosition = localToGlobalMatrix.MultiplyPoint(((UIComponent)this).UITransform.LocalRect.max);
+			Vector2 screenMin = view.StandardizedPositionToScreenPosition(minPosition);
+			Vector2 screenMax = view.StandardizedPositionToScreenPosition(maxPosition);
 			// Min is floored and max is ceiled so the pixel size covers the whole rectangle;
 			// screen x from 10.4 to 50.2 gives a width of 51 - 10 = 41.
 			Vector2Int vector2Int = Vector2Int.FloorToInt(screenMin);
