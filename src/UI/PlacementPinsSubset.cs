@@ -89,8 +89,8 @@ namespace Cyrotor.Mercury.UI
         {
             int tileAtHoveredPosition = FindHoveredTile();
 
-            int num = pins.Count;
-            for (int i = 0; i < num; i++)
+            int pinCount = pins.Count;
+            for (int i = 0; i < pinCount; i++)
             {
                 if (pins.Data[i] is PlacementPin pinCandidate)
                 {

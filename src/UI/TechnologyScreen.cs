@@ -981,11 +981,11 @@ namespace Cyrotor.Mercury.UI
                         }
 
                         // Apply Unlocked filter
-                        bool unlock1 = Snapshots.TechnologyScreenSnapshot.PresentationData.TechnologicalEraInfo[technologyInfo.TechnologyEraIndex].TechnologicalEraState == TechnologicalEraStates.Active;
-                        bool unlock2 = Mercury.Presentation.GodMode.Enabled || enableTechnologyItemsDrag;
+                        bool isEraActive = Snapshots.TechnologyScreenSnapshot.PresentationData.TechnologicalEraInfo[technologyInfo.TechnologyEraIndex].TechnologicalEraState == TechnologicalEraStates.Active;
+                        bool canBypassEra = Mercury.Presentation.GodMode.Enabled || enableTechnologyItemsDrag;
                         // Items are interactive only in an Active era, unless god mode or item
                         // dragging is on.
-                        techologyItem.UITransform.InteractiveSelf = unlock1 || unlock2;
+                        techologyItem.UITransform.InteractiveSelf = isEraActive || canBypassEra;
                     }
 				}
 			}

@@ -67,8 +67,8 @@ public class TimemapEventsCollector
 		int timemapSettlementInfoIndexByGUID = GetTimemapSettlementInfoIndexByGUID(logEvent.TargetSimulationEntityGUID);
 		if (timemapSettlementInfoIndexByGUID >= 0)
 		{
-			ref TimemapSettlementInfo reference = ref timemapSettlementInfos.Data[timemapSettlementInfoIndexByGUID];
-			reference.SettlementName = logEvent.Name.ToString();
+			ref TimemapSettlementInfo settlementInfo = ref timemapSettlementInfos.Data[timemapSettlementInfoIndexByGUID];
+			settlementInfo.SettlementName = logEvent.Name.ToString();
 		}
 	}
 
@@ -87,11 +87,11 @@ public class TimemapEventsCollector
 	/// </summary>
 	private int GetTimemapSettlementInfoIndexByTerritoryIndex(int territoryIndex)
 	{
-		for (int i = timemapSettlementInfos.Count, num = 0; num < i; num++)
+		for (int settlementInfoCount = timemapSettlementInfos.Count, settlementInfoIndex = 0; settlementInfoIndex < settlementInfoCount; settlementInfoIndex++)
 		{
-			if (territoryIndex == Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.TileInfo[timemapSettlementInfos.Data[num].TileIndex].TerritoryIndex)
+			if (territoryIndex == Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.TileInfo[timemapSettlementInfos.Data[settlementInfoIndex].TileIndex].TerritoryIndex)
 			{
-				return num;
+				return settlementInfoIndex;
 			}
 		}
 		return -1;
@@ -99,11 +99,11 @@ public class TimemapEventsCollector
 
 	private int GetTimemapSettlementInfoIndexByGUID(SimulationEntityGUID settlementGUID)
 	{
-		for (int i = timemapSettlementInfos.Count, num = 0; num < i; num++)
+		for (int settlementInfoCount = timemapSettlementInfos.Count, settlementInfoIndex = 0; settlementInfoIndex < settlementInfoCount; settlementInfoIndex++)
 		{
-			if (timemapSettlementInfos.Data[num].SettlementGUID == settlementGUID)
+			if (timemapSettlementInfos.Data[settlementInfoIndex].SettlementGUID == settlementGUID)
 			{
-				return num;
+				return settlementInfoIndex;
 			}
 		}
 		return -1;

@@ -204,34 +204,34 @@ namespace Cyrotor.Mercury.UI
 
 		private void Refresh(bool instant)
 		{
-			bool flag = (TradeRoadPanelHolder.PresentationInfo.FailureFlags & TradeFailureFlags.LicenseBought) == TradeFailureFlags.LicenseBought;
-			bool num = orderTicket != null;
+			bool isLicenseBought = (TradeRoadPanelHolder.PresentationInfo.FailureFlags & TradeFailureFlags.LicenseBought) == TradeFailureFlags.LicenseBought;
+			bool isOrderPending = orderTicket != null;
 			// Show then instant Hide forces the details showable into a known hidden state on
 			// every refresh.
 			licenceCostDetailsShowable.Show(false);
 			licenceCostDetailsShowable.Hide(true);
 			RefreshLicenceLabel(instant);
-			string text = (flag ? boughtButtonText : buyButtonText);
-			if (text != buyButton.Text)
+			string buttonText = (isLicenseBought ? boughtButtonText : buyButtonText);
+			if (buttonText != buyButton.Text)
 			{
 				// On a text change the alpha snaps to 0 and fades back to 1, so the new label
 				// appears to fade in; with instant it just stays visible.
 				buyButtonAlphaAnimator.AnimateTo(0f, true);
-				buyButton.Text = text;
+				buyButton.Text = buttonText;
 				buyButtonAlphaAnimator.AnimateTo(1f, instant);
 			}
 			// AdditionalTagAcc is a shared accumulator, so it must be cleared before building this
 			// button's tags.
 			Utils.DataUtils.AdditionalTagAcc.Clear();
-			if (flag)
+			if (isLicenseBought)
 			{
 				Utils.DataUtils.AdditionalTagAcc.Add(StyleAdditionalTagsIdentifiers.Bought);
 			}
 			buyButton.StyleController.SetAdditionalTags(ref Utils.DataUtils.AdditionalTagAcc, instant);
 			// Buying is allowed only with no failure flags at all and no order in flight, which
 			// prevents double posting.
-			buyButton.UITransform.InteractiveSelf = !num && TradeRoadPanelHolder.PresentationInfo.FailureFlags == TradeFailureFlags.None;
-			buyButton.Text = (flag ? boughtButtonText : buyButtonText);
+			buyButton.UITransform.InteractiveSelf = !isOrderPending && TradeRoadPanelHolder.PresentationInfo.FailureFlags == TradeFailureFlags.None;
+			buyButton.Text = (isLicenseBought ? boughtButtonText : buyButtonText);
 			buyButtonTooltip.Bind(TooltipUtils.ActionControls, new UIMapperWrapper(buyButtonUIMapper, FailureUtils.GenerateFailures(TradeRoadPanelHolder.PresentationInfo.FailureFlags).Translate()), this);
 		}
 
@@ -275,12 +275,12 @@ namespace Cyrotor.Mercury.UI
 			}
 			else
 			{
-				OrderCreateTradeRoad order2 = new OrderCreateTradeRoad
+				OrderCreateTradeRoad createOrder = new OrderCreateTradeRoad
 				{
 					DepositIndex = (short)TradeRoadPanelHolder.PresentationInfo.DepositIndex,
 					TradeRoadPathType = TradeRoadPathTypes.PingPong
 				};
-				orderTicket = SandboxManager.PostAndTrackOrder(order2);
+				orderTicket = SandboxManager.PostAndTrackOrder(createOrder);
 				orderTicket.UponCompletion(delegate
 				{
 					OnOrderCompletion();

@@ -59,24 +59,23 @@ namespace Cyrotor.Mercury.UI
 			RefreshInstruction(definition);
 			// The returned index also selects the level style tag, so it must index
 			// StyleTagPerTutorialLevel, which shares the order of SortedTutorialLevels.
-			int num = RefreshHintLevel(definition);
+			int levelIndex = RefreshHintLevel(definition);
 			// Tags are cleared first so a reused box keeps no level or size style from a previous
 			// tutorial.
 			styleTagsListeners.ClearTags();
-			if (num >= 0)
+			if (levelIndex >= 0)
 			{
-				styleTagsListeners.AddTag(StyleTagPerTutorialLevel[num]);
+				styleTagsListeners.AddTag(StyleTagPerTutorialLevel[levelIndex]);
 			}
 			// Casts the box size to an index; this assumes TutorialBoxSize values run from 0
 			// without gaps, matching how the static constructor fills the table.
 			styleTagsListeners.AddTag(StyleTagPerBoxSize[(int)definition.TutorialBoxSize]);
 			styleTagsListeners.ApplyTags();
-			bool flag = definition.CompleteOnTutorialClosed;
-			completeButton.UITransform.Parent.VisibleSelf = flag;
+			completeButton.UITransform.Parent.VisibleSelf = definition.CompleteOnTutorialClosed;
 			// The dismiss button appears only when the definition lists at least one slave
 			// tutorial; a null array counts as none.
-			bool flag2 = ((definition.SlaveTutorials != null) ? definition.SlaveTutorials.Length : 0) > 0;
-			dismissButton.UITransform.VisibleSelf = flag2;
+			bool hasSlaveTutorials = ((definition.SlaveTutorials != null) ? definition.SlaveTutorials.Length : 0) > 0;
+			dismissButton.UITransform.VisibleSelf = hasSlaveTutorials;
 		}
 
 		public void BindAnchor(UIComponent target, TutorialAnchor primaryAnchor, TutorialAnchor secondaryAnchor, TutorialAnchorSpecific specificAnchor)
@@ -87,10 +86,10 @@ namespace Cyrotor.Mercury.UI
 			this.specificAnchor = specificAnchor;
 			// Lets the target react to a text box being attached; the matching detach call is in
 			// Unbind.
-			ITutorialAnchor component = target.GetComponent<ITutorialAnchor>();
-			if (component != null)
+			ITutorialAnchor tutorialAnchor = target.GetComponent<ITutorialAnchor>();
+			if (tutorialAnchor != null)
 			{
-				component.OnTextAttached(target);
+				tutorialAnchor.OnTextAttached(target);
 			}
 		}
 
@@ -135,10 +134,10 @@ namespace Cyrotor.Mercury.UI
 		{
 			if (target != null)
 			{
-				ITutorialAnchor component = target.GetComponent<ITutorialAnchor>();
-				if (component != null)
+				ITutorialAnchor tutorialAnchor = target.GetComponent<ITutorialAnchor>();
+				if (tutorialAnchor != null)
 				{
-					component.OnTextDetached(target);
+					tutorialAnchor.OnTextDetached(target);
 				}
 			}
 			target = null;
@@ -298,7 +297,7 @@ namespace Cyrotor.Mercury.UI
 
 			Vector2 position2D = Vector2.zero;
 			Vector2 widthHeight = UITransform.WidthHeight;
-			Vector2 widthHeight2 = anchorArrow.WidthHeight;
+			Vector2 arrowWidthHeight = anchorArrow.WidthHeight;
 			anchorArrow.VisibleSelf = true;
 			// The primary anchor puts the box on one side of the target, one arrow height away,
 			// and turns the arrow to point back toward it.
@@ -306,22 +305,22 @@ namespace Cyrotor.Mercury.UI
 			{
 			case TutorialAnchor.TopInner:
 				position2D.y = globalRect.yMin - widthHeight.y - anchorArrow.Height;
-				anchorArrow.Y = widthHeight.y + widthHeight2.y * 0.5f;
+				anchorArrow.Y = widthHeight.y + arrowWidthHeight.y * 0.5f;
 				anchorArrow.Rotation = new Vector3(0f, 0f, 0f);
 				break;
 			case TutorialAnchor.BottomInner:
 				position2D.y = globalRect.yMax + anchorArrow.Height;
-				anchorArrow.Y = (0f - widthHeight2.y) * 0.5f;
+				anchorArrow.Y = (0f - arrowWidthHeight.y) * 0.5f;
 				anchorArrow.Rotation = new Vector3(0f, 0f, 180f);
 				break;
 			case TutorialAnchor.LeftInner:
 				position2D.x = globalRect.xMin - widthHeight.x - anchorArrow.Height;
-				anchorArrow.X = widthHeight.x + widthHeight2.x * 0.5f;
+				anchorArrow.X = widthHeight.x + arrowWidthHeight.x * 0.5f;
 				anchorArrow.Rotation = new Vector3(0f, 0f, 270f);
 				break;
 			case TutorialAnchor.RightInner:
 				position2D.x = globalRect.xMax + anchorArrow.Height;
-				anchorArrow.X = (0f - widthHeight2.x) * 0.5f;
+				anchorArrow.X = (0f - arrowWidthHeight.x) * 0.5f;
 				anchorArrow.Rotation = new Vector3(0f, 0f, 90f);
 				break;
 			}
@@ -379,15 +378,15 @@ namespace Cyrotor.Mercury.UI
 			case TutorialAnchor.TopInner:
 			case TutorialAnchor.BottomInner:
 			{
-				float num3 = (globalRect.xMin + globalRect.xMax) * 0.5f;
-				anchorArrow.X = num3 - position2D.x;
+				float targetCenterX = (globalRect.xMin + globalRect.xMax) * 0.5f;
+				anchorArrow.X = targetCenterX - position2D.x;
 				break;
 			}
 			case TutorialAnchor.LeftInner:
 			case TutorialAnchor.RightInner:
 			{
-				float num4 = (globalRect.yMin + globalRect.yMax) * 0.5f;
-				anchorArrow.Y = num4 - position2D.y;
+				float targetCenterY = (globalRect.yMin + globalRect.yMax) * 0.5f;
+				anchorArrow.Y = targetCenterY - position2D.y;
 				break;
 			}
 			}
@@ -396,9 +395,9 @@ namespace Cyrotor.Mercury.UI
 
 		private void RefreshTitle(TutorialElementDefinition definition)
 		{
-			bool flag = !string.IsNullOrEmpty(definition.TitleLocalization);
+			bool hasTitle = !string.IsNullOrEmpty(definition.TitleLocalization);
 			// Shows the definition name as error text when the title is missing or god mode is on.
-			title.Text = ((flag && !GodMode.Enabled) ? definition.TitleLocalization : Utils.TextUtils.ErrorText(tutorialElementDefinitionName.ToString()));
+			title.Text = ((hasTitle && !GodMode.Enabled) ? definition.TitleLocalization : Utils.TextUtils.ErrorText(tutorialElementDefinitionName.ToString()));
 		}
 
 		private void RefreshDescription(TutorialElementDefinition definition)
@@ -416,70 +415,70 @@ namespace Cyrotor.Mercury.UI
 					description.Text = GetHarcodedCameraMoveTutorialDescription(definition);
 					return;
 				}
-				int num = ((definition.DescriptionLocalizationBindings != null) ? definition.DescriptionLocalizationBindings.Length : 0);
-				description.Text = ((num > 0) ? Utils.TextUtils.Localize(definition.DescriptionLocalization, ComputeBindingsParameters(definition.DescriptionLocalizationBindings)) : definition.DescriptionLocalization);
+				int bindingCount = ((definition.DescriptionLocalizationBindings != null) ? definition.DescriptionLocalizationBindings.Length : 0);
+				description.Text = ((bindingCount > 0) ? Utils.TextUtils.Localize(definition.DescriptionLocalization, ComputeBindingsParameters(definition.DescriptionLocalizationBindings)) : definition.DescriptionLocalization);
 			}
 		}
 
 		private void RefreshInstruction(TutorialElementDefinition definition)
 		{
-			bool flag = !string.IsNullOrEmpty(definition.InstructionLocalization);
-			instruction.UITransform.VisibleSelf = flag;
-			if (flag)
+			bool hasInstruction = !string.IsNullOrEmpty(definition.InstructionLocalization);
+			instruction.UITransform.VisibleSelf = hasInstruction;
+			if (hasInstruction)
 			{
-				int num = ((definition.InstructionLocalizationBindings != null) ? definition.InstructionLocalizationBindings.Length : 0);
-				instruction.Text = ((num > 0) ? Utils.TextUtils.Localize(definition.InstructionLocalization, ComputeBindingsParameters(definition.InstructionLocalizationBindings)) : definition.InstructionLocalization);
+				int bindingCount = ((definition.InstructionLocalizationBindings != null) ? definition.InstructionLocalizationBindings.Length : 0);
+				instruction.Text = ((bindingCount > 0) ? Utils.TextUtils.Localize(definition.InstructionLocalization, ComputeBindingsParameters(definition.InstructionLocalizationBindings)) : definition.InstructionLocalization);
 			}
 		}
 
 		private int RefreshHintLevel(TutorialElementDefinition definition)
 		{
-			int num = FindHighestLevelIndex(definition.Level);
-			bool flag = num >= 0;
+			int levelIndex = FindHighestLevelIndex(definition.Level);
+			bool hasLevel = levelIndex >= 0;
 			// Both hint level visuals stay hidden here; only the title text is updated.
 			hintLevelBackgroundParent.VisibleSelf = false;
 			hintLevelTitle.UITransform.VisibleSelf = false;
-			if (flag)
+			if (hasLevel)
 			{
-				hintLevelTitle.Text = SortedTutorialLevels[num].GenerateFailures().Translate();
+				hintLevelTitle.Text = SortedTutorialLevels[levelIndex].GenerateFailures().Translate();
 			}
-			return num;
+			return levelIndex;
 		}
 
 		private LocalizedStringParameter[] ComputeBindingsParameters(TutorialBinding[] bindings)
 		{
 			// The parameter array comes from a shared table indexed by binding count, so its
 			// contents are overwritten by each call and should be used before the next one.
-			LocalizedStringParameter[] array = Utils.TextUtils.LocalizationParametersByLength[bindings.Length];
+			LocalizedStringParameter[] bindingParameters = Utils.TextUtils.LocalizationParametersByLength[bindings.Length];
 			Services.GetService<IActionMappingService>();
-			int num = bindings.Length;
-			for (int i = 0; i < num; i++)
+			int bindingCount = bindings.Length;
+			for (int i = 0; i < bindingCount; i++)
 			{
-				ref TutorialBinding reference = ref bindings[i];
-				TutorialBinding.Type bindingType = reference.BindingType;
+				ref TutorialBinding binding = ref bindings[i];
+				TutorialBinding.Type bindingType = binding.BindingType;
 				switch (bindingType)
 				{
 				case TutorialBinding.Type.Action:
-					array[i] = new LocalizedStringParameter
+					bindingParameters[i] = new LocalizedStringParameter
 					{
-						StringValue = GetActionSymbolUsingMuchHardcoding(reference.Action)
+						StringValue = GetActionSymbolUsingMuchHardcoding(binding.Action)
 					};
 					continue;
 				case TutorialBinding.Type.KeyCode:
-					array[i] = new LocalizedStringParameter
+					bindingParameters[i] = new LocalizedStringParameter
 					{
-						StringValue = reference.KeyCode.GetKeyCodeSymbol()
+						StringValue = binding.KeyCode.GetKeyCodeSymbol()
 					};
 					continue;
 				}
 				// Bindings of any other type still fill their slot so parameter positions stay
 				// aligned with the localization placeholders.
-				array[i] = new LocalizedStringParameter
+				bindingParameters[i] = new LocalizedStringParameter
 				{
 					StringValue = "<unset>"
 				};
 			}
-			return array;
+			return bindingParameters;
 		}
 
 		private string GetActionSymbolUsingMuchHardcoding(Cyrotor.Mercury.Data.InputAction inputAction)
@@ -499,10 +498,10 @@ namespace Cyrotor.Mercury.UI
 		private string GetHarcodedCameraMoveTutorialDescription(TutorialElementDefinition definition)
 		{
 			InputType inputType = InputUtils.CurrentInputDevice();
-			string text = definition.Name.ToString();
+			string tutorialName = definition.Name.ToString();
 			// Only an exact match on the first name is handled here, while the second is matched
 			// by prefix.
-			if (text == "Tutorial_CameraMove_01")
+			if (tutorialName == "Tutorial_CameraMove_01")
 			{
 				switch (inputType)
 				{
@@ -521,7 +520,7 @@ namespace Cyrotor.Mercury.UI
 					return definition.DescriptionLocalization + "_Touch";
 				}
 			}
-			else if (text.StartsWith("Tutorial_CameraMove_02"))
+			else if (tutorialName.StartsWith("Tutorial_CameraMove_02"))
 			{
 				switch (inputType)
 				{
@@ -544,8 +543,8 @@ namespace Cyrotor.Mercury.UI
 
 		private int FindHighestLevelIndex(TutorialLevel tutorialLevel)
 		{
-			int num = ((SortedTutorialLevels != null) ? SortedTutorialLevels.Length : 0);
-			for (int i = 0; i < num; i++)
+			int levelCount = ((SortedTutorialLevels != null) ? SortedTutorialLevels.Length : 0);
+			for (int i = 0; i < levelCount; i++)
 			{
 				// Level is tested as flags; the first entry in SortedTutorialLevels that shares a
 				// bit wins, so array order sets priority.
@@ -584,15 +583,15 @@ namespace Cyrotor.Mercury.UI
 			};
 			StyleTagPerBoxSize = null;
 			StyleTagPerTutorialLevel = null;
-			int num = SortedTutorialLevels.Length;
-			StyleTagPerTutorialLevel = new StaticString[num];
-			for (int i = 0; i < num; i++)
+			int levelCount = SortedTutorialLevels.Length;
+			StyleTagPerTutorialLevel = new StaticString[levelCount];
+			for (int i = 0; i < levelCount; i++)
 			{
 				StyleTagPerTutorialLevel[i] = new StaticString(SortedTutorialLevels[i].ToString());
 			}
-			int num2 = Enum.GetValues(typeof(TutorialBoxSize)).Length;
-			StyleTagPerBoxSize = new StaticString[num2];
-			for (int j = 0; j < num2; j++)
+			int boxSizeCount = Enum.GetValues(typeof(TutorialBoxSize)).Length;
+			StyleTagPerBoxSize = new StaticString[boxSizeCount];
+			for (int j = 0; j < boxSizeCount; j++)
 			{
 				StyleTagPerBoxSize[j] = new StaticString(((TutorialBoxSize)j).ToString());
 			}

@@ -48,8 +48,8 @@ namespace Cyrotor.Mercury.UI.Tooltips
     {
       GameUtils.StringBuilder.Clear();
       ref ResourceAccessBreakdownEvaluation evaluation = ref asyncOperation.ResourceAccessBreakdownEvaluation;
-      int length1 = evaluation.AccessesFromSettlements.Length;
-      if (length1 > 0)
+      int settlementAccessCount = evaluation.AccessesFromSettlements.Length;
+      if (settlementAccessCount > 0)
       {
         // The shared two-slot parameter array is overwritten on each use, so it must be consumed
         // before the next section fills it.
@@ -61,12 +61,12 @@ namespace Cyrotor.Mercury.UI.Tooltips
         // The float value drives plural selection for the settlement count.
         parameters[1] = new LocalizedStringParameter()
         {
-          FloatValue = (float) length1,
-          StringValue = FormatUtils.FormatAmount(length1, false)
+          FloatValue = (float) settlementAccessCount,
+          StringValue = FormatUtils.FormatAmount(settlementAccessCount, false)
         };
         Cyrotor.Mercury.UI.Helpers.TextUtils.SetParametersAsVariableFormat(ref parameters);
         GameUtils.StringBuilder.AppendInNewLine(TextUtils.Localize("%ResourceAccessBreakdownCities", parameters), "\n");
-        for (int index = 0; index < length1; ++index)
+        for (int index = 0; index < settlementAccessCount; ++index)
         {
           GameUtils.StringBuilder.AppendInNewLine("[bulletpoint]", "\n");
           GameUtils.StringBuilder.Append(this.Localize(ref evaluation.AccessesFromSettlements.Data[index]));
@@ -109,8 +109,8 @@ namespace Cyrotor.Mercury.UI.Tooltips
       // below is listed unconditionally.
       if (evaluation.AccessFromTradeWithOtherEmpire.EmpireIndex >= 0 && evaluation.AccessFromTradeWithOtherEmpire.Value > 0)
       {
-        string str = this.Localize(ref evaluation.AccessFromTradeWithOtherEmpire);
-        GameUtils.StringBuilder.AppendInNewLine(str, "\n");
+        string accessText = this.Localize(ref evaluation.AccessFromTradeWithOtherEmpire);
+        GameUtils.StringBuilder.AppendInNewLine(accessText, "\n");
         for (int index = 0; index < evaluation.AccessesFromTradeWithOtherEmpireDetails.Length; ++index)
         {
           GameUtils.StringBuilder.AppendInNewLine("[bulletpoint]", "\n");
@@ -119,8 +119,8 @@ namespace Cyrotor.Mercury.UI.Tooltips
       }
       for (int index = 0; index < evaluation.AccessesFromTrade.Length; ++index)
       {
-        string str = this.Localize(ref evaluation.AccessesFromTrade.Data[index]);
-        GameUtils.StringBuilder.AppendInNewLine(str, "\n");
+        string accessText = this.Localize(ref evaluation.AccessesFromTrade.Data[index]);
+        GameUtils.StringBuilder.AppendInNewLine(accessText, "\n");
       }
       if (evaluation.NumberOfAccessesFromCheats > 0)
         GameUtils.StringBuilder.AppendInNewLine(TextUtils.DebugInfoText(FormatUtils.FormatAmount(evaluation.NumberOfAccessesFromCheats, true) ?? ""), "\n");
