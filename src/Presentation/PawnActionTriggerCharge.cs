@@ -212,8 +212,8 @@ namespace Cyrotor.Mercury.Presentation
 						{
 							pawn.SetAnimationMetaState(AnimationMetaState.Attack, false, null);
 						}
-						int rLUDSVariationValue2 = (int)pawn.GetRLUDSVariationValue(RLUDSFlag.None);
-						pawn.RludsFSM.Start(target, true, false, rLUDSVariationValue2, -1, false, null, OnAttackCompleted);
+						int rludsVariationValue = (int)pawn.GetRLUDSVariationValue(RLUDSFlag.None);
+						pawn.RludsFSM.Start(target, true, false, rludsVariationValue, -1, false, null, OnAttackCompleted);
 					}
 				}
 				if (!chargeTargetDies)

@@ -136,12 +136,12 @@ namespace Cyrotor.Mercury.UI
 		private void BindLinkButtons(Dictionary<string, ModIO.TermsOfUseInfo.LinkData> allLinkData)
 		{
 			// Only add datas that are required
-			foreach (KeyValuePair<string, ModIO.TermsOfUseInfo.LinkData> keyValuePair in allLinkData)
+			foreach (KeyValuePair<string, ModIO.TermsOfUseInfo.LinkData> linkEntry in allLinkData)
 			{
-				if (keyValuePair.Value.@required)
+				if (linkEntry.Value.@required)
 				{
 					// linkData order matches button order, so button index i opens link i.
-					this.linkData.Add(keyValuePair.Value);
+					this.linkData.Add(linkEntry.Value);
 				}
 			}
 

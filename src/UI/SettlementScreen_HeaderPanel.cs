@@ -372,39 +372,39 @@ namespace Cyrotor.Mercury.UI
 		/// </summary>
 		private void NotifyDetailItemsPosition()
 		{
-			SettlementScreenHeader_DetailsItem settlementScreenHeader_DetailsItem = null;
-			SettlementScreenHeader_DetailsItem settlementScreenHeader_DetailsItem2 = null;
+			SettlementScreenHeader_DetailsItem firstItem = null;
+			SettlementScreenHeader_DetailsItem lastItem = null;
 			int detailItemCount = (this.detailItemsCache != null) ? this.detailItemsCache.Length : 0;
 			for (int i = 0; i < detailItemCount; i++)
 			{
-				SettlementScreenHeader_DetailsItem settlementScreenHeader_DetailsItem3 = this.detailItemsCache[i];
+				SettlementScreenHeader_DetailsItem detailItem = this.detailItemsCache[i];
 				// Every item is reset first, so stale first or last marks from an earlier binding
 				// are cleared.
-				settlementScreenHeader_DetailsItem3.SetAsFirst(false);
-				settlementScreenHeader_DetailsItem3.SetAsLast(false);
-				if (settlementScreenHeader_DetailsItem3.UITransform.VisibleSelf)
+				detailItem.SetAsFirst(false);
+				detailItem.SetAsLast(false);
+				if (detailItem.UITransform.VisibleSelf)
 				{
-					if (settlementScreenHeader_DetailsItem3.IgnorePositionForCornerRadius)
+					if (detailItem.IgnorePositionForCornerRadius)
 					{
-						settlementScreenHeader_DetailsItem3.SetAllCornerRadiuses(true);
+						detailItem.SetAllCornerRadiuses(true);
 					}
 					else
 					{
-						if (settlementScreenHeader_DetailsItem == null)
+						if (firstItem == null)
 						{
-							settlementScreenHeader_DetailsItem = settlementScreenHeader_DetailsItem3;
+							firstItem = detailItem;
 						}
-						settlementScreenHeader_DetailsItem2 = settlementScreenHeader_DetailsItem3;
+						lastItem = detailItem;
 					}
 				}
 			}
-			if (settlementScreenHeader_DetailsItem != null)
+			if (firstItem != null)
 			{
-				settlementScreenHeader_DetailsItem.SetAsFirst(true);
+				firstItem.SetAsFirst(true);
 			}
-			if (settlementScreenHeader_DetailsItem2 != null)
+			if (lastItem != null)
 			{
-				settlementScreenHeader_DetailsItem2.SetAsLast(true);
+				lastItem.SetAsLast(true);
 			}
 		}
 

@@ -205,9 +205,9 @@ namespace Cyrotor.Mercury.Wiki.Helpers
         {
             ILocalizationService localizationService = Services.GetService<ILocalizationService>();
             string code = localizationService.CurrentLanguage;
-            List <LocalisationContract> list = localisationDictionary.Select(kv => new LocalisationContract(kv.Key, kv.Value, code)).ToList();
+            List <LocalisationContract> contracts = localisationDictionary.Select(kv => new LocalisationContract(kv.Key, kv.Value, code)).ToList();
             localisationDictionary.Clear();
-            return list;
+            return contracts;
         }
 
         /// <summary>
