@@ -328,7 +328,7 @@ namespace Cyrotor.Mercury.Audio
 			lastAudioEvent = audioEventName;
 			if (audioEventName == AudioEvents.OutGameViewStarted)
 			{
-				musicService.StartMusicLayer(0);
+				musicService.StartMusicLayer((int)MusicLayerName.OutGame);
 			}
 			else if (audioEventName == AudioEvents.GameStarted)
 			{
@@ -336,22 +336,22 @@ namespace Cyrotor.Mercury.Audio
 				// The playlist is refilled before the layer starts, so the first tracks match the
 				// empire state at game start.
 				ambianceMusicLayer.ForceRefillPlaylist();
-				musicService.StartMusicLayer(1);
+				musicService.StartMusicLayer((int)MusicLayerName.Ambiance);
 			}
 			else if (audioEventName == AudioEvents.GameLeft)
 			{
 				inGame = false;
 				musicService.StopAllMusicLayers();
-				musicService.StartMusicLayer(0);
+				musicService.StartMusicLayer((int)MusicLayerName.OutGame);
 			}
 			else if (audioEventName == AudioEvents.FullScreenVideoStarted)
 			{
-				musicService.StopMusicLayer(1);
+				musicService.StopMusicLayer((int)MusicLayerName.Ambiance);
 			}
 			else if (audioEventName == AudioEvents.FullScreenVideoEnded && inGame)
 			{
 				ambianceMusicLayer.ForceRefillPlaylist();
-				musicService.StartMusicLayer(1);
+				musicService.StartMusicLayer((int)MusicLayerName.Ambiance);
 			}
 			else if (audioEventName == AudioEvents.CivilizationTransitionInstantNotification && inGame)
 			{
@@ -361,15 +361,15 @@ namespace Cyrotor.Mercury.Audio
 			}
 			else if (audioEventName == AudioEvents.PlayBattlePlaylist)
 			{
-				musicService.StartMusicLayer(2);
+				musicService.StartMusicLayer((int)MusicLayerName.Battle);
 			}
 			else if (audioEventName == AudioEvents.StopBattlePlaylist)
 			{
-				musicService.StopMusicLayer(2);
+				musicService.StopMusicLayer((int)MusicLayerName.Battle);
 			}
 			else if (audioEventName == AudioEvents.CameraSequenceStarted && (CameraSequenceType)args[0] == CameraSequenceType.EndGameCinematic)
 			{
-				musicService.StartMusicLayer(3);
+				musicService.StartMusicLayer((int)MusicLayerName.EndGameCameraSequence);
 				audioService.SetState(EndGameEnabledState.Value);
 			}
 			else if (audioEventName == AudioEvents.EndGamePanelShowed)
@@ -382,12 +382,12 @@ namespace Cyrotor.Mercury.Audio
 				// the stats panel starts the resign layer.
 				if (isGameFinished && endGamePanel == EndGamePanel.Podium)
 				{
-					musicService.StopMusicLayer(3);
-					musicService.StartMusicLayer(4);
+					musicService.StopMusicLayer((int)MusicLayerName.EndGameCameraSequence);
+					musicService.StartMusicLayer((int)MusicLayerName.EndGamePodium);
 				}
 				else if (!isGameFinished && endGamePanel == EndGamePanel.Stats)
 				{
-					musicService.StartMusicLayer(5);
+					musicService.StartMusicLayer((int)MusicLayerName.EndGameResign);
 					audioService.SetState(EndGameEnabledState.Value);
 				}
 			}
@@ -403,12 +403,12 @@ namespace Cyrotor.Mercury.Audio
 				}
 				if (isGameFinished)
 				{
-					musicService.StopMusicLayer(4);
+					musicService.StopMusicLayer((int)MusicLayerName.EndGamePodium);
 					audioService.SetState(EndGameDisabledState.Value);
 				}
 				else
 				{
-					musicService.StopMusicLayer(5);
+					musicService.StopMusicLayer((int)MusicLayerName.EndGameResign);
 					audioService.SetState(EndGameDisabledState.Value);
 				}
 			}
@@ -417,7 +417,7 @@ namespace Cyrotor.Mercury.Audio
 		private MusicLayer InitializeMusicLayer(MusicLayerName musicLayerName, MusicLayer.FillPlaylistDelegate fillPlaylistDelegate, bool silenceBetweenTracks = false, bool repeat = false)
 		{
 			// The enum value is used as the layer id. ProcessAudioEvent starts and stops layers by
-			// the same raw integers.
+			// the same integers.
 			MusicLayer musicLayer = musicService.GetOrCreateMusicLayer((int)musicLayerName, musicLayerName.ToString());
 			if (silenceBetweenTracks)
 			{

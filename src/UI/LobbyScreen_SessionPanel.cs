@@ -165,7 +165,7 @@ namespace Cyrotor.Mercury.UI
 			// the clamp range used by the handlers.
 			slotsCountMinusButton.UITransform.InteractiveSelf = session.Slots.Count > 2;
 			slotsCountPlusButton.UITransform.VisibleSelf = canEditSlots;
-			slotsCountPlusButton.UITransform.InteractiveSelf = session.Slots.Count < 10;
+			slotsCountPlusButton.UITransform.InteractiveSelf = session.Slots.Count < LobbyScreen.MaxLobbySlots;
 		}
 
 		internal void RefreshStartingEraDropList()
@@ -398,7 +398,7 @@ namespace Cyrotor.Mercury.UI
 			{
 				// The slot count is kept within 2..10, e.g. "15" becomes 10 and "1" becomes 2.
 				// Non-numeric text is ignored and the field keeps it until the next refresh.
-				slotCount = Mathf.Clamp(slotCount, 2, 10);
+				slotCount = Mathf.Clamp(slotCount, 2, LobbyScreen.MaxLobbySlots);
 				lobbyScreen.SetSlotCount(slotCount);
 			}
 		}
@@ -407,14 +407,14 @@ namespace Cyrotor.Mercury.UI
 		{
 			// The clamp keeps the count at 2 even if the click arrives while already at the lower
 			// bound.
-			int slotCount = Mathf.Clamp(session.Slots.Count - 1, 2, 10);
+			int slotCount = Mathf.Clamp(session.Slots.Count - 1, 2, LobbyScreen.MaxLobbySlots);
 			lobbyScreen.SetSlotCount(slotCount);
 		}
 
 		private void SlotsCountPlusButton_LeftClick(IUIButton slotsCountPlusButton)
 		{
 			// The clamp keeps the count at 10 even if the click arrives at the upper bound.
-			int slotCount = Mathf.Clamp(session.Slots.Count + 1, 2, 10);
+			int slotCount = Mathf.Clamp(session.Slots.Count + 1, 2, LobbyScreen.MaxLobbySlots);
 			lobbyScreen.SetSlotCount(slotCount);
 		}
 
