@@ -14,7 +14,7 @@ using Cyrotor.Framework;
 
 namespace Cyrotor.Mercury.UI {
     /// <summary>
-    /// Added for issues #44175 and #42189 (to display the missing strategic resources and mute the "Produce" button).
+    /// Displays the missing strategic resources and mutes the "Produce" button.
     /// </summary>
     public class AvailableConstructionItem_BottomInformations : UIComponent {
         #region Localization keys
