@@ -75,7 +75,7 @@ namespace Cyrotor.Mercury.UI
 
     protected override void Unload()
     {
-      this.localReligionFaithDetailsItem = (ReligionInfluencePin_DetailsCartouche) null;
+      this.localReligionFaithDetailsItem = null;
       this.detailsCartouchesPool.Unload();
       base.Unload();
     }
@@ -116,7 +116,7 @@ namespace Cyrotor.Mercury.UI
           // Religions with zero faith and no holy sites here get no row.
           if (!(reachableFaithValue == (FixedPoint) 0) || reachableHolySiteCount != 0)
           {
-            ReligionInfluencePin_DetailsCartouche detailsCartouche = (ReligionInfluencePin_DetailsCartouche) null;
+            ReligionInfluencePin_DetailsCartouche detailsCartouche = null;
             // The search starts at the write position, since entries before it were already reused
             // or inserted during this pass.
             int existingIndex = this.IndexOfDetailsCartouche(religionIndex, index);
@@ -130,7 +130,7 @@ namespace Cyrotor.Mercury.UI
               detailsCartouche = this.currentDetailsCartouches[existingIndex];
               // The old slot is nulled rather than removed, so later indexes stay valid; the
               // reused row is inserted again at the write position.
-              this.currentDetailsCartouches[existingIndex] = (ReligionInfluencePin_DetailsCartouche) null;
+              this.currentDetailsCartouches[existingIndex] = null;
               if (detailsCartouche.TerritoryIndex != selectedTerritoryIndex)
                 detailsCartouche.Bind(religionIndex, selectedTerritoryIndex);
             }
