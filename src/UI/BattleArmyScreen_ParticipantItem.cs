@@ -260,8 +260,8 @@ namespace Cyrotor.Mercury.UI
 				Refresh(ref participantInfo);
 				return;
 			}
-			BattleArmyScreen_ParticipantItem battleArmyScreen_ParticipantItem = hoveredTarget as BattleArmyScreen_ParticipantItem;
-			if (battleArmyScreen_ParticipantItem != this)
+			BattleArmyScreen_ParticipantItem participantItem = hoveredTarget as BattleArmyScreen_ParticipantItem;
+			if (participantItem != this)
 			{
 				ResetDragValues();
 				Refresh(ref participantInfo);
@@ -487,10 +487,10 @@ namespace Cyrotor.Mercury.UI
 			int i = 0;
 			for (int count = currentUnitItems.Count; i < count; i++)
 			{
-				UnitItem_DragArea unitItem_DragArea = currentUnitItems[i];
-				if (unitItem_DragArea != null && unitItem_DragArea.UITransform.VisibleGlobally && unitItem_DragArea.UITransform.Contains(uIGlobalMousePosition))
+				UnitItem_DragArea unitItem = currentUnitItems[i];
+				if (unitItem != null && unitItem.UITransform.VisibleGlobally && unitItem.UITransform.Contains(uIGlobalMousePosition))
 				{
-					return unitItem_DragArea;
+					return unitItem;
 				}
 			}
 			return null;
@@ -619,22 +619,22 @@ namespace Cyrotor.Mercury.UI
 				{
 					continue;
 				}
-				UnitItem_DragArea unitItem_DragArea = null;
+				UnitItem_DragArea unitItem = null;
 				int existingItemIndex = IndexOfUnitItem(unitInfo.UnitGuid, insertIndex);
 				if (existingItemIndex >= 0)
 				{
-					unitItem_DragArea = currentUnitItems[existingItemIndex];
+					unitItem = currentUnitItems[existingItemIndex];
 					currentUnitItems[existingItemIndex] = null;
-					RefreshUnitItem(unitItem_DragArea, ref unitInfo, ref participantInfo, showLockedSpawn, showDeploySpawn, deployUnitFailureFlags);
+					RefreshUnitItem(unitItem, ref unitInfo, ref participantInfo, showLockedSpawn, showDeploySpawn, deployUnitFailureFlags);
 				}
 				else
 				{
-					unitItem_DragArea = unitItemsPool.GetOrCreateItem();
-					unitItem_DragArea.Bind(unitInfo.EmpireIndex, unitInfo.UnitGuid, unitInfo.UnitDefinitionName);
-					unitItem_DragArea.SetDragDropContainer(UITransform);
-					RefreshUnitItem(unitItem_DragArea, ref unitInfo, ref participantInfo, showLockedSpawn, showDeploySpawn, deployUnitFailureFlags);
+					unitItem = unitItemsPool.GetOrCreateItem();
+					unitItem.Bind(unitInfo.EmpireIndex, unitInfo.UnitGuid, unitInfo.UnitDefinitionName);
+					unitItem.SetDragDropContainer(UITransform);
+					RefreshUnitItem(unitItem, ref unitInfo, ref participantInfo, showLockedSpawn, showDeploySpawn, deployUnitFailureFlags);
 				}
-				currentUnitItems.Insert(insertIndex++, unitItem_DragArea);
+				currentUnitItems.Insert(insertIndex++, unitItem);
 			}
 			ReleaseUnitItems(insertIndex);
 			// Iterates unitInfoCount entries, which assumes every working info had a valid GUID.
@@ -675,8 +675,8 @@ namespace Cyrotor.Mercury.UI
 			int i = startIndex;
 			for (int count = currentUnitItems.Count; i < count; i++)
 			{
-				UnitItem_DragArea unitItem_DragArea = currentUnitItems[i];
-				if (unitItem_DragArea != null && unitItem_DragArea.IsBoundToUnitGUID(entityGUID))
+				UnitItem_DragArea unitItem = currentUnitItems[i];
+				if (unitItem != null && unitItem.IsBoundToUnitGUID(entityGUID))
 				{
 					return i;
 				}

@@ -184,25 +184,25 @@ namespace Cyrotor.Mercury.UI
 			{
 				// Taken by ref so the struct is read from the list's storage without a copy.
 				ref ParticipantInfo participantInfo = ref workingParticipantInfos.Data[i];
-				BattleArmyScreen_ParticipantItem battleArmyScreen_ParticipantItem = null;
+				BattleArmyScreen_ParticipantItem participantItem = null;
 				// The search starts at insertIndex because slots below it already hold this pass's items;
 				// a match found above is nulled out so it cannot be claimed twice or released.
 				int existingItemIndex = IndexOfParticipantItem(participantInfo.ParticipantGUID, insertIndex);
 				if (existingItemIndex >= 0)
 				{
-					battleArmyScreen_ParticipantItem = currentParticipantItems[existingItemIndex];
+					participantItem = currentParticipantItems[existingItemIndex];
 					currentParticipantItems[existingItemIndex] = null;
-					battleArmyScreen_ParticipantItem.Refresh(ref participantInfo);
+					participantItem.Refresh(ref participantInfo);
 				}
 				else
 				{
-					battleArmyScreen_ParticipantItem = participantItemsPool.GetOrCreateItem();
-					battleArmyScreen_ParticipantItem.Bind(battleArmyScreen.BattleScreen.PresentationBattle.BattleGuid, ref participantInfo);
+					participantItem = participantItemsPool.GetOrCreateItem();
+					participantItem.Bind(battleArmyScreen.BattleScreen.PresentationBattle.BattleGuid, ref participantInfo);
 				}
 				// Insert at insertIndex pushes leftover items from the last refresh to the back; for
 				// example three kept items and two dropped ones leave the dropped pair after index
 				// 2, where ReleaseParticipantItems(3) frees them.
-				currentParticipantItems.Insert(insertIndex++, battleArmyScreen_ParticipantItem);
+				currentParticipantItems.Insert(insertIndex++, participantItem);
 			}
 			ReleaseParticipantItems(insertIndex);
 			// After the release the list holds exactly participantCount items in data order, so sibling order
@@ -219,10 +219,10 @@ namespace Cyrotor.Mercury.UI
 			int itemCount = currentParticipantItems.Count;
 			for (int i = startIndex; i < itemCount; i++)
 			{
-				BattleArmyScreen_ParticipantItem battleArmyScreen_ParticipantItem = currentParticipantItems[i];
+				BattleArmyScreen_ParticipantItem participantItem = currentParticipantItems[i];
 				// Entries nulled during a refresh are skipped so a matched item is never returned
 				// again.
-				if (!(battleArmyScreen_ParticipantItem == null) && battleArmyScreen_ParticipantItem.GetParticipantInfo().ParticipantGUID == participantGUID)
+				if (!(participantItem == null) && participantItem.GetParticipantInfo().ParticipantGUID == participantGUID)
 				{
 					return i;
 				}

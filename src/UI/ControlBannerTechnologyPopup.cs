@@ -306,30 +306,30 @@ namespace Cyrotor.Mercury.UI
 				{
 					continue;
 				}
-				ControlBannerTechnologyPopup_TechnologyItem controlBannerTechnologyPopup_TechnologyItem = null;
+				ControlBannerTechnologyPopup_TechnologyItem technologyItem = null;
 				// Searching only from insertIndex onward skips items already placed this refresh, so each
 				// technology claims at most one previously shown item and keeps its binding
 				// instead of being rebound.
 				int existingItemIndex = IndexOfTechnologyItem(technologyInfo.TechnologyDefinitionName, insertIndex);
 				if (existingItemIndex >= 0)
 				{
-					controlBannerTechnologyPopup_TechnologyItem = currentAvailableTechnologyItems[existingItemIndex];
+					technologyItem = currentAvailableTechnologyItems[existingItemIndex];
 					// The vacated slot is nulled so ReleaseTechnologyItems leaves this item alone;
 					// without it the item would go back to the pool while still being shown.
 					currentAvailableTechnologyItems[existingItemIndex] = null;
 				}
 				else
 				{
-					controlBannerTechnologyPopup_TechnologyItem = availableTechnologyItemPool.GetOrCreateItem();
-					controlBannerTechnologyPopup_TechnologyItem.Bind(ref technologyInfo);
-					controlBannerTechnologyPopup_TechnologyItem.UITransform.VisibleSelf = true;
+					technologyItem = availableTechnologyItemPool.GetOrCreateItem();
+					technologyItem.Bind(ref technologyInfo);
+					technologyItem.UITransform.VisibleSelf = true;
 				}
-				controlBannerTechnologyPopup_TechnologyItem.Refresh(ref technologyInfo, refreshCost: true);
-				controlBannerTechnologyPopup_TechnologyItem.UITransform.InteractiveSelf = true;
+				technologyItem.Refresh(ref technologyInfo, refreshCost: true);
+				technologyItem.UITransform.InteractiveSelf = true;
 				// Items reused from the list were nulled in place and kept items are inserted at
 				// the front, so after the loop the first insertIndex entries hold this refresh's items and
 				// everything past insertIndex is old leftovers or nulls.
-				currentAvailableTechnologyItems.Insert(insertIndex++, controlBannerTechnologyPopup_TechnologyItem);
+				currentAvailableTechnologyItems.Insert(insertIndex++, technologyItem);
 			}
 			// Releases every item past the first insertIndex, that is, technologies no longer listed, then
 			// trims the list so its count equals insertIndex.
@@ -349,8 +349,8 @@ namespace Cyrotor.Mercury.UI
 			int i = startingIndex;
 			while (i < itemCount)
 			{
-				ControlBannerTechnologyPopup_TechnologyItem controlBannerTechnologyPopup_TechnologyItem = currentAvailableTechnologyItems[i];
-				if (!(controlBannerTechnologyPopup_TechnologyItem == null) && !(controlBannerTechnologyPopup_TechnologyItem.TechnologyDefinitionName != definitionName))
+				ControlBannerTechnologyPopup_TechnologyItem technologyItem = currentAvailableTechnologyItems[i];
+				if (!(technologyItem == null) && !(technologyItem.TechnologyDefinitionName != definitionName))
 				{
 					return i;
 				}
@@ -364,12 +364,12 @@ namespace Cyrotor.Mercury.UI
 			int itemCount = currentAvailableTechnologyItems.Count;
 			for (int i = startingIndex; i < itemCount; i++)
 			{
-				ControlBannerTechnologyPopup_TechnologyItem controlBannerTechnologyPopup_TechnologyItem = currentAvailableTechnologyItems[i];
-				if (controlBannerTechnologyPopup_TechnologyItem != null)
+				ControlBannerTechnologyPopup_TechnologyItem technologyItem = currentAvailableTechnologyItems[i];
+				if (technologyItem != null)
 				{
-					controlBannerTechnologyPopup_TechnologyItem.UITransform.VisibleSelf = false;
-					controlBannerTechnologyPopup_TechnologyItem.Unbind();
-					availableTechnologyItemPool.ReleaseItem(controlBannerTechnologyPopup_TechnologyItem);
+					technologyItem.UITransform.VisibleSelf = false;
+					technologyItem.Unbind();
+					availableTechnologyItemPool.ReleaseItem(technologyItem);
 				}
 			}
 			currentAvailableTechnologyItems.RemoveRange(startingIndex, itemCount - startingIndex);

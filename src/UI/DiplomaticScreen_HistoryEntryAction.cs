@@ -459,19 +459,19 @@ namespace Cyrotor.Mercury.UI
 			for (int i = startingIndex; i < entryCount; i++)
 			{
 				ref DiplomaticLogEntry entry = ref diplomaticLogEntries.Data[i];
-				DiplomaticScreen_HistoryEntryAction diplomaticScreen_HistoryEntryAction;
+				DiplomaticScreen_HistoryEntryAction entryAction;
 				// Rows are kept index-aligned with the log: row i always shows log entry i, reused
 				// when present and taken from the pool otherwise.
 				if (i < allEntryActions.Count)
 				{
-					diplomaticScreen_HistoryEntryAction = allEntryActions.Data[i];
+					entryAction = allEntryActions.Data[i];
 				}
 				else
 				{
-					diplomaticScreen_HistoryEntryAction = entryActionPool.GetOrCreateItem();
-					allEntryActions.Add(diplomaticScreen_HistoryEntryAction);
+					entryAction = entryActionPool.GetOrCreateItem();
+					allEntryActions.Add(entryAction);
 				}
-				diplomaticScreen_HistoryEntryAction.Bind(relationInfo.LocalEmpireIndex, relationInfo.OtherEmpireIndex, ref entry, i);
+				entryAction.Bind(relationInfo.LocalEmpireIndex, relationInfo.OtherEmpireIndex, ref entry, i);
 				boundEntryCount++;
 			}
 			// Entries beyond the current log length are released, so a shorter log after a change
@@ -524,24 +524,24 @@ namespace Cyrotor.Mercury.UI
 
 		private DiplomaticScreen_HistoryEntryTurn AddTurnEntry(int turn, ref int numberOfTurnEntries)
 		{
-			DiplomaticScreen_HistoryEntryTurn diplomaticScreen_HistoryEntryTurn = null;
+			DiplomaticScreen_HistoryEntryTurn entryTurn = null;
 			// Reuses an existing header for the same turn so a refresh does not rebind or recreate
 			// it. The slot is nulled so the release pass skips it, while the Insert keeps reused
 			// headers packed at the front of the list.
 			int existingTurnIndex = IndexOfTurnEntry(turn, numberOfTurnEntries);
 			if (existingTurnIndex >= 0)
 			{
-				diplomaticScreen_HistoryEntryTurn = allEntryTurns.Data[existingTurnIndex];
+				entryTurn = allEntryTurns.Data[existingTurnIndex];
 				allEntryTurns.Data[existingTurnIndex] = null;
 			}
 			else
 			{
-				diplomaticScreen_HistoryEntryTurn = entryTurnPool.GetOrCreateItem();
-				diplomaticScreen_HistoryEntryTurn.Bind(turn);
+				entryTurn = entryTurnPool.GetOrCreateItem();
+				entryTurn.Bind(turn);
 			}
-			allEntryTurns.Insert(numberOfTurnEntries, diplomaticScreen_HistoryEntryTurn);
+			allEntryTurns.Insert(numberOfTurnEntries, entryTurn);
 			numberOfTurnEntries++;
-			return diplomaticScreen_HistoryEntryTurn;
+			return entryTurn;
 		}
 
 		private int IndexOfTurnEntry(int turn, int startingIndex)
@@ -549,8 +549,8 @@ namespace Cyrotor.Mercury.UI
 			int count = allEntryTurns.Count;
 			for (int i = 0; i < count; i++)
 			{
-				DiplomaticScreen_HistoryEntryTurn diplomaticScreen_HistoryEntryTurn = allEntryTurns.Data[i];
-				if (diplomaticScreen_HistoryEntryTurn != null && diplomaticScreen_HistoryEntryTurn.Turn == turn)
+				DiplomaticScreen_HistoryEntryTurn entryTurn = allEntryTurns.Data[i];
+				if (entryTurn != null && entryTurn.Turn == turn)
 				{
 					return i;
 				}
@@ -565,11 +565,11 @@ namespace Cyrotor.Mercury.UI
 			{
 				for (int i = startingIndex; i < count; i++)
 				{
-					DiplomaticScreen_HistoryEntryAction diplomaticScreen_HistoryEntryAction = allEntryActions.Data[i];
-					if (diplomaticScreen_HistoryEntryAction != null)
+					DiplomaticScreen_HistoryEntryAction entryAction = allEntryActions.Data[i];
+					if (entryAction != null)
 					{
-						diplomaticScreen_HistoryEntryAction.Unbind();
-						entryActionPool.ReleaseItem(diplomaticScreen_HistoryEntryAction);
+						entryAction.Unbind();
+						entryActionPool.ReleaseItem(entryAction);
 					}
 				}
 				allEntryActions.RemoveRange(startingIndex, count - startingIndex);
@@ -583,11 +583,11 @@ namespace Cyrotor.Mercury.UI
 			{
 				for (int i = startingIndex; i < count; i++)
 				{
-					DiplomaticScreen_HistoryEntryTurn diplomaticScreen_HistoryEntryTurn = allEntryTurns.Data[i];
-					if (diplomaticScreen_HistoryEntryTurn != null)
+					DiplomaticScreen_HistoryEntryTurn entryTurn = allEntryTurns.Data[i];
+					if (entryTurn != null)
 					{
-						diplomaticScreen_HistoryEntryTurn.Unbind();
-						entryTurnPool.ReleaseItem(diplomaticScreen_HistoryEntryTurn);
+						entryTurn.Unbind();
+						entryTurnPool.ReleaseItem(entryTurn);
 					}
 				}
 				allEntryTurns.RemoveRange(startingIndex, count - startingIndex);

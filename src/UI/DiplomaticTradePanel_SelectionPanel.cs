@@ -55,10 +55,10 @@ namespace Cyrotor.Mercury.UI
 				{
 					// itemIndex advances only for non-None types, so child k is bound to the k-th
 					// real path type while being stored at that type's own index.
-					DiplomaticTradePanel_TransportModeItem diplomaticTradePanel_TransportModeItem = componentsInChildren[itemIndex++];
-					diplomaticTradePanel_TransportModeItem.Bind(pathType);
-					diplomaticTradePanel_TransportModeItem.SwitchOn += new Action<TradeRoadPathTypes>(this.TransportModeItem_SwitchOn);
-					this.allTransportItemsPerPathType[i] = diplomaticTradePanel_TransportModeItem;
+					DiplomaticTradePanel_TransportModeItem transportModeItem = componentsInChildren[itemIndex++];
+					transportModeItem.Bind(pathType);
+					transportModeItem.SwitchOn += new Action<TradeRoadPathTypes>(this.TransportModeItem_SwitchOn);
+					this.allTransportItemsPerPathType[i] = transportModeItem;
 				}
 			}
 		}
@@ -68,11 +68,11 @@ namespace Cyrotor.Mercury.UI
 			// Safe to call when PostLoad never ran, since a null array gives zero iterations.
 			for (int i = ((this.allTransportItemsPerPathType != null) ? this.allTransportItemsPerPathType.Length : 0), j = 0; j < i; j++)
 			{
-				DiplomaticTradePanel_TransportModeItem diplomaticTradePanel_TransportModeItem = this.allTransportItemsPerPathType[j];
-				if (diplomaticTradePanel_TransportModeItem != null)
+				DiplomaticTradePanel_TransportModeItem transportModeItem = this.allTransportItemsPerPathType[j];
+				if (transportModeItem != null)
 				{
-					diplomaticTradePanel_TransportModeItem.SwitchOn -= new Action<TradeRoadPathTypes>(this.TransportModeItem_SwitchOn);
-					diplomaticTradePanel_TransportModeItem.Unbind();
+					transportModeItem.SwitchOn -= new Action<TradeRoadPathTypes>(this.TransportModeItem_SwitchOn);
+					transportModeItem.Unbind();
 				}
 			}
 			this.allTransportItemsPerPathType = null;
@@ -216,8 +216,8 @@ namespace Cyrotor.Mercury.UI
 				if (j != 0)
 				{
 					AvailableTradeRoadPathInfo availableTradeRoadPathInfo = pathInfoPerPathType[j];
-					DiplomaticTradePanel_TransportModeItem diplomaticTradePanel_TransportModeItem = this.allTransportItemsPerPathType[j];
-					if (!(diplomaticTradePanel_TransportModeItem == null) && diplomaticTradePanel_TransportModeItem.Refresh(ref pathInfoPerPathType[j]))
+					DiplomaticTradePanel_TransportModeItem transportModeItem = this.allTransportItemsPerPathType[j];
+					if (!(transportModeItem == null) && transportModeItem.Refresh(ref pathInfoPerPathType[j]))
 					{
 						hasPath = true;
 						// cheapestPathType < 0 accepts the first usable path whatever its cost.
@@ -251,12 +251,12 @@ namespace Cyrotor.Mercury.UI
 				int selectedIndex = (int)pathType;
 				for (int i = ((this.allTransportItemsPerPathType != null) ? this.allTransportItemsPerPathType.Length : 0), j = 0; j < i; j++)
 				{
-					DiplomaticTradePanel_TransportModeItem diplomaticTradePanel_TransportModeItem = this.allTransportItemsPerPathType[j];
-					if (diplomaticTradePanel_TransportModeItem != null)
+					DiplomaticTradePanel_TransportModeItem transportModeItem = this.allTransportItemsPerPathType[j];
+					if (transportModeItem != null)
 					{
 						// Only the toggle matching the selected index is on; all others are
 						// switched off.
-						diplomaticTradePanel_TransportModeItem.SetState(selectedIndex == j);
+						transportModeItem.SetState(selectedIndex == j);
 					}
 				}
 			}

@@ -738,12 +738,12 @@ namespace Cyrotor.Mercury.UI
 			int tabIndex = 0;
 			while (tabIndex < tabCount)
 			{
-				ModdingMenu_Tab moddingMenu_Tab = componentsInChildren[tabIndex];
+				ModdingMenu_Tab tab = componentsInChildren[tabIndex];
 				Tabs tabs = (Tabs)tabIndex;
-				moddingMenu_Tab.Bind(tabs);
-				moddingMenu_Tab.SwitchOn += Tab_SwitchOn;
-				moddingMenu_Tab.UITransform.VisibleSelf = true;
-				allTabsPerTab[tabIndex] = moddingMenu_Tab;
+				tab.Bind(tabs);
+				tab.SwitchOn += Tab_SwitchOn;
+				tab.UITransform.VisibleSelf = true;
+				allTabsPerTab[tabIndex] = tab;
 				tabIndex++;
 			}
 			for (int length = componentsInChildren.Length; tabIndex < length; tabIndex++)
@@ -760,11 +760,11 @@ namespace Cyrotor.Mercury.UI
 			int tabCount = allTabsPerTab?.Length ?? 0;
 			for (int i = 0; i < tabCount; i++)
 			{
-				ModdingMenu_Tab moddingMenu_Tab = allTabsPerTab[i];
-				moddingMenu_Tab.UITransform.VisibleSelf = false;
-				moddingMenu_Tab.UITransform.InteractiveSelf = false;
-				moddingMenu_Tab.SwitchOn -= Tab_SwitchOn;
-				moddingMenu_Tab.Unbind();
+				ModdingMenu_Tab tab = allTabsPerTab[i];
+				tab.UITransform.VisibleSelf = false;
+				tab.UITransform.InteractiveSelf = false;
+				tab.SwitchOn -= Tab_SwitchOn;
+				tab.Unbind();
 			}
 			allTabsPerTab = null;
 		}

@@ -690,27 +690,27 @@ namespace Cyrotor.Mercury.UI
 				{
 					continue;
 				}
-				SettlementScreen_ConstructionQueueItem settlementScreen_ConstructionQueueItem = null;
+				SettlementScreen_ConstructionQueueItem queueItem = null;
 				int existingItemIndex = IndexOfConstructionQueueItem(constructionInfo.ConstructibleDefinitionName, insertIndex);
 				if (existingItemIndex >= 0)
 				{
-					settlementScreen_ConstructionQueueItem = constructionQueueItems[existingItemIndex];
+					queueItem = constructionQueueItems[existingItemIndex];
 					// The old slot is set to null instead of removed, so indices after it stay
 					// valid during the pass and the slot cannot be matched twice.
 					// ReleaseConstructionQueueItems skips null entries.
 					constructionQueueItems[existingItemIndex] = null;
-					settlementScreen_ConstructionQueueItem.Refresh(ref constructionInfo, i);
+					queueItem.Refresh(ref constructionInfo, i);
 				}
 				else
 				{
-					settlementScreen_ConstructionQueueItem = constructionQueueItemsPool.GetOrCreateItem();
-					settlementScreen_ConstructionQueueItem.Bind(ref constructionInfo, this);
-					settlementScreen_ConstructionQueueItem.Refresh(ref constructionInfo, i);
-					settlementScreen_ConstructionQueueItem.UITransform.VisibleSelf = true;
+					queueItem = constructionQueueItemsPool.GetOrCreateItem();
+					queueItem.Bind(ref constructionInfo, this);
+					queueItem.Refresh(ref constructionInfo, i);
+					queueItem.UITransform.VisibleSelf = true;
 					needsSiblingRefresh = true;
 				}
-				settlementScreen_ConstructionQueueItem.UITransform.Y = 0f;
-				constructionQueueItems.Insert(insertIndex++, settlementScreen_ConstructionQueueItem);
+				queueItem.UITransform.Y = 0f;
+				constructionQueueItems.Insert(insertIndex++, queueItem);
 			}
 			ReleaseConstructionQueueItems(insertIndex);
 			int itemCount = constructionQueueItems.Count;
@@ -736,8 +736,8 @@ namespace Cyrotor.Mercury.UI
 			int count = constructionQueueItems.Count;
 			for (int i = startingIndex; i < count; i++)
 			{
-				SettlementScreen_ConstructionQueueItem settlementScreen_ConstructionQueueItem = constructionQueueItems[i];
-				if (settlementScreen_ConstructionQueueItem != null && settlementScreen_ConstructionQueueItem.IsBoundTo(in constructibleDefinitionName))
+				SettlementScreen_ConstructionQueueItem queueItem = constructionQueueItems[i];
+				if (queueItem != null && queueItem.IsBoundTo(in constructibleDefinitionName))
 				{
 					return i;
 				}
@@ -755,17 +755,17 @@ namespace Cyrotor.Mercury.UI
 			int count = constructionQueueItems.Count;
 			for (int i = startingIndex; i < count; i++)
 			{
-				SettlementScreen_ConstructionQueueItem settlementScreen_ConstructionQueueItem = constructionQueueItems[i];
-				if (settlementScreen_ConstructionQueueItem != null)
+				SettlementScreen_ConstructionQueueItem queueItem = constructionQueueItems[i];
+				if (queueItem != null)
 				{
-					if (settlementScreen_ConstructionQueueItem == hoveredConstructionQueueItem)
+					if (queueItem == hoveredConstructionQueueItem)
 					{
 						mouseCursorService?.RemoveKey(MouseCursor.Keys.DraggableUIElementHovered);
 						hoveredConstructionQueueItem = null;
 					}
-					settlementScreen_ConstructionQueueItem.UITransform.VisibleSelf = false;
-					settlementScreen_ConstructionQueueItem.Unbind();
-					constructionQueueItemsPool.ReleaseItem(settlementScreen_ConstructionQueueItem);
+					queueItem.UITransform.VisibleSelf = false;
+					queueItem.Unbind();
+					constructionQueueItemsPool.ReleaseItem(queueItem);
 				}
 			}
 			constructionQueueItems.RemoveRange(startingIndex, count - startingIndex);
