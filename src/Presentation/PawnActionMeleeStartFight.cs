@@ -238,9 +238,9 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				animationFightActions[sequenceIndex + 1] = Presentation.PresentationChoreographyController.ComputeFightAnimation(pair.AttackerPawn, pair.DefenderPawn, sequenceIndex + 1 == fightSequenceCount - 1, ref pawnMeleeFightSequence, animationFightActions[sequenceIndex]);
 			}
-			ref AnimationFightAction reference = ref animationFightActions[sequenceIndex];
-			bool isAttackerStriker = reference.IsAttackerStriker;
-			bool isDefenderStriker = reference.IsDefenderStriker;
+			ref AnimationFightAction currentFightAction = ref animationFightActions[sequenceIndex];
+			bool isAttackerStriker = currentFightAction.IsAttackerStriker;
+			bool isDefenderStriker = currentFightAction.IsDefenderStriker;
 			// Deaths fire on the final exchange, or on every exchange when there are several
 			// targets, since each one is a different victim.
 			triggerDeath = (pawnMeleeFightSequence.AttackerDies || pawnMeleeFightSequence.DefenderDies) && (lastSequence || targetsCount > 1);
@@ -290,15 +290,15 @@ namespace Cyrotor.Mercury.Presentation
 
 		private void StartPairMeleeAttack()
 		{
-			ref AnimationFightAction reference = ref animationFightActions[sequenceIndex];
+			ref AnimationFightAction currentFightAction = ref animationFightActions[sequenceIndex];
 			AnimationFightAction animationFightAction = ((sequenceIndex < fightSequenceCount - 1) ? animationFightActions[sequenceIndex + 1] : AnimationFightAction.Unset);
-			isCountered = reference.IsCountered;
-			attackType = reference.AttackType;
-			defenseType = reference.DefenseType;
-			bothStrike = reference.IsAttackerStriker && reference.IsDefenderStriker;
+			isCountered = currentFightAction.IsCountered;
+			attackType = currentFightAction.AttackType;
+			defenseType = currentFightAction.DefenseType;
+			bothStrike = currentFightAction.IsAttackerStriker && currentFightAction.IsDefenderStriker;
 			// The attack type is chained only when the same side strikes again; otherwise -1 marks
 			// no continuation.
-			if (reference.IsAttackerStriker == animationFightAction.IsAttackerStriker && animationFightAction.IsInitialized())
+			if (currentFightAction.IsAttackerStriker == animationFightAction.IsAttackerStriker && animationFightAction.IsInitialized())
 			{
 				nextAttackType = animationFightAction.AttackType;
 			}

@@ -122,8 +122,8 @@ namespace Cyrotor.Mercury.UI
 			refreshFrozen = false;
 			picto.Texture = Utils.DataUtils.GetImage(EraStarPrehistoricMilitary, DataUtils.ImageSize.Picto);
 			UnitDefinition constructibleDefinition = Utils.GameUtils.GetConstructibleDefinition<UnitDefinition>(Snapshots.ArmyCursorSnapshot.PresentationData.LeaderUnitDefinitionName);
-			ConstructibleUIMapper uIMapper = Utils.DataUtils.GetUIMapper<ConstructibleUIMapper>(constructibleDefinition?.Name ?? StaticString.Empty);
-			titleLabel.Text = uIMapper?.Title ?? Utils.TextUtils.ErrorText($"Missing UIMapper for UnitDefinition: '{Snapshots.ArmyCursorSnapshot.PresentationData.LeaderUnitDefinitionName}'");
+			ConstructibleUIMapper leaderUIMapper = Utils.DataUtils.GetUIMapper<ConstructibleUIMapper>(constructibleDefinition?.Name ?? StaticString.Empty);
+			titleLabel.Text = leaderUIMapper?.Title ?? Utils.TextUtils.ErrorText($"Missing UIMapper for UnitDefinition: '{Snapshots.ArmyCursorSnapshot.PresentationData.LeaderUnitDefinitionName}'");
 			thresholdLabel.Text = $"/{Snapshots.ArmyCursorSnapshot.PresentationData.GrowthLimit.Format()} [FoodColored]";
 			RefreshNow();
 			tooltipTarget.Title = "%UnitPreviewTitle";

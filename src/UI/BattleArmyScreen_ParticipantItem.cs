@@ -483,12 +483,12 @@ namespace Cyrotor.Mercury.UI
 
 		private UnitItem_DragArea GetHoveredUnitItem()
 		{
-			Vector2 uIGlobalMousePosition = InputUtils.GetUIGlobalMousePosition();
+			Vector2 mousePosition = InputUtils.GetUIGlobalMousePosition();
 			int i = 0;
 			for (int count = currentUnitItems.Count; i < count; i++)
 			{
 				UnitItem_DragArea unitItem = currentUnitItems[i];
-				if (unitItem != null && unitItem.UITransform.VisibleGlobally && unitItem.UITransform.Contains(uIGlobalMousePosition))
+				if (unitItem != null && unitItem.UITransform.VisibleGlobally && unitItem.UITransform.Contains(mousePosition))
 				{
 					return unitItem;
 				}

@@ -26,17 +26,17 @@ namespace Cyrotor.Mercury.UI
 		public void PostLoad(DiplomaticCrisisPanel_CrisisGroup group)
 		{
 			grievancesGroup = group;
-			DiplomaticScreen_GrievanceActionItem[] componentsInChildren = actionItemsGroup.GetComponentsInChildren<DiplomaticScreen_GrievanceActionItem>();
+			DiplomaticScreen_GrievanceActionItem[] existingActionItems = actionItemsGroup.GetComponentsInChildren<DiplomaticScreen_GrievanceActionItem>();
 
-			int childCount = componentsInChildren.Length;
+			int childCount = existingActionItems.Length;
 			int reusedChildCount = 0;
 
 			// reusedChildCount advances only when a child is reused, so with one existing child the renounce
 			// item is instantiated fresh.
-			createDemandActionItem = (reusedChildCount < childCount) ? componentsInChildren[reusedChildCount++] : actionItemsGroup.InstantiateChild(actionItemSample.transform).GetComponent<DiplomaticScreen_GrievanceActionItem>();
+			createDemandActionItem = (reusedChildCount < childCount) ? existingActionItems[reusedChildCount++] : actionItemsGroup.InstantiateChild(actionItemSample.transform).GetComponent<DiplomaticScreen_GrievanceActionItem>();
 			createDemandActionItem.Bind(DiplomaticGrievanceAction.CreateDemand);
 
-			renounceActionItem = (reusedChildCount < childCount) ? componentsInChildren[reusedChildCount++] : actionItemsGroup.InstantiateChild(actionItemSample.transform).GetComponent<DiplomaticScreen_GrievanceActionItem>();
+			renounceActionItem = (reusedChildCount < childCount) ? existingActionItems[reusedChildCount++] : actionItemsGroup.InstantiateChild(actionItemSample.transform).GetComponent<DiplomaticScreen_GrievanceActionItem>();
 			renounceActionItem.Bind(DiplomaticGrievanceAction.Renounce);
 
 			// Refresh indexes GrievanceActionInfo by each item's bound action, so every item here

@@ -44,9 +44,9 @@ namespace Cyrotor.Mercury.UI
 			// and every loop over it must skip null entries.
 			this.allTransportItemsPerPathType = new DiplomaticTradePanel_TransportModeItem[(int)pathTypeCount];
 			// Three children are reserved, which assumes at most three path types other than None
-			// lie below MaximumValue; more would index past componentsInChildren.
+			// lie below MaximumValue; more would index past transportModeItems.
 			this.transportItemsGroup.ReserveChildren(3, this.transportItemSample.transform, "Item");
-			DiplomaticTradePanel_TransportModeItem[] componentsInChildren = this.transportItemsGroup.GetComponentsInChildren<DiplomaticTradePanel_TransportModeItem>();
+			DiplomaticTradePanel_TransportModeItem[] transportModeItems = this.transportItemsGroup.GetComponentsInChildren<DiplomaticTradePanel_TransportModeItem>();
 			int itemIndex = 0;
 			for (int i = 0; i < (int)pathTypeCount; i++)
 			{
@@ -55,7 +55,7 @@ namespace Cyrotor.Mercury.UI
 				{
 					// itemIndex advances only for non-None types, so child k is bound to the k-th
 					// real path type while being stored at that type's own index.
-					DiplomaticTradePanel_TransportModeItem transportModeItem = componentsInChildren[itemIndex++];
+					DiplomaticTradePanel_TransportModeItem transportModeItem = transportModeItems[itemIndex++];
 					transportModeItem.Bind(pathType);
 					transportModeItem.SwitchOn += new Action<TradeRoadPathTypes>(this.TransportModeItem_SwitchOn);
 					this.allTransportItemsPerPathType[i] = transportModeItem;

@@ -81,10 +81,10 @@ public class EmpireBannerTooltipBrick_EraStarItem : UIComponent, IEraStarItem
 		allStars = new UIImage[imageChildCount];
 		for (int j = 0; j < childCount; j++)
 		{
-			UIImage component = ((Component)((Component)starsTable).transform.GetChild(j)).GetComponent<UIImage>();
-			if ((Object)component != (Object)null)
+			UIImage starImage = ((Component)((Component)starsTable).transform.GetChild(j)).GetComponent<UIImage>();
+			if ((Object)starImage != (Object)null)
 			{
-				allStars[nextStarIndex++] = component;
+				allStars[nextStarIndex++] = starImage;
 			}
 		}
 	}

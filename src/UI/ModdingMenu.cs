@@ -734,11 +734,11 @@ namespace Cyrotor.Mercury.UI
 			int tabCount = 2;
 			allTabsPerTab = new ModdingMenu_Tab[tabCount];
 			tabGroup.ReserveChildren(tabCount, tabSample.transform, "Item");
-			ModdingMenu_Tab[] componentsInChildren = tabGroup.GetComponentsInChildren<ModdingMenu_Tab>();
+			ModdingMenu_Tab[] childTabs = tabGroup.GetComponentsInChildren<ModdingMenu_Tab>();
 			int tabIndex = 0;
 			while (tabIndex < tabCount)
 			{
-				ModdingMenu_Tab tab = componentsInChildren[tabIndex];
+				ModdingMenu_Tab tab = childTabs[tabIndex];
 				Tabs tabs = (Tabs)tabIndex;
 				tab.Bind(tabs);
 				tab.SwitchOn += Tab_SwitchOn;
@@ -746,9 +746,9 @@ namespace Cyrotor.Mercury.UI
 				allTabsPerTab[tabIndex] = tab;
 				tabIndex++;
 			}
-			for (int length = componentsInChildren.Length; tabIndex < length; tabIndex++)
+			for (int length = childTabs.Length; tabIndex < length; tabIndex++)
 			{
-				ModdingMenu_Tab unusedTab = componentsInChildren[tabIndex];
+				ModdingMenu_Tab unusedTab = childTabs[tabIndex];
 				unusedTab.UITransform.InteractiveSelf = false;
 				unusedTab.UITransform.VisibleSelf = false;
 			}
@@ -823,15 +823,15 @@ namespace Cyrotor.Mercury.UI
 
 		private void RefreshApplyButton()
 		{
-			UIModdingFailureFlags uIModdingFailureFlags = UIModdingFailureFlags.None;
+			UIModdingFailureFlags failureFlags = UIModdingFailureFlags.None;
 			if (!AnyConfigurationChange())
 			{
-				uIModdingFailureFlags |= UIModdingFailureFlags.NoConfigurationChange;
+				failureFlags |= UIModdingFailureFlags.NoConfigurationChange;
 			}
-			applySelectedModsButton.UITransform.InteractiveSelf = uIModdingFailureFlags == UIModdingFailureFlags.None;
+			applySelectedModsButton.UITransform.InteractiveSelf = failureFlags == UIModdingFailureFlags.None;
 			stringBuilder.Clear();
 			Utils.TextUtils.StartLocalize("%ModdingMenu_ApplyDescription").Translate(stringBuilder, null);
-			FailureUtils.GenerateFailures(uIModdingFailureFlags).Translate(stringBuilder, true);
+			FailureUtils.GenerateFailures(failureFlags).Translate(stringBuilder, true);
 			applySelectedModsTooltip.Message = stringBuilder.ToString();
 		}
 

@@ -240,14 +240,14 @@ namespace Cyrotor.Mercury.UI
 			// Cards are matched to entries by index, so the table needs at least as many children
 			// as there are entries. Children past the count are hidden, not destroyed.
 			otherPlayersPersonaCardsTable.ReserveChildren(otherPlayersPersonae.Length, personaCardSample.transform);
-			PersonaCollectionMenu_PersonaCard[] componentsInChildren = otherPlayersPersonaCardsTable.GetComponentsInChildren<PersonaCollectionMenu_PersonaCard>();
+			PersonaCollectionMenu_PersonaCard[] personaCards = otherPlayersPersonaCardsTable.GetComponentsInChildren<PersonaCollectionMenu_PersonaCard>();
 			for (int i = 0; i < otherPlayersPersonae.Length; i++)
 			{
-				componentsInChildren[i].Bind(ref otherPlayersPersonae.Data[i]);
+				personaCards[i].Bind(ref otherPlayersPersonae.Data[i]);
 			}
-			for (int j = otherPlayersPersonae.Length; j < componentsInChildren.Length; j++)
+			for (int j = otherPlayersPersonae.Length; j < personaCards.Length; j++)
 			{
-				componentsInChildren[j].Unbind();
+				personaCards[j].Unbind();
 			}
 			// The other-players table is hidden when it has no entries. The studio table stays
 			// visible even when it is empty.
@@ -257,14 +257,14 @@ namespace Cyrotor.Mercury.UI
 		private void RefreshCyrotorPersonae()
 		{
 			cyrotorPersonaCardsTable.ReserveChildren(cyrotorPersonae.Length, personaCardSample.transform);
-			PersonaCollectionMenu_PersonaCard[] componentsInChildren = cyrotorPersonaCardsTable.GetComponentsInChildren<PersonaCollectionMenu_PersonaCard>();
+			PersonaCollectionMenu_PersonaCard[] personaCards = cyrotorPersonaCardsTable.GetComponentsInChildren<PersonaCollectionMenu_PersonaCard>();
 			for (int i = 0; i < cyrotorPersonae.Length; i++)
 			{
-				componentsInChildren[i].Bind(ref cyrotorPersonae.Data[i]);
+				personaCards[i].Bind(ref cyrotorPersonae.Data[i]);
 			}
-			for (int j = cyrotorPersonae.Length; j < componentsInChildren.Length; j++)
+			for (int j = cyrotorPersonae.Length; j < personaCards.Length; j++)
 			{
-				componentsInChildren[j].Unbind();
+				personaCards[j].Unbind();
 			}
 		}
 

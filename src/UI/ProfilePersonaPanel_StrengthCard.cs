@@ -52,12 +52,12 @@ namespace Cyrotor.Mercury.UI
         public void Bind(int strengthIndex, ref AvailableStrength availableStrength, IDatabase<PersonaStrengthDefinition> personaStrengthDefinitionDatabase)
         {
             this.StrengthIndex = strengthIndex;
-            UIMapper uimapper = Utils.DataUtils.GetUIMapper(availableStrength.ElementName);
-            if (uimapper != null)
+            UIMapper strengthUIMapper = Utils.DataUtils.GetUIMapper(availableStrength.ElementName);
+            if (strengthUIMapper != null)
             {
-                string strengthTitle = Utils.TextUtils.Localize(uimapper.Title, false);
+                string strengthTitle = Utils.TextUtils.Localize(strengthUIMapper.Title, false);
                 this.titleLabel.Text = Utils.TextUtils.Localize("%PersonaMenu_StrengthsCardTitle", strengthTitle, false);
-                this.picto.Texture = uimapper.GetImage(DataUtils.ImageSize.Picto);
+                this.picto.Texture = strengthUIMapper.GetImage(DataUtils.ImageSize.Picto);
             }
             else
             {

@@ -607,11 +607,11 @@ namespace Cyrotor.Mercury.UI
 
 		private SettlementScreen_ConstructionQueueItem GetHoveredConstructionQueueItem()
 		{
-			Vector2 uIGlobalMousePosition = InputUtils.GetUIGlobalMousePosition();
+			Vector2 mousePosition = InputUtils.GetUIGlobalMousePosition();
 			UITransform dequeueToggleTransform = clickToDequeueToggle.UITransform;
 			// The pointer over the dequeue toggle counts as not hovering any item, even when the
 			// toggle overlaps one.
-			if (dequeueToggleTransform.VisibleGlobally && dequeueToggleTransform.Contains(uIGlobalMousePosition))
+			if (dequeueToggleTransform.VisibleGlobally && dequeueToggleTransform.Contains(mousePosition))
 			{
 				return null;
 			}
@@ -621,7 +621,7 @@ namespace Cyrotor.Mercury.UI
 				if (constructionQueueItems[i] != null)
 				{
 					UITransform itemTransform = constructionQueueItems[i].UITransform;
-					if (itemTransform.VisibleGlobally && itemTransform.Contains(uIGlobalMousePosition))
+					if (itemTransform.VisibleGlobally && itemTransform.Contains(mousePosition))
 					{
 						return constructionQueueItems[i];
 					}
