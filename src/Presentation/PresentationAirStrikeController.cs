@@ -166,7 +166,7 @@ namespace Cyrotor.Mercury.Presentation
 			}
 		}
 
-		private void Presentation_PresentationChange(PresentationChangeEventArgs obj)
+		private void Presentation_PresentationChange(PresentationChangeEventArgs e)
 		{
 			// Unsubscribes itself, so this runs once, on the first presentation change, to pick up
 			// reports that existed before the controller started.

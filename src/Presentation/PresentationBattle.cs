@@ -234,9 +234,9 @@ namespace Cyrotor.Mercury.Presentation
       SandboxManager.PostAndTrackOrder(orderBattleUnitActionClientAcknowledge).UponCompletionWithParam(this.OnOrderCompletion);
     }
 
-    private void OnOrderCompletion(IBillet obj)
+    private void OnOrderCompletion(IBillet billet)
     {
-      OrderBattleUnitActionClientAcknowledge order = obj as OrderBattleUnitActionClientAcknowledge;
+      OrderBattleUnitActionClientAcknowledge order = billet as OrderBattleUnitActionClientAcknowledge;
       this.freeOrderBattleUnitActionClientAcknowledge.Enqueue(order);
       // A completed client acknowledge counts as progress, so the stall timer restarts.
       this.DeltaTime = 0f;

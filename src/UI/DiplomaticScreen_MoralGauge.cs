@@ -103,7 +103,7 @@ namespace Cyrotor.Mercury.UI
 				this.AnimateDelta(this.lastNextValue);
 			}
 		}
-		private void DebugEmpireMoralButton_LeftClick(IUIButton obj)
+		private void DebugEmpireMoralButton_LeftClick(IUIButton button)
 		{
 			// Works only in god mode. It posts an order that forces a moral gain between the two
 			// empires.

@@ -295,12 +295,12 @@ namespace Cyrotor.Mercury.UI
 			Cyrotor.Mercury.UI.Helpers.WindowsUtils.ShowWindow<G2GConnectionScreen>();
 		}
 
-		private void GotoG2GButton_LeftClick(Cyrotor.UI.Interactables.IUIButton obj)
+		private void GotoG2GButton_LeftClick(Cyrotor.UI.Interactables.IUIButton button)
 		{
 			UnityEngine.Application.OpenURL(G22PersonaeSelectionURL);
 		}
 
-		private void CopyG2GUrlButton_LeftClick(Cyrotor.UI.Interactables.IUIButton obj)
+		private void CopyG2GUrlButton_LeftClick(Cyrotor.UI.Interactables.IUIButton button)
 		{
 			// The URL is written to the system clipboard and the player gets a single-button
 			// confirmation that names it.
