@@ -83,52 +83,52 @@ namespace Cyrotor.Mercury
 			{
 				return;
 			}
-			float num = Camera.pixelWidth;
-			float num2 = Camera.pixelHeight;
-			float num3 = 0f;
-			float num4 = 0f;
-			float num5 = num;
-			float num6 = num2;
+			float screenWidth = Camera.pixelWidth;
+			float screenHeight = Camera.pixelHeight;
+			float offsetX = 0f;
+			float offsetY = 0f;
+			float drawWidth = screenWidth;
+			float drawHeight = screenHeight;
 			switch (overlayType)
 			{
 			case OverlayType.AcceptScreenAspectRatio:
-				num5 = MovieController.GetVideoWidth();
-				num6 = MovieController.GetVideoHeight();
+				drawWidth = MovieController.GetVideoWidth();
+				drawHeight = MovieController.GetVideoHeight();
 				// Centres the movie at native size; it may be cropped or letterboxed.
-				num3 = 0.5f * (num - num5);
-				num4 = 0.5f * (num2 - num6);
+				offsetX = 0.5f * (screenWidth - drawWidth);
+				offsetY = 0.5f * (screenHeight - drawHeight);
 				break;
 			case OverlayType.AcceptMovieAspectRatio:
 			case OverlayType.AcceptMovieAspectRatioByMinimum:
 			{
-				float num7 = num5 / num6;
-				float num8 = (float)MovieController.GetVideoWidth() / (float)MovieController.GetVideoHeight();
+				float screenAspectRatio = drawWidth / drawHeight;
+				float movieAspectRatio = (float)MovieController.GetVideoWidth() / (float)MovieController.GetVideoHeight();
 				// ByMinimum fits the whole movie inside the screen; the other mode fills the
 				// screen and crops. Example: a 1920x1200 screen (1.6) with a 16:9 movie (1.78) in
 				// ByMinimum keeps full width, height 1080 and offset 60.
-				if ((overlayType == OverlayType.AcceptMovieAspectRatioByMinimum) ? (num7 < num8) : (num7 > num8))
+				if ((overlayType == OverlayType.AcceptMovieAspectRatioByMinimum) ? (screenAspectRatio < movieAspectRatio) : (screenAspectRatio > movieAspectRatio))
 				{
-					num6 = (float)MovieController.GetVideoHeight() * num / (float)MovieController.GetVideoWidth();
-					num4 = (num2 - num6) * 0.5f;
+					drawHeight = (float)MovieController.GetVideoHeight() * screenWidth / (float)MovieController.GetVideoWidth();
+					offsetY = (screenHeight - drawHeight) * 0.5f;
 				}
 				else
 				{
-					num5 = (float)MovieController.GetVideoWidth() * num2 / (float)MovieController.GetVideoHeight();
-					num3 = (num - num5) * 0.5f;
+					drawWidth = (float)MovieController.GetVideoWidth() * screenHeight / (float)MovieController.GetVideoHeight();
+					offsetX = (screenWidth - drawWidth) * 0.5f;
 				}
 				break;
 			}
 			case OverlayType.UpperLeft:
 			default:
-				num5 = MovieController.GetVideoWidth();
-				num6 = MovieController.GetVideoHeight();
+				drawWidth = MovieController.GetVideoWidth();
+				drawHeight = MovieController.GetVideoHeight();
 				// Native size pinned to the top-left, as the pixel matrix has y growing upward.
-				num4 = num2 - num6;
+				offsetY = screenHeight - drawHeight;
 				break;
 			}
-			Rect screenRect = new Rect(num3, num4, num5, num6);
+			Rect screenRect = new Rect(offsetX, offsetY, drawWidth, drawHeight);
 			GL.PushMatrix();
-			GL.LoadPixelMatrix(0f, num, 0f, num2);
+			GL.LoadPixelMatrix(0f, screenWidth, 0f, screenHeight);
 			if (!MovieController.IsRequiringVerticalFlip)
 			{
 				// A negative height flips the drawn texture vertically.

@@ -95,11 +95,11 @@ namespace Cyrotor.Mercury.Animation
 
 			public void CopyFrom(EventCondition other)
 			{
-				int num = ((other.Conditions != null) ? other.Conditions.Length : 0);
-				if (num > 0)
+				int conditionCount = ((other.Conditions != null) ? other.Conditions.Length : 0);
+				if (conditionCount > 0)
 				{
-					Conditions = new EventConditionEntry[num];
-					Array.Copy(other.Conditions, Conditions, num);
+					Conditions = new EventConditionEntry[conditionCount];
+					Array.Copy(other.Conditions, Conditions, conditionCount);
 				}
 				else
 				{
@@ -114,12 +114,12 @@ namespace Cyrotor.Mercury.Animation
 			/// </summary>
 			public bool Test(PawnAnimator animator, float layerWeight)
 			{
-				int num = ((Conditions != null) ? Conditions.Length : 0);
-				if (num == 0)
+				int conditionCount = ((Conditions != null) ? Conditions.Length : 0);
+				if (conditionCount == 0)
 				{
 					return true;
 				}
-				for (int i = 0; i < num; i++)
+				for (int i = 0; i < conditionCount; i++)
 				{
 					EventConditionEntry eventConditionEntry = Conditions[i];
 					// An entry with no parameter name counts as unset. It is skipped, not failed.
@@ -242,13 +242,13 @@ namespace Cyrotor.Mercury.Animation
 			/// </summary>
 			public bool Equals(EventCondition other)
 			{
-				int num = ((Conditions != null) ? Conditions.Length : 0);
-				int num2 = ((other.Conditions != null) ? other.Conditions.Length : 0);
-				if (num != num2)
+				int conditionCount = ((Conditions != null) ? Conditions.Length : 0);
+				int otherConditionCount = ((other.Conditions != null) ? other.Conditions.Length : 0);
+				if (conditionCount != otherConditionCount)
 				{
 					return false;
 				}
-				for (int i = 0; i < num; i++)
+				for (int i = 0; i < conditionCount; i++)
 				{
 					if (!Conditions[i].Equals(other.Conditions[i]))
 					{
@@ -369,11 +369,11 @@ namespace Cyrotor.Mercury.Animation
 				// nothing is posted here.
 				if (IsValid && loadedAudioEventInstance != null)
 				{
-					int num = ((audioEmitters != null) ? audioEmitters.Length : 0);
-					int num2 = ((audioSwitches != null) ? audioSwitches.Length : 0);
-					for (int i = 0; i < num; i++)
+					int emitterCount = ((audioEmitters != null) ? audioEmitters.Length : 0);
+					int switchCount = ((audioSwitches != null) ? audioSwitches.Length : 0);
+					for (int i = 0; i < emitterCount; i++)
 					{
-						for (int j = 0; j < num2; j++)
+						for (int j = 0; j < switchCount; j++)
 						{
 							Cyrotor.Wwise.Audio.AudioSwitchHandle audioSwitchHandle = audioSwitches[j];
 							if (audioSwitchHandle != null && ((Cyrotor.Wwise.Audio.AudioHandle)audioSwitchHandle).IsValid)
@@ -394,14 +394,14 @@ namespace Cyrotor.Mercury.Animation
 				}
 				if (IsValid && loadedAudioEventInstance != null)
 				{
-					int num = ((audioEmitters != null) ? audioEmitters.Length : 0);
-					int num2 = ((audioRtpcs != null) ? audioRtpcs.Count : 0);
-					for (int i = 0; i < num; i++)
+					int emitterCount = ((audioEmitters != null) ? audioEmitters.Length : 0);
+					int rtpcCount = ((audioRtpcs != null) ? audioRtpcs.Count : 0);
+					for (int i = 0; i < emitterCount; i++)
 					{
 						// Here the event is posted first and the RTPC values are set after it.
 						// This is the reverse of the order used for switches.
 						audioEmitters[i].PostEvent(loadedAudioEventInstance);
-						for (int j = 0; j < num2; j++)
+						for (int j = 0; j < rtpcCount; j++)
 						{
 							Cyrotor.Wwise.Audio.AudioGameParameterHandle audioGameParameterHandle = audioRtpcs[j].AudioGameParameterHandle;
 							if (audioGameParameterHandle != null && ((Cyrotor.Wwise.Audio.AudioHandle)audioGameParameterHandle).IsValid)
@@ -598,18 +598,16 @@ namespace Cyrotor.Mercury.Animation
 		{
 			get
 			{
-				bool flag = true;
+				bool allValid = true;
 				if ((TypeFlags & EventFlags.SFX) == EventFlags.SFX)
 				{
-					bool a = SFX.IsValid;
-					flag &= a;
+					allValid &= SFX.IsValid;
 				}
 				if ((TypeFlags & EventFlags.VFX) == EventFlags.VFX)
 				{
-					bool a = VFX.IsValid;
-					flag &= a;
+					allValid &= VFX.IsValid;
 				}
-				return flag;
+				return allValid;
 			}
 		}
 
@@ -693,36 +691,36 @@ namespace Cyrotor.Mercury.Animation
 		{
 			// Both loads always run, because they are evaluated before the results are combined
 			// with AND. A failed VFX load does not skip the SFX load.
-			bool flag = VFX.LoadAssets(context);
-			bool flag2 = SFX.LoadAssets(context);
-			assetLoaded = flag && flag2;
+			bool vfxLoaded = VFX.LoadAssets(context);
+			bool sfxLoaded = SFX.LoadAssets(context);
+			assetLoaded = vfxLoaded && sfxLoaded;
 			return assetLoaded;
 		}
 
 		public bool Load(string context, Cyrotor.Graphics.Fx.IFxManager fxManager, uint doublonAvoidanceIndex, bool warnIfNotLoaded)
 		{
-			bool flag = VFX.Load(context, fxManager, doublonAvoidanceIndex, warnIfNotLoaded);
+			bool vfxLoaded = VFX.Load(context, fxManager, doublonAvoidanceIndex, warnIfNotLoaded);
 			// With root-relative rotation the parent is ignored, and the hash -1 marks "no
 			// parent". Both branches build the launch axes from EulerAngles. For example, angles
 			// (0, 90, 0) give forward (1, 0, 0) and up (0, 1, 0).
 			if (StoreRotationRelativeFromRoot)
 			{
 				parentNameStringHash = -1;
-				Quaternion quaternion = Quaternion.Euler(EulerAngles);
-				forwardToLaunchVFX = quaternion * Vector3.forward;
-				upToLaunchVFX = quaternion * Vector3.up;
+				Quaternion launchRotation = Quaternion.Euler(EulerAngles);
+				forwardToLaunchVFX = launchRotation * Vector3.forward;
+				upToLaunchVFX = launchRotation * Vector3.up;
 			}
 			else
 			{
 				// string.GetHashCode is not stable across processes or runtimes, so this hash is
 				// only meaningful while the program is running. It is not persisted.
 				parentNameStringHash = ((ParentName != null) ? ParentName.GetHashCode() : (-1));
-				Quaternion quaternion2 = Quaternion.Euler(EulerAngles);
-				forwardToLaunchVFX = quaternion2 * Vector3.forward;
-				upToLaunchVFX = quaternion2 * Vector3.up;
+				Quaternion launchRotation = Quaternion.Euler(EulerAngles);
+				forwardToLaunchVFX = launchRotation * Vector3.forward;
+				upToLaunchVFX = launchRotation * Vector3.up;
 			}
 			// The result depends only on the VFX load. SFX assets are not loaded by this method.
-			loaded = flag;
+			loaded = vfxLoaded;
 			return loaded;
 		}
 
@@ -782,11 +780,11 @@ namespace Cyrotor.Mercury.Animation
 		/// </summary>
 		public object Clone()
 		{
-			MecanimEvent obj = base.MemberwiseClone() as MecanimEvent;
-			obj.VFX = VFX;
-			obj.SFX = SFX;
-			obj.Alteration = Alteration;
-			return obj;
+			MecanimEvent clone = base.MemberwiseClone() as MecanimEvent;
+			clone.VFX = VFX;
+			clone.SFX = SFX;
+			clone.Alteration = Alteration;
+			return clone;
 		}
 
 		public string Title()

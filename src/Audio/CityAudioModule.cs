@@ -550,15 +550,15 @@ namespace Cyrotor.Mercury.Audio
 							continue;
 						}
 						int tileIndex = neighbors[i].ToTileIndex();
-						int districtIndex2 = GetDistrictIndex(tileIndex);
+						int neighborDistrictIndex = GetDistrictIndex(tileIndex);
 						// GetDistrictIndex needs Districts sorted by TileIndex. UpdateCity sorts
 						// it before every build.
-						if (districtIndex2 >= 0)
+						if (neighborDistrictIndex >= 0)
 						{
-							ref District reference2 = ref Districts[districtIndex2];
-							if (reference2.IsInBaseLayer() && reference2.AlgorithmDate != algorithmeDate)
+							ref District neighborDistrict = ref Districts[neighborDistrictIndex];
+							if (neighborDistrict.IsInBaseLayer() && neighborDistrict.AlgorithmDate != algorithmeDate)
 							{
-								nextDistrictIndices.Enqueue(districtIndex2);
+								nextDistrictIndices.Enqueue(neighborDistrictIndex);
 							}
 						}
 					}
@@ -640,9 +640,9 @@ namespace Cyrotor.Mercury.Audio
 			/// </summary>
 			private void FillDistrictLayerCluster(int districtIndex, Cluster cluster, uint algorithmDate)
 			{
-				District item = Districts[districtIndex];
+				District startDistrict = Districts[districtIndex];
 				nextDistrictIndices.Enqueue(districtIndex);
-				bool flag = (item.Flags & DistrictAudioFlags.LayersMask) > (DistrictAudioFlags)0;
+				bool hasLayers = (startDistrict.Flags & DistrictAudioFlags.LayersMask) > (DistrictAudioFlags)0;
 				while (nextDistrictIndices.Count > 0)
 				{
 					districtIndex = nextDistrictIndices.Dequeue();
@@ -655,7 +655,7 @@ namespace Cyrotor.Mercury.Audio
 					reference.AlgorithmDate = algorithmDate;
 					new WorldPosition(reference.TileIndex).GetNeighbours(ref neighbors);
 					// The neighbours are fetched before this test even when they go unused.
-					if (!flag)
+					if (!hasLayers)
 					{
 						continue;
 					}
@@ -666,13 +666,13 @@ namespace Cyrotor.Mercury.Audio
 							continue;
 						}
 						int tileIndex = neighbors[i].ToTileIndex();
-						int districtIndex2 = GetDistrictIndex(tileIndex);
-						if (districtIndex2 >= 0)
+						int neighborDistrictIndex = GetDistrictIndex(tileIndex);
+						if (neighborDistrictIndex >= 0)
 						{
-							ref District reference2 = ref Districts[districtIndex2];
-							if (reference2.AlgorithmDate != algorithmDate && (reference2.Flags & DistrictAudioFlags.LayersMask) > (DistrictAudioFlags)0 && item.Flags == reference2.Flags)
+							ref District neighborDistrict = ref Districts[neighborDistrictIndex];
+							if (neighborDistrict.AlgorithmDate != algorithmDate && (neighborDistrict.Flags & DistrictAudioFlags.LayersMask) > (DistrictAudioFlags)0 && startDistrict.Flags == neighborDistrict.Flags)
 							{
-								nextDistrictIndices.Enqueue(districtIndex2);
+								nextDistrictIndices.Enqueue(neighborDistrictIndex);
 							}
 						}
 					}
@@ -703,23 +703,23 @@ namespace Cyrotor.Mercury.Audio
 			/// </summary>
 			private int GetDistrictIndex(int tileIndex)
 			{
-				int num = 0;
-				int num2 = DistrictsCount;
-				while (num < num2)
+				int low = 0;
+				int high = DistrictsCount;
+				while (low < high)
 				{
-					int num3 = (num + num2) / 2;
-					int tileIndex2 = Districts[num3].TileIndex;
-					if (tileIndex == tileIndex2)
+					int middle = (low + high) / 2;
+					int middleTileIndex = Districts[middle].TileIndex;
+					if (tileIndex == middleTileIndex)
 					{
-						return num3;
+						return middle;
 					}
-					if (tileIndex2 < tileIndex)
+					if (middleTileIndex < tileIndex)
 					{
-						num = num3 + 1;
+						low = middle + 1;
 					}
 					else
 					{
-						num2 = num3;
+						high = middle;
 					}
 				}
 				return -1;
@@ -1001,8 +1001,8 @@ namespace Cyrotor.Mercury.Audio
 			{
 				Statistics.PoolGets++;
 				AudioEmitterWrapper audioEmitterWrapper = null;
-				int num = audioEmitterWrappers.Length;
-				for (int i = 0; i < num; i++)
+				int wrapperCount = audioEmitterWrappers.Length;
+				for (int i = 0; i < wrapperCount; i++)
 				{
 					if (audioEmitterWrappers[i].IsFree)
 					{
@@ -1030,8 +1030,8 @@ namespace Cyrotor.Mercury.Audio
 				{
 					return null;
 				}
-				int num = audioEmitterWrappers.Length;
-				for (int i = 0; i < num; i++)
+				int wrapperCount = audioEmitterWrappers.Length;
+				for (int i = 0; i < wrapperCount; i++)
 				{
 					AudioEmitterWrapper audioEmitterWrapper = audioEmitterWrappers[i];
 					AudioEventHandle start = audioEmitterWrapper.AudioEventHandles[0].Start;
@@ -1056,11 +1056,11 @@ namespace Cyrotor.Mercury.Audio
 
 			private int Grow()
 			{
-				int num = audioEmitterWrappers.Length;
-				int num2 = Math.Max(num * 2, 1);
-				Array.Resize(ref audioEmitterWrappers, num2);
-				int num3 = audioEmitterWrappers.Length;
-				for (int i = num; i < num3; i++)
+				int oldLength = audioEmitterWrappers.Length;
+				int newLength = Math.Max(oldLength * 2, 1);
+				Array.Resize(ref audioEmitterWrappers, newLength);
+				int grownLength = audioEmitterWrappers.Length;
+				for (int i = oldLength; i < grownLength; i++)
 				{
 					audioEmitterWrappers[i] = new AudioEmitterWrapper
 					{
@@ -1068,7 +1068,7 @@ namespace Cyrotor.Mercury.Audio
 						IsFree = true
 					};
 				}
-				return num;
+				return oldLength;
 			}
 		}
 
@@ -1109,13 +1109,13 @@ namespace Cyrotor.Mercury.Audio
 			/// </summary>
 			public ComputeFocusedDistrictResult ComputeFocusedDistrict()
 			{
-				float num = float.MaxValue;
+				float nearestSquareDistance = float.MaxValue;
 				int districtIndex = -1;
 				bool worldWrap = Snapshots.WorldSnapshot.PresentationData.WorldWrap;
 				// Wrapped world width: width times scale times sqrt(3). For example, 80 tiles at
 				// scale 1 gives about 138.6 units.
-				float num2 = (float)Snapshots.WorldSnapshot.PresentationData.WorldWidth * TerrainHexagonMath.TerrainUniformScale * 1.732051f;
-				float num3 = num2 * 0.5f;
+				float worldWidth = (float)Snapshots.WorldSnapshot.PresentationData.WorldWidth * TerrainHexagonMath.TerrainUniformScale * 1.732051f;
+				float halfWorldWidth = worldWidth * 0.5f;
 				float x = AudioListenerPosition.x;
 				int count = Districts.Count;
 				for (int i = 0; i < count; i++)
@@ -1124,29 +1124,29 @@ namespace Cyrotor.Mercury.Audio
 					Vector3 position = reference.Position;
 					if (worldWrap)
 					{
-						float num4 = position.x - x;
+						float offsetFromListenerX = position.x - x;
 						// On a wrapping map, a district more than half a width away is shifted one
 						// width toward the listener. The shift is written back, so later calls
 						// compare against the moved position.
-						if (Math.Abs(num4) > num3)
+						if (Math.Abs(offsetFromListenerX) > halfWorldWidth)
 						{
-							position.x += (float)((num4 < 0f) ? num2 : (-num2));
+							position.x += ((offsetFromListenerX < 0f) ? worldWidth : (-worldWidth));
 							reference.Position = position;
 						}
 					}
-					float num5 = AudioListenerPosition.x - position.x;
-					float num6 = AudioListenerPosition.y - position.y;
-					float num7 = AudioListenerPosition.z - position.z;
-					float num8 = num5 * num5 + num6 * num6 + num7 * num7;
-					if (num8 < num)
+					float deltaX = AudioListenerPosition.x - position.x;
+					float deltaY = AudioListenerPosition.y - position.y;
+					float deltaZ = AudioListenerPosition.z - position.z;
+					float squareDistance = deltaX * deltaX + deltaY * deltaY + deltaZ * deltaZ;
+					if (squareDistance < nearestSquareDistance)
 					{
-						num = num8;
+						nearestSquareDistance = squareDistance;
 						districtIndex = i;
 					}
 				}
 				// The range test is strict: exactly at the falloff distance still counts as
 				// audible.
-				return new ComputeFocusedDistrictResult(districtIndex, num > SquareFallOffDistance);
+				return new ComputeFocusedDistrictResult(districtIndex, nearestSquareDistance > SquareFallOffDistance);
 			}
 
 			public bool UpdateAudioEmitter(ComputeFocusedDistrictResult focusedDistrictData)
@@ -1422,12 +1422,12 @@ namespace Cyrotor.Mercury.Audio
 					UpdateCity(city, ref reference);
 				}
 			}
-			for (int num = cities.Count - 1; num >= 0; num--)
+			for (int cityIndex = cities.Count - 1; cityIndex >= 0; cityIndex--)
 			{
-				if (cities[num].ProcessFrame != processFrame)
+				if (cities[cityIndex].ProcessFrame != processFrame)
 				{
-					DestroyCity(cities[num]);
-					cities.RemoveAt(num);
+					DestroyCity(cities[cityIndex]);
+					cities.RemoveAt(cityIndex);
 				}
 			}
 			stopwatch.Stop();
@@ -1478,44 +1478,44 @@ namespace Cyrotor.Mercury.Audio
 			ArrayWithFrame<DistrictInfo> districtInfo = Snapshots.GameSnapshot.PresentationData.DistrictInfo;
 			int length = districtInfo.Length;
 			bool worldWrap = Snapshots.WorldSnapshot.PresentationData.WorldWrap;
-			float num = (float)Snapshots.WorldSnapshot.PresentationData.WorldWidth * TerrainHexagonMath.TerrainUniformScale * 1.732051f;
-			float num2 = 0.5f * num;
+			float worldWidth = (float)Snapshots.WorldSnapshot.PresentationData.WorldWidth * TerrainHexagonMath.TerrainUniformScale * 1.732051f;
+			float halfWorldWidth = 0.5f * worldWidth;
 			_ = Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo;
 			float x = Cluster.AudioListenerPosition.x;
 			// Camera offset is the start of the world copy the camera is in, and the local
 			// position is the camera's x within that copy. For example, a width of 100 and x = 250
 			// give an offset of 200 and a local position of 50.
-			float num3 = Mathf.Floor(x / num) * num;
-			float num4 = x - num3;
-			if (num4 < -0.01f || num4 > num + 0.01f)
+			float cameraOffset = Mathf.Floor(x / worldWidth) * worldWidth;
+			float cameraLocalPosition = x - cameraOffset;
+			if (cameraLocalPosition < -0.01f || cameraLocalPosition > worldWidth + 0.01f)
 			{
-				Diagnostics.LogError($"Error: cameraX: {x}, cameraLocalPos: {num4}, cameraOffset: {num3}, worldWidth: {num}");
+				Diagnostics.LogError($"Error: cameraX: {x}, cameraLocalPos: {cameraLocalPosition}, cameraOffset: {cameraOffset}, worldWidth: {worldWidth}");
 			}
 			for (int i = 0; i < length; i++)
 			{
-				ref DistrictInfo reference2 = ref districtInfo.Data[i];
-				if (reference2.SettlementSimulationEntityGUID != settlementInfo.SimulationEntityGUID || reference2.PoolAllocationIndex < 0 || reference2.SimulationEntityGUID == 0L)
+				ref DistrictInfo districtEntry = ref districtInfo.Data[i];
+				if (districtEntry.SettlementSimulationEntityGUID != settlementInfo.SimulationEntityGUID || districtEntry.PoolAllocationIndex < 0 || districtEntry.SimulationEntityGUID == 0L)
 				{
 					continue;
 				}
-				DistrictAudioFlags audioFlags = GetAudioFlags(ref reference2);
-				float num5 = TerrainHexagonMath.HexElevationStepToTerrainElevation(Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.TileInfo[reference2.TileIndex].Elevation);
-				Vector2 vector2FromTileIndex = WorldPosition.GetVector2FromTileIndex(reference2.TileIndex);
-				Vector3 vector = new Vector3(vector2FromTileIndex.x, num5, vector2FromTileIndex.y);
+				DistrictAudioFlags audioFlags = GetAudioFlags(ref districtEntry);
+				float elevation = TerrainHexagonMath.HexElevationStepToTerrainElevation(Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.TileInfo[districtEntry.TileIndex].Elevation);
+				Vector2 vector2FromTileIndex = WorldPosition.GetVector2FromTileIndex(districtEntry.TileIndex);
+				Vector3 districtPosition = new Vector3(vector2FromTileIndex.x, elevation, vector2FromTileIndex.y);
 				if (worldWrap)
 				{
 					// Places each district in the copy nearest the camera, so that listener
 					// distances stay short across the wrap seam.
-					float num6 = vector.x - num4;
-					float num7 = num3;
-					if (Math.Abs(num6) > num2)
+					float deltaX = districtPosition.x - cameraLocalPosition;
+					float offset = cameraOffset;
+					if (Math.Abs(deltaX) > halfWorldWidth)
 					{
-						num7 += ((num6 < 0f) ? num : (0f - num));
+						offset += ((deltaX < 0f) ? worldWidth : (0f - worldWidth));
 					}
-					vector.x += num7;
-					if (Mathf.Abs(x - vector.x) > num2 + 1f)
+					districtPosition.x += offset;
+					if (Mathf.Abs(x - districtPosition.x) > halfWorldWidth + 1f)
 					{
-						Diagnostics.LogError($"error : cameraX {x}, cameraLocalPos {num4}, cameraOffset {num3}, districtPos.x {vector.x}, offset {num7}, difPosX {num6}, worldWidth {num}");
+						Diagnostics.LogError($"error : cameraX {x}, cameraLocalPos {cameraLocalPosition}, cameraOffset {cameraOffset}, districtPos.x {districtPosition.x}, offset {offset}, difPosX {deltaX}, worldWidth {worldWidth}");
 					}
 				}
 				// Doubles the capacity when full. For example, 16 grows to 32.
@@ -1523,7 +1523,7 @@ namespace Cyrotor.Mercury.Audio
 				{
 					Array.Resize(ref city.Districts, city.Districts.Length * 2);
 				}
-				city.Districts[city.DistrictsCount++] = new District(reference2.TileIndex, vector, audioFlags);
+				city.Districts[city.DistrictsCount++] = new District(districtEntry.TileIndex, districtPosition, audioFlags);
 			}
 			// Must stay sorted by tile index before BuildAllLayers, because the cluster fills use
 			// a binary search.
@@ -1570,26 +1570,26 @@ namespace Cyrotor.Mercury.Audio
 				districtAudioFlags |= DistrictAudioFlags.Base;
 			}
 			int handle = districtInfo.DistrictDefinitionName.Handle;
-			int num = 0;
-			int num2 = definitionNameToFlags.Length;
+			int low = 0;
+			int high = definitionNameToFlags.Length;
 			// Binary search over the table sorted by handle. A definition that is not listed adds
 			// no layer flags.
-			while (num < num2)
+			while (low < high)
 			{
-				int num3 = (num + num2) / 2;
-				int handle2 = definitionNameToFlags[num3].Name.Handle;
-				if (handle == handle2)
+				int middle = (low + high) / 2;
+				int middleHandle = definitionNameToFlags[middle].Name.Handle;
+				if (handle == middleHandle)
 				{
-					districtAudioFlags |= definitionNameToFlags[num3].Flags;
+					districtAudioFlags |= definitionNameToFlags[middle].Flags;
 					break;
 				}
-				if (handle2 < handle)
+				if (middleHandle < handle)
 				{
-					num = num3 + 1;
+					low = middle + 1;
 				}
 				else
 				{
-					num2 = num3;
+					high = middle;
 				}
 			}
 			return districtAudioFlags;
@@ -1630,11 +1630,10 @@ namespace Cyrotor.Mercury.Audio
 					case ConstructibleCategory.EspionageAction:
 						break;
 					}
-					DefinitionNameHandleToFlags item2 = default(DefinitionNameHandleToFlags);
-					item2.Name = item.Name;
-					item2.Flags = districtAudioFlags;
-					DefinitionNameHandleToFlags item3 = item2;
-					list.Add(item3);
+					DefinitionNameHandleToFlags entry = default(DefinitionNameHandleToFlags);
+					entry.Name = item.Name;
+					entry.Flags = districtAudioFlags;
+					list.Add(entry);
 				}
 			}
 			DefinitionNameHandleToFlags[] output = list.ToArray();
@@ -1647,26 +1646,26 @@ namespace Cyrotor.Mercury.Audio
 		/// </summary>
 		private static Vector3 GetWorldPositionWithMapCyclicity(Vector3 cameraPosition, int tileIndex)
 		{
-			Vector3 vector = new WorldPosition(tileIndex).ToVector3(true);
+			Vector3 position = new WorldPosition(tileIndex).ToVector3(true);
 			if (!Snapshots.WorldSnapshot.PresentationData.WorldWrap)
 			{
-				return vector;
+				return position;
 			}
-			float num = (float)Snapshots.WorldSnapshot.PresentationData.WorldWidth * TerrainHexagonMath.TerrainUniformScale * 1.732051f;
-			float num2 = vector.x - cameraPosition.x;
-			num2 -= Mathf.Floor(num2 / num) * num;
-			if (num2 < 0f)
+			float worldWidth = (float)Snapshots.WorldSnapshot.PresentationData.WorldWidth * TerrainHexagonMath.TerrainUniformScale * 1.732051f;
+			float deltaX = position.x - cameraPosition.x;
+			deltaX -= Mathf.Floor(deltaX / worldWidth) * worldWidth;
+			if (deltaX < 0f)
 			{
-				if (Mathf.Abs(num2) > Mathf.Abs(num2 + num))
+				if (Mathf.Abs(deltaX) > Mathf.Abs(deltaX + worldWidth))
 				{
-					num2 += num;
+					deltaX += worldWidth;
 				}
 			}
-			else if (Mathf.Abs(num2) > Mathf.Abs(num2 - num))
+			else if (Mathf.Abs(deltaX) > Mathf.Abs(deltaX - worldWidth))
 			{
-				num2 -= num;
+				deltaX -= worldWidth;
 			}
-			return new Vector3(cameraPosition.x + num2, vector.y, vector.z);
+			return new Vector3(cameraPosition.x + deltaX, position.y, position.z);
 		}
 
 		public void SetDirty()

@@ -24,8 +24,8 @@ namespace Cyrotor.Mercury.EffectMapper
 		protected override void Reset()
 		{
 			// The info array is cleared in place, keeping its length for reuse.
-			int num = this.ForwardedResourcesEvaluation.ForwardedResourcesEvaluationInfos.Length;
-			Array.Clear(this.ForwardedResourcesEvaluation.ForwardedResourcesEvaluationInfos, 0, num);
+			int infoCount = this.ForwardedResourcesEvaluation.ForwardedResourcesEvaluationInfos.Length;
+			Array.Clear(this.ForwardedResourcesEvaluation.ForwardedResourcesEvaluationInfos, 0, infoCount);
 			this.ForwardedResourcesEvaluation.TotalMoneyGained = FixedPoint.Zero;
 			base.Reset();
 		}

@@ -96,8 +96,8 @@ public class FloatingWindow_NetworkStatistics : FloatingWindow
 				// The buffer is circular; offsetting the U coordinate by LastFrame/Length, with
 				// Repeat wrapping assumed, puts the oldest frame at the left. For example, 32
 				// frames with LastFrame 8 gives an offset of 0.25.
-				float num = (float)photonNetworkingStatistics.LastFrame / (float)photonNetworkingStatistics.NumberOfBytesSentLastFrames.Length;
-				UnityEngine.Rect texCoords = new UnityEngine.Rect(num, 0f, 1f, 1f);
+				float uOffset = (float)photonNetworkingStatistics.LastFrame / (float)photonNetworkingStatistics.NumberOfBytesSentLastFrames.Length;
+				UnityEngine.Rect texCoords = new UnityEngine.Rect(uOffset, 0f, 1f, 1f);
 				GUI.DrawTextureWithTexCoords(position, texture, texCoords, alphaBlend: true);
 				GUI.Label(position, photonNetworkingStatistics.AverageBandwidth.ToString(), "PopupWindow.Grid");
 				break;
@@ -188,36 +188,36 @@ public class FloatingWindow_NetworkStatistics : FloatingWindow
 	/// </summary>
 	private void UpdateTexture()
 	{
-		int num = photonNetworkingStatistics.NumberOfBytesSentLastFrames.Length;
+		int frameCount = photonNetworkingStatistics.NumberOfBytesSentLastFrames.Length;
 		// The texture is only recreated when the frame count changes, and it stays square.
-		if (texture == null || texture.width != num)
+		if (texture == null || texture.width != frameCount)
 		{
-			texture = new UnityEngine.Texture2D(num, num, TextureFormat.RGBA32, 0, linear: true);
+			texture = new UnityEngine.Texture2D(frameCount, frameCount, TextureFormat.RGBA32, 0, linear: true);
 		}
-		UnityEngine.Color32[] array = new UnityEngine.Color32[num * num];
-		int num2 = 0;
+		UnityEngine.Color32[] pixels = new UnityEngine.Color32[frameCount * frameCount];
+		int previousHeight = 0;
 		// Bytes allowed per frame, halved. For example, 100000 B/s with a 20 ms interval gives
 		// 100000*20/1000/2 = 1000. A value of zero here would make the division below throw.
-		int num3 = photonNetworkingStatistics.PhotonBandwidth * photonNetworkingStatistics.FrameInterval / 1000 / 2;
-		for (int num4 = 0; num4 < num; num4++)
+		int halfFrameBudget = photonNetworkingStatistics.PhotonBandwidth * photonNetworkingStatistics.FrameInterval / 1000 / 2;
+		for (int column = 0; column < frameCount; column++)
 		{
-			int num6 = photonNetworkingStatistics.NumberOfBytesSentLastFrames[num4];
-			int num7 = num6 * num / num3;
+			int bytesSent = photonNetworkingStatistics.NumberOfBytesSentLastFrames[column];
+			int barHeight = bytesSent * frameCount / halfFrameBudget;
 			// Clamped so that traffic over the scale draws at the top row and does not index past
 			// the array.
-			if (num7 >= num)
+			if (barHeight >= frameCount)
 			{
-				num7 = num - 1;
+				barHeight = frameCount - 1;
 			}
 			UnityEngine.Color32 background = Color32.Background;
 			UnityEngine.Color32 background2 = Color32.Background;
 			UnityEngine.Color32 line = Color32.Line;
-			PhotonNetworkingStatistics.Flags flags = photonNetworkingStatistics.ReportedFlagsLastFrames[num4];
+			PhotonNetworkingStatistics.Flags flags = photonNetworkingStatistics.ReportedFlagsLastFrames[column];
 			if (((byte)flags & 4) == 4)
 			{
 				background = Color32.KeepAlive;
 			}
-			if (num6 != 0)
+			if (bytesSent != 0)
 			{
 				// Sending takes priority over the keep-alive tint; both blocked flags below take
 				// priority over this one.
@@ -228,35 +228,35 @@ public class FloatingWindow_NetworkStatistics : FloatingWindow
 				background = (background2 = Color32.BufferOverflowSendBlocked);
 				// A buffer-overflow block draws a full-height line and sets the previous height to
 				// the top, so the connecting segment spans the whole column.
-				num2 = (num7 = num - 1);
+				previousHeight = (barHeight = frameCount - 1);
 			}
 			if (((byte)flags & 1) == 1)
 			{
 				background = (background2 = Color32.BandwidthSendBlocked);
-				if (num7 == 0)
+				if (barHeight == 0)
 				{
-					num7 = num - 1;
+					barHeight = frameCount - 1;
 				}
 			}
 			// Drawing rows from the previous height to the current one joins consecutive samples
 			// into a continuous line, not isolated dots.
-			int val = Math.Min(num2, num7);
-			int val2 = Math.Max(num2, num7);
-			for (int i = 0; i < val; i++)
+			int lowRow = Math.Min(previousHeight, barHeight);
+			int highRow = Math.Max(previousHeight, barHeight);
+			for (int i = 0; i < lowRow; i++)
 			{
-				array[i * num + num4] = background2;
+				pixels[i * frameCount + column] = background2;
 			}
-			for (int j = val; j <= val2; j++)
+			for (int j = lowRow; j <= highRow; j++)
 			{
-				array[j * num + num4] = line;
+				pixels[j * frameCount + column] = line;
 			}
-			for (int k = val2 + 1; k < num; k++)
+			for (int k = highRow + 1; k < frameCount; k++)
 			{
-				array[k * num + num4] = background;
+				pixels[k * frameCount + column] = background;
 			}
-			num2 = num7;
+			previousHeight = barHeight;
 		}
-		texture.SetPixels32(array);
+		texture.SetPixels32(pixels);
 		texture.Apply();
 	}
 }

@@ -75,12 +75,12 @@ public class FloatingWindow_TutorialFakeWindow : FloatingWindow, IPopupWindowWit
             }
 
             TutorialElementDefinition tutorialElementDefinition = Presentation.Presentation.PresentationTutorialController.TopTutorialDefinition;
-            bool flag = tutorialElementDefinition != null;
-            GUILayout.Label(flag ? TextUtils.Localize(tutorialElementDefinition.TitleLocalization.ToString()) : "No visible Tutorial");
+            bool hasTutorial = tutorialElementDefinition != null;
+            GUILayout.Label(hasTutorial ? TextUtils.Localize(tutorialElementDefinition.TitleLocalization.ToString()) : "No visible Tutorial");
             // With no visible tutorial the Close button is still drawn but disabled, so
             // OnTopTutorialClosed never receives null from a click.
-            GUI.enabled = flag;
-            if (flag)
+            GUI.enabled = hasTutorial;
+            if (hasTutorial)
             {
                 GUILayout.Label(TextUtils.Localize(tutorialElementDefinition.DescriptionLocalization.ToString()));
             }
