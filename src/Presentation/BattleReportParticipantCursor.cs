@@ -60,9 +60,9 @@ namespace Cyrotor.Mercury.Presentation
 		public override void OnDraw()
 		{
 			base.OnDraw();
-			string str = "ParticipantGuid: ";
+			string labelPrefix = "ParticipantGuid: ";
 			SimulationEntityGUID simulationEntityGUID = this.ParticipantGuid;
-			GUILayout.Label(str + simulationEntityGUID.ToString(), Array.Empty<GUILayoutOption>());
+			GUILayout.Label(labelPrefix + simulationEntityGUID.ToString(), Array.Empty<GUILayoutOption>());
 			if (this.battleParticipant != null)
 			{
 				GUILayout.Label("ParticipantInfo: Role: " + this.battleParticipant.ParticipantInfo.ParticipantRole.ToString() + "\nType: " + this.battleParticipant.ParticipantInfo.ParticipantType.ToString(), Array.Empty<GUILayoutOption>());
@@ -118,7 +118,7 @@ namespace Cyrotor.Mercury.Presentation
 			this.ParticipantGuid = presentationParticipant.SimulationEntityGuid;
 			// Compared before SpecificActivate rebinds BattleGuid; afterwards it would always be
 			// equal.
-			bool flag = this.BattleGuid != presentationParticipant.PresentationBattle.BattleGuid;
+			bool battleChanged = this.BattleGuid != presentationParticipant.PresentationBattle.BattleGuid;
 			this.SpecificActivate(presentationParticipant.PresentationBattle.BattleGuid, false);
 			this.battleParticipant = presentationParticipant;
 			// Turning the arena feedback off and back on forces it to refresh for the new
@@ -126,7 +126,7 @@ namespace Cyrotor.Mercury.Presentation
 			this.BattleArenaSelectedFeedback(false);
 			this.BattleArenaSelectedFeedback(true);
 			this.ChangeSelectedBattleContender(this.battleParticipant.EmpireIndex);
-			if (flag)
+			if (battleChanged)
 			{
 				this.OnBattleReferenceChanged();
 			}

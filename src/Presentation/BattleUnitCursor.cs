@@ -66,47 +66,47 @@ namespace Cyrotor.Mercury.Presentation
 				{
 					// int.MaxValue is the "no key pressed" sentinel; the keypad angles below (-150
 					// to 180) never reach it, so only a real key press triggers the flip.
-					int num = 2147483647;
+					int flipAngle = 2147483647;
 					if (Input.GetKeyDown(KeyCode.Keypad1))
 					{
-						num = -150;
+						flipAngle = -150;
 					}
 					else if (Input.GetKeyDown(KeyCode.Keypad2))
 					{
-						num = 180;
+						flipAngle = 180;
 					}
 					else if (Input.GetKeyDown(KeyCode.Keypad3))
 					{
-						num = 150;
+						flipAngle = 150;
 					}
 					else if (Input.GetKeyDown(KeyCode.Keypad4))
 					{
-						num = -90;
+						flipAngle = -90;
 					}
 					else if (Input.GetKeyDown(KeyCode.Keypad6))
 					{
-						num = 90;
+						flipAngle = 90;
 					}
 					else if (Input.GetKeyDown(KeyCode.Keypad7))
 					{
-						num = -30;
+						flipAngle = -30;
 					}
 					else if (Input.GetKeyDown(KeyCode.Keypad8))
 					{
-						num = 0;
+						flipAngle = 0;
 					}
 					else if (Input.GetKeyDown(KeyCode.Keypad9))
 					{
-						num = 30;
+						flipAngle = 30;
 					}
-					if (num != 2147483647)
+					if (flipAngle != 2147483647)
 					{
 						// The formation is flipped by teleport, then every pawn is snapped to its
 						// dummy so the new layout shows at once rather than animating.
-						presentationUnit.PresentationUnit.FlipPawnsGrid(num, FormationMoveBehaviour.Teleport, true, true, null, 5f);
-						for (int num2 = presentationUnit.PresentationUnit.Pawns.Count - 1; num2 >= 0; num2--)
+						presentationUnit.PresentationUnit.FlipPawnsGrid(flipAngle, FormationMoveBehaviour.Teleport, true, true, null, 5f);
+						for (int pawnIndex = presentationUnit.PresentationUnit.Pawns.Count - 1; pawnIndex >= 0; pawnIndex--)
 						{
-							presentationUnit.PresentationUnit.Pawns[num2].TeleportToDummy();
+							presentationUnit.PresentationUnit.Pawns[pawnIndex].TeleportToDummy();
 						}
 					}
 					// Health cheats are skipped while god mode is on.
@@ -146,19 +146,19 @@ namespace Cyrotor.Mercury.Presentation
 			// Targets are searched from where the unit will stand after the action: the move
 			// destination, the tile before the target for a move-and-attack, else its current
 			// tile.
-			int num = BattleUnit.WorldPosition.ToTileIndex();
+			int originTileIndex = BattleUnit.WorldPosition.ToTileIndex();
 			if (requestBattleUnitAction.ActionFlagsAtPosition == BattleUnitActionFlags.Movement)
 			{
-				num = requestBattleUnitAction.TargetTileIndex;
+				originTileIndex = requestBattleUnitAction.TargetTileIndex;
 			}
 			else if ((requestBattleUnitAction.ActionFlagsAtPosition & BattleUnitActionFlags.Attack) != 0 && requestBattleUnitAction.PathToTarget.StepCount > 1)
 			{
 				// StepCount - 2 is the penultimate step; with 4 steps it is Steps[2], the tile the
 				// unit attacks from. The StepCount > 1 guard keeps this index at 0 or above.
-				num = requestBattleUnitAction.PathToTarget.Steps[requestBattleUnitAction.PathToTarget.StepCount - 2].TileIndex;
+				originTileIndex = requestBattleUnitAction.PathToTarget.Steps[requestBattleUnitAction.PathToTarget.StepCount - 2].TileIndex;
 			}
 			currentBattleUnitAvailableTargetsAround = Presentation.PresentationBattleReportController.GetBattleUnitAvailableTargetsAroundAsyncOperation();
-			currentBattleUnitAvailableTargetsAround.Start(base.BattleGuid, BattleUnit, num);
+			currentBattleUnitAvailableTargetsAround.Start(base.BattleGuid, BattleUnit, originTileIndex);
 			currentBattleUnitAvailableTargetsAround.UponCompletion(BattleUnitAvailableTargetsAround_UponCompletion);
 		}
 
@@ -291,19 +291,19 @@ namespace Cyrotor.Mercury.Presentation
 			}
 			// A unit whose turn is finished gets no path, but still gets cursor, forecast and
 			// target feedback.
-			bool flag = !BattleUnit.BattleUnitInfo.IsTurnFinished;
+			bool canShowPath = !BattleUnit.BattleUnitInfo.IsTurnFinished;
 			// An explicit attack that fails on reach draws no path.
 			if ((battleUnitActionAtRequest.ForcedActionFlagsAtPosition & BattleUnitActionFlags.Attack) != 0 && (battleUnitActionAtRequest.ActionFailureFlags & BattleAttackFailureFlags.HasEnoughReach) != 0)
 			{
-				flag = false;
+				canShowPath = false;
 			}
 			// During deployment any failure hides the path instead of drawing a forbidden one.
 			if (battle.CurrentBattleState == PresentationBattleStatus.Deployment && battleUnitActionAtRequest.ActionFailureFlags != BattleAttackFailureFlags.None)
 			{
 				Presentation.PresentationPathfindRenderingController.HidePath();
-				flag = false;
+				canShowPath = false;
 			}
-			if (flag)
+			if (canShowPath)
 			{
 				ShowPath(battleUnitActionAtRequest);
 				pathIsValidToDisplay = true;
@@ -324,23 +324,23 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				return;
 			}
-			int num = BattleUnit.WorldPosition.ToTileIndex();
+			int nextTileIndex = BattleUnit.WorldPosition.ToTileIndex();
 			// On failure the unit's own tile is highlighted, since it would not move.
 			if (battleUnitActionAtRequest.ActionFailureFlags == BattleAttackFailureFlags.None)
 			{
 				if (battleUnitActionAtRequest.ActionFlagsAtPosition == BattleUnitActionFlags.Movement)
 				{
-					num = battleUnitActionAtRequest.TargetTileIndex;
+					nextTileIndex = battleUnitActionAtRequest.TargetTileIndex;
 				}
 				else if ((battleUnitActionAtRequest.ActionFlagsAtPosition & BattleUnitActionFlags.Attack) != 0 && battleUnitActionAtRequest.PathToTarget.StepCount > 1)
 				{
-					num = battleUnitActionAtRequest.PathToTarget.Steps[battleUnitActionAtRequest.PathToTarget.StepCount - 2].TileIndex;
+					nextTileIndex = battleUnitActionAtRequest.PathToTarget.Steps[battleUnitActionAtRequest.PathToTarget.StepCount - 2].TileIndex;
 				}
 			}
-			terrainDebuggingService.SetHexagonColor(PresentationBattleController.DebugLayerID, num, Presentation.PresentationBattleReportController.BattleMoveHighlightColor);
+			terrainDebuggingService.SetHexagonColor(PresentationBattleController.DebugLayerID, nextTileIndex, Presentation.PresentationBattleReportController.BattleMoveHighlightColor);
 			// Recorded so StopAllFeedbacks can clear it; the list is static, so it is shared
 			// across all cursor instances.
-			highlightedTileIndexes.Add(num);
+			highlightedTileIndexes.Add(nextTileIndex);
 		}
 
 		/// <summary>
@@ -351,33 +351,33 @@ namespace Cyrotor.Mercury.Presentation
 		{
 			ref BattleOrderInfo reference = ref Snapshots.BattleReportSnapshot.PresentationData.BattleOrderInfo.Data[lastBattleOrderIndex];
 			Presentation.PresentationPathfindRenderingController.FillVisualPathForRestore(BattleUnit, reference.TargetTileIndexes[0], PathfindType.FormationMove);
-			int num = Presentation.PresentationPathfindRenderingController.VisualInfoCount - 1;
+			int lastVisualIndex = Presentation.PresentationPathfindRenderingController.VisualInfoCount - 1;
 			// An empty visual path has nothing to restyle.
-			if (num < 0)
+			if (lastVisualIndex < 0)
 			{
 				return;
 			}
-			ref PresentationPathfindRenderingController.PathfindVisualInfo reference2 = ref Presentation.PresentationPathfindRenderingController.PathFindVisualInfos[num];
+			ref PresentationPathfindRenderingController.PathfindVisualInfo lastVisualInfo = ref Presentation.PresentationPathfindRenderingController.PathFindVisualInfos[lastVisualIndex];
 			if (reference.BattleOrderType == BattleOrderType.Attack || reference.BattleOrderType == BattleOrderType.MoveAndAttack)
 			{
-				reference2.LineStyle = PresentationPathfindRenderingController.LineStyleFlags.Curved | PresentationPathfindRenderingController.LineStyleFlags.Dotted | PresentationPathfindRenderingController.LineStyleFlags.Arrow;
-				reference2.ShowTurnIndex = false;
-				reference2.TurnToReach = 1;
+				lastVisualInfo.LineStyle = PresentationPathfindRenderingController.LineStyleFlags.Curved | PresentationPathfindRenderingController.LineStyleFlags.Dotted | PresentationPathfindRenderingController.LineStyleFlags.Arrow;
+				lastVisualInfo.ShowTurnIndex = false;
+				lastVisualInfo.TurnToReach = 1;
 				if (BattleUnit.IsRangedUnit())
 				{
-					reference2.IconType = PresentationPathfindRenderingController.IconType.RangedAttack;
+					lastVisualInfo.IconType = PresentationPathfindRenderingController.IconType.RangedAttack;
 				}
 				else
 				{
-					reference2.IconType = PresentationPathfindRenderingController.IconType.Attack;
+					lastVisualInfo.IconType = PresentationPathfindRenderingController.IconType.Attack;
 				}
 			}
 			else
 			{
-				reference2.LineStyle = PresentationPathfindRenderingController.LineStyleFlags.Straight;
-				reference2.ShowTurnIndex = true;
-				reference2.TurnToReach = 1;
-				reference2.IconType = PresentationPathfindRenderingController.IconType.None;
+				lastVisualInfo.LineStyle = PresentationPathfindRenderingController.LineStyleFlags.Straight;
+				lastVisualInfo.ShowTurnIndex = true;
+				lastVisualInfo.TurnToReach = 1;
+				lastVisualInfo.IconType = PresentationPathfindRenderingController.IconType.None;
 			}
 		}
 
@@ -385,7 +385,7 @@ namespace Cyrotor.Mercury.Presentation
 		{
 			AStarResults aStarResults = battleUnitActionAtRequest.PathToTarget;
 			BattleUnitActionFlags actionFlagsAtPosition = battleUnitActionAtRequest.ActionFlagsAtPosition;
-			bool flag = battleUnitActionAtRequest.ActionFailureFlags == BattleAttackFailureFlags.None;
+			bool isActionValid = battleUnitActionAtRequest.ActionFailureFlags == BattleAttackFailureFlags.None;
 			// Zero steps means no movement: either an attack from the current tile or nothing to
 			// draw.
 			if (aStarResults.StepCount == 0)
@@ -393,7 +393,7 @@ namespace Cyrotor.Mercury.Presentation
 				if ((actionFlagsAtPosition & BattleUnitActionFlags.Attack) != 0)
 				{
 					WorldPosition targetToTile = new WorldPosition(currentBattleUnitActionAt.BattleUnitActionAtRequest.TargetTileIndex);
-					if (flag)
+					if (isActionValid)
 					{
 						if ((actionFlagsAtPosition & BattleUnitActionFlags.RangedAttack) != 0)
 						{
@@ -419,63 +419,63 @@ namespace Cyrotor.Mercury.Presentation
 				return;
 			}
 			Presentation.PresentationPathfindRenderingController.FillVisualPathForPreview(BattleUnit, ref aStarResults, PathfindType.FormationMove);
-			int num = Presentation.PresentationPathfindRenderingController.VisualInfoCount - 1;
-			if (num >= 0)
+			int lastVisualIndex = Presentation.PresentationPathfindRenderingController.VisualInfoCount - 1;
+			if (lastVisualIndex >= 0)
 			{
 				// A zone-of-control attack hides turn numbers on every step, with MaxValue as "not
 				// reachable this turn".
 				if ((battleUnitActionAtRequest.ActionFailureFlags & BattleAttackFailureFlags.IsZocAttack) != 0)
 				{
-					for (int i = 0; i <= num; i++)
+					for (int i = 0; i <= lastVisualIndex; i++)
 					{
 						ref PresentationPathfindRenderingController.PathfindVisualInfo reference = ref Presentation.PresentationPathfindRenderingController.PathFindVisualInfos[i];
 						reference.TurnToReach = int.MaxValue;
 						reference.ShowTurnIndex = false;
 					}
 				}
-				ref PresentationPathfindRenderingController.PathfindVisualInfo reference2 = ref Presentation.PresentationPathfindRenderingController.PathFindVisualInfos[num];
+				ref PresentationPathfindRenderingController.PathfindVisualInfo lastVisualInfo = ref Presentation.PresentationPathfindRenderingController.PathFindVisualInfos[lastVisualIndex];
 				if ((actionFlagsAtPosition & BattleUnitActionFlags.Attack) != 0)
 				{
-					reference2.LineStyle = PresentationPathfindRenderingController.LineStyleFlags.Curved | PresentationPathfindRenderingController.LineStyleFlags.Dotted | PresentationPathfindRenderingController.LineStyleFlags.Arrow;
-					reference2.ShowTurnIndex = false;
-					if (flag)
+					lastVisualInfo.LineStyle = PresentationPathfindRenderingController.LineStyleFlags.Curved | PresentationPathfindRenderingController.LineStyleFlags.Dotted | PresentationPathfindRenderingController.LineStyleFlags.Arrow;
+					lastVisualInfo.ShowTurnIndex = false;
+					if (isActionValid)
 					{
-						reference2.TurnToReach = 1;
+						lastVisualInfo.TurnToReach = 1;
 						if ((actionFlagsAtPosition & BattleUnitActionFlags.RangedAttack) != 0)
 						{
-							reference2.IconType = PresentationPathfindRenderingController.IconType.RangedAttack;
+							lastVisualInfo.IconType = PresentationPathfindRenderingController.IconType.RangedAttack;
 						}
 						else
 						{
-							reference2.IconType = PresentationPathfindRenderingController.IconType.Attack;
+							lastVisualInfo.IconType = PresentationPathfindRenderingController.IconType.Attack;
 						}
 					}
 					else
 					{
-						reference2.IconType = PresentationPathfindRenderingController.IconType.ForbiddenAttack;
+						lastVisualInfo.IconType = PresentationPathfindRenderingController.IconType.ForbiddenAttack;
 					}
 				}
-				else if (flag)
+				else if (isActionValid)
 				{
 					// Before the battle starts, a valid move is drawn as a teleport, or as a swap
 					// when the target tile holds a unit.
 					if (battle.CurrentBattleState <= PresentationBattleStatus.Deployment)
 					{
-						WorldPosition targetToTile2 = new WorldPosition(currentBattleUnitActionAt.BattleUnitActionAtRequest.TargetTileIndex);
+						WorldPosition targetToTile = new WorldPosition(currentBattleUnitActionAt.BattleUnitActionAtRequest.TargetTileIndex);
 						if ((actionFlagsAtPosition & BattleUnitActionFlags.Teleport) != 0)
 						{
-							Presentation.PresentationPathfindRenderingController.FillVisualPathForBattleUnitTeleport(BattleUnit, targetToTile2, PresentationPathfindRenderingController.IconType.Swap, PresentationPathfindRenderingController.LineStyleFlags.Straight | PresentationPathfindRenderingController.LineStyleFlags.Curved | PresentationPathfindRenderingController.LineStyleFlags.Arrow, 0);
+							Presentation.PresentationPathfindRenderingController.FillVisualPathForBattleUnitTeleport(BattleUnit, targetToTile, PresentationPathfindRenderingController.IconType.Swap, PresentationPathfindRenderingController.LineStyleFlags.Straight | PresentationPathfindRenderingController.LineStyleFlags.Curved | PresentationPathfindRenderingController.LineStyleFlags.Arrow, 0);
 						}
 						else
 						{
-							Presentation.PresentationPathfindRenderingController.FillVisualPathForBattleUnitTeleport(BattleUnit, targetToTile2, PresentationPathfindRenderingController.IconType.Teleport, PresentationPathfindRenderingController.LineStyleFlags.Straight | PresentationPathfindRenderingController.LineStyleFlags.Curved | PresentationPathfindRenderingController.LineStyleFlags.Arrow, 0);
+							Presentation.PresentationPathfindRenderingController.FillVisualPathForBattleUnitTeleport(BattleUnit, targetToTile, PresentationPathfindRenderingController.IconType.Teleport, PresentationPathfindRenderingController.LineStyleFlags.Straight | PresentationPathfindRenderingController.LineStyleFlags.Curved | PresentationPathfindRenderingController.LineStyleFlags.Arrow, 0);
 						}
 					}
 				}
 				else
 				{
-					reference2.LineStyle = PresentationPathfindRenderingController.LineStyleFlags.Straight;
-					reference2.IconType = PresentationPathfindRenderingController.IconType.ForbiddenMove;
+					lastVisualInfo.LineStyle = PresentationPathfindRenderingController.LineStyleFlags.Straight;
+					lastVisualInfo.IconType = PresentationPathfindRenderingController.IconType.ForbiddenMove;
 				}
 			}
 			Presentation.PresentationPathfindRenderingController.UpdateVisualPath();
@@ -496,7 +496,7 @@ namespace Cyrotor.Mercury.Presentation
 				BattleUnit.PlayUnitVoice(UnitVoiceKey.ActionInvalid);
 				return;
 			}
-			bool flag = battle.CurrentBattleState <= PresentationBattleStatus.Deployment;
+			bool isBeforeBattle = battle.CurrentBattleState <= PresentationBattleStatus.Deployment;
 			BattleUnitActionFlags actionFlagsAtPosition = battleUnitActionAtRequest.ActionFlagsAtPosition;
 			// Attack with movement becomes a move-and-attack, attack alone a plain attack; attack
 			// is tested first because both flags can be set together.
@@ -520,7 +520,7 @@ namespace Cyrotor.Mercury.Presentation
 				OrderBattleMove orderBattleMove = new OrderBattleMove(BattleGuid, BattleUnitGuid, battleUnitActionAtRequest.PathToTarget);
 				currentOrderTicket = SandboxManager.PostAndTrackOrder(orderBattleMove);
 				currentOrderTicket.UponCompletion(OrderTicket_UponCompletion);
-				if (flag)
+				if (isBeforeBattle)
 				{
 					Presentation.PresentationPathfindRenderingController.HidePath();
 				}
@@ -538,7 +538,7 @@ namespace Cyrotor.Mercury.Presentation
 				OrderBattleMoveSwap orderBattleMoveSwap = new OrderBattleMoveSwap(BattleGuid, BattleUnitGuid, (SimulationEntityGUID)presentationBattleUnit.SimulationEntityGuid, battleUnitActionAtRequest.PathToTarget, battleUnitActionAtRequest.TargetSwapPath);
 				currentOrderTicket = SandboxManager.PostAndTrackOrder(orderBattleMoveSwap);
 				currentOrderTicket.UponCompletion(OrderTicket_UponCompletion);
-				if (flag)
+				if (isBeforeBattle)
 				{
 					Presentation.PresentationPathfindRenderingController.HidePath();
 				}
@@ -551,8 +551,8 @@ namespace Cyrotor.Mercury.Presentation
 			if (currentOrderTicket != null)
 			{
 				int empireIndex = Cyrotor.Mercury.Interop.Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex;
-				int num = battle.Contenders.Length;
-				for (int i = 0; i < num; i++)
+				int contenderCount = battle.Contenders.Length;
+				for (int i = 0; i < contenderCount; i++)
 				{
 					ref PresentationBattleContender reference = ref battle.Contenders.Data[i];
 					if (reference.EmpireIndex == empireIndex)
@@ -910,7 +910,7 @@ namespace Cyrotor.Mercury.Presentation
 			BattleUnitGuid = (SimulationEntityGUID)presentationBattleUnit.SimulationEntityGuid;
 			// Compared before SpecificActivate, which is expected to switch BattleGuid to the
 			// unit's battle.
-			bool flag = BattleGuid != presentationBattleUnit.PresentationBattle.BattleGuid;
+			bool battleChanged = BattleGuid != presentationBattleUnit.PresentationBattle.BattleGuid;
 			BattleUnit = presentationBattleUnit;
 			BattleUnit.PositionChanged += BattleUnit_PositionChanged;
 			BattleUnit.BattleUnitInfoChanged += BattleUnit_BattleUnitInfoChanged;
@@ -927,7 +927,7 @@ namespace Cyrotor.Mercury.Presentation
 			BattleArenaSelectedFeedback(false);
 			BattleArenaSelectedFeedback(true);
 			ChangeSelectedBattleContender(BattleUnit.EmpireIndex);
-			if (flag)
+			if (battleChanged)
 			{
 				OnBattleReferenceChanged();
 			}
@@ -1010,14 +1010,14 @@ namespace Cyrotor.Mercury.Presentation
 		/// </summary>
 		private void UpdateTutorialActionCompleted(Cyrotor.Mercury.Interop.Order completedOrder)
 		{
-			bool flag = false;
-			bool flag2 = false;
+			bool reportsMove = false;
+			bool reportsAttack = false;
 			SimulationEntityGUID simulationEntityGUID = SimulationEntityGUID.Zero;
 			OrderBattleMoveSwap orderBattleMoveSwap = completedOrder as OrderBattleMoveSwap;
 			if (orderBattleMoveSwap != null)
 			{
 				simulationEntityGUID = orderBattleMoveSwap.BattleGUID;
-				flag = true;
+				reportsMove = true;
 			}
 			else
 			{
@@ -1025,7 +1025,7 @@ namespace Cyrotor.Mercury.Presentation
 				if (orderBattleMove != null)
 				{
 					simulationEntityGUID = orderBattleMove.BattleGUID;
-					flag = true;
+					reportsMove = true;
 				}
 				else
 				{
@@ -1033,7 +1033,7 @@ namespace Cyrotor.Mercury.Presentation
 					if (orderBattleAttack != null)
 					{
 						simulationEntityGUID = orderBattleAttack.BattleGUID;
-						flag2 = true;
+						reportsAttack = true;
 					}
 					else
 					{
@@ -1041,8 +1041,8 @@ namespace Cyrotor.Mercury.Presentation
 						if (orderBattleMoveAndAttack != null)
 						{
 							simulationEntityGUID = orderBattleMoveAndAttack.BattleGUID;
-							flag = true;
-							flag2 = true;
+							reportsMove = true;
+							reportsAttack = true;
 						}
 					}
 				}
@@ -1052,11 +1052,11 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				return;
 			}
-			if (flag)
+			if (reportsMove)
 			{
 				Presentation.PresentationTutorialController?.OnCompletionActionCallback(TutorialCompletionActionType.OrderBattleMove, base.BattleGuid, true);
 			}
-			if (flag2)
+			if (reportsAttack)
 			{
 				Presentation.PresentationTutorialController?.OnCompletionActionCallback(TutorialCompletionActionType.OrderBattleAttack, base.BattleGuid, true);
 			}
@@ -1078,9 +1078,9 @@ namespace Cyrotor.Mercury.Presentation
 					ref BattleOrderInfo reference = ref Snapshots.BattleReportSnapshot.PresentationData.BattleOrderInfo.Data[lastBattleOrderIndex];
 					if (reference.BattleOrderType == BattleOrderType.Movement)
 					{
-						int num = reference.TargetTileIndexes[0];
-						terrainDebuggingService.SetHexagonColor(PresentationBattleController.DebugLayerID, num, Presentation.PresentationBattleReportController.BattleMoveHighlightColor);
-						highlightedTileIndexes.Add(num);
+						int targetTileIndex = reference.TargetTileIndexes[0];
+						terrainDebuggingService.SetHexagonColor(PresentationBattleController.DebugLayerID, targetTileIndex, Presentation.PresentationBattleReportController.BattleMoveHighlightColor);
+						highlightedTileIndexes.Add(targetTileIndex);
 					}
 				}
 			}
@@ -1089,9 +1089,9 @@ namespace Cyrotor.Mercury.Presentation
 				ref BattleOrderInfo reference2 = ref Snapshots.BattleReportSnapshot.PresentationData.BattleOrderInfo.Data[lastBattleOrderIndex];
 				if (reference2.BattleOrderType == BattleOrderType.Movement)
 				{
-					int num2 = reference2.TargetTileIndexes[0];
-					terrainDebuggingService.ClearHexagon(PresentationBattleController.DebugLayerID, num2);
-					highlightedTileIndexes.Remove(num2);
+					int targetTileIndex = reference2.TargetTileIndexes[0];
+					terrainDebuggingService.ClearHexagon(PresentationBattleController.DebugLayerID, targetTileIndex);
+					highlightedTileIndexes.Remove(targetTileIndex);
 				}
 				lastBattleOrderIndex = -1;
 				AskForActionAtOperation();

@@ -184,11 +184,11 @@ namespace Cyrotor.Mercury.Presentation
 		private void StartReturnAttackerPostFight()
 		{
 			Transform transform = this.pawn.Dummy.Transform;
-			Vector3 position = this.pawn.Transform.position;
-			Vector3 position2 = transform.position;
+			Vector3 startPosition = this.pawn.Transform.position;
+			Vector3 dummyPosition = transform.position;
 			// A pawn already within the minimum movement distance of its dummy completes without
 			// moving.
-			if (Vector3.Distance(position, position2) <= this.pawn.GetMinimumDistanceForMovement(false))
+			if (Vector3.Distance(startPosition, dummyPosition) <= this.pawn.GetMinimumDistanceForMovement(false))
 			{
 				this.OnActionCompleted(this.pawn);
 				return;
@@ -205,60 +205,60 @@ namespace Cyrotor.Mercury.Presentation
 			}
 			// The path always starts at the current position and always ends at the dummy.
 			this.attackPath.Add(this.pawn.Transform.position);
-			bool flag = Vector3.Distance(position, position2) <= PresentationChoreographyController.ReturnTrajectorySimpleStrafeDistance;
-			bool flag2 = this.unitToFace == this.fightData.DefenderBattleUnit.PresentationUnit && !this.pawn.AvoidUnitFacingStaticRotation;
+			bool withinStrafeDistance = Vector3.Distance(startPosition, dummyPosition) <= PresentationChoreographyController.ReturnTrajectorySimpleStrafeDistance;
+			bool facesDefender = this.unitToFace == this.fightData.DefenderBattleUnit.PresentationUnit && !this.pawn.AvoidUnitFacingStaticRotation;
 			// When the pawn faces the defender unit or nothing, the path is just start to dummy
 			// with Move.
-			bool flag3 = flag2 || this.unitToFace == null;
-			bool flag4 = PresentationChoreographyController.ReturnTrajectoryFaceOffDistance > 0f && !flag && flag2 && this.fightData.FillerAttackers.Contains(this.pawn);
+			bool useDirectPath = facesDefender || this.unitToFace == null;
+			bool useFaceOff = PresentationChoreographyController.ReturnTrajectoryFaceOffDistance > 0f && !withinStrafeDistance && facesDefender && this.fightData.FillerAttackers.Contains(this.pawn);
 			this.movementType = UnitMovementType.Move;
 			this.faceOffDistance = 0f;
 			// Returning to face another unit from within strafe distance uses Attack movement at a
 			// 0 speed percentage.
-			if ((flag || flag4) && !flag3)
+			if ((withinStrafeDistance || useFaceOff) && !useDirectPath)
 			{
 				this.movementType = UnitMovementType.Attack;
 				this.speedPercentage = 0f;
-				if (flag4)
+				if (useFaceOff)
 				{
 					this.faceOffDistance = PresentationChoreographyController.ReturnTrajectoryFaceOffDistance;
 					this.faceOffDistance *= 1f + this.pawn.Random.NextSign() * this.pawn.Random.NextFloat(0f, (1f - this.pawn.PresentationUnit.PresentationUnitDefinition.CoordinationMasterValue) / 2f);
-					position += (position2 - position).normalized * this.faceOffDistance;
+					startPosition += (dummyPosition - startPosition).normalized * this.faceOffDistance;
 				}
 			}
-			if (!flag3)
+			if (!useDirectPath)
 			{
-				if (flag4)
+				if (useFaceOff)
 				{
-					this.attackPath.Add(position);
+					this.attackPath.Add(startPosition);
 				}
-				Vector3 zero = Vector3.zero;
-				Vector3 zero2 = Vector3.zero;
-				Vector3 vector = transform.InverseTransformPoint(position);
-				Vector3 vector2 = transform.right * PresentationChoreographyController.ReturnTrajectorySideDistance * Mathf.Sign(vector.x);
-				if (!flag && flag2 && vector.z > 0f && Mathf.Abs(vector.x) < PresentationChoreographyController.ReturnTrajectoryMinimumX)
+				Vector3 strafePoint = Vector3.zero;
+				Vector3 strafeEndPoint = Vector3.zero;
+				Vector3 localStart = transform.InverseTransformPoint(startPosition);
+				Vector3 sideOffset = transform.right * PresentationChoreographyController.ReturnTrajectorySideDistance * Mathf.Sign(localStart.x);
+				if (!withinStrafeDistance && facesDefender && localStart.z > 0f && Mathf.Abs(localStart.x) < PresentationChoreographyController.ReturnTrajectoryMinimumX)
 				{
-					zero = (position2 + position) / 2f + vector2;
-					zero2 = position2 + vector2;
+					strafePoint = (dummyPosition + startPosition) / 2f + sideOffset;
+					strafeEndPoint = dummyPosition + sideOffset;
 				}
-				if (zero != Vector3.zero)
+				if (strafePoint != Vector3.zero)
 				{
-					this.attackPath.Add(zero);
-					this.attackPath.Add(zero2);
+					this.attackPath.Add(strafePoint);
+					this.attackPath.Add(strafeEndPoint);
 				}
 				// Beyond strafe distance, a point FaceOffPushBackDistance behind the dummy is
 				// added, so the last leg runs along the dummy's forward axis.
-				if (!flag && this.pawn.PresentationUnit.ShouldFaceEnemyAfterMovement())
+				if (!withinStrafeDistance && this.pawn.PresentationUnit.ShouldFaceEnemyAfterMovement())
 				{
-					Vector3 vector3 = position2 - this.pawn.Dummy.Transform.forward * PresentationChoreographyController.FaceOffPushBackDistance;
-					if (zero != Vector3.zero)
+					Vector3 pushBackPoint = dummyPosition - this.pawn.Dummy.Transform.forward * PresentationChoreographyController.FaceOffPushBackDistance;
+					if (strafePoint != Vector3.zero)
 					{
-						this.attackPath.Add(vector3 + vector2);
+						this.attackPath.Add(pushBackPoint + sideOffset);
 					}
-					this.attackPath.Add(vector3);
+					this.attackPath.Add(pushBackPoint);
 				}
 			}
-			this.attackPath.Add(position2);
+			this.attackPath.Add(dummyPosition);
 			Vector3 position3 = this.pawn.Transform.position;
 			// Unifying happens before smoothing, so the curve and the speed computed from it use
 			// the unified points.
@@ -306,8 +306,8 @@ namespace Cyrotor.Mercury.Presentation
 		/// </summary>
 		private void StartReturnCavalryAttackerPostFight()
 		{
-			Vector3 position = this.pawn.Transform.position;
-			Vector3 position2 = this.pawn.Dummy.Transform.position;
+			Vector3 pawnPosition = this.pawn.Transform.position;
+			Vector3 dummyPosition = this.pawn.Dummy.Transform.position;
 			this.movementType = UnitMovementType.Move;
 			this.speedPercentage = 0f;
 			if (this.attackPath == null)
@@ -318,21 +318,21 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				this.attackPath.Clear();
 			}
-			float num = Vector3.Distance(position, position2);
-			if (num > TerrainHexagonMath.TerrainUniformScale * 0.5f)
+			float distanceToDummy = Vector3.Distance(pawnPosition, dummyPosition);
+			if (distanceToDummy > TerrainHexagonMath.TerrainUniformScale * 0.5f)
 			{
-				this.attackPath.Add(position);
-				this.attackPath.Add(position2);
+				this.attackPath.Add(pawnPosition);
+				this.attackPath.Add(dummyPosition);
 				Vector3 position3 = this.pawn.Transform.position;
 				Presentation.PresentationWorldController.UnifyPositionsCyclicity(position3, this.attackPath);
 				PresentationChoreographyController.SmoothCurve(this.attackPath, 0f - 1f);
 				this.speedPercentage = PresentationChoreographyController.ComputeSpeedPercentageFromPath(this.attackPath, 0f);
 			}
-			else if (num > 0.75f)
+			else if (distanceToDummy > 0.75f)
 			{
 				this.movementType = UnitMovementType.Attack;
-				this.attackPath.Add(position);
-				this.attackPath.Add(position2);
+				this.attackPath.Add(pawnPosition);
+				this.attackPath.Add(dummyPosition);
 			}
 			// An empty path means the pawn is close enough, so it goes straight to facing.
 			if (this.attackPath.Count > 0)

@@ -24,9 +24,9 @@ namespace Cyrotor.Mercury.Presentation
 		public override void StartPawnAction()
 		{
 			base.StartPawnAction();
-			float num = Vector3.Distance(parameters.Transform1.position, parameters.Transform2.position);
+			float distance = Vector3.Distance(parameters.Transform1.position, parameters.Transform2.position);
 			// Already in range at start ends the action at once.
-			if (num <= parameters.Distance)
+			if (distance <= parameters.Distance)
 			{
 				OnPawnActionEnd();
 			}
@@ -35,14 +35,14 @@ namespace Cyrotor.Mercury.Presentation
 		public override void UpdatePawnAction()
 		{
 			base.UpdatePawnAction();
-			float num = Vector3.Distance(parameters.Transform1.position, parameters.Transform2.position);
-			if (num <= parameters.Distance)
+			float distance = Vector3.Distance(parameters.Transform1.position, parameters.Transform2.position);
+			if (distance <= parameters.Distance)
 			{
 				OnPawnActionEnd();
 			}
 			else if (parameters.StopIfNotMoving && !pawn.IsMoving())
 			{
-				Diagnostics.LogWarning("[PresentationChoreography] WaitDistance cannot end due to {0} not moving and still far {1}/{2}.", pawn, num, parameters.Distance);
+				Diagnostics.LogWarning("[PresentationChoreography] WaitDistance cannot end due to {0} not moving and still far {1}/{2}.", pawn, distance, parameters.Distance);
 				OnPawnActionEnd();
 			}
 		}

@@ -102,7 +102,7 @@ namespace Cyrotor.Mercury.Presentation
 			// Plays every pending action in order but stops as soon as one leaves the strike
 			// waiting, resuming on a later synchronize. With 4 actions and index 1, actions 2 and
 			// 3 run unless a wait starts.
-			for (bool flag = IsWaitingForActionEnd(); CurrentActionIndex < artilleryStrikeReport.ArtilleryStrikeActionCount - 1 && !flag; flag = IsWaitingForActionEnd())
+			for (bool isWaiting = IsWaitingForActionEnd(); CurrentActionIndex < artilleryStrikeReport.ArtilleryStrikeActionCount - 1 && !isWaiting; isWaiting = IsWaitingForActionEnd())
 			{
 				ArtilleryStrikeReportAction artilleryStrikeReportAction = artilleryStrikeReport[CurrentActionIndex + 1];
 				// The index is advanced before executing so a handler that re-enters Synchronize
@@ -301,25 +301,25 @@ namespace Cyrotor.Mercury.Presentation
 			position = TerrainHexagonMath.RemoveCyclicity(Snapshots.WorldSnapshot.PresentationData.WorldWidth, position);
 			Vector3 direction = boneTRS2.TransformNormal(forwardToLaunchVFX);
 			Vector3 up = presentationPawn.transform.up;
-			Vector3 vector = new WorldPosition(TargetTileIndex).ToVector3NoCyclicity(true);
+			Vector3 targetTilePosition = new WorldPosition(TargetTileIndex).ToVector3NoCyclicity(true);
 			float speed = secondProjectile.Speed;
-			Vector3 vector2 = vector;
-			Cyrotor.Hexagon.OffsetCoords offsetCoords = TerrainHexagonMath.PlanePositionToOffsetHex(vector.ToXZVector2());
-			float num = TerrainHexagonMath.HexElevationStepToTerrainElevation(TerrainHexagonMath.ShoreElevationStep);
+			Vector3 targetPosition = targetTilePosition;
+			Cyrotor.Hexagon.OffsetCoords offsetCoords = TerrainHexagonMath.PlanePositionToOffsetHex(targetTilePosition.ToXZVector2());
+			float shoreElevation = TerrainHexagonMath.HexElevationStepToTerrainElevation(TerrainHexagonMath.ShoreElevationStep);
 			float elevation = Presentation.WorldMapProvider.WorldMapElevationProvider.GetElevation(offsetCoords);
-			bool num2 = Presentation.WorldMapProvider.WorldMapTerrainTypeProvider.IsLake(offsetCoords);
+			bool isLake = Presentation.WorldMapProvider.WorldMapTerrainTypeProvider.IsLake(offsetCoords);
 			// Targets below shore elevation or on a lake use the water impact material; all others
 			// use ground.
-			int integer = ((elevation < num || num2) ? ((object)ProjectileAsset.WaterMaterial).GetHashCode() : ((object)ProjectileAsset.GroundMaterial).GetHashCode());
+			int integer = ((elevation < shoreElevation || isLake) ? ((object)ProjectileAsset.WaterMaterial).GetHashCode() : ((object)ProjectileAsset.GroundMaterial).GetHashCode());
 			// Flight time is straight-line distance over projectile speed. For example, 18 units
 			// at speed 12 gives 1.5 s.
-			flightDuration = (position - vector2).magnitude / speed;
+			flightDuration = (position - targetPosition).magnitude / speed;
 			triggerDelay = simpleAttackMecanimEvent.NormalizedTime * presentationPawn.MainSubPawn.SimpleAttackClipDuration;
 			projectileData.Projectile = secondProjectile;
 			projectileData.StartPosition = position;
 			projectileData.Direction = direction;
 			projectileData.Up = up;
-			projectileData.TargetPosition = vector2;
+			projectileData.TargetPosition = targetPosition;
 			projectileData.FlightDuration = flightDuration;
 			projectileData.ImpactMaterialHash = integer;
 			projectileData.TrajectoryType = PresentationProjectileManager.ProjectileTrajectory.Ballistics;
@@ -337,20 +337,20 @@ namespace Cyrotor.Mercury.Presentation
 				presentationBattle.OnStrikeHit(ref ArtilleryStrikeBattleReportAction);
 				return;
 			}
-			int num = -1;
+			int bombingActionIndex = -1;
 			int artilleryStrikeActionCount = artilleryStrikeReport.ArtilleryStrikeActionCount;
 			for (int i = 0; i < artilleryStrikeActionCount; i++)
 			{
 				if (artilleryStrikeReport[i].Type == ArtilleryStrikeReportActionTypes.Bombing)
 				{
-					num = i;
+					bombingActionIndex = i;
 					break;
 				}
 			}
-			int num2 = ((num >= 0) ? artilleryStrikeReport[num].ArtilleryStrikeEntityInfo.Length : 0);
-			for (int j = 0; j < num2; j++)
+			int entityInfoCount = ((bombingActionIndex >= 0) ? artilleryStrikeReport[bombingActionIndex].ArtilleryStrikeEntityInfo.Length : 0);
+			for (int j = 0; j < entityInfoCount; j++)
 			{
-				ref ArtilleryStrikeReportEntityInfo reference = ref artilleryStrikeReport[num].ArtilleryStrikeEntityInfo[j];
+				ref ArtilleryStrikeReportEntityInfo reference = ref artilleryStrikeReport[bombingActionIndex].ArtilleryStrikeEntityInfo[j];
 				PresentationArmy army = Presentation.PresentationEntityFactoryController.GetArmy(reference.EntityGuid);
 				if (!(army == null))
 				{

@@ -246,15 +246,15 @@ namespace Cyrotor.Mercury.Presentation
             // True on the very first sync or after the local empire changed. In that case every
             // settlement counts as preexisting, so no capture animation is played for settlements
             // that merely became known.
-            bool flag = this.lastFrame == -1 || presentationData.LocalEmpireInfo.EmpireIndex != this.lastEmpireIndex;
-            int num = settlementInfo.Length;
+            bool isStartOrEmpireChange = this.lastFrame == -1 || presentationData.LocalEmpireInfo.EmpireIndex != this.lastEmpireIndex;
+            int settlementCount = settlementInfo.Length;
             // The entity array only grows. If the snapshot shrinks, the extra slots keep their
             // entities, and the loop never visits them again until the snapshot grows back.
-            if (this.presentationSettlements.Length < num)
+            if (this.presentationSettlements.Length < settlementCount)
             {
-                System.Array.Resize<PresentationSettlement>(ref this.presentationSettlements, num);
+                System.Array.Resize<PresentationSettlement>(ref this.presentationSettlements, settlementCount);
             }
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < settlementCount; i++)
             {
                 ref SettlementInfo ptr = ref settlementInfo.Data[i];
                 // A negative pool allocation index marks a freed slot. Slot i of the entity array
@@ -272,10 +272,10 @@ namespace Cyrotor.Mercury.Presentation
                 {
                     this.presentationSettlements[i] = PresentationSettlement.CreateFromSettlementInfo(ref ptr);
                     // The settlement was created in or after the last processed frame. Combined
-                    // with !flag, this limits the capture animation to settlements that appeared
+                    // with !isStartOrEmpireChange, this limits the capture animation to settlements that appeared
                     // while the player was watching.
-                    bool flag2 = ptr.CreationFrame >= this.lastFrame;
-                    if (!flag && flag2)
+                    bool isNewSettlement = ptr.CreationFrame >= this.lastFrame;
+                    if (!isStartOrEmpireChange && isNewSettlement)
                     {
                         PresentationArmy army = this.GetArmy(ptr.InitiatorSimulationEntityGUID);
                         if (army != null && ptr.SettlementStatus == SettlementStatuses.Captured)
@@ -309,19 +309,19 @@ namespace Cyrotor.Mercury.Presentation
             {
                 return;
             }
-            bool flag = this.lastFrame == -1 || presentationData.LocalEmpireInfo.EmpireIndex != this.lastEmpireIndex;
-            int num = districtInfo.Length;
-            this.districtPresentationEntities.ResizeIFN(num);
-            // num2 counts creations and visual updates in this pass. Once it reaches
+            bool isStartOrEmpireChange = this.lastFrame == -1 || presentationData.LocalEmpireInfo.EmpireIndex != this.lastEmpireIndex;
+            int districtCount = districtInfo.Length;
+            this.districtPresentationEntities.ResizeIFN(districtCount);
+            // changeCount counts creations and visual updates in this pass. Once it reaches
             // MaxDistrictChangePerFrame (25), the loop stops and OnUpdate resumes on the following
             // frames. For example, 60 new districts take three frames: 25, 25, then 10.
-            int num2 = 0;
-            for (int i = 0; i < num; i++)
+            int changeCount = 0;
+            for (int i = 0; i < districtCount; i++)
             {
                 // Each resumed pass restarts at index 0. Districts already created count again
                 // only if UpdateFromDistrictInfo reports a change, so a resumed pass moves quickly
                 // past finished slots.
-                if (num2 >= MaxDistrictChangePerFrame)
+                if (changeCount >= MaxDistrictChangePerFrame)
                 {
                     break;
                 }
@@ -357,7 +357,7 @@ namespace Cyrotor.Mercury.Presentation
                     bool hasModifiedVisual = ptr.ConstructionFrame >= this.lastFrame;
                     if (presentationDistrict == null)
                     {
-                        presentationDistrict = PresentationDistrict.CreatePresentationDistrict(ref ptr, this.entityFactoryTransform, flag, hasModifiedVisual);
+                        presentationDistrict = PresentationDistrict.CreatePresentationDistrict(ref ptr, this.entityFactoryTransform, isStartOrEmpireChange, hasModifiedVisual);
                         ptr2.Init(presentationDistrict);
                         if ((ulong)presentationDistrict.SettlementGUID >= 0UL)
                         {
@@ -367,7 +367,7 @@ namespace Cyrotor.Mercury.Presentation
                                 presentationSettlement2.RegisterDistrict(presentationDistrict);
                             }
                         }
-                        num2++;
+                        changeCount++;
                     }
                     else
                     {
@@ -375,8 +375,8 @@ namespace Cyrotor.Mercury.Presentation
                         // old owner before UpdateFromDistrictInfo, which changes SettlementGUID,
                         // and registered with the new owner afterwards. Reversing this order would
                         // leave it registered with the wrong settlement.
-                        bool flag2 = (SimulationEntityGUID)ptr.SettlementSimulationEntityGUID != presentationDistrict.SettlementGUID;
-                        if (flag2)
+                        bool settlementChanged = (SimulationEntityGUID)ptr.SettlementSimulationEntityGUID != presentationDistrict.SettlementGUID;
+                        if (settlementChanged)
                         {
                             PresentationSettlement presentationSettlement3 = this.GetPresentationSettlement((ulong)presentationDistrict.SettlementGUID);
                             if (presentationSettlement3 != null)
@@ -384,12 +384,12 @@ namespace Cyrotor.Mercury.Presentation
                                 presentationSettlement3.UnregisterDistrict(presentationDistrict);
                             }
                         }
-                        bool flag3 = presentationDistrict.UpdateFromDistrictInfo(ref ptr, flag, hasModifiedVisual);
+                        bool visualChanged = presentationDistrict.UpdateFromDistrictInfo(ref ptr, isStartOrEmpireChange, hasModifiedVisual);
                         // TileIndex and Guid are copied into the access slot so FindByPosition and
                         // FindById keep matching entities whose snapshot slot was reused.
                         ptr2.TileIndex = ptr.TileIndex;
                         ptr2.Guid = ptr.SimulationEntityGUID;
-                        if (flag2)
+                        if (settlementChanged)
                         {
                             PresentationSettlement presentationSettlement4 = this.GetPresentationSettlement((ulong)presentationDistrict.SettlementGUID);
                             if (presentationSettlement4 != null)
@@ -399,13 +399,13 @@ namespace Cyrotor.Mercury.Presentation
                         }
                         // Only updates that report a visible change use up the per-frame budget;
                         // unchanged districts cost nothing.
-                        num2 += (flag3 ? 1 : 0);
+                        changeCount += (visualChanged ? 1 : 0);
                     }
                 }
             }
             // When the budget was exhausted, this stays true and OnUpdate calls this method every
             // frame until a pass finishes under budget.
-            this.districtSynchronisationNotFinished = (num2 >= MaxDistrictChangePerFrame);
+            this.districtSynchronisationNotFinished = (changeCount >= MaxDistrictChangePerFrame);
         }
 
         public void SynchronizeArmyInfo(bool force = false)
@@ -429,26 +429,26 @@ namespace Cyrotor.Mercury.Presentation
             // Recorded before the loop, so a pass counts as done for this frame even if individual
             // armies are only teleported or hidden.
             this.lastArmyFrame = presentationData.ArmyInfo.Frame;
-            int num = armyInfo.Data.Length;
-            if (this.presentationArmyEntities.Length < num)
+            int armyCount = armyInfo.Data.Length;
+            if (this.presentationArmyEntities.Length < armyCount)
             {
-                System.Array.Resize<PresentationArmy>(ref this.presentationArmyEntities, num);
+                System.Array.Resize<PresentationArmy>(ref this.presentationArmyEntities, armyCount);
             }
             CameraSequenceScopeType cameraSequenceScopeType = presentationData.CameraSequenceScope;
-            bool flag = false;
+            bool hideArmyActionEnded = false;
             CameraSequenceExecuter cameraSequenceExecuter;
-            // flag is true once a running camera sequence has finished its hide-army action. New
+            // hideArmyActionEnded is true once a running camera sequence has finished its hide-army action. New
             // armies created then start hidden by the Sequence flag, and moved armies are
             // teleported instead of animating a path the camera should not show.
             if ((cameraSequenceScopeType & CameraSequenceScopeType.ShowArmy) != CameraSequenceScopeType.None && Presentation.PresentationCameraSequenceController.TryGetSequenceInProgress(out cameraSequenceExecuter))
             {
-                flag = cameraSequenceExecuter.DoesHideArmyActionEnded();
+                hideArmyActionEnded = cameraSequenceExecuter.DoesHideArmyActionEnded();
             }
             // Shared cursor for TryGetIndexForArmyRelease across the loop. It is passed by
             // reference so successive lookups can continue from the last match rather than
             // rescanning.
             int releaseInfoArrayIndex = 0;
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < armyCount; i++)
             {
                 ref ArmyInfo ptr = ref armyInfo.Data[i];
                 PresentationArmy presentationArmy = this.presentationArmyEntities[i];
@@ -473,7 +473,7 @@ namespace Cyrotor.Mercury.Presentation
                 else if (presentationArmy == null)
                 {
                     this.presentationArmyEntities[i] = this.GenerateNewPresentationArmy(ref ptr);
-                    if (flag)
+                    if (hideArmyActionEnded)
                     {
                         this.presentationArmyEntities[i].SetHiddenByFlag(true, PresentationHideFlags.Sequence);
                     }
@@ -504,7 +504,7 @@ namespace Cyrotor.Mercury.Presentation
                         // The same pool slot now holds a different simulation army. The entity is
                         // reused, so its GUID, position and unit visuals are all reset instead of
                         // interpolating from the old army.
-                        bool flag2 = presentationArmy.ArmyInfo.SimulationEntityGUID != ptr.SimulationEntityGUID;
+                        bool armyChanged = presentationArmy.ArmyInfo.SimulationEntityGUID != ptr.SimulationEntityGUID;
                         bool isEngagedInBattle = ptr.IsEngagedInBattle;
                         // ArmyInfo is a struct copied by value, so this replaces the stored
                         // snapshot wholesale; later reads of presentationArmy.ArmyInfo see the new
@@ -512,7 +512,7 @@ namespace Cyrotor.Mercury.Presentation
                         presentationArmy.ArmyInfo = ptr;
                         presentationArmy.IsMovementLocked = ptr.IsLocked;
                         presentationArmy.EmpireIndex = ptr.EmpireIndex;
-                        if (flag2)
+                        if (armyChanged)
                         {
                             presentationArmy.SimulationEntityGuid = ptr.SimulationEntityGUID;
                             presentationArmy.ResetPositionOnArmyChanged(ref ptr);
@@ -553,19 +553,19 @@ namespace Cyrotor.Mercury.Presentation
                         }
                         else
                         {
-                            // flag3 means the leader's visual affinity, unit definition or naval
+                            // meshChanged means the leader's visual affinity, unit definition or naval
                             // transport changed, so the mesh must be rebuilt instead of just
                             // refreshing pawns.
-                            bool flag3 = false;
+                            bool meshChanged = false;
                             if (presentationArmy.PresentationUnit != null)
                             {
                                 if (ptr.LeaderVisualAffinityName != presentationArmy.PresentationUnit.VisualAffinityName)
                                 {
-                                    flag3 = true;
+                                    meshChanged = true;
                                 }
                                 else if (ptr.LeaderUnitDefinitionName != presentationArmy.PresentationUnit.UnitDefinition.Name)
                                 {
-                                    flag3 = true;
+                                    meshChanged = true;
                                 }
                                 else if (presentationArmy.PresentationUnit.IsNaval)
                                 {
@@ -576,7 +576,7 @@ namespace Cyrotor.Mercury.Presentation
                                         // name, so a snapshot with no transport name does not
                                         // count as a change.
                                         StaticString b = presentationArmy.PresentationUnit.NavalTransportDefinition?.Name ?? StaticString.Empty;
-                                        flag3 = (ptr.NavalTransportDefinitionName != b);
+                                        meshChanged = (ptr.NavalTransportDefinitionName != b);
                                     }
                                 }
                                 presentationArmy.PresentationUnit.SetUnitDefinition(ptr.LeaderUnitDefinitionName);
@@ -591,7 +591,7 @@ namespace Cyrotor.Mercury.Presentation
                             }
                             else if (presentationArmy.MoveFrame != ptr.MoveFrame)
                             {
-                                if (flag)
+                                if (hideArmyActionEnded)
                                 {
                                     presentationArmy.TeleportToPosition(ref ptr);
                                 }
@@ -600,14 +600,14 @@ namespace Cyrotor.Mercury.Presentation
                                     presentationArmy.UpdateMovementHistory(ref ptr);
                                 }
                             }
-                            else if (flag)
+                            else if (hideArmyActionEnded)
                             {
                                 // The IsMoving() result is discarded here; only the call itself is
                                 // made before the teleport.
                                 presentationArmy.IsMoving();
                                 presentationArmy.TeleportToPosition(ref ptr);
                             }
-                            if (flag3)
+                            if (meshChanged)
                             {
                                 bool hasBeenEmbarkedOrDebarked = presentationArmy.PresentationUnit.IsNaval;
                                 presentationArmy.DoUpdateMesh(isEngagedInBattle, hasBeenEmbarkedOrDebarked);
@@ -632,7 +632,7 @@ namespace Cyrotor.Mercury.Presentation
                         // win because they are assigned last.
                         if (ptr.GoToActionIndex != goToActionIndex)
                         {
-                            bool flag4 = false;
+                            bool cancelPreview = false;
                             SimulationEntityGUID actionArmy = SimulationEntityGUID.Zero;
                             SimulationEntityGUID actionTarget = SimulationEntityGUID.Zero;
 
@@ -641,7 +641,7 @@ namespace Cyrotor.Mercury.Presentation
                                 ArmyGoToActionInfo armyGoToActionInfo2 = presentationData.ArmyGoToActionInfo.Data[goToActionIndex];
                                 if (armyGoToActionInfo2.ActionType == ArmyGoToActionType.Attack && armyGoToActionInfo2.ActionStatus == Interop.ActionStatus.Active)
                                 {
-                                    flag4 = true;
+                                    cancelPreview = true;
                                     actionArmy = armyGoToActionInfo2.ActionArmy;
                                     actionTarget = armyGoToActionInfo2.ActionTarget;
                                 }
@@ -652,12 +652,12 @@ namespace Cyrotor.Mercury.Presentation
                                 ArmyGoToActionInfo armyGoToActionInfo3 = presentationData.ArmyGoToActionInfo.Data[ptr.GoToActionIndex];
                                 if (armyGoToActionInfo3.ActionType == ArmyGoToActionType.Attack && armyGoToActionInfo3.ActionStatus == Interop.ActionStatus.Pending)
                                 {
-                                    flag4 = true;
+                                    cancelPreview = true;
                                     actionArmy = armyGoToActionInfo3.ActionArmy;
                                     actionTarget = armyGoToActionInfo3.ActionTarget;
                                 }
                             }
-                            if (flag4)
+                            if (cancelPreview)
                             {
                                 Presentation.PresentationBattlePreviewController.CancelPresentationBattlePreview(actionArmy, actionTarget);
                             }
@@ -706,10 +706,10 @@ namespace Cyrotor.Mercury.Presentation
             ArrayWithFrame<ArmyInfo> armyInfo = Snapshots.GameSnapshot.PresentationData.ArmyInfo;
             // The array index equals the snapshot slot, so this lookup finds the matching
             // ArmyInfo. An army not present in the array is ignored.
-            int num = System.Array.IndexOf<PresentationArmy>(this.presentationArmyEntities, army);
-            if (num >= 0)
+            int armyIndex = System.Array.IndexOf<PresentationArmy>(this.presentationArmyEntities, army);
+            if (armyIndex >= 0)
             {
-                ref ArmyInfo ptr = ref armyInfo.Data[num];
+                ref ArmyInfo ptr = ref armyInfo.Data[armyIndex];
                 // Teleports when either the move frame or the tile disagrees with the snapshot; a
                 // matching army is left where it is.
                 if (army.MoveFrame != ptr.MoveFrame)
@@ -736,18 +736,18 @@ namespace Cyrotor.Mercury.Presentation
                 return;
             }
             SquadronInfo[] data = squadronInfo.Data;
-            int num = data.Length;
-            int num2 = this.presentationSquadronEntities.Length;
+            int squadronCount = data.Length;
+            int entityCount = this.presentationSquadronEntities.Length;
             // Grows by allocating and copying. The existing squadrons keep their slots and the new
             // slots start as null.
-            if (num2 < num)
+            if (entityCount < squadronCount)
             {
-                PresentationSquadron[] array = new PresentationSquadron[num];
-                System.Array.Copy(this.presentationSquadronEntities, array, num2);
-                this.presentationSquadronEntities = array;
+                PresentationSquadron[] grownEntities = new PresentationSquadron[squadronCount];
+                System.Array.Copy(this.presentationSquadronEntities, grownEntities, entityCount);
+                this.presentationSquadronEntities = grownEntities;
             }
 
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < squadronCount; i++)
             {
                 ref SquadronInfo ptr = ref data[i];
                 PresentationSquadron presentationSquadron = this.presentationSquadronEntities[i];
@@ -844,12 +844,12 @@ namespace Cyrotor.Mercury.Presentation
             {
                 return;
             }
-            bool flag = this.lastFrame == -1 || presentationData.LocalEmpireInfo.EmpireIndex != this.lastEmpireIndex;
-            int num = constructionInfo.Length;
-            this.presentationConstructionEntities.ResizeIFN(num);
-            int num2 = presentationData.LocalEmpireInfo.EmpireIndex;
+            bool isStartOrEmpireChange = this.lastFrame == -1 || presentationData.LocalEmpireInfo.EmpireIndex != this.lastEmpireIndex;
+            int constructionCount = constructionInfo.Length;
+            this.presentationConstructionEntities.ResizeIFN(constructionCount);
+            int localEmpireIndex = presentationData.LocalEmpireInfo.EmpireIndex;
 
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < constructionCount; i++)
             {
                 ref ConstructionInfo ptr = ref constructionInfo.Data[i];
                 ref PresentationEntityAccess<PresentationConstruction>.EntityAccess ptr2 = ref this.presentationConstructionEntities.Content[i];
@@ -859,7 +859,7 @@ namespace Cyrotor.Mercury.Presentation
                 // and either already started or belonging to the local empire's currently selected
                 // settlement. So queued but unstarted work appears only while its settlement is
                 // selected.
-                if (ptr.PoolAllocationIndex < 0 || !ptr.IsInQueue || ptr.TileIndex < 0 || !(ptr.IsStarted || (ptr.EmpireIndex == num2 && (SimulationEntityGUID)ptr.SettlementSimulationEntityGUID == this.selectedSettlementGUID)))
+                if (ptr.PoolAllocationIndex < 0 || !ptr.IsInQueue || ptr.TileIndex < 0 || !(ptr.IsStarted || (ptr.EmpireIndex == localEmpireIndex && (SimulationEntityGUID)ptr.SettlementSimulationEntityGUID == this.selectedSettlementGUID)))
                 {
                     if (presentationConstruction != null)
                     {
@@ -871,12 +871,12 @@ namespace Cyrotor.Mercury.Presentation
                     bool hasModifiedVisual = ptr.ConstructionFrame >= this.lastFrame;
                     if (presentationConstruction == null)
                     {
-                        presentationConstruction = PresentationConstruction.CreatePresentationConstruction(ref ptr, this.entityFactoryTransform, flag, hasModifiedVisual);
+                        presentationConstruction = PresentationConstruction.CreatePresentationConstruction(ref ptr, this.entityFactoryTransform, isStartOrEmpireChange, hasModifiedVisual);
                         ptr2.Init(presentationConstruction);
                     }
                     else
                     {
-                        presentationConstruction.UpdateFromConstructionInfo(ref ptr, flag, hasModifiedVisual);
+                        presentationConstruction.UpdateFromConstructionInfo(ref ptr, isStartOrEmpireChange, hasModifiedVisual);
                         ptr2.TileIndex = ptr.TileIndex;
                         // The access slot's Guid is the settlement's GUID, not the construction's
                         // own, so FindById on constructions searches by settlement.
@@ -894,11 +894,11 @@ namespace Cyrotor.Mercury.Presentation
             {
                 return;
             }
-            int num = collectibleInfo.Length;
-            this.presentationCollectibleEntities.ResizeIFN(num);
+            int collectibleCount = collectibleInfo.Length;
+            this.presentationCollectibleEntities.ResizeIFN(collectibleCount);
             int empireIndex = presentationData.LocalEmpireInfo.EmpireIndex;
 
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < collectibleCount; i++)
             {
                 ref PresentationEntityAccess<PresentationCollectible>.EntityAccess ptr2 = ref this.presentationCollectibleEntities.Content[i];
                 PresentationCollectible presentationCollectible = ptr2.Entity;
@@ -938,13 +938,13 @@ namespace Cyrotor.Mercury.Presentation
             {
                 return;
             }
-            bool flag = this.lastFrame == -1 || presentationData.LocalEmpireInfo.EmpireIndex != this.lastEmpireIndex;
-            int num = spawnPointInfo.Length;
-            if (this.presentationSpawnPointEntities.Length < num)
+            bool isStartOrEmpireChange = this.lastFrame == -1 || presentationData.LocalEmpireInfo.EmpireIndex != this.lastEmpireIndex;
+            int spawnPointCount = spawnPointInfo.Length;
+            if (this.presentationSpawnPointEntities.Length < spawnPointCount)
             {
-                System.Array.Resize<PresentationSpawnPoint>(ref this.presentationSpawnPointEntities, num);
+                System.Array.Resize<PresentationSpawnPoint>(ref this.presentationSpawnPointEntities, spawnPointCount);
             }
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < spawnPointCount; i++)
             {
                 ref SpawnPointInfo ptr = ref spawnPointInfo.Data[i];
                 PresentationSpawnPoint presentationSpawnPoint = this.presentationSpawnPointEntities[i];
@@ -960,12 +960,12 @@ namespace Cyrotor.Mercury.Presentation
                 }
                 else if (presentationSpawnPoint == null)
                 {
-                    presentationSpawnPoint = PresentationSpawnPoint.CreatePresentationSpawnPoint(ref ptr, this.entityFactoryTransform, flag);
+                    presentationSpawnPoint = PresentationSpawnPoint.CreatePresentationSpawnPoint(ref ptr, this.entityFactoryTransform, isStartOrEmpireChange);
                     this.presentationSpawnPointEntities[i] = presentationSpawnPoint;
                 }
                 else
                 {
-                    presentationSpawnPoint.UpdateFromSpawnPointInfo(ref ptr, flag);
+                    presentationSpawnPoint.UpdateFromSpawnPointInfo(ref ptr, isStartOrEmpireChange);
                 }
             }
         }
@@ -978,10 +978,10 @@ namespace Cyrotor.Mercury.Presentation
             {
                 return;
             }
-            bool flag = this.lastFrame == -1 || presentationData.LocalEmpireInfo.EmpireIndex != this.lastEmpireIndex;
-            int num = roundHouseInfo.Length;
-            this.presentationRoundHouseEntities.ResizeIFN(num);
-            for (int i = 0; i < num; i++)
+            bool isStartOrEmpireChange = this.lastFrame == -1 || presentationData.LocalEmpireInfo.EmpireIndex != this.lastEmpireIndex;
+            int roundHouseCount = roundHouseInfo.Length;
+            this.presentationRoundHouseEntities.ResizeIFN(roundHouseCount);
+            for (int i = 0; i < roundHouseCount; i++)
             {
                 ref RoundHouseInfo ptr = ref roundHouseInfo.Data[i];
                 ref PresentationEntityAccess<PresentationRoundHouse>.EntityAccess ptr2 = ref this.presentationRoundHouseEntities.Content[i];
@@ -995,12 +995,12 @@ namespace Cyrotor.Mercury.Presentation
                 }
                 else if (presentationRoundHouse == null)
                 {
-                    presentationRoundHouse = PresentationRoundHouse.CreatePresentationRoundHouse(ref ptr, this.entityFactoryTransform, flag);
+                    presentationRoundHouse = PresentationRoundHouse.CreatePresentationRoundHouse(ref ptr, this.entityFactoryTransform, isStartOrEmpireChange);
                     ptr2.Init(presentationRoundHouse);
                 }
                 else
                 {
-                    presentationRoundHouse.UpdateFromRoundHouseInfo(ref ptr, flag);
+                    presentationRoundHouse.UpdateFromRoundHouseInfo(ref ptr, isStartOrEmpireChange);
                     ptr2.TileIndex = ptr.TileIndex;
                     ptr2.Guid = ptr.GUID;
                 }
@@ -1018,9 +1018,9 @@ namespace Cyrotor.Mercury.Presentation
                 return;
             }
             bool force = this.lastFrame == -1 || data.LocalEmpireInfo.EmpireIndex != this.lastEmpireIndex;
-            int num = data2.Length;
-            this.presentationJettyEntities.ResizeIFN(num);
-            for (int i = 0; i < num; i++)
+            int jettyCount = data2.Length;
+            this.presentationJettyEntities.ResizeIFN(jettyCount);
+            for (int i = 0; i < jettyCount; i++)
             {
                 ref RoundHouseInfo ptr = ref data2.Data[i];
                 ref PresentationEntityAccess<PresentationJetty>.EntityAccess ptr2 = ref this.presentationJettyEntities.Content[i];
@@ -1061,8 +1061,8 @@ namespace Cyrotor.Mercury.Presentation
 
         public PresentationArmy GetArmy(ulong guid)
         {
-            int num = this.presentationArmyEntities.Length;
-            for (int i = 0; i < num; i++)
+            int armyCount = this.presentationArmyEntities.Length;
+            for (int i = 0; i < armyCount; i++)
             {
                 PresentationArmy presentationArmy = this.presentationArmyEntities[i];
                 // A linear scan by GUID, returning the first match or null when none exists.
@@ -1081,8 +1081,8 @@ namespace Cyrotor.Mercury.Presentation
 
         public PresentationSquadron GetSquadron(ulong guid)
         {
-            int num = this.presentationSquadronEntities.Length;
-            for (int i = 0; i < num; i++)
+            int squadronCount = this.presentationSquadronEntities.Length;
+            for (int i = 0; i < squadronCount; i++)
             {
                 PresentationSquadron presentationSquadron = this.presentationSquadronEntities[i];
                 if (presentationSquadron != null && presentationSquadron.SimulationEntityGuid == guid)
@@ -1100,8 +1100,8 @@ namespace Cyrotor.Mercury.Presentation
 
         public void ReleaseSquadronIfNeeded(ulong guid)
         {
-            int num = this.presentationSquadronEntities.Length;
-            for (int i = 0; i < num; i++)
+            int squadronCount = this.presentationSquadronEntities.Length;
+            for (int i = 0; i < squadronCount; i++)
             {
                 PresentationSquadron presentationSquadron = this.presentationSquadronEntities[i];
                 if (presentationSquadron != null && presentationSquadron.SimulationEntityGuid == guid)
@@ -1210,9 +1210,9 @@ namespace Cyrotor.Mercury.Presentation
             // Districts are split into 10 interleaved groups by index, and each frame updates one
             // group. For example, on the frame where updateIndex % 10 is 3, districts 3, 13, 23
             // and so on get LowFrequencyUpdate, so each district updates every tenth frame.
-            int num = updateIndex % PresentationEntityFactoryController.LowFrequencyPresentationDistrictFrameInterval;
-            int num2 = this.districtPresentationEntities.Content.Length;
-            for (int k = num; k < num2; k += PresentationEntityFactoryController.LowFrequencyPresentationDistrictFrameInterval)
+            int firstIndex = updateIndex % PresentationEntityFactoryController.LowFrequencyPresentationDistrictFrameInterval;
+            int districtCount = this.districtPresentationEntities.Content.Length;
+            for (int k = firstIndex; k < districtCount; k += PresentationEntityFactoryController.LowFrequencyPresentationDistrictFrameInterval)
             {
                 if (this.districtPresentationEntities.Content[k].Entity != null)
                 {
@@ -1263,8 +1263,8 @@ namespace Cyrotor.Mercury.Presentation
 
         private PresentationEntity GetEntityAtPosition(WorldPosition position, PresentationEntity[] array)
         {
-            int num = array.Length;
-            for (int i = 0; i < num; i++)
+            int entityCount = array.Length;
+            for (int i = 0; i < entityCount; i++)
             {
                 PresentationEntity presentationEntity = array[i];
                 // Entities with a zero GUID are skipped even if they sit at the position, so
@@ -1283,8 +1283,8 @@ namespace Cyrotor.Mercury.Presentation
         private bool FillEntityAtPosition<T>(WorldPosition position, T[] array, List<PresentationEntity> entities) where T : PresentationEntity
         {
             bool result = false;
-            int num = array.Length;
-            for (int i = 0; i < num; i++)
+            int entityCount = array.Length;
+            for (int i = 0; i < entityCount; i++)
             {
                 T t = array[i];
                 if (!(t == null) && !((SimulationEntityGUID)t.SimulationEntityGuid == SimulationEntityGUID.Zero) && t.WorldPosition == position)
@@ -1415,8 +1415,8 @@ namespace Cyrotor.Mercury.Presentation
 
         private void ReleasePresentationEntityArray<T>(T[] presentationEntityArray) where T : PresentationEntity
         {
-            int num = presentationEntityArray.Length;
-            for (int i = 0; i < num; i++)
+            int entityCount = presentationEntityArray.Length;
+            for (int i = 0; i < entityCount; i++)
             {
                 if (presentationEntityArray[i] != null)
                 {
@@ -1428,8 +1428,8 @@ namespace Cyrotor.Mercury.Presentation
 
         private void ReleasePresentationEntityArray(PresentationSettlement[] presentationEntityArray)
         {
-            int num = presentationEntityArray.Length;
-            for (int i = 0; i < num; i++)
+            int entityCount = presentationEntityArray.Length;
+            for (int i = 0; i < entityCount; i++)
             {
                 if (presentationEntityArray[i] != null)
                 {

@@ -640,23 +640,23 @@ namespace Cyrotor.Mercury.Presentation
 				this.worldPositionRow = worldPosition.Row;
 			}
 			OffsetCoords coords = new OffsetCoords(this.worldPositionColumn, this.worldPositionRow);
-			UnityEngine.Vector2 vector = TerrainHexagonMath.OffsetHexToPlanePosition(coords);
+			UnityEngine.Vector2 planePosition = TerrainHexagonMath.OffsetHexToPlanePosition(coords);
 			Vector3 position = base.transform.position;
-			Vector3 a = position;
+			Vector3 targetPosition = position;
 			if (Presentation.WorldMapProvider != null)
 			{
 				float y = TerrainHexagonMath.HexElevationStepToTerrainElevation(Presentation.WorldMapProvider.WorldMapElevationProvider.GetElevation(coords));
-				a = new Vector3(vector.x, y, vector.y);
+				targetPosition = new Vector3(planePosition.x, y, planePosition.y);
 			}
 			else
 			{
-				a = new Vector3(vector.x, position.y, vector.y);
+				targetPosition = new Vector3(planePosition.x, position.y, planePosition.y);
 			}
 			// Assigns the position only on change so an unchanged tester does not touch its
 			// transform every frame.
-			if (a != position)
+			if (targetPosition != position)
 			{
-				base.transform.position = a;
+				base.transform.position = targetPosition;
 			}
 		}
 
@@ -696,21 +696,21 @@ namespace Cyrotor.Mercury.Presentation
 		/// </summary>
 		protected override bool ResolveDependencies()
 		{
-			bool flag = base.ResolveDependencies();
+			bool baseResolved = base.ResolveDependencies();
 			this.cameraGraphicService = ((this.cameraGraphicService != null) ? this.cameraGraphicService : RenderContextAccess.GetInstance<CameraGraphicService>(0));
 			this.terrainPickingService = ((this.terrainPickingService != null) ? this.terrainPickingService : RenderContextAccess.GetInstance<ITerrainPickingService>(0));
-			bool flag2 = Databases.GetDatabase<ConstructibleDefinition>(false) != null;
-			bool flag3 = PresentationEntityFactoryControllerSettings.Instance != null;
+			bool hasConstructibleDatabase = Databases.GetDatabase<ConstructibleDefinition>(false) != null;
+			bool hasFactorySettings = PresentationEntityFactoryControllerSettings.Instance != null;
 			Cyrotor.Mercury.Data.Presentation.AssetReferenceRepository x = Cyrotor.Mercury.Data.Presentation.AssetReferenceRepository.Instance();
-			bool flag4 = false;
+			bool assetsLoaded = false;
 			if (x != null)
 			{
 				x.LoadIFN();
-				flag4 = (x.Loaded && x.AssetLoaded);
+				assetsLoaded = (x.Loaded && x.AssetLoaded);
 			}
-			bool flag5 = Presentation.PresentationEntityMeshController && Presentation.PresentationEntityMeshController.HasBeenStarted;
-			bool flag6 = Presentation.HasBeenStarted;
-			return flag && flag2 && flag3 && flag4 && flag6 && this.cameraGraphicService != null;
+			bool meshControllerStarted = Presentation.PresentationEntityMeshController && Presentation.PresentationEntityMeshController.HasBeenStarted;
+			bool presentationStarted = Presentation.HasBeenStarted;
+			return baseResolved && hasConstructibleDatabase && hasFactorySettings && assetsLoaded && presentationStarted && this.cameraGraphicService != null;
 		}
 
 		protected override void Load()

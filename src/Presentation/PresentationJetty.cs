@@ -49,15 +49,15 @@ public class PresentationJetty : PresentationEntityLevelBuild
 	{
 		// The three change flags are taken before any field is overwritten, because each compares
 		// against the stored state.
-		bool flag = base.WorldPosition.ToTileIndex() != jettyInfo.TileIndex;
-		bool flag2 = healthRatio != jettyInfo.RansackHealthRatio;
-		bool num = era != jettyInfo.BuyerEraIndex;
+		bool positionChanged = base.WorldPosition.ToTileIndex() != jettyInfo.TileIndex;
+		bool healthChanged = healthRatio != jettyInfo.RansackHealthRatio;
+		bool eraChanged = era != jettyInfo.BuyerEraIndex;
 		// Nothing changed, so the level build is left alone and no effect is replayed.
-		if (!flag && !flag2 && !num)
+		if (!positionChanged && !healthChanged && !eraChanged)
 		{
 			return;
 		}
-		if (flag)
+		if (positionChanged)
 		{
 			UpdatePosition(new WorldPosition(jettyInfo.TileIndex));
 		}
@@ -66,7 +66,7 @@ public class PresentationJetty : PresentationEntityLevelBuild
 		{
 			eventNameEnum = HgFxAnchorComponent.EventNameEnum.Start;
 		}
-		if (num)
+		if (eraChanged)
 		{
 			// An era change replaces the visual and also takes the new buyer affinity, which is
 			// only refreshed here.
@@ -74,7 +74,7 @@ public class PresentationJetty : PresentationEntityLevelBuild
 			era = jettyInfo.BuyerEraIndex;
 			buyerVisualAffinity = jettyInfo.BuyerVisualAffinity;
 		}
-		if (flag2)
+		if (healthChanged)
 		{
 			// A health change overrides the era event: a drop from 1.0 to 0.5 plays Ransack, a
 			// rise plays Created.

@@ -137,26 +137,26 @@ namespace Cyrotor.Mercury.Presentation
             return result;
         }
 
-        private void ReachableTileAsyncOperation_Dismissed(RequestAsyncOperation obj)
+        private void ReachableTileAsyncOperation_Dismissed(RequestAsyncOperation dismissedOperation)
         {
             // Only operations built with this callback reach it, so the cast matches the queue
             // type.
-            ReachableTileAsyncOperation operation = obj as ReachableTileAsyncOperation;
+            ReachableTileAsyncOperation operation = dismissedOperation as ReachableTileAsyncOperation;
             freeReachableTiles.Enqueue(operation);
         }
 
         private Queue<AStarAsyncOperation> freePathfindOperations = new Queue<AStarAsyncOperation>();
         private Queue<ArmyActionAtAsyncOperation> freeArmyActionAtOperations = new Queue<ArmyActionAtAsyncOperation>();
 
-        private void AStarAsyncOperation_Dismissed(RequestAsyncOperation obj)
+        private void AStarAsyncOperation_Dismissed(RequestAsyncOperation dismissedOperation)
         {
-            AStarAsyncOperation operation = obj as AStarAsyncOperation;
+            AStarAsyncOperation operation = dismissedOperation as AStarAsyncOperation;
             freePathfindOperations.Enqueue(operation);
         }
 
-        private void ArmyActionAt_Dismissed(RequestAsyncOperation obj)
+        private void ArmyActionAt_Dismissed(RequestAsyncOperation dismissedOperation)
         {
-            ArmyActionAtAsyncOperation operation = obj as ArmyActionAtAsyncOperation;
+            ArmyActionAtAsyncOperation operation = dismissedOperation as ArmyActionAtAsyncOperation;
             freeArmyActionAtOperations.Enqueue(operation);
         }
     }
