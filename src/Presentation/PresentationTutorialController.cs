@@ -104,8 +104,8 @@ namespace Cyrotor.Mercury.Presentation
 
 		private void UpdateAllTutorialLocks()
 		{
-			int num = AllTutorialElements.Length;
-			for (int i = 0; i < num; i++)
+			int elementCount = AllTutorialElements.Length;
+			for (int i = 0; i < elementCount; i++)
 			{
 				ref TutorialElement reference = ref AllTutorialElements[i];
 				if (reference.State != 0 && reference.State != TutorialState.Asleep && reference.State != TutorialState.Active)
@@ -128,19 +128,19 @@ namespace Cyrotor.Mercury.Presentation
 
 		private void UseUnlocksOfElement(ref TutorialElement element, bool unlockReminder = true)
 		{
-			int num = element.LockDataPerLevel.Length;
-			for (int i = 0; i < num; i++)
+			int levelCount = element.LockDataPerLevel.Length;
+			for (int i = 0; i < levelCount; i++)
 			{
 				ref TutorialLockData reference = ref element.LockDataPerLevel[i];
 				if (reference.ElementToUnlockIndexes == null)
 				{
 					continue;
 				}
-				int num2 = reference.ElementToUnlockIndexes.Length;
-				for (int j = 0; j < num2; j++)
+				int unlockCount = reference.ElementToUnlockIndexes.Length;
+				for (int j = 0; j < unlockCount; j++)
 				{
-					int num3 = reference.ElementToUnlockIndexes[j];
-					ref TutorialElement reference2 = ref AllTutorialElements[num3];
+					int unlockedElementIndex = reference.ElementToUnlockIndexes[j];
+					ref TutorialElement reference2 = ref AllTutorialElements[unlockedElementIndex];
 					if (reference2.State == TutorialState.Complete || reference2.State == TutorialState.Dismissed)
 					{
 						continue;
@@ -150,7 +150,7 @@ namespace Cyrotor.Mercury.Presentation
 					// reminders.
 					if (reference2.Definition.IsReminder && !unlockReminder)
 					{
-						DismissTutorialElement(num3, dismissSlaves: false);
+						DismissTutorialElement(unlockedElementIndex, dismissSlaves: false);
 						continue;
 					}
 					ref TutorialLockData reference3 = ref reference2.LockDataPerLevel[i];
@@ -169,8 +169,8 @@ namespace Cyrotor.Mercury.Presentation
 
 		private void ResetReminderUnlockTurn(ref TutorialElement element)
 		{
-			int num = element.LockDataPerLevel.Length;
-			for (int i = 0; i < num; i++)
+			int levelCount = element.LockDataPerLevel.Length;
+			for (int i = 0; i < levelCount; i++)
 			{
 				element.LockDataPerLevel[i].UnlockTurn = Snapshots.GameSnapshot.PresentationData.CurrentTurn;
 			}
@@ -182,9 +182,9 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				return;
 			}
-			int num = TutorialHelper.TutorialLevelToIndex[level];
-			int num2 = prerequisites.ElementPrerequisites.Length;
-			for (int i = 0; i < num2; i++)
+			int levelIndex = TutorialHelper.TutorialLevelToIndex[level];
+			int prerequisiteCount = prerequisites.ElementPrerequisites.Length;
+			for (int i = 0; i < prerequisiteCount; i++)
 			{
 				ref DatatableElementReference reference = ref prerequisites.ElementPrerequisites[i];
 				if (StaticString.IsNullOrEmpty(reference.ElementName))
@@ -192,14 +192,14 @@ namespace Cyrotor.Mercury.Presentation
 					continue;
 				}
 				TutorialElementDefinition datatableElement = reference.GetDatatableElement<TutorialElementDefinition>();
-				int num3 = TryGetDomainSummaryIndex(datatableElement.Domain);
-				if (num3 < 0)
+				int domainIndex = TryGetDomainSummaryIndex(datatableElement.Domain);
+				if (domainIndex < 0)
 				{
 					continue;
 				}
-				ref DomainChapter reference2 = ref domainsSummary[num3];
-				int num4 = reference2.StartIndex + reference2.Length;
-				for (int j = reference2.StartIndex; j < num4; j++)
+				ref DomainChapter reference2 = ref domainsSummary[domainIndex];
+				int chapterEnd = reference2.StartIndex + reference2.Length;
+				for (int j = reference2.StartIndex; j < chapterEnd; j++)
 				{
 					ref TutorialElement reference3 = ref AllTutorialElements[j];
 					if (!(reference3.Definition != datatableElement))
@@ -212,20 +212,20 @@ namespace Cyrotor.Mercury.Presentation
 							{
 								break;
 							}
-							element.LockDataPerLevel[num].UnlockTurn = Snapshots.GameSnapshot.PresentationData.CurrentTurn;
+							element.LockDataPerLevel[levelIndex].UnlockTurn = Snapshots.GameSnapshot.PresentationData.CurrentTurn;
 						}
 						else
 						{
 							element.State = TutorialState.Locked;
 							if (prerequisites.ConditionalOperator == LevelDependentPrerequisites.Operator.Or)
 							{
-								element.LockDataPerLevel[num].Locks = 1;
+								element.LockDataPerLevel[levelIndex].Locks = 1;
 							}
 							else if (prerequisites.ConditionalOperator == LevelDependentPrerequisites.Operator.And)
 							{
-								element.LockDataPerLevel[num].Locks++;
+								element.LockDataPerLevel[levelIndex].Locks++;
 							}
-							ref TutorialLockData reference4 = ref reference3.LockDataPerLevel[num];
+							ref TutorialLockData reference4 = ref reference3.LockDataPerLevel[levelIndex];
 							if (reference4.ElementToUnlockIndexes == null)
 							{
 								reference4.ElementToUnlockIndexes = new int[1];
@@ -244,12 +244,12 @@ namespace Cyrotor.Mercury.Presentation
 
 		private void InitializeSlaveReferences(ref TutorialElement element)
 		{
-			int num = element.Definition.SlaveTutorials.Length;
-			if (num <= 0)
+			int slaveCount = element.Definition.SlaveTutorials.Length;
+			if (slaveCount <= 0)
 			{
 				return;
 			}
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < slaveCount; i++)
 			{
 				ref DatatableElementReference reference = ref element.Definition.SlaveTutorials[i];
 				if (StaticString.IsNullOrEmpty(reference.ElementName))
@@ -257,14 +257,14 @@ namespace Cyrotor.Mercury.Presentation
 					continue;
 				}
 				TutorialElementDefinition datatableElement = reference.GetDatatableElement<TutorialElementDefinition>();
-				int num2 = TryGetDomainSummaryIndex(datatableElement.Domain);
-				if (num2 < 0)
+				int domainIndex = TryGetDomainSummaryIndex(datatableElement.Domain);
+				if (domainIndex < 0)
 				{
 					continue;
 				}
-				ref DomainChapter reference2 = ref domainsSummary[num2];
-				int num3 = reference2.StartIndex + reference2.Length;
-				for (int j = reference2.StartIndex; j < num3; j++)
+				ref DomainChapter reference2 = ref domainsSummary[domainIndex];
+				int chapterEnd = reference2.StartIndex + reference2.Length;
+				for (int j = reference2.StartIndex; j < chapterEnd; j++)
 				{
 					if (!(AllTutorialElements[j].Definition != datatableElement))
 					{
@@ -289,14 +289,14 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				return;
 			}
-			int num = element.SlaveTutorialIndexes.Length;
-			for (int i = 0; i < num; i++)
+			int slaveCount = element.SlaveTutorialIndexes.Length;
+			for (int i = 0; i < slaveCount; i++)
 			{
-				int num2 = element.SlaveTutorialIndexes[i];
-				ref TutorialElement reference = ref AllTutorialElements[num2];
+				int slaveIndex = element.SlaveTutorialIndexes[i];
+				ref TutorialElement reference = ref AllTutorialElements[slaveIndex];
 				if (reference.State != TutorialState.Dismissed && reference.State != TutorialState.Complete)
 				{
-					DismissTutorialElement(num2, dismissSlaves: false);
+					DismissTutorialElement(slaveIndex, dismissSlaves: false);
 				}
 			}
 		}
@@ -312,15 +312,15 @@ namespace Cyrotor.Mercury.Presentation
 				return;
 			}
 			TutorialElementDefinition datatableElement = tutorialChainNextElement.GetDatatableElement<TutorialElementDefinition>();
-			int num = TryGetDomainSummaryIndex(datatableElement.Domain);
-			if (num < 0)
+			int domainIndex = TryGetDomainSummaryIndex(datatableElement.Domain);
+			if (domainIndex < 0)
 			{
 				element.TutorialChainNextElementIndex = -1;
 				return;
 			}
-			ref DomainChapter reference = ref domainsSummary[num];
-			int num2 = reference.StartIndex + reference.Length;
-			for (int i = reference.StartIndex; i < num2; i++)
+			ref DomainChapter reference = ref domainsSummary[domainIndex];
+			int chapterEnd = reference.StartIndex + reference.Length;
+			for (int i = reference.StartIndex; i < chapterEnd; i++)
 			{
 				if (!(AllTutorialElements[i].Definition != datatableElement))
 				{
@@ -332,9 +332,9 @@ namespace Cyrotor.Mercury.Presentation
 
 		private void InitializeTutorialSkipReferences(ref TutorialElement tutorialElement)
 		{
-			int num = tutorialElement.Definition.UITargets.Length;
-			tutorialElement.SkippedTutorialIndexPerUITargets = new int[num][];
-			for (int i = 0; i < num; i++)
+			int uiTargetCount = tutorialElement.Definition.UITargets.Length;
+			tutorialElement.SkippedTutorialIndexPerUITargets = new int[uiTargetCount][];
+			for (int i = 0; i < uiTargetCount; i++)
 			{
 				ref UITarget reference = ref tutorialElement.Definition.UITargets[i];
 				if (!reference.CompleteOnInteraction || reference.SkipOnCompletion == null)
@@ -354,14 +354,14 @@ namespace Cyrotor.Mercury.Presentation
 		private int GetTutorialElementIndex(DatatableElementReference elementReference)
 		{
 			TutorialElementDefinition datatableElement = elementReference.GetDatatableElement<TutorialElementDefinition>();
-			int num = TryGetDomainSummaryIndex(datatableElement.Domain);
-			if (num < 0)
+			int domainIndex = TryGetDomainSummaryIndex(datatableElement.Domain);
+			if (domainIndex < 0)
 			{
 				return -1;
 			}
-			ref DomainChapter reference = ref domainsSummary[num];
-			int num2 = reference.StartIndex + reference.Length;
-			for (int i = reference.StartIndex; i < num2; i++)
+			ref DomainChapter reference = ref domainsSummary[domainIndex];
+			int chapterEnd = reference.StartIndex + reference.Length;
+			for (int i = reference.StartIndex; i < chapterEnd; i++)
 			{
 				if (!(AllTutorialElements[i].Definition != datatableElement))
 				{
@@ -493,34 +493,34 @@ namespace Cyrotor.Mercury.Presentation
 		{
 			GameSnapshot.Data presentationData = Snapshots.GameSnapshot.PresentationData;
 			int currentTurn = presentationData.CurrentTurn;
-			bool flag = false;
+			bool needsUpdate = false;
 			// The turn is compared with '!=' so a loaded earlier turn also triggers a refresh. The
 			// frames are compared with '<' and only move forward.
 			if (lastAcknowledgedTurn != currentTurn)
 			{
 				lastAcknowledgedTurn = currentTurn;
-				flag = true;
+				needsUpdate = true;
 			}
-			int frame = presentationData.VisibilityInfo.Frame;
-			if (lastVisibilityFrame < frame)
+			int visibilityFrame = presentationData.VisibilityInfo.Frame;
+			if (lastVisibilityFrame < visibilityFrame)
 			{
-				lastVisibilityFrame = frame;
-				flag = true;
+				lastVisibilityFrame = visibilityFrame;
+				needsUpdate = true;
 			}
-			int frame2 = presentationData.CollectibleInfo.Frame;
-			if (lastCollectibleFrame < frame2)
+			int collectibleFrame = presentationData.CollectibleInfo.Frame;
+			if (lastCollectibleFrame < collectibleFrame)
 			{
-				lastCollectibleFrame = frame2;
+				lastCollectibleFrame = collectibleFrame;
 				TutorialHelper.CheckNomadicCollectibleFound();
-				flag = true;
+				needsUpdate = true;
 			}
 			int index = presentationData.LocalEmpireInfo.EmpireIndex;
 			if (lastAffordabilityOfCivics != presentationData.EmpireInfo[index].CanAffordEnactCivic)
 			{
 				lastAffordabilityOfCivics = presentationData.EmpireInfo[index].CanAffordEnactCivic;
-				flag = true;
+				needsUpdate = true;
 			}
-			if (flag)
+			if (needsUpdate)
 			{
 				UpdateCurrentDomainTutorialElements();
 			}
@@ -607,16 +607,16 @@ namespace Cyrotor.Mercury.Presentation
 
 		public int GetLastUpdatedTurnForDomain(TutorialDomain domain)
 		{
-			int num = TryGetDomainSummaryIndex(domain);
-			return lastUpdatedTurnPerDomain[num];
+			int domainIndex = TryGetDomainSummaryIndex(domain);
+			return lastUpdatedTurnPerDomain[domainIndex];
 		}
 
 		public bool TryGetTutorialElement(TutorialElementDefinition definition, out TutorialElement element)
 		{
-			int num = TryGetDomainSummaryIndex(definition.Domain);
-			ref DomainChapter reference = ref domainsSummary[num];
-			int num2 = reference.StartIndex + reference.Length;
-			for (int i = reference.StartIndex; i < num2; i++)
+			int domainIndex = TryGetDomainSummaryIndex(definition.Domain);
+			ref DomainChapter reference = ref domainsSummary[domainIndex];
+			int chapterEnd = reference.StartIndex + reference.Length;
+			for (int i = reference.StartIndex; i < chapterEnd; i++)
 			{
 				ref TutorialElement reference2 = ref AllTutorialElements[i];
 				if (reference2.Definition == definition)
@@ -851,11 +851,11 @@ namespace Cyrotor.Mercury.Presentation
 				// Iterates backwards because CompleteTutorialElement unregisters the element from
 				// this same list while looping.
 				int count = reference.Count;
-				bool flag = false;
-				for (int num = count - 1; num >= 0; num--)
+				bool anyCompleted = false;
+				for (int listIndex = count - 1; listIndex >= 0; listIndex--)
 				{
-					int num2 = reference[num];
-					ref TutorialElement reference2 = ref AllTutorialElements[num2];
+					int boundElementIndex = reference[listIndex];
+					ref TutorialElement reference2 = ref AllTutorialElements[boundElementIndex];
 					// Reminders are never completed by an action; the action only restarts their
 					// unlock turn.
 					if (reference2.Definition.IsReminder)
@@ -863,10 +863,10 @@ namespace Cyrotor.Mercury.Presentation
 						ResetReminderUnlockTurn(ref reference2);
 						continue;
 					}
-					flag = true;
-					CompleteTutorialElement(num2);
+					anyCompleted = true;
+					CompleteTutorialElement(boundElementIndex);
 				}
-				if (update && flag)
+				if (update && anyCompleted)
 				{
 					UpdateCurrentDomainTutorialElements();
 				}
@@ -1030,16 +1030,16 @@ namespace Cyrotor.Mercury.Presentation
 				UpdateTopTutorialElementIfNeeded();
 				return;
 			}
-			int num = TryGetDomainSummaryIndex(currentDomain);
-			ref DomainChapter reference = ref domainsSummary[num];
-			int num2 = reference.StartIndex + reference.Length;
-			for (int i = reference.StartIndex; i < num2; i++)
+			int domainIndex = TryGetDomainSummaryIndex(currentDomain);
+			ref DomainChapter reference = ref domainsSummary[domainIndex];
+			int chapterEnd = reference.StartIndex + reference.Length;
+			for (int i = reference.StartIndex; i < chapterEnd; i++)
 			{
 				UpdateElement(ref AllTutorialElements[i], i);
 			}
 			ref DomainChapter reference2 = ref domainsSummary[TutorialHelper.DomainCapacity];
-			num2 = reference2.StartIndex + reference2.Length;
-			for (int j = reference2.StartIndex; j < num2; j++)
+			chapterEnd = reference2.StartIndex + reference2.Length;
+			for (int j = reference2.StartIndex; j < chapterEnd; j++)
 			{
 				ref TutorialElement currentElement = ref AllTutorialElements[j];
 				UpdateElement(ref currentElement, j);
@@ -1050,8 +1050,8 @@ namespace Cyrotor.Mercury.Presentation
 
 		private void UpdateTurnPerDomain(TutorialDomain domain)
 		{
-			int num = TryGetDomainSummaryIndex(domain);
-			lastUpdatedTurnPerDomain[num] = Snapshots.GameSnapshot.PresentationData.CurrentTurn;
+			int domainIndex = TryGetDomainSummaryIndex(domain);
+			lastUpdatedTurnPerDomain[domainIndex] = Snapshots.GameSnapshot.PresentationData.CurrentTurn;
 		}
 
 		private void UpdateElement(ref TutorialElement currentElement, int index)
@@ -1100,33 +1100,33 @@ namespace Cyrotor.Mercury.Presentation
 			}
 			// The top element is kept while it stays visible, to avoid swapping hints mid-display.
 			// A new one is picked only when there is none or it became hidden.
-			bool flag = topTutorialElementIndex == -1;
-			if (!flag)
+			bool needsNewTop = topTutorialElementIndex == -1;
+			if (!needsNewTop)
 			{
-				flag = !TutorialHelper.IsElementVisible(ref AllTutorialElements[topTutorialElementIndex]);
+				needsNewTop = !TutorialHelper.IsElementVisible(ref AllTutorialElements[topTutorialElementIndex]);
 			}
-			if (flag)
+			if (needsNewTop)
 			{
 				topTutorialElementIndex = -1;
-				int num = -1;
-				int num2 = -1;
+				int topIndex = -1;
+				int topPriority = -1;
 				int count = activeElements.Count;
 				for (int i = 0; i < count; i++)
 				{
-					int num3 = activeElements[i];
-					ref TutorialElement reference = ref AllTutorialElements[num3];
+					int activeElementIndex = activeElements[i];
+					ref TutorialElement reference = ref AllTutorialElements[activeElementIndex];
 					// Strict '>' means that among equal priorities the earliest entry in
 					// activeElements wins. Priorities start at 0 and the search starts at -1, so
 					// any visible element qualifies.
-					if (TutorialHelper.IsElementVisible(ref reference) && reference.Priority > num2)
+					if (TutorialHelper.IsElementVisible(ref reference) && reference.Priority > topPriority)
 					{
-						num2 = reference.Priority;
-						num = num3;
+						topPriority = reference.Priority;
+						topIndex = activeElementIndex;
 					}
 				}
-				if (num >= 0)
+				if (topIndex >= 0)
 				{
-					topTutorialElementIndex = num;
+					topTutorialElementIndex = topIndex;
 				}
 				tutorialWindow.Dirtyfy();
 			}
@@ -1148,10 +1148,10 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				return;
 			}
-			int num = TryGetDomainSummaryIndex(domain);
-			ref DomainChapter reference = ref domainsSummary[num];
-			int num2 = reference.StartIndex + reference.Length;
-			for (int i = reference.StartIndex; i < num2; i++)
+			int domainIndex = TryGetDomainSummaryIndex(domain);
+			ref DomainChapter reference = ref domainsSummary[domainIndex];
+			int chapterEnd = reference.StartIndex + reference.Length;
+			for (int i = reference.StartIndex; i < chapterEnd; i++)
 			{
 				ref TutorialElement reference2 = ref AllTutorialElements[i];
 				// Elements whose domain also covers nextDomain keep their state, so hints shared
@@ -1162,8 +1162,8 @@ namespace Cyrotor.Mercury.Presentation
 				}
 			}
 			ref DomainChapter reference3 = ref domainsSummary[TutorialHelper.DomainCapacity];
-			num2 = reference3.StartIndex + reference3.Length;
-			for (int j = reference3.StartIndex; j < num2; j++)
+			chapterEnd = reference3.StartIndex + reference3.Length;
+			for (int j = reference3.StartIndex; j < chapterEnd; j++)
 			{
 				ref TutorialElement reference4 = ref AllTutorialElements[j];
 				// The shared multi-domain chapter holds hints for many domains. Only those
@@ -1180,17 +1180,17 @@ namespace Cyrotor.Mercury.Presentation
 			workingTutorialIndexList.Clear();
 			workingTutorialElementToSkip.Clear();
 			int keyGuid = stamp.KeyGuid;
-			int num = TryGetDomainSummaryIndex(domain);
-			ref DomainChapter reference = ref domainsSummary[num];
-			int num2 = reference.StartIndex + reference.Length;
-			for (int i = reference.StartIndex; i < num2; i++)
+			int domainIndex = TryGetDomainSummaryIndex(domain);
+			ref DomainChapter reference = ref domainsSummary[domainIndex];
+			int chapterEnd = reference.StartIndex + reference.Length;
+			for (int i = reference.StartIndex; i < chapterEnd; i++)
 			{
 				ref TutorialElement currentElement = ref AllTutorialElements[i];
 				TryFillElementInWorkingList(ref currentElement, i, keyGuid, tags);
 			}
 			ref DomainChapter reference2 = ref domainsSummary[TutorialHelper.DomainCapacity];
-			num2 = reference2.StartIndex + reference2.Length;
-			for (int j = reference2.StartIndex; j < num2; j++)
+			chapterEnd = reference2.StartIndex + reference2.Length;
+			for (int j = reference2.StartIndex; j < chapterEnd; j++)
 			{
 				ref TutorialElement reference3 = ref AllTutorialElements[j];
 				if ((reference3.Definition.Domain & domain) != 0)
@@ -1211,8 +1211,8 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				return;
 			}
-			int num = definition.UITargets.Length;
-			for (int i = 0; i < num; i++)
+			int uiTargetCount = definition.UITargets.Length;
+			for (int i = 0; i < uiTargetCount; i++)
 			{
 				ref UITarget reference = ref definition.UITargets[i];
 				// Only the first matching UI target counts per element, so an element is added to
@@ -1247,8 +1247,8 @@ namespace Cyrotor.Mercury.Presentation
 			PrepareTutorialElements();
 			// The lists are reused across resets, and elements are re-registered as they turn
 			// Active or Listening.
-			int num = activeElementsBoundPerAction.Length;
-			for (int i = 0; i < num; i++)
+			int actionCount = activeElementsBoundPerAction.Length;
+			for (int i = 0; i < actionCount; i++)
 			{
 				if (activeElementsBoundPerAction[i] == null)
 				{
@@ -1259,8 +1259,8 @@ namespace Cyrotor.Mercury.Presentation
 					activeElementsBoundPerAction[i].Clear();
 				}
 			}
-			int num2 = TutorialHelper.DomainCapacity;
-			for (int j = 0; j < num2; j++)
+			int domainCount = TutorialHelper.DomainCapacity;
+			for (int j = 0; j < domainCount; j++)
 			{
 				if (Snapshots.GameSnapshot.Enabled)
 				{
@@ -1279,17 +1279,17 @@ namespace Cyrotor.Mercury.Presentation
 
 		private void PrepareTutorialElements()
 		{
-			int num = TutorialHelper.DomainCapacity + 1;
-			int num2 = TutorialHelper.TutorialLevelToIndex.Count;
-			int num3 = AllTutorialElements.Length;
-			for (int i = 0; i < num3; i++)
+			int chapterCount = TutorialHelper.DomainCapacity + 1;
+			int levelCount = TutorialHelper.TutorialLevelToIndex.Count;
+			int elementCount = AllTutorialElements.Length;
+			for (int i = 0; i < elementCount; i++)
 			{
 				ref TutorialElement reference = ref AllTutorialElements[i];
 				// Levels an element does not belong to get Locks = int.MaxValue, so unlocks can
 				// never bring them to zero. Included levels start at zero and only gain locks from
 				// prerequisites. UnlockTurn starts at int.MaxValue until some unlock records a
 				// real turn.
-				for (int j = 0; j < num2; j++)
+				for (int j = 0; j < levelCount; j++)
 				{
 					TutorialLevel tutorialLevel = TutorialHelper.TutorialIndexToLevel[j];
 					ref TutorialLockData reference2 = ref reference.LockDataPerLevel[j];
@@ -1309,11 +1309,11 @@ namespace Cyrotor.Mercury.Presentation
 			// in domainsSummary. Every index stored below (unlock lists, slaves, chain, skips) is
 			// taken after this sort, so they must never be computed before it.
 			Array.Sort(AllTutorialElements);
-			domainsSummary = new DomainChapter[num];
+			domainsSummary = new DomainChapter[chapterCount];
 			// Elements whose domain is 0 sort ahead of the rest and belong to no chapter; scanning
 			// starts at the first element that has a domain.
 			int startIndex = -1;
-			for (int k = 0; k < num3; k++)
+			for (int k = 0; k < elementCount; k++)
 			{
 				if (AllTutorialElements[k].Definition.Domain != 0)
 				{
@@ -1321,42 +1321,42 @@ namespace Cyrotor.Mercury.Presentation
 					break;
 				}
 			}
-			int num4 = (int)AllTutorialElements[startIndex].Definition.Domain;
-			int num5 = TryGetDomainSummaryIndex(num4);
-			ref DomainChapter reference3 = ref domainsSummary[num5];
+			int chapterDomain = (int)AllTutorialElements[startIndex].Definition.Domain;
+			int chapterIndex = TryGetDomainSummaryIndex(chapterDomain);
+			ref DomainChapter reference3 = ref domainsSummary[chapterIndex];
 			reference3.StartIndex = startIndex;
-			for (int l = startIndex + 1; l < num3; l++)
+			for (int l = startIndex + 1; l < elementCount; l++)
 			{
-				int num6 = (int)AllTutorialElements[l].Definition.Domain;
-				if (num6 == num4)
+				int elementDomain = (int)AllTutorialElements[l].Definition.Domain;
+				if (elementDomain == chapterDomain)
 				{
 					continue;
 				}
 				// A single-flag domain opens a new chapter at its own summary index. Any
 				// multi-flag domain goes into the shared chapter at DomainCapacity, which is
-				// opened only once, on the first multi-flag element (num5 < DomainCapacity). This
+				// opened only once, on the first multi-flag element (chapterIndex < DomainCapacity). This
 				// relies on the sort placing all multi-flag domains after the single-flag ones.
-				if (!TutorialHelper.HasMoreThanOneFlag((uint)num6))
+				if (!TutorialHelper.HasMoreThanOneFlag((uint)elementDomain))
 				{
 					reference3.Length = l - reference3.StartIndex;
-					num4 = num6;
-					num5 = TryGetDomainSummaryIndex(num4);
-					reference3 = ref domainsSummary[num5];
+					chapterDomain = elementDomain;
+					chapterIndex = TryGetDomainSummaryIndex(chapterDomain);
+					reference3 = ref domainsSummary[chapterIndex];
 					reference3.StartIndex = l;
 				}
-				else if (num5 < TutorialHelper.DomainCapacity)
+				else if (chapterIndex < TutorialHelper.DomainCapacity)
 				{
 					reference3.Length = l - reference3.StartIndex;
-					num4 = TutorialHelper.DomainCapacity;
-					num5 = TutorialHelper.DomainCapacity;
-					reference3 = ref domainsSummary[num4];
+					chapterDomain = TutorialHelper.DomainCapacity;
+					chapterIndex = TutorialHelper.DomainCapacity;
+					reference3 = ref domainsSummary[chapterDomain];
 					reference3.StartIndex = l;
 				}
 			}
 			// Closes the last open chapter at the end of the array. For example, with 10 elements
 			// and the last chapter starting at 7, its Length is 3.
-			reference3.Length = num3 - reference3.StartIndex;
-			for (int m = 0; m < num3; m++)
+			reference3.Length = elementCount - reference3.StartIndex;
+			for (int m = 0; m < elementCount; m++)
 			{
 				ref TutorialElement reference4 = ref AllTutorialElements[m];
 				// Completed elements neither lock others nor receive unlock lists, slaves, chain
@@ -1376,8 +1376,8 @@ namespace Cyrotor.Mercury.Presentation
 
 		private void RegisterElementToAction(ref TutorialElement element, int elementIndex)
 		{
-			int num = element.Definition.CompletionActions.Length;
-			for (int i = 0; i < num; i++)
+			int actionCount = element.Definition.CompletionActions.Length;
+			for (int i = 0; i < actionCount; i++)
 			{
 				TutorialCompletionActionType action = element.Definition.CompletionActions[i];
 				activeElementsBoundPerAction[(int)action].Add(elementIndex);
@@ -1386,8 +1386,8 @@ namespace Cyrotor.Mercury.Presentation
 
 		private void UnregisterElementToAction(ref TutorialElement element, int elementIndex)
 		{
-			int num = element.Definition.CompletionActions.Length;
-			for (int i = 0; i < num; i++)
+			int actionCount = element.Definition.CompletionActions.Length;
+			for (int i = 0; i < actionCount; i++)
 			{
 				TutorialCompletionActionType action = element.Definition.CompletionActions[i];
 				activeElementsBoundPerAction[(int)action].Remove(elementIndex);

@@ -27,16 +27,16 @@ namespace Cyrotor.Mercury.Presentation
 			if (otherDomain == domain)
 				return 0;
 
-			var flag1 = TutorialHelper.HasMoreThanOneFlag(domain);
-			var flag2 = TutorialHelper.HasMoreThanOneFlag(otherDomain);
+			var isMultiDomain = TutorialHelper.HasMoreThanOneFlag(domain);
+			var isOtherMultiDomain = TutorialHelper.HasMoreThanOneFlag(otherDomain);
 
-			if (flag1 && flag2)
+			if (isMultiDomain && isOtherMultiDomain)
 				return 0;
 
-			if (flag1)
+			if (isMultiDomain)
 				return 1;
 
-			if (flag2)
+			if (isOtherMultiDomain)
 				return -1;
 			
 			// Single domains order by numeric value: domain 2 sorts before domain 4.

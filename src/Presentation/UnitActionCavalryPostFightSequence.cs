@@ -40,7 +40,7 @@ namespace Cyrotor.Mercury.Presentation
 			}
 			// Counts the pawn actions created; if it stays zero the step ends directly instead of
 			// waiting on pawn actions that will never report back.
-			int num = 0;
+			int pawnActionCount = 0;
 			if (!this.defenderUnitDies)
 			{
 				// The defender stops reacting to a broken formation here, because its pawns are
@@ -57,7 +57,7 @@ namespace Cyrotor.Mercury.Presentation
 						PresentationPawn pawn = this.attackerUnit.Pawns[i];
 						PawnActionWaitTurnEndParameters pawnParameters = new PawnActionWaitTurnEndParameters(PawnRotationType.LookAt);
 						this.CreatePawnAction<PawnActionWaitTurnEnd>(pawn, Mercury.Presentation.ActionScope.Attacker, true, -1).SetPawnActionParameters(pawnParameters);
-						num++;
+						pawnActionCount++;
 					}
 				}
 				// The facing target is picked once for the whole unit, so every returning defender
@@ -76,11 +76,11 @@ namespace Cyrotor.Mercury.Presentation
 						};
 						// Created as non-blocking, unlike the attackers' waits.
 						this.CreatePawnAction<PawnActionReturnPostFight>(presentationPawn, Mercury.Presentation.ActionScope.Defender, false, -1).SetPawnActionParameters(pawnParameters2);
-						num++;
+						pawnActionCount++;
 					}
 				}
 			}
-			if (num > 0)
+			if (pawnActionCount > 0)
 			{
 				this.StartPawnActions();
 				return;

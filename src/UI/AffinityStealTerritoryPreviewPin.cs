@@ -40,8 +40,8 @@ namespace Cyrotor.Mercury.UI
 			base.Refresh();
 			// Same +1 as the live steal pin, so a preview of duration 3 reads 4/4 before the
 			// action starts.
-			int num = base.PresentationInfoRef.Duration + 1;
-			this.turnCounterLabel.Text = Utils.FormatUtils.FormatDuration(Utils.FormatUtils.FormatRatio(num, num));
+			int turnCount = base.PresentationInfoRef.Duration + 1;
+			this.turnCounterLabel.Text = Utils.FormatUtils.FormatDuration(Utils.FormatUtils.FormatRatio(turnCount, turnCount));
 		}
 
 		[SerializeField]

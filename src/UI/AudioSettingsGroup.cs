@@ -88,20 +88,20 @@ namespace Cyrotor.Mercury.UI
 			{
 				this.audioOptionsService.MasterEnabled = value;
 			} );
-			float num = this.audioOptionsService.MasterVolume;
+			float masterLevel = this.audioOptionsService.MasterVolume;
 			// A channel that is disabled is shown at 0 rather than at its stored volume, so the
 			// slider matches what is heard.
-			float num2 = (!this.audioOptionsService.MusicEnabled) ? 0f : this.audioOptionsService.MusicVolume;
-			float num3 = (!this.audioOptionsService.SFXEnabled) ? 0f : this.audioOptionsService.SFXVolume;
-			float num4 = (!this.audioOptionsService.GUIEnabled) ? 0f : this.audioOptionsService.GUIVolume;
-			float num5 = (!this.audioOptionsService.VoiceEnabled) ? 0f : this.audioOptionsService.VoiceVolume;
+			float musicLevel = (!this.audioOptionsService.MusicEnabled) ? 0f : this.audioOptionsService.MusicVolume;
+			float sfxLevel = (!this.audioOptionsService.SFXEnabled) ? 0f : this.audioOptionsService.SFXVolume;
+			float guiLevel = (!this.audioOptionsService.GUIEnabled) ? 0f : this.audioOptionsService.GUIVolume;
+			float voiceLevel = (!this.audioOptionsService.VoiceEnabled) ? 0f : this.audioOptionsService.VoiceVolume;
 			// Stored volumes are fractions, so 0.75 appears as 75 on a 0 to 100 slider that moves
 			// in steps of 1.
-			base.AddSlider(AudioSettingsGroup.MasterVolume, 0f, 100f, 1f, SettingSlider.ShowText.Percent, num * 100f, MasterVolumeSlider_ValueChange);
-			base.AddSlider(AudioSettingsGroup.MusicVolume, 0f, 100f, 1f, SettingSlider.ShowText.Percent, num2 * 100f, MusicVolumeSlider_ValueChange);
-			base.AddSlider(AudioSettingsGroup.SFXVolume, 0f, 100f, 1f, SettingSlider.ShowText.Percent, num3 * 100f, SFXVolumeSlider_ValueChange);
-			base.AddSlider(AudioSettingsGroup.GUIVolume, 0f, 100f, 1f, SettingSlider.ShowText.Percent, num4 * 100f, GUIVolumeSlider_ValueChange);
-			base.AddSlider(AudioSettingsGroup.VoiceVolume, 0f, 100f, 1f, SettingSlider.ShowText.Percent, num5 * 100f, VoiceVolumeSlider_ValueChange);
+			base.AddSlider(AudioSettingsGroup.MasterVolume, 0f, 100f, 1f, SettingSlider.ShowText.Percent, masterLevel * 100f, MasterVolumeSlider_ValueChange);
+			base.AddSlider(AudioSettingsGroup.MusicVolume, 0f, 100f, 1f, SettingSlider.ShowText.Percent, musicLevel * 100f, MusicVolumeSlider_ValueChange);
+			base.AddSlider(AudioSettingsGroup.SFXVolume, 0f, 100f, 1f, SettingSlider.ShowText.Percent, sfxLevel * 100f, SFXVolumeSlider_ValueChange);
+			base.AddSlider(AudioSettingsGroup.GUIVolume, 0f, 100f, 1f, SettingSlider.ShowText.Percent, guiLevel * 100f, GUIVolumeSlider_ValueChange);
+			base.AddSlider(AudioSettingsGroup.VoiceVolume, 0f, 100f, 1f, SettingSlider.ShowText.Percent, voiceLevel * 100f, VoiceVolumeSlider_ValueChange);
 			base.AddToggle(AudioSettingsGroup.MuteWhenLostFocus, this.audioOptionsService.MuteWhenLostFocus, delegate(bool value)
 			{
 				this.audioOptionsService.MuteWhenLostFocus = value;

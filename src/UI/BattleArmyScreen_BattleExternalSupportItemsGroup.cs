@@ -46,12 +46,12 @@ namespace Cyrotor.Mercury.UI
 
 		public void RefreshExpandToggle()
 		{
-			bool flag = AreAllExternalSupportsExpanded();
+			bool allExpanded = AreAllExternalSupportsExpanded();
 			// Keys starting with '%' are passed to the label and tooltip as they stand; the text
 			// follows the current state, so "reduce" shows when everything is already expanded.
-			expandAllLabel.Text = (flag ? "%ExternalSupportPanelReduceAllTitle" : "%ExternalSupportPanelExpandAllTitle");
-			expandAllToggleTooltip.Message = (flag ? "%ExternalSupportPanelReduceAllDescription" : "%ExternalSupportPanelExpandAllDescription");
-			expandAllToggle.State = flag;
+			expandAllLabel.Text = (allExpanded ? "%ExternalSupportPanelReduceAllTitle" : "%ExternalSupportPanelExpandAllTitle");
+			expandAllToggleTooltip.Message = (allExpanded ? "%ExternalSupportPanelReduceAllDescription" : "%ExternalSupportPanelExpandAllDescription");
+			expandAllToggle.State = allExpanded;
 		}
 
 		public bool TryGetSelectedExternalSupport(ref BattleExternalSupport selectedBattleExternalSupport, out BattleArmyScreen_BattleExternalSupportItem selectedItem)
@@ -135,21 +135,21 @@ namespace Cyrotor.Mercury.UI
 		private void RefreshBattleExternalSupportItems(BattleExternalSupportSnapshot.Data externalSupportData)
 		{
 			// Reuses items whose entity is still listed and releases the rest. Positions below
-			// num2 already hold the new order; matches are searched only from num2 on, and a
+			// insertIndex already hold the new order; matches are searched only from insertIndex on, and a
 			// matched slot is nulled rather than removed so later indices stay put.
-			int num = workingBattleExternalSupportInfos?.Length ?? 0;
-			int num2 = 0;
-			for (int i = 0; i < num; i++)
+			int supportCount = workingBattleExternalSupportInfos?.Length ?? 0;
+			int insertIndex = 0;
+			for (int i = 0; i < supportCount; i++)
 			{
 				ref BattleExternalSupport reference = ref workingBattleExternalSupportInfos.Data[i];
 				BattleArmyScreen_BattleExternalSupportItem battleArmyScreen_BattleExternalSupportItem = null;
-				int num3 = IndexOfParticipantItem(reference.EntityGuid, num2);
-				if (num3 >= 0)
+				int itemIndex = IndexOfParticipantItem(reference.EntityGuid, insertIndex);
+				if (itemIndex >= 0)
 				{
-					battleArmyScreen_BattleExternalSupportItem = currentBattleExternalSupportItems[num3];
+					battleArmyScreen_BattleExternalSupportItem = currentBattleExternalSupportItems[itemIndex];
 					// Nulling the slot keeps the same item from matching twice if a GUID appears
 					// twice in the list.
-					currentBattleExternalSupportItems[num3] = null;
+					currentBattleExternalSupportItems[itemIndex] = null;
 					battleArmyScreen_BattleExternalSupportItem.Refresh(externalSupportData, ref reference);
 				}
 				else
@@ -160,16 +160,16 @@ namespace Cyrotor.Mercury.UI
 					battleArmyScreen_BattleExternalSupportItem.UnitItemsTable.FixedLinesCount = NumberOfUnitItemsPerLine;
 					battleArmyScreen_BattleExternalSupportItem.Bind(battleArmyScreen.BattleScreen.PresentationBattle.BattleGuid, externalSupportData, ref reference);
 				}
-				// Inserting at num2 pushes the untouched leftovers to the tail. After the loop,
-				// positions 0..num-1 hold exactly the filtered list and everything from num on is
+				// Inserting at insertIndex pushes the untouched leftovers to the tail. After the loop,
+				// positions 0..supportCount-1 hold exactly the filtered list and everything from supportCount on is
 				// stale.
-				currentBattleExternalSupportItems.Insert(num2++, battleArmyScreen_BattleExternalSupportItem);
+				currentBattleExternalSupportItems.Insert(insertIndex++, battleArmyScreen_BattleExternalSupportItem);
 			}
 			// Unbinds and releases the stale tail, skipping the null slots left by reused items.
-			ReleaseBattleExternalSupportItems(num2);
+			ReleaseBattleExternalSupportItems(insertIndex);
 			// Makes the table's child order follow the filtered order, since reused items may sit
 			// at their old sibling positions.
-			for (int j = 0; j < num; j++)
+			for (int j = 0; j < supportCount; j++)
 			{
 				currentBattleExternalSupportItems[j].transform.SetSiblingIndex(j);
 			}

@@ -386,8 +386,8 @@ namespace Cyrotor.Mercury.UI
 				// Contender-specific actions only apply when the actions panel can be shown.
 				// Refresh receives true when the panel is currently hidden, presumably so it can
 				// reset on first show.
-				bool flag = BattleScreen_BattleActions.CanBeShown(presentationBattle);
-				if (flag)
+				bool canShowActions = BattleScreen_BattleActions.CanBeShown(presentationBattle);
+				if (canShowActions)
 				{
 					// Uses the local empire's contender, not SelectedBattleContenderIndex. The
 					// actions always belong to the local player even while another contender is
@@ -395,13 +395,13 @@ namespace Cyrotor.Mercury.UI
 					int contenderIndex = presentationBattle.GetContenderIndex(((Snapshot<GameSnapshot.Data>)Snapshots.GameSnapshot).PresentationData.LocalEmpireInfo.EmpireIndex);
 					battleActions.Refresh(presentationBattle, ref presentationBattle.Contenders.Data[contenderIndex], !((UIAbstractShowable)battleActions).Shown);
 				}
-				((UIAbstractShowable)battleActions).UpdateVisibility(flag);
-				bool flag2 = BattleScreen_SiegePanel.CanBeShown(presentationBattle);
-				if (flag2)
+				((UIAbstractShowable)battleActions).UpdateVisibility(canShowActions);
+				bool canShowSiegePanel = BattleScreen_SiegePanel.CanBeShown(presentationBattle);
+				if (canShowSiegePanel)
 				{
 					siegePanel.Refresh(presentationBattle);
 				}
-				((UIAbstractShowable)siegePanel).UpdateVisibility(flag2);
+				((UIAbstractShowable)siegePanel).UpdateVisibility(canShowSiegePanel);
 				RefreshUserInstructions();
 				RefreshTimers(presentationBattle);
 				RefreshStampTags();
