@@ -103,8 +103,8 @@ namespace Cyrotor.Mercury.UI
 			private set
 			{
 				this.currentBorderColor = value;
-				bool flag = base.Loaded && this.AnyCurrentTurn;
-				if (flag)
+				bool showsCurrentTurn = base.Loaded && this.AnyCurrentTurn;
+				if (showsCurrentTurn)
 				{
 					this.SetupCurrentAtoms();
 				}
@@ -120,8 +120,8 @@ namespace Cyrotor.Mercury.UI
 			private set
 			{
 				this.currentCornerRadius = value;
-				bool flag = base.Loaded && this.AnyCurrentTurn;
-				if (flag)
+				bool showsCurrentTurn = base.Loaded && this.AnyCurrentTurn;
+				if (showsCurrentTurn)
 				{
 					this.SetupCurrentAtoms();
 				}
@@ -174,14 +174,13 @@ namespace Cyrotor.Mercury.UI
 		{
 			// The two early returns skip the call when the animator already rests at the requested
 			// end, so a settled animation is not replayed.
-			bool flag = expand && Mathf.Approximately(this.expandAnimator.ComputeCurrentRatio(), 1f);
-			if (!flag)
+			bool alreadyExpanded = expand && Mathf.Approximately(this.expandAnimator.ComputeCurrentRatio(), 1f);
+			if (!alreadyExpanded)
 			{
-				bool flag2 = !expand && Mathf.Approximately(this.expandAnimator.ComputeCurrentRatio(), 0f);
-				if (!flag2)
+				bool alreadyCollapsed = !expand && Mathf.Approximately(this.expandAnimator.ComputeCurrentRatio(), 0f);
+				if (!alreadyCollapsed)
 				{
-					bool flag3 = instant;
-					if (flag3)
+					if (instant)
 					{
 						this.expandAnimator.ResetAtRatio(expand ? 1f : 0f, true);
 					}
@@ -191,8 +190,8 @@ namespace Cyrotor.Mercury.UI
 						// a collapse from its current ratio. Play is only started when nothing is
 						// running.
 						this.expandAnimator.IsReversed = !expand;
-						bool flag4 = !this.expandAnimator.InProgress;
-						if (flag4)
+						bool animatorIdle = !this.expandAnimator.InProgress;
+						if (animatorIdle)
 						{
 							this.expandAnimator.Play();
 						}
@@ -205,8 +204,8 @@ namespace Cyrotor.Mercury.UI
 		{
 			// Clamped to 2 so that Render's loop over playedSquircleId never goes past the three
 			// allocated cells.
-			bool flag = turnIndex > 2L;
-			if (flag)
+			bool isTooHigh = turnIndex > 2L;
+			if (isTooHigh)
 			{
 				Diagnostics.LogWarning("Turn Index is too high");
 				turnIndex = 2;
@@ -223,19 +222,19 @@ namespace Cyrotor.Mercury.UI
 		{
 			// This clamp allows 3, which AnyCurrentTurn rejects, so an index of 3 leaves no
 			// current round highlighted.
-			bool flag = roundIndex > 3L;
-			if (flag)
+			bool isTooHigh = roundIndex > 3L;
+			if (isTooHigh)
 			{
 				Diagnostics.LogWarning(string.Format("Unsupported turn index. Expecting within [0; {0}", 3u));
 				roundIndex = 3;
 			}
 			// Any Past tag set by ResetCurrentTurn is dropped once a round is current again.
 			base.StyleController.ClearAdditionalTags(false);
-			bool flag2 = this.currentRoundIndex == roundIndex && this.currentRoundEmpireIndex == empireIndex;
-			if (!flag2)
+			bool isSameTurn = this.currentRoundIndex == roundIndex && this.currentRoundEmpireIndex == empireIndex;
+			if (!isSameTurn)
 			{
-				bool flag3 = this.currentRoundIndex != roundIndex;
-				if (flag3)
+				bool roundChanged = this.currentRoundIndex != roundIndex;
+				if (roundChanged)
 				{
 					this.currentRoundIndex = roundIndex;
 					// The border rect here equals the background rect without the thickness
@@ -243,8 +242,8 @@ namespace Cyrotor.Mercury.UI
 					this.currentBackgroundSquircleRect = this.ComputeTurnRect(roundIndex);
 					this.currentBorderSquircleRect = this.currentBackgroundSquircleRect;
 				}
-				bool flag4 = this.currentRoundEmpireIndex != empireIndex;
-				if (flag4)
+				bool empireChanged = this.currentRoundEmpireIndex != empireIndex;
+				if (empireChanged)
 				{
 					this.currentRoundEmpireIndex = empireIndex;
 					// The colour is looked up only when the empire changes. The round and empire
@@ -262,8 +261,7 @@ namespace Cyrotor.Mercury.UI
 			// The shared accumulator is cleared before use because other widgets fill the same
 			// static list.
 			DataUtils.AdditionalTagAcc.Clear();
-			bool flag = isPast;
-			if (flag)
+			if (isPast)
 			{
 				DataUtils.AdditionalTagAcc.Add(StyleAdditionalTagsIdentifiers.Past);
 			}
@@ -274,14 +272,13 @@ namespace Cyrotor.Mercury.UI
 		{
 			// Draw order sets layering: background, outer border, played fills, separators over
 			// the fills, then the current round on top of everything.
-			bool flag = base.Loaded;
-			if (flag)
+			if (base.Loaded)
 			{
 				drawer.Squircle(ref this.backgroundSquircleId);
 				// In border-only-for-current mode the outer border and separators are skipped.
 				// Played cells then tile the full width with no gaps.
-				bool flag2 = !this.borderOnlyForCurrentRound;
-				if (flag2)
+				bool drawsOuterBorder = !this.borderOnlyForCurrentRound;
+				if (drawsOuterBorder)
 				{
 					drawer.Squircle(ref this.borderSquircleId);
 				}
@@ -294,8 +291,8 @@ namespace Cyrotor.Mercury.UI
 						drawer.Squircle(ref this.playedSquircleId[i]);
 					}
 				}
-				bool flag3 = !this.borderOnlyForCurrentRound;
-				if (flag3)
+				bool drawsSeparators = !this.borderOnlyForCurrentRound;
+				if (drawsSeparators)
 				{
 					for (int j = 0; j < 2L; j++)
 					{
@@ -410,18 +407,17 @@ namespace Cyrotor.Mercury.UI
 			// Each cell is one third of the width. For a width of 300 and a thickness of 1, the
 			// separators start at x 99.5 and 199.5, are 1 wide, and are inset 1 at the top and
 			// bottom.
-			float num = this.borderSquircleRect.width * 0.33333334f;
+			float cellWidth = this.borderSquircleRect.width * 0.33333334f;
 			for (int i = 0; i < 2L; i++)
 			{
-				this.separatorRect[i] = new Rect(this.backgroundSquircleRect.xMin + num * (float)(i + 1) - this.borderThickness * 0.5f, this.backgroundSquircleRect.yMin + this.borderThickness, this.borderThickness, this.backgroundSquircleRect.height - 2f * this.borderThickness);
+				this.separatorRect[i] = new Rect(this.backgroundSquircleRect.xMin + cellWidth * (float)(i + 1) - this.borderThickness * 0.5f, this.backgroundSquircleRect.yMin + this.borderThickness, this.borderThickness, this.backgroundSquircleRect.height - 2f * this.borderThickness);
 			}
-			bool flag = this.borderOnlyForCurrentRound;
-			if (flag)
+			if (this.borderOnlyForCurrentRound)
 			{
-				float num2 = this.borderSquircleRect.width * 0.33333334f;
+				float playedCellWidth = this.borderSquircleRect.width * 0.33333334f;
 				for (int j = 0; j < 3L; j++)
 				{
-					this.playedSquircleRect[j] = new Rect(this.backgroundSquircleRect.xMin + num2 * (float)j, this.backgroundSquircleRect.yMin, num2, this.backgroundSquircleRect.height);
+					this.playedSquircleRect[j] = new Rect(this.backgroundSquircleRect.xMin + playedCellWidth * (float)j, this.backgroundSquircleRect.yMin, playedCellWidth, this.backgroundSquircleRect.height);
 				}
 			}
 			else
@@ -429,10 +425,10 @@ namespace Cyrotor.Mercury.UI
 				// Three cells share the width minus four border strips: the two outer edges and
 				// the two separators. With a width of 300 and thickness 1 each cell is about
 				// 98.67, placed at x 1, 100.67 and 200.33, with the last ending at 299.
-				float num3 = (this.borderSquircleRect.width - 4f * this.borderThickness) * 0.33333334f;
+				float insetCellWidth = (this.borderSquircleRect.width - 4f * this.borderThickness) * 0.33333334f;
 				for (int k = 0; k < 3L; k++)
 				{
-					this.playedSquircleRect[k] = new Rect(this.backgroundSquircleRect.xMin + num3 * (float)k + this.borderThickness * (float)(k + 1), this.backgroundSquircleRect.yMin + this.borderThickness, num3, this.backgroundSquircleRect.height - 2f * this.borderThickness);
+					this.playedSquircleRect[k] = new Rect(this.backgroundSquircleRect.xMin + insetCellWidth * (float)k + this.borderThickness * (float)(k + 1), this.backgroundSquircleRect.yMin + this.borderThickness, insetCellWidth, this.backgroundSquircleRect.height - 2f * this.borderThickness);
 				}
 			}
 			bool anyCurrentTurn = this.AnyCurrentTurn;
@@ -456,20 +452,20 @@ namespace Cyrotor.Mercury.UI
 			// Neighbouring separator indices. The first round has no left separator and the last
 			// has no right one, so those edges stay on the outer capsule. With a width of 300,
 			// round 1 spans 99.5 to 200.5, covering both separators.
-			int num = (turnIndex > 0 && (long)turnIndex <= 2L) ? (turnIndex - 1) : -1;
-			int num2 = ((long)turnIndex < 2L) ? turnIndex : -1;
+			int leftSeparatorIndex = (turnIndex > 0 && (long)turnIndex <= 2L) ? (turnIndex - 1) : -1;
+			int rightSeparatorIndex = ((long)turnIndex < 2L) ? turnIndex : -1;
 			// This reads separatorRect, so it must run after the separators are computed in
 			// ComputeRectsAndSetupAllAtoms.
 			Rect rect = this.borderSquircleRect;
-			bool flag = num >= 0;
-			if (flag)
+			bool hasLeftSeparator = leftSeparatorIndex >= 0;
+			if (hasLeftSeparator)
 			{
-				rect.xMin = this.separatorRect[num].xMin;
+				rect.xMin = this.separatorRect[leftSeparatorIndex].xMin;
 			}
-			bool flag2 = num2 >= 0;
-			if (flag2)
+			bool hasRightSeparator = rightSeparatorIndex >= 0;
+			if (hasRightSeparator)
 			{
-				rect.xMax = this.separatorRect[num2].xMax;
+				rect.xMax = this.separatorRect[rightSeparatorIndex].xMax;
 			}
 			return rect;
 		}
@@ -595,8 +591,8 @@ namespace Cyrotor.Mercury.UI
 			{
 				// Only the outer ends of the first and last cells are rounded. Inner edges are
 				// square so neighbouring cells join flush.
-				float num = (i == 0) ? this.cornerRadius : 0f;
-				float num2 = ((long)i == 2L) ? this.cornerRadius : 0f;
+				float leftRadius = (i == 0) ? this.cornerRadius : 0f;
+				float rightRadius = ((long)i == 2L) ? this.cornerRadius : 0f;
 				UIPrimitiveSquircleData data = new UIPrimitiveSquircleData
 				{
 					Color = this.playedColor,
@@ -606,7 +602,7 @@ namespace Cyrotor.Mercury.UI
 					TexTransform = AffineTransform2d.Identity,
 					TransformId = base.UITransform.MatrixAtomId.Index,
 					Texcoords = UITexture.White.Coordinates,
-					CornerRadiuses = new Vector4(num, num2, num, num2),
+					CornerRadiuses = new Vector4(leftRadius, rightRadius, leftRadius, rightRadius),
 					StrokeWidth = -1f
 				};
 				UIAtomContainer<UIPrimitiveSquircleData>.SetData(ref this.playedSquircleId[i], ref data);

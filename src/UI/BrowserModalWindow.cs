@@ -64,9 +64,9 @@ namespace Cyrotor.Mercury.UI
             {
                 // Converts the cursor to 0..1 coordinates within the image, with y flipped so 0 is
                 // the top: at the image's bottom-left this gives (0, 1).
-                Vector2 vector1 = this.VirtualMousePosition - this.webRendererImage.UITransform.GlobalPosition.xy();
-                return new Vector2(vector1.x / this.webRendererImage.UITransform.Width,
-                    (this.webRendererImage.UITransform.Height - vector1.y) /
+                Vector2 cursorOffset = this.VirtualMousePosition - this.webRendererImage.UITransform.GlobalPosition.xy();
+                return new Vector2(cursorOffset.x / this.webRendererImage.UITransform.Width,
+                    (this.webRendererImage.UITransform.Height - cursorOffset.y) /
                     this.webRendererImage.UITransform.Height);
             }
         }

@@ -776,7 +776,7 @@ namespace Cyrotor.Mercury.UI
             UpdateChatVisibility();
         }
 
-        private void LastMessageButton_LeftClick(IUIButton obj)
+        private void LastMessageButton_LeftClick(IUIButton button)
         {
             this.lastMessageShowable.Hide(true);
             this.expandToggle.State = true;

@@ -49,10 +49,10 @@ namespace Cyrotor.Mercury.UI
 			// Two choice entries are reserved; each gets its position as index in PostLoad.
 			choicesContainer.ReserveChildren(2, choicePrefab, "Item");
 			choices = choicesContainer.GetComponentsInChildren<CivicsChoicePanel_Choice>();
-			for (int count = choices.Length, num = 0; num < count; num++)
+			for (int count = choices.Length, i = 0; i < count; i++)
 			{
-				CivicsChoicePanel_Choice civicsChoicePanel_Choice = choices[num];
-				civicsChoicePanel_Choice.PostLoad(num);
+				CivicsChoicePanel_Choice civicsChoicePanel_Choice = choices[i];
+				civicsChoicePanel_Choice.PostLoad(i);
 				civicsChoicePanel_Choice.Click += Choice_Click;
 				civicsChoicePanel_Choice.MouseHover += Choice_MouseHover;
 			}
@@ -60,9 +60,9 @@ namespace Cyrotor.Mercury.UI
 
 		public void PreUnload()
 		{
-			for (int count = choices?.Length ?? 0, num = 0; num < count; num++)
+			for (int count = choices?.Length ?? 0, i = 0; i < count; i++)
 			{
-				CivicsChoicePanel_Choice civicsChoicePanel_Choice = choices[num];
+				CivicsChoicePanel_Choice civicsChoicePanel_Choice = choices[i];
 				civicsChoicePanel_Choice.MouseHover -= Choice_MouseHover;
 				civicsChoicePanel_Choice.Click -= Choice_Click;
 				civicsChoicePanel_Choice.PreUnload();
@@ -141,9 +141,9 @@ namespace Cyrotor.Mercury.UI
 		protected override void SpecificUpdate()
 		{
 			base.SpecificUpdate();
-			for (int count = choices?.Length ?? 0, num = 0; num < count; num++)
+			for (int count = choices?.Length ?? 0, i = 0; i < count; i++)
 			{
-				choices[num].SpecificUpdate();
+				choices[i].SpecificUpdate();
 			}
 		}
 
@@ -151,9 +151,9 @@ namespace Cyrotor.Mercury.UI
 		{
 			int civic = Snapshots.CivicsScreenSnapshot.PresentationData.IndexOfCivicInfo(civicsDefinitionName);
 			ref CivicInfo civicInfo = ref Snapshots.CivicsScreenSnapshot.PresentationData.CivicInfo[civic];
-			for (int count = choices?.Length ?? 0, num = 0; num < count; num++)
+			for (int count = choices?.Length ?? 0, i = 0; i < count; i++)
 			{
-				CivicsChoicePanel_Choice civicsChoicePanel_Choice = choices[num];
+				CivicsChoicePanel_Choice civicsChoicePanel_Choice = choices[i];
 				civicsChoicePanel_Choice.Unbind();
 				civicsChoicePanel_Choice.Bind(ref civicInfo, civicsStatus);
 				// While an order is pending, choices are not clickable, which blocks double
@@ -251,10 +251,10 @@ namespace Cyrotor.Mercury.UI
 
 		private void Choice_MouseHover(bool hoverState, int choiceIndex)
 		{
-			for (int count = choices?.Length ?? 0, num = 0; num < count; num++)
+			for (int count = choices?.Length ?? 0, i = 0; i < count; i++)
 			{
 				// An index of -1 clears the hover highlight on every choice.
-				choices[num].RefreshHoverState(hoverState ? choiceIndex : (-1));
+				choices[i].RefreshHoverState(hoverState ? choiceIndex : (-1));
 			}
 		}
 

@@ -13,16 +13,16 @@ namespace Cyrotor.Mercury.UI
 		/// </summary>
 		public void Refresh(float leftStrength, float rightStrength, Color leftColor, Color rightColor, string formattedOutcome = "")
 		{
-			float num = 0.5f;
-			bool flag = leftStrength + rightStrength > 0f;
-			if (flag)
+			float leftRatio = 0.5f;
+			bool hasStrength = leftStrength + rightStrength > 0f;
+			if (hasStrength)
 			{
 				// Clamping keeps the split inside the bar when one strength is negative.
-				num = Mathf.Clamp01(leftStrength / (leftStrength + rightStrength));
+				leftRatio = Mathf.Clamp01(leftStrength / (leftStrength + rightStrength));
 			}
-			this.leftSide.UITransform.RightAnchor = this.leftSide.UITransform.RightAnchor.SetPercent(num);
-			this.rightSide.UITransform.LeftAnchor = this.rightSide.UITransform.LeftAnchor.SetPercent(num);
-			this.verticalSeparator.UITransform.PivotXAnchor = this.verticalSeparator.UITransform.PivotXAnchor.SetPercent(num);
+			this.leftSide.UITransform.RightAnchor = this.leftSide.UITransform.RightAnchor.SetPercent(leftRatio);
+			this.rightSide.UITransform.LeftAnchor = this.rightSide.UITransform.LeftAnchor.SetPercent(leftRatio);
+			this.verticalSeparator.UITransform.PivotXAnchor = this.verticalSeparator.UITransform.PivotXAnchor.SetPercent(leftRatio);
 			this.leftSide.Gradient.ColorKeys = new GradientColorKey[]
 			{
 				new GradientColorKey(leftColor, 0f)

@@ -68,14 +68,14 @@ namespace Cyrotor.Mercury.UI
 		{
 			// Level 0 style tags give the neutral look. Every blip and the background are reset to
 			// it so that no higher-level tint is left behind.
-			StaticString[] array = Utils.GameUtils.Diplomacy.BadgeStyleTagsPerLevel[0];
-			this.background.StyleController.SetAdditionalTags(array, false);
-			int i = this.blips.Length;
-			int num = 0;
-			while (i > num)
+			StaticString[] neutralTags = Utils.GameUtils.Diplomacy.BadgeStyleTagsPerLevel[0];
+			this.background.StyleController.SetAdditionalTags(neutralTags, false);
+			int blipCount = this.blips.Length;
+			int blipIndex = 0;
+			while (blipCount > blipIndex)
 			{
-				this.blips[num].StyleController.SetAdditionalTags(array, false);
-				num++;
+				this.blips[blipIndex].StyleController.SetAdditionalTags(neutralTags, false);
+				blipIndex++;
 			}
 			this.timeOutGroup.VisibleSelf = false;
 			// Setting the badge back to Count makes the next Bind in the group run again, even
@@ -94,17 +94,17 @@ namespace Cyrotor.Mercury.UI
 		public void Refresh(int level, int timeOut)
 		{
 			level = UnityEngine.Mathf.Clamp(level, 0, Utils.GameUtils.Diplomacy.BadgeStyleTagsPerLevel.Length - 1);
-			StaticString[] array = Utils.GameUtils.Diplomacy.BadgeStyleTagsPerLevel[level];
-			StaticString[] array2 = Utils.GameUtils.Diplomacy.BadgeStyleTagsPerLevel[0];
-			this.background.StyleController.SetAdditionalTags(array, false);
-			int i = this.blips.Length;
-			int num = 0;
-			while (i > num)
+			StaticString[] levelTags = Utils.GameUtils.Diplomacy.BadgeStyleTagsPerLevel[level];
+			StaticString[] neutralTags = Utils.GameUtils.Diplomacy.BadgeStyleTagsPerLevel[0];
+			this.background.StyleController.SetAdditionalTags(levelTags, false);
+			int blipCount = this.blips.Length;
+			int blipIndex = 0;
+			while (blipCount > blipIndex)
 			{
 				// Blips below the level take that level's tags and the rest stay at level 0. For
 				// example, level 2 lights blips 0 and 1 and leaves blip 2 unlit.
-				this.blips[num].StyleController.SetAdditionalTags((level > num) ? array : array2, false);
-				num++;
+				this.blips[blipIndex].StyleController.SetAdditionalTags((level > blipIndex) ? levelTags : neutralTags, false);
+				blipIndex++;
 			}
 			// The warning shows only when 0 <= timeOut < TimeOutThreshold, so for 0 to 4 turns
 			// with the threshold at 5.

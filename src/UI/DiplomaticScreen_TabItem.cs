@@ -95,8 +95,8 @@ namespace Cyrotor.Mercury.UI
             UIMapper enumUIMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(mode);
             this.label.Text = ((object)enumUIMapper != null ? enumUIMapper.Title : null) ?? mode.ToString();
             this.tooltip.Message = DiplomaticScreen_TabItem.GenerateTooltip(mode, failures);
-            bool flag = failures == UIFailureFlags.None;
-            base.UITransform.InteractiveSelf = flag;
+            bool isInteractive = failures == UIFailureFlags.None;
+            base.UITransform.InteractiveSelf = isInteractive;
             // InteractiveGlobally folds in parents as well as the InteractiveSelf set just above,
             // so a tab blocked by its own failures or a disabled parent hides its blip instead of
             // showing a notification.

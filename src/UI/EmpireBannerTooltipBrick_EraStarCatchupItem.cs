@@ -63,9 +63,9 @@ public class EmpireBannerTooltipBrick_EraStarCatchupItem : UIComponent, IEraStar
 		}
 		// Turns left is rounded up: with threshold 100, score 70 and 8 per turn, that is
 		// ceil(30/8) = 4. A rate of zero or less gives -1, which hides the label.
-		int num = ((eraStarCatchupInfo.PointsPerTurn > 0) ? ((int)FixedPoint.Ceiling((eraStarCatchupInfo.Threshold - eraStarCatchupInfo.Score) / eraStarCatchupInfo.PointsPerTurn)) : (-1));
-		progressLabel.Text = Utils.FormatUtils.FormatDuration(num, true);
-		progressLabel.UITransform.VisibleSelf = num >= 0;
+		int turnsLeft = ((eraStarCatchupInfo.PointsPerTurn > 0) ? ((int)FixedPoint.Ceiling((eraStarCatchupInfo.Threshold - eraStarCatchupInfo.Score) / eraStarCatchupInfo.PointsPerTurn)) : (-1));
+		progressLabel.Text = Utils.FormatUtils.FormatDuration(turnsLeft, true);
+		progressLabel.UITransform.VisibleSelf = turnsLeft >= 0;
 		UIMapper uIMapper = Utils.DataUtils.GetUIMapper(eraStarCatchupInfo.EraStarCatchupDefinitionName);
 		((UIAbstractImage)picto).Texture = Utils.GameUtils.EraStars.FindPicto(uIMapper, eraStarCatchupInfo.Level);
 	}

@@ -27,11 +27,11 @@ namespace Cyrotor.Mercury.UI
       FactionUIMapper uiMapper = Utils.DataUtils.GetUIMapper<FactionUIMapper>(elementName);
       this.cultureLabel.Text = uiMapper?.Title ?? elementName.ToString();
       this.artwork.Texture = uiMapper?.GetImage(DataUtils.ImageSize.FactionCard) ?? UITexture.None;
-      bool flag = civilizationInfo.EraSummariesByEraIndex[eraIndex].EraStartType == Mercury.Interop.EraSummaryInfo.StartType.Transcendance;
+      bool isTranscendance = civilizationInfo.EraSummariesByEraIndex[eraIndex].EraStartType == Mercury.Interop.EraSummaryInfo.StartType.Transcendance;
       // The transcendence marker is optional; without it the panel only shows name and artwork.
       if (!((UnityEngine.Object) this.transcendanceGroup != (UnityEngine.Object) null))
         return;
-      this.transcendanceGroup.VisibleSelf = flag;
+      this.transcendanceGroup.VisibleSelf = isTranscendance;
     }
   }
 }

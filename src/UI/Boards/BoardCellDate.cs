@@ -41,8 +41,8 @@ namespace Cyrotor.Mercury.UI.Boards
 				if (cell != null)
 				{
 					DateTime value = GetPropertyValue();
-					DateTime value2 = cell.GetPropertyValue();
-					return value.CompareTo(value2);
+					DateTime otherValue = cell.GetPropertyValue();
+					return value.CompareTo(otherValue);
 				}
 				return base.CompareTo(other);
 			}

@@ -63,11 +63,11 @@ namespace Cyrotor.Mercury.UI.Boards
                 // An order of 0 means this column is not part of the sort, and then the toggle
                 // shows as unspecified. A positive order turns the toggle on; a negative one turns
                 // it off.
-                int num = Proxy.Comparer.FindOrder(Definition.Name);
-                sortingToggle.Unspecified = (num == 0);
-				if (num != 0)
+                int sortOrder = Proxy.Comparer.FindOrder(Definition.Name);
+                sortingToggle.Unspecified = (sortOrder == 0);
+				if (sortOrder != 0)
 				{
-					sortingToggle.State = (num > 0);
+					sortingToggle.State = (sortOrder > 0);
 				}
 			}
 		}
