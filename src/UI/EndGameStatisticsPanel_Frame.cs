@@ -58,14 +58,14 @@ namespace Cyrotor.Mercury.UI
 
         private int ReserveAbscissas(int numberOfTicks)
         {
-            int num = this.allAbscissas.Count;
-            if (num < numberOfTicks)
+            int reservedCount = this.allAbscissas.Count;
+            if (reservedCount < numberOfTicks)
             {
                 this.abscissaGroup.ReserveChildren(numberOfTicks, this.abscissaSample.transform, "Item");
                 this.abscissaGroup.GetComponentsInChildren<EndGameStatisticsPanel_Abscissa>(this.allAbscissas, false);
-                num = this.allAbscissas.Count;
+                reservedCount = this.allAbscissas.Count;
             }
-            return num;
+            return reservedCount;
         }
 
         /// <summary>
@@ -75,9 +75,9 @@ namespace Cyrotor.Mercury.UI
         {
             int ticks = this.numberOfAbscissasTicks;
             float value = 0f;
-            float num = 0f;
-            float num2 = 0f;
-            GraphWidget.ComputeTicks(0f, (float)numberOfTurns, ref ticks, out value, out num, out num2);
+            float axisMax = 0f;
+            float tickStep = 0f;
+            GraphWidget.ComputeTicks(0f, (float)numberOfTurns, ref ticks, out value, out axisMax, out tickStep);
             // Drops the two end ticks, so no labels are drawn at the axis ends.
             ticks -= 2;
 
@@ -85,7 +85,7 @@ namespace Cyrotor.Mercury.UI
 
             // The first label sits one step after the origin. With value 0 and a step of 10,
             // labels read 10, 20, 30 and so on.
-            int turn = (int)(value + num2);
+            int turn = (int)(value + tickStep);
 
             int index = 0;
             for (; index < ticks; index++)
@@ -96,7 +96,7 @@ namespace Cyrotor.Mercury.UI
 
                 // The step is truncated to an int, so a fractional step makes the labels drift
                 // away from the real tick positions.
-                turn += (int)num2;
+                turn += (int)tickStep;
             }
 
             // Hides any pooled labels left over from a previous refresh with more ticks.
@@ -116,14 +116,14 @@ namespace Cyrotor.Mercury.UI
 
         private int ReserveOrdinates(int numberOfTicks)
         {
-            int num = this.allOrdinates.Count;
-            if (num < numberOfTicks)
+            int reservedCount = this.allOrdinates.Count;
+            if (reservedCount < numberOfTicks)
             {
                 this.ordinateGroup.ReserveChildren(numberOfTicks, this.ordinateSample.transform, "Item");
                 this.ordinateGroup.GetComponentsInChildren<EndGameStatisticsPanel_Ordinate>(this.allOrdinates, false);
-                num = this.allOrdinates.Count;
+                reservedCount = this.allOrdinates.Count;
             }
-            return num;
+            return reservedCount;
         }
 
         /// <summary>

@@ -138,12 +138,12 @@ namespace Cyrotor.Mercury.UI
 		private string[] FetchAllLanguages()
 		{
 			LanguageDefinition[] values = Databases.GetDatabase<LanguageDefinition>().GetValues();
-			string[] array = new string[values.Length];
+			string[] languageCodes = new string[values.Length];
 			for (int i = 0; i < values.Length; i++)
 			{
-				array[i] = values[i].LanguageCode;
+				languageCodes[i] = values[i].LanguageCode;
 			}
-			return array;
+			return languageCodes;
 		}
 
 		/// <summary>

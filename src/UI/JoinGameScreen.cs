@@ -823,7 +823,7 @@ namespace Cyrotor.Mercury.UI {
         /// The pasted text replaces the field contents. It is not validated here; only the button
         /// state is refreshed.
         /// </summary>
-        private void LobbyIdPasteButton_LeftClick(IUIButton obj)
+        private void LobbyIdPasteButton_LeftClick(IUIButton button)
         {
             this.lobbyIdTextField.ReplaceText(GUIUtility.systemCopyBuffer);
             RefreshLobbyIdConnectButton();

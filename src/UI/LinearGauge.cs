@@ -691,11 +691,11 @@ namespace Cyrotor.Mercury.UI
 			backgroundSquircleRect = localRect;
 			// The fields are clamped again here because the inspector or serialized data can set
 			// them without going through the clamping setters.
-			float num = global::UnityEngine.Mathf.Clamp01(mainValue);
-			float num2 = global::UnityEngine.Mathf.Clamp01(nextValue);
+			float clampedMainValue = global::UnityEngine.Mathf.Clamp01(mainValue);
+			float clampedNextValue = global::UnityEngine.Mathf.Clamp01(nextValue);
 			// The handle is placed first because the glow, main bar, next bar and lock rectangles
 			// are all derived from it.
-			ComputeHandleRect(num, ref handleCircleRect);
+			ComputeHandleRect(clampedMainValue, ref handleCircleRect);
 			glowCircleRect = handleCircleRect;
 			// The glow grows by glowSize on every side. With a 20×20 handle and glowSize 8 it
 			// becomes 36×36 and keeps the same centre.
@@ -710,23 +710,23 @@ namespace Cyrotor.Mercury.UI
 			mainBarSquircleRect.xMax = handleCircleRect.xMax;
 			// When the next value equals the main value, there is no preview and the next bar
 			// collapses to Rect.zero.
-			if (nextValue >= 0f && !global::UnityEngine.Mathf.Approximately(num, num2))
+			if (nextValue >= 0f && !global::UnityEngine.Mathf.Approximately(clampedMainValue, clampedNextValue))
 			{
 				// The sign of the difference picks the side. A positive value extends the preview
 				// to the right of the handle; a negative value extends it to the left.
-				float num3 = num2 - num;
+				float valueDelta = clampedNextValue - clampedMainValue;
 				nextBarSquircleRect = localRect;
 				// This is the distance from the rect's left edge to its pivot. Positions here are
 				// pivot-relative, so the left edge sits at -width * pivot.x.
-				float num4 = localRect.width * UITransform.Pivot.x;
-				if (num3 > 0f)
+				float pivotOffset = localRect.width * UITransform.Pivot.x;
+				if (valueDelta > 0f)
 				{
 					nextBarSquircleRect.xMin = handleCircleRect.xMin;
 					// The far end uses the raw value position, not the handle formula, and Max
 					// keeps the bar at least as wide as the handle. Take width 200, height 20,
 					// pivot 0.5, main 0.25 and next 0.75. The handle spans -55 to -35, and the
 					// next bar spans -55 to 50.
-					nextBarSquircleRect.xMax = global::UnityEngine.Mathf.Max(handleCircleRect.xMax, num2 * localRect.width - num4);
+					nextBarSquircleRect.xMax = global::UnityEngine.Mathf.Max(handleCircleRect.xMax, clampedNextValue * localRect.width - pivotOffset);
 				}
 				else
 				{
@@ -734,7 +734,7 @@ namespace Cyrotor.Mercury.UI
 					// This mirrors the growing case. The bar keeps the handle's right edge and
 					// extends left to the next value's position, but never starts to the right of
 					// the handle's left edge.
-					nextBarSquircleRect.xMin = global::UnityEngine.Mathf.Min(handleCircleRect.xMin, num2 * localRect.width - num4);
+					nextBarSquircleRect.xMin = global::UnityEngine.Mathf.Min(handleCircleRect.xMin, clampedNextValue * localRect.width - pivotOffset);
 				}
 			}
 			else
@@ -743,11 +743,11 @@ namespace Cyrotor.Mercury.UI
 			}
 			// The lock icon is centred on the handle's centre and then shifted vertically by
 			// lockIconYOffset. Its size comes straight from lockWidthHeight.
-			Vector2 vector = lockWidthHeight * 0.5f;
+			Vector2 halfLockSize = lockWidthHeight * 0.5f;
 			lockRectRect = new Rect(localRect.position, lockWidthHeight);
-			lockRectRect.xMin = handleCircleRect.xMin + handleCircleRect.width * 0.5f - vector.x;
+			lockRectRect.xMin = handleCircleRect.xMin + handleCircleRect.width * 0.5f - halfLockSize.x;
 			lockRectRect.xMax = lockRectRect.xMin + lockWidthHeight.x;
-			lockRectRect.yMin = handleCircleRect.yMin + handleCircleRect.height * 0.5f - vector.y + lockIconYOffset;
+			lockRectRect.yMin = handleCircleRect.yMin + handleCircleRect.height * 0.5f - halfLockSize.y + lockIconYOffset;
 			lockRectRect.yMax = lockRectRect.yMin + lockWidthHeight.y;
 			SetupAllAtoms();
 		}
@@ -759,14 +759,14 @@ namespace Cyrotor.Mercury.UI
 		/// </summary>
 		private void ComputeTargetRect(ref Rect result)
 		{
-			Rect result2 = Rect.zero;
-			Rect result3 = Rect.zero;
-			var num = global::UnityEngine.Mathf.Min(targetMaxValue, targetMinValue);
-			var num2 = global::UnityEngine.Mathf.Max(targetMaxValue, targetMinValue);
-			ComputeHandleRect(global::UnityEngine.Mathf.Clamp01(num), ref result2);
-			ComputeHandleRect(global::UnityEngine.Mathf.Clamp01(num2), ref result3);
-			result = result2;
-			result.xMax = result3.xMax;
+			Rect lowerHandleRect = Rect.zero;
+			Rect upperHandleRect = Rect.zero;
+			var lowerValue = global::UnityEngine.Mathf.Min(targetMaxValue, targetMinValue);
+			var upperValue = global::UnityEngine.Mathf.Max(targetMaxValue, targetMinValue);
+			ComputeHandleRect(global::UnityEngine.Mathf.Clamp01(lowerValue), ref lowerHandleRect);
+			ComputeHandleRect(global::UnityEngine.Mathf.Clamp01(upperValue), ref upperHandleRect);
+			result = lowerHandleRect;
+			result.xMax = upperHandleRect.xMax;
 		}
 
 		/// <summary>
@@ -778,11 +778,11 @@ namespace Cyrotor.Mercury.UI
 		private void ComputeHandleRect(float value, ref Rect rect)
 		{
 			Rect localRect = UITransform.LocalRect;
-			float num = localRect.width * UITransform.Pivot.x;
+			float pivotOffset = localRect.width * UITransform.Pivot.x;
 			// The handle takes its y position and height from the local rect, so it always covers
 			// the bar's full height.
 			rect = new Rect(localRect.position, new Vector2(localRect.height, localRect.height));
-			rect.x = value * localRect.width - value * rect.width - num;
+			rect.x = value * localRect.width - value * rect.width - pivotOffset;
 		}
 
 		private void SetupAllAtoms()

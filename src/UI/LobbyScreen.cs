@@ -186,8 +186,7 @@ namespace Cyrotor.Mercury.UI
 		{
 			// A null descriptor clears the map selection and leaves the slot count unchanged. A
 			// selected map sets the slot count to the map's number of empires.
-			bool flag = terrainSaveDescriptor.HasValue;
-			isMapSelected = flag;
+			isMapSelected = terrainSaveDescriptor.HasValue;
 			if (isMapSelected)
 			{
 				SetSlotCount(terrainSaveDescriptor.Value.EmpiresCount);
@@ -327,9 +326,9 @@ namespace Cyrotor.Mercury.UI
 		protected override void Unload()
 		{
 			int toggleCount = leftTabToggles?.Length ?? 0;
-			for (int num = 0; num < toggleCount; num++)
+			for (int toggleIndex = 0; toggleIndex < toggleCount; toggleIndex++)
 			{
-				leftTabToggles[num].Switch -= LeftTabToggle_Switch;
+				leftTabToggles[toggleIndex].Switch -= LeftTabToggle_Switch;
 			}
 			mainMenuButton.LeftClick -= MainMenuButton_LeftClick;
 			startButton.LeftClick -= StartButton_LeftClick;
@@ -489,8 +488,8 @@ namespace Cyrotor.Mercury.UI
 
 		private bool IsAnyPanelVisible()
 		{
-			int num = centerPanels.Length;
-			for (int i = 0; i < num; i++)
+			int panelCount = centerPanels.Length;
+			for (int i = 0; i < panelCount; i++)
 			{
 				if (centerPanels[i].Shown)
 				{
@@ -507,8 +506,8 @@ namespace Cyrotor.Mercury.UI
 
 		private void RefreshDLCsList()
 		{
-			int num = DownloadableContentsHelper.RefreshDLCsList(allDlcTitles, dlcTitlesGroup, dlcTitleSample, downloadableContentService, session?.Metadata.GetMetadata("dlcs", 0) ?? 0);
-			dlcCountLabel.Text = Utils.TextUtils.StartLocalize("%NewGameDLCsTabCount").AddParam(num.ToString(), num).Translate(num + " elements");
+			int dlcCount = DownloadableContentsHelper.RefreshDLCsList(allDlcTitles, dlcTitlesGroup, dlcTitleSample, downloadableContentService, session?.Metadata.GetMetadata("dlcs", 0) ?? 0);
+			dlcCountLabel.Text = Utils.TextUtils.StartLocalize("%NewGameDLCsTabCount").AddParam(dlcCount.ToString(), dlcCount).Translate(dlcCount + " elements");
 		}
 
 		private void SetSessionService(ISessionService value)
@@ -671,37 +670,37 @@ namespace Cyrotor.Mercury.UI
 		{
 			OptionsGroupUIMapper uIMapper = Utils.DataUtils.GetUIMapper<OptionsGroupUIMapper>(optionsGroupName);
 			string currentValue = gameOptionService.GetOption(uIMapper.HeaderOptionName).CurrentValue;
-			StaticString staticString = uIMapper.StatesUIMapperPrefix + currentValue;
-			UIMapper uIMapper2 = Utils.DataUtils.GetUIMapper(staticString);
-			tabBackground.Texture = uIMapper2?.GetImage(DataUtils.ImageSize.Small) ?? UITexture.White;
-			tabSummary.Text = uIMapper2?.Title ?? Utils.TextUtils.ErrorText($"Missing UIMapper for value '{staticString}'");
+			StaticString stateUIMapperName = uIMapper.StatesUIMapperPrefix + currentValue;
+			UIMapper stateUIMapper = Utils.DataUtils.GetUIMapper(stateUIMapperName);
+			tabBackground.Texture = stateUIMapper?.GetImage(DataUtils.ImageSize.Small) ?? UITexture.White;
+			tabSummary.Text = stateUIMapper?.Title ?? Utils.TextUtils.ErrorText($"Missing UIMapper for value '{stateUIMapperName}'");
 		}
 
 		private void RefreshGameDifficultyTab(UIImage tabBackground, UILabel tabSummary, StaticString optionsGroupName)
 		{
 			RefreshLeftTab(tabBackground, tabSummary, optionsGroupName);
-			bool flag = false;
+			bool isPeacefulMode = false;
 			// This reads the session from sessionService rather than the cached session field. The
 			// label appears only when the value is exactly "True".
 			if (sessionService.Session.Metadata.TryGetMetadata("GameOption_PeacefulMode", out string metadata))
 			{
-				flag = metadata == "True";
+				isPeacefulMode = metadata == "True";
 			}
-			difficultyTabPeacefulModeEnabledLabel.UITransform.VisibleSelf = flag;
+			difficultyTabPeacefulModeEnabledLabel.UITransform.VisibleSelf = isPeacefulMode;
 		}
 
 		private void RefreshReadyCount()
 		{
-			int num = 0;
-			int num2 = 0;
+			int humanCount = 0;
+			int readyCount = 0;
 			foreach (SessionSlot slot in session.Slots)
 			{
 				if (slot.IsHuman)
 				{
-					num++;
+					humanCount++;
 					if (slot.IsReady)
 					{
-						num2++;
+						readyCount++;
 					}
 				}
 			}
@@ -711,12 +710,12 @@ namespace Cyrotor.Mercury.UI
 			// same "ready/humans" figure, for example 2 of 3 humans ready gives 2 and 3.
 			if (competitorsReadySummaryLabel.UITransform.VisibleSelf)
 			{
-				competitorsReadySummaryLabel.Text = Utils.TextUtils.Localize("%NewGameCompetitorsReadyCountFormat", num2, num);
+				competitorsReadySummaryLabel.Text = Utils.TextUtils.Localize("%NewGameCompetitorsReadyCountFormat", readyCount, humanCount);
 			}
 			statusGroup.UITransform.VisibleSelf = session.IsMultiplayerGame;
 			if (statusGroup.UITransform.VisibleSelf)
 			{
-				playersReadinessLabel.Text = Utils.TextUtils.Localize("%NewGameCompetitorsReadyCountFormat", num2, num);
+				playersReadinessLabel.Text = Utils.TextUtils.Localize("%NewGameCompetitorsReadyCountFormat", readyCount, humanCount);
 				// The text switches to "starting" only once the session sets "AllReady". The local
 				// count alone never triggers it.
 				waitingOrStartingLabel.Text = (metadata ? "%NewGameStartingTitle" : "%NewGameWaitingTitle");
@@ -801,15 +800,15 @@ namespace Cyrotor.Mercury.UI
 				// The reason is appended to the key after a "+", for example
 				// "%MemberKickReasonTitle+" followed by the reason name. That key is used only
 				// when it localizes to a non-empty string; otherwise the generic text is kept.
-				string text = title + "+" + memberKickReason;
-				if (!string.IsNullOrEmpty(service.Localize(text, string.Empty)))
+				string titleKey = title + "+" + memberKickReason;
+				if (!string.IsNullOrEmpty(service.Localize(titleKey, string.Empty)))
 				{
-					title = text;
+					title = titleKey;
 				}
-				string text2 = description + "+" + memberKickReason;
-				if (!string.IsNullOrEmpty(service.Localize(text2, string.Empty)))
+				string descriptionKey = description + "+" + memberKickReason;
+				if (!string.IsNullOrEmpty(service.Localize(descriptionKey, string.Empty)))
 				{
-					description = text2;
+					description = descriptionKey;
 				}
 			}
 			MessageModalWindow.ShowMessage(new MessageModalWindow.Message
@@ -909,14 +908,14 @@ namespace Cyrotor.Mercury.UI
 		private void LeftTabToggle_Switch(IUIToggle optionTabToggle, bool state)
 		{
 			int length = leftTabToggles.Length;
-			for (int num = 0; num < length; num++)
+			for (int toggleIndex = 0; toggleIndex < length; toggleIndex++)
 			{
-				bool flag = leftTabToggles[num] == optionTabToggle;
-				leftTabToggles[num].State = flag;
+				bool isSelected = leftTabToggles[toggleIndex] == optionTabToggle;
+				leftTabToggles[toggleIndex].State = isSelected;
 				// Passing a null toggle matches no entry, so every tab is switched off and every
 				// center panel is hidden. OnBeginShow and OnEndHide rely on this to reset the
 				// screen.
-				centerPanels[num].UpdateVisibility(flag, !flag);
+				centerPanels[toggleIndex].UpdateVisibility(isSelected, !isSelected);
 			}
 			this.CenterPanelSwitch?.Invoke();
 		}

@@ -81,11 +81,11 @@ namespace Cyrotor.Mercury.UI
 		private void RefreshActivationMechanism()
 		{
 			MapValidationFailureFlags failureFlags = TerrainSaveDescriptor.FailureFlags;
-			bool flag = failureFlags == MapValidationFailureFlags.None && TerrainSaveDescriptor.EmpiresCount >= 2 && TerrainSaveDescriptor.EmpiresCount <= 10;
+			bool isActivable = failureFlags == MapValidationFailureFlags.None && TerrainSaveDescriptor.EmpiresCount >= 2 && TerrainSaveDescriptor.EmpiresCount <= 10;
 			// Tags are cleared before being re-added, so a stale Activated or Activable tag never
 			// remains.
 			styleTagsListeners.ClearTags();
-			if (flag)
+			if (isActivable)
 			{
 				styleTagsListeners.AddTag(ActivableTag);
 			}
@@ -94,10 +94,10 @@ namespace Cyrotor.Mercury.UI
 				styleTagsListeners.AddTag(ActivatedTag);
 			}
 			styleTagsListeners.ApplyTags();
-			activateToggle.UITransform.InteractiveSelf = flag;
+			activateToggle.UITransform.InteractiveSelf = isActivable;
 			// An activated row whose map is invalid still gets the Activated tag but shows the
 			// toggle off.
-			activateToggle.State = flag && isActivated;
+			activateToggle.State = isActivable && isActivated;
 		}
 
 		private void ActivateToggle_Switch(IUIToggle source, bool state)

@@ -47,12 +47,12 @@ namespace Cyrotor.Mercury.UI
         {
             // One toggle per ping content; index i is bound to (PingContent)i, so GetItem relies
             // on this order and count matching the enum values below Max_None.
-            int num = 3;
-            pingTogglesContainer.ReserveChildren(num, pingToggleItemSample.transform, "Item");
+            int pingContentCount = 3;
+            pingTogglesContainer.ReserveChildren(pingContentCount, pingToggleItemSample.transform, "Item");
             // Assumes the container's children are exactly the reserved items in order; an extra
             // item child would shift the content-to-item mapping.
             pingItemPerContent = pingTogglesContainer.GetComponentsInChildren<MenuBanner_PingItem>();
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < pingContentCount; i++)
             {
                 pingItemPerContent[i].Bind((PingContent)i, this);
                 pingItemPerContent[i].Switch += PingItem_Switch;
@@ -65,8 +65,8 @@ namespace Cyrotor.Mercury.UI
             modalButtonsData = null;
             // Tolerates PreUnload without PostLoad (array still null); only bound items are
             // unsubscribed so Switch is never removed twice.
-            int num = pingItemPerContent?.Length ?? 0;
-            for (int i = 0; i < num; i++)
+            int itemCount = pingItemPerContent?.Length ?? 0;
+            for (int i = 0; i < itemCount; i++)
             {
                 if (pingItemPerContent[i].IsBound)
                 {
@@ -120,12 +120,12 @@ namespace Cyrotor.Mercury.UI
         {
             // One modal button per PingTargetFilter value, built once and reused for every ping
             // content.
-            PingTargetFilter[] array = Enum.GetValues(typeof(PingTargetFilter)) as PingTargetFilter[];
-            int num = array.Length;
-            Array.Resize(ref modalButtonsData, num);
-            for (int i = 0; i < num; i++)
+            PingTargetFilter[] filters = Enum.GetValues(typeof(PingTargetFilter)) as PingTargetFilter[];
+            int filterCount = filters.Length;
+            Array.Resize(ref modalButtonsData, filterCount);
+            for (int i = 0; i < filterCount; i++)
             {
-                var filter = array[i];
+                var filter = filters[i];
                 var uIMapper = DataUtils.EnumUIMappers.GetEnumUIMapper(filter);
                 var text = TextUtils.StartLocalize("%PingPlacementModalWindowButtonDescription", 1).AddParam(uIMapper?.Description ?? TextUtils.ErrorText($"Missing UIMapper for enum {filter.GetType().Name}.{filter}")).Translate();
                 modalButtonsData[i] = new MessageBoxButton.Data(uIMapper?.Title ?? TextUtils.ErrorText($"{filter}"),
@@ -151,8 +151,8 @@ namespace Cyrotor.Mercury.UI
                 return;
             }
             lastSnapshotFrame = data.Pings.Frame;
-            int num = 3;
-            for (int i = 0; i < num; i++)
+            int pingContentCount = 3;
+            for (int i = 0; i < pingContentCount; i++)
             {
                 MenuBanner_PingItem menuBanner_PingItem = pingItemPerContent[i];
                 menuBanner_PingItem.LocalEmpirePingTileIndex = -1;
@@ -185,8 +185,8 @@ namespace Cyrotor.Mercury.UI
 
         private void RefreshTogglesStates()
         {
-            int num = 3;
-            for (int i = 0; i < num; i++)
+            int pingContentCount = 3;
+            for (int i = 0; i < pingContentCount; i++)
             {
                 pingItemPerContent[i].Refresh(selectedPingContent);
             }

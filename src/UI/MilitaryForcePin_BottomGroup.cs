@@ -46,34 +46,34 @@ namespace Cyrotor.Mercury.UI
 
 		public void Refresh(ref TInfo armyInfo)
 		{
-			int num = 0;
+			int requestedCount = 0;
 			// Values past the cap are forced hidden, so earlier enum values win a slot and later
 			// ones are dropped with a warning.
-			int num2 = itemPerType.Length;
-			for (int i = 0; i < num2; i++)
+			int itemCount = itemPerType.Length;
+			for (int i = 0; i < itemCount; i++)
 			{
-				TEnum val = allEnumValues[i];
+				TEnum enumValue = allEnumValues[i];
 				MilitaryForcePin_PustuleItem militaryForcePin_PustuleItem = itemPerType[i];
-				bool flag = client.ShouldShowPustule(ref armyInfo, val);
-				if (flag)
+				bool shouldShow = client.ShouldShowPustule(ref armyInfo, enumValue);
+				if (shouldShow)
 				{
-					num++;
+					requestedCount++;
 					// The counter keeps counting hidden requests, so with a cap of 4 the fifth and
 					// every later requested value is refused.
-					if ((float)num > maximumNumberOfPustule)
+					if ((float)requestedCount > maximumNumberOfPustule)
 					{
-						Diagnostics.LogWarning($"Trying to show new {val} pustule but the maximum number of pustule shown is reached for {((UnityEngine.Object)base.gameObject).name}");
-						flag = false;
+						Diagnostics.LogWarning($"Trying to show new {enumValue} pustule but the maximum number of pustule shown is reached for {((UnityEngine.Object)base.gameObject).name}");
+						shouldShow = false;
 					}
 				}
-				if (flag)
+				if (shouldShow)
 				{
 					// An item already shown for this value is kept as is, so it is not re-bound or
 					// re-animated each refresh.
 					if ((UnityEngine.Object)militaryForcePin_PustuleItem == (UnityEngine.Object)null)
 					{
 						militaryForcePin_PustuleItem = client.GetOrCreatePustule();
-						militaryForcePin_PustuleItem.Bind(val);
+						militaryForcePin_PustuleItem.Bind(enumValue);
 						militaryForcePin_PustuleItem.Show(instant: false);
 						itemPerType[i] = militaryForcePin_PustuleItem;
 					}
@@ -92,8 +92,8 @@ namespace Cyrotor.Mercury.UI
 
 		public void Clear()
 		{
-			int num = itemPerType.Length;
-			for (int i = 0; i < num; i++)
+			int itemCount = itemPerType.Length;
+			for (int i = 0; i < itemCount; i++)
 			{
 				MilitaryForcePin_PustuleItem militaryForcePin_PustuleItem = itemPerType[i];
 				if ((UnityEngine.Object)militaryForcePin_PustuleItem != (UnityEngine.Object)null)
@@ -105,7 +105,7 @@ namespace Cyrotor.Mercury.UI
 			}
 			// Every slot is emptied so the next Refresh creates fresh items instead of touching
 			// released ones.
-			Array.Clear(itemPerType, 0, num);
+			Array.Clear(itemPerType, 0, itemCount);
 		}
 	}
 }

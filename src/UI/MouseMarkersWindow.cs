@@ -343,15 +343,15 @@ namespace Cyrotor.Mercury.UI
             uITransform.LeftAnchor = uITransform.LeftAnchor.SetAttach(attach: false);
             Vector2 mousePosition = UIInteractivityManager.Instance.GetMousePosition();
             Vector2 widthHeight = uITransform.WidthHeight;
-            Vector2 widthHeight2 = base.UITransform.WidthHeight;
-            Vector2 vector = mousePosition + defaultBoxOffset;
+            Vector2 windowWidthHeight = base.UITransform.WidthHeight;
+            Vector2 boxPosition = mousePosition + defaultBoxOffset;
             // The upper clamp comes before the lower one, so a box larger than the window ends at
             // 0 rather than at a negative position.
-            vector.x = Mathf.Min(vector.x, widthHeight2.x - widthHeight.x);
-            vector.x = Mathf.Max(vector.x, 0f);
-            vector.y = Mathf.Min(vector.y, widthHeight2.y - widthHeight.y);
-            vector.y = Mathf.Max(vector.y, 0f);
-            return vector + new Vector2(uITransform.LeftAnchor.Offset, 0f);
+            boxPosition.x = Mathf.Min(boxPosition.x, windowWidthHeight.x - widthHeight.x);
+            boxPosition.x = Mathf.Max(boxPosition.x, 0f);
+            boxPosition.y = Mathf.Min(boxPosition.y, windowWidthHeight.y - widthHeight.y);
+            boxPosition.y = Mathf.Max(boxPosition.y, 0f);
+            return boxPosition + new Vector2(uITransform.LeftAnchor.Offset, 0f);
         }
     }
 

@@ -162,14 +162,14 @@ namespace Cyrotor.Mercury.UI
             this.invalidUnlockedTrophyCount = 0;
             // Stays at -1 if every trophy is validated. In that case the whole list counts as
             // unlocked.
-            int num = -1;
+            int firstLockedIndex = -1;
             int length = this.sortedTrophyInfos.Length;
             for (int i = 0; i < length; i++)
             {
                 ref TrophyInfo ptr = ref this.sortedTrophyInfos.Data[i];
                 if (!ptr.HasBeenValidated)
                 {
-                    num = i;
+                    firstLockedIndex = i;
                     break;
                 }
                 // In a public build, flagged unlocked trophies are counted so they can be skipped.
@@ -179,7 +179,7 @@ namespace Cyrotor.Mercury.UI
                     this.invalidUnlockedTrophyCount++;
                 }
             }
-            this.unlockedTrophyCount = ((num >= 0) ? num : length);
+            this.unlockedTrophyCount = ((firstLockedIndex >= 0) ? firstLockedIndex : length);
             if (this.TrophyDataUpdated != null)
             {
                 this.TrophyDataUpdated();
@@ -229,22 +229,22 @@ namespace Cyrotor.Mercury.UI
         private void RefreshTrophies()
         {
             this.trophyGroupIsDirty = false;
-            int num = 0;
-            int num2 = 0;
+            int unlockedCount = 0;
+            int lockedCount = 0;
             int length = this.sortedTrophyInfos.Length;
             for (int i = 0; i < length; i++)
             {
                 ref TrophyInfo ptr = ref this.sortedTrophyInfos.Data[i];
                 if (!this.isPublicBuild || ptr.FailureFlags == TrophyFailureFlags.None)
                 {
-                    this.BindAndRefreshTrophyIfNecessary(ref ptr, ref num, ref num2);
+                    this.BindAndRefreshTrophyIfNecessary(ref ptr, ref unlockedCount, ref lockedCount);
                 }
             }
             // Everything at or after this index is left over from the previous refresh. Moved
             // items left null entries there, so nulls are skipped before release.
-            int num3 = num + num2;
+            int usedItemCount = unlockedCount + lockedCount;
             int count = this.allTrophyItems.Count;
-            for (int j = num3; j < count; j++)
+            for (int j = usedItemCount; j < count; j++)
             {
                 ProfileAchievementsPanel_TrophyItem profileAchievementsPanel_TrophyItem = this.allTrophyItems.Data[j];
                 if (profileAchievementsPanel_TrophyItem != null)
@@ -253,14 +253,14 @@ namespace Cyrotor.Mercury.UI
                     this.trophyItemPool.ReleaseItem(profileAchievementsPanel_TrophyItem);
                 }
             }
-            int num4 = count - num3;
-            if (num4 > 0)
+            int staleItemCount = count - usedItemCount;
+            if (staleItemCount > 0)
             {
-                this.allTrophyItems.RemoveRange(num3, num4);
+                this.allTrophyItems.RemoveRange(usedItemCount, staleItemCount);
             }
             // Each placeholder appears only when its group is empty.
-            this.trophiesLockedNoTrophies.VisibleSelf = (num2 == 0);
-            this.trophiesUnlockedNoTrophies.VisibleSelf = (num == 0);
+            this.trophiesLockedNoTrophies.VisibleSelf = (lockedCount == 0);
+            this.trophiesUnlockedNoTrophies.VisibleSelf = (unlockedCount == 0);
             this.trophiesMostRecentGroup.VisibleSelf = this.RefreshRecentTrophiesIfAny(this.trophiesMostRecentItems);
         }
 
@@ -268,15 +268,15 @@ namespace Cyrotor.Mercury.UI
         {
             // The next output slot. Items before it already hold this refresh's trophies, so the
             // search for an existing item starts here.
-            int num = unlockedCount + lockedCount;
+            int outputIndex = unlockedCount + lockedCount;
             ProfileAchievementsPanel_TrophyItem profileAchievementsPanel_TrophyItem = null;
-            int num2 = this.IndexOfTrophy(info.TrophyName, num);
-            if (num2 >= 0)
+            int existingIndex = this.IndexOfTrophy(info.TrophyName, outputIndex);
+            if (existingIndex >= 0)
             {
-                profileAchievementsPanel_TrophyItem = this.allTrophyItems.Data[num2];
+                profileAchievementsPanel_TrophyItem = this.allTrophyItems.Data[existingIndex];
                 // Nulls the old slot so the item is not found again or released later. The Insert
                 // then shifts that null slot one place further back.
-                this.allTrophyItems.Data[num2] = null;
+                this.allTrophyItems.Data[existingIndex] = null;
             }
             else
             {
@@ -285,7 +285,7 @@ namespace Cyrotor.Mercury.UI
                 profileAchievementsPanel_TrophyItem = this.trophyItemPool.GetOrCreateItem(false);
                 profileAchievementsPanel_TrophyItem.Rebind(ref info, this.personaDatabaseService);
             }
-            this.allTrophyItems.Insert(num, profileAchievementsPanel_TrophyItem);
+            this.allTrophyItems.Insert(outputIndex, profileAchievementsPanel_TrophyItem);
             profileAchievementsPanel_TrophyItem.RefreshCompletion(ref info);
             if (info.HasBeenValidated)
             {
@@ -318,17 +318,17 @@ namespace Cyrotor.Mercury.UI
             // Negated so that validated (unlocked) trophies sort before locked ones.
             // UpdateTrophyData relies on this, since it treats the first unvalidated entry as the
             // end of the unlocked block.
-            int num = -lhs.HasBeenValidated.CompareTo(rhs.HasBeenValidated);
-            if (num != 0)
+            int comparison = -lhs.HasBeenValidated.CompareTo(rhs.HasBeenValidated);
+            if (comparison != 0)
             {
-                return num;
+                return comparison;
             }
             // Within each unlocked/locked group, entries with higher FailureFlags values come
             // first. Entries with no failure flags therefore end the group.
-            num = -lhs.FailureFlags.CompareTo(rhs.FailureFlags);
-            if (num != 0)
+            comparison = -lhs.FailureFlags.CompareTo(rhs.FailureFlags);
+            if (comparison != 0)
             {
-                return num;
+                return comparison;
             }
             // Progress ratio decides the order only when at least one side has progress. Two
             // zero-progress trophies fall straight through to the name order. For example, 30/40 =
@@ -337,12 +337,12 @@ namespace Cyrotor.Mercury.UI
             {
                 // A threshold of zero or below counts as 0.0 progress, which avoids dividing by
                 // zero.
-                double num2 = (lhs.Threshold > 0.0) ? (lhs.CurrentValue / lhs.Threshold) : 0.0;
-                double num3 = (rhs.Threshold > 0.0) ? (rhs.CurrentValue / rhs.Threshold) : 0.0;
-                num = -num2.CompareTo(num3);
-                if (num != 0)
+                double lhsProgress = (lhs.Threshold > 0.0) ? (lhs.CurrentValue / lhs.Threshold) : 0.0;
+                double rhsProgress = (rhs.Threshold > 0.0) ? (rhs.CurrentValue / rhs.Threshold) : 0.0;
+                comparison = -lhsProgress.CompareTo(rhsProgress);
+                if (comparison != 0)
                 {
-                    return num;
+                    return comparison;
                 }
             }
             // The name is the final tie-break, so trophies with equal progress keep a stable order
@@ -365,12 +365,12 @@ namespace Cyrotor.Mercury.UI
             // The toggle that switched becomes the only active tab, whether the state passed in is
             // true or false. achievementTabContents must be at least as long as the toggles array.
             this.currentTabIndex = Array.IndexOf<IUIToggle>(this.achievementTabToggles, toggle);
-            int num = this.achievementTabToggles.Length;
-            for (int i = 0; i < num; i++)
+            int toggleCount = this.achievementTabToggles.Length;
+            for (int i = 0; i < toggleCount; i++)
             {
-                bool flag = i == this.currentTabIndex;
-                this.achievementTabToggles[i].State = flag;
-                this.achievementTabContents[i].UpdateVisibility(flag, false);
+                bool isCurrentTab = i == this.currentTabIndex;
+                this.achievementTabToggles[i].State = isCurrentTab;
+                this.achievementTabContents[i].UpdateVisibility(isCurrentTab, false);
             }
         }
 
@@ -386,10 +386,10 @@ namespace Cyrotor.Mercury.UI
             float topMargin = this.trophiesScrollView.TopMargin;
             // The lowest allowed content Y, where the bottom edge of the content meets the bottom
             // margin.
-            float num = this.trophiesScrollView.UITransform.Height - height - this.trophiesScrollView.BottomMargin;
+            float minContentY = this.trophiesScrollView.UITransform.Height - height - this.trophiesScrollView.BottomMargin;
             // The target offset brings the unlocked-group anchor up to the top margin. It is
             // clamped so the scroll never overshoots either end.
-            float max = Mathf.Clamp(-(this.trophiesGoToUnlockedTarget.GlobalPosition.y - this.trophiesScrollView.Content.GlobalPosition.y) + this.trophiesScrollView.TopMargin, num, topMargin);
+            float max = Mathf.Clamp(-(this.trophiesGoToUnlockedTarget.GlobalPosition.y - this.trophiesScrollView.Content.GlobalPosition.y) + this.trophiesScrollView.TopMargin, minContentY, topMargin);
             // Animates from the current content Y, so the scroll starts where the view is now.
             this.trophiesScrollViewAnimatorHeight.Min = this.trophiesScrollView.Content.Y;
             this.trophiesScrollViewAnimatorHeight.Max = max;

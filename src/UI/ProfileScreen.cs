@@ -138,8 +138,8 @@ namespace Cyrotor.Mercury.UI
       profileScreen.allProfilePanelToggles[1] = (IUIToggle) profileScreen.avatarPanelToggle;
       profileScreen.allProfilePanelToggles[2] = (IUIToggle) profileScreen.personaPanelToggle;
       profileScreen.allProfilePanelToggles[3] = (IUIToggle) profileScreen.achievementsPanelToggle;
-      int num = profileScreen.allProfilePanelToggles != null ? profileScreen.allProfilePanelToggles.Length : 0;
-      for (int index = 0; index < num; ++index)
+      int toggleCount = profileScreen.allProfilePanelToggles != null ? profileScreen.allProfilePanelToggles.Length : 0;
+      for (int index = 0; index < toggleCount; ++index)
       {
         IUIToggle allProfilePanelToggle = profileScreen.allProfilePanelToggles[index];
         if (allProfilePanelToggle != null)
@@ -285,30 +285,30 @@ namespace Cyrotor.Mercury.UI
     /// </summary>
     private void SetMode(ProfileScreenMode newMode)
     {
-      int index1 = (int) newMode;
-      int? length1 = this.allProfilePanelToggles?.Length;
-      int num1;
-      if (length1.HasValue)
+      int modeIndex = (int) newMode;
+      int? toggleLength = this.allProfilePanelToggles?.Length;
+      int count;
+      if (toggleLength.HasValue)
       {
-        num1 = length1.Value;
-        for (int index2 = 0; index2 < num1; ++index2)
+        count = toggleLength.Value;
+        for (int toggleIndex = 0; toggleIndex < count; ++toggleIndex)
         {
-          IUIToggle profilePanelToggle = this.allProfilePanelToggles[index2];
+          IUIToggle profilePanelToggle = this.allProfilePanelToggles[toggleIndex];
           if (profilePanelToggle != null)
-            profilePanelToggle.State = index2 == index1;
+            profilePanelToggle.State = toggleIndex == modeIndex;
         }
       }
-      int? length2 = this.allProfilePanels?.Length;
-      if (length2.HasValue)
+      int? panelLength = this.allProfilePanels?.Length;
+      if (panelLength.HasValue)
       {
-        num1 = length2.Value;
-        for (int index3 = 0; index3 < num1; ++index3)
-          this.allProfilePanels[index3]?.UpdateVisibility(index3 == index1);
+        count = panelLength.Value;
+        for (int panelIndex = 0; panelIndex < count; ++panelIndex)
+          this.allProfilePanels[panelIndex]?.UpdateVisibility(panelIndex == modeIndex);
       }
       PersonaSheet.SheetMode personaSheetMode;
-      bool flag = this.ShouldShowPersonaSheet(newMode, out personaSheetMode);
-      this.personaSheet.UpdateVisibility(flag);
-      if (flag)
+      bool showPersonaSheet = this.ShouldShowPersonaSheet(newMode, out personaSheetMode);
+      this.personaSheet.UpdateVisibility(showPersonaSheet);
+      if (showPersonaSheet)
         this.personaSheet.SetMode(personaSheetMode);
       this.currentMode = newMode;
     }

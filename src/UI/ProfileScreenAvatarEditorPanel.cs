@@ -1193,7 +1193,7 @@ namespace Cyrotor.Mercury.UI
             this.ChangeTab(this.selectedTabIndex, false);
         }
 
-        private void ShuffleButton_LeftClick(IUIButton obj)
+        private void ShuffleButton_LeftClick(IUIButton button)
         {
             RandomizeAvatarItems(true);
             this.hasChanged = true;
@@ -1242,12 +1242,12 @@ namespace Cyrotor.Mercury.UI
             ChangeTab(-1);
         }
 
-        private void ConnectToG2GButton_LeftClick(IUIButton obj)
+        private void ConnectToG2GButton_LeftClick(IUIButton button)
         {
             WindowsUtils.ShowWindow<G2GConnectionScreen>();
         }
 
-        private void DebugDisconnectButton_LeftClick(IUIButton obj)
+        private void DebugDisconnectButton_LeftClick(IUIButton button)
         {
             this.playerProfileService.Disconnect();
             base.Dirtyfy();

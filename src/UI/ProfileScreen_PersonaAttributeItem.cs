@@ -40,18 +40,18 @@ namespace Cyrotor.Mercury.UI
         public void Bind(StaticString uiMapperName, int quality)
         {
             UIMapper uimapper = Utils.DataUtils.GetUIMapper(uiMapperName);
-            string text = ((uimapper != null) ? uimapper.Title : null) ?? Utils.TextUtils.ErrorText(uiMapperName.ToString());
-            string text2 = (uimapper != null) ? Utils.TextUtils.Localize(uimapper.Description, false) : Utils.TextUtils.ErrorText("Missing UIMapper");
+            string title = ((uimapper != null) ? uimapper.Title : null) ?? Utils.TextUtils.ErrorText(uiMapperName.ToString());
+            string descriptionText = (uimapper != null) ? Utils.TextUtils.Localize(uimapper.Description, false) : Utils.TextUtils.ErrorText("Missing UIMapper");
             this.picto.Texture = (uimapper != null) ? uimapper.GetImage(DataUtils.ImageSize.Picto) : UITexture.None;
             // The picture is shown only when a texture resolved, so a missing mapper hides it.
             this.picto.UITransform.VisibleSelf = this.picto.TextureRef.IsDefined;
-            this.tooltipTarget.Title = text;
+            this.tooltipTarget.Title = title;
             this.tooltipTarget.DebugInfo = uiMapperName.ToString();
             // Quality line, using "+ {0} PTS" when the key has no translation; for example a
             // quality of 3 gives "+ 3 PTS".
-            string text3 = Utils.TextUtils.StartLocalize("%PersonaMenu_BiasCardQuality", 1).AddParam(quality.ToString(), (float)quality, true).Translate("+ {0} PTS");
+            string qualityLine = Utils.TextUtils.StartLocalize("%PersonaMenu_BiasCardQuality", 1).AddParam(quality.ToString(), (float)quality, true).Translate("+ {0} PTS");
             // Two newlines keep a blank line between the description and the cost.
-            this.tooltipTarget.Description = text2 + "\n\n" + text3;
+            this.tooltipTarget.Description = descriptionText + "\n\n" + qualityLine;
         }
 
         public void Bind(AvailableBias availableBias)

@@ -71,33 +71,33 @@ namespace Cyrotor.Mercury.UI.Helpers
 		/// </summary>
 		public static Vector3 ComputePawnsPinPosition(PresentationUnitHolder presentationUnitHolder)
 		{
-			Vector3 val = Vector3.zero;
+			Vector3 positionSum = Vector3.zero;
 			if (presentationUnitHolder == null || presentationUnitHolder.PresentationUnit == null)
 			{
-				return val;
+				return positionSum;
 			}
 			PresentationUnit presentationUnit = presentationUnitHolder.PresentationUnit;
-			float num = 0f;
+			float maxHeight = 0f;
 			int count = presentationUnit.Pawns.Count;
 			for (int i = 0; i < count; i++)
 			{
-				PresentationPawn val2 = presentationUnit.Pawns[i];
-				Transform transform = val2.Transform;
-				val += transform.position;
-				PresentationSubPawn mainSubPawn = val2.MainSubPawn;
+				PresentationPawn pawn = presentationUnit.Pawns[i];
+				Transform transform = pawn.Transform;
+				positionSum += transform.position;
+				PresentationSubPawn mainSubPawn = pawn.MainSubPawn;
 				if (!((Object)mainSubPawn == (Object)null) && !((Object)mainSubPawn.PresentationPawnDefinition == (Object)null))
 				{
 					// Example: a pawn at y 2 with max height 1.5 gives 3.5. The starting height of
 					// 0 means pawns lying wholly below 0 still yield 0.
-					float num2 = ((Component)val2).transform.position.y + mainSubPawn.PresentationPawnDefinition.MaxHeight;
-					if (num2 > num)
+					float pawnTop = ((Component)pawn).transform.position.y + mainSubPawn.PresentationPawnDefinition.MaxHeight;
+					if (pawnTop > maxHeight)
 					{
-						num = num2;
+						maxHeight = pawnTop;
 					}
 				}
 			}
-			Vector3 result = val / count;
-			result.y = num;
+			Vector3 result = positionSum / count;
+			result.y = maxHeight;
 			return result;
 		}
 
@@ -147,52 +147,52 @@ namespace Cyrotor.Mercury.UI.Helpers
 		{
 			Vector2 standardizedWidthHeight = UIHierarchyManager.Instance.StandardizedWidthHeight;
 			// Example: margin 40 at percent 0.25 reserves 30.
-			float num = topAnchor.Margin - topAnchor.Margin * topAnchor.Percent;
-			float num2 = bottomAnchor.Margin - bottomAnchor.Margin * bottomAnchor.Percent;
-			return standardizedWidthHeight.y - (num + topAnchor.Offset + bottomAnchor.Offset + num2);
+			float topReserved = topAnchor.Margin - topAnchor.Margin * topAnchor.Percent;
+			float bottomReserved = bottomAnchor.Margin - bottomAnchor.Margin * bottomAnchor.Percent;
+			return standardizedWidthHeight.y - (topReserved + topAnchor.Offset + bottomAnchor.Offset + bottomReserved);
 		}
 
 		public static void EnsureItemsVisibilityWithScrollview(UIScrollView scrollview, UITransform item)
 		{
 			UITransform content = scrollview.Content;
 			UITransform viewport = scrollview.Viewport;
-			// Content Top is negative when scrolled down. num is the lowest item Top that is fully
-			// visible at the top edge; num2 is the highest Top whose bottom still fits the
+			// Content Top is negative when scrolled down. minVisibleTop is the lowest item Top that is fully
+			// visible at the top edge; maxVisibleTop is the highest Top whose bottom still fits the
 			// viewport.
-			float num = 0f - content.Top;
-			float num2 = viewport.Height - content.Top - item.Height;
-			float num3 = item.UITransform.Top;
-			float num4 = content.Top;
-			if (num > num3)
+			float minVisibleTop = 0f - content.Top;
+			float maxVisibleTop = viewport.Height - content.Top - item.Height;
+			float itemTop = item.UITransform.Top;
+			float contentTop = content.Top;
+			if (minVisibleTop > itemTop)
 			{
-				num4 += (num - num3);
+				contentTop += (minVisibleTop - itemTop);
 			}
 			// When an item is taller than the viewport both checks can apply, and the bottom
 			// adjustment is applied last.
-			if (num2 < num3)
+			if (maxVisibleTop < itemTop)
 			{
-				num4 -= (num3 - num2);
+				contentTop -= (itemTop - maxVisibleTop);
 			}
-			content.Top = num4;
+			content.Top = contentTop;
 		}
 
 		public static Rect Get2DBoundingBoxFromWorldPosition(WorldPosition worldPosition, Camera camera)
 		{
-			Vector3 val = worldPosition.ToVector3(true);
+			Vector3 tilePosition = worldPosition.ToVector3(true);
 			// Underwater tiles are raised to ocean level so the box matches the drawn sea surface.
-			val.y = Mathf.Max(val.y, TerrainHexagonMath.OceanElevation);
-			Vector2 corner2DPosition = GetCorner2DPosition(ref val, (Corner)3, camera);
-			Vector2 corner2DPosition2 = GetCorner2DPosition(ref val, (Corner)2, camera);
-			Vector2 corner2DPosition3 = GetCorner2DPosition(ref val, (Corner)1, camera);
-			Vector2 corner2DPosition4 = GetCorner2DPosition(ref val, 0, camera);
-			Vector2 corner2DPosition5 = GetCorner2DPosition(ref val, (Corner)5, camera);
-			Vector2 corner2DPosition6 = GetCorner2DPosition(ref val, (Corner)4, camera);
-			float num = Mathf.Min(new float[2]
+			tilePosition.y = Mathf.Max(tilePosition.y, TerrainHexagonMath.OceanElevation);
+			Vector2 corner2DPosition = GetCorner2DPosition(ref tilePosition, (Corner)3, camera);
+			Vector2 corner2DPosition2 = GetCorner2DPosition(ref tilePosition, (Corner)2, camera);
+			Vector2 corner2DPosition3 = GetCorner2DPosition(ref tilePosition, (Corner)1, camera);
+			Vector2 corner2DPosition4 = GetCorner2DPosition(ref tilePosition, 0, camera);
+			Vector2 corner2DPosition5 = GetCorner2DPosition(ref tilePosition, (Corner)5, camera);
+			Vector2 corner2DPosition6 = GetCorner2DPosition(ref tilePosition, (Corner)4, camera);
+			float left = Mathf.Min(new float[2]
 			{
 				corner2DPosition3.x,
 				corner2DPosition4.x
 			});
-			float num2 = Mathf.Max(new float[2]
+			float right = Mathf.Max(new float[2]
 			{
 				corner2DPosition.x,
 				corner2DPosition6.x
@@ -201,7 +201,7 @@ namespace Cyrotor.Mercury.UI.Helpers
 			// hexagon with pointed top and bottom.
 			float y = corner2DPosition2.y;
 			float y2 = corner2DPosition5.y;
-			return new Rect(num, y, num2 - num, y2 - y);
+			return new Rect(left, y, right - left, y2 - y);
 		}
 
 		private static Vector2 GetCorner2DPosition(ref Vector3 centerGlobalPosition, Corner corner, Camera camera)
