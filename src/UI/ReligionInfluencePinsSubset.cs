@@ -110,7 +110,7 @@ public class ReligionInfluencePinsSubset : BeliefInfluencePinSubset
 
     protected override void Refresh()
     {
-        bool flag = false;
+        bool needsRefresh = false;
         int territoryIndex = Snapshots.ReligionCursorSnapshot.PresentationData.TerritoryIndex;
         if (lastTerritoryIndex != territoryIndex)
         {
@@ -128,23 +128,23 @@ public class ReligionInfluencePinsSubset : BeliefInfluencePinSubset
                 religionInfluencePinPanel.DetachIfNecessary(instant: false);
             }
             lastTerritoryIndex = territoryIndex;
-            flag = true;
+            needsRefresh = true;
         }
         // Dirtied every refresh so the panel picks up religion data changes with an unchanged
         // selection.
         religionInfluencePinPanel.Dirtyfy();
-        int frame = Snapshots.GameSnapshot.PresentationData.DioceseInfo.Frame;
-        if (lastDiocesesFrame != frame)
+        int diocesesFrame = Snapshots.GameSnapshot.PresentationData.DioceseInfo.Frame;
+        if (lastDiocesesFrame != diocesesFrame)
         {
-            lastDiocesesFrame = frame;
-            flag = true;
+            lastDiocesesFrame = diocesesFrame;
+            needsRefresh = true;
         }
-        int frame2 = Snapshots.GameSnapshot.PresentationData.ReligionInfo.Frame;
-        if (lastReligionsFrame != frame2)
+        int religionsFrame = Snapshots.GameSnapshot.PresentationData.ReligionInfo.Frame;
+        if (lastReligionsFrame != religionsFrame)
         {
-            lastReligionsFrame = frame2;
-            flag = true;
+            lastReligionsFrame = religionsFrame;
+            needsRefresh = true;
         }
-        SetPresentationInfo(Snapshots.ReligionCursorSnapshot.PresentationData.BeliefInfoPerTerritory, flag);
+        SetPresentationInfo(Snapshots.ReligionCursorSnapshot.PresentationData.BeliefInfoPerTerritory, needsRefresh);
     }
 }

@@ -75,10 +75,10 @@ namespace Cyrotor.Mercury.UI
 
 		public void RefreshStyleTag(StaticString additionalTag)
 		{
-			bool flag = tooltipTarget.ResourceDefinition is StrategicResourceDefinition;
+			bool isStrategic = tooltipTarget.ResourceDefinition is StrategicResourceDefinition;
 			styleTagListeners.ClearTags();
 			// The base tag is added without applying, so both tags reach ApplyTags together.
-			styleTagListeners.AddTag(flag ? StyleAdditionalTagsIdentifiers.Strategic : StyleAdditionalTagsIdentifiers.Luxury, instant: false, apply: false);
+			styleTagListeners.AddTag(isStrategic ? StyleAdditionalTagsIdentifiers.Strategic : StyleAdditionalTagsIdentifiers.Luxury, instant: false, apply: false);
 			if (!StaticString.IsNullOrEmpty(additionalTag))
 			{
 				styleTagListeners.AddTag(additionalTag, instant: true, apply: false);

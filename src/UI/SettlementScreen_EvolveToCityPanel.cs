@@ -97,51 +97,51 @@ namespace Cyrotor.Mercury.UI
 				return;
 			}
 			// A cleared failure bit means that resource is affordable.
-			bool flag = (reference.FailureFlags & FailureFlags.NotEnoughMoney) == 0;
-			bool flag2 = (reference.FailureFlags & FailureFlags.NotEnoughCultureStock) == 0;
-			bool flag3 = (reference.FailureFlags & FailureFlags.NotEnoughPopulation) == 0;
+			bool canAffordMoney = (reference.FailureFlags & FailureFlags.NotEnoughMoney) == 0;
+			bool canAffordCulture = (reference.FailureFlags & FailureFlags.NotEnoughCultureStock) == 0;
+			bool canAffordPopulation = (reference.FailureFlags & FailureFlags.NotEnoughPopulation) == 0;
 			// A zero cost hides its label; the cost group hides only when all three costs are
 			// zero.
-			bool flag4 = reference.MoneyCost > FixedPoint.Zero;
-			moneyCostLabel.UITransform.VisibleSelf = flag4;
-			if (flag4)
+			bool hasMoneyCost = reference.MoneyCost > FixedPoint.Zero;
+			moneyCostLabel.UITransform.VisibleSelf = hasMoneyCost;
+			if (hasMoneyCost)
 			{
-				string text = FormatUtils.FormatMoneyCost(reference.MoneyCost, true);
-				if (!flag)
+				string moneyCostText = FormatUtils.FormatMoneyCost(reference.MoneyCost, true);
+				if (!canAffordMoney)
 				{
-					text = FormatUtils.FormatAsUnaffordable(text);
+					moneyCostText = FormatUtils.FormatAsUnaffordable(moneyCostText);
 				}
-				moneyCostLabel.Text = text;
+				moneyCostLabel.Text = moneyCostText;
 			}
-			bool flag5 = reference.InfluenceCost > FixedPoint.Zero;
-			influenceCostLabel.UITransform.VisibleSelf = flag5;
-			if (flag5)
+			bool hasInfluenceCost = reference.InfluenceCost > FixedPoint.Zero;
+			influenceCostLabel.UITransform.VisibleSelf = hasInfluenceCost;
+			if (hasInfluenceCost)
 			{
-				string text2 = FormatUtils.FormatCultureCost(reference.InfluenceCost, true);
-				if (!flag2)
+				string influenceCostText = FormatUtils.FormatCultureCost(reference.InfluenceCost, true);
+				if (!canAffordCulture)
 				{
-					text2 = FormatUtils.FormatAsUnaffordable(text2);
+					influenceCostText = FormatUtils.FormatAsUnaffordable(influenceCostText);
 				}
-				influenceCostLabel.Text = text2;
+				influenceCostLabel.Text = influenceCostText;
 			}
-			bool flag6 = reference.PopulationCost > FixedPoint.Zero;
-			populationCostLabel.UITransform.VisibleSelf = flag6;
-			if (flag6)
+			bool hasPopulationCost = reference.PopulationCost > FixedPoint.Zero;
+			populationCostLabel.UITransform.VisibleSelf = hasPopulationCost;
+			if (hasPopulationCost)
 			{
 				// Population cost is negated so it reads as a loss, e.g. a cost of 2 is shown as
 				// -2.
-				string text3 = FormatUtils.FormatPopulationCost(-reference.PopulationCost, true);
-				if (!flag3)
+				string populationCostText = FormatUtils.FormatPopulationCost(-reference.PopulationCost, true);
+				if (!canAffordPopulation)
 				{
-					text3 = FormatUtils.FormatAsUnaffordable(text3);
+					populationCostText = FormatUtils.FormatAsUnaffordable(populationCostText);
 				}
-				populationCostLabel.Text = text3;
+				populationCostLabel.Text = populationCostText;
 			}
-			costsGroup.VisibleSelf = (flag4 || flag5 || flag6);
+			costsGroup.VisibleSelf = (hasMoneyCost || hasInfluenceCost || hasPopulationCost);
 			// The button blinks only while the local empire has at most one settlement and the
 			// action is valid, which covers the first outpost.
-			bool flag7 = Mercury.Interop.Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.SortedSettlementGUIDsLength <= 1 && reference.IsValid;
-			evolveToCityButton.Appendix<ActionItem_Blink>()?.Refresh(flag7);
+			bool shouldBlink = Mercury.Interop.Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.SortedSettlementGUIDsLength <= 1 && reference.IsValid;
+			evolveToCityButton.Appendix<ActionItem_Blink>()?.Refresh(shouldBlink);
 			// Each resource failure gets its formatted cost as a parameter, so the failure text
 			// can quote the amount needed.
 			IFailureWorker<FailureFlags> failureWorker = FailureUtils.GenerateFailures(reference.FailureFlags).AppendParam(FailureFlags.NotEnoughMoney, FormatUtils.FormatCost(reference.MoneyCost)).AppendParam(FailureFlags.NotEnoughCultureStock, FormatUtils.FormatCost(reference.InfluenceCost)).AppendParam(FailureFlags.NotEnoughPopulation, FormatUtils.FormatCost(reference.PopulationCost));
@@ -151,9 +151,9 @@ namespace Cyrotor.Mercury.UI
 			evolveToCityButton.UITransform.InteractiveSelf = reference.IsValid;
 			evolveToCityButton.TooltipTarget.MoneyInstantCost = reference.MoneyCost;
 			evolveToCityButton.TooltipTarget.CultureInstantCost = reference.InfluenceCost;
-			evolveToCityButton.TooltipTarget.CanAffordCultureCost = flag2;
+			evolveToCityButton.TooltipTarget.CanAffordCultureCost = canAffordCulture;
 			evolveToCityButton.TooltipTarget.PopulationInstantCost = reference.PopulationCost;
-			evolveToCityButton.TooltipTarget.CanAffordPopulationCost = flag3;
+			evolveToCityButton.TooltipTarget.CanAffordPopulationCost = canAffordPopulation;
 			evolveToCityButton.TooltipTarget.SettlementStartingPackageDefinition = Mercury.Interop.Snapshots.SettlementCursorSnapshot.PresentationData.BestStartingPackage;
 			// The shared builder is cleared first because it may still hold text from other
 			// callers.

@@ -111,8 +111,8 @@ namespace Cyrotor.Mercury.UI
 			ConfigIndexPerEffectType = new Dictionary<Type, int>();
 			ConfigIndexPerEffectType.Clear();
 			int i = 0;
-			int num = AllConfigs?.Length ?? 0;
-			while (i < num)
+			int configCount = AllConfigs?.Length ?? 0;
+			while (i < configCount)
 			{
 				ConfigIndexPerEffectType.Add(AllConfigs[i].SimulationEventEffectDefinitionType, i);
 				i++;

@@ -266,10 +266,10 @@ namespace Cyrotor.Mercury.UI
 			{
 				return;
 			}
-			bool flag = IsPatrolActive(squadronData);
+			bool isPatrolActive = IsPatrolActive(squadronData);
 			patrolToggle.SetInteractive(failureFlags == SquadronActionFailureFlags.None);
-			patrolToggle.SetState(flag);
-			patrolToggle.Appendix<ActionItem_ActivationFeedback>()?.Refresh(flag);
+			patrolToggle.SetState(isPatrolActive);
+			patrolToggle.Appendix<ActionItem_ActivationFeedback>()?.Refresh(isPatrolActive);
 			patrolToggle.SetFailures(failureFlags);
 		}
 
@@ -295,8 +295,8 @@ namespace Cyrotor.Mercury.UI
 			{
 				return;
 			}
-			bool flag = failureFlags == SquadronActionFailureFlags.None;
-			nuclearButton.Appendix<ActionItem_Blink>()?.Refresh(flag);
+			bool isValid = failureFlags == SquadronActionFailureFlags.None;
+			nuclearButton.Appendix<ActionItem_Blink>()?.Refresh(isValid);
 			// This uses the first selected unit, which is the only one when the action is valid.
 			// It returns -1 when that unit has no pending nuclear strike.
 			int nuclearStrikeRemainingTurns = GetNuclearStrikeRemainingTurns(workingSelectedUnits[0]);
@@ -305,7 +305,7 @@ namespace Cyrotor.Mercury.UI
 			// pending, even though a pending strike makes the button non-interactive.
 			bool state = Cyrotor.Mercury.Presentation.Presentation.PresentationCursorController.CurrentCursor is SquadronNuclearStrikeCursor || (failureFlags & SquadronActionFailureFlags.YetToTrigger) != 0;
 			nuclearButton.Appendix<ActionItem_ActivationFeedback>()?.Refresh(state);
-			nuclearButton.SetInteractive(flag);
+			nuclearButton.SetInteractive(isValid);
 			nuclearButton.SetFailures(failureFlags);
 		}
 
@@ -317,11 +317,11 @@ namespace Cyrotor.Mercury.UI
 			{
 				return;
 			}
-			bool flag = failureFlags == SquadronActionFailureFlags.None;
-			missileStrikeButton.Appendix<ActionItem_Blink>()?.Refresh(flag);
+			bool isValid = failureFlags == SquadronActionFailureFlags.None;
+			missileStrikeButton.Appendix<ActionItem_Blink>()?.Refresh(isValid);
 			bool state = Cyrotor.Mercury.Presentation.Presentation.PresentationCursorController.CurrentCursor is SquadronMissileStrikeCursor || (failureFlags & SquadronActionFailureFlags.YetToTrigger) != 0;
 			missileStrikeButton.Appendix<ActionItem_ActivationFeedback>()?.Refresh(state);
-			missileStrikeButton.SetInteractive(flag);
+			missileStrikeButton.SetInteractive(isValid);
 			missileStrikeButton.SetFailures(failureFlags);
 		}
 
@@ -348,8 +348,8 @@ namespace Cyrotor.Mercury.UI
 		/// </summary>
 		private bool IsPatrolActive(SquadronCursorSnapshot.Data squadronData)
 		{
-			int num = workingSelectedUnitInfosIndex?.Length ?? 0;
-			for (int i = 0; i < num; i++)
+			int selectedUnitCount = workingSelectedUnitInfosIndex?.Length ?? 0;
+			for (int i = 0; i < selectedUnitCount; i++)
 			{
 				if (squadronData.UnitState[workingSelectedUnitInfosIndex[i]] != SquadronState.Patrol)
 				{
@@ -477,9 +477,9 @@ namespace Cyrotor.Mercury.UI
 			};
 			for (int i = 0; i < upgradableUnits.Count; i++)
 			{
-				KeyValuePair<SimulationEntityGUID, StaticString> keyValuePair = upgradableUnits[i];
-				orderUpgradeUnits.UnitGUIDs[i] = keyValuePair.Key;
-				orderUpgradeUnits.UpgradeNames[i] = keyValuePair.Value;
+				KeyValuePair<SimulationEntityGUID, StaticString> upgradableUnit = upgradableUnits[i];
+				orderUpgradeUnits.UnitGUIDs[i] = upgradableUnit.Key;
+				orderUpgradeUnits.UpgradeNames[i] = upgradableUnit.Value;
 			}
 			SandboxManager.PostOrder(orderUpgradeUnits);
 		}

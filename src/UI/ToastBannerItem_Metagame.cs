@@ -77,20 +77,20 @@ namespace Cyrotor.Mercury.UI
         // types use the type mapper's texts.
         if (type == NotificationMetagameTypes.Trophy)
         {
-          string text1;
-          string text2;
+          string trophyTitle;
+          string trophyDescription;
           if ((UnityEngine.Object) uiMapper != (UnityEngine.Object) null)
           {
-            text1 = uiMapper.Title.Localize();
-            text2 = uiMapper.Description.Localize();
+            trophyTitle = uiMapper.Title.Localize();
+            trophyDescription = uiMapper.Description.Localize();
           }
           else
           {
-            text1 = TextUtils.ErrorText(elementName.ToString());
-            text2 = TextUtils.ErrorText("Missing UIMapper");
+            trophyTitle = TextUtils.ErrorText(elementName.ToString());
+            trophyDescription = TextUtils.ErrorText("Missing UIMapper");
           }
-          title = "%ToastBannerTrophyUnlockedFormat".StartLocalize().AddParam(text1).Translate("Trophy Unlocked: " + text1);
-          description = text2;
+          title = "%ToastBannerTrophyUnlockedFormat".StartLocalize().AddParam(trophyTitle).Translate("Trophy Unlocked: " + trophyTitle);
+          description = trophyDescription;
         }
         else
         {

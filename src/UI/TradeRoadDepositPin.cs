@@ -173,17 +173,17 @@ namespace Cyrotor.Mercury.UI
 				toggle.UITransform.InteractiveSelf = false;
 				return;
 			}
-			bool flag = (info.FailureFlags & TradeFailureFlags.LicenseBought) != 0;
-			compagnon.RefreshStyleTag(flag ? StyleAdditionalTagsIdentifiers.Bought : StaticString.Empty);
+			bool isLicenseBought = (info.FailureFlags & TradeFailureFlags.LicenseBought) != 0;
+			compagnon.RefreshStyleTag(isLicenseBought ? StyleAdditionalTagsIdentifiers.Bought : StaticString.Empty);
 			Utils.GameUtils.FillEmpireGradient(info.SellerIndex, empireBackground.BackgroundGradient);
 			// An existing trade road is not treated as a failure for interactivity or the tooltip.
 			TradeFailureFlags tradeFailureFlags = info.FailureFlags & ~TradeFailureFlags.TradeRoadAlreadyExists;
-			bool num = tradeFailureFlags != TradeFailureFlags.None;
-			bool flag2 = info.DepositOwnerIndex == Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex;
+			bool hasFailures = tradeFailureFlags != TradeFailureFlags.None;
+			bool isOwnDeposit = info.DepositOwnerIndex == Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex;
 			// Trading needs a deposit not owned by the local empire, whose owner is a minor empire
 			// or a major empire known locally.
-			bool flag3 = !flag2 && (!Utils.GameUtils.IsMajorEmpire(info.DepositOwnerIndex) || Utils.GameUtils.IsMajorEmpireKnownByLocalEmpire(info.DepositOwnerIndex));
-			bool num2 = Utils.GameUtils.Diplomacy.CanMajorEmpireTradeWith(info.DepositOwnerIndex);
+			bool isOwnerReachable = !isOwnDeposit && (!Utils.GameUtils.IsMajorEmpire(info.DepositOwnerIndex) || Utils.GameUtils.IsMajorEmpireKnownByLocalEmpire(info.DepositOwnerIndex));
+			bool canTradeWithOwner = Utils.GameUtils.Diplomacy.CanMajorEmpireTradeWith(info.DepositOwnerIndex);
 			if (Cyrotor.Mercury.Presentation.Presentation.PresentationCursorController.CurrentCursor is DistrictPlacementCursor)
 			{
 				toggle.UITransform.InteractiveSelf = false;
@@ -191,7 +191,7 @@ namespace Cyrotor.Mercury.UI
 			}
 			else
 			{
-				toggle.UITransform.InteractiveSelf = !num && !flag2 && flag3 && num2;
+				toggle.UITransform.InteractiveSelf = !hasFailures && !isOwnDeposit && isOwnerReachable && canTradeWithOwner;
 				toggle.BlockedEvents |= BlockedLeftMouseEvents;
 			}
 			compagnon.TooltipTarget.Failures = FailureUtils.GenerateFailures(tradeFailureFlags).Translate();

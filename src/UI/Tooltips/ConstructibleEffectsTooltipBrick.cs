@@ -40,16 +40,16 @@ namespace Cyrotor.Mercury.UI.Tooltips
 			// The string builder is shared with the base class, which has already written into it.
 			asyncOperation.LocalizedCostModifierLineCollection.BuildCostModifiersString(stringBuilder);
 			// Title and description show only when some cost modifier text was produced.
-			bool flag = stringBuilder.Length > 0;
-			if (flag)
+			bool hasCostModifiers = stringBuilder.Length > 0;
+			if (hasCostModifiers)
 			{
 				description.Text = stringBuilder.ToString();
 			}
 			if (title != null)
 			{
-				title.UITransform.VisibleSelf = flag;
+				title.UITransform.VisibleSelf = hasCostModifiers;
 			}
-			description.UITransform.VisibleSelf = flag;
+			description.UITransform.VisibleSelf = hasCostModifiers;
 			return true;
 		}
 	}
