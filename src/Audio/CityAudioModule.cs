@@ -348,10 +348,10 @@ namespace Cyrotor.Mercury.Audio
 				}
 				for (int j = 0; j < DistrictLayerClusters.Count; j++)
 				{
-					AudioEmitterWrapper audioEmitter2 = DistrictLayerClusters[j].AudioEmitter;
-					if (audioEmitter2 != null)
+					AudioEmitterWrapper audioEmitter = DistrictLayerClusters[j].AudioEmitter;
+					if (audioEmitter != null)
 					{
-						AudioScaleService.RegisterAudioScaleSlave(audioEmitter2.Guid, cityCenterPresentationDistrict);
+						AudioScaleService.RegisterAudioScaleSlave(audioEmitter.Guid, cityCenterPresentationDistrict);
 					}
 				}
 				audioScalingRegistered = true;
@@ -373,10 +373,10 @@ namespace Cyrotor.Mercury.Audio
 				}
 				for (int j = 0; j < DistrictLayerClusters.Count; j++)
 				{
-					AudioEmitterWrapper audioEmitter2 = DistrictLayerClusters[j].AudioEmitter;
-					if (audioEmitter2 != null)
+					AudioEmitterWrapper audioEmitter = DistrictLayerClusters[j].AudioEmitter;
+					if (audioEmitter != null)
 					{
-						AudioScaleService.UnregisterAudioScaleSlave(audioEmitter2.Guid, cityCenterPresentationDistrict);
+						AudioScaleService.UnregisterAudioScaleSlave(audioEmitter.Guid, cityCenterPresentationDistrict);
 					}
 				}
 				audioScalingRegistered = false;

@@ -68,11 +68,11 @@ namespace Cyrotor.Mercury.Presentation
 		/// </summary>
 		private bool TryGetDistrictInfoAt(int position, out DistrictInfo districtInfo)
 		{
-			foreach (DistrictInfo districtInfo2 in ((DistrictInfo[])Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.DistrictInfo))
+			foreach (DistrictInfo candidate in ((DistrictInfo[])Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.DistrictInfo))
 			{
-				if (districtInfo2.TileIndex == position)
+				if (candidate.TileIndex == position)
 				{
-					districtInfo = districtInfo2;
+					districtInfo = candidate;
 					return true;
 				}
 			}

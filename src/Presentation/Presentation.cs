@@ -124,12 +124,12 @@ namespace Cyrotor.Mercury.Presentation
 			// destroyed only after every controller has started.
 			if (Framework.Application.Version.Accessibility >= Framework.Accessibility.Public)
 			{
-				System.Collections.Generic.List<UnityEngine.Object> list = new System.Collections.Generic.List<UnityEngine.Object>();
-				list.AddRange(GetComponentsInChildren<KeyboardQualitySettingsChanger>(includeInactive: true));
-				list.AddRange(GetComponentsInChildren<CheatCodeListener>(includeInactive: true));
-				if (list.Count > 0)
+				System.Collections.Generic.List<UnityEngine.Object> objectsToDestroy = new System.Collections.Generic.List<UnityEngine.Object>();
+				objectsToDestroy.AddRange(GetComponentsInChildren<KeyboardQualitySettingsChanger>(includeInactive: true));
+				objectsToDestroy.AddRange(GetComponentsInChildren<CheatCodeListener>(includeInactive: true));
+				if (objectsToDestroy.Count > 0)
 				{
-					foreach (UnityEngine.Object item in list)
+					foreach (UnityEngine.Object item in objectsToDestroy)
 					{
 						UnityEngine.Object.Destroy(item);
 					}

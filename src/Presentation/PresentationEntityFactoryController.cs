@@ -327,8 +327,8 @@ namespace Cyrotor.Mercury.Presentation
                 }
 
                 ref DistrictInfo ptr = ref districtInfo.Data[i];
-                ref PresentationEntityAccess<PresentationDistrict>.EntityAccess ptr2 = ref this.districtPresentationEntities.Content[i];
-                PresentationDistrict presentationDistrict = ptr2.Entity;
+                ref PresentationEntityAccess<PresentationDistrict>.EntityAccess entityAccess = ref this.districtPresentationEntities.Content[i];
+                PresentationDistrict presentationDistrict = entityAccess.Entity;
                 // A district is hidden as soon as a construction covers its tile; the construction
                 // entity is shown instead.
                 if (ptr.PoolAllocationIndex < 0 || ptr.SimulationEntityGUID == 0UL || ptr.HasConstructionOver)
@@ -346,7 +346,7 @@ namespace Cyrotor.Mercury.Presentation
                                 presentationSettlement.UnregisterDistrict(presentationDistrict);
                             }
                         }
-                        ptr2.ReleaseEntity(PresentationEntity.ReleasePolicy.Default);
+                        entityAccess.ReleaseEntity(PresentationEntity.ReleasePolicy.Default);
                     }
                 }
                 else
@@ -358,13 +358,13 @@ namespace Cyrotor.Mercury.Presentation
                     if (presentationDistrict == null)
                     {
                         presentationDistrict = PresentationDistrict.CreatePresentationDistrict(ref ptr, this.entityFactoryTransform, isStartOrEmpireChange, hasModifiedVisual);
-                        ptr2.Init(presentationDistrict);
+                        entityAccess.Init(presentationDistrict);
                         if ((ulong)presentationDistrict.SettlementGUID >= 0UL)
                         {
-                            PresentationSettlement presentationSettlement2 = this.GetPresentationSettlement((ulong)presentationDistrict.SettlementGUID);
-                            if (presentationSettlement2 != null)
+                            PresentationSettlement ownerSettlement = this.GetPresentationSettlement((ulong)presentationDistrict.SettlementGUID);
+                            if (ownerSettlement != null)
                             {
-                                presentationSettlement2.RegisterDistrict(presentationDistrict);
+                                ownerSettlement.RegisterDistrict(presentationDistrict);
                             }
                         }
                         changeCount++;
@@ -378,23 +378,23 @@ namespace Cyrotor.Mercury.Presentation
                         bool settlementChanged = (SimulationEntityGUID)ptr.SettlementSimulationEntityGUID != presentationDistrict.SettlementGUID;
                         if (settlementChanged)
                         {
-                            PresentationSettlement presentationSettlement3 = this.GetPresentationSettlement((ulong)presentationDistrict.SettlementGUID);
-                            if (presentationSettlement3 != null)
+                            PresentationSettlement oldOwnerSettlement = this.GetPresentationSettlement((ulong)presentationDistrict.SettlementGUID);
+                            if (oldOwnerSettlement != null)
                             {
-                                presentationSettlement3.UnregisterDistrict(presentationDistrict);
+                                oldOwnerSettlement.UnregisterDistrict(presentationDistrict);
                             }
                         }
                         bool visualChanged = presentationDistrict.UpdateFromDistrictInfo(ref ptr, isStartOrEmpireChange, hasModifiedVisual);
                         // TileIndex and Guid are copied into the access slot so FindByPosition and
                         // FindById keep matching entities whose snapshot slot was reused.
-                        ptr2.TileIndex = ptr.TileIndex;
-                        ptr2.Guid = ptr.SimulationEntityGUID;
+                        entityAccess.TileIndex = ptr.TileIndex;
+                        entityAccess.Guid = ptr.SimulationEntityGUID;
                         if (settlementChanged)
                         {
-                            PresentationSettlement presentationSettlement4 = this.GetPresentationSettlement((ulong)presentationDistrict.SettlementGUID);
-                            if (presentationSettlement4 != null)
+                            PresentationSettlement newOwnerSettlement = this.GetPresentationSettlement((ulong)presentationDistrict.SettlementGUID);
+                            if (newOwnerSettlement != null)
                             {
-                                presentationSettlement4.RegisterDistrict(presentationDistrict);
+                                newOwnerSettlement.RegisterDistrict(presentationDistrict);
                             }
                         }
                         // Only updates that report a visible change use up the per-frame budget;
@@ -638,23 +638,23 @@ namespace Cyrotor.Mercury.Presentation
 
                             if (goToActionIndex >= 0)
                             {
-                                ArmyGoToActionInfo armyGoToActionInfo2 = presentationData.ArmyGoToActionInfo.Data[goToActionIndex];
-                                if (armyGoToActionInfo2.ActionType == ArmyGoToActionType.Attack && armyGoToActionInfo2.ActionStatus == Interop.ActionStatus.Active)
+                                ArmyGoToActionInfo previousGoToAction = presentationData.ArmyGoToActionInfo.Data[goToActionIndex];
+                                if (previousGoToAction.ActionType == ArmyGoToActionType.Attack && previousGoToAction.ActionStatus == Interop.ActionStatus.Active)
                                 {
                                     cancelPreview = true;
-                                    actionArmy = armyGoToActionInfo2.ActionArmy;
-                                    actionTarget = armyGoToActionInfo2.ActionTarget;
+                                    actionArmy = previousGoToAction.ActionArmy;
+                                    actionTarget = previousGoToAction.ActionTarget;
                                 }
                             }
 
                             if (ptr.GoToActionIndex >= 0)
                             {
-                                ArmyGoToActionInfo armyGoToActionInfo3 = presentationData.ArmyGoToActionInfo.Data[ptr.GoToActionIndex];
-                                if (armyGoToActionInfo3.ActionType == ArmyGoToActionType.Attack && armyGoToActionInfo3.ActionStatus == Interop.ActionStatus.Pending)
+                                ArmyGoToActionInfo pendingGoToAction = presentationData.ArmyGoToActionInfo.Data[ptr.GoToActionIndex];
+                                if (pendingGoToAction.ActionType == ArmyGoToActionType.Attack && pendingGoToAction.ActionStatus == Interop.ActionStatus.Pending)
                                 {
                                     cancelPreview = true;
-                                    actionArmy = armyGoToActionInfo3.ActionArmy;
-                                    actionTarget = armyGoToActionInfo3.ActionTarget;
+                                    actionArmy = pendingGoToAction.ActionArmy;
+                                    actionTarget = pendingGoToAction.ActionTarget;
                                 }
                             }
                             if (cancelPreview)
@@ -780,7 +780,7 @@ namespace Cyrotor.Mercury.Presentation
                     {
                         // The previous SquadronInfo is kept so the lock and in-action transitions
                         // below react only to changes.
-                        SquadronInfo squadronInfo2 = presentationSquadron.SquadronInfo;
+                        SquadronInfo previousSquadronInfo = presentationSquadron.SquadronInfo;
                         presentationSquadron.SquadronInfo = ptr;
                         presentationSquadron.SimulationEntityGuid = ptr.SimulationEntityGUID;
                         presentationSquadron.EmpireIndex = ptr.EmpireIndex;
@@ -792,7 +792,7 @@ namespace Cyrotor.Mercury.Presentation
                             // updates below are applied.
                             if (ptr.IsLockedByAirStrike)
                             {
-                                if (!squadronInfo2.IsLockedByAirStrike)
+                                if (!previousSquadronInfo.IsLockedByAirStrike)
                                 {
                                     presentationAirFormation.CurrentStatus = PresentationAirFormation.Status.LockForAirStrike;
                                     presentationSquadron.IsLockedByAirStrike = true;
@@ -800,12 +800,12 @@ namespace Cyrotor.Mercury.Presentation
                             }
                             else
                             {
-                                if (squadronInfo2.IsLockedByAirStrike)
+                                if (previousSquadronInfo.IsLockedByAirStrike)
                                 {
                                     presentationAirFormation.CurrentStatus = PresentationAirFormation.Status.None;
                                     presentationSquadron.IsLockedByAirStrike = false;
                                 }
-                                if (squadronInfo2.IsInAction != ptr.IsInAction)
+                                if (previousSquadronInfo.IsInAction != ptr.IsInAction)
                                 {
                                     presentationSquadron.SetIsInAction(ptr.IsInAction);
                                 }
@@ -852,8 +852,8 @@ namespace Cyrotor.Mercury.Presentation
             for (int i = 0; i < constructionCount; i++)
             {
                 ref ConstructionInfo ptr = ref constructionInfo.Data[i];
-                ref PresentationEntityAccess<PresentationConstruction>.EntityAccess ptr2 = ref this.presentationConstructionEntities.Content[i];
-                PresentationConstruction presentationConstruction = ptr2.Entity;
+                ref PresentationEntityAccess<PresentationConstruction>.EntityAccess entityAccess = ref this.presentationConstructionEntities.Content[i];
+                PresentationConstruction presentationConstruction = entityAccess.Entity;
 
                 // A construction is shown only if its slot is in use, queued and on a valid tile,
                 // and either already started or belonging to the local empire's currently selected
@@ -863,7 +863,7 @@ namespace Cyrotor.Mercury.Presentation
                 {
                     if (presentationConstruction != null)
                     {
-                        ptr2.ReleaseEntity(PresentationEntity.ReleasePolicy.Default);
+                        entityAccess.ReleaseEntity(PresentationEntity.ReleasePolicy.Default);
                     }
                 }
                 else
@@ -872,15 +872,15 @@ namespace Cyrotor.Mercury.Presentation
                     if (presentationConstruction == null)
                     {
                         presentationConstruction = PresentationConstruction.CreatePresentationConstruction(ref ptr, this.entityFactoryTransform, isStartOrEmpireChange, hasModifiedVisual);
-                        ptr2.Init(presentationConstruction);
+                        entityAccess.Init(presentationConstruction);
                     }
                     else
                     {
                         presentationConstruction.UpdateFromConstructionInfo(ref ptr, isStartOrEmpireChange, hasModifiedVisual);
-                        ptr2.TileIndex = ptr.TileIndex;
+                        entityAccess.TileIndex = ptr.TileIndex;
                         // The access slot's Guid is the settlement's GUID, not the construction's
                         // own, so FindById on constructions searches by settlement.
-                        ptr2.Guid = ptr.SettlementSimulationEntityGUID;
+                        entityAccess.Guid = ptr.SettlementSimulationEntityGUID;
                     }
                 }
             }
@@ -900,8 +900,8 @@ namespace Cyrotor.Mercury.Presentation
 
             for (int i = 0; i < collectibleCount; i++)
             {
-                ref PresentationEntityAccess<PresentationCollectible>.EntityAccess ptr2 = ref this.presentationCollectibleEntities.Content[i];
-                PresentationCollectible presentationCollectible = ptr2.Entity;
+                ref PresentationEntityAccess<PresentationCollectible>.EntityAccess entityAccess = ref this.presentationCollectibleEntities.Content[i];
+                PresentationCollectible presentationCollectible = entityAccess.Entity;
                 ref CollectibleInfo ptr = ref collectibleInfo.Data[i];
                 // A collectible not available to the local empire is released, so switching
                 // empires removes collectibles the new viewpoint cannot use.
@@ -909,7 +909,7 @@ namespace Cyrotor.Mercury.Presentation
                 {
                     if (presentationCollectible != null)
                     {
-                        ptr2.ReleaseEntity(PresentationEntity.ReleasePolicy.Default);
+                        entityAccess.ReleaseEntity(PresentationEntity.ReleasePolicy.Default);
                     }
                 }
                 else
@@ -918,13 +918,13 @@ namespace Cyrotor.Mercury.Presentation
                     if (presentationCollectible == null)
                     {
                         presentationCollectible = PresentationCollectible.CreatePresentationCollectible(ref ptr, this.entityFactoryTransform, hasBeenDetected);
-                        ptr2.Init(presentationCollectible);
+                        entityAccess.Init(presentationCollectible);
                     }
                     else
                     {
                         presentationCollectible.UpdateFromCollectibleInfo(ref ptr, hasBeenDetected);
-                        ptr2.Guid = ptr.SimulationEntityGUID;
-                        ptr2.TileIndex = ptr.TileIndex;
+                        entityAccess.Guid = ptr.SimulationEntityGUID;
+                        entityAccess.TileIndex = ptr.TileIndex;
                     }
                 }
             }
@@ -984,25 +984,25 @@ namespace Cyrotor.Mercury.Presentation
             for (int i = 0; i < roundHouseCount; i++)
             {
                 ref RoundHouseInfo ptr = ref roundHouseInfo.Data[i];
-                ref PresentationEntityAccess<PresentationRoundHouse>.EntityAccess ptr2 = ref this.presentationRoundHouseEntities.Content[i];
-                PresentationRoundHouse presentationRoundHouse = ptr2.Entity;
+                ref PresentationEntityAccess<PresentationRoundHouse>.EntityAccess entityAccess = ref this.presentationRoundHouseEntities.Content[i];
+                PresentationRoundHouse presentationRoundHouse = entityAccess.Entity;
                 if (ptr.PoolAllocationIndex < 0 || !ptr.IsAllocated)
                 {
                     if (presentationRoundHouse != null)
                     {
-                        ptr2.ReleaseEntity(PresentationEntity.ReleasePolicy.Default);
+                        entityAccess.ReleaseEntity(PresentationEntity.ReleasePolicy.Default);
                     }
                 }
                 else if (presentationRoundHouse == null)
                 {
                     presentationRoundHouse = PresentationRoundHouse.CreatePresentationRoundHouse(ref ptr, this.entityFactoryTransform, isStartOrEmpireChange);
-                    ptr2.Init(presentationRoundHouse);
+                    entityAccess.Init(presentationRoundHouse);
                 }
                 else
                 {
                     presentationRoundHouse.UpdateFromRoundHouseInfo(ref ptr, isStartOrEmpireChange);
-                    ptr2.TileIndex = ptr.TileIndex;
-                    ptr2.Guid = ptr.GUID;
+                    entityAccess.TileIndex = ptr.TileIndex;
+                    entityAccess.Guid = ptr.GUID;
                 }
             }
         }
@@ -1012,36 +1012,36 @@ namespace Cyrotor.Mercury.Presentation
             GameSnapshot.Data data = Snapshots.GameSnapshot.PresentationData;
             // Jetties reuse the RoundHouseInfo struct, so the same validity rules apply as for
             // round houses.
-            ArrayWithFrame<RoundHouseInfo> data2 = data.LocalEmpireInfo.JettyInfo;
-            if (data2.Frame < this.lastFrame && data.LocalEmpireInfo.EmpireIndex == this.lastEmpireIndex)
+            ArrayWithFrame<RoundHouseInfo> jettyInfo = data.LocalEmpireInfo.JettyInfo;
+            if (jettyInfo.Frame < this.lastFrame && data.LocalEmpireInfo.EmpireIndex == this.lastEmpireIndex)
             {
                 return;
             }
             bool force = this.lastFrame == -1 || data.LocalEmpireInfo.EmpireIndex != this.lastEmpireIndex;
-            int jettyCount = data2.Length;
+            int jettyCount = jettyInfo.Length;
             this.presentationJettyEntities.ResizeIFN(jettyCount);
             for (int i = 0; i < jettyCount; i++)
             {
-                ref RoundHouseInfo ptr = ref data2.Data[i];
-                ref PresentationEntityAccess<PresentationJetty>.EntityAccess ptr2 = ref this.presentationJettyEntities.Content[i];
-                PresentationJetty presentationJetty = ptr2.Entity;
+                ref RoundHouseInfo ptr = ref jettyInfo.Data[i];
+                ref PresentationEntityAccess<PresentationJetty>.EntityAccess entityAccess = ref this.presentationJettyEntities.Content[i];
+                PresentationJetty presentationJetty = entityAccess.Entity;
                 if (ptr.PoolAllocationIndex < 0 || !ptr.IsAllocated)
                 {
                     if (presentationJetty != null)
                     {
-                        ptr2.ReleaseEntity(PresentationEntity.ReleasePolicy.Default);
+                        entityAccess.ReleaseEntity(PresentationEntity.ReleasePolicy.Default);
                     }
                 }
                 else if (presentationJetty == null)
                 {
                     presentationJetty = PresentationJetty.CreatePresentationJetty(ref ptr, this.entityFactoryTransform, force);
-                    ptr2.Init(presentationJetty);
+                    entityAccess.Init(presentationJetty);
                 }
                 else
                 {
                     presentationJetty.UpdateFromJettyInfo(ref ptr, force);
-                    ptr2.TileIndex = ptr.TileIndex;
-                    ptr2.Guid = ptr.GUID;
+                    entityAccess.TileIndex = ptr.TileIndex;
+                    entityAccess.Guid = ptr.GUID;
                 }
             }
         }

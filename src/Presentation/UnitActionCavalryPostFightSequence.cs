@@ -51,8 +51,8 @@ namespace Cyrotor.Mercury.Presentation
 				// no action here.
 				if (!this.attackerUnitDies)
 				{
-					int count = this.attackerUnit.Pawns.Count;
-					for (int i = 0; i < count; i++)
+					int attackerPawnCount = this.attackerUnit.Pawns.Count;
+					for (int i = 0; i < attackerPawnCount; i++)
 					{
 						PresentationPawn pawn = this.attackerUnit.Pawns[i];
 						PawnActionWaitTurnEndParameters pawnParameters = new PawnActionWaitTurnEndParameters(PawnRotationType.LookAt);
@@ -63,19 +63,19 @@ namespace Cyrotor.Mercury.Presentation
 				// The facing target is picked once for the whole unit, so every returning defender
 				// turns toward the same enemy.
 				PresentationUnit enemyToFace = this.defenderUnit.GetEnemyToFace(this.attackerUnit, true, null);
-				int count2 = this.defenderUnit.Pawns.Count;
-				for (int j = 0; j < count2; j++)
+				int defenderPawnCount = this.defenderUnit.Pawns.Count;
+				for (int j = 0; j < defenderPawnCount; j++)
 				{
 					PresentationPawn presentationPawn = this.defenderUnit.Pawns[j];
 					// Pawns already dead get no return action and are not counted.
 					if (!presentationPawn.IsDead)
 					{
-						PawnActionReturnPostFightParameters pawnParameters2 = new PawnActionReturnPostFightParameters
+						PawnActionReturnPostFightParameters returnParameters = new PawnActionReturnPostFightParameters
 						{
 							UnitToFace = enemyToFace
 						};
 						// Created as non-blocking, unlike the attackers' waits.
-						this.CreatePawnAction<PawnActionReturnPostFight>(presentationPawn, Mercury.Presentation.ActionScope.Defender, false, -1).SetPawnActionParameters(pawnParameters2);
+						this.CreatePawnAction<PawnActionReturnPostFight>(presentationPawn, Mercury.Presentation.ActionScope.Defender, false, -1).SetPawnActionParameters(returnParameters);
 						pawnActionCount++;
 					}
 				}

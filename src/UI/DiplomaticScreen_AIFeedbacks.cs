@@ -36,18 +36,18 @@ namespace Cyrotor.Mercury.UI
 		{
 			if (this.archetypeTitle != null && this.archetypeTable != null)
 			{
-				int count = this.RefreshArchetypes(archetypes);
-				DiplomaticScreen_AIFeedbacks.RefreshGroup(this.archetypeTitle, this.archetypeTable, count, "%DiplomaticScreenArchetypesTitle");
+				int archetypeCount = this.RefreshArchetypes(archetypes);
+				DiplomaticScreen_AIFeedbacks.RefreshGroup(this.archetypeTitle, this.archetypeTable, archetypeCount, "%DiplomaticScreenArchetypesTitle");
 			}
 			if (this.biasTitle != null && this.biasTable != null)
 			{
-				int count2 = this.RefreshBiases(biases);
-				DiplomaticScreen_AIFeedbacks.RefreshGroup(this.biasTitle, this.biasTable, count2, "%DiplomaticScreenBiasesTitle");
+				int biasCount = this.RefreshBiases(biases);
+				DiplomaticScreen_AIFeedbacks.RefreshGroup(this.biasTitle, this.biasTable, biasCount, "%DiplomaticScreenBiasesTitle");
 			}
 			if (this.strengthTitle != null && this.strengthTable != null)
 			{
-				int count3 = this.RefreshStrengths(personaStrengthDefinitions);
-				DiplomaticScreen_AIFeedbacks.RefreshGroup(this.strengthTitle, this.strengthTable, count3, "%DiplomaticScreenStrengthsTitle");
+				int strengthCount = this.RefreshStrengths(personaStrengthDefinitions);
+				DiplomaticScreen_AIFeedbacks.RefreshGroup(this.strengthTitle, this.strengthTable, strengthCount, "%DiplomaticScreenStrengthsTitle");
 			}
 		}
 

@@ -196,9 +196,9 @@ namespace Cyrotor.Mercury.UI
 			{
 				DiplomaticScreen_BadgeItem.BadgeTooltipTarget.stringBuilder.AppendLine(this.baseDescription);
 				DiplomaticScreen_BadgeItem.BadgeTooltipTarget.stringBuilder.AppendLine();
-				UIMapper enumUIMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(diplomaticBadge1);
-				UIMapper enumUIMapper2 = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(diplomaticBadge2);
-				DiplomaticScreen_BadgeItem.BadgeTooltipTarget.stringBuilder.Append(Utils.TextUtils.Localize("%DiplomaticBadgeNoBadgeDescription", (enumUIMapper != null) ? Utils.TextUtils.Localize(enumUIMapper.Title, false) : diplomaticBadge1.ToString(), (enumUIMapper2 != null) ? Utils.TextUtils.Localize(enumUIMapper2.Title, false) : diplomaticBadge2.ToString(), false, false));
+				UIMapper firstUIMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(diplomaticBadge1);
+				UIMapper secondUIMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(diplomaticBadge2);
+				DiplomaticScreen_BadgeItem.BadgeTooltipTarget.stringBuilder.Append(Utils.TextUtils.Localize("%DiplomaticBadgeNoBadgeDescription", (firstUIMapper != null) ? Utils.TextUtils.Localize(firstUIMapper.Title, false) : diplomaticBadge1.ToString(), (secondUIMapper != null) ? Utils.TextUtils.Localize(secondUIMapper.Title, false) : diplomaticBadge2.ToString(), false, false));
 				this.description = DiplomaticScreen_BadgeItem.BadgeTooltipTarget.stringBuilder.ToString();
 				DiplomaticScreen_BadgeItem.BadgeTooltipTarget.stringBuilder.Clear();
 			}

@@ -655,13 +655,13 @@ namespace Cyrotor.Mercury.UI
 					AvailablePersonae.Add(ref element);
 				}
 			}
-			int length2 = AvailablePersonae.Length;
-			for (int j = 0; j < length2; j++)
+			int availableCount = AvailablePersonae.Length;
+			for (int j = 0; j < availableCount; j++)
 			{
-				ref AvailablePersona element2 = ref AvailablePersonae.Data[j];
-				if (CanPickUpPersona(ref element2, session))
+				ref AvailablePersona availablePersona = ref AvailablePersonae.Data[j];
+				if (CanPickUpPersona(ref availablePersona, session))
 				{
-					AllowedPersonae.Add(ref element2);
+					AllowedPersonae.Add(ref availablePersona);
 				}
 			}
 		}

@@ -194,15 +194,15 @@ namespace Cyrotor.Mercury.UI
 
         private void MessageModalWindow_SelectTarget(PingContent pingContent, PingTargetFilter pingTarget)
         {
-            var uIMapper1 = DataUtils.EnumUIMappers.GetEnumUIMapper(pingContent);
-            var uIMapper2 = DataUtils.EnumUIMappers.GetEnumUIMapper(pingTarget);
+            var pingContentUIMapper = DataUtils.EnumUIMappers.GetEnumUIMapper(pingContent);
+            var pingTargetUIMapper = DataUtils.EnumUIMappers.GetEnumUIMapper(pingTarget);
             // The cursor change raises CursorChange, which sets selectedPingContent from the new
             // PingCursor.
             Presentation.Presentation.PresentationCursorController.ChangeToPingCursor(pingContent, pingTarget);
             UserInstructionWindow.ShowForCursor(
                 TextUtils.StartLocalize("%PingPlacementInstruction", 2)
-                .AddParam(uIMapper1?.Title ?? pingContent.ToString())
-                .AddParam(uIMapper2?.Description ?? pingTarget.ToString())
+                .AddParam(pingContentUIMapper?.Title ?? pingContent.ToString())
+                .AddParam(pingTargetUIMapper?.Description ?? pingTarget.ToString())
                 .Translate($"Click to place your ping {pingContent} for target {pingTarget}."));
         }
 

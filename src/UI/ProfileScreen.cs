@@ -243,16 +243,16 @@ namespace Cyrotor.Mercury.UI
     /// </summary>
     private void RequestLeaveCurrentMode(System.Action onLeaveConfirmedCallback)
     {
-      System.Action fromCurrentMode1;
-      System.Action fromCurrentMode2;
-      bool fromMenu = this.personaSheet.RequestLeaveMenu(out fromCurrentMode1, out fromCurrentMode2);
+      System.Action saveCallback;
+      System.Action discardCallback;
+      bool fromMenu = this.personaSheet.RequestLeaveMenu(out saveCallback, out discardCallback);
       // The panel's answer replaces the sheet's answer and callbacks, so when the panel has a
       // panel, only its save or discard actions reach the modal.
       if (fromMenu && this.currentMode >= ProfileScreen.ProfileScreenMode.Overview && this.currentMode < ProfileScreen.ProfileScreenMode.Count)
       {
         IPanel currentPanel = this.allProfilePanels[(int) this.currentMode];
         if (currentPanel != null)
-          fromMenu = currentPanel.RequestLeaveMenu(out fromCurrentMode1, out fromCurrentMode2);
+          fromMenu = currentPanel.RequestLeaveMenu(out saveCallback, out discardCallback);
       }
       if (fromMenu)
       {
@@ -263,13 +263,13 @@ namespace Cyrotor.Mercury.UI
         Func<bool> onClickYes = (Func<bool>) (() =>
         {
           // The save callback is invoked without a null check, unlike the discard callback below.
-          fromCurrentMode1.Invoke();
+          saveCallback.Invoke();
           onLeaveConfirmedCallback.Invoke();
           return true;
         });
         Func<bool> onClickNo = (Func<bool>) (() =>
         {
-          System.Action action = fromCurrentMode2;
+          System.Action action = discardCallback;
           if (action != null)
             action();
           onLeaveConfirmedCallback.Invoke();

@@ -199,19 +199,19 @@ namespace Cyrotor.Mercury.UI.Helpers
 			});
 			// Left and right use two corners each. Top and bottom use one corner each, matching a
 			// hexagon with pointed top and bottom.
-			float y = corner2DPosition2.y;
-			float y2 = corner2DPosition5.y;
-			return new Rect(left, y, right - left, y2 - y);
+			float topY = corner2DPosition2.y;
+			float bottomY = corner2DPosition5.y;
+			return new Rect(left, topY, right - left, bottomY - topY);
 		}
 
 		private static Vector2 GetCorner2DPosition(ref Vector3 centerGlobalPosition, Corner corner, Camera camera)
 		{
-			Vector2 val = TerrainHexagonMath.TerrainUniformScale * HexagonMath.GetCornerPosition(corner);
-			Vector3 val2 = new Vector3(centerGlobalPosition.x + val.x, centerGlobalPosition.y, centerGlobalPosition.z + val.y);
-			Vector2 val3 = camera.WorldToViewportPoint(val2);
-			val3.y = 1f - val3.y;
-			val3.Scale(UIHierarchyManager.Instance.StandardizedWidthHeight);
-			return val3;
+			Vector2 cornerOffset = TerrainHexagonMath.TerrainUniformScale * HexagonMath.GetCornerPosition(corner);
+			Vector3 cornerPosition = new Vector3(centerGlobalPosition.x + cornerOffset.x, centerGlobalPosition.y, centerGlobalPosition.z + cornerOffset.y);
+			Vector2 viewportPosition = camera.WorldToViewportPoint(cornerPosition);
+			viewportPosition.y = 1f - viewportPosition.y;
+			viewportPosition.Scale(UIHierarchyManager.Instance.StandardizedWidthHeight);
+			return viewportPosition;
 		}
 	}
 }

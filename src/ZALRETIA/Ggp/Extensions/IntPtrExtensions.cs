@@ -21,16 +21,16 @@ namespace ZALRETIA.Ggp.Extensions {
 		/// </summary>
 		public static T[] MarshalArray<T>(this IntPtr source, long count) where T : struct
 		{
-			var array = new T[count];
-			var ptr = new System.IntPtr(source.ToInt64());
+			var structs = new T[count];
+			var address = new System.IntPtr(source.ToInt64());
 			var size = Marshal.SizeOf<T>();
 			for (int i = 0; i < count; i++) {
-				array[i] = Marshal.PtrToStructure<T>(ptr);
+				structs[i] = Marshal.PtrToStructure<T>(address);
 				// The pointer moves by the marshalled size, which can differ from the managed size
 				// of T.
-				ptr = new IntPtr(ptr.ToInt64() + size);
+				address = new IntPtr(address.ToInt64() + size);
 			}
-			return array;
+			return structs;
 		}
 
 		/// <summary>
