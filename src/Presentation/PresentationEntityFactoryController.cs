@@ -1261,12 +1261,12 @@ namespace Cyrotor.Mercury.Presentation
             }
         }
 
-        private PresentationEntity GetEntityAtPosition(WorldPosition position, PresentationEntity[] array)
+        private PresentationEntity GetEntityAtPosition(WorldPosition position, PresentationEntity[] candidates)
         {
-            int entityCount = array.Length;
+            int entityCount = candidates.Length;
             for (int i = 0; i < entityCount; i++)
             {
-                PresentationEntity presentationEntity = array[i];
+                PresentationEntity presentationEntity = candidates[i];
                 // Entities with a zero GUID are skipped even if they sit at the position, so
                 // released or unassigned entities are never returned.
                 if (!(presentationEntity == null) && !((SimulationEntityGUID)presentationEntity.SimulationEntityGuid == SimulationEntityGUID.Zero) && presentationEntity.WorldPosition == position)
@@ -1280,13 +1280,13 @@ namespace Cyrotor.Mercury.Presentation
         /// <summary>
         /// Adds every match, not just the first, and returns whether any entity was added.
         /// </summary>
-        private bool FillEntityAtPosition<T>(WorldPosition position, T[] array, List<PresentationEntity> entities) where T : PresentationEntity
+        private bool FillEntityAtPosition<T>(WorldPosition position, T[] candidates, List<PresentationEntity> entities) where T : PresentationEntity
         {
             bool result = false;
-            int entityCount = array.Length;
+            int entityCount = candidates.Length;
             for (int i = 0; i < entityCount; i++)
             {
-                T t = array[i];
+                T t = candidates[i];
                 if (!(t == null) && !((SimulationEntityGUID)t.SimulationEntityGuid == SimulationEntityGUID.Zero) && t.WorldPosition == position)
                 {
                     entities.Add(t);

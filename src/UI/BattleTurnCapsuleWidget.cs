@@ -456,18 +456,18 @@ namespace Cyrotor.Mercury.UI
 			int rightSeparatorIndex = ((long)turnIndex < 2L) ? turnIndex : -1;
 			// This reads separatorRect, so it must run after the separators are computed in
 			// ComputeRectsAndSetupAllAtoms.
-			Rect rect = this.borderSquircleRect;
+			Rect turnRect = this.borderSquircleRect;
 			bool hasLeftSeparator = leftSeparatorIndex >= 0;
 			if (hasLeftSeparator)
 			{
-				rect.xMin = this.separatorRect[leftSeparatorIndex].xMin;
+				turnRect.xMin = this.separatorRect[leftSeparatorIndex].xMin;
 			}
 			bool hasRightSeparator = rightSeparatorIndex >= 0;
 			if (hasRightSeparator)
 			{
-				rect.xMax = this.separatorRect[rightSeparatorIndex].xMax;
+				turnRect.xMax = this.separatorRect[rightSeparatorIndex].xMax;
 			}
-			return rect;
+			return turnRect;
 		}
 
 		private void SetupAllAtoms()

@@ -222,13 +222,13 @@ namespace Cyrotor.Mercury.UI
                 return;
             // The image rect is turned into screen pixels so the browser texture matches the
             // on-screen size.
-            Rect rect = this.view.StandardizedRectToScreenRect(this.webRendererImage.UITransform.Rect);
+            Rect screenRect = this.view.StandardizedRectToScreenRect(this.webRendererImage.UITransform.Rect);
             if (!this.browser.IsReady)
                 return;
             // The texture is rebuilt only when missing or when its pixel size differs from the
             // image.
-            if (this.browser.Texture == null || (double)rect.width != (double)this.browser.Texture.width ||
-                (double)rect.height != (double)this.browser.Texture.height)
+            if (this.browser.Texture == null || (double)screenRect.width != (double)this.browser.Texture.width ||
+                (double)screenRect.height != (double)this.browser.Texture.height)
             {
                 // Any registered texture is unregistered before Resize replaces it, so no texture
                 // stays registered with the renderer.
@@ -237,7 +237,7 @@ namespace Cyrotor.Mercury.UI
                     UIRenderingManager.Instance.UnregisterTexture(this.browser.Texture);
                     this.browserTextureGuid = Guid.Null;
                 }
-                this.browser.Resize((int)rect.width, (int)rect.height);
+                this.browser.Resize((int)screenRect.width, (int)screenRect.height);
                 this.browserTextureGuid = UIRenderingManager.Instance.RegisterTexture(this.browser.Texture);
                 this.webRendererImage.Texture = new UITexture(this.browserTextureGuid, UITextureFlags.None,
                     UITextureColorFormat.Unknown, this.browser.Texture);
