@@ -107,21 +107,21 @@ namespace Cyrotor.Mercury.Presentation
 			int elementCount = AllTutorialElements.Length;
 			for (int i = 0; i < elementCount; i++)
 			{
-				ref TutorialElement reference = ref AllTutorialElements[i];
-				if (reference.State != 0 && reference.State != TutorialState.Asleep && reference.State != TutorialState.Active)
+				ref TutorialElement element = ref AllTutorialElements[i];
+				if (element.State != 0 && element.State != TutorialState.Asleep && element.State != TutorialState.Active)
 				{
 					continue;
 				}
-				if (reference.State == TutorialState.Locked)
+				if (element.State == TutorialState.Locked)
 				{
-					if (reference.LockDataPerLevel[currentLevelIndex].Locks == 0)
+					if (element.LockDataPerLevel[currentLevelIndex].Locks == 0)
 					{
-						SetTutorialElementState(i, ref reference, TutorialState.Asleep);
+						SetTutorialElementState(i, ref element, TutorialState.Asleep);
 					}
 				}
-				else if (reference.LockDataPerLevel[currentLevelIndex].Locks > 0)
+				else if (element.LockDataPerLevel[currentLevelIndex].Locks > 0)
 				{
-					SetTutorialElementState(i, ref reference, TutorialState.Locked);
+					SetTutorialElementState(i, ref element, TutorialState.Locked);
 				}
 			}
 		}
@@ -131,37 +131,37 @@ namespace Cyrotor.Mercury.Presentation
 			int levelCount = element.LockDataPerLevel.Length;
 			for (int i = 0; i < levelCount; i++)
 			{
-				ref TutorialLockData reference = ref element.LockDataPerLevel[i];
-				if (reference.ElementToUnlockIndexes == null)
+				ref TutorialLockData lockData = ref element.LockDataPerLevel[i];
+				if (lockData.ElementToUnlockIndexes == null)
 				{
 					continue;
 				}
-				int unlockCount = reference.ElementToUnlockIndexes.Length;
+				int unlockCount = lockData.ElementToUnlockIndexes.Length;
 				for (int j = 0; j < unlockCount; j++)
 				{
-					int unlockedElementIndex = reference.ElementToUnlockIndexes[j];
-					ref TutorialElement reference2 = ref AllTutorialElements[unlockedElementIndex];
-					if (reference2.State == TutorialState.Complete || reference2.State == TutorialState.Dismissed)
+					int unlockedElementIndex = lockData.ElementToUnlockIndexes[j];
+					ref TutorialElement unlockedElement = ref AllTutorialElements[unlockedElementIndex];
+					if (unlockedElement.State == TutorialState.Complete || unlockedElement.State == TutorialState.Dismissed)
 					{
 						continue;
 					}
 					// On the dismiss path (unlockReminder false), dependent reminders are
 					// dismissed instead of unlocked, so a skipped hint never triggers its
 					// reminders.
-					if (reference2.Definition.IsReminder && !unlockReminder)
+					if (unlockedElement.Definition.IsReminder && !unlockReminder)
 					{
 						DismissTutorialElement(unlockedElementIndex, dismissSlaves: false);
 						continue;
 					}
-					ref TutorialLockData reference3 = ref reference2.LockDataPerLevel[i];
-					if (reference2.State == TutorialState.Locked || reference3.Locks > 0)
+					ref TutorialLockData unlockedLockData = ref unlockedElement.LockDataPerLevel[i];
+					if (unlockedElement.State == TutorialState.Locked || unlockedLockData.Locks > 0)
 					{
-						reference3.Locks--;
-						if (i == currentLevelIndex && reference3.Locks == 0)
+						unlockedLockData.Locks--;
+						if (i == currentLevelIndex && unlockedLockData.Locks == 0)
 						{
-							reference2.State = TutorialState.Asleep;
+							unlockedElement.State = TutorialState.Asleep;
 						}
-						reference3.UnlockTurn = Snapshots.GameSnapshot.PresentationData.CurrentTurn;
+						unlockedLockData.UnlockTurn = Snapshots.GameSnapshot.PresentationData.CurrentTurn;
 					}
 				}
 			}
@@ -186,27 +186,27 @@ namespace Cyrotor.Mercury.Presentation
 			int prerequisiteCount = prerequisites.ElementPrerequisites.Length;
 			for (int i = 0; i < prerequisiteCount; i++)
 			{
-				ref DatatableElementReference reference = ref prerequisites.ElementPrerequisites[i];
-				if (StaticString.IsNullOrEmpty(reference.ElementName))
+				ref DatatableElementReference prerequisite = ref prerequisites.ElementPrerequisites[i];
+				if (StaticString.IsNullOrEmpty(prerequisite.ElementName))
 				{
 					continue;
 				}
-				TutorialElementDefinition datatableElement = reference.GetDatatableElement<TutorialElementDefinition>();
+				TutorialElementDefinition datatableElement = prerequisite.GetDatatableElement<TutorialElementDefinition>();
 				int domainIndex = TryGetDomainSummaryIndex(datatableElement.Domain);
 				if (domainIndex < 0)
 				{
 					continue;
 				}
-				ref DomainChapter reference2 = ref domainsSummary[domainIndex];
-				int chapterEnd = reference2.StartIndex + reference2.Length;
-				for (int j = reference2.StartIndex; j < chapterEnd; j++)
+				ref DomainChapter chapter = ref domainsSummary[domainIndex];
+				int chapterEnd = chapter.StartIndex + chapter.Length;
+				for (int j = chapter.StartIndex; j < chapterEnd; j++)
 				{
-					ref TutorialElement reference3 = ref AllTutorialElements[j];
-					if (!(reference3.Definition != datatableElement))
+					ref TutorialElement candidate = ref AllTutorialElements[j];
+					if (!(candidate.Definition != datatableElement))
 					{
 						// A completed prerequisite adds no lock. A reminder also records the
 						// current turn as its unlock turn; a non-reminder stops searching.
-						if (reference3.State == TutorialState.Complete)
+						if (candidate.State == TutorialState.Complete)
 						{
 							if (!element.Definition.IsReminder)
 							{
@@ -225,16 +225,16 @@ namespace Cyrotor.Mercury.Presentation
 							{
 								element.LockDataPerLevel[levelIndex].Locks++;
 							}
-							ref TutorialLockData reference4 = ref reference3.LockDataPerLevel[levelIndex];
-							if (reference4.ElementToUnlockIndexes == null)
+							ref TutorialLockData prerequisiteLockData = ref candidate.LockDataPerLevel[levelIndex];
+							if (prerequisiteLockData.ElementToUnlockIndexes == null)
 							{
-								reference4.ElementToUnlockIndexes = new int[1];
+								prerequisiteLockData.ElementToUnlockIndexes = new int[1];
 							}
 							else
 							{
-								Array.Resize(ref reference4.ElementToUnlockIndexes, reference4.ElementToUnlockIndexes.Length + 1);
+								Array.Resize(ref prerequisiteLockData.ElementToUnlockIndexes, prerequisiteLockData.ElementToUnlockIndexes.Length + 1);
 							}
-							reference4.ElementToUnlockIndexes[reference4.ElementToUnlockIndexes.Length - 1] = elementIndex;
+							prerequisiteLockData.ElementToUnlockIndexes[prerequisiteLockData.ElementToUnlockIndexes.Length - 1] = elementIndex;
 						}
 						break;
 					}
@@ -251,20 +251,20 @@ namespace Cyrotor.Mercury.Presentation
 			}
 			for (int i = 0; i < slaveCount; i++)
 			{
-				ref DatatableElementReference reference = ref element.Definition.SlaveTutorials[i];
-				if (StaticString.IsNullOrEmpty(reference.ElementName))
+				ref DatatableElementReference slaveReference = ref element.Definition.SlaveTutorials[i];
+				if (StaticString.IsNullOrEmpty(slaveReference.ElementName))
 				{
 					continue;
 				}
-				TutorialElementDefinition datatableElement = reference.GetDatatableElement<TutorialElementDefinition>();
+				TutorialElementDefinition datatableElement = slaveReference.GetDatatableElement<TutorialElementDefinition>();
 				int domainIndex = TryGetDomainSummaryIndex(datatableElement.Domain);
 				if (domainIndex < 0)
 				{
 					continue;
 				}
-				ref DomainChapter reference2 = ref domainsSummary[domainIndex];
-				int chapterEnd = reference2.StartIndex + reference2.Length;
-				for (int j = reference2.StartIndex; j < chapterEnd; j++)
+				ref DomainChapter chapter = ref domainsSummary[domainIndex];
+				int chapterEnd = chapter.StartIndex + chapter.Length;
+				for (int j = chapter.StartIndex; j < chapterEnd; j++)
 				{
 					if (!(AllTutorialElements[j].Definition != datatableElement))
 					{
@@ -293,8 +293,8 @@ namespace Cyrotor.Mercury.Presentation
 			for (int i = 0; i < slaveCount; i++)
 			{
 				int slaveIndex = element.SlaveTutorialIndexes[i];
-				ref TutorialElement reference = ref AllTutorialElements[slaveIndex];
-				if (reference.State != TutorialState.Dismissed && reference.State != TutorialState.Complete)
+				ref TutorialElement slave = ref AllTutorialElements[slaveIndex];
+				if (slave.State != TutorialState.Dismissed && slave.State != TutorialState.Complete)
 				{
 					DismissTutorialElement(slaveIndex, dismissSlaves: false);
 				}
@@ -318,9 +318,9 @@ namespace Cyrotor.Mercury.Presentation
 				element.TutorialChainNextElementIndex = -1;
 				return;
 			}
-			ref DomainChapter reference = ref domainsSummary[domainIndex];
-			int chapterEnd = reference.StartIndex + reference.Length;
-			for (int i = reference.StartIndex; i < chapterEnd; i++)
+			ref DomainChapter chapter = ref domainsSummary[domainIndex];
+			int chapterEnd = chapter.StartIndex + chapter.Length;
+			for (int i = chapter.StartIndex; i < chapterEnd; i++)
 			{
 				if (!(AllTutorialElements[i].Definition != datatableElement))
 				{
@@ -336,16 +336,16 @@ namespace Cyrotor.Mercury.Presentation
 			tutorialElement.SkippedTutorialIndexPerUITargets = new int[uiTargetCount][];
 			for (int i = 0; i < uiTargetCount; i++)
 			{
-				ref UITarget reference = ref tutorialElement.Definition.UITargets[i];
-				if (!reference.CompleteOnInteraction || reference.SkipOnCompletion == null)
+				ref UITarget uiTarget = ref tutorialElement.Definition.UITargets[i];
+				if (!uiTarget.CompleteOnInteraction || uiTarget.SkipOnCompletion == null)
 				{
 					tutorialElement.SkippedTutorialIndexPerUITargets[i] = null;
 					continue;
 				}
-				tutorialElement.SkippedTutorialIndexPerUITargets[i] = new int[reference.SkipOnCompletion.Length];
-				for (int j = 0; j < reference.SkipOnCompletion.Length; j++)
+				tutorialElement.SkippedTutorialIndexPerUITargets[i] = new int[uiTarget.SkipOnCompletion.Length];
+				for (int j = 0; j < uiTarget.SkipOnCompletion.Length; j++)
 				{
-					int tutorialElementIndex = GetTutorialElementIndex(reference.SkipOnCompletion[j]);
+					int tutorialElementIndex = GetTutorialElementIndex(uiTarget.SkipOnCompletion[j]);
 					tutorialElement.SkippedTutorialIndexPerUITargets[i][j] = tutorialElementIndex;
 				}
 			}
@@ -359,9 +359,9 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				return -1;
 			}
-			ref DomainChapter reference = ref domainsSummary[domainIndex];
-			int chapterEnd = reference.StartIndex + reference.Length;
-			for (int i = reference.StartIndex; i < chapterEnd; i++)
+			ref DomainChapter chapter = ref domainsSummary[domainIndex];
+			int chapterEnd = chapter.StartIndex + chapter.Length;
+			for (int i = chapter.StartIndex; i < chapterEnd; i++)
 			{
 				if (!(AllTutorialElements[i].Definition != datatableElement))
 				{
@@ -376,8 +376,8 @@ namespace Cyrotor.Mercury.Presentation
 			int tutorialChainNextElementIndex = element.TutorialChainNextElementIndex;
 			if (tutorialChainNextElementIndex >= 0)
 			{
-				ref TutorialElement reference = ref AllTutorialElements[tutorialChainNextElementIndex];
-				reference.Priority++;
+				ref TutorialElement nextElement = ref AllTutorialElements[tutorialChainNextElementIndex];
+				nextElement.Priority++;
 			}
 		}
 
@@ -614,14 +614,14 @@ namespace Cyrotor.Mercury.Presentation
 		public bool TryGetTutorialElement(TutorialElementDefinition definition, out TutorialElement element)
 		{
 			int domainIndex = TryGetDomainSummaryIndex(definition.Domain);
-			ref DomainChapter reference = ref domainsSummary[domainIndex];
-			int chapterEnd = reference.StartIndex + reference.Length;
-			for (int i = reference.StartIndex; i < chapterEnd; i++)
+			ref DomainChapter chapter = ref domainsSummary[domainIndex];
+			int chapterEnd = chapter.StartIndex + chapter.Length;
+			for (int i = chapter.StartIndex; i < chapterEnd; i++)
 			{
-				ref TutorialElement reference2 = ref AllTutorialElements[i];
-				if (reference2.Definition == definition)
+				ref TutorialElement candidate = ref AllTutorialElements[i];
+				if (candidate.Definition == definition)
 				{
-					element = reference2;
+					element = candidate;
 					return true;
 				}
 			}
@@ -811,14 +811,14 @@ namespace Cyrotor.Mercury.Presentation
 			for (int i = 0; i < count; i++)
 			{
 				int index = workingTutorialIndexList[i];
-				ref TutorialElement reference = ref AllTutorialElements[index];
+				ref TutorialElement element = ref AllTutorialElements[index];
 				// A Listening element (an inactive reminder) is not completed by the interaction;
 				// it only restarts its timer.
-				if (reference.State == TutorialState.Listening)
+				if (element.State == TutorialState.Listening)
 				{
-					if (reference.Definition.IsReminder)
+					if (element.Definition.IsReminder)
 					{
-						ResetReminderUnlockTurn(ref reference);
+						ResetReminderUnlockTurn(ref element);
 					}
 					continue;
 				}
@@ -827,8 +827,8 @@ namespace Cyrotor.Mercury.Presentation
 				// together with it.
 				if (workingTutorialElementToSkip.Count != 0)
 				{
-					int count2 = workingTutorialElementToSkip.Count;
-					for (int j = 0; j < count2; j++)
+					int skipCount = workingTutorialElementToSkip.Count;
+					for (int j = 0; j < skipCount; j++)
 					{
 						if (AllTutorialElements[workingTutorialElementToSkip[j]].State != TutorialState.Complete)
 						{
@@ -847,20 +847,20 @@ namespace Cyrotor.Mercury.Presentation
 			// Actions on any other entity are ignored.
 			if (!(selectedEntityGuid != SimulationEntityGUID.Zero) || !(selectedEntityGuid != currentSelectedEntityGuid))
 			{
-				ref List<int> reference = ref activeElementsBoundPerAction[(int)action];
+				ref List<int> boundElementIndexes = ref activeElementsBoundPerAction[(int)action];
 				// Iterates backwards because CompleteTutorialElement unregisters the element from
 				// this same list while looping.
-				int count = reference.Count;
+				int count = boundElementIndexes.Count;
 				bool anyCompleted = false;
 				for (int listIndex = count - 1; listIndex >= 0; listIndex--)
 				{
-					int boundElementIndex = reference[listIndex];
-					ref TutorialElement reference2 = ref AllTutorialElements[boundElementIndex];
+					int boundElementIndex = boundElementIndexes[listIndex];
+					ref TutorialElement boundElement = ref AllTutorialElements[boundElementIndex];
 					// Reminders are never completed by an action; the action only restarts their
 					// unlock turn.
-					if (reference2.Definition.IsReminder)
+					if (boundElement.Definition.IsReminder)
 					{
-						ResetReminderUnlockTurn(ref reference2);
+						ResetReminderUnlockTurn(ref boundElement);
 						continue;
 					}
 					anyCompleted = true;
@@ -944,19 +944,19 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				return;
 			}
-			TutorialState state2 = element.State;
+			TutorialState previousState = element.State;
 			element.State = state;
 			switch (state)
 			{
 			case TutorialState.Active:
 				activeElements.Add(index);
-				if (state2 != TutorialState.Listening)
+				if (previousState != TutorialState.Listening)
 				{
 					RegisterElementToAction(ref element, index);
 				}
 				break;
 			case TutorialState.Listening:
-				if (state2 != TutorialState.Active)
+				if (previousState != TutorialState.Active)
 				{
 					RegisterElementToAction(ref element, index);
 				}
@@ -969,12 +969,12 @@ namespace Cyrotor.Mercury.Presentation
 			case TutorialState.Asleep:
 			case TutorialState.Complete:
 			case TutorialState.Dismissed:
-				if (state2 == TutorialState.Active)
+				if (previousState == TutorialState.Active)
 				{
 					activeElements.Remove(index);
 					UnregisterElementToAction(ref element, index);
 				}
-				else if (state2 == TutorialState.Listening)
+				else if (previousState == TutorialState.Listening)
 				{
 					UnregisterElementToAction(ref element, index);
 				}
@@ -987,33 +987,33 @@ namespace Cyrotor.Mercury.Presentation
 
 		private void CompleteTutorialElement(int elementIndex)
 		{
-			ref TutorialElement reference = ref AllTutorialElements[elementIndex];
-			UseUnlocksOfElement(ref reference);
-			SetTutorialElementState(elementIndex, ref reference, TutorialState.Complete);
-			tutorialService.SaveTutorialElement(ref reference);
-			if (!reference.Definition.IsReminder)
+			ref TutorialElement element = ref AllTutorialElements[elementIndex];
+			UseUnlocksOfElement(ref element);
+			SetTutorialElementState(elementIndex, ref element, TutorialState.Complete);
+			tutorialService.SaveTutorialElement(ref element);
+			if (!element.Definition.IsReminder)
 			{
 				UpdateTurnPerDomain(currentDomain);
 			}
-			DismissSlaveTutorials(ref reference);
-			UpdateTutorialChainPriority(ref reference, elementIndex);
+			DismissSlaveTutorials(ref element);
+			UpdateTutorialChainPriority(ref element, elementIndex);
 		}
 
 		private void DismissTutorialElement(int elementIndex, bool dismissSlaves = true)
 		{
-			ref TutorialElement reference = ref AllTutorialElements[elementIndex];
-			UseUnlocksOfElement(ref reference, unlockReminder: false);
-			SetTutorialElementState(elementIndex, ref reference, TutorialState.Dismissed);
-			tutorialService.SaveTutorialElement(ref reference);
-			if (!reference.Definition.IsReminder)
+			ref TutorialElement element = ref AllTutorialElements[elementIndex];
+			UseUnlocksOfElement(ref element, unlockReminder: false);
+			SetTutorialElementState(elementIndex, ref element, TutorialState.Dismissed);
+			tutorialService.SaveTutorialElement(ref element);
+			if (!element.Definition.IsReminder)
 			{
 				UpdateTurnPerDomain(currentDomain);
 			}
 			if (dismissSlaves)
 			{
-				DismissSlaveTutorials(ref reference);
+				DismissSlaveTutorials(ref element);
 			}
-			UpdateTutorialChainPriority(ref reference, elementIndex);
+			UpdateTutorialChainPriority(ref element, elementIndex);
 		}
 
 		private void UpdateCurrentDomain()
@@ -1031,15 +1031,15 @@ namespace Cyrotor.Mercury.Presentation
 				return;
 			}
 			int domainIndex = TryGetDomainSummaryIndex(currentDomain);
-			ref DomainChapter reference = ref domainsSummary[domainIndex];
-			int chapterEnd = reference.StartIndex + reference.Length;
-			for (int i = reference.StartIndex; i < chapterEnd; i++)
+			ref DomainChapter chapter = ref domainsSummary[domainIndex];
+			int chapterEnd = chapter.StartIndex + chapter.Length;
+			for (int i = chapter.StartIndex; i < chapterEnd; i++)
 			{
 				UpdateElement(ref AllTutorialElements[i], i);
 			}
-			ref DomainChapter reference2 = ref domainsSummary[TutorialHelper.DomainCapacity];
-			chapterEnd = reference2.StartIndex + reference2.Length;
-			for (int j = reference2.StartIndex; j < chapterEnd; j++)
+			ref DomainChapter sharedChapter = ref domainsSummary[TutorialHelper.DomainCapacity];
+			chapterEnd = sharedChapter.StartIndex + sharedChapter.Length;
+			for (int j = sharedChapter.StartIndex; j < chapterEnd; j++)
 			{
 				ref TutorialElement currentElement = ref AllTutorialElements[j];
 				UpdateElement(ref currentElement, j);
@@ -1114,13 +1114,13 @@ namespace Cyrotor.Mercury.Presentation
 				for (int i = 0; i < count; i++)
 				{
 					int activeElementIndex = activeElements[i];
-					ref TutorialElement reference = ref AllTutorialElements[activeElementIndex];
+					ref TutorialElement activeElement = ref AllTutorialElements[activeElementIndex];
 					// Strict '>' means that among equal priorities the earliest entry in
 					// activeElements wins. Priorities start at 0 and the search starts at -1, so
 					// any visible element qualifies.
-					if (TutorialHelper.IsElementVisible(ref reference) && reference.Priority > topPriority)
+					if (TutorialHelper.IsElementVisible(ref activeElement) && activeElement.Priority > topPriority)
 					{
-						topPriority = reference.Priority;
+						topPriority = activeElement.Priority;
 						topIndex = activeElementIndex;
 					}
 				}
@@ -1137,8 +1137,8 @@ namespace Cyrotor.Mercury.Presentation
 			for (int i = 0; i < activeElements.Count; i++)
 			{
 				int index = activeElements[i];
-				ref TutorialElement reference = ref AllTutorialElements[index];
-				reference.NotVisible = false;
+				ref TutorialElement element = ref AllTutorialElements[index];
+				element.NotVisible = false;
 			}
 		}
 
@@ -1149,28 +1149,28 @@ namespace Cyrotor.Mercury.Presentation
 				return;
 			}
 			int domainIndex = TryGetDomainSummaryIndex(domain);
-			ref DomainChapter reference = ref domainsSummary[domainIndex];
-			int chapterEnd = reference.StartIndex + reference.Length;
-			for (int i = reference.StartIndex; i < chapterEnd; i++)
+			ref DomainChapter chapter = ref domainsSummary[domainIndex];
+			int chapterEnd = chapter.StartIndex + chapter.Length;
+			for (int i = chapter.StartIndex; i < chapterEnd; i++)
 			{
-				ref TutorialElement reference2 = ref AllTutorialElements[i];
+				ref TutorialElement domainElement = ref AllTutorialElements[i];
 				// Elements whose domain also covers nextDomain keep their state, so hints shared
 				// between the old and new domain aren't put to sleep and woken again.
-				if (reference2.State != 0 && reference2.State != TutorialState.Complete && reference2.State != TutorialState.Dismissed && (reference2.Definition.Domain & nextDomain) == 0)
+				if (domainElement.State != 0 && domainElement.State != TutorialState.Complete && domainElement.State != TutorialState.Dismissed && (domainElement.Definition.Domain & nextDomain) == 0)
 				{
-					SetTutorialElementState(i, ref reference2, TutorialState.Asleep);
+					SetTutorialElementState(i, ref domainElement, TutorialState.Asleep);
 				}
 			}
-			ref DomainChapter reference3 = ref domainsSummary[TutorialHelper.DomainCapacity];
-			chapterEnd = reference3.StartIndex + reference3.Length;
-			for (int j = reference3.StartIndex; j < chapterEnd; j++)
+			ref DomainChapter sharedChapter = ref domainsSummary[TutorialHelper.DomainCapacity];
+			chapterEnd = sharedChapter.StartIndex + sharedChapter.Length;
+			for (int j = sharedChapter.StartIndex; j < chapterEnd; j++)
 			{
-				ref TutorialElement reference4 = ref AllTutorialElements[j];
+				ref TutorialElement sharedElement = ref AllTutorialElements[j];
 				// The shared multi-domain chapter holds hints for many domains. Only those
 				// covering the domain being left are put to sleep.
-				if (reference4.State != 0 && reference4.State != TutorialState.Complete && reference4.State != TutorialState.Dismissed && (reference4.Definition.Domain & domain) != 0 && (reference4.Definition.Domain & nextDomain) == 0)
+				if (sharedElement.State != 0 && sharedElement.State != TutorialState.Complete && sharedElement.State != TutorialState.Dismissed && (sharedElement.Definition.Domain & domain) != 0 && (sharedElement.Definition.Domain & nextDomain) == 0)
 				{
-					SetTutorialElementState(j, ref reference4, TutorialState.Asleep);
+					SetTutorialElementState(j, ref sharedElement, TutorialState.Asleep);
 				}
 			}
 		}
@@ -1181,21 +1181,21 @@ namespace Cyrotor.Mercury.Presentation
 			workingTutorialElementToSkip.Clear();
 			int keyGuid = stamp.KeyGuid;
 			int domainIndex = TryGetDomainSummaryIndex(domain);
-			ref DomainChapter reference = ref domainsSummary[domainIndex];
-			int chapterEnd = reference.StartIndex + reference.Length;
-			for (int i = reference.StartIndex; i < chapterEnd; i++)
+			ref DomainChapter chapter = ref domainsSummary[domainIndex];
+			int chapterEnd = chapter.StartIndex + chapter.Length;
+			for (int i = chapter.StartIndex; i < chapterEnd; i++)
 			{
 				ref TutorialElement currentElement = ref AllTutorialElements[i];
 				TryFillElementInWorkingList(ref currentElement, i, keyGuid, tags);
 			}
-			ref DomainChapter reference2 = ref domainsSummary[TutorialHelper.DomainCapacity];
-			chapterEnd = reference2.StartIndex + reference2.Length;
-			for (int j = reference2.StartIndex; j < chapterEnd; j++)
+			ref DomainChapter sharedChapter = ref domainsSummary[TutorialHelper.DomainCapacity];
+			chapterEnd = sharedChapter.StartIndex + sharedChapter.Length;
+			for (int j = sharedChapter.StartIndex; j < chapterEnd; j++)
 			{
-				ref TutorialElement reference3 = ref AllTutorialElements[j];
-				if ((reference3.Definition.Domain & domain) != 0)
+				ref TutorialElement sharedElement = ref AllTutorialElements[j];
+				if ((sharedElement.Definition.Domain & domain) != 0)
 				{
-					TryFillElementInWorkingList(ref reference3, j, keyGuid, tags);
+					TryFillElementInWorkingList(ref sharedElement, j, keyGuid, tags);
 				}
 			}
 		}
@@ -1214,10 +1214,10 @@ namespace Cyrotor.Mercury.Presentation
 			int uiTargetCount = definition.UITargets.Length;
 			for (int i = 0; i < uiTargetCount; i++)
 			{
-				ref UITarget reference = ref definition.UITargets[i];
+				ref UITarget uiTarget = ref definition.UITargets[i];
 				// Only the first matching UI target counts per element, so an element is added to
 				// the list at most once.
-				if (reference.CompleteOnInteraction && reference.Stamp == stampGuid && TutorialHelper.CheckTags(reference.GUITags, tags))
+				if (uiTarget.CompleteOnInteraction && uiTarget.Stamp == stampGuid && TutorialHelper.CheckTags(uiTarget.GUITags, tags))
 				{
 					workingTutorialIndexList.Add(index);
 					if (currentElement.SkippedTutorialIndexPerUITargets[i] != null)
@@ -1284,7 +1284,7 @@ namespace Cyrotor.Mercury.Presentation
 			int elementCount = AllTutorialElements.Length;
 			for (int i = 0; i < elementCount; i++)
 			{
-				ref TutorialElement reference = ref AllTutorialElements[i];
+				ref TutorialElement element = ref AllTutorialElements[i];
 				// Levels an element does not belong to get Locks = int.MaxValue, so unlocks can
 				// never bring them to zero. Included levels start at zero and only gain locks from
 				// prerequisites. UnlockTurn starts at int.MaxValue until some unlock records a
@@ -1292,17 +1292,17 @@ namespace Cyrotor.Mercury.Presentation
 				for (int j = 0; j < levelCount; j++)
 				{
 					TutorialLevel tutorialLevel = TutorialHelper.TutorialIndexToLevel[j];
-					ref TutorialLockData reference2 = ref reference.LockDataPerLevel[j];
-					reference2.UnlockTurn = int.MaxValue;
-					if (((uint)tutorialLevel & (uint)reference.Definition.Level) != 0)
+					ref TutorialLockData lockData = ref element.LockDataPerLevel[j];
+					lockData.UnlockTurn = int.MaxValue;
+					if (((uint)tutorialLevel & (uint)element.Definition.Level) != 0)
 					{
-						reference2.Locks = 0;
+						lockData.Locks = 0;
 					}
 					else
 					{
-						reference2.Locks = int.MaxValue;
+						lockData.Locks = int.MaxValue;
 					}
-					reference2.ElementToUnlockIndexes = null;
+					lockData.ElementToUnlockIndexes = null;
 				}
 			}
 			// Sorting groups the elements by domain so each domain becomes one contiguous chapter
@@ -1323,8 +1323,8 @@ namespace Cyrotor.Mercury.Presentation
 			}
 			int chapterDomain = (int)AllTutorialElements[startIndex].Definition.Domain;
 			int chapterIndex = TryGetDomainSummaryIndex(chapterDomain);
-			ref DomainChapter reference3 = ref domainsSummary[chapterIndex];
-			reference3.StartIndex = startIndex;
+			ref DomainChapter chapter = ref domainsSummary[chapterIndex];
+			chapter.StartIndex = startIndex;
 			for (int l = startIndex + 1; l < elementCount; l++)
 			{
 				int elementDomain = (int)AllTutorialElements[l].Definition.Domain;
@@ -1338,38 +1338,38 @@ namespace Cyrotor.Mercury.Presentation
 				// relies on the sort placing all multi-flag domains after the single-flag ones.
 				if (!TutorialHelper.HasMoreThanOneFlag((uint)elementDomain))
 				{
-					reference3.Length = l - reference3.StartIndex;
+					chapter.Length = l - chapter.StartIndex;
 					chapterDomain = elementDomain;
 					chapterIndex = TryGetDomainSummaryIndex(chapterDomain);
-					reference3 = ref domainsSummary[chapterIndex];
-					reference3.StartIndex = l;
+					chapter = ref domainsSummary[chapterIndex];
+					chapter.StartIndex = l;
 				}
 				else if (chapterIndex < TutorialHelper.DomainCapacity)
 				{
-					reference3.Length = l - reference3.StartIndex;
+					chapter.Length = l - chapter.StartIndex;
 					chapterDomain = TutorialHelper.DomainCapacity;
 					chapterIndex = TutorialHelper.DomainCapacity;
-					reference3 = ref domainsSummary[chapterDomain];
-					reference3.StartIndex = l;
+					chapter = ref domainsSummary[chapterDomain];
+					chapter.StartIndex = l;
 				}
 			}
 			// Closes the last open chapter at the end of the array. For example, with 10 elements
 			// and the last chapter starting at 7, its Length is 3.
-			reference3.Length = elementCount - reference3.StartIndex;
+			chapter.Length = elementCount - chapter.StartIndex;
 			for (int m = 0; m < elementCount; m++)
 			{
-				ref TutorialElement reference4 = ref AllTutorialElements[m];
+				ref TutorialElement element = ref AllTutorialElements[m];
 				// Completed elements neither lock others nor receive unlock lists, slaves, chain
 				// links or skip tables. InitializeLocks on a dependent element checks the
 				// prerequisite's Complete state instead.
-				if (reference4.State != TutorialState.Complete)
+				if (element.State != TutorialState.Complete)
 				{
-					InitializeLocks(ref reference4, m, ref reference4.Definition.BeginnerPrerequisites, TutorialLevel.Beginner);
-					InitializeLocks(ref reference4, m, ref reference4.Definition.AdvancedPrerequisites, TutorialLevel.Advanced);
+					InitializeLocks(ref element, m, ref element.Definition.BeginnerPrerequisites, TutorialLevel.Beginner);
+					InitializeLocks(ref element, m, ref element.Definition.AdvancedPrerequisites, TutorialLevel.Advanced);
 					UpdateAllTutorialLocks();
-					InitializeSlaveReferences(ref reference4);
-					InitializeTutorialChainReferences(ref reference4);
-					InitializeTutorialSkipReferences(ref reference4);
+					InitializeSlaveReferences(ref element);
+					InitializeTutorialChainReferences(ref element);
+					InitializeTutorialSkipReferences(ref element);
 				}
 			}
 		}
