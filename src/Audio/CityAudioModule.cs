@@ -447,8 +447,8 @@ namespace Cyrotor.Mercury.Audio
 				uint algorithmDate = algorithmeDate;
 				for (int j = 0; j < DistrictsCount; j++)
 				{
-					ref District reference = ref Districts[j];
-					if (reference.AlgorithmDate == algorithmDate || !reference.IsInBaseLayer())
+					ref District district = ref Districts[j];
+					if (district.AlgorithmDate == algorithmDate || !district.IsInBaseLayer())
 					{
 						continue;
 					}
@@ -535,14 +535,14 @@ namespace Cyrotor.Mercury.Audio
 				while (nextDistrictIndices.Count > 0)
 				{
 					districtIndex = nextDistrictIndices.Dequeue();
-					ref District reference = ref Districts[districtIndex];
-					if (reference.AlgorithmDate == algorithmeDate)
+					ref District district = ref Districts[districtIndex];
+					if (district.AlgorithmDate == algorithmeDate)
 					{
 						continue;
 					}
-					cluster.Districts.Add(reference);
-					reference.AlgorithmDate = algorithmeDate;
-					new WorldPosition(reference.TileIndex).GetNeighbours(ref neighbors);
+					cluster.Districts.Add(district);
+					district.AlgorithmDate = algorithmeDate;
+					new WorldPosition(district.TileIndex).GetNeighbours(ref neighbors);
 					for (int i = 0; i < 6; i++)
 					{
 						if (!neighbors[i].IsWorldPositionValid())
@@ -580,8 +580,8 @@ namespace Cyrotor.Mercury.Audio
 				uint algorithmDate = algorithmeDate;
 				for (int j = 0; j < DistrictsCount; j++)
 				{
-					ref District reference = ref Districts[j];
-					if (reference.AlgorithmDate == algorithmDate || !reference.IsInDistrictLayer())
+					ref District district = ref Districts[j];
+					if (district.AlgorithmDate == algorithmDate || !district.IsInDistrictLayer())
 					{
 						continue;
 					}
@@ -602,12 +602,12 @@ namespace Cyrotor.Mercury.Audio
 					// A muted cluster has already been filled, so its districts stay marked as
 					// visited. It just gets no emitter, and any emitter it had was left free for
 					// PostBuildLayers to stop.
-					if (ActiveStatusCategory != null && ((ActiveStatusCategory.CityMutedAudioLayers & StatusAudioLayers.AllDistrictLayers) != 0 || ((int)reference.Flags & (int)ActiveStatusCategory.CityMutedAudioLayers & (int)DistrictAudioFlags.LayersMask) != 0))
+					if (ActiveStatusCategory != null && ((ActiveStatusCategory.CityMutedAudioLayers & StatusAudioLayers.AllDistrictLayers) != 0 || ((int)district.Flags & (int)ActiveStatusCategory.CityMutedAudioLayers & (int)DistrictAudioFlags.LayersMask) != 0))
 					{
 						continue;
 					}
 					Cluster.ComputeFocusedDistrictResult computeFocusedDistrictResult = cluster.ComputeFocusedDistrict();
-					AudioEventHandle districtLayerPlayEvent = reference.GetDistrictLayerPlayEvent(ref wwiseData);
+					AudioEventHandle districtLayerPlayEvent = district.GetDistrictLayerPlayEvent(ref wwiseData);
 					if (!(districtLayerPlayEvent == null))
 					{
 						if (computeFocusedDistrictResult.DistrictIndex >= 0 && !computeFocusedDistrictResult.IsBeyondFallOffDistance)
@@ -646,14 +646,14 @@ namespace Cyrotor.Mercury.Audio
 				while (nextDistrictIndices.Count > 0)
 				{
 					districtIndex = nextDistrictIndices.Dequeue();
-					ref District reference = ref Districts[districtIndex];
-					if (reference.AlgorithmDate == algorithmDate)
+					ref District district = ref Districts[districtIndex];
+					if (district.AlgorithmDate == algorithmDate)
 					{
 						continue;
 					}
-					cluster.Districts.Add(reference);
-					reference.AlgorithmDate = algorithmDate;
-					new WorldPosition(reference.TileIndex).GetNeighbours(ref neighbors);
+					cluster.Districts.Add(district);
+					district.AlgorithmDate = algorithmDate;
+					new WorldPosition(district.TileIndex).GetNeighbours(ref neighbors);
 					// The neighbours are fetched before this test even when they go unused.
 					if (!hasLayers)
 					{
@@ -1120,8 +1120,8 @@ namespace Cyrotor.Mercury.Audio
 				int count = Districts.Count;
 				for (int i = 0; i < count; i++)
 				{
-					ref District reference = ref Districts.Data[i];
-					Vector3 position = reference.Position;
+					ref District district = ref Districts.Data[i];
+					Vector3 position = district.Position;
 					if (worldWrap)
 					{
 						float offsetFromListenerX = position.x - x;
@@ -1131,7 +1131,7 @@ namespace Cyrotor.Mercury.Audio
 						if (Math.Abs(offsetFromListenerX) > halfWorldWidth)
 						{
 							position.x += ((offsetFromListenerX < 0f) ? worldWidth : (-worldWidth));
-							reference.Position = position;
+							district.Position = position;
 						}
 					}
 					float deltaX = AudioListenerPosition.x - position.x;
@@ -1392,12 +1392,12 @@ namespace Cyrotor.Mercury.Audio
 			int length = settlementInfo.Length;
 			for (int i = 0; i < length; i++)
 			{
-				ref SettlementInfo reference = ref settlementInfo.Data[i];
-				if (reference.PoolAllocationIndex < 0)
+				ref SettlementInfo settlement = ref settlementInfo.Data[i];
+				if (settlement.PoolAllocationIndex < 0)
 				{
 					continue;
 				}
-				switch (reference.SettlementStatus)
+				switch (settlement.SettlementStatus)
 				{
 				case SettlementStatuses.None:
 					continue;
@@ -1410,16 +1410,16 @@ namespace Cyrotor.Mercury.Audio
 				default:
 					// An unknown status throws. Update catches the exception, so that pass is
 					// abandoned partway through.
-					throw new ArgumentOutOfRangeException("SettlementStatus", reference.SettlementStatus, null);
+					throw new ArgumentOutOfRangeException("SettlementStatus", settlement.SettlementStatus, null);
 				}
-				if (!TryGetCity(reference.SimulationEntityGUID, out var city))
+				if (!TryGetCity(settlement.SimulationEntityGUID, out var city))
 				{
-					city = CreateCity(ref reference);
+					city = CreateCity(ref settlement);
 					cities.Add(city);
 				}
-				if (CityNeedsUpdate(city, ref reference))
+				if (CityNeedsUpdate(city, ref settlement))
 				{
-					UpdateCity(city, ref reference);
+					UpdateCity(city, ref settlement);
 				}
 			}
 			for (int cityIndex = cities.Count - 1; cityIndex >= 0; cityIndex--)
@@ -1440,9 +1440,9 @@ namespace Cyrotor.Mercury.Audio
 
 		private City CreateCity(ref SettlementInfo settlementInfo)
 		{
-			ref EmpireInfo reference = ref Snapshots.GameSnapshot.PresentationData.EmpireInfo[(int)settlementInfo.EmpireIndex];
+			ref EmpireInfo empireInfo = ref Snapshots.GameSnapshot.PresentationData.EmpireInfo[(int)settlementInfo.EmpireIndex];
 			City city = new City(settlementInfo.SimulationEntityGUID, settlementInfo.TileIndex);
-			city.EmpireIndex = reference.EmpireIndex;
+			city.EmpireIndex = empireInfo.EmpireIndex;
 			return city;
 		}
 
@@ -1461,8 +1461,8 @@ namespace Cyrotor.Mercury.Audio
 			{
 				return true;
 			}
-			ref EmpireInfo reference = ref Snapshots.GameSnapshot.PresentationData.EmpireInfo[(int)settlementInfo.EmpireIndex];
-			if (city.EraIndex != reference.EraIndex)
+			ref EmpireInfo empireInfo = ref Snapshots.GameSnapshot.PresentationData.EmpireInfo[(int)settlementInfo.EmpireIndex];
+			if (city.EraIndex != empireInfo.EraIndex)
 			{
 				return true;
 			}
@@ -1471,8 +1471,8 @@ namespace Cyrotor.Mercury.Audio
 
 		private void UpdateCity(City city, ref SettlementInfo settlementInfo)
 		{
-			ref EmpireInfo reference = ref Snapshots.GameSnapshot.PresentationData.EmpireInfo[(int)settlementInfo.EmpireIndex];
-			city.EraIndex = reference.EraIndex;
+			ref EmpireInfo empireInfo = ref Snapshots.GameSnapshot.PresentationData.EmpireInfo[(int)settlementInfo.EmpireIndex];
+			city.EraIndex = empireInfo.EraIndex;
 			city.ExtensionDistrictsCount = settlementInfo.ExtensionDistrictsCount;
 			city.DistrictsCount = 0;
 			ArrayWithFrame<DistrictInfo> districtInfo = Snapshots.GameSnapshot.PresentationData.DistrictInfo;

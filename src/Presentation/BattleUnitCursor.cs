@@ -215,8 +215,8 @@ namespace Cyrotor.Mercury.Presentation
 				// The already walked part is cut from the restored path so it starts at the unit's
 				// current position.
 				Presentation.PresentationPathfindRenderingController.CutVisualPath(worldPosition);
-				ref BattleOrderInfo reference = ref Snapshots.BattleReportSnapshot.PresentationData.BattleOrderInfo.Data[lastBattleOrderIndex];
-				if (reference.BattleOrderStatus == BattleOrderStatus.Resolved)
+				ref BattleOrderInfo battleOrder = ref Snapshots.BattleReportSnapshot.PresentationData.BattleOrderInfo.Data[lastBattleOrderIndex];
+				if (battleOrder.BattleOrderStatus == BattleOrderStatus.Resolved)
 				{
 					// A resolved order no longer locks the unit; -1 matches the "no order" value
 					// used elsewhere.
@@ -224,7 +224,7 @@ namespace Cyrotor.Mercury.Presentation
 					Presentation.PresentationPathfindRenderingController.HidePath();
 					return;
 				}
-				if (reference.BattleOrderType == BattleOrderType.Movement)
+				if (battleOrder.BattleOrderType == BattleOrderType.Movement)
 				{
 					// After a committed move the only further action is an attack, so the next
 					// request is forced to Attack. The request below is skipped, because a
@@ -233,9 +233,9 @@ namespace Cyrotor.Mercury.Presentation
 					forcedBattleUnitActionFlags = BattleUnitActionFlags.Attack;
 					Presentation.PresentationPathfindRenderingController.ShowPath();
 				}
-				if (reference.BattleOrderType == BattleOrderType.Attack)
+				if (battleOrder.BattleOrderType == BattleOrderType.Attack)
 				{
-					if (reference.BattleOrderStatus == BattleOrderStatus.NotResolved)
+					if (battleOrder.BattleOrderStatus == BattleOrderStatus.NotResolved)
 					{
 						Presentation.PresentationPathfindRenderingController.HidePath();
 						return;
@@ -243,7 +243,7 @@ namespace Cyrotor.Mercury.Presentation
 					Presentation.PresentationPathfindRenderingController.ShowPath();
 					return;
 				}
-				if (reference.BattleOrderType == BattleOrderType.MoveAndAttack)
+				if (battleOrder.BattleOrderType == BattleOrderType.MoveAndAttack)
 				{
 					// Two or fewer visual points leave no movement part to show for a
 					// move-and-attack.
@@ -349,8 +349,8 @@ namespace Cyrotor.Mercury.Presentation
 		/// </summary>
 		private void RestorePath()
 		{
-			ref BattleOrderInfo reference = ref Snapshots.BattleReportSnapshot.PresentationData.BattleOrderInfo.Data[lastBattleOrderIndex];
-			Presentation.PresentationPathfindRenderingController.FillVisualPathForRestore(BattleUnit, reference.TargetTileIndexes[0], PathfindType.FormationMove);
+			ref BattleOrderInfo battleOrder = ref Snapshots.BattleReportSnapshot.PresentationData.BattleOrderInfo.Data[lastBattleOrderIndex];
+			Presentation.PresentationPathfindRenderingController.FillVisualPathForRestore(BattleUnit, battleOrder.TargetTileIndexes[0], PathfindType.FormationMove);
 			int lastVisualIndex = Presentation.PresentationPathfindRenderingController.VisualInfoCount - 1;
 			// An empty visual path has nothing to restyle.
 			if (lastVisualIndex < 0)
@@ -358,7 +358,7 @@ namespace Cyrotor.Mercury.Presentation
 				return;
 			}
 			ref PresentationPathfindRenderingController.PathfindVisualInfo lastVisualInfo = ref Presentation.PresentationPathfindRenderingController.PathFindVisualInfos[lastVisualIndex];
-			if (reference.BattleOrderType == BattleOrderType.Attack || reference.BattleOrderType == BattleOrderType.MoveAndAttack)
+			if (battleOrder.BattleOrderType == BattleOrderType.Attack || battleOrder.BattleOrderType == BattleOrderType.MoveAndAttack)
 			{
 				lastVisualInfo.LineStyle = PresentationPathfindRenderingController.LineStyleFlags.Curved | PresentationPathfindRenderingController.LineStyleFlags.Dotted | PresentationPathfindRenderingController.LineStyleFlags.Arrow;
 				lastVisualInfo.ShowTurnIndex = false;
@@ -428,9 +428,9 @@ namespace Cyrotor.Mercury.Presentation
 				{
 					for (int i = 0; i <= lastVisualIndex; i++)
 					{
-						ref PresentationPathfindRenderingController.PathfindVisualInfo reference = ref Presentation.PresentationPathfindRenderingController.PathFindVisualInfos[i];
-						reference.TurnToReach = int.MaxValue;
-						reference.ShowTurnIndex = false;
+						ref PresentationPathfindRenderingController.PathfindVisualInfo visualInfo = ref Presentation.PresentationPathfindRenderingController.PathFindVisualInfos[i];
+						visualInfo.TurnToReach = int.MaxValue;
+						visualInfo.ShowTurnIndex = false;
 					}
 				}
 				ref PresentationPathfindRenderingController.PathfindVisualInfo lastVisualInfo = ref Presentation.PresentationPathfindRenderingController.PathFindVisualInfos[lastVisualIndex];
@@ -554,10 +554,10 @@ namespace Cyrotor.Mercury.Presentation
 				int contenderCount = battle.Contenders.Length;
 				for (int i = 0; i < contenderCount; i++)
 				{
-					ref PresentationBattleContender reference = ref battle.Contenders.Data[i];
-					if (reference.EmpireIndex == empireIndex)
+					ref PresentationBattleContender contender = ref battle.Contenders.Data[i];
+					if (contender.EmpireIndex == empireIndex)
 					{
-						if (reference.ForceAIControl)
+						if (contender.ForceAIControl)
 						{
 							SandboxManager.PostOrder(new OrderBattleSetForcedAIControl(BattleGuid, empireIndex, false));
 						}
@@ -1075,10 +1075,10 @@ namespace Cyrotor.Mercury.Presentation
 				{
 					lastBattleOrderIndex = BattleUnit.BattleUnitInfo.LockedByBattleOrderIndex;
 					StopAllFeedbacks(false);
-					ref BattleOrderInfo reference = ref Snapshots.BattleReportSnapshot.PresentationData.BattleOrderInfo.Data[lastBattleOrderIndex];
-					if (reference.BattleOrderType == BattleOrderType.Movement)
+					ref BattleOrderInfo battleOrder = ref Snapshots.BattleReportSnapshot.PresentationData.BattleOrderInfo.Data[lastBattleOrderIndex];
+					if (battleOrder.BattleOrderType == BattleOrderType.Movement)
 					{
-						int targetTileIndex = reference.TargetTileIndexes[0];
+						int targetTileIndex = battleOrder.TargetTileIndexes[0];
 						terrainDebuggingService.SetHexagonColor(PresentationBattleController.DebugLayerID, targetTileIndex, Presentation.PresentationBattleReportController.BattleMoveHighlightColor);
 						highlightedTileIndexes.Add(targetTileIndex);
 					}
@@ -1086,10 +1086,10 @@ namespace Cyrotor.Mercury.Presentation
 			}
 			else if (BattleUnit.BattleUnitInfo.LockedByBattleOrderIndex <= 0 && lastBattleOrderIndex != -1)
 			{
-				ref BattleOrderInfo reference2 = ref Snapshots.BattleReportSnapshot.PresentationData.BattleOrderInfo.Data[lastBattleOrderIndex];
-				if (reference2.BattleOrderType == BattleOrderType.Movement)
+				ref BattleOrderInfo battleOrder = ref Snapshots.BattleReportSnapshot.PresentationData.BattleOrderInfo.Data[lastBattleOrderIndex];
+				if (battleOrder.BattleOrderType == BattleOrderType.Movement)
 				{
-					int targetTileIndex = reference2.TargetTileIndexes[0];
+					int targetTileIndex = battleOrder.TargetTileIndexes[0];
 					terrainDebuggingService.ClearHexagon(PresentationBattleController.DebugLayerID, targetTileIndex);
 					highlightedTileIndexes.Remove(targetTileIndex);
 				}

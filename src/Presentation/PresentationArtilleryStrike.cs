@@ -179,13 +179,13 @@ namespace Cyrotor.Mercury.Presentation
 				int artilleryStrikeEntityCount = action.ArtilleryStrikeEntityInfo.Length;
 				for (int i = 0; i < artilleryStrikeEntityCount; i++)
 				{
-					ref ArtilleryStrikeReportEntityInfo reference = ref action.ArtilleryStrikeEntityInfo[i];
-					if (!(reference.EntityGuid == SimulationEntityGUID.Zero))
+					ref ArtilleryStrikeReportEntityInfo entityInfo = ref action.ArtilleryStrikeEntityInfo[i];
+					if (!(entityInfo.EntityGuid == SimulationEntityGUID.Zero))
 					{
-						PresentationArmy army = Presentation.PresentationEntityFactoryController.GetArmy(reference.EntityGuid);
+						PresentationArmy army = Presentation.PresentationEntityFactoryController.GetArmy(entityInfo.EntityGuid);
 						if (!(army == null) && !(army.HealthRatioOverride >= 0f))
 						{
-							army.HealthRatioOverride = (float)reference.HealthRatio;
+							army.HealthRatioOverride = (float)entityInfo.HealthRatio;
 						}
 					}
 				}
@@ -350,19 +350,19 @@ namespace Cyrotor.Mercury.Presentation
 			int entityInfoCount = ((bombingActionIndex >= 0) ? artilleryStrikeReport[bombingActionIndex].ArtilleryStrikeEntityInfo.Length : 0);
 			for (int j = 0; j < entityInfoCount; j++)
 			{
-				ref ArtilleryStrikeReportEntityInfo reference = ref artilleryStrikeReport[bombingActionIndex].ArtilleryStrikeEntityInfo[j];
-				PresentationArmy army = Presentation.PresentationEntityFactoryController.GetArmy(reference.EntityGuid);
+				ref ArtilleryStrikeReportEntityInfo entityInfo = ref artilleryStrikeReport[bombingActionIndex].ArtilleryStrikeEntityInfo[j];
+				PresentationArmy army = Presentation.PresentationEntityFactoryController.GetArmy(entityInfo.EntityGuid);
 				if (!(army == null))
 				{
 					// When the live health already matches the report the override is cleared with
 					// -1, so the army shows its real value again.
-					if (army.ArmyInfo.HealthRatio == reference.HealthRatio)
+					if (army.ArmyInfo.HealthRatio == entityInfo.HealthRatio)
 					{
 						army.HealthRatioOverride = -1f;
 					}
 					else
 					{
-						army.HealthRatioOverride = (float)reference.HealthRatio;
+						army.HealthRatioOverride = (float)entityInfo.HealthRatio;
 					}
 				}
 			}

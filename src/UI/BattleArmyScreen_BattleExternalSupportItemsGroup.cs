@@ -141,16 +141,16 @@ namespace Cyrotor.Mercury.UI
 			int insertIndex = 0;
 			for (int i = 0; i < supportCount; i++)
 			{
-				ref BattleExternalSupport reference = ref workingBattleExternalSupportInfos.Data[i];
+				ref BattleExternalSupport externalSupport = ref workingBattleExternalSupportInfos.Data[i];
 				BattleArmyScreen_BattleExternalSupportItem battleArmyScreen_BattleExternalSupportItem = null;
-				int itemIndex = IndexOfParticipantItem(reference.EntityGuid, insertIndex);
+				int itemIndex = IndexOfParticipantItem(externalSupport.EntityGuid, insertIndex);
 				if (itemIndex >= 0)
 				{
 					battleArmyScreen_BattleExternalSupportItem = currentBattleExternalSupportItems[itemIndex];
 					// Nulling the slot keeps the same item from matching twice if a GUID appears
 					// twice in the list.
 					currentBattleExternalSupportItems[itemIndex] = null;
-					battleArmyScreen_BattleExternalSupportItem.Refresh(externalSupportData, ref reference);
+					battleArmyScreen_BattleExternalSupportItem.Refresh(externalSupportData, ref externalSupport);
 				}
 				else
 				{
@@ -158,7 +158,7 @@ namespace Cyrotor.Mercury.UI
 					// Set only on fresh items from the pool; reused items keep the value they got
 					// when first bound.
 					battleArmyScreen_BattleExternalSupportItem.UnitItemsTable.FixedLinesCount = NumberOfUnitItemsPerLine;
-					battleArmyScreen_BattleExternalSupportItem.Bind(battleArmyScreen.BattleScreen.PresentationBattle.BattleGuid, externalSupportData, ref reference);
+					battleArmyScreen_BattleExternalSupportItem.Bind(battleArmyScreen.BattleScreen.PresentationBattle.BattleGuid, externalSupportData, ref externalSupport);
 				}
 				// Inserting at insertIndex pushes the untouched leftovers to the tail. After the loop,
 				// positions 0..supportCount-1 hold exactly the filtered list and everything from supportCount on is

@@ -100,9 +100,9 @@ namespace Cyrotor.Mercury.UI
                 else
                 {
                     profileAchievementsPanel_TrophyItem.UITransform.VisibleSelf = true;
-                    ref TrophyInfo ptr = ref this.sortedTrophyInfos.Data[j + this.invalidUnlockedTrophyCount];
-                    profileAchievementsPanel_TrophyItem.Rebind(ref ptr, this.personaDatabaseService);
-                    profileAchievementsPanel_TrophyItem.RefreshCompletion(ref ptr);
+                    ref TrophyInfo trophyInfo = ref this.sortedTrophyInfos.Data[j + this.invalidUnlockedTrophyCount];
+                    profileAchievementsPanel_TrophyItem.Rebind(ref trophyInfo, this.personaDatabaseService);
+                    profileAchievementsPanel_TrophyItem.RefreshCompletion(ref trophyInfo);
                 }
             }
             return true;
@@ -166,15 +166,15 @@ namespace Cyrotor.Mercury.UI
             int length = this.sortedTrophyInfos.Length;
             for (int i = 0; i < length; i++)
             {
-                ref TrophyInfo ptr = ref this.sortedTrophyInfos.Data[i];
-                if (!ptr.HasBeenValidated)
+                ref TrophyInfo trophyInfo = ref this.sortedTrophyInfos.Data[i];
+                if (!trophyInfo.HasBeenValidated)
                 {
                     firstLockedIndex = i;
                     break;
                 }
                 // In a public build, flagged unlocked trophies are counted so they can be skipped.
                 // The sort places them at the start of the unlocked block.
-                if (this.isPublicBuild && ptr.FailureFlags != TrophyFailureFlags.None)
+                if (this.isPublicBuild && trophyInfo.FailureFlags != TrophyFailureFlags.None)
                 {
                     this.invalidUnlockedTrophyCount++;
                 }
@@ -234,10 +234,10 @@ namespace Cyrotor.Mercury.UI
             int length = this.sortedTrophyInfos.Length;
             for (int i = 0; i < length; i++)
             {
-                ref TrophyInfo ptr = ref this.sortedTrophyInfos.Data[i];
-                if (!this.isPublicBuild || ptr.FailureFlags == TrophyFailureFlags.None)
+                ref TrophyInfo trophyInfo = ref this.sortedTrophyInfos.Data[i];
+                if (!this.isPublicBuild || trophyInfo.FailureFlags == TrophyFailureFlags.None)
                 {
-                    this.BindAndRefreshTrophyIfNecessary(ref ptr, ref unlockedCount, ref lockedCount);
+                    this.BindAndRefreshTrophyIfNecessary(ref trophyInfo, ref unlockedCount, ref lockedCount);
                 }
             }
             // Everything at or after this index is left over from the previous refresh. Moved

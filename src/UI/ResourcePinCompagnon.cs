@@ -63,12 +63,12 @@ namespace Cyrotor.Mercury.UI
 			// run again when that empire changes.
 			ref EmpireInfo currentEmpireInfo = ref GameUtils.GetCurrentEmpireInfo();
 			resourceTypeUiMapper = GameUtils.Resources.GetUIMapper(this.resourceType, ref currentEmpireInfo);
-			ref ResourceInfo reference = ref currentEmpireInfo.ResourceInfo[(int)resourceType];
+			ref ResourceInfo resourceInfo = ref currentEmpireInfo.ResourceInfo[(int)resourceType];
 			tooltipTarget.ResourceDefinition = Presentation.Presentation.PresentationUIController.ResourcesDefinition[(int)resourceType];
 			tooltipTarget.DebugInfo = tooltipTarget.ResourceDefinition.Name.ToString();
 			// The fuller resource tooltip is used only once the resource is both discovered and
 			// appeared.
-			tooltip?.Bind(reference.IsDiscovered && reference.HasAppeared ? TooltipUtils.Resource : TooltipUtils.TitleAndDescription, tooltipTarget, this);
+			tooltip?.Bind(resourceInfo.IsDiscovered && resourceInfo.HasAppeared ? TooltipUtils.Resource : TooltipUtils.TitleAndDescription, tooltipTarget, this);
 			// Resets the style to the base strategic or luxury tag with no extra tag.
 			RefreshStyleTag(StaticString.Empty);
 		}
@@ -97,18 +97,18 @@ namespace Cyrotor.Mercury.UI
 		public void Refresh()
 		{
 			// Needs Bind first: resourceType and the mapper are set there and cleared on Unbind.
-			ref ResourceInfo reference = ref GameUtils.GetCurrentEmpireInfo().ResourceInfo[(int)resourceType];
+			ref ResourceInfo resourceInfo = ref GameUtils.GetCurrentEmpireInfo().ResourceInfo[(int)resourceType];
 			((UIAbstractImage)icon).Texture = resourceTypeUiMapper.GetImage(DataUtils.ImageSize.Picto);
 			if ((UnityEngine.Object)wondrousPictoGroup != (UnityEngine.Object)null)
 			{
-				wondrousPictoGroup.VisibleSelf = reference.IsWondrous;
+				wondrousPictoGroup.VisibleSelf = resourceInfo.IsWondrous;
 			}
 			tooltipTarget.Image = resourceTypeUiMapper.GetImage(DataUtils.ImageSize.Tooltip);
 			tooltipTarget.Title = resourceTypeUiMapper.Title;
 			tooltipTarget.Description = resourceTypeUiMapper.Description;
 			// Failures are only listed for resources that have appeared; otherwise the text is
 			// empty.
-			tooltipTarget.Failures = (reference.HasAppeared ? FailureUtils.GenerateFailures(reference.ResourceFailureFlags, ref reference.ResourceUnlockInfo).Translate() : string.Empty);
+			tooltipTarget.Failures = (resourceInfo.HasAppeared ? FailureUtils.GenerateFailures(resourceInfo.ResourceFailureFlags, ref resourceInfo.ResourceUnlockInfo).Translate() : string.Empty);
 		}
 
 		protected override void Load()

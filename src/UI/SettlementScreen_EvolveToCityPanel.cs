@@ -64,8 +64,8 @@ namespace Cyrotor.Mercury.UI
 		{
 			// The action-info array is indexed by the action-type enum value, so it must hold an
 			// entry for every action type.
-			ref SettlementActionInfo reference = ref settlementData.SettlementActionInfos[(int)SettlementActionType.SettlementActionTypeEvolveOutpostToCity];
-			return (EvolveToCityHidingFailureFlags & reference.FailureFlags) == FailureFlags.None;
+			ref SettlementActionInfo actionInfo = ref settlementData.SettlementActionInfos[(int)SettlementActionType.SettlementActionTypeEvolveOutpostToCity];
+			return (EvolveToCityHidingFailureFlags & actionInfo.FailureFlags) == FailureFlags.None;
 		}
 
 		void ISettlementScreenPanel.Bind(SettlementCursorSnapshot.Data settlementData)
@@ -89,48 +89,48 @@ namespace Cyrotor.Mercury.UI
 		protected override void Refresh()
 		{
 			base.Refresh();
-			ref SettlementActionInfo reference = ref Mercury.Interop.Snapshots.SettlementCursorSnapshot.PresentationData.SettlementActionInfos[(int)SettlementActionType.SettlementActionTypeEvolveOutpostToCity];
+			ref SettlementActionInfo actionInfo = ref Mercury.Interop.Snapshots.SettlementCursorSnapshot.PresentationData.SettlementActionInfos[(int)SettlementActionType.SettlementActionTypeEvolveOutpostToCity];
 			// When the button reports itself hidden, labels, blink and tooltip are left as they
 			// were on the last refresh.
-			if (!evolveToCityButton.UpdateVisibility(reference.FailureFlags))
+			if (!evolveToCityButton.UpdateVisibility(actionInfo.FailureFlags))
 			{
 				return;
 			}
 			// A cleared failure bit means that resource is affordable.
-			bool canAffordMoney = (reference.FailureFlags & FailureFlags.NotEnoughMoney) == 0;
-			bool canAffordCulture = (reference.FailureFlags & FailureFlags.NotEnoughCultureStock) == 0;
-			bool canAffordPopulation = (reference.FailureFlags & FailureFlags.NotEnoughPopulation) == 0;
+			bool canAffordMoney = (actionInfo.FailureFlags & FailureFlags.NotEnoughMoney) == 0;
+			bool canAffordCulture = (actionInfo.FailureFlags & FailureFlags.NotEnoughCultureStock) == 0;
+			bool canAffordPopulation = (actionInfo.FailureFlags & FailureFlags.NotEnoughPopulation) == 0;
 			// A zero cost hides its label; the cost group hides only when all three costs are
 			// zero.
-			bool hasMoneyCost = reference.MoneyCost > FixedPoint.Zero;
+			bool hasMoneyCost = actionInfo.MoneyCost > FixedPoint.Zero;
 			moneyCostLabel.UITransform.VisibleSelf = hasMoneyCost;
 			if (hasMoneyCost)
 			{
-				string moneyCostText = FormatUtils.FormatMoneyCost(reference.MoneyCost, true);
+				string moneyCostText = FormatUtils.FormatMoneyCost(actionInfo.MoneyCost, true);
 				if (!canAffordMoney)
 				{
 					moneyCostText = FormatUtils.FormatAsUnaffordable(moneyCostText);
 				}
 				moneyCostLabel.Text = moneyCostText;
 			}
-			bool hasInfluenceCost = reference.InfluenceCost > FixedPoint.Zero;
+			bool hasInfluenceCost = actionInfo.InfluenceCost > FixedPoint.Zero;
 			influenceCostLabel.UITransform.VisibleSelf = hasInfluenceCost;
 			if (hasInfluenceCost)
 			{
-				string influenceCostText = FormatUtils.FormatCultureCost(reference.InfluenceCost, true);
+				string influenceCostText = FormatUtils.FormatCultureCost(actionInfo.InfluenceCost, true);
 				if (!canAffordCulture)
 				{
 					influenceCostText = FormatUtils.FormatAsUnaffordable(influenceCostText);
 				}
 				influenceCostLabel.Text = influenceCostText;
 			}
-			bool hasPopulationCost = reference.PopulationCost > FixedPoint.Zero;
+			bool hasPopulationCost = actionInfo.PopulationCost > FixedPoint.Zero;
 			populationCostLabel.UITransform.VisibleSelf = hasPopulationCost;
 			if (hasPopulationCost)
 			{
 				// Population cost is negated so it reads as a loss, e.g. a cost of 2 is shown as
 				// -2.
-				string populationCostText = FormatUtils.FormatPopulationCost(-reference.PopulationCost, true);
+				string populationCostText = FormatUtils.FormatPopulationCost(-actionInfo.PopulationCost, true);
 				if (!canAffordPopulation)
 				{
 					populationCostText = FormatUtils.FormatAsUnaffordable(populationCostText);
@@ -140,19 +140,19 @@ namespace Cyrotor.Mercury.UI
 			costsGroup.VisibleSelf = (hasMoneyCost || hasInfluenceCost || hasPopulationCost);
 			// The button blinks only while the local empire has at most one settlement and the
 			// action is valid, which covers the first outpost.
-			bool shouldBlink = Mercury.Interop.Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.SortedSettlementGUIDsLength <= 1 && reference.IsValid;
+			bool shouldBlink = Mercury.Interop.Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.SortedSettlementGUIDsLength <= 1 && actionInfo.IsValid;
 			evolveToCityButton.Appendix<ActionItem_Blink>()?.Refresh(shouldBlink);
 			// Each resource failure gets its formatted cost as a parameter, so the failure text
 			// can quote the amount needed.
-			IFailureWorker<FailureFlags> failureWorker = FailureUtils.GenerateFailures(reference.FailureFlags).AppendParam(FailureFlags.NotEnoughMoney, FormatUtils.FormatCost(reference.MoneyCost)).AppendParam(FailureFlags.NotEnoughCultureStock, FormatUtils.FormatCost(reference.InfluenceCost)).AppendParam(FailureFlags.NotEnoughPopulation, FormatUtils.FormatCost(reference.PopulationCost));
+			IFailureWorker<FailureFlags> failureWorker = FailureUtils.GenerateFailures(actionInfo.FailureFlags).AppendParam(FailureFlags.NotEnoughMoney, FormatUtils.FormatCost(actionInfo.MoneyCost)).AppendParam(FailureFlags.NotEnoughCultureStock, FormatUtils.FormatCost(actionInfo.InfluenceCost)).AppendParam(FailureFlags.NotEnoughPopulation, FormatUtils.FormatCost(actionInfo.PopulationCost));
 			evolveToCityButton.SetFailures(failureWorker);
 			// The button stays visible but cannot be clicked whenever any failure makes the action
 			// invalid.
-			evolveToCityButton.UITransform.InteractiveSelf = reference.IsValid;
-			evolveToCityButton.TooltipTarget.MoneyInstantCost = reference.MoneyCost;
-			evolveToCityButton.TooltipTarget.CultureInstantCost = reference.InfluenceCost;
+			evolveToCityButton.UITransform.InteractiveSelf = actionInfo.IsValid;
+			evolveToCityButton.TooltipTarget.MoneyInstantCost = actionInfo.MoneyCost;
+			evolveToCityButton.TooltipTarget.CultureInstantCost = actionInfo.InfluenceCost;
 			evolveToCityButton.TooltipTarget.CanAffordCultureCost = canAffordCulture;
-			evolveToCityButton.TooltipTarget.PopulationInstantCost = reference.PopulationCost;
+			evolveToCityButton.TooltipTarget.PopulationInstantCost = actionInfo.PopulationCost;
 			evolveToCityButton.TooltipTarget.CanAffordPopulationCost = canAffordPopulation;
 			evolveToCityButton.TooltipTarget.SettlementStartingPackageDefinition = Mercury.Interop.Snapshots.SettlementCursorSnapshot.PresentationData.BestStartingPackage;
 			// The shared builder is cleared first because it may still hold text from other
@@ -163,7 +163,7 @@ namespace Cyrotor.Mercury.UI
 			ref EmpireInfo currentEmpireInfo = ref GameUtils.GetCurrentEmpireInfo();
 			// With no city and none in construction, a zero influence cost means the first city is
 			// free, and that note is added.
-			if (currentEmpireInfo.CityCount == 0 && currentEmpireInfo.CityInConstructionCount == 0 && reference.InfluenceCost == 0)
+			if (currentEmpireInfo.CityCount == 0 && currentEmpireInfo.CityInConstructionCount == 0 && actionInfo.InfluenceCost == 0)
 			{
 				GameUtils.StringBuilder.AppendLine();
 				GameUtils.StringBuilder.Append(TextUtils.Localize("%SettlementActionTypeEvolveOutpostToCityDescriptionFirstIsFree"));

@@ -82,8 +82,8 @@ namespace Cyrotor.Mercury.UI
 			// the owner's index is inside that array.
 			if (presentationData.EmpireIndex >= 0 && presentationData.EmpireIndex < Mercury.Interop.Snapshots.DiplomaticSnapshot.PresentationData.LocalEmpireDiplomaticSummary.RelationSummaries.Length)
 			{
-				ref DiplomaticRelationSummaryInfo reference = ref Mercury.Interop.Snapshots.DiplomaticSnapshot.PresentationData.LocalEmpireDiplomaticSummary.RelationSummaries[presentationData.EmpireIndex];
-				ownerDiplomaticPortrait.Refresh(ref reference);
+				ref DiplomaticRelationSummaryInfo relationSummary = ref Mercury.Interop.Snapshots.DiplomaticSnapshot.PresentationData.LocalEmpireDiplomaticSummary.RelationSummaries[presentationData.EmpireIndex];
+				ownerDiplomaticPortrait.Refresh(ref relationSummary);
 			}
 			ownedByLabel.Text = TextUtils.Localize("%SettlementScreenSettlementOwnedByTitle", GameUtils.GetEmpireName(presentationData.EmpireIndex));
 			// The no-information text always receives the settlement name, even when the label is

@@ -142,12 +142,12 @@ namespace Cyrotor.Mercury.UI
 			}
 			for (int i = 0; i < length; i++)
 			{
-				ref UnitInfo reference = ref selectedUnitInfos.Data[i];
-				workingSelectedUnits[i] = reference.SimulationEntityGUID;
+				ref UnitInfo unitInfo = ref selectedUnitInfos.Data[i];
+				workingSelectedUnits[i] = unitInfo.SimulationEntityGUID;
 				// The snapshot index is cached next to each GUID so that UnitState lookups in the
 				// refresh helpers and IsPatrolActive do not have to search again. Slot i always
 				// matches selectedUnitInfos[i].
-				workingSelectedUnitInfosIndex[i] = squadronData.IndexOfUnitInfo(reference.SimulationEntityGUID);
+				workingSelectedUnitInfosIndex[i] = squadronData.IndexOfUnitInfo(unitInfo.SimulationEntityGUID);
 			}
 			InternalRefreshActions(squadronData, selectedUnitInfos);
 		}
@@ -192,13 +192,13 @@ namespace Cyrotor.Mercury.UI
 			{
 				return;
 			}
-			ref EmpireInfo reference = ref Snapshots.GameSnapshot.PresentationData.EmpireInfo[(int)Snapshots.SquadronCursorSnapshot.PresentationData.EmpireIndex];
+			ref EmpireInfo empireInfo = ref Snapshots.GameSnapshot.PresentationData.EmpireInfo[(int)Snapshots.SquadronCursorSnapshot.PresentationData.EmpireIndex];
 			FixedPoint actionCost = FixedPoint.Zero;
 			// The snapshot's money, strategic and compatibility flags are masked out because
 			// ComputeSquadronHealActionInfos works them out again for the current selection only.
 			// It can add flags and raise actionCost through the ref arguments.
 			SquadronActionFailureFlags squadronActionFailureFlags = healUnitsActionInfo.FailureFlags & ~HealAndUpgradeIgnoredFailureFlags;
-			Utils.GameUtils.MilitaryForce.ComputeSquadronHealActionInfos(reference.EmpireIndex, selectedUnitInfos, ref healableUnits, ref missingStrategicToHeal, ref squadronActionFailureFlags, ref actionCost);
+			Utils.GameUtils.MilitaryForce.ComputeSquadronHealActionInfos(empireInfo.EmpireIndex, selectedUnitInfos, ref healableUnits, ref missingStrategicToHeal, ref squadronActionFailureFlags, ref actionCost);
 			// Visibility is checked a second time because the recomputed flags can include a
 			// hiding flag that the snapshot flags did not have.
 			if (!healUnitsButton.UpdateVisibility(squadronActionFailureFlags))
@@ -210,7 +210,7 @@ namespace Cyrotor.Mercury.UI
 			healUnitsButton.SetInteractive(squadronActionFailureFlags == SquadronActionFailureFlags.None);
 			// When strategic resources are missing, the money cost shows as zero so the missing
 			// strategics are shown instead of a price. The tooltip still gets the real cost below.
-			healUnitsButton.Appendix<ActionItem_MoneyCost>()?.Refresh(state ? FixedPoint.Zero : actionCost, reference.MoneyStock >= actionCost);
+			healUnitsButton.Appendix<ActionItem_MoneyCost>()?.Refresh(state ? FixedPoint.Zero : actionCost, empireInfo.MoneyStock >= actionCost);
 			healUnitsButton.TooltipTarget.MoneyInstantCost = actionCost;
 			healUnitsButton.Appendix<ActionItem_MissingStrategics>()?.Refresh(missingStrategicToHeal);
 			healUnitsButton.TooltipTarget.ResourceAccessInfos = (state ? missingStrategicToHeal.Data : null);
@@ -227,12 +227,12 @@ namespace Cyrotor.Mercury.UI
 			{
 				return;
 			}
-			ref EmpireInfo reference = ref Snapshots.GameSnapshot.PresentationData.EmpireInfo[(int)Snapshots.SquadronCursorSnapshot.PresentationData.EmpireIndex];
+			ref EmpireInfo empireInfo = ref Snapshots.GameSnapshot.PresentationData.EmpireInfo[(int)Snapshots.SquadronCursorSnapshot.PresentationData.EmpireIndex];
 			FixedPoint actionCost = FixedPoint.Zero;
 			// The same masking as for heal applies: ComputeSquadronUpgradeActionInfos works out
 			// the upgrade-specific failures and the cost again for the selected units.
 			SquadronActionFailureFlags squadronActionFailureFlags = upgradeUnitsActionInfo.FailureFlags & ~HealAndUpgradeIgnoredFailureFlags;
-			Utils.GameUtils.MilitaryForce.ComputeSquadronUpgradeActionInfos(reference.EmpireIndex, selectedUnitInfos, ref upgradableUnits, ref missingStrategicToUpgrade, ref squadronActionFailureFlags, ref actionCost);
+			Utils.GameUtils.MilitaryForce.ComputeSquadronUpgradeActionInfos(empireInfo.EmpireIndex, selectedUnitInfos, ref upgradableUnits, ref missingStrategicToUpgrade, ref squadronActionFailureFlags, ref actionCost);
 			if (!upgradeUnitsButton.UpdateVisibility(squadronActionFailureFlags))
 			{
 				return;
@@ -240,7 +240,7 @@ namespace Cyrotor.Mercury.UI
 			int length = missingStrategicToUpgrade.Length;
 			bool state = length > 0;
 			upgradeUnitsButton.SetInteractive(squadronActionFailureFlags == SquadronActionFailureFlags.None);
-			upgradeUnitsButton.Appendix<ActionItem_MoneyCost>()?.Refresh(state ? FixedPoint.Zero : actionCost, reference.MoneyStock >= actionCost);
+			upgradeUnitsButton.Appendix<ActionItem_MoneyCost>()?.Refresh(state ? FixedPoint.Zero : actionCost, empireInfo.MoneyStock >= actionCost);
 			upgradeUnitsButton.TooltipTarget.MoneyInstantCost = actionCost;
 			upgradeUnitsButton.Appendix<ActionItem_MissingStrategics>()?.Refresh(missingStrategicToUpgrade);
 			upgradeUnitsButton.TooltipTarget.ResourceAccessInfos = (state ? missingStrategicToUpgrade.Data : null);
@@ -331,12 +331,12 @@ namespace Cyrotor.Mercury.UI
 			int length = presentationData.NuclearStrikes.Length;
 			for (int i = 0; i < length; i++)
 			{
-				ref NuclearStrikeInfo reference = ref presentationData.NuclearStrikes.Data[i];
-				if (reference.UnitGUID == nuclearUnitGUID)
+				ref NuclearStrikeInfo nuclearStrike = ref presentationData.NuclearStrikes.Data[i];
+				if (nuclearStrike.UnitGUID == nuclearUnitGUID)
 				{
 					// The result is the number of turns left until the strike fires. For example,
 					// TurnToTrigger 12 on turn 9 gives 3.
-					return reference.TurnToTrigger - Snapshots.GameSnapshot.PresentationData.CurrentTurn;
+					return nuclearStrike.TurnToTrigger - Snapshots.GameSnapshot.PresentationData.CurrentTurn;
 				}
 			}
 			return -1;

@@ -99,9 +99,9 @@ namespace Cyrotor.Mercury.UI
 
 		void IPin.Bind(ref PinCache pinCache, IPinsSubset pinsSubset)
 		{
-			ref AvailableTradeRoadInfo reference = ref PinsSubset.GetData(pinCache.DataIndex);
-			compagnon.Bind(reference.Resource);
-			BindData(ref reference, pinCache.DataIndex);
+			ref AvailableTradeRoadInfo tradeRoadInfo = ref PinsSubset.GetData(pinCache.DataIndex);
+			compagnon.Bind(tradeRoadInfo.Resource);
+			BindData(ref tradeRoadInfo, pinCache.DataIndex);
 		}
 
 		void IPin.Unbind()
@@ -125,11 +125,11 @@ namespace Cyrotor.Mercury.UI
 			}
 			if (pinCache.DataIndex >= 0)
 			{
-				ref AvailableTradeRoadInfo reference = ref PinsSubset.GetData(pinCache.DataIndex);
-				cache.Refresh(ref reference);
+				ref AvailableTradeRoadInfo tradeRoadInfo = ref PinsSubset.GetData(pinCache.DataIndex);
+				cache.Refresh(ref tradeRoadInfo);
 				// With IrrelevantData set, only the companion refreshes and the toggle is made
 				// non-interactive.
-				Refresh(ref reference, (pinCache.DisplayFailure & PinCache.DisplayFailures.IrrelevantData) == 0);
+				Refresh(ref tradeRoadInfo, (pinCache.DisplayFailure & PinCache.DisplayFailures.IrrelevantData) == 0);
 			}
 		}
 
