@@ -256,11 +256,11 @@ namespace Cyrotor.Mercury.Presentation
             }
             for (int i = 0; i < settlementCount; i++)
             {
-                ref SettlementInfo ptr = ref settlementInfo.Data[i];
+                ref SettlementInfo settlement = ref settlementInfo.Data[i];
                 // A negative pool allocation index marks a freed slot. Slot i of the entity array
                 // always mirrors slot i of the snapshot array, so a freed slot is released and
                 // nulled to keep that mapping.
-                if (ptr.PoolAllocationIndex < 0)
+                if (settlement.PoolAllocationIndex < 0)
                 {
                     if (this.presentationSettlements[i] != null)
                     {
@@ -270,15 +270,15 @@ namespace Cyrotor.Mercury.Presentation
                 }
                 else if (this.presentationSettlements[i] == null)
                 {
-                    this.presentationSettlements[i] = PresentationSettlement.CreateFromSettlementInfo(ref ptr);
+                    this.presentationSettlements[i] = PresentationSettlement.CreateFromSettlementInfo(ref settlement);
                     // The settlement was created in or after the last processed frame. Combined
                     // with !isStartOrEmpireChange, this limits the capture animation to settlements that appeared
                     // while the player was watching.
-                    bool isNewSettlement = ptr.CreationFrame >= this.lastFrame;
+                    bool isNewSettlement = settlement.CreationFrame >= this.lastFrame;
                     if (!isStartOrEmpireChange && isNewSettlement)
                     {
-                        PresentationArmy army = this.GetArmy(ptr.InitiatorSimulationEntityGUID);
-                        if (army != null && ptr.SettlementStatus == SettlementStatuses.Captured)
+                        PresentationArmy army = this.GetArmy(settlement.InitiatorSimulationEntityGUID);
+                        if (army != null && settlement.SettlementStatus == SettlementStatuses.Captured)
                         {
                             army.DoPlayActionAnim(ArmyActionType.CaptureSettlement);
                         }
@@ -286,7 +286,7 @@ namespace Cyrotor.Mercury.Presentation
                 }
                 else
                 {
-                    this.presentationSettlements[i].UpdateFromSettlementInfo(ref ptr);
+                    this.presentationSettlements[i].UpdateFromSettlementInfo(ref settlement);
                 }
             }
         }
@@ -326,12 +326,12 @@ namespace Cyrotor.Mercury.Presentation
                     break;
                 }
 
-                ref DistrictInfo ptr = ref districtInfo.Data[i];
+                ref DistrictInfo district = ref districtInfo.Data[i];
                 ref PresentationEntityAccess<PresentationDistrict>.EntityAccess entityAccess = ref this.districtPresentationEntities.Content[i];
                 PresentationDistrict presentationDistrict = entityAccess.Entity;
                 // A district is hidden as soon as a construction covers its tile; the construction
                 // entity is shown instead.
-                if (ptr.PoolAllocationIndex < 0 || ptr.SimulationEntityGUID == 0UL || ptr.HasConstructionOver)
+                if (district.PoolAllocationIndex < 0 || district.SimulationEntityGUID == 0UL || district.HasConstructionOver)
                 {
                     if (presentationDistrict != null)
                     {
@@ -354,10 +354,10 @@ namespace Cyrotor.Mercury.Presentation
                     // The district was built in or after the last processed frame, so its visual
                     // is treated as newly changed, for example to play a build effect, rather than
                     // shown in its final state.
-                    bool hasModifiedVisual = ptr.ConstructionFrame >= this.lastFrame;
+                    bool hasModifiedVisual = district.ConstructionFrame >= this.lastFrame;
                     if (presentationDistrict == null)
                     {
-                        presentationDistrict = PresentationDistrict.CreatePresentationDistrict(ref ptr, this.entityFactoryTransform, isStartOrEmpireChange, hasModifiedVisual);
+                        presentationDistrict = PresentationDistrict.CreatePresentationDistrict(ref district, this.entityFactoryTransform, isStartOrEmpireChange, hasModifiedVisual);
                         entityAccess.Init(presentationDistrict);
                         if ((ulong)presentationDistrict.SettlementGUID >= 0UL)
                         {
@@ -375,7 +375,7 @@ namespace Cyrotor.Mercury.Presentation
                         // old owner before UpdateFromDistrictInfo, which changes SettlementGUID,
                         // and registered with the new owner afterwards. Reversing this order would
                         // leave it registered with the wrong settlement.
-                        bool settlementChanged = (SimulationEntityGUID)ptr.SettlementSimulationEntityGUID != presentationDistrict.SettlementGUID;
+                        bool settlementChanged = (SimulationEntityGUID)district.SettlementSimulationEntityGUID != presentationDistrict.SettlementGUID;
                         if (settlementChanged)
                         {
                             PresentationSettlement oldOwnerSettlement = this.GetPresentationSettlement((ulong)presentationDistrict.SettlementGUID);
@@ -384,11 +384,11 @@ namespace Cyrotor.Mercury.Presentation
                                 oldOwnerSettlement.UnregisterDistrict(presentationDistrict);
                             }
                         }
-                        bool visualChanged = presentationDistrict.UpdateFromDistrictInfo(ref ptr, isStartOrEmpireChange, hasModifiedVisual);
+                        bool visualChanged = presentationDistrict.UpdateFromDistrictInfo(ref district, isStartOrEmpireChange, hasModifiedVisual);
                         // TileIndex and Guid are copied into the access slot so FindByPosition and
                         // FindById keep matching entities whose snapshot slot was reused.
-                        entityAccess.TileIndex = ptr.TileIndex;
-                        entityAccess.Guid = ptr.SimulationEntityGUID;
+                        entityAccess.TileIndex = district.TileIndex;
+                        entityAccess.Guid = district.SimulationEntityGUID;
                         if (settlementChanged)
                         {
                             PresentationSettlement newOwnerSettlement = this.GetPresentationSettlement((ulong)presentationDistrict.SettlementGUID);
@@ -450,11 +450,11 @@ namespace Cyrotor.Mercury.Presentation
             int releaseInfoArrayIndex = 0;
             for (int i = 0; i < armyCount; i++)
             {
-                ref ArmyInfo ptr = ref armyInfo.Data[i];
+                ref ArmyInfo army = ref armyInfo.Data[i];
                 PresentationArmy presentationArmy = this.presentationArmyEntities[i];
                 // A slot is vacant when freed, holding no GUID, or off-map (negative tile). Any of
                 // these releases the entity.
-                if (ptr.PoolAllocationIndex < 0 || ptr.SimulationEntityGUID == 0UL || ptr.TileIndex < 0)
+                if (army.PoolAllocationIndex < 0 || army.SimulationEntityGUID == 0UL || army.TileIndex < 0)
                 {
                     if (presentationArmy != null)
                     {
@@ -472,7 +472,7 @@ namespace Cyrotor.Mercury.Presentation
                 }
                 else if (presentationArmy == null)
                 {
-                    this.presentationArmyEntities[i] = this.GenerateNewPresentationArmy(ref ptr);
+                    this.presentationArmyEntities[i] = this.GenerateNewPresentationArmy(ref army);
                     if (hideArmyActionEnded)
                     {
                         this.presentationArmyEntities[i].SetHiddenByFlag(true, PresentationHideFlags.Sequence);
@@ -480,16 +480,16 @@ namespace Cyrotor.Mercury.Presentation
                 }
                 else
                 {
-                    presentationArmy.IsLockedByBattle = ptr.IsLockedByBattle;
+                    presentationArmy.IsLockedByBattle = army.IsLockedByBattle;
 
                     // An inactive army, for example one hidden while engaged in battle, gets no
                     // other per-field update here; it is only moved when the snapshot reports a
                     // new move.
                     if (!presentationArmy.GameObject.activeInHierarchy)
                     {
-                        if (ptr.MoveFrame != presentationArmy.MoveFrame)
+                        if (army.MoveFrame != presentationArmy.MoveFrame)
                         {
-                            presentationArmy.TeleportToPosition(ref ptr);
+                            presentationArmy.TeleportToPosition(ref army);
                         }
                     }
                     else
@@ -504,32 +504,32 @@ namespace Cyrotor.Mercury.Presentation
                         // The same pool slot now holds a different simulation army. The entity is
                         // reused, so its GUID, position and unit visuals are all reset instead of
                         // interpolating from the old army.
-                        bool armyChanged = presentationArmy.ArmyInfo.SimulationEntityGUID != ptr.SimulationEntityGUID;
-                        bool isEngagedInBattle = ptr.IsEngagedInBattle;
+                        bool armyChanged = presentationArmy.ArmyInfo.SimulationEntityGUID != army.SimulationEntityGUID;
+                        bool isEngagedInBattle = army.IsEngagedInBattle;
                         // ArmyInfo is a struct copied by value, so this replaces the stored
                         // snapshot wholesale; later reads of presentationArmy.ArmyInfo see the new
                         // values.
-                        presentationArmy.ArmyInfo = ptr;
-                        presentationArmy.IsMovementLocked = ptr.IsLocked;
-                        presentationArmy.EmpireIndex = ptr.EmpireIndex;
+                        presentationArmy.ArmyInfo = army;
+                        presentationArmy.IsMovementLocked = army.IsLocked;
+                        presentationArmy.EmpireIndex = army.EmpireIndex;
                         if (armyChanged)
                         {
-                            presentationArmy.SimulationEntityGuid = ptr.SimulationEntityGUID;
-                            presentationArmy.ResetPositionOnArmyChanged(ref ptr);
+                            presentationArmy.SimulationEntityGuid = army.SimulationEntityGUID;
+                            presentationArmy.ResetPositionOnArmyChanged(ref army);
                             if (presentationArmy.PresentationUnit != null)
                             {
-                                if (ptr.HealthRatio <= FixedPoint.Zero)
+                                if (army.HealthRatio <= FixedPoint.Zero)
                                 {
                                     Diagnostics.LogError("Trying to generate army #{0} with invalid health ratio {1}", new object[]
                                     {
-                                        ptr.SimulationEntityGUID,
-                                        ptr.HealthRatio
+                                        army.SimulationEntityGUID,
+                                        army.HealthRatio
                                     });
                                 }
-                                presentationArmy.PresentationUnit.SetUnitDefinition(ptr.LeaderUnitDefinitionName);
-                                presentationArmy.PresentationUnit.VisualAffinityName = ptr.LeaderVisualAffinityName;
-                                presentationArmy.PresentationUnit.SetNavalTransportDefinition(ptr.NavalTransportDefinitionName);
-                                bool hasArmyBeenEmbarkedOrDebarked = (ptr.ArmyFlags & ArmyFlags.HasBeenEmbarkedOrDebarked) != ArmyFlags.None;
+                                presentationArmy.PresentationUnit.SetUnitDefinition(army.LeaderUnitDefinitionName);
+                                presentationArmy.PresentationUnit.VisualAffinityName = army.LeaderVisualAffinityName;
+                                presentationArmy.PresentationUnit.SetNavalTransportDefinition(army.NavalTransportDefinitionName);
+                                bool hasArmyBeenEmbarkedOrDebarked = (army.ArmyFlags & ArmyFlags.HasBeenEmbarkedOrDebarked) != ArmyFlags.None;
                                 presentationArmy.DoUpdateMesh(isEngagedInBattle, hasArmyBeenEmbarkedOrDebarked);
                             }
                             else if (isEngagedInBattle)
@@ -540,12 +540,12 @@ namespace Cyrotor.Mercury.Presentation
                             }
                             else
                             {
-                                if (ptr.HealthRatio <= FixedPoint.Zero)
+                                if (army.HealthRatio <= FixedPoint.Zero)
                                 {
                                     Diagnostics.LogError("Trying to generate army #{0} with invalid health ratio {1}", new object[]
                                     {
-                                        ptr.SimulationEntityGUID,
-                                        ptr.HealthRatio
+                                        army.SimulationEntityGUID,
+                                        army.HealthRatio
                                     });
                                 }
                                 presentationArmy.CreatePresentationUnit();
@@ -559,11 +559,11 @@ namespace Cyrotor.Mercury.Presentation
                             bool meshChanged = false;
                             if (presentationArmy.PresentationUnit != null)
                             {
-                                if (ptr.LeaderVisualAffinityName != presentationArmy.PresentationUnit.VisualAffinityName)
+                                if (army.LeaderVisualAffinityName != presentationArmy.PresentationUnit.VisualAffinityName)
                                 {
                                     meshChanged = true;
                                 }
-                                else if (ptr.LeaderUnitDefinitionName != presentationArmy.PresentationUnit.UnitDefinition.Name)
+                                else if (army.LeaderUnitDefinitionName != presentationArmy.PresentationUnit.UnitDefinition.Name)
                                 {
                                     meshChanged = true;
                                 }
@@ -576,28 +576,28 @@ namespace Cyrotor.Mercury.Presentation
                                         // name, so a snapshot with no transport name does not
                                         // count as a change.
                                         StaticString b = presentationArmy.PresentationUnit.NavalTransportDefinition?.Name ?? StaticString.Empty;
-                                        meshChanged = (ptr.NavalTransportDefinitionName != b);
+                                        meshChanged = (army.NavalTransportDefinitionName != b);
                                     }
                                 }
-                                presentationArmy.PresentationUnit.SetUnitDefinition(ptr.LeaderUnitDefinitionName);
-                                presentationArmy.PresentationUnit.VisualAffinityName = ptr.LeaderVisualAffinityName;
-                                presentationArmy.PresentationUnit.SetNavalTransportDefinition(ptr.NavalTransportDefinitionName);
+                                presentationArmy.PresentationUnit.SetUnitDefinition(army.LeaderUnitDefinitionName);
+                                presentationArmy.PresentationUnit.VisualAffinityName = army.LeaderVisualAffinityName;
+                                presentationArmy.PresentationUnit.SetNavalTransportDefinition(army.NavalTransportDefinitionName);
                             }
                             // An army that is not ready yet is always teleported, since it has no
                             // prior position to move from.
                             if (!presentationArmy.IsReady)
                             {
-                                presentationArmy.TeleportToPosition(ref ptr);
+                                presentationArmy.TeleportToPosition(ref army);
                             }
-                            else if (presentationArmy.MoveFrame != ptr.MoveFrame)
+                            else if (presentationArmy.MoveFrame != army.MoveFrame)
                             {
                                 if (hideArmyActionEnded)
                                 {
-                                    presentationArmy.TeleportToPosition(ref ptr);
+                                    presentationArmy.TeleportToPosition(ref army);
                                 }
                                 else
                                 {
-                                    presentationArmy.UpdateMovementHistory(ref ptr);
+                                    presentationArmy.UpdateMovementHistory(ref army);
                                 }
                             }
                             else if (hideArmyActionEnded)
@@ -605,7 +605,7 @@ namespace Cyrotor.Mercury.Presentation
                                 // The IsMoving() result is discarded here; only the call itself is
                                 // made before the teleport.
                                 presentationArmy.IsMoving();
-                                presentationArmy.TeleportToPosition(ref ptr);
+                                presentationArmy.TeleportToPosition(ref army);
                             }
                             if (meshChanged)
                             {
@@ -630,7 +630,7 @@ namespace Cyrotor.Mercury.Presentation
                         // from an active attack that was replaced, or from a new pending attack,
                         // is cancelled. When both apply, the new pending action's army and target
                         // win because they are assigned last.
-                        if (ptr.GoToActionIndex != goToActionIndex)
+                        if (army.GoToActionIndex != goToActionIndex)
                         {
                             bool cancelPreview = false;
                             SimulationEntityGUID actionArmy = SimulationEntityGUID.Zero;
@@ -647,9 +647,9 @@ namespace Cyrotor.Mercury.Presentation
                                 }
                             }
 
-                            if (ptr.GoToActionIndex >= 0)
+                            if (army.GoToActionIndex >= 0)
                             {
-                                ArmyGoToActionInfo pendingGoToAction = presentationData.ArmyGoToActionInfo.Data[ptr.GoToActionIndex];
+                                ArmyGoToActionInfo pendingGoToAction = presentationData.ArmyGoToActionInfo.Data[army.GoToActionIndex];
                                 if (pendingGoToAction.ActionType == ArmyGoToActionType.Attack && pendingGoToAction.ActionStatus == Interop.ActionStatus.Pending)
                                 {
                                     cancelPreview = true;
@@ -666,9 +666,9 @@ namespace Cyrotor.Mercury.Presentation
                         // Animations play only on a state transition, so repeated snapshots in the
                         // same state do not restart them. States other than those listed play
                         // nothing.
-                        if (ptr.ArmyState != armyState)
+                        if (army.ArmyState != armyState)
                         {
-                            switch (ptr.ArmyState)
+                            switch (army.ArmyState)
                             {
                                 case ArmyState.Loading:
                                     presentationArmy.DoPlayActionAnim(ArmyActionType.Loading);
@@ -678,9 +678,9 @@ namespace Cyrotor.Mercury.Presentation
                                     break;
                             }
                         }
-                        if (ptr.AwakeState != awakeState)
+                        if (army.AwakeState != awakeState)
                         {
-                            switch (ptr.AwakeState)
+                            switch (army.AwakeState)
                             {
                                 case AwakeState.Switch:
                                     presentationArmy.DoPlayActionAnim(ArmyActionType.SwitchOn);
@@ -709,16 +709,16 @@ namespace Cyrotor.Mercury.Presentation
             int armyIndex = System.Array.IndexOf<PresentationArmy>(this.presentationArmyEntities, army);
             if (armyIndex >= 0)
             {
-                ref ArmyInfo ptr = ref armyInfo.Data[armyIndex];
+                ref ArmyInfo snapshotArmy = ref armyInfo.Data[armyIndex];
                 // Teleports when either the move frame or the tile disagrees with the snapshot; a
                 // matching army is left where it is.
-                if (army.MoveFrame != ptr.MoveFrame)
+                if (army.MoveFrame != snapshotArmy.MoveFrame)
                 {
-                    army.TeleportToPosition(ref ptr);
+                    army.TeleportToPosition(ref snapshotArmy);
                 }
-                else if (army.TileIndex != ptr.TileIndex)
+                else if (army.TileIndex != snapshotArmy.TileIndex)
                 {
-                    army.TeleportToPosition(ref ptr);
+                    army.TeleportToPosition(ref snapshotArmy);
                 }
             }
         }
@@ -749,14 +749,14 @@ namespace Cyrotor.Mercury.Presentation
 
             for (int i = 0; i < squadronCount; i++)
             {
-                ref SquadronInfo ptr = ref data[i];
+                ref SquadronInfo squadron = ref data[i];
                 PresentationSquadron presentationSquadron = this.presentationSquadronEntities[i];
-                if (ptr.PoolAllocationIndex < 0 || ptr.SimulationEntityGUID == 0UL || ptr.TileIndex < 0)
+                if (squadron.PoolAllocationIndex < 0 || squadron.SimulationEntityGUID == 0UL || squadron.TileIndex < 0)
                 {
                     // A squadron locked by an air strike, on either the snapshot or the entity
                     // side, is kept even after its slot is freed. ReleaseSquadronIfNeeded releases
                     // it later, once the lock clears.
-                    if (presentationSquadron != null && !ptr.IsLockedByAirStrike && !presentationSquadron.IsLockedByAirStrike)
+                    if (presentationSquadron != null && !squadron.IsLockedByAirStrike && !presentationSquadron.IsLockedByAirStrike)
                     {
                         Presentation.PresentationAirPatrolController.ReleasePresentationAirFormation(presentationSquadron.SimulationEntityGuid);
                         presentationSquadron.Release(PresentationEntity.ReleasePolicy.Default);
@@ -767,30 +767,30 @@ namespace Cyrotor.Mercury.Presentation
                 {
                     // The air formation is created right after the squadron, keyed by the same
                     // GUID, so TryGetPresentationAirFormation can find it in later passes.
-                    this.presentationSquadronEntities[i] = this.GenerateNewPresentationSquadron(ref ptr, i);
-                    Presentation.PresentationAirPatrolController.CreatePresentationAirFormation(ptr.SimulationEntityGUID);
+                    this.presentationSquadronEntities[i] = this.GenerateNewPresentationSquadron(ref squadron, i);
+                    Presentation.PresentationAirPatrolController.CreatePresentationAirFormation(squadron.SimulationEntityGUID);
                 }
                 else
                 {
-                    if (presentationSquadron.IsLockedByBattle != ptr.IsLockedByBattle)
+                    if (presentationSquadron.IsLockedByBattle != squadron.IsLockedByBattle)
                     {
-                        presentationSquadron.IsLockedByBattle = ptr.IsLockedByBattle;
+                        presentationSquadron.IsLockedByBattle = squadron.IsLockedByBattle;
                     }
                     if (presentationSquadron.GameObject.activeInHierarchy)
                     {
                         // The previous SquadronInfo is kept so the lock and in-action transitions
                         // below react only to changes.
                         SquadronInfo previousSquadronInfo = presentationSquadron.SquadronInfo;
-                        presentationSquadron.SquadronInfo = ptr;
-                        presentationSquadron.SimulationEntityGuid = ptr.SimulationEntityGUID;
-                        presentationSquadron.EmpireIndex = ptr.EmpireIndex;
+                        presentationSquadron.SquadronInfo = squadron;
+                        presentationSquadron.SimulationEntityGuid = squadron.SimulationEntityGUID;
+                        presentationSquadron.EmpireIndex = squadron.EmpireIndex;
                         PresentationAirFormation presentationAirFormation = null;
-                        if (Presentation.PresentationAirPatrolController.TryGetPresentationAirFormation(ptr.SimulationEntityGUID, out presentationAirFormation))
+                        if (Presentation.PresentationAirPatrolController.TryGetPresentationAirFormation(squadron.SimulationEntityGUID, out presentationAirFormation))
                         {
                             // While locked for an air strike, the formation is left in
                             // LockForAirStrike and none of the action, definition or position
                             // updates below are applied.
-                            if (ptr.IsLockedByAirStrike)
+                            if (squadron.IsLockedByAirStrike)
                             {
                                 if (!previousSquadronInfo.IsLockedByAirStrike)
                                 {
@@ -805,22 +805,22 @@ namespace Cyrotor.Mercury.Presentation
                                     presentationAirFormation.CurrentStatus = PresentationAirFormation.Status.None;
                                     presentationSquadron.IsLockedByAirStrike = false;
                                 }
-                                if (previousSquadronInfo.IsInAction != ptr.IsInAction)
+                                if (previousSquadronInfo.IsInAction != squadron.IsInAction)
                                 {
-                                    presentationSquadron.SetIsInAction(ptr.IsInAction);
+                                    presentationSquadron.SetIsInAction(squadron.IsInAction);
                                 }
 
-                                if (presentationSquadron.PresentationUnit != null && presentationSquadron.PresentationUnit.UnitDefinition.Name != ptr.LeaderUnitDefinitionName)
+                                if (presentationSquadron.PresentationUnit != null && presentationSquadron.PresentationUnit.UnitDefinition.Name != squadron.LeaderUnitDefinitionName)
                                 {
-                                    presentationSquadron.PresentationUnit.SetUnitDefinition(ptr.LeaderUnitDefinitionName);
+                                    presentationSquadron.PresentationUnit.SetUnitDefinition(squadron.LeaderUnitDefinitionName);
                                     presentationSquadron.PresentationUnit.PresentationUnitDefinition = presentationSquadron.PresentationUnit.UnitDefinition.PresentationUnitDefinition;
                                 }
-                                if (presentationSquadron.TileIndex != ptr.TileIndex)
+                                if (presentationSquadron.TileIndex != squadron.TileIndex)
                                 {
                                     // A tile change always teleports; squadrons are never
                                     // path-animated here. The formation is told so it can
                                     // reposition its air units.
-                                    presentationSquadron.TeleportToPosition(new WorldPosition(ptr.TileIndex));
+                                    presentationSquadron.TeleportToPosition(new WorldPosition(squadron.TileIndex));
                                     presentationAirFormation.OnPositionChange();
                                 }
                                 presentationAirFormation.RemoveObsoleteAirUnits();
@@ -851,7 +851,7 @@ namespace Cyrotor.Mercury.Presentation
 
             for (int i = 0; i < constructionCount; i++)
             {
-                ref ConstructionInfo ptr = ref constructionInfo.Data[i];
+                ref ConstructionInfo construction = ref constructionInfo.Data[i];
                 ref PresentationEntityAccess<PresentationConstruction>.EntityAccess entityAccess = ref this.presentationConstructionEntities.Content[i];
                 PresentationConstruction presentationConstruction = entityAccess.Entity;
 
@@ -859,7 +859,7 @@ namespace Cyrotor.Mercury.Presentation
                 // and either already started or belonging to the local empire's currently selected
                 // settlement. So queued but unstarted work appears only while its settlement is
                 // selected.
-                if (ptr.PoolAllocationIndex < 0 || !ptr.IsInQueue || ptr.TileIndex < 0 || !(ptr.IsStarted || (ptr.EmpireIndex == localEmpireIndex && (SimulationEntityGUID)ptr.SettlementSimulationEntityGUID == this.selectedSettlementGUID)))
+                if (construction.PoolAllocationIndex < 0 || !construction.IsInQueue || construction.TileIndex < 0 || !(construction.IsStarted || (construction.EmpireIndex == localEmpireIndex && (SimulationEntityGUID)construction.SettlementSimulationEntityGUID == this.selectedSettlementGUID)))
                 {
                     if (presentationConstruction != null)
                     {
@@ -868,19 +868,19 @@ namespace Cyrotor.Mercury.Presentation
                 }
                 else
                 {
-                    bool hasModifiedVisual = ptr.ConstructionFrame >= this.lastFrame;
+                    bool hasModifiedVisual = construction.ConstructionFrame >= this.lastFrame;
                     if (presentationConstruction == null)
                     {
-                        presentationConstruction = PresentationConstruction.CreatePresentationConstruction(ref ptr, this.entityFactoryTransform, isStartOrEmpireChange, hasModifiedVisual);
+                        presentationConstruction = PresentationConstruction.CreatePresentationConstruction(ref construction, this.entityFactoryTransform, isStartOrEmpireChange, hasModifiedVisual);
                         entityAccess.Init(presentationConstruction);
                     }
                     else
                     {
-                        presentationConstruction.UpdateFromConstructionInfo(ref ptr, isStartOrEmpireChange, hasModifiedVisual);
-                        entityAccess.TileIndex = ptr.TileIndex;
+                        presentationConstruction.UpdateFromConstructionInfo(ref construction, isStartOrEmpireChange, hasModifiedVisual);
+                        entityAccess.TileIndex = construction.TileIndex;
                         // The access slot's Guid is the settlement's GUID, not the construction's
                         // own, so FindById on constructions searches by settlement.
-                        entityAccess.Guid = ptr.SettlementSimulationEntityGUID;
+                        entityAccess.Guid = construction.SettlementSimulationEntityGUID;
                     }
                 }
             }
@@ -902,10 +902,10 @@ namespace Cyrotor.Mercury.Presentation
             {
                 ref PresentationEntityAccess<PresentationCollectible>.EntityAccess entityAccess = ref this.presentationCollectibleEntities.Content[i];
                 PresentationCollectible presentationCollectible = entityAccess.Entity;
-                ref CollectibleInfo ptr = ref collectibleInfo.Data[i];
+                ref CollectibleInfo collectible = ref collectibleInfo.Data[i];
                 // A collectible not available to the local empire is released, so switching
                 // empires removes collectibles the new viewpoint cannot use.
-                if (ptr.PoolAllocationIndex < 0 || !ptr.IsAvailableFor(empireIndex))
+                if (collectible.PoolAllocationIndex < 0 || !collectible.IsAvailableFor(empireIndex))
                 {
                     if (presentationCollectible != null)
                     {
@@ -914,17 +914,17 @@ namespace Cyrotor.Mercury.Presentation
                 }
                 else
                 {
-                    bool hasBeenDetected = ptr.IsDetectedBy(empireIndex);
+                    bool hasBeenDetected = collectible.IsDetectedBy(empireIndex);
                     if (presentationCollectible == null)
                     {
-                        presentationCollectible = PresentationCollectible.CreatePresentationCollectible(ref ptr, this.entityFactoryTransform, hasBeenDetected);
+                        presentationCollectible = PresentationCollectible.CreatePresentationCollectible(ref collectible, this.entityFactoryTransform, hasBeenDetected);
                         entityAccess.Init(presentationCollectible);
                     }
                     else
                     {
-                        presentationCollectible.UpdateFromCollectibleInfo(ref ptr, hasBeenDetected);
-                        entityAccess.Guid = ptr.SimulationEntityGUID;
-                        entityAccess.TileIndex = ptr.TileIndex;
+                        presentationCollectible.UpdateFromCollectibleInfo(ref collectible, hasBeenDetected);
+                        entityAccess.Guid = collectible.SimulationEntityGUID;
+                        entityAccess.TileIndex = collectible.TileIndex;
                     }
                 }
             }
@@ -946,11 +946,11 @@ namespace Cyrotor.Mercury.Presentation
             }
             for (int i = 0; i < spawnPointCount; i++)
             {
-                ref SpawnPointInfo ptr = ref spawnPointInfo.Data[i];
+                ref SpawnPointInfo spawnPoint = ref spawnPointInfo.Data[i];
                 PresentationSpawnPoint presentationSpawnPoint = this.presentationSpawnPointEntities[i];
                 // A spawn point needs an allocated slot, IsAllocated, and a valid tile to be
                 // shown.
-                if (ptr.PoolAllocationIndex < 0 || !ptr.IsAllocated || ptr.TileIndex < 0)
+                if (spawnPoint.PoolAllocationIndex < 0 || !spawnPoint.IsAllocated || spawnPoint.TileIndex < 0)
                 {
                     if (presentationSpawnPoint != null)
                     {
@@ -960,12 +960,12 @@ namespace Cyrotor.Mercury.Presentation
                 }
                 else if (presentationSpawnPoint == null)
                 {
-                    presentationSpawnPoint = PresentationSpawnPoint.CreatePresentationSpawnPoint(ref ptr, this.entityFactoryTransform, isStartOrEmpireChange);
+                    presentationSpawnPoint = PresentationSpawnPoint.CreatePresentationSpawnPoint(ref spawnPoint, this.entityFactoryTransform, isStartOrEmpireChange);
                     this.presentationSpawnPointEntities[i] = presentationSpawnPoint;
                 }
                 else
                 {
-                    presentationSpawnPoint.UpdateFromSpawnPointInfo(ref ptr, isStartOrEmpireChange);
+                    presentationSpawnPoint.UpdateFromSpawnPointInfo(ref spawnPoint, isStartOrEmpireChange);
                 }
             }
         }
@@ -983,10 +983,10 @@ namespace Cyrotor.Mercury.Presentation
             this.presentationRoundHouseEntities.ResizeIFN(roundHouseCount);
             for (int i = 0; i < roundHouseCount; i++)
             {
-                ref RoundHouseInfo ptr = ref roundHouseInfo.Data[i];
+                ref RoundHouseInfo roundHouse = ref roundHouseInfo.Data[i];
                 ref PresentationEntityAccess<PresentationRoundHouse>.EntityAccess entityAccess = ref this.presentationRoundHouseEntities.Content[i];
                 PresentationRoundHouse presentationRoundHouse = entityAccess.Entity;
-                if (ptr.PoolAllocationIndex < 0 || !ptr.IsAllocated)
+                if (roundHouse.PoolAllocationIndex < 0 || !roundHouse.IsAllocated)
                 {
                     if (presentationRoundHouse != null)
                     {
@@ -995,14 +995,14 @@ namespace Cyrotor.Mercury.Presentation
                 }
                 else if (presentationRoundHouse == null)
                 {
-                    presentationRoundHouse = PresentationRoundHouse.CreatePresentationRoundHouse(ref ptr, this.entityFactoryTransform, isStartOrEmpireChange);
+                    presentationRoundHouse = PresentationRoundHouse.CreatePresentationRoundHouse(ref roundHouse, this.entityFactoryTransform, isStartOrEmpireChange);
                     entityAccess.Init(presentationRoundHouse);
                 }
                 else
                 {
-                    presentationRoundHouse.UpdateFromRoundHouseInfo(ref ptr, isStartOrEmpireChange);
-                    entityAccess.TileIndex = ptr.TileIndex;
-                    entityAccess.Guid = ptr.GUID;
+                    presentationRoundHouse.UpdateFromRoundHouseInfo(ref roundHouse, isStartOrEmpireChange);
+                    entityAccess.TileIndex = roundHouse.TileIndex;
+                    entityAccess.Guid = roundHouse.GUID;
                 }
             }
         }
@@ -1022,10 +1022,10 @@ namespace Cyrotor.Mercury.Presentation
             this.presentationJettyEntities.ResizeIFN(jettyCount);
             for (int i = 0; i < jettyCount; i++)
             {
-                ref RoundHouseInfo ptr = ref jettyInfo.Data[i];
+                ref RoundHouseInfo jetty = ref jettyInfo.Data[i];
                 ref PresentationEntityAccess<PresentationJetty>.EntityAccess entityAccess = ref this.presentationJettyEntities.Content[i];
                 PresentationJetty presentationJetty = entityAccess.Entity;
-                if (ptr.PoolAllocationIndex < 0 || !ptr.IsAllocated)
+                if (jetty.PoolAllocationIndex < 0 || !jetty.IsAllocated)
                 {
                     if (presentationJetty != null)
                     {
@@ -1034,14 +1034,14 @@ namespace Cyrotor.Mercury.Presentation
                 }
                 else if (presentationJetty == null)
                 {
-                    presentationJetty = PresentationJetty.CreatePresentationJetty(ref ptr, this.entityFactoryTransform, force);
+                    presentationJetty = PresentationJetty.CreatePresentationJetty(ref jetty, this.entityFactoryTransform, force);
                     entityAccess.Init(presentationJetty);
                 }
                 else
                 {
-                    presentationJetty.UpdateFromJettyInfo(ref ptr, force);
-                    entityAccess.TileIndex = ptr.TileIndex;
-                    entityAccess.Guid = ptr.GUID;
+                    presentationJetty.UpdateFromJettyInfo(ref jetty, force);
+                    entityAccess.TileIndex = jetty.TileIndex;
+                    entityAccess.Guid = jetty.GUID;
                 }
             }
         }
@@ -1110,10 +1110,10 @@ namespace Cyrotor.Mercury.Presentation
                     // The squadron's stored pool allocation index is reused as the index into the
                     // current snapshot array. That slot is checked again before anything is
                     // released.
-                    ref SquadronInfo ptr = ref Snapshots.GameSnapshot.PresentationData.SquadronInfo.Data[poolAllocationIndex];
+                    ref SquadronInfo squadron = ref Snapshots.GameSnapshot.PresentationData.SquadronInfo.Data[poolAllocationIndex];
                     // The squadron is kept if its slot is valid again or either side is still
                     // locked by an air strike. In that case the search stops without releasing.
-                    if (ptr.PoolAllocationIndex >= 0 && ptr.SimulationEntityGUID != 0UL&& ptr.TileIndex >= 0 || (ptr.IsLockedByAirStrike || presentationSquadron.IsLockedByAirStrike))
+                    if (squadron.PoolAllocationIndex >= 0 && squadron.SimulationEntityGUID != 0UL&& squadron.TileIndex >= 0 || (squadron.IsLockedByAirStrike || presentationSquadron.IsLockedByAirStrike))
                     {
                         break;
                     }
@@ -1253,10 +1253,10 @@ namespace Cyrotor.Mercury.Presentation
             ArmyInfo[] data = Snapshots.GameSnapshot.PresentationData.ArmyInfo.Data;
             for (int i = 0; i < presentationArmyEntityCount; i++)
             {
-                ref ArmyInfo ptr = ref data[i];
-                if (ptr.PoolAllocationIndex >= 0 && ptr.SimulationEntityGUID != 0UL && ptr.TileIndex >= 0)
+                ref ArmyInfo army = ref data[i];
+                if (army.PoolAllocationIndex >= 0 && army.SimulationEntityGUID != 0UL && army.TileIndex >= 0)
                 {
-                    this.presentationArmyEntities[i]?.ResetMovementHistory(ref ptr);
+                    this.presentationArmyEntities[i]?.ResetMovementHistory(ref army);
                 }
             }
         }
