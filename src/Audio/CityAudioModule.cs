@@ -191,7 +191,7 @@ namespace Cyrotor.Mercury.Audio
 
 			public int TileIndex;
 
-			public District[] Districts = new District[16];
+			public District[] Districts = new District[DistrictArrayDefaultSize];
 
 			public int DistrictsCount;
 
@@ -207,7 +207,7 @@ namespace Cyrotor.Mercury.Audio
 			/// Shared breadth-first queue for both fill passes. Each fill drains it completely
 			/// before it returns, so it starts empty on the next call.
 			/// </summary>
-			private static Queue<int> nextDistrictIndices = new Queue<int>(64);
+			private static Queue<int> nextDistrictIndices = new Queue<int>(DistrictSearchQueueCapacity);
 
 			/// <summary>
 			/// Generation counter shared by every city. Each layer build increments it, so a
@@ -488,36 +488,36 @@ namespace Cyrotor.Mercury.Audio
 					// the handle that is still stored.
 					if (ActiveStatusCategory != null && (ActiveStatusCategory.CityMutedAudioLayers & StatusAudioLayers.Ambiance) != 0)
 					{
-						cluster.AudioEmitter.Stop(0);
-						cluster.AudioEmitter.AudioEventHandles[0] = AudioEmitterWrapper.EventHandlePair.Null;
+						cluster.AudioEmitter.Stop(AudioEmitterWrapper.Layers.Ambiance);
+						cluster.AudioEmitter.AudioEventHandles[AudioEmitterWrapper.Layers.Ambiance] = AudioEmitterWrapper.EventHandlePair.Null;
 					}
 					else
 					{
-						cluster.AudioEmitter.AudioEventHandles[0] = new AudioEmitterWrapper.EventHandlePair(wwiseData.PlayBaseLayerEvent.Value);
+						cluster.AudioEmitter.AudioEventHandles[AudioEmitterWrapper.Layers.Ambiance] = new AudioEmitterWrapper.EventHandlePair(wwiseData.PlayBaseLayerEvent.Value);
 					}
 					if (ActiveStatusCategory != null && ActiveStatusCategory.CityBaseLayerAudioEvent.Value != null)
 					{
-						if ((Object)cluster.AudioEmitter.AudioEventHandles[1].Start != (Object)ActiveStatusCategory.CityBaseLayerAudioEvent.Value)
+						if ((Object)cluster.AudioEmitter.AudioEventHandles[AudioEmitterWrapper.Layers.Status].Start != (Object)ActiveStatusCategory.CityBaseLayerAudioEvent.Value)
 						{
-							cluster.AudioEmitter.Stop(1);
+							cluster.AudioEmitter.Stop(AudioEmitterWrapper.Layers.Status);
 						}
-						cluster.AudioEmitter.AudioEventHandles[1] = new AudioEmitterWrapper.EventHandlePair(ActiveStatusCategory.CityBaseLayerAudioEvent.Value);
+						cluster.AudioEmitter.AudioEventHandles[AudioEmitterWrapper.Layers.Status] = new AudioEmitterWrapper.EventHandlePair(ActiveStatusCategory.CityBaseLayerAudioEvent.Value);
 					}
 					else
 					{
-						cluster.AudioEmitter.Stop(1);
-						cluster.AudioEmitter.AudioEventHandles[1] = AudioEmitterWrapper.EventHandlePair.Null;
+						cluster.AudioEmitter.Stop(AudioEmitterWrapper.Layers.Status);
+						cluster.AudioEmitter.AudioEventHandles[AudioEmitterWrapper.Layers.Status] = AudioEmitterWrapper.EventHandlePair.Null;
 					}
 					if (playSiren)
 					{
 						// The siren has an explicit stop event. The other slots are stopped by an
 						// action on their start event.
-						cluster.AudioEmitter.AudioEventHandles[2] = new AudioEmitterWrapper.EventHandlePair(wwiseData.PlayCitySirenEvent.Value, wwiseData.StopCitySirenEvent.Value);
+						cluster.AudioEmitter.AudioEventHandles[AudioEmitterWrapper.Layers.Siren] = new AudioEmitterWrapper.EventHandlePair(wwiseData.PlayCitySirenEvent.Value, wwiseData.StopCitySirenEvent.Value);
 					}
 					else
 					{
-						cluster.AudioEmitter.Stop(2);
-						cluster.AudioEmitter.AudioEventHandles[2] = AudioEmitterWrapper.EventHandlePair.Null;
+						cluster.AudioEmitter.Stop(AudioEmitterWrapper.Layers.Siren);
+						cluster.AudioEmitter.AudioEventHandles[AudioEmitterWrapper.Layers.Siren] = AudioEmitterWrapper.EventHandlePair.Null;
 					}
 					// The tile-number RTPC gets the cluster size, not a tile index.
 					cluster.AudioEmitter.UpdateProperties(ref wwiseData, cluster.Districts.Count, EraIndex);
@@ -620,9 +620,9 @@ namespace Cyrotor.Mercury.Audio
 						{
 							cluster.AudioEmitter = audioEmitterWrapperPool.Get();
 							cluster.AudioEmitter.StopAll();
-							cluster.AudioEmitter.AudioEventHandles[1] = AudioEmitterWrapper.EventHandlePair.Null;
-							cluster.AudioEmitter.AudioEventHandles[2] = AudioEmitterWrapper.EventHandlePair.Null;
-							cluster.AudioEmitter.AudioEventHandles[0] = new AudioEmitterWrapper.EventHandlePair(districtLayerPlayEvent);
+							cluster.AudioEmitter.AudioEventHandles[AudioEmitterWrapper.Layers.Status] = AudioEmitterWrapper.EventHandlePair.Null;
+							cluster.AudioEmitter.AudioEventHandles[AudioEmitterWrapper.Layers.Siren] = AudioEmitterWrapper.EventHandlePair.Null;
+							cluster.AudioEmitter.AudioEventHandles[AudioEmitterWrapper.Layers.Ambiance] = new AudioEmitterWrapper.EventHandlePair(districtLayerPlayEvent);
 							if (!cluster.AudioEmitter.IsLoaded)
 							{
 								cluster.AudioEmitter.Load();
@@ -775,9 +775,9 @@ namespace Cyrotor.Mercury.Audio
 
 			public bool IsLoaded;
 
-			public bool[] IsPlaying = new bool[3];
+			public bool[] IsPlaying = new bool[Layers.Count];
 
-			public EventHandlePair[] AudioEventHandles = new EventHandlePair[3];
+			public EventHandlePair[] AudioEventHandles = new EventHandlePair[Layers.Count];
 
 			public AudioEntityGUID Guid;
 
@@ -945,7 +945,7 @@ namespace Cyrotor.Mercury.Audio
 
 			public void StopAll()
 			{
-				for (int i = 0; i < 3; i++)
+				for (int i = 0; i < Layers.Count; i++)
 				{
 					Stop(i);
 				}
@@ -1034,7 +1034,7 @@ namespace Cyrotor.Mercury.Audio
 				for (int i = 0; i < wrapperCount; i++)
 				{
 					AudioEmitterWrapper audioEmitterWrapper = audioEmitterWrappers[i];
-					AudioEventHandle start = audioEmitterWrapper.AudioEventHandles[0].Start;
+					AudioEventHandle start = audioEmitterWrapper.AudioEventHandles[AudioEmitterWrapper.Layers.Ambiance].Start;
 					if (audioEmitterWrapper.IsFree && tileIndex == audioEmitterWrapper.TileIndex && start != null && start.ID == audioEventHandle.ID)
 					{
 						Statistics.PoolFindsHits++;
@@ -1114,7 +1114,7 @@ namespace Cyrotor.Mercury.Audio
 				bool worldWrap = Snapshots.WorldSnapshot.PresentationData.WorldWrap;
 				// Wrapped world width: width times scale times sqrt(3). For example, 80 tiles at
 				// scale 1 gives about 138.6 units.
-				float worldWidth = (float)Snapshots.WorldSnapshot.PresentationData.WorldWidth * TerrainHexagonMath.TerrainUniformScale * 1.732051f;
+				float worldWidth = (float)Snapshots.WorldSnapshot.PresentationData.WorldWidth * TerrainHexagonMath.TerrainUniformScale * SqrtThree;
 				float halfWorldWidth = worldWidth * 0.5f;
 				float x = AudioListenerPosition.x;
 				int count = Districts.Count;
@@ -1478,7 +1478,7 @@ namespace Cyrotor.Mercury.Audio
 			ArrayWithFrame<DistrictInfo> districtInfo = Snapshots.GameSnapshot.PresentationData.DistrictInfo;
 			int length = districtInfo.Length;
 			bool worldWrap = Snapshots.WorldSnapshot.PresentationData.WorldWrap;
-			float worldWidth = (float)Snapshots.WorldSnapshot.PresentationData.WorldWidth * TerrainHexagonMath.TerrainUniformScale * 1.732051f;
+			float worldWidth = (float)Snapshots.WorldSnapshot.PresentationData.WorldWidth * TerrainHexagonMath.TerrainUniformScale * SqrtThree;
 			float halfWorldWidth = 0.5f * worldWidth;
 			_ = Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo;
 			float x = Cluster.AudioListenerPosition.x;
@@ -1651,7 +1651,7 @@ namespace Cyrotor.Mercury.Audio
 			{
 				return position;
 			}
-			float worldWidth = (float)Snapshots.WorldSnapshot.PresentationData.WorldWidth * TerrainHexagonMath.TerrainUniformScale * 1.732051f;
+			float worldWidth = (float)Snapshots.WorldSnapshot.PresentationData.WorldWidth * TerrainHexagonMath.TerrainUniformScale * SqrtThree;
 			float deltaX = position.x - cameraPosition.x;
 			deltaX -= Mathf.Floor(deltaX / worldWidth) * worldWidth;
 			if (deltaX < 0f)

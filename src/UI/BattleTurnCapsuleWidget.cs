@@ -151,7 +151,7 @@ namespace Cyrotor.Mercury.UI
 			{
 				// Valid only when the round is in [0, 3) and an empire is set. A round index of 3
 				// or more, or an empire index of -1, hides the current-round highlight.
-				return this.currentRoundIndex >= 0 && (long)this.currentRoundIndex < (long)((ulong)3u) && this.currentRoundEmpireIndex >= 0;
+				return this.currentRoundIndex >= 0 && (long)this.currentRoundIndex < NumberOfRoundsPerTurn && this.currentRoundEmpireIndex >= 0;
 			}
 		}
 
@@ -225,7 +225,7 @@ namespace Cyrotor.Mercury.UI
 			bool isTooHigh = roundIndex > 3L;
 			if (isTooHigh)
 			{
-				Diagnostics.LogWarning(string.Format("Unsupported turn index. Expecting within [0; {0}", 3u));
+				Diagnostics.LogWarning(string.Format("Unsupported turn index. Expecting within [0; {0}", NumberOfRoundsPerTurn));
 				roundIndex = 3;
 			}
 			// Any Past tag set by ResetCurrentTurn is dropped once a round is current again.
@@ -294,7 +294,7 @@ namespace Cyrotor.Mercury.UI
 				bool drawsSeparators = !this.borderOnlyForCurrentRound;
 				if (drawsSeparators)
 				{
-					for (int j = 0; j < 2L; j++)
+					for (int j = 0; j < NumberOfSeparators; j++)
 					{
 						drawer.Rect(ref this.separatorRectId[j]);
 					}
@@ -318,11 +318,11 @@ namespace Cyrotor.Mercury.UI
 			this.borderSquircleId = UIAtomContainer<UIPrimitiveSquircleData>.Allocate();
 			this.currentBackgroundSquircleId = UIAtomContainer<UIPrimitiveSquircleData>.Allocate();
 			this.currentBorderSquircleId = UIAtomContainer<UIPrimitiveSquircleData>.Allocate();
-			for (int i = 0; i < 2L; i++)
+			for (int i = 0; i < NumberOfSeparators; i++)
 			{
 				this.separatorRectId[i] = UIAtomContainer<UIPrimitiveRectData>.Allocate();
 			}
-			for (int j = 0; j < 3L; j++)
+			for (int j = 0; j < NumberOfRoundsPerTurn; j++)
 			{
 				this.playedSquircleId[j] = UIAtomContainer<UIPrimitiveSquircleData>.Allocate();
 			}
@@ -330,11 +330,11 @@ namespace Cyrotor.Mercury.UI
 
 		protected override void DeallocateAtoms()
 		{
-			for (int i = 0; i < 3L; i++)
+			for (int i = 0; i < NumberOfRoundsPerTurn; i++)
 			{
 				UIAtomContainer<UIPrimitiveSquircleData>.Deallocate(ref this.playedSquircleId[i]);
 			}
-			for (int j = 0; j < 2L; j++)
+			for (int j = 0; j < NumberOfSeparators; j++)
 			{
 				UIAtomContainer<UIPrimitiveRectData>.Deallocate(ref this.separatorRectId[j]);
 			}
@@ -408,14 +408,14 @@ namespace Cyrotor.Mercury.UI
 			// separators start at x 99.5 and 199.5, are 1 wide, and are inset 1 at the top and
 			// bottom.
 			float cellWidth = this.borderSquircleRect.width * 0.33333334f;
-			for (int i = 0; i < 2L; i++)
+			for (int i = 0; i < NumberOfSeparators; i++)
 			{
 				this.separatorRect[i] = new Rect(this.backgroundSquircleRect.xMin + cellWidth * (float)(i + 1) - this.borderThickness * 0.5f, this.backgroundSquircleRect.yMin + this.borderThickness, this.borderThickness, this.backgroundSquircleRect.height - 2f * this.borderThickness);
 			}
 			if (this.borderOnlyForCurrentRound)
 			{
 				float playedCellWidth = this.borderSquircleRect.width * 0.33333334f;
-				for (int j = 0; j < 3L; j++)
+				for (int j = 0; j < NumberOfRoundsPerTurn; j++)
 				{
 					this.playedSquircleRect[j] = new Rect(this.backgroundSquircleRect.xMin + playedCellWidth * (float)j, this.backgroundSquircleRect.yMin, playedCellWidth, this.backgroundSquircleRect.height);
 				}
@@ -426,7 +426,7 @@ namespace Cyrotor.Mercury.UI
 				// the two separators. With a width of 300 and thickness 1 each cell is about
 				// 98.67, placed at x 1, 100.67 and 200.33, with the last ending at 299.
 				float insetCellWidth = (this.borderSquircleRect.width - 4f * this.borderThickness) * 0.33333334f;
-				for (int k = 0; k < 3L; k++)
+				for (int k = 0; k < NumberOfRoundsPerTurn; k++)
 				{
 					this.playedSquircleRect[k] = new Rect(this.backgroundSquircleRect.xMin + insetCellWidth * (float)k + this.borderThickness * (float)(k + 1), this.backgroundSquircleRect.yMin + this.borderThickness, insetCellWidth, this.backgroundSquircleRect.height - 2f * this.borderThickness);
 				}
@@ -521,7 +521,7 @@ namespace Cyrotor.Mercury.UI
 
 		private void SetupAllSeparatorsRectAtom()
 		{
-			for (int i = 0; i < 2L; i++)
+			for (int i = 0; i < NumberOfSeparators; i++)
 			{
 				UIPrimitiveRectData data = new UIPrimitiveRectData
 				{
@@ -587,7 +587,7 @@ namespace Cyrotor.Mercury.UI
 
 		private void SetupAllPlayedRectAtoms()
 		{
-			for (int i = 0; i < 3L; i++)
+			for (int i = 0; i < NumberOfRoundsPerTurn; i++)
 			{
 				// Only the outer ends of the first and last cells are rounded. Inner edges are
 				// square so neighbouring cells join flush.
@@ -672,25 +672,25 @@ namespace Cyrotor.Mercury.UI
 
 		private UIAtomId borderSquircleId = UIAtomId.Invalid;
 
-		private UIAtomId[] separatorRectId = new UIAtomId[2];
+		private UIAtomId[] separatorRectId = new UIAtomId[NumberOfSeparators];
 
 		private UIAtomId currentBackgroundSquircleId = UIAtomId.Invalid;
 
 		private UIAtomId currentBorderSquircleId = UIAtomId.Invalid;
 
-		private UIAtomId[] playedSquircleId = new UIAtomId[3];
+		private UIAtomId[] playedSquircleId = new UIAtomId[NumberOfRoundsPerTurn];
 
 		private Rect backgroundSquircleRect = Rect.zero;
 
 		private Rect borderSquircleRect = Rect.zero;
 
-		private Rect[] separatorRect = new Rect[2];
+		private Rect[] separatorRect = new Rect[NumberOfSeparators];
 
 		private Rect currentBackgroundSquircleRect = Rect.zero;
 
 		private Rect currentBorderSquircleRect = Rect.zero;
 
-		private Rect[] playedSquircleRect = new Rect[3];
+		private Rect[] playedSquircleRect = new Rect[NumberOfRoundsPerTurn];
 
 		private static class Mutators
 		{
