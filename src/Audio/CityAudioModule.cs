@@ -1599,12 +1599,12 @@ namespace Cyrotor.Mercury.Audio
 		{
 			IDatabase<ConstructibleDefinition> database = Databases.GetDatabase<ConstructibleDefinition>(false);
 			System.Collections.Generic.List<DefinitionNameHandleToFlags> list = new System.Collections.Generic.List<DefinitionNameHandleToFlags>();
-			foreach (ConstructibleDefinition item in database)
+			foreach (ConstructibleDefinition constructible in database)
 			{
-				if (!(item as DistrictDefinition == null))
+				if (!(constructible as DistrictDefinition == null))
 				{
 					DistrictAudioFlags districtAudioFlags = (DistrictAudioFlags)0;
-					switch (item.Category)
+					switch (constructible.Category)
 					{
 					case ConstructibleCategory.Food:
 						districtAudioFlags |= DistrictAudioFlags.District | DistrictAudioFlags.Food;
@@ -1631,7 +1631,7 @@ namespace Cyrotor.Mercury.Audio
 						break;
 					}
 					DefinitionNameHandleToFlags entry = default(DefinitionNameHandleToFlags);
-					entry.Name = item.Name;
+					entry.Name = constructible.Name;
 					entry.Flags = districtAudioFlags;
 					list.Add(entry);
 				}

@@ -129,9 +129,9 @@ namespace Cyrotor.Mercury.Presentation
 				objectsToDestroy.AddRange(GetComponentsInChildren<CheatCodeListener>(includeInactive: true));
 				if (objectsToDestroy.Count > 0)
 				{
-					foreach (UnityEngine.Object item in objectsToDestroy)
+					foreach (UnityEngine.Object listener in objectsToDestroy)
 					{
-						UnityEngine.Object.Destroy(item);
+						UnityEngine.Object.Destroy(listener);
 					}
 				}
 			}

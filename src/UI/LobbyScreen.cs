@@ -234,11 +234,11 @@ namespace Cyrotor.Mercury.UI
 			{
 				installedDLCsFlags = int.Parse(metadata);
 			}
-			foreach (EmpireSymbolDefinition item in database)
+			foreach (EmpireSymbolDefinition empireSymbol in database)
 			{
-				if (DownloadableContentHelper.IsValidInSession(installedDLCsFlags, ref item.DownloadableContentPrerequisite))
+				if (DownloadableContentHelper.IsValidInSession(installedDLCsFlags, ref empireSymbol.DownloadableContentPrerequisite))
 				{
-					result.Add(item);
+					result.Add(empireSymbol);
 				}
 			}
 		}
@@ -606,11 +606,11 @@ namespace Cyrotor.Mercury.UI
 			{
 				installedDLCsFlags = int.Parse(metadata);
 			}
-			foreach (FactionDefinition item in database)
+			foreach (FactionDefinition faction in database)
 			{
-				if (!item.IsHidden && DownloadableContentHelper.IsValidInSession(installedDLCsFlags, ref item.DLCPrerequisite) && item.EraIndex == startingEraIndex)
+				if (!faction.IsHidden && DownloadableContentHelper.IsValidInSession(installedDLCsFlags, ref faction.DLCPrerequisite) && faction.EraIndex == startingEraIndex)
 				{
-					AvailableFactions.Add(item);
+					AvailableFactions.Add(faction);
 				}
 			}
 		}
@@ -624,11 +624,11 @@ namespace Cyrotor.Mercury.UI
 			{
 				installedDLCsFlags = int.Parse(metadata);
 			}
-			foreach (BannerOrnamentDefinition item in database)
+			foreach (BannerOrnamentDefinition ornament in database)
 			{
-				if (DownloadableContentHelper.IsValidInSession(installedDLCsFlags, ref item.DLCPrerequisite))
+				if (DownloadableContentHelper.IsValidInSession(installedDLCsFlags, ref ornament.DLCPrerequisite))
 				{
-					AvailableBannerOrnaments.Add(item);
+					AvailableBannerOrnaments.Add(ornament);
 				}
 			}
 		}
