@@ -290,16 +290,16 @@ namespace Cyrotor.Mercury.Presentation
 			}
 			MecanimEvent simpleAttackMecanimEvent = presentationPawn.MainSubPawn.SimpleAttackMecanimEvent;
 			MecanimEventInterpreter mecanimEventInterpreter = presentationPawn.MainSubPawn.MecanimEventInterpreter;
-			TRS boneTRS = presentationPawn.MainSubPawn.GetBoneTRS(simpleAttackMecanimEvent.ParentNameToLaunchVFXPosition);
+			TRS positionBoneTRS = presentationPawn.MainSubPawn.GetBoneTRS(simpleAttackMecanimEvent.ParentNameToLaunchVFXPosition);
 			Vector3 positionToLaunchVFX = simpleAttackMecanimEvent.PositionToLaunchVFX;
-			TRS boneTRS2 = presentationPawn.MainSubPawn.GetBoneTRS(simpleAttackMecanimEvent.ParentNameToLaunchVFXRotation);
+			TRS rotationBoneTRS = presentationPawn.MainSubPawn.GetBoneTRS(simpleAttackMecanimEvent.ParentNameToLaunchVFXRotation);
 			Vector3 forwardToLaunchVFX = simpleAttackMecanimEvent.ForwardToLaunchVFX;
 			Vector3 upToLaunchVFX = simpleAttackMecanimEvent.UpToLaunchVFX;
-			Vector3 position = boneTRS.Transform(positionToLaunchVFX);
+			Vector3 position = positionBoneTRS.Transform(positionToLaunchVFX);
 			// Cyclicity is removed from both ends so the flight distance is not measured across
 			// the wrapped world seam.
 			position = TerrainHexagonMath.RemoveCyclicity(Snapshots.WorldSnapshot.PresentationData.WorldWidth, position);
-			Vector3 direction = boneTRS2.TransformNormal(forwardToLaunchVFX);
+			Vector3 direction = rotationBoneTRS.TransformNormal(forwardToLaunchVFX);
 			Vector3 up = presentationPawn.transform.up;
 			Vector3 targetTilePosition = new WorldPosition(TargetTileIndex).ToVector3NoCyclicity(true);
 			float speed = secondProjectile.Speed;

@@ -446,7 +446,7 @@ namespace Cyrotor.Mercury.Presentation
             bool attackerWasAlreadyMoving = fightSequence.AttackerDies && !fightSequence.DefenderDies && defenderPawn.IsRangedPawn &&
                                     !fightSequence.Pair.IsPreFightPair;
             bool startNewAttackerCharge = !attackerWasAlreadyMoving && fightSequence.CanAppendAttackPath();
-            bool startNewAttackerCharge2 = PresentationChoreographyController.CanStartNewAttackerCharge(attackerPawn, defenderPawn, fightSequence.AttackerDies, true);
+            bool canStartNewAttackerCharge = PresentationChoreographyController.CanStartNewAttackerCharge(attackerPawn, defenderPawn, fightSequence.AttackerDies, true);
 
             bool defenderIsArcher = defenderPawn.IsRangedPawn;
 
@@ -463,7 +463,7 @@ namespace Cyrotor.Mercury.Presentation
             // A pair where nobody dies runs InfiniteSequenceCount exchanges. Otherwise the count
             // is drawn at random from the controller range.
             bool infiniteSequence = !fightSequence.AttackerDies && !fightSequence.DefenderDies;
-            bool triggerCharge = attackerWasChargingBefore || startNewAttackerCharge2;
+            bool triggerCharge = attackerWasChargingBefore || canStartNewAttackerCharge;
             
             int sequenceCount = infiniteSequence ? InfiniteSequenceCount
                         : rng.Next(PresentationChoreographyController.FightSequenceCountRange);
@@ -491,7 +491,7 @@ namespace Cyrotor.Mercury.Presentation
             {
                 Diagnostics.Log(String.Format(
                     "[PresentationChoreography] AddPawnMeleeFightSequence: attackerWasChargingBefore = {0}, attackerWasAlreadyMoving = {1}, startNewAttackerCharge = {2}, infiniteSequence = {3}, ",
-                    attackerWasChargingBefore, startNewAttackerCharge, startNewAttackerCharge2, infiniteSequence) +
+                    attackerWasChargingBefore, startNewAttackerCharge, canStartNewAttackerCharge, infiniteSequence) +
                                 String.Format(
                                     "triggerCharge = {0}, attackerDies = {1}, defenderDies = {2}, doTeleport = {3}, attackAfterCharge = {4}, waitForAttackerMove = {5}, dontWaitForMoveToIdle = {6}",
                                     triggerCharge, attackerDiesAfterSoftCharge, defenderDiesAfterSoftCharge, doTeleport, attackAfterCharge,
@@ -581,7 +581,7 @@ namespace Cyrotor.Mercury.Presentation
             if (!waitForAttackerMove && !defenderIsArcher && attackerPawn.IsMoving())
             {
                 float fightDistance = PresentationChoreographyController.GetFightDistance(defenderPawn, attackerPawn, false,
-                    startNewAttackerCharge || startNewAttackerCharge2) + 1f;
+                    startNewAttackerCharge || canStartNewAttackerCharge) + 1f;
                 
                 float remainingDistance = Vector3.Distance(attackerPawn.GetCurrentDestinationPoint(false),
                     PawnHelper.Flatten(defenderPawn.Transform.position));
@@ -604,7 +604,7 @@ namespace Cyrotor.Mercury.Presentation
                 {
                     PawnActionMoveAttack moveAttack = CreatePawnAction<PawnActionMoveAttack>(attackerPawn, ActionScope.Attacker, false, fightSequencesIndex);
                     moveAttack.SetPawnActionParameters(
-                        new PawnActionMoveAttackParameters(ref fightSequence, attackerWasChargingBefore, startNewAttackerCharge2));
+                        new PawnActionMoveAttackParameters(ref fightSequence, attackerWasChargingBefore, canStartNewAttackerCharge));
                 }
                 else
                 {
@@ -770,7 +770,7 @@ namespace Cyrotor.Mercury.Presentation
 
                         PawnActionMoveAttack moveAttack = CreatePawnAction<PawnActionMoveAttack>(attackerPawn, ActionScope.Attacker, true, fightSequencesIndex);
                         moveAttack.SetPawnActionParameters(
-                            new PawnActionMoveAttackParameters(ref fightSequence, attackerWasChargingBefore, startNewAttackerCharge2));
+                            new PawnActionMoveAttackParameters(ref fightSequence, attackerWasChargingBefore, canStartNewAttackerCharge));
                     }
                     else
                     {
