@@ -331,9 +331,9 @@ namespace Cyrotor.Mercury.Animation
 					string stateNameFromStateHash = GetStateNameFromStateHash(thisFrameStateInfo.Next.fullPathHash);
 					// When the override reference is set, its name is used even if its Guid is
 					// null.
-					UnityEngine.Object obj = ((AnimatorOverrideControllerReference == null) ? AnimatorControllerReference.Value : AnimatorOverrideControllerReference.Value);
-					string arg = ((obj != null) ? obj.name : "null");
-					Diagnostics.LogWarning($"Backward blend of state {stateNameFromStateHash} (hash = {thisFrameStateInfo.Next.fullPathHash}) (from {previousFrameStateInfo.Next.normalizedTime}% to {thisFrameStateInfo.Next.normalizedTime}%) in controller {arg}) {animator.Name}");
+					UnityEngine.Object controllerAsset = ((AnimatorOverrideControllerReference == null) ? AnimatorControllerReference.Value : AnimatorOverrideControllerReference.Value);
+					string controllerName = ((controllerAsset != null) ? controllerAsset.name : "null");
+					Diagnostics.LogWarning($"Backward blend of state {stateNameFromStateHash} (hash = {thisFrameStateInfo.Next.fullPathHash}) (from {previousFrameStateInfo.Next.normalizedTime}% to {thisFrameStateInfo.Next.normalizedTime}%) in controller {controllerName}) {animator.Name}");
 				}
 				previousNextTime = previousFrameStateInfo.Next.normalizedTime;
 			}
