@@ -33,11 +33,11 @@ public class FloatingWindow_Physics : FloatingWindow, IPopupWindowWithAdjustable
 			target.StepDuration = GUILayout.HorizontalSlider(target.StepDuration, 0.01f, 0.1f);
 			GUILayout.Label($"MaxStepCount: {target.MaxStepCount}");
 			target.MaxStepCount = (int)GUILayout.HorizontalSlider(target.MaxStepCount, 1f, 10f);
-			bool flag = GUILayout.Toggle(disableAllColliders, "Disable Colliders?");
+			bool disableCollidersChecked = GUILayout.Toggle(disableAllColliders, "Disable Colliders?");
 			// Colliders are only toggled on change, because FindObjectsOfType is expensive.
-			if (flag != disableAllColliders)
+			if (disableCollidersChecked != disableAllColliders)
 			{
-				disableAllColliders = flag;
+				disableAllColliders = disableCollidersChecked;
 				EnableColliders(!disableAllColliders);
 			}
 			profilerView.OnGUI(base.Width);
@@ -87,8 +87,8 @@ public class FloatingWindow_Physics : FloatingWindow, IPopupWindowWithAdjustable
 	{
 		// Only colliders that are active at this moment are found, so ones created later keep
 		// their own state.
-		Collider[] array = UnityEngine.Object.FindObjectsOfType<Collider>();
-		foreach (Collider collider in array)
+		Collider[] colliders = UnityEngine.Object.FindObjectsOfType<Collider>();
+		foreach (Collider collider in colliders)
 		{
 			collider.enabled = enabled;
 		}
