@@ -205,10 +205,10 @@ namespace Cyrotor.Mercury.Overlay
             GUILayout.BeginHorizontal();
             GUILayout.Label(label);
             valueString = GUILayout.TextField(valueString, GUILayout.ExpandWidth(true));
-            int temp;
-            if (int.TryParse(valueString, out temp))
+            int parsedValue;
+            if (int.TryParse(valueString, out parsedValue))
             {
-                value = temp;
+                value = parsedValue;
             }
             GUILayout.EndHorizontal();
         }
