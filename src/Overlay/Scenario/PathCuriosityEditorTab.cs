@@ -75,18 +75,18 @@ namespace Cyrotor.Mercury.Overlay.Scenario
 				if (pathLength != 0)
 				{
 					GUILayout.Label(string.Format("Path {0} : ", i), Array.Empty<GUILayoutOption>());
-					string text = string.Empty;
+					string tileIndicesText = string.Empty;
 					// Tile indices are joined in path order, e.g. tiles 12, 40, 41 show as "12 ->
 					// 41" style "12 -> 40 -> 41".
 					for (int j = 0; j < pathLength; j++)
 					{
 						if (j != 0)
 						{
-							text += " -> ";
+							tileIndicesText += " -> ";
 						}
-						text += path.CuriositiesTileIndex[j].ToString();
+						tileIndicesText += path.CuriositiesTileIndex[j].ToString();
 					}
-					GUILayout.Label(text, Array.Empty<GUILayoutOption>());
+					GUILayout.Label(tileIndicesText, Array.Empty<GUILayoutOption>());
 				}
 				else
 				{
@@ -103,11 +103,11 @@ namespace Cyrotor.Mercury.Overlay.Scenario
 			GUILayout.Space(10f);
 			// The toggle shows checked only while the existing cursor is in Remove mode; creating
 			// the cursor happens only on a click.
-			bool flag = editorPathCuriosityCursor != null && editorPathCuriosityCursor.Operation == EditorPathCuriosityCursor.Operations.Remove;
-			bool flag2 = GUILayout.Toggle(flag, "Remove curiosity cursor", Array.Empty<GUILayoutOption>());
-			if (flag2 != flag)
+			bool isRemoveModeOn = editorPathCuriosityCursor != null && editorPathCuriosityCursor.Operation == EditorPathCuriosityCursor.Operations.Remove;
+			bool removeToggleChecked = GUILayout.Toggle(isRemoveModeOn, "Remove curiosity cursor", Array.Empty<GUILayoutOption>());
+			if (removeToggleChecked != isRemoveModeOn)
 			{
-				if (flag2)
+				if (removeToggleChecked)
 				{
 					if (editorPathCuriosityCursor == null)
 					{
@@ -126,17 +126,17 @@ namespace Cyrotor.Mercury.Overlay.Scenario
 			GUILayout.Space(10f);
 			// Null means no curiosity is selected; the list only reflects the cursor's name while
 			// it is in Create mode.
-			string text2 = null;
+			string shownCuriosityName = null;
 			if (editorPathCuriosityCursor != null && editorPathCuriosityCursor.Operation == EditorPathCuriosityCursor.Operations.Create)
 			{
-				text2 = editorPathCuriosityCursor.CuriosityDefinitionName.ToString();
+				shownCuriosityName = editorPathCuriosityCursor.CuriosityDefinitionName.ToString();
 			}
-			string text3 = this.curiosityList.Draw(text2);
+			string pickedCuriosityName = this.curiosityList.Draw(shownCuriosityName);
 			// Draw returns the same value unless the user picked or cleared an entry, so this runs
 			// only on a change.
-			if (text3 != text2)
+			if (pickedCuriosityName != shownCuriosityName)
 			{
-				if (string.IsNullOrEmpty(text3))
+				if (string.IsNullOrEmpty(pickedCuriosityName))
 				{
 					editorPathCuriosityCursor.Back();
 					// Returning skips the rest of the frame's drawing once the cursor has been
@@ -148,7 +148,7 @@ namespace Cyrotor.Mercury.Overlay.Scenario
 					editorPathCuriosityCursor = Presentation.Presentation.PresentationCursorController.ChangeToEditorPathCuriosityCursor();
 				}
 				editorPathCuriosityCursor.Operation = EditorPathCuriosityCursor.Operations.Create;
-				editorPathCuriosityCursor.CuriosityDefinitionName = new StaticString(text3);
+				editorPathCuriosityCursor.CuriosityDefinitionName = new StaticString(pickedCuriosityName);
 			}
 		}
 
@@ -165,13 +165,13 @@ namespace Cyrotor.Mercury.Overlay.Scenario
 					PathIndex = indexPath
 				});
 			}
-			bool flag = cursor != null && cursor.PathIndex == indexPath;
-			bool flag2 = GUILayout.Toggle(flag, string.Format("Select path {0}", (indexPath)), Array.Empty<GUILayoutOption>());
+			bool isPathSelected = cursor != null && cursor.PathIndex == indexPath;
+			bool selectToggleChecked = GUILayout.Toggle(isPathSelected, string.Format("Select path {0}", (indexPath)), Array.Empty<GUILayoutOption>());
 			// Unchecking a selected path does nothing; selection only changes by picking another
 			// path.
-			if (flag2 != flag)
+			if (selectToggleChecked != isPathSelected)
 			{
-				if (flag2)
+				if (selectToggleChecked)
 				{
 					if (cursor == null)
 					{
@@ -185,27 +185,27 @@ namespace Cyrotor.Mercury.Overlay.Scenario
 		private void GenerateCuriosityList()
 		{
 			IDatabase<CollectibleDefinition> database = Databases.GetDatabase<CollectibleDefinition>(false);
-			List<string> list = new List<string>();
-			using (IEnumerator<CollectibleDefinition> enumerator = database.GetEnumerator())
+			List<string> curiosityNames = new List<string>();
+			using (IEnumerator<CollectibleDefinition> collectibleEnumerator = database.GetEnumerator())
 			{
-				while (enumerator.MoveNext())
+				while (collectibleEnumerator.MoveNext())
 				{
-					CollectibleDefinition collectibleDefinition = enumerator.Current;
+					CollectibleDefinition collectibleDefinition = collectibleEnumerator.Current;
 					// Obsolete definitions and collectibles that are not curiosities are left out.
 					if (!collectibleDefinition.IsObsolete)
 					{
 						CuriosityDefinition curiosityDefinition = collectibleDefinition as CuriosityDefinition;
 						if (!(curiosityDefinition == null))
 						{
-							list.Add(curiosityDefinition.name);
+							curiosityNames.Add(curiosityDefinition.name);
 						}
 					}
 				}
 			}
 			// Sorted so the names appear alphabetically in the selection list.
-			list.Sort();
+			curiosityNames.Sort();
 			this.curiosityList = new FilteredSelectionList();
-			this.curiosityList.Names = list.ToArray();
+			this.curiosityList.Names = curiosityNames.ToArray();
 		}
 	}
 }
