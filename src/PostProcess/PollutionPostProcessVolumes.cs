@@ -52,8 +52,8 @@ namespace Cyrotor.Mercury.PostProcess
 				}
 				else
 				{
-					float num = renderFeatureProvider.ComputeRenderState(RenderFeatureSelector);
-					postProcessVolume.weight = weightMultiplier * num;
+					float renderState = renderFeatureProvider.ComputeRenderState(RenderFeatureSelector);
+					postProcessVolume.weight = weightMultiplier * renderState;
 				}
 			}
 		}
@@ -138,8 +138,8 @@ namespace Cyrotor.Mercury.PostProcess
 			{
 				return;
 			}
-			int num = ((profiles != null) ? profiles.Length : 0);
-			for (int i = 0; i < num; i++)
+			int profileCount = ((profiles != null) ? profiles.Length : 0);
+			for (int i = 0; i < profileCount; i++)
 			{
 				profiles[i].Load(base.gameObject);
 			}
@@ -149,15 +149,15 @@ namespace Cyrotor.Mercury.PostProcess
 		{
 			// Resolution fails until the provider exists and has resolved its own dependencies.
 			renderFeatureProvider = renderFeatureProvider ?? RenderContextAccess.GetInstance<RenderFeatureProvider>(renderContext);
-			bool num = base.ResolveDependencies();
-			bool flag = renderFeatureProvider != null && renderFeatureProvider.DependenciesResolved();
-			return num && flag;
+			bool baseResolved = base.ResolveDependencies();
+			bool providerResolved = renderFeatureProvider != null && renderFeatureProvider.DependenciesResolved();
+			return baseResolved && providerResolved;
 		}
 
 		protected override void Load()
 		{
-			int num = ((profiles != null) ? profiles.Length : 0);
-			for (int i = 0; i < num; i++)
+			int profileCount = ((profiles != null) ? profiles.Length : 0);
+			for (int i = 0; i < profileCount; i++)
 			{
 				profiles[i].Load(base.gameObject);
 			}
@@ -168,8 +168,8 @@ namespace Cyrotor.Mercury.PostProcess
 		protected override void Unload()
 		{
 			base.Unload();
-			int num = ((profiles != null) ? profiles.Length : 0);
-			for (int i = 0; i < num; i++)
+			int profileCount = ((profiles != null) ? profiles.Length : 0);
+			for (int i = 0; i < profileCount; i++)
 			{
 				profiles[i].Unload();
 			}
@@ -190,7 +190,7 @@ namespace Cyrotor.Mercury.PostProcess
 		{
 			if (!(renderFeatureProvider == null))
 			{
-				int num = ((profiles != null) ? profiles.Length : 0);
+				int profileCount = ((profiles != null) ? profiles.Length : 0);
 				// Any value other than 1 or 2 counts as level 0.
 				PollutionLevel pollutionLevel = ((globalPollutionLevel == 1) ? PollutionLevel.Level1 : ((globalPollutionLevel == 2) ? PollutionLevel.Level2 : PollutionLevel.Level0));
 				float time = Time.time;
@@ -216,7 +216,7 @@ namespace Cyrotor.Mercury.PostProcess
 					float t = ((animationDuration > 0f) ? ((time - startTime) / animationDuration) : 1f);
 					currentPollution = Mathf.Lerp(startPollution, endPollution, t);
 				}
-				for (int i = 0; i < num; i++)
+				for (int i = 0; i < profileCount; i++)
 				{
 					PollutionLevel pollution = profiles[i].Pollution;
 					if ((pollution & PollutionLevel.All) != PollutionLevel.None)
