@@ -60,18 +60,18 @@ namespace Cyrotor.Mercury.Presentation
 			Array.Clear(this.stillValidPerTileFeedback, 0, this.tileFeedbackCount);
 			for (int i = 0; i < availableTargetsCount; i++)
 			{
-				ref AvailableTargetAt ptr = ref availableTargets[i];
+				ref AvailableTargetAt availableTarget = ref availableTargets[i];
 				// Empty tiles are highlighted only when line of sight is allowed. Tiles with an
 				// enemy are always highlighted.
-				if (ptr.TargetGuid.IsValid || allowLineOfSight)
+				if (availableTarget.TargetGuid.IsValid || allowLineOfSight)
 				{
-					int num = Array.IndexOf<int>(this.tileIndexPerTileFeedback, ptr.TargetTileIndex, 0, this.tileFeedbackCount);
-					if (num < 0)
+					int feedbackSlot = Array.IndexOf<int>(this.tileIndexPerTileFeedback, availableTarget.TargetTileIndex, 0, this.tileFeedbackCount);
+					if (feedbackSlot < 0)
 					{
 						if (this.tileFeedbackCount == this.tileFeedbacks.Length)
 						{
 							// Doubles the capacity, for example 5 to 10. A capacity of 0 would
-							// stay at 0 and the write at index num would then throw.
+							// stay at 0 and the write at index feedbackSlot would then throw.
 							int capacity = this.tileFeedbackCount * 2;
 							Array.Resize<BattleUnitTargetAroundFeedbacks.BattleTargetTileFeedback>(ref this.tileFeedbacks, capacity);
 							Array.Resize<int>(ref this.tileIndexPerTileFeedback, capacity);
@@ -83,12 +83,12 @@ namespace Cyrotor.Mercury.Presentation
 								this.stillValidPerTileFeedback[j] = false;
 							}
 						}
-						num = this.tileFeedbackCount;
-						this.tileIndexPerTileFeedback[num] = ptr.TargetTileIndex;
+						feedbackSlot = this.tileFeedbackCount;
+						this.tileIndexPerTileFeedback[feedbackSlot] = availableTarget.TargetTileIndex;
 						this.tileFeedbackCount++;
 					}
-					this.stillValidPerTileFeedback[num] = true;
-					this.tileFeedbacks[num].HasEnemy = ptr.TargetGuid.IsValid;
+					this.stillValidPerTileFeedback[feedbackSlot] = true;
+					this.tileFeedbacks[feedbackSlot].HasEnemy = availableTarget.TargetGuid.IsValid;
 				}
 			}
 			// Walks backwards so that moving the last live slot into slot k never skips an
@@ -97,12 +97,12 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				if (!this.stillValidPerTileFeedback[k])
 				{
-					ref BattleUnitTargetAroundFeedbacks.BattleTargetTileFeedback ptr2 = ref this.tileFeedbacks[k];
+					ref BattleUnitTargetAroundFeedbacks.BattleTargetTileFeedback staleFeedback = ref this.tileFeedbacks[k];
 					// A stale slot whose FeedbackId is not above 0 is neither removed nor stopped,
 					// so it stays live.
-					if (ptr2.FeedbackId > 0)
+					if (staleFeedback.FeedbackId > 0)
 					{
-						Presentation.PresentationTileFeedbackController.StopFeedback(ref ptr2.FeedbackId, 0f);
+						Presentation.PresentationTileFeedbackController.StopFeedback(ref staleFeedback.FeedbackId, 0f);
 						this.tileFeedbackCount--;
 						this.tileIndexPerTileFeedback[k] = this.tileIndexPerTileFeedback[this.tileFeedbackCount];
 						this.tileFeedbacks[k] = this.tileFeedbacks[this.tileFeedbackCount];
@@ -113,17 +113,17 @@ namespace Cyrotor.Mercury.Presentation
 			}
 			// -1 when the cursor is not over a target tile. In that case every tile counts as
 			// selected.
-			int num2 = Array.IndexOf<int>(this.tileIndexPerTileFeedback, currentCursorHighlightedTileIndex, 0, this.tileFeedbackCount);
+			int highlightedSlot = Array.IndexOf<int>(this.tileIndexPerTileFeedback, currentCursorHighlightedTileIndex, 0, this.tileFeedbackCount);
 			for (int l = 0; l < this.tileFeedbackCount; l++)
 			{
 				PresentationTileFeedbackController.OptionsEnum options = PresentationTileFeedbackController.OptionsEnum.None;
-				bool flag = num2 < 0 || num2 == l;
-				ref BattleUnitTargetAroundFeedbacks.BattleTargetTileFeedback ptr3 = ref this.tileFeedbacks[l];
-				if (ptr3.FeedbackId > 0)
+				bool isSelected = highlightedSlot < 0 || highlightedSlot == l;
+				ref BattleUnitTargetAroundFeedbacks.BattleTargetTileFeedback tileFeedback = ref this.tileFeedbacks[l];
+				if (tileFeedback.FeedbackId > 0)
 				{
 					// Skips the restart when neither the enemy state nor the selection state
 					// changed since the last start.
-					if (ptr3.HasEnemy == ptr3.HadEnemy && flag == ptr3.WasSelected)
+					if (tileFeedback.HasEnemy == tileFeedback.HadEnemy && isSelected == tileFeedback.WasSelected)
 					{
 						continue;
 					}
@@ -132,9 +132,9 @@ namespace Cyrotor.Mercury.Presentation
 					options = PresentationTileFeedbackController.OptionsEnum.Replace;
 				}
 				PresentationEntityLevelBuildEnums.TileFeedback tileFeedbackType;
-				if (flag)
+				if (isSelected)
 				{
-					if (ptr3.HasEnemy)
+					if (tileFeedback.HasEnemy)
 					{
 						tileFeedbackType = PresentationEntityLevelBuildEnums.TileFeedback.UnitRangedAttackTargetSelectedEnemy;
 					}
@@ -143,7 +143,7 @@ namespace Cyrotor.Mercury.Presentation
 						tileFeedbackType = PresentationEntityLevelBuildEnums.TileFeedback.UnitRangedAttackTargetSelectedEmpty;
 					}
 				}
-				else if (ptr3.HasEnemy)
+				else if (tileFeedback.HasEnemy)
 				{
 					tileFeedbackType = PresentationEntityLevelBuildEnums.TileFeedback.UnitRangedAttackTargetEnemy;
 				}
@@ -152,10 +152,10 @@ namespace Cyrotor.Mercury.Presentation
 					tileFeedbackType = PresentationEntityLevelBuildEnums.TileFeedback.UnitRangedAttackTargetEmpty;
 				}
 				int tileIndex = this.tileIndexPerTileFeedback[l];
-				ptr3.FeedbackId = Presentation.PresentationTileFeedbackController.StartFeedback(tileIndex, 0f, ref this.feedbackGroupName, tileFeedbackType, options, ptr3.FeedbackId);
+				tileFeedback.FeedbackId = Presentation.PresentationTileFeedbackController.StartFeedback(tileIndex, 0f, ref this.feedbackGroupName, tileFeedbackType, options, tileFeedback.FeedbackId);
 				// Records the state that was shown, so the next Update can detect changes.
-				ptr3.HadEnemy = ptr3.HasEnemy;
-				ptr3.WasSelected = flag;
+				tileFeedback.HadEnemy = tileFeedback.HasEnemy;
+				tileFeedback.WasSelected = isSelected;
 			}
 		}
 
