@@ -10,8 +10,8 @@ namespace Cyrotor.Mercury.Presentation
 	{
 		protected override void OnActionStart()
 		{
-			int num = Presentation.PresentationEntityFactoryController.PresentationArmyEntities.Length;
-			for (int i = 0; i < num; i++)
+			int armyCount = Presentation.PresentationEntityFactoryController.PresentationArmyEntities.Length;
+			for (int i = 0; i < armyCount; i++)
 			{
 				PresentationArmy presentationArmy = Presentation.PresentationEntityFactoryController.PresentationArmyEntities[i];
 				if (!(presentationArmy == null) && presentationArmy.PresentationUnit != null)
@@ -38,8 +38,8 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				return;
 			}
-			int num = Presentation.PresentationEntityFactoryController.PresentationArmyEntities.Length;
-			for (int i = 0; i < num; i++)
+			int armyCount = Presentation.PresentationEntityFactoryController.PresentationArmyEntities.Length;
+			for (int i = 0; i < armyCount; i++)
 			{
 				PresentationArmy presentationArmy = Presentation.PresentationEntityFactoryController.PresentationArmyEntities[i];
 				if (!(presentationArmy == null) && presentationArmy.PresentationUnit != null)
