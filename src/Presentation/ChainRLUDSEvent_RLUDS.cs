@@ -34,7 +34,7 @@ namespace Cyrotor.Mercury.Presentation
             // Requires at least one fight action and fightsCount between 1 and the array length.
             // The first action picks the striker and the last picks the deaths.
             AnimationFightAction animationFightAction = animationFightActions[0];
-            AnimationFightAction animationFightAction2 = animationFightActions[fightsCount - 1];
+            AnimationFightAction lastFightAction = animationFightActions[fightsCount - 1];
             PresentationPawn attackerPawn = pair.AttackerPawn;
             PresentationPawn defenderPawn = pair.DefenderPawn;
 
@@ -58,8 +58,8 @@ namespace Cyrotor.Mercury.Presentation
 
             PawnAction pawnAction = unitAction.CreatePawnAction<PawnActionMeleeStartFight>(pawn, ActionScope.None,
                 blockingAction: false, groupAction);
-            var sequence = new PawnMeleeFightSequence(pair, animationFightAction2.DoesAttackerDie,
-                animationFightAction2.DoesDefenderDie, false,
+            var sequence = new PawnMeleeFightSequence(pair, lastFightAction.DoesAttackerDie,
+                lastFightAction.DoesDefenderDie, false,
                 true,
                 fightData);
 
