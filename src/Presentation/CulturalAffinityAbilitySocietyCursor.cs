@@ -115,26 +115,26 @@ namespace Cyrotor.Mercury.Presentation
 			}
 			int tileIndex = this.worldPosition.ToTileIndex();
 			GameSnapshot.Data presentationData = Snapshots.GameSnapshot.PresentationData;
-			ref LocalEmpireInfo ptr = ref presentationData.LocalEmpireInfo;
-			ref EmpireInfo ptr2 = ref presentationData.EmpireInfo[(int)ptr.EmpireIndex];
-			int territoryIndex = ptr.TileInfo[tileIndex].TerritoryIndex;
-			ref TerritoryBeliefInfo ptr3 = ref Snapshots.SocietyCursorSnapshot.PresentationData.BeliefInfoPerTerritory.Data[territoryIndex];
+			ref LocalEmpireInfo localEmpireInfo = ref presentationData.LocalEmpireInfo;
+			ref EmpireInfo empireInfo = ref presentationData.EmpireInfo[(int)localEmpireInfo.EmpireIndex];
+			int territoryIndex = localEmpireInfo.TileInfo[tileIndex].TerritoryIndex;
+			ref TerritoryBeliefInfo territoryBeliefInfo = ref Snapshots.SocietyCursorSnapshot.PresentationData.BeliefInfoPerTerritory.Data[territoryIndex];
 			// Territories with neither an influencer belief nor a contestant belief cannot be
 			// picked.
-			if (ptr3.InfluencerBeliefIndex == -1 && ptr3.ContestantBeliefIndex == -1)
+			if (territoryBeliefInfo.InfluencerBeliefIndex == -1 && territoryBeliefInfo.ContestantBeliefIndex == -1)
 			{
 				this.SetHoveredTerritoryIndex(-1);
 				return;
 			}
-			bool flag = true;
+			bool isExplored = true;
 			// With fog of war on, the tile must be explored by the local empire's exploration
 			// bits. Otherwise every tile counts as explored.
 			if (presentationData.IsPresentationFogOfWarEnabled)
 			{
-				int explorationBits = ptr2.ExplorationBits;
-				flag = ((presentationData.VisibilityInfo.ExplorationMap[tileIndex] & explorationBits) != 0);
+				int explorationBits = empireInfo.ExplorationBits;
+				isExplored = ((presentationData.VisibilityInfo.ExplorationMap[tileIndex] & explorationBits) != 0);
 			}
-			if (flag)
+			if (isExplored)
 			{
 				this.SetHoveredTerritoryIndex(territoryIndex);
 				return;
