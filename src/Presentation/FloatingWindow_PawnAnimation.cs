@@ -40,20 +40,20 @@ namespace Cyrotor.Mercury.Presentation {
 		/// formation row and column instead of full name.
 		/// </summary>
 		private void DrawPawn(PresentationPawn pawn, bool useFullName) {
-			string text = pawn.BuildAnimationDebugString();
-			if (!string.IsNullOrEmpty(text)) {
-				text = ((!useFullName) ? string.Format("Pawn [{0},{1}]:\n", pawn.FormationRow, pawn.FormationColumn) : pawn.ToString()) + text;
-				GUILayout.Label(text);
+			string debugText = pawn.BuildAnimationDebugString();
+			if (!string.IsNullOrEmpty(debugText)) {
+				debugText = ((!useFullName) ? string.Format("Pawn [{0},{1}]:\n", pawn.FormationRow, pawn.FormationColumn) : pawn.ToString()) + debugText;
+				GUILayout.Label(debugText);
 			}
 		}
 
 		private void DrawUnit(PresentationUnit unit) {
 			GUILayout.Label(unit.PresentationEntityHolder.name);
-			int num = 0;
+			int pawnIndex = 0;
 			int count = unit.Pawns.Count;
-			while (num < count) {
-				this.DrawPawn(unit.Pawns[num], false);
-				num++;
+			while (pawnIndex < count) {
+				this.DrawPawn(unit.Pawns[pawnIndex], false);
+				pawnIndex++;
 			}
 		}
 
@@ -79,16 +79,15 @@ namespace Cyrotor.Mercury.Presentation {
 			// Falls back to a GameObject named "Camera" when there is no main camera.
 			Camera camera = Camera.main ?? GameObject.Find("Camera").GetComponent<Camera>();
 			if (camera != null) {
-				RaycastHit[] array = UnityEngine.Physics.RaycastAll(camera.ScreenPointToRay(UnityEngine.Input.mousePosition));
-				for (int i = 0; i < array.Length; i++) {
-					RaycastHit raycastHit = array[i];
+				RaycastHit[] hits = UnityEngine.Physics.RaycastAll(camera.ScreenPointToRay(UnityEngine.Input.mousePosition));
+				for (int i = 0; i < hits.Length; i++) {
+					RaycastHit raycastHit = hits[i];
 					// Only the first hit whose collider has a PresentationPawn parent is used.
 					// RaycastAll results are not sorted by distance.
 					if (result != null) {
 						break;
 					}
-					PresentationPawn componentInParent = raycastHit.collider.GetComponentInParent<PresentationPawn>();
-					result = componentInParent;
+					result = raycastHit.collider.GetComponentInParent<PresentationPawn>();
 				}
 			}
 			return result;
