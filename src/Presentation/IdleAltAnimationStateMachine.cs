@@ -61,12 +61,12 @@ namespace Cyrotor.Mercury.Presentation
 
 		public override void Stop()
 		{
-			int num = stepIndex;
+			int previousStepIndex = stepIndex;
 			base.Stop();
 			forcedByDemand = false;
 			// Index 2 or later means the start step has passed, so the animator may already be in
 			// the alt idle; Interrupt pulls it back out.
-			if (num >= 2 || IsAnyAnimatorOnState(AnimationVariableNames.TagIdleAlt, false, TagMatchType.CurrentState))
+			if (previousStepIndex >= 2 || IsAnyAnimatorOnState(AnimationVariableNames.TagIdleAlt, false, TagMatchType.CurrentState))
 			{
 				SetAnimationValue(AnimationVariableNames.Interrupt, true, VariableType.Trigger);
 			}
@@ -87,10 +87,10 @@ namespace Cyrotor.Mercury.Presentation
 			forcedByDemand = true;
 			forcedTriggerTimer = delay;
 			forcedChoice = choice;
-			int choice2 = choice;
+			int requestedChoice = choice;
 			// Deployment choices 9 and 10 rebuild the sub pawns with the IdleAlt capability so
 			// every eligible sub pawn plays them.
-			if (choice2 == DeploymentIdleAlt || choice2 == DeploymentIdleAltDisciplined)
+			if (requestedChoice == DeploymentIdleAlt || requestedChoice == DeploymentIdleAltDisciplined)
 			{
 				SetSubPawns(ownerPawn.SubPawns, PawnAnimationCapability.IdleAlt);
 			}
@@ -113,8 +113,8 @@ namespace Cyrotor.Mercury.Presentation
 		{
 			// Rescales the remaining delay to the new multiplier, e.g. old 1, new 2 gives 10s
 			// becoming 5s. A value of zero divides by zero.
-			float z = timerMultiplier / value;
-			delayDuration *= z;
+			float delayScale = timerMultiplier / value;
+			delayDuration *= delayScale;
 			timerMultiplier = value;
 		}
 
@@ -157,8 +157,8 @@ namespace Cyrotor.Mercury.Presentation
 
 		protected static bool StepWaitingEnd(IdleAltAnimationStateMachine fsm, bool isFirstRun)
 		{
-			bool flag = SimpleAnimationStateMachine.StepWaitingEnd(fsm, isFirstRun);
-			if (flag)
+			bool isStepDone = SimpleAnimationStateMachine.StepWaitingEnd(fsm, isFirstRun);
+			if (isStepDone)
 			{
 				float variationValue = fsm.ownerPawn.GetVariationValue(PawnAnimationVariationType.Idle);
 				// An idle variation above 1 requires the IdleVariation capability; otherwise any
@@ -166,7 +166,7 @@ namespace Cyrotor.Mercury.Presentation
 				PawnAnimationCapability requiredCapability = ((variationValue > 1f) ? PawnAnimationCapability.IdleVariation : PawnAnimationCapability.None);
 				fsm.SetAnimationValue(AnimationVariableNames.VariationIdle, variationValue, requiredCapability, true);
 			}
-			return flag;
+			return isStepDone;
 		}
 
 		protected override void SetSubPawns(PresentationSubPawn[] subPawns, PawnAnimationCapability requiredCapability)
@@ -184,16 +184,16 @@ namespace Cyrotor.Mercury.Presentation
 
 		protected override float GetDelayDuration()
 		{
-			Vector2 vector2 = ((ownerPawn.AnimationMetaState == AnimationMetaState.Safe) ? Presentation.PresentationChoreographyController.IdleAltTimerRangeSafe : Presentation.PresentationChoreographyController.IdleAltTimerRangeNotSafe);
+			Vector2 delayRange = ((ownerPawn.AnimationMetaState == AnimationMetaState.Safe) ? Presentation.PresentationChoreographyController.IdleAltTimerRangeSafe : Presentation.PresentationChoreographyController.IdleAltTimerRangeNotSafe);
 			if (ownerPawn.AnimationMetaState != AnimationMetaState.Safe && ownerPawn.CoordinationUnitValues.UseDisciplinedVariation)
 			{
 				// Disciplined units wait three times longer between alt idles when not safe, e.g.
 				// a range of 2 to 4 becomes 6 to 12.
-				vector2 *= 3f;
+				delayRange *= 3f;
 			}
 			// A higher multiplier shortens the delay range.
-			vector2 /= timerMultiplier;
-			return ownerPawn.Random.NextFloat(vector2);
+			delayRange /= timerMultiplier;
+			return ownerPawn.Random.NextFloat(delayRange);
 		}
 
 		protected override void SetAnimationValue()
@@ -215,12 +215,12 @@ namespace Cyrotor.Mercury.Presentation
 
 		private void ForceTrigger()
 		{
-			int num = forcedChoice;
-			if (num == -1)
+			int choiceToPlay = forcedChoice;
+			if (choiceToPlay == -1)
 			{
-				num = (int)ownerPawn.GetVariationValue(PawnAnimationVariationType.IdleAlt);
+				choiceToPlay = (int)ownerPawn.GetVariationValue(PawnAnimationVariationType.IdleAlt);
 			}
-			SetAnimationValue(AnimationVariableNames.Choice, num);
+			SetAnimationValue(AnimationVariableNames.Choice, choiceToPlay);
 			SetAnimationValue(AnimationVariableNames.IdleAlt, true, VariableType.Trigger);
 			// Interrupt is raised only if an animator is already in the alt idle, restarting it
 			// instead of queueing.
@@ -230,7 +230,7 @@ namespace Cyrotor.Mercury.Presentation
 			// Resets the choice so a later trigger falls back to the pawn's variation unless a
 			// choice is given again.
 			forcedChoice = -1;
-			if (num == DeploymentIdleAlt || num == DeploymentIdleAltDisciplined)
+			if (choiceToPlay == DeploymentIdleAlt || choiceToPlay == DeploymentIdleAltDisciplined)
 			{
 				SetSubPawns(ownerPawn.SubPawns, requiredCapability);
 			}
