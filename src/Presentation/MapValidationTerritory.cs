@@ -256,19 +256,19 @@ namespace Cyrotor.Mercury.Presentation
         }
       }
       // An empty territory pushes nothing and loops over no positions, so it passes.
-      bool flag = true;
+      bool allReached = true;
       for (int positionIndex = 0; positionIndex < length; ++positionIndex)
       {
         OffsetCoords position = territory.Positions[positionIndex];
         int tileIndex = position.Column + position.Row * mapWidth;
         if (!this.smallTileInfos[tileIndex].Reached)
         {
-          flag = false;
+          allReached = false;
           tileList = tileList ?? new List<int>();
           tileList.Add(tileIndex);
         }
       }
-      return flag;
+      return allReached;
     }
 
     /// <summary>
@@ -346,7 +346,7 @@ namespace Cyrotor.Mercury.Presentation
           }
         }
       }
-      bool flag = true;
+      bool allReachedByLand = true;
       for (int positionIndex = 0; positionIndex < length; ++positionIndex)
       {
         OffsetCoords position = territory.Positions[positionIndex];
@@ -354,12 +354,12 @@ namespace Cyrotor.Mercury.Presentation
         // Only walkable tiles can fail; mountains and low tiles are ignored.
         if (this.smallTileInfos[tileIndex].ReachableByLand && !this.smallTileInfos[tileIndex].ReachedByLand)
         {
-          flag = false;
+          allReachedByLand = false;
           tileList = tileList ?? new List<int>();
           tileList.Add(tileIndex);
         }
       }
-      return flag;
+      return allReachedByLand;
     }
 
     /// <summary>
@@ -435,8 +435,8 @@ namespace Cyrotor.Mercury.Presentation
       /// </summary>
       private static Color GetRandomColor(uint seed, float opacity)
       {
-        uint num = Tools.WangHash.Next(seed);
-        return new Color((float) ((int) num & (int) byte.MaxValue) / (float) byte.MaxValue, (float) (num >> 8 & (uint) byte.MaxValue) / (float) byte.MaxValue, (float) (num >> 16 & (uint) byte.MaxValue) / (float) byte.MaxValue, opacity);
+        uint hash = Tools.WangHash.Next(seed);
+        return new Color((float) ((int) hash & (int) byte.MaxValue) / (float) byte.MaxValue, (float) (hash >> 8 & (uint) byte.MaxValue) / (float) byte.MaxValue, (float) (hash >> 16 & (uint) byte.MaxValue) / (float) byte.MaxValue, opacity);
       }
 
       private int IndexOfTerritoryIssue(int index)
