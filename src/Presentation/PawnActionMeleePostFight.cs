@@ -275,9 +275,9 @@ namespace Cyrotor.Mercury.Presentation
 			// restart cannot replay after the fight.
 			if (!(presentationPawn == null))
 			{
-				for (int num = presentationPawn.FighterSubPawnsCount - 1; num >= 0; num--)
+				for (int subPawnIndex = presentationPawn.FighterSubPawnsCount - 1; subPawnIndex >= 0; subPawnIndex--)
 				{
-					PawnAnimator pawnAnimator = presentationPawn.FighterSubPawns[num].PawnAnimator;
+					PawnAnimator pawnAnimator = presentationPawn.FighterSubPawns[subPawnIndex].PawnAnimator;
 					pawnAnimator.ResetTrigger(AnimationVariableNames.Interrupt);
 					pawnAnimator.ResetTrigger(AnimationVariableNames.RestartAttack);
 					pawnAnimator.ResetTrigger(AnimationVariableNames.DefenseRLUDS);
@@ -331,18 +331,18 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				pawn.SetCurrentFightSequence(FightType.Pending);
 				pawn.ChoreographyRole = ChoreographyRoleType.None;
-				List<PresentationPawn> list = null;
+				List<PresentationPawn> availablePawns = null;
 				if (pawn == attacker)
 				{
-					list = fightData.AttackerAvailablePawns;
+					availablePawns = fightData.AttackerAvailablePawns;
 				}
 				else if (pawn == defender)
 				{
-					list = fightData.DefenderAvailablePawns;
+					availablePawns = fightData.DefenderAvailablePawns;
 				}
 				// The list stays null when the pawn is neither attacker nor defender, and then no
 				// pool is changed.
-				list?.Add(pawn);
+				availablePawns?.Add(pawn);
 			}
 		}
 	}
