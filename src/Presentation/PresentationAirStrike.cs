@@ -127,25 +127,25 @@ public class PresentationAirStrike
 				attackerPawn.SetAnimationTrigger(AnimationVariableNames.TriggerAttack, attackerPawn.SubPawns, attackerPawn.SubPawns.Length);
 			}
 		}
-		bool flag = false;
+		bool isPassOver = false;
 		if (attackerPawn.IsMoving())
 		{
 			// The pass ends once the defending plane reaches the precomputed completion point, or
 			// right away if it is not moving at all.
 			if (attackerPawn.TotalPathProgressionPercent >= dogfightSequence.PathCompletion)
 			{
-				flag = true;
+				isPassOver = true;
 			}
 			else if (attackerPawn.TotalPathProgressionPercent == 0f && attackerPawn.MoveAlongState == PresentationUnit.MoveAlongPathState.None)
 			{
-				flag = true;
+				isPassOver = true;
 			}
 		}
 		else
 		{
-			flag = true;
+			isPassOver = true;
 		}
-		if (!flag)
+		if (!isPassOver)
 		{
 			return;
 		}
@@ -333,8 +333,8 @@ public class PresentationAirStrike
 		// projectile impact.
 		if (!IsBattleAirStrike)
 		{
-			int num = action.AirStrikeEntityInfo.Length;
-			for (int i = 0; i < num; i++)
+			int entityInfoCount = action.AirStrikeEntityInfo.Length;
+			for (int i = 0; i < entityInfoCount; i++)
 			{
 				ref AirStrikeReportEntityInfo reference = ref action.AirStrikeEntityInfo[i];
 				if (!(reference.EntityGuid == SimulationEntityGUID.Zero))
@@ -441,26 +441,26 @@ public class PresentationAirStrike
 			}
 			for (int j = 0; j < airStrikeReportAction.AirStrikeEntityInfo.Length; j++)
 			{
-				SimulationEntityGUID entityGuid2 = airStrikeReportAction.AirStrikeEntityInfo[j].EntityGuid;
+				SimulationEntityGUID defenderEntityGuid = airStrikeReportAction.AirStrikeEntityInfo[j].EntityGuid;
 				// The counter goes up even when no presentation unit is found below.
 				// PrepareDefenderTargets divides by this count, so attackers that would belong to
 				// missing defenders end up unmatched.
 				airStrikeData.DefenderEntityCount++;
-				PresentationAirUnit airUnit2 = defenderAirStrikeFormation.GetAirUnit(entityGuid2);
-				if (!(airUnit2 == null))
+				PresentationAirUnit defenderAirUnit = defenderAirStrikeFormation.GetAirUnit(defenderEntityGuid);
+				if (!(defenderAirUnit == null))
 				{
-					airStrikeData.DefenderUnits.Add(airUnit2);
-					float healthRatio2 = airUnit2.GetHealthRatio();
-					float value2 = Mathf.Clamp01((float)airStrikeReportAction.AirStrikeEntityInfo[j].HealthRatio);
-					if (value2 != healthRatio2)
+					airStrikeData.DefenderUnits.Add(defenderAirUnit);
+					float defenderHealthRatio = defenderAirUnit.GetHealthRatio();
+					float reportedHealthRatio = Mathf.Clamp01((float)airStrikeReportAction.AirStrikeEntityInfo[j].HealthRatio);
+					if (reportedHealthRatio != defenderHealthRatio)
 					{
-						if (value2 <= 0f)
+						if (reportedHealthRatio <= 0f)
 						{
-							airStrikeData.DefenderUnitsToDestroy.Add(airUnit2);
+							airStrikeData.DefenderUnitsToDestroy.Add(defenderAirUnit);
 						}
 						else
 						{
-							airStrikeData.DefenderUnitsToDamage.Add(airUnit2);
+							airStrikeData.DefenderUnitsToDamage.Add(defenderAirUnit);
 						}
 					}
 				}
@@ -476,29 +476,29 @@ public class PresentationAirStrike
 		PrepareDefenderTargets();
 		foreach (KeyValuePair<PresentationAirUnit, List<PresentationAirUnit>> defenderUnitTarget in airStrikeData.DefenderUnitTargets)
 		{
-			PresentationAirUnit key = defenderUnitTarget.Key;
-			PresentationPawn mainPawn = key.MainPawn;
-			List<PresentationAirUnit> value = defenderUnitTarget.Value;
+			PresentationAirUnit defenderUnit = defenderUnitTarget.Key;
+			PresentationPawn mainPawn = defenderUnit.MainPawn;
+			List<PresentationAirUnit> targetUnits = defenderUnitTarget.Value;
 			CreateDogfightPath(defenderUnitTarget, workingPoints);
 			defenderAirStrikeFormation.StartDefensePath(mainPawn, workingPoints);
 			ComputeSegmentInfos(workingPoints);
-			int count = value.Count;
-			for (int i = 0; i < count; i++)
+			int targetCount = targetUnits.Count;
+			for (int i = 0; i < targetCount; i++)
 			{
 				DogfightSequence dogfightSequence = default(DogfightSequence);
-				bool lastTarget = i == count - 1;
-				PresentationAirUnit targetAirUnit = value[i];
-				FillDogfightSequence(key, targetAirUnit, lastTarget, ref dogfightSequence);
+				bool lastTarget = i == targetCount - 1;
+				PresentationAirUnit targetAirUnit = targetUnits[i];
+				FillDogfightSequence(defenderUnit, targetAirUnit, lastTarget, ref dogfightSequence);
 				dogfightSequences.Add(dogfightSequence);
 			}
 		}
-		int count2 = airStrikeData.RemainingAttackerUnits.Count;
-		for (int j = 0; j < count2; j++)
+		int remainingAttackerCount = airStrikeData.RemainingAttackerUnits.Count;
+		for (int j = 0; j < remainingAttackerCount; j++)
 		{
 			PresentationAirUnit airUnit = airStrikeData.RemainingAttackerUnits[j];
-			DogfightSequence dogfightSequence2 = default(DogfightSequence);
-			FillDogfightSequence(airUnit, ref dogfightSequence2);
-			dogfightSequences.Add(dogfightSequence2);
+			DogfightSequence remainingDogfightSequence = default(DogfightSequence);
+			FillDogfightSequence(airUnit, ref remainingDogfightSequence);
+			dogfightSequences.Add(remainingDogfightSequence);
 		}
 	}
 
@@ -508,56 +508,56 @@ public class PresentationAirStrike
 		// swings to the negative side and the next ones alternate.
 		workingSideSign = 1f;
 		workingAttackerUnits.Clear();
-		int count = airStrikeData.AttackerUnitsToDestroy.Count;
-		for (int i = 0; i < count; i++)
+		int destroyCount = airStrikeData.AttackerUnitsToDestroy.Count;
+		for (int i = 0; i < destroyCount; i++)
 		{
-			PresentationAirUnit item = airStrikeData.AttackerUnitsToDestroy[i];
-			workingAttackerUnits.Add(item);
+			PresentationAirUnit unitToDestroy = airStrikeData.AttackerUnitsToDestroy[i];
+			workingAttackerUnits.Add(unitToDestroy);
 		}
-		int count2 = airStrikeData.AttackerUnitsToDamage.Count;
-		for (int j = 0; j < count2; j++)
+		int damageCount = airStrikeData.AttackerUnitsToDamage.Count;
+		for (int j = 0; j < damageCount; j++)
 		{
-			PresentationAirUnit item2 = airStrikeData.AttackerUnitsToDamage[j];
-			workingAttackerUnits.Add(item2);
+			PresentationAirUnit unitToDamage = airStrikeData.AttackerUnitsToDamage[j];
+			workingAttackerUnits.Add(unitToDamage);
 		}
-		int count3 = workingAttackerUnits.Count;
+		int attackerCount = workingAttackerUnits.Count;
 		// Sorting by local x gives each defender a run of attackers that sit next to each other
 		// side by side.
 		workingAttackerUnits.Sort(CompareSide);
-		int num = airStrikeData.DefenderEntityCount;
+		int defenderCount = airStrikeData.DefenderEntityCount;
 		if (AirStrikeDebug.GetCheat(AirStrikeCheatType.SpreadDogfightTargetsEvenly))
 		{
-			num = airStrikeData.DefenderUnits.Count;
+			defenderCount = airStrikeData.DefenderUnits.Count;
 		}
 		// Targets per defender is rounded up, using the reported defender entity count rather than
 		// the defenders that have a presentation unit. For example, 5 attackers and 2 defender
 		// entities gives 3 targets each. When some defenders have no unit, the attackers left over
 		// go to RemainingAttackerUnits.
-		int num2 = Mathf.CeilToInt((float)count3 / (float)num);
-		int count4 = airStrikeData.DefenderUnits.Count;
-		for (int k = 0; k < count4; k++)
+		int targetsPerDefender = Mathf.CeilToInt((float)attackerCount / (float)defenderCount);
+		int defenderUnitCount = airStrikeData.DefenderUnits.Count;
+		for (int k = 0; k < defenderUnitCount; k++)
 		{
-			PresentationAirUnit key = airStrikeData.DefenderUnits[k];
-			List<PresentationAirUnit> list = new List<PresentationAirUnit>();
-			airStrikeData.DefenderUnitTargets.Add(key, list);
-			for (int l = 0; l < num2; l++)
+			PresentationAirUnit defenderUnit = airStrikeData.DefenderUnits[k];
+			List<PresentationAirUnit> defenderTargets = new List<PresentationAirUnit>();
+			airStrikeData.DefenderUnitTargets.Add(defenderUnit, defenderTargets);
+			for (int l = 0; l < targetsPerDefender; l++)
 			{
 				if (workingAttackerUnits.Count > 0)
 				{
-					list.Add(workingAttackerUnits[0]);
+					defenderTargets.Add(workingAttackerUnits[0]);
 					workingAttackerUnits.RemoveAt(0);
 				}
 			}
 			// Each defender's targets are ordered by local z, so it meets them front to back along
 			// its path.
-			list.Sort(CompareDepth);
+			defenderTargets.Sort(CompareDepth);
 		}
 		if (workingAttackerUnits.Count <= 0)
 		{
 			return;
 		}
-		int count5 = workingAttackerUnits.Count;
-		for (int m = 0; m < count5; m++)
+		int leftoverAttackerCount = workingAttackerUnits.Count;
+		for (int m = 0; m < leftoverAttackerCount; m++)
 		{
 			airStrikeData.RemainingAttackerUnits.Add(workingAttackerUnits[0]);
 			workingAttackerUnits.RemoveAt(0);
@@ -566,81 +566,81 @@ public class PresentationAirStrike
 
 	private void CreateDogfightPath(KeyValuePair<PresentationAirUnit, List<PresentationAirUnit>> defenderUnitTarget, List<Vector3> smoothPoints)
 	{
-		List<PresentationAirUnit> value = defenderUnitTarget.Value;
-		float num = Presentation.PresentationChoreographyController.AirStrikeLengthBeforeFire;
-		float num2 = Presentation.PresentationChoreographyController.AirStrikeLengthAfterFire;
-		float num3 = 0f;
-		float num4 = 0f;
-		int count = value.Count;
+		List<PresentationAirUnit> targetUnits = defenderUnitTarget.Value;
+		float lengthBeforeFire = Presentation.PresentationChoreographyController.AirStrikeLengthBeforeFire;
+		float lengthAfterFire = Presentation.PresentationChoreographyController.AirStrikeLengthAfterFire;
+		float sideOffset = 0f;
+		float outOfSightSideLength = 0f;
+		int targetCount = targetUnits.Count;
 		Vector3 position;
-		Vector3 vector;
-		if (count >= 2)
+		Vector3 passDirection;
+		if (targetCount >= 2)
 		{
-			PresentationPawn mainPawn = value[0].MainPawn;
-			PresentationPawn mainPawn2 = value[count - 1].MainPawn;
-			position = (mainPawn.transform.position + mainPawn2.transform.position) / 2f;
-			vector = mainPawn2.transform.position - mainPawn.transform.position;
-			vector.y = 0f;
-			vector.Normalize();
+			PresentationPawn mainPawn = targetUnits[0].MainPawn;
+			PresentationPawn lastMainPawn = targetUnits[targetCount - 1].MainPawn;
+			position = (mainPawn.transform.position + lastMainPawn.transform.position) / 2f;
+			passDirection = lastMainPawn.transform.position - mainPawn.transform.position;
+			passDirection.y = 0f;
+			passDirection.Normalize();
 			// A pass over two or more targets is spread between the first and last target, so the
 			// run-in and run-out lengths are doubled to cover the wider span.
-			num *= 2f;
-			num2 *= 2f;
+			lengthBeforeFire *= 2f;
+			lengthAfterFire *= 2f;
 		}
-		else if (count > 0)
+		else if (targetCount > 0)
 		{
-			PresentationPawn mainPawn3 = value[0].MainPawn;
-			position = mainPawn3.transform.position;
-			vector = -mainPawn3.transform.forward;
-			vector.y = 0f;
-			vector.Normalize();
-			num3 = mainPawn3.HalfRadius;
+			PresentationPawn singleTargetPawn = targetUnits[0].MainPawn;
+			position = singleTargetPawn.transform.position;
+			passDirection = -singleTargetPawn.transform.forward;
+			passDirection.y = 0f;
+			passDirection.Normalize();
+			sideOffset = singleTargetPawn.HalfRadius;
 		}
 		else
 		{
-			PresentationPawn mainPawn4 = airStrikeData.AttackerUnits[0].MainPawn;
-			position = mainPawn4.transform.position;
-			vector = -mainPawn4.transform.forward;
-			vector.y = 0f;
-			vector.Normalize();
-			num3 = mainPawn4.HalfRadius;
+			PresentationPawn attackerMainPawn = airStrikeData.AttackerUnits[0].MainPawn;
+			position = attackerMainPawn.transform.position;
+			passDirection = -attackerMainPawn.transform.forward;
+			passDirection.y = 0f;
+			passDirection.Normalize();
+			sideOffset = attackerMainPawn.HalfRadius;
 		}
 		// Alternating the sign makes consecutive defender paths bend to opposite sides instead of
 		// overlapping.
 		workingSideSign *= -1f;
 		// This is the horizontal perpendicular to the pass direction, used for all sideways
 		// offsets.
-		Vector3 vector2 = Quaternion.AngleAxis(90f, Vector3.up) * vector;
-		vector2.Normalize();
+		Vector3 sideDirection = Quaternion.AngleAxis(90f, Vector3.up) * passDirection;
+		sideDirection.Normalize();
 		Vector3 xZVector = HexagonExtension.ToVector2(AirStrikeMainDirection).ToXZVector3();
 		xZVector.Normalize();
 		// The whole pass is shifted along the strike's main direction, so the fight happens ahead
 		// of the formation.
 		position += xZVector * Presentation.PresentationChoreographyController.AirStrikeAnticipationDistance;
 		smoothPoints.Clear();
-		Vector3 vector3 = position;
-		vector3 += vector2 * workingSideSign * num3;
-		Vector3 vector4 = vector3 - vector * num;
-		vector4 += vector2 * workingSideSign * num3;
+		Vector3 firePoint = position;
+		firePoint += sideDirection * workingSideSign * sideOffset;
+		Vector3 runInPoint = firePoint - passDirection * lengthBeforeFire;
+		runInPoint += sideDirection * workingSideSign * sideOffset;
 		// The first and last points sit out of sight, at patrol height and off to the side. The
 		// planes enter and leave the view from above, with a larger side offset on exit.
-		Vector3 vector5 = vector4 - vector * Presentation.PresentationChoreographyController.AirTakeOffOutOfSightLength + Vector3.up * Presentation.PresentationChoreographyController.AirPatrollingHeight;
-		num4 = Presentation.PresentationChoreographyController.AirTakeOffOutOfSightSideLength;
-		vector5 += vector2 * workingSideSign * num4;
-		smoothPoints.Add(vector5);
-		smoothPoints.Add(vector4);
-		smoothPoints.Add(vector3);
-		Vector3 vector6 = vector3 + vector * num2;
-		vector6 += vector2 * workingSideSign * num3;
-		smoothPoints.Add(vector6);
-		vector5 = vector6 + vector * Presentation.PresentationChoreographyController.AirTakeOffOutOfSightLength + Vector3.up * Presentation.PresentationChoreographyController.AirPatrollingHeight;
-		num4 = Presentation.PresentationChoreographyController.AirTakeOffOutOfSightSideBigLength;
-		vector5 += vector2 * workingSideSign * num4;
-		smoothPoints.Add(vector5);
-		Vector3 vector7 = TargetPosition.ToVector3();
+		Vector3 outOfSightPoint = runInPoint - passDirection * Presentation.PresentationChoreographyController.AirTakeOffOutOfSightLength + Vector3.up * Presentation.PresentationChoreographyController.AirPatrollingHeight;
+		outOfSightSideLength = Presentation.PresentationChoreographyController.AirTakeOffOutOfSightSideLength;
+		outOfSightPoint += sideDirection * workingSideSign * outOfSightSideLength;
+		smoothPoints.Add(outOfSightPoint);
+		smoothPoints.Add(runInPoint);
+		smoothPoints.Add(firePoint);
+		Vector3 runOutPoint = firePoint + passDirection * lengthAfterFire;
+		runOutPoint += sideDirection * workingSideSign * sideOffset;
+		smoothPoints.Add(runOutPoint);
+		outOfSightPoint = runOutPoint + passDirection * Presentation.PresentationChoreographyController.AirTakeOffOutOfSightLength + Vector3.up * Presentation.PresentationChoreographyController.AirPatrollingHeight;
+		outOfSightSideLength = Presentation.PresentationChoreographyController.AirTakeOffOutOfSightSideBigLength;
+		outOfSightPoint += sideDirection * workingSideSign * outOfSightSideLength;
+		smoothPoints.Add(outOfSightPoint);
+		Vector3 targetWorldPosition = TargetPosition.ToVector3();
 		// The points are brought onto the same world wrap as the target before smoothing, so a
 		// path near the seam does not jump across the map.
-		Presentation.PresentationWorldController.UnifyPositionsCyclicity(vector7, smoothPoints);
+		Presentation.PresentationWorldController.UnifyPositionsCyclicity(targetWorldPosition, smoothPoints);
 		Presentation.PresentationChoreographyController.SmoothCurve(smoothPoints);
 	}
 
@@ -678,8 +678,8 @@ public class PresentationAirStrike
 
 	private void FillDogfightSequence(PresentationAirUnit defenderAirUnit, PresentationAirUnit targetAirUnit, bool lastTarget, ref DogfightSequence dogfightSequence)
 	{
-		bool flag = false;
-		bool flag2 = false;
+		bool defenderDies = false;
+		bool targetDies = false;
 		dogfightSequence.IsStarted = false;
 		dogfightSequence.IsFinished = false;
 		// A defender marked for damage shows the hit on every target except its last. A defender
@@ -692,7 +692,7 @@ public class PresentationAirStrike
 		else if (airStrikeData.DefenderUnitsToDestroy.Contains(defenderAirUnit) && lastTarget)
 		{
 			dogfightSequence.IsDefenderDamaged = true;
-			flag = true;
+			defenderDies = true;
 		}
 		else
 		{
@@ -705,26 +705,26 @@ public class PresentationAirStrike
 		else if (airStrikeData.AttackerUnitsToDestroy.Contains(targetAirUnit))
 		{
 			dogfightSequence.IsTargetDamaged = true;
-			flag2 = true;
+			targetDies = true;
 		}
 		else
 		{
 			dogfightSequence.IsTargetDamaged = false;
 		}
-		PresentationPawn mainPawn = defenderAirUnit.MainPawn;
-		PresentationPawn mainPawn2 = targetAirUnit.MainPawn;
-		PawnPair pawnPair = new PawnPair(mainPawn, mainPawn2);
+		PresentationPawn defenderPawn = defenderAirUnit.MainPawn;
+		PresentationPawn targetPawn = targetAirUnit.MainPawn;
+		PawnPair pawnPair = new PawnPair(defenderPawn, targetPawn);
 		// Both orderings are registered for the materials effect. UpdateDogfightPathProgress
 		// removes the same two pairs when the sequence ends.
 		Presentation.PresentationChoreographyController.AddBattlingPairsForMaterials(pawnPair);
-		PawnPair pawnPair2 = new PawnPair(mainPawn2, mainPawn);
-		Presentation.PresentationChoreographyController.AddBattlingPairsForMaterials(pawnPair2);
+		PawnPair mirrorPawnPair = new PawnPair(targetPawn, defenderPawn);
+		Presentation.PresentationChoreographyController.AddBattlingPairsForMaterials(mirrorPawnPair);
 		dogfightSequence.PawnPair = pawnPair;
-		dogfightSequence.MirrorPawnPair = pawnPair2;
+		dogfightSequence.MirrorPawnPair = mirrorPawnPair;
 		// PawnPair puts the defending plane first, so its roles are the reverse of the strike's:
 		// the Attacker fatality flag means the defending plane dies, and Defender means the
 		// targeted attacking plane dies.
-		if (!(flag || flag2))
+		if (!(defenderDies || targetDies))
 		{
 			pawnPair.FatalitiesFlag = PawnPair.PawnPairFatalityFlag.None;
 		}
@@ -732,41 +732,41 @@ public class PresentationAirStrike
 		{
 			// The flag starts as None from the constructor, so OR-ing here can set both bits when
 			// both planes die in the same pass.
-			pawnPair.FatalitiesFlag |= flag ? PawnPair.PawnPairFatalityFlag.Attacker : PawnPair.PawnPairFatalityFlag.None;
-			pawnPair.FatalitiesFlag |= flag2 ? PawnPair.PawnPairFatalityFlag.Defender : PawnPair.PawnPairFatalityFlag.None;
+			pawnPair.FatalitiesFlag |= defenderDies ? PawnPair.PawnPairFatalityFlag.Attacker : PawnPair.PawnPairFatalityFlag.None;
+			pawnPair.FatalitiesFlag |= targetDies ? PawnPair.PawnPairFatalityFlag.Defender : PawnPair.PawnPairFatalityFlag.None;
 		}
 		// Finds the segment whose start point is nearest the target plane. The target's position
 		// is then projected onto that segment's direction.
-		Vector3 position = mainPawn2.transform.position;
-		int num = -1;
-		float num2 = float.MaxValue;
-		int num3 = workingSegmentInfos.Length;
-		for (int i = 0; i < num3; i++)
+		Vector3 position = targetPawn.transform.position;
+		int nearestSegmentIndex = -1;
+		float nearestSqrDistance = float.MaxValue;
+		int segmentCount = workingSegmentInfos.Length;
+		for (int i = 0; i < segmentCount; i++)
 		{
-			float num4 = Vector3.SqrMagnitude(position - workingSegmentInfos[i].PointStart);
-			if (num2 > num4)
+			float sqrDistance = Vector3.SqrMagnitude(position - workingSegmentInfos[i].PointStart);
+			if (nearestSqrDistance > sqrDistance)
 			{
-				num2 = num4;
-				num = i;
+				nearestSqrDistance = sqrDistance;
+				nearestSegmentIndex = i;
 			}
 		}
-		Vector3 direction = workingSegmentInfos[num].Direction;
-		Vector3 lhs = position - workingSegmentInfos[num].PointStart;
-		float num5 = 0f;
+		Vector3 direction = workingSegmentInfos[nearestSegmentIndex].Direction;
+		Vector3 lhs = position - workingSegmentInfos[nearestSegmentIndex].PointStart;
+		float projectedLength = 0f;
 		_ = Vector3.zero;
-		Vector3 vector = Vector3.Project(lhs, direction);
-		if (Vector3.Dot(direction, vector) > 0f)
+		Vector3 projection = Vector3.Project(lhs, direction);
+		if (Vector3.Dot(direction, projection) > 0f)
 		{
-			num5 = vector.magnitude;
-			_ = workingPoints[num] + vector;
+			projectedLength = projection.magnitude;
+			_ = workingPoints[nearestSegmentIndex] + projection;
 		}
-		else if (num > 0)
+		else if (nearestSegmentIndex > 0)
 		{
-			num5 = 0f - vector.magnitude;
-			_ = workingPoints[num - 1] + vector;
+			projectedLength = 0f - projection.magnitude;
+			_ = workingPoints[nearestSegmentIndex - 1] + projection;
 		}
 		float value = 0f;
-		for (int j = 0; j < num; j++)
+		for (int j = 0; j < nearestSegmentIndex; j++)
 		{
 			value += workingSegmentInfos[j].Length;
 		}
@@ -774,7 +774,7 @@ public class PresentationAirStrike
 		// AirStrikeFightDistance short of the target. For example, segments of 10, 10 and 10
 		// (total 30), nearest segment 1, projection 4 and fight distance 2 give (10 + 4 - 2) / 30
 		// = 0.4.
-		value += num5;
+		value += projectedLength;
 		float airStrikeFightDistance = Presentation.PresentationChoreographyController.AirStrikeFightDistance;
 		value -= airStrikeFightDistance;
 		if (value <= 0f)
@@ -790,8 +790,8 @@ public class PresentationAirStrike
 
 	private void FillDogfightSequence(PresentationAirUnit targetAirUnit, ref DogfightSequence dogfightSequence)
 	{
-		bool flag = false;
-		bool flag2 = false;
+		bool defenderDies = false;
+		bool targetDies = false;
 		dogfightSequence.IsStarted = false;
 		dogfightSequence.IsFinished = false;
 		if (airStrikeData.AttackerUnitsToDamage.Contains(targetAirUnit))
@@ -801,7 +801,7 @@ public class PresentationAirStrike
 		else if (airStrikeData.AttackerUnitsToDestroy.Contains(targetAirUnit))
 		{
 			dogfightSequence.IsTargetDamaged = true;
-			flag2 = true;
+			targetDies = true;
 		}
 		else
 		{
@@ -812,14 +812,14 @@ public class PresentationAirStrike
 		// sequences use a timed delay instead of path progress.
 		PawnPair pawnPair = new PawnPair(null, mainPawn);
 		dogfightSequence.PawnPair = pawnPair;
-		if (!(flag || flag2))
+		if (!(defenderDies || targetDies))
 		{
 			pawnPair.FatalitiesFlag = PawnPair.PawnPairFatalityFlag.None;
 		}
 		else
 		{
-			pawnPair.FatalitiesFlag |= flag ? PawnPair.PawnPairFatalityFlag.Attacker : PawnPair.PawnPairFatalityFlag.None;
-			pawnPair.FatalitiesFlag |= flag2 ? PawnPair.PawnPairFatalityFlag.Defender : PawnPair.PawnPairFatalityFlag.None;
+			pawnPair.FatalitiesFlag |= defenderDies ? PawnPair.PawnPairFatalityFlag.Attacker : PawnPair.PawnPairFatalityFlag.None;
+			pawnPair.FatalitiesFlag |= targetDies ? PawnPair.PawnPairFatalityFlag.Defender : PawnPair.PawnPairFatalityFlag.None;
 		}
 		// An unmatched attacker shows its hit at once, and its death, if any, after half a second.
 		float delayCompletion = 0.5f;
@@ -829,16 +829,16 @@ public class PresentationAirStrike
 
 	private int CompareSide(PresentationAirUnit unitA, PresentationAirUnit unitB)
 	{
-		PresentationPawn mainPawn = unitA.MainPawn;
-		PresentationPawn mainPawn2 = unitB.MainPawn;
-		return mainPawn.transform.localPosition.x.CompareTo(mainPawn2.transform.localPosition.x);
+		PresentationPawn mainPawnA = unitA.MainPawn;
+		PresentationPawn mainPawnB = unitB.MainPawn;
+		return mainPawnA.transform.localPosition.x.CompareTo(mainPawnB.transform.localPosition.x);
 	}
 
 	private int CompareDepth(PresentationAirUnit unitA, PresentationAirUnit unitB)
 	{
-		PresentationPawn mainPawn = unitA.MainPawn;
-		PresentationPawn mainPawn2 = unitB.MainPawn;
-		return mainPawn.transform.localPosition.z.CompareTo(mainPawn2.transform.localPosition.z);
+		PresentationPawn mainPawnA = unitA.MainPawn;
+		PresentationPawn mainPawnB = unitB.MainPawn;
+		return mainPawnA.transform.localPosition.z.CompareTo(mainPawnB.transform.localPosition.z);
 	}
 
 	private bool IsAnyDogfight()
@@ -871,7 +871,7 @@ public class PresentationAirStrike
 		// Actions run in report order, at most once each, starting from CurrentActionIndex -1. The
 		// loop stops as soon as the current state is still animating, and it resumes on a later
 		// Synchronize.
-		for (bool flag = IsWaitingForActionEnd(); CurrentActionIndex < airStrikeReport.AirStrikeActionCount - 1 && !flag; flag = IsWaitingForActionEnd())
+		for (bool isWaiting = IsWaitingForActionEnd(); CurrentActionIndex < airStrikeReport.AirStrikeActionCount - 1 && !isWaiting; isWaiting = IsWaitingForActionEnd())
 		{
 			AirStrikeReportAction airStrikeReportAction = airStrikeReport[CurrentActionIndex + 1];
 			CurrentActionIndex++;
@@ -1085,8 +1085,8 @@ public class PresentationAirStrike
 		presentationAirStrikeFormation.EmpireIndex = airStrikeReportAction.EmpireIndex;
 		presentationAirStrikeFormation.Role = airStrikeReportAction.Role;
 		presentationAirStrikeFormation.AirFormations.Clear();
-		int num = airStrikeReportAction.AirStrikeEntityInfo.Length;
-		for (int i = 0; i < num; i++)
+		int entityInfoCount = airStrikeReportAction.AirStrikeEntityInfo.Length;
+		for (int i = 0; i < entityInfoCount; i++)
 		{
 			SimulationEntityGUID squadronGuid = airStrikeReportAction.AirStrikeEntityInfo[i].SquadronGuid;
 			// Entities without a valid squadron are left out of the formation entirely. The others
@@ -1095,18 +1095,18 @@ public class PresentationAirStrike
 			{
 				continue;
 			}
-			int num2 = -1;
+			int formationIndex = -1;
 			int count = presentationAirStrikeFormation.AirFormations.Count;
 			for (int j = 0; j < count; j++)
 			{
 				if (presentationAirStrikeFormation.AirFormations[j].SquadronGuid == squadronGuid)
 				{
-					num2 = j;
+					formationIndex = j;
 					break;
 				}
 			}
 			PresentationAirFormation presentationAirFormation = null;
-			if (num2 == -1)
+			if (formationIndex == -1)
 			{
 				presentationAirFormation = new PresentationAirFormation(squadronGuid);
 				presentationAirFormation.CurrentStatus = PresentationAirFormation.Status.Striking;
@@ -1116,7 +1116,7 @@ public class PresentationAirStrike
 			}
 			else
 			{
-				presentationAirFormation = presentationAirStrikeFormation.AirFormations[num2];
+				presentationAirFormation = presentationAirStrikeFormation.AirFormations[formationIndex];
 			}
 			presentationAirFormation.AddAirStrikeEntity(airStrikeReportAction.AirStrikeEntityInfo[i]);
 			presentationAirStrikeFormation.UnitGUIDs.Add(airStrikeReportAction.AirStrikeEntityInfo[i].EntityGuid);
@@ -1138,22 +1138,22 @@ public class PresentationAirStrike
 			battle.OnStrikeHit(ref AirStrikeBattleReportAction);
 			return;
 		}
-		int num = -1;
-		int num2 = airStrikeReport.AirStrikeActionCount;
-		for (int i = 0; i < num2; i++)
+		int bombingActionIndex = -1;
+		int actionCount = airStrikeReport.AirStrikeActionCount;
+		for (int i = 0; i < actionCount; i++)
 		{
 			if (airStrikeReport[i].Type == AirStrikeReportActionTypes.Bombing)
 			{
-				num = i;
+				bombingActionIndex = i;
 				break;
 			}
 		}
 		// Health is taken from the first Bombing action only. With no Bombing action, nothing is
 		// updated.
-		int num3 = (num >= 0) ? airStrikeReport[num].AirStrikeEntityInfo.Length : 0;
-		for (int j = 0; j < num3; j++)
+		int entityInfoCount = (bombingActionIndex >= 0) ? airStrikeReport[bombingActionIndex].AirStrikeEntityInfo.Length : 0;
+		for (int j = 0; j < entityInfoCount; j++)
 		{
-			ref AirStrikeReportEntityInfo reference = ref airStrikeReport[num].AirStrikeEntityInfo[j];
+			ref AirStrikeReportEntityInfo reference = ref airStrikeReport[bombingActionIndex].AirStrikeEntityInfo[j];
 			PresentationArmy army = Presentation.PresentationEntityFactoryController.GetArmy(reference.EntityGuid);
 			if (!(army == null))
 			{
