@@ -784,13 +784,13 @@ namespace Cyrotor.Mercury.Presentation
                 return;
             }
 
-            bool hasToStartMove1 = false;
-            bool hasToStartMove2 = false;
+            bool hasToStartNewMove = false;
+            bool hasToChangeMove = false;
             switch (PresentationUnit.MoveAlongTilesState)
             {
                 case PresentationUnit.MoveAlongPathState.None:
-                    hasToStartMove1 = true;
-                    hasToStartMove2 = false;
+                    hasToStartNewMove = true;
+                    hasToChangeMove = false;
                     break;
 
                 // Once a walk is under way, the new tiles can only be merged into it when the unit
@@ -798,22 +798,22 @@ namespace Cyrotor.Mercury.Presentation
                 // later frame.
                 case PresentationUnit.MoveAlongPathState.Setup:
                 case PresentationUnit.MoveAlongPathState.MoveLoop:
-                    hasToStartMove1 = false;
-                    hasToStartMove2 = PresentationUnit.CanModifyPawnsPath();
+                    hasToStartNewMove = false;
+                    hasToChangeMove = PresentationUnit.CanModifyPawnsPath();
                     break;
 
                 // During Finalize nothing new starts; doMoveWhenReady stays set, so the move is
                 // tried again next frame.
                 case PresentationUnit.MoveAlongPathState.Finalize:
-                    hasToStartMove1 = false;
-                    hasToStartMove2 = false;
+                    hasToStartNewMove = false;
+                    hasToChangeMove = false;
                     break;
 
                 default:
                     break;
             }
 
-            if (!hasToStartMove1 && !hasToStartMove2)
+            if (!hasToStartNewMove && !hasToChangeMove)
             {
                 return;
             }
@@ -821,11 +821,11 @@ namespace Cyrotor.Mercury.Presentation
             int totalStepCount = positionHistory.StepCount;
             if (currentIndexInHistory < totalStepCount - 1)
             {
-                if (hasToStartMove1)
+                if (hasToStartNewMove)
                 {
                     PresentationUnit.DoMoveAlongTiles(ref positionHistory, currentIndexInHistory, null);
                 }
-                else if (hasToStartMove2)
+                else if (hasToChangeMove)
                 {
                     PresentationUnit.ChangeMoveTiles(ref positionHistory, currentIndexInHistory);
                 }
