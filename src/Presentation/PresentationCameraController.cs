@@ -30,14 +30,14 @@ namespace Cyrotor.Mercury.Presentation
             {
                 PresentationCameraController.CameraLayerProfile result = default(PresentationCameraController.CameraLayerProfile);
                 result.CameraLayers = new PresentationCameraController.CameraLayer[CameraLayerNames.Count];
-                float num = 0.0f;
-                float num2 = 1f / (float)CameraLayerNames.Count;
+                float layerStartRatio = 0.0f;
+                float layerRatioStep = 1f / (float)CameraLayerNames.Count;
                 for (int i = 0; i < CameraLayerNames.Count; i++)
                 {
                     RenderFeatureFlags terrainRenderFeatureFlags = default(RenderFeatureFlags);
                     // Layers whose band starts below half zoom get selection flag 1, the rest flag
                     // 2.
-                    if (num < 0.5f)
+                    if (layerStartRatio < 0.5f)
                     {
                         terrainRenderFeatureFlags.SelectionFlags0 = 1U;
                     }
@@ -48,11 +48,11 @@ namespace Cyrotor.Mercury.Presentation
                     result.CameraLayers[i] = new PresentationCameraController.CameraLayer
                     {
                         Name = (CameraLayerNames.Enum)i,
-                        InRatio = num,
-                        OutRatio = num + num2,
+                        InRatio = layerStartRatio,
+                        OutRatio = layerStartRatio + layerRatioStep,
                         TerrainRenderFeatureFlags = terrainRenderFeatureFlags
                     };
-                    num += num2;
+                    layerStartRatio += layerRatioStep;
                 }
                 // Array is indexed by CameraModifierID, so entry order must match the enum; entry
                 // 0 is the empty None modifier.
@@ -265,8 +265,8 @@ namespace Cyrotor.Mercury.Presentation
             }
             else
             {
-                uint num = ~(uint)renderFeatures;
-                this.hiddenRenderFeatures.SelectionFlags0 &= num;
+                uint unhideMask = ~(uint)renderFeatures;
+                this.hiddenRenderFeatures.SelectionFlags0 &= unhideMask;
             }
             if (this.hiddenRenderFeatures.SelectionFlags0 != selectionFlags)
             {
@@ -335,64 +335,64 @@ namespace Cyrotor.Mercury.Presentation
         public float GetGUIHeight()
         {
             this.renderFeaturesMetadata = (this.renderFeaturesMetadata ?? AssetDatabase.LoadAsset<RenderFeaturesMetadata>(RenderFeaturesMetadata.InstanceGuid));
-            int num = (this.currentProfile.CameraLayers != null) ? this.currentProfile.CameraLayers.Length : 0;
-            float num2 = this.renderFeaturesMetadata.GetFeatureSelectionGUISize(0f).y * (float)num;
-            float num3 = 18f;
-            num2 += num3;
+            int layerCount = (this.currentProfile.CameraLayers != null) ? this.currentProfile.CameraLayers.Length : 0;
+            float guiHeight = this.renderFeaturesMetadata.GetFeatureSelectionGUISize(0f).y * (float)layerCount;
+            float lineHeight = 18f;
+            guiHeight += lineHeight;
             if (this.showHiddenRenderFeature)
             {
                 int renderFeaturesCount = RenderFeaturesUtils.RenderFeaturesCount;
-                num2 += (float)renderFeaturesCount * num3;
+                guiHeight += (float)renderFeaturesCount * lineHeight;
             }
-            return num2;
+            return guiHeight;
         }
 
         public void ShowGUI(Rect position)
         {
-            bool flag = false;
+            bool hasLayerChanged = false;
             this.renderFeaturesMetadata = (this.renderFeaturesMetadata ?? AssetDatabase.LoadAsset<RenderFeaturesMetadata>(RenderFeaturesMetadata.InstanceGuid));
-            int num = (this.currentProfile.CameraLayers != null) ? this.currentProfile.CameraLayers.Length : 0;
+            int layerCount = (this.currentProfile.CameraLayers != null) ? this.currentProfile.CameraLayers.Length : 0;
             Vector2 featureSelectionGUISize = this.renderFeaturesMetadata.GetFeatureSelectionGUISize(0f);
-            Rect rect = position;
-            for (int i = 0; i < num; i++)
+            Rect lineRect = position;
+            for (int i = 0; i < layerCount; i++)
             {
-                rect.height = featureSelectionGUISize.y;
-                Rect rect2 = rect;
-                rect2.width = PresentationCameraController.CameraLayerNameWidth;
-                Rect rect3 = rect;
-                rect3.xMin = rect2.xMax;
+                lineRect.height = featureSelectionGUISize.y;
+                Rect nameRect = lineRect;
+                nameRect.width = PresentationCameraController.CameraLayerNameWidth;
+                Rect flagsRect = lineRect;
+                flagsRect.xMin = nameRect.xMax;
                 // Edits a copy of the layer; the difference to the stored value marks a change
                 // before the copy is written back.
                 PresentationCameraController.CameraLayer cameraLayer = this.currentProfile.CameraLayers[i];
-                GUI.Label(rect2, cameraLayer.Name.ToString());
-                this.renderFeaturesMetadata.DisplayFeatureSelectionGUI(rect3, ref cameraLayer.TerrainRenderFeatureFlags);
-                flag = (flag || !this.currentProfile.CameraLayers[i].TerrainRenderFeatureFlags.Equals(cameraLayer.TerrainRenderFeatureFlags));
+                GUI.Label(nameRect, cameraLayer.Name.ToString());
+                this.renderFeaturesMetadata.DisplayFeatureSelectionGUI(flagsRect, ref cameraLayer.TerrainRenderFeatureFlags);
+                hasLayerChanged = (hasLayerChanged || !this.currentProfile.CameraLayers[i].TerrainRenderFeatureFlags.Equals(cameraLayer.TerrainRenderFeatureFlags));
                 this.currentProfile.CameraLayers[i] = cameraLayer;
-                rect.y += rect.height;
+                lineRect.y += lineRect.height;
             }
-            bool flag2 = GUI.Button(rect, this.showHiddenRenderFeature ? "▼ Hidden Render Features" : "► Hidden Render Features");
-            rect.y += rect.height;
+            bool isExpandClicked = GUI.Button(lineRect, this.showHiddenRenderFeature ? "▼ Hidden Render Features" : "► Hidden Render Features");
+            lineRect.y += lineRect.height;
             if (this.showHiddenRenderFeature)
             {
                 float height = 18f;
-                rect.height = height;
+                lineRect.height = height;
                 this.renderFeatureNames = (this.renderFeatureNames ?? Enum.GetNames(typeof(RenderFeatures)));
                 int renderFeaturesCount = RenderFeaturesUtils.RenderFeaturesCount;
                 for (int j = 0; j < renderFeaturesCount; j++)
                 {
-                    bool flag3 = this.hiddenRenderFeatures.EnabledByRenderFeature(j);
-                    bool flag4 = GUI.Toggle(rect, flag3, this.renderFeatureNames[j]);
-                    if (flag4 != flag3)
+                    bool isHidden = this.hiddenRenderFeatures.EnabledByRenderFeature(j);
+                    bool shouldHide = GUI.Toggle(lineRect, isHidden, this.renderFeatureNames[j]);
+                    if (shouldHide != isHidden)
                     {
                         // Feature index j maps to bit 1 << j of the RenderFeatures flags.
-                        this.SetRenderFeatureHidden((RenderFeatures)(1 << j), flag4);
+                        this.SetRenderFeatureHidden((RenderFeatures)(1 << j), shouldHide);
                     }
-                    rect.y += rect.height;
+                    lineRect.y += lineRect.height;
                 }
             }
             // Expansion toggles after drawing, so the new state shows from the next GUI pass.
-            this.showHiddenRenderFeature = (flag2 ? (!this.showHiddenRenderFeature) : this.showHiddenRenderFeature);
-            if (flag)
+            this.showHiddenRenderFeature = (isExpandClicked ? (!this.showHiddenRenderFeature) : this.showHiddenRenderFeature);
+            if (hasLayerChanged)
             {
                 this.OnCameraLayerChanged();
             }
@@ -496,7 +496,7 @@ namespace Cyrotor.Mercury.Presentation
         {
             float inRatio = this.currentProfile.CameraLayers[this.currentLayerIndex].InRatio;
             float outRatio = this.currentProfile.CameraLayers[this.currentLayerIndex].OutRatio;
-            int num = this.currentLayerIndex;
+            int previousLayerIndex = this.currentLayerIndex;
             float zoomRatio = this.ZoomRatio;
             if (zoomRatio < inRatio && this.currentLayerIndex > 0)
             {
@@ -509,9 +509,9 @@ namespace Cyrotor.Mercury.Presentation
                 this.OnCameraLayerChanged();
             }
             // Listeners get old and new index only when the layer actually changed this frame.
-            if (this.currentLayerIndex != num && this.CameraLayerIndexChanged != null)
+            if (this.currentLayerIndex != previousLayerIndex && this.CameraLayerIndexChanged != null)
             {
-                this.CameraLayerIndexChanged(num, this.currentLayerIndex);
+                this.CameraLayerIndexChanged(previousLayerIndex, this.currentLayerIndex);
             }
         }
 
@@ -542,10 +542,10 @@ namespace Cyrotor.Mercury.Presentation
             int renderFeaturesCount = RenderFeaturesUtils.RenderFeaturesCount;
             for (int i = 0; i < renderFeaturesCount; i++)
             {
-                bool flag = terrainRenderFeatureFlags.EnabledByRenderFeature(i);
-                bool flag2 = this.hiddenRenderFeatures.EnabledByRenderFeature(i);
+                bool isSelectedByLayer = terrainRenderFeatureFlags.EnabledByRenderFeature(i);
+                bool isHidden = this.hiddenRenderFeatures.EnabledByRenderFeature(i);
                 // A feature is on only if the layer selects it and it is not hidden.
-                bool isEnabled = flag && !flag2;
+                bool isEnabled = isSelectedByLayer && !isHidden;
                 this.featureProvider.SetRenderFeatureState(i, isEnabled, RenderFeatureProvider.SetRenderFeatureStateOption.None);
             }
             if (this.CameraLayerChanged != null)
