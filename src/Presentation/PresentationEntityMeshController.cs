@@ -143,17 +143,17 @@ namespace Cyrotor.Mercury.Presentation
 				{
 					RenderContextAccess.WarnAboutFailedDependencies++;
 				}
-				bool flag = mecanimEventDataCollection.LoadIFN(false);
+				bool isLoaded = mecanimEventDataCollection.LoadIFN(false);
 				if (failedCount > 10)
 				{
 					RenderContextAccess.WarnAboutFailedDependencies--;
 				}
 				// A load that returns false waits a frame and retries; the loop has no upper bound
 				// and ends only when the collection reports loaded or is null.
-				if (!flag)
+				if (!isLoaded)
 				{
-					int num = failedCount + 1;
-					failedCount = num;
+					int nextFailedCount = failedCount + 1;
+					failedCount = nextFailedCount;
 					yield return null;
 				}
 			}
@@ -169,10 +169,10 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				yield return this.DoPreloadPawnProjectiles(fxManager, pawn);
 			}
-			IDatabase<PresentationSecondaryPawnDefinition> database2 = Databases.GetDatabase<PresentationSecondaryPawnDefinition>(false);
-			foreach (PresentationSecondaryPawnDefinition pawn2 in database2)
+			IDatabase<PresentationSecondaryPawnDefinition> secondaryDatabase = Databases.GetDatabase<PresentationSecondaryPawnDefinition>(false);
+			foreach (PresentationSecondaryPawnDefinition secondaryPawn in secondaryDatabase)
 			{
-				yield return this.DoPreloadPawnProjectiles(fxManager, pawn2);
+				yield return this.DoPreloadPawnProjectiles(fxManager, secondaryPawn);
 			}
 			stopwatch.Stop();
 			yield break;
@@ -213,8 +213,8 @@ namespace Cyrotor.Mercury.Presentation
 						}
 						// The count grows on each pass, including the successful one, so warnings
 						// only come from the twelfth attempt on.
-						int num = failedCount + 1;
-						failedCount = num;
+						int nextFailedCount = failedCount + 1;
+						failedCount = nextFailedCount;
 					}
 					projectileValue.LoadIFN(fxManager, FxEvolverMaterial.NextDoublonAvoidanceIndex());
 				}
@@ -222,44 +222,44 @@ namespace Cyrotor.Mercury.Presentation
 			if (pawn.SecondProjectile != null && !pawn.SecondProjectile.Guid.IsNull)
 			{
 				pawn.SecondProjectile.Load();
-				ProjectileAsset projectileValue2 = pawn.SecondProjectile.Value;
-				if (projectileValue2 != null && !projectileValue2.Loaded)
+				ProjectileAsset secondProjectileValue = pawn.SecondProjectile.Value;
+				if (secondProjectileValue != null && !secondProjectileValue.Loaded)
 				{
 					int failedCount = 0;
-					bool success2 = false;
-					while (!success2)
+					bool secondSuccess = false;
+					while (!secondSuccess)
 					{
-						uint index2 = FxEvolverMaterial.NextDoublonAvoidanceIndex();
+						uint secondIndex = FxEvolverMaterial.NextDoublonAvoidanceIndex();
 						if (failedCount > 10)
 						{
 							RenderContextAccess.WarnAboutFailedDependencies++;
 						}
-						success2 = projectileValue2.DependenciesResolved(fxManager, index2);
+						secondSuccess = secondProjectileValue.DependenciesResolved(fxManager, secondIndex);
 						if (failedCount > 10)
 						{
 							RenderContextAccess.WarnAboutFailedDependencies--;
 						}
-						if (!success2)
+						if (!secondSuccess)
 						{
 							yield return null;
 						}
-						int num = failedCount + 1;
-						failedCount = num;
+						int nextFailedCount = failedCount + 1;
+						failedCount = nextFailedCount;
 					}
-					projectileValue2.LoadIFN(fxManager, FxEvolverMaterial.NextDoublonAvoidanceIndex());
+					secondProjectileValue.LoadIFN(fxManager, FxEvolverMaterial.NextDoublonAvoidanceIndex());
 				}
 			}
 			yield break;
 		}
 		private void UnloadProjectiles()
 		{
-			foreach (PresentationPawnDefinition current in Databases.GetDatabase<PresentationPawnDefinition>(false))
+			foreach (PresentationPawnDefinition pawnDefinition in Databases.GetDatabase<PresentationPawnDefinition>(false))
 			{
-				this.UnloadPawnProjectiles(current);
+				this.UnloadPawnProjectiles(pawnDefinition);
 			}
-			foreach (PresentationSecondaryPawnDefinition current2 in Databases.GetDatabase<PresentationSecondaryPawnDefinition>(false))
+			foreach (PresentationSecondaryPawnDefinition secondaryPawnDefinition in Databases.GetDatabase<PresentationSecondaryPawnDefinition>(false))
 			{
-				this.UnloadPawnProjectiles(current2);
+				this.UnloadPawnProjectiles(secondaryPawnDefinition);
 			}
 		}
 		/// <summary>
@@ -278,10 +278,10 @@ namespace Cyrotor.Mercury.Presentation
 			}
 			if (pawn.SecondProjectile != null && !pawn.SecondProjectile.Guid.IsNull && pawn.SecondProjectile.IsLoaded)
 			{
-				ProjectileAsset projectileValue2 = pawn.SecondProjectile.Value;
-				if (projectileValue2 != null && projectileValue2.Loaded)
+				ProjectileAsset secondProjectileValue = pawn.SecondProjectile.Value;
+				if (secondProjectileValue != null && secondProjectileValue.Loaded)
 				{
-					projectileValue2.UnloadIFN();
+					secondProjectileValue.UnloadIFN();
 				}
 			}
 		}
@@ -313,8 +313,8 @@ namespace Cyrotor.Mercury.Presentation
 					{
 						yield return null;
 					}
-					int num = failedCount + 1;
-					failedCount = num;
+					int nextFailedCount = failedCount + 1;
+					failedCount = nextFailedCount;
 				}
 			}
 			stopwatch.Stop();
@@ -327,15 +327,15 @@ namespace Cyrotor.Mercury.Presentation
 		private bool PreloadUIFxDefinitions(IFxManager fxManager, IDatabase<UIFxDefinition> database)
 		{
 			uint index = FxEvolverMaterial.NextDoublonAvoidanceIndex();
-			bool flag = true;
-			foreach (UIFxDefinition current in database)
+			bool allLoaded = true;
+			foreach (UIFxDefinition uiFxDefinition in database)
 			{
-				current.LoadIFN(fxManager, index);
+				uiFxDefinition.LoadIFN(fxManager, index);
 				// The whole batch is tried again on failure, and LoadIFN is expected to skip
 				// definitions that are already loaded.
-				flag &= current.Loaded;
+				allLoaded &= uiFxDefinition.Loaded;
 			}
-			return flag;
+			return allLoaded;
 		}
 		/// <summary>
 		/// Waits for the fx manager, then for its level build particle adder component, then for
