@@ -14,21 +14,21 @@ public class PresentationEntityCollection<T> where T : PresentationEntity
       // IndexOf scans the whole array, including unused zeroed slots past Count, so a GUID of 0
       // would match an empty slot.
       ulong value = (ulong)guid;
-      int num = Array.IndexOf<ulong>(this.EntityGuids, value);
-      if (num < 0)
+      int entityIndex = Array.IndexOf<ulong>(this.EntityGuids, value);
+      if (entityIndex < 0)
       {
         entity = default(T);
         return false;
       }
-      entity = this.Entities[num];
+      entity = this.Entities[entityIndex];
       return true;
     }
 
     public bool Contains(SimulationEntityGUID guid)
     {
       ulong value = (ulong)guid;
-      int num = Array.IndexOf<ulong>(this.EntityGuids, value);
-      return num >= 0;
+      int entityIndex = Array.IndexOf<ulong>(this.EntityGuids, value);
+      return entityIndex >= 0;
     }
 
     public void Add(T entity)
@@ -50,15 +50,15 @@ public class PresentationEntityCollection<T> where T : PresentationEntity
     public bool Remove(T entity)
     {
       ulong simulationEntityGuid = entity.SimulationEntityGuid;
-      int num = Array.IndexOf<ulong>(this.EntityGuids, simulationEntityGuid);
-      if (num < 0)
+      int entityIndex = Array.IndexOf<ulong>(this.EntityGuids, simulationEntityGuid);
+      if (entityIndex < 0)
       {
         return false;
       }
       // Both arrays are shifted with the same index so the pairing between GUIDs and entities
       // stays aligned.
-      this.Entities.RemoveAt(num, default(T));
-      this.EntityGuids.RemoveAt(num, 0UL);
+      this.Entities.RemoveAt(entityIndex, default(T));
+      this.EntityGuids.RemoveAt(entityIndex, 0UL);
       this.Count--;
       return true;
     }
