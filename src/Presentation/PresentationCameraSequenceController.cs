@@ -307,10 +307,10 @@ namespace Cyrotor.Mercury.Presentation
     {
       bool anyInputAction = Presentation.PresentationCameraController.IsAnyInputAction();
       bool mouseWheelMoved = this.inputService.MouseWheel.sqrMagnitude > 0.01f;
-      bool mouseButtonDown1 = this.inputService.GetMouseButtonDown(Cyrotor.Framework.Input.MouseButton.Left);
-      bool mouseButtonDown2 = this.inputService.GetMouseButtonDown(Cyrotor.Framework.Input.MouseButton.Right);
+      bool leftMouseButtonDown = this.inputService.GetMouseButtonDown(Cyrotor.Framework.Input.MouseButton.Left);
+      bool rightMouseButtonDown = this.inputService.GetMouseButtonDown(Cyrotor.Framework.Input.MouseButton.Right);
       bool keyDown = this.inputService.GetKeyDown(KeyCode.Escape);
-      if (!(anyInputAction | mouseWheelMoved | mouseButtonDown1 | mouseButtonDown2 | keyDown))
+      if (!(anyInputAction | mouseWheelMoved | leftMouseButtonDown | rightMouseButtonDown | keyDown))
         return;
       CameraSequenceExecuter sequenceExecuter = this.cameraSequenceExecuterPerSequenceIndex[this.currentPlayingSequence];
       if (!sequenceExecuter.IsSkippable)
