@@ -106,14 +106,14 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				Diagnostics.LogWarning("Fims Renderer not found.");
 			}
-			int num = 0;
+			int waitedFrameCount = 0;
 			// Waits one frame at a time until the renderer has resolved its dependencies and
 			// loaded, logging every tenth frame.
 			while (!fimsRenderer.DependenciesResolved() || !fimsRenderer.Loaded)
 			{
-				if (++num % 10 == 0)
+				if (++waitedFrameCount % 10 == 0)
 				{
-					Diagnostics.Log(string.Format("Unable to resolve {0} dependencies or load {1} for {2} frames", GetType(), "fimsRenderer", num));
+					Diagnostics.Log(string.Format("Unable to resolve {0} dependencies or load {1} for {2} frames", GetType(), "fimsRenderer", waitedFrameCount));
 				}
 				yield return null;
 			}
@@ -324,22 +324,22 @@ namespace Cyrotor.Mercury.Presentation
 			for (int i = 0; i < fimsPerTile.Length; i++)
 			{
 				ref FimsInfo reference = ref fimsPerTile[i];
-				TileInfo tileInfo2 = tileInfo[i];
-				byte terrainType = tileInfo2.TerrainType;
-				short num = (short)tileInfo2.TerritoryIndex;
+				TileInfo currentTileInfo = tileInfo[i];
+				byte terrainType = currentTileInfo.TerrainType;
+				short territoryIndex = (short)currentTileInfo.TerritoryIndex;
 				// Each tile starts from its terrain's raw gain, which overwrites last pass's
 				// value, then adds territory exploitation, territory terrain, point-of-interest
 				// and river gains in turn.
 				reference = presentationData.RawGainPerTerrainType[(uint)terrainType];
-				reference.Add(ref presentationData.ExploitationGainPerTerritory[num]);
-				reference.Add(ref presentationData.TerrainGainPerTerritory[num][terrainType]);
-				if (tileInfo2.HasPOI())
+				reference.Add(ref presentationData.ExploitationGainPerTerritory[territoryIndex]);
+				reference.Add(ref presentationData.TerrainGainPerTerritory[territoryIndex][terrainType]);
+				if (currentTileInfo.HasPOI())
 				{
-					short pointOfInterest = (short)tileInfo2.PointOfInterest;
+					short pointOfInterest = (short)currentTileInfo.PointOfInterest;
 					reference.Add(ref presentationData.RawGainPerPointOfInterest[pointOfInterest]);
-					reference.Add(ref presentationData.PointOfInterestGainPerTerritory[num][pointOfInterest]);
+					reference.Add(ref presentationData.PointOfInterestGainPerTerritory[territoryIndex][pointOfInterest]);
 				}
-				if (tileInfo2.HasRiver())
+				if (currentTileInfo.HasRiver())
 				{
 					reference.Add(ref presentationData.RawGainForRiver);
 				}
@@ -398,8 +398,8 @@ namespace Cyrotor.Mercury.Presentation
 				{
 					flags = 1u;
 				}
-				int num = fimsPerTile.Length;
-				for (int i = 0; i < num; i++)
+				int tileCount = fimsPerTile.Length;
+				for (int i = 0; i < tileCount; i++)
 				{
 					ref FimsInfo fimsInfo = ref fimsPerTile[i];
 					// Empty tiles are skipped and keep the FIMSINone written by ClearEncodedFims,
@@ -431,49 +431,49 @@ namespace Cyrotor.Mercury.Presentation
 						// Only yields whose flag is in the tile's district mask are encoded; the
 						// rest are written as zero, which still encodes as zero plus
 						// EncodedFIMSIValueDelta.
-						FIMSFlags fIMSFlags = districtFimsMaskPerTile[tileIndex];
-						int num2 = 0;
-						if ((fIMSFlags & FIMSFlags.Food) != FIMSFlags.None)
+						FIMSFlags districtFimsMask = districtFimsMaskPerTile[tileIndex];
+						int foodValue = 0;
+						if ((districtFimsMask & FIMSFlags.Food) != FIMSFlags.None)
 						{
-							num2 = FixedPoint.RoundToInt(FixedPoint.Clamp(reference.Food, (FixedPoint)MinFIMSIValue, (FixedPoint)MaxFIMSIValue));
+							foodValue = FixedPoint.RoundToInt(FixedPoint.Clamp(reference.Food, (FixedPoint)MinFIMSIValue, (FixedPoint)MaxFIMSIValue));
 						}
-						int num3 = 0;
-						if ((fIMSFlags & FIMSFlags.Industry) != FIMSFlags.None)
+						int industryValue = 0;
+						if ((districtFimsMask & FIMSFlags.Industry) != FIMSFlags.None)
 						{
-							num3 = FixedPoint.RoundToInt(FixedPoint.Clamp(reference.Industry, (FixedPoint)MinFIMSIValue, (FixedPoint)MaxFIMSIValue));
+							industryValue = FixedPoint.RoundToInt(FixedPoint.Clamp(reference.Industry, (FixedPoint)MinFIMSIValue, (FixedPoint)MaxFIMSIValue));
 						}
-						int num4 = 0;
-						if ((fIMSFlags & FIMSFlags.Money) != FIMSFlags.None)
+						int moneyValue = 0;
+						if ((districtFimsMask & FIMSFlags.Money) != FIMSFlags.None)
 						{
-							num4 = FixedPoint.RoundToInt(FixedPoint.Clamp(reference.Money, (FixedPoint)MinFIMSIValue, (FixedPoint)MaxFIMSIValue));
+							moneyValue = FixedPoint.RoundToInt(FixedPoint.Clamp(reference.Money, (FixedPoint)MinFIMSIValue, (FixedPoint)MaxFIMSIValue));
 						}
-						int num5 = 0;
-						if ((fIMSFlags & FIMSFlags.Science) != FIMSFlags.None)
+						int scienceValue = 0;
+						if ((districtFimsMask & FIMSFlags.Science) != FIMSFlags.None)
 						{
-							num5 = FixedPoint.RoundToInt(FixedPoint.Clamp(reference.Science, (FixedPoint)MinFIMSIValue, (FixedPoint)MaxFIMSIValue));
+							scienceValue = FixedPoint.RoundToInt(FixedPoint.Clamp(reference.Science, (FixedPoint)MinFIMSIValue, (FixedPoint)MaxFIMSIValue));
 						}
-						int num6 = 0;
-						if ((fIMSFlags & FIMSFlags.PublicOrder) != FIMSFlags.None)
+						int publicOrderValue = 0;
+						if ((districtFimsMask & FIMSFlags.PublicOrder) != FIMSFlags.None)
 						{
-							num6 = FixedPoint.RoundToInt(FixedPoint.Clamp(reference.PublicOrder, (FixedPoint)MinFIMSIValue, (FixedPoint)MaxFIMSIValue));
+							publicOrderValue = FixedPoint.RoundToInt(FixedPoint.Clamp(reference.PublicOrder, (FixedPoint)MinFIMSIValue, (FixedPoint)MaxFIMSIValue));
 						}
-						int num7 = 0;
-						if ((fIMSFlags & FIMSFlags.Faith) != FIMSFlags.None)
+						int faithValue = 0;
+						if ((districtFimsMask & FIMSFlags.Faith) != FIMSFlags.None)
 						{
-							num7 = FixedPoint.RoundToInt(FixedPoint.Clamp(reference.Faith, (FixedPoint)MinFIMSIValue, (FixedPoint)MaxFIMSIValue));
+							faithValue = FixedPoint.RoundToInt(FixedPoint.Clamp(reference.Faith, (FixedPoint)MinFIMSIValue, (FixedPoint)MaxFIMSIValue));
 						}
-						int num8 = 0;
-						if ((fIMSFlags & FIMSFlags.Influence) != FIMSFlags.None)
+						int influenceValue = 0;
+						if ((districtFimsMask & FIMSFlags.Influence) != FIMSFlags.None)
 						{
-							num8 = FixedPoint.RoundToInt(FixedPoint.Clamp(reference.Influence, (FixedPoint)MinFIMSIValue, (FixedPoint)MaxFIMSIValue));
+							influenceValue = FixedPoint.RoundToInt(FixedPoint.Clamp(reference.Influence, (FixedPoint)MinFIMSIValue, (FixedPoint)MaxFIMSIValue));
 						}
 						// Each word packs two yields: a type index at its type offset and the
 						// value plus EncodedFIMSIValueDelta at its value offset; EncodedData4
 						// holds Faith alone.
-						encodedRenderFims[tileIndex].EncodedData1 = (uint)((FoodIndex << EncodedFIMSITypeOffset2) | (num2 + EncodedFIMSIValueDelta << EncodedFIMSIValueOffset2) | (IndustryIndex << EncodedFIMSITypeOffset1) | (num3 + EncodedFIMSIValueDelta << EncodedFIMSIValueOffset1));
-						encodedRenderFims[tileIndex].EncodedData2 = (uint)((MoneyIndex << EncodedFIMSITypeOffset2) | (num4 + EncodedFIMSIValueDelta << EncodedFIMSIValueOffset2) | (ScienceIndex << EncodedFIMSITypeOffset1) | (num5 + EncodedFIMSIValueDelta << EncodedFIMSIValueOffset1));
-						encodedRenderFims[tileIndex].EncodedData3 = (uint)((PublicOrderIndex << EncodedFIMSITypeOffset2) | (num6 + EncodedFIMSIValueDelta << EncodedFIMSIValueOffset2) | (InfluenceIndex << EncodedFIMSITypeOffset1) | (num8 + EncodedFIMSIValueDelta << EncodedFIMSIValueOffset1));
-						encodedRenderFims[tileIndex].EncodedData4 = (uint)((FaithIndex << EncodedFIMSITypeOffset2) | (num7 + EncodedFIMSIValueDelta << EncodedFIMSIValueOffset2));
+						encodedRenderFims[tileIndex].EncodedData1 = (uint)((FoodIndex << EncodedFIMSITypeOffset2) | (foodValue + EncodedFIMSIValueDelta << EncodedFIMSIValueOffset2) | (IndustryIndex << EncodedFIMSITypeOffset1) | (industryValue + EncodedFIMSIValueDelta << EncodedFIMSIValueOffset1));
+						encodedRenderFims[tileIndex].EncodedData2 = (uint)((MoneyIndex << EncodedFIMSITypeOffset2) | (moneyValue + EncodedFIMSIValueDelta << EncodedFIMSIValueOffset2) | (ScienceIndex << EncodedFIMSITypeOffset1) | (scienceValue + EncodedFIMSIValueDelta << EncodedFIMSIValueOffset1));
+						encodedRenderFims[tileIndex].EncodedData3 = (uint)((PublicOrderIndex << EncodedFIMSITypeOffset2) | (publicOrderValue + EncodedFIMSIValueDelta << EncodedFIMSIValueOffset2) | (InfluenceIndex << EncodedFIMSITypeOffset1) | (influenceValue + EncodedFIMSIValueDelta << EncodedFIMSIValueOffset1));
+						encodedRenderFims[tileIndex].EncodedData4 = (uint)((FaithIndex << EncodedFIMSITypeOffset2) | (faithValue + EncodedFIMSIValueDelta << EncodedFIMSIValueOffset2));
 					}
 				}
 			}
@@ -486,19 +486,19 @@ namespace Cyrotor.Mercury.Presentation
 					// with the low bit.
 					if (placementEvaluation.CurrentPositionIndex < 0 || placementEvaluation.CurrentPositionIndex != k)
 					{
-						uint flags2 = 1u;
-						int tileIndex2 = placementEvaluation.ValidTiles[k].TileIndex;
-						ref FimsInfo fimsInfo2 = ref fimsPerTile[tileIndex2];
-						SetEncodedFims(tileIndex2, ref fimsInfo2, flags2);
+						uint placementFlags = 1u;
+						int placementTileIndex = placementEvaluation.ValidTiles[k].TileIndex;
+						ref FimsInfo placementFimsInfo = ref fimsPerTile[placementTileIndex];
+						SetEncodedFims(placementTileIndex, ref placementFimsInfo, placementFlags);
 					}
 				}
 				// For the tile under the cursor, that tile and its exploitation tiles are blanked,
 				// presumably so the placement feedback set through
 				// UpdateFIMSIDistrictPlacementFeedback shows there instead.
-				int num9 = placementEvaluation?.CurrentPositionIndex ?? (-1);
-				if (num9 >= 0 && num9 < placementEvaluation.ValidTileCount)
+				int cursorPositionIndex = placementEvaluation?.CurrentPositionIndex ?? (-1);
+				if (cursorPositionIndex >= 0 && cursorPositionIndex < placementEvaluation.ValidTileCount)
 				{
-					DistrictPlacementEvaluation.ValidTile validTile = placementEvaluation.ValidTiles[num9];
+					DistrictPlacementEvaluation.ValidTile validTile = placementEvaluation.ValidTiles[cursorPositionIndex];
 					encodedRenderFims[validTile.TileIndex] = FIMSINone;
 					for (int l = 0; l < validTile.ExploitationTileCount; l++)
 					{
@@ -513,13 +513,13 @@ namespace Cyrotor.Mercury.Presentation
 				if (currentHighlightedPosition.IsWorldPositionValid())
 				{
 					GameSnapshot.Data presentationData = Snapshots.GameSnapshot.PresentationData;
-					int num10 = currentHighlightedPosition.ToTileIndex();
-					TileInfo tileInfo = presentationData.LocalEmpireInfo.TileInfo[num10];
+					int hoveredTileIndex = currentHighlightedPosition.ToTileIndex();
+					TileInfo tileInfo = presentationData.LocalEmpireInfo.TileInfo[hoveredTileIndex];
 					// Only an unclaimed territory is blanked: the hovered tile and any of its six
 					// hex neighbours in the same territory.
 					if (!presentationData.TerritoryInfo.Data[tileInfo.TerritoryIndex].Claimed)
 					{
-						encodedRenderFims[num10] = FIMSINone;
+						encodedRenderFims[hoveredTileIndex] = FIMSINone;
 						// Six is the neighbour count of a hex tile; each direction is cast from
 						// its index.
 						for (int m = 0; m < 6; m++)
@@ -527,11 +527,11 @@ namespace Cyrotor.Mercury.Presentation
 							WorldPosition neighbour = currentHighlightedPosition.GetNeighbour((Cyrotor.Hexagon.Direction)m);
 							if (neighbour.IsWorldPositionValid())
 							{
-								int tileIndex3 = neighbour.ToTileIndex();
-								ref TileInfo reference2 = ref presentationData.LocalEmpireInfo.TileInfo.Data[tileIndex3];
-								if (tileInfo.TerritoryIndex == reference2.TerritoryIndex)
+								int neighbourTileIndex = neighbour.ToTileIndex();
+								ref TileInfo neighbourTileInfo = ref presentationData.LocalEmpireInfo.TileInfo.Data[neighbourTileIndex];
+								if (tileInfo.TerritoryIndex == neighbourTileInfo.TerritoryIndex)
 								{
-									encodedRenderFims[tileIndex3] = FIMSINone;
+									encodedRenderFims[neighbourTileIndex] = FIMSINone;
 								}
 							}
 						}
@@ -540,15 +540,15 @@ namespace Cyrotor.Mercury.Presentation
 			}
 			else if ((fimsStatus & FimsRendererStatus.EmpireWideConstruction) > FimsRendererStatus.None)
 			{
-				DistrictPlacementEvaluation placementEvaluation2 = Snapshots.EmpireWideConstructionPlacementCursorSnapshot.PresentationData.PlacementEvaluation;
-				for (int n = 0; n < placementEvaluation2.ValidTileCount; n++)
+				DistrictPlacementEvaluation empireWidePlacementEvaluation = Snapshots.EmpireWideConstructionPlacementCursorSnapshot.PresentationData.PlacementEvaluation;
+				for (int n = 0; n < empireWidePlacementEvaluation.ValidTileCount; n++)
 				{
-					if (placementEvaluation2.CurrentPositionIndex < 0 || placementEvaluation2.CurrentPositionIndex != n)
+					if (empireWidePlacementEvaluation.CurrentPositionIndex < 0 || empireWidePlacementEvaluation.CurrentPositionIndex != n)
 					{
-						uint flags3 = 1u;
-						int tileIndex4 = placementEvaluation2.ValidTiles[n].TileIndex;
-						ref FimsInfo fimsInfo3 = ref fimsPerTile[tileIndex4];
-						SetEncodedFims(tileIndex4, ref fimsInfo3, flags3);
+						uint empireWideFlags = 1u;
+						int empireWideTileIndex = empireWidePlacementEvaluation.ValidTiles[n].TileIndex;
+						ref FimsInfo empireWideFimsInfo = ref fimsPerTile[empireWideTileIndex];
+						SetEncodedFims(empireWideTileIndex, ref empireWideFimsInfo, empireWideFlags);
 					}
 				}
 			}
@@ -623,31 +623,31 @@ namespace Cyrotor.Mercury.Presentation
 		/// </summary>
 		private void SetEncodedFims(int tileIndex, ref FimsInfo fimsInfo, uint flags)
 		{
-			int num = FixedPoint.RoundToInt(fimsInfo.Food);
-			num = ((num < MaxFIMSIValue) ? num : MaxFIMSIValue);
-			num = ((num < 0) ? 0 : num);
-			int num2 = FixedPoint.RoundToInt(fimsInfo.Industry);
-			num2 = ((num2 < MaxFIMSIValue) ? num2 : MaxFIMSIValue);
-			num2 = ((num2 < 0) ? 0 : num2);
-			int num3 = FixedPoint.RoundToInt(fimsInfo.Money);
-			num3 = ((num3 < MaxFIMSIValue) ? num3 : MaxFIMSIValue);
-			num3 = ((num3 < 0) ? 0 : num3);
-			int num4 = FixedPoint.RoundToInt(fimsInfo.Science);
-			num4 = ((num4 < MaxFIMSIValue) ? num4 : MaxFIMSIValue);
-			num4 = ((num4 < 0) ? 0 : num4);
-			int num5 = FixedPoint.RoundToInt(fimsInfo.PublicOrder);
-			num5 = ((num5 < MaxFIMSIValue) ? num5 : MaxFIMSIValue);
-			num5 = ((num5 < 0) ? 0 : num5);
-			int num6 = FixedPoint.RoundToInt(fimsInfo.Influence);
-			num6 = ((num6 < MaxFIMSIValue) ? num6 : MaxFIMSIValue);
-			num6 = ((num6 < 0) ? 0 : num6);
-			int num7 = FixedPoint.RoundToInt(fimsInfo.Faith);
-			num7 = ((num7 < MaxFIMSIValue) ? num7 : MaxFIMSIValue);
-			num7 = ((num7 < 0) ? 0 : num7);
-			encodedRenderFims[tileIndex].EncodedData1 = (uint)((FoodIndex << EncodedFIMSITypeOffset2) | (num + EncodedFIMSIValueDelta << EncodedFIMSIValueOffset2) | (IndustryIndex << EncodedFIMSITypeOffset1) | (num2 + EncodedFIMSIValueDelta << EncodedFIMSIValueOffset1));
-			encodedRenderFims[tileIndex].EncodedData2 = (uint)((MoneyIndex << EncodedFIMSITypeOffset2) | (num3 + EncodedFIMSIValueDelta << EncodedFIMSIValueOffset2) | (ScienceIndex << EncodedFIMSITypeOffset1) | (num4 + EncodedFIMSIValueDelta << EncodedFIMSIValueOffset1));
-			encodedRenderFims[tileIndex].EncodedData3 = (uint)((PublicOrderIndex << EncodedFIMSITypeOffset2) | (num5 + EncodedFIMSIValueDelta << EncodedFIMSIValueOffset2) | (InfluenceIndex << EncodedFIMSITypeOffset1) | (num6 + EncodedFIMSIValueDelta << EncodedFIMSIValueOffset1));
-			encodedRenderFims[tileIndex].EncodedData4 = ((uint)((FaithIndex << EncodedFIMSITypeOffset2) | (num7 + EncodedFIMSIValueDelta << EncodedFIMSIValueOffset2)) | flags);
+			int foodValue = FixedPoint.RoundToInt(fimsInfo.Food);
+			foodValue = ((foodValue < MaxFIMSIValue) ? foodValue : MaxFIMSIValue);
+			foodValue = ((foodValue < 0) ? 0 : foodValue);
+			int industryValue = FixedPoint.RoundToInt(fimsInfo.Industry);
+			industryValue = ((industryValue < MaxFIMSIValue) ? industryValue : MaxFIMSIValue);
+			industryValue = ((industryValue < 0) ? 0 : industryValue);
+			int moneyValue = FixedPoint.RoundToInt(fimsInfo.Money);
+			moneyValue = ((moneyValue < MaxFIMSIValue) ? moneyValue : MaxFIMSIValue);
+			moneyValue = ((moneyValue < 0) ? 0 : moneyValue);
+			int scienceValue = FixedPoint.RoundToInt(fimsInfo.Science);
+			scienceValue = ((scienceValue < MaxFIMSIValue) ? scienceValue : MaxFIMSIValue);
+			scienceValue = ((scienceValue < 0) ? 0 : scienceValue);
+			int publicOrderValue = FixedPoint.RoundToInt(fimsInfo.PublicOrder);
+			publicOrderValue = ((publicOrderValue < MaxFIMSIValue) ? publicOrderValue : MaxFIMSIValue);
+			publicOrderValue = ((publicOrderValue < 0) ? 0 : publicOrderValue);
+			int influenceValue = FixedPoint.RoundToInt(fimsInfo.Influence);
+			influenceValue = ((influenceValue < MaxFIMSIValue) ? influenceValue : MaxFIMSIValue);
+			influenceValue = ((influenceValue < 0) ? 0 : influenceValue);
+			int faithValue = FixedPoint.RoundToInt(fimsInfo.Faith);
+			faithValue = ((faithValue < MaxFIMSIValue) ? faithValue : MaxFIMSIValue);
+			faithValue = ((faithValue < 0) ? 0 : faithValue);
+			encodedRenderFims[tileIndex].EncodedData1 = (uint)((FoodIndex << EncodedFIMSITypeOffset2) | (foodValue + EncodedFIMSIValueDelta << EncodedFIMSIValueOffset2) | (IndustryIndex << EncodedFIMSITypeOffset1) | (industryValue + EncodedFIMSIValueDelta << EncodedFIMSIValueOffset1));
+			encodedRenderFims[tileIndex].EncodedData2 = (uint)((MoneyIndex << EncodedFIMSITypeOffset2) | (moneyValue + EncodedFIMSIValueDelta << EncodedFIMSIValueOffset2) | (ScienceIndex << EncodedFIMSITypeOffset1) | (scienceValue + EncodedFIMSIValueDelta << EncodedFIMSIValueOffset1));
+			encodedRenderFims[tileIndex].EncodedData3 = (uint)((PublicOrderIndex << EncodedFIMSITypeOffset2) | (publicOrderValue + EncodedFIMSIValueDelta << EncodedFIMSIValueOffset2) | (InfluenceIndex << EncodedFIMSITypeOffset1) | (influenceValue + EncodedFIMSIValueDelta << EncodedFIMSIValueOffset1));
+			encodedRenderFims[tileIndex].EncodedData4 = ((uint)((FaithIndex << EncodedFIMSITypeOffset2) | (faithValue + EncodedFIMSIValueDelta << EncodedFIMSIValueOffset2)) | flags);
 		}
 	}
 }
