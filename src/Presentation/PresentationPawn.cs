@@ -319,22 +319,22 @@ namespace Cyrotor.Mercury.Presentation
 					// The raw trace is split on " at ", ")" and ":0". The loop then starts at
 					// token 7 and takes every third token, which assumes each frame yields three
 					// tokens.
-					string[] array = stackTrace.ToString().Split(LineSeparators, StringSplitOptions.RemoveEmptyEntries);
-					for (int i = 7; i < array.Length; i += 3)
+					string[] traceTokens = stackTrace.ToString().Split(LineSeparators, StringSplitOptions.RemoveEmptyEntries);
+					for (int i = 7; i < traceTokens.Length; i += 3)
 					{
-						string text = array[i];
-						string[] array2 = text.Split(ParenthesisSeparator, StringSplitOptions.None);
-						string[] array3 = array2[0].Split(DotSeparator, StringSplitOptions.None);
+						string frameText = traceTokens[i];
+						string[] parenthesisParts = frameText.Split(ParenthesisSeparator, StringSplitOptions.None);
+						string[] dotParts = parenthesisParts[0].Split(DotSeparator, StringSplitOptions.None);
 						// The last one or two dotted segments of each frame get colour tags. With
 						// a single segment, only that segment is coloured.
-						array3[array3.Length - 1] = string.Format(ColorFormat, array3[array3.Length - 1]);
-						if (array3.Length > 1)
+						dotParts[dotParts.Length - 1] = string.Format(ColorFormat, dotParts[dotParts.Length - 1]);
+						if (dotParts.Length > 1)
 						{
-							array3[array3.Length - 2] = string.Format(ColorFormat, array3[array3.Length - 2]);
+							dotParts[dotParts.Length - 2] = string.Format(ColorFormat, dotParts[dotParts.Length - 2]);
 						}
-						array2[0] = string.Join(".", array3);
-						text = string.Join("(", array2);
-						StackTraceRaw = string.Format(Format, StackTraceRaw, text);
+						parenthesisParts[0] = string.Join(".", dotParts);
+						frameText = string.Join("(", parenthesisParts);
+						StackTraceRaw = string.Format(Format, StackTraceRaw, frameText);
 					}
 				}
 				Name = string.Format(NameFormat2, Frame, Name);
@@ -774,20 +774,20 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				return;
 			}
-			bool flag = OnStateMachine(IsFighting);
+			bool isOnActiveState = OnStateMachine(IsFighting);
 			// The holder's timescale is used while fighting, moving, or in any non-idle animator
 			// state. The global Time.timeScale is used otherwise. Both multipliers compound: a
 			// timescale of 2 with multipliers 1.5 and 1 gives speed 3.
-			float num = ((!flag && !IsMoving()) ? Time.timeScale : PresentationUnit.PresentationEntityHolder.GetTimescale()) * animationSpeedMultiplier * animationSpeedMultiplierUntilDefenseReady;
+			float animationSpeed = ((!isOnActiveState && !IsMoving()) ? Time.timeScale : PresentationUnit.PresentationEntityHolder.GetTimescale()) * animationSpeedMultiplier * animationSpeedMultiplierUntilDefenseReady;
 			for (int i = 0; i < SubPawnCount; i++)
 			{
 				PawnAnimator pawnAnimator = SubPawns[i].PawnAnimator;
-				if (pawnAnimator != null && pawnAnimator.Speed != num)
+				if (pawnAnimator != null && pawnAnimator.Speed != animationSpeed)
 				{
-					pawnAnimator.Speed = num;
+					pawnAnimator.Speed = animationSpeed;
 					if (RecordPawnAnimationTimeline)
 					{
-						RecordAnimationEvent(AnimationEventType.SetAnimationSpeed, num);
+						RecordAnimationEvent(AnimationEventType.SetAnimationSpeed, animationSpeed);
 					}
 				}
 			}
@@ -962,12 +962,12 @@ namespace Cyrotor.Mercury.Presentation
 			ResetMainAnimationVariables(PawnAnimationCapability.Death, PawnAnimationCapability.None);
 			// -1 means "pick a death variation". An explicit choice bypasses the unit's variation
 			// roll.
-			int num = forceKillChoice;
-			if (num == -1)
+			int deathChoice = forceKillChoice;
+			if (deathChoice == -1)
 			{
-				num = (int)GetVariationValue(PawnAnimationVariationType.Death);
+				deathChoice = (int)GetVariationValue(PawnAnimationVariationType.Death);
 			}
-			SetAnimationInt(AnimationVariableNames.Choice, num, SubPawns, SubPawnCount, PawnAnimationCapability.Death);
+			SetAnimationInt(AnimationVariableNames.Choice, deathChoice, SubPawns, SubPawnCount, PawnAnimationCapability.Death);
 			// A forced kill uses the "death from any state" machine. The normal death machine only
 			// starts from hit or start tags.
 			SimpleAnimationStateMachine simpleAnimationStateMachine = (forceKillAnim ? DeathAnyFSM : DeathFSM);
@@ -1015,18 +1015,18 @@ namespace Cyrotor.Mercury.Presentation
 				return;
 			}
 			// True when no kills remain on either side.
-			bool flag = fightData.AttackersToKillRemaining == 0 && fightData.DefendersToKillRemaining == 0;
-			List<PresentationPawn> list = ((presentationBattleUnit.BattleGroupRole == BattleGroupRoleType.Defender) ? fightData.DefenderAvailablePawns : fightData.AttackerAvailablePawns);
-			if (list == null)
+			bool noKillsRemaining = fightData.AttackersToKillRemaining == 0 && fightData.DefendersToKillRemaining == 0;
+			List<PresentationPawn> availablePawns = ((presentationBattleUnit.BattleGroupRole == BattleGroupRoleType.Defender) ? fightData.DefenderAvailablePawns : fightData.AttackerAvailablePawns);
+			if (availablePawns == null)
 			{
 				Diagnostics.LogError("Is it a normal case?");
 			}
-			else if (list.Count == 0 || (flag && fightData.IsAnyFightInProgressWithCompletePair(false)))
+			else if (availablePawns.Count == 0 || (noKillsRemaining && fightData.IsAnyFightInProgressWithCompletePair(false)))
 			{
-				float num = ((presentationBattleUnit.BattleGroupRole == BattleGroupRoleType.Defender) ? fightData.DefenderPawnsToKillInitial : fightData.AttackerPawnsToKillInitial);
+				float initialPawnsToKill = ((presentationBattleUnit.BattleGroupRole == BattleGroupRoleType.Defender) ? fightData.DefenderPawnsToKillInitial : fightData.AttackerPawnsToKillInitial);
 				// The chance is split across the side's initial kill count. For example,
 				// FightIdleAltChance 0.5 with 10 pawns to kill gives a 5% roll per victim death.
-				if ((double)(Presentation.PresentationChoreographyController.FightIdleAltChance / num) >= Random.NextDouble())
+				if ((double)(Presentation.PresentationChoreographyController.FightIdleAltChance / initialPawnsToKill) >= Random.NextDouble())
 				{
 					IdleAltFSM.ForceTrigger(0f);
 				}
@@ -1066,7 +1066,7 @@ namespace Cyrotor.Mercury.Presentation
 		/// </summary>
 		public void RandomizeCurrentAnimationFrame(bool blend, bool forceSynchronization, float duration = 0.25f)
 		{
-			float num = -1f;
+			float sharedFrameOffset = -1f;
 			for (int i = 0; i < SubPawnCount; i++)
 			{
 				PresentationSubPawn presentationSubPawn = SubPawns[i];
@@ -1074,15 +1074,15 @@ namespace Cyrotor.Mercury.Presentation
 				float speed = pawnAnimator.Speed;
 				int currentStateNameHash = pawnAnimator.GetCurrentStateNameHash();
 				float currentStateDuration = pawnAnimator.GetCurrentStateDuration();
-				float num2 = 0f;
+				float frameOffset = 0f;
 				if (i == 0 || !presentationSubPawn.SynchronizeAnimationFrameWithOthers || forceSynchronization)
 				{
-					num2 = (float)Random.NextDouble();
+					frameOffset = (float)Random.NextDouble();
 					if (blend)
 					{
 						// When blending, the random value is scaled by duration and speed before
 						// being passed as the normalized offset.
-						num2 *= currentStateDuration * speed;
+						frameOffset *= currentStateDuration * speed;
 					}
 					if (RecordPawnAnimationTimeline)
 					{
@@ -1090,22 +1090,22 @@ namespace Cyrotor.Mercury.Presentation
 					}
 					if (i == 0)
 					{
-						num = num2;
+						sharedFrameOffset = frameOffset;
 					}
 				}
 				// The first sub pawn's value is used even when this sub pawn drew its own value
 				// above, whenever it is flagged to synchronize.
 				if (presentationSubPawn.SynchronizeAnimationFrameWithOthers)
 				{
-					num2 = num;
+					frameOffset = sharedFrameOffset;
 				}
 				if (blend)
 				{
-					pawnAnimator.CrossFadeInFixedTime(currentStateNameHash, duration, 0, num2);
+					pawnAnimator.CrossFadeInFixedTime(currentStateNameHash, duration, 0, frameOffset);
 				}
 				else
 				{
-					pawnAnimator.Play(currentStateNameHash, 0, num2);
+					pawnAnimator.Play(currentStateNameHash, 0, frameOffset);
 				}
 			}
 		}
@@ -1236,28 +1236,28 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				forbiddenRLUDS = RLUDSFlag.None;
 			}
-			float num = 0f;
-			bool flag = false;
+			float variationValue = 0f;
+			bool isAllowed = false;
 			// Keeps rolling until the flag is allowed and not forbidden. It terminates only
 			// because the unit's variation source eventually produces such a value.
-			while (!flag)
+			while (!isAllowed)
 			{
-				num = PresentationUnit.AnimationVariation.GetValue(PawnAnimationVariationType.RLUDS);
-				RLUDSFlag rLUDSFlag = PawnHelper.IntToRLUDSFlag((int)num);
+				variationValue = PresentationUnit.AnimationVariation.GetValue(PawnAnimationVariationType.RLUDS);
+				RLUDSFlag rLUDSFlag = PawnHelper.IntToRLUDSFlag((int)variationValue);
 				if ((rLUDSFlag & RLUDS) == RLUDSFlag.None)
 				{
-					flag = false;
+					isAllowed = false;
 				}
 				else if ((forbiddenRLUDS & rLUDSFlag) == rLUDSFlag)
 				{
-					flag = false;
+					isAllowed = false;
 				}
 				else
 				{
-					flag = true;
+					isAllowed = true;
 				}
 			}
-			return num;
+			return variationValue;
 		}
 
 		public void ApplyAnimationSpeedMultiplier(float multiplier)
@@ -1342,19 +1342,19 @@ namespace Cyrotor.Mercury.Presentation
 				}
 				RecordAnimationEvent(AnimationEventType.TeleportAnimation, string.Format("{0} {1} sec", value, blendDuration));
 			}
-			float num = 0f;
+			float sharedRandomOffset = 0f;
 			if (randomOffset)
 			{
 				// One random offset is shared by synchronized sub pawns. The others each draw
 				// their own below.
-				num = PresentationUnit.GetAnimationRandomDelay();
+				sharedRandomOffset = PresentationUnit.GetAnimationRandomDelay();
 			}
 			for (int i = 0; i < subPawnCount; i++)
 			{
 				PresentationSubPawn presentationSubPawn = subPawns[i];
 				if ((presentationSubPawn.AnimationCapabilities & requiredCapability) == requiredCapability && (restart || presentationSubPawn.PawnAnimator.GetCurrentStateNameHash() != stateHash))
 				{
-					float normalizedTime = num;
+					float normalizedTime = sharedRandomOffset;
 					if (randomOffset && !presentationSubPawn.SynchronizeAnimationFrameWithOthers)
 					{
 						normalizedTime = PresentationUnit.GetAnimationRandomDelay();
@@ -1380,8 +1380,8 @@ namespace Cyrotor.Mercury.Presentation
 		public void FilterFighterSubPawns(ChoreographyCompatibilityFlag choreography)
 		{
 			FighterSubPawnsCount = 0;
-			int num = SubPawns.Length;
-			for (int i = 0; i < num; i++)
+			int slotCount = SubPawns.Length;
+			for (int i = 0; i < slotCount; i++)
 			{
 				PresentationSubPawn presentationSubPawn = SubPawns[i];
 				if (presentationSubPawn.IsFighter && (presentationSubPawn.ChoreographyCompatibility & choreography) == choreography)
@@ -1398,10 +1398,10 @@ namespace Cyrotor.Mercury.Presentation
 				FighterSubPawns = SubPawns;
 				FighterSubPawnsCount = FighterSubPawns.Length;
 			}
-			num = FighterSubPawns.Length;
+			slotCount = FighterSubPawns.Length;
 			// Trailing slots are nulled so that code walking the whole array skips them. The
 			// static DoesAny and DoesAll helpers ignore nulls.
-			for (int j = FighterSubPawnsCount; j < num; j++)
+			for (int j = FighterSubPawnsCount; j < slotCount; j++)
 			{
 				FighterSubPawns[j] = null;
 			}
@@ -1488,13 +1488,13 @@ namespace Cyrotor.Mercury.Presentation
 			// Only sub pawns whose masked capabilities equal requiredResult are reset. Passing
 			// (Death, None) resets those without a death animation, and (Death, Death) resets
 			// those with one.
-			for (int num = SubPawnCount - 1; num >= 0; num--)
+			for (int subPawnIndex = SubPawnCount - 1; subPawnIndex >= 0; subPawnIndex--)
 			{
-				if ((SubPawns[num].AnimationCapabilities & capability) != requiredResult)
+				if ((SubPawns[subPawnIndex].AnimationCapabilities & capability) != requiredResult)
 				{
 					continue;
 				}
-				PawnAnimator pawnAnimator = SubPawns[num].PawnAnimator;
+				PawnAnimator pawnAnimator = SubPawns[subPawnIndex].PawnAnimator;
 				SetAnimationBool(pawnAnimator, AnimationVariableNames.Moving, value: false);
 				SetAnimationBool(pawnAnimator, AnimationVariableNames.Turning, value: false);
 				SetAnimationBool(pawnAnimator, AnimationVariableNames.Clash, value: false);
@@ -1606,8 +1606,8 @@ namespace Cyrotor.Mercury.Presentation
 		public bool IsAnyAnimationFSMRunning(AbstractAnimationStateMachine fsmToIgnore = null, StringBuilder str = null)
 		{
 			bool result = false;
-			int num = animationFSMs.Length;
-			for (int i = 0; i < num; i++)
+			int fsmCount = animationFSMs.Length;
+			for (int i = 0; i < fsmCount; i++)
 			{
 				AbstractAnimationStateMachine abstractAnimationStateMachine = animationFSMs[i];
 				if (abstractAnimationStateMachine.IsRunning && !abstractAnimationStateMachine.DoesLoop && abstractAnimationStateMachine != fsmToIgnore)
@@ -1621,8 +1621,8 @@ namespace Cyrotor.Mercury.Presentation
 
 		public void StopAllAnimationFSM(AbstractAnimationStateMachine fsmToIgnore = null)
 		{
-			int num = animationFSMs.Length;
-			for (int i = 0; i < num; i++)
+			int fsmCount = animationFSMs.Length;
+			for (int i = 0; i < fsmCount; i++)
 			{
 				AbstractAnimationStateMachine abstractAnimationStateMachine = animationFSMs[i];
 				if (abstractAnimationStateMachine.IsRunning && !abstractAnimationStateMachine.DoesLoop && abstractAnimationStateMachine != fsmToIgnore)
@@ -1707,9 +1707,9 @@ namespace Cyrotor.Mercury.Presentation
 		{
 			if (animationFSMs != null)
 			{
-				for (int num = animationFSMs.Length - 1; num >= 0; num--)
+				for (int fsmIndex = animationFSMs.Length - 1; fsmIndex >= 0; fsmIndex--)
 				{
-					animationFSMs[num].Release();
+					animationFSMs[fsmIndex].Release();
 				}
 				animationFSMs = null;
 			}
@@ -1738,15 +1738,15 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				return false;
 			}
-			bool result = false;
-			bool result2 = false;
-			bool flag = false;
+			bool currentStateMatches = false;
+			bool nextStateMatches = false;
+			bool isInTransition = false;
 			AnimationInput animationInput = Presentation.PresentationAnimationController.AnimationSequencer.AnimationInputs.Container[animator.AnimationInputIndex];
-			ref AnimatorController reference = ref Presentation.PresentationAnimationController.AnimationSequencer.AllControllers[animationInput.AnimatorControllerIndex];
+			ref AnimatorController animatorController = ref Presentation.PresentationAnimationController.AnimationSequencer.AllControllers[animationInput.AnimatorControllerIndex];
 			if (type != TagMatchType.NextState)
 			{
-				ref AnimatorState reference2 = ref reference.AllStates[animationInput.CurrentStateIndex];
-				result = (((!idIsTag) ? ((int)reference2.StateNameHash) : reference2.TagHash) == id && (loopIndex == -1 || animationInput.CurrentStateLoopCount == loopIndex));
+				ref AnimatorState currentState = ref animatorController.AllStates[animationInput.CurrentStateIndex];
+				currentStateMatches = (((!idIsTag) ? ((int)currentState.StateNameHash) : currentState.TagHash) == id && (loopIndex == -1 || animationInput.CurrentStateLoopCount == loopIndex));
 			}
 			if (type != TagMatchType.CurrentState)
 			{
@@ -1754,32 +1754,32 @@ namespace Cyrotor.Mercury.Presentation
 				// "next state" test fails.
 				if (animationInput.DestinationStateIndex < 0)
 				{
-					result2 = false;
-					flag = false;
+					nextStateMatches = false;
+					isInTransition = false;
 				}
 				else
 				{
-					ref AnimatorState reference3 = ref reference.AllStates[animationInput.DestinationStateIndex];
-					result2 = ((!idIsTag) ? ((int)reference3.StateNameHash) : reference3.TagHash) == id;
-					flag = true;
+					ref AnimatorState nextState = ref animatorController.AllStates[animationInput.DestinationStateIndex];
+					nextStateMatches = ((!idIsTag) ? ((int)nextState.StateNameHash) : nextState.TagHash) == id;
+					isInTransition = true;
 				}
 			}
 			switch (type)
 			{
 			case TagMatchType.CurrentState:
-				return result;
+				return currentStateMatches;
 			case TagMatchType.CurrentAndNextState:
-				return result && result2;
+				return currentStateMatches && nextStateMatches;
 			case TagMatchType.CurrentStateNoBlend:
-				return result && !flag;
+				return currentStateMatches && !isInTransition;
 			case TagMatchType.NextState:
-				return result2;
+				return nextStateMatches;
 			case TagMatchType.CurrentStateOnly:
-				return result && !result2;
+				return currentStateMatches && !nextStateMatches;
 			case TagMatchType.NextStateOnly:
-				return !result && result2;
+				return !currentStateMatches && nextStateMatches;
 			case TagMatchType.CurrentOrNextState:
-				return result || result2;
+				return currentStateMatches || nextStateMatches;
 			default:
 				return false;
 			}
@@ -1791,9 +1791,9 @@ namespace Cyrotor.Mercury.Presentation
 		/// </summary>
 		public static bool DoesAnySubPawnHaveStateID(PresentationSubPawn[] subPawns, int id, TagMatchType type = TagMatchType.CurrentState, PawnAnimationCapability animationCapability = PawnAnimationCapability.None, bool idIsTag = true, int loopIndex = -1)
 		{
-			for (int num = subPawns.Length - 1; num >= 0; num--)
+			for (int subPawnIndex = subPawns.Length - 1; subPawnIndex >= 0; subPawnIndex--)
 			{
-				PresentationSubPawn presentationSubPawn = subPawns[num];
+				PresentationSubPawn presentationSubPawn = subPawns[subPawnIndex];
 				if (!(presentationSubPawn == null) && (presentationSubPawn.AnimationCapabilities & animationCapability) == animationCapability && DoesAnimatorHaveStateID(presentationSubPawn.PawnAnimator, id, type, idIsTag, loopIndex))
 				{
 					return true;
@@ -1807,9 +1807,9 @@ namespace Cyrotor.Mercury.Presentation
 		/// </summary>
 		public static bool DoesAllSubPawnHaveStateID(PresentationSubPawn[] subPawns, int id, TagMatchType type = TagMatchType.CurrentState, PawnAnimationCapability animationCapability = PawnAnimationCapability.None, bool idIsTag = true)
 		{
-			for (int num = subPawns.Length - 1; num >= 0; num--)
+			for (int subPawnIndex = subPawns.Length - 1; subPawnIndex >= 0; subPawnIndex--)
 			{
-				PresentationSubPawn presentationSubPawn = subPawns[num];
+				PresentationSubPawn presentationSubPawn = subPawns[subPawnIndex];
 				if (!(presentationSubPawn == null) && (presentationSubPawn.AnimationCapabilities & animationCapability) == animationCapability && !DoesAnimatorHaveStateID(presentationSubPawn.PawnAnimator, id, type, idIsTag))
 				{
 					return false;
@@ -1824,44 +1824,44 @@ namespace Cyrotor.Mercury.Presentation
 		/// </summary>
 		public bool SetAnimationBool(int variableID, bool value, PresentationSubPawn[] subPawns, int subPawnsCount, PawnAnimationCapability requiredCapability = PawnAnimationCapability.None)
 		{
-			bool flag = true;
+			bool allSucceeded = true;
 			for (int i = 0; i < subPawnsCount; i++)
 			{
 				PresentationSubPawn presentationSubPawn = subPawns[i];
 				if ((presentationSubPawn.AnimationCapabilities & requiredCapability) == requiredCapability)
 				{
-					flag &= SetAnimationBool(presentationSubPawn.PawnAnimator, variableID, value);
+					allSucceeded &= SetAnimationBool(presentationSubPawn.PawnAnimator, variableID, value);
 				}
 			}
-			return flag;
+			return allSucceeded;
 		}
 
 		public bool SetAnimationFloat(int variableID, float value, PresentationSubPawn[] subPawns, int subPawnsCount, PawnAnimationCapability requiredCapability = PawnAnimationCapability.None)
 		{
-			bool flag = true;
+			bool allSucceeded = true;
 			for (int i = 0; i < subPawnsCount; i++)
 			{
 				PresentationSubPawn presentationSubPawn = subPawns[i];
 				if ((presentationSubPawn.AnimationCapabilities & requiredCapability) == requiredCapability)
 				{
-					flag &= SetAnimationFloat(presentationSubPawn.PawnAnimator, variableID, value);
+					allSucceeded &= SetAnimationFloat(presentationSubPawn.PawnAnimator, variableID, value);
 				}
 			}
-			return flag;
+			return allSucceeded;
 		}
 
 		public bool SetAnimationInt(int variableID, int value, PresentationSubPawn[] subPawns, int subPawnsCount, PawnAnimationCapability requiredCapability = PawnAnimationCapability.None)
 		{
-			bool flag = true;
+			bool allSucceeded = true;
 			for (int i = 0; i < subPawnsCount; i++)
 			{
 				PresentationSubPawn presentationSubPawn = subPawns[i];
 				if ((presentationSubPawn.AnimationCapabilities & requiredCapability) == requiredCapability)
 				{
-					flag &= SetAnimationInt(presentationSubPawn.PawnAnimator, variableID, value);
+					allSucceeded &= SetAnimationInt(presentationSubPawn.PawnAnimator, variableID, value);
 				}
 			}
-			return flag;
+			return allSucceeded;
 		}
 
 		public void SetAnimationTrigger(int variableID, PresentationSubPawn[] subPawns, int subPawnsCount, PawnAnimationCapability requiredCapability = PawnAnimationCapability.None)
@@ -1963,20 +1963,20 @@ namespace Cyrotor.Mercury.Presentation
 			}
 			if (addForwardPoint)
 			{
-				Vector3 item = position + Transform.forward * Presentation.PresentationChoreographyController.PathPawnForwardCoefficient;
-				curve.Insert(1, item);
+				Vector3 forwardPoint = position + Transform.forward * Presentation.PresentationChoreographyController.PathPawnForwardCoefficient;
+				curve.Insert(1, forwardPoint);
 			}
 			Presentation.PresentationChoreographyController.SmoothCurve(curve, curveSmoothness);
 		}
 
 		public bool IsAnyAnimatorBool(int variableId)
 		{
-			bool flag = false;
-			for (int i = 0; i < SubPawnCount && !flag; i++)
+			bool isAnyTrue = false;
+			for (int i = 0; i < SubPawnCount && !isAnyTrue; i++)
 			{
-				flag |= SubPawns[i].PawnAnimator.GetBool(variableId);
+				isAnyTrue |= SubPawns[i].PawnAnimator.GetBool(variableId);
 			}
-			return flag;
+			return isAnyTrue;
 		}
 
 		/// <summary>
@@ -1989,23 +1989,23 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				return Time.deltaTime;
 			}
-			float num = PresentationUnit.PresentationEntityHolder.GetTimescale();
-			float num2 = Time.deltaTime * num;
-			if (num != 0f && MainSubPawn != null && ((UnityEngine.Behaviour)MainSubPawn).enabled)
+			float timescale = PresentationUnit.PresentationEntityHolder.GetTimescale();
+			float animationDeltaTime = Time.deltaTime * timescale;
+			if (timescale != 0f && MainSubPawn != null && ((UnityEngine.Behaviour)MainSubPawn).enabled)
 			{
-				num2 *= MainSubPawn.PawnAnimator.Speed / num;
+				animationDeltaTime *= MainSubPawn.PawnAnimator.Speed / timescale;
 			}
-			return num2;
+			return animationDeltaTime;
 		}
 
 		public bool DoesAnyAnimatorHaveTag(int tagID, TagMatchType type = TagMatchType.CurrentState, bool idIsTag = true, bool timeOut = false, float time = 0f)
 		{
-			bool flag = false;
-			for (int i = 0; i < SubPawnCount && !flag; i++)
+			bool hasTag = false;
+			for (int i = 0; i < SubPawnCount && !hasTag; i++)
 			{
-				flag |= DoesAnimatorHaveStateID(SubPawns[i].PawnAnimator, tagID, type);
+				hasTag |= DoesAnimatorHaveStateID(SubPawns[i].PawnAnimator, tagID, type);
 			}
-			return flag;
+			return hasTag;
 		}
 
 		/// <summary>
@@ -2142,42 +2142,42 @@ namespace Cyrotor.Mercury.Presentation
 		private void UpdateWaitForAnimationCompletion()
 		{
 			int count = waitForAnimationCompletions.Count;
-			for (int num = 0; num < count; num++)
+			for (int waitIndex = 0; waitIndex < count; waitIndex++)
 			{
-				WaitForAnimationCompletion value = waitForAnimationCompletions[num];
+				WaitForAnimationCompletion value = waitForAnimationCompletions[waitIndex];
 				int initialLoopCount = value.InitialLoopCount;
 				int initialHash = value.InitialHash;
-				bool flag = false;
+				bool isCompleted = false;
 				if (value.SubPawn == null)
 				{
 					continue;
 				}
-				float num2 = value.SubPawn.PawnAnimator.GetCurrentStateNormalizeTime();
-				int num3 = (int)num2;
+				float stateProgress = value.SubPawn.PawnAnimator.GetCurrentStateNormalizeTime();
+				int loopCount = (int)stateProgress;
 				if (value.SubPawn.PawnAnimator.GetCurrentStateNameHash() != initialHash)
 				{
-					flag = true;
+					isCompleted = true;
 				}
-				else if ((int)value.PreviousProgress < num3 && value.PreviousProgress > 0f)
+				else if ((int)value.PreviousProgress < loopCount && value.PreviousProgress > 0f)
 				{
-					flag = true;
+					isCompleted = true;
 				}
 				if (value.CurrentLoopOnly)
 				{
 					// Keeps only the fraction, so a target of 1 can only be met by a loop wrap
 					// rather than by the fraction.
-					num2 -= (int)num2;
+					stateProgress -= (int)stateProgress;
 				}
-				if (num2 >= value.TargetProgress || num3 != initialLoopCount)
+				if (stateProgress >= value.TargetProgress || loopCount != initialLoopCount)
 				{
-					flag = true;
+					isCompleted = true;
 				}
-				if (flag)
+				if (isCompleted)
 				{
 					// The entry is removed before the callback, so a callback may add new waits.
 					// New waits are appended past count and are checked on the next call.
-					waitForAnimationCompletions.RemoveAt(num);
-					num--;
+					waitForAnimationCompletions.RemoveAt(waitIndex);
+					waitIndex--;
 					count--;
 					value.UponCompletion?.Invoke(this);
 				}
@@ -2185,8 +2185,8 @@ namespace Cyrotor.Mercury.Presentation
 				{
 					// The stored value is loop count plus fraction, so the next call can detect a
 					// wrap even if the state restarted.
-					value.PreviousProgress = (float)num3 + num2;
-					waitForAnimationCompletions[num] = value;
+					value.PreviousProgress = (float)loopCount + stateProgress;
+					waitForAnimationCompletions[waitIndex] = value;
 				}
 			}
 		}
@@ -2205,12 +2205,12 @@ namespace Cyrotor.Mercury.Presentation
 				{
 					continue;
 				}
-				bool flag = DoesAnimatorHaveStateID(presentationSubPawn.PawnAnimator, waitInfo.ID, waitInfo.MatchType, idIsTag: true, waitInfo.LoopIndex);
-				if (allSubPawns && !flag)
+				bool isOnState = DoesAnimatorHaveStateID(presentationSubPawn.PawnAnimator, waitInfo.ID, waitInfo.MatchType, idIsTag: true, waitInfo.LoopIndex);
+				if (allSubPawns && !isOnState)
 				{
 					return false;
 				}
-				if (!allSubPawns && flag)
+				if (!allSubPawns && isOnState)
 				{
 					return true;
 				}
@@ -2232,14 +2232,14 @@ namespace Cyrotor.Mercury.Presentation
 			FaceEnemyBehaviourFlag faceEnemyBehaviourFlag = doFaceEnemy_Behaviour;
 			bool useDummyAngle = doFaceEnemy_UseDummyAngle;
 			float epsilon = doFaceEnemy_Epsilon;
-			bool flag = (faceEnemyBehaviourFlag & FaceEnemyBehaviourFlag.IsGettingMeleeAttacked) == FaceEnemyBehaviourFlag.IsGettingMeleeAttacked;
+			bool isGettingMeleeAttacked = (faceEnemyBehaviourFlag & FaceEnemyBehaviourFlag.IsGettingMeleeAttacked) == FaceEnemyBehaviourFlag.IsGettingMeleeAttacked;
 			// Large or non-hero pawns skip rotating in place unless they are being melee attacked
 			// or teleporting.
-			bool flag2 = AvoidUnitFacingStaticRotation && !flag && formationMoveBehaviour != FormationMoveBehaviour.Teleport;
+			bool skipStaticRotation = AvoidUnitFacingStaticRotation && !isGettingMeleeAttacked && formationMoveBehaviour != FormationMoveBehaviour.Teleport;
 			// The request is consumed before any action, so it cannot run twice.
 			doStartFaceEnemy = false;
 			isFacingEnemy = true;
-			int num = ((faceEnemyBehaviourFlag & FaceEnemyBehaviourFlag.UseRealWorldAngle) != FaceEnemyBehaviourFlag.UseRealWorldAngle) ? PresentationUnit.WorldPosition.GetHexagonAngleToPosition(worldPosition) : Presentation.PresentationWorldController.GetWorldAngleBetweenPositions(PresentationUnit.WorldPosition, worldPosition);
+			int faceAngle = ((faceEnemyBehaviourFlag & FaceEnemyBehaviourFlag.UseRealWorldAngle) != FaceEnemyBehaviourFlag.UseRealWorldAngle) ? PresentationUnit.WorldPosition.GetHexagonAngleToPosition(worldPosition) : Presentation.PresentationWorldController.GetWorldAngleBetweenPositions(PresentationUnit.WorldPosition, worldPosition);
 			if (presentationUnit == null && worldPosition == WorldPosition.Invalid)
 			{
 				OnDoFaceEnemyCompleted(this);
@@ -2253,28 +2253,28 @@ namespace Cyrotor.Mercury.Presentation
 			}
 			if (formationMoveBehaviour == FormationMoveBehaviour.MoveToDummyFormation || formationMoveBehaviour == FormationMoveBehaviour.MoveToDummy)
 			{
-				int lookAtAngle = (useDummyAngle ? int.MaxValue : num);
+				int lookAtAngle = (useDummyAngle ? int.MaxValue : faceAngle);
 				MoveTowardDummy movement = new MoveTowardDummy(delayAnimation: false, lookAtAngle, null, UnitMovementType.March, updateMetaStateAfter: false, useDummyAngle, epsilon);
 				DoMoveTowardDummy(ref movement, OnDoFaceEnemyCompleted);
 			}
-			else if ((faceEnemyBehaviourFlag & FaceEnemyBehaviourFlag.Rotate) == FaceEnemyBehaviourFlag.Rotate && !flag2)
+			else if ((faceEnemyBehaviourFlag & FaceEnemyBehaviourFlag.Rotate) == FaceEnemyBehaviourFlag.Rotate && !skipStaticRotation)
 			{
 				if (doFaceEnemy_UseDummyAngle)
 				{
-					num += GetDummyAngleFormationOffset();
+					faceAngle += GetDummyAngleFormationOffset();
 				}
-				float num2 = Mathf.DeltaAngle(Transform.eulerAngles.y, num);
-				bool flag3 = true;
+				float angleError = Mathf.DeltaAngle(Transform.eulerAngles.y, faceAngle);
+				bool isAlreadyFacing = true;
 				// Rotates only when the error exceeds the larger of the global look-at tolerance
 				// and the unit's dummy offset. Smaller errors complete without turning.
-				if (Mathf.Abs(num2) > Mathf.Max(Presentation.PresentationChoreographyController.LookAtPawnDeltaAngle, CoordinationUnitValues.DummyOffsetAngle.y))
+				if (Mathf.Abs(angleError) > Mathf.Max(Presentation.PresentationChoreographyController.LookAtPawnDeltaAngle, CoordinationUnitValues.DummyOffsetAngle.y))
 				{
 					// Delay is off when the pawn is being melee attacked, so it turns at once.
-					Rotate rotate = new Rotate(num, useDummyAngle, !flag, fastRotation: false, epsilon);
+					Rotate rotate = new Rotate(faceAngle, useDummyAngle, !isGettingMeleeAttacked, fastRotation: false, epsilon);
 					DoRotate(ref rotate, OnDoFaceEnemyCompleted);
-					flag3 = false;
+					isAlreadyFacing = false;
 				}
-				if (flag3)
+				if (isAlreadyFacing)
 				{
 					OnDoFaceEnemyCompleted(this);
 				}
@@ -2335,18 +2335,18 @@ namespace Cyrotor.Mercury.Presentation
 				return;
 			}
 			PresentationBattleUnit presentationBattleUnit = doProtectWhenEnemyIsNear_TargetBattleUnit;
-			float num = doProtectWhenEnemyIsNear_TargetPathLength;
+			float targetPathLength = doProtectWhenEnemyIsNear_TargetPathLength;
 			// The wait is abandoned when the target is dead, the target unit has no choreography
 			// role, or this pawn cannot protect front.
-			bool flag = presentationPawn.IsDead || presentationBattleUnit.ChoreographyRole == ChoreographyRoleType.None || !CanUseProtectFrontAnimation();
+			bool isWaitOver = presentationPawn.IsDead || presentationBattleUnit.ChoreographyRole == ChoreographyRoleType.None || !CanUseProtectFrontAnimation();
 			// Protects once the target's remaining distance is within the charge distance. For
 			// example, a 20 unit path at 75% leaves 5.
-			if (!flag && num * (1f - presentationPawn.TotalPathProgressionPercent) <= Presentation.PresentationChoreographyController.DistanceProtectCharge && !ProtectFSM.IsRunning)
+			if (!isWaitOver && targetPathLength * (1f - presentationPawn.TotalPathProgressionPercent) <= Presentation.PresentationChoreographyController.DistanceProtectCharge && !ProtectFSM.IsRunning)
 			{
 				SetProtectAnimation(ProtectAnimationType.Front);
-				flag = true;
+				isWaitOver = true;
 			}
-			if (flag)
+			if (isWaitOver)
 			{
 				// The callback fires in both cases, whether protection started or the wait was
 				// abandoned. All stored fields are then cleared.
@@ -2511,11 +2511,11 @@ namespace Cyrotor.Mercury.Presentation
 		/// </summary>
 		public void SetDummy(PresentationUnitFormationDummy dummy, bool updateAnimState = true)
 		{
-			PresentationUnitFormationDummy dummy2 = Dummy;
+			PresentationUnitFormationDummy previousDummy = Dummy;
 			Dummy = dummy;
-			if (dummy2 != null && PresentationUnit.PawnsGrid[dummy2.RowIndex][dummy2.ColumnIndex] == this)
+			if (previousDummy != null && PresentationUnit.PawnsGrid[previousDummy.RowIndex][previousDummy.ColumnIndex] == this)
 			{
-				PresentationUnit.PawnsGrid[dummy2.RowIndex][dummy2.ColumnIndex] = null;
+				PresentationUnit.PawnsGrid[previousDummy.RowIndex][previousDummy.ColumnIndex] = null;
 			}
 			if (dummy != null && RecordPawnAnimationTimeline)
 			{
@@ -2534,7 +2534,7 @@ namespace Cyrotor.Mercury.Presentation
 		public void OnDummyCoordinatesChanged(bool updateAnimState, PawnActionComplete uponCompletion = null)
 		{
 			PresentationUnit.PawnsGrid[Dummy.RowIndex][Dummy.ColumnIndex] = this;
-			int num = 1;
+			int invokesCallbackHere = 1;
 			if (FormationBehaviour != null)
 			{
 				if (Dummy != null)
@@ -2542,7 +2542,7 @@ namespace Cyrotor.Mercury.Presentation
 					FormationAnimationInfo = PresentationUnit.GetFormationAnimationInfoFor(Dummy.RowIndex, Dummy.ColumnIndex);
 					if (updateAnimState)
 					{
-						num = 0;
+						invokesCallbackHere = 0;
 						UpdateAnimationMetaState(delay: false, uponCompletion);
 					}
 				}
@@ -2551,7 +2551,7 @@ namespace Cyrotor.Mercury.Presentation
 					FormationAnimationInfo = FormationAnimationInfo.Empty;
 				}
 			}
-			if (num != 0 && uponCompletion != null)
+			if (invokesCallbackHere != 0 && uponCompletion != null)
 			{
 				uponCompletion(this);
 			}
@@ -2590,23 +2590,23 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				return true;
 			}
-			int num;
-			List<PresentationPawn> list;
+			int aliveCount;
+			List<PresentationPawn> availablePawns;
 			if (ChoreographyRole == ChoreographyRoleType.Attacker)
 			{
-				num = fightData.AttackersAliveCount;
-				list = fightData.AttackerAvailablePawns;
+				aliveCount = fightData.AttackersAliveCount;
+				availablePawns = fightData.AttackerAvailablePawns;
 			}
 			else
 			{
-				num = fightData.DefendersAliveCount;
-				list = fightData.DefenderAvailablePawns;
+				aliveCount = fightData.DefendersAliveCount;
+				availablePawns = fightData.DefenderAvailablePawns;
 			}
-			if (!list.Contains(this))
+			if (!availablePawns.Contains(this))
 			{
 				return false;
 			}
-			return num > fightData.AttackersToKillRemaining + fightData.DefendersToKillRemaining;
+			return aliveCount > fightData.AttackersToKillRemaining + fightData.DefendersToKillRemaining;
 		}
 
 		/// <summary>
@@ -2645,20 +2645,20 @@ namespace Cyrotor.Mercury.Presentation
 		/// </summary>
 		private AnimationSubState GetAnimationSubStateDefault(bool hasEnemy)
 		{
-			bool flag = false;
+			bool shouldFight = false;
 			if (PresentationUnit.PresentationEntityHolder.IsRangedUnit() && AnimationMetaState != AnimationMetaState.Clashing)
 			{
-				flag = true;
+				shouldFight = true;
 			}
 			else if (FormationRow == 0 && hasEnemy && AnimationMetaState != AnimationMetaState.Peace)
 			{
-				flag = true;
+				shouldFight = true;
 			}
 			else if (CurrentFightSequence != FightType.None)
 			{
-				flag = true;
+				shouldFight = true;
 			}
-			if (!flag)
+			if (!shouldFight)
 			{
 				return AnimationSubState.NoFighting;
 			}
@@ -2713,21 +2713,21 @@ namespace Cyrotor.Mercury.Presentation
 			moveTowardDummyInfo = moveTowardDummy;
 			IsCharging = false;
 			Vector3 position = Transform.position;
-			Vector3 position2 = Dummy.Transform.position;
+			Vector3 dummyPosition = Dummy.Transform.position;
 			// The target position is unified with the pawn's for map wrap-around before the path
 			// is built, so the pawn does not walk the long way round the map.
-			Presentation.PresentationWorldController.UnifyPositionCyclicity(position, ref position2);
+			Presentation.PresentationWorldController.UnifyPositionCyclicity(position, ref dummyPosition);
 			workingSmoothPoints.Clear();
 			workingSmoothPoints.Add(position);
-			workingSmoothPoints.Add(position2);
+			workingSmoothPoints.Add(dummyPosition);
 			Presentation.PresentationWorldController.UnifyPositionsCyclicity(position, workingSmoothPoints);
-			int num = moveTowardDummy.LookAtAngle;
+			int lookAtAngle = moveTowardDummy.LookAtAngle;
 			// int.MaxValue means "end facing the dummy's yaw".
-			if (num == int.MaxValue)
+			if (lookAtAngle == int.MaxValue)
 			{
-				num = (int)Dummy.Transform.eulerAngles.y;
+				lookAtAngle = (int)Dummy.Transform.eulerAngles.y;
 			}
-			MoveAlongPoints movement = new MoveAlongPoints(workingSmoothPoints, moveTowardDummy.MovementType, moveTowardDummy.DelayAnimation, additionalDelayPerRow: false, forceMovement: false, moveTowardDummy.UseDummyAngle, moveTowardDummy.LookAtTarget, num)
+			MoveAlongPoints movement = new MoveAlongPoints(workingSmoothPoints, moveTowardDummy.MovementType, moveTowardDummy.DelayAnimation, additionalDelayPerRow: false, forceMovement: false, moveTowardDummy.UseDummyAngle, moveTowardDummy.LookAtTarget, lookAtAngle)
 			{
 				MinDistanceMovementMultiplier = CoordinationUnitValues.MinDistanceReformationMultiplier,
 				Epsilon = moveTowardDummy.Epsilon
@@ -2742,13 +2742,13 @@ namespace Cyrotor.Mercury.Presentation
 			// 0.5 plus minimum 1.5 with multiplier 1 gives 2.
 			if (movement.MinDistanceMovementMultiplier != 0f)
 			{
-				float num = 0f;
-				for (int num2 = movement.SmoothPoints.Count - 1; num2 > 0; num2--)
+				float pathLength = 0f;
+				for (int pointIndex = movement.SmoothPoints.Count - 1; pointIndex > 0; pointIndex--)
 				{
-					num += (movement.SmoothPoints[num2 - 1] - movement.SmoothPoints[num2]).magnitude;
+					pathLength += (movement.SmoothPoints[pointIndex - 1] - movement.SmoothPoints[pointIndex]).magnitude;
 				}
 				float minimumDistanceForMovement = GetMinimumDistanceForMovement(isCharge: false);
-				if (num < minimumDistanceForMovement * movement.MinDistanceMovementMultiplier)
+				if (pathLength < minimumDistanceForMovement * movement.MinDistanceMovementMultiplier)
 				{
 					DoRotateInsteadOfMovement(ref movement, uponCompletion);
 					return;
@@ -2835,14 +2835,14 @@ namespace Cyrotor.Mercury.Presentation
 
 		public float GetPathLength()
 		{
-			float num = 0f;
+			float pathLength = 0f;
 			for (int i = 1; i < MovementFSM.SmoothPoints.Count; i++)
 			{
-				Vector3 vector = MovementFSM.SmoothPoints[i - 1];
-				Vector3 vector2 = MovementFSM.SmoothPoints[i];
-				num += (vector2 - vector).magnitude;
+				Vector3 previousPoint = MovementFSM.SmoothPoints[i - 1];
+				Vector3 point = MovementFSM.SmoothPoints[i];
+				pathLength += (point - previousPoint).magnitude;
 			}
-			return num;
+			return pathLength;
 		}
 
 		public float GetMovementDistanceRemaining()
@@ -2875,16 +2875,16 @@ namespace Cyrotor.Mercury.Presentation
 		/// </summary>
 		public float GetMinimumDistanceForMovement(bool isCharge)
 		{
-			float num = HalfRadius;
+			float minimumDistance = HalfRadius;
 			if (isCharge)
 			{
-				num += Presentation.PresentationChoreographyController.MinDistanceForCharge;
+				minimumDistance += Presentation.PresentationChoreographyController.MinDistanceForCharge;
 			}
 			else
 			{
-				num += Presentation.PresentationChoreographyController.MinDistanceForMovement;
+				minimumDistance += Presentation.PresentationChoreographyController.MinDistanceForMovement;
 			}
-			return num;
+			return minimumDistance;
 		}
 
 		public void SetMovementLockStatus(MovementLockType movementLockStatus)
@@ -2903,12 +2903,12 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				return;
 			}
-			ref MoveAlongTiles reference = ref moveAlongTilesWaiting;
+			ref MoveAlongTiles waitingMovement = ref moveAlongTilesWaiting;
 			IsMovingAlongTiles = true;
 			IsCharging = PresentationUnit.IsCharging;
-			int num = ComputeFinalMovementAngle(reference.FinalFormationAngle, reference.PresentationUnitMovementData, PresentationUnit.IsMoveAndAttack);
-			ComputeSmoothPoints(reference.PresentationUnitMovementData, num, addForwardPoint: false, reference.StartingIndex);
-			MoveAlongPoints movement = new MoveAlongPoints(workingSmoothPoints, reference.MovementType, useDelay: false, reference.AdditionalDelayPerRow, forceMovement: true, useDummyAngle: false, null, num);
+			int finalAngle = ComputeFinalMovementAngle(waitingMovement.FinalFormationAngle, waitingMovement.PresentationUnitMovementData, PresentationUnit.IsMoveAndAttack);
+			ComputeSmoothPoints(waitingMovement.PresentationUnitMovementData, finalAngle, addForwardPoint: false, waitingMovement.StartingIndex);
+			MoveAlongPoints movement = new MoveAlongPoints(workingSmoothPoints, waitingMovement.MovementType, useDelay: false, waitingMovement.AdditionalDelayPerRow, forceMovement: true, useDummyAngle: false, null, finalAngle);
 			DoMoveAlongPoints(ref movement, OnMovementCompleted);
 			// Cleared after starting, so OnUpdate does not start the same order again.
 			moveAlongTilesWaiting.Clear();
@@ -2916,19 +2916,19 @@ namespace Cyrotor.Mercury.Presentation
 
 		private int ComputeFinalMovementAngle(int finalFormationAngle, PresentationUnitMovementData[] movementDatas, bool isAttackMovement)
 		{
-			int num = finalFormationAngle;
-			if (num == int.MaxValue)
+			int finalAngle = finalFormationAngle;
+			if (finalAngle == int.MaxValue)
 			{
 				// With no forced angle, the pawn ends facing the last segment's end angle.
-				num = movementDatas[movementDatas.Length - 1].AngleEnd;
+				finalAngle = movementDatas[movementDatas.Length - 1].AngleEnd;
 			}
 			// Attack moves keep the raw angle. Other moves add the pawn's offset inside the
 			// formation.
 			if (!isAttackMovement)
 			{
-				num += GetDummyAngleFormationOffset();
+				finalAngle += GetDummyAngleFormationOffset();
 			}
-			return num;
+			return finalAngle;
 		}
 
 		/// <summary>
@@ -3037,11 +3037,11 @@ namespace Cyrotor.Mercury.Presentation
 			workingSmoothPoints.Add(position);
 			if (addForwardPoint)
 			{
-				Vector3 item = position + Transform.forward * Presentation.PresentationChoreographyController.PathPawnForwardCoefficient;
-				workingSmoothPoints.Add(item);
+				Vector3 forwardPoint = position + Transform.forward * Presentation.PresentationChoreographyController.PathPawnForwardCoefficient;
+				workingSmoothPoints.Add(forwardPoint);
 			}
-			int num = unitPresentationUnitMovementData.Length;
-			for (int i = startingIndex; i < num; i++)
+			int movementDataCount = unitPresentationUnitMovementData.Length;
+			for (int i = startingIndex; i < movementDataCount; i++)
 			{
 				Vector3 pointEnd = unitPresentationUnitMovementData[i].PointEnd;
 				// Each tile end point is converted to this pawn's place in the formation at that
@@ -3053,9 +3053,9 @@ namespace Cyrotor.Mercury.Presentation
 			// heading, so the pawn approaches face-on. 0° points to +z and 90° to +x.
 			if (finalFormationAngle != int.MaxValue && PresentationUnit.ShouldFaceEnemyAfterMovement())
 			{
-				Vector3 vector = new Vector3(Mathf.Sin((float)finalFormationAngle * Mathf.Deg2Rad), 0f, Mathf.Cos((float)finalFormationAngle * Mathf.Deg2Rad));
-				Vector3 item2 = workingSmoothPoints[workingSmoothPoints.Count - 1] - vector * Presentation.PresentationChoreographyController.FaceOffPushBackDistance;
-				workingSmoothPoints.Insert(workingSmoothPoints.Count - 1, item2);
+				Vector3 finalHeading = new Vector3(Mathf.Sin((float)finalFormationAngle * Mathf.Deg2Rad), 0f, Mathf.Cos((float)finalFormationAngle * Mathf.Deg2Rad));
+				Vector3 pushBackPoint = workingSmoothPoints[workingSmoothPoints.Count - 1] - finalHeading * Presentation.PresentationChoreographyController.FaceOffPushBackDistance;
+				workingSmoothPoints.Insert(workingSmoothPoints.Count - 1, pushBackPoint);
 			}
 			// Wrap-around is unified before smoothing, so the smoothing never spans the map seam.
 			Presentation.PresentationWorldController.UnifyPositionsCyclicity(position, workingSmoothPoints);
@@ -3068,24 +3068,24 @@ namespace Cyrotor.Mercury.Presentation
 		/// </summary>
 		public float GetProjectileSpeed()
 		{
-			float num;
+			float speed;
 			if (projectileSpeed > 0f)
 			{
-				num = projectileSpeed;
+				speed = projectileSpeed;
 			}
 			else if (PresentationProjectileManager.Instance != null && PresentationProjectileManager.Instance.DefaultProjectile != null)
 			{
-				num = PresentationProjectileManager.Instance.DefaultProjectile.Speed;
+				speed = PresentationProjectileManager.Instance.DefaultProjectile.Speed;
 			}
 			else
 			{
-				num = 15f;
+				speed = 15f;
 			}
 			if (PresentationUnit.IsInBattle)
 			{
-				num *= PresentationUnit.PresentationEntityHolder.GetTimescale();
+				speed *= PresentationUnit.PresentationEntityHolder.GetTimescale();
 			}
-			return num;
+			return speed;
 		}
 
 		FireProjectileInfo IAlterationFireProjectileInfoProvider.GetFireProjectileInfo(ProjectileAsset projectile, AlterationController alterationController, ref Vector3 startPosition, ref Vector3 startDirection)
@@ -3113,8 +3113,8 @@ namespace Cyrotor.Mercury.Presentation
 			bool isMiss = value.Miss;
 			float projectileSpread = value.ProjectileSpread;
 			PresentationPawn[] targets = value.Targets;
-			float num = GetProjectileSpeed();
-			Vector3 vector3;
+			float flightSpeed = GetProjectileSpeed();
+			Vector3 impactPosition;
 			WorldPosition worldPosition = WorldPosition.Invalid;
 			float impactHeight = float.MinValue;
 			float time = 0f;
@@ -3125,15 +3125,15 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				presentationPawn = targets[0];
 				Vector3 hitPointLocal = projectile.HitPoint(isMiss, projectileSpread, ref presentationPawn.ProjectileLocalBounds);
-				vector3 = presentationPawn.MainSubPawn.Transform.TransformPoint(hitPointLocal);
+				impactPosition = presentationPawn.MainSubPawn.Transform.TransformPoint(hitPointLocal);
 				worldPosition = presentationPawn.PresentationUnit.WorldPosition;
 				impactHeight = presentationPawn.Transform.position.y;
 				if (presentationPawn.IsMoving())
 				{
-					Vector3 vector2 = PawnHelper.ComputeProjectileInterceptionPoint(presentationPawn, vector3, startPosition, ref num, out time, 0.1f);
+					Vector3 interceptionPoint = PawnHelper.ComputeProjectileInterceptionPoint(presentationPawn, impactPosition, startPosition, ref flightSpeed, out time, 0.1f);
 					// Only x and z come from the interception, so the impact keeps the target's
 					// hit height.
-					vector3 = new Vector3(vector2.x, vector3.y, vector2.z);
+					impactPosition = new Vector3(interceptionPoint.x, impactPosition.y, interceptionPoint.z);
 				}
 			}
 			else
@@ -3150,15 +3150,15 @@ namespace Cyrotor.Mercury.Presentation
 				}
 				else if (PresentationUnit.PresentationEntityHolder is PresentationBattleUnit presentationBattleUnit && presentationBattleUnit.FightData != null)
 				{
-					PresentationBattleUnit presentationBattleUnit2 = ((presentationBattleUnit.FightData.AttackerBattleUnit == presentationBattleUnit) ? presentationBattleUnit.FightData.DefenderBattleUnit : presentationBattleUnit.FightData.AttackerBattleUnit);
-					if (presentationBattleUnit2 != null)
+					PresentationBattleUnit opposingBattleUnit = ((presentationBattleUnit.FightData.AttackerBattleUnit == presentationBattleUnit) ? presentationBattleUnit.FightData.DefenderBattleUnit : presentationBattleUnit.FightData.AttackerBattleUnit);
+					if (opposingBattleUnit != null)
 					{
-						worldPosition = presentationBattleUnit2.WorldPosition;
+						worldPosition = opposingBattleUnit.WorldPosition;
 					}
 				}
 				if (worldPosition.IsWorldPositionValid())
 				{
-					vector3 = projectile.HitPoint(projectileSpread) + worldPosition.ToVector3(true);
+					impactPosition = projectile.HitPoint(projectileSpread) + worldPosition.ToVector3(true);
 				}
 				else
 				{
@@ -3166,45 +3166,45 @@ namespace Cyrotor.Mercury.Presentation
 					return FireProjectileInfo.Zero;
 				}
 			}
-			Presentation.PresentationWorldController.UnifyPositionCyclicity(startPosition, ref vector3);
+			Presentation.PresentationWorldController.UnifyPositionCyclicity(startPosition, ref impactPosition);
 			OffsetCoords hexagonOffsetCoords = worldPosition.ToHexagonOffsetCoords().GetCycled(Presentation.WorldMapProvider.MapWidth, Presentation.WorldMapProvider.MapHeight);
 			// Water impacts are raised to the tile height plus 0.4, or the impact height. Sea
 			// tiles are also raised to at least 2.8, so projectiles splash at the surface.
 			if (Presentation.PresentationWorldController.IsPositionInWater(worldPosition))
 			{
-				float num2 = Mathf.Max(Presentation.PresentationWorldController.GetWorldPositionInUnityWorld(worldPosition, true).y + ProjectileTileToWaterHeight, impactHeight);
+				float waterImpactHeight = Mathf.Max(Presentation.PresentationWorldController.GetWorldPositionInUnityWorld(worldPosition, true).y + ProjectileTileToWaterHeight, impactHeight);
 				if (!Presentation.WorldMapProvider.WorldMapTerrainTypeProvider.IsLake(hexagonOffsetCoords))
 				{
-					num2 = Mathf.Max(num2, ProjectileSeaHeight);
+					waterImpactHeight = Mathf.Max(waterImpactHeight, ProjectileSeaHeight);
 				}
-				if (num2 > vector3.y)
+				if (waterImpactHeight > impactPosition.y)
 				{
-					vector3.y = num2;
+					impactPosition.y = waterImpactHeight;
 				}
 			}
 			// Time 0 means no interception was computed. For example, 30 units at speed 15 gives 2
 			// seconds.
 			if (time == 0f)
 			{
-				time = (startPosition - vector3).magnitude / num;
+				time = (startPosition - impactPosition).magnitude / flightSpeed;
 			}
 			FireProjectileInfo result = FireProjectileInfo.Zero;
 			result.FlightDuration = time;
-			result.Position = vector3;
+			result.Position = impactPosition;
 			// Misses and targets without a pawn hit water below the shore elevation or on lakes,
 			// and ground otherwise.
 			if (isMiss || presentationPawn == null)
 			{
-				float num3 = TerrainHexagonMath.HexElevationStepToTerrainElevation(TerrainHexagonMath.ShoreElevationStep);
-				bool num4 = Presentation.WorldMapProvider.WorldMapElevationProvider.GetElevation(hexagonOffsetCoords) < num3;
-				bool flag = Presentation.WorldMapProvider.WorldMapTerrainTypeProvider.IsLake(hexagonOffsetCoords);
-				result.ImpactMaterial = (num4 || flag) ? ProjectileAsset.WaterMaterial : ProjectileAsset.GroundMaterial;
+				float shoreElevation = TerrainHexagonMath.HexElevationStepToTerrainElevation(TerrainHexagonMath.ShoreElevationStep);
+				bool isBelowShore = Presentation.WorldMapProvider.WorldMapElevationProvider.GetElevation(hexagonOffsetCoords) < shoreElevation;
+				bool isLake = Presentation.WorldMapProvider.WorldMapTerrainTypeProvider.IsLake(hexagonOffsetCoords);
+				result.ImpactMaterial = (isBelowShore || isLake) ? ProjectileAsset.WaterMaterial : ProjectileAsset.GroundMaterial;
 			}
 			else
 			{
 				result.ImpactMaterial = Presentation.PresentationChoreographyController.GetImpactMaterial(presentationPawn);
 			}
-			value.OnProjectileSent(time, vector3);
+			value.OnProjectileSent(time, impactPosition);
 			this.ProjectileSent?.Invoke(time);
 			return result;
 		}
@@ -3307,15 +3307,15 @@ namespace Cyrotor.Mercury.Presentation
 
 		public Vector3 GetFacingDirection(Vector3 target)
 		{
-			Vector3 vector = PawnHelper.Flatten(target - Transform.position);
+			Vector3 facingDirection = PawnHelper.Flatten(target - Transform.position);
 			int facingAngleOffset = PresentationUnit.PresentationUnitDefinition.FacingAngleOffset;
 			if (facingAngleOffset != 0)
 			{
-				int num = (int)Vector3.SignedAngle(Transform.forward, vector, Vector3.up);
-				float num2 = ((Mathf.Abs(num) > 180) ? Mathf.Sign(num) : (0f - Mathf.Sign(num)));
-				vector = Matrix4x4.Rotate(Quaternion.Euler((float)facingAngleOffset * num2 * Vector3.up)) * vector;
+				int signedAngle = (int)Vector3.SignedAngle(Transform.forward, facingDirection, Vector3.up);
+				float offsetSign = ((Mathf.Abs(signedAngle) > 180) ? Mathf.Sign(signedAngle) : (0f - Mathf.Sign(signedAngle)));
+				facingDirection = Matrix4x4.Rotate(Quaternion.Euler((float)facingAngleOffset * offsetSign * Vector3.up)) * facingDirection;
 			}
-			return vector;
+			return facingDirection;
 		}
 
 		public event PawnActionComplete PawnDeath;
@@ -3420,35 +3420,35 @@ namespace Cyrotor.Mercury.Presentation
 		{
 			PresentationPawn presentationPawn = UnityEngine.Object.Instantiate(pawnPrefab, transform);
 			PresentationPawn presentationPawn2 = presentationPawn;
-			ulong num = nextPawnId++;
-			presentationPawn2.PawnId = num;
+			ulong pawnId = nextPawnId++;
+			presentationPawn2.PawnId = pawnId;
 			presentationPawn.OnInstantiate();
-			int num2 = pawnDefinition.SubPawnDefinitions?.Length ?? 0;
-			PresentationSubPawn[] array = new PresentationSubPawn[num2 + 1];
-			array[0] = PresentationSubPawn.CreateSubPawn(pawnDefinition, presentationPawn, unit, 0, pawnDefinition.Offset, initializeAudio);
+			int subPawnDefinitionCount = pawnDefinition.SubPawnDefinitions?.Length ?? 0;
+			PresentationSubPawn[] createdSubPawns = new PresentationSubPawn[subPawnDefinitionCount + 1];
+			createdSubPawns[0] = PresentationSubPawn.CreateSubPawn(pawnDefinition, presentationPawn, unit, 0, pawnDefinition.Offset, initializeAudio);
 			// Bending pawns get a pivot under their transform that ApplyBending rotates.
 			if (pawnDefinition.SubPawnComposition == PresentationPawnDefinition.SubPawnCompositionType.WithBending)
 			{
-				GameObject gameObject = new GameObject("ChariotPivot");
-				presentationPawn.ChariotPivot = gameObject.transform;
+				GameObject chariotPivotObject = new GameObject("ChariotPivot");
+				presentationPawn.ChariotPivot = chariotPivotObject.transform;
 				presentationPawn.ChariotPivot.parent = presentationPawn.Transform;
 				presentationPawn.ChariotPivot.localPosition = Vector3.zero;
 				presentationPawn.ChariotPivot.localEulerAngles = Vector3.zero;
 				presentationPawn.HasBendingCapability = true;
 			}
-			for (int i = 0; i < num2; i++)
+			for (int i = 0; i < subPawnDefinitionCount; i++)
 			{
 				SubPawnDefinitionWithOffset subPawnDefinitionWithOffset = pawnDefinition.SubPawnDefinitions[i];
 				PresentationSecondaryPawnDefinition definition = subPawnDefinitionWithOffset.Definition;
 				if (definition == null)
 				{
 					Diagnostics.LogError($"{pawnDefinition.name}'s subpawn definition at index {i} is null");
-					Array.Resize(ref array, array.Length - 1);
+					Array.Resize(ref createdSubPawns, createdSubPawns.Length - 1);
 					continue;
 				}
-				array[i + 1] = PresentationSubPawn.CreateSubPawn(definition, presentationPawn, unit, i + 1, subPawnDefinitionWithOffset.Offset, initializeAudio);
+				createdSubPawns[i + 1] = PresentationSubPawn.CreateSubPawn(definition, presentationPawn, unit, i + 1, subPawnDefinitionWithOffset.Offset, initializeAudio);
 			}
-			presentationPawn.Initialize(unit, dummy, pawnDefinition, array);
+			presentationPawn.Initialize(unit, dummy, pawnDefinition, createdSubPawns);
 			return presentationPawn;
 		}
 
@@ -3464,8 +3464,8 @@ namespace Cyrotor.Mercury.Presentation
 			canRecordAnimStateEvent = Cyrotor.Framework.Application.Version.Accessibility <= Cyrotor.Framework.Accessibility.Alpha;
 			base.gameObject.layer = Cyrotor.Mercury.Fx.Rendering.RenderPipelineUtilities.PresentationPawnOpaqueLayer;
 			RegisterSubPawns(subPawns);
-			int num = SubPawns.Length;
-			for (int i = 0; i < num; i++)
+			int allSubPawnCount = SubPawns.Length;
+			for (int i = 0; i < allSubPawnCount; i++)
 			{
 				PresentationPawnAbstractDefinition presentationPawnDefinition = SubPawns[i].PresentationPawnDefinition;
 				if (presentationPawnDefinition.AnimationCapabilityProfile == PawnAnimationCapabilityProfileType.LargeAnimal || presentationPawnDefinition.AnimationCapabilityProfile == PawnAnimationCapabilityProfileType.HugeAnimal)
@@ -3508,7 +3508,7 @@ namespace Cyrotor.Mercury.Presentation
 					terrainElevationResolverCompanion.enabled = true;
 					terrainElevationResolverCompanion.LoadIFN();
 					int requestIndex = terrainElevationResolverCompanion.RequestIndex;
-					for (int j = 0; j < num; j++)
+					for (int j = 0; j < allSubPawnCount; j++)
 					{
 						subPawns[j].SetTerrainElevationResolverRequestIndex(requestIndex);
 					}
@@ -3754,12 +3754,12 @@ namespace Cyrotor.Mercury.Presentation
 				{
 					RecordAnimationEvent(AnimationEventType.SetCurrentFightSequence, fightType);
 				}
-				float num = 1f;
+				float speedMultiplier = 1f;
 				if (CurrentFightSequence == FightType.Melee || CurrentFightSequence == FightType.Ranged)
 				{
-					num = Presentation.PresentationChoreographyController.AnimatorSpeedMultiplier;
+					speedMultiplier = Presentation.PresentationChoreographyController.AnimatorSpeedMultiplier;
 				}
-				SetAnimationFloat(AnimationVariableNames.SpeedMultiplier, num, SubPawns, SubPawnCount);
+				SetAnimationFloat(AnimationVariableNames.SpeedMultiplier, speedMultiplier, SubPawns, SubPawnCount);
 				RefreshAnimationSpeed();
 			}
 		}
@@ -3814,16 +3814,16 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				// Destroyed sub pawns compare equal to null. Once all are gone, the pawn releases
 				// itself.
-				bool flag = false;
+				bool hasLiveSubPawn = false;
 				for (int k = 0; k < SubPawnCount; k++)
 				{
 					if (SubPawns[k] != null)
 					{
-						flag = true;
+						hasLiveSubPawn = true;
 						break;
 					}
 				}
-				if (!flag)
+				if (!hasLiveSubPawn)
 				{
 					doDeathDisappearance = false;
 					Release();
@@ -3881,33 +3881,33 @@ namespace Cyrotor.Mercury.Presentation
 		{
 			if (!(MainSubPawn == null) && !IsDead)
 			{
-				bool flag = canRecordAnimStateEvent && RecordPawnAnimationTimeline;
+				bool shouldRecord = canRecordAnimStateEvent && RecordPawnAnimationTimeline;
 				float timescale = PresentationUnit.PresentationEntityHolder.GetTimescale();
 				// Speed is refreshed on state changes only in battle when the timescale or
 				// animator speed is off 1. Recording alone never changes speed.
-				bool flag2 = PresentationUnit.IsInBattle && (timescale != 1f || MainSubPawn.PawnAnimator.Speed != timescale);
-				if (flag || flag2)
+				bool shouldRefreshSpeed = PresentationUnit.IsInBattle && (timescale != 1f || MainSubPawn.PawnAnimator.Speed != timescale);
+				if (shouldRecord || shouldRefreshSpeed)
 				{
-					bool flag3 = false;
+					bool hasStateChanged = false;
 					for (int i = 0; i < SubPawnCount; i++)
 					{
 						PawnAnimator pawnAnimator = SubPawns[i].PawnAnimator;
 						int currentStateNameHash = pawnAnimator.GetCurrentStateNameHash();
 						if (currentStateNameHash != previousAnimationStates[i])
 						{
-							if (flag)
+							if (shouldRecord)
 							{
 								float currentStateDuration = pawnAnimator.GetCurrentStateDuration();
 								float currentStateNormalizeTime = pawnAnimator.GetCurrentStateNormalizeTime();
-								string arg = ((SubPawnCount > 1) ? SubPawns[i].name : string.Empty);
-								object data = $"{pawnAnimator.GetCurrentStateName()} / {arg} (duration = {currentStateDuration} sec, progress = {currentStateNormalizeTime})";
+								string subPawnName = ((SubPawnCount > 1) ? SubPawns[i].name : string.Empty);
+								object data = $"{pawnAnimator.GetCurrentStateName()} / {subPawnName} (duration = {currentStateDuration} sec, progress = {currentStateNormalizeTime})";
 								RecordAnimationEvent(AnimationEventType.AnimState, data);
 							}
-							flag3 = true;
+							hasStateChanged = true;
 							previousAnimationStates[i] = currentStateNameHash;
 						}
 					}
-					if (flag2 && flag3)
+					if (shouldRefreshSpeed && hasStateChanged)
 					{
 						RefreshAnimationSpeed();
 					}
@@ -3946,24 +3946,24 @@ namespace Cyrotor.Mercury.Presentation
 		{
 			SubPawns = subPawns;
 			SubPawnCount = SubPawns.Length;
-			int num = 0;
-			int num2 = subPawns.Length;
-			for (int i = 0; i < num2; i++)
+			int fighterCount = 0;
+			int allSubPawnCount = subPawns.Length;
+			for (int i = 0; i < allSubPawnCount; i++)
 			{
 				if (subPawns[i].IsFighter)
 				{
-					num++;
+					fighterCount++;
 				}
 			}
-			FighterSubPawns = new PresentationSubPawn[num];
-			int num3 = 0;
+			FighterSubPawns = new PresentationSubPawn[fighterCount];
+			int fighterIndex = 0;
 			// All RLUDS flags are set at first. Each fighter then removes its restrictions.
 			RLUDS = RLUDSFlag.LeftUp | RLUDSFlag.RightUp | RLUDSFlag.LeftDown | RLUDSFlag.RightDown | RLUDSFlag.Bonus;
 			// The "All" sets start with every bit set and are narrowed by AND. With no sub pawns
 			// they stay full.
 			AnimationCapabilitiesAll = ~PawnAnimationCapability.None;
 			AnimationCapabilitiesAllFighters = ~PawnAnimationCapability.None;
-			for (int j = 0; j < num2; j++)
+			for (int j = 0; j < allSubPawnCount; j++)
 			{
 				PresentationSubPawn presentationSubPawn = subPawns[j];
 				AnimationCapabilitiesAny |= presentationSubPawn.AnimationCapabilities;
@@ -3985,8 +3985,8 @@ namespace Cyrotor.Mercury.Presentation
 				if (presentationSubPawn.IsFighter)
 				{
 					RLUDS &= ~presentationSubPawn.RLUDSRestriction;
-					FighterSubPawns[num3] = presentationSubPawn;
-					num3++;
+					FighterSubPawns[fighterIndex] = presentationSubPawn;
+					fighterIndex++;
 				}
 				if (presentationSubPawn.SphereCollider != null)
 				{
