@@ -341,12 +341,12 @@ namespace Cyrotor.Mercury.Presentation
 		{
 			// Every choreography is allowed except one-versus-one, which is removed for pawns that
 			// have no ranged weapon.
-			ChoreographyCompatibilityFlag flag = ~ChoreographyCompatibilityFlag.None;
+			ChoreographyCompatibilityFlag compatibility = ~ChoreographyCompatibilityFlag.None;
 			if (!PresentationPawnDefinition.HasRangeWeapon)
 			{
-				flag &= ~ChoreographyCompatibilityFlag.OneVsOne;
+				compatibility &= ~ChoreographyCompatibilityFlag.OneVsOne;
 			}
-			return flag;
+			return compatibility;
 		}
 
 		[HideInInspector]
