@@ -89,11 +89,11 @@ public class PresentationSettlement
 			return;
 		}
 		// IndexOf removes only the first match if the same district was registered twice.
-		int num = presentationDistricts.IndexOf(presentationDistrict);
-		if (num >= 0)
+		int districtIndex = presentationDistricts.IndexOf(presentationDistrict);
+		if (districtIndex >= 0)
 		{
 			// Swap-with-last removal avoids shifting the list, but district order is not kept.
-			presentationDistricts[num] = presentationDistricts[presentationDistricts.Count - 1];
+			presentationDistricts[districtIndex] = presentationDistricts[presentationDistricts.Count - 1];
 			presentationDistricts.RemoveAt(presentationDistricts.Count - 1);
 			ClearStatusCategory(presentationDistrict);
 		}
