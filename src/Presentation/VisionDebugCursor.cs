@@ -29,17 +29,17 @@ namespace Cyrotor.Mercury.Presentation
 			// Only two titles exist, so index 2 cannot be chosen and the Range field stays
 			// disabled.
 			this.lastSelectedOrder = GUILayout.SelectionGrid(this.lastSelectedOrder, this.typeOfOrders, 3, Array.Empty<GUILayoutOption>());
-			bool flag = this.lastSelectedOrder == 1;
-			bool flag2 = this.lastSelectedOrder == 2;
+			bool isGiveVisionSelected = this.lastSelectedOrder == 1;
+			bool isRangeSelected = this.lastSelectedOrder == 2;
 			GUILayout.BeginHorizontal(Array.Empty<GUILayoutOption>());
-			GUI.enabled = flag;
+			GUI.enabled = isGiveVisionSelected;
 			GUILayout.BeginVertical(Array.Empty<GUILayoutOption>());
 			this.visionRange = VisionDebugCursor.IntField("Vision range:", this.visionRange);
 			this.detectionRange = VisionDebugCursor.IntField("Detection range:", this.detectionRange);
 			this.visionHeight = VisionDebugCursor.IntField("Vision height:", this.visionHeight);
 			this.duration = VisionDebugCursor.IntField("Duration:", this.duration);
 			GUILayout.EndVertical();
-			GUI.enabled = flag2;
+			GUI.enabled = isRangeSelected;
 			GUILayout.BeginVertical(Array.Empty<GUILayoutOption>());
 			this.range = VisionDebugCursor.IntField("Range:", this.range);
 			GUILayout.EndVertical();
@@ -82,13 +82,13 @@ namespace Cyrotor.Mercury.Presentation
 				GUILayout.Width(50f)
 			});
 			GUILayout.Space(8f);
-			int num;
+			int parsedValue;
 			if (int.TryParse(GUILayout.TextField(input.ToString(), new GUILayoutOption[]
 			{
 				GUILayout.ExpandWidth(true)
-			}), out num) && num > 0)
+			}), out parsedValue) && parsedValue > 0)
 			{
-				input = num;
+				input = parsedValue;
 			}
 			GUILayout.EndHorizontal();
 			return input;
