@@ -43,8 +43,8 @@ namespace Cyrotor.Mercury.UI
 			if (CanGeneratePollution(ref presentationInfoRef))
 			{
 				pollutionTerritoryItem.UITransform.VisibleSelf = true;
-				ref SettlementInfo reference = ref Cyrotor.Mercury.Interop.Snapshots.GameSnapshot.PresentationData.SettlementInfo.Data[presentationInfoRef.SettlementIndex];
-				pollutionTerritoryItem.Bind(ref reference, administrativeCenterPin.PresentationInfoRef.TerritoryIndex);
+				ref SettlementInfo settlementInfo = ref Cyrotor.Mercury.Interop.Snapshots.GameSnapshot.PresentationData.SettlementInfo.Data[presentationInfoRef.SettlementIndex];
+				pollutionTerritoryItem.Bind(ref settlementInfo, administrativeCenterPin.PresentationInfoRef.TerritoryIndex);
 			}
 			else
 			{
@@ -67,8 +67,8 @@ namespace Cyrotor.Mercury.UI
 			if (CanGeneratePollution(ref presentationInfoRef))
 			{
 				pollutionTerritoryItem.UITransform.VisibleSelf = true;
-				ref SettlementInfo reference = ref Cyrotor.Mercury.Interop.Snapshots.GameSnapshot.PresentationData.SettlementInfo.Data[presentationInfoRef.SettlementIndex];
-				pollutionTerritoryItem.Refresh(ref reference, administrativeCenterPin.PresentationInfoRef.TerritoryIndex);
+				ref SettlementInfo settlementInfo = ref Cyrotor.Mercury.Interop.Snapshots.GameSnapshot.PresentationData.SettlementInfo.Data[presentationInfoRef.SettlementIndex];
+				pollutionTerritoryItem.Refresh(ref settlementInfo, administrativeCenterPin.PresentationInfoRef.TerritoryIndex);
 			}
 			else
 			{
@@ -100,9 +100,9 @@ namespace Cyrotor.Mercury.UI
 			for (int index = 0; index < count; index++)
 			{
 				AdministrativeCenterPin_DetailsItem detailItem = detailItems[index];
-				bool flag = detailItem.ShouldShow(ref administrativeCenterInfo);
-				detailItem.UpdateVisibility(flag, instant);
-				if (flag)
+				bool shouldShow = detailItem.ShouldShow(ref administrativeCenterInfo);
+				detailItem.UpdateVisibility(shouldShow, instant);
+				if (shouldShow)
 				{
 					detailItem.Refresh(ref administrativeCenterInfo, instant);
 				}
