@@ -111,7 +111,7 @@ namespace Cyrotor.Mercury.UI
             }
         }
 
-        private void Toggle_Switch(IUIToggle obj, bool state)
+        private void Toggle_Switch(IUIToggle switchedToggle, bool state)
         {
             Presentation.Presentation.PresentationTutorialController.OnUIComponentInteraction(ref this.Stamp);
             Switch?.Invoke(state);
