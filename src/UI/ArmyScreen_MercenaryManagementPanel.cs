@@ -117,11 +117,11 @@ namespace Cyrotor.Mercury.UI
       ArmyCursorSnapshot.Data presentationData = Snapshots.ArmyCursorSnapshot.PresentationData;
       // Every refresh helper below reads this same empire entry, so the index is computed once per
       // refresh.
-      ref EmpireInfo local = ref Snapshots.GameSnapshot.PresentationData.EmpireInfo[this.GetMinorFactionEmpireIndex(presentationData)];
-      this.RefreshMinorFactionName(ref local);
+      ref EmpireInfo minorFactionEmpireInfo = ref Snapshots.GameSnapshot.PresentationData.EmpireInfo[this.GetMinorFactionEmpireIndex(presentationData)];
+      this.RefreshMinorFactionName(ref minorFactionEmpireInfo);
       this.RefreshPatronageLevel();
-      this.RefreshMinorFactionLifetime(ref local);
-      this.RefreshSpawnPointOrCityName(ref local);
+      this.RefreshMinorFactionLifetime(ref minorFactionEmpireInfo);
+      this.RefreshSpawnPointOrCityName(ref minorFactionEmpireInfo);
       this.RefreshRentMercenaryAction();
       this.RefreshGiveCampAction();
       // The tutorial window is refreshed after all rows are updated so that it sees the final
@@ -156,26 +156,26 @@ namespace Cyrotor.Mercury.UI
       MinorPatronageSnapshot.Data presentationData = Snapshots.MinorPatronageSnapshot.PresentationData;
       // With no patronage definition the label is hidden and the tooltip target keeps its previous
       // values.
-      bool flag = !StaticString.IsNullOrEmpty(presentationData.PatronageDefinition);
-      this.patronageLevelLabel.UITransform.VisibleSelf = flag;
-      if (!flag)
+      bool hasPatronage = !StaticString.IsNullOrEmpty(presentationData.PatronageDefinition);
+      this.patronageLevelLabel.UITransform.VisibleSelf = hasPatronage;
+      if (!hasPatronage)
         return;
       PatronageDefinition definition = GameUtils.GetDefinition<PatronageDefinition>(presentationData.PatronageDefinition);
       int index = Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex;
       // The gauge level of the local empire is used directly as an index into the ordered levels,
       // so it must lie within that array's bounds.
       int gaugeLevel = presentationData.RelationWithMajors[index].GaugeLevel;
-      ref MinorPatronageGaugeLevel local = ref definition.OrderedPatronageLevels[gaugeLevel];
-      UIMapper uiMapper = DataUtils.GetUIMapper(local.Descriptor.ElementName);
+      ref MinorPatronageGaugeLevel patronageLevel = ref definition.OrderedPatronageLevels[gaugeLevel];
+      UIMapper uiMapper = DataUtils.GetUIMapper(patronageLevel.Descriptor.ElementName);
       UILabel patronageLevelLabel = this.patronageLevelLabel;
-      string str = uiMapper != null ? uiMapper.Title : (string) null;
-      if (str == null)
-        str = TextUtils.ErrorText(local.Descriptor.ElementName.ToString());
-      patronageLevelLabel.Text = str;
+      string levelTitle = uiMapper != null ? uiMapper.Title : (string) null;
+      if (levelTitle == null)
+        levelTitle = TextUtils.ErrorText(patronageLevel.Descriptor.ElementName.ToString());
+      patronageLevelLabel.Text = levelTitle;
       // The tooltip title copies the label text after it is set, including the error text when the
       // mapper is missing.
       this.patronageLevelTooltipTarget.Title = this.patronageLevelLabel.Text;
-      this.patronageLevelTooltipTarget.MinorPatronageGaugeLevel = local;
+      this.patronageLevelTooltipTarget.MinorPatronageGaugeLevel = patronageLevel;
       this.patronageLevelTooltipTarget.RankedMajorEmpirePatrons = presentationData.RankedMajorEmpirePatron;
       this.patronageLevelTooltipTarget.PatronageRelationWithMajors = presentationData.RelationWithMajors;
     }
@@ -194,90 +194,90 @@ namespace Cyrotor.Mercury.UI
       // Reset first: if the people have neither an allocated spawn point nor a settlement, the
       // index stays -1 and the zoom row is hidden.
       this.spawnPointOrSettlementTileIndex = -1;
-      string format = string.Empty;
+      string locationName = string.Empty;
       ref LocalEmpireInfo presentationData = ref Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo;
       int spawnPointInfoIndex = presentationData.GetAllocatedSpawnPointInfoIndex((int) minorEmpireInfo.EmpireIndex);
       // An allocated spawn point takes precedence over a settlement; only the first settlement
       // found is used when there is no spawn point.
       if (spawnPointInfoIndex >= 0)
       {
-        ref SpawnPointInfo local = ref presentationData.SpawnPointInfo.Data[spawnPointInfoIndex];
-        UIMapper uiMapper = DataUtils.GetUIMapper(local.VisualAffinity);
-        this.spawnPointOrSettlementTileIndex = local.TileIndex;
-        format = string.Concat(uiMapper?.Title ?? TextUtils.ErrorText(string.Format(" Missing UIMapper for spawn point visual affinity: '{0}'", (object) local.VisualAffinity)));
+        ref SpawnPointInfo spawnPointInfo = ref presentationData.SpawnPointInfo.Data[spawnPointInfoIndex];
+        UIMapper uiMapper = DataUtils.GetUIMapper(spawnPointInfo.VisualAffinity);
+        this.spawnPointOrSettlementTileIndex = spawnPointInfo.TileIndex;
+        locationName = string.Concat(uiMapper?.Title ?? TextUtils.ErrorText(string.Format(" Missing UIMapper for spawn point visual affinity: '{0}'", (object) spawnPointInfo.VisualAffinity)));
       }
       else
       {
         int settlementInfoIndex;
         if (Snapshots.GameSnapshot.PresentationData.TryGetFirstSettlementIndexForMinorFaction((int) minorEmpireInfo.EmpireIndex, out settlementInfoIndex))
         {
-          ref SettlementInfo local = ref Snapshots.GameSnapshot.PresentationData.SettlementInfo.Data[settlementInfoIndex];
-          this.spawnPointOrSettlementTileIndex = local.TileIndex;
-          format = local.EntityName.ToString();
+          ref SettlementInfo settlementInfo = ref Snapshots.GameSnapshot.PresentationData.SettlementInfo.Data[settlementInfoIndex];
+          this.spawnPointOrSettlementTileIndex = settlementInfo.TileIndex;
+          locationName = settlementInfo.EntityName.ToString();
         }
       }
       // The location is shown only when the tile is already explored, so the panel never points
       // the camera at unexplored map.
-      bool flag = this.spawnPointOrSettlementTileIndex >= 0 && Presentation.Presentation.PresentationVisibilityController.IsTileExplored(this.spawnPointOrSettlementTileIndex);
-      this.spawnPointOrSettlementTransform.VisibleSelf = flag;
-      if (!flag)
+      bool isLocationVisible = this.spawnPointOrSettlementTileIndex >= 0 && Presentation.Presentation.PresentationVisibilityController.IsTileExplored(this.spawnPointOrSettlementTileIndex);
+      this.spawnPointOrSettlementTransform.VisibleSelf = isLocationVisible;
+      if (!isLocationVisible)
         return;
-      this.spawnPointOrSettlementNameLabel.Text = TextUtils.Localize("%MercenaryManagementPanelGoToSpawnPointOrSettlementFormat", format, false);
+      this.spawnPointOrSettlementNameLabel.Text = TextUtils.Localize("%MercenaryManagementPanelGoToSpawnPointOrSettlementFormat", locationName, false);
     }
 
     private void RefreshRentMercenaryAction()
     {
       ArmyCursorSnapshot.Data presentationData = Snapshots.ArmyCursorSnapshot.PresentationData;
-      ref ArmyActionInfo local = ref presentationData.ArmyActions[(int) ArmyActionType.RentArmy];
+      ref ArmyActionInfo rentArmyAction = ref presentationData.ArmyActions[(int) ArmyActionType.RentArmy];
       // UpdateVisibility returning false means the button is hidden, and the rest of the refresh
       // is skipped.
-      if (!this.rentArmyButton.UpdateVisibility(local.ArmyAction, local.FailureFlags, ref local.ActionUnlockInfo))
+      if (!this.rentArmyButton.UpdateVisibility(rentArmyAction.ArmyAction, rentArmyAction.FailureFlags, ref rentArmyAction.ActionUnlockInfo))
         return;
-      bool flag1 = presentationData.MercenaryIndex >= 0;
+      bool isRented = presentationData.MercenaryIndex >= 0;
       ref EmpireInfo currentEmpireInfo = ref GameUtils.GetCurrentEmpireInfo();
-      FixedPoint instantMoneyCost = local.InstantMoneyCost;
+      FixedPoint instantMoneyCost = rentArmyAction.InstantMoneyCost;
       FixedPoint moneyStock = currentEmpireInfo.MoneyStock;
       // While an order ticket is pending the button stays disabled, so a second click cannot post
       // a duplicate rent order before the first one resolves.
-      this.rentArmyButton.SetInteractive(local.IsValid && this.rentArmyTicket == null);
+      this.rentArmyButton.SetInteractive(rentArmyAction.IsValid && this.rentArmyTicket == null);
       // Once the army is rented, the cost appendix shows zero, because the money has already been
       // paid; affordability is still judged against the full instant cost.
-      this.rentArmyButton.Appendix<ActionItem_MoneyCost>()?.Refresh(flag1 ? FixedPoint.Zero : instantMoneyCost, moneyStock >= instantMoneyCost);
-      this.rentArmyButton.Appendix<ActionItem_ActivationFeedback>()?.Refresh(flag1);
+      this.rentArmyButton.Appendix<ActionItem_MoneyCost>()?.Refresh(isRented ? FixedPoint.Zero : instantMoneyCost, moneyStock >= instantMoneyCost);
+      this.rentArmyButton.Appendix<ActionItem_ActivationFeedback>()?.Refresh(isRented);
       this.rentArmyButton.TooltipTarget.MoneyInstantCost = instantMoneyCost;
       // Turns remaining stays 0 when not rented, so the duration appendix shows 0 out of the full
       // hire length.
-      int turnRemaining1 = 0;
-      if (flag1)
+      int turnsRemaining = 0;
+      if (isRented)
       {
-        ref MercenaryInfo local1 = ref Snapshots.GameSnapshot.PresentationData.MercenaryInfo.Data[presentationData.MercenaryIndex];
-        string empireName = GameUtils.GetEmpireName(local1.RenterEmpireIndex, EmpireColor.Secondary, false, false);
-        turnRemaining1 = local1.NumberOfTurnRemaining;
-        this.rentArmyButton.TooltipTarget.Description = TextUtils.Localize("%ArmyActionTypeRentArmyRentedFormat", empireName, FormatUtils.FormatRatio(turnRemaining1, presentationData.MercenaryDurationInTurns), false, true);
+        ref MercenaryInfo mercenaryInfo = ref Snapshots.GameSnapshot.PresentationData.MercenaryInfo.Data[presentationData.MercenaryIndex];
+        string empireName = GameUtils.GetEmpireName(mercenaryInfo.RenterEmpireIndex, EmpireColor.Secondary, false, false);
+        turnsRemaining = mercenaryInfo.NumberOfTurnRemaining;
+        this.rentArmyButton.TooltipTarget.Description = TextUtils.Localize("%ArmyActionTypeRentArmyRentedFormat", empireName, FormatUtils.FormatRatio(turnsRemaining, presentationData.MercenaryDurationInTurns), false, true);
       }
       else
         this.rentArmyButton.TooltipTarget.Description = TextUtils.Localize("%ArmyActionTypeRentArmyNotRentedFormat", (float) presentationData.MercenaryDurationInTurns, true);
-      this.rentArmyButton.Appendix<ActionItem_Duration>()?.Refresh(turnRemaining1, presentationData.MercenaryDurationInTurns);
+      this.rentArmyButton.Appendix<ActionItem_Duration>()?.Refresh(turnsRemaining, presentationData.MercenaryDurationInTurns);
       // The failure parameters fill the message text: the formatted cost for NotEnoughMoney, and
       // the hire length in turns for IsOffCoolDown.
-      IFailureWorker<ArmyActionFailureFlags_Part1> failureWorker = this.rentArmyButton.GenerateFailures(local.FailureFlags.FirstFailureFlags, ref local.ActionUnlockInfo).AppendParam(ArmyActionFailureFlags_Part1.NotEnoughMoney, FormatUtils.FormatCost(instantMoneyCost)).AppendParam(ArmyActionFailureFlags_Part1.IsOffCoolDown, (float) presentationData.MercenaryDurationInTurns);
-      ((IFailureWorker) failureWorker).GenerateFailures<ArmyActionFailureFlags_Part2>(local.FailureFlags.SecondFailureFlags);
+      IFailureWorker<ArmyActionFailureFlags_Part1> failureWorker = this.rentArmyButton.GenerateFailures(rentArmyAction.FailureFlags.FirstFailureFlags, ref rentArmyAction.ActionUnlockInfo).AppendParam(ArmyActionFailureFlags_Part1.NotEnoughMoney, FormatUtils.FormatCost(instantMoneyCost)).AppendParam(ArmyActionFailureFlags_Part1.IsOffCoolDown, (float) presentationData.MercenaryDurationInTurns);
+      ((IFailureWorker) failureWorker).GenerateFailures<ArmyActionFailureFlags_Part2>(rentArmyAction.FailureFlags.SecondFailureFlags);
       this.rentArmyButton.SetFailures((IFailureWorker) failureWorker);
     }
 
     private void RefreshGiveCampAction()
     {
-      ref ArmyActionInfo local1 = ref Snapshots.ArmyCursorSnapshot.PresentationData.ArmyActions[(int) ArmyActionType.TribesMigration];
-      if (!this.giveCampButton.UpdateVisibility(local1.ArmyAction, local1.FailureFlags, ref local1.ActionUnlockInfo))
+      ref ArmyActionInfo giveCampAction = ref Snapshots.ArmyCursorSnapshot.PresentationData.ArmyActions[(int) ArmyActionType.TribesMigration];
+      if (!this.giveCampButton.UpdateVisibility(giveCampAction.ArmyAction, giveCampAction.FailureFlags, ref giveCampAction.ActionUnlockInfo))
         return;
-      FixedPoint instantMoneyCost = local1.InstantMoneyCost;
+      FixedPoint instantMoneyCost = giveCampAction.InstantMoneyCost;
       FixedPoint moneyStock = GameUtils.GetCurrentEmpireInfo().MoneyStock;
-      this.giveCampButton.SetInteractive(local1.IsValid);
+      this.giveCampButton.SetInteractive(giveCampAction.IsValid);
       this.giveCampButton.Appendix<ActionItem_MoneyCost>()?.Refresh(instantMoneyCost, moneyStock >= instantMoneyCost);
-      IFailureWorker<ArmyActionFailureFlags_Part1> failureWorker = this.giveCampButton.GenerateFailures(local1.FailureFlags.FirstFailureFlags, ref local1.ActionUnlockInfo).AppendParam(ArmyActionFailureFlags_Part1.NotEnoughMoney, FormatUtils.FormatCost(instantMoneyCost));
-      ((IFailureWorker) failureWorker).GenerateFailures<ArmyActionFailureFlags_Part2>(local1.FailureFlags.SecondFailureFlags);
+      IFailureWorker<ArmyActionFailureFlags_Part1> failureWorker = this.giveCampButton.GenerateFailures(giveCampAction.FailureFlags.FirstFailureFlags, ref giveCampAction.ActionUnlockInfo).AppendParam(ArmyActionFailureFlags_Part1.NotEnoughMoney, FormatUtils.FormatCost(instantMoneyCost));
+      ((IFailureWorker) failureWorker).GenerateFailures<ArmyActionFailureFlags_Part2>(giveCampAction.FailureFlags.SecondFailureFlags);
       this.giveCampButton.SetFailures((IFailureWorker) failureWorker);
-      this.giveCampButton.TooltipTarget.MoneyInstantCost = local1.InstantMoneyCost;
+      this.giveCampButton.TooltipTarget.MoneyInstantCost = giveCampAction.InstantMoneyCost;
     }
 
     private int GetMinorFactionEmpireIndex(ArmyCursorSnapshot.Data armySnapshotData)
@@ -309,13 +309,13 @@ namespace Cyrotor.Mercury.UI
     {
       ArmyCursorSnapshot.Data presentationData = Snapshots.ArmyCursorSnapshot.PresentationData;
       int index = this.GetMinorFactionEmpireIndex(presentationData);
-      ref EmpireInfo local = ref Snapshots.GameSnapshot.PresentationData.EmpireInfo[index];
-      UIMapper uiMapper = (UIMapper) DataUtils.GetUIMapper<FactionUIMapper>(local.CurrentFactionDefinitionName);
+      ref EmpireInfo minorFactionEmpireInfo = ref Snapshots.GameSnapshot.PresentationData.EmpireInfo[index];
+      UIMapper uiMapper = (UIMapper) DataUtils.GetUIMapper<FactionUIMapper>(minorFactionEmpireInfo.CurrentFactionDefinitionName);
       // The cursor changes to the give-camp mode for this army, and the chosen tile is picked
       // through that cursor rather than in this panel.
       Presentation.Presentation.PresentationCursorController.ChangeToGiveCampCursor(presentationData.EntityGUID);
-      string str = uiMapper?.Title ?? TextUtils.ErrorText(string.Format("Missing UIMapper for FactionDefinition: '{0}'", (object) local.CurrentFactionDefinitionName));
-      UserInstructionWindow.ShowForCursor(TextUtils.Localize("%UserInstructionGiveCampTitle", str, true));
+      string factionTitle = uiMapper?.Title ?? TextUtils.ErrorText(string.Format("Missing UIMapper for FactionDefinition: '{0}'", (object) minorFactionEmpireInfo.CurrentFactionDefinitionName));
+      UserInstructionWindow.ShowForCursor(TextUtils.Localize("%UserInstructionGiveCampTitle", factionTitle, true));
     }
 
     private void ZoomToSpawnPointOrSettlementButton_LeftClick(IUIButton button)
