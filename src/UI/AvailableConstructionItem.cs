@@ -110,14 +110,14 @@ namespace Cyrotor.Mercury.UI
 		/// </summary>
 		public Vector2 GetWantedWidthHeight()
 		{
-			Cyrotor.UI.Animations.IUIAnimationItem<float> uIAnimationItem = changeViewingModeAnimator.FindItem<float>(ItemIdentifiers.Width, UITransform);
-			Cyrotor.UI.Animations.IUIAnimationItem<float> uIAnimationItem2 = changeViewingModeAnimator.FindItem<float>(ItemIdentifiers.Height, UITransform);
+			Cyrotor.UI.Animations.IUIAnimationItem<float> widthAnimationItem = changeViewingModeAnimator.FindItem<float>(ItemIdentifiers.Width, UITransform);
+			Cyrotor.UI.Animations.IUIAnimationItem<float> heightAnimationItem = changeViewingModeAnimator.FindItem<float>(ItemIdentifiers.Height, UITransform);
 			switch (SettingUtils.SettingService.ConstructibleViewingMode)
 			{
 			case SettlementScreen_AvailableConstructionsPanel.ViewingMode.Item:
-				return new Vector2(uIAnimationItem.Min, uIAnimationItem2.Min);
+				return new Vector2(widthAnimationItem.Min, heightAnimationItem.Min);
 			case SettlementScreen_AvailableConstructionsPanel.ViewingMode.List:
-				return new Vector2(uIAnimationItem.Max, uIAnimationItem2.Max);
+				return new Vector2(widthAnimationItem.Max, heightAnimationItem.Max);
 			default:
 				Diagnostics.LogError($"Unhandled AvailableConstructionsPanel.ViewingMode: '{SettingUtils.SettingService.ConstructibleViewingMode}. Please handle it'");
 				return Vector2.zero;
@@ -308,10 +308,10 @@ namespace Cyrotor.Mercury.UI
 			// left as it was.
 			if ((availableConstructionInfo.FailureFlags & ConstructionFailureFlags.AlreadyQueued) != 0)
 			{
-				int num = presentationData.IndexOfCurrentConstructionInfo(availableConstructionInfo.ConstructibleDefinitionName);
-				if (num >= 0)
+				int queuedConstructionIndex = presentationData.IndexOfCurrentConstructionInfo(availableConstructionInfo.ConstructibleDefinitionName);
+				if (queuedConstructionIndex >= 0)
 				{
-					constructibleItemTooltipTarget.Refresh(ref presentationData.CurrentConstructionInfos[num]);
+					constructibleItemTooltipTarget.Refresh(ref presentationData.CurrentConstructionInfos[queuedConstructionIndex]);
 					constructibleItemTooltipTarget.Failures = ((IFailureWorker)FailureUtils.GenerateFailures(availableConstructionInfo.FailureFlags)).Translate(false);
 				}
 			}
