@@ -87,10 +87,10 @@ namespace Cyrotor.Mercury.UI
             this.unitsScrollviewShowable.Show(instant: true);
             RefreshExpandToggle();
 
-            UIMapper uIMapper1 = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(UIArmySingleStats.NumberOfMilitaryUnits);
-            this.numberOfUnitsIcon.Texture = (uIMapper1 == null) ? UITexture.None : uIMapper1.GetImage(DataUtils.ImageSize.Picto);
-            this.numberOfUnitsTooltipTarget.Title = uIMapper1?.Title ?? Utils.TextUtils.ErrorText("Missing UIMapper");
-            this.numberOfUnitsTooltipTarget.Description = uIMapper1?.Description ?? Utils.TextUtils.ErrorText($"Missing UIMapper relating to UIArmySingleStats Value: '{UIArmySingleStats.NumberOfMilitaryUnits}' of Type: 'SingleStatsArmy'");
+            UIMapper unitCountMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(UIArmySingleStats.NumberOfMilitaryUnits);
+            this.numberOfUnitsIcon.Texture = (unitCountMapper == null) ? UITexture.None : unitCountMapper.GetImage(DataUtils.ImageSize.Picto);
+            this.numberOfUnitsTooltipTarget.Title = unitCountMapper?.Title ?? Utils.TextUtils.ErrorText("Missing UIMapper");
+            this.numberOfUnitsTooltipTarget.Description = unitCountMapper?.Description ?? Utils.TextUtils.ErrorText($"Missing UIMapper relating to UIArmySingleStats Value: '{UIArmySingleStats.NumberOfMilitaryUnits}' of Type: 'SingleStatsArmy'");
             this.numberOfUnitsTooltipTarget.DebugInfo = $"Enum Value: '{UIArmySingleStats.NumberOfMilitaryUnits}' of Type: 'UIArmySingleStats'";
             this.numberOfUnitsTooltip.Bind(TooltipUtils.TitleAndDescription, this.numberOfUnitsTooltipTarget, this.numberOfUnitsTooltipTarget);
 
