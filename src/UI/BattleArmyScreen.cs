@@ -105,9 +105,9 @@ namespace Cyrotor.Mercury.UI
 					}
 				}
 			}
-			else if (Presentation.PresentationCursorController.CurrentCursor is BattleUnitCursor battleUnitCursor2 && battleUnitCursor2.BattleUnitGuid == entityGUID)
+			else if (Presentation.PresentationCursorController.CurrentCursor is BattleUnitCursor currentBattleUnitCursor && currentBattleUnitCursor.BattleUnitGuid == entityGUID)
 			{
-				battleUnitCursor2.Back();
+				currentBattleUnitCursor.Back();
 			}
 			// Runs after every select or deselect path, including a unit that is not found, so
 			// tutorial steps that depend on the selection stay in sync.
@@ -151,10 +151,10 @@ namespace Cyrotor.Mercury.UI
 			}
 			// The selected GUID array can be longer than the live selection. Only the first
 			// SelectedUnitCount entries count, so a match past that index is stale.
-			int num = Array.IndexOf(presentationData.SelectedUnitGuids, simulationEntityGUID);
-			if (num >= 0)
+			int selectedIndex = Array.IndexOf(presentationData.SelectedUnitGuids, simulationEntityGUID);
+			if (selectedIndex >= 0)
 			{
-				return num < presentationData.SelectedUnitCount;
+				return selectedIndex < presentationData.SelectedUnitCount;
 			}
 			return false;
 		}
@@ -162,8 +162,8 @@ namespace Cyrotor.Mercury.UI
 		public override IEnumerator OnPresentationStarted()
 		{
 			yield return base.OnPresentationStarted();
-			int num = allPanels.Length;
-			for (int i = 0; i < num; i++)
+			int panelCount = allPanels.Length;
+			for (int i = 0; i < panelCount; i++)
 			{
 				allPanels[i].OnPresentationStarted();
 			}
@@ -171,8 +171,8 @@ namespace Cyrotor.Mercury.UI
 
 		public override void OnPresentationShuttingDown()
 		{
-			int num = allPanels.Length;
-			for (int i = 0; i < num; i++)
+			int panelCount = allPanels.Length;
+			for (int i = 0; i < panelCount; i++)
 			{
 				allPanels[i].OnPresentationShuttingDown();
 			}
@@ -181,8 +181,8 @@ namespace Cyrotor.Mercury.UI
 
 		public override bool CatchInputEvent(ref InputEvent inputEvent)
 		{
-			int num = allPanels.Length;
-			for (int i = 0; i < num; i++)
+			int panelCount = allPanels.Length;
+			for (int i = 0; i < panelCount; i++)
 			{
 				if (allPanels[i].CatchNextInputEvent(ref inputEvent))
 				{
@@ -288,20 +288,20 @@ namespace Cyrotor.Mercury.UI
 			{
 				return;
 			}
-			bool flag = false;
+			bool isUnitInContender = false;
 			ref PresentationBattleContender selectedPresentationBattleContender = ref battleScreen.GetSelectedPresentationBattleContender();
 			// Only refreshes when the unit belongs to the selected contender, so choreography on
 			// the opposing side leaves this panel alone.
-			int num = selectedPresentationBattleContender.Participants?.Count ?? 0;
-			for (int i = 0; i < num; i++)
+			int participantCount = selectedPresentationBattleContender.Participants?.Count ?? 0;
+			for (int i = 0; i < participantCount; i++)
 			{
 				if (selectedPresentationBattleContender.Participants[i].ContainsUnit(battleUnitGUID))
 				{
-					flag = true;
+					isUnitInContender = true;
 					break;
 				}
 			}
-			if (flag)
+			if (isUnitInContender)
 			{
 				inBattlePanel.RefreshSpecificUnitAfterChoreography(battleUnitGUID);
 			}
@@ -323,8 +323,8 @@ namespace Cyrotor.Mercury.UI
 			allPanels[0] = inBattlePanel;
 			allPanels[1] = reinforcementPanel;
 			allPanels[2] = externalSupportPanel;
-			int num = allPanels.Length;
-			for (int i = 0; i < num; i++)
+			int panelCount = allPanels.Length;
+			for (int i = 0; i < panelCount; i++)
 			{
 				allPanels[i]?.PostLoad(this);
 			}
@@ -338,8 +338,8 @@ namespace Cyrotor.Mercury.UI
 			inBattleTab.Unbind();
 			externalSupportTab.Unbind();
 			reinforcementTab.Unbind();
-			int num = allPanels?.Length ?? 0;
-			for (int i = 0; i < num; i++)
+			int panelCount = allPanels?.Length ?? 0;
+			for (int i = 0; i < panelCount; i++)
 			{
 				allPanels[i]?.PreUnload();
 			}
@@ -375,8 +375,8 @@ namespace Cyrotor.Mercury.UI
 				allPanels[(int)CurrentBattleArmyScreenMode]?.Hide(instant: true);
 				CurrentBattleArmyScreenMode = BattleArmyScreenMode.Count;
 			}
-			int num = allPanels?.Length ?? 0;
-			for (int i = 0; i < num; i++)
+			int panelCount = allPanels?.Length ?? 0;
+			for (int i = 0; i < panelCount; i++)
 			{
 				allPanels[i]?.Clear();
 			}
@@ -398,14 +398,14 @@ namespace Cyrotor.Mercury.UI
 			RefreshTab(inBattleTab, numberOfInBattleUnits, "%BattleArmyScreenModeInBattleTabFormat");
 			int numberOfExternalSupportMilitaryForces = global::Cyrotor.Mercury.UI.Utils.GameUtils.MilitaryForce.GetNumberOfExternalSupportMilitaryForces(contender.EmpireIndex);
 			RefreshTab(externalSupportTab, numberOfExternalSupportMilitaryForces, "%BattleArmyScreenModeExternalSupportTabFormat");
-			int num = 0;
+			int reinforcementCount = 0;
 			// The reinforcement count stays 0 when the scenario disables deploying, which also
 			// makes that tab non-interactive in RefreshTab.
 			if (ScenarioUtils.IsActionEnabled(ActionType.DeployUnitInBattle))
 			{
-				num = contender.GetNumberOfExternalOrReinforcementParticipantsWithUndeployedUnits(battleScreen.PresentationBattle);
+				reinforcementCount = contender.GetNumberOfExternalOrReinforcementParticipantsWithUndeployedUnits(battleScreen.PresentationBattle);
 			}
-			RefreshTab(reinforcementTab, num, "%BattleArmyScreenModeReinforcementTabFormat");
+			RefreshTab(reinforcementTab, reinforcementCount, "%BattleArmyScreenModeReinforcementTabFormat");
 		}
 
 		private void RefreshTab(BattleArmyScreen_TabItem tabItem, int numberOfEntities, string multipleEntitiesFormat)
@@ -427,9 +427,9 @@ namespace Cyrotor.Mercury.UI
 
 		private void RefreshExpandToggle()
 		{
-			bool flag = currentExpandState == UIExpandState.Expanding || currentExpandState == UIExpandState.Expanded;
-			expandToggleTooltip.Message = (flag ? "%BattleArmyScreenReduceTitle" : "%BattleArmyScreenExpandTitle");
-			expandToggle.State = flag;
+			bool isExpanded = currentExpandState == UIExpandState.Expanding || currentExpandState == UIExpandState.Expanded;
+			expandToggleTooltip.Message = (isExpanded ? "%BattleArmyScreenReduceTitle" : "%BattleArmyScreenExpandTitle");
+			expandToggle.State = isExpanded;
 		}
 
 		private void BattleArmyScreen_TabSwitch(BattleArmyScreenMode mode)
