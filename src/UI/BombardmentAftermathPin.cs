@@ -62,8 +62,8 @@ namespace Cyrotor.Mercury.UI
 				UITransform data = this.stacksGroup.Children.Data[i];
 				this.stackItems.Add(data);
 			}
-			int num = (this.stackItems != null) ? this.stackItems.Count : 0;
-			for (int j = 0; j < num; j++)
+			int stackItemCount = (this.stackItems != null) ? this.stackItems.Count : 0;
+			for (int j = 0; j < stackItemCount; j++)
 			{
 				this.stackItems[j].VisibleSelf = false;
 			}
@@ -71,12 +71,12 @@ namespace Cyrotor.Mercury.UI
 
 		public override void PreUnload()
 		{
-			int num = (this.stackItems != null) ? this.stackItems.Count : 0;
-			for (int i = 0; i < num; i++)
+			int stackItemCount = (this.stackItems != null) ? this.stackItems.Count : 0;
+			for (int i = 0; i < stackItemCount; i++)
 			{
 				UITransform uitransform = this.stackItems[i];
-				bool flag = uitransform != null;
-				if (flag)
+				bool hasTransform = uitransform != null;
+				if (hasTransform)
 				{
 					uitransform.VisibleSelf = false;
 				}
@@ -161,21 +161,21 @@ namespace Cyrotor.Mercury.UI
 
 		private void RefreshStrikerAndDamageType()
 		{
-			ref BombardmentAftermathInfo ptr = ref this.workingBombardmentAftermathInfos.Data[0];
+			ref BombardmentAftermathInfo firstAftermathInfo = ref this.workingBombardmentAftermathInfos.Data[0];
 			// A stealthy strike by another empire is drawn with its identity masked; the local
 			// empire always sees its own strikes unmasked.
-			bool flag = ptr.IsStealthy && ptr.StrikerEmpireIndex != Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex;
-			this.strikerPlayerIcon.Texture = GameUtils.GetEmpireIcon(ptr.StrikerEmpireIndex, ArmyFlags.None, flag);
-			this.strikerPlayerIcon.Color = GameUtils.GetEmpireColor(ptr.StrikerEmpireIndex, EmpireColor.Foreground, flag);
-			UIMapper enumUIMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(ptr.BombardmentType);
+			bool isMasked = firstAftermathInfo.IsStealthy && firstAftermathInfo.StrikerEmpireIndex != Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex;
+			this.strikerPlayerIcon.Texture = GameUtils.GetEmpireIcon(firstAftermathInfo.StrikerEmpireIndex, ArmyFlags.None, isMasked);
+			this.strikerPlayerIcon.Color = GameUtils.GetEmpireColor(firstAftermathInfo.StrikerEmpireIndex, EmpireColor.Foreground, isMasked);
+			UIMapper enumUIMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(firstAftermathInfo.BombardmentType);
 			UILabel uilabel = this.damageActionTypeLabel;
-			string text = (enumUIMapper != null) ? enumUIMapper.Title : null;
-			bool flag2 = text == null;
-			if (flag2)
+			string damageTypeTitle = (enumUIMapper != null) ? enumUIMapper.Title : null;
+			bool isTitleMissing = damageTypeTitle == null;
+			if (isTitleMissing)
 			{
-				text = Utils.TextUtils.ErrorText("Missing UIMapper");
+				damageTypeTitle = Utils.TextUtils.ErrorText("Missing UIMapper");
 			}
-			uilabel.Text = text;
+			uilabel.Text = damageTypeTitle;
 			// Without a mapper or image the icon falls back to a white texture and the label shows
 			// an error text.
 			this.damageActionTypeIcon.Texture = (((enumUIMapper != null) ? enumUIMapper.GetImage(Cyrotor.Mercury.UI.Helpers.DataUtils.ImageSize.Picto) : (UITexture?)null) ?? UITexture.White);
@@ -184,13 +184,12 @@ namespace Cyrotor.Mercury.UI
 		private void RefreshStacks()
 		{
 			int length = this.workingBombardmentAftermathInfos.Length;
-			bool flag = length > 1;
+			bool isStacked = length > 1;
 			// Stack visuals show only when several aftermaths are merged. A single strike hides
 			// both the count and the stack.
-			this.numberOfAftermathsLabel.UITransform.VisibleSelf = flag;
-			this.stacksGroup.UITransform.VisibleSelf = flag;
-			bool flag2 = flag;
-			if (flag2)
+			this.numberOfAftermathsLabel.UITransform.VisibleSelf = isStacked;
+			this.stacksGroup.UITransform.VisibleSelf = isStacked;
+			if (isStacked)
 			{
 				this.numberOfAftermathsLabel.Text = Utils.TextUtils.Localize("%BombardmentAftermathPinStackFormat", 1f, (float)length);
 				int count = this.stackItems.Count;
@@ -206,10 +205,10 @@ namespace Cyrotor.Mercury.UI
 		private void RefreshPinState(bool instant = false)
 		{
 			BombardmentPinsConfig.Flags configFlags = base.GetPinsConfig<BombardmentPinsConfig>().ConfigFlags;
-			bool flag = BombardmentPinsConfig.ContainsFlags(configFlags, BombardmentPinsConfig.Flags.SelectionMode);
+			bool isSelectionMode = BombardmentPinsConfig.ContainsFlags(configFlags, BombardmentPinsConfig.Flags.SelectionMode);
 			// Selection mode plays the reduce animation and otherwise the expand one; instant is
 			// true only on show, so a freshly shown pin does not animate.
-			AnimationUtils.PlayAnimatorIfNecessary(this.sizeReduceAnimator, this.sizeExpandAnimator, flag, instant);
+			AnimationUtils.PlayAnimatorIfNecessary(this.sizeReduceAnimator, this.sizeExpandAnimator, isSelectionMode, instant);
 			this.pinLineShowable.UpdateVisibility(BombardmentPinsConfig.ContainsFlags(configFlags, BombardmentPinsConfig.Flags.ShouldShowLine), false);
 		}
 
