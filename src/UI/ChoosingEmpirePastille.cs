@@ -23,9 +23,9 @@ namespace Cyrotor.Mercury.UI
 		{
 			EmpireInfo empireInfo = Snapshots.GameSnapshot.PresentationData.EmpireInfo[empireIndex];
 			UITexture empireIcon = Utils.GameUtils.GetEmpireIcon(empireIndex, ArmyFlags.None, false);
-			for (int count = icons?.Length ?? 0, num = 0; num < count; num++)
+			for (int count = icons?.Length ?? 0, iconIndex = 0; iconIndex < count; iconIndex++)
 			{
-				icons[num].Texture = empireIcon;
+				icons[iconIndex].Texture = empireIcon;
 			}
 			background.Color = Utils.GameUtils.GetEmpireColor(empireIndex, EmpireColor.Secondary, false);
 		}
