@@ -193,10 +193,10 @@ namespace Cyrotor.Mercury.UI
 			// The winner's terms sit on the winner's side of the grievances group, and the
 			// instructions go on the opposite side.
 			UITransform contentSide = (((currentState & State.WinnerIsMe) != 0) ? grievancesGroup.MySide : grievancesGroup.TheirSide);
-			UITransform contentSide2 = (((currentState & State.WinnerIsMe) != 0) ? grievancesGroup.TheirSide : grievancesGroup.MySide);
+			UITransform instructionsSide = (((currentState & State.WinnerIsMe) != 0) ? grievancesGroup.TheirSide : grievancesGroup.MySide);
 			RefreshContent(ref surrender, contentSide);
 			instructions.Refresh(currentState, presentationData.OtherEmpireIndex);
-			instructions.UITransform.Position2D = contentSide2.Position2D;
+			instructions.UITransform.Position2D = instructionsSide.Position2D;
 			return true;
 		}
 
@@ -425,50 +425,50 @@ namespace Cyrotor.Mercury.UI
 			SurrenderDemandInfo[] includedDemands = surrender.IncludedDemands;
 			// True unless the local empire is filling. Outside filling, only terms already
 			// included are shown.
-			bool flag = (currentState & State.AllowTermFilling) != State.AllowTermFilling;
-			UIFailureFlags uIFailureFlags = (UIFailureFlags)0L;
+			bool showsIncludedOnly = (currentState & State.AllowTermFilling) != State.AllowTermFilling;
+			UIFailureFlags termFailureFlags = (UIFailureFlags)0L;
 			// Every demand term gets AccomplishedWar when the winner's score covers the overall
 			// demand cost. For example, a score of 50 against a cost of 40 sets the flag.
 			if (surrender.WinnerWarScore >= surrender.OverralDemandCost)
 			{
-				uIFailureFlags |= UIFailureFlags.AccomplishedWar;
+				termFailureFlags |= UIFailureFlags.AccomplishedWar;
 			}
-			int num = 0;
+			int writeIndex = 0;
 			// A null demand array counts as zero demands, and all items are then released.
-			int num2 = includedDemands?.Length ?? 0;
-			for (int i = 0; i < num2; i++)
+			int demandCount = includedDemands?.Length ?? 0;
+			for (int i = 0; i < demandCount; i++)
 			{
 				ref SurrenderDemandInfo surrenderDemandInfo = ref includedDemands[i];
 				// A negative demand index marks an unused slot.
-				if (surrenderDemandInfo.DemandIndex < 0 || (flag && !surrenderDemandInfo.Included))
+				if (surrenderDemandInfo.DemandIndex < 0 || (showsIncludedOnly && !surrenderDemandInfo.Included))
 				{
 					continue;
 				}
-				ref DiplomaticDemandInfo reference = ref allDemandInfo.Data[surrenderDemandInfo.DemandIndex];
-				_ = reference.Validity;
-				DiplomaticCrisisPanel_SurrenderDemandTermItem diplomaticCrisisPanel_SurrenderDemandTermItem = null;
-				int num3 = IndexOfDemandItem(reference.PoolAllocationIndex, num);
-				if (num3 >= 0)
+				ref DiplomaticDemandInfo demandInfo = ref allDemandInfo.Data[surrenderDemandInfo.DemandIndex];
+				_ = demandInfo.Validity;
+				DiplomaticCrisisPanel_SurrenderDemandTermItem demandTermItem = null;
+				int existingItemIndex = IndexOfDemandItem(demandInfo.PoolAllocationIndex, writeIndex);
+				if (existingItemIndex >= 0)
 				{
-					diplomaticCrisisPanel_SurrenderDemandTermItem = currentSurrenderDemandItems[num3];
+					demandTermItem = currentSurrenderDemandItems[existingItemIndex];
 					// A reused item's old slot is nulled so ReleaseDemandItems skips it. The item
-					// is then re-inserted at the write position num.
-					currentSurrenderDemandItems[num3] = null;
+					// is then re-inserted at the write position writeIndex.
+					currentSurrenderDemandItems[existingItemIndex] = null;
 				}
 				else
 				{
-					diplomaticCrisisPanel_SurrenderDemandTermItem = demandTermItemPool.GetOrCreateItem();
+					demandTermItem = demandTermItemPool.GetOrCreateItem();
 					// Only new items are bound. Reused items keep their binding and are just
 					// refreshed.
-					diplomaticCrisisPanel_SurrenderDemandTermItem.Bind(ref surrenderDemandInfo, ref reference, i);
-					diplomaticCrisisPanel_SurrenderDemandTermItem.UITransform.VisibleSelf = true;
+					demandTermItem.Bind(ref surrenderDemandInfo, ref demandInfo, i);
+					demandTermItem.UITransform.VisibleSelf = true;
 				}
-				diplomaticCrisisPanel_SurrenderDemandTermItem.Refresh(ref surrenderDemandInfo, uIFailureFlags);
-				currentSurrenderDemandItems.Insert(num, diplomaticCrisisPanel_SurrenderDemandTermItem);
-				num++;
+				demandTermItem.Refresh(ref surrenderDemandInfo, termFailureFlags);
+				currentSurrenderDemandItems.Insert(writeIndex, demandTermItem);
+				writeIndex++;
 			}
-			// Everything from num on is either null (reused) or stale, and is released.
-			ReleaseDemandItems(num);
+			// Everything from writeIndex on is either null (reused) or stale, and is released.
+			ReleaseDemandItems(writeIndex);
 		}
 
 		private void ReleaseDemandItems(int startingIndex)
@@ -476,12 +476,12 @@ namespace Cyrotor.Mercury.UI
 			int count = currentSurrenderDemandItems.Count;
 			for (int i = startingIndex; i < count; i++)
 			{
-				DiplomaticCrisisPanel_SurrenderDemandTermItem diplomaticCrisisPanel_SurrenderDemandTermItem = currentSurrenderDemandItems[i];
-				if (null != diplomaticCrisisPanel_SurrenderDemandTermItem)
+				DiplomaticCrisisPanel_SurrenderDemandTermItem demandTermItem = currentSurrenderDemandItems[i];
+				if (null != demandTermItem)
 				{
-					diplomaticCrisisPanel_SurrenderDemandTermItem.UITransform.VisibleSelf = false;
-					diplomaticCrisisPanel_SurrenderDemandTermItem.Unbind();
-					demandTermItemPool.ReleaseItem(diplomaticCrisisPanel_SurrenderDemandTermItem);
+					demandTermItem.UITransform.VisibleSelf = false;
+					demandTermItem.Unbind();
+					demandTermItemPool.ReleaseItem(demandTermItem);
 				}
 			}
 			// RemoveRange count is zero when startingIndex equals Count, so releasing an already
@@ -504,38 +504,38 @@ namespace Cyrotor.Mercury.UI
 
 		private void RefreshTerritoryTermItems(SurrenderTerritoryInfo[] allTerritoryTerms)
 		{
-			bool flag = (currentState & State.AllowTermFilling) != State.AllowTermFilling;
-			int num = 0;
-			int num2 = allTerritoryTerms?.Length ?? 0;
-			for (int i = 0; i < num2; i++)
+			bool showsIncludedOnly = (currentState & State.AllowTermFilling) != State.AllowTermFilling;
+			int writeIndex = 0;
+			int territoryTermCount = allTerritoryTerms?.Length ?? 0;
+			for (int i = 0; i < territoryTermCount; i++)
 			{
 				ref SurrenderTerritoryInfo surrenderTerritoryInfo = ref allTerritoryTerms[i];
 				// Territories with discarding failures and capitals are never listed as terms,
 				// whatever the state.
-				if ((surrenderTerritoryInfo.FailureFlags & DiplomaticCrisisPanel_SurrenderTerritoryTermItem.DiscardFailures) != 0 || (surrenderTerritoryInfo.FailureFlags & SurrenderTerritoryFailureFlags.IsCapital) != 0 || (flag && !surrenderTerritoryInfo.Included))
+				if ((surrenderTerritoryInfo.FailureFlags & DiplomaticCrisisPanel_SurrenderTerritoryTermItem.DiscardFailures) != 0 || (surrenderTerritoryInfo.FailureFlags & SurrenderTerritoryFailureFlags.IsCapital) != 0 || (showsIncludedOnly && !surrenderTerritoryInfo.Included))
 				{
 					continue;
 				}
-				DiplomaticCrisisPanel_SurrenderTerritoryTermItem diplomaticCrisisPanel_SurrenderTerritoryTermItem = null;
+				DiplomaticCrisisPanel_SurrenderTerritoryTermItem territoryTermItem = null;
 				// Items are matched by position i in the territory array. A territory item's index
 				// is its position in this array.
-				int num3 = IndexOfTerritoryItem(i, num);
-				if (num3 >= 0)
+				int existingItemIndex = IndexOfTerritoryItem(i, writeIndex);
+				if (existingItemIndex >= 0)
 				{
-					diplomaticCrisisPanel_SurrenderTerritoryTermItem = currentSurrenderTerritoryItems[num3];
-					currentSurrenderTerritoryItems[num3] = null;
+					territoryTermItem = currentSurrenderTerritoryItems[existingItemIndex];
+					currentSurrenderTerritoryItems[existingItemIndex] = null;
 				}
 				else
 				{
-					diplomaticCrisisPanel_SurrenderTerritoryTermItem = territoryTermItemPool.GetOrCreateItem();
-					diplomaticCrisisPanel_SurrenderTerritoryTermItem.Bind(ref surrenderTerritoryInfo, i);
-					diplomaticCrisisPanel_SurrenderTerritoryTermItem.UITransform.VisibleSelf = true;
+					territoryTermItem = territoryTermItemPool.GetOrCreateItem();
+					territoryTermItem.Bind(ref surrenderTerritoryInfo, i);
+					territoryTermItem.UITransform.VisibleSelf = true;
 				}
-				diplomaticCrisisPanel_SurrenderTerritoryTermItem.Refresh(ref surrenderTerritoryInfo);
-				currentSurrenderTerritoryItems.Insert(num, diplomaticCrisisPanel_SurrenderTerritoryTermItem);
-				num++;
+				territoryTermItem.Refresh(ref surrenderTerritoryInfo);
+				currentSurrenderTerritoryItems.Insert(writeIndex, territoryTermItem);
+				writeIndex++;
 			}
-			ReleaseTerritoryItems(num);
+			ReleaseTerritoryItems(writeIndex);
 		}
 
 		private void ReleaseTerritoryItems(int startingIndex)
@@ -543,12 +543,12 @@ namespace Cyrotor.Mercury.UI
 			int count = currentSurrenderTerritoryItems.Count;
 			for (int i = startingIndex; i < count; i++)
 			{
-				DiplomaticCrisisPanel_SurrenderTerritoryTermItem diplomaticCrisisPanel_SurrenderTerritoryTermItem = currentSurrenderTerritoryItems[i];
-				if (null != diplomaticCrisisPanel_SurrenderTerritoryTermItem)
+				DiplomaticCrisisPanel_SurrenderTerritoryTermItem territoryTermItem = currentSurrenderTerritoryItems[i];
+				if (null != territoryTermItem)
 				{
-					diplomaticCrisisPanel_SurrenderTerritoryTermItem.UITransform.VisibleSelf = false;
-					diplomaticCrisisPanel_SurrenderTerritoryTermItem.Unbind();
-					territoryTermItemPool.ReleaseItem(diplomaticCrisisPanel_SurrenderTerritoryTermItem);
+					territoryTermItem.UITransform.VisibleSelf = false;
+					territoryTermItem.Unbind();
+					territoryTermItemPool.ReleaseItem(territoryTermItem);
 				}
 			}
 			currentSurrenderTerritoryItems.RemoveRange(startingIndex, count - startingIndex);
@@ -569,25 +569,25 @@ namespace Cyrotor.Mercury.UI
 
 		private void RefreshFooter(ref SurrenderProposition surrender)
 		{
-			int num = 0;
+			int includedTermCount = 0;
 			int count = allTermItems.Count;
 			for (int i = 0; i < count; i++)
 			{
 				if (allTermItems[i].IsIncluded)
 				{
-					num++;
+					includedTermCount++;
 				}
 			}
-			numberOfTermsLabel.Text = num.ToString();
+			numberOfTermsLabel.Text = includedTermCount.ToString();
 			// This is a shared one-element parameter array from TextUtils. It is overwritten on
 			// every call and not kept.
-			LocalizedStringParameter[] array = TextUtils.LocalizationParametersByLength[1];
-			array[0] = new LocalizedStringParameter
+			LocalizedStringParameter[] localizationParameters = TextUtils.LocalizationParametersByLength[1];
+			localizationParameters[0] = new LocalizedStringParameter
 			{
-				StringValue = num.ToString(),
-				FloatValue = num
+				StringValue = includedTermCount.ToString(),
+				FloatValue = includedTermCount
 			};
-			numberOfTermsTitleLabel.Text = TextUtils.Localize("%DiplomaticCrisisPanelSurrenderPanelSelectedTermsTitle", array);
+			numberOfTermsTitleLabel.Text = TextUtils.Localize("%DiplomaticCrisisPanelSurrenderPanelSelectedTermsTitle", localizationParameters);
 			// The selected cost is the demands plus the territories, plus the submission only when
 			// it is included. For example, 10 + 15 + 5 gives 30.
 			FixedPoint fixedPoint = surrender.IncludedDemandCost + surrender.IncludedTerritoriesCost;
@@ -609,9 +609,9 @@ namespace Cyrotor.Mercury.UI
 			ref readonly DiplomaticRelationDetailInfo relationDetails = ref Snapshots.DiplomaticCursorSnapshot.PresentationData.RelationDetails;
 			// The waiting label is shown only to the filler once the proposition waits for an
 			// answer.
-			bool flag = (panelState & State.WaitingTheirAnswer) == State.WaitingTheirAnswer;
-			waitingAnswerLabel.UITransform.VisibleSelf = flag;
-			if (flag)
+			bool isWaitingAnswer = (panelState & State.WaitingTheirAnswer) == State.WaitingTheirAnswer;
+			waitingAnswerLabel.UITransform.VisibleSelf = isWaitingAnswer;
+			if (isWaitingAnswer)
 			{
 				waitingAnswerLabel.Text = TextUtils.Localize("%DiplomaticCrisisPanelSurrenderPanelWaitingInstructions", GameUtils.GetEmpireName(relationDetails.OtherEmpireIndex, EmpireColor.ScreenOpponent), true);
 			}
