@@ -43,13 +43,13 @@ namespace Cyrotor.Mercury.UI
 				this.tooltipTarget.Description = Utils.TextUtils.ErrorText("Missing UIMapper");
 			}
 			this.tooltipTarget.DebugInfo = name;
-			int num = (simulationEventEffects != null) ? simulationEventEffects.Length : 0;
-			if (num > 0)
+			int effectCount = (simulationEventEffects != null) ? simulationEventEffects.Length : 0;
+			if (effectCount > 0)
 			{
 				// The effects are copied into the tooltip's own array, which grows or shrinks to
 				// the count, so later changes to the caller's array do not reach it.
-				Array.Resize<SimulationEventEffect>(ref this.tooltipTarget.SimulationEventEffects, num);
-				Array.Copy(simulationEventEffects, this.tooltipTarget.SimulationEventEffects, num);
+				Array.Resize<SimulationEventEffect>(ref this.tooltipTarget.SimulationEventEffects, effectCount);
+				Array.Copy(simulationEventEffects, this.tooltipTarget.SimulationEventEffects, effectCount);
 				this.tooltipTarget.Description = string.Empty;
 				return;
 			}
