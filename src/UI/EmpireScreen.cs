@@ -354,11 +354,11 @@ namespace Cyrotor.Mercury.UI
 			{
 				// The era view, its selector, avatar and close button are shown only while neither
 				// sub-panel is open; the sub-panels hide them for as long as they are open.
-				bool flag = !competitiveDeedsPanel.Shown && !nextFactionChoicePanel.Shown;
-				culturePanelSelector.UpdateVisibility(flag);
-				eraSelector.UpdateVisibility(flag);
-				avatarPanel.UpdateVisibility(flag);
-				((UIComponent)closeButton).UITransform.VisibleSelf = flag;
+				bool areSubPanelsClosed = !competitiveDeedsPanel.Shown && !nextFactionChoicePanel.Shown;
+				culturePanelSelector.UpdateVisibility(areSubPanelsClosed);
+				eraSelector.UpdateVisibility(areSubPanelsClosed);
+				avatarPanel.UpdateVisibility(areSubPanelsClosed);
+				((UIComponent)closeButton).UITransform.VisibleSelf = areSubPanelsClosed;
 				base.Dirtyfy();
 			}
 		}
@@ -374,10 +374,10 @@ namespace Cyrotor.Mercury.UI
 			// Scroll value is subtracted, so scrolling up moves to an earlier era. The result is
 			// clamped to the eras the civilisation has reached; for example starting era 1,
 			// current era 3, selected 3, value -2 gives 5, clamped to 3, so nothing changes.
-			int num = Mathf.Clamp(eraSelector.SelectedEraIndex - (int)value, Snapshots.CivilizationSnapshot.PresentationData.StartingEraIndex, Snapshots.CivilizationSnapshot.PresentationData.CurrentEraIndex);
-			if (num != eraSelector.SelectedEraIndex)
+			int targetEraIndex = Mathf.Clamp(eraSelector.SelectedEraIndex - (int)value, Snapshots.CivilizationSnapshot.PresentationData.StartingEraIndex, Snapshots.CivilizationSnapshot.PresentationData.CurrentEraIndex);
+			if (targetEraIndex != eraSelector.SelectedEraIndex)
 			{
-				SelectEra(num, instant: false);
+				SelectEra(targetEraIndex, instant: false);
 			}
 		}
 
@@ -388,13 +388,13 @@ namespace Cyrotor.Mercury.UI
 			// time of the last accepted step.
 			if (scrollHorizontalStep != 0 && DiscreteScrollUtils.ShouldDiscreteScroll(lastScrollTime, scrollsPerSecond))
 			{
-				int num = Mathf.Clamp(eraSelector.SelectedEraIndex + scrollHorizontalStep, Snapshots.CivilizationSnapshot.PresentationData.StartingEraIndex, Snapshots.CivilizationSnapshot.PresentationData.CurrentEraIndex);
-				if (num != eraSelector.SelectedEraIndex)
+				int targetEraIndex = Mathf.Clamp(eraSelector.SelectedEraIndex + scrollHorizontalStep, Snapshots.CivilizationSnapshot.PresentationData.StartingEraIndex, Snapshots.CivilizationSnapshot.PresentationData.CurrentEraIndex);
+				if (targetEraIndex != eraSelector.SelectedEraIndex)
 				{
 					// The time is recorded only when the era really changes, so pushing against an
 					// end of the range does not delay the next valid step.
 					lastScrollTime = DateTime.Now;
-					SelectEra(num, instant: false);
+					SelectEra(targetEraIndex, instant: false);
 				}
 			}
 		}
@@ -438,19 +438,19 @@ namespace Cyrotor.Mercury.UI
 
 		public void Refresh()
 		{
-			bool flag = lastEraIndex == Snapshots.CivilizationSnapshot.PresentationData.CurrentEraIndex;
+			bool isCurrentEra = lastEraIndex == Snapshots.CivilizationSnapshot.PresentationData.CurrentEraIndex;
 			// The current era shows the live fame score; a past era shows the score it had at its
 			// beginning.
-			FixedPoint val = (flag ? Snapshots.CivilizationSnapshot.PresentationData.FameScore : Snapshots.CivilizationSnapshot.PresentationData.CivilizationInfo.EraSummariesByEraIndex[lastEraIndex].FameScoreAtBeginning);
-			string text = Utils.FormatUtils.FormatAmount(val);
+			FixedPoint fameScore = (isCurrentEra ? Snapshots.CivilizationSnapshot.PresentationData.FameScore : Snapshots.CivilizationSnapshot.PresentationData.CivilizationInfo.EraSummariesByEraIndex[lastEraIndex].FameScoreAtBeginning);
+			string fameScoreText = Utils.FormatUtils.FormatAmount(fameScore);
 			// Labels are only gathered in Load, so before Load or after Unload the loop does
 			// nothing.
-			int num = ((allFameScoreLabels != null) ? allFameScoreLabels.Length : 0);
-			for (int i = 0; i < num; i++)
+			int labelCount = ((allFameScoreLabels != null) ? allFameScoreLabels.Length : 0);
+			for (int i = 0; i < labelCount; i++)
 			{
-				allFameScoreLabels[i].Text = text;
+				allFameScoreLabels[i].Text = fameScoreText;
 			}
-			instructionLabel.Text = (flag ? "%EmpireScreenAvatarPanelInstructionNow" : "%EmpireScreenAvatarPanelInstructionPast");
+			instructionLabel.Text = (isCurrentEra ? "%EmpireScreenAvatarPanelInstructionNow" : "%EmpireScreenAvatarPanelInstructionPast");
 			UpdateCostumeOverride();
 		}
 
@@ -539,28 +539,28 @@ namespace Cyrotor.Mercury.UI
 				// A deed counts for an era if won by the end of that era: for a past era the
 				// cut-off is the starting turn of the next era, for the present era the current
 				// turn. A deed won on turn 40 counts for an era ending at turn 40.
-				int num = ((EraIndex < Snapshots.CivilizationSnapshot.PresentationData.CurrentEraIndex) ? Snapshots.CivilizationSnapshot.PresentationData.CivilizationInfo.EraSummariesByEraIndex[EraIndex + 1].StartingTurn : Snapshots.GameSnapshot.PresentationData.CurrentTurn);
-				int num2 = 0;
-				int num3 = Snapshots.FameSnapshot.PresentationData.CompetitiveDeedInfo.Length;
-				for (int i = 0; i < num3; i++)
+				int cutOffTurn = ((EraIndex < Snapshots.CivilizationSnapshot.PresentationData.CurrentEraIndex) ? Snapshots.CivilizationSnapshot.PresentationData.CivilizationInfo.EraSummariesByEraIndex[EraIndex + 1].StartingTurn : Snapshots.GameSnapshot.PresentationData.CurrentTurn);
+				int wonDeedCount = 0;
+				int deedCount = Snapshots.FameSnapshot.PresentationData.CompetitiveDeedInfo.Length;
+				for (int i = 0; i < deedCount; i++)
 				{
 					int winningTurn = Snapshots.FameSnapshot.PresentationData.CompetitiveDeedInfo.Data[i].FindWinningTurn(empireIndex);
 					// A negative winning turn means the local empire has not won that deed.
-					if (winningTurn >= 0 && winningTurn <= num)
+					if (winningTurn >= 0 && winningTurn <= cutOffTurn)
 					{
-						num2++;
+						wonDeedCount++;
 					}
 				}
-				numberOfDeedsLabel.Text = num2.ToString();
+				numberOfDeedsLabel.Text = wonDeedCount.ToString();
 				// The parameter array is a shared buffer for one argument and is overwritten on
 				// each call, so it must be used right away.
-				LocalizedStringParameter[] obj = Utils.TextUtils.LocalizationParametersByLength[1];
-				obj[0] = new LocalizedStringParameter
+				LocalizedStringParameter[] localizationParameters = Utils.TextUtils.LocalizationParametersByLength[1];
+				localizationParameters[0] = new LocalizedStringParameter
 				{
-					FloatValue = num2,
-					StringValue = num2.ToString()
+					FloatValue = wonDeedCount,
+					StringValue = wonDeedCount.ToString()
 				};
-				numberOfDeedsDescriptionLabel.Text = Utils.TextUtils.Localize(IsPresentEra ? "%EmpireScreenCompetitiveDeedsCompletedNowTitle" : "%EmpireScreenCompetitiveDeedsCompletedPastTitle", obj);
+				numberOfDeedsDescriptionLabel.Text = Utils.TextUtils.Localize(IsPresentEra ? "%EmpireScreenCompetitiveDeedsCompletedNowTitle" : "%EmpireScreenCompetitiveDeedsCompletedPastTitle", localizationParameters);
 			}
 		}
 	}
