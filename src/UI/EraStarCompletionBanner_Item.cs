@@ -84,11 +84,11 @@ public class EraStarCompletionBanner_Item : UIShowable
 		eraStarLevel = eraStarInfo.Level;
 		UIMapper uIMapper = Utils.DataUtils.GetUIMapper(eraStarDefinitionName);
 		UITexture image = uIMapper?.GetImage(DataUtils.ImageSize.Picto) ?? UITexture.None;
-		UIImage[] array = pictoImages;
-		for (int i = 0; i < array.Length; i++)
+		UIImage[] images = pictoImages;
+		for (int i = 0; i < images.Length; i++)
 		{
-			array[i].Texture = image;
-			array[i].enabled = image.IsDefined;
+			images[i].Texture = image;
+			images[i].enabled = image.IsDefined;
 		}
 		tooltipTarget.Title = uIMapper?.Title ?? Utils.TextUtils.ErrorText(eraStarInfo.EraStarDefinitionName.ToString());
 		tooltip.Bind(TooltipUtils.TitleAndDescription, tooltipTarget);
@@ -103,10 +103,10 @@ public class EraStarCompletionBanner_Item : UIShowable
 	{
 		tooltip.Unbind();
 		tooltipTarget.Clear();
-		UIImage[] array = pictoImages;
-		for (int i = 0; i < array.Length; i++)
+		UIImage[] images = pictoImages;
+		for (int i = 0; i < images.Length; i++)
 		{
-			array[i].enabled = false;
+			images[i].enabled = false;
 		}
 		eraStarDefinitionName = StaticString.Empty;
 		eraStarLevel = -1;
@@ -119,12 +119,12 @@ public class EraStarCompletionBanner_Item : UIShowable
 	/// </summary>
 	public void Refresh(ref EraStarInfo eraStarInfo, FixedPoint newScorePercent, int frame, bool instant = false)
 	{
-		bool num = scorePercent == FixedPoint.One;
-		bool num2 = scorePercent != newScorePercent;
-		bool flag = unlockAnimation.InProgress || gaugeAnimation.InProgress;
-		if (!num2)
+		bool wasFull = scorePercent == FixedPoint.One;
+		bool hasChanged = scorePercent != newScorePercent;
+		bool isAnimating = unlockAnimation.InProgress || gaugeAnimation.InProgress;
+		if (!hasChanged)
 		{
-			if (!num || flag)
+			if (!wasFull || isAnimating)
 			{
 				lastUpdateFrame = frame;
 			}
@@ -151,9 +151,9 @@ public class EraStarCompletionBanner_Item : UIShowable
 		else
 		{
 			scorePercent = newScorePercent;
-			IUIAnimationItem<float> obj = gaugeAnimation.FindItem<float>(StyleItemIdentifiers.MainValue, gauge);
-			obj.Min = gauge.MainValue;
-			obj.Max = (float)scorePercent;
+			IUIAnimationItem<float> gaugeAnimationItem = gaugeAnimation.FindItem<float>(StyleItemIdentifiers.MainValue, gauge);
+			gaugeAnimationItem.Min = gauge.MainValue;
+			gaugeAnimationItem.Max = (float)scorePercent;
 			gaugeAnimation.ResetToBeginning(false);
 			gaugeAnimation.Play();
 		}
@@ -241,14 +241,14 @@ public class EraStarCompletionBanner_Item : UIShowable
 		{
 			return;
 		}
-		ref EmpireInfo reference = ref Utils.GameUtils.GetCurrentEmpireInfo();
+		ref EmpireInfo currentEmpireInfo = ref Utils.GameUtils.GetCurrentEmpireInfo();
 		int i = 0;
-		for (int length = reference.EraStarInfo.Length; i < length; i++)
+		for (int length = currentEmpireInfo.EraStarInfo.Length; i < length; i++)
 		{
-			ref EraStarInfo reference2 = ref reference.EraStarInfo.Data[i];
-			if (reference2.PoolAllocationIndex >= 0 && !(reference2.EraStarDefinitionName != eraStarDefinitionName))
+			ref EraStarInfo candidateEraStarInfo = ref currentEmpireInfo.EraStarInfo.Data[i];
+			if (candidateEraStarInfo.PoolAllocationIndex >= 0 && !(candidateEraStarInfo.EraStarDefinitionName != eraStarDefinitionName))
 			{
-				Utils.GameUtils.EraStars.SendForceGainEraStarScoreOrder(ref reference2);
+				Utils.GameUtils.EraStars.SendForceGainEraStarScoreOrder(ref candidateEraStarInfo);
 				break;
 			}
 		}
