@@ -287,7 +287,7 @@ namespace Cyrotor.Mercury.UI
 			this.client.RequestCustomizeAvatar();
 		}
 
-		private void TutorialVideosButton_LeftClick(IUIButton obj)
+		private void TutorialVideosButton_LeftClick(IUIButton source)
 		{
 			this.client.RequestTutorialVideos();
 		}
