@@ -98,7 +98,7 @@ namespace Cyrotor.Mercury.UI
 		/// Ok passes ResetBindingsToDefault and false, so the bindings change only when Ok is
 		/// chosen.
 		/// </summary>
-		private void ResetToDefaultButton_LeftClick(IUIButton obj)
+		private void ResetToDefaultButton_LeftClick(IUIButton button)
 		{
 			MessageModalWindow.ShowMessage(new MessageModalWindow.Message
 			{
