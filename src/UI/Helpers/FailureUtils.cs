@@ -89,15 +89,15 @@ public static partial class FailureUtils
 			string name = typeFromHandle.Name;
 			Array enumValues = typeFromHandle.GetEnumValues();
 			int i = 0;
-			int num = enumValues.Length;
-			for (; i < num; i++)
+			int enumValueCount = enumValues.Length;
+			for (; i < enumValueCount; i++)
 			{
 				// If two enum names share one underlying value, GetEnumValues returns that value
 				// twice and Add throws.
-				TEnumType val = (TEnumType)enumValues.GetValue(i);
-				dataPerFlag.Add(val, new Data
+				TEnumType enumValue = (TEnumType)enumValues.GetValue(i);
+				dataPerFlag.Add(enumValue, new Data
 				{
-					LocalizationKeyParameterless = string.Format(localizationKeyFormat, name, val.ToString()),
+					LocalizationKeyParameterless = string.Format(localizationKeyFormat, name, enumValue.ToString()),
 					NumberOfParams = 0
 				});
 			}
@@ -226,8 +226,8 @@ public static partial class FailureUtils
 			{
 				return false;
 			}
-			int num = value.Split('{')?.Length ?? 0;
-			if (num < 2 || num > 3)
+			int partCount = value.Split('{')?.Length ?? 0;
+			if (partCount < 2 || partCount > 3)
 			{
 				return false;
 			}
@@ -296,15 +296,15 @@ public static partial class FailureUtils
 
 		public void AppendLine(TEnumType flag, string localizationKey, int numberOfParams, string translationCache)
 		{
-			ref Line reference = ref AppendLine(flag);
-			reference.LocalizationKey = localizationKey;
-			reference.NumberOfParams = numberOfParams;
+			ref Line line = ref AppendLine(flag);
+			line.LocalizationKey = localizationKey;
+			line.NumberOfParams = numberOfParams;
 			// The parameter array only ever grows, so it is reused from earlier calls. Only the
 			// first numberOfParams slots are cleared.
-			int num = Mathf.Max(reference.Params?.Length ?? 0, numberOfParams);
-			Array.Resize(ref reference.Params, num);
-			Array.Clear(reference.Params, 0, numberOfParams);
-			reference.TranslationCache = translationCache;
+			int paramsLength = Mathf.Max(line.Params?.Length ?? 0, numberOfParams);
+			Array.Resize(ref line.Params, paramsLength);
+			Array.Clear(line.Params, 0, numberOfParams);
+			line.TranslationCache = translationCache;
 		}
 
 		public void AppendLine(TEnumType flag, string translation)
@@ -325,13 +325,13 @@ public static partial class FailureUtils
 			{
 				Array.Resize(ref lines, lines.Length * 2);
 			}
-			ref Line reference = ref lines[numberOfLines++];
-			reference.Flags = flag;
-			reference.LocalizationKey = null;
-			reference.NumberOfParams = 0;
-			reference.NextParamsIndex = 0;
-			reference.TranslationCache = null;
-			return ref reference;
+			ref Line line = ref lines[numberOfLines++];
+			line.Flags = flag;
+			line.LocalizationKey = null;
+			line.NumberOfParams = 0;
+			line.NextParamsIndex = 0;
+			line.TranslationCache = null;
+			return ref line;
 		}
 
 		/// <summary>
@@ -343,9 +343,9 @@ public static partial class FailureUtils
 		{
 			if (TryAppendParam(flag, out var lineIndex, out var paramIndex))
 			{
-				ref LocalizedStringParameter reference = ref lines[lineIndex].Params[paramIndex];
-				reference.StringValue = stringValue;
-				reference.FloatValue = floatValue;
+				ref LocalizedStringParameter parameter = ref lines[lineIndex].Params[paramIndex];
+				parameter.StringValue = stringValue;
+				parameter.FloatValue = floatValue;
 			}
 			return this;
 		}
@@ -354,9 +354,9 @@ public static partial class FailureUtils
 		{
 			if (TryAppendParam(flag, out var lineIndex, out var paramIndex))
 			{
-				ref LocalizedStringParameter reference = ref lines[lineIndex].Params[paramIndex];
-				reference.StringValue = stringValue;
-				reference.FloatValue = 0f;
+				ref LocalizedStringParameter parameter = ref lines[lineIndex].Params[paramIndex];
+				parameter.StringValue = stringValue;
+				parameter.FloatValue = 0f;
 			}
 			return this;
 		}
@@ -365,10 +365,10 @@ public static partial class FailureUtils
 		{
 			if (TryAppendParam(flag, out var lineIndex, out var paramIndex))
 			{
-				ref LocalizedStringParameter reference = ref lines[lineIndex].Params[paramIndex];
+				ref LocalizedStringParameter parameter = ref lines[lineIndex].Params[paramIndex];
 				// A null string marks a numeric parameter.
-				reference.StringValue = null;
-				reference.FloatValue = floatValue;
+				parameter.StringValue = null;
+				parameter.FloatValue = floatValue;
 			}
 			return this;
 		}
@@ -422,29 +422,29 @@ public static partial class FailureUtils
 			int length = stringBuilder.Length;
 			for (int i = 0; i < numberOfLines; i++)
 			{
-				ref Line reference = ref lines[i];
+				ref Line line = ref lines[i];
 				// The order of checks is: parameterless text, then fully filled parameters, then
 				// the fallback cache, then a debug line.
-				if (reference.NumberOfParams == 0)
+				if (line.NumberOfParams == 0)
 				{
-					stringBuilder.AppendInNewLine(reference.TranslationCache);
+					stringBuilder.AppendInNewLine(line.TranslationCache);
 				}
-				else if (reference.NextParamsIndex == reference.NumberOfParams)
+				else if (line.NextParamsIndex == line.NumberOfParams)
 				{
 					// This is a shared array indexed by parameter count. It is overwritten on each
 					// call, so the result is localized straight away.
-					LocalizedStringParameter[] array = Utils.TextUtils.LocalizationParametersByLength[reference.NumberOfParams];
-					Array.Copy(reference.Params, array, reference.NumberOfParams);
-					stringBuilder.AppendInNewLine(Utils.TextUtils.Localize(reference.LocalizationKey, array));
+					LocalizedStringParameter[] localizationParameters = Utils.TextUtils.LocalizationParametersByLength[line.NumberOfParams];
+					Array.Copy(line.Params, localizationParameters, line.NumberOfParams);
+					stringBuilder.AppendInNewLine(Utils.TextUtils.Localize(line.LocalizationKey, localizationParameters));
 				}
-				else if (!string.IsNullOrEmpty(reference.TranslationCache))
+				else if (!string.IsNullOrEmpty(line.TranslationCache))
 				{
-					stringBuilder.AppendInNewLine(reference.TranslationCache);
+					stringBuilder.AppendInNewLine(line.TranslationCache);
 				}
 				else
 				{
-					Diagnostics.LogWarning($"Flag '{reference.Flags}' is expected to have {reference.NumberOfParams} parameters but {reference.NextParamsIndex} were provided.");
-					stringBuilder.AppendInNewLine($"Missing parameters: {Utils.TextUtils.DebugInfoText(reference.Flags.ToString())} - {reference.LocalizationKey} ({reference.NextParamsIndex}/{reference.NumberOfParams})");
+					Diagnostics.LogWarning($"Flag '{line.Flags}' is expected to have {line.NumberOfParams} parameters but {line.NextParamsIndex} were provided.");
+					stringBuilder.AppendInNewLine($"Missing parameters: {Utils.TextUtils.DebugInfoText(line.Flags.ToString())} - {line.LocalizationKey} ({line.NextParamsIndex}/{line.NumberOfParams})");
 				}
 			}
 			// No tags are added when nothing was appended. An empty result stays empty.
@@ -463,21 +463,21 @@ public static partial class FailureUtils
 			paramIndex = -1;
 			for (int i = 0; i < numberOfLines; i++)
 			{
-				ref Line reference = ref lines[i];
-				if (!hasFlagsFunc(reference.Flags, flag))
+				ref Line line = ref lines[i];
+				if (!hasFlagsFunc(line.Flags, flag))
 				{
 					continue;
 				}
 				// More parameters were supplied than the line expects. The extra is dropped after
 				// logging.
-				if (reference.NextParamsIndex >= reference.NumberOfParams)
+				if (line.NextParamsIndex >= line.NumberOfParams)
 				{
 					Diagnostics.LogError("Too many Parameters for '{0}'", flag);
 					return false;
 				}
 				lineIndex = i;
-				paramIndex = reference.NextParamsIndex;
-				reference.NextParamsIndex++;
+				paramIndex = line.NextParamsIndex;
+				line.NextParamsIndex++;
 				return true;
 			}
 			return false;
@@ -564,112 +564,112 @@ public static partial class FailureUtils
 		translator.AddParams(FailureFlags.SquadronDealsNoDamage, 1);
 		translator.AddParamsWithFallback(FailureFlags.AbilityUnavailable, 1);
 		translator.AddParamsWithFallback(FailureFlags.ResourceIsUnlockable, 1);
-		FailureTranslator<ConstructionFailureFlags> translator2 = GetTranslator<ConstructionFailureFlags>();
-		translator2.SilenceFlag((ConstructionFailureFlags)0L);
-		translator2.SilenceFlag(ConstructionFailureFlags.MaxCitiesReached);
-		translator2.AddParams(ConstructionFailureFlags.CityTooCloseEmpire, 1);
-		translator2.AddParams(ConstructionFailureFlags.CityTooCloseCity, 1);
-		translator2.AddParams(ConstructionFailureFlags.MissingResource, 1);
-		translator2.AddParams(ConstructionFailureFlags.LimitedEmpireResource, 1);
-		translator2.AddParams(ConstructionFailureFlags.FactionTraitBlock, 1);
-		translator2.AddParams(ConstructionFailureFlags.ProhibitedCondition, 1);
-		translator2.AddParams(ConstructionFailureFlags.NoTradeRoute, 1);
-		translator2.AddParams(ConstructionFailureFlags.MissingOrBlockedAbility, 1);
-		translator2.AddParams(ConstructionFailureFlags.BlockScientificVictory, 1);
-		FailureTranslator<ArmyActionFailureFlags_Part1> translator3 = GetTranslator<ArmyActionFailureFlags_Part1>();
-		translator3.SilenceFlag((ArmyActionFailureFlags_Part1)0L);
-		translator3.SilenceFlag(ArmyActionFailureFlags_Part1.NoEnoughActionPoint);
-		translator3.SilenceFlag(ArmyActionFailureFlags_Part1.NoExitAvailable);
-		translator3.SilenceFlag(ArmyActionFailureFlags_Part1.UnableToRenameArmy);
-		translator3.SilenceFlag(ArmyActionFailureFlags_Part1.UnableToTakeActionWhileInFogOfwar);
-		translator3.SilenceFlag(ArmyActionFailureFlags_Part1.DiplomaticConstraintCantInteractInIFW);
-		translator3.AddParamsWithFallback(ArmyActionFailureFlags_Part1.SoldiersCannotEnterNamedCity, 1);
-		translator3.AddParamsWithFallback(ArmyActionFailureFlags_Part1.ExitMinorSpecificErrorDistrictOccupation, 1);
-		translator3.AddParams(ArmyActionFailureFlags_Part1.BlockedByColloquium, 1);
-		translator3.AddParams(ArmyActionFailureFlags_Part1.ForbiddenToEnterWithEmbarkedSquadron, 1);
-		translator3.AddParams(ArmyActionFailureFlags_Part1.SimulationLag, 1);
-		FailureTranslator<ArmyActionFailureFlags_Part2> translator4 = GetTranslator<ArmyActionFailureFlags_Part2>();
-		translator4.SilenceFlag((ArmyActionFailureFlags_Part2)0L);
-		translator4.AddParams(ArmyActionFailureFlags_Part2.BlitzEnergyMissing, 1);
-		translator4.AddParams(ArmyActionFailureFlags_Part2.BlitzEnergyDepleted, 1);
-		FailureTranslator<SquadronActionFailureFlags> translator5 = GetTranslator<SquadronActionFailureFlags>();
-		translator5.SilenceFlag((SquadronActionFailureFlags)0L);
-		translator5.SilenceFlag(SquadronActionFailureFlags.NotEnoughHealth);
-		translator5.AddParams(SquadronActionFailureFlags.BlitzEnergyMissing, 1);
-		FailureTranslator<AffinityActionFailureFlags> translator6 = GetTranslator<AffinityActionFailureFlags>();
-		translator6.AddParams(AffinityActionFailureFlags.AttractExhausted, 1);
-		translator6.AddParamsWithFallback(AffinityActionFailureFlags.AttractHatred, 1);
-		translator6.AddParams(AffinityActionFailureFlags.AttractConvert, 1);
-		translator6.AddParams(AffinityActionFailureFlags.AttractLevelUp, 1);
-		translator6.SilenceFlag((AffinityActionFailureFlags)0L);
-		FailureTranslator<ReligionFailureFlags> translator7 = GetTranslator<ReligionFailureFlags>();
-		translator7.SilenceFlag((ReligionFailureFlags)0);
-		translator7.SilenceFlag(ReligionFailureFlags.NotEnoughPointsToUseEffect);
-		translator7.SilenceFlag(ReligionFailureFlags.CannotConvertForHomeland);
-		translator7.AddParams(ReligionFailureFlags.CannotFoundMoreReligion, 1);
-		translator7.AddParams(ReligionFailureFlags.CannotReformReligion, 1);
-		translator7.AddParams(ReligionFailureFlags.CannotFoundDuplicatedReligion, 1);
-		translator7.AddParams(ReligionFailureFlags.LimitedReligionResource, 1);
-		FailureTranslator<TradeFailureFlags> translator8 = GetTranslator<TradeFailureFlags>();
-		translator8.SilenceFlag((TradeFailureFlags)0);
-		translator8.AddParams(TradeFailureFlags.NoResourceDestination, 1);
-		FailureTranslator<BattleRetreatFailureFlags> translator9 = GetTranslator<BattleRetreatFailureFlags>();
-		translator9.SilenceFlag((BattleRetreatFailureFlags)0);
-		FailureTranslator<DiplomaticActionFailureFlags> translator10 = GetTranslator<DiplomaticActionFailureFlags>();
-		translator10.SilenceFlag((DiplomaticActionFailureFlags)0L);
-		translator10.SilenceFlag(DiplomaticActionFailureFlags.CanSendProposal);
-		translator10.SilenceFlag(DiplomaticActionFailureFlags.CanAcceptProposal);
-		translator10.SilenceFlag(DiplomaticActionFailureFlags.CanRejectProposal);
-		translator10.SilenceFlag(DiplomaticActionFailureFlags.CanCancelProposal);
-		translator10.SilenceFlag(DiplomaticActionFailureFlags.CanBreakProposal);
-		translator10.AddParams(DiplomaticActionFailureFlags.CanSendPropositionAntiquityWarBreakTreaty, 1);
-		translator10.AddParams(DiplomaticActionFailureFlags.CanSendPropositionArmisticeTreaty, 1);
-		translator10.AddParams(DiplomaticActionFailureFlags.CanSendPropositionNonAggressionTreaty, 1);
-		translator10.AddParams(DiplomaticActionFailureFlags.CanSendPropositionPeaceTreaty, 1);
-		translator10.AddParams(DiplomaticActionFailureFlags.CanSendPropositionAllianceTreaty, 1);
-		FailureTranslator<DiplomaticGrievanceActionFailureFlags> translator11 = GetTranslator<DiplomaticGrievanceActionFailureFlags>();
-		translator11.SilenceFlag((DiplomaticGrievanceActionFailureFlags)0);
-		FailureTranslator<SurrenderSubmissionFailureFlags> translator12 = GetTranslator<SurrenderSubmissionFailureFlags>();
-		translator12.SilenceFlag((SurrenderSubmissionFailureFlags)0);
-		FailureTranslator<PathResultStatus> translator13 = GetTranslator<PathResultStatus>();
-		translator13.SilenceFlag(PathResultStatus.None);
-		translator13.SilenceFlag(PathResultStatus.NoPath);
-		translator13.SilenceFlag(PathResultStatus.ExceededCost);
-		translator13.SilenceFlag(PathResultStatus.Timeout);
-		translator13.SilenceFlag(PathResultStatus.FortifiedDistrict);
-		FailureTranslator<BattleAttackFailureFlags> translator14 = GetTranslator<BattleAttackFailureFlags>();
-		translator14.SilenceFlag((BattleAttackFailureFlags)0);
-		FailureTranslator<BattleReinforcementFailureFlags> translator15 = GetTranslator<BattleReinforcementFailureFlags>();
-		translator15.SilenceFlag((BattleReinforcementFailureFlags)0);
-		translator15.SilenceFlag(BattleReinforcementFailureFlags.Undefined);
-		translator15.AddParamsWithFallback(BattleReinforcementFailureFlags.SimulationLag, 1);
-		translator15.AddParamsWithFallback(BattleReinforcementFailureFlags.ArmyIsForeign, 1);
-		translator15.AddParamsWithFallback(BattleReinforcementFailureFlags.NoNearbyTerminus, 1);
-		FailureTranslator<UIFailureFlags> translator16 = GetTranslator<UIFailureFlags>();
-		translator16.SilenceFlag((UIFailureFlags)0L);
+		FailureTranslator<ConstructionFailureFlags> constructionTranslator = GetTranslator<ConstructionFailureFlags>();
+		constructionTranslator.SilenceFlag((ConstructionFailureFlags)0L);
+		constructionTranslator.SilenceFlag(ConstructionFailureFlags.MaxCitiesReached);
+		constructionTranslator.AddParams(ConstructionFailureFlags.CityTooCloseEmpire, 1);
+		constructionTranslator.AddParams(ConstructionFailureFlags.CityTooCloseCity, 1);
+		constructionTranslator.AddParams(ConstructionFailureFlags.MissingResource, 1);
+		constructionTranslator.AddParams(ConstructionFailureFlags.LimitedEmpireResource, 1);
+		constructionTranslator.AddParams(ConstructionFailureFlags.FactionTraitBlock, 1);
+		constructionTranslator.AddParams(ConstructionFailureFlags.ProhibitedCondition, 1);
+		constructionTranslator.AddParams(ConstructionFailureFlags.NoTradeRoute, 1);
+		constructionTranslator.AddParams(ConstructionFailureFlags.MissingOrBlockedAbility, 1);
+		constructionTranslator.AddParams(ConstructionFailureFlags.BlockScientificVictory, 1);
+		FailureTranslator<ArmyActionFailureFlags_Part1> armyActionPart1Translator = GetTranslator<ArmyActionFailureFlags_Part1>();
+		armyActionPart1Translator.SilenceFlag((ArmyActionFailureFlags_Part1)0L);
+		armyActionPart1Translator.SilenceFlag(ArmyActionFailureFlags_Part1.NoEnoughActionPoint);
+		armyActionPart1Translator.SilenceFlag(ArmyActionFailureFlags_Part1.NoExitAvailable);
+		armyActionPart1Translator.SilenceFlag(ArmyActionFailureFlags_Part1.UnableToRenameArmy);
+		armyActionPart1Translator.SilenceFlag(ArmyActionFailureFlags_Part1.UnableToTakeActionWhileInFogOfwar);
+		armyActionPart1Translator.SilenceFlag(ArmyActionFailureFlags_Part1.DiplomaticConstraintCantInteractInIFW);
+		armyActionPart1Translator.AddParamsWithFallback(ArmyActionFailureFlags_Part1.SoldiersCannotEnterNamedCity, 1);
+		armyActionPart1Translator.AddParamsWithFallback(ArmyActionFailureFlags_Part1.ExitMinorSpecificErrorDistrictOccupation, 1);
+		armyActionPart1Translator.AddParams(ArmyActionFailureFlags_Part1.BlockedByColloquium, 1);
+		armyActionPart1Translator.AddParams(ArmyActionFailureFlags_Part1.ForbiddenToEnterWithEmbarkedSquadron, 1);
+		armyActionPart1Translator.AddParams(ArmyActionFailureFlags_Part1.SimulationLag, 1);
+		FailureTranslator<ArmyActionFailureFlags_Part2> armyActionPart2Translator = GetTranslator<ArmyActionFailureFlags_Part2>();
+		armyActionPart2Translator.SilenceFlag((ArmyActionFailureFlags_Part2)0L);
+		armyActionPart2Translator.AddParams(ArmyActionFailureFlags_Part2.BlitzEnergyMissing, 1);
+		armyActionPart2Translator.AddParams(ArmyActionFailureFlags_Part2.BlitzEnergyDepleted, 1);
+		FailureTranslator<SquadronActionFailureFlags> squadronActionTranslator = GetTranslator<SquadronActionFailureFlags>();
+		squadronActionTranslator.SilenceFlag((SquadronActionFailureFlags)0L);
+		squadronActionTranslator.SilenceFlag(SquadronActionFailureFlags.NotEnoughHealth);
+		squadronActionTranslator.AddParams(SquadronActionFailureFlags.BlitzEnergyMissing, 1);
+		FailureTranslator<AffinityActionFailureFlags> affinityActionTranslator = GetTranslator<AffinityActionFailureFlags>();
+		affinityActionTranslator.AddParams(AffinityActionFailureFlags.AttractExhausted, 1);
+		affinityActionTranslator.AddParamsWithFallback(AffinityActionFailureFlags.AttractHatred, 1);
+		affinityActionTranslator.AddParams(AffinityActionFailureFlags.AttractConvert, 1);
+		affinityActionTranslator.AddParams(AffinityActionFailureFlags.AttractLevelUp, 1);
+		affinityActionTranslator.SilenceFlag((AffinityActionFailureFlags)0L);
+		FailureTranslator<ReligionFailureFlags> religionTranslator = GetTranslator<ReligionFailureFlags>();
+		religionTranslator.SilenceFlag((ReligionFailureFlags)0);
+		religionTranslator.SilenceFlag(ReligionFailureFlags.NotEnoughPointsToUseEffect);
+		religionTranslator.SilenceFlag(ReligionFailureFlags.CannotConvertForHomeland);
+		religionTranslator.AddParams(ReligionFailureFlags.CannotFoundMoreReligion, 1);
+		religionTranslator.AddParams(ReligionFailureFlags.CannotReformReligion, 1);
+		religionTranslator.AddParams(ReligionFailureFlags.CannotFoundDuplicatedReligion, 1);
+		religionTranslator.AddParams(ReligionFailureFlags.LimitedReligionResource, 1);
+		FailureTranslator<TradeFailureFlags> tradeTranslator = GetTranslator<TradeFailureFlags>();
+		tradeTranslator.SilenceFlag((TradeFailureFlags)0);
+		tradeTranslator.AddParams(TradeFailureFlags.NoResourceDestination, 1);
+		FailureTranslator<BattleRetreatFailureFlags> battleRetreatTranslator = GetTranslator<BattleRetreatFailureFlags>();
+		battleRetreatTranslator.SilenceFlag((BattleRetreatFailureFlags)0);
+		FailureTranslator<DiplomaticActionFailureFlags> diplomaticActionTranslator = GetTranslator<DiplomaticActionFailureFlags>();
+		diplomaticActionTranslator.SilenceFlag((DiplomaticActionFailureFlags)0L);
+		diplomaticActionTranslator.SilenceFlag(DiplomaticActionFailureFlags.CanSendProposal);
+		diplomaticActionTranslator.SilenceFlag(DiplomaticActionFailureFlags.CanAcceptProposal);
+		diplomaticActionTranslator.SilenceFlag(DiplomaticActionFailureFlags.CanRejectProposal);
+		diplomaticActionTranslator.SilenceFlag(DiplomaticActionFailureFlags.CanCancelProposal);
+		diplomaticActionTranslator.SilenceFlag(DiplomaticActionFailureFlags.CanBreakProposal);
+		diplomaticActionTranslator.AddParams(DiplomaticActionFailureFlags.CanSendPropositionAntiquityWarBreakTreaty, 1);
+		diplomaticActionTranslator.AddParams(DiplomaticActionFailureFlags.CanSendPropositionArmisticeTreaty, 1);
+		diplomaticActionTranslator.AddParams(DiplomaticActionFailureFlags.CanSendPropositionNonAggressionTreaty, 1);
+		diplomaticActionTranslator.AddParams(DiplomaticActionFailureFlags.CanSendPropositionPeaceTreaty, 1);
+		diplomaticActionTranslator.AddParams(DiplomaticActionFailureFlags.CanSendPropositionAllianceTreaty, 1);
+		FailureTranslator<DiplomaticGrievanceActionFailureFlags> diplomaticGrievanceActionTranslator = GetTranslator<DiplomaticGrievanceActionFailureFlags>();
+		diplomaticGrievanceActionTranslator.SilenceFlag((DiplomaticGrievanceActionFailureFlags)0);
+		FailureTranslator<SurrenderSubmissionFailureFlags> surrenderSubmissionTranslator = GetTranslator<SurrenderSubmissionFailureFlags>();
+		surrenderSubmissionTranslator.SilenceFlag((SurrenderSubmissionFailureFlags)0);
+		FailureTranslator<PathResultStatus> pathResultStatusTranslator = GetTranslator<PathResultStatus>();
+		pathResultStatusTranslator.SilenceFlag(PathResultStatus.None);
+		pathResultStatusTranslator.SilenceFlag(PathResultStatus.NoPath);
+		pathResultStatusTranslator.SilenceFlag(PathResultStatus.ExceededCost);
+		pathResultStatusTranslator.SilenceFlag(PathResultStatus.Timeout);
+		pathResultStatusTranslator.SilenceFlag(PathResultStatus.FortifiedDistrict);
+		FailureTranslator<BattleAttackFailureFlags> battleAttackTranslator = GetTranslator<BattleAttackFailureFlags>();
+		battleAttackTranslator.SilenceFlag((BattleAttackFailureFlags)0);
+		FailureTranslator<BattleReinforcementFailureFlags> battleReinforcementTranslator = GetTranslator<BattleReinforcementFailureFlags>();
+		battleReinforcementTranslator.SilenceFlag((BattleReinforcementFailureFlags)0);
+		battleReinforcementTranslator.SilenceFlag(BattleReinforcementFailureFlags.Undefined);
+		battleReinforcementTranslator.AddParamsWithFallback(BattleReinforcementFailureFlags.SimulationLag, 1);
+		battleReinforcementTranslator.AddParamsWithFallback(BattleReinforcementFailureFlags.ArmyIsForeign, 1);
+		battleReinforcementTranslator.AddParamsWithFallback(BattleReinforcementFailureFlags.NoNearbyTerminus, 1);
+		FailureTranslator<UIFailureFlags> uiFailureTranslator = GetTranslator<UIFailureFlags>();
+		uiFailureTranslator.SilenceFlag((UIFailureFlags)0L);
 		// This is removed first so that AddFlag can re-add the value under its own key without Add
 		// throwing.
-		translator16.SilenceFlag(UIFailureFlags.UIReligionPopupFoundNoOtherReligion);
-		translator16.AddFlag(UIFailureFlags.UIReligionPopupFoundNoOtherReligion, "%ControlBannerReligionPopupButtonsDescriptionFailureNoOtherReligion", 0);
-		translator16.AddParams(UIFailureFlags.AlreadyMaxForTier, 1);
+		uiFailureTranslator.SilenceFlag(UIFailureFlags.UIReligionPopupFoundNoOtherReligion);
+		uiFailureTranslator.AddFlag(UIFailureFlags.UIReligionPopupFoundNoOtherReligion, "%ControlBannerReligionPopupButtonsDescriptionFailureNoOtherReligion", 0);
+		uiFailureTranslator.AddParams(UIFailureFlags.AlreadyMaxForTier, 1);
 		GetTranslator<UIBattleActionsFailureFlags>().SilenceFlag((UIBattleActionsFailureFlags)0);
-		FailureTranslator<PathArmyActionFailureFlags> translator17 = GetTranslator<PathArmyActionFailureFlags>();
-		translator17.SilenceFlag(PathArmyActionFailureFlags.None);
-		translator17.SilenceFlag(PathArmyActionFailureFlags.AlreadyHasPath);
-		translator17.SilenceFlag(PathArmyActionFailureFlags.VisibilityConstraint);
-		translator17.SilenceFlag(PathArmyActionFailureFlags.EmbarkConstraint);
-		translator17.SilenceFlag(PathArmyActionFailureFlags.DiplomacyConstraint);
-		translator17.SilenceFlag(PathArmyActionFailureFlags.OutsideOfGrid);
-		translator17.SilenceFlag(PathArmyActionFailureFlags.TerrainConstraint);
+		FailureTranslator<PathArmyActionFailureFlags> pathArmyActionTranslator = GetTranslator<PathArmyActionFailureFlags>();
+		pathArmyActionTranslator.SilenceFlag(PathArmyActionFailureFlags.None);
+		pathArmyActionTranslator.SilenceFlag(PathArmyActionFailureFlags.AlreadyHasPath);
+		pathArmyActionTranslator.SilenceFlag(PathArmyActionFailureFlags.VisibilityConstraint);
+		pathArmyActionTranslator.SilenceFlag(PathArmyActionFailureFlags.EmbarkConstraint);
+		pathArmyActionTranslator.SilenceFlag(PathArmyActionFailureFlags.DiplomacyConstraint);
+		pathArmyActionTranslator.SilenceFlag(PathArmyActionFailureFlags.OutsideOfGrid);
+		pathArmyActionTranslator.SilenceFlag(PathArmyActionFailureFlags.TerrainConstraint);
 		GetTranslator<PathArmyActionConditionFlags>().SilenceFlag(PathArmyActionConditionFlags.None);
 		GetTranslator<AvailableAirportFailureFlags>().SilenceFlag(AvailableAirportFailureFlags.None);
-		FailureTranslator<DistrictPlacementConditionFlags> translator18 = GetTranslator<DistrictPlacementConditionFlags>();
-		translator18.SilenceFlag((DistrictPlacementConditionFlags)0);
+		FailureTranslator<DistrictPlacementConditionFlags> districtPlacementConditionTranslator = GetTranslator<DistrictPlacementConditionFlags>();
+		districtPlacementConditionTranslator.SilenceFlag((DistrictPlacementConditionFlags)0);
 		// The translation key of this value expects two parameters, so callers must append two.
-		translator18.AddParams(DistrictPlacementConditionFlags.TooCloseFromHomeland, 2);
-		FailureTranslator<DistrictPlacementFailureFlags> translator19 = GetTranslator<DistrictPlacementFailureFlags>();
-		translator19.SilenceFlag((DistrictPlacementFailureFlags)0L);
-		translator19.SilenceFlag(DistrictPlacementFailureFlags.MetropolisTooCloseFromCity);
+		districtPlacementConditionTranslator.AddParams(DistrictPlacementConditionFlags.TooCloseFromHomeland, 2);
+		FailureTranslator<DistrictPlacementFailureFlags> districtPlacementFailureTranslator = GetTranslator<DistrictPlacementFailureFlags>();
+		districtPlacementFailureTranslator.SilenceFlag((DistrictPlacementFailureFlags)0L);
+		districtPlacementFailureTranslator.SilenceFlag(DistrictPlacementFailureFlags.MetropolisTooCloseFromCity);
 		GetTranslator<PingFailureFlags>().SilenceFlag(PingFailureFlags.None);
 		GetTranslator<DistrictInactiveFlags>().SilenceFlag((DistrictInactiveFlags)0);
 		GetTranslator<ArtificialWonderFailureFlags>().SilenceFlag(ArtificialWonderFailureFlags.None);
@@ -677,26 +677,26 @@ public static partial class FailureUtils
 		GetTranslator<AvailableAvatarFailureFlags>().SilenceFlag(AvailableAvatarFailureFlags.None);
 		GetTranslator<PersonaElementAvailableFailureFlag>().SilenceFlag(PersonaElementAvailableFailureFlag.None);
 		GetTranslator<SurrenderTerritoryFailureFlags>().SilenceFlag(SurrenderTerritoryFailureFlags.None);
-		FailureTranslator<UIDownloadableContentFailures> translator20 = GetTranslator<UIDownloadableContentFailures>();
-		translator20.SilenceFlag(UIDownloadableContentFailures.None);
-		translator20.SilenceFlag(UIDownloadableContentFailures.NotOwnedAndPurchaseAvailable);
-		translator20.SilenceFlag(UIDownloadableContentFailures.NotOwnedNoPurchaseAvailable);
+		FailureTranslator<UIDownloadableContentFailures> downloadableContentTranslator = GetTranslator<UIDownloadableContentFailures>();
+		downloadableContentTranslator.SilenceFlag(UIDownloadableContentFailures.None);
+		downloadableContentTranslator.SilenceFlag(UIDownloadableContentFailures.NotOwnedAndPurchaseAvailable);
+		downloadableContentTranslator.SilenceFlag(UIDownloadableContentFailures.NotOwnedNoPurchaseAvailable);
 		GetTranslator<UIModdingFailureFlags>().SilenceFlag((UIModdingFailureFlags)0);
 		GetTranslator<UIEndGameFailureFlags>().SilenceFlag(UIEndGameFailureFlags.None);
 		GetTranslator<LogNames>().SilenceFlag((LogNames)0L);
 		GetTranslator<TutorialLevel>().SilenceFlag(TutorialLevel.None);
 		GetTranslator<TutorialCategory>().SilenceFlag(TutorialCategory.None);
-		FailureTranslator<CivicActionFailureFlag> translator21 = GetTranslator<CivicActionFailureFlag>();
-		translator21.SilenceFlag((CivicActionFailureFlag)0);
-		translator21.AddParams(CivicActionFailureFlag.DistrictLimitExceeded, 1);
+		FailureTranslator<CivicActionFailureFlag> civicActionTranslator = GetTranslator<CivicActionFailureFlag>();
+		civicActionTranslator.SilenceFlag((CivicActionFailureFlag)0);
+		civicActionTranslator.AddParams(CivicActionFailureFlag.DistrictLimitExceeded, 1);
 		GetTranslator<ConnexionFailureFlags>().SilenceFlag(ConnexionFailureFlags.None);
 		GetTranslator<ResponseState>().SilenceFlag(ResponseState.None);
 		GetTranslator<MapValidationFailureFlags>().SilenceFlag((MapValidationFailureFlags)0);
 		GetTranslator<SettlementActionWarning>().SilenceFlag((SettlementActionWarning)0);
 		// This runs last, so parameterised keys are already cleared or swapped for their fallback.
-		foreach (KeyValuePair<Type, IFailureTranslator> item2 in workerPerFlagType)
+		foreach (KeyValuePair<Type, IFailureTranslator> translatorEntry in workerPerFlagType)
 		{
-			item2.Value.CacheTranslationsIfPossible();
+			translatorEntry.Value.CacheTranslationsIfPossible();
 		}
 	}
 
@@ -730,12 +730,12 @@ public static partial class FailureUtils
 	private static IFailureWorker<TEnumType> GenerateFailures<TEnumType, TOtherEnumType>(TEnumType flags, IFailureWorker<TOtherEnumType> previousWorker) where TEnumType : Enum where TOtherEnumType : Enum
 	{
 		// The result is null if TEnumType has no registered translator.
-		FailureWorker<TEnumType> obj = GetTranslator<TEnumType>()?.GenerateFailures(flags);
-		if (obj != null)
+		FailureWorker<TEnumType> generatedWorker = GetTranslator<TEnumType>()?.GenerateFailures(flags);
+		if (generatedWorker != null)
 		{
-			obj.Parent = previousWorker;
+			generatedWorker.Parent = previousWorker;
 		}
-		return obj;
+		return generatedWorker;
 	}
 
 	public static bool IsValueNotSilenced<TEnumType>(TEnumType flags) where TEnumType : Enum
