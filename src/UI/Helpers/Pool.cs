@@ -85,13 +85,13 @@ namespace Cyrotor.Mercury.UI.Helpers
 			this.onItemLoaded = onItemLoaded;
 			this.onItemUnloaded = onItemUnloaded;
 			T[] componentsInChildren = this.root.GetComponentsInChildren<T>();
-			int num = componentsInChildren.Length;
-			for (int i = 0; i < num; i++)
+			int componentCount = componentsInChildren.Length;
+			for (int i = 0; i < componentCount; i++)
 			{
-				T val = componentsInChildren[i];
-				((UIBehaviour)(object)val).LoadIfNecessary();
-				this.onItemLoaded?.Invoke(val);
-				pool.Add(val);
+				T item = componentsInChildren[i];
+				((UIBehaviour)(object)item).LoadIfNecessary();
+				this.onItemLoaded?.Invoke(item);
+				pool.Add(item);
 			}
 		}
 
@@ -103,9 +103,9 @@ namespace Cyrotor.Mercury.UI.Helpers
 		{
 			if (onItemUnloaded != null)
 			{
-				for (int num = pool.Count - 1; num >= 0; num--)
+				for (int itemIndex = pool.Count - 1; itemIndex >= 0; itemIndex--)
 				{
-					onItemUnloaded(pool.Data[num]);
+					onItemUnloaded(pool.Data[itemIndex]);
 				}
 			}
 			pool.Clear();
@@ -184,24 +184,23 @@ namespace Cyrotor.Mercury.UI.Helpers
 		private void LoadReservedItems()
 		{
 			T[] componentsInChildren = root.GetComponentsInChildren<T>();
-			int num = componentsInChildren.Length;
-			for (int i = 0; i < num; i++)
+			int componentCount = componentsInChildren.Length;
+			for (int i = 0; i < componentCount; i++)
 			{
-				T val = componentsInChildren[i];
-				if (Contains(val) || (itemsBeforeReserve != null && Array.IndexOf(itemsBeforeReserve, val) >= 0))
+				T item = componentsInChildren[i];
+				if (Contains(item) || (itemsBeforeReserve != null && Array.IndexOf(itemsBeforeReserve, item) >= 0))
 				{
-					T val2 = default(T);
-					componentsInChildren[i] = val2;
+					componentsInChildren[i] = default(T);
 				}
 			}
-			for (int j = 0; j < num; j++)
+			for (int j = 0; j < componentCount; j++)
 			{
-				T val3 = componentsInChildren[j];
-				if (!((Object)val3 == (Object)null))
+				T loadedItem = componentsInChildren[j];
+				if (!((Object)loadedItem == (Object)null))
 				{
-					((UIBehaviour)(object)val3).LoadIfNecessary();
-					onItemLoaded?.Invoke(val3);
-					pool.Add(val3);
+					((UIBehaviour)(object)loadedItem).LoadIfNecessary();
+					onItemLoaded?.Invoke(loadedItem);
+					pool.Add(loadedItem);
 				}
 			}
 			itemsBeforeReserve = null;
@@ -216,12 +215,12 @@ namespace Cyrotor.Mercury.UI.Helpers
 			int count = pool.Count;
 			for (int i = 0; i < count; i++)
 			{
-				T val = pool.Data[i];
-				if ((Object)val == (Object)null)
+				T pooledItem = pool.Data[i];
+				if ((Object)pooledItem == (Object)null)
 				{
 					result = false;
 				}
-				else if (usedItems.Contains(val))
+				else if (usedItems.Contains(pooledItem))
 				{
 					result = false;
 				}
