@@ -281,12 +281,12 @@ namespace Cyrotor.Mercury.UI
             sectionTransform.GetTooltip().Unbind(true);
         }
 
-        private void Ruler_MouseLeave(IUIControl arg1, Vector2 arg2)
+        private void Ruler_MouseLeave(IUIControl source, Vector2 mousePosition)
         {
             this.MouseHover?.Invoke(false, this.AxisName);
         }
 
-        private void Ruler_MouseEnter(IUIControl arg1, Vector2 arg2)
+        private void Ruler_MouseEnter(IUIControl source, Vector2 mousePosition)
         {
             this.MouseHover?.Invoke(true, this.AxisName);
         }
