@@ -54,65 +54,65 @@ namespace Cyrotor.Mercury.UI
 		/// </summary>
 		protected sealed override void RefreshData()
 		{
-			GetRemoteData(out var array, out var length, out var frame);
+			GetRemoteData(out var remoteData, out var length, out var frame);
 			if (localDataFrame != frame)
 			{
-				int num = AdjustLocalDataLength(length);
-				if (num > 0)
+				int dataLength = AdjustLocalDataLength(length);
+				if (dataLength > 0)
 				{
-					for (int i = 0; i < num; i++)
+					for (int i = 0; i < dataLength; i++)
 					{
-						ref TInfo lhs = ref array[i];
+						ref TInfo lhs = ref remoteData[i];
 						ref TInfo rhs = ref localData.Data[i];
 						// Allocation is checked on the local (previous) entry and on the remote
 						// (incoming) entry; slots empty on both sides are skipped.
-						bool num2 = IsEntityAllocated(ref rhs);
-						bool flag = IsEntityAllocated(ref lhs);
-						if (num2 || flag)
+						bool wasAllocated = IsEntityAllocated(ref rhs);
+						bool isAllocated = IsEntityAllocated(ref lhs);
+						if (wasAllocated || isAllocated)
 						{
 							if (IsSameEntity(ref lhs, ref rhs))
 							{
-								int num3 = cacheIndexPerDataIndex.Data[i];
-								if (num3 < 0)
+								int cacheIndex = cacheIndexPerDataIndex.Data[i];
+								if (cacheIndex < 0)
 								{
-									num3 = RegisterData(i);
-									cacheIndexPerDataIndex.Data[i] = num3;
+									cacheIndex = RegisterData(i);
+									cacheIndexPerDataIndex.Data[i] = cacheIndex;
 								}
-								ref PinCache reference = ref GetPinCache(num3);
+								ref PinCache pinCache = ref GetPinCache(cacheIndex);
 								if (HasChanged(ref lhs, ref rhs))
 								{
-									reference.Dirty |= PinCache.DirtyFlags.Data;
+									pinCache.Dirty |= PinCache.DirtyFlags.Data;
 								}
 								// A zero last world position means no position has ever been
 								// computed, so positions are dirtied even if the entity did not
 								// move.
-								if (!(reference.LastWorldPosition.sqrMagnitude > float.Epsilon) || HasMoved(ref lhs, ref rhs))
+								if (!(pinCache.LastWorldPosition.sqrMagnitude > float.Epsilon) || HasMoved(ref lhs, ref rhs))
 								{
-									reference.Dirty |= PinCache.DirtyFlags.WorldPositions;
+									pinCache.Dirty |= PinCache.DirtyFlags.WorldPositions;
 								}
 							}
 							else
 							{
-								int num4 = cacheIndexPerDataIndex.Data[i];
+								int cacheIndex = cacheIndexPerDataIndex.Data[i];
 								// The old slot is released only if the previous entry was
 								// allocated and had a registration; otherwise the index stays -1
 								// until an allocated entity arrives.
-								if (num2 && num4 >= 0)
+								if (wasAllocated && cacheIndex >= 0)
 								{
-									UnregisterData(num4);
-									num4 = -1;
+									UnregisterData(cacheIndex);
+									cacheIndex = -1;
 								}
-								if (flag)
+								if (isAllocated)
 								{
-									num4 = RegisterData(i);
+									cacheIndex = RegisterData(i);
 								}
-								cacheIndexPerDataIndex.Data[i] = num4;
+								cacheIndexPerDataIndex.Data[i] = cacheIndex;
 							}
 						}
 					}
 					// The copy happens after the comparison loop, because the loop reads the
 					// previous values from localData.
-					Array.Copy(array, localData.Data, num);
+					Array.Copy(remoteData, localData.Data, dataLength);
 				}
 				localDataFrame = frame;
 			}
@@ -139,10 +139,10 @@ namespace Cyrotor.Mercury.UI
 				{
 					for (int j = remoteDataLength; j < count; j++)
 					{
-						int num = cacheIndexPerDataIndex.Data[j];
-						if (num >= 0)
+						int cacheIndex = cacheIndexPerDataIndex.Data[j];
+						if (cacheIndex >= 0)
 						{
-							UnregisterData(num);
+							UnregisterData(cacheIndex);
 						}
 						cacheIndexPerDataIndex.Data[j] = -1;
 					}
