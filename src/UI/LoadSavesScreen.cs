@@ -152,9 +152,9 @@ namespace Cyrotor.Mercury.UI
 					// The rich text and any chars forbidden in container names are stripped so the
 					// field holds a name that passes validation and that
 					// GetGameSaveThatWillBeOverwritten matches back to this save.
-					string text = global::Cyrotor.Mercury.UI.Helpers.TextUtils.ClearTextFromRichText(item.GameSave.SaveTitle);
-					text = global::Cyrotor.Mercury.UI.Helpers.TextUtils.RemoveCharsFromString(text, global::Cyrotor.Framework.Storage.StorageContainer.InvalidContainerNameChars);
-					this.saveNameTextField.ReplaceText(text);
+					string saveName = global::Cyrotor.Mercury.UI.Helpers.TextUtils.ClearTextFromRichText(item.GameSave.SaveTitle);
+					saveName = global::Cyrotor.Mercury.UI.Helpers.TextUtils.RemoveCharsFromString(saveName, global::Cyrotor.Framework.Storage.StorageContainer.InvalidContainerNameChars);
+					this.saveNameTextField.ReplaceText(saveName);
 					this.saveNameTextField.Focus(true);
 				}
 			}
@@ -224,11 +224,11 @@ namespace Cyrotor.Mercury.UI
 							// Stays true only when every current member's credentials match a slot
 							// in the save; a save with no slot descriptors counts as not matching.
 							bool allMembers = true;
-							using (IEnumerator<Cyrotor.Framework.Session.Member> enumerator = service.Session.Members.GetEnumerator())
+							using (IEnumerator<Cyrotor.Framework.Session.Member> memberEnumerator = service.Session.Members.GetEnumerator())
 							{
-								while (enumerator.MoveNext())
+								while (memberEnumerator.MoveNext())
 								{
-									Cyrotor.Framework.Session.Member member = enumerator.Current;
+									Cyrotor.Framework.Session.Member member = memberEnumerator.Current;
 									if (gameSaveDescriptor.GameSaveSessionSlotDescriptors == null || !gameSaveDescriptor.GameSaveSessionSlotDescriptors.Any(slot => slot.UserCredentials == member.UserCredentials.ToString()))
 									{
 										allMembers = false;
@@ -344,11 +344,11 @@ namespace Cyrotor.Mercury.UI
 			this.runtimeService = Services.GetService<IRuntimeService>();
 			// A first pass that only counts the presentable saves, so the pool can reserve that
 			// many items up front.
-			IEnumerator<GameSaveFile> enumerator = this.gameSerializationService.EnumerateGameSaveFiles().GetEnumerator();
+			IEnumerator<GameSaveFile> saveFileEnumerator = this.gameSerializationService.EnumerateGameSaveFiles().GetEnumerator();
 			int validSaveCount = 0;
-			while (enumerator.MoveNext())
+			while (saveFileEnumerator.MoveNext())
 			{
-				GameSaveFile gameSaveFile = enumerator.Current;
+				GameSaveFile gameSaveFile = saveFileEnumerator.Current;
 				GameSaveMetadata metadata = new GameSaveMetadata(gameSaveFile.StorageContainerInfo);
 				if (PresentationUtils.IsGameSaveValidForPresentation(ref metadata))
 				{
@@ -404,8 +404,8 @@ namespace Cyrotor.Mercury.UI
 				// The default save title is built from the current faction's name and the current
 				// turn.
 				ref EmpireInfo empireInfo = ref Utils.GameUtils.GetCurrentEmpireInfo();
-				string text = Utils.DataUtils.GetLocalizedTitle(empireInfo.CurrentFactionDefinitionName);
-				this.saveNameTextField.ReplaceText(Utils.TextUtils.Localize("%GameSavesDefaultSaveTitleFormat", text, (float)Snapshots.GameSnapshot.PresentationData.CurrentTurn));
+				string factionTitle = Utils.DataUtils.GetLocalizedTitle(empireInfo.CurrentFactionDefinitionName);
+				this.saveNameTextField.ReplaceText(Utils.TextUtils.Localize("%GameSavesDefaultSaveTitleFormat", factionTitle, (float)Snapshots.GameSnapshot.PresentationData.CurrentTurn));
 				this.saveNameTextField.Focus(true);
 			}
 			RefreshCloudToggles();
@@ -618,10 +618,10 @@ namespace Cyrotor.Mercury.UI
 
 		private void RefreshSaveButton()
 		{
-			string text = this.saveNameTextField.Text;
+			string saveName = this.saveNameTextField.Text;
 			// The button turns into "save over" when the entered name matches an existing save.
-			GameSave gameSaveThatWillBeOverwritten = GetGameSaveThatWillBeOverwritten(text);
-			UIFailureFlags failureFlags = ComputeSaveFailureFlags(text, gameSaveThatWillBeOverwritten);
+			GameSave gameSaveThatWillBeOverwritten = GetGameSaveThatWillBeOverwritten(saveName);
+			UIFailureFlags failureFlags = ComputeSaveFailureFlags(saveName, gameSaveThatWillBeOverwritten);
 			string description = string.Empty;
 			if (gameSaveThatWillBeOverwritten != null)
 			{
@@ -677,9 +677,9 @@ namespace Cyrotor.Mercury.UI
 				for (int i = 0; i < count; i++)
 				{
 					GameSave gameSave = this.currentLoadSaveItems[i].GameSave;
-					string text = global::Cyrotor.Mercury.UI.Helpers.TextUtils.ClearTextFromRichText(gameSave.SaveTitle);
-					text = global::Cyrotor.Mercury.UI.Helpers.TextUtils.RemoveCharsFromString(text, global::Cyrotor.Framework.Storage.StorageContainer.InvalidContainerNameChars);
-					if (saveNameToCheck == gameSave.StorageContainerInfo.Name || saveNameToCheck == text)
+					string cleanSaveTitle = global::Cyrotor.Mercury.UI.Helpers.TextUtils.ClearTextFromRichText(gameSave.SaveTitle);
+					cleanSaveTitle = global::Cyrotor.Mercury.UI.Helpers.TextUtils.RemoveCharsFromString(cleanSaveTitle, global::Cyrotor.Framework.Storage.StorageContainer.InvalidContainerNameChars);
+					if (saveNameToCheck == gameSave.StorageContainerInfo.Name || saveNameToCheck == cleanSaveTitle)
 					{
 						return gameSave;
 					}
