@@ -89,19 +89,19 @@ public class LobbySlot_SettingsPanel : UIPanel
         int colorIndexCount = colorIndexes.Length;
         for (int i = 0; i < colorIndexCount; i++)
         {
-            LobbySlot_SettingsPanel_ColorItem lobbySlot_SettingsPanel_ColorItem = colorItemsPool.GetOrCreateItem();
+            LobbySlot_SettingsPanel_ColorItem colorItem = colorItemsPool.GetOrCreateItem();
             int colorIndex = colorIndexes[i];
             bool canPickUpColor = CanPickUpColor(colorIndex);
             PaletteColor empireColor = lobbyScreen.EmpireColors[colorIndex];
             bool isSelected = sessionSlot.ColorIndex == colorIndex;
             // Binds with the list position i, so ColorItem_Selected receives a position rather
             // than the palette index.
-            lobbySlot_SettingsPanel_ColorItem.Bind(empireColor, i, isSelected, canPickUpColor);
-            lobbySlot_SettingsPanel_ColorItem.Selected += ColorItem_Selected;
-            colorItems.Add(lobbySlot_SettingsPanel_ColorItem);
+            colorItem.Bind(empireColor, i, isSelected, canPickUpColor);
+            colorItem.Selected += ColorItem_Selected;
+            colorItems.Add(colorItem);
             if (isSelected)
             {
-                selectedColorItem = lobbySlot_SettingsPanel_ColorItem;
+                selectedColorItem = colorItem;
                 selectedColorIndex = i;
             }
         }
@@ -111,10 +111,10 @@ public class LobbySlot_SettingsPanel : UIPanel
         int colorItemsCount = colorItems.Count;
         for (int i = 0; i < colorItemsCount; i++)
         {
-            LobbySlot_SettingsPanel_ColorItem lobbySlot_SettingsPanel_ColorItem = colorItems.Data[i];
-            lobbySlot_SettingsPanel_ColorItem.Selected -= ColorItem_Selected;
-            lobbySlot_SettingsPanel_ColorItem.Unbind();
-            colorItemsPool.ReleaseItem(lobbySlot_SettingsPanel_ColorItem);
+            LobbySlot_SettingsPanel_ColorItem colorItem = colorItems.Data[i];
+            colorItem.Selected -= ColorItem_Selected;
+            colorItem.Unbind();
+            colorItemsPool.ReleaseItem(colorItem);
         }
         colorItems.Clear();
     }
@@ -127,12 +127,12 @@ public class LobbySlot_SettingsPanel : UIPanel
         int colorIndexCount = colorIndexes.Length;
         for (int i = 0; i < colorIndexCount; i++)
         {
-            LobbySlot_SettingsPanel_ColorItem lobbySlot_SettingsPanel_ColorItem = colorItems.Data[i];
+            LobbySlot_SettingsPanel_ColorItem colorItem = colorItems.Data[i];
             int colorIndex = colorIndexes[i];
             bool canPickUpColor = CanPickUpColor(colorIndex);
             PaletteColor empireColor = lobbyScreen.EmpireColors[colorIndex];
             bool isSelected = sessionSlot.ColorIndex == colorIndex;
-            lobbySlot_SettingsPanel_ColorItem.Refresh(isSelected, canPickUpColor);
+            colorItem.Refresh(isSelected, canPickUpColor);
         }
     }
 
@@ -149,8 +149,8 @@ public class LobbySlot_SettingsPanel : UIPanel
             SetColoredBackground(colorItemSelectedPaletteColor);
             // Sends the item position as the colour. This is correct only while the identity
             // mapping from GetAllColorIndexes holds.
-            string text = ChatEncoding.QueryColor.Encode(sessionSlot.Index, index);
-            session.SendChatMessage(text);
+            string chatMessage = ChatEncoding.QueryColor.Encode(sessionSlot.Index, index);
+            session.SendChatMessage(chatMessage);
         }
     }
 
@@ -190,16 +190,16 @@ public class LobbySlot_SettingsPanel : UIPanel
         int selectedAvailablePersonaIndex = lobbyScreen.GetIndexOfAvailablePersona(sessionSlot.PersonaSummary.Key.Domain, sessionSlot.PersonaSummary.Key.UniqueIdentifier);
         for (int i = 0; i < availablePersonaCount; i++)
         {
-            LobbySlot_SettingsPanel_PersonaItem lobbySlot_SettingsPanel_PersonaItem = personaItemsPool.GetOrCreateItem();
+            LobbySlot_SettingsPanel_PersonaItem personaItem = personaItemsPool.GetOrCreateItem();
             AvailablePersona availablePersona = availablePersonas[i];
             bool canPickUpPersona = LobbyScreen.CanPickUpPersona(ref availablePersona, session);
             bool isSelected = i == selectedAvailablePersonaIndex;
-            lobbySlot_SettingsPanel_PersonaItem.Bind(ref availablePersona, ref availablePersona.PersonaSummary.AvatarSummary, isSelected, canPickUpPersona);
-            lobbySlot_SettingsPanel_PersonaItem.Selected += PersonaItem_Selected;
-            personaItems.Add(lobbySlot_SettingsPanel_PersonaItem);
+            personaItem.Bind(ref availablePersona, ref availablePersona.PersonaSummary.AvatarSummary, isSelected, canPickUpPersona);
+            personaItem.Selected += PersonaItem_Selected;
+            personaItems.Add(personaItem);
             if (isSelected)
             {
-                selectedPersonaItem = lobbySlot_SettingsPanel_PersonaItem;
+                selectedPersonaItem = personaItem;
                 // Fills the preview while binding, so it opens already showing the slot's current
                 // persona.
                 SetPersona(availablePersona);
@@ -212,10 +212,10 @@ public class LobbySlot_SettingsPanel : UIPanel
         int personaItemsCount = personaItems.Count;
         for (int i = 0; i < personaItemsCount; i++)
         {
-            LobbySlot_SettingsPanel_PersonaItem lobbySlot_SettingsPanel_PersonaItem = personaItems.Data[i];
-            lobbySlot_SettingsPanel_PersonaItem.Selected -= PersonaItem_Selected;
-            lobbySlot_SettingsPanel_PersonaItem.Unbind();
-            personaItemsPool.ReleaseItem(lobbySlot_SettingsPanel_PersonaItem);
+            LobbySlot_SettingsPanel_PersonaItem personaItem = personaItems.Data[i];
+            personaItem.Selected -= PersonaItem_Selected;
+            personaItem.Unbind();
+            personaItemsPool.ReleaseItem(personaItem);
         }
         personaItems.Clear();
         // Unbinds the ornament drop list here as well as in UnbindSymbolTab, so Unbind on an AI
@@ -229,14 +229,14 @@ public class LobbySlot_SettingsPanel : UIPanel
         int selectedAvailablePersonaIndex = lobbyScreen.GetIndexOfAvailablePersona(sessionSlot.PersonaSummary.Key.Domain, sessionSlot.PersonaSummary.Key.UniqueIdentifier);
         for (int i = 0; i < personaItemsCount; i++)
         {
-            LobbySlot_SettingsPanel_PersonaItem lobbySlot_SettingsPanel_PersonaItem = personaItems.Data[i];
+            LobbySlot_SettingsPanel_PersonaItem personaItem = personaItems.Data[i];
             // Uses the shared Data array, which can be longer than personaItems. Only the first
             // personaItems.Count entries are read.
             bool canPickUpPersona = LobbyScreen.CanPickUpPersona(ref availablePersonas[i], session);
             bool isSelected = i == selectedAvailablePersonaIndex;
             // Skips a null item so Refresh cannot dereference it.
-            if (lobbySlot_SettingsPanel_PersonaItem != null)
-                lobbySlot_SettingsPanel_PersonaItem.Refresh(isSelected, canPickUpPersona);
+            if (personaItem != null)
+                personaItem.Refresh(isSelected, canPickUpPersona);
         }
     }
 
@@ -251,8 +251,8 @@ public class LobbySlot_SettingsPanel : UIPanel
             // current persona again updates the preview only.
             if (availablePersona.PersonaSummary.Key.Domain != sessionSlot.PersonaSummary.Key.Domain || availablePersona.PersonaSummary.Key.UniqueIdentifier != sessionSlot.PersonaSummary.Key.UniqueIdentifier)
             {
-                string text = ChatEncoding.QueryPersona.Encode(sessionSlot.Index, ref availablePersona.PersonaSummary);
-                session.SendChatMessage(text);
+                string chatMessage = ChatEncoding.QueryPersona.Encode(sessionSlot.Index, ref availablePersona.PersonaSummary);
+                session.SendChatMessage(chatMessage);
             }
         }
     }
@@ -365,13 +365,13 @@ public class LobbySlot_SettingsPanel : UIPanel
         this.avatarSummary = avatarSummary;
         avatarPictureRequest = avatarPictureService.GetOrCreateLobbySlotAvatarPictureRequest(ref avatarSummary);
         UITexture texture = UITexture.None;
-        bool flag = avatarPictureService.TryGetLobbySlotAvatarPicture(avatarPictureRequest, out texture);
+        bool isPictureReady = avatarPictureService.TryGetLobbySlotAvatarPicture(avatarPictureRequest, out texture);
         portrait.Texture = texture;
         // If the picture is not ready yet, SpecificUpdate polls FetchAvatarTexture each frame
         // until the texture arrives. Until then the loading indicator stays visible.
-        waitingForPictureRequest = !flag;
-        portraitShowable.UpdateVisibility(flag, instant: false);
-        loadingAvatarShowable.UpdateVisibility(!flag, instant: false);
+        waitingForPictureRequest = !isPictureReady;
+        portraitShowable.UpdateVisibility(isPictureReady, instant: false);
+        loadingAvatarShowable.UpdateVisibility(!isPictureReady, instant: false);
     }
 
     public void SetEmpireSymbol(EmpireSymbolDefinition empireSymbolDefinition)
@@ -388,13 +388,13 @@ public class LobbySlot_SettingsPanel : UIPanel
         ref PersonaContent personaContent = ref selectedPersona.PersonaSummary.PersonaContent;
         // Difficulty is the sum of bias and strength qualities. Archetypes add nothing to it.
         // Entries missing from the persona database are skipped and add 0.
-        int num = 0;
+        int totalQuality = 0;
         GetArchetypes(ref personaContent);
-        num += GetBiases(ref personaContent);
-        num += GetStrengths(ref personaContent);
+        totalQuality += GetBiases(ref personaContent);
+        totalQuality += GetStrengths(ref personaContent);
         RefreshPortrait(ref selectedPersona.PersonaSummary.AvatarSummary);
         personaName.Text = personaContent.Name.ToString();
-        RefreshDifficulty(num);
+        RefreshDifficulty(totalQuality);
         // Item lists are released before rebinding, so repeated selections reuse pooled items and
         // do not stack rows.
         UnbindArchetypes();
@@ -410,79 +410,79 @@ public class LobbySlot_SettingsPanel : UIPanel
     {
         archetypes.Clear();
         // A null ArchetypeValues array counts as zero entries, so no archetype is listed.
-        int num = personaContent.ArchetypeValues?.Length ?? 0;
-        for (int i = 0; i < num; i++)
+        int archetypeValueCount = personaContent.ArchetypeValues?.Length ?? 0;
+        for (int i = 0; i < archetypeValueCount; i++)
         {
             if (personaContent.ArchetypeValues[i] != 1)
             {
-                int num2;
+                int archetypeBits;
                 if (personaContent.ArchetypeValues[i] == 0)
                 {
                     // Each archetype takes two bits, one pair per position in ArchetypeValues. A
                     // value of 0 sets the low bit and any other value except 1 sets the high bit.
                     // For example, index 2 with value 0 gives 1 << 4 = 16, and with value 2 it
                     // gives 1 << 5 = 32. A value of 1 adds no archetype.
-                    num2 = 1 << i * 2;
+                    archetypeBits = 1 << i * 2;
                 }
                 else
                 {
-                    num2 = 1 << i * 2 + 1;
+                    archetypeBits = 1 << i * 2 + 1;
                 }
-                archetypes.Add((Mercury.Data.AI.Archetype)num2);
+                archetypes.Add((Mercury.Data.AI.Archetype)archetypeBits);
             }
         }
     }
     private int GetBiases(ref PersonaContent personaContent)
     {
         biases.Clear();
-        int num = 0;
+        int totalBiasQuality = 0;
         int biasCount = personaContent.BiasCount;
         for (int i = 0; i < biasCount; i++)
         {
             if (personaDatabaseService.TryGet(personaContent.Biases[i], out PersonaBiasDefinition element))
             {
                 biases.Add(element.Bias);
-                num += element.BiasQuality;
+                totalBiasQuality += element.BiasQuality;
             }
         }
-        return num;
+        return totalBiasQuality;
     }
     private int GetStrengths(ref PersonaContent personaContent)
     {
         strengths.Clear();
-        int num = 0;
+        int totalStrengthQuality = 0;
         int strengthCount = personaContent.StrengthCount;
         for (int i = 0; i < strengthCount; i++)
         {
             if (personaDatabaseService.TryGet(personaContent.Strengths[i], out PersonaStrengthDefinition element))
             {
                 strengths.Add(element);
-                num += element.StrengthQuality;
+                totalStrengthQuality += element.StrengthQuality;
             }
         }
-        return num;
+        return totalStrengthQuality;
     }
     private void RefreshDifficulty(int personaDifficulty)
     {
         PersonaDifficultyLevel personaDifficultyLevel = Mercury.UI.Helpers.OutgameUtils.PlayerProfile.GetPersonaDifficultyLevel(personaDifficulty);
         UIMapper enumUIMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(personaDifficultyLevel);
         this.personaDifficulty.Color = ((enumUIMapper != null) ? enumUIMapper.Color : Color.white);
-        UILabel obj = this.personaDifficulty;
-        string text = ((enumUIMapper != null) ? enumUIMapper.Title : null);
-        if (text == null)
+        UILabel difficultyLabel = this.personaDifficulty;
+        string difficultyTitle = ((enumUIMapper != null) ? enumUIMapper.Title : null);
+        if (difficultyTitle == null)
         {
-            text = Utils.TextUtils.ErrorText("Missing UIMapper " + personaDifficultyLevel.ToString());
+            difficultyTitle = Utils.TextUtils.ErrorText("Missing UIMapper " + personaDifficultyLevel.ToString());
         }
-        obj.Text = text;
+        difficultyLabel.Text = difficultyTitle;
     }
     private void BindArchetypes()
     {
         for (int i = 0; i < archetypes.Count; i++)
         {
-            LobbySlot_SettingsPanel_ArchetypeItem lobbySlot_SettingsPanel_ArchetypeItem = archetypesPool.GetOrCreateItem();
+            LobbySlot_SettingsPanel_ArchetypeItem archetypeItem = archetypesPool.GetOrCreateItem();
             Cyrotor.Mercury.Data.AI.Archetype archetype = archetypes.Data[i];
-            lobbySlot_SettingsPanel_ArchetypeItem.Bind(Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(archetype), archetype.ToString());
-            archetypesItems.Add(lobbySlot_SettingsPanel_ArchetypeItem);
+            archetypeItem.Bind(Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(archetype), archetype.ToString());
+            archetypesItems.Add(archetypeItem);
         }
     }
     /// <summary>
@@ -493,38 +493,38 @@ public class LobbySlot_SettingsPanel : UIPanel
     {
         for (int i = 0; i < biases.Count; i++)
         {
-            LobbySlot_SettingsPanel_StrengthOrBiasItem lobbySlot_SettingsPanel_StrengthOrBiasItem = strengthOrBiasesPool.GetOrCreateItem();
+            LobbySlot_SettingsPanel_StrengthOrBiasItem biasItem = strengthOrBiasesPool.GetOrCreateItem();
             Cyrotor.Mercury.Data.AI.Bias bias = biases.Data[i];
-            lobbySlot_SettingsPanel_StrengthOrBiasItem.Bind(Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(bias), bias.ToString(), biasTexture);
-            strengthOrBiasesItems.Add(lobbySlot_SettingsPanel_StrengthOrBiasItem);
+            biasItem.Bind(Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(bias), bias.ToString(), biasTexture);
+            strengthOrBiasesItems.Add(biasItem);
         }
         for (int j = 0; j < strengths.Count; j++)
         {
-            LobbySlot_SettingsPanel_StrengthOrBiasItem lobbySlot_SettingsPanel_StrengthOrBiasItem2 = strengthOrBiasesPool.GetOrCreateItem();
+            LobbySlot_SettingsPanel_StrengthOrBiasItem strengthItem = strengthOrBiasesPool.GetOrCreateItem();
             PersonaStrengthDefinition personaStrengthDefinition = strengths.Data[j];
-            lobbySlot_SettingsPanel_StrengthOrBiasItem2.Bind(Utils.DataUtils.GetUIMapper(personaStrengthDefinition.Name), personaStrengthDefinition.Name.ToString(), strengthTexture);
-            strengthOrBiasesItems.Add(lobbySlot_SettingsPanel_StrengthOrBiasItem2);
+            strengthItem.Bind(Utils.DataUtils.GetUIMapper(personaStrengthDefinition.Name), personaStrengthDefinition.Name.ToString(), strengthTexture);
+            strengthOrBiasesItems.Add(strengthItem);
         }
     }
     private void UnbindStrengthsAndBiases()
     {
-        int num = strengthOrBiasesItems.Count;
-        for (int i = 0; i < num; i++)
+        int itemCount = strengthOrBiasesItems.Count;
+        for (int i = 0; i < itemCount; i++)
         {
-            LobbySlot_SettingsPanel_StrengthOrBiasItem lobbySlot_SettingsPanel_StrengthOrBiasItem = strengthOrBiasesItems.Data[i];
-            lobbySlot_SettingsPanel_StrengthOrBiasItem.Unbind();
-            strengthOrBiasesPool.ReleaseItem(lobbySlot_SettingsPanel_StrengthOrBiasItem);
+            LobbySlot_SettingsPanel_StrengthOrBiasItem strengthOrBiasItem = strengthOrBiasesItems.Data[i];
+            strengthOrBiasItem.Unbind();
+            strengthOrBiasesPool.ReleaseItem(strengthOrBiasItem);
         }
         strengthOrBiasesItems.Clear();
     }
     private void UnbindArchetypes()
     {
-        int num = archetypesItems.Count;
-        for (int i = 0; i < num; i++)
+        int itemCount = archetypesItems.Count;
+        for (int i = 0; i < itemCount; i++)
         {
-            LobbySlot_SettingsPanel_ArchetypeItem lobbySlot_SettingsPanel_ArchetypeItem = archetypesItems.Data[i];
-            lobbySlot_SettingsPanel_ArchetypeItem.Unbind();
-            archetypesPool.ReleaseItem(lobbySlot_SettingsPanel_ArchetypeItem);
+            LobbySlot_SettingsPanel_ArchetypeItem archetypeItem = archetypesItems.Data[i];
+            archetypeItem.Unbind();
+            archetypesPool.ReleaseItem(archetypeItem);
         }
         archetypesItems.Clear();
     }
@@ -608,10 +608,10 @@ public class LobbySlot_SettingsPanel : UIPanel
         int symbolItemsCount = symbolItems.Count;
         for (int i = 0; i < symbolItemsCount; i++)
         {
-            LobbySlot_SettingsPanel_SymbolItem lobbySlot_SettingsPanel_SymbolItem = symbolItems.Data[i];
-            lobbySlot_SettingsPanel_SymbolItem.Selected -= SymbolItem_Selected;
-            lobbySlot_SettingsPanel_SymbolItem.Unbind();
-            symbolItemsPool.ReleaseItem(lobbySlot_SettingsPanel_SymbolItem);
+            LobbySlot_SettingsPanel_SymbolItem symbolItem = symbolItems.Data[i];
+            symbolItem.Selected -= SymbolItem_Selected;
+            symbolItem.Unbind();
+            symbolItemsPool.ReleaseItem(symbolItem);
         }
         symbolItems.Clear();
         ornamentsDropList.Unbind();
@@ -631,11 +631,11 @@ public class LobbySlot_SettingsPanel : UIPanel
         int availableEmpireSymbolCount = availableEmpireSymbols.Count;
         for (int i = 0; i < availableEmpireSymbolCount; i++)
         {
-            LobbySlot_SettingsPanel_SymbolItem lobbySlot_SettingsPanel_SymbolItem = symbolItems.Data[i];
+            LobbySlot_SettingsPanel_SymbolItem symbolItem = symbolItems.Data[i];
             EmpireSymbolDefinition empireSymbolDefinition = availableEmpireSymbols[i];
             bool canPickUpSymbol = CanPickUpSymbol(empireSymbolDefinition.Name);
             bool isSelected = sessionSlot.EmpireSymbol == empireSymbolDefinition.Name;
-            lobbySlot_SettingsPanel_SymbolItem.Refresh(isSelected, canPickUpSymbol);
+            symbolItem.Refresh(isSelected, canPickUpSymbol);
         }
     }
     /// <summary>
@@ -666,8 +666,8 @@ public class LobbySlot_SettingsPanel : UIPanel
             this.selectedSymbolItem = selectedSymbolItem;
             SetEmpireSymbol(selectedSymbolDefinition);
             string value = selectedSymbolDefinition.Name.ToString();
-            string text = ChatEncoding.QueryEmpireSymbol.Encode(sessionSlot.Index, value);
-            session.SendChatMessage(text);
+            string chatMessage = ChatEncoding.QueryEmpireSymbol.Encode(sessionSlot.Index, value);
+            session.SendChatMessage(chatMessage);
         }
     }
 
@@ -680,8 +680,8 @@ public class LobbySlot_SettingsPanel : UIPanel
         {
             SetOrnaments(newBannerOrnamentDefinition);
             string empireBaneMenEmpire = newBannerOrnamentDefinition.Name.ToString();
-            string text = ChatEncoding.QueryBannerOrnament.Encode(sessionSlot.Index, empireBaneMenEmpire);
-            session.SendChatMessage(text);
+            string chatMessage = ChatEncoding.QueryBannerOrnament.Encode(sessionSlot.Index, empireBaneMenEmpire);
+            session.SendChatMessage(chatMessage);
             // Also saved per slot index, under the Registers.SlotBannerOrnament format, as a
             // preference.
             Cyrotor.Framework.Application.Registry.SetValue(string.Format(Registers.SlotBannerOrnament, sessionSlot.Index), empireBaneMenEmpire);
@@ -761,15 +761,15 @@ public class LobbySlot_SettingsPanel : UIPanel
         factionDropList.Bind(lobbyScreen.AvailableFactions);
         if (isAISlot)
         {
-            AvailablePersona[] array = lobbyScreen.AvailablePersonae.Data;
+            AvailablePersona[] availablePersonae = lobbyScreen.AvailablePersonae.Data;
             // AvailablePersonae.Data can hold more entries than Length. Resizing a local copy
             // keeps only the valid entries for binding.
-            Array.Resize(ref array, lobbyScreen.AvailablePersonae.Length);
-            BindPersonaTab(array);
+            Array.Resize(ref availablePersonae, lobbyScreen.AvailablePersonae.Length);
+            BindPersonaTab(availablePersonae);
             // Locks the computer slot while this panel edits it. Unbind sends the matching unlock,
             // so Bind and Unbind must be called in pairs.
-            string text = ChatEncoding.QueryLock.Encode(sessionSlot.Index, locked: true);
-            this.session.SendChatMessage(text);
+            string chatMessage = ChatEncoding.QueryLock.Encode(sessionSlot.Index, locked: true);
+            this.session.SendChatMessage(chatMessage);
         }
     }
     public void Unbind()
@@ -779,8 +779,8 @@ public class LobbySlot_SettingsPanel : UIPanel
         {
             // The unlock is sent before unbinding, while sessionSlot and session are still set.
             // Lines 720 to 722 clear them afterwards.
-            string text = ChatEncoding.QueryLock.Encode(sessionSlot.Index, locked: false);
-            session.SendChatMessage(text);
+            string chatMessage = ChatEncoding.QueryLock.Encode(sessionSlot.Index, locked: false);
+            session.SendChatMessage(chatMessage);
             UnbindPersonaTab();
             UnbindArchetypes();
             UnbindStrengthsAndBiases();
@@ -829,9 +829,9 @@ public class LobbySlot_SettingsPanel : UIPanel
         AvatarSummary avatarSummary = sessionSlot.AvatarSummary;
         SetPortrait(ref avatarSummary);
         // This index is computed but never used in this method.
-        int num = GetIndexOfBannerOrnament(sessionSlot.BannerOrnament);
-        if (num == -1)
-            num = GetIndexOfBannerOrnament(BannerOrnamentDefinition.DefaultBannerOrnamentName);
+        int bannerOrnamentIndex = GetIndexOfBannerOrnament(sessionSlot.BannerOrnament);
+        if (bannerOrnamentIndex == -1)
+            bannerOrnamentIndex = GetIndexOfBannerOrnament(BannerOrnamentDefinition.DefaultBannerOrnamentName);
         // The culture choice appears only in builds at ExperimentalDevelopment accessibility or
         // below, and only when there are at least two factions.
         factionDropList.UITransform.VisibleSelf = Cyrotor.Framework.Application.Version.Accessibility <= Cyrotor.Framework.Accessibility.ExperimentalDevelopment && lobbyScreen.AvailableFactions.Count > 1;
@@ -893,16 +893,16 @@ public class LobbySlot_SettingsPanel : UIPanel
     protected override void Refresh()
     {
         base.Refresh();
-        bool flag = !sessionSlot.IsHuman;
+        bool isAIControlled = !sessionSlot.IsHuman;
         // If the slot switches between human and computer while the panel is open, the panel
         // closes, because the persona tab was bound for the old kind. isAISlot keeps the old kind
         // so Unbind releases what Bind set up, and the refresh below does not run.
-        if (isAISlot != flag)
+        if (isAISlot != isAIControlled)
         {
             lobbySlotsPanel.HideSettingsPanel();
             return;
         }
-        isAISlot = flag;
+        isAISlot = isAIControlled;
         RefreshFactionDropList();
         becomeSpectatorButton.UITransform.VisibleSelf = session.IsMultiplayerGame && !session.IsHosting && lobbySlot.IsSlotOfLocalPlayer && session.Metadata.GetMetadata<bool>("AllowSpectator");
         // A human slot cannot stay on the persona tab, so this moves to the symbol tab. It runs
@@ -921,8 +921,8 @@ public class LobbySlot_SettingsPanel : UIPanel
             waitingForPictureRequest = !FetchAvatarTexture();
         }
         // Persona items get a per-frame update even when the persona tab is not selected.
-        int num = personaItems.Count;
-        for (int i = 0; i < num; i++)
+        int itemCount = personaItems.Count;
+        for (int i = 0; i < itemCount; i++)
         {
             personaItems.Data[i].SpecificUpdate();
         }
@@ -960,13 +960,13 @@ public class LobbySlot_SettingsPanel : UIPanel
     /// </summary>
     private int[] GetAllColorIndexes()
     {
-        int num = session.GetCurrentPalette().MajorEmpiresColors.Length;
-        int[] array = new int[num];
-        for (int i = 0; i < num; i++)
+        int colorCount = session.GetCurrentPalette().MajorEmpiresColors.Length;
+        int[] allColorIndexes = new int[colorCount];
+        for (int i = 0; i < colorCount; i++)
         {
-            array[i] = i;
+            allColorIndexes[i] = i;
         }
-        return array;
+        return allColorIndexes;
     }
 
     private int GetIndexOfEmpireSymbol(StaticString empireSymbolName)
@@ -1052,25 +1052,25 @@ public class LobbySlot_SettingsPanel : UIPanel
         Cyrotor.Mercury.Data.Simulation.FactionAffinityDefinition factionAffinityDefinition = Utils.GameUtils.GetFirstFactionAffinityDefinition(factionDefinition.Name);
         UIMapper factionUIMapper = Utils.DataUtils.GetUIMapper(factionDefinition.Name);
         UILabel label = component.Label;
-        string text = factionUIMapper?.Title;
-        if (text == null)
+        string factionTitle = factionUIMapper?.Title;
+        if (factionTitle == null)
         {
-            text = Utils.TextUtils.ErrorText(string.Format("Missing UIMapper for faction '{0}'", factionDefinition.Name));
+            factionTitle = Utils.TextUtils.ErrorText(string.Format("Missing UIMapper for faction '{0}'", factionDefinition.Name));
         }
-        label.Text = text;
+        label.Text = factionTitle;
         // Interactivity and the tooltip are set only for list entries, not for the drop list's
         // current-item display.
         if (item != factionDropList.CurrentItem)
         {
-            bool flag = CanPickUpFaction(factionDefinition.Name);
-            item.InteractiveSelf = flag;
+            bool canPickUp = CanPickUpFaction(factionDefinition.Name);
+            item.InteractiveSelf = canPickUp;
             stringBuilder.Clear();
             stringBuilder.Append(!string.IsNullOrEmpty(factionUIMapper?.Description) ? Utils.TextUtils.Localize(factionUIMapper?.Description) : Utils.TextUtils.ErrorText($"Missing UIMapper for value '{factionDefinition.Name}'"));
             if (factionAffinityDefinition != null)
             {
                 stringBuilder.Append("\n\n" + Utils.TextUtils.Localize(Utils.DataUtils.GetTitle(factionAffinityDefinition.Name)));
             }
-            if (!flag)
+            if (!canPickUp)
             {
                 stringBuilder.Append("\n\nThis culture has already been chosen by another player.");
             }
@@ -1085,11 +1085,11 @@ public class LobbySlot_SettingsPanel : UIPanel
         // the current culture does nothing.
         if (factionDefinition.Name != sessionSlot.FactionName)
         {
-            string @string = factionDefinition.Name.ToString();
-            string string2 = ChatEncoding.QueryFaction.Encode(sessionSlot.Index, @string);
-            session.SendChatMessage(string2);
+            string factionName = factionDefinition.Name.ToString();
+            string chatMessage = ChatEncoding.QueryFaction.Encode(sessionSlot.Index, factionName);
+            session.SendChatMessage(chatMessage);
             // Saved per slot index, under the Registers.SlotFactionName format, as a preference.
-            Cyrotor.Framework.Application.Registry.SetValue(string.Format(Registers.SlotFactionName, sessionSlot.Index), @string);
+            Cyrotor.Framework.Application.Registry.SetValue(string.Format(Registers.SlotFactionName, sessionSlot.Index), factionName);
         }
     }
 
