@@ -94,8 +94,8 @@ namespace Cyrotor.Mercury.UI
 			unitGUID = SimulationEntityGUID.Zero;
 			militarySingleStatTooltipTarget.Clear();
 			statValueLabel.Text = string.Empty;
-			int num = statImages?.Length ?? 0;
-			for (int i = 0; i < num; i++)
+			int imageCount = statImages?.Length ?? 0;
+			for (int i = 0; i < imageCount; i++)
 			{
 				statImages[i].StyleController.ClearAdditionalTags(false);
 				statImages[i].Texture = Cyrotor.UI.UITexture.White;
@@ -252,19 +252,19 @@ namespace Cyrotor.Mercury.UI
 
 		private void BindStatImages(UIMapper singleStatUIMapper)
 		{
-			int num = statImages?.Length ?? 0;
+			int imageCount = statImages?.Length ?? 0;
 			// Upkeep icons always show the money resource, whatever mapper was bound.
 			if (militaryStat == UIMilitarySingleStats.FormationUpkeep)
 			{
 				UIMapper uIMapper = Utils.DataUtils.GetUIMapper(FormatUtils.ResourceMoneyName);
-				for (int i = 0; i < num; i++)
+				for (int i = 0; i < imageCount; i++)
 				{
 					statImages[i].Texture = uIMapper.GetImage(DataUtils.ImageSize.Picto);
 					statImages[i].Color = uIMapper.Color;
 				}
 				return;
 			}
-			for (int j = 0; j < num; j++)
+			for (int j = 0; j < imageCount; j++)
 			{
 				statImages[j].Texture = (singleStatUIMapper?.GetImage(DataUtils.ImageSize.Picto) ?? Cyrotor.UI.UITexture.White);
 			}
@@ -272,8 +272,8 @@ namespace Cyrotor.Mercury.UI
 
 		private void SetStatImagesActiveStyle(int numberOfImages)
 		{
-			int num = statImages?.Length ?? 0;
-			for (int i = 0; i < num; i++)
+			int imageCount = statImages?.Length ?? 0;
+			for (int i = 0; i < imageCount; i++)
 			{
 				ref UIStyleController styleController = ref statImages[i].StyleController;
 				// One shared accumulator is reused for every image, so it is cleared before each
