@@ -109,12 +109,12 @@
         // value is nonzero.
         int minorEmpireIdeologyValue = -1;
         // Negative values lean left and positive values lean right; exactly 0 counts as inactive.
-        bool flag1 = minorEmpireAxisInfo.Value <= -1;
-        bool flag2 = minorEmpireAxisInfo.Value >= 1;
-        if (flag1 || flag2)
+        bool leansLeft = minorEmpireAxisInfo.Value <= -1;
+        bool leansRight = minorEmpireAxisInfo.Value >= 1;
+        if (leansLeft || leansRight)
           minorEmpireIdeologyValue = minorEmpireAxisInfo.Value - axisDefinition.MinValue;
         activeSectionItem.RefreshValues(localEmpireIdeologyValue, minorEmpireIdeologyValue, axisRange, sectionItemsTable.Width);
-        RefreshStyleTags(flag1, flag2, !flag1 && !flag2);
+        RefreshStyleTags(leansLeft, leansRight, !leansLeft && !leansRight);
       }
 
       protected override void Load()
@@ -146,9 +146,9 @@
         for (int index = 0; index < length; ++index)
         {
           IdeologicalSectionDefinition[] sections = this.orientations[index].Sections;
-          int length1 = sections.Length;
-          for (int index2 = 0; index2 < length1; ++index2)
-            this.sections.Add(sections[index2]);
+          int sectionCount = sections.Length;
+          for (int sectionIndex = 0; sectionIndex < sectionCount; ++sectionIndex)
+            this.sections.Add(sections[sectionIndex]);
         }
         if (this.sections.Count == 0)
           return;
