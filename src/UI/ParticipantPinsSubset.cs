@@ -297,8 +297,8 @@ namespace Cyrotor.Mercury.UI
         private void RefreshSelectedParticipant()
         {
             var selectedParticipantGuid = FindSelectedParticipantGuid();
-            int num = pins.Count;
-            for (int i = 0; i < num; i++)
+            int pinCount = pins.Count;
+            for (int i = 0; i < pinCount; i++)
             {
                 ParticipantPin participantPin = pins.Data[i] as ParticipantPin;
                 if (participantPin != null)
@@ -339,12 +339,12 @@ namespace Cyrotor.Mercury.UI
 
         private void RefreshHighlightedParticipant()
         {
-            int num = pins.Count;
+            int pinCount = pins.Count;
 
             FindHighlightedParticipant(out SimulationEntityGUID highlightedParticipantGuid,
                 out WorldPosition highlightedPosition);
 
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < pinCount; i++)
             {
                 if (pins.Data[i] is ParticipantPin participantPin)
                 {
