@@ -636,15 +636,15 @@ namespace Cyrotor.Mercury.UI {
 				// becomes a slot.
 				var allLabels = parent.GetComponentsInChildren<UILabel>();
 				int slotCount = allLabels.Length;
-				var list = new SelectedArchetypeItem[slotCount];
+				var slots = new SelectedArchetypeItem[slotCount];
 
 				for (int i = 0; i < slotCount; i++) {
-					list[i].uiTransform = allLabels[i].UITransform;
-					list[i].label = allLabels[i];
-					list[i].tooltip = allLabels[i].GetTooltip();
+					slots[i].uiTransform = allLabels[i].UITransform;
+					slots[i].label = allLabels[i];
+					slots[i].tooltip = allLabels[i].GetTooltip();
 				}
 
-				return list;
+				return slots;
 			}
 
 			public void Bind(PersonaArchetypeCategories archetypeCategory, PersonaArchetypeValue archetypeValue) {
