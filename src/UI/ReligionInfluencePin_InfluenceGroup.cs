@@ -33,9 +33,9 @@ namespace Cyrotor.Mercury.UI
         // by index itself.
         TerritoryBeliefInfo territoryBelief = Snapshots.ReligionCursorSnapshot.PresentationData.BeliefInfoPerTerritory.Data[selectedTerritoryIndex];
         BeliefInfluencePin_InfluenceItem.RefreshItems<ReligionInfluencePin_InfluenceItem>((BaseBeliefSnapshotData) Snapshots.ReligionCursorSnapshot.PresentationData, ref this.influenceItemsPool, this.currentInfluenceItems, selectedTerritoryIndex);
-        bool flag = this.currentInfluenceItems.Count > 0;
+        bool hasInfluenceItems = this.currentInfluenceItems.Count > 0;
         // The whole group hides when the helper produces no rows for the territory.
-        this.UITransform.VisibleSelf = flag;
+        this.UITransform.VisibleSelf = hasInfluenceItems;
       }
     }
 
