@@ -156,37 +156,37 @@ namespace Cyrotor.Mercury.UI {
 			
 			// This is a shared builder, so it is cleared before use and read back before any other
 			// caller can reuse it.
-			var text = Utils.GameUtils.StringBuilder;
-			text.Clear();
+			var descriptionBuilder = Utils.GameUtils.StringBuilder;
+			descriptionBuilder.Clear();
 			if (validBelief) {
 				// The local religion comes from the religion snapshot here, not from the empire
 				// info used in RefreshLocalReligionInfo.
 				int localReligionIndex = Interop.Snapshots.ReligionSnapshot.PresentationData.Local.ReligionIndex;
 				string currentInfluencerTitle = Utils.GameUtils.Religion.LocalizeReligionName(currentBeliefIndex, EmpireColor.Identity);
-				text.AppendLine(Utils.TextUtils.Localize("%ReligionInfluencePinPanelTerritoryInfluencerAnyInfluencerDescription", false));
-				text.AppendLine();
+				descriptionBuilder.AppendLine(Utils.TextUtils.Localize("%ReligionInfluencePinPanelTerritoryInfluencerAnyInfluencerDescription", false));
+				descriptionBuilder.AppendLine();
 				string influencerDescriptionLocalizationKey = currentBeliefIndex == localReligionIndex ? "%ReligionInfluencePinPanelTerritoryInfluencerInfluencerIsMeDescription" : "%ReligionInfluencePinPanelTerritoryInfluencerInfluencerIsThemDescription";
-				text.AppendLine(Utils.TextUtils.Localize(influencerDescriptionLocalizationKey, currentInfluencerTitle, false));
-				text.AppendLine();
+				descriptionBuilder.AppendLine(Utils.TextUtils.Localize(influencerDescriptionLocalizationKey, currentInfluencerTitle, false));
+				descriptionBuilder.AppendLine();
 
 				FixedPoint amountOfExtraHoldValueToConvertTerritory = Interop.Snapshots.ReligionCursorSnapshot.PresentationData.BeliefTypeDefinition.AmountOfExtraHoldValueToConvertTerritory;
 				if (contestantVisible) {
 					string contestantTitle = Utils.GameUtils.Religion.LocalizeReligionName(beliefInfo.ContestantBeliefIndex, EmpireColor.Identity | EmpireColor.Shade);
-					text.AppendLine(Utils.TextUtils.Localize("%ReligionInfluencePinPanelTerritoryInfluencerConvertionInProgressDescription", currentInfluencerTitle, contestantTitle, amountOfExtraHoldValueToConvertTerritory));
+					descriptionBuilder.AppendLine(Utils.TextUtils.Localize("%ReligionInfluencePinPanelTerritoryInfluencerConvertionInProgressDescription", currentInfluencerTitle, contestantTitle, amountOfExtraHoldValueToConvertTerritory));
 				} else {
-					text.AppendLine(Utils.TextUtils.Localize("%ReligionInfluencePinPanelTerritoryInfluencerNoConvertionDescription", amountOfExtraHoldValueToConvertTerritory));
+					descriptionBuilder.AppendLine(Utils.TextUtils.Localize("%ReligionInfluencePinPanelTerritoryInfluencerNoConvertionDescription", amountOfExtraHoldValueToConvertTerritory));
 				}
 			} else {
-				text.AppendLine(Utils.TextUtils.Localize("%ReligionInfluencePinPanelTerritoryInfluencerNoInfluencerDescription", false));
-				text.AppendLine();
+				descriptionBuilder.AppendLine(Utils.TextUtils.Localize("%ReligionInfluencePinPanelTerritoryInfluencerNoInfluencerDescription", false));
+				descriptionBuilder.AppendLine();
 				if (contestantVisible) {
 					string contestantTitle = Utils.GameUtils.Religion.LocalizeReligionName(beliefInfo.ContestantBeliefIndex, EmpireColor.Identity | EmpireColor.Shade);
-					text.AppendLine(Utils.TextUtils.Localize("%ReligionInfluencePinPanelTerritoryInfluencerConvertionInProgressNoInfluencerDescription", contestantTitle, false));
+					descriptionBuilder.AppendLine(Utils.TextUtils.Localize("%ReligionInfluencePinPanelTerritoryInfluencerConvertionInProgressNoInfluencerDescription", contestantTitle, false));
 				}
 			}
 			// The instructions line is always appended last and without a trailing newline.
-			text.Append(Utils.TextUtils.Localize("%ReligionInfluencePinPanelTerritoryInfluencerInstructionsDescription", false));
-			influencersGroupTooltip.Message = text.ToString();
+			descriptionBuilder.Append(Utils.TextUtils.Localize("%ReligionInfluencePinPanelTerritoryInfluencerInstructionsDescription", false));
+			influencersGroupTooltip.Message = descriptionBuilder.ToString();
 		}
 		#endregion
 	}
