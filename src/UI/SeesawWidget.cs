@@ -282,13 +282,13 @@ namespace Cyrotor.Mercury.UI
 		/// </summary>
 		private void ComputeBlipRect()
 		{
-			float num = backgroundRect.height - blipMargin * 2f;
+			float blipSize = backgroundRect.height - blipMargin * 2f;
 			float y = backgroundRect.y + blipMargin;
 			float x = backgroundRect.xMin + blipMargin;
 			// Right limit subtracts the blip size so the blip's right edge, not its left, meets
 			// the margin. With x from 0 to 98, height 18, margin 2: size 14, x runs 2 to 82.
-			float max = backgroundRect.xMax - blipMargin - num;
-			blipRect = new Rect(new Vector2(Mathf.Lerp(x, max, blipPosition), y), num * Vector2.one);
+			float max = backgroundRect.xMax - blipMargin - blipSize;
+			blipRect = new Rect(new Vector2(Mathf.Lerp(x, max, blipPosition), y), blipSize * Vector2.one);
 		}
 
 		private void SetupAllAtoms()
