@@ -233,7 +233,7 @@ namespace Cyrotor.Mercury.UI
 			this.industryGauge.HasNextValue = !constructionInfo.IsFrozen;
 			// empirewide construction related stuff
 			FixedPoint cost = FixedPoint.Zero;
-			FixedPoint current = FixedPoint.Zero;
+			FixedPoint investedProduction = FixedPoint.Zero;
 			// Throws if Bind was given an unknown definition, since this.constructibleDefinition
 			// is then null.
 			int index = Utils.GameUtils.EmpireWide.IndexOfEmpireWideConstructionInfo(this.constructibleDefinition.Name, constructionInfo.EmpireIndex);
@@ -243,20 +243,20 @@ namespace Cyrotor.Mercury.UI
 				cost = ewci.Cost;
 				// The invested amount is stored as a fraction of the cost. For example, 0.25 of a
 				// cost of 200 gives 50.
-				current = ewci.ProductionInvestedInPercent * cost;
+				investedProduction = ewci.ProductionInvestedInPercent * cost;
 			}
 			else
 			{
 				cost = constructionInfo.ProductionCost;
-				current = constructionInfo.ProductionInvested;
+				investedProduction = constructionInfo.ProductionInvested;
 			}
 			// The amount label is hidden once the invested amount goes past the cost.
-			this.industryProgressLabel.UITransform.VisibleSelf = current <= cost;
+			this.industryProgressLabel.UITransform.VisibleSelf = investedProduction <= cost;
 			if (this.industryProgressLabel.UITransform.VisibleSelf)
 			{
-				string arg = Utils.FormatUtils.FormatAmount(current);
-				string arg1 = Utils.FormatUtils.FormatCost(cost);
-				this.industryProgressLabel.Text = Utils.TextUtils.Localize("%SettlementScreenIndustryFormat", new string[] { arg, arg1 });
+				string investedText = Utils.FormatUtils.FormatAmount(investedProduction);
+				string costText = Utils.FormatUtils.FormatCost(cost);
+				this.industryProgressLabel.Text = Utils.TextUtils.Localize("%SettlementScreenIndustryFormat", new string[] { investedText, costText });
 			}
 		}
 
