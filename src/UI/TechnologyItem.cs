@@ -100,13 +100,13 @@ namespace Cyrotor.Mercury.UI {
     /// before Bind loads only the artwork.
     /// </summary>
     public void LoadTextures() {
-      int num = artworkImages?.Length ?? 0;
-      for (int i = 0; i < num; i++) {
+      int artworkImageCount = artworkImages?.Length ?? 0;
+      for (int i = 0; i < artworkImageCount; i++) {
         artworkImages[i].TextureRef.RequestAsset();
       }
 
       int j = 0;
-      for (int num2 = currentUnlockItems.Count; j < num2; j++) {
+      for (int unlockItemCount = currentUnlockItems.Count; j < unlockItemCount; j++) {
         currentUnlockItems[j].LoadTextures();
       }
     }
@@ -124,13 +124,13 @@ namespace Cyrotor.Mercury.UI {
       RefreshTooltip(ref technologyInfo);
       tooltip.Bind(TooltipUtils.TitleAndDescription, tooltipTarget, tooltipTarget);
       RefreshState(ref technologyInfo, instant: true);
-      UITexture uITexture = (cache.UIMapper)?.GetImage(DataUtils.ImageSize.TechnologyScreenItemBackground) ?? UITexture.None;
-      int num = artworkImages?.Length ?? 0;
-      for (int i = 0; i < num; i++) {
-        UIAbstractImage uIAbstractImage = artworkImages[i];
-        if (uIAbstractImage != null) {
-          uIAbstractImage.Texture = uITexture;
-          uIAbstractImage.enabled = uITexture.IsDefined;
+      UITexture backgroundTexture = (cache.UIMapper)?.GetImage(DataUtils.ImageSize.TechnologyScreenItemBackground) ?? UITexture.None;
+      int artworkImageCount = artworkImages?.Length ?? 0;
+      for (int i = 0; i < artworkImageCount; i++) {
+        UIAbstractImage artworkImage = artworkImages[i];
+        if (artworkImage != null) {
+          artworkImage.Texture = backgroundTexture;
+          artworkImage.enabled = backgroundTexture.IsDefined;
         }
       }
 
@@ -265,12 +265,12 @@ namespace Cyrotor.Mercury.UI {
       TechnologyStates technologyState = technologyInfo.TechnologyState;
       // No turn count is shown for era index 0 or for completed technologies.
       turnCountLabel.Text = ((technologyInfo.TechnologyEraIndex == 0 || technologyState == TechnologyStates.Completed) ? string.Empty : Utils.FormatUtils.FormatDuration(technologyInfo.NumberOfRemainingResearchTurn, true));
-      bool num = technologyInfo.IndexInQueue == 0;
+      bool isHeadOfQueue = technologyInfo.IndexInQueue == 0;
       var researchInvestedInPercent = technologyInfo.ResearchInvestedInPercent;
       // The gauge is hidden for completed technologies. Otherwise it shows when some research is
       // already invested or when this is the active item, so the active item shows its preview
       // even at 0%.
-      bool visible = technologyState != TechnologyStates.Completed && (researchInvestedInPercent > FixedPoint.Zero | num);
+      bool visible = technologyState != TechnologyStates.Completed && (researchInvestedInPercent > FixedPoint.Zero | isHeadOfQueue);
       progressGauge.UITransform.VisibleSelf = visible;
       emptyProgressGauge.VisibleSelf = !visible;
       if (visible) {
@@ -280,10 +280,10 @@ namespace Cyrotor.Mercury.UI {
         progressGauge.NextValue = (float)(researchInvestedInPercent + technologyInfo.ResearchGainInPercent);
         // The next-turn preview and the active style apply only to the item at the head of the
         // queue. Other queued items with progress get the Inactive tag.
-        progressGauge.HasNextValue = num;
+        progressGauge.HasNextValue = isHeadOfQueue;
         ref UIStyleController styleController = ref progressGauge.StyleController;
         Utils.DataUtils.AdditionalTagAcc.Clear();
-        if (!num) {
+        if (!isHeadOfQueue) {
           Utils.DataUtils.AdditionalTagAcc.Add(StyleAdditionalTagsIdentifiers.Inactive);
         }
 
@@ -319,12 +319,12 @@ namespace Cyrotor.Mercury.UI {
     }
 
     private void BindUnlocks(UnlockInfo[] allUnlocks) {
-      int num = allUnlocks?.Length ?? 0;
-      unlockItemsPool.ReserveItems(num);
-      for (int i = 0; i < num; i++) {
-        TechnologyUnlockItem orCreateItem = unlockItemsPool.GetOrCreateItem(false);
-        orCreateItem.Bind(ref allUnlocks[i]);
-        currentUnlockItems.Add(orCreateItem);
+      int unlockCount = allUnlocks?.Length ?? 0;
+      unlockItemsPool.ReserveItems(unlockCount);
+      for (int i = 0; i < unlockCount; i++) {
+        TechnologyUnlockItem unlockItem = unlockItemsPool.GetOrCreateItem(false);
+        unlockItem.Bind(ref allUnlocks[i]);
+        currentUnlockItems.Add(unlockItem);
       }
 
       // This reapplies the current tooltip side so that newly bound unlock items get the same
@@ -333,7 +333,7 @@ namespace Cyrotor.Mercury.UI {
       // Sibling indices are reassigned after sorting, so the table's visual order follows the
       // comparer rather than the order of the unlock data.
       currentUnlockItems.Sort(UnlockItemComparer);
-      for (int j = 0; j < num; j++) {
+      for (int j = 0; j < unlockCount; j++) {
         currentUnlockItems[j].transform.SetSiblingIndex(j);
       }
     }
@@ -362,7 +362,7 @@ namespace Cyrotor.Mercury.UI {
         stamp.AddTag(TutorialTags.ButtonAvailableTag);
       }
 
-      bool flag = false;
+      bool hasEmpireBonusUnlock = false;
       int i = 0;
       for (int count = currentUnlockItems.Count; i < count; i++) {
         TechnologyUnlockItem technologyUnlockItem = currentUnlockItems[i];
@@ -372,12 +372,12 @@ namespace Cyrotor.Mercury.UI {
           technologyUnlockItem.Stamp.ClearTags();
           if (technologyUnlockItem.UnlockInfo.UnlockType == UnlockTypes.ExtraMaxCitySlotNotification || technologyUnlockItem.UnlockInfo.UnlockType == UnlockTypes.PlacementBonus) {
             technologyUnlockItem.Stamp.AddTag(TutorialTags.TechnologyUnlockItemEmpireBonusTag);
-            flag = true;
+            hasEmpireBonusUnlock = true;
           }
         }
       }
 
-      if (flag) {
+      if (hasEmpireBonusUnlock) {
         stamp.AddTag(TutorialTags.TechnologyUnlockItemEmpireBonusTag);
       }
 
@@ -400,20 +400,20 @@ namespace Cyrotor.Mercury.UI {
       // at least one emblematic unlock.
       bool enable = cache.State != TechnologyStates.Completed && !cache.IsInQueue && cache.NumberOfEmblematicUnlocks > 0;
       bool isVisibleGlobally = base.UITransform.VisibleGlobally;
-      bool flag = false;
+      bool anyBlinking = false;
       int i = 0;
       for (int count = currentUnlockItems.Count; i < count; i++) {
         TechnologyUnlockItem technologyUnlockItem = currentUnlockItems[i];
         // & binds tighter than &&, so enable and visibility are combined first and the emblematic
         // check runs only when both hold. The card effect plays if any unlock blinks.
-        bool flag2 = enable & isVisibleGlobally && Utils.GameUtils.IsEmblematicConstructibleFor(technologyUnlockItem.UnlockInfo.UnlockElementName, empireIndex);
-        flag |= flag2;
-        technologyUnlockItem.SetEmblematicBlinkVisible(flag2);
+        bool shouldBlink = enable & isVisibleGlobally && Utils.GameUtils.IsEmblematicConstructibleFor(technologyUnlockItem.UnlockInfo.UnlockElementName, empireIndex);
+        anyBlinking |= shouldBlink;
+        technologyUnlockItem.SetEmblematicBlinkVisible(shouldBlink);
       }
 
       // This also runs on every global visibility change, so a hidden card stops its effect and a
       // shown card restarts it.
-      FXUtils.StartOrStopFX(emblematicFx, flag, ref isPlayingEmblematicFx);
+      FXUtils.StartOrStopFX(emblematicFx, anyBlinking, ref isPlayingEmblematicFx);
     }
 
     private void StopEmblematicFx() {
@@ -569,10 +569,10 @@ namespace Cyrotor.Mercury.UI {
         UnlockCategories = default(UnlockCategory);
         NumberOfEmblematicUnlocks = 0;
         int i = 0;
-        for (int num2 = technologyInfo.UnlockInfo.Length; i < num2; i++) {
-          ref UnlockInfo reference = ref technologyInfo.UnlockInfo[i];
-          UnlockCategories |= reference.UnlockCategory;
-          if (num >= 0 && Utils.GameUtils.IsEmblematicConstructibleFor(reference.UnlockElementName, num)) {
+        for (int unlockCount = technologyInfo.UnlockInfo.Length; i < unlockCount; i++) {
+          ref UnlockInfo unlockInfo = ref technologyInfo.UnlockInfo[i];
+          UnlockCategories |= unlockInfo.UnlockCategory;
+          if (num >= 0 && Utils.GameUtils.IsEmblematicConstructibleFor(unlockInfo.UnlockElementName, num)) {
             NumberOfEmblematicUnlocks++;
           }
         }
