@@ -52,12 +52,12 @@ namespace Cyrotor.Mercury.UI
 		public float ComputePreferredWidth()
 		{
 			int count = unlockItems.Count;
-			float num = 0f;
+			float totalWidth = 0f;
 			for (int i = 0; i < count; i++)
 			{
-				num += (float)unlockItems[i].UITransform.Width;
+				totalWidth += unlockItems[i].UITransform.Width;
 			}
-			return num + unlocksTable.Spacing * (float)(count - 1) + 2f * unlocksTable.Margin;
+			return totalWidth + unlocksTable.Spacing * (float)(count - 1) + 2f * unlocksTable.Margin;
 		}
 
 		/// <summary>
@@ -68,12 +68,12 @@ namespace Cyrotor.Mercury.UI
 		{
 			if (unlockInfo != null)
 			{
-				int num = unlockInfo.Length;
-				for (int i = 0; i < num; i++)
+				int unlockCount = unlockInfo.Length;
+				for (int i = 0; i < unlockCount; i++)
 				{
-					ref UnlockInfo unlockInfo2 = ref unlockInfo[i];
+					ref UnlockInfo currentUnlockInfo = ref unlockInfo[i];
 					TechnologyUnlockItem technologyUnlockItem = unlockItemsPool.GetOrCreateItem(false);
-					technologyUnlockItem.Bind(ref unlockInfo2);
+					technologyUnlockItem.Bind(ref currentUnlockInfo);
 					unlockItems.Add(technologyUnlockItem);
 				}
 				SortUnlockItems();
