@@ -81,105 +81,105 @@ namespace Cyrotor.Mercury.UI.Tooltips.Bricks
 
 		private void RefreshBasicInfo(int religionIndex)
 		{
-			ref ReligionInfo ptr = ref Snapshots.ReligionSnapshot.PresentationData.ReligionInfo.Data[religionIndex];
-			bool flag = ptr.LeaderEmpireIndex >= 0;
+			ref ReligionInfo religionInfo = ref Snapshots.ReligionSnapshot.PresentationData.ReligionInfo.Data[religionIndex];
+			bool hasLeader = religionInfo.LeaderEmpireIndex >= 0;
 			// The leader counts as one of the empires, so states are listed only when there are
 			// two or more; e.g. 3 empires give 2 religious states.
-			bool flag2 = ptr.NumberOfEmpires > 1;
-			bool flag3 = ptr.HolySiteCount > 0;
-			bool flag4 = ptr.FollowerCount > 0;
-			this.religiousLeaderLabel.UITransform.VisibleSelf = flag;
-			if (flag)
+			bool hasReligiousStates = religionInfo.NumberOfEmpires > 1;
+			bool hasHolySites = religionInfo.HolySiteCount > 0;
+			bool hasFollowers = religionInfo.FollowerCount > 0;
+			this.religiousLeaderLabel.UITransform.VisibleSelf = hasLeader;
+			if (hasLeader)
 			{
-				this.religiousLeaderLabel.Text = Utils.TextUtils.Localize("%ReligionDetailsTooltipLeader", Utils.GameUtils.GetEmpireName(ptr.LeaderEmpireIndex, EmpireColor.PrimaryDarken25, false, false), false);
+				this.religiousLeaderLabel.Text = Utils.TextUtils.Localize("%ReligionDetailsTooltipLeader", Utils.GameUtils.GetEmpireName(religionInfo.LeaderEmpireIndex, EmpireColor.PrimaryDarken25, false, false), false);
 			}
-			this.religiousStateTitle.UITransform.VisibleSelf = flag2;
-			if (flag2)
+			this.religiousStateTitle.UITransform.VisibleSelf = hasReligiousStates;
+			if (hasReligiousStates)
 			{
 				this.religiousStateTitle.Text = Utils.TextUtils.Localize("%ReligionDetailsTooltipReligiousStatesTitle", new LocalizedStringParameter[]
 				{
 					new LocalizedStringParameter
 					{
 						StringValue = "%ReligiousState",
-						FloatValue = (float)(ptr.NumberOfEmpires - 1)
+						FloatValue = (float)(religionInfo.NumberOfEmpires - 1)
 					}
 				});
 			}
-			this.holySitesTitle.UITransform.VisibleSelf = flag3;
-			if (flag3)
+			this.holySitesTitle.UITransform.VisibleSelf = hasHolySites;
+			if (hasHolySites)
 			{
 				this.holySitesTitle.Text = Utils.TextUtils.Localize("%ReligionDetailsTooltipHolySitesTitle", new LocalizedStringParameter[]
 				{
 					new LocalizedStringParameter
 					{
-						StringValue = ptr.HolySiteCount.ToString(),
+						StringValue = religionInfo.HolySiteCount.ToString(),
 						Prefix = TextUtils.VariableFormattingBeginTag,
 						Suffix = TextUtils.VariableFormattingEndTag
 					},
 					new LocalizedStringParameter
 					{
 						StringValue = "%HolySite",
-						FloatValue = (float)ptr.HolySiteCount
+						FloatValue = (float)religionInfo.HolySiteCount
 					}
 				});
 			}
-			this.followersTitle.UITransform.VisibleSelf = flag4;
-			if (flag4)
+			this.followersTitle.UITransform.VisibleSelf = hasFollowers;
+			if (hasFollowers)
 			{
 				this.followersTitle.Text = Utils.TextUtils.Localize("%ReligionDetailsTooltipFollowersTitle", new LocalizedStringParameter[]
 				{
 					new LocalizedStringParameter
 					{
-						StringValue = ptr.FollowerCount.ToString(),
+						StringValue = religionInfo.FollowerCount.ToString(),
 						Prefix = TextUtils.VariableFormattingBeginTag,
 						Suffix = TextUtils.VariableFormattingEndTag
 					},
 					new LocalizedStringParameter
 					{
 						StringValue = "%Follower",
-						FloatValue = (float)ptr.FollowerCount
+						FloatValue = (float)religionInfo.FollowerCount
 					}
 				});
 			}
 			// Tenets form a linked list from the current tenet back through PreviousTenetIndex,
 			// ending at -1.
-			ref readonly ArrayWithFrame<TenetInfo> ptr2 = ref Snapshots.ReligionSnapshot.PresentationData.TenetInfo;
-			int num = 0;
-			int num2 = Snapshots.ReligionSnapshot.PresentationData.ReligionInfo[religionIndex].CurrentTenetIndex;
-			while (num2 != -1)
+			ref readonly ArrayWithFrame<TenetInfo> tenetInfos = ref Snapshots.ReligionSnapshot.PresentationData.TenetInfo;
+			int shownTenetCount = 0;
+			int tenetIndex = Snapshots.ReligionSnapshot.PresentationData.ReligionInfo[religionIndex].CurrentTenetIndex;
+			while (tenetIndex != -1)
 			{
-				ref TenetInfo ptr3 = ref ptr2.Data[num2];
+				ref TenetInfo tenetInfo = ref tenetInfos.Data[tenetIndex];
 				TenetDefinition tenetDefinition;
 				// Unknown tenets are logged and skipped; they take no row and do not move the
 				// counter.
-				if (!Utils.GameUtils.Religion.TryGetTenetDefinition(ptr3.TenetDefinitionName, out tenetDefinition))
+				if (!Utils.GameUtils.Religion.TryGetTenetDefinition(tenetInfo.TenetDefinitionName, out tenetDefinition))
 				{
 					Diagnostics.LogWarning("TenetDefinition '{0}' does not exist.", new object[]
 					{
-						ptr3.TenetDefinitionName
+						tenetInfo.TenetDefinitionName
 					});
 				}
 				else
 				{
-					if (num >= this.allTenetItems.Count)
+					if (shownTenetCount >= this.allTenetItems.Count)
 					{
 						// New rows are put at both the front of the list and first among siblings,
 						// so list order matches display order.
-						ReligionDetailsTooltipBrick_TenetItem component = this.tenetItemsTable.UITransform.InstantiateChild(this.tenetItemSample.transform, null).GetComponent<ReligionDetailsTooltipBrick_TenetItem>();
-						component.transform.SetAsFirstSibling();
-						this.allTenetItems.Insert(0, component);
+						ReligionDetailsTooltipBrick_TenetItem newTenetItem = this.tenetItemsTable.UITransform.InstantiateChild(this.tenetItemSample.transform, null).GetComponent<ReligionDetailsTooltipBrick_TenetItem>();
+						newTenetItem.transform.SetAsFirstSibling();
+						this.allTenetItems.Insert(0, newTenetItem);
 					}
 					// Filling from the end means the current tenet takes the last row and older
 					// tenets move upward.
-					ReligionDetailsTooltipBrick_TenetItem religionDetailsTooltipBrick_TenetItem = this.allTenetItems[this.allTenetItems.Count - num - 1];
-					religionDetailsTooltipBrick_TenetItem.Refresh(ref ptr3, tenetDefinition);
-					religionDetailsTooltipBrick_TenetItem.UITransform.VisibleSelf = true;
-					num++;
+					ReligionDetailsTooltipBrick_TenetItem tenetItem = this.allTenetItems[this.allTenetItems.Count - shownTenetCount - 1];
+					tenetItem.Refresh(ref tenetInfo, tenetDefinition);
+					tenetItem.UITransform.VisibleSelf = true;
+					shownTenetCount++;
 				}
-				num2 = ptr3.PreviousTenetIndex;
+				tenetIndex = tenetInfo.PreviousTenetIndex;
 			}
 			// Rows before the used tail were not filled this time and are hidden for reuse.
-			for (int i = this.allTenetItems.Count - num - 1; i >= 0; i--)
+			for (int i = this.allTenetItems.Count - shownTenetCount - 1; i >= 0; i--)
 			{
 				this.allTenetItems[i].UITransform.VisibleSelf = false;
 			}
@@ -190,13 +190,13 @@ namespace Cyrotor.Mercury.UI.Tooltips.Bricks
 			// The builder is static and shared by every instance; it is cleared before and after
 			// each list so no text carries over.
 			ReligionDetailsTooltipBrick.StringBuilder.Clear();
-			ref ReligionInfo ptr = ref Snapshots.ReligionSnapshot.PresentationData.ReligionInfo.Data[request.ReligionIndex];
+			ref ReligionInfo religionInfo = ref Snapshots.ReligionSnapshot.PresentationData.ReligionInfo.Data[request.ReligionIndex];
 			int length = Snapshots.GameSnapshot.PresentationData.EmpireInfo.Length;
 			// Each list is built only when its label is visible, as set by the scene or elsewhere;
 			// RefreshBasicInfo only toggles the titles.
 			if (this.religionsStatesList.UITransform.VisibleSelf)
 			{
-				int leaderEmpireIndex = ptr.LeaderEmpireIndex;
+				int leaderEmpireIndex = religionInfo.LeaderEmpireIndex;
 				for (int i = 0; i < length; i++)
 				{
 					// The leader is left out here because the leader label already names it.
