@@ -85,40 +85,40 @@ namespace Cyrotor.Mercury.UI.Tooltips
       if (ransackInfo.PoolAllocationIndex < 0)
         return false;
       bool isFinished = ransackInfo.RansackFinished;
-      UIMapper uiMapper1 = DataUtils.EnumUIMappers.GetEnumUIMapper((System.Enum) ransackInfo.TargetType);
-      this.ransackableEntityTypeTitleLabel.Text = ((object) uiMapper1 != null ? uiMapper1.Title : (string) null) ?? string.Empty;
-      string str = ((object) uiMapper1 != null ? uiMapper1.Description : (string) null) ?? string.Empty;
+      UIMapper targetTypeMapper = DataUtils.EnumUIMappers.GetEnumUIMapper((System.Enum) ransackInfo.TargetType);
+      this.ransackableEntityTypeTitleLabel.Text = ((object) targetTypeMapper != null ? targetTypeMapper.Title : (string) null) ?? string.Empty;
+      string description = ((object) targetTypeMapper != null ? targetTypeMapper.Description : (string) null) ?? string.Empty;
       // A finished raid appends "IsFinished" to the description key. This only happens when a
       // description exists, so an empty mapper never becomes a bare suffix.
-      if (!string.IsNullOrEmpty(str) & isFinished)
-        str = str + "IsFinished";
-      this.ransackableEntityTypeDescriptionLabel.Text = str;
-      bool flag = !StaticString.IsNullOrEmpty(ransackInfo.DistrictDefinitionName);
-      string StringValue = string.Empty;
-      if (flag)
+      if (!string.IsNullOrEmpty(description) & isFinished)
+        description = description + "IsFinished";
+      this.ransackableEntityTypeDescriptionLabel.Text = description;
+      bool hasDistrict = !StaticString.IsNullOrEmpty(ransackInfo.DistrictDefinitionName);
+      string districtText = string.Empty;
+      if (hasDistrict)
       {
         // GetValue is used without a null check, so a district name that is set must exist in the
         // constructible database.
-        Cyrotor.Mercury.Data.Simulation.ConstructibleDefinition constructibleDefinition2 = Cyrotor.Framework.Databases.GetDatabase<Cyrotor.Mercury.Data.Simulation.ConstructibleDefinition>(true).GetValue(ransackInfo.DistrictDefinitionName);
-        UIMapper uiMapper2 = DataUtils.GetUIMapper(constructibleDefinition2.Name);
-        if ((Object) uiMapper2 != (Object) null)
+        Cyrotor.Mercury.Data.Simulation.ConstructibleDefinition districtDefinition = Cyrotor.Framework.Databases.GetDatabase<Cyrotor.Mercury.Data.Simulation.ConstructibleDefinition>(true).GetValue(ransackInfo.DistrictDefinitionName);
+        UIMapper districtMapper = DataUtils.GetUIMapper(districtDefinition.Name);
+        if ((Object) districtMapper != (Object) null)
         {
-          StringValue = uiMapper2.Title;
+          districtText = districtMapper.Title;
           // In god mode the title is localized here and followed by the raw definition name.
           // Otherwise the unlocalized title key is kept for the label to resolve.
           if (GodMode.Enabled)
-            StringValue = TextUtils.Localize(uiMapper2.Title, false) + "\n" + TextUtils.DebugInfoText(constructibleDefinition2.Name.ToString());
+            districtText = TextUtils.Localize(districtMapper.Title, false) + "\n" + TextUtils.DebugInfoText(districtDefinition.Name.ToString());
         }
         else
-          StringValue = TextUtils.ColorizeText(constructibleDefinition2.Name.ToString(), Cyrotor.Mercury.UI.Helpers.TextUtils.FailureColorHexa);
+          districtText = TextUtils.ColorizeText(districtDefinition.Name.ToString(), Cyrotor.Mercury.UI.Helpers.TextUtils.FailureColorHexa);
       }
-      this.districtTransform.VisibleSelf = !string.IsNullOrEmpty(StringValue);
+      this.districtTransform.VisibleSelf = !string.IsNullOrEmpty(districtText);
       if (this.districtTransform.VisibleSelf)
       {
-        string message1 = StringValue;
+        string districtLabelText = districtText;
         if (ransackInfo.IsAdministrativeCenter)
-          message1 = message1 + "\n" + TextUtils.Localize(DataUtils.UIMappers.RansackPinAdministrativeCenter.Description, false);
-        this.districtLabel.Text = message1;
+          districtLabelText = districtLabelText + "\n" + TextUtils.Localize(DataUtils.UIMappers.RansackPinAdministrativeCenter.Description, false);
+        this.districtLabel.Text = districtLabelText;
         // The container takes the label's height so a second line for an administrative center is
         // not clipped.
         this.districtTransform.UITransform.Height = this.districtLabel.UITransform.Height;
@@ -136,8 +136,8 @@ namespace Cyrotor.Mercury.UI.Tooltips
       {
         // The remaining duration is rounded up, so 2.3 turns shows as 3 and a partial turn never
         // reads as 0.
-        string message1 = FormatUtils.FormatDuration((int) FixedPoint.Ceiling((FixedPoint) ransackInfo.CurrentDurationRemaining), true);
-        this.ransackCurrentDurationRemainingLabel.Text = TextUtils.Localize("%RansackTooltipRansackCurrentDurationFormat", message1, false);
+        string durationText = FormatUtils.FormatDuration((int) FixedPoint.Ceiling((FixedPoint) ransackInfo.CurrentDurationRemaining), true);
+        this.ransackCurrentDurationRemainingLabel.Text = TextUtils.Localize("%RansackTooltipRansackCurrentDurationFormat", durationText, false);
       }
       this.BindRewards(ref ransackInfo);
       this.BindTradeRoads(ref ransackInfo);
@@ -148,7 +148,7 @@ namespace Cyrotor.Mercury.UI.Tooltips
     {
       bool ransackFinished = ransackInfo.RansackFinished;
       this.rewardStringBuilder.Clear();
-      int num = 0;
+      int rewardCount = 0;
       // Before completion each reward shows the top of its estimated range, and afterwards the
       // amount actually received.
       FixedPoint foodReward = !ransackFinished ? ransackInfo.FoodRewardEstimated.Maximum : ransackInfo.FoodRewardReceived;
@@ -157,51 +157,51 @@ namespace Cyrotor.Mercury.UI.Tooltips
       FixedPoint fameReward = !ransackFinished ? ransackInfo.FameRewardEstimated.Maximum : ransackInfo.FameRewardReceived;
       FixedPoint influenceReward = !ransackFinished ? ransackInfo.InfluenceRewardEstimated.Maximum : ransackInfo.InfluenceRewardReceived;
       UIMapper enumUiMapper;
-      // Only positive rewards add a line, and num counts them for the title. For example, food 5
+      // Only positive rewards add a line, and rewardCount counts them for the title. For example, food 5
       // and money 0 gives one line and a title count of 1.
       if (foodReward > FixedPoint.Zero)
       {
         enumUiMapper = DataUtils.EnumUIMappers.GetEnumUIMapper((System.Enum) MilitaryRewardType.Food);
-        ++num;
+        ++rewardCount;
         this.rewardStringBuilder.AppendInNewLine(this.GetFormattedRansackReward(enumUiMapper, foodReward, ransackFinished), "\n");
       }
       if (moneyReward > FixedPoint.Zero)
       {
         enumUiMapper = DataUtils.EnumUIMappers.GetEnumUIMapper((System.Enum) MilitaryRewardType.Money);
-        ++num;
+        ++rewardCount;
         this.rewardStringBuilder.AppendInNewLine(this.GetFormattedRansackReward(enumUiMapper, moneyReward, ransackFinished), "\n");
       }
       if (scienceReward > FixedPoint.Zero)
       {
         enumUiMapper = DataUtils.EnumUIMappers.GetEnumUIMapper((System.Enum) MilitaryRewardType.Science);
-        ++num;
+        ++rewardCount;
         this.rewardStringBuilder.AppendInNewLine(this.GetFormattedRansackReward(enumUiMapper, scienceReward, ransackFinished), "\n");
       }
       if (fameReward > FixedPoint.Zero)
       {
         enumUiMapper = DataUtils.EnumUIMappers.GetEnumUIMapper((System.Enum) MilitaryRewardType.Fame);
-        ++num;
+        ++rewardCount;
         this.rewardStringBuilder.AppendInNewLine(this.GetFormattedRansackReward(enumUiMapper, fameReward, ransackFinished), "\n");
       }
       if (influenceReward > FixedPoint.Zero)
       {
         enumUiMapper = DataUtils.EnumUIMappers.GetEnumUIMapper((System.Enum) MilitaryRewardType.Influence);
-        ++num;
+        ++rewardCount;
         this.rewardStringBuilder.AppendInNewLine(this.GetFormattedRansackReward(enumUiMapper, influenceReward, ransackFinished), "\n");
       }
-      bool flag1 = this.rewardStringBuilder.Length > 0;
-      this.rewardsTransform.UITransform.VisibleSelf = flag1;
-      if (!flag1)
+      bool hasRewards = this.rewardStringBuilder.Length > 0;
+      this.rewardsTransform.UITransform.VisibleSelf = hasRewards;
+      if (!hasRewards)
         return;
       string key = ransackInfo.RansackFinished ? "%RansackTooltipRewardsTitle" : "%RansackTooltipPotentialRewardsTitle";
-      this.rewardsTitleLabel.Text = TextUtils.Localize(key, (float) num, false);
+      this.rewardsTitleLabel.Text = TextUtils.Localize(key, (float) rewardCount, false);
       // When the looting army belongs to another empire, a line naming that empire is put in front
       // of the rewards. The local player's own raids get no such line.
       if (ransackInfo.ArmyEmpireIndex != Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex)
       {
-        bool flag2 = ransackInfo.RansackFinished;
+        bool isLooterRaidFinished = ransackInfo.RansackFinished;
         string empireName = GameUtils.GetEmpireName(ransackInfo.ArmyEmpireIndex, EmpireColor.Primary, false, false);
-        this.rewardStringBuilder.Insert(0, TextUtils.Localize(flag2 ? "%RansackTooltipLooterTitle" : "%RansackTooltipPotentialLooterTitle", empireName, false));
+        this.rewardStringBuilder.Insert(0, TextUtils.Localize(isLooterRaidFinished ? "%RansackTooltipLooterTitle" : "%RansackTooltipPotentialLooterTitle", empireName, false));
       }
       this.rewardsLabel.Text = this.rewardStringBuilder.ToString();
     }
@@ -224,9 +224,9 @@ namespace Cyrotor.Mercury.UI.Tooltips
       this.tradeRoadStringBuilder.Clear();
       // The length is fixed on first call. If the number of major empires later differs, the
       // cached size wins.
-      int num1 = this.numberOfTradeRoadLostByEmpire != null ? this.numberOfTradeRoadLostByEmpire.Length : Snapshots.GameSnapshot.PresentationData.NumberOfMajorEmpires;
+      int empireCount = this.numberOfTradeRoadLostByEmpire != null ? this.numberOfTradeRoadLostByEmpire.Length : Snapshots.GameSnapshot.PresentationData.NumberOfMajorEmpires;
       if (this.numberOfTradeRoadLostByEmpire == null)
-        this.numberOfTradeRoadLostByEmpire = new int[num1];
+        this.numberOfTradeRoadLostByEmpire = new int[empireCount];
       // The tally is skipped entirely when nothing is affected, leaving the array as Unbind last
       // cleared it.
       this.tradeRoadsTransform.UITransform.VisibleSelf = ransackInfo.TradeRoutesAffectedCount > 0;
@@ -242,7 +242,7 @@ namespace Cyrotor.Mercury.UI.Tooltips
           ++this.numberOfTradeRoadLostByEmpire[ransackInfo.TradeRoutesAffected[index].DestinationEmpireIndex];
       }
       // Empires are listed in index order, and only those with at least one lost route appear.
-      for (int index = 0; index < num1; ++index)
+      for (int index = 0; index < empireCount; ++index)
       {
         if (this.numberOfTradeRoadLostByEmpire[index] > 0)
         {
@@ -250,8 +250,8 @@ namespace Cyrotor.Mercury.UI.Tooltips
           string key1 = ransackInfo.RansackFinished ? "%RansackTooltipTradeRoadsWereAffectedEmpireFormat" : "%RansackTooltipTradeRoadsWillBeAffectedEmpireFormat";
           string key2 = key1;
           string empire = empireName;
-          string str = this.numberOfTradeRoadLostByEmpire[index].ToString();
-          string message = TextUtils.Localize(key2, empire, str, false, true);
+          string lostCountText = this.numberOfTradeRoadLostByEmpire[index].ToString();
+          string message = TextUtils.Localize(key2, empire, lostCountText, false, true);
           this.tradeRoadStringBuilder.AppendInNewLine(message, "\n");
         }
       }
