@@ -29,13 +29,13 @@ namespace Cyrotor.Mercury.UI.Tooltips
 
     protected sealed override bool Bind(string message, object target, object context)
     {
-      bool flag1 = false;
+      bool isShown = false;
       if (!base.Bind(message, target, context))
         return false;
       // The brick shows if either the synchronous TryBind or the async request succeeds. The
       // default TryBind returns true, so such bricks show even while the request is rejected.
-      bool flag2 = flag1 | this.TryBind(message, target, context);
-      return flag2 | this.TryStartAsyncOperation(message, target, context);
+      bool isShownBySyncBind = isShown | this.TryBind(message, target, context);
+      return isShownBySyncBind | this.TryStartAsyncOperation(message, target, context);
     }
 
     protected virtual bool TryBind(string message, object target, object context) => true;
