@@ -72,20 +72,20 @@ namespace Cyrotor.Mercury.UI
 			// button stays blocked.
 			if ((tradeFailureFlags & TradeFailureFlags.DepositHasNoPlotPosition) == TradeFailureFlags.None)
 			{
-				bool flag = false;
-				int num = (availableTradeRoadInfo.AvailableTradeRoadPathInfoPerPathType != null) ? availableTradeRoadInfo.AvailableTradeRoadPathInfoPerPathType.Length : 0;
-				for (int i = 0; !flag && i < num; i++)
+				bool hasPlotPosition = false;
+				int pathTypeCount = (availableTradeRoadInfo.AvailableTradeRoadPathInfoPerPathType != null) ? availableTradeRoadInfo.AvailableTradeRoadPathInfoPerPathType.Length : 0;
+				for (int i = 0; !hasPlotPosition && i < pathTypeCount; i++)
 				{
 					TradeRoadPathTypes tradeRoadPathTypes = (TradeRoadPathTypes)i;
 					// Slots whose index casts to None or Invalid are skipped, so only real path
 					// types can clear the flag.
 					if (tradeRoadPathTypes != TradeRoadPathTypes.None && tradeRoadPathTypes != TradeRoadPathTypes.Invalid)
 					{
-						ref AvailableTradeRoadPathInfo ptr = ref availableTradeRoadInfo.AvailableTradeRoadPathInfoPerPathType[i];
-						flag |= ((ptr.FailureFlags & TradeFailureFlags.DepositHasNoPlotPosition) == TradeFailureFlags.None);
+						ref AvailableTradeRoadPathInfo pathInfo = ref availableTradeRoadInfo.AvailableTradeRoadPathInfoPerPathType[i];
+						hasPlotPosition |= ((pathInfo.FailureFlags & TradeFailureFlags.DepositHasNoPlotPosition) == TradeFailureFlags.None);
 					}
 				}
-				if (!flag)
+				if (!hasPlotPosition)
 				{
 					tradeFailureFlags |= TradeFailureFlags.DepositHasNoPlotPosition;
 				}
@@ -112,10 +112,10 @@ namespace Cyrotor.Mercury.UI
 			{
 				UIMapper enumUIMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(GameplayOrientation.Trade);
 				this.merchantPicto.Texture = ((enumUIMapper != null) ? enumUIMapper.GetImage(Cyrotor.Mercury.UI.Helpers.DataUtils.ImageSize.Picto) : Cyrotor.UI.UITexture.None);
-				string empireName = GameUtils.GetEmpireName(availableTradeRoadInfo.SellerIndex, EmpireColor.Secondary, false, false);
-				string empireName2 = GameUtils.GetEmpireName(availableTradeRoadInfo.DepositOwnerIndex, EmpireColor.Secondary, false, false);
-				string arg = (enumUIMapper != null) ? TextUtils.Localize(enumUIMapper.Title, false) : TextUtils.ErrorText("Merchant");
-				this.merchantTooltip.Message = TextUtils.Localize("%DiplomaticTradePanelExtractorMerchantMacaronDescription", empireName, empireName2, arg, false, false, false);
+				string sellerName = GameUtils.GetEmpireName(availableTradeRoadInfo.SellerIndex, EmpireColor.Secondary, false, false);
+				string depositOwnerName = GameUtils.GetEmpireName(availableTradeRoadInfo.DepositOwnerIndex, EmpireColor.Secondary, false, false);
+				string merchantTitle = (enumUIMapper != null) ? TextUtils.Localize(enumUIMapper.Title, false) : TextUtils.ErrorText("Merchant");
+				this.merchantTooltip.Message = TextUtils.Localize("%DiplomaticTradePanelExtractorMerchantMacaronDescription", sellerName, depositOwnerName, merchantTitle, false, false, false);
 			}
 			this.UITransform.VisibleSelf = true;
 		}
