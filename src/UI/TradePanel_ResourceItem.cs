@@ -119,12 +119,12 @@ namespace Cyrotor.Mercury.UI
 			this.ReleaseExtractorItems(ref itemsPool, this.numberOfExtractorItems);
 			for (int i = 0; i < this.numberOfExtractorItems; i++)
 			{
-				TradePanel_ExtractorItem tradePanel_ExtractorItem = this.currentExtractorItems[i];
+				TradePanel_ExtractorItem extractorItem = this.currentExtractorItems[i];
 				// A negative index means no trade road was matched this pass, so the item goes
 				// back to showing its buy button.
-				if (tradePanel_ExtractorItem.TradeRoadIndex < 0)
+				if (extractorItem.TradeRoadIndex < 0)
 				{
-					tradePanel_ExtractorItem.Refresh();
+					extractorItem.Refresh();
 				}
 			}
 			this.tradeRoadCountLabel.Text = this.numberOfTradeRoads.ToString();
@@ -143,30 +143,30 @@ namespace Cyrotor.Mercury.UI
 
 		public void RefreshExtractor(ref AvailableTradeRoadInfo availableTradeRoadInfo, int index, ref Pool<TradePanel_ExtractorItem> itemsPool)
 		{
-			TradePanel_ExtractorItem tradePanel_ExtractorItem = null;
+			TradePanel_ExtractorItem extractorItem = null;
 			// The search starts at numberOfExtractorItems, so items already placed this pass are
 			// not matched twice.
-			int num = this.IndexOfExtractorItems(availableTradeRoadInfo.ExtractorGuid, this.numberOfExtractorItems);
-			if (num >= 0)
+			int existingItemIndex = this.IndexOfExtractorItems(availableTradeRoadInfo.ExtractorGuid, this.numberOfExtractorItems);
+			if (existingItemIndex >= 0)
 			{
-				tradePanel_ExtractorItem = this.currentExtractorItems[num];
+				extractorItem = this.currentExtractorItems[existingItemIndex];
 				// The old cell is nulled rather than removed, so indices past it stay valid; the
 				// item is reinserted at the front part of the list, and the null is dropped when
 				// OnRefreshEnd releases from numberOfExtractorItems.
-				this.currentExtractorItems[num] = null;
+				this.currentExtractorItems[existingItemIndex] = null;
 			}
 			else
 			{
-				tradePanel_ExtractorItem = itemsPool.GetOrCreateItem(false);
+				extractorItem = itemsPool.GetOrCreateItem(false);
 				// Only new items are bound; a reused item keeps the data it was bound with earlier
 				// and is not rebound.
-				tradePanel_ExtractorItem.Bind(ref availableTradeRoadInfo, index);
-				if (this.extractorItemsTable.UITransform != tradePanel_ExtractorItem.UITransform.Parent)
+				extractorItem.Bind(ref availableTradeRoadInfo, index);
+				if (this.extractorItemsTable.UITransform != extractorItem.UITransform.Parent)
 				{
-					tradePanel_ExtractorItem.transform.SetParent(this.extractorItemsTable.transform);
+					extractorItem.transform.SetParent(this.extractorItemsTable.transform);
 				}
 			}
-			this.currentExtractorItems.Insert(this.numberOfExtractorItems, tradePanel_ExtractorItem);
+			this.currentExtractorItems.Insert(this.numberOfExtractorItems, extractorItem);
 			this.numberOfExtractorItems++;
 		}
 
@@ -249,10 +249,10 @@ namespace Cyrotor.Mercury.UI
 			int count = this.currentExtractorItems.Count;
 			for (int i = 0; i < count; i++)
 			{
-				TradePanel_ExtractorItem tradePanel_ExtractorItem = this.currentExtractorItems[i];
-				if (tradePanel_ExtractorItem.ExtratorGuid == extractor)
+				TradePanel_ExtractorItem extractorItem = this.currentExtractorItems[i];
+				if (extractorItem.ExtratorGuid == extractor)
 				{
-					tradePanel_ExtractorItem.CenterCameraOnExtractor();
+					extractorItem.CenterCameraOnExtractor();
 					return;
 				}
 			}
@@ -301,11 +301,11 @@ namespace Cyrotor.Mercury.UI
 			int count = this.currentExtractorItems.Count;
 			for (int i = startingIndex; i < count; i++)
 			{
-				TradePanel_ExtractorItem tradePanel_ExtractorItem = this.currentExtractorItems[i];
-				if (tradePanel_ExtractorItem != null)
+				TradePanel_ExtractorItem extractorItem = this.currentExtractorItems[i];
+				if (extractorItem != null)
 				{
-					tradePanel_ExtractorItem.Unbind();
-					itemsPool.ReleaseItem(tradePanel_ExtractorItem);
+					extractorItem.Unbind();
+					itemsPool.ReleaseItem(extractorItem);
 				}
 			}
 			// Everything from startingIndex onward is removed, so with 0 the list ends up empty.
@@ -342,11 +342,11 @@ namespace Cyrotor.Mercury.UI
 		{
 			int count = 0;
 			// Goes backwards so RemoveAt does not shift indices that are still to be visited.
-			for (int num = this.currentExtractorItems.Count - 1; num >= 0; num--)
+			for (int itemIndex = this.currentExtractorItems.Count - 1; itemIndex >= 0; itemIndex--)
 			{
-				if (this.currentExtractorItems[num] == null)
+				if (this.currentExtractorItems[itemIndex] == null)
 				{
-					this.currentExtractorItems.RemoveAt(num);
+					this.currentExtractorItems.RemoveAt(itemIndex);
 					count++;
 				}
 			}
