@@ -131,11 +131,11 @@ namespace Cyrotor.Mercury.UI
 		{
 			// Era index 0 or below has no numeral and shows an empty label; for example 3 gives
 			// "III".
-			string text = ((eraIndex > 0) ? Utils.FormatUtils.ToRoman(eraIndex) : string.Empty);
+			string eraNumeral = ((eraIndex > 0) ? Utils.FormatUtils.ToRoman(eraIndex) : string.Empty);
 			int eraLabelCount = this.allHeaderEraLabels?.Length ?? 0;
 			for (int eraLabelIndex = 0; eraLabelIndex < eraLabelCount; eraLabelIndex++)
 			{
-				this.allHeaderEraLabels[eraLabelIndex].Text = text;
+				this.allHeaderEraLabels[eraLabelIndex].Text = eraNumeral;
 			}
 		}
 
