@@ -20,8 +20,8 @@ namespace Cyrotor.Mercury.UI.Windows
             }
             IUIService service = Services.GetService<IUIService>();
             bool isCameraSequenceRunning = service.IsCameraSequenceRunning;
-            int num = (this.windows != null) ? this.windows.Length : 0;
-            for (int i = 0; i < num; i++)
+            int windowCount = (this.windows != null) ? this.windows.Length : 0;
+            for (int i = 0; i < windowCount; i++)
             {
                 UIWindow uiwindow = this.windows[i];
                 // These two window types are left out, so their visibility is handled elsewhere.
