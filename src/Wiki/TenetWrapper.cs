@@ -37,16 +37,16 @@ public class TenetWrapper : ContractWrapper<TenetDefinition>
 			CostModifierEvaluation costModifierEvaluation = costModifierReference.GetDatatableElement<CostModifierEvaluation>();
 			// A missing evaluation counts the same as an empty cache and leads to the
 			// NOTRANSLATION placeholder below.
-			int num = costModifierEvaluation?.TranslationCache.Length ?? 0;
-			for (int i = 0; i < num; i++)
+			int translationCount = costModifierEvaluation?.TranslationCache.Length ?? 0;
+			for (int i = 0; i < translationCount; i++)
 			{
 				// Key is built from tenet, modifier and index, e.g. "TenetA_CostB_0", so every
 				// cached line gets its own translation key.
-				string text = $"{tenet.Name}_{costModifierReference.ElementName}_{i}";
-				UIMappersHelper.SaveTranslationValue(text, costModifierEvaluation.TranslationCache[i]);
-				descriptorEvaluationTranslation.Add(text);
+				string translationKey = $"{tenet.Name}_{costModifierReference.ElementName}_{i}";
+				UIMappersHelper.SaveTranslationValue(translationKey, costModifierEvaluation.TranslationCache[i]);
+				descriptorEvaluationTranslation.Add(translationKey);
 			}
-			if (num == 0)
+			if (translationCount == 0)
 			{
 				descriptorEvaluationTranslation.Add("NOTRANSLATION_" + costModifierReference.ElementName);
 			}
