@@ -346,11 +346,11 @@ namespace Cyrotor.Mercury.Animation
 				int previousNextLoopCount = (int)previousNextTime;
 				float previousNextFraction = previousNextTime - (float)previousNextLoopCount;
 				float nextEndTime = ((previousNextLoopCount < nextLoopCount) ? 1.001f : nextFraction);
-				MecanimEventKey key2 = new MecanimEventKey(layerIndex, thisFrameStateInfo.Next.fullPathHash);
-				GetMecanimEventsTimingInfos(animator, key2, layerWeight, previousNextFraction, nextEndTime, ref mecanimEventAndTimingInfos);
+				MecanimEventKey nextStateKey = new MecanimEventKey(layerIndex, thisFrameStateInfo.Next.fullPathHash);
+				GetMecanimEventsTimingInfos(animator, nextStateKey, layerWeight, previousNextFraction, nextEndTime, ref mecanimEventAndTimingInfos);
 				if (previousNextLoopCount < nextLoopCount && thisFrameStateInfo.Next.loop)
 				{
-					GetMecanimEventsTimingInfos(animator, key2, layerWeight, 0f, nextFraction, ref mecanimEventAndTimingInfos);
+					GetMecanimEventsTimingInfos(animator, nextStateKey, layerWeight, 0f, nextFraction, ref mecanimEventAndTimingInfos);
 				}
 			}
 		}
