@@ -309,10 +309,10 @@ namespace Cyrotor.Mercury.Presentation
 					// Assumes settlementGUID still names a settlement in the snapshot; there is no
 					// check for a negative index before it is used as an array index.
 					int indexForSettlement = Cyrotor.Mercury.Interop.Snapshots.GameSnapshot.PresentationData.GetIndexForSettlement((ulong)settlementGUID);
-					ref SettlementInfo reference = ref Cyrotor.Mercury.Interop.Snapshots.GameSnapshot.PresentationData.SettlementInfo.Data[indexForSettlement];
+					ref SettlementInfo settlementInfo = ref Cyrotor.Mercury.Interop.Snapshots.GameSnapshot.PresentationData.SettlementInfo.Data[indexForSettlement];
 					order = new EditorOrderEnqueueConstructible
 					{
-						SettlementTileIndex = reference.TileIndex,
+						SettlementTileIndex = settlementInfo.TileIndex,
 						ConstructibleName = DistrictDefinitionName,
 						ConstructionTileIndex = worldPosition.ToTileIndex()
 					};
@@ -349,20 +349,20 @@ namespace Cyrotor.Mercury.Presentation
 			// The tile's territory is read from the local empire's tile info, so validity follows
 			// that empire's view of the map.
 			int territoryIndex = presentationData.LocalEmpireInfo.TileInfo.Data[tileIndex].TerritoryIndex;
-			ref TerritoryInfo reference = ref presentationData.TerritoryInfo.Data[territoryIndex];
+			ref TerritoryInfo territoryInfo = ref presentationData.TerritoryInfo.Data[territoryIndex];
 			// A GUID of 0 means the territory belongs to no settlement, so nothing can be built
 			// there.
-			if (reference.SettlementGUID == 0)
+			if (territoryInfo.SettlementGUID == 0)
 			{
 				return false;
 			}
 			// Enqueueing only works inside the territory of the settlement this cursor was
 			// activated for; creating a district or wonder accepts any settled territory.
-			if (Action == Actions.EnqueueConstructible && (SimulationEntityGUID)reference.SettlementGUID != settlementGUID)
+			if (Action == Actions.EnqueueConstructible && (SimulationEntityGUID)territoryInfo.SettlementGUID != settlementGUID)
 			{
 				return false;
 			}
-			int districtIndex = presentationData.GetDistrictIndex(reference.AdministrativeDistrictGUID);
+			int districtIndex = presentationData.GetDistrictIndex(territoryInfo.AdministrativeDistrictGUID);
 			int administrativeCenterTileIndex = presentationData.DistrictInfo.Data[districtIndex].TileIndex;
 			// The administrative center tile already holds the settlement's main district, so it
 			// is always rejected.
@@ -567,9 +567,9 @@ namespace Cyrotor.Mercury.Presentation
 			// returned as stored, so either one may be -1.
 			if (spawnPointInfoAt >= 0)
 			{
-				ref SpawnPointInfo reference = ref scenarioEditionData.SpawnPointInfo.Data[spawnPointInfoAt];
-				empireIndex = reference.EmpireIndex;
-				animalGroupIndex = reference.AnimalGroupIndex;
+				ref SpawnPointInfo spawnPointInfo = ref scenarioEditionData.SpawnPointInfo.Data[spawnPointInfoAt];
+				empireIndex = spawnPointInfo.EmpireIndex;
+				animalGroupIndex = spawnPointInfo.AnimalGroupIndex;
 				return;
 			}
 			int districtIndexAt = presentationData.GetDistrictIndexAt(tileIndex);
@@ -840,25 +840,25 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				return false;
 			}
-			ref SettlementInfo reference = ref presentationData.SettlementInfo.Data[settlementIndexAt];
+			ref SettlementInfo settlementInfo = ref presentationData.SettlementInfo.Data[settlementIndexAt];
 			switch (Operation)
 			{
 			case Operations.Attach:
 				// A city cannot be merged into itself.
-				if (reference.SimulationEntityGUID == (ulong)cityGUID)
+				if (settlementInfo.SimulationEntityGUID == (ulong)cityGUID)
 				{
 					return false;
 				}
 				// Only settlements that the settlement cursor snapshot lists as adjacent to the
 				// city can be attached.
-				if (settlementCursorData.IndexOfAdjacentSettlement(reference.SimulationEntityGUID) < 0)
+				if (settlementCursorData.IndexOfAdjacentSettlement(settlementInfo.SimulationEntityGUID) < 0)
 				{
 					return false;
 				}
 				break;
 			case Operations.Detach:
 				// Detach only accepts tiles of the city's own settlement.
-				if (reference.SimulationEntityGUID != (ulong)cityGUID)
+				if (settlementInfo.SimulationEntityGUID != (ulong)cityGUID)
 				{
 					return false;
 				}
@@ -878,11 +878,11 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				return;
 			}
-			ref SettlementInfo reference = ref presentationData.SettlementInfo.Data[settlementIndexAt];
+			ref SettlementInfo settlementInfo = ref presentationData.SettlementInfo.Data[settlementIndexAt];
 			EditorOrderMergeSettlementIntoCity order = new EditorOrderMergeSettlementIntoCity
 			{
 				CityTileIndex = settlementCursorData.WorldPosition.ToTileIndex(),
-				SettlementToMergeTileIndex = reference.TileIndex
+				SettlementToMergeTileIndex = settlementInfo.TileIndex
 			};
 			SandboxManager.PostOrder(order);
 		}
@@ -892,14 +892,14 @@ namespace Cyrotor.Mercury.Presentation
 			GameSnapshot.Data presentationData = Cyrotor.Mercury.Interop.Snapshots.GameSnapshot.PresentationData;
 			SettlementCursorSnapshot.Data settlementCursorData = Cyrotor.Mercury.Interop.Snapshots.SettlementCursorSnapshot.PresentationData;
 			int territoryIndex = presentationData.LocalEmpireInfo.TileInfo.Data[tileIndex].TerritoryIndex;
-			ref TerritoryInfo reference = ref presentationData.TerritoryInfo.Data[territoryIndex];
+			ref TerritoryInfo territoryInfo = ref presentationData.TerritoryInfo.Data[territoryIndex];
 			// An AdministrativeDistrictGUID of 0 means the territory has no administrative center
 			// to detach, so no order is posted.
-			if (reference.AdministrativeDistrictGUID == 0)
+			if (territoryInfo.AdministrativeDistrictGUID == 0)
 			{
 				return;
 			}
-			int districtIndex = presentationData.GetDistrictIndex(reference.AdministrativeDistrictGUID);
+			int districtIndex = presentationData.GetDistrictIndex(territoryInfo.AdministrativeDistrictGUID);
 			int administrativeCenterTileIndex = presentationData.DistrictInfo.Data[districtIndex].TileIndex;
 			EditorOrderDetachTerritoryFromCity order = new EditorOrderDetachTerritoryFromCity
 			{
