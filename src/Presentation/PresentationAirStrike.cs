@@ -336,15 +336,15 @@ public class PresentationAirStrike
 			int entityInfoCount = action.AirStrikeEntityInfo.Length;
 			for (int i = 0; i < entityInfoCount; i++)
 			{
-				ref AirStrikeReportEntityInfo reference = ref action.AirStrikeEntityInfo[i];
-				if (!(reference.EntityGuid == SimulationEntityGUID.Zero))
+				ref AirStrikeReportEntityInfo entityInfo = ref action.AirStrikeEntityInfo[i];
+				if (!(entityInfo.EntityGuid == SimulationEntityGUID.Zero))
 				{
-					PresentationArmy army = Presentation.PresentationEntityFactoryController.GetArmy(reference.EntityGuid);
+					PresentationArmy army = Presentation.PresentationEntityFactoryController.GetArmy(entityInfo.EntityGuid);
 					// A negative override means none is set. An existing override is kept, and
 					// only a missing one is filled from the report.
 					if (!(army == null) && !(army.HealthRatioOverride >= 0f))
 					{
-						army.HealthRatioOverride = (float)reference.HealthRatio;
+						army.HealthRatioOverride = (float)entityInfo.HealthRatio;
 					}
 				}
 			}
@@ -1153,19 +1153,19 @@ public class PresentationAirStrike
 		int entityInfoCount = (bombingActionIndex >= 0) ? airStrikeReport[bombingActionIndex].AirStrikeEntityInfo.Length : 0;
 		for (int j = 0; j < entityInfoCount; j++)
 		{
-			ref AirStrikeReportEntityInfo reference = ref airStrikeReport[bombingActionIndex].AirStrikeEntityInfo[j];
-			PresentationArmy army = Presentation.PresentationEntityFactoryController.GetArmy(reference.EntityGuid);
+			ref AirStrikeReportEntityInfo entityInfo = ref airStrikeReport[bombingActionIndex].AirStrikeEntityInfo[j];
+			PresentationArmy army = Presentation.PresentationEntityFactoryController.GetArmy(entityInfo.EntityGuid);
 			if (!(army == null))
 			{
 				// If the simulation already matches the report, the override is cleared with -1.
 				// Otherwise the reported value stays shown until they match.
-				if (army.ArmyInfo.HealthRatio == reference.HealthRatio)
+				if (army.ArmyInfo.HealthRatio == entityInfo.HealthRatio)
 				{
 					army.HealthRatioOverride = -1f;
 				}
 				else
 				{
-					army.HealthRatioOverride = (float)reference.HealthRatio;
+					army.HealthRatioOverride = (float)entityInfo.HealthRatio;
 				}
 			}
 		}
