@@ -247,17 +247,17 @@ namespace Cyrotor.Mercury.Presentation
         Array.Resize<CameraSequenceExecuter>(ref this.cameraSequenceExecuterPerSequenceIndex, length);
       for (int cameraSequenceIndex = 0; cameraSequenceIndex < length; ++cameraSequenceIndex)
       {
-        ref CameraSequenceInfo local = ref presentationData.CameraSequences.Data[cameraSequenceIndex];
+        ref CameraSequenceInfo cameraSequenceInfo = ref presentationData.CameraSequences.Data[cameraSequenceIndex];
         // During a hot join the NuclearExplosion sequence is never bound; its slot is left as it
         // is.
-        if (local.CameraSequence == Interop.CameraSequenceType.NuclearExplosion && this.session.Metadata.GetMetadata<bool>("HotJoin"))
+        if (cameraSequenceInfo.CameraSequence == Interop.CameraSequenceType.NuclearExplosion && this.session.Metadata.GetMetadata<bool>("HotJoin"))
         {
           Diagnostics.LogWarning("Skip NuclearExplosion CameraSequence during HotJoin.");
         }
         else
         {
           CameraSequenceExecuter sequenceExecuter = this.cameraSequenceExecuterPerSequenceIndex[cameraSequenceIndex];
-          if (local.PoolAllocationIndex < 0 || local.State == Interop.CameraSequenceState.Released)
+          if (cameraSequenceInfo.PoolAllocationIndex < 0 || cameraSequenceInfo.State == Interop.CameraSequenceState.Released)
           {
             if (sequenceExecuter != null)
             {
@@ -272,7 +272,7 @@ namespace Cyrotor.Mercury.Presentation
           }
           else if (sequenceExecuter == null || sequenceExecuter.CameraSequenceIndex != cameraSequenceIndex)
           {
-            if (local.EmpireIndex < 0 || local.EmpireIndex == Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex)
+            if (cameraSequenceInfo.EmpireIndex < 0 || cameraSequenceInfo.EmpireIndex == Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex)
             {
               if (sequenceExecuter == null)
               {
@@ -280,9 +280,9 @@ namespace Cyrotor.Mercury.Presentation
                 this.cameraSequenceExecuterPerSequenceIndex[cameraSequenceIndex] = sequenceExecuter;
               }
               sequenceExecuter.BindTo(cameraSequenceIndex);
-              CameraSequenceDefinition definition = this.cameraSequenceDatabase.GetValue(local.CameraSequenceName);
-              sequenceExecuter.Initialize(definition, local.PoolAllocationIndex);
-              Services.GetService<IAudioModulesService>().SendAudioEvent(AudioEvents.CameraSequenceStarted, (object) local.CameraSequence);
+              CameraSequenceDefinition definition = this.cameraSequenceDatabase.GetValue(cameraSequenceInfo.CameraSequenceName);
+              sequenceExecuter.Initialize(definition, cameraSequenceInfo.PoolAllocationIndex);
+              Services.GetService<IAudioModulesService>().SendAudioEvent(AudioEvents.CameraSequenceStarted, (object) cameraSequenceInfo.CameraSequence);
               // Only claims playback when nothing else is playing; otherwise it waits for OnUpdate
               // to pick it up.
               if (this.currentPlayingSequence < 0)
