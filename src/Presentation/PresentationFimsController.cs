@@ -323,25 +323,25 @@ namespace Cyrotor.Mercury.Presentation
 			ArrayWithFrame<TileInfo> tileInfo = Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.TileInfo;
 			for (int i = 0; i < fimsPerTile.Length; i++)
 			{
-				ref FimsInfo reference = ref fimsPerTile[i];
+				ref FimsInfo tileFims = ref fimsPerTile[i];
 				TileInfo currentTileInfo = tileInfo[i];
 				byte terrainType = currentTileInfo.TerrainType;
 				short territoryIndex = (short)currentTileInfo.TerritoryIndex;
 				// Each tile starts from its terrain's raw gain, which overwrites last pass's
 				// value, then adds territory exploitation, territory terrain, point-of-interest
 				// and river gains in turn.
-				reference = presentationData.RawGainPerTerrainType[(uint)terrainType];
-				reference.Add(ref presentationData.ExploitationGainPerTerritory[territoryIndex]);
-				reference.Add(ref presentationData.TerrainGainPerTerritory[territoryIndex][terrainType]);
+				tileFims = presentationData.RawGainPerTerrainType[(uint)terrainType];
+				tileFims.Add(ref presentationData.ExploitationGainPerTerritory[territoryIndex]);
+				tileFims.Add(ref presentationData.TerrainGainPerTerritory[territoryIndex][terrainType]);
 				if (currentTileInfo.HasPOI())
 				{
 					short pointOfInterest = (short)currentTileInfo.PointOfInterest;
-					reference.Add(ref presentationData.RawGainPerPointOfInterest[pointOfInterest]);
-					reference.Add(ref presentationData.PointOfInterestGainPerTerritory[territoryIndex][pointOfInterest]);
+					tileFims.Add(ref presentationData.RawGainPerPointOfInterest[pointOfInterest]);
+					tileFims.Add(ref presentationData.PointOfInterestGainPerTerritory[territoryIndex][pointOfInterest]);
 				}
 				if (currentTileInfo.HasRiver())
 				{
-					reference.Add(ref presentationData.RawGainForRiver);
+					tileFims.Add(ref presentationData.RawGainForRiver);
 				}
 				districtFimsMaskPerTile[i] = FIMSFlags.None;
 			}
@@ -353,26 +353,26 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				for (int j = 0; j < presentationData.RawGainPerDistrict.Length; j++)
 				{
-					ref DistrictInfo reference2 = ref districtInfo[j];
+					ref DistrictInfo district = ref districtInfo[j];
 					// A negative pool allocation index marks a slot with no district, so it
 					// contributes nothing.
-					if (reference2.PoolAllocationIndex < 0)
+					if (district.PoolAllocationIndex < 0)
 					{
 						continue;
 					}
-					if (reference2.DistrictType == DistrictTypes.Exploitation)
+					if (district.DistrictType == DistrictTypes.Exploitation)
 					{
 						// Exploitation districts show only the yields in their own mask; other
 						// districts show every yield.
-						districtFimsMaskPerTile[reference2.TileIndex] = reference2.ExploitFIMS;
+						districtFimsMaskPerTile[district.TileIndex] = district.ExploitFIMS;
 					}
 					else
 					{
-						districtFimsMaskPerTile[reference2.TileIndex] = FIMSFlags.DisplayAll;
+						districtFimsMaskPerTile[district.TileIndex] = FIMSFlags.DisplayAll;
 					}
 					// A tile holding a live district takes the district's gain in place of the
 					// summed terrain gain, so this pass must run after the tile loop.
-					fimsPerTile[reference2.TileIndex] = presentationData.RawGainPerDistrict[j];
+					fimsPerTile[district.TileIndex] = presentationData.RawGainPerDistrict[j];
 				}
 			}
 			ClearEncodedFims();
@@ -427,7 +427,7 @@ namespace Cyrotor.Mercury.Presentation
 					for (int j = 0; j < districtInfo.Length; j++)
 					{
 						int tileIndex = districtInfo[j].TileIndex;
-						ref FimsInfo reference = ref fimsPerTile[tileIndex];
+						ref FimsInfo tileFims = ref fimsPerTile[tileIndex];
 						// Only yields whose flag is in the tile's district mask are encoded; the
 						// rest are written as zero, which still encodes as zero plus
 						// EncodedFIMSIValueDelta.
@@ -435,37 +435,37 @@ namespace Cyrotor.Mercury.Presentation
 						int foodValue = 0;
 						if ((districtFimsMask & FIMSFlags.Food) != FIMSFlags.None)
 						{
-							foodValue = FixedPoint.RoundToInt(FixedPoint.Clamp(reference.Food, (FixedPoint)MinFIMSIValue, (FixedPoint)MaxFIMSIValue));
+							foodValue = FixedPoint.RoundToInt(FixedPoint.Clamp(tileFims.Food, (FixedPoint)MinFIMSIValue, (FixedPoint)MaxFIMSIValue));
 						}
 						int industryValue = 0;
 						if ((districtFimsMask & FIMSFlags.Industry) != FIMSFlags.None)
 						{
-							industryValue = FixedPoint.RoundToInt(FixedPoint.Clamp(reference.Industry, (FixedPoint)MinFIMSIValue, (FixedPoint)MaxFIMSIValue));
+							industryValue = FixedPoint.RoundToInt(FixedPoint.Clamp(tileFims.Industry, (FixedPoint)MinFIMSIValue, (FixedPoint)MaxFIMSIValue));
 						}
 						int moneyValue = 0;
 						if ((districtFimsMask & FIMSFlags.Money) != FIMSFlags.None)
 						{
-							moneyValue = FixedPoint.RoundToInt(FixedPoint.Clamp(reference.Money, (FixedPoint)MinFIMSIValue, (FixedPoint)MaxFIMSIValue));
+							moneyValue = FixedPoint.RoundToInt(FixedPoint.Clamp(tileFims.Money, (FixedPoint)MinFIMSIValue, (FixedPoint)MaxFIMSIValue));
 						}
 						int scienceValue = 0;
 						if ((districtFimsMask & FIMSFlags.Science) != FIMSFlags.None)
 						{
-							scienceValue = FixedPoint.RoundToInt(FixedPoint.Clamp(reference.Science, (FixedPoint)MinFIMSIValue, (FixedPoint)MaxFIMSIValue));
+							scienceValue = FixedPoint.RoundToInt(FixedPoint.Clamp(tileFims.Science, (FixedPoint)MinFIMSIValue, (FixedPoint)MaxFIMSIValue));
 						}
 						int publicOrderValue = 0;
 						if ((districtFimsMask & FIMSFlags.PublicOrder) != FIMSFlags.None)
 						{
-							publicOrderValue = FixedPoint.RoundToInt(FixedPoint.Clamp(reference.PublicOrder, (FixedPoint)MinFIMSIValue, (FixedPoint)MaxFIMSIValue));
+							publicOrderValue = FixedPoint.RoundToInt(FixedPoint.Clamp(tileFims.PublicOrder, (FixedPoint)MinFIMSIValue, (FixedPoint)MaxFIMSIValue));
 						}
 						int faithValue = 0;
 						if ((districtFimsMask & FIMSFlags.Faith) != FIMSFlags.None)
 						{
-							faithValue = FixedPoint.RoundToInt(FixedPoint.Clamp(reference.Faith, (FixedPoint)MinFIMSIValue, (FixedPoint)MaxFIMSIValue));
+							faithValue = FixedPoint.RoundToInt(FixedPoint.Clamp(tileFims.Faith, (FixedPoint)MinFIMSIValue, (FixedPoint)MaxFIMSIValue));
 						}
 						int influenceValue = 0;
 						if ((districtFimsMask & FIMSFlags.Influence) != FIMSFlags.None)
 						{
-							influenceValue = FixedPoint.RoundToInt(FixedPoint.Clamp(reference.Influence, (FixedPoint)MinFIMSIValue, (FixedPoint)MaxFIMSIValue));
+							influenceValue = FixedPoint.RoundToInt(FixedPoint.Clamp(tileFims.Influence, (FixedPoint)MinFIMSIValue, (FixedPoint)MaxFIMSIValue));
 						}
 						// Each word packs two yields: a type index at its type offset and the
 						// value plus EncodedFIMSIValueDelta at its value offset; EncodedData4
