@@ -342,22 +342,22 @@ public class LobbySlot_SettingsPanel : UIPanel
     public void SetColoredBackground(PaletteColor paletteColor)
     {
         Color actualPrimaryColor = paletteColor.PrimaryColor;
-        UIGradient uIGradient = new UIGradient();
-        uIGradient.Orientation = UIGradient.OrientationMode.GradientLineAngle;
+        UIGradient backgroundGradient = new UIGradient();
+        backgroundGradient.Orientation = UIGradient.OrientationMode.GradientLineAngle;
         // 4.712389 is 3π/2 radians. Together with the alpha keys, the primary colour fades from
         // transparent to opaque along that angle.
-        uIGradient.LineAngle = 4.712389f;
-        uIGradient.AlphaKeys = new GradientAlphaKey[2]
+        backgroundGradient.LineAngle = 4.712389f;
+        backgroundGradient.AlphaKeys = new GradientAlphaKey[2]
         {
             new GradientAlphaKey(0f, 0f),
             new GradientAlphaKey(1f, 1f)
         };
-        uIGradient.ColorKeys = new GradientColorKey[2]
+        backgroundGradient.ColorKeys = new GradientColorKey[2]
         {
             new GradientColorKey(actualPrimaryColor, 0f),
             new GradientColorKey(actualPrimaryColor, 1f)
         };
-        coloredBackground.Gradient = uIGradient;
+        coloredBackground.Gradient = backgroundGradient;
     }
 
     public void SetPortrait(ref AvatarSummary avatarSummary)
@@ -654,9 +654,9 @@ public class LobbySlot_SettingsPanel : UIPanel
     }
     private void BindOrnement(UITransform item, object entry)
     {
-        DropListItemImage component = item.GetComponent<DropListItemImage>();
+        DropListItemImage ornamentItem = item.GetComponent<DropListItemImage>();
         BannerOrnamentDefinition bannerOrnamentDefinition = (BannerOrnamentDefinition)entry;
-        component.Image.Texture = bannerOrnamentDefinition.PreviewTexture;
+        ornamentItem.Image.Texture = bannerOrnamentDefinition.PreviewTexture;
     }
     private void SymbolItem_Selected(LobbySlot_SettingsPanel_SymbolItem selectedSymbolItem, EmpireSymbolDefinition selectedSymbolDefinition)
     {
@@ -1047,11 +1047,11 @@ public class LobbySlot_SettingsPanel : UIPanel
 
     private void BindFactionItem(UITransform item, object entry)
     {
-        DropListItemText component = item.GetComponent<DropListItemText>();
+        DropListItemText factionItem = item.GetComponent<DropListItemText>();
         Cyrotor.Mercury.Data.Simulation.FactionDefinition factionDefinition = (Cyrotor.Mercury.Data.Simulation.FactionDefinition)entry;
         Cyrotor.Mercury.Data.Simulation.FactionAffinityDefinition factionAffinityDefinition = Utils.GameUtils.GetFirstFactionAffinityDefinition(factionDefinition.Name);
         UIMapper factionUIMapper = Utils.DataUtils.GetUIMapper(factionDefinition.Name);
-        UILabel label = component.Label;
+        UILabel label = factionItem.Label;
         string factionTitle = factionUIMapper?.Title;
         if (factionTitle == null)
         {
@@ -1074,7 +1074,7 @@ public class LobbySlot_SettingsPanel : UIPanel
             {
                 stringBuilder.Append("\n\nThis culture has already been chosen by another player.");
             }
-            component.Tooltip.Message = stringBuilder.ToString();
+            factionItem.Tooltip.Message = stringBuilder.ToString();
         }
     }
 
