@@ -227,13 +227,13 @@ namespace Cyrotor.Mercury.UI {
 
     public void SetTooltipsOnLeft(bool value) {
       allTooltipOnLeft = value;
-      UITransform uITransform = (allTooltipOnLeft ? leftTooltipAnchor : rightTooltipAnchor);
-      UITooltipAnchorMode uITooltipAnchorMode = (allTooltipOnLeft ? leftTooltipAnchorMode : rightTooltipAnchorMode);
-      tooltip.Anchor = uITransform;
-      tooltip.AnchorMode = uITooltipAnchorMode;
+      UITransform tooltipAnchor = (allTooltipOnLeft ? leftTooltipAnchor : rightTooltipAnchor);
+      UITooltipAnchorMode tooltipAnchorMode = (allTooltipOnLeft ? leftTooltipAnchorMode : rightTooltipAnchorMode);
+      tooltip.Anchor = tooltipAnchor;
+      tooltip.AnchorMode = tooltipAnchorMode;
       int i = 0;
       for (int count = currentUnlockItems.Count; i < count; i++) {
-        currentUnlockItems[i].SetTooltipAnchor(uITransform, uITooltipAnchorMode);
+        currentUnlockItems[i].SetTooltipAnchor(tooltipAnchor, tooltipAnchorMode);
       }
     }
 
