@@ -263,22 +263,22 @@ namespace Cyrotor.Mercury.UI
 
 		private void BindConstructibleCategory()
 		{
-			UIMapper uIMapper = null;
+			UIMapper categoryMapper = null;
 			StaticString imageSize = DataUtils.ImageSize.Picto;
 			// Units use their unit class mapper at Small size, and other kinds use the category
 			// enum mapper at Picto size.
 			if (constructibleDefinition is UnitDefinition unitDefinition)
 			{
-				uIMapper = Utils.DataUtils.GetUIMapper(unitDefinition.UnitClassName);
+				categoryMapper = Utils.DataUtils.GetUIMapper(unitDefinition.UnitClassName);
 				imageSize = DataUtils.ImageSize.Small;
 			}
 			else if (constructibleDefinition.Category != ConstructibleCategory.None)
 			{
-				uIMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(constructibleDefinition.Category);
+				categoryMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(constructibleDefinition.Category);
 			}
-			constructibleCategory.Texture = (uIMapper?.GetImage(imageSize) ?? UITexture.None);
+			constructibleCategory.Texture = (categoryMapper?.GetImage(imageSize) ?? UITexture.None);
 			// Magenta marks an entry that found no mapper.
-			constructibleCategory.Color = ((uIMapper != null) ? uIMapper.Color : Color.magenta);
+			constructibleCategory.Color = ((categoryMapper != null) ? categoryMapper.Color : Color.magenta);
 		}
 
 		private void UnbindConstructibleCategory()
