@@ -220,11 +220,11 @@ namespace Cyrotor.Mercury.UI
             {
                 return;
             }
-            UIFailureFlags uIFailureFlags = 0L;
+            UIFailureFlags centerCameraFailureFlags = 0L;
             int armyIndex = Snapshots.GameSnapshot.PresentationData.GetIndexForArmy(participantAftermathInfo.ParticipantGUID);
             if(armyIndex < 0)
             {
-                uIFailureFlags |= UIFailureFlags.EntityNotFound;
+                centerCameraFailureFlags |= UIFailureFlags.EntityNotFound;
             }
             else
             {
@@ -234,13 +234,13 @@ namespace Cyrotor.Mercury.UI
                 if(sourceArmyInfo.EmpireIndex != Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex &&
                     !Presentation.Presentation.PresentationVisibilityController.IsTileVisible(sourceArmyInfo.TileIndex))
                 {
-                    uIFailureFlags |= UIFailureFlags.TileNotRevealed;
+                    centerCameraFailureFlags |= UIFailureFlags.TileNotRevealed;
                 }
             }
-            string failures = FailureUtils.GenerateFailures(uIFailureFlags).Translate();
+            string failures = FailureUtils.GenerateFailures(centerCameraFailureFlags).Translate();
             // The button is interactive only when no failure flag is set; the failure text is
             // shown in the tooltip.
-            this.centerCameraToButton.UITransform.InteractiveSelf = uIFailureFlags == 0L;
+            this.centerCameraToButton.UITransform.InteractiveSelf = centerCameraFailureFlags == 0L;
             this.centerCameraToTooltipTarget.Failures = failures;
         }
 
