@@ -82,15 +82,15 @@ public class EraStarCompletionBanner_Item : UIShowable
 	{
 		eraStarDefinitionName = eraStarInfo.EraStarDefinitionName;
 		eraStarLevel = eraStarInfo.Level;
-		UIMapper uIMapper = Utils.DataUtils.GetUIMapper(eraStarDefinitionName);
-		UITexture image = uIMapper?.GetImage(DataUtils.ImageSize.Picto) ?? UITexture.None;
+		UIMapper eraStarMapper = Utils.DataUtils.GetUIMapper(eraStarDefinitionName);
+		UITexture image = eraStarMapper?.GetImage(DataUtils.ImageSize.Picto) ?? UITexture.None;
 		UIImage[] images = pictoImages;
 		for (int i = 0; i < images.Length; i++)
 		{
 			images[i].Texture = image;
 			images[i].enabled = image.IsDefined;
 		}
-		tooltipTarget.Title = uIMapper?.Title ?? Utils.TextUtils.ErrorText(eraStarInfo.EraStarDefinitionName.ToString());
+		tooltipTarget.Title = eraStarMapper?.Title ?? Utils.TextUtils.ErrorText(eraStarInfo.EraStarDefinitionName.ToString());
 		tooltip.Bind(TooltipUtils.TitleAndDescription, tooltipTarget);
 		// Minus one can never equal a real progress value, so the first Refresh always counts as a
 		// change.
