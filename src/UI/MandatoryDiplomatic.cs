@@ -63,9 +63,9 @@ namespace Cyrotor.Mercury.UI
 					// drops them from the reminder.
 					if (notification.NotificationStatus == NotificationStatus.Created)
 					{
-						DiplomaticActionUIMapper uIMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper<DiplomaticActionUIMapper>(notification.Data.DiplomaticAction);
+						DiplomaticActionUIMapper actionMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper<DiplomaticActionUIMapper>(notification.Data.DiplomaticAction);
 
-						if (uIMapper != null && uIMapper.NotificationType == DiplomaticNotificationType.ReactionToDiplomaticAction)
+						if (actionMapper != null && actionMapper.NotificationType == DiplomaticNotificationType.ReactionToDiplomaticAction)
 						{
 							int majorEmpireIndex = notification.Data.InitiatorEmpireIndex;
 
