@@ -256,11 +256,11 @@ namespace Cyrotor.Mercury.UI
 			// Upkeep icons always show the money resource, whatever mapper was bound.
 			if (militaryStat == UIMilitarySingleStats.FormationUpkeep)
 			{
-				UIMapper uIMapper = Utils.DataUtils.GetUIMapper(FormatUtils.ResourceMoneyName);
+				UIMapper moneyMapper = Utils.DataUtils.GetUIMapper(FormatUtils.ResourceMoneyName);
 				for (int i = 0; i < imageCount; i++)
 				{
-					statImages[i].Texture = uIMapper.GetImage(DataUtils.ImageSize.Picto);
-					statImages[i].Color = uIMapper.Color;
+					statImages[i].Texture = moneyMapper.GetImage(DataUtils.ImageSize.Picto);
+					statImages[i].Color = moneyMapper.Color;
 				}
 				return;
 			}
