@@ -45,8 +45,8 @@ namespace Cyrotor.Mercury.UI.Tooltips
 					continue;
 				}
 				int resourceTypeIndex = (int)database.GetValue(resourceAccessInfo.ResourceDefinitionName).ResourceType;
-				UIMapper uIMapper = Utils.DataUtils.GetUIMapper(resourceAccessInfo.ResourceDefinitionName);
-				if (!(uIMapper == null) && resourceAccessInfo.LevelAccess > 0)
+				UIMapper resourceMapper = Utils.DataUtils.GetUIMapper(resourceAccessInfo.ResourceDefinitionName);
+				if (!(resourceMapper == null) && resourceAccessInfo.LevelAccess > 0)
 				{
 					// A requirement counts as met when the empire's access count is at least the
 					// required level, so 3 of 3 passes and 2 of 3 is shown in the failure color.
@@ -61,7 +61,7 @@ namespace Cyrotor.Mercury.UI.Tooltips
 					{
 						stringBuilder.Append(TextUtils.ColorFormattingFailureBeginTag);
 					}
-					stringBuilder.Append(uIMapper.Symbol);
+					stringBuilder.Append(resourceMapper.Symbol);
 					stringBuilder.Append(" ");
 					stringBuilder.Append(Utils.FormatUtils.FormatAmount(resourceAccessInfo.LevelAccess));
 					if (!hasEnoughAccess)
