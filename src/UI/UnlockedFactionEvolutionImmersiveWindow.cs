@@ -207,8 +207,7 @@ namespace Cyrotor.Mercury.UI
 				int headerStarIndex = Array.IndexOf(UnlockedFactionEvolutionImmersiveWindow.Triggers.Stars, trigger);
 				if (headerStarIndex >= 0)
 				{
-					UIShowable uIShowable = this.allHeaderStars[headerStarIndex];
-					uIShowable.Show(false);
+					this.allHeaderStars[headerStarIndex].Show(false);
 				}
 			}
 		}
