@@ -83,25 +83,25 @@ namespace Cyrotor.Mercury.UI
 				{
 					continue;
 				}
-				DiplomaticScreen_ActionItem diplomaticScreen_ActionItem = null;
+				DiplomaticScreen_ActionItem actionItem = null;
 				// An item already bound to this action is reused. Its old slot is set to null so
 				// the item is neither released nor matched a second time.
 				int itemIndex = IndexOfActionItem(diplomaticAction, itemCount);
 				if (itemIndex >= 0)
 				{
-					diplomaticScreen_ActionItem = currentActionItems[itemIndex];
+					actionItem = currentActionItems[itemIndex];
 					currentActionItems[itemIndex] = null;
 				}
 				else
 				{
-					diplomaticScreen_ActionItem = actionItemsPool.GetOrCreateItem();
-					diplomaticScreen_ActionItem.Bind(diplomaticActionInfo.Action);
+					actionItem = actionItemsPool.GetOrCreateItem();
+					actionItem.Bind(diplomaticActionInfo.Action);
 				}
 				// Inserting at itemCount keeps the kept items in action order at the front of the
 				// list. Null slots and stale items are pushed past that point, where ReleaseItems
 				// removes them.
-				currentActionItems.Insert(itemCount, diplomaticScreen_ActionItem);
-				diplomaticScreen_ActionItem.Refresh(ref diplomaticActionInfo);
+				currentActionItems.Insert(itemCount, actionItem);
+				actionItem.Refresh(ref diplomaticActionInfo);
 				itemCount++;
 			}
 			// Everything after the kept items is released. Null slots are only removed from the
@@ -161,11 +161,11 @@ namespace Cyrotor.Mercury.UI
 			int count = currentActionItems.Count;
 			for (int i = startingIndex; i < count; i++)
 			{
-				DiplomaticScreen_ActionItem diplomaticScreen_ActionItem = currentActionItems[i];
-				if ((bool)diplomaticScreen_ActionItem)
+				DiplomaticScreen_ActionItem actionItem = currentActionItems[i];
+				if ((bool)actionItem)
 				{
-					diplomaticScreen_ActionItem.Unbind();
-					actionItemsPool.ReleaseItem(diplomaticScreen_ActionItem);
+					actionItem.Unbind();
+					actionItemsPool.ReleaseItem(actionItem);
 				}
 			}
 			currentActionItems.RemoveRange(startingIndex, count - startingIndex);
@@ -178,8 +178,8 @@ namespace Cyrotor.Mercury.UI
 			// matched again if the same action is listed twice.
 			for (int i = startingIndex; i < count; i++)
 			{
-				DiplomaticScreen_ActionItem diplomaticScreen_ActionItem = currentActionItems[i];
-				if ((bool)diplomaticScreen_ActionItem && diplomaticScreen_ActionItem.DiplomaticAction == diplomaticAction)
+				DiplomaticScreen_ActionItem actionItem = currentActionItems[i];
+				if ((bool)actionItem && actionItem.DiplomaticAction == diplomaticAction)
 				{
 					return i;
 				}
