@@ -82,9 +82,9 @@ namespace Cyrotor.Mercury.UI
 		/// </summary>
 		void IDragDropTarget.OnDragDropUpdated(ref DragDropWindow.Data data)
 		{
-			SettlementScreen_CurrentConstructionItem seetlementScreen_CurrentConstructionItem = data.HoveredTarget as SettlementScreen_CurrentConstructionItem;
+			SettlementScreen_CurrentConstructionItem hoveredItem = data.HoveredTarget as SettlementScreen_CurrentConstructionItem;
 			this.additionalTagsListeners.ClearTags();
-			if (seetlementScreen_CurrentConstructionItem == this)
+			if (hoveredItem == this)
 			{
 				this.additionalTagsListeners.AddTag(StyleAdditionalTagsIdentifiers.Highlighted, false, false);
 			}
