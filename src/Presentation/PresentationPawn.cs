@@ -3419,9 +3419,7 @@ namespace Cyrotor.Mercury.Presentation
 		public static PresentationPawn InstantiatePawn(PresentationPawn pawnPrefab, Transform transform, PresentationPawnDefinition pawnDefinition, PresentationUnit unit, PresentationUnitFormationDummy dummy, bool initializeAudio)
 		{
 			PresentationPawn presentationPawn = UnityEngine.Object.Instantiate(pawnPrefab, transform);
-			PresentationPawn presentationPawn2 = presentationPawn;
-			ulong pawnId = nextPawnId++;
-			presentationPawn2.PawnId = pawnId;
+			presentationPawn.PawnId = nextPawnId++;
 			presentationPawn.OnInstantiate();
 			int subPawnDefinitionCount = pawnDefinition.SubPawnDefinitions?.Length ?? 0;
 			PresentationSubPawn[] createdSubPawns = new PresentationSubPawn[subPawnDefinitionCount + 1];
