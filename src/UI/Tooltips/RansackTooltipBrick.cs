@@ -247,11 +247,9 @@ namespace Cyrotor.Mercury.UI.Tooltips
         if (this.numberOfTradeRoadLostByEmpire[index] > 0)
         {
           string empireName = GameUtils.GetEmpireName(index, EmpireColor.Primary, false, false);
-          string key1 = ransackInfo.RansackFinished ? "%RansackTooltipTradeRoadsWereAffectedEmpireFormat" : "%RansackTooltipTradeRoadsWillBeAffectedEmpireFormat";
-          string key2 = key1;
-          string empire = empireName;
+          string empireLineKey = ransackInfo.RansackFinished ? "%RansackTooltipTradeRoadsWereAffectedEmpireFormat" : "%RansackTooltipTradeRoadsWillBeAffectedEmpireFormat";
           string lostCountText = this.numberOfTradeRoadLostByEmpire[index].ToString();
-          string message = TextUtils.Localize(key2, empire, lostCountText, false, true);
+          string message = TextUtils.Localize(empireLineKey, empireName, lostCountText, false, true);
           this.tradeRoadStringBuilder.AppendInNewLine(message, "\n");
         }
       }
