@@ -560,7 +560,6 @@ namespace Cyrotor.Mercury.UI {
           empireIndex = Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex;
         }
 
-        int num = empireIndex;
         State = technologyInfo.TechnologyState;
         IndexInQueue = technologyInfo.IndexInQueue;
         IsInQueue = technologyInfo.IsInQueue;
@@ -572,7 +571,7 @@ namespace Cyrotor.Mercury.UI {
         for (int unlockCount = technologyInfo.UnlockInfo.Length; i < unlockCount; i++) {
           ref UnlockInfo unlockInfo = ref technologyInfo.UnlockInfo[i];
           UnlockCategories |= unlockInfo.UnlockCategory;
-          if (num >= 0 && Utils.GameUtils.IsEmblematicConstructibleFor(unlockInfo.UnlockElementName, num)) {
+          if (empireIndex >= 0 && Utils.GameUtils.IsEmblematicConstructibleFor(unlockInfo.UnlockElementName, empireIndex)) {
             NumberOfEmblematicUnlocks++;
           }
         }
