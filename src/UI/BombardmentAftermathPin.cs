@@ -74,11 +74,11 @@ namespace Cyrotor.Mercury.UI
 			int stackItemCount = (this.stackItems != null) ? this.stackItems.Count : 0;
 			for (int i = 0; i < stackItemCount; i++)
 			{
-				UITransform uitransform = this.stackItems[i];
-				bool hasTransform = uitransform != null;
+				UITransform stackItem = this.stackItems[i];
+				bool hasTransform = stackItem != null;
 				if (hasTransform)
 				{
-					uitransform.VisibleSelf = false;
+					stackItem.VisibleSelf = false;
 				}
 			}
 			this.stackItems.Clear();
@@ -168,14 +168,14 @@ namespace Cyrotor.Mercury.UI
 			this.strikerPlayerIcon.Texture = GameUtils.GetEmpireIcon(firstAftermathInfo.StrikerEmpireIndex, ArmyFlags.None, isMasked);
 			this.strikerPlayerIcon.Color = GameUtils.GetEmpireColor(firstAftermathInfo.StrikerEmpireIndex, EmpireColor.Foreground, isMasked);
 			UIMapper enumUIMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(firstAftermathInfo.BombardmentType);
-			UILabel uilabel = this.damageActionTypeLabel;
+			UILabel damageTypeLabel = this.damageActionTypeLabel;
 			string damageTypeTitle = (enumUIMapper != null) ? enumUIMapper.Title : null;
 			bool isTitleMissing = damageTypeTitle == null;
 			if (isTitleMissing)
 			{
 				damageTypeTitle = Utils.TextUtils.ErrorText("Missing UIMapper");
 			}
-			uilabel.Text = damageTypeTitle;
+			damageTypeLabel.Text = damageTypeTitle;
 			// Without a mapper or image the icon falls back to a white texture and the label shows
 			// an error text.
 			this.damageActionTypeIcon.Texture = (((enumUIMapper != null) ? enumUIMapper.GetImage(Cyrotor.Mercury.UI.Helpers.DataUtils.ImageSize.Picto) : (UITexture?)null) ?? UITexture.White);
