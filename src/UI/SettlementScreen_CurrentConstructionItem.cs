@@ -121,10 +121,10 @@ namespace Cyrotor.Mercury.UI
 			this.stabilityReqParam = this.constructibleDefinition != null
 				? Utils.GameUtils.Settlement.TranslateStabilityPrerequisite(ref this.constructibleDefinition.SettlementStabilityPrerequisite)
 				: string.Empty;
-			ConstructibleUIMapper uimapper = Utils.DataUtils.GetUIMapper<ConstructibleUIMapper>(constructionInfo.ConstructibleDefinitionName);
-			this.constructionTitle.Text = ((UIMapper)uimapper)?.Title ?? Utils.TextUtils.ErrorText("Missing UIMapper");
+			ConstructibleUIMapper constructibleMapper = Utils.DataUtils.GetUIMapper<ConstructibleUIMapper>(constructionInfo.ConstructibleDefinitionName);
+			this.constructionTitle.Text = ((UIMapper)constructibleMapper)?.Title ?? Utils.TextUtils.ErrorText("Missing UIMapper");
 			this.constructiblePortrait.Refresh(this.constructibleDefinition);
-			this.constructiblePortrait.ConstructibleTexture = ((UIMapper)uimapper)?.GetImage(DataUtils.ImageSize.Small) ?? UITexture.White;
+			this.constructiblePortrait.ConstructibleTexture = ((UIMapper)constructibleMapper)?.GetImage(DataUtils.ImageSize.Small) ?? UITexture.White;
 			this.repeatableProject.UITransform.VisibleSelf = this.constructibleDefinition is RepeatableDefinition;
 			this.cancelButton.UITransform.VisibleSelf = this.constructibleDefinition?.CanBeCanceled ?? false;
         }
