@@ -53,11 +53,11 @@ namespace Cyrotor.Mercury.UI
 		public void Bind(ResourceDefinition resource)
 		{
 			this.resourceType = resource.ResourceType;
-			UIMapper uimapper = Utils.DataUtils.GetUIMapper(resource.Name);
-			if (uimapper != null)
+			UIMapper resourceMapper = Utils.DataUtils.GetUIMapper(resource.Name);
+			if (resourceMapper != null)
 			{
-				this.picto.Texture = uimapper.GetImage(DataUtils.ImageSize.Picto);
-				this.titleLabel.Text = uimapper.Title;
+				this.picto.Texture = resourceMapper.GetImage(DataUtils.ImageSize.Picto);
+				this.titleLabel.Text = resourceMapper.Title;
 			}
 			else
 			{
