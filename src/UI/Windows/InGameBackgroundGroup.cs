@@ -23,11 +23,11 @@ namespace Cyrotor.Mercury.UI.Windows
             int windowCount = (this.windows != null) ? this.windows.Length : 0;
             for (int i = 0; i < windowCount; i++)
             {
-                UIWindow uiwindow = this.windows[i];
+                UIWindow window = this.windows[i];
                 // These two window types are left out, so their visibility is handled elsewhere.
-                if (!(uiwindow is BlackBarsWindow) && !(uiwindow is ArmyEvolvingSequenceWindow))
+                if (!(window is BlackBarsWindow) && !(window is ArmyEvolvingSequenceWindow))
                 {
-                    WindowsUtils.UpdateWindowVisibility(uiwindow, !isCameraSequenceRunning, false);
+                    WindowsUtils.UpdateWindowVisibility(window, !isCameraSequenceRunning, false);
                 }
             }
         }
