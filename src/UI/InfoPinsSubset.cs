@@ -62,15 +62,15 @@ namespace Cyrotor.Mercury.UI
 				{
 					for (int i = 0; i < dataLength; i++)
 					{
-						ref TInfo lhs = ref remoteData[i];
-						ref TInfo rhs = ref localData.Data[i];
+						ref TInfo remoteInfo = ref remoteData[i];
+						ref TInfo localInfo = ref localData.Data[i];
 						// Allocation is checked on the local (previous) entry and on the remote
 						// (incoming) entry; slots empty on both sides are skipped.
-						bool wasAllocated = IsEntityAllocated(ref rhs);
-						bool isAllocated = IsEntityAllocated(ref lhs);
+						bool wasAllocated = IsEntityAllocated(ref localInfo);
+						bool isAllocated = IsEntityAllocated(ref remoteInfo);
 						if (wasAllocated || isAllocated)
 						{
-							if (IsSameEntity(ref lhs, ref rhs))
+							if (IsSameEntity(ref remoteInfo, ref localInfo))
 							{
 								int cacheIndex = cacheIndexPerDataIndex.Data[i];
 								if (cacheIndex < 0)
@@ -79,14 +79,14 @@ namespace Cyrotor.Mercury.UI
 									cacheIndexPerDataIndex.Data[i] = cacheIndex;
 								}
 								ref PinCache pinCache = ref GetPinCache(cacheIndex);
-								if (HasChanged(ref lhs, ref rhs))
+								if (HasChanged(ref remoteInfo, ref localInfo))
 								{
 									pinCache.Dirty |= PinCache.DirtyFlags.Data;
 								}
 								// A zero last world position means no position has ever been
 								// computed, so positions are dirtied even if the entity did not
 								// move.
-								if (!(pinCache.LastWorldPosition.sqrMagnitude > float.Epsilon) || HasMoved(ref lhs, ref rhs))
+								if (!(pinCache.LastWorldPosition.sqrMagnitude > float.Epsilon) || HasMoved(ref remoteInfo, ref localInfo))
 								{
 									pinCache.Dirty |= PinCache.DirtyFlags.WorldPositions;
 								}
