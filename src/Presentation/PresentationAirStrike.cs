@@ -576,10 +576,10 @@ public class PresentationAirStrike
 		Vector3 passDirection;
 		if (targetCount >= 2)
 		{
-			PresentationPawn mainPawn = targetUnits[0].MainPawn;
+			PresentationPawn firstMainPawn = targetUnits[0].MainPawn;
 			PresentationPawn lastMainPawn = targetUnits[targetCount - 1].MainPawn;
-			position = (mainPawn.transform.position + lastMainPawn.transform.position) / 2f;
-			passDirection = lastMainPawn.transform.position - mainPawn.transform.position;
+			position = (firstMainPawn.transform.position + lastMainPawn.transform.position) / 2f;
+			passDirection = lastMainPawn.transform.position - firstMainPawn.transform.position;
 			passDirection.y = 0f;
 			passDirection.Normalize();
 			// A pass over two or more targets is spread between the first and last target, so the
