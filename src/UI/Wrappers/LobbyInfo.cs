@@ -156,13 +156,13 @@ namespace Cyrotor.Mercury.UI.Wrappers
         {
             try
             {
-                Type typeFromHandle = typeof(T);
+                Type valueType = typeof(T);
                 string lobbyData = matchmakingService.GetLobbyData(this.NetworkId, key);
-                if (typeFromHandle.IsEnum)
+                if (valueType.IsEnum)
                 {
-                    return (T)((object)Enum.Parse(typeFromHandle, lobbyData));
+                    return (T)((object)Enum.Parse(valueType, lobbyData));
                 }
-                return (T)((object)Convert.ChangeType(lobbyData, typeFromHandle));
+                return (T)((object)Convert.ChangeType(lobbyData, valueType));
             }
             catch
             {
