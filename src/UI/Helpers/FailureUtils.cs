@@ -85,9 +85,9 @@ public static partial class FailureUtils
 		/// </summary>
 		public void Initialize()
 		{
-			Type typeFromHandle = typeof(TEnumType);
-			string name = typeFromHandle.Name;
-			Array enumValues = typeFromHandle.GetEnumValues();
+			Type enumType = typeof(TEnumType);
+			string name = enumType.Name;
+			Array enumValues = enumType.GetEnumValues();
 			int i = 0;
 			int enumValueCount = enumValues.Length;
 			for (; i < enumValueCount; i++)
