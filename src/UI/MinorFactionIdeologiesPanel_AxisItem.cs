@@ -157,10 +157,10 @@
 
       private void ShowSectionItems()
       {
-        int c = this.sections.Count;
+        int sectionCount = this.sections.Count;
         // Hidden children are unbound first, so reused items do not keep an old section's data.
         sectionItemsTable.HideChildren<SectionItem>((UITransform.UpdateChildDelegate<SectionItem>) (sectionItem => sectionItem.Unbind()));
-        sectionItemsTable.ReserveChildren(c, this.sectionItemPrefab, "Section");
+        sectionItemsTable.ReserveChildren(sectionCount, this.sectionItemPrefab, "Section");
         sectionItemsTable.RefreshChildren<SectionItem, IdeologicalSectionDefinition>((IList<IdeologicalSectionDefinition>) this.sections, new UITransform.RefreshChildDelegate<SectionItem, IdeologicalSectionDefinition>(BindSectionItem));
       }
 
