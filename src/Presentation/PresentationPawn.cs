@@ -1243,12 +1243,12 @@ namespace Cyrotor.Mercury.Presentation
 			while (!isAllowed)
 			{
 				variationValue = PresentationUnit.AnimationVariation.GetValue(PawnAnimationVariationType.RLUDS);
-				RLUDSFlag rLUDSFlag = PawnHelper.IntToRLUDSFlag((int)variationValue);
-				if ((rLUDSFlag & RLUDS) == RLUDSFlag.None)
+				RLUDSFlag rolledRLUDSFlag = PawnHelper.IntToRLUDSFlag((int)variationValue);
+				if ((rolledRLUDSFlag & RLUDS) == RLUDSFlag.None)
 				{
 					isAllowed = false;
 				}
-				else if ((forbiddenRLUDS & rLUDSFlag) == rLUDSFlag)
+				else if ((forbiddenRLUDS & rolledRLUDSFlag) == rolledRLUDSFlag)
 				{
 					isAllowed = false;
 				}
