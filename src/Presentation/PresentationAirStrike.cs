@@ -612,11 +612,11 @@ public class PresentationAirStrike
 		// offsets.
 		Vector3 sideDirection = Quaternion.AngleAxis(90f, Vector3.up) * passDirection;
 		sideDirection.Normalize();
-		Vector3 xZVector = HexagonExtension.ToVector2(AirStrikeMainDirection).ToXZVector3();
-		xZVector.Normalize();
+		Vector3 mainDirectionXZ = HexagonExtension.ToVector2(AirStrikeMainDirection).ToXZVector3();
+		mainDirectionXZ.Normalize();
 		// The whole pass is shifted along the strike's main direction, so the fight happens ahead
 		// of the formation.
-		position += xZVector * Presentation.PresentationChoreographyController.AirStrikeAnticipationDistance;
+		position += mainDirectionXZ * Presentation.PresentationChoreographyController.AirStrikeAnticipationDistance;
 		smoothPoints.Clear();
 		Vector3 firePoint = position;
 		firePoint += sideDirection * workingSideSign * sideOffset;
