@@ -266,7 +266,7 @@ namespace Cyrotor.Mercury.UI
 			ref ArmyInfo armyInfo = ref ArmyPinsSubset.GetData(armyInfoIndex);
 			// With no pins config, all flags are zero: no strength ornament, no bottom group, no
 			// cut-forest marker.
-			ArmyPinsConfig.Flags flags = ArmyPinsSubset.GetPinsConfig<ArmyPinsConfig>()?.ConfigFlags ?? ((ArmyPinsConfig.Flags)0);
+			ArmyPinsConfig.Flags flags = ArmyPinsSubset.GetPinsConfig<ArmyPinsConfig>()?.ConfigFlags ?? (ArmyPinsConfig.Flags.None);
 			MilitaryForcePin_Core.Args args = new MilitaryForcePin_Core.Args
 			{
 				EmpireIndex = armyInfo.EmpireIndex,

@@ -81,8 +81,8 @@ namespace Cyrotor.Mercury.UI
 			// instantiate them one at a time.
 			participantItemsPool.ReserveItems(6);
 			uiSettingsService = Services.GetService<IUISettingsService>();
-			autoSelectToggle.Bind(UIBattleActionsType.SelectDeployedUnit, ActionItemTooltipAutoFill.All, (UIBattleActionsFailureFlags)0, BattleActionsUtils.DefaultHidingFailureFlags);
-			autoDeployToggle.Bind(UIBattleActionsType.AutoDeploy, ActionItemTooltipAutoFill.All, (UIBattleActionsFailureFlags)0, BattleActionsUtils.DefaultHidingFailureFlags);
+			autoSelectToggle.Bind(UIBattleActionsType.SelectDeployedUnit, ActionItemTooltipAutoFill.All, UIBattleActionsFailureFlags.None, BattleActionsUtils.DefaultHidingFailureFlags);
+			autoDeployToggle.Bind(UIBattleActionsType.AutoDeploy, ActionItemTooltipAutoFill.All, UIBattleActionsFailureFlags.None, BattleActionsUtils.DefaultHidingFailureFlags);
 			autoSelectToggle.Switch += AutoSelectToggle_Switch;
 			autoDeployToggle.Switch += AutoDeployToggle_Switch;
 			// This is a static event, so it must be removed in PreUnload or the panel stays
@@ -249,7 +249,7 @@ namespace Cyrotor.Mercury.UI
 
 		private void RefreshBattleContenderActionToggle(BattleActionItem_ToggleWithSlider battleActionToggleWithSlider, PresentationBattle presentationBattle, ref PresentationBattleContender presentationBattleContender, UIBattleActionsType uiBattleActionsType, bool state, bool instant = false)
 		{
-			UIBattleActionsFailureFlags outFlags = (UIBattleActionsFailureFlags)0;
+			UIBattleActionsFailureFlags outFlags = UIBattleActionsFailureFlags.None;
 			BattleActionsUtils.FillBattleContenderActionFailureFlags(presentationBattle, ref presentationBattleContender, uiBattleActionsType, ref outFlags);
 			// When UpdateVisibility returns false the toggle is left untouched, as it is hidden by
 			// one of its hiding failure flags.
@@ -258,7 +258,7 @@ namespace Cyrotor.Mercury.UI
 				battleActionToggleWithSlider.SetState(state, instant);
 				// Any failure flag makes the toggle read-only, while it stays visible with the
 				// failures shown.
-				battleActionToggleWithSlider.SetInteractive(outFlags == (UIBattleActionsFailureFlags)0);
+				battleActionToggleWithSlider.SetInteractive(outFlags == UIBattleActionsFailureFlags.None);
 				battleActionToggleWithSlider.SetFailures(outFlags);
 			}
 		}

@@ -260,7 +260,7 @@ namespace Cyrotor.Mercury.UI
 		private static UIDownloadableContentFailures FindActivableFailures (Cyrotor.Mercury.DigitalDistribution.DownloadableContent dlc)
 		{
 			// No flags means the DLC can be activated.
-			UIDownloadableContentFailures failures = (UIDownloadableContentFailures)0;
+			UIDownloadableContentFailures failures = UIDownloadableContentFailures.None;
 
 			if (!dlc.DynamicActivationEnabled)
 				failures |= UIDownloadableContentFailures.MissingDynamicActivationSupport;

@@ -759,12 +759,12 @@ namespace Cyrotor.Mercury.UI
 					// saved once the deletion completes.
 					this.storageManagementService.DeleteStorageContainer(validSaveName).UponCompletion(delegate
 					{
-						this.gameSerializationService.SaveGame(validSaveName, (GameSaveOptions)0);
+						this.gameSerializationService.SaveGame(validSaveName, GameSaveOptions.None);
 					});
 				}
 				else
 				{
-					this.gameSerializationService.SaveGame(validSaveName, (GameSaveOptions)0);
+					this.gameSerializationService.SaveGame(validSaveName, GameSaveOptions.None);
 				}
 				// The screen is hidden whether or not the save call threw.
 				WindowsUtils.HideWindow<LoadSavesScreen>(false);
