@@ -100,26 +100,26 @@ namespace Cyrotor.Mercury.UI
 			ListOfStruct<StateShareInfo> publisherEvents = data.PublisherEvents;
 			for (int i = publisherEvents.Length, j = 0; j < i; j++)
 			{
-				StateShareInfoItem stateShareInfo2 = publishedItemsPool.GetOrCreateItem(false);
+				StateShareInfoItem publishedItem = publishedItemsPool.GetOrCreateItem(false);
 				bool publisherEvent = true;
 				ref StateShareInfo stateShareInfo = ref publisherEvents.Data[j];
-				stateShareInfo2.Bind(ref stateShareInfo, publisherEvent);
-				stateShareInfoItemsList.Add(stateShareInfo2);
+				publishedItem.Bind(ref stateShareInfo, publisherEvent);
+				stateShareInfoItemsList.Add(publishedItem);
 			}
 			publisherEvents = data.SubscriberEvents;
 			for (int k = publisherEvents.Length, l = 0; l < k; l++)
 			{
-				ref StateShareInfo stateShareInfo3 = ref publisherEvents.Data[l];
+				ref StateShareInfo subscriberInfo = ref publisherEvents.Data[l];
 				// Only completed treaty events from subscribers go into the completed table; all
 				// publisher events are listed.
-				if (stateShareInfo3.Category != SharedStateEventDefinition.Category.Treaty || !stateShareInfo3.Complete)
+				if (subscriberInfo.Category != SharedStateEventDefinition.Category.Treaty || !subscriberInfo.Complete)
 				{
 					continue;
 				}
-				StateShareInfoItem stateShareInfo2 = completedItemsPool.GetOrCreateItem(false);
+				StateShareInfoItem completedItem = completedItemsPool.GetOrCreateItem(false);
 				bool publisherEvent = false;
-				stateShareInfo2.Bind(ref stateShareInfo3, publisherEvent);
-				stateShareInfoItemsList.Add(stateShareInfo2);
+				completedItem.Bind(ref subscriberInfo, publisherEvent);
+				stateShareInfoItemsList.Add(completedItem);
 			}
 			stateShareFameScore.Text = data.Fame.ToString();
 			ShareGameState(data);
@@ -213,9 +213,9 @@ namespace Cyrotor.Mercury.UI
 			{
 				// Exclusive selection: every toggle except the one switched is turned off and its
 				// tab hidden.
-				bool state2 = stateShareTabs[j].Toggle == toggle;
-				stateShareTabs[j].Toggle.State = state2;
-				stateShareTabs[j].Tab.VisibleSelf = state2;
+				bool isSwitchedToggle = stateShareTabs[j].Toggle == toggle;
+				stateShareTabs[j].Toggle.State = isSwitchedToggle;
+				stateShareTabs[j].Tab.VisibleSelf = isSwitchedToggle;
 			}
 		}
 	}
