@@ -48,22 +48,22 @@ public class GlobalPollutionTooltipBrick : TooltipBrick
 		{
 			return false;
 		}
-		string formattedText = FormatUtils.FormatAmount(presentationData.AtmospherePollutionStock, false, Rounding.ToZero, false, 0, false);
-		string formattedText2 = FormatUtils.FormatAmount(presentationData.AtmospherePollutionNet, false, Rounding.ToZero, false, 0, false);
+		string totalStockText = FormatUtils.FormatAmount(presentationData.AtmospherePollutionStock, false, Rounding.ToZero, false, 0, false);
+		string totalNetText = FormatUtils.FormatAmount(presentationData.AtmospherePollutionNet, false, Rounding.ToZero, false, 0, false);
 		string.IsNullOrEmpty(TextUtils.Localize(atmospherePollutionLevelUiMapper.Title, false));
 		// The level is shown one-based, so an internal level of 0 is displayed as 1.
 		this.levelLabel.Text = TextUtils.StartLocalize("%GlobalPollutionTooltipLevelLabel").AddParam(atmospherePollutionLevelUiMapper.Symbol, false).AddParam((presentationData.AtmospherePollutionLevel + 1).ToString(), false).Translate(null);
-		this.pollutionStockLabel.Text = TextUtils.StartLocalize("%GlobalPollutionTooltipDescription").AddParam(formattedText, true).Translate(null);
+		this.pollutionStockLabel.Text = TextUtils.StartLocalize("%GlobalPollutionTooltipDescription").AddParam(totalStockText, true).Translate(null);
 		// A negative level has no status entry. Without this check, indexing AtmospherePollution
 		// would go out of range.
 		if (presentationData.AtmospherePollutionLevel >= 0)
 		{
 			StaticString elementName = pollutionDefinition.AtmospherePollution[presentationData.AtmospherePollutionLevel].Status.ElementName;
-			UIMapper uimapper = DataUtils.GetUIMapper(elementName);
-			this.atmospherStatusTransform.VisibleSelf = (uimapper != null);
-			if (uimapper != null)
+			UIMapper statusUiMapper = DataUtils.GetUIMapper(elementName);
+			this.atmospherStatusTransform.VisibleSelf = (statusUiMapper != null);
+			if (statusUiMapper != null)
 			{
-				this.statusLabel.Text = TextUtils.Localize(uimapper.Title, false);
+				this.statusLabel.Text = TextUtils.Localize(statusUiMapper.Title, false);
 			}
 		}
 		else
@@ -83,20 +83,20 @@ public class GlobalPollutionTooltipBrick : TooltipBrick
 			{
 				string translationKey = (presentationData.TopPolluterIndex == pollutionParticipant.EmpireIndex) ? "%GlobalPollutionBreakdownLineTopPolluter" : "%GlobalPollutionBreakdownLine";
 				string empireName = GameUtils.GetEmpireName(pollutionParticipant.EmpireIndex, EmpireColor.Secondary, false, false);
-				string formattedText3 = FormatUtils.FormatAmount(pollutionParticipant.PollutionStock, false, Rounding.ToZero, false, 0, false);
-				this.pollutionStockStringBuilder.AppendInNewLine(TextUtils.StartLocalize(translationKey).AddParam(formattedText3, true).AddParam(empireName, false).Translate(null), "\n");
+				string stockText = FormatUtils.FormatAmount(pollutionParticipant.PollutionStock, false, Rounding.ToZero, false, 0, false);
+				this.pollutionStockStringBuilder.AppendInNewLine(TextUtils.StartLocalize(translationKey).AddParam(stockText, true).AddParam(empireName, false).Translate(null), "\n");
 			}
 			if (pollutionParticipant.PollutionNet != FixedPoint.Zero)
 			{
-				string translationKey2 = (presentationData.TopPolluterIndex == pollutionParticipant.EmpireIndex) ? "%GlobalPollutionNetBreakdownLineTopPolluter" : "%GlobalPollutionNetBreakdownLine";
-				string empireName2 = GameUtils.GetEmpireName(pollutionParticipant.EmpireIndex, EmpireColor.Secondary, false, false);
-				string formattedText4 = FormatUtils.FormatAmount(pollutionParticipant.PollutionNet, false, Rounding.ToZero, false, 0, false);
-				this.pollutionNetStringBuilder.AppendInNewLine(TextUtils.StartLocalize(translationKey2).AddParam(formattedText4, true).AddParam(empireName2, false).Translate(null), "\n");
+				string netTranslationKey = (presentationData.TopPolluterIndex == pollutionParticipant.EmpireIndex) ? "%GlobalPollutionNetBreakdownLineTopPolluter" : "%GlobalPollutionNetBreakdownLine";
+				string empireName = GameUtils.GetEmpireName(pollutionParticipant.EmpireIndex, EmpireColor.Secondary, false, false);
+				string netText = FormatUtils.FormatAmount(pollutionParticipant.PollutionNet, false, Rounding.ToZero, false, 0, false);
+				this.pollutionNetStringBuilder.AppendInNewLine(TextUtils.StartLocalize(netTranslationKey).AddParam(netText, true).AddParam(empireName, false).Translate(null), "\n");
 			}
 		}
 		this.polluterBreakdownLabel.Text = this.pollutionStockStringBuilder.ToString();
 		this.pollutionBreakdownLabel.Text = this.pollutionNetStringBuilder.ToString();
-		this.pollutionNetLabel.Text = TextUtils.StartLocalize("%GlobalPollutionPollutionNet").AddParam(formattedText2, true).Translate(null);
+		this.pollutionNetLabel.Text = TextUtils.StartLocalize("%GlobalPollutionPollutionNet").AddParam(totalNetText, true).Translate(null);
 		return true;
 	}
 
