@@ -111,16 +111,16 @@ namespace Cyrotor.Mercury.UI
 		{
 			int empireIndex = Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex;
 			// Read by ref from the snapshot array so the struct is not copied.
-			ref EmpireInfo reference = ref Snapshots.GameSnapshot.PresentationData.EmpireInfo[empireIndex];
+			ref EmpireInfo localEmpireInfo = ref Snapshots.GameSnapshot.PresentationData.EmpireInfo[empireIndex];
 			int otherEmpireIndex = Snapshots.DiplomaticCursorSnapshot.PresentationData.OtherEmpireIndex;
 			EmpireInfo otherEmpireInfo = Snapshots.GameSnapshot.PresentationData.EmpireInfo[otherEmpireIndex];
-			ResourceInfo[] resourceInfo = reference.ResourceInfo;
+			ResourceInfo[] resourceInfo = localEmpireInfo.ResourceInfo;
 			this.myStrategicResources.OtherEmpireIndex = otherEmpireIndex;
 			this.myStrategicResources.RefreshNow();
-			this.myStrategicLabel.Text = Utils.TextUtils.Localize("%DiplomaticTradePanelStrategicsTitle", reference.StrategicResourceAccessCount.Format());
+			this.myStrategicLabel.Text = Utils.TextUtils.Localize("%DiplomaticTradePanelStrategicsTitle", localEmpireInfo.StrategicResourceAccessCount.Format());
 			this.myLuxuryResources.OtherEmpireIndex = otherEmpireIndex;
 			this.myLuxuryResources.Refresh(resourceInfo);
-			this.myLuxuryLabel.Text = Utils.TextUtils.Localize("%DiplomaticTradePanelLuxuriesTitle", reference.LuxuryResourceAccessCount.Format());
+			this.myLuxuryLabel.Text = Utils.TextUtils.Localize("%DiplomaticTradePanelLuxuriesTitle", localEmpireInfo.LuxuryResourceAccessCount.Format());
 			int numberOfResourceItems = 0;
 			this.numberOfTheirStrategics = 0;
 			this.numberOfTheirLuxuries = 0;
@@ -292,12 +292,12 @@ namespace Cyrotor.Mercury.UI
 			int otherEmpireIndex = Snapshots.DiplomaticCursorSnapshot.PresentationData.OtherEmpireIndex;
 			for (int i = 0; i < availableTradeRoadCount; i++)
 			{
-				ref AvailableTradeRoadInfo reference = ref currentEmpireAvailableTradeRoad[i];
+				ref AvailableTradeRoadInfo availableTradeRoad = ref currentEmpireAvailableTradeRoad[i];
 				// Only roads where we buy from the other empire and that carry an actual extractor
 				// are listed. Entries whose ExtractorGuid is Zero are skipped.
-				if (reference.BuyerIndex == myEmpireIndex && reference.SellerIndex == otherEmpireIndex && !(reference.ExtractorGuid == SimulationEntityGUID.Zero))
+				if (availableTradeRoad.BuyerIndex == myEmpireIndex && availableTradeRoad.SellerIndex == otherEmpireIndex && !(availableTradeRoad.ExtractorGuid == SimulationEntityGUID.Zero))
 				{
-					ResourceType resource = reference.Resource;
+					ResourceType resource = availableTradeRoad.Resource;
 					ResourceDefinition resourceDefinition = Presentation.PresentationUIController.ResourcesDefinition[(int)resource];
 					if (resourceDefinition is StrategicResourceDefinition)
 					{
@@ -308,7 +308,7 @@ namespace Cyrotor.Mercury.UI
 						this.numberOfTheirLuxuries++;
 					}
 					
-					RefreshResourceItem(ref reference, i, resourceDefinition, ref numberOfResourceItems);
+					RefreshResourceItem(ref availableTradeRoad, i, resourceDefinition, ref numberOfResourceItems);
 				}
 			}
 		}
@@ -316,12 +316,12 @@ namespace Cyrotor.Mercury.UI
 		private void RefreshForwardTradeRoads(ref int numberOfResourceItems)
 		{
 			int otherEmpireIndex = Snapshots.DiplomaticCursorSnapshot.PresentationData.OtherEmpireIndex;
-			ref TradeSnapshot.AvailableForwardTradeRoadCollection reference = ref Snapshots.TradeAvailableSnapshot.PresentationData.AvailableForwardTradeRoadsPerEmpire[otherEmpireIndex];
-			int count = reference.Count;
+			ref TradeSnapshot.AvailableForwardTradeRoadCollection forwardTradeRoads = ref Snapshots.TradeAvailableSnapshot.PresentationData.AvailableForwardTradeRoadsPerEmpire[otherEmpireIndex];
+			int count = forwardTradeRoads.Count;
 			for (int i = 0; i < count; i++)
 			{
-				ref AvailableTradeRoadInfo reference2 = ref reference.AvailableForwardTradeRoads[i];
-				ResourceType resource = reference2.Resource;
+				ref AvailableTradeRoadInfo forwardTradeRoad = ref forwardTradeRoads.AvailableForwardTradeRoads[i];
+				ResourceType resource = forwardTradeRoad.Resource;
 				ResourceDefinition resourceDefinition = Presentation.PresentationUIController.ResourcesDefinition[(int)resource];
 				if (resourceDefinition is StrategicResourceDefinition)
 				{
@@ -334,7 +334,7 @@ namespace Cyrotor.Mercury.UI
 				// The index passed here points into this empire's forward collection, not
 				// CurrentEmpireAvailableTradeRoad. ExtractorItem_ClickOnBuyButton relies on
 				// IsForward to pick the matching array.
-				RefreshResourceItem(ref reference2, i, resourceDefinition, ref numberOfResourceItems);
+				RefreshResourceItem(ref forwardTradeRoad, i, resourceDefinition, ref numberOfResourceItems);
 			}
 		}
 
@@ -345,12 +345,12 @@ namespace Cyrotor.Mercury.UI
 			int end = Snapshots.TradeSnapshot.PresentationData.TradeRoads.Length;
 			for (int i = 0; i < end; i++)
 			{
-				ref TradeRoadInfo reference = ref Snapshots.TradeSnapshot.PresentationData.TradeRoads.Data[i];
+				ref TradeRoadInfo tradeRoad = ref Snapshots.TradeSnapshot.PresentationData.TradeRoads.Data[i];
 				// Negative PoolAllocationIndex marks a free slot in the trade road pool. Only live
 				// roads from the other empire to the local one are counted.
-				if (reference.PoolAllocationIndex >= 0 && reference.OriginEmpireIndex == otherEmpireIndex && reference.DestinationEmpireIndex == empireIndex && reference.ResourceExtractor.IsValid)
+				if (tradeRoad.PoolAllocationIndex >= 0 && tradeRoad.OriginEmpireIndex == otherEmpireIndex && tradeRoad.DestinationEmpireIndex == empireIndex && tradeRoad.ResourceExtractor.IsValid)
 				{
-					ResourceType tradedResource = reference.TradedResource;
+					ResourceType tradedResource = tradeRoad.TradedResource;
 					TradePanel_ResourceItem tradePanel_ResourceItem = this.allResourceItemsPerType[(int)tradedResource];
 					// A road for a resource no longer offered has no item this pass and is
 					// ignored.
@@ -359,7 +359,7 @@ namespace Cyrotor.Mercury.UI
 						tradePanel_ResourceItem.IncrementNumberOfTradeRoads();
 						if (allExpandedResources.Contains(tradedResource) || tradePanel_ResourceItem.CurrentExpandState != UIExpandState.Collapsed)
 						{
-							tradePanel_ResourceItem.RefreshTradeRoad(ref reference);
+							tradePanel_ResourceItem.RefreshTradeRoad(ref tradeRoad);
 						}
 					}
 				}
