@@ -158,9 +158,9 @@ namespace Cyrotor.Mercury.Presentation
 		{
 			this.RefreshTileCacheIFN();
 			int tileIndex = offsetCoords.Column + offsetCoords.Row * this.MapWidth;
-			ref TileInfo reference = ref this.tilesCache[tileIndex];
+			ref TileInfo cachedTile = ref this.tilesCache[tileIndex];
 			// Reverses the +1 shift used by GetPOIIndex, and 0 is stored as 255.
-			reference.PointOfInterest = (byte)((value == 0) ? 255 : (value - 1));
+			cachedTile.PointOfInterest = (byte)((value == 0) ? 255 : (value - 1));
 			this.tileCacheEditionCount++;
 			this.SendRequestIFN();
 		}
@@ -564,14 +564,12 @@ namespace Cyrotor.Mercury.Presentation
 		{
 			this.RefreshTileCacheIFN();
 			int tileIndex = offsetCoords.Column + offsetCoords.Row * this.MapWidth;
-			ref TileInfo reference = ref this.tilesCache[tileIndex];
+			ref TileInfo cachedTile = ref this.tilesCache[tileIndex];
 			// A tile that is not a river stores 255 in all three river fields. GetRiverData treats
 			// RiverIndex 255 as no river.
-			reference.RiverIndex = (riverData.IsARiver ? ((byte)riverData.Index) : byte.MaxValue);
-			ref TileInfo reference2 = ref this.tilesCache[tileIndex];
-			reference2.RiverDistance = (riverData.IsARiver ? ((byte)riverData.Distance) : byte.MaxValue);
-			ref TileInfo reference3 = ref this.tilesCache[tileIndex];
-			reference3.RiverDownstream = (riverData.IsARiver ? ((byte)riverData.Downstream) : byte.MaxValue);
+			cachedTile.RiverIndex = (riverData.IsARiver ? ((byte)riverData.Index) : byte.MaxValue);
+			cachedTile.RiverDistance = (riverData.IsARiver ? ((byte)riverData.Distance) : byte.MaxValue);
+			cachedTile.RiverDownstream = (riverData.IsARiver ? ((byte)riverData.Downstream) : byte.MaxValue);
 			this.tileCacheEditionCount++;
 			this.SendRequestIFN();
 		}
