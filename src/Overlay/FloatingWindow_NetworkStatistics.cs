@@ -210,7 +210,7 @@ public class FloatingWindow_NetworkStatistics : FloatingWindow
 				barHeight = frameCount - 1;
 			}
 			UnityEngine.Color32 background = Color32.Background;
-			UnityEngine.Color32 background2 = Color32.Background;
+			UnityEngine.Color32 belowLineBackground = Color32.Background;
 			UnityEngine.Color32 line = Color32.Line;
 			PhotonNetworkingStatistics.Flags flags = photonNetworkingStatistics.ReportedFlagsLastFrames[column];
 			if (((byte)flags & 4) == 4)
@@ -225,14 +225,14 @@ public class FloatingWindow_NetworkStatistics : FloatingWindow
 			}
 			if (((byte)flags & 2) == 2)
 			{
-				background = (background2 = Color32.BufferOverflowSendBlocked);
+				background = (belowLineBackground = Color32.BufferOverflowSendBlocked);
 				// A buffer-overflow block draws a full-height line and sets the previous height to
 				// the top, so the connecting segment spans the whole column.
 				previousHeight = (barHeight = frameCount - 1);
 			}
 			if (((byte)flags & 1) == 1)
 			{
-				background = (background2 = Color32.BandwidthSendBlocked);
+				background = (belowLineBackground = Color32.BandwidthSendBlocked);
 				if (barHeight == 0)
 				{
 					barHeight = frameCount - 1;
@@ -244,7 +244,7 @@ public class FloatingWindow_NetworkStatistics : FloatingWindow
 			int highRow = Math.Max(previousHeight, barHeight);
 			for (int i = 0; i < lowRow; i++)
 			{
-				pixels[i * frameCount + column] = background2;
+				pixels[i * frameCount + column] = belowLineBackground;
 			}
 			for (int j = lowRow; j <= highRow; j++)
 			{
