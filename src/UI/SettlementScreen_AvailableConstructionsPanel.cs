@@ -463,7 +463,7 @@ namespace Cyrotor.Mercury.UI {
                     new SettlementScreen_ConstructibleSectionTabItem[count];
             int index = 0;
             SettlementScreen_ConstructibleSectionTabItem[]
-                            componentsInChildren =
+                            childTabItems =
                                     ((Component)tabsLayout)
                                             .GetComponentsInChildren<
                                                     SettlementScreen_ConstructibleSectionTabItem>();
@@ -475,7 +475,7 @@ namespace Cyrotor.Mercury.UI {
                         (ConstructibleSection)j;
                 SettlementScreen_ConstructibleSectionTabItem
                         renderer =
-                                componentsInChildren[index++];
+                                childTabItems[index++];
                 renderer
                         .Bind(constructibleSection);
                 renderer.Switch +=
@@ -486,8 +486,8 @@ namespace Cyrotor.Mercury.UI {
                 allTabsPerConstructibleSection[j] = renderer;
             }
 
-            for (int childCount = componentsInChildren.Length; index < childCount; index++)
-                componentsInChildren[index].UITransform.VisibleSelf = false;
+            for (int childCount = childTabItems.Length; index < childCount; index++)
+                childTabItems[index].UITransform.VisibleSelf = false;
 
             // Display order is by mapper SortPriority, then by section value. Sibling indices are
             // rewritten so the layout follows the sorted array.
@@ -495,10 +495,10 @@ namespace Cyrotor.Mercury.UI {
                     allTabsPerConstructibleSection,
                     constructibleSectionTabItemComparer);
             int tabCount = allTabsPerConstructibleSection.Length;
-            for (int index1 = 0; index1 < tabCount; ++index1)
-                allTabsPerConstructibleSection[index1]
+            for (int tabIndex = 0; tabIndex < tabCount; ++tabIndex)
+                allTabsPerConstructibleSection[tabIndex]
                         .UITransform.transform.SetSiblingIndex(
-                                index1);
+                                tabIndex);
         }
 
         private void ReleaseTabItems() {
@@ -760,10 +760,10 @@ namespace Cyrotor.Mercury.UI {
                     Helpers.GameUtils.ComparersUtils.AvailableConstructionInfoComparer
                             .CompareRefDelegate);
             // The loop runs to the snapshot's count, not to the buffer's length.
-            int length2 = presentationData
+            int availableConstructionCount = presentationData
                           .AvailableConstructionInfos
                           .Length;
-            for (int index = 0; index < length2; index++) {
+            for (int index = 0; index < availableConstructionCount; index++) {
                 ref AvailableConstructionInfo
                         constructiblePresentationOutput =
                                 ref
@@ -919,36 +919,36 @@ namespace Cyrotor.Mercury.UI {
             allBuyoutActionTypeItems =
                     new
                             SettlementScreen_BuyoutActionTypeItem[length];
-            int index1 = 0;
+            int childIndex = 0;
             SettlementScreen_BuyoutActionTypeItem[]
-                            componentsInChildren =
+                            childBuyoutItems =
                                     ((Component)
                                      buyoutActionTypeItemsTable)
                                     .GetComponentsInChildren<
                                             SettlementScreen_BuyoutActionTypeItem>();
-            for (int index2 = 0; index2 < length; ++index2) {
-                ActionType buyoutActionTypes =
+            for (int typeIndex = 0; typeIndex < length; ++typeIndex) {
+                ActionType buyoutActionType =
                         BuyoutActionTypes[
-                                index2];
+                                typeIndex];
                 SettlementScreen_BuyoutActionTypeItem renderer =
-                        componentsInChildren[
-                                index1];
-                renderer.Bind(buyoutActionTypes);
+                        childBuyoutItems[
+                                childIndex];
+                renderer.Bind(buyoutActionType);
                 renderer.Switch +=
                         new Action<ActionType>(
                                 this
                                         .BuyoutActionTypeItem_Switch);
                 renderer.UITransform.VisibleSelf = true;
-                allBuyoutActionTypeItems[index1] = renderer;
-                ++index1;
+                allBuyoutActionTypeItems[childIndex] = renderer;
+                ++childIndex;
             }
 
-            for (int childCount = componentsInChildren != null
-                                   ? componentsInChildren.Length
+            for (int childCount = childBuyoutItems != null
+                                   ? childBuyoutItems.Length
                                    : 0;
-                 index1 < childCount;
-                 ++index1)
-                componentsInChildren[index1].UITransform.VisibleSelf = false;
+                 childIndex < childCount;
+                 ++childIndex)
+                childBuyoutItems[childIndex].UITransform.VisibleSelf = false;
         }
 
         private void ReleaseBuyoutActionTypeItems() {
@@ -1186,26 +1186,26 @@ namespace Cyrotor.Mercury.UI {
                     SettlementScreen_ConstructibleSectionTabItem
                             lhs,
                     SettlementScreen_ConstructibleSectionTabItem rhs) {
-                ConstructibleSectionUIMapper enumUiMapper1 =
+                ConstructibleSectionUIMapper lhsUiMapper =
                         Utils.DataUtils.EnumUIMappers
                                 .GetEnumUIMapper<
                                         ConstructibleSectionUIMapper>(
                                         lhs
                                                 .ConstructibleSection);
-                ConstructibleSectionUIMapper enumUiMapper2 =
+                ConstructibleSectionUIMapper rhsUiMapper =
                         Utils.DataUtils.EnumUIMappers
                                 .GetEnumUIMapper<
                                         ConstructibleSectionUIMapper>(
                                         rhs
                                                 .ConstructibleSection);
-                if (enumUiMapper1 != null
-                    && enumUiMapper2 != null
-                    && enumUiMapper1.SortPriority
-                    != enumUiMapper2.SortPriority)
-                    return enumUiMapper1
+                if (lhsUiMapper != null
+                    && rhsUiMapper != null
+                    && lhsUiMapper.SortPriority
+                    != rhsUiMapper.SortPriority)
+                    return lhsUiMapper
                             .SortPriority
                             .CompareTo(
-                                    enumUiMapper2
+                                    rhsUiMapper
                                             .SortPriority);
 
                 return ((int)lhs.ConstructibleSection)
