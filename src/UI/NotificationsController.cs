@@ -111,17 +111,17 @@ namespace Cyrotor.Mercury.UI
 		/// </summary>
 		private bool TryGetTechnologyCompletedMovie(Notification notification, out string technologyMovie, out NarratorData audioData)
 		{
-			Notification<TechnologyCompletedNotificationData> notification2 = notification as Notification<TechnologyCompletedNotificationData>;
-			TechnologyUIMapper uimapper = Utils.DataUtils.GetUIMapper<TechnologyUIMapper>(notification2.Data.TechnologyDefinitionName);
+			Notification<TechnologyCompletedNotificationData> technologyNotification = notification as Notification<TechnologyCompletedNotificationData>;
+			TechnologyUIMapper technologyUiMapper = Utils.DataUtils.GetUIMapper<TechnologyUIMapper>(technologyNotification.Data.TechnologyDefinitionName);
 			audioData = default(NarratorData);
-			string optionalUnlockTechnologyMovie = uimapper.OptionalUnlockTechnologyMovie;
+			string optionalUnlockTechnologyMovie = technologyUiMapper.OptionalUnlockTechnologyMovie;
 			if (!string.IsNullOrEmpty(optionalUnlockTechnologyMovie))
 			{
 				technologyMovie = optionalUnlockTechnologyMovie;
 				// Narration is keyed by the technology definition name with the buildings-start
 				// entry type.
 				audioData.EntryType = NarratorEntryType.UnlockTechnologyBuildingsStart;
-				audioData.Name = notification2.Data.TechnologyDefinitionName;
+				audioData.Name = technologyNotification.Data.TechnologyDefinitionName;
 				return true;
 			}
 			technologyMovie = string.Empty;
@@ -435,8 +435,8 @@ namespace Cyrotor.Mercury.UI
 					this.workingWrapperIndexPerObsoleteId.Add(notificationDataWrapper[j].NotificationId, i);
 				}
 			}
-			int count2 = allNotifications.Count;
-			for (int k = 0; k < count2; k++)
+			int notificationCount = allNotifications.Count;
+			for (int k = 0; k < notificationCount; k++)
 			{
 				Notification notification = allNotifications[k];
 				// Must use the same filter as AddNewNotifs: a notification that becomes Closed or
