@@ -65,11 +65,11 @@ namespace Cyrotor.Mercury.Presentation
 				});
 			}
 			PresentationUnit presentationUnit = null;
-			PresentationUnit presentationUnit2 = null;
+			PresentationUnit enemyUnit = null;
 			if (actionScope == ActionScope.Attacker)
 			{
 				presentationUnit = this.AttackerBattleUnit.PresentationUnit;
-				presentationUnit2 = ((this.DefenderBattleUnit == null) ? null : this.DefenderBattleUnit.PresentationUnit);
+				enemyUnit = ((this.DefenderBattleUnit == null) ? null : this.DefenderBattleUnit.PresentationUnit);
 			}
 			else if (actionScope == ActionScope.Defender)
 			{
@@ -85,20 +85,20 @@ namespace Cyrotor.Mercury.Presentation
 					return;
 				}
 				presentationUnit = this.DefenderBattleUnit.PresentationUnit;
-				presentationUnit2 = this.AttackerBattleUnit.PresentationUnit;
+				enemyUnit = this.AttackerBattleUnit.PresentationUnit;
 			}
 			// Without an explicit position, the enemy's final path tile is used while it is still
 			// moving, otherwise its current position.
 			if (!enemyPosition.IsWorldPositionValid())
 			{
 				// The enemy unit must not be null here, e.g. an attacker scope with no defender.
-				if (presentationUnit2.CurrentMovementPath.StepCount > 0)
+				if (enemyUnit.CurrentMovementPath.StepCount > 0)
 				{
-					enemyPosition = new WorldPosition(presentationUnit2.CurrentMovementPath.Steps[presentationUnit2.CurrentMovementPath.StepCount - 1].TileIndex);
+					enemyPosition = new WorldPosition(enemyUnit.CurrentMovementPath.Steps[enemyUnit.CurrentMovementPath.StepCount - 1].TileIndex);
 				}
 				else
 				{
-					enemyPosition = presentationUnit2.WorldPosition;
+					enemyPosition = enemyUnit.WorldPosition;
 				}
 			}
 			if (this.speedMultiplier != 1f)
@@ -107,7 +107,7 @@ namespace Cyrotor.Mercury.Presentation
 				// then 0.5, which brings the speed back to its earlier value.
 				presentationUnit.ApplyAnimationSpeedMultiplier(this.speedMultiplier);
 			}
-			presentationUnit.DoFaceEnemy(presentationUnit2, enemyPosition, useDummyAngle, faceEnemyMoveBehaviour, faceEnemyBehaviour, new UnitActionComplete(this.OnFaceEnemyCompleted), epsilon);
+			presentationUnit.DoFaceEnemy(enemyUnit, enemyPosition, useDummyAngle, faceEnemyMoveBehaviour, faceEnemyBehaviour, new UnitActionComplete(this.OnFaceEnemyCompleted), epsilon);
 		}
 
 		private void OnFaceEnemyCompleted(PresentationUnit unit)
