@@ -418,12 +418,12 @@ namespace Cyrotor.Mercury.UI
 			Application.Quit();
 		}
 
-		private void ConnectToG2GButton_LeftClick(IUIButton obj)
+		private void ConnectToG2GButton_LeftClick(IUIButton button)
 		{
 			runtimeService.Runtime.FiniteStateMachine.PostStateChange(typeof(RuntimeState_OutGame));
 		}
 
-		private void DebugDisconnectButton_LeftClick(IUIButton obj)
+		private void DebugDisconnectButton_LeftClick(IUIButton button)
 		{
 			playerProfileService.Disconnect();
 			runtimeService.Runtime.FiniteStateMachine.PostStateChange(typeof(RuntimeState_OutGame));
@@ -436,12 +436,12 @@ namespace Cyrotor.Mercury.UI
 		private void GameDifficultyDroplist_SelectionChange(IUIDropList dropList, int newIndex)
 		{
 			OptionState optionState = (OptionState)aiDifficultyDroplist.SelectedEntry;
-			StaticString staticString = new StaticString("GameDifficulty_" + optionState.Value);
+			StaticString gameDifficulty = new StaticString("GameDifficulty_" + optionState.Value);
 			int slotIndex = 0;
 			int count = sessionSlots.Count;
 			while (slotIndex < count)
 			{
-				sessionSlots[slotIndex].GameDifficulty = staticString;
+				sessionSlots[slotIndex].GameDifficulty = gameDifficulty;
 				slotIndex++;
 			}
 			session.Slots.Commit();
