@@ -16,15 +16,15 @@ namespace Cyrotor.Mercury.UI
 		public void Refresh(FixedPoint healthRatio, FixedPoint healthRegenRatio)
 		{
 			// Negative ratios are clamped to zero so the bar never draws below empty.
-			FixedPoint fixedPoint = FixedPoint.Max(healthRatio, FixedPoint.Zero);
-			FixedPoint fixedPoint2 = FixedPoint.Max(healthRegenRatio, FixedPoint.Zero);
-			healthGauge.MainValue = (float)fixedPoint;
+			FixedPoint clampedHealthRatio = FixedPoint.Max(healthRatio, FixedPoint.Zero);
+			FixedPoint clampedRegenRatio = FixedPoint.Max(healthRegenRatio, FixedPoint.Zero);
+			healthGauge.MainValue = (float)clampedHealthRatio;
 			// The next value stacks regeneration on top of the current health; for example 0.6
 			// health with 0.3 regen gives 0.9.
-			healthGauge.NextValue = (float)fixedPoint + (float)fixedPoint2;
+			healthGauge.NextValue = (float)clampedHealthRatio + (float)clampedRegenRatio;
 			// The colour follows only the current health, not the regeneration.
-			healthGauge.MainBarColor = Utils.DataUtils.UIMappers.Health.FindColor((float)fixedPoint);
-			healthValue.Text = Utils.GameUtils.MilitaryForce.GetFormattedHealthRatio(fixedPoint, true);
+			healthGauge.MainBarColor = Utils.DataUtils.UIMappers.Health.FindColor((float)clampedHealthRatio);
+			healthValue.Text = Utils.GameUtils.MilitaryForce.GetFormattedHealthRatio(clampedHealthRatio, true);
 		}
 	}
 }
