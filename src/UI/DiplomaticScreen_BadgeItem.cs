@@ -55,14 +55,14 @@ namespace Cyrotor.Mercury.UI
 		public void Bind(DiplomaticBadge diplomaticBadge)
 		{
 			this.DiplomaticBadge = diplomaticBadge;
-			UIMapper enumUIMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(diplomaticBadge);
+			UIMapper badgeUiMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(diplomaticBadge);
 			// With no UIMapper, the picto gets UITexture.None and is then hidden on the next line
 			// instead of drawing an empty image.
-			this.picto.Texture = ((enumUIMapper != null) ? enumUIMapper.GetImage(DataUtils.ImageSize.Picto) : UITexture.None);
+			this.picto.Texture = ((badgeUiMapper != null) ? badgeUiMapper.GetImage(DataUtils.ImageSize.Picto) : UITexture.None);
 			this.picto.UITransform.VisibleSelf = this.picto.TextureRef.IsDefined;
-			this.tooltipTarget.Title = ((enumUIMapper != null) ? enumUIMapper.Title : null);
+			this.tooltipTarget.Title = ((badgeUiMapper != null) ? badgeUiMapper.Title : null);
 			this.tooltipTarget.DebugInfo = diplomaticBadge.ToString();
-			this.tooltipTarget.SetBaseDescription((enumUIMapper != null) ? Utils.TextUtils.Localize(enumUIMapper.Description, false) : "Missing UIMapper");
+			this.tooltipTarget.SetBaseDescription((badgeUiMapper != null) ? Utils.TextUtils.Localize(badgeUiMapper.Description, false) : "Missing UIMapper");
 		}
 		public void Unbind()
 		{
