@@ -116,17 +116,17 @@ namespace Cyrotor.Mercury.UI
 			{
 				Utils.GameUtils.StringBuilder.Clear();
 				effectEvaluation.BuildEffectsString(Utils.GameUtils.StringBuilder);
-				SimulationEventEffectCapsule simulationEventEffectCapsule = this.allEffectItems[itemIndex++];
-				simulationEventEffectCapsule.Refresh(Utils.GameUtils.StringBuilder.ToString());
-				simulationEventEffectCapsule.UITransform.VisibleSelf = true;
+				SimulationEventEffectCapsule effectsCapsule = this.allEffectItems[itemIndex++];
+				effectsCapsule.Refresh(Utils.GameUtils.StringBuilder.ToString());
+				effectsCapsule.UITransform.VisibleSelf = true;
 			}
 			if (hasCostModifiers)
 			{
 				Utils.GameUtils.StringBuilder.Clear();
 				costModifiersEvaluation.BuildCostModifiersString(Utils.GameUtils.StringBuilder);
-				SimulationEventEffectCapsule simulationEventEffectCapsule2 = this.allEffectItems[itemIndex++];
-				simulationEventEffectCapsule2.Refresh(Utils.GameUtils.StringBuilder.ToString());
-				simulationEventEffectCapsule2.UITransform.VisibleSelf = true;
+				SimulationEventEffectCapsule costModifiersCapsule = this.allEffectItems[itemIndex++];
+				costModifiersCapsule.Refresh(Utils.GameUtils.StringBuilder.ToString());
+				costModifiersCapsule.UITransform.VisibleSelf = true;
 			}
 			int constructibleCount = 0;
 			for (int i = 0; i < effectInfoCount; i++)
@@ -140,9 +140,9 @@ namespace Cyrotor.Mercury.UI
 				}
 				else
 				{
-					SimulationEventEffectCapsule simulationEventEffectCapsule3 = this.allEffectItems[itemIndex++];
-					simulationEventEffectCapsule3.Refresh(ref effectInfo);
-					simulationEventEffectCapsule3.UITransform.VisibleSelf = true;
+					SimulationEventEffectCapsule effectInfoCapsule = this.allEffectItems[itemIndex++];
+					effectInfoCapsule.Refresh(ref effectInfo);
+					effectInfoCapsule.UITransform.VisibleSelf = true;
 				}
 			}
 			// Capsules left over from an earlier, larger bind are hidden and cleared.
