@@ -135,18 +135,18 @@ namespace Cyrotor.Mercury.UI
 		{
 			ctrlActionKeyBinding = InputUtils.GetKeyBinding(InputAction.MultiSelectionCtrlBehaviorInputAction);
 			shiftActionKeyBinding = InputUtils.GetKeyBinding(InputAction.MultiSelectionShiftBehaviorInputAction);
-			StaticString actionName = InputAction.MultiSelectionCtrlBehaviorInputAction.ToActionName();
-			StaticString actionName2 = InputAction.MultiSelectionShiftBehaviorInputAction.ToActionName();
+			StaticString ctrlActionName = InputAction.MultiSelectionCtrlBehaviorInputAction.ToActionName();
+			StaticString shiftActionName = InputAction.MultiSelectionShiftBehaviorInputAction.ToActionName();
 			// Each action is subscribed twice, once for press and once for release; the second
 			// call overwrites the stored ID, so only the Released subscription ID is kept for
 			// Unsubscribe.
-			multiSelectionCtrlBehaviorID = Services.GetService<IActionMappingService>().Subscribe(OnMultiSelectionCtrlAction, actionName, ActionState.Pressed);
+			multiSelectionCtrlBehaviorID = Services.GetService<IActionMappingService>().Subscribe(OnMultiSelectionCtrlAction, ctrlActionName, ActionState.Pressed);
 
-			multiSelectionCtrlBehaviorID = Services.GetService<IActionMappingService>().Subscribe(OnMultiSelectionCtrlAction, actionName, ActionState.Released);
+			multiSelectionCtrlBehaviorID = Services.GetService<IActionMappingService>().Subscribe(OnMultiSelectionCtrlAction, ctrlActionName, ActionState.Released);
 
-			multiSelectionShiftBehaviorID = Services.GetService<IActionMappingService>().Subscribe(OnMultiSelectionShiftAction, actionName2, ActionState.Pressed);
+			multiSelectionShiftBehaviorID = Services.GetService<IActionMappingService>().Subscribe(OnMultiSelectionShiftAction, shiftActionName, ActionState.Pressed);
 
-			multiSelectionShiftBehaviorID = Services.GetService<IActionMappingService>().Subscribe(OnMultiSelectionShiftAction, actionName2, ActionState.Released);
+			multiSelectionShiftBehaviorID = Services.GetService<IActionMappingService>().Subscribe(OnMultiSelectionShiftAction, shiftActionName, ActionState.Released);
 		}
 
 		void IBattleArmyScreenPanel.OnPresentationShuttingDown()
@@ -283,8 +283,8 @@ namespace Cyrotor.Mercury.UI
 				int unitIndex = selectedBattleExternalSupport.GetUnitIndex(externalSupportData.SelectedUnitGuids[i]);
 				if (unitIndex >= 0)
 				{
-					ref BattleExternalUnit reference = ref selectedBattleExternalSupport.Units[unitIndex];
-					selectedBattleExternalUnits.Add(ref reference);
+					ref BattleExternalUnit selectedUnit = ref selectedBattleExternalSupport.Units[unitIndex];
+					selectedBattleExternalUnits.Add(ref selectedUnit);
 				}
 			}
 		}
