@@ -93,15 +93,15 @@ namespace Cyrotor.Mercury.UI
 			AffinityActionDepositInvestmentPin.BindEmpire(presentationInfo.OtherEmpireIndex, this.minorEmpirePicto);
 			MinorPatronageSnapshot.Data presentationData = Snapshots.MinorPatronageSnapshot.PresentationData;
 			// Falls back to a gauge maximum of 100 when the patronage definition cannot be found.
-			FixedPoint fixedPoint = Utils.GameUtils.GetDefinition<PatronageDefinition>(presentationData.PatronageDefinition)?.MaximumPatronGauge ?? (FixedPoint)100;
-			FixedPoint fixedPoint2 = Snapshots.LocalToMinorRelationSnapshot.PresentationData.GetRelationWith(presentationInfo.OtherEmpireIndex).PatronageStock;
-			FixedPoint fixedPoint3 = fixedPoint2 + presentationInfo.PatronageGain;
+			FixedPoint maximumPatronGauge = Utils.GameUtils.GetDefinition<PatronageDefinition>(presentationData.PatronageDefinition)?.MaximumPatronGauge ?? (FixedPoint)100;
+			FixedPoint patronageStock = Snapshots.LocalToMinorRelationSnapshot.PresentationData.GetRelationWith(presentationInfo.OtherEmpireIndex).PatronageStock;
+			FixedPoint stockAfterGain = patronageStock + presentationInfo.PatronageGain;
 			Utils.GameUtils.FillEmpireGradient(presentationInfo.OtherEmpireIndex, this.influenceEarningsLinearGauge.MainBarGradient, false);
 			// Gauge values are fractions of the maximum; with a stock of 40, a gain of 15 and a
 			// maximum of 100 the bar shows 0.4 and the next value 0.55.
-			this.influenceEarningsLinearGauge.MainValue = (float)(fixedPoint2 / fixedPoint);
+			this.influenceEarningsLinearGauge.MainValue = (float)(patronageStock / maximumPatronGauge);
 			this.influenceEarningsLinearGauge.HasNextValue = true;
-			this.influenceEarningsLinearGauge.NextValue = (float)(fixedPoint3 / fixedPoint);
+			this.influenceEarningsLinearGauge.NextValue = (float)(stockAfterGain / maximumPatronGauge);
 		}
 
 		private void BindOtherEmpire(ref ResourceDepositInvestmentInfo presentationInfo)
