@@ -121,10 +121,10 @@ public class PresentationSquadron : PresentationUnitHolder
 		GameSnapshot.Data presentationData = Snapshots.GameSnapshot.PresentationData;
 		for (int i = 0; i < presentationData.SquadronInfo.Length; i++)
 		{
-			ref SquadronInfo reference = ref presentationData.SquadronInfo.Data[i];
-			if (reference.SimulationEntityGUID == SimulationEntityGuid)
+			ref SquadronInfo candidateInfo = ref presentationData.SquadronInfo.Data[i];
+			if (candidateInfo.SimulationEntityGUID == SimulationEntityGuid)
 			{
-				return reference;
+				return candidateInfo;
 			}
 		}
 		Diagnostics.LogError("Failed to find Squadron for #" + SimulationEntityGuid);
