@@ -259,10 +259,10 @@ namespace Cyrotor.Mercury.Presentation
 				}
 			}
 			this.attackPath.Add(dummyPosition);
-			Vector3 position3 = this.pawn.Transform.position;
+			Vector3 currentPawnPosition = this.pawn.Transform.position;
 			// Unifying happens before smoothing, so the curve and the speed computed from it use
 			// the unified points.
-			Presentation.PresentationWorldController.UnifyPositionsCyclicity(position3, this.attackPath);
+			Presentation.PresentationWorldController.UnifyPositionsCyclicity(currentPawnPosition, this.attackPath);
 			PresentationChoreographyController.SmoothCurve(this.attackPath, 0f - 1f);
 			if (this.movementType == UnitMovementType.Move)
 			{
@@ -323,8 +323,8 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				this.attackPath.Add(pawnPosition);
 				this.attackPath.Add(dummyPosition);
-				Vector3 position3 = this.pawn.Transform.position;
-				Presentation.PresentationWorldController.UnifyPositionsCyclicity(position3, this.attackPath);
+				Vector3 currentPawnPosition = this.pawn.Transform.position;
+				Presentation.PresentationWorldController.UnifyPositionsCyclicity(currentPawnPosition, this.attackPath);
 				PresentationChoreographyController.SmoothCurve(this.attackPath, 0f - 1f);
 				this.speedPercentage = PresentationChoreographyController.ComputeSpeedPercentageFromPath(this.attackPath, 0f);
 			}
