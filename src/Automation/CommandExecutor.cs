@@ -89,14 +89,14 @@ namespace Cyrotor.Mercury.Automation
 						throw new ArgumentException($"Unknown command: '{command}'");
 					}
 					string crashType = argumentParser.ParseArgument<string>(arguments, "crashType", true);
-					Func<IEnumerator> commandFunction3 = () => RuntimeCommand.Crash(crashType);
-					UnityCoroutine.StartCoroutine(this, () => RunCommandAsCoroutine(commandFunction3), OnException);
+					Func<IEnumerator> crashCommand = () => RuntimeCommand.Crash(crashType);
+					UnityCoroutine.StartCoroutine(this, () => RunCommandAsCoroutine(crashCommand), OnException);
 				}
 				else
 				{
 					int delay = argumentParser.ParseArgument<int>(arguments, "delay", false);
-					Func<IEnumerator> commandFunction2 = () => RuntimeCommand.Exception(delay);
-					UnityCoroutine.StartCoroutine(this, () => RunCommandAsCoroutine(commandFunction2), OnException);
+					Func<IEnumerator> exceptionCommand = () => RuntimeCommand.Exception(delay);
+					UnityCoroutine.StartCoroutine(this, () => RunCommandAsCoroutine(exceptionCommand), OnException);
 				}
 			}
 			else
