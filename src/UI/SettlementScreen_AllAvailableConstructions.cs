@@ -136,25 +136,25 @@ namespace Cyrotor.Mercury.UI
 			constructibleSectionItemsTable.UITransform.ReserveChildren(count, constructibleSectionSample.transform, "Item");
 			constructibleSectionItems = new SettlementScreen_ConstructibleSectionItem[count];
 			int itemIndex = 0;
-			SettlementScreen_ConstructibleSectionItem[] componentsInChildren = constructibleSectionItemsTable.GetComponentsInChildren<SettlementScreen_ConstructibleSectionItem>();
+			SettlementScreen_ConstructibleSectionItem[] childSectionItems = constructibleSectionItemsTable.GetComponentsInChildren<SettlementScreen_ConstructibleSectionItem>();
 			// Enum values 1 to 5 are bound in order to the first five children, giving five
 			// section items. Section 0 gets no item.
 			for (int constructibleSectionIndex = 1; constructibleSectionIndex < 6; constructibleSectionIndex++)
 			{
 				ConstructibleSection constructibleSection = (ConstructibleSection)constructibleSectionIndex;
-				SettlementScreen_ConstructibleSectionItem settlementScreen_ConstructibleSectionItem = componentsInChildren[itemIndex];
-				settlementScreen_ConstructibleSectionItem.PostLoad(availableConstructionsPanel, settlementScreen);
-				settlementScreen_ConstructibleSectionItem.Bind(constructibleSection);
-				settlementScreen_ConstructibleSectionItem.UITransform.VisibleSelf = true;
-				constructibleSectionItems[itemIndex] = settlementScreen_ConstructibleSectionItem;
+				SettlementScreen_ConstructibleSectionItem sectionItem = childSectionItems[itemIndex];
+				sectionItem.PostLoad(availableConstructionsPanel, settlementScreen);
+				sectionItem.Bind(constructibleSection);
+				sectionItem.UITransform.VisibleSelf = true;
+				constructibleSectionItems[itemIndex] = sectionItem;
 				itemIndex++;
 			}
 
 			// Hide the other reserved items
-			int reservedItemCount = componentsInChildren.Length;
+			int reservedItemCount = childSectionItems.Length;
 			while (itemIndex < reservedItemCount)
 			{
-				componentsInChildren[itemIndex].UITransform.VisibleSelf = false;
+				childSectionItems[itemIndex].UITransform.VisibleSelf = false;
 				itemIndex++;
 			}
 
