@@ -29,12 +29,12 @@ namespace Cyrotor.Mercury.UI
     /// </summary>
     private void ScrollingDragArea_DragStart(IUIDragArea dragArea, Vector2 mousePosition)
     {
-      IUIControl[] componentsInChildren = this.GetComponentsInChildren<IUIControl>();
-      int length = componentsInChildren.Length;
+      IUIControl[] childControls = this.GetComponentsInChildren<IUIControl>();
+      int length = childControls.Length;
       for (int index = 0; index < length; ++index)
       {
-        if (componentsInChildren[index] != dragArea)
-          componentsInChildren[index].ResetState();
+        if (childControls[index] != dragArea)
+          childControls[index].ResetState();
       }
     }
   }
