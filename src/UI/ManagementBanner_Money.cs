@@ -54,16 +54,16 @@ namespace Cyrotor.Mercury.UI
 
 		public void Bind(int empireIndex)
 		{
-			UIMapper enumUIMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(UIResourceType.Money);
-			this.moneyNetTooltipTarget.Title = ((enumUIMapper != null) ? enumUIMapper.Title : null);
-			this.moneyNetTooltipTarget.Description = ((enumUIMapper != null) ? enumUIMapper.Description : null);
+			UIMapper moneyUiMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(UIResourceType.Money);
+			this.moneyNetTooltipTarget.Title = ((moneyUiMapper != null) ? moneyUiMapper.Title : null);
+			this.moneyNetTooltipTarget.Description = ((moneyUiMapper != null) ? moneyUiMapper.Description : null);
 			// The tooltip is tied to the GUID of the empire at empireIndex in the snapshot.
 			this.moneyNetTooltipTarget.EmpireGUID = Snapshots.GameSnapshot.PresentationData.EmpireInfo[empireIndex].SimulationEntityGuid;
 			// Bound under the "MoneyNet" key.
 			this.moneyNetTooltip.Bind(this.moneyNetTooltipTarget, "MoneyNet");
-			ref EmpireInfo ptr = ref Snapshots.GameSnapshot.PresentationData.EmpireInfo[empireIndex];
-			this.moneyStockLabel.RefreshValue(ptr.MoneyStock, true, true);
-			this.moneyNetLabel.RefreshValue(ptr.MoneyNet, true, true);
+			ref EmpireInfo empireInfo = ref Snapshots.GameSnapshot.PresentationData.EmpireInfo[empireIndex];
+			this.moneyStockLabel.RefreshValue(empireInfo.MoneyStock, true, true);
+			this.moneyNetLabel.RefreshValue(empireInfo.MoneyNet, true, true);
 		}
 
 		public void Unbind()
