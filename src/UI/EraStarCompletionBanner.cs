@@ -86,52 +86,52 @@ public class EraStarCompletionBanner : GameWindow
 		int i = 0;
 		for (int length = eraStarInfo.Length; i < length; i++)
 		{
-			ref EraStarInfo reference = ref eraStarInfo.Data[i];
+			ref EraStarInfo eraStar = ref eraStarInfo.Data[i];
 			// Negative pool indices mark unused slots in the array.
-			if (reference.PoolAllocationIndex < 0)
+			if (eraStar.PoolAllocationIndex < 0)
 			{
 				continue;
 			}
-			Cyrotor.FixedPoint previousThreshold = Utils.GameUtils.EraStars.FindPreviousThreshold(ref reference);
-			Cyrotor.FixedPoint nextThreshold = Utils.GameUtils.EraStars.FindNextThreshold(ref reference);
+			Cyrotor.FixedPoint previousThreshold = Utils.GameUtils.EraStars.FindPreviousThreshold(ref eraStar);
+			Cyrotor.FixedPoint nextThreshold = Utils.GameUtils.EraStars.FindNextThreshold(ref eraStar);
 			Cyrotor.FixedPoint progress = Cyrotor.FixedPoint.One;
 			// Equal thresholds leave progress at one; otherwise progress is the share of the gap
 			// covered, e.g. score 85 between 70 and 90 gives 0.75.
 			if (previousThreshold < nextThreshold)
 			{
-				progress = Cyrotor.FixedPoint.Clamp((reference.Score - previousThreshold) / (nextThreshold - previousThreshold), Cyrotor.FixedPoint.Zero, Cyrotor.FixedPoint.One);
+				progress = Cyrotor.FixedPoint.Clamp((eraStar.Score - previousThreshold) / (nextThreshold - previousThreshold), Cyrotor.FixedPoint.Zero, Cyrotor.FixedPoint.One);
 			}
 			// Shown once progress reaches the minimum or the score is exactly one short of the
 			// next threshold, excluding zero scores and stars already past their last threshold.
-			if ((progress >= minimumCompletion || nextThreshold - reference.Score == Cyrotor.FixedPoint.One) && reference.Score != Cyrotor.FixedPoint.Zero && reference.Level < reference.Thresholds.Length)
+			if ((progress >= minimumCompletion || nextThreshold - eraStar.Score == Cyrotor.FixedPoint.One) && eraStar.Score != Cyrotor.FixedPoint.Zero && eraStar.Level < eraStar.Thresholds.Length)
 			{
-				EraStarCompletionBanner_Item eraStarCompletionBanner_Item = null;
+				EraStarCompletionBanner_Item starItem = null;
 				int insertIndex;
-				int itemIndex = ItemIndexOfOrBestSiblingIndex(reference.EraStarDefinitionName, reference.Level, progress, out insertIndex);
+				int itemIndex = ItemIndexOfOrBestSiblingIndex(eraStar.EraStarDefinitionName, eraStar.Level, progress, out insertIndex);
 				if (itemIndex >= 0)
 				{
-					eraStarCompletionBanner_Item = currentItems[itemIndex];
+					starItem = currentItems[itemIndex];
 				}
 				else
 				{
-					eraStarCompletionBanner_Item = itemsPool.GetOrCreateItem();
-					eraStarCompletionBanner_Item.Bind(ref reference);
-					eraStarCompletionBanner_Item.transform.SetSiblingIndex(insertIndex);
-					currentItems.Insert(insertIndex, eraStarCompletionBanner_Item);
-					eraStarCompletionBanner_Item.Show(instant: false);
+					starItem = itemsPool.GetOrCreateItem();
+					starItem.Bind(ref eraStar);
+					starItem.transform.SetSiblingIndex(insertIndex);
+					currentItems.Insert(insertIndex, starItem);
+					starItem.Show(instant: false);
 				}
-				eraStarCompletionBanner_Item.Refresh(ref reference, progress, eraStarInfo.Frame, instant: false);
+				starItem.Refresh(ref eraStar, progress, eraStarInfo.Frame, instant: false);
 			}
 			// Lower levels still shown for this star are driven to full, walking down until the
 			// first level that has no item.
-			for (int lowerLevel = reference.Level - 1; lowerLevel >= 0; lowerLevel--)
+			for (int lowerLevel = eraStar.Level - 1; lowerLevel >= 0; lowerLevel--)
 			{
 				EraStarCompletionBanner_Item lowerLevelItem = null;
-				int lowerItemIndex = ItemIndexOf(reference.EraStarDefinitionName, lowerLevel);
+				int lowerItemIndex = ItemIndexOf(eraStar.EraStarDefinitionName, lowerLevel);
 				if (lowerItemIndex >= 0)
 				{
 					lowerLevelItem = currentItems[lowerItemIndex];
-					lowerLevelItem.Refresh(ref reference, Cyrotor.FixedPoint.One, eraStarInfo.Frame);
+					lowerLevelItem.Refresh(ref eraStar, Cyrotor.FixedPoint.One, eraStarInfo.Frame);
 					continue;
 				}
 				break;
@@ -161,8 +161,8 @@ public class EraStarCompletionBanner : GameWindow
 		int i = 0;
 		for (int itemCount = currentItems?.Count ?? 0; i < itemCount; i++)
 		{
-			EraStarCompletionBanner_Item eraStarCompletionBanner_Item = currentItems[i];
-			if (eraStarCompletionBanner_Item.EraStarDefinitionName == eraStarDefinitonName && eraStarCompletionBanner_Item.EraStarLevel == level)
+			EraStarCompletionBanner_Item candidateItem = currentItems[i];
+			if (candidateItem.EraStarDefinitionName == eraStarDefinitonName && candidateItem.EraStarLevel == level)
 			{
 				return i;
 			}
@@ -180,12 +180,12 @@ public class EraStarCompletionBanner : GameWindow
 		int i = 0;
 		for (int itemCount = currentItems?.Count ?? 0; i < itemCount; i++)
 		{
-			EraStarCompletionBanner_Item eraStarCompletionBanner_Item = currentItems[i];
-			if (eraStarCompletionBanner_Item.EraStarDefinitionName == eraStarDefinitonName && eraStarCompletionBanner_Item.EraStarLevel == level)
+			EraStarCompletionBanner_Item candidateItem = currentItems[i];
+			if (candidateItem.EraStarDefinitionName == eraStarDefinitonName && candidateItem.EraStarLevel == level)
 			{
 				return i;
 			}
-			if (eraStarCompletionBanner_Item.ScorePercent >= scorePercent)
+			if (candidateItem.ScorePercent >= scorePercent)
 			{
 				bestSiblingIndex = i + 1;
 			}
@@ -205,8 +205,8 @@ public class EraStarCompletionBanner : GameWindow
 
 	private void Item_VisiblityChange(Cyrotor.UI.UIAbstractShowable source, Cyrotor.UI.UIAbstractShowable.VisibilityState oldState, Cyrotor.UI.UIAbstractShowable.VisibilityState newState)
 	{
-		EraStarCompletionBanner_Item eraStarCompletionBanner_Item = (EraStarCompletionBanner_Item)(object)source;
-		if (eraStarCompletionBanner_Item == null)
+		EraStarCompletionBanner_Item changedItem = (EraStarCompletionBanner_Item)(object)source;
+		if (changedItem == null)
 		{
 			return;
 		}
@@ -215,10 +215,10 @@ public class EraStarCompletionBanner : GameWindow
 		// Only a fully hidden item is removed and returned to the pool; moving it last keeps shown
 		// items in list order.
 		case Cyrotor.UI.UIAbstractShowable.VisibilityState.Hidden:
-			currentItems.Remove(eraStarCompletionBanner_Item);
-			eraStarCompletionBanner_Item.Unbind();
-			eraStarCompletionBanner_Item.transform.SetAsLastSibling();
-			itemsPool.ReleaseItem(eraStarCompletionBanner_Item);
+			currentItems.Remove(changedItem);
+			changedItem.Unbind();
+			changedItem.transform.SetAsLastSibling();
+			itemsPool.ReleaseItem(changedItem);
 			break;
 		case Cyrotor.UI.UIAbstractShowable.VisibilityState.Hiding:
 		case Cyrotor.UI.UIAbstractShowable.VisibilityState.Showing:
