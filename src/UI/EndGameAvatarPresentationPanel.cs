@@ -302,22 +302,22 @@ namespace Cyrotor.Mercury.UI
     private void Refresh(bool hasEmpireChanged)
     {
       Mercury.Interop.EndGameSnapshot.Data presentationData = Mercury.Interop.Snapshots.EndGameSnapshot.PresentationData;
-      ref Mercury.Interop.CivilizationInfo local = ref presentationData.CivilizationInfoPerEmpireIndex[this.currentEmpireIndex];
+      ref Mercury.Interop.CivilizationInfo civilizationInfo = ref presentationData.CivilizationInfoPerEmpireIndex[this.currentEmpireIndex];
       // Fame gained in an era is next era's starting fame minus this era's, or final fame minus it
       // for the last era; e.g. 120 then 200 gives 80.
-      FixedPoint fixedPoint1 = this.isFirstEraOfEmpire ? FixedPoint.Zero : local.EraSummariesByEraIndex[this.currentEraIndex].FameScoreAtBeginning;
-      FixedPoint fixedPoint2 = (this.isLastEraOfEmpire ? presentationData.FinalFamePerEmpireIndex[this.currentEmpireIndex] : local.EraSummariesByEraIndex[this.currentEraIndex + 1].FameScoreAtBeginning) - fixedPoint1;
-      this.avatarGroup.Bind(presentationData, ref local, this.currentEmpireIndex, this.currentEraIndex);
+      FixedPoint fameAtEraStart = this.isFirstEraOfEmpire ? FixedPoint.Zero : civilizationInfo.EraSummariesByEraIndex[this.currentEraIndex].FameScoreAtBeginning;
+      FixedPoint fameGainedInEra = (this.isLastEraOfEmpire ? presentationData.FinalFamePerEmpireIndex[this.currentEmpireIndex] : civilizationInfo.EraSummariesByEraIndex[this.currentEraIndex + 1].FameScoreAtBeginning) - fameAtEraStart;
+      this.avatarGroup.Bind(presentationData, ref civilizationInfo, this.currentEmpireIndex, this.currentEraIndex);
       // Resyncs the displayed fame when the animated total has drifted from the snapshot value.
-      if (this.avatarGroup.CurrentFame != fixedPoint1)
+      if (this.avatarGroup.CurrentFame != fameAtEraStart)
       {
-        Diagnostics.LogWarning(string.Format("[EndGame] Current displayed fame does not correspond to real fame. Displayed = {0} ; Current = {1}.", (object) this.avatarGroup.CurrentFame, (object) fixedPoint1));
-        this.avatarGroup.RefreshFame(fixedPoint1, true);
+        Diagnostics.LogWarning(string.Format("[EndGame] Current displayed fame does not correspond to real fame. Displayed = {0} ; Current = {1}.", (object) this.avatarGroup.CurrentFame, (object) fameAtEraStart));
+        this.avatarGroup.RefreshFame(fameAtEraStart, true);
       }
-      this.fameGroup.Bind(presentationData, ref local, this.currentEmpireIndex, this.currentEraIndex, fixedPoint2);
-      this.currentCultureGroup.Refresh(ref local, this.currentEraIndex);
+      this.fameGroup.Bind(presentationData, ref civilizationInfo, this.currentEmpireIndex, this.currentEraIndex, fameGainedInEra);
+      this.currentCultureGroup.Refresh(ref civilizationInfo, this.currentEraIndex);
       if (hasEmpireChanged)
-        this.timelineGroup.RefreshEmpire(ref local);
+        this.timelineGroup.RefreshEmpire(ref civilizationInfo);
       this.timelineGroup.RefreshEra(this.currentEraIndex);
       this.UpdateButtons();
     }
