@@ -71,13 +71,13 @@ namespace Cyrotor.Mercury.UI
 		/// </summary>
 		protected override void Load()
 		{
-			UIBehaviour uibehaviour = this.debugMoralButton;
-			if (uibehaviour != null)
+			UIBehaviour debugButtonBehaviour = this.debugMoralButton;
+			if (debugButtonBehaviour != null)
 			{
-				uibehaviour.LoadIfNecessary();
+				debugButtonBehaviour.LoadIfNecessary();
 			}
-			UIBehaviour uibehaviour2 = this.tooltip;
-			uibehaviour2.LoadIfNecessary();
+			UIBehaviour tooltipBehaviour = this.tooltip;
+			tooltipBehaviour.LoadIfNecessary();
 			base.Load();
 			this.debugMoralButton.LeftClick += this.DebugEmpireMoralButton_LeftClick;
 			this.tooltip.Bind(this.tooltipTarget, this);
