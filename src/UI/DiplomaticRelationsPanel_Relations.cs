@@ -186,8 +186,8 @@ namespace Cyrotor.Mercury.UI
         private bool SharesStateType(DiplomaticPortrait current, DiplomaticPortrait previous)
         {
             DiplomaticStateType stateType = current.StateType;
-            DiplomaticStateType stateType2 = previous.StateType;
-            if (stateType == stateType2)
+            DiplomaticStateType previousStateType = previous.StateType;
+            if (stateType == previousStateType)
             {
                 if (stateType == DiplomaticStateType.VassalOf && current.LiegeIndex != previous.LiegeIndex)
                 {
@@ -201,17 +201,17 @@ namespace Cyrotor.Mercury.UI
         private string LocalizeStateType(DiplomaticPortrait current)
         {
             DiplomaticStateType stateType = current.StateType;
-            DiplomaticStateTypeUIMapper enumUIMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper<DiplomaticStateTypeUIMapper>(stateType);
-            if ((UnityEngine.Object)enumUIMapper == (UnityEngine.Object)null)
+            DiplomaticStateTypeUIMapper stateTypeUiMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper<DiplomaticStateTypeUIMapper>(stateType);
+            if ((UnityEngine.Object)stateTypeUiMapper == (UnityEngine.Object)null)
             {
                 return Utils.TextUtils.ErrorText(stateType.ToString());
             }
             // VassalOf with no liege of its own uses the alternate title text.
             if (stateType == DiplomaticStateType.VassalOf && current.LiegeIndex < 0)
             {
-                return enumUIMapper.TitleAlt;
+                return stateTypeUiMapper.TitleAlt;
             }
-            return enumUIMapper.Title;
+            return stateTypeUiMapper.Title;
         }
 
         private void RefreshSorting()
