@@ -82,9 +82,9 @@ namespace Cyrotor.Mercury.UI
 			UIMapper atmospherePollutionLevelUiMapper = Utils.GameUtils.Pollution.GetAtmospherePollutionLevelUiMapper(presentationData.PollutionDefinitionName, atmospherePollutionLevel);
 			if (atmospherePollutionLevelUiMapper != null)
 			{
-				string formatAmount = Utils.FormatUtils.FormatAmount(presentationData.AtmospherePollutionStock);
-				string formatAmount2 = Utils.FormatUtils.FormatAmount(presentationData.AtmospherePollutionNet);
-				pollutionStockLabel.Text = Utils.TextUtils.StartLocalize("%GlobalPollutionLabel").AddParam(atmospherePollutionLevelUiMapper.Symbol).AddParam(formatAmount).AddParam(formatAmount2)
+				string stockText = Utils.FormatUtils.FormatAmount(presentationData.AtmospherePollutionStock);
+				string netText = Utils.FormatUtils.FormatAmount(presentationData.AtmospherePollutionNet);
+				pollutionStockLabel.Text = Utils.TextUtils.StartLocalize("%GlobalPollutionLabel").AddParam(atmospherePollutionLevelUiMapper.Symbol).AddParam(stockText).AddParam(netText)
 					.Translate();
 			}
 			else
