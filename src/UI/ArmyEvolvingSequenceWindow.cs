@@ -84,9 +84,9 @@ namespace Cyrotor.Mercury.UI
 		{
 			// Assumes eraIndex is a valid index; with the minus one above, a current era of 0
 			// would give -1.
-			ref EraSummaryInfo reference = ref Snapshots.CivilizationSnapshot.PresentationData.CivilizationInfo.EraSummariesByEraIndex[eraIndex];
+			ref EraSummaryInfo eraSummary = ref Snapshots.CivilizationSnapshot.PresentationData.CivilizationInfo.EraSummariesByEraIndex[eraIndex];
 			StaticString dataElementName = Utils.GameUtils.Eras.GetEraDefinition(eraIndex).Name;
-			StaticString factionDefinitionName = reference.FactionDefinitionName;
+			StaticString factionDefinitionName = eraSummary.FactionDefinitionName;
 			SetEraTitle(Utils.DataUtils.GetLocalizedTitle(dataElementName));
 			// Uses the raw index, so with eraIndex 0 ToRoman receives 0, and eraIndex 2 gives the
 			// numeral for 2.
