@@ -57,22 +57,22 @@ namespace Cyrotor.Mercury.UI
 		public void Bind(AllMilitaryForcesWindow.Sort sort)
 		{
 			this.sort = sort;
-			UIMapper uIMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(sort);
+			UIMapper sortUiMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(sort);
 			// A missing mapper leaves no picto and a white tint, and shows error text instead of
 			// throwing.
-			picto.Texture = uIMapper?.GetImage(DataUtils.ImageSize.Picto) ?? UITexture.None;
-			picto.Color = uIMapper?.Color ?? Color.white;
-			tooltip.Message = uIMapper?.Description ?? Utils.TextUtils.ErrorText($"Missing UIMapper 'AllMilitaryForcesSort{sort}'");
+			picto.Texture = sortUiMapper?.GetImage(DataUtils.ImageSize.Picto) ?? UITexture.None;
+			picto.Color = sortUiMapper?.Color ?? Color.white;
+			tooltip.Message = sortUiMapper?.Description ?? Utils.TextUtils.ErrorText($"Missing UIMapper 'AllMilitaryForcesSort{sort}'");
 			UITooltip uITooltip = tooltip;
 			TitleAndDescription tooltipTarget = this.tooltipTarget;
-			string title = uIMapper?.Title;
+			string title = sortUiMapper?.Title;
 			if (title == null)
 			{
 				title = Utils.TextUtils.ErrorText("Missing UIMapper");
 			}
 			tooltipTarget.Title = title;
 			TitleAndDescription tooltipTarget2 = this.tooltipTarget;
-			string description = uIMapper?.Description;
+			string description = sortUiMapper?.Description;
 			if (description == null)
 			{
 				description = Utils.TextUtils.ErrorText($"Missing UIMapper 'AllMilitaryForcesSort{sort}'");
