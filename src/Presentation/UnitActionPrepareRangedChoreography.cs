@@ -74,11 +74,11 @@ namespace Cyrotor.Mercury.Presentation
 			{
 				float speedMultiplier = ((this.attackerFormationMoveBehaviour == FormationMoveBehaviour.MoveToDummyFormation) ? PresentationChoreographyController.ReformationSpeedMultiplier : 1f);
 				UnitActionFaceEnemy unitActionFaceEnemyAttacker = PresentationChoreographyController.CreateAction<UnitActionFaceEnemy>(ref fightSequence, ActionScope.Attacker, false);
-				UnitActionFaceEnemyParameters unitActionFaceEnemyParameters = new UnitActionFaceEnemyParameters(this.attackerFormationMoveBehaviour, flags, speedMultiplier, 30f)
+				UnitActionFaceEnemyParameters attackerFaceEnemyParameters = new UnitActionFaceEnemyParameters(this.attackerFormationMoveBehaviour, flags, speedMultiplier, 30f)
 				{
 					EnemyPosition = enemyPosition
 				};
-				unitActionFaceEnemyAttacker.SetUnitActionParameters(unitActionFaceEnemyParameters);
+				unitActionFaceEnemyAttacker.SetUnitActionParameters(attackerFaceEnemyParameters);
 				unitActionFaceEnemyAttacker.UponCompletion = new Action(OnAttackerFaceEnemyCompleted);
 			}
 			else
@@ -104,8 +104,8 @@ namespace Cyrotor.Mercury.Presentation
 					{
 						float speedMultiplier = ((this.defenderFormationMoveBehaviour == FormationMoveBehaviour.MoveToDummyFormation) ? PresentationChoreographyController.ReformationSpeedMultiplier : 1f);
 						UnitActionFaceEnemy unitActionFaceEnemyDefender = PresentationChoreographyController.CreateAction<UnitActionFaceEnemy>(ref fightSequence, ActionScope.Defender, false);
-						UnitActionFaceEnemyParameters unitActionFaceEnemyParameters2 = new UnitActionFaceEnemyParameters(this.defenderFormationMoveBehaviour, flags, speedMultiplier, 5f);
-						unitActionFaceEnemyDefender.SetUnitActionParameters(unitActionFaceEnemyParameters2);
+						UnitActionFaceEnemyParameters defenderFaceEnemyParameters = new UnitActionFaceEnemyParameters(this.defenderFormationMoveBehaviour, flags, speedMultiplier, 5f);
+						unitActionFaceEnemyDefender.SetUnitActionParameters(defenderFaceEnemyParameters);
                         unitActionFaceEnemyDefender.UponCompletion = new Action(this.OnDefenderFaceEnemyCompleted);
 					}
 				}
