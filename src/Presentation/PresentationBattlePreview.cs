@@ -116,7 +116,7 @@ namespace Cyrotor.Mercury.Presentation
                     // If no entry matches the unit's visual affinity, the first entry's pawns are
                     // used.
                     int pawnDefinitionsIndex = 0;
-                    for (int k = 0, count2 = presentationUnitDefinition.PawnDefinitionsPerVisualAffinities.Length; k < count2; k++)
+                    for (int k = 0, visualAffinityCount = presentationUnitDefinition.PawnDefinitionsPerVisualAffinities.Length; k < visualAffinityCount; k++)
                     {
                         if (presentationUnitDefinition.PawnDefinitionsPerVisualAffinities[k].VisualAffinityName == battlePreviewUnitInfo.VisualAffinityName)
                         {
