@@ -189,10 +189,9 @@ namespace Cyrotor.Mercury.Presentation
       for (int subPawnsCount = fsm.subPawnsCount;
         --subPawnsCount >= 0;)
       {
-        PresentationSubPawn subPawn1 = fsm.subPawns[subPawnsCount];
-        PresentationSubPawn subPawn2 = subPawn1;
-        int currentState = (subPawn2.AnimationCapabilities & PawnAnimationCapability.Idle) != (PawnAnimationCapability) 0 ? fsm.ownerPawn.IdleTag : AnimationVariableNames.TagSafe;
-        if (!PresentationPawn.DoesAnimatorHaveStateID(subPawn1.PawnAnimator, currentState, TagMatchType.CurrentStateNoBlend))
+        PresentationSubPawn subPawn = fsm.subPawns[subPawnsCount];
+        int currentState = (subPawn.AnimationCapabilities & PawnAnimationCapability.Idle) != (PawnAnimationCapability) 0 ? fsm.ownerPawn.IdleTag : AnimationVariableNames.TagSafe;
+        if (!PresentationPawn.DoesAnimatorHaveStateID(subPawn.PawnAnimator, currentState, TagMatchType.CurrentStateNoBlend))
           return false;
       }
       return true;
