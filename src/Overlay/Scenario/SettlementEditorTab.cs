@@ -482,11 +482,11 @@ namespace Cyrotor.Mercury.Overlay.Scenario
 				editorDistrictPlacementCursor.Back();
 				return;
 			}
-			StaticString staticString = new StaticString(selectedName);
+			StaticString constructibleName = new StaticString(selectedName);
 			IDatabase<ConstructibleDefinition> database = Databases.GetDatabase<ConstructibleDefinition>();
 			// Positionable constructibles need a tile chosen on the map, so they go through a
 			// placement cursor; others are enqueued directly.
-			if (database.GetValue(staticString).IsPositionable)
+			if (database.GetValue(constructibleName).IsPositionable)
 			{
 				SimulationEntityGUID settlementGUID = Snapshots.SettlementCursorSnapshot.PresentationData.SettlementGUID;
 				Presentation.Presentation.PresentationCursorController.ChangeToEditorDistrictPlacementCursor(settlementGUID, new StaticString(selectedName), EditorDistrictPlacementCursor.Actions.EnqueueConstructible);
@@ -496,7 +496,7 @@ namespace Cyrotor.Mercury.Overlay.Scenario
 				SandboxManager.PostOrder(new EditorOrderEnqueueConstructible
 				{
 					SettlementTileIndex = presentationData.WorldPosition.ToTileIndex(),
-					ConstructibleName = staticString
+					ConstructibleName = constructibleName
 				});
 			}
 		}
