@@ -326,10 +326,10 @@ namespace Cyrotor.Mercury
                     case 33:
                         if (message.Parameter.UInt16_3 >= 3)
                         {
-                            Button[] componentsInChildren = errorWindowCanvas.GetComponentsInChildren<Button>();
-                            for (int i = 0; i < componentsInChildren.Length; i++)
+                            Button[] canvasButtons = errorWindowCanvas.GetComponentsInChildren<Button>();
+                            for (int i = 0; i < canvasButtons.Length; i++)
                             {
-                                Button button = componentsInChildren[i];
+                                Button button = canvasButtons[i];
                                 RectTransform component = button.GetComponent<RectTransform>();
                                 if (RectTransformUtility.RectangleContainsScreenPoint(component, service.MousePosition))
                                 {
