@@ -38,8 +38,8 @@ namespace Cyrotor.Mercury.Automation
 					UnitDefinition unitDefinition = constructibleDefinitions[index] as UnitDefinition;
 					if (unitDefinition != null)
 					{
-						StaticString staticString = unitDefinition.Name;
-						string text = staticString.ToString();
+						StaticString unitName = unitDefinition.Name;
+						string text = unitName.ToString();
 						if (this.IsNameValid(text))
 						{
 							if (IsCavalryUnit(unitDefinition))
