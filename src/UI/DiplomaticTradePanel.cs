@@ -88,18 +88,18 @@ namespace Cyrotor.Mercury.UI
 			bool hasRelation = relationSummary.CurrentState != DiplomaticStateType.None && relationSummary.CurrentState != DiplomaticStateType.Pending;
 			bool isAtWar = relationSummary.CurrentState == DiplomaticStateType.WarFight;
 			bool warIsPeace = (exoticDiplomaticAbilityFlags & ExoticDiplomaticAbility.WarIsPeace) != 0;
-			UIFailureFlags uIFailureFlags = 0;
+			UIFailureFlags failureFlags = 0;
 			// The checks run in sequence: with no established relation at all, the war flag is not
 			// checked. The WarIsPeace ability lifts only the war restriction.
 			if (!hasRelation)
 			{
-				uIFailureFlags |= UIFailureFlags.TradeFailure_NotPossible;
+				failureFlags |= UIFailureFlags.TradeFailure_NotPossible;
 			}
 			else if (isAtWar && !warIsPeace)
 			{
-				uIFailureFlags |= UIFailureFlags.TradeFailure_War;
+				failureFlags |= UIFailureFlags.TradeFailure_War;
 			}
-			return uIFailureFlags;
+			return failureFlags;
 		}
 
 		public bool TryCatchExitInput()
@@ -231,9 +231,9 @@ namespace Cyrotor.Mercury.UI
 			Presentation.PresentationTradeRoadController.ChangeTradeRoadVisibility(tradeRoadDisplayType, Snapshots.DiplomaticCursorSnapshot.PresentationData.OtherEmpireIndex);
 			// Paired with StopComputeOption in OnBeginHide. The two calls must stay balanced.
 			Snapshots.TradeAvailableSnapshot.StartComputeOption(TradeRoadPathComputeOptions.ExcludeBlockade);
-			if (Presentation.PresentationCursorController.CurrentCursor is DiplomaticCursor_Trade diplomaticCursor_Trade)
+			if (Presentation.PresentationCursorController.CurrentCursor is DiplomaticCursor_Trade tradeCursor)
 			{
-				diplomaticCursor_Trade.UpdateLocalEmpireImportationState(tradeRoadDisplayType);
+				tradeCursor.UpdateLocalEmpireImportationState(tradeRoadDisplayType);
 			}
 		}
 
@@ -351,15 +351,15 @@ namespace Cyrotor.Mercury.UI
 				if (tradeRoad.PoolAllocationIndex >= 0 && tradeRoad.OriginEmpireIndex == otherEmpireIndex && tradeRoad.DestinationEmpireIndex == empireIndex && tradeRoad.ResourceExtractor.IsValid)
 				{
 					ResourceType tradedResource = tradeRoad.TradedResource;
-					TradePanel_ResourceItem tradePanel_ResourceItem = this.allResourceItemsPerType[(int)tradedResource];
+					TradePanel_ResourceItem resourceItem = this.allResourceItemsPerType[(int)tradedResource];
 					// A road for a resource no longer offered has no item this pass and is
 					// ignored.
-					if (!(tradePanel_ResourceItem == null))
+					if (!(resourceItem == null))
 					{
-						tradePanel_ResourceItem.IncrementNumberOfTradeRoads();
-						if (allExpandedResources.Contains(tradedResource) || tradePanel_ResourceItem.CurrentExpandState != UIExpandState.Collapsed)
+						resourceItem.IncrementNumberOfTradeRoads();
+						if (allExpandedResources.Contains(tradedResource) || resourceItem.CurrentExpandState != UIExpandState.Collapsed)
 						{
-							tradePanel_ResourceItem.RefreshTradeRoad(ref tradeRoad);
+							resourceItem.RefreshTradeRoad(ref tradeRoad);
 						}
 					}
 				}
@@ -368,11 +368,11 @@ namespace Cyrotor.Mercury.UI
 
 		private void RefreshResourceItem(ref AvailableTradeRoadInfo current, int index, ResourceDefinition resourceDefinition, ref int numberOfResourceItems)
 		{
-			UITransform uITransform = ((resourceDefinition is StrategicResourceDefinition) ? this.theirStrategicTable.UITransform : this.theirLuxuryTable.UITransform);
-			TradePanel_ResourceItem tradePanel_ResourceItem = null;
+			UITransform parentTable = ((resourceDefinition is StrategicResourceDefinition) ? this.theirStrategicTable.UITransform : this.theirLuxuryTable.UITransform);
+			TradePanel_ResourceItem resourceItem = null;
 			if (allResourceItemsPerType[(int)current.Resource] != null)
 			{
-				tradePanel_ResourceItem = allResourceItemsPerType[(int)current.Resource];
+				resourceItem = allResourceItemsPerType[(int)current.Resource];
 			}
 			else
 			{
@@ -382,32 +382,32 @@ namespace Cyrotor.Mercury.UI
 				int existingIndex = IndexOfResourceItem(resourceDefinition.ResourceType, numberOfResourceItems);
 				if (existingIndex >= 0)
 				{
-					tradePanel_ResourceItem = this.currentResourceItems[existingIndex];
-					tradePanel_ResourceItem.OnRefreshBegin();
+					resourceItem = this.currentResourceItems[existingIndex];
+					resourceItem.OnRefreshBegin();
 					this.currentResourceItems[existingIndex] = null;
 				}
 				else
 				{
-					tradePanel_ResourceItem = this.resourceItemsPool.GetOrCreateItem();
-					tradePanel_ResourceItem.Bind(resourceDefinition);
-					tradePanel_ResourceItem.OnRefreshBegin();
-					if (tradePanel_ResourceItem.UITransform.Parent != uITransform)
+					resourceItem = this.resourceItemsPool.GetOrCreateItem();
+					resourceItem.Bind(resourceDefinition);
+					resourceItem.OnRefreshBegin();
+					if (resourceItem.UITransform.Parent != parentTable)
 					{
-						tradePanel_ResourceItem.transform.SetParent(uITransform.transform);
+						resourceItem.transform.SetParent(parentTable.transform);
 					}
 				}
-				allResourceItemsPerType[(int)current.Resource] = tradePanel_ResourceItem;
+				allResourceItemsPerType[(int)current.Resource] = resourceItem;
 				// Inserting at numberOfResourceItems keeps this refresh's items packed at the
 				// front of the list, in first-seen order; every leftover from the last refresh is
 				// pushed past that index. Example: with 2 items placed and 3 old ones, the new
 				// item goes to index 2 and the old ones move to 3..5.
-				this.currentResourceItems.Insert(numberOfResourceItems, tradePanel_ResourceItem);
+				this.currentResourceItems.Insert(numberOfResourceItems, resourceItem);
 				numberOfResourceItems++;
 			}
-			tradePanel_ResourceItem.IncrementNumberOfExtractors();
-			if (allExpandedResources.Contains(resourceDefinition.ResourceType) || tradePanel_ResourceItem.CurrentExpandState != UIExpandState.Collapsed)
+			resourceItem.IncrementNumberOfExtractors();
+			if (allExpandedResources.Contains(resourceDefinition.ResourceType) || resourceItem.CurrentExpandState != UIExpandState.Collapsed)
 			{
-				tradePanel_ResourceItem.RefreshExtractor(ref current, index, ref this.extractorItemsPool);
+				resourceItem.RefreshExtractor(ref current, index, ref this.extractorItemsPool);
 			}
 		}
 
@@ -429,15 +429,15 @@ namespace Cyrotor.Mercury.UI
 			int count = this.currentResourceItems.Count;
 			for (int i = startingIndex; i < count; i++)
 			{
-				TradePanel_ResourceItem tradePanel_ResourceItem = this.currentResourceItems[i];
+				TradePanel_ResourceItem resourceItem = this.currentResourceItems[i];
 
-				if (tradePanel_ResourceItem != null)
+				if (resourceItem != null)
 				{
 					// Extractor items go back to their own pool before the resource item is
 					// unbound and pooled.
-					tradePanel_ResourceItem.ReleaseAllExtractorItems(ref this.extractorItemsPool);
-					tradePanel_ResourceItem.Unbind();
-					this.resourceItemsPool.ReleaseItem(tradePanel_ResourceItem);
+					resourceItem.ReleaseAllExtractorItems(ref this.extractorItemsPool);
+					resourceItem.Unbind();
+					this.resourceItemsPool.ReleaseItem(resourceItem);
 				}
 			}
 			// Everything from startingIndex on is dropped. With 0 the list is emptied, which Clear
@@ -450,18 +450,18 @@ namespace Cyrotor.Mercury.UI
 			int count = this.currentResourceItems.Count;
 			for (int i = 0; i < count; i++)
 			{
-				TradePanel_ResourceItem tradePanel_ResourceItem = this.currentResourceItems[i];
-				if (tradePanel_ResourceItem != null)
+				TradePanel_ResourceItem resourceItem = this.currentResourceItems[i];
+				if (resourceItem != null)
 				{
-					tradePanel_ResourceItem.OnRefreshEnd(ref this.extractorItemsPool);
-					tradePanel_ResourceItem.transform.SetSiblingIndex(i);
-					if (allExpandedResources.Contains(tradePanel_ResourceItem.ResourceType))
+					resourceItem.OnRefreshEnd(ref this.extractorItemsPool);
+					resourceItem.transform.SetSiblingIndex(i);
+					if (allExpandedResources.Contains(resourceItem.ResourceType))
 					{
-						tradePanel_ResourceItem.Expand(instant: false);
+						resourceItem.Expand(instant: false);
 					}
 					else
 					{
-						tradePanel_ResourceItem.Collapse(instant: false);
+						resourceItem.Collapse(instant: false);
 					}
 				}
 			}
@@ -578,9 +578,9 @@ namespace Cyrotor.Mercury.UI
 			{
 				var tradeRoadDisplayType = this.DefaultTradeRoadDisplayType;
 				Presentation.PresentationTradeRoadController.ChangeTradeRoadVisibility(tradeRoadDisplayType, Snapshots.DiplomaticCursorSnapshot.PresentationData.OtherEmpireIndex);
-				if (Presentation.PresentationCursorController.CurrentCursor is DiplomaticCursor_Trade diplomaticCursor_Trade)
+				if (Presentation.PresentationCursorController.CurrentCursor is DiplomaticCursor_Trade tradeCursor)
 				{
-					diplomaticCursor_Trade.UpdateLocalEmpireImportationState(tradeRoadDisplayType);
+					tradeCursor.UpdateLocalEmpireImportationState(tradeRoadDisplayType);
 				}
 			}
 		}
