@@ -253,15 +253,15 @@ namespace Cyrotor.Mercury.UI
 			{
 				return null;
 			}
-			BattleArmyScreen_BattleExternalSupportItem battleArmyScreen_BattleExternalSupportItem;
+			BattleArmyScreen_BattleExternalSupportItem selectedSupportItem;
 			// Armies are searched before squadrons; the first group that holds the support wins.
-			if (armiesItemsGroup.TryGetSelectedExternalSupport(ref selectedBattleExternalSupport, out battleArmyScreen_BattleExternalSupportItem))
+			if (armiesItemsGroup.TryGetSelectedExternalSupport(ref selectedBattleExternalSupport, out selectedSupportItem))
 			{
-				return battleArmyScreen_BattleExternalSupportItem;
+				return selectedSupportItem;
 			}
-			if (squadronsItemsGroup.TryGetSelectedExternalSupport(ref selectedBattleExternalSupport, out battleArmyScreen_BattleExternalSupportItem))
+			if (squadronsItemsGroup.TryGetSelectedExternalSupport(ref selectedBattleExternalSupport, out selectedSupportItem))
 			{
-				return battleArmyScreen_BattleExternalSupportItem;
+				return selectedSupportItem;
 			}
 			Diagnostics.LogError("Couldn't find any " + typeof(BattleArmyScreen_BattleExternalSupportItem).Name + " related to UnitCollectionGUID: '" + selectedBattleExternalSupport.EntityGuid.ToString() + "'.");
 			return null;
