@@ -68,56 +68,56 @@ namespace Cyrotor.Mercury.UI.Windows
 			// window of a type not listed here keeps its current visibility.
 			for (int i = 0; i < windows.Length; i++)
 			{
-				UIWindow uIWindow = windows[i];
-				if (uIWindow is SettlementScreen)
+				UIWindow window = windows[i];
+				if (window is SettlementScreen)
 				{
 					// The settlement screen only covers major empires. Minor faction settlements
 					// go to the minor faction screen instead.
-					WindowsUtils.UpdateWindowVisibility(uIWindow, ShouldShowSettlementScreen(data));
+					WindowsUtils.UpdateWindowVisibility(window, ShouldShowSettlementScreen(data));
 				}
-				else if (uIWindow is MinorFactionScreen)
+				else if (window is MinorFactionScreen)
 				{
-					WindowsUtils.UpdateWindowVisibility(uIWindow, ShouldShowMinorFactionScreen(data));
+					WindowsUtils.UpdateWindowVisibility(window, ShouldShowMinorFactionScreen(data));
 				}
-				else if (uIWindow is ArmyScreen)
+				else if (window is ArmyScreen)
 				{
-					WindowsUtils.UpdateWindowVisibility(uIWindow, ShouldShowArmyScreen(data));
+					WindowsUtils.UpdateWindowVisibility(window, ShouldShowArmyScreen(data));
 				}
-				else if (uIWindow is SquadronScreen)
+				else if (window is SquadronScreen)
 				{
-					WindowsUtils.UpdateWindowVisibility(uIWindow, ShouldShowSquadronScreen(data));
+					WindowsUtils.UpdateWindowVisibility(window, ShouldShowSquadronScreen(data));
 				}
-				else if (uIWindow is BattleScreen)
+				else if (window is BattleScreen)
 				{
-					WindowsUtils.UpdateWindowVisibility(uIWindow, ShouldShowBattleScreen(data));
+					WindowsUtils.UpdateWindowVisibility(window, ShouldShowBattleScreen(data));
 				}
-				else if (uIWindow is BattleArmyScreen)
+				else if (window is BattleArmyScreen)
 				{
-					WindowsUtils.UpdateWindowVisibility(uIWindow, ShouldShowBattleArmyScreen(data));
+					WindowsUtils.UpdateWindowVisibility(window, ShouldShowBattleArmyScreen(data));
 				}
-				else if (uIWindow is BattleAftermathScreen)
+				else if (window is BattleAftermathScreen)
 				{
-					WindowsUtils.UpdateWindowVisibility(uIWindow, ShouldShowBattleAftermathScreen(data));
+					WindowsUtils.UpdateWindowVisibility(window, ShouldShowBattleAftermathScreen(data));
 				}
-				else if (uIWindow is BombardPreviewScreen)
+				else if (window is BombardPreviewScreen)
 				{
-					WindowsUtils.UpdateWindowVisibility(uIWindow, ShouldShowBombardPreviewScreen(data));
+					WindowsUtils.UpdateWindowVisibility(window, ShouldShowBombardPreviewScreen(data));
 				}
-				else if (uIWindow is BombardmentAftermathScreen)
+				else if (window is BombardmentAftermathScreen)
 				{
-					WindowsUtils.UpdateWindowVisibility(uIWindow, ShouldShowBombardmentAftermathScreen(data));
+					WindowsUtils.UpdateWindowVisibility(window, ShouldShowBombardmentAftermathScreen(data));
 				}
-				else if (uIWindow is DiplomaticBanner)
+				else if (window is DiplomaticBanner)
 				{
-					WindowsUtils.UpdateWindowVisibility(uIWindow, ShouldShowDiplomaticBanner(data));
+					WindowsUtils.UpdateWindowVisibility(window, ShouldShowDiplomaticBanner(data));
 				}
-				else if (uIWindow is DiplomaticScreen)
+				else if (window is DiplomaticScreen)
 				{
-					WindowsUtils.UpdateWindowVisibility(uIWindow, ShouldShowDiplomaticScreen(data));
+					WindowsUtils.UpdateWindowVisibility(window, ShouldShowDiplomaticScreen(data));
 				}
-				else if (uIWindow is CultureInfluenceBombWindow)
+				else if (window is CultureInfluenceBombWindow)
 				{
-					WindowsUtils.UpdateWindowVisibility(uIWindow, data.CurrentCursor is CulturalAffinityAbilitySocietyCursor);
+					WindowsUtils.UpdateWindowVisibility(window, data.CurrentCursor is CulturalAffinityAbilitySocietyCursor);
 				}
 			}
 		}
