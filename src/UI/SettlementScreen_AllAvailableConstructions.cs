@@ -178,11 +178,11 @@ namespace Cyrotor.Mercury.UI
 			int sectionItemCount = constructibleSectionItems.Length;
 			for (int i = 0; i < sectionItemCount; i++)
 			{
-				SettlementScreen_ConstructibleSectionItem settlementScreen_ConstructibleSectionItem = constructibleSectionItems[i];
-				if (settlementScreen_ConstructibleSectionItem != null)
+				SettlementScreen_ConstructibleSectionItem sectionItem = constructibleSectionItems[i];
+				if (sectionItem != null)
 				{
-					settlementScreen_ConstructibleSectionItem.Unbind();
-					settlementScreen_ConstructibleSectionItem.PreUnload();
+					sectionItem.Unbind();
+					sectionItem.PreUnload();
 				}
 			}
 			constructibleSectionItems = null;
@@ -205,13 +205,13 @@ namespace Cyrotor.Mercury.UI
 				int sectionItemIndex = IndexOfItem(constructibleSection);
 				if (sectionItemIndex >= 0)
 				{
-					SettlementScreen_ConstructibleSectionItem settlementScreen_ConstructibleSectionItem = constructibleSectionItems[sectionItemIndex];
+					SettlementScreen_ConstructibleSectionItem sectionItem = constructibleSectionItems[sectionItemIndex];
 					int length = filteredAvailableConstructionInfos[i].Length;
 					// Sections with no constructions are hidden and are not refreshed.
-					settlementScreen_ConstructibleSectionItem.UITransform.VisibleSelf = length > 0;
-					if (settlementScreen_ConstructibleSectionItem.UITransform.VisibleSelf)
+					sectionItem.UITransform.VisibleSelf = length > 0;
+					if (sectionItem.UITransform.VisibleSelf)
 					{
-						settlementScreen_ConstructibleSectionItem.Refresh(filteredAvailableConstructionInfos[i]);
+						sectionItem.Refresh(filteredAvailableConstructionInfos[i]);
 					}
 				}
 			}
@@ -244,8 +244,8 @@ namespace Cyrotor.Mercury.UI
 			int sectionItemCount = constructibleSectionItems.Length;
 			for (int i = startingIndex; i < sectionItemCount; i++)
 			{
-				SettlementScreen_ConstructibleSectionItem settlementScreen_ConstructibleSectionItem = constructibleSectionItems[i];
-				if (!(settlementScreen_ConstructibleSectionItem == null) && settlementScreen_ConstructibleSectionItem.ConstructibleSection == constructibleSection)
+				SettlementScreen_ConstructibleSectionItem sectionItem = constructibleSectionItems[i];
+				if (!(sectionItem == null) && sectionItem.ConstructibleSection == constructibleSection)
 				{
 					return i;
 				}
