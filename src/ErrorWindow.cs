@@ -330,8 +330,8 @@ namespace Cyrotor.Mercury
                             for (int i = 0; i < canvasButtons.Length; i++)
                             {
                                 Button button = canvasButtons[i];
-                                RectTransform component = button.GetComponent<RectTransform>();
-                                if (RectTransformUtility.RectangleContainsScreenPoint(component, service.MousePosition))
+                                RectTransform buttonRect = button.GetComponent<RectTransform>();
+                                if (RectTransformUtility.RectangleContainsScreenPoint(buttonRect, service.MousePosition))
                                 {
                                     button.onClick?.Invoke();
                                     break;
