@@ -59,8 +59,8 @@ namespace Cyrotor.Mercury.UI
         /// </summary>
         public void Scroll(float scrollAmount)
         {
-            UIComponent component = descriptionScrollview.Content;
-            component.UITransform.Position2D += Vector2.up * scrollAmount * scrollingSpeed;
+            UIComponent scrollContent = descriptionScrollview.Content;
+            scrollContent.UITransform.Position2D += Vector2.up * scrollAmount * scrollingSpeed;
         }
 
         /// <summary>
