@@ -108,8 +108,8 @@ namespace Cyrotor.Mercury.Presentation
 			this.unitToFace = this.parametersReturnPostFight.UnitToFace;
 			// The pawn leaves its side's available list before the sweep below, so the sweep never
 			// queues the current pawn again.
-			List<PresentationPawn> list = (this.ActionScope != ActionScope.Attacker) ? this.fightData.DefenderAvailablePawns : this.fightData.AttackerAvailablePawns;
-			list.Remove(this.pawn);
+			List<PresentationPawn> availablePawns = (this.ActionScope != ActionScope.Attacker) ? this.fightData.DefenderAvailablePawns : this.fightData.AttackerAvailablePawns;
+			availablePawns.Remove(this.pawn);
 			this.pawn.StopRotation(PawnRotationType.None);
 			this.pawn.AttackFSM.Stop();
 			if (this.ActionScope == ActionScope.Attacker)
@@ -183,9 +183,9 @@ namespace Cyrotor.Mercury.Presentation
 
 		private void StartReturnAttackerPostFight()
 		{
-			Transform transform = this.pawn.Dummy.Transform;
+			Transform dummyTransform = this.pawn.Dummy.Transform;
 			Vector3 startPosition = this.pawn.Transform.position;
-			Vector3 dummyPosition = transform.position;
+			Vector3 dummyPosition = dummyTransform.position;
 			// A pawn already within the minimum movement distance of its dummy completes without
 			// moving.
 			if (Vector3.Distance(startPosition, dummyPosition) <= this.pawn.GetMinimumDistanceForMovement(false))
@@ -234,8 +234,8 @@ namespace Cyrotor.Mercury.Presentation
 				}
 				Vector3 strafePoint = Vector3.zero;
 				Vector3 strafeEndPoint = Vector3.zero;
-				Vector3 localStart = transform.InverseTransformPoint(startPosition);
-				Vector3 sideOffset = transform.right * PresentationChoreographyController.ReturnTrajectorySideDistance * Mathf.Sign(localStart.x);
+				Vector3 localStart = dummyTransform.InverseTransformPoint(startPosition);
+				Vector3 sideOffset = dummyTransform.right * PresentationChoreographyController.ReturnTrajectorySideDistance * Mathf.Sign(localStart.x);
 				if (!withinStrafeDistance && facesDefender && localStart.z > 0f && Mathf.Abs(localStart.x) < PresentationChoreographyController.ReturnTrajectoryMinimumX)
 				{
 					strafePoint = (dummyPosition + startPosition) / 2f + sideOffset;
