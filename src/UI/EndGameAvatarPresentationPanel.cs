@@ -415,9 +415,9 @@ namespace Cyrotor.Mercury.UI
       if (this.isHiding)
       {
         this.UITransform.VisibleSelf = false;
-        Action action = this.hideEnded;
-        if (action != null)
-          action();
+        Action hideEndedCallback = this.hideEnded;
+        if (hideEndedCallback != null)
+          hideEndedCallback();
         this.hideEnded = (Action) null;
       }
       else
