@@ -792,12 +792,12 @@ namespace Cyrotor.Mercury.UI {
                 if (IsAvailableConstructionValid(
                             constructionFailureFlags,
                             constructibleDefinition)) {
-                    ConstructibleTypeUIMapper enumUiMapper =
+                    ConstructibleTypeUIMapper constructibleTypeUiMapper =
                             Utils.DataUtils.EnumUIMappers.GetEnumUIMapper<
                                     ConstructibleTypeUIMapper>(
                                     constructibleDefinition
                                             .ConstructibleType);
-                    if (enumUiMapper == null) {
+                    if (constructibleTypeUiMapper == null) {
                         Diagnostics.LogError(
                                 "Missing "
                                 + typeof(ConstructibleTypeUIMapper).Name
@@ -832,7 +832,7 @@ namespace Cyrotor.Mercury.UI {
                         // An entry goes into its own section list and also into the
                         // AllConstructibles list. The check stops an entry mapped to
                         // AllConstructibles from being added twice.
-                        if (enumUiMapper.ConstructibleSection
+                        if (constructibleTypeUiMapper.ConstructibleSection
                             != ConstructibleSection
                                 .AllConstructibles)
                             filteredAvailableConstructionInfos[
@@ -842,7 +842,7 @@ namespace Cyrotor.Mercury.UI {
                                             ref
                                             constructiblePresentationOutput);
                         filteredAvailableConstructionInfos[
-                                        (int)enumUiMapper.ConstructibleSection]
+                                        (int)constructibleTypeUiMapper.ConstructibleSection]
                                 .Add(
                                         ref
                                         constructiblePresentationOutput);
