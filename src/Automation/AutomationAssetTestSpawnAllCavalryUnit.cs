@@ -39,8 +39,8 @@ namespace Cyrotor.Mercury.Automation
 					if (unitDefinition != null)
 					{
 						StaticString unitName = unitDefinition.Name;
-						string text = unitName.ToString();
-						if (this.IsNameValid(text))
+						string unitNameText = unitName.ToString();
+						if (this.IsNameValid(unitNameText))
 						{
 							if (IsCavalryUnit(unitDefinition))
 							{
