@@ -142,11 +142,11 @@ namespace Cyrotor.Mercury.UI
                     Diagnostics.LogError("Invalid UIMapper for 'VassalageBrokenBetweenThirdPartiesNotificationData'.");
                     return Utils.TextUtils.ErrorText("Missing NotificationUIMapper 'VassalageBrokenBetweenThirdPartiesNotificationData'");
                 }
-                string empireName = Utils.GameUtils.GetEmpireName(notif.Data.LiegeEmpireIndex);
-                string empireName2 = Utils.GameUtils.GetEmpireName(notif.Data.VassalEmpireIndex);
+                string liegeName = Utils.GameUtils.GetEmpireName(notif.Data.LiegeEmpireIndex);
+                string vassalName = Utils.GameUtils.GetEmpireName(notif.Data.VassalEmpireIndex);
                 // The liege fills the first placeholder and the vassal the second; the translation
                 // relies on this order.
-                return Utils.TextUtils.Localize(notificationUIMapper.Description, empireName, empireName2);
+                return Utils.TextUtils.Localize(notificationUIMapper.Description, liegeName, vassalName);
             }
 
             /// <summary>
@@ -250,10 +250,10 @@ namespace Cyrotor.Mercury.UI
             internal string GetWarDeclaredBetweenThirdPartiesDescription(Notification<WarDeclaredBetweenThirdPartiesNotificationData> notif, NotificationContext context)
             {
                 UIMapper notificationUIMapper = Utils.DataUtils.GetNotificationUIMapper<WarDeclaredBetweenThirdPartiesNotificationData>();
-                string empireName = Utils.GameUtils.GetEmpireName(notif.Data.InitiatorEmpireIndex);
-                string empireName2 = Utils.GameUtils.GetEmpireName(notif.Data.OtherEmpireIndex);
+                string initiatorName = Utils.GameUtils.GetEmpireName(notif.Data.InitiatorEmpireIndex);
+                string otherEmpireName = Utils.GameUtils.GetEmpireName(notif.Data.OtherEmpireIndex);
                 // The initiator fills the first placeholder and the other empire the second.
-                return Utils.TextUtils.Localize(notificationUIMapper.Description, empireName, empireName2);
+                return Utils.TextUtils.Localize(notificationUIMapper.Description, initiatorName, otherEmpireName);
             }
 
             /// <summary>
@@ -262,10 +262,10 @@ namespace Cyrotor.Mercury.UI
             internal string GetWarEndedBetweenThirdPartiesDescription(Notification<WarEndedBetweenThirdPartiesNotificationData> notif, NotificationContext context)
             {
                 UIMapper notificationUIMapper = Utils.DataUtils.GetNotificationUIMapper<WarEndedBetweenThirdPartiesNotificationData>();
-                string empireName = Utils.GameUtils.GetEmpireName(notif.Data.InitiatorEmpireIndex);
-                string empireName2 = Utils.GameUtils.GetEmpireName(notif.Data.OtherEmpireIndex);
+                string initiatorName = Utils.GameUtils.GetEmpireName(notif.Data.InitiatorEmpireIndex);
+                string otherEmpireName = Utils.GameUtils.GetEmpireName(notif.Data.OtherEmpireIndex);
                 // The initiator fills the first placeholder and the other empire the second.
-                return Utils.TextUtils.Localize(notificationUIMapper.Description, empireName, empireName2);
+                return Utils.TextUtils.Localize(notificationUIMapper.Description, initiatorName, otherEmpireName);
             }
 
             /// <summary>
@@ -317,11 +317,11 @@ namespace Cyrotor.Mercury.UI
                     Diagnostics.LogError("Invalid UIMapper for 'AllianceEndedBetweenThirdPartiesNotificationData'.");
                     return Utils.TextUtils.ErrorText("Missing NotificationUIMapper 'AllianceEndedBetweenThirdPartiesNotificationData'");
                 }
-                string empireName = Utils.GameUtils.GetEmpireName(notif.Data.InitiatorEmpireIndex);
-                string empireName2 = Utils.GameUtils.GetEmpireName(notif.Data.OtherEmpireIndex);
+                string initiatorName = Utils.GameUtils.GetEmpireName(notif.Data.InitiatorEmpireIndex);
+                string otherEmpireName = Utils.GameUtils.GetEmpireName(notif.Data.OtherEmpireIndex);
                 // The initiator comes first and the other empire second, matching the description
                 // placeholders.
-                return Utils.TextUtils.Localize(notificationUIMapper.Description, empireName, empireName2);
+                return Utils.TextUtils.Localize(notificationUIMapper.Description, initiatorName, otherEmpireName);
             }
 
             /// <summary>
@@ -338,11 +338,11 @@ namespace Cyrotor.Mercury.UI
                     Diagnostics.LogError("Invalid UIMapper for 'AllianceStartedNotificationData'.");
                     return Utils.TextUtils.ErrorText("Missing NotificationUIMapper 'AllianceStartedNotificationData'");
                 }
-                string empireName = Utils.GameUtils.GetEmpireName(notif.Data.InitiatorEmpireIndex);
-                string empireName2 = Utils.GameUtils.GetEmpireName(notif.Data.OtherEmpireIndex);
+                string initiatorName = Utils.GameUtils.GetEmpireName(notif.Data.InitiatorEmpireIndex);
+                string otherEmpireName = Utils.GameUtils.GetEmpireName(notif.Data.OtherEmpireIndex);
                 // The initiator comes first and the other empire second, matching the description
                 // placeholders.
-                return Utils.TextUtils.Localize(notificationUIMapper.Description, empireName, empireName2);
+                return Utils.TextUtils.Localize(notificationUIMapper.Description, initiatorName, otherEmpireName);
             }
 
             /// <summary>
@@ -451,13 +451,13 @@ namespace Cyrotor.Mercury.UI
                     Diagnostics.LogError("Invalid UIMapper for 'MilitaryAgreementsDowngradedNotificationData'.");
                     return Utils.TextUtils.ErrorText("Missing NotificationUIMapper 'MilitaryAgreementsDowngradedNotificationData'");
                 }
-                UIMapper enumUIMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(notif.Data.OldMilitaryAgreementsLevel);
-                UIMapper enumUIMapper2 = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(notif.Data.NewMilitaryAgreementsLevel);
+                UIMapper oldLevelMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(notif.Data.OldMilitaryAgreementsLevel);
+                UIMapper newLevelMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(notif.Data.NewMilitaryAgreementsLevel);
                 // Both level labels fall back to the enum's own name when no mapper is registered
                 // for that value. For example, a level with no mapper is shown as its identifier,
                 // not as an empty slot.
-                string oldLevelTitle = enumUIMapper?.Title ?? notif.Data.OldMilitaryAgreementsLevel.ToString();
-                string newLevelTitle = enumUIMapper2?.Title ?? notif.Data.NewMilitaryAgreementsLevel.ToString();
+                string oldLevelTitle = oldLevelMapper?.Title ?? notif.Data.OldMilitaryAgreementsLevel.ToString();
+                string newLevelTitle = newLevelMapper?.Title ?? notif.Data.NewMilitaryAgreementsLevel.ToString();
                 // The old level fills the first placeholder and the new level the second. Swapping
                 // them would make a downgrade read as an upgrade.
                 return Utils.TextUtils.Localize(notificationUIMapper.Description, oldLevelTitle, newLevelTitle);
@@ -493,12 +493,12 @@ namespace Cyrotor.Mercury.UI
                     Diagnostics.LogError("Invalid UIMapper for 'EconomicalAgreementsDowngradedNotificationData'.");
                     return Utils.TextUtils.ErrorText("Missing NotificationUIMapper 'EconomicalAgreementsDowngradedNotificationData'");
                 }
-                UIMapper enumUIMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(notif.Data.OldEconomicalAgreementsLevel);
-                UIMapper enumUIMapper2 = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(notif.Data.NewEconomicalAgreementsLevel);
+                UIMapper oldLevelMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(notif.Data.OldEconomicalAgreementsLevel);
+                UIMapper newLevelMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(notif.Data.NewEconomicalAgreementsLevel);
                 // The same fallback rule as the military levels: an unmapped level shows its enum
                 // name.
-                string oldLevelTitle = enumUIMapper?.Title ?? notif.Data.OldEconomicalAgreementsLevel.ToString();
-                string newLevelTitle = enumUIMapper2?.Title ?? notif.Data.NewEconomicalAgreementsLevel.ToString();
+                string oldLevelTitle = oldLevelMapper?.Title ?? notif.Data.OldEconomicalAgreementsLevel.ToString();
+                string newLevelTitle = newLevelMapper?.Title ?? notif.Data.NewEconomicalAgreementsLevel.ToString();
                 // Argument order is old level, then new level, to match the description
                 // placeholders.
                 return Utils.TextUtils.Localize(notificationUIMapper.Description, oldLevelTitle, newLevelTitle);
@@ -534,11 +534,11 @@ namespace Cyrotor.Mercury.UI
                     Diagnostics.LogError("Invalid UIMapper for 'CulturalAgreementsDowngradedNotificationData'.");
                     return Utils.TextUtils.ErrorText("Missing NotificationUIMapper 'CulturalAgreementsDowngradedNotificationData'");
                 }
-                UIMapper enumUIMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(notif.Data.OldCulturalAgreementsLevel);
-                UIMapper enumUIMapper2 = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(notif.Data.NewCulturalAgreementsLevel);
+                UIMapper oldLevelMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(notif.Data.OldCulturalAgreementsLevel);
+                UIMapper newLevelMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(notif.Data.NewCulturalAgreementsLevel);
                 // An unmapped cultural level shows its enum name rather than a translated label.
-                string oldLevelTitle = enumUIMapper?.Title ?? notif.Data.OldCulturalAgreementsLevel.ToString();
-                string newLevelTitle = enumUIMapper2?.Title ?? notif.Data.NewCulturalAgreementsLevel.ToString();
+                string oldLevelTitle = oldLevelMapper?.Title ?? notif.Data.OldCulturalAgreementsLevel.ToString();
+                string newLevelTitle = newLevelMapper?.Title ?? notif.Data.NewCulturalAgreementsLevel.ToString();
                 // Old level first, new level second, matching the placeholder order.
                 return Utils.TextUtils.Localize(notificationUIMapper.Description, oldLevelTitle, newLevelTitle);
             }
@@ -573,12 +573,12 @@ namespace Cyrotor.Mercury.UI
                     Diagnostics.LogError("Invalid UIMapper for 'InformationAgreementsDowngradedNotificationData'.");
                     return Utils.TextUtils.ErrorText("Missing NotificationUIMapper 'InformationAgreementsDowngradedNotificationData'");
                 }
-                UIMapper enumUIMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(notif.Data.OldInformationAgreementsLevel);
-                UIMapper enumUIMapper2 = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(notif.Data.NewInformationAgreementsLevel);
+                UIMapper oldLevelMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(notif.Data.OldInformationAgreementsLevel);
+                UIMapper newLevelMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(notif.Data.NewInformationAgreementsLevel);
                 // An unmapped information level shows its enum name rather than a translated
                 // label.
-                string oldLevelTitle = enumUIMapper?.Title ?? notif.Data.OldInformationAgreementsLevel.ToString();
-                string newLevelTitle = enumUIMapper2?.Title ?? notif.Data.NewInformationAgreementsLevel.ToString();
+                string oldLevelTitle = oldLevelMapper?.Title ?? notif.Data.OldInformationAgreementsLevel.ToString();
+                string newLevelTitle = newLevelMapper?.Title ?? notif.Data.NewInformationAgreementsLevel.ToString();
                 // Old level first, new level second, matching the placeholder order.
                 return Utils.TextUtils.Localize(notificationUIMapper.Description, oldLevelTitle, newLevelTitle);
             }

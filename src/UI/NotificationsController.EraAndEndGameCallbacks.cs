@@ -45,9 +45,9 @@ namespace Cyrotor.Mercury.UI
 						GameUtils.StringBuilder.Append(loot.Localization);
 					}
 				}
-				string loot2 = GameUtils.StringBuilder.ToString();
+				string lootText = GameUtils.StringBuilder.ToString();
 				GameUtils.StringBuilder.Clear();
-				return TextUtils.Localize(DataUtils.GetNotificationUIMapper<CuriosityCollectedNotificationData>().Description, DataUtils.GetLocalizedTitle(notif.Data.CuriosityDefinitionName), loot2, false, false);
+				return TextUtils.Localize(DataUtils.GetNotificationUIMapper<CuriosityCollectedNotificationData>().Description, DataUtils.GetLocalizedTitle(notif.Data.CuriosityDefinitionName), lootText, false, false);
 			}
 
 			internal bool OnCuriosityCollectedClicked(Notification<CuriosityCollectedNotificationData> notif, Context context)
@@ -92,13 +92,13 @@ namespace Cyrotor.Mercury.UI
 				// The refusal text names both the current agreement level and the next one
 				// (current + 1), the level that was proposed and turned down. For example, current
 				// level 2 gives the titles for levels 2 and 3.
-				UIMapper agreementUIMapper = GameUtils.GetAgreementUIMapper(notif.Data.AgreementCategory, notif.Data.CurrentAgreementsLevel);
-				UIMapper agreementUIMapper2 = GameUtils.GetAgreementUIMapper(notif.Data.AgreementCategory, notif.Data.CurrentAgreementsLevel + 1);
+				UIMapper currentLevelMapper = GameUtils.GetAgreementUIMapper(notif.Data.AgreementCategory, notif.Data.CurrentAgreementsLevel);
+				UIMapper nextLevelMapper = GameUtils.GetAgreementUIMapper(notif.Data.AgreementCategory, notif.Data.CurrentAgreementsLevel + 1);
 				string initiatorEmpireName = GameUtils.GetEmpireName(notif.Data.InitiatorEmpireIndex, EmpireColor.Faction, false, false);
 				// If either level has no mapper, a formatted error string naming the category and
 				// level is used in its place, so Localize always gets non-null arguments.
-				string agreementTitle = ((agreementUIMapper == null) ? null : agreementUIMapper.Title) ?? string.Format("Invalid agreement uiMapper for '{0}' at level '{1}'", notif.Data.AgreementCategory, notif.Data.CurrentAgreementsLevel);
-				string newLevel = ((agreementUIMapper2 != null) ? agreementUIMapper2.Title : null) ?? string.Format("Invalid agreement uiMapper for '{0}' at level '{1}'", notif.Data.AgreementCategory, notif.Data.CurrentAgreementsLevel + 1);
+				string agreementTitle = ((currentLevelMapper == null) ? null : currentLevelMapper.Title) ?? string.Format("Invalid agreement uiMapper for '{0}' at level '{1}'", notif.Data.AgreementCategory, notif.Data.CurrentAgreementsLevel);
+				string newLevel = ((nextLevelMapper != null) ? nextLevelMapper.Title : null) ?? string.Format("Invalid agreement uiMapper for '{0}' at level '{1}'", notif.Data.AgreementCategory, notif.Data.CurrentAgreementsLevel + 1);
 				return TextUtils.Localize(notificationUIMapper.Description, initiatorEmpireName, agreementTitle, newLevel, false, false, false);
 			}
 
@@ -172,9 +172,9 @@ namespace Cyrotor.Mercury.UI
 
 			internal string GetEmpireHasBeenEliminatedTitle(Notification<EmpireHasBeenEliminatedNotificationData> notif, Context context)
 			{
-				string variableValue = "%EmpireHasBeenEliminatedNotificationTitle";
+				string titleKey = "%EmpireHasBeenEliminatedNotificationTitle";
 				string empireName = GameUtils.GetEmpireName(notif.Data.EliminatedEmpireIndex, EmpireColor.Faction, false, false);
-				return TextUtils.Localize(variableValue, empireName, false);
+				return TextUtils.Localize(titleKey, empireName, false);
 			}
 
 			internal string GetEmpireHasBeenEliminatedDescription(Notification<EmpireHasBeenEliminatedNotificationData> notif, Context context)
@@ -183,14 +183,14 @@ namespace Cyrotor.Mercury.UI
 				// notification; the third argument of GetEmpireName is driven by the context.
 				string empireName = GameUtils.GetEmpireName(notif.Data.EliminatedEmpireIndex, EmpireColor.Faction, context == Context.Immersive, false);
 				string descriptionKey;
-				string variableValue;
+				string initiatorName;
 				// A negative EliminationInitiator means no empire caused the elimination, and the
 				// description without an initiator is used.
 				if (notif.Data.EliminationInitiator >= 0)
 				{
 					descriptionKey = "%EmpireHasBeenEliminatedNotificationDescriptionWithInitiator";
-					variableValue = GameUtils.GetEmpireName(notif.Data.EliminationInitiator, EmpireColor.Faction, context == Context.Immersive, false);
-					return TextUtils.Localize(descriptionKey, empireName, variableValue, false, false);
+					initiatorName = GameUtils.GetEmpireName(notif.Data.EliminationInitiator, EmpireColor.Faction, context == Context.Immersive, false);
+					return TextUtils.Localize(descriptionKey, empireName, initiatorName, false, false);
 				}
 				string key = "%EmpireHasBeenEliminatedNotificationDescriptionWithoutInitiator";
 				return TextUtils.Localize(key, empireName, false);
@@ -206,13 +206,13 @@ namespace Cyrotor.Mercury.UI
 				// Immersive windows use the intrusive image size and all other contexts use the
 				// background size, so one cause can show two different images.
 				StaticString notificationImageSize = (context == Context.Immersive) ? DataUtils.ImageSize.NotificationIntrusive : DataUtils.ImageSize.NotificationBackground;
-				UIMapper uimapper;
+				UIMapper causeMapper;
 				// Lookup order: the image for the specific end-game cause first, then the generic
 				// EndGameNotificationData mapper image, then UITexture.None. An undefined cause
 				// image falls through as well.
-				if (DataUtils.EnumUIMappers.TryGetEnumUIMapper(notif.Data.EndGameCause, out uimapper))
+				if (DataUtils.EnumUIMappers.TryGetEnumUIMapper(notif.Data.EndGameCause, out causeMapper))
 				{
-					UITexture image = uimapper.GetImage(notificationImageSize);
+					UITexture image = causeMapper.GetImage(notificationImageSize);
 					if (image.IsDefined)
 					{
 						return image;
@@ -228,9 +228,7 @@ namespace Cyrotor.Mercury.UI
 				}
 				else
 				{
-					UIMapper uimapper2 = notificationUIMapper;
-					StaticString stricon = notificationImageSize;
-					uitexture = uimapper2.GetImage(stricon);
+					uitexture = notificationUIMapper.GetImage(notificationImageSize);
 				}
 				// The nullable result collapses to UITexture.None when there is no mapper, so
 				// callers always receive a texture value.
@@ -265,10 +263,10 @@ namespace Cyrotor.Mercury.UI
 			internal UITexture GetEndGameApproachingImage(Notification<EndGameApproachingNotificationData> notif, Context context)
 			{
 				StaticString notificationImageSize = (context == Context.Immersive) ? DataUtils.ImageSize.NotificationIntrusive : DataUtils.ImageSize.NotificationBackground;
-				UIMapper uimapper;
-				if (DataUtils.EnumUIMappers.TryGetEnumUIMapper(notif.Data.EndGameCause, out uimapper))
+				UIMapper causeMapper;
+				if (DataUtils.EnumUIMappers.TryGetEnumUIMapper(notif.Data.EndGameCause, out causeMapper))
 				{
-					UITexture image = uimapper.GetImage(notificationImageSize);
+					UITexture image = causeMapper.GetImage(notificationImageSize);
 					if (image.IsDefined)
 					{
 						return image;
@@ -284,9 +282,7 @@ namespace Cyrotor.Mercury.UI
 				}
 				else
 				{
-					UIMapper uimapper2 = notificationUIMapper;
-					StaticString stricon = notificationImageSize;
-					uitexture = uimapper2.GetImage(stricon);
+					uitexture = notificationUIMapper.GetImage(notificationImageSize);
 				}
 				return uitexture ?? UITexture.None;
 			}
@@ -305,44 +301,44 @@ namespace Cyrotor.Mercury.UI
 
 			internal string GetEraStarUnlockedName(Notification<EraStarUnlockedNotificationData> notif, Context context)
 			{
-				UIMapper uimapper = DataUtils.GetUIMapper(notif.Data.EraStarDefinitionName);
+				UIMapper eraStarMapper = DataUtils.GetUIMapper(notif.Data.EraStarDefinitionName);
 				// Falls back to the raw definition name when there is no UI mapper, so some text
 				// is always shown.
-				return ((uimapper != null) ? uimapper.Title : null) ?? notif.Data.EraStarDefinitionName.ToString();
+				return ((eraStarMapper != null) ? eraStarMapper.Title : null) ?? notif.Data.EraStarDefinitionName.ToString();
 			}
 
 			internal string GetEraStarUnlockedTitle(Notification<EraStarUnlockedNotificationData> notif, Context context)
 			{
-				UIMapper uimapper = DataUtils.GetUIMapper(notif.Data.EraStarDefinitionName);
-				string empireName = ((uimapper != null) ? uimapper.Title : null) ?? notif.Data.EraStarDefinitionName.ToString();
-				UIMapper uimapper2;
+				UIMapper eraStarMapper = DataUtils.GetUIMapper(notif.Data.EraStarDefinitionName);
+				string eraStarTitle = ((eraStarMapper != null) ? eraStarMapper.Title : null) ?? notif.Data.EraStarDefinitionName.ToString();
+				UIMapper textMapper;
 				// Era index 0 uses a separate prehistoric mapper for both title and description;
 				// later eras use the standard notification mapper.
 				if (notif.Data.EraIndex == 0)
 				{
-					uimapper2 = DataUtils.GetUIMapper(NotificationsController.eraStarUnlockedPrehistoricUiMapperName);
+					textMapper = DataUtils.GetUIMapper(NotificationsController.eraStarUnlockedPrehistoricUiMapperName);
 				}
 				else
 				{
-					uimapper2 = DataUtils.GetNotificationUIMapper<EraStarUnlockedNotificationData>();
+					textMapper = DataUtils.GetNotificationUIMapper<EraStarUnlockedNotificationData>();
 				}
-				return TextUtils.Localize(uimapper2.Title, empireName, false);
+				return TextUtils.Localize(textMapper.Title, eraStarTitle, false);
 			}
 
 			internal string GetEraStarUnlockedDescription(Notification<EraStarUnlockedNotificationData> notif, Context context)
 			{
-				UIMapper uimapper = DataUtils.GetUIMapper(notif.Data.EraStarDefinitionName);
-				string empireName = ((uimapper != null) ? uimapper.Title : null) ?? notif.Data.EraStarDefinitionName.ToString();
-				UIMapper uimapper2;
+				UIMapper eraStarMapper = DataUtils.GetUIMapper(notif.Data.EraStarDefinitionName);
+				string eraStarTitle = ((eraStarMapper != null) ? eraStarMapper.Title : null) ?? notif.Data.EraStarDefinitionName.ToString();
+				UIMapper textMapper;
 				if (notif.Data.EraIndex == 0)
 				{
-					uimapper2 = DataUtils.GetUIMapper(NotificationsController.eraStarUnlockedPrehistoricUiMapperName);
+					textMapper = DataUtils.GetUIMapper(NotificationsController.eraStarUnlockedPrehistoricUiMapperName);
 				}
 				else
 				{
-					uimapper2 = DataUtils.GetNotificationUIMapper<EraStarUnlockedNotificationData>();
+					textMapper = DataUtils.GetNotificationUIMapper<EraStarUnlockedNotificationData>();
 				}
-				return TextUtils.Localize(uimapper2.Description, empireName, false);
+				return TextUtils.Localize(textMapper.Description, eraStarTitle, false);
 			}
 
 			internal bool OnEraStarUnlockedClicked(Notification<EraStarUnlockedNotificationData> n, Context c)
@@ -425,17 +421,14 @@ namespace Cyrotor.Mercury.UI
 			internal UITexture GetFirstNationalProjectFinishedImage(Notification<FirstNationalProjectFinishedNotificationData> notif, Context context)
 			{
 				NotificationUIMapper notificationUIMapper = NotificationsController.FindFirstNationalProjectFinishedUIMapper(notif.Data.Family);
-				StaticString instance = DataUtils.ImageSize.NotificationBackground;
-				UIMapper uimapper = notificationUIMapper;
-				StaticString stricon = instance;
-				return uimapper.GetImage(stricon);
+				return notificationUIMapper.GetImage(DataUtils.ImageSize.NotificationBackground);
 			}
 
 			internal string GetFirstNationalProjectFinishedTitle(Notification<FirstNationalProjectFinishedNotificationData> notif, Context context)
 			{
 				NotificationUIMapper notificationUIMapper = NotificationsController.FindFirstNationalProjectFinishedUIMapper(notif.Data.Family);
-				string empireName = DataUtils.GetLocalizedTitle(notif.Data.Family);
-				return TextUtils.Localize(notificationUIMapper.Title, empireName, false);
+				string familyTitle = DataUtils.GetLocalizedTitle(notif.Data.Family);
+				return TextUtils.Localize(notificationUIMapper.Title, familyTitle, false);
 			}
 
 			internal string GetFirstNationalProjectFinishedDescription(Notification<FirstNationalProjectFinishedNotificationData> notif, Context context)
@@ -450,26 +443,23 @@ namespace Cyrotor.Mercury.UI
 				}
 				// Both the description and the long description pass the empire name first and the
 				// family title second, matching the placeholder order of these keys.
-				string variableValue = DataUtils.GetLocalizedTitle(notif.Data.Family);
+				string familyTitle = DataUtils.GetLocalizedTitle(notif.Data.Family);
 				string empireName = GameUtils.GetEmpireName(notif.Data.EmpireIndex, EmpireColor.Faction, context == Context.Immersive, false);
-				return TextUtils.Localize(descriptionKey, empireName, variableValue, false, false);
+				return TextUtils.Localize(descriptionKey, empireName, familyTitle, false, false);
 			}
 
 			internal string GetFirstNationalProjectFinishedLongDescription(Notification<FirstNationalProjectFinishedNotificationData> notif, Context context)
 			{
 				NotificationUIMapper notificationUIMapper = NotificationsController.FindFirstNationalProjectFinishedUIMapper(notif.Data.Family);
-				string variableValue = DataUtils.GetLocalizedTitle(notif.Data.Family);
+				string familyTitle = DataUtils.GetLocalizedTitle(notif.Data.Family);
 				string empireName = GameUtils.GetEmpireName(notif.Data.EmpireIndex, EmpireColor.Faction, context == Context.Immersive, false);
-				return TextUtils.Localize(notificationUIMapper.LongDescription, empireName, variableValue, false, false);
+				return TextUtils.Localize(notificationUIMapper.LongDescription, empireName, familyTitle, false, false);
 			}
 
 			internal UITexture GetFirstNationalProjectFinishedIcon(Notification<FirstNationalProjectFinishedNotificationData> notif, Context context)
 			{
 				NotificationUIMapper notificationUIMapper = NotificationsController.FindFirstNationalProjectFinishedUIMapper(notif.Data.Family);
-				StaticString instance = DataUtils.ImageSize.NotificationIcon;
-				UIMapper uimapper = notificationUIMapper;
-				StaticString stricon = instance;
-				return uimapper.GetImage(stricon);
+				return notificationUIMapper.GetImage(DataUtils.ImageSize.NotificationIcon);
 			}
 
 			internal bool OnFirstNationalProjectFinishedClicked(Notification<FirstNationalProjectFinishedNotificationData> n, Context c)
