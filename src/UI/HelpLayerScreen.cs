@@ -169,13 +169,13 @@ namespace Cyrotor.Mercury.UI
     {
       HelpLayerElementDefinition[] orderedValues = this.allElementDefinitions.GetOrderedValues<HelpLayerElementDefinition>();
       int definitionCount = orderedValues != null ? orderedValues.Length : 0;
-      for (int index1 = 0; index1 < definitionCount; ++index1)
+      for (int definitionIndex = 0; definitionIndex < definitionCount; ++definitionIndex)
       {
-        HelpLayerElementDefinition definition = orderedValues[index1];
+        HelpLayerElementDefinition definition = orderedValues[definitionIndex];
         int targetCount = definition.UITargets?.Length ?? 0;
-        for (int index2 = 0; index2 < targetCount; ++index2)
+        for (int targetIndex = 0; targetIndex < targetCount; ++targetIndex)
         {
-          ref UITarget uiTarget = ref definition.UITargets[index2];
+          ref UITarget uiTarget = ref definition.UITargets[targetIndex];
           List<UIComponent> stampResult = new List<UIComponent>();
           this.FillStampsResearchResult(ref uiTarget, ref stampResult);
           List<UITarget> uiTargetList;
@@ -209,16 +209,16 @@ namespace Cyrotor.Mercury.UI
         if (allUITargets.TryGetValue((HelpLayerPriorityLayer) topLayerIndex, out uiTargetList))
         {
           int count = uiTargetList.Count;
-          for (int index1 = 0; index1 < count; ++index1)
+          for (int targetIndex = 0; targetIndex < count; ++targetIndex)
           {
-            UITarget target = uiTargetList[index1];
+            UITarget target = uiTargetList[targetIndex];
             List<UIComponent> uiComponentList;
             if (allTargets.TryGetValue(target, out uiComponentList))
             {
               int componentCount = uiComponentList.Count;
-              for (int index2 = 0; index2 < componentCount; ++index2)
+              for (int componentIndex = 0; componentIndex < componentCount; ++componentIndex)
               {
-                Rect globalRect = uiComponentList[index2].UITransform.GlobalRect;
+                Rect globalRect = uiComponentList[componentIndex].UITransform.GlobalRect;
                 if (target.UseCustomOffset)
                 {
                   globalRect.position += target.PositionOffset;
@@ -234,22 +234,22 @@ namespace Cyrotor.Mercury.UI
 
     private void RemoveCoveredHilightsInLowerLayers(ref Dictionary<HelpLayerPriorityLayer, List<UITarget>> allUITargets, ref Dictionary<UITarget, List<UIComponent>> allTargets, ref Rect targetRect, int topLayerIndex)
     {
-      for (int index1 = topLayerIndex - 1; index1 >= 0; --index1)
+      for (int layerIndex = topLayerIndex - 1; layerIndex >= 0; --layerIndex)
       {
         List<UITarget> uiTargetList;
-        if (allUITargets.TryGetValue((HelpLayerPriorityLayer) index1, out uiTargetList))
+        if (allUITargets.TryGetValue((HelpLayerPriorityLayer) layerIndex, out uiTargetList))
         {
           int count = uiTargetList.Count;
-          for (int index2 = 0; index2 < count; ++index2)
+          for (int targetIndex = 0; targetIndex < count; ++targetIndex)
           {
-            UITarget key = uiTargetList[index2];
+            UITarget key = uiTargetList[targetIndex];
             // The indexer is used here, not TryGetValue, because FindAllHighlights adds every
             // target to both maps together.
             List<UIComponent> uiComponentList = allTargets[key];
             // The loop runs backwards so RemoveAt does not shift the indices still to be visited.
-            for (int index3 = uiComponentList.Count - 1; index3 >= 0; --index3)
+            for (int componentIndex = uiComponentList.Count - 1; componentIndex >= 0; --componentIndex)
             {
-              UIComponent uiComponent = uiComponentList[index3];
+              UIComponent uiComponent = uiComponentList[componentIndex];
               Rect globalRect = uiComponent.UITransform.GlobalRect;
               if (key.UseCustomOffset)
               {
@@ -261,7 +261,7 @@ namespace Cyrotor.Mercury.UI
               // cover (0,0,100,100) and lower (90,90,50,50) gives a min of (90,90) inside, so it
               // is removed.
               if (targetRect.Contains(globalRect.min) || targetRect.Contains(globalRect.max))
-                uiComponentList.RemoveAt(index3);
+                uiComponentList.RemoveAt(componentIndex);
             }
           }
         }
@@ -272,15 +272,15 @@ namespace Cyrotor.Mercury.UI
     {
       // Highlights are attached from layer 0 upward, so higher-layer highlights are created last.
       int layerCount = 4;
-      for (int index1 = 0; index1 < layerCount; ++index1)
+      for (int layerIndex = 0; layerIndex < layerCount; ++layerIndex)
       {
         List<UITarget> uiTargetList;
-        if (allUITargets.TryGetValue((HelpLayerPriorityLayer) index1, out uiTargetList))
+        if (allUITargets.TryGetValue((HelpLayerPriorityLayer) layerIndex, out uiTargetList))
         {
           int count = uiTargetList.Count;
-          for (int index2 = 0; index2 < count; ++index2)
+          for (int targetIndex = 0; targetIndex < count; ++targetIndex)
           {
-            UITarget key = uiTargetList[index2];
+            UITarget key = uiTargetList[targetIndex];
             this.RefreshHighlights(allDefinitions[key], key, allTargets[key]);
           }
         }

@@ -33,36 +33,36 @@ namespace Cyrotor.Mercury.UI.Helpers
 		/// </summary>
 		public static Vector2 ComputeScreenPosition(ref Vector3 worldPosition, Camera camera)
 		{
-			Vector3 val = camera.WorldToViewportPoint(worldPosition);
-			if (val.z < 0f)
+			Vector3 viewportPoint = camera.WorldToViewportPoint(worldPosition);
+			if (viewportPoint.z < 0f)
 			{
-				val *= -1f;
+				viewportPoint *= -1f;
 			}
-			val.y = 1f - val.y;
+			viewportPoint.y = 1f - viewportPoint.y;
 			Rect renderedRect = UIHierarchyManager.Instance.MainFullscreenView.RenderedRect;
-			val.Scale(new Vector2(renderedRect.width, renderedRect.height));
-			val += new Vector3(renderedRect.x, renderedRect.y, 0f);
-			return new Vector2(val.x, val.y);
+			viewportPoint.Scale(new Vector2(renderedRect.width, renderedRect.height));
+			viewportPoint += new Vector3(renderedRect.x, renderedRect.y, 0f);
+			return new Vector2(viewportPoint.x, viewportPoint.y);
 		}
 
 		public static Vector2 ComputeScreenPosition(int tileIndex, Camera camera)
 		{
-			Vector3 temp = ComputeWorldPosition(tileIndex);
-			return ComputeScreenPosition(ref temp, camera);
+			Vector3 worldPosition = ComputeWorldPosition(tileIndex);
+			return ComputeScreenPosition(ref worldPosition, camera);
 		}
 
 		public static void ComputeBattlePinPositionData(int attackerTileIndex, int defenderTileIndex, Camera camera, ref Vector2 screenPosition, ref float distanceToCamera)
 		{
-			Vector3 temp = ComputeWorldPosition(attackerTileIndex);
-			Vector3 temp2 = ComputeWorldPosition(defenderTileIndex);
+			Vector3 attackerPosition = ComputeWorldPosition(attackerTileIndex);
+			Vector3 defenderPosition = ComputeWorldPosition(defenderTileIndex);
 			// Brings the defender copy next to the attacker across a wrapping map edge, so the
 			// midpoint lies between them and not across the world.
-			Presentation.Presentation.PresentationWorldController.UnifyPositionCyclicity(temp, ref temp2);
-			Vector3 val = (temp + temp2) * 0.5f;
-			distanceToCamera = Vector3.Distance(val, ((Component)camera).transform.position);
-			Vector2 temp3 = ComputeScreenPosition(ref temp, camera);
-			Vector2 temp4 = ComputeScreenPosition(ref temp2, camera);
-			screenPosition = (temp3 + temp4) * 0.5f;
+			Presentation.Presentation.PresentationWorldController.UnifyPositionCyclicity(attackerPosition, ref defenderPosition);
+			Vector3 midpoint = (attackerPosition + defenderPosition) * 0.5f;
+			distanceToCamera = Vector3.Distance(midpoint, ((Component)camera).transform.position);
+			Vector2 attackerScreenPosition = ComputeScreenPosition(ref attackerPosition, camera);
+			Vector2 defenderScreenPosition = ComputeScreenPosition(ref defenderPosition, camera);
+			screenPosition = (attackerScreenPosition + defenderScreenPosition) * 0.5f;
 		}
 
 		/// <summary>
@@ -103,9 +103,9 @@ namespace Cyrotor.Mercury.UI.Helpers
 
 		public static bool IsTileInsideScreen(int tileIndex, Camera camera)
 		{
-			Vector3 temp = ComputeWorldPosition(tileIndex);
-			Vector2 temp2 = ComputeScreenPosition(ref temp, camera);
-			return IsInsideScreen(ref temp2);
+			Vector3 worldPosition = ComputeWorldPosition(tileIndex);
+			Vector2 screenPosition = ComputeScreenPosition(ref worldPosition, camera);
+			return IsInsideScreen(ref screenPosition);
 		}
 
 		/// <summary>
