@@ -232,68 +232,68 @@ namespace Cyrotor.Mercury.Game
                         }
 
                         var stateShareTransactionService = Services.GetService<IStateShareTransactionService>();
-                        SandboxStartSettings sandboxStartSettings3;
+                        SandboxStartSettings newGameSettings;
                         // A startup state-share buffer, when one is present, switches the settings
                         // to the StateShareStartSettings subtype. All fields below apply to either
                         // type.
                         if (stateShareTransactionService != null && stateShareTransactionService.HasStartupBuffer && stateShareBufferManageService.GetStartupBuffer() != null)
                         {
-                            var sandboxStartSettings2 = new StateShareStartSettings();
-                            stateShareBufferManageService.GetStartupBuffer().CopyTo(ref sandboxStartSettings2.StartupStateShareBuffer);
-                            sandboxStartSettings3 = sandboxStartSettings2;
+                            var stateShareStartSettings = new StateShareStartSettings();
+                            stateShareBufferManageService.GetStartupBuffer().CopyTo(ref stateShareStartSettings.StartupStateShareBuffer);
+                            newGameSettings = stateShareStartSettings;
                         }
                         else
                         {
-                            sandboxStartSettings3 = new SandboxStartSettings();
+                            newGameSettings = new SandboxStartSettings();
                         }
 
                         var seedOptionText = gameOptionsService.GetOption(GameOptionsManager.SeedOptionName).CurrentValue;
                         // A seed that is not a valid int falls back to 0 and is logged as an
                         // error.
-                        if (!int.TryParse(seedOptionText, out sandboxStartSettings3.WorldSeed))
+                        if (!int.TryParse(seedOptionText, out newGameSettings.WorldSeed))
                         {
                             Diagnostics.LogError("Fail to parse seed option value '{0}'", seedOptionText);
-                            sandboxStartSettings3.WorldSeed = 0;
+                            newGameSettings.WorldSeed = 0;
                         }
 
-                        sandboxStartSettings3.NumberOfMajorEmpires = slotCount;
+                        newGameSettings.NumberOfMajorEmpires = slotCount;
 
                         // Builds above internal accessibility always start in Era0 and ignore the
                         // era option.
                         if (Framework.Application.Version.Accessibility > Framework.Accessibility.Internal)
-                            sandboxStartSettings3.StartingEraName = new StaticString("Era0");
+                            newGameSettings.StartingEraName = new StaticString("Era0");
                         else
-                            sandboxStartSettings3.StartingEraName = new StaticString(gameOptionsService.GetOption(GameOptionsManager.StartingEraOptionName).CurrentValue);
+                            newGameSettings.StartingEraName = new StaticString(gameOptionsService.GetOption(GameOptionsManager.StartingEraOptionName).CurrentValue);
 
 
-                        sandboxStartSettings3.StartingFactionNames = new StaticString[slotCount];
-                        sandboxStartSettings3.GameDifficultyNames = new StaticString[slotCount];
-                        sandboxStartSettings3.StartingColors = new int[slotCount];
-                        sandboxStartSettings3.PersonaContents = new PersonaContent[slotCount];
-                        sandboxStartSettings3.AvatarSummaries = new AvatarSummary[slotCount];
-                        sandboxStartSettings3.StartingSymbols = new StaticString[slotCount];
-                        sandboxStartSettings3.StartingOrnamentBanner = new StaticString[slotCount];
+                        newGameSettings.StartingFactionNames = new StaticString[slotCount];
+                        newGameSettings.GameDifficultyNames = new StaticString[slotCount];
+                        newGameSettings.StartingColors = new int[slotCount];
+                        newGameSettings.PersonaContents = new PersonaContent[slotCount];
+                        newGameSettings.AvatarSummaries = new AvatarSummary[slotCount];
+                        newGameSettings.StartingSymbols = new StaticString[slotCount];
+                        newGameSettings.StartingOrnamentBanner = new StaticString[slotCount];
                         for (int index = 0; index < slotCount; index++)
                         {
                             var sessionSlot = sessionSlotController.GetSlot(index);
-                            sandboxStartSettings3.StartingFactionNames[index] = sessionSlot.FactionName;
-                            sandboxStartSettings3.StartingColors[index] = sessionSlot.ColorIndex;
-                            sandboxStartSettings3.GameDifficultyNames[index] = sessionSlot.GameDifficulty;
-                            sandboxStartSettings3.StartingSymbols[index] = sessionSlot.EmpireSymbol;
-                            sandboxStartSettings3.StartingOrnamentBanner[index] = sessionSlot.BannerOrnament;
+                            newGameSettings.StartingFactionNames[index] = sessionSlot.FactionName;
+                            newGameSettings.StartingColors[index] = sessionSlot.ColorIndex;
+                            newGameSettings.GameDifficultyNames[index] = sessionSlot.GameDifficulty;
+                            newGameSettings.StartingSymbols[index] = sessionSlot.EmpireSymbol;
+                            newGameSettings.StartingOrnamentBanner[index] = sessionSlot.BannerOrnament;
                             var personaListing = sessionSlot.PersonaSummary;
-                            personaListing.PersonaContent.CopyTo(ref sandboxStartSettings3.PersonaContents[index]);
-                            sessionSlot.AvatarSummary.CopyTo(ref sandboxStartSettings3.AvatarSummaries[index]);
+                            personaListing.PersonaContent.CopyTo(ref newGameSettings.PersonaContents[index]);
+                            sessionSlot.AvatarSummary.CopyTo(ref newGameSettings.AvatarSummaries[index]);
                         }
-                        sandboxStartSettings3.WorldGeneratorOutput = gameOptionsService.WorldGeneratorOutput;
-                        sandboxStartSettings3.GameOptionSummary = CreateGameOptionCollection();
-                        sandboxStartSettings3.SessionMode = sessionService.Session.SessionMode;
-                        sandboxStartSettings3.MatchmakingLobbyType = (sessionService.Session.Lobby != null) ? sessionService.Session.Lobby.LobbyType : LobbyType.Unknown;
-                        sandboxStartSettings3.Metadata = sessionService.Session.Metadata.ToArray();
+                        newGameSettings.WorldGeneratorOutput = gameOptionsService.WorldGeneratorOutput;
+                        newGameSettings.GameOptionSummary = CreateGameOptionCollection();
+                        newGameSettings.SessionMode = sessionService.Session.SessionMode;
+                        newGameSettings.MatchmakingLobbyType = (sessionService.Session.Lobby != null) ? sessionService.Session.Lobby.LobbyType : LobbyType.Unknown;
+                        newGameSettings.Metadata = sessionService.Session.Metadata.ToArray();
                         var endGameConditionName = gameOptionsService.GetOption(GameOptionsManager.EndGameConditionOptionName).CurrentValue;
-                        sandboxStartSettings3.EndGameCondition = new StaticString(endGameConditionName);
+                        newGameSettings.EndGameCondition = new StaticString(endGameConditionName);
 
-                        sandboxStartSettings = sandboxStartSettings3;
+                        sandboxStartSettings = newGameSettings;
                     }
                 }
 

@@ -34,12 +34,12 @@ namespace Cyrotor.Mercury.Presentation
             this.WorkingPoolIndexList.Clear();
             int empireIndex = Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex;
             this.ArmyInfoIndex = -1;
-            ArmyInfo[] armyInfo = Snapshots.GameSnapshot.PresentationData.ArmyInfo.Data;
+            ArmyInfo[] armyInfos = Snapshots.GameSnapshot.PresentationData.ArmyInfo.Data;
             // Only the first allocated army of the local empire is taken.
-            for (int i = 0; i < armyInfo.Length; i++)
+            for (int i = 0; i < armyInfos.Length; i++)
             {
-                ArmyInfo armyInfo2 = armyInfo[i];
-                if (armyInfo2.PoolAllocationIndex >= 0 && armyInfo2.EmpireIndex == empireIndex)
+                ArmyInfo candidateArmy = armyInfos[i];
+                if (candidateArmy.PoolAllocationIndex >= 0 && candidateArmy.EmpireIndex == empireIndex)
                 {
                     this.WorkingPoolIndexList.Add(i);
                     this.ArmyInfoIndex = i;
@@ -54,7 +54,7 @@ namespace Cyrotor.Mercury.Presentation
                 Services.GetService<IUIService>()?.OnArmyEvolvingSequence_Start();
                 return;
             }
-            ArmyInfo armyInfo3 = armyInfo[this.ArmyInfoIndex];
+            ArmyInfo armyInfo = armyInfos[this.ArmyInfoIndex];
             this.FocusFinished = false;
             this.FocusDelay = this.action.WaitAtStart;
 
@@ -62,7 +62,7 @@ namespace Cyrotor.Mercury.Presentation
             // Fixed half-second gap between the unit swap and the evolving animation trigger.
             this.AnimDelay = 0.5f;
             
-            PresentationArmy army = Presentation.PresentationEntityFactoryController.GetArmy(armyInfo3.SimulationEntityGUID);
+            PresentationArmy army = Presentation.PresentationEntityFactoryController.GetArmy(armyInfo.SimulationEntityGUID);
             if (army != null)
             {
                 Presentation.PresentationCameraController.FocusCameraAt(army.WorldPosition, this.action.PosOnScreen, this.action.ZoomLevel, 0f);
@@ -89,8 +89,8 @@ namespace Cyrotor.Mercury.Presentation
                 if (!Presentation.PresentationCameraController.IsFocusing() && this.FocusDelay <= 0f)
                 {
                     this.FocusFinished = true;
-                    ArmyInfo armyInfo3 = Snapshots.GameSnapshot.PresentationData.ArmyInfo.Data[this.ArmyInfoIndex];
-                    PresentationArmy army = Presentation.PresentationEntityFactoryController.GetArmy(armyInfo3.SimulationEntityGUID);
+                    ArmyInfo armyInfo = Snapshots.GameSnapshot.PresentationData.ArmyInfo.Data[this.ArmyInfoIndex];
+                    PresentationArmy army = Presentation.PresentationEntityFactoryController.GetArmy(armyInfo.SimulationEntityGUID);
                     if (army != null)
                     {
                         if (army.PresentationUnit != null)
@@ -98,11 +98,11 @@ namespace Cyrotor.Mercury.Presentation
                             PresentationUnit presentationUnit = army.PresentationUnit;
                             // Applies the new leader unit, affinity and naval transport from the
                             // snapshot, then rebuilds the mesh. This is the visible evolution.
-                            presentationUnit.SetUnitDefinition(armyInfo3.LeaderUnitDefinitionName);
-                            presentationUnit.VisualAffinityName = armyInfo3.LeaderVisualAffinityName;
-                            presentationUnit.SetNavalTransportDefinition(armyInfo3.NavalTransportDefinitionName);
-                            bool isEngagedInBattle = armyInfo3.IsEngagedInBattle;
-                            bool isPillaged = (armyInfo3.ArmyFlags & ArmyInfoFlags.IsPillaged) != ArmyInfoFlags.None;
+                            presentationUnit.SetUnitDefinition(armyInfo.LeaderUnitDefinitionName);
+                            presentationUnit.VisualAffinityName = armyInfo.LeaderVisualAffinityName;
+                            presentationUnit.SetNavalTransportDefinition(armyInfo.NavalTransportDefinitionName);
+                            bool isEngagedInBattle = armyInfo.IsEngagedInBattle;
+                            bool isPillaged = (armyInfo.ArmyFlags & ArmyInfoFlags.IsPillaged) != ArmyInfoFlags.None;
                             army.DoUpdateMesh(isEngagedInBattle, isPillaged);
                             for (int j = presentationUnit.Pawns.Count - 1; j >= 0; j--)
                             {
@@ -119,8 +119,8 @@ namespace Cyrotor.Mercury.Presentation
                 {
                     this.AnimLaunched = true;
                     
-                    ArmyInfo armyInfo3 = Snapshots.GameSnapshot.PresentationData.ArmyInfo.Data[this.ArmyInfoIndex];
-                    PresentationArmy army = Presentation.PresentationEntityFactoryController.GetArmy(armyInfo3.SimulationEntityGUID);
+                    ArmyInfo armyInfo = Snapshots.GameSnapshot.PresentationData.ArmyInfo.Data[this.ArmyInfoIndex];
+                    PresentationArmy army = Presentation.PresentationEntityFactoryController.GetArmy(armyInfo.SimulationEntityGUID);
                     if (army != null)
                     {
                         if (army.PresentationUnit != null)

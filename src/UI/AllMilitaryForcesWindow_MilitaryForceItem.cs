@@ -231,8 +231,8 @@ namespace Cyrotor.Mercury.UI
 		{
 			// The snapshot entry is read by reference. ArmyInfoIndex must be a valid index into
 			// the current snapshot data.
-			ref ArmyInfo reference = ref Snapshots.GameSnapshot.PresentationData.ArmyInfo.Data[armyInfoWithUnits.ArmyInfoIndex];
-			Cache = new MilitaryForceCache(ref reference);
+			ref ArmyInfo armyInfo = ref Snapshots.GameSnapshot.PresentationData.ArmyInfo.Data[armyInfoWithUnits.ArmyInfoIndex];
+			Cache = new MilitaryForceCache(ref armyInfo);
 			InternalBind();
 			Refresh(ref armyInfoWithUnits);
 			SetAnimationHeight(GetScrollviewPreferredHeight());
@@ -242,8 +242,8 @@ namespace Cyrotor.Mercury.UI
 
 		public void Bind(ref SquadronInfoWithUnits squadronInfoWithUnits)
 		{
-			ref SquadronInfo reference = ref Snapshots.GameSnapshot.PresentationData.SquadronInfo.Data[squadronInfoWithUnits.SquadronInfoIndex];
-			Cache = new MilitaryForceCache(ref reference);
+			ref SquadronInfo squadronInfo = ref Snapshots.GameSnapshot.PresentationData.SquadronInfo.Data[squadronInfoWithUnits.SquadronInfoIndex];
+			Cache = new MilitaryForceCache(ref squadronInfo);
 			InternalBind();
 			Refresh(ref squadronInfoWithUnits);
 			SetAnimationHeight(GetScrollviewPreferredHeight());
@@ -270,19 +270,19 @@ namespace Cyrotor.Mercury.UI
 
 		public void Refresh(ref ArmyInfoWithUnits armyInfoWithUnits)
 		{
-			ref ArmyInfo reference = ref Snapshots.GameSnapshot.PresentationData.ArmyInfo.Data[armyInfoWithUnits.ArmyInfoIndex];
-			Cache.Refresh(ref reference);
+			ref ArmyInfo armyInfo = ref Snapshots.GameSnapshot.PresentationData.ArmyInfo.Data[armyInfoWithUnits.ArmyInfoIndex];
+			Cache.Refresh(ref armyInfo);
 			InternalRefresh(armyInfoWithUnits.UnitInfo);
-			UIArmyStates state = GameUtils.MilitaryForce.GetUIArmyState(ref reference);
+			UIArmyStates state = GameUtils.MilitaryForce.GetUIArmyState(ref armyInfo);
 			this.RefreshState(state);
 		}
 
 		public void Refresh(ref SquadronInfoWithUnits squadronInfoWithUnits)
 		{
-			ref SquadronInfo reference = ref Snapshots.GameSnapshot.PresentationData.SquadronInfo.Data[squadronInfoWithUnits.SquadronInfoIndex];
-			Cache.Refresh(ref reference);
+			ref SquadronInfo squadronInfo = ref Snapshots.GameSnapshot.PresentationData.SquadronInfo.Data[squadronInfoWithUnits.SquadronInfoIndex];
+			Cache.Refresh(ref squadronInfo);
 			InternalRefresh(squadronInfoWithUnits.UnitInfo);
-			UISquadronStates state = GameUtils.MilitaryForce.GetUISquadronState(ref reference);
+			UISquadronStates state = GameUtils.MilitaryForce.GetUISquadronState(ref squadronInfo);
 			this.RefreshState(state);
 		}
 
@@ -433,25 +433,25 @@ namespace Cyrotor.Mercury.UI
 			int placedCount = 0;
 			for (int i = 0; i < unitCount; i++)
 			{
-				ref UnitInfo reference = ref unitInfos[i];
-				if (reference.SimulationEntityGUID.IsValid)
+				ref UnitInfo unitInfo = ref unitInfos[i];
+				if (unitInfo.SimulationEntityGUID.IsValid)
 				{
 					UnitItem2 unitItem = null;
 					// The search starts at placedCount because slots before it already hold items placed
 					// in this pass. A match is nulled in its old slot so a later search can't pick
 					// it again and so ReleaseUnitItems doesn't release it.
-					int existingIndex = IndexOfUnitItem(reference.SimulationEntityGUID, placedCount);
+					int existingIndex = IndexOfUnitItem(unitInfo.SimulationEntityGUID, placedCount);
 					if (existingIndex >= 0)
 					{
 						unitItem = currentUnitItems[existingIndex];
 						currentUnitItems[existingIndex] = null;
-						RefreshUnitItem(unitItem, ref reference);
+						RefreshUnitItem(unitItem, ref unitInfo);
 					}
 					else
 					{
 						unitItem = unitItemsPool.GetOrCreateItem();
-						unitItem.Bind(reference.EmpireIndex, reference.SimulationEntityGUID, reference.UnitDefinitionName);
-						RefreshUnitItem(unitItem, ref reference);
+						unitItem.Bind(unitInfo.EmpireIndex, unitInfo.SimulationEntityGUID, unitInfo.UnitDefinitionName);
+						RefreshUnitItem(unitItem, ref unitInfo);
 					}
 					// Inserting at placedCount shifts the remaining old items, including the nulled slot,
 					// one place right. That is why the search and the release both begin at placedCount
