@@ -43,14 +43,14 @@ public class FloatingWindow_Surrender : FloatingWindow, IPopupWindowWithAdjustab
                     SurrenderProposition[] data = Snapshots.DiplomaticSurrenderSnapshot.PresentationData.SurrenderProposition.Data;
                     for (int i = 0; i < data.Length; i++)
                     {
-                        ref SurrenderProposition reference = ref data[i];
+                        ref SurrenderProposition proposition = ref data[i];
                         // A negative pool index marks an unused slot, so it is skipped.
-                        if (reference.PoolAllocationIndex >= 0)
+                        if (proposition.PoolAllocationIndex >= 0)
                         {
                             // Only pending propositions can be edited. The enabled state is reset
                             // afterwards so later rows and controls are not affected.
-                            GUI.enabled = reference.CurrentPropositionStatus == TreatyStatus.Pending;
-                            Display(ref reference);
+                            GUI.enabled = proposition.CurrentPropositionStatus == TreatyStatus.Pending;
+                            Display(ref proposition);
                             GUI.enabled = true;
                         }
                             
@@ -71,19 +71,19 @@ public class FloatingWindow_Surrender : FloatingWindow, IPopupWindowWithAdjustab
             // money (count times cost per payment) and submission, but the submission cost only
             // when it is included. For example, demands 10, territories 20 and 3 payments at 5
             // each give 45.
-            FixedPoint fixedPoint = (FixedPoint)0;
-            fixedPoint += surrenderProposition.IncludedDemandCost;
-            fixedPoint += surrenderProposition.IncludedTerritoriesCost;
-            fixedPoint += surrenderProposition.MoneyRetribution.NumberOfRetribution * surrenderProposition.MoneyRetribution.WarMoralCostPerRetribution;
-            fixedPoint += ((!surrenderProposition.SubmissionDemand.Included) ? ((FixedPoint)0) : surrenderProposition.SubmissionDemand.WarCost);
-            GUILayout.Label($"WarScore = {fixedPoint}/{surrenderProposition.WinnerWarScore}");
+            FixedPoint spentWarScore = (FixedPoint)0;
+            spentWarScore += surrenderProposition.IncludedDemandCost;
+            spentWarScore += surrenderProposition.IncludedTerritoriesCost;
+            spentWarScore += surrenderProposition.MoneyRetribution.NumberOfRetribution * surrenderProposition.MoneyRetribution.WarMoralCostPerRetribution;
+            spentWarScore += ((!surrenderProposition.SubmissionDemand.Included) ? ((FixedPoint)0) : surrenderProposition.SubmissionDemand.WarCost);
+            GUILayout.Label($"WarScore = {spentWarScore}/{surrenderProposition.WinnerWarScore}");
 
             int numberOfDemands;
             int numberOfIncludedDemands;
             CountDemands(ref surrenderProposition, out numberOfDemands, out numberOfIncludedDemands);
-            FixedPoint fixedPoint2 = surrenderProposition.IncludedDemandCost;
-            FixedPoint fixedPoint3 = surrenderProposition.OverralDemandCost;
-            GUILayout.Label($"{numberOfIncludedDemands}/{numberOfDemands} demands included. {fixedPoint2}/{fixedPoint3} war points");
+            FixedPoint includedDemandCost = surrenderProposition.IncludedDemandCost;
+            FixedPoint overallDemandCost = surrenderProposition.OverralDemandCost;
+            GUILayout.Label($"{numberOfIncludedDemands}/{numberOfDemands} demands included. {includedDemandCost}/{overallDemandCost} war points");
             DisplayDemands(ref surrenderProposition);
             
             GUILayout.Label($"Territories for {surrenderProposition.IncludedTerritoriesCost} war score for now");

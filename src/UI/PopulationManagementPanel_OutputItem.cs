@@ -186,27 +186,27 @@ namespace Cyrotor.Mercury.UI
 			// currently under the cursor.
 			settlementGuid = Snapshots.SettlementCursorSnapshot.PresentationData.SettlementGUID;
 			int workplaceTypeIndex = (int)workplaceType;
-			ref WorkplaceTypeSpecifics reference = ref SpecificsPerWorkplaceType[workplaceTypeIndex];
+			ref WorkplaceTypeSpecifics specifics = ref SpecificsPerWorkplaceType[workplaceTypeIndex];
 			// A null delegate in the table falls back to the default, so a workplace type may
 			// leave any of the three delegates unset.
-			bool isNegative = (reference.ApplyNegativeTag ?? ApplyNegativeTagDefault)(ref dataPerWorkplaceType[workplaceTypeIndex]);
+			bool isNegative = (specifics.ApplyNegativeTag ?? ApplyNegativeTagDefault)(ref dataPerWorkplaceType[workplaceTypeIndex]);
 			RefreshStyleTags(isPreview: false, isNegative);
-			(reference.Refresh ?? RefreshDefault)(this, ref dataPerWorkplaceType[workplaceTypeIndex]);
+			(specifics.Refresh ?? RefreshDefault)(this, ref dataPerWorkplaceType[workplaceTypeIndex]);
 		}
 
 		public void Refresh(PopulationManagementPanel.OutputData[] dataPerWorkplaceType, PopulationManagementPanel.OutputData[] previewPerWorkplaceType)
 		{
 			settlementGuid = Snapshots.SettlementCursorSnapshot.PresentationData.SettlementGUID;
 			int workplaceTypeIndex = (int)workplaceType;
-			ref WorkplaceTypeSpecifics reference = ref SpecificsPerWorkplaceType[workplaceTypeIndex];
+			ref WorkplaceTypeSpecifics specifics = ref SpecificsPerWorkplaceType[workplaceTypeIndex];
 			// A row counts as a preview only when its planned value differs from its current one,
 			// so an unchanged row keeps its normal styling even in preview mode.
-			bool isPreview = !(reference.IsSame ?? IsSameDefault)(ref dataPerWorkplaceType[workplaceTypeIndex], ref previewPerWorkplaceType[workplaceTypeIndex]);
+			bool isPreview = !(specifics.IsSame ?? IsSameDefault)(ref dataPerWorkplaceType[workplaceTypeIndex], ref previewPerWorkplaceType[workplaceTypeIndex]);
 			// The negative flag and the shown value both come from the preview data, so the row
 			// shows the planned result rather than the current one.
-			bool isNegative = (reference.ApplyNegativeTag ?? ApplyNegativeTagDefault)(ref previewPerWorkplaceType[workplaceTypeIndex]);
+			bool isNegative = (specifics.ApplyNegativeTag ?? ApplyNegativeTagDefault)(ref previewPerWorkplaceType[workplaceTypeIndex]);
 			RefreshStyleTags(isPreview, isNegative);
-			(reference.Refresh ?? RefreshDefault)(this, ref previewPerWorkplaceType[workplaceTypeIndex]);
+			(specifics.Refresh ?? RefreshDefault)(this, ref previewPerWorkplaceType[workplaceTypeIndex]);
 		}
 
 		public bool RefreshVisibility(PopulationManagementPanel.OutputData[] dataPerWorkplaceType)
@@ -282,14 +282,14 @@ namespace Cyrotor.Mercury.UI
 			int workplaceTypeCount = PopulationManagementPanel.AllWorkplaceTypes.Length;
 			outputItemsGroup.ReserveChildren(workplaceTypeCount, outputItemSample.transform, "Item");
 			Array.Resize(ref allOutputItems, workplaceTypeCount);
-			PopulationManagementPanel_OutputItem[] componentsInChildren = outputItemsGroup.GetComponentsInChildren<PopulationManagementPanel_OutputItem>();
-			int childItemCount = componentsInChildren?.Length ?? 0;
+			PopulationManagementPanel_OutputItem[] childItems = outputItemsGroup.GetComponentsInChildren<PopulationManagementPanel_OutputItem>();
+			int childItemCount = childItems?.Length ?? 0;
 			int i;
 			for (i = 0; i < workplaceTypeCount; i++)
 			{
-				// Relies on ReserveChildren having created at least num children; with fewer, this
+				// Relies on ReserveChildren having created at least workplaceTypeCount children; with fewer, this
 				// index throws.
-				PopulationManagementPanel_OutputItem outputItem = componentsInChildren[i];
+				PopulationManagementPanel_OutputItem outputItem = childItems[i];
 				// These First/Last flags assume every row is visible; RefreshItemsVisibility
 				// recomputes them once visibility is known.
 				outputItem.Bind(PopulationManagementPanel.AllWorkplaceTypes[i], i == 0, i == workplaceTypeCount - 1);
@@ -298,7 +298,7 @@ namespace Cyrotor.Mercury.UI
 			}
 			for (; i < childItemCount; i++)
 			{
-				PopulationManagementPanel_OutputItem unusedItem = componentsInChildren[i];
+				PopulationManagementPanel_OutputItem unusedItem = childItems[i];
 				unusedItem.UITransform.VisibleSelf = false;
 			}
 		}

@@ -48,8 +48,8 @@ namespace Cyrotor.Mercury.Wiki.Helpers
             for(int i = 0, count = 13; i < count; i++)
             {
                 StaticString propertyString = UnitPropertiesEvaluation.PropertyNamesByProperty[i][0];
-                FixedPoint val = upe.Values[i];
-                characteristics.Add(propertyString.ToString(), ((int)val).ToString());
+                FixedPoint propertyValue = upe.Values[i];
+                characteristics.Add(propertyString.ToString(), ((int)propertyValue).ToString());
             }
         }
         
@@ -89,17 +89,17 @@ namespace Cyrotor.Mercury.Wiki.Helpers
             List<string> translations = new List<string>();
             for (int i = 0; i < descriptors.Length; i++)
             {
-                    var DatatableElementReference = descriptors[i];
-                    var desc = DatatableElementReference.GetDatatableElement<DescriptorEvaluation>();
+                    var descriptorReference = descriptors[i];
+                    var desc = descriptorReference.GetDatatableElement<DescriptorEvaluation>();
                     if (desc?.PropertyEffectEvaluations != null)
                     {
-                        for(int j = 0, count2 = desc.PropertyEffectEvaluations.Length; j < count2; j++)
+                        for(int j = 0, evaluationCount = desc.PropertyEffectEvaluations.Length; j < evaluationCount; j++)
                         {
                             var per = desc.PropertyEffectEvaluations[j];
                             // The key is made of the element, the descriptor and the effect index,
                             // for example "%Unit_Desc_0", so it is unique for each effect of each
                             // element.
-                            var translationKey = $"%{elementName}_{DatatableElementReference.ElementName}_{j}";
+                            var translationKey = $"%{elementName}_{descriptorReference.ElementName}_{j}";
                             UIMappersHelper.SaveTranslationValue(translationKey, per.TranslationCache);
                             translations.Add(translationKey);
                         }
