@@ -210,14 +210,14 @@ namespace Cyrotor.Mercury.UI
             int religionIndex = empireInfo.ReligionIndex;
             // Falls back to the default info when the empire has no religion (negative index), so
             // the indexing below is never done with -1.
-            ref readonly ReligionInfo reference = ref ReligionInfo.Default;
+            ref readonly ReligionInfo religionInfo = ref ReligionInfo.Default;
             if (religionIndex >= 0)
             {
-                reference = ref Snapshots.ReligionSnapshot.PresentationData.ReligionInfo.Data[religionIndex];
+                religionInfo = ref Snapshots.ReligionSnapshot.PresentationData.ReligionInfo.Data[religionIndex];
             }
 
             // Only the leading empire of the religion sees the tenet effect.
-            var playTenetUnlockedContinuousFx = reference.LeaderEmpireIndex == empireInfo.EmpireIndex && reference.CanChooseNewTenet;
+            var playTenetUnlockedContinuousFx = religionInfo.LeaderEmpireIndex == empireInfo.EmpireIndex && religionInfo.CanChooseNewTenet;
             FXUtils.StartOrStopFX(this.tenetUnlockedContinuousFx.FxRenderer, playTenetUnlockedContinuousFx, ref this.tenetUnlockedContinuousFx.IsPlayingFx);
         }
 

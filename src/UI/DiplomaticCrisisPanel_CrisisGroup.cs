@@ -172,14 +172,14 @@ public class DiplomaticCrisisPanel_CrisisGroup : UIShowable
     /// </summary>
     public void Refresh(ref bool enableAutoExpand)
     {
-        DiplomaticSnapshot.Data presentationData = Snapshots.DiplomaticSnapshot.PresentationData;
-        DiplomaticCursorSnapshot.Data presentationData2 = Snapshots.DiplomaticCursorSnapshot.PresentationData;
-        int grievanceEmpireIndex = presentationData2.GrievanceEmpireIndex;
-        int grievanceIndex = presentationData2.GrievanceIndex;
-        int demandEmpireIndex = presentationData2.DemandEmpireIndex;
-        int demandIndex = presentationData2.DemandIndex;
-        _ = presentationData.LocalEmpireDiplomaticSummary.RelationSummaries[presentationData2.OtherEmpireIndex];
-        ref DiplomaticRelationDetailInfo relationDetails = ref presentationData2.RelationDetails;
+        DiplomaticSnapshot.Data diplomaticData = Snapshots.DiplomaticSnapshot.PresentationData;
+        DiplomaticCursorSnapshot.Data cursorData = Snapshots.DiplomaticCursorSnapshot.PresentationData;
+        int grievanceEmpireIndex = cursorData.GrievanceEmpireIndex;
+        int grievanceIndex = cursorData.GrievanceIndex;
+        int demandEmpireIndex = cursorData.DemandEmpireIndex;
+        int demandIndex = cursorData.DemandIndex;
+        _ = diplomaticData.LocalEmpireDiplomaticSummary.RelationSummaries[cursorData.OtherEmpireIndex];
+        ref DiplomaticRelationDetailInfo relationDetails = ref cursorData.RelationDetails;
         int empireIndex = Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex;
         // The cursor holds one empire index for grievances and one for demands. Only the matching
         // side gets the selected index; the other side gets -1, so at most one item is highlighted
@@ -428,14 +428,14 @@ public class DiplomaticCrisisPanel_CrisisGroup : UIShowable
         int empireIndex = Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex;
         int otherEmpireIndex = Snapshots.DiplomaticCursorSnapshot.PresentationData.OtherEmpireIndex;
         ref DiplomaticRelationDetailInfo relationDetails = ref Snapshots.DiplomaticCursorSnapshot.PresentationData.RelationDetails;
-        ref DiplomaticRelationSummaryInfo reference = ref Snapshots.DiplomaticSnapshot.PresentationData.LocalEmpireDiplomaticSummary.RelationSummaries[otherEmpireIndex];
+        ref DiplomaticRelationSummaryInfo relationSummary = ref Snapshots.DiplomaticSnapshot.PresentationData.LocalEmpireDiplomaticSummary.RelationSummaries[otherEmpireIndex];
         Cyrotor.UI.UITexture icon = Cyrotor.UI.UITexture.None;
         string description = string.Empty;
         // The waiting label is visible only when a treaty can be extracted from the relation
         // details, and it shows that treaty's description.
         defusalWaitingLabel.UITransform.VisibleSelf = GameUtils.Diplomacy.TryExtractTreaty(ref relationDetails, out icon, out description);
         defusalWaitingLabel.Text = description;
-        bool isInDefusal = reference.CurrentState == DiplomaticStateType.Defusal;
+        bool isInDefusal = relationSummary.CurrentState == DiplomaticStateType.Defusal;
         _ = Snapshots.DiplomaticCursorSnapshot.PresentationData.RelationDetails;
         Cyrotor.Mercury.Simulation.TreatyType treatyType = relationDetails.TreatyInfo.TreatyType;
         TreatyStatus status = relationDetails.TreatyInfo.PropositionInfo.Status;

@@ -43,12 +43,12 @@ namespace Cyrotor.Mercury.UI
       int empireIndex,
       int eraIndex)
     {
-      StaticString staticString = civilizationInfo.EraSummariesByEraIndex[eraIndex].FactionDefinitionName;
+      StaticString eraFactionName = civilizationInfo.EraSummariesByEraIndex[eraIndex].FactionDefinitionName;
       // Rebinds only when faction or empire changes, so eras with the same faction keep the
       // animated fame.
-      if (!(this.factionName != staticString) && empireIndex == this.empireIndex)
+      if (!(this.factionName != eraFactionName) && empireIndex == this.empireIndex)
         return;
-      this.factionName = staticString;
+      this.factionName = eraFactionName;
       FactionDefinition element;
       if (Cyrotor.Framework.Databases.GetDatabase<FactionDefinition>(false).TryGetValue(this.factionName, out element))
         Presentation.Presentation.PresentationAvatarController.SetCostumeAffinityOverride(empireIndex, element.AvatarCostumeVisualAffinity.ElementName);

@@ -464,10 +464,8 @@ namespace Cyrotor.Mercury.UI
                     droppableTypeToOpen = (DroppableModifiers)i;
                     DroppableModifiers key = droppableTypeToOpen;
                     Dictionary<int, int> dictionary = cachedChestCountPerDroppableType;
-                    DroppableModifiers key2 = key;
-                    DroppableModifiers key3 = key2;
-                    value = dictionary[(int)key2];
-                    dictionary[(int)key3] = value - 1;
+                    value = dictionary[(int)key];
+                    dictionary[(int)key] = value - 1;
                     droppableService.OpenChest(droppableTypeToOpen);
                     return;
                 }

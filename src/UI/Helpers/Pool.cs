@@ -84,11 +84,11 @@ namespace Cyrotor.Mercury.UI.Helpers
 			this.root = root;
 			this.onItemLoaded = onItemLoaded;
 			this.onItemUnloaded = onItemUnloaded;
-			T[] componentsInChildren = this.root.GetComponentsInChildren<T>();
-			int componentCount = componentsInChildren.Length;
+			T[] childItems = this.root.GetComponentsInChildren<T>();
+			int componentCount = childItems.Length;
 			for (int i = 0; i < componentCount; i++)
 			{
-				T item = componentsInChildren[i];
+				T item = childItems[i];
 				((UIBehaviour)(object)item).LoadIfNecessary();
 				this.onItemLoaded?.Invoke(item);
 				pool.Add(item);
@@ -183,19 +183,19 @@ namespace Cyrotor.Mercury.UI.Helpers
 		/// </summary>
 		private void LoadReservedItems()
 		{
-			T[] componentsInChildren = root.GetComponentsInChildren<T>();
-			int componentCount = componentsInChildren.Length;
+			T[] childItems = root.GetComponentsInChildren<T>();
+			int componentCount = childItems.Length;
 			for (int i = 0; i < componentCount; i++)
 			{
-				T item = componentsInChildren[i];
+				T item = childItems[i];
 				if (Contains(item) || (itemsBeforeReserve != null && Array.IndexOf(itemsBeforeReserve, item) >= 0))
 				{
-					componentsInChildren[i] = default(T);
+					childItems[i] = default(T);
 				}
 			}
 			for (int j = 0; j < componentCount; j++)
 			{
-				T loadedItem = componentsInChildren[j];
+				T loadedItem = childItems[j];
 				if (!((Object)loadedItem == (Object)null))
 				{
 					((UIBehaviour)(object)loadedItem).LoadIfNecessary();
