@@ -274,8 +274,8 @@ namespace Cyrotor.Mercury.Audio
 					}
 					for (int l = 0; l < BiomeDatas.Length; l++)
 					{
-						BiomeData biomeData = previousBiomeData[l];
-						BiomeData biomeData2 = BiomeDatas[l];
+						BiomeData oldBiomeData = previousBiomeData[l];
+						BiomeData newBiomeData = BiomeDatas[l];
 						BiomeRTPCSet biomeRTPCSet = indexedBiomeRTPCSets[l];
 						if (biomeRTPCSet == null)
 						{
@@ -283,18 +283,18 @@ namespace Cyrotor.Mercury.Audio
 						}
 						if (biomeRTPCSet.BiomeProportionRTPC.Value != null)
 						{
-							float proportion = biomeData.GetProportion(TotalHits);
-							float proportion2 = biomeData2.GetProportion(TotalHits);
+							float oldProportion = oldBiomeData.GetProportion(TotalHits);
+							float newProportion = newBiomeData.GetProportion(TotalHits);
 							// Parameters are only pushed when the value moved since the last
 							// sample, which avoids resending unchanged values every refresh.
-							if (Math.Abs(proportion2 - proportion) > float.Epsilon)
+							if (Math.Abs(newProportion - oldProportion) > float.Epsilon)
 							{
-								audioService.SetRTPCValue(biomeRTPCSet.BiomeProportionRTPC.Value, proportion2);
+								audioService.SetRTPCValue(biomeRTPCSet.BiomeProportionRTPC.Value, newProportion);
 							}
 						}
-						if (biomeRTPCSet.BiomePanoramicRTPC.Value != null && Math.Abs(biomeData2.NormalizedPanoramic - biomeData.NormalizedPanoramic) > float.Epsilon)
+						if (biomeRTPCSet.BiomePanoramicRTPC.Value != null && Math.Abs(newBiomeData.NormalizedPanoramic - oldBiomeData.NormalizedPanoramic) > float.Epsilon)
 						{
-							audioService.SetRTPCValue(biomeRTPCSet.BiomePanoramicRTPC.Value, biomeData2.NormalizedPanoramic);
+							audioService.SetRTPCValue(biomeRTPCSet.BiomePanoramicRTPC.Value, newBiomeData.NormalizedPanoramic);
 						}
 					}
 				}

@@ -45,10 +45,10 @@ namespace Cyrotor.Mercury.Automation
                 string pipelineId = System.Environment.GetEnvironmentVariable("CI_PIPELINE_IID");
                 if (pipelineId != null)
                 {
-                    int pipelineId2;
-                    if (int.TryParse(pipelineId, out pipelineId2))
+                    int parsedPipelineId;
+                    if (int.TryParse(pipelineId, out parsedPipelineId))
                     {
-                        revision = pipelineId2;
+                        revision = parsedPipelineId;
                     }
                 }
 

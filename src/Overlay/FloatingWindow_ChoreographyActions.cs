@@ -40,7 +40,7 @@ namespace Cyrotor.Mercury.Overlay
 
 			// The background colour is restored after the framed area so that later windows are
 			// not tinted.
-			Color before2 = GUI.backgroundColor;
+			Color previousBackgroundColor = GUI.backgroundColor;
 			GUI.backgroundColor = this.backgroundColor;
 			GUILayout.BeginVertical(string.Empty, this.guiStyle, GUILayout.ExpandWidth(true));
 			{
@@ -107,7 +107,7 @@ namespace Cyrotor.Mercury.Overlay
 				}
 			}
 			GUILayout.EndVertical();
-			GUI.backgroundColor = before2;
+			GUI.backgroundColor = previousBackgroundColor;
 		}
 
 		/// <summary>

@@ -144,7 +144,7 @@ namespace Cyrotor.Mercury.Presentation
                 this.defenderUnit.OnFormationBroken -= new System.Action<PresentationUnit>(PresentationChoreographyController.OnDefenderFormationBroken);
                 this.defenderUnit.IsMoveAndAttack = false;
 
-                PresentationUnit enemyToFace2;
+                PresentationUnit defenderEnemyToFace;
                 int j;
                 if (!this.attackerUnitDies)
                 {
@@ -160,7 +160,7 @@ namespace Cyrotor.Mercury.Presentation
                 }
 
 
-                enemyToFace2 = this.defenderUnit.GetEnemyToFace(this.attackerUnit, true);
+                defenderEnemyToFace = this.defenderUnit.GetEnemyToFace(this.attackerUnit, true);
                 j = 0;
                 defenderPawnCount = this.defenderUnit.Pawns.Count;
                 while (j < defenderPawnCount)
@@ -169,7 +169,7 @@ namespace Cyrotor.Mercury.Presentation
                     if (!presentationPawn.IsDead)
                     {
                         PawnActionReturnPostFight pawnActionReturnPostFight = this.CreatePawnAction<PawnActionReturnPostFight>(presentationPawn, ActionScope.Defender, false);
-                        pawnActionReturnPostFight.SetPawnActionParameters(new PawnActionReturnPostFightParameters { UnitToFace = enemyToFace2 });
+                        pawnActionReturnPostFight.SetPawnActionParameters(new PawnActionReturnPostFightParameters { UnitToFace = defenderEnemyToFace });
                         count++;
                     }
                     j++;

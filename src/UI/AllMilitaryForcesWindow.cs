@@ -271,12 +271,12 @@ namespace Cyrotor.Mercury.UI
 			tabsGroup.ReserveChildren(count, tabSample.transform, "Item");
 			allTabsPerListingMode = new AllMilitaryForcesWindow_TabItem[count];
 			int i = 0;
-			AllMilitaryForcesWindow_TabItem[] componentsInChildren = tabsGroup.GetComponentsInChildren<AllMilitaryForcesWindow_TabItem>();
+			AllMilitaryForcesWindow_TabItem[] tabItems = tabsGroup.GetComponentsInChildren<AllMilitaryForcesWindow_TabItem>();
 			AllMilitaryForcesWindow_TabItem item;
 			for (int j = 0; j < count; j++)
 			{
 				ListingMode mode = (ListingMode)j;
-				item = componentsInChildren[i++];
+				item = tabItems[i++];
 				// First and last flags let the tab style its ends; with 3 tabs, j = 0 is first and
 				// j = 2 is last.
 				item.Bind(mode, j == 0, j == count - 1);
@@ -286,9 +286,9 @@ namespace Cyrotor.Mercury.UI
 			}
 			// Children beyond the three tabs, such as leftovers from an earlier reserve, are
 			// hidden rather than destroyed.
-			for (int childCount = componentsInChildren.Length; i < childCount; i++)
+			for (int childCount = tabItems.Length; i < childCount; i++)
 			{
-				item = componentsInChildren[i];
+				item = tabItems[i];
 				item.UITransform.VisibleSelf = false;
 			}
 		}
@@ -301,7 +301,7 @@ namespace Cyrotor.Mercury.UI
 			sortItemTable.ReserveChildren(count, sortItemSample.transform, "Item");
 			allSortItemsPerSort = new AllMilitaryForcesWindow_SortItem[count];
 			int index = 0;
-			AllMilitaryForcesWindow_SortItem[] componentsInChildren = sortItemTable.GetComponentsInChildren<AllMilitaryForcesWindow_SortItem>();
+			AllMilitaryForcesWindow_SortItem[] sortItems = sortItemTable.GetComponentsInChildren<AllMilitaryForcesWindow_SortItem>();
 			for (int i = 1; i < 7; i++)
 			{
 				Sort sort = (Sort)i;
@@ -309,17 +309,17 @@ namespace Cyrotor.Mercury.UI
 				{
 					continue;
 				}
-				AllMilitaryForcesWindow_SortItem sortItem = componentsInChildren[index];
+				AllMilitaryForcesWindow_SortItem sortItem = sortItems[index];
 				sortItem.Bind(sort);
 				sortItem.Switch += SortItem_Switch;
 				sortItem.UITransform.VisibleSelf = true;
 				allSortItemsPerSort[index] = sortItem;
 				index++;
 			}
-			int length = ((componentsInChildren != null) ? componentsInChildren.Length : 0);
+			int length = ((sortItems != null) ? sortItems.Length : 0);
 			for (; index < length; index++)
 			{
-				AllMilitaryForcesWindow_SortItem unusedSortItem = componentsInChildren[index];
+				AllMilitaryForcesWindow_SortItem unusedSortItem = sortItems[index];
 				unusedSortItem.UITransform.VisibleSelf = false;
 			}
 			// The descending toggle is moved after the reserved sort items so it stays last in the

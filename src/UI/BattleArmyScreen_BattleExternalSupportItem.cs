@@ -150,18 +150,18 @@ namespace Cyrotor.Mercury.UI
             if (expand)
             {
                 float scrollviewPreferredHeight = GetScrollviewPreferredHeight();
-                IUIAnimationItem<float> iUIAnimationItem = showUnitsAnimatorComponent.FindItem<float>(ItemIdentifiers.Height);
+                IUIAnimationItem<float> showHeightItem = showUnitsAnimatorComponent.FindItem<float>(ItemIdentifiers.Height);
                 // Animating from the current height, not from 0 or the full height, keeps the
                 // scroll view from jumping when the toggle is flipped mid-animation.
-                iUIAnimationItem.Min = ((UIComponent)unitsScrollviewShowable).UITransform.Height;
-                iUIAnimationItem.Max = scrollviewPreferredHeight;
+                showHeightItem.Min = ((UIComponent)unitsScrollviewShowable).UITransform.Height;
+                showHeightItem.Max = scrollviewPreferredHeight;
             }
             else
             {
                 // Collapsing animates from the current height down to 0.
-                IUIAnimationItem<float> iUIAnimationItem2 = hideUnitsAnimatorComponent.FindItem<float>(ItemIdentifiers.Height);
-                iUIAnimationItem2.Min = ((UIComponent)unitsScrollviewShowable).UITransform.Height;
-                iUIAnimationItem2.Max = 0f;
+                IUIAnimationItem<float> hideHeightItem = hideUnitsAnimatorComponent.FindItem<float>(ItemIdentifiers.Height);
+                hideHeightItem.Min = ((UIComponent)unitsScrollviewShowable).UITransform.Height;
+                hideHeightItem.Max = 0f;
                 // Collapsing drops this force's unit selection, so no hidden unit stays selected.
                 externalSupportPanel.UnselectAll(battleExternalSupportInfo.EntityGuid);
             }
@@ -297,10 +297,10 @@ namespace Cyrotor.Mercury.UI
             {
                 // Taken by reference to avoid copying the struct; entries with an invalid GUID are
                 // skipped, so unit count and toggle count may differ.
-                ref BattleExternalUnit reference = ref battleExternalSupportInfo.Units[i];
-                if (reference.UnitGuid.IsValid)
+                ref BattleExternalUnit externalUnit = ref battleExternalSupportInfo.Units[i];
+                if (externalUnit.UnitGuid.IsValid)
                 {
-                    workingBattleExternalUnitInfos.Add(ref reference);
+                    workingBattleExternalUnitInfos.Add(ref externalUnit);
                 }
             }
         }
