@@ -157,19 +157,19 @@ namespace Cyrotor.Mercury.UI
 			detailItemsGroup.ReserveChildren(itemCount + 1, detailItemSample.transform, "Item");
 			detailItems = new AdministrativeCenterPin_DetailsItem[itemCount];
 			int itemIndex = 0;
-			AdministrativeCenterPin_DetailsItem[] componentsInChildren = detailItemsGroup.GetComponentsInChildren<AdministrativeCenterPin_DetailsItem>();
+			AdministrativeCenterPin_DetailsItem[] childItems = detailItemsGroup.GetComponentsInChildren<AdministrativeCenterPin_DetailsItem>();
 			// Type values 1..3 map to rows 0..2; type 0 is never bound to a row.
 			for (int i = 1; i < 4; i++)
 			{
 				AdministrativeCenterPinItemType type = (AdministrativeCenterPinItemType)i;
-				AdministrativeCenterPin_DetailsItem detailItem = componentsInChildren[itemIndex];
+				AdministrativeCenterPin_DetailsItem detailItem = childItems[itemIndex];
 				detailItem.Bind(type);
 				detailItems[itemIndex] = detailItem;
 				itemIndex++;
 			}
-			for (int length = componentsInChildren.Length; itemIndex < length; itemIndex++)
+			for (int length = childItems.Length; itemIndex < length; itemIndex++)
 			{
-				componentsInChildren[itemIndex].Hide(instant: true);
+				childItems[itemIndex].Hide(instant: true);
 			}
 			// Keeps pollution below the reserved rows in sibling order.
 			pollutionTerritoryItem.transform.SetAsLastSibling();

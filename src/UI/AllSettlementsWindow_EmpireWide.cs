@@ -52,11 +52,11 @@ namespace Cyrotor.Mercury.UI
       titleLabel.Text = title;
       this.constructiblePortraitTooltipTarget.Refresh(ref info);
       this.tileIndex = (int) info.TileIndex;
-      float height1 = this.instructions.TextHeightWithMargins;
-      float height2 = this.constructiblePortrait.UITransform.Height + this.instructions.Margins.Top + this.instructions.Margins.Bottom;
+      float textHeight = this.instructions.TextHeightWithMargins;
+      float portraitHeight = this.constructiblePortrait.UITransform.Height + this.instructions.Margins.Top + this.instructions.Margins.Bottom;
       // Row height is the larger of the wrapped instruction text and the portrait plus the same
       // margins, so neither is clipped.
-      this.content.Height = UnityEngine.Mathf.Max(height1, height2);
+      this.content.Height = UnityEngine.Mathf.Max(textHeight, portraitHeight);
     }
 
     public void Unbind()

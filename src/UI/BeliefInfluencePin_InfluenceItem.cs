@@ -182,23 +182,23 @@ namespace Cyrotor.Mercury.UI
 
         protected string TranslateInfluenceDetails(int beliefIndex, int territoryIndex, string localizationKey, string localizedBelief)
         {
-            var params2 = Utils.TextUtils.LocalizationParametersByLength[6];
+            var parameters = Utils.TextUtils.LocalizationParametersByLength[6];
 
             int index = 0;
-            params2[index++] = new Cyrotor.Framework.Localization.LocalizedStringParameter() { StringValue = localizedBelief                       };
-            params2[index++] = new Cyrotor.Framework.Localization.LocalizedStringParameter() { StringValue = this.BeliefSnapshotData.GetBeliefInfluence(beliefIndex, territoryIndex).Format()  };
-            params2[index++] = new Cyrotor.Framework.Localization.LocalizedStringParameter() { StringValue = this.BeliefSnapshotData.GetTotalInfluence(territoryIndex).Format()              };
+            parameters[index++] = new Cyrotor.Framework.Localization.LocalizedStringParameter() { StringValue = localizedBelief                       };
+            parameters[index++] = new Cyrotor.Framework.Localization.LocalizedStringParameter() { StringValue = this.BeliefSnapshotData.GetBeliefInfluence(beliefIndex, territoryIndex).Format()  };
+            parameters[index++] = new Cyrotor.Framework.Localization.LocalizedStringParameter() { StringValue = this.BeliefSnapshotData.GetTotalInfluence(territoryIndex).Format()              };
 
             Cyrotor.FixedPoint territoryVoidInfluence = Cyrotor.FixedPoint.Zero; bool territoryIsUnderSiege = false;
             Cyrotor.FixedPoint territoryPotentialInfluence = Cyrotor.FixedPoint.Zero;
             this.BeliefSnapshotData.ComputeTerritoryInfluencesDetail(territoryIndex, out territoryVoidInfluence, out territoryPotentialInfluence, out territoryIsUnderSiege);
             
-            params2[index++] = new Cyrotor.Framework.Localization.LocalizedStringParameter() { StringValue = territoryVoidInfluence.Format()              };
-            params2[index++] = new Cyrotor.Framework.Localization.LocalizedStringParameter() { StringValue = territoryPotentialInfluence.Format()              };
-            params2[index++] = new Cyrotor.Framework.Localization.LocalizedStringParameter() { StringValue = this.BeliefSnapshotData.GetTerritoryBeliefStrengthFor(territoryIndex, beliefIndex).Format() };
+            parameters[index++] = new Cyrotor.Framework.Localization.LocalizedStringParameter() { StringValue = territoryVoidInfluence.Format()              };
+            parameters[index++] = new Cyrotor.Framework.Localization.LocalizedStringParameter() { StringValue = territoryPotentialInfluence.Format()              };
+            parameters[index++] = new Cyrotor.Framework.Localization.LocalizedStringParameter() { StringValue = this.BeliefSnapshotData.GetTerritoryBeliefStrengthFor(territoryIndex, beliefIndex).Format() };
 
-            Cyrotor.Mercury.UI.Helpers.TextUtils.SetParametersAsVariableFormat(ref params2);
-            return Utils.TextUtils.Localize(localizationKey, params2);
+            Cyrotor.Mercury.UI.Helpers.TextUtils.SetParametersAsVariableFormat(ref parameters);
+            return Utils.TextUtils.Localize(localizationKey, parameters);
         }
         #endregion
     }

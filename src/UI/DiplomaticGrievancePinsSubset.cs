@@ -193,12 +193,12 @@ namespace Cyrotor.Mercury.UI
 					// The first other grievance on the same tile becomes the new selection.
 					if (allDiplomaticGrievanceInfo[index].PoolAllocationIndex != poolAllocationIndex || allDiplomaticGrievanceInfo[index].MyEmpireIndex != myEmpireIndex)
 					{
-						DiplomaticGrievanceSelection presentationSelector2 = new DiplomaticGrievanceSelection
+						DiplomaticGrievanceSelection grievanceSelection = new DiplomaticGrievanceSelection
 						{
 							EmpireIndex = allDiplomaticGrievanceInfo[index].MyEmpireIndex,
 							GrievanceIndex = allDiplomaticGrievanceInfo[index].PoolAllocationIndex
 						};
-						Presentation.Presentation.PresentationCursorController.ChangeToDiplomaticCursor(Snapshots.DiplomaticCursorSnapshot.PresentationData.OtherEmpireIndex, presentationSelector2);
+						Presentation.Presentation.PresentationCursorController.ChangeToDiplomaticCursor(Snapshots.DiplomaticCursorSnapshot.PresentationData.OtherEmpireIndex, grievanceSelection);
 						return;
 					}
 				}

@@ -56,9 +56,9 @@ namespace Cyrotor.Mercury.UI
 			this.cultureTooltip.Bind(TooltipUtils.CultureEmpire, this.cultureTooltipTarget, null);
 			// Seeds both labels from the snapshot entry for empireIndex. Later Refresh calls read
 			// the current empire instead.
-			ref EmpireInfo ptr = ref Snapshots.GameSnapshot.PresentationData.EmpireInfo[empireIndex];
-			this.influenceStockLabel.RefreshValue(ptr.InfluenceStock, true, true);
-			this.influenceNetLabel.RefreshValue(ptr.InfluenceNet, true, true);
+			ref EmpireInfo empireInfo = ref Snapshots.GameSnapshot.PresentationData.EmpireInfo[empireIndex];
+			this.influenceStockLabel.RefreshValue(empireInfo.InfluenceStock, true, true);
+			this.influenceNetLabel.RefreshValue(empireInfo.InfluenceNet, true, true);
 		}
 
 		public void Unbind()

@@ -48,10 +48,10 @@ namespace Cyrotor.Mercury.UI
 			{
 				return false;
 			}
-			StaticString staticString = new StaticString(subtitleLocalizationMarker);
+			StaticString subtitleMarker = new StaticString(subtitleLocalizationMarker);
 			// A marker with no UI mapper still shows something, an error text naming the marker,
 			// rather than an empty subtitle that would hide the window.
-			string subtitleText = Cyrotor.Mercury.UI.Utils.DataUtils.GetUIMapper(staticString)?.Title ?? Cyrotor.Mercury.UI.Utils.TextUtils.ErrorText("Missing UIMapper " + subtitleLocalizationMarker);
+			string subtitleText = Cyrotor.Mercury.UI.Utils.DataUtils.GetUIMapper(subtitleMarker)?.Title ?? Cyrotor.Mercury.UI.Utils.TextUtils.ErrorText("Missing UIMapper " + subtitleLocalizationMarker);
 			string debugSubtitleText = Cyrotor.Mercury.UI.Utils.TextUtils.DebugInfoText("Audio Key: " + subtitleLocalizationMarker + "\nLoc Key: " + subtitleText);
 			window.gameSubtitleText = subtitleText;
 			window.gameDebugSubtitleText = debugSubtitleText;

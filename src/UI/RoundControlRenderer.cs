@@ -622,10 +622,10 @@ namespace Cyrotor.Mercury.UI
 
 		private void SetupIconAtom()
 		{
-			StaticString staticString = iconMaterial.Id;
+			StaticString iconMaterialId = iconMaterial.Id;
 			// The icon material is resolved again on every setup, so changing iconMaterial takes
 			// effect the next time any icon property is set or the rects are recomputed.
-			iconResolvedMaterial = UIMaterialCollection.ResolveMaterial(UIPrimitiveType.Rect, default(UIBlendType), staticString);
+			iconResolvedMaterial = UIMaterialCollection.ResolveMaterial(UIPrimitiveType.Rect, default(UIBlendType), iconMaterialId);
 			// Only a globally visible widget asks for the full texture asset. A hidden one
 			// requests just the size, and because visibility changes rebuild every atom, the asset
 			// is requested once the widget shows.

@@ -47,8 +47,8 @@ namespace Cyrotor.Mercury.UI
 		int IComparable.CompareTo(object obj)
 		{
 			// Throws if compared with anything other than another StateShareInfoItem.
-			StateShareInfoItem otherObj = (StateShareInfoItem)obj;
-			return stateShareScreenInfo.CalculatedPriority.CompareTo(otherObj.stateShareScreenInfo.CalculatedPriority);
+			StateShareInfoItem otherItem = (StateShareInfoItem)obj;
+			return stateShareScreenInfo.CalculatedPriority.CompareTo(otherItem.stateShareScreenInfo.CalculatedPriority);
 		}
 	}
 }

@@ -21,12 +21,12 @@ namespace Cyrotor.Mercury.UI.Helpers
 
 		public static IUIAnimationInterpolator FindItemInterpolator<ItemType>(IUIAnimationControllerOwner animationControllerOwner) where ItemType : class, IUIAnimationItem
 		{
-			ItemType val = FindItem<ItemType>(animationControllerOwner);
-			if ((object)val == null)
+			ItemType item = FindItem<ItemType>(animationControllerOwner);
+			if ((object)item == null)
 			{
 				return null;
 			}
-			return val.Interpolator;
+			return item.Interpolator;
 		}
 
 		public static InterpolatorType FindItemInterpolator<ItemType, InterpolatorType>(IUIAnimationControllerOwner animationControllerOwner) where ItemType : class, IUIAnimationItem where InterpolatorType : class, IUIAnimationInterpolator
