@@ -37,9 +37,9 @@ namespace Cyrotor.Mercury.Automation
 					UnitDefinition unitDefinition = constructibleDefinitions[index] as UnitDefinition;
 					if (unitDefinition != null)
 					{
-						StaticString staticString = unitDefinition.Name;
-						string text = staticString.ToString();
-						if (this.IsNameValid(text))
+						StaticString unitName = unitDefinition.Name;
+						string unitNameText = unitName.ToString();
+						if (this.IsNameValid(unitNameText))
 						{
 							// Running out of map ends the first pass; remaining units are not
 							// spawned or queued.

@@ -123,7 +123,7 @@ namespace Cyrotor.Mercury.Overlay
 			// selection, and it is passed on when the cursor is opened.
 			PingCursor pingCursor = (Presentation.Presentation.PresentationCursorController.CurrentCursor as PingCursor);
 
-			using (GUILayout.HorizontalScope horizontalScope1 = new GUILayout.HorizontalScope( Array.Empty<GUILayoutOption>()))
+			using (GUILayout.HorizontalScope contentRowScope = new GUILayout.HorizontalScope( Array.Empty<GUILayoutOption>()))
 			{
 				GUILayout.Label("Ping content:");
 				int newContentIndex = GUILayout.SelectionGrid(this.currentContentIndex, this.pingContentNames, this.pingContentNames.Length);
@@ -139,7 +139,7 @@ namespace Cyrotor.Mercury.Overlay
 				}
 			}
 
-			using (GUILayout.HorizontalScope horizontalScope2 = new GUILayout.HorizontalScope( Array.Empty<GUILayoutOption>()))
+			using (GUILayout.HorizontalScope targetRowScope = new GUILayout.HorizontalScope( Array.Empty<GUILayoutOption>()))
 			{
 				GUILayout.Label("Ping target:");
 				int newTargetIndex = GUILayout.SelectionGrid(this.currentTargetIndex, this.pingTargetNames, this.pingTargetNames.Length);

@@ -73,17 +73,17 @@ namespace Cyrotor.Mercury.PlayerProfile
 
                     // A missing player_profile key gives null here and throws, which lands in the
                     // catch as Continue.
-                    byte[] arrayOfBytes = Convert.FromBase64String(jsonresponse.GetValue("player_profile").ToString());
+                    byte[] profileBytes = Convert.FromBase64String(jsonresponse.GetValue("player_profile").ToString());
                     this.binaryMemoryStream.Reset();
-                    this.binaryMemoryStream.Write(arrayOfBytes, 0, arrayOfBytes.Length);
+                    this.binaryMemoryStream.Write(profileBytes, 0, profileBytes.Length);
 
                     this.binaryMemoryStream.Seek(0, SeekOrigin.Begin);
                     this.DistantPlayerProfile.SharedData.PersonaSummary.Unpack(this.binaryMemoryStream);
                     
                     // The portrait is decoded and buffered but not unpacked into the profile.
-                    byte[] arrayOfBytes2 = Convert.FromBase64String(jsonresponse.GetValue("portrait").ToString());
+                    byte[] portraitBytes = Convert.FromBase64String(jsonresponse.GetValue("portrait").ToString());
                     this.binaryMemoryStream.Reset();
-                    this.binaryMemoryStream.Write(arrayOfBytes2, 0, arrayOfBytes2.Length);
+                    this.binaryMemoryStream.Write(portraitBytes, 0, portraitBytes.Length);
 
                     this.binaryMemoryStream.Seek(0, SeekOrigin.Begin);
 

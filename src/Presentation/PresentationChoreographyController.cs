@@ -326,11 +326,11 @@ namespace Cyrotor.Mercury.Presentation {
         {
             foreach (KeyValuePair<SimulationEntityGUID, PresentationChoreographyActionContainer> pair in new List<KeyValuePair<SimulationEntityGUID, PresentationChoreographyActionContainer>>(this.presentationChoreographyActions))
             {
-                PresentationChoreographyActionContainer value = pair.Value;
-                SimulationEntityGUID key = pair.Key;
-                if (value.BattleGUID == battleGUID)
+                PresentationChoreographyActionContainer actionContainer = pair.Value;
+                SimulationEntityGUID attackerGUID = pair.Key;
+                if (actionContainer.BattleGUID == battleGUID)
                 {
-                    this.ReleasePresentationChoreography(key, immediate);
+                    this.ReleasePresentationChoreography(attackerGUID, immediate);
                 }
             }
         }
@@ -358,11 +358,11 @@ namespace Cyrotor.Mercury.Presentation {
         {
             foreach (KeyValuePair<SimulationEntityGUID, PresentationChoreographyActionContainer> pair in this.presentationChoreographyActions)
             {
-                PresentationChoreographyActionContainer value = pair.Value;
-                SimulationEntityGUID key = pair.Key;
-                if (value.BattleGUID == battleGUID)
+                PresentationChoreographyActionContainer actionContainer = pair.Value;
+                SimulationEntityGUID attackerGUID = pair.Key;
+                if (actionContainer.BattleGUID == battleGUID)
                 {
-                    this.DumpPresentationChoreography(ref strBuilder, key, valid, full);
+                    this.DumpPresentationChoreography(ref strBuilder, attackerGUID, valid, full);
                 }
             }
         }
@@ -431,10 +431,10 @@ namespace Cyrotor.Mercury.Presentation {
         {
             foreach (KeyValuePair<SimulationEntityGUID, PresentationChoreographyActionContainer> pair in this.presentationChoreographyActions)
             {
-                PresentationChoreographyActionContainer value = pair.Value;
-                if (value.BattleGUID == battleGUID)
+                PresentationChoreographyActionContainer actionContainer = pair.Value;
+                if (actionContainer.BattleGUID == battleGUID)
                 {
-                    value.StopChoreography();
+                    actionContainer.StopChoreography();
                 }
             }
         }
@@ -444,10 +444,10 @@ namespace Cyrotor.Mercury.Presentation {
             Boolean isRunning = false;
             foreach (KeyValuePair<SimulationEntityGUID, PresentationChoreographyActionContainer> pair in this.presentationChoreographyActions)
             {
-                PresentationChoreographyActionContainer value = pair.Value;
-                if (value.BattleGUID == battleGUID)
+                PresentationChoreographyActionContainer actionContainer = pair.Value;
+                if (actionContainer.BattleGUID == battleGUID)
                 {
-                    isRunning = (isRunning || value.IsRunning);
+                    isRunning = (isRunning || actionContainer.IsRunning);
                 }
             }
 
@@ -2108,8 +2108,8 @@ namespace Cyrotor.Mercury.Presentation {
             for (Int32 i = 0; i < entryCount; i += 2)
             {
                 Int32 hash = Int32.Parse(this.AnimatorStatesNameByHash[i]);
-                String value = this.AnimatorStatesNameByHash[i + 1];
-                dictionary.Add(hash, value);
+                String stateName = this.AnimatorStatesNameByHash[i + 1];
+                dictionary.Add(hash, stateName);
             }
 
             return dictionary;
@@ -4075,9 +4075,9 @@ namespace Cyrotor.Mercury.Presentation {
             Array.Resize<Cyrotor.Mercury.Data.PresentationFormationDefinition>(ref this.AirStrikeFormations, count);
             for (Int32 i = 0; i < count; i++)
             {
-                Cyrotor.Framework.DatatableElementReference reference = this.AirStrikePresentationFormationDefinitions[i];
-                reference.InitializeStaticStrings();
-                Cyrotor.Mercury.Data.PresentationFormationDefinition formationDefinition = reference.GetDatatableElement<Cyrotor.Mercury.Data.PresentationFormationDefinition>();
+                Cyrotor.Framework.DatatableElementReference formationReference = this.AirStrikePresentationFormationDefinitions[i];
+                formationReference.InitializeStaticStrings();
+                Cyrotor.Mercury.Data.PresentationFormationDefinition formationDefinition = formationReference.GetDatatableElement<Cyrotor.Mercury.Data.PresentationFormationDefinition>();
                 this.AirStrikeFormations[i] = formationDefinition;
             }
             yield break;
