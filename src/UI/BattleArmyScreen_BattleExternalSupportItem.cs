@@ -381,25 +381,25 @@ namespace Cyrotor.Mercury.UI
                 ref BattleExternalUnit battleExternalUnitInfo = ref workingBattleExternalUnitInfos.Data[i];
                 if (battleExternalUnitInfo.UnitGuid.IsValid)
                 {
-                    UnitItem_Toggle unitItem_Toggle = null;
+                    UnitItem_Toggle unitItem = null;
                     // The search starts at the write index, so a toggle already placed this pass
                     // is never matched twice.
                     int existingIndex = IndexOfUnitItem(battleExternalUnitInfo.UnitGuid, placedCount);
                     if (existingIndex >= 0)
                     {
-                        unitItem_Toggle = currentUnitItems[existingIndex];
+                        unitItem = currentUnitItems[existingIndex];
                         // The null marks the slot as taken, so ReleaseUnitItems skips it and a
                         // reused toggle is not sent back to the pool.
                         currentUnitItems[existingIndex] = null;
-                        RefreshUnitItem(unitItem_Toggle, ref battleExternalUnitInfo);
+                        RefreshUnitItem(unitItem, ref battleExternalUnitInfo);
                     }
                     else
                     {
-                        unitItem_Toggle = unitItemsPool.GetOrCreateItem();
-                        unitItem_Toggle.Bind(battleExternalUnitInfo.EmpireIndex, battleExternalUnitInfo.UnitGuid, battleExternalUnitInfo.UnitDefinition);
-                        RefreshUnitItem(unitItem_Toggle, ref battleExternalUnitInfo);
+                        unitItem = unitItemsPool.GetOrCreateItem();
+                        unitItem.Bind(battleExternalUnitInfo.EmpireIndex, battleExternalUnitInfo.UnitGuid, battleExternalUnitInfo.UnitDefinition);
+                        RefreshUnitItem(unitItem, ref battleExternalUnitInfo);
                     }
-                    currentUnitItems.Insert(placedCount++, unitItem_Toggle);
+                    currentUnitItems.Insert(placedCount++, unitItem);
                 }
             }
             // Everything past the placed toggles is a unit that no longer exists; it goes back to
@@ -533,14 +533,14 @@ namespace Cyrotor.Mercury.UI
                 int count = currentUnitItems.Count;
                 for (int i = 0; i < count; i++)
                 {
-                    UnitItem_Toggle unitItem_Toggle = currentUnitItems[i];
+                    UnitItem_Toggle unitItem = currentUnitItems[i];
                     if (i >= rangeStart && i <= rangeEnd)
                     {
-                        externalSupportPanel.SelectUnitItem(unitItem_Toggle, battleExternalSupportInfo.EntityGuid);
+                        externalSupportPanel.SelectUnitItem(unitItem, battleExternalSupportInfo.EntityGuid);
                     }
                     else
                     {
-                        externalSupportPanel.UnselectUnitItem(unitItem_Toggle, battleExternalSupportInfo.EntityGuid);
+                        externalSupportPanel.UnselectUnitItem(unitItem, battleExternalSupportInfo.EntityGuid);
                     }
                 }
                 // The anchor moves only when the range is a single toggle; a wider range keeps the

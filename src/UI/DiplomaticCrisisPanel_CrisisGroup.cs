@@ -136,16 +136,16 @@ public class DiplomaticCrisisPanel_CrisisGroup : UIShowable
     {
         // The side is chosen by comparing the grievance's empire with the local empire. Any empire
         // that is not local is looked up in the "their" panel.
-        DiplomaticCrisisPanel_GrievancesPanel diplomaticCrisisPanel_GrievancesPanel = ((Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex == grievanceEmpireIndex) ? myGrievances : theirGrievances);
-        itemsCount = diplomaticCrisisPanel_GrievancesPanel.GrievanceItemsCount;
-        itemIndex = diplomaticCrisisPanel_GrievancesPanel.IndexOfGrievance(grievanceIndex);
+        DiplomaticCrisisPanel_GrievancesPanel grievancesPanel = ((Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex == grievanceEmpireIndex) ? myGrievances : theirGrievances);
+        itemsCount = grievancesPanel.GrievanceItemsCount;
+        itemIndex = grievancesPanel.IndexOfGrievance(grievanceIndex);
     }
 
     public void FindDemandIndex(int demandEmpireIndex, int demandIndex, out int itemIndex, out int itemsCount)
     {
-        DiplomaticCrisisPanel_DemandsPanel diplomaticCrisisPanel_DemandsPanel = ((Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex == demandEmpireIndex) ? myDemands : theirDemands);
-        itemsCount = diplomaticCrisisPanel_DemandsPanel.DemandItemsCount;
-        itemIndex = diplomaticCrisisPanel_DemandsPanel.IndexOfDemand(demandIndex);
+        DiplomaticCrisisPanel_DemandsPanel demandsPanel = ((Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.EmpireIndex == demandEmpireIndex) ? myDemands : theirDemands);
+        itemsCount = demandsPanel.DemandItemsCount;
+        itemIndex = demandsPanel.IndexOfDemand(demandIndex);
     }
 
     /// <summary>
@@ -358,9 +358,9 @@ public class DiplomaticCrisisPanel_CrisisGroup : UIShowable
         {
             _ = Snapshots.DiplomaticCursorSnapshot.PresentationData.RelationDetails.LocalDemandInfo.Data[demandIndex];
         }
-        DiplomaticCrisisPanel_DemandsPanel diplomaticCrisisPanel_DemandsPanel = ((empireIndex == demandEmpireIndex) ? myDemands : theirDemands);
-        int demandItemsCount = diplomaticCrisisPanel_DemandsPanel.DemandItemsCount;
-        int itemPosition = diplomaticCrisisPanel_DemandsPanel.IndexOfDemand(demandIndex);
+        DiplomaticCrisisPanel_DemandsPanel demandsPanel = ((empireIndex == demandEmpireIndex) ? myDemands : theirDemands);
+        int demandItemsCount = demandsPanel.DemandItemsCount;
+        int itemPosition = demandsPanel.IndexOfDemand(demandIndex);
         // C# % keeps the sign of the dividend, so a backward step from the first item gives a
         // negative result that has to be folded back into range. For example, with 4 items, index
         // 0 and delta -1 give -1 % 4 = -1, and adding 4 gives 3, the last item.
@@ -372,7 +372,7 @@ public class DiplomaticCrisisPanel_CrisisGroup : UIShowable
         // The wrapped value is a position in the displayed list. It is turned back into a demand
         // index before the cursor changes, because the cursor stores demand indices and not list
         // positions.
-        int nextDemandIndex = diplomaticCrisisPanel_DemandsPanel.FindDemandIndexAt(itemPosition);
+        int nextDemandIndex = demandsPanel.FindDemandIndexAt(itemPosition);
         Cyrotor.Mercury.Presentation.Presentation.PresentationCursorController.ChangeToDiplomaticCursor(Snapshots.DiplomaticCursorSnapshot.PresentationData.OtherEmpireIndex, new DiplomaticDemandSelection
         {
             EmpireIndex = demandEmpireIndex,
@@ -397,9 +397,9 @@ public class DiplomaticCrisisPanel_CrisisGroup : UIShowable
         {
             _ = Snapshots.DiplomaticCursorSnapshot.PresentationData.RelationDetails.LocalGrievanceInfo.Data[grievanceIndex];
         }
-        DiplomaticCrisisPanel_GrievancesPanel diplomaticCrisisPanel_GrievancesPanel = ((empireIndex == grievanceEmpireIndex) ? myGrievances : theirGrievances);
-        int grievanceItemsCount = diplomaticCrisisPanel_GrievancesPanel.GrievanceItemsCount;
-        int itemPosition = diplomaticCrisisPanel_GrievancesPanel.IndexOfGrievance(grievanceIndex);
+        DiplomaticCrisisPanel_GrievancesPanel grievancesPanel = ((empireIndex == grievanceEmpireIndex) ? myGrievances : theirGrievances);
+        int grievanceItemsCount = grievancesPanel.GrievanceItemsCount;
+        int itemPosition = grievancesPanel.IndexOfGrievance(grievanceIndex);
         // With 5 items, index 4 and delta +1 give 5 % 5 = 0, so stepping forward from the last
         // item goes back to the first.
         itemPosition = (itemPosition + delta) % grievanceItemsCount;
@@ -407,7 +407,7 @@ public class DiplomaticCrisisPanel_CrisisGroup : UIShowable
         {
             itemPosition += grievanceItemsCount;
         }
-        int nextGrievanceIndex = diplomaticCrisisPanel_GrievancesPanel.FindGrievanceIndexAt(itemPosition);
+        int nextGrievanceIndex = grievancesPanel.FindGrievanceIndexAt(itemPosition);
         Cyrotor.Mercury.Presentation.Presentation.PresentationCursorController.ChangeToDiplomaticCursor(Snapshots.DiplomaticCursorSnapshot.PresentationData.OtherEmpireIndex, new DiplomaticGrievanceSelection
         {
             EmpireIndex = grievanceEmpireIndex,

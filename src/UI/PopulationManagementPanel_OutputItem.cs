@@ -320,10 +320,10 @@ namespace Cyrotor.Mercury.UI
 			int itemCount = allOutputItems?.Length ?? 0;
 			for (int i = 0; i < itemCount; i++)
 			{
-				PopulationManagementPanel_OutputItem populationManagementPanel_OutputItem = allOutputItems[i];
-				if (populationManagementPanel_OutputItem.UITransform.VisibleSelf)
+				PopulationManagementPanel_OutputItem outputItem = allOutputItems[i];
+				if (outputItem.UITransform.VisibleSelf)
 				{
-					populationManagementPanel_OutputItem.Refresh(dataPerWorkplaceType);
+					outputItem.Refresh(dataPerWorkplaceType);
 				}
 			}
 		}
@@ -336,10 +336,10 @@ namespace Cyrotor.Mercury.UI
 			int itemCount = allOutputItems?.Length ?? 0;
 			for (int i = 0; i < itemCount; i++)
 			{
-				PopulationManagementPanel_OutputItem populationManagementPanel_OutputItem = allOutputItems[i];
-				if (populationManagementPanel_OutputItem.UITransform.VisibleSelf)
+				PopulationManagementPanel_OutputItem outputItem = allOutputItems[i];
+				if (outputItem.UITransform.VisibleSelf)
 				{
-					populationManagementPanel_OutputItem.Refresh(dataPerWorkplaceType, previewPerWorkplaceType);
+					outputItem.Refresh(dataPerWorkplaceType, previewPerWorkplaceType);
 				}
 			}
 		}
@@ -367,9 +367,9 @@ namespace Cyrotor.Mercury.UI
 			// both indices stay -1 and no row gets either flag.
 			for (int j = 0; j < itemCount; j++)
 			{
-				PopulationManagementPanel_OutputItem populationManagementPanel_OutputItem = allOutputItems[j];
-				populationManagementPanel_OutputItem.IsFirst = j == firstVisibleIndex;
-				populationManagementPanel_OutputItem.IsLast = j == lastVisibleIndex;
+				PopulationManagementPanel_OutputItem outputItem = allOutputItems[j];
+				outputItem.IsFirst = j == firstVisibleIndex;
+				outputItem.IsLast = j == lastVisibleIndex;
 			}
 		}
 	}
