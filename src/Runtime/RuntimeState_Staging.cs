@@ -218,8 +218,8 @@ namespace Cyrotor.Mercury.Runtime
 						{
 							// The "rh" entry holds the runtime hash the save was written with; a
 							// save from another runtime is refused.
-							Metadata metadataRH = gameSaveDescriptorParameter.GameSaveDescriptor.GameSaveSessionDescriptor.Metadata.FirstOrDefault(metadata => metadata.Key == "rh");
-							if (string.IsNullOrEmpty(metadataRH.Value))
+							Metadata runtimeHashMetadata = gameSaveDescriptorParameter.GameSaveDescriptor.GameSaveSessionDescriptor.Metadata.FirstOrDefault(metadata => metadata.Key == "rh");
+							if (string.IsNullOrEmpty(runtimeHashMetadata.Value))
 							{
 								// A missing hash is refused only at Internal accessibility or
 								// higher; below that it is logged and loading goes on.
@@ -238,7 +238,7 @@ namespace Cyrotor.Mercury.Runtime
 									Diagnostics.LogWarning($"Missing runtime hash metadata in game save descriptor; bypassing check because of accessibility level {Cyrotor.Framework.Application.Version.Accessibility}.");
 								}
 							}
-							else if (metadataRH.Value != runtimeService.Runtime.HashKey)
+							else if (runtimeHashMetadata.Value != runtimeService.Runtime.HashKey)
 							{
 								RuntimeStatePopup popup = new RuntimeStatePopup
 								{
@@ -486,10 +486,10 @@ namespace Cyrotor.Mercury.Runtime
 			{
 				case "PlayingGameLocally":
 					{
-						bool value;
+						bool isPlayingLocally;
 						// Only a parseable true moves to in-game; false or malformed values are
 						// ignored.
-						if (bool.TryParse(e.Value, out value) && value)
+						if (bool.TryParse(e.Value, out isPlayingLocally) && isPlayingLocally)
 						{
 							IRuntimeService runtimeService = Services.GetService<IRuntimeService>();
 							runtimeService.Runtime.FiniteStateMachine.PostStateChange(typeof(RuntimeState_InGame));

@@ -80,15 +80,15 @@ namespace Cyrotor.Mercury.UI
 			public void Refresh(ref ArmyInfo armyInfo)
 			{
 				// An army that is on board moves at naval speed. Otherwise it uses land speed.
-				FixedPoint b = armyInfo.LandSpeed;
+				FixedPoint maxMovementSpeed = armyInfo.LandSpeed;
 				if ((armyInfo.ArmyFlags & ArmyInfo.Flags.IsOnBoard) == ArmyInfo.Flags.IsOnBoard)
 				{
-					b = armyInfo.NavalSpeed;
+					maxMovementSpeed = armyInfo.NavalSpeed;
 				}
 				// The current speed is the ratio times the speed cap, rounded up. Example: ratio
 				// 0.4 with speed 5 gives Ceiling(2.0) = 2, and ratio 0.5 gives Ceiling(2.5) = 3.
-				FixedPoint maxMovementSpeed = FixedPoint.Ceiling(armyInfo.MovementRatio * b);
-				InternalRefresh(armyInfo.TileIndex, ref armyInfo.EntityName, armyInfo.NumberOfUnits, armyInfo.CombatStrength, maxMovementSpeed, b, armyInfo.HealthRatio, armyInfo.HealthRegen);
+				FixedPoint currentMovementSpeed = FixedPoint.Ceiling(armyInfo.MovementRatio * maxMovementSpeed);
+				InternalRefresh(armyInfo.TileIndex, ref armyInfo.EntityName, armyInfo.NumberOfUnits, armyInfo.CombatStrength, currentMovementSpeed, maxMovementSpeed, armyInfo.HealthRatio, armyInfo.HealthRegen);
 			}
 
 			public void Refresh(ref SquadronInfo squadronInfo)
@@ -332,10 +332,10 @@ namespace Cyrotor.Mercury.UI
 			armyUpkeepSingleStatItem.Bind(UIMilitarySingleStats.IncomeUpkeep, UIArmySingleStats.Upkeep);
 			// If the mapper is missing, the icon falls back to none and the tooltip shows error
 			// text instead of failing.
-			UIMapper enumUIMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(UIArmySingleStats.NumberOfUnits);
-			numberOfUnitsIcon.Texture = enumUIMapper?.GetImage(DataUtils.ImageSize.Picto) ?? UITexture.None;
-			numberOfUnitsTooltipTarget.Title = enumUIMapper?.Title ?? TextUtils.ErrorText("Missing UIMapper");
-			numberOfUnitsTooltipTarget.Description = enumUIMapper?.Description ?? TextUtils.ErrorText("Missing UIMapper relating to UIArmySingleStats Value: '" + UIArmySingleStats.NumberOfUnits.ToString() + "' of Type: 'SingleStatsArmy'");
+			UIMapper numberOfUnitsMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(UIArmySingleStats.NumberOfUnits);
+			numberOfUnitsIcon.Texture = numberOfUnitsMapper?.GetImage(DataUtils.ImageSize.Picto) ?? UITexture.None;
+			numberOfUnitsTooltipTarget.Title = numberOfUnitsMapper?.Title ?? TextUtils.ErrorText("Missing UIMapper");
+			numberOfUnitsTooltipTarget.Description = numberOfUnitsMapper?.Description ?? TextUtils.ErrorText("Missing UIMapper relating to UIArmySingleStats Value: '" + UIArmySingleStats.NumberOfUnits.ToString() + "' of Type: 'SingleStatsArmy'");
 			numberOfUnitsTooltipTarget.DebugInfo = "Enum Value: '" + UIArmySingleStats.NumberOfUnits.ToString() + "' of Type: 'UIArmySingleStats'";
 			numberOfUnitsTooltip.Bind(TooltipUtils.TitleAndDescription, numberOfUnitsTooltipTarget, numberOfUnitsTooltipTarget);
 			militaryForceStateTooltip.Bind(TooltipUtils.TitleAndDescription, militaryForceTooltipTarget, null);
@@ -381,12 +381,12 @@ namespace Cyrotor.Mercury.UI
 		/// </summary>
 		private void RefreshState<T>(T state) where T : Enum
 		{
-			UIMapper enumUIMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(state);
-			if ((UnityEngine.Object)enumUIMapper != (UnityEngine.Object)null)
+			UIMapper stateMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(state);
+			if ((UnityEngine.Object)stateMapper != (UnityEngine.Object)null)
 			{
-				militaryForceStateLabel.Text = enumUIMapper.Title;
-				militaryForceTooltipTarget.Title = enumUIMapper.Title;
-				militaryForceTooltipTarget.Description = enumUIMapper.Description;
+				militaryForceStateLabel.Text = stateMapper.Title;
+				militaryForceTooltipTarget.Title = stateMapper.Title;
+				militaryForceTooltipTarget.Description = stateMapper.Description;
 				return;
 			}
 			militaryForceStateLabel.Text = TextUtils.ErrorText("Missing UIMapper");

@@ -71,8 +71,8 @@ namespace Cyrotor.Mercury.UI
       this.progressGauge.MainValue = (float) info.ProductionInvestedInPercent;
       // The next value shows where progress will be after this turn's gain, drawn ahead of the
       // invested amount.
-      FixedPoint fixedPoint = info.ProductionInvestedInPercent + info.ProductionGainInPercent;
-      this.progressGauge.NextValue = (float) fixedPoint;
+      FixedPoint nextProgressPercent = info.ProductionInvestedInPercent + info.ProductionGainInPercent;
+      this.progressGauge.NextValue = (float) nextProgressPercent;
     }
 
     protected override void Load()

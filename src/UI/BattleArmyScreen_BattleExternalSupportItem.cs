@@ -203,10 +203,10 @@ namespace Cyrotor.Mercury.UI
             this.battleExternalSupportInfo = battleExternalSupportInfo;
             combatStrengthSingleStatItem.Bind<UIArmySingleStats>(UIMilitarySingleStats.CombatStrength, UIArmySingleStats.CombatStrength);
             upkeepStatItem.Bind<UIArmySingleStats>(UIMilitarySingleStats.Upkeep, UIArmySingleStats.Upkeep_Land);
-            UIMapper enumUIMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(UIArmySingleStats.ArmySize);
-            numberOfUnitsIcon.Texture = enumUIMapper?.GetImage(Helpers.DataUtils.ImageSize.Picto) ?? UITexture.None;
-            this.numberOfUnitsTooltipTarget.Title = enumUIMapper?.Title ?? Utils.TextUtils.ErrorText("Missing UIMapper");
-            this.numberOfUnitsTooltipTarget.Description = enumUIMapper?.Description ?? Utils.TextUtils.ErrorText("Missing UIMapper relating to UIArmySingleStats Value: '" + UIArmySingleStats.ArmySize.ToString() + "' of Type: 'SingleStatsArmy'");
+            UIMapper armySizeMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(UIArmySingleStats.ArmySize);
+            numberOfUnitsIcon.Texture = armySizeMapper?.GetImage(Helpers.DataUtils.ImageSize.Picto) ?? UITexture.None;
+            this.numberOfUnitsTooltipTarget.Title = armySizeMapper?.Title ?? Utils.TextUtils.ErrorText("Missing UIMapper");
+            this.numberOfUnitsTooltipTarget.Description = armySizeMapper?.Description ?? Utils.TextUtils.ErrorText("Missing UIMapper relating to UIArmySingleStats Value: '" + UIArmySingleStats.ArmySize.ToString() + "' of Type: 'SingleStatsArmy'");
             this.numberOfUnitsTooltipTarget.DebugInfo = "Enum Value: '" + UIArmySingleStats.ArmySize.ToString() + "' of Type: 'UIArmySingleStats'";
             numberOfUnitsTooltip.Bind(TooltipUtils.TitleAndDescription, this.numberOfUnitsTooltipTarget, this.numberOfUnitsTooltipTarget);
             bombardWithFirstAvailableUnitButton.Bind(ArmyActionType.Bombard, ActionItemTooltipAutoFill.All, default(ArmyActionFailureFlags), DefaultHidingFailureFlags);

@@ -48,9 +48,9 @@ namespace Cyrotor.Mercury.UI
 
 		public void Bind(int empireIndex)
 		{
-			UIMapper enumUIMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(UIResourceType.Influence);
-			this.cultureTooltipTarget.Title = ((enumUIMapper != null) ? enumUIMapper.Title : null);
-			this.cultureTooltipTarget.Description = ((enumUIMapper != null) ? enumUIMapper.Description : null);
+			UIMapper influenceMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(UIResourceType.Influence);
+			this.cultureTooltipTarget.Title = ((influenceMapper != null) ? influenceMapper.Title : null);
+			this.cultureTooltipTarget.Description = ((influenceMapper != null) ? influenceMapper.Description : null);
 			this.cultureTooltipTarget.EmpireGUID = Utils.GameUtils.GetCurrentEmpireInfo().SimulationEntityGuid;
 			this.cultureTooltipTarget.CultureIndex = empireIndex;
 			this.cultureTooltip.Bind(TooltipUtils.CultureEmpire, this.cultureTooltipTarget, null);

@@ -361,11 +361,11 @@ namespace Cyrotor.Mercury.UI
                 }
                 // The enum mapper may be null; the null-conditional on the next line keeps a
                 // missing mapper from throwing.
-                UIMapper enumUIMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(notif.Data.Badge);
+                UIMapper badgeMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper(notif.Data.Badge);
                 string empireName = Utils.GameUtils.GetEmpireName(notif.Data.OtherEmpireIndex);
                 // If the badge has no enum mapper, the raw enum name is shown instead, so the text
                 // is never null but may be untranslated.
-                string badgeTitle = enumUIMapper?.Title ?? notif.Data.Badge.ToString();
+                string badgeTitle = badgeMapper?.Title ?? notif.Data.Badge.ToString();
                 // The arguments fill the description's placeholders in this order: empire name,
                 // badge label, badge level. Reordering them changes which value lands in which
                 // slot of every translation.

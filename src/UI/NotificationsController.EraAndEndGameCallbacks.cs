@@ -221,18 +221,18 @@ namespace Cyrotor.Mercury.UI
 				// The fallback here uses the EndGameNotificationData mapper, not one for the
 				// approaching notification.
 				NotificationUIMapper notificationUIMapper = DataUtils.GetNotificationUIMapper(typeof(EndGameNotificationData));
-				UITexture? uitexture;
+				UITexture? fallbackImage;
 				if (notificationUIMapper == null)
 				{
-					uitexture = null;
+					fallbackImage = null;
 				}
 				else
 				{
-					uitexture = notificationUIMapper.GetImage(notificationImageSize);
+					fallbackImage = notificationUIMapper.GetImage(notificationImageSize);
 				}
 				// The nullable result collapses to UITexture.None when there is no mapper, so
 				// callers always receive a texture value.
-				return uitexture ?? UITexture.None;
+				return fallbackImage ?? UITexture.None;
 			}
 
 			internal string GetEndGameDescription(Notification<EndGameNotificationData> notif, Context context)
@@ -275,16 +275,16 @@ namespace Cyrotor.Mercury.UI
 				// The approaching notification deliberately reuses the EndGameNotificationData
 				// mapper for its fallback image, so both notifications share one generic image.
 				NotificationUIMapper notificationUIMapper = DataUtils.GetNotificationUIMapper(typeof(EndGameNotificationData));
-				UITexture? uitexture;
+				UITexture? fallbackImage;
 				if (notificationUIMapper == null)
 				{
-					uitexture = null;
+					fallbackImage = null;
 				}
 				else
 				{
-					uitexture = notificationUIMapper.GetImage(notificationImageSize);
+					fallbackImage = notificationUIMapper.GetImage(notificationImageSize);
 				}
-				return uitexture ?? UITexture.None;
+				return fallbackImage ?? UITexture.None;
 			}
 
 			internal string GetEndGameApproachingDescription(Notification<EndGameApproachingNotificationData> notif, Context context)

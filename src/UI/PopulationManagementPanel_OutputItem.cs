@@ -155,17 +155,17 @@ namespace Cyrotor.Mercury.UI
 			IsFirst = isFirst;
 			IsLast = isLast;
 			WorkplaceTypeSpecifics workplaceTypeSpecifics = SpecificsPerWorkplaceType[(uint)workplaceType];
-			WorkplaceTypeUIMapper enumUIMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper<WorkplaceTypeUIMapper>(workplaceType);
+			WorkplaceTypeUIMapper workplaceTypeMapper = Utils.DataUtils.EnumUIMappers.GetEnumUIMapper<WorkplaceTypeUIMapper>(workplaceType);
 			// A missing UI mapper is tolerated: the row still binds and shows error text, an empty
 			// symbol, no image and a white tint.
-			this.symbol = enumUIMapper?.Symbol ?? string.Empty;
-			title.Text = ((enumUIMapper != null) ? Utils.TextUtils.Localize(enumUIMapper.Title) : Utils.TextUtils.ErrorText(workplaceType.ToString()));
-			UITexture texture = enumUIMapper?.GetImage(Cyrotor.Mercury.UI.Helpers.DataUtils.ImageSize.Picto) ?? UITexture.None;
+			this.symbol = workplaceTypeMapper?.Symbol ?? string.Empty;
+			title.Text = ((workplaceTypeMapper != null) ? Utils.TextUtils.Localize(workplaceTypeMapper.Title) : Utils.TextUtils.ErrorText(workplaceType.ToString()));
+			UITexture texture = workplaceTypeMapper?.GetImage(Cyrotor.Mercury.UI.Helpers.DataUtils.ImageSize.Picto) ?? UITexture.None;
 			picto.Texture = texture;
 			pictoShadow.Texture = texture;
-			picto.Color = enumUIMapper?.Color ?? Color.white;
+			picto.Color = workplaceTypeMapper?.Color ?? Color.white;
 			tooltipTarget.Title = title.Text;
-			tooltipTarget.Description = enumUIMapper?.OutputDescription ?? Utils.TextUtils.ErrorText("Missing WorkplaceTypeUIMapper");
+			tooltipTarget.Description = workplaceTypeMapper?.OutputDescription ?? Utils.TextUtils.ErrorText("Missing WorkplaceTypeUIMapper");
 			tooltipTarget.PropertyName = workplaceTypeSpecifics.PropertyName;
 			tooltipTarget.SubPropertyName = workplaceTypeSpecifics.SubPropertyName;
 			tooltip.Bind(TooltipUtils.SettlementProperty, tooltipTarget, this);

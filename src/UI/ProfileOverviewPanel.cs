@@ -379,11 +379,11 @@ namespace Cyrotor.Mercury.UI
             cachedChestCountPerDroppableType = droppableService.AvailableChestsByDroppableType;
             for (int i = 0; i < 3; i++)
             {
-                int value = 0;
-                if (cachedChestCountPerDroppableType.TryGetValue(i, out value))
+                int typeChestCount = 0;
+                if (cachedChestCountPerDroppableType.TryGetValue(i, out typeChestCount))
                 {
-                    chestCount += value;
-                    if (value > 0 && droppableTypeToOpen != currentEvent)
+                    chestCount += typeChestCount;
+                    if (typeChestCount > 0 && droppableTypeToOpen != currentEvent)
                     {
                         droppableTypeToOpen = (DroppableModifiers)i;
                     }
@@ -458,14 +458,14 @@ namespace Cyrotor.Mercury.UI
             }
             for (int i = 0; i < 3; i++)
             {
-                int value = 0;
-                if (cachedChestCountPerDroppableType.TryGetValue(i, out value) && value > 0)
+                int typeChestCount = 0;
+                if (cachedChestCountPerDroppableType.TryGetValue(i, out typeChestCount) && typeChestCount > 0)
                 {
                     droppableTypeToOpen = (DroppableModifiers)i;
-                    DroppableModifiers key = droppableTypeToOpen;
-                    Dictionary<int, int> dictionary = cachedChestCountPerDroppableType;
-                    value = dictionary[(int)key];
-                    dictionary[(int)key] = value - 1;
+                    DroppableModifiers droppableType = droppableTypeToOpen;
+                    Dictionary<int, int> chestCounts = cachedChestCountPerDroppableType;
+                    typeChestCount = chestCounts[(int)droppableType];
+                    chestCounts[(int)droppableType] = typeChestCount - 1;
                     droppableService.OpenChest(droppableTypeToOpen);
                     return;
                 }
@@ -503,10 +503,10 @@ namespace Cyrotor.Mercury.UI
             // follow-up in DroppableService_DroppablesGot picks from what remains. The indexer
             // throws if that type has no entry.
             isUnlockingAllChests = true;
-            Dictionary<int, int> dictionary = cachedChestCountPerDroppableType;
-            DroppableModifiers key = droppableTypeToOpen;
-            int value = dictionary[(int)key];
-            dictionary[(int)key] = value - 1;
+            Dictionary<int, int> chestCounts = cachedChestCountPerDroppableType;
+            DroppableModifiers droppableType = droppableTypeToOpen;
+            int typeChestCount = chestCounts[(int)droppableType];
+            chestCounts[(int)droppableType] = typeChestCount - 1;
             droppableService.OpenChest(droppableTypeToOpen);
         }
 
