@@ -267,29 +267,29 @@ namespace Cyrotor.Mercury.UI
 		{
 			// One tab per ListingMode before Count: Land = 0, Maritime = 1, Air = 2, so the tab
 			// index equals the enum value.
-			int count = 3;
+			int count = (int)ListingMode.Count;
 			tabsGroup.ReserveChildren(count, tabSample.transform, "Item");
 			allTabsPerListingMode = new AllMilitaryForcesWindow_TabItem[count];
 			int i = 0;
 			AllMilitaryForcesWindow_TabItem[] tabItems = tabsGroup.GetComponentsInChildren<AllMilitaryForcesWindow_TabItem>();
-			AllMilitaryForcesWindow_TabItem item;
+			AllMilitaryForcesWindow_TabItem tabItem;
 			for (int j = 0; j < count; j++)
 			{
 				ListingMode mode = (ListingMode)j;
-				item = tabItems[i++];
+				tabItem = tabItems[i++];
 				// First and last flags let the tab style its ends; with 3 tabs, j = 0 is first and
 				// j = 2 is last.
-				item.Bind(mode, j == 0, j == count - 1);
-				item.Switch += ListTab_Switch;
-				item.UITransform.VisibleSelf = true;
-				allTabsPerListingMode[j] = item;
+				tabItem.Bind(mode, j == 0, j == count - 1);
+				tabItem.Switch += ListTab_Switch;
+				tabItem.UITransform.VisibleSelf = true;
+				allTabsPerListingMode[j] = tabItem;
 			}
 			// Children beyond the three tabs, such as leftovers from an earlier reserve, are
 			// hidden rather than destroyed.
 			for (int childCount = tabItems.Length; i < childCount; i++)
 			{
-				item = tabItems[i];
-				item.UITransform.VisibleSelf = false;
+				tabItem = tabItems[i];
+				tabItem.UITransform.VisibleSelf = false;
 			}
 		}
 
@@ -302,7 +302,7 @@ namespace Cyrotor.Mercury.UI
 			allSortItemsPerSort = new AllMilitaryForcesWindow_SortItem[count];
 			int index = 0;
 			AllMilitaryForcesWindow_SortItem[] sortItems = sortItemTable.GetComponentsInChildren<AllMilitaryForcesWindow_SortItem>();
-			for (int i = 1; i < 7; i++)
+			for (int i = 1; i < (int)Sort.Count; i++)
 			{
 				Sort sort = (Sort)i;
 				if (sort == Sort.None || sort == Sort.Count)

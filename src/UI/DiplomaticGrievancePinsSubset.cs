@@ -107,15 +107,15 @@ namespace Cyrotor.Mercury.UI
 				for (int i = 0; i < count; i++)
 				{
 					int index = Snapshots.DiplomaticCursorSnapshot.PresentationData.RelationDetails.LocalAvailableGrievances[i];
-					DiplomaticGrievanceInfo item = Snapshots.DiplomaticCursorSnapshot.PresentationData.RelationDetails.LocalGrievanceInfo.Data[index];
-					allDiplomaticGrievanceInfo.Add(item);
+					DiplomaticGrievanceInfo localGrievance = Snapshots.DiplomaticCursorSnapshot.PresentationData.RelationDetails.LocalGrievanceInfo.Data[index];
+					allDiplomaticGrievanceInfo.Add(localGrievance);
 				}
 				int otherCount = Snapshots.DiplomaticCursorSnapshot.PresentationData.RelationDetails.OtherAvailableGrievances.Count;
 				for (int j = 0; j < otherCount; j++)
 				{
 					int otherIndex = Snapshots.DiplomaticCursorSnapshot.PresentationData.RelationDetails.OtherAvailableGrievances[j];
-					DiplomaticGrievanceInfo otherItem = Snapshots.DiplomaticCursorSnapshot.PresentationData.RelationDetails.OtherGrievanceInfo.Data[otherIndex];
-					allDiplomaticGrievanceInfo.Add(otherItem);
+					DiplomaticGrievanceInfo otherGrievance = Snapshots.DiplomaticCursorSnapshot.PresentationData.RelationDetails.OtherGrievanceInfo.Data[otherIndex];
+					allDiplomaticGrievanceInfo.Add(otherGrievance);
 				}
 				lastMyEmpireIndex = myEmpireIndex;
 				lastOtherEmpireIndex = otherEmpireIndex;

@@ -113,10 +113,10 @@ namespace Cyrotor.Mercury.UI
                 // The gain title is localized from its type, its value and the other empire.
                 // DemandGain is passed by reference, so the method receives the field on the
                 // notification data, not a copy.
-                string item = Utils.GameUtils.Diplomacy.LocalizeDemandGainTitle(notif.Data.DemandGainType, ref notif.Data.DemandGain, notif.Data.OtherEmpireIndex);
+                string demandTitle = Utils.GameUtils.Diplomacy.LocalizeDemandGainTitle(notif.Data.DemandGainType, ref notif.Data.DemandGain, notif.Data.OtherEmpireIndex);
                 string empireName = Utils.GameUtils.GetEmpireName(notif.Data.OtherEmpireIndex);
                 // The empire name fills the first placeholder and the demanded item the second.
-                return Utils.TextUtils.Localize(notificationUIMapper.Description, empireName, item);
+                return Utils.TextUtils.Localize(notificationUIMapper.Description, empireName, demandTitle);
             }
 
             /// <summary>
