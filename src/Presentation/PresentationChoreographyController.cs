@@ -1512,15 +1512,15 @@ namespace Cyrotor.Mercury.Presentation {
                 return;
             }
 
-            PresentationPawnDefinition[] values = Databases.GetDatabase<PresentationPawnDefinition>(false).GetValues();
-            AnimationManager instance = AnimationManager.Instance;
-            for (Int32 i = 0; i < values.Length; i++)
+            PresentationPawnDefinition[] pawnDefinitions = Databases.GetDatabase<PresentationPawnDefinition>(false).GetValues();
+            AnimationManager animationManager = AnimationManager.Instance;
+            for (Int32 i = 0; i < pawnDefinitions.Length; i++)
             {
-                PresentationPawnDefinition presentationPawnDefinition = values[i];
+                PresentationPawnDefinition presentationPawnDefinition = pawnDefinitions[i];
                 Cyrotor.Framework.Guid guid = presentationPawnDefinition.AnimatorOverrideController.Guid;
                 if (!guid.IsNull)
                 {
-                    OverrideController animatorOverrideController = instance.GetAnimatorOverrideController(Cyrotor.Framework.Guid.Null, guid);
+                    OverrideController animatorOverrideController = animationManager.GetAnimatorOverrideController(Cyrotor.Framework.Guid.Null, guid);
                     presentationPawnDefinition.CanUsePreparedAttack = animatorOverrideController.CanUsePreparedAttack;
                 }
                 else
