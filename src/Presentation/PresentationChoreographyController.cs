@@ -3529,22 +3529,22 @@ namespace Cyrotor.Mercury.Presentation {
             DirectionFlag directionFlag = pawnNeighbourDirections & DirectionFlag.Horizontal;
             Boolean canAttackFromSide = (directionFlag & DirectionFlag.Left) == DirectionFlag.Left || (directionFlag & DirectionFlag.Right) == DirectionFlag.Right || directionFlag == DirectionFlag.None;
             Boolean canAttackFromBack = (pawnNeighbourDirections & DirectionFlag.Down) != DirectionFlag.Down;
-            Array values = PresentationChoreographyController.AttackTrajectoryTypes;
-            Single[] weights = new Single[values.Length];
-            for (Int32 i = 0; i < values.Length; i++)
+            Array trajectoryTypes = PresentationChoreographyController.AttackTrajectoryTypes;
+            Single[] weights = new Single[trajectoryTypes.Length];
+            for (Int32 i = 0; i < trajectoryTypes.Length; i++)
             {
-                ChoreographyAttackTrajectory choreographyAttackTrajectory = (ChoreographyAttackTrajectory)values.GetValue(i);
+                ChoreographyAttackTrajectory trajectoryType = (ChoreographyAttackTrajectory)trajectoryTypes.GetValue(i);
                 Single weight = 0f;
                 // When exactly one type is left unforbidden, it gets weight 1 and the loop stops.
                 // Entries after it stay at weight 0.
-                if (~(Int32)forbiddenTypeFlag == (Int32)choreographyAttackTrajectory)
+                if (~(Int32)forbiddenTypeFlag == (Int32)trajectoryType)
                 {
                     weights[i] = 1f;
                     break;
                 }
-                if ((forbiddenTypeFlag & choreographyAttackTrajectory) != choreographyAttackTrajectory)
+                if ((forbiddenTypeFlag & trajectoryType) != trajectoryType)
                 {
-                    switch (choreographyAttackTrajectory)
+                    switch (trajectoryType)
                     {
                         // The combined flag value is never chosen directly; its weight stays 0.
                         case ChoreographyAttackTrajectory.Straight | ChoreographyAttackTrajectory.FrontThrough:
@@ -3567,7 +3567,7 @@ namespace Cyrotor.Mercury.Presentation {
                 }
                 weights[i] = weight;
             }
-            Boolean[] usedTypes = new Boolean[values.Length];
+            Boolean[] usedTypes = new Boolean[trajectoryTypes.Length];
             DirectionFlag freeSideDirections = directionFlag;
             DirectionFlag freeBackDirections = directionFlag;
             List<AttackTrajectoryInfo> defenderTrajectoryInfos;
@@ -3576,9 +3576,9 @@ namespace Cyrotor.Mercury.Presentation {
                 for (Int32 j = 0; j < defenderTrajectoryInfos.Count; j++)
                 {
                     AttackTrajectoryInfo attackTrajectoryInfo = defenderTrajectoryInfos[j];
-                    for (Int32 k = 0; k < values.Length; k++)
+                    for (Int32 k = 0; k < trajectoryTypes.Length; k++)
                     {
-                        ChoreographyAttackTrajectory candidateType = (ChoreographyAttackTrajectory)values.GetValue(k);
+                        ChoreographyAttackTrajectory candidateType = (ChoreographyAttackTrajectory)trajectoryTypes.GetValue(k);
                         if (candidateType == attackTrajectoryInfo.Type && weights[k] > 0f)
                         {
                             DirectionFlag remainingDirections = DirectionFlag.None;
@@ -3607,7 +3607,7 @@ namespace Cyrotor.Mercury.Presentation {
             }
 
             Single totalWeight = 0f;
-            for (Int32 l = 0; l < values.Length; l++)
+            for (Int32 l = 0; l < trajectoryTypes.Length; l++)
             {
                 totalWeight += weights[l];
             }
@@ -3632,7 +3632,7 @@ namespace Cyrotor.Mercury.Presentation {
                     break;
                 }
             }
-            trajectoryInfo.Type = (ChoreographyAttackTrajectory)values.GetValue(pickedIndex);
+            trajectoryInfo.Type = (ChoreographyAttackTrajectory)trajectoryTypes.GetValue(pickedIndex);
             if (trajectoryInfo.Type == ChoreographyAttackTrajectory.Side || trajectoryInfo.Type == ChoreographyAttackTrajectory.Back)
             {
                 pawnNeighbourDirections = ((trajectoryInfo.Type == ChoreographyAttackTrajectory.Back) ? freeBackDirections : freeSideDirections);
