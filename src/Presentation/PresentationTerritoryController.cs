@@ -51,7 +51,6 @@ namespace Cyrotor.Mercury.Presentation
 			global::Cyrotor.Mercury.Interop.Snapshots.ReligionCursorSnapshot.PresentationDataChanged -= new global::System.Action(this.ReligionSnapshots_PresentationDataChanged);
 			cameraGraphicService?.UnregisterPreCullEvent(new global::Cyrotor.Graphics.Tools.EventContainer<global::UnityEngine.Camera>.EventDelegate(this.CameraGraphicsService_PreCullEvent), this);
 			this.cameraGraphicService = null;
-			this.worldSpaceLinesWithSteps = null;
 			this.hatchedTerritoryIndexes.Clear();
 			this.worldMapProvider?.WorldMapFeedbackProvider?.ClearTints(global::UnityEngine.Time.time, this.visualSettings.TintFadeDuration);
 			this.worldMapProvider = null;

@@ -44,7 +44,8 @@ namespace Mercury.Tests.Presentation
 		/// west territory that the city owns is the empire's and the city's region, the east one neutral until the empire
 		/// claims it; the army's pawn is built, and walks along its path to the tile that the simulation moves the army to,
 		/// where the move ends; meanwhile the effect event of its animator's state reaches the effects through the mecanim
-		/// event manager; and the pawn's audio scale slave joins its army's audio scale group with no fault logged.
+		/// event manager; and the pawn's audio scale slave joins its army's audio scale group with no fault logged. Leaving
+		/// the game unloads the territories' influence lines.
 		/// </summary>
 		[Fact]
 		public void TheEntitiesAndTerritoriesFollowTheGameSnapshot()
@@ -82,6 +83,8 @@ namespace Mercury.Tests.Presentation
 			GameFixture.RunFrames(2);
 
 			Assert.Equal(0, territories.GetTerritoryEmpireIndex(1));
+			var influenceLines = (WorldSpaceLinesWithSteps)typeof(PresentationTerritoryController).GetField("worldSpaceLinesWithSteps", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(PresentationRoot.PresentationTerritoryController);
+			Assert.True(influenceLines.Loaded);
 
 			Assert.True(GameFixture.RunUntil(() => army.IsReady, 5));
 			PresentationPawn pawn = Assert.Single(army.PresentationUnit.Pawns);
@@ -104,6 +107,9 @@ namespace Mercury.Tests.Presentation
 			Assert.True(Vector3.Distance(pawn.Transform.position, target) < 0.01f);
 			Assert.True(particles.AddedParticleCount > particleCount);
 			Assert.Empty(this.audioScaleFaults);
+
+			InGame.Leave();
+			Assert.False(influenceLines.Loaded);
 		}
 
 		/// <summary>
