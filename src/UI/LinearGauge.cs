@@ -614,9 +614,9 @@ namespace Cyrotor.Mercury.UI
 
 		/// <summary>
 		/// The primitives are drawn in this order: background, target, main bar, next bar, lock,
-		/// and finally the handle with its glow. The hasTarget, hasNextValue and showLockIcon flags
-		/// are read here every frame. This is why the HasNextValue and ShowLock setters do not need
-		/// to rebuild any atoms.
+		/// and finally the glow with the handle over it. The hasTarget, hasNextValue and
+		/// showLockIcon flags are read here every frame. This is why the HasNextValue and ShowLock
+		/// setters do not need to rebuild any atoms.
 		/// </summary>
 		protected override void Render(UIPrimitiveDrawer drawer)
 		{
@@ -669,7 +669,6 @@ namespace Cyrotor.Mercury.UI
 		/// </summary>
 		private void RenderHandle(UIPrimitiveDrawer drawer, ref UIAtomId handleId, ref UIAtomId glowId)
 		{
-			drawer.Circle(ref handleId);
 			if (glowTexture.IsDefined)
 			{
 				drawer.Circle(ref glowId, glowTexture, glowTextureResolvedMaterial);
@@ -678,6 +677,7 @@ namespace Cyrotor.Mercury.UI
 			{
 				drawer.Circle(ref glowId);
 			}
+			drawer.Circle(ref handleId);
 		}
 
 		/// <summary>
