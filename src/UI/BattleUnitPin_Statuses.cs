@@ -72,6 +72,7 @@ namespace Cyrotor.Mercury.UI
 					visibleCount++;
 				}
 			}
+			AllocFreeSorter.Sort<EntityStatusSummary.StatusCategoryInfo>(this.currentStatusCategoryInfos.Data, this.currentStatusCategoryInfos.Length, new AllocFreeSorter.CompareRef<EntityStatusSummary.StatusCategoryInfo>(GameUtils.Comparers.CompareStatusCategoryInfoRef));
 			if (visibleCount > this.maximumNumberOfPustule)
 			{
 				// The overflow starts at index max minus one, so it takes the last slot too. With
@@ -82,7 +83,6 @@ namespace Cyrotor.Mercury.UI
 					this.multipleStatusCategoryInfos.Add(ref this.currentStatusCategoryInfos.Data[l]);
 				}
 			}
-			AllocFreeSorter.Sort<EntityStatusSummary.StatusCategoryInfo>(this.currentStatusCategoryInfos.Data, this.currentStatusCategoryInfos.Length, new AllocFreeSorter.CompareRef<EntityStatusSummary.StatusCategoryInfo>(GameUtils.Comparers.CompareStatusCategoryInfoRef));
 			AllocFreeSorter.Sort<EntityStatusSummary.StatusCategoryInfo>(this.multipleStatusCategoryInfos.Data, this.multipleStatusCategoryInfos.Length, new AllocFreeSorter.CompareRef<EntityStatusSummary.StatusCategoryInfo>(GameUtils.Comparers.CompareStatusCategoryInfoRef));
 		}
 

@@ -233,7 +233,8 @@ namespace Mercury.Tests.InGameUI
 		/// Each empire's army presents once on the world. A battle that the local empire's army starts against another empire's army comes in the battle report snapshot:
 		/// once the simulation asks the attacker to confirm it, the battle is selected and the battle screen shows it, with
 		/// the attacker's objective (eliminate all) and its phase (waiting for its confirmation), and the battle army screen
-		/// beside it the local empire's side with its army's unit. Once the battle is over and the simulation reports its
+		/// beside it the local empire's side with its army's unit; that unit, once idle with more status categories than its
+		/// pin has icons, shows the first ones by name as icons and the rest in its overflow item. Once the battle is over and the simulation reports its
 		/// aftermath in the notification banner, its pin shows on the world; a click on it shows the aftermath screen on the
 		/// local empire's side, with its army and its unit. A bombardment of the local empire that the simulation then reports shows its pin
 		/// too, and a click on it the bombardment aftermath screen on the local empire's losses.
@@ -285,6 +286,17 @@ namespace Mercury.Tests.InGameUI
 			Assert.True(GameFixture.RunUntil(() => armyScreen.Shown, 10));
 			Assert.Equal("%BattleArmyScreenMyBattleManagementTitle", Screens.Text(Screens.Field<object>(armyScreen, "headerPanel"), "headerTitle"));
 			Assert.Equal(1, Screens.Field<Cyrotor.UI.PerformanceList<UnitItem_Toggle>>(Screens.Field<object>(armyScreen, "inBattlePanel"), "battleUnitItems").Length);
+
+			BattleReportUnitInfo idle = SelectionScreensTests.ContenderJoined(0, BattleGroupRoleType.Attacker, 41, attackerTile).BattleUnitInfo[0];
+			idle.BattleUnitState = BattleUnitState.Idle;
+			idle.StatusSummary = new EntityStatusSummary { Count = 4, Data = new[] { "Status_D", "Status_C", "Status_B", "Status_A" }.Select(name => new EntityStatusSummary.StatusCategoryInfo { CategoryName = new StaticString(name), ShouldBeShownInBattleUI = true }).ToArray() };
+			report.BattleActions = report.BattleActions.Append(new BattleReportAction { Type = BattleReportActionTypes.UpdateBattleUnits, BattleUnitInfo = new[] { idle } }).ToArray();
+			report.BattleActionCount = report.BattleActions.Length;
+			reports[0] = report;
+			Snapshots.BattleReportSnapshot.SetPresentationData(reports);
+			Assert.True(GameFixture.RunUntil(() => UnityEngine.Object.FindObjectsOfType<BattleUnitPin_PustuleStatusItem>().Count(item => item.IsBoundTo(new SimulationEntityGUID(41), new StaticString("Status_A")) || item.IsBoundTo(new SimulationEntityGUID(41), new StaticString("Status_B"))) == 2, 10));
+			BattleUnitPin_Statuses statuses = UnityEngine.Object.FindObjectsOfType<BattleUnitPin_Statuses>().Single(pin => Screens.Field<SimulationEntityGUID>(pin, "entityGUID") == new SimulationEntityGUID(41));
+			Assert.Equal(new[] { "Status_C", "Status_D" }, Screens.Field<ListOfStruct<EntityStatusSummary.StatusCategoryInfo>>(statuses, "multipleStatusCategoryInfos").Select(info => info.CategoryName.ToString()));
 
 			var aftermath = new Notification<BattleAftermathNotificationData> { NotificationId = 61, NotificationDataType = typeof(BattleAftermathNotificationData), NotificationStatus = NotificationStatus.Active };
 			aftermath.Data.BattleAftermathInfo = new BattleAftermathInfo
