@@ -1743,7 +1743,7 @@ namespace Cyrotor.Mercury.Presentation
 			for (int i = 0; i < count; i++)
 			{
 				int districtIndex = holySites[i].DistrictIndex;
-				ref DistrictInfo districtInfo = ref presentationData.DistrictInfo.Data[districtIndex];
+				ref DistrictInfo districtInfo = ref presentationData.LocalEmpireInfo.DistrictInfo.Data[districtIndex];
 				if (Presentation.PresentationVisibilityController.IsTileVisible(districtInfo.TileIndex))
 				{
 					visibleCount++;

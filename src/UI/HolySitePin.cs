@@ -56,7 +56,7 @@ namespace Cyrotor.Mercury.UI
 		public override void Bind(ReligionCursorSnapshot.Data.HolySite presentationInfo)
 		{
 			base.Bind(presentationInfo);
-			ref DistrictInfo districtInfo = ref Snapshots.GameSnapshot.PresentationData.DistrictInfo.Data[presentationInfo.DistrictIndex];
+			ref DistrictInfo districtInfo = ref Snapshots.GameSnapshot.PresentationData.LocalEmpireInfo.DistrictInfo.Data[presentationInfo.DistrictIndex];
 			UIMapper uiMapper = Utils.DataUtils.GetUIMapper(districtInfo.DistrictDefinitionName);
 			// Without a UI mapper, the title, description, image and definition keep whatever the
 			// reused target held before; only the debug info is always set.

@@ -27,7 +27,8 @@ namespace Mercury.Tests.InGameUI
 		/// A city and an army of the local empire in the game snapshot each show a pin on the world, placed at each frame's
 		/// camera pre-render; the city's net pollution, with no territory entry to share it over, leaves its pollution item
 		/// hidden; the pointer over the city pin's category picto shows its tooltip with the bricks of its class
-		/// (title and description), which goes when the pointer leaves; the menu banner's help layer toggle shows the help
+		/// (title and description), which goes when the pointer leaves; the control banner's religion button shows the pin of
+		/// a holy site on the city's district, whose tooltip is that district's; the menu banner's help layer toggle shows the help
 		/// layer and hides it again.
 		/// </summary>
 		[Fact]
@@ -56,6 +57,15 @@ namespace Mercury.Tests.InGameUI
 			Assert.Equal("%CapitalPictoPinDescription", Screens.Text(tooltipWindow.GetComponentsInChildren<DescriptionTooltipBrick>(true).Single(brick => brick.UITransform.VisibleSelf), "description"));
 			UITooltipManager.Instance.Out(tooltip);
 			Assert.True(GameFixture.RunUntil(() => !tooltipWindow.Shown, 5));
+
+			var religionCursor = new ReligionCursorSnapshot.Data { HolySites = new System.Collections.Generic.List<ReligionCursorSnapshot.Data.HolySite> { new ReligionCursorSnapshot.Data.HolySite { DistrictIndex = 0, State = Cyrotor.Mercury.Data.Simulation.HolySiteState.Active } } };
+			((BaseBeliefSnapshotData)religionCursor).BeliefInfoPerTerritory = new ArrayWithFrame<TerritoryBeliefInfo>(Enumerable.Repeat(new TerritoryBeliefInfo { InfluencerBeliefIndex = -1, ContestantBeliefIndex = -1, OwnerBeliefIndex = -1 }, Snapshots.GameSnapshot.PresentationData.TerritoryInfo.Length).ToArray(), 1);
+			Screens.Field<ControlBannerToggle>(Screens.Window<ControlBanner>(), "religionButton").Toggle.Click();
+			Snapshots.ReligionCursorSnapshot.SetPresentationData(religionCursor);
+			Assert.True(GameFixture.RunUntil(() => UnityEngine.Object.FindObjectsOfType<HolySitePin>().Any(pin => pin.Shown), 10));
+			object holySiteTooltip = Screens.Field<object>(UnityEngine.Object.FindObjectsOfType<HolySitePin>().Single(pin => pin.Shown), "tooltipTarget");
+			Assert.Equal("Extension_Base_CityCenter", holySiteTooltip.GetType().GetProperty("DebugInfo").GetValue(holySiteTooltip));
+			Screens.Field<ControlBannerToggle>(Screens.Window<ControlBanner>(), "religionButton").Toggle.Click();
 
 			UIToggle helpLayerToggle = Screens.Field<UIToggle>(Screens.Window<MenuBanner>(), "helpLayerToggle");
 			helpLayerToggle.Click();
