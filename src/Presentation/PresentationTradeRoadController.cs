@@ -303,8 +303,8 @@ namespace Cyrotor.Mercury.Presentation
             switch (tradeDisplayType)
             {
                     case TradeRoadDisplayType.AllLocalEmpire: 
-                        // Only roads arriving at the local empire are shown, not those leaving it.
-                        return (destOwner == localEmpireIndex);
+                        // Roads arriving at or leaving the local empire are shown.
+                        return (destOwner == localEmpireIndex) || (originOwner == localEmpireIndex);
 
                 case TradeRoadDisplayType.ImportsFromSelectedEmpire:
                     return (destOwner == localEmpireIndex) && (originOwner == selectedEmpireIndex);
