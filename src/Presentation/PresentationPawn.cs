@@ -2215,7 +2215,7 @@ namespace Cyrotor.Mercury.Presentation
 					return true;
 				}
 			}
-			return true;
+			return allSubPawns;
 		}
 
 		private void UpdateDoFaceEnemy()

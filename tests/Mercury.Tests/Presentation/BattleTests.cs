@@ -30,7 +30,8 @@ namespace Mercury.Tests.Presentation
 		/// A battle between the local empire and another in the battle report snapshot gets its battle presentation, which
 		/// plays the report's actions: its arena, its start and its contenders, each with its battle unit and the unit's
 		/// pawn, whose definition the pawn manager holds and which hands it its entry to be drawn each frame, and the local
-		/// unit's deployment, whose tile feedback plays. Then the first round, in which the local archers shoot at the other
+		/// unit's deployment, whose tile feedback plays; a wait for any of the target's sub pawns to be hit does not end while
+		/// none is. Then the first round, in which the local archers shoot at the other
 		/// empire's: the attack gets its fight choreography, whose steps play on the pawns (they wait for the pawns, the
 		/// archer turns to its target, the ranged attack is prepared); the archer's simple attack fires its arrow at the
 		/// target, and the frames fly it: its trail and impact go to the effects' particle adder, it leaves the projectile
@@ -109,6 +110,11 @@ namespace Mercury.Tests.Presentation
 			PresentationPawn attackerPawn = battle.AllUnits[0].PresentationUnit.Pawns[0];
 			PresentationPawn defenderPawn = battle.AllUnits[1].PresentationUnit.Pawns[0];
 			Assert.True(UnityEngine.Vector3.Angle(attackerPawn.Transform.forward, defenderPawn.Transform.position - attackerPawn.Transform.position) > 45f);
+			bool hitReached = false;
+			PawnActionComplete onHit = pawn => hitReached = true;
+			defenderPawn.DoWaitForAnimationState(AnimationVariableNames.TagHit, defenderPawn.SubPawns, onHit, PawnAnimationCapability.None, TagMatchType.CurrentState, false);
+			Assert.False(hitReached);
+			defenderPawn.RemoveWaitForAnimationState(onHit);
 			Assert.True(GameFixture.RunUntil(() => choreography.GetPresentationChoreographyActionContainer(new SimulationEntityGUID(41))?.ChoreographyActions.OfType<UnitActionRangedFightSequence>().Single().ActionStatus == Cyrotor.Mercury.Presentation.ActionStatus.Running, 30));
 			PresentationChoreographyActionContainer fight = choreography.GetPresentationChoreographyActionContainer(new SimulationEntityGUID(41));
 			PresentationUnitsFightData fightData = battle.AllUnits[0].FightData;
