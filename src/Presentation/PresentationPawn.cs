@@ -3455,10 +3455,6 @@ namespace Cyrotor.Mercury.Presentation
 			Definition = definition;
 			PresentationUnit = unit;
 			CoordinationUnitValues = unit.PresentationUnitDefinition.CoordinationValues;
-			// Composite or large pawns (half radius above 1.5) avoid turning in place. Non-hero
-			// units also avoid it unless the definition forces it.
-			AvoidPawnFacingStaticRotation = definition.SubPawnComposition != 0 || HalfRadius > 1.5f;
-			AvoidUnitFacingStaticRotation = (AvoidPawnFacingStaticRotation || Definition.AnimationCapabilityProfile != PawnAnimationCapabilityProfileType.Hero) && !Definition.ForceAllowUnitFacingStaticRotation;
 			canRecordAnimStateEvent = Cyrotor.Framework.Application.Version.Accessibility <= Cyrotor.Framework.Accessibility.Alpha;
 			base.gameObject.layer = Cyrotor.Mercury.Fx.Rendering.RenderPipelineUtilities.PresentationPawnOpaqueLayer;
 			RegisterSubPawns(subPawns);
@@ -3486,6 +3482,10 @@ namespace Cyrotor.Mercury.Presentation
 				// collider it is 1.
 				HalfRadius = SphereCollider.radius / 2f;
 			}
+			// Composite or large pawns (half radius above 1.5) avoid turning in place. Non-hero
+			// units also avoid it unless the definition forces it.
+			AvoidPawnFacingStaticRotation = definition.SubPawnComposition != 0 || HalfRadius > 1.5f;
+			AvoidUnitFacingStaticRotation = (AvoidPawnFacingStaticRotation || Definition.AnimationCapabilityProfile != PawnAnimationCapabilityProfileType.Hero) && !Definition.ForceAllowUnitFacingStaticRotation;
 			// The dummy is set without an animation update because the animation machines do not
 			// exist yet. The pawn is placed on the dummy before the machines are created.
 			SetDummy(dummy, updateAnimState: false);
