@@ -3434,6 +3434,7 @@ namespace Cyrotor.Mercury.Presentation
 				presentationPawn.ChariotPivot.localEulerAngles = Vector3.zero;
 				presentationPawn.HasBendingCapability = true;
 			}
+			int subPawnIndex = 1;
 			for (int i = 0; i < subPawnDefinitionCount; i++)
 			{
 				SubPawnDefinitionWithOffset subPawnDefinitionWithOffset = pawnDefinition.SubPawnDefinitions[i];
@@ -3444,7 +3445,8 @@ namespace Cyrotor.Mercury.Presentation
 					Array.Resize(ref createdSubPawns, createdSubPawns.Length - 1);
 					continue;
 				}
-				createdSubPawns[i + 1] = PresentationSubPawn.CreateSubPawn(definition, presentationPawn, unit, i + 1, subPawnDefinitionWithOffset.Offset, initializeAudio);
+				createdSubPawns[subPawnIndex] = PresentationSubPawn.CreateSubPawn(definition, presentationPawn, unit, subPawnIndex, subPawnDefinitionWithOffset.Offset, initializeAudio);
+				subPawnIndex++;
 			}
 			presentationPawn.Initialize(unit, dummy, pawnDefinition, createdSubPawns);
 			return presentationPawn;
