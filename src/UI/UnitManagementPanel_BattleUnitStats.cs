@@ -53,9 +53,7 @@ namespace Cyrotor.Mercury.UI
 
 			// Bind single stat items
 			this.combatStrengthStatItem.Bind(UIMilitarySingleStats.CombatStrength, UIUnitSingleStats.CombatStrength);
-			// The veterancy slot is bound to the wildcard icon stat. Its refresh passes
-			// VeterancyLevel.
-			this.veterancyStatItem.Bind(UIMilitarySingleStats.WildcardIcon, UIUnitSingleStats.WildcardIcon);
+			this.veterancyStatItem.Bind(UIMilitarySingleStats.VeterancyLevel, UIUnitSingleStats.VeterancyLevel);
 			this.upkeepStatItem.Bind(UIMilitarySingleStats.Upkeep, UIUnitSingleStats.Upkeep);
 		}
 

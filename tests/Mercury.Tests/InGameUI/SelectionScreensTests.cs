@@ -233,7 +233,7 @@ namespace Mercury.Tests.InGameUI
 		/// Each empire's army presents once on the world. A battle that the local empire's army starts against another empire's army comes in the battle report snapshot:
 		/// once the simulation asks the attacker to confirm it, the battle is selected and the battle screen shows it, with
 		/// the attacker's objective (eliminate all) and its phase (waiting for its confirmation), and the battle army screen
-		/// beside it the local empire's side with its army's unit; that unit, once idle with more status categories than its
+		/// beside it the local empire's side with its army's unit (its veterancy under the veterancy level's UI mapper); that unit, once idle with more status categories than its
 		/// pin has icons, shows the first ones by name as icons and the rest in its overflow item. Once the battle is over and the simulation reports its
 		/// aftermath in the notification banner, its pin shows on the world; a click on it shows the aftermath screen on the
 		/// local empire's side, with its army and its unit. A bombardment of the local empire that the simulation then reports shows its pin
@@ -286,6 +286,7 @@ namespace Mercury.Tests.InGameUI
 			Assert.True(GameFixture.RunUntil(() => armyScreen.Shown, 10));
 			Assert.Equal("%BattleArmyScreenMyBattleManagementTitle", Screens.Text(Screens.Field<object>(armyScreen, "headerPanel"), "headerTitle"));
 			Assert.Equal(1, Screens.Field<Cyrotor.UI.PerformanceList<UnitItem_Toggle>>(Screens.Field<object>(armyScreen, "inBattlePanel"), "battleUnitItems").Length);
+			Assert.Equal("%UIUnitSingleStats_VeterancyLevelTitle", Screens.Field<Cyrotor.Mercury.UI.Tooltips.TitleAndDescription>(Screens.Field<object>(armyScreen.GetComponentsInChildren<UnitManagementPanel_BattleUnitStats>(true).Single(), "veterancyStatItem"), "militarySingleStatTooltipTarget").Title);
 
 			BattleReportUnitInfo idle = SelectionScreensTests.ContenderJoined(0, BattleGroupRoleType.Attacker, 41, attackerTile).BattleUnitInfo[0];
 			idle.BattleUnitState = BattleUnitState.Idle;
