@@ -163,19 +163,20 @@ namespace Cyrotor.Mercury.UI
 			this.allSettlementsToggle.State = false;
 			this.allMilitaryForcesToggle.State = false;
 
-			// Only panels that are currently shown are unbound; a panel hidden by its CanBeShown
-			// check may never have been bound.
+			// The city cap and money panels are unbound even when hidden: each stays bound when
+			// its CanBeShown check hides it, and the city cap panel (bound at every empire
+			// change, shown or not) also through the banner's hide.
 			if (cityCapPanel.Shown)
 			{
 				cityCapPanel.Hide(true);
-				cityCapPanel.Unbind();
 			}
+			cityCapPanel.Unbind();
 
 			if (moneyPanel.Shown)
 			{
 				moneyPanel.Hide(true);
-				moneyPanel.Unbind();
 			}
+			moneyPanel.Unbind();
 
 			if (influencePanel.Shown)
 			{

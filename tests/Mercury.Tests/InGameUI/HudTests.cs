@@ -25,7 +25,8 @@ namespace Mercury.Tests.InGameUI
 		/// no error; each button of the control banner opens its popup
 		/// (technology, society, religion), closing the one before. A notification that the simulation puts in the
 		/// notification banner's snapshot shows as an item of the banner with its UI mapper's title, and goes once the
-		/// simulation closes it; a toast that it puts there, unread, shows in the toast banner with its message.
+		/// simulation closes it; a toast that it puts there, unread, shows in the toast banner with its message. Leaving the
+		/// game unbinds the city cap panel, which the empire's flags kept hidden.
 		/// </summary>
 		[Fact]
 		public void TheBannersShowTheEmpiresResourcesAndNotificationsAndTheControlBannerOpensItsPopups()
@@ -86,6 +87,11 @@ namespace Mercury.Tests.InGameUI
 			var toasts = Screens.Field<System.Collections.Generic.List<IToastBannerItem>>(Screens.Window<ToastBanner>(), "currentItems");
 			Assert.True(GameFixture.RunUntil(() => toasts.Count == 1, 5));
 			Assert.Equal("Event complete", Screens.Text(toasts[0], "descriptionLabel"));
+
+			object cityCapTooltipTarget = Screens.Field<object>(Screens.Window<ManagementBanner>().GetComponentInChildren<ManagementBanner_CityCap>(true), "cityCapBreakdownTooltipTarget");
+			Assert.Equal("CityCap", Screens.Field<string>(cityCapTooltipTarget, "PropertyName"));
+			Mercury.Tests.Presentation.InGame.Leave();
+			Assert.Equal(string.Empty, Screens.Field<string>(cityCapTooltipTarget, "PropertyName"));
 		}
 	}
 }
