@@ -41,12 +41,14 @@ namespace Cyrotor.Mercury.EffectMapper {
 
          this.sandboxEvaluationRequest.ContextGuid = contextGuid;
          this.sandboxEvaluationRequest.DatatableElement = constructibleDefinition;
+         // Cleared so that a faction set by the other overload on this reused request does not
+         // carry over.
+         this.sandboxEvaluationRequest.FactionDefinition = null;
          base.SendRequestToSandbox(this.sandboxEvaluationRequest);
       }
 
       /// <summary>
-      /// Same as the overload above, but it also sets a faction definition. Once set, that faction
-      /// remains on the reused request for later calls to the other overload.
+      /// Same as the overload above, but it also sets a faction definition.
       /// </summary>
       public void Start(ConstructibleDefinition constructibleDefinition, SimulationEntityGUID contextGuid, FactionDefinition factionDefinition) {
          base.Start();

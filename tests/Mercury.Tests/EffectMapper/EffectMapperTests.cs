@@ -1,4 +1,6 @@
 using System.Linq;
+using Cyrotor.Mercury.Data.Simulation;
+using Cyrotor.Mercury.EffectMapper;
 using Cyrotor.Mercury.Interop;
 using Cyrotor.Mercury.Sandbox;
 using Cyrotor.Mercury.UI;
@@ -53,6 +55,16 @@ namespace Mercury.Tests.EffectMapper
 			PropertyBreakdownTooltipBrick brick = tooltipWindow.GetComponentsInChildren<PropertyBreakdownTooltipBrick>(true).Single(candidate => candidate.UITransform.VisibleSelf);
 			Assert.Equal("Base +7", Screens.Field<UILabel>(brick, "propertyBreakdownLines").Text);
 			UITooltipManager.Instance.Out(tooltip);
+
+			// An operation back in the pool after an evaluation with a faction evaluates next without one.
+			EffectMapperManager effectMapper = UnityEngine.Object.FindObjectOfType<EffectMapperManager>();
+			ConstructibleEffectAsyncOperation effects = effectMapper.GetConstructibleEffects(new ConstructibleDefinition(), data.EmpireInfo[0].SimulationEntityGuid, new FactionDefinition());
+			SandboxManager.RequestTickets.Last().Complete();
+			effects.Dismiss();
+			Assert.Same(effects, effectMapper.GetConstructibleEffects(new ConstructibleDefinition(), data.EmpireInfo[0].SimulationEntityGuid));
+			Assert.Null(SandboxManager.PostedRequests.OfType<RequestConstructibleEffectEvaluation>().Last().FactionDefinition);
+			SandboxManager.RequestTickets.Last().Complete();
+			effects.Dismiss();
 		}
 	}
 }
