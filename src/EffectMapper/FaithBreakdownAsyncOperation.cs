@@ -33,12 +33,12 @@ namespace Cyrotor.Mercury.EffectMapper {
         }
 
         /// <summary>
-        /// The breakdown output is cleared after the base close, so readers must consume it during
-        /// the close notification.
+        /// The breakdown output is cleared when the operation is dismissed, so it stays readable
+        /// after the close.
         /// </summary>
-        protected override void Close()
+        protected override void Reset()
         {
-            base.Close();
+            base.Reset();
             this.faithBreakdownRequest.PropertyBreakdownOutput.Clear();
         }
 

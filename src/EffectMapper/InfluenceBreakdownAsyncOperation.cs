@@ -56,12 +56,12 @@ namespace Cyrotor.Mercury.EffectMapper {
       }
 
       /// <summary>
-      /// The output is cleared after the base close, so consumers must read it while the operation
-      /// is closing.
+      /// The output is cleared when the operation is dismissed, so it stays readable after the
+      /// close.
       /// </summary>
-      protected override void Close()
+      protected override void Reset()
       {
-         base.Close();
+         base.Reset();
          this.influenceBreakdownRequest.PropertyBreakdownOutput.Clear();
       }
 

@@ -47,11 +47,11 @@ namespace Cyrotor.Mercury.EffectMapper {
       }
 
       /// <summary>
-      /// The output is cleared after the base close, so it is only valid to read during the close
-      /// notification.
+      /// The output is cleared when the operation is dismissed, so it stays readable after the
+      /// close.
       /// </summary>
-      protected override void Close() {
-         base.Close();
+      protected override void Reset() {
+         base.Reset();
          this.sandboxEvaluationRequest.PropertyBreakdownOutput.Clear();
       }
 

@@ -65,6 +65,14 @@ namespace Mercury.Tests.EffectMapper
 			Assert.Null(SandboxManager.PostedRequests.OfType<RequestConstructibleEffectEvaluation>().Last().FactionDefinition);
 			SandboxManager.RequestTickets.Last().Complete();
 			effects.Dismiss();
+
+			// A breakdown read once it has completed still holds the simulation's lines.
+			PropertyBreakdownAsyncOperation breakdown = effectMapper.GetPropertyBreakdownEvaluation(data.EmpireInfo[0].SimulationEntityGuid, "ResearchNet", Cyrotor.Mercury.Simulation.BreakdownOptions.None);
+			breakdown.PropertyBreakdownOutput.Lines.Add(new PropertyBreakdownOutput.LineData { Line = "Base +7" });
+			SandboxManager.RequestTickets.Last().Complete();
+			int lineCount = 0;
+			breakdown.UponCompletion(operation => lineCount = breakdown.PropertyBreakdownOutput.Lines.Count).Dismiss();
+			Assert.Equal(1, lineCount);
 		}
 	}
 }
