@@ -98,6 +98,8 @@ namespace Cyrotor.Mercury.PlayerProfile
                     {
                         this.DistantPlayerProfile.SharedData.LastModificationDate = modificationDate.Ticks;
                     }
+
+                    this.Close();
                 }
                 else
                 {

@@ -1,9 +1,12 @@
+using System;
 using System.Net;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
 using Cyrotor.Framework;
+using Cyrotor.IO;
 using Cyrotor.Mercury.HttpRequest;
+using Cyrotor.Mercury.Persona;
 using Cyrotor.Mercury.PlayerProfile;
 using Xunit;
 using Assert = Xunit.Assert;
@@ -55,6 +58,44 @@ namespace Mercury.Tests.Menus
 			Assert.Equal(ConnexionFailureFlags.ServiceUnavailable, request.ConnexionFailures);
 			Assert.True(request.NotifyIfNeeded());
 			Assert.False(ConnectRequest.IsPending);
+		}
+
+		/// <summary>
+		/// A persona answered with a valid profile closes the request as a success, with the profile's modification date,
+		/// and the request is no longer pending once dismissed.
+		/// </summary>
+		[Fact]
+		public void APersonaAnsweredWithAProfileClosesAsASuccess()
+		{
+			BinaryMemoryStream profile = new BinaryMemoryStream();
+			default(PersonaSummary).Pack(profile);
+			string json = "{\"player_profile\":\"" + Convert.ToBase64String(profile.ToArray()) + "\",\"portrait\":\"\",\"updated_at\":\"2020-01-01 00:00:00\"}";
+			GetPlayerPersonaRequest request = new GetPlayerPersonaRequest(null);
+			request.Start(new HttpClient(new Answer(json)), 7);
+			Assert.True(GameFixture.RunUntil(() => request.IsClosed, 10));
+
+			Assert.Equal(ResponseState.None, request.ResponseState);
+			Assert.Equal(637134336000000000, request.DistantPlayerProfile.SharedData.LastModificationDate);
+			Assert.True(request.NotifyIfNeeded());
+			Assert.False(GetPlayerPersonaRequest.IsPending);
+		}
+
+		/// <summary>
+		/// Answers every call with a 200 and the given JSON.
+		/// </summary>
+		private sealed class Answer : HttpMessageHandler
+		{
+			private readonly string json;
+
+			public Answer(string json)
+			{
+				this.json = json;
+			}
+
+			protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+			{
+				return Task.FromResult(new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent(this.json) });
+			}
 		}
 
 		/// <summary>
