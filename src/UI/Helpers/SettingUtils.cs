@@ -20,9 +20,9 @@ namespace Cyrotor.Mercury.UI.Helpers
 		{
 			get
 			{
-				// Any detected input type other than None forces click movement on and overrides
-				// the stored setting.
-				if (detectInputTypeService != null && detectInputTypeService.GetLastInputType() != InputType.None)
+				// A gamepad as the detected input type forces click movement on and overrides the
+				// stored setting.
+				if (detectInputTypeService != null && detectInputTypeService.GetLastInputType() == InputType.Gamepad)
 				{
 					return true;
 				}

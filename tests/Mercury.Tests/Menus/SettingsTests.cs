@@ -67,6 +67,16 @@ namespace Mercury.Tests.Menus
 				Assert.Equal(1, Services.GetService<IMercuryDisplaySettingsService>().HDRPipelineMode);
 				Cyrotor.Framework.Application.Registry.RemoveValue(MercuryDisplaySettingsManager.HDRPipelineModePath);
 
+				InterfaceSettingsGroup ui = panels.OfType<InterfaceSettingsGroup>().Single();
+				toggles[panels.IndexOf(ui)].Click();
+				Assert.True(GameFixture.RunUntil(() => ui.Shown && !display.Shown, 5));
+				SettingToggle movementByClick = ui.GetSettingItem<SettingToggle>(InterfaceSettingsGroup.ActivateDragDropMovementByClick);
+				Menus.Field<UIToggle>(movementByClick, "toggleOn").Click();
+				Assert.True(Cyrotor.Mercury.UI.Helpers.SettingUtils.ActivateDragDropMovementByClick);
+				Menus.Field<UIToggle>(movementByClick, "toggleOff").Click();
+				Assert.False(Cyrotor.Mercury.UI.Helpers.SettingUtils.ActivateDragDropMovementByClick);
+				Cyrotor.Framework.Application.Registry.RemoveValue(UIManager.Registers.ActivateDragDropMovementByClick);
+
 				Menus.Click(settings, "closeMenuButton");
 				Assert.True(GameFixture.RunUntil(() => !settings.Shown && Menus.Window<MainMenuScreen>().Shown, 5));
 				Menus.QuitFromMainMenu();
