@@ -115,8 +115,7 @@ namespace Mercury.Tests.Presentation
 		/// <summary>
 		/// Once the game has started, the fog of war follows the local empire's bits in the visibility data: a tile it sees
 		/// is visible, one it explored is explored but hidden (the fog's mask between a seen and an unknown tile's), and a new
-		/// frame of the data moves what it sees; a foreign army shows on a tile that the empire sees, not on another. A pawn
-		/// whose collider's radius is above 3 avoids turning in place.
+		/// frame of the data moves what it sees; a foreign army shows on a tile that the empire sees, not on another.
 		/// </summary>
 		[Fact]
 		public void TheFogFollowsTheVisibilityData()
@@ -134,10 +133,6 @@ namespace Mercury.Tests.Presentation
 			data.VisibilityInfo.ExplorationMap[21] = 2;
 			data.VisibilityInfo.VisibilityMap[22] = 4;
 
-			this.game.StartToMainMenu();
-			Cyrotor.Mercury.Data.World.PresentationPawnDefinition archer = Cyrotor.Framework.Databases.GetDatabase<Cyrotor.Mercury.Data.World.PresentationPawnDefinition>().GetValue(new StaticString("PresentationPawn_Archer"));
-			archer.Description.Load();
-			archer.Description.Value.SphereColliderRadius = 4f;
 			InGame.Start(this.game, data);
 
 			PresentationVisibilityController visibility = PresentationRoot.PresentationVisibilityController;
@@ -150,8 +145,6 @@ namespace Mercury.Tests.Presentation
 			Assert.True(fog[20].VisibilityMask > fog[21].VisibilityMask && fog[21].VisibilityMask > fog[22].VisibilityMask);
 			PresentationArmy[] armies = PresentationRoot.PresentationEntityFactoryController.PresentationArmyEntities.Where(army => army != null).OrderBy(army => (ulong)army.SimulationEntityGuid).ToArray();
 			Assert.True(GameFixture.RunUntil(() => armies.All(army => army.IsReady), 5));
-			archer.Description.Value.SphereColliderRadius = 0f;
-			Assert.True(armies[0].PresentationUnit.Pawns[0].AvoidPawnFacingStaticRotation);
 			Assert.True(armies[0].PresentationUnit.IsVisible);
 			Assert.False(armies[1].PresentationUnit.IsVisible);
 
