@@ -83,7 +83,6 @@ namespace Cyrotor.Mercury.UI
 					this.multipleStatusCategoryInfos.Add(ref this.currentStatusCategoryInfos.Data[l]);
 				}
 			}
-			AllocFreeSorter.Sort<EntityStatusSummary.StatusCategoryInfo>(this.multipleStatusCategoryInfos.Data, this.multipleStatusCategoryInfos.Length, new AllocFreeSorter.CompareRef<EntityStatusSummary.StatusCategoryInfo>(GameUtils.Comparers.CompareStatusCategoryInfoRef));
 		}
 
 		private void RefreshPustuleStatusItems(SimulationEntityGUID entityGUID)
