@@ -51,7 +51,7 @@ namespace Mercury.Tests.Menus
 		public void ATokenCheckAnsweredWithAnErrorPageClosesAsServiceUnavailable()
 		{
 			ConnectRequest request = new ConnectRequest(null);
-			request.Start(new HttpClient(new ErrorPage()), "token");
+			request.Start(new HttpClient(new Answer(HttpStatusCode.BadGateway, "<html><body>502 Bad Gateway</body></html>")), "token");
 			Assert.True(GameFixture.RunUntil(() => request.IsClosed, 10));
 
 			Assert.Equal(ResponseState.ServiceUnavailable, request.ResponseState);
@@ -71,7 +71,7 @@ namespace Mercury.Tests.Menus
 			default(PersonaSummary).Pack(profile);
 			string json = "{\"player_profile\":\"" + Convert.ToBase64String(profile.ToArray()) + "\",\"portrait\":\"\",\"updated_at\":\"2020-01-01 00:00:00\"}";
 			GetPlayerPersonaRequest request = new GetPlayerPersonaRequest(null);
-			request.Start(new HttpClient(new Answer(json)), 7);
+			request.Start(new HttpClient(new Answer(HttpStatusCode.OK, json)), 7);
 			Assert.True(GameFixture.RunUntil(() => request.IsClosed, 10));
 
 			Assert.Equal(ResponseState.None, request.ResponseState);
@@ -81,31 +81,22 @@ namespace Mercury.Tests.Menus
 		}
 
 		/// <summary>
-		/// Answers every call with a 200 and the given JSON.
+		/// Answers every call with the given status and body.
 		/// </summary>
 		private sealed class Answer : HttpMessageHandler
 		{
-			private readonly string json;
+			private readonly HttpStatusCode status;
+			private readonly string body;
 
-			public Answer(string json)
+			public Answer(HttpStatusCode status, string body)
 			{
-				this.json = json;
+				this.status = status;
+				this.body = body;
 			}
 
 			protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
 			{
-				return Task.FromResult(new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent(this.json) });
-			}
-		}
-
-		/// <summary>
-		/// Answers every call as a gateway does when the service behind it is down: a 502 with an HTML page.
-		/// </summary>
-		private sealed class ErrorPage : HttpMessageHandler
-		{
-			protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
-			{
-				return Task.FromResult(new HttpResponseMessage(HttpStatusCode.BadGateway) { Content = new StringContent("<html><body>502 Bad Gateway</body></html>") });
+				return Task.FromResult(new HttpResponseMessage(this.status) { Content = new StringContent(this.body) });
 			}
 		}
 	}
