@@ -14,20 +14,21 @@ namespace Cyrotor.Mercury.Wiki.Helpers
         static IDatabase<UnitFamilyDefinition> familyDatabase;
         /// <summary>
         /// Finds the first Upgrade level after the given level that sits in a different group; the
-        /// first element of that level is the result. An out-of-range level gives false.
+        /// first element of that level is the result. A level of -1 searches from the first level
+        /// with no group to leave; any other out-of-range level gives false.
         /// </summary>
         public static bool TryGetNextUnitInFamily(UnitFamilyDefinition familyDefinition, int level, out UnitDefinition nextUnit)
         {
             nextUnit = null;
-            if (level >= familyDefinition.LevelCount || level < 0)
+            if (level >= familyDefinition.LevelCount || level < -1)
             {
                 return false;
             }
-            ConstructibleFamilyLevel<UnitDefinition> currentUnitLevel = familyDefinition.ConstructiblesByLevel[level];
+            ConstructibleFamilyLevel<UnitDefinition> currentUnitLevel = level >= 0 ? familyDefinition.ConstructiblesByLevel[level] : null;
             for (int i = level + 1; i < familyDefinition.LevelCount; i++)
             {
                 ConstructibleFamilyLevel<UnitDefinition> check = familyDefinition.ConstructiblesByLevel[i];
-                if (check.LevelType == LevelTypes.Upgrade && check.LevelGroupId != currentUnitLevel.LevelGroupId)
+                if (check.LevelType == LevelTypes.Upgrade && (currentUnitLevel == null || check.LevelGroupId != currentUnitLevel.LevelGroupId))
                 {
                     nextUnit = check.Elements[0];
                     break;
@@ -61,8 +62,8 @@ namespace Cyrotor.Mercury.Wiki.Helpers
         }
 
         /// <summary>
-        /// Searches the named family first, then follows NextFamilyName from level 0. A family name
-        /// missing from the database makes firstFamily null.
+        /// Searches the named family first, then follows NextFamilyName from before its first level,
+        /// so that its level 0 counts. A family name missing from the database makes firstFamily null.
         /// </summary>
         public static UnitDefinition GetNextUnit(string family, int currentLevel)
         {
@@ -77,7 +78,7 @@ namespace Cyrotor.Mercury.Wiki.Helpers
             }
             if (firstFamily.NextFamilyName != StaticString.Empty)
             {
-                return GetNextUnit(firstFamily.NextFamilyName.ToString(), 0);
+                return GetNextUnit(firstFamily.NextFamilyName.ToString(), -1);
             }
             return null;
         }
