@@ -1374,7 +1374,7 @@ namespace Cyrotor.Mercury.Presentation
 		}
 
 		/// <summary>
-		/// Keeps the fighters compatible with the choreography. FighterSubPawns was sized to the
+		/// Keeps the fighters compatible with the choreography. FighterSubPawns holds at least the
 		/// fighter count, so the matches always fit.
 		/// </summary>
 		public void FilterFighterSubPawns(ChoreographyCompatibilityFlag choreography)
@@ -1390,12 +1390,12 @@ namespace Cyrotor.Mercury.Presentation
 					FighterSubPawnsCount++;
 				}
 			}
-			// If nothing is compatible, all sub pawns are used. This replaces the fighter array
-			// with SubPawns itself, so later calls filter into the shared sub pawn array.
+			// If nothing is compatible, all sub pawns are used. The fighter array becomes a copy
+			// of SubPawns, so later calls filter into it and leave SubPawns whole.
 			if (FighterSubPawnsCount == 0)
 			{
 				Diagnostics.LogError($"{this} doesn't have any sub pawn compatible with {choreography} choreography. Definition is {Definition.Name}");
-				FighterSubPawns = SubPawns;
+				FighterSubPawns = (PresentationSubPawn[])SubPawns.Clone();
 				FighterSubPawnsCount = FighterSubPawns.Length;
 			}
 			slotCount = FighterSubPawns.Length;
