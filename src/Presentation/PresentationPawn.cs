@@ -1230,9 +1230,9 @@ namespace Cyrotor.Mercury.Presentation
 				ForcedNextRLUDSChoice = 0;
 				return forcedNextRLUDSChoice;
 			}
-			// If every allowed flag is forbidden, the ban is dropped. Otherwise the loop below
-			// could never find a value.
-			if (forbiddenRLUDS == RLUDS)
+			// If every allowed flag is forbidden (extra forbidden flags aside), the ban is dropped.
+			// Otherwise the loop below could never find a value.
+			if ((forbiddenRLUDS & RLUDS) == RLUDS)
 			{
 				forbiddenRLUDS = RLUDSFlag.None;
 			}
