@@ -3015,8 +3015,8 @@ namespace Cyrotor.Mercury.Presentation
 		}
 
 		/// <summary>
-		/// The caller's callback is read and invoked before being cleared. A callback that issues a
-		/// new move with its own callback will have that callback cleared by this line.
+		/// The caller's callback is read and cleared before it is invoked, so a callback that issues
+		/// a new move keeps that move's own callback.
 		/// </summary>
 		private void OnMovementCompleted(PresentationPawn pawn)
 		{
@@ -3025,8 +3025,9 @@ namespace Cyrotor.Mercury.Presentation
 			workingSmoothPoints.Clear();
 			if (onMovementCompleted != null)
 			{
-				onMovementCompleted(this);
+				PawnActionComplete uponCompletion = onMovementCompleted;
 				onMovementCompleted = null;
+				uponCompletion(this);
 			}
 		}
 

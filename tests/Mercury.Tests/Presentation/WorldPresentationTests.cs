@@ -44,7 +44,8 @@ namespace Mercury.Tests.Presentation
 		/// west territory that the city owns is the empire's and the city's region, the east one neutral until the empire
 		/// claims it; the army's pawn is built, and walks along its path to the tile that the simulation moves the army to,
 		/// where the move ends; meanwhile the effect event of its animator's state reaches the effects through the mecanim
-		/// event manager; and the pawn's audio scale slave joins its army's audio scale group with no fault logged. Leaving
+		/// event manager; and the pawn's audio scale slave joins its army's audio scale group with no fault logged. Sent back
+		/// to its dummy, the pawn's completion may send it back again, and that second move's completion runs too. Leaving
 		/// the game unloads the territories' influence lines.
 		/// </summary>
 		[Fact]
@@ -107,6 +108,16 @@ namespace Mercury.Tests.Presentation
 			Assert.True(Vector3.Distance(pawn.Transform.position, target) < 0.01f);
 			Assert.True(particles.AddedParticleCount > particleCount);
 			Assert.Empty(this.audioScaleFaults);
+
+			bool secondMoveEnded = false;
+			var back = new PresentationPawn.MoveTowardDummy(false);
+			pawn.Transform.position += Vector3.right;
+			pawn.DoMoveTowardDummy(ref back, moved =>
+			{
+				moved.Transform.position += Vector3.right;
+				moved.DoMoveTowardDummy(ref back, again => secondMoveEnded = true);
+			});
+			Assert.True(GameFixture.RunUntil(() => secondMoveEnded));
 
 			InGame.Leave();
 			Assert.False(influenceLines.Loaded);
