@@ -24,11 +24,11 @@ namespace Cyrotor.Mercury.Wiki.Helpers
             {
                 return false;
             }
-            ConstructibleFamilyLevel<UnitDefinition> currentUnitLevel = level >= 0 ? familyDefinition.ConstructiblesByLevel[level] : null;
+            ConstructibleFamilyLevel<UnitDefinition> currentUnitLevel = level >= 0 ? familyDefinition.ConstructiblesByLevel[level] : default(ConstructibleFamilyLevel<UnitDefinition>);
             for (int i = level + 1; i < familyDefinition.LevelCount; i++)
             {
                 ConstructibleFamilyLevel<UnitDefinition> check = familyDefinition.ConstructiblesByLevel[i];
-                if (check.LevelType == LevelTypes.Upgrade && (currentUnitLevel == null || check.LevelGroupId != currentUnitLevel.LevelGroupId))
+                if (check.LevelType == LevelTypes.Upgrade && (level < 0 || check.LevelGroupId != currentUnitLevel.LevelGroupId))
                 {
                     nextUnit = check.Elements[0];
                     break;
