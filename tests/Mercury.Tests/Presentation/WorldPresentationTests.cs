@@ -84,7 +84,7 @@ namespace Mercury.Tests.Presentation
 			GameFixture.RunFrames(2);
 
 			Assert.Equal(0, territories.GetTerritoryEmpireIndex(1));
-			var influenceLines = (WorldSpaceLinesWithSteps)typeof(PresentationTerritoryController).GetField("worldSpaceLinesWithSteps", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(PresentationRoot.PresentationTerritoryController);
+			var influenceLines = Mercury.Tests.InGameUI.Screens.Field<WorldSpaceLinesWithSteps>(PresentationRoot.PresentationTerritoryController, "worldSpaceLinesWithSteps");
 			Assert.True(influenceLines.Loaded);
 
 			Assert.True(GameFixture.RunUntil(() => army.IsReady, 5));
